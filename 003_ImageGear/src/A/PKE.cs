@@ -1,0 +1,44 @@
+namespace A
+{
+    using ImageGear.Core;
+
+    internal class PKE
+    {
+        internal ImGearColorSpaceIDs ColorSpace;
+        internal int ChannelCount;
+        internal int BitsPerChannel;
+
+        internal PKE(ImGearColorSpaceIDs colorSpace, int channelCount, int bitsPerChannel)
+        {
+            this.ColorSpace = colorSpace;
+            this.ChannelCount = channelCount;
+            this.BitsPerChannel = bitsPerChannel;
+        }
+
+        public static bool operator ==(PKE left, PKE right)
+        {
+            // Two nulls are equal, and null never equals an instance.
+            if (((object)left == null) || ((object)right == null))
+            {
+                return ((object)left == (object)right);
+            }
+            // Equality compares colour space, channel count and bits per channel.
+            return ((left.ColorSpace == right.ColorSpace) && ((left.ChannelCount == right.ChannelCount) && (left.BitsPerChannel == right.BitsPerChannel)));
+        }
+
+        public static bool operator !=(PKE left, PKE right)
+        {
+            return !(left == right);
+        }
+
+        public override int GetHashCode()
+        {
+            return base.GetHashCode();
+        }
+
+        public override bool Equals(object o)
+        {
+            return this == (o as PKE);
+        }
+    }
+}

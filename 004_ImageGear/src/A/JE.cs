@@ -1,0 +1,1678 @@
+using System;
+
+using ImageGear.Windows.Forms;
+using ImageGear.ART;
+using ImageGear.Core;
+using ImageGear.Display;
+using ImageGear.ART.Forms;
+using ImageGear.Formats.Vector;
+
+using System.Collections;
+using System.Collections.Generic;
+using System.Drawing;
+using System.Drawing.Drawing2D;
+using System.Windows.Forms;
+
+namespace A
+{
+    /// <summary>
+    /// The ART support presents in the <see cref="ImGearPageView"/> using the ART Mode.
+    /// </summary>
+    internal sealed class JE : IE
+    {
+        #region Fields 
+
+        private EE localMode = EE.START;
+        private ImGearARTRTFToolBar rtfbar;
+        private ImGearARTForms artForms;
+        private ImGearARTFormsMarkController markController;
+        private ImGearARTFormsMarkControllerData controllerData;
+        private object customData;
+        private static bool isResetting;
+        private Color fillColor = Color.White;
+
+        #endregion // Fields
+
+        #region Constructor 
+
+        public JE(ImGearPageView view, ImGearARTPage page, ImGearARTForms artForms)
+            : base(view, page) 
+        { 
+            this.artForms = artForms;
+
+
+            view.AfterDrawEvent += new EventHandler<ImGearAfterDrawEventArgs>(RenderWorkArea);
+
+            SetMode(EE.START, ImGearARTMarkType.NONE);
+
+            ClearActiveMark();
+        }
+
+        #endregion // Constructor 
+
+        #region Properties 
+
+        #region ActiveMark 
+
+        /// <summary>
+        /// Assigning any value ends inline editing on the previous text-type mark and reports a
+        /// TEXT_EDIT change. Setting null is the usual way to close an editor. The old mark is
+        /// ended before the field changes, because the body reads ActiveMark, which still returns
+        /// the old mark.
+        /// </summary>
+        private ImGearARTMark ActiveMark
+        {
+            get { return activeMark; }
+            set
+            {
+                // Notify current mark that it is going to be de-activated.
+                if (activeMark is ImGearARTRichText)
+                {
+                    if (rtfbar != null)
+                    {
+                        rtfbar.Hide();
+                    }
+                    ((ImGearARTRichText)ActiveMark).EndEdit(View);
+
+                    if (artViewSettings.NotifyModifyMark != null)
+                    {
+                        artViewSettings.NotifyModifyMark(artPage, ActiveMark, ImGearARTModifyReason.TEXT_EDIT);
+                    }
+                }
+                if (activeMark is ImGearARTText)
+                {
+                    ((ImGearARTText)ActiveMark).EndEdit(View);
+
+                    if (artViewSettings.NotifyModifyMark != null)
+                    {
+                        artViewSettings.NotifyModifyMark(artPage, ActiveMark, ImGearARTModifyReason.TEXT_EDIT);
+                    }
+                }
+                if (activeMark is ImGearARTTextCallout)
+                {
+                    ((ImGearARTTextCallout)ActiveMark).EndEdit(View);
+
+                    if (artViewSettings.NotifyModifyMark != null)
+                    {
+                        artViewSettings.NotifyModifyMark(artPage, ActiveMark, ImGearARTModifyReason.TEXT_EDIT);
+                    }
+                }
+                if (activeMark is ImGearARTTextFromFile)
+                {
+                    ((ImGearARTTextFromFile)ActiveMark).EndEdit(View);
+
+                    if (artViewSettings.NotifyModifyMark != null)
+                    {
+                        artViewSettings.NotifyModifyMark(artPage, ActiveMark, ImGearARTModifyReason.TEXT_EDIT);
+                    }
+                }
+                if (activeMark is ImGearARTTypedText)
+                {
+                    ((ImGearARTTypedText)ActiveMark).EndEdit(View);
+
+                    if (artViewSettings.NotifyModifyMark != null)
+                    {
+                        artViewSettings.NotifyModifyMark(artPage, ActiveMark, ImGearARTModifyReason.TEXT_EDIT);
+                    }
+                }
+                if (activeMark is ImGearARTTextStamp)
+                {
+                    ((ImGearARTTextStamp)ActiveMark).EndEdit(View);
+
+                    if (artViewSettings.NotifyModifyMark != null)
+                    {
+                        artViewSettings.NotifyModifyMark(artPage, ActiveMark, ImGearARTModifyReason.TEXT_EDIT);
+                    }
+                }
+                if (activeMark is ImGearARTNote)
+                {
+                    ((ImGearARTNote)ActiveMark).EndEdit(View);
+
+                    if (artViewSettings.NotifyModifyMark != null)
+                    {
+                        artViewSettings.NotifyModifyMark(artPage, ActiveMark, ImGearARTModifyReason.TEXT_EDIT);
+                    }
+                }
+                if (activeMark is ImGearARTPopupText)
+                {
+                    ((ImGearARTPopupText)ActiveMark).EndEdit(View);
+
+                    if (artViewSettings.NotifyModifyMark != null)
+                    {
+                        artViewSettings.NotifyModifyMark(artPage, ActiveMark, ImGearARTModifyReason.TEXT_EDIT);
+                    }
+                }
+
+                activeMark = value;
+            }
+        }
+
+        #endregion // ActiveMark
+
+        #endregion // Properties 
+
+        #region Methods 
+
+        #region RenderWorkArea 
+
+        private void RenderWorkArea(object sender, ImGearAfterDrawEventArgs e)
+        {
+            // The preview uses the same thinned points as creation, so the preview matches the
+            // mark that will be made.
+            if (markController != null)
+            {
+                if (localMode == EE.CREATE)
+                {
+                    ImGearARTFormsPreviewData previewData = new ImGearARTFormsPreviewData(e.graphics, artForms, customData);
+                    ImGearPoint[] points = SlimCurrentMousePoints(currentMousePoints.ToArray());
+
+                    if (points != null && points.Length > 1)
+                    {
+                        markController.DrawPreview(points, previewData);
+                    }
+
+                    customData = previewData.CustomData;
+                    return;
+                }
+            }
+
+            if (localMode == EE.RUBBERBAND)
+            {
+                RenderRubberBand(e.graphics);
+            }
+        }
+
+        #endregion // RenderWorkArea
+
+        #region ShowEncryption 
+
+        /// <summary>
+        /// Re-applies a selected encryption mark after a move or resize. It encrypts the region
+        /// only when no other applied encryption mark overlaps it, and otherwise decrypts it.
+        /// Unselected marks, non-encryption marks and a null page are ignored.
+        /// </summary>
+        private void ShowEncryption(ImGearARTMark mark, ImGearPage page)
+        {
+            if (mark.Type != ImGearARTMarkType.ENCRYPTION) return;
+
+            if (!artPage.MarkIsSelected(mark)) return;
+
+            if (page == null) return;
+
+            bool IsIntersected = false;
+            ImGearARTEncryption fromEncryption = (ImGearARTEncryption)mark;
+
+            // Find other intersected encryption marks.
+            foreach (ImGearARTMark temp in artPage)
+            {
+                if (temp.Type == ImGearARTMarkType.ENCRYPTION)
+                {
+                    ImGearARTEncryption toEncryption = (ImGearARTEncryption)temp;
+                    if (toEncryption != fromEncryption) // exclude it self.
+                    {
+                        if (toEncryption.Applied)
+                        {
+                            if (toEncryption.Bounds.Intersect(((ImGearARTEncryption)mark).Bounds))
+                            {
+                                IsIntersected = true;
+                                break;
+                            }
+                        }
+                    }
+                }
+            }
+
+            if (!IsIntersected)
+            {
+                fromEncryption.Encrypt(page);
+            }
+            else
+            {
+                fromEncryption.Decrypt();
+            }
+        }
+
+        #endregion // ShowEncryption
+
+        #region IsPolyMarkCreationAllowed 
+
+        /// <summary>
+        /// With no toolbar, freehand strokes are always routed through the poly controller.
+        /// </summary>
+        private static bool IsPolyMarkCreationAllowed(ImGearARTForms artForms)
+        {
+            if (artForms.ToolBar == null)
+            {
+                return true;
+            }
+            if (artForms.ToolBar.chbECold.Checked)
+            {
+                return true;
+            }
+
+            return false;
+        }
+
+        #endregion // IsPolyMarkCreationAllowed
+
+        #region GetMarkType 
+
+        /// <summary>
+        /// Custom marks are keyed by UserType, and other marks by their type name.
+        /// </summary>
+        private static String GetMarkType(ImGearARTMark mark)
+        {
+            string markType = string.Empty;
+            if (mark is ImGearARTCustomMark)
+            {
+                markType = ((ImGearARTCustomMark)mark).UserType;
+            }
+            else
+            {
+                markType = GetMarkType(mark.Type);
+            }
+            return markType;
+        }
+
+        #endregion // GetMarkType
+
+        #region MenuCustomMarkConfigureClick 
+
+        private void MenuCustomMarkConfigureClick(object sender, System.EventArgs e)
+        {
+            ImGearARTFormsMarkController customController = ImGearARTFormsMarkController.GetCustomController(GetMarkType(ActiveMark));
+
+            if (customController != null)
+            {
+                Form configureForm = customController.GetPropertiesWindow(ActiveMark, View);
+
+                // The configure dialog is modal and its result is reported only on OK. ActiveMark
+                // is cleared afterward either way.
+                if (configureForm.ShowDialog(View) == DialogResult.OK)
+                {
+                    if (artViewSettings.NotifyModifyMark != null)
+                    {
+                        artViewSettings.NotifyModifyMark(artPage, ActiveMark, ImGearARTModifyReason.ATTRIBUTE_CHANGE);
+                    }
+                }
+                configureForm.Dispose();
+
+                ActiveMark = null;
+            }
+        }
+
+        #endregion // MenuCustomMarkConfigureClick
+
+        #region MenuEditCut_Click 
+
+        private void MenuEditCut_Click(object sender, System.EventArgs e)
+        {
+            ArrayList toCut = new ArrayList();
+            foreach (ImGearARTMark mark in artPage)
+            {
+                if (artPage.MarkIsSelected(mark))
+                {
+                    toCut.Add(mark);
+                }
+            }
+
+            artPage.CutMarks(toCut);
+            ActiveMark = null;
+
+            View.Update();
+        }
+
+        #endregion // MenuEditCut_Click
+
+        #region MenuEditCopy_Click 
+
+        private void MenuEditCopy_Click(object sender, System.EventArgs e)
+        {
+            ArrayList toCopy = new ArrayList();
+            foreach (ImGearARTMark mark in artPage)
+            {
+                if (artPage.MarkIsSelected(mark))
+                {
+                    toCopy.Add(mark);
+                }
+            }
+
+            artPage.CopyMarks(toCopy);
+
+            View.Update();
+        }
+
+        #endregion // MenuEditCopy_Click
+
+        #region MenuEditClear_Click 
+
+        private void MenuEditClear_Click(object sender, System.EventArgs e)
+        {
+            ArrayList toRemove = new ArrayList();
+            foreach (ImGearARTMark mark in artPage)
+            {
+                if (artPage.MarkIsSelected(mark))
+                {
+                    toRemove.Add(mark);
+
+                    // Each delete is reported before removal, while the mark is still on the page.
+                    if (artViewSettings.NotifyDeleteMark != null)
+                        artViewSettings.NotifyDeleteMark(artPage, mark);
+                }
+            }
+
+            artPage.RemoveMarks(toRemove);
+
+            ActiveMark = null;
+            View.Update();
+        }
+
+        #endregion // MenuEditClear_Click
+
+        #region MenuEditBringToFront_Click 
+
+        private void MenuEditBringToFront_Click(object sender, System.EventArgs e)
+        {
+            artPage.MarkBringToFront(activeMark);
+
+            View.Update();
+        }
+
+        #endregion // MenuEditBringToFront_Click
+
+        #region MenuEditSendToBack_Click 
+
+        private void MenuEditSendToBack_Click(object sender, System.EventArgs e)
+        {
+            artPage.MarkSendToBack(activeMark);
+
+            View.Update();
+        }
+
+        #endregion // MenuEditSendToBack_Click
+
+        #region LockToPoly 
+
+        private void LockToPoly(ImGearARTMarkType markType, string userType)
+        {
+            // NONE means no mark type, so no controller is kept.
+            if (markType ==
+                ImGearARTMarkType.NONE)
+            {
+                markController = null;
+                return;
+            }
+
+
+            // A user type name takes precedence over the built-in type's resource name.
+            string markTypeKey = userType;
+            if (markTypeKey == null ||
+                markTypeKey.Length == 0)
+            {
+                markTypeKey = GetMarkType(markType);
+            }
+
+
+            this.LockToPoly(markTypeKey);
+        }
+
+        #endregion // LockToPoly
+
+        #region LockToPoly
+
+        private void LockToPoly(ImGearARTMark mark)
+        {
+            string userType = GetMarkType(mark);
+            LockToPoly(userType);
+        }
+
+        #endregion
+
+        #region LockToPoly
+
+        /// <summary>
+        /// The controller data is rebuilt only when the controller changes. Repeated hover over one
+        /// mark type keeps the state in progress.
+        /// </summary>
+        private void LockToPoly(string userType)
+        {
+            ImGearARTFormsMarkController customController = ImGearARTFormsMarkController.GetCustomController(userType);
+            
+            if (customController != markController)
+            {
+                markController = customController;
+
+                if (customController != null)
+                {
+                    controllerData = new ImGearARTFormsMarkControllerData(artForms, customData);
+                    UpdatePolyControllerMarkState();
+                }
+                else
+                {
+                    controllerData = null;
+                    customData = null;
+                }
+            }
+        }
+
+        #endregion // LockToPoly
+
+        #region UpdatePolyControllerMarkState
+
+        /// <summary>
+        /// The poly template's closed flag is copied to the forms object before drawing. With no
+        /// template the flag defaults to open.
+        /// </summary>
+        private void UpdatePolyControllerMarkState()
+        {
+            if (markController is ImGearARTFormsFreehandMarkController)
+            {
+                artForms.PolyMarkCurrentTemplateClosed = false;
+                if (artForms.Templates.Freehand != null)
+                {
+                    artForms.PolyMarkCurrentTemplateClosed = artForms.Templates.Freehand.IsClosed;
+                }
+            }
+            else if (markController is ImGearARTFormsPolylineMarkController)
+            {
+                artForms.PolyMarkCurrentTemplateClosed = false;
+                if (artForms.Templates.Polyline != null)
+                {
+                    artForms.PolyMarkCurrentTemplateClosed = artForms.Templates.Polyline.IsClosed;
+                }
+            }
+        }
+
+        #endregion // UpdatePolyControllerMarkState
+
+        #region GetMarkType 
+
+        /// <summary>
+        /// Maps a built-in type to the resource string used as the controller registry key. An
+        /// unmapped type gives "", which finds no controller.
+        /// </summary>
+        private static String GetMarkType(
+            ImGearARTMarkType markType)
+        {
+            string str = "";
+            switch(markType)
+            {
+                case ImGearARTMarkType.ANNOTATION: 
+                    str = StringResDispatcherARTEn.getString(1229);
+                    break;
+                case ImGearARTMarkType.ARROW:
+                    str = StringResDispatcherARTEn.getString(1256);
+                    break;
+                case ImGearARTMarkType.BLACKEN:
+                    str = StringResDispatcherARTEn.getString(884);
+                    break;
+                case ImGearARTMarkType.BLACKENRECT: 
+                    str = StringResDispatcherARTEn.getString(1079);
+                    break;
+                case ImGearARTMarkType.CROP: 
+                    str = StringResDispatcherARTEn.getString(813);
+                    break;
+                case ImGearARTMarkType.CUSTOM: 
+                    str = StringResDispatcherARTEn.getString(796);
+                    break;
+                case ImGearARTMarkType.ELLIPSE: 
+                    str = StringResDispatcherARTEn.getString(1157);
+                    break;
+                case ImGearARTMarkType.ENCRYPTION: 
+                    str = StringResDispatcherARTEn.getString(1172);
+                    break;
+                case ImGearARTMarkType.FREEHAND: 
+                    str = StringResDispatcherARTEn.getString(1193);
+                    break;
+                case ImGearARTMarkType.HIGHLIGHT: 
+                    str = StringResDispatcherARTEn.getString(1006);
+                    break;
+                case ImGearARTMarkType.LINE: 
+                    str = StringResDispatcherARTEn.getString(975);
+                    break;
+                case ImGearARTMarkType.NOTE: 
+                    str = StringResDispatcherARTEn.getString(1309);
+                    break;
+                case ImGearARTMarkType.POINTER: 
+                    str = StringResDispatcherARTEn.getString(1060);
+                    break;
+                case ImGearARTMarkType.POLYLINE: 
+                    str = StringResDispatcherARTEn.getString(1119);
+                    break;
+                case ImGearARTMarkType.RECTANGLE: 
+                    str = StringResDispatcherARTEn.getString(1092);
+                    break;
+                case ImGearARTMarkType.SCALE: 
+                    str = StringResDispatcherARTEn.getString(822);
+                    break;
+                case ImGearARTMarkType.SCALEBOTTOM_LEFT:
+                    str = StringResDispatcherARTEn.getString(833);
+                    break;
+                case ImGearARTMarkType.SCALEBOTTOM_RIGHT:
+                    str = StringResDispatcherARTEn.getString(844);
+                    break;
+                case ImGearARTMarkType.SCALETOP_LEFT: 
+                    str = StringResDispatcherARTEn.getString(1146);
+                    break;
+                case ImGearARTMarkType.SCALETOP_RIGHT:
+                    str = StringResDispatcherARTEn.getString(895);
+                    break;
+	            case ImGearARTMarkType.TAPE:
+                    str = StringResDispatcherARTEn.getString(948); 
+                    break;
+	            case ImGearARTMarkType.TRIANGLE:
+                    str = StringResDispatcherARTEn.getString(921); 
+                    break;
+                case ImGearARTMarkType.RICHTEXT:
+                    str = StringResDispatcherARTEn.getString(1414);
+                    break;
+                case ImGearARTMarkType.TEXT:
+                    str = StringResDispatcherARTEn.getString(1285);
+                    break;
+                case ImGearARTMarkType.MASK:
+                    str = StringResDispatcherARTEn.getString(1037);
+                    break;
+                case ImGearARTMarkType.TEXTFROMFILE:
+                    str = StringResDispatcherARTEn.getString(1332);
+                    break;
+                case ImGearARTMarkType.TEXTSTAMP:
+                    str = StringResDispatcherARTEn.getString(1357);
+                    break;
+                case ImGearARTMarkType.TYPEDTEXT:
+                    str = StringResDispatcherARTEn.getString(1376);
+                    break;
+                case ImGearARTMarkType.TEXTCALLOUT:
+                    str = StringResDispatcherARTEn.getString(1294);
+                    break;
+                case ImGearARTMarkType.LABEL:
+                    str = StringResDispatcherARTEn.getString(1395);
+                    break;
+                case ImGearARTMarkType.POPUPTEXT:
+                    str = StringResDispatcherARTEn.getString(1431);
+                    break;
+                case ImGearARTMarkType.STAMP:
+                    str = StringResDispatcherARTEn.getString(1218);
+                    break;
+                case ImGearARTMarkType.IMAGE:
+                    str = StringResDispatcherARTEn.getString(777);
+                    break;
+                case ImGearARTMarkType.IMAGEREFERENCE:
+                    str = StringResDispatcherARTEn.getString(762);
+                    break;
+                case ImGearARTMarkType.FILLEDPOLYGON:
+                    str = StringResDispatcherARTEn.getString(865);
+                    break;
+                case ImGearARTMarkType.POLYGON:
+                    str = StringResDispatcherARTEn.getString(906);
+                    break;
+                case ImGearARTMarkType.USERDEFINED:
+                    str = StringResDispatcherARTEn.getString(12710);
+                    break;
+                }
+            return str;
+        }
+
+        #endregion // GetMarkType
+
+        #region SetMode() 
+        private void SetMode(
+            EE mode, ImGearARTMarkType button)
+        {
+            SetMode(mode, button, string.Empty);
+        }
+
+        private void SetMode(
+            EE mode, ImGearARTMarkType button, string userType)
+        {
+            // customData belongs to one mode's gesture, so it is dropped on every mode change.
+            if (localMode != mode)
+            {
+                customData = null;
+            }
+
+            switch (mode)
+            {
+                case EE.START:
+                    // Leaving RESIZE lets the controller release its per-mark data before the
+                    // controller reference is dropped.
+                    if (localMode == EE.RESIZE)
+                    {
+                        if (markController != null)
+                        {
+                            markController.ReleaseData(ActiveMark);
+                        }
+                        LockToPoly(button, userType);
+                    }
+
+                    markController = null;
+
+                    // START always restarts with a single tracking point, which OnMouseMove keeps
+                    // on the cursor.
+                    currentMousePoints = new MousePointList(workArea, 1);
+                    ActiveMark = null;
+
+                    if (artViewSettings != null)
+                    {
+                        // After a gesture the tool button returns to select, so each tool creates
+                        // a single mark.
+                        if (artViewSettings.Button != ImGearARTMarkType.NONE)
+                        {
+                            artViewSettings.Button = ImGearARTMarkType.NONE;
+                            artViewSettings.btnSelect.Focus();
+                        }
+                        View.Focus();
+                    }
+
+                    break;
+
+                case EE.DRAG: // transition only
+                    markController = null;
+
+                    break;
+
+                case EE.MOVE: // transition only
+                    markController = null;
+
+                    break;
+
+                case EE.CREATE:
+                    LockToPoly(button, userType);
+                    break;
+
+                default:
+                    break;
+            }
+
+            localMode = mode;
+        }
+        #endregion
+
+        #region SlimCurrentMousePoints 
+
+        private ImGearPoint[] SlimCurrentMousePoints()
+        {
+            ImGearPoint[] points;
+
+            int count = currentMousePoints.Count;
+
+            // Drops only a duplicated last point, which a click followed by a release at the same
+            // spot produces. The list keeps at least 3 points, so a two-point drag stays intact
+            // even if both points match. Results are in image coordinates.
+            if (count > 2)
+            {
+                if (currentMousePoints[count - 1].X == currentMousePoints[count - 2].X &&
+                    currentMousePoints[count - 1].Y == currentMousePoints[count - 2].Y)
+                {
+                    count--;
+                }
+            }
+
+            points = new ImGearPoint[count];
+
+            for (int i = 0; i < count; i++)
+            {
+                points[i].X = currentMousePoints[i].X;
+                points[i].Y = currentMousePoints[i].Y;
+            }
+            artPage.ConvertCoordinates(View, View.Display, coordinatesType, ImGearCoordConvModes.DEVICE_TO_IMAGE, points);
+
+            return points;
+        }
+
+        #endregion // SlimCurrentMousePoints
+
+        #region SlimCurrentMousePoints 
+
+        /// <summary>
+        /// Thins a path. A point is kept only if it moves more than 1 unit on either axis from the
+        /// last kept point. For (0,0),(1,1),(2,1),(5,5), (1,1) is dropped, (2,1) is kept, and so
+        /// on. The first point is always kept because the seed is Int32.MaxValue.
+        /// </summary>
+        internal static ImGearPoint[] SlimCurrentMousePoints(IEnumerable<ImGearPoint> points)
+        {
+            List<ImGearPoint> mousePoints = new List<ImGearPoint>();
+
+            ImGearPoint testPoint = new ImGearPoint(Int32.MaxValue, Int32.MaxValue);
+            int reductionValue = 1;
+            foreach (ImGearPoint currentPoint in points)
+            {
+                if (Math.Abs(testPoint.X - currentPoint.X) <= reductionValue &&
+                    Math.Abs(testPoint.Y - currentPoint.Y) <= reductionValue)
+                {
+                    continue;
+                }
+                mousePoints.Add(new ImGearPoint(currentPoint));
+                testPoint = currentPoint;
+            }
+
+            return mousePoints.ToArray();
+        }
+
+        #endregion // SlimCurrentMousePoints
+
+        #region RenderRect 
+
+        private void RenderRubberBand(Graphics gr)
+        {
+            if (currentMousePoints.Count > 1)
+            {
+                // The rubber band is drawn in device coordinates from the first two raw points.
+                // The +1 makes the outline include the end pixel, so a click with no drag still
+                // draws 1x1.
+                Pen pen = new Pen(fillColor);
+                pen.DashStyle = DashStyle.Dot;
+                gr.DrawRectangle(pen,
+                    Math.Min(currentMousePoints[0].X, currentMousePoints[1].X),
+                    Math.Min(currentMousePoints[0].Y, currentMousePoints[1].Y),
+                    Math.Abs(currentMousePoints[1].X - currentMousePoints[0].X) + 1,
+                    Math.Abs(currentMousePoints[1].Y - currentMousePoints[0].Y) + 1
+                );
+            }
+        }
+
+        #endregion // RenderRect
+
+        #region UpdateCursor 
+
+        public override void UpdateCursor(int x, int y)
+        {
+            if (artViewSettings.Button != ImGearARTMarkType.NONE)
+            {
+                View.Cursor = Cursors.Cross;
+                return;
+            }
+
+            int markIndex = GetMarkIndexAt(x, y);
+            if (markIndex < 0)
+            {
+                View.Cursor = Cursors.Arrow;
+                return;
+            }
+
+            // On an internal ART page, hovering shows handles even on unselected marks.
+            bool isInternalPage = View.Display != null && View.Display.InternalARTPage is ImGearARTPage;
+            if (artPage.MarkIsSelected(markIndex) || isInternalPage)
+            {
+                ImGearARTMark mark = artPage.MarkGet(markIndex);
+                // Switches the controller to the hovered mark's type. The controller then chooses
+                // the cursor, defaulting to SizeAll for the body.
+                LockToPoly(mark);
+
+                if (controllerData != null)
+                {
+                    controllerData.Cursor = Cursors.SizeAll;
+                }
+                if (markController != null)
+                {
+                    markController.ManageCursor(mark, new ImGearPoint(x, y), controllerData);
+                    PageView.Cursor = controllerData.Cursor;
+                }
+            }
+            else
+            {
+                View.Cursor = Cursors.Arrow;
+            }
+        }
+
+        #endregion // UpdateCursor
+
+        #region OnMouseDown 
+
+        public override void OnMouseDown(object sender, MouseEventArgs e)
+        {
+            int markIndex = -1;
+
+            if (e.Button == MouseButtons.Left)
+            {
+                if (e.Clicks == 1)
+                {
+                    // For these tools a click near an earlier vertex may close a loop; that point
+                    // is rolled back and not added.
+                    if (localMode == EE.CREATE &&
+                        (artViewSettings.Button == ImGearARTMarkType.POLYGON ||
+                         artViewSettings.Button == ImGearARTMarkType.CUSTOM ||
+                         artViewSettings.Button == ImGearARTMarkType.FILLEDPOLYGON ||
+                         artViewSettings.Button == ImGearARTMarkType.SCALETOP_RIGHT ||
+                         artViewSettings.Button == ImGearARTMarkType.TAPE ||
+                         artViewSettings.Button == ImGearARTMarkType.TRIANGLE))
+                    {
+                        if (!RollbackPolyPoints(e.X, e.Y))
+                        {
+                            currentMousePoints.Add(new Point(e.X, e.Y));
+                        }
+                    }
+                    else
+                    {
+                        currentMousePoints.Add(new Point(e.X, e.Y));
+                    }
+                }
+                else
+                {
+                    // A double click (Clicks > 1) finishes the point list and adds no point.
+                    currentMousePoints.Finish();
+                }
+
+                switch (localMode)
+                {
+                    case EE.START:
+                        if (artViewSettings.Button == ImGearARTMarkType.NONE)
+                        {
+                            markIndex = GetMarkIndexAt(e.X, e.Y);
+                            // ClearActiveMark runs before the hit mark is assigned, so any inline
+                            // edit in progress ends first.
+                            ClearActiveMark();
+
+                            if (markIndex != -1)
+                            {
+                                ActiveMark = artPage.MarkGet(markIndex);
+                                if (!multiSelect)
+                                {
+                                    artPage.SelectMarks(false);
+                                }
+
+                                ImGearARTPopupText popupText = ActiveMark as ImGearARTPopupText;
+                                if (popupText != null)
+                                {
+                                    popupText.IsOpen = true;
+                                }
+
+                                artPage.MarkSelect(ActiveMark, true);
+                                // A clicked mark is raised to the top of the z-order, so later hit
+                                // tests find it first.
+                                artPage.MarkBringToFront(ActiveMark);
+
+                                if (e.Clicks == 2)
+                                {
+                                    switch (ActiveMark.Type)
+                                    {
+                                        case ImGearARTMarkType.RICHTEXT:
+                                            rtfbar = new ImGearARTRTFToolBar(PageView, (ImGearARTRichText)ActiveMark);
+                                            rtfbar.Show();
+                                            ((ImGearARTRichText)ActiveMark).BeginEdit(View, View.Display);
+                                            break;
+                                        case ImGearARTMarkType.TEXT:
+                                            ((ImGearARTText)ActiveMark).BeginEdit(View, View.Display);
+                                            break;
+                                        case ImGearARTMarkType.TEXTCALLOUT:
+                                            ((ImGearARTTextCallout)ActiveMark).BeginEdit(View, View.Display);
+                                            break;
+                                        case ImGearARTMarkType.NOTE:
+                                            ((ImGearARTNote)ActiveMark).BeginEdit(View, View.Display);
+                                            break;
+                                        case ImGearARTMarkType.TEXTFROMFILE:
+                                            ((ImGearARTTextFromFile)ActiveMark).BeginEdit(View, View.Display);
+                                            break;
+                                        case ImGearARTMarkType.TEXTSTAMP:
+                                            ((ImGearARTTextStamp)ActiveMark).BeginEdit(View, View.Display);
+                                            break;
+                                        case ImGearARTMarkType.TYPEDTEXT:
+                                            ((ImGearARTTypedText)ActiveMark).BeginEdit(View, View.Display);
+                                            break;
+                                        case ImGearARTMarkType.POPUPTEXT:
+                                            ((ImGearARTPopupText)ActiveMark).BeginEdit(View, View.Display);
+                                            break;
+                                        default:
+                                            MenuCustomMarkConfigureClick(sender, e);
+                                            break;
+                                    }
+                                }
+                                else if (View.Cursor == Cursors.SizeAll || View.Cursor == Cursors.Arrow)
+                                {
+                                    View.Cursor = Cursors.SizeAll;
+                                    SetMode(EE.DRAG, ImGearARTMarkType.NONE);
+                                    // Resets the anchor to the press point so the first drag delta
+                                    // is measured from here.
+                                    currentMousePoints[0] = new Point(e.X, e.Y);
+                                }
+                                else
+                                {
+                                    SetMode(EE.RESIZE, ImGearARTMarkType.NONE);
+                                }
+                            }
+                            else if (!workArea.IsOutside(new Point(e.X, e.Y)))
+                            {
+                                artPage.SelectMarks(false);
+                                // An InternalARTPage display does not support rubber-band
+                                // selection. The click only clears the selection.
+                                if (View.Display != null && View.Display.InternalARTPage is ImGearARTPage)
+                                {
+                                    SetMode(EE.START, ImGearARTMarkType.NONE);
+                                }
+                                else
+                                {
+                                    SetMode(EE.RUBBERBAND, ImGearARTMarkType.NONE);
+                                }
+                            }
+                            else
+                            {
+                                SetMode(EE.START, ImGearARTMarkType.NONE);
+                            }
+
+                            View.Update();
+                            return;
+                        }
+
+                        // A tool button is active, so this press starts a new mark. The existing
+                        // selection and edit are dropped first.
+                        artPage.SelectMarks(false);
+                        ClearActiveMark();
+                        SetMode(EE.CREATE, artViewSettings.Button, artViewSettings.UserType);
+                        return;
+
+                    case EE.CREATE:
+                        CreateMarkOnClick(e);
+                        return;
+                }
+            }
+            else if (e.Button == MouseButtons.Right)
+            {
+                if (localMode == EE.START)
+                {
+                    markIndex = GetMarkIndexAt(e.X, e.Y);
+                    if (markIndex != -1)
+                    {
+                        ActiveMark = artPage.MarkGet(markIndex);
+                        if (!multiSelect)
+                        {
+                            artPage.SelectMarks(false);
+                        }
+                        artPage.MarkSelect(ActiveMark, true);
+                        if (ActiveMark is ImGearARTPopupText)
+                        {
+                            ((ImGearARTPopupText)ActiveMark).IsOpen = true;
+                        }
+                        View.Update();
+
+                        ContextMenu contextMenu = new ContextMenu();
+                        contextMenu.MenuItems.Add(StringResDispatcherARTEn.getString(8357), new EventHandler(MenuEditCut_Click));
+                        contextMenu.MenuItems.Add(StringResDispatcherARTEn.getString(8364), new EventHandler(MenuEditCopy_Click));
+                        contextMenu.MenuItems.Add(StringResDispatcherARTEn.getString(8384), new EventHandler(MenuEditClear_Click));
+                        // The text with key 8033 appears three times in the menu without a
+                        // handler. The keys 8033 and 12554 entries do nothing when clicked.
+                        contextMenu.MenuItems.Add(StringResDispatcherARTEn.getString(8033));
+                        contextMenu.MenuItems.Add(StringResDispatcherARTEn.getString(12723), new EventHandler(MenuEditBringToFront_Click));
+                        contextMenu.MenuItems.Add(StringResDispatcherARTEn.getString(12748), new EventHandler(MenuEditSendToBack_Click));
+                        contextMenu.MenuItems.Add(StringResDispatcherARTEn.getString(8033));
+                        contextMenu.MenuItems.Add(StringResDispatcherARTEn.getString(12769), new EventHandler(MenuCustomMarkConfigureClick));
+                        contextMenu.MenuItems.Add(StringResDispatcherARTEn.getString(8033));
+                        contextMenu.MenuItems.Add(StringResDispatcherARTEn.getString(12554));
+                        contextMenu.Show(View, new Point(e.X, e.Y));
+                    }
+                }
+                else if (localMode == EE.CREATE)
+                {
+                    // A right click cancels the mark creation in progress and discards its points.
+                    SetMode(EE.START, ImGearARTMarkType.NONE);
+                    View.Update();
+                }
+            }
+        }
+
+        #endregion // OnMouseDown
+
+        #region CreateMarkOnClick 
+
+        private void CreateMarkOnClick(MouseEventArgs e)
+        {
+            ImGearARTMark newMark = null;
+            ImGearPoint[] points = SlimCurrentMousePoints();
+            ClearActiveMark();
+
+            if (markController != null)
+            {
+                // customData carries controller state between preview, click and release calls. It
+                // is written back after every attempt and is cleared whenever the mode changes.
+                ImGearARTFormsCreateMarkData createData = new ImGearARTFormsCreateMarkData(new ImGearARTFormsMouseEventArgs(null, e), artForms, customData);
+                // CanCreateMark is checked both on the raw points and again after thinning,
+                // because thinning can leave too few points for the controller.
+                if (markController.CanCreateMark(points, createData))
+                {
+                    ImGearPoint[] slimPoints = SlimCurrentMousePoints(points);
+                    if (markController.CanCreateMark(slimPoints, createData))
+                    {
+                        newMark = markController.CreateMark(slimPoints, createData);
+                    }
+                    else
+                    {
+                        // Thinning reduced the path below what the controller accepts. The gesture
+                        // ends instead of waiting for more clicks.
+                        newMark = null;
+                        SetMode(EE.START, ImGearARTMarkType.NONE);
+                        View.Update();
+                    }
+                }
+                customData = createData.CustomData;
+            }
+
+            if (newMark != null)
+            {
+                if (artViewSettings.NotifyPreCreateMark != null)
+                {
+                    artViewSettings.NotifyPreCreateMark(artPage, newMark);
+                }
+
+                ImGearARTFormsMarkCreatingEventArgs creatingArgs = new ImGearARTFormsMarkCreatingEventArgs(newMark);
+                artForms.OnMarkCreating(creatingArgs);
+
+                if (creatingArgs.Cancel)
+                {
+                    SetMode(EE.START, ImGearARTMarkType.NONE);
+                    View.Update();
+                }
+                else
+                {
+                    try
+                    {
+                        // AddMark returns an index. The stored instance is read back, so the
+                        // selection and notifications use the page's copy.
+                        newMark = artPage.MarkGet(artPage.AddMark(newMark, ImGearARTCoordinatesType.IMAGE_COORD));
+                    }
+                    catch (ImGearARTAccessDeniedException)
+                    {
+                        SetMode(EE.START, ImGearARTMarkType.NONE);
+                        View.Update();
+                        return;
+                    }
+
+                    // A mark the user cannot edit is added but left unselected, so it shows no
+                    // handles.
+                    if (artPage.AccessController == null || artPage.AccessController.IsAccessAllowed(ImGearARTAccessRights.Edit))
+                    {
+                        artPage.MarkSelect(newMark, true);
+                    }
+
+                    SetMode(EE.START, ImGearARTMarkType.NONE);
+                    View.Update();
+
+                    if (artViewSettings.NotifyCreateMark != null)
+                    {
+                        artViewSettings.NotifyCreateMark(artPage, newMark);
+                    }
+
+                    artForms.OnMarkCreated(new ImGearARTFormsMarkCreatedEventArgs(newMark));
+                }
+            }
+        }
+
+        #endregion // CreateMarkOnClick
+
+        #region OnMouseUp 
+
+        public override void OnMouseUp(object sender, MouseEventArgs e)
+        {
+            ImGearPoint[] points = null;
+
+            switch (localMode)
+            {
+                case EE.DRAG:
+                    SetMode(EE.START, ImGearARTMarkType.NONE);
+                    View.Update();
+                    return;
+
+                case EE.MOVE:
+                    // All selected encryption marks are decrypted before any is re-applied. Doing
+                    // both in a single pass could encrypt a region while an overlapping one is
+                    // still showing its old state.
+                    foreach (ImGearARTMark mark in artPage)
+                    {
+                        if (mark.Type == ImGearARTMarkType.ENCRYPTION && artPage.MarkIsSelected(mark))
+                        {
+                            ((ImGearARTEncryption)mark).Decrypt();
+                        }
+                    }
+
+                    foreach (ImGearARTMark mark in artPage)
+                    {
+                        if (mark.Type == ImGearARTMarkType.ENCRYPTION && artPage.MarkIsSelected(mark))
+                        {
+                            ShowEncryption(mark, PageView.Page);
+                        }
+                    }
+
+                    if (artViewSettings.NotifyModifyMark != null && ActiveMark != null)
+                    {
+                        artViewSettings.NotifyModifyMark(artPage, ActiveMark, ImGearARTModifyReason.MOVE);
+                    }
+
+                    SetMode(EE.START, ImGearARTMarkType.NONE);
+                    View.Update();
+                    return;
+
+                case EE.RESIZE:
+                    ShowEncryption(ActiveMark, PageView.Page);
+
+                    if (artViewSettings.NotifyModifyMark != null)
+                    {
+                        artViewSettings.NotifyModifyMark(artPage, ActiveMark, ImGearARTModifyReason.RESIZE);
+                    }
+
+                    SetMode(EE.START, ImGearARTMarkType.NONE);
+                    View.Update();
+                    return;
+
+                case EE.CREATE:
+                    CreateMarkOnRelease(e);
+                    break;
+
+                case EE.RUBBERBAND:
+                    // If the release left fewer than two points after thinning, nothing is
+                    // selected.
+                    points = SlimCurrentMousePoints();
+
+                    foreach (ImGearARTMark mark in artPage)
+                    {
+                        // Only marks lying fully inside the rubber band are selected. Touching or
+                        // crossing the band is not enough. Both rectangles are in image
+                        // coordinates.
+                        if (points.Length > 1 &&
+                            mark.Bounds.Left >= Math.Min(points[0].X, points[1].X) &&
+                            mark.Bounds.Top >= Math.Min(points[0].Y, points[1].Y) &&
+                            mark.Bounds.Right <= Math.Max(points[0].X, points[1].X) &&
+                            mark.Bounds.Bottom <= Math.Max(points[0].Y, points[1].Y))
+                        {
+                            artPage.MarkSelect(mark, true);
+                        }
+                    }
+
+                    SetMode(EE.START, ImGearARTMarkType.NONE);
+                    View.Update();
+                    break;
+            }
+        }
+
+        #endregion // OnMouseUp
+
+        #region CreateMarkOnRelease 
+
+        private void CreateMarkOnRelease(MouseEventArgs e)
+        {
+            ImGearARTMark newMark = null;
+
+            // Without Create rights a release in CREATE mode does nothing and the mode stays
+            // CREATE.
+            if (artPage.AccessController != null && !artPage.AccessController.IsAccessAllowed(ImGearARTAccessRights.Create))
+            {
+                return;
+            }
+
+            ImGearPoint[] points = SlimCurrentMousePoints();
+
+            if (markController != null)
+            {
+                ImGearARTFormsCreateMarkData createData = new ImGearARTFormsCreateMarkData(new ImGearARTFormsMouseEventArgs(null, e), artForms, customData);
+                if (markController.CanCreateMark(points, createData))
+                {
+                    ImGearPoint[] slimPoints = SlimCurrentMousePoints(points);
+                    if (markController.CanCreateMark(slimPoints, createData))
+                    {
+                        // When the toolbar option is checked, or when there is no toolbar, a
+                        // freehand stroke is built by the controller looked up under the CUSTOM
+                        // type name instead of the freehand controller.
+                        if (markController is ImGearARTFormsFreehandMarkController && IsPolyMarkCreationAllowed(artForms))
+                        {
+                            ImGearARTFormsMarkController polyController = ImGearARTFormsMarkController.GetCustomController(StringResDispatcherARTEn.getString(796));
+                            if (polyController != null)
+                            {
+                                newMark = polyController.CreateMark(slimPoints, createData);
+                            }
+                        }
+                        else
+                        {
+                            newMark = markController.CreateMark(slimPoints, createData);
+                        }
+                    }
+                    else
+                    {
+                        newMark = null;
+                        SetMode(EE.START, ImGearARTMarkType.NONE);
+                        View.Update();
+                    }
+                }
+                customData = createData.CustomData;
+            }
+
+            if (newMark == null)
+            {
+                return;
+            }
+
+            if (artViewSettings.NotifyPreCreateMark != null)
+            {
+                artViewSettings.NotifyPreCreateMark(artPage, newMark);
+            }
+
+            ImGearARTFormsMarkCreatingEventArgs creatingArgs = new ImGearARTFormsMarkCreatingEventArgs(newMark);
+            artForms.OnMarkCreating(creatingArgs);
+
+            if (creatingArgs.Cancel)
+            {
+                SetMode(EE.START, ImGearARTMarkType.NONE);
+                View.Update();
+                return;
+            }
+
+            try
+            {
+                // Unlike the click path, this adds creatingArgs.Mark, so a handler of
+                // OnMarkCreating may swap in a different mark.
+                newMark = artPage.MarkGet(artPage.AddMark(creatingArgs.Mark, ImGearARTCoordinatesType.IMAGE_COORD));
+            }
+            catch (ImGearARTAccessDeniedException)
+            {
+                SetMode(EE.START, ImGearARTMarkType.NONE);
+                View.Update();
+                return;
+            }
+
+            if (artPage.AccessController == null || artPage.AccessController.IsAccessAllowed(ImGearARTAccessRights.Edit))
+            {
+                artPage.MarkSelect(newMark, true);
+            }
+
+            switch (artViewSettings.Button)
+            {
+                case ImGearARTMarkType.ENCRYPTION:
+                    ((ImGearARTEncryption)newMark).Encrypt(PageView.Page);
+                    SetMode(EE.START, ImGearARTMarkType.NONE);
+                    break;
+                case ImGearARTMarkType.RICHTEXT:
+                    // Text marks are unselected before the inline editor opens, so selection
+                    // handles do not overlay the editor.
+                    artPage.MarkSelect(newMark, false);
+                    // SetMode(START) clears ActiveMark, so it must run before BeginEdit.
+                    // ActiveMark is assigned after BeginEdit, so the next deactivation calls
+                    // EndEdit.
+                    SetMode(EE.START, ImGearARTMarkType.NONE);
+                    rtfbar = new ImGearARTRTFToolBar(PageView, (ImGearARTRichText)newMark);
+                    rtfbar.Show();
+                    ((ImGearARTRichText)newMark).BeginEdit(View, View.Display);
+                    ActiveMark = newMark;
+                    break;
+                case ImGearARTMarkType.TEXT:
+                    artPage.MarkSelect(newMark, false);
+                    SetMode(EE.START, ImGearARTMarkType.NONE);
+                    ((ImGearARTText)newMark).BeginEdit(View, View.Display);
+                    ActiveMark = newMark;
+                    break;
+                case ImGearARTMarkType.TEXTCALLOUT:
+                    artPage.MarkSelect(newMark, false);
+                    SetMode(EE.START, ImGearARTMarkType.NONE);
+                    ((ImGearARTTextCallout)newMark).BeginEdit(View, View.Display);
+                    ActiveMark = newMark;
+                    break;
+                case ImGearARTMarkType.NOTE:
+                    artPage.MarkSelect(newMark, false);
+                    SetMode(EE.START, ImGearARTMarkType.NONE);
+                    ((ImGearARTNote)newMark).BeginEdit(View, View.Display);
+                    ActiveMark = newMark;
+                    break;
+                case ImGearARTMarkType.TYPEDTEXT:
+                    artPage.MarkSelect(newMark, false);
+                    SetMode(EE.START, ImGearARTMarkType.NONE);
+                    ((ImGearARTTypedText)newMark).BeginEdit(View, View.Display);
+                    ActiveMark = newMark;
+                    break;
+                case ImGearARTMarkType.POPUPTEXT:
+                    artPage.MarkSelect(newMark, false);
+                    SetMode(EE.START, ImGearARTMarkType.NONE);
+                    ((ImGearARTPopupText)newMark).BeginEdit(View, View.Display);
+                    ActiveMark = newMark;
+                    break;
+                default:
+                    SetMode(EE.START, ImGearARTMarkType.NONE);
+                    break;
+            }
+
+            View.Update();
+
+            if (artViewSettings.NotifyCreateMark != null)
+            {
+                artViewSettings.NotifyCreateMark(artPage, newMark);
+            }
+
+            artForms.OnMarkCreated(new ImGearARTFormsMarkCreatedEventArgs(newMark));
+        }
+
+        #endregion // CreateMarkOnRelease
+
+        #region OnMouseMove 
+
+        public override void OnMouseMove(object sender, MouseEventArgs e)
+        {
+            if (e.Button == MouseButtons.None)
+            {
+                UpdateCursor(e.X, e.Y);
+            }
+
+            // The last point always follows the cursor. In START mode this is a one-point list, so
+            // it acts as the live position.
+            currentMousePoints[currentMousePoints.Count - 1] = new Point(e.X, e.Y);
+
+            IImGearRectangle updateRect = null;
+
+            switch (localMode)
+            {
+                case EE.START:
+                    return;
+
+                case EE.DRAG:
+                case EE.MOVE:
+                    // The first movement after a DRAG press turns it into MOVE. A
+                    // press-and-release with no motion ends in DRAG, which OnMouseUp finishes
+                    // without move notifications or encryption refresh.
+                    localMode = EE.MOVE;
+
+                    ImGearPoint[] points = SlimCurrentMousePoints();
+                    int dx = 0;
+                    int dy = 0;
+                    IImGearRectangle selectionBounds = null;
+
+                    // points[0] is the previous position and points[1] is the current cursor. Both
+                    // are converted to image coordinates, so dx/dy are image-space deltas.
+                    if (points.Length > 1)
+                    {
+                        dx = points[1].X - points[0].X;
+                        dy = points[1].Y - points[0].Y;
+
+                        foreach (ImGearARTMark mark in artPage)
+                        {
+                            if (artPage.MarkIsSelected(mark))
+                            {
+                                IImGearRectangle markBounds = mark.GetRenderBounds(PageView.Display);
+                                if (selectionBounds != null)
+                                {
+                                    selectionBounds.Join(new ImGearPoint(markBounds.Left, markBounds.Top));
+                                    selectionBounds.Join(new ImGearPoint(markBounds.Right, markBounds.Bottom));
+                                }
+                                else
+                                {
+                                    selectionBounds = new ImGearRectangle(markBounds);
+                                }
+                            }
+                        }
+
+                        if (interactionArea == ImGearARTInteractionArea.Image)
+                        {
+                            // In Image mode the whole selection's bounds are clamped inside the
+                            // work area, so no selected mark is pushed off the image.
+                            workArea.ClampOffset(selectionBounds, ref dx, ref dy);
+                        }
+                        else if (interactionArea == ImGearARTInteractionArea.View)
+                        {
+                            IImGearPoint clampedPoint = workArea.ClampPoint(points[1]);
+                            int offsetX = clampedPoint.X - points[1].X;
+                            int offsetY = clampedPoint.Y - points[1].Y;
+
+                            // In View mode only the cursor is clamped. The correction is applied
+                            // only on an axis that actually moved, so a cursor resting at the edge
+                            // does not pull marks back.
+                            if (offsetX != 0 && dx != 0)
+                            {
+                                dx += offsetX;
+                            }
+                            if (offsetY != 0 && dy != 0)
+                            {
+                                dy += offsetY;
+                            }
+                        }
+                    }
+
+                    if (dx != 0 || dy != 0)
+                    {
+                        foreach (ImGearARTMark mark in artPage)
+                        {
+                            // Marks the access controller refuses to move stay put, but they still
+                            // count in selectionBounds and in the repaint rectangle.
+                            if (artPage.AccessController == null || artPage.AccessController.IsAccessAllowed(ImGearARTAccessRights.Move, mark))
+                            {
+                                if (artPage.MarkIsSelected(mark))
+                                {
+                                    mark.Move(dx, dy);
+                                }
+                            }
+                        }
+
+                        updateRect = GetMoveUpdateRect(selectionBounds, dx, dy);
+                    }
+
+                    // Resets the anchor to the current cursor so the next move adds only the new
+                    // delta and does not accumulate.
+                    currentMousePoints[0] = new Point(e.X, e.Y);
+                    break;
+
+                case EE.RESIZE:
+                    // Auto-size text marks keep their size driven by content, so handle drags on
+                    // them are ignored.
+                    if (markController != null && !IsAutoSizeMark(ActiveMark))
+                    {
+                        // Index 1 assumes the list held at least two points when the RESIZE press
+                        // was made; SlimCurrentMousePoints keeps the count above 1 here.
+                        ImGearPoint resizePoint = new ImGearPoint(SlimCurrentMousePoints()[1]);
+                        markController.Resize(ActiveMark, resizePoint, controllerData);
+                    }
+                    break;
+
+                case EE.CREATE:
+                    // Freehand collects points on every move. Other tools only update the trailing
+                    // point, which OnMouseDown extends on each click.
+                    if (artViewSettings.Button == ImGearARTMarkType.FREEHAND)
+                    {
+                        if (!RollbackPolyPoints(e.X, e.Y))
+                        {
+                            currentMousePoints.Add(new Point(e.X, e.Y));
+                        }
+                    }
+                    break;
+            }
+
+            View.Update(updateRect);
+        }
+
+        #endregion // OnMouseMove
+
+        #region GetMoveUpdateRect 
+
+        /// <summary>
+        /// Builds the device-space repaint rectangle for a move: the union of the bounds and a
+        /// shifted copy, plus a margin. bounds is offset in place, so the caller's rectangle is
+        /// changed.
+        /// </summary>
+        private IImGearRectangle GetMoveUpdateRect(IImGearRectangle bounds, int dx, int dy)
+        {
+            ImGearPoint[] corners = new ImGearPoint[]
+            {
+                new ImGearPoint(bounds.Left, bounds.Top),
+                new ImGearPoint(bounds.Right, bounds.Bottom)
+            };
+            artPage.ConvertCoordinates(View, View.Display, ImGearCoordConvModes.IMAGE_TO_DEVICE, corners);
+            IImGearRectangle boundsRect = new ImGearRectangle(corners[0], corners[1]);
+
+            // bounds already holds the selection after mark.Move(dx, dy) in these coordinates. The
+            // extra -2*dx/-2*dy shifts the copy to the opposite side of that position. The union
+            // of the two rectangles then covers the old place as well as the new one, and more.
+            bounds.Offset(-2 * dx, -2 * dy);
+
+            corners[0].X = bounds.Left;
+            corners[0].Y = bounds.Top;
+            corners[1].X = bounds.Right;
+            corners[1].Y = bounds.Bottom;
+            artPage.ConvertCoordinates(View, View.Display, ImGearCoordConvModes.IMAGE_TO_DEVICE, corners);
+            IImGearRectangle shiftedRect = new ImGearRectangle(corners[0], corners[1]);
+
+            // An 8-pixel device margin around the union, so the repaint also covers edges, such as
+            // selection handles, that reach past the mark bounds. Left and top are clamped at 0.
+            int margin = 8;
+            int left = Math.Max(0, Math.Min(boundsRect.Left, shiftedRect.Left) - margin);
+            int top = Math.Max(0, Math.Min(boundsRect.Top, shiftedRect.Top) - margin);
+            int right = Math.Max(boundsRect.Right, shiftedRect.Right) + margin;
+            int bottom = Math.Max(boundsRect.Bottom, shiftedRect.Bottom) + margin;
+
+            shiftedRect.Left = left;
+            shiftedRect.Top = top;
+            shiftedRect.Right = right;
+            shiftedRect.Bottom = bottom;
+
+            return shiftedRect;
+        }
+
+        #endregion // GetMoveUpdateRect
+
+        #region RollbackPolyPoints 
+
+        /// <summary>
+        /// Returns true when the new point closed a loop that was trimmed away. Callers then skip
+        /// adding the point. With auto-rollback disabled this always returns false.
+        /// </summary>
+        private bool RollbackPolyPoints(int x, int y)
+        {
+            bool rolledBack = false;
+
+            if (artForms.IsPolyMarkAutoRollbackEnabled)
+            {
+                // Walks back from the newest point and stops before index 0, so the anchor point
+                // is never rolled back. The distance is Manhattan (|dx|+|dy|), compared with
+                // PolyMarkPointRadiusThreshold.
+                for (int i = currentMousePoints.Count - 1; i > 0; i--)
+                {
+                    if (Math.Abs(x - currentMousePoints[i].X) + Math.Abs(y - currentMousePoints[i].Y) <= artForms.PolyMarkPointRadiusThreshold)
+                    {
+                        double area = GetPolygonArea(i);
+                        double length = GetPathLength(i);
+
+                        // Auto-rollback fires only when the closed loop is thin: perimeter squared
+                        // over area rises as the loop narrows. A square with side 10 gives
+                        // 40*40/100 = 16, while a 1x20 sliver gives 42*42/20 ≈ 88. A zero area
+                        // yields infinity, so a loop back along a straight line always exceeds any
+                        // finite threshold.
+                        if (length * length / area > artForms.PolyMarkAutoRollbackThreshold)
+                        {
+                            rolledBack = true;
+                            // Drops every point after index i, so the loop the cursor just closed
+                            // is cut off the path and the new click or move point is not added.
+                            currentMousePoints.RemoveAfter(i);
+                            break;
+                        }
+                    }
+                }
+            }
+
+            return rolledBack;
+        }
+
+        #endregion // RollbackPolyPoints
+
+        #region IsAutoSizeMark 
+
+        /// <summary>
+        /// Auto-sized text and popup text take their size from content, so resize handles are
+        /// ignored for them.
+        /// </summary>
+        private bool IsAutoSizeMark(ImGearARTMark mark)
+        {
+            ImGearARTText text = mark as ImGearARTText;
+            if (text != null && text.AutoSize)
+            {
+                return true;
+            }
+
+            ImGearARTPopupText popupText = mark as ImGearARTPopupText;
+            if (popupText != null && popupText.AutoSize)
+            {
+                return true;
+            }
+
+            return false;
+        }
+
+        #endregion // IsAutoSizeMark
+
+        #region GetPolygonArea 
+
+        /// <summary>
+        /// Shoelace sum over the points from startIndex to the last one, measured relative to point
+        /// 0 to keep the products small. The closing edge back to startIndex is left out of the
+        /// sum. With fewer than two points from startIndex the result is 0.
+        /// </summary>
+        private double GetPolygonArea(int startIndex)
+        {
+            double sum = 0d;
+
+            for (int i = startIndex; i + 1 < currentMousePoints.Count; i++)
+            {
+                double x1 = currentMousePoints[i].X - currentMousePoints[0].X;
+                double y1 = currentMousePoints[i].Y - currentMousePoints[0].Y;
+                double x2 = currentMousePoints[i + 1].X - currentMousePoints[0].X;
+                double y2 = currentMousePoints[i + 1].Y - currentMousePoints[0].Y;
+                sum += x1 * y2 - x2 * y1;
+            }
+
+            return Math.Abs(sum / 2d);
+        }
+
+        #endregion // GetPolygonArea
+
+        #region GetPathLength 
+
+        /// <summary>
+        /// Sums the open path from startIndex to the last point. The closing segment is not
+        /// included.
+        /// </summary>
+        private double GetPathLength(int startIndex)
+        {
+            double length = 0d;
+
+            for (int i = startIndex; i + 1 < currentMousePoints.Count; i++)
+            {
+                length += GetSegmentLength(i);
+            }
+
+            return length;
+        }
+
+        #endregion // GetPathLength
+
+        #region GetSegmentLength 
+
+        private double GetSegmentLength(int index)
+        {
+            double dx = currentMousePoints[index].X - currentMousePoints[index + 1].X;
+            double dy = currentMousePoints[index].Y - currentMousePoints[index + 1].Y;
+            return Math.Sqrt(dx * dx + dy * dy);
+        }
+
+        #endregion // GetSegmentLength
+
+        #region Detach 
+
+        public override void Detach()
+        {
+            markController = null;
+            ActiveMark = null;
+            // The -= works with a new delegate because delegates on the same target and method
+            // compare equal.
+            PageView.AfterDrawEvent -= new EventHandler<ImGearAfterDrawEventArgs>(RenderWorkArea);
+        }
+
+        #endregion // Detach
+
+        #region OnResetMode 
+
+        internal override void OnResetMode(object sender, EventArgs e)
+        {
+            // The flag is static, so it blocks reentry across all instances while a reset runs.
+            // SetMode can raise events that call back into this handler.
+            if (isResetting)
+            {
+                return;
+            }
+
+            isResetting = true;
+            SetMode(EE.START, ImGearARTMarkType.NONE);
+            isResetting = false;
+        }
+
+        #endregion // OnResetMode
+
+        #endregion // Methods 
+    }
+}

@@ -1,0 +1,12 @@
+namespace ImageGear.ART.Forms
+{
+	/// <summary>
+	/// Annotation modes of the viewer.
+	/// </summary>
+	public enum ImGearARTModes
+	{
+		EDIT,
+		RUN,
+		VIEW
+	}
+}

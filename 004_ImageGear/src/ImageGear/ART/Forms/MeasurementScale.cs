@@ -1,0 +1,85 @@
+using ImageGear.ART;
+using ImageGear.Core;
+
+
+namespace ImageGear.ART.Forms
+{
+    /// <summary>
+    /// Turns an image resolution and a measurement unit into horizontal and vertical scale ratios.
+    /// Set MeasurementUnit and Resolution first, then call Calculate.
+    /// </summary>
+    internal class MeasurementScale
+    {
+        private ImGearARTMeasurementUnit measurementUnit;
+        private ImGearResolution resolution;
+        private int horizontalNumerator;
+        private int verticalNumerator;
+        private int horizontalDenominator;
+        private int verticalDenominator;
+
+        public MeasurementScale()
+        {
+
+        }
+        public int HorizontalNumerator { get { return this.horizontalNumerator; } }
+        public int VerticalNumerator { get { return this.verticalNumerator; } }
+        public int HorizontalDenominator { get { return this.horizontalDenominator; } }
+        public int VerticalDenominator { get { return this.verticalDenominator; } }
+
+        public ImGearARTMeasurementUnit MeasurementUnit { set { this.measurementUnit = value; } }
+        public IImGearResolution Resolution
+        {
+            set
+            {
+                // Every field is copied from the source, so the normalisation below never changes
+                // the caller's resolution object.
+                this.resolution.Units = value.Units;
+                this.resolution.XNumerator = value.XNumerator;
+                this.resolution.XDenominator = value.XDenominator;
+                this.resolution.YNumerator = value.YNumerator;
+                this.resolution.YDenominator = value.YDenominator;
+
+                // A resolution with both numerators zero counts as unknown and is replaced by 300
+                // dots per inch. This also keeps the later divisions from producing zero scales.
+                if (this.resolution.XNumerator == 0 && this.resolution.YNumerator == 0)
+                {
+                    this.resolution.XNumerator = 300;
+                    this.resolution.YNumerator = 300;
+                    this.resolution.XDenominator = this.resolution.YDenominator = 1;
+                    this.resolution.Units = ImGearResolutionUnits.DotsPerInch;
+                }
+
+                // An aspect ratio carries no physical size. It is mapped to 300 dpi vertically,
+                // with the horizontal value scaled by the ratio. For example, X = 2/1 and Y = 1/1
+                // give 600000000/1000000 = 600 dpi horizontally and 300 dpi vertically.
+                if (this.resolution.Units == ImGearResolutionUnits.AspectRatio)
+                {
+                    this.resolution.XNumerator = (int)((double)300000000 * ((double)this.resolution.XNumerator / (double)this.resolution.XDenominator) /
+                                        ((double)this.resolution.YNumerator / (double)this.resolution.YDenominator));
+                    this.resolution.XDenominator = 1000000;
+                    this.resolution.YNumerator = 300000000;
+                    this.resolution.YDenominator = 1000000;
+                    this.resolution.Units = ImGearResolutionUnits.DotsPerInch;
+                }
+
+                // Calculate assumes dots per meter. For example, 300 dpi becomes about 11811 dots
+                // per meter.
+                this.resolution.ConvertUnits(ImGearResolutionUnits.DotsPerMeter);
+            }
+        }
+
+        /// <summary>
+        /// Both numerators take the unit's AspectNumerator. Each denominator is AspectDenominator
+        /// times the rounded dots per meter on that axis. For example, at 300 dpi with a 1/1 unit,
+        /// the horizontal ratio is 1/11811.
+        /// </summary>
+        public void Calculate()
+        {
+            this.horizontalNumerator = this.verticalNumerator = this.measurementUnit.AspectNumerator;
+            // Rounding to whole dots per meter loses the fractional part, which is under one part
+            // in ten thousand at 300 dpi.
+            this.horizontalDenominator = this.measurementUnit.AspectDenominator * (int)System.Math.Round((double)this.resolution.XNumerator / (double)this.resolution.XDenominator);
+            this.verticalDenominator = this.measurementUnit.AspectDenominator * (int)System.Math.Round((double)this.resolution.YNumerator / (double)this.resolution.YDenominator);
+        }
+    }
+}

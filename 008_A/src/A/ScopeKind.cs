@@ -1,0 +1,12 @@
+namespace A
+{
+    /// <summary>
+    /// Underlying values run 0 through 2 in declaration order.
+    /// </summary>
+    internal enum ScopeKind
+    {
+        First,
+        Second,
+        Third
+    }
+}

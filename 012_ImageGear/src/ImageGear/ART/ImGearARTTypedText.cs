@@ -1,0 +1,423 @@
+namespace ImageGear.ART
+{
+    using System;
+    using ImageGear.Core;
+    using ImageGear.Display;
+    using System.Drawing;
+
+    /// <summary>
+    /// Text mark of type TYPED_TEXT. Same wrapper pattern as the other text marks, and it also
+    /// exposes auto-fit and overflow queries.
+    /// </summary>
+    public class ImGearARTTypedText : ImGearARTMark
+    {
+        internal ImGearARTText DB;
+
+        /// <summary>
+        /// The text type is not forced here. The full constructor passes DIRECT_TEXT.
+        /// </summary>
+        internal ImGearARTTypedText(ART_B A)
+        {
+            this.DB = new ImGearARTText(A);
+            // Legacy appearance pads 3, 3, 0, 0, which differs from the 2, 2 used by the from-file
+            // mark. Otherwise padding is zero.
+            if (IsLegacyAppearanceModeEnabled)
+                this.DB.Padding = new ImGearARTThickness(3, 3, 0, 0);
+            else
+                this.DB.Padding = new ImGearARTThickness(0);
+        }
+
+        public ImGearARTTypedText(IImGearRectangle rect, string text, IImGearRGBQuad textColor)
+        {
+            this.DB = new ImGearARTText(rect, text, textColor);
+            if (IsLegacyAppearanceModeEnabled)
+                this.DB.Padding = new ImGearARTThickness(3, 3, 0, 0);
+            else
+                this.DB.Padding = new ImGearARTThickness(0);
+        }
+
+        public ImGearARTTypedText(IImGearRectangle rect, string text, IImGearRGBQuad textColor, string fontName, float fontSize, ImGearARTFontStyles fontStyle)
+        {
+            this.DB = new ImGearARTText(rect, text, textColor, ImGearARTTextType.DIRECT_TEXT, -1, null,
+                null, false, 255, fontName, fontSize, fontStyle, null, null);
+            if (IsLegacyAppearanceModeEnabled)
+                this.DB.Padding = new ImGearARTThickness(3, 3, 0, 0);
+            else
+                this.DB.Padding = new ImGearARTThickness(0);
+        }
+
+        public override ImGearARTSelectionType SelectionType
+        {
+            get
+            {
+                AA(ImGearARTAccessRights.View);
+                return this.DB.SelectionType;
+            }
+        }
+
+        public override object UserData
+        {
+            get
+            {
+                AA(ImGearARTAccessRights.View);
+                return this.DB.UserData;
+            }
+            set
+            {
+                AA(ImGearARTAccessRights.Edit);
+                // A reference-inequality check decides whether UserData raises a change event.
+                if (DB.UserData != value)
+                {
+                    object obj_ = UserData;
+                    DB.UserData = value;
+                    OnPropertyChanged("UserData", obj_, value);
+                }
+            }
+        }
+
+        public override bool Visible
+        {
+            get
+            {
+                AA(ImGearARTAccessRights.View);
+                return DB.Visible;
+            }
+            set
+            {
+                AA(ImGearARTAccessRights.Edit);
+                if (DB.Visible != value)
+                {
+                    bool old_ = DB.Visible;
+                    DB.Visible = value;
+                    OnPropertyChanged("Visible", old_, value);
+                }
+            }
+        }
+
+        public override ImGearARTMarkType Type
+        {
+            get
+            {
+                AA(ImGearARTAccessRights.View);
+                return ImGearARTMarkType.TYPED_TEXT;
+            }
+        }
+
+        public string Text
+        {
+            get
+            {
+                AA(ImGearARTAccessRights.View);
+                return this.DB.Text;
+            }
+            set
+            {
+                AA(ImGearARTAccessRights.Edit);
+                // Value comparison of strings, so repeating the same text raises no event.
+                if (DB.Text != value)
+                {
+                    string old_ = DB.Text;
+                    DB.Text = value;
+                    OnPropertyChanged("Text", old_, value);
+                }
+            }
+        }
+
+        public IImGearRGBQuad TextColor
+        {
+            get
+            {
+                AA(ImGearARTAccessRights.View);
+                return this.DB.TextColor;
+            }
+            set
+            {
+                AA(ImGearARTAccessRights.Edit);
+                if (DB.TextColor != value)
+                {
+                    IImGearRGBQuad old_ = DB.TextColor;
+                    DB.TextColor = value;
+                    OnPropertyChanged("TextColor", old_, value);
+                }
+            }
+        }
+
+        public int X
+        {
+            get
+            {
+                AA(ImGearARTAccessRights.View);
+                return DB.X;
+            }
+            set
+            {
+                AA(ImGearARTAccessRights.Move);
+                if (DB.X != value)
+                {
+                    int old_ = DB.X;
+                    DB.X = value;
+                    OnPropertyChanged("X", old_, value);
+                }
+            }
+        }
+
+        public int Y
+        {
+            get
+            {
+                AA(ImGearARTAccessRights.View);
+                return DB.Y;
+            }
+            set
+            {
+                AA(ImGearARTAccessRights.Move);
+                if (DB.Y != value)
+                {
+                    int old_ = DB.Y;
+                    DB.Y = value;
+                    OnPropertyChanged("Y", old_, value);
+                }
+            }
+        }
+
+        public int Width
+        {
+            get
+            {
+                AA(ImGearARTAccessRights.View);
+                return DB.Width;
+            }
+            set
+            {
+                AA(ImGearARTAccessRights.Resize);
+                if (DB.Width != value)
+                {
+                    int old_ = DB.Width;
+                    DB.Width = value;
+                    OnPropertyChanged("Width", old_, value);
+                }
+            }
+        }
+
+        public int Height
+        {
+            get
+            {
+                AA(ImGearARTAccessRights.View);
+                return DB.Height;
+            }
+            set
+            {
+                AA(ImGearARTAccessRights.Resize);
+                if (DB.Height != value)
+                {
+                    int old_ = DB.Height;
+                    DB.Height = value;
+                    OnPropertyChanged("Height", old_, value);
+                }
+            }
+        }
+
+        public override ImGearRectangle Bounds
+        {
+            get
+            {
+                AA(ImGearARTAccessRights.View);
+                return DB.Bounds;
+            }
+        }
+
+        public string FontName
+        {
+            get
+            {
+                AA(ImGearARTAccessRights.View);
+                return DB.FontName;
+            }
+            set
+            {
+                AA(ImGearARTAccessRights.Edit);
+                if (DB.FontName != value)
+                {
+                    string old_ = DB.FontName;
+                    DB.FontName = value;
+                    OnPropertyChanged("FontName", old_, value);
+                }
+            }
+        }
+
+        public float FontSize
+        {
+            get
+            {
+                AA(ImGearARTAccessRights.View);
+                return DB.FontSize;
+            }
+            // Needs Edit rights. Scale reaches this setter too, so scaling needs Edit as well as
+            // Move and Resize.
+            set
+            {
+                AA(ImGearARTAccessRights.Edit);
+                if (DB.FontSize != value)
+                {
+                    float old_ = DB.FontSize;
+                    DB.FontSize = value;
+                    OnPropertyChanged("FontSize", old_, value);
+                }
+            }
+        }
+
+        public ImGearARTFontStyles FontStyleART
+        {
+            get
+            {
+                AA(ImGearARTAccessRights.View);
+                return DB.FontStyleART;
+            }
+            set
+            {
+                AA(ImGearARTAccessRights.Edit);
+                if (DB.FontStyleART != value)
+                {
+                    ImGearARTFontStyles old_ = DB.FontStyleART;
+                    DB.FontStyleART = value;
+                    OnPropertyChanged("FontStyleART", old_, value);
+                }
+            }
+        }
+
+        public bool FontDisablePPM
+        {
+            get
+            {
+                AA(ImGearARTAccessRights.View);
+                return DB.FontDisablePPM;
+            }
+            set
+            {
+                AA(ImGearARTAccessRights.Edit);
+                if (DB.FontDisablePPM != value)
+                {
+                    bool old_ = DB.FontDisablePPM;
+                    DB.FontDisablePPM = value;
+                    OnPropertyChanged("FontDisablePPM", old_, value);
+                }
+            }
+        }
+
+        internal override void AC(ART_B obj)
+        {
+            DB.AC(obj);
+        }
+
+        internal override object TB()
+        {
+            return DB.TB();
+        }
+
+        internal override void UB(ART_A appearance, Graphics displayGraphics)
+        {
+            DB.UB(appearance, displayGraphics);
+        }
+
+        internal override void VB(ImGearARTMarkType type)
+        {
+        }
+
+        /// <summary>
+        /// X and Y events are raised only for the nonzero axes, and they carry no values.
+        /// OnMarkMoved is always raised.
+        /// </summary>
+        public override void Move(int offsetX, int offsetY)
+        {
+            AA(ImGearARTAccessRights.Move);
+            DB.Move(offsetX, offsetY);
+            if (offsetX != 0)
+                OnPropertyChanged("X");
+            if (offsetY != 0)
+                OnPropertyChanged("Y");
+            OnMarkMoved(offsetX, offsetY);
+        }
+
+        /// <summary>
+        /// No rights check before rotating or flipping.
+        /// </summary>
+        public override void Rotate(ImGearPoint center, ImGearRotationValues rotationAngle)
+        {
+            DB.Rotate(center, rotationAngle);
+            OnMarkRotated(center, rotationAngle);
+        }
+
+        public override void Flip(ImGearPoint center, ImGearFlipModes flipMode)
+        {
+            DB.Flip(center, flipMode);
+            OnMarkFlipped(center, flipMode);
+        }
+
+        /// <summary>
+        /// The bounds are written through the checked setters, and then the font is scaled. Undo
+        /// recording is restarted only if it was active on entry.
+        /// </summary>
+        public override void Scale(double scaleX, double scaleY)
+        {
+            bool b = IsUndoRedoRecording;
+            ImGearRectangle rect = DB.Bounds;
+            rect = ScaleRectangle(rect, scaleX, scaleY);
+            X = rect.Left;
+            Y = rect.Top;
+            Width = rect.Width;
+            Height = rect.Height;
+            FontSize = ScaleMarkFontSize(DB.FontSize, scaleX, scaleY);
+            if (b)
+                BeginUndoRedo();
+            OnMarkScaled(scaleX, scaleY);
+        }
+
+        public override ImGearRectangle GetRenderBounds(IImGearPageDisplay pageDisplay)
+        {
+            return DB.GetRenderBounds(pageDisplay);
+        }
+
+        public bool BeginEdit(IImGearScrollableView pageView, ImGearPageDisplay pageDisplay)
+        {
+            AA(ImGearARTAccessRights.Edit);
+            return DB.BeginEdit(pageView, pageDisplay);
+        }
+
+        /// <summary>
+        /// The old text is read before the wrapped editor applies the typed content. The Text event
+        /// is raised unconditionally afterward.
+        /// </summary>
+        public void EndEdit(IImGearScrollableView pageView)
+        {
+            AA(ImGearARTAccessRights.Edit);
+            string oldValue = DB.Text;
+            DB.EndEdit(pageView);
+            OnPropertyChanged("Text", oldValue, DB.Text);
+        }
+
+        /// <summary>
+        /// A query only: returns the size the wrapped text needs for the given mode and does not
+        /// resize the mark.
+        /// </summary>
+        public ImGearSize GetAutoFitSize(IImGearScrollableView pageView, IImGearPageDisplay pageDisplay, ImGearARTTextAutoFitMode autoFitMode)
+        {
+            return DB.GetAutoFitSize(pageView, pageDisplay, autoFitMode);
+        }
+
+        public int GetOverflowedTextLength(IImGearScrollableView pageView, IImGearPageDisplay pageDisplay)
+        {
+            return DB.GetOverflowedTextLength(pageView, pageDisplay);
+        }
+
+        internal override void XB()
+        {
+            DB.XB();
+        }
+
+        internal override void YB(ART_C z)
+        {
+            DB.YB(z);
+        }
+    }
+}

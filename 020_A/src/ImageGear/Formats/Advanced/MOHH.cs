@@ -1,0 +1,1 @@
+namespace ImageGear.Formats.Advanced{sealed class Fnv1aHash{internal static uint Compute(string text){uint hash=default;if(text!=null){hash=2166136261u;int index=0;while(index<text.Length){hash=(text[index]^hash)*16777619u;index++;}}return hash;}}}

@@ -1,0 +1,52 @@
+using ImageGear.Core;
+using ImageGear.Formats;
+using ImageGear.Formats.EXIF;
+
+namespace ImageGear.Formats.SimplifiedMetadata
+{
+	internal class EXIFSimplifiedMetadataManager : IImGearSimplifiedMetadataManager
+	{
+
+		#region IImGearSimplifiedMetadataManager Members
+
+		public EXIFSimplifiedMetadataManager() {
+		}
+
+		/// <summary>
+		/// Returns null when the head has no child or when no EXIF subtree is found. An existing
+		/// TreeMeta is reused only if it is already an ImGearEXIFMetadata; any other type is
+		/// replaced. Repeated calls therefore return the same wrapper object.
+		/// </summary>
+		public ImGearFormatMetadata GetMetadata(ImGearMetadataHead head)
+		{
+			if (head.Child == null) return null;
+			ImGearMetadataTree tree = EXIFMetadataTreeHelper.FindEXIFMetadataSubtree(head);
+			if (tree != null)
+			{
+				if (tree.TreeMeta == null || !(tree.TreeMeta is ImGearEXIFMetadata))
+				{
+					tree.TreeMeta = new ImGearEXIFMetadata(tree);
+				}
+				return tree.TreeMeta as ImGearEXIFMetadata;
+			}
+			return null;
+		}
+
+		public void SetMetadata(ImGearMetadataHead head, ImGearFormatMetadata meta)
+		{
+			// A null meta hands a null tree to the helper instead of throwing.
+			ImGearMetadataTree tree = meta != null ? meta.tree : null;
+			EXIFMetadataTreeHelper.AddMetadataSubtree(head, tree);
+		}
+
+		public ImGearMetadataFormats Format
+		{
+			get
+			{
+				return ImGearMetadataFormats.EXIF_FormatName;
+			}
+		}
+
+		#endregion
+	}
+}

@@ -1,0 +1,149 @@
+using ImageGear.Formats.Common;
+using ImageGear.Formats.EXIF;
+using System.Collections.Generic;
+using A;
+namespace ImageGear.Formats.XMP.EXIF
+{
+	/// <summary>
+	/// Flash structure with two enum fields and three boolean fields, each optional and null when
+	/// absent.
+	/// </summary>
+	public class ImGearXMPFlash : ImGearXMPStructure
+	{
+		internal const string K = "http://ns.adobe.com/exif/1.0/";
+		internal const string L = "exif";
+		private ImGearXMPBoolean fired;
+		private ImGearXMPEnum<ImGearEXIFFlashReturn> flashReturn;
+		private ImGearXMPEnum<ImGearEXIFFlashMode> mode;
+		private ImGearXMPBoolean function;
+		private ImGearXMPBoolean redEyeMode;
+		public ImGearXMPFlash()
+		{
+		}
+		internal ImGearXMPFlash(EVC[] values) : base(values)
+		{
+		}
+		public ImGearXMPBoolean Fired
+		{
+			get
+			{
+				return fired;
+			}
+			set
+			{
+				fired = value;
+			}
+		}
+		public ImGearXMPEnum<ImGearEXIFFlashReturn> Return
+		{
+			get
+			{
+				return flashReturn;
+			}
+			set
+			{
+				flashReturn = value;
+			}
+		}
+		public ImGearXMPEnum<ImGearEXIFFlashMode> Mode
+		{
+			get
+			{
+				return mode;
+			}
+			set
+			{
+				mode = value;
+			}
+		}
+		public ImGearXMPBoolean Function
+		{
+			get
+			{
+				return function;
+			}
+			set
+			{
+				function = value;
+			}
+		}
+		public ImGearXMPBoolean RedEyeMode
+		{
+			get
+			{
+				return redEyeMode;
+			}
+			set
+			{
+				redEyeMode = value;
+			}
+		}
+		internal override void SD(string value)
+		{
+		}
+		/// <summary>
+		/// Each field name must match the one TD writes, or a value written out will not be read
+		/// back. Unknown names are ignored, and a repeated name keeps its last value.
+		/// </summary>
+		internal override void SD(EVC[] values)
+		{
+			for (int i = 0; i < values.Length; i++)
+			{
+				string name = values[i].A;
+				if (name == "Fired")
+				{
+					fired = ImGearXMPBoolean.UD(values[i].B);
+				}
+				else if (name == "Return")
+				{
+					flashReturn = ImGearXMPEnum<ImGearEXIFFlashReturn>.UD(values[i].B);
+				}
+				else if (name == "Mode")
+				{
+					mode = ImGearXMPEnum<ImGearEXIFFlashMode>.UD(values[i].B);
+				}
+				else if (name == "Function")
+				{
+					function = ImGearXMPBoolean.UD(values[i].B);
+				}
+				else if (name == "RedEyeMode")
+				{
+					redEyeMode = ImGearXMPBoolean.UD(values[i].B);
+				}
+			}
+		}
+		/// <summary>
+		/// Only fields that are set are written, in a fixed order. Returns null when all five are
+		/// null.
+		/// </summary>
+		internal override EVC[] TD()
+		{
+			List<EVC> list = new List<EVC>();
+			if (fired != null)
+			{
+				list.Add(new EVC("Fired", fired.Value.ToString()));
+			}
+			if (flashReturn != null)
+			{
+				list.Add(new EVC("Return", flashReturn.Value.ToString()));
+			}
+			if (mode != null)
+			{
+				list.Add(new EVC("Mode", mode.Value.ToString()));
+			}
+			if (function != null)
+			{
+				list.Add(new EVC("Function", function.Value.ToString()));
+			}
+			if (redEyeMode != null)
+			{
+				list.Add(new EVC("RedEyeMode", redEyeMode.Value.ToString()));
+			}
+			if (list.Count > 0)
+			{
+				return list.ToArray();
+			}
+			return null;
+		}
+	}
+}

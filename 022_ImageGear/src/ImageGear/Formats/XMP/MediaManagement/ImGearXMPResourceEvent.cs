@@ -1,0 +1,165 @@
+using System;
+
+using System.Collections.Generic;
+
+using ImageGear.Core;
+
+
+
+using ImageGear.Core.Utils;
+
+namespace ImageGear.Formats.XMP.MediaManagement
+{
+    /// <summary>
+    /// ImGearXMPResourceEvent
+    /// </summary>
+    public class ImGearXMPResourceEvent : ImGearXMPStructure
+    {
+        /// <summary>
+        /// Structure namespace and prefix for an event entry.
+        /// </summary>
+        internal const string Namespace = "http://ns.adobe.com/xap/1.0/sType/ResourceEvent#";
+        internal const string Name = "stEvt";
+
+        #region Attributes
+
+        ImGearXMPString action;
+        ImGearXMPString instanceID;
+        ImGearXMPString parameters;
+        ImGearXMPString softwareAgent;
+        ImGearXMPDate when;
+
+        #endregion
+      
+        /// <summary>
+        /// Constructor
+        /// </summary>
+        public ImGearXMPResourceEvent()
+            : base()
+        { }  
+
+        /// <summary>
+        /// Shares the field parsing with InternalParse, so both paths accept the same names.
+        /// </summary>
+        internal ImGearXMPResourceEvent(FieldValuePair[] fieldsValues)
+        {
+            InternalParse(fieldsValues);        
+        }
+
+        /// <summary>
+        /// Gets/Sets the "Action" attribute.
+        /// </summary>
+        public ImGearXMPString Action
+        {
+            get { return action; }
+            set { action = value; }
+        }
+
+        /// <summary>
+        /// Gets/Sets the "InstanceID" attribute.
+        /// </summary>
+        public ImGearXMPString InstanceID
+        {
+            get { return instanceID; }
+            set { instanceID = value; }
+        }
+
+        /// <summary>
+        /// Gets/Sets the "Parameters" attribute.
+        /// </summary>
+        public ImGearXMPString Parameters
+        {
+            get { return parameters; }
+            set { parameters = value; }
+        }
+
+        /// <summary>
+        /// Gets/Sets the "SoftwareAgent" attribute.
+        /// </summary>
+        public ImGearXMPString SoftwareAgent
+        {
+            get { return softwareAgent; }
+            set { softwareAgent = value; }
+        }
+
+        /// <summary>
+        /// Gets/Sets the "When" attribute.
+        /// </summary>
+        public ImGearXMPDate When
+        {
+            get { return when; }
+            set { when = value; }
+        }
+
+        internal override void InternalParse(string value)
+        { }
+
+        /// <summary>
+        /// Unrecognized field names are skipped; a repeated name overwrites the earlier value. The
+        /// "when" field is parsed as a date.
+        /// </summary>
+        internal override void InternalParse(FieldValuePair[] fieldsValues)
+        {
+            for (int i = 0; i < fieldsValues.Length; ++i)
+            {
+                switch (fieldsValues[i].Field)
+                {
+                    case "action":
+                        action = ImGearXMPString.Parse(fieldsValues[i].Value);
+                        break;
+
+                    case "instanceID":
+                        instanceID = ImGearXMPString.Parse(fieldsValues[i].Value);
+                        break;
+
+                    case "parameters":
+                        parameters = ImGearXMPString.Parse(fieldsValues[i].Value);
+                        break;
+
+                    case "softwareAgent":
+                        softwareAgent = ImGearXMPString.Parse(fieldsValues[i].Value);
+                        break;
+
+                    case "when":
+                        when = ImGearXMPDate.Parse(fieldsValues[i].Value);
+                        break;
+                }
+            }
+        }
+
+        /// <summary>
+        /// Only set fields are written; the date is written through its own ToString, and an
+        /// all-empty event yields null.
+        /// </summary>
+        internal override FieldValuePair[] InternalContent()
+        {
+            List<FieldValuePair> pairs = new List<FieldValuePair>();
+
+            if (action != null)
+                pairs.Add(new FieldValuePair("action", action.Value.ToString()));
+
+            if (instanceID != null)
+                pairs.Add(new FieldValuePair("instanceID", instanceID.Value.ToString()));
+
+            if (parameters != null)
+                pairs.Add(new FieldValuePair("parameters", parameters.Value.ToString()));
+
+            if (softwareAgent != null)
+                pairs.Add(new FieldValuePair("softwareAgent", softwareAgent.Value.ToString()));
+
+            if (when != null)
+                pairs.Add(new FieldValuePair("when", when.ToString()));
+
+            if (pairs.Count > 0)
+                return pairs.ToArray();
+            else
+                return null;
+
+        }
+
+        internal static ImGearXMPResourceEvent Parse(string value)
+        {
+            return null;
+        }
+    }
+}

@@ -1,0 +1,159 @@
+using System;
+
+using System.Collections.Generic;
+
+using ImageGear.Core;
+
+
+
+using ImageGear.Core.Utils;
+
+namespace ImageGear.Formats.XMP.MediaManagement
+{
+    /// <summary>
+    /// ImGearXMPVersion
+    /// </summary>
+    public class ImGearXMPVersion : ImGearXMPStructure
+    {
+        /// <summary>
+        /// Structure namespace and prefix for a version entry.
+        /// </summary>
+        internal const string Namespace = "http://ns.adobe.com/xap/1.0/sType/Version#";
+        internal const string Name = "stVer";
+
+        #region Attributes
+
+        ImGearXMPString comments;
+        ImGearXMPResourceEvent event_;
+        ImGearXMPDate modifyDate;
+        ImGearXMPString modifier;
+        ImGearXMPString version_;
+
+        #endregion
+
+        /// <summary>
+        /// Constructor
+        /// </summary>
+        public ImGearXMPVersion()
+            : base()
+        { }
+
+        /// <summary>
+        /// Passes the pairs to the base constructor, which this class does not show; this class's
+        /// own field handling is in InternalParse.
+        /// </summary>
+        internal ImGearXMPVersion(FieldValuePair[] fieldsValues)
+            : base(fieldsValues)
+        { }
+
+        /// <summary>
+        /// Gets/Sets the "Comments" attribute.
+        /// </summary>
+        public ImGearXMPString Comments
+        {
+            get { return comments; }
+            set { comments = value; }
+        }
+
+        /// <summary>
+        /// Gets/Sets the "Event" attribute.
+        /// </summary>
+        public ImGearXMPResourceEvent Event
+        {
+            get { return event_; }
+            set { event_ = value; }
+        }
+
+        /// <summary>
+        /// Gets/Sets the "ModifyDate" attribute.
+        /// </summary>
+        public ImGearXMPDate ModifyDate
+        {
+            get { return modifyDate; }
+            set { modifyDate = value; }
+        }
+
+        /// <summary>
+        /// Gets/Sets the "Modifier" attribute.
+        /// </summary>
+        public ImGearXMPString Modifier
+        {
+            get { return modifier; }
+            set { modifier = value; }
+        }
+
+        /// <summary>
+        /// Gets/Sets the "Version" attribute.
+        /// </summary>
+        public ImGearXMPString Version
+        {
+            get { return version_; }
+            set { version_ = value; }
+        }
+
+        internal override void InternalParse(string value)
+        { }
+
+        /// <summary>
+        /// Skips unknown names; the nested "event" value comes from ImGearXMPResourceEvent.Parse,
+        /// which always returns null, so this field stays null after parsing.
+        /// </summary>
+        internal override void InternalParse(FieldValuePair[] fieldsValues)
+        {
+            for (int i = 0; i < fieldsValues.Length; ++i)
+            {
+                switch (fieldsValues[i].Field)
+                {
+                    case "comments":
+                        comments = ImGearXMPString.Parse(fieldsValues[i].Value);
+                        break;
+
+                    case "event":
+                        event_ = ImGearXMPResourceEvent.Parse(fieldsValues[i].Value);
+                        break;
+
+                    case "modifyDate":
+                        modifyDate = ImGearXMPDate.Parse(fieldsValues[i].Value);
+                        break;
+
+                    case "modifier":
+                        modifier = ImGearXMPString.Parse(fieldsValues[i].Value);
+                        break;
+
+                    case "version":
+                        version_ = ImGearXMPString.Parse(fieldsValues[i].Value);
+                        break;
+                }
+            }
+        }
+
+        /// <summary>
+        /// Writes only the fields that are set; the nested event is written through its ToString,
+        /// and nothing set yields null.
+        /// </summary>
+        internal override FieldValuePair[] InternalContent()
+        {
+            List<FieldValuePair> pairs = new List<FieldValuePair>();
+
+            if (comments != null)
+                pairs.Add(new FieldValuePair("comments", comments.Value.ToString()));
+
+            if (event_ != null)
+                pairs.Add(new FieldValuePair("event", event_.ToString()));
+
+            if (modifyDate != null)
+                pairs.Add(new FieldValuePair("modifyDate", modifyDate.ToString()));
+
+            if (modifier != null)
+                pairs.Add(new FieldValuePair("modifier", modifier.Value.ToString()));
+
+            if (version_ != null)
+                pairs.Add(new FieldValuePair("version", version_.Value.ToString()));
+
+            if (pairs.Count > 0)
+                return pairs.ToArray();
+            else
+                return null;
+        }
+    }
+}

@@ -1,0 +1,9 @@
+namespace WebConfigEditor.Views {
+    
+    public partial class MainView : System.Windows.Window {
+        
+        public MainView() {
+            this.InitializeComponent();
+        }
+    }
+}

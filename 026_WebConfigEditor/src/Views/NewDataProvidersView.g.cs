@@ -1,0 +1,9 @@
+namespace WebConfigEditor.Views {
+    
+    public partial class NewDataProvidersView : System.Windows.Window {
+        
+        public NewDataProvidersView() {
+            this.InitializeComponent();
+        }
+    }
+}

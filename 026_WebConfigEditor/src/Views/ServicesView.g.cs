@@ -1,0 +1,9 @@
+namespace WebConfigEditor.Views {
+    
+    public partial class ServicesView : System.Windows.Window {
+        
+        public ServicesView() {
+            this.InitializeComponent();
+        }
+    }
+}

@@ -1,0 +1,9 @@
+namespace WebConfigEditor.Views.Slots {
+    
+    public partial class MenuSlotView : System.Windows.Controls.UserControl {
+        
+        public MenuSlotView() {
+            this.InitializeComponent();
+        }
+    }
+}

@@ -1,0 +1,9 @@
+namespace WebConfigEditor.Views.Slots {
+    
+    public partial class NewDataProviderSlotView : System.Windows.Controls.UserControl {
+        
+        public NewDataProviderSlotView() {
+            this.InitializeComponent();
+        }
+    }
+}

@@ -1,0 +1,10 @@
+namespace A;
+
+/// <summary>
+/// Listing NAD as a base is redundant because UAD already derives from NAD, but C# accepts the
+/// repetition.
+/// </summary>
+internal interface TBD : EAD, OYC, UYC, QYC, VYC, TAD, JAD, GAD, SAD, UAD, NAD
+{
+	UZC XH { get; }
+}

@@ -1,0 +1,94 @@
+namespace A;
+
+/// <summary>
+/// OG, PG, AI and BI match the names in WDD, so a type implementing both exposes one set of these
+/// getters.
+/// </summary>
+internal interface TCD : EAD, OYC, UYC, QYC, VYC, VAD, TAD, JAD, GAD, SAD, HAD
+{
+	UZC HK { get; }
+
+	UZC IK { get; }
+
+	WBD JK { get; }
+
+	WZC OG { get; }
+
+	WZC PG { get; }
+
+	WZC AI { get; }
+
+	WZC BI { get; }
+}
+
+internal interface TDD : EAD, OYC, UYC, QYC, VYC, WDD, SAD
+{
+	BAD WK { get; }
+}
+
+/// <summary>
+/// This declares the same four doubles as SED; the two stay separate types even though their shape
+/// is identical.
+/// </summary>
+internal interface TED : KED
+{
+	double Q { get; set; }
+
+	double R { get; set; }
+
+	double X { get; set; }
+
+	double Y { get; set; }
+}
+
+/// <summary>
+/// Counts and positions are long here, while OO, NO and SO return float, so large values lose
+/// precision.
+/// </summary>
+internal interface TFD : EAD, OYC, UYC, QYC, VYC, TAD, JAD, GAD, SAD, BLD
+{
+	WZC KO { get; }
+
+	UZC LO { get; }
+
+	long MO();
+
+	float NO();
+
+	float OO(long A, long B);
+
+	YBD PO(long A);
+
+	YBD QO(long A);
+
+	QAD RO(long A);
+
+	float SO(long A);
+
+	long TO(YBD A);
+
+	void UO(long A, long B);
+}
+
+/// <summary>
+/// A and B both have the value 1, so they cannot be told apart at run time. A switch cannot list
+/// both, and the name printed for 1 may be either.
+/// </summary>
+internal enum TKD : ushort
+{
+	/// <summary>
+	/// Zero has no name, so default(TKD) matches none of the members.
+	/// </summary>
+	A = 1,
+	B = 1,
+	C = 2,
+	D = 3
+}
+
+/// <summary>
+/// GH has the same name and type as in SAD, so one property can implement both.
+/// </summary>
+internal interface TMD
+{
+	KMD GH { get; }
+}

@@ -1,0 +1,11 @@
+namespace A;
+
+/// <summary>
+/// C can be set but D only read.
+/// </summary>
+internal interface TZC
+{
+	bool C { get; set; }
+
+	bool D { get; }
+}

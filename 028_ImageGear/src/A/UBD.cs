@@ -1,0 +1,19 @@
+namespace A;
+
+/// <summary>
+/// This has the same base list as TBD minus UAD and NAD.
+/// </summary>
+internal interface UBD : EAD, OYC, UYC, QYC, VYC, TAD, JAD, GAD, SAD
+{
+	UZC YH { get; }
+
+	UZC ZH { get; }
+
+	WZC OG { get; }
+
+	WZC PG { get; }
+
+	WZC AI { get; }
+
+	WZC BI { get; }
+}

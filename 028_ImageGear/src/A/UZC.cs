@@ -1,0 +1,11 @@
+namespace A;
+
+/// <summary>
+/// This is the ushort counterpart of YZC and VZC: C is writable, D is read-only.
+/// </summary>
+internal interface UZC
+{
+	ushort C { get; set; }
+
+	ushort D { get; }
+}

@@ -1,0 +1,11 @@
+namespace A;
+
+/// <summary>
+/// This is the long counterpart of YZC: A is writable, B is read-only.
+/// </summary>
+internal interface VZC
+{
+	long A { get; set; }
+
+	long B { get; }
+}

@@ -1,0 +1,89 @@
+namespace A;
+
+/// <summary>
+/// This also mixes in YAD, which brings the settable TH.
+/// </summary>
+internal interface WAD : EAD, OYC, UYC, QYC, VYC, GAD, HAD, YAD
+{
+	RAD OH { get; }
+}
+
+/// <summary>
+/// This is one of several pairs of same-typed C and D getters, like VBD, XZC and ZZC.
+/// </summary>
+internal interface WBD
+{
+	CCD C { get; }
+
+	CCD D { get; }
+}
+
+/// <summary>
+/// This does not derive from WDD or SAD, unlike the neighbouring interfaces.
+/// </summary>
+internal interface WCD : EAD, OYC, UYC, QYC, VYC
+{
+	UZC QK { get; }
+
+	ZZC RK { get; }
+
+	YZC SK { get; }
+
+	YZC TK { get; }
+
+	YZC UK { get; }
+
+	YZC VK { get; }
+
+	YZC PK { get; }
+}
+
+/// <summary>
+/// Every interface deriving from this one gets the OG, PG, AI, BI and VM getters and the SAD
+/// members.
+/// </summary>
+internal interface WDD : SAD
+{
+	WZC OG { get; }
+
+	WZC PG { get; }
+
+	WZC AI { get; }
+
+	WZC BI { get; }
+
+	WZC VM { get; }
+}
+
+internal interface WED : KED
+{
+	double Q { get; set; }
+
+	double R { get; set; }
+}
+
+/// <summary>
+/// OG and PG are XZC here, unlike the WZC of WDD.
+/// </summary>
+internal interface WFD : TFD, EAD, OYC, UYC, QYC, VYC, TAD, JAD, GAD, SAD, BLD
+{
+	XZC OG { get; }
+
+	XZC PG { get; }
+
+	XZC CM { get; }
+
+	XZC DM { get; }
+
+	ZZC YO { get; }
+}
+
+/// <summary>
+/// B is implied as 2 and there is no zero member, so default(WKD) has no name.
+/// </summary>
+internal enum WKD
+{
+	A = 1,
+	B,
+	C = 3
+}

@@ -1,0 +1,10 @@
+namespace A;
+
+internal interface XCD : EAD, OYC, UYC, QYC, VYC, WDD, SAD
+{
+	BAD WK { get; }
+
+	BAD XK { get; }
+
+	UZC YK { get; }
+}

@@ -1,0 +1,5 @@
+using SharpVectors.Dom.Svg;
+
+namespace A;
+
+internal delegate void XDD(SvgRectF updatedRect);

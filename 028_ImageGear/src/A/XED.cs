@@ -1,0 +1,6 @@
+namespace A;
+
+internal interface XED : KED
+{
+	double Q { get; set; }
+}

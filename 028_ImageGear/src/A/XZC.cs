@@ -1,0 +1,8 @@
+namespace A;
+
+internal interface XZC
+{
+	LAD C { get; }
+
+	LAD D { get; }
+}

@@ -1,0 +1,6 @@
+namespace A;
+
+internal interface YAD
+{
+	RBD TH { get; set; }
+}

@@ -1,0 +1,13 @@
+namespace A;
+
+/// <summary>
+/// E maps this value through an XBD and returns a YBD.
+/// </summary>
+internal interface YBD
+{
+	double C { get; set; }
+
+	double D { get; set; }
+
+	YBD E(XBD A);
+}

@@ -1,0 +1,13 @@
+namespace A;
+
+/// <summary>
+/// This has the same shape as ZCD plus QK and ZK.
+/// </summary>
+internal interface YCD : EAD, OYC, UYC, QYC, VYC, WDD, SAD
+{
+	BAD WK { get; }
+
+	UZC QK { get; }
+
+	ZZC ZK { get; }
+}

@@ -1,0 +1,6 @@
+namespace A;
+
+internal interface YED : KED
+{
+	double Q { get; set; }
+}

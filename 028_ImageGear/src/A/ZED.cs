@@ -1,0 +1,8 @@
+namespace A;
+
+internal interface ZED : KED
+{
+	double Q { get; set; }
+
+	double R { get; set; }
+}

@@ -1,0 +1,9 @@
+namespace A;
+
+/// <summary>
+/// This adds a settable string to IMD.
+/// </summary>
+internal interface ZLD : IMD
+{
+	string T { get; set; }
+}

@@ -1,0 +1,6 @@
+namespace A;
+
+/// <summary>
+/// A parameterless notification delegate.
+/// </summary>
+internal delegate void ZND();

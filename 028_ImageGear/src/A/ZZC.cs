@@ -1,0 +1,8 @@
+namespace A;
+
+internal interface ZZC
+{
+	PAD C { get; }
+
+	PAD D { get; }
+}

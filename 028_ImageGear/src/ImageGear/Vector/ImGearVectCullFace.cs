@@ -1,0 +1,11 @@
+namespace ImageGear.Vector;
+
+/// <summary>
+/// The default value is NONE.
+/// </summary>
+public enum ImGearVectCullFace
+{
+	NONE,
+	BACK,
+	FRONT,
+}

@@ -1,0 +1,12 @@
+namespace ImageGear.Vector;
+
+/// <summary>
+/// AUTO is 0 and is the default.
+/// </summary>
+public enum ImGearVectGraphics
+{
+	AUTO,
+	OPENGL,
+	WINAPI,
+	DIRECT3D,
+}

@@ -1,0 +1,41 @@
+using System.Collections.Specialized;
+using System.IO;
+
+namespace ImageGear.Web.DataProviders
+{
+	/// <summary>
+	/// The connection is downcast to MarkupFileImageDataConnection, so this class only works when
+	/// created by a file image data connection.
+	/// </summary>
+	class MarkupFileImageDocumentDataConnection : MarkupImageDocumentDataConnection
+	{
+		public MarkupFileImageDocumentDataConnection(MarkupFileImageDataConnection imageDataConnecton, string documentIdentifier, NameValueCollection connectionContextData) : base(imageDataConnecton, documentIdentifier, connectionContextData)
+		{
+		}
+
+		public override Stream Read()
+		{
+			var fidc = ImageDataConnection as MarkupFileImageDataConnection;
+
+			return (fidc as MarkupFileImageDataConnection).ReadFile(DocumentIdentifier);
+		}
+
+		public override void Write(Stream stream)
+		{
+			var fidc = ImageDataConnection as MarkupFileImageDataConnection;
+
+			(fidc as MarkupFileImageDataConnection).WriteFile(DocumentIdentifier, stream);
+		}
+
+		public override void Create(Stream stream)
+		{
+			var fidc = ImageDataConnection as MarkupFileImageDataConnection;
+
+			(fidc as MarkupFileImageDataConnection).CreateFile(DocumentIdentifier, stream);
+		}
+
+		protected override void Closed()
+		{
+		}
+	}
+}

@@ -1,0 +1,12 @@
+namespace EvroLia.Serialization
+{
+	public enum PickledGraphStyle
+	{
+		EdgeIndices,
+		StartEndEdgeIndices,
+		Indices,
+		StartEndIndices,
+		References,
+		StartEndReferences
+	}
+}

@@ -1,0 +1,12 @@
+using System;
+
+namespace A
+{
+    /// <summary>
+    /// Returns a single character.
+    /// </summary>
+    internal interface PTD
+    {
+        Char B();
+    }
+}

@@ -1,0 +1,113 @@
+using Google.Protobuf;
+using ImageGear.Core;
+using System;
+using System.Collections.Generic;
+using System.Text;
+
+namespace A
+{
+    /// <summary>
+    /// Extension helpers for reading recognition result trees and converting their values.
+    /// </summary>
+    internal static class VUD
+    {
+        private static Encoding TextEncoding = new UnicodeEncoding();
+
+        /// <summary>
+        /// Decodes the bytes as UTF-16 and returns only the first character; an empty string
+        /// throws.
+        /// </summary>
+        public static char B(this ByteString bytes) { return bytes.ToString(VUD.TextEncoding)[0]; }
+        public static String C(ByteString bytes) { return bytes.ToString(VUD.TextEncoding); }
+
+        public static IEnumerable<QSD> D(this TSD document)
+        {
+            foreach (SSD section in document.P)
+            {
+                foreach (RSD group in section.I)
+                {
+                    foreach (QSD item in group.I)
+                    {
+                        yield return item;
+                    }
+                }
+            }
+        }
+
+        /// <summary>
+        /// Flattens the items of every zone, in zone order.
+        /// </summary>
+        public static IEnumerable<QSD> E(IEnumerable<WUD> zones)
+        {
+            foreach (WUD zone in zones)
+            {
+                foreach (SSD section in zone.Doc.P)
+                {
+                    foreach (RSD group in section.I)
+                    {
+                        foreach (QSD item in group.I)
+                        {
+                            yield return item;
+                        }
+                    }
+                }
+            }
+        }
+
+        public static IEnumerable<OSD> F(this QSD item)
+        {
+            foreach (PSD part in item.I)
+            {
+                foreach (OSD element in part.Y)
+                {
+                    yield return element;
+                }
+            }
+        }
+
+        /// <summary>
+        /// Edges are inclusive, so the width is right minus left plus one. For example, left 10 and
+        /// right 19 give a width of 10.
+        /// </summary>
+        public static ImGearRectangle G(this OSD element) { return new ImGearRectangle(element.R.S, element.R.V, (element.R.Y - element.R.S) + 1, (element.R.BB - element.R.V) + 1); }
+
+        /// <summary>
+        /// With no elements the minimum and maximum values stay at their extremes, and the width
+        /// and height arithmetic overflows.
+        /// </summary>
+        public static ImGearRectangle G(this IEnumerable<OSD> elements)
+        {
+            Int32 top = Int32.MaxValue;
+            Int32 bottom = Int32.MinValue;
+            Int32 left = Int32.MaxValue;
+            Int32 right = Int32.MinValue;
+            foreach (OSD element in elements)
+            {
+                top = Math.Min(top, element.R.V);
+                left = Math.Min(left, element.R.S);
+                bottom = Math.Max(bottom, element.R.BB);
+                right = Math.Max(right, element.R.Y);
+            }
+            return new ImGearRectangle(left, top, (right - left) + 1, (bottom - top) + 1);
+        }
+
+        public static ImGearRectangle G(this QSD item) { return item.F().G(); }
+
+        /// <summary>
+        /// Pitch and serif flags are added from the font type only when the type is not marked as
+        /// the opposite kind.
+        /// </summary>
+        public static ImageGear.OCR.ImGearOCRFontFlags H(this PSD part)
+        {
+            ImageGear.OCR.ImGearOCRFontFlags flags = XSD.B(part.Z);
+            GUD fontType = (GUD)part.CB;
+            if (HUD.A(fontType)) flags |= ImageGear.OCR.ImGearOCRFontFlags.MONOSPACED;
+            else if (!HUD.B(fontType)) flags |= ImageGear.OCR.ImGearOCRFontFlags.PROPORTIONAL;
+            if (HUD.D(fontType)) flags |= ImageGear.OCR.ImGearOCRFontFlags.SERIF;
+            else if (!HUD.C(fontType)) flags |= ImageGear.OCR.ImGearOCRFontFlags.SANSSERIF;
+            return flags;
+        }
+
+        public static Int32 I(this PSD part) { return part.LB + part.IB; }
+    }
+}

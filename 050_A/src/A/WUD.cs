@@ -1,0 +1,22 @@
+using ImageGear.Core;
+
+namespace A
+{
+    /// <summary>
+    /// Pairs a zone rectangle with the recognition result found in it.
+    /// </summary>
+    internal class WUD
+    {
+        private readonly ImGearRectangle zoneRect;
+        private readonly TSD doc;
+
+        public WUD(ImGearRectangle zoneRect, TSD doc)
+        {
+            this.doc = doc;
+            this.zoneRect = zoneRect;
+        }
+
+        public ImGearRectangle ZoneRect { get { return zoneRect; } }
+        public TSD Doc { get { return doc; } }
+    }
+}

@@ -1,0 +1,10 @@
+namespace A
+{
+  /// <summary>
+  /// Single-member enumeration with value 0.
+  /// </summary>
+  internal enum BTC
+  {
+    A = 0,
+  }
+}

@@ -1,0 +1,14 @@
+namespace A
+{
+  /// <summary>
+  /// Five states numbered 0 to 4 in declaration order.
+  /// </summary>
+  internal enum RQC
+  {
+    A,
+    B,
+    C,
+    D,
+    E,
+  }
+}

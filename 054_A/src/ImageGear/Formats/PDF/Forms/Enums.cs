@@ -1,0 +1,50 @@
+namespace ImageGear.Formats.PDF.Forms
+{
+    /// <summary>
+    /// Specifies each field type in an interactive form (AcroForm).
+    /// </summary>
+    public enum FieldType
+    {
+        /// <summary>
+        /// Specifies a push-button field.
+        /// </summary>
+        PushButtonField = 1,
+        /// <summary>
+        /// Specifies a radio-button field.
+        /// </summary>
+        RadioButtonField,
+        /// <summary>
+        /// Specifies a check-box field.
+        /// </summary>
+        CheckboxField,
+        /// <summary>
+        /// Specifies a text field.
+        /// </summary>
+        TextField,
+        /// <summary>
+        /// Specifies a combo box field.
+        /// </summary>
+        ComboBoxField,
+        /// <summary>
+        /// Specifies a list box field.
+        /// </summary>
+        ListBoxField,
+        /// <summary>
+        /// Specifies a signature field.
+        /// </summary>
+        SignatureField
+    };
+
+    /// <summary>
+    /// Defines how the text of the field should be displayed.
+    /// </summary>
+    public enum TextJustification
+    {
+        /// <summary>
+        /// The values 0, 1 and 2 are fixed explicitly; keep them as they are when adding members.
+        /// </summary>
+        LEFT_JUSTIFIED = 0,
+        CENTERED = 1,
+        RIGHT_JUSTIFIED = 2
+    };
+}

@@ -1,0 +1,11 @@
+namespace ImageGear.Formats.PDF
+{
+    public enum ImGearPDFContextFlags : int
+    {
+        /// <summary>
+        /// The two ordering flags are separate bits and may be combined.
+        /// </summary>
+        PDF_ORDER = 2,
+        XY_ORDER = 4,
+    }
+}

@@ -1,0 +1,7 @@
+namespace A {
+	using System;
+	
+	public class AssemblyInfoAttribute : Attribute {
+		public AssemblyInfoAttribute(String str) {}
+	}
+}

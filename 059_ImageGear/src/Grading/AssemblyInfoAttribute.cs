@@ -1,0 +1,10 @@
+using System;
+
+namespace Grading
+{
+	public class AssemblyInfoAttribute : Attribute
+	{
+		public AssemblyInfoAttribute( string str )
+		{ }
+	}
+}

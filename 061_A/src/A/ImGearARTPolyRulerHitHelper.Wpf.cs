@@ -1,0 +1,68 @@
+using System.Windows;
+using ImageGear.ART;
+using ImageGear.Core;
+
+namespace A
+{
+	internal class PolyRulerHitTester
+	{
+		public PolyRulerHitTester(ImGearDoublePoint point, ImGearARTPolyRuler mark, K parameters, G converter)
+		{
+			this.point = point;
+			this.mark = mark;
+			this.converter = converter;
+			this.parameters = parameters;
+		}
+
+		/// <summary>
+		/// Reports a hit on any ruler segment or tick within the mark width, or inside the label
+		/// rectangle.
+		/// </summary>
+		public ImGearARTMarkHitTest HitTest()
+		{
+			// The pointer is converted once, so it is compared in the same space as GetLines and
+			// CreateLabel.
+			System.Windows.Point P = EXD.ZWD.I(this.converter.L(this.point));
+			ImGearPoint[][] array = PolyRulerRenderer.GetLines(this.mark, this.converter);
+			for (int i = 0; i < array.Length; i++)
+			{
+				// Element 0 is tested segment by segment; each tick has one segment.
+				for (int j = 0; j < array[i].Length - 1; j++)
+				{
+					System.Windows.Point[] array2 = new System.Windows.Point[]
+					{
+						EXD.ZWD.I(array[i][j]),
+						EXD.ZWD.I(array[i][j + 1])
+					};
+					EXD.AXD axd = new EXD.AXD(P, array2, this.mark.Width);
+					if (axd.I())
+					{
+						return ImGearARTMarkHitTest.Full;
+					}
+				}
+			}
+			// The label is tested even when it is hidden.
+			ImGearARTText label = PolyRulerRenderer.CreateLabel(this.mark, this.converter, this.parameters);
+			System.Windows.Point[] array3 = new System.Windows.Point[]
+			{
+				new System.Windows.Point(label.X, (double)label.Y),
+				new System.Windows.Point((double)(label.X + label.Width), (double)label.Y),
+				new System.Windows.Point((double)(label.X + label.Width), (double)(label.Y + label.Height)),
+				new System.Windows.Point(label.X, (double)(label.Y + label.Height))
+			};
+			if (new EXD.YWD(P, array3).E())
+			{
+				return ImGearARTMarkHitTest.Full;
+			}
+			return ImGearARTMarkHitTest.None;
+		}
+
+		private ImGearDoublePoint point;
+
+		private ImGearARTPolyRuler mark;
+
+		private G converter;
+
+		private K parameters;
+	}
+}

@@ -1,0 +1,14 @@
+namespace EvroLia.DocumentObjects.Generic
+{
+  /// <summary>
+  /// How two alternative child lists are combined in Merge.
+  /// </summary>
+  public enum MergeStrategy
+  {
+    EnforceThis = 0,
+    EnforceOther = 1,
+    ExtendAndUpdateSourceInfo = 2,
+    ExtendAndKeepSourcesSeparately = 3,
+    AverageConfidence = 4,
+  }
+}

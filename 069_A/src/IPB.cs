@@ -1,0 +1,639 @@
+using A;
+using System;
+using ImageGear.Core;
+using ImageGear.Formats;
+
+namespace A
+{
+	internal class IPB : EPB
+	{
+		public IPB()
+		{
+			InitializeFormatInfo();
+		}
+
+		private void InitializeFormatInfo()
+		{
+			A = (ImGearFormats)51;
+			B = BUB.B(396);
+			C = BUB.B(403);
+			D = BUB.B(454);
+		}
+
+		private XOB[] GetCameraModels()
+		{
+			XOB[] result = new XOB[]
+			{
+				new XOB(BUB.B(465), "", QOB.TB, (ushort)12, POB.D, (ushort)2602, (ushort)3906, (ushort)2622, (ushort)3948, (ushort)18, (ushort)42, 0, 0, 0, 0.25),
+				new XOB(BUB.B(508), "", QOB.TB, (ushort)12, POB.D, (ushort)2602, (ushort)3906, (ushort)2622, (ushort)3948, (ushort)18, (ushort)42, 0, 0, 0, 0.25),
+				new XOB(BUB.B(541), "", QOB.TB, (ushort)12, POB.D, (ushort)2602, (ushort)3906, (ushort)2622, (ushort)3948, (ushort)18, (ushort)42, 0, 0, 0, 0.25),
+				new XOB(BUB.B(578), "", QOB.SB, (ushort)12, POB.D, (ushort)2314, (ushort)3474, (ushort)2328, (ushort)3516, (ushort)14, (ushort)42, 0, 0, 0, 0.25),
+				new XOB(BUB.B(615), "", QOB.SB, (ushort)12, POB.D, (ushort)2314, (ushort)3474, (ushort)2328, (ushort)3516, (ushort)14, (ushort)42, 0, 0, 0, 0.25),
+				new XOB(BUB.B(656), "", QOB.P, (ushort)12, POB.D, (ushort)2314, (ushort)3474, (ushort)2328, (ushort)3516, (ushort)14, (ushort)42, 0, 0, 0, 0.25),
+				new XOB(BUB.B(689), "", QOB.L, (ushort)12, POB.D, (ushort)3753, (ushort)5634, (ushort)3804, (ushort)5792, (ushort)51, (ushort)14, 0, 0, 15600, 0.65),
+				new XOB(BUB.B(718), "", QOB.M, (ushort)14, POB.D, (ushort)3177, (ushort)4770, (ushort)3228, (ushort)4832, (ushort)51, (ushort)62, 0, 0, 15500, 1.4),
+				new XOB(BUB.B(733), "", QOB.N, (ushort)14, POB.D, (ushort)3465, (ushort)5202, (ushort)3516, (ushort)5344, (ushort)51, (ushort)142, 0, 0, 15500, 1.4),
+				new XOB(BUB.B(750), "", QOB.J, (ushort)12, POB.D, (ushort)2920, (ushort)4386, (ushort)2954, (ushort)4476, (ushort)34, (ushort)90, 0, 0, 3700, 0.25),
+				new XOB(BUB.B(763), "", QOB.K, (ushort)14, POB.D, (ushort)3465, (ushort)5202, (ushort)3516, (ushort)5360, (ushort)51, (ushort)158, 0, 0, 15760, 0.0),
+				new XOB(BUB.B(763), "", QOB.K, (ushort)14, POB.D, (ushort)3465, (ushort)5202, (ushort)3516, (ushort)5360, (ushort)51, (ushort)158, 0, 0, 15760, 0.0),
+				new XOB(BUB.B(776), "", QOB.SF, (ushort)16, POB.D, (ushort)2600, (ushort)3908, (ushort)2622, (ushort)3984, (ushort)20, (ushort)76, 0, 0, 15100, 1.35),
+				new XOB(BUB.B(807), "", QOB.G, (ushort)14, POB.D, (ushort)3273, (ushort)4916, (ushort)3318, (ushort)5120, (ushort)45, (ushort)142, 0, 0, 15100, 0.0),
+				new XOB(BUB.B(836), "", QOB.TF, (ushort)16, POB.D, (ushort)3752, (ushort)5640, (ushort)3774, (ushort)5712, (ushort)20, (ushort)62, 0, 0, 15100, 0.35),
+				new XOB(BUB.B(869), "", QOB.H, (ushort)12, POB.D, (ushort)3336, (ushort)5010, (ushort)3349, (ushort)5108, (ushort)13, (ushort)98, 0, 0, 3700, 0.35),
+				new XOB(BUB.B(900), "", QOB.C, (ushort)12, POB.B, (ushort)2718, (ushort)4082, (ushort)0, (ushort)0, (ushort)0, (ushort)0, 0, 0, 3500, 0.0),
+				new XOB(BUB.B(915), "", QOB.RF, (ushort)12, POB.D, (ushort)2348, (ushort)3522, (ushort)2360, (ushort)3596, (ushort)12, (ushort)74, 0, 0, 3700, 0.25),
+				new XOB(BUB.B(948), "", QOB.F, (ushort)12, POB.D, (ushort)2348, (ushort)3522, (ushort)2360, (ushort)3596, (ushort)12, (ushort)74, 0, 0, 3700, 0.35),
+				new XOB(BUB.B(977), "", QOB.UF, (ushort)12, POB.D, (ushort)2602, (ushort)3908, (ushort)2622, (ushort)3944, (ushort)18, (ushort)30, 0, 0, 13600, 0.0),
+				new XOB(BUB.B(992), "", QOB.O, (ushort)12, POB.D, (ushort)2348, (ushort)3522, (ushort)2360, (ushort)3596, (ushort)12, (ushort)74, 0, 0, 0, 0.0),
+				new XOB(BUB.B(1007), "", QOB.I, (ushort)12, POB.D, (ushort)2348, (ushort)3522, (ushort)2360, (ushort)3596, (ushort)12, (ushort)74, 0, 0, 0, 0.25),
+				new XOB(BUB.B(1022), "", QOB.I, (ushort)12, POB.D, (ushort)2348, (ushort)3522, (ushort)2360, (ushort)3596, (ushort)12, (ushort)74, 0, 0, 0, 0.25),
+				new XOB(BUB.B(1039), "", QOB.VF, (ushort)12, POB.D, (ushort)3024, (ushort)4032, (ushort)3048, (ushort)4104, (ushort)12, (ushort)48, 0, 0, 0, -0.6),
+				new XOB(BUB.B(1064), "", QOB.D, (ushort)14, POB.D, (ushort)3482, (ushort)5218, (ushort)3584, (ushort)5344, (ushort)100, (ushort)126, 0, 0, 15438, 0.01),
+				new XOB(BUB.B(1081), "", QOB.B, (ushort)12, POB.B, (ushort)1662, (ushort)2496, (ushort)0, (ushort)0, (ushort)0, (ushort)0, 0, 0, 3500, 0.25),
+				new XOB(BUB.B(1094), "", QOB.VI, (ushort)14, POB.D, (ushort)2856, (ushort)4290, (ushort)2876, (ushort)4312, (ushort)18, (ushort)22, 0, 0, 16000, 1.0),
+				new XOB(BUB.B(1111), "", QOB.VI, (ushort)14, POB.D, (ushort)2856, (ushort)4290, (ushort)2876, (ushort)4312, (ushort)18, (ushort)22, 0, 0, 16000, 0.0),
+				new XOB(BUB.B(1154), "", QOB.VI, (ushort)14, POB.D, (ushort)2856, (ushort)4290, (ushort)2876, (ushort)4312, (ushort)18, (ushort)22, 0, 0, 16000, 0.0),
+				new XOB(BUB.B(1193), "", QOB.WI, (ushort)14, POB.D, (ushort)3178, (ushort)4770, (ushort)3204, (ushort)4832, (ushort)26, (ushort)62, 0, 0, 13200, 0.15),
+				new XOB(BUB.B(1210), "", QOB.WI, (ushort)14, POB.D, (ushort)3178, (ushort)4770, (ushort)3204, (ushort)4832, (ushort)26, (ushort)62, 0, 0, 13200, 0.15),
+				new XOB(BUB.B(1237), "", QOB.WI, (ushort)14, POB.D, (ushort)3178, (ushort)4770, (ushort)3204, (ushort)4832, (ushort)26, (ushort)62, 0, 0, 13200, 0.15),
+				new XOB(BUB.B(1276), "", QOB.XI, (ushort)12, POB.D, (ushort)2602, (ushort)3906, (ushort)2622, (ushort)3948, (ushort)18, (ushort)42, 0, 0, 3600, 0.25),
+				new XOB(BUB.B(1295), "", QOB.XI, (ushort)12, POB.D, (ushort)2602, (ushort)3906, (ushort)2622, (ushort)3948, (ushort)18, (ushort)42, 0, 0, 3600, 0.25),
+				new XOB(BUB.B(1336), "", QOB.XI, (ushort)12, POB.D, (ushort)2602, (ushort)3906, (ushort)2622, (ushort)3948, (ushort)18, (ushort)42, 0, 0, 3600, 0.25),
+				new XOB(BUB.B(1373), "", QOB.YI, (ushort)12, POB.B, (ushort)1160, (ushort)1736, (ushort)1160, (ushort)1736, (ushort)0, (ushort)0, 0, 0, 0, 0.5),
+				new XOB(BUB.B(1394), "", QOB.ZI, (ushort)14, POB.D, (ushort)3752, (ushort)5640, (ushort)3774, (ushort)5712, (ushort)20, (ushort)62, 0, 0, 15100, 0.35),
+				new XOB(BUB.B(1411), "", QOB.AJ, (ushort)12, POB.D, (ushort)2602, (ushort)3906, (ushort)2622, (ushort)3948, (ushort)18, (ushort)42, 0, 0, 3650, 0.25),
+				new XOB(BUB.B(1428), "", QOB.BJ, (ushort)12, POB.E, (ushort)3326, (ushort)4432, (ushort)3348, (ushort)4480, (ushort)10, (ushort)12, 0, 0, 0, -0.6),
+				new XOB(BUB.B(1455), "", QOB.CJ, (ushort)12, POB.D, (ushort)2760, (ushort)3684, (ushort)2784, (ushort)3744, (ushort)16, (ushort)8, 0, 0, 0, 0.0),
+				new XOB(BUB.B(1482), "", QOB.DJ, (ushort)12, POB.D, (ushort)2760, (ushort)3684, (ushort)2784, (ushort)3744, (ushort)16, (ushort)8, 0, 0, 0, 0.0),
+				new XOB(BUB.B(1509), "", QOB.EJ, (ushort)12, POB.D, (ushort)2760, (ushort)3960, (ushort)2772, (ushort)4152, (ushort)12, (ushort)192, 0, 0, 0, -0.6)
+			};
+			return result;
+		}
+
+		private XOB FindCameraModel(ImGearMetadataTree tree)
+		{
+			ImGearMetadataLeaf leaf = null;
+			string make = "";
+			string model = "";
+			int photometric = 0;
+			int samplesPerPixel = 0;
+			ImGearMetadataTree makerNote = null;
+			int imageOffset = 0;
+			YOB models = new YOB(GetCameraModels());
+			leaf = JY(tree, 271);
+			if (leaf != null)
+			{
+				if (leaf.Data is string)
+				{
+					make = (string)leaf.Data;
+				}
+			}
+			leaf = JY(tree, 272);
+			if (leaf != null)
+			{
+				if (leaf.Data is string)
+				{
+					model = (string)leaf.Data;
+				}
+			}
+			leaf = JY(tree, 262);
+			if (leaf != null)
+			{
+				photometric = SCC.WEB(leaf.Data);
+			}
+			leaf = JY(tree, 277);
+			if (leaf != null)
+			{
+				samplesPerPixel = SCC.WEB(leaf.Data);
+			}
+
+			if (model.IndexOf(BUB.B(1542)) == 0)
+			{
+				model = model.Substring(BUB.B(1542).Length + 1, model.Length - BUB.B(1542).Length - 1);
+			}
+			else if (make.IndexOf(BUB.B(1542)) != 0)
+			{
+				return YOB.B;
+			}
+			
+			XOB result = models.C(model);
+			makerNote = KY(tree);
+
+			if (makerNote != null)
+			{
+				leaf = JY(makerNote, 129);
+				if (leaf != null)
+				{
+					imageOffset = SCC.WEB(leaf.Data);
+				}
+			}
+			if (result.C != 0)
+			{
+				if (make.IndexOf(BUB.B(1542)) == 0)
+				{
+					QOB cameraType = result.C;
+					switch (cameraType)
+					{
+						case QOB.B:
+						case QOB.C:
+							if (photometric == 2 && samplesPerPixel == 3 && imageOffset > 0)
+							{
+							return result;
+							}
+							break;
+						case QOB.YI:
+							if (photometric == 2 && samplesPerPixel == 3 && imageOffset == 0)
+							{
+							return result;
+							}
+							break;
+						default:
+							if (photometric == 0 && samplesPerPixel == 0 && imageOffset == 0)
+							{
+							return result;
+							}
+							break;
+					}
+					return YOB.B;
+				}
+			}
+
+			return YOB.B;
+		}
+
+		internal static void AZ(VDB stream, ref ImGearMetadataTree tree)
+		{
+			stream.OB(0L, (RDB)0);
+			SCC tiffFilter = (SCC)(object)ImGearFileFormats.Filters.Get((ImGearFormats)20);
+			new SCC.FCC(0).O(stream);
+			long firstIfdOffset = stream.FC();
+			stream.OB(firstIfdOffset, (RDB)0);
+			SCC.JCC ifd = new SCC.JCC(0, (ImGearMetadataFormats)20);
+			ifd.M(stream);
+			while (ifd.I > 0U)
+			{
+				stream.OB(ifd.I, (RDB)0);
+				ifd.M(stream);
+				ImGearMetadataTree node = ifd.S(stream);
+				tree.Children.Add(((ImGearMetadataNode)node).Clone());
+			}
+		}
+
+        public override IY RP(VDB stream, int pageIndex, bool readMetadata, BY settings, CY detection, ImGearLoadOptions loadOptions)
+		{
+			ImGearMetadataTree metadata = null;
+			if (detection.A != null)
+			{
+				metadata = (ImGearMetadataTree)((ImGearMetadataHead)detection.A).Child;
+			}
+			if (metadata == null)
+			{
+				stream.OB(0L, (RDB)0);
+				SCC tiffFilter = (SCC)(object)ImGearFileFormats.Filters.Get((ImGearFormats)20);
+				SCC.HCC tiffInfo = (SCC.HCC)(object)((LY)tiffFilter).RP(stream, 0, true, ((HY)tiffFilter).PP(), new CY(), loadOptions);
+				if (((IY)tiffInfo).AL != null)
+				{
+					if (((IY)tiffInfo).AL.Children.Count > 0)
+					{
+						metadata = (ImGearMetadataTree)(object)((ImGearMetadataNode)((IY)tiffInfo).AL).Clone();
+					}
+				}
+
+			}
+			if (metadata == null)
+			{
+				ImGearException.ThrowError((ImGearErrorCodes)10, BUB.B(1553));
+			}
+			GPB info = new GPB();
+			info.TE = FindCameraModel(metadata);
+
+            if (info.LE == 0)
+            {
+
+                AZ(stream, ref metadata);
+
+            }			
+			info.LM(metadata);
+			info.CM();
+			info.KM();
+			if (readMetadata)
+			{
+				info.MM((ImGearMetadataTree)(object)((ImGearMetadataNode)metadata).Clone());
+			}
+			APB options = (APB)(object)settings;
+			info.UE = options.J;
+			info.VE = options.K;
+			info.WE = options.L;
+			info.NM(stream);
+			return info;
+		}
+
+		public override ImGearRasterPage UP(IY info)
+		{
+			ImGearRasterPage imGearRasterPage = base.UP(info);
+			((ImGearPage)imGearRasterPage).Orientation = (IImGearOrientation)new ImGearOrientation((info as GPB).XE);
+			return imGearRasterPage;
+		}
+
+
+		private bool IsSupportedModel(ImGearMetadataTree tree)
+		{
+			return FindCameraModel(tree).C != 0;
+		}
+
+
+		public override bool JP(VDB stream, ref CY detection)
+		{
+			if (detection.A != null)
+			{
+				if (((ImGearMetadataNode)detection.A).Format == (ImGearMetadataFormats)20)
+				{
+					return IsSupportedModel((ImGearMetadataTree)(object)detection.A.Child);
+				}
+			}
+			SCC tiffFilter = (SCC)(object)ImGearFileFormats.Filters.Get((ImGearFormats)20);
+			if (((HY)tiffFilter).JP(stream, ref detection))
+			{
+				SCC.HCC tiffInfo = (SCC.HCC)(object)((LY)tiffFilter).RP(stream, 0, true, ((HY)tiffFilter).PP(), new CY(), new ImGearLoadOptions());
+				if (((IY)tiffInfo).AL != null)
+				{
+					if (((IY)tiffInfo).AL.Children.Count > 0)
+					{
+						ImGearMetadataHead imGearMetadataHead = new ImGearMetadataHead((ImGearMetadataFormats)20);
+						imGearMetadataHead.Child = ((ImGearMetadataNode)((IY)tiffInfo).AL).Clone();
+						detection.A = imGearMetadataHead;
+                        EPB.LY(stream, detection, 0L);
+						return IsSupportedModel(((IY)tiffInfo).AL);
+					}
+				}
+			}
+			return false;
+		}
+
+		public override JY ZP(VDB stream, int pageIndex, bool readMetadata, BY settings)
+		{
+			return (JY)new HPB(stream);
+		}
+
+		public override ImGearRasterPage BQ(JY loadInfo)
+		{
+			HPB hPB = (HPB)loadInfo;
+			if (((hPB.HF == QOB.B) || ((hPB.HF == QOB.C) || (hPB.HF == QOB.YI))))
+			{
+				return hPB.GF.UP(hPB.FF);
+			}
+			return hPB.IF.UP(hPB.JF);
+		}
+
+		public override void AQ(ImGearRasterPage page, VDB stream, JY loadInfo)
+		{
+			HPB hPB = (HPB)loadInfo;
+			if (((hPB.HF == QOB.B) || ((hPB.HF == QOB.C) || ((hPB.HF == QOB.YI)))))
+			{
+				hPB.GF.TP(page, stream, hPB.FF);
+				return;
+			}
+			stream.OB(hPB.KF, (RDB)0);
+			MBC.AB((LBB)(object)((ImGearPage)page).DIB, stream, ((WZB.TZB)(object)hPB.JF).YI);
+		}
+
+		internal class FPB
+		{
+			public int A, B, C;
+			public FPB(int A, int B, int C)
+			{
+				this.A = A;
+				this.B = B;
+				this.C = C;
+			}
+		}
+
+		internal class GPB : ZOB
+		{
+			public ImGearOrientationModes XE = (ImGearOrientationModes)1;
+
+			public FPB YE = null;
+
+			public int[] ZE = null;
+
+			public bool AF;
+
+			public int BF;
+
+			public int CF;
+
+			public uint DF;
+
+			public short[] EF = null;
+
+			public GPB()
+			{
+			}
+
+			private void ReadMakerNote(ImGearMetadataTree tree)
+			{
+				ImGearMetadataTree makerNote = KY(tree);
+				if (makerNote != null)
+				{
+					ImGearMetadataLeaf leaf = null;
+					if (TE.C == QOB.VF)
+					{
+						int modelIndex = 0;
+						leaf = JY(makerNote, 4);
+						if (leaf != null && leaf.Data != null)
+						{
+							if (leaf.Data is short[])
+							{
+								short[] values = leaf.Data as short[];
+								if (values.Length > 26 && values.Length < 35)
+								{
+									modelIndex = (values[6] << 16) + values[7];
+								}
+							}
+						}
+						leaf = JY(makerNote, 41);
+						if (leaf != null)
+						{
+							if (leaf.Data != null && leaf.Data is byte[])
+							{
+								byte[] buf = leaf.Data as byte[];
+								int[] tableIndices = new int[]
+								{
+									0, 1, 2, 3, 4, 7, 8, 0, 0, 0,
+									0, 0, 0, 0, 5, 8, 9, 6
+								};
+								int tableIndex = ((modelIndex >= 0 && modelIndex < 18) ? tableIndices[modelIndex] : 0);
+								int offset = 8 + 32 * tableIndex;
+								int[] balance = RAB.E(4, buf, offset, 0);
+								base.PE = new double[4];
+								for (int i = 0; i < 4; i++)
+								{
+									base.PE[i ^ (i >> 1) ^ 1] = (double)balance[i];
+								}
+							}
+						}
+					}
+					leaf = JY(makerNote, 16);
+					if (leaf != null)
+					{
+						if (leaf.Data is int)
+						{
+							DF = SCC.EMB(leaf.Data);
+						}
+					}
+					leaf = JY(makerNote, 129);
+					if (leaf != null)
+					{
+						LE = SCC.WEB(leaf.Data);
+					}
+					leaf = JY(makerNote, 16385);
+					if (leaf != null && leaf.Data is Array)
+					{
+						int[] colorData = SCC.FMB(leaf.Data, null);
+						if (colorData == null)
+						{
+							byte[] bytes = leaf.Data as byte[];
+							if (bytes == null)
+							{
+								return;
+							}
+							colorData = new int[bytes.Length / 2];
+							for (int j = 0; j < bytes.Length / 2; j++)
+							{
+								colorData[j] = bytes[j * 2] | (bytes[j * 2 + 1] << 8);
+							}
+						}
+						int index = ((colorData.Length == 582) ? 25 : ((colorData.Length == 653) ? 34 : ((colorData.Length == 2560) ? 71 : 63)));
+						if (colorData.Length < index + 19)
+						{
+							return;
+						}
+						base.PE = new double[4];
+						for (int k = 0; k < 4; k++)
+						{
+							base.PE[k ^ (k >> 1)] = (double)colorData[index++];
+						}
+						base.PE = (double[])(object)RAB.K((Array)base.PE, 3);
+						if (TE.C == QOB.SF && base.PE[2] >= base.PE[1] && base.PE[1] >= base.PE[0])
+						{
+							base.PE = null;
+						}
+						ZE = new int[4];
+						index += 11;
+						for (int l = 0; l < 4; l++)
+						{
+							ZE[l ^ (l >> 1)] = colorData[index++];
+						}
+					}
+				}
+			}
+
+			private void ReadCommonInfo(ImGearMetadataTree tree)
+			{
+				NY(this, tree);
+				base.OE = BUB.B(1542) + BUB.B(4156) + TE.A;
+				ImGearMetadataLeaf leaf = tree.Children.L((Enum)ImGearTIFTagIDs.Orientation);
+				if (leaf != null)
+				{
+					int orientation = SCC.WEB(leaf.Data);
+					if (Enum.IsDefined(typeof(ImGearOrientationModes), orientation))
+					{
+						XE = (ImGearOrientationModes)orientation;
+					}
+				}
+			}
+
+			internal static ImGearMetadataNode IM(ImGearMetadataTree tree, int tag, int occurrence)
+			{
+				ImGearMetadataNode result = null;
+				for (int i = 0; i < tree.Children.Count && occurrence >= 0; i++)
+				{
+					if (tree.Children[i].Tag == tag)
+					{
+						if (occurrence == 0)
+						{
+							result = tree.Children[i];
+							break;
+						}
+						occurrence--;
+					}
+				}
+
+				return result;
+			}
+
+			private void ReadSubIfdInfo(ImGearMetadataTree tree)
+			{
+				ImGearMetadataNode subIfd = IM(tree, 20, 2);
+				if (subIfd == null || !(subIfd is ImGearMetadataTree))
+				{
+					subIfd = IM(tree, 330, 1);
+				}
+				if (subIfd != null)
+				{
+					if (subIfd is ImGearMetadataTree)
+					{
+						ImGearMetadataTree subIfdTree = (ImGearMetadataTree)subIfd;
+						ImGearMetadataLeaf leaf = JY(subIfdTree, 273);
+						if (leaf != null)
+						{
+							LE = SCC.WEB(leaf.Data);
+						}
+						leaf = JY(subIfdTree, 50752);
+						if (leaf != null)
+						{
+							int[] values = SCC.FMB(leaf.Data, null);
+							if (values != null && values.Length == 3)
+							{
+								YE = new FPB(values[0], values[1], values[2]);
+							}
+						}
+						leaf = JY(subIfdTree, 291);
+						if (leaf != null && leaf.Data is short[])
+						{
+							EF = (leaf.Data as short[]);
+							if (EF.Length > 200)
+							{
+								TE.L = (int)EF[200];
+							}
+						}
+					}
+				}
+			}
+
+			public void KM()
+			{
+				if (TE.C != QOB.B && TE.C != QOB.C && TE.C != QOB.YI)
+				{
+					RE = new ImGearRectangle(new ImGearPoint(0, HE), new ImGearPoint(IE, DE));
+				}
+			}
+
+			public void LM(ImGearMetadataTree tree)
+			{
+				ReadCommonInfo(tree);
+				ReadMakerNote(tree);
+				if (TE.C == QOB.B || TE.C == QOB.C)
+				{
+					base.PE = ZOB.BM(TE);
+					base.PE = (double[])(object)RAB.K((Array)base.PE, 3);
+				}
+				else
+				{
+					ReadSubIfdInfo(tree);
+				}
+			}
+
+			public void MM(ImGearMetadataTree tiffTree)
+			{
+				B = new ImGearMetadataTree((ImGearMetadataFormats)1300, 1300);
+				B.Children.Add((ImGearMetadataNode)FM(false));
+				B.Children.Add(tiffTree);
+				ImGearMetadataTree extraTree = ZL(ref QE);
+				if (extraTree != null)
+				{
+					B.Children.Add((ImGearMetadataNode)extraTree);
+				}
+			}
+
+			public void NM(VDB stream)
+			{
+				long position = stream.GB;
+				stream.OB(LE, (RDB)0);
+				MBC.EBC header = new MBC().V(stream, new MBC.YZB());
+
+				AF = header.A.H.Length == 3 && header.A.H[0].F == 2;
+				if (AF)
+				{
+					int width = header.A.F;
+					GE = header.A.F;
+					EE = width;
+					int height = header.A.E;
+					FE = header.A.E;
+					DE = height;
+					switch (EE)
+					{
+						case 3344:
+							EE -= 72;
+							break;
+						case 3872:
+							EE -= 6;
+							break;
+					}
+					IE = 0;
+					HE = 0;
+					KE = header.A.H.Length;
+					JE = header.A.D;
+					BF = header.A.H[0].F;
+					CF = header.A.H[0].G;
+				}
+				stream.GB = position;
+			}
+
+			public override ImGearCompressions ZK
+			{
+				get
+				{
+					return (ImGearCompressions)7;
+				}
+			}
+		}
+
+		internal class HPB : JY
+		{
+			public IY FF;
+
+			public LY GF;
+
+			public QOB HF;
+
+			public LY IF;
+
+			public IY JF;
+
+			public long KF;
+
+			public HPB(VDB stream)
+			{
+				IPB rawFormat = new IPB();
+				stream.OB(0L, (RDB)0);
+				GPB info = (GPB)(object)((LY)rawFormat).RP(stream, 0, true, ((HY)rawFormat).PP(), new CY(), new ImGearLoadOptions());
+				HF = info.TE.C;
+				if (HF == QOB.B || HF == QOB.C || HF == QOB.YI)
+				{
+					stream.OB(0L, (RDB)0);
+					GF = (SCC)(object)ImGearFileFormats.Filters.Get((ImGearFormats)20);
+					FF = GF.RP(stream, 0, true, ((HY)GF).PP(), new CY(), new ImGearLoadOptions());
+					return;
+				}
+				ReadEmbeddedImage(stream);
+			}
+
+			private void ReadEmbeddedImage(VDB stream)
+			{
+				ImGearMetadataTree tree = new ImGearMetadataTree((ImGearMetadataFormats)20, 1100);
+				AZ(stream, ref tree);
+				ImGearMetadataNode subIfd = GPB.IM(tree, 20, 0);
+				if (subIfd != null)
+				{
+					ImGearMetadataLeaf leaf = EPB.JY((ImGearMetadataTree)(object)subIfd, 513);
+					if (leaf != null)
+					{
+						KF = SCC.WEB(leaf.Data);
+						IF = ImGearCommonFormats.B();
+						stream.OB(KF, (RDB)0);
+						JF = IF.RP(stream, 0, false, (BY)ImGearCommonFormats.C());
+					}
+				}
+			}
+
+			public override ImGearCompressions ZK
+			{
+				get
+				{
+					return (ImGearCompressions)7;
+				}
+			}
+		}
+	}
+}

@@ -1,0 +1,627 @@
+using A;
+using ImageGear.Core;
+using ImageGear.Formats;
+using System;
+
+namespace A
+{
+	internal class KTB : EPB
+	{
+		private const ImGearFormats RawFormat = (ImGearFormats)58;
+
+		private const ImGearFormats TiffFormat = (ImGearFormats)20;
+
+		private const ImGearMetadataFormats TiffMetadataFormat = (ImGearMetadataFormats)20;
+
+		private const ImGearMetadataFormats IfdMetadataFormat = (ImGearMetadataFormats)1300;
+
+		private const ImGearErrorCodes InvalidFormatError = (ImGearErrorCodes)10;
+
+		private const ImGearCompressions UncompressedCompression = (ImGearCompressions)1;
+
+		private const ImGearOrientationModes DefaultOrientation = (ImGearOrientationModes)1;
+
+		private const ImGearTIFTagIDs OrientationTag = (ImGearTIFTagIDs)274;
+
+		private const ImGearTIFTagIDs SubIfdsTag = (ImGearTIFTagIDs)330;
+
+		internal enum GTB
+		{
+			PrivateIfdOffset = 29184,
+			PrivateIfdLength,
+			PrivateIfdKey = 29217,
+			ColorLevels = 29443
+		}
+
+		internal class FTB
+		{
+			private const int StateSize = 128;
+
+			private uint[] state;
+
+			private int position;
+
+			private int seed;
+
+			public int E
+			{
+				get
+				{
+					return this.seed;
+				}
+				set
+				{
+					this.seed = value;
+				}
+			}
+
+			public FTB(int seed)
+			{
+				this.state = new uint[KTB.FTB.StateSize];
+				this.seed = seed;
+			}
+
+			private static uint SwapBytes(uint value)
+			{
+				return value << 24 | (65280u & value) << 8 | (16711680u & value) >> 8 | value >> 24;
+			}
+
+			public void G(ref byte[] data, int count, bool reset)
+			{
+				int offset = 0;
+				if (reset)
+				{
+					this.position = 0;
+					while (this.position < 4)
+					{
+						this.seed = this.seed * 48828125 + 1;
+						this.state[this.position] = (uint)this.seed;
+						this.position++;
+					}
+					this.state[3] = (this.state[3] << 1 | (this.state[0] ^ this.state[2]) >> 31);
+					this.position = 4;
+					while (this.position < 127)
+					{
+						this.state[this.position] = ((this.state[this.position - 4] ^ this.state[this.position - 2]) << 1 | (this.state[this.position - 3] ^ this.state[this.position - 1]) >> 31);
+						this.position++;
+					}
+					this.position = 0;
+					while (this.position < 127)
+					{
+						this.state[this.position] = KTB.FTB.SwapBytes(this.state[this.position]);
+						this.position++;
+					}
+				}
+				while (count-- > 0)
+				{
+					this.state[this.position & 127] = (this.state[this.position + 1 & 127] ^ this.state[this.position + 65 & 127]);
+					data[offset++] ^= (byte)(this.state[this.position & 127] & 255u);
+					data[offset++] ^= (byte)(this.state[this.position & 127] >> 8);
+					data[offset++] ^= (byte)(this.state[this.position & 127] >> 16);
+					data[offset++] ^= (byte)(this.state[this.position & 127] >> 24);
+					this.position++;
+				}
+			}
+		}
+
+		internal class HTB : EPB.ZOB
+		{
+			public KTB.FTB MH;
+
+			public short[] NH;
+
+			public ImGearOrientationModes XE = KTB.DefaultOrientation;
+
+			public override ImGearCompressions ZK
+			{
+				get
+				{
+					return KTB.UncompressedCompression;
+				}
+			}
+
+			private ImGearMetadataTree ReadPrivateMetadata(VDB stream)
+			{
+				SCC.JCC reader = new SCC.JCC((int)stream.GB, KTB.TiffMetadataFormat);
+				reader.M(stream);
+				ImGearMetadataTree tree = reader.S(stream);
+				ImGearMetadataLeaf leaf = EPB.JY(tree, 29217);
+				if (leaf != null)
+				{
+					this.MH = new KTB.FTB(CBB.G((byte[])leaf.Data, 0, (ABB)0));
+				}
+				int offset = 0;
+				int length = 0;
+				leaf = EPB.JY(tree, 29184);
+				if (leaf != null)
+				{
+					offset = SCC.WEB(leaf.Data);
+				}
+				leaf = EPB.JY(tree, 29185);
+				if (leaf != null)
+				{
+					length = SCC.WEB(leaf.Data);
+				}
+				if (offset > 0 && length > 0 && this.MH != null && (long)offset + length <= stream.JB)
+				{
+					stream.OB((long)offset, (RDB)0);
+					byte[] data = stream.LC(length);
+					this.MH.G(ref data, length >> 2, true);
+					VDB decrypted = VDB.YB(data, 0, length, (TDB)1);
+					decrypted.BC = stream.BC;
+					SCC.JCC privateReader = new SCC.JCC(-offset, KTB.TiffMetadataFormat);
+					privateReader.M(decrypted);
+					ImGearMetadataTree privateTree = privateReader.S(decrypted);
+					leaf = EPB.JY(privateTree, 29443);
+					if (leaf != null)
+					{
+						int[] levels = SCC.FMB(leaf.Data, null);
+						if (levels != null && levels.Length >= 4)
+						{
+							this.PE = new double[4];
+							for (int i = 0; i < 4; i++)
+							{
+								this.PE[i ^ ((i >= 2) ? 0 : 1)] = (double)levels[i];
+							}
+							this.PE = (double[])RAB.K(this.PE, 3);
+						}
+					}
+					tree.Children.Add(privateTree.Clone());
+				}
+				if (tree.Children.Count > 0)
+				{
+					return tree;
+				}
+				return null;
+			}
+
+			private void ReadDngPrivateData(ImGearMetadataTree tree, VDB stream)
+			{
+				ImGearMetadataLeaf leaf = EPB.JY(tree, 50740);
+				if (leaf != null)
+				{
+					int offset = CBB.G((byte[])leaf.Data, 0, (ABB)0);
+					stream.OB((long)offset, (RDB)0);
+					if (this.TE.C == EPB.QOB.HF)
+					{
+						LSB.ISB parser = new LSB.ISB();
+						parser.RN(stream, stream.GB);
+						if (parser.PE != null)
+						{
+							this.PE = new double[3];
+							Array.Copy(parser.PE, 0, this.PE, 0, 3);
+						}
+					}
+					else
+					{
+						ImGearMetadataTree privateTree = this.ReadPrivateMetadata(stream);
+						if (privateTree != null && privateTree.Children.Count > 0)
+						{
+							privateTree.Tag = 50740;
+							tree.Children.Remove(leaf);
+							tree.Children.Add(privateTree.Clone());
+							leaf = EPB.JY(privateTree, 29264);
+							if (leaf != null && leaf.Data is Array)
+							{
+								Array values = (Array)leaf.Data;
+								if (values.GetValue(0) is short)
+								{
+									byte[] bytes = RAB.A(values.Length << 1, (short[])values, 0, stream.BC);
+									VDB buffer = VDB.YB(bytes, 0, bytes.Length, (TDB)1);
+									buffer.BC = stream.BC;
+									LSB.ISB parser2 = new LSB.ISB();
+									parser2.RN(stream, stream.GB);
+									if (parser2.PE != null)
+									{
+										this.PE = new double[3];
+										Array.Copy(parser2.PE, 0, this.PE, 0, 3);
+									}
+								}
+							}
+						}
+					}
+				}
+			}
+
+			public void KM()
+			{
+				if (this.TE.C == EPB.QOB.GF)
+				{
+					this.RE = new ImGearRectangle(new ImGearPoint(9, 0), new ImGearPoint(this.IE, this.DE));
+					return;
+				}
+				if (this.TE.C == EPB.QOB.EF)
+				{
+					this.RE = new ImGearRectangle(new ImGearPoint(0, 0), new ImGearPoint(this.IE, this.DE));
+				}
+			}
+
+			public void GO(ImGearMetadataTree tree, VDB stream)
+			{
+				EPB.NY(this, tree);
+				ImGearMetadataLeaf leaf = tree.Children.L(KTB.OrientationTag);
+				if (leaf != null)
+				{
+					this.XE = (ImGearOrientationModes)SCC.WEB(leaf.Data);
+				}
+				leaf = EPB.JY(tree, 256);
+				if (leaf != null)
+				{
+					this.GE = SCC.WEB(leaf.Data);
+				}
+				leaf = EPB.JY(tree, 257);
+				if (leaf != null)
+				{
+					this.FE = SCC.WEB(leaf.Data);
+				}
+				if (this.TE.C != EPB.QOB.EF && this.TE.C != EPB.QOB.GF)
+				{
+					ImGearMetadataNode node = tree.Children.LookUp(330);
+					if (node != null && node is ImGearMetadataTree)
+					{
+						this.ReadSubIfd(node as ImGearMetadataTree);
+					}
+					else if (node != null && node is ImGearMetadataLeaf)
+					{
+						ImGearMetadataLeaf offsetLeaf = (ImGearMetadataLeaf)node;
+						this.LE = SCC.WEB(offsetLeaf.Data);
+					}
+					this.ReadDngPrivateData(tree, stream);
+				}
+				this.OE = BUB.B(8197) + BUB.B(4156) + this.TE.A;
+			}
+
+			private void ReadSubIfd(ImGearMetadataTree tree)
+			{
+				ImGearMetadataLeaf leaf = EPB.JY(tree, 257);
+				if (leaf != null)
+				{
+					this.FE = (this.DE = SCC.WEB(leaf.Data));
+				}
+				leaf = EPB.JY(tree, 256);
+				if (leaf != null)
+				{
+					this.GE = (this.EE = SCC.WEB(leaf.Data));
+				}
+				leaf = EPB.JY(tree, 277);
+				if (leaf != null)
+				{
+					this.KE = SCC.WEB(leaf.Data);
+				}
+				leaf = EPB.JY(tree, 258);
+				if (leaf != null)
+				{
+					this.JE = SCC.WEB(leaf.Data);
+				}
+				leaf = EPB.JY(tree, 273);
+				if (leaf != null)
+				{
+					this.LE = SCC.WEB(leaf.Data);
+				}
+				leaf = EPB.JY(tree, 28688);
+				if (leaf != null)
+				{
+					int[] values = SCC.FMB(leaf.Data, null);
+					this.NH = new short[6];
+					int count = (values == null) ? 0 : Math.Min(values.Length, this.NH.Length - 1);
+					for (int i = 0; i < count; i++)
+					{
+						this.NH[i + 1] = (short)(values[i] >> 2 & 4095);
+					}
+					this.NH[5] = 4095;
+				}
+			}
+
+			public void MM(ImGearMetadataTree tree)
+			{
+				this.B = new ImGearMetadataTree(KTB.IfdMetadataFormat, 1300);
+				this.B.Children.Add(this.FM(false));
+				this.B.Children.Add(tree);
+				ImGearMetadataTree extraTree = this.ZL(ref this.QE);
+				if (extraTree != null)
+				{
+					this.B.Children.Add(extraTree);
+				}
+			}
+		}
+
+		internal class ITB : JY
+		{
+			public IY FF;
+
+			public LY GF;
+
+			public override ImGearCompressions ZK
+			{
+				get
+				{
+					return this.FF.ZK;
+				}
+			}
+
+			public ITB(VDB stream)
+			{
+				this.GF = (LY)ImGearFileFormats.Filters.Get(KTB.TiffFormat);
+				this.FF = this.GF.RP(stream, 0, false, ((HY)this.GF).PP(), new CY(), new ImGearLoadOptions());
+			}
+		}
+
+		private class RawFilterOptions : EPB.APB
+		{
+		}
+
+		public KTB()
+		{
+			this.Initialize();
+		}
+
+		private void Initialize()
+		{
+			this.A = KTB.RawFormat;
+			this.B = BUB.B(7870);
+			this.C = BUB.B(7885);
+			this.D = BUB.B(7926);
+		}
+
+		private EPB.XOB[] GetCameraModels()
+		{
+			return new EPB.XOB[]
+			{
+				new EPB.XOB(BUB.B(7961), "", EPB.QOB.HF, 12, EPB.POB.B, 0, 0, 2608, 3881, 0, 0, 0, 0, 0, -0.5),
+				new EPB.XOB(BUB.B(7980), "", EPB.QOB.IF, 12, EPB.POB.B, 0, 0, 2608, 3881, 0, 0, 0, 0, 0, 0.0),
+				new EPB.XOB(BUB.B(7999), "", EPB.QOB.JF, 12, EPB.POB.B, 0, 0, 2608, 3881, 0, 0, 0, 0, 0, 0.0),
+				new EPB.XOB(BUB.B(8018), "", EPB.QOB.KF, 12, EPB.POB.B, 0, 0, 2608, 3881, 0, 0, 0, 0, 0, 0.5),
+				new EPB.XOB(BUB.B(8037), "", EPB.QOB.LF, 12, EPB.POB.B, 0, 0, 2608, 3881, 0, 0, 0, 0, 0, 0.0),
+				new EPB.XOB(BUB.B(8056), "", EPB.QOB.MF, 12, EPB.POB.D, 0, 0, 3072, 4600, 0, 0, 0, 0, 0, 0.0),
+				new EPB.XOB(BUB.B(8075), "", EPB.QOB.NF, 0, EPB.POB.D, 0, 0, 0, 0, 0, 0, 256, 0, 16300, 0.35),
+				new EPB.XOB(BUB.B(8094), "", EPB.QOB.XG, 0, EPB.POB.D, 0, 0, 0, 0, 0, 0, 256, 0, 8192, 0.75),
+				new EPB.XOB(BUB.B(8113), "", EPB.QOB.OF, 0, EPB.POB.D, 0, 0, 0, 0, 0, 0, 256, 0, 8192, -0.35),
+				new EPB.XOB(BUB.B(8132), "", EPB.QOB.PF, 0, EPB.POB.D, 0, 0, 0, 0, 0, 0, 256, 0, 8150, 0.35),
+				new EPB.XOB(BUB.B(8143), "", EPB.QOB.QF, 0, EPB.POB.D, 0, 0, 0, 0, 0, 0, 256, 0, 8150, 0.35),
+				new EPB.XOB(BUB.B(8154), "", EPB.QOB.FF, 16, EPB.POB.B, 0, 3925, 2608, 3984, 0, 0, 512, 0, 16383, 0.0),
+				new EPB.XOB(BUB.B(8167), "", EPB.QOB.EF, 14, EPB.POB.G, 2460, 3288, 2460, 3360, 0, 5, 0, 862144, 0, -0.25),
+				new EPB.XOB(BUB.B(8184), "", EPB.QOB.GF, 14, EPB.POB.D, 0, 3109, 0, 0, 0, 59, 0, 787392, 0, -0.5)
+			};
+		}
+
+		private EPB.XOB DetectCameraModel(ImGearMetadataTree tree)
+		{
+			EPB.XOB result = EPB.YOB.B;
+			string make = "";
+			string model = "";
+			int height = 0;
+			int width = 0;
+			int byteCount = 0;
+			int photometric = 0;
+			int[] bitsPerSample = null;
+			int samplesPerPixel = 0;
+			ImGearMetadataTree childTree = null;
+			EPB.YOB models = new EPB.YOB(this.GetCameraModels());
+			ImGearMetadataLeaf leaf = EPB.JY(tree, 257);
+			if (leaf != null)
+			{
+				height = SCC.WEB(leaf.Data);
+			}
+			leaf = EPB.JY(tree, 256);
+			if (leaf != null)
+			{
+				width = SCC.WEB(leaf.Data);
+			}
+			leaf = EPB.JY(tree, 279);
+			if (leaf != null)
+			{
+				byteCount = SCC.WEB(leaf.Data);
+			}
+			leaf = EPB.JY(tree, 271);
+			if (leaf != null)
+			{
+				if (leaf.Data is string)
+				{
+					make = (string)leaf.Data;
+				}
+			}
+			leaf = EPB.JY(tree, 272);
+			if (leaf != null && leaf.Data is string)
+			{
+				model = (string)leaf.Data;
+			}
+			leaf = EPB.JY(tree, 262);
+			if (leaf != null)
+			{
+				photometric = SCC.WEB(leaf.Data);
+			}
+			leaf = EPB.JY(tree, 258);
+			if (leaf != null && leaf.Data is Array)
+			{
+				bitsPerSample = SCC.FMB(leaf.Data, null);
+			}
+			leaf = EPB.JY(tree, 277);
+			if (leaf != null)
+			{
+				samplesPerPixel = SCC.WEB(leaf.Data);
+			}
+			EPB.XOB cameraModel = models.C(model);
+			childTree = EPB.KY(tree);
+			if (cameraModel.C == EPB.QOB.XG || cameraModel.C == EPB.QOB.NF || cameraModel.C == EPB.QOB.OF || cameraModel.C == EPB.QOB.PF || cameraModel.C == EPB.QOB.QF)
+			{
+				ImGearMetadataNode node = tree.Children.LookUp(KTB.SubIfdsTag);
+				if (node is ImGearMetadataTree)
+				{
+					ImGearMetadataTree subIfd = node as ImGearMetadataTree;
+					leaf = EPB.JY(subIfd, 257);
+					if (leaf != null)
+					{
+						height = SCC.WEB(leaf.Data);
+					}
+					leaf = EPB.JY(subIfd, 256);
+					if (leaf != null)
+					{
+						width = SCC.WEB(leaf.Data);
+					}
+					leaf = EPB.JY(subIfd, 262);
+					if (leaf != null)
+					{
+						photometric = SCC.WEB(leaf.Data);
+					}
+					leaf = EPB.JY(subIfd, 277);
+					if (leaf != null)
+					{
+						samplesPerPixel = SCC.WEB(leaf.Data);
+					}
+				}
+			}
+			if (cameraModel.C != EPB.QOB.CF)
+			{
+				if (cameraModel.C == EPB.QOB.EF || cameraModel.C == EPB.QOB.GF)
+				{
+					if (make.IndexOf(BUB.B(8197)) == 0 && photometric == 2 && bitsPerSample != null && bitsPerSample.Length == 3 && bitsPerSample[0] == 14 && samplesPerPixel == 3 && childTree != null && byteCount == height * width << 1)
+					{
+						return cameraModel;
+					}
+				}
+				else
+				{
+					if (cameraModel.C == EPB.QOB.FF && make.IndexOf(BUB.B(8197)) == 0 && photometric == 0 && samplesPerPixel == 0 && childTree != null)
+					{
+						return cameraModel;
+					}
+					if (cameraModel.C == EPB.QOB.HF || cameraModel.C == EPB.QOB.IF || cameraModel.C == EPB.QOB.JF || cameraModel.C == EPB.QOB.KF || cameraModel.C == EPB.QOB.LF || cameraModel.C == EPB.QOB.MF)
+					{
+						if (make.IndexOf(BUB.B(8197)) == 0 && photometric == 0 && samplesPerPixel == 0)
+						{
+							return cameraModel;
+						}
+					}
+					else if ((cameraModel.C == EPB.QOB.XG || cameraModel.C == EPB.QOB.NF || cameraModel.C == EPB.QOB.OF || cameraModel.C == EPB.QOB.PF || cameraModel.C == EPB.QOB.QF) && make.IndexOf(BUB.B(8197)) == 0 && photometric == -32733 && samplesPerPixel == 1 && height != 0 && width != 0)
+					{
+						return cameraModel;
+					}
+					result = EPB.YOB.B;
+				}
+			}
+			return result;
+		}
+
+		public override IY RP(VDB stream, int pageIndex, bool loadMetadata, BY options, CY context, ImGearLoadOptions loadOptions)
+		{
+			ImGearMetadataTree tree = null;
+			if (context != null && context.A != null)
+			{
+				tree = (ImGearMetadataTree)context.A.Child;
+			}
+			if (tree == null)
+			{
+				tree = ((SCC)ImGearFileFormats.Filters.Get(KTB.TiffFormat)).KMB(stream, 0L);
+			}
+			if (tree == null)
+			{
+				ImGearException.ThrowError(KTB.InvalidFormatError, BUB.B(2317));
+			}
+			KTB.HTB info = new KTB.HTB();
+			info.TE = this.DetectCameraModel(tree);
+			info.GO(tree, stream);
+			if (info.TE.C == EPB.QOB.HF || info.TE.C == EPB.QOB.IF || info.TE.C == EPB.QOB.JF || info.TE.C == EPB.QOB.KF || info.TE.C == EPB.QOB.LF || info.TE.C == EPB.QOB.MF)
+			{
+				info.FE = (info.GE = 0);
+			}
+			info.CM();
+			if (info.TE.C == EPB.QOB.XG || info.TE.C == EPB.QOB.NF || info.TE.C == EPB.QOB.OF || info.TE.C == EPB.QOB.PF || info.TE.C == EPB.QOB.QF)
+			{
+				info.JE = (int)(stream.JB - info.LE) * 8 / info.GE / info.FE;
+				if (info.JE != 8)
+				{
+					info.SE >>= 1;
+					info.QE[0] >>= 1;
+				}
+			}
+			if (info.DE == 0)
+			{
+				info.DE = info.FE;
+			}
+			if (info.EE == 0)
+			{
+				info.EE = info.GE;
+			}
+			info.KM();
+			if (loadMetadata)
+			{
+				info.MM((ImGearMetadataTree)tree.Clone());
+			}
+			EPB.APB filterOptions = (EPB.APB)options;
+			info.UE = filterOptions.J;
+			info.VE = filterOptions.K;
+			info.WE = filterOptions.L;
+			return info;
+		}
+
+		public override ImGearRasterPage UP(IY pageInfo)
+		{
+			KTB.HTB info = (KTB.HTB)pageInfo;
+			int bitDepth = info.JE;
+			if (info.TE.C == EPB.QOB.XG || info.TE.C == EPB.QOB.NF || info.TE.C == EPB.QOB.OF || info.TE.C == EPB.QOB.PF || info.TE.C == EPB.QOB.QF)
+			{
+				info.JE = 12;
+			}
+			ImGearRasterPage page = base.UP(info);
+			info.JE = bitDepth;
+			((ImGearPage)page).Orientation = new ImGearOrientation((pageInfo as KTB.HTB).XE);
+			return page;
+		}
+
+		private bool IsSupported(ImGearMetadataTree tree)
+		{
+			return this.DetectCameraModel(tree).C != EPB.QOB.CF;
+		}
+
+		public override bool JP(VDB stream, ref CY context)
+		{
+			if (context.A != null && ((ImGearMetadataNode)context.A).Format == KTB.TiffMetadataFormat)
+			{
+				return this.IsSupported((ImGearMetadataTree)context.A.Child);
+			}
+			ImGearMetadataTree tree = EPB.MY(stream, ref context);
+			return tree != null && this.IsSupported(tree);
+		}
+
+		public override JY ZP(VDB stream, int pageIndex, bool loadMetadata, BY options)
+		{
+			return new KTB.ITB(stream);
+		}
+
+		public override ImGearRasterPage BQ(JY pageInfo)
+		{
+			KTB.ITB info = (KTB.ITB)pageInfo;
+			return info.GF.UP(info.FF);
+		}
+
+		public override void AQ(ImGearRasterPage page, VDB stream, JY pageInfo)
+		{
+			KTB.ITB info = (KTB.ITB)pageInfo;
+			info.GF.TP(page, stream, info.FF);
+		}
+
+		public override BY PP()
+		{
+			return (EPB.APB)base.PP();
+		}
+
+		public override int WO(VDB stream, BY options)
+		{
+			return 1;
+		}
+
+		public override void TP(ImGearRasterPage page, VDB stream, IY pageInfo)
+		{
+			base.TP(page, stream, pageInfo);
+		}
+
+		public override XY GQ(ImGearRasterPage page, BY options, ImGearCompressions compression, ImGearSaveOptions saveOptions, bool flag)
+		{
+			return null;
+		}
+
+		public override void EQ(ImGearRasterPage page, VDB stream, int pageIndex, ImGearCompressions compression, ImGearSavingModes savingMode, ImGearSaveOptions saveOptions, BY options)
+		{
+		}
+	}
+}

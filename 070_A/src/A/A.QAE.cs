@@ -1,0 +1,55 @@
+using ImageGear.Core;
+
+namespace A
+{
+	internal class QAE:IAE
+	{
+		private SXD xJitter;
+
+		private SXD yJitter;
+
+		/// <summary>
+		/// The amount is in sixteenths, so 16 gives a factor of 1.
+		/// </summary>
+		public QAE(ImGearDIB image, int xRange, int yRange, int amount, IImGearRectangle rect):base(image,null,(double)amount/16.0,false,rect)
+		{
+			xJitter=new SXD(xRange);
+			yJitter=new SXD(yRange);
+		}
+
+		/// <summary>
+		/// Each call draws new random offsets, so output differs from run to run unless SXD is
+		/// seeded.
+		/// </summary>
+		public override void DH(int row, int[] xCoords, int[] yCoords)
+		{
+			int i;
+			if (YE)
+			{
+				for (i=this.A;i<=E;i++)
+				{
+					double num=VE.G(xJitter.C(),i);
+					xCoords[i]=(int)((double)i+UE.G(num,0));
+					num=XE.G(yJitter.C(),i);
+					yCoords[i]=(int)((double)row+WE.G(num,0));
+				}
+				return;
+			}
+			for (i=this.A;i<=E;i++)
+			{
+				xCoords[i]=i+xJitter.C();
+				yCoords[i]=row+yJitter.C();
+			}
+		}
+
+		public static ImGearDIB PJ(ImGearDIB image, int xRange, int yRange, int amount, IImGearRectangle rect)
+		{
+			QAE qAE=new QAE(image,xRange,yRange,amount,rect);
+			if (image is LBB)
+			{
+				return qAE.EH();
+			}
+			return qAE.FH();
+		}
+	}
+}

@@ -1,0 +1,46 @@
+namespace A {
+    using ImageGear.Core;
+
+    /// <summary>
+    /// Entry points for the four wave variants. Each one modifies the image in place and returns
+    /// the same instance.
+    /// </summary>
+    internal class QYD {
+        // Public class methods
+        public static ImGearDIB A(ImGearDIB image, ImGearPoint center, float[] channelFactors, float frequency, float phase, float damping, IImGearRectangle rectangle) {
+            // create new class and process
+            LYD filter = new LYD((LBB)image, center, channelFactors, frequency, phase, damping, rectangle);
+            filter.RH();
+
+            // done
+            return image;
+        }
+
+        public static ImGearDIB B(ImGearDIB image, float angle, float[] channelFactors, float frequency, float phase, float damping, IImGearRectangle rectangle) {
+            // create new class and process
+            MYD filter = new MYD((LBB)image, angle, channelFactors, frequency, phase, damping, rectangle);
+            filter.RH();
+
+            // done
+            return image;
+        }
+
+        public static ImGearDIB C(ImGearDIB image, ImGearPoint center, float[] waveShape, float[] channelFactors, float frequency, float phase, float damping, IImGearRectangle rectangle) {
+            // create new class and process
+            OYD filter = new OYD((LBB)image, center, waveShape, channelFactors, frequency, phase, damping, rectangle);
+            filter.RH();
+
+            // done
+            return image;
+        }
+
+        public static ImGearDIB D(ImGearDIB image, float angle, float[] waveShape, float[] channelFactors, float frequency, float phase, float damping, IImGearRectangle rectangle) {
+            // create new class and process
+            PYD filter = new PYD((LBB)image, angle, waveShape, channelFactors, frequency, phase, damping, rectangle);
+            filter.RH();
+
+            // done
+            return image;
+        }
+    }
+}

@@ -1,0 +1,13 @@
+namespace A {
+    /// <summary>
+    /// Plain data holder with public fields and no behaviour.
+    /// </summary>
+    internal class UYD {
+        public double A;
+        public double B;
+        public SYD C;
+        public SYD[] D;
+        public TYD[] E;
+        public bool F;
+    }
+}

@@ -1,0 +1,9 @@
+using ImageGear.Core;
+
+namespace A
+{
+	internal interface IBoundsProvider
+	{
+		IImGearRectangle Bounds { get; }
+	}
+}

@@ -1,0 +1,7 @@
+namespace A
+{
+	internal interface ICommandHandler
+	{
+		bool Execute(string command, object[] arguments);
+	}
+}

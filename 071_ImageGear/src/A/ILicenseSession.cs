@@ -1,0 +1,13 @@
+namespace A
+{
+	internal interface ILicenseSession
+	{
+		FCB Open();
+
+		void Start();
+
+		void Stop();
+
+		bool IsAllowed(int feature);
+	}
+}

@@ -1,0 +1,9 @@
+namespace A
+{
+	internal interface IScaleSetting
+	{
+		double Value { get; set; }
+
+		bool Fixed { get; set; }
+	}
+}

@@ -1,0 +1,39 @@
+namespace A
+{
+    using ImageGear.Core;
+
+    struct BEB : AEB
+    {
+        IImGearRectangle rect;
+        /// <summary>
+        /// Clip rectangle for a thumbnail, given as left, top, width and height.
+        /// </summary>
+        public BEB(int left, int top, int width, int height) {
+            this.rect = new ImGearRectangle(left, top, width, height);
+        }
+
+        public BEB(ImGearRectangle clientClipRectangle) {
+            rect = new ImGearRectangle((IImGearRectangle)clientClipRectangle);
+        }
+
+        public IImGearRectangle B { get { return rect; } }
+    }
+
+    struct DEB : CEB
+    {
+        /// <summary>
+        /// Thumbnail scale. Supersampling is off by default.
+        /// </summary>
+        public DEB(double percentage) {
+            this.percentage = percentage;
+            supersample = false;
+        }
+
+        double percentage;
+
+        public double C { get { return percentage; } set { percentage = value; } }
+
+        public bool D { get { return supersample; } set { supersample = value; } }
+        bool supersample;
+    }
+}

@@ -1,0 +1,9 @@
+namespace A
+{
+	internal enum LicenseState
+	{
+		Unknown,
+		Valid,
+		Invalid
+	}
+}

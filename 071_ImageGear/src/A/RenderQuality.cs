@@ -1,0 +1,9 @@
+namespace A
+{
+	internal enum RenderQuality
+	{
+		Low = 1,
+		Medium,
+		High
+	}
+}

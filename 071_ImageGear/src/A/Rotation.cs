@@ -1,0 +1,10 @@
+namespace A
+{
+	internal enum Rotation
+	{
+		None,
+		Rotate90,
+		Rotate180,
+		Rotate270
+	}
+}

@@ -1,0 +1,8 @@
+namespace A
+{
+	internal enum ScrollDirection
+	{
+		Horizontal = 1,
+		Vertical
+	}
+}

@@ -1,0 +1,10 @@
+using System;
+
+namespace A
+{
+	internal enum SelectionMode
+	{
+		Single,
+		Multiple
+	}
+}

@@ -1,0 +1,7 @@
+namespace A
+{
+	internal enum StorageKind : short
+	{
+		Default = 1
+	}
+}

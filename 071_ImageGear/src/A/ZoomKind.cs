@@ -1,0 +1,9 @@
+namespace A
+{
+	internal enum ZoomKind
+	{
+		Fixed = 1,
+		Fit,
+		Custom
+	}
+}

@@ -1,0 +1,9 @@
+namespace Annotations.Attributes {
+    /// <summary>
+    /// Marker base; it declares no members.
+    /// </summary>
+    internal abstract class NodeState {
+        protected NodeState() {
+        }
+    }
+}

@@ -1,0 +1,10 @@
+namespace ImageGear.Display
+{
+	public enum ImGearAliasModes
+	{
+		NONE,
+		SCALE_TO_GRAY,
+		PRESERVE_BLACK,
+		PRESERVE_WHITE
+	}
+}

@@ -1,0 +1,9 @@
+namespace ImageGear.Display
+{
+	public enum ImGearAlignmentVModes
+	{
+		TOP,
+		CENTER,
+		BOTTOM
+	}
+}

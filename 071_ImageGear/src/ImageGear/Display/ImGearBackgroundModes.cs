@@ -1,0 +1,9 @@
+namespace ImageGear.Display
+{
+	public enum ImGearBackgroundModes
+	{
+		NONE,
+		UNDER_IMAGE,
+		BEYOND_IMAGE
+	}
+}

@@ -1,0 +1,8 @@
+namespace ImageGear.Display
+{
+	public enum ImGearResampleModes
+	{
+		NONE,
+		BILINEAR
+	}
+}

@@ -1,0 +1,8 @@
+namespace ImageGear.Display
+{
+	public enum ImGearScrollBarType
+	{
+		HORIZONTAL = 1,
+		VERTICAL
+	}
+}

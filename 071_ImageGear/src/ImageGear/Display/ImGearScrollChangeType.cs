@@ -1,0 +1,9 @@
+namespace ImageGear.Display
+{
+	public enum ImGearScrollChangeType
+	{
+		PageScrolled,
+		ScrollBarEnabledChanged,
+		ScrollBarVisibleChanged
+	}
+}

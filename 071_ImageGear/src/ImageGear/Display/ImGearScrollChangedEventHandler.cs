@@ -1,0 +1,4 @@
+namespace ImageGear.Display
+{
+	public delegate void ImGearScrollChangedEventHandler(object sender, ImGearScrollChangedEventArgs e);
+}

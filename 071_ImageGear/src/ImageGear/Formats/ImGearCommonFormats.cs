@@ -1,0 +1,80 @@
+using ImageGear.Core;
+using Palettes;
+using Annotations.Model;
+using PngCodec;
+using ColorTransforms;
+using AnnotationModels;
+using ResourceStrings = Resources.ResourceStrings;
+
+namespace ImageGear.Formats
+{
+	/// <summary>
+	/// Represents a class that initializes the search order for the common formats.
+	/// </summary>
+	/// <example>
+	/// <code>
+	/// public MainWindow()
+	///	{
+	///		ImGearCommonFormats.Initialize();
+	///	}
+	/// </code>
+	/// </example>
+	public sealed class ImGearCommonFormats
+	{
+		private ImGearCommonFormats()
+		{
+		}
+
+		/// <overloads>
+		/// The Initialize method initializes the search order for the common formats.
+		/// </overloads>
+		/// @cond 0
+		/// <include file='ImGearCommonFormats.xml' path='members/member[@name="M:ImageGear.Formats.ImGearCommonFormats.Initialize"]/summary'/>
+		/// @endcond
+		/// <include file='ImGearCommonFormats.xml' path='members/member[@name="M:ImageGear.Formats.ImGearCommonFormats.Initialize"]/*[not(self::summary)]'/>
+		public static void Initialize()
+		{
+			// The license check runs first, so an unlicensed call leaves both collections
+			// unchanged.
+			ImGearLicense.RequireFeature(ErrorCode.InitializeCommonFormats, ResourceStrings.InitializeCommonFormatsFeature());
+			InitializeFileFilters(ImGearFileFormats.DefaultFilters);
+			// Both collections receive separate handler instances; calling Initialize twice adds
+			// duplicates.
+			InitializeFileFilters(ImGearFileFormats.SecondaryFilters);
+			RegisterFormats();
+		}
+
+
+		internal static void RegisterFormats()
+		{
+			// Metadata handlers go only to the default collection, not the secondary one.
+			ImGearFileFormats.DefaultFilters.AddMetadataHandler(new TifMetadataProvider());
+			ImGearFileFormats.DefaultFilters.AddMetadataHandler(new ExifMetadataFormatProvider());
+			ImGearFileFormats.DefaultFilters.AddMetadataHandler(new IptcMetadataProvider());
+			ImGearFileFormats.DefaultFilters.AddMetadataHandler(new XmpFormatHandler());
+		}
+
+		internal static JpegFormat.JpegOptions GetJpegCodec()
+		{
+			// Throws if JPEG is not registered, which is the case before Initialize.
+			return (JpegFormat.JpegOptions)((FormatBase)ImGearFileFormats.DefaultFilters.Get(ImGearFormats.JPG)).CreateLoadState();
+		}
+
+		// initializes the filter collection with common formats
+		private static void InitializeFileFilters(ImGearFileFilters filters)
+		{
+			// Add order is detection order; reordering changes which handler claims an ambiguous
+			// stream.
+			filters.Add(new RawFormatHandler());
+			filters.Add(new CodecFormat());
+			filters.Add(new JpegFormat());
+			filters.Add(new MetadataCodec());
+			filters.Add(new GifFormat());
+			filters.Add(new BitmapCodec2());
+			filters.Add(new ClpFormatHandler());
+			filters.Add(new IcoFormatHandler());
+			filters.Add(new CurFormatHandler());
+			filters.Add(new SvgFormatHandler());
+		}
+	}
+} //namespace

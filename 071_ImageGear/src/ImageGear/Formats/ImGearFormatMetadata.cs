@@ -1,0 +1,57 @@
+using System;
+using ImageGear.Core;
+
+namespace ImageGear.Formats
+{
+	public class ImGearFormatMetadata
+	{
+		protected internal ImGearFormatMetadata(ImGearMetadataTree root)
+		{
+			this.Root_ = root;
+			// Links the tree back to this wrapper so the wrapper can be found from the tree.
+			this.Root_.UserData = this;
+		}
+
+		internal ImGearMetadataTree GetRootTree()
+		{
+			return this.Root_;
+		}
+
+		protected internal static string[] StringToStringArray(string value, char separator)
+		{
+			string[] result = null;
+			// Strings of length 0 or 1 give null, not an array, so a single-character value is
+			// dropped.
+			if (value != null && value.Length > 1)
+			{
+				result = value.Split(new char[]
+				{
+					separator
+				});
+			}
+			return result;
+		}
+
+		protected internal static string StringArrayToString(string[] value, char separator)
+		{
+			string result = null;
+			// An empty array gives null rather than an empty string; a null array throws.
+			if (value.Length != 0)
+			{
+				result = string.Join(new string(separator, 1), value);
+			}
+			return result;
+		}
+
+		/// <summary>
+		/// Subclasses that support copying must override this; the base version throws.
+		/// </summary>
+		internal virtual ImGearFormatMetadata Duplicate()
+		{
+			ImGearException.ThrowError(ImGearErrorCodes.INTERNAL_FAILURE);
+			return null;
+		}
+
+		protected internal ImGearMetadataTree Root_;
+	}
+}

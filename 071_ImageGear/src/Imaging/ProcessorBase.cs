@@ -1,0 +1,7 @@
+namespace Imaging {
+	/// <summary>
+	/// This class has no members.
+	/// </summary>
+	internal class ProcessorBase {
+	}
+}

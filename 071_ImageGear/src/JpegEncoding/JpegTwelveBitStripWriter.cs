@@ -1,0 +1,49 @@
+using ImageGear.Core;
+using App.ByteConversion;
+using Palettes;
+using PngCodec;
+using TagWriter = PngCodec.CodecFormat.TagWriter;
+using WriteContext = PngCodec.CodecFormat.WriteContext;
+using PlanarConfigMode = PngCodec.CodecFormat.PlanarConfigMode;
+
+namespace JpegEncoding
+{
+    internal class JpegTwelveBitStripWriter : WriteContext
+    {
+        private ImGearDIB dib;
+        private TagWriter tags;
+        private byte[] rowBuffer;
+        private ScanlineEncoder encoder;
+        private int rowsPerStrip;
+        private bool planar;
+
+        public JpegTwelveBitStripWriter(ImGearDIB dib, TagWriter tags, ScanlineEncoder encoder)
+        {
+            this.dib = dib;
+            this.tags = tags;
+            this.encoder = encoder;
+            rowsPerStrip = tags.RowsPerStrip;
+            planar = this.tags.PlanarConfig == PlanarConfigMode.Forward;
+            rowBuffer = (byte[])CodecFormat.CreateSampleBuffer(this.tags.SourceData, this.dib, this.tags.TileWidth, this.tags.BitsPerSample[0], this.tags.SamplesPerPixel, planar);
+        }
+
+        public override int Encode(BinaryStream stream, int row, int x, int width, int plane)
+        {
+            int length = rowBuffer.Length;
+            int current = row;
+            for (int line = 0; line < rowsPerStrip; line++, current++)
+            {
+                if (current < dib.Height)
+                {
+                    CodecFormat.ReadRasterSamples(tags, dib, rowBuffer, current, stream.ByteOrder, x, width);
+                }
+                encoder.Encode(stream, rowBuffer, 0, length);
+            }
+            return current;
+        }
+
+        public override void Flush()
+        {
+        }
+    }
+}

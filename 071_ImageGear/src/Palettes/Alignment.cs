@@ -1,0 +1,11 @@
+#nullable disable
+namespace Palettes;
+
+/// <summary>
+/// Starts at 1, so 0 is unnamed.
+/// </summary>
+internal enum Alignment
+{
+    Near = 1,
+    Far = 2,
+}

@@ -1,0 +1,12 @@
+#nullable disable
+namespace Palettes;
+
+/// <summary>
+/// Resolution goes together with HasValue. Read Resolution only when HasValue is true.
+/// </summary>
+internal interface IFloatProperties
+{
+    double Resolution { get; set; }
+
+    bool HasValue { get; set; }
+}
