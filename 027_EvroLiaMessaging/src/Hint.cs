@@ -11,7 +11,17 @@ namespace EvroLia.Messaging
 		InvalidRectangle, InvalidSearchStep,
 		InvalidStraightLine, SingularMatrix, InvalidFontInformation, 
 		MissingResource, UnexpectedPDFFormat, NotImplementedYet,
-		Unknown
+		Unknown,
+		DivisionByZero, ErrLessOrMorePagesThanOne, ErrPdfConversionFailed, Exception,
+		ImplementationError, IndexOutOfRange_VariableShouldNotBeEmpty_SeeStacktrace,
+		InternalDataIncosistency, InternalGraphicsError, InvalidType,
+		LineFontEstimator_NoFontInformationAvailableForLine, MaxRecursionDepth, NotApplicable,
+		NotParentChildCompatible, ObjectIsReadOnly, OrientationMismatch,
+		PARALLELOGRAM_NOT_ORDERED_COUNTERCLOCKWISE, PRG_ASSERT_FAILED, PrimitiveTypeUnknown,
+		RECTANGLE_POINTS_OVERLAP, RectangleDimensionInconsistent, StartNodeNotFoundOrNotExisting,
+		SystemError, TrafoMatrixNotInvertible, VECTOR_MUST_NOT_BE_NULL,
+		invalidParameterNullRef, invalidParameters,
+		InvalidPgram = InvalidParallelogram
 	};
 	/// Enumeration of categories applicable to Hint objects.
 	public enum HintCategory { Info, Error, Fatal, Unknown };
