@@ -52,7 +52,7 @@ namespace EvroLia.Serialization {
 			while(reader.Reader.NodeType != XmlNodeType.EndElement) {
 				// Only elements may appear between the list tags; anything else stops reading with
 				// an error.
-				reader.ExpectNodeType(XmlNodeType.Element);
+				reader.ExpectNodeType(XmlNodeType.Element, this);
 				object itemInstance = XmlStore.GetXmlSerializer(reader.Name).ReadFrom(reader, null);
                 m_InvokeParameter[0] = itemInstance;
                 m_AddMethod.Invoke(list, m_InvokeParameter);
