@@ -1,7 +1,7 @@
 using System;
 using System.Collections.Generic;
 
-using Constants = EvroLia.Calculable.Constants;
+using Constants = EvroLia.Geometry.Constants;
 
 namespace EvroLia.Geometry
 {

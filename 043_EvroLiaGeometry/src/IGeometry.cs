@@ -16,6 +16,10 @@ namespace EvroLia.Geometry
         North
     }
 
+    public interface IGeometry
+    {
+    }
+
     /// <summary>
     /// Left, Right, Top and Bottom use the number type, while corners and origin use the point
     /// type.
