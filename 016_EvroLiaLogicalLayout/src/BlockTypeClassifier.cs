@@ -7,7 +7,7 @@ namespace EvroLia.LogicalLayout
             // Any line with at least one item symbol is enough; the symbol kinds are not checked,
             // so numbered lines are proposed as unordered lists too.
             if((blockInfo != null) && (blockInfo.LineNumber_ItemSymbol.Count > 0))
-            blockInfo.BlockTypeProposals.Add(BlockType.UnorderedItemList);
+            blockInfo.BlockTypeProposals.Add(BlockType.Enumeration);
         }
     }
 }

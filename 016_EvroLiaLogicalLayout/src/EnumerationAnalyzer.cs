@@ -342,7 +342,7 @@ namespace EvroLia.LogicalLayout
                             else if (keyCount == symbolListCount)
                             {
                                 var last1 = sortedLevelList[j].SymbolList[symbolListCount - 1];
-                                if (EnumerationSymbols.GetOrder(enumeratorType, last1) == EnumerationSymbols.SequenceOrder.Before)
+                                if (EnumerationSymbols.GetOrder(enumeratorType, last1) == EnumerationSymbols.EnumerationTypeOrder.Precedes)
                                 {
                                     // Inserts at an index taken from the sequence length, not at
                                     // j.

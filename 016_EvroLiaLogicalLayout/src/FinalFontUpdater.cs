@@ -3,6 +3,7 @@ using EvroLia.CharacterSetTools;
 using EvroLia.DocumentObjects;
 using EvroLia.DocumentObjects.Generic;
 using EvroLia.Geometry;
+using Constants = EvroLia.Geometry.Constants;
 
 namespace EvroLia.LogicalLayout
 {
@@ -89,7 +90,7 @@ namespace EvroLia.LogicalLayout
                         for (int i = firstChildWithValidFontInformation + 1; i < count; i++)
                         {
                             bool hasValidFamily = true;
-                            if (parent.FontChildren[i].HasValidFontInfo(ref hasValidFamily))
+                            if (parent.FontChildren[i].HasValidFontInfo(out hasValidFamily))
                             {
                                 IFontProperty currentFont = parent.FontChildren[i].FontProperties[0];
                                 FontSource childrenFontSource = parent.FontChildren[i].FontSource;
@@ -395,7 +396,7 @@ namespace EvroLia.LogicalLayout
                     for (int wordIndex = ((segmentIndex == segmentWithValidFontInfo) ? wordWithValidFontInfo + 1 : 0); wordIndex < currentSegmentWordCount; wordIndex++)
                     {
                         bool hasValidFamily = true;
-                        if (line.TextLineSegments[segmentIndex].Words[wordIndex].HasValidFontInfo(ref hasValidFamily))
+                        if (line.TextLineSegments[segmentIndex].Words[wordIndex].HasValidFontInfo(out hasValidFamily))
                         {
                             IFontProperty currentFont = line.TextLineSegments[segmentIndex].Words[wordIndex].FontProperties[0];
                             FontSource childrenSource = line.TextLineSegments[segmentIndex].Words[wordIndex].FontSource;
@@ -458,7 +459,7 @@ namespace EvroLia.LogicalLayout
                 // Starts false, unlike the update loops, so a child counts as family-valid only if
                 // HasValidFontInfo sets the flag.
                 bool hasValidFamily = false;
-                bool foundValidFontChild = parent.FontChildren[i].HasValidFontInfo(ref hasValidFamily);
+                bool foundValidFontChild = parent.FontChildren[i].HasValidFontInfo(out hasValidFamily);
                 if (firstChildWithValidFontInformation == -1)
                 {
                     if (foundValidFontChild)
@@ -488,7 +489,7 @@ namespace EvroLia.LogicalLayout
                 for (int wordIndex = 0; wordIndex < currentSegmentWordCount; wordIndex++)
                 {
                     bool hasValidFamily = false;
-                    bool foundValidFontChild = line.TextLineSegments[segmentIndex].Words[wordIndex].HasValidFontInfo(ref hasValidFamily);
+                    bool foundValidFontChild = line.TextLineSegments[segmentIndex].Words[wordIndex].HasValidFontInfo(out hasValidFamily);
                     if (wordIndexFont == -1)
                     {
                         if (foundValidFontChild)

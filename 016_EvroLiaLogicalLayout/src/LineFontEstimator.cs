@@ -217,7 +217,7 @@ namespace EvroLia.LogicalLayout
                     FontFamily wordFontFamily = currentWord.FontProperties[0].FontFamily;
                     FontStyle wordFontStyle = currentWord.FontProperties[0].FontStyle;
                     int wordFontSize = currentWord.FontProperties[0].FontSize;
-                    wordFontSupportsWord = currentWord.HasValidFontInfo(ref wordFontSupportsWord);
+                    wordFontSupportsWord = currentWord.HasValidFontInfo(out wordFontSupportsWord);
 
                     // can we really trust the PDF font....
                     bool machineFontTrustworthy = false;

@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Text.RegularExpressions;
 using EvroLia.DocumentObjects;
 using EvroLia.Geometry;
+using Constants = EvroLia.Geometry.Constants;
 
 namespace EvroLia.LogicalLayout
 {

@@ -1,6 +1,7 @@
 using System.Collections.Generic;
 using EvroLia.DocumentObjects;
 using EvroLia.Geometry;
+using Constants = EvroLia.Geometry.Constants;
 
 namespace EvroLia.LogicalLayout
 {

@@ -154,7 +154,7 @@ namespace EvroLia.GeometryPostprocessing
             var textLineDirection = _segment.Geometry.GetDirection();
             // Only east and west lines regress y on x. North and south lines swap the axes, so the
             // intercept then lies on the x axis.
-            bool horizontalDir = textLineDirection == Compass.EAST || textLineDirection == Compass.WEST;             
+            bool horizontalDir = textLineDirection == Compass.East || textLineDirection == Compass.West;             
 
             int allSymbols, slope0Symbols;
 
@@ -170,7 +170,7 @@ namespace EvroLia.GeometryPostprocessing
             }
             double yIntercept = 0;
             double slope = 0;
-            IntVector2D.LinearRegression(slope0Symbols, basePoints, ref yIntercept, ref slope, horizontalDir);
+            IntVector2D.LinearRegression(slope0Symbols, basePoints, out yIntercept, out slope, horizontalDir);
 
             // There was a floating point issue. 
             // The regression ran into a minor error with a nearly horizontal line segment which has to be corrected.
@@ -201,14 +201,14 @@ namespace EvroLia.GeometryPostprocessing
                 pointOnBaseline = new DoubleVector2D(0, yIntercept);
                 baselineDirection = new DoubleVector2D(1, slope);
                 // Flipped so the direction follows the reading direction of the line.
-                if (textLineDirection == Compass.WEST)
+                if (textLineDirection == Compass.West)
                     baselineDirection = -baselineDirection;
             }
             else
             {
                 pointOnBaseline = new DoubleVector2D(yIntercept, 0);
                 baselineDirection = new DoubleVector2D(slope, 1);
-                if (textLineDirection == Compass.SOUTH)
+                if (textLineDirection == Compass.South)
                     baselineDirection = -baselineDirection;
             }
             
@@ -223,7 +223,7 @@ namespace EvroLia.GeometryPostprocessing
             // two lines do not meet, the start is placed capitalHeight along the perpendicular
             // from P0.
             if (DoubleVector2D.FindLineIntersectionPoint(_segment.Geometry.P0, baseline_to_vertical_unit, pointOnBaseline, baselineDirection,
-                                                         ref intersectionDistanceFromSegmentStart))
+                                                         out intersectionDistanceFromSegmentStart))
                 baseLineStart = _segment.Geometry.P0 + intersectionDistanceFromSegmentStart * baseline_to_vertical_unit;
             else
                 baseLineStart = _segment.Geometry.P0 + capitalHeight * baseline_to_vertical_unit;
@@ -393,7 +393,7 @@ namespace EvroLia.GeometryPostprocessing
             double a = 0;
             double b = 0;
 
-            if (DoubleVector2D.FindSegmentIntersectionPoint(baseLineStart, baseLineStart + baseLineDirection, _segment.Geometry.P2, _segment.Geometry.P2 + _segment.Geometry.E1, ref a, ref b))
+            if (DoubleVector2D.FindSegmentIntersectionPoint(baseLineStart, baseLineStart + baseLineDirection, _segment.Geometry.P2, _segment.Geometry.P2 + _segment.Geometry.E1, out a, out b))
             {
                 if ((a > critLo && a < critHi) || (b > critLo && b < critHi))
                     result = false;
@@ -416,13 +416,13 @@ namespace EvroLia.GeometryPostprocessing
             DoubleVector2D segmentDirection = new IntVector2D(1, 0);
             switch (textLineDirection)
             {
-                case Compass.SOUTH:
+                case Compass.South:
                     segmentDirection = new IntVector2D(0, -1);
                     break;
-                case Compass.WEST:
+                case Compass.West:
                     segmentDirection = new IntVector2D(-1, 0);
                     break;
-                case Compass.NORTH:
+                case Compass.North:
                     segmentDirection = new IntVector2D(0, 1);
                     break;
             }

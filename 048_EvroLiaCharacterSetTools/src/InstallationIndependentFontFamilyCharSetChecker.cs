@@ -161,7 +161,7 @@ namespace EvroLia.CharacterSetTools
     /// as its constructor flag asks.
     /// </summary>
     public static CharacterSet GetSupportedSubset(CharacterSet givenCharSet, FontFamily familyStyle)
-      { CharacterSet supportedSubset = new CharacterSet(copyInheritedCharsFromCurrentlyActiveFontOther: true);
+      { CharacterSet supportedSubset = new CharacterSet(empty: true);
         if (_fontFamilyCharSetDictionary.ContainsKey(familyStyle))
           { CharacterSet fontCharSet = _fontFamilyCharSetDictionary[familyStyle];
             foreach (char c in givenCharSet.CharSetIterator())
@@ -174,7 +174,7 @@ namespace EvroLia.CharacterSetTools
     /// Rejected symbols are included if their code is in the font.
     /// </summary>
     public static CharacterSet GetSupportedSubset(Word word, FontFamily family)
-      { CharacterSet supportedSubset = new CharacterSet(copyInheritedCharsFromCurrentlyActiveFontOther: true);
+      { CharacterSet supportedSubset = new CharacterSet(empty: true);
         if (_fontFamilyCharSetDictionary.ContainsKey(family))
           { CharacterSet fontCharSet = _fontFamilyCharSetDictionary[family];
             foreach (CharacterProposal charProp in word.Symbols)
@@ -198,7 +198,7 @@ namespace EvroLia.CharacterSetTools
         return unsupportedSubset;
       }
     public static CharacterSet GetUnsupportedSubset(CharacterSet givenCharSet, FontFamily family)
-      { CharacterSet unsupportedSubset = new CharacterSet(copyInheritedCharsFromCurrentlyActiveFontOther: true);
+      { CharacterSet unsupportedSubset = new CharacterSet(empty: true);
         if (_fontFamilyCharSetDictionary.ContainsKey(family))
           { CharacterSet fontCharSet = _fontFamilyCharSetDictionary[family];
             foreach (char c in givenCharSet.CharSetIterator())
@@ -208,7 +208,7 @@ namespace EvroLia.CharacterSetTools
         return unsupportedSubset;
       }
     public static CharacterSet GetUnsupportedSubset(Word word, FontFamily family)
-      { CharacterSet unsupportedSubset = new CharacterSet(copyInheritedCharsFromCurrentlyActiveFontOther: true);
+      { CharacterSet unsupportedSubset = new CharacterSet(empty: true);
         if (_fontFamilyCharSetDictionary.ContainsKey(family))
           { CharacterSet fontCharSet = _fontFamilyCharSetDictionary[family];
             foreach (CharacterProposal charProp in word.Symbols)

@@ -1,6 +1,7 @@
 using System.Collections.Generic;
 using EvroLia.DocumentObjects;
 using EvroLia.DocumentObjects.Generic;
+using Rules = EvroLia.CharacterSetTools; // the rule tables (UnicodeBlockTools) stand in this namespace
 
 namespace EvroLia.CharacterSetTools
 {

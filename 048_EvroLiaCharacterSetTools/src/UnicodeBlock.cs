@@ -87,6 +87,10 @@ namespace EvroLia.CharacterSetTools
 		Vietnamese = 77, // 0x004D 
 		Arabic = 78, // 0x004E 
 		Hebrew = 79, // 0x004F 
+		// names its users give: English by its code; the two right-to-left languages
+		EN = English,
+		LATIN_RIGHT = Arabic,
+		GREEK_RIGHT = Hebrew,
 	}
 
 	/// <summary>
