@@ -94,7 +94,7 @@ namespace EvroLia.DocumentObjects
       public override string ToString()
       {
          return (String.Format("CharacterProposal,  code {0}, total confidence {1}, geo {2}", _code,
-            _codeConfidence.GetTotalConfidence(), Parent.Geometry));
+            _codeConfidence.GetTotalConfidence(), _parent.Geometry));
       }
 
       public override bool FinalResultEmpty()

@@ -5,7 +5,6 @@ using System.IO;
 using EvroLia.Messaging;
 using EvroLia.Serialization;
 using EvroLia.Geometry;
-using EvroLia.NameSpaceWith.Code.Classifiers;
 using EvroLia.DocumentObjects.Generic;
 
 namespace EvroLia.DocumentObjects

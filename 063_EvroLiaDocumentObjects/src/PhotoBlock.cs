@@ -1,6 +1,5 @@
 using EvroLia.Geometry;
 using EvroLia.DocumentObjects.Generic;
-using EvroLia.NameSpaceWith.Code.Classifiers;
 using EvroLia.Serialization;
 
 namespace EvroLia.DocumentObjects

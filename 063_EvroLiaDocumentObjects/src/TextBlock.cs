@@ -5,7 +5,6 @@ using EvroLia.Messaging;
 using EvroLia.Geometry;
 using EvroLia.Serialization;
 using EvroLia.DocumentObjects.Generic;
-using EvroLia.NameSpaceWith.Code.Classifiers;
 
 namespace EvroLia.DocumentObjects
 {

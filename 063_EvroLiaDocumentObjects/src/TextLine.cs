@@ -5,7 +5,6 @@ using EvroLia.Messaging;
 using EvroLia.Geometry;
 using EvroLia.Serialization;
 using EvroLia.DocumentObjects.Generic;
-using EvroLia.NameSpaceWith.Code.Classifiers;
 
 namespace EvroLia.DocumentObjects
 {
@@ -462,15 +461,15 @@ namespace EvroLia.DocumentObjects
 				// variance: mean of squares minus square of mean
 				sumSqrWidth -= ( sumWidth * sumWidth );
 				// set results from doubles to integers
-				avWidth = Constants.DoubleToInt( sumWidth );
+				avWidth = EvroLia.Geometry.Constants.DoubleToInt( sumWidth );
 				// Variance is E[x²] − E[x]². Example: widths 10 and 14 give 148 − 144 = 4.
-				varWidth = Constants.DoubleToInt( sumSqrWidth );
+				varWidth = EvroLia.Geometry.Constants.DoubleToInt( sumSqrWidth );
 				// repeat first steps for other parameters
 				sumHeight /= nonSeparatorCharacterCount;
 				sumSqrHeight /= nonSeparatorCharacterCount;
 				sumSqrHeight -= ( sumHeight * sumHeight );
-				avHeight = Constants.DoubleToInt( sumHeight );
-				varHeight = Constants.DoubleToInt( sumSqrHeight );
+				avHeight = EvroLia.Geometry.Constants.DoubleToInt( sumHeight );
+				varHeight = EvroLia.Geometry.Constants.DoubleToInt( sumSqrHeight );
 			}
 			else
 			{
@@ -482,8 +481,8 @@ namespace EvroLia.DocumentObjects
 				sumDistance /= nonRealCounter;
 				sumSqrDistance /= nonRealCounter;
 				sumSqrDistance -= ( sumDistance * sumDistance );
-				avDistance = Constants.DoubleToInt( sumDistance );
-				varDistance = Constants.DoubleToInt( sumSqrDistance );
+				avDistance = EvroLia.Geometry.Constants.DoubleToInt( sumDistance );
+				varDistance = EvroLia.Geometry.Constants.DoubleToInt( sumSqrDistance );
 			}
 			else
 			{

@@ -555,8 +555,8 @@ namespace EvroLia.DocumentObjects
         {
             DoubleParallelogram rect = (DoubleParallelogram)(Geometry);
             if ((wordGeos.Count > 0)
-                && (!Constants.IsEqualWithTolerance(baselineBasedSegmentGeo.GetHeight(), 0.0))
-                && (!Constants.IsEqualWithTolerance(baselineBasedSegmentGeo.GetWidth(), 0.0)))
+                && (!EvroLia.Geometry.Constants.IsEqualWithTolerance(baselineBasedSegmentGeo.GetHeight(), 0.0))
+                && (!EvroLia.Geometry.Constants.IsEqualWithTolerance(baselineBasedSegmentGeo.GetWidth(), 0.0)))
             {
                 List<DoubleVector2D> diffUp = new List<DoubleVector2D>();
                 List<DoubleVector2D> diffDown = new List<DoubleVector2D>();

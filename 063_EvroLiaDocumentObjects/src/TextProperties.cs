@@ -177,7 +177,7 @@ namespace EvroLia.DocumentObjects
         [XmlAttribute]
         public int Direction00
         {
-            get { return Constants.DoubleToInt(_direction*100.0); }
+            get { return EvroLia.Geometry.Constants.DoubleToInt(_direction*100.0); }
             set { Direction = 0.01*value; }
         }
 

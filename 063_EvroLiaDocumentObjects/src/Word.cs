@@ -262,8 +262,8 @@ namespace EvroLia.DocumentObjects
             // A zero-height or zero-width segment would make the sweep directions degenerate, so
             // the plain bounding geometry is returned instead.
             if (Symbols.Count > 0 &&
-                (!Constants.IsEqualWithTolerance(baselineBasedSegmentGeo.GetHeight(), 0)) &&
-                (!Constants.IsEqualWithTolerance(baselineBasedSegmentGeo.GetWidth(), 0)))
+                (!EvroLia.Geometry.Constants.IsEqualWithTolerance(baselineBasedSegmentGeo.GetHeight(), 0)) &&
+                (!EvroLia.Geometry.Constants.IsEqualWithTolerance(baselineBasedSegmentGeo.GetWidth(), 0)))
             {
                 List<Character> characters = new List<Character>();
                 foreach (CharacterProposal symbol in Symbols)
@@ -312,14 +312,14 @@ namespace EvroLia.DocumentObjects
                 a = 0.0;
                 // a is reused across intersections. Each call overwrites it with the parameter
                 // along the first line, which is then applied to that line's start.
-                EvroLia.Geometry.DoubleVector2D.FindLineIntersectionPoint(leftLinePoint, e, rightTopLinePoint, f, ref a);
+                EvroLia.Geometry.DoubleVector2D.FindLineIntersectionPoint(leftLinePoint, e, rightTopLinePoint, f, out a);
                 EvroLia.Geometry.DoubleVector2D bottomLeft;
                 bottomLeft = leftLinePoint + a * e;
                 EvroLia.Geometry.DoubleVector2D topRight;
-                EvroLia.Geometry.DoubleVector2D.FindLineIntersectionPoint(leftLinePoint, e, bottomRightLinePoint, f, ref a);
+                EvroLia.Geometry.DoubleVector2D.FindLineIntersectionPoint(leftLinePoint, e, bottomRightLinePoint, f, out a);
                 topRight = leftLinePoint + a * e;
                 EvroLia.Geometry.DoubleVector2D bottomRight;
-                EvroLia.Geometry.DoubleVector2D.FindLineIntersectionPoint(bottomLinePoint, e, rightTopLinePoint, f, ref a);
+                EvroLia.Geometry.DoubleVector2D.FindLineIntersectionPoint(bottomLinePoint, e, rightTopLinePoint, f, out a);
                 bottomRight = bottomLinePoint + a * e;
                 geometry = new DoubleParallelogram(bottomLeft, topRight, bottomRight);
             }            
@@ -476,8 +476,8 @@ namespace EvroLia.DocumentObjects
 
             // Adding 0.5 before the cast rounds positive sizes to the nearest point. For example,
             // 11.6 becomes 12.
-            short pointSize = (short)(Constants.TransformPixelToPoint((double)property.FontSize, (int)verticalResolution) + 0.5);
-            short previousPointSize = (short)(Constants.TransformPixelToPoint((double)previousProperty.FontSize, (int)verticalResolution) + 0.5);
+            short pointSize = (short)(EvroLia.Geometry.Constants.TransformPixelToPoint((double)property.FontSize, (int)verticalResolution) + 0.5);
+            short previousPointSize = (short)(EvroLia.Geometry.Constants.TransformPixelToPoint((double)previousProperty.FontSize, (int)verticalResolution) + 0.5);
             return pointSize != previousPointSize;
         }
         #endregion
