@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using EvroLia.DocumentObjects;
-using EvroLia.DocumentObjects.RecognitionLayer;
 using EvroLia.CharacterSetTools;
 using EvroLia.Geometry;
 
