@@ -5,18 +5,25 @@
 # read with BinaryFormatter. The code's own generator, CharSetFromFontListGenerator, takes each font's character
 # map through WPF's GlyphTypeface, which Mono lacks; this takes the same map through fontconfig (fc-query) and
 # fills the code's own CharacterSet. The Windows fonts of FontReferences are not here: their free metric twins
-# stand in (Liberation Sans/Serif/Mono for Arial, Times New Roman, Courier New), and DejaVu for the generic
-# classes. Needs fontconfig, fonts-liberation2, fonts-dejavu-core, mono-complete (mcs) and the .NET SDK.
+# stand in (Liberation Sans/Serif/Mono for Arial, Times New Roman, Courier New).
+# Needs fontconfig, fonts-liberation2, mono-complete (mcs) and the .NET SDK.
 set -euo pipefail
 here=$(cd "$(dirname "$0")" && pwd)
 root=$(cd "$here/../.." && pwd)
 tmp=$(mktemp -d)
 trap 'rm -rf "$tmp"' EXIT
 lib=/usr/share/fonts/truetype/liberation2
-dv=/usr/share/fonts/truetype/dejavu
 
 # FontFamily member, style, font file (the first Regular file of a family also goes into the family table).
+# Only families known by name (FontFamilyHelper.IsMachineFontKnownByName) are stored: the resolvers give the
+# family they find to fonts with a real style, which other families may not carry. The default families the
+# code names (LanguageData's defaults, the checkers' fallback Sans, the replacer's SerifStd) are stored where
+# FontFamily makes them named families; a name FontFamily lacks is skipped, a second name of a value stored once.
 fonts="
+ProportionalSansDefault Regular $lib/LiberationSans-Regular.ttf
+Sans Regular $lib/LiberationSans-Regular.ttf
+SerifStd Regular $lib/LiberationSerif-Regular.ttf
+MonoSerifDefault Regular $lib/LiberationMono-Regular.ttf
 Arial Regular $lib/LiberationSans-Regular.ttf
 Arial Bold $lib/LiberationSans-Bold.ttf
 Arial Italic $lib/LiberationSans-Italic.ttf
@@ -29,18 +36,6 @@ CourierNew Regular $lib/LiberationMono-Regular.ttf
 CourierNew Bold $lib/LiberationMono-Bold.ttf
 CourierNew Italic $lib/LiberationMono-Italic.ttf
 CourierNew BoldItalic $lib/LiberationMono-BoldItalic.ttf
-Sansserif Regular $dv/DejaVuSans.ttf
-Sansserif Bold $dv/DejaVuSans-Bold.ttf
-Sansserif Italic $dv/DejaVuSans-Oblique.ttf
-Sansserif BoldItalic $dv/DejaVuSans-BoldOblique.ttf
-Serif Regular $dv/DejaVuSerif.ttf
-Serif Bold $dv/DejaVuSerif-Bold.ttf
-Serif Italic $dv/DejaVuSerif-Italic.ttf
-Serif BoldItalic $dv/DejaVuSerif-BoldItalic.ttf
-Monospaced Regular $dv/DejaVuSansMono.ttf
-Monospaced Bold $dv/DejaVuSansMono-Bold.ttf
-Monospaced Italic $dv/DejaVuSansMono-Oblique.ttf
-Monospaced BoldItalic $dv/DejaVuSansMono-BoldOblique.ttf
 "
 echo "$fonts" | while read -r family style file; do
   [ -n "$family" ] || continue
@@ -68,7 +63,9 @@ static class MakeCharSetFiles
         foreach (string line in File.ReadAllLines(args[0]))
         {
             string[] fields = line.Split(new[] { ' ' }, 3);
-            FontFamily family = (FontFamily)Enum.Parse(typeof(FontFamily), fields[0]);
+            FontFamily family;
+            if (!Enum.TryParse(fields[0], out family) || !FontFamilyHelper.IsMachineFontKnownByName(family))
+                continue;
             FontStyle style = fields[1] == "BoldItalic" ? FontStyle.Italic | FontStyle.Bold : (FontStyle)Enum.Parse(typeof(FontStyle), fields[1]);
             var charSet = new CharacterSet(true);
             foreach (string range in fields[2].Split(new[] { ' ' }, StringSplitOptions.RemoveEmptyEntries))
