@@ -75,6 +75,42 @@ public class PixSimpleScanTests : IDisposable
     }
 
     [Fact]
+    public void Separator_GoesToServiceEventNotPageHandler_AndScanningGoesOn()
+    {
+        var scanner = new SimpleScanner(new ScanDriver(FeederSheet.Page, FeederSheet.Separator, FeederSheet.Page));
+        int pages = 0;
+        var services = new List<ServiceEventArgs>();
+        scanner.OnPage += (s, e) => pages++;
+        scanner.OnService += (s, e) => services.Add(e);
+
+        scanner.Scan();
+
+        Assert.Equal(2, pages);
+        Assert.Equal(new[] { ServiceEventType.HWJobSeparator, ServiceEventType.FeederEmpty }, services.ConvertAll(e => e.Type).ToArray());
+        Assert.Null(services[0].Exception);
+    }
+
+    [Fact]
+    public void PaperJam_StopsByDefault_OrRetriesWhenServiceHandlerContinues()
+    {
+        var stopping = new SimpleScanner(new ScanDriver(FeederSheet.Page, FeederSheet.Jam, FeederSheet.Page));
+        int pages = 0;
+        var services = new List<ServiceEventArgs>();
+        stopping.OnPage += (s, e) => pages++;
+        stopping.OnService += (s, e) => services.Add(e);
+        stopping.Scan();
+        Assert.Equal(1, pages);
+        Assert.IsType<PixPaperJamException>(Assert.Single(services).Exception);
+
+        var retrying = new SimpleScanner(new ScanDriver(FeederSheet.Page, FeederSheet.Jam, FeederSheet.Page));
+        pages = 0;
+        retrying.OnPage += (s, e) => pages++;
+        retrying.OnService += (s, e) => { if (e.Type == ServiceEventType.PaperJam) e.ScanControl = ScanFlowType.ContinueScan; };
+        retrying.Scan();
+        Assert.Equal(3, pages);
+    }
+
+    [Fact]
     public void PageHandlerStop_EndsLoopWithoutServiceEvent()
     {
         var scanner = new SimpleScanner(new ScanDriver(5));
