@@ -573,7 +573,9 @@ namespace PixTools.PixCore
         private static byte[] Pixels(Bitmap bitmap, ColorFormat colorFormat, int rowBytes)
         {
             byte[] pixels = new byte[rowBytes * bitmap.Height];
-            BitmapData data = bitmap.LockBits(new Rectangle(0, 0, bitmap.Width, bitmap.Height), ImageLockMode.ReadOnly, bitmap.PixelFormat);
+            PixelFormat format = colorFormat == ColorFormat.Rgb24 ? PixelFormat.Format24bppRgb :
+                colorFormat == ColorFormat.Gray8 ? PixelFormat.Format8bppIndexed : PixelFormat.Format1bppIndexed;
+            BitmapData data = bitmap.LockBits(new Rectangle(0, 0, bitmap.Width, bitmap.Height), ImageLockMode.ReadOnly, format);
             try
             {
                 for (int y = 0; y < bitmap.Height; y++)

@@ -165,6 +165,18 @@ public class PixSimpleScanTests : IDisposable
     }
 
     [Fact]
+    public void Multipage_LaterScansAppendToTheSameFile()
+    {
+        var docScanner = new SimpleDocumentScanner(new ScanDriver());
+        docScanner.SavedParameters.FolderName = folder;
+
+        docScanner.Scan(new PixDocument());
+        docScanner.Scan(new PixDocument());
+
+        Assert.Equal(2, PageCount(Assert.Single(Directory.GetFiles(folder))));
+    }
+
+    [Fact]
     public void SinglePageFiles_AreNumberedOnAcrossScans()
     {
         var docScanner = new SimpleDocumentScanner(new ScanDriver());
