@@ -24,6 +24,23 @@ namespace EvroLia.DocumentObjects
     /// </summary>
     LastSpecialFontInformation = 10,
     /// <summary>
+    /// Font pool families the character set tools name; like the named families they lie above
+    /// LastSpecialFontInformation.
+    /// </summary>
+    MonoSerif = 11,
+    MonoSerifDefault = 12,
+    ProportionalSansDefault = 13,
+    SerifStd = 14,
+    MonoSerifHunks = 15,
+    MonoSerifMyoutei = 16,
+    MonoSerifMincho = 17,
+    MonoSerifBatang = 18,
+    // Other spellings the layout and character set parts use.
+    Default = Unset,
+    mixed = Inhomogeneous,
+    sansSerif = Sansserif,
+    Sans = Sansserif,
+    /// <summary>
     /// Named typeface families lie in the range from 1000 up to LastTrueFontFamily.
     /// </summary>
     Agency = 1000,

@@ -34,6 +34,21 @@ namespace EvroLia.DocumentObjects
     Replacement = 5,
 
     /// <remarks> Only for intelligentOCR</remarks>
-    Mixed = 6
+    Mixed = 6,
+
+    // Names the layout, text sync and character set parts use.
+    Machine = 7,
+    Handwritten = 8,
+    Undecided = 9,
+    MachineAsHandwritten = 10,
+    Word = 11,
+    Indeterminable = 12,
+    LOCALLY_AVAILABLE = 13,
+    POOL_EMBEDDED = 14,
+    PDF = 15,
+    UNKNOWN = Unknown,
+    Unknown_Default = Unknown,
+    EText = Electronic,
+    GivenByOCR = OCR
   }
 }

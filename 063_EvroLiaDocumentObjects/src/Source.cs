@@ -16,5 +16,13 @@ namespace EvroLia.DocumentObjects
     PDF = 4UL,
     RosiMES = 8UL,
     ReplacementAlgorithm = 16UL,
+
+    // Names the layout, text sync and character set parts use.
+    Machinebox = 32UL,
+    OCR = 64UL,
+    TextSynchronizer = 128UL,
+    Tool_Within_Character_Analysis = 256UL,
+    ImprovementFromComparatorData = 512UL,
+    V_FROM_REPLACEMENT = ReplacementAlgorithm,
   }
 }

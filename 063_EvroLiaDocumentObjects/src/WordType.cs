@@ -17,5 +17,8 @@ namespace EvroLia.DocumentObjects
     DecimalDigitNumbers,
     NonSpaceSeparators,
     Spaces,
+    // Word kinds the geometry postprocessing names.
+    SingleWordLatin,
+    TextLine,
   }
 }

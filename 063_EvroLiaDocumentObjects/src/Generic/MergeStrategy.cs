@@ -10,5 +10,9 @@ namespace EvroLia.DocumentObjects.Generic
     ExtendAndUpdateSourceInfo = 2,
     ExtendAndKeepSourcesSeparately = 3,
     AverageConfidence = 4,
+    // Names the text sync uses.
+    Union = ExtendAndUpdateSourceInfo,
+    ADD_WITH_COMBINED_META = ExtendAndUpdateSourceInfo,
+    ADD_PROPOSAL = ExtendAndKeepSourcesSeparately,
   }
 }
