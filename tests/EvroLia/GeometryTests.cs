@@ -58,6 +58,20 @@ public class GeometryTests
     }
 
     [Fact]
+    public void RelativePositionOfIntRectanglesFollowsCornerRules()
+    {
+        var r = new IntParaxialRectangle(0, 10, 0, 10);
+        Assert.Equal(RelativePosition.Identical, r.GetRelativePosition(new IntParaxialRectangle(0, 10, 0, 10), out PositionInformation info));
+        // all corners of this on the other's boundary, but not all of the other's on this
+        Assert.Equal(RelativePosition.ThisInOther, r.GetRelativePosition(new IntParaxialRectangle(0, 10, 0, 20), out info));
+        Assert.Equal(RelativePosition.Touching, r.GetRelativePosition(new IntParaxialRectangle(10, 20, 0, 10), out info));
+        // the other encloses this rectangle's two right corners, this encloses none of the other's
+        Assert.Equal(RelativePosition.PartialOverlap, r.GetRelativePosition(new IntParaxialRectangle(5, 15, -5, 15), out info));
+        Assert.True(info.Distance == new DoubleVector2D(5, 0));
+        Assert.Equal(RelativePosition.Disjoint, r.GetRelativePosition(new IntParaxialRectangle(11, 20, 0, 10), out info));
+    }
+
+    [Fact]
     public void TransformationOperations()
     {
         var rotate = new DoubleAffineTransformation2D(new DoubleMatrix2D(0, -1, 1, 0), new DoubleVector2D(1, 2), false);
