@@ -23,8 +23,8 @@ namespace WebConfigEditor.Commands
         {
         }
 
-        public DelegateCommand(Action executeMethod, Func<bool> canExecuteMethod)
-            : this(executeMethod, canExecuteMethod, false)
+        public DelegateCommand(Action execute, Func<bool> canExecute)
+            : this(execute, canExecute, false)
         {
         }
 

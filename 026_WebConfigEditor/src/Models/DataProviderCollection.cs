@@ -137,7 +137,7 @@ namespace WebConfigEditor.Models
 			{
 				return;
 			}
-			if (XmlWorker.SmartMerge(dataProviders._document.DocumentElement, _document.DocumentElement))
+			if (SmartMerge(dataProviders._document.DocumentElement, _document.DocumentElement))
 			{
 				Initialize();
 			}

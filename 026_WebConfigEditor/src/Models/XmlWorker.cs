@@ -34,6 +34,11 @@ namespace WebConfigEditor.Models
         {
             get { return doc; }
         }
+
+        protected XmlDocument _document
+        {
+            get { return doc; }
+        }
         #endregion
 
         #region Methods

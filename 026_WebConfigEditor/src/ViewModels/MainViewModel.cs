@@ -91,7 +91,7 @@ namespace WebConfigEditor.ViewModels
 			// Add recent configurations...
 
 			// Go through recent configurations...
-			foreach (Models.RecentConfiguration configuration in RecentRegistry.GetRecents())
+			foreach (Models.RecentConfiguration configuration in LocalConfigService.GetRecentConfigurations())
 			{
 				// Recents appear in the order the registry returns them; each slot also gets this
 				// view model so it can act on the list.

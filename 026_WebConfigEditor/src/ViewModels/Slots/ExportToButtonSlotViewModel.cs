@@ -1,5 +1,6 @@
 using System.IO;
 using System.Windows;
+using WebConfigEditor.Helpers;
 using WebConfigEditor.Models;
 
 namespace WebConfigEditor.ViewModels.Slots

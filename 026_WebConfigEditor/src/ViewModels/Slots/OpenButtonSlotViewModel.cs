@@ -45,7 +45,7 @@ namespace WebConfigEditor.ViewModels.Slots
                     if (stream != null)
                     {
                         var configuration = new WebConfiguration(stream);
-                        RecentFileList.Add(configuration.FileName);
+                        LocalConfigService.PutRecentConfiguration(configuration.FileName);
 
                         var view = new ConfigurationView();
                         var viewModel = new ConfigurationViewModel(view, configuration);

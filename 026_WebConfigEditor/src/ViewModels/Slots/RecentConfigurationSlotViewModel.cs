@@ -128,7 +128,7 @@ namespace WebConfigEditor.ViewModels.Slots
             {
                 // The entry is removed from the persisted list and from the visible list, but only
                 // when the parent is the main view model.
-                RecentFileList.Remove(this.FileName);
+                LocalConfigService.RemoveRecentItem(this.FileName);
 
                 MainViewModel parentViewModel = this._parentViewModel as MainViewModel;
                 if (parentViewModel != null)

@@ -1,0 +1,9 @@
+namespace WebConfigEditor.Views {
+    
+    public partial class ConnectionStringView : System.Windows.Window {
+        
+        public ConnectionStringView() {
+            this.InitializeComponent();
+        }
+    }
+}

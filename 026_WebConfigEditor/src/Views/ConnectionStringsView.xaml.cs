@@ -1,0 +1,9 @@
+namespace WebConfigEditor.Views {
+    
+    public partial class ConnectionStringsView : System.Windows.Window {
+        
+        public ConnectionStringsView() {
+            this.InitializeComponent();
+        }
+    }
+}

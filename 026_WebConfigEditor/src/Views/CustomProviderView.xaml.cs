@@ -1,0 +1,9 @@
+namespace WebConfigEditor.Views {
+    
+    public partial class CustomProviderView : System.Windows.Window {
+        
+        public CustomProviderView() {
+            this.InitializeComponent();
+        }
+    }
+}

@@ -1,0 +1,9 @@
+namespace WebConfigEditor.Views {
+    
+    public partial class DataProvidersView : System.Windows.Window {
+        
+        public DataProvidersView() {
+            this.InitializeComponent();
+        }
+    }
+}

@@ -1,0 +1,9 @@
+namespace WebConfigEditor.Views {
+    
+    public partial class ErrorLoggingView : System.Windows.Window {
+        
+        public ErrorLoggingView() {
+            this.InitializeComponent();
+        }
+    }
+}

@@ -1,0 +1,9 @@
+namespace WebConfigEditor.Views {
+    
+    public partial class LicensingView : System.Windows.Window {
+        
+        public LicensingView() {
+            this.InitializeComponent();
+        }
+    }
+}

@@ -1,0 +1,9 @@
+namespace WebConfigEditor.Views {
+    
+    public partial class SqlProvider3View : System.Windows.Window {
+        
+        public SqlProvider3View() {
+            this.InitializeComponent();
+        }
+    }
+}
