@@ -268,7 +268,7 @@ namespace WebConfigEditor.Models
 					{
 						_providers.Add(new FileDataProvider(node, _document));
 					}
-					else if (type.StartsWith("ImageGear.Web.DataProviders.SqlDataProvider", StringComparison.Ordinal))
+					else if (type.StartsWith("ImageGear.Web.DataProviders.SqlImageDataProvider", StringComparison.Ordinal))
 					{
 						_providers.Add(new SqlDataProvider(node, _document));
 					}

@@ -321,7 +321,7 @@ namespace WebConfigEditor.Models
                 return;
 
             //Create web configuration root
-            XmlNode web = SmartCreateNode(document, document, "web.config") as XmlNode;
+            XmlNode web = SmartCreateNode(document, document, "configuration") as XmlNode;
 
             //Add the <system.web> section with the default assemblies
             XmlNode web_system = SmartCreateNode(document, web, "system.web") as XmlNode;
