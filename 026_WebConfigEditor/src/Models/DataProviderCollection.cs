@@ -137,7 +137,7 @@ namespace WebConfigEditor.Models
 			{
 				return;
 			}
-			if (XmlWorker.SmartMerge(dataProviders._document.DocumentElement, _document.DocumentElement))
+			if (SmartMerge(dataProviders._document.DocumentElement, _document.DocumentElement))
 			{
 				Initialize();
 			}
@@ -268,7 +268,7 @@ namespace WebConfigEditor.Models
 					{
 						_providers.Add(new FileDataProvider(node, _document));
 					}
-					else if (type.StartsWith("ImageGear.Web.DataProviders.SqlDataProvider", StringComparison.Ordinal))
+					else if (type.StartsWith("ImageGear.Web.DataProviders.SqlImageDataProvider", StringComparison.Ordinal))
 					{
 						_providers.Add(new SqlDataProvider(node, _document));
 					}
