@@ -161,8 +161,13 @@ void ig_free(ig_obj *o)
 			o->items[k]->owner = NULL;
 			ig_free(o->items[k]);
 		}
+	for (int k = 0; k < o->nkids; k++) {
+		o->kids[k]->owner = NULL;
+		ig_free(o->kids[k]);
+	}
 	pthread_mutex_unlock(&ig_lock);
 	free(o->items);
+	free(o->kids);
 	for (ig_prop *p = o->props, *n; p != NULL; p = n) {
 		n = p->next;
 		prop_clear(p);
@@ -179,6 +184,38 @@ void ig_delete(void *handle)
 	if (o == NULL || o->owner != NULL)
 		return;   /* held by its container: it goes with it */
 	ig_free(o);
+}
+
+void *ig_child(void *handle, const char *key, const char *kind)
+{
+	ig_obj *o = ig_get(handle);
+	if (o == NULL)
+		return NULL;
+	void *p = ig_prop_ptr(o, key);
+	if (p != NULL)
+		return p;
+	ig_obj *k = ig_new(kind, o);
+	k->owner = o;
+	o->kids = realloc(o->kids, (size_t)(o->nkids + 1) * sizeof *o->kids);
+	o->kids[o->nkids++] = k;
+	ig_set_ptr(o, key, k);
+	return k;
+}
+
+void ig_drop_child(void *handle, const char *key)
+{
+	ig_obj *o = ig_get(handle);
+	ig_obj *k = ig_prop_ptr(o, key);
+	if (o == NULL || k == NULL)
+		return;
+	for (int i = 0; i < o->nkids; i++)
+		if (o->kids[i] == k) {
+			o->kids[i] = o->kids[--o->nkids];
+			break;
+		}
+	k->owner = NULL;
+	ig_free(k);
+	ig_set_ptr(o, key, NULL);
 }
 
 /* ---------- contents ---------- */

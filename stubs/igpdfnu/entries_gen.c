@@ -94,13 +94,13 @@ IGAPI int32_t CASFile_GetEOF(void *handle)
 IGAPI void * CASFile_GetFileSys(void *handle)
 {
 	ig_trace("CASFile_GetFileSys");
-	return ig_prop_ptr(handle, "FileSys");
+	return ig_child(handle, "FileSys", "CASFileSys");
 }
 
 IGAPI void * CASFile_GetPathName(void *handle)
 {
 	ig_trace("CASFile_GetPathName");
-	return ig_prop_ptr(handle, "PathName");
+	return ig_child(handle, "PathName", "CASPathName");
 }
 
 IGAPI int32_t CASFile_Read(void *handle, uint8_t *buffer, int32_t count)
@@ -196,7 +196,7 @@ IGAPI void CASStream_RegisterReadProc(void *param0, ig_fn_ReadProc param1, void 
 	ig_trace("CASStream_RegisterReadProc");
 	(void)param2;
 	(void)param1;
-	ig_refuse(param0, "CASStream_RegisterReadProc");
+	(void)param0;
 	return;
 }
 
@@ -206,7 +206,7 @@ IGAPI void CASStream_RegisterWriteProc(void *param0, ig_fn_WriteProc param1, ig_
 	(void)param3;
 	(void)param2;
 	(void)param1;
-	ig_refuse(param0, "CASStream_RegisterWriteProc");
+	(void)param0;
 	return;
 }
 
@@ -528,7 +528,7 @@ IGAPI void * CCosStream_Create(void *param0, void *param1)
 IGAPI void * CCosStream_GetDict(void *param0)
 {
 	ig_trace("CCosStream_GetDict");
-	return ig_prop_ptr(param0, "Dict");
+	return ig_child(param0, "Dict", "CCosDict");
 }
 
 IGAPI int32_t CCosStream_GetVal(void *param0, uint8_t *param1, int32_t param2, int32_t *param3)
@@ -604,7 +604,7 @@ IGAPI void * CPDAction_GetDest(void *handle)
 IGAPI void * CPDAction_GetDict(void *handle)
 {
 	ig_trace("CPDAction_GetDict");
-	return ig_prop_ptr(handle, "Dict");
+	return ig_child(handle, "Dict", "CCosDict");
 }
 
 IGAPI int32_t CPDAction_GetFileSpec(void *handle, char *val2, int32_t val3)
@@ -762,8 +762,7 @@ IGAPI int32_t CPDBookmark_HasChildren(void *p_this)
 IGAPI int32_t CPDBookmark_IsOpen(void *p_this)
 {
 	ig_trace("CPDBookmark_IsOpen");
-	ig_refuse(p_this, "CPDBookmark_IsOpen");
-	return 0;
+	return (int32_t)ig_prop_int(p_this, "Open");
 }
 
 IGAPI void CPDBookmark_Remove(void *p_this)
@@ -805,8 +804,7 @@ IGAPI void CPDBookmark_SetFlags(void *p_this, int32_t flags)
 IGAPI void CPDBookmark_SetOpen(void *p_this, int32_t value)
 {
 	ig_trace("CPDBookmark_SetOpen");
-	(void)value;
-	ig_refuse(p_this, "CPDBookmark_SetOpen");
+	ig_set_int(p_this, "Open", (long long)value);
 	return;
 }
 
@@ -883,15 +881,6 @@ IGAPI void * CPDDestination_Resolve(void *handle, void *val2)
 	return NULL;
 }
 
-IGAPI void * CPDDoc_AcquirePDPage(void *doc, int32_t pageNumber)
-{
-	ig_trace("CPDDoc_AcquirePDPage");
-	(void)pageNumber;
-	ig_obj *o = ig_new("CPDDoc", NULL);
-	o->parent = ig_get(doc);
-	return o;
-}
-
 IGAPI uint32_t CPDDoc_Authorize(void *doc, uint32_t permissions, const char *password)
 {
 	ig_trace("CPDDoc_Authorize");
@@ -926,38 +915,22 @@ IGAPI void * CPDDoc_CreateWordFinderUCS(void *document, int16_t algorithmVersion
 	return o;
 }
 
-IGAPI void CPDDoc_DeleteAcroform(void *doc)
-{
-	ig_trace("CPDDoc_DeleteAcroform");
-	(void)doc;
-	return;
-}
-
-IGAPI void CPDDoc_DeletePages(void *doc, int32_t firstPage, int32_t lastPage)
-{
-	ig_trace("CPDDoc_DeletePages");
-	(void)lastPage;
-	(void)firstPage;
-	(void)doc;
-	return;
-}
-
 IGAPI void * CPDDoc_GetBookmarkRoot(void *doc)
 {
 	ig_trace("CPDDoc_GetBookmarkRoot");
-	return ig_prop_ptr(doc, "BookmarkRoot");
+	return ig_child(doc, "BookmarkRoot", "CPDBookmark");
 }
 
 IGAPI void * CPDDoc_GetCASFile(void *doc)
 {
 	ig_trace("CPDDoc_GetCASFile");
-	return ig_prop_ptr(doc, "CASFile");
+	return ig_child(doc, "CASFile", "CASFile");
 }
 
 IGAPI void * CPDDoc_GetCosDoc(void *doc)
 {
 	ig_trace("CPDDoc_GetCosDoc");
-	return ig_prop_ptr(doc, "CosDoc");
+	return ig_child(doc, "CosDoc", "CCosDoc");
 }
 
 IGAPI int32_t CPDDoc_GetHostEncoding(void)
@@ -997,18 +970,6 @@ IGAPI int32_t CPDDoc_GetOCGsCount(void *doc)
 	return (int32_t)ig_prop_int(doc, "OCGsCount");
 }
 
-IGAPI int32_t CPDDoc_GetPageCount(void *doc)
-{
-	ig_trace("CPDDoc_GetPageCount");
-	return (int32_t)ig_prop_int(doc, "PageCount");
-}
-
-IGAPI int32_t CPDDoc_GetRefCount(void *doc)
-{
-	ig_trace("CPDDoc_GetRefCount");
-	return (int32_t)ig_prop_int(doc, "RefCount");
-}
-
 IGAPI void CPDDoc_GetRoot(void *doc, void **root)
 {
 	ig_trace("CPDDoc_GetRoot");
@@ -1026,26 +987,13 @@ IGAPI void * CPDDoc_GetSecurityData(void *doc)
 IGAPI void * CPDDoc_GetSignatureArray(void *pdfDoc)
 {
 	ig_trace("CPDDoc_GetSignatureArray");
-	ig_refuse(pdfDoc, "CPDDoc_GetSignatureArray");
-	return NULL;
+	return ig_child(pdfDoc, "SignatureArray", "CPDFSignatureArray");
 }
 
 IGAPI void * CPDDoc_GetXAPMetadata(void *doc)
 {
 	ig_trace("CPDDoc_GetXAPMetadata");
 	return ig_prop_ptr(doc, "XAPMetadata");
-}
-
-IGAPI void CPDDoc_InsertPages(void *doc, int32_t afterPage, void *sourceDoc, int32_t startPage, int32_t pageCount, uint16_t flags)
-{
-	ig_trace("CPDDoc_InsertPages");
-	(void)flags;
-	(void)pageCount;
-	(void)startPage;
-	(void)sourceDoc;
-	(void)afterPage;
-	(void)doc;
-	return;
 }
 
 IGAPI int16_t CPDDoc_PermRequest(void *doc, uint32_t requestObject, uint32_t operation, const char *authData)
@@ -1063,25 +1011,6 @@ IGAPI void CPDDoc_Print(void *doc, void *options)
 	ig_trace("CPDDoc_Print");
 	(void)options;
 	ig_refuse(doc, "CPDDoc_Print");
-	return;
-}
-
-IGAPI void CPDDoc_Release(void *doc)
-{
-	ig_trace("CPDDoc_Release");
-	ig_delete(doc);
-	return;
-}
-
-IGAPI void CPDDoc_ReplacePages(void *doc, int32_t startPage, void *sourceDoc, int32_t sourceStartPage, int32_t pageCount, uint16_t mergeTextAnnots)
-{
-	ig_trace("CPDDoc_ReplacePages");
-	(void)mergeTextAnnots;
-	(void)pageCount;
-	(void)sourceStartPage;
-	(void)sourceDoc;
-	(void)startPage;
-	(void)doc;
 	return;
 }
 
@@ -1244,7 +1173,7 @@ IGAPI int32_t CPDEColorSpace_GetColorComponents(void *colorSpace)
 IGAPI void * CPDEColorSpace_GetCosObj(void *colorSpace)
 {
 	ig_trace("CPDEColorSpace_GetCosObj");
-	return ig_prop_ptr(colorSpace, "CosObj");
+	return ig_child(colorSpace, "CosObj", "CCosObj");
 }
 
 IGAPI int32_t CPDEColorSpace_GetHiVal(void *colorSpace)
@@ -1272,7 +1201,7 @@ IGAPI void * CPDEContainer_Create(void *tag, void *dict, uint16_t isInline)
 IGAPI void * CPDEContainer_GetContent(void *pdeContainer)
 {
 	ig_trace("CPDEContainer_GetContent");
-	return ig_prop_ptr(pdeContainer, "Content");
+	return ig_child(pdeContainer, "Content", "CPDEContent");
 }
 
 IGAPI int32_t CPDEContainer_GetDict(void *pdeContainer, void **dict, int32_t *isInline)
@@ -1311,15 +1240,6 @@ IGAPI void CPDEContainer_SetMCTag(void *pdeContainer, void *tag)
 	return;
 }
 
-IGAPI void CPDEContent_AddElement(void *content, int32_t precedingIndex, void *element)
-{
-	ig_trace("CPDEContent_AddElement");
-	(void)element;
-	(void)precedingIndex;
-	(void)content;
-	return;
-}
-
 IGAPI void * CPDEContent_Create(void)
 {
 	ig_trace("CPDEContent_Create");
@@ -1347,27 +1267,6 @@ IGAPI void * CPDEContent_GetDefaultColorSpace(void *content, void *colorSpaceNam
 	ig_trace("CPDEContent_GetDefaultColorSpace");
 	(void)colorSpaceName;
 	return ig_prop_ptr(content, "DefaultColorSpace");
-}
-
-IGAPI void * CPDEContent_GetElement(void *content, int32_t index)
-{
-	ig_trace("CPDEContent_GetElement");
-	ig_index_error(content, "CPDEContent_GetElement", (long)index);
-	return NULL;
-}
-
-IGAPI int32_t CPDEContent_GetElementCount(void *content)
-{
-	ig_trace("CPDEContent_GetElementCount");
-	return (int32_t)ig_prop_int(content, "ElementCount");
-}
-
-IGAPI void CPDEContent_RemoveElement(void *content, int32_t index)
-{
-	ig_trace("CPDEContent_RemoveElement");
-	(void)index;
-	(void)content;
-	return;
 }
 
 IGAPI void CPDEContent_ToCosDict(void *content, void *cosDocument, void **contentDict, void **resourcesDict)
@@ -1631,7 +1530,7 @@ IGAPI int32_t CPDEFont_GetCodeByteCount(void *self, const char *text, int32_t le
 IGAPI void * CPDEFont_GetCosObj(void *self)
 {
 	ig_trace("CPDEFont_GetCosObj");
-	return ig_prop_ptr(self, "CosObj");
+	return ig_child(self, "CosObj", "CCosObj");
 }
 
 IGAPI int32_t CPDEFont_GetCreateNeedFlags(void *self)
@@ -1686,8 +1585,7 @@ IGAPI void CPDEFont_GetWidthsNow(void *self, void *pdfDoc)
 IGAPI int32_t CPDEFont_IsEmbedded(void *self)
 {
 	ig_trace("CPDEFont_IsEmbedded");
-	ig_refuse(self, "CPDEFont_IsEmbedded");
-	return 0;
+	return (int32_t)ig_prop_int(self, "Embedded");
 }
 
 IGAPI int32_t CPDEFont_IsMultiByte(void *self)
@@ -1796,7 +1694,7 @@ IGAPI void * CPDEForm_CreateClone(void *pForm)
 IGAPI void * CPDEForm_GetContent(void *pForm)
 {
 	ig_trace("CPDEForm_GetContent");
-	return ig_prop_ptr(pForm, "Content");
+	return ig_child(pForm, "Content", "CPDEContent");
 }
 
 IGAPI void CPDEForm_GetFormMatrix(void *pForm, IGFixedMatrix *matrix)
@@ -1852,7 +1750,7 @@ IGAPI void * CPDEGroup_Create(void)
 IGAPI void * CPDEGroup_GetContent(void *pGroup)
 {
 	ig_trace("CPDEGroup_GetContent");
-	return ig_prop_ptr(pGroup, "Content");
+	return ig_child(pGroup, "Content", "CPDEContent");
 }
 
 IGAPI void CPDEGroup_SetContent(void *pGroup, void *pContent)
@@ -1887,16 +1785,14 @@ IGAPI void CPDEImageExtractor_ExtractImagesFromPage(void *self, void *page)
 IGAPI void * CPDEImageExtractor_GetExtractedImage(void *self, uint32_t index)
 {
 	ig_trace("CPDEImageExtractor_GetExtractedImage");
-	(void)index;
-	ig_refuse(self, "CPDEImageExtractor_GetExtractedImage");
+	ig_index_error(self, "CPDEImageExtractor_GetExtractedImage", (long)index);
 	return NULL;
 }
 
 IGAPI uint32_t CPDEImageExtractor_GetExtractedImagesCount(void *self)
 {
 	ig_trace("CPDEImageExtractor_GetExtractedImagesCount");
-	ig_refuse(self, "CPDEImageExtractor_GetExtractedImagesCount");
-	return 0;
+	return (uint32_t)ig_prop_int(self, "ExtractedImagesCount");
 }
 
 IGAPI void * CPDEImage_Create(void *attrs, IGFixedMatrix *fixMatrix, int32_t eFlags, void *inColorSpace, void *inColor, void *inFilters, void *inStream, uint8_t *npData, int32_t nLength)
@@ -1926,7 +1822,7 @@ IGAPI int32_t CPDEImage_DataIsEncoded(void *imageObject, int32_t *encodedLength)
 IGAPI void CPDEImage_DeleteExtractionData(void *pData)
 {
 	ig_trace("CPDEImage_DeleteExtractionData");
-	ig_refuse(pData, "CPDEImage_DeleteExtractionData");
+	(void)pData;
 	return;
 }
 
@@ -1956,7 +1852,7 @@ IGAPI void * CPDEImage_GetColorSpace(void *imageObject)
 IGAPI void * CPDEImage_GetCosObj(void *imageObject)
 {
 	ig_trace("CPDEImage_GetCosObj");
-	return ig_prop_ptr(imageObject, "CosObj");
+	return ig_child(imageObject, "CosObj", "CCosObj");
 }
 
 IGAPI void CPDEImage_GetData(void *imageObject, int32_t size, uint8_t *data)
@@ -2097,12 +1993,6 @@ IGAPI void CPDEImage_SetSoftMask(void *imageObject, void *stream)
 	return;
 }
 
-IGAPI int32_t CPDEObject_GetType(void *pdeObj)
-{
-	ig_trace("CPDEObject_GetType");
-	return (int32_t)ig_prop_int(pdeObj, "Type");
-}
-
 IGAPI void * CPDEPS_Create(void *attributes, void *pDataStream, uint8_t *data, int32_t orgiginalDataSize)
 {
 	ig_trace("CPDEPS_Create");
@@ -2223,7 +2113,7 @@ IGAPI void * CPDEPattern_Create(void *dict)
 IGAPI void * CPDEPattern_GetCosObj(void *handle)
 {
 	ig_trace("CPDEPattern_GetCosObj");
-	return ig_prop_ptr(handle, "CosObj");
+	return ig_child(handle, "CosObj", "CCosObj");
 }
 
 IGAPI void * CPDEPlace_Create(void *pTag, void *pDictionary, uint16_t isInlineMakeBool)
@@ -2277,13 +2167,13 @@ IGAPI void * CPDEShading_Create(void *pDictionary, IGFixedMatrix *matrix)
 IGAPI void * CPDEShading_GetCosObj(void *pShading)
 {
 	ig_trace("CPDEShading_GetCosObj");
-	return ig_prop_ptr(pShading, "CosObj");
+	return ig_child(pShading, "CosObj", "CCosObj");
 }
 
 IGAPI void * CPDEShading_GetDict(void *pShading)
 {
 	ig_trace("CPDEShading_GetDict");
-	return ig_prop_ptr(pShading, "Dict");
+	return ig_child(pShading, "Dict", "CCosDict");
 }
 
 IGAPI void * CPDESoftMask_AcquireForm(void *pSoftMask, IGFixedMatrix *matrix)
@@ -2368,7 +2258,7 @@ IGAPI void * CPDETextItem_Create(const char *text, int32_t length, void *font, v
 IGAPI void * CPDETextItem_GetFont(void *item)
 {
 	ig_trace("CPDETextItem_GetFont");
-	return ig_prop_ptr(item, "Font");
+	return ig_child(item, "Font", "CPDEFont");
 }
 
 IGAPI void CPDETextItem_GetGState(void *item, void *graphicsState)
@@ -2843,121 +2733,16 @@ IGAPI void * CPDEXObject_Create(void *pCosObj)
 	return o;
 }
 
-IGAPI void * CPDFAcroformButtonChoiceField_AddChoiceOption(void *choiceField, void *widget, const wchar_t *csExportValue)
-{
-	ig_trace("CPDFAcroformButtonChoiceField_AddChoiceOption");
-	(void)csExportValue;
-	(void)widget;
-	(void)choiceField;
-	return NULL;
-}
-
-IGAPI void CPDFAcroformChoiceField_AddOptionToDefaultSelection(void *field, int32_t index)
-{
-	ig_trace("CPDFAcroformChoiceField_AddOptionToDefaultSelection");
-	(void)index;
-	(void)field;
-	return;
-}
-
-IGAPI void CPDFAcroformChoiceField_ClearDefaultSelection(void *field)
-{
-	ig_trace("CPDFAcroformChoiceField_ClearDefaultSelection");
-	(void)field;
-	return;
-}
-
-IGAPI void CPDFAcroformChoiceField_ClearSelection(void *field)
-{
-	ig_trace("CPDFAcroformChoiceField_ClearSelection");
-	(void)field;
-	return;
-}
-
-IGAPI void * CPDFAcroformChoiceField_GetChoiceOption(void *field, int32_t index)
-{
-	ig_trace("CPDFAcroformChoiceField_GetChoiceOption");
-	ig_index_error(field, "CPDFAcroformChoiceField_GetChoiceOption", (long)index);
-	return NULL;
-}
-
-IGAPI int32_t CPDFAcroformChoiceField_GetChoiceOptionCount(void *field)
-{
-	ig_trace("CPDFAcroformChoiceField_GetChoiceOptionCount");
-	return (int32_t)ig_prop_int(field, "ChoiceOptionCount");
-}
-
-IGAPI int32_t CPDFAcroformChoiceField_GetDefaultSelectionCount(void *field)
-{
-	ig_trace("CPDFAcroformChoiceField_GetDefaultSelectionCount");
-	return (int32_t)ig_prop_int(field, "DefaultSelectionCount");
-}
-
-IGAPI int32_t CPDFAcroformChoiceField_GetDefaultSelectionIndices(void *field, int32_t index)
-{
-	ig_trace("CPDFAcroformChoiceField_GetDefaultSelectionIndices");
-	(void)index;
-	return (int32_t)ig_prop_int(field, "DefaultSelectionIndices");
-}
-
-IGAPI int32_t CPDFAcroformChoiceField_GetSelectedIndices(void *field, int32_t index)
-{
-	ig_trace("CPDFAcroformChoiceField_GetSelectedIndices");
-	(void)index;
-	return (int32_t)ig_prop_int(field, "SelectedIndices");
-}
-
-IGAPI int32_t CPDFAcroformChoiceField_GetSelectedIndicesCount(void *field)
-{
-	ig_trace("CPDFAcroformChoiceField_GetSelectedIndicesCount");
-	return (int32_t)ig_prop_int(field, "SelectedIndicesCount");
-}
-
-IGAPI int32_t CPDFAcroformChoiceField_IndexOfOption(void *field, void *option)
-{
-	ig_trace("CPDFAcroformChoiceField_IndexOfOption");
-	(void)option;
-	return (int32_t)ig_prop_int(field, "IndexOfOption");
-}
-
-IGAPI void CPDFAcroformChoiceField_RemoveAllChoiceOptions(void *field)
-{
-	ig_trace("CPDFAcroformChoiceField_RemoveAllChoiceOptions");
-	(void)field;
-	return;
-}
-
-IGAPI void CPDFAcroformChoiceField_RemoveChoiceOption(void *field, int32_t index)
-{
-	ig_trace("CPDFAcroformChoiceField_RemoveChoiceOption");
-	(void)index;
-	(void)field;
-	return;
-}
-
-IGAPI void CPDFAcroformChoiceField_SelectOption(void *field, int32_t index, int32_t select)
-{
-	ig_trace("CPDFAcroformChoiceField_SelectOption");
-	(void)select;
-	(void)index;
-	(void)field;
-	return;
-}
-
 IGAPI int32_t CPDFAcroformChoiceOption_GetExportValue(void *p_this, void *p_exportValue, int32_t size)
 {
 	ig_trace("CPDFAcroformChoiceOption_GetExportValue");
-	(void)size;
-	(void)p_exportValue;
-	return (int32_t)ig_prop_int(p_this, "ExportValue");
+	return (int32_t)ig_prop_str_out(p_this, "ExportValue", p_exportValue, size, 4);
 }
 
 IGAPI int32_t CPDFAcroformChoiceOption_GetLabel(void *p_this, void *p_label, int32_t size)
 {
 	ig_trace("CPDFAcroformChoiceOption_GetLabel");
-	(void)size;
-	(void)p_label;
-	return (int32_t)ig_prop_int(p_this, "Label");
+	return (int32_t)ig_prop_str_out(p_this, "Label", p_label, size, 4);
 }
 
 IGAPI int32_t CPDFAcroformChoiceOption_GetSelected(void *p_this)
@@ -2980,40 +2765,6 @@ IGAPI int32_t CPDFAcroformChoiceOption_SetLabel(void *p_this, const wchar_t *p_l
 	return 0;
 }
 
-IGAPI void CPDFAcroformField_AddValue(void *field, int32_t fDefault, const wchar_t *pVal)
-{
-	ig_trace("CPDFAcroformField_AddValue");
-	(void)pVal;
-	(void)fDefault;
-	(void)field;
-	return;
-}
-
-IGAPI void * CPDFAcroformField_AttachNewWidget(void *field, void *page, IGFixedRect *rect)
-{
-	ig_trace("CPDFAcroformField_AttachNewWidget");
-	(void)rect;
-	(void)page;
-	(void)field;
-	return NULL;
-}
-
-IGAPI void CPDFAcroformField_AttachWidget(void *field, void *widget)
-{
-	ig_trace("CPDFAcroformField_AttachWidget");
-	(void)widget;
-	(void)field;
-	return;
-}
-
-IGAPI void CPDFAcroformField_ClearValues(void *field, int32_t fDefault)
-{
-	ig_trace("CPDFAcroformField_ClearValues");
-	(void)fDefault;
-	(void)field;
-	return;
-}
-
 IGAPI void CPDFAcroformField_Delete(void *field)
 {
 	ig_trace("CPDFAcroformField_Delete");
@@ -3021,34 +2772,16 @@ IGAPI void CPDFAcroformField_Delete(void *field)
 	return;
 }
 
-IGAPI void CPDFAcroformField_DetachWidget(void *field, void *widget)
-{
-	ig_trace("CPDFAcroformField_DetachWidget");
-	(void)widget;
-	(void)field;
-	return;
-}
-
 IGAPI int32_t CPDFAcroformField_GetAlternateName(void *field, void *strOut, int32_t pMaxSize)
 {
 	ig_trace("CPDFAcroformField_GetAlternateName");
-	(void)pMaxSize;
-	(void)strOut;
-	return (int32_t)ig_prop_int(field, "AlternateName");
+	return (int32_t)ig_prop_str_out(field, "AlternateName", strOut, pMaxSize, 4);
 }
 
 IGAPI int32_t CPDFAcroformField_GetDefaultStyle(void *field, void *rvOut, int32_t pMaxSize)
 {
 	ig_trace("CPDFAcroformField_GetDefaultStyle");
-	(void)pMaxSize;
-	(void)rvOut;
-	return (int32_t)ig_prop_int(field, "DefaultStyle");
-}
-
-IGAPI int32_t CPDFAcroformField_GetFieldType(void *field)
-{
-	ig_trace("CPDFAcroformField_GetFieldType");
-	return (int32_t)ig_prop_int(field, "FieldType");
+	return (int32_t)ig_prop_str_out(field, "DefaultStyle", rvOut, pMaxSize, 4);
 }
 
 IGAPI uint32_t CPDFAcroformField_GetFlags(void *field)
@@ -3060,7 +2793,7 @@ IGAPI uint32_t CPDFAcroformField_GetFlags(void *field)
 IGAPI void * CPDFAcroformField_GetFont(void *field)
 {
 	ig_trace("CPDFAcroformField_GetFont");
-	return ig_prop_ptr(field, "Font");
+	return ig_child(field, "Font", "CPDEFont");
 }
 
 IGAPI void * CPDFAcroformField_GetFontByIndex(int32_t index)
@@ -3086,23 +2819,13 @@ IGAPI int32_t CPDFAcroformField_GetFontCount(void)
 IGAPI int32_t CPDFAcroformField_GetFontName(void *field, void *fontName, int32_t pMaxSize)
 {
 	ig_trace("CPDFAcroformField_GetFontName");
-	(void)pMaxSize;
-	(void)fontName;
-	return (int32_t)ig_prop_int(field, "FontName");
+	return (int32_t)ig_prop_str_out(field, "FontName", fontName, pMaxSize, 4);
 }
 
 IGAPI float CPDFAcroformField_GetFontSize(void *field)
 {
 	ig_trace("CPDFAcroformField_GetFontSize");
 	return (float)ig_prop_real(field, "FontSize");
-}
-
-IGAPI int32_t CPDFAcroformField_GetFullName(void *field, void *strOut, int32_t pMaxSize)
-{
-	ig_trace("CPDFAcroformField_GetFullName");
-	(void)pMaxSize;
-	(void)strOut;
-	return (int32_t)ig_prop_int(field, "FullName");
 }
 
 IGAPI int32_t CPDFAcroformField_GetJustification(void *widget)
@@ -3114,17 +2837,7 @@ IGAPI int32_t CPDFAcroformField_GetJustification(void *widget)
 IGAPI int32_t CPDFAcroformField_GetMappingName(void *field, void *strOut, int32_t pMaxSize)
 {
 	ig_trace("CPDFAcroformField_GetMappingName");
-	(void)pMaxSize;
-	(void)strOut;
-	return (int32_t)ig_prop_int(field, "MappingName");
-}
-
-IGAPI int32_t CPDFAcroformField_GetPartialName(void *field, void *strOut, int32_t pMaxSize)
-{
-	ig_trace("CPDFAcroformField_GetPartialName");
-	(void)pMaxSize;
-	(void)strOut;
-	return (int32_t)ig_prop_int(field, "PartialName");
+	return (int32_t)ig_prop_str_out(field, "MappingName", strOut, pMaxSize, 4);
 }
 
 IGAPI void CPDFAcroformField_GetTextColor(void *field, void *pColor)
@@ -3133,43 +2846,6 @@ IGAPI void CPDFAcroformField_GetTextColor(void *field, void *pColor)
 	(void)pColor;
 	(void)field;
 	return;
-}
-
-IGAPI int32_t CPDFAcroformField_GetValue(void *field, int32_t fDefault, int32_t nIndex, void *pValueOut, int32_t pMaxSize)
-{
-	ig_trace("CPDFAcroformField_GetValue");
-	(void)pMaxSize;
-	(void)pValueOut;
-	(void)nIndex;
-	(void)fDefault;
-	return (int32_t)ig_prop_int(field, "Value");
-}
-
-IGAPI int32_t CPDFAcroformField_GetValueCount(void *field, int32_t fDefault)
-{
-	ig_trace("CPDFAcroformField_GetValueCount");
-	(void)fDefault;
-	return (int32_t)ig_prop_int(field, "ValueCount");
-}
-
-IGAPI void * CPDFAcroformField_GetWidget(void *field, int32_t index)
-{
-	ig_trace("CPDFAcroformField_GetWidget");
-	ig_index_error(field, "CPDFAcroformField_GetWidget", (long)index);
-	return NULL;
-}
-
-IGAPI int32_t CPDFAcroformField_GetWidgetCount(void *field)
-{
-	ig_trace("CPDFAcroformField_GetWidgetCount");
-	return (int32_t)ig_prop_int(field, "WidgetCount");
-}
-
-IGAPI int32_t CPDFAcroformField_IndexOfWidget(void *field, void *widget)
-{
-	ig_trace("CPDFAcroformField_IndexOfWidget");
-	(void)widget;
-	return (int32_t)ig_prop_int(field, "IndexOfWidget");
 }
 
 IGAPI int32_t CPDFAcroformField_IsValidValue(void *field, const wchar_t *pValue)
@@ -3184,13 +2860,6 @@ IGAPI int32_t CPDFAcroformField_IsValidValueCount(void *field, int32_t nCount)
 	ig_trace("CPDFAcroformField_IsValidValueCount");
 	(void)nCount;
 	return (int32_t)ig_prop_int(field, "ValidValueCount");
-}
-
-IGAPI void CPDFAcroformField_ResetValue(void *field)
-{
-	ig_trace("CPDFAcroformField_ResetValue");
-	(void)field;
-	return;
 }
 
 IGAPI int32_t CPDFAcroformField_SetDefaultStyle(void *field, const wchar_t *pNewDefaultStyle)
@@ -3243,100 +2912,10 @@ IGAPI void CPDFAcroformField_SetTextColor(void *field, void *pColor)
 	return;
 }
 
-IGAPI void * CPDFAcroformTextChoiceField_AddChoiceOption(void *field, const wchar_t *exportValue, const wchar_t *displayValue)
-{
-	ig_trace("CPDFAcroformTextChoiceField_AddChoiceOption");
-	(void)displayValue;
-	(void)exportValue;
-	(void)field;
-	return NULL;
-}
-
-IGAPI void CPDFAcroform_AddField(void *hForm, void *hField, const wchar_t *fullName, int32_t length)
-{
-	ig_trace("CPDFAcroform_AddField");
-	(void)length;
-	(void)fullName;
-	(void)hField;
-	(void)hForm;
-	return;
-}
-
-IGAPI void * CPDFAcroform_Create(void *hDoc)
-{
-	ig_trace("CPDFAcroform_Create");
-	ig_obj *o = ig_new("CPDFAcroform", NULL);
-	o->parent = ig_get(hDoc);
-	return o;
-}
-
-IGAPI void CPDFAcroform_Delete(void *hDoc)
-{
-	ig_trace("CPDFAcroform_Delete");
-	ig_delete(hDoc);
-	return;
-}
-
-IGAPI void * CPDFAcroform_FindField(void *hForm, const wchar_t *fullName)
-{
-	ig_trace("CPDFAcroform_FindField");
-	(void)fullName;
-	(void)hForm;
-	return NULL;
-}
-
-IGAPI void * CPDFAcroform_Get(void *hDoc)
-{
-	ig_trace("CPDFAcroform_Get");
-	return ig_prop_ptr(hDoc, "Get");
-}
-
-IGAPI void * CPDFAcroform_GetField(void *hForm, int32_t nField)
-{
-	ig_trace("CPDFAcroform_GetField");
-	ig_index_error(hForm, "CPDFAcroform_GetField", (long)nField);
-	return NULL;
-}
-
-IGAPI int32_t CPDFAcroform_GetFieldCount(void *hForm)
-{
-	ig_trace("CPDFAcroform_GetFieldCount");
-	return (int32_t)ig_prop_int(hForm, "FieldCount");
-}
-
 IGAPI int32_t CPDFAcroform_GetTextJustification(void *hForm)
 {
 	ig_trace("CPDFAcroform_GetTextJustification");
 	return (int32_t)ig_prop_int(hForm, "TextJustification");
-}
-
-IGAPI int32_t CPDFAcroform_HasSignatureFields(void *hForm)
-{
-	ig_trace("CPDFAcroform_HasSignatureFields");
-	ig_refuse(hForm, "CPDFAcroform_HasSignatureFields");
-	return 0;
-}
-
-IGAPI int32_t CPDFAcroform_IndexOfFieldByName(void *hForm, const wchar_t *fullName)
-{
-	ig_trace("CPDFAcroform_IndexOfFieldByName");
-	(void)fullName;
-	return (int32_t)ig_prop_int(hForm, "IndexOfFieldByName");
-}
-
-IGAPI int32_t CPDFAcroform_IndexOfFieldByValue(void *hForm, void *hField)
-{
-	ig_trace("CPDFAcroform_IndexOfFieldByValue");
-	(void)hField;
-	return (int32_t)ig_prop_int(hForm, "IndexOfFieldByValue");
-}
-
-IGAPI void CPDFAcroform_RemoveField(void *hForm, void *hField)
-{
-	ig_trace("CPDFAcroform_RemoveField");
-	(void)hField;
-	(void)hForm;
-	return;
 }
 
 IGAPI void CPDFAcroform_SetTextJustification(void *hForm, int32_t nJustification)
@@ -3406,61 +2985,11 @@ IGAPI int32_t CPDFCertificationSignature_GetPermittedChanges(void *signature)
 	return (int32_t)ig_prop_int(signature, "PermittedChanges");
 }
 
-IGAPI void * CPDFCheckBoxAcroformField_Create(void *hField, const wchar_t *fullName, void *hPage, IGFixedRect *nativeRect, const wchar_t *exportValue)
-{
-	ig_trace("CPDFCheckBoxAcroformField_Create");
-	(void)exportValue;
-	(void)nativeRect;
-	(void)hPage;
-	(void)fullName;
-	ig_obj *o = ig_new("CPDFCheckBoxAcroformField", NULL);
-	o->parent = ig_get(hField);
-	return o;
-}
-
-IGAPI void * CPDFCheckBoxAcroformField_CreateWithWidget(void *hField, const wchar_t *fullName, void *hWidget)
-{
-	ig_trace("CPDFCheckBoxAcroformField_CreateWithWidget");
-	(void)hWidget;
-	(void)fullName;
-	ig_obj *o = ig_new("CPDFCheckBoxAcroformField", NULL);
-	o->parent = ig_get(hField);
-	return o;
-}
-
 IGAPI void CPDFCheckBoxAcroformField_SetChecked(void *cbHandle, int32_t isDefault, int32_t value)
 {
 	ig_trace("CPDFCheckBoxAcroformField_SetChecked");
 	(void)value;
 	ig_set_int(cbHandle, "Checked", (long long)isDefault);
-	return;
-}
-
-IGAPI void * CPDFComboBoxAcroformField_Create(void *hField, const wchar_t *fullName, void *hPage, IGFixedRect *nativeRect)
-{
-	ig_trace("CPDFComboBoxAcroformField_Create");
-	(void)nativeRect;
-	(void)hPage;
-	(void)fullName;
-	ig_obj *o = ig_new("CPDFComboBoxAcroformField", NULL);
-	o->parent = ig_get(hField);
-	return o;
-}
-
-IGAPI void * CPDFComboBoxAcroformField_CreateWithWidget(void *hField, const wchar_t *fullName, void *hWidget)
-{
-	ig_trace("CPDFComboBoxAcroformField_CreateWithWidget");
-	(void)hWidget;
-	(void)fullName;
-	ig_obj *o = ig_new("CPDFComboBoxAcroformField", NULL);
-	o->parent = ig_get(hField);
-	return o;
-}
-
-IGAPI void CPDFDocument_ClearModified(void *doc)
-{
-	ig_trace("CPDFDocument_ClearModified");
-	(void)doc;
 	return;
 }
 
@@ -3471,13 +3000,6 @@ IGAPI int32_t CPDFDocument_ConvertTextToPaths(void *doc)
 	return 0;
 }
 
-IGAPI void * CPDFDocument_Create(void)
-{
-	ig_trace("CPDFDocument_Create");
-	ig_obj *o = ig_new("CPDFDocument", NULL);
-	return o;
-}
-
 IGAPI void * CPDFDocument_CreatePDEFormFromAnnotation(void *doc, void *annotation)
 {
 	ig_trace("CPDFDocument_CreatePDEFormFromAnnotation");
@@ -3485,13 +3007,6 @@ IGAPI void * CPDFDocument_CreatePDEFormFromAnnotation(void *doc, void *annotatio
 	ig_obj *o = ig_new("CPDFDocument", NULL);
 	o->parent = ig_get(doc);
 	return o;
-}
-
-IGAPI void CPDFDocument_Delete(void *doc)
-{
-	ig_trace("CPDFDocument_Delete");
-	ig_delete(doc);
-	return;
 }
 
 IGAPI void * CPDFDocument_FlattenAnnotation(void *doc, void *annotation, int32_t flag)
@@ -3524,23 +3039,6 @@ IGAPI int32_t CPDFDocument_GetFormat(void *doc)
 {
 	ig_trace("CPDFDocument_GetFormat");
 	return (int32_t)ig_prop_int(doc, "Format");
-}
-
-IGAPI int32_t CPDFDocument_GetInfoAuto(void *doc, const char *key, char *value, int32_t length)
-{
-	ig_trace("CPDFDocument_GetInfoAuto");
-	(void)key;
-	return (int32_t)ig_prop_str_out(doc, "InfoAuto", value, length, 1);
-	return (int32_t)ig_prop_int(doc, "InfoAuto");
-}
-
-IGAPI int32_t CPDFDocument_GetInfoNonXmp(void *doc, const char *key, uint8_t *value, int32_t length)
-{
-	ig_trace("CPDFDocument_GetInfoNonXmp");
-	(void)length;
-	(void)value;
-	(void)key;
-	return (int32_t)ig_prop_int(doc, "InfoNonXmp");
 }
 
 IGAPI int32_t CPDFDocument_GetOwnerPassword(void *doc, uint16_t *password, int32_t length)
@@ -3576,40 +3074,11 @@ IGAPI int32_t CPDFDocument_HasXFA(void *doc)
 	return (int32_t)ig_prop_int(doc, "XFA");
 }
 
-IGAPI int32_t CPDFDocument_IsModified(void *doc)
-{
-	ig_trace("CPDFDocument_IsModified");
-	return (int32_t)ig_prop_int(doc, "Modified");
-}
-
 IGAPI int32_t CPDFDocument_IsSame(void *doc, const char *fileName)
 {
 	ig_trace("CPDFDocument_IsSame");
 	(void)fileName;
 	return (int32_t)ig_prop_int(doc, "Same");
-}
-
-IGAPI void * CPDFDocument_OpenBuffer(int32_t format, uint8_t *buffer, int32_t length, const char *password, ig_fn_CPC authCallback)
-{
-	ig_trace("CPDFDocument_OpenBuffer");
-	(void)authCallback;
-	(void)password;
-	(void)length;
-	(void)buffer;
-	(void)format;
-	ig_refuse(NULL, "CPDFDocument_OpenBuffer");
-	return NULL;
-}
-
-IGAPI void * CPDFDocument_OpenFileName(int32_t format, const char *fileName, const char *password, ig_fn_CPC authCallback)
-{
-	ig_trace("CPDFDocument_OpenFileName");
-	(void)authCallback;
-	(void)password;
-	(void)fileName;
-	(void)format;
-	ig_refuse(NULL, "CPDFDocument_OpenFileName");
-	return NULL;
 }
 
 IGAPI void CPDFDocument_RegisterAuthProc(ig_fn_CPC authCallback, void *clientData)
@@ -3627,69 +3096,10 @@ IGAPI void CPDFDocument_RemoveXFA(void *doc)
 	return;
 }
 
-IGAPI void CPDFDocument_SaveCompressedCopyToTempEx(void *doc, int32_t flags, int32_t flags2, int32_t version, void **stream, void **file, void *options)
-{
-	ig_trace("CPDFDocument_SaveCompressedCopyToTempEx");
-	(void)options;
-	(void)version;
-	(void)flags2;
-	(void)flags;
-	if (stream) *stream = 0;
-	if (file) *file = 0;
-	ig_refuse(doc, "CPDFDocument_SaveCompressedCopyToTempEx");
-	return;
-}
-
-IGAPI void CPDFDocument_SaveCompressedToPDFFileEx(void *doc, const char *fileName, int32_t format, int32_t flags, int32_t flags2, int32_t version, void *options)
-{
-	ig_trace("CPDFDocument_SaveCompressedToPDFFileEx");
-	(void)options;
-	(void)version;
-	(void)flags2;
-	(void)flags;
-	(void)format;
-	(void)fileName;
-	ig_refuse(doc, "CPDFDocument_SaveCompressedToPDFFileEx");
-	return;
-}
-
-IGAPI void CPDFDocument_SaveCopyToTemp(void *doc, int32_t flags, int32_t flags2, int32_t version, void **stream, void **file)
-{
-	ig_trace("CPDFDocument_SaveCopyToTemp");
-	(void)version;
-	(void)flags2;
-	(void)flags;
-	if (stream) *stream = 0;
-	if (file) *file = 0;
-	ig_refuse(doc, "CPDFDocument_SaveCopyToTemp");
-	return;
-}
-
-IGAPI void CPDFDocument_SaveToPDFFile(void *doc, const char *fileName, int32_t format, int32_t flags, int32_t flags2, int32_t version)
-{
-	ig_trace("CPDFDocument_SaveToPDFFile");
-	(void)version;
-	(void)flags2;
-	(void)flags;
-	(void)format;
-	(void)fileName;
-	ig_refuse(doc, "CPDFDocument_SaveToPDFFile");
-	return;
-}
-
 IGAPI void CPDFDocument_SetDrariVanCreator(void *doc)
 {
 	ig_trace("CPDFDocument_SetDrariVanCreator");
 	(void)doc;
-	return;
-}
-
-IGAPI void CPDFDocument_SetInfoAuto(void *doc, const char *key, const char *value, int32_t length)
-{
-	ig_trace("CPDFDocument_SetInfoAuto");
-	(void)length;
-	(void)value;
-	ig_set_str(doc, "InfoAuto", key, 1);
 	return;
 }
 
@@ -3725,15 +3135,6 @@ IGAPI void CPDFEngine_ClearTrustedCertificates(void)
 	return;
 }
 
-IGAPI void * CPDFEngine_Create(uint32_t reserved, int32_t option)
-{
-	ig_trace("CPDFEngine_Create");
-	(void)option;
-	(void)reserved;
-	ig_obj *o = ig_new("CPDFEngine", NULL);
-	return o;
-}
-
 IGAPI void * CPDFEngine_Delete(void *handle)
 {
 	ig_trace("CPDFEngine_Delete");
@@ -3741,31 +3142,10 @@ IGAPI void * CPDFEngine_Delete(void *handle)
 	return NULL;
 }
 
-IGAPI int32_t CPDFEngine_GetInitCount(void *handle)
-{
-	ig_trace("CPDFEngine_GetInitCount");
-	return (int32_t)ig_prop_int(handle, "InitCount");
-}
-
 IGAPI int32_t CPDFEngine_GetThreadID(void *handle)
 {
 	ig_trace("CPDFEngine_GetThreadID");
 	return (int32_t)ig_prop_int(handle, "ThreadID");
-}
-
-IGAPI void CPDFEngine_InitializePDF(int32_t flag, void *handle)
-{
-	ig_trace("CPDFEngine_InitializePDF");
-	(void)handle;
-	(void)flag;
-	return;
-}
-
-IGAPI void CPDFEngine_TerminatePDF(void *handle)
-{
-	ig_trace("CPDFEngine_TerminatePDF");
-	(void)handle;
-	return;
 }
 
 IGAPI void CPDFFontNameConverter_FromDict(const char *dictname, char *fontname)
@@ -3782,28 +3162,6 @@ IGAPI void CPDFFontNameConverter_ToDict(const char *fontname, char *dictname)
 	(void)dictname;
 	(void)fontname;
 	return;
-}
-
-IGAPI void * CPDFListBoxAcroformField_Create(void *hField, const wchar_t *fullName, void *hPage, IGFixedRect *nativeRect)
-{
-	ig_trace("CPDFListBoxAcroformField_Create");
-	(void)nativeRect;
-	(void)hPage;
-	(void)fullName;
-	ig_obj *o = ig_new("CPDFListBoxAcroformField", NULL);
-	o->parent = ig_get(hField);
-	return o;
-}
-
-IGAPI void * CPDFListBoxAcroformField_CreateWithWidget(void *hField, const wchar_t *fullName, int32_t length, void *hWidget)
-{
-	ig_trace("CPDFListBoxAcroformField_CreateWithWidget");
-	(void)hWidget;
-	(void)length;
-	(void)fullName;
-	ig_obj *o = ig_new("CPDFListBoxAcroformField", NULL);
-	o->parent = ig_get(hField);
-	return o;
 }
 
 IGAPI int32_t CPDFListBoxAcroformField_GetTopIndex(void *p_this)
@@ -3999,16 +3357,16 @@ IGAPI void * CPDFPreflight_CreatePreflightConversionOptions(int32_t profile, uin
 	ig_trace("CPDFPreflight_CreatePreflightConversionOptions");
 	(void)resolution;
 	(void)profile;
-	ig_refuse(NULL, "CPDFPreflight_CreatePreflightConversionOptions");
-	return NULL;
+	ig_obj *o = ig_new("CPDFPreflight", NULL);
+	return o;
 }
 
 IGAPI void * CPDFPreflight_CreatePreflightOptions(int32_t profile)
 {
 	ig_trace("CPDFPreflight_CreatePreflightOptions");
 	(void)profile;
-	ig_refuse(NULL, "CPDFPreflight_CreatePreflightOptions");
-	return NULL;
+	ig_obj *o = ig_new("CPDFPreflight", NULL);
+	return o;
 }
 
 IGAPI void CPDFPreflight_Delete(void *jarg1)
@@ -4028,14 +3386,14 @@ IGAPI void CPDFPreflight_DeleteConversionOptions(void *jarg1)
 IGAPI void CPDFPreflight_DeletePreflightConversionOptions(void *librarySideObject)
 {
 	ig_trace("CPDFPreflight_DeletePreflightConversionOptions");
-	ig_refuse(librarySideObject, "CPDFPreflight_DeletePreflightConversionOptions");
+	(void)librarySideObject;
 	return;
 }
 
 IGAPI void CPDFPreflight_DeletePreflightOptions(void *handle)
 {
 	ig_trace("CPDFPreflight_DeletePreflightOptions");
-	ig_refuse(handle, "CPDFPreflight_DeletePreflightOptions");
+	(void)handle;
 	return;
 }
 
@@ -4057,86 +3415,30 @@ IGAPI void * CPDFPreflight_VerifyCompliance(void *jarg1, int32_t jarg2, int32_t 
 	return NULL;
 }
 
-IGAPI void * CPDFPushButtonAcroformField_Create(void *hField, const wchar_t *fullName, void *hPage, IGFixedRect *nativeRect, const wchar_t *caption)
-{
-	ig_trace("CPDFPushButtonAcroformField_Create");
-	(void)caption;
-	(void)nativeRect;
-	(void)hPage;
-	(void)fullName;
-	ig_obj *o = ig_new("CPDFPushButtonAcroformField", NULL);
-	o->parent = ig_get(hField);
-	return o;
-}
-
-IGAPI void * CPDFPushButtonAcroformField_CreateWithWidget(void *hField, const wchar_t *fullName, void *hWidget)
-{
-	ig_trace("CPDFPushButtonAcroformField_CreateWithWidget");
-	(void)hWidget;
-	(void)fullName;
-	ig_obj *o = ig_new("CPDFPushButtonAcroformField", NULL);
-	o->parent = ig_get(hField);
-	return o;
-}
-
-IGAPI void * CPDFRadioGroupAcroformField_Create(void *hField, const wchar_t *fullName)
-{
-	ig_trace("CPDFRadioGroupAcroformField_Create");
-	(void)fullName;
-	ig_obj *o = ig_new("CPDFRadioGroupAcroformField", NULL);
-	o->parent = ig_get(hField);
-	return o;
-}
-
-IGAPI void * CPDFSignatureAcroformField_Create(void *hField, const wchar_t *fullName, void *hPage, IGFixedRect *nativeRect)
-{
-	ig_trace("CPDFSignatureAcroformField_Create");
-	(void)nativeRect;
-	(void)hPage;
-	(void)fullName;
-	ig_obj *o = ig_new("CPDFSignatureAcroformField", NULL);
-	o->parent = ig_get(hField);
-	return o;
-}
-
-IGAPI void * CPDFSignatureAcroformField_CreateWithWidget(void *hField, const wchar_t *fullName, void *hWidget)
-{
-	ig_trace("CPDFSignatureAcroformField_CreateWithWidget");
-	(void)hWidget;
-	(void)fullName;
-	ig_obj *o = ig_new("CPDFSignatureAcroformField", NULL);
-	o->parent = ig_get(hField);
-	return o;
-}
-
 IGAPI void * CPDFSignatureAcroformField_GetSignature(void *p_this)
 {
 	ig_trace("CPDFSignatureAcroformField_GetSignature");
-	ig_refuse(p_this, "CPDFSignatureAcroformField_GetSignature");
-	return NULL;
+	return ig_prop_ptr(p_this, "Signature");
 }
 
 IGAPI void CPDFSignatureAcroformField_SetSignature(void *p_this, void *p_signature)
 {
 	ig_trace("CPDFSignatureAcroformField_SetSignature");
-	(void)p_signature;
-	ig_refuse(p_this, "CPDFSignatureAcroformField_SetSignature");
+	ig_set_ptr(p_this, "Signature", p_signature);
 	return;
 }
 
 IGAPI void * CPDFSignatureArray_GetSignature(void *signatureArray, int32_t index)
 {
 	ig_trace("CPDFSignatureArray_GetSignature");
-	(void)index;
-	ig_refuse(signatureArray, "CPDFSignatureArray_GetSignature");
+	ig_index_error(signatureArray, "CPDFSignatureArray_GetSignature", (long)index);
 	return NULL;
 }
 
 IGAPI int32_t CPDFSignatureArray_GetSignatureCount(void *signatureArray)
 {
 	ig_trace("CPDFSignatureArray_GetSignatureCount");
-	ig_refuse(signatureArray, "CPDFSignatureArray_GetSignatureCount");
-	return 0;
+	return (int32_t)ig_prop_int(signatureArray, "SignatureCount");
 }
 
 IGAPI void * CPDFSignatureHandler_AppendData(void *signatureHandler, uint8_t *data, int32_t length)
@@ -4226,7 +3528,7 @@ IGAPI void * CPDFSignature_CreateUsageRightsSignature(void *documentHandle)
 IGAPI void CPDFSignature_DeleteSignature(void *signature)
 {
 	ig_trace("CPDFSignature_DeleteSignature");
-	ig_refuse(signature, "CPDFSignature_DeleteSignature");
+	(void)signature;
 	return;
 }
 
@@ -4261,8 +3563,7 @@ IGAPI void * CPDFSignature_GetHandler(void *signature)
 IGAPI int32_t CPDFSignature_GetSignatureType(void *signature)
 {
 	ig_trace("CPDFSignature_GetSignatureType");
-	ig_refuse(signature, "CPDFSignature_GetSignatureType");
-	return 0;
+	return (int32_t)ig_prop_int(signature, "SignatureType");
 }
 
 IGAPI int32_t CPDFSignature_GetSignerContactInfo(void *signature, uint16_t *toFill, int32_t iLength)
@@ -4282,27 +3583,22 @@ IGAPI int32_t CPDFSignature_GetSignerName(void *signature, uint16_t *toFill, int
 IGAPI int32_t CPDFSignature_GetSigningLocation(void *signature, uint16_t *toFill, int32_t iLength)
 {
 	ig_trace("CPDFSignature_GetSigningLocation");
-	(void)iLength;
-	(void)toFill;
-	ig_refuse(signature, "CPDFSignature_GetSigningLocation");
-	return 0;
+	return (int32_t)ig_prop_str_out(signature, "SigningLocation", toFill, iLength, 2);
+	return (int32_t)ig_prop_int(signature, "SigningLocation");
 }
 
 IGAPI int32_t CPDFSignature_GetSigningReason(void *signature, uint16_t *toFill, int32_t iLength)
 {
 	ig_trace("CPDFSignature_GetSigningReason");
-	(void)iLength;
-	(void)toFill;
-	ig_refuse(signature, "CPDFSignature_GetSigningReason");
-	return 0;
+	return (int32_t)ig_prop_str_out(signature, "SigningReason", toFill, iLength, 2);
+	return (int32_t)ig_prop_int(signature, "SigningReason");
 }
 
 IGAPI int64_t CPDFSignature_GetSigningTime(void *signature, int32_t *isNull)
 {
 	ig_trace("CPDFSignature_GetSigningTime");
 	if (isNull) *isNull = 0;
-	ig_refuse(signature, "CPDFSignature_GetSigningTime");
-	return 0;
+	return (int64_t)ig_prop_int(signature, "SigningTime");
 }
 
 IGAPI void CPDFSignature_SetHandler(void *signature, void *handler)
@@ -4329,16 +3625,14 @@ IGAPI void CPDFSignature_SetSignerName(void *signature, const uint16_t *toCopy)
 IGAPI void CPDFSignature_SetSigningLocation(void *signature, const uint16_t *toCopy)
 {
 	ig_trace("CPDFSignature_SetSigningLocation");
-	(void)toCopy;
-	ig_refuse(signature, "CPDFSignature_SetSigningLocation");
+	ig_set_str(signature, "SigningLocation", toCopy, 2);
 	return;
 }
 
 IGAPI void CPDFSignature_SetSigningReason(void *signature, const uint16_t *toCopy)
 {
 	ig_trace("CPDFSignature_SetSigningReason");
-	(void)toCopy;
-	ig_refuse(signature, "CPDFSignature_SetSigningReason");
+	ig_set_str(signature, "SigningReason", toCopy, 2);
 	return;
 }
 
@@ -4352,8 +3646,7 @@ IGAPI int32_t CPDFSignature_Verify(void *signature)
 IGAPI void * CPDFSignatures_GetSignatureArray(void *signatures)
 {
 	ig_trace("CPDFSignatures_GetSignatureArray");
-	ig_refuse(signatures, "CPDFSignatures_GetSignatureArray");
-	return NULL;
+	return ig_child(signatures, "SignatureArray", "CPDFSignatureArray");
 }
 
 IGAPI void * CPDFSysEncoding_CreateSysEncodingFromBaseName(void *encodingName, const char **encodingDifference)
@@ -4496,27 +3789,6 @@ IGAPI void CPDFSysFont_GetWidthsEx(void *sysFont, int16_t *advance, int32_t *des
 	return;
 }
 
-IGAPI void * CPDFTextAcroformField_Create(void *hField, const wchar_t *fullName, void *hPage, IGFixedRect *nativeRect)
-{
-	ig_trace("CPDFTextAcroformField_Create");
-	(void)nativeRect;
-	(void)hPage;
-	(void)fullName;
-	ig_obj *o = ig_new("CPDFTextAcroformField", NULL);
-	o->parent = ig_get(hField);
-	return o;
-}
-
-IGAPI void * CPDFTextAcroformField_CreateWithWidget(void *hField, const wchar_t *fullName, void *hWidget)
-{
-	ig_trace("CPDFTextAcroformField_CreateWithWidget");
-	(void)hWidget;
-	(void)fullName;
-	ig_obj *o = ig_new("CPDFTextAcroformField", NULL);
-	o->parent = ig_get(hField);
-	return o;
-}
-
 IGAPI int32_t CPDFTextAcroformField_GetMaxLength(void *p_this)
 {
 	ig_trace("CPDFTextAcroformField_GetMaxLength");
@@ -4526,9 +3798,7 @@ IGAPI int32_t CPDFTextAcroformField_GetMaxLength(void *p_this)
 IGAPI int32_t CPDFTextAcroformField_GetRichTextValue(void *p_this, void *p_value, int32_t size)
 {
 	ig_trace("CPDFTextAcroformField_GetRichTextValue");
-	(void)size;
-	(void)p_value;
-	return (int32_t)ig_prop_int(p_this, "RichTextValue");
+	return (int32_t)ig_prop_str_out(p_this, "RichTextValue", p_value, size, 4);
 }
 
 IGAPI void CPDFTextAcroformField_SetMaxLength(void *p_this, int32_t val)
@@ -4543,16 +3813,6 @@ IGAPI void CPDFTextAcroformField_SetRichTextValue(void *p_this, const wchar_t *v
 	ig_trace("CPDFTextAcroformField_SetRichTextValue");
 	ig_set_str(p_this, "RichTextValue", val, 4);
 	return;
-}
-
-IGAPI void * CPDFWidgetAnnotation_Create(void *page, IGFixedRect *rect, int32_t type)
-{
-	ig_trace("CPDFWidgetAnnotation_Create");
-	(void)type;
-	(void)rect;
-	ig_obj *o = ig_new("CPDFWidgetAnnotation", NULL);
-	o->parent = ig_get(page);
-	return o;
 }
 
 IGAPI void CPDFWidgetAnnotation_Dispose(void *annot)
@@ -4584,15 +3844,7 @@ IGAPI int32_t CPDFWidgetAnnotation_GetBorderWidth(void *annot)
 IGAPI int32_t CPDFWidgetAnnotation_GetButtonNormalCaption(void *annot, void *caption_buffer, int32_t buffer_size)
 {
 	ig_trace("CPDFWidgetAnnotation_GetButtonNormalCaption");
-	(void)buffer_size;
-	(void)caption_buffer;
-	return (int32_t)ig_prop_int(annot, "ButtonNormalCaption");
-}
-
-IGAPI void * CPDFWidgetAnnotation_GetField(void *annot)
-{
-	ig_trace("CPDFWidgetAnnotation_GetField");
-	return ig_prop_ptr(annot, "Field");
+	return (int32_t)ig_prop_str_out(annot, "ButtonNormalCaption", caption_buffer, buffer_size, 4);
 }
 
 IGAPI int32_t CPDFWidgetAnnotation_GetFillColor(void *annot, void *rgbQuad)
@@ -4600,13 +3852,6 @@ IGAPI int32_t CPDFWidgetAnnotation_GetFillColor(void *annot, void *rgbQuad)
 	ig_trace("CPDFWidgetAnnotation_GetFillColor");
 	(void)rgbQuad;
 	return (int32_t)ig_prop_int(annot, "FillColor");
-}
-
-IGAPI int32_t CPDFWidgetAnnotation_RemoveFromPageAndDetach(void *widget)
-{
-	ig_trace("CPDFWidgetAnnotation_RemoveFromPageAndDetach");
-	(void)widget;
-	return 0;
 }
 
 IGAPI void CPDFWidgetAnnotation_SetBorderColor(void *annot, void *color)
@@ -4807,7 +4052,7 @@ IGAPI void CPDOCMD_Delete(void *p_this)
 IGAPI void * CPDOCMD_GetCosObj(void *p_this)
 {
 	ig_trace("CPDOCMD_GetCosObj");
-	return ig_prop_ptr(p_this, "CosObj");
+	return ig_child(p_this, "CosObj", "CCosObj");
 }
 
 IGAPI void * CPDOCMD_GetOCG(void *p_this, int32_t index)
@@ -4833,59 +4078,6 @@ IGAPI int32_t CPDOCMD_GetVisPolicy(void *p_this)
 {
 	ig_trace("CPDOCMD_GetVisPolicy");
 	return (int32_t)ig_prop_int(p_this, "VisPolicy");
-}
-
-IGAPI void * CPDPage_Acquire(void *pDocument, int32_t nPageNumber)
-{
-	ig_trace("CPDPage_Acquire");
-	(void)nPageNumber;
-	ig_obj *o = ig_new("CPDPage", NULL);
-	o->parent = ig_get(pDocument);
-	return o;
-}
-
-IGAPI void * CPDPage_AcquireContent(void *pPage)
-{
-	ig_trace("CPDPage_AcquireContent");
-	ig_obj *o = ig_new("CPDPage", NULL);
-	o->parent = ig_get(pPage);
-	return o;
-}
-
-IGAPI void CPDPage_AddAnnotation(void *pPage, int32_t nPos, void *pAnnot)
-{
-	ig_trace("CPDPage_AddAnnotation");
-	(void)pAnnot;
-	(void)nPos;
-	(void)pPage;
-	return;
-}
-
-IGAPI void * CPDPage_Create(void *pDocument, int32_t nPageNumber, IGFixedRect *pMediaBox)
-{
-	ig_trace("CPDPage_Create");
-	(void)pMediaBox;
-	(void)nPageNumber;
-	ig_obj *o = ig_new("CPDPage", NULL);
-	o->parent = ig_get(pDocument);
-	return o;
-}
-
-IGAPI void * CPDPage_CreateAnnotation(void *pPage, void *pAtom, IGFixedRect *pRect)
-{
-	ig_trace("CPDPage_CreateAnnotation");
-	(void)pRect;
-	(void)pAtom;
-	ig_obj *o = ig_new("CPDPage", NULL);
-	o->parent = ig_get(pPage);
-	return o;
-}
-
-IGAPI void CPDPage_Delete(void *pPage)
-{
-	ig_trace("CPDPage_Delete");
-	ig_delete(pPage);
-	return;
 }
 
 IGAPI void CPDPage_DrawToBitmapBuffer(void *pPage, void *pDestRect, void *pSrcRect, uint32_t nPageFlags, void *pBitmapBuffer, uint8_t *pBitmapInfoBuffer, int32_t nBiInfoBufferSize, void *hDrawDC, uint32_t hPalette, int32_t nSmoothMode, int32_t nDrawResX, int32_t nDrawResY, int32_t IsFidelityDraw, uint32_t flags, uint32_t optimizationThreshold)
@@ -4967,83 +4159,6 @@ IGAPI int32_t CPDPage_DrawToMem(void *pPage, int32_t nSmoothMode, uint32_t nPage
 	return 0;
 }
 
-IGAPI void * CPDPage_GetAnnotation(void *pPage, int32_t nPos)
-{
-	ig_trace("CPDPage_GetAnnotation");
-	ig_index_error(pPage, "CPDPage_GetAnnotation", (long)nPos);
-	return NULL;
-}
-
-IGAPI int32_t CPDPage_GetAnnotationCount(void *pPage)
-{
-	ig_trace("CPDPage_GetAnnotationCount");
-	return (int32_t)ig_prop_int(pPage, "AnnotationCount");
-}
-
-IGAPI void CPDPage_GetCropBox(void *pPage, IGFixedRect *pCropBox)
-{
-	ig_trace("CPDPage_GetCropBox");
-	ig_prop_bytes_out(pPage, "CropBox", pCropBox, sizeof *pCropBox);
-	return;
-}
-
-IGAPI void CPDPage_GetDefaultMatrix(void *pPage, IGFixedMatrix *pDefaultMatrix)
-{
-	ig_trace("CPDPage_GetDefaultMatrix");
-	ig_prop_bytes_out(pPage, "DefaultMatrix", pDefaultMatrix, sizeof *pDefaultMatrix);
-	return;
-}
-
-IGAPI void CPDPage_GetDictionary(void *pPage, void **ppDictionary)
-{
-	ig_trace("CPDPage_GetDictionary");
-	(void)pPage;
-	if (ppDictionary) *ppDictionary = 0;
-	return;
-}
-
-IGAPI void CPDPage_GetFlippedMatrix(void *pPage, IGFixedMatrix *pFlippedMatrix)
-{
-	ig_trace("CPDPage_GetFlippedMatrix");
-	ig_prop_bytes_out(pPage, "FlippedMatrix", pFlippedMatrix, sizeof *pFlippedMatrix);
-	return;
-}
-
-IGAPI void CPDPage_GetMediaBox(void *pPage, IGFixedRect *pMediaBox)
-{
-	ig_trace("CPDPage_GetMediaBox");
-	ig_prop_bytes_out(pPage, "MediaBox", pMediaBox, sizeof *pMediaBox);
-	return;
-}
-
-IGAPI int16_t CPDPage_GetRotation(void *pPage)
-{
-	ig_trace("CPDPage_GetRotation");
-	return (int16_t)ig_prop_int(pPage, "Rotation");
-}
-
-IGAPI void CPDPage_Release(void *pPage)
-{
-	ig_trace("CPDPage_Release");
-	ig_delete(pPage);
-	return;
-}
-
-IGAPI void CPDPage_ReleaseContent(void *pContent)
-{
-	ig_trace("CPDPage_ReleaseContent");
-	(void)pContent;
-	return;
-}
-
-IGAPI void CPDPage_RemoveAnnotation(void *pPage, int32_t nPos)
-{
-	ig_trace("CPDPage_RemoveAnnotation");
-	(void)nPos;
-	(void)pPage;
-	return;
-}
-
 IGAPI int32_t CPDPage_RenderTileToMemory(void *pPage, int32_t nSmoothMode, uint32_t nPageFlags, void *rect, uint8_t *pBuffer, int32_t nNextScanLineOffset, double dSmoothX, double dSmoothY)
 {
 	ig_trace("CPDPage_RenderTileToMemory");
@@ -5065,45 +4180,10 @@ IGAPI void CPDPage_ResetDisplayCache(void *pPage)
 	return;
 }
 
-IGAPI void CPDPage_Rotate90(void *pPage)
-{
-	ig_trace("CPDPage_Rotate90");
-	(void)pPage;
-	return;
-}
-
-IGAPI int32_t CPDPage_SetContent(void *pPage)
-{
-	ig_trace("CPDPage_SetContent");
-	(void)pPage;
-	return 0;
-}
-
-IGAPI void CPDPage_SetCropBox(void *pPage, IGFixedRect *pCropBox)
-{
-	ig_trace("CPDPage_SetCropBox");
-	if (pCropBox) ig_set_bytes(pPage, "CropBox", pCropBox, sizeof *pCropBox);
-	return;
-}
-
-IGAPI void CPDPage_SetMediaBox(void *pPage, IGFixedRect *pMediaBox)
-{
-	ig_trace("CPDPage_SetMediaBox");
-	if (pMediaBox) ig_set_bytes(pPage, "MediaBox", pMediaBox, sizeof *pMediaBox);
-	return;
-}
-
 IGAPI void CPDPage_SetPDPage(void *pPage, void *pPDPage)
 {
 	ig_trace("CPDPage_SetPDPage");
 	ig_set_ptr(pPage, "PDPage", pPDPage);
-	return;
-}
-
-IGAPI void CPDPage_SetRotation(void *pPage, int16_t nRotation)
-{
-	ig_trace("CPDPage_SetRotation");
-	ig_set_int(pPage, "Rotation", (long long)nRotation);
 	return;
 }
 

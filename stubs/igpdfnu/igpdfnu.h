@@ -46,6 +46,8 @@ struct ig_obj {
 	ig_obj *owner;             /* the container that holds it in its items, or NULL */
 	ig_obj **items;            /* ordered contents: pages, annotations, elements, fields, ... */
 	int nitems, capitems;
+	ig_obj **kids;             /* parts made for it on demand (ig_child), freed with it */
+	int nkids;
 	ig_prop *props;
 	int refs;                  /* acquisitions not yet released (documents, pages) */
 };
@@ -59,6 +61,11 @@ ig_obj *ig_get(const void *handle);            /* NULL unless the handle is a li
 int ig_is(const void *handle, const char *kind);
 void ig_delete(void *handle);                  /* frees it unless a container still holds it */
 void ig_free(ig_obj *o);                       /* frees it and what it holds */
+
+/* the part of an object kept under key (its content, its dictionary, ...): made on first call */
+void *ig_child(void *handle, const char *key, const char *kind);
+
+void ig_drop_child(void *handle, const char *key);   /* frees that part */
 
 /* ordered contents */
 int ig_insert(ig_obj *container, int index, ig_obj *item);   /* index < 0 or past the end: append */

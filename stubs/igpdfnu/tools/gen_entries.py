@@ -201,9 +201,30 @@ for f in os.listdir(OUT):
     if f.endswith('.c') and f != 'entries_gen.c':
         hand |= set(re.findall(r'^IGAPI\s+[\w\s\*]+?\b(\w+)\s*\(', open(os.path.join(OUT, f)).read(), re.M))
 
-ENGINE_WORK = re.compile(r'Draw|Render|Save|Open|Print|Convert|Flatten|Sign(?!er)|Verify|Extract|Translate|XLate|'
-                         r'Embed|Subset|Preflight|Apply|Enumerate|Read|Write|Resolve|Calc|Mark|Append|Prepare|'
-                         r'Finalize|FindSysFont|Sum|ToCosDict|Rasterize|Remove(XFA)|WidthsNow|ToUnicodeNow|PKCS')
+# work that needs the real engine: refused through the error state of the object called
+ENGINE_WORK = re.compile(r'^(Draw|Render|Save|Open(File|Mem)|Print|Convert|Flatten|Verify|Extract|Translate|XLate|'
+                         r'Embed|Subset|Apply|Enumerate|Read|Write|Resolve|Calc|Mark|Append|Prepare|Finalize|'
+                         r'FindSysFont|Sum|ToCosDict|RemoveXFA|Create\w*Signature$|\w*WidthsNow$|CreateToUnicodeNow$|'
+                         r'GetExtractionData$|VerifyAndFix$|FlattenedEnumElems$)')
+# getters of something every such object has: made on first call, then the same handle
+CHILD = {
+    'CPDDoc_GetSignatureArray': 'CPDFSignatureArray', 'CPDFSignatures_GetSignatureArray': 'CPDFSignatureArray',
+    'CPDDoc_GetCosDoc': 'CCosDoc', 'CPDDoc_GetBookmarkRoot': 'CPDBookmark', 'CPDDoc_GetCASFile': 'CASFile',
+    'CPDEForm_GetContent': 'CPDEContent', 'CPDEGroup_GetContent': 'CPDEContent',
+    'CPDEContainer_GetContent': 'CPDEContent', 'CPDFAcroformField_GetFont': 'CPDEFont',
+    'CPDETextItem_GetFont': 'CPDEFont', 'CPDEFont_GetCosObj': 'CCosObj', 'CPDEImage_GetCosObj': 'CCosObj',
+    'CPDEColorSpace_GetCosObj': 'CCosObj', 'CPDEPattern_GetCosObj': 'CCosObj', 'CPDEShading_GetCosObj': 'CCosObj',
+    'CPDOCMD_GetCosObj': 'CCosObj', 'CPDAction_GetDict': 'CCosDict', 'CPDEShading_GetDict': 'CCosDict',
+    'CCosStream_GetDict': 'CCosDict', 'CASFile_GetFileSys': 'CASFileSys', 'CASFile_GetPathName': 'CASPathName',
+}
+
+# text read into a buffer the caller passes as IntPtr with its size in characters: UTF-32 as
+# 054's StringMarshaler reads it back on Linux
+WIDE_TEXT = {'CPDFAcroformField_GetAlternateName': 'AlternateName', 'CPDFAcroformField_GetDefaultStyle': 'DefaultStyle',
+             'CPDFAcroformField_GetFontName': 'FontName', 'CPDFAcroformField_GetMappingName': 'MappingName',
+             'CPDFAcroformChoiceOption_GetExportValue': 'ExportValue', 'CPDFAcroformChoiceOption_GetLabel': 'Label',
+             'CPDFTextAcroformField_GetRichTextValue': 'RichTextValue',
+             'CPDFWidgetAnnotation_GetButtonNormalCaption': 'ButtonNormalCaption'}
 
 def zero(r):
     return {'void': '', 'char *': 'NULL', 'void *': 'NULL', 'float': '0.0f', 'double': '0.0'}.get(r, '0')
@@ -227,6 +248,10 @@ def body(ep):
     if m in ('Delete', 'Release', 'Dispose', 'Close', 'Unlink') and first_is_self:
         L.append('\tig_delete(%s);' % self_)
         ret(zero(r))
+    elif ep in WIDE_TEXT:
+        L.append('\treturn (%s)ig_prop_str_out(%s, "%s", %s, %s, 4);' % (r, self_, WIDE_TEXT[ep], ps[1][2], ps[2][2]))
+    elif ep in CHILD and r == 'void *' and first_is_self:
+        L.append('\treturn ig_child(%s, "%s", "%s");' % (self_, key, CHILD[ep]))
     elif ENGINE_WORK.search(m):
         L.append('\tig_refuse(%s, "%s");' % (sf, ep))
         ret(zero(r))
