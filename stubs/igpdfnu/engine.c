@@ -553,6 +553,14 @@ IGAPI int32_t CPDPage_SetContent(void *pPage)
 	return data != NULL;
 }
 
+/* the catalog, part of the document */
+IGAPI void CPDDoc_GetRoot(void *doc, void **root)
+{
+	ig_trace("CPDDoc_GetRoot");
+	if (root != NULL)
+		*root = ig_child(doc_of(doc), "Root", "CCosDict");
+}
+
 IGAPI void CPDPage_GetDictionary(void *pPage, void **ppDictionary)
 {
 	ig_trace("CPDPage_GetDictionary");
@@ -1364,4 +1372,30 @@ IGAPI void CPDFAcroformChoiceField_ClearDefaultSelection(void *field)
 {
 	ig_trace("CPDFAcroformChoiceField_ClearDefaultSelection");
 	clear_selected(field, "DefaultSelected");
+}
+
+/* ---------- atoms: names kept once, handed out as their number ---------- */
+
+static char **atoms;
+static long natoms;
+
+IGAPI void *AtomFromString(const char *param0)
+{
+	ig_trace("AtomFromString");
+	if (param0 == NULL)
+		return NULL;
+	for (long i = 0; i < natoms; i++)
+		if (strcmp(atoms[i], param0) == 0)
+			return (void *)(intptr_t)(i + 1);
+	atoms = realloc(atoms, (size_t)(natoms + 1) * sizeof *atoms);
+	atoms[natoms++] = ig_strdup8(param0);
+	return (void *)(intptr_t)natoms;
+}
+
+/* the caller frees the text it gets (an LPStr return value) */
+IGAPI char *AtomGetString(void *param0)
+{
+	ig_trace("AtomGetString");
+	intptr_t i = (intptr_t)param0;
+	return ig_strdup8(i >= 1 && i <= natoms ? atoms[i - 1] : "");
 }

@@ -17,20 +17,6 @@ typedef uint16_t (*ig_fn_FontEnumerateProc)(void *, void *);
 typedef int32_t (*ig_fn_ReadProc)(void *, int32_t, void *);
 typedef int32_t (*ig_fn_WriteProc)(void *, int32_t, void *);
 
-IGAPI void * AtomFromString(const char *param0)
-{
-	ig_trace("AtomFromString");
-	(void)param0;
-	return NULL;
-}
-
-IGAPI char * AtomGetString(void *param0)
-{
-	ig_trace("AtomGetString");
-	(void)param0;
-	return NULL;
-}
-
 IGAPI void * CASFileSys_Create(void)
 {
 	ig_trace("CASFileSys_Create");
@@ -254,100 +240,6 @@ IGAPI void * CCosArray_Create(void *document, uint16_t isIndirect, uint32_t leng
 	return o;
 }
 
-IGAPI void * CCosArray_Get(void *pArray, uint32_t index)
-{
-	ig_trace("CCosArray_Get");
-	ig_index_error(pArray, "CCosArray_Get", (long)index);
-	return NULL;
-}
-
-IGAPI int32_t CCosArray_GetLength(void *pArray)
-{
-	ig_trace("CCosArray_GetLength");
-	return (int32_t)ig_prop_int(pArray, "Length");
-}
-
-IGAPI void CCosArray_Put(void *pArray, int32_t index, void *value)
-{
-	ig_trace("CCosArray_Put");
-	(void)value;
-	(void)index;
-	(void)pArray;
-	return;
-}
-
-IGAPI void CCosArray_PutBool(void *pArray, int32_t index, uint16_t isIndirect, uint16_t value)
-{
-	ig_trace("CCosArray_PutBool");
-	(void)value;
-	(void)isIndirect;
-	(void)index;
-	(void)pArray;
-	return;
-}
-
-IGAPI void CCosArray_PutFixed(void *pArray, int32_t index, uint16_t isIndirect, int32_t value)
-{
-	ig_trace("CCosArray_PutFixed");
-	(void)value;
-	(void)isIndirect;
-	(void)index;
-	(void)pArray;
-	return;
-}
-
-IGAPI void CCosArray_PutInt(void *pArray, int32_t index, uint16_t isIndirect, int32_t value)
-{
-	ig_trace("CCosArray_PutInt");
-	(void)value;
-	(void)isIndirect;
-	(void)index;
-	(void)pArray;
-	return;
-}
-
-IGAPI void CCosArray_PutName(void *pArray, int32_t index, uint16_t isIndirect, void *name)
-{
-	ig_trace("CCosArray_PutName");
-	(void)name;
-	(void)isIndirect;
-	(void)index;
-	(void)pArray;
-	return;
-}
-
-IGAPI void CCosArray_Remove(void *pArray, void *value)
-{
-	ig_trace("CCosArray_Remove");
-	(void)value;
-	(void)pArray;
-	return;
-}
-
-IGAPI void CCosArray_RemoveNth(void *pArray, int32_t index)
-{
-	ig_trace("CCosArray_RemoveNth");
-	(void)index;
-	(void)pArray;
-	return;
-}
-
-IGAPI void * CCosBool_Create(void *param0, uint16_t param1, uint16_t param2)
-{
-	ig_trace("CCosBool_Create");
-	(void)param2;
-	(void)param1;
-	ig_obj *o = ig_new("CCosBool", NULL);
-	o->parent = ig_get(param0);
-	return o;
-}
-
-IGAPI int32_t CCosBool_GetVal(void *param0)
-{
-	ig_trace("CCosBool_GetVal");
-	return (int32_t)ig_prop_int(param0, "Val");
-}
-
 IGAPI void * CCosDict_Create(void *document, uint16_t isIndirect, uint32_t length)
 {
 	ig_trace("CCosDict_Create");
@@ -358,137 +250,11 @@ IGAPI void * CCosDict_Create(void *document, uint16_t isIndirect, uint32_t lengt
 	return o;
 }
 
-IGAPI void * CCosDict_Get(void *pDict, void *key)
-{
-	ig_trace("CCosDict_Get");
-	(void)key;
-	return ig_prop_ptr(pDict, "Get");
-}
-
-IGAPI int32_t CCosDict_Known(void *pDict, void *key)
-{
-	ig_trace("CCosDict_Known");
-	(void)key;
-	return (int32_t)ig_prop_int(pDict, "Known");
-}
-
-IGAPI void CCosDict_Put(void *pDict, void *key, void *value)
-{
-	ig_trace("CCosDict_Put");
-	(void)value;
-	(void)key;
-	(void)pDict;
-	return;
-}
-
-IGAPI void CCosDict_PutBool(void *pDict, void *key, uint16_t isIndirect, uint16_t value)
-{
-	ig_trace("CCosDict_PutBool");
-	(void)value;
-	(void)isIndirect;
-	(void)key;
-	(void)pDict;
-	return;
-}
-
-IGAPI void CCosDict_PutFixed(void *pDict, void *key, uint16_t isIndirect, int32_t value)
-{
-	ig_trace("CCosDict_PutFixed");
-	(void)value;
-	(void)isIndirect;
-	(void)key;
-	(void)pDict;
-	return;
-}
-
-IGAPI void CCosDict_PutInt(void *pDict, void *key, uint16_t isIndirect, int32_t value)
-{
-	ig_trace("CCosDict_PutInt");
-	(void)value;
-	(void)isIndirect;
-	(void)key;
-	(void)pDict;
-	return;
-}
-
-IGAPI void CCosDict_PutName(void *pDict, void *key, uint16_t isIndirect, void *name)
-{
-	ig_trace("CCosDict_PutName");
-	(void)name;
-	(void)isIndirect;
-	(void)key;
-	(void)pDict;
-	return;
-}
-
-IGAPI void CCosDict_Remove(void *pDict, void *key)
-{
-	ig_trace("CCosDict_Remove");
-	(void)key;
-	(void)pDict;
-	return;
-}
-
 IGAPI void CCosDoc_Release(void *handle)
 {
 	ig_trace("CCosDoc_Release");
 	ig_delete(handle);
 	return;
-}
-
-IGAPI void * CCosFixed_Create(void *param0, uint16_t param1, int32_t param2)
-{
-	ig_trace("CCosFixed_Create");
-	(void)param2;
-	(void)param1;
-	ig_obj *o = ig_new("CCosFixed", NULL);
-	o->parent = ig_get(param0);
-	return o;
-}
-
-IGAPI int32_t CCosFixed_GetVal(void *param0)
-{
-	ig_trace("CCosFixed_GetVal");
-	return (int32_t)ig_prop_int(param0, "Val");
-}
-
-IGAPI void * CCosInt_Create(void *param0, uint16_t param1, int32_t param2)
-{
-	ig_trace("CCosInt_Create");
-	(void)param2;
-	(void)param1;
-	ig_obj *o = ig_new("CCosInt", NULL);
-	o->parent = ig_get(param0);
-	return o;
-}
-
-IGAPI int32_t CCosInt_GetVal(void *param0)
-{
-	ig_trace("CCosInt_GetVal");
-	return (int32_t)ig_prop_int(param0, "Val");
-}
-
-IGAPI void * CCosName_Create(void *param0, uint16_t param1, void *param2)
-{
-	ig_trace("CCosName_Create");
-	(void)param2;
-	(void)param1;
-	ig_obj *o = ig_new("CCosName", NULL);
-	o->parent = ig_get(param0);
-	return o;
-}
-
-IGAPI void * CCosName_GetVal(void *param0)
-{
-	ig_trace("CCosName_GetVal");
-	return ig_prop_ptr(param0, "Val");
-}
-
-IGAPI void * CCosNull_Create(void)
-{
-	ig_trace("CCosNull_Create");
-	ig_obj *o = ig_new("CCosNull", NULL);
-	return o;
 }
 
 IGAPI void * CCosObj_Delete(void *param0)
@@ -508,12 +274,6 @@ IGAPI int32_t CCosObj_GetID(void *param0)
 {
 	ig_trace("CCosObj_GetID");
 	return (int32_t)ig_prop_int(param0, "ID");
-}
-
-IGAPI int32_t CCosObj_GetType(void *param0)
-{
-	ig_trace("CCosObj_GetType");
-	return (int32_t)ig_prop_int(param0, "Type");
 }
 
 IGAPI void * CCosStream_Create(void *param0, void *param1)
@@ -537,25 +297,6 @@ IGAPI int32_t CCosStream_GetVal(void *param0, uint8_t *param1, int32_t param2, i
 	(void)param2;
 	(void)param1;
 	if (param3) *param3 = 0;
-	return (int32_t)ig_prop_int(param0, "Val");
-}
-
-IGAPI void * CCosString_Create(void *param0, uint16_t param1, const char *param2, int32_t param3)
-{
-	ig_trace("CCosString_Create");
-	(void)param3;
-	(void)param2;
-	(void)param1;
-	ig_obj *o = ig_new("CCosString", NULL);
-	o->parent = ig_get(param0);
-	return o;
-}
-
-IGAPI int32_t CCosString_GetVal(void *param0, char *param1, int32_t param2, int32_t *param3)
-{
-	ig_trace("CCosString_GetVal");
-	if (param3) *param3 = 0;
-	return (int32_t)ig_prop_str_out(param0, "Val", param1, param2, 1);
 	return (int32_t)ig_prop_int(param0, "Val");
 }
 
@@ -620,55 +361,6 @@ IGAPI void * CPDAction_GetType(void *handle)
 	return ig_prop_ptr(handle, "Type");
 }
 
-IGAPI void CPDBookmark_AddChild(void *p_this, void *child)
-{
-	ig_trace("CPDBookmark_AddChild");
-	(void)child;
-	(void)p_this;
-	return;
-}
-
-IGAPI void * CPDBookmark_AddNewChild(void *p_this, const char *text)
-{
-	ig_trace("CPDBookmark_AddNewChild");
-	(void)text;
-	(void)p_this;
-	return NULL;
-}
-
-IGAPI void * CPDBookmark_AddNewSibling(void *p_this, const char *text)
-{
-	ig_trace("CPDBookmark_AddNewSibling");
-	(void)text;
-	(void)p_this;
-	return NULL;
-}
-
-IGAPI void CPDBookmark_AddNext(void *p_this, void *bookmark)
-{
-	ig_trace("CPDBookmark_AddNext");
-	(void)bookmark;
-	(void)p_this;
-	return;
-}
-
-IGAPI void CPDBookmark_AddPrev(void *p_this, void *bookmark)
-{
-	ig_trace("CPDBookmark_AddPrev");
-	(void)bookmark;
-	(void)p_this;
-	return;
-}
-
-IGAPI void CPDBookmark_AddSubtree(void *p_this, void *subtree, const char *sourceTitle)
-{
-	ig_trace("CPDBookmark_AddSubtree");
-	(void)sourceTitle;
-	(void)subtree;
-	(void)p_this;
-	return;
-}
-
 IGAPI void CPDBookmark_Delete(void *p_this)
 {
 	ig_trace("CPDBookmark_Delete");
@@ -682,32 +374,11 @@ IGAPI void * CPDBookmark_GetAction(void *p_this)
 	return ig_prop_ptr(p_this, "Action");
 }
 
-IGAPI void * CPDBookmark_GetByTitle(void *p_this, const char *title, int32_t titleLength, int32_t maxDepth)
-{
-	ig_trace("CPDBookmark_GetByTitle");
-	(void)maxDepth;
-	(void)titleLength;
-	(void)title;
-	return ig_prop_ptr(p_this, "ByTitle");
-}
-
 IGAPI int32_t CPDBookmark_GetColor(void *p_this, void *color)
 {
 	ig_trace("CPDBookmark_GetColor");
 	(void)color;
 	return (int32_t)ig_prop_int(p_this, "Color");
-}
-
-IGAPI int32_t CPDBookmark_GetCount(void *p_this)
-{
-	ig_trace("CPDBookmark_GetCount");
-	return (int32_t)ig_prop_int(p_this, "Count");
-}
-
-IGAPI void * CPDBookmark_GetFirstChild(void *p_this)
-{
-	ig_trace("CPDBookmark_GetFirstChild");
-	return ig_prop_ptr(p_this, "FirstChild");
 }
 
 IGAPI int32_t CPDBookmark_GetFlags(void *p_this)
@@ -716,60 +387,10 @@ IGAPI int32_t CPDBookmark_GetFlags(void *p_this)
 	return (int32_t)ig_prop_int(p_this, "Flags");
 }
 
-IGAPI int32_t CPDBookmark_GetIndent(void *p_this)
-{
-	ig_trace("CPDBookmark_GetIndent");
-	return (int32_t)ig_prop_int(p_this, "Indent");
-}
-
-IGAPI void * CPDBookmark_GetLastChild(void *p_this)
-{
-	ig_trace("CPDBookmark_GetLastChild");
-	return ig_prop_ptr(p_this, "LastChild");
-}
-
-IGAPI void * CPDBookmark_GetNext(void *p_this)
-{
-	ig_trace("CPDBookmark_GetNext");
-	return ig_prop_ptr(p_this, "Next");
-}
-
-IGAPI void * CPDBookmark_GetParent(void *p_this)
-{
-	ig_trace("CPDBookmark_GetParent");
-	return ig_prop_ptr(p_this, "Parent");
-}
-
-IGAPI void * CPDBookmark_GetPrev(void *p_this)
-{
-	ig_trace("CPDBookmark_GetPrev");
-	return ig_prop_ptr(p_this, "Prev");
-}
-
-IGAPI int32_t CPDBookmark_GetTitle(void *p_this, char *buffer, int32_t bufferSize)
-{
-	ig_trace("CPDBookmark_GetTitle");
-	return (int32_t)ig_prop_str_out(p_this, "Title", buffer, bufferSize, 1);
-	return (int32_t)ig_prop_int(p_this, "Title");
-}
-
-IGAPI int32_t CPDBookmark_HasChildren(void *p_this)
-{
-	ig_trace("CPDBookmark_HasChildren");
-	return (int32_t)ig_prop_int(p_this, "Children");
-}
-
 IGAPI int32_t CPDBookmark_IsOpen(void *p_this)
 {
 	ig_trace("CPDBookmark_IsOpen");
 	return (int32_t)ig_prop_int(p_this, "Open");
-}
-
-IGAPI void CPDBookmark_Remove(void *p_this)
-{
-	ig_trace("CPDBookmark_Remove");
-	(void)p_this;
-	return;
 }
 
 IGAPI void CPDBookmark_RemoveAction(void *p_this)
@@ -805,21 +426,6 @@ IGAPI void CPDBookmark_SetOpen(void *p_this, int32_t value)
 {
 	ig_trace("CPDBookmark_SetOpen");
 	ig_set_int(p_this, "Open", (long long)value);
-	return;
-}
-
-IGAPI void CPDBookmark_SetTitle(void *p_this, const char *title, int32_t length)
-{
-	ig_trace("CPDBookmark_SetTitle");
-	(void)length;
-	ig_set_str(p_this, "Title", title, 1);
-	return;
-}
-
-IGAPI void CPDBookmark_Unlink(void *p_this)
-{
-	ig_trace("CPDBookmark_Unlink");
-	ig_delete(p_this);
 	return;
 }
 
@@ -970,14 +576,6 @@ IGAPI int32_t CPDDoc_GetOCGsCount(void *doc)
 	return (int32_t)ig_prop_int(doc, "OCGsCount");
 }
 
-IGAPI void CPDDoc_GetRoot(void *doc, void **root)
-{
-	ig_trace("CPDDoc_GetRoot");
-	(void)doc;
-	if (root) *root = 0;
-	return;
-}
-
 IGAPI void * CPDDoc_GetSecurityData(void *doc)
 {
 	ig_trace("CPDDoc_GetSecurityData");
@@ -1053,23 +651,6 @@ IGAPI int32_t CPDDoc_VerifySignatures(void *doc)
 	return 0;
 }
 
-IGAPI void CPDEClip_AddElem(void *pdeClip, int32_t precedingIdx, void *pdeElement)
-{
-	ig_trace("CPDEClip_AddElem");
-	(void)pdeElement;
-	(void)precedingIdx;
-	(void)pdeClip;
-	return;
-}
-
-IGAPI void * CPDEClip_Copy(void *pdeClip)
-{
-	ig_trace("CPDEClip_Copy");
-	ig_obj *o = ig_new("CPDEClip", NULL);
-	o->parent = ig_get(pdeClip);
-	return o;
-}
-
 IGAPI void * CPDEClip_Create(void)
 {
 	ig_trace("CPDEClip_Create");
@@ -1083,34 +664,6 @@ IGAPI void CPDEClip_FlattenedEnumElems(void *pdeClip, ig_fn_FlattenCallback pEnu
 	(void)pEnumFuncUserData;
 	(void)pEnumFunc;
 	ig_refuse(pdeClip, "CPDEClip_FlattenedEnumElems");
-	return;
-}
-
-IGAPI void * CPDEClip_GetElement(void *pdeClip, int32_t index)
-{
-	ig_trace("CPDEClip_GetElement");
-	ig_index_error(pdeClip, "CPDEClip_GetElement", (long)index);
-	return NULL;
-}
-
-IGAPI int32_t CPDEClip_GetElementCount(void *pdeClip)
-{
-	ig_trace("CPDEClip_GetElementCount");
-	return (int32_t)ig_prop_int(pdeClip, "ElementCount");
-}
-
-IGAPI int32_t CPDEClip_GetElementCountNoThrow(void *pdeClip)
-{
-	ig_trace("CPDEClip_GetElementCountNoThrow");
-	return (int32_t)ig_prop_int(pdeClip, "ElementCountNoThrow");
-}
-
-IGAPI void CPDEClip_RemoveElements(void *pdeClip, int32_t index, int32_t nCount)
-{
-	ig_trace("CPDEClip_RemoveElements");
-	(void)nCount;
-	(void)index;
-	(void)pdeClip;
 	return;
 }
 
@@ -1385,8 +938,8 @@ IGAPI void CPDEElement_SetClip(void *pdeElement, void *clip)
 IGAPI void CPDEElement_SetFillOpacity(void *pdeElement, void *document, int32_t opacity)
 {
 	ig_trace("CPDEElement_SetFillOpacity");
-	(void)opacity;
-	ig_set_ptr(pdeElement, "FillOpacity", document);
+	(void)document;
+	ig_set_int(pdeElement, "FillOpacity", (long long)opacity);
 	return;
 }
 
@@ -1408,16 +961,16 @@ IGAPI void CPDEElement_SetMatrix(void *pdeElement, IGFixedMatrix *matrix)
 IGAPI void CPDEElement_SetSoftMask(void *element, void *document, void *mask)
 {
 	ig_trace("CPDEElement_SetSoftMask");
-	(void)mask;
-	ig_set_ptr(element, "SoftMask", document);
+	(void)document;
+	ig_set_ptr(element, "SoftMask", mask);
 	return;
 }
 
 IGAPI void CPDEElement_SetStrokeOpacity(void *pdeElement, void *document, int32_t opacity)
 {
 	ig_trace("CPDEElement_SetStrokeOpacity");
-	(void)opacity;
-	ig_set_ptr(pdeElement, "StrokeOpacity", document);
+	(void)document;
+	ig_set_int(pdeElement, "StrokeOpacity", (long long)opacity);
 	return;
 }
 
@@ -2233,46 +1786,12 @@ IGAPI void CPDESoftMask_SetXGroup(void *pSoftMask, void *pForm)
 	return;
 }
 
-IGAPI int32_t CPDETextItem_CopyText(void *item, void *buffer, int32_t bufferSize)
-{
-	ig_trace("CPDETextItem_CopyText");
-	(void)bufferSize;
-	(void)buffer;
-	(void)item;
-	return 0;
-}
-
-IGAPI void * CPDETextItem_Create(const char *text, int32_t length, void *font, void *graphicsState, void *textState, IGFixedMatrix *textMatrix)
-{
-	ig_trace("CPDETextItem_Create");
-	(void)textMatrix;
-	(void)textState;
-	(void)graphicsState;
-	(void)length;
-	(void)text;
-	ig_obj *o = ig_new("CPDETextItem", NULL);
-	o->parent = ig_get(font);
-	return o;
-}
-
-IGAPI void * CPDETextItem_GetFont(void *item)
-{
-	ig_trace("CPDETextItem_GetFont");
-	return ig_child(item, "Font", "CPDEFont");
-}
-
 IGAPI void CPDETextItem_GetGState(void *item, void *graphicsState)
 {
 	ig_trace("CPDETextItem_GetGState");
 	(void)graphicsState;
 	(void)item;
 	return;
-}
-
-IGAPI int32_t CPDETextItem_GetTextLen(void *item)
-{
-	ig_trace("CPDETextItem_GetTextLen");
-	return (int32_t)ig_prop_int(item, "TextLen");
 }
 
 IGAPI void CPDETextItem_GetTextMatrix(void *item, int32_t characterIndex, IGFixedMatrix *matrix)
@@ -2288,41 +1807,6 @@ IGAPI void CPDETextItem_GetTextState(void *item, void *textState)
 	ig_trace("CPDETextItem_GetTextState");
 	(void)textState;
 	(void)item;
-	return;
-}
-
-IGAPI void CPDETextItem_RemoveChars(void *item, int32_t startIndex, int32_t count)
-{
-	ig_trace("CPDETextItem_RemoveChars");
-	(void)count;
-	(void)startIndex;
-	(void)item;
-	return;
-}
-
-IGAPI void CPDETextItem_ReplaceChars(void *item, int32_t startIndex, const char *text, int32_t length)
-{
-	ig_trace("CPDETextItem_ReplaceChars");
-	(void)length;
-	(void)text;
-	(void)startIndex;
-	(void)item;
-	return;
-}
-
-IGAPI void CPDETextItem_ReplaceText(void *item, const char *text, int32_t length)
-{
-	ig_trace("CPDETextItem_ReplaceText");
-	(void)length;
-	(void)text;
-	(void)item;
-	return;
-}
-
-IGAPI void CPDETextItem_SetFont(void *item, void *font)
-{
-	ig_trace("CPDETextItem_SetFont");
-	ig_set_ptr(item, "Font", font);
 	return;
 }
 
@@ -2349,22 +1833,6 @@ IGAPI void CPDETextItem_SetTextState(void *item, void *textState)
 	return;
 }
 
-IGAPI int32_t CPDEText_Add(void *text, int32_t options, int32_t index, const char *value, int32_t length, void *font, void *graphicsState, void *textState, IGFixedMatrix *textMatrix, IGFixedMatrix *strokeMatrix)
-{
-	ig_trace("CPDEText_Add");
-	(void)strokeMatrix;
-	(void)textMatrix;
-	(void)textState;
-	(void)graphicsState;
-	(void)font;
-	(void)length;
-	(void)value;
-	(void)index;
-	(void)options;
-	(void)text;
-	return 0;
-}
-
 IGAPI int32_t CPDEText_AddEncoded(void *text, int32_t options, int32_t index, uint8_t *data, void *font, void *graphicsState, void *textState, IGFixedMatrix *textMatrix)
 {
 	ig_trace("CPDEText_AddEncoded");
@@ -2375,17 +1843,8 @@ IGAPI int32_t CPDEText_AddEncoded(void *text, int32_t options, int32_t index, ui
 	(void)data;
 	(void)index;
 	(void)options;
-	(void)text;
+	ig_refuse(text, "CPDEText_AddEncoded");
 	return 0;
-}
-
-IGAPI void CPDEText_AddItem(void *text, int32_t index, void *item)
-{
-	ig_trace("CPDEText_AddItem");
-	(void)item;
-	(void)index;
-	(void)text;
-	return;
 }
 
 IGAPI void * CPDEText_Create(void)
@@ -2413,34 +1872,12 @@ IGAPI void CPDEText_GetBBox(void *text, int32_t options, int32_t index, IGFixedR
 	return;
 }
 
-IGAPI int32_t CPDEText_GetByteCount(void *text, int32_t options, int32_t index)
-{
-	ig_trace("CPDEText_GetByteCount");
-	(void)index;
-	(void)options;
-	return (int32_t)ig_prop_int(text, "ByteCount");
-}
-
-IGAPI int32_t CPDEText_GetCharCount(void *text)
-{
-	ig_trace("CPDEText_GetCharCount");
-	return (int32_t)ig_prop_int(text, "CharCount");
-}
-
 IGAPI int32_t CPDEText_GetFillOpacity(void *text, uint32_t options, uint32_t index)
 {
 	ig_trace("CPDEText_GetFillOpacity");
 	(void)index;
 	(void)options;
 	return (int32_t)ig_prop_int(text, "FillOpacity");
-}
-
-IGAPI void * CPDEText_GetFont(void *text, int32_t options, int32_t index)
-{
-	ig_trace("CPDEText_GetFont");
-	(void)index;
-	(void)options;
-	return ig_prop_ptr(text, "Font");
 }
 
 IGAPI void CPDEText_GetGState(void *text, int32_t options, int32_t index, void *graphicsState)
@@ -2453,13 +1890,6 @@ IGAPI void CPDEText_GetGState(void *text, int32_t options, int32_t index, void *
 	return;
 }
 
-IGAPI void * CPDEText_GetItem(void *text, int32_t index)
-{
-	ig_trace("CPDEText_GetItem");
-	ig_index_error(text, "CPDEText_GetItem", (long)index);
-	return NULL;
-}
-
 IGAPI void CPDEText_GetQuad(void *text, int32_t options, int32_t index, IGFixedQuad *quad)
 {
 	ig_trace("CPDEText_GetQuad");
@@ -2467,19 +1897,6 @@ IGAPI void CPDEText_GetQuad(void *text, int32_t options, int32_t index, IGFixedQ
 	(void)options;
 	ig_prop_bytes_out(text, "Quad", quad, sizeof *quad);
 	return;
-}
-
-IGAPI int32_t CPDEText_GetRunForChar(void *text, int32_t characterIndex)
-{
-	ig_trace("CPDEText_GetRunForChar");
-	(void)characterIndex;
-	return (int32_t)ig_prop_int(text, "RunForChar");
-}
-
-IGAPI int32_t CPDEText_GetRunsCount(void *text)
-{
-	ig_trace("CPDEText_GetRunsCount");
-	return (int32_t)ig_prop_int(text, "RunsCount");
 }
 
 IGAPI void CPDEText_GetStrokeMatrix(void *text, int32_t options, int32_t index, IGFixedMatrix *matrix)
@@ -2497,16 +1914,6 @@ IGAPI int32_t CPDEText_GetStrokeOpacity(void *text, uint32_t options, uint32_t i
 	(void)index;
 	(void)options;
 	return (int32_t)ig_prop_int(text, "StrokeOpacity");
-}
-
-IGAPI int32_t CPDEText_GetText(void *text, int32_t options, int32_t index, uint8_t *buffer, int32_t bufferSize)
-{
-	ig_trace("CPDEText_GetText");
-	(void)bufferSize;
-	(void)buffer;
-	(void)index;
-	(void)options;
-	return (int32_t)ig_prop_int(text, "Text");
 }
 
 IGAPI void CPDEText_GetTextMatrix(void *text, int32_t options, int32_t index, IGFixedMatrix *matrix)
@@ -2528,16 +1935,6 @@ IGAPI void CPDEText_GetTextState(void *text, int32_t options, int32_t index, voi
 	return;
 }
 
-IGAPI int32_t CPDEText_GetTextUnicode(void *text, int32_t options, int32_t index, void *buffer, int32_t bufferSize)
-{
-	ig_trace("CPDEText_GetTextUnicode");
-	(void)bufferSize;
-	(void)buffer;
-	(void)index;
-	(void)options;
-	return (int32_t)ig_prop_int(text, "TextUnicode");
-}
-
 IGAPI int32_t CPDEText_IsAtPoint(void *text, int32_t options, int32_t index, IGFixedPoint *point)
 {
 	ig_trace("CPDEText_IsAtPoint");
@@ -2556,25 +1953,6 @@ IGAPI int32_t CPDEText_IsAtRect(void *text, int32_t options, int32_t index, IGFi
 	return (int32_t)ig_prop_int(text, "AtRect");
 }
 
-IGAPI void CPDEText_Remove(void *text, int32_t options, int32_t index, int32_t count)
-{
-	ig_trace("CPDEText_Remove");
-	(void)count;
-	(void)index;
-	(void)options;
-	(void)text;
-	return;
-}
-
-IGAPI void CPDEText_RemoveItems(void *text, int32_t index, int32_t count)
-{
-	ig_trace("CPDEText_RemoveItems");
-	(void)count;
-	(void)index;
-	(void)text;
-	return;
-}
-
 IGAPI void CPDEText_ReplaceChars(void *text, int32_t options, int32_t index, uint8_t *data, int32_t length)
 {
 	ig_trace("CPDEText_ReplaceChars");
@@ -2586,37 +1964,12 @@ IGAPI void CPDEText_ReplaceChars(void *text, int32_t options, int32_t index, uin
 	return;
 }
 
-IGAPI int32_t CPDEText_RunGetCharCount(void *text, int32_t index)
-{
-	ig_trace("CPDEText_RunGetCharCount");
-	(void)index;
-	(void)text;
-	return 0;
-}
-
-IGAPI int32_t CPDEText_RunGetCharOffset(void *text, int32_t index)
-{
-	ig_trace("CPDEText_RunGetCharOffset");
-	(void)index;
-	(void)text;
-	return 0;
-}
-
 IGAPI void CPDEText_RunSetFillOpacity(void *text, uint32_t version, void *document, int32_t opacity)
 {
 	ig_trace("CPDEText_RunSetFillOpacity");
 	(void)opacity;
 	(void)document;
 	(void)version;
-	(void)text;
-	return;
-}
-
-IGAPI void CPDEText_RunSetFont(void *text, int32_t index, void *font)
-{
-	ig_trace("CPDEText_RunSetFont");
-	(void)font;
-	(void)index;
 	(void)text;
 	return;
 }
@@ -4232,9 +3585,9 @@ IGAPI void CPDWordFinder_Delete(void *self)
 IGAPI void * CPDWordFinder_GetWord(void *self, int32_t options, int32_t index)
 {
 	ig_trace("CPDWordFinder_GetWord");
-	(void)index;
 	(void)options;
-	return ig_prop_ptr(self, "Word");
+	ig_index_error(self, "CPDWordFinder_GetWord", (long)index);
+	return NULL;
 }
 
 IGAPI void CPDWordFinder_ReleaseWordList(void *self, int32_t pageNumber)

@@ -205,7 +205,7 @@ for f in os.listdir(OUT):
 ENGINE_WORK = re.compile(r'^(Draw|Render|Save|Open(File|Mem)|Print|Convert|Flatten|Verify|Extract|Translate|XLate|'
                          r'Embed|Subset|Apply|Enumerate|Read|Write|Resolve|Calc|Mark|Append|Prepare|Finalize|'
                          r'FindSysFont|Sum|ToCosDict|RemoveXFA|Create\w*Signature$|\w*WidthsNow$|CreateToUnicodeNow$|'
-                         r'GetExtractionData$|VerifyAndFix$|FlattenedEnumElems$)')
+                         r'GetExtractionData$|VerifyAndFix$|FlattenedEnumElems$|AddEncoded$)')
 # getters of something every such object has: made on first call, then the same handle
 CHILD = {
     'CPDDoc_GetSignatureArray': 'CPDFSignatureArray', 'CPDFSignatures_GetSignatureArray': 'CPDFSignatureArray',
@@ -261,9 +261,9 @@ def body(ep):
         if self_: L.append('\to->parent = ig_get(%s);' % self_)
         L.append('\treturn o;')
     elif re.match(r'(Get|Is|Has|Known|IndexOf|Count)', m):
-        idx = [n for ct, k, n in valp if k == 'int']
+        idx = [n for ct, k, n in valp if k == 'int' and re.search(r'(?i)index|pos|nth|^n[A-Z]|num|^i$|page', n)]
         if r == 'void *':
-            if idx and first_is_self and re.search(r'(?i)index|pos|nth|^n[A-Z]|num|^i$|page', idx[0]):
+            if idx and first_is_self:
                 L.append('\tig_index_error(%s, "%s", (long)%s);' % (self_, ep, idx[0]))
                 ret('NULL')
             else:
@@ -290,7 +290,9 @@ def body(ep):
             else:
                 ret('(%s)ig_prop_int(%s, "%s")' % (r, sf, key))
     elif m.startswith('Set') and first_is_self and valp:
-        ct, k, n = valp[0]
+        # the value set: the first argument after the object, passing over a document handed along
+        vals = [p for p in valp if not (p[1] == 'ptr' and re.search(r'(?i)doc', p[2]))] or valp
+        ct, k, n = vals[0]
         if k in ('int', 'bool'):
             L.append('\tig_set_int(%s, "%s", (long long)%s);' % (self_, key, n))
         elif k == 'real':
