@@ -206,27 +206,10 @@ IGAPI int32_t CASStream_Write(void *param0, uint8_t *param1, int32_t param2, int
 	return 0;
 }
 
-IGAPI void * CASText_Create(const char *text, int32_t length)
-{
-	ig_trace("CASText_Create");
-	(void)length;
-	(void)text;
-	ig_obj *o = ig_new("CASText", NULL);
-	return o;
-}
-
 IGAPI void CASText_Delete(void *handle)
 {
 	ig_trace("CASText_Delete");
 	ig_delete(handle);
-	return;
-}
-
-IGAPI void CASText_GetText(void *handle, char *buffer, int32_t size, int32_t *length)
-{
-	ig_trace("CASText_GetText");
-	if (length) *length = 0;
-	ig_prop_str_out(handle, "Text", buffer, size, 1);
 	return;
 }
 
@@ -917,14 +900,14 @@ IGAPI int32_t CPDEElement_HasGState(void *pdeElement, void *oGState)
 IGAPI int32_t CPDEElement_IsAtPoint(void *pdeElement, IGFixedPoint *point)
 {
 	ig_trace("CPDEElement_IsAtPoint");
-	ig_prop_bytes_out(pdeElement, "AtPoint", point, sizeof *point);
+	(void)point;
 	return (int32_t)ig_prop_int(pdeElement, "AtPoint");
 }
 
 IGAPI int32_t CPDEElement_IsAtRect(void *pdeElement, IGFixedRect *rect)
 {
 	ig_trace("CPDEElement_IsAtRect");
-	ig_prop_bytes_out(pdeElement, "AtRect", rect, sizeof *rect);
+	(void)rect;
 	return (int32_t)ig_prop_int(pdeElement, "AtRect");
 }
 
@@ -1938,18 +1921,18 @@ IGAPI void CPDEText_GetTextState(void *text, int32_t options, int32_t index, voi
 IGAPI int32_t CPDEText_IsAtPoint(void *text, int32_t options, int32_t index, IGFixedPoint *point)
 {
 	ig_trace("CPDEText_IsAtPoint");
+	(void)point;
 	(void)index;
 	(void)options;
-	ig_prop_bytes_out(text, "AtPoint", point, sizeof *point);
 	return (int32_t)ig_prop_int(text, "AtPoint");
 }
 
 IGAPI int32_t CPDEText_IsAtRect(void *text, int32_t options, int32_t index, IGFixedRect *rect)
 {
 	ig_trace("CPDEText_IsAtRect");
+	(void)rect;
 	(void)index;
 	(void)options;
-	ig_prop_bytes_out(text, "AtRect", rect, sizeof *rect);
 	return (int32_t)ig_prop_int(text, "AtRect");
 }
 

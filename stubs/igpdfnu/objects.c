@@ -319,6 +319,26 @@ IGAPI void CCosArray_RemoveNth(void *pArray, int32_t index)
 	ig_remove_at(a, index);
 }
 
+/* ---------- text objects ---------- */
+
+IGAPI void *CASText_Create(const char *text, int32_t length)
+{
+	ig_trace("CASText_Create");
+	ig_obj *o = ig_new("CASText", NULL);
+	long n = text != NULL ? (long)strlen(text) : 0;
+	ig_set_strn(o, "Text", text, length >= 0 && length < n ? length : n, 1);
+	return o;
+}
+
+/* copies the text into the buffer (size bytes) and reports its length */
+IGAPI void CASText_GetText(void *handle, char *buffer, int32_t size, int32_t *length)
+{
+	ig_trace("CASText_GetText");
+	long n = ig_prop_str_out(handle, "Text", buffer, size, 1);
+	if (length != NULL)
+		*length = (int32_t)n;
+}
+
 /* ---------- bookmarks ----------
  * A tree: a bookmark's children are its items, its parent the bookmark that owns it. The root
  * is part of its document. */

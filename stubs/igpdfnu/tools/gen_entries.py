@@ -1,4 +1,7 @@
 #!/usr/bin/env python3
+# Part of the stand-in for the native PDF engine igpdfnu / igPDFnu.dll (see ../igpdfnu.h): it keeps
+# handles and answers so the managed code runs; it renders and parses nothing.
+#
 # Reads the [DllImport] declarations of the PDF engine in 054_A and 036_A and writes
 #   entrypoints.txt  - every entry point the managed code calls, with the C signature used here
 #   entries_gen.c    - a default body for each entry point not written by hand in engine.c
@@ -279,7 +282,7 @@ def body(ep):
                         L.append('\t' + call + ';')
                     else:
                         L.append('\treturn (%s)%s;' % (r, call))
-                elif k == 'known':
+                elif k == 'known' and not re.match(r'(Is|Has)', m):
                     L.append('\tig_prop_bytes_out(%s, "%s", %s, sizeof *%s);' % (sf, key, n, n))
             if r == 'void':
                 ret('')
@@ -345,10 +348,13 @@ for ep in sigs:
     out.append('\n'.join(b) + '\n}\n\n')
 open(os.path.join(OUT, 'entries_gen.c'), 'w').write(''.join(out))
 with open(os.path.join(OUT, 'entrypoints.txt'), 'w') as f:
+    f.write('# The entry points of the native PDF engine igpdfnu / igPDFnu.dll that 054_A and 036_A import\n'
+            '# (written by tools/gen_entries.py); the stand-in exports exactly these.\n')
     for ep in sigs:
         f.write(ep + '\n')
 with open(os.path.join(OUT, 'tools', 'signatures.txt'), 'w') as f:
-    f.write('/* C signatures of the entry points, as read from the [DllImport] declarations */\n')
+    f.write('/* Stand-in for the native PDF engine igpdfnu / igPDFnu.dll: the C signatures of its entry points,\n'
+            '   as read from the [DllImport] declarations of 054_A and 036_A (tools/gen_entries.py). */\n')
     for dname in used_delegates:
         rt, dps = delegates[dname]
         f.write('typedef %s (*ig_fn_%s)(%s);\n' % (cret(rt, []), dname, ', '.join(cparam(p, '')[0] for p in dps) or 'void'))
