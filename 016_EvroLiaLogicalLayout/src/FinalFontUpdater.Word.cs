@@ -14,7 +14,7 @@ namespace EvroLia.LogicalLayout
         /// </summary>
         private void PolishWordFont(Word word, ref FontFamily family, ref FontStyle style, ref int size, ref FontSource source)
         {
-            if (style == FontStyle.Mixed)
+            if (style == FontStyle.Inhomogeneous)
                 FindRepresentativeStyle(word, ref style);
             if (size == -2)
                 FindRepresentativeSize(word, ref size);

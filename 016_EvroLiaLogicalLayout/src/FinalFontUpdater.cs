@@ -61,7 +61,7 @@ namespace EvroLia.LogicalLayout
                 if (!isAWord || parent.FontSource == FontSource.Unknown)
                 {//fallback is only used for words or for parents that have a fontsource that is not yet set
                     FontFamily foundValidFontFamily = FontFamily.sansSerif; //choose sansSerif as first default
-                    FontStyle foundValidStyle = FontStyle.Undefined; //start with an unrealistic foundValidStyle
+                    FontStyle foundValidStyle = FontStyle.Unset; //start with an unrealistic foundValidStyle
                     int foundValidSize = -1;
                     FontSource foundValidSource = FontSource.Machine;
                     // Font info and family info are found separately: a child can carry valid
@@ -111,9 +111,9 @@ namespace EvroLia.LogicalLayout
                                         isFirstFontNameChange = true;
                                     }
                                 }
-                                if (currentFont.FontStyle != foundValidStyle || foundValidStyle == FontStyle.Mixed)
+                                if (currentFont.FontStyle != foundValidStyle || foundValidStyle == FontStyle.Inhomogeneous)
                                 {
-                                    foundValidStyle = FontStyle.Mixed;
+                                    foundValidStyle = FontStyle.Inhomogeneous;
                                     isFirstFontStyleChange = true;
                                 }
                                 // -2 is the "mixed" marker for size and -1 the "unset" marker, so
@@ -146,7 +146,7 @@ namespace EvroLia.LogicalLayout
                                 // size to -1 (unset) and source to Machine. Style is kept unless
                                 // it is Mixed.
                                 foundValidSize = -1;
-                                if (foundValidStyle == FontStyle.Mixed)
+                                if (foundValidStyle == FontStyle.Inhomogeneous)
                                 {
                                     Word wordParent = parent as Word;
                                     FindRepresentativeStyle(wordParent, ref foundValidStyle);//Fallback style cannot be used when no font information is present --> Try to find most representative style
@@ -302,7 +302,7 @@ namespace EvroLia.LogicalLayout
                         currentStyle = heavy.FontProperties[0].FontStyle;
                     switch (currentStyle)
                     {
-                        case FontStyle.Undefined:
+                        case FontStyle.Unset:
                         case FontStyle.Unknown:
                             continue;
                         default:
@@ -318,7 +318,7 @@ namespace EvroLia.LogicalLayout
                     }
                 }
             }
-            style = FontStyle.Mixed;
+            style = FontStyle.Inhomogeneous;
             int highestOccurence = 0;
             foreach(var item in tallyDictionary)
             {
@@ -365,7 +365,7 @@ namespace EvroLia.LogicalLayout
                 }
             }
             FontFamily foundValidFontFamily = FontFamily.sansSerif; //choose sansSerif as first default
-            FontStyle foundValidStyle = FontStyle.Undefined; //start with an unrealistic foundValidStyle
+            FontStyle foundValidStyle = FontStyle.Unset; //start with an unrealistic foundValidStyle
             int foundValidSize = -1;
             FontSource foundValidFBoxSource = FontSource.Machine;
             int segmentCount = line.TextLineSegments.Count;
@@ -414,9 +414,9 @@ namespace EvroLia.LogicalLayout
                                     isFirstFontNameChange = true;
                                 }
                             }
-                            if (currentFont.FontStyle != foundValidStyle || foundValidStyle == FontStyle.Mixed)
+                            if (currentFont.FontStyle != foundValidStyle || foundValidStyle == FontStyle.Inhomogeneous)
                             {
-                                foundValidStyle = FontStyle.Mixed;
+                                foundValidStyle = FontStyle.Inhomogeneous;
                                 isFirstFontStyleChange = true;
                             }
                             if (currentFont.FontSize != foundValidSize || foundValidSize == -2)

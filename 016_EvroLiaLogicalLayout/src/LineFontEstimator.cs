@@ -178,7 +178,7 @@ namespace EvroLia.LogicalLayout
             FontFamily defaultFontFamilyLine = this._line.FontProperties[0].FontFamily;
             // The parent block's style, when present and non-zero, is preferred over the line's
             // own style as the reference for style contrast.
-            FontStyle defaultFontStyle = FontStyle.undefined;
+            FontStyle defaultFontStyle = FontStyle.Unset;
             TextBlock textBlock = this._line.Parent as TextBlock;
             if (textBlock != null)
             {
@@ -264,7 +264,7 @@ namespace EvroLia.LogicalLayout
                     if (FontStyleHelper.Contrast(wordFontStyle, contrastLineStyle))
                     {                        
                         bool boldFlag = true;
-                        if (wordFontStyle == FontStyle.FontWeightBold)
+                        if (wordFontStyle == FontStyle.Bold)
                         {
                             boldFlag = IsCertainBoldWord(currentWord);
                         }
@@ -377,7 +377,7 @@ namespace EvroLia.LogicalLayout
             {
                 if (proposal.FontProperties != null
                     && proposal.FontProperties.Count > 0
-                    && proposal.FontProperties[0].FontStyle == FontStyle.FontWeightBold)
+                    && proposal.FontProperties[0].FontStyle == FontStyle.Bold)
                 {
                     numBoldChar++;
                 }

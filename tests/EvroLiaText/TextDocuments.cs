@@ -1,6 +1,4 @@
-using System;
 using System.Collections.Generic;
-using System.IO;
 using System.Text;
 using EvroLia.CharacterSetTools;
 using EvroLia.DocumentObjects;
@@ -12,23 +10,6 @@ namespace Tests.EvroLiaText;
 /// <summary>Small documents for the text tools: PDF text items laid out on a page, and what they give.</summary>
 internal static class TextDocuments
 {
-    /// <summary>
-    /// The font character set tables ship in EvroLia\ beside 048's assembly, where its checkers look
-    /// (beside Assembly.Location). The test runner may load the assembly from a shadow copy: the tables
-    /// then go beside that copy too, as an installation would have them.
-    /// </summary>
-    static TextDocuments()
-    {
-        string shipped = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "EvroLia");
-        string loaded = Path.Combine(Path.GetDirectoryName(typeof(CharacterSet).Assembly.Location), "EvroLia");
-        if (Path.GetFullPath(shipped) != Path.GetFullPath(loaded))
-        {
-            Directory.CreateDirectory(loaded);
-            foreach (string table in Directory.GetFiles(shipped, "*.bin"))
-                File.Copy(table, Path.Combine(loaded, Path.GetFileName(table)), true);
-        }
-    }
-
     /// <summary>An A4-like page at 100 dpi, origin top left.</summary>
     public static IntParallelogram PageGeometry() => new IntParallelogram(0, 0, 850, 0, 0, 1100);
 
