@@ -10,7 +10,7 @@ namespace EvroLia.DocumentObjects
 {
    [XmlSerializable("CharacterProposal")]
    public class CharacterProposal : PhysicalUnitWithParent<Character>, IDocumentObjectWithDataComparisonAndSource,
-      ICharacterProposal
+      ICharacterProposal, IDocumentObjectWithFont
    {
       protected char _code;
       protected Source _codeSource;
