@@ -12,7 +12,7 @@ namespace A
   internal class BilevelRunLengthDIB : ImGearDIB
   {
     /// <summary>
-    /// Pixels before the first transition have this value. So does every pixel of a row that GDB.I
+    /// Pixels before the first transition have this value. So does every pixel of a row that RunLengthRows.IsEmpty
     /// reports as empty.
     /// </summary>
     public static readonly int BackgroundValue = 1;
@@ -22,7 +22,7 @@ namespace A
       1
     };
     /// <summary>
-    /// One entry per image row. Rows that GDB.I reports as empty are read as all background.
+    /// One entry per image row. Rows that RunLengthRows.IsEmpty reports as empty are read as all background.
     /// </summary>
     public int[][] Rows;
 
@@ -50,13 +50,13 @@ namespace A
 
     protected override void CopyImageTo(ImGearDIB dib)
     {
-      // Each row goes through GDB.P rather than being assigned, so the two images do not share row
+      // Each row goes through RunLengthRows.Copy rather than being assigned, so the two images do not share row
       // arrays that SetValue or MergeRow may later replace.
       BilevelRunLengthDIB target = (BilevelRunLengthDIB) dib;
       if (this.IsEmpty() || target.IsEmpty())
         return;
       for (int index = 0; index < this.m_Height; ++index)
-        target.Rows[index] = GDB.P(this.Rows[index]);
+        target.Rows[index] = Imaging.RunLengthRows.Copy(this.Rows[index]);
     }
 
     public override ImGearArrayRef GetImage()
@@ -317,7 +317,7 @@ namespace A
     /// </summary>
     public int GetValue(int[] row, int x)
     {
-      if (GDB.I(row))
+      if (Imaging.RunLengthRows.IsEmpty(row))
         return BilevelRunLengthDIB.BackgroundValue;
       int num1 = 0;
       int num2 = row[0] - 3;
@@ -340,7 +340,7 @@ namespace A
       int[] row = this.Rows[y];
       // Writing background into an empty row changes nothing. Writing foreground creates a single
       // one-pixel run {x, x+1} followed by the three width sentinels.
-      if (GDB.I(row))
+      if (Imaging.RunLengthRows.IsEmpty(row))
       {
         if (BilevelRunLengthDIB.ForegroundValue != value)
           return;
@@ -434,10 +434,10 @@ namespace A
     {
       for (int index = 0; index < this.m_Height; ++index)
       {
-        // Rows that GDB.I reports as empty are replaced by GDB.M, so later code can index
+        // Rows that RunLengthRows.IsEmpty reports as empty are replaced by RunLengthRows.CreateBlank, so later code can index
         // transitions without a null or empty check.
-        if (GDB.I(this.Rows[index]))
-          this.Rows[index] = GDB.M(this.m_Width);
+        if (Imaging.RunLengthRows.IsEmpty(this.Rows[index]))
+          this.Rows[index] = Imaging.RunLengthRows.CreateBlank(this.m_Width);
       }
     }
 
@@ -450,8 +450,8 @@ namespace A
     {
       int index1 = 1;
       int num1 = 1;
-      if (GDB.I(row))
-        row = GDB.M(this.m_Width);
+      if (Imaging.RunLengthRows.IsEmpty(row))
+        row = Imaging.RunLengthRows.CreateBlank(this.m_Width);
       int[] numArray1 = new int[row.Length + count + 4];
       while (row[index1] < x)
         numArray1[num1++] = row[index1++];
@@ -522,7 +522,7 @@ namespace A
     /// </summary>
     private void ExtractRow(int[] row, int start, int end, ImGearPixelArray target, int targetIndex)
     {
-      if (GDB.I(row))
+      if (Imaging.RunLengthRows.IsEmpty(row))
       {
         while (start++ < end)
           target[targetIndex++, 0] = BilevelRunLengthDIB.BackgroundValue;

@@ -20,7 +20,7 @@ namespace BitmapFormats
 		private int m_iRow = 1;
 
 		public BilevelAdapter()
-			: base( DibBitmap.ChannelDepths.Length )
+			: base( DibBitmap.BilevelChannelDepths.Length )
 		{
 			// A reusable placeholder row that Attach fills with the width whenever the caller's
 			// row is empty.

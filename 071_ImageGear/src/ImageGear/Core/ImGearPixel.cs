@@ -10,6 +10,9 @@ namespace ImageGear.Core
     public sealed class ImGearPixel : System.ICloneable
     {
         internal System.Array Samples;
+
+        /// <summary>The samples under the name the DIB classes use.</summary>
+        internal System.Array A { get { return Samples; } }
         private int m_bitsPerChannel;
         private int m_type;
 

@@ -12,6 +12,9 @@ namespace ImageGear.Core
         /// Samples are stored pixel by pixel, with each pixel's channels next to each other.
         /// </summary>
         internal Array Data;
+
+        /// <summary>The samples under the name the DIB classes use.</summary>
+        internal Array A { get { return Data; } }
         private int m_bitsPerChannel;
         private int channelCount;
 

@@ -1,0 +1,332 @@
+using System;
+using System.Collections;
+
+namespace ImageGear.Core
+{
+	/// <summary>
+	/// A document: an ordered array of pages. Format documents (PDF, office, e-mail, ...) derive
+	/// from it.
+	/// </summary>
+	public class ImGearDocument : ICloneable, IDisposable
+	{
+		private ImGearDocumentPageArray pages;
+		private bool disposed;
+
+		public ImGearDocument()
+		{
+			pages = new ImGearDocumentPageArray(this);
+		}
+
+		/// <summary>Gets the pages of the document.</summary>
+		public virtual ImGearDocumentPageArray Pages
+		{
+			get { return pages; }
+		}
+
+		/// <summary>Gets whether the document has been disposed.</summary>
+		protected bool Disposed
+		{
+			get { return disposed; }
+		}
+
+		/// <summary>A copy of the document with copies of its pages.</summary>
+		public virtual ImGearDocument Clone()
+		{
+			ImGearDocument copy = new ImGearDocument();
+			foreach (ImGearPage page in Pages)
+			{
+				copy.Pages.Add(page == null ? null : page.Clone());
+			}
+			return copy;
+		}
+
+		object ICloneable.Clone()
+		{
+			return Clone();
+		}
+
+		/// <summary>Checks a page before it joins the document; throws when it can't.</summary>
+		internal virtual void ValidatePage(ImGearPage page)
+		{
+		}
+
+		/// <summary>Prepares a page that has joined the document.</summary>
+		internal virtual void InitializePage(ImGearPage page)
+		{
+		}
+
+		internal virtual void HB(ImGearPage page)
+		{
+			InitializePage(page);
+		}
+
+		public void Dispose()
+		{
+			Dispose(true);
+			GC.SuppressFinalize(this);
+		}
+
+		protected virtual void Dispose(bool disposing)
+		{
+			if (!disposed && disposing && pages != null)
+			{
+				for (int i = 0; i < pages.Count; i++)
+				{
+					IDisposable page = pages[i] as IDisposable;
+					if (page != null)
+					{
+						page.Dispose();
+					}
+				}
+			}
+			disposed = true;
+		}
+	}
+
+	/// <summary>
+	/// The pages of a document. A page added here is assigned to the owning document; a page
+	/// removed is released from it.
+	/// </summary>
+	public class ImGearDocumentPageArray : IList, ICollection, IEnumerable
+	{
+		/// <summary>The pages, in order.</summary>
+		internal ArrayList A = new ArrayList();
+
+		private readonly ImGearDocument owner;
+
+		internal ImGearDocumentPageArray()
+		{
+		}
+
+		internal ImGearDocumentPageArray(ImGearDocument owner)
+		{
+			this.owner = owner;
+		}
+
+		internal ArrayList InnerList
+		{
+			get { return A; }
+			set { A = value; }
+		}
+
+		/// <summary>Gets the document that owns the pages, or null.</summary>
+		internal ImGearDocument Owner
+		{
+			get { return owner; }
+		}
+
+		public int Count
+		{
+			get { return A.Count; }
+		}
+
+		public bool IsReadOnly
+		{
+			get { return false; }
+		}
+
+		public bool IsFixedSize
+		{
+			get { return false; }
+		}
+
+		public bool IsSynchronized
+		{
+			get { return false; }
+		}
+
+		public object SyncRoot
+		{
+			get { return A.SyncRoot; }
+		}
+
+		public virtual ImGearPage this[int index]
+		{
+			get { return (ImGearPage)A[index]; }
+			set
+			{
+				ImGearPage old = (ImGearPage)A[index];
+				if (old == value)
+				{
+					return;
+				}
+				if (value != null)
+				{
+					Attach(value);
+				}
+				A[index] = value;
+				Detach(old);
+			}
+		}
+
+		object IList.this[int index]
+		{
+			get { return this[index]; }
+			set { this[index] = (ImGearPage)value; }
+		}
+
+		public virtual int Add(ImGearPage page)
+		{
+			if (page != null)
+			{
+				Attach(page);
+			}
+			return A.Add(page);
+		}
+
+		public void AddRange(ICollection pages)
+		{
+			foreach (object page in pages)
+			{
+				Add((ImGearPage)page);
+			}
+		}
+
+		public virtual void Insert(int index, ImGearPage page)
+		{
+			if (page != null)
+			{
+				Attach(page);
+			}
+			A.Insert(index, page);
+		}
+
+		public virtual void Remove(ImGearPage value)
+		{
+			int index = A.IndexOf(value);
+			if (index >= 0)
+			{
+				RemoveAt(index);
+			}
+		}
+
+		public virtual void RemoveAt(int index)
+		{
+			ImGearPage page = (ImGearPage)A[index];
+			A.RemoveAt(index);
+			Detach(page);
+		}
+
+		public virtual void Clear()
+		{
+			ArrayList old = A;
+			A = new ArrayList();
+			foreach (ImGearPage page in old)
+			{
+				Detach(page);
+			}
+		}
+
+		public bool Contains(ImGearPage page)
+		{
+			return A.Contains(page);
+		}
+
+		public int IndexOf(ImGearPage page)
+		{
+			return A.IndexOf(page);
+		}
+
+		public virtual void CopyTo(Array array, int index)
+		{
+			for (int i = 0; i < Count; i++)
+			{
+				array.SetValue(this[i], index + i);
+			}
+		}
+
+		/// <summary>Enumerates the pages through the indexer, so derived arrays that make pages on demand enumerate them too.</summary>
+		internal virtual IEnumerator GetEnumerator()
+		{
+			return new PageEnumerator(this);
+		}
+
+		internal virtual IEnumerator Enumerator
+		{
+			get { return GetEnumerator(); }
+		}
+
+		internal virtual IEnumerator H
+		{
+			get { return Enumerator; }
+		}
+
+		IEnumerator IEnumerable.GetEnumerator()
+		{
+			return H;
+		}
+
+		int IList.Add(object value)
+		{
+			return Add((ImGearPage)value);
+		}
+
+		bool IList.Contains(object value)
+		{
+			return A.Contains(value);
+		}
+
+		int IList.IndexOf(object value)
+		{
+			return A.IndexOf(value);
+		}
+
+		void IList.Insert(int index, object value)
+		{
+			Insert(index, (ImGearPage)value);
+		}
+
+		void IList.Remove(object value)
+		{
+			Remove(value as ImGearPage);
+		}
+
+		private void Attach(ImGearPage page)
+		{
+			if (owner != null)
+			{
+				owner.ValidatePage(page);
+				if (page.Document != owner)
+				{
+					page.SetDocument(owner);
+				}
+				owner.HB(page);
+			}
+		}
+
+		private void Detach(ImGearPage page)
+		{
+			if (owner != null && page != null && page.Document == owner && !A.Contains(page))
+			{
+				page.ClearDocument();
+			}
+		}
+
+		private sealed class PageEnumerator : IEnumerator
+		{
+			private readonly ImGearDocumentPageArray pages;
+			private int index = -1;
+
+			public PageEnumerator(ImGearDocumentPageArray pages)
+			{
+				this.pages = pages;
+			}
+
+			public object Current
+			{
+				get { return pages[index]; }
+			}
+
+			public bool MoveNext()
+			{
+				index++;
+				return index < pages.Count;
+			}
+
+			public void Reset()
+			{
+				index = -1;
+			}
+		}
+	}
+}
