@@ -13,6 +13,13 @@ namespace Annotations.Model
 		{
 		}
 
+		/// <summary>The samples, all rows one after the other.</summary>
+		public System.Array Pixels
+		{
+			get { return ImageData; }
+			set { ImageData = value; }
+		}
+
 		/// <summary>The row length in array elements.</summary>
 		public int GetStride()
 		{

@@ -30,6 +30,37 @@ namespace Annotations.Model
 		{
 		}
 
+		/// <summary>The rows of transitions, under the other names callers use.</summary>
+		public int[][] Runs
+		{
+			get { return Rows; }
+			set { Rows = value; }
+		}
+
+		public int[][] RunRows
+		{
+			get { return Rows; }
+			set { Rows = value; }
+		}
+
+		public int[][] RowRuns
+		{
+			get { return Rows; }
+			set { Rows = value; }
+		}
+
+		public int[][] cuv
+		{
+			get { return Rows; }
+			set { Rows = value; }
+		}
+
+		/// <summary>The value of the pixel.</summary>
+		public int GetIndex(int x, int y)
+		{
+			return GetValue(x, y);
+		}
+
 		/// <summary>The value of the run starting at transition index <paramref name="index"/>.</summary>
 		public static int ColorAtRun(int index)
 		{

@@ -10,6 +10,7 @@ namespace ImageGear.Core
 	{
 		private ImGearExtraChannelType channelType;
 		private string name = string.Empty;
+		private int opacity = 100;
 
 		public ImGearExtraChannelInfo()
 			: this(ImGearExtraChannelType.Unknown)
@@ -32,6 +33,13 @@ namespace ImageGear.Core
 		{
 			get { return name; }
 			set { name = value ?? string.Empty; }
+		}
+
+		/// <summary>Gets or sets how strongly the channel shows, in percent (100 when created).</summary>
+		public int Opacity
+		{
+			get { return opacity; }
+			set { opacity = value; }
 		}
 
 		public virtual ImGearExtraChannelInfo Clone()
@@ -74,6 +82,28 @@ namespace ImageGear.Core
 		public ImGearPixel Color
 		{
 			get { return color == null ? null : (ImGearPixel)((ICloneable)color).Clone(); }
+		}
+
+		/// <summary>A copy of the channel's colour.</summary>
+		public ImGearPixel GetColorValueCopy()
+		{
+			return Color;
+		}
+
+		/// <summary>A copy of the channel's colour with each component scaled to 8 bits.</summary>
+		public ImGearPixel GetColorValueCopy8()
+		{
+			if (color == null)
+			{
+				return null;
+			}
+			ImGearPixel result = new ImGearPixel(color.ChannelCount, 8);
+			int shift = color.BitsPerChannel - 8;
+			for (int i = 0; i < color.ChannelCount; i++)
+			{
+				result[i] = shift > 0 ? (int)((uint)color[i] >> shift) & 0xFF : (color[i] << -shift) & 0xFF;
+			}
+			return result;
 		}
 
 		public override ImGearExtraChannelInfo Clone()

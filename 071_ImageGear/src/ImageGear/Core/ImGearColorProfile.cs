@@ -42,6 +42,12 @@ namespace ImageGear.Core
 			get { return (byte[])profileData.Clone(); }
 		}
 
+		/// <summary>The profile bytes themselves (not a copy).</summary>
+		internal byte[] A()
+		{
+			return profileData;
+		}
+
 		/// <summary>Gets the colour space of the profile's data (header bytes 16 to 19).</summary>
 		public ImGearColorSpaceIDs ColorSpace
 		{
@@ -159,6 +165,11 @@ namespace ImageGear.Core
 			default:
 				return null;
 			}
+		}
+
+		public static ImGearColorProfile FindProfile(ImGearColorSpace colorSpace)
+		{
+			return FindProfile(colorSpace.Value);
 		}
 
 		internal static ImGearColorProfile A(ImGearColorSpaceIDs colorSpace)

@@ -83,6 +83,12 @@ namespace ImageGear.Core
 			return ColorChannelCount + AlphaChannelCount;
 		}
 
+		/// <summary>The samples a pixel of this space holds: colour and alpha channels.</summary>
+		internal int A()
+		{
+			return GetChannelCount();
+		}
+
 		/// <summary>The number of extra channels of an image with <paramref name="channelCount"/> channels in all.</summary>
 		public int GetExtraChannelCount(int channelCount)
 		{

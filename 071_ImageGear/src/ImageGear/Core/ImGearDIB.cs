@@ -256,6 +256,16 @@ namespace ImageGear.Core
 			return new ImGearRectangle(0, 0, m_Width, m_Height);
 		}
 
+		internal ImGearRectangle GetBounds()
+		{
+			return C();
+		}
+
+		internal void ValidatePoint(int x, int y)
+		{
+			L(x, y);
+		}
+
 		/// <summary>Throws unless the point lies inside the image.</summary>
 		internal void L(int x, int y)
 		{

@@ -1,59 +1,67 @@
+using System.Collections.Generic;
 using System.ComponentModel;
 
 namespace ImageGear.Core
 {
 	/// <summary>
-	/// The range of channels a display shows: <see cref="Count"/> channels from
-	/// <see cref="Start"/>. For a new image that is its colour channels.
+	/// Whether a display shows one channel of the image.
+	/// </summary>
+	public class ImGearDisplayChannel : INotifyPropertyChanged
+	{
+		private bool visible = true;
+
+		public event PropertyChangedEventHandler PropertyChanged;
+
+		/// <summary>Gets or sets whether the channel is shown.</summary>
+		public bool Visible
+		{
+			get { return visible; }
+			set
+			{
+				if (visible != value)
+				{
+					visible = value;
+					PropertyChangedEventHandler handler = PropertyChanged;
+					if (handler != null)
+					{
+						handler(this, new PropertyChangedEventArgs("Visible"));
+					}
+				}
+			}
+		}
+	}
+
+	/// <summary>
+	/// The channels of an image as a display shows them: one entry per channel, each shown when
+	/// created.
 	/// </summary>
 	public class ImGearDisplayChannels : INotifyPropertyChanged
 	{
-		private int start;
-		private int count;
+		private readonly List<ImGearDisplayChannel> channels = new List<ImGearDisplayChannel>();
 
 		public event PropertyChangedEventHandler PropertyChanged;
 
 		public ImGearDisplayChannels(ImGearDIB dib)
 		{
-			start = 0;
-			count = dib.ColorSpace.ColorChannelCount;
-		}
-
-		public ImGearDisplayChannels(int start, int count)
-		{
-			this.start = start;
-			this.count = count;
-		}
-
-		/// <summary>Gets or sets the index of the first channel shown.</summary>
-		public int Start
-		{
-			get { return start; }
-			set
+			for (int i = 0; i < dib.ChannelCount; i++)
 			{
-				if (start != value)
-				{
-					start = value;
-					OnPropertyChanged("Start");
-				}
+				channels.Add(new ImGearDisplayChannel());
 			}
 		}
 
-		/// <summary>Gets or sets the number of channels shown.</summary>
+		/// <summary>Gets the number of channels.</summary>
 		public int Count
 		{
-			get { return count; }
-			set
-			{
-				if (count != value)
-				{
-					count = value;
-					OnPropertyChanged("Count");
-				}
-			}
+			get { return channels.Count; }
 		}
 
-		private void OnPropertyChanged(string name)
+		/// <summary>Gets the entry of a channel.</summary>
+		public ImGearDisplayChannel this[int index]
+		{
+			get { return channels[index]; }
+		}
+
+		internal void OnPropertyChanged(string name)
 		{
 			PropertyChangedEventHandler handler = PropertyChanged;
 			if (handler != null)

@@ -11,10 +11,17 @@ namespace ImageGear.Core
 	{
 		private ImGearDocumentPageArray pages;
 		private bool disposed;
+		private ImGearMetadataHead metadata = new ImGearMetadataHead();
 
 		public ImGearDocument()
 		{
 			pages = new ImGearDocumentPageArray(this);
+		}
+
+		/// <summary>Gets the metadata of the document as a whole.</summary>
+		public ImGearMetadataHead Metadata
+		{
+			get { return metadata; }
 		}
 
 		/// <summary>Gets the pages of the document.</summary>

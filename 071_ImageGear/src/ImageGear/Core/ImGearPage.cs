@@ -215,6 +215,24 @@ namespace ImageGear.Core
         }
 
         /// <summary>
+        /// Whether a display paints its background around and under the page; the base page
+        /// asks for it.
+        /// </summary>
+        internal virtual bool NeedsBackground()
+        {
+            return true;
+        }
+
+        /// <summary>
+        /// Whether the page carries annotations a display must compose; the base page holds
+        /// none.
+        /// </summary>
+        internal virtual bool ContainsAnnotations()
+        {
+            return false;
+        }
+
+        /// <summary>
         /// Returning false means the base page does not handle the region, and the caller handles
         /// it.
         /// </summary>

@@ -22,7 +22,7 @@ namespace ImageGear.Core
 		public static readonly ImGearRGBQuad Empty = new ImGearRGBQuad();
 
 		public ImGearRGBQuad(byte red, byte green, byte blue)
-			: this(red, green, blue, 0)
+			: this(red, green, blue, (byte)0)
 		{
 		}
 
@@ -33,6 +33,16 @@ namespace ImageGear.Core
 			this.blue = blue;
 			this.reserved = reserved;
 			PropertyChanged = null;
+		}
+
+		public ImGearRGBQuad(int red, int green, int blue)
+			: this((byte)red, (byte)green, (byte)blue, (byte)0)
+		{
+		}
+
+		public ImGearRGBQuad(int red, int green, int blue, int reserved)
+			: this((byte)red, (byte)green, (byte)blue, (byte)reserved)
+		{
 		}
 
 		/// <summary>Takes red, green and blue of a colour, and its alpha as the reserved byte.</summary>
@@ -68,6 +78,12 @@ namespace ImageGear.Core
 		{
 			get { return reserved; }
 			set { reserved = value; OnPropertyChanged("Reserved"); }
+		}
+
+		/// <summary>Whether red, green and blue are equal.</summary>
+		public bool IsGray()
+		{
+			return red == green && green == blue;
 		}
 
 		private void OnPropertyChanged(string name)

@@ -10,6 +10,11 @@ namespace ImageGear.Core
 	{
 		private ImGearColorProfile colorProfile;
 		private ImGearROI roi;
+		private ImGearLUT displaySummaryLUT;
+
+		/// <summary>Where a page made by <see cref="DuplicateRect"/> lies in its source page.</summary>
+		private int sourceLeft;
+		private int sourceTop;
 
 		/// <summary>Creates a page of the given size, colour space and channel depths.</summary>
 		public ImGearRasterPage(int width, int height, ImGearColorSpace colorSpace, int[] channelDepths, bool allocatePixels)
@@ -49,6 +54,69 @@ namespace ImageGear.Core
 		{
 			get { return roi; }
 			set { roi = value; }
+		}
+
+		/// <summary>Gets or sets the look-up table a display applies to the page's samples (null for none).</summary>
+		public ImGearLUT DisplaySummaryLUT
+		{
+			get { return displaySummaryLUT; }
+			set { displaySummaryLUT = value; }
+		}
+
+		/// <summary>
+		/// A page holding a copy of the pixels of a rectangle of this page (clipped to the page),
+		/// for processing limited to it; <see cref="A"/> writes the result back. Null when the
+		/// rectangle lies outside the page.
+		/// </summary>
+		internal ImGearRasterPage DuplicateRect(ImGearRectangle rect)
+		{
+			ImGearDIB source = DIB;
+			int left = Math.Max(rect.Left, 0);
+			int top = Math.Max(rect.Top, 0);
+			int right = Math.Min(rect.Left + rect.Width, source.Width);
+			int bottom = Math.Min(rect.Top + rect.Height, source.Height);
+			if (right <= left || bottom <= top)
+			{
+				return null;
+			}
+			ImGearDIB dib = ImGearDIB.Create(right - left, bottom - top, source.ColorSpace, source.ChannelDepths, true);
+			ImGearDIB.CopyAttributes(dib, source);
+			for (int y = top; y < bottom; y++)
+			{
+				dib.UpdateRowFrom(0, y - top, source.GetRowCopy(left, y, right - left));
+			}
+			ImGearRasterPage copy = new ImGearRasterPage(dib, null, Metadata, Orientation, colorProfile);
+			copy.sourceLeft = left;
+			copy.sourceTop = top;
+			return copy;
+		}
+
+		/// <summary>
+		/// Writes the pixels of a page made by <see cref="DuplicateRect"/> back where they came
+		/// from, only those inside this page's region of interest.
+		/// </summary>
+		internal void A(ImGearRasterPage copy)
+		{
+			ImGearDIB source = copy.DIB;
+			ImGearDIB target = DIB;
+			for (int y = 0; y < source.Height; y++)
+			{
+				int targetY = copy.sourceTop + y;
+				ImGearPixelArray row = source.GetRowCopy(0, y, source.Width);
+				if (roi == null || roi is ImGearROIRectangle)
+				{
+					target.UpdateRowFrom(copy.sourceLeft, targetY, row);
+					continue;
+				}
+				for (int x = 0; x < source.Width; x++)
+				{
+					int targetX = copy.sourceLeft + x;
+					if (roi.PointInRegion(targetX, targetY))
+					{
+						target.UpdatePixelFrom(targetX, targetY, source.GetPixelCopy(x, y));
+					}
+				}
+			}
 		}
 
 		/// <summary>A copy with its own pixels, metadata and region; the colour profile is shared.</summary>
