@@ -48,6 +48,11 @@ namespace ImageGear.Core
 			return profileData;
 		}
 
+		internal byte[] C
+		{
+			get { return profileData; }
+		}
+
 		/// <summary>Gets the colour space of the profile's data (header bytes 16 to 19).</summary>
 		public ImGearColorSpaceIDs ColorSpace
 		{

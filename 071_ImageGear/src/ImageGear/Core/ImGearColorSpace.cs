@@ -107,6 +107,8 @@ namespace ImageGear.Core
 			{
 			case ImGearColorSpaceIDs.Gy:
 			case ImGearColorSpaceIDs.I:
+			case ImGearColorSpaceIDs.CFA:
+			case ImGearColorSpaceIDs.RAWDATA:
 				return 1;
 			case ImGearColorSpaceIDs.CMYK:
 				return 4;

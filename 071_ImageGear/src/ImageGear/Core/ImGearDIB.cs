@@ -230,6 +230,11 @@ namespace ImageGear.Core
 			return GetResolutionX();
 		}
 
+		internal double GetYResolution()
+		{
+			return GetResolutionY();
+		}
+
 		internal double B()
 		{
 			return GetResolutionX();

@@ -149,6 +149,23 @@ namespace ImageGear.Core
         }
 
         /// <summary>
+        /// The page's DIB under the name the format code uses; setting it works like SetDIB.
+        /// </summary>
+        internal ImGearDIB VC
+        {
+            get { return m_dib; }
+            set { m_dib = value; }
+        }
+
+        /// <summary>
+        /// Resizes the page (see ImGearProcessing.Resize).
+        /// </summary>
+        internal void Resize(int width, int height, Processing.ImGearInterpolationOptions options)
+        {
+            Processing.ImGearProcessing.Resize(this, width, height, options);
+        }
+
+        /// <summary>
         /// Gets the additional information associated with the image page data.
         /// </summary>
         /// <value>

@@ -11,6 +11,7 @@ namespace ImageGear.Core
 		private ImGearColorProfile colorProfile;
 		private ImGearROI roi;
 		private ImGearLUT displaySummaryLUT;
+		private IImGearDICOMDisplaySettings dicomDisplaySettings;
 
 		/// <summary>Where a page made by <see cref="DuplicateRect"/> lies in its source page.</summary>
 		private int sourceLeft;
@@ -63,6 +64,67 @@ namespace ImageGear.Core
 			set { displaySummaryLUT = value; }
 		}
 
+		/// <summary>Gets or sets how a display maps the samples of a DICOM image (null for other images).</summary>
+		public IImGearDICOMDisplaySettings DICOMDisplaySettings
+		{
+			get { return dicomDisplaySettings; }
+			set { dicomDisplaySettings = value; }
+		}
+
+		/// <summary>The page's DIB under the name the effects use; setting it replaces the pixels.</summary>
+		internal ImGearDIB RunningCommand
+		{
+			get { return DIB; }
+			set { SetDIB(value); }
+		}
+
+		/// <summary>Converts the page to another colour space (see ImGearRasterProcessing.ConvertColorSpace).</summary>
+		internal void ConvertColorSpace(ImGearColorSpace colorSpace)
+		{
+			Processing.ImGearRasterProcessing.ConvertColorSpace(this, colorSpace);
+		}
+
+		/// <summary>Changes the depths of the channels (see ImGearRasterProcessing.ChangeChannelDepths).</summary>
+		internal void ChangeChannelDepths(int[] channelDepths)
+		{
+			Processing.ImGearRasterProcessing.ChangeChannelDepths(this, channelDepths);
+		}
+
+		/// <summary>
+		/// A page of 8-bit RGB samples holding the pixels of a bitmap, with its resolution.
+		/// </summary>
+		public static ImGearRasterPage CreateFromImage(System.Drawing.Bitmap bitmap)
+		{
+			int width = bitmap.Width;
+			int height = bitmap.Height;
+			ImGearRasterPage page = new ImGearRasterPage(width, height, new ImGearColorSpace(ImGearColorSpaceIDs.RGB), new int[] { 8, 8, 8 }, true);
+			System.Drawing.Imaging.BitmapData data = bitmap.LockBits(new System.Drawing.Rectangle(0, 0, width, height),
+				System.Drawing.Imaging.ImageLockMode.ReadOnly, System.Drawing.Imaging.PixelFormat.Format24bppRgb);
+			try
+			{
+				byte[] line = new byte[Math.Abs(data.Stride)];
+				for (int y = 0; y < height; y++)
+				{
+					System.Runtime.InteropServices.Marshal.Copy(new IntPtr(data.Scan0.ToInt64() + (long)y * data.Stride), line, 0, line.Length);
+					ImGearArrayRef raster = page.DIB.GetRaster(y);
+					byte[] samples = (byte[])raster.Content;
+					int offset = raster.Offset;
+					for (int x = 0; x < width; x++)
+					{
+						samples[offset++] = line[x * 3 + 2];
+						samples[offset++] = line[x * 3 + 1];
+						samples[offset++] = line[x * 3];
+					}
+				}
+			}
+			finally
+			{
+				bitmap.UnlockBits(data);
+			}
+			page.DIB.ImageResolution = new ImGearResolution((int)Math.Round(bitmap.HorizontalResolution), 1, (int)Math.Round(bitmap.VerticalResolution), 1, ImGearResolutionUnits.INCHES);
+			return page;
+		}
+
 		/// <summary>
 		/// A page holding a copy of the pixels of a rectangle of this page (clipped to the page),
 		/// for processing limited to it; <see cref="A"/> writes the result back. Null when the
@@ -95,6 +157,11 @@ namespace ImageGear.Core
 		/// Writes the pixels of a page made by <see cref="DuplicateRect"/> back where they came
 		/// from, only those inside this page's region of interest.
 		/// </summary>
+		internal void RestoreROI(ImGearRasterPage copy)
+		{
+			A(copy);
+		}
+
 		internal void A(ImGearRasterPage copy)
 		{
 			ImGearDIB source = copy.DIB;

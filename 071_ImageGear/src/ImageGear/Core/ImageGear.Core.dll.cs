@@ -327,6 +327,8 @@ namespace ImageGear.Core
 		int_51F98BF7,
 		invalidOption,
 		notSupportedFormat,
+		PNG_BAD_pHYs_CHUNK,
+		PNG_ERROR_READING_ICC_PROFILE,
 		// Names the callers use for codes above, added beside them with the same value.
 		ARGUMENT_OUT_OF_RANGE = PARAMETER_HAS_INVALID_VALUE,
 		ART_CANNOT_ADD_ADDED_MARK = ART_FAILURE,
@@ -472,7 +474,10 @@ namespace ImageGear.Core
 	public enum ImGearMaskChannelModes : System.Int32
 	{
 		ColorIndicatesSelectedArea,
-		ColorIndicatesMaskedArea
+		ColorIndicatesMaskedArea,
+		// Names the callers use for the values above.
+		RGBStraight = ColorIndicatesSelectedArea,
+		IMCM_COVERAGE = ColorIndicatesSelectedArea
 	}
 	/// <summary>
 	/// The members run from 1 to 8 and none is 0, so default(ImGearOrientationModes) is not a named
