@@ -54,7 +54,7 @@ namespace  Conversion {
 		}
 
 		public struct TransformLayout {
-			public ArrayHelpers.BufferKind Depth;
+			public PixelFormats.ColorModelKind Depth;
 			public int Bits;
 		}
 	}

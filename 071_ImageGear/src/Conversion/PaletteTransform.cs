@@ -42,7 +42,7 @@ namespace  Conversion {
 		}
 
 		private void CreateTransfers(PaletteOptions options) {
-			ArrayHelpers.BufferKind kind = ArrayHelpers.KindForBits(System.Math.Max(LutDepthChecks.MaxDepth(sourceEndpoint.Depths), LutDepthChecks.MaxDepth(destinationEndpoint.Depths)));
+			PixelFormats.ColorModelKind kind = ArrayHelpers.KindForBits(System.Math.Max(LutDepthChecks.MaxDepth(sourceEndpoint.Depths), LutDepthChecks.MaxDepth(destinationEndpoint.Depths)));
 			// With ExpandPalette the source values stay at their own depth, and each index keeps
 			// its number when the palette is resized.
 			sourceEndpoint.Remapper = BufferTransfer.CreateTransferWithDims(sourceEndpoint.Depths, kind, options.ExpandPalette ? sourceEndpoint.Depths : destinationEndpoint.Depths);

@@ -3,10 +3,10 @@ using Palettes;
 using Resources;
 namespace  Imaging {
 	internal sealed class PlanValidator {
-		private static readonly ArrayHelpers.BufferKind[] supportedKinds = new ArrayHelpers.BufferKind[] {
-			ArrayHelpers.BufferKind.Byte, 
-			ArrayHelpers.BufferKind.Short, 
-			ArrayHelpers.BufferKind.Int
+		private static readonly PixelFormats.ColorModelKind[] supportedKinds = new PixelFormats.ColorModelKind[] {
+			PixelFormats.ColorModelKind.Byte, 
+			PixelFormats.ColorModelKind.Short, 
+			PixelFormats.ColorModelKind.Int
 		};
 
 		/// <summary>
@@ -14,7 +14,7 @@ namespace  Imaging {
 		/// </summary>
 		public static void AssertKnownDepth(ColorTransform.TransformLayout layout) {
 			bool found = false;
-			foreach (ArrayHelpers.BufferKind kind in supportedKinds) {
+			foreach (PixelFormats.ColorModelKind kind in supportedKinds) {
 				if (found = kind == layout.Depth) {
 					break;
 				}
