@@ -75,7 +75,7 @@ namespace A
       ImGearPixel imGearPixel = new ImGearPixel(length, this.BitsPerChannel);
       // An image with no data is rejected as an invalid parameter, like out-of-range coordinates.
       if (!this.IsEmpty() && XPos >= 0 && (XPos < this.m_Width && YPos >= 0) && YPos < this.m_Height)
-        Array.Copy(this.ImageData, this.GetRowOffset(YPos) + XPos * length, (Array) imGearPixel.A, 0, length);
+        Array.Copy(this.ImageData, this.GetRowOffset(YPos) + XPos * length, (Array) imGearPixel.Samples, 0, length);
       else
         ImGearException.ThrowError(ImGearErrorCodes.PARAMETER_HAS_INVALID_VALUE);
       return imGearPixel;
@@ -87,7 +87,7 @@ namespace A
       // The pixel's channel count and depth must match the image exactly, because channels are
       // copied raw with no conversion.
       if (XPos >= 0 && XPos < this.m_Width && (YPos >= 0 && YPos < this.m_Height) && (Pixel.ChannelCount == length && Pixel.BitsPerChannel == this.BitsPerChannel))
-        Array.Copy((Array) Pixel.A, 0, this.ImageData, this.GetRowOffset(YPos) + XPos * length, length);
+        Array.Copy((Array) Pixel.Samples, 0, this.ImageData, this.GetRowOffset(YPos) + XPos * length, length);
       else
         ImGearException.ThrowError(ImGearErrorCodes.PARAMETER_HAS_INVALID_VALUE);
     }

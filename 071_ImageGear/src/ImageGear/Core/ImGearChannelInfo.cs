@@ -28,6 +28,11 @@ namespace ImageGear.Core
 			get { return channelType; }
 		}
 
+		public ImGearExtraChannelType Type
+		{
+			get { return channelType; }
+		}
+
 		/// <summary>Gets or sets the channel's name.</summary>
 		public string Name
 		{

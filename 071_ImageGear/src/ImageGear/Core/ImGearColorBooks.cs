@@ -8,7 +8,7 @@ namespace ImageGear.Core
 	/// <summary>
 	/// A colour book: named spot colours of one vendor, all in one colour model.
 	/// </summary>
-	public sealed class ImGearColorBook : IImGearColorBook
+	public sealed class ImGearColorBook : IImGearColorBook, System.Collections.IEnumerable
 	{
 		private readonly ImGearSpotColorVendorID vendorID;
 		private readonly string fileName;
@@ -64,6 +64,11 @@ namespace ImageGear.Core
 		public ImGearColorSpaceIDs ColorType { get { return colorType; } }
 
 		public ImGearColorBookColor[] Colors { get { return colors.ToArray(); } }
+
+		public System.Collections.IEnumerator GetEnumerator()
+		{
+			return colors.GetEnumerator();
+		}
 
 		/// <summary>Adds a colour to the book.</summary>
 		public void Add(ImGearColorBookColor color)

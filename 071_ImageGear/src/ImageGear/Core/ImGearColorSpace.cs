@@ -11,6 +11,12 @@ namespace ImageGear.Core
 	{
 		private ImGearColorSpaceIDs value;
 
+		/// <summary>Creates a colour space of no model; <see cref="Value"/> is set later.</summary>
+		public ImGearColorSpace()
+			: this(ImGearColorSpaceIDs.NONE)
+		{
+		}
+
 		/// <summary>Creates a colour space from its identifier.</summary>
 		public ImGearColorSpace(ImGearColorSpaceIDs value)
 		{

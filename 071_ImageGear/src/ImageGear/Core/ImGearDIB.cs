@@ -28,7 +28,7 @@ namespace ImageGear.Core
 		/// </summary>
 		internal ImGearDIB(int width, int height, ImGearColorSpace colorSpace, int[] channelDepths)
 		{
-			if (width <= 0 || height <= 0)
+			if (width < 0 || height < 0)
 			{
 				ImGearException.ThrowError(ImGearErrorCodes.INVALID_IMAGE_DIMENSIONS, "Image dimensions {0}x{1} are invalid.", width, height);
 			}
@@ -59,6 +59,12 @@ namespace ImageGear.Core
 				return new DibBitmap(width, height, colorSpace, allocate);
 			}
 			return new AlignedDib(width, height, colorSpace, channelDepths, allocate);
+		}
+
+		/// <summary>Creates a DIB without pixel memory.</summary>
+		internal static ImGearDIB Create(int width, int height, ImGearColorSpace colorSpace, int[] channelDepths)
+		{
+			return Create(width, height, colorSpace, channelDepths, false);
 		}
 
 		internal static ImGearDIB A(int width, int height, ImGearColorSpace colorSpace, int[] channelDepths, bool allocate)

@@ -1,4 +1,5 @@
 using System;
+using System.ComponentModel;
 
 namespace ImageGear.Core
 {
@@ -6,8 +7,20 @@ namespace ImageGear.Core
 	/// Base of the look-up tables: maps every input code of <see cref="InputDepth"/> bits to an
 	/// output code of <see cref="OutputDepth"/> bits.
 	/// </summary>
-	public abstract class ImGearLUT : ICloneable
+	public abstract class ImGearLUT : ICloneable, INotifyPropertyChanged
 	{
+		/// <summary>Raised when a value of the table changes.</summary>
+		public event PropertyChangedEventHandler PropertyChanged;
+
+		protected void OnPropertyChanged(string name)
+		{
+			PropertyChangedEventHandler handler = PropertyChanged;
+			if (handler != null)
+			{
+				handler(this, new PropertyChangedEventArgs(name));
+			}
+		}
+
 		protected ImGearLUT()
 		{
 		}

@@ -36,7 +36,7 @@ namespace ImageGear.Core
         /// <summary>
         /// Null after the parameterless constructor until SetDIB assigns a DIB.
         /// </summary>
-        private ImGearDIB m_dib;
+        internal ImGearDIB m_dib;
 
         /// <summary>
         /// Set and cleared only through SetDocument and ClearDocument, which keep a page in at most
@@ -136,6 +136,7 @@ namespace ImageGear.Core
         public ImGearDIB DIB
         {
             get { return m_dib; }
+            internal set { m_dib = value; }
         }
 
         /// <summary>
@@ -155,6 +156,27 @@ namespace ImageGear.Core
         {
             get { return m_dib; }
             set { m_dib = value; }
+        }
+
+        /// <summary>
+        /// Replaces the page's DIB, as SetDIB does.
+        /// </summary>
+        internal void AttachDIB(ImGearDIB dib)
+        {
+            SetDIB(dib);
+        }
+
+        internal ImGearMetadataHead InternalMetadata
+        {
+            get { return m_metadata; }
+        }
+
+        /// <summary>
+        /// Crops the page (see ImGearProcessing.Crop).
+        /// </summary>
+        internal void Crop(int left, int top, int width, int height)
+        {
+            Processing.ImGearProcessing.Crop(this, left, top, width, height);
         }
 
         /// <summary>

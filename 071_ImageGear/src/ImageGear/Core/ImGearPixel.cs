@@ -11,8 +11,9 @@ namespace ImageGear.Core
     {
         internal System.Array Samples;
 
-        /// <summary>The samples under the name the DIB classes use.</summary>
+        /// <summary>The samples under the name the DIB and processing code use.</summary>
         internal System.Array A { get { return Samples; } }
+
         private int m_bitsPerChannel;
         private int m_type;
 

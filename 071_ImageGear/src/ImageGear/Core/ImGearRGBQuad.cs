@@ -80,6 +80,12 @@ namespace ImageGear.Core
 			set { reserved = value; OnPropertyChanged("Reserved"); }
 		}
 
+		/// <summary>Gets whether every component is 0.</summary>
+		public bool IsEmpty
+		{
+			get { return red == 0 && green == 0 && blue == 0 && reserved == 0; }
+		}
+
 		/// <summary>Whether red, green and blue are equal.</summary>
 		public bool IsGray()
 		{

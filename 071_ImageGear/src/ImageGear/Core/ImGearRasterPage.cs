@@ -90,6 +90,12 @@ namespace ImageGear.Core
 			Processing.ImGearRasterProcessing.ChangeChannelDepths(this, channelDepths);
 		}
 
+		/// <summary>A page holding the given DIB (not a copy).</summary>
+		internal static ImGearRasterPage CreateFromDIB(ImGearDIB dib)
+		{
+			return new ImGearRasterPage(dib, null, new ImGearMetadataHead(), new ImGearOrientation(ImGearOrientationModes.TOP_LEFT), null);
+		}
+
 		/// <summary>
 		/// A page of 8-bit RGB samples holding the pixels of a bitmap, with its resolution.
 		/// </summary>

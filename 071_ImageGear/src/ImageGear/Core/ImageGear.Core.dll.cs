@@ -464,7 +464,8 @@ namespace ImageGear.Core
 	{
 		Unknown,
 		Mask,
-		Spot
+		Spot,
+		UNKNOWN = Unknown
 	}
 	public enum ImGearFlipModes : System.Int32
 	{
@@ -477,7 +478,9 @@ namespace ImageGear.Core
 		ColorIndicatesMaskedArea,
 		// Names the callers use for the values above.
 		RGBStraight = ColorIndicatesSelectedArea,
-		IMCM_COVERAGE = ColorIndicatesSelectedArea
+		IMCM_COVERAGE = ColorIndicatesSelectedArea,
+		RGBAlpha = ColorIndicatesSelectedArea,
+		MaskedColors = ColorIndicatesMaskedArea
 	}
 	/// <summary>
 	/// The members run from 1 to 8 and none is 0, so default(ImGearOrientationModes) is not a named
