@@ -274,7 +274,7 @@ namespace PngCodec {
 								break;
 						}
 						if (attachment is ImGearMaskColorChannelInfo)
-							mode = (byte)((attachment as ImGearMaskColorChannelInfo).Mode == ImGearMaskModes.MASKED
+							mode = (byte)((attachment as ImGearMaskColorChannelInfo).Mode == ImGearMaskChannelModes.ColorIndicatesMaskedArea
 								? 0 : 1);
 						else
 							mode = 2;
@@ -310,7 +310,7 @@ namespace PngCodec {
 					{
 						color = (short)(int)(attachment as ImGearSpotChannelInfo).VendorID;
 						if (attachment is ImGearMaskSpotChannelInfo)
-							mode = (byte)((attachment as ImGearMaskSpotChannelInfo).Mode == ImGearMaskModes.MASKED
+							mode = (byte)((attachment as ImGearMaskSpotChannelInfo).Mode == ImGearMaskChannelModes.ColorIndicatesMaskedArea
 								? 0 : 1);
 						else
 							mode = 2;
