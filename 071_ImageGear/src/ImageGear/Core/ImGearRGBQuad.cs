@@ -40,11 +40,6 @@ namespace ImageGear.Core
 		{
 		}
 
-		public ImGearRGBQuad(int red, int green, int blue, int reserved)
-			: this((byte)red, (byte)green, (byte)blue, (byte)reserved)
-		{
-		}
-
 		/// <summary>Takes red, green and blue of a colour, and its alpha as the reserved byte.</summary>
 		public ImGearRGBQuad(System.Drawing.Color color)
 			: this(color.R, color.G, color.B, color.A)
@@ -114,6 +109,18 @@ namespace ImageGear.Core
 		public override int GetHashCode()
 		{
 			return (reserved << 24) | (red << 16) | (green << 8) | blue;
+		}
+
+		/// <summary>Takes red, green and blue of a colour, and its alpha as the reserved byte.</summary>
+		public static implicit operator ImGearRGBQuad(System.Drawing.Color color)
+		{
+			return new ImGearRGBQuad(color);
+		}
+
+		/// <summary>An opaque colour of the quad's red, green and blue.</summary>
+		public static implicit operator System.Drawing.Color(ImGearRGBQuad quad)
+		{
+			return System.Drawing.Color.FromArgb(quad.red, quad.green, quad.blue);
 		}
 
 		public static bool operator ==(ImGearRGBQuad left, ImGearRGBQuad right)

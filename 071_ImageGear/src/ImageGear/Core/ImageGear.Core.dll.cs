@@ -505,7 +505,9 @@ namespace ImageGear.Core
 		PERCEPTUAL,
 		RELATIVE_COLORIMETRIC,
 		SATURATION,
-		ABSOLUTE_COLORIMETRIC
+		ABSOLUTE_COLORIMETRIC,
+		// Names the callers use for the values above.
+		Perceptual = PERCEPTUAL
 	}
 	/// <summary>
 	/// NO_ABS is 0, so an unset unit defaults to no absolute unit rather than to a length.
