@@ -26,6 +26,48 @@ namespace Imaging
 			return new int[] { Overhead, width, width, width };
 		}
 
+		/// <summary>Makes an existing row all white, of the given width, in place.</summary>
+		public static void Reset(int[] row, int width)
+		{
+			row[0] = Overhead;
+			row[1] = width;
+			row[2] = width;
+			row[3] = width;
+		}
+
+		/// <summary>
+		/// Writes into <paramref name="target"/> the row of the <paramref name="width"/> pixels of
+		/// <paramref name="source"/> from <paramref name="start"/> on. A span that starts black
+		/// begins with a transition at 0.
+		/// </summary>
+		public static void CopySpan(int[] source, int start, int width, int[] target)
+		{
+			int index = 1;
+			if (!IsEmpty(source))
+			{
+				int sourceWidth = source[source[0] - 3];
+				int from = 1;
+				while (from < source[0] - 3 && source[from] <= start)
+				{
+					from++;
+				}
+				// An odd number of transitions up to start means the span starts black.
+				if (((from - 1) & 1) != 0)
+				{
+					target[index++] = 0;
+				}
+				int end = Math.Min(start + width, sourceWidth);
+				while (from < source[0] - 3 && source[from] < end)
+				{
+					target[index++] = source[from++] - start;
+				}
+			}
+			target[index++] = width;
+			target[index++] = width;
+			target[index++] = width;
+			target[0] = index;
+		}
+
 		/// <summary>Whether the row holds no transition (all white).</summary>
 		public static bool IsEmpty(int[] row)
 		{

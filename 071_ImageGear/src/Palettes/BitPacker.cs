@@ -50,7 +50,10 @@ namespace Palettes
 			UnpackBits(data, offset, row, width);
 		}
 
-		/// <summary>Writes a run-length row as packed bits into the first <paramref name="count"/> bytes from <paramref name="offset"/>.</summary>
+		/// <summary>
+		/// Writes a run-length row as packed bits into <paramref name="count"/> bytes from byte
+		/// <paramref name="offset"/>; a negative count writes the whole row.
+		/// </summary>
 		public static void PackBits(int[] row, byte[] buffer, int offset, int count)
 		{
 			RunLengthRows.Unpack(row, buffer, offset * 8, count * 8);
@@ -58,7 +61,7 @@ namespace Palettes
 
 		public static void A(int[] row, byte[] buffer, int offset, int count)
 		{
-			PackBits(row, buffer, 0, count);
+			PackBits(row, buffer, offset, count);
 		}
 
 		/// <summary>

@@ -30,14 +30,16 @@ namespace App.Core
 			return RunLengthRows.Copy(row);
 		}
 
-		public static void Unpack(int[] row, byte[] packed, int bitOffset, int count)
+		/// <summary>Writes a row as packed bits from byte <paramref name="offset"/>; a negative count writes the whole row.</summary>
+		public static void Unpack(int[] row, byte[] packed, int offset, int count)
 		{
-			RunLengthRows.Unpack(row, packed, bitOffset, count);
+			RunLengthRows.Unpack(row, packed, offset * 8, count);
 		}
 
-		public static void Pack(byte[] packed, int bitOffset, int[] row, int width)
+		/// <summary>Reads <paramref name="width"/> packed bits from byte <paramref name="offset"/> into a row.</summary>
+		public static void Pack(byte[] packed, int offset, int[] row, int width)
 		{
-			RunLengthRows.Pack(packed, bitOffset, row, width);
+			RunLengthRows.Pack(packed, offset * 8, row, width);
 		}
 	}
 }
