@@ -82,6 +82,25 @@ namespace Palettes
 		}
 	}
 
+	/// <summary>The run-length row conversions of <see cref="BitPacker"/> under the name the raw camera code uses.</summary>
+	internal static class BitRowHelper
+	{
+		public static int[] b(int width)
+		{
+			return BitPacker.AllocateRow(width);
+		}
+
+		public static int[] b(int[] row)
+		{
+			return BitPacker.PackRow(row);
+		}
+
+		public static void A(byte[] data, int offset, int[] row, int width)
+		{
+			BitPacker.UnpackBits(data, offset, row, width);
+		}
+	}
+
 	/// <summary>Row buffers of the conversion pipeline.</summary>
 	internal static class RasterRows
 	{
