@@ -24,7 +24,7 @@ namespace ImageGear.Core
 
 		/// <summary>
 		/// Keeps a copy of the depths. The samples are stored 8, 16 or 32 bits wide, the width the
-		/// largest depth needs; a single 1-bit channel is stored as bits.
+		/// largest depth needs; the run-length DIB stores its single channel as bits.
 		/// </summary>
 		internal ImGearDIB(int width, int height, ImGearColorSpace colorSpace, int[] channelDepths)
 		{
@@ -41,7 +41,7 @@ namespace ImageGear.Core
 			m_ColorSpace = colorSpace.Clone();
 			m_ChannelDepths = (int[])channelDepths.Clone();
 			int depth = LutDepthChecks.MaxDepth(m_ChannelDepths);
-			m_BitsPerChannel = depth == 1 ? 1 : LutDepthChecks.A(depth);
+			m_BitsPerChannel = this is global::A.BilevelRunLengthDIB ? 1 : LutDepthChecks.A(depth);
 			if (m_ColorSpace.Color == ImGearColorSpaceIDs.I)
 			{
 				m_Palette = CreateGrayPalette(Math.Min(depth, 8));
