@@ -9,13 +9,14 @@ namespace ImageGear.Core
 	/// </summary>
 	public class ImGearDocument : ICloneable, IDisposable
 	{
-		private ImGearDocumentPageArray pages;
+		/// <summary>The pages; format documents that keep their own array set it.</summary>
+		internal ImGearDocumentPageArray m_Pages;
 		private bool disposed;
 		private ImGearMetadataHead metadata = new ImGearMetadataHead();
 
 		public ImGearDocument()
 		{
-			pages = new ImGearDocumentPageArray(this);
+			m_Pages = new ImGearDocumentPageArray(this);
 		}
 
 		/// <summary>Gets the metadata of the document as a whole.</summary>
@@ -27,13 +28,22 @@ namespace ImageGear.Core
 		/// <summary>Gets the pages of the document.</summary>
 		public virtual ImGearDocumentPageArray Pages
 		{
-			get { return pages; }
+			get { return m_Pages; }
 		}
 
 		/// <summary>Gets whether the document has been disposed.</summary>
 		protected bool Disposed
 		{
 			get { return disposed; }
+		}
+
+		/// <summary>Throws when the document has been disposed.</summary>
+		protected void CheckDisposed()
+		{
+			if (disposed)
+			{
+				throw new ObjectDisposedException(GetType().Name);
+			}
 		}
 
 		/// <summary>A copy of the document with copies of its pages.</summary>
@@ -75,11 +85,11 @@ namespace ImageGear.Core
 
 		protected virtual void Dispose(bool disposing)
 		{
-			if (!disposed && disposing && pages != null)
+			if (!disposed && disposing && m_Pages != null)
 			{
-				for (int i = 0; i < pages.Count; i++)
+				for (int i = 0; i < m_Pages.Count; i++)
 				{
-					IDisposable page = pages[i] as IDisposable;
+					IDisposable page = m_Pages[i] as IDisposable;
 					if (page != null)
 					{
 						page.Dispose();
@@ -99,7 +109,8 @@ namespace ImageGear.Core
 		/// <summary>The pages, in order.</summary>
 		internal ArrayList A = new ArrayList();
 
-		private readonly ImGearDocument owner;
+		/// <summary>The document that owns the pages, or null.</summary>
+		internal ImGearDocument B;
 
 		internal ImGearDocumentPageArray()
 		{
@@ -107,19 +118,21 @@ namespace ImageGear.Core
 
 		internal ImGearDocumentPageArray(ImGearDocument owner)
 		{
-			this.owner = owner;
+			B = owner;
 		}
 
+		/// <summary>The pages, under the name some format arrays use.</summary>
 		internal ArrayList InnerList
 		{
 			get { return A; }
 			set { A = value; }
 		}
 
-		/// <summary>Gets the document that owns the pages, or null.</summary>
-		internal ImGearDocument Owner
+		/// <summary>The document that owns the pages, under the name some format arrays use.</summary>
+		internal ImGearDocument Document
 		{
-			get { return owner; }
+			get { return B; }
+			set { B = value; }
 		}
 
 		public int Count
@@ -290,22 +303,22 @@ namespace ImageGear.Core
 
 		private void Attach(ImGearPage page)
 		{
-			if (owner != null)
+			if (B != null)
 			{
-				owner.ValidatePage(page);
-				if (page.Document != owner)
+				B.ValidatePage(page);
+				if (page.Document != B)
 				{
-					page.SetDocument(owner);
+					page.WB(B);
 				}
-				owner.HB(page);
+				B.HB(page);
 			}
 		}
 
 		private void Detach(ImGearPage page)
 		{
-			if (owner != null && page != null && page.Document == owner && !A.Contains(page))
+			if (B != null && page != null && page.Document == B && !A.Contains(page))
 			{
-				page.ClearDocument();
+				page.XB();
 			}
 		}
 

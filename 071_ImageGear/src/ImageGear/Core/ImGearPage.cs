@@ -227,6 +227,23 @@ namespace ImageGear.Core
         }
 
         /// <summary>
+        /// Joins the page to a document; the page array calls it, and format pages extend it.
+        /// </summary>
+        internal virtual void WB(ImGearDocument owner)
+        {
+            SetDocument(owner);
+        }
+
+        /// <summary>
+        /// Releases the page from its document; the page array calls it, and format pages extend
+        /// it.
+        /// </summary>
+        internal virtual void XB()
+        {
+            ClearDocument();
+        }
+
+        /// <summary>
         /// Removes the reference to the  container object.
         /// </summary>
         internal virtual void ClearDocument()
