@@ -227,6 +227,22 @@ namespace ImageGear.Core
         }
 
         /// <summary>
+        /// Frees what the page holds outside managed memory; pages backed by a native engine
+        /// extend it. The base page holds nothing of the kind.
+        /// </summary>
+        internal virtual void ReleaseResources()
+        {
+        }
+
+        /// <summary>
+        /// Frees the page's native resources when its document lets it go.
+        /// </summary>
+        internal void ReleasePage()
+        {
+            ReleaseResources();
+        }
+
+        /// <summary>
         /// Joins the page to a document; the page array calls it, and format pages extend it.
         /// </summary>
         internal virtual void WB(ImGearDocument owner)
