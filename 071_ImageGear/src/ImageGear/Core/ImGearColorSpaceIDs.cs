@@ -177,6 +177,7 @@ public enum ImGearColorSpaceIDs
     ImGCDSIDYUV = YUV,
     COLOR_YUV422 = YUV,
     HSL = HLS,
+    CIEXYZ = XYZ,
     Alpha = A,
     ALPHA = A,
     ImGCDSIDAlpha = A,

@@ -135,6 +135,11 @@ namespace ImageGear.Core
 			set { B = value; }
 		}
 
+		internal ImGearDocument OwnerDocument
+		{
+			get { return B; }
+		}
+
 		public int Count
 		{
 			get { return A.Count; }
