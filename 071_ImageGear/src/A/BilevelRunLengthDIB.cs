@@ -12,8 +12,8 @@ namespace A
   internal class BilevelRunLengthDIB : ImGearDIB
   {
     /// <summary>
-    /// Pixels before the first transition have this value. So does every pixel of a row that RunLengthRows.IsEmpty
-    /// reports as empty.
+    /// Pixels before the first transition have this value. So does every pixel of a row that
+    /// RunLengthRows.IsEmpty reports as empty.
     /// </summary>
     public static readonly int BackgroundValue = 1;
     public static readonly int ForegroundValue = 0;
@@ -22,7 +22,8 @@ namespace A
       1
     };
     /// <summary>
-    /// One entry per image row. Rows that RunLengthRows.IsEmpty reports as empty are read as all background.
+    /// One entry per image row. Rows that RunLengthRows.IsEmpty reports as empty are read as all
+    /// background.
     /// </summary>
     public int[][] Rows;
 
@@ -50,8 +51,8 @@ namespace A
 
     protected override void CopyImageTo(ImGearDIB dib)
     {
-      // Each row goes through RunLengthRows.Copy rather than being assigned, so the two images do not share row
-      // arrays that SetValue or MergeRow may later replace.
+      // Each row goes through RunLengthRows.Copy rather than being assigned, so the two images do not
+      // share row arrays that SetValue or MergeRow may later replace.
       BilevelRunLengthDIB target = (BilevelRunLengthDIB) dib;
       if (this.IsEmpty() || target.IsEmpty())
         return;
@@ -434,8 +435,8 @@ namespace A
     {
       for (int index = 0; index < this.m_Height; ++index)
       {
-        // Rows that RunLengthRows.IsEmpty reports as empty are replaced by RunLengthRows.CreateBlank, so later code can index
-        // transitions without a null or empty check.
+        // Rows that RunLengthRows.IsEmpty reports as empty are replaced by RunLengthRows.CreateBlank,
+        // so later code can index transitions without a null or empty check.
         if (Imaging.RunLengthRows.IsEmpty(this.Rows[index]))
           this.Rows[index] = Imaging.RunLengthRows.CreateBlank(this.m_Width);
       }
