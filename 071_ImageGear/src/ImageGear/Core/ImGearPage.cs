@@ -166,6 +166,11 @@ namespace ImageGear.Core
             SetDIB(dib);
         }
 
+        internal void A(ImGearDIB dib)
+        {
+            SetDIB(dib);
+        }
+
         internal ImGearMetadataHead InternalMetadata
         {
             get { return m_metadata; }
