@@ -56,6 +56,7 @@ public enum ImGearColorSpaceIDs
     RGBA   = RGB | A,
     RGBPA  = RGB | P,
     GyA    = Gy  | A,
+    IA     = I   | A,
     GyPA   = Gy  | P,
     GyPAEx = Gy  | P | Ex,
     RGBAEx = RGBA  | Ex,
