@@ -18,12 +18,12 @@ namespace ColorTransforms
    {
       #region Abstract method for R/W fasade image data
 
-      public abstract ImageDataBase ReadHeader(BinaryStream stream, int pageIndex, bool headerOnly, PaletteInfo paletteInfo);
+      public abstract ImageDataBase ReadHeader(BinaryStream stream, int pageIndex, bool headerOnly, LoadParameters paletteInfo);
       public abstract void ApplyHeader(ImGearRasterPage dataContainer, BinaryStream stream, ImageDataBase info);
       public abstract ImGearRasterPage CreatePage(ImageDataBase info);
 
-      public abstract void SavePage(ImGearRasterPage page, BinaryStream stream, int page_index, ImGearCompressions compression, ImGearSavingModes mode, ImGearSaveOptions options, PaletteInfo paletteInfo);
-      public abstract ConversionContext CreateWriter(ImGearRasterPage page, PaletteInfo paletteInfo, ImGearCompressions compression, ImGearSaveOptions options, bool dataPresent);
+      public abstract void SavePage(ImGearRasterPage page, BinaryStream stream, int page_index, ImGearCompressions compression, ImGearSavingModes mode, ImGearSaveOptions options, LoadParameters paletteInfo);
+      public abstract ConversionContext CreateWriter(ImGearRasterPage page, LoadParameters paletteInfo, ImGearCompressions compression, ImGearSaveOptions options, bool dataPresent);
 
       #endregion
 
@@ -33,7 +33,7 @@ namespace ColorTransforms
       /// <summary>
       /// Default ignores the tiling state and options; formats that need them override this.
       /// </summary>
-      public virtual ImageDataBase ReadHeaderWithState(BinaryStream stream, int pageIndex, bool headerOnly, PaletteInfo paletteInfo, MetadataHeadHolder tiledImageInfo, ImGearLoadOptions options)
+      public virtual ImageDataBase ReadHeaderWithState(BinaryStream stream, int pageIndex, bool headerOnly, LoadParameters paletteInfo, MetadataHeadHolder tiledImageInfo, ImGearLoadOptions options)
       {
          return ReadHeader(stream, pageIndex, headerOnly, paletteInfo);
       }
@@ -153,7 +153,7 @@ namespace ColorTransforms
 
       #region Virtual methods for thumbnails
 
-      public virtual SharedImageData ReadThumbnailHeader(BinaryStream stream, int pageIndex, bool headerOnly, PaletteInfo paletteInfo)
+      public virtual SharedImageData ReadThumbnailHeader(BinaryStream stream, int pageIndex, bool headerOnly, LoadParameters paletteInfo)
       {
          return null;
       }
@@ -169,7 +169,7 @@ namespace ColorTransforms
 
       #endregion
 
-      public virtual PageIndex ReadDocumentHeader(BinaryStream stream, bool headerOnly, PaletteInfo paletteInfo)
+      public virtual PageIndex ReadDocumentHeader(BinaryStream stream, bool headerOnly, LoadParameters paletteInfo)
       {
          return null;
       }
@@ -334,7 +334,7 @@ namespace ColorTransforms
          return page;
       }
 
-      public override ImGearPage LoadPage(BinaryStream stream, int pageIndex, PageMode mode, PaletteInfo paletteInfo)
+      public override ImGearPage LoadPage(BinaryStream stream, int pageIndex, PageMode mode, LoadParameters paletteInfo)
       {
          // The header-only flag is taken from the mode bit A, while bit a in BuildPage controls
          // whether pixel data is read.
@@ -342,7 +342,7 @@ namespace ColorTransforms
          return BuildPage(stream, info, mode);
       }
 
-      public override ImGearPage LoadPageDetailed(BinaryStream stream, int pageIndex, PageMode mode, PaletteInfo paletteInfo, MetadataHeadHolder tiledImageInfo, ImGearLoadOptions options)
+      public override ImGearPage LoadPageDetailed(BinaryStream stream, int pageIndex, PageMode mode, LoadParameters paletteInfo, MetadataHeadHolder tiledImageInfo, ImGearLoadOptions options)
       {
          // Any non-default options discard the caller's holder so cached tiled state cannot leak
          // into a load with different options.
@@ -388,7 +388,7 @@ namespace ColorTransforms
 
       #region Read Write routines
 
-      public virtual void OnPageSaving(ImGearRasterPage page, BinaryStream stream, int page_index, ImGearCompressions compression, ImGearSavingModes mode, ImGearSaveOptions options, PaletteInfo paletteInfo, ConversionContext info)
+      public virtual void OnPageSaving(ImGearRasterPage page, BinaryStream stream, int page_index, ImGearCompressions compression, ImGearSavingModes mode, ImGearSaveOptions options, LoadParameters paletteInfo, ConversionContext info)
       {
       }
 
@@ -434,7 +434,7 @@ namespace ColorTransforms
       /// <param name="options">Format specific saving options, or <c>null</c> for the defaults.</param>
       /// <param name="paletteInfo">Palette information of the saved image.</param>
 
-      public override void SavePage(ImGearPage image, BinaryStream stream, int page_index, ImGearCompressions compression, ImGearSavingModes mode, ImGearSaveOptions options, PaletteInfo paletteInfo)
+      public override void SavePage(ImGearPage image, BinaryStream stream, int page_index, ImGearCompressions compression, ImGearSavingModes mode, ImGearSaveOptions options, LoadParameters paletteInfo)
       {
          ImGearPage pageToWrite = ToRasterPage(image, options);
          // With null options the licence check is always applied.
@@ -472,7 +472,7 @@ namespace ColorTransforms
       /// <param name="paletteInfo">Palette information of the loaded image.</param>
       /// <returns>The page containing the thumbnail.</returns>
 
-      public override ImGearRasterPage LoadRasterPage(BinaryStream stream, int page, PageMode mode, PaletteInfo paletteInfo)
+      public override ImGearRasterPage LoadRasterPage(BinaryStream stream, int page, PageMode mode, LoadParameters paletteInfo)
       {
          // The thumbnail flag follows bit A for header-only reading; a missing thumbnail throws
          // rather than returning null.
@@ -510,7 +510,7 @@ namespace ColorTransforms
       /// <param name="paletteInfo">Palette information of the loaded images.</param>
       /// <returns>The document containing the loaded pages.</returns>
 
-      public override ImGearDocument LoadDocument(BinaryStream stream, int startFromPage, int pageCount, PageMode mode, PaletteInfo paletteInfo)
+      public override ImGearDocument LoadDocument(BinaryStream stream, int startFromPage, int pageCount, PageMode mode, LoadParameters paletteInfo)
       {
          int startIndex, pageLoaded;
 
@@ -531,7 +531,7 @@ namespace ColorTransforms
       }
 
       // Calculates the first page to load and the number of pages to be read if the document has information about page count
-      private void CalculatePageRange(BinaryStream stream, ImGearDocument document, PageMode mode, PaletteInfo paletteInfo,
+      private void CalculatePageRange(BinaryStream stream, ImGearDocument document, PageMode mode, LoadParameters paletteInfo,
                              int startFromPage, int pageCount, out int startIndex, out int pageLoaded)
       {
          // Formats without a document header are treated as single-page.
@@ -586,7 +586,7 @@ namespace ColorTransforms
       }
 
       public override ImGearDocument LoadDocumentDetailed(BinaryStream stream, int startFromPage, int pageCount, PageMode mode,
-                                      PaletteInfo paletteInfo, MetadataHeadHolder tiledImageInfo)
+                                      LoadParameters paletteInfo, MetadataHeadHolder tiledImageInfo)
       {
          int startIndex, pageLoaded;
 
@@ -621,7 +621,7 @@ namespace ColorTransforms
       /// <param name="options">Format specific saving options, or <c>null</c> for the defaults.</param>
       /// <param name="paletteInfo">Palette information of the saved images.</param>
 
-      public override void SaveDocument(ImGearDocument document, BinaryStream stream, int page_index, ImGearCompressions compression, ImGearSavingModes mode, ImGearSaveOptions options, PaletteInfo paletteInfo)
+      public override void SaveDocument(ImGearDocument document, BinaryStream stream, int page_index, ImGearCompressions compression, ImGearSavingModes mode, ImGearSaveOptions options, LoadParameters paletteInfo)
       {
          // TIF is told through stream metadata that a multi-page write is under way and how many
          // pages to expect.
@@ -670,7 +670,7 @@ namespace ColorTransforms
 
          if (page is ImGearRasterPage)
          {
-            PaletteInfo paletteInfo = CreateLoadState();
+            LoadParameters paletteInfo = CreateLoadState();
             // A writer is created with dataPresent false only to test support and is disposed at
             // once; null means the combination cannot be written.
             using (ConversionContext properties = CreateWriter((ImGearRasterPage)page, paletteInfo, compression, options, false))
@@ -690,7 +690,7 @@ namespace ColorTransforms
       /// <summary>
       /// Creates a writer for a page that contains actual data, using the default options when none are given.
       /// </summary>
-      public ConversionContext CreateWriter(ImGearRasterPage page, PaletteInfo paletteInfo, ImGearCompressions compression, ImGearSaveOptions options)
+      public ConversionContext CreateWriter(ImGearRasterPage page, LoadParameters paletteInfo, ImGearCompressions compression, ImGearSaveOptions options)
       {
          bool dataPresent = true;
 

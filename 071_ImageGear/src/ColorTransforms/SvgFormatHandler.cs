@@ -19,7 +19,7 @@ namespace ColorTransforms
             InitializeValues();
         }
 
-        public override LoadState CreateLoadState()
+        public override LoadParameters CreateLoadState()
         {
             return new SvgLoadContext();
         }
@@ -27,7 +27,7 @@ namespace ColorTransforms
         /// <summary>
         /// IsFormat is false for every stream here, so this currently returns 0.
         /// </summary>
-        public override Int32 GetPageCount(BinaryStream file, LoadState state)
+        public override Int32 GetPageCount(BinaryStream file, LoadParameters state)
         {
             if (!this.IsFormat(file))
             {
@@ -41,19 +41,19 @@ namespace ColorTransforms
             return SvgVectorPage.IsSupported(file);
         }
 
-        public override ImageGear.Core.ImGearPage LoadPage(BinaryStream file, Int32 pageIndex, PageMode pageMode, LoadState state)
+        public override ImageGear.Core.ImGearPage LoadPage(BinaryStream file, Int32 pageIndex, PageMode pageMode, LoadParameters state)
         {
             // ReadFrom throws a not-implemented error rather than returning a page.
             return SvgVectorPage.ReadFrom(file);
         }
 
-        public override ImageGear.Core.ImGearRasterPage LoadRasterPage(BinaryStream file, Int32 pageIndex, PageMode pageMode, LoadState state)
+        public override ImageGear.Core.ImGearRasterPage LoadRasterPage(BinaryStream file, Int32 pageIndex, PageMode pageMode, LoadParameters state)
         {
             // SVG pages are never loaded as raster pages, so this always yields null.
             return null;
         }
                
-        public override ImageGear.Core.ImGearDocument LoadDocument(BinaryStream file, int firstPageIndex, int pagesToLoad, PageMode pageMode, LoadState state)
+        public override ImageGear.Core.ImGearDocument LoadDocument(BinaryStream file, int firstPageIndex, int pagesToLoad, PageMode pageMode, LoadParameters state)
         {
             SvgVectorPage page = SvgVectorPage.ReadFrom(file);
             if (page == null)
@@ -96,7 +96,7 @@ namespace ColorTransforms
             return true;
         }
                                
-        public override void SavePage(ImageGear.Core.ImGearPage page, BinaryStream file, Int32 pageIndex, ImageGear.Formats.ImGearCompressions compression, ImageGear.Formats.ImGearSavingModes savingMode, ImageGear.Formats.ImGearSaveOptions options, LoadState state)
+        public override void SavePage(ImageGear.Core.ImGearPage page, BinaryStream file, Int32 pageIndex, ImageGear.Formats.ImGearCompressions compression, ImageGear.Formats.ImGearSavingModes savingMode, ImageGear.Formats.ImGearSaveOptions options, LoadParameters state)
         {
             if (page is ImGearRasterPage)
             {
@@ -121,7 +121,7 @@ namespace ColorTransforms
             }
         }
 
-        public override void SaveDocument(ImGearDocument document, BinaryStream file, int firstPageIndex, ImGearCompressions compression, ImGearSavingModes savingMode, ImGearSaveOptions options, LoadState state)
+        public override void SaveDocument(ImGearDocument document, BinaryStream file, int firstPageIndex, ImGearCompressions compression, ImGearSavingModes savingMode, ImGearSaveOptions options, LoadParameters state)
         {
             if (document.Pages.Count == 0)
             {
@@ -168,7 +168,7 @@ namespace ColorTransforms
         /// <summary>
         /// SVG loading keeps no state between pages.
         /// </summary>
-        private class SvgLoadContext : LoadState
+        private class SvgLoadContext : LoadParameters
         {
             public SvgLoadContext()
             {

@@ -141,7 +141,7 @@ public override bool IsFormat( BinaryStream stream )
 // <returns>
 // number of pages
 // </returns> 
-public override int GetPageCount( BinaryStream stream, L options )
+public override int GetPageCount( BinaryStream stream, LoadParameters options )
     {
     MultiPageEntry
         entry = new MultiPageEntry();
@@ -234,7 +234,7 @@ private void InitializeParameters()
 // <returns>
 // Instance of BitmapOptions
 // </returns>
-public override L CreateLoadState()
+public override LoadParameters CreateLoadState()
     {
     BitmapOptions
         options = new BitmapOptions();
@@ -826,7 +826,7 @@ public void ReadInfoHeader( BinaryStream stream, BitmapPage page, int headerSize
 // page attributes
 // </returns>
 //
-public override ImageDataBase ReadHeader( BinaryStream stream, int pageNumber, bool readMetadata, L options )
+public override ImageDataBase ReadHeader( BinaryStream stream, int pageNumber, bool readMetadata, LoadParameters options )
     {
     MultiPageEntry
         entry = new MultiPageEntry();
@@ -1940,7 +1940,7 @@ public override void CopyPageMetadata( BinaryStream source, BinaryStream target,
 // Save the page into a BMP file.
 public override void SavePage( ImGearRasterPage page, BinaryStream stream, int pageNumber,
     ImGearCompressions compression, ImGearSavingModes savingMode,
-    ImGearSaveOptions saveOptions, L options )
+    ImGearSaveOptions saveOptions, LoadParameters options )
     {
     BitmapOptions
         bitmapOptions = (BitmapOptions)options;
@@ -2481,7 +2481,7 @@ private int[] GetChannelMasks( int[] depths, int bitCount )
 // The conversion or null if the page can't be saved with these settings.
 // </returns>
 public override ConversionContext CreateWriter(
-   ImGearRasterPage page, L options,
+   ImGearRasterPage page, LoadParameters options,
    ImGearCompressions compression, ImGearSaveOptions saveOptions, bool convert )
    {
    var
@@ -2649,7 +2649,7 @@ public class BitmapPage : ImageDataBase
 
 //*****************************************************************************
 // Options of the BMP format.
-public class BitmapOptions : L
+public class BitmapOptions : LoadParameters
     {
     public bool IsTopDown;
     public int HeaderVersion;

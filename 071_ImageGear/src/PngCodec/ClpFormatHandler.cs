@@ -99,7 +99,7 @@ namespace PngCodec
 			public long Length;
 			public byte[] Bytes;
 		}
-		public override ConversionContext CreateWriter(ImGearRasterPage page, LoadState state, ImGearCompressions compression, ImGearSaveOptions options, bool flag)
+		public override ConversionContext CreateWriter(ImGearRasterPage page, LoadParameters state, ImGearCompressions compression, ImGearSaveOptions options, bool flag)
 		{
 			BitmapCodec2 bitmap = new BitmapCodec2();
 			BitmapCodec2.BitmapOptions bitmapOptions = new BitmapCodec2.BitmapOptions
@@ -125,15 +125,15 @@ namespace PngCodec
 			base.defaultExtension = Resources.ResourceStrings.ClpExtension();
 			base.mimeType = Resources.ResourceStrings.ClpMimeType();
 		}
-		public override LoadState CreateLoadState()
+		public override LoadParameters CreateLoadState()
 		{
 			return null;
 		}
-		public override int GetPageCount(BinaryStream stream, LoadState state)
+		public override int GetPageCount(BinaryStream stream, LoadParameters state)
 		{
 			return 1;
 		}
-		public override void SavePage(ImGearRasterPage page, BinaryStream stream, int pageIndex, ImGearCompressions compression, ImGearSavingModes savingMode, ImGearSaveOptions options, LoadState state)
+		public override void SavePage(ImGearRasterPage page, BinaryStream stream, int pageIndex, ImGearCompressions compression, ImGearSavingModes savingMode, ImGearSaveOptions options, LoadParameters state)
 		{
 			stream.ByteOrder = DrawMode.DrawNone;
 			_ = page.DIB;
@@ -321,7 +321,7 @@ namespace PngCodec
 				target.Seek(targetPosition + ClpFormatHandler.ClpEntry.RecordSize, Palettes.Compression.Begin);
 			}
 		}
-		public override ImageDataBase ReadHeader(BinaryStream stream, int pageIndex, bool readMetadata, LoadState state)
+		public override ImageDataBase ReadHeader(BinaryStream stream, int pageIndex, bool readMetadata, LoadParameters state)
 		{
 			stream.Seek(0L, Palettes.Compression.Begin);
 			ClpFormatHandler.ClpSaveState result = new ClpFormatHandler.ClpSaveState();

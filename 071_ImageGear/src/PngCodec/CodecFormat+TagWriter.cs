@@ -55,7 +55,7 @@ namespace PngCodec
 				this.LoadTags(stream, options);
 			}
 
-			public void ReadIfd(Palettes.BinaryStream stream, App.Core.CodecOptions codecOptions, ImageGear.Core.ImGearMetadataTree tree, int baseOffset)
+			public void ReadIfd(Palettes.BinaryStream stream, App.Core.LoadParameters codecOptions, ImageGear.Core.ImGearMetadataTree tree, int baseOffset)
 			{
 				base.SetMetadata(tree);
 				this.ParseCompressionAndLayout(this.Options, stream);

@@ -351,7 +351,7 @@ namespace PngCodec
         /// pick one for the page. The first three flags enable 1-bit indexed, 4/8-bit indexed, and
         /// gray/colour formats; flag6 allows 16-bit depths.
         /// </summary>
-        public override ConversionContext CreateWriter(ImGearRasterPage page, CodecOptions options, ImGearCompressions compression, ImGearSaveOptions saveOptions, bool forSave)
+        public override ConversionContext CreateWriter(ImGearRasterPage page, LoadParameters options, ImGearCompressions compression, ImGearSaveOptions saveOptions, bool forSave)
         {
             FormatOptions h = (FormatOptions)options;
             ArrayList arrayList = new ArrayList();
@@ -627,7 +627,7 @@ namespace PngCodec
         /// Treats page 1 as a thumbnail only when there are at least two pages and page 0 carries
         /// tag 1100; otherwise returns null.
         /// </summary>
-        public override SharedImageData ReadThumbnailHeader(BinaryStream stream, int pageIndex, bool flag, CodecOptions options)
+        public override SharedImageData ReadThumbnailHeader(BinaryStream stream, int pageIndex, bool flag, LoadParameters options)
         {
             TiffDirectoryReader reader = new TiffDirectoryReader();
             stream.Seek(0L, Palettes.Compression.Begin);

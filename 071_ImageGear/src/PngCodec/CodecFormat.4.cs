@@ -1351,7 +1351,7 @@ namespace PngCodec
 		/// Additional stuff, which helps to read/write TIFF file.
 		/// Is a common part of read/write operations.
 		/// </summary>
-		public partial class FormatOptions : CodecOptions
+		public partial class FormatOptions : LoadParameters
 		{
 			public Boolean IncludeThumbnail;
 			/// <summary>

@@ -12,7 +12,7 @@ namespace PngCodec
 {
 	internal partial class CodecFormat : RasterCodecBase
 	{
-		public partial class FormatOptions : CodecOptions
+		public partial class FormatOptions : LoadParameters
 		{
 			public ImGearFillOrder FillOrder = ImGearFillOrder.MSB;
 			public bool EnableTiling = true;

@@ -746,7 +746,7 @@ namespace PngCodec
 			return detected;
 		}
 
-		public override int GetPageCount(BinaryStream stream, FormatSettings settings)
+		public override int GetPageCount(BinaryStream stream, LoadParameters settings)
 		{
 			TiffDirectoryReader reader = new TiffDirectoryReader();
 			FormatOptions options = settings as FormatOptions;
@@ -808,7 +808,7 @@ namespace PngCodec
 		/// Copies every control parameter into a new options object. A missing name or a wrong
 		/// value type fails here.
 		/// </summary>
-		public override FormatSettings CreateLoadState()
+		public override LoadParameters CreateLoadState()
 		{
 			FormatOptions options = new FormatOptions();
 			options.IncludeThumbnail = (bool)parameters.GetByName(ResourceStrings.Yq()).Value;
@@ -849,7 +849,7 @@ namespace PngCodec
 			return head;
 		}
 
-		public override PageIndex ReadDocumentHeader(BinaryStream stream, bool headerOnly, FormatSettings settings)
+		public override PageIndex ReadDocumentHeader(BinaryStream stream, bool headerOnly, LoadParameters settings)
 		{
 			TiffDirectoryReader reader = new TiffDirectoryReader();
 			bool useBigEndian = false;
@@ -946,13 +946,13 @@ namespace PngCodec
 			}
 		}
 
-		public override ImageDataBase ReadHeader(BinaryStream stream, int pageIndex, bool headerOnly, FormatSettings settings)
+		public override ImageDataBase ReadHeader(BinaryStream stream, int pageIndex, bool headerOnly, LoadParameters settings)
 		{
 			ImGearException.ThrowError(ImGearErrorCodes.INTERNAL_FAILURE, ResourceStrings.YO());
 			return null;
 		}
 
-		public override ImageDataBase ReadHeaderWithState(BinaryStream stream, int pageIndex, bool headerOnly, FormatSettings settings, MetadataHeadHolder holder, ImGearLoadOptions loadOptions)
+		public override ImageDataBase ReadHeaderWithState(BinaryStream stream, int pageIndex, bool headerOnly, LoadParameters settings, MetadataHeadHolder holder, ImGearLoadOptions loadOptions)
 		{
 			ImageDataBase page = null;
 			FormatOptions options = settings as FormatOptions;
@@ -1079,7 +1079,7 @@ namespace PngCodec
 			return data is TagWriter && ((TagWriter)data).IsTiled;
 		}
 
-		public ImageDataBase CreatePageFromTree(BinaryStream stream, FormatSettings settings, ImGearMetadataTree tree)
+		public ImageDataBase CreatePageFromTree(BinaryStream stream, LoadParameters settings, ImGearMetadataTree tree)
 		{
 			TagWriter writer = new TagWriter();
 			writer.SetMetadata((ImGearMetadataTree)tree.Clone());
@@ -1088,7 +1088,7 @@ namespace PngCodec
 			return writer;
 		}
 
-		public ImageDataBase CreatePageFromOptions(BinaryStream stream, FormatSettings settings, ImGearLoadOptions loadOptions)
+		public ImageDataBase CreatePageFromOptions(BinaryStream stream, LoadParameters settings, ImGearLoadOptions loadOptions)
 		{
 			TagWriter writer = new TagWriter();
 			writer.LoadPage(stream, (FormatOptions)settings, loadOptions);
@@ -1159,7 +1159,7 @@ namespace PngCodec
 		public ImageDataBase CreatePageFromMetadata(BinaryStream stream, ImGearMetadataTree tree, int offset)
 		{
 			TagWriter writer = new TagWriter();
-			FormatSettings settings = new FormatOptions();
+			LoadParameters settings = new FormatOptions();
 			writer.ReadIfd(stream, settings, tree, offset);
 			writer.Options = (FormatOptions)settings;
 			return writer;

@@ -798,7 +798,7 @@ internal partial class CodecFormat : RasterCodecBase
     ImGearCompressions compression,
     ImGearSavingModes mode,
     ImGearSaveOptions saveOptions,
-    CodecOptions options)
+    LoadParameters options)
   {
     CodecFormat.FormatOptions formatOptions = (CodecFormat.FormatOptions) options;
     int pageCount = 0;
@@ -843,7 +843,7 @@ internal partial class CodecFormat : RasterCodecBase
         ++pageIndex;
         ++pageCount;
         ++newPageCount;
-        ifdOffset = this.WritePage(thumb, stream, pageIndex, newPageCount, ImGearCompressions.NONE, (CodecOptions) formatOptions, 0, false, ImGearSaveOptions.defaultOptions);
+        ifdOffset = this.WritePage(thumb, stream, pageIndex, newPageCount, ImGearCompressions.NONE, (LoadParameters) formatOptions, 0, false, ImGearSaveOptions.defaultOptions);
         this.UpdateIfdLinks(stream, pageIndex, pageCount, ifdOffset, ImGearSavingModes.APPEND, -1);
       }
     }
@@ -899,7 +899,7 @@ internal partial class CodecFormat : RasterCodecBase
     int pageIndex,
     int pageCount,
     ImGearCompressions compression,
-    CodecOptions options,
+    LoadParameters options,
     int offsetAdjustment,
     bool writePageTags,
     ImGearSaveOptions saveOptions)

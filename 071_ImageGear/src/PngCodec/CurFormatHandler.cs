@@ -8,7 +8,7 @@ namespace PngCodec
 {
 	internal class CurFormatHandler : RasterCodecBase
 	{
-		public override ConversionContext CreateWriter(ImGearRasterPage page, LoadState state, ImGearCompressions compression, ImGearSaveOptions options, bool flag)
+		public override ConversionContext CreateWriter(ImGearRasterPage page, LoadParameters state, ImGearCompressions compression, ImGearSaveOptions options, bool flag)
 		{
 			return new IcoFormatHandler().CreateWriter(page, state, compression, options, flag);
 		}
@@ -23,15 +23,15 @@ namespace PngCodec
 			base.fullFormatName = Resources.ResourceStrings.CurFullFormatName();
 			base.defaultExtension = Resources.ResourceStrings.CurExtension();
 		}
-		public override LoadState CreateLoadState()
+		public override LoadParameters CreateLoadState()
 		{
 			return null;
 		}
-		public override int GetPageCount(BinaryStream stream, LoadState state)
+		public override int GetPageCount(BinaryStream stream, LoadParameters state)
 		{
 			return ((AnnotationModels.FormatBase)new IcoFormatHandler()).GetPageCount(stream, state);
 		}
-		public override PageIndex ReadDocumentHeader(BinaryStream stream, bool readMetadata, LoadState state)
+		public override PageIndex ReadDocumentHeader(BinaryStream stream, bool readMetadata, LoadParameters state)
 		{
 			return new IcoFormatHandler().ReadDocumentHeader(stream, readMetadata, state);
 		}
@@ -40,7 +40,7 @@ namespace PngCodec
 			IcoFormatHandler handler = new IcoFormatHandler();
 			return handler.ProbeSignature(stream, IcoFormatHandler.IcoLoadMode.Extended);
 		}
-		public override ImageDataBase ReadHeader(BinaryStream stream, int pageIndex, bool readMetadata, LoadState state)
+		public override ImageDataBase ReadHeader(BinaryStream stream, int pageIndex, bool readMetadata, LoadParameters state)
 		{
 			return new IcoFormatHandler().ReadHeader(stream, pageIndex, readMetadata, state);
 		}
@@ -49,7 +49,7 @@ namespace PngCodec
 			IcoFormatHandler handler = new IcoFormatHandler();
 			handler.CopyPageMetadata(source, target, head, pageIndex);
 		}
-		public override void SavePage(ImGearRasterPage page, BinaryStream stream, int pageIndex, ImGearCompressions compression, ImGearSavingModes savingMode, ImGearSaveOptions options, LoadState state)
+		public override void SavePage(ImGearRasterPage page, BinaryStream stream, int pageIndex, ImGearCompressions compression, ImGearSavingModes savingMode, ImGearSaveOptions options, LoadParameters state)
 		{
 			IcoFormatHandler handler = new IcoFormatHandler();
 			handler.WriteImage(page, stream, compression, state, IcoFormatHandler.IcoLoadMode.Extended, options);

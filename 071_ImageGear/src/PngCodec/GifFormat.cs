@@ -71,7 +71,7 @@ namespace PngCodec
 			return bResult;
 		}
 
-		public override int GetPageCount(BinaryStream stream, L parameters)
+		public override int GetPageCount(BinaryStream stream, LoadParameters parameters)
 		{
 			stream.ByteOrder = DrawMode.DrawNone;
 
@@ -113,7 +113,7 @@ namespace PngCodec
 			parameters.A(new ImGearControlParameter(ResourceStrings.WL(), (object)false));
 		}
 
-		public override L CreateLoadState()
+		public override LoadParameters CreateLoadState()
 		{
 			GifLoadOptions param = new GifLoadOptions();
 			param.Version = (int)parameters.GetByName(ResourceStrings.fr()).Value;
@@ -148,7 +148,7 @@ namespace PngCodec
 			return result;
 		}
 
-		public override ImageDataBase ReadHeaderWithState(BinaryStream stream, int pageIndex, bool keepMetadata, L packageParameters, MetadataHeadHolder pageCallbackInfo, ImGearLoadOptions loadOptions)
+		public override ImageDataBase ReadHeaderWithState(BinaryStream stream, int pageIndex, bool keepMetadata, LoadParameters packageParameters, MetadataHeadHolder pageCallbackInfo, ImGearLoadOptions loadOptions)
 		{
 			stream.ByteOrder = DrawMode.DrawNone;
 			stream.Seek(0, Compression.Start);
@@ -317,7 +317,7 @@ namespace PngCodec
 			return headRec;
 		}
 
-		public override ImageDataBase ReadHeader(BinaryStream stream, int pageIndex, bool keepMetadata, L packageParameters)
+		public override ImageDataBase ReadHeader(BinaryStream stream, int pageIndex, bool keepMetadata, LoadParameters packageParameters)
 		{
 			return this.ReadHeaderWithState(stream, pageIndex, keepMetadata, packageParameters, null, new ImGearLoadOptions());
 		}
@@ -450,7 +450,7 @@ namespace PngCodec
 		 int pageIndex, ImGearCompressions compression,
 		 ImGearSavingModes mode,
 		 ImGearSaveOptions saveOptions,
-		 L packageParameters)
+		 LoadParameters packageParameters)
 		{
 			using (ConversionContext formatProcessor = CreateWriter(source, packageParameters, compression, saveOptions, true))
 			{
@@ -1258,7 +1258,7 @@ namespace PngCodec
 			return ((PageIndex)ss).GetPageCount();
 		}
 
-		public override PageIndex ReadDocumentHeader(BinaryStream stream, bool page, L load)
+		public override PageIndex ReadDocumentHeader(BinaryStream stream, bool page, LoadParameters load)
 		{
 			stream.ByteOrder = DrawMode.DrawNone;
 
@@ -1828,7 +1828,7 @@ namespace PngCodec
 			stream.WriteByte(0);
 		}
 
-		public override ConversionContext CreateWriter(ImGearRasterPage source, L packageParameters, ImGearCompressions compression, ImGearSaveOptions saveOptions, bool writeColorTable)
+		public override ConversionContext CreateWriter(ImGearRasterPage source, LoadParameters packageParameters, ImGearCompressions compression, ImGearSaveOptions saveOptions, bool writeColorTable)
 		{
 			System.Collections.ArrayList LZWColorTable = new System.Collections.ArrayList(8);
 			for (int i = 1; i <= 8; i++)
@@ -2184,7 +2184,7 @@ namespace PngCodec
 			}
 		}
 		private class GifLoadOptions
-			: L
+			: LoadParameters
 		{
 			public int Version;
 			public bool Interlaced;

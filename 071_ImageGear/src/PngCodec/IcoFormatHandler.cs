@@ -15,7 +15,7 @@ namespace PngCodec
     {
         private const int DirectoryEntrySize = 16;
 
-        public override ConversionContext CreateWriter(ImGearRasterPage k, FormatOptions l, ImGearCompressions m, ImGearSaveOptions n, bool o)
+        public override ConversionContext CreateWriter(ImGearRasterPage k, LoadParameters l, ImGearCompressions m, ImGearSaveOptions n, bool o)
         {
             ArrayList p = new ArrayList();
             p.Add(new ChannelSpec(ImGearColorSpaceIDs.IA, 1, 0, null));
@@ -45,13 +45,13 @@ namespace PngCodec
             mimeType = ResourceStrings.IcoMimeType();
         }
 
-        public override FormatOptions CreateLoadState()
+        public override LoadParameters CreateLoadState()
         {
             return new IcoSaveOptions() { ExtendedMode = (bool)parameters.GetByName(ResourceStrings.IcoExtendedModeParameter()).Value };
         }
 
 
-        public override int GetPageCount(BinaryStream k, FormatOptions l)
+        public override int GetPageCount(BinaryStream k, LoadParameters l)
         {
             k.ByteOrder = DrawMode.DrawNone;
             k.Seek(0, Compression.Begin);
@@ -63,7 +63,7 @@ namespace PngCodec
             return m.ImageCount;
         }
 
-        public void WriteImage(ImGearRasterPage k, BinaryStream l, ImGearCompressions m, FormatOptions n, IcoLoadMode o, ImGearSaveOptions p)
+        public void WriteImage(ImGearRasterPage k, BinaryStream l, ImGearCompressions m, LoadParameters n, IcoLoadMode o, ImGearSaveOptions p)
         {
             l.ByteOrder = DrawMode.DrawNone;
             _ = k.DIB; 
@@ -78,7 +78,7 @@ namespace PngCodec
                 WritePixelData(k, l, q, r);
             }
         }
-        public override void SavePage(ImGearRasterPage k, BinaryStream l, int m, ImGearCompressions n, ImGearSavingModes o, ImGearSaveOptions p, FormatOptions q)
+        public override void SavePage(ImGearRasterPage k, BinaryStream l, int m, ImGearCompressions n, ImGearSavingModes o, ImGearSaveOptions p, LoadParameters q)
         {
             WriteImage(k, l, n, q, IcoLoadMode.Standard, p);
         }
@@ -343,7 +343,7 @@ namespace PngCodec
 
 
 
-        public override PageIndex ReadDocumentHeader(BinaryStream k, bool l, FormatOptions m)
+        public override PageIndex ReadDocumentHeader(BinaryStream k, bool l, LoadParameters m)
         {
             IcoPageReader n = new IcoPageReader();
             n.ReadPageTable(k);
@@ -351,7 +351,7 @@ namespace PngCodec
             return n;
         }
 
-        public override ImageDataBase ReadHeader(BinaryStream k, int l, bool m, FormatOptions n)
+        public override ImageDataBase ReadHeader(BinaryStream k, int l, bool m, LoadParameters n)
         {
             k.Seek(0, Compression.Begin);
             k.ByteOrder = DrawMode.DrawNone;
@@ -773,7 +773,7 @@ namespace PngCodec
             }
         }
 
-        public class IcoSaveOptions : FormatOptions
+        public class IcoSaveOptions : LoadParameters
         {
             public bool ExtendedMode;
         }

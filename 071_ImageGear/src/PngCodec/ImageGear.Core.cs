@@ -13,7 +13,7 @@ namespace PngCodec {
 		/// Builds the writer from the codec options; options must be a JpegOptions, or the cast
 		/// throws. Unlike SavePage, this path also forwards QuadColorSpace.
 		/// </summary>
-		public override ConversionContext CreateWriter(ImageGear.Core.ImGearRasterPage page, CodecOptions options, ImageGear.Formats.ImGearCompressions compression, ImageGear.Formats.ImGearSaveOptions saveOptions, bool flag) {
+		public override ConversionContext CreateWriter(ImageGear.Core.ImGearRasterPage page, LoadParameters options, ImageGear.Formats.ImGearCompressions compression, ImageGear.Formats.ImGearSaveOptions saveOptions, bool flag) {
 			JpegOptions jpegOptions = (JpegOptions)(object)options;
 			JpegCodec.JpegEncodeOptions encodeOptions = new JpegCodec.JpegEncodeOptions();
 			encodeOptions.Quality = jpegOptions.Quality;
@@ -277,7 +277,7 @@ namespace PngCodec {
 		/// <summary>
 		/// pageIndex and headerOnly are ignored; the whole frame header is parsed either way.
 		/// </summary>
-		public override ImageDataBase ReadHeader(BinaryStream stream, int pageIndex, bool headerOnly, CodecOptions options) {
+		public override ImageDataBase ReadHeader(BinaryStream stream, int pageIndex, bool headerOnly, LoadParameters options) {
 			JpegFrameReader reader = new JpegFrameReader();
 			reader.ReadHeader(stream, (JpegOptions)(object)options);
 			return reader;
@@ -285,12 +285,12 @@ namespace PngCodec {
 		
 		public ImageDataBase CreateFrameReaderWithDefaults(BinaryStream stream, int pageIndex) {
 			JpegFrameReader reader = new JpegFrameReader();
-			CodecOptions options = new JpegOptions();
+			LoadParameters options = new JpegOptions();
 			reader.ReadHeader(stream, (JpegOptions)(object)options);
 			return reader;
 		}
 		
-		public override CodecOptions CreateLoadState() {
+		public override LoadParameters CreateLoadState() {
 			JpegOptions options = new JpegOptions();
 			options.Quality = (int)parameters.GetByName(ResourceStrings.QualityParameter()).Value;
 			options.DecimationType = (ImageGear.Formats.JPG.ImGearDecimationTypes)parameters.GetByName(ResourceStrings.DecimationTypeParameter()).Value;
@@ -309,11 +309,11 @@ namespace PngCodec {
 		/// JPEG is handled as single-page, which is consistent with CopyPageMetadata rejecting
 		/// pageIndex &gt; 0.
 		/// </summary>
-		public override int GetPageCount(BinaryStream stream, CodecOptions options) {
+		public override int GetPageCount(BinaryStream stream, LoadParameters options) {
 			return 1;
 		}
 		
-		public override void SavePage(ImageGear.Core.ImGearRasterPage page, BinaryStream stream, int pageIndex, ImageGear.Formats.ImGearCompressions compression, ImageGear.Formats.ImGearSavingModes savingMode, ImageGear.Formats.ImGearSaveOptions saveOptions, CodecOptions options) {
+		public override void SavePage(ImageGear.Core.ImGearRasterPage page, BinaryStream stream, int pageIndex, ImageGear.Formats.ImGearCompressions compression, ImageGear.Formats.ImGearSavingModes savingMode, ImageGear.Formats.ImGearSaveOptions saveOptions, LoadParameters options) {
 			JpegOptions jpegOptions = (JpegOptions)(object)options;
 			JpegCodec.JpegEncodeOptions encodeOptions = new JpegCodec.JpegEncodeOptions();
 			encodeOptions.Quality = jpegOptions.Quality;
@@ -332,7 +332,7 @@ namespace PngCodec {
 		/// When LoadImage is not set, only the header is read and the page is returned without
 		/// pixel storage.
 		/// </summary>
-		public override ImageGear.Core.ImGearPage LoadPage(BinaryStream stream, int pageIndex, PageMode mode, CodecOptions options) {
+		public override ImageGear.Core.ImGearPage LoadPage(BinaryStream stream, int pageIndex, PageMode mode, LoadParameters options) {
 			if ((mode & PageMode.LoadImage) != 0) {
 				ImageDataBase header = this.ReadHeader(stream, pageIndex, false, options);
 				ImageGear.Core.ImGearRasterPage imGearRasterPage = this.CreatePage(header);
@@ -368,7 +368,7 @@ namespace PngCodec {
 		/// An EXIF thumbnail is preferred. A JFIF thumbnail is used only when EXIF yields none and
 		/// the JFIF thumbnail width is nonzero. With neither, the result is null.
 		/// </summary>
-		public override SharedImageData ReadThumbnailHeader(BinaryStream stream, int pageIndex, bool headerOnly, CodecOptions options) {
+		public override SharedImageData ReadThumbnailHeader(BinaryStream stream, int pageIndex, bool headerOnly, LoadParameters options) {
 			SharedImageData thumbnail = null;
 			JpegFrameReader reader = new JpegFrameReader();
 			reader.ReadHeader(stream, (JpegOptions)(object)options);
@@ -440,7 +440,7 @@ namespace PngCodec {
 			}
 		}
 		
-		public class JpegOptions : CodecOptions {
+		public class JpegOptions : LoadParameters {
 			public int Quality;
 			
 			public ImageGear.Formats.JPG.ImGearDecimationTypes DecimationType;

@@ -1072,7 +1072,7 @@ namespace PngCodec
             }
         }
 
-        public override void SavePage(ImGearRasterPage page, BinaryStream stream, int pageNumber, ImGearCompressions compression, ImGearSavingModes savingMode, ImGearSaveOptions saveOptions, CodecOptions codecOptions)
+        public override void SavePage(ImGearRasterPage page, BinaryStream stream, int pageNumber, ImGearCompressions compression, ImGearSavingModes savingMode, ImGearSaveOptions saveOptions, LoadParameters codecOptions)
         {
             ImGearRGBQuad[] palette;
             ImGearDIB dib = page.DIB;

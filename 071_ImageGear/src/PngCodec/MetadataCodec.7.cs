@@ -57,7 +57,7 @@ namespace PngCodec
         /// Offers the PNG-storable pixel formats to the matcher and returns the chosen conversion,
         /// or null.
         /// </summary>
-        public override ConversionContext CreateWriter(ImGearRasterPage page, CodecSettings settings, ImGearCompressions compression, ImGearSaveOptions saveOptions, bool forceAdaptation)
+        public override ConversionContext CreateWriter(ImGearRasterPage page, LoadParameters settings, ImGearCompressions compression, ImGearSaveOptions saveOptions, bool forceAdaptation)
         {
             // Grey at 1/4/8/16, RGB and alpha forms at 8/16, and indexed at 1/4/8 bits are
             // offered; each ChannelSpec derives its total bits from the channel count.
@@ -248,7 +248,7 @@ namespace PngCodec
             }
         }
 
-        private class PngLoadOptions : CodecSettings
+        private class PngLoadOptions : LoadParameters
         {
             public StripSettings StripLayout = new StripSettings(ImGearPNGStrip.STRIP_FIXED_COUNT, 0, 0, 6, true);
 

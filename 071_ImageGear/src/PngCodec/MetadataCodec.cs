@@ -135,7 +135,7 @@ namespace PngCodec
         ///The method creates an "empty" ImGearPNGLoadOptions object filled with default values.
         ///<returns>ImGearPNGLoadOptions - PNG options structure</returns>
         /// </summary>
-        public override L CreateLoadState()
+        public override LoadParameters CreateLoadState()
         {
             PngLoadOptions options = new PngLoadOptions();
 
@@ -170,7 +170,7 @@ namespace PngCodec
             return false;
         }
 
-        public override int GetPageCount(BinaryStream stream, L options) {
+        public override int GetPageCount(BinaryStream stream, LoadParameters options) {
            return 1; 
         }
 
@@ -389,7 +389,7 @@ namespace PngCodec
             }
             return index;
         }
-        public override ImageDataBase ReadHeaderWithState(BinaryStream stream, int pageNumber, bool readMetadata, L options, MetadataHeadHolder holder, ImGearLoadOptions loadOptions) 
+        public override ImageDataBase ReadHeaderWithState(BinaryStream stream, int pageNumber, bool readMetadata, LoadParameters options, MetadataHeadHolder holder, ImGearLoadOptions loadOptions) 
         {
             var palette = new ImGearRGBQuad[256];
             var pngOptions = (PngLoadOptions)options;
@@ -427,7 +427,7 @@ namespace PngCodec
             return compression;
         }
 
-        public override ImageDataBase ReadHeader(BinaryStream stream, int pageNumber, bool readMetadata, L options)
+        public override ImageDataBase ReadHeader(BinaryStream stream, int pageNumber, bool readMetadata, LoadParameters options)
         {
             return ReadHeaderWithState(stream, pageNumber, readMetadata, options, null, null);
         }

@@ -23,7 +23,7 @@ namespace PngCodec
 		/// Raw data has no header to parse, so this entry point always throws; loading must go
 		/// through ReadHeaderWithState with raw load options.
 		/// </summary>
-		public override App.Core.ImageDataBase ReadHeader(Palettes.BinaryStream stream, int pageIndex, bool headerOnly, App.Core.CodecState state)
+		public override App.Core.ImageDataBase ReadHeader(Palettes.BinaryStream stream, int pageIndex, bool headerOnly, App.Core.LoadParameters state)
 		{
 			ImGearException.ThrowError(ImGearErrorCodes.INTERNAL_FAILURE, Resources.ResourceStrings.Yf());
 			return null;
@@ -33,7 +33,7 @@ namespace PngCodec
 		/// Copies the caller's layout into a RawLoadState without checking it; ValidateHeader runs
 		/// later in ApplyHeader.
 		/// </summary>
-		public override App.Core.ImageDataBase ReadHeaderWithState(Palettes.BinaryStream stream, int pageIndex, bool headerOnly, App.Core.CodecState state, App.Core.MetadataHeadHolder metadataHeads, ImGearLoadOptions loadOptions)
+		public override App.Core.ImageDataBase ReadHeaderWithState(Palettes.BinaryStream stream, int pageIndex, bool headerOnly, App.Core.LoadParameters state, App.Core.MetadataHeadHolder metadataHeads, ImGearLoadOptions loadOptions)
 		{
 			RawFormatHandler.RawLoadState fileHeader_ = new RawFormatHandler.RawLoadState();
 			ImGearRawLoadOptions imGearRawLoadOptions_ = loadOptions as ImGearRawLoadOptions;
@@ -481,12 +481,12 @@ namespace PngCodec
 			return new ImGearRasterPage(fileHeader_.Width, fileHeader_.Height, fileHeader_.ColorSpace, array, true);
 		}
 
-		public override void SavePage(ImGearRasterPage page, Palettes.BinaryStream stream, int pageIndex, ImGearCompressions compression, ImGearSavingModes savingMode, ImGearSaveOptions saveOptions, App.Core.CodecState state)
+		public override void SavePage(ImGearRasterPage page, Palettes.BinaryStream stream, int pageIndex, ImGearCompressions compression, ImGearSavingModes savingMode, ImGearSaveOptions saveOptions, App.Core.LoadParameters state)
 		{
 			ImGearException.ThrowError(ImGearErrorCodes.INTERNAL_FAILURE, Resources.ResourceStrings.YM());
 		}
 
-		public override App.Core.ConversionContext CreateWriter(ImGearRasterPage page, App.Core.CodecState state, ImGearCompressions compression, ImGearSaveOptions saveOptions, bool append)
+		public override App.Core.ConversionContext CreateWriter(ImGearRasterPage page, App.Core.LoadParameters state, ImGearCompressions compression, ImGearSaveOptions saveOptions, bool append)
 		{
 			return null;
 		}
@@ -496,19 +496,19 @@ namespace PngCodec
 			return false;
 		}
 
-		public override bool LoadDetailed(Palettes.BinaryStream stream, ref App.Core.MetadataHeadHolder metadataHeads, App.Core.CodecState state, ImGearLoadOptions loadOptions)
+		public override bool LoadDetailed(Palettes.BinaryStream stream, ref App.Core.MetadataHeadHolder metadataHeads, App.Core.LoadParameters state, ImGearLoadOptions loadOptions)
 		{
 			// Selected only when the caller explicitly asks for RAW with raw load options, since
 			// the data itself carries no signature.
 			return loadOptions != null && loadOptions.Format == ImGearFormats.RAW && loadOptions is ImGearRawLoadOptions;
 		}
 
-		public override int GetPageCount(Palettes.BinaryStream stream, App.Core.CodecState state)
+		public override int GetPageCount(Palettes.BinaryStream stream, App.Core.LoadParameters state)
 		{
 			return 1;
 		}
 
-		public override App.Core.CodecState CreateLoadState()
+		public override App.Core.LoadParameters CreateLoadState()
 		{
 			return null;
 		}
