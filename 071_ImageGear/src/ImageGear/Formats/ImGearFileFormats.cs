@@ -37,6 +37,14 @@ namespace ImageGear.Formats
 			}
 		}
 
+		/// <summary>
+		/// The same collection as <see cref="DefaultFilters"/>, under the name the callers use.
+		/// </summary>
+		public static ImGearFileFilters Filters
+		{
+			get { return m_Filters; }
+		}
+
 		#endregion
 
 		#region Internal class methods
