@@ -534,9 +534,9 @@ namespace PngCodec {
             int extra = 0;
             byte b1, b2;
 
-            AlphaCompositeTransform.Inflater.CodeType codeType = AlphaCompositeTransform.Inflater.CodeType.E;
+            Inflater.CodeType codeType = Inflater.CodeType.E;
             global::App.ByteConversion.DrawMode order = global::App.ByteConversion.DrawMode.DrawAlt;
-            AlphaCompositeTransform.Inflater.InflateContext inflateStream = new AlphaCompositeTransform.Inflater.InflateContext();
+            Inflater.InflateContext inflateStream = new Inflater.InflateContext();
             inflateStream.A();
             long beh = 0;
 
@@ -566,17 +566,17 @@ namespace PngCodec {
                 badHeader = 1;
             }
 
-            codeType = (AlphaCompositeTransform.Inflater.CodeType)(short)((b1 >> 4) + 8);
+            codeType = (Inflater.CodeType)(short)((b1 >> 4) + 8);
 
             inflateStream.A();
             inflateStream.blf = len - 2;
 
             if (badHeader == 0) {
-                population = population + AlphaCompositeTransform.Inflater.A(ref inflateStream, gc, AlphaCompositeTransform.Inflater.BlockType.A, 0, codeType, 16384, 0);
+                population = population + Inflater.A(ref inflateStream, gc, Inflater.BlockType.A, 0, codeType, 16384, 0);
             }
 
             if ((population == 0) && (badHeader == 0)) {
-                population = population + AlphaCompositeTransform.Inflater.A(ref inflateStream, 32768L, ref beh);
+                population = population + Inflater.A(ref inflateStream, 32768L, ref beh);
 
                 while ((population == 0) && (beh != 0)) {
                     if (obuffer == null) {
@@ -589,10 +589,10 @@ namespace PngCodec {
                         population += 1;
                     } else {
                         global::App.ByteConversion.ArrayCodec.FillByteRange(obuffer, ndone, (int)beh + 2, 0);
-                        population = population + AlphaCompositeTransform.Inflater.A(ref inflateStream, obuffer, (long)ndone, beh);
+                        population = population + Inflater.A(ref inflateStream, obuffer, (long)ndone, beh);
                         ndone = ndone + (int)beh;
                     }
-                    population = population + AlphaCompositeTransform.Inflater.A(ref inflateStream, 32768L, ref beh);
+                    population = population + Inflater.A(ref inflateStream, 32768L, ref beh);
                 }
             }
 
@@ -601,7 +601,7 @@ namespace PngCodec {
                 sizebuff = ndone;
             }
 
-            AlphaCompositeTransform.Inflater.A(ref inflateStream);
+            Inflater.A(ref inflateStream);
 
             gc.Seek((long)offsetF, global::Palettes.Compression.A);
             gc.ByteOrder(order);
@@ -657,7 +657,7 @@ namespace PngCodec {
             int bV_len;
             int ey;
             int bqThreshold, height;
-            AlphaCompositeTransform.Inflater.InflateContext inflateStream = new AlphaCompositeTransform.Inflater.InflateContext();
+            Inflater.InflateContext inflateStream = new Inflater.InflateContext();
             inflateStream.A();
             bool bo = state.HasTime;
             int zz = 0;
@@ -691,7 +691,7 @@ namespace PngCodec {
 
             {
                 inflateStream.A();
-                inflateStream.bjt = AlphaCompositeTransform.Inflater.BlockType.B;
+                inflateStream.bjt = Inflater.BlockType.B;
 
                 if (header.InterlaceMethod == 1) {
                     int psize;
@@ -862,7 +862,7 @@ namespace PngCodec {
             if (inflateStream.blh != null) {
                 Discard(inflateStream.blh);
             }
-            AlphaCompositeTransform.Inflater.A(ref inflateStream);
+            Inflater.A(ref inflateStream);
 
             gc.ByteOrder(global::App.ByteConversion.DrawMode.DrawAlt);
             gc.Position();
