@@ -355,14 +355,14 @@ namespace Accessors
 
 		private bool HasReadData()
 		{
-			return this.stream.Position > this.startPosition;
+			return this.stream.Position() > this.startPosition;
 		}
 
 		private void Attach(BinaryStream pData, int cDataBytes)
 		{
 			this.stream = pData;
 			this.dataByteCount = cDataBytes;
-			this.startPosition = pData.Position;
+			this.startPosition = pData.Position();
 			this.currentByte = 0;
 			this.bitPosition = 0;
 		}

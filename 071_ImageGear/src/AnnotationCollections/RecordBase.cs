@@ -11,8 +11,8 @@ internal abstract class RecordBase {
 	public virtual byte[] ToBytes() {
 		BinaryStream buffer = BinaryStream.CreateInMemory();
 		WriteTo(buffer);
-		long length = buffer.Position;
-		buffer.Position = 0L;
+		long length = buffer.Position();
+		buffer.Position(0L);
 		return buffer.ReadBytes((int)length);
 	}
 }

@@ -19,8 +19,8 @@ internal class PageRecord : RecordBase {
 		if (record.Page != null) {
 			BinaryStream buffer = BinaryStream.CreateInMemory();
 			ImGearFileFormats.SavePageToStream(record.Page, buffer.BaseStream, 0, ImGearSavingModes.OVERWRITE, ImGearSavingFormats.BMP_UNCOMP);
-			long length = buffer.Position - 14L;
-			buffer.Position = 14L;
+			long length = buffer.Position() - 14L;
+			buffer.Position(14L);
 			byte[] data = buffer.ReadBytes((int)length);
 			output.WriteBytes(data);
 		}

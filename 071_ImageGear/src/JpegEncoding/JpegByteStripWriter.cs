@@ -37,11 +37,11 @@ namespace JpegEncoding
                 {
                     if (planar)
                     {
-                        CodecFormat.CopyChannelSamples(tags, dib, rowBuffer, current, stream.ByteOrder, x, width, plane);
+                        CodecFormat.CopyChannelSamples(tags, dib, rowBuffer, current, stream.ByteOrder(), x, width, plane);
                     }
                     else
                     {
-                        CodecFormat.ReadRasterSamples(tags, dib, rowBuffer, current, stream.ByteOrder, x, width);
+                        CodecFormat.ReadRasterSamples(tags, dib, rowBuffer, current, stream.ByteOrder(), x, width);
                     }
                 }
                 if (encoder != null)

@@ -36,11 +36,11 @@ namespace JpegEncoding
                 decoder.Decode(stream, rowBuffer, 0, length);
                 if (planar)
                 {
-                    CodecFormat.WriteByteRowsFull(tags, dib, rowBuffer, current, stream.ByteOrder, plane);
+                    CodecFormat.WriteByteRowsFull(tags, dib, rowBuffer, current, stream.ByteOrder(), plane);
                 }
                 else
                 {
-                    CodecFormat.UnpredictBytes(tags, dib, rowBuffer, 0, length, current, stream.ByteOrder);
+                    CodecFormat.UnpredictBytes(tags, dib, rowBuffer, 0, length, current, stream.ByteOrder());
                 }
             }
             return current;

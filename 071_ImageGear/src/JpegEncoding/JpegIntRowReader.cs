@@ -37,7 +37,7 @@ namespace JpegEncoding
                 decoder.DecodeInts(stream, rowBuffer, 0, length);
                 if (!planarLayout)
                 {
-                    CodecFormat.UnpredictInts(tags, dib, rowBuffer, 0, length, current, stream.ByteOrder);
+                    CodecFormat.UnpredictInts(tags, dib, rowBuffer, 0, length, current, stream.ByteOrder());
                 }
             }
             return current;

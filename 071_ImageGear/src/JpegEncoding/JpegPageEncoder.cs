@@ -57,19 +57,19 @@ namespace JpegEncoding
                 ImGearException.ThrowError(ImGearErrorCodes.CANT_SAVE_FORMAT, ResourceStrings.GetSaveErrorTitle(), 46, 0);
             }
 
-            DrawMode savedOrder = stream.ByteOrder;
-            stream.ByteOrder = DrawMode.DrawAlt;
+            DrawMode savedOrder = stream.ByteOrder();
+            stream.ByteOrder(DrawMode.DrawAlt);
             state = new JpegDecoderState();
             state.Initialize(page, context, settings);
             stream.WriteUInt16(0xFFD8);
             JpegScanDecoder.WriteHeaders(state, stream, null);
             if (tags.Compression3 == ImGearTIFFCompression.JPEG)
             {
-                tags.StripOffsets[0] = (int)stream.Position;
+                tags.StripOffsets[0] = (int)stream.Position();
             }
             JpegScanDecoder.WriteScan(state, stream, tileBuffer);
             stream.WriteUInt16(0xFFD9);
-            stream.ByteOrder = savedOrder;
+            stream.ByteOrder(savedOrder);
         }
 
         private void WriteTile(BinaryStream stream)
@@ -89,8 +89,8 @@ namespace JpegEncoding
         public override int Encode(BinaryStream stream, int row, int x, int width, int plane)
         {
             int current = row;
-            DrawMode savedOrder = stream.ByteOrder;
-            long start = stream.Position;
+            DrawMode savedOrder = stream.ByteOrder();
+            long start = stream.Position();
 
             for (int line = 0; line < rowsPerStrip; line++, current++)
             {
@@ -106,9 +106,9 @@ namespace JpegEncoding
             WriteTile(stream);
             if (tags.Compression3 == ImGearTIFFCompression.JPEG)
             {
-                tags.WriteJpegTables(state, start, stream.Position - start);
+                tags.WriteJpegTables(state, start, stream.Position() - start);
             }
-            stream.ByteOrder = savedOrder;
+            stream.ByteOrder(savedOrder);
             return current;
         }
     }

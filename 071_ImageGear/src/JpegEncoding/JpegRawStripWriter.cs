@@ -42,7 +42,7 @@ namespace JpegEncoding
                 if (current < dib.Height)
                 {
                     PixelRowUtil.PackToBytes((int[])tags.SourceData.Mapper(dib, current, x, width, tags.SourceData).Content, rowBuffer, 0, length);
-                    CodecFormat.PostProcessBytes(tags, dib, rowBuffer, current, stream.ByteOrder);
+                    CodecFormat.PostProcessBytes(tags, dib, rowBuffer, current, stream.ByteOrder());
                 }
                 encoder.Encode(stream, rowBuffer, 0, length);
             }

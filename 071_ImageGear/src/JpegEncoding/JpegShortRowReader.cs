@@ -37,11 +37,11 @@ namespace JpegEncoding
                 decoder.DecodeWords(stream, rowBuffer, 0, length);
                 if (planarLayout)
                 {
-                    CodecFormat.WriteShortRows(tags, dib, rowBuffer, 0, length, current, stream.ByteOrder, plane);
+                    CodecFormat.WriteShortRows(tags, dib, rowBuffer, 0, length, current, stream.ByteOrder(), plane);
                 }
                 else
                 {
-                    CodecFormat.UnpredictShorts(tags, dib, rowBuffer, 0, length, current, stream.ByteOrder);
+                    CodecFormat.UnpredictShorts(tags, dib, rowBuffer, 0, length, current, stream.ByteOrder());
                 }
             }
             return current;

@@ -225,13 +225,13 @@ namespace JpegEncoding
 
         public override int Encode(BinaryStream stream, int row, int x, int width, int plane)
         {
-            byteOrder = stream.ByteOrder;
+            byteOrder = stream.ByteOrder();
             encoder = new LzwEncoder(8, false);
             output = BinaryStream.CreateInMemory();
             int next = fillRows(row, x, width, plane);
             encoder.Encode(stripBuffer, output);
             byte[] data = ((MemoryStream)output.BaseStream).GetBuffer();
-            stream.Write(data, 0, (int)output.Length);
+            stream.Write(data, 0, (int)output.Length());
             return next;
         }
 

@@ -34,7 +34,7 @@ namespace JpegEncoding
             for (int line = 0; line < rowsPerStrip && current < dib.Height; line++, current++)
             {
                 decoder.Decode(stream, rowBuffer, 0, length);
-                CodecFormat.UnpredictBytes(tags, dib, rowBuffer, 0, length, current, stream.ByteOrder);
+                CodecFormat.UnpredictBytes(tags, dib, rowBuffer, 0, length, current, stream.ByteOrder());
             }
             return current;
         }

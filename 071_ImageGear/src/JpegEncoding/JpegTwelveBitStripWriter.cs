@@ -35,7 +35,7 @@ namespace JpegEncoding
             {
                 if (current < dib.Height)
                 {
-                    CodecFormat.ReadRasterSamples(tags, dib, rowBuffer, current, stream.ByteOrder, x, width);
+                    CodecFormat.ReadRasterSamples(tags, dib, rowBuffer, current, stream.ByteOrder(), x, width);
                 }
                 encoder.Encode(stream, rowBuffer, 0, length);
             }

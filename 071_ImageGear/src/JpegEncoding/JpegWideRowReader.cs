@@ -59,14 +59,14 @@ namespace JpegEncoding
             {
                 for (int line = 0; line < rows && offset + rowBytes * 2 <= length; line++, target++)
                 {
-                    short[] samples = ArrayCodec.UnpackShorts(rowBytes, data, offset, stream.ByteOrder);
+                    short[] samples = ArrayCodec.UnpackShorts(rowBytes, data, offset, stream.ByteOrder());
                     if (planar)
                     {
-                        CodecFormat.WriteShortRows(tags, dib, samples, 0, rowBytes, target, stream.ByteOrder, plane);
+                        CodecFormat.WriteShortRows(tags, dib, samples, 0, rowBytes, target, stream.ByteOrder(), plane);
                     }
                     else
                     {
-                        CodecFormat.UnpredictShorts(tags, dib, samples, 0, rowBytes, target, stream.ByteOrder);
+                        CodecFormat.UnpredictShorts(tags, dib, samples, 0, rowBytes, target, stream.ByteOrder());
                     }
                     offset += rowBytes * 2;
                 }
@@ -77,11 +77,11 @@ namespace JpegEncoding
                 {
                     if (planar)
                     {
-                        CodecFormat.WriteByteRows(tags, dib, data, offset, rowBytes, target, stream.ByteOrder, plane);
+                        CodecFormat.WriteByteRows(tags, dib, data, offset, rowBytes, target, stream.ByteOrder(), plane);
                     }
                     else
                     {
-                        CodecFormat.UnpredictBytes(tags, dib, data, offset, rowBytes, target, stream.ByteOrder);
+                        CodecFormat.UnpredictBytes(tags, dib, data, offset, rowBytes, target, stream.ByteOrder());
                     }
                     offset += rowBytes;
                 }

@@ -79,10 +79,10 @@ namespace JpegEncoding
             {
                 byte[] array = leaf.Data as byte[];
                 global::Palettes.BinaryStream stream2 = global::Palettes.BinaryStream.FromBuffer(array, 0, array.Length, global::Palettes.Interpolation.Default);
-                stream2.ByteOrder = global::App.ByteConversion.DrawMode.DrawAlt;
+                stream2.ByteOrder(global::App.ByteConversion.DrawMode.DrawAlt);
                 SkipToScan(stream2, state);
             }
-            stream.ByteOrder = global::App.ByteConversion.DrawMode.DrawAlt;
+            stream.ByteOrder(global::App.ByteConversion.DrawMode.DrawAlt);
             SkipToScan(stream, state);
         }
         public global::App.Core.JpegScanDecoder.JpegDecoderState ReadHeader(global::Palettes.BinaryStream stream, PngCodec.CodecFormat.TagWriter imageInfo)
@@ -125,7 +125,7 @@ namespace JpegEncoding
         }
         private void ReadEmbeddedHeader(global::Palettes.BinaryStream stream)
         {
-            long offset = stream.Position;
+            long offset = stream.Position();
             byte num3 = stream.ReadByte();
             byte num4 = stream.ReadByte();
             if (num3 == 255 && num4 == 216)
@@ -241,7 +241,7 @@ namespace JpegEncoding
         }
         private global::App.Core.JpegScanDecoder.JpegDecoderState ReadScanHeader(global::Palettes.BinaryStream stream, int readOffset)
         {
-            stream.ByteOrder = global::App.ByteConversion.DrawMode.DrawAlt;
+            stream.ByteOrder(global::App.ByteConversion.DrawMode.DrawAlt);
             global::App.Core.JpegScanDecoder.JpegDecoderState state = new global::App.Core.JpegScanDecoder.JpegDecoderState();
             state.Metadata = new ImageGear.Core.ImGearMetadataTree(ImageGear.Formats.ImGearMetadataFormats.JPG, 46);
             state.ReadStart(stream);

@@ -216,7 +216,7 @@ namespace Palettes {
         BinaryStream binaryStream = BinaryStream.CreateInMemory();
         new ObjectImageCodec().WriteObjects(pages, binaryStream, null, false);
         binaryStream.Seek(0L, Compression.End);
-        int count = (int)binaryStream.Position;
+        int count = (int)binaryStream.Position();
         binaryStream.Seek(0L, Compression.Begin);
         byte[] tiffData = binaryStream.ReadBytes(count);
         metadataFormat = ImGearMetadataFormats.TIF;
@@ -269,7 +269,7 @@ namespace Palettes {
             {
               rasterPage = page as ImGearRasterPage;
             }
-            codec.ReadPageRange(pages, binaryStream, (int)binaryStream.Length, null, rasterPage);
+            codec.ReadPageRange(pages, binaryStream, (int)binaryStream.Length(), null, rasterPage);
           }
           else
           {

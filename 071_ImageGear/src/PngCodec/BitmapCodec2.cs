@@ -111,7 +111,7 @@ public override bool IsFormat( BinaryStream stream )
     {
     if (!stream.HasAtLeast(0x4L))
         return false;
-    stream.ByteOrder = DrawMode.DrawNone;
+    stream.ByteOrder(DrawMode.DrawNone);
     short
         signature = stream.ReadInt16();
     if ((signature == BitmapSignature) || (signature == ArraySignature))
@@ -149,9 +149,9 @@ public override int GetPageCount( BinaryStream stream, LoadParameters options )
         pageCount = 1;
 
     // start of the file
-    Int64 start = stream.Position;
+    Int64 start = stream.Position();
 
-    stream.ByteOrder = DrawMode.DrawNone;
+    stream.ByteOrder(DrawMode.DrawNone);
     entry.Tag = stream.ReadInt16();
 
     if (entry.Tag == ArraySignature)
@@ -594,7 +594,7 @@ private ImGearRGBQuad[] ReadPalette( BinaryStream stream, int bitCount, int colo
 public void ReadInfoHeader( BinaryStream stream, BitmapPage page, int headerSize, out ImGearRGBQuad[] palette, BitmapOptions options, bool readMetadata )
     {
     long 
-        start = stream.Position;
+        start = stream.Position();
 
     palette = null;
     page.PageKind = 0x00000001;
@@ -794,7 +794,7 @@ public void ReadInfoHeader( BinaryStream stream, BitmapPage page, int headerSize
 
     // skip the rest of the header if it is longer than what was read
     long
-        bytesRead = stream.Position - start;
+        bytesRead = stream.Position() - start;
     if (bytesRead < (headerSize - 0x00000004))
         stream.Seek(headerSize - bytesRead - 0x00000004, global::Palettes.Compression.a);
 
@@ -837,9 +837,9 @@ public override ImageDataBase ReadHeader( BinaryStream stream, int pageNumber, b
 
     ImGearRGBQuad[]
         palette = null;
-    page.PageStart = stream.Position;
+    page.PageStart = stream.Position();
 
-    stream.ByteOrder = DrawMode.DrawNone;
+    stream.ByteOrder(DrawMode.DrawNone);
     page.SetMetadata( new ImGearMetadataTree( ImGearMetadataFormats.BMP, 1 ) );
 
     // get first value
@@ -1877,7 +1877,7 @@ public static void WriteMetadata( BinaryStream source, BinaryStream target,
     {
     // store current position
     long
-        start = source.Position;
+        start = source.Position();
 
     BitmapInfoHeader
         header = ReadDibHeader(source);
@@ -1886,7 +1886,7 @@ public static void WriteMetadata( BinaryStream source, BinaryStream target,
 
     // copy the rest of a longer header
     int
-        remaining = header.HeaderSize - (int)(source.Position - start);
+        remaining = header.HeaderSize - (int)(source.Position() - start);
     if (remaining > 0)
         target.WriteBytes(source.ReadBytes(remaining));
 
@@ -1919,8 +1919,8 @@ public override void CopyPageMetadata( BinaryStream source, BinaryStream target,
     if (metadata.Child.Format != ImGearMetadataFormats.BMP || !(metadata.Child is ImGearMetadataTree))
         ImGearException.ThrowError(ImGearErrorCodes.WRONG_METADATA_FORMAT);
 
-    source.ByteOrder = DrawMode.DrawNone;
-    target.ByteOrder = DrawMode.DrawNone;
+    source.ByteOrder(DrawMode.DrawNone);
+    target.ByteOrder(DrawMode.DrawNone);
     short
         signature = source.ReadInt16();
     if (signature == ArraySignature)
@@ -1961,7 +1961,7 @@ public override void SavePage( ImGearRasterPage page, BinaryStream stream, int p
 
         // fill in the file size
         int
-            end = (int)stream.Position;
+            end = (int)stream.Position();
         int
             fileSize = (int)(end - (sizePosition - ImGearNativeDataTypeHelper.GetValueSize(ImGearNativeDataTypes.INT16)));
         stream.Seek(sizePosition, global::Palettes.Compression.A);
@@ -2120,7 +2120,7 @@ private void WritePalette( ImGearRGBQuad[] palette, BinaryStream stream, bool ha
 
         // save current position since the image size is written when the
         // data has been written
-        imageSizePosition = stream.Position;
+        imageSizePosition = stream.Position();
         stream.WriteInt32( header.InfoHeader.SizeImage );
         stream.WriteInt32( header.InfoHeader.XPelsPerMeter );
         stream.WriteInt32( header.InfoHeader.YPelsPerMeter );
@@ -2165,7 +2165,7 @@ private void WriteHeaders( ImGearRasterPage page, BinaryStream stream,
     SaveContext
         saveContext = (SaveContext)context.Tag;
 
-    stream.ByteOrder = DrawMode.DrawNone;
+    stream.ByteOrder(DrawMode.DrawNone);
 
     BitmapPage
         header = new BitmapPage();
@@ -2198,7 +2198,7 @@ private void WriteHeaders( ImGearRasterPage page, BinaryStream stream,
     stream.WriteInt16(header.FileHeader.Type);
     // save current position since the file size is written when the data
     // has been written
-    sizePosition = stream.Position;
+    sizePosition = stream.Position();
     stream.WriteInt32(header.FileHeader.Size);
     stream.WriteInt16(header.FileHeader.Reserved1);
     stream.WriteInt16(header.FileHeader.Reserved2);

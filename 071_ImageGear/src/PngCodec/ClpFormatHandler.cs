@@ -135,7 +135,7 @@ namespace PngCodec
 		}
 		public override void SavePage(ImGearRasterPage page, BinaryStream stream, int pageIndex, ImGearCompressions compression, ImGearSavingModes savingMode, ImGearSaveOptions options, LoadParameters state)
 		{
-			stream.ByteOrder = DrawMode.DrawNone;
+			stream.ByteOrder(DrawMode.DrawNone);
 			_ = page.DIB;
 			using (ConversionContext context = this.CreateWriter(page, state, compression, options))
 			{
@@ -154,7 +154,7 @@ namespace PngCodec
 				long headerEnd;
 				this.WriteClpHeader(page, stream, context, saveState, bitmapOptions, out headerEnd);
 				saveState.Bitmap.WriteRasterData(page, stream, bitmapOptions, context);
-				uint dataSize = (uint)stream.Position - 93u;
+				uint dataSize = (uint)stream.Position() - 93u;
 				stream.Seek(6L, Palettes.Compression.Begin);
 				stream.WriteUInt32(dataSize);
 				stream.Seek(0L, Palettes.Compression.Begin);
@@ -168,7 +168,7 @@ namespace PngCodec
 				loadOptions = new ImGearLoadOptions();
 			}
 			MetadataHeadHolder holder = new MetadataHeadHolder();
-			long position = stream.Position;
+			long position = stream.Position();
 			if (this.TryLoad(stream, loadOptions, ref holder))
 			{
 				stream.Seek(position, Palettes.Compression.Begin);
@@ -295,14 +295,14 @@ namespace PngCodec
 		}
 		public override void CopyPageMetadata(BinaryStream source, BinaryStream target, ImGearMetadataHead head, int pageIndex)
 		{
-			source.ByteOrder = DrawMode.DrawNone;
-			target.ByteOrder = DrawMode.DrawNone;
+			source.ByteOrder(DrawMode.DrawNone);
+			target.ByteOrder(DrawMode.DrawNone);
 			ClpFormatHandler.ClpHeader header = ClpFormatHandler.ClpHeader.Read(source);
 			ClpFormatHandler.ClpHeader.Write(target, header);
 			for (ushort i = 0; i < header.EntryCount; i += 1)
 			{
-				long sourcePosition = source.Position;
-				long targetPosition = target.Position;
+				long sourcePosition = source.Position();
+				long targetPosition = target.Position();
 				long delta = targetPosition - sourcePosition;
 				ClpFormatHandler.ClpEntry entry = ClpFormatHandler.ClpEntry.Read(source);
 				entry.Offset = (uint)(entry.Offset + delta);
@@ -378,7 +378,7 @@ namespace PngCodec
 		}
 		public override bool IsFormat(BinaryStream stream)
 		{
-			stream.ByteOrder = DrawMode.DrawNone;
+			stream.ByteOrder(DrawMode.DrawNone);
 			stream.Seek(0L, Palettes.Compression.Begin);
 			if (!stream.HasAtLeast(2L))
 			{

@@ -12,17 +12,17 @@ namespace PngCodec
 				{
 					if (stream != null)
 					{
-						App.ByteConversion.DrawMode savedOrder = stream.ByteOrder;
+						App.ByteConversion.DrawMode savedOrder = stream.ByteOrder();
 						ImageGear.Core.ImGearMetadataLeaf leaf = this.FindTag(ImageGear.Formats.ImGearTIFTagIDs.STRIP_OFFSETS);
 						if (leaf != null)
 						{
 							int[] offsets = CodecFormat.ToIntArray(leaf.Data, null);
-							stream.ByteOrder = App.ByteConversion.DrawMode.DrawAlt;
+							stream.ByteOrder(App.ByteConversion.DrawMode.DrawAlt);
 							if (this.FindTag(ImageGear.Formats.ImGearTIFTagIDs.JPEG_Q_TABLES) == null && this.FindTag(ImageGear.Formats.ImGearTIFTagIDs.JPEG_AC_TABLES) == null && this.FindTag(ImageGear.Formats.ImGearTIFTagIDs.JPEG_DC_TABLES) == null && CodecFormat.IsJpegStream(stream, offsets[0]))
 							{
 								this.Compression3 = ImageGear.Formats.TIF.ImGearTIFFCompression.JPEG_2;
 							}
-							stream.ByteOrder = savedOrder;
+							stream.ByteOrder(savedOrder);
 						}
 					}
 				}
@@ -651,7 +651,7 @@ namespace PngCodec
 					App.Core.JpegCodec.JpegFrame frame = null;
 					stream.Seek((long)(this.JpegInterchangeOffset + baseOffset), Palettes.Compression.Begin);
 					App.Core.JpegCodec.JpegEncodeOptions jpegOptions = new App.Core.JpegCodec.JpegEncodeOptions();
-					stream.ByteOrder = App.ByteConversion.DrawMode.DrawAlt;
+					stream.ByteOrder(App.ByteConversion.DrawMode.DrawAlt);
 					if ((ushort)stream.ReadInt16() == 65496)
 					{
 						stream.Seek(-2L, Palettes.Compression.Current);

@@ -16,7 +16,7 @@ namespace PngCodec
         internal static bool IsJpegStream(BinaryStream stream, int offset)
         {
             bool flag = false;
-            long position = stream.Position;
+            long position = stream.Position();
             stream.Seek(offset, Palettes.Compression.Begin);
             if ((ushort)stream.ReadInt16() == 0xffd8)
             {

@@ -515,7 +515,7 @@ namespace PngCodec
 			/// <returns>The entry described.</returns>
 			public UInt32 ReadValue( BinaryStream strm, Int64 start, Int32 index )
 			{
-				Int64 pos = strm.Position;
+				Int64 pos = strm.Position();
 				UInt32 value;
 				switch ( TypeCode )
 				{
@@ -599,7 +599,7 @@ namespace PngCodec
 				}
 				if ( index < 0 || index >= Count )
 					throw new ArgumentOutOfRangeException( ResourceStrings.IndexParameterName(), ResourceStrings.IndexOutOfRangeForLong() );
-				Int64 pos = strm.Position;
+				Int64 pos = strm.Position();
 				strm.Seek( ValueOrOffset + start + index * 4, StreamOrigin.Begin );
 				strm.WriteUInt32( value );
 				strm.Seek( pos, StreamOrigin.Begin );
@@ -814,12 +814,12 @@ namespace PngCodec
 					{
 						Entries[i].Count = 1;
 						ImGearWarning.Raise( ImGearErrorCodes.WRONG_METADATA_FORMAT,
-							String.Format( ResourceStrings.WrongMetadataFormat(), ( strm.Position - 12 ) ) );
+							String.Format( ResourceStrings.WrongMetadataFormat(), ( strm.Position() - 12 ) ) );
 					}
 				}
 				// A truncated stream with no room for the next offset ends the chain, with the
 				// next offset set to 0.
-				if ( strm.HasAtLeast( strm.Position + 4 ) )
+				if ( strm.HasAtLeast( strm.Position() + 4 ) )
 				{
 					nextIfdOffset = (UInt32)strm.ReadInt32();
 				}
@@ -827,7 +827,7 @@ namespace PngCodec
 				{
 					nextIfdOffset = 0;
 				}
-				EndPosition = (Int32)strm.Position;
+				EndPosition = (Int32)strm.Position();
 			}
 			/// <summary>
 			/// Skips one IFD structure and returns the offset of the next one.
@@ -876,7 +876,7 @@ namespace PngCodec
 					Entry.Count = strm.ReadInt32(); // tagLN
 					if ( Entry.Tag2 == (UInt16)tagID && Entry.Type == (Int16)(UInt16)tagDT && Entry.Count == tagLN )
 					{
-						Int32 pos = CodecFormat.ToPackedInt( tagDT, tagLN, strm.ByteOrder, val ); // tagData
+						Int32 pos = CodecFormat.ToPackedInt( tagDT, tagLN, strm.ByteOrder(), val ); // tagData
 						strm.WriteInt32( pos );
 						findEntry = true;
 					}
@@ -925,9 +925,9 @@ namespace PngCodec
 				}
 				// Reading the out-of-line values moves the stream, so EndPosition is pushed
 				// forward to cover everything consumed.
-				if ( EndPosition < strm.Position )
+				if ( EndPosition < strm.Position() )
 				{
-					EndPosition = (Int32)strm.Position;
+					EndPosition = (Int32)strm.Position();
 				}
 				return tree;
 			}
@@ -953,7 +953,7 @@ namespace PngCodec
 					{
 						strm.Seek( Entries[index].ValueOrOffset + baseOffset, StreamOrigin.Begin );
 						readData = strm.ReadBytes( fieldLength );
-						content = CodecFormat.ToArrayValue( (EntryTypeCode)(UInt16)Entries[index].Type, Entries[index].Count, strm.ByteOrder, readData );
+						content = CodecFormat.ToArrayValue( (EntryTypeCode)(UInt16)Entries[index].Type, Entries[index].Count, strm.ByteOrder(), readData );
 					}
 					else if ( strm.HasAtLeast( (UInt32)( Entries[index].ValueOrOffset + baseOffset + 1 ) ) )
 					{
@@ -972,7 +972,7 @@ namespace PngCodec
 							ArrayCodec.FillByteRange( readData, fillOut, oldfieldLength - fillOut, (Byte)0 );
 						}
 
-						content = CodecFormat.ToArrayValue( (EntryTypeCode)(UInt16)Entries[index].Type, Entries[index].Count, strm.ByteOrder, readData );
+						content = CodecFormat.ToArrayValue( (EntryTypeCode)(UInt16)Entries[index].Type, Entries[index].Count, strm.ByteOrder(), readData );
 					}
 					else
 						content = null;
@@ -982,7 +982,7 @@ namespace PngCodec
 					content = CodecFormat.ToScalarValue(
 						(EntryTypeCode)(UInt16)Entries[index].Type,
 						Entries[index].Count,
-						strm.ByteOrder,
+						strm.ByteOrder(),
 						Entries[index].ValueOrOffset );
 				}
 				return content;
@@ -995,7 +995,7 @@ namespace PngCodec
 			public void ReadSubDirectory( BinaryStream strm, UInt32 offset )
 			{
 				Int32 next2;
-				next2 = (Int32)strm.Position;
+				next2 = (Int32)strm.Position();
 				// set the offset
 				strm.Seek( offset, StreamOrigin.Begin );
 
@@ -1108,12 +1108,12 @@ namespace PngCodec
 				DataTypeInfo info;
 				// Without a stream, everything is computed from 0, so only the returned size is
 				// meaningful.
-				Int32 start = ( strm != null ) ? (Int32)strm.Position - origin : 0;
+				Int32 start = ( strm != null ) ? (Int32)strm.Position() - origin : 0;
 				// Values longer than four bytes are placed right after the directory. That
 				// directory is 2 bytes of count, 12 bytes per entry and a 4-byte next offset. For
 				// example, start 8 with 3 entries gives 8 + 2 + 36 + 4 = 50.
 				Int32 dataPos = ComputeIfdSize( start, count );
-				DrawMode order = ( strm != null ) ? strm.ByteOrder : default( DrawMode );
+				DrawMode order = ( strm != null ) ? strm.ByteOrder() : default( DrawMode );
 				if ( strm != null )
 				{
 					strm.WriteInt16( (Int16)count );
@@ -1220,12 +1220,12 @@ namespace PngCodec
 				Int32 valueSize = ImGearNativeDataTypeHelper.GetValueSize( CodecFormat.GetDataTypeOfKind( (EntryTypeCode)(UInt16)entry.Type ) );
 				Int32 missing = 0;
 				Int32 padded = 0;
-				Int64 pos = strm.Position;
+				Int64 pos = strm.Position();
 				Int32 fillout = fieldLength;
 				strm.Seek( 0, StreamOrigin.End );
 				// Shrinks the length to the bytes actually left between the value offset and the
 				// end of the stream.
-				fieldLength = (Int32)( strm.Position - ( entry.ValueOrOffset + baseOffset ) );
+				fieldLength = (Int32)( strm.Position() - ( entry.ValueOrOffset + baseOffset ) );
 				missing = requested - fieldLength;
 				if ( missing > 0 )
 				{

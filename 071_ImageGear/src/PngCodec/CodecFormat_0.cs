@@ -130,9 +130,9 @@ internal partial class CodecFormat : RasterCodecBase
   /// </summary>
   private static long GetStreamLength(BinaryStream stream)
   {
-    long position = stream.Position;
+    long position = stream.Position();
     stream.Seek(0L, Compression.End);
-    long length = stream.Position;
+    long length = stream.Position();
     stream.Seek(position, Compression.Begin);
     return length;
   }
@@ -168,12 +168,12 @@ internal partial class CodecFormat : RasterCodecBase
         ImGearException.ThrowError(ImGearErrorCodes.INVALID_HEADER_FOR_FORMAT, Resources.ResourceStrings.InconsistentTagCounts());
       // The offset is stored relative to the target header base, not as an absolute stream
       // position, and it is taken before the bytes are written.
-      result.ValueOrOffset = (int) (target.Position - targetBase);
-      long position = source.Position;
+      result.ValueOrOffset = (int) (target.Position() - targetBase);
+      long position = source.Position();
       source.Seek(valueStart, Compression.Begin);
       target.WriteBytes(source.ReadBytes(valueSize));
       // Pads to an even offset so that the next out-of-line value starts on a word boundary.
-      if ((target.Position - targetBase & 1L) == 1L)
+      if ((target.Position() - targetBase & 1L) == 1L)
         target.WriteByte((byte) 0);
       // Restores the source position, because callers walk the directory entries sequentially from
       // it.
@@ -215,13 +215,13 @@ internal partial class CodecFormat : RasterCodecBase
             numArray[index] = bytes[index];
           bytes = numArray;
         }
-        result.ValueOrOffset = EndianConverter.ReadInt32(bytes, 0, stream.ByteOrder);
+        result.ValueOrOffset = EndianConverter.ReadInt32(bytes, 0, stream.ByteOrder());
       }
       else
       {
-        result.ValueOrOffset = (int) (stream.Position - baseOffset);
+        result.ValueOrOffset = (int) (stream.Position() - baseOffset);
         stream.WriteBytes(bytes);
-        if ((stream.Position - baseOffset & 1L) == 1L)
+        if ((stream.Position() - baseOffset & 1L) == 1L)
           stream.WriteByte((byte) 0);
       }
     }
@@ -252,11 +252,11 @@ internal partial class CodecFormat : RasterCodecBase
             numArray[index] = data[index];
           data = numArray;
         }
-        result.ValueOrOffset = EndianConverter.ReadInt32(data, 0, stream.ByteOrder);
+        result.ValueOrOffset = EndianConverter.ReadInt32(data, 0, stream.ByteOrder());
       }
       else
       {
-        result.ValueOrOffset = (int) (stream.Position - baseOffset);
+        result.ValueOrOffset = (int) (stream.Position() - baseOffset);
         stream.WriteBytes(data);
       }
     }
@@ -286,11 +286,11 @@ internal partial class CodecFormat : RasterCodecBase
             numArray[index] = data[index];
           data = numArray;
         }
-        result.ValueOrOffset = EndianConverter.ReadInt32(data, 0, stream.ByteOrder);
+        result.ValueOrOffset = EndianConverter.ReadInt32(data, 0, stream.ByteOrder());
       }
       else
       {
-        result.ValueOrOffset = (int) (stream.Position - baseOffset);
+        result.ValueOrOffset = (int) (stream.Position() - baseOffset);
         stream.WriteBytes(data);
       }
     }
@@ -307,18 +307,18 @@ internal partial class CodecFormat : RasterCodecBase
     result.Tag2 = (ushort) 34665;
     result.Type = 4;
     result.Count = 1;
-    result.ValueOrOffset = (int) (stream.Position - baseOffset);
+    result.ValueOrOffset = (int) (stream.Position() - baseOffset);
     ImGearMetadataTree imGearMetadataTree = node as ImGearMetadataTree;
     if (imGearMetadataTree != null)
     {
-      int num = (int) (stream.Position - baseOffset);
+      int num = (int) (stream.Position() - baseOffset);
       ImGearMetadataTree exifIfd = (ImGearMetadataTree) null;
       ImGearMetadataTree mpfIfd = (ImGearMetadataTree) null;
       ImGearMetadataTree interopIfd = (ImGearMetadataTree) null;
       ImGearMetadataTree headerToSave = TiffMetadataWriter.CloneTree(imGearMetadataTree, ImGearMetadataFormats.EXIF, 20);
       TiffMetadataWriter.AssignSubIfdOffsets(headerToSave, ref num, ref exifIfd, ref mpfIfd, ref interopIfd);
       if (exifIfd != null || interopIfd != null)
-        num = (int) ((long) CodecFormat.Ifd.GetSize(exifIfd) - baseOffset + stream.Position);
+        num = (int) ((long) CodecFormat.Ifd.GetSize(exifIfd) - baseOffset + stream.Position());
       else
         num = 0;
       CodecFormat.Ifd.Serialize(headerToSave, stream, (int) baseOffset, num);
@@ -370,11 +370,11 @@ internal partial class CodecFormat : RasterCodecBase
               numArray[index] = data[index];
             data = numArray;
           }
-          result.ValueOrOffset = EndianConverter.ReadInt32(data, 0, stream.ByteOrder);
+          result.ValueOrOffset = EndianConverter.ReadInt32(data, 0, stream.ByteOrder());
         }
         else
         {
-          result.ValueOrOffset = (int) (stream.Position - baseOffset);
+          result.ValueOrOffset = (int) (stream.Position() - baseOffset);
           stream.WriteBytes(data);
         }
       }
@@ -433,13 +433,13 @@ internal partial class CodecFormat : RasterCodecBase
     result.Tag2 = entry.Tag2;
     result.Type = entry.Type;
     result.Count = entry.Count;
-    result.ValueOrOffset = (int) (target.Position - targetBase);
-    long position = source.Position;
-    source.Position = (long) entry.ValueOrOffset;
+    result.ValueOrOffset = (int) (target.Position() - targetBase);
+    long position = source.Position();
+    source.Position((long) entry.ValueOrOffset);
     CodecFormat.Ifd tagList = new CodecFormat.Ifd((int) sourceBase);
     tagList.Read(source);
     this.WriteIfd(targetBase, tagList, source, target, true);
-    source.Position = position;
+    source.Position(position);
     return result;
   }
 
@@ -459,7 +459,7 @@ internal partial class CodecFormat : RasterCodecBase
     result.Tag2 = entry.Tag2;
     result.Type = 4;
     result.Count = entry.Count;
-    result.ValueOrOffset = (int) (target.Position - targetBase);
+    result.ValueOrOffset = (int) (target.Position() - targetBase);
     for (int index = 0; index < entry.Count; ++index)
       target.WriteInt32(0);
     return result;
@@ -482,7 +482,7 @@ internal partial class CodecFormat : RasterCodecBase
     // Byte counts and offsets are read pairwise by index, so their counts must agree.
     if (byteCounts.Count != offsets.Count)
       ImGearException.ThrowError(ImGearErrorCodes.INVALID_HEADER_FOR_FORMAT, Resources.ResourceStrings.InconsistentTagCounts());
-    long position = source.Position;
+    long position = source.Position();
     long sourceLength = CodecFormat.GetStreamLength(source);
     for (int index = 0; index < offsets.Count; ++index)
     {
@@ -499,7 +499,7 @@ internal partial class CodecFormat : RasterCodecBase
       source.Seek(stripStart, Compression.Begin);
       // Each offset is relative to the target base, for example target position 5000 minus a base
       // of 1000 is stored as 4000.
-      result.WriteValue(target, targetBase, index, (uint) (target.Position - targetBase));
+      result.WriteValue(target, targetBase, index, (uint) (target.Position() - targetBase));
       target.WriteBytes(source.ReadBytes((int) byteCount));
     }
     source.Seek(position, Compression.Begin);
@@ -563,14 +563,14 @@ internal partial class CodecFormat : RasterCodecBase
   private void WriteIfd(long targetBase, CodecFormat.Ifd ifd, BinaryStream source, BinaryStream target, bool isLast)
   {
     target.WriteUInt16((ushort) ifd.Entries.Length);
-    long position = target.Position;
+    long position = target.Position();
     byte[] buffer = new byte[12];
     for (int index = 0; index < ifd.Entries.Length; ++index)
       target.WriteBytes(buffer);
     target.WriteUInt32(0U);
     CodecFormat.IfdEntry[] entries = new CodecFormat.IfdEntry[ifd.Entries.Length];
     this.WriteEntries(targetBase, ifd, entries, source, target);
-    long endPosition = target.Position;
+    long endPosition = target.Position();
     target.Seek(position, Compression.Begin);
     foreach (CodecFormat.IfdEntry entry in entries)
     {
@@ -657,7 +657,7 @@ internal partial class CodecFormat : RasterCodecBase
   {
     CodecFormat.MetadataPair[] pairs = this.BuildTreeEntries(ifd, tree);
     target.WriteUInt16((ushort) pairs.Length);
-    long position = target.Position;
+    long position = target.Position();
     byte[] buffer = new byte[12];
     for (int index = 0; index < pairs.Length; ++index)
       target.WriteBytes(buffer);
@@ -691,7 +691,7 @@ internal partial class CodecFormat : RasterCodecBase
     }
     if (byteCountIndex >= 0 && offsetIndex >= 0)
       pairs[offsetIndex].Second = this.WriteStripOffsets(ifd.StartOffset(), targetBase, pairs[byteCountIndex].First, pairs[offsetIndex].First, pairs[offsetIndex].Second, source, target);
-    long endPosition = target.Position;
+    long endPosition = target.Position();
     target.Seek(position, Compression.Begin);
     foreach (CodecFormat.MetadataPair pair in pairs)
     {
@@ -715,7 +715,7 @@ internal partial class CodecFormat : RasterCodecBase
     ImGearMetadataTree tree,
     int pageIndex)
   {
-    CodecFormat.TiffDirectoryReader reader = new CodecFormat.TiffDirectoryReader((int) source.Position);
+    CodecFormat.TiffDirectoryReader reader = new CodecFormat.TiffDirectoryReader((int) source.Position());
     reader.ReadHeader(source);
     // The header must carry the identification value 42, or the source is rejected.
     if (reader.GetPageCount() != 42)
@@ -745,13 +745,13 @@ internal partial class CodecFormat : RasterCodecBase
       }
     }
     while (nextOffset > 0U);
-    long position = target.Position;
-    target.ByteOrder = source.ByteOrder;
+    long position = target.Position();
+    target.ByteOrder(source.ByteOrder());
     target.WriteUInt16(reader.GetPageMetadata());
     target.WriteUInt16(reader.GetPageCount());
     // The first directory is written immediately after the 8-byte header, so its offset from the
     // header start is 8.
-    target.WriteUInt32((uint) (target.Position + 4L - position));
+    target.WriteUInt32((uint) (target.Position() + 4L - position));
     int pageCounter = -1;
     int index1 = 0;
     for (; index1 < ifdList.Count; ++index1)
@@ -1011,7 +1011,7 @@ internal partial class CodecFormat : RasterCodecBase
       int ifdOffset;
       if (!formatOptions.IncludeXmp)
       {
-        long position = stream.Position;
+        long position = stream.Position();
         // Rounds up to an even offset, for example 1001 becomes 1002 and 1000 stays 1000.
         long offset = position + (position - (position >> 1 << 1));
         stream.Seek(offset, Compression.Begin);
@@ -1022,7 +1022,7 @@ internal partial class CodecFormat : RasterCodecBase
         int imageDataOffset = TiffMetadataWriter.ComputeMetadataSize(((ImageDataBase) tagWriter).GetMetadata(), exifIfd, mpfIfd, interopIfd, (int) offset);
         stream.Seek((long) imageDataOffset, Compression.Current);
         this.WriteImageData(page, stream, tagWriter, context, saveOptions);
-        long endPosition = stream.Position;
+        long endPosition = stream.Position();
         tagWriter.AdjustOffsets(offsetAdjustment);
         stream.Seek(offset, Compression.Begin);
         this.WriteMetadataTrees(stream, ((ImageDataBase) tagWriter).GetMetadata(), exifIfd, mpfIfd, interopIfd, offsetAdjustment);
@@ -1033,7 +1033,7 @@ internal partial class CodecFormat : RasterCodecBase
         // In this branch the image data comes first and the directory is written after it at an
         // even offset, so no space has to be reserved.
         this.WriteImageData(page, stream, tagWriter, context, saveOptions);
-        uint position = (uint) stream.Position;
+        uint position = (uint) stream.Position();
         uint alignedPosition = position + (position - (position >> 1 << 1));
         stream.Seek((long) alignedPosition, Compression.Begin);
         TiffMetadataWriter.ComputeMetadataSize(((ImageDataBase) tagWriter).GetMetadata(), exifIfd, mpfIfd, interopIfd, (int) alignedPosition);

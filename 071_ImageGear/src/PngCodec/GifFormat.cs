@@ -52,7 +52,7 @@ namespace PngCodec
 			// Accepts only the GIF87a and GIF89a signatures, and needs at least 6 bytes to check
 			// them.
 			bool bResult = false;
-			stream.ByteOrder = DrawMode.DrawNone;
+			stream.ByteOrder(DrawMode.DrawNone);
 
 			// Signature and Version
 			if (stream.HasAtLeast(6))
@@ -73,11 +73,11 @@ namespace PngCodec
 
 		public override int GetPageCount(BinaryStream stream, LoadParameters parameters)
 		{
-			stream.ByteOrder = DrawMode.DrawNone;
+			stream.ByteOrder(DrawMode.DrawNone);
 
 			// Counting frames reads the stream to its end, so the caller's position is restored
 			// afterwards.
-			long saveStreamPosition = stream.Position;                  // save start position
+			long saveStreamPosition = stream.Position();                  // save start position
 			GifFrameReader stub = new GifFrameReader();
 
 			// We'll skip header and parse blocks...
@@ -150,7 +150,7 @@ namespace PngCodec
 
 		public override ImageDataBase ReadHeaderWithState(BinaryStream stream, int pageIndex, bool keepMetadata, LoadParameters packageParameters, MetadataHeadHolder pageCallbackInfo, ImGearLoadOptions loadOptions)
 		{
-			stream.ByteOrder = DrawMode.DrawNone;
+			stream.ByteOrder(DrawMode.DrawNone);
 			stream.Seek(0, Compression.Start);
 
 			GifPage headRec = read_head(stream);
@@ -380,10 +380,10 @@ namespace PngCodec
 
 		public override void CopyPageMetadata(BinaryStream inStream, BinaryStream outStream, ImGearMetadataHead metadata, int pageIndex)
 		{
-			long origOutStreamPosition = outStream.Position;
+			long origOutStreamPosition = outStream.Position();
 
-			inStream.ByteOrder = DrawMode.DrawNone;
-			outStream.ByteOrder = DrawMode.DrawNone;
+			inStream.ByteOrder(DrawMode.DrawNone);
+			outStream.ByteOrder(DrawMode.DrawNone);
 
 			try
 			{
@@ -461,7 +461,7 @@ namespace PngCodec
 
 				GifLoadOptions param = (GifLoadOptions)packageParameters;
 
-				stream.ByteOrder = DrawMode.DrawNone;
+				stream.ByteOrder(DrawMode.DrawNone);
 
 				GifPage headRec;
 				bool replaceVersion = false;
@@ -638,7 +638,7 @@ namespace PngCodec
 
 			// The in-memory stream's position after encoding equals the number of compressed
 			// bytes, because writing started at 0.
-			int nTotalRest = (int)CompressedBuffer.Position;
+			int nTotalRest = (int)CompressedBuffer.Position();
 			byte iSectorSize = 0xFF;
 
 			CompressedBuffer.Seek(0, Compression.Start);
@@ -1224,7 +1224,7 @@ namespace PngCodec
 			}
 			// Text from all sub-blocks is joined together. On truncation, whatever was read before
 			// the end is returned.
-			int textDataSize = (int)TextData.Position;
+			int textDataSize = (int)TextData.Position();
 			TextData.Seek(0, Compression.Start);
 			return TextData.ReadBytes(textDataSize);
 		}
@@ -1260,9 +1260,9 @@ namespace PngCodec
 
 		public override PageIndex ReadDocumentHeader(BinaryStream stream, bool page, LoadParameters load)
 		{
-			stream.ByteOrder = DrawMode.DrawNone;
+			stream.ByteOrder(DrawMode.DrawNone);
 
-			long saveStreamPosition = stream.Position;              // save start position
+			long saveStreamPosition = stream.Position();              // save start position
 
 			GifFrameReader stub = new GifFrameReader();
 
@@ -2129,7 +2129,7 @@ namespace PngCodec
 						//image block found signature
 						if (bBlockType == 0x2C)
 						{
-							blocksSize.Add((int)p.Position);
+							blocksSize.Add((int)p.Position());
 
 							GifFormat.skip_local_screen_descriptor(p);
 							// Skips the one-byte LZW minimum code size so that skip_data starts at

@@ -53,7 +53,7 @@ namespace PngCodec
 
         public override int GetPageCount(BinaryStream k, LoadParameters l)
         {
-            k.ByteOrder = DrawMode.DrawNone;
+            k.ByteOrder(DrawMode.DrawNone);
             k.Seek(0, Compression.Begin);
             IcoImageState m = new IcoImageState();
             if (k.HasAtLeast(16))
@@ -65,7 +65,7 @@ namespace PngCodec
 
         public void WriteImage(ImGearRasterPage k, BinaryStream l, ImGearCompressions m, LoadParameters n, IcoLoadMode o, ImGearSaveOptions p)
         {
-            l.ByteOrder = DrawMode.DrawNone;
+            l.ByteOrder(DrawMode.DrawNone);
             _ = k.DIB; 
             using (ConversionContext q = CreateWriter(k, n, m, p))
             {
@@ -145,7 +145,7 @@ namespace PngCodec
             int aa, ab;
             byte ac, ad;
             int ae, af;
-            int ag = (int)l.Position;
+            int ag = (int)l.Position();
             int ah = ag + w * o;
             for (r = 0; r < o; r++)
             {
@@ -206,16 +206,16 @@ namespace PngCodec
                 }
                 l.Seek((long)ag, Compression.Begin);
                 l.WriteBytes(z);
-                ag = (int)l.Position;
+                ag = (int)l.Position();
                 l.Seek((long)ah, Compression.Begin);
                 l.WriteBytes(y);
-                ah = (int)l.Position;
+                ah = (int)l.Position();
             }
         }
 
         private void WriteHeaders(ImGearRasterPage k, BinaryStream l, ConversionContext m, IcoImageState n, IcoLoadMode o)
         {
-            l.ByteOrder = DrawMode.DrawNone;
+            l.ByteOrder(DrawMode.DrawNone);
 
             int p = m.Depths[0];
             int q = k.DIB.Width;
@@ -273,10 +273,10 @@ namespace PngCodec
 
         public override void CopyPageMetadata(BinaryStream k, BinaryStream l, ImGearMetadataHead m, int n)
         {
-            k.ByteOrder = DrawMode.DrawNone;
-            l.ByteOrder = DrawMode.DrawNone;
-            long o = k.Position;
-            long p = l.Position;
+            k.ByteOrder(DrawMode.DrawNone);
+            l.ByteOrder(DrawMode.DrawNone);
+            long o = k.Position();
+            long p = l.Position();
             IcoFileHeader q = IcoFileHeader.ReadFileHeader(k);
             if (n >= q.Count)
             {
@@ -285,12 +285,12 @@ namespace PngCodec
             IcoFileHeader.WriteFileHeader(l, q);
             for (ushort r = 0; r < q.Count; r++)
             {
-                k.Position = o + IcoFileHeader.GetFileHeaderSize() + r * IcoDirectoryEntry.GetEntrySize();
-                l.Position = p + IcoFileHeader.GetFileHeaderSize() + r * IcoDirectoryEntry.GetEntrySize();
+                k.Position(o + IcoFileHeader.GetFileHeaderSize() + r * IcoDirectoryEntry.GetEntrySize());
+                l.Position(p + IcoFileHeader.GetFileHeaderSize() + r * IcoDirectoryEntry.GetEntrySize());
                 IcoDirectoryEntry s = IcoDirectoryEntry.ReadEntry(k);
                 IcoDirectoryEntry.WriteEntry(l, s);
-                k.Position = s.DataOffset + o;
-                l.Position = s.DataOffset + p;
+                k.Position(s.DataOffset + o);
+                l.Position(s.DataOffset + p);
                 if (!HasBytes(k, s.DataSize))
                 {
                     ImGearException.ThrowError(ImGearErrorCodes.INVALID_HEADER_FOR_FORMAT, ResourceStrings.InvalidHeaderMessage());
@@ -354,12 +354,12 @@ namespace PngCodec
         public override ImageDataBase ReadHeader(BinaryStream k, int l, bool m, LoadParameters n)
         {
             k.Seek(0, Compression.Begin);
-            k.ByteOrder = DrawMode.DrawNone;
+            k.ByteOrder(DrawMode.DrawNone);
             IcoImageState o = new IcoImageState();
             o.ReadHeader(k);
             if (l <= o.ImageCount)
             {
-                _ = k.Position;
+                _ = k.Position();
                 long p = l * 16;
                 k.Seek(p, Compression.Current);
                 o.ReadDirectoryEntry(k);
@@ -469,7 +469,7 @@ namespace PngCodec
             bool m = ((l.DirectoryEntry.Height > '\0') && (l.DirectoryEntry.Width > '\0'));
             if (!m)
             {
-                k.ByteOrder = DrawMode.DrawNone;
+                k.ByteOrder(DrawMode.DrawNone);
                 l.DirectoryEntry.DataSize = (uint)k.ReadInt32();
                 l.DirectoryEntry.DataOffset = (uint)k.ReadInt32();
                 k.Seek(l.DirectoryEntry.DataOffset, Compression.Begin);
@@ -484,7 +484,7 @@ namespace PngCodec
         public bool ProbeSignature(BinaryStream k, IcoLoadMode l)
         {
             bool m = false;
-            k.ByteOrder = DrawMode.DrawNone;
+            k.ByteOrder(DrawMode.DrawNone);
             k.Seek(0, Compression.Begin);
             if (k.HasAtLeast(16))
             {
@@ -560,7 +560,7 @@ namespace PngCodec
             byte[] aa;
             byte[] ab = new byte[v];
             byte[] ac = new byte[w];
-            int ad = (int)l.Position;
+            int ad = (int)l.Position();
             int ae = ad + w * p;
             for (r = p - 1; r >= 0; r--)
             {
@@ -574,10 +574,10 @@ namespace PngCodec
                 aa = (byte[])z.Content;
                 l.Seek((long)ad, Compression.Begin);
                 ac = l.ReadBytes(w);
-                ad = (int)l.Position;
+                ad = (int)l.Position();
                 l.Seek((long)ae, Compression.Begin);
                 ab = l.ReadBytes(v);
-                ae = (int)l.Position;
+                ae = (int)l.Position();
                 if (u > 8 || y.ExtendedMode)
                 {
                     for (s = 0; s < q; s++)
@@ -866,7 +866,7 @@ namespace PngCodec
             public void ReadPageTable(BinaryStream k)
             {
                 k.Seek(0, Compression.Begin);
-                k.ByteOrder = DrawMode.DrawNone;
+                k.ByteOrder(DrawMode.DrawNone);
                 state.ReadHeader(k);
                 pageOffsets = new int[Math.Max(0, (int)state.ImageCount)];
                 for (int l = 0; l < state.ImageCount; l++)

@@ -270,7 +270,7 @@ namespace PngCodec
 			case ImGearCompressions.NONE:
 				// Uncompressed data is read from Offset to the end of the stream; trailing bytes
 				// beyond the image are read and ignored.
-				array = stream.ReadBytes((int)(stream.Length - (long)fileHeader_.Offset));
+				array = stream.ReadBytes((int)(stream.Length() - (long)fileHeader_.Offset));
 				break;
 			case ImGearCompressions.LZW:
 			{

@@ -57,10 +57,10 @@ namespace TifCodecs
             _ = (byte[])alignedDib.GetRaster(row).Content;
             if (isContiguous)
             {
-                PngCodec.CodecFormat.WriteByteRowsFull(imageInfo, alignedDib, data, row, stream.ByteOrder, y);
+                PngCodec.CodecFormat.WriteByteRowsFull(imageInfo, alignedDib, data, row, stream.ByteOrder(), y);
                 return;
             }
-            PngCodec.CodecFormat.UnpredictBytes(imageInfo, alignedDib, data, 0, data.Length, row, stream.ByteOrder);
+            PngCodec.CodecFormat.UnpredictBytes(imageInfo, alignedDib, data, 0, data.Length, row, stream.ByteOrder());
         }
         private void WriteTwelveBitRow(ImageGear.Core.ImGearDIB imGearDib, int row, byte[] data, int y)
         {
@@ -68,10 +68,10 @@ namespace TifCodecs
             _ = (short[])alignedDib.GetRaster(row).Content;
             if (isContiguous)
             {
-                PngCodec.CodecFormat.WriteByteRowsFull(imageInfo, alignedDib, data, row, stream.ByteOrder, y);
+                PngCodec.CodecFormat.WriteByteRowsFull(imageInfo, alignedDib, data, row, stream.ByteOrder(), y);
                 return;
             }
-            PngCodec.CodecFormat.UnpredictBytes(imageInfo, alignedDib, data, 0, data.Length, row, stream.ByteOrder);
+            PngCodec.CodecFormat.UnpredictBytes(imageInfo, alignedDib, data, 0, data.Length, row, stream.ByteOrder());
         }
         private void WriteWordRow(ImageGear.Core.ImGearDIB imGearDib, int row, byte[] data, int y)
         {
@@ -81,11 +81,11 @@ namespace TifCodecs
             if (isContiguous)
             {
                 words = App.ByteConversion.ArrayCodec.UnpackShorts(data.Length / 2, data, 0, App.ByteConversion.DrawMode.DrawNone);
-                PngCodec.CodecFormat.WriteShortRows(imageInfo, alignedDib, words, 0, data.Length / 2, row, stream.ByteOrder, y);
+                PngCodec.CodecFormat.WriteShortRows(imageInfo, alignedDib, words, 0, data.Length / 2, row, stream.ByteOrder(), y);
                 return;
             }
             short[] values = App.ByteConversion.ArrayCodec.UnpackShorts(data.Length / 2, data, 0, App.ByteConversion.DrawMode.DrawNone);
-            PngCodec.CodecFormat.UnpredictShorts(imageInfo, alignedDib, values, 0, data.Length / 2, row, stream.ByteOrder);
+            PngCodec.CodecFormat.UnpredictShorts(imageInfo, alignedDib, values, 0, data.Length / 2, row, stream.ByteOrder());
         }
         public TifDeflateReader(ImageGear.Core.ImGearDIB imGearDib, PngCodec.CodecFormat.TagWriter imageInfo, Palettes.BinaryStream stream)
         {
@@ -429,7 +429,7 @@ namespace TifCodecs
             startColumn = startStrip;
             width = index;
             channel = y;
-            byteOrder = stream.ByteOrder;
+            byteOrder = stream.ByteOrder();
             blockSize = 1000;
             CompressStrip(stream, 0, ref checksum);
             return currentRow;
@@ -685,7 +685,7 @@ namespace TifCodecs
         public override PngCodec.CodecFormat.RowProcessor Read(ImageGear.Core.ImGearDIB imGearDib, PngCodec.CodecFormat.TagWriter imageInfo, Palettes.BinaryStream stream, App.ByteConversion.ScanlineDecoder stripData)
         {
             PngCodec.CodecFormat.RowProcessor processor = null;
-            stream.ByteOrder = App.ByteConversion.DrawMode.DrawAlt;
+            stream.ByteOrder(App.ByteConversion.DrawMode.DrawAlt);
             switch (imageInfo.Compression3)
             {
                 case ImageGear.Formats.TIF.ImGearTIFFCompression.JPEG:

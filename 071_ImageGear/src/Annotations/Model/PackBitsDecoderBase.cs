@@ -32,7 +32,7 @@ namespace Annotations.Model
 
 		public override void Decode(Palettes.BinaryStream input, byte[] output, int offset, int count)
 		{
-			long num = input.Position;
+			long num = input.Position();
 			this.Reset();
 			int num2 = 0;
 			while (num2 < count)
@@ -40,7 +40,7 @@ namespace Annotations.Model
 				// A stream that returns -1 at end of data becomes header -1 here, so
 				// ShouldContinue is the only early stop.
 				sbyte b = (sbyte)input.ReadByte();
-				if (!this.ShouldContinue(b, input.Position - num))
+				if (!this.ShouldContinue(b, input.Position() - num))
 				{
 					break;
 				}

@@ -193,14 +193,14 @@ namespace App.Core
             m_HeaderOffsetWithinFile = a_original_header_offset;
             m_TIFFHeaderOffset = a_tiff_header_offset;
             m_MarshalInput = a_tiff_data_input;
-            m_OriginalByteOrder = a_tiff_data_input.ByteOrder;
+            m_OriginalByteOrder = a_tiff_data_input.ByteOrder();
 
             // Must run before add_to_tree, which reads the fields this fills.
             this.read_makernote(a_value);
 
             add_to_tree();
 
-            m_MarshalInput.ByteOrder = m_OriginalByteOrder;
+            m_MarshalInput.ByteOrder(m_OriginalByteOrder);
         }
 
         /// <summary>
@@ -282,7 +282,7 @@ namespace App.Core
                 // note length as the upper limit.
                 if (m_MakerNoteDiscriminator.OffsetRelative == true)
                 {
-                    this.read_ifd((int)a_tiff_data_input.Length);
+                    this.read_ifd((int)a_tiff_data_input.Length());
                 }
 
                 if ((this.m_MakerNoteDiscriminator.NoteType != ImageGear.Formats.ImGearEXIFMakerNoteType.UNKNOWN))
@@ -296,7 +296,7 @@ namespace App.Core
                     }
                     else
                     {
-                        m_MarshalInput.ByteOrder = a_tiff_data_input.ByteOrder;
+                        m_MarshalInput.ByteOrder(a_tiff_data_input.ByteOrder());
                         m_PostIFDTagsTree = m_TIFFDirectory.ToMetadataTree(m_MarshalInput);
                     }
                     m_PostIFDTagsTree.Tag = 1001;
@@ -332,11 +332,11 @@ namespace App.Core
 
                 if ((byteOrderMarker[0] == (byte)'I') && (byteOrderMarker[1] == (byte)'I'))
                 {
-                    a_tiff_data_input.ByteOrder = global::App.ByteConversion.DrawMode.DrawNone;
+                    a_tiff_data_input.ByteOrder(global::App.ByteConversion.DrawMode.DrawNone);
                 }
                 else if ((byteOrderMarker[0] == (byte)'M') && (byteOrderMarker[1] == (byte)'M'))
                 {
-                    a_tiff_data_input.ByteOrder = global::App.ByteConversion.DrawMode.DrawAlt;
+                    a_tiff_data_input.ByteOrder(global::App.ByteConversion.DrawMode.DrawAlt);
                 }
                 else
                 {
@@ -381,7 +381,7 @@ namespace App.Core
 
                     global::Palettes.BinaryStream marshalinput = global::Palettes.BinaryStream.FromBuffer(m_MakerNote, 0, input_copy.Length, global::Palettes.Interpolation.Intel);
 
-                    marshalinput.ByteOrder = m_MarshalInput.ByteOrder; // initialize byte order from the file
+                    marshalinput.ByteOrder(m_MarshalInput.ByteOrder()); // initialize byte order from the file
 
                     // Data of TIFF_HEADER_SIZE bytes or less is never matched and keeps the
                     // default IFD type.
@@ -406,11 +406,11 @@ namespace App.Core
                                 // after them is read only to skip it.
                                 if (byteorder == 18761)
                                 {
-                                    marshalinput.ByteOrder = global::App.ByteConversion.DrawMode.DrawNone;
+                                    marshalinput.ByteOrder(global::App.ByteConversion.DrawMode.DrawNone);
                                 }
                                 else if (byteorder == 19789)
                                 {
-                                    marshalinput.ByteOrder = global::App.ByteConversion.DrawMode.DrawAlt;
+                                    marshalinput.ByteOrder(global::App.ByteConversion.DrawMode.DrawAlt);
                                 }
                                 marshalinput.ReadInt16();
                             }
@@ -429,7 +429,7 @@ namespace App.Core
                             m_TIFFHeaderAttached = marshalinput.ReadBytes(m_MakerNoteDiscriminator.Offset);
                             // This type is always read in little-endian order, and the directory
                             // offset comes right after the prefix.
-                            marshalinput.ByteOrder = global::App.ByteConversion.DrawMode.DrawNone;
+                            marshalinput.ByteOrder(global::App.ByteConversion.DrawMode.DrawNone);
                             try
                             {
                                 m_IFDOffset = marshalinput.ReadInt32();

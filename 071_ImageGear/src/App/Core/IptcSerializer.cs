@@ -239,16 +239,16 @@ namespace App.Core
 			ImGearNativeDataTypes dataSetType;
 			ImGearMetadataTree iptcRecord = null;
 			StringEncoding charset = StringEncoding.Default;
-			DrawMode order = reader.ByteOrder;
+			DrawMode order = reader.ByteOrder();
 			// IPTC values are read big-endian; the caller's byte order is put back in the finally
 			// block even when reading stops early.
-			reader.ByteOrder = DrawMode.DrawAlt;
+			reader.ByteOrder(DrawMode.DrawAlt);
 			DatasetField dataSet = new DatasetField();
 			try
 			{
 				ImGearMetadataTree recordParent = null;
 				iptcRecord = new ImGearMetadataTree(format, tag);
-				while(reader.Position < reader.Length)
+				while(reader.Position() < reader.Length())
 				{
 					// Any byte other than the 0x1C marker ends parsing and returns what was built
 					// so far, which also stops at padding after the last dataset.
@@ -261,7 +261,7 @@ namespace App.Core
 					// length-of-length branch checks the bit rather than the sign.
 					if((dataSet.Size & 0x8000) == 0)
 						dataSetLength = dataSet.Size;
-					else if(reader.Position + dataSet.Size < reader.Length)
+					else if(reader.Position() + dataSet.Size < reader.Length())
 					{
 						dataSet.Data = null;
 						byte[] lengthBytes = reader.ReadBytes(dataSet.Size);
@@ -278,9 +278,9 @@ namespace App.Core
 					recordParent = GetIPTCRecordTreeNode(iptcRecord, dataSet.Record);
 					// A dataset whose size runs past the end of the stream is cut to the bytes
 					// that remain, so a truncated file still yields its last dataset.
-					if(reader.Position + dataSet.Size > reader.Length)
+					if(reader.Position() + dataSet.Size > reader.Length())
 					{
-						dataSet.Size = (short)(reader.Length - reader.Position);
+						dataSet.Size = (short)(reader.Length() - reader.Position());
 					}
 					// The read uses dataSet.Size, not dataSetLength, so for the length-of-length
 					// form the read amount comes from the header field as it stands.
@@ -320,7 +320,7 @@ namespace App.Core
 			}
 			finally
 			{
-				reader.ByteOrder = order;
+				reader.ByteOrder(order);
 			}
 			return iptcRecord;
 		}

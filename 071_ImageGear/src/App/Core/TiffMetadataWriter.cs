@@ -79,7 +79,7 @@ namespace App.Core
 		/// </summary>
 		public DrawMode SaveTiffPages(BinaryStream Stream)
 		{
-			baseOffset = (int)Stream.Position;
+			baseOffset = (int)Stream.Position();
 			CodecFormat.TiffDirectoryReader reader = new CodecFormat.TiffDirectoryReader(baseOffset);
 			reader.Read(Stream, false, true);
 			if (((PageIndex)reader).GetPageCount() > 0)
@@ -105,14 +105,14 @@ namespace App.Core
 		/// </summary>
 		public void WriteFileWithOffsets(BinaryStream Stream, DrawMode mode)
 		{
-			baseOffset = (int)Stream.Position;
+			baseOffset = (int)Stream.Position();
 			CodecFormat.TiffDirectoryReader tiff = new CodecFormat.TiffDirectoryReader(baseOffset);
 			tiff.Write(Stream, mode);
 
 			// Length of everything written so far, measured from the block start; it is patched
 			// into the last four bytes just written, so the write must end on that four-byte
 			// field.
-			int len = (int)(Stream.Position - baseOffset);
+			int len = (int)(Stream.Position() - baseOffset);
 			Stream.Seek(-4L, Palettes.Compression.Current);
 			Stream.WriteInt32(len);
 			int addlenlinked = len;

@@ -261,7 +261,7 @@ namespace AnnotationModels {
       Int64 writerPosition = 0;
       try {
         // remember initial position of the writer in stream
-        writerPosition = stream.Position;
+        writerPosition = stream.Position();
 
         // A fresh load state is created for every call, so nothing read here carries over into
         // later loads.
@@ -313,7 +313,7 @@ namespace AnnotationModels {
 
       try {
         // remember initial position of the reader in stream
-        readerPosition = stream.Position;
+        readerPosition = stream.Position();
         App.Core.LoadParameters loadOptions = this.CreateLoadState();
 
         return this.GetPageCount(stream, loadOptions);
@@ -331,7 +331,7 @@ namespace AnnotationModels {
 
       try {
         // remember initial position of the reader in stream
-        readerPosition = stream.Position;
+        readerPosition = stream.Position();
         App.Core.LoadParameters fileLoadOptions = this.CreateLoadState();
 
         // The info and load options reach the format only through LoadPageDetailed; formats that
@@ -348,7 +348,7 @@ namespace AnnotationModels {
 
       try {
         // remember initial position of the reader in stream
-        readerPosition = stream.Position;
+        readerPosition = stream.Position();
         App.Core.LoadParameters loadOptions = this.CreateLoadState();
 
         // read requested page
@@ -365,7 +365,7 @@ namespace AnnotationModels {
 
       try {
         // remember initial position of the reader in stream
-        readerPosition = stream.Position;
+        readerPosition = stream.Position();
         App.Core.LoadParameters loadOptions = this.CreateLoadState();
 
         // Formats that do not override LoadDocumentDetailed drop the info argument.
@@ -386,10 +386,10 @@ namespace AnnotationModels {
         // the position after truncation; the old content is already gone and is not restored.
         if (mode == ImageGear.Formats.ImGearSavingModes.OVERWRITE) {
           // truncate the stream
-          stream.Length = 0;
+          stream.Length(0);
         }
         // remember initial position of the reader in stream
-        writerPosition = stream.Position;
+        writerPosition = stream.Position();
         App.Core.LoadParameters loadOptions = this.CreateLoadState();
 
         this.SaveDocument(document, stream, lastPage, compression, mode, saveOptions, loadOptions);
@@ -408,10 +408,10 @@ namespace AnnotationModels {
       try {
         if (mode == ImageGear.Formats.ImGearSavingModes.OVERWRITE) {
           // truncate the stream
-          stream.Length = 0;
+          stream.Length(0);
         }
         // remember initial position of the reader in stream
-        writerPosition = stream.Position;
+        writerPosition = stream.Position();
         App.Core.LoadParameters loadOptions = this.CreateLoadState();
 
         this.SavePage(page, stream, destinationPageNumber, compression, mode, saveOptions, loadOptions);

@@ -261,7 +261,7 @@ namespace ImageGear.Formats
 		{
 			// An empty stream yields null instead of a detection error, so callers of this path
 			// must handle a null page.
-			if( stream.Length == 0 )
+			if( stream.Length() == 0 )
 				return null;
 			// Negative page numbers are rejected only after the empty check, so an empty stream
 			// with page -1 still returns null.
