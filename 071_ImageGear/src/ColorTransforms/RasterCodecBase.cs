@@ -117,7 +117,7 @@ namespace ColorTransforms
       {
          if (dataContainer.Metadata != null)
          {
-            dataContainer.Metadata.Common.Compression = info.Compression();
+            dataContainer.Metadata.Common.Compression = info.Compression;
          }
       }
 
@@ -442,7 +442,7 @@ namespace ColorTransforms
 
          if (options != null)
          {
-            isLicensed = options.KeepMetadata();
+            isLicensed = options.KeepMetadata;
          }
 
          ImGearPage realImagePage;

@@ -90,7 +90,7 @@ namespace JpegEncoding
                     }
                     return;
                 case 16:
-                    short[] words = ArrayCodec.UnpackShorts(buffer.Length / 2, buffer, 0, EndianConverter.DefaultOrder() != byteOrder ? byteOrder : EndianConverter.DefaultOrder());
+                    short[] words = ArrayCodec.UnpackShorts(buffer.Length / 2, buffer, 0, EndianConverter.DefaultOrder != byteOrder ? byteOrder : EndianConverter.DefaultOrder);
                     for (int i = length / 2 - 1; i >= samples * 2 - 1; i -= samples)
                     {
                         for (int j = 0; j < samples; j++)

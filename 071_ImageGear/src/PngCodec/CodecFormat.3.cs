@@ -11,6 +11,7 @@ using ColorTransforms;
 using ImageGear.Core;
 using ImageGear.Formats;
 using ImageGear.Formats.TIF;
+using Palettes;
 using Resources;
 
 namespace PngCodec
@@ -744,6 +745,12 @@ namespace PngCodec
             public ImGearMetadataLeaf GetTagLeaf(ImGearTIFTagIDs tagId)
             {
                 return (ImGearMetadataLeaf)base.GetMetadata().Children.LookUp((int)tagId);
+            }
+
+            /// <summary>GetTagLeaf under the name most callers use.</summary>
+            public ImGearMetadataLeaf FindTag(ImGearTIFTagIDs tagId)
+            {
+                return GetTagLeaf(tagId);
             }
 
             public ImGearMetadataNode GetTagNode(ImGearTIFTagIDs tagId)

@@ -669,7 +669,7 @@ namespace PngCodec
 			foreach (object item in RegisteredHandlers)
 			{
 				ITiffDecoder handler = item as ITiffDecoder;
-				if (handler != null && handler.Output() == kind)
+				if (handler != null && handler.Output == kind)
 				{
 					return handler.Read(dib, writer, stream, decoder);
 				}

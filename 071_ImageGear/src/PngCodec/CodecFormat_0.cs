@@ -153,13 +153,13 @@ internal partial class CodecFormat : RasterCodecBase
     result.Tag2 = entry.Tag2;
     result.Type = entry.Type;
     result.Count = entry.Count;
-    if (entry.ValueByteSize() <= 4)
+    if (entry.ValueByteSize <= 4)
     {
       result.ValueOrOffset = entry.ValueOrOffset;
     }
     else
     {
-      int valueSize = entry.ValueByteSize();
+      int valueSize = entry.ValueByteSize;
       long valueStart = (long) entry.ValueOrOffset + sourceBase;
       // Rejects a negative size or start, and any value that would run past the end of the source,
       // before anything is read. For example, a start of 900 with a size of 200 in a 1000-byte
@@ -392,9 +392,9 @@ internal partial class CodecFormat : RasterCodecBase
     CodecFormat.IfdEntry result;
     // Pointer-type tags are rebuilt from the metadata tree. All other entries are copied from the
     // source.
-    if (CodecFormat.IsPointerTag(pair.Second.Tag()))
+    if (CodecFormat.IsPointerTag(pair.Second.Tag))
     {
-      switch (pair.Second.Tag())
+      switch (pair.Second.Tag)
       {
         case ImGearTIFTagIDs.IPTC_NAA:
           result = this.BuildIptcEntry(targetBase, pair.Metadata, target);
@@ -410,7 +410,7 @@ internal partial class CodecFormat : RasterCodecBase
           result = this.BuildXmpEntry(targetBase, pair.Metadata, target);
           break;
         default:
-          result = this.BuildAsciiEntry(pair.Second.Tag(), targetBase, pair.Metadata, target);
+          result = this.BuildAsciiEntry(pair.Second.Tag, targetBase, pair.Metadata, target);
           break;
       }
     }
@@ -530,7 +530,7 @@ internal partial class CodecFormat : RasterCodecBase
             byteCountIndex = index;
           else
             ImGearWarning.Raise(ImGearErrorCodes.INVALID_HEADER_FOR_FORMAT, Resources.ResourceStrings.TifStripByteCount());
-          entries[index] = this.WriteOffsetEntry(ifd.StartOffset(), targetBase, ifd.Entries[index], source, target);
+          entries[index] = this.WriteOffsetEntry(ifd.StartOffset, targetBase, ifd.Entries[index], source, target);
           break;
         case ImGearTIFTagIDs.STRIP_OFFSETS:
         case ImGearTIFTagIDs.TILE_OFFSETS:
@@ -538,13 +538,13 @@ internal partial class CodecFormat : RasterCodecBase
             offsetIndex = index;
           else
             ImGearWarning.Raise(ImGearErrorCodes.INVALID_HEADER_FOR_FORMAT, Resources.ResourceStrings.TifStripOffsets());
-          entries[index] = this.WritePlaceholderEntry(ifd.StartOffset(), targetBase, ifd.Entries[index], source, target);
+          entries[index] = this.WritePlaceholderEntry(ifd.StartOffset, targetBase, ifd.Entries[index], source, target);
           break;
         case ImGearTIFTagIDs.EXIF_IFDPOINTER:
-          entries[index] = this.WriteSubIfdEntry(ifd.StartOffset(), targetBase, ifd.Entries[index], source, target);
+          entries[index] = this.WriteSubIfdEntry(ifd.StartOffset, targetBase, ifd.Entries[index], source, target);
           break;
         default:
-          entries[index] = this.WriteOffsetEntry(ifd.StartOffset(), targetBase, ifd.Entries[index], source, target);
+          entries[index] = this.WriteOffsetEntry(ifd.StartOffset, targetBase, ifd.Entries[index], source, target);
           break;
       }
     }
@@ -552,7 +552,7 @@ internal partial class CodecFormat : RasterCodecBase
     // placeholders.
     if (byteCountIndex < 0 || offsetIndex < 0)
       return;
-    entries[offsetIndex] = this.WriteStripOffsets(ifd.StartOffset(), targetBase, ifd.Entries[byteCountIndex], ifd.Entries[offsetIndex], entries[offsetIndex], source, target);
+    entries[offsetIndex] = this.WriteStripOffsets(ifd.StartOffset, targetBase, ifd.Entries[byteCountIndex], ifd.Entries[offsetIndex], entries[offsetIndex], source, target);
   }
 
   /// <summary>
@@ -596,9 +596,9 @@ internal partial class CodecFormat : RasterCodecBase
     List<CodecFormat.MetadataPair> pairList = new List<CodecFormat.MetadataPair>();
     for (int index1 = 0; index1 < ifd.Entries.Length; ++index1)
     {
-      if (CodecFormat.IsPointerTag(ifd.Entries[index1].Tag()))
+      if (CodecFormat.IsPointerTag(ifd.Entries[index1].Tag))
       {
-        ImGearMetadataNode imGearMetadataNode = tree.Children.LookUp((Enum) ifd.Entries[index1].Tag());
+        ImGearMetadataNode imGearMetadataNode = tree.Children.LookUp((Enum) ifd.Entries[index1].Tag);
         if (imGearMetadataNode != null)
         {
           CodecFormat.MetadataPair pair = default(CodecFormat.MetadataPair);
@@ -624,7 +624,7 @@ internal partial class CodecFormat : RasterCodecBase
         bool flag = false;
         for (int index3 = 0; index3 < ifd.Entries.Length; ++index3)
         {
-          if (ifd.Entries[index3].Tag() == CodecFormat.KnownTags[index2])
+          if (ifd.Entries[index3].Tag == CodecFormat.KnownTags[index2])
           {
             flag = true;
             break;
@@ -666,7 +666,7 @@ internal partial class CodecFormat : RasterCodecBase
     int offsetIndex = -1;
     for (int index = 0; index < pairs.Length; ++index)
     {
-      switch (pairs[index].Second.Tag())
+      switch (pairs[index].Second.Tag)
       {
         case ImGearTIFTagIDs.STRIP_BYTE_COUNT:
         case ImGearTIFTagIDs.TILE_BYTE_COUNT:
@@ -674,7 +674,7 @@ internal partial class CodecFormat : RasterCodecBase
             byteCountIndex = index;
           else
             ImGearWarning.Raise(ImGearErrorCodes.INVALID_HEADER_FOR_FORMAT, Resources.ResourceStrings.TifStripByteCount());
-          pairs[index].Second = this.WriteOffsetEntry(ifd.StartOffset(), targetBase, pairs[index].First, source, target);
+          pairs[index].Second = this.WriteOffsetEntry(ifd.StartOffset, targetBase, pairs[index].First, source, target);
           break;
         case ImGearTIFTagIDs.STRIP_OFFSETS:
         case ImGearTIFTagIDs.TILE_OFFSETS:
@@ -682,15 +682,15 @@ internal partial class CodecFormat : RasterCodecBase
             offsetIndex = index;
           else
             ImGearWarning.Raise(ImGearErrorCodes.INVALID_HEADER_FOR_FORMAT, Resources.ResourceStrings.TifStripOffsets());
-          pairs[index].Second = this.WritePlaceholderEntry(ifd.StartOffset(), targetBase, pairs[index].First, source, target);
+          pairs[index].Second = this.WritePlaceholderEntry(ifd.StartOffset, targetBase, pairs[index].First, source, target);
           break;
         default:
-          pairs[index].Second = this.WriteTreeEntry(ifd.StartOffset(), targetBase, pairs[index], source, target);
+          pairs[index].Second = this.WriteTreeEntry(ifd.StartOffset, targetBase, pairs[index], source, target);
           break;
       }
     }
     if (byteCountIndex >= 0 && offsetIndex >= 0)
-      pairs[offsetIndex].Second = this.WriteStripOffsets(ifd.StartOffset(), targetBase, pairs[byteCountIndex].First, pairs[offsetIndex].First, pairs[offsetIndex].Second, source, target);
+      pairs[offsetIndex].Second = this.WriteStripOffsets(ifd.StartOffset, targetBase, pairs[byteCountIndex].First, pairs[offsetIndex].First, pairs[offsetIndex].Second, source, target);
     long endPosition = target.Position();
     target.Seek(position, Compression.Begin);
     foreach (CodecFormat.MetadataPair pair in pairs)
@@ -733,14 +733,14 @@ internal partial class CodecFormat : RasterCodecBase
       ifdList.Add(ifd);
       // Offsets already visited are kept sorted. A next-directory link that points back to one of
       // them ends the walk, so a cyclic chain cannot loop forever.
-      int index = uintList.BinarySearch(ifd.NextIfdOffset());
+      int index = uintList.BinarySearch(ifd.NextIfdOffset);
       if (index >= 0)
       {
         nextOffset = 0U;
       }
       else
       {
-        nextOffset = ifd.NextIfdOffset();
+        nextOffset = ifd.NextIfdOffset;
         uintList.Insert(~index, nextOffset);
       }
     }

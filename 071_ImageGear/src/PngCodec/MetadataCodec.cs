@@ -77,8 +77,6 @@ namespace PngCodec
         private const int StartOffset = 0;
         private const int ZeroCount = 0;
 
-        public static Byte[] PngSignature;
-
         private static int AppendChunk(ChunkList chunks, byte[] name, byte[] data, int length)
         {
             PngChunk chunk = default(PngChunk);
@@ -124,11 +122,11 @@ namespace PngCodec
 
         private void AddControlParameters()
         {
-            parameters.A(new ImGearControlParameter(ResourceStrings.we(), 0));
-            parameters.A(new ImGearControlParameter(ResourceStrings.wF(), 0));
-            parameters.A(new ImGearControlParameter(ResourceStrings.wf(), 0));
-            parameters.A(new ImGearControlParameter(ResourceStrings.wG(), 6));
-            parameters.A(new ImGearControlParameter(ResourceStrings.wg(), true));
+            parameters.Add(new ImGearControlParameter(ResourceStrings.we(), 0));
+            parameters.Add(new ImGearControlParameter(ResourceStrings.wF(), 0));
+            parameters.Add(new ImGearControlParameter(ResourceStrings.wf(), 0));
+            parameters.Add(new ImGearControlParameter(ResourceStrings.wG(), 6));
+            parameters.Add(new ImGearControlParameter(ResourceStrings.wg(), true));
         }
 
         ///<summary>

@@ -372,7 +372,7 @@ namespace PngCodec {
 
 			public void RemoveTag(ImGearTIFTagIDs tag)
 			{
-				var node = A(tag);
+				var node = GetTagNode(tag);
 				if (node == null)
 					return;
 
@@ -383,7 +383,7 @@ namespace PngCodec {
 			{
 				// SetTag replaces any existing node for the tag, so calling it twice never
 				// duplicates a tag.
-				var node = A(tag);
+				var node = GetTagNode(tag);
 				if (node != null)
 					GetMetadata().Children.Remove(node);
 
@@ -467,7 +467,7 @@ namespace PngCodec {
 				// LZW. LZW sets it again below.
 				if (Compression3 != ImGearTIFFCompression.LZW)
 				{
-					var predictor = A(ImGearTIFTagIDs.PREDICTOR);
+					var predictor = GetTagNode(ImGearTIFTagIDs.PREDICTOR);
 					if (predictor != null)
 						GetMetadata().Children.Remove(predictor);
 				}

@@ -77,11 +77,11 @@ namespace ImageGear.Formats
          if (!fillWithFormatDescriptors)
             return;
 
-         if (ImGearFileFormats.SecondaryFilters() != null)
+         if (ImGearFileFormats.SecondaryFilters != null)
          {
-            for (int i = 0; i < ImGearFileFormats.SecondaryFilters().Count; ++i)
+            for (int i = 0; i < ImGearFileFormats.SecondaryFilters.Count; ++i)
             {
-               IImGearFormat format = ImGearFileFormats.SecondaryFilters().GetFormatAt(i);
+               IImGearFormat format = ImGearFileFormats.SecondaryFilters.GetFormatAt(i);
                Add(format);
             }
          }
@@ -299,7 +299,7 @@ namespace ImageGear.Formats
          foreach (object format in metadataHandlers)
          {
             IMetadataStore meta = format as IMetadataStore;
-            if (meta.Format() == formatId)
+            if (meta.Format == formatId)
             {
                return meta;
             }

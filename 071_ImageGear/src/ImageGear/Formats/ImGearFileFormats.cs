@@ -411,7 +411,7 @@ namespace ImageGear.Formats
 
 			// Only Office Open XML handlers read the timeout from stream metadata; other formats
 			// never see this key.
-			if (filter.ID == ImGearFormats.DOCX || filter.ID == ImGearFormats.XLSX || filter.ID == ImGearFormats.PPTX)
+			if (filter.FormatId == ImGearFormats.DOCX || filter.FormatId == ImGearFormats.XLSX || filter.FormatId == ImGearFormats.PPTX)
 				(stream.Metadata)[ResourceStrings.OfficeProcessingTimeoutKey()] = options.OfficeProcessingTimeout;
 
 			ImGearPage page;
@@ -651,8 +651,8 @@ namespace ImageGear.Formats
 
 				// RTF is included here but not in the page count path, so RTF receives these
 				// Office settings only when loading a document.
-				if ((filter.ID == ImGearFormats.DOCX) || (filter.ID == ImGearFormats.XLSX) ||
-					(filter.ID == ImGearFormats.PPTX) || (filter.ID == ImGearFormats.RTF))
+				if ((filter.FormatId == ImGearFormats.DOCX) || (filter.FormatId == ImGearFormats.XLSX) ||
+					(filter.FormatId == ImGearFormats.PPTX) || (filter.FormatId == ImGearFormats.RTF))
 				{
 					if (options != null)
 					{
@@ -1037,7 +1037,7 @@ namespace ImageGear.Formats
 							{
 								// The format ID is used as a saving format with zero compression
 								// bits, meaning no explicit compression.
-								saveFormat = (ImGearSavingFormats)format.ID;
+								saveFormat = (ImGearSavingFormats)format.FormatId;
 								return;
 							}
 						}
@@ -1092,8 +1092,8 @@ namespace ImageGear.Formats
 					filter = (IFormatHandler)(options != null && options.Filters != null ? options.Filters : m_Filters).Get(formatId);
 				}
 
-				if ((filter.ID == ImGearFormats.DOCX) || (filter.ID == ImGearFormats.XLSX) ||
-					(filter.ID == ImGearFormats.PPTX))
+				if ((filter.FormatId == ImGearFormats.DOCX) || (filter.FormatId == ImGearFormats.XLSX) ||
+					(filter.FormatId == ImGearFormats.PPTX))
 				{
 					// Open XML streams are rejected before counting, since the check throws
 					// whenever the stream is marked as Open XML.
@@ -1282,7 +1282,7 @@ namespace ImageGear.Formats
 				// skipped rather than throwing.
 				foreach (IFormatHandler f in ops.Filters != null ? ops.Filters : m_Filters)
 				{
-					if (f.ID == imgFormat)
+					if (f.FormatId == imgFormat)
 					{
 						filter = f;
 						break;
