@@ -30,7 +30,7 @@ namespace A
             Rsa.ImportParameters(parameters);
         }
 
-        public bool Verify(string signatureText, object[] values)
+        public override bool Verify(string signatureText, object[] values)
         {
             // A null value fails verification at once, before JoinValues calls ToString on it.
             foreach (object obj2 in values)

@@ -44,7 +44,7 @@ namespace A
 			ConnectionInfo = connectionInfo;
 			WebClientFactory = webClientFactory;
 			JsonParser = new RBB();
-			RSACryptographer = new IDB();
+			RSACryptographer = new SignatureVerifier();
 			J = MeteredLicensingErrorCode.EC_OK;
 		}
 
