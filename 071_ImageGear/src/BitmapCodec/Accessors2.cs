@@ -1,4 +1,3 @@
-using Annotations.Attributes;
 using ImageGear.Core;
 using Palettes;
 using Resources;

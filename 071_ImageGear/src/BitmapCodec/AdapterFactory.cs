@@ -1,4 +1,3 @@
-using Annotations.Attributes;
 using BitmapFormats;
 using ImageGear.Core;
 using Imaging;

@@ -1,4 +1,3 @@
-using Annotations.Attributes;
 using Annotations.Model;
 using ImageGear.Core;
 

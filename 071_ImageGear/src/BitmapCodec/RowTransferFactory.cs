@@ -1,4 +1,3 @@
-using Annotations.Attributes;
 using Palettes;
 
 namespace BitmapCodec

@@ -8,9 +8,6 @@ using ImageGear.Core;
 using ImageGear.Formats;
 
 using AnnotationCollections;
-using Annotations;
-using Annotations.Attributes;
-using HistoryActions;
 
 namespace Palettes
 {

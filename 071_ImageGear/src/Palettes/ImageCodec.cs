@@ -1,7 +1,6 @@
 using System;
 using System.IO;
 using AnnotationCollections;
-using Annotations;
 using ImageGear.Core;
 using ImageGear.Formats;
 

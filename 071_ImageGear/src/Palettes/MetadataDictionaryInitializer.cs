@@ -1,6 +1,5 @@
 using System.Collections;
 using App.ByteConversion;
-using HistoryActions;
 using ImageGear.Core;
 using ImageGear.Formats;
 using Resources;

@@ -1,4 +1,3 @@
-using Annotations.Attributes;
 
 namespace Pipelines
 {

@@ -1,5 +1,4 @@
 using System.Text;
-using HistoryActions;
 
 namespace ImageGear.Core
 {

@@ -1,7 +1,6 @@
 using System.Collections;
 using ImageGear.Formats;
 using App.ByteConversion;
-using HistoryActions;
 using Palettes;
 
 namespace ImageGear.Core

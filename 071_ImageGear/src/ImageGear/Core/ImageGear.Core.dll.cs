@@ -193,7 +193,16 @@ namespace ImageGear.Evaluation
 	[System.Obsolete("This class will be removed from the public API in a future release. The evaluation manager is no longer required to run in evaluation mode.")]
 	public enum ImGearEvaluationMode : System.Int32
 	{
-		Watermark
+		Watermark,
+		// The modes the programs and the evaluation handler set.
+		TrialDialog,
+		Automatic,
+		Demo,
+		Interactive,
+		kNonCommercial,
+		EvaluationLimited,
+		Changebar,
+		EnglishOnly
 	}
 }
 namespace ImageGear.Formats

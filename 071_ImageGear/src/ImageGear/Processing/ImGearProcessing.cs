@@ -3,7 +3,6 @@ using ImageGear.Processing.Layers;
 using Annotations.Model;
 using Imaging;
 using Palettes;
-using HistoryActions;
 using Resources;
 
 namespace ImageGear.Processing

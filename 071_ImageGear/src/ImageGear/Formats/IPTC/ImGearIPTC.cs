@@ -1,5 +1,4 @@
 using System;
-using Annotations.Attributes;
 
 namespace ImageGear.Formats.IPTC
 {
