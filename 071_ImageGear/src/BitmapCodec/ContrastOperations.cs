@@ -7,6 +7,7 @@ using ImageGear.Processing;
 using Imaging;
 using Palettes;
 using Resources;
+using ColorTransform = Conversion.ColorTransform;
 
 namespace BitmapCodec
 {

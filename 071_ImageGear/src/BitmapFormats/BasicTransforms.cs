@@ -4,6 +4,7 @@ using Conversion;
 using ImageGear.Core;
 using Imaging;
 using Palettes;
+using ColorTransform = Conversion.ColorTransform;
 
 namespace BitmapFormats
 {

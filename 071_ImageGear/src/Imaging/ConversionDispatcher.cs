@@ -4,6 +4,7 @@ using ImageGear.Core;
 using Palettes;
 using Pipelines;
 using Resources;
+using ColorTransform = Conversion.ColorTransform;
 namespace  Imaging {
 	/// <summary>
 	/// Chooses a conversion strategy from the options and builds row transforms for raster pages,

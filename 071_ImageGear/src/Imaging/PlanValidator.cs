@@ -1,6 +1,7 @@
 using Conversion;
 using Palettes;
 using Resources;
+using ColorTransform = Conversion.ColorTransform;
 namespace  Imaging {
 	internal sealed class PlanValidator {
 		private static readonly ArrayHelpers.BufferKind[] supportedKinds = new ArrayHelpers.BufferKind[] {

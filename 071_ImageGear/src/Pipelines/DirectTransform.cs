@@ -5,6 +5,7 @@ using ImageGear.Core;
 using Imaging;
 using Palettes;
 using Resources;
+using ColorTransform = Conversion.ColorTransform;
 namespace  Pipelines {
 	/// <summary>
 	/// Converts by widening both rows into a common buffer kind and copying the values in order,

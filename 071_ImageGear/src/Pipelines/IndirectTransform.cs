@@ -5,6 +5,7 @@ using Conversion;
 using ImageGear.Core;
 using Imaging;
 using Palettes;
+using ColorTransform = Conversion.ColorTransform;
 namespace  Pipelines {
 	/// <summary>
 	/// Row pipeline: widen the source, run the first stage, run the second stage into the

@@ -1,10 +1,6 @@
 namespace PngCodec {
     internal partial class MetadataCodec : global::ColorTransforms.RasterCodecBase {
 
-        /* PNG chunk strings. */
-        const string TextChunkType = "zTXt"; // A text chunk whose data is compressed.
-        const string OffsChunkName = "oFFs"; // The image's x and y coordinates.
-        const string GifTextChunkName = "gIFt"; // A text chunk with GIF specific information.
 
         /// <summary>
         /// Attempts to decode gIFx chunks.

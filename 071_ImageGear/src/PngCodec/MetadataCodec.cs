@@ -77,8 +77,6 @@ namespace PngCodec
         private const int StartOffset = 0;
         private const int ZeroCount = 0;
 
-        public static Byte[] PngSignature;
-
         private static int AppendChunk(ChunkList chunks, byte[] name, byte[] data, int length)
         {
             PngChunk chunk = default(PngChunk);
