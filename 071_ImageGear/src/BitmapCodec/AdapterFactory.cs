@@ -1,3 +1,4 @@
+using Annotations.Attributes;
 using BitmapFormats;
 using ImageGear.Core;
 using Imaging;

@@ -1,3 +1,4 @@
+using Annotations.Attributes;
 using Annotations.Model;
 using ImageGear.Core;
 

@@ -1,3 +1,4 @@
+using Annotations.Attributes;
 using ImageGear.Core;
 using Imaging;
 using Palettes;

@@ -1,5 +1,6 @@
 using System;
 using ImageGear.Core;
+using Annotations2;
 using Pipelines;
 
 namespace ColorTransforms

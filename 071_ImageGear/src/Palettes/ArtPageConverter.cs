@@ -8,6 +8,9 @@ using ImageGear.Core;
 using ImageGear.Formats;
 
 using AnnotationCollections;
+using Annotations;
+using Annotations.Attributes;
+using HistoryActions;
 
 namespace Palettes
 {

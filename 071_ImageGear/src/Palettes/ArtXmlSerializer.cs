@@ -1,5 +1,8 @@
+using Annotations;
+using Annotations.Attributes;
 using AnnotationCollections;
 using App.ByteConversion;
+using HistoryActions;
 using ImageGear.ART.XML;
 using ImageGear.Core;
 using ImageGear.Formats;

@@ -1,6 +1,7 @@
 using System;
 using System.IO;
 using AnnotationCollections;
+using Annotations;
 using ImageGear.Core;
 using ImageGear.Formats;
 

@@ -1,5 +1,6 @@
 using System.Collections;
 using App.ByteConversion;
+using HistoryActions;
 using ImageGear.Core;
 using ImageGear.Formats;
 using Resources;

@@ -2,6 +2,7 @@ using ImageGear.Core;
 using BitmapCodec;
 using BitmapFormats;
 using Imaging;
+using Annotations2;
 using ColorTransforms;
 using ColorModelKind = Palettes.PixelFormats.ColorModelKind;
 using TransformLayout = Conversion.ColorTransform.TransformLayout;

@@ -1,5 +1,6 @@
 using BitmapFormats;
 using Imaging;
+using Annotations2;
 using ColorModelKind = Palettes.PixelFormats.ColorModelKind;
 using TransformLayout = Conversion.ColorTransform.TransformLayout;
 

@@ -1,3 +1,4 @@
+using Annotations.Attributes;
 
 namespace Pipelines
 {

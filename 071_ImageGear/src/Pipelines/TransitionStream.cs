@@ -1,3 +1,4 @@
+using Annotations.Attributes;
 using Palettes;
 
 namespace Pipelines

@@ -1,4 +1,5 @@
 using System.Text;
+using HistoryActions;
 
 namespace ImageGear.Core
 {

@@ -1,6 +1,7 @@
 using System.Collections;
 using ImageGear.Formats;
 using App.ByteConversion;
+using HistoryActions;
 using Palettes;
 
 namespace ImageGear.Core

@@ -3,6 +3,7 @@ using ImageGear.Processing.Layers;
 using Annotations.Model;
 using Imaging;
 using Palettes;
+using HistoryActions;
 using Resources;
 
 namespace ImageGear.Processing

@@ -1,4 +1,5 @@
 using System;
+using Annotations.Attributes;
 
 namespace ImageGear.Formats.IPTC
 {

@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using ImageGear.Core;
 using App.ByteConversion;
+using Annotations.Attributes;
 using Resources;
 
 namespace ImageGear.Formats.XMP
