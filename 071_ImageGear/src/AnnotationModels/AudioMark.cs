@@ -6,6 +6,7 @@ using ImageGear.ART.XML;
 using ImageGear.Core;
 using Palettes;
 using Resources;
+using AccessFlags = Annotations.Attributes.AccessFlags;
 
 namespace AnnotationModels
 {

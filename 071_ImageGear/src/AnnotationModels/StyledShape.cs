@@ -7,6 +7,7 @@ using HistoryActions;
 using ImageGear.Core;
 using Palettes;
 using Resources;
+using AccessFlags = Annotations.Attributes.AccessFlags;
 
 namespace AnnotationModels
 {

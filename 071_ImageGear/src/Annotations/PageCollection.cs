@@ -14,6 +14,7 @@ using System.Collections.Generic;
 using System.ComponentModel;
 using System.Runtime.CompilerServices;
 using System.Threading;
+using AccessFlags = Annotations.Attributes.AccessFlags;
 
 namespace Annotations
 {

@@ -13,6 +13,7 @@ using ImageGear.Formats;
 using System.IO;
 using System.ComponentModel;
 using System.Runtime.CompilerServices;
+using AccessFlags = Annotations.Attributes.AccessFlags;
 
 namespace Annotations2
 {

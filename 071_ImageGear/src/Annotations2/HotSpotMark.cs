@@ -6,6 +6,7 @@ using AnnotationCollections;
 using HistoryActions;
 using Palettes;
 using Resources;
+using AccessFlags = Annotations.Attributes.AccessFlags;
 /// <summary>
 /// Hot-spot mark whose whole state is an XML object. The getters read the Bounds fields directly
 /// instead of a core element.

@@ -8,6 +8,7 @@ using Annotations.Attributes;
 using AnnotationCollections;
 using HistoryActions;
 using Resources;
+using AccessFlags = Annotations.Attributes.AccessFlags;
 
 namespace Annotations2
 {

@@ -12,6 +12,7 @@ namespace Annotations2
     using AnnotationModels;
     using HistoryActions;
     using Resources;
+    using AccessFlags = Annotations.Attributes.AccessFlags;
 
     internal class PolyRulerAnnotation : Mark, IObjectAttributes
     {
@@ -220,13 +221,13 @@ namespace Annotations2
 
         public override bool IsVisible()
         {
-            this.Validate(AccessFlags.ReadAccess);
+            this.Validate(AccessFlags.ReadAccess());
             return xml.Mark.Visible;
         }
 
         public override void SetVisible(bool value)
         {
-            this.Validate(AccessFlags.EditAccess);
+            this.Validate(AccessFlags.EditAccess());
             if (xml.Mark.Visible != value)
             {
                 bool old = this.IsVisible();
@@ -237,7 +238,7 @@ namespace Annotations2
 
         public override ConversionCode GetKind()
         {
-            this.Validate(AccessFlags.ReadAccess);
+            this.Validate(AccessFlags.ReadAccess());
             return (ConversionCode)xml.Mark.Type;
         }
 
@@ -247,7 +248,7 @@ namespace Annotations2
         /// </summary>
         public override ImGearRectangle GetBounds()
         {
-            this.Validate(AccessFlags.ReadAccess);
+            this.Validate(AccessFlags.ReadAccess());
             ImGearPoint first = this.GetPoint(0);
             ImGearRectangle r = new ImGearRectangle(first.X, first.Y, 0, 0);
             for (int i = 1; i < this.Points.Count; i++)
@@ -259,7 +260,7 @@ namespace Annotations2
 
         internal ImGearPoint[] GetZOrder()
         {
-            this.Validate(AccessFlags.ReadAccess);
+            this.Validate(AccessFlags.ReadAccess());
             // The array is sized from the raw XML point count, so it always matches the stored
             // points.
             ImGearPoint[] points = new ImGearPoint[GetUserData()];
@@ -272,7 +273,7 @@ namespace Annotations2
 
         public void AddPoint(ImGearPoint point)
         {
-            this.Validate(AccessFlags.EditAccess);
+            this.Validate(AccessFlags.EditAccess());
             // The array grows by one and the new point goes in the last slot; Points is re-read
             // after the resize, so Count - 1 is that new slot.
             Array.Resize(ref this.xml.Points, this.Points.Count + 1);
@@ -282,7 +283,7 @@ namespace Annotations2
 
         public void OnPositionChanged(int start, int count)
         {
-            this.Validate(AccessFlags.EditAccess);
+            this.Validate(AccessFlags.EditAccess());
             // Only the upper end is checked; a negative start or count is not rejected here and
             // fails later on array indexing or sizing.
             if (start + count > this.Points.Count)
@@ -316,19 +317,19 @@ namespace Annotations2
 
         internal int GetUserData()
         {
-            this.Validate(AccessFlags.ReadAccess);
+            this.Validate(AccessFlags.ReadAccess());
             return xml.Points.GetLength(0);
         }
 
         public IImGearRGBQuad GetLineColor()
         {
-            this.Validate(AccessFlags.ReadAccess);
+            this.Validate(AccessFlags.ReadAccess());
             return ArtPageConverter.ToRgbQuad(xml.Line.Color);
         }
 
         public void SetLineColor(IImGearRGBQuad value)
         {
-            this.Validate(AccessFlags.EditAccess);
+            this.Validate(AccessFlags.EditAccess());
             ImGearARTXMLrgb rgb = ArtPageConverter.ToRgbXml(value);
             // The comparison happens on the converted XML value, so a change only raises an event
             // when the stored color actually differs.
@@ -342,13 +343,13 @@ namespace Annotations2
 
         public int GetLineWidth()
         {
-            this.Validate(AccessFlags.ReadAccess);
+            this.Validate(AccessFlags.ReadAccess());
             return xml.Line.Width;
         }
 
         public void SetLineWidth(int value)
         {
-            this.Validate(AccessFlags.EditAccess);
+            this.Validate(AccessFlags.EditAccess());
             if (xml.Line.Width != value)
             {
                 int old = this.GetLineWidth();
@@ -359,13 +360,13 @@ namespace Annotations2
 
         public PaperSize GetLineStyle()
         {
-            this.Validate(AccessFlags.ReadAccess);
+            this.Validate(AccessFlags.ReadAccess());
             return (PaperSize)xml.Line.Style;
         }
 
         public void SetLineStyle(PaperSize value)
         {
-            this.Validate(AccessFlags.EditAccess);
+            this.Validate(AccessFlags.EditAccess());
             if (xml.Line.Style != (int)value)
             {
                 PaperSize old = this.GetLineStyle();
@@ -376,13 +377,13 @@ namespace Annotations2
 
         public int GetOpacity()
         {
-            this.Validate(AccessFlags.ReadAccess);
+            this.Validate(AccessFlags.ReadAccess());
             return xml.Opacity;
         }
 
         public void SetOpacity(int value)
         {
-            this.Validate(AccessFlags.EditAccess);
+            this.Validate(AccessFlags.EditAccess());
             if (xml.Opacity != value)
             {
                 int old = this.GetOpacity();
@@ -393,13 +394,13 @@ namespace Annotations2
 
         public int GetAspectNumeratorX()
         {
-            this.Validate(AccessFlags.ReadAccess);
+            this.Validate(AccessFlags.ReadAccess());
             return xml.AspectNumeratorX;
         }
 
         public void SetAspectNumeratorX(int value)
         {
-            this.Validate(AccessFlags.EditAccess);
+            this.Validate(AccessFlags.EditAccess());
             if (xml.AspectNumeratorX != value)
             {
                 int old = this.GetAspectNumeratorX();
@@ -410,13 +411,13 @@ namespace Annotations2
 
         public int GetAspectDenominatorX()
         {
-            this.Validate(AccessFlags.ReadAccess);
+            this.Validate(AccessFlags.ReadAccess());
             return xml.AspectDenominatorX;
         }
 
         public void SetAspectDenominatorX(int value)
         {
-            this.Validate(AccessFlags.EditAccess);
+            this.Validate(AccessFlags.EditAccess());
             if (xml.AspectDenominatorX != value)
             {
                 int old = this.GetAspectDenominatorX();
@@ -427,13 +428,13 @@ namespace Annotations2
 
         public int GetAspectNumeratorY()
         {
-            this.Validate(AccessFlags.ReadAccess);
+            this.Validate(AccessFlags.ReadAccess());
             return xml.AspectNumeratorY;
         }
 
         public void SetAspectNumeratorY(int value)
         {
-            this.Validate(AccessFlags.EditAccess);
+            this.Validate(AccessFlags.EditAccess());
             if (xml.AspectNumeratorY != value)
             {
                 int old = this.GetAspectNumeratorY();
@@ -444,13 +445,13 @@ namespace Annotations2
 
         public int GetAspectDenominatorY()
         {
-            this.Validate(AccessFlags.ReadAccess);
+            this.Validate(AccessFlags.ReadAccess());
             return xml.AspectDenominatorY;
         }
 
         public void SetAspectDenominatorY(int value)
         {
-            this.Validate(AccessFlags.EditAccess);
+            this.Validate(AccessFlags.EditAccess());
             if (xml.AspectDenominatorY != value)
             {
                 int old = this.GetAspectDenominatorY();
@@ -461,13 +462,13 @@ namespace Annotations2
 
         public int GetStartLineLength()
         {
-            this.Validate(AccessFlags.ReadAccess);
+            this.Validate(AccessFlags.ReadAccess());
             return xml.StartLineLength;
         }
 
         public void SetStartLineLength(int value)
         {
-            this.Validate(AccessFlags.EditAccess);
+            this.Validate(AccessFlags.EditAccess());
             if (xml.StartLineLength != value)
             {
                 int old = this.GetStartLineLength();
@@ -478,13 +479,13 @@ namespace Annotations2
 
         public int GetEndLineLength()
         {
-            this.Validate(AccessFlags.ReadAccess);
+            this.Validate(AccessFlags.ReadAccess());
             return xml.EndLineLength;
         }
 
         public void SetEndLineLength(int value)
         {
-            this.Validate(AccessFlags.EditAccess);
+            this.Validate(AccessFlags.EditAccess());
             if (xml.EndLineLength != value)
             {
                 int old = this.GetEndLineLength();
@@ -495,13 +496,13 @@ namespace Annotations2
 
         public int GetPrecision()
         {
-            this.Validate(AccessFlags.ReadAccess);
+            this.Validate(AccessFlags.ReadAccess());
             return xml.Precision;
         }
 
         public void SetPrecision(int value)
         {
-            this.Validate(AccessFlags.EditAccess);
+            this.Validate(AccessFlags.EditAccess());
             if (xml.Precision != value)
             {
                 int old = this.GetPrecision();
@@ -512,13 +513,13 @@ namespace Annotations2
 
         public string GetLabel()
         {
-            this.Validate(AccessFlags.ReadAccess);
+            this.Validate(AccessFlags.ReadAccess());
             return xml.Label;
         }
 
         public void SetLabel(string value)
         {
-            this.Validate(AccessFlags.EditAccess);
+            this.Validate(AccessFlags.EditAccess());
             if (xml.Label != value)
             {
                 string old = this.GetLabel();
@@ -529,13 +530,13 @@ namespace Annotations2
 
         public string GetFontName()
         {
-            this.Validate(AccessFlags.ReadAccess);
+            this.Validate(AccessFlags.ReadAccess());
             return xml.Font.Name;
         }
 
         public void SetFontName(string value)
         {
-            this.Validate(AccessFlags.EditAccess);
+            this.Validate(AccessFlags.EditAccess());
             if (xml.Font.Name != value)
             {
                 string old = this.GetFontName();
@@ -546,13 +547,13 @@ namespace Annotations2
 
         public float GetFontSize()
         {
-            this.Validate(AccessFlags.ReadAccess);
+            this.Validate(AccessFlags.ReadAccess());
             return xml.Font.Size;
         }
 
         public void SetFontSize(float value)
         {
-            this.Validate(AccessFlags.EditAccess);
+            this.Validate(AccessFlags.EditAccess());
             if (xml.Font.Size != value)
             {
                 float old = this.GetFontSize();
@@ -563,13 +564,13 @@ namespace Annotations2
 
         public Capabilities GetFontStyle()
         {
-            this.Validate(AccessFlags.ReadAccess);
+            this.Validate(AccessFlags.ReadAccess());
             return (Capabilities)xml.Font.Style;
         }
 
         public void SetFontStyle(Capabilities value)
         {
-            this.Validate(AccessFlags.EditAccess);
+            this.Validate(AccessFlags.EditAccess());
             if (xml.Font.Style != (int)value)
             {
                 Capabilities old = this.GetFontStyle();
@@ -580,13 +581,13 @@ namespace Annotations2
 
         public bool GetFontDisablePPM()
         {
-            this.Validate(AccessFlags.ReadAccess);
+            this.Validate(AccessFlags.ReadAccess());
             return xml.Font.DisablePPM;
         }
 
         public void SetFontDisablePPM(bool value)
         {
-            this.Validate(AccessFlags.EditAccess);
+            this.Validate(AccessFlags.EditAccess());
             if (xml.Font.DisablePPM != value)
             {
                 bool old = this.GetFontDisablePPM();
@@ -597,13 +598,13 @@ namespace Annotations2
 
         public bool GetIsLabelVisible()
         {
-            this.Validate(AccessFlags.ReadAccess);
+            this.Validate(AccessFlags.ReadAccess());
             return xml.IsLabelVisible;
         }
 
         public void SetIsLabelVisible(bool value)
         {
-            this.Validate(AccessFlags.EditAccess);
+            this.Validate(AccessFlags.EditAccess());
             if (xml.IsLabelVisible != value)
             {
                 bool old = this.GetIsLabelVisible();
@@ -616,7 +617,7 @@ namespace Annotations2
         {
             get
             {
-                this.Validate(AccessFlags.ReadAccess);
+                this.Validate(AccessFlags.ReadAccess());
                 return DataFormat.PolyRuler;
             }
         }
@@ -625,20 +626,20 @@ namespace Annotations2
         {
             get
             {
-                this.Validate(AccessFlags.ReadAccess);
+                this.Validate(AccessFlags.ReadAccess());
                 return new ReadOnlyCollection<ImGearPoint>(new List<ImGearPoint>(this.GetZOrder()));
             }
         }
 
         public Role GetCapStyle()
         {
-            this.Validate(AccessFlags.ReadAccess);
+            this.Validate(AccessFlags.ReadAccess());
             return (Role)xml.CapStyle;
         }
 
         public void SetCapStyle(Role value)
         {
-            this.Validate(AccessFlags.EditAccess);
+            this.Validate(AccessFlags.EditAccess());
             int iValue = (int)value;
             if (xml.CapStyle != iValue)
             {
@@ -650,13 +651,13 @@ namespace Annotations2
 
         public SortDirection GetJoinStyle()
         {
-            this.Validate(AccessFlags.ReadAccess);
+            this.Validate(AccessFlags.ReadAccess());
             return (SortDirection)xml.JoinStyle;
         }
 
         public void SetJoinStyle(SortDirection value)
         {
-            this.Validate(AccessFlags.EditAccess);
+            this.Validate(AccessFlags.EditAccess());
             int iValue = (int)value;
             if (xml.JoinStyle != iValue)
             {
@@ -740,14 +741,14 @@ namespace Annotations2
 
         public ImGearPoint GetPoint(int index)
         {
-            this.Validate(AccessFlags.ReadAccess);
+            this.Validate(AccessFlags.ReadAccess());
             return ArtPageConverter.ToPoint(this.xml.Points[index]);
         }
 
         public void SetPoint(int index, ImGearPoint value)
         {
             // This needs layout access, while adding and removing points need edit access.
-            this.Validate(AccessFlags.LayoutAccess);
+            this.Validate(AccessFlags.LayoutAccess());
             ImGearPoint tempOldValue = this.GetPoint(index);
             this.xml.Points[index] = ArtPageConverter.ToPointXml(value);
             this.OnMoved(new IndexedPointEventArgs(index, tempOldValue, value, this));
@@ -755,7 +756,7 @@ namespace Annotations2
 
         public override void MoveTo(int xOffset, int yOffset)
         {
-            this.Validate(AccessFlags.StyleAccess);
+            this.Validate(AccessFlags.StyleAccess());
             // The stored bounds move with the points so they need no recalculation after a
             // translation.
             this.xml.Bounds.X += xOffset;

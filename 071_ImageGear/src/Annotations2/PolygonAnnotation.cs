@@ -9,6 +9,7 @@ using HistoryActions;
 using Palettes;
 using Resources;
 using System.Collections.ObjectModel;
+using AccessFlags = Annotations.Attributes.AccessFlags;
 
 /// <summary>
 /// Polygon annotation over a PolygonData; every public getter checks read access and every setter

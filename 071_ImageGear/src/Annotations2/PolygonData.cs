@@ -11,6 +11,7 @@ namespace Annotations2
     using AnnotationCollections;
     using AnnotationModels;
     using Resources;
+    using AccessFlags = Annotations.Attributes.AccessFlags;
 
     /// <summary>
     /// Wraps one polyline XML record: every getter and setter reads or writes that record directly,

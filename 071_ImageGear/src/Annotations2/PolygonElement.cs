@@ -9,6 +9,7 @@ using ImageGear.ART.XML;
 using ImageGear.Core;
 using Palettes;
 using Resources;
+using AccessFlags = Annotations.Attributes.AccessFlags;
 
 namespace Annotations2
 {

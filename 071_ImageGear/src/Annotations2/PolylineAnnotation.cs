@@ -8,6 +8,7 @@ using AnnotationModels;
 using HistoryActions;
 using Palettes;
 using Resources;
+using AccessFlags = Annotations.Attributes.AccessFlags;
 /// <summary>
 /// Polyline mark whose data lives in a PolygonElement. Each public member checks access through
 /// Validate before touching core, and setters raise an event only when the value differs.

@@ -11,6 +11,7 @@ using System;
 using System.ComponentModel;
 using System.IO;
 using System.Text;
+using AccessFlags = Annotations.Attributes.AccessFlags;
 
 namespace Annotations2
 {

@@ -9,6 +9,7 @@ using Annotations;
 using Annotations.Attributes;
 using AnnotationCollections;
 using HistoryActions;
+using AccessFlags = Annotations.Attributes.AccessFlags;
 
 namespace Annotations2
 {

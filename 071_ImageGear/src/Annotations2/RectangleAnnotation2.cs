@@ -6,6 +6,7 @@ using Annotations.Attributes;
 using HistoryActions;
 using Palettes;
 using Resources;
+using AccessFlags = Annotations.Attributes.AccessFlags;
 
 /// <summary>
 /// Highlight rectangle over a RectangleShape; licensed builds mark the shape as a highlighter,

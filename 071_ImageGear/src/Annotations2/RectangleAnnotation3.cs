@@ -5,6 +5,7 @@ using AnnotationCollections;
 using HistoryActions;
 using Palettes;
 using Resources;
+using AccessFlags = Annotations.Attributes.AccessFlags;
 /// <summary>
 /// Rectangle mark whose data lives in a RectangleShape, following the same
 /// Validate-then-change-then-notify pattern as the polyline.

@@ -9,6 +9,7 @@ namespace Annotations2
     using Resources;
     using ImageGear.ART.XML;
     using ImageGear.Core;
+    using AccessFlags = Annotations.Attributes.AccessFlags;
 
     /// <summary>
     /// A rectangle markup that keeps its state in an ImGearARTRectangleXML node. Every public

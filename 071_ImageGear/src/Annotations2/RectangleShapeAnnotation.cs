@@ -7,6 +7,7 @@ using Annotations.Attributes;
 using HistoryActions;
 using Palettes;
 using Resources;
+using AccessFlags = Annotations.Attributes.AccessFlags;
 
 /// <summary>
 /// Bordered rectangle over a BoundedRectangleData, with a border object reached through e() holding

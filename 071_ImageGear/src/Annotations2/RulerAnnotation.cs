@@ -9,6 +9,7 @@ using ImageGear.ART.XML;
 using ImageGear.Core;
 using Palettes;
 using Resources;
+using AccessFlags = Annotations.Attributes.AccessFlags;
 
 namespace Annotations2
 {
@@ -197,13 +198,13 @@ namespace Annotations2
 
 		public override bool IsVisible()
 		{
-			Validate( AccessFlags.ReadAccess);
+			Validate( AccessFlags.ReadAccess());
 			return ( this.xml.Mark.Visible);
 		}
 
 		public override void SetVisible( bool value)
 		{
-			Validate( AccessFlags.EditAccess);
+			Validate( AccessFlags.EditAccess());
 			if( this.xml.Mark.Visible != value)
 			{
 				// The old value is read before writing, so the change event carries both values.
@@ -215,13 +216,13 @@ namespace Annotations2
 
 		public override ConversionCode GetKind()
 		{
-			Validate( AccessFlags.ReadAccess);
+			Validate( AccessFlags.ReadAccess());
 			return (ConversionCode)this.xml.Mark.Type;
 		}
 
 		public override ImGearRectangle GetBounds()
 		{
-			Validate( AccessFlags.ReadAccess);
+			Validate( AccessFlags.ReadAccess());
 			// Bounds are always recomputed from the two end points, not read from the stored XML
 			// bounds.
 			return new ImGearRectangle( this.StartPoint, this.EndPoint);
@@ -231,7 +232,7 @@ namespace Annotations2
 		{
 			get
 			{
-				Validate( AccessFlags.ReadAccess);
+				Validate( AccessFlags.ReadAccess());
 				return DataFormat.Xml;
 			}
 		}
@@ -240,7 +241,7 @@ namespace Annotations2
 		{
 			get
 			{
-				Validate( AccessFlags.ReadAccess);
+				Validate( AccessFlags.ReadAccess());
 				return new ReadOnlyCollection<ImGearPoint>(
 					new List<ImGearPoint>() { this.StartPoint, this.EndPoint });
 			}
@@ -254,13 +255,13 @@ namespace Annotations2
 		{
 			get
 			{
-				Validate( AccessFlags.ReadAccess);
+				Validate( AccessFlags.ReadAccess());
 				return ( ArtPageConverter.ToPoint( this.xml.Points[0]));
 			}
 
 			set
 			{
-				Validate( AccessFlags.LayoutAccess);
+				Validate( AccessFlags.LayoutAccess());
 				ImGearARTXMLpoint xmlPoint = ArtPageConverter.ToPointXml( value);
 				// This compares references. A freshly converted point differs from the stored one,
 				// so the setter writes and raises a change even when the coordinates are equal.
@@ -277,13 +278,13 @@ namespace Annotations2
 		{
 			get
 			{
-				Validate( AccessFlags.ReadAccess);
+				Validate( AccessFlags.ReadAccess());
 				return ( ArtPageConverter.ToPoint( this.xml.Points[1]));
 			}
 
 			set
 			{
-				Validate( AccessFlags.LayoutAccess);
+				Validate( AccessFlags.LayoutAccess());
 				ImGearARTXMLpoint xmlPoint = ArtPageConverter.ToPointXml( value);
 				if( (object)this.xml.Points[1] != (object)xmlPoint)
 				{
@@ -298,13 +299,13 @@ namespace Annotations2
 		{
 			get
 			{
-				Validate( AccessFlags.ReadAccess);
+				Validate( AccessFlags.ReadAccess());
 				return ( ArtPageConverter.ToRgbQuad( this.xml.Line.Color));
 			}
 
 			set
 			{
-				Validate( AccessFlags.EditAccess);
+				Validate( AccessFlags.EditAccess());
 				ImGearARTXMLrgb xmlRGB = ArtPageConverter.ToRgbXml( value);
 				if( (object)this.xml.Line.Color != (object)xmlRGB)
 				{
@@ -319,13 +320,13 @@ namespace Annotations2
 		{
 			get
 			{
-				Validate( AccessFlags.ReadAccess);
+				Validate( AccessFlags.ReadAccess());
 				return (this.xml.Line.Width);
 			}
 
 			set
 			{
-				Validate( AccessFlags.EditAccess);
+				Validate( AccessFlags.EditAccess());
 				if( this.xml.Line.Width != value)
 				{
 					int oldThickness = this.LineWidth;
@@ -339,13 +340,13 @@ namespace Annotations2
 		{
 			get
 			{
-				Validate( AccessFlags.ReadAccess);
+				Validate( AccessFlags.ReadAccess());
 				return ( PaperSize)(this.xml.Line.Style);
 			}
 
 			set
 			{
-				Validate( AccessFlags.EditAccess);
+				Validate( AccessFlags.EditAccess());
 				if( this.xml.Line.Style != ( int) value)
 				{
 					PaperSize oldLineStyle = this.LineStyle;
@@ -359,13 +360,13 @@ namespace Annotations2
 		{
 			get
 			{
-				Validate( AccessFlags.ReadAccess);
+				Validate( AccessFlags.ReadAccess());
 				return (this.xml.Opacity);
 			}
 
 			set
 			{
-				Validate( AccessFlags.EditAccess);
+				Validate( AccessFlags.EditAccess());
 				if( this.xml.Opacity != value)
 				{
 					int oldOpacity = this.Opacity;
@@ -379,13 +380,13 @@ namespace Annotations2
 		{
 			get
 			{
-				Validate( AccessFlags.ReadAccess);
+				Validate( AccessFlags.ReadAccess());
 				return (this.xml.AspectNumeratorX);
 			}
 
 			set
 			{
-				Validate( AccessFlags.EditAccess);
+				Validate( AccessFlags.EditAccess());
 				if( this.xml.AspectNumeratorX != value)
 				{
 					int oldAspectNumeratorX = this.AspectNumeratorX;
@@ -399,13 +400,13 @@ namespace Annotations2
 		{
 			get
 			{
-				Validate( AccessFlags.ReadAccess);
+				Validate( AccessFlags.ReadAccess());
 				return (this.xml.AspectDenominatorX);
 			}
 
 			set
 			{
-				Validate( AccessFlags.EditAccess);
+				Validate( AccessFlags.EditAccess());
 				if( this.xml.AspectDenominatorX != value)
 				{
 					int oldAspectDenominatorX = this.AspectDenominatorX;
@@ -419,13 +420,13 @@ namespace Annotations2
 		{
 			get
 			{
-				Validate( AccessFlags.ReadAccess);
+				Validate( AccessFlags.ReadAccess());
 				return (this.xml.AspectNumeratorY);
 			}
 
 			set
 			{
-				Validate( AccessFlags.EditAccess);
+				Validate( AccessFlags.EditAccess());
 				if( this.xml.AspectNumeratorY != value)
 				{
 					int oldAspectNumeratorY = this.AspectNumeratorY;
@@ -439,13 +440,13 @@ namespace Annotations2
 		{
 			get
 			{
-				Validate( AccessFlags.ReadAccess);
+				Validate( AccessFlags.ReadAccess());
 				return (this.xml.AspectDenominatorY);
 			}
 
 			set
 			{
-				Validate( AccessFlags.EditAccess);
+				Validate( AccessFlags.EditAccess());
 				if( this.xml.AspectDenominatorY != value)
 				{
 					int oldAspectDenominatorY = this.AspectDenominatorY;
@@ -459,13 +460,13 @@ namespace Annotations2
 		{
 			get
 			{
-				Validate( AccessFlags.ReadAccess);
+				Validate( AccessFlags.ReadAccess());
 				return (this.xml.StartLineLength);
 			}
 
 			set
 			{
-				Validate( AccessFlags.EditAccess);
+				Validate( AccessFlags.EditAccess());
 				if( this.xml.StartLineLength != value)
 				{
 					int oldStartLineLength = this.StartLineLength;
@@ -479,13 +480,13 @@ namespace Annotations2
 		{
 			get
 			{
-				Validate( AccessFlags.ReadAccess);
+				Validate( AccessFlags.ReadAccess());
 				return (this.xml.EndLineLength);
 			}
 
 			set
 			{
-				Validate( AccessFlags.EditAccess);
+				Validate( AccessFlags.EditAccess());
 				if( this.xml.EndLineLength != value)
 				{
 					int oldEndLineLength = this.EndLineLength;
@@ -499,13 +500,13 @@ namespace Annotations2
 		{
 			get
 			{
-				Validate( AccessFlags.ReadAccess);
+				Validate( AccessFlags.ReadAccess());
 				return ( this.xml.Precision);
 			}
 
 			set
 			{
-				Validate( AccessFlags.EditAccess);
+				Validate( AccessFlags.EditAccess());
 				if( this.xml.Precision != value)
 				{
 					int oldPrecision = this.Precision;
@@ -519,13 +520,13 @@ namespace Annotations2
 		{
 			get
 			{
-				Validate( AccessFlags.ReadAccess);
+				Validate( AccessFlags.ReadAccess());
 				return ( this.xml.Label);
 			}
 
 			set
 			{
-				Validate( AccessFlags.EditAccess);
+				Validate( AccessFlags.EditAccess());
 				if( this.xml.Label != value)
 				{
 					string oldLabel = this.Label;
@@ -539,13 +540,13 @@ namespace Annotations2
 		{
 			get
 			{
-				Validate( AccessFlags.ReadAccess);
+				Validate( AccessFlags.ReadAccess());
 				return ( this.xml.Font.Name);
 			}
 
 			set
 			{
-				Validate( AccessFlags.EditAccess);
+				Validate( AccessFlags.EditAccess());
 				if( this.xml.Font.Name != value)
 				{
 					string oldFontName = this.FontName;
@@ -559,13 +560,13 @@ namespace Annotations2
 		{
 			get
 			{
-				Validate( AccessFlags.ReadAccess);
+				Validate( AccessFlags.ReadAccess());
 				return ( this.xml.Font.Size);
 			}
 
 			set
 			{
-				Validate( AccessFlags.EditAccess);
+				Validate( AccessFlags.EditAccess());
 				if( this.xml.Font.Size != value)
 				{
 					float oldFontSize= this.FontSize;
@@ -579,13 +580,13 @@ namespace Annotations2
 		{
 			get
 			{
-				Validate( AccessFlags.ReadAccess);
+				Validate( AccessFlags.ReadAccess());
 				return ( Capabilities)( this.xml.Font.Style);
 			}
 
 			set
 			{
-				Validate( AccessFlags.EditAccess);
+				Validate( AccessFlags.EditAccess());
 				if( this.xml.Font.Style != ( int) value)
 				{
 					Capabilities oldFontStyle = this.FontStyle;
@@ -599,13 +600,13 @@ namespace Annotations2
 		{
 			get
 			{
-				Validate( AccessFlags.ReadAccess);
+				Validate( AccessFlags.ReadAccess());
 				return ( this.xml.Font.DisablePPM);
 			}
 
 			set
 			{
-				Validate( AccessFlags.EditAccess);
+				Validate( AccessFlags.EditAccess());
 				if( this.xml.Font.DisablePPM != value)
 				{
 					bool oldDisablePPM = this.FontDisablePpm;
@@ -619,13 +620,13 @@ namespace Annotations2
 		{
 			get
 			{
-				Validate( AccessFlags.ReadAccess);
+				Validate( AccessFlags.ReadAccess());
 				return ( this.xml.IsLabelVisible);
 			}
 
 			set
 			{
-				Validate( AccessFlags.EditAccess);
+				Validate( AccessFlags.EditAccess());
 				if( this.xml.IsLabelVisible != value)
 				{
 					bool oldLabel = this.IsLabelVisible;
@@ -639,13 +640,13 @@ namespace Annotations2
 		{
 			get
 			{
-				Validate( AccessFlags.ReadAccess);
+				Validate( AccessFlags.ReadAccess());
 				return (Role)this.xml.CapStyle;
 			}
 
 			set
 			{
-				Validate( AccessFlags.EditAccess);
+				Validate( AccessFlags.EditAccess());
 				int capType = (int)value;
 				if( this.xml.CapStyle != capType)
 				{
@@ -732,7 +733,7 @@ namespace Annotations2
 		/// </summary>
 		public override void MoveTo(int dx, int dy)
 		{
-			Validate( AccessFlags.StyleAccess);
+			Validate( AccessFlags.StyleAccess());
 			this.xml.Bounds.X += dx;
 			this.xml.Bounds.Y += dy;
 			foreach( ImGearARTXMLpoint point in this.xml.Points)

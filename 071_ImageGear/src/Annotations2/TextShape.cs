@@ -11,6 +11,7 @@ using App.ByteConversion;
 using HistoryActions;
 using Palettes;
 using Resources;
+using AccessFlags = Annotations.Attributes.AccessFlags;
 
 namespace Annotations2
 {
@@ -32,7 +33,7 @@ namespace Annotations2
         {
             get
             {
-                this.Validate(AccessFlags.ReadAccess);
+                this.Validate(AccessFlags.ReadAccess());
                 return DataFormat.A;
             }
         }
@@ -49,13 +50,13 @@ namespace Annotations2
 
         public int GetUserData()
         {
-            this.Validate(AccessFlags.ReadAccess);
+            this.Validate(AccessFlags.ReadAccess());
             return this.textXml.Bounds.X;
         }
 
         public void SetZOrder(int left)
         {
-            this.Validate(AccessFlags.StyleAccess);
+            this.Validate(AccessFlags.StyleAccess());
             if (this.textXml.Bounds.X != left)
             {
                 int oldLeft = this.GetUserData();
@@ -71,13 +72,13 @@ namespace Annotations2
 
         public int GetValueText()
         {
-            this.Validate(AccessFlags.ReadAccess);
+            this.Validate(AccessFlags.ReadAccess());
             return this.textXml.Bounds.Y;
         }
 
         public void Top(int top)
         {
-            this.Validate(AccessFlags.StyleAccess);
+            this.Validate(AccessFlags.StyleAccess());
             if (this.textXml.Bounds.Y != top)
             {
                 int oldTop = this.GetValueText();
@@ -93,13 +94,13 @@ namespace Annotations2
 
         public int HasHistory()
         {
-            this.Validate(AccessFlags.ReadAccess);
+            this.Validate(AccessFlags.ReadAccess());
             return this.textXml.Bounds.Width;
         }
 
         public void Width(int width)
         {
-            this.Validate(AccessFlags.LayoutAccess);
+            this.Validate(AccessFlags.LayoutAccess());
             if (!this.textXml.AutoSize && this.textXml.Bounds.Width != width)
             {
                 int oldWidth = this.HasHistory();
@@ -115,13 +116,13 @@ namespace Annotations2
 
         public int HasFuture()
         {
-            this.Validate(AccessFlags.ReadAccess);
+            this.Validate(AccessFlags.ReadAccess());
             return this.textXml.Bounds.Height;
         }
 
         public void Height(int height)
         {
-            this.Validate(AccessFlags.StyleAccess);
+            this.Validate(AccessFlags.StyleAccess());
             if (!this.textXml.AutoSize && this.textXml.Bounds.Height != height)
             {
                 int oldHeight = this.HasFuture();
@@ -137,13 +138,13 @@ namespace Annotations2
 
         public override bool IsVisible()
         {
-            this.Validate(AccessFlags.ReadAccess);
+            this.Validate(AccessFlags.ReadAccess());
             return this.textXml.Mark.Visible;
         }
 
         public override void SetVisible(bool visible)
         {
-            this.Validate(AccessFlags.EditAccess);
+            this.Validate(AccessFlags.EditAccess());
             if (this.textXml.Mark.Visible != visible)
             {
                 bool oldVisible = this.IsVisible();
@@ -159,19 +160,19 @@ namespace Annotations2
 
         public override ConversionCode GetKind()
         {
-            this.Validate(AccessFlags.ReadAccess);
+            this.Validate(AccessFlags.ReadAccess());
             return (ConversionCode)this.textXml.Mark.Type;
         }
 
         public ImGearOrientationModes TryUndo()
         {
-            this.Validate(AccessFlags.ReadAccess);
+            this.Validate(AccessFlags.ReadAccess());
             return (ImGearOrientationModes)this.textXml.Orientation;
         }
 
         public void Orientation(ImGearOrientationModes orientation)
         {
-            this.Validate(AccessFlags.EditAccess);
+            this.Validate(AccessFlags.EditAccess());
             if (this.textXml.Orientation != (int)orientation)
             {
                 ImGearOrientationModes oldOrientation = this.TryUndo();
@@ -187,13 +188,13 @@ namespace Annotations2
 
         public ToolFlags TryRedo()
         {
-            this.Validate(AccessFlags.ReadAccess);
+            this.Validate(AccessFlags.ReadAccess());
             return (ToolFlags)(this.textXml.Alignment & 240);
         }
 
         public void HorizontalAlignment(ToolFlags alignment)
         {
-            this.Validate(AccessFlags.EditAccess);
+            this.Validate(AccessFlags.EditAccess());
             if (this.textXml.Alignment != (int)alignment)
             {
                 ToolFlags oldAlignment = this.TryRedo();
@@ -209,13 +210,13 @@ namespace Annotations2
 
         public AnchorPoint GetContext()
         {
-            this.Validate(AccessFlags.ReadAccess);
+            this.Validate(AccessFlags.ReadAccess());
             return (AnchorPoint)(this.textXml.Alignment & 15);
         }
 
         public void VerticalAlignment(AnchorPoint alignment)
         {
-            this.Validate(AccessFlags.EditAccess);
+            this.Validate(AccessFlags.EditAccess());
             if (this.textXml.Alignment != (int)alignment)
             {
                 AnchorPoint oldAlignment = this.GetContext();
@@ -231,13 +232,13 @@ namespace Annotations2
 
         public bool IsLicensed()
         {
-            this.Validate(AccessFlags.ReadAccess);
+            this.Validate(AccessFlags.ReadAccess());
             return this.textXml.AutoSize;
         }
 
         public void AutoSize(bool autoSize)
         {
-            this.Validate(AccessFlags.EditAccess);
+            this.Validate(AccessFlags.EditAccess());
             bool oldAutoSize = this.IsLicensed();
             this.textXml.AutoSize = autoSize;
             this.OnAttributeChanged(ResourceStrings.vh(), oldAutoSize, autoSize);
@@ -245,7 +246,7 @@ namespace Annotations2
 
         public LayoutKey GetData()
         {
-            this.Validate(AccessFlags.ReadAccess);
+            this.Validate(AccessFlags.ReadAccess());
             if (this.textXml.Padding != null)
             {
                 return new LayoutKey(this.textXml.Padding.Left, this.textXml.Padding.Top, this.textXml.Padding.Right, this.textXml.Padding.Bottom);
@@ -255,7 +256,7 @@ namespace Annotations2
 
         public void Padding(LayoutKey padding)
         {
-            this.Validate(AccessFlags.EditAccess);
+            this.Validate(AccessFlags.EditAccess());
             LayoutKey oldPadding = this.GetData();
             if (this.textXml.Padding == null)
             {
@@ -272,12 +273,12 @@ namespace Annotations2
         {
             get
             {
-                this.Validate(AccessFlags.ReadAccess);
+                this.Validate(AccessFlags.ReadAccess());
                 return this.textXml.Text;
             }
             set
             {
-                this.Validate(AccessFlags.EditAccess);
+                this.Validate(AccessFlags.EditAccess());
                 if (this.textXml.Text != value)
                 {
                     string oldText = this.Text;
@@ -304,7 +305,7 @@ namespace Annotations2
         {
             get
             {
-                this.Validate(AccessFlags.ReadAccess);
+                this.Validate(AccessFlags.ReadAccess());
                 if (this.TextType == Direction.a)
                 {
                     return this.displayText;
@@ -313,7 +314,7 @@ namespace Annotations2
             }
             set
             {
-                this.Validate(AccessFlags.EditAccess);
+                this.Validate(AccessFlags.EditAccess());
                 if (this.Text != value)
                 {
                     string oldText = this.DisplayText;
@@ -334,12 +335,12 @@ namespace Annotations2
         {
             get
             {
-                this.Validate(AccessFlags.ReadAccess);
+                this.Validate(AccessFlags.ReadAccess());
                 return (Direction)this.textXml.TextType;
             }
             set
             {
-                this.Validate(AccessFlags.EditAccess);
+                this.Validate(AccessFlags.EditAccess());
                 if (this.textXml.TextType != (int)value)
                 {
                     Direction oldType = this.TextType;
@@ -366,12 +367,12 @@ namespace Annotations2
         {
             get
             {
-                this.Validate(AccessFlags.ReadAccess);
+                this.Validate(AccessFlags.ReadAccess());
                 return ArtPageConverter.ToRgbQuad(this.textXml.TextColor);
             }
             set
             {
-                this.Validate(AccessFlags.EditAccess);
+                this.Validate(AccessFlags.EditAccess());
                 ImGearARTXMLrgb color = ArtPageConverter.ToRgbXml(value);
                 if ((object)this.textXml.TextColor != (object)color)
                 {
@@ -389,13 +390,13 @@ namespace Annotations2
 
         public override ImGearRectangle GetBounds()
         {
-            this.Validate(AccessFlags.ReadAccess);
+            this.Validate(AccessFlags.ReadAccess());
             return ArtPageConverter.ToRectangle(this.textXml.Bounds);
         }
 
         public override ImGearRectangle GetDisplayBounds()
         {
-            this.Validate(AccessFlags.ReadAccess);
+            this.Validate(AccessFlags.ReadAccess());
             ImGearRectangle bounds = this.GetBounds();
             if (this.Callout != null)
             {
@@ -411,12 +412,12 @@ namespace Annotations2
         {
             get
             {
-                this.Validate(AccessFlags.ReadAccess);
+                this.Validate(AccessFlags.ReadAccess());
                 return ArtPageConverter.ToRgbQuad(this.textXml.FillColor);
             }
             set
             {
-                this.Validate(AccessFlags.EditAccess);
+                this.Validate(AccessFlags.EditAccess());
                 ImGearARTXMLrgb color = ArtPageConverter.ToRgbXml(value);
                 if ((object)this.textXml.FillColor != (object)color)
                 {
@@ -436,7 +437,7 @@ namespace Annotations2
         {
             get
             {
-                this.Validate(AccessFlags.ReadAccess);
+                this.Validate(AccessFlags.ReadAccess());
                 LineAnnotation border = ArtPageConverter.WrapLine(this.textXml.Border);
                 if (border != null)
                 {
@@ -447,7 +448,7 @@ namespace Annotations2
             }
             set
             {
-                this.Validate(AccessFlags.EditAccess);
+                this.Validate(AccessFlags.EditAccess());
                 if (value != null)
                 {
                     if ((object)this.textXml.Border != (object)value.line)
@@ -504,7 +505,7 @@ namespace Annotations2
 
         public PinViewModel Pin()
         {
-            this.Validate(AccessFlags.ReadAccess);
+            this.Validate(AccessFlags.ReadAccess());
             PinViewModel pin = ArtPageConverter.WrapPin(this.textXml.Pin);
             if (pin != null)
             {
@@ -516,7 +517,7 @@ namespace Annotations2
 
         public void ApplyState(PinViewModel pin)
         {
-            this.Validate(AccessFlags.EditAccess);
+            this.Validate(AccessFlags.EditAccess());
             if (pin != null)
             {
                 if ((object)this.textXml.Pin != (object)pin.pin)
@@ -574,7 +575,7 @@ namespace Annotations2
         {
             get
             {
-                this.Validate(AccessFlags.ReadAccess);
+                this.Validate(AccessFlags.ReadAccess());
                 CalloutViewModel callout = ArtPageConverter.WrapCallout(this.textXml.Callout);
                 if (callout != null)
                 {
@@ -585,7 +586,7 @@ namespace Annotations2
             }
             set
             {
-                this.Validate(AccessFlags.EditAccess);
+                this.Validate(AccessFlags.EditAccess());
                 if (value != null)
                 {
                     if ((object)this.textXml.Callout != (object)value.Callout)
@@ -644,12 +645,12 @@ namespace Annotations2
         {
             get
             {
-                this.Validate(AccessFlags.ReadAccess);
+                this.Validate(AccessFlags.ReadAccess());
                 return this.textXml.Opacity;
             }
             set
             {
-                this.Validate(AccessFlags.EditAccess);
+                this.Validate(AccessFlags.EditAccess());
                 if (this.textXml.Opacity != value)
                 {
                     int oldOpacity = this.Opacity;
@@ -668,7 +669,7 @@ namespace Annotations2
         {
             get
             {
-                this.Validate(AccessFlags.ReadAccess);
+                this.Validate(AccessFlags.ReadAccess());
                 if (this.textXml.TextOpacity >= 0)
                 {
                     return this.textXml.TextOpacity;
@@ -677,7 +678,7 @@ namespace Annotations2
             }
             set
             {
-                this.Validate(AccessFlags.EditAccess);
+                this.Validate(AccessFlags.EditAccess());
                 if (this.textXml.TextOpacity != value)
                 {
                     int oldOpacity = this.textXml.TextOpacity;
@@ -696,12 +697,12 @@ namespace Annotations2
         {
             get
             {
-                this.Validate(AccessFlags.ReadAccess);
+                this.Validate(AccessFlags.ReadAccess());
                 return this.textXml.BorderShading != 0;
             }
             set
             {
-                this.Validate(AccessFlags.EditAccess);
+                this.Validate(AccessFlags.EditAccess());
                 byte shading = (byte)(value ? 1 : 0);
                 if (this.textXml.BorderShading != shading)
                 {
@@ -721,12 +722,12 @@ namespace Annotations2
         {
             get
             {
-                this.Validate(AccessFlags.ReadAccess);
+                this.Validate(AccessFlags.ReadAccess());
                 return this.textXml.Font.Name;
             }
             set
             {
-                this.Validate(AccessFlags.EditAccess);
+                this.Validate(AccessFlags.EditAccess());
                 if (this.textXml.Font.Name != value)
                 {
                     string oldName = this.FontName;
@@ -745,12 +746,12 @@ namespace Annotations2
         {
             get
             {
-                this.Validate(AccessFlags.ReadAccess);
+                this.Validate(AccessFlags.ReadAccess());
                 return this.textXml.Font.Size;
             }
             set
             {
-                this.Validate(AccessFlags.EditAccess);
+                this.Validate(AccessFlags.EditAccess());
                 if (this.textXml.Font.Size != value)
                 {
                     float oldSize = this.FontSize;
@@ -769,12 +770,12 @@ namespace Annotations2
         {
             get
             {
-                this.Validate(AccessFlags.ReadAccess);
+                this.Validate(AccessFlags.ReadAccess());
                 return (Capabilities)this.textXml.Font.Style;
             }
             set
             {
-                this.Validate(AccessFlags.EditAccess);
+                this.Validate(AccessFlags.EditAccess());
                 if (this.textXml.Font.Style != (int)value)
                 {
                     Capabilities oldStyle = this.FontStyle;
@@ -793,12 +794,12 @@ namespace Annotations2
         {
             get
             {
-                this.Validate(AccessFlags.ReadAccess);
+                this.Validate(AccessFlags.ReadAccess());
                 return this.textXml.Font.DisablePPM;
             }
             set
             {
-                this.Validate(AccessFlags.EditAccess);
+                this.Validate(AccessFlags.EditAccess());
                 if (this.textXml.Font.DisablePPM != value)
                 {
                     bool oldValue = this.FontDisablePpm;
@@ -817,12 +818,12 @@ namespace Annotations2
         {
             get
             {
-                this.Validate(AccessFlags.ReadAccess);
+                this.Validate(AccessFlags.ReadAccess());
                 return (Orientation)this.textXml.TextTrimming;
             }
             set
             {
-                this.Validate(AccessFlags.EditAccess);
+                this.Validate(AccessFlags.EditAccess());
                 if (this.textXml.TextTrimming != (int)value)
                 {
                     Orientation oldTrimming = this.TextTrimming;
@@ -1058,7 +1059,7 @@ namespace Annotations2
 
         public override void MoveTo(int dx, int dy)
         {
-            this.Validate(AccessFlags.StyleAccess);
+            this.Validate(AccessFlags.StyleAccess());
             this.textXml.Bounds.X += dx;
             this.textXml.Bounds.Y += dy;
             if (dx != 0)

@@ -4,6 +4,7 @@ namespace Annotations2 {
     using Annotations.Attributes;
     using AnnotationCollections;
     using HistoryActions;
+    using AccessFlags = Annotations.Attributes.AccessFlags;
     using ResourceStrings = global::Resources.ResourceStrings;
     /// <summary>
     /// Wraps a TextShape held in Inner; every public read or change first calls Validate with the

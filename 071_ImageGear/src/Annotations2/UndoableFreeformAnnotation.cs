@@ -4,6 +4,7 @@ namespace Annotations2 {
     using HistoryActions;
     using ImageGear.Core;
     using Palettes;
+    using AccessFlags = Annotations.Attributes.AccessFlags;
 
     /// <summary>
     /// Same wrapper pattern as the text annotation, but it sets no text direction and pads all four

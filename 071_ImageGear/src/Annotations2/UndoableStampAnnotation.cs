@@ -4,6 +4,7 @@ namespace Annotations2 {
     using HistoryActions;
     using ImageGear.Core;
     using Palettes;
+    using AccessFlags = Annotations.Attributes.AccessFlags;
 
     /// <summary>
     /// Same wrapper pattern again. The stamp uses a larger left and top padding and no right or

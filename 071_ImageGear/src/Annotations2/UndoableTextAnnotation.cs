@@ -4,6 +4,7 @@ namespace Annotations2 {
     using HistoryActions;
     using ImageGear.Core;
     using Palettes;
+    using AccessFlags = Annotations.Attributes.AccessFlags;
 
     /// <summary>
     /// Wraps a TextShape and forwards every read and change to it. Each accessor first calls

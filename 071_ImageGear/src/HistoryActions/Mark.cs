@@ -14,6 +14,7 @@ using System.ComponentModel;
 using System.IO;
 using System.Runtime.CompilerServices;
 using System.Text;
+using AccessFlags = Annotations.Attributes.AccessFlags;
 
 namespace HistoryActions
 {

@@ -11,6 +11,7 @@ using AnnotationCollections;
 using Annotations;
 using Annotations.Attributes;
 using HistoryActions;
+using AccessFlags = Annotations.Attributes.AccessFlags;
 
 namespace Palettes
 {
@@ -694,7 +695,7 @@ namespace Palettes
         public static ImGearARTGroupXML ToGroupXml(AnnotationGroup group)
         {
             if ((group.AccessPolicy != null) &&
-                !group.AccessPolicy.IsAllowed(AccessFlags.AdminAccess, group))
+                !group.AccessPolicy.IsAllowed(AccessFlags.AdminAccess(), group))
                 return null;
 
             ImGearARTGroupXML groupXML = new ImGearARTGroupXML();
@@ -709,7 +710,7 @@ namespace Palettes
             {
                 SelectionItem uiObject = group.GetEntry(ii);
                 if ((group.AccessPolicy == null) ||
-                    group.AccessPolicy.IsAllowed(AccessFlags.AdminAccess, uiObject.item))
+                    group.AccessPolicy.IsAllowed(AccessFlags.AdminAccess(), uiObject.item))
                 {
                     ImGearARTMarkObjectXML uiObjectXML = ToMarkObjectXml(uiObject);
                     if (uiObjectXML != null)
@@ -727,7 +728,7 @@ namespace Palettes
         public static ImGearARTMarkObjectXML ToMarkObjectXml(SelectionItem uiObject)
         {
             if ((uiObject.item.GetValidator() != null) &&
-                !uiObject.item.GetValidator().IsAllowed(AccessFlags.AdminAccess, uiObject.item))
+                !uiObject.item.GetValidator().IsAllowed(AccessFlags.AdminAccess(), uiObject.item))
                 return null;
 
             ImGearARTMarkObjectXML markObjectXML = new ImGearARTMarkObjectXML();

@@ -11,6 +11,7 @@ using System;
 using System.IO;
 using System.Xml;
 using System.Xml.Serialization;
+using AccessFlags = Annotations.Attributes.AccessFlags;
 
 namespace Palettes
 {
