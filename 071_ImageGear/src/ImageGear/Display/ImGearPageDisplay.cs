@@ -6,6 +6,7 @@ using System.ComponentModel;
 
 using ImageGear.Core;
 using ImageGear.Processing;
+using A;
 
 namespace ImageGear.Display
 {
@@ -656,7 +657,7 @@ namespace ImageGear.Display
 		private void _Draw_ComputeNewScrollState(
 			ImGearPage page
 			, IImGearScrollableView pageView
-			, ImGearAbstractDevice device
+			, MBB device
 			, ImGearScrollBarModes hScrollMode
 			, ImGearScrollBarModes vScrollMode
 			, ref ImGearScrollInfo scrollInfo
@@ -822,7 +823,7 @@ namespace ImageGear.Display
 		internal void _Draw_UpdateRectangles(
 			ImGearPage page
 			, IImGearScrollableView pageView
-			, ImGearAbstractDevice device
+			, MBB device
 			, ref DisplayLayout layout
 			, ref ImGearRectangle resultDrawRect
 			, ref ImGearRectangle resultPageDrawRect
@@ -1514,7 +1515,7 @@ namespace ImageGear.Display
 			ImGearPage page
 			, IImGearScrollableView pageView
 			, IImGearRectangle deviceRectangle
-			, ImGearAbstractDevice device
+			, MBB device
 			, ref DisplayLayout layout
 			, bool adjustForScrollBars
 			, long scrollBarFlags)
@@ -1630,7 +1631,7 @@ namespace ImageGear.Display
 		/// <summary>
 		/// Fills the given rectangle with an opaque background colour; the quad's alpha is ignored.
 		/// </summary>
-		internal void _Draw_DrawWindowBackground(ImGearAbstractDevice device, IImGearRGBQuad colorQuad, IImGearRectangle invalidRectangle)
+		internal void _Draw_DrawWindowBackground(MBB device, IImGearRGBQuad colorQuad, IImGearRectangle invalidRectangle)
 		{
             Color color = Color.FromArgb(colorQuad.Red, colorQuad.Green, colorQuad.Blue);
 
@@ -1642,7 +1643,7 @@ namespace ImageGear.Display
         /// <summary>
         /// Paints only the four margins around imgArea, so the image area is left for the renderer.
         /// </summary>
-        internal void _Draw_DrawPageBackground(ImGearAbstractDevice device, DisplayLayout layout, IImGearRGBQuad colorQuad, IImGearRectangle bounds, IImGearRectangle imgArea)
+        internal void _Draw_DrawPageBackground(MBB device, DisplayLayout layout, IImGearRGBQuad colorQuad, IImGearRectangle bounds, IImGearRectangle imgArea)
         {
             Color color = Color.FromArgb(colorQuad.Red, colorQuad.Green, colorQuad.Blue);
 
@@ -1805,14 +1806,14 @@ namespace ImageGear.Display
 			}
 		}
 
-		private void _Draw_GetDeviceRectangle(DisplayLayout layout, IImGearScrollableView pageView, ImGearAbstractDevice device, ref ImGearRectangle rect)
+		private void _Draw_GetDeviceRectangle(DisplayLayout layout, IImGearScrollableView pageView, MBB device, ref ImGearRectangle rect)
 		{
 			if (device == null)
 			{
 				rect.Empty();
 				return;
 			}
-			ImGearRectangle bounds = device.Bounds;
+			ImGearRectangle bounds = device.Q;
 			rect.Left = bounds.Left;
 			rect.Top = bounds.Top;
 			rect.Right = bounds.Right;
@@ -1905,7 +1906,7 @@ namespace ImageGear.Display
 
 		private void _Draw_GetClientRectangle(
 			IImGearScrollableView pageView
-			, ImGearAbstractDevice device
+			, MBB device
 			, bool adjustForScrollBars
 			, long scrollBarFlags
 			, ref ImGearRectangle rect)
@@ -1918,7 +1919,7 @@ namespace ImageGear.Display
 			{
 				rect.Left = 0;
 				rect.Top = 0;
-				ImGearRectangle bounds = device.Bounds;
+				ImGearRectangle bounds = device.Q;
 				rect.Right = rect.Left + bounds.Width - 1;
 				rect.Bottom = rect.Top + bounds.Height - 1;
 			}
@@ -2122,9 +2123,9 @@ namespace ImageGear.Display
 		/*
 		 * Draws a colored rectangle within a device object.
 		 */
-		private long _Draw_FillRectangle(ImGearAbstractDevice device, IImGearRectangle rect, Color color)
+		private long _Draw_FillRectangle(MBB device, IImGearRectangle rect, Color color)
 		{
-			device.FillRectangle(color, rect.Left, rect.Top, rect.Width, rect.Height);
+			device.J(color, rect.Left, rect.Top, rect.Width, rect.Height);
 			return 0;
 		}
 
@@ -2295,15 +2296,15 @@ namespace ImageGear.Display
 		/// Saves the device page unit and switches to pixels, because all layout arithmetic is in
 		/// pixels.
 		/// </summary>
-		private void SETPRINTFLAGLAYOUT(IImGearScrollableView view, ImGearAbstractDevice device, bool doPrint)
+		private void SETPRINTFLAGLAYOUT(IImGearScrollableView view, MBB device, bool doPrint)
 		{
-			savedGraphicsPageUnit = device.PageUnit;
-			device.PageUnit = GraphicsUnit.Pixel;
+			savedGraphicsPageUnit = device.K;
+			device.K = GraphicsUnit.Pixel;
 		}
 
-		private void RESETPRINTFLAGLAYOUT(IImGearScrollableView view, ImGearAbstractDevice device, bool doPrint)
+		private void RESETPRINTFLAGLAYOUT(IImGearScrollableView view, MBB device, bool doPrint)
 		{
-			device.PageUnit = savedGraphicsPageUnit;
+			device.K = savedGraphicsPageUnit;
 		}
 
 		/// <summary>
@@ -2360,7 +2361,7 @@ namespace ImageGear.Display
 				}
 		}
 
-		private void _Draw(IImGearScrollableView pageView, ImGearAbstractDevice device, bool doPrint, bool useView, int viewBufferSize)
+		private void _Draw(IImGearScrollableView pageView, MBB device, bool doPrint, bool useView, int viewBufferSize)
 		{
 			DisplayLayout layout = new DisplayLayout();
 			layout.Init();
@@ -2462,7 +2463,7 @@ namespace ImageGear.Display
 							int sy;
 							Bitmap bufferBitmap;
 							Graphics bufferGraphics;
-							Win32WindowDevice bufferDevice;
+							HAB bufferDevice;
 							ImGearRectangle localInvalidRect;
 
 							// A non-positive buffer size means the whole clip is rendered as one
@@ -2535,8 +2536,8 @@ namespace ImageGear.Display
 									, orientedClipRect
 									, interpolationSelector.GetInterpolationOptions(page.DIB, layout.AntiAlias, layout.ColorAntiAlias)
 									, interpolationSelector.GetScaleMode(layout.Resample)
-									, (int)device.ResolutionX
-									, (int)device.ResolutionY);
+									, (int)device.L
+									, (int)device.M);
 
 								ImGearLUT lut = null;
 								if (page is ImGearRasterPage)
@@ -2559,8 +2560,8 @@ namespace ImageGear.Display
 									RasterBuffer artImage = ImageRenderer.CreateArtImage(renderState, lut, m_raster_lut, channels);
 									if (artImage != null)
 									{
-										Win32WindowDevice windowDevice = device as Win32WindowDevice;
-										retBitmap = ArtDisplayMapping_ArtDisplayToBitmap(artImage, windowDevice != null ? windowDevice.GetGraphics() : null);
+										HAB windowDevice = device as HAB;
+										retBitmap = ArtDisplayMapping_ArtDisplayToBitmap(artImage, windowDevice != null ? windowDevice.Z() : null);
 									}
 								}
 								if (null == retBitmap)
@@ -2591,7 +2592,7 @@ namespace ImageGear.Display
 									if (page.Transparency != null)
 										transparentQuad = page.Transparency.DisplayColor;
 
-									Win32WindowDevice param_Win32Window;
+									HAB param_Win32Window;
 									Graphics difBitmap;
 									if (transparentQuad != null)
 									{
@@ -2611,8 +2612,8 @@ namespace ImageGear.Display
 											retBitmap.SetResolution(horzRes, vertRes);
 										}
 									}
-									param_Win32Window = device as Win32WindowDevice;
-									difBitmap = param_Win32Window.GetGraphics();
+									param_Win32Window = device as HAB;
+									difBitmap = param_Win32Window.Z();
 
 									if (viewBufferSize <= 0)
 									{
@@ -2621,7 +2622,7 @@ namespace ImageGear.Display
 										// bands. The previous clip is restored afterwards.
 										Region currentDrawingClip = difBitmap.Clip;
 										difBitmap.Clip = new Region(new Rectangle(destRect.Left, destRect.Top, destRect.Width, destRect.Height));
-										device.DrawImage(retBitmap, clipRect.Left, clipRect.Top);
+										device.N(retBitmap, clipRect.Left, clipRect.Top);
 										difBitmap.Clip = currentDrawingClip;
 									}
 									else
@@ -2642,9 +2643,9 @@ namespace ImageGear.Display
 											bufferBitmap = new Bitmap(xSize, ySize, difBitmap);
 											bufferGraphics = Graphics.FromImage(bufferBitmap);
 
-											bufferDevice = new Win32WindowDevice(bufferGraphics, pageView);
-											bufferDevice.OffscreenBitmap = bufferBitmap;
-											bufferDevice.PageUnit = param_Win32Window.PageUnit;
+											bufferDevice = new HAB(bufferGraphics, pageView);
+											bufferDevice.AB = bufferBitmap;
+											bufferDevice.K = param_Win32Window.K;
 										}
 
 										_Draw_ViewDrawWindow(pageView, param_Win32Window, bufferBitmap, bufferGraphics, bufferDevice, retBitmap, xSize, ySize, viewBufferSize, clipRect.Left, clipRect.Top, doPrint);
@@ -2692,10 +2693,10 @@ namespace ImageGear.Display
 		/// </summary>
 		private void _Draw_ViewDrawWindow(
 			IImGearScrollableView pageView
-			, Win32WindowDevice param_Win32Window
+			, HAB param_Win32Window
 			, Bitmap bufferBitmap
 			, Graphics bufferGraphics
-			, Win32WindowDevice bufferDevice
+			, HAB bufferDevice
 			, Bitmap retBitmap
 			, int xSize
 			, int ySize
@@ -2724,7 +2725,7 @@ namespace ImageGear.Display
 			}
 
 			// Transfer the buffer into the window at "xPos, yPos".
-			Graphics localGraphics = param_Win32Window.GetGraphics();
+			Graphics localGraphics = param_Win32Window.Z();
 			windowHdc = localGraphics.GetHdc();
 			bufferHdc = bufferGraphics.GetHdc();
 			// GetHbitmap creates a new GDI bitmap that must be freed with DeleteObject. Both HDCs
@@ -2748,7 +2749,7 @@ namespace ImageGear.Display
 		/// </summary>
 		internal void _DrawBxs(IImGearScrollableView pageView, Graphics graphics, bool doPrint, bool useView, int viewBufferSize)
 		{
-			Win32WindowDevice memDevice;
+			HAB memDevice;
 			Bitmap memBitmap = null;
 			Graphics memGraphics = null;
 			// With annotations and a view, everything is composed in an off-screen bitmap of the
@@ -2762,12 +2763,12 @@ namespace ImageGear.Display
 				memBitmap.SetResolution(graphics.DpiX, graphics.DpiY);
 				memGraphics = Graphics.FromImage(memBitmap);
 				memGraphics.Clip = graphics.Clip;
-				memDevice = new Win32WindowDevice(memGraphics, pageView);
-				memDevice.OffscreenBitmap = memBitmap;
+				memDevice = new HAB(memGraphics, pageView);
+				memDevice.AB = memBitmap;
 			}
 			else
 			{
-				memDevice = new Win32WindowDevice(graphics, pageView);
+				memDevice = new HAB(graphics, pageView);
 			}
 			
 			// Page unit is forced to Pixel for the whole draw and restored by
@@ -3141,7 +3142,7 @@ namespace ImageGear.Display
 		{
 			if (array is ImGearPoint[] || array is ImGearDoublePoint[])
 			{
-				Win32WindowDevice device = new Win32WindowDevice(graphics, pageView);
+				HAB device = new HAB(graphics, pageView);
 				if (mode == ImGearCoordConvModes.IMAGE_TO_DEVICE)
 				{
 					_Draw_ConvertImageToDevice(pageView, device, array);
@@ -3164,7 +3165,7 @@ namespace ImageGear.Display
 			{
 				return result;
 			}
-			Win32WindowDevice device = new Win32WindowDevice(graphics, pageView);
+			HAB device = new HAB(graphics, pageView);
 			DisplayLayout layout = new DisplayLayout();
 			layout.Init();
 			if (_Draw_GetCurrentDisplayInformation(page, pageView, null, device, ref layout, false, 0L))
@@ -3190,7 +3191,7 @@ namespace ImageGear.Display
 		{
 			if (array is ImGearPoint[] || array is ImGearDoublePoint[])
 			{
-				Win32WindowDevice device = new Win32WindowDevice(null, pageView);
+				HAB device = new HAB(null, pageView);
 				if (mode == ImGearCoordConvModes.IMAGE_TO_DEVICE)
 				{
 					_Draw_ConvertImageToDevice(pageView, device, array);
@@ -3202,7 +3203,7 @@ namespace ImageGear.Display
 			}
 		}
 
-		internal void ConvertDeviceCoordinates(IImGearScrollableView pageView, ImGearAbstractDevice device, ImGearCoordConvModes mode, System.Array array)
+		internal void ConvertDeviceCoordinates(IImGearScrollableView pageView, MBB device, ImGearCoordConvModes mode, System.Array array)
 		{
 			if (array is ImGearPoint[] || array is ImGearDoublePoint[])
 			{
@@ -3217,7 +3218,7 @@ namespace ImageGear.Display
 			}
 		}
 
-		internal void _Draw_ConvertDeviceToImage(IImGearScrollableView pageView, ImGearAbstractDevice device, System.Array points)
+		internal void _Draw_ConvertDeviceToImage(IImGearScrollableView pageView, MBB device, System.Array points)
 		{
 			DisplayLayout layout = new DisplayLayout();
 			layout.Init();
@@ -3230,7 +3231,7 @@ namespace ImageGear.Display
 			}
 		}
 
-		internal void _Draw_ConvertImageToDevice(IImGearScrollableView pageView, ImGearAbstractDevice device, System.Array points)
+		internal void _Draw_ConvertImageToDevice(IImGearScrollableView pageView, MBB device, System.Array points)
 		{
 			DisplayLayout layout = new DisplayLayout();
 			layout.Init();
@@ -3334,7 +3335,7 @@ namespace ImageGear.Display
 		/// Device-to-image mapping: undo the orientation, subtract the draw origin, scale by
 		/// image/draw size, and add the image origin.
 		/// </summary>
-		private void _Draw_DeviceToImagePoints(IImGearScrollableView pageView, ImGearAbstractDevice device, ref DisplayLayout layout, System.Array array)
+		private void _Draw_DeviceToImagePoints(IImGearScrollableView pageView, MBB device, ref DisplayLayout layout, System.Array array)
 		{
 			int index;
 			double xScale, yScale;
@@ -3397,7 +3398,7 @@ namespace ImageGear.Display
 		/// This is the inverse of _Draw_DeviceToImagePoints: it scales into the draw rectangle and
 		/// then applies the orientation.
 		/// </summary>
-		private void _Draw_ImageToDevicePoints(IImGearScrollableView pageView, ImGearAbstractDevice device, ref DisplayLayout layout, System.Array array)
+		private void _Draw_ImageToDevicePoints(IImGearScrollableView pageView, MBB device, ref DisplayLayout layout, System.Array array)
 		{
 			int index;
 			double xScale, yScale;
