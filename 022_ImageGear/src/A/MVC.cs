@@ -5,10 +5,12 @@ namespace A
 	/// <summary>
 	/// Hidden-string lookup of the metadata part. The encrypted string data is not in the repository:
 	/// B returns a stable token made of its number, and H (which loads the string table resource)
-	/// returns an empty table.
+	/// returns a blank table, in which every entry has length 0 and reads as an empty string.
 	/// </summary>
 	internal static class MVC
 	{
+		private const int BlankTableLength = 65536;
+
 		internal static string B(int id)
 		{
 			return "#" + id;
@@ -16,7 +18,7 @@ namespace A
 
 		internal static byte[] H(Stream resource)
 		{
-			return new byte[0];
+			return new byte[BlankTableLength];
 		}
 	}
 }
