@@ -223,8 +223,8 @@ private void InitializeParameters()
     {
     parameters.A( new ImGearControlParameter( ResourceStrings.vW(), false ) );
     parameters.A( new ImGearControlParameter(ResourceStrings.EX(), 1) );
-    parameters.A(new ImGearControlParameter(ResourceStrings.vw(), false));
-    parameters.A(new ImGearControlParameter(ResourceStrings.vX(), 0));
+    parameters.Add(new ImGearControlParameter(ResourceStrings.vw(), false));
+    parameters.Add(new ImGearControlParameter(ResourceStrings.vX(), 0));
     }
 
 //*****************************************************************************
@@ -641,32 +641,32 @@ public void ReadInfoHeader( BinaryStream stream, BitmapPage page, int headerSize
         {
         page.GetMetadata().Children.Add(
                new ImGearMetadataLeaf(
-               ImGearMetadataFormats.BMP, (Int32)ImGearBMPTagIDs.IMAGEWIDTH,
+               ImGearMetadataFormats.BMP, (Int32)ImGearBMPTagIDs.SIZE,
                page.InfoHeader.HeaderSize, ImGearNativeDataTypes.UINT32, true )
                );
         page.GetMetadata().Children.Add(
             new ImGearMetadataLeaf( 
-            ImGearMetadataFormats.BMP, (Int32)ImGearBMPTagIDs.IMAGEHEIGHT,
+            ImGearMetadataFormats.BMP, (Int32)ImGearBMPTagIDs.WIDTH,
             page.InfoHeader.Width, ImGearNativeDataTypes.UINT32, true )
             );
         page.GetMetadata().Children.Add(
             new ImGearMetadataLeaf( 
-            ImGearMetadataFormats.BMP, (Int32)ImGearBMPTagIDs.PLANES,
+            ImGearMetadataFormats.BMP, (Int32)ImGearBMPTagIDs.HEIGHT,
             page.InfoHeader.Height, ImGearNativeDataTypes.UINT32, true )
             );
         page.GetMetadata().Children.Add(
             new ImGearMetadataLeaf(
-            ImGearMetadataFormats.BMP, (Int32)ImGearBMPTagIDs.BITCOUNT,
+            ImGearMetadataFormats.BMP, (Int32)ImGearBMPTagIDs.PLANES,
             page.InfoHeader.Planes, ImGearNativeDataTypes.UINT16, true )
             );
         page.GetMetadata().Children.Add(
             new ImGearMetadataLeaf(
-            ImGearMetadataFormats.BMP, (Int32)ImGearBMPTagIDs.COMPRESSION,
+            ImGearMetadataFormats.BMP, (Int32)ImGearBMPTagIDs.BITCOUNT,
             page.InfoHeader.BitCount, ImGearNativeDataTypes.UINT16, true )
             );
         page.GetMetadata().Children.Add(
             new ImGearMetadataLeaf(
-            ImGearMetadataFormats.BMP, (Int32)ImGearBMPTagIDs.IMAGESZ,
+            ImGearMetadataFormats.BMP, (Int32)ImGearBMPTagIDs.COMPRESSION,
             page.InfoHeader.Compression, ImGearNativeDataTypes.UINT32, true )
             );
         page.GetMetadata().Children.Add(
@@ -676,7 +676,7 @@ public void ReadInfoHeader( BinaryStream stream, BitmapPage page, int headerSize
             );
         page.GetMetadata().Children.Add(
             new ImGearMetadataLeaf( 
-            ImGearMetadataFormats.BMP, (Int32)ImGearBMPTagIDs.YPELESPERMETER,
+            ImGearMetadataFormats.BMP, (Int32)ImGearBMPTagIDs.YPELSPERMETER,
             page.InfoHeader.YPelsPerMeter, ImGearNativeDataTypes.UINT32, true )
             );
         page.GetMetadata().Children.Add(
@@ -932,27 +932,27 @@ public override ImageDataBase ReadHeader( BinaryStream stream, int pageNumber, b
                         {
                         page.GetMetadata().Children.Add(
                             new ImGearMetadataLeaf(
-                            ImGearMetadataFormats.BMP, (Int32)ImGearBMPTagIDs.IMAGEWIDTH,
+                            ImGearMetadataFormats.BMP, (Int32)ImGearBMPTagIDs.SIZE,
                             page.CoreHeader.HeaderSize, ImGearNativeDataTypes.UINT32, true )
                             );
                         page.GetMetadata().Children.Add(
                             new ImGearMetadataLeaf(
-                            ImGearMetadataFormats.BMP, (Int32)ImGearBMPTagIDs.IMAGEHEIGHT,
+                            ImGearMetadataFormats.BMP, (Int32)ImGearBMPTagIDs.WIDTH,
                             page.CoreHeader.Width, ImGearNativeDataTypes.UINT16, true )
                             );
                         page.GetMetadata().Children.Add(
                             new ImGearMetadataLeaf(
-                            ImGearMetadataFormats.BMP, (Int32)ImGearBMPTagIDs.PLANES,
+                            ImGearMetadataFormats.BMP, (Int32)ImGearBMPTagIDs.HEIGHT,
                             page.CoreHeader.Height, ImGearNativeDataTypes.UINT16, true )
                             );
                         page.GetMetadata().Children.Add(
                             new ImGearMetadataLeaf(
-                            ImGearMetadataFormats.BMP, (Int32)ImGearBMPTagIDs.BITCOUNT,
+                            ImGearMetadataFormats.BMP, (Int32)ImGearBMPTagIDs.PLANES,
                             page.CoreHeader.Planes, ImGearNativeDataTypes.UINT16, true )
                             );
                         page.GetMetadata().Children.Add(
                             new ImGearMetadataLeaf(
-                            ImGearMetadataFormats.BMP, (Int32)ImGearBMPTagIDs.COMPRESSION,
+                            ImGearMetadataFormats.BMP, (Int32)ImGearBMPTagIDs.BITCOUNT,
                             page.CoreHeader.BitCount, ImGearNativeDataTypes.UINT16, true )
                             );
                         }
@@ -1007,32 +1007,32 @@ public override ImageDataBase ReadHeader( BinaryStream stream, int pageNumber, b
                         {
                         page.GetMetadata().Children.Add(
                             new ImGearMetadataLeaf(
-                            ImGearMetadataFormats.BMP, (Int32)ImGearBMPTagIDs.IMAGEWIDTH,
+                            ImGearMetadataFormats.BMP, (Int32)ImGearBMPTagIDs.SIZE,
                             page.Os2Header.HeaderSize, ImGearNativeDataTypes.UINT32, true )
                             );
                         page.GetMetadata().Children.Add(
                             new ImGearMetadataLeaf(
-                            ImGearMetadataFormats.BMP, (Int32)ImGearBMPTagIDs.IMAGEHEIGHT,
+                            ImGearMetadataFormats.BMP, (Int32)ImGearBMPTagIDs.WIDTH,
                             page.Os2Header.Width, ImGearNativeDataTypes.UINT32, true )
                             );
                         page.GetMetadata().Children.Add(
                             new ImGearMetadataLeaf(
-                            ImGearMetadataFormats.BMP, (Int32)ImGearBMPTagIDs.PLANES,
+                            ImGearMetadataFormats.BMP, (Int32)ImGearBMPTagIDs.HEIGHT,
                             page.Os2Header.Height, ImGearNativeDataTypes.UINT32, true )
                             );
                         page.GetMetadata().Children.Add(
                             new ImGearMetadataLeaf(
-                            ImGearMetadataFormats.BMP, (Int32)ImGearBMPTagIDs.BITCOUNT,
+                            ImGearMetadataFormats.BMP, (Int32)ImGearBMPTagIDs.PLANES,
                             page.Os2Header.Planes, ImGearNativeDataTypes.UINT16, true )
                             );
                         page.GetMetadata().Children.Add(
                             new ImGearMetadataLeaf(
-                            ImGearMetadataFormats.BMP, (Int32)ImGearBMPTagIDs.COMPRESSION,
+                            ImGearMetadataFormats.BMP, (Int32)ImGearBMPTagIDs.BITCOUNT,
                             page.Os2Header.BitCount, ImGearNativeDataTypes.UINT16, true )
                             );
                         page.GetMetadata().Children.Add(
                             new ImGearMetadataLeaf(
-                            ImGearMetadataFormats.BMP, (Int32)ImGearBMPTagIDs.IMAGESZ,
+                            ImGearMetadataFormats.BMP, (Int32)ImGearBMPTagIDs.COMPRESSION,
                             page.Os2Header.Compression, ImGearNativeDataTypes.UINT32, true )
                             );
                         page.GetMetadata().Children.Add(
@@ -1042,7 +1042,7 @@ public override ImageDataBase ReadHeader( BinaryStream stream, int pageNumber, b
                             );
                         page.GetMetadata().Children.Add(
                             new ImGearMetadataLeaf(
-                            ImGearMetadataFormats.BMP, (Int32)ImGearBMPTagIDs.YPELESPERMETER,
+                            ImGearMetadataFormats.BMP, (Int32)ImGearBMPTagIDs.YPELSPERMETER,
                             page.Os2Header.YPelsPerMeter, ImGearNativeDataTypes.UINT32, true )
                             );
                         page.GetMetadata().Children.Add(
@@ -1058,37 +1058,37 @@ public override ImageDataBase ReadHeader( BinaryStream stream, int pageNumber, b
 
                         page.GetMetadata().Children.Add(
                             new ImGearMetadataLeaf(
-                            ImGearMetadataFormats.BMP, (Int32)ImGearBMPTagIDs.RECORDING,
+                            ImGearMetadataFormats.BMP, (Int32)ImGearBMPTagIDs.UNITS,
                             page.Os2Header.Units, ImGearNativeDataTypes.UINT16, false )
                             );
                         page.GetMetadata().Children.Add(
                             new ImGearMetadataLeaf(
-                            ImGearMetadataFormats.BMP, (Int32)ImGearBMPTagIDs.RENDERING,
+                            ImGearMetadataFormats.BMP, (Int32)ImGearBMPTagIDs.RECORDING,
                             page.Os2Header.Recording, ImGearNativeDataTypes.UINT16, false )
                             );
                         page.GetMetadata().Children.Add(
                             new ImGearMetadataLeaf(
-                            ImGearMetadataFormats.BMP, (Int32)ImGearBMPTagIDs.SIZE1,
+                            ImGearMetadataFormats.BMP, (Int32)ImGearBMPTagIDs.RENDERING,
                             page.Os2Header.Rendering, ImGearNativeDataTypes.UINT16, false )
                             );
                         page.GetMetadata().Children.Add(
                             new ImGearMetadataLeaf(
-                            ImGearMetadataFormats.BMP, (Int32)ImGearBMPTagIDs.SIZE2,
+                            ImGearMetadataFormats.BMP, (Int32)ImGearBMPTagIDs.SIZE1,
                             page.Os2Header.Size1, ImGearNativeDataTypes.UINT32, false )
                             );
                         page.GetMetadata().Children.Add(
                             new ImGearMetadataLeaf(
-                            ImGearMetadataFormats.BMP, (Int32)ImGearBMPTagIDs.COLORENCODING,
+                            ImGearMetadataFormats.BMP, (Int32)ImGearBMPTagIDs.SIZE2,
                             page.Os2Header.Size2, ImGearNativeDataTypes.UINT32, false )
                             );
                         page.GetMetadata().Children.Add(
                             new ImGearMetadataLeaf(
-                            ImGearMetadataFormats.BMP, (Int32)ImGearBMPTagIDs.IDENTIFIER,
+                            ImGearMetadataFormats.BMP, (Int32)ImGearBMPTagIDs.COLORENCODING,
                             page.Os2Header.ColorEncoding, ImGearNativeDataTypes.UINT32, false )
                             );
                         page.GetMetadata().Children.Add(
                             new ImGearMetadataLeaf(
-                            ImGearMetadataFormats.BMP, (Int32)ImGearBMPTagIDs.UNITS,
+                            ImGearMetadataFormats.BMP, (Int32)ImGearBMPTagIDs.IDENTIFIER,
                             page.Os2Header.Identifier, ImGearNativeDataTypes.UINT32, false )
                             );
                         }
@@ -1137,7 +1137,7 @@ public override ImageDataBase ReadHeader( BinaryStream stream, int pageNumber, b
     // fill metadata
     if (readMetadata)
         page.GetMetadata().Children.Add(
-                    new ImGearMetadataLeaf(ImGearMetadataFormats.BMP, (Int32)ImGearBMPTagIDs.STRUCTSIZE,
+                    new ImGearMetadataLeaf(ImGearMetadataFormats.BMP, (Int32)ImGearBMPTagIDs.TYPE,
                     page.PageKind, ImGearNativeDataTypes.UINT32, false )
                     );
 

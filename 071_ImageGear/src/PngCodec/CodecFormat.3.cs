@@ -127,13 +127,13 @@ namespace PngCodec
             {
                 // The order mark is read in the default order first; the 18761 mark keeps that
                 // order, 19789 switches to the other, and anything else is not a valid header.
-                stream.ByteOrder = DrawMode.DrawNone;
+                stream.ByteOrder(DrawMode.DrawNone);
                 this.byteOrderMark = stream.ReadInt16();
                 if (this.byteOrderMark != 18761)
                 {
                     if (this.byteOrderMark == 19789)
                     {
-                        stream.ByteOrder = DrawMode.DrawAlt;
+                        stream.ByteOrder(DrawMode.DrawAlt);
                     }
                     else
                     {
@@ -146,7 +146,7 @@ namespace PngCodec
             public void Read(BinaryStream stream, bool requireImage, int maxPages, bool allowOther)
             {
                 this.ReadHeader(stream);
-                long num = stream.Position;
+                long num = stream.Position();
                 this.pageOffsets = this.ReadPageOffsets(stream, requireImage, allowOther, true, maxPages);
                 // The second pass must start again from the first-IFD offset that follows the
                 // header, so the position is restored.
@@ -215,7 +215,7 @@ namespace PngCodec
             public void WriteHeader(BinaryStream stream)
             {
                 DrawMode byteOrder = (this.byteOrderMark == 18761) ? DrawMode.DrawNone : DrawMode.DrawAlt;
-                stream.ByteOrder = byteOrder;
+                stream.ByteOrder(byteOrder);
                 stream.WriteInt16(this.byteOrderMark);
                 stream.WriteInt16(TiffMagic);
                 // The first-IFD offset is written as zero and patched later by LinkIfd, which
@@ -228,7 +228,7 @@ namespace PngCodec
             {
                 short value = (short)((byteOrder != DrawMode.DrawNone) ? 19789 : 18761);
                 this.byteOrderMark = value;
-                stream.ByteOrder = byteOrder;
+                stream.ByteOrder(byteOrder);
                 stream.WriteInt16(value);
                 stream.WriteInt16(TiffMagic);
                 int value2 = 0;
@@ -273,7 +273,7 @@ namespace PngCodec
             // seek lands on the link to overwrite.
             if (mode == ImGearSavingModes.REPLACE)
             {
-                long num2 = stream.Position;
+                long num2 = stream.Position();
                 int num3 = 0;
                 stream.Seek((long)num, Palettes.Compression.Begin);
                 num3 = Ifd.ReadNextOffset(stream);
@@ -542,11 +542,11 @@ namespace PngCodec
                 for (int i = 0; i < num2; i++)
                 {
                     int num4 = channel * num + i;
-                    tags.StripOffsets[num4] = (int)stream.Position;
+                    tags.StripOffsets[num4] = (int)stream.Position();
                     // Encode returns the next row to write, which chains strips without counting
                     // rows here.
                     num3 = writer.Encode(stream, num3, 0, width, channel);
-                    tags.StripByteCounts[num4] = (int)stream.Position - tags.StripOffsets[num4];
+                    tags.StripByteCounts[num4] = (int)stream.Position() - tags.StripOffsets[num4];
                 }
             }
             else
@@ -571,9 +571,9 @@ namespace PngCodec
                         // The last tile in a row may be narrower than TileWidth, e.g. width 100
                         // with tile width 64 gives 64 then 36.
                         num5 = Math.Min(tags.TileWidth, dib.Width - l);
-                        tags.StripOffsets[num8] = (int)stream.Position;
+                        tags.StripOffsets[num8] = (int)stream.Position();
                         writer.Encode(stream, num3, l, num5, channel);
-                        tags.StripByteCounts[num8] = (int)stream.Position - tags.StripOffsets[num8];
+                        tags.StripByteCounts[num8] = (int)stream.Position() - tags.StripOffsets[num8];
                         num7++;
                     }
                     num3 += tags.TileHeight;
@@ -767,13 +767,13 @@ namespace PngCodec
                 ImGearMetadataNode imGearMetadataNode = base.GetMetadata().Children.LookUp(34665);
                 if (imGearMetadataNode != null && imGearMetadataNode is ImGearMetadataLeaf)
                 {
-                    long num = input.Position;
-                    DrawMode r = input.ByteOrder;
+                    long num = input.Position();
+                    DrawMode r = input.ByteOrder();
                     TiffMetadataWriter k = new TiffMetadataWriter(ifdOffset);
                     k.ExifTree = base.GetMetadata();
                     k.WriteMetadataBlocks(input);
                     input.Seek(num, Palettes.Compression.Begin);
-                    input.ByteOrder = r;
+                    input.ByteOrder(r);
                 }
             }
 
@@ -787,8 +787,8 @@ namespace PngCodec
                 if (imGearMetadataNode != null && imGearMetadataNode is ImGearMetadataLeaf)
                 {
                     ImGearMetadataLeaf imGearMetadataLeaf = (ImGearMetadataLeaf)imGearMetadataNode;
-                    long num = input.Position;
-                    DrawMode r = input.ByteOrder;
+                    long num = input.Position();
+                    DrawMode r = input.ByteOrder();
                     switch (tagId)
                     {
                         case ImGearTIFTagIDs.PHOTOSHOP_RESOURCES:
@@ -897,7 +897,7 @@ namespace PngCodec
                             break;
                     }
                     input.Seek(num, Palettes.Compression.Begin);
-                    input.ByteOrder = r;
+                    input.ByteOrder(r);
                 }
             }
 

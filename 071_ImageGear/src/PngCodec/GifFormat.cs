@@ -109,8 +109,8 @@ namespace PngCodec
 		}
 		private void InitializeParameters()
 		{
-			parameters.A(new ImGearControlParameter(ResourceStrings.fr(), (object)89));
-			parameters.A(new ImGearControlParameter(ResourceStrings.WL(), (object)false));
+			parameters.Add(new ImGearControlParameter(ResourceStrings.fr(), (object)89));
+			parameters.Add(new ImGearControlParameter(ResourceStrings.WL(), (object)false));
 		}
 
 		public override LoadParameters CreateLoadState()

@@ -70,4 +70,11 @@ internal enum KeyCode : ushort
     /// TEM is a standalone marker with no length field.
     /// </summary>
     TEM = 65281, // 0xFF01
+
+    // The spellings the JPEG readers and writers use.
+    StartOfFrame0 = SOF0,
+    Lossless = SOF3,
+    StartOfScan = SOS,
+    EndOfImage = EOI,
+    DefineRestartInterval = DRI,
 }

@@ -489,7 +489,19 @@ namespace ImageGear.Formats
 		IBM_MMR,
 		ABIC,
 		ABIC_BW,
-		ABIC_GRAY
+		ABIC_GRAY,
+		// The spellings the callers use for the same values.
+		DEFAULT = AUTO,
+		UNKNOWN = AUTO,
+		Unknown = AUTO,
+		None = NONE,
+		UNCOMPRESSED = NONE,
+		Uncompressed = NONE,
+		Rle = RLE,
+		FLATE = DEFLATE,
+		PackBits = PACKED_BITS,
+		CcittG4 = CCITT_G4,
+		CCITT_G3_2D = CCITT_G32D,
 	}
 	public enum ImGearDCRAWTagIDs : System.Int32
 	{

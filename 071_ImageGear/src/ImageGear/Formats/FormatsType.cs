@@ -327,23 +327,8 @@ namespace ImageGear.Formats
 		VersionInfo = 1057,
 		XMP         = 1060
 	};
-	[Serializable]
-	public enum ImGearPNGCompLevel
-	{
-		/// <summary>
-		/// These are the zlib deflate levels, ranging from 0 (store) to 9 (smallest output). 6 is
-		/// the zlib default.
-		/// </summary>
-		MIN_COMPRESSION = 0,
-		DEFAULT_COMPRESSION = 6,
-		MAX_COMPRESSION = 9,
-	};
-	[Serializable]
-	public enum ImGearPNGStrip
-	{
-		STRIP_FIXED_COUNT = 0,
-		STRIP_FIXED_BUFFER = 1,
-	};
+	// ImGearPNGCompLevel and ImGearPNGStrip stood here too: twins of the ones in 014's
+	// ImageGear.Formats.cs, which the core builds.
 	[Serializable]
 	public enum ImGearIFFTagIDs
 	{
