@@ -2,6 +2,7 @@ using ImageGear.Core;
 using ImageGear.Formats.Internal;
 using System;
 using System.Collections.Generic;
+using StructureField = A.StructureField;
 
 
 namespace ImageGear.Formats.XMP
@@ -812,9 +813,9 @@ namespace ImageGear.Formats.XMP
 
 		/// <summary>
 		/// Assignment is left to the base constructor, which presumably calls
-		/// SetValue(ImGearXMPProperty[]).
+		/// SetValue(StructureField[]).
 		/// </summary>
-		internal ImGearXMPColorant(ImGearXMPProperty[] properties)
+		internal ImGearXMPColorant(StructureField[] properties)
 			: base(properties)
 		{
 
@@ -977,14 +978,14 @@ namespace ImageGear.Formats.XMP
 		// This method gets all the individual properties(qualifiers)
 		// of all possible single value(value not structure or string) type
 		// namely qualifier name, value pair.
-		internal override void SetValue(ImGearXMPProperty[] value)
+		internal override void AssignFields(StructureField[] value)
 		{
 			// The hash only picks a case. The name comparison in each case confirms the match, so
 			// a hash collision does not set the wrong field. Unknown names are skipped, and a
 			// repeated name keeps its last value.
 			for (int i = 0; i < value.Length; ++i)
 			{
-				string name = value[i].Name;
+				string name = value[i].Property;
                 uint hash = StringHash.Compute(name);
                 #region switch(name)
                 switch (hash)
@@ -1111,66 +1112,66 @@ namespace ImageGear.Formats.XMP
 			}
 		}
 		
-		//creates and returns an array of ImGearXMPProperty of all possible single value
+		//creates and returns an array of StructureField of all possible single value
 		//type(value not structure or string) qualifier name, value pair
 		//coming from this structure
-		internal override ImGearXMPProperty[] GetProperties()
+		internal override StructureField[] GetFields()
 		{
-			List<ImGearXMPProperty> list = new List<ImGearXMPProperty>();
+			List<StructureField> list = new List<StructureField>();
 
 			if (swatchName != null)
 			{
 				// Only set fields are written, in a fixed order that does not follow the input
 				// order.
-				list.Add(new ImGearXMPProperty(StringTable.Get(112), swatchName.Value.ToString()));
+				list.Add(new StructureField(StringTable.Get(112), swatchName.Value.ToString()));
 			}
 			if (mode != null)
 			{
-				list.Add(new ImGearXMPProperty(StringTable.Get(133), mode.Value.ToString()));
+				list.Add(new StructureField(StringTable.Get(133), mode.Value.ToString()));
 			}
 			if (type != null)
 			{
-				list.Add(new ImGearXMPProperty(StringTable.Get(142), type.Value.ToString()));
+				list.Add(new StructureField(StringTable.Get(142), type.Value.ToString()));
 			}
 			if (cyan != null)
 			{
-				list.Add(new ImGearXMPProperty(StringTable.Get(151), cyan.Value.ToString()));
+				list.Add(new StructureField(StringTable.Get(151), cyan.Value.ToString()));
 			}
 			if (magenta != null)
 			{
-				list.Add(new ImGearXMPProperty(StringTable.Get(160), magenta.Value.ToString()));
+				list.Add(new StructureField(StringTable.Get(160), magenta.Value.ToString()));
 			}
 			if (yellow != null)
 			{
-				list.Add(new ImGearXMPProperty(StringTable.Get(175), yellow.Value.ToString()));
+				list.Add(new StructureField(StringTable.Get(175), yellow.Value.ToString()));
 			}
 			if (black != null)
 			{
-				list.Add(new ImGearXMPProperty(StringTable.Get(188), black.Value.ToString()));
+				list.Add(new StructureField(StringTable.Get(188), black.Value.ToString()));
 			}
 			if (red != null)
 			{
-				list.Add(new ImGearXMPProperty(StringTable.Get(199), red.Value.ToString()));
+				list.Add(new StructureField(StringTable.Get(199), red.Value.ToString()));
 			}
 			if (green != null)
 			{
-				list.Add(new ImGearXMPProperty(StringTable.Get(206), green.Value.ToString()));
+				list.Add(new StructureField(StringTable.Get(206), green.Value.ToString()));
 			}
 			if (blue != null)
 			{
-				list.Add(new ImGearXMPProperty(StringTable.Get(217), blue.Value.ToString()));
+				list.Add(new StructureField(StringTable.Get(217), blue.Value.ToString()));
 			}
 			if (L1 != null)
 			{
-				list.Add(new ImGearXMPProperty(StringTable.Get(226), L1.Value.ToString()));
+				list.Add(new StructureField(StringTable.Get(226), L1.Value.ToString()));
 			}
 			if (a != null)
 			{
-				list.Add(new ImGearXMPProperty(StringTable.Get(229), a.Value.ToString()));
+				list.Add(new StructureField(StringTable.Get(229), a.Value.ToString()));
 			}
 			if (b != null)
 			{
-				list.Add(new ImGearXMPProperty(StringTable.Get(232), b.Value.ToString()));
+				list.Add(new StructureField(StringTable.Get(232), b.Value.ToString()));
 			}
 
 			// Returns null rather than an empty array when nothing is set, so callers must check
@@ -1232,7 +1233,7 @@ namespace ImageGear.Formats.XMP
 			unit = null;
 		}
 
-		internal ImGearXMPDimensions(ImGearXMPProperty[] properties)
+		internal ImGearXMPDimensions(StructureField[] properties)
 			: base(properties)
 		{
 		}
@@ -1287,23 +1288,23 @@ namespace ImageGear.Formats.XMP
 		// This method gets all the individual properties(qualifiers)
 		// setting them to corresponding ImGearXMPxxx type 
 		// namely qualifier name, value pair
-		internal override void SetValue(ImGearXMPProperty[] value)
+		internal override void AssignFields(StructureField[] value)
 		{
             // Names are compared exactly, so case or a different prefix leaves the field unset. A
             // repeated name keeps its last value.
             for (int i = 0; i < value.Length; ++i)
             {
-                if (value[i].Name == StringTable.Get(235))
+                if (value[i].Property == StringTable.Get(235))
                 {
                     // then set width
                     width = ImGearXMPReal.Create(value[i].Value);
                 }
-                else if (value[i].Name == StringTable.Get(238))
+                else if (value[i].Property == StringTable.Get(238))
                 {
                     // then set height
                     height = ImGearXMPReal.Create(value[i].Value);
                 }
-                else if (value[i].Name == StringTable.Get(241))
+                else if (value[i].Property == StringTable.Get(241))
                 {
                     // then set unit
                     unit = ImGearXMPString.Create(value[i].Value);
@@ -1311,26 +1312,26 @@ namespace ImageGear.Formats.XMP
             }//for(int i = 0; i < value.Length; ++i)
 		}
 
-		//creates and returns an array of ImGearXMPProperty of all possible single value
+		//creates and returns an array of StructureField of all possible single value
 		//type(value not structure or string) qualifier name, value pair
 		//coming from this structure
-		internal override ImGearXMPProperty[] GetProperties()
+		internal override StructureField[] GetFields()
 		{
-			List<ImGearXMPProperty> list = new List<ImGearXMPProperty>();
+			List<StructureField> list = new List<StructureField>();
 
 			// Width is written with the current culture's decimal separator. Create accepts that
 			// format and also the invariant culture.
 			if (width != null) //Name space dependent
 			{
-                list.Add(new ImGearXMPProperty(StringTable.Get(235), width.Value.ToString()));
+                list.Add(new StructureField(StringTable.Get(235), width.Value.ToString()));
             }
 			if (height != null)
 			{
-                list.Add(new ImGearXMPProperty(StringTable.Get(238), height.Value.ToString()));
+                list.Add(new StructureField(StringTable.Get(238), height.Value.ToString()));
             }
 			if (unit != null)
 			{
-                list.Add(new ImGearXMPProperty(StringTable.Get(241), unit.Value.ToString()));
+                list.Add(new StructureField(StringTable.Get(241), unit.Value.ToString()));
             }
 
 			if (list.Count > 0)

@@ -1,5 +1,6 @@
 using ImageGear.Formats.Internal;
 using System.Collections.Generic;
+using StructureField = A.StructureField;
 
 
 
@@ -30,7 +31,7 @@ namespace ImageGear.Formats.XMP
 		{
 		}
 
-		internal ImGearXMPFont(ImGearXMPProperty[] properties)
+		internal ImGearXMPFont(StructureField[] properties)
 			: base(properties)
 		{
 		}
@@ -147,11 +148,11 @@ namespace ImageGear.Formats.XMP
 		// This method gets all the individual properties(qualifiers)
 		// of all possible single value(value not structure or string) type
 		// namely qualifier name, value pair.
-		internal override void SetValue(ImGearXMPProperty[] value)
+		internal override void AssignFields(StructureField[] value)
 		{
 			for (int i = 0; i < value.Length; ++i)
 			{
-				string name = value[i].Name;
+				string name = value[i].Property;
                 // The hash selects a case and the name test inside confirms it. Unknown names are
                 // skipped, and later duplicates overwrite earlier ones.
                 uint hash = StringHash.Compute(name);
@@ -247,46 +248,46 @@ namespace ImageGear.Formats.XMP
 
 		}
 
-		//creates and returns an array of ImGearXMPProperty of all possible single value
+		//creates and returns an array of StructureField of all possible single value
 		//type(value not structure or string) qualifier name, value pair
 		//coming from this structure
-		internal override ImGearXMPProperty[] GetProperties()
+		internal override StructureField[] GetFields()
 		{
-			List<ImGearXMPProperty> list = new List<ImGearXMPProperty>();
+			List<StructureField> list = new List<StructureField>();
 
 			if (FontName != null)
 			{
-				list.Add(new ImGearXMPProperty(StringTable.Get(250), FontName.Value.ToString()));
+				list.Add(new StructureField(StringTable.Get(250), FontName.Value.ToString()));
 			}
 
 			if (FontFamily != null)
 			{
-				list.Add(new ImGearXMPProperty(StringTable.Get(267), FontFamily.Value.ToString()));
+				list.Add(new StructureField(StringTable.Get(267), FontFamily.Value.ToString()));
 			}
 			if (FontFace != null)
 			{
-				list.Add(new ImGearXMPProperty(StringTable.Get(288), FontFace.Value.ToString()));
+				list.Add(new StructureField(StringTable.Get(288), FontFace.Value.ToString()));
 			}
 			if (FontType != null)
 			{
-				list.Add(new ImGearXMPProperty(StringTable.Get(305), FontType.Value.ToString()));
+				list.Add(new StructureField(StringTable.Get(305), FontType.Value.ToString()));
 			}
 			if (VersionString != null)
 			{
-				list.Add(new ImGearXMPProperty(StringTable.Get(322), VersionString.Value.ToString()));
+				list.Add(new StructureField(StringTable.Get(322), VersionString.Value.ToString()));
 			}
 			if (Composite != null)
 			{
 				// bool.ToString writes "True" or "False", and Create reads either back.
-				list.Add(new ImGearXMPProperty(StringTable.Get(349), Composite.Value.ToString()));
+				list.Add(new StructureField(StringTable.Get(349), Composite.Value.ToString()));
 			}
 			if (FontFileName != null)
 			{
-				list.Add(new ImGearXMPProperty(StringTable.Get(368), FontFileName.Value.ToString()));
+				list.Add(new StructureField(StringTable.Get(368), FontFileName.Value.ToString()));
 			}
 			if (ChildFontFiles != null)
 			{
-				list.Add(new ImGearXMPProperty(StringTable.Get(393), ChildFontFiles.ToString()));
+				list.Add(new StructureField(StringTable.Get(393), ChildFontFiles.ToString()));
 			}
 
 			if (list.Count > 0)

@@ -36,7 +36,7 @@ namespace ImageGear.Formats.XMP
             }
         }
 
-        internal override void SD( string Value )
+        internal override void SetValue( string Value )
         {
             m_Rational = ImGearRationalInt.FromString( Value );
         }

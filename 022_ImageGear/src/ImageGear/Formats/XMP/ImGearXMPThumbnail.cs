@@ -40,7 +40,7 @@ namespace ImageGear.Formats.XMP
             }
         }
 
-        internal override void SD( string Value )
+        internal override void SetValue( string Value )
         {
         }
     }

@@ -3,6 +3,8 @@ using System.Runtime.Serialization;
 
 using ImageGear.Core;
 using ImageGear.Formats;
+using LangAltItem = A.LangAltItem;
+using StructureField = A.StructureField;
 
 namespace ImageGear.Formats.XMP
 {
@@ -486,7 +488,7 @@ namespace ImageGear.Formats.XMP
 			}
 		}
 
-		internal ImGearXMPLangAltItem[] ReadLangAlternative(string nsUri, string propertyName)
+		internal LangAltItem[] ReadLangAlternative(string nsUri, string propertyName)
 		{
 			ImGearMetadataTree node = FindProperty(nsUri, propertyName);
 
@@ -502,10 +504,10 @@ namespace ImageGear.Formats.XMP
 				return null;
 			}
 
-			// ImGearXMPLangAltItem is assigned through values[value].Lang without a new, so the
+			// LangAltItem is assigned through values[value].Key without a new, so the
 			// array elements are values. An item node with a missing leaf keeps that member at its
 			// default.
-			ImGearXMPLangAltItem[] values = new ImGearXMPLangAltItem[alternativeNode.Children.Count];
+			LangAltItem[] values = new LangAltItem[alternativeNode.Children.Count];
 
 			for (int value = 0; value < alternativeNode.Children.Count; ++value)
 			{
@@ -518,21 +520,21 @@ namespace ImageGear.Formats.XMP
 
 				if (langNode != null)
 				{
-					values[value].Lang = String.Copy(langNode.Data as String);
+					values[value].Key = String.Copy(langNode.Data as String);
 				}
 
 				ImGearMetadataLeaf valueNode = altItemNode.Children.GetLeaf(ImGearXMPTagIDs.PropertyItemAlternativeValueTag);
 
 				if (valueNode != null)
 				{
-					values[value].Value = String.Copy(valueNode.Data as String);
+					values[value].Text = String.Copy(valueNode.Data as String);
 				}
 			}
 
 			return values;
 		}
 
-		internal void WriteLangAlternative(string nsUri, string propertyName, ImGearXMPLangAltItem[] propertyValue)
+		internal void WriteLangAlternative(string nsUri, string propertyName, LangAltItem[] propertyValue)
 		{
 			String propertyQName = String.Format("{0}:{1}", nsUri, propertyName);
 
@@ -570,12 +572,12 @@ namespace ImageGear.Formats.XMP
 					itemPosition = alternativeNode.Children.Add(langAltItemNode);
 
 					ImGearMetadataLeaf valueNode = new ImGearMetadataLeaf(ImGearMetadataFormats.XMP, Convert.ToInt32(ImGearXMPTagIDs.PropertyItemAlternativeValueTag),
-						String.Copy(propertyValue[value].Value), ImGearNativeDataTypes.IG_DATA_STRING);
+						String.Copy(propertyValue[value].Text), ImGearNativeDataTypes.IG_DATA_STRING);
 
 					itemPosition = langAltItemNode.Children.Add(valueNode);
 
 					ImGearMetadataLeaf langNode = new ImGearMetadataLeaf(ImGearMetadataFormats.XMP, Convert.ToInt32(ImGearXMPTagIDs.PropertyItemValueTag),
-						String.Copy(propertyValue[value].Lang), ImGearNativeDataTypes.IG_DATA_STRING);
+						String.Copy(propertyValue[value].Key), ImGearNativeDataTypes.IG_DATA_STRING);
 
 					itemPosition = langAltItemNode.Children.Add(langNode);
 				}
@@ -610,14 +612,14 @@ namespace ImageGear.Formats.XMP
 			WriteSequence(nsUri, sequenceTag, propertyName, propertyValue);
 		}
 
-		internal ImGearXMPLangAltItem[] ReadPrefixedLangAlternative(string nsPrefix, string propertyName)
+		internal LangAltItem[] ReadPrefixedLangAlternative(string nsPrefix, string propertyName)
 		{
 			string nsUri = this.DefaultNamespaceUri(nsPrefix);
 
 			return ReadLangAlternative(nsUri, propertyName);
 		}
 
-		internal void WritePrefixedLangAlternative(string nsPrefix, string propertyName, ImGearXMPLangAltItem[] propertyValue)
+		internal void WritePrefixedLangAlternative(string nsPrefix, string propertyName, LangAltItem[] propertyValue)
 		{
 			string nsUri = this.DefaultNamespaceUri(nsPrefix);
 
@@ -732,7 +734,7 @@ namespace ImageGear.Formats.XMP
 				unitsPrefix = "http://ns.adobe.com/xap/1.0/sType/Dimensions#";
 			}
 
-			ImGearXMPStructureItem[] structureItems = ReadStructure(dimensionsNsUri, propertyName, unitsPrefix);
+			StructureField[] structureItems = ReadStructure(dimensionsNsUri, propertyName, unitsPrefix);
 
 			if (structureItems != null)
 			{
@@ -744,7 +746,7 @@ namespace ImageGear.Formats.XMP
 		
 		internal void WriteDimensions(string propertyName, ImGearXMPDimensions propertyValue)
 		{
-			ImGearXMPStructureItem[] structureItems = (propertyValue == null) ? null : propertyValue.GetAsItemArray();
+			StructureField[] structureItems = (propertyValue == null) ? null : propertyValue.GetFields();
 
 			string dimensionsNsUri = this.DefaultNamespaceUri(Prefix);
 
@@ -773,7 +775,7 @@ namespace ImageGear.Formats.XMP
 		
 		internal void WriteTextBag(string propertyName, ImGearXMPBag<ImGearXMPString> propertyValue)
 		{
-			String[] value = (propertyValue == null) ? null : propertyValue.GetAsItemArray();
+			String[] value = (propertyValue == null) ? null : propertyValue.ToStringArray();
 
 			WritePrefixedSequence(Prefix, propertyName, ImGearXMPTagIDs.PropertyItemOrderlessTag, value);
 		}
@@ -809,7 +811,7 @@ namespace ImageGear.Formats.XMP
 		
 		internal void WriteTextSeq(string propertyName, ImGearXMPSeq<ImGearXMPString> propertyValue)
 		{
-			String[] value = (propertyValue == null) ? null : propertyValue.GetAsItemArray();
+			String[] value = (propertyValue == null) ? null : propertyValue.ToStringArray();
 
 			WritePrefixedSequence(Prefix, propertyName, ImGearXMPTagIDs.PropertyItemOrderedTag, value);
 		}
@@ -827,7 +829,7 @@ namespace ImageGear.Formats.XMP
 		
 		internal void WriteIntegerSeq(string propertyName, ImGearXMPSeq<ImGearXMPInteger> propertyValue)
 		{
-			String[] value = (propertyValue == null) ? null : propertyValue.GetAsItemArray();
+			String[] value = (propertyValue == null) ? null : propertyValue.ToStringArray();
 
 			WritePrefixedSequence(Prefix, propertyName, ImGearXMPTagIDs.PropertyItemOrderedTag, value);
 		}
@@ -845,7 +847,7 @@ namespace ImageGear.Formats.XMP
 		
 		internal void WriteRationalSeq(string propertyName, ImGearXMPSeq<ImGearXMPRational> propertyValue)
 		{
-			String[] value = (propertyValue == null) ? null : propertyValue.GetAsItemArray();
+			String[] value = (propertyValue == null) ? null : propertyValue.ToStringArray();
 
 			WritePrefixedSequence(Prefix, propertyName, ImGearXMPTagIDs.PropertyItemOrderedTag, value);
 		}
@@ -863,14 +865,14 @@ namespace ImageGear.Formats.XMP
 		
 		internal void WriteTextAlt(string propertyName, ImGearXMPAlt<ImGearXMPString> propertyValue)
 		{
-			String[] value = (propertyValue == null) ? null : propertyValue.GetAsItemArray();
+			String[] value = (propertyValue == null) ? null : propertyValue.ToStringArray();
 
 			WritePrefixedSequence(Prefix, propertyName, ImGearXMPTagIDs.PropertyItemAlternativeTag, value);
 		}
 
 		internal ImGearXMPLangAlt ReadAltLang(string propertyName)
 		{
-			ImGearXMPLangAltItem[] values = ReadPrefixedLangAlternative(Prefix, propertyName);
+			LangAltItem[] values = ReadPrefixedLangAlternative(Prefix, propertyName);
 
 			if (values != null)
 			{
@@ -881,7 +883,7 @@ namespace ImageGear.Formats.XMP
 		
 		internal void WriteAltLang(string propertyName, ImGearXMPLangAlt propertyValue)
 		{
-			ImGearXMPLangAltItem[] value = (propertyValue == null) ? null : propertyValue.GetAsItemArray();
+			LangAltItem[] value = (propertyValue == null) ? null : propertyValue.GetItems();
 
 			WritePrefixedLangAlternative(Prefix, propertyName, value);
 		}
@@ -958,9 +960,9 @@ namespace ImageGear.Formats.XMP
 		{
 			T propertyItem = new T();
 
-			ImGearXMPStructureItem[] structureItems = ReadStructureFields(structureNode, structureNsUri);
+			StructureField[] structureItems = ReadStructureFields(structureNode, structureNsUri);
 
-			propertyItem.SetAsItemArray(structureItems);
+			propertyItem.AssignFields(structureItems);
 			
 			return propertyItem;
 		}
@@ -1016,7 +1018,7 @@ namespace ImageGear.Formats.XMP
 
 					itemPosition = arrayNode.Children.Add(arrayItemNode);
 
-					ImGearXMPStructureItem[] structureItems = propertyValue[index].GetAsItemArray();
+					StructureField[] structureItems = propertyValue[index].GetFields();
 
 					WriteStructure(arrayItemNode, structureNsUri, structureNsPrefix, structureItems);
 				}
@@ -1057,7 +1059,7 @@ namespace ImageGear.Formats.XMP
 		}
 
 
-		internal ImGearXMPStructureItem[] ReadStructure(string nsUri, string propertyName, string structureNsUri)
+		internal StructureField[] ReadStructure(string nsUri, string propertyName, string structureNsUri)
 		{
 			ImGearMetadataTree node = FindProperty(nsUri, propertyName);
 
@@ -1081,9 +1083,9 @@ namespace ImageGear.Formats.XMP
 		/// slots. A child that is not a tree, has a name outside structureNsUri, or has no value
 		/// leaf leaves its slot null, so callers must expect null entries.
 		/// </summary>
-		internal ImGearXMPStructureItem[] ReadStructureFields(ImGearMetadataTree structureNode, String structureNsUri)
+		internal StructureField[] ReadStructureFields(ImGearMetadataTree structureNode, String structureNsUri)
 		{
-			ImGearXMPStructureItem[] fields = new ImGearXMPStructureItem[structureNode.Children.Count];
+			StructureField[] fields = new StructureField[structureNode.Children.Count];
 
 			for (int index = 0; index < structureNode.Children.Count; ++index)
 			{
@@ -1104,7 +1106,7 @@ namespace ImageGear.Formats.XMP
 
 						if (valueNode != null)
 						{
-							fields[index] = new ImGearXMPStructureItem(name, valueNode.Data as String);
+							fields[index] = new StructureField(name, valueNode.Data as String);
 						}
 					}
 				}
@@ -1114,7 +1116,7 @@ namespace ImageGear.Formats.XMP
 		}
 
 		internal void WriteStructure(string nsUri, string propertyName, 
-			string structureNsUri, string structureNsPrefix, ImGearXMPStructureItem[] structureFields)
+			string structureNsUri, string structureNsPrefix, StructureField[] structureFields)
 		{
 			String propertyQName = String.Format("{0}:{1}", nsUri, propertyName);
 
@@ -1139,7 +1141,7 @@ namespace ImageGear.Formats.XMP
 		}
 
 		internal void WriteStructure(
-			ImGearMetadataTree propertyNode, string structureNsUri, string structureNsPrefix, ImGearXMPStructureItem[] structureFields)
+			ImGearMetadataTree propertyNode, string structureNsUri, string structureNsPrefix, StructureField[] structureFields)
 		{
 			// Ensure the namespace
 			ImGearMetadataTreeExtension.SetDefaultNamespaceUri(propertyNode, structureNsUri, structureNsPrefix);
@@ -1160,7 +1162,7 @@ namespace ImageGear.Formats.XMP
 				{
 					// Each field name is qualified as "uri:name". ReadStructureFields relies on
 					// this exact form to strip the URI and the colon.
-					String structureFieldQName = String.Format("{0}:{1}", structureNsUri, structureFields[index].Name);
+					String structureFieldQName = String.Format("{0}:{1}", structureNsUri, structureFields[index].Property);
 
 					ImGearMetadataTree fieldNode = new ImGearMetadataTree(
 						ImGearMetadataFormats.XMP, Convert.ToInt32(ImGearXMPTagIDs.PropertyItemTag), structureFieldQName);

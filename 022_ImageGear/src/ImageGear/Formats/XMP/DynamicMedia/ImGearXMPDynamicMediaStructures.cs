@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using ImageGear.Core;
+using StructureField = A.StructureField;
 using ImageGear.Formats.Common;
 using ImageGear.Core.Metadata;
 using System.IO;
@@ -39,7 +40,7 @@ namespace ImageGear.Formats.XMP.DynamicMedia
         /// </summary>
         public ImGearXMPMarker() { }
 
-        internal ImGearXMPMarker(OutputMetadataProperty[] properites) : base(properites) { }
+        internal ImGearXMPMarker(StructureField[] properites) : base(properites) { }
 
         /// <summary>
         /// Gets or sets a XMPTime value containing the start time of the marker. If the marker has no duration, the value of startTime indicates a single moment in time. Can be null to unset the value.
@@ -113,32 +114,32 @@ namespace ImageGear.Formats.XMP.DynamicMedia
         /// This structure has no attribute form. Every field is read and written as a named
         /// property, so any attribute name passed here is ignored.
         /// </summary>
-        internal override void _SetAttribute(string name) { }
+        internal override void SetValue(string name) { }
 
         /// <summary>
         /// Fills fields from parsed properties, and properites must not be null. Names that match
         /// no field are skipped. A name that appears twice keeps the last value. A field missing
         /// from the array keeps whatever it held before, so this does not reset the object.
         /// </summary>
-        internal override void _SetProperties(OutputMetadataProperty[] properites)
+        internal override void AssignFields(StructureField[] properites)
         {
             for (int i = 0; i < properites.Length; i++)
             {
-                string name = properites[i].name;
+                string name = properites[i].Property;
                 if (name == XMPConstants.startTime)
-                    _startTime = ImGearXMPTime.Parse(properites[i].value);
+                    _startTime = ImGearXMPTime.Parse(properites[i].Value);
                 else if (name == XMPConstants.duration)
-                    _duration = ImGearXMPTime.Parse(properites[i].value);
+                    _duration = ImGearXMPTime.Parse(properites[i].Value);
                 else if (name == XMPConstants.comment)
-                    _comment = ImGearXMPString.Parse(properites[i].value);
+                    _comment = ImGearXMPString.Parse(properites[i].Value);
                 else if (name == XMPConstants.name)
-                    _name = ImGearXMPString.Parse(properites[i].value);
+                    _name = ImGearXMPString.Parse(properites[i].Value);
                 else if (name == XMPConstants.location)
-                    _location = ImGearXMPString.Parse(properites[i].value);
+                    _location = ImGearXMPString.Parse(properites[i].Value);
                 else if (name == XMPConstants.target)
-                    _target = ImGearXMPString.Parse(properites[i].value);
+                    _target = ImGearXMPString.Parse(properites[i].Value);
                 else if (name == XMPConstants.type)
-                    _type = ImGearXMPString.Parse(properites[i].value);
+                    _type = ImGearXMPString.Parse(properites[i].Value);
             }
         }
 
@@ -146,23 +147,23 @@ namespace ImageGear.Formats.XMP.DynamicMedia
         /// Emits the set fields in a fixed order: startTime, duration, comment, name, location,
         /// target, type. Unset fields are left out rather than written empty.
         /// </summary>
-        internal override OutputMetadataProperty[] _GetProperties()
+        internal override StructureField[] GetFields()
         {
-            List<OutputMetadataProperty> props = new List<OutputMetadataProperty>();
+            List<StructureField> props = new List<StructureField>();
             if (_startTime != null)
-                props.Add(new OutputMetadataProperty(XMPConstants.startTime, _startTime.Value.ToString()));
+                props.Add(new StructureField(XMPConstants.startTime, _startTime.Value.ToString()));
             if (_duration != null)
-                props.Add(new OutputMetadataProperty(XMPConstants.duration, _duration.Value.ToString()));
+                props.Add(new StructureField(XMPConstants.duration, _duration.Value.ToString()));
             if (_comment != null)
-                props.Add(new OutputMetadataProperty(XMPConstants.comment, _comment.Value.ToString()));
+                props.Add(new StructureField(XMPConstants.comment, _comment.Value.ToString()));
             if (_name != null)
-                props.Add(new OutputMetadataProperty(XMPConstants.name, _name.Value.ToString()));
+                props.Add(new StructureField(XMPConstants.name, _name.Value.ToString()));
             if (_location != null)
-                props.Add(new OutputMetadataProperty(XMPConstants.location, _location.Value.ToString()));
+                props.Add(new StructureField(XMPConstants.location, _location.Value.ToString()));
             if (_target != null)
-                props.Add(new OutputMetadataProperty(XMPConstants.target, _target.Value.ToString()));
+                props.Add(new StructureField(XMPConstants.target, _target.Value.ToString()));
             if (_type != null)
-                props.Add(new OutputMetadataProperty(XMPConstants.type, _type.Value.ToString()));
+                props.Add(new StructureField(XMPConstants.type, _type.Value.ToString()));
 
             // Returns null, not an empty array, when no field is set. Callers that test for null
             // treat an empty marker the same as no marker.
@@ -200,7 +201,7 @@ namespace ImageGear.Formats.XMP.DynamicMedia
         /// </summary>
         public ImGearXMPMedia() { }
 
-        internal ImGearXMPMedia(OutputMetadataProperty[] properites) : base(properites) { }
+        internal ImGearXMPMedia(StructureField[] properites) : base(properites) { }
 
         /// <summary>
         /// Gets or sets a XMPString value containing the path for a media file. Can be null to unset the value.
@@ -263,29 +264,29 @@ namespace ImageGear.Formats.XMP.DynamicMedia
         /// <summary>
         /// Attributes are ignored, because every media field travels as a named property.
         /// </summary>
-        internal override void _SetAttribute(string name) { }
+        internal override void SetValue(string name) { }
 
         /// <summary>
         /// properites must not be null. Unknown names are skipped, the last duplicate wins, and
         /// fields not present keep their previous value.
         /// </summary>
-        internal override void _SetProperties(OutputMetadataProperty[] properites)
+        internal override void AssignFields(StructureField[] properites)
         {
             for (int i = 0; i < properites.Length; i++)
             {
-                string name = properites[i].name;
+                string name = properites[i].Property;
                 if (name == XMPConstants.path)
-                    _path = ImGearXMPString.Parse(properites[i].value);
+                    _path = ImGearXMPString.Parse(properites[i].Value);
                 else if (name == XMPConstants.track)
-                    _track = ImGearXMPString.Parse(properites[i].value);
+                    _track = ImGearXMPString.Parse(properites[i].Value);
                 else if (name == XMPConstants.startTime)
-                    _startTime = ImGearXMPTime.Parse(properites[i].value);
+                    _startTime = ImGearXMPTime.Parse(properites[i].Value);
                 else if (name == XMPConstants.duration)
-                    _duration = ImGearXMPTime.Parse(properites[i].value);
+                    _duration = ImGearXMPTime.Parse(properites[i].Value);
                 else if (name == XMPConstants.managed)
-                    _managed = ImGearXMPBoolean.Parse(properites[i].value);
+                    _managed = ImGearXMPBoolean.Parse(properites[i].Value);
                 else if (name == XMPConstants.webStatement)
-                    _webStatement = ImGearXMPString.Parse(properites[i].value);
+                    _webStatement = ImGearXMPString.Parse(properites[i].Value);
             }
         }
 
@@ -293,21 +294,21 @@ namespace ImageGear.Formats.XMP.DynamicMedia
         /// Output order is path, track, startTime, duration, managed, webStatement. Null fields are
         /// omitted.
         /// </summary>
-        internal override OutputMetadataProperty[] _GetProperties()
+        internal override StructureField[] GetFields()
         {
-            List<OutputMetadataProperty> props = new List<OutputMetadataProperty>();
+            List<StructureField> props = new List<StructureField>();
             if (_path != null)
-                props.Add(new OutputMetadataProperty(XMPConstants.path, _path.Value.ToString()));
+                props.Add(new StructureField(XMPConstants.path, _path.Value.ToString()));
             if (_track != null)
-                props.Add(new OutputMetadataProperty(XMPConstants.track, _track.Value.ToString()));
+                props.Add(new StructureField(XMPConstants.track, _track.Value.ToString()));
             if (_startTime != null)
-                props.Add(new OutputMetadataProperty(XMPConstants.startTime, _startTime.Value.ToString()));
+                props.Add(new StructureField(XMPConstants.startTime, _startTime.Value.ToString()));
             if (_duration != null)
-                props.Add(new OutputMetadataProperty(XMPConstants.duration, _duration.Value.ToString()));
+                props.Add(new StructureField(XMPConstants.duration, _duration.Value.ToString()));
             if (_managed != null)
-                props.Add(new OutputMetadataProperty(XMPConstants.managed, _managed.Value.ToString()));
+                props.Add(new StructureField(XMPConstants.managed, _managed.Value.ToString()));
             if (_webStatement != null)
-                props.Add(new OutputMetadataProperty(XMPConstants.webStatement, _webStatement.Value.ToString()));
+                props.Add(new StructureField(XMPConstants.webStatement, _webStatement.Value.ToString()));
 
             // Returns null rather than an empty array when nothing is set.
             return props.Count > 0 ? props.ToArray() : null;
@@ -341,7 +342,7 @@ namespace ImageGear.Formats.XMP.DynamicMedia
         /// _GetTimeScaleStretch calls this only with a non-null array, so a stretch read from a
         /// file always has at least one stored property behind it.
         /// </summary>
-        internal ImGearXMPTimeScaleStretch(OutputMetadataProperty[] properites) : base(properites) { }
+        internal ImGearXMPTimeScaleStretch(StructureField[] properites) : base(properites) { }
 
         /// <summary>
         /// Gets or sets a XMPString value that defines what quality algorithm is to be used for the stretch. Can be null to unset the value.
@@ -376,23 +377,23 @@ namespace ImageGear.Formats.XMP.DynamicMedia
         /// Attributes are ignored; quality, frameSize and frameOverlappingPercentage are read only
         /// as named properties.
         /// </summary>
-        internal override void _SetAttribute(string name) { }
+        internal override void SetValue(string name) { }
 
         /// <summary>
         /// Unknown names are skipped, a repeated name keeps its last value, and absent fields stay
         /// as they were.
         /// </summary>
-        internal override void _SetProperties(OutputMetadataProperty[] properites)
+        internal override void AssignFields(StructureField[] properites)
         {
             for (int i = 0; i < properites.Length; i++)
             {
-                string name = properites[i].name;
+                string name = properites[i].Property;
                 if (name == XMPConstants.quality)
-                    _quality = ImGearXMPString.Parse(properites[i].value);
+                    _quality = ImGearXMPString.Parse(properites[i].Value);
                 else if (name == XMPConstants.frameSize)
-                    _frameSize = ImGearXMPReal.Parse(properites[i].value);
+                    _frameSize = ImGearXMPReal.Parse(properites[i].Value);
                 else if (name == XMPConstants.frameOverlappingPercentage)
-                    _frameOverlappingPercentage = ImGearXMPReal.Parse(properites[i].value);
+                    _frameOverlappingPercentage = ImGearXMPReal.Parse(properites[i].Value);
             }
         }
 
@@ -400,15 +401,15 @@ namespace ImageGear.Formats.XMP.DynamicMedia
         /// Writes quality, then frameSize, then frameOverlappingPercentage, skipping any that are
         /// null.
         /// </summary>
-        internal override OutputMetadataProperty[] _GetProperties()
+        internal override StructureField[] GetFields()
         {
-            List<OutputMetadataProperty> props = new List<OutputMetadataProperty>();
+            List<StructureField> props = new List<StructureField>();
             if (_quality != null)
-                props.Add(new OutputMetadataProperty(XMPConstants.quality, _quality.Value.ToString()));
+                props.Add(new StructureField(XMPConstants.quality, _quality.Value.ToString()));
             if (_frameSize != null)
-                props.Add(new OutputMetadataProperty(XMPConstants.frameSize, _frameSize.Value.ToString()));
+                props.Add(new StructureField(XMPConstants.frameSize, _frameSize.Value.ToString()));
             if (_frameOverlappingPercentage != null)
-                props.Add(new OutputMetadataProperty(XMPConstants.frameOverlappingPercentage, _frameOverlappingPercentage.Value.ToString()));
+                props.Add(new StructureField(XMPConstants.frameOverlappingPercentage, _frameOverlappingPercentage.Value.ToString()));
 
             // With no field set this returns null. _SetTimeScaleStretch then passes the same null
             // as it would for a null value, so assigning an empty stretch object clears the stored
@@ -443,7 +444,7 @@ namespace ImageGear.Formats.XMP.DynamicMedia
         /// <summary>
         /// _GetBeatSpliceStretch calls this only when the stored structure has properties.
         /// </summary>
-        internal ImGearXMPBeatSpliceStretch(OutputMetadataProperty[] properites) : base(properites) { }
+        internal ImGearXMPBeatSpliceStretch(StructureField[] properites) : base(properites) { }
 
         /// <summary>
         /// Gets or sets a XMPBoolean value used to designate an audio file’s beat marker. Can be null to unset the value.
@@ -477,23 +478,23 @@ namespace ImageGear.Formats.XMP.DynamicMedia
         /// <summary>
         /// Attributes are ignored for this structure as well.
         /// </summary>
-        internal override void _SetAttribute(string name) { }
+        internal override void SetValue(string name) { }
 
         /// <summary>
         /// Unknown names are skipped, the last duplicate wins, and fields not present keep their
         /// previous value.
         /// </summary>
-        internal override void _SetProperties(OutputMetadataProperty[] properites)
+        internal override void AssignFields(StructureField[] properites)
         {
             for (int i = 0; i < properites.Length; i++)
             {
-                string name = properites[i].name;
+                string name = properites[i].Property;
                 if (name == XMPConstants.useFileBeatsMarker)
-                    _useFileBeatsMarker = ImGearXMPBoolean.Parse(properites[i].value);
+                    _useFileBeatsMarker = ImGearXMPBoolean.Parse(properites[i].Value);
                 else if (name == XMPConstants.riseInDecibel)
-                    _riseInDecibel = ImGearXMPReal.Parse(properites[i].value);
+                    _riseInDecibel = ImGearXMPReal.Parse(properites[i].Value);
                 else if (name == XMPConstants.riseInTimeDuration)
-                    _riseInTimeDuration = ImGearXMPTime.Parse(properites[i].value);
+                    _riseInTimeDuration = ImGearXMPTime.Parse(properites[i].Value);
             }
         }
 
@@ -501,15 +502,15 @@ namespace ImageGear.Formats.XMP.DynamicMedia
         /// Output order is useFileBeatsMarker, riseInDecibel, riseInTimeDuration, with null fields
         /// left out.
         /// </summary>
-        internal override OutputMetadataProperty[] _GetProperties()
+        internal override StructureField[] GetFields()
         {
-            List<OutputMetadataProperty> props = new List<OutputMetadataProperty>();
+            List<StructureField> props = new List<StructureField>();
             if (_useFileBeatsMarker != null)
-                props.Add(new OutputMetadataProperty(XMPConstants.useFileBeatsMarker, _useFileBeatsMarker.Value.ToString()));
+                props.Add(new StructureField(XMPConstants.useFileBeatsMarker, _useFileBeatsMarker.Value.ToString()));
             if (_riseInDecibel != null)
-                props.Add(new OutputMetadataProperty(XMPConstants.riseInDecibel, _riseInDecibel.Value.ToString()));
+                props.Add(new StructureField(XMPConstants.riseInDecibel, _riseInDecibel.Value.ToString()));
             if (_riseInTimeDuration != null)
-                props.Add(new OutputMetadataProperty(XMPConstants.riseInTimeDuration, _riseInTimeDuration.Value.ToString()));
+                props.Add(new StructureField(XMPConstants.riseInTimeDuration, _riseInTimeDuration.Value.ToString()));
 
             // Returns null when nothing is set. _SetBeatSpliceStretch then treats an empty object
             // exactly like null and clears the stored structure.

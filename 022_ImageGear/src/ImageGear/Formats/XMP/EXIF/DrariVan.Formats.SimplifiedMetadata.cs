@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using ImageGear.Core;
+using StructureField = A.StructureField;
 using ImageGear.Formats.EXIF;
 using ImageGear.Formats.TIF;
 using ImageGear.Formats.Common;
@@ -102,7 +103,7 @@ namespace ImageGear.Formats.XMP.EXIF
             // GetStructureElements is passed the prefix registered for this namespace, which may
             // be null, and subPrefix, which never is. A null result means the structure is absent,
             // and then the getter returns null instead of an empty Flash.
-            XMPElement[] structChildren = GetStructureElements(GetNamespacePrefix(name), beginName, subPrefix);
+            StructureField[] structChildren = GetStructureElements(GetNamespacePrefix(name), beginName, subPrefix);
             if (structChildren != null)
                 return new ImGearXMPFlash(structChildren);
             return null;
@@ -112,7 +113,7 @@ namespace ImageGear.Formats.XMP.EXIF
         {
             // A null value becomes a null element list, which is handed on so the setter has no
             // separate clearing path.
-            XMPElement[] structChildren = value == null ? null : value.ToElementList();
+            StructureField[] structChildren = value == null ? null : value.GetFields();
             SetStructureElements(GetNamespacePrefix(name), beginName, subPrefix, name, structChildren);
         }
 
@@ -122,7 +123,7 @@ namespace ImageGear.Formats.XMP.EXIF
         /// </summary>
         internal ImGearXMPCFAPattern GetCFAPattern(string beginName)
         {
-            XMPElement[] structChildren = GetStructureElements(GetNamespacePrefix(name), beginName, subPrefix);
+            StructureField[] structChildren = GetStructureElements(GetNamespacePrefix(name), beginName, subPrefix);
             if (structChildren != null)
                 return new ImGearXMPCFAPattern(structChildren);
             return null;
@@ -130,7 +131,7 @@ namespace ImageGear.Formats.XMP.EXIF
 
         internal void SetCFAPattern(string beginName, ImGearXMPCFAPattern value)
         {
-            XMPElement[] structChildren = value == null ? null : value.ToElementList();
+            StructureField[] structChildren = value == null ? null : value.GetFields();
             SetStructureElements(GetNamespacePrefix(name), beginName, subPrefix, name, structChildren);
         }
 
@@ -139,7 +140,7 @@ namespace ImageGear.Formats.XMP.EXIF
         /// </summary>
         internal ImGearXMPDeviceSettings GetDeviceSettingDescription(string beginName)
         {
-            XMPElement[] structChildren = GetStructureElements(GetNamespacePrefix(name), beginName, subPrefix);
+            StructureField[] structChildren = GetStructureElements(GetNamespacePrefix(name), beginName, subPrefix);
             if (structChildren != null)
                 return new ImGearXMPDeviceSettings(structChildren);
             return null;
@@ -147,7 +148,7 @@ namespace ImageGear.Formats.XMP.EXIF
 
         internal void SetDeviceSettingDescription(string beginName, ImGearXMPDeviceSettings value)
         {
-            XMPElement[] structChildren = value == null ? null : value.ToElementList();
+            StructureField[] structChildren = value == null ? null : value.GetFields();
             SetStructureElements(GetNamespacePrefix(name), beginName, subPrefix, name, structChildren);
         }
 
@@ -157,7 +158,7 @@ namespace ImageGear.Formats.XMP.EXIF
         /// </summary>
         internal ImGearXMPOECFSFR GetOECFSFR(string beginName)
         {
-            XMPElement[] structChildren = GetStructureElements(GetNamespacePrefix(name), beginName, subPrefix);
+            StructureField[] structChildren = GetStructureElements(GetNamespacePrefix(name), beginName, subPrefix);
             if (structChildren != null)
                 return new ImGearXMPOECFSFR(structChildren);
             return null;
@@ -165,7 +166,7 @@ namespace ImageGear.Formats.XMP.EXIF
 
         internal void SetOECFSFR(string beginName, ImGearXMPOECFSFR value)
         {
-            XMPElement[] structChildren = value == null ? null : value.ToElementList();
+            StructureField[] structChildren = value == null ? null : value.GetFields();
             SetStructureElements(GetNamespacePrefix(name), beginName, subPrefix, name, structChildren);
         }
         #region EXIF namespace properties
@@ -726,7 +727,7 @@ namespace ImageGear.Formats.XMP.DynamicMedia
         public ImGearXMPProjectLink()
         {
         }
-        internal ImGearXMPProjectLink(XMPElement[] values) : 
+        internal ImGearXMPProjectLink(StructureField[] values) : 
             base(values)
         {
         }
@@ -743,7 +744,7 @@ namespace ImageGear.Formats.XMP.DynamicMedia
             set { m_path = value; }
         }
 
-        internal override void Parse(string value)
+        internal override void SetValue(string value)
         {
         }
 
@@ -751,11 +752,11 @@ namespace ImageGear.Formats.XMP.DynamicMedia
         /// Only "type" and "path" are read; other element names are ignored. If a name repeats, the
         /// last occurrence wins. A null array throws on values.Length.
         /// </summary>
-        internal override void Parse(XMPElement[] values)
+        internal override void AssignFields(StructureField[] values)
         {
             for (int i = 0; i < values.Length; i++)
             {
-                switch (values[i].Name)
+                switch (values[i].Property)
                 {
                     case "type":
                         {
@@ -774,16 +775,16 @@ namespace ImageGear.Formats.XMP.DynamicMedia
         /// <summary>
         /// Members that are null are omitted, and "type" is always written before "path".
         /// </summary>
-        internal override XMPElement[] ToElementList()
+        internal override StructureField[] GetFields()
         {
-            List<XMPElement> list = new List<XMPElement>();
+            List<StructureField> list = new List<StructureField>();
             if (m_type != null)
             {
-                list.Add(new XMPElement("type", m_type.Value));
+                list.Add(new StructureField("type", m_type.Value));
             }
             if (m_path != null)
             {
-                list.Add(new XMPElement("path", m_path.Value));
+                list.Add(new StructureField("path", m_path.Value));
             }
             // When neither member is set, the result is null rather than an empty array. Callers
             // treat null as "no structure".
@@ -813,7 +814,7 @@ namespace ImageGear.Formats.XMP.DynamicMedia
         public ImGearXMPTime()
         {
         }
-        internal ImGearXMPTime(XMPElement[] values) :
+        internal ImGearXMPTime(StructureField[] values) :
             base(values)
         {
         }
@@ -830,7 +831,7 @@ namespace ImageGear.Formats.XMP.DynamicMedia
             set { m_scale = value; }
         }
 
-        internal override void Parse(string value)
+        internal override void SetValue(string value)
         {
         }
 
@@ -842,11 +843,11 @@ namespace ImageGear.Formats.XMP.DynamicMedia
         /// <summary>
         /// Unknown element names are ignored, and a repeated name overwrites the earlier one.
         /// </summary>
-        internal override void Parse(XMPElement[] values)
+        internal override void AssignFields(StructureField[] values)
         {
             for (int i = 0; i < values.Length; i++)
             {
-                switch (values[i].Name)
+                switch (values[i].Property)
                 {
                     case "value":
                         {
@@ -872,18 +873,18 @@ namespace ImageGear.Formats.XMP.DynamicMedia
         /// Null members are skipped, "value" comes before "scale", and the result is null when both
         /// are unset.
         /// </summary>
-        internal override XMPElement[] ToElementList()
+        internal override StructureField[] GetFields()
         {
-            List<XMPElement> list = new List<XMPElement>();
+            List<StructureField> list = new List<StructureField>();
             if (m_value != null)
             {
                 // The integer is written with ToString, which uses current-culture formatting.
                 // Parsing it back relies on int.Parse accepting that same text.
-                list.Add(new XMPElement("value", m_value.Value.ToString()));
+                list.Add(new StructureField("value", m_value.Value.ToString()));
             }
             if (m_scale != null)
             {
-                list.Add(new XMPElement("scale", m_scale.Value.ToString()));
+                list.Add(new StructureField("scale", m_scale.Value.ToString()));
             }
             if (list.Count > 0)
             {
@@ -911,7 +912,7 @@ namespace ImageGear.Formats.XMP.DynamicMedia
         public ImGearXMPTimecode()
         {
         }
-        internal ImGearXMPTimecode(XMPElement[] values) :
+        internal ImGearXMPTimecode(StructureField[] values) :
             base(values)
         {
         }
@@ -928,18 +929,18 @@ namespace ImageGear.Formats.XMP.DynamicMedia
             set { m_timeFormat = value; }
         }
 
-        internal override void Parse(string value)
+        internal override void SetValue(string value)
         {
         }
         /// <summary>
         /// Matching is case-sensitive on "timeValue" and "timeFormat". Other names are skipped, and
         /// a repeated name keeps its last value.
         /// </summary>
-        internal override void Parse(XMPElement[] values)
+        internal override void AssignFields(StructureField[] values)
         {
             for (int i = 0; i < values.Length; i++)
             {
-                switch (values[i].Name)
+                switch (values[i].Property)
                 {
                     case "timeValue":
                         {
@@ -959,16 +960,16 @@ namespace ImageGear.Formats.XMP.DynamicMedia
         /// Null members are skipped, "timeValue" is written before "timeFormat", and an empty
         /// structure yields null instead of an empty array.
         /// </summary>
-        internal override XMPElement[] ToElementList()
+        internal override StructureField[] GetFields()
         {
-            List<XMPElement> list = new List<XMPElement>();
+            List<StructureField> list = new List<StructureField>();
             if (m_timeValue != null)
             {
-                list.Add(new XMPElement("timeValue", m_timeValue.Value));
+                list.Add(new StructureField("timeValue", m_timeValue.Value));
             }
             if (m_timeFormat != null)
             {
-                list.Add(new XMPElement("timeFormat", m_timeFormat.Value));
+                list.Add(new StructureField("timeFormat", m_timeFormat.Value));
             }
             if (list.Count > 0)
             {

@@ -17,7 +17,7 @@ namespace ImageGear.Formats.XMP.EXIF
 		public ImGearXMPDeviceSettings()
 		{
 		}
-		internal ImGearXMPDeviceSettings(EVC[] values) : base(values)
+		internal ImGearXMPDeviceSettings(StructureField[] values) : base(values)
 		{
 		}
 		public ImGearXMPInteger Columns
@@ -53,48 +53,48 @@ namespace ImageGear.Formats.XMP.EXIF
 				settings = value;
 			}
 		}
-		internal override void SD(string value)
+		internal override void SetValue(string value)
 		{
 		}
 		/// <summary>
 		/// Unknown names are ignored, and a repeated name keeps its last value.
 		/// </summary>
-		internal override void SD(EVC[] values)
+		internal override void AssignFields(StructureField[] values)
 		{
 			for (int i = 0; i < values.Length; i++)
 			{
-				string name = values[i].A;
+				string name = values[i].Property;
 				if (name == "Columns")
 				{
-					columns = ImGearXMPInteger.UD(values[i].B);
+					columns = ImGearXMPInteger.UD(values[i].Value);
 				}
 				else if (name == "Rows")
 				{
-					rows = ImGearXMPInteger.UD(values[i].B);
+					rows = ImGearXMPInteger.UD(values[i].Value);
 				}
 				else if (name == "Settings")
 				{
-					settings = ImGearXMPSeq<ImGearXMPString>.D(values[i].B);
+					settings = ImGearXMPSeq<ImGearXMPString>.D(values[i].Value);
 				}
 			}
 		}
 		/// <summary>
 		/// Writes only the set fields. Returns null when all three are null.
 		/// </summary>
-		internal override EVC[] TD()
+		internal override StructureField[] GetFields()
 		{
-			List<EVC> list = new List<EVC>();
+			List<StructureField> list = new List<StructureField>();
 			if (columns != null)
 			{
-				list.Add(new EVC("Columns", columns.Value.ToString()));
+				list.Add(new StructureField("Columns", columns.Value.ToString()));
 			}
 			if (rows != null)
 			{
-				list.Add(new EVC("Rows", rows.Value.ToString()));
+				list.Add(new StructureField("Rows", rows.Value.ToString()));
 			}
 			if (settings != null)
 			{
-				list.Add(new EVC("Settings", settings.ToString()));
+				list.Add(new StructureField("Settings", settings.ToString()));
 			}
 			if (list.Count > 0)
 			{

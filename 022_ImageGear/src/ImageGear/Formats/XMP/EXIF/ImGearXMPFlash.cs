@@ -20,7 +20,7 @@ namespace ImageGear.Formats.XMP.EXIF
 		public ImGearXMPFlash()
 		{
 		}
-		internal ImGearXMPFlash(EVC[] values) : base(values)
+		internal ImGearXMPFlash(StructureField[] values) : base(values)
 		{
 		}
 		public ImGearXMPBoolean Fired
@@ -78,37 +78,37 @@ namespace ImageGear.Formats.XMP.EXIF
 				redEyeMode = value;
 			}
 		}
-		internal override void SD(string value)
+		internal override void SetValue(string value)
 		{
 		}
 		/// <summary>
 		/// Each field name must match the one TD writes, or a value written out will not be read
 		/// back. Unknown names are ignored, and a repeated name keeps its last value.
 		/// </summary>
-		internal override void SD(EVC[] values)
+		internal override void AssignFields(StructureField[] values)
 		{
 			for (int i = 0; i < values.Length; i++)
 			{
-				string name = values[i].A;
+				string name = values[i].Property;
 				if (name == "Fired")
 				{
-					fired = ImGearXMPBoolean.UD(values[i].B);
+					fired = ImGearXMPBoolean.UD(values[i].Value);
 				}
 				else if (name == "Return")
 				{
-					flashReturn = ImGearXMPEnum<ImGearEXIFFlashReturn>.UD(values[i].B);
+					flashReturn = ImGearXMPEnum<ImGearEXIFFlashReturn>.UD(values[i].Value);
 				}
 				else if (name == "Mode")
 				{
-					mode = ImGearXMPEnum<ImGearEXIFFlashMode>.UD(values[i].B);
+					mode = ImGearXMPEnum<ImGearEXIFFlashMode>.UD(values[i].Value);
 				}
 				else if (name == "Function")
 				{
-					function = ImGearXMPBoolean.UD(values[i].B);
+					function = ImGearXMPBoolean.UD(values[i].Value);
 				}
 				else if (name == "RedEyeMode")
 				{
-					redEyeMode = ImGearXMPBoolean.UD(values[i].B);
+					redEyeMode = ImGearXMPBoolean.UD(values[i].Value);
 				}
 			}
 		}
@@ -116,28 +116,28 @@ namespace ImageGear.Formats.XMP.EXIF
 		/// Only fields that are set are written, in a fixed order. Returns null when all five are
 		/// null.
 		/// </summary>
-		internal override EVC[] TD()
+		internal override StructureField[] GetFields()
 		{
-			List<EVC> list = new List<EVC>();
+			List<StructureField> list = new List<StructureField>();
 			if (fired != null)
 			{
-				list.Add(new EVC("Fired", fired.Value.ToString()));
+				list.Add(new StructureField("Fired", fired.Value.ToString()));
 			}
 			if (flashReturn != null)
 			{
-				list.Add(new EVC("Return", flashReturn.Value.ToString()));
+				list.Add(new StructureField("Return", flashReturn.Value.ToString()));
 			}
 			if (mode != null)
 			{
-				list.Add(new EVC("Mode", mode.Value.ToString()));
+				list.Add(new StructureField("Mode", mode.Value.ToString()));
 			}
 			if (function != null)
 			{
-				list.Add(new EVC("Function", function.Value.ToString()));
+				list.Add(new StructureField("Function", function.Value.ToString()));
 			}
 			if (redEyeMode != null)
 			{
-				list.Add(new EVC("RedEyeMode", redEyeMode.Value.ToString()));
+				list.Add(new StructureField("RedEyeMode", redEyeMode.Value.ToString()));
 			}
 			if (list.Count > 0)
 			{

@@ -80,7 +80,7 @@ namespace ImageGear.Formats.XMP.EXIF
 				directionValue = value;
 			}
 		}
-		internal override void SD(string value)
+		internal override void SetValue( string value)
 		{
 		}
 	}

@@ -19,7 +19,7 @@ namespace ImageGear.Formats.XMP.EXIF
 		public ImGearXMPOECFSFR()
 		{
 		}
-		internal ImGearXMPOECFSFR(EVC[] items) : base(items)
+		internal ImGearXMPOECFSFR(StructureField[] items) : base(items)
 		{
 		}
 		public ImGearXMPInteger Columns
@@ -66,32 +66,32 @@ namespace ImageGear.Formats.XMP.EXIF
 				values = value;
 			}
 		}
-		internal override void SD(string value)
+		internal override void SetValue(string value)
 		{
 		}
 		/// <summary>
 		/// Unknown field names are ignored, and a repeated name keeps its last value.
 		/// </summary>
-		internal override void SD(EVC[] items)
+		internal override void AssignFields(StructureField[] items)
 		{
 			for (int i = 0; i < items.Length; i++)
 			{
-				string name = items[i].A;
+				string name = items[i].Property;
 				if (name == "Columns")
 				{
-					columns = ImGearXMPInteger.UD(items[i].B);
+					columns = ImGearXMPInteger.UD(items[i].Value);
 				}
 				else if (name == "Rows")
 				{
-					rows = ImGearXMPInteger.UD(items[i].B);
+					rows = ImGearXMPInteger.UD(items[i].Value);
 				}
 				else if (name == "Names")
 				{
-					names = ImGearXMPSeq<ImGearXMPString>.D(items[i].B);
+					names = ImGearXMPSeq<ImGearXMPString>.D(items[i].Value);
 				}
 				else if (name == "Values")
 				{
-					values = ImGearXMPSeq<ImGearXMPRational>.D(items[i].B);
+					values = ImGearXMPSeq<ImGearXMPRational>.D(items[i].Value);
 				}
 			}
 		}
@@ -99,24 +99,24 @@ namespace ImageGear.Formats.XMP.EXIF
 		/// Integers are written through Value and sequences through their own ToString. Returns
 		/// null when no field is set.
 		/// </summary>
-		internal override EVC[] TD()
+		internal override StructureField[] GetFields()
 		{
-			List<EVC> list = new List<EVC>();
+			List<StructureField> list = new List<StructureField>();
 			if (columns != null)
 			{
-				list.Add(new EVC("Columns", columns.Value.ToString()));
+				list.Add(new StructureField("Columns", columns.Value.ToString()));
 			}
 			if (rows != null)
 			{
-				list.Add(new EVC("Rows", rows.Value.ToString()));
+				list.Add(new StructureField("Rows", rows.Value.ToString()));
 			}
 			if (names != null)
 			{
-				list.Add(new EVC("Names", names.ToString()));
+				list.Add(new StructureField("Names", names.ToString()));
 			}
 			if (values != null)
 			{
-				list.Add(new EVC("Values", values.ToString()));
+				list.Add(new StructureField("Values", values.ToString()));
 			}
 			if (list.Count > 0)
 			{

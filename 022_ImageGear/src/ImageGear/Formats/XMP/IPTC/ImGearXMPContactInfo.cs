@@ -22,7 +22,7 @@ namespace ImageGear.Formats.XMP.IPTC
 		public ImGearXMPContactInfo()
 		{
 		}
-		internal ImGearXMPContactInfo(EVC[] values) : base(values)
+		internal ImGearXMPContactInfo(StructureField[] values) : base(values)
 		{
 		}
 		public ImGearXMPString CiAdrCity
@@ -113,43 +113,43 @@ namespace ImageGear.Formats.XMP.IPTC
 				workUrl = value;
 			}
 		}
-		internal override void SD(string value)
+		internal override void SetValue(string value)
 		{
 		}
 		/// <summary>
 		/// Names other than the eight listed are ignored. A name that appears twice keeps its last
 		/// value. Fields missing from values keep whatever they held before.
 		/// </summary>
-		internal override void SD(EVC[] values)
+		internal override void AssignFields(StructureField[] values)
 		{
 			for (int i = 0; i < values.Length; i++)
 			{
-				string name = values[i].A;
+				string name = values[i].Property;
 				switch (name)
 				{
 					case "CiAdrCity":
-						city = ImGearXMPString.UD(values[i].B);
+						city = ImGearXMPString.UD(values[i].Value);
 						break;
 					case "CiAdrCtry":
-						country = ImGearXMPString.UD(values[i].B);
+						country = ImGearXMPString.UD(values[i].Value);
 						break;
 					case "CiAdrExtadr":
-						extendedAddress = ImGearXMPString.UD(values[i].B);
+						extendedAddress = ImGearXMPString.UD(values[i].Value);
 						break;
 					case "CiAdrPcode":
-						postalCode = ImGearXMPString.UD(values[i].B);
+						postalCode = ImGearXMPString.UD(values[i].Value);
 						break;
 					case "CiAdrRegion":
-						region = ImGearXMPString.UD(values[i].B);
+						region = ImGearXMPString.UD(values[i].Value);
 						break;
 					case "CiEmailWork":
-						workEmail = ImGearXMPString.UD(values[i].B);
+						workEmail = ImGearXMPString.UD(values[i].Value);
 						break;
 					case "CiTelWork":
-						workPhone = ImGearXMPString.UD(values[i].B);
+						workPhone = ImGearXMPString.UD(values[i].Value);
 						break;
 					case "CiURLWork":
-						workUrl = ImGearXMPString.UD(values[i].B);
+						workUrl = ImGearXMPString.UD(values[i].Value);
 						break;
 				}
 			}
@@ -159,40 +159,40 @@ namespace ImageGear.Formats.XMP.IPTC
 		/// field null gives null rather than an empty array, so the caller receives no values for
 		/// it.
 		/// </summary>
-		internal override EVC[] TD()
+		internal override StructureField[] GetFields()
 		{
-			List<EVC> list = new List<EVC>();
+			List<StructureField> list = new List<StructureField>();
 			if (city != null)
 			{
-				list.Add(new EVC("CiAdrCity", city.Value.ToString()));
+				list.Add(new StructureField("CiAdrCity", city.Value.ToString()));
 			}
 			if (country != null)
 			{
-				list.Add(new EVC("CiAdrCtry", country.Value.ToString()));
+				list.Add(new StructureField("CiAdrCtry", country.Value.ToString()));
 			}
 			if (extendedAddress != null)
 			{
-				list.Add(new EVC("CiAdrExtadr", extendedAddress.Value.ToString()));
+				list.Add(new StructureField("CiAdrExtadr", extendedAddress.Value.ToString()));
 			}
 			if (postalCode != null)
 			{
-				list.Add(new EVC("CiAdrPcode", postalCode.Value.ToString()));
+				list.Add(new StructureField("CiAdrPcode", postalCode.Value.ToString()));
 			}
 			if (region != null)
 			{
-				list.Add(new EVC("CiAdrRegion", region.Value.ToString()));
+				list.Add(new StructureField("CiAdrRegion", region.Value.ToString()));
 			}
 			if (workEmail != null)
 			{
-				list.Add(new EVC("CiEmailWork", workEmail.Value.ToString()));
+				list.Add(new StructureField("CiEmailWork", workEmail.Value.ToString()));
 			}
 			if (workPhone != null)
 			{
-				list.Add(new EVC("CiTelWork", workPhone.Value.ToString()));
+				list.Add(new StructureField("CiTelWork", workPhone.Value.ToString()));
 			}
 			if (workUrl != null)
 			{
-				list.Add(new EVC("CiURLWork", workUrl.Value.ToString()));
+				list.Add(new StructureField("CiURLWork", workUrl.Value.ToString()));
 			}
 			if (list.Count > 0)
 			{

@@ -3,6 +3,7 @@ using System;
 using System.Collections.Generic;
 
 using ImageGear.Core;
+using StructureField = A.StructureField;
 
 
 
@@ -41,9 +42,9 @@ namespace ImageGear.Formats.XMP.MediaManagement
         /// <summary>
         /// Shares the field parsing with InternalParse, so both paths accept the same names.
         /// </summary>
-        internal ImGearXMPResourceEvent(FieldValuePair[] fieldsValues)
+        internal ImGearXMPResourceEvent(StructureField[] fieldsValues)
         {
-            InternalParse(fieldsValues);        
+            AssignFields(fieldsValues);        
         }
 
         /// <summary>
@@ -91,18 +92,18 @@ namespace ImageGear.Formats.XMP.MediaManagement
             set { when = value; }
         }
 
-        internal override void InternalParse(string value)
+        internal override void SetValue(string value)
         { }
 
         /// <summary>
         /// Unrecognized field names are skipped; a repeated name overwrites the earlier value. The
         /// "when" field is parsed as a date.
         /// </summary>
-        internal override void InternalParse(FieldValuePair[] fieldsValues)
+        internal override void AssignFields(StructureField[] fieldsValues)
         {
             for (int i = 0; i < fieldsValues.Length; ++i)
             {
-                switch (fieldsValues[i].Field)
+                switch (fieldsValues[i].Property)
                 {
                     case "action":
                         action = ImGearXMPString.Parse(fieldsValues[i].Value);
@@ -131,24 +132,24 @@ namespace ImageGear.Formats.XMP.MediaManagement
         /// Only set fields are written; the date is written through its own ToString, and an
         /// all-empty event yields null.
         /// </summary>
-        internal override FieldValuePair[] InternalContent()
+        internal override StructureField[] GetFields()
         {
-            List<FieldValuePair> pairs = new List<FieldValuePair>();
+            List<StructureField> pairs = new List<StructureField>();
 
             if (action != null)
-                pairs.Add(new FieldValuePair("action", action.Value.ToString()));
+                pairs.Add(new StructureField("action", action.Value.ToString()));
 
             if (instanceID != null)
-                pairs.Add(new FieldValuePair("instanceID", instanceID.Value.ToString()));
+                pairs.Add(new StructureField("instanceID", instanceID.Value.ToString()));
 
             if (parameters != null)
-                pairs.Add(new FieldValuePair("parameters", parameters.Value.ToString()));
+                pairs.Add(new StructureField("parameters", parameters.Value.ToString()));
 
             if (softwareAgent != null)
-                pairs.Add(new FieldValuePair("softwareAgent", softwareAgent.Value.ToString()));
+                pairs.Add(new StructureField("softwareAgent", softwareAgent.Value.ToString()));
 
             if (when != null)
-                pairs.Add(new FieldValuePair("when", when.ToString()));
+                pairs.Add(new StructureField("when", when.ToString()));
 
             if (pairs.Count > 0)
                 return pairs.ToArray();

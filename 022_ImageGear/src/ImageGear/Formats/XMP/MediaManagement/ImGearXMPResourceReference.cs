@@ -1,6 +1,7 @@
 using System.Collections.Generic;
 
 using ImageGear.Core;
+using StructureField = A.StructureField;
 
 
 
@@ -45,11 +46,11 @@ namespace ImageGear.Formats.XMP.MediaManagement
         /// Fills fields from name/value pairs; unknown names are ignored, and a repeated name keeps
         /// the last value. The field names are case sensitive.
         /// </summary>
-        internal ImGearXMPResourceReference(FieldValuePair[] fieldsValues)
+        internal ImGearXMPResourceReference(StructureField[] fieldsValues)
         {
             for (int i = 0; i < fieldsValues.Length; ++i)
             {
-                switch (fieldsValues[i].Field)
+                switch (fieldsValues[i].Property)
                 {
                     case "instanceID":
                         instanceID = new ImGearXMPString(fieldsValues[i].Value);
@@ -171,46 +172,46 @@ namespace ImageGear.Formats.XMP.MediaManagement
             set { manageUI = value; }
         }
 
-        internal override void InternalParse(string value)
+        internal override void SetValue(string value)
         { }
 
-        internal override void InternalParse(FieldValuePair[] fieldsValues)
+        internal override void AssignFields(StructureField[] fieldsValues)
         { }
 
         /// <summary>
         /// Emits only the fields that are set, in a fixed order; with nothing set it returns null
         /// rather than an empty array, so callers must check for null.
         /// </summary>
-        internal override FieldValuePair[] InternalContent()
+        internal override StructureField[] GetFields()
         {
-            List<FieldValuePair> pairs = new List<FieldValuePair>();
+            List<StructureField> pairs = new List<StructureField>();
 
             if (instanceID != null)
-                pairs.Add(new FieldValuePair("instanceID", instanceID.Value));
+                pairs.Add(new StructureField("instanceID", instanceID.Value));
 
             if (documentID != null)
-                pairs.Add(new FieldValuePair("documentID", documentID.Value));
+                pairs.Add(new StructureField("documentID", documentID.Value));
 
             if (versionID != null)
-                pairs.Add(new FieldValuePair("versionID", versionID.Value));
+                pairs.Add(new StructureField("versionID", versionID.Value));
 
             if (renditionClass != null)
-                pairs.Add(new FieldValuePair("renditionClass", renditionClass.Value));
+                pairs.Add(new StructureField("renditionClass", renditionClass.Value));
 
             if (renditionParams != null)
-                pairs.Add(new FieldValuePair("renditionParams", renditionParams.Value));
+                pairs.Add(new StructureField("renditionParams", renditionParams.Value));
 
             if (manager != null)
-                pairs.Add(new FieldValuePair("manager", manager.Value));
+                pairs.Add(new StructureField("manager", manager.Value));
 
             if (managerVariant != null)
-                pairs.Add(new FieldValuePair("managerVariant", managerVariant.Value));
+                pairs.Add(new StructureField("managerVariant", managerVariant.Value));
 
             if (manageTo != null)
-                pairs.Add(new FieldValuePair("manageTo", manageTo.Value));
+                pairs.Add(new StructureField("manageTo", manageTo.Value));
 
             if (manageUI != null)
-                pairs.Add(new FieldValuePair("manageUI", manageUI.Value));
+                pairs.Add(new StructureField("manageUI", manageUI.Value));
 
             if (pairs.Count > 0)
                 return pairs.ToArray();

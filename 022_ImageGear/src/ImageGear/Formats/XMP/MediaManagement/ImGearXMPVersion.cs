@@ -3,6 +3,7 @@ using System;
 using System.Collections.Generic;
 
 using ImageGear.Core;
+using StructureField = A.StructureField;
 
 
 
@@ -42,7 +43,7 @@ namespace ImageGear.Formats.XMP.MediaManagement
         /// Passes the pairs to the base constructor, which this class does not show; this class's
         /// own field handling is in InternalParse.
         /// </summary>
-        internal ImGearXMPVersion(FieldValuePair[] fieldsValues)
+        internal ImGearXMPVersion(StructureField[] fieldsValues)
             : base(fieldsValues)
         { }
 
@@ -91,18 +92,18 @@ namespace ImageGear.Formats.XMP.MediaManagement
             set { version_ = value; }
         }
 
-        internal override void InternalParse(string value)
+        internal override void SetValue(string value)
         { }
 
         /// <summary>
         /// Skips unknown names; the nested "event" value comes from ImGearXMPResourceEvent.Parse,
         /// which always returns null, so this field stays null after parsing.
         /// </summary>
-        internal override void InternalParse(FieldValuePair[] fieldsValues)
+        internal override void AssignFields(StructureField[] fieldsValues)
         {
             for (int i = 0; i < fieldsValues.Length; ++i)
             {
-                switch (fieldsValues[i].Field)
+                switch (fieldsValues[i].Property)
                 {
                     case "comments":
                         comments = ImGearXMPString.Parse(fieldsValues[i].Value);
@@ -131,24 +132,24 @@ namespace ImageGear.Formats.XMP.MediaManagement
         /// Writes only the fields that are set; the nested event is written through its ToString,
         /// and nothing set yields null.
         /// </summary>
-        internal override FieldValuePair[] InternalContent()
+        internal override StructureField[] GetFields()
         {
-            List<FieldValuePair> pairs = new List<FieldValuePair>();
+            List<StructureField> pairs = new List<StructureField>();
 
             if (comments != null)
-                pairs.Add(new FieldValuePair("comments", comments.Value.ToString()));
+                pairs.Add(new StructureField("comments", comments.Value.ToString()));
 
             if (event_ != null)
-                pairs.Add(new FieldValuePair("event", event_.ToString()));
+                pairs.Add(new StructureField("event", event_.ToString()));
 
             if (modifyDate != null)
-                pairs.Add(new FieldValuePair("modifyDate", modifyDate.ToString()));
+                pairs.Add(new StructureField("modifyDate", modifyDate.ToString()));
 
             if (modifier != null)
-                pairs.Add(new FieldValuePair("modifier", modifier.Value.ToString()));
+                pairs.Add(new StructureField("modifier", modifier.Value.ToString()));
 
             if (version_ != null)
-                pairs.Add(new FieldValuePair("version", version_.Value.ToString()));
+                pairs.Add(new StructureField("version", version_.Value.ToString()));
 
             if (pairs.Count > 0)
                 return pairs.ToArray();
