@@ -31,12 +31,12 @@ namespace ImageGear.Formats.XMP.DynamicMedia
         static string _name = ImGearXMPMarker.Namespace;
         static string _prefix = ImGearXMPMarker.Prefix;
 
-        internal override string _Name
+        internal override string Uri
         {
             get { return _name; }
         }
 
-        internal override string _Prefix
+        internal override string Prefix
         {
             get { return _prefix; }
         }

@@ -27,7 +27,7 @@ namespace ImageGear.Formats.XMP.EXIF
         private static string name = "exif";
         private static string prefix = "exif";
 
-        internal override string Name
+        internal override string Uri
         {
             get
             {
@@ -35,7 +35,7 @@ namespace ImageGear.Formats.XMP.EXIF
             }
         }
 
-        internal override string XmlNsPrefix
+        internal override string Prefix
         {
             get
             {
@@ -633,7 +633,7 @@ namespace ImageGear.Formats.XMP.EXIFAux
         private static string name = "aux";
         private static string prefix = "aux";
 
-        internal override string Name
+        internal override string Uri
         {
             get
             {
@@ -641,7 +641,7 @@ namespace ImageGear.Formats.XMP.EXIFAux
             }
         }
 
-        internal override string XmlNsPrefix
+        internal override string Prefix
         {
             get
             {

@@ -23,14 +23,14 @@ namespace ImageGear.Formats.XMP.IPTC
 		public ImGearIPTC4XMPCoreMetadata()
 		{
 		}
-		internal override string G
+		internal override string Uri
 		{
 			get
 			{
 				return ImGearIPTC4XMPCoreMetadata.nodeName;
 			}
 		}
-		internal override string H
+		internal override string Prefix
 		{
 			get
 			{

@@ -10,21 +10,21 @@ namespace ImageGear.Formats.XMP.MediaManagement
 	public class ImGearMediaManagementXMPMetadata : ImGearXMPFormatMetadata
 	{
 		private const string NamespaceUri = "http://ns.adobe.com/xap/1.0/mm/";
-		private const string Prefix = "xmpMM";
+		private const string NamespacePrefix = "xmpMM";
 		internal ImGearMediaManagementXMPMetadata(ImGearMetadataTree tree) : base(tree)
 		{
 		}
 		public ImGearMediaManagementXMPMetadata()
 		{
 		}
-		internal override string G
+		internal override string Uri
 		{
 			get
 			{
 				return MVC.B(4150);
 			}
 		}
-		internal override string H
+		internal override string Prefix
 		{
 			get
 			{

@@ -28,11 +28,11 @@ namespace ImageGear.Formats.XMP.MicrosoftPhoto
             : base()
         { }
 
-        internal override string FormatName
+        internal override string Prefix
         {
             get { return Name; }
         }
-        internal override string FormatNamespace
+        internal override string Uri
         {
             get { return Namespace; }
         }

@@ -26,11 +26,11 @@ namespace ImageGear.Formats.XMP.PagedText
             : base()
         { }
 
-        internal override string FormatName
+        internal override string Prefix
         {
             get { return Name; }
         }
-        internal override string FormatNamespace
+        internal override string Uri
         {
             get { return Namespace; }
         }

@@ -27,11 +27,11 @@ namespace ImageGear.Formats.XMP.RightsManagement
             : base()
         { }
 
-        internal override string FormatName
+        internal override string Prefix
         {
             get { return Name; }
         }
-        internal override string FormatNamespace
+        internal override string Uri
         {
             get { return Namespace; }
         }

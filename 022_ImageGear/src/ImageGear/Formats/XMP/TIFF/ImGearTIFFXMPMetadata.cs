@@ -33,11 +33,11 @@ namespace ImageGear.Formats.XMP.TIFF
             : base()
         { }
 
-        internal override string FormatName
+        internal override string Prefix
         {
             get { return Name; }
         }
-        internal override string FormatNamespace
+        internal override string Uri
         {
             get { return Namespace; }
         }
