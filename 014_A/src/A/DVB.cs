@@ -1,7 +1,7 @@
 namespace A
 {
 	/// <summary>
-	/// GIF format. Every operation delegates to a fresh UWB, so no state is kept between calls.
+	/// Cursor (CUR) format. Every operation delegates to a fresh UWB, so no state is kept between calls.
 	/// </summary>
 	class DVB : LY
 	{
@@ -15,7 +15,7 @@ namespace A
 		}
 		private void IQ()
 		{
-			A = ImageGear.Formats.ImGearFormats.fcioFORMAT_GIF;
+			A = ImageGear.Formats.ImGearFormats.CUR;
 			B = GFC.B(2008);
 			C = GFC.B(2015);
 			D = GFC.B(2044);
@@ -28,9 +28,9 @@ namespace A
 		public override bool JP(VDB A)
 		{
 			UWB u = new UWB();
-			// Detection and saving both use the UWB.NWB.B variant, so loaded files match the ones
+			// Detection and saving both use the UWB.NWB.Cursor variant, so loaded files match the ones
 			// this class writes.
-			return (u.TDB(A, UWB.NWB.B));
+			return (u.TDB(A, UWB.NWB.Cursor));
 		}
 
 		public override IY RP(VDB A, int B, bool C, BY D)
@@ -46,7 +46,7 @@ namespace A
 													ImageGear.Formats.ImGearSaveOptions F, BY G)
 		{
 			UWB u = new UWB();
-			u.QDB(A, B, D, G, UWB.NWB.B, F);
+			u.QDB(A, B, D, G, UWB.NWB.Cursor, F);
 		}
 		public override void TP(ImageGear.Core.ImGearRasterPage A, VDB B, IY C)
 		{

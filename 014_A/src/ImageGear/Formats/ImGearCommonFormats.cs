@@ -43,28 +43,16 @@ namespace ImageGear.Formats
         }
 
         /// <summary>
-        /// This version of Initialize also lets you specify the path to the
-        /// native binaries used by the common formats.
-        /// If the path cannot be set, a warning is raised and the formats
-        /// stay initialized.
+        /// This version of Initialize also takes the path to the native
+        /// binaries of the common formats. The native (igpict1) path is left
+        /// out of this build, so the formats are initialized and the path is
+        /// not used.
         /// </summary>
         /// <param name="binaryPath">A fully-qualified path or a relative path
         /// to the native binaries.</param>
         public static void Initialize(string binaryPath)
         {
-            // Formats are initialized before the path is applied, so a bad path only raises a
-            // warning and leaves them usable.
             Initialize();
-
-            try
-            {
-                OYB.D(binaryPath);
-            }
-            catch
-            {
-                ImGearWarning.D(ImGearErrorCodes.DLLNotFound,
-                    GFC.B(27100));
-            }
         }
 
         /// <summary>
@@ -74,7 +62,8 @@ namespace ImageGear.Formats
         /// </returns>
         public static IImGearFormat CreatePngFormat()
         {
-            return new HXB();
+            // HXB (over the native igpict1 library) is left out: the managed PNG filter stands in.
+            return new DZB();
         }
         
 
@@ -84,12 +73,19 @@ namespace ImageGear.Formats
         /// <returns>An IImGearFormat interface to a JPEG format.</returns>
         public static IImGearFormat CreateJpegFormat()
         {
-            return new BXB();
+            // BXB (over the native igpict1 library) is left out: the managed JPEG filter stands in.
+            return new WZB();
         }
 
         internal static WZB GetCommonFilter()
         {
             return Common;
+        }
+
+        /// <summary>GetCommonFilter under the name the other parts call.</summary>
+        internal static WZB B()
+        {
+            return GetCommonFilter();
         }
 
         internal static WZB.UZB GetCommonFilterData()
@@ -99,6 +95,12 @@ namespace ImageGear.Formats
             return ((WZB.UZB)((HY)ImGearFileFormats.Filters.Get(
                 ImGearFormats.ImageGear_Common)).PP());
         }
+
+        /// <summary>GetCommonFilterData under the name the other parts call.</summary>
+        internal static WZB.UZB C()
+        {
+            return GetCommonFilterData();
+        }
         
         private static void RegisterFilters(ImGearFileFilters filters)
         {
@@ -106,7 +108,8 @@ namespace ImageGear.Formats
             filters.Add(new SCC());
             filters.Add(Common);
             filters.Add(new DZB());
-            filters.Add(new EWB());
+            // GIF: the core's GIF filter, registered here under the name EWB in the first commit
+            filters.Add(new PngCodec.GifFormat());
             filters.Add(new OUB());
             filters.Add(new CVB());
             filters.Add(new UWB());
