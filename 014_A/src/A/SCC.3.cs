@@ -374,7 +374,7 @@ namespace A
             bool flag = imGearMetadataTree != null;
             if (flag)
             {
-                byte[] array = RBC.Q(imGearMetadataTree);
+                byte[] array = App.Core.PhotoshopResourceCodec.SerializeResourceTree(imGearMetadataTree);
                 bool flag2 = array != null && array.Length != 0;
                 if (flag2)
                 {

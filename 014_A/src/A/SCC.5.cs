@@ -31,7 +31,7 @@ namespace A
 							break;
 						}
 						data = (byte[])leaf.Data;
-						ImGearMetadataTree photoshopTree = RBC.F(VDB.YB(data, 0, data.Length, (TDB)1), (ImGearMetadataFormats)20, 34377, data.Length);
+						ImGearMetadataTree photoshopTree = App.Core.PhotoshopResourceCodec.ReadImageResourceBlocks(Palettes.BinaryStream.FromBuffer(data, 0, data.Length, (Palettes.Interpolation)1), (ImGearMetadataFormats)20, 34377, data.Length);
 						if (photoshopTree == null)
 						{
 							break;

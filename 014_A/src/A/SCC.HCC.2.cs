@@ -119,8 +119,8 @@ namespace A
                     j.Children.Add(k);
                 }
 
-                RBC.D(b, OD);
-                byte[] h = RBC.Q(b);
+                App.Core.PhotoshopResourceCodec.UpdateResolutionInfo(b, OD);
+                byte[] h = App.Core.PhotoshopResourceCodec.SerializeResourceTree(b);
                 // An empty serialization writes no Photoshop tag at all.
                 if (h.Length != 0)
                 {
