@@ -314,8 +314,8 @@ namespace A
                 ImGearMetadataTree imGearMetadataTree2 = null;
                 ImGearMetadataTree imGearMetadataTree3 = null;
                 ImGearMetadataTree imGearMetadataTree4 = null;
-                ImGearMetadataTree imGearMetadataTree5 = NZB.BB(imGearMetadataTree, (ImGearMetadataFormats)1100, 20);
-                NZB.L(imGearMetadataTree5, ref num, out imGearMetadataTree2, out imGearMetadataTree3, out imGearMetadataTree4);
+                ImGearMetadataTree imGearMetadataTree5 = ExifReaderWriter.CopyTree(imGearMetadataTree, (ImGearMetadataFormats)1100, 20);
+                ExifReaderWriter.SplitSubDirectories(imGearMetadataTree5, ref num, ref imGearMetadataTree2, ref imGearMetadataTree3, ref imGearMetadataTree4);
                 bool flag2 = imGearMetadataTree2 != null || imGearMetadataTree4 != null;
                 if (flag2)
                 {

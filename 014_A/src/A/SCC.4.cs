@@ -112,16 +112,16 @@ namespace A
 					// used so EXIF can still be written.
 					if (sourceDirectory == null)
 					{
-						sourceDirectory = NZB.W();
+						sourceDirectory = ExifReaderWriter.CreateRootTree();
 					}
 					ImGearMetadataTree exifTree = sourceDirectory.Children.M(ImGearEXIFTagIDs.IG_EXIF_IFD);
 					if (exifTree == null)
 					{
-						exifTree = NZB.X();
+						exifTree = ExifReaderWriter.CreateExifTree();
 						sourceDirectory.Children.Add(exifTree);
 					}
-					NZB.Z(exifTree, A.DIB, E, representation);
-					NZB.L(sourceDirectory, ref directoryCount, ref exifDirectory, ref interoperabilityDirectory, ref gpsDirectory);
+					ExifReaderWriter.UpdateExifTags(exifTree, A.DIB, E, representation);
+					ExifReaderWriter.SplitSubDirectories(sourceDirectory, ref directoryCount, ref exifDirectory, ref interoperabilityDirectory, ref gpsDirectory);
 				}
 				if (A.Metadata != null)
 				{
@@ -166,7 +166,7 @@ namespace A
 					// The returned size covers the main directory and any EXIF, interoperability
 					// and GPS directories with their out-of-line values, so the pixel data starts
 					// past all of them.
-					int directorySize = NZB.J(directory.AL, exifDirectory, interoperabilityDirectory, gpsDirectory, (int)directoryOffset);
+					int directorySize = ExifReaderWriter.UpdateSubDirectoryOffsets(directory.AL, exifDirectory, interoperabilityDirectory, gpsDirectory, (int)directoryOffset);
 					B.OB((long)directorySize, RDB.Current);
 					this.WQ(A, B, directory, representation, I);
 					// The end of the pixel data is remembered so the stream can be left there
@@ -185,7 +185,7 @@ namespace A
 					uint position = (uint)B.GB;
 					uint directoryOffset = position + (position - (position >> 1 << 1));
 					B.OB((long)directoryOffset, RDB.Begin);
-					NZB.J(directory.AL, exifDirectory, interoperabilityDirectory, gpsDirectory, (int)directoryOffset);
+					ExifReaderWriter.UpdateSubDirectoryOffsets(directory.AL, exifDirectory, interoperabilityDirectory, gpsDirectory, (int)directoryOffset);
 					directory.YP(G);
 					result = (int)directoryOffset;
 					this.COB(B, directory.AL, exifDirectory, interoperabilityDirectory, gpsDirectory, G);
@@ -202,11 +202,11 @@ namespace A
 		}
 
 		/// <summary>
-		/// EXIF is written when MB is set, or when NB is set and the page metadata passes NZB.EB.
+		/// EXIF is written when MB is set, or when NB is set and the page metadata passes ExifReaderWriter.HasExifFolder.
 		/// </summary>
 		private bool BOB(SCC.KCC settings, ImGearMetadataHead metadata)
 		{
-			return settings.MB || (settings.NB && NZB.EB(metadata));
+			return settings.MB || (settings.NB && ExifReaderWriter.HasExifFolder(metadata));
 		}
 
 		/// <summary>
@@ -651,25 +651,25 @@ namespace A
 				return null;
 			}
 			A.OB((long)header.M(1), RDB.Begin);
-			NZB.MZB thumbnail = new NZB.MZB();
-			thumbnail.EL(A);
+			ExifReaderWriter.ThumbnailProcessor thumbnail = new ExifReaderWriter.ThumbnailProcessor();
+			thumbnail.Initialize(A);
 			return thumbnail;
 		}
 
 		public override ImGearRasterPage BQ(JY A)
 		{
-			if (A is NZB.MZB)
+			if (A is ExifReaderWriter.ThumbnailProcessor)
 			{
-				return NZB.N((NZB.MZB)A);
+				return ExifReaderWriter.LoadThumbnail((ExifReaderWriter.ThumbnailProcessor)A);
 			}
 			return null;
 		}
 
 		public override void AQ(ImGearRasterPage A, VDB B, JY C)
 		{
-			if (C is NZB.MZB)
+			if (C is ExifReaderWriter.ThumbnailProcessor)
 			{
-				NZB.O(A, B, (NZB.MZB)C);
+				ExifReaderWriter.SaveThumbnail(A, B, (ExifReaderWriter.ThumbnailProcessor)C);
 			}
 		}
 
@@ -1027,10 +1027,10 @@ namespace A
 				{
 					long position = stream.GB;
 					ABB byteOrder = stream.BC;
-					new NZB(offset)
+					new ExifReaderWriter(offset)
 					{
-						A = base.AL
-					}.G(stream);
+						MainMetadata = base.AL
+					}.LoadSubDirectories(stream);
 					stream.OB(position, RDB.Begin);
 					stream.BC = byteOrder;
 				}

@@ -251,14 +251,14 @@ namespace A
                     }
                 }
 
-                if (B.MB || (B.NB && NZB.EB(A)))
+                if (B.MB || (B.NB && ExifReaderWriter.HasExifFolder(A)))
                 {
                     // EXIF and GPS IFD pointers are written as 0 placeholders and patched later
                     // once the offsets are known.
                     RP(ImGearTIFTagIDs.ImGTIFTAG_EXIFIFD, 0, ImGearNativeDataTypes.ImGNDT_ULONG);
                     if (B.NB)
                     {
-                        ImGearMetadataTree m = NZB.CB(A);
+                        ImGearMetadataTree m = ExifReaderWriter.GetExifTree(A);
                         if (m != null)
                         {
                             if (m.Children.M(ImGearMetadataFormats.ImGMDF_GPS) != null)

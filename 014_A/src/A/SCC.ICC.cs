@@ -574,8 +574,8 @@ namespace A
             {
                 Int32 a = (Int32)A.GB;
                 Int64 d = A.OB(B, RDB.ImGSeekSet);
-                NZB e = new NZB();
-                e.H(A);
+                ExifReaderWriter e = new ExifReaderWriter();
+                e.Read(A);
 
                 Int64 h = A.OB(a, RDB.ImGSeekSet);
             }

@@ -549,8 +549,8 @@ namespace A
         /// </summary>
         public override ImGearRasterPage BQ(JY context)
         {
-            if (context is NZB.MZB) 
-                return NZB.N((NZB.MZB) context);
+            if (context is ExifReaderWriter.ThumbnailProcessor) 
+                return ExifReaderWriter.LoadThumbnail((ExifReaderWriter.ThumbnailProcessor) context);
             if (context is MBC.QAC.PAC)
                 return MBC.QAC.ND((MBC.QAC.PAC) context);
             return null;
@@ -560,9 +560,9 @@ namespace A
         /// </summary>
         public override void AQ(ImGearRasterPage page, VDB stream, JY context)
         {
-            if (context is NZB.MZB)
+            if (context is ExifReaderWriter.ThumbnailProcessor)
             {
-                NZB.O(page, stream, (NZB.MZB) context);
+                ExifReaderWriter.SaveThumbnail(page, stream, (ExifReaderWriter.ThumbnailProcessor) context);
             }
             else if (context is MBC.QAC.PAC)
             {
