@@ -62,7 +62,7 @@ namespace A
 			if (state.F && text == GFC.B(3127) && authCode[0] == 88 && authCode[1] == 77 && authCode[2] == 80)
 			{
 				MemoryStream stream = new MemoryStream(payload);
-				ImageGear.Core.ImGearMetadataTree xmpTree = VCC.O(stream);
+				ImageGear.Core.ImGearMetadataTree xmpTree = App.ByteConversion.XmpCodec.ReadMetadata(stream);
 				imGearMetadataTree.Children.Add(xmpTree);
 			}
 			else
@@ -502,7 +502,7 @@ namespace A
 			if (isMetadataXMP)
 			{
 				MemoryStream stream = new MemoryStream(rBuffer, offset, rCount, false);
-				ImageGear.Core.ImGearMetadataTree item = VCC.O(stream);
+				ImageGear.Core.ImGearMetadataTree item = App.ByteConversion.XmpCodec.ReadMetadata(stream);
 				item.Format = ImageGear.Formats.ImGearMetadataFormats.PNG;
 				item.Tag = 1883789757;
 				item.Name = GFC.B(3047);

@@ -469,10 +469,10 @@ namespace A
             {
                 if (options != null)
                 {
-                    VCC.RC(tree, page, options);
+                    App.ByteConversion.XmpCodec.ApplyPageProperties(tree, page, options);
                 }
             }
-            return VCC.GB(tree);
+            return App.ByteConversion.XmpCodec.ToXmlBytes(tree);
         }
 
         private static byte[] DKB(ImGearMetadataTree tree, ImGearPage page, XY options, byte compressionFlag, BZB compressor)
@@ -516,7 +516,7 @@ namespace A
             // written.
             if (page.Metadata.Format != ImGearMetadataFormats.PNG)
             {
-                ImGearMetadataTree imGearMetadataTree = VCC.AC(page.Metadata);
+                ImGearMetadataTree imGearMetadataTree = App.ByteConversion.XmpCodec.FindXmpNode(page.Metadata);
                 if (imGearMetadataTree != null)
                 {
                     byte[] array = IBB.A(GFC.B(10058));
@@ -546,7 +546,7 @@ namespace A
             // cloned tree is serialized as it stands.
             if (head.Format != ImGearMetadataFormats.PNG)
             {
-                ImGearMetadataTree imGearMetadataTree = VCC.AC(head);
+                ImGearMetadataTree imGearMetadataTree = App.ByteConversion.XmpCodec.FindXmpNode(head);
                 if (imGearMetadataTree != null)
                 {
                     byte[] array = IBB.A(GFC.B(10058));

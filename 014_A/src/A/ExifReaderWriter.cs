@@ -363,9 +363,9 @@ namespace A
             ImGearMetadataLeaf leaf = (ImGearMetadataLeaf)tree.Children.LookUp(ImGearEXIFTagIDs.MAKERNOTE);
             if (leaf != null && leaf.Data is Array)
             {
-                IZB makerNote = new IZB(leaf.Data, stream, makerNoteOffset, tiffHeaderOffset);
+                MakerNoteReader makerNote = new MakerNoteReader(leaf.Data, stream, makerNoteOffset, tiffHeaderOffset);
                 tree.Children.Remove(leaf);
-                tree.Children.Add(makerNote.N);
+                tree.Children.Add(makerNote.Tree);
             }
         }
 

@@ -237,7 +237,7 @@ namespace A
             bool flag = imGearMetadataTree != null;
             if (flag)
             {
-                byte[] array = VCC.GB(imGearMetadataTree);
+                byte[] array = App.ByteConversion.XmpCodec.ToXmlBytes(imGearMetadataTree);
                 result.D = array.Length;
                 bool flag2 = array.Length <= 4;
                 if (flag2)
@@ -273,7 +273,7 @@ namespace A
             bool flag = imGearMetadataTree != null;
             if (flag)
             {
-                byte[] array = RZB.M(imGearMetadataTree);
+                byte[] array = App.Core.IptcSerializer.GetBytes(imGearMetadataTree);
                 result.D = array.Length;
                 bool flag2 = array.Length <= 4;
                 if (flag2)

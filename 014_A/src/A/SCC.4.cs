@@ -125,19 +125,19 @@ namespace A
 				}
 				if (A.Metadata != null)
 				{
-					ImGearMetadataTree xmpTree = VCC.AC(A.Metadata);
+					ImGearMetadataTree xmpTree = App.ByteConversion.XmpCodec.FindXmpNode(A.Metadata);
 					if (xmpTree != null)
 					{
 						// The cloned XMP copy is updated from the directory being written and from
 						// the EXIF directory, so the page's own metadata is left unchanged.
 						ImGearMetadataTree xmpCopy = xmpTree.Clone() as ImGearMetadataTree;
-						VCC.MC(xmpCopy, ImGearFormats.IG_META_TIF_DIR);
-						VCC.NC(xmpCopy, directory.AL);
+						App.ByteConversion.XmpCodec.SetMimeType(xmpCopy, ImGearFormats.IG_META_TIF_DIR);
+						App.ByteConversion.XmpCodec.SetTiffProperties(xmpCopy, directory.AL);
 						if (exifDirectory != null)
 						{
-							VCC.OC(xmpCopy, exifDirectory);
+							App.ByteConversion.XmpCodec.SetExifProperties(xmpCopy, exifDirectory);
 						}
-						byte[] xmpData = VCC.GB(xmpCopy);
+						byte[] xmpData = App.ByteConversion.XmpCodec.ToXmlBytes(xmpCopy);
 						// Any existing XMP tag (700) is dropped before it is rebuilt from the
 						// merged copy, so the directory never ends up with two entries for it.
 						directory.AL.Children.Remove(700);

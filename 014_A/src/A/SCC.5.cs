@@ -47,7 +47,7 @@ namespace A
 							break;
 						}
 						data = (byte[])leaf.Data;
-						ImGearMetadataTree iptcTree = RZB.I(VDB.YB(data, 0, data.Length, (TDB)1), (ImGearMetadataFormats)20, 33723);
+						ImGearMetadataTree iptcTree = App.Core.IptcSerializer.ReadIptc(Palettes.BinaryStream.FromBuffer(data, 0, data.Length, (Palettes.Interpolation)1), (ImGearMetadataFormats)20, 33723);
 						if (iptcTree == null)
 						{
 							break;
@@ -115,7 +115,7 @@ namespace A
 						data = (byte[])leaf.Data;
 						using (Stream xmpStream = new MemoryStream(data, writable: false))
 						{
-							ImGearMetadataTree xmpTree = VCC.O(xmpStream);
+							ImGearMetadataTree xmpTree = App.ByteConversion.XmpCodec.ReadMetadata(xmpStream);
 							if (xmpTree != null)
 							{
 								xmpTree.Format = (ImGearMetadataFormats)20;

@@ -180,7 +180,7 @@ namespace A
                                         {
                                             // IPTC is flattened to raw bytes and detached from its
                                             // parent before being written as a BYTE leaf.
-                                            byte[] g = RZB.M((ImGearMetadataTree)f);
+                                            byte[] g = App.Core.IptcSerializer.GetBytes((ImGearMetadataTree)f);
                                             if (f.Parent != null)
                                             {
                                                 f.M();
@@ -241,7 +241,7 @@ namespace A
                         ImGearPHOTOSHOPTagIDs.ImGPSHTAG_IPTC_NAA, ImGearPHOTOSHOPTagIDs.ImGPSHTAG_IPTC_NAA);
                     if (h != null)
                     {
-                        byte[] l = RZB.M(h);
+                        byte[] l = App.Core.IptcSerializer.GetBytes(h);
                         b = new ImGearMetadataLeaf(ImGearMetadataFormats.ImGMDF_TIFF, (int)ImGearTIFTagIDs.ImGTIFTAG_IPTC,
                             l, ImGearNativeDataTypes.ImGNDT_BYTE, false);
                         if (XP(b))

@@ -446,7 +446,7 @@ namespace A
                 ImGearMetadataFormats a = this.G;
                 if (a == ImGearMetadataFormats.ImGMDF_EXIF)
                 {
-                    a = IZB.HZB.B(a, A);
+                    a = MakerNoteReader.SubIfdFormats.GetFormat(a, A);
                 }
 
                 if (a == 0)
