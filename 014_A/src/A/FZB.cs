@@ -218,7 +218,7 @@ namespace A
 			}
 			else if (compression == ImGearCompressions.RLW)
 			{
-				VWB decoder = new VWB(8, false);
+				LzwDecoder decoder = new LzwDecoder(8, false);
 				// Expected size of the decoded data: samples times 2 for short rasters, times 4
 				// for int rasters.
 				int size = info.Width * info.Height * (info.ColorSpace.ColorChannelCount + info.ColorSpace.AlphaChannelCount);
@@ -230,7 +230,7 @@ namespace A
 				{
 					size *= 4;
 				}
-				data = decoder.Q(stream, (uint)size);
+				data = decoder.Decode(stream, (uint)size);
 			}
 			else if (compression == ImGearCompressions.CCITT3 || compression == ImGearCompressions.CCITT4 || compression == ImGearCompressions.CCITT5)
 			{

@@ -1031,7 +1031,7 @@ namespace A
         private KBB dib;
 
         private int rowsPerStrip;
-        private VWB decoder;
+        private LzwDecoder decoder;
         private int[] pixels;
 
         private int rowBytes;
@@ -1056,7 +1056,7 @@ namespace A
             long StripOffset = stream.OB(-2L, RDB.B);
 
             this.rowsPerStrip = info.CJ;
-            this.decoder = new VWB(spp, grayandPaletted);
+            this.decoder = new LzwDecoder(spp, grayandPaletted);
             this.pixels = GDB.O(dib.Width);
 
             this.rowBytes = SCC.PMB(dib.BitsPerChannel, dib.Width, info.JE[0], info.AJ, false);
@@ -1066,7 +1066,7 @@ namespace A
         {
             var num = startRow;
             var count = System.Math.Min(this.rowsPerStrip, this.dib.Height - startRow);
-            var ReadData = this.decoder.Q(stream, (uint)this.rowBytes * (uint)count, this.info.VI);
+            var ReadData = this.decoder.Decode(stream, (uint)this.rowBytes * (uint)count, this.info.VI);
             int buffer_len = ReadData.Length;
 
             // Go through and save each row
@@ -1092,7 +1092,7 @@ namespace A
         private ImGearDIB dib;
 
         private int rowsPerStrip;
-        private VWB decoder;
+        private LzwDecoder decoder;
         private int rowBytes;
 
         private bool isPlanar;
@@ -1133,7 +1133,7 @@ namespace A
             }
             long StripOffset = stream.OB(-2L, RDB.B);
 
-            this.decoder = new VWB(spp, grayandPaletted);
+            this.decoder = new LzwDecoder(spp, grayandPaletted);
         }
 
         public override int X(VDB stream, int startRow, int plane)
@@ -1144,7 +1144,7 @@ namespace A
             bool IsSigned = (this.dib.ChannelDepths[0] > 8 && this.dib.ChannelDepths[0] != 12);
             var num = startRow;
             var count = System.Math.Min(this.rowsPerStrip, this.dib.Height - startRow);
-            var ReadData = this.decoder.Q(stream, (uint)(this.rowBytes * count) * (uint)(IsSigned ? 2 : 1), this.info.VI);
+            var ReadData = this.decoder.Decode(stream, (uint)(this.rowBytes * count) * (uint)(IsSigned ? 2 : 1), this.info.VI);
             int buffer_len = ReadData.Length;
 
             // Go through and save each row
@@ -1195,7 +1195,7 @@ namespace A
         private int rowsPerStrip;
         private bool isPlanar;
 
-        private YWB compressor;
+        private LzwEncoder compressor;
         private ABB byteOrder;
         private byte[] rowBuffer;
         private VDB output;
@@ -1486,12 +1486,12 @@ namespace A
             this.output = null;
             // A new compressor and a new memory stream are made for every strip, so nothing
             // carries over from one strip to the next.
-            this.compressor = new YWB(8, false);
+            this.compressor = new LzwEncoder(8, false);
             this.output = VDB.ZB();
 
             int row = this.fillStrip(startRow, xStart, xCount, plane);
 
-            this.compressor.P(this.stripBuffer, this.output);
+            this.compressor.Encode(this.stripBuffer, this.output);
 
             // GetBuffer may return a buffer longer than the data, so only the written length is
             // copied to the file.
