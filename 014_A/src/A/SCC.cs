@@ -1115,7 +1115,7 @@ namespace A
 			// decoded is kept.
 			try
 			{
-				this.SMB(dib, stream, hcc, ncc);
+				SMB(dib, stream, hcc, ncc);
 			}
 			catch (EndOfStreamException)
 			{
