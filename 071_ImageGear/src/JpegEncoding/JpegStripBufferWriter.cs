@@ -230,7 +230,7 @@ namespace JpegEncoding
             output = BinaryStream.CreateInMemory();
             int next = fillRows(row, x, width, plane);
             encoder.Encode(stripBuffer, output);
-            byte[] data = ((MemoryStream)output.BaseStream).GetBuffer();
+            byte[] data = ((MemoryStream)output.BaseStream()).GetBuffer();
             stream.Write(data, 0, (int)output.Length());
             return next;
         }

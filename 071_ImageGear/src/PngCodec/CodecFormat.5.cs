@@ -27,6 +27,11 @@ namespace PngCodec
 			public string Annotation = string.Empty;
 			public bool EnableCache = true;
 			public bool EnableChecksum = true;
+			/// <summary>
+			/// Decode JPEG strips as YCbCr whatever the photometric interpretation says; no
+			/// parameter sets it, so it stays off.
+			/// </summary>
+			public bool ForceYCbCr;
 		}
 		internal enum DecoderKind
 		{

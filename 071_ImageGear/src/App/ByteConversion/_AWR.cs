@@ -2,7 +2,7 @@ using System;
 
 namespace App.ByteConversion
 {
-	internal sealed class MathUtil
+	internal sealed partial class MathUtil
 	{
 		public static readonly double Deg2Rad;
 		public static readonly double HalfPi;
