@@ -371,7 +371,7 @@ namespace Accessors
 		{
 			if (this.reverseBitOrder)
 			{
-				this.currentByte = App.ByteConversion.a.A[this.stream.ReadByte()];
+				this.currentByte = App.ByteConversion.BitReversal.Table[this.stream.ReadByte()];
 				return;
 			}
 			this.currentByte = this.stream.ReadByte();

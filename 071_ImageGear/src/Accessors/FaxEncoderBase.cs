@@ -62,7 +62,7 @@ namespace Accessors
 		protected void FlushByte()
 		{
 			if (this.reverseBitOrder)
-				this.stream.WriteByte(App.ByteConversion.a.A[this.pendingByte]);
+				this.stream.WriteByte(App.ByteConversion.BitReversal.Table[this.pendingByte]);
 			else
                 this.stream.WriteByte(this.pendingByte);
 			this.pendingByte = 0;

@@ -509,7 +509,7 @@ namespace PngCodec
             {
                 for (int i = 0; i < count; i++)
                 {
-                    data[offset + i] = BitFlipTable.Flip[data[offset + i]];
+                    data[offset + i] = BitReversal.Table[data[offset + i]];
                 }
             }
         }
@@ -528,7 +528,7 @@ namespace PngCodec
             {
                 for (int length = data.GetLength(0), i = 0; i < length; i++)
                 {
-                    data[i] = BitFlipTable.Flip[data[i]];
+                    data[i] = BitReversal.Table[data[i]];
                 }
             }
         }

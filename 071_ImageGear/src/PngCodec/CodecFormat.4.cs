@@ -1132,7 +1132,7 @@ namespace PngCodec
 					info = CodecFormat.FindTagOfDataType( (ImGearNativeDataTypes)leaf.NativeType );
 					entry.Type = (Int16)(UInt16)info.Kind;
 					entry.Count = GetValueCount( leaf.Data );
-					valueSize = entry.Count * info.ValueSize;
+					valueSize = entry.Count * info.Size;
 					if ( valueSize > 4 )
 					{
 						// Rounds an odd data offset up to the next even one, so every out-of-line
@@ -1182,7 +1182,7 @@ namespace PngCodec
 						}
 						info = CodecFormat.FindTagOfDataType( (ImGearNativeDataTypes)leaf.NativeType );
 						Int32 valueCount = GetValueCount( leaf.Data );
-						valueSize = valueCount * info.ValueSize;
+						valueSize = valueCount * info.Size;
 						if ( valueSize > 4 )
 						{
 							// This is the stream-side version of the rounding at the top. It

@@ -65,10 +65,10 @@ namespace PngCodec
 			// BinarySearch gives undefined results.
 			TagsByKind = new DataTypeInfo[TagTable.Length];
 			System.Array.Copy(TagTable, 0, TagsByKind, 0, TagTable.Length);
-			System.Array.Sort<DataTypeInfo>(TagsByKind, DataTypeInfo.KindComparer);
+			System.Array.Sort<DataTypeInfo>(TagsByKind, DataTypeInfo.ByKind);
 			TagsByDataType = new DataTypeInfo[TagTable.Length];
 			System.Array.Copy(TagTable, 0, TagsByDataType, 0, TagTable.Length);
-			System.Array.Sort<DataTypeInfo>(TagsByDataType, DataTypeInfo.DataTypeComparer);
+			System.Array.Sort<DataTypeInfo>(TagsByDataType, DataTypeInfo.ByDataType);
 		}
 
 		/// <summary>
@@ -80,7 +80,7 @@ namespace PngCodec
 			// Only the kind takes part in the comparison, so the data type and size in the search
 			// key are placeholders.
 			DataTypeInfo key = new DataTypeInfo(kind, ImageGear.Formats.ImGearNativeDataTypes.INT8, 0);
-			int index = System.Array.BinarySearch<DataTypeInfo>(TagsByKind, key, DataTypeInfo.KindComparer);
+			int index = System.Array.BinarySearch<DataTypeInfo>(TagsByKind, key, DataTypeInfo.ByKind);
 			if (index >= 0)
 			{
 				result = TagsByKind[index];
@@ -98,7 +98,7 @@ namespace PngCodec
 			// Only the data type takes part in the comparison, so the kind in the key is a
 			// placeholder.
 			DataTypeInfo key = new DataTypeInfo(EntryTypeCode.Thumb, dataType, 0);
-			int index = System.Array.BinarySearch<DataTypeInfo>(TagsByDataType, key, DataTypeInfo.DataTypeComparer);
+			int index = System.Array.BinarySearch<DataTypeInfo>(TagsByDataType, key, DataTypeInfo.ByDataType);
 			if (index >= 0)
 			{
 				result = TagsByDataType[index];
@@ -758,8 +758,8 @@ namespace PngCodec
 
 			// Directory reading starts from offset 0 whatever the caller's position.
 			stream.Seek(0, Compression.Begin);
-			reader.ReadDirectories(stream, true, useBigEndian);
-			reader.Complete();
+			reader.Read(stream, true, useBigEndian);
+			reader.CreateHeaderMetadata();
 			return reader.GetPageCount();
 		}
 
@@ -859,8 +859,8 @@ namespace PngCodec
 				useBigEndian = options.UseBigEndian;
 			}
 
-			reader.ReadDirectories(stream, true, useBigEndian);
-			reader.Complete();
+			reader.Read(stream, true, useBigEndian);
+			reader.CreateHeaderMetadata();
 			return reader;
 		}
 
@@ -987,7 +987,7 @@ namespace PngCodec
 			{
 				TiffDirectoryReader reader = new TiffDirectoryReader();
 				stream.Seek(0, Compression.Begin);
-				reader.ReadDirectories(stream, true, pageIndex + 1, options.UseBigEndian);
+				reader.Read(stream, true, pageIndex + 1, options.UseBigEndian);
 				if (pageIndex >= reader.GetPageCount())
 				{
 					ImGearException.ThrowError(ImGearErrorCodes.PAGE_NOT_PRESENT, ResourceStrings.aj(), pageIndex, reader.GetPageCount());

@@ -727,8 +727,8 @@ internal partial class CodecFormat : RasterCodecBase
     uintList.Add(nextOffset);
     do
     {
-      source.Seek((long) nextOffset + (long) reader.HeaderOffset(), Compression.Begin);
-      ifd = new CodecFormat.Ifd(reader.HeaderOffset());
+      source.Seek((long) nextOffset + (long) reader.GetBaseOffset(), Compression.Begin);
+      ifd = new CodecFormat.Ifd(reader.GetBaseOffset());
       ifd.Read(source);
       ifdList.Add(ifd);
       // Offsets already visited are kept sorted. A next-directory link that points back to one of
@@ -827,7 +827,7 @@ internal partial class CodecFormat : RasterCodecBase
     // Replace keeps the page count. Append and insert add one page to it.
     newPageCount = mode != ImGearSavingModes.REPLACE ? pageCount + 1 : pageCount;
     int ifdOffset = this.WritePage(page, stream, pageIndex, newPageCount, compression, options, 0, true, saveOptions);
-    this.UpdateIfdLinks(stream, pageIndex, pageCount, ifdOffset, mode, lastIfdOffset);
+    this.LinkIfd(stream, pageIndex, pageCount, ifdOffset, mode, lastIfdOffset);
     if (formatOptions.EnableTiling && (!multiPage || pagesRemaining == 1))
       this.UpdatePageNumbers(stream, pageIndex, pageCount, mode);
     // A thumbnail is added only to a single-page file and only when metadata is written. It
@@ -844,7 +844,7 @@ internal partial class CodecFormat : RasterCodecBase
         ++pageCount;
         ++newPageCount;
         ifdOffset = this.WritePage(thumb, stream, pageIndex, newPageCount, ImGearCompressions.NONE, (LoadParameters) formatOptions, 0, false, ImGearSaveOptions.defaultOptions);
-        this.UpdateIfdLinks(stream, pageIndex, pageCount, ifdOffset, ImGearSavingModes.APPEND, -1);
+        this.LinkIfd(stream, pageIndex, pageCount, ifdOffset, ImGearSavingModes.APPEND, -1);
       }
     }
     // The stored remaining-pages count drops by one with each page saved. UpdatePageNumbers runs

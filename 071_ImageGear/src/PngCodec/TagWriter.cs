@@ -177,7 +177,7 @@ namespace PngCodec {
 				StripOffsets = new int[lastStripRowCount];
 				StripByteCounts = new int[lastStripRowCount];
 				Resolution = (ImGearResolution)(dib.ImageResolution);
-				CodecFormat.A(ref this.Resolution);
+				CodecFormat.NormalizeResolutionUnits(ref this.Resolution);
 				Orientation = rasterPage.Orientation.Value;
 				// UseEolPadding is assigned only at the end, so the compression-group choice above
 				// reads the value left from earlier.
@@ -456,7 +456,7 @@ namespace PngCodec {
 
 				SetTag(ImGearTIFTagIDs.ORIENTATION, (short)Orientation, ImGearNativeDataTypes.UINT16);
 
-				ImGearTIFFResolutionUnit unit = CodecFormat.A(Resolution.Units);
+				ImGearTIFFResolutionUnit unit = CodecFormat.ToTiffResolutionUnit(Resolution.Units);
 				ImGearRationalInt xResolution = new ImGearRationalInt(Resolution.XNumerator, Resolution.XDenominator);
 				ImGearRationalInt yResolution = new ImGearRationalInt(Resolution.YNumerator, Resolution.YDenominator);
 				SetTag(ImGearTIFTagIDs.RES_UNIT, (short)unit, ImGearNativeDataTypes.UINT16);

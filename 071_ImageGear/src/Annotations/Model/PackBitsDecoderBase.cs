@@ -46,7 +46,7 @@ namespace Annotations.Model
 				}
 				if (this.bitReversed)
 				{
-					b = (sbyte)BitReversal.A[(int)((byte)b)];
+					b = (sbyte)BitReversal.Table[(int)((byte)b)];
 				}
 				int num3;
 				// With runFlag 0, header bytes 0..127 take this branch: bytes are copied from the
@@ -64,7 +64,7 @@ namespace Annotations.Model
 					{
 						for (int i = 0; i < num3; i++)
 						{
-							output[offset + num2 + i] = BitReversal.A[(int)input.ReadByte()];
+							output[offset + num2 + i] = BitReversal.Table[(int)input.ReadByte()];
 						}
 					}
 					else
@@ -82,7 +82,7 @@ namespace Annotations.Model
 					byte b2 = input.ReadByte();
 					if (this.usesTable)
 					{
-						b2 = BitReversal.A[(int)b2];
+						b2 = BitReversal.Table[(int)b2];
 					}
 					ArrayCodec.FillByteRange(output, offset + num2, num3, b2);
 				}

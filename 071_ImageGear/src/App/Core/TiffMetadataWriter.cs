@@ -91,7 +91,7 @@ namespace App.Core
 			{
 				ThumbnailTree = ReadTree(Stream, reader.GetPageOffset(1), ImGearMetadataFormats.TIF);
 			}
-			return reader.GetDrawMode();
+			return reader.GetByteOrder();
 		}
 
 		public void WriteBlankMetadata(BinaryStream Stream)
@@ -107,7 +107,7 @@ namespace App.Core
 		{
 			baseOffset = (int)Stream.Position();
 			CodecFormat.TiffDirectoryReader tiff = new CodecFormat.TiffDirectoryReader(baseOffset);
-			tiff.Write(Stream, mode);
+			tiff.WriteHeader(Stream, mode);
 
 			// Length of everything written so far, measured from the block start; it is patched
 			// into the last four bytes just written, so the write must end on that four-byte
