@@ -62,8 +62,8 @@ namespace ImageGear.Formats
         /// </returns>
         public static IImGearFormat CreatePngFormat()
         {
-            // HXB (over the native igpict1 library) is left out: the managed PNG filter stands in.
-            return new DZB();
+            // HXB (over the native igpict1 library) is left out: the core's PNG filter stands in.
+            return new PngCodec.MetadataCodec();
         }
         
 
@@ -107,7 +107,8 @@ namespace ImageGear.Formats
             filters.Add(new FZB());
             filters.Add(new SCC());
             filters.Add(Common);
-            filters.Add(new DZB());
+            // PNG: the core's PNG filter (DZB in the first commit, whose copy here lacks its chunk writers)
+            filters.Add(new PngCodec.MetadataCodec());
             // GIF: the core's GIF filter, registered here under the name EWB in the first commit
             filters.Add(new PngCodec.GifFormat());
             filters.Add(new OUB());
