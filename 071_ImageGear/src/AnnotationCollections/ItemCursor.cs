@@ -41,7 +41,7 @@ namespace AnnotationCollections
 
 			ms_index ++;
 
-			return (ms_index < m_group.Count());
+			return (ms_index < m_group.Count);
 
 		}
 

@@ -11,7 +11,7 @@ internal abstract class RecordBase {
 	public virtual byte[] ToBytes() {
 		BinaryStream buffer = BinaryStream.CreateInMemory();
 		WriteTo(buffer);
-		long length = buffer.Position;
+		long length = buffer.Position();
 		buffer.Position = 0L;
 		return buffer.ReadBytes((int)length);
 	}

@@ -432,7 +432,7 @@ namespace AnnotationCollections
 
 				case ConversionCode.Ruler:
 
-					return ValueInformation( (GetItem() as RulerAnnotation).StartPoint(), (GetItem() as RulerAnnotation).EndPoint() );
+					return ValueInformation( (GetItem() as RulerAnnotation).StartPoint, (GetItem() as RulerAnnotation).EndPoint );
 
 				case ConversionCode.Arrow:
 
@@ -440,9 +440,9 @@ namespace AnnotationCollections
 
 				case ConversionCode.Protractor:
 
-					double firstArm = ValueInformation( (GetItem() as ProtractorAnnotation).StartPoint(), (GetItem() as ProtractorAnnotation).MiddlePoint() );
+					double firstArm = ValueInformation( (GetItem() as ProtractorAnnotation).StartPoint, (GetItem() as ProtractorAnnotation).MiddlePoint );
 
-					double secondArm = ValueInformation( (GetItem() as ProtractorAnnotation).EndPoint(), (GetItem() as ProtractorAnnotation).MiddlePoint() );
+					double secondArm = ValueInformation( (GetItem() as ProtractorAnnotation).EndPoint, (GetItem() as ProtractorAnnotation).MiddlePoint );
 
 					return firstArm + secondArm;
 
@@ -562,7 +562,7 @@ namespace AnnotationCollections
 
 					ImGearDoublePoint current = new ImGearDoublePoint(ConvertX(x), ConvertY(y));
 
-					length += new ImGearDoublePoint(previous, current).Magnitude();
+					length += new ImGearDoublePoint(previous, current).Magnitude;
 
 					previous = current;
 

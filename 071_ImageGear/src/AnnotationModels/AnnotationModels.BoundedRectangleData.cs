@@ -304,7 +304,7 @@ namespace AnnotationModels
 					c.b(true);
 				}
 				// The property name is prefixed so that listeners see it as a border sub-property.
-				this.OnAttributeChanged(ResourceStrings.VQ() + e.PropertyName, e.Key(), e.Value());
+				this.OnAttributeChanged(ResourceStrings.VQ() + e.PropertyName, e.Key, e.Value);
 			}
 		}
 
@@ -344,19 +344,19 @@ namespace AnnotationModels
 
 		internal override void FillData(global::AnnotationCollections.FileHeader header)
 		{
-			header.Bounds(global::Palettes.ArtPageConverter.ToRectangle(this.ellipse.Bounds));
+			header.Bounds = global::Palettes.ArtPageConverter.ToRectangle(this.ellipse.Bounds);
 			// GetBorder is called once per field, and each call makes a new wrapper with its
 			// handlers attached.
 			if (this.GetBorder() != null)
 			{
-				header.Palette(new ImGearRGBQuad(this.GetBorder().Color()));
-				header.ValueC = this.GetBorder().Width();
-				header.ValueD = (int)this.GetBorder().Style();
+				header.Palette = new ImGearRGBQuad(this.GetBorder().Color);
+				header.ValueC = this.GetBorder().Width;
+				header.ValueD = (int)this.GetBorder().Style;
 			}
 			// When both a border and a fill exist, the fill colour is written last.
 			if (this.GetFillColor() != null)
 			{
-				header.Palette(new ImGearRGBQuad(this.GetFillColor()));
+				header.Palette = new ImGearRGBQuad(this.GetFillColor());
 			}
 			// ValueA means different things depending on licensing. Unlicensed, it flags opacity
 			// below 255. Licensed, it holds the highlighter flag.
@@ -376,14 +376,14 @@ namespace AnnotationModels
 
 		internal BoundedRectangleData(global::AnnotationCollections.FileHeader header) : base(global::Palettes.ConversionCode.p)
 		{
-			this.ellipse.Bounds = global::Palettes.ArtPageConverter.ToRectXml(header.Bounds());
+			this.ellipse.Bounds = global::Palettes.ArtPageConverter.ToRectXml(header.Bounds);
 			switch ((global::Palettes.ConversionCode)header.Kind)
 			{
 			case global::Palettes.ConversionCode.h:
-				this.SetFillColor(header.Palette());
+				this.SetFillColor(header.Palette);
 				break;
 			case global::Palettes.ConversionCode.I:
-				this.ellipse.Border = global::Palettes.ArtPageConverter.CreateLineXmlWithStyle(header.ValueC, header.ValueD, header.Palette());
+				this.ellipse.Border = global::Palettes.ArtPageConverter.CreateLineXmlWithStyle(header.ValueC, header.ValueD, header.Palette);
 				break;
 			}
 			// This mirrors FillData. Licensed, ValueA is read as the highlighter flag. Otherwise,
@@ -395,7 +395,7 @@ namespace AnnotationModels
 			}
 			if (header.ValueA != 0)
 			{
-				this.SetOpacity(global::AnnotationCollections.FileHeader.MaxEntries());
+				this.SetOpacity(global::AnnotationCollections.FileHeader.MaxEntries);
 			}
 		}
 
@@ -490,7 +490,7 @@ namespace AnnotationModels
 			// well. A shape with no border scales only its rectangle.
 			if (this.ellipse.Border != null)
 			{
-				this.GetBorder().Width(global::HistoryActions.Mark.ScaleLength((float)this.ellipse.Border.Width, dblX, dblY));
+				this.GetBorder().Width = global::HistoryActions.Mark.ScaleLength((float)this.ellipse.Border.Width, dblX, dblY);
 			}
 			if (invalid)
 			{

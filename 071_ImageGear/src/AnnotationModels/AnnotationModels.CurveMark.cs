@@ -330,8 +330,8 @@ namespace AnnotationModels
 			// This writes the legacy record. Bounds, line colour, width and style go into header
 			// fields. Opacity is reduced to one flag in ValueA, which is set only when opacity is
 			// below 255.
-			header.Bounds(global::Palettes.ArtPageConverter.ToRectangle(this.curve.Bounds));
-			header.Palette(new ImGearRGBQuad(this.GetLineColor()));
+			header.Bounds = global::Palettes.ArtPageConverter.ToRectangle(this.curve.Bounds);
+			header.Palette = new ImGearRGBQuad(this.GetLineColor());
 			header.ValueC = this.GetLineWidth();
 			header.ValueD = (int)this.GetLineStyle();
 			if (this.GetOpacity() < 255)
@@ -352,21 +352,21 @@ namespace AnnotationModels
 
 		internal CurveMark(global::AnnotationCollections.FileHeader header) : base(global::Palettes.ConversionCode.O)
 		{
-			this.curve.Bounds = global::Palettes.ArtPageConverter.ToRectXml(header.Bounds());
+			this.curve.Bounds = global::Palettes.ArtPageConverter.ToRectXml(header.Bounds);
 			// A header without a PointArrayRecord leaves the curve with these two default points.
 			this.curve.Points = new ImGearARTXMLpoint[2];
 			this.curve.Points[0] = global::Palettes.ArtPageConverter.CreatePointXml();
 			this.curve.Points[1] = global::Palettes.ArtPageConverter.CreatePointXml();
-			this.SetLineColor(header.Palette());
+			this.SetLineColor(header.Palette);
 			this.SetLineWidth(header.ValueC);
 			this.SetLineStyle((global::Palettes.PaperSize)header.ValueD);
 			// Only the flag survives the round trip: any nonzero ValueA sets opacity to
 			// FileHeader.MaxEntries(), not to the original value.
 			if (header.ValueA != 0)
 			{
-				this.SetOpacity(global::AnnotationCollections.FileHeader.MaxEntries());
+				this.SetOpacity(global::AnnotationCollections.FileHeader.MaxEntries);
 			}
-			ImGearRectangle imGearRectangle = header.Bounds();
+			ImGearRectangle imGearRectangle = header.Bounds;
 			// Each PointArrayRecord replaces the points entirely, so the last one in the header
 			// wins.
 			foreach (global::AnnotationCollections.NamedRecord t in header.dns)

@@ -163,17 +163,17 @@ namespace AnnotationModels
 
 		internal override void FillData(FileHeader header)
 		{
-			header.Bounds(ArtPageConverter.ToRectangle(audioData.Bounds));
+			header.Bounds = ArtPageConverter.ToRectangle(audioData.Bounds);
 			// Only the bounds and the file name are written to the header.
 			BytesRecord record = new BytesRecord();
-			record.Text(HasFuture());
+			record.Text = HasFuture();
 			header.AddEntry(ResourceStrings.VI(), record);
 		}
 
 		internal AudioMark(FileHeader header)
 			: base(ConversionCode.H)
 		{
-			audioData.Bounds = ArtPageConverter.ToRectXml(header.Bounds());
+			audioData.Bounds = ArtPageConverter.ToRectXml(header.Bounds);
 
 			// Every BytesRecord is applied through the setter in order, so the last one wins. With
 			// none, the file name keeps its default.
@@ -182,7 +182,7 @@ namespace AnnotationModels
 				if (entry.Record is BytesRecord)
 				{
 					BytesRecord record = (BytesRecord)entry.Record;
-					this.RaisePropertyChanged(record.Text());
+					this.RaisePropertyChanged(record.Text);
 				}
 			}
 		}

@@ -314,9 +314,9 @@ namespace AnnotationModels
 
 		internal override void FillData(FileHeader header)
 		{
-			header.Bounds(ArtPageConverter.ToRectangle(buttonData.Bounds));
-			header.Palette(new ImGearRGBQuad(HasFuture()));
-			header.SecondPalette(new ImGearRGBQuad(TryUndo()));
+			header.Bounds = ArtPageConverter.ToRectangle(buttonData.Bounds);
+			header.Palette = new ImGearRGBQuad(HasFuture());
+			header.SecondPalette = new ImGearRGBQuad(TryUndo());
 
 			// Only a flag is written for opacity below 255. Opacity of 255 or more leaves ValueA
 			// as the header already had it.
@@ -336,16 +336,16 @@ namespace AnnotationModels
 		{
 			// Bounds and font are written straight into the record, but the colors go through
 			// their setters, so those run access checks and notifications during construction.
-			buttonData.Bounds = ArtPageConverter.ToRectXml(header.Bounds());
-			SetFillColor(header.Palette());
-			SetTextColor(header.SecondPalette());
+			buttonData.Bounds = ArtPageConverter.ToRectXml(header.Bounds);
+			SetFillColor(header.Palette);
+			SetTextColor(header.SecondPalette);
 			buttonData.Font = ArtPageConverter.ToFontXml(header);
 
 			// Any nonzero flag gives opacity FileHeader.MaxEntries(), whatever opacity was in
 			// effect when the header was filled.
 			if (header.ValueA != 0)
 			{
-				SetOpacity(FileHeader.MaxEntries());
+				SetOpacity(FileHeader.MaxEntries);
 			}
 
 			// Every NameRecord is applied in order, so with several the last one wins. With none,

@@ -180,7 +180,7 @@ namespace AnnotationModels
 			{
 				// Filled maps to the MaxEntries value as alpha and unfilled to 255; notifying
 				// depends on whether the alpha changed, not the flag.
-				int alpha = value ? AnnotationCollections.FileHeader.MaxEntries() : 255;
+				int alpha = value ? AnnotationCollections.FileHeader.MaxEntries : 255;
 				if (this.inner.J() != alpha)
 				{
 					// The old value is taken from alpha before it is overwritten, so the
@@ -329,7 +329,7 @@ namespace AnnotationModels
 		{
 			// Unlicensed filling is kept in alpha; licensed filling goes through the filled flag
 			// set below.
-			int alpha = (filled && !this.IsLicensed()) ? AnnotationCollections.FileHeader.MaxEntries() : 255;
+			int alpha = (filled && !this.IsLicensed()) ? AnnotationCollections.FileHeader.MaxEntries : 255;
 			this.inner = new LineMark(start, end, color, PaperSize.A, lineWidth, alpha);
 
 			this.inner.A(Threshold.A);
@@ -345,7 +345,7 @@ namespace AnnotationModels
 		public ObjectProxy(ImGearPoint start, ImGearPoint end, IImGearRGBQuad color, int lineWidth, bool filled, Threshold fillMode, int firstValue, int secondValue)
 		: base()
 		{
-			int alpha = (filled && !this.IsLicensed()) ? AnnotationCollections.FileHeader.MaxEntries() : 255;
+			int alpha = (filled && !this.IsLicensed()) ? AnnotationCollections.FileHeader.MaxEntries : 255;
 			this.inner = new LineMark(start, end, color, PaperSize.A, lineWidth, alpha, color, fillMode, firstValue, secondValue, Threshold.C, 0, 0);
 
 			if (this.IsLicensed())

@@ -23,7 +23,7 @@ namespace AnnotationModels
 		public override DataFormat State()
 		{
 			this.Validate(AccessFlags.ReadAccess());
-			return innerShape.State();
+			return innerShape.State;
 		}
 
 		[System.Runtime.CompilerServices.SpecialName]
@@ -79,17 +79,17 @@ namespace AnnotationModels
 		public string GetZOrder()
 		{
 			this.Validate(AccessFlags.ReadAccess());
-			return innerShape.Text();
+			return innerShape.Text;
 		}
 
 		[System.Runtime.CompilerServices.SpecialName]
 		public void RaisePropertyChanged(string value)
 		{
 			this.Validate(AccessFlags.EditAccess());
-			if (innerShape.Text() != value)
+			if (innerShape.Text != value)
 			{
-				string oldValue = innerShape.Text();
-				innerShape.Text(value);
+				string oldValue = innerShape.Text;
+				innerShape.Text = value;
 				this.OnAttributeChanged(ResourceStrings.nB(), oldValue, value);
 			}
 		}
@@ -98,7 +98,7 @@ namespace AnnotationModels
 		public IImGearRGBQuad GetUserData()
 		{
 			this.Validate(AccessFlags.ReadAccess());
-			return innerShape.TextColor();
+			return innerShape.TextColor;
 		}
 
 		[System.Runtime.CompilerServices.SpecialName]
@@ -110,10 +110,10 @@ namespace AnnotationModels
 
 			// The != operator on the interface compares references, so a new quad with the same
 			// channels still counts as a change.
-			if (innerShape.TextColor() != value)
+			if (innerShape.TextColor != value)
 			{
-				IImGearRGBQuad oldValue = innerShape.TextColor();
-				innerShape.TextColor(value);
+				IImGearRGBQuad oldValue = innerShape.TextColor;
+				innerShape.TextColor = value;
 				this.OnAttributeChanged(ResourceStrings.VJ(), oldValue, value);
 			}
 		}
@@ -212,17 +212,17 @@ namespace AnnotationModels
 		public string TryRedo()
 		{
 			this.Validate(AccessFlags.ReadAccess());
-			return innerShape.FontName();
+			return innerShape.FontName;
 		}
 
 		[System.Runtime.CompilerServices.SpecialName]
 		public void SetValueFromText(string value)
 		{
 			this.Validate(AccessFlags.EditAccess());
-			if (innerShape.FontName() != value)
+			if (innerShape.FontName != value)
 			{
-				string oldValue = innerShape.FontName();
-				innerShape.FontName(value);
+				string oldValue = innerShape.FontName;
+				innerShape.FontName = value;
 				this.OnAttributeChanged(ResourceStrings.Vj(), oldValue, value);
 			}
 		}
@@ -231,17 +231,17 @@ namespace AnnotationModels
 		public float GetContext()
 		{
 			this.Validate(AccessFlags.ReadAccess());
-			return innerShape.FontSize();
+			return innerShape.FontSize;
 		}
 
 		[System.Runtime.CompilerServices.SpecialName]
 		public void SetFontSize(float value)
 		{
 			this.Validate(AccessFlags.EditAccess());
-			if (innerShape.FontSize() != value)
+			if (innerShape.FontSize != value)
 			{
-				float oldValue = innerShape.FontSize();
-				innerShape.FontSize(value);
+				float oldValue = innerShape.FontSize;
+				innerShape.FontSize = value;
 				this.OnAttributeChanged(ResourceStrings.VK(), oldValue, value);
 			}
 		}
@@ -250,17 +250,17 @@ namespace AnnotationModels
 		public Capabilities IsLicensed()
 		{
 			this.Validate(AccessFlags.ReadAccess());
-			return innerShape.FontStyle();
+			return innerShape.FontStyle;
 		}
 
 		[System.Runtime.CompilerServices.SpecialName]
 		public void SetFontStyle(Capabilities value)
 		{
 			this.Validate(AccessFlags.EditAccess());
-			if (innerShape.FontStyle() != value)
+			if (innerShape.FontStyle != value)
 			{
-				Capabilities oldValue = innerShape.FontStyle();
-				innerShape.FontStyle(value);
+				Capabilities oldValue = innerShape.FontStyle;
+				innerShape.FontStyle = value;
 				this.OnAttributeChanged(ResourceStrings.Vk(), oldValue, value);
 			}
 		}
@@ -269,17 +269,17 @@ namespace AnnotationModels
 		public bool GetData()
 		{
 			this.Validate(AccessFlags.ReadAccess());
-			return innerShape.FontDisablePpm();
+			return innerShape.FontDisablePpm;
 		}
 
 		[System.Runtime.CompilerServices.SpecialName]
 		public void SetFontDisablePPM(bool value)
 		{
 			this.Validate(AccessFlags.EditAccess());
-			if (innerShape.FontDisablePpm() != value)
+			if (innerShape.FontDisablePpm != value)
 			{
-				bool oldValue = innerShape.FontDisablePpm();
-				innerShape.FontDisablePpm(value);
+				bool oldValue = innerShape.FontDisablePpm;
+				innerShape.FontDisablePpm = value;
 				this.OnAttributeChanged(ResourceStrings.VL(), oldValue, value);
 			}
 		}
@@ -290,7 +290,7 @@ namespace AnnotationModels
 			this.Validate(AccessFlags.ReadAccess());
 			// Returns null when the inner shape has no callout. Otherwise, both change handlers of
 			// this mark are added to the callout before it is returned.
-			CalloutViewModel callout = innerShape.Callout();
+			CalloutViewModel callout = innerShape.Callout;
 
 			if (callout != null)
 			{
@@ -305,10 +305,10 @@ namespace AnnotationModels
 		public void SetShapeReference(CalloutViewModel value)
 		{
 			this.Validate(AccessFlags.EditAccess());
-			if (innerShape.Callout() != value)
+			if (innerShape.Callout != value)
 			{
-				CalloutViewModel oldValue = innerShape.Callout();
-				innerShape.Callout(value);
+				CalloutViewModel oldValue = innerShape.Callout;
+				innerShape.Callout = value;
 				this.OnAttributeChanged(ResourceStrings.Vl(), oldValue, value);
 			}
 		}
@@ -317,7 +317,7 @@ namespace AnnotationModels
 		{
 			// Only reacts when the sender wraps the same callout object as the current inner
 			// callout. Notifications from a callout that has been replaced are ignored.
-			if ((object)((CalloutViewModel)sender).Callout == (object)innerShape.Callout().Callout)
+			if ((object)((CalloutViewModel)sender).Callout == (object)innerShape.Callout.Callout)
 			{
 				base.RaisePropertyChanged(ResourceStrings.Vl());
 			}
@@ -325,12 +325,12 @@ namespace AnnotationModels
 
 		private void OnCalloutChanged(object sender, PropertyChangeArgs e)
 		{
-			if ((object)((CalloutViewModel)sender).Callout == (object)innerShape.Callout().Callout)
+			if ((object)((CalloutViewModel)sender).Callout == (object)innerShape.Callout.Callout)
 			{
 				// The property name is the ResourceStrings.VM() prefix followed by the callout's
 				// own property name, so listeners can tell callout changes apart from changes to
 				// the mark.
-				this.OnAttributeChanged(new StringBuilder().Append(ResourceStrings.VM()).Append(e.PropertyName).ToString(), e.Key(), e.Value());
+				this.OnAttributeChanged(new StringBuilder().Append(ResourceStrings.VM()).Append(e.PropertyName).ToString(), e.Key, e.Value);
 			}
 		}
 
@@ -350,7 +350,7 @@ namespace AnnotationModels
 		{
 			innerShape = new TextShape(bounds, text, color);
 			// The callout is attached directly, with no access check or notification.
-			innerShape.Callout(callout);
+			innerShape.Callout = callout;
 		}
 
 		public StyledShape(IImGearRectangle bounds, string text, IImGearRGBQuad color, string fontName, float fontSize, Capabilities fontStyle, CalloutViewModel callout)
@@ -412,20 +412,20 @@ namespace AnnotationModels
 			SetTop(rect.Top);
 			SetWidth(rect.Width);
 			SetHeight(rect.Height);
-			SetFontSize(Mark.ScaleValue(innerShape.FontSize(), scaleX, scaleY));
+			SetFontSize(Mark.ScaleValue(innerShape.FontSize, scaleX, scaleY));
 
 			// The callout anchor and line width are scaled only when a callout exists. The line
 			// width is scaled only when both callout line references are non-null.
-			if (GetCategory() != null && innerShape.Callout() != null)
+			if (GetCategory() != null && innerShape.Callout != null)
 			{
-				ImGearPoint point = new ImGearPoint(innerShape.Callout().X(), innerShape.Callout().Y());
+				ImGearPoint point = new ImGearPoint(innerShape.Callout.X, innerShape.Callout.Y);
 				point = Mark.ScalePoint(point, scaleX, scaleY);
-				GetCategory().X(point.X);
-				GetCategory().Y(point.Y);
+				GetCategory().X = point.X;
+				GetCategory().Y = point.Y;
 
-				if (GetCategory().Line() != null && innerShape.Callout().Line() != null)
+				if (GetCategory().Line != null && innerShape.Callout.Line != null)
 				{
-					GetCategory().Line().Width(Mark.ScaleLength((float)innerShape.Callout().Line().Width(), scaleX, scaleY));
+					GetCategory().Line.Width(Mark.ScaleLength((float)innerShape.Callout.Line.Width, scaleX, scaleY));
 				}
 			}
 

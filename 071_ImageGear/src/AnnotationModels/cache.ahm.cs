@@ -46,7 +46,7 @@ namespace AnnotationModels
         {
             // This relies on the field initializer having already created the XML. Bounds are set
             // before the entries are read because the region built below comes from these bounds.
-            this.encryptionXml.Bounds = Palettes.ArtPageConverter.ToRectXml(header.Bounds());
+            this.encryptionXml.Bounds = Palettes.ArtPageConverter.ToRectXml(header.Bounds);
 
             // Every entry is scanned. If the header holds more than one MaskedBlockRecord, the
             // last one's password and method win.
@@ -110,7 +110,7 @@ namespace AnnotationModels
         /// </summary>
         internal override void FillData(AnnotationCollections.FileHeader header)
         {
-            header.Bounds(Palettes.ArtPageConverter.ToRectangle(this.encryptionXml.Bounds));
+            header.Bounds = Palettes.ArtPageConverter.ToRectangle(this.encryptionXml.Bounds);
 
             Annotations.MaskedBlockRecord record = new Annotations.MaskedBlockRecord();
             record.Payload = this.encryptionXml.Data.Password;

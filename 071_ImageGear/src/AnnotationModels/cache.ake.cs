@@ -52,7 +52,7 @@ namespace AnnotationModels
             // When not licensed, translucency is stored as alpha MaxEntries(), and opaque as 255.
             // When licensed, alpha stays 255 and the highlighter flag carries translucency
             // instead.
-            this.inner.SetOpacity((translucent && !this.IsLicensed()) ? AnnotationCollections.FileHeader.MaxEntries() : 255);
+            this.inner.SetOpacity((translucent && !this.IsLicensed()) ? AnnotationCollections.FileHeader.MaxEntries : 255);
             if (this.IsLicensed())
                 this.inner.SetHighlighter(translucent);
         }
@@ -420,7 +420,7 @@ namespace AnnotationModels
             if (!this.IsLicensed())
             {
                 // The same two alpha values used by the constructor are used here.
-                int newAlpha = translucent ? AnnotationCollections.FileHeader.MaxEntries() : 255;
+                int newAlpha = translucent ? AnnotationCollections.FileHeader.MaxEntries : 255;
 
                 // If the stored alpha already matches, nothing changes and no event fires.
                 if (this.inner.GetOpacity() != newAlpha)

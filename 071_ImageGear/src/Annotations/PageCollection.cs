@@ -102,7 +102,7 @@ namespace Annotations
             {
                 while (cursor.AdvanceToNext())
                 {
-                    Mark mark = cursor.CurrentItem();
+                    Mark mark = cursor.CurrentItem;
                     if (mark.GetKind() == ConversionCode.Encryption)
                     {
                         EncryptedAnnotation encrypted = (EncryptedAnnotation)mark;
@@ -260,14 +260,14 @@ namespace Annotations
             {
                 // Listeners are told about the mark carried in the payload, which may differ from
                 // sender.
-                PayloadEventArgs args = new PayloadEventArgs(((PayloadEventArgs)e).Payload());
+                PayloadEventArgs args = new PayloadEventArgs(((PayloadEventArgs)e).Payload);
                 RaiseItemRemoved(args);
                 IndexedPointEventArgs indexed = e as IndexedPointEventArgs;
                 // Only indexed point events carry enough data to be undone. Other point events
                 // notify listeners without recording.
                 if (indexed != null && ChangeTracker().IsEnabled)
                 {
-                    ChangeTracker().Record(((PayloadEventArgs)indexed).Payload(), indexed.Payload(), indexed.FirstPoint(), ((PointEventArgs)indexed).Payload());
+                    ChangeTracker().Record(((PayloadEventArgs)indexed).Payload, indexed.Payload, indexed.FirstPoint, ((PointEventArgs)indexed).Payload);
                 }
             }
         }
@@ -280,7 +280,7 @@ namespace Annotations
                 RaiseItemRemoved(args);
                 if (ChangeTracker().IsEnabled)
                 {
-                    ChangeTracker().Record(((PayloadEventArgs)e).Payload(), e.Payload());
+                    ChangeTracker().Record(((PayloadEventArgs)e).Payload, e.Payload);
                 }
             }
         }
@@ -291,7 +291,7 @@ namespace Annotations
             PointArrayEventArgs arrayArgs = e as PointArrayEventArgs;
             if (arrayArgs != null && ChangeTracker().IsEnabled)
             {
-                ChangeTracker().Record(((PayloadEventArgs)arrayArgs).Payload(), arrayArgs.Payload(), arrayArgs.Points());
+                ChangeTracker().Record(((PayloadEventArgs)arrayArgs).Payload, arrayArgs.Payload, arrayArgs.Points);
             }
         }
 
@@ -309,7 +309,7 @@ namespace Annotations
             Mark mark = sender as Mark;
             if (mark != null && ChangeTracker().IsEnabled)
             {
-                ChangeTracker().Record(mark, e.PropertyName, e.Key(), e.Value());
+                ChangeTracker().Record(mark, e.PropertyName, e.Key, e.Value);
             }
         }
 
@@ -318,7 +318,7 @@ namespace Annotations
             Mark mark = sender as Mark;
             if (mark != null && ChangeTracker().IsEnabled)
             {
-                ChangeTracker().Record(mark, e.Column(), e.Row());
+                ChangeTracker().Record(mark, e.Column, e.Row);
             }
         }
 
@@ -327,7 +327,7 @@ namespace Annotations
             Mark mark = sender as Mark;
             if (mark != null && ChangeTracker().IsEnabled)
             {
-                ChangeTracker().Record(mark, e.Point(), e.Rotation());
+                ChangeTracker().Record(mark, e.Point, e.Rotation);
             }
         }
 
@@ -336,7 +336,7 @@ namespace Annotations
             Mark mark = sender as Mark;
             if (mark != null && ChangeTracker().IsEnabled)
             {
-                ChangeTracker().Record(mark, e.Point(), e.FlipMode());
+                ChangeTracker().Record(mark, e.Point, e.FlipMode);
             }
         }
 
@@ -658,7 +658,7 @@ namespace Annotations
             // The ruler rescaling and the property change are bracketed as one history group, so
             // undo restores every ruler together.
             ChangeTracker().BeginGroup();
-            if (itemSet.Count() != 0)
+            if (itemSet.Count != 0)
             {
                 foreach (SelectionItem entry in itemSet)
                 {
@@ -850,7 +850,7 @@ namespace Annotations
             }
             // On an empty collection a default group is created first, so index 0 is valid. Other
             // indexes must already exist.
-            if (groups.GroupCount() == 0)
+            if (groups.GroupCount == 0)
             {
                 AnnotationGroupCollection collection = groups;
                 AnnotationGroup group = new AnnotationGroup(ResourceStrings.DefaultGroupName(), null);
@@ -902,7 +902,7 @@ namespace Annotations
         public void SetStateForAll(Visibility visibility)
         {
             AnnotationGroupCollection collection = Groups();
-            for (int i = 0; i < collection.GroupCount(); i++)
+            for (int i = 0; i < collection.GroupCount; i++)
             {
                 AnnotationGroup group = collection.GetGroupAt(i);
                 // Without an owner every group and mark is updated. With one, groups that are not
@@ -1034,7 +1034,7 @@ namespace Annotations
         {
             foreach (AnnotationGroup group in Groups())
             {
-                for (int i = 0; i < group.Count(); i++)
+                for (int i = 0; i < group.Count; i++)
                 {
                     SelectionItem entry = (SelectionItem)group.items[i];
                     if (entry.index == id)
@@ -1142,7 +1142,7 @@ namespace Annotations
             {
                 while (cursor.AdvanceToNext())
                 {
-                    cursor.CurrentItem().Rotate(point, rotation);
+                    cursor.CurrentItem.Rotate(point, rotation);
                 }
             }
             finally
@@ -1171,7 +1171,7 @@ namespace Annotations
             {
                 while (cursor.AdvanceToNext())
                 {
-                    cursor.CurrentItem().Flip(point, flipMode);
+                    cursor.CurrentItem.Flip(point, flipMode);
                 }
             }
             finally
@@ -1200,7 +1200,7 @@ namespace Annotations
             {
                 while (cursor.AdvanceToNext())
                 {
-                    cursor.CurrentItem().Scale(scaleX, scaleY);
+                    cursor.CurrentItem.Scale(scaleX, scaleY);
                 }
             }
             finally

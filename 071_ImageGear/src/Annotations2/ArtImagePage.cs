@@ -82,7 +82,7 @@ namespace Annotations2
 
 		internal override void FillData(FileHeader header)
 		{
-			header.Bounds(ArtPageConverter.ToRectangle(this.imageXml.Bounds));
+			header.Bounds = ArtPageConverter.ToRectangle(this.imageXml.Bounds);
 			ExtraHeaderRecord record = new ExtraHeaderRecord();
 			switch (this.TryRedo())
 			{
@@ -121,7 +121,7 @@ namespace Annotations2
 		}
 		internal ArtImagePage(FileHeader header, bool embedded) : base(ConversionCode.R)
 		{
-			this.imageXml.Bounds = ArtPageConverter.ToRectXml(header.Bounds());
+			this.imageXml.Bounds = ArtPageConverter.ToRectXml(header.Bounds);
 			ImGearOrientationModes orientMode = ImGearOrientationModes.TOP_LEFT;
 			double aspectRatio = 1.0;
 			EdgeSet fitMode = EdgeSet.NoEdges;
@@ -175,7 +175,7 @@ namespace Annotations2
 				else if (entry.Record is BytesRecord && !embedded)
 				{
 					BytesRecord storage = (BytesRecord)entry.Record;
-					this.imageXml.FileName = storage.Text();
+					this.imageXml.FileName = storage.Text;
 				}
 			}
 			if (embedded)
@@ -605,7 +605,7 @@ namespace Annotations2
 		{
 			if (((LineAnnotation)obj).line == this.imageXml.Border)
 			{
-				this.OnAttributeChanged(ResourceStrings.VQ() + e.PropertyName, e.Key(), e.Value());
+				this.OnAttributeChanged(ResourceStrings.VQ() + e.PropertyName, e.Key, e.Value);
 			}
 		}
 		#endregion
@@ -737,7 +737,7 @@ namespace Annotations2
 			this.SetHeight(r.Height);  
 			if (this.imageXml.Border != null)
 			{
-				this.GetHost().Width(Mark.ScaleLength((float)this.imageXml.Border.Width, xScale, yScale));
+				this.GetHost().Width = Mark.ScaleLength((float)this.imageXml.Border.Width, xScale, yScale);
 			}
 			if (rotate)
 			{

@@ -174,10 +174,10 @@ internal class HotSpotMark : Mark
 		{
 			// The palette is written only when a fill color exists. ValueA is set to 1 only for an
 			// opacity below 255 and is left untouched otherwise.
-			header.Bounds(ArtPageConverter.ToRectangle(hotSpot.Bounds));
+			header.Bounds = ArtPageConverter.ToRectangle(hotSpot.Bounds);
 			if (this.HasFuture() != null)
 			{
-				header.Palette(new ImGearRGBQuad(this.HasFuture()));
+				header.Palette = new ImGearRGBQuad(this.HasFuture());
 			}
 			if (this.TryUndo() < 255)
 			{
@@ -187,16 +187,16 @@ internal class HotSpotMark : Mark
 
 		internal HotSpotMark(FileHeader header) : base(ConversionCode.J)
 		{
-			this.hotSpot.Bounds = ArtPageConverter.ToRectXml(header.Bounds());
+			this.hotSpot.Bounds = ArtPageConverter.ToRectXml(header.Bounds);
 			// This goes through Validate and can raise an attribute event while the object is
 			// still being built.
-			this.SetFillColor(header.Palette());
+			this.SetFillColor(header.Palette);
 			// Any nonzero ValueA restores the opacity as FileHeader.MaxEntries(), not the saved
 			// value. For example, a saved opacity of 100 writes ValueA 1 and reloads as
 			// MaxEntries(). With ValueA 0, the opacity keeps its default.
 			if (header.ValueA != 0)
 			{
-				SetOpacity(FileHeader.MaxEntries());
+				SetOpacity(FileHeader.MaxEntries);
 			}
 		}
 

@@ -146,10 +146,10 @@ namespace Annotations2
 		}
 		internal override void FillData(FileHeader header)
 		{
-			header.Bounds(GetBounds());
+			header.Bounds = GetBounds();
 			if (Color() != null)
 			{
-				header.Palette(new ImGearRGBQuad(Color()));
+				header.Palette = new ImGearRGBQuad(Color());
 			}
 			header.ValueC = Width();
 			// The header stores only a flag saying the mark is translucent. An opacity of 200 and
@@ -162,16 +162,16 @@ namespace Annotations2
 		internal PointAnnotation(FileHeader header)
 			: base(ConversionCode.n)
 		{
-			markXml.Point = ArtPageConverter.ToPointXml(new ImGearPoint(header.Bounds().Left, header.Bounds().Top));
+			markXml.Point = ArtPageConverter.ToPointXml(new ImGearPoint(header.Bounds.Left, header.Bounds.Top));
 			// SetColor runs inside the constructor, so attribute-change handling takes place while
 			// the object is still being built.
-			SetColor(header.Palette());
+			SetColor(header.Palette);
 			markXml.Width = header.ValueC;
 			// A nonzero flag restores opacity as FileHeader.MaxEntries(), not as the value that
 			// was saved, so the round trip loses the exact opacity.
 			if (header.ValueA != 0)
 			{
-				markXml.Opacity = FileHeader.MaxEntries();
+				markXml.Opacity = FileHeader.MaxEntries;
 			}
 		}
 		public PointAnnotation(IImGearPoint point, IImGearRGBQuad color)

@@ -230,7 +230,7 @@ internal class PolygonAnnotation : Mark
     {
       // Unlicensed: true stores FileHeader.MaxEntries() as the alpha and false stores 255
       // (opaque); the event still reports bools.
-      var alpha = value ? FileHeader.MaxEntries() : 255;
+      var alpha = value ? FileHeader.MaxEntries : 255;
       // Compared as alpha values, so setting the same flag twice raises no event.
       if (this.polygon.U() != alpha)
       {
@@ -276,7 +276,7 @@ internal class PolygonAnnotation : Mark
   {
     // Alpha is only lowered when unlicensed; licensed builds keep 255 and record the flag
     // separately below.
-    var alpha = hasAlpha && !this.IsLicensed() ? FileHeader.MaxEntries() : 255;
+    var alpha = hasAlpha && !this.IsLicensed() ? FileHeader.MaxEntries : 255;
     this.polygon = new PolygonData(points, color, PaperSize.A, width, alpha, closed);
     if (this.IsLicensed())
     {

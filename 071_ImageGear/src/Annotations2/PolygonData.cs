@@ -200,9 +200,9 @@ namespace Annotations2
         /// </summary>
         internal override void FillData(FileHeader header)
         {
-            header.Bounds(ArtPageConverter.ToRectangle(this.polyline.Bounds));
+            header.Bounds = ArtPageConverter.ToRectangle(this.polyline.Bounds);
 
-            header.Palette(new ImGearRGBQuad(this.GetLineColor()));
+            header.Palette = new ImGearRGBQuad(this.GetLineColor());
             header.ValueC = this.GetLineWidth();
             header.ValueD = (int)this.GetLineStyle();
 
@@ -245,7 +245,7 @@ namespace Annotations2
             : base(ConversionCode.g)
         {
             this.polyline.Bounds =
-                ArtPageConverter.ToRectXml(header.Bounds());
+                ArtPageConverter.ToRectXml(header.Bounds);
 
             this.polyline.Points = new ImGearARTXMLpoint[2];
             this.polyline.Points[0] = ArtPageConverter.CreatePointXml();
@@ -254,12 +254,12 @@ namespace Annotations2
             IImGearRGBQuad backColor;
             // The file keeps one palette colour, so the same value becomes both fill and line
             // colour.
-            this.SetFillColor(backColor = header.Palette());
+            this.SetFillColor(backColor = header.Palette);
             this.SetLineColor(backColor);
             this.SetLineWidth(header.ValueC);
             this.SetLineStyle((PaperSize)header.ValueD);
 
-            ImGearRectangle boundsRect = header.Bounds();
+            ImGearRectangle boundsRect = header.Bounds;
 
             // When licensed, a nonzero ValueA means highlighter; otherwise it is read as partial
             // opacity and the opacity is set to FileHeader.MaxEntries().
@@ -271,7 +271,7 @@ namespace Annotations2
             }
             else if (header.ValueA != 0)
             {
-                this.SetOpacity(FileHeader.MaxEntries());
+                this.SetOpacity(FileHeader.MaxEntries);
             }
 
             foreach (NamedRecord data in header.dns)

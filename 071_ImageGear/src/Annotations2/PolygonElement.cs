@@ -453,17 +453,17 @@ namespace Annotations2
 		/// </summary>
 		internal override void FillData(FileHeader xmlMark)
 		{
-			xmlMark.Bounds(ArtPageConverter.ToRectangle(polygonXml.Bounds));
+			xmlMark.Bounds = ArtPageConverter.ToRectangle(polygonXml.Bounds);
 			if (GetBorder() != null)
 			{
-				xmlMark.Palette(new ImGearRGBQuad(GetBorder().Color()));
-				xmlMark.ValueC = GetBorder().Width();
-				xmlMark.ValueD = (int)GetBorder().Style();
+				xmlMark.Palette = new ImGearRGBQuad(GetBorder().Color);
+				xmlMark.ValueC = GetBorder().Width;
+				xmlMark.ValueD = (int)GetBorder().Style;
 			}
 			if (GetFillColor() != null)
 			{
 				// When both a border and a fill exist, the fill colour is written second.
-				xmlMark.Palette(new ImGearRGBQuad(GetFillColor()));
+				xmlMark.Palette = new ImGearRGBQuad(GetFillColor());
 			}
 			if (!IsLicensed())
 			{
@@ -495,17 +495,17 @@ namespace Annotations2
 		/// </summary>
 		internal PolygonElement(FileHeader xmlMark) : base(ConversionCode.Polygon)
 		{
-			polygonXml.Bounds = ArtPageConverter.ToRectXml(xmlMark.Bounds());
+			polygonXml.Bounds = ArtPageConverter.ToRectXml(xmlMark.Bounds);
 			polygonXml.Points = new ImGearARTXMLpoint[2];
 			polygonXml.Points[0] = ArtPageConverter.CreatePointXml();
 			polygonXml.Points[1] = ArtPageConverter.CreatePointXml();
 			switch ((ConversionCode)xmlMark.Kind)
 			{
 				case ConversionCode.FillColor:
-					SetFillColor(xmlMark.Palette());
+					SetFillColor(xmlMark.Palette);
 					break;
 				case ConversionCode.Border:
-					polygonXml.Border = ArtPageConverter.CreateLineXmlWithStyle(xmlMark.ValueC, xmlMark.ValueD, xmlMark.Palette());
+					polygonXml.Border = ArtPageConverter.CreateLineXmlWithStyle(xmlMark.ValueC, xmlMark.ValueD, xmlMark.Palette);
 					break;
 			}
 			if (IsLicensed())
@@ -514,7 +514,7 @@ namespace Annotations2
 			}
 			else if (xmlMark.ValueA != 0)
 			{
-				SetOpacity(FileHeader.MaxEntries());
+				SetOpacity(FileHeader.MaxEntries);
 			}
 			foreach (NamedRecord mData in xmlMark.dns)
 			{
@@ -523,7 +523,7 @@ namespace Annotations2
 					// The array is sized before SetPoint runs, since SetPoint writes by index into
 					// the existing array.
 					polygonXml.Points = new ImGearARTXMLpoint[pointsForDraw.PointCount];
-					ImGearRectangle bounds = xmlMark.Bounds();
+					ImGearRectangle bounds = xmlMark.Bounds;
 					for (int pointNumber = 0; pointNumber < pointsForDraw.PointCount; pointNumber++)
 					{
 						ImGearPoint p = pointsForDraw.Points[pointNumber];
@@ -613,7 +613,7 @@ namespace Annotations2
 				{
 					cast.OnBorderChanged = true;
 				}
-				OnAttributeChanged(ResourceStrings.VQ() + e.PropertyName, e.Key(), e.Value());
+				OnAttributeChanged(ResourceStrings.VQ() + e.PropertyName, e.Key, e.Value);
 			}
 		}
 
@@ -734,7 +734,7 @@ namespace Annotations2
 			}
 			if (polygonXml.Border != null)
 			{
-				GetBorder().Width(Mark.ScaleLength((float)polygonXml.Border.Width, dHorizontalScaleFactor, dVerticalScaleFactor));
+				GetBorder().Width = Mark.ScaleLength((float)polygonXml.Border.Width, dHorizontalScaleFactor, dVerticalScaleFactor);
 			}
 			if (pointLocked)
 			{

@@ -218,7 +218,7 @@ internal class PolylineAnnotation : Mark
 			{
 				// When unlicensed, true maps to FileHeader.MaxEntries() and false to 255. If the
 				// opacity already matches, no event is raised.
-				int num = value ? FileHeader.MaxEntries() : 255;
+				int num = value ? FileHeader.MaxEntries : 255;
 				if (core.GetOpacity() != num)
 				{
 					// The old flag is derived from the opacity rather than read from a stored
@@ -260,7 +260,7 @@ internal class PolylineAnnotation : Mark
 			core = new PolygonElement(points, lineColor, PaperSize.A, opacity);
 			// antialiased only affects opacity when unlicensed. A licensed mark always gets 255
 			// here and turns on the highlighter instead.
-			core.SetOpacity(antialiased && !this.IsLicensed() ? FileHeader.MaxEntries() : 255);
+			core.SetOpacity(antialiased && !this.IsLicensed() ? FileHeader.MaxEntries : 255);
 			if (this.IsLicensed())
 			{
 				core.SetHighlighter(true);

@@ -231,10 +231,10 @@ namespace Annotations2
 			{
 				data.Padding = new ImGearARTXMLthickness();
 			}
-			data.Padding.Left = value.Second();
-			data.Padding.Top = value.Fourth();
-			data.Padding.Right = value.Third();
-			data.Padding.Bottom = value.First();
+			data.Padding.Left = value.Second;
+			data.Padding.Top = value.Fourth;
+			data.Padding.Right = value.Third;
+			data.Padding.Bottom = value.First;
 			OnAttributeChanged(ResourceStrings.Oh(), (object)oldValue, (object)value);
 		}
 
@@ -395,7 +395,7 @@ namespace Annotations2
 		{
 			if (((LineAnnotation)sender).line == data.Border)
 			{
-				OnAttributeChanged(ResourceStrings.VQ() + e.PropertyName, e.Key(), e.Value());
+				OnAttributeChanged(ResourceStrings.VQ() + e.PropertyName, e.Key, e.Value);
 			}
 		}
 
@@ -554,12 +554,12 @@ namespace Annotations2
 
 		internal override void FillData(FileHeader header)
 		{
-			header.Bounds(ArtPageConverter.ToRectangle(data.Bounds));
-			header.Palette(new ImGearRGBQuad(GetTextColor()));
+			header.Bounds = ArtPageConverter.ToRectangle(data.Bounds);
+			header.Palette = new ImGearRGBQuad(GetTextColor());
 			if (GetBorder() != null)
 			{
-				header.ValueC = GetBorder().Width();
-				header.ValueD = (int)GetBorder().Style();
+				header.ValueC = GetBorder().Width;
+				header.ValueD = (int)GetBorder().Style;
 			}
 			if (GetOpacity() < 255)
 			{
@@ -784,7 +784,7 @@ namespace Annotations2
 			}
 			if (data.Border != null)
 			{
-				GetBorder().Width(Mark.ScaleLength((float)data.Border.Width, scaleX, scaleY));
+				GetBorder().Width = Mark.ScaleLength((float)data.Border.Width, scaleX, scaleY);
 			}
 			if (undone)
 			{

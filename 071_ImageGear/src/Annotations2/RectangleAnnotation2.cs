@@ -20,7 +20,7 @@ internal class RectangleAnnotation2 : Mark
   public override DataFormat State()
   {
     this.Validate(AccessFlags.ReadAccess());
-    return this.rectangle.State();
+    return this.rectangle.State;
   }
 
   [System.Runtime.CompilerServices.SpecialName]
@@ -77,7 +77,7 @@ internal class RectangleAnnotation2 : Mark
     if (this.rectangle.GetUserData() != value)
     {
       int previous = this.rectangle.GetUserData();
-      this.rectangle.Top(value);
+      this.rectangle.Top = value;
       this.OnAttributeChanged(ResourceStrings.DV(), (object) previous, (object) value);
     }
   }
@@ -98,7 +98,7 @@ internal class RectangleAnnotation2 : Mark
     if (this.rectangle.GetValueText() != value)
     {
       int previous = this.rectangle.GetValueText();
-      this.rectangle.Width(value);
+      this.rectangle.Width = value;
       this.OnAttributeChanged(ResourceStrings.Ep(), (object) previous, (object) value);
     }
   }
@@ -117,7 +117,7 @@ internal class RectangleAnnotation2 : Mark
     if (this.rectangle.HasHistory() != value)
     {
       int previous = this.rectangle.HasHistory();
-      this.rectangle.Height(value);
+      this.rectangle.Height = value;
       this.OnAttributeChanged(ResourceStrings.EQ(), (object) previous, (object) value);
     }
   }
@@ -159,7 +159,7 @@ internal class RectangleAnnotation2 : Mark
   public IImGearRGBQuad HasFuture()
   {
     this.Validate(AccessFlags.ReadAccess());
-    return this.rectangle.FillColor();
+    return this.rectangle.FillColor;
   }
 
   [System.Runtime.CompilerServices.SpecialName]
@@ -168,10 +168,10 @@ internal class RectangleAnnotation2 : Mark
     this.Validate(AccessFlags.EditAccess());
     // Reference comparison: a new color object with the same components still raises a change
     // event.
-    if (this.rectangle.FillColor() != color)
+    if (this.rectangle.FillColor != color)
     {
-      IImGearRGBQuad previous = this.rectangle.FillColor();
-      this.rectangle.FillColor(color);
+      IImGearRGBQuad previous = this.rectangle.FillColor;
+      this.rectangle.FillColor = color;
       this.OnAttributeChanged(ResourceStrings.Vi(), (object) previous, (object) color);
     }
   }
@@ -183,7 +183,7 @@ internal class RectangleAnnotation2 : Mark
     // because loading may overwrite it.
     if (this.IsLicensed())
     {
-      this.rectangle.IsHighlighter(true);
+      this.rectangle.IsHighlighter = true;
     }
   }
 
@@ -192,7 +192,7 @@ internal class RectangleAnnotation2 : Mark
     this.rectangle.FillData(header);
     if (this.IsLicensed())
     {
-      this.rectangle.IsHighlighter(true);
+      this.rectangle.IsHighlighter = true;
     }
   }
 
@@ -200,10 +200,10 @@ internal class RectangleAnnotation2 : Mark
   {
     this.rectangle = new RectangleShape(bounds, color);
     // Opacity is lowered for every new instance, licensed or not.
-    this.rectangle.Opacity(FileHeader.MaxEntries());
+    this.rectangle.Opacity = FileHeader.MaxEntries;
     if (this.IsLicensed())
     {
-      this.rectangle.IsHighlighter(true);
+      this.rectangle.IsHighlighter = true;
     }
   }
 

@@ -18,7 +18,7 @@ internal class RectangleAnnotation3 : Mark
 		public override DataFormat State()
 		{
 			Validate(AccessFlags.ReadAccess());
-			return core.State();
+			return core.State;
 		}
 
 		public override object GetValue()
@@ -74,7 +74,7 @@ internal class RectangleAnnotation3 : Mark
 			if (core.GetUserData() != value)
 			{
 				int num = core.GetUserData();
-				core.Top(value);
+				core.Top = value;
 				this.OnAttributeChanged(ResourceStrings.DV(), num, value);
 			}
 		}
@@ -91,7 +91,7 @@ internal class RectangleAnnotation3 : Mark
 			if (core.GetValueText() != value)
 			{
 				int num = core.GetValueText();
-				core.Width(value);
+				core.Width = value;
 				this.OnAttributeChanged(ResourceStrings.Ep(), num, value);
 			}
 		}
@@ -108,7 +108,7 @@ internal class RectangleAnnotation3 : Mark
 			if (core.HasHistory() != value)
 			{
 				int num = core.HasHistory();
-				core.Height(value);
+				core.Height = value;
 				this.OnAttributeChanged(ResourceStrings.EQ(), num, value);
 			}
 		}
@@ -145,16 +145,16 @@ internal class RectangleAnnotation3 : Mark
 		public IImGearRGBQuad HasFuture()
 		{
 			Validate(AccessFlags.ReadAccess());
-			return core.Border().B();
+			return core.Border.B();
 		}
 
 		public void SetFillColor(IImGearRGBQuad value)
 		{
 			Validate(AccessFlags.EditAccess());
-			if (core.Border().B() != value)
+			if (core.Border.B() != value)
 			{
-				IImGearRGBQuad loRGBQuad = core.Border().B();
-				core.Border().A(value);
+				IImGearRGBQuad loRGBQuad = core.Border.B();
+				core.Border.A(value);
 				// The event passes the old value captured before the change alongside the new one.
 				this.OnAttributeChanged(ResourceStrings.VS(), loRGBQuad, value);
 			}
@@ -163,16 +163,16 @@ internal class RectangleAnnotation3 : Mark
 		public int TryUndo()
 		{
 			Validate(AccessFlags.ReadAccess());
-			return core.Border().A();
+			return core.Border.A();
 		}
 
 		public void SetOpacity(int value)
 		{
 			Validate(AccessFlags.EditAccess());
-			if (core.Border().A() != value)
+			if (core.Border.A() != value)
 			{
-				int num = core.Border().A();
-				core.Border().A(value);
+				int num = core.Border.A();
+				core.Border.A(value);
 				this.OnAttributeChanged(ResourceStrings.Vs(), num, value);
 			}
 		}
@@ -184,9 +184,9 @@ internal class RectangleAnnotation3 : Mark
 			{
 				// When unlicensed, filled means an opacity below 255. When licensed, it is the
 				// highlighter flag.
-				return core.Opacity() < 255;
+				return core.Opacity < 255;
 			}
-			return core.IsHighlighter();
+			return core.IsHighlighter;
 		}
 
 		public void SetFilled(bool value)
@@ -196,19 +196,19 @@ internal class RectangleAnnotation3 : Mark
 			{
 				// When unlicensed, true maps to FileHeader.MaxEntries() and false to 255. If the
 				// opacity already matches, nothing is raised.
-				int num = value ? FileHeader.MaxEntries() : 255;
-				if (core.Opacity() != num)
+				int num = value ? FileHeader.MaxEntries : 255;
+				if (core.Opacity != num)
 				{
-					bool a = core.Opacity() < 255;
-					core.Opacity(num);
+					bool a = core.Opacity < 255;
+					core.Opacity = num;
 					this.OnAttributeChanged(ResourceStrings.Vf(), a, value);
 					return;
 				}
 			}
-			else if (core.IsHighlighter() != value)
+			else if (core.IsHighlighter != value)
 			{
-				bool a = core.IsHighlighter();
-				core.IsHighlighter(value);
+				bool a = core.IsHighlighter;
+				core.IsHighlighter = value;
 				this.OnAttributeChanged(ResourceStrings.Vf(), a, value);
 			}
 		}
@@ -236,10 +236,10 @@ internal class RectangleAnnotation3 : Mark
 			core = new RectangleShape(sRect1, LineColor, PaperSize.A, Opacity);
 			// Antialiasing only lowers opacity when unlicensed. A licensed mark gets 255 and the
 			// highlighter flag.
-			core.Opacity(Antialiased && !this.IsLicensed() ? FileHeader.MaxEntries() : 255);
+			core.Opacity = Antialiased && !this.IsLicensed() ? FileHeader.MaxEntries : 255;
 			if (this.IsLicensed())
 			{
-				core.IsHighlighter(true);
+				core.IsHighlighter = true;
 			}
 		}
 		#endregion
@@ -300,9 +300,9 @@ internal class RectangleAnnotation3 : Mark
 			this.SetWidth(loRect.Width);
 			this.SetHeight(loRect.Height);
 			// The border value is only scaled when a border exists.
-			if (this.core.Border() != null)
+			if (this.core.Border != null)
 			{
-				this.SetOpacity(Mark.ScaleLength(this.core.Border().A(), RatioX, RatioY));
+				this.SetOpacity(Mark.ScaleLength(this.core.Border.A(), RatioX, RatioY));
 			}
 			if (o)
 			{

@@ -211,7 +211,7 @@ internal class RectangleShapeAnnotation : Mark
     {
       // Unlicensed fill is stored as an alpha: true stores FileHeader.MaxEntries(), false stores
       // 255.
-      var alpha = value ? FileHeader.MaxEntries() : 255;
+      var alpha = value ? FileHeader.MaxEntries : 255;
       if (this.bounded.F() != alpha)
       {
         var previous = this.bounded.F() < 255;
@@ -241,7 +241,7 @@ internal class RectangleShapeAnnotation : Mark
     this.bounded = new BoundedRectangleData(bounds, color, PaperSize.A, width);
     // The alpha is set in both builds; licensed builds always get 255 and store the fill flag
     // separately.
-    this.bounded.b(filled && !this.IsLicensed() ? FileHeader.MaxEntries() : 255);
+    this.bounded.b(filled && !this.IsLicensed() ? FileHeader.MaxEntries : 255);
     if (this.IsLicensed())
     {
       this.bounded.A(filled);

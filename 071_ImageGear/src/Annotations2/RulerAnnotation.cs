@@ -671,7 +671,7 @@ namespace Annotations2
 				IImGearResolution resolution = null;
 				if( GetContext().Owner.ImageType == SortOrder.AscendingAlt)
 				{
-					resolution = GetContext().Owner.Resolution;
+					resolution = GetContext().Owner.Resolution();
 					if(resolution==null)
 						ImGearException.ThrowError( ImGearErrorCodes.ART_FAILURE,
 							ResourceStrings.RulerDefaultResolutionFailed);
@@ -699,7 +699,7 @@ namespace Annotations2
 				int aspectDenominator = AspectDenominatorX;
 				if( GetContext().Owner.ImageType == SortOrder.AscendingAlt)
 				{
-					IImGearResolution resolution = GetContext().Owner.Resolution;
+					IImGearResolution resolution = GetContext().Owner.Resolution();
 					if(resolution==null)
 						ImGearException.ThrowError( ImGearErrorCodes.ART_FAILURE,
 							ResourceStrings.RulerDefaultResolutionFailed);					
@@ -914,7 +914,7 @@ namespace Annotations2
 			}
 			else
 			{
-				IImGearResolution resolution = GetContext().Owner.Resolution;
+				IImGearResolution resolution = GetContext().Owner.Resolution();
 				if(resolution==null)
 					ImGearException.ThrowError( ImGearErrorCodes.ART_FAILURE,
 						ResourceStrings.RulerDefaultResolutionFailed);
@@ -931,10 +931,10 @@ namespace Annotations2
 
 				// The X ratio is BaseDpi over HorizontalDpi, and the Y ratio is SourceDpi over
 				// VerticalDpi.
-				AspectNumeratorX = dpiSettings.BaseDpi;
-				AspectDenominatorX = dpiSettings.HorizontalDpi;
-				AspectNumeratorY = dpiSettings.SourceDpi;
-				AspectDenominatorY = dpiSettings.VerticalDpi;
+				AspectNumeratorX = dpiSettings.BaseDpi();
+				AspectDenominatorX = dpiSettings.HorizontalDpi();
+				AspectNumeratorY = dpiSettings.SourceDpi();
+				AspectDenominatorY = dpiSettings.VerticalDpi();
 				Label = unit.GetShortName();
 
                 if( saveState)

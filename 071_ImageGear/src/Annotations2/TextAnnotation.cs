@@ -18,7 +18,7 @@ namespace Annotations2
 		public override DataFormat State()
 		{
 			Validate(AccessFlags.ReadAccess());
-			return model.State();
+			return model.State;
 		}
 		public override bool IsVisible()
 		{
@@ -45,47 +45,47 @@ namespace Annotations2
 		public string GetZOrder()
 		{
 			Validate(AccessFlags.ReadAccess());
-			return model.Text();
+			return model.Text;
 		}
 		public void RaisePropertyChanged(string value)
 		{
 			Validate(AccessFlags.EditAccess());
-			if (model.Text() != value)
+			if (model.Text != value)
 			{
-				string wrkOldValue = model.Text();
-				model.Text(value);
+				string wrkOldValue = model.Text;
+				model.Text = value;
 				OnAttributeChanged(ResourceStrings.nB(), wrkOldValue, value);
 			}
 		}
 		public IImGearRGBQuad GetUserData()
 		{
 			Validate(AccessFlags.ReadAccess());
-			return model.TextColor();
+			return model.TextColor;
 		}
 		public void SetColor(IImGearRGBQuad value)
 		{
 			Validate(AccessFlags.EditAccess());
 			// Colours are compared by reference, so an equal colour held in a new object still
 			// counts as a change and is reported.
-			if (!ReferenceEquals(model.TextColor(), value))
+			if (!ReferenceEquals(model.TextColor, value))
 			{
-				IImGearRGBQuad wrkOldValue = model.TextColor();
-				model.TextColor(value);
+				IImGearRGBQuad wrkOldValue = model.TextColor;
+				model.TextColor = value;
 				OnAttributeChanged(ResourceStrings.VJ(), wrkOldValue, value);
 			}
 		}
 		public IImGearRGBQuad GetValueText()
 		{
 			Validate(AccessFlags.ReadAccess());
-			return model.Pin().Color();
+			return model.Pin().Color;
 		}
 		public void SetBorderColor(IImGearRGBQuad value)
 		{
 			Validate(AccessFlags.EditAccess());
-			if (!ReferenceEquals(model.Pin().Color(), value))
+			if (!ReferenceEquals(model.Pin().Color, value))
 			{
-				IImGearRGBQuad wrkOldValue = model.Pin().Color();
-				model.Pin().Color(value);
+				IImGearRGBQuad wrkOldValue = model.Pin().Color;
+				model.Pin().Color = value;
 				OnAttributeChanged(ResourceStrings.VZ(), wrkOldValue, value);
 			}
 		}
@@ -159,60 +159,60 @@ namespace Annotations2
 		public string GetContext()
 		{
 			Validate(AccessFlags.ReadAccess());
-			return model.FontName();
+			return model.FontName;
 		}
 		public void SetValueFromText(string value)
 		{
 			Validate(AccessFlags.EditAccess());
-			if (model.FontName() != value)
+			if (model.FontName != value)
 			{
-				string wrkOldValue = model.FontName();
-				model.FontName(value);
+				string wrkOldValue = model.FontName;
+				model.FontName = value;
 				OnAttributeChanged(ResourceStrings.Vj(), wrkOldValue, value);
 			}
 		}
 		public float IsLicensed()
 		{
 			Validate(AccessFlags.ReadAccess());
-			return model.FontSize();
+			return model.FontSize;
 		}
 		public void SetLineWidth(float value)
 		{
 			Validate(AccessFlags.EditAccess());
-			if (model.FontSize() != value)
+			if (model.FontSize != value)
 			{
-				float wrkOldValue = model.FontSize();
-				model.FontSize(value);
+				float wrkOldValue = model.FontSize;
+				model.FontSize = value;
 				OnAttributeChanged(ResourceStrings.VK(), wrkOldValue, value);
 			}
 		}
 		public Capabilities GetData()
 		{
 			Validate(AccessFlags.ReadAccess());
-			return model.FontStyle();
+			return model.FontStyle;
 		}
 		public void SetPen(Capabilities value)
 		{
 			Validate(AccessFlags.EditAccess());
-			if (model.FontStyle() != value)
+			if (model.FontStyle != value)
 			{
-				Capabilities wrkOldValue = model.FontStyle();
-				model.FontStyle(value);
+				Capabilities wrkOldValue = model.FontStyle;
+				model.FontStyle = value;
 				OnAttributeChanged(ResourceStrings.Vk(), wrkOldValue, value);
 			}
 		}
 		public bool GetCategory()
 		{
 			Validate(AccessFlags.ReadAccess());
-			return model.FontDisablePpm();
+			return model.FontDisablePpm;
 		}
 		public void SetLocked(bool value)
 		{
 			Validate(AccessFlags.EditAccess());
-			if (model.FontDisablePpm() != value)
+			if (model.FontDisablePpm != value)
 			{
-				bool wrkOldValue = model.FontDisablePpm();
-				model.FontDisablePpm(value);
+				bool wrkOldValue = model.FontDisablePpm;
+				model.FontDisablePpm = value;
 				OnAttributeChanged(ResourceStrings.VL(), wrkOldValue, value);
 			}
 		}
@@ -292,7 +292,7 @@ namespace Annotations2
 			SetHeight(wrkRect.Height);
 			// The font size is scaled together with the rectangle so the text keeps its size
 			// relative to the box.
-			SetLineWidth(Mark.ScaleValue(model.FontSize(), scaleX, scaleY));
+			SetLineWidth(Mark.ScaleValue(model.FontSize, scaleX, scaleY));
 			if (wrkHad)
 			{
 				base.TryRedo();

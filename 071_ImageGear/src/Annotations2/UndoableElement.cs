@@ -20,7 +20,7 @@ namespace Annotations2 {
 
         public override DataFormat State() {
             this.Validate(AccessFlags.ReadAccess());
-            return Inner.State();
+            return Inner.State;
         }
 
         public override object GetValue() {
@@ -63,30 +63,30 @@ namespace Annotations2 {
 
         public string GetZOrder() {
             this.Validate(AccessFlags.ReadAccess());
-            return Inner.Text();
+            return Inner.Text;
         }
 
         public void RaisePropertyChanged(string value) {
             this.Validate(AccessFlags.EditAccess());
-            if (Inner.Text() != value) {
-                var oldValue = Inner.Text();
-                Inner.Text(value);
+            if (Inner.Text != value) {
+                var oldValue = Inner.Text;
+                Inner.Text = value;
                 this.OnAttributeChanged(ResourceStrings.nB(), oldValue, value);
             }
         }
 
         public IImGearRGBQuad GetUserData() {
             this.Validate(AccessFlags.ReadAccess());
-            return Inner.TextColor();
+            return Inner.TextColor;
         }
 
         public void SetForeground(IImGearRGBQuad value) {
             this.Validate(AccessFlags.EditAccess());
             // The cast to object makes this a reference comparison: a new colour object with the
             // same channels is still stored and reported as a change.
-            if ((object) Inner.TextColor() != (object) value) {
-                var oldValue = Inner.TextColor();
-                Inner.TextColor(value);
+            if ((object) Inner.TextColor != (object) value) {
+                var oldValue = Inner.TextColor;
+                Inner.TextColor = value;
                 this.OnAttributeChanged(ResourceStrings.VJ(), oldValue, value);
             }
         }
@@ -154,74 +154,74 @@ namespace Annotations2 {
 
         public IImGearRGBQuad TryRedo() {
             this.Validate(AccessFlags.ReadAccess());
-            return Inner.FillColor();
+            return Inner.FillColor;
         }
 
         public void SetBackground(IImGearRGBQuad value) {
             this.Validate(AccessFlags.EditAccess());
             // Like the text colour, the fill colour is compared by reference, not by channel
             // values.
-            if ((object) Inner.FillColor() != (object) value) {
-                var oldValue = Inner.FillColor();
-                Inner.FillColor(value);
+            if ((object) Inner.FillColor != (object) value) {
+                var oldValue = Inner.FillColor;
+                Inner.FillColor = value;
                 this.OnAttributeChanged(ResourceStrings.Vi(), oldValue, value);
             }
         }
 
         public string GetContext() {
             this.Validate(AccessFlags.ReadAccess());
-            return Inner.FontName();
+            return Inner.FontName;
         }
 
         public void SetLabel(string value) {
             this.Validate(AccessFlags.EditAccess());
-            if (Inner.FontName() != value) {
-                var oldValue = Inner.FontName();
-                Inner.FontName(value);
+            if (Inner.FontName != value) {
+                var oldValue = Inner.FontName;
+                Inner.FontName = value;
                 this.OnAttributeChanged(ResourceStrings.Vj(), oldValue, value);
             }
         }
 
         public float IsLicensed() {
             this.Validate(AccessFlags.ReadAccess());
-            return Inner.FontSize();
+            return Inner.FontSize;
         }
 
         public void SetOpacity(float value) {
             this.Validate(AccessFlags.EditAccess());
             // Exact float equality is used, so a size that differs only by rounding is still
             // stored and reported.
-            if (Inner.FontSize() != value) {
-                var oldValue = Inner.FontSize();
-                Inner.FontSize(value);
+            if (Inner.FontSize != value) {
+                var oldValue = Inner.FontSize;
+                Inner.FontSize = value;
                 this.OnAttributeChanged(ResourceStrings.VK(), oldValue, value);
             }
         }
 
         public Capabilities GetData() {
             this.Validate(AccessFlags.ReadAccess());
-            return Inner.FontStyle();
+            return Inner.FontStyle;
         }
 
         public void SetFill(Capabilities value) {
             this.Validate(AccessFlags.EditAccess());
-            if (Inner.FontStyle() != value) {
-                var oldValue = Inner.FontStyle();
-                Inner.FontStyle(value);
+            if (Inner.FontStyle != value) {
+                var oldValue = Inner.FontStyle;
+                Inner.FontStyle = value;
                 this.OnAttributeChanged(ResourceStrings.Vk(), oldValue, value);
             }
         }
 
         public bool GetCategory() {
             this.Validate(AccessFlags.ReadAccess());
-            return Inner.FontDisablePpm();
+            return Inner.FontDisablePpm;
         }
 
         public void SetSelected(bool value) {
             this.Validate(AccessFlags.EditAccess());
-            if (Inner.FontDisablePpm() != value) {
-                var oldValue = Inner.FontDisablePpm();
-                Inner.FontDisablePpm(value);
+            if (Inner.FontDisablePpm != value) {
+                var oldValue = Inner.FontDisablePpm;
+                Inner.FontDisablePpm = value;
                 this.OnAttributeChanged(ResourceStrings.VL(), oldValue, value);
             }
         }
@@ -241,10 +241,10 @@ namespace Annotations2 {
 
         public UndoableElement(IImGearRectangle bounds, string text, IImGearRGBQuad textColor, IImGearRGBQuad fillColor) {
             Inner = new TextShape(bounds, text, textColor);
-            this.Inner.FillColor(fillColor);
+            this.Inner.FillColor = fillColor;
             // New boxes built this way get a black border 1 wide with border shading on.
-            this.Inner.Border(new LineAnnotation(new ImGearRGBQuad(0, 0, 0), 1, PaperSize.A));
-            this.Inner.BorderShading(true);
+            this.Inner.Border = new LineAnnotation(new ImGearRGBQuad(0, 0, 0), 1, PaperSize.A);
+            this.Inner.BorderShading = true;
             if (base.IsLicensed()) {
                 Inner.Padding(new LayoutKey(2, 2, 2, 2));
                 return;
@@ -313,7 +313,7 @@ namespace Annotations2 {
             SetHeight(bounds.Height);
             // Font size is scaled with the same factors as the bounds, so the text keeps its size
             // relative to the box.
-            this.SetOpacity(Mark.ScaleValue(Inner.FontSize(), scaleX, scaleY));
+            this.SetOpacity(Mark.ScaleValue(Inner.FontSize, scaleX, scaleY));
             if (undone) {
                 base.TryRedo();
             }

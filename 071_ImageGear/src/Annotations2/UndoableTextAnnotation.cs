@@ -16,7 +16,7 @@ namespace Annotations2 {
 
         public override DataFormat State() {
             this.Validate(AccessFlags.ReadAccess());
-            return this.wrapped.State();
+            return this.wrapped.State;
         }
 
         public override object GetValue() {
@@ -58,28 +58,28 @@ namespace Annotations2 {
 
         public string GetZOrder() {
             this.Validate(AccessFlags.ReadAccess());
-            return this.wrapped.Text();
+            return this.wrapped.Text;
         }
 
         public void RaisePropertyChanged(string value) {
             this.Validate(AccessFlags.EditAccess());
-            if (this.wrapped.Text() != value) {
-                string u = this.wrapped.Text();
-                this.wrapped.Text(value);
+            if (this.wrapped.Text != value) {
+                string u = this.wrapped.Text;
+                this.wrapped.Text = value;
                 this.OnAttributeChanged(Resources.ResourceStrings.PropText(), u, value);
             }
         }
 
         public IImGearRGBQuad GetUserData() {
             this.Validate(AccessFlags.ReadAccess());
-            return this.wrapped.TextColor();
+            return this.wrapped.TextColor;
         }
 
         public void SetColor(IImGearRGBQuad value) {
             this.Validate(AccessFlags.EditAccess());
-            if (this.wrapped.TextColor() != value) {
-                IImGearRGBQuad u = this.wrapped.TextColor();
-                this.wrapped.TextColor(value);
+            if (this.wrapped.TextColor != value) {
+                IImGearRGBQuad u = this.wrapped.TextColor;
+                this.wrapped.TextColor = value;
                 this.OnAttributeChanged(Resources.ResourceStrings.PropTextColor(), u, value);
             }
         }
@@ -151,56 +151,56 @@ namespace Annotations2 {
 
         public string TryRedo() {
             this.Validate(AccessFlags.ReadAccess());
-            return this.wrapped.FontName();
+            return this.wrapped.FontName;
         }
 
         public void SetValueFromText(string value) {
             this.Validate(AccessFlags.EditAccess());
-            if (this.wrapped.FontName() != value) {
-                string u = this.wrapped.FontName();
-                this.wrapped.FontName(value);
+            if (this.wrapped.FontName != value) {
+                string u = this.wrapped.FontName;
+                this.wrapped.FontName = value;
                 this.OnAttributeChanged(Resources.ResourceStrings.PropFontName(), u, value);
             }
         }
 
         public float GetContext() {
             this.Validate(AccessFlags.ReadAccess());
-            return this.wrapped.FontSize();
+            return this.wrapped.FontSize;
         }
 
         public void SetRotation(float value) {
             this.Validate(AccessFlags.EditAccess());
-            if (this.wrapped.FontSize() != value) {
-                float u = this.wrapped.FontSize();
-                this.wrapped.FontSize(value);
+            if (this.wrapped.FontSize != value) {
+                float u = this.wrapped.FontSize;
+                this.wrapped.FontSize = value;
                 this.OnAttributeChanged(Resources.ResourceStrings.PropFontSize(), u, value);
             }
         }
 
         public Capabilities IsLicensed() {
             this.Validate(AccessFlags.ReadAccess());
-            return this.wrapped.FontStyle();
+            return this.wrapped.FontStyle;
         }
 
         public void SetStyle(Capabilities value) {
             this.Validate(AccessFlags.EditAccess());
-            if (this.wrapped.FontStyle() != value) {
-                Capabilities u = this.wrapped.FontStyle();
-                this.wrapped.FontStyle(value);
+            if (this.wrapped.FontStyle != value) {
+                Capabilities u = this.wrapped.FontStyle;
+                this.wrapped.FontStyle = value;
                 this.OnAttributeChanged(Resources.ResourceStrings.PropFontStyle(), u, value);
             }
         }
 
         public bool GetData() {
             this.Validate(AccessFlags.ReadAccess());
-            return this.wrapped.FontDisablePpm();
+            return this.wrapped.FontDisablePpm;
         }
 
         public void SetVisible2(bool value) {
             this.Validate(AccessFlags.EditAccess());
-            if (this.wrapped.FontDisablePpm() != value) {
-                bool u = this.wrapped.FontDisablePpm();
-                this.wrapped.FontDisablePpm(value);
+            if (this.wrapped.FontDisablePpm != value) {
+                bool u = this.wrapped.FontDisablePpm;
+                this.wrapped.FontDisablePpm = value;
                 this.OnAttributeChanged(Resources.ResourceStrings.PropFontDisablePpm(), u, value);
             }
         }
@@ -212,7 +212,7 @@ namespace Annotations2 {
         /// </summary>
         internal UndoableTextAnnotation(FileHeader header) {
             this.wrapped = new TextShape(header);
-            this.wrapped.TextType(Direction.Horizontal);
+            this.wrapped.TextType = Direction.Horizontal;
             if (base.IsLicensed()) {
                 this.wrapped.Padding(new LayoutKey(2, 2, 0, 0));
                 return;
@@ -226,7 +226,7 @@ namespace Annotations2 {
 
         public UndoableTextAnnotation(IImGearRectangle imageRegion, string name, IImGearRGBQuad calibrationColor) {
             this.wrapped = new TextShape(imageRegion, name, calibrationColor);
-            this.wrapped.TextType(Direction.Horizontal);
+            this.wrapped.TextType = Direction.Horizontal;
             if (base.IsLicensed()) {
                 this.wrapped.Padding(new LayoutKey(2, 2, 0, 0));
                 return;
@@ -236,7 +236,7 @@ namespace Annotations2 {
 
         public UndoableTextAnnotation(IImGearRectangle imageRegion, string name, IImGearRGBQuad calibrationColor, string text, float fontHeight, Capabilities textColor) {
             this.wrapped = new TextShape(imageRegion, name, calibrationColor, Direction.Horizontal, -1, (IImGearRGBQuad) null, (LineAnnotation) null, false, 255, text, fontHeight, textColor, (PinViewModel) null, (CalloutViewModel) null);
-            this.wrapped.TextType(Direction.Horizontal);
+            this.wrapped.TextType = Direction.Horizontal;
             if (base.IsLicensed()) {
                 this.wrapped.Padding(new LayoutKey(2, 2, 0, 0));
                 return;
@@ -294,7 +294,7 @@ namespace Annotations2 {
             this.SetTop(rectangle.Top);
             this.SetWidth(rectangle.Width);
             this.SetHeight(rectangle.Height);
-            this.SetRotation(Mark.ScaleValue(this.wrapped.FontSize(), scale, minSize));
+            this.SetRotation(Mark.ScaleValue(this.wrapped.FontSize, scale, minSize));
             if (isAutoText) {
                 base.TryRedo();
             }

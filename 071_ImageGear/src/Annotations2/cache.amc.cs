@@ -97,7 +97,7 @@ namespace Annotations2
             this.polygon = new PolygonElement(points, color);
             // When not licensed, translucency is stored as alpha MaxEntries(), and opaque as 255.
             // When licensed, the highlighter flag carries translucency.
-            this.polygon.SetOpacity((translucent && !this.IsLicensed()) ? AnnotationCollections.FileHeader.MaxEntries() : 255);
+            this.polygon.SetOpacity((translucent && !this.IsLicensed()) ? AnnotationCollections.FileHeader.MaxEntries : 255);
             if (this.IsLicensed())
                 this.polygon.SetHighlighter(translucent);
         }
@@ -406,7 +406,7 @@ namespace Annotations2
             {
                 // The alpha values here match the constructor: MaxEntries() for translucent, 255
                 // for opaque.
-                int newAlpha = translucent ? AnnotationCollections.FileHeader.MaxEntries() : 255;
+                int newAlpha = translucent ? AnnotationCollections.FileHeader.MaxEntries : 255;
 
                 if (this.polygon.GetOpacity() != newAlpha)
                 {

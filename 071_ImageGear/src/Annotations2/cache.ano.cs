@@ -47,13 +47,13 @@ namespace Annotations2
         {
             this.rectangle = new RectangleShape(rect, color);
             // When not licensed, translucency is stored as alpha MaxEntries(), and opaque as 255.
-            this.rectangle.Opacity((translucent && !this.IsLicensed()) ? AnnotationCollections.FileHeader.MaxEntries() : 255);
+            this.rectangle.Opacity = (translucent && !this.IsLicensed()) ? AnnotationCollections.FileHeader.MaxEntries : 255;
             if (this.IsLicensed())
             {
                 // When licensed, the highlighter flag carries translucency, and alpha is then
                 // forced back to 255 so it never signals it.
-                this.rectangle.IsHighlighter(translucent);
-                this.rectangle.Opacity(255);
+                this.rectangle.IsHighlighter = translucent;
+                this.rectangle.Opacity = 255;
             }
         }
         //---------------------------------------------------------
@@ -84,7 +84,7 @@ namespace Annotations2
         public override Palettes.DataFormat State()
         {
             this.Validate(Annotations.Attributes.AccessFlags.ReadAccess());
-            return this.rectangle.State();
+            return this.rectangle.State;
         }
 
         /// <summary>
@@ -274,7 +274,7 @@ namespace Annotations2
             {
                 int prevTop = this.rectangle.GetUserData();
                 // This one-argument call is the shape's top setter.
-                this.rectangle.Top(top);
+                this.rectangle.Top = top;
                 this.OnAttributeChanged(Resources.ResourceStrings.DV(), prevTop, top);
             }
         }
@@ -301,7 +301,7 @@ namespace Annotations2
             {
                 int prevWidth = this.rectangle.GetValueText();
                 // This one-argument call is the shape's width setter.
-                this.rectangle.Width(width);
+                this.rectangle.Width = width;
                 this.OnAttributeChanged(Resources.ResourceStrings.Ep(), prevWidth, width);
             }
         }
@@ -328,7 +328,7 @@ namespace Annotations2
             {
                 int prevHeight = this.rectangle.HasHistory();
                 // This one-argument call is the shape's height setter.
-                this.rectangle.Height(height);
+                this.rectangle.Height = height;
                 this.OnAttributeChanged(Resources.ResourceStrings.EQ(), prevHeight, height);
             }
         }
@@ -340,7 +340,7 @@ namespace Annotations2
         {
             this.Validate(Annotations.Attributes.AccessFlags.ReadAccess());
             // This returns the shape's fill colour.
-            return this.rectangle.FillColor();
+            return this.rectangle.FillColor;
         }
 
         /// <summary>
@@ -352,10 +352,10 @@ namespace Annotations2
 
             // This is a reference comparison on the colour interface. An equal but separate colour
             // object still raises a change.
-            if (this.rectangle.FillColor() != color)
+            if (this.rectangle.FillColor != color)
             {
-                ImageGear.Core.IImGearRGBQuad prevRGBQuad = this.rectangle.FillColor();
-                this.rectangle.FillColor(color);
+                ImageGear.Core.IImGearRGBQuad prevRGBQuad = this.rectangle.FillColor;
+                this.rectangle.FillColor = color;
                 this.OnAttributeChanged(Resources.ResourceStrings.Vi(), prevRGBQuad, color);
             }
         }
@@ -369,10 +369,10 @@ namespace Annotations2
 
             // When not licensed, any alpha below 255 reads as translucent.
             if (!this.IsLicensed())
-                return this.rectangle.Opacity() < 255;
+                return this.rectangle.Opacity < 255;
 
             // When licensed, only the highlighter flag counts.
-            return this.rectangle.IsHighlighter();
+            return this.rectangle.IsHighlighter;
         }
 
         /// <summary>
@@ -385,21 +385,21 @@ namespace Annotations2
             if (!this.IsLicensed())
             {
                 // These are the same alpha values the constructor uses.
-                int newAlpha = translucent ? AnnotationCollections.FileHeader.MaxEntries() : 255;
+                int newAlpha = translucent ? AnnotationCollections.FileHeader.MaxEntries : 255;
 
-                if (this.rectangle.Opacity() != newAlpha)
+                if (this.rectangle.Opacity != newAlpha)
                 {
                     // The previous state is taken from the stored alpha before it changes.
-                    bool prevTranslucent = this.rectangle.Opacity() < 255;
-                    this.rectangle.Opacity(newAlpha);
+                    bool prevTranslucent = this.rectangle.Opacity < 255;
+                    this.rectangle.Opacity = newAlpha;
                     this.OnAttributeChanged(Resources.ResourceStrings.Vf(), prevTranslucent, translucent);
                 }
             }
-            else if (this.rectangle.IsHighlighter() != translucent)
+            else if (this.rectangle.IsHighlighter != translucent)
             {
                 // When licensed, only the highlighter flag changes, and the alpha stays as it is.
-                bool prevTranslucent = this.rectangle.IsHighlighter();
-                this.rectangle.IsHighlighter(translucent);
+                bool prevTranslucent = this.rectangle.IsHighlighter;
+                this.rectangle.IsHighlighter = translucent;
                 this.OnAttributeChanged(Resources.ResourceStrings.Vf(), prevTranslucent, translucent);
             }
         }

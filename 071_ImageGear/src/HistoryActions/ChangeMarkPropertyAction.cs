@@ -42,7 +42,7 @@ namespace HistoryActions
         internal ChangeMarkPropertyAction(string guid, Mark mark, string propertyName,
             object oldValue, object newValue)
         {
-            MarkGroup(guid);
+            MarkGroup = guid;
             // The mark is identified by its z-order at record time. If the stacking order changes
             // in between and is not reverted, undo and redo can find a different mark, or none.
             markId = mark.GetZOrder();
@@ -64,7 +64,7 @@ namespace HistoryActions
             // the ImGearARTHistoryChangeMarkActionXML is the xml class to serialize
             ImGearARTHistoryChangeMarkActionXML xml = new ImGearARTHistoryChangeMarkActionXML();
             xml.MarkID = markId;
-            xml.RecordGUID = MarkGroup();
+            xml.RecordGUID = MarkGroup;
             xml.PropertyName = propertyName;
             xml.NewValue = new ImGearARTPropertyXML();
             xml.OldValue = new ImGearARTPropertyXML();
@@ -94,7 +94,7 @@ namespace HistoryActions
             ImGearARTHistoryChangeMarkActionXML xml =
                 (ImGearARTHistoryChangeMarkActionXML)ser.Deserialize(stream);
             markId = xml.MarkID;
-            MarkGroup(xml.RecordGUID);
+            MarkGroup = xml.RecordGUID;
             propertyName = xml.PropertyName;
             if (propertyName == ResourceStrings.litPointsStr())
             {
@@ -218,7 +218,7 @@ namespace HistoryActions
         // constructor
         internal MoveMarkAction(string guid, Mark mark, int offsetX, int offsetY)
         {
-            MarkGroup(guid);
+            MarkGroup = guid;
             markId = mark.GetZOrder();
             this.offsetX = offsetX;
             this.offsetY = offsetY;
@@ -238,7 +238,7 @@ namespace HistoryActions
             xml.MarkID = markId;
             xml.OffsetX = offsetX;
             xml.OffsetY = offsetY;
-            xml.RecordGUID = MarkGroup();
+            xml.RecordGUID = MarkGroup;
             XmlSerializer ser = new XmlSerializer(typeof(ImGearARTHistoryMoveMarkActionXML));
             ser.Serialize(stream, xml);
         }
@@ -252,7 +252,7 @@ namespace HistoryActions
             markId = xml.MarkID;
             offsetX = xml.OffsetX;
             offsetY = xml.OffsetY;
-            MarkGroup(xml.RecordGUID);
+            MarkGroup = xml.RecordGUID;
         }
 
         // undo
@@ -300,7 +300,7 @@ namespace HistoryActions
         // constructor
         internal RotateMarkAction(string guid, Mark mark, ImGearPoint center, ImGearRotationValues rotation)
         {
-            MarkGroup(guid);
+            MarkGroup = guid;
             markId = mark.GetZOrder();
             this.center = center;
             this.rotation = rotation;
@@ -318,7 +318,7 @@ namespace HistoryActions
             // the ImGearARTHistoryRotateMarkActionXML is the xml class to serialize
             ImGearARTHistoryRotateMarkActionXML xml = new ImGearARTHistoryRotateMarkActionXML();
             xml.MarkID = markId;
-            xml.RecordGUID = MarkGroup();
+            xml.RecordGUID = MarkGroup;
             xml.Center = ArtPageConverter.ToPointXml(center);
             xml.RotationAngle = (int)rotation;
             XmlSerializer ser = new XmlSerializer(typeof(ImGearARTHistoryRotateMarkActionXML));
@@ -332,7 +332,7 @@ namespace HistoryActions
             ImGearARTHistoryRotateMarkActionXML xml =
                 (ImGearARTHistoryRotateMarkActionXML)ser.Deserialize(stream);
             markId = xml.MarkID;
-            MarkGroup(xml.RecordGUID);
+            MarkGroup = xml.RecordGUID;
             center = ArtPageConverter.ToPoint(xml.Center);
             rotation = (ImGearRotationValues)xml.RotationAngle;
         }
@@ -394,7 +394,7 @@ namespace HistoryActions
         // constructor
         internal FlipMarkAction(string guid, Mark mark, ImGearPoint center, ImGearFlipModes flipMode)
         {
-            MarkGroup(guid);
+            MarkGroup = guid;
             markId = mark.GetZOrder();
             this.center = center;
             this.flipMode = flipMode;
@@ -412,7 +412,7 @@ namespace HistoryActions
             // the ImGearARTHistoryFlipMarkActionXML is the xml class to serialize
             ImGearARTHistoryFlipMarkActionXML xml = new ImGearARTHistoryFlipMarkActionXML();
             xml.MarkID = markId;
-            xml.RecordGUID = MarkGroup();
+            xml.RecordGUID = MarkGroup;
             xml.Center = ArtPageConverter.ToPointXml(center);
             xml.FlipMode = (int)flipMode;
             XmlSerializer ser = new XmlSerializer(typeof(ImGearARTHistoryFlipMarkActionXML));
@@ -426,7 +426,7 @@ namespace HistoryActions
             ImGearARTHistoryFlipMarkActionXML xml =
                 (ImGearARTHistoryFlipMarkActionXML)ser.Deserialize(stream);
             markId = xml.MarkID;
-            MarkGroup(xml.RecordGUID);
+            MarkGroup = xml.RecordGUID;
             center = ArtPageConverter.ToPoint(xml.Center);
             flipMode = (ImGearFlipModes)xml.FlipMode;
         }
@@ -475,7 +475,7 @@ namespace HistoryActions
         // constructor
         internal SelectMarkAction(string guid, SelectionItem mark)
         {
-            MarkGroup(guid);
+            MarkGroup = guid;
             // Selection items are found by their index through FindById, not by z-order like the
             // other mark steps.
             markId = mark.index;
@@ -495,7 +495,7 @@ namespace HistoryActions
             ImGearARTHistorySelectMarkActionXML xml = new ImGearARTHistorySelectMarkActionXML();
             xml.MarkID = markId;
             xml.IsSelected = isSelected;
-            xml.RecordGUID = MarkGroup();
+            xml.RecordGUID = MarkGroup;
             XmlSerializer ser = new XmlSerializer(typeof(ImGearARTHistorySelectMarkActionXML));
             ser.Serialize(stream, xml);
         }
@@ -508,7 +508,7 @@ namespace HistoryActions
                 (ImGearARTHistorySelectMarkActionXML)ser.Deserialize(stream);
             markId = xml.MarkID;
             isSelected = xml.IsSelected;
-            MarkGroup(xml.RecordGUID);
+            MarkGroup = xml.RecordGUID;
         }
 
         // undo
@@ -558,7 +558,7 @@ namespace HistoryActions
         internal ChangeGroupPropertyAction(string guid, AnnotationGroup groupOfMarks, string propertyName,
             object oldValue, object newValue)
         {
-            MarkGroup(guid);
+            MarkGroup = guid;
             groupName = groupOfMarks.GetName();
             this.propertyName = propertyName;
             this.oldValue = oldValue;
@@ -578,7 +578,7 @@ namespace HistoryActions
             ImGearARTHistoryChangeGroupActionXML xml = new ImGearARTHistoryChangeGroupActionXML();
             xml.GroupName = groupName;
             xml.PropertyName = propertyName;
-            xml.RecordGUID = MarkGroup();
+            xml.RecordGUID = MarkGroup;
             xml.NewValue = new ImGearARTPropertyXML();
             xml.NewValue.Item = newValue is Enum ? (int)newValue : ConvertFromXml(newValue);
             xml.OldValue = new ImGearARTPropertyXML();
@@ -594,7 +594,7 @@ namespace HistoryActions
             ImGearARTHistoryChangeGroupActionXML xml =
                 (ImGearARTHistoryChangeGroupActionXML)ser.Deserialize(stream);
             groupName = xml.GroupName;
-            MarkGroup(xml.RecordGUID);
+            MarkGroup = xml.RecordGUID;
             propertyName = xml.PropertyName;
             newValue = ConvertToXml(xml.NewValue.Item);
             oldValue = ConvertToXml(xml.OldValue.Item);
@@ -662,7 +662,7 @@ namespace HistoryActions
         internal ChangePagePropertyAction(string guid, PageCollection page, string propertyName,
             object oldValue, object newValue)
         {
-            MarkGroup(guid);
+            MarkGroup = guid;
             this.propertyName = propertyName;
             this.oldValue = oldValue;
             this.newValue = newValue;
@@ -679,7 +679,7 @@ namespace HistoryActions
         {
             // the ImGearARTHistoryChangePageActionXML is the xml class to serialize
             ImGearARTHistoryChangePageActionXML xml = new ImGearARTHistoryChangePageActionXML();
-            xml.RecordGUID = MarkGroup();
+            xml.RecordGUID = MarkGroup;
             xml.PropertyName = propertyName;
             xml.NewValue = new ImGearARTPropertyXML();
             xml.OldValue = new ImGearARTPropertyXML();
@@ -713,7 +713,7 @@ namespace HistoryActions
             XmlSerializer ser = new XmlSerializer(typeof(ImGearARTHistoryChangePageActionXML));
             ImGearARTHistoryChangePageActionXML xml =
                 (ImGearARTHistoryChangePageActionXML)ser.Deserialize(stream);
-            MarkGroup(xml.RecordGUID);
+            MarkGroup = xml.RecordGUID;
             propertyName = xml.PropertyName;
             if (propertyName == ResourceStrings.litOrientationStr() || propertyName == ResourceStrings.litDisplayOrientationStr())
             {
@@ -777,7 +777,7 @@ namespace HistoryActions
         internal ChangeZOrderAction(string guid, string newZOrder,
             string oldZOrder)
         {
-            MarkGroup(guid);
+            MarkGroup = guid;
             this.newZOrder = newZOrder;
             this.oldZOrder = oldZOrder;
         }
@@ -795,7 +795,7 @@ namespace HistoryActions
             ImGearARTHistoryChangeZOrderActionXML xml = new ImGearARTHistoryChangeZOrderActionXML();
             xml.NewZOrder = newZOrder;
             xml.OldZOrder = oldZOrder;
-            xml.RecordGUID = MarkGroup();
+            xml.RecordGUID = MarkGroup;
             XmlSerializer ser = new XmlSerializer(typeof(ImGearARTHistoryChangeZOrderActionXML));
             ser.Serialize(stream, xml);
         }
@@ -806,7 +806,7 @@ namespace HistoryActions
             XmlSerializer ser = new XmlSerializer(typeof(ImGearARTHistoryChangeZOrderActionXML));
             ImGearARTHistoryChangeZOrderActionXML xml =
                 (ImGearARTHistoryChangeZOrderActionXML)ser.Deserialize(stream);
-            MarkGroup(xml.RecordGUID);
+            MarkGroup = xml.RecordGUID;
             newZOrder = xml.NewZOrder;
             oldZOrder = xml.OldZOrder;
         }
@@ -854,7 +854,7 @@ namespace HistoryActions
         // constructor
         internal AddPointAction(string guid, Mark mark, ImGearPoint newPoint)
         {
-            MarkGroup(guid);
+            MarkGroup = guid;
             markId = mark.GetZOrder();
             this.newPoint = newPoint;
         }
@@ -871,7 +871,7 @@ namespace HistoryActions
             // the ImGearARTHistoryChangePointsActionXML is the xml class to serialize
             ImGearARTHistoryChangePointsActionXML xml = new ImGearARTHistoryChangePointsActionXML();
             xml.MarkID = markId;
-            xml.RecordGUID = MarkGroup();
+            xml.RecordGUID = MarkGroup;
             // Only the new point is saved. Undo needs no old value because it removes the last
             // point.
             xml.NewPoints = new ImGearARTXMLpoint[] { ArtPageConverter.ToPointXml(newPoint) };
@@ -886,7 +886,7 @@ namespace HistoryActions
             ImGearARTHistoryChangePointsActionXML xml =
                 (ImGearARTHistoryChangePointsActionXML)ser.Deserialize(stream);
             markId = xml.MarkID;
-            MarkGroup(xml.RecordGUID);
+            MarkGroup = xml.RecordGUID;
             // Loading expects at least one entry in NewPoints.
             newPoint = ArtPageConverter.ToPoint(xml.NewPoints[0]);
         }
@@ -948,7 +948,7 @@ namespace HistoryActions
         // constructor
         internal ReplacePointsAction(string guid, Mark mark, int pointIndex, ImGearPoint[] points)
         {
-            MarkGroup(guid);
+            MarkGroup = guid;
             markId = mark.GetZOrder();
             this.pointIndex = pointIndex;
             this.points = points;
@@ -966,7 +966,7 @@ namespace HistoryActions
             // the ImGearARTHistoryChangePointsActionXML is the xml class to serialize
             ImGearARTHistoryChangePointsActionXML xml = new ImGearARTHistoryChangePointsActionXML();
             xml.MarkID = markId;
-            xml.RecordGUID = MarkGroup();
+            xml.RecordGUID = MarkGroup;
             xml.Index = pointIndex;
             // Only the replaced run is saved, as OldPoints, along with its starting index. points
             // must not be null.
@@ -986,7 +986,7 @@ namespace HistoryActions
             ImGearARTHistoryChangePointsActionXML xml =
                 (ImGearARTHistoryChangePointsActionXML)ser.Deserialize(stream);
             markId = xml.MarkID;
-            MarkGroup(xml.RecordGUID);
+            MarkGroup = xml.RecordGUID;
             pointIndex = xml.Index;
             points = new ImGearPoint[xml.OldPoints.Length];
             for (int i = 0; i < points.Length; i++)
@@ -1086,7 +1086,7 @@ namespace HistoryActions
         internal ChangePointAction(string guid, Mark mark, int pointIndex,
             ImGearPoint oldPoint, ImGearPoint newPoint)
         {
-            MarkGroup(guid);
+            MarkGroup = guid;
             markId = mark.GetZOrder();
             this.pointIndex = pointIndex;
             this.oldPoint = oldPoint;
@@ -1105,7 +1105,7 @@ namespace HistoryActions
             // the ImGearARTHistoryChangePointsActionXML is the xml class to serialize
             ImGearARTHistoryChangePointsActionXML xml = new ImGearARTHistoryChangePointsActionXML();
             xml.MarkID = markId;
-            xml.RecordGUID = MarkGroup();
+            xml.RecordGUID = MarkGroup;
             xml.Index = pointIndex;
             xml.OldPoints = new ImGearARTXMLpoint[] { ArtPageConverter.ToPointXml(oldPoint) };
             xml.NewPoints = new ImGearARTXMLpoint[] { ArtPageConverter.ToPointXml(newPoint) };
@@ -1120,7 +1120,7 @@ namespace HistoryActions
             ImGearARTHistoryChangePointsActionXML xml =
                 (ImGearARTHistoryChangePointsActionXML)ser.Deserialize(stream);
             markId = xml.MarkID;
-            MarkGroup(xml.RecordGUID);
+            MarkGroup = xml.RecordGUID;
             pointIndex = xml.Index;
             // Loading expects both OldPoints and NewPoints to hold at least one entry.
             oldPoint = ArtPageConverter.ToPoint(xml.OldPoints[0]);

@@ -30,7 +30,7 @@ namespace HistoryActions
     /// Field initializers run before either constructor body, so this is read before
     /// InitializeLicense in the parameterless constructor.
     /// </summary>
-    private bool licensed = ImageCodec.ForceOverwrite();
+    private bool licensed = ImageCodec.ForceOverwrite;
     private PropertyChangedEventHandler propertyChanged;
     private GroupChangedHandler attributeChanged;
     private ItemChangedHandler positionChanged;

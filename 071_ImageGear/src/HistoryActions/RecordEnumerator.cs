@@ -36,7 +36,7 @@ namespace HistoryActions
 
 			CurrentIndex ++;
 
-			return (CurrentIndex < m_Group.Count());
+			return (CurrentIndex < m_Group.Count);
 
 		}
 

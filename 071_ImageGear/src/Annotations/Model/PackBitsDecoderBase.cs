@@ -32,7 +32,7 @@ namespace Annotations.Model
 
 		public override void Decode(Palettes.BinaryStream input, byte[] output, int offset, int count)
 		{
-			long num = input.Position;
+			long num = input.Position();
 			this.Reset();
 			int num2 = 0;
 			while (num2 < count)
