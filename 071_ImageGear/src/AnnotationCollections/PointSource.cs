@@ -11,8 +11,8 @@ namespace AnnotationCollections
     /// </summary>
     internal abstract class PointSource
     {  
-         public abstract DataFormat State { get; }
-         public abstract System.Collections.ObjectModel.ReadOnlyCollection <ImGearPoint> Points { get; } 
+         public abstract DataFormat State();
+         public abstract System.Collections.ObjectModel.ReadOnlyCollection <ImGearPoint> Points(); 
 
          protected PointSource()
          {

@@ -23,7 +23,7 @@ namespace AnnotationModels
 		public override DataFormat State()
 		{
 			this.Validate(AccessFlags.ReadAccess());
-			return innerShape.State;
+			return innerShape.State();
 		}
 
 		[System.Runtime.CompilerServices.SpecialName]
@@ -425,7 +425,7 @@ namespace AnnotationModels
 
 				if (GetCategory().Line != null && innerShape.Callout.Line != null)
 				{
-					GetCategory().Line.Width(Mark.ScaleLength((float)innerShape.Callout.Line.Width, scaleX, scaleY));
+					GetCategory().Line.Width = Mark.ScaleLength((float)innerShape.Callout.Line.Width, scaleX, scaleY);
 				}
 			}
 

@@ -35,23 +35,17 @@ namespace AnnotationModels
             }
         }
 
-        internal override Permissions Capabilities
+        internal override Permissions Capabilities()
         {
-            get
-            {
                 // No editing capabilities are offered for a text-only SVG page.
                 return Permissions.None;
-            }
         }
 
-        internal override ImGearVectorPage ParentPage
+        internal override ImGearVectorPage ParentPage()
         {
-            get
-            {
                 // Returns itself so the handler's "ParentPage as SvgVectorPage" test recognises an
                 // SVG-backed page.
                 return this;
-            }
         }
         
         public static Boolean IsSupported(BinaryStream file)

@@ -345,7 +345,7 @@ namespace AnnotationModels
             }
         }
 
-        internal override void RestoreUserData(AnnotationCollections.ViewerEventHolder holder)
+        internal override void ApplyState(AnnotationCollections.ViewerEventHolder holder)
         {
             // The cached value is cleared every time, even when no user data exists to restore.
             this.cachedValue = null;

@@ -229,9 +229,9 @@ namespace AnnotationModels
         /// Restores the user data of a mark.
         /// </summary>
         /// <param name="holder">The event holder of the mark.</param>
-        internal override void RestoreUserData(AnnotationCollections.ViewerEventHolder holder)
+        internal override void ApplyState(AnnotationCollections.ViewerEventHolder holder)
         {
-            this.inner.RestoreUserData(holder);
+            this.inner.ApplyState(holder);
         }
 
         /// <summary>

@@ -613,22 +613,16 @@ namespace Annotations2
             }
         }
 
-        public override DataFormat State
+        public override DataFormat State()
         {
-            get
-            {
                 this.Validate(AccessFlags.ReadAccess());
                 return DataFormat.PolyRuler;
-            }
         }
 
-        public override ReadOnlyCollection<ImGearPoint> Points
+        public override ReadOnlyCollection<ImGearPoint> Points()
         {
-            get
-            {
                 this.Validate(AccessFlags.ReadAccess());
                 return new ReadOnlyCollection<ImGearPoint>(new List<ImGearPoint>(this.GetZOrder()));
-            }
         }
 
         public Role GetCapStyle()

@@ -61,27 +61,21 @@ namespace Annotations2
             return lResult;
         }
 
-        public override DataFormat State
+        public override DataFormat State()
         {
-            get
-            {
                 Validate( AccessFlags.ReadAccess() );
 
                 return DataFormat.HalfCircle;
-            }
         }
 
-        public override ReadOnlyCollection<ImGearPoint> Points
+        public override ReadOnlyCollection<ImGearPoint> Points()
         {
-            get
-            {
                 Validate( AccessFlags.ReadAccess() );
 
                 return new ReadOnlyCollection<ImGearPoint>( new List<ImGearPoint>
                 {
                     StartPoint, MiddlePoint, EndPoint,
                 } );
-            }
         }
 
         public ImGearPoint StartPoint

@@ -20,7 +20,7 @@ internal class RectangleAnnotation2 : Mark
   public override DataFormat State()
   {
     this.Validate(AccessFlags.ReadAccess());
-    return this.rectangle.State;
+    return this.rectangle.State();
   }
 
   [System.Runtime.CompilerServices.SpecialName]

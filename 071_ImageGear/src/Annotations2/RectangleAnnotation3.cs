@@ -18,7 +18,7 @@ internal class RectangleAnnotation3 : Mark
 		public override DataFormat State()
 		{
 			Validate(AccessFlags.ReadAccess());
-			return core.State;
+			return core.State();
 		}
 
 		public override object GetValue()

@@ -370,13 +370,10 @@ namespace Annotations2
             return new ImGearRectangle(GetZOrder(), GetUserData(), GetValueText(), HasHistory());
         }
 
-        public override DataFormat State
+        public override DataFormat State()
         {
-            get
-            {
                 Validate(AccessFlags.ReadAccess());
                 return DataFormat.A;
-            }
         }
 
         #endregion
@@ -532,13 +529,10 @@ namespace Annotations2
 
         #region Annotation Members
 
-        public override DataFormat State
+        public override DataFormat State()
         {
-            get
-            {
                 this.Validate(AccessFlags.ReadAccess());
-                return innerShape.State;
-            }
+                return innerShape.State();
         }
 
         public override object GetValue()

@@ -228,23 +228,17 @@ namespace Annotations2
 			return new ImGearRectangle( this.StartPoint, this.EndPoint);
 		}
 
-		public override DataFormat State
+		public override DataFormat State()
 		{
-			get
-			{
 				Validate( AccessFlags.ReadAccess());
 				return DataFormat.Xml;
-			}
 		}
 
-		public override ReadOnlyCollection<ImGearPoint> Points
+		public override ReadOnlyCollection<ImGearPoint> Points()
 		{
-			get
-			{
 				Validate( AccessFlags.ReadAccess());
 				return new ReadOnlyCollection<ImGearPoint>(
 					new List<ImGearPoint>() { this.StartPoint, this.EndPoint });
-			}
 		}
 
 		#endregion

@@ -18,7 +18,7 @@ namespace Annotations2
 		public override DataFormat State()
 		{
 			Validate(AccessFlags.ReadAccess());
-			return model.State;
+			return model.State();
 		}
 		public override bool IsVisible()
 		{

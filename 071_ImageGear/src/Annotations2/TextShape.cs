@@ -29,13 +29,10 @@ namespace Annotations2
 
         private ImGearARTTextXML textXml = ArtPageConverter.CreateTextXml();
 
-        public override DataFormat State
+        public override DataFormat State()
         {
-            get
-            {
                 this.Validate(AccessFlags.ReadAccess());
                 return DataFormat.A;
-            }
         }
 
         internal UpdateState2 GetZOrder()

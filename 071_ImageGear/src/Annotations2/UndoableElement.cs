@@ -20,7 +20,7 @@ namespace Annotations2 {
 
         public override DataFormat State() {
             this.Validate(AccessFlags.ReadAccess());
-            return Inner.State;
+            return Inner.State();
         }
 
         public override object GetValue() {

@@ -15,7 +15,7 @@ namespace Annotations2 {
 
         public override DataFormat State() {
             this.Validate(AccessFlags.ReadAccess());
-            return this.wrapped.State;
+            return this.wrapped.State();
         }
 
         public override object GetValue() {

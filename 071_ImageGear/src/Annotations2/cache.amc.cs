@@ -256,9 +256,9 @@ namespace Annotations2
         /// Restores the user data of a polygon mark.
         /// </summary>
         /// <param name="holder">The event holder of the mark.</param>
-        internal override void RestoreUserData(AnnotationCollections.ViewerEventHolder holder)
+        internal override void ApplyState(AnnotationCollections.ViewerEventHolder holder)
         {
-            this.polygon.RestoreUserData(holder);
+            this.polygon.ApplyState(holder);
         }
 
         /// <summary>

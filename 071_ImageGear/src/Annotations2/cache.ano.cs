@@ -84,7 +84,7 @@ namespace Annotations2
         public override Palettes.DataFormat State()
         {
             this.Validate(Annotations.Attributes.AccessFlags.ReadAccess());
-            return this.rectangle.State;
+            return this.rectangle.State();
         }
 
         /// <summary>
@@ -221,9 +221,9 @@ namespace Annotations2
         /// Restores the user data of a rectangle mark.
         /// </summary>
         /// <param name="holder">The event holder of the mark.</param>
-        internal override void RestoreUserData(AnnotationCollections.ViewerEventHolder holder)
+        internal override void ApplyState(AnnotationCollections.ViewerEventHolder holder)
         {
-            this.rectangle.RestoreUserData(holder);
+            this.rectangle.ApplyState(holder);
         }
 
         /// <summary>

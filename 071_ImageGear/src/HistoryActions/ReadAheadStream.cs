@@ -71,10 +71,8 @@ namespace HistoryActions
 
         #region Stream
 
-        public override Stream BaseStream
+        public override Stream BaseStream()
         {
-            get
-            {
                 // The disposed check comes first. After disposal baseStream is null, so returning
                 // it would hand back null instead of failing.
                 if (disposed)
@@ -82,19 +80,16 @@ namespace HistoryActions
 
                 Flush();
                 return baseStream;
-            }
         }
 
-        public override Int64 Position
+        public override Int64 Position()
         {
-            get
-            {
                 return position;
-            }
-            set
-            {
+        }
+
+        public override void Position(Int64 value)
+        {
                 Seek(value, Compression.Begin);
-            }
         }
 
         public override void Flush()
@@ -106,10 +101,8 @@ namespace HistoryActions
             ImGearException.ThrowError(ImGearErrorCodes.INVALID_TYPE, Resources.ResourceStrings.rn());
         }
 
-        public override Int64 Length
+        public override Int64 Length()
         {
-            get
-            {
                 // Length blocks until the background reader reaches end of data, so on a slow or
                 // endless source this call does not return until the source ends.
                 if (disposed)
@@ -117,11 +110,11 @@ namespace HistoryActions
 
                 buffer.WaitForFinish();
                 return buffer.GetTotalWritten();
-            }
-            set
-            {
+        }
+
+        public override void Length(Int64 value)
+        {
                 ImGearException.ThrowError(ImGearErrorCodes.INVALID_TYPE, Resources.ResourceStrings.rn());
-            }
         }
 
         public override Boolean HasAtLeast(Int64 requestedBytesCount)
