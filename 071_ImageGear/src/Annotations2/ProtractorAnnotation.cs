@@ -725,11 +725,11 @@ namespace Annotations2
         internal static double ComputeAngle( ITextAttributes mark, ImGearPoint[] lPoints )
         {
             ImGearPoint[] delta = new ImGearPoint[2];
-            delta[0].X = mark.AspectNumeratorX();
-            delta[0].Y = mark.AspectDenominatorX();
+            delta[0].X = mark.AspectNumeratorX;
+            delta[0].Y = mark.AspectDenominatorX;
 
-            delta[1].X = mark.AspectNumeratorY();
-            delta[1].Y = mark.AspectDenominatorY();
+            delta[1].X = mark.AspectNumeratorY;
+            delta[1].Y = mark.AspectDenominatorY;
 
             // When all four aspect terms are zero, each becomes 1 so that no axis is scaled and
             // the divisions below never divide by zero. If only a denominator is zero, the

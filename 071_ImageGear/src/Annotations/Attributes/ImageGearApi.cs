@@ -643,125 +643,45 @@ internal interface IObjectAttributes
 /// </summary>
 internal interface ITextAttributes
 {
-    [SpecialName()]
-    ImGearPoint StartPoint();
+    ImGearPoint StartPoint { get; set; }
 
-    [SpecialName()]
-    void StartPoint(ImGearPoint point);
+    ImGearPoint MiddlePoint { get; set; }
 
-    [SpecialName()]
-    ImGearPoint MiddlePoint();
+    ImGearPoint EndPoint { get; set; }
 
-    [SpecialName()]
-    void MiddlePoint(ImGearPoint point);
+    IImGearRGBQuad LineColor { get; set; }
 
-    [SpecialName()]
-    ImGearPoint EndPoint();
+    int LineWidth { get; set; }
 
-    [SpecialName()]
-    void EndPoint(ImGearPoint point);
+    PaperSize LineStyle { get; set; }
 
-    [SpecialName()]
-    IImGearRGBQuad LineColor();
+    int Opacity { get; set; }
 
-    [SpecialName()]
-    void LineColor(IImGearRGBQuad color);
+    int AspectNumeratorX { get; set; }
 
-    [SpecialName()]
-    int LineWidth();
+    int AspectDenominatorX { get; set; }
 
-    [SpecialName()]
-    void LineWidth(int width);
+    int AspectNumeratorY { get; set; }
 
-    [SpecialName()]
-    PaperSize LineStyle();
+    int AspectDenominatorY { get; set; }
 
-    [SpecialName()]
-    void LineStyle(PaperSize style);
+    int ArcRadius { get; set; }
 
-    [SpecialName()]
-    int Opacity();
+    int Precision { get; set; }
 
-    [SpecialName()]
-    void Opacity(int opacity);
+    string FontName { get; set; }
 
-    [SpecialName()]
-    int AspectNumeratorX();
+    float FontSize { get; set; }
 
-    [SpecialName()]
-    void AspectNumeratorX(int value);
+    Capabilities FontStyle { get; set; }
 
-    [SpecialName()]
-    int AspectDenominatorX();
+    bool FontDisablePpm { get; set; }
 
-    [SpecialName()]
-    void AspectDenominatorX(int value);
+    bool LabelVisible { get; set; }
 
-    [SpecialName()]
-    int AspectNumeratorY();
+    Role CapStyle { get; set; }
 
-    [SpecialName()]
-    void AspectNumeratorY(int value);
-
-    [SpecialName()]
-    int AspectDenominatorY();
-
-    [SpecialName()]
-    void AspectDenominatorY(int value);
-
-    [SpecialName()]
-    int ArcRadius();
-
-    [SpecialName()]
-    void ArcRadius(int radius);
-
-    [SpecialName()]
-    int Precision();
-
-    [SpecialName()]
-    void Precision(int precision);
-
-    [SpecialName()]
-    string FontName();
-
-    [SpecialName()]
-    void FontName(string fontName);
-
-    [SpecialName()]
-    float FontSize();
-
-    [SpecialName()]
-    void FontSize(float fontSize);
-
-    [SpecialName()]
-    Capabilities FontStyle();
-
-    [SpecialName()]
-    void FontStyle(Capabilities fontStyle);
-
-    [SpecialName()]
-    bool FontDisablePpm();
-
-    [SpecialName()]
-    void FontDisablePpm(bool disable);
-
-    [SpecialName()]
-    bool LabelVisible();
-
-    [SpecialName()]
-    void LabelVisible(bool visible);
-
-    [SpecialName()]
-    Role CapStyle();
-
-    [SpecialName()]
-    void CapStyle(Role capStyle);
-
-    [SpecialName()]
-    SortDirection JoinStyle();
-
-    [SpecialName()]
-    void JoinStyle(SortDirection joinStyle);
+    SortDirection JoinStyle { get; set; }
 }
 
 /// <summary>
@@ -769,29 +689,13 @@ internal interface ITextAttributes
 /// </summary>
 internal interface IFillAttributes
 {
-    [SpecialName()]
-    IImGearRGBQuad FillColor();
+    IImGearRGBQuad FillColor { get; set; }
 
-    [SpecialName()]
-    void FillColor(IImGearRGBQuad color);
+    LineAnnotation Border { get; set; }
 
-    [SpecialName()]
-    LineAnnotation Border();
+    int Opacity { get; set; }
 
-    [SpecialName()]
-    void Border(LineAnnotation border);
-
-    [SpecialName()]
-    int Opacity();
-
-    [SpecialName()]
-    void Opacity(int opacity);
-
-    [SpecialName()]
-    bool IsHighlighter();
-
-    [SpecialName()]
-    void IsHighlighter(bool highlighter);
+    bool IsHighlighter { get; set; }
 }
 
 /// <summary>
@@ -800,132 +704,47 @@ internal interface IFillAttributes
 /// </summary>
 internal interface IAnnotationAttributes
 {
-    [SpecialName()]
-    ImGearPoint StartPoint();
+    ImGearPoint StartPoint { get; set; }
 
-    [SpecialName()]
-    void StartPoint(ImGearPoint point);
+    ImGearPoint EndPoint { get; set; }
 
-    [SpecialName()]
-    ImGearPoint EndPoint();
+    IImGearRGBQuad LineColor { get; set; }
 
-    [SpecialName()]
-    void EndPoint(ImGearPoint point);
+    int LineWidth { get; set; }
 
-    [SpecialName()]
-    IImGearRGBQuad LineColor();
+    PaperSize LineStyle { get; set; }
 
-    [SpecialName()]
-    void LineColor(IImGearRGBQuad color);
+    int Opacity { get; set; }
 
-    [SpecialName()]
-    int LineWidth();
+    int AspectNumeratorX { get; set; }
 
-    [SpecialName()]
-    void LineWidth(int width);
+    int AspectDenominatorX { get; set; }
 
-    [SpecialName()]
-    PaperSize LineStyle();
+    int AspectNumeratorY { get; set; }
 
-    [SpecialName()]
-    void LineStyle(PaperSize style);
+    int AspectDenominatorY { get; set; }
 
-    [SpecialName()]
-    int Opacity();
+    int StartLineLength { get; set; }
 
-    [SpecialName()]
-    void Opacity(int opacity);
+    int EndLineLength { get; set; }
 
-    [SpecialName()]
-    int AspectNumeratorX();
+    int Precision { get; set; }
 
-    [SpecialName()]
-    void AspectNumeratorX(int value);
+    string Label { get; set; }
 
-    [SpecialName()]
-    int AspectDenominatorX();
+    string FontName { get; set; }
 
-    [SpecialName()]
-    void AspectDenominatorX(int value);
+    float FontSize { get; set; }
 
-    [SpecialName()]
-    int AspectNumeratorY();
+    Capabilities FontStyle { get; set; }
 
-    [SpecialName()]
-    void AspectNumeratorY(int value);
+    bool FontDisablePpm { get; set; }
 
-    [SpecialName()]
-    int AspectDenominatorY();
+    bool IsLabelVisible { get; set; }
 
-    [SpecialName()]
-    void AspectDenominatorY(int value);
+    Role CapStyle { get; set; }
 
-    [SpecialName()]
-    int StartLineLength();
+    double Length { get; }
 
-    [SpecialName()]
-    void StartLineLength(int length);
-
-    [SpecialName()]
-    int EndLineLength();
-
-    [SpecialName()]
-    void EndLineLength(int length);
-
-    [SpecialName()]
-    int Precision();
-
-    [SpecialName()]
-    void Precision(int precision);
-
-    [SpecialName()]
-    string Label();
-
-    [SpecialName()]
-    void Label(string label);
-
-    [SpecialName()]
-    string FontName();
-
-    [SpecialName()]
-    void FontName(string fontName);
-
-    [SpecialName()]
-    float FontSize();
-
-    [SpecialName()]
-    void FontSize(float fontSize);
-
-    [SpecialName()]
-    Capabilities FontStyle();
-
-    [SpecialName()]
-    void FontStyle(Capabilities fontStyle);
-
-    [SpecialName()]
-    bool FontDisablePpm();
-
-    [SpecialName()]
-    void FontDisablePpm(bool disable);
-
-    [SpecialName()]
-    bool IsLabelVisible();
-
-    [SpecialName()]
-    void IsLabelVisible(bool visible);
-
-    [SpecialName()]
-    Role CapStyle();
-
-    [SpecialName()]
-    void CapStyle(Role capStyle);
-
-    [SpecialName()]
-    double Length();
-
-    [SpecialName()]
-    MeasureUnit ScaleValue();
-
-    [SpecialName()]
-    void ScaleValue(MeasureUnit scale);
+    MeasureUnit ScaleValue { get; set; }
 }
