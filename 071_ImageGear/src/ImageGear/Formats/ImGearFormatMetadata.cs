@@ -17,6 +17,22 @@ namespace ImageGear.Formats
 			return this.Root_;
 		}
 
+		// The root tree under the names the metadata classes use for it.
+		internal ImGearMetadataTree Tree
+		{
+			get { return this.Root_; }
+		}
+
+		internal ImGearMetadataTree I
+		{
+			get { return this.Root_; }
+		}
+
+		internal ImGearMetadataTree tree
+		{
+			get { return this.Root_; }
+		}
+
 		protected internal static string[] StringToStringArray(string value, char separator)
 		{
 			string[] result = null;
