@@ -11,7 +11,7 @@ namespace ImageGear.Core
     /// <remarks>
     ///		As a rule this class is not used directly. To create collections of metadata nodes use <see cref="ImGearMetadataTree" /> class.
     /// </remarks>
-    public sealed class ImGearMetadataNodeList : IList, ICloneable
+    public sealed partial class ImGearMetadataNodeList : IList, ICloneable
     {
         /// <summary>
         /// Order matters: lookups return the first match, and stable sorting keeps the order of
