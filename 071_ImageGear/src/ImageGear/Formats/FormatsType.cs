@@ -86,6 +86,19 @@ namespace ImageGear.Formats
 		// RAW formats
 		RAWFileFormat = 6000,
 		Office = 6001,
+		// Other names the metadata classes use for the formats above.
+		JPEG = JPG,
+		EXIFFILE = EXIF,
+		EXIF_FormatName = EXIF,
+		EXIF_GPSIFD = EXIF_GPS,
+		EXIF_InteropIFD = EXIF_InterOp,
+		ImGearFormatIPTC = IPTC_Record,
+		ImGearFormatIPTCSimplified = IPTC,
+		ImGearFormatIPTCEnvelopeData = IPTC_EnvDataset,
+		ImGearFormatIPTCPhotoData = IPTC_PhotoDataset,
+		ImGearFormatIPTCPreObjectData = IPTC_PreObjDataset,
+		IPTC_PreObjectDataset = IPTC_PreObjDataset,
+		ImGearFormatIPTCObjectData = IPTC_ObjDataset,
 
 	};
 	[Serializable]
