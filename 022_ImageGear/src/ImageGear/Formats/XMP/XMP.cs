@@ -642,6 +642,26 @@ namespace ImageGear.Formats.XMP
 			WritePrefixedString(Prefix, propertyName, value);
 		}
 
+		// The reads and writes below under the names the schema classes call them by.
+		internal ImGearXMPString GetString(string propertyName) { return ReadText(propertyName); }
+		internal void SetString(string propertyName, ImGearXMPString propertyValue) { WriteText(propertyName, propertyValue); }
+		internal ImGearXMPString _GetString(string propertyName) { return ReadText(propertyName); }
+		internal void _SetString(string propertyName, ImGearXMPString propertyValue) { WriteText(propertyName, propertyValue); }
+		internal ImGearXMPString GetValueExpl(string propertyName) { return ReadText(propertyName); }
+		internal void SetValueExpl(string propertyName, ImGearXMPString propertyValue) { WriteText(propertyName, propertyValue); }
+		internal ImGearXMPString IB(string propertyName) { return ReadText(propertyName); }
+		internal void JB(string propertyName, ImGearXMPString propertyValue) { WriteText(propertyName, propertyValue); }
+		internal ImGearXMPRational GetRational(string propertyName) { return ReadRational(propertyName); }
+		internal void SetRational(string propertyName, ImGearXMPRational propertyValue) { WriteRational(propertyName, propertyValue); }
+		internal ImGearXMPDate GetDate(string propertyName) { return ReadDate(propertyName); }
+		internal void SetDate(string propertyName, ImGearXMPDate propertyValue) { WriteDate(propertyName, propertyValue); }
+		internal ImGearXMPDate _GetDate(string propertyName) { return ReadDate(propertyName); }
+		internal void _SetDate(string propertyName, ImGearXMPDate propertyValue) { WriteDate(propertyName, propertyValue); }
+		internal ImGearXMPEnum<T> GetEnum<T>(string propertyName) where T : struct, IComparable, IFormattable, IConvertible { return ReadEnum<T>(propertyName); }
+		internal void SetEnum<T>(string propertyName, ImGearXMPEnum<T> propertyValue) where T : struct, IComparable, IFormattable, IConvertible { WriteEnum<T>(propertyName, propertyValue); }
+		internal ImGearXMPEnum<T> GetValueEnum<T>(string propertyName) where T : struct, IComparable, IFormattable, IConvertible { return ReadEnum<T>(propertyName); }
+		internal void SetValueEnum<T>(string propertyName, ImGearXMPEnum<T> propertyValue) where T : struct, IComparable, IFormattable, IConvertible { WriteEnum<T>(propertyName, propertyValue); }
+
 		internal ImGearXMPEnum<T> ReadEnum<T>(string propertyName)
 			where T: struct, IComparable, IFormattable, IConvertible
 		{
