@@ -237,7 +237,7 @@ namespace ImageGear.Formats.XMP
                             {
                                 // The sequence is built from the property's single string value,
                                 // and GetProperties writes it back through ToString.
-                                ChildFontFiles = ImGearXMPSeq<ImGearXMPString>.Create(value[i].Value);
+                                ChildFontFiles = ImGearXMPSeq<ImGearXMPString>.FromString(value[i].Value);
                             }//CHILD_FONT_FILES
 
                             break;

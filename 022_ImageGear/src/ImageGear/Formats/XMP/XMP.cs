@@ -632,7 +632,7 @@ namespace ImageGear.Formats.XMP
 		
 		internal ImGearXMPInteger ReadInteger(string propertyName)
 		{
-			return ImGearXMPInteger.CreateFrom(ReadPrefixedString(Prefix, propertyName));
+			return ImGearXMPInteger.Create(ReadPrefixedString(Prefix, propertyName));
 		}
 		
 		internal void WriteInteger(string propertyName, ImGearXMPInteger propertyValue)
@@ -665,7 +665,7 @@ namespace ImageGear.Formats.XMP
 		internal ImGearXMPEnum<T> ReadEnum<T>(string propertyName)
 			where T: struct, IComparable, IFormattable, IConvertible
 		{
-			return ImGearXMPEnum<T>.CreateFrom(ReadPrefixedString(Prefix, propertyName));
+			return ImGearXMPEnum<T>.Create(ReadPrefixedString(Prefix, propertyName));
 		}
 		
 		internal void WriteEnum<T>(string propertyName, ImGearXMPEnum<T> propertyValue)
@@ -680,7 +680,7 @@ namespace ImageGear.Formats.XMP
 
 		internal ImGearXMPBoolean ReadBoolean(string propertyName)
 		{
-			return ImGearXMPBoolean.CreateFrom(ReadPrefixedString(Prefix, propertyName));
+			return ImGearXMPBoolean.Create(ReadPrefixedString(Prefix, propertyName));
 		}
 		
 		internal void WriteBoolean(string propertyName, ImGearXMPBoolean propertyValue)
@@ -692,7 +692,7 @@ namespace ImageGear.Formats.XMP
 
 		internal ImGearXMPReal ReadReal(string propertyName)
 		{
-			return ImGearXMPReal.CreateFrom(ReadPrefixedString(Prefix, propertyName));
+			return ImGearXMPReal.Create(ReadPrefixedString(Prefix, propertyName));
 		}
 		
 		internal void WriteReal(string propertyName, ImGearXMPReal propertyValue)
@@ -704,7 +704,7 @@ namespace ImageGear.Formats.XMP
 		
 		internal ImGearXMPDate ReadDate(string propertyName)
 		{
-			return ImGearXMPDate.CreateFrom(ReadPrefixedString(Prefix, propertyName));
+			return ImGearXMPDate.Create(ReadPrefixedString(Prefix, propertyName));
 		}
 		
 		internal void WriteDate(string propertyName, ImGearXMPDate propertyValue)
@@ -716,7 +716,7 @@ namespace ImageGear.Formats.XMP
 
 		internal ImGearXMPRational ReadRational(string propertyName)
 		{
-			return ImGearXMPRational.CreateFrom(ReadPrefixedString(Prefix, propertyName));
+			return ImGearXMPRational.FromString(ReadPrefixedString(Prefix, propertyName));
 		}
 		
 		internal void WriteRational(string propertyName, ImGearXMPRational propertyValue)
@@ -728,7 +728,7 @@ namespace ImageGear.Formats.XMP
 
 		internal ImGearXMPString ReadText(string propertyName)
 		{
-			return ImGearXMPString.CreateFrom(ReadPrefixedString(Prefix, propertyName));
+			return ImGearXMPString.Create(ReadPrefixedString(Prefix, propertyName));
 		}
 		
 		internal void WriteText(string propertyName, ImGearXMPString propertyValue)

@@ -127,19 +127,19 @@ namespace ImageGear.Formats.XMP.DynamicMedia
             {
                 string name = properites[i].Property;
                 if (name == XMPConstants.startTime)
-                    _startTime = ImGearXMPTime.Parse(properites[i].Value);
+                    _startTime = ImGearXMPTime.Create(properites[i].Value);
                 else if (name == XMPConstants.duration)
-                    _duration = ImGearXMPTime.Parse(properites[i].Value);
+                    _duration = ImGearXMPTime.Create(properites[i].Value);
                 else if (name == XMPConstants.comment)
-                    _comment = ImGearXMPString.Parse(properites[i].Value);
+                    _comment = ImGearXMPString.Create(properites[i].Value);
                 else if (name == XMPConstants.name)
-                    _name = ImGearXMPString.Parse(properites[i].Value);
+                    _name = ImGearXMPString.Create(properites[i].Value);
                 else if (name == XMPConstants.location)
-                    _location = ImGearXMPString.Parse(properites[i].Value);
+                    _location = ImGearXMPString.Create(properites[i].Value);
                 else if (name == XMPConstants.target)
-                    _target = ImGearXMPString.Parse(properites[i].Value);
+                    _target = ImGearXMPString.Create(properites[i].Value);
                 else if (name == XMPConstants.type)
-                    _type = ImGearXMPString.Parse(properites[i].Value);
+                    _type = ImGearXMPString.Create(properites[i].Value);
             }
         }
 
@@ -276,17 +276,17 @@ namespace ImageGear.Formats.XMP.DynamicMedia
             {
                 string name = properites[i].Property;
                 if (name == XMPConstants.path)
-                    _path = ImGearXMPString.Parse(properites[i].Value);
+                    _path = ImGearXMPString.Create(properites[i].Value);
                 else if (name == XMPConstants.track)
-                    _track = ImGearXMPString.Parse(properites[i].Value);
+                    _track = ImGearXMPString.Create(properites[i].Value);
                 else if (name == XMPConstants.startTime)
-                    _startTime = ImGearXMPTime.Parse(properites[i].Value);
+                    _startTime = ImGearXMPTime.Create(properites[i].Value);
                 else if (name == XMPConstants.duration)
-                    _duration = ImGearXMPTime.Parse(properites[i].Value);
+                    _duration = ImGearXMPTime.Create(properites[i].Value);
                 else if (name == XMPConstants.managed)
-                    _managed = ImGearXMPBoolean.Parse(properites[i].Value);
+                    _managed = ImGearXMPBoolean.Create(properites[i].Value);
                 else if (name == XMPConstants.webStatement)
-                    _webStatement = ImGearXMPString.Parse(properites[i].Value);
+                    _webStatement = ImGearXMPString.Create(properites[i].Value);
             }
         }
 
@@ -389,11 +389,11 @@ namespace ImageGear.Formats.XMP.DynamicMedia
             {
                 string name = properites[i].Property;
                 if (name == XMPConstants.quality)
-                    _quality = ImGearXMPString.Parse(properites[i].Value);
+                    _quality = ImGearXMPString.Create(properites[i].Value);
                 else if (name == XMPConstants.frameSize)
-                    _frameSize = ImGearXMPReal.Parse(properites[i].Value);
+                    _frameSize = ImGearXMPReal.Create(properites[i].Value);
                 else if (name == XMPConstants.frameOverlappingPercentage)
-                    _frameOverlappingPercentage = ImGearXMPReal.Parse(properites[i].Value);
+                    _frameOverlappingPercentage = ImGearXMPReal.Create(properites[i].Value);
             }
         }
 
@@ -490,11 +490,11 @@ namespace ImageGear.Formats.XMP.DynamicMedia
             {
                 string name = properites[i].Property;
                 if (name == XMPConstants.useFileBeatsMarker)
-                    _useFileBeatsMarker = ImGearXMPBoolean.Parse(properites[i].Value);
+                    _useFileBeatsMarker = ImGearXMPBoolean.Create(properites[i].Value);
                 else if (name == XMPConstants.riseInDecibel)
-                    _riseInDecibel = ImGearXMPReal.Parse(properites[i].Value);
+                    _riseInDecibel = ImGearXMPReal.Create(properites[i].Value);
                 else if (name == XMPConstants.riseInTimeDuration)
-                    _riseInTimeDuration = ImGearXMPTime.Parse(properites[i].Value);
+                    _riseInTimeDuration = ImGearXMPTime.Create(properites[i].Value);
             }
         }
 

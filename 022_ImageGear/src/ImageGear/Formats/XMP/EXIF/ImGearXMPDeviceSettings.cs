@@ -66,11 +66,11 @@ namespace ImageGear.Formats.XMP.EXIF
 				string name = values[i].Property;
 				if (name == "Columns")
 				{
-					columns = ImGearXMPInteger.UD(values[i].Value);
+					columns = ImGearXMPInteger.Create(values[i].Value);
 				}
 				else if (name == "Rows")
 				{
-					rows = ImGearXMPInteger.UD(values[i].Value);
+					rows = ImGearXMPInteger.Create(values[i].Value);
 				}
 				else if (name == "Settings")
 				{

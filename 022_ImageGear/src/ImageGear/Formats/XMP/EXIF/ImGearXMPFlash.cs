@@ -92,23 +92,23 @@ namespace ImageGear.Formats.XMP.EXIF
 				string name = values[i].Property;
 				if (name == "Fired")
 				{
-					fired = ImGearXMPBoolean.UD(values[i].Value);
+					fired = ImGearXMPBoolean.Create(values[i].Value);
 				}
 				else if (name == "Return")
 				{
-					flashReturn = ImGearXMPEnum<ImGearEXIFFlashReturn>.UD(values[i].Value);
+					flashReturn = ImGearXMPEnum<ImGearEXIFFlashReturn>.Create(values[i].Value);
 				}
 				else if (name == "Mode")
 				{
-					mode = ImGearXMPEnum<ImGearEXIFFlashMode>.UD(values[i].Value);
+					mode = ImGearXMPEnum<ImGearEXIFFlashMode>.Create(values[i].Value);
 				}
 				else if (name == "Function")
 				{
-					function = ImGearXMPBoolean.UD(values[i].Value);
+					function = ImGearXMPBoolean.Create(values[i].Value);
 				}
 				else if (name == "RedEyeMode")
 				{
-					redEyeMode = ImGearXMPBoolean.UD(values[i].Value);
+					redEyeMode = ImGearXMPBoolean.Create(values[i].Value);
 				}
 			}
 		}

@@ -79,11 +79,11 @@ namespace ImageGear.Formats.XMP.EXIF
 				string name = items[i].Property;
 				if (name == "Columns")
 				{
-					columns = ImGearXMPInteger.UD(items[i].Value);
+					columns = ImGearXMPInteger.Create(items[i].Value);
 				}
 				else if (name == "Rows")
 				{
-					rows = ImGearXMPInteger.UD(items[i].Value);
+					rows = ImGearXMPInteger.Create(items[i].Value);
 				}
 				else if (name == "Names")
 				{

@@ -128,28 +128,28 @@ namespace ImageGear.Formats.XMP.IPTC
 				switch (name)
 				{
 					case "CiAdrCity":
-						city = ImGearXMPString.UD(values[i].Value);
+						city = ImGearXMPString.Create(values[i].Value);
 						break;
 					case "CiAdrCtry":
-						country = ImGearXMPString.UD(values[i].Value);
+						country = ImGearXMPString.Create(values[i].Value);
 						break;
 					case "CiAdrExtadr":
-						extendedAddress = ImGearXMPString.UD(values[i].Value);
+						extendedAddress = ImGearXMPString.Create(values[i].Value);
 						break;
 					case "CiAdrPcode":
-						postalCode = ImGearXMPString.UD(values[i].Value);
+						postalCode = ImGearXMPString.Create(values[i].Value);
 						break;
 					case "CiAdrRegion":
-						region = ImGearXMPString.UD(values[i].Value);
+						region = ImGearXMPString.Create(values[i].Value);
 						break;
 					case "CiEmailWork":
-						workEmail = ImGearXMPString.UD(values[i].Value);
+						workEmail = ImGearXMPString.Create(values[i].Value);
 						break;
 					case "CiTelWork":
-						workPhone = ImGearXMPString.UD(values[i].Value);
+						workPhone = ImGearXMPString.Create(values[i].Value);
 						break;
 					case "CiURLWork":
-						workUrl = ImGearXMPString.UD(values[i].Value);
+						workUrl = ImGearXMPString.Create(values[i].Value);
 						break;
 				}
 			}

@@ -106,23 +106,23 @@ namespace ImageGear.Formats.XMP.MediaManagement
                 switch (fieldsValues[i].Property)
                 {
                     case "action":
-                        action = ImGearXMPString.Parse(fieldsValues[i].Value);
+                        action = ImGearXMPString.Create(fieldsValues[i].Value);
                         break;
 
                     case "instanceID":
-                        instanceID = ImGearXMPString.Parse(fieldsValues[i].Value);
+                        instanceID = ImGearXMPString.Create(fieldsValues[i].Value);
                         break;
 
                     case "parameters":
-                        parameters = ImGearXMPString.Parse(fieldsValues[i].Value);
+                        parameters = ImGearXMPString.Create(fieldsValues[i].Value);
                         break;
 
                     case "softwareAgent":
-                        softwareAgent = ImGearXMPString.Parse(fieldsValues[i].Value);
+                        softwareAgent = ImGearXMPString.Create(fieldsValues[i].Value);
                         break;
 
                     case "when":
-                        when = ImGearXMPDate.Parse(fieldsValues[i].Value);
+                        when = ImGearXMPDate.Create(fieldsValues[i].Value);
                         break;
                 }
             }

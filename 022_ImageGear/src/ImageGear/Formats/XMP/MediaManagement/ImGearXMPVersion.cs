@@ -106,7 +106,7 @@ namespace ImageGear.Formats.XMP.MediaManagement
                 switch (fieldsValues[i].Property)
                 {
                     case "comments":
-                        comments = ImGearXMPString.Parse(fieldsValues[i].Value);
+                        comments = ImGearXMPString.Create(fieldsValues[i].Value);
                         break;
 
                     case "event":
@@ -114,15 +114,15 @@ namespace ImageGear.Formats.XMP.MediaManagement
                         break;
 
                     case "modifyDate":
-                        modifyDate = ImGearXMPDate.Parse(fieldsValues[i].Value);
+                        modifyDate = ImGearXMPDate.Create(fieldsValues[i].Value);
                         break;
 
                     case "modifier":
-                        modifier = ImGearXMPString.Parse(fieldsValues[i].Value);
+                        modifier = ImGearXMPString.Create(fieldsValues[i].Value);
                         break;
 
                     case "version":
-                        version_ = ImGearXMPString.Parse(fieldsValues[i].Value);
+                        version_ = ImGearXMPString.Create(fieldsValues[i].Value);
                         break;
                 }
             }
