@@ -37,7 +37,7 @@ namespace ImageGear.Formats.IPTC
 			{
 				ImGearMetadataTree rec1 = Record(1);
 				if (rec1 != null)
-					return ToUInt16(rec1.GetUInt16(ImGearIPTCRecord1EnvDatasetTags.ModelVersion));
+					return ToUInt16(rec1.GetUInt16Array(ImGearIPTCRecord1EnvDatasetTags.ModelVersion));
 				return null;
 			}
 			set
@@ -51,7 +51,7 @@ namespace ImageGear.Formats.IPTC
 				// written to.
 				ImGearMetadataTree rec1 = Record(1);
 				if (rec1 != null)
-					rec1.SetUInt16(ImGearMetadataFormats.ImGearFormatIPTCEnvelopeData,
+					rec1.SetUInt16Array(ImGearMetadataFormats.ImGearFormatIPTCEnvelopeData,
 						ImGearIPTCRecord1EnvDatasetTags.ModelVersion,
 						FromUInt16((ushort?)value));
 			}
@@ -86,7 +86,7 @@ namespace ImageGear.Formats.IPTC
 				if (rec1 != null)
 				{
 					// Only the first stored ushort is used, and an empty array reads as null.
-					ushort? uint16 = ToUInt16(rec1.GetUInt16(ImGearIPTCRecord1EnvDatasetTags.FileFormat));
+					ushort? uint16 = ToUInt16(rec1.GetUInt16Array(ImGearIPTCRecord1EnvDatasetTags.FileFormat));
 					// The number is cast straight to the enum, so a stored code with no named
 					// member comes back as an unnamed enum value.
 					if (uint16 != null)
@@ -104,7 +104,7 @@ namespace ImageGear.Formats.IPTC
 				{
 					// The enum goes back out as its underlying number, for example a member with
 					// value 1 is stored as the array {1}.
-					rec1.SetUInt16(ImGearMetadataFormats.ImGearFormatIPTCEnvelopeData,
+					rec1.SetUInt16Array(ImGearMetadataFormats.ImGearFormatIPTCEnvelopeData,
 						ImGearIPTCRecord1EnvDatasetTags.FileFormat,
 						FromUInt16(value!=null ? (ushort?)value : null));
 				}
@@ -117,7 +117,7 @@ namespace ImageGear.Formats.IPTC
 			{
 				ImGearMetadataTree rec1 = Record(1);
 				if (rec1 != null)
-					return ToUInt16(rec1.GetUInt16(ImGearIPTCRecord1EnvDatasetTags.FileFormatVersion));
+					return ToUInt16(rec1.GetUInt16Array(ImGearIPTCRecord1EnvDatasetTags.FileFormatVersion));
 				return null;
 			}
 			set
@@ -126,7 +126,7 @@ namespace ImageGear.Formats.IPTC
 					AddRecordNode(1);
 				ImGearMetadataTree rec1 = Record(1);
 				if (rec1 != null)
-					rec1.SetUInt16(ImGearMetadataFormats.ImGearFormatIPTCEnvelopeData,
+					rec1.SetUInt16Array(ImGearMetadataFormats.ImGearFormatIPTCEnvelopeData,
 						ImGearIPTCRecord1EnvDatasetTags.FileFormatVersion,
 						FromUInt16((ushort?)value));
 			}
@@ -309,7 +309,7 @@ namespace ImageGear.Formats.IPTC
 			{
 				ImGearMetadataTree rec1 = Record(1);
 				if (rec1 != null)
-					return ToUInt16(rec1.GetUInt16(ImGearIPTCRecord1EnvDatasetTags.ARMIdentifier));
+					return ToUInt16(rec1.GetUInt16Array(ImGearIPTCRecord1EnvDatasetTags.ARMIdentifier));
 				return null;
 			}
 			set
@@ -318,7 +318,7 @@ namespace ImageGear.Formats.IPTC
 					AddRecordNode(1);
 				ImGearMetadataTree rec1 = Record(1);
 				if (rec1 != null)
-					rec1.SetUInt16(ImGearMetadataFormats.ImGearFormatIPTCEnvelopeData,
+					rec1.SetUInt16Array(ImGearMetadataFormats.ImGearFormatIPTCEnvelopeData,
 						ImGearIPTCRecord1EnvDatasetTags.ARMIdentifier,
 						FromUInt16((ushort?)value));
 			}
@@ -330,7 +330,7 @@ namespace ImageGear.Formats.IPTC
 			{
 				ImGearMetadataTree rec1 = Record(1);
 				if (rec1 != null)
-					return ToUInt16(rec1.GetUInt16(ImGearIPTCRecord1EnvDatasetTags.ARMVersion));
+					return ToUInt16(rec1.GetUInt16Array(ImGearIPTCRecord1EnvDatasetTags.ARMVersion));
 				return null;
 			}
 			set
@@ -339,7 +339,7 @@ namespace ImageGear.Formats.IPTC
 					AddRecordNode(1);
 				ImGearMetadataTree rec1 = Record(1);
 				if (rec1 != null)
-					rec1.SetUInt16(ImGearMetadataFormats.ImGearFormatIPTCEnvelopeData,
+					rec1.SetUInt16Array(ImGearMetadataFormats.ImGearFormatIPTCEnvelopeData,
 						ImGearIPTCRecord1EnvDatasetTags.ARMVersion,
 						FromUInt16((ushort?)value));
 			}
@@ -351,7 +351,7 @@ namespace ImageGear.Formats.IPTC
 			{
 				ImGearMetadataTree rec2 = Record(2);
 				if (rec2 != null)
-					return ToUInt16(rec2.GetUInt16(ImGearIPTCRecord2AppDatasetTags.Record2Version));
+					return ToUInt16(rec2.GetUInt16Array(ImGearIPTCRecord2AppDatasetTags.Record2Version));
 				return null;
 			}
 			set
@@ -360,7 +360,7 @@ namespace ImageGear.Formats.IPTC
 					AddRecordNode(2);
 				ImGearMetadataTree rec2 = Record(2);
 				if (rec2 != null)
-					rec2.SetUInt16(ImGearMetadataFormats.ImGearFormatIPTCObjectData,
+					rec2.SetUInt16Array(ImGearMetadataFormats.ImGearFormatIPTCObjectData,
 						ImGearIPTCRecord2AppDatasetTags.Record2Version,
 						FromUInt16((ushort?)value));
 			}
@@ -1494,7 +1494,7 @@ namespace ImageGear.Formats.IPTC
 				ImGearMetadataTree rec2 = Record(2);
 				if (rec2 != null)
 				{
-					ushort? uint16 = ToUInt16(rec2.GetUInt16(ImGearIPTCRecord2AppDatasetTags.ObjectDataPreviewFileFormat));
+					ushort? uint16 = ToUInt16(rec2.GetUInt16Array(ImGearIPTCRecord2AppDatasetTags.ObjectDataPreviewFileFormat));
 					if (uint16 != null)
 						return (ImGearIPTCFileFormatID)uint16;
 					return null;
@@ -1508,7 +1508,7 @@ namespace ImageGear.Formats.IPTC
 				ImGearMetadataTree rec2 = Record(2);
 				if (rec2 != null)
 				{
-					rec2.SetUInt16(ImGearMetadataFormats.ImGearFormatIPTCObjectData,
+					rec2.SetUInt16Array(ImGearMetadataFormats.ImGearFormatIPTCObjectData,
 						ImGearIPTCRecord2AppDatasetTags.ObjectDataPreviewFileFormat,
 						FromUInt16(value != null ? (ushort?)value : null));
 				}
@@ -1521,7 +1521,7 @@ namespace ImageGear.Formats.IPTC
 			{
 				ImGearMetadataTree rec2 = Record(2);
 				if (rec2 != null)
-					return ToUInt16(rec2.GetUInt16(ImGearIPTCRecord2AppDatasetTags.ObjectDataPreviewFileFormatVersion));
+					return ToUInt16(rec2.GetUInt16Array(ImGearIPTCRecord2AppDatasetTags.ObjectDataPreviewFileFormatVersion));
 				return null;
 			}
 			set
@@ -1530,7 +1530,7 @@ namespace ImageGear.Formats.IPTC
 					AddRecordNode(2);
 				ImGearMetadataTree rec2 = Record(2);
 				if (rec2 != null)
-					rec2.SetUInt16(ImGearMetadataFormats.ImGearFormatIPTCObjectData,
+					rec2.SetUInt16Array(ImGearMetadataFormats.ImGearFormatIPTCObjectData,
 						ImGearIPTCRecord2AppDatasetTags.ObjectDataPreviewFileFormatVersion,
 						FromUInt16((ushort?)value));
 			}
@@ -1563,7 +1563,7 @@ namespace ImageGear.Formats.IPTC
 			{
 				ImGearMetadataTree rec3 = Record(3);
 				if (rec3 != null)
-					return ToUInt16(rec3.GetUInt16(ImGearIPTCRecord3PhotoDatasetTags.Record3Version));
+					return ToUInt16(rec3.GetUInt16Array(ImGearIPTCRecord3PhotoDatasetTags.Record3Version));
 				return null;
 			}
 			set
@@ -1572,7 +1572,7 @@ namespace ImageGear.Formats.IPTC
 					AddRecordNode(3);
 				ImGearMetadataTree rec3 = Record(3);
 				if (rec3 != null)
-					rec3.SetUInt16(ImGearMetadataFormats.ImGearFormatIPTCPhotoData,
+					rec3.SetUInt16Array(ImGearMetadataFormats.ImGearFormatIPTCPhotoData,
 						ImGearIPTCRecord3PhotoDatasetTags.Record3Version,
 						FromUInt16((ushort?)value));
 			}
@@ -1608,7 +1608,7 @@ namespace ImageGear.Formats.IPTC
 			{
 				ImGearMetadataTree rec3 = Record(3);
 				if (rec3 != null)
-					return ToUInt16(rec3.GetUInt16(ImGearIPTCRecord3PhotoDatasetTags.PixelsPerLine));
+					return ToUInt16(rec3.GetUInt16Array(ImGearIPTCRecord3PhotoDatasetTags.PixelsPerLine));
 				return null;
 			}
 			set
@@ -1617,7 +1617,7 @@ namespace ImageGear.Formats.IPTC
 					AddRecordNode(3);
 				ImGearMetadataTree rec3 = Record(3);
 				if (rec3 != null)
-					rec3.SetUInt16(ImGearMetadataFormats.ImGearFormatIPTCPhotoData,
+					rec3.SetUInt16Array(ImGearMetadataFormats.ImGearFormatIPTCPhotoData,
 						ImGearIPTCRecord3PhotoDatasetTags.PixelsPerLine,
 						FromUInt16((ushort?)value));
 			}
@@ -1629,7 +1629,7 @@ namespace ImageGear.Formats.IPTC
 			{
 				ImGearMetadataTree rec3 = Record(3);
 				if (rec3 != null)
-					return ToUInt16(rec3.GetUInt16(ImGearIPTCRecord3PhotoDatasetTags.NumberOfLines));
+					return ToUInt16(rec3.GetUInt16Array(ImGearIPTCRecord3PhotoDatasetTags.NumberOfLines));
 				return null;
 			}
 			set
@@ -1638,7 +1638,7 @@ namespace ImageGear.Formats.IPTC
 					AddRecordNode(3);
 				ImGearMetadataTree rec3 = Record(3);
 				if (rec3 != null)
-					rec3.SetUInt16(ImGearMetadataFormats.ImGearFormatIPTCPhotoData,
+					rec3.SetUInt16Array(ImGearMetadataFormats.ImGearFormatIPTCPhotoData,
 						ImGearIPTCRecord3PhotoDatasetTags.NumberOfLines,
 						FromUInt16((ushort?)value));
 			}
@@ -1650,7 +1650,7 @@ namespace ImageGear.Formats.IPTC
 			{
 				ImGearMetadataTree rec3 = Record(3);
 				if (rec3 != null)
-					return ToUInt16(rec3.GetUInt16(ImGearIPTCRecord3PhotoDatasetTags.PixelSizeInScanningDirection));
+					return ToUInt16(rec3.GetUInt16Array(ImGearIPTCRecord3PhotoDatasetTags.PixelSizeInScanningDirection));
 				return null;
 			}
 			set
@@ -1659,7 +1659,7 @@ namespace ImageGear.Formats.IPTC
 					AddRecordNode(3);
 				ImGearMetadataTree rec3 = Record(3);
 				if (rec3 != null)
-					rec3.SetUInt16(ImGearMetadataFormats.ImGearFormatIPTCPhotoData,
+					rec3.SetUInt16Array(ImGearMetadataFormats.ImGearFormatIPTCPhotoData,
 						ImGearIPTCRecord3PhotoDatasetTags.PixelSizeInScanningDirection,
 						FromUInt16((ushort?)value));
 			}
@@ -1671,7 +1671,7 @@ namespace ImageGear.Formats.IPTC
 			{
 				ImGearMetadataTree rec3 = Record(3);
 				if (rec3 != null)
-					return ToUInt16(rec3.GetUInt16(ImGearIPTCRecord3PhotoDatasetTags.PixelSizePerpendicularToScanningDirection));
+					return ToUInt16(rec3.GetUInt16Array(ImGearIPTCRecord3PhotoDatasetTags.PixelSizePerpendicularToScanningDirection));
 				return null;
 			}
 			set
@@ -1680,7 +1680,7 @@ namespace ImageGear.Formats.IPTC
 					AddRecordNode(3);
 				ImGearMetadataTree rec3 = Record(3);
 				if (rec3 != null)
-					rec3.SetUInt16(ImGearMetadataFormats.ImGearFormatIPTCPhotoData,
+					rec3.SetUInt16Array(ImGearMetadataFormats.ImGearFormatIPTCPhotoData,
 						ImGearIPTCRecord3PhotoDatasetTags.PixelSizePerpendicularToScanningDirection,
 						FromUInt16((ushort?)value));
 			}
@@ -1866,7 +1866,7 @@ namespace ImageGear.Formats.IPTC
 			{
 				ImGearMetadataTree rec3 = Record(3);
 				if (rec3 != null)
-					return ToUInt16(rec3.GetUInt16(ImGearIPTCRecord3PhotoDatasetTags.NumberOfIndexEntries));
+					return ToUInt16(rec3.GetUInt16Array(ImGearIPTCRecord3PhotoDatasetTags.NumberOfIndexEntries));
 				return null;
 			}
 			set
@@ -1875,7 +1875,7 @@ namespace ImageGear.Formats.IPTC
 					AddRecordNode(3);
 				ImGearMetadataTree rec3 = Record(3);
 				if (rec3 != null)
-					rec3.SetUInt16(ImGearMetadataFormats.ImGearFormatIPTCPhotoData,
+					rec3.SetUInt16Array(ImGearMetadataFormats.ImGearFormatIPTCPhotoData,
 						ImGearIPTCRecord3PhotoDatasetTags.NumberOfIndexEntries,
 						FromUInt16((ushort?)value));
 			}
@@ -2129,7 +2129,7 @@ namespace ImageGear.Formats.IPTC
 			{
 				ImGearMetadataTree rec3 = Record(3);
 				if (rec3 != null)
-					return ToUInt16(rec3.GetUInt16(ImGearIPTCRecord3PhotoDatasetTags.MaximumDensityRange));
+					return ToUInt16(rec3.GetUInt16Array(ImGearIPTCRecord3PhotoDatasetTags.MaximumDensityRange));
 				return null;
 			}
 			set
@@ -2138,7 +2138,7 @@ namespace ImageGear.Formats.IPTC
 					AddRecordNode(3);
 				ImGearMetadataTree rec3 = Record(3);
 				if (rec3 != null)
-					rec3.SetUInt16(ImGearMetadataFormats.ImGearFormatIPTCPhotoData,
+					rec3.SetUInt16Array(ImGearMetadataFormats.ImGearFormatIPTCPhotoData,
 						ImGearIPTCRecord3PhotoDatasetTags.MaximumDensityRange,
 						FromUInt16((ushort?)value));
 			}
@@ -2150,7 +2150,7 @@ namespace ImageGear.Formats.IPTC
 			{
 				ImGearMetadataTree rec3 = Record(3);
 				if (rec3 != null)
-					return ToUInt16(rec3.GetUInt16(ImGearIPTCRecord3PhotoDatasetTags.GammaCompensatedValue));
+					return ToUInt16(rec3.GetUInt16Array(ImGearIPTCRecord3PhotoDatasetTags.GammaCompensatedValue));
 				return null;
 			}
 			set
@@ -2159,7 +2159,7 @@ namespace ImageGear.Formats.IPTC
 					AddRecordNode(3);
 				ImGearMetadataTree rec3 = Record(3);
 				if (rec3 != null)
-					rec3.SetUInt16(ImGearMetadataFormats.ImGearFormatIPTCPhotoData,
+					rec3.SetUInt16Array(ImGearMetadataFormats.ImGearFormatIPTCPhotoData,
 						ImGearIPTCRecord3PhotoDatasetTags.GammaCompensatedValue,
 						FromUInt16((ushort?)value));
 			}
@@ -2200,7 +2200,7 @@ namespace ImageGear.Formats.IPTC
 			{
 				ImGearMetadataTree rec7 = Record(7);
 				// The stored field is 32-bit and is widened to ulong on read.
-				uint? u = (rec7 == null) ? null : ToUInt32(rec7.GetUInt32(ImGearIPTCRecord7PreObjDatasetTags.MaxSubfileSize));
+				uint? u = (rec7 == null) ? null : ToUInt32(rec7.GetUInt32Array(ImGearIPTCRecord7PreObjDatasetTags.MaxSubfileSize));
 				if (u != null)
 					return (ulong)u;
 				return null;
@@ -2213,7 +2213,7 @@ namespace ImageGear.Formats.IPTC
 				// The ulong is narrowed to uint before storing, so only values up to uint.MaxValue
 				// fit the 32-bit field.
 				if (rec7 != null)
-					rec7.SetUInt32(ImGearMetadataFormats.ImGearFormatIPTCPhotoData,
+					rec7.SetUInt32Array(ImGearMetadataFormats.ImGearFormatIPTCPhotoData,
 						ImGearIPTCRecord7PreObjDatasetTags.MaxSubfileSize,
 						FromUInt32(value != null ? (uint?)value : null));
 			}
@@ -2224,7 +2224,7 @@ namespace ImageGear.Formats.IPTC
 			get
 			{
 				ImGearMetadataTree rec7 = Record(7);
-				uint? u = (rec7 == null) ? null : ToUInt32(rec7.GetUInt32(ImGearIPTCRecord7PreObjDatasetTags.ObjectDataSizeAnnounced));
+				uint? u = (rec7 == null) ? null : ToUInt32(rec7.GetUInt32Array(ImGearIPTCRecord7PreObjDatasetTags.ObjectDataSizeAnnounced));
 				if (u != null)
 					return (ulong)u;
 				return null;
@@ -2235,7 +2235,7 @@ namespace ImageGear.Formats.IPTC
 					AddRecordNode(7);
 				ImGearMetadataTree rec7 = Record(7);
 				if (rec7 != null)
-					rec7.SetUInt32(ImGearMetadataFormats.ImGearFormatIPTCPhotoData,
+					rec7.SetUInt32Array(ImGearMetadataFormats.ImGearFormatIPTCPhotoData,
 						ImGearIPTCRecord7PreObjDatasetTags.ObjectDataSizeAnnounced,
 						FromUInt32(value != null ? (uint?)value : null));
 			}
@@ -2246,7 +2246,7 @@ namespace ImageGear.Formats.IPTC
 			get
 			{
 				ImGearMetadataTree rec7 = Record(7);
-				uint? u = (rec7 == null) ? null : ToUInt32(rec7.GetUInt32(ImGearIPTCRecord7PreObjDatasetTags.MaximumObjectDataSize));
+				uint? u = (rec7 == null) ? null : ToUInt32(rec7.GetUInt32Array(ImGearIPTCRecord7PreObjDatasetTags.MaximumObjectDataSize));
 				if (u != null)
 					return (ulong)u;
 				return null;
@@ -2257,7 +2257,7 @@ namespace ImageGear.Formats.IPTC
 					AddRecordNode(7);
 				ImGearMetadataTree rec7 = Record(7);
 				if (rec7 != null)
-					rec7.SetUInt32(ImGearMetadataFormats.ImGearFormatIPTCPhotoData,
+					rec7.SetUInt32Array(ImGearMetadataFormats.ImGearFormatIPTCPhotoData,
 						ImGearIPTCRecord7PreObjDatasetTags.MaximumObjectDataSize,
 						FromUInt32(value != null ? (uint?)value : null));
 			}
@@ -2271,7 +2271,7 @@ namespace ImageGear.Formats.IPTC
 			get
 			{
 				ImGearMetadataTree rec9 = Record(9);
-				uint? u = (rec9 == null) ? null : ToUInt32(rec9.GetUInt32(ImGearIPTCRecord9PostObjDatasetTags.ConfirmedObjectDataSize));
+				uint? u = (rec9 == null) ? null : ToUInt32(rec9.GetUInt32Array(ImGearIPTCRecord9PostObjDatasetTags.ConfirmedObjectDataSize));
 				if (u != null)
 					return (ulong)u;
 				return null;
@@ -2282,7 +2282,7 @@ namespace ImageGear.Formats.IPTC
 					AddRecordNode(9);
 				ImGearMetadataTree rec9 = Record(9);
 				if (rec9 != null)
-					rec9.SetUInt32(ImGearMetadataFormats.ImGearFormatIPTCPhotoData,
+					rec9.SetUInt32Array(ImGearMetadataFormats.ImGearFormatIPTCPhotoData,
 						ImGearIPTCRecord9PostObjDatasetTags.ConfirmedObjectDataSize,
 						FromUInt32(value != null ? (uint?)value : null));
 			}
@@ -2945,7 +2945,7 @@ namespace ImageGear.Formats.IPTC
         internal uint? ToUInt32(byte[] b)
         {
             if (b == null || b.Length != 4) return null;
-            return ImGearCTools.Utils.GetUInt32(b, 0, ByteOrder.BigEndian);
+            return ImGearCTools.Utils.GetUInt32Array(b, 0, ByteOrder.BigEndian);
         }
 
         /// <summary>
@@ -2989,7 +2989,7 @@ namespace ImageGear.Formats.IPTC
         {
             if (u == null) return null;
             byte[] b = new byte[4];
-            ImGearCTools.Utils.SetUInt32((uint)u, b, 0, ByteOrder.BigEndian);
+            ImGearCTools.Utils.SetUInt32Array((uint)u, b, 0, ByteOrder.BigEndian);
             return b;
         }
         #endregion
