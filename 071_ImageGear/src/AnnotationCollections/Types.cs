@@ -23,11 +23,11 @@ namespace AnnotationCollections
 	internal delegate void CallbackHandler(object sender, PointEventArgs e);
 
 	/// <summary>
-	/// Items() is separate from GetEnumerator() and returns an EnumeratorBase.
+	/// Items() is separate from GetEnumerator() and returns an IItemEnumerator.
 	/// </summary>
 	internal interface IPixelSource : IEnumerable
 	{
-		EnumeratorBase Items();
+		IItemEnumerator Items();
 	}
 
 	/// <summary>

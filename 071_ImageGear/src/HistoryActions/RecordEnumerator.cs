@@ -14,7 +14,7 @@ namespace HistoryActions
 	/// Yields the index of each group entry. Like IEnumerator, it starts before the first entry, so
 	/// MoveNext must be called before Current.
 	/// </summary>
-	internal class RecordEnumerator : RecordSource, IEnumerator
+	internal class RecordEnumerator : IItemEnumerator, IEnumerator
 
 	{
 
