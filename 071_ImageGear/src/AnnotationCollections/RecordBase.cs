@@ -12,7 +12,7 @@ internal abstract class RecordBase {
 		BinaryStream buffer = BinaryStream.CreateInMemory();
 		WriteTo(buffer);
 		long length = buffer.Position();
-		buffer.Position = 0L;
+		buffer.Position(0L);
 		return buffer.ReadBytes((int)length);
 	}
 }
