@@ -3,7 +3,7 @@ using ImageGear.Formats;
 
 namespace A
 {
-  internal class TIFFMetadataHandler : NCB
+  internal class TIFFMetadataHandler : ImGearFormatProcessor
   {
     public TIFFMetadataHandler()
       : base()

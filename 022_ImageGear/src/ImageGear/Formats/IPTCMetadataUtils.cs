@@ -6,7 +6,7 @@ namespace ImageGear.Formats {
 	/// <summary>
 	/// Provides IPTC Metadata management utilities beyond that supplied by <see cref="MetadataUtils"/>.
 	/// </summary>
-	internal class IPTCMetadataUtils: MetadataUtils {
+	internal class IPTCMetadataUtils: ImGearFormatProcessor {
 		/// <summary>
 		/// Creates and initializes IPTC Metadata utils instance.
 		/// </summary>

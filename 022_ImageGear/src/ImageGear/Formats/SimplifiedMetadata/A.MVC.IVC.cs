@@ -4,10 +4,10 @@ using ImageGear.Formats.EXIF;
 
 namespace ImageGear.Formats.SimplifiedMetadata
 {
-	internal class EXIFSimplifiedMetadataManager : IImGearSimplifiedMetadataManager
+	internal class EXIFSimplifiedMetadataManager : ImGearFormatProcessor
 	{
 
-		#region IImGearSimplifiedMetadataManager Members
+		#region ImGearFormatProcessor Members
 
 		public EXIFSimplifiedMetadataManager() {
 		}
@@ -17,7 +17,7 @@ namespace ImageGear.Formats.SimplifiedMetadata
 		/// TreeMeta is reused only if it is already an ImGearEXIFMetadata; any other type is
 		/// replaced. Repeated calls therefore return the same wrapper object.
 		/// </summary>
-		public ImGearFormatMetadata GetMetadata(ImGearMetadataHead head)
+		public ImGearFormatMetadata GetFormatMetadata(ImGearMetadataHead head)
 		{
 			if (head.Child == null) return null;
 			ImGearMetadataTree tree = EXIFMetadataTreeHelper.FindEXIFMetadataSubtree(head);
@@ -32,14 +32,14 @@ namespace ImageGear.Formats.SimplifiedMetadata
 			return null;
 		}
 
-		public void SetMetadata(ImGearMetadataHead head, ImGearFormatMetadata meta)
+		public void SetFormatMetadata(ImGearMetadataHead head, ImGearFormatMetadata meta)
 		{
 			// A null meta hands a null tree to the helper instead of throwing.
 			ImGearMetadataTree tree = meta != null ? meta.tree : null;
 			EXIFMetadataTreeHelper.AddMetadataSubtree(head, tree);
 		}
 
-		public ImGearMetadataFormats Format
+		public ImGearMetadataFormats MetadataFormat
 		{
 			get
 			{

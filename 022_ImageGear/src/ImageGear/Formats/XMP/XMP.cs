@@ -262,7 +262,7 @@ namespace ImageGear.Formats.XMP
 
 		#region ImGearFormatMetadata overrides
 
-		internal override ImGearFormatMetadata Clone()
+		internal override ImGearFormatMetadata Duplicate()
 		{
 			// The tree is cloned, so the copy shares no nodes with this root.
 			return new ImGearXMPMetadataRoot(((ImGearMetadataNode)this.I).Clone() as ImGearMetadataTree);

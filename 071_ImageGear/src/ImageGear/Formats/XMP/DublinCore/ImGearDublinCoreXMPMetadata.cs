@@ -12,7 +12,7 @@ namespace ImageGear.Formats.XMP.DublinCore
     {
         #region Internals
 
-        internal override String NamespacePrefix
+        internal override String Uri
         {
             get
             {
@@ -20,7 +20,7 @@ namespace ImageGear.Formats.XMP.DublinCore
             }
         }
 
-        internal override String NamespaceUri
+        internal override String Prefix
         {
             get
             {
