@@ -1,6 +1,7 @@
 using System;
 
 using ImageGear.Formats;
+using Palettes;
 
 namespace ImageGear.Core
 {
@@ -15,6 +16,9 @@ namespace ImageGear.Core
 		internal Object TreeMeta { get { return UserData; } set { UserData = value; } }
 		internal Object Formatter { get { return UserData; } set { UserData = value; } }
 		internal Object FormatMetadata { get { return UserData; } set { UserData = value; } }
+
+		/// <summary>The node at the end of the path, made with the nodes on the way where missing.</summary>
+		internal ImGearMetadataTree EnsurePath(params MetadataKey[] path) { return GetOrCreateNode(path); }
 
 		internal String O(Enum tag) { return GetString(tag); }
 		internal void P(ImGearMetadataFormats format, Enum tag, String value) { SetString(format, tag, value); }

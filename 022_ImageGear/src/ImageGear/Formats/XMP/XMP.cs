@@ -5,6 +5,7 @@ using ImageGear.Core;
 using ImageGear.Formats;
 using LangAltItem = A.LangAltItem;
 using StructureField = A.StructureField;
+using MetadataKey = Palettes.MetadataKey;
 
 namespace ImageGear.Formats.XMP
 {
@@ -314,13 +315,13 @@ namespace ImageGear.Formats.XMP
 
 			// Node context data / description item / namespace uri
 			ImGearMetadataLeaf namespaceUriItem = new ImGearMetadataLeaf(ImGearMetadataFormats.XMP, Convert.ToInt32(ImGearXMPTagIDs.ContextNamespaceUriTag),
-				this.Uri, ImGearNativeDataTypes.IG_DATA_STRING);
+				this.Uri, ImGearNativeDataTypes.STRING, false);
 	
 			int itemPosition = descriptionItem.Children.Add(namespaceUriItem);
 
 			// Node context data / description item / namespace prefix
 			namespaceUriItem = new ImGearMetadataLeaf(ImGearMetadataFormats.XMP, Convert.ToInt32(ImGearXMPTagIDs.ContextNamespacePrefixTag),
-				this.Prefix, ImGearNativeDataTypes.IG_DATA_STRING);
+				this.Prefix, ImGearNativeDataTypes.STRING, false);
 	
 			itemPosition = descriptionItem.Children.Add(namespaceUriItem);
 		}
@@ -373,7 +374,7 @@ namespace ImageGear.Formats.XMP
 
 			ImGearMetadataTree propertyListNode = 
 				this.I.EnsurePath(
-					new XMPPath(ImGearMetadataFormats.XMP, ImGearXMPTagIDs.ContextDataPropertyListTag)
+					new MetadataKey(ImGearMetadataFormats.XMP, ImGearXMPTagIDs.ContextDataPropertyListTag)
 			);
 
 			// A null value deletes the property. A non-null value creates the property node and
@@ -387,7 +388,7 @@ namespace ImageGear.Formats.XMP
 			{
 				ImGearMetadataTree propertyNode =
 					propertyListNode.EnsurePath(
-						new XMPPath(ImGearMetadataFormats.XMP, ImGearXMPTagIDs.PropertyItemTag, propertyQName)
+						new MetadataKey(ImGearMetadataFormats.XMP, ImGearXMPTagIDs.PropertyItemTag, propertyQName)
 					);
 				
 				ImGearMetadataLeaf propertyValueNode = propertyNode.Children.GetLeaf(ImGearXMPTagIDs.PropertyItemValueTag);
@@ -395,7 +396,7 @@ namespace ImageGear.Formats.XMP
 				if (propertyValueNode == null)
 				{
 					propertyValueNode = new ImGearMetadataLeaf(ImGearMetadataFormats.XMP, Convert.ToInt32(ImGearXMPTagIDs.PropertyItemValueTag),
-						String.Copy(propertyValue), ImGearNativeDataTypes.IG_DATA_STRING);
+						String.Copy(propertyValue), ImGearNativeDataTypes.STRING, false);
 
 					propertyNode.Children.AddOrdered(propertyValueNode);
 				}
@@ -447,7 +448,7 @@ namespace ImageGear.Formats.XMP
 
 			ImGearMetadataTree propertyListNode = 
 				this.I.EnsurePath(
-					new XMPPath(ImGearMetadataFormats.XMP, ImGearXMPTagIDs.ContextDataPropertyListTag)
+					new MetadataKey(ImGearMetadataFormats.XMP, ImGearXMPTagIDs.ContextDataPropertyListTag)
 			);
 
 			// A null value removes the whole property node, including any other child kinds it
@@ -460,7 +461,7 @@ namespace ImageGear.Formats.XMP
 			{
 				ImGearMetadataTree propertyNode =
 					propertyListNode.EnsurePath(
-						new XMPPath(ImGearMetadataFormats.XMP, ImGearXMPTagIDs.PropertyItemTag, propertyQName)
+						new MetadataKey(ImGearMetadataFormats.XMP, ImGearXMPTagIDs.PropertyItemTag, propertyQName)
 					);
 				
 				// Any earlier array of this kind is dropped first, so a write replaces the stored
@@ -481,7 +482,7 @@ namespace ImageGear.Formats.XMP
 					itemPosition = sequenceNode.Children.Add(sequenceItemNode);
 
 					ImGearMetadataLeaf valueNode = new ImGearMetadataLeaf(ImGearMetadataFormats.XMP, Convert.ToInt32(ImGearXMPTagIDs.PropertyItemValueTag),
-						String.Copy(propertyValue[value]), ImGearNativeDataTypes.IG_DATA_STRING);
+						String.Copy(propertyValue[value]), ImGearNativeDataTypes.STRING, false);
 
 					itemPosition = sequenceItemNode.Children.Add(valueNode);
 				}
@@ -540,7 +541,7 @@ namespace ImageGear.Formats.XMP
 
 			ImGearMetadataTree propertyListNode = 
 				this.I.EnsurePath(
-				new XMPPath(ImGearMetadataFormats.XMP, ImGearXMPTagIDs.ContextDataPropertyListTag)
+				new MetadataKey(ImGearMetadataFormats.XMP, ImGearXMPTagIDs.ContextDataPropertyListTag)
 				);
 
 			if (propertyValue == null)
@@ -551,7 +552,7 @@ namespace ImageGear.Formats.XMP
 			{
 				ImGearMetadataTree propertyNode =
 					propertyListNode.EnsurePath(
-					new XMPPath(ImGearMetadataFormats.XMP, ImGearXMPTagIDs.PropertyItemTag, propertyQName)
+					new MetadataKey(ImGearMetadataFormats.XMP, ImGearXMPTagIDs.PropertyItemTag, propertyQName)
 					);
 
 				// The old alternative node is removed before a fresh one is built, so the stored
@@ -572,12 +573,12 @@ namespace ImageGear.Formats.XMP
 					itemPosition = alternativeNode.Children.Add(langAltItemNode);
 
 					ImGearMetadataLeaf valueNode = new ImGearMetadataLeaf(ImGearMetadataFormats.XMP, Convert.ToInt32(ImGearXMPTagIDs.PropertyItemAlternativeValueTag),
-						String.Copy(propertyValue[value].Text), ImGearNativeDataTypes.IG_DATA_STRING);
+						String.Copy(propertyValue[value].Text), ImGearNativeDataTypes.STRING, false);
 
 					itemPosition = langAltItemNode.Children.Add(valueNode);
 
 					ImGearMetadataLeaf langNode = new ImGearMetadataLeaf(ImGearMetadataFormats.XMP, Convert.ToInt32(ImGearXMPTagIDs.PropertyItemValueTag),
-						String.Copy(propertyValue[value].Key), ImGearNativeDataTypes.IG_DATA_STRING);
+						String.Copy(propertyValue[value].Key), ImGearNativeDataTypes.STRING, false);
 
 					itemPosition = langAltItemNode.Children.Add(langNode);
 				}
@@ -641,6 +642,31 @@ namespace ImageGear.Formats.XMP
 
 			WritePrefixedString(Prefix, propertyName, value);
 		}
+
+		// The prefix declared for a namespace URI, under the names the schema classes call it by.
+		internal string GetNamespacePrefix(string nsUri) { return App.ByteConversion.XmpCodec.FindPrefixForUri(I, nsUri); }
+		internal string _GetNamespacePrefix(string nsUri) { return App.ByteConversion.XmpCodec.FindPrefixForUri(I, nsUri); }
+		internal string J(string nsUri) { return App.ByteConversion.XmpCodec.FindPrefixForUri(I, nsUri); }
+
+		// A structure-valued property, addressed by the prefixes of its namespace and of its fields' namespace.
+		internal StructureField[] GetStructure(string nsPrefix, string propertyName, string structureNsPrefix)
+		{
+			return ReadStructure(DefaultNamespaceUri(nsPrefix), propertyName, DefaultNamespaceUri(structureNsPrefix));
+		}
+
+		internal void SetStructure(string nsPrefix, string propertyName, string structureNsPrefix, string structureNsUri, StructureField[] structureFields)
+		{
+			WriteStructure(DefaultNamespaceUri(nsPrefix), propertyName, structureNsUri, structureNsPrefix, structureFields);
+		}
+
+		internal ImGearXMPInteger _GetInteger(string propertyName) { return ReadInteger(propertyName); }
+		internal void _SetInteger(string propertyName, ImGearXMPInteger propertyValue) { WriteInteger(propertyName, propertyValue); }
+		internal ImGearXMPBoolean _GetBoolean(string propertyName) { return ReadBoolean(propertyName); }
+		internal void _SetBoolean(string propertyName, ImGearXMPBoolean propertyValue) { WriteBoolean(propertyName, propertyValue); }
+		internal ImGearXMPReal _GetReal(string propertyName) { return ReadReal(propertyName); }
+		internal void _SetReal(string propertyName, ImGearXMPReal propertyValue) { WriteReal(propertyName, propertyValue); }
+		internal ImGearXMPRational _GetRational(string propertyName) { return ReadRational(propertyName); }
+		internal void _SetRational(string propertyName, ImGearXMPRational propertyValue) { WriteRational(propertyName, propertyValue); }
 
 		// The reads and writes below under the names the schema classes call them by.
 		internal ImGearXMPString GetString(string propertyName) { return ReadText(propertyName); }
@@ -1063,8 +1089,8 @@ namespace ImageGear.Formats.XMP
 		internal ImGearMetadataTree Ensure(string propertyQName)
 		{
 			return this.I.EnsurePath(
-				new XMPPath(ImGearMetadataFormats.XMP, ImGearXMPTagIDs.ContextDataPropertyListTag),
-				new XMPPath(ImGearMetadataFormats.XMP, ImGearXMPTagIDs.PropertyItemTag, propertyQName));
+				new MetadataKey(ImGearMetadataFormats.XMP, ImGearXMPTagIDs.ContextDataPropertyListTag),
+				new MetadataKey(ImGearMetadataFormats.XMP, ImGearXMPTagIDs.PropertyItemTag, propertyQName));
 		}
 
 		internal void Remove(string propertyQName)
@@ -1142,7 +1168,7 @@ namespace ImageGear.Formats.XMP
 
 			ImGearMetadataTree node =
 				this.I.EnsurePath(
-				new XMPPath(ImGearMetadataFormats.XMP, ImGearXMPTagIDs.ContextDataPropertyListTag)
+				new MetadataKey(ImGearMetadataFormats.XMP, ImGearXMPTagIDs.ContextDataPropertyListTag)
 				);
 			
 			// The property is removed and rebuilt, so fields present before but absent from
@@ -1190,7 +1216,7 @@ namespace ImageGear.Formats.XMP
 					int itemPosition = valueNode.Children.Add(fieldNode);
 
 					ImGearMetadataLeaf valueItemNode = new ImGearMetadataLeaf(ImGearMetadataFormats.XMP, Convert.ToInt32(ImGearXMPTagIDs.PropertyItemValueTag),
-						String.Copy(structureFields[index].Value), ImGearNativeDataTypes.IG_DATA_STRING);
+						String.Copy(structureFields[index].Value), ImGearNativeDataTypes.STRING, false);
 
 					itemPosition = fieldNode.Children.Add(valueItemNode);
 				}
@@ -1216,14 +1242,14 @@ namespace ImageGear.Formats.XMP
 			// Node "description item / namespace uri"
 			ImGearMetadataLeaf descriptionItemNode = new ImGearMetadataLeaf(ImGearMetadataFormats.XMP, 
 				Convert.ToInt32(ImGearXMPTagIDs.ContextNamespaceUriTag),
-				namespaceUri, ImGearNativeDataTypes.IG_DATA_STRING);
+				namespaceUri, ImGearNativeDataTypes.STRING, false);
 
 			int itemPosition = descriptionNode.Children.Add(descriptionItemNode);
 	
 			// Node "description item / namespace prefix"
 			descriptionItemNode = new ImGearMetadataLeaf(ImGearMetadataFormats.XMP, 
 				Convert.ToInt32(ImGearXMPTagIDs.ContextNamespacePrefixTag),
-				namespacePrefix, ImGearNativeDataTypes.IG_DATA_STRING);
+				namespacePrefix, ImGearNativeDataTypes.STRING, false);
 
 			itemPosition = descriptionNode.Children.Add(descriptionItemNode);
 		}

@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using ImageGear.Core;
+using StructureField = A.StructureField;
 using ImageGear.Formats.Common;
 using ImageGear.Core.Metadata;
 
@@ -94,7 +95,7 @@ namespace ImageGear.Formats.XMP.DynamicMedia
             if (schemaPrefix == null)
                 schemaPrefix = ImGearXMPMarker.Prefix;
 
-            OutputMetadataProperty[] props = GetStructure(mediaPrefix, name, schemaPrefix);
+            StructureField[] props = GetStructure(mediaPrefix, name, schemaPrefix);
             // Null when the field is absent. Otherwise every call builds a new object from the
             // stored properties, so editing the result does not change the metadata until it is
             // assigned back.
@@ -108,7 +109,7 @@ namespace ImageGear.Formats.XMP.DynamicMedia
         /// </summary>
         internal void _SetProjectRef(string name, ImGearXMPProjectLink value)
         {
-            OutputMetadataProperty[] props = value == null ? null : value._GetProperties();
+            StructureField[] props = value == null ? null : value.GetFields();
             string mediaPrefix = _GetNamespacePrefix(_name);
             string schema = ImGearXMPMarker.Namespace;
             string schemaPrefix = _GetNamespacePrefix(schema);
@@ -130,7 +131,7 @@ namespace ImageGear.Formats.XMP.DynamicMedia
             if (schemaPrefix == null)
                 schemaPrefix = ImGearXMPMarker.Prefix;
 
-            OutputMetadataProperty[] props = GetStructure(mediaPrefix, name, schemaPrefix);
+            StructureField[] props = GetStructure(mediaPrefix, name, schemaPrefix);
             // Null means no time is stored under this name.
             return props != null ? new ImGearXMPTime(props) : null;
         }
@@ -141,7 +142,7 @@ namespace ImageGear.Formats.XMP.DynamicMedia
         /// </summary>
         internal void _SetTime(string name, ImGearXMPTime value)
         {
-            OutputMetadataProperty[] props = value == null ? null : value._GetProperties();
+            StructureField[] props = value == null ? null : value.GetFields();
             string mediaPrefix = _GetNamespacePrefix(_name);
             string schema = ImGearXMPMarker.Namespace;
             string schemaPrefix = _GetNamespacePrefix(schema);
@@ -163,7 +164,7 @@ namespace ImageGear.Formats.XMP.DynamicMedia
             if (schemaPrefix == null)
                 schemaPrefix = ImGearXMPMarker.Prefix;
 
-            OutputMetadataProperty[] props = GetStructure(mediaPrefix, name, schemaPrefix);
+            StructureField[] props = GetStructure(mediaPrefix, name, schemaPrefix);
             return props != null ? new ImGearXMPTimeScaleStretch(props) : null;
         }
 
@@ -172,7 +173,7 @@ namespace ImageGear.Formats.XMP.DynamicMedia
         /// </summary>
         internal void _SetTimeScaleStretch(string name, ImGearXMPTimeScaleStretch value)
         {
-            OutputMetadataProperty[] props = value == null ? null : value._GetProperties();
+            StructureField[] props = value == null ? null : value.GetFields();
             string mediaPrefix = _GetNamespacePrefix(_name);
             string schema = ImGearXMPMarker.Namespace;
             string schemaPrefix = _GetNamespacePrefix(schema);
@@ -193,7 +194,7 @@ namespace ImageGear.Formats.XMP.DynamicMedia
             if (schemaPrefix == null)
                 schemaPrefix = ImGearXMPMarker.Prefix;
 
-            OutputMetadataProperty[] props = GetStructure(mediaPrefix, name, schemaPrefix);
+            StructureField[] props = GetStructure(mediaPrefix, name, schemaPrefix);
             return props != null ? new ImGearXMPBeatSpliceStretch(props) : null;
         }
 
@@ -202,7 +203,7 @@ namespace ImageGear.Formats.XMP.DynamicMedia
         /// </summary>
         internal void _SetBeatSpliceStretch(string name, ImGearXMPBeatSpliceStretch value)
         {
-            OutputMetadataProperty[] props = value == null ? null : value._GetProperties();
+            StructureField[] props = value == null ? null : value.GetFields();
             string mediaPrefix = _GetNamespacePrefix(_name);
             string schema = ImGearXMPMarker.Namespace;
             string schemaPrefix = _GetNamespacePrefix(schema);
@@ -225,7 +226,7 @@ namespace ImageGear.Formats.XMP.DynamicMedia
             if (schemaPrefix == null)
                 schemaPrefix = ImGearXMPColorant.Prefix;
 
-            OutputMetadataProperty[] props = GetStructure(mediaPrefix, name, schemaPrefix);
+            StructureField[] props = GetStructure(mediaPrefix, name, schemaPrefix);
             return props != null ? new ImGearXMPColorant(props) : null;
         }
 
@@ -235,7 +236,7 @@ namespace ImageGear.Formats.XMP.DynamicMedia
         /// </summary>
         internal void _SetColorant(string name, ImGearXMPColorant value)
         {
-            OutputMetadataProperty[] props = value == null ? null : value._GetProperties();
+            StructureField[] props = value == null ? null : value.GetFields();
             string mediaPrefix = _GetNamespacePrefix(_name);
             string schema = ImGearXMPColorant.Namespace;
             string schemaPrefix = _GetNamespacePrefix(schema);
