@@ -119,8 +119,8 @@ namespace A
                     j.Children.Add(k);
                 }
 
-                RBC.D(b, OD);
-                byte[] h = RBC.Q(b);
+                App.Core.PhotoshopResourceCodec.UpdateResolutionInfo(b, OD);
+                byte[] h = App.Core.PhotoshopResourceCodec.SerializeResourceTree(b);
                 // An empty serialization writes no Photoshop tag at all.
                 if (h.Length != 0)
                 {
@@ -180,7 +180,7 @@ namespace A
                                         {
                                             // IPTC is flattened to raw bytes and detached from its
                                             // parent before being written as a BYTE leaf.
-                                            byte[] g = RZB.M((ImGearMetadataTree)f);
+                                            byte[] g = App.Core.IptcSerializer.GetBytes((ImGearMetadataTree)f);
                                             if (f.Parent != null)
                                             {
                                                 f.M();
@@ -241,7 +241,7 @@ namespace A
                         ImGearPHOTOSHOPTagIDs.ImGPSHTAG_IPTC_NAA, ImGearPHOTOSHOPTagIDs.ImGPSHTAG_IPTC_NAA);
                     if (h != null)
                     {
-                        byte[] l = RZB.M(h);
+                        byte[] l = App.Core.IptcSerializer.GetBytes(h);
                         b = new ImGearMetadataLeaf(ImGearMetadataFormats.ImGMDF_TIFF, (int)ImGearTIFTagIDs.ImGTIFTAG_IPTC,
                             l, ImGearNativeDataTypes.ImGNDT_BYTE, false);
                         if (XP(b))
@@ -251,14 +251,14 @@ namespace A
                     }
                 }
 
-                if (B.MB || (B.NB && NZB.EB(A)))
+                if (B.MB || (B.NB && ExifReaderWriter.HasExifFolder(A)))
                 {
                     // EXIF and GPS IFD pointers are written as 0 placeholders and patched later
                     // once the offsets are known.
                     RP(ImGearTIFTagIDs.ImGTIFTAG_EXIFIFD, 0, ImGearNativeDataTypes.ImGNDT_ULONG);
                     if (B.NB)
                     {
-                        ImGearMetadataTree m = NZB.CB(A);
+                        ImGearMetadataTree m = ExifReaderWriter.GetExifTree(A);
                         if (m != null)
                         {
                             if (m.Children.M(ImGearMetadataFormats.ImGMDF_GPS) != null)

@@ -355,14 +355,14 @@ namespace Accessors
 
 		private bool HasReadData()
 		{
-			return this.stream.Position > this.startPosition;
+			return this.stream.Position() > this.startPosition;
 		}
 
 		private void Attach(BinaryStream pData, int cDataBytes)
 		{
 			this.stream = pData;
 			this.dataByteCount = cDataBytes;
-			this.startPosition = pData.Position;
+			this.startPosition = pData.Position();
 			this.currentByte = 0;
 			this.bitPosition = 0;
 		}
@@ -371,7 +371,7 @@ namespace Accessors
 		{
 			if (this.reverseBitOrder)
 			{
-				this.currentByte = App.ByteConversion.a.A[this.stream.ReadByte()];
+				this.currentByte = App.ByteConversion.BitReversal.Table[this.stream.ReadByte()];
 				return;
 			}
 			this.currentByte = this.stream.ReadByte();

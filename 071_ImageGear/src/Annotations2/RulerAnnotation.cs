@@ -9,6 +9,7 @@ using ImageGear.ART.XML;
 using ImageGear.Core;
 using Palettes;
 using Resources;
+using AccessFlags = Annotations.Attributes.AccessFlags;
 
 namespace Annotations2
 {
@@ -197,13 +198,13 @@ namespace Annotations2
 
 		public override bool IsVisible()
 		{
-			Validate( AccessFlags.ReadAccess);
+			Validate( AccessFlags.ReadAccess());
 			return ( this.xml.Mark.Visible);
 		}
 
 		public override void SetVisible( bool value)
 		{
-			Validate( AccessFlags.EditAccess);
+			Validate( AccessFlags.EditAccess());
 			if( this.xml.Mark.Visible != value)
 			{
 				// The old value is read before writing, so the change event carries both values.
@@ -215,35 +216,29 @@ namespace Annotations2
 
 		public override ConversionCode GetKind()
 		{
-			Validate( AccessFlags.ReadAccess);
+			Validate( AccessFlags.ReadAccess());
 			return (ConversionCode)this.xml.Mark.Type;
 		}
 
 		public override ImGearRectangle GetBounds()
 		{
-			Validate( AccessFlags.ReadAccess);
+			Validate( AccessFlags.ReadAccess());
 			// Bounds are always recomputed from the two end points, not read from the stored XML
 			// bounds.
 			return new ImGearRectangle( this.StartPoint, this.EndPoint);
 		}
 
-		public override DataFormat State
+		public override DataFormat State()
 		{
-			get
-			{
-				Validate( AccessFlags.ReadAccess);
+				Validate( AccessFlags.ReadAccess());
 				return DataFormat.Xml;
-			}
 		}
 
-		public override ReadOnlyCollection<ImGearPoint> Points
+		public override ReadOnlyCollection<ImGearPoint> Points()
 		{
-			get
-			{
-				Validate( AccessFlags.ReadAccess);
+				Validate( AccessFlags.ReadAccess());
 				return new ReadOnlyCollection<ImGearPoint>(
 					new List<ImGearPoint>() { this.StartPoint, this.EndPoint });
-			}
 		}
 
 		#endregion
@@ -254,13 +249,13 @@ namespace Annotations2
 		{
 			get
 			{
-				Validate( AccessFlags.ReadAccess);
+				Validate( AccessFlags.ReadAccess());
 				return ( ArtPageConverter.ToPoint( this.xml.Points[0]));
 			}
 
 			set
 			{
-				Validate( AccessFlags.LayoutAccess);
+				Validate( AccessFlags.LayoutAccess());
 				ImGearARTXMLpoint xmlPoint = ArtPageConverter.ToPointXml( value);
 				// This compares references. A freshly converted point differs from the stored one,
 				// so the setter writes and raises a change even when the coordinates are equal.
@@ -277,13 +272,13 @@ namespace Annotations2
 		{
 			get
 			{
-				Validate( AccessFlags.ReadAccess);
+				Validate( AccessFlags.ReadAccess());
 				return ( ArtPageConverter.ToPoint( this.xml.Points[1]));
 			}
 
 			set
 			{
-				Validate( AccessFlags.LayoutAccess);
+				Validate( AccessFlags.LayoutAccess());
 				ImGearARTXMLpoint xmlPoint = ArtPageConverter.ToPointXml( value);
 				if( (object)this.xml.Points[1] != (object)xmlPoint)
 				{
@@ -298,13 +293,13 @@ namespace Annotations2
 		{
 			get
 			{
-				Validate( AccessFlags.ReadAccess);
+				Validate( AccessFlags.ReadAccess());
 				return ( ArtPageConverter.ToRgbQuad( this.xml.Line.Color));
 			}
 
 			set
 			{
-				Validate( AccessFlags.EditAccess);
+				Validate( AccessFlags.EditAccess());
 				ImGearARTXMLrgb xmlRGB = ArtPageConverter.ToRgbXml( value);
 				if( (object)this.xml.Line.Color != (object)xmlRGB)
 				{
@@ -319,13 +314,13 @@ namespace Annotations2
 		{
 			get
 			{
-				Validate( AccessFlags.ReadAccess);
+				Validate( AccessFlags.ReadAccess());
 				return (this.xml.Line.Width);
 			}
 
 			set
 			{
-				Validate( AccessFlags.EditAccess);
+				Validate( AccessFlags.EditAccess());
 				if( this.xml.Line.Width != value)
 				{
 					int oldThickness = this.LineWidth;
@@ -339,13 +334,13 @@ namespace Annotations2
 		{
 			get
 			{
-				Validate( AccessFlags.ReadAccess);
+				Validate( AccessFlags.ReadAccess());
 				return ( PaperSize)(this.xml.Line.Style);
 			}
 
 			set
 			{
-				Validate( AccessFlags.EditAccess);
+				Validate( AccessFlags.EditAccess());
 				if( this.xml.Line.Style != ( int) value)
 				{
 					PaperSize oldLineStyle = this.LineStyle;
@@ -359,13 +354,13 @@ namespace Annotations2
 		{
 			get
 			{
-				Validate( AccessFlags.ReadAccess);
+				Validate( AccessFlags.ReadAccess());
 				return (this.xml.Opacity);
 			}
 
 			set
 			{
-				Validate( AccessFlags.EditAccess);
+				Validate( AccessFlags.EditAccess());
 				if( this.xml.Opacity != value)
 				{
 					int oldOpacity = this.Opacity;
@@ -379,13 +374,13 @@ namespace Annotations2
 		{
 			get
 			{
-				Validate( AccessFlags.ReadAccess);
+				Validate( AccessFlags.ReadAccess());
 				return (this.xml.AspectNumeratorX);
 			}
 
 			set
 			{
-				Validate( AccessFlags.EditAccess);
+				Validate( AccessFlags.EditAccess());
 				if( this.xml.AspectNumeratorX != value)
 				{
 					int oldAspectNumeratorX = this.AspectNumeratorX;
@@ -399,13 +394,13 @@ namespace Annotations2
 		{
 			get
 			{
-				Validate( AccessFlags.ReadAccess);
+				Validate( AccessFlags.ReadAccess());
 				return (this.xml.AspectDenominatorX);
 			}
 
 			set
 			{
-				Validate( AccessFlags.EditAccess);
+				Validate( AccessFlags.EditAccess());
 				if( this.xml.AspectDenominatorX != value)
 				{
 					int oldAspectDenominatorX = this.AspectDenominatorX;
@@ -419,13 +414,13 @@ namespace Annotations2
 		{
 			get
 			{
-				Validate( AccessFlags.ReadAccess);
+				Validate( AccessFlags.ReadAccess());
 				return (this.xml.AspectNumeratorY);
 			}
 
 			set
 			{
-				Validate( AccessFlags.EditAccess);
+				Validate( AccessFlags.EditAccess());
 				if( this.xml.AspectNumeratorY != value)
 				{
 					int oldAspectNumeratorY = this.AspectNumeratorY;
@@ -439,13 +434,13 @@ namespace Annotations2
 		{
 			get
 			{
-				Validate( AccessFlags.ReadAccess);
+				Validate( AccessFlags.ReadAccess());
 				return (this.xml.AspectDenominatorY);
 			}
 
 			set
 			{
-				Validate( AccessFlags.EditAccess);
+				Validate( AccessFlags.EditAccess());
 				if( this.xml.AspectDenominatorY != value)
 				{
 					int oldAspectDenominatorY = this.AspectDenominatorY;
@@ -459,13 +454,13 @@ namespace Annotations2
 		{
 			get
 			{
-				Validate( AccessFlags.ReadAccess);
+				Validate( AccessFlags.ReadAccess());
 				return (this.xml.StartLineLength);
 			}
 
 			set
 			{
-				Validate( AccessFlags.EditAccess);
+				Validate( AccessFlags.EditAccess());
 				if( this.xml.StartLineLength != value)
 				{
 					int oldStartLineLength = this.StartLineLength;
@@ -479,13 +474,13 @@ namespace Annotations2
 		{
 			get
 			{
-				Validate( AccessFlags.ReadAccess);
+				Validate( AccessFlags.ReadAccess());
 				return (this.xml.EndLineLength);
 			}
 
 			set
 			{
-				Validate( AccessFlags.EditAccess);
+				Validate( AccessFlags.EditAccess());
 				if( this.xml.EndLineLength != value)
 				{
 					int oldEndLineLength = this.EndLineLength;
@@ -499,13 +494,13 @@ namespace Annotations2
 		{
 			get
 			{
-				Validate( AccessFlags.ReadAccess);
+				Validate( AccessFlags.ReadAccess());
 				return ( this.xml.Precision);
 			}
 
 			set
 			{
-				Validate( AccessFlags.EditAccess);
+				Validate( AccessFlags.EditAccess());
 				if( this.xml.Precision != value)
 				{
 					int oldPrecision = this.Precision;
@@ -519,13 +514,13 @@ namespace Annotations2
 		{
 			get
 			{
-				Validate( AccessFlags.ReadAccess);
+				Validate( AccessFlags.ReadAccess());
 				return ( this.xml.Label);
 			}
 
 			set
 			{
-				Validate( AccessFlags.EditAccess);
+				Validate( AccessFlags.EditAccess());
 				if( this.xml.Label != value)
 				{
 					string oldLabel = this.Label;
@@ -539,13 +534,13 @@ namespace Annotations2
 		{
 			get
 			{
-				Validate( AccessFlags.ReadAccess);
+				Validate( AccessFlags.ReadAccess());
 				return ( this.xml.Font.Name);
 			}
 
 			set
 			{
-				Validate( AccessFlags.EditAccess);
+				Validate( AccessFlags.EditAccess());
 				if( this.xml.Font.Name != value)
 				{
 					string oldFontName = this.FontName;
@@ -559,13 +554,13 @@ namespace Annotations2
 		{
 			get
 			{
-				Validate( AccessFlags.ReadAccess);
+				Validate( AccessFlags.ReadAccess());
 				return ( this.xml.Font.Size);
 			}
 
 			set
 			{
-				Validate( AccessFlags.EditAccess);
+				Validate( AccessFlags.EditAccess());
 				if( this.xml.Font.Size != value)
 				{
 					float oldFontSize= this.FontSize;
@@ -579,13 +574,13 @@ namespace Annotations2
 		{
 			get
 			{
-				Validate( AccessFlags.ReadAccess);
+				Validate( AccessFlags.ReadAccess());
 				return ( Capabilities)( this.xml.Font.Style);
 			}
 
 			set
 			{
-				Validate( AccessFlags.EditAccess);
+				Validate( AccessFlags.EditAccess());
 				if( this.xml.Font.Style != ( int) value)
 				{
 					Capabilities oldFontStyle = this.FontStyle;
@@ -599,13 +594,13 @@ namespace Annotations2
 		{
 			get
 			{
-				Validate( AccessFlags.ReadAccess);
+				Validate( AccessFlags.ReadAccess());
 				return ( this.xml.Font.DisablePPM);
 			}
 
 			set
 			{
-				Validate( AccessFlags.EditAccess);
+				Validate( AccessFlags.EditAccess());
 				if( this.xml.Font.DisablePPM != value)
 				{
 					bool oldDisablePPM = this.FontDisablePpm;
@@ -619,13 +614,13 @@ namespace Annotations2
 		{
 			get
 			{
-				Validate( AccessFlags.ReadAccess);
+				Validate( AccessFlags.ReadAccess());
 				return ( this.xml.IsLabelVisible);
 			}
 
 			set
 			{
-				Validate( AccessFlags.EditAccess);
+				Validate( AccessFlags.EditAccess());
 				if( this.xml.IsLabelVisible != value)
 				{
 					bool oldLabel = this.IsLabelVisible;
@@ -639,13 +634,13 @@ namespace Annotations2
 		{
 			get
 			{
-				Validate( AccessFlags.ReadAccess);
+				Validate( AccessFlags.ReadAccess());
 				return (Role)this.xml.CapStyle;
 			}
 
 			set
 			{
-				Validate( AccessFlags.EditAccess);
+				Validate( AccessFlags.EditAccess());
 				int capType = (int)value;
 				if( this.xml.CapStyle != capType)
 				{
@@ -670,7 +665,7 @@ namespace Annotations2
 				IImGearResolution resolution = null;
 				if( GetContext().Owner.ImageType == SortOrder.AscendingAlt)
 				{
-					resolution = GetContext().Owner.Resolution;
+					resolution = GetContext().Owner.Resolution();
 					if(resolution==null)
 						ImGearException.ThrowError( ImGearErrorCodes.ART_FAILURE,
 							ResourceStrings.RulerDefaultResolutionFailed);
@@ -698,7 +693,7 @@ namespace Annotations2
 				int aspectDenominator = AspectDenominatorX;
 				if( GetContext().Owner.ImageType == SortOrder.AscendingAlt)
 				{
-					IImGearResolution resolution = GetContext().Owner.Resolution;
+					IImGearResolution resolution = GetContext().Owner.Resolution();
 					if(resolution==null)
 						ImGearException.ThrowError( ImGearErrorCodes.ART_FAILURE,
 							ResourceStrings.RulerDefaultResolutionFailed);					
@@ -732,7 +727,7 @@ namespace Annotations2
 		/// </summary>
 		public override void MoveTo(int dx, int dy)
 		{
-			Validate( AccessFlags.StyleAccess);
+			Validate( AccessFlags.StyleAccess());
 			this.xml.Bounds.X += dx;
 			this.xml.Bounds.Y += dy;
 			foreach( ImGearARTXMLpoint point in this.xml.Points)
@@ -913,7 +908,7 @@ namespace Annotations2
 			}
 			else
 			{
-				IImGearResolution resolution = GetContext().Owner.Resolution;
+				IImGearResolution resolution = GetContext().Owner.Resolution();
 				if(resolution==null)
 					ImGearException.ThrowError( ImGearErrorCodes.ART_FAILURE,
 						ResourceStrings.RulerDefaultResolutionFailed);
@@ -930,10 +925,10 @@ namespace Annotations2
 
 				// The X ratio is BaseDpi over HorizontalDpi, and the Y ratio is SourceDpi over
 				// VerticalDpi.
-				AspectNumeratorX = dpiSettings.BaseDpi;
-				AspectDenominatorX = dpiSettings.HorizontalDpi;
-				AspectNumeratorY = dpiSettings.SourceDpi;
-				AspectDenominatorY = dpiSettings.VerticalDpi;
+				AspectNumeratorX = dpiSettings.BaseDpi();
+				AspectDenominatorX = dpiSettings.HorizontalDpi();
+				AspectNumeratorY = dpiSettings.SourceDpi();
+				AspectDenominatorY = dpiSettings.VerticalDpi();
 				Label = unit.GetShortName();
 
                 if( saveState)

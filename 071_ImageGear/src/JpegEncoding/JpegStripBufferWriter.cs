@@ -90,7 +90,7 @@ namespace JpegEncoding
                     }
                     return;
                 case 16:
-                    short[] words = ArrayCodec.UnpackShorts(buffer.Length / 2, buffer, 0, EndianConverter.DefaultOrder() != byteOrder ? byteOrder : EndianConverter.DefaultOrder());
+                    short[] words = ArrayCodec.UnpackShorts(buffer.Length / 2, buffer, 0, EndianConverter.DefaultOrder != byteOrder ? byteOrder : EndianConverter.DefaultOrder);
                     for (int i = length / 2 - 1; i >= samples * 2 - 1; i -= samples)
                     {
                         for (int j = 0; j < samples; j++)
@@ -225,13 +225,13 @@ namespace JpegEncoding
 
         public override int Encode(BinaryStream stream, int row, int x, int width, int plane)
         {
-            byteOrder = stream.ByteOrder;
+            byteOrder = stream.ByteOrder();
             encoder = new LzwEncoder(8, false);
             output = BinaryStream.CreateInMemory();
             int next = fillRows(row, x, width, plane);
             encoder.Encode(stripBuffer, output);
-            byte[] data = ((MemoryStream)output.BaseStream).GetBuffer();
-            stream.Write(data, 0, (int)output.Length);
+            byte[] data = ((MemoryStream)output.BaseStream()).GetBuffer();
+            stream.Write(data, 0, (int)output.Length());
             return next;
         }
 

@@ -177,7 +177,7 @@ namespace PngCodec {
 				StripOffsets = new int[lastStripRowCount];
 				StripByteCounts = new int[lastStripRowCount];
 				Resolution = (ImGearResolution)(dib.ImageResolution);
-				CodecFormat.A(ref this.Resolution);
+				CodecFormat.NormalizeResolutionUnits(ref this.Resolution);
 				Orientation = rasterPage.Orientation.Value;
 				// UseEolPadding is assigned only at the end, so the compression-group choice above
 				// reads the value left from earlier.
@@ -372,7 +372,7 @@ namespace PngCodec {
 
 			public void RemoveTag(ImGearTIFTagIDs tag)
 			{
-				var node = A(tag);
+				var node = GetTagNode(tag);
 				if (node == null)
 					return;
 
@@ -383,7 +383,7 @@ namespace PngCodec {
 			{
 				// SetTag replaces any existing node for the tag, so calling it twice never
 				// duplicates a tag.
-				var node = A(tag);
+				var node = GetTagNode(tag);
 				if (node != null)
 					GetMetadata().Children.Remove(node);
 
@@ -456,7 +456,7 @@ namespace PngCodec {
 
 				SetTag(ImGearTIFTagIDs.ORIENTATION, (short)Orientation, ImGearNativeDataTypes.UINT16);
 
-				ImGearTIFFResolutionUnit unit = CodecFormat.A(Resolution.Units);
+				ImGearTIFFResolutionUnit unit = CodecFormat.ToTiffResolutionUnit(Resolution.Units);
 				ImGearRationalInt xResolution = new ImGearRationalInt(Resolution.XNumerator, Resolution.XDenominator);
 				ImGearRationalInt yResolution = new ImGearRationalInt(Resolution.YNumerator, Resolution.YDenominator);
 				SetTag(ImGearTIFTagIDs.RES_UNIT, (short)unit, ImGearNativeDataTypes.UINT16);
@@ -467,7 +467,7 @@ namespace PngCodec {
 				// LZW. LZW sets it again below.
 				if (Compression3 != ImGearTIFFCompression.LZW)
 				{
-					var predictor = A(ImGearTIFTagIDs.PREDICTOR);
+					var predictor = GetTagNode(ImGearTIFTagIDs.PREDICTOR);
 					if (predictor != null)
 						GetMetadata().Children.Remove(predictor);
 				}

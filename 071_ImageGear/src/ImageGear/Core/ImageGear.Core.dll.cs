@@ -581,7 +581,16 @@ namespace ImageGear.Evaluation
 	[System.Obsolete("This class will be removed from the public API in a future release. The evaluation manager is no longer required to run in evaluation mode.")]
 	public enum ImGearEvaluationMode : System.Int32
 	{
-		Watermark
+		Watermark,
+		// The modes the programs and the evaluation handler set.
+		TrialDialog,
+		Automatic,
+		Demo,
+		Interactive,
+		kNonCommercial,
+		EvaluationLimited,
+		Changebar,
+		EnglishOnly
 	}
 }
 namespace ImageGear.Formats
@@ -877,7 +886,19 @@ namespace ImageGear.Formats
 		IBM_MMR,
 		ABIC,
 		ABIC_BW,
-		ABIC_GRAY
+		ABIC_GRAY,
+		// The spellings the callers use for the same values.
+		DEFAULT = AUTO,
+		UNKNOWN = AUTO,
+		Unknown = AUTO,
+		None = NONE,
+		UNCOMPRESSED = NONE,
+		Uncompressed = NONE,
+		Rle = RLE,
+		FLATE = DEFLATE,
+		PackBits = PACKED_BITS,
+		CcittG4 = CCITT_G4,
+		CCITT_G3_2D = CCITT_G32D,
 	}
 	public enum ImGearDCRAWTagIDs : System.Int32
 	{
@@ -1269,7 +1290,50 @@ namespace ImageGear.Formats
 		PPTX = 75,
 		MSG = 76,
 		EML = 77,
-		RTF = 78
+		RTF = 78,
+		// Formats of other parts, numbered as their tag enums' FORMAT values.
+		CAL = 2,
+		DCX = 4,
+		ICA = 6,
+		MSP = 9,
+		PBM = 10,
+		PCD = 11,
+		PCX = 12,
+		MJ2 = 28,
+		BTR = 29,
+		IMT = 31,
+		KFX = 32,
+		LV = 33,
+		NCR = 34,
+		CUT = 35,
+		GEM = 36,
+		IFF = 37,
+		IMG = 42,
+		JP2 = 45,
+		JPX = 47,
+		WMP = 50,
+		// The spellings the callers use for the same values.
+		NONE = UNKNOWN,
+		None = UNKNOWN,
+		Unknown = UNKNOWN,
+		fcioFORMAT_GIF = GIF,
+		FF_BMP = BMP,
+		kPDF = PDF,
+		Pdf = PDF,
+		IMG_PNG = PNG,
+		FF_PNG = PNG,
+		TIFF = TIF,
+		TIFF_FILE_FORMAT = TIF,
+		JPEG = JPG,
+		IG_JPEG = JPG,
+		FF_JPEG = JPG,
+		JPG_CODEC = JPG,
+		JFIF = JPG,
+		RT_SVG = SVG,
+		Cal = CAL,
+		FF_CALS = CAL,
+		FF_PCX = PCX,
+		IMG_FF_GEM = GEM,
 	}
 	public enum ImGearGEMTagIDs : System.Int32
 	{

@@ -86,6 +86,19 @@ namespace ImageGear.Formats
 		// RAW formats
 		RAWFileFormat = 6000,
 		Office = 6001,
+		// Other names the metadata classes use for the formats above.
+		JPEG = JPG,
+		EXIFFILE = EXIF,
+		EXIF_FormatName = EXIF,
+		EXIF_GPSIFD = EXIF_GPS,
+		EXIF_InteropIFD = EXIF_InterOp,
+		ImGearFormatIPTC = IPTC_Record,
+		ImGearFormatIPTCSimplified = IPTC,
+		ImGearFormatIPTCEnvelopeData = IPTC_EnvDataset,
+		ImGearFormatIPTCPhotoData = IPTC_PhotoDataset,
+		ImGearFormatIPTCPreObjectData = IPTC_PreObjDataset,
+		IPTC_PreObjectDataset = IPTC_PreObjDataset,
+		ImGearFormatIPTCObjectData = IPTC_ObjDataset,
 
 	};
 	[Serializable]
@@ -327,23 +340,8 @@ namespace ImageGear.Formats
 		VersionInfo = 1057,
 		XMP         = 1060
 	};
-	[Serializable]
-	public enum ImGearPNGCompLevel
-	{
-		/// <summary>
-		/// These are the zlib deflate levels, ranging from 0 (store) to 9 (smallest output). 6 is
-		/// the zlib default.
-		/// </summary>
-		MIN_COMPRESSION = 0,
-		DEFAULT_COMPRESSION = 6,
-		MAX_COMPRESSION = 9,
-	};
-	[Serializable]
-	public enum ImGearPNGStrip
-	{
-		STRIP_FIXED_COUNT = 0,
-		STRIP_FIXED_BUFFER = 1,
-	};
+	// ImGearPNGCompLevel and ImGearPNGStrip stood here too: twins of the ones in 014's
+	// ImageGear.Formats.cs, which the core builds.
 	[Serializable]
 	public enum ImGearIFFTagIDs
 	{
@@ -423,6 +421,20 @@ namespace ImageGear.Formats
 		UNO = 100,
 		ARM_IDENTIFIER = 120,
 		ARM_VERSION = 122,
+		// The names the metadata classes use for the tags above.
+		ARMIdentifier = ARM_IDENTIFIER,
+		ARMVersion = ARM_VERSION,
+		CodedCharacterSet = CODED_CHARACTER_SET,
+		DateSent = DATE_SENT,
+		Destination = DESTINATION,
+		EnvelopeNumber = ENVELOPE_NUMBER,
+		EnvelopePriority = ENVELOPE_PRIORITY,
+		FileFormat = FILE_FORMAT,
+		FileFormatVersion = FILE_FORMAT_VERSION,
+		ModelVersion = MODEL_VERSION,
+		ProductID = PRODUCT_ID,
+		ServiceIdentifier = SERVICE_IDENTIFIER,
+		TimeSent = TIME_SENT,
 	};
 	[Serializable]
 	public enum ImGearIPTCRecord2AppDatasetTags
@@ -485,6 +497,61 @@ namespace ImageGear.Formats
 		OBJ_DATA_PREV_FILE_FORMAT = 200,
 		OBJ_DATA_PREV_FILE_FORMAT_VER = 201,
 		OBJ_DATA_PREV_DATA = 202,
+		// The names the metadata classes use for the tags above.
+		ActionAdvised = ACTION_ADVISED,
+		AudioDuration = AUDIO_DURATION,
+		AudioOutcue = AUDIO_OUTCUE,
+		AudioSamplingRate = AUDIO_SAMPLING_RATE,
+		AudioSamplingResolution = AUDIO_SAMPLING_RESOLUTION,
+		AudioType = AUDIO_TYPE,
+		ByLine = BY_LINE,
+		ByLineTitle = BY_LINE_TITLE,
+		Caption__Abstract = CAPTION_ABSTRACT,
+		Category = CATEGORY,
+		City = CITY,
+		Contact = CONTACT,
+		ContentLocationCode = CONTENT_LOCATION_CODE,
+		ContentLocationName = CONTENT_LOCATION_NAME,
+		CopyrightNotice = COPYRIGHT_NOTICE,
+		CountryPrimaryLocationCode = COUNTRY_PRIMARY_LOC_CODE,
+		CountryPrimaryLocationName = COUNTRY_PRIMARY_LOC_NAME,
+		Credit = CREDIT,
+		DateCreated = DATE_CREATED,
+		DigitalCreationDate = DIGITAL_CREATION_DATE,
+		DigitalCreationTime = DIGITAL_CREATION_TIME,
+		EditStatus = EDIT_STATUS,
+		EditorialUpdate = EDITORIAL_UPDATE,
+		ExpirationDate = EXPIRATION_DATE,
+		ExpirationTime = EXPIRATION_TIME,
+		FixtureIdentifier = FIXTURE_IDENTIFIER,
+		Headline = HEADLINE,
+		ImageOrientation = IMAGE_ORIENTATION,
+		ImageType = IMAGE_TYPE,
+		Keywords = KEYWORDS,
+		LanguageIdentifier = LANGUAGE_IDENTIFIER,
+		ObjectAttributeReference = OBJ_ATTRIBUTE_REF,
+		ObjectCycle = OBJECT_CYCLE,
+		ObjectName = OBJ_NAME,
+		ObjectTypeReference = OBJ_TYPE_REF,
+		OriginalTransmissionReference = ORIGINAL_TRANSM_REF,
+		OriginatingProgram = ORIGINATING_PROGRAM,
+		ProgramVersion = PROGRAM_VERSION,
+		ProvinceState = PROVINCE_STATE,
+		RasterizedCaption = RASTERIZED_CAPTION,
+		Record2Version = RECORD_VERSION,
+		ReferenceDate = REFERENCE_DATE,
+		ReferenceNumber = REFERENCE_NUMBER,
+		ReferenceService = REFERENCE_SERVICE,
+		ReleaseDate = RELEASE_DATE,
+		ReleaseTime = RELEASE_TIME,
+		Source = SOURCE,
+		SpecialInstructions = SPECIAL_INSTRUCTIONS,
+		SubjectReference = SUBJECT_REFERENCE,
+		Sublocation = SUBLOCATION,
+		SupplementalCategory = SUPPLEMENTAL_CATEGORY,
+		TimeCreated = TIME_CREATED,
+		Urgency = URGENCY,
+		Writer__Editor = WRITER_EDITOR,
 	};
 	[Serializable]
 	public enum ImGearIPTCRecord3PhotoDatasetTags
@@ -516,6 +583,33 @@ namespace ImageGear.Formats
 		BITS_PER_COMPONENT = 135,
 		MAXIMUM_DENSITY_RANGE = 140,
 		GAMMA_COMPENSATED_VALUE = 145,
+		// The names the metadata classes use for the tags above.
+		BitsPerComponent = BITS_PER_COMPONENT,
+		ColourCalibrationMatrixTable = COLOUR_MATRIX_TABLE,
+		ColourPalette = COLOUR_PALETTE,
+		ColourRepresentation = COLOUR_REPRESENTATION,
+		ColourSequence = COLOUR_SEQUENCE,
+		DataCompressionMethod = DATA_COMPRESSION_METHOD,
+		EndPoints = END_POINTS,
+		ExcursionTolerance = EXCURSION_TOLERANCE,
+		GammaCompensatedValue = GAMMA_COMPENSATED_VALUE,
+		ICCInputColourProfile = ICC_INPUT_COLOUR_PROFILE,
+		ImageRotation = IMAGE_ROTATION,
+		InterchangeColourSpace = INTERCHANGE_COLOUR_SPACE,
+		LookupTable = LOOKUP_TABLE,
+		MaximumDensityRange = MAXIMUM_DENSITY_RANGE,
+		NumberOfBitsPerSample = NUMBER_OF_BITS_PER_SAMPLE,
+		NumberOfIndexEntries = NUMBER_OF_INDEX_ENTRIES,
+		NumberOfLines = NUMBER_OF_LINE,
+		PictureNumber = PICTURE_NUMBER,
+		PixelSizeInScanningDirection = PIXEL_SIZE_SCAN_DIR,
+		PixelSizePerpendicularToScanningDirection = PIXEL_SIZE_PERP_DIR,
+		PixelsPerLine = PIXELS_PER_LINE,
+		QuantisationMethod = QUANTISATION_METHOD,
+		Record3Version = RECORD_VERSION,
+		SamplingStructure = SAMPLING_STRUCTURE,
+		ScanningDirection = SCANNING_DIRECTION,
+		SupplementType = SUPPLEMENT_TYPE,
 	};
 	[Serializable]
 	public enum ImGearIPTCRecord7PreObjDatasetTags
@@ -525,6 +619,11 @@ namespace ImageGear.Formats
 		MAX_SUBFILE_SIZE = 20,
 		OBJ_DATA_SIZE_ANN = 90,
 		MAX_OBJ_DATA_SIZE = 95,
+		// The names the metadata classes use for the tags above.
+		MaxSubfileSize = MAX_SUBFILE_SIZE,
+		MaximumObjectDataSize = MAX_OBJ_DATA_SIZE,
+		ObjectDataSizeAnnounced = OBJ_DATA_SIZE_ANN,
+		SizeMode = SIZE_MODE,
 	};
 	[Serializable]
 	public enum ImGearIPTCRecord8ObjDatasetTags
@@ -537,6 +636,8 @@ namespace ImageGear.Formats
 	{
 		FORMAT = (int)ImGearMetadataFormats.IPTC_PostObjDataset,
 		CONFIRMED_OBJ_DATA_SIZE = 10,
+		// The names the metadata classes use for the tags above.
+		ConfirmedObjectDataSize = CONFIRMED_OBJ_DATA_SIZE,
 	};
 	[Serializable]
 	public enum ImGearIPTCRecordTags
