@@ -22,14 +22,14 @@ namespace PngCodec {
                 int butter = 0;
 
                 // Application identifier string.
-                string keyword = ReadAppIdentifier(chunk, chunkLength, ref butter);
+                string keyword = ReadEightCharString(chunk, chunkLength, ref butter);
 
                 if (keyword != null && butter > 0) {
                     ImageGear.Core.ImGearMetadataLeaf xp5 = new ImageGear.Core.ImGearMetadataLeaf(ImageGear.Formats.ImGearMetadataFormats.PNG, 1883789745, keyword, ImageGear.Formats.ImGearNativeDataTypes.STRING, false);
                     xp.Children.Add(xp5);
 
                     // Authentication code.
-                    byte[] authCode = ReadAppAuthCode(chunk, chunkLength, ref butter);
+                    byte[] authCode = ReadThreeBytes(chunk, chunkLength, ref butter);
 
                     if (butter > 0) {
                         xp5 = new ImageGear.Core.ImGearMetadataLeaf(ImageGear.Formats.ImGearMetadataFormats.PNG, 1883789746, authCode, ImageGear.Formats.ImGearNativeDataTypes.UINT8, false);
@@ -37,7 +37,7 @@ namespace PngCodec {
 
                         // Real data, just need to store it as data.
                         // Check if this is an XMP packet then.
-                        byte[] response = ReadAppData(chunk, chunkLength, ref butter);
+                        byte[] response = ReadRemainingBytes(chunk, chunkLength, ref butter);
                         if (butter > 0) {
                             if (ieProfile.HasPhysical && keyword == Resources.ResourceStrings.bO() && authCode[0] == 'X' && authCode[1] == 'M' && authCode[2] == 'P') {
                                 ImageGear.Core.ImGearMetadataTree xp7 = global::App.ByteConversion.XmpCodec.ReadMetadata(new System.IO.MemoryStream(response));
@@ -84,13 +84,13 @@ namespace PngCodec {
                 // Set the chunk index to the start of the chunk.
                 int butter = 0;
 
-                byte b = ReadUInt8Field(chunk, chunkLength, ref butter, Resources.ResourceStrings.Xa());
+                byte b = ReadUInt8At(chunk, chunkLength, ref butter, Resources.ResourceStrings.Xa());
 
                 if (butter > 0) {
                     ImageGear.Core.ImGearMetadataLeaf xp5 = new ImageGear.Core.ImGearMetadataLeaf(ImageGear.Formats.ImGearMetadataFormats.PNG, 1883789742, b, ImageGear.Formats.ImGearNativeDataTypes.UINT8, false);
                     xp.Children.Add(xp5);
 
-                    b = ReadUInt8Field(chunk, chunkLength, ref butter, Resources.ResourceStrings.XB());
+                    b = ReadUInt8At(chunk, chunkLength, ref butter, Resources.ResourceStrings.XB());
 
                     if (butter > 0) {
                         xp5 = new ImageGear.Core.ImGearMetadataLeaf(ImageGear.Formats.ImGearMetadataFormats.PNG, 1883789743, (b != 0), ImageGear.Formats.ImGearNativeDataTypes.BOOL, false);
@@ -214,22 +214,22 @@ namespace PngCodec {
                                 xp5 = new ImageGear.Core.ImGearMetadataLeaf(ImageGear.Formats.ImGearMetadataFormats.PNG, 1883789751, size, ImageGear.Formats.ImGearNativeDataTypes.UINT32, false);
                                 xp.Children.Add(xp5);
 
-                                byte cell = ReadUInt8Field(chunk, chunkLength, ref butter, Resources.ResourceStrings.XE());
+                                byte cell = ReadUInt8At(chunk, chunkLength, ref butter, Resources.ResourceStrings.XE());
                                 if (butter > 0) {
                                     xp5 = new ImageGear.Core.ImGearMetadataLeaf(ImageGear.Formats.ImGearMetadataFormats.PNG, 1883789752, cell, ImageGear.Formats.ImGearNativeDataTypes.UINT8, false);
                                     xp.Children.Add(xp5);
 
-                                    cell = ReadUInt8Field(chunk, chunkLength, ref butter, Resources.ResourceStrings.Xe());
+                                    cell = ReadUInt8At(chunk, chunkLength, ref butter, Resources.ResourceStrings.Xe());
                                     if (butter > 0) {
                                         xp5 = new ImageGear.Core.ImGearMetadataLeaf(ImageGear.Formats.ImGearMetadataFormats.PNG, 1883789753, cell, ImageGear.Formats.ImGearNativeDataTypes.UINT8, false);
                                         xp.Children.Add(xp5);
 
-                                        byte[] color = ReadBytesField(chunk, chunkLength, ref butter, 3, Resources.ResourceStrings.XF());
+                                        byte[] color = ReadFixedBytes(chunk, chunkLength, ref butter, 3, Resources.ResourceStrings.XF());
                                         if (butter > 0) {
                                             xp5 = new ImageGear.Core.ImGearMetadataLeaf(ImageGear.Formats.ImGearMetadataFormats.PNG, 1883789754, color, ImageGear.Formats.ImGearNativeDataTypes.UINT8, false);
                                             xp.Children.Add(xp5);
 
-                                            color = ReadBytesField(chunk, chunkLength, ref butter, 3, Resources.ResourceStrings.Xf());
+                                            color = ReadFixedBytes(chunk, chunkLength, ref butter, 3, Resources.ResourceStrings.Xf());
                                             if (butter > 0) {
                                                 xp5 = new ImageGear.Core.ImGearMetadataLeaf(ImageGear.Formats.ImGearMetadataFormats.PNG, 1883789755, color, ImageGear.Formats.ImGearNativeDataTypes.UINT8, false);
                                                 xp.Children.Add(xp5);

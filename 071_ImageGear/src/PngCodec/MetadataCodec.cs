@@ -515,21 +515,21 @@ namespace PngCodec
                             else if (chunkName == ResourceStrings.wJ()) { LoadPalette(ref state.Header, palette, data, length, crc); }
                             else if (chunkName == ResourceStrings.wH()) { state.RenderingIntent = state.RenderingIntent == 0 ? (int)position : state.RenderingIntent; dataFound = true; }
                             else if (chunkName == ResourceStrings.wh()) { done = true; }
-                            else if (chunkName == ResourceStrings.om()) { ReadTransparency(state, data, length); }
-                            else if (chunkName == ResourceStrings.oN()) { ReadGamma(stream, ref state, data, length); }
-                            else if (chunkName == ResourceStrings.on()) { ReadChromaticities(state, data, length); }
-                            else if (chunkName == ResourceStrings.oO()) { ReadSrgb(state, data, length); }
-                            else if (chunkName == ResourceStrings.oo()) { ReadIccProfileChunk(stream, dataOffset, ref state, data, length); }
-                            else if (chunkName == ResourceStrings.oP()) { ReadBackground(state, data, length); }
-                            else if (chunkName == ResourceStrings.op()) { ReadSignificantBits(state, data, length); }
-                            else if (chunkName == ResourceStrings.oQ()) { ReadSuggestedPalette(state, data, length); }
-                            else if (chunkName == ResourceStrings.oq()) { ReadHistogram(state, data, length); }
-                            else if (chunkName == ResourceStrings.oR()) { ReadTime(state, data, length); }
-                            else if (chunkName == ResourceStrings.@or()) { ReadPlainText(state, data, length); }
+                            else if (chunkName == ResourceStrings.om()) { ReadTransparencyChunk(state, data, length); }
+                            else if (chunkName == ResourceStrings.oN()) { ReadGammaChunk(stream, ref state, data, length); }
+                            else if (chunkName == ResourceStrings.on()) { ReadChromaticityChunk(state, data, length); }
+                            else if (chunkName == ResourceStrings.oO()) { ReadSrgbChunk(state, data, length); }
+                            else if (chunkName == ResourceStrings.oo()) { ReadIccpChunk(stream, dataOffset, ref state, data, length); }
+                            else if (chunkName == ResourceStrings.oP()) { ReadBackgroundChunk(state, data, length); }
+                            else if (chunkName == ResourceStrings.op()) { ReadSignificantBitsChunk(state, data, length); }
+                            else if (chunkName == ResourceStrings.oQ()) { ReadSuggestedPaletteChunk(state, data, length); }
+                            else if (chunkName == ResourceStrings.oq()) { ReadHistogramChunk(state, data, length); }
+                            else if (chunkName == ResourceStrings.oR()) { ReadTimeChunk(state, data, length); }
+                            else if (chunkName == ResourceStrings.@or()) { ReadPlainTextChunk(state, data, length); }
                             else if (chunkName == ResourceStrings.oS()) { ReadCompressedText(stream, dataOffset, ref state, data, length); }
                             else if (chunkName == ResourceStrings.os()) { ReadTextChunk(state, data); }
-                            else if (chunkName == ResourceStrings.oT()) { if (dataFound) { ImGearWarning.Raise(ImGearErrorCodes.INVALID_HEADER_FOR_FORMAT, ResourceStrings.wj()); } ReadPixelCalibration(state, data, length); }
-                            else if (chunkName == ResourceStrings.ot()) { if (dataFound) { ImGearWarning.Raise(ImGearErrorCodes.INVALID_HEADER_FOR_FORMAT, ResourceStrings.wK()); } ReadSubjectScale(state, data, length); }
+                            else if (chunkName == ResourceStrings.oT()) { if (dataFound) { ImGearWarning.Raise(ImGearErrorCodes.INVALID_HEADER_FOR_FORMAT, ResourceStrings.wj()); } ReadPhysicalCalibrationChunk(state, data, length); }
+                            else if (chunkName == ResourceStrings.ot()) { if (dataFound) { ImGearWarning.Raise(ImGearErrorCodes.INVALID_HEADER_FOR_FORMAT, ResourceStrings.wK()); } ReadPhysicalScaleChunk(state, data, length); }
                             else if (chunkName == ResourceStrings.oU()) { ReadInternationalText(state, data, length); }
                             else if (chunkName == ResourceStrings.ou()) { ReadFlagsChunk(state, data, length); }
                             else if (chunkName == ResourceStrings.oV()) { ReadPhysicalDimensions(state, data, length); }
