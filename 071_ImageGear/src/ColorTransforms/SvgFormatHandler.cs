@@ -86,7 +86,7 @@ namespace ColorTransforms
                     return true;
                 }
                 // Otherwise only a page backed by an SVG document can be saved.
-                file = vectorPage.ParentPage as SvgVectorPage;
+                file = vectorPage.ParentPage() as SvgVectorPage;
 
             }
             if (file == null)
@@ -108,7 +108,7 @@ namespace ColorTransforms
             {
                 return;
             }
-            SvgVectorPage svgFile = vectorPage.ParentPage as SvgVectorPage;
+            SvgVectorPage svgFile = vectorPage.ParentPage() as SvgVectorPage;
             if (svgFile != null)
             {
                 svgFile.WriteTo(file);
@@ -147,7 +147,7 @@ namespace ColorTransforms
             {
                 return;
             }
-            SvgVectorPage svgFile = vectorPage.ParentPage as SvgVectorPage;
+            SvgVectorPage svgFile = vectorPage.ParentPage() as SvgVectorPage;
             if (svgFile != null)
             {
                 svgFile.WriteTo(file);

@@ -575,7 +575,7 @@ internal partial class CodecFormat : RasterCodecBase
     foreach (CodecFormat.IfdEntry entry in entries)
     {
       target.WriteUInt16(entry.Tag2);
-      target.WriteUInt16(entry.Type);
+      target.WriteInt16(entry.Type);
       target.WriteUInt32((uint) entry.Count);
       target.WriteUInt32((uint) entry.ValueOrOffset);
     }
@@ -697,7 +697,7 @@ internal partial class CodecFormat : RasterCodecBase
     {
       CodecFormat.IfdEntry entry = pair.Second;
       target.WriteUInt16(entry.Tag2);
-      target.WriteUInt16(entry.Type);
+      target.WriteInt16(entry.Type);
       target.WriteUInt32((uint) entry.Count);
       target.WriteUInt32((uint) entry.ValueOrOffset);
     }
@@ -747,8 +747,8 @@ internal partial class CodecFormat : RasterCodecBase
     while (nextOffset > 0U);
     long position = target.Position();
     target.ByteOrder(source.ByteOrder());
-    target.WriteUInt16(reader.GetPageMetadata());
-    target.WriteUInt16(reader.GetPageCount());
+    target.WriteInt16(reader.GetPageMetadata());
+    target.WriteInt16(reader.GetPageCount());
     // The first directory is written immediately after the 8-byte header, so its offset from the
     // header start is 8.
     target.WriteUInt32((uint) (target.Position() + 4L - position));

@@ -88,11 +88,11 @@ namespace App.Core
         /// <summary>Quantisation table of each component.</summary>
         internal class QuantTableInfo
         {
-            public int[] TableSelector;
+            public uint[] TableSelector;
 
             internal QuantTableInfo(JpegScanDecoder.JpegFrameHeader.Component[] components)
             {
-                TableSelector = new int[components.Length];
+                TableSelector = new uint[components.Length];
                 for (int i = 0; i < components.Length; i++)
                 {
                     TableSelector[i] = components[i].QuantTableIndex;
@@ -103,17 +103,17 @@ namespace App.Core
         /// <summary>Huffman tables (DC, AC) of each component of the scan.</summary>
         internal class HuffmanTableInfo
         {
-            public int[] DCTableSelector;
-            public int[] ACTableSelector;
+            public uint[] DCTableSelector;
+            public uint[] ACTableSelector;
 
             internal HuffmanTableInfo(JpegScanDecoder.JpegScanHeader.Component[] components)
             {
-                DCTableSelector = new int[components.Length];
-                ACTableSelector = new int[components.Length];
+                DCTableSelector = new uint[components.Length];
+                ACTableSelector = new uint[components.Length];
                 for (int i = 0; i < components.Length; i++)
                 {
-                    DCTableSelector[i] = components[i].TableSelectors >> 4;
-                    ACTableSelector[i] = components[i].TableSelectors & 15;
+                    DCTableSelector[i] = (uint)(components[i].TableSelectors >> 4);
+                    ACTableSelector[i] = (uint)(components[i].TableSelectors & 15);
                 }
             }
         }

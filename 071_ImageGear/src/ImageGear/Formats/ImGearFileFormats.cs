@@ -1014,7 +1014,7 @@ namespace ImageGear.Formats
 		{
 			saveFormat = ImGearSavingFormats.UNKNOWN;
 
-			if (stream.BaseStream is FileStream)
+			if (stream.BaseStream() is FileStream)
 			{
 				ImGearFileFilters filter = options != null && options.Filters != null ? options.Filters : m_Filters;
 				string fileName = ((FileStream)(stream.BaseStream)).Name;
