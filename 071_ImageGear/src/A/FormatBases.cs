@@ -44,3 +44,20 @@ namespace A
     {
     }
 }
+
+namespace A
+{
+    /// <summary>A strip decoder: App.ByteConversion.ScanlineDecoder.</summary>
+    internal abstract class TZ : App.ByteConversion.ScanlineDecoder
+    {
+    }
+
+    /// <summary>The PackBits decoder base: Annotations.Model.PackBitsDecoderBase.</summary>
+    internal abstract class KZ : Annotations.Model.PackBitsDecoderBase
+    {
+        protected KZ(bool monoChrome)
+            : base(monoChrome)
+        {
+        }
+    }
+}
