@@ -1971,7 +1971,7 @@ public override void SavePage( ImGearRasterPage page, BinaryStream stream, int p
         if (imageSizePosition != 0L)
             {
             ImGearRGBQuad[]
-                palette = context.Profile.cdj;
+                palette = context.Profile.Palette;
             int
                 imageSize = end - FileHeaderSize - Win3HeaderSize - (palette == null ? 0 : palette.Length * 4);
             stream.Seek(imageSizePosition, global::Palettes.Compression.A);
@@ -2160,7 +2160,7 @@ private void WriteHeaders( ImGearRasterPage page, BinaryStream stream,
         fields = GetMetadataFields( page, ImGearMetadataFormats.BMP, 1 );
 
     ImGearRGBQuad[]
-        palette = context.Profile.cdj;
+        palette = context.Profile.Palette;
 
     SaveContext
         saveContext = (SaveContext)context.Tag;

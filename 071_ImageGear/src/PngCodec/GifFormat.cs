@@ -513,7 +513,7 @@ namespace PngCodec
 
 					// Bit Count to PackedFields 
 					headRec.ScreenDescriptor.PackedFields = (byte)((formatProcessor.Depths[0] - 1) | 0x80);
-					ImGearRGBQuad[] pColorTable = formatProcessor.Profile.cdj;
+					ImGearRGBQuad[] pColorTable = formatProcessor.Profile.Palette;
 					headRec.ScreenDescriptor.GlobalColorTable = new byte[pColorTable.Length * 3];
 					for (int i = 0; i < pColorTable.Length; i++)
 					{
@@ -1422,7 +1422,7 @@ namespace PngCodec
 
 			// Prefers the palette of the writer's output profile and falls back to the source
 			// DIB's palette. Without either palette no transparency is written.
-			ImGearRGBQuad[] targetPalette = chosen_format.Profile.cdj != null ? chosen_format.Profile.cdj : source.DIB.Palette;
+			ImGearRGBQuad[] targetPalette = chosen_format.Profile.Palette != null ? chosen_format.Profile.Palette : source.DIB.Palette;
 			if (targetPalette == null)
 				return;
 
@@ -1839,7 +1839,7 @@ namespace PngCodec
 			ConversionContext res = ConversionMatcher.PrepareSave(source, LZWColorTable, saveOptions, writeColorTable);
 			// GIF requires a palette. A writer that asks for a colour table but produces none is
 			// rejected.
-			if ((writeColorTable == true) && (res != null) && (res.Profile.cdj == null))
+			if ((writeColorTable == true) && (res != null) && (res.Profile.Palette == null))
 			{
 				ImGearException.ThrowError(ImGearErrorCodes.PARAMETER_HAS_INVALID_VALUE, ResourceStrings.g());
 			}

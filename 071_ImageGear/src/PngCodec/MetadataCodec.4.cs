@@ -1094,7 +1094,7 @@ namespace PngCodec
                 }
                 else
                 {
-                    palette = context.Profile.cdj;
+                    palette = context.Profile.Palette;
                 }
                 // Image data is encoded only when the header chunks were queued without error.
                 if (this.WriteImageChunks(stream, page, ref info, options, context, dib, palette) == 0)

@@ -710,9 +710,9 @@ namespace PngCodec
 
         private static void WriteIccFromColorProfile(ChunkList p, ConversionContext q, PngLoadOptions r)
         {
-            if (q.Profile.A != null && q.Profile.A.ProfileData != null)
+            if (q.Profile.ColorProfile != null && q.Profile.ColorProfile.ProfileData != null)
             {
-                ImGearColorProfile profile = q.Profile.A;
+                ImGearColorProfile profile = q.Profile.ColorProfile;
                 byte[] array = ByteStringCodec.A(profile.A());
                 // The profile name is cut to 79 bytes, the most a PNG chunk keyword may hold,
                 // before the two zero bytes are appended.

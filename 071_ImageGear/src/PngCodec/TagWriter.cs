@@ -34,7 +34,7 @@ namespace PngCodec {
 				BitsPerSample = bitmapInfo.Depths;
 				Array.ForEach(bitmapInfo.Depths, depth => totalBits += depth);
 				ImGearColorSpace colorSpace = bitmapInfo.Space;
-				ImGearRGBQuad[] palette = bitmapInfo.Profile.cdj;
+				ImGearRGBQuad[] palette = bitmapInfo.Profile.Palette;
 				switch (Compression3)
 				{
 					case ImGearTIFFCompression.LZW:
@@ -523,7 +523,7 @@ namespace PngCodec {
 			{
 				if (this.PhotoInterpretation == ImGearPhotoInterpretations.PALETTE)
 				{
-					ImGearRGBQuad[] pal = bitmapInfo.Profile.cdj;
+					ImGearRGBQuad[] pal = bitmapInfo.Profile.Palette;
 					var size = pal.Length;
 					short[] colorMap = new short[3 * size];
 					for (int i = 0; i < size; i++)
@@ -542,9 +542,9 @@ namespace PngCodec {
 				// current profile exists.
 				RemoveTag(ImGearTIFTagIDs.ICC_PROFILE);
 				//DIB ICC
-				if (bitmapInfo.Profile.A != null)
+				if (bitmapInfo.Profile.ColorProfile != null)
 				{
-					SetTag(ImGearTIFTagIDs.ICC_PROFILE, bitmapInfo.Profile.A.ProfileData, ImGearNativeDataTypes.RAW_DATA);
+					SetTag(ImGearTIFTagIDs.ICC_PROFILE, bitmapInfo.Profile.ColorProfile.ProfileData, ImGearNativeDataTypes.RAW_DATA);
 				}
 			}
 
