@@ -67,6 +67,8 @@ namespace ImageGear.Formats
 		TIF_LZW = (int)ImGearFormats.TIF | ((int)ImGearCompressions.LZW << 16),
 		JPG = (int)ImGearFormats.JPG,
 		SVG = (int)ImGearFormats.SVG,
+		ImGearFormatJP2 = (int)ImGearFormats.JP2,
+		ImGearFormatJPX = (int)ImGearFormats.JPX,
 
 		Undefined = UNKNOWN,
 		BMP = BMP_UNCOMP,
