@@ -313,6 +313,18 @@ namespace ImageGear.Formats
          metadataHandlers.Add(meta);
       }
 
+      /// <summary>FindMetadataHandler under the name the metadata head calls.</summary>
+      internal IMetadataStore LookUp(ImGearMetadataFormats formatId)
+      {
+         return FindMetadataHandler(formatId);
+      }
+
+      /// <summary>AddMetadataHandler under the name the metadata filters are registered by.</summary>
+      internal void Register(IMetadataStore meta)
+      {
+         AddMetadataHandler(meta);
+      }
+
       #endregion
 
       #region ICollection and IEnumerable
