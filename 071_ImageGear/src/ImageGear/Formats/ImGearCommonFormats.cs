@@ -54,6 +54,31 @@ namespace ImageGear.Formats
 			ImGearFileFormats.DefaultFilters.AddMetadataHandler(new XmpFormatHandler());
 		}
 
+		/// <summary>
+		/// A new PNG format handler, for instance to put in a filter collection.
+		/// </summary>
+		public static IImGearFormat CreatePngFormat()
+		{
+			return new MetadataCodec();
+		}
+
+		/// <summary>
+		/// A new JPEG format handler, for instance to put in a filter collection.
+		/// </summary>
+		public static IImGearFormat CreateJpegFormat()
+		{
+			return new JpegFormat();
+		}
+
+		/// <summary>
+		/// The registered JPEG format's current options (GetJpegCodec under the name the PDF
+		/// writers call).
+		/// </summary>
+		internal static JpegFormat.JpegOptions GetJpegOptions()
+		{
+			return GetJpegCodec();
+		}
+
 		internal static JpegFormat.JpegOptions GetJpegCodec()
 		{
 			// Throws if JPEG is not registered, which is the case before Initialize.
