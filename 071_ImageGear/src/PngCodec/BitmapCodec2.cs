@@ -1909,6 +1909,37 @@ private void CopyBitmapMetadata( BinaryStream source, BinaryStream target,
     WriteMetadata(source, target, metadata);
     }
 
+// Copy a bitmap array (signature read) entry by entry as it is, with the page's
+// bitmap header updated from the metadata; the headers keep their sizes, so the
+// offsets linking the entries stay valid.
+private void CopyArrayMetadata( BinaryStream source, BinaryStream target,
+    ImGearMetadataHead metadata, int pageNumber )
+    {
+    Int64
+        start = source.Position() - 2,
+        targetStart = target.Position();
+    source.Seek(start, global::Palettes.Compression.A);
+    target.WriteBytes(source.ReadBytes((int)(source.Length() - start)));
+    Int64
+        end = target.Position(),
+        entry = start;
+    for (int page = 0; page < pageNumber; page++)
+        {
+        // the array header: tag, size, offset of the next entry, width, height
+        source.Seek(entry + 6, global::Palettes.Compression.A);
+        int
+            next = source.ReadInt32();
+        if (next == 0)
+            ImGearException.ThrowError(ImGearErrorCodes.PAGE_NOT_PRESENT);
+        entry = start + next;
+        }
+    // the bitmap file header follows the 14-byte array header
+    source.Seek(entry + 16, global::Palettes.Compression.A);
+    target.Seek(targetStart + (entry - start) + 14, global::Palettes.Compression.A);
+    CopyBitmapMetadata(source, target, metadata, pageNumber);
+    target.Seek(end, global::Palettes.Compression.A);
+    }
+
 //*****************************************************************************
 // Copy the file updating it from the metadata.
 public override void CopyPageMetadata( BinaryStream source, BinaryStream target,

@@ -30,10 +30,10 @@ namespace PngCodec
 
 			public void LoadTags(Palettes.BinaryStream stream, CodecFormat.FormatOptions options)
 			{
-				if (this.IsJpegInterchangeOnly())
+				if (this.ReadJpegInterchange())
 				{
 					this.ReadJpegHeader(stream, 0);
-					this.StripOffsets = this.BuildStripOffsets(this.JpegInterchangeOffset);
+					this.StripOffsets = this.GetStripOffsets(this.JpegInterchangeOffset);
 					this.Resolution = CodecFormat.GetResolution(base.GetMetadata());
 				}
 				else
@@ -51,7 +51,7 @@ namespace PngCodec
 
 			public void LoadPage(Palettes.BinaryStream stream, CodecFormat.FormatOptions options, ImageGear.Formats.ImGearLoadOptions loadOptions)
 			{
-				this.ReadTagEntries(stream, options, loadOptions);
+				this.ReadDirectory(stream, options, loadOptions);
 				this.LoadTags(stream, options);
 			}
 
@@ -340,7 +340,7 @@ namespace PngCodec
 						Array.Copy(extraSamples, 0, this.ExtraSamples, 0, Math.Min(extraSampleCount, extraSamples.Length));
 					}
 				}
-				ImageGear.Core.ImGearMetadataNode resourcesNode = this.FindNode(ImageGear.Formats.ImGearTIFTagIDs.PHOTOSHOP_RESOURCES);
+				ImageGear.Core.ImGearMetadataNode resourcesNode = this.GetTagNode(ImageGear.Formats.ImGearTIFTagIDs.PHOTOSHOP_RESOURCES);
 				ImageGear.Core.ImGearMetadataTree resources = resourcesNode as ImageGear.Core.ImGearMetadataTree;
 				if (resources != null)
 				{

@@ -32,6 +32,10 @@ namespace PngCodec
 			/// parameter sets it, so it stays off.
 			/// </summary>
 			public bool ForceYCbCr;
+			/// <summary>
+			/// Read tiled data without the strip tables; no parameter sets it, so it stays off.
+			/// </summary>
+			public bool IgnoreStrips;
 		}
 		internal enum DecoderKind
 		{

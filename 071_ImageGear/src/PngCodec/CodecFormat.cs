@@ -916,7 +916,7 @@ namespace PngCodec
 			FormatOptions options = (FormatOptions)CreateLoadState();
 			TagWriter writer = new TagWriter();
 			stream.Seek(ifdOffset + offset, Compression.Begin);
-			writer.LoadDirectory(stream, options, new ImageGear.Formats.ImGearLoadOptions(), (int)offset);
+			writer.ReadDirectory(stream, options, new ImageGear.Formats.ImGearLoadOptions(), (int)offset);
 			return (ImGearMetadataTree)writer.GetMetadata().Clone();
 		}
 

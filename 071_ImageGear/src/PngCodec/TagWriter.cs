@@ -137,7 +137,7 @@ namespace PngCodec {
 							this.RowsPerStrip = tifHeaderInfo.SamplesPerPixel;
 							break;
 
-						case ImGearStripModes.STANDARD_FIXED_COUNT:
+						case ImGearStripModes.FIXED_COUNT:
 							lastStripRowCount = Math.Min(tifHeaderInfo.Predictor, ImageHeight);
 							this.RowsPerStrip = MathUtil.A(ImageHeight, lastStripRowCount);
 							if (Compression3 == ImGearTIFFCompression.JPEG_2)

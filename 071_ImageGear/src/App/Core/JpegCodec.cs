@@ -40,6 +40,8 @@ namespace App.Core
             public bool UseQuantTables;
             public bool WriteJfif = true;
             public ImageGear.Formats.JPG.ImGearQuadComponentColorSpace QuadColorSpace;
+            /// <summary>Restart markers even without a restart interval (the TIFF writer clears it).</summary>
+            public bool ForceRSTMarkers;
 
             public JpegEncodeOptions()
             {

@@ -1017,7 +1017,7 @@ namespace ImageGear.Formats
 			if (stream.BaseStream() is FileStream)
 			{
 				ImGearFileFilters filter = options != null && options.Filters != null ? options.Filters : m_Filters;
-				string fileName = ((FileStream)(stream.BaseStream)).Name;
+				string fileName = ((FileStream)(stream.BaseStream())).Name;
 				int point = fileName.LastIndexOf(ResourceStrings.ExtensionSeparator());
 				// point < Length - 1 excludes names ending in the separator, which would give an
 				// empty extension.
