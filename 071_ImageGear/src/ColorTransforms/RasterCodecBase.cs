@@ -487,7 +487,7 @@ namespace ColorTransforms
 
          if ((mode & PageMode.a) != 0)
          {
-            thumbnail.DIB.Palette = thumbnailInfo.b();
+            thumbnail.DIB.Palette = thumbnailInfo.GetPalette();
             thumbnail.DIB.AllocateImage();
 
             WriteThumbnail(thumbnail, stream, thumbnailInfo);

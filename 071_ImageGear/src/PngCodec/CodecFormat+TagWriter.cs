@@ -804,7 +804,7 @@ namespace PngCodec
 				case ImageGear.Core.ImGearColorSpaceIDs.RGBPA:
 				case ImageGear.Core.ImGearColorSpaceIDs.RGBEx:
 				case ImageGear.Core.ImGearColorSpaceIDs.RGBPAEx:
-					if (compression == ImageGear.Formats.ImGearCompressions.JPEG && ImageGear.Formats.ImGearCommonFormats.GetJpegCodec().ColorTransform != 1)
+					if (compression == ImageGear.Formats.ImGearCompressions.JPEG && ImageGear.Formats.ImGearCommonFormats.GetJpegCodec().ColorTransform != true)
 					{
 						result = ImageGear.Formats.TIF.ImGearPhotoInterpretations.YCBCR;
 					}

@@ -861,7 +861,7 @@ namespace PngCodec
                                 }
                                 else
                                 {
-                                    if (imGearMetadataLeaf.NativeType == default(ImGearNativeDataTypes))
+                                    if (object.Equals(imGearMetadataLeaf.NativeType, default(ImGearNativeDataTypes)))
                                     {
                                         imGearMetadataLeaf.NativeType = ImGearNativeDataTypes.UINT8;
                                     }

@@ -487,7 +487,7 @@ namespace App.Core
 			ImGearMetadataLeaf tNewLeaf = null;
 			foreach (Enum t in tags)
 			{
-				tNewLeaf = hmeta.Children.LookUpLeaf(t);
+				tNewLeaf = hmeta.Children.LookUpLeaf(Convert.ToInt32(t));
 				if (tNewLeaf != null)
 				{
 					tiffTree.Children.AddOrdered(tNewLeaf.Clone());
