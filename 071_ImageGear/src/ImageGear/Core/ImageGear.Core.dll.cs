@@ -468,8 +468,8 @@ namespace ImageGear.Formats
 		RESERVED
 	}
 	/// <summary>
-	/// There is no member with the value 11. ASCII is pinned to 12, so RAW is 13 and ABIC_GRAY is
-	/// 17. AUTO is 0 and so is the default.
+	/// JPEG2000 is 11 (the value between DEFLATE and ASCII; the file formats name it). ASCII is
+	/// pinned to 12, so RAW is 13 and ABIC_GRAY is 17. AUTO is 0 and so is the default.
 	/// </summary>
 	public enum ImGearCompressions : System.Int32
 	{
@@ -490,7 +490,10 @@ namespace ImageGear.Formats
 		ABIC,
 		ABIC_BW,
 		ABIC_GRAY,
+		JPEG2000 = 11,
 		// The spellings the callers use for the same values.
+		JPEG2K = JPEG2000,
+		JPEG_2000 = JPEG2000,
 		DEFAULT = AUTO,
 		UNKNOWN = AUTO,
 		Unknown = AUTO,
