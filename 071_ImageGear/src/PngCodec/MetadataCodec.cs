@@ -77,8 +77,6 @@ namespace PngCodec
         private const int StartOffset = 0;
         private const int ZeroCount = 0;
 
-        public static Byte[] PngSignature;
-
         private static int AppendChunk(ChunkList chunks, byte[] name, byte[] data, int length)
         {
             PngChunk chunk = default(PngChunk);
@@ -124,18 +122,18 @@ namespace PngCodec
 
         private void AddControlParameters()
         {
-            parameters.A(new ImGearControlParameter(ResourceStrings.we(), 0));
-            parameters.A(new ImGearControlParameter(ResourceStrings.wF(), 0));
-            parameters.A(new ImGearControlParameter(ResourceStrings.wf(), 0));
-            parameters.A(new ImGearControlParameter(ResourceStrings.wG(), 6));
-            parameters.A(new ImGearControlParameter(ResourceStrings.wg(), true));
+            parameters.Add(new ImGearControlParameter(ResourceStrings.we(), 0));
+            parameters.Add(new ImGearControlParameter(ResourceStrings.wF(), 0));
+            parameters.Add(new ImGearControlParameter(ResourceStrings.wf(), 0));
+            parameters.Add(new ImGearControlParameter(ResourceStrings.wG(), 6));
+            parameters.Add(new ImGearControlParameter(ResourceStrings.wg(), true));
         }
 
         ///<summary>
         ///The method creates an "empty" ImGearPNGLoadOptions object filled with default values.
         ///<returns>ImGearPNGLoadOptions - PNG options structure</returns>
         /// </summary>
-        public override L CreateLoadState()
+        public override LoadParameters CreateLoadState()
         {
             PngLoadOptions options = new PngLoadOptions();
 
@@ -170,7 +168,7 @@ namespace PngCodec
             return false;
         }
 
-        public override int GetPageCount(BinaryStream stream, L options) {
+        public override int GetPageCount(BinaryStream stream, LoadParameters options) {
            return 1; 
         }
 
@@ -389,7 +387,7 @@ namespace PngCodec
             }
             return index;
         }
-        public override ImageDataBase ReadHeaderWithState(BinaryStream stream, int pageNumber, bool readMetadata, L options, MetadataHeadHolder holder, ImGearLoadOptions loadOptions) 
+        public override ImageDataBase ReadHeaderWithState(BinaryStream stream, int pageNumber, bool readMetadata, LoadParameters options, MetadataHeadHolder holder, ImGearLoadOptions loadOptions) 
         {
             var palette = new ImGearRGBQuad[256];
             var pngOptions = (PngLoadOptions)options;
@@ -427,7 +425,7 @@ namespace PngCodec
             return compression;
         }
 
-        public override ImageDataBase ReadHeader(BinaryStream stream, int pageNumber, bool readMetadata, L options)
+        public override ImageDataBase ReadHeader(BinaryStream stream, int pageNumber, bool readMetadata, LoadParameters options)
         {
             return ReadHeaderWithState(stream, pageNumber, readMetadata, options, null, null);
         }
