@@ -19,6 +19,8 @@ namespace ImageGear.ART
     #region ImGearART
 
 
+    // twins of the core's ImageGear.ART.XML types (071_ImageGear/src/ImageGear/ART/XML), which are built
+#if ART_XML_TWINS
     namespace XML
     {
 		/// <summary>
@@ -429,6 +431,7 @@ namespace ImageGear.ART
 			public ImGearARTXMLpoint[] OldPoints;
 		}
     }
+#endif
     #endregion
 
     #region IImGearARTCurve
