@@ -660,7 +660,7 @@ namespace A
             or.F = annoMarkObj.Bounds.Bottom;
 
             //Interface to virtual function
-            annoMarkObj.AC(or);
+            annoMarkObj.WriteToXml(or);
             return or;
         }
 

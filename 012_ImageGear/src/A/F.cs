@@ -427,7 +427,7 @@ namespace A
                 // The load events are handed on so that callbacks raised while the mark is
                 // attached also reach the host.
                 lViewPage.LoadEvents = _loadEvents;
-                lMark.YB(lViewPage);
+                lMark.ApplyState(lViewPage);
                 // The XML coordinates byte and ID are carried over unchanged.
                 lMarkObject = new A.OB(lMark, (ImageGear.ART.ImGearARTCoordinatesType)xmlMarkObject.CoordinatesType, xmlMarkObject.ID);
             }
@@ -765,8 +765,8 @@ namespace A
         {
             ImageGear.ART.XML.ImGearARTMarkObjectXML xmlMarkObject = new ImageGear.ART.XML.ImGearARTMarkObjectXML();
             xmlMarkObject.CoordinatesType = 1;
-            mark.XB();
-            xmlMarkObject.Item = mark.TB();
+            mark.ResetState();
+            xmlMarkObject.Item = mark.GetState();
             xmlMarkObject.ID = -1;
             xmlMarkObject.ItemElementName = GetXMLMarkType((ImageGear.ART.ImGearARTMark)mark);
             return xmlMarkObject;

@@ -59,7 +59,7 @@ namespace A
             this.mark = null;
             if (markClassObject != null)
             {
-                markClassObject.YB(null);
+                markClassObject.ApplyState(null);
                 this.mark = new OB(markClassObject, ImageGear.ART.ImGearARTCoordinatesType.IMAGE_COORD, index);
 
                 return true;

@@ -622,7 +622,7 @@ namespace ImageGear.ART
 			}
 		}
 
-		internal override void SetUpMarkData(ImGearARTXMLmarkData markData)
+		internal override void WriteToXml(ImGearARTMarkInfo markData)
 		{
 			markData.Bounds = ARTXMLConverter.ToRectangle(xmlRectangle.Bounds);
 			// Border is read several times here, and each read builds a new ImGearARTBorder and
@@ -664,12 +664,12 @@ namespace ImageGear.ART
 			}
 		}
 
-		internal override object GetInternalMarkData()
+		internal override object GetState()
 		{
 			return InternalRectangle;
 		}
 
-		internal override void DrawOn(RenderContext context, Graphics graphics)
+		internal override void Draw(ImGearARTRenderingArgs context, Graphics graphics)
 		{
 			Point origin = new Point();
 			ImGearRectangle markBounds = new ImGearRectangle(Bounds);
@@ -777,13 +777,13 @@ namespace ImageGear.ART
 			return screenRect;
 		}
 
-		internal override void CallRenderer(MarkRenderer renderer, MarkRenderState state, MarkRenderTarget target)
+		internal override void Draw(ImGearARTMarkRenderer renderer, ImGearARTMarkRenderState state, ImGearARTDrawingSurface target)
 		{
 			if(renderer!=null)
 				renderer.Draw(this,state,target);
 		}
 
-		internal override void ImplChangeType(ImGearARTMarkType type)
+		internal override void VersionInitialize(ImGearARTMarkType type)
 		{
 			xmlRectangle.Mark.Type=(int)type;
 		}
@@ -884,7 +884,7 @@ namespace ImageGear.ART
 			return builder.GetBounds();
 		}
 
-		internal override void SaveUserMarkData()
+		internal override void ResetState()
 		{
 			if (xmlRectangle != null && xmlRectangle.Mark != null)
 			{
@@ -897,7 +897,7 @@ namespace ImageGear.ART
 		/// Any previous user string is cleared first. User data is restored only when the stored
 		/// array is non-empty.
 		/// </summary>
-		internal override void RestoreUserMarkData(MarkLoadContext context)
+		internal override void ApplyState(ImGearARTMarkStateData context)
 		{
 			this.userString = null;
 			if (xmlRectangle != null && xmlRectangle.Mark != null && xmlRectangle.Mark.UserData != null)
@@ -1139,35 +1139,35 @@ namespace ImageGear.ART
             }
         }
 
-        internal override void SetUpMarkData(ImGearARTXMLmarkData markData)
+        internal override void WriteToXml(ImGearARTMarkInfo markData)
         {
-            rectangle.SetUpMarkData(markData);
+            rectangle.WriteToXml(markData);
         }
 
-        internal override object GetInternalMarkData()
+        internal override object GetState()
         {
-            return rectangle.GetInternalMarkData();
+            return rectangle.GetState();
         }
 
-        internal override void DrawOn(RenderContext context, Graphics graphics)
+        internal override void Draw(ImGearARTRenderingArgs context, Graphics graphics)
         {
-            rectangle.DrawOn(context, graphics);
+            rectangle.Draw(context, graphics);
         }
 
         /// <summary>
         /// This is a no-op, so the reported type stays REDACTION.
         /// </summary>
-        internal override void ImplChangeType(ImGearARTMarkType type)
+        internal override void VersionInitialize(ImGearARTMarkType type)
         {
         }
-        internal override void SaveUserMarkData()
+        internal override void ResetState()
         {
-            rectangle.SaveUserMarkData();
+            rectangle.ResetState();
         }
 
-        internal override void RestoreUserMarkData(MarkLoadContext context)
+        internal override void ApplyState(ImGearARTMarkStateData context)
         {
-            rectangle.RestoreUserMarkData(context);
+            rectangle.ApplyState(context);
         }
 
         /// <summary>

@@ -530,31 +530,31 @@ namespace ImageGear.ART
 
         #region Methods
 
-        internal override void AC(A.MC annoObjInfo)
+        internal override void WriteToXml(ImGearARTMarkInfo annoObjInfo)
         {
             // The line writes its data as an arrow, so that the record carries the arrow type. Its
             // own type is restored afterwards.
             ImGearARTMarkType oldType = m_oLine.Type;
 
-            m_oLine.VB(this.Type);
-            m_oLine.AC(annoObjInfo);
-            m_oLine.VB(oldType);
+            m_oLine.VersionInitialize(this.Type);
+            m_oLine.WriteToXml(annoObjInfo);
+            m_oLine.VersionInitialize(oldType);
         }
 
-        internal override object TB()
+        internal override object GetState()
         {
-            return (m_oLine.TB());
+            return (m_oLine.GetState());
         }
 
-        internal override void UB(A.MB rstream, System.Drawing.Graphics g)
+        internal override void Draw(ImGearARTRenderingArgs rstream, System.Drawing.Graphics g)
         {
-            m_oLine.UB(rstream, g);
+            m_oLine.Draw(rstream, g);
         }
 
         /// <summary>
         /// The arrow's type is fixed, so this override does nothing.
         /// </summary>
-        internal override void VB(ImGearARTMarkType markType)
+        internal override void VersionInitialize(ImGearARTMarkType markType)
         {
         }
 
@@ -641,14 +641,14 @@ namespace ImageGear.ART
             return m_oLine.GetRenderBounds(pageDisplay);
         }
 
-        internal override void XB()
+        internal override void ResetState()
         {
-            m_oLine.XB();
+            m_oLine.ResetState();
         }
 
-        internal override void YB(A.NB oSettings)
+        internal override void ApplyState(ImGearARTMarkStateData oSettings)
         {
-            m_oLine.YB(oSettings);
+            m_oLine.ApplyState(oSettings);
         }
 
         #endregion

@@ -244,7 +244,7 @@ namespace ImageGear.ART
 			}						
 		}
 
-		internal override void TRANSLATE_TO(WSXML.ImGearWSXMLannotation mark)
+		internal override void WriteToXml(ImGearARTMarkInfo mark)
 		{
 			mark.rectangle = ImGearARTUtils.ConvertFromRectangle(this.theOwner.Bounds);
 			WSXML.ImGearWSXMLsound snd = new WSXML.ImGearWSXMLsound();
@@ -255,7 +255,7 @@ namespace ImageGear.ART
 		{
 			return this.theOwner;
 		}
-		internal override object GetOwner()
+		internal override object GetState()
 		{
 			return this.GetARToptions();
 		}
@@ -263,7 +263,7 @@ namespace ImageGear.ART
 		/// Draws the embedded speaker bitmap stretched to fill the mark's bounds after they are
 		/// converted to display coordinates.
 		/// </summary>
-		internal override void DIRECT_RENDER(ImGearARTMarkParams args, Graphics graphics)
+		internal override void Draw(ImGearARTRenderingArgs args, Graphics graphics)
 		{
 			ImGearRectangle rcAudio = new ImGearRectangle(this.Bounds);			
 			Rectangle drawRect = args.PageDisplay.ConvertFromImage(rcAudio);
@@ -282,7 +282,7 @@ namespace ImageGear.ART
 		/// Hit-testing is done in image coordinates, so the display point is converted first; any
 		/// point inside the bounds counts as on the mark.
 		/// </summary>
-		internal override ImGearARTMarkHitTest ONMARK(ImGearPoint point, ImGearARTMarkParams args, bool fViewPerspective)
+		internal override ImGearARTMarkHitTest HitTest(ImGearPoint point, ImGearARTRenderingArgs args, bool fViewPerspective)
 		{
 			ImGearPoint pt = args.PageDisplay.ConvertToImage(point);
 			if (this.Bounds.Contains(pt))
@@ -292,7 +292,7 @@ namespace ImageGear.ART
 			return ImGearARTMarkHitTest.OUTSIDE;
 		}
 
-		internal override void SET_TYPE(ImGearARTMarkType value)
+		internal override void VersionInitialize(ImGearARTMarkType value)
 		{
 			this.theOwner.Mark.Type = (int)value;
 		}
@@ -422,7 +422,7 @@ namespace ImageGear.ART
 			return mb.GetBounds();
 		}
 
-		internal override void OnBeforeSerialize()
+		internal override void ResetState()
 		{
 			// Both the owner and its Mark may be null, for example on a partly read object, so
 			// both are checked before user data is written.
@@ -436,7 +436,7 @@ namespace ImageGear.ART
 			}
 		}
 
-		internal override void OnAfterDeserialize(ImGearARTSerializationContext context)
+		internal override void ApplyState(ImGearARTMarkStateData context)
 		{
 			//set the host to null
 			this.parent = null;

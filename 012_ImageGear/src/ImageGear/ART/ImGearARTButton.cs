@@ -458,7 +458,7 @@ namespace ImageGear.ART
 			}						
 		}
 
-		internal override void TRANSLATE_TO(WSXML.ImGearWSXMLannotation mark)
+		internal override void WriteToXml(ImGearARTMarkInfo mark)
 		{
 			mark.rectangle = ImGearARTUtils.ConvertFromRectangle(this.theOwner.Bounds);
 			// Color carries the fill colour and color carries the text colour; the exchange XML
@@ -483,7 +483,7 @@ namespace ImageGear.ART
 		{
 			return this.theOwner;
 		}
-		internal override object GetOwner()
+		internal override object GetState()
 		{
 			return this.GetARToptions();
 		}
@@ -500,7 +500,7 @@ namespace ImageGear.ART
 			}
 			return(255);
 		}
-		internal override void DIRECT_RENDER(ImGearARTMarkParams args, Graphics graphics)
+		internal override void Draw(ImGearARTRenderingArgs args, Graphics graphics)
 		{
 			ImGearRectangle rc = new ImGearRectangle(this.Bounds);			
 			Rectangle drawRect = args.PageDisplay.ConvertFromImage(rc);
@@ -612,7 +612,7 @@ namespace ImageGear.ART
 				bitmap.Dispose();						
 			}
 		}
-		internal override ImGearARTMarkHitTest ONMARK(ImGearPoint point, ImGearARTMarkParams args, bool fViewPerspective)
+		internal override ImGearARTMarkHitTest HitTest(ImGearPoint point, ImGearARTRenderingArgs args, bool fViewPerspective)
 		{
 			ImGearPoint pt = args.PageDisplay.ConvertToImage(point);
 			if (this.Bounds.Contains(pt))
@@ -621,7 +621,7 @@ namespace ImageGear.ART
 			}
 			return ImGearARTMarkHitTest.OUTSIDE;
 		}
-		internal override void SET_TYPE(ImGearARTMarkType value)
+		internal override void VersionInitialize(ImGearARTMarkType value)
 		{
 			this.theOwner.Mark.Type = (int)value;
 		}
@@ -748,7 +748,7 @@ namespace ImageGear.ART
 			return mb.GetBounds();
 		}
 
-		internal override void OnBeforeSerialize()
+		internal override void ResetState()
 		{
 			if (this.theOwner != null)
 			{
@@ -764,7 +764,7 @@ namespace ImageGear.ART
 		/// The parent is cleared first so that a deserialized mark starts detached; user data and
 		/// attributes are restored only when some user data was saved.
 		/// </summary>
-		internal override void OnAfterDeserialize(ImGearARTSerializationContext context)
+		internal override void ApplyState(ImGearARTMarkStateData context)
 		{
 			//set the host to null
 			this.parent = null;

@@ -562,7 +562,7 @@ namespace ImageGear.ART
 			Opacity = opacity;
 		}
 
-		internal override void _ToArgs(ImGearARTMarkArgs args)
+		internal override void WriteToXml(ImGearARTMarkInfo args)
 		{
 			args.PageBounds = ImGearARTXMLUtils.FromXML(_artCurveXML.Bounds);
 			args.Color = new ImGearRGBQuad(Color);
@@ -593,12 +593,12 @@ namespace ImageGear.ART
 			return _artCurveXML;
 		}
 
-		internal override Object _ToXMLObject()
+		internal override Object GetState()
 		{
 			return _ToXML();
 		}
 
-		internal override void _OnDraw(ImGearARTDrawArgs args, System.Drawing.Graphics graphicsCtx)
+		internal override void Draw(ImGearARTRenderingArgs args, System.Drawing.Graphics graphicsCtx)
 		{
 			// A zero width or no colour draws nothing. This also avoids building a pen that GDI+
 			// would give a one-pixel width.
@@ -639,7 +639,7 @@ namespace ImageGear.ART
 			}
 		}
 
-		internal override void _OnCallBack(ImGearARTMarkCallback callback, ImGearARTImagePage imagePage, ImGearARTWindow window)
+		internal override void Draw(ImGearARTMarkRenderer callback, ImGearARTMarkRenderState imagePage, ImGearARTDrawingSurface window)
 		{
 			if (callback != null)
 			{
@@ -647,7 +647,7 @@ namespace ImageGear.ART
 			}
 		}
 
-		internal override ImGearARTMarkHitTest _OnHitTest(ImGearDoublePoint hitPagePointCtx, ImGearARTImagePage imagePage, ImGearARTWindow window, bool fuzzy)
+		internal override ImGearARTMarkHitTest HitTest(ImGearDoublePoint hitPagePointCtx, ImGearARTMarkRenderState imagePage, ImGearARTDrawingSurface window, bool fuzzy)
         {
             // With no renderer registered, a curve is never hit.
             if (ImGearARTPage._render != null)
@@ -661,7 +661,7 @@ namespace ImageGear.ART
 		}
 
 
-		internal override void _SetMarkType(ImGearARTMarkType type)
+		internal override void VersionInitialize(ImGearARTMarkType type)
 		{
 			_artCurveXML.Mark.Type = (int)type;
 		}
@@ -868,7 +868,7 @@ namespace ImageGear.ART
 		#endregion
 
         ///<summary>Called just before the mark is sent to the server (or to disk) so that it can assign its temporary data to the XML. </summary>
-		internal override void _OnMarkToXML()
+		internal override void ResetState()
 		{
 			// Stored bounds can go stale after a rotate, flip or scale. They are refreshed from
 			// the points just before serialisation.
@@ -883,7 +883,7 @@ namespace ImageGear.ART
 		}
 
         ///<summary>Called just after the mark is retrieved from the server (or from disk) so that it can assign data from the XML to its temporary.</summary>
-        internal override void _OnMarkFromXML(ImGearARTReadInfo infoCtx)
+        internal override void ApplyState(ImGearARTMarkStateData infoCtx)
 		{
 			// The cached model object is dropped so it is rebuilt from the freshly loaded XML.
 			_modelObject = null;

@@ -138,7 +138,7 @@ namespace ImageGear.ART
     /// <summary>
     /// Nothing is written unless both the XML object and its Mark exist.
     /// </summary>
-    internal override void PreSerialize()
+    internal override void ResetState()
     {
       if (m_customMark != null)
       {
@@ -160,7 +160,7 @@ namespace ImageGear.ART
     /// <summary>
     /// The page link is always cleared after loading, whatever the XML content is.
     /// </summary>
-    internal override void PostDeSerialize(StreamingContext context)
+    internal override void ApplyState(ImGearARTMarkStateData context)
     {
       m_relatedPage = null;
       if (m_customMark != null)
@@ -190,7 +190,7 @@ namespace ImageGear.ART
       return this.m_customMark;
     }
 
-    internal override object GetXMLObject()
+    internal override object GetState()
     {
       return GetCustomMarkXML();
     }
@@ -201,11 +201,11 @@ namespace ImageGear.ART
     /// <summary>
     /// This device overload draws nothing; drawing goes through the controller overload below.
     /// </summary>
-    internal override void Paint(ImGearARTDevice device, Graphics hdc)
+    internal override void Draw(ImGearARTRenderingArgs device, Graphics hdc)
     {
     }
 
-    internal override void Paint(ImGearARTController controller, ImGearARTGraphics graphics, ImGearARTDevice device)
+    internal override void Draw(ImGearARTMarkRenderer controller, ImGearARTMarkRenderState graphics, ImGearARTDrawingSurface device)
     {
       // With no controller, nothing is drawn.
       if (controller != null)
@@ -214,7 +214,7 @@ namespace ImageGear.ART
       }
     }
 
-    internal override ImGearARTMarkHitTest HitTestPointInDevice(ImGearPoint point, ImGearARTDevice device, bool forSelectionLocate)
+    internal override ImGearARTMarkHitTest HitTest(ImGearPoint point, ImGearARTRenderingArgs device, bool forSelectionLocate)
     {
       // The controller is looked up by UserType. Each custom user type therefore decides its own
       // hit testing.
@@ -227,7 +227,7 @@ namespace ImageGear.ART
       return ImGearARTMarkHitTest.OUTSIDE;
     }
 
-    internal override ImGearARTMarkHitTest HitTestPointInPage(ImGearDoublePoint point, ImGearARTController controller, ImGearARTGraphics graphics, bool forSelectionLocate)
+    internal override ImGearARTMarkHitTest HitTest(ImGearDoublePoint point, ImGearARTMarkRenderState controller, ImGearARTDrawingSurface graphics, bool forSelectionLocate)
     {
       // Hit tests in page coordinates go through the page-wide default drawing controller. They
       // report OUTSIDE when that controller is not set.
@@ -236,7 +236,7 @@ namespace ImageGear.ART
       return ImGearARTMarkHitTest.OUTSIDE;
     }
 
-    internal override void SetType(ImGearARTMarkType type)
+    internal override void VersionInitialize(ImGearARTMarkType type)
     {
       // This requires the XML Mark to exist.
       m_customMark.Mark.Type = (int)type;

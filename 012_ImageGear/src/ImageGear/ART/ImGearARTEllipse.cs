@@ -483,7 +483,7 @@ namespace ImageGear.ART
         /// Writes legacy page info. The fill color is written after the border color, so a mark
         /// with both sends the fill color.
         /// </summary>
-        internal override void PrepareToSend(ImGearPageInfo pageInfo)
+        internal override void WriteToXml(ImGearARTMarkInfo pageInfo)
         {
             pageInfo.Bounds = ImGearARTUtilities.ConvertFromImGearARTPublicRectangle(m_EllipseXML.Bounds);
             if (this.Border != null)
@@ -516,12 +516,12 @@ namespace ImageGear.ART
             return m_EllipseXML;
         }
 
-        internal override object GetImGearARTMarkXML()
+        internal override object GetState()
         {
             return GetImGearARTEllipseXML();
         }
 
-        internal override void DoRender(ImageGear.Display.ImGearPageDisplayHandler handler,
+        internal override void Draw(ImGearARTRenderingArgs handler,
             System.Drawing.Graphics graphics)
         {
             System.Drawing.Point offset = new System.Drawing.Point();
@@ -656,8 +656,8 @@ namespace ImageGear.ART
             return rect;
         }
 
-        internal override void DoRender(ISimpleAnnotator simpleAnnotator,
-            ImGearDisplayConversionInfo conversionInfo, ImGearARTAnnotatorWrapper wrapper)
+        internal override void Draw(ImGearARTMarkRenderer simpleAnnotator,
+            ImGearARTMarkRenderState conversionInfo, ImGearARTDrawingSurface wrapper)
         {
             if (simpleAnnotator != null)
             {
@@ -666,7 +666,7 @@ namespace ImageGear.ART
         }
 
         internal override ImGearARTMarkHitTest HitTest(ImGearDoublePoint point,
-            ImGearDisplayConversionInfo conversionInfo, ImGearARTAnnotatorWrapper wrapper, bool isSelected)
+            ImGearARTMarkRenderState conversionInfo, ImGearARTDrawingSurface wrapper, bool isSelected)
         {
             // With no static annotator set, every point reports OUTSIDE.
             if (ImGearARTPage.Annotator != null)
@@ -675,7 +675,7 @@ namespace ImageGear.ART
             return ImGearARTMarkHitTest.OUTSIDE;
         }
 
-        internal override void SetMarkType(ImGearARTMarkType type)
+        internal override void VersionInitialize(ImGearARTMarkType type)
         {
             m_EllipseXML.Mark.Type = (int)type;
         }
@@ -781,7 +781,7 @@ namespace ImageGear.ART
             return p.GetBounds();
         }
 
-        internal override void SaveChangesToXML()
+        internal override void ResetState()
         {
             if (m_EllipseXML != null && m_EllipseXML.Mark != null)
             {
@@ -791,7 +791,7 @@ namespace ImageGear.ART
             }
         }
 
-        internal override void UpdateEventHandlers(ImGearARTWrapper annotatorWrapper)
+        internal override void ApplyState(ImGearARTMarkStateData annotatorWrapper)
         {
             // Clears the cached annotator; handlers are restored only when saved data exists.
             m_annotator = null;

@@ -294,7 +294,7 @@ namespace ImageGear.ART
             }
         }
 
-        internal override void PrepareToSend(ImGearPageInfo pageInfo)
+        internal override void WriteToXml(ImGearARTMarkInfo pageInfo)
         {
             pageInfo.Bounds = ImGearARTUtilities.ConvertFromImGearARTPublicRectangle(m_encryptionXML.Bounds);
             ImResEncryptionData resImData = new ImResEncryptionData();
@@ -309,7 +309,7 @@ namespace ImageGear.ART
             return m_encryptionXML;
         }
 
-        internal override object GetImGearARTMarkXML()
+        internal override object GetState()
         {
             return GetImGearARTEncryptionXML();
         }
@@ -360,14 +360,14 @@ namespace ImageGear.ART
             }
         }
 
-        internal override void DoRender(ImageGear.Display.ImGearPageDisplayHandler handler,
+        internal override void Draw(ImGearARTRenderingArgs handler,
             System.Drawing.Graphics graphics)
         {
             // Nothing todo
         }
 
         internal override ImGearARTMarkHitTest HitTest(ImGearPoint point,
-            ImageGear.Display.ImGearPageDisplayHandler handler, bool isSelected)
+            ImGearARTRenderingArgs handler, bool isSelected)
         {
             // Converts the display point to image coordinates before testing it against the
             // bounds.
@@ -379,7 +379,7 @@ namespace ImageGear.ART
             return ImGearARTMarkHitTest.OUTSIDE;
         }
 
-        internal override void SetMarkType(ImGearARTMarkType type)
+        internal override void VersionInitialize(ImGearARTMarkType type)
         {
             m_encryptionXML.Mark.Type = (int)type;
         }
@@ -450,7 +450,7 @@ namespace ImageGear.ART
             return p.GetBounds();
         }
 
-        internal override void SaveChangesToXML()
+        internal override void ResetState()
         {
             if (m_encryptionXML != null && m_encryptionXML.Mark != null)
             {
@@ -459,7 +459,7 @@ namespace ImageGear.ART
             }
         }
 
-        internal override void UpdateEventHandlers(ImGearARTWrapper annotatorWrapper)
+        internal override void ApplyState(ImGearARTMarkStateData annotatorWrapper)
         {
             m_annotator = null;
             if (m_encryptionXML != null)

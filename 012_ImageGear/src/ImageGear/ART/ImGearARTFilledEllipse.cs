@@ -236,25 +236,25 @@ namespace ImageGear.ART
 		}
         
         //====================================================================
-        internal override void ReapplyAppearance(ImGearARTAppearance appearance)
+        internal override void WriteToXml(ImGearARTMarkInfo appearance)
         {
-            mEllipse.ReapplyAppearance(appearance);
+            mEllipse.WriteToXml(appearance);
         }
 
 		//====================================================================
-        internal override Object GetMarkRepresentationInternal()
+        internal override Object GetState()
         {
-            return mEllipse.GetMarkRepresentationInternal();
+            return mEllipse.GetState();
         }
 
         //====================================================================
-        internal override void DrawInternal(ImGearPageDrawInfo pageDrawInfo, Graphics graphics)
+        internal override void Draw(ImGearARTRenderingArgs pageDrawInfo, Graphics graphics)
         {
-            mEllipse.DrawInternal(pageDrawInfo, graphics);
+            mEllipse.Draw(pageDrawInfo, graphics);
         }
 
         //====================================================================
-        internal override void ReapplyShortcutInformation(ImGearARTMarkType oldType)
+        internal override void VersionInitialize(ImGearARTMarkType oldType)
         {
 			// does nothing for derived ellipse
         }
@@ -323,15 +323,15 @@ namespace ImageGear.ART
         }
 
         //====================================================================
-        internal override void PrepareForSaveInternal()
+        internal override void ResetState()
         {
-            mEllipse.PrepareForSaveInternal();
+            mEllipse.ResetState();
         }
 
         //====================================================================
-        internal override void ReconstructInternal(ImGearARTMarkCollection markCollection)
+        internal override void ApplyState(ImGearARTMarkStateData markCollection)
         {
-            mEllipse.ReconstructInternal(markCollection);
+            mEllipse.ApplyState(markCollection);
         }
 	}
 }

@@ -261,25 +261,25 @@ namespace ImageGear.ART
         }
 
         //====================================================================
-        internal override void ReapplyAppearance(ImGearARTAppearance appearance)
+        internal override void WriteToXml(ImGearARTMarkInfo appearance)
         {
-			mPolygon.ReapplyAppearance(appearance);
+			mPolygon.WriteToXml(appearance);
         }
 
         //====================================================================
-        internal override Object GetMarkRepresentationInternal()
+        internal override Object GetState()
         {
-            return mPolygon.GetMarkRepresentationInternal();
+            return mPolygon.GetState();
         }
 
         //====================================================================
-        internal override void DrawInternal(ImGearPageDrawInfo pageDrawInfo, Graphics graphics)
+        internal override void Draw(ImGearARTRenderingArgs pageDrawInfo, Graphics graphics)
         {
-            mPolygon.DrawInternal(pageDrawInfo, graphics);
+            mPolygon.Draw(pageDrawInfo, graphics);
         }
 
         //====================================================================
-		internal override void ReapplyShortcutInformation(ImGearARTMarkType oldType)
+		internal override void VersionInitialize(ImGearARTMarkType oldType)
 		{
 			//Nothing to do for polygon
 		}
@@ -340,15 +340,15 @@ namespace ImageGear.ART
         }
 
         //====================================================================
-        internal override void PrepareForSaveInternal()
+        internal override void ResetState()
         {
-            mPolygon.PrepareForSaveInternal();
+            mPolygon.ResetState();
         }
 
         //====================================================================
-        internal override void ReconstructInternal(ImGearARTMarkCollection markCollection)
+        internal override void ApplyState(ImGearARTMarkStateData markCollection)
         {
-            mPolygon.ReconstructInternal(markCollection);
+            mPolygon.ApplyState(markCollection);
         }
 
     }

@@ -229,25 +229,25 @@ namespace ImageGear.ART
         }
 
         //====================================================================
-        internal override void ReapplyAppearance(ImGearARTAppearance appearance)
+        internal override void WriteToXml(ImGearARTMarkInfo appearance)
         {
-            mRect.ReapplyAppearance(appearance);   
+            mRect.WriteToXml(appearance);   
         }
 
         //====================================================================
-        internal override Object GetMarkRepresentationInternal()
+        internal override Object GetState()
         {
-            return mRect.GetMarkRepresentationInternal();
+            return mRect.GetState();
         }
 
         //====================================================================
-        internal override void DrawInternal(ImGearPageDrawInfo pageDrawInfo, Graphics graphics)
+        internal override void Draw(ImGearARTRenderingArgs pageDrawInfo, Graphics graphics)
         {
-            mRect.DrawInternal(pageDrawInfo, graphics);
+            mRect.Draw(pageDrawInfo, graphics);
         }
 
         //====================================================================
-		internal override void ReapplyShortcutInformation(ImGearARTMarkType oldType)
+		internal override void VersionInitialize(ImGearARTMarkType oldType)
 		{
 			//Nothing to do for rectangle
 		}
@@ -312,15 +312,15 @@ namespace ImageGear.ART
         }
 
         //====================================================================
-        internal override void PrepareForSaveInternal()
+        internal override void ResetState()
         {
-            mRect.PrepareForSaveInternal();
+            mRect.ResetState();
         }
 
         //====================================================================
-        internal override void ReconstructInternal(ImGearARTMarkCollection markCollection)
+        internal override void ApplyState(ImGearARTMarkStateData markCollection)
         {
-            mRect.ReconstructInternal(markCollection);
+            mRect.ApplyState(markCollection);
         }
 
     }

@@ -276,9 +276,9 @@ namespace ImageGear.ART
         /// This method is used by the Artisan runtime and should not be called or implemented in user code.
         /// </summary>
         /// <id>3280FDA8-935D-4D7A-9F1A-065F4C457A50</id>
-        internal override void Acquire(Licensing.ImGearLockCookie cookie)
+        internal override void WriteToXml(ImGearARTMarkInfo cookie)
         {
-            _implementation.Acquire(cookie);
+            _implementation.WriteToXml(cookie);
 
             // The flag is set again after Acquire, so in legacy mode the mark stays a highlighter
             // after the inner shape takes the cookie.
@@ -291,19 +291,19 @@ namespace ImageGear.ART
         /// <summary>Returns the object that was passed as the owner to the ImGearPageDisplay.ImGearARTPane.AddMark method.</summary>
         /// <returns>An ImGearART object.</returns>
         /// <id>FAB6E9DE-DFA1-404D-BF28-FE24D2F88745</id>
-        internal override object GetOwner()
+        internal override object GetState()
         {
-            return _implementation.GetOwner();
+            return _implementation.GetState();
         }
 
         /// <id>abbafb3b-b6b6-409b-b442-8aaaf29303d1</id>
-        internal override void Draw(ImGearARTGDI gdi, Graphics dc)
+        internal override void Draw(ImGearARTRenderingArgs gdi, Graphics dc)
         {
             _implementation.Draw(gdi, dc);
         }
 
         /// <id>81c736ba-8094-4d46-ba8d-3ebdd5bd1dda</id>
-        internal override void SetType(ImGearARTMarkType type)
+        internal override void VersionInitialize(ImGearARTMarkType type)
         {
         }
 
@@ -439,15 +439,15 @@ namespace ImageGear.ART
         #endregion methods
 
         /// <id>54c2d455-e379-4905-b19f-ca2b97a255a6</id>
-        internal override void ClearSelectionPoints()
+        internal override void ResetState()
         {
-            _implementation.ClearSelectionPoints();
+            _implementation.ResetState();
         }
 
         /// <id>d067c121-abe1-4721-9320-a9c0e3f9e96b</id>
-        internal override void FillSelectionPoints(GDIPath path)
+        internal override void ApplyState(ImGearARTMarkStateData path)
         {
-            _implementation.FillSelectionPoints(path);
+            _implementation.ApplyState(path);
         }
     }
 }

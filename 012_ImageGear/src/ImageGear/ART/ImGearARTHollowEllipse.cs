@@ -329,28 +329,28 @@ namespace ImageGear.ART
         }
 
         /// <id>848d7d56-7d35-4058-aee0-0a5386face8c</id>
-        internal override void Acquire(Licensing.ImGearLockCookie cookie)
+        internal override void WriteToXml(ImGearARTMarkInfo cookie)
         {
             // This hands the cookie to the inner ellipse with no rights check.
-            _implementation.Acquire(cookie);
+            _implementation.WriteToXml(cookie);
         }
 
         /// <summary>Returns the object that was passed as the owner to the ImGearPageDisplay.ImGearARTPane.AddMark method.</summary>
         /// <returns>An ImGearART object.</returns>
         /// <id>FAB6E9DE-DFA1-404D-BF28-FE24D2F88745</id>
-        internal override object GetOwner()
+        internal override object GetState()
         {
-            return _implementation.GetOwner();
+            return _implementation.GetState();
         }
 
         /// <id>C15A6F68-9E16-45E7-AD39-F7D32009CFB2</id>
-        internal override void Draw(ImGearARTGDI gdi, Graphics dc)
+        internal override void Draw(ImGearARTRenderingArgs gdi, Graphics dc)
         {
             _implementation.Draw(gdi, dc);
         }
 
         /// <id>BA7DA2D7-6430-429C-9401-B1C2FEADDEAB</id>
-        internal override void SetType(ImGearARTMarkType type)
+        internal override void VersionInitialize(ImGearARTMarkType type)
         {
         }
 
@@ -494,15 +494,15 @@ namespace ImageGear.ART
         #endregion methods
 
         /// <id>54c2d455-e379-4905-b19f-ca2b97a255a6</id>
-        internal override void ClearSelectionPoints()
+        internal override void ResetState()
         {
-            _implementation.ClearSelectionPoints();
+            _implementation.ResetState();
         }
 
         /// <id>d067c121-abe1-4721-9320-a9c0e3f9e96b</id>
-        internal override void FillSelectionPoints(GDIPath path)
+        internal override void ApplyState(ImGearARTMarkStateData path)
         {
-            _implementation.FillSelectionPoints(path);
+            _implementation.ApplyState(path);
         }
     }
 }

@@ -390,16 +390,16 @@ namespace ImageGear.ART
 		#endregion
 
 		#region protected ImGearARTMarkImplementation overrides
-		internal override void AttachMarkImpl(ImGearARTMarkImplementation marks)
+		internal override void WriteToXml(ImGearARTMarkInfo marks)
 		{
-			m_polygon.AttachMarkImpl(marks);
+			m_polygon.WriteToXml(marks);
 		}
 
-		internal override object GetMark()
+		internal override object GetState()
 		{
-			return m_polygon.GetMark();
+			return m_polygon.GetState();
 		}
-		internal override void DrawMark(ImGearARTMarkRenderContext renderingCtx, System.Drawing.Graphics graphics)
+		internal override void Draw(ImGearARTRenderingArgs renderingCtx, System.Drawing.Graphics graphics)
 		{
 			// The join style is set on every draw because the appearance mode can change between
 			// draws; legacy mode uses round joins and the current mode uses miter joins.
@@ -407,10 +407,10 @@ namespace ImageGear.ART
 				m_polygon.JoinStyle = ImGearARTJoinStyle.Round;
 			else
 				m_polygon.JoinStyle = ImGearARTJoinStyle.Miter;
-			m_polygon.DrawMark(renderingCtx, graphics);
+			m_polygon.Draw(renderingCtx, graphics);
 		}
 
-		internal override void SetType(ImGearARTMarkType type)
+		internal override void VersionInitialize(ImGearARTMarkType type)
 		{
 			//just a hollow polygon...
 		}
@@ -477,13 +477,13 @@ namespace ImageGear.ART
 		}
     #endregion
 
-		internal override void SaveXMLUserData()
+		internal override void ResetState()
 		{
-			this.m_polygon.SaveXMLUserData();
+			this.m_polygon.ResetState();
 		}
-		internal override void LoadXMLUserData(ImGearARTMarkCollection marks)
+		internal override void ApplyState(ImGearARTMarkStateData marks)
 		{
-			this.m_polygon.LoadXMLUserData(marks);
+			this.m_polygon.ApplyState(marks);
 		}
 	}
 }

@@ -325,21 +325,21 @@ namespace ImageGear.ART
 
 		#endregion
 		#region protected ImGearARTMarkImplementation overrides
-		internal override void AttachMarkImpl(ImGearARTMarkImplementation marks)
+		internal override void WriteToXml(ImGearARTMarkInfo marks)
 		{
-			m_rectangle.AttachMarkImpl(marks);
+			m_rectangle.WriteToXml(marks);
 		}
 
-		internal override object GetMark()
+		internal override object GetState()
 		{
-			return m_rectangle.GetMark();
+			return m_rectangle.GetState();
 		}
-		internal override void DrawMark(ImGearARTMarkRenderContext renderingCtx, System.Drawing.Graphics graphics)
+		internal override void Draw(ImGearARTRenderingArgs renderingCtx, System.Drawing.Graphics graphics)
 		{	
     	m_rectangle.DrawMark(renderingCtx, graphics);
 		}
 
-		internal override void SetType(ImGearARTMarkType type)
+		internal override void VersionInitialize(ImGearARTMarkType type)
 		{
 			//just a hollow rectangle...
 		}
@@ -409,13 +409,13 @@ namespace ImageGear.ART
 		}
     #endregion
 
-		internal override void SaveXMLUserData()
+		internal override void ResetState()
 		{
-			this.m_rectangle.SaveXMLUserData();
+			this.m_rectangle.ResetState();
 		}
-		internal override void LoadXMLUserData(ImGearARTMarkCollection marks)
+		internal override void ApplyState(ImGearARTMarkStateData marks)
 		{
-			this.m_rectangle.LoadXMLUserData(marks);
+			this.m_rectangle.ApplyState(marks);
 		}
 	}
 }

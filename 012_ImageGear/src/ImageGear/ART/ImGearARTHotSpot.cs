@@ -275,7 +275,7 @@ namespace ImageGear.ART
 		}
 		#endregion
 		#region protected ImGearARTMarkImplementation overrides
-		internal override void AttachMarkImpl(ImGearARTMarkImplementation marks)
+		internal override void WriteToXml(ImGearARTMarkInfo marks)
 		{
 			// This is the reverse of the implementation constructor: any opacity below 255 is
 			// stored as the highlighter flag, and the exact opacity value is not carried over.
@@ -291,12 +291,12 @@ namespace ImageGear.ART
 			return m_hotSpotXML;
 		}
 
-		internal override object GetMark()
+		internal override object GetState()
 		{
 			return _GetMark();
 		}
 
-		internal override void DrawMark(ImGearARTMarkRenderContext renderingCtx, System.Drawing.Graphics graphics)
+		internal override void Draw(ImGearARTRenderingArgs renderingCtx, System.Drawing.Graphics graphics)
 		{
 			// Bounds are rebuilt from X, Y, Width and Height, each of which checks View rights
 			// while drawing.
@@ -317,7 +317,7 @@ namespace ImageGear.ART
 			}
 		}
 
-		internal override void SetType(ImGearARTMarkType type)
+		internal override void VersionInitialize(ImGearARTMarkType type)
 		{
 			m_hotSpotXML.Mark.Type = (int)type;
 		}
@@ -412,7 +412,7 @@ namespace ImageGear.ART
 		}
     #endregion
 
-		internal override void SaveXMLUserData()
+		internal override void ResetState()
 		{
 			// User data is written only when both the XML object and its mark record exist;
 			// otherwise the save does nothing.
@@ -423,7 +423,7 @@ namespace ImageGear.ART
 				SaveXMLMarkData(this.m_hotSpotXML.Mark);
 			}
 		}
-		internal override void LoadXMLUserData(ImGearARTMarkCollection marks)
+		internal override void ApplyState(ImGearARTMarkStateData marks)
 		{
 			// Existing user data is cleared first, so a mark loaded with empty or missing data
 			// ends up with no user data instead of a stale value.

@@ -901,7 +901,7 @@ namespace ImageGear.ART
 		///////////////////////////////////////////////////////////////////////
 
         // Store bounds and orientation settings to the record
-        internal override void SaveToRecord(IART.ARTImageRecord imageRecord)
+        internal override void WriteToXml(ImGearARTMarkInfo imageRecord)
         {
             imageRecord.Bounds = ARTXmlConverter.ToRectangle(m_artXML.Bounds);
             IART.ARTImageOrientation orientationCfg = new IART.ARTImageOrientation();
@@ -947,7 +947,7 @@ namespace ImageGear.ART
             return m_artXML;
         }
 
-        internal override object GetXMLObject()
+        internal override object GetState()
         {
             return GetImageXML();
         }
@@ -1033,7 +1033,7 @@ namespace ImageGear.ART
 		///////////////////////////////////////////////////////////////////////
 
         // Implement the OnPaint method.
-        internal override void OnPaint(ImGearARTRenderParam artRenderParam, Graphics graph)
+        internal override void Draw(ImGearARTRenderingArgs artRenderParam, Graphics graph)
         {
             Rectangle artImageRectangle = artRenderParam.DocViewerConvOut.GetArtBmpRectOnDevice(Bounds);
 
@@ -1156,7 +1156,7 @@ namespace ImageGear.ART
             }
         }
 
-        internal override void OnDoubleBuffPaint(ImGearARTDisplay artDisplay, ImGearARTRenderParam artRenderParam, ImGearPaintDC paintDC)
+        internal override void Draw(ImGearARTMarkRenderer artDisplay, ImGearARTMarkRenderState artRenderParam, ImGearARTDrawingSurface paintDC)
         {
             if (artDisplay != null)
             {
@@ -1166,7 +1166,7 @@ namespace ImageGear.ART
 
         // Implement the HitTest method
         // This function calculates if a point is in the image mark based on current rectangle.
-        internal override ImGearARTMarkHitTest OnHitTest(ImGearPoint viewerPoint, ImGearARTRenderParam artRenderParam, bool bFast)
+        internal override ImGearARTMarkHitTest HitTest(ImGearPoint viewerPoint, ImGearARTRenderingArgs artRenderParam, bool bFast)
         {
             // Convert the coordinates
             ImGearPoint pointOnBmp = artRenderParam.DocViewerConvOut.GetArtBmpPointOnDevice(viewerPoint);
@@ -1179,7 +1179,7 @@ namespace ImageGear.ART
         }
 
         // Set inner type
-        internal override void SetBaseType(ImGearARTMarkType imGearARTMarkType)
+        internal override void VersionInitialize(ImGearARTMarkType imGearARTMarkType)
         {
             m_artXML.Mark.Type = (int)imGearARTMarkType;
         }
@@ -1296,7 +1296,7 @@ namespace ImageGear.ART
         // Call back functions region
         ///////////////////////////////////////////////////////////////////////
         
-        internal override void OnSetObject()
+        internal override void ResetState()
         {
             if (m_artXML != null)
             {
@@ -1314,7 +1314,7 @@ namespace ImageGear.ART
             }
         }
 
-        internal override void OnGetObject(ImGearARTLoadContext loadContext)
+        internal override void ApplyState(ImGearARTMarkStateData loadContext)
         {
             this.Tag = null;
 

@@ -412,9 +412,9 @@ namespace ImageGear.ART
         /// The base image writes its own data first. The page link is then added as a separate
         /// event, tagged through DE.B(4014).
         /// </summary>
-        internal override void PrepareForSerialize(MC info)
+        internal override void WriteToXml(ImGearARTMarkInfo info)
         {
-            baseImage.PrepareForSerialize(info);
+            baseImage.WriteToXml(info);
 
             JC il = new JC();
             il._page = Page;
@@ -422,25 +422,25 @@ namespace ImageGear.ART
             info.AddEvent(DE.B(4014), il);
         }
 
-        internal override object GetForSerializeData()
+        internal override object GetState()
         {
-            return baseImage.GetForSerializeData();
+            return baseImage.GetState();
         }
 
-        internal override void DrawTempReadOnly(MB curTransInfo, Graphics gr)
+        internal override void Draw(ImGearARTRenderingArgs curTransInfo, Graphics gr)
         {
-            baseImage.DrawTempReadOnly(curTransInfo, gr);
+            baseImage.Draw(curTransInfo, gr);
         }
 
-        internal override ImGearARTMarkHitTest Contains(ImGearPoint pt, MB curTransInfo, bool noSize)
+        internal override ImGearARTMarkHitTest HitTest(ImGearPoint pt, ImGearARTRenderingArgs curTransInfo, bool noSize)
         {
-            return baseImage.Contains(pt, curTransInfo, noSize);
+            return baseImage.HitTest(pt, curTransInfo, noSize);
         }
 
         /// <summary>
         /// Accepts any mark type without checks.
         /// </summary>
-        internal override void CheckType(ImGearARTMarkType type)
+        internal override void VersionInitialize(ImGearARTMarkType type)
         {
         }
         #endregion
@@ -544,14 +544,14 @@ namespace ImageGear.ART
             return baseImage.GetRenderBounds(pageDisplay);
         }
 
-        internal override void DrawTemp(NB p)
+        internal override void ApplyState(ImGearARTMarkStateData p)
         {
-            baseImage.DrawTemp(p);
+            baseImage.ApplyState(p);
         }
 
-        internal override void GetData()
+        internal override void ResetState()
         {
-            baseImage.GetData();
+            baseImage.ResetState();
         }
 
         #endregion

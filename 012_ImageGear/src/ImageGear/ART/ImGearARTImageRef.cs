@@ -405,11 +405,11 @@ namespace ImageGear.ART
         #endregion
 
         #region System methods
-        internal override void PrepareForSerialize(MC info)
+        internal override void WriteToXml(ImGearARTMarkInfo info)
         {
             // The base image data is written first. The file name follows as its own event, tagged
             // through DE.B(4173).
-            baseImage.PrepareForSerialize(info);
+            baseImage.WriteToXml(info);
             // A null or empty file name writes no file-name event.
             if (FileName != null && FileName.Length > 0)
             {
@@ -419,26 +419,26 @@ namespace ImageGear.ART
             }
         }
 
-        internal override object GetForSerializeData()
+        internal override object GetState()
         {
-            return baseImage.GetForSerializeData();
+            return baseImage.GetState();
         }
 
 
-        internal override void DrawTempReadOnly(MB curTransInfo, Graphics gr)
+        internal override void Draw(ImGearARTRenderingArgs curTransInfo, Graphics gr)
         {
-            baseImage.DrawTempReadOnly(curTransInfo, gr);
+            baseImage.Draw(curTransInfo, gr);
         }
 
-        internal override ImGearARTMarkHitTest Contains(ImGearPoint pt, MB curTransInfo, bool noSize)
+        internal override ImGearARTMarkHitTest HitTest(ImGearPoint pt, ImGearARTRenderingArgs curTransInfo, bool noSize)
         {
-            return baseImage.Contains(pt, curTransInfo, noSize);
+            return baseImage.HitTest(pt, curTransInfo, noSize);
         }
 
         /// <summary>
         /// Accepts any mark type without checks.
         /// </summary>
-        internal override void CheckType(ImGearARTMarkType type)
+        internal override void VersionInitialize(ImGearARTMarkType type)
         {
         }
         #endregion
@@ -542,14 +542,14 @@ namespace ImageGear.ART
             return baseImage.GetRenderBounds(pageDisplay);
         }
 
-        internal override void DrawTemp(NB p)
+        internal override void ApplyState(ImGearARTMarkStateData p)
         {
-            baseImage.DrawTemp(p);
+            baseImage.ApplyState(p);
         }
 
-        internal override void GetData()
+        internal override void ResetState()
         {
-            baseImage.GetData();
+            baseImage.ResetState();
         }
 
         #endregion

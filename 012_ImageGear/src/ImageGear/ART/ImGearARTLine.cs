@@ -590,7 +590,7 @@ namespace ImageGear.ART
         /// Writes this line into a legacy mark. Points are stored relative to the bounds corner,
         /// which reverses the offset applied in the legacy constructor.
         /// </summary>
-        internal override void FillLegacyMark(ARTMark artMark)
+        internal override void WriteToXml(ImGearARTMarkInfo artMark)
         {
             artMark.Bounds = Utils.ConvertFromXMLRectangle(_line.Bounds);
             artMark.Color = new ImGearRGBQuad (Color);
@@ -651,7 +651,7 @@ namespace ImageGear.ART
             return _line;
         }
 
-        internal override object GetMarkXMLConverterInternal()
+        internal override object GetState()
         {
             return GetMarkXMLConverter();
         }
@@ -661,7 +661,7 @@ namespace ImageGear.ART
         /// separate bitmap lets opacity be applied through a colour matrix, and lets a highlighter
         /// be blended with the page background.
         /// </summary>
-        internal override void DrawOnGraphics(MarkDrawOnGraphicsArgs markDrawOnGraphicsArgs, Graphics g)
+        internal override void Draw(ImGearARTRenderingArgs markDrawOnGraphicsArgs, Graphics g)
         {
             // In bound-to-bitmap mode the graphics object already represents the mark's own area,
             // so the mark is drawn directly with no offset and no transparency pass.
@@ -1112,7 +1112,7 @@ namespace ImageGear.ART
             return p1;
         }
 
-        internal override void ExecuteHittest(IImGearMarkHitTest markHitTest, ImGearARTAccessRights accessRights, ImGearARTMarkModificationMode allowedModificationMode)
+        internal override void Draw(ImGearARTMarkRenderer markHitTest, ImGearARTMarkRenderState accessRights, ImGearARTDrawingSurface allowedModificationMode)
         {
             if (markHitTest != null)
             {
@@ -1162,13 +1162,13 @@ namespace ImageGear.ART
         }
         #endregion
 
-        internal override void SetMarkTypeByOpacity(ImGearARTMarkType markType)
+        internal override void VersionInitialize(ImGearARTMarkType markType)
         {
             _line.Mark.Type = (int)markType;
         }
 
-        internal override ImGearARTMarkHitTest CanModify(ImGearDoublePoint hitPoint, ImGearARTAccessRights accessRights,
-            ImGearARTMarkModificationMode allowedModificationMode, bool isFirstClickForSelectMarkProcess)
+        internal override ImGearARTMarkHitTest HitTest(ImGearDoublePoint hitPoint, ImGearARTMarkRenderState accessRights,
+            ImGearARTDrawingSurface allowedModificationMode, bool isFirstClickForSelectMarkProcess)
         {
             if (ImGearARTPage.MarkHitTest != null )
             {
@@ -1327,7 +1327,7 @@ namespace ImageGear.ART
         /// <summary>
         /// get binary representation of the ART Mark
         /// </summary>        
-        internal override void WriteInternal()
+        internal override void ResetState()
         {            
             if (_line != null)
             {
@@ -1347,7 +1347,7 @@ namespace ImageGear.ART
         /// </summary>
         /// <param name="pageDisplay">the page display context</param>
         [CLSCompliant(false)]
-        internal override void ReadInternal(ImGearPageDisplay pageDisplay)
+        internal override void ApplyState(ImGearARTMarkStateData pageDisplay)
         {
             _bhelper = null;            
             if (_line != null)

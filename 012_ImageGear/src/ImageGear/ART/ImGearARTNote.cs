@@ -535,9 +535,9 @@ namespace ImageGear.ART
 		/// This writes the note's state into the mark data record by delegating entirely to the
 		/// text mark.
 		/// </summary>
-		internal override void AC(A.MC markData)
+		internal override void WriteToXml(ImGearARTMarkInfo markData)
 		{
-			textMark.AC(markData);
+			textMark.WriteToXml(markData);
 		} // ImGearARTNote / AC
 
 
@@ -548,9 +548,9 @@ namespace ImageGear.ART
 		/// The returned object comes from the text mark, so a saved note stores the text mark's
 		/// data.
 		/// </summary>
-		internal override object TB()
+		internal override object GetState()
 		{
-			return textMark.TB();
+			return textMark.GetState();
 		} // ImGearARTNote / TB
 
 
@@ -560,9 +560,9 @@ namespace ImageGear.ART
 		/// Drawing is left to the text mark. The note's fill, border and padding were all set on it
 		/// at construction.
 		/// </summary>
-		internal override void UB(A.MB context, Graphics graphics)
+		internal override void Draw(ImGearARTRenderingArgs context, Graphics graphics)
 		{
-			textMark.UB(context, graphics);
+			textMark.Draw(context, graphics);
 		} // ImGearARTNote / UB
 
 
@@ -570,7 +570,7 @@ namespace ImageGear.ART
 		/// <summary>
 		/// This is intentionally empty: a note does not store a changed mark type.
 		/// </summary>
-		internal override void VB(ImGearARTMarkType markType)
+		internal override void VersionInitialize(ImGearARTMarkType markType)
 		{
 		} // ImGearARTNote / VB
 
@@ -780,18 +780,18 @@ namespace ImageGear.ART
 
 
 
-		internal override void XB()
+		internal override void ResetState()
 		{
 			// Saving and restoring of the note's extra data are handled by the text mark.
-			textMark.XB();
+			textMark.ResetState();
 		} // ImGearARTNote / XB
 
 
 
 
-		internal override void YB(A.NB data)
+		internal override void ApplyState(ImGearARTMarkStateData data)
 		{
-			textMark.YB(data);
+			textMark.ApplyState(data);
 		} // ImGearARTNote / YB
 
 

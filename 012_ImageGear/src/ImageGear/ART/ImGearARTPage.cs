@@ -505,7 +505,7 @@ namespace ImageGear.ART
         /// <param name="mode">Specifies what marks to burn in</param>
         /// <param name="groupIndices">Specifies the groups from which to burn marks</param>
         internal void BurnInMarks(ImGearPage image, Bitmap bitmap, IImGearScrollableView pageView, ImGearPageDisplay pageDisplay,
-            ImGearMemoryHandle memoryHandle, ImGearARTBurnInOptions mode, int[]groupIndices)
+            A.HAB memoryHandle, ImGearARTBurnInOptions mode, int[]groupIndices)
         {
             int offsetLeft = 0;
             int offsetTop = 0;
@@ -571,12 +571,12 @@ namespace ImageGear.ART
         /// <summary>
         /// Draws the marks of the page.
         /// </summary>
-        internal override void DrawMarks(IImGearScrollableView pageView, ImGearPageDisplay pageDisplay, ImGearMemoryHandleBase memoryHandleBase,
+        internal override void HB(IImGearScrollableView pageView, ImGearPageDisplay pageDisplay, A.MBB memoryHandleBase,
             int offsetLeft, int offsetTop, int width, int height, bool highQuality, object context, int drawingPass)
         {
             // Nothing is drawn unless the handle is an ImGearMemoryHandle.
-            if (!(memoryHandleBase is ImGearMemoryHandle)) return;
-            ImGearMemoryHandle mH = memoryHandleBase as ImGearMemoryHandle;
+            if (!(memoryHandleBase is A.HAB)) return;
+            A.HAB mH = memoryHandleBase as A.HAB;
             ImGearCoordsConvertToDevicePointsStrategy imageConv = new ImGearImageCoordsConverter(
                 pageView, pageDisplay, this, mH.Graphics, offsetLeft, offsetTop);
             // Marks in image coordinates follow the image transform, and all others use control
@@ -672,17 +672,17 @@ namespace ImageGear.ART
         /// <summary>
         /// Draws the marks of the page that fall into the clip rectangle.
         /// </summary>
-        internal override void DrawMarksInRectangle(IImGearScrollableView pageView, ImGearPageDisplay pageDisplay,
-            ImGearMemoryHandleBase drawingHandleBase, ImGearMemoryHandleBase coordsHandleBase, int offsetLeft, int offsetTop,
+        internal override void IB(IImGearScrollableView pageView, ImGearPageDisplay pageDisplay,
+            A.MBB drawingHandleBase, A.MBB coordsHandleBase, int offsetLeft, int offsetTop,
             bool highQuality, object context, int drawingPass, IImGearRectangle clipRectangle)
         {
-            if (!(drawingHandleBase is ImGearMemoryHandle) || !(coordsHandleBase is ImGearMemoryHandle)) return;
+            if (!(drawingHandleBase is A.HAB) || !(coordsHandleBase is A.HAB)) return;
             // The caller's rectangle is copied before being offset, so the caller's instance is
             // left unchanged.
             clipRectangle = new ImGearRectangle(clipRectangle);
             clipRectangle.Offset(offsetLeft, offsetTop);
-            ImGearMemoryHandle drawingHandle = drawingHandleBase as ImGearMemoryHandle;
-            ImGearMemoryHandle coordsHandle = coordsHandleBase as ImGearMemoryHandle;
+            A.HAB drawingHandle = drawingHandleBase as A.HAB;
+            A.HAB coordsHandle = coordsHandleBase as A.HAB;
             ImGearCoordsConvertToDevicePointsStrategy imageConv = new ImGearImageCoordsConverter(
                 pageView, pageDisplay, this, coordsHandle.Graphics, offsetLeft, offsetTop);
             ImGearCoordsConvertToDevicePointsStrategy placementConv = new ImGearControlCoordsConverter(
@@ -1015,7 +1015,7 @@ namespace ImageGear.ART
         public int HitTest(ImGearPoint devicePoint, IImGearScrollableView pageView, ImGearPageDisplay pageDisplay, Graphics graphics,
             int offsetLeft, int offsetTop)
         {
-            ImGearMemoryHandle mH = new ImGearMemoryHandle(graphics, pageView);
+            A.HAB mH = new A.HAB(graphics, pageView);
             return HitTest(devicePoint, pageView, pageDisplay, mH, offsetLeft, offsetTop);
         }
         /// <summary>
@@ -1025,7 +1025,7 @@ namespace ImageGear.ART
         /// <param name="offsetTop">Y-coord of page left upper corner</param>
         /// <returns>Mark ID </returns>
         internal int HitTest(ImGearPoint devicePoint, IImGearScrollableView pageView, ImGearPageDisplay pageDisplay, 
-            ImGearMemoryHandle mH, int offsetLeft, int offsetTop)
+            A.HAB mH, int offsetLeft, int offsetTop)
         {
             CheckAccess(ImGearARTAccessRights.View);
 

@@ -471,26 +471,26 @@ namespace ImageGear.ART
         /// <summary>
         /// Storing to mark data is delegated entirely to the text mark.
         /// </summary>
-        internal override void AC(A.MC markData)
+        internal override void WriteToXml(ImGearARTMarkInfo markData)
         {
-            textMark.AC(markData);
+            textMark.WriteToXml(markData);
         } // ImGearARTPinUpText / AC
 
 
 
 
 
-        internal override object TB()
+        internal override object GetState()
         {
             // The saved form is the text mark's own data, so it must carry the actual type set in
             // the constructors.
-            return textMark.TB();
+            return textMark.GetState();
         } // ImGearARTPinUpText / TB
 
 
 
 
-        internal override void UB(A.MB context, Graphics graphics)
+        internal override void Draw(ImGearARTRenderingArgs context, Graphics graphics)
         {
             // Padding is recomputed on every draw, not at construction, so switching the
             // appearance mode takes effect on the next paint.
@@ -506,7 +506,7 @@ namespace ImageGear.ART
                 textMark.Padding = new ImGearARTThickness(0);
             } // else
             // The text mark is drawn only after padding is set, so layout uses the current mode.
-            textMark.UB(context, graphics);
+            textMark.Draw(context, graphics);
 
         } // ImGearARTPinUpText / UB
 
@@ -515,7 +515,7 @@ namespace ImageGear.ART
         /// <summary>
         /// This is empty because a pin-up text keeps its fixed type.
         /// </summary>
-        internal override void VB(ImGearARTMarkType markType)
+        internal override void VersionInitialize(ImGearARTMarkType markType)
         {
         } // ImGearARTPinUpText / VB
 
@@ -670,19 +670,19 @@ namespace ImageGear.ART
 
 
 
-        internal override void XB()
+        internal override void ResetState()
         {
             // Persisting the extra data is delegated to the text mark.
-            textMark.XB();
+            textMark.ResetState();
             
         } // ImGearARTPinUpText / XB
 
 
 
 
-        internal override void YB(A.NB data)
+        internal override void ApplyState(ImGearARTMarkStateData data)
         {
-            textMark.YB(data);
+            textMark.ApplyState(data);
         } // ImGearARTPinUpText / YB
 
 

@@ -355,7 +355,7 @@ namespace ImageGear.ART
 		#endregion Properties
 		#region Methods
 
-		internal override void AC(A.MC markData)
+		internal override void WriteToXml(ImGearARTMarkInfo markData)
 		{
 			// Only the top-left of the bounds is read back by the data constructor.
 			markData.OB = Bounds;
@@ -376,7 +376,7 @@ namespace ImageGear.ART
 
 
 
-		internal override object TB()
+		internal override object GetState()
 		{
 			return GetPointXml();
 		} // ImGearARTPoint / TB
@@ -385,7 +385,7 @@ namespace ImageGear.ART
 
 
 
-		internal override void UB(A.MB context, Graphics graphics)
+		internal override void Draw(ImGearARTRenderingArgs context, Graphics graphics)
 		{
 			ImGearPoint r = new ImGearPoint(X, Y);
 			Point p = context.E.T(r);
@@ -410,7 +410,7 @@ namespace ImageGear.ART
 
 
 
-		internal override void UB(A.J renderer, A.K view, A.G options)
+		internal override void Draw(ImGearARTMarkRenderer renderer, ImGearARTMarkRenderState view, ImGearARTDrawingSurface options)
 		{
 			// With no renderer nothing is drawn and no error is raised.
 			if (renderer != null)
@@ -420,7 +420,7 @@ namespace ImageGear.ART
 
 
 
-		internal override ImGearARTMarkHitTest WB(ImGearDoublePoint point, A.K view, A.G options, bool flag)
+		internal override ImGearARTMarkHitTest HitTest(ImGearDoublePoint point, ImGearARTMarkRenderState view, ImGearARTDrawingSurface options, bool flag)
 		{
 			// With no page-wide hit tester the point always reports OUTSIDE, so it cannot be hit.
 			if (ImGearARTPage.W != null)
@@ -431,7 +431,7 @@ namespace ImageGear.ART
 
 
 
-		internal override void VB(ImGearARTMarkType markType)
+		internal override void VersionInitialize(ImGearARTMarkType markType)
 		{
 			// The new type is written into the stored data, which is where the Type property reads
 			// from.
@@ -608,7 +608,7 @@ namespace ImageGear.ART
 
 
 
-		internal override void XB()
+		internal override void ResetState()
 		{
 			if (pointXml != null)
 			{
@@ -625,7 +625,7 @@ namespace ImageGear.ART
 
 
 
-		internal override void YB(A.NB data)
+		internal override void ApplyState(ImGearARTMarkStateData data)
 		{
 			// The base value is cleared first, so an absent or empty stored value leaves it null
 			// instead of stale.

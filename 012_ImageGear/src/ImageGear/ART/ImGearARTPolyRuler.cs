@@ -1219,12 +1219,12 @@ namespace ImageGear.ART
 			return _polyRuler;
 		}
 
-		internal override object GetData()
+		internal override object GetState()
 		{
 			return GetPolyRulerXML();
 		}
 
-		internal override void Draw(ImGearARTRenderParams renderParams, Graphics graphics)
+		internal override void Draw(ImGearARTRenderingArgs renderParams, Graphics graphics)
 		{
 			// While resizing, the mark is drawn straight onto the target with no offset and no
 			// opacity pass.
@@ -1742,7 +1742,7 @@ namespace ImageGear.ART
 			return totalLength;
 		}
 
-		internal override void ProcessData(ImGearARTLoadingContext context, ImGearARTHeadOrientationInfo orientationInfo, ImGearARTPageSettingsForRendering pageSettings)
+		internal override void Draw(ImGearARTMarkRenderer context, ImGearARTMarkRenderState orientationInfo, ImGearARTDrawingSurface pageSettings)
 		{
 			if (context != null)
 			{
@@ -1750,7 +1750,7 @@ namespace ImageGear.ART
 			}
 		}
 
-		internal override void UpdateGroup(ImGearARTMarkType group)
+		internal override void VersionInitialize(ImGearARTMarkType group)
 		{
 			// Only the stored mark type changes. The points and the style are kept.
 			_polyRuler.Mark.Type = (int)group;
@@ -1824,7 +1824,7 @@ namespace ImageGear.ART
 			}
 		}
 
-		internal override ImGearARTMarkHitTest HitTest(ImGearDoublePoint point, ImGearARTHeadOrientationInfo headOrientationInfo, ImGearARTPageSettingsForRendering pageSettings, bool testChildAutomation)
+		internal override ImGearARTMarkHitTest HitTest(ImGearDoublePoint point, ImGearARTMarkRenderState headOrientationInfo, ImGearARTDrawingSurface pageSettings, bool testChildAutomation)
 		{
 			if (ImGearARTPage.sm_GraphicalDisplay != null)
 			{
@@ -1835,7 +1835,7 @@ namespace ImageGear.ART
 			return ImGearARTMarkHitTest.OUTSIDE;
 		}
 
-		internal override void UpdateXmlBounds()
+		internal override void ResetState()
 		{
 			if (_polyRuler != null)
 			{
@@ -1852,7 +1852,7 @@ namespace ImageGear.ART
 
 		}
 
-		internal override void LoadXmlData(ImGearARTXmlLoadingContext context)
+		internal override void ApplyState(ImGearARTMarkStateData context)
 		{
 			// Earlier parsed user data is cleared first, so a mark with empty UserData does not
 			// keep stale values.

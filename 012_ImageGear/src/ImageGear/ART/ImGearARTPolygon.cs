@@ -556,7 +556,7 @@ namespace ImageGear.ART
 
         #region ImGearARTMark property overridings
 
-        internal override void FillMarkData(LegacyPolygonData aOutBO)
+        internal override void WriteToXml(ImGearARTMarkInfo aOutBO)
         {
             aOutBO.Bounds = ArtXmlConverter.ToRectangle(m_polygon.Bounds);
             // When there is both a fill and a border, the fill colour overwrites the border
@@ -607,13 +607,13 @@ namespace ImageGear.ART
         }
 
         //**************************************************************
-        internal override object GetBufferData()
+        internal override object GetState()
         {
             return XPolygon;
         }
 
         //**************************************************************
-        internal override void Render(RenderContext aPC, Graphics displayGraphics)
+        internal override void Draw(ImGearARTRenderingArgs aPC, Graphics displayGraphics)
         {
             if (aPC.Mode == RenderContext.RenderMode.Print)
             {
@@ -860,7 +860,7 @@ namespace ImageGear.ART
         #region Printing
 
         //**************************************************************
-        internal override void RenderWPF(WpfMarkRenderer aInPC, MarkTransform aInOutTrans, MarkPrinter aPrinter)
+        internal override void Draw(ImGearARTMarkRenderer aInPC, ImGearARTMarkRenderState aInOutTrans, ImGearARTDrawingSurface aPrinter)
         {
             if (aInPC != null)
             {
@@ -872,13 +872,13 @@ namespace ImageGear.ART
         #region Render update
 
         //**************************************************************
-        internal override void SaveMarkData(ImGearARTMarkType markType)
+        internal override void VersionInitialize(ImGearARTMarkType markType)
         {
             m_polygon.Mark.Type = (int)markType;
         }
 
         //**************************************************************
-        internal override void WriteBuffer()
+        internal override void ResetState()
         {
             if (m_polygon != null)
             {
@@ -894,7 +894,7 @@ namespace ImageGear.ART
         }
 
         //**************************************************************
-        internal override void RestoreMarkData(MarkRestoreContext aInMP)
+        internal override void ApplyState(ImGearARTMarkStateData aInMP)
         {
             // The cached page element is cleared so it is worked out again after a restore.
             m_pageElement = null;
@@ -916,8 +916,8 @@ namespace ImageGear.ART
         }
 
         //**************************************************************
-        internal override ImGearARTMarkHitTest TestMarkHit(
-            ImGearDoublePoint aInTestPoint, MarkTransform aInTrans, MarkPrinter aInPrinter, bool aInForProcessing)
+        internal override ImGearARTMarkHitTest HitTest(
+            ImGearDoublePoint aInTestPoint, ImGearARTMarkRenderState aInTrans, ImGearARTDrawingSurface aInPrinter, bool aInForProcessing)
         {
             // Make hit test.
             if (ImGearARTPage.HitTester != null)

@@ -926,7 +926,7 @@ namespace ImageGear.ART {
         /// </summary>
         /// <param name="widget">
         /// </param>
-        internal override void SetWidgetProperties(ImGearARTPolylineUserData widget) {
+        internal override void WriteToXml(ImGearARTMarkInfo widget) {
             widget.Rectangle = ImGearARTUTConvert.ToImGearRectangle(_polyline.Bounds);
             widget.Color = new ImGearRGBQuad(this.Color);
             widget.Width = this.Width;
@@ -962,12 +962,12 @@ namespace ImageGear.ART {
         }
 
 
-        internal override object GetUserData() {
+        internal override object GetState() {
             return this.Polyline;
         }
 
 
-        internal override void DrawMark(RenderParams rp, System.Drawing.Graphics g) {
+        internal override void Draw(ImGearARTRenderingArgs rp, System.Drawing.Graphics g) {
             if (rp.RenderMode == RenderParams.ImGearARTRenderMode.NOANNOTATIONS) {
                 DrawPolyline(rp, g, new System.Drawing.Point(0, 0));
                 return;
@@ -1149,14 +1149,14 @@ namespace ImageGear.ART {
         /// <param name="adornContext">The adorn context.</param>
         /// <param name="transform">The transform.</param>
         /// <param name="annotationFlags">The annotation Flags.</param>
-        internal override void AdornMark(AdornParams adornContext, ImGearARTTransform transform, ImGearARTAnnotationFlags annotationFlags) {
+        internal override void Draw(ImGearARTMarkRenderer adornContext, ImGearARTMarkRenderState transform, ImGearARTDrawingSurface annotationFlags) {
             if (adornContext != null) {
                 adornContext.OnDrawPolyline(this, transform, annotationFlags);
             }
         }
 
 
-        internal override ImGearARTMarkHitTest GetHitTest(ImGearDoublePoint hitPoint, ImGearARTTransform transform, ImGearARTAnnotationFlags annotationFlags, bool option) {
+        internal override ImGearARTMarkHitTest HitTest(ImGearDoublePoint hitPoint, ImGearARTMarkRenderState transform, ImGearARTDrawingSurface annotationFlags, bool option) {
             if (ImGearARTPage.m_markHitTest != null) {
                 return ImGearARTPage.m_markHitTest.GetHitTest(this, hitPoint, transform, annotationFlags, option);
             }
@@ -1166,7 +1166,7 @@ namespace ImageGear.ART {
         }
 
 
-        internal override void SetMarkType(ImGearARTMarkType type) {
+        internal override void VersionInitialize(ImGearARTMarkType type) {
             _polyline.Mark.Type = (int)type;
         }
 
@@ -1300,7 +1300,7 @@ namespace ImageGear.ART {
         }
 
 
-        internal override void BeforePageSaveCallback() {
+        internal override void ResetState() {
             if (_polyline != null) {
                 _polyline.Bounds = ImGearARTUTConvert.ToImGearARTXMLrect(this.Bounds);
             }
@@ -1313,7 +1313,7 @@ namespace ImageGear.ART {
         }
 
 
-        internal override void AfterPageLoadCallback(ImGearARTLoadContext context) {
+        internal override void ApplyState(ImGearARTMarkStateData context) {
             m_boundsInPixels = null;
             if (_polyline != null) {
                 if (_polyline.Mark != null) {

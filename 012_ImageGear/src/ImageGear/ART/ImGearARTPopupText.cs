@@ -621,7 +621,7 @@ namespace ImageGear.ART
 		#endregion
 
 		#region Internal MTAG's
-		internal override void Draw(ImGearARTPageDrawContext context)
+		internal override void WriteToXml(ImGearARTMarkInfo context)
 		{
 			context.Rectangle = ImGearARTXMLConverter.GetRectangle(m_xmlObject.Bounds);
 			context.BorderColor = new ImGearRGBQuad(TextColor);
@@ -644,7 +644,7 @@ namespace ImageGear.ART
 			return m_xmlObject;
 		}
 
-		internal override object GetXmlObject()
+		internal override object GetState()
 		{
 			return GetPopupTextXmlObject();
 		}
@@ -694,7 +694,7 @@ namespace ImageGear.ART
 		private ImGearARTText			m_textDialog;
 		private string					m_actualText;
 
-		internal override void Draw(ImGearARTPageDrawContextBase context, Graphics graphics)
+		internal override void Draw(ImGearARTRenderingArgs context, Graphics graphics)
 		{
 			//draws the popup icon if it is not null
 			ImGearRectangle scRect = new ImGearRectangle( this.Bounds );
@@ -760,18 +760,18 @@ namespace ImageGear.ART
 			}
 		}
 		
-		internal override void Draw3D(ImGearARTPageDrawContextBase context, Graphics graphics)
+		internal override void DrawSelection(ImGearARTRenderingArgs context, Graphics graphics)
 		{
-			base.Draw3D(context, graphics);
+			base.DrawSelection(context, graphics);
 		}
 			
-		internal override void EditInternal( ImGearARTPageEditContext context, ImGearARTPageViewContext viewContext, ImGearARTPageEditInfo info )
+		internal override void Draw( ImGearARTMarkRenderer context, ImGearARTMarkRenderState viewContext, ImGearARTDrawingSurface info )
 		{
 			if (context != null)
 				context.Edit(this, viewContext, info, ref m_pageDisplay);
 		}
 
-		internal override ImGearARTMarkHitTest HitTest(ImGearDoublePoint hitPoint, ImGearARTPageViewContext context, ImGearARTPageEditInfo info, bool includeInvisible)
+		internal override ImGearARTMarkHitTest HitTest(ImGearDoublePoint hitPoint, ImGearARTMarkRenderState context, ImGearARTDrawingSurface info, bool includeInvisible)
 		{
 			ImGearARTPageEditContext ctx = ImGearARTPage.EditContext;
 			if (ctx != null)
@@ -782,7 +782,7 @@ namespace ImageGear.ART
 			return ImGearARTMarkHitTest.OUTSIDE;
 		}
 
-		internal override ImGearARTMarkHitTest HitTest(ImGearPoint pt, ImGearARTPageDrawContextBase context, bool includeInvisible)
+		internal override ImGearARTMarkHitTest HitTest(ImGearPoint pt, ImGearARTRenderingArgs context, bool includeInvisible)
 		{
 			Point anchor = context.Transform.ConvertPoint(new ImGearPoint(this.X + this.AnchorX, this.Y + this.AnchorY));
 			IImGearSize sc = GetPopupIconImageSize();
@@ -803,12 +803,12 @@ namespace ImageGear.ART
 			return ImGearARTMarkHitTest.OUTSIDE;
 		}
 
-		internal override void SetType(ImGearARTMarkType type)
+		internal override void VersionInitialize(ImGearARTMarkType type)
 		{
 			m_xmlObject.Mark.Type = (int)type;
 		}
 
-		internal override void PrepareXML()
+		internal override void ResetState()
 		{
 			if (m_xmlObject != null)
 			{
@@ -820,7 +820,7 @@ namespace ImageGear.ART
 			}
 		}
 
-		internal override void UpdateFromXML(ImGearARTPages pages)
+		internal override void ApplyState(ImGearARTMarkStateData pages)
 		{
 			this.Pages = null;
 
@@ -855,7 +855,7 @@ namespace ImageGear.ART
 
 			ImGearARTXMLrect artRect = new ImGearARTXMLrect(){X = x, Y = y, Width = Width, Height = Height};
 
-			ImGearARTPopupTextXML popupTextXml = (ImGearARTPopupTextXML)this.GetXmlObject();
+			ImGearARTPopupTextXML popupTextXml = (ImGearARTPopupTextXML)this.GetState();
 
 			ImGearARTTextXML textXml = new ImGearARTTextXML()
 										{

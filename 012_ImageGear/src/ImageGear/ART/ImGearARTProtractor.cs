@@ -747,7 +747,7 @@ namespace ImageGear.ART
         /// is the inverse of the import constructor. Bounds must be current (see UpdateXMLData), or
         /// the offsets will not match the points. Styles is set to 1 only for translucent opacity.
         /// </summary>
-        internal override void ExportXMLData(ART_GEOMETRIC_ARC arcMark)
+        internal override void WriteToXml(ImGearARTMarkInfo arcMark)
         {
             arcMark.Rectangle = ImGearARTMarkXMLUtil.CreateImGearRectangle(m_xmlProtractor.Bounds);
             arcMark.Color = new ImGearRGBQuad(Color);
@@ -786,15 +786,14 @@ namespace ImageGear.ART
             get { return m_xmlProtractor; }
         }
 
-        internal override object UserData
+        internal override object GetState()
         {
-            get
             {
                 return ProtractorXML;
             }
         }
 
-        internal override void RenderToGraphics(ImGearDisplayProcessingData displayProcessingData, System.Drawing.Graphics gg)
+        internal override void Draw(ImGearARTRenderingArgs displayProcessingData, System.Drawing.Graphics gg)
         {
             // Tile printing draws straight onto the target without the opacity bitmap, so Opacity
             // is not applied in that mode.
@@ -1127,7 +1126,7 @@ namespace ImageGear.ART
             return offset;
         }
 
-        internal override void TransformMark(OnImGearARTMarkTransformationEventArgs args, System.Drawing.Graphics graphicsForMeasures, IImGearARTMark mark)
+        internal override void Draw(ImGearARTMarkRenderer args, ImGearARTMarkRenderState graphicsForMeasures, ImGearARTDrawingSurface mark)
         {
             if (args != null)
             {
@@ -1310,11 +1309,11 @@ namespace ImageGear.ART
             return angle;
         }
 
-        internal override void OnSetMarkType(ImGearARTMarkType type)
+        internal override void VersionInitialize(ImGearARTMarkType type)
         {
             m_xmlProtractor.Mark.Type = (int)type;
         }
-        internal override ImGearARTMarkHitTest OnHitTest(ImGearDoublePoint deviceCoordinates, OnImGearARTMarkMeasurementUnitEventArgs markMeasurementEventArgs, OnImGearARTMarkTransformationEventArgs transformationEventArgs, bool handle)
+        internal override ImGearARTMarkHitTest HitTest(ImGearDoublePoint deviceCoordinates, ImGearARTMarkRenderState markMeasurementEventArgs, ImGearARTDrawingSurface transformationEventArgs, bool handle)
         {
 
             // Hit testing is handed to the page-level tester. With no tester registered, a hit is
@@ -1590,7 +1589,7 @@ namespace ImageGear.ART
         /// The bounds are recalculated only when all three points exist. User data is taken from
         /// the mark events before the XML is written.
         /// </summary>
-        internal override void UpdateXMLData()
+        internal override void ResetState()
         {
             if (m_xmlProtractor != null)
             {
@@ -1611,7 +1610,7 @@ namespace ImageGear.ART
         /// The cached geometry is cleared so it is built again for the new coordinate system. Saved
         /// user data is replayed only when it is not empty.
         /// </summary>
-        internal override void UpdateXMLWithNewCoordinateSystem(ImGearARTCachedData cachedData)
+        internal override void ApplyState(ImGearARTMarkStateData cachedData)
         {
             m_imGearARTGeometry = null;
 

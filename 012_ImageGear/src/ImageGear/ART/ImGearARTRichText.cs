@@ -534,7 +534,7 @@ namespace ImageGear.ART
             }
         }
 
-        internal override void OnInitInternalData(MarkPropertyData internalData)
+        internal override void WriteToXml(ImGearARTMarkInfo internalData)
         {
 			internalData.Bounds = ARTUtil.Convert(Info().Bounds);
 
@@ -548,7 +548,7 @@ namespace ImageGear.ART
 			return m_richTextBox.Info;
 		}
 
-		internal override System.Object GetXMLInfo()
+		internal override System.Object GetState()
 		{
 			return Info();
 		}
@@ -557,7 +557,7 @@ namespace ImageGear.ART
 		/// The text is rendered into an unrotated bitmap at screen resolution, then rotated or
 		/// flipped, scaled into the mark rectangle, and drawn with the mark opacity.
 		/// </summary>
-		internal override void Draw(ImGearMARTState state, Graphics gr)
+		internal override void Draw(ImGearARTRenderingArgs state, Graphics gr)
 		{
 			ImGearRectangle ll_V_RectL = new ImGearRectangle(this.Bounds);
 
@@ -709,7 +709,7 @@ namespace ImageGear.ART
 			return new Rectangle(rect.Left - borderWidth, rect.Top - borderWidth, rect.Width + 2 * borderWidth, rect.Height + 2 * borderWidth);
 		}
 
-		internal override ImGearARTMarkHitTest HitTest(ImageGear.Core.ImGearPoint pt, ImGearMARTState state, bool isSelected)
+		internal override ImGearARTMarkHitTest HitTest(ImageGear.Core.ImGearPoint pt, ImGearARTRenderingArgs state, bool isSelected)
 		{
 			ImageGear.Core.ImGearPoint point = state.m_Converter.Convert(pt);
 
@@ -723,7 +723,7 @@ namespace ImageGear.ART
 			}
 		}
 
-		internal override void SetType(ImGearARTMarkType type)
+		internal override void VersionInitialize(ImGearARTMarkType type)
 		{
 			Info().Mark.Type = (int)type;
 		}
@@ -858,7 +858,7 @@ namespace ImageGear.ART
 		}
 
 		/// <include file="ImGear.Doc.xml" path="ImGear/ImGearARTRichText/method[@name='SetUserDataInternal']/*" />
-		internal override void SetUserDataInternal()
+		internal override void ResetState()
 		{
 			if (Info() == null)
 				return;
@@ -871,7 +871,7 @@ namespace ImageGear.ART
 		}
 
 		/// <include file="ImGear.Doc.xml" path="ImGear/ImGearARTRichText/method[@name='SetUserDataInternal2']/*" />
-		internal override void SetUserDataInternal(ARTPageInfo page)
+		internal override void ApplyState(ImGearARTMarkStateData page)
 		{
 			// The page reference is cleared first, even when there is no user data to apply.
 			base.Page = null;

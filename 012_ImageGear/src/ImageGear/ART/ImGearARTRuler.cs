@@ -613,7 +613,7 @@ namespace ImageGear.ART
 				OnPropertyChanged(A.DE.B(1720));
 			}
 		}
-		internal override void AC(A.MC target)
+		internal override void WriteToXml(ImGearARTMarkInfo target)
 		{
 			target.OB = global::A.F.D(rulerXml.Bounds);
 			target.MB = new ImGearRGBQuad(Color);
@@ -647,11 +647,11 @@ namespace ImageGear.ART
 		{
 			return rulerXml;
 		}
-		internal override object TB()
+		internal override object GetState()
 		{
 			return DC();
 		}
-		internal override void UB(A.MB renderInfo, System.Drawing.Graphics graphics)
+		internal override void Draw(ImGearARTRenderingArgs renderInfo, System.Drawing.Graphics graphics)
 		{
             // In this mode the ruler draws straight to the target without an offscreen buffer, so
             // opacity is not applied.
@@ -1003,12 +1003,12 @@ namespace ImageGear.ART
 			}
 			return System.Math.Sqrt(dx * dx + dy * dy);
 		}
-		internal override void UB(A.J visitor, A.K context, A.G state)
+		internal override void Draw(ImGearARTMarkRenderer visitor, ImGearARTMarkRenderState context, ImGearARTDrawingSurface state)
 		{
 			if (visitor != null)
 				visitor.H(this, context, state);
 		}
-		internal override void VB(ImGearARTMarkType markType)
+		internal override void VersionInitialize(ImGearARTMarkType markType)
 		{
 			rulerXml.Mark.Type = ((int)markType);
 		}
@@ -1080,7 +1080,7 @@ namespace ImageGear.ART
 			}
 			return result;
 		}
-		internal override ImGearARTMarkHitTest WB(ImGearDoublePoint point, A.K context, A.G state, bool selected)
+		internal override ImGearARTMarkHitTest HitTest(ImGearDoublePoint point, ImGearARTMarkRenderState context, ImGearARTDrawingSurface state, bool selected)
 		{
 			if (ImGearARTPage.W != null)
 				return ImGearARTPage.W.I(this, point, context, state, selected);
@@ -1188,7 +1188,7 @@ namespace ImageGear.ART
 		/// Before saving, the stored bounds are refreshed from the current points, because Bounds
 		/// is derived from the points and is not kept in sync.
 		/// </summary>
-		internal override void XB()
+		internal override void ResetState()
 		{
 			if (rulerXml != null)
 			{
@@ -1203,7 +1203,7 @@ namespace ImageGear.ART
 				}
 			}
 		}
-		internal override void YB(A.NB context)
+		internal override void ApplyState(ImGearARTMarkStateData context)
 		{
 			X = null;
 			if (rulerXml != null)

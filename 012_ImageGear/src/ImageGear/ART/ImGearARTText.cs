@@ -941,7 +941,7 @@ namespace ImageGear.ART
 			}
 		}
 
-		internal override void AC(A.MC textMark)
+		internal override void WriteToXml(ImGearARTMarkInfo textMark)
 		{
 			textMark.OB = A.F.D(this.markXml.Bounds);
 			textMark.MB = new ImGearRGBQuad(this.TextColor);
@@ -988,7 +988,7 @@ namespace ImageGear.ART
             return this.markXml;
         }
 
-        internal override object TB()
+        internal override object GetState()
         {
             return this.DC();
         }
@@ -1064,7 +1064,7 @@ namespace ImageGear.ART
             return true;
         }
 
-		internal override void UB(A.MB modifiedStructure, System.Drawing.Graphics graphics)
+		internal override void Draw(ImGearARTRenderingArgs modifiedStructure, System.Drawing.Graphics graphics)
 		{
 			ImGearRectangle bounds;
 			if (this.AutoSize)
@@ -1334,9 +1334,9 @@ namespace ImageGear.ART
 			}
 		}
 
-		internal override void BC(A.MB modifiedStructure, System.Drawing.Graphics graphics)
+		internal override void DrawSelection(ImGearARTRenderingArgs modifiedStructure, System.Drawing.Graphics graphics)
 		{
-			base.BC(modifiedStructure, graphics);
+			base.DrawSelection(modifiedStructure, graphics);
 			if (this.Callout != null)
 			{
 				System.Drawing.Point point = modifiedStructure.E.T(A.F.w(this.X + this.Callout.X, this.Y + this.Callout.Y));
@@ -1347,7 +1347,7 @@ namespace ImageGear.ART
 			}
 		}
 
-        internal override void UB(A.J markRenderer, A.K renderContext, A.G renderOptions)
+        internal override void Draw(ImGearARTMarkRenderer markRenderer, ImGearARTMarkRenderState renderContext, ImGearARTDrawingSurface renderOptions)
 		{
 			if (markRenderer != null)
 			{
@@ -1355,7 +1355,7 @@ namespace ImageGear.ART
 			}
 		}
 
-        internal override ImGearARTMarkHitTest WB(ImGearDoublePoint point, A.K renderContext, A.G renderOptions, bool hitTestFlag)
+        internal override ImGearARTMarkHitTest HitTest(ImGearDoublePoint point, ImGearARTMarkRenderState renderContext, ImGearARTDrawingSurface renderOptions, bool hitTestFlag)
 		{
 			A.J w = ImGearARTPage.W;
 			if (w != null)
@@ -1365,12 +1365,12 @@ namespace ImageGear.ART
 			return ImGearARTMarkHitTest.OUTSIDE;
 		}
 
-        internal override void VB(ImGearARTMarkType markType)
+        internal override void VersionInitialize(ImGearARTMarkType markType)
 		{
 			this.markXml.Mark.Type = (int)markType;
 		}
 
-        internal override void XB()
+        internal override void ResetState()
         {
             if (this.markXml != null && this.markXml.Mark != null)
             {
@@ -1379,7 +1379,7 @@ namespace ImageGear.ART
             }
         }
 
-        internal override void YB(A.NB context)
+        internal override void ApplyState(ImGearARTMarkStateData context)
         {
             base.X = null;
             if (this.markXml != null && this.markXml.Mark != null && this.markXml.Mark.UserData != null && this.markXml.Mark.UserData.Length > 0)

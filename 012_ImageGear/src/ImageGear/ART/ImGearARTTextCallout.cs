@@ -428,30 +428,30 @@ namespace ImageGear.ART
 
         #region *** Internal Methods ***///
 
-        internal override void InternalAddRef(IARTInternalAPI A)
+        internal override void WriteToXml(ImGearARTMarkInfo A)
         {
-            DB.InternalAddRef(A);
+            DB.WriteToXml(A);
         }
 
-        internal override object GetObjectReference()
+        internal override object GetState()
         {
-            return DB.GetObjectReference();
+            return DB.GetState();
         }
 
         /// <summary>
         /// Uses the supplied graphics object to paint both the text and the callout line.
         /// </summary>
-        internal override void RenderMark(ImGearARTMarkContainer_I mc, System.Drawing.Graphics g)
+        internal override void Draw(ImGearARTRenderingArgs mc, System.Drawing.Graphics g)
         {
-            DB.RenderMark(mc, g);
+            DB.Draw(mc, g);
         }
 
         /// <summary>
         /// Uses the supplied graphics object to paint callout line only.
         /// </summary>
-        internal override void RenderCallout(ImGearARTMarkContainer_I mc, System.Drawing.Graphics g)
+        internal override void DrawSelection(ImGearARTRenderingArgs mc, System.Drawing.Graphics g)
         {
-            DB.RenderCallout(mc, g);
+            DB.DrawSelection(mc, g);
         }
 
         /// <summary>
@@ -459,7 +459,7 @@ namespace ImageGear.ART
         /// once the mark has been added to a collection.
         /// </summary>
         /// <param name="type">Mark Type</param>
-        internal override void PostAddMark(ImGearARTMarkType type) { }
+        internal override void VersionInitialize(ImGearARTMarkType type) { }
 
         ///<summary>
         /// Offsets the mark to a new location by specifying horizontal and vertical offset values.
@@ -604,14 +604,14 @@ namespace ImageGear.ART
         }
 
 
-        internal override void PreRemoveMark()
+        internal override void ResetState()
         {
-            DB.PreRemoveMark();
+            DB.ResetState();
         }
 
-        internal override void InternalRelease(IARTInternalOwner A)
+        internal override void ApplyState(ImGearARTMarkStateData A)
         {
-            DB.InternalRelease(A);
+            DB.ApplyState(A);
         }
 
         public bool BeginEdit(ImageGear.Display.IImGearScrollableView pageView, ImageGear.Display.ImGearPageDisplay pageDisplay)

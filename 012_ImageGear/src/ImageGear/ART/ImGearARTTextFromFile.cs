@@ -326,25 +326,25 @@ namespace ImageGear.ART
         /// AC, TB, UB, XB and YB forward to the wrapped text object unchanged, with no rights check
         /// and no event.
         /// </summary>
-        internal override void AC(ART_B obj)
+        internal override void WriteToXml(ImGearARTMarkInfo obj)
         {
-            this.DB.AC(obj);
+            this.DB.WriteToXml(obj);
         }
 
-        internal override object TB()
+        internal override object GetState()
         {
-            return this.DB.TB();
+            return this.DB.GetState();
         }
 
-        internal override void UB(ART_A appearance, Graphics displayGraphics)
+        internal override void Draw(ImGearARTRenderingArgs appearance, Graphics displayGraphics)
         {
-            this.DB.UB(appearance, displayGraphics);
+            this.DB.Draw(appearance, displayGraphics);
         }
 
         /// <summary>
         /// Left empty. This mark takes no action for the given type.
         /// </summary>
-        internal override void VB(ImGearARTMarkType type)
+        internal override void VersionInitialize(ImGearARTMarkType type)
         {
         }
 
@@ -427,14 +427,14 @@ namespace ImageGear.ART
             return this.DB.GetOverflowedTextLength(pageView, pageDisplay);
         }
 
-        internal override void XB()
+        internal override void ResetState()
         {
-            this.DB.XB();
+            this.DB.ResetState();
         }
 
-        internal override void YB(ART_C z)
+        internal override void ApplyState(ImGearARTMarkStateData z)
         {
-            this.DB.YB(z);
+            this.DB.ApplyState(z);
         }
 
         public bool BeginEdit(IImGearScrollableView pageView, ImGearPageDisplay pageDisplay)

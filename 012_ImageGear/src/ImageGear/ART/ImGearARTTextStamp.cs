@@ -305,25 +305,25 @@ namespace ImageGear.ART
             }
         }
 
-        internal override void AC(ART_B obj)
+        internal override void WriteToXml(ImGearARTMarkInfo obj)
         {
-            DB.AC(obj);
+            DB.WriteToXml(obj);
         }
 
-        internal override object TB()
+        internal override object GetState()
         {
-            return DB.TB();
+            return DB.GetState();
         }
 
-        internal override void UB(ART_A appearance, Graphics displayGraphics)
+        internal override void Draw(ImGearARTRenderingArgs appearance, Graphics displayGraphics)
         {
-            DB.UB(appearance, displayGraphics);
+            DB.Draw(appearance, displayGraphics);
         }
 
         /// <summary>
         /// Left empty. No type-specific handling for this mark.
         /// </summary>
-        internal override void VB(ImGearARTMarkType type)
+        internal override void VersionInitialize(ImGearARTMarkType type)
         {
         }
 
@@ -399,14 +399,14 @@ namespace ImageGear.ART
             OnPropertyChanged("Text", oldValue, DB.Text);
         }
 
-        internal override void XB()
+        internal override void ResetState()
         {
-            this.DB.XB();
+            this.DB.ResetState();
         }
 
-        internal override void YB(ART_C z)
+        internal override void ApplyState(ImGearARTMarkStateData z)
         {
-            this.DB.YB(z);
+            this.DB.ApplyState(z);
         }
     }
 }

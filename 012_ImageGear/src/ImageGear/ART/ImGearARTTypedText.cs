@@ -305,22 +305,22 @@ namespace ImageGear.ART
             }
         }
 
-        internal override void AC(ART_B obj)
+        internal override void WriteToXml(ImGearARTMarkInfo obj)
         {
-            DB.AC(obj);
+            DB.WriteToXml(obj);
         }
 
-        internal override object TB()
+        internal override object GetState()
         {
-            return DB.TB();
+            return DB.GetState();
         }
 
-        internal override void UB(ART_A appearance, Graphics displayGraphics)
+        internal override void Draw(ImGearARTRenderingArgs appearance, Graphics displayGraphics)
         {
-            DB.UB(appearance, displayGraphics);
+            DB.Draw(appearance, displayGraphics);
         }
 
-        internal override void VB(ImGearARTMarkType type)
+        internal override void VersionInitialize(ImGearARTMarkType type)
         {
         }
 
@@ -410,14 +410,14 @@ namespace ImageGear.ART
             return DB.GetOverflowedTextLength(pageView, pageDisplay);
         }
 
-        internal override void XB()
+        internal override void ResetState()
         {
-            DB.XB();
+            DB.ResetState();
         }
 
-        internal override void YB(ART_C z)
+        internal override void ApplyState(ImGearARTMarkStateData z)
         {
-            DB.YB(z);
+            DB.ApplyState(z);
         }
     }
 }
