@@ -570,7 +570,7 @@ namespace A
                 {
                     foreach (OB arto in group.E)
                     {
-                        if (ImGearARTMark.GD(arto.B))
+                        if (ImGearARTMark.SerializedByFieldValues(arto.B))
                         {
                             or = ConvertToOiMarkObj(arto.B);
 

@@ -327,97 +327,97 @@ namespace A
             {
                 case ImageGear.ART.XML.ItemChoiceType.AUDIO:
                     {
-                        lMark = ImageGear.ART.ImGearARTMark.DD((ImageGear.ART.XML.ImGearARTAudioXML)xmlMarkObject.Item);
+                        lMark = ImageGear.ART.ImGearARTMark.FromXml((ImageGear.ART.XML.ImGearARTAudioXML)xmlMarkObject.Item);
                         break;
                     }
                 case ImageGear.ART.XML.ItemChoiceType.BUTTON:
                     {
-                        lMark = ImageGear.ART.ImGearARTMark.DD((ImageGear.ART.XML.ImGearARTButtonXML)xmlMarkObject.Item);
+                        lMark = ImageGear.ART.ImGearARTMark.FromXml((ImageGear.ART.XML.ImGearARTButtonXML)xmlMarkObject.Item);
                         break;
                     }
                 case ImageGear.ART.XML.ItemChoiceType.ELLIPSE:
                     {
-                        lMark = ImageGear.ART.ImGearARTMark.DD((ImageGear.ART.XML.ImGearARTEllipseXML)xmlMarkObject.Item);
+                        lMark = ImageGear.ART.ImGearARTMark.FromXml((ImageGear.ART.XML.ImGearARTEllipseXML)xmlMarkObject.Item);
                         break;
                     }
                 case ImageGear.ART.XML.ItemChoiceType.ENCRYPTION:
                     {
-                        lMark = ImageGear.ART.ImGearARTMark.DD((ImageGear.ART.XML.ImGearARTEncryptionXML)xmlMarkObject.Item);
+                        lMark = ImageGear.ART.ImGearARTMark.FromXml((ImageGear.ART.XML.ImGearARTEncryptionXML)xmlMarkObject.Item);
                         break;
                     }
                 case ImageGear.ART.XML.ItemChoiceType.HOTSPOT:
                     {
-                        lMark = ImageGear.ART.ImGearARTMark.DD((ImageGear.ART.XML.ImGearARTHotSpotXML)xmlMarkObject.Item);
+                        lMark = ImageGear.ART.ImGearARTMark.FromXml((ImageGear.ART.XML.ImGearARTHotSpotXML)xmlMarkObject.Item);
                         break;
                     }
                 case ImageGear.ART.XML.ItemChoiceType.LINE:
                     {
-                        lMark = ImageGear.ART.ImGearARTMark.DD((ImageGear.ART.XML.ImGearARTLineXML)xmlMarkObject.Item);
+                        lMark = ImageGear.ART.ImGearARTMark.FromXml((ImageGear.ART.XML.ImGearARTLineXML)xmlMarkObject.Item);
                         break;
                     }
                 case ImageGear.ART.XML.ItemChoiceType.POLYLINE:
                     {
-                        lMark = ImageGear.ART.ImGearARTMark.DD((ImageGear.ART.XML.ImGearARTPolylineXML)xmlMarkObject.Item);
+                        lMark = ImageGear.ART.ImGearARTMark.FromXml((ImageGear.ART.XML.ImGearARTPolylineXML)xmlMarkObject.Item);
                         break;
                     }
                 case ImageGear.ART.XML.ItemChoiceType.POLYGON:
                     {
-                        lMark = ImageGear.ART.ImGearARTMark.DD((ImageGear.ART.XML.ImGearARTPolygonXML)xmlMarkObject.Item);
+                        lMark = ImageGear.ART.ImGearARTMark.FromXml((ImageGear.ART.XML.ImGearARTPolygonXML)xmlMarkObject.Item);
                         break;
                     }
                 case ImageGear.ART.XML.ItemChoiceType.RULER:
                     {
-                        lMark = ImageGear.ART.ImGearARTMark.DD((ImageGear.ART.XML.ImGearARTRulerXML)xmlMarkObject.Item);
+                        lMark = ImageGear.ART.ImGearARTMark.FromXml((ImageGear.ART.XML.ImGearARTRulerXML)xmlMarkObject.Item);
                         break;
                     }
                 case ImageGear.ART.XML.ItemChoiceType.POLYRULER:
                     {
-                        lMark = ImageGear.ART.ImGearARTMark.DD((ImageGear.ART.XML.ImGearARTPolyRulerXML)xmlMarkObject.Item);
+                        lMark = ImageGear.ART.ImGearARTMark.FromXml((ImageGear.ART.XML.ImGearARTPolyRulerXML)xmlMarkObject.Item);
                         break;
                     }
                 case ImageGear.ART.XML.ItemChoiceType.PROTRACTOR:
                     {
-                        lMark = ImageGear.ART.ImGearARTMark.DD((ImageGear.ART.XML.ImGearARTProtractorXML)xmlMarkObject.Item);
+                        lMark = ImageGear.ART.ImGearARTMark.FromXml((ImageGear.ART.XML.ImGearARTProtractorXML)xmlMarkObject.Item);
                         break;
                     }
                 case ImageGear.ART.XML.ItemChoiceType.RECTANGLE:
                     {
-                        lMark = ImageGear.ART.ImGearARTMark.DD((ImageGear.ART.XML.ImGearARTRectangleXML)xmlMarkObject.Item);
+                        lMark = ImageGear.ART.ImGearARTMark.FromXml((ImageGear.ART.XML.ImGearARTRectangleXML)xmlMarkObject.Item);
                         break;
                     }
                 case ImageGear.ART.XML.ItemChoiceType.TEXT:
                     {
-                        lMark = ImageGear.ART.ImGearARTMark.DD((ImageGear.ART.XML.ImGearARTTextXML)xmlMarkObject.Item);
+                        lMark = ImageGear.ART.ImGearARTMark.FromXml((ImageGear.ART.XML.ImGearARTTextXML)xmlMarkObject.Item);
                         break;
                     }
                 case ImageGear.ART.XML.ItemChoiceType.RICH_TEXT:
                     {
-                        lMark = ImageGear.ART.ImGearARTMark.DD((ImageGear.ART.XML.ImGearARTRichTextXML)xmlMarkObject.Item);
+                        lMark = ImageGear.ART.ImGearARTMark.FromXml((ImageGear.ART.XML.ImGearARTRichTextXML)xmlMarkObject.Item);
                         break;
                     }
                 case ImageGear.ART.XML.ItemChoiceType.IMAGE:
                     {
-                        lMark = ImageGear.ART.ImGearARTMark.DD((ImageGear.ART.XML.ImGearARTImageXML)xmlMarkObject.Item);
+                        lMark = ImageGear.ART.ImGearARTMark.FromXml((ImageGear.ART.XML.ImGearARTImageXML)xmlMarkObject.Item);
                         break;
                     }
                 case ImageGear.ART.XML.ItemChoiceType.POINT:
                     {
-                        lMark = ImageGear.ART.ImGearARTMark.DD((ImageGear.ART.XML.ImGearARTPointXML)xmlMarkObject.Item);
+                        lMark = ImageGear.ART.ImGearARTMark.FromXml((ImageGear.ART.XML.ImGearARTPointXML)xmlMarkObject.Item);
                         break;
                     }
                 case ImageGear.ART.XML.ItemChoiceType.CURVE:
                     {
-                        lMark = ImageGear.ART.ImGearARTMark.DD((ImageGear.ART.XML.ImGearARTCurveXML)xmlMarkObject.Item);
+                        lMark = ImageGear.ART.ImGearARTMark.FromXml((ImageGear.ART.XML.ImGearARTCurveXML)xmlMarkObject.Item);
                         break;
                     }
                 case ImageGear.ART.XML.ItemChoiceType.CUSTOM:
                     {
-                        lMark = ImageGear.ART.ImGearARTMark.DD((ImageGear.ART.XML.ImGearARTCustomMarkXML)xmlMarkObject.Item);
+                        lMark = ImageGear.ART.ImGearARTMark.FromXml((ImageGear.ART.XML.ImGearARTCustomMarkXML)xmlMarkObject.Item);
                         break;
                     }
                 case ImageGear.ART.XML.ItemChoiceType.POPUPTEXT:
                     {
-                        lMark = ImageGear.ART.ImGearARTMark.DD((ImageGear.ART.XML.ImGearARTPopupTextXML)xmlMarkObject.Item);
+                        lMark = ImageGear.ART.ImGearARTMark.FromXml((ImageGear.ART.XML.ImGearARTPopupTextXML)xmlMarkObject.Item);
                         break;
                     }
             }
@@ -1025,7 +1025,7 @@ namespace A
         {
             ImageGear.ART.XML.ItemChoiceType type = ImageGear.ART.XML.ItemChoiceType.RESERVED;
             // Kinds that no case lists map to RESERVED, which CreateMarkObject does not handle.
-            switch (mark.ED())
+            switch (mark.getDataServicesClass())
             {
                 case A.V.C:        // Audio
                     type = ImageGear.ART.XML.ItemChoiceType.AUDIO;

@@ -18,7 +18,7 @@ namespace ImageGear.ART {
 	/// <summary>
 	/// Represents a general mark functionality
 	/// </summary>
-	public abstract class  ImGearARTMark : ImGearARTSelection, ICloneable, INotifyPropertyChanged {
+	public abstract partial class  ImGearARTMark : ImGearARTSelection, ICloneable, INotifyPropertyChanged {
 
 		//** UserData
 		[NonSerializedAttribute] private int		m_Id       = -1;
