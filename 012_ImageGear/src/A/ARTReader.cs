@@ -570,7 +570,7 @@ namespace A
                 {
                     foreach (OB arto in group.E)
                     {
-                        if (ImGearARTMark.GD(arto.B))
+                        if (ImGearARTMark.SerializedByFieldValues(arto.B))
                         {
                             or = ConvertToOiMarkObj(arto.B);
 
@@ -660,7 +660,7 @@ namespace A
             or.F = annoMarkObj.Bounds.Bottom;
 
             //Interface to virtual function
-            annoMarkObj.AC(or);
+            annoMarkObj.WriteToXml(or);
             return or;
         }
 

@@ -327,97 +327,97 @@ namespace A
             {
                 case ImageGear.ART.XML.ItemChoiceType.AUDIO:
                     {
-                        lMark = ImageGear.ART.ImGearARTMark.DD((ImageGear.ART.XML.ImGearARTAudioXML)xmlMarkObject.Item);
+                        lMark = ImageGear.ART.ImGearARTMark.FromXml((ImageGear.ART.XML.ImGearARTAudioXML)xmlMarkObject.Item);
                         break;
                     }
                 case ImageGear.ART.XML.ItemChoiceType.BUTTON:
                     {
-                        lMark = ImageGear.ART.ImGearARTMark.DD((ImageGear.ART.XML.ImGearARTButtonXML)xmlMarkObject.Item);
+                        lMark = ImageGear.ART.ImGearARTMark.FromXml((ImageGear.ART.XML.ImGearARTButtonXML)xmlMarkObject.Item);
                         break;
                     }
                 case ImageGear.ART.XML.ItemChoiceType.ELLIPSE:
                     {
-                        lMark = ImageGear.ART.ImGearARTMark.DD((ImageGear.ART.XML.ImGearARTEllipseXML)xmlMarkObject.Item);
+                        lMark = ImageGear.ART.ImGearARTMark.FromXml((ImageGear.ART.XML.ImGearARTEllipseXML)xmlMarkObject.Item);
                         break;
                     }
                 case ImageGear.ART.XML.ItemChoiceType.ENCRYPTION:
                     {
-                        lMark = ImageGear.ART.ImGearARTMark.DD((ImageGear.ART.XML.ImGearARTEncryptionXML)xmlMarkObject.Item);
+                        lMark = ImageGear.ART.ImGearARTMark.FromXml((ImageGear.ART.XML.ImGearARTEncryptionXML)xmlMarkObject.Item);
                         break;
                     }
                 case ImageGear.ART.XML.ItemChoiceType.HOTSPOT:
                     {
-                        lMark = ImageGear.ART.ImGearARTMark.DD((ImageGear.ART.XML.ImGearARTHotSpotXML)xmlMarkObject.Item);
+                        lMark = ImageGear.ART.ImGearARTMark.FromXml((ImageGear.ART.XML.ImGearARTHotSpotXML)xmlMarkObject.Item);
                         break;
                     }
                 case ImageGear.ART.XML.ItemChoiceType.LINE:
                     {
-                        lMark = ImageGear.ART.ImGearARTMark.DD((ImageGear.ART.XML.ImGearARTLineXML)xmlMarkObject.Item);
+                        lMark = ImageGear.ART.ImGearARTMark.FromXml((ImageGear.ART.XML.ImGearARTLineXML)xmlMarkObject.Item);
                         break;
                     }
                 case ImageGear.ART.XML.ItemChoiceType.POLYLINE:
                     {
-                        lMark = ImageGear.ART.ImGearARTMark.DD((ImageGear.ART.XML.ImGearARTPolylineXML)xmlMarkObject.Item);
+                        lMark = ImageGear.ART.ImGearARTMark.FromXml((ImageGear.ART.XML.ImGearARTPolylineXML)xmlMarkObject.Item);
                         break;
                     }
                 case ImageGear.ART.XML.ItemChoiceType.POLYGON:
                     {
-                        lMark = ImageGear.ART.ImGearARTMark.DD((ImageGear.ART.XML.ImGearARTPolygonXML)xmlMarkObject.Item);
+                        lMark = ImageGear.ART.ImGearARTMark.FromXml((ImageGear.ART.XML.ImGearARTPolygonXML)xmlMarkObject.Item);
                         break;
                     }
                 case ImageGear.ART.XML.ItemChoiceType.RULER:
                     {
-                        lMark = ImageGear.ART.ImGearARTMark.DD((ImageGear.ART.XML.ImGearARTRulerXML)xmlMarkObject.Item);
+                        lMark = ImageGear.ART.ImGearARTMark.FromXml((ImageGear.ART.XML.ImGearARTRulerXML)xmlMarkObject.Item);
                         break;
                     }
                 case ImageGear.ART.XML.ItemChoiceType.POLYRULER:
                     {
-                        lMark = ImageGear.ART.ImGearARTMark.DD((ImageGear.ART.XML.ImGearARTPolyRulerXML)xmlMarkObject.Item);
+                        lMark = ImageGear.ART.ImGearARTMark.FromXml((ImageGear.ART.XML.ImGearARTPolyRulerXML)xmlMarkObject.Item);
                         break;
                     }
                 case ImageGear.ART.XML.ItemChoiceType.PROTRACTOR:
                     {
-                        lMark = ImageGear.ART.ImGearARTMark.DD((ImageGear.ART.XML.ImGearARTProtractorXML)xmlMarkObject.Item);
+                        lMark = ImageGear.ART.ImGearARTMark.FromXml((ImageGear.ART.XML.ImGearARTProtractorXML)xmlMarkObject.Item);
                         break;
                     }
                 case ImageGear.ART.XML.ItemChoiceType.RECTANGLE:
                     {
-                        lMark = ImageGear.ART.ImGearARTMark.DD((ImageGear.ART.XML.ImGearARTRectangleXML)xmlMarkObject.Item);
+                        lMark = ImageGear.ART.ImGearARTMark.FromXml((ImageGear.ART.XML.ImGearARTRectangleXML)xmlMarkObject.Item);
                         break;
                     }
                 case ImageGear.ART.XML.ItemChoiceType.TEXT:
                     {
-                        lMark = ImageGear.ART.ImGearARTMark.DD((ImageGear.ART.XML.ImGearARTTextXML)xmlMarkObject.Item);
+                        lMark = ImageGear.ART.ImGearARTMark.FromXml((ImageGear.ART.XML.ImGearARTTextXML)xmlMarkObject.Item);
                         break;
                     }
                 case ImageGear.ART.XML.ItemChoiceType.RICH_TEXT:
                     {
-                        lMark = ImageGear.ART.ImGearARTMark.DD((ImageGear.ART.XML.ImGearARTRichTextXML)xmlMarkObject.Item);
+                        lMark = ImageGear.ART.ImGearARTMark.FromXml((ImageGear.ART.XML.ImGearARTRichTextXML)xmlMarkObject.Item);
                         break;
                     }
                 case ImageGear.ART.XML.ItemChoiceType.IMAGE:
                     {
-                        lMark = ImageGear.ART.ImGearARTMark.DD((ImageGear.ART.XML.ImGearARTImageXML)xmlMarkObject.Item);
+                        lMark = ImageGear.ART.ImGearARTMark.FromXml((ImageGear.ART.XML.ImGearARTImageXML)xmlMarkObject.Item);
                         break;
                     }
                 case ImageGear.ART.XML.ItemChoiceType.POINT:
                     {
-                        lMark = ImageGear.ART.ImGearARTMark.DD((ImageGear.ART.XML.ImGearARTPointXML)xmlMarkObject.Item);
+                        lMark = ImageGear.ART.ImGearARTMark.FromXml((ImageGear.ART.XML.ImGearARTPointXML)xmlMarkObject.Item);
                         break;
                     }
                 case ImageGear.ART.XML.ItemChoiceType.CURVE:
                     {
-                        lMark = ImageGear.ART.ImGearARTMark.DD((ImageGear.ART.XML.ImGearARTCurveXML)xmlMarkObject.Item);
+                        lMark = ImageGear.ART.ImGearARTMark.FromXml((ImageGear.ART.XML.ImGearARTCurveXML)xmlMarkObject.Item);
                         break;
                     }
                 case ImageGear.ART.XML.ItemChoiceType.CUSTOM:
                     {
-                        lMark = ImageGear.ART.ImGearARTMark.DD((ImageGear.ART.XML.ImGearARTCustomMarkXML)xmlMarkObject.Item);
+                        lMark = ImageGear.ART.ImGearARTMark.FromXml((ImageGear.ART.XML.ImGearARTCustomMarkXML)xmlMarkObject.Item);
                         break;
                     }
                 case ImageGear.ART.XML.ItemChoiceType.POPUPTEXT:
                     {
-                        lMark = ImageGear.ART.ImGearARTMark.DD((ImageGear.ART.XML.ImGearARTPopupTextXML)xmlMarkObject.Item);
+                        lMark = ImageGear.ART.ImGearARTMark.FromXml((ImageGear.ART.XML.ImGearARTPopupTextXML)xmlMarkObject.Item);
                         break;
                     }
             }
@@ -427,7 +427,7 @@ namespace A
                 // The load events are handed on so that callbacks raised while the mark is
                 // attached also reach the host.
                 lViewPage.LoadEvents = _loadEvents;
-                lMark.YB(lViewPage);
+                lMark.ApplyState(lViewPage);
                 // The XML coordinates byte and ID are carried over unchanged.
                 lMarkObject = new A.OB(lMark, (ImageGear.ART.ImGearARTCoordinatesType)xmlMarkObject.CoordinatesType, xmlMarkObject.ID);
             }
@@ -765,8 +765,8 @@ namespace A
         {
             ImageGear.ART.XML.ImGearARTMarkObjectXML xmlMarkObject = new ImageGear.ART.XML.ImGearARTMarkObjectXML();
             xmlMarkObject.CoordinatesType = 1;
-            mark.XB();
-            xmlMarkObject.Item = mark.TB();
+            mark.ResetState();
+            xmlMarkObject.Item = mark.GetState();
             xmlMarkObject.ID = -1;
             xmlMarkObject.ItemElementName = GetXMLMarkType((ImageGear.ART.ImGearARTMark)mark);
             return xmlMarkObject;
@@ -1025,7 +1025,7 @@ namespace A
         {
             ImageGear.ART.XML.ItemChoiceType type = ImageGear.ART.XML.ItemChoiceType.RESERVED;
             // Kinds that no case lists map to RESERVED, which CreateMarkObject does not handle.
-            switch (mark.ED())
+            switch (mark.getDataServicesClass())
             {
                 case A.V.C:        // Audio
                     type = ImageGear.ART.XML.ItemChoiceType.AUDIO;
