@@ -3,10 +3,10 @@ using System.Drawing;
 using System.ComponentModel;
 using System.Windows.Forms;
 using ImageGear.Core;
-using ImageGear.Art;
+using ImageGear.ART;
 using ImageGear.Formats;
-using ImageGear.Formats.Pdf;
-using ImageGear.Formats.Dicom;
+using ImageGear.Formats.PDF;
+using ImageGear.Formats.DICOM;
 
 
 namespace ImageGear.Windows.Forms

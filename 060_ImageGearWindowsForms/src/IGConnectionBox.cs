@@ -3,7 +3,7 @@ using System.Drawing;
 using ImageGear.Core;
 using ImageGear.Windows.Forms;
 using ImageGear.Formats;
-using ImageGear.Formats.Pdf;
+using ImageGear.Formats.PDF;
 
 namespace ImageGear.Windows.Forms
 {

@@ -236,7 +236,7 @@ namespace ImageGear.Windows.Forms
 			// their filters, so filters appear in alphabetical order.
 			foreach(IImGearFormat fmt in ImGearFileFormats.Filters)
 			{
-				if(fmt.ID != ImGearFormats.NONE)
+				if(fmt.FormatId != ImGearFormats.NONE)
 					names.Add(fmt.FullName);
 			}
 			names.Sort();
@@ -250,7 +250,7 @@ namespace ImageGear.Windows.Forms
 						TreeNode filter = new TreeNode(fmt.FullName);
 						filters.Nodes.Add(filter);
 
-						if(selectedFormat == fmt.ID)
+						if(selectedFormat == fmt.FormatId)
 							mSelected = filter;
 
 						foreach(ImGearControlParameter param in fmt.Parameters)

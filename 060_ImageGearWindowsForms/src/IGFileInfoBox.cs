@@ -64,12 +64,12 @@ namespace ImageGear.Windows.Forms
 					IImGearFormat fileFormat = ImGearFileFormats.Detect(fs);
 					// The error thrown here is caught below, which shows "Unknown" and disables
 					// the page box.
-					if (fileFormat.ID == ImGearFormats.UNKNOWN)
+					if (fileFormat.FormatId == ImGearFormats.UNKNOWN)
 						ImGearException.ThrowError(ImGearErrorCodes.FILE_FORMAT_NOT_SUPPORTED, "Failed to detect file format.");
 					this.fileFormat.Text = fileFormat.FullName;
 					// A count of zero or less shows "Unknown" and adds no pages, so no page is
 					// ever selected or loaded.
-					int numPages = ImGearFileFormats.GetPageCount(fs, fileFormat.ID);
+					int numPages = ImGearFileFormats.GetPageCount(fs, fileFormat.FormatId);
 					if(numPages > 0)
 						pageCount.Text = numPages.ToString();
 					else
@@ -483,7 +483,7 @@ namespace ImageGear.Windows.Forms
 						if (dib.ColorSpace.ContainsExtra)
 							this.pageColorSpace.Text += "+Extra";
 						this.pageChannelDepths.Text = IGConverter.ArrayToString(dib.ChannelDepths);
-						ImGearResolution resolution = dib.ImageResolution as ImGearResolution;
+						IImGearResolution resolution = dib.ImageResolution;
 						// Resolution is stored as a fraction, so 600/2 gives 300.00. A zero
 						// denominator gives Infinity or NaN in double arithmetic, not an
 						// exception.

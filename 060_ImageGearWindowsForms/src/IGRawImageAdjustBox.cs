@@ -402,7 +402,7 @@ namespace ImageGear.Windows.Forms
       ImGearProcessing.Resize(previewPage,
                               Math.Max(1, (int)((double)sourcePage.DIB.Width / scaling)),
                               Math.Max(1, (int)((double)sourcePage.DIB.Height / scaling)),
-                              ImGearInterpolationOptions.GetDefault(ImGearInterpolations.None));
+                              ImGearInterpolationOptions.GetDefault(ImGearInterpolations.NONE));
     }
 
     private void FillControls()
@@ -446,9 +446,9 @@ namespace ImageGear.Windows.Forms
         // A radio switch raises CheckedChanged twice, once for the old button and once for the
         // new, so the preview is rebuilt twice. If no button is checked, this falls through to 90°
         // counter-clockwise.
-        currTransformation.Layout = layoutOriginal.Checked ? ImGearRotationValues.EGEAR_ROTATION_NONE :
-                                    layoutRotated90CW.Checked ? ImGearRotationValues.EGEAR_ROTATION_90CW :
-                                    layoutRotated180.Checked ? ImGearRotationValues.EGEAR_ROTATION_180 : ImGearRotationValues.EGEAR_ROTATION_90CCW;
+        currTransformation.Layout = layoutOriginal.Checked ? ImGearRotationValues.VALUE_0 :
+                                    layoutRotated90CW.Checked ? ImGearRotationValues.VALUE_90 :
+                                    layoutRotated180.Checked ? ImGearRotationValues.VALUE_180 : ImGearRotationValues.VALUE_270;
         UpdatePreviewBox();
       }
     }
@@ -626,8 +626,8 @@ namespace ImageGear.Windows.Forms
       /// These defaults stay when the metadata has no illuminant tag. ConversionMatrix stays null
       /// when the matrix tag is missing.
       /// </summary>
-      private Illuminant FirstIlluminant = new Illuminant(ImGearIlluminant.EGEAR_ILLUMINANT_A);
-      private Illuminant SecondIlluminant = new Illuminant(ImGearIlluminant.EGEAR_ILLUMINANT_D65);
+      private Illuminant FirstIlluminant = new Illuminant(ImGearIlluminant.StandardA);
+      private Illuminant SecondIlluminant = new Illuminant(ImGearIlluminant.D65);
       /// <summary>
       /// Nothing in the metadata sets this, so the as-shot Shadows value is always 5.
       /// </summary>
@@ -679,7 +679,7 @@ namespace ImageGear.Windows.Forms
 
       private void Rotate(ImGearRasterPage page)
       {
-        if (Layout != ImGearRotationValues.EGEAR_ROTATION_NONE)
+        if (Layout != ImGearRotationValues.VALUE_0)
           ImGearProcessing.Rotate(page, Layout);
      }
 
@@ -696,15 +696,15 @@ namespace ImageGear.Windows.Forms
 
         // The illuminants must be read before the white balance, because CalculateWhitePoint uses
         // their matrices.
-        transformation.FirstIlluminant.FromMetadata(FindMetaNode(dcrawTree, ImGearDCRAWTagIDs.EGEAR_TAG_CALLIBRATION_ILLUMINANT_1),
-                                                    FindMetaNode(dcrawTree, ImGearDCRAWTagIDs.EGEAR_TAG_COLOR_MATRIX_1));
+        transformation.FirstIlluminant.FromMetadata(FindMetaNode(dcrawTree, ImGearDCRAWTagIDs.CALIBRATIONILLUMINANT1),
+                                                    FindMetaNode(dcrawTree, ImGearDCRAWTagIDs.COLORMATRIX1));
 
-        transformation.SecondIlluminant.FromMetadata(FindMetaNode(dcrawTree, ImGearDCRAWTagIDs.EGEAR_TAG_CALLIBRATION_ILLUMINANT_2),
-                                                     FindMetaNode(dcrawTree, ImGearDCRAWTagIDs.EGEAR_TAG_COLOR_MATRIX_2));
+        transformation.SecondIlluminant.FromMetadata(FindMetaNode(dcrawTree, ImGearDCRAWTagIDs.CALIBRATIONILLUMINANT2),
+                                                     FindMetaNode(dcrawTree, ImGearDCRAWTagIDs.COLORMATRIX2));
 
         transformation.WhiteBalanceFromMetadata(FindMetaNode(dcrawTree, ImGearDCRAWTagIDs.EGEAR_TAG_WHITE_BALANCE));
 
-        transformation.ToneFromMetadata(FindMetaNode(dcrawTree, ImGearDCRAWTagIDs.EGEAR_TAG_BASELINE_EXPOSURE_VALUE));
+        transformation.ToneFromMetadata(FindMetaNode(dcrawTree, ImGearDCRAWTagIDs.BASELINEEXPOSURE));
 
         return transformation;
       }

@@ -232,7 +232,7 @@ namespace ImageGear.Windows.Forms
 		/// <summary>
 		/// Shape of magnifier window..
 		/// </summary>
-		[DefaultValue(ImGearMagnifierShapeType.Square)]
+		[DefaultValue(ImGearMagnifierShapeType.Rectangle)]
 		public ImGearMagnifierShapeType ShapeType
 		{
 			get
@@ -333,8 +333,8 @@ namespace ImageGear.Windows.Forms
 			to.Display.Layout.Alignment.Horizontal = 0;//ImGearAlignmentHModes.Center
 			to.Display.Layout.Alignment.Vertical = 0;//ImGearAlignmentVModes.Center
 			ImGearScrollInfo si = to.Display.GetScrollInfo(to);
-			si.Horizontal.Mode = ImGearScrollBarModes.Hidden;
-			si.Vertical.Mode = ImGearScrollBarModes.Hidden;
+			si.Horizontal.Mode = ImGearScrollBarModes.SCROLLBAR_DISABLE;
+			si.Vertical.Mode = ImGearScrollBarModes.SCROLLBAR_DISABLE;
 			to.Display.UpdateScrollFrom(to, si);
 			to.Display.AntiAliasing.Method = from.Display.AntiAliasing.Method;
 			to.Display.AntiAliasing.Threshold = from.Display.AntiAliasing.Threshold;

@@ -343,7 +343,7 @@ namespace ImageGear.Windows.Forms
 		{
 			switch ( e.ScrollChangeType )
 			{
-				case ImGearScrollChangeType.Parameter:
+				case ImGearScrollChangeType.PageScrolled:
 					#region imgear_scrollchange_parameter
 					{
 						((IImGearScrollableView)this).SetScrollParams(e.ScrollBarType, 
@@ -352,7 +352,7 @@ namespace ImageGear.Windows.Forms
 					}
 					break;
 					#endregion
-				case ImGearScrollChangeType.Enable:
+				case ImGearScrollChangeType.ScrollBarEnabledChanged:
 					#region imgear_scrollchange_enable
 					{
 						switch ( e.ScrollBarType )
@@ -375,7 +375,7 @@ namespace ImageGear.Windows.Forms
 					}
 					break;
 					#endregion
-				case ImGearScrollChangeType.Visible:
+				case ImGearScrollChangeType.ScrollBarVisibleChanged:
 					#region imgear_scrollchange_visibility
 					{
 						switch ( e.ScrollBarType )
@@ -625,7 +625,7 @@ namespace ImageGear.Windows.Forms
 					if ( this.Display != null )
 					{
 						ImGearScrollInfo scrollInfo = this.Display.GetScrollInfo( this );
-						scrollInfo.Horizontal.Mode = state ? ImGearScrollBarModes.SmartBar : ImGearScrollBarModes.Disable;
+						scrollInfo.Horizontal.Mode = state ? ImGearScrollBarModes.SCROLLBAR_AUTO : ImGearScrollBarModes.SCROLLBAR_DISABLE;
 						this.Display.UpdateScrollFrom( this, scrollInfo );
 					}
 					break;
@@ -635,7 +635,7 @@ namespace ImageGear.Windows.Forms
 					if ( this.Display != null )
 					{
 						ImGearScrollInfo scrollInfo = this.Display.GetScrollInfo( this );
-						scrollInfo.Vertical.Mode = state ? ImGearScrollBarModes.SmartBar : ImGearScrollBarModes.Disable;
+						scrollInfo.Vertical.Mode = state ? ImGearScrollBarModes.SCROLLBAR_AUTO : ImGearScrollBarModes.SCROLLBAR_DISABLE;
 						this.Display.UpdateScrollFrom( this, scrollInfo );
 					}
 					break;
@@ -654,8 +654,8 @@ namespace ImageGear.Windows.Forms
 				case ImGearScrollBarType.Horizontal:
 					// With SmartBar, visibility is not set here; it is left to the display's
 					// Visible change events.
-					if ( scrollMode != ImGearScrollBarModes.SmartBar )
-						horzScrollBar.Visible = ( scrollMode != ImGearScrollBarModes.Disable );
+					if ( scrollMode != ImGearScrollBarModes.SCROLLBAR_AUTO )
+						horzScrollBar.Visible = ( scrollMode != ImGearScrollBarModes.SCROLLBAR_DISABLE );
 					// Update the underlying display if there is one
 					if ( this.Display != null )
 					{
@@ -665,8 +665,8 @@ namespace ImageGear.Windows.Forms
 					}
 					break;
 				case ImGearScrollBarType.Vertical:
-					if ( scrollMode != ImGearScrollBarModes.SmartBar )
-						vertScrollBar.Visible = ( scrollMode != ImGearScrollBarModes.Disable );
+					if ( scrollMode != ImGearScrollBarModes.SCROLLBAR_AUTO )
+						vertScrollBar.Visible = ( scrollMode != ImGearScrollBarModes.SCROLLBAR_DISABLE );
 					// Update the underlying display if there is one
 					if ( this.Display != null )
 					{
@@ -717,7 +717,7 @@ namespace ImageGear.Windows.Forms
 					size = vertScrollBar.Size;
 					break;
 			}
-			return new ImGearSize() { cX = size.Width, cY = size.Height };
+			return new ImGearSize() { Width = size.Width, Height = size.Height };
 		}
 
 		ImGearRectangle IImGearScrollableView.ClientRectangle

@@ -343,7 +343,7 @@ namespace ImageGear.Windows.Forms
 			destinationView.Display.ConvertCoordinates( 
                 destinationView,
 				g,
-				ImGearCoordConvModes.DPtoDIB,
+				ImGearCoordConvModes.DEVICE_TO_IMAGE,
 				point
 				);
 			g.Dispose();
@@ -359,7 +359,7 @@ namespace ImageGear.Windows.Forms
 			sourceView.Display.ConvertCoordinates( 
                 sourceView,
 				g,
-				ImGearCoordConvModes.DPtoDIB,
+				ImGearCoordConvModes.DEVICE_TO_IMAGE,
 				oppCorners
 				);
 			g.Dispose();
@@ -374,7 +374,7 @@ namespace ImageGear.Windows.Forms
 			g = sourceView.CreateGraphics();
             ImGearScrollInfo si = sourceView.Display.GetScrollInfo(sourceView);
 
-            sourceView.Display.ConvertCoordinates(sourceView, g, ImGearCoordConvModes.DIBtoDP, DIBPoint);
+            sourceView.Display.ConvertCoordinates(sourceView, g, ImGearCoordConvModes.IMAGE_TO_DEVICE, DIBPoint);
             // Adding the current scroll position turns the view-relative point into the absolute
             // position ScrollTo expects.
             DIBPoint[0].X += si.Horizontal.Pos;
@@ -434,7 +434,7 @@ namespace ImageGear.Windows.Forms
 				if (DestinationView.Page == null || DestinationView.Page != SourceView.Page)
 				{
                     DestinationView.Page = SourceView.Page;
-                    this.DestinationView.Display.Layout.FitMode = ImGearFitModes.BestFit;
+                    this.DestinationView.Display.Layout.FitMode = ImGearFitModes.FIT_TO_DEVICE;
                 }
 
 				// Orientations must match, or the DIB corners would map to the wrong place in the
@@ -454,7 +454,7 @@ namespace ImageGear.Windows.Forms
 				sourceView.Display.ConvertCoordinates(
                     sourceView,
 					g,
-					ImGearCoordConvModes.DPtoDIB,
+					ImGearCoordConvModes.DEVICE_TO_IMAGE,
 					corners
 					);
 				g.Dispose();
@@ -485,7 +485,7 @@ namespace ImageGear.Windows.Forms
 				destinationView.Display.ConvertCoordinates(
                     destinationView,
 					g,
-					ImGearCoordConvModes.DIBtoDP,
+					ImGearCoordConvModes.IMAGE_TO_DEVICE,
 					corners
 					);
 				g.Dispose();

@@ -62,7 +62,7 @@ namespace ImageGear.Windows.Forms
         // Builds "FullName (ext)|ext", the display text and pattern separated by '|' as the file
         // dialog filter syntax expects.
         sb.Append(format.FullName); sb.Append(" ("); sb.Append(format.DefaultExtension); sb.Append(")|"); sb.Append(format.DefaultExtension);
-        this.ID = format.ID;
+        this.ID = format.FormatId;
         this.Name = format.FullName;
         this.Filter = sb.ToString();
       }
@@ -117,11 +117,11 @@ namespace ImageGear.Windows.Forms
       {
         foreach (IImGearFormat format in ImGearFileFormats.Filters)
         {
-          if (format.ID == Formats.ImGearFormats.PDF)
+          if (format.FormatId == Formats.ImGearFormats.PDF)
           {
             list.Add(new IGSavingFormat(Formats.ImGearSavingFormats.PDF));
           }
-          if (format.ID == Formats.ImGearFormats.PDFEPS)
+          if (format.FormatId == Formats.ImGearFormats.PDFEPS)
           {
             list.Add(new IGSavingFormat(Formats.ImGearSavingFormats.EPS));
           }
@@ -132,7 +132,7 @@ namespace ImageGear.Windows.Forms
       {
           foreach (IImGearFormat format in ImGearFileFormats.Filters)
           {
-              if (format.ID == Formats.ImGearFormats.XPS)
+              if (format.FormatId == Formats.ImGearFormats.XPS)
               {
                   list.Add(new IGSavingFormat(Formats.ImGearSavingFormats.XPS));
               }
@@ -158,7 +158,7 @@ namespace ImageGear.Windows.Forms
   {
     public static Bitmap Create(ImGearPage page, int width, int height, Color backColor, int ppmX, int ppmY)
     {
-      return Create(page, width, height, backColor, ppmX, ppmY, Processing.ImGearInterpolationOptions.GetDefault(Processing.ImGearInterpolations.NearestNeighbor));
+      return Create(page, width, height, backColor, ppmX, ppmY, Processing.ImGearInterpolationOptions.GetDefault(Processing.ImGearInterpolations.NEAREST_NEIGHBOR));
     }
 
     public static Bitmap Create(ImGearPage page, int width, int height, Color backColor, int ppmX, int ppmY, Processing.ImGearInterpolationOptions interpolation)

@@ -321,9 +321,9 @@ namespace ImageGear.Windows.Forms
             // The order here must match the order of the three filter strings below, because the
             // dialog's FormatIndex picks from both arrays.
             ImGearARTSaveType[] saveTypes = new ImGearARTSaveType[] {
-                ImGearARTSaveType.XMLFormat,
-                ImGearARTSaveType.LegacyFormat,
-                ImGearARTSaveType.WangFormat
+                ImGearARTSaveType.XML,
+                ImGearARTSaveType.LEGACY,
+                ImGearARTSaveType.WANG
             };
 
             // The flag is true here and false in the loading variant, which is the only difference
@@ -351,9 +351,9 @@ namespace ImageGear.Windows.Forms
             // The same three types appear in the same order as the filter strings, because
             // FormatIndex selects from this array.
             ImGearARTSaveType[] saveTypes = new ImGearARTSaveType[] {
-                ImGearARTSaveType.XMLFormat,
-                ImGearARTSaveType.LegacyFormat,
-                ImGearARTSaveType.WangFormat
+                ImGearARTSaveType.XML,
+                ImGearARTSaveType.LEGACY,
+                ImGearARTSaveType.WANG
             };
 
             using (IGLocalFileBox dlg = new IGLocalFileBox(new string[]{
