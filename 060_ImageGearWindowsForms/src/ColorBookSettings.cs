@@ -416,15 +416,17 @@ namespace ImageGear.Windows.Forms
         /// <summary>
         /// Win32 - specific functions to access initialization files.
         /// </summary>
+        // Unicode, what Auto means on Windows: only the wide calls get the string passed as the buffer
+        // itself, so the value written into it reaches ReadColorBooks (Auto is 8-bit, a copy, under Mono).
         internal class Win32
         {
-            [DllImport("Kernel32.dll", CharSet=CharSet.Auto)]
+            [DllImport("Kernel32.dll", CharSet=CharSet.Unicode)]
             public static extern int GetPrivateProfileString(string sSection, string sKey, string sDefault, string sString, int iSize, string sFile);
 
-            [DllImport("Kernel32.dll", CharSet=CharSet.Auto)]
+            [DllImport("Kernel32.dll", CharSet=CharSet.Unicode)]
             public static extern bool WritePrivateProfileString(string sSection, string sKey, string sString, string sFile);
 
-            [DllImport("Kernel32.dll", CharSet=CharSet.Auto)]
+            [DllImport("Kernel32.dll", CharSet=CharSet.Unicode)]
             public static extern int GetPrivateProfileInt(string sSection, string sKey, int sDefault, string sFile);
         }
 

@@ -591,11 +591,13 @@ namespace ImageGear.Windows.Forms {
 		}
 
 		#region INI file storage
+		// Unicode, what Auto means on Windows: only the wide calls get the string passed as the buffer
+		// itself, so the value written into it reaches GetIniString (Auto is 8-bit, a copy, under Mono).
 		internal class Win32
 		{
-			[System.Runtime.InteropServices.DllImport("Kernel32.dll", EntryPoint="GetPrivateProfileString", CharSet=System.Runtime.InteropServices.CharSet.Auto)]
+			[System.Runtime.InteropServices.DllImport("Kernel32.dll", EntryPoint="GetPrivateProfileString", CharSet=System.Runtime.InteropServices.CharSet.Unicode)]
 			public static extern int GetPrivateProfileString(string sSection, string sKey, string sDefault, string sString, int iSize, string sFile);
-			[System.Runtime.InteropServices.DllImport("Kernel32.dll", EntryPoint="WritePrivateProfileString", CharSet=System.Runtime.InteropServices.CharSet.Auto)]
+			[System.Runtime.InteropServices.DllImport("Kernel32.dll", EntryPoint="WritePrivateProfileString", CharSet=System.Runtime.InteropServices.CharSet.Unicode)]
 			public static extern bool WritePrivateProfileString(string sSection, string sKey, string sString, string sFile);
 		}
 
