@@ -11,6 +11,7 @@ using System;
 using System.ComponentModel;
 using System.IO;
 using System.Text;
+using AccessFlags = Annotations.Attributes.AccessFlags;
 
 namespace Annotations2
 {
@@ -230,10 +231,10 @@ namespace Annotations2
 			{
 				data.Padding = new ImGearARTXMLthickness();
 			}
-			data.Padding.Left = value.Second();
-			data.Padding.Top = value.Fourth();
-			data.Padding.Right = value.Third();
-			data.Padding.Bottom = value.First();
+			data.Padding.Left = value.Second;
+			data.Padding.Top = value.Fourth;
+			data.Padding.Right = value.Third;
+			data.Padding.Bottom = value.First;
 			OnAttributeChanged(ResourceStrings.Oh(), (object)oldValue, (object)value);
 		}
 
@@ -394,7 +395,7 @@ namespace Annotations2
 		{
 			if (((LineAnnotation)sender).line == data.Border)
 			{
-				OnAttributeChanged(ResourceStrings.VQ() + e.PropertyName, e.Key(), e.Value());
+				OnAttributeChanged(ResourceStrings.VQ() + e.PropertyName, e.Key, e.Value);
 			}
 		}
 
@@ -553,12 +554,12 @@ namespace Annotations2
 
 		internal override void FillData(FileHeader header)
 		{
-			header.Bounds(ArtPageConverter.ToRectangle(data.Bounds));
-			header.Palette(new ImGearRGBQuad(GetTextColor()));
+			header.Bounds = ArtPageConverter.ToRectangle(data.Bounds);
+			header.Palette = new ImGearRGBQuad(GetTextColor());
 			if (GetBorder() != null)
 			{
-				header.ValueC = GetBorder().Width();
-				header.ValueD = (int)GetBorder().Style();
+				header.ValueC = GetBorder().Width;
+				header.ValueD = (int)GetBorder().Style;
 			}
 			if (GetOpacity() < 255)
 			{
@@ -783,7 +784,7 @@ namespace Annotations2
 			}
 			if (data.Border != null)
 			{
-				GetBorder().Width(Mark.ScaleLength((float)data.Border.Width, scaleX, scaleY));
+				GetBorder().Width = Mark.ScaleLength((float)data.Border.Width, scaleX, scaleY);
 			}
 			if (undone)
 			{

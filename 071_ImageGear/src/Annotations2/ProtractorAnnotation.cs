@@ -9,6 +9,7 @@ using Annotations;
 using Annotations.Attributes;
 using AnnotationCollections;
 using HistoryActions;
+using AccessFlags = Annotations.Attributes.AccessFlags;
 
 namespace Annotations2
 {
@@ -60,27 +61,21 @@ namespace Annotations2
             return lResult;
         }
 
-        public override DataFormat State
+        public override DataFormat State()
         {
-            get
-            {
                 Validate( AccessFlags.ReadAccess() );
 
                 return DataFormat.HalfCircle;
-            }
         }
 
-        public override ReadOnlyCollection<ImGearPoint> Points
+        public override ReadOnlyCollection<ImGearPoint> Points()
         {
-            get
-            {
                 Validate( AccessFlags.ReadAccess() );
 
                 return new ReadOnlyCollection<ImGearPoint>( new List<ImGearPoint>
                 {
                     StartPoint, MiddlePoint, EndPoint,
                 } );
-            }
         }
 
         public ImGearPoint StartPoint
@@ -542,7 +537,7 @@ namespace Annotations2
             // Any nonzero ValueA counts as a flag. The stored opacity value itself is not read
             // back; Opacity is set to FileHeader.MaxEntries().
             if( m.ValueA != 0 )
-                Opacity = FileHeader.MaxEntries();
+                Opacity = FileHeader.MaxEntries;
 
             if( IsLicensed() )
             {

@@ -6,6 +6,7 @@ using Annotations.Attributes;
 using HistoryActions;
 using Palettes;
 using Resources;
+using AccessFlags = Annotations.Attributes.AccessFlags;
 
 /// <summary>
 /// Highlight rectangle over a RectangleShape; licensed builds mark the shape as a highlighter,
@@ -76,7 +77,7 @@ internal class RectangleAnnotation2 : Mark
     if (this.rectangle.GetUserData() != value)
     {
       int previous = this.rectangle.GetUserData();
-      this.rectangle.Top(value);
+      this.rectangle.Top = value;
       this.OnAttributeChanged(ResourceStrings.DV(), (object) previous, (object) value);
     }
   }
@@ -97,7 +98,7 @@ internal class RectangleAnnotation2 : Mark
     if (this.rectangle.GetValueText() != value)
     {
       int previous = this.rectangle.GetValueText();
-      this.rectangle.Width(value);
+      this.rectangle.Width = value;
       this.OnAttributeChanged(ResourceStrings.Ep(), (object) previous, (object) value);
     }
   }
@@ -116,7 +117,7 @@ internal class RectangleAnnotation2 : Mark
     if (this.rectangle.HasHistory() != value)
     {
       int previous = this.rectangle.HasHistory();
-      this.rectangle.Height(value);
+      this.rectangle.Height = value;
       this.OnAttributeChanged(ResourceStrings.EQ(), (object) previous, (object) value);
     }
   }
@@ -158,7 +159,7 @@ internal class RectangleAnnotation2 : Mark
   public IImGearRGBQuad HasFuture()
   {
     this.Validate(AccessFlags.ReadAccess());
-    return this.rectangle.FillColor();
+    return this.rectangle.FillColor;
   }
 
   [System.Runtime.CompilerServices.SpecialName]
@@ -167,10 +168,10 @@ internal class RectangleAnnotation2 : Mark
     this.Validate(AccessFlags.EditAccess());
     // Reference comparison: a new color object with the same components still raises a change
     // event.
-    if (this.rectangle.FillColor() != color)
+    if (this.rectangle.FillColor != color)
     {
-      IImGearRGBQuad previous = this.rectangle.FillColor();
-      this.rectangle.FillColor(color);
+      IImGearRGBQuad previous = this.rectangle.FillColor;
+      this.rectangle.FillColor = color;
       this.OnAttributeChanged(ResourceStrings.Vi(), (object) previous, (object) color);
     }
   }
@@ -182,7 +183,7 @@ internal class RectangleAnnotation2 : Mark
     // because loading may overwrite it.
     if (this.IsLicensed())
     {
-      this.rectangle.IsHighlighter(true);
+      this.rectangle.IsHighlighter = true;
     }
   }
 
@@ -191,7 +192,7 @@ internal class RectangleAnnotation2 : Mark
     this.rectangle.FillData(header);
     if (this.IsLicensed())
     {
-      this.rectangle.IsHighlighter(true);
+      this.rectangle.IsHighlighter = true;
     }
   }
 
@@ -199,10 +200,10 @@ internal class RectangleAnnotation2 : Mark
   {
     this.rectangle = new RectangleShape(bounds, color);
     // Opacity is lowered for every new instance, licensed or not.
-    this.rectangle.Opacity(FileHeader.MaxEntries());
+    this.rectangle.Opacity = FileHeader.MaxEntries;
     if (this.IsLicensed())
     {
-      this.rectangle.IsHighlighter(true);
+      this.rectangle.IsHighlighter = true;
     }
   }
 

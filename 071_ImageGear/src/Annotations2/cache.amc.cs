@@ -97,7 +97,7 @@ namespace Annotations2
             this.polygon = new PolygonElement(points, color);
             // When not licensed, translucency is stored as alpha MaxEntries(), and opaque as 255.
             // When licensed, the highlighter flag carries translucency.
-            this.polygon.SetOpacity((translucent && !this.IsLicensed()) ? AnnotationCollections.FileHeader.MaxEntries() : 255);
+            this.polygon.SetOpacity((translucent && !this.IsLicensed()) ? AnnotationCollections.FileHeader.MaxEntries : 255);
             if (this.IsLicensed())
                 this.polygon.SetHighlighter(translucent);
         }
@@ -256,9 +256,9 @@ namespace Annotations2
         /// Restores the user data of a polygon mark.
         /// </summary>
         /// <param name="holder">The event holder of the mark.</param>
-        internal override void RestoreUserData(AnnotationCollections.ViewerEventHolder holder)
+        internal override void ApplyState(AnnotationCollections.ViewerEventHolder holder)
         {
-            this.polygon.RestoreUserData(holder);
+            this.polygon.ApplyState(holder);
         }
 
         /// <summary>
@@ -406,7 +406,7 @@ namespace Annotations2
             {
                 // The alpha values here match the constructor: MaxEntries() for translucent, 255
                 // for opaque.
-                int newAlpha = translucent ? AnnotationCollections.FileHeader.MaxEntries() : 255;
+                int newAlpha = translucent ? AnnotationCollections.FileHeader.MaxEntries : 255;
 
                 if (this.polygon.GetOpacity() != newAlpha)
                 {
