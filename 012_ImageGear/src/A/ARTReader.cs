@@ -568,11 +568,11 @@ namespace A
 				// Go thru each group
                 foreach (ImGearARTGroup group in oArtPage.Groups)
                 {
-                    foreach (OB arto in group.E)
+                    foreach (ImageGear.ART.ImGearARTEnvelop arto in group.E)
                     {
-                        if (ImGearARTMark.SerializedByFieldValues(arto.B))
+                        if (ImGearARTMark.SerializedByFieldValues(arto.Mark))
                         {
-                            or = ConvertToOiMarkObj(arto.B);
+                            or = ConvertToOiMarkObj(arto.Mark);
 
                             // In legacy-compatible output, marks of newer types are left out,
                             // matching the reader that stops at them.
@@ -606,7 +606,7 @@ namespace A
                                 // on the mark.
                                 MC.PB(pFile, or);
 
-                                ZB oZ = new ZB(arto.D);
+                                ZB oZ = new ZB(arto.ID);
                                 or.GB(DE.B(3980), oZ);
                                 BC oP = new BC(group.Name);
                                 or.GB(DE.B(3963), oP);
@@ -793,7 +793,7 @@ namespace A
             }
             if (artmark != null)
             {
-                OB arto = new OB(artmark, ImGearARTCoordinatesType.IMAGE_COORD, annoDataObjInfoBlock.IB());
+                ImageGear.ART.ImGearARTEnvelop arto = new ImageGear.ART.ImGearARTEnvelop(artmark, ImGearARTCoordinatesType.IMAGE_COORD, annoDataObjInfoBlock.IB());
                 oArtPage.TB(arto, annoDataObjInfoBlock.HB());
             }
 

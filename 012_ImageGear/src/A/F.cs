@@ -66,8 +66,8 @@ namespace A
                                     // for every group.
                                     xmlMarkObject.ID = nMarkIDCount++;
                                 }
-                                OB lMarkObject = CreateMarkObject(xmlMarkObject);
-                                if (lMarkObject != null && lMarkObject.B != null)
+                                ImageGear.ART.ImGearARTEnvelop lMarkObject = CreateMarkObject(xmlMarkObject);
+                                if (lMarkObject != null && lMarkObject.Mark != null)
                                 {
                                     int nMarkObjectIndex = xmlPage.TB(lMarkObject, lGroup.Name);
                                     ImageGear.ART.ImGearARTMark Mark = null;
@@ -703,12 +703,12 @@ namespace A
             List<ImageGear.ART.XML.ImGearARTMarkObjectXML> objectList = new List<ImageGear.ART.XML.ImGearARTMarkObjectXML>();
             for (int i = 0; i < group.E.Count; i++)
             {
-                OB markObj = group.NB(i);
+                ImageGear.ART.ImGearARTEnvelop markObj = group.NB(i);
                 if (group.AccessController != null)
                 {
                     // Each mark is checked against the group's controller here and against its own
                     // controller again in CreateXMLObject; either one can exclude it.
-                    if (!group.AccessController.IsAccessAllowed(ImageGear.ART.ImGearARTAccessRights.Export, markObj.B))
+                    if (!group.AccessController.IsAccessAllowed(ImageGear.ART.ImGearARTAccessRights.Export, markObj.Mark))
                     {
                         continue;
                     }
@@ -730,29 +730,29 @@ namespace A
         /// <summary>
         /// Returns null when the mark's own controller denies export.
         /// </summary>
-        public static ImageGear.ART.XML.ImGearARTMarkObjectXML CreateXMLObject(OB artObj)
+        public static ImageGear.ART.XML.ImGearARTMarkObjectXML CreateXMLObject(ImageGear.ART.ImGearARTEnvelop artObj)
         {
-            if (artObj.B.AccessController != null)
+            if (artObj.Mark.AccessController != null)
             {
-                if (!artObj.B.AccessController.IsAccessAllowed(ImageGear.ART.ImGearARTAccessRights.Export, artObj.B))
+                if (!artObj.Mark.AccessController.IsAccessAllowed(ImageGear.ART.ImGearARTAccessRights.Export, artObj.Mark))
                 {
                     return null;
                 }
             }
 
             ImageGear.ART.XML.ImGearARTMarkObjectXML xmlMarkObject = new ImageGear.ART.XML.ImGearARTMarkObjectXML();
-            xmlMarkObject.CoordinatesType = (byte)artObj.C;
-            // XB is called before TB reads the item, so the XML is built from the mark's current
+            xmlMarkObject.CoordinatesType = (byte)artObj.CoordinatesType;
+            // ResetState is called before GetState reads the item, so the XML is built from the mark's current
             // state.
-            artObj.B.XB();
-            xmlMarkObject.Item = artObj.B.TB();
-            xmlMarkObject.ID = artObj.D;
-            xmlMarkObject.ItemElementName = GetXMLMarkType((ImageGear.ART.ImGearARTMark)artObj.B);
+            artObj.Mark.ResetState();
+            xmlMarkObject.Item = artObj.Mark.GetState();
+            xmlMarkObject.ID = artObj.ID;
+            xmlMarkObject.ItemElementName = GetXMLMarkType((ImageGear.ART.ImGearARTMark)artObj.Mark);
 
             // secure object data
-            if (artObj.B.SecureObjectData != null)
+            if (artObj.Mark.SecureObjectData != null)
             {
-                SetSecureObjectData(xmlMarkObject, artObj.B.SecureObjectData.GetSerializationString());
+                SetSecureObjectData(xmlMarkObject, artObj.Mark.SecureObjectData.GetSerializationString());
             }
             return xmlMarkObject;
         }

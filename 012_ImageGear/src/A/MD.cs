@@ -8,7 +8,7 @@ namespace A
     {
         private object source;
         private bool isSelected;
-        private OB mark;
+        private ImageGear.ART.ImGearARTEnvelop mark;
         private string imageDecodePassword;
         private int resolutionX;
         private int resolutionY;
@@ -22,7 +22,7 @@ namespace A
             get { return this.isSelected; }
         }
 
-        internal OB Mark
+        internal ImageGear.ART.ImGearARTEnvelop Mark
         {
             get { return this.mark; }
         }
@@ -60,7 +60,7 @@ namespace A
             if (markClassObject != null)
             {
                 markClassObject.ApplyState(null);
-                this.mark = new OB(markClassObject, ImageGear.ART.ImGearARTCoordinatesType.IMAGE_COORD, index);
+                this.mark = new ImageGear.ART.ImGearARTEnvelop(markClassObject, ImageGear.ART.ImGearARTCoordinatesType.IMAGE_COORD, index);
 
                 return true;
             }

@@ -186,7 +186,7 @@ namespace ImageGear.ART
 			_artCurveXML.Points[index] = ImGearARTXMLUtils.ToXML(point);
 
 
-			OnPointChanged(new ImGearARTMarkPointChangedEventArgs(index, oldValue, point, this));
+			OnPointChanged(new ImGearARTPointEventArgs(index, oldValue, point, this));
 		}
 
 		/// <include file='property_summary.xml' path='Properties/Property[@name="Points"]/PropertySummary/para[@id="main"]'/>

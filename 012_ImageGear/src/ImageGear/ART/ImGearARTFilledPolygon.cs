@@ -159,7 +159,7 @@ namespace ImageGear.ART
             mPolygon.SetPoint(index,point);
 
             // This event fires even when the new point equals the old one.
-            OnPointChanged(new ImGearARTMarkPointChangedEventArgs(index,oldPoint,point,this));
+            OnPointChanged(new ImGearARTPointEventArgs(index,oldPoint,point,this));
         }
 
         //====================================================================
@@ -194,7 +194,7 @@ namespace ImageGear.ART
 
             mPolygon.RemovePoints(index,count);
 
-            OnPointsRemoved(new ImGearARTMarkPointsRemovedEventArgs(index,removedPoints,this));
+            OnPointsRemoved(new ImGearARTPointsRemovedEventArgs(index,removedPoints,this));
         }
 
         //====================================================================

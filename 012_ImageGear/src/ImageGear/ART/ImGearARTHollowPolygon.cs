@@ -219,7 +219,7 @@ namespace ImageGear.ART
 			// new coordinates.
 			ImGearPoint oldpoint = m_polygon.GetPoint(index);
 			this.m_polygon.SetPoint(index, point);
-			OnPointChanged(new ImGearARTMarkPointChangedEventArgs(index, oldpoint, point, this) );
+			OnPointChanged(new ImGearARTPointEventArgs(index, oldpoint, point, this) );
 		}
 
 		/// <summary>
@@ -264,7 +264,7 @@ namespace ImageGear.ART
 			for (int i = 0; i < count; ++i)	// get the points to be removed
 				points[i] = this.m_polygon.GetPoint(i + index);
 			this.m_polygon.RemovePoints(index, count);
-			OnPointsRemoved(new ImGearARTMarkPointsRemovedEventArgs(index, points, this));
+			OnPointsRemoved(new ImGearARTPointsRemovedEventArgs(index, points, this));
 		}
 
 

@@ -345,7 +345,7 @@ namespace ImageGear.ART
 			// Stored bounds are not touched here. The Bounds property recomputes from the points,
 			// and UpdateXmlBounds copies the result into the XML later.
 			_polyRuler.Points = removedPoints;
-			OnPointsRemoved(new ImGearARTMarkPointsRemovedEventArgs(index, eventPoints, this));
+			OnPointsRemoved(new ImGearARTPointsRemovedEventArgs(index, eventPoints, this));
 		}
 
 		/// <summary>
@@ -979,7 +979,7 @@ namespace ImageGear.ART
 			ImGearPoint oldPoint = GetPoint(index);
 
 			_polyRuler.Points[index] = ImGearARTXML.Convert(point);
-			OnPointChanged(new ImGearARTMarkPointChangedEventArgs(index, oldPoint, point, this));
+			OnPointChanged(new ImGearARTPointEventArgs(index, oldPoint, point, this));
 		}
 		#endregion ImGearARTPolyRuler methods
 

@@ -454,7 +454,7 @@ namespace ImageGear.ART {
             if (ud != null) {
                 ud.IsPointChanged = true;
             }
-            this.OnPointChanged(new ImGearARTMarkPointChangedEventArgs(index, oldPoint, point, this));
+            this.OnPointChanged(new ImGearARTPointEventArgs(index, oldPoint, point, this));
         }
 
 
@@ -530,7 +530,7 @@ namespace ImageGear.ART {
             if (ud != null) {
                 ud.IsPointChanged = true;
             }
-            OnPointsRemoved(new ImGearARTMarkPointsRemovedEventArgs(index, removedPoints, this));
+            OnPointsRemoved(new ImGearARTPointsRemovedEventArgs(index, removedPoints, this));
         }
 
 
