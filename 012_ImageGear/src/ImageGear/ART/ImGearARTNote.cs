@@ -538,7 +538,7 @@ namespace ImageGear.ART
 		internal override void WriteToXml(ImGearARTMarkInfo markData)
 		{
 			textMark.WriteToXml(markData);
-		} // ImGearARTNote / AC
+		} // ImGearARTNote / WriteToXml
 
 
 
@@ -551,7 +551,7 @@ namespace ImageGear.ART
 		internal override object GetState()
 		{
 			return textMark.GetState();
-		} // ImGearARTNote / TB
+		} // ImGearARTNote / GetState
 
 
 
@@ -563,7 +563,7 @@ namespace ImageGear.ART
 		internal override void Draw(ImGearARTRenderingArgs context, Graphics graphics)
 		{
 			textMark.Draw(context, graphics);
-		} // ImGearARTNote / UB
+		} // ImGearARTNote / Draw
 
 
 
@@ -572,7 +572,7 @@ namespace ImageGear.ART
 		/// </summary>
 		internal override void VersionInitialize(ImGearARTMarkType markType)
 		{
-		} // ImGearARTNote / VB
+		} // ImGearARTNote / VersionInitialize
 
 
 
@@ -784,7 +784,7 @@ namespace ImageGear.ART
 		{
 			// Saving and restoring of the note's extra data are handled by the text mark.
 			textMark.ResetState();
-		} // ImGearARTNote / XB
+		} // ImGearARTNote / ResetState
 
 
 
@@ -792,7 +792,7 @@ namespace ImageGear.ART
 		internal override void ApplyState(ImGearARTMarkStateData data)
 		{
 			textMark.ApplyState(data);
-		} // ImGearARTNote / YB
+		} // ImGearARTNote / ApplyState
 
 
 

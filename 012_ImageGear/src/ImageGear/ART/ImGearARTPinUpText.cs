@@ -474,7 +474,7 @@ namespace ImageGear.ART
         internal override void WriteToXml(ImGearARTMarkInfo markData)
         {
             textMark.WriteToXml(markData);
-        } // ImGearARTPinUpText / AC
+        } // ImGearARTPinUpText / WriteToXml
 
 
 
@@ -485,7 +485,7 @@ namespace ImageGear.ART
             // The saved form is the text mark's own data, so it must carry the actual type set in
             // the constructors.
             return textMark.GetState();
-        } // ImGearARTPinUpText / TB
+        } // ImGearARTPinUpText / GetState
 
 
 
@@ -508,7 +508,7 @@ namespace ImageGear.ART
             // The text mark is drawn only after padding is set, so layout uses the current mode.
             textMark.Draw(context, graphics);
 
-        } // ImGearARTPinUpText / UB
+        } // ImGearARTPinUpText / Draw
 
 
 
@@ -517,7 +517,7 @@ namespace ImageGear.ART
         /// </summary>
         internal override void VersionInitialize(ImGearARTMarkType markType)
         {
-        } // ImGearARTPinUpText / VB
+        } // ImGearARTPinUpText / VersionInitialize
 
 
 
@@ -675,7 +675,7 @@ namespace ImageGear.ART
             // Persisting the extra data is delegated to the text mark.
             textMark.ResetState();
             
-        } // ImGearARTPinUpText / XB
+        } // ImGearARTPinUpText / ResetState
 
 
 
@@ -683,7 +683,7 @@ namespace ImageGear.ART
         internal override void ApplyState(ImGearARTMarkStateData data)
         {
             textMark.ApplyState(data);
-        } // ImGearARTPinUpText / YB
+        } // ImGearARTPinUpText / ApplyState
 
 
 

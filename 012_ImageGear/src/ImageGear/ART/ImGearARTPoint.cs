@@ -243,7 +243,7 @@ namespace ImageGear.ART
 			get
 			{
 				BarcodeMeta(ImGearARTAccessRights.View);
-				// The type comes from the stored data, not a constant. It reads back whatever VB
+				// The type comes from the stored data, not a constant. It reads back whatever VersionInitialize
 				// last wrote.
 				return (ImGearARTMarkType)pointXml.Mark.Type;
 			}
@@ -364,7 +364,7 @@ namespace ImageGear.ART
 			// Any opacity below 255 is recorded only as a flag, so the level itself is not kept in
 			// this record.
 			if (Opacity < 255) markData.O = 1;
-		} // ImGearARTPoint / AC
+		} // ImGearARTPoint / WriteToXml
 
 
 
@@ -379,7 +379,7 @@ namespace ImageGear.ART
 		internal override object GetState()
 		{
 			return GetPointXml();
-		} // ImGearARTPoint / TB
+		} // ImGearARTPoint / GetState
 
 
 
@@ -405,7 +405,7 @@ namespace ImageGear.ART
 					}
 				}
 			}
-		} // ImGearARTPoint / UB
+		} // ImGearARTPoint / Draw
 
 
 
@@ -415,7 +415,7 @@ namespace ImageGear.ART
 			// With no renderer nothing is drawn and no error is raised.
 			if (renderer != null)
 				renderer.Draw(this, view, options);
-		} // ImGearARTPoint / UB
+		} // ImGearARTPoint / Draw
 
 
 
@@ -426,7 +426,7 @@ namespace ImageGear.ART
 			if (ImGearARTPage.W != null)
 				return ImGearARTPage.W.IsInside(this, point, view, options, flag);
 			else return ImGearARTMarkHitTest.OUTSIDE;
-		} // ImGearARTPoint / WB
+		} // ImGearARTPoint / HitTest
 
 
 
@@ -436,7 +436,7 @@ namespace ImageGear.ART
 			// The new type is written into the stored data, which is where the Type property reads
 			// from.
 			pointXml.Mark.Type = (int)markType;
-		} // ImGearARTPoint / VB
+		} // ImGearARTPoint / VersionInitialize
 
 
 
@@ -620,7 +620,7 @@ namespace ImageGear.ART
 					XC(pointXml.Mark);
 				}
 			} // if
-		} // ImGearARTPoint / XB
+		} // ImGearARTPoint / ResetState
 
 
 
@@ -646,7 +646,7 @@ namespace ImageGear.ART
 					}
 				}
 			} // if
-		} // ImGearARTPoint / YB
+		} // ImGearARTPoint / ApplyState
 
 
 

@@ -323,7 +323,7 @@ namespace ImageGear.ART
         }
 
         /// <summary>
-        /// AC, TB, UB, XB and YB forward to the wrapped text object unchanged, with no rights check
+        /// WriteToXml, GetState, Draw, ResetState and ApplyState forward to the wrapped text object unchanged, with no rights check
         /// and no event.
         /// </summary>
         internal override void WriteToXml(ImGearARTMarkInfo obj)
