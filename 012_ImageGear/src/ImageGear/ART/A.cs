@@ -198,7 +198,7 @@ namespace ImageGear.ART
 			xmlRectangle=xmlRect;
 		}
 
-		internal ImGearARTRectangle(ImGearARTXMLmarkData markData)
+		internal ImGearARTRectangle(ImGearARTMarkInfo markData)
 			:base(ImGearARTMarkType.RECTANGLE)
 		{
 			xmlRectangle.Bounds=ARTXMLConverter.ToXmlRectangle(markData.Bounds);
@@ -925,7 +925,7 @@ namespace ImageGear.ART
     {
         internal ImGearARTRectangle rectangle;
 
-        internal ImGearARTRedaction(ImGearARTXMLmarkData markData)
+        internal ImGearARTRedaction(ImGearARTMarkInfo markData)
         {
             rectangle = new ImGearARTRectangle(markData);
         }

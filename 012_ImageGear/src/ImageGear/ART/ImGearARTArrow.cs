@@ -31,7 +31,7 @@ namespace ImageGear.ART
         /// </summary>
         /// <param name="annoObjInfo">Given A.MC object.</param>
 
-        internal ImGearARTArrow(A.MC annoObjInfo)
+        internal ImGearARTArrow(ImGearARTMarkInfo annoObjInfo)
         {
 
             m_oLine= new ImGearARTLine(annoObjInfo);

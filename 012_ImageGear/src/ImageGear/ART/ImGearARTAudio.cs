@@ -27,7 +27,7 @@ namespace ImageGear.ART
 		/// Builds the mark from an exchange XML annotation, using the field initializer's fresh
 		/// owner object.
 		/// </summary>
-		internal ImGearARTAudio(WSXML.ImGearWSXMLannotation annot) : base(ImGearARTMarkType.AUDIO)
+		internal ImGearARTAudio(ImGearARTMarkInfo annot) : base(ImGearARTMarkType.AUDIO)
 		{
 			this.theOwner.Bounds = ImGearARTUtils.ConvertToRectangle(annot.rectangle);
 			// When more than one sound holder is present, the last one wins, because each

@@ -31,7 +31,7 @@ namespace ImageGear.ART
 		/// Builds the mark from an exchange XML annotation. Color (capital C) holds the fill and
 		/// color (lower case) holds the text colour, matching TRANSLATE_TO.
 		/// </summary>
-		internal ImGearARTButton(WSXML.ImGearWSXMLannotation annot) : base(ImGearARTMarkType.BUTTON)
+		internal ImGearARTButton(ImGearARTMarkInfo annot) : base(ImGearARTMarkType.BUTTON)
 		{
 			this.theOwner.Bounds = ImGearARTUtils.ConvertToRectangle(annot.rectangle);
 			this.FillColor = annot.Color;

@@ -450,7 +450,7 @@ namespace ImageGear.ART
 		/// <para> This constructor is designed for internal use, when ImageGear .NET reads an ART file. </para> 
 		/// </remarks>
 		/// <include file='method_summary.xml' path='Methods/Method[@name="IImGearARTMark.Create(Object obj, ImGearARTPage page, ImGearRectangle pageBounds)"]/OverloadSummary/para[@id="main"]'/>
-		internal ImGearARTCurve(ImGearARTMarkArgs args) : base(ImGearARTMarkType.CURVE)
+		internal ImGearARTCurve(ImGearARTMarkInfo args) : base(ImGearARTMarkType.CURVE)
 		{
 			// Mark
 			_artCurveXML.Bounds = ImGearARTXMLUtils.ToXML(args.PageBounds);

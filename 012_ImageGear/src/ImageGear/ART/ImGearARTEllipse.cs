@@ -34,7 +34,7 @@ namespace ImageGear.ART
         /// filled ellipse takes the color as fill, a hollow one takes it as border, and any other
         /// type sets bounds only.
         /// </summary>
-        internal ImGearARTEllipse(ImGearPageInfo ellipse)
+        internal ImGearARTEllipse(ImGearARTMarkInfo ellipse)
             : base(ImGearARTMarkType.ELLIPSE)
         {
 

@@ -50,7 +50,7 @@ namespace ImageGear.ART
         /// Rebuilds the mark from page info. Only data entries of the encryption type are read;
         /// with several such entries, the last one wins.
         /// </summary>
-        internal ImGearARTEncryption(ImGearPageInfo ann)
+        internal ImGearARTEncryption(ImGearARTMarkInfo ann)
             : base(ImGearARTMarkType.ENCRYPTION)
         {
             m_encryptionXML.Bounds = ImGearARTUtilities.ConvertFromImGearARTPublicRectangle(ann.Bounds);

@@ -18,7 +18,7 @@ namespace ImageGear.ART
 		internal ImGearARTEllipse mEllipse = null;
 
 		//====================================================================
-		internal ImGearARTFilledEllipse(ImGearARTAppearance appearance)
+		internal ImGearARTFilledEllipse(ImGearARTMarkInfo appearance)
 		{
 			// Internal constructor used when a mark is rebuilt from an appearance. The shape comes
 			// from the appearance, not from a rectangle and colour.

@@ -17,7 +17,7 @@ namespace ImageGear.ART
         internal ImGearARTPolygon mPolygon = null;
 
 		//====================================================================
-		internal ImGearARTFilledPolygon(ImGearARTAppearance appearance)
+		internal ImGearARTFilledPolygon(ImGearARTMarkInfo appearance)
 		{
 			// Internal constructor used when a mark is rebuilt from an appearance.
 			mPolygon = new ImGearARTPolygon(appearance);

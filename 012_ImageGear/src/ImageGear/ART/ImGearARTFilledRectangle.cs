@@ -16,7 +16,7 @@ namespace ImageGear.ART
         internal ImGearARTRectangle mRect = null;
 
 		//====================================================================
-		internal ImGearARTFilledRectangle(ImGearARTAppearance appearance)
+		internal ImGearARTFilledRectangle(ImGearARTMarkInfo appearance)
 		{
 			// Internal constructor used when a mark is rebuilt from an appearance.
 			mRect = new ImGearARTRectangle(appearance);

@@ -87,7 +87,7 @@ namespace ImageGear.ART
         internal ImGearARTPolyline _implementation;
 
         /// <id>041E20C3-E3A5-4350-AA25-3676F8959B33</id>
-        internal ImGearARTFreeLine(Licensing.ImGearLockCookie cookie)
+        internal ImGearARTFreeLine(ImGearARTMarkInfo cookie)
         {
             // This constructor takes a lock cookie instead of points and color, and leaves the
             // polyline to set itself up from that cookie alone.

@@ -16,7 +16,7 @@ namespace ImageGear.ART
         internal ImGearARTRectangle _implementation;
 
         /// <id>98BA1DC8-29C6-4483-803E-BA9F36B15536</id>
-        internal ImGearARTHighlighter(Licensing.ImGearLockCookie cookie)
+        internal ImGearARTHighlighter(ImGearARTMarkInfo cookie)
             : base()
         {
             // Calling base() first gives the base class state that IsLegacyAppearanceModeEnabled

@@ -17,7 +17,7 @@ namespace ImageGear.ART
         #region Constructors
 
         /// <id>1e5f5cdc-684b-4243-aeb0-d11cf147ca38</id>
-        internal ImGearARTHollowEllipse(Licensing.ImGearLockCookie cookie)
+        internal ImGearARTHollowEllipse(ImGearARTMarkInfo cookie)
         {
             // This internal constructor does not set opacity or the highlighter flag; it leaves
             // them to the ellipse's own setup.

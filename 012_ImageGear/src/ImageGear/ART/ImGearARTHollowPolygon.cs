@@ -30,7 +30,7 @@ namespace ImageGear.ART
 		/// Wraps an implementation object loaded from a mark set; every member of this class
 		/// forwards to m_polygon, so the polygon never exists without it.
 		/// </summary>
-		internal ImGearARTHollowPolygon(ImGearARTMarkImplementation objAsImp)
+		internal ImGearARTHollowPolygon(ImGearARTMarkInfo objAsImp)
 		{
 			this.m_polygon = new ImGearARTPolygon(objAsImp);
 		}

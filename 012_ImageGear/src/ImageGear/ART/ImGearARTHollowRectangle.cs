@@ -26,7 +26,7 @@ namespace ImageGear.ART
 		/// <summary>
 		/// Wraps an implementation object loaded from a mark set; all state lives in m_rectangle.
 		/// </summary>
-		internal ImGearARTHollowRectangle(ImGearARTMarkImplementation objAsImp)
+		internal ImGearARTHollowRectangle(ImGearARTMarkInfo objAsImp)
 		{
 			this.m_rectangle = new ImGearARTRectangle(objAsImp);
 		}

@@ -36,7 +36,7 @@ namespace ImageGear.ART
 			this.m_hotSpotXML = xml;
 		}
 
-		internal ImGearARTHotSpot(ImGearARTMarkImplementation objAsImp)
+		internal ImGearARTHotSpot(ImGearARTMarkInfo objAsImp)
 			: base(ImGearARTMarkType.HOTSPOT)
 		{
 

@@ -22,7 +22,7 @@ namespace ImageGear.ART
 		/// Used when loading from MC. The second argument, true, marks the image as embedded rather
 		/// than file-referenced.
 		/// </summary>
-		internal ImGearARTImageEmb(MC info): base()
+		internal ImGearARTImageEmb(ImGearARTMarkInfo info): base()
 		{
 			baseImage = new ImGearARTImage(info, true);
 		}

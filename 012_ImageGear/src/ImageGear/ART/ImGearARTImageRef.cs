@@ -18,7 +18,7 @@ namespace ImageGear.ART
 		/// events around the shared ImGearARTImage.
 		/// </summary>
 		internal  ImGearARTImage baseImage = null;
-		internal ImGearARTImageRef(MC info): base()
+		internal ImGearARTImageRef(ImGearARTMarkInfo info): base()
 		{
 			// The second argument, false, loads the image as a file reference rather than as
 			// embedded data.

@@ -33,7 +33,7 @@ namespace ImageGear.ART
         /// Builds a line from a legacy mark. Bounds are set first because the later point offsets
         /// read Bounds, and Bounds are derived from StartPoint and EndPoint.
         /// </summary>
-        internal ImGearARTLine(ARTMark artMark) : base(ImGearARTMarkType.LINE)
+        internal ImGearARTLine(ImGearARTMarkInfo artMark) : base(ImGearARTMarkType.LINE)
         {
             _line.Bounds  = Utils.ConvertToXMLRectangle(artMark.Bounds);
             Color = HeadFillColor = artMark.Color;

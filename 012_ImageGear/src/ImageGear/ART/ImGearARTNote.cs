@@ -27,7 +27,7 @@ namespace ImageGear.ART
 		/// <span class="code-SummaryComment"><summary></span>
 		/// Internal constructor.
 		/// <span class="code-SummaryComment"></summary></span>
-		internal ImGearARTNote(A.MC markData)
+		internal ImGearARTNote(ImGearARTMarkInfo markData)
 		{
 			// Marks rebuilt from stored mark data get their text attributes from that data, so
 			// only the padding is set here.

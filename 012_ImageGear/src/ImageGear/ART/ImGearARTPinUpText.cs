@@ -27,7 +27,7 @@ namespace ImageGear.ART
         /// <span class="code-SummaryComment"><summary></span>
         /// Internal constructor.
         /// <span class="code-SummaryComment"></summary></span>
-        internal ImGearARTPinUpText(A.MC markData)
+        internal ImGearARTPinUpText(ImGearARTMarkInfo markData)
         {
             textMark = new ImGearARTText(markData);
             // Marks restored from data are tagged with the same actual type as marks created in

@@ -46,7 +46,7 @@ namespace ImageGear.ART
 		/// <span class="code-SummaryComment"><summary></span>
 		/// Internal constructor
 		/// <span class="code-SummaryComment"></summary></span>
-		internal ImGearARTPoint(A.MC markData)
+		internal ImGearARTPoint(ImGearARTMarkInfo markData)
 			: base(ImGearARTMarkType.POINT)
 		{
 			// Only the top-left corner of the stored rectangle is used as the point.

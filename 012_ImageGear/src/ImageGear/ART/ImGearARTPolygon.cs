@@ -29,7 +29,7 @@ namespace ImageGear.ART
             m_polygon = xmlART;
         }
 
-        internal ImGearARTPolygon(LegacyPolygonData polygonMarkData)
+        internal ImGearARTPolygon(ImGearARTMarkInfo polygonMarkData)
             : base(ImGearARTMarkType.POLYGON)
         {
             // Setup the bounds rectantle.

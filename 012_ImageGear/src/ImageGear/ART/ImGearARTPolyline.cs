@@ -163,7 +163,7 @@ namespace ImageGear.ART {
         /// Initializes a new instance of the <b>ImGearARTPolyline</b> class.
         /// </summary>
         /// <param name="userData"></param>
-        internal ImGearARTPolyline(ImGearARTPolylineUserData userData)
+        internal ImGearARTPolyline(ImGearARTMarkInfo userData)
             : base(ImGearARTMarkType.POLYLINE) {
 
             _polyline.Bounds = ImGearARTUTConvert.ToImGearARTXMLrect(userData.Rectangle);

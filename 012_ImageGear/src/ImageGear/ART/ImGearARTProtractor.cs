@@ -69,7 +69,7 @@ namespace ImageGear.ART
         /// value maps to the FILLED opacity constant. Until a ProtractorDataBlock is found, all
         /// three points sit at the rectangle's top-left corner.
         /// </summary>
-        internal ImGearARTProtractor(ART_GEOMETRIC_ARC arcMark)
+        internal ImGearARTProtractor(ImGearARTMarkInfo arcMark)
             : base(ImGearARTMarkType.PROTRACTOR)
         {
 

@@ -55,7 +55,7 @@ namespace ImageGear.ART
 		/// This rebuilds the mark from property data. Only RichTextMarkData values are applied, and
 		/// if several are present, the last valid one wins.
 		/// </summary>
-		internal ImGearARTRichText(MarkPropertyData data)
+		internal ImGearARTRichText(ImGearARTMarkInfo data)
 		: base(ImGearARTMarkType.RICH_TEXT)
 		{
 			Info().Bounds = ARTUtil.Convert((IImGearRectangle)data.Bounds);

@@ -20,7 +20,7 @@ namespace ImageGear.ART
 		/// Builds the ruler from a legacy record. The stored points are relative to the record's
 		/// bounds, so they are offset back to page coordinates.
 		/// </summary>
-		internal ImGearARTRuler(A.MC source) : base(ImGearARTMarkType.RULER)
+		internal ImGearARTRuler(ImGearARTMarkInfo source) : base(ImGearARTMarkType.RULER)
 		{
 			rulerXml.Bounds = global::A.F.L((ImageGear.Core.IImGearRectangle)source.OB);
 			Color = (ImageGear.Core.IImGearRGBQuad)source.MB;

@@ -71,7 +71,7 @@ namespace ImageGear.ART
 			}
 		}
 
-		internal ImGearARTText(A.MC textMark)
+		internal ImGearARTText(ImGearARTMarkInfo textMark)
             : base(ImGearARTMarkType.TEXT)
 		{
 			this.markXml.Bounds = A.F.L(textMark.OB);

@@ -21,7 +21,7 @@ namespace ImageGear.ART
         /// The internal constructor leaves the callout unset; it is attached later through DB or
         /// the Callout setter.
         /// </summary>
-        internal ImGearARTTextCallout(IARTInternalAPI A) : base()
+        internal ImGearARTTextCallout(ImGearARTMarkInfo A) : base()
         {
             DB = new ImGearARTText(A);
         }

@@ -17,7 +17,7 @@ namespace ImageGear.ART
         /// Internal constructor that builds the mark from an ART_B instance. The text type is
         /// forced to FILE_NAME whatever that instance carries.
         /// </summary>
-        internal ImGearARTTextFromFile(ART_B A)
+        internal ImGearARTTextFromFile(ImGearARTMarkInfo A)
         {
             this.DB = new ImGearARTText(A);
             this.DB.TextType = ImGearARTTextType.FILE_NAME;

@@ -17,7 +17,7 @@ namespace ImageGear.ART
         /// The text type is left as the wrapped object sets it. Only the FILE_NAME variant forces a
         /// type.
         /// </summary>
-        internal ImGearARTTextStamp(ART_B A)
+        internal ImGearARTTextStamp(ImGearARTMarkInfo A)
         {
             this.DB = new ImGearARTText(A);
             // Legacy appearance pads 2 on all four sides. Otherwise padding is zero.

@@ -16,7 +16,7 @@ namespace ImageGear.ART
         /// <summary>
         /// The text type is not forced here. The full constructor passes DIRECT_TEXT.
         /// </summary>
-        internal ImGearARTTypedText(ART_B A)
+        internal ImGearARTTypedText(ImGearARTMarkInfo A)
         {
             this.DB = new ImGearARTText(A);
             // Legacy appearance pads 3, 3, 0, 0, which differs from the 2, 2 used by the from-file
