@@ -171,7 +171,7 @@ namespace ImageGear.ART
                     SavePageLegacy(artPage, stream, pageNumber, saveMode, ImGearARTSaveType.WANG == type);
                     break;
                 case ImGearARTSaveType.XML:
-                    new ART30.XML.XMLSerializer().SavePage(artPage, stream, saveMode, pageNumber);
+                    new A.ArtXmlStorage().SavePage(artPage, stream, saveMode, pageNumber);
                     break;
             }
             // After any save the page counts as unchanged, whichever format was written.
@@ -185,7 +185,7 @@ namespace ImageGear.ART
         /// </summary>
         public static ImGearARTPage LoadPage(Stream stream, int pageNumber)
         {
-            if (ManagedImage.IsArtLegacyFormat(stream))
+            if (A.ARTReader.IsValidDataStream(stream))
             {
                 return LoadPageLegacy(stream, pageNumber);
             }
@@ -203,7 +203,7 @@ namespace ImageGear.ART
                 }
                 else
                 {
-                    artPage = new ART30.XML.XMLSerializer().LoadPage(stream, pageNumber);
+                    artPage = new A.ArtXmlStorage().LoadPage(stream, pageNumber);
                 }
 
                 stream.Position = pos;
@@ -218,7 +218,7 @@ namespace ImageGear.ART
         /// </summary>
         public static ImGearARTPage LoadPage(Stream stream, int pageNumber, ImGearARTLoadEvents events)
         {
-            if (ManagedImage.IsArtLegacyFormat(stream))
+            if (A.ARTReader.IsValidDataStream(stream))
             {
                 return LoadPageLegacy(stream, pageNumber);
             }
@@ -237,7 +237,7 @@ namespace ImageGear.ART
                     }
                     else
                     {
-                        ART30.XML.XMLSerializer ps = new ART30.XML.XMLSerializer();
+                        A.ArtXmlStorage ps = new A.ArtXmlStorage();
                         ps.LoadEvents = events;
                         return ps.LoadPage(stream, pageNumber);
                     }	
@@ -267,7 +267,7 @@ namespace ImageGear.ART
         {
             long initStreamPos = stream.Position;
 
-            ManagedImage.ArtLegacyReader reader = ManagedImage.CreateArtReader(stream);
+            A.ARTReader.ImageListInfo reader = A.ARTReader.GetImageListInfo(stream);
 
             int first = 0;
             int pagesCountToKeep = -1;
@@ -288,12 +288,12 @@ namespace ImageGear.ART
                 // range, the new page is appended instead.
                 case ImGearSavingModes.REPLACE:
                     {
-                        if (reader != null && pageNumber < reader.PageCount)
+                        if (reader != null && pageNumber < reader.Length)
                         {
                             first = 0;
                             pagesCountToKeep = pageNumber - first;
                             firstPageToLoad = pagesCountToKeep + 1;
-                            pagesCountToLoad = reader.PageCount - firstPageToLoad;
+                            pagesCountToLoad = reader.Length - firstPageToLoad;
                             break;
                         }
                     }
@@ -302,12 +302,12 @@ namespace ImageGear.ART
                 // follow the new page. Out-of-range input falls through to append.
                 case ImGearSavingModes.INSERT:
                     {
-                        if (reader != null && pageNumber < reader.PageCount)
+                        if (reader != null && pageNumber < reader.Length)
                         {
                             first = 0;
                             pagesCountToKeep = pageNumber - first;
                             firstPageToLoad = pagesCountToKeep;
-                            pagesCountToLoad = reader.PageCount - firstPageToLoad;
+                            pagesCountToLoad = reader.Length - firstPageToLoad;
                             break;
                         }
                     }
@@ -316,7 +316,7 @@ namespace ImageGear.ART
                 // reader counts as having 0 pages.
                 case ImGearSavingModes.APPEND:
                     {
-                        int count = (reader != null) ? reader.PageCount : 0;
+                        int count = (reader != null) ? reader.Length : 0;
 
                         first = 0;
                         pagesCountToKeep = count;
@@ -326,11 +326,11 @@ namespace ImageGear.ART
                     }
             }
 
-            ManagedImage img = new ManagedImage();
+            A.ARTReader img = new A.ARTReader();
             MemoryStream imageStream = new MemoryStream();
 
             // save what we need
-            img.SaveAnnValue(artPage, imageStream, 0, saveMode, compress);
+            img.ExportARTFile(artPage, imageStream, 0, saveMode, compress);
 
             int resultingPageCount = 1; // saved page above
 
@@ -338,8 +338,8 @@ namespace ImageGear.ART
             for (int i = 0; i < pagesCountToLoad; ++i)
             {
                 int pageIndex = firstPageToLoad + i;
-                int offset = reader.FileOffsets[pageIndex];
-                byte[] loaded = new byte[reader.BinarySizes[pageIndex]];
+                int offset = reader.offsetInLocationArray[pageIndex];
+                byte[] loaded = new byte[reader.sizeArray[pageIndex]];
 
                 // Each trailing page is read from its recorded offset and size. This happens
                 // before anything is written to the stream.
@@ -360,7 +360,7 @@ namespace ImageGear.ART
                 // Writing starts right after the last kept page, so the pages in front of it
                 // remain untouched.
                 int lastPageIndex = first + pagesCountToKeep - 1;
-                int endOfLastPage = reader.FileOffsets[lastPageIndex] + reader.BinarySizes[lastPageIndex];
+                int endOfLastPage = reader.offsetInLocationArray[lastPageIndex] + reader.sizeArray[lastPageIndex];
                 stream.Position = endOfLastPage;
                 // binaryWritten counts pages, not bytes. It becomes the page count stored in the
                 // header.
@@ -388,7 +388,7 @@ namespace ImageGear.ART
             stream.Position = initStreamPos;
             // The count is written at the position where the stream started. The position is then
             // restored to the end of the written data, so the caller continues after the page.
-            ManagedImage.SetIntInBeginning(stream, binaryWritten);
+            A.ARTReader.SetMaxNoAnnoPages(stream, binaryWritten);
 
             // restore the stream position
             stream.Position = currentPosition;
@@ -401,10 +401,10 @@ namespace ImageGear.ART
             Stream stream,
             int pageNumber)
         {
-            ManagedImage img = new ManagedImage();
+            A.ARTReader img = new A.ARTReader();
             ImGearARTPage artPage = new ImGearARTPage();
 
-            img.LoadAnnValue(artPage, stream, pageNumber);
+            img.ImportARTFile(artPage, stream, pageNumber);
             artPage.MarksChangedNoAccessCheck = false;
 
             return artPage;
@@ -427,8 +427,8 @@ namespace ImageGear.ART
             {
                 ImGearMemoryStream stream = ImGearMemoryStream.CreateMemoryStream();
 
-                ManagedImage img = new ManagedImage();
-                img.SaveAnnValue(artPage, stream, null, false);
+                A.ARTReader img = new A.ARTReader();
+                img.ExportINFOBlockInfo(artPage, stream, null, false);
                 stream.Seek(0, ImGearSeekOrigin.End);
                 // The serialized length must fit in an int, because it is read back as a single
                 // byte array.
@@ -489,7 +489,7 @@ namespace ImageGear.ART
                         ImGearMemoryStream stream = ImGearMemoryStream.CreateMemoryStream(
                             data, 0, data.Length, ImGearStreamDispose.DisposeData);
 
-                        ManagedImage img = new ManagedImage();
+                        A.ARTReader img = new A.ARTReader();
                         artPage = new ImGearARTPage();
                         ImGearRasterPage rasterPage = null;
                         if (page is ImGearRasterPage)
@@ -498,7 +498,7 @@ namespace ImageGear.ART
                         }
                         // The raster page is passed along only when the page really is a raster
                         // page; otherwise null is passed.
-                        img.LoadAnnValue(artPage, stream, (int)stream.DataSize, null, rasterPage);
+                        img.ImportINFOBlock(artPage, stream, (int)stream.DataSize, null, rasterPage);
                     }
                     else if (page is ImGearVectorPage)
                     {
