@@ -568,7 +568,7 @@ namespace A
 				// Go thru each group
                 foreach (ImGearARTGroup group in oArtPage.Groups)
                 {
-                    foreach (ImageGear.ART.ImGearARTEnvelop arto in group.E)
+                    foreach (ImageGear.ART.Internal.ImGearARTGroupMember arto in group.E)
                     {
                         if (ImGearARTMark.SerializedByFieldValues(arto.Mark))
                         {
@@ -793,7 +793,7 @@ namespace A
             }
             if (artmark != null)
             {
-                ImageGear.ART.ImGearARTEnvelop arto = new ImageGear.ART.ImGearARTEnvelop(artmark, ImGearARTCoordinatesType.IMAGE_COORD, annoDataObjInfoBlock.IB());
+                ImageGear.ART.Internal.ImGearARTGroupMember arto = new ImageGear.ART.Internal.ImGearARTGroupMember(artmark, ImGearARTCoordinatesType.IMAGE_COORD, annoDataObjInfoBlock.IB());
                 oArtPage.TB(arto, annoDataObjInfoBlock.HB());
             }
 

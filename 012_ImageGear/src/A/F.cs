@@ -66,7 +66,7 @@ namespace A
                                     // for every group.
                                     xmlMarkObject.ID = nMarkIDCount++;
                                 }
-                                ImageGear.ART.ImGearARTEnvelop lMarkObject = CreateMarkObject(xmlMarkObject);
+                                ImageGear.ART.Internal.ImGearARTGroupMember lMarkObject = CreateMarkObject(xmlMarkObject);
                                 if (lMarkObject != null && lMarkObject.Mark != null)
                                 {
                                     int nMarkObjectIndex = xmlPage.TB(lMarkObject, lGroup.Name);
@@ -703,7 +703,7 @@ namespace A
             List<ImageGear.ART.XML.ImGearARTMarkObjectXML> objectList = new List<ImageGear.ART.XML.ImGearARTMarkObjectXML>();
             for (int i = 0; i < group.E.Count; i++)
             {
-                ImageGear.ART.ImGearARTEnvelop markObj = group.NB(i);
+                ImageGear.ART.Internal.ImGearARTGroupMember markObj = group.NB(i);
                 if (group.AccessController != null)
                 {
                     // Each mark is checked against the group's controller here and against its own
@@ -730,7 +730,7 @@ namespace A
         /// <summary>
         /// Returns null when the mark's own controller denies export.
         /// </summary>
-        public static ImageGear.ART.XML.ImGearARTMarkObjectXML CreateXMLObject(ImageGear.ART.ImGearARTEnvelop artObj)
+        public static ImageGear.ART.XML.ImGearARTMarkObjectXML CreateXMLObject(ImageGear.ART.Internal.ImGearARTGroupMember artObj)
         {
             if (artObj.Mark.AccessController != null)
             {

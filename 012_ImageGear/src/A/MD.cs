@@ -8,7 +8,7 @@ namespace A
     {
         private object source;
         private bool isSelected;
-        private ImageGear.ART.ImGearARTEnvelop mark;
+        private ImageGear.ART.Internal.ImGearARTGroupMember mark;
         private string imageDecodePassword;
         private int resolutionX;
         private int resolutionY;
@@ -22,7 +22,7 @@ namespace A
             get { return this.isSelected; }
         }
 
-        internal ImageGear.ART.ImGearARTEnvelop Mark
+        internal ImageGear.ART.Internal.ImGearARTGroupMember Mark
         {
             get { return this.mark; }
         }
@@ -60,7 +60,7 @@ namespace A
             if (markClassObject != null)
             {
                 markClassObject.ApplyState(null);
-                this.mark = new ImageGear.ART.ImGearARTEnvelop(markClassObject, ImageGear.ART.ImGearARTCoordinatesType.IMAGE_COORD, index);
+                this.mark = new ImageGear.ART.Internal.ImGearARTGroupMember(markClassObject, ImageGear.ART.ImGearARTCoordinatesType.IMAGE_COORD, index);
 
                 return true;
             }

@@ -404,7 +404,7 @@ namespace ImageGear.ART
 		/// </summary>
 		/// <param name="o">Description of the action.</param>
 		/// <param name="psgroupname">Group the mark was added into.</param>
-		internal void AddAdd(ART30.MarkOwner o, string psgroupname)
+		internal void AddAdd(Internal.ImGearARTGroupMember o, string psgroupname)
 		{
 			if (!LoggingIsOn)
 				return;
@@ -415,13 +415,13 @@ namespace ImageGear.ART
 			{
 				// Make a "deep" copy of the mark to prevent modifications of it from affecting
 				// the stored object.
-				ART30.MarkOwner markOwner = new ART30.MarkOwner(
-					(ImGearARTMark)o.Mark.Clone(), o.OwnerPage, o.ID);
+				Internal.ImGearARTGroupMember markOwner = new Internal.ImGearARTGroupMember(
+					(ImGearARTMark)o.Mark.Clone(), o.COORDINATES, o.ID);
 				// The copy gets a new group holding only the name and description, so it is not
 				// tied to the live group.
 				ImGearARTGroup group = new ImGearARTGroup(o.Mark.ParentGroup.Name, o.Mark.ParentGroup.Description);
 				markOwner.Mark.ParentGroup = group;
-				markOwner.Selected = o.Selected;
+				markOwner.SELECTED = o.SELECTED;
 
 				o = markOwner;
 			}
@@ -435,7 +435,7 @@ namespace ImageGear.ART
 		/// </summary>
 		/// <param name="o">Description of the action.</param>
 		/// <param name="psgroupname">Group the mark was removed from.</param>
-		internal void AddRemove(ART30.MarkOwner o, string psgroupname)
+		internal void AddRemove(Internal.ImGearARTGroupMember o, string psgroupname)
 		{
 			if (!LoggingIsOn)
 				return;
@@ -510,7 +510,7 @@ namespace ImageGear.ART
 		/// Logs a mark selection status action.
 		/// </summary>
 		/// <param name="o">Description of the action.</param>
-		internal void AddSelect(ART30.MarkOwner o)
+		internal void AddSelect(Internal.ImGearARTGroupMember o)
 		{
 			if (!LoggingIsOn)
 				return;

@@ -11,6 +11,7 @@ using ImageGear.Core;
 using ImageGear.Display;
 using ImageGear.Formats;
 using ImageGear.ART.XML;
+using ImageGear.ART.Internal;
 namespace ImageGear.ART
 {
     #region ImGearARTPage
@@ -43,13 +44,13 @@ namespace ImageGear.ART
         /// </summary>
         /// <param name="id">ID to find.</param>
         /// <returns>Mark with ID.</returns>
-        internal ImGearARTEnvelop GetMarkById(int id)
+        internal ImGearARTGroupMember GetMarkById(int id)
         {
             // View access is checked on every mark visited, not only on the match. A denied mark
             // that comes earlier in the groups throws even when a different ID is being looked up.
             foreach (ImGearARTGroup group in groups.markGroupList)
             {
-                foreach (ImGearARTEnvelop markEnvelop in group.Marks)
+                foreach (ImGearARTGroupMember markEnvelop in group.Marks)
                 {
                     CheckAccess(ImGearARTAccessRights.View, markEnvelop.Mark);
                     if (markEnvelop.ID == id)
@@ -63,13 +64,13 @@ namespace ImageGear.ART
         /// <summary>
         /// Looking for mark by ID and returns the name of its group
         /// </summary>
-        internal ImGearARTEnvelop FindMark(int id, ref string groupName)
+        internal ImGearARTGroupMember FindMark(int id, ref string groupName)
         {
             // Unlike GetMarkById, access is checked only on the matching mark, so denied marks
             // that are merely passed over never throw.
             foreach (ImGearARTGroup group in groups.markGroupList)
             {
-                foreach (ImGearARTEnvelop markEnvelop in group.Marks)
+                foreach (ImGearARTGroupMember markEnvelop in group.Marks)
                 {
                     if (markEnvelop.ID == id)
                     {
@@ -85,11 +86,11 @@ namespace ImageGear.ART
         /// <summary>
         /// Looking for mark and returns the name of its group
         /// </summary>
-        internal ImGearARTEnvelop FindMark(ImGearARTMark mark, ref string groupName)
+        internal ImGearARTGroupMember FindMark(ImGearARTMark mark, ref string groupName)
         {
             foreach (ImGearARTGroup group in groups.markGroupList)
             {
-                foreach (ImGearARTEnvelop markEnvelop in group.Marks)
+                foreach (ImGearARTGroupMember markEnvelop in group.Marks)
                 {
                     if (markEnvelop.Mark == mark)
                     {
@@ -105,13 +106,13 @@ namespace ImageGear.ART
         /// <summary>
         /// Looking for the envelope of a mark
         /// </summary>
-        internal ImGearARTEnvelop GetMarkEnvelopByMark(ImGearARTMark mark)
+        internal ImGearARTGroupMember GetMarkEnvelopByMark(ImGearARTMark mark)
         {
             // As in GetMarkById, every visited mark must pass the View check, even the ones that
             // do not match.
             foreach (ImGearARTGroup group in groups.markGroupList)
             {
-                foreach (ImGearARTEnvelop markEnvelop in group.Marks)
+                foreach (ImGearARTGroupMember markEnvelop in group.Marks)
                 {
                     CheckAccess(ImGearARTAccessRights.View, markEnvelop.Mark);
                     if (markEnvelop.Mark == mark)
@@ -132,7 +133,7 @@ namespace ImageGear.ART
                 // and 1 drawn bottom to top give "3,7,1,". An empty page gives an empty string.
                 // History stores this string to undo reordering.
                 string retValue = string.Empty;
-                foreach (ImGearARTEnvelop markWrapper in markList)
+                foreach (ImGearARTGroupMember markWrapper in markList)
                     retValue = string.Format("{0}{1},",retValue,markWrapper.ID);
                 return retValue;
             }
@@ -331,7 +332,7 @@ namespace ImageGear.ART
                 // while keeping their current measurement unit.
                 if (markList.heapSize != 0)
                 {
-                    foreach (ImGearARTEnvelop markWrapper in markList)
+                    foreach (ImGearARTGroupMember markWrapper in markList)
                     {
                         if (markWrapper.Mark is ImGearARTRuler)
                         {
@@ -398,7 +399,7 @@ namespace ImageGear.ART
                 foreach (ImGearARTGroup group in groups.markGroupList)
                 {
                     group.AccessController = accessController;
-                    foreach (ImGearARTEnvelop wrapper in group.Marks)
+                    foreach (ImGearARTGroupMember wrapper in group.Marks)
                         wrapper.Mark.AccessController = value;
                 }
                 if (accessController != null) accessController.Page = this;
@@ -532,7 +533,7 @@ namespace ImageGear.ART
                     new ImGearCoordsConvertingForMarkDrawing(pageView, memoryHandle, imageConv); 
                 coordsConversion.PopupTextIcon = popupTextIcon;
 
-                foreach (ImGearARTEnvelop aMw in markList)
+                foreach (ImGearARTGroupMember aMw in markList)
                 {
                     // VISIBLE and SELECTED are filters. When set, hidden or unselected marks are
                     // skipped. When clear, every mark qualifies.
@@ -620,7 +621,7 @@ namespace ImageGear.ART
             }
             try
             {
-                foreach (ImGearARTEnvelop markEnvelop in markList)
+                foreach (ImGearARTGroupMember markEnvelop in markList)
                 {
                     // Marks the caller may not view are skipped silently instead of raising an
                     // access error.
@@ -713,7 +714,7 @@ namespace ImageGear.ART
                 placementDrawing.ImageResolution = new ImGearResolution(pageDisplay.Page.DIB.ImageResolution);
 
             List<int> hiddenMarkIds = GetHiddenMarkIds(Groups);
-            foreach (ImGearARTEnvelop markEnvelop in markList)
+            foreach (ImGearARTGroupMember markEnvelop in markList)
             {
                 if (AccessController != null && !AccessController.IsAccessAllowed(ImGearARTAccessRights.View, markEnvelop.Mark))
                     continue;
@@ -834,7 +835,7 @@ namespace ImageGear.ART
 		/// multi-point mark types listed below. RemoveMarkFromPage must unsubscribe exactly the
 		/// same set, or a removed mark keeps the page alive and keeps firing its handlers.
 		/// </summary>
-		internal void AddMarkToPageWithoutZorderRecord(ImGearARTEnvelop markEnvelop)
+		internal void AddMarkToPageWithoutZorderRecord(ImGearARTGroupMember markEnvelop)
 		{
             markEnvelop.Mark.PropertyChanged += new PropertyChangedEventHandler(MarkOn_PropertyChanged);
             markEnvelop.Mark.ARTPropertyChanged += 
@@ -886,7 +887,7 @@ namespace ImageGear.ART
         /// Mirrors AddMarkToPageWithoutZorderRecord. A new delegate on the same instance and method
         /// compares equal, so the -= calls remove the handlers that were added earlier.
         /// </summary>
-        internal void RemoveMarkFromPage(ImGearARTEnvelop markEnvelop)
+        internal void RemoveMarkFromPage(ImGearARTGroupMember markEnvelop)
 		{
             markEnvelop.Mark.PropertyChanged -= new PropertyChangedEventHandler(MarkOn_PropertyChanged);
             markEnvelop.Mark.ARTPropertyChanged -=
@@ -940,7 +941,7 @@ namespace ImageGear.ART
 		/// <param name="mark">Mark to be added</param>
 		/// <param name="groupName">Group name to be added mark</param>
 		/// <returns>Mark ID</returns>
-		internal int AddMark(ImGearARTEnvelop mark, string groupName)
+		internal int AddMark(ImGearARTGroupMember mark, string groupName)
 		{
   			// The group is added to before the drawing-order list, so the new mark is drawn on top
   			// of all existing marks.
@@ -957,7 +958,7 @@ namespace ImageGear.ART
         /// <param name="tm">Temp structure for added mark</param>
         /// <param name="groupIndex">Group where mark will be added</param>
         /// <returns>Mark ID</returns>
-		private int AddMark(ImGearARTEnvelop tm, int groupIndex)
+		private int AddMark(ImGearARTGroupMember tm, int groupIndex)
 		{
 			int idxMark = groups[groupIndex].AddMark(tm); //method to add mark to group
 			int newId = markList.Add(tm);
@@ -979,7 +980,7 @@ namespace ImageGear.ART
             // The ID is reserved before the Create access check. If that check throws, the ID is
             // skipped and not handed out again.
             int newId = NextFreeId();
-            ImGearARTEnvelop target = new ImGearARTEnvelop(mark, type, newId);//temp mark struct
+            ImGearARTGroupMember target = new ImGearARTGroupMember(mark, type, newId);//temp mark struct
             CheckAccess(ImGearARTAccessRights.Create, target.Mark);
             target.Mark.AccessController = AccessController;
             return AddMark(target, groupName);
@@ -997,7 +998,7 @@ namespace ImageGear.ART
             if (groups.Count == 0)
                 groups.Add(new ImGearARTGroup(strNewGroupName, null) { AccessController=accessController});
             int newId = NextFreeId();
-            ImGearARTEnvelop target = new ImGearARTEnvelop(mark, type, newId);//temp mark struct
+            ImGearARTGroupMember target = new ImGearARTGroupMember(mark, type, newId);//temp mark struct
             CheckAccess(ImGearARTAccessRights.Create, target.Mark);
             target.Mark.AccessController = AccessController;
             return AddMark(target, groupIndex);
@@ -1045,7 +1046,7 @@ namespace ImageGear.ART
             List<int> visibleIndexesOfMarks = GetHiddenMarkIds(Groups);
             for (int i = markList.heapSize - 1; i >= 0; i--)
             {
-                ImGearARTEnvelop markWrapper = markList[i];
+                ImGearARTGroupMember markWrapper = markList[i];
                 if (AccessController != null)
                     if (!AccessController.IsAccessAllowed(ImGearARTAccessRights.View, markWrapper.Mark))
                         continue;
@@ -1129,7 +1130,7 @@ namespace ImageGear.ART
         /// <include file='XMLdoc.xml' path='docs/MarkSetCoordType/*'/>
         public void MarkSetCoordType(int markId, ImGearARTCoordinatesType type)
         {
-            ImGearARTEnvelop markEnvelop = GetMarkById(markId);
+            ImGearARTGroupMember markEnvelop = GetMarkById(markId);
             if (markEnvelop != null)
             {
                 CheckAccess(ImGearARTAccessRights.Edit, markEnvelop.Mark);
@@ -1143,7 +1144,7 @@ namespace ImageGear.ART
 		    CheckAccess(ImGearARTAccessRights.Edit, mark);
             // Every envelope holding the mark is updated, with no early exit.
             foreach( ImGearARTGroup group in groups)
-                foreach (ImGearARTEnvelop mw in group.Marks)
+                foreach (ImGearARTGroupMember mw in group.Marks)
                     if (mw.Mark == mark) mw.CoordinatesType = type;
         }
         /// <summary>
@@ -1160,7 +1161,7 @@ namespace ImageGear.ART
                 // edit are skipped one by one, without throwing.
                 if (AccessController == null || AccessController.IsAccessAllowed(ImGearARTAccessRights.View, grp))
                 {
-                    foreach(ImGearARTEnvelop markWrapper in grp.Marks)
+                    foreach(ImGearARTGroupMember markWrapper in grp.Marks)
                     {
                         if (AccessController != null)
                             if (!AccessController.IsAccessAllowed(ImGearARTAccessRights.Edit, markWrapper.Mark))
@@ -1206,7 +1207,7 @@ namespace ImageGear.ART
                     History.BeginGroupingHistory();
             }
             foreach (ImGearARTGroup group in Groups)
-                foreach (ImGearARTEnvelop markWrapper in group.Marks)
+                foreach (ImGearARTGroupMember markWrapper in group.Marks)
                 {
                     // Only marks whose state actually changes are recorded and raise
                     // MarkSelectionChanged.
@@ -1230,7 +1231,7 @@ namespace ImageGear.ART
         /// <include file='XMLdoc.xml' path='docs/MarkGet/*'/>
         public ImGearARTMark MarkGet(int markId)
 		{
-            ImGearARTEnvelop markEnvelop = GetMarkById(markId);
+            ImGearARTGroupMember markEnvelop = GetMarkById(markId);
             if (markEnvelop != null)
             {
                 CheckAccess(ImGearARTAccessRights.View, markEnvelop.Mark);
@@ -1241,7 +1242,7 @@ namespace ImageGear.ART
         /// <include file='XMLdoc.xml' path='docs/MarkSelect/*'/>
         public void MarkSelect(int markId, bool state)
         {
-            ImGearARTEnvelop iM = GetMarkById(markId);
+            ImGearARTGroupMember iM = GetMarkById(markId);
             if (iM != null)
             {
                 CheckAccess(ImGearARTAccessRights.Edit, iM.Mark);
@@ -1260,7 +1261,7 @@ namespace ImageGear.ART
         {
             CheckAccess(ImGearARTAccessRights.Edit, mark);
             foreach (ImGearARTGroup group in this.Groups)
-                foreach (ImGearARTEnvelop markw in group.Marks)
+                foreach (ImGearARTGroupMember markw in group.Marks)
                     if (markw.Mark == mark)
                     {
                         if (markw.IsSelected != state)
@@ -1284,7 +1285,7 @@ namespace ImageGear.ART
             {
                 for (int markInd = 0; markInd < group.Count; markInd++)
                 {
-                    ImGearARTEnvelop markw = (ImGearARTEnvelop)group.Marks[markInd];
+                    ImGearARTGroupMember markw = (ImGearARTGroupMember)group.Marks[markInd];
                     if (markw.ID == markId)
                     {
                         CheckAccess(ImGearARTAccessRights.Delete, markw.Mark);
@@ -1308,7 +1309,7 @@ namespace ImageGear.ART
             {
                 for (int i = 0; i < group.Marks.Count; i++)
                 {
-                    ImGearARTEnvelop markw = (ImGearARTEnvelop)group.Marks[i];
+                    ImGearARTGroupMember markw = (ImGearARTGroupMember)group.Marks[i];
                     if (markw.Mark == mark)
                     {
                         group.RemoveAt(i);
@@ -1330,7 +1331,7 @@ namespace ImageGear.ART
         {
             CheckAccess(ImGearARTAccessRights.View);
             foreach (ImGearARTGroup group in Groups)
-                foreach (ImGearARTEnvelop iM in group.Marks)
+                foreach (ImGearARTGroupMember iM in group.Marks)
                     if (iM.Mark == mark) return iM.IsSelected;
             return false;
         }
@@ -1339,7 +1340,7 @@ namespace ImageGear.ART
         public bool MarkIsSelected(int markId)
         {
             CheckAccess(ImGearARTAccessRights.View);
-            ImGearARTEnvelop iM = GetMarkById(markId);
+            ImGearARTGroupMember iM = GetMarkById(markId);
             if (iM != null) return iM.IsSelected;
             else return false;
         }
@@ -1431,7 +1432,7 @@ namespace ImageGear.ART
         {
             CheckAccess(ImGearARTAccessRights.Edit, mark);
 
-            ImGearARTEnvelop markEnvelop = GetMarkEnvelopByMark(mark);
+            ImGearARTGroupMember markEnvelop = GetMarkEnvelopByMark(mark);
             if (markEnvelop != null)
             {
                 // The previous order is captured before the move, but only when z-order is
@@ -1453,7 +1454,7 @@ namespace ImageGear.ART
         public void MarkBringToFront(int markId)
         {
             CheckAccess(ImGearARTAccessRights.Edit);
-            ImGearARTEnvelop markEnvelop = GetMarkById(markId);
+            ImGearARTGroupMember markEnvelop = GetMarkById(markId);
             if (markEnvelop != null)
             {
                 string originalZOrder = 
@@ -1474,7 +1475,7 @@ namespace ImageGear.ART
             CheckAccess(ImGearARTAccessRights.Edit);
             CheckAccess(ImGearARTAccessRights.Edit, mark);
             
-            ImGearARTEnvelop markEnvelop = GetMarkEnvelopByMark(mark);
+            ImGearARTGroupMember markEnvelop = GetMarkEnvelopByMark(mark);
             if (markEnvelop != null)
             {
                 string originalZOrder =
@@ -1494,7 +1495,7 @@ namespace ImageGear.ART
         public void MarkSendToBack(int markId)
         {
             CheckAccess(ImGearARTAccessRights.Edit);
-            ImGearARTEnvelop markEnvelop = GetMarkById(markId);
+            ImGearARTGroupMember markEnvelop = GetMarkById(markId);
             if (markEnvelop != null)
             {
                 string originalZOrder = 
@@ -1588,7 +1589,7 @@ namespace ImageGear.ART
                 IEnumerator iEM = tmpgr.Marks.GetEnumerator();
                 while (iEM.MoveNext())
                 {
-                    ImGearARTEnvelop k = (ImGearARTEnvelop)iEM.Current;
+                    ImGearARTGroupMember k = (ImGearARTGroupMember)iEM.Current;
                     int newId = target.AddMark((ImGearARTMark)k.Mark.Clone(),
                         k.CoordinatesType, tmpgr.Name);
                 }
@@ -1606,7 +1607,7 @@ namespace ImageGear.ART
             ImGearARTPage targetPage = new ImGearARTPage();
             for (int i = 0; i < group.Count; i++)
             {
-                ImGearARTEnvelop markw = group.GetMarkWrapperByIndex(i);
+                ImGearARTGroupMember markw = group.GetMarkWrapperByIndex(i);
                 targetPage.AddMark((ImGearARTMark)markw.Mark.Clone(), markw.CoordinatesType, group.Name);
             }
             if (remove) parentPage.Groups.Remove(group);            
@@ -1626,7 +1627,7 @@ namespace ImageGear.ART
             {
                 ImGearARTMark tmp_mark = (ImGearARTMark)enumM.Current;
                 string groupName = "";
-                ImGearARTEnvelop markw = page.FindMark(tmp_mark, ref groupName);
+                ImGearARTGroupMember markw = page.FindMark(tmp_mark, ref groupName);
                 if (markw != null)
                     targetPage.AddMark((ImGearARTMark)markw.Mark.Clone(), markw.CoordinatesType, groupName);
             }
@@ -1652,7 +1653,7 @@ namespace ImageGear.ART
             foreach (int id in marks)
             {
                 string groupName = "";
-                ImGearARTEnvelop markw = page.FindMark(id, ref groupName);
+                ImGearARTGroupMember markw = page.FindMark(id, ref groupName);
                 if (markw != null)
                     targetPage.AddMark((ImGearARTMark)markw.Mark.Clone(), markw.CoordinatesType, groupName);
             }

@@ -109,13 +109,13 @@ namespace ImageGear.ART.ART30
 	{
 		int m_wMarkID;
 		string m_groupName;
-		MarkOwner m_markObject;
+		Internal.ImGearARTGroupMember m_markObject;
 
 		internal AddAction()
 		{
 		}
 
-		internal AddAction(string s, MarkOwner o,
+		internal AddAction(string s, Internal.ImGearARTGroupMember o,
 			string psgroupname)
 		{
 			RecordGUID = s;
@@ -171,7 +171,7 @@ namespace ImageGear.ART.ART30
 			}
 			else
 			{
-				p.MarkUndoPaste(new MarkOwner((ImGearARTMark)m_markObject.Mark.Clone(), m_markObject.OwnerPage, m_markObject.ID), m_groupName);
+				p.MarkUndoPaste(new Internal.ImGearARTGroupMember((ImGearARTMark)m_markObject.Mark.Clone(), m_markObject.COORDINATES, m_markObject.ID), m_groupName);
 			}
 			return true;
 		}
@@ -181,13 +181,13 @@ namespace ImageGear.ART.ART30
 	{
 		int m_wMarkID;
 		string m_groupName;
-		private MarkOwner m_markObject;
+		private Internal.ImGearARTGroupMember m_markObject;
 
 		internal RemoveAction()
 		{
 		}
 
-		internal RemoveAction(string s, MarkOwner o,
+		internal RemoveAction(string s, Internal.ImGearARTGroupMember o,
 			string psgroupname)
 		{
 			RecordGUID = s;
@@ -236,7 +236,7 @@ namespace ImageGear.ART.ART30
 			}
 			else
 			{
-				int wRetMarkID = p.MarkUndoPaste(new MarkOwner((ImGearARTMark)m_markObject.Mark.Clone(), m_markObject.OwnerPage, m_markObject.ID), m_groupName);
+				int wRetMarkID = p.MarkUndoPaste(new Internal.ImGearARTGroupMember((ImGearARTMark)m_markObject.Mark.Clone(), m_markObject.COORDINATES, m_markObject.ID), m_groupName);
 			}
 			return true;
 		}

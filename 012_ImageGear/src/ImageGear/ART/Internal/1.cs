@@ -28,6 +28,11 @@ namespace ImageGear.ART.Internal
       { this.selected = value; 
       }
     }
+    // the names the page, the history and the readers use for the members above
+    internal ImageGear.ART.ImGearARTMark Mark { get { return this.list_item; } set { this.list_item = value; } }
+    internal int ID { get { return this.list_item_id; } }
+    internal ImageGear.ART.ImGearARTCoordinatesType CoordinatesType { get { return this.COORDINATES; } set { this.COORDINATES = value; } }
+    internal bool IsSelected { get { return this.SELECTED; } set { this.SELECTED = value; } }
   }
   
   internal class ImGearARTMarkList: IEnumerable
