@@ -162,7 +162,7 @@ namespace A
             // every mark that was added.
             if (xmlARTPage.ZOrder != null)
             {
-                xmlPage.K.B(xmlARTPage.ZOrder);
+                xmlPage.markList.Reorder(xmlARTPage.ZOrder);
             }
             xmlPage.Orientation = new ImageGear.Core.ImGearOrientation((ImageGear.Core.ImGearOrientationModes)xmlARTPage.Orientation);
 
@@ -319,10 +319,10 @@ namespace A
         /// Builds one mark from its XML item. A type that no case handles leaves the mark null, and
         /// the method returns null; CreateSecureObjectData callers treat that as a dropped mark.
         /// </summary>
-        public A.OB CreateMarkObject(ImageGear.ART.XML.ImGearARTMarkObjectXML xmlMarkObject)
+        public ImageGear.ART.Internal.ImGearARTGroupMember CreateMarkObject(ImageGear.ART.XML.ImGearARTMarkObjectXML xmlMarkObject)
         {
             ImageGear.ART.ImGearARTMark lMark = null;
-            A.OB lMarkObject = null;
+            ImageGear.ART.Internal.ImGearARTGroupMember lMarkObject = null;
             switch (xmlMarkObject.ItemElementName)
             {
                 case ImageGear.ART.XML.ItemChoiceType.AUDIO:
@@ -429,7 +429,7 @@ namespace A
                 lViewPage.LoadEvents = _loadEvents;
                 lMark.ApplyState(lViewPage);
                 // The XML coordinates byte and ID are carried over unchanged.
-                lMarkObject = new A.OB(lMark, (ImageGear.ART.ImGearARTCoordinatesType)xmlMarkObject.CoordinatesType, xmlMarkObject.ID);
+                lMarkObject = new ImageGear.ART.Internal.ImGearARTGroupMember(lMark, (ImageGear.ART.ImGearARTCoordinatesType)xmlMarkObject.CoordinatesType, xmlMarkObject.ID);
             }
             return lMarkObject;
         }
@@ -593,16 +593,16 @@ namespace A
         }
         public static int[,] CreateColorPage(ImageGear.ART.ImGearARTPage page)
         {
-            // Rows follow the order of page.K; column 0 holds each object's D and column 1 holds a
+            // Rows follow the order of page.markList; column 0 holds each object's ID and column 1 holds a
             // view background colour for image marks only, leaving 0 for the others.
             int[,] colors = new int[page.MarkCount, 2];
             int i = 0;
-            foreach (A.OB ob in page.K)
+            foreach (ImageGear.ART.Internal.ImGearARTGroupMember ob in page.markList)
             {
-                colors[i, 0] = ob.D;
-                if (ob.B is ImageGear.ART.ImGearARTImage)
+                colors[i, 0] = ob.ID;
+                if (ob.Mark is ImageGear.ART.ImGearARTImage)
                 {
-                    ImageGear.ART.ImGearARTImage image = ob.B as ImageGear.ART.ImGearARTImage;
+                    ImageGear.ART.ImGearARTImage image = ob.Mark as ImageGear.ART.ImGearARTImage;
                     colors[i, 1] = image.GetViewBkColor();
                 }
                 i++;
@@ -624,11 +624,11 @@ namespace A
             xmlPage.AspectKind = (int)page.AspectKindNoAccessCheck;
 
             // save z-order
-            foreach (A.OB lOB in page.K)
+            foreach (ImageGear.ART.Internal.ImGearARTGroupMember lOB in page.markList)
             {
-                // Each object's D is appended in stacking order to build the string that
+                // Each object's ID is appended in stacking order to build the string that
                 // CreateARTPageBase reads back as ZOrder.
-                xmlPage.ZOrder = string.Format(DE.B(500), xmlPage.ZOrder, lOB.D);
+                xmlPage.ZOrder = string.Format(DE.B(500), xmlPage.ZOrder, lOB.ID);
             }
 
             // save all mark groups and objects

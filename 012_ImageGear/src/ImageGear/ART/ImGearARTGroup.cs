@@ -60,7 +60,7 @@ namespace ImageGear.ART
                 // sync up history
                 if (HistoryIsOn)
                 {
-                    parentPage.History.RecordGroupStructureChanged(this, StringTable.Get(2750), oldName, value);
+                    parentPage.History.AddRedConcealChg(this, StringTable.Get(2750), oldName, value);
                 }
             }
         }
@@ -80,7 +80,7 @@ namespace ImageGear.ART
                 // sync up history
                 if (HistoryIsOn)
                 {
-                    parentPage.History.RecordGroupStructureChanged(this, StringTable.Get(3007), oldName, value);
+                    parentPage.History.AddRedConcealChg(this, StringTable.Get(3007), oldName, value);
                 }
             }
         }
@@ -123,7 +123,7 @@ namespace ImageGear.ART
                 access = value;
                 // sync up history
                 if (HistoryIsOn)
-                    parentPage.History.RecordGroupStructureChanged(this, StringTable.Get(3042), oldaccess, value);
+                    parentPage.History.AddRedConcealChg(this, StringTable.Get(3042), oldaccess, value);
             }
         }
         public bool Visible
@@ -140,7 +140,7 @@ namespace ImageGear.ART
                 visible = value;
                 // sync up history
                 if (HistoryIsOn)
-                    parentPage.History.RecordGroupStructureChanged(this, StringTable.Get(800), oldvis, value);
+                    parentPage.History.AddRedConcealChg(this, StringTable.Get(800), oldvis, value);
             }
         }
         internal bool InternalVisible
@@ -155,7 +155,7 @@ namespace ImageGear.ART
                 visible = value;
                 // sync up history
                 if (HistoryIsOn)
-                    parentPage.History.RecordGroupStructureChanged(this, StringTable.Get(3055),
+                    parentPage.History.AddRedConcealChg(this, StringTable.Get(3055),
                         oldvis, value);
             }
         }
@@ -183,7 +183,7 @@ namespace ImageGear.ART
             parentPage.AddMarkToAccessController(member.list_item);
 
             if (parentPage.History.IsEnabled)
-                parentPage.History.RecordAddGroupMemberDone(member, Name);
+                parentPage.History.AddAdd(member, Name);
             return index;
         }
         
@@ -226,7 +226,7 @@ namespace ImageGear.ART
                         // selection state, so undo can restore it.
                         ImGearARTGroupMember mem = new ImGearARTGroupMember(removedMark, remove.COORDINATES, remove.list_item_id);
                         mem.SELECTED = remove.SELECTED;
-                        parentPage.History.RecordRemoveGroupMemberDone(mem, Name);
+                        parentPage.History.AddRemove(mem, Name);
                     }
                 }
             }
@@ -358,7 +358,7 @@ namespace ImageGear.ART
             }
             
             if (parentPage.History.IsEnabled && parentPage.History.IsZOrderRecorded)
-                parentPage.History.RecordZOrderChanged(parentPage.ZOrder, oldZOrder);
+                parentPage.History.AddZoChg(parentPage.ZOrder, oldZOrder);
         }
         public void BringToFront()
         {
@@ -413,7 +413,7 @@ namespace ImageGear.ART
                     member.SELECTED = state;
 
                     if (parentPage.History.IsEnabled && parentPage.History.IsSelectionRecorded)
-                        parentPage.History.RecordMarkSelectionChanged(member);
+                        parentPage.History.AddSelect(member);
                     parentPage.NotifyMarkModified(member.list_item);
                 }
             }

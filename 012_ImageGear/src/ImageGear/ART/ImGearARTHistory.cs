@@ -464,15 +464,14 @@ namespace ImageGear.ART
 		/// <summary>
 		/// Logs a mark zorder change action.
 		/// </summary>
-		/// <param name="m">Description of the action.</param>
-		/// <param name="wNewIdx">New mark z-order.</param>
-		/// <param name="wOldIdx">Previous mark z-order.</param>
-		internal void AddZoChg(ImGearARTMark m, int wNewIdx, int wOldIdx)
+		/// <param name="psnewzorder">New z-order of the page's marks.</param>
+		/// <param name="psoldzorder">Previous z-order of the page's marks.</param>
+		internal void AddZoChg(string psnewzorder, string psoldzorder)
 		{
 			if (!LoggingIsOn)
 				return;
 
-			Enter(new ART30.ZOChgAction(RecordGUID, m, wNewIdx, wOldIdx));
+			Enter(new ART30.ZOChgAction(RecordGUID, psnewzorder, psoldzorder));
 			NotifyOfEvent();
 		}
 

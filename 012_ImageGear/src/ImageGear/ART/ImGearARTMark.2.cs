@@ -482,7 +482,7 @@ namespace ImageGear.ART {
             if ((ParentGroup != null) &&
                 ((object) ParentGroup.ParentPage != null))
             {
-                result = ParentGroup.ParentPage.History.BeginHistoryTransaction();
+                result = ParentGroup.ParentPage.History.HoldoffLogging();
             }
 
 			return result;
@@ -494,7 +494,7 @@ namespace ImageGear.ART {
             if ((ParentGroup != null) &&
                 ((object)ParentGroup.ParentPage != null))
             {
-                result = ParentGroup.ParentPage.History.EndHistoryTransaction();
+                result = ParentGroup.ParentPage.History.ResumeLogging();
             }
 
             return result;

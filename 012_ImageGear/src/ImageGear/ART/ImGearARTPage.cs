@@ -32,7 +32,7 @@ namespace ImageGear.ART
         #endregion
 
         internal ImGearARTPageXML pageXml;
-        internal XPMarkList markList = new XPMarkList();
+        internal ImGearARTMarkList markList = new ImGearARTMarkList();
         private bool marksChanged;
         private ImGearARTAccessController accessController;
         private IImGearRectangle bounds;
@@ -179,7 +179,7 @@ namespace ImageGear.ART
                     int originalStartIndex = StartIndex;
                     startIndex = value;
                     if (History.IsEnabled)
-                        History.RecordProperty(this, propertyStartIndex, originalStartIndex, value);
+                        History.AddPageZoomChg(this, propertyStartIndex, originalStartIndex, value);
                     OnPropertyChanged(propertyStartIndex);
                 }
             }
@@ -212,7 +212,7 @@ namespace ImageGear.ART
                 string originalAuthor = Author;
                 author = value;
                 if (History.IsEnabled)
-                    History.RecordProperty(this, strAuthor, originalAuthor, value);
+                    History.AddPageZoomChg(this, strAuthor, originalAuthor, value);
             }
         }
         internal string AuthorNoAccessCheck
@@ -223,7 +223,7 @@ namespace ImageGear.ART
                 string originalAuthor = author;
                 author = value;
                 if (History.IsEnabled)
-                    History.RecordProperty(this, strAuthorNoAccessCheck, originalAuthor, value);
+                    History.AddPageZoomChg(this, strAuthorNoAccessCheck, originalAuthor, value);
             }
         }
 
@@ -238,7 +238,7 @@ namespace ImageGear.ART
                 string originalComments = Comments;
                 comments = value;
                 if (History.IsEnabled)
-                    History.RecordProperty(this, strComments, originalComments, value);
+                    History.AddPageZoomChg(this, strComments, originalComments, value);
             }
         }
         internal string CommentsNoAccessCheck
@@ -249,7 +249,7 @@ namespace ImageGear.ART
                 string originalComments = comments;
                 comments = value;
                 if (History.IsEnabled)
-                    History.RecordProperty(this, strCommentsNoAccessCheck, originalComments, value);
+                    History.AddPageZoomChg(this, strCommentsNoAccessCheck, originalComments, value);
             }
         }
 
@@ -264,7 +264,7 @@ namespace ImageGear.ART
                 string originalSubject = Subject;
                 subject = value;
                 if (History.IsEnabled)
-                    History.RecordProperty(this, strSubject, originalSubject, value);
+                    History.AddPageZoomChg(this, strSubject, originalSubject, value);
             }
         }
         internal string SubjectNoAccessCheck
@@ -275,7 +275,7 @@ namespace ImageGear.ART
                 string originalSubject = subject;
                 subject = value;
                 if (History.IsEnabled)
-                    History.RecordProperty(this, strSubjectNoAccessCheck, originalSubject, value);
+                    History.AddPageZoomChg(this, strSubjectNoAccessCheck, originalSubject, value);
             }
         }
         private string title = null;
@@ -289,7 +289,7 @@ namespace ImageGear.ART
                 string originalTitle = Title;
                 title = value;
                 if (History.IsEnabled)
-                    History.RecordProperty(this, strTitle, originalTitle, value);
+                    History.AddPageZoomChg(this, strTitle, originalTitle, value);
             }
         }
         internal string TitleNoAccessCheck
@@ -300,7 +300,7 @@ namespace ImageGear.ART
                 string originalTitle = title;
                 title = value;
                 if (History.IsEnabled)
-                    History.RecordProperty(this, strTitleNoAccessCheck, originalTitle, value);
+                    History.AddPageZoomChg(this, strTitleNoAccessCheck, originalTitle, value);
             }
         }
 
@@ -330,7 +330,7 @@ namespace ImageGear.ART
                 History.BeginGroupingHistory();
                 // Only rulers and poly-rulers hold an aspect kind. They are given the new kind
                 // while keeping their current measurement unit.
-                if (markList.heapSize != 0)
+                if (markList.Count != 0)
                 {
                     foreach (ImGearARTGroupMember markWrapper in markList)
                     {
@@ -352,7 +352,7 @@ namespace ImageGear.ART
                 aspectKind = value;
                 History.EndGroupingHistory();
                 if (History.IsEnabled)
-                    History.RecordProperty(this, propertyAspectKind, originalKind, value);
+                    History.AddPageZoomChg(this, propertyAspectKind, originalKind, value);
                 OnPropertyChanged(propertyAspectKind);
             }
         }
@@ -364,7 +364,7 @@ namespace ImageGear.ART
                 ImGearARTAspectKind originalKind = aspectKind;
                 aspectKind = value;
                 if (History.IsEnabled)
-                    History.RecordProperty(this, propertyAspectKindNoAccessCheck, originalKind, value);
+                    History.AddPageZoomChg(this, propertyAspectKindNoAccessCheck, originalKind, value);
             }
         }
 
@@ -379,7 +379,7 @@ namespace ImageGear.ART
                 ImageGear.Core.ImGearRasterPage originalPopupTextIcon = PopupTextIcon;
                 popupTextIcon = value;
                 if (History.IsEnabled)
-                    History.RecordProperty(this, propertyPopupTextIcon, originalPopupTextIcon, value);
+                    History.AddPageZoomChg(this, propertyPopupTextIcon, originalPopupTextIcon, value);
                 OnPropertyChanged(propertyPopupTextIcon);
             }
         }
@@ -420,7 +420,7 @@ namespace ImageGear.ART
                 IImGearResolution originalResolution = Resolution;
                 resolution = value;
                 if (History.IsEnabled)
-                    History.RecordProperty(this, propertyResolution, originalResolution, value);
+                    History.AddPageZoomChg(this, propertyResolution, originalResolution, value);
                 OnPropertyChanged(propertyResolution);
             }
         }
@@ -450,7 +450,7 @@ namespace ImageGear.ART
         internal void InitPage()
 		{
             groups = new ImGearARTGroupArray(this);
-            markList = new XPMarkList();
+            markList = new ImGearARTMarkList();
             orientation = new ImGearAnnotationOrientation(ImageGear.Core.ImGearOrientationModes.TOP_LEFT);
             bounds = null;
             marksChanged = false;
@@ -785,7 +785,7 @@ namespace ImageGear.ART
                 OnMarkChanged(new ImGearARTMarkEventArgs(e.Mark));
                 ImGearARTPointEventArgs peE = e as ImGearARTPointEventArgs;
                 if (peE != null && History.IsEnabled)
-                    History.RecordPointChanging(peE.Mark, peE.OriginalPoint, peE.CurrentPoint, peE.Point);
+                    History.AddPointChg(peE.Mark, peE.Index, peE.OriginalPoint, peE.CurrentPoint);
             }
         }
         private void MarkOn_PointAdded(object sender, ImGearARTMarkPointEventArgs e)
@@ -808,25 +808,25 @@ namespace ImageGear.ART
             ImGearARTMark m = sender as ImGearARTMark;
             if (m != null)
                 if (History.IsEnabled)
-                    History.RecordPropertyChanging(m, e.PropertyName, e.OldPropertyValue,
+                    History.AddPropChange(m, e.PropertyName, e.OldPropertyValue,
                         e.NewPropertyValue);
         }
         private void MarkOn_MarkMoved(object sender, ImGearARTMarkMoveEventArgs e)
         {
             ImGearARTMark m = sender as ImGearARTMark;
-            if (m != null) if (History.IsEnabled) History.RecordMovingChanging(m, e.OffsetX, e.OffsetY);
+            if (m != null) if (History.IsEnabled) History.AddMove(m, new ImGearPoint(e.OffsetX, e.OffsetY));
         }
 
         private void MarkOn_MarkRotated(object sender, ImGearARTMarkRotateEventArgs e)
         {
             ImGearARTMark m = sender as ImGearARTMark;
-            if (m != null) if (History.IsEnabled) History.RecordRotationChanging(m, e.Center, e.RotationAngle);
+            if (m != null) if (History.IsEnabled) History.AddRotate(m, e.Center, e.RotationAngle);
         }
 
         private void MarkOn_MarkFlipped(object sender, ImGearARTMarkFlipEventArgs e)
         {
             ImGearARTMark m = sender as ImGearARTMark;
-            if (m != null) if (History.IsEnabled) History.RecordFlipChanging(m, e.Center, e.FlipMode);
+            if (m != null) if (History.IsEnabled) History.AddFlip(m, e.Center, e.FlipMode);
         }
 
 
@@ -1044,7 +1044,7 @@ namespace ImageGear.ART
             
             // We traverse in reverse order, because the last mark are drawn on the top.
             List<int> visibleIndexesOfMarks = GetHiddenMarkIds(Groups);
-            for (int i = markList.heapSize - 1; i >= 0; i--)
+            for (int i = markList.Count - 1; i >= 0; i--)
             {
                 ImGearARTGroupMember markWrapper = markList[i];
                 if (AccessController != null)
@@ -1217,7 +1217,7 @@ namespace ImageGear.ART
                         if (History.IsEnabled)
                         {
                             if (History.IsSelectionRecorded)
-                                History.RecordSelection(markWrapper);
+                                History.AddSelect(markWrapper);
                         }
                         OnMarkSelectionChanged(new ImGearARTMarkEventArgs(markWrapper.Mark));
                     }
@@ -1250,7 +1250,7 @@ namespace ImageGear.ART
                 {
                     iM.IsSelected = state;
                     if (History.IsEnabled && History.IsSelectionRecorded)
-                        History.RecordSelection(iM);
+                        History.AddSelect(iM);
                     OnMarkSelectionChanged(new ImGearARTMarkEventArgs(iM.Mark));
                 }
             }
@@ -1270,7 +1270,7 @@ namespace ImageGear.ART
                             if (History.IsEnabled)
                             {
                                 if (History.IsSelectionRecorded)
-                                    History.RecordSelection(markw);
+                                    History.AddSelect(markw);
                             }
                             OnMarkSelectionChanged(new ImGearARTMarkEventArgs(mark));
                         }
@@ -1446,7 +1446,7 @@ namespace ImageGear.ART
                 OnMarkZOrderChanged(new ImGearARTMarkEventArgs(markEnvelop.Mark));
 
                 if (History.IsEnabled && History.IsZOrderRecorded) 
-                    History.RecordZOrder(ZOrder, originalZOrder);
+                    History.AddZoChg(ZOrder, originalZOrder);
             }
         }
 
@@ -1465,7 +1465,7 @@ namespace ImageGear.ART
                 markList.Add(markEnvelop);
                 OnMarkZOrderChanged(new ImGearARTMarkEventArgs(markEnvelop.Mark));
 
-                if (History.IsEnabled && History.IsZOrderRecorded) History.RecordZOrder(ZOrder, originalZOrder);       
+                if (History.IsEnabled && History.IsZOrderRecorded) History.AddZoChg(ZOrder, originalZOrder);       
             }
         }
 
@@ -1487,7 +1487,7 @@ namespace ImageGear.ART
                 OnMarkZOrderChanged(new ImGearARTMarkEventArgs(markEnvelop.Mark));
 
                 if (History.IsEnabled && History.IsZOrderRecorded)
-                    History.RecordZOrder(ZOrder, originalZOrder);
+                    History.AddZoChg(ZOrder, originalZOrder);
             }
         }
 
@@ -1508,7 +1508,7 @@ namespace ImageGear.ART
 
                 if (History.IsEnabled)
                 {
-                    if (History.IsZOrderRecorded) History.RecordZOrder(ZOrder, originalZOrder);
+                    if (History.IsZOrderRecorded) History.AddZoChg(ZOrder, originalZOrder);
                 }
             }
         }
@@ -1810,7 +1810,7 @@ namespace ImageGear.ART
                     IImGearRectangle originalBounds = Bounds;
                     bounds = new ImGearRectangle(value);
                     if (History.IsEnabled)
-                        History.RecordProperty(this, propertyBounds, originalBounds, value);
+                        History.AddPageZoomChg(this, propertyBounds, originalBounds, value);
                     OnPropertyChanged(propertyBounds);
                 }
             }
@@ -1825,7 +1825,7 @@ namespace ImageGear.ART
                     IImGearRectangle originalBounds = bounds;
                     bounds = new ImGearRectangle(value);
                     if (History.IsEnabled)
-                        History.RecordProperty(this, propertyBoundsNoAccessCheck, originalBounds, value);
+                        History.AddPageZoomChg(this, propertyBoundsNoAccessCheck, originalBounds, value);
                     OnPropertyChanged(propertyBounds);
                 }
             }
@@ -1847,7 +1847,7 @@ namespace ImageGear.ART
                     IImGearOrientation originalOrientation = Orientation;
                     orientation = new ImGearAnnotationOrientation(value.Value);
                     if (History.IsEnabled)
-                        History.RecordProperty(this, strOrientation, originalOrientation, value);
+                        History.AddPageZoomChg(this, strOrientation, originalOrientation, value);
                     OnPropertyChanged(strOrientation);
                 }
             }
@@ -1862,7 +1862,7 @@ namespace ImageGear.ART
                     IImGearOrientation originalOrientation = orientation;
                     orientation = new ImGearAnnotationOrientation(value.Value);
                     if (History.IsEnabled)
-                        History.RecordProperty(this, propertyOrientation, originalOrientation, value);
+                        History.AddPageZoomChg(this, propertyOrientation, originalOrientation, value);
                     OnPropertyChanged(strOrientation);
                 }
             }

@@ -167,11 +167,11 @@ namespace ImageGear.ART.ART30
 			// mode a clone is pasted, so the stored copy stays the same for later redos.
 			if (p.History.Stream != null)
 			{
-				int wRetMarkID = p.MarkUndoPaste(m_markObject, m_groupName);
+				int wRetMarkID = p.AddMark(m_markObject, m_groupName);
 			}
 			else
 			{
-				p.MarkUndoPaste(new Internal.ImGearARTGroupMember((ImGearARTMark)m_markObject.Mark.Clone(), m_markObject.COORDINATES, m_markObject.ID), m_groupName);
+				p.AddMark(new Internal.ImGearARTGroupMember((ImGearARTMark)m_markObject.Mark.Clone(), m_markObject.COORDINATES, m_markObject.ID), m_groupName);
 			}
 			return true;
 		}
@@ -232,11 +232,11 @@ namespace ImageGear.ART.ART30
 			// mark is never handed to the page.
 			if (p.History.Stream != null)
 			{
-				int wRetMarkID = p.MarkUndoPaste(m_markObject, m_groupName);
+				int wRetMarkID = p.AddMark(m_markObject, m_groupName);
 			}
 			else
 			{
-				int wRetMarkID = p.MarkUndoPaste(new Internal.ImGearARTGroupMember((ImGearARTMark)m_markObject.Mark.Clone(), m_markObject.COORDINATES, m_markObject.ID), m_groupName);
+				int wRetMarkID = p.AddMark(new Internal.ImGearARTGroupMember((ImGearARTMark)m_markObject.Mark.Clone(), m_markObject.COORDINATES, m_markObject.ID), m_groupName);
 			}
 			return true;
 		}
