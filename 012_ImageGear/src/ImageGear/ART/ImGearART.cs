@@ -456,12 +456,12 @@ namespace ImageGear.ART
                     }
                 }
 
-                page.ImGearMarkList = ART30.ART30Utils.SaveMarkList(artPage);
+                page.ImGearMarkList = A.F.CreateXMLPage(artPage);
             }
             else if (page is ImGearVectorPage)
             {
                 ((ImGearVectorPage)page).SetXmlAnnotations(
-                    ART30.ART30Utils.SaveMarkList(artPage),
+                    A.F.CreateXMLPage(artPage),
                     ART30.ART30Utils.SavePageSettings(artPage));
             }
 
@@ -505,7 +505,7 @@ namespace ImageGear.ART
                         object xmlMarkList = ((ImGearVectorPage)page).GetXmlAnnotations();
                         if (xmlMarkList is ImageGear.ART.XML.ImGearARTPageXML)
                         {
-                            artPage = new ART30.ART30Utils().LoadFromXml((ImageGear.ART.XML.ImGearARTPageXML)xmlMarkList);
+                            artPage = new A.F().CreateARTPageBase((ImageGear.ART.XML.ImGearARTPageXML)xmlMarkList);
                         }
                     }
                 }

@@ -490,9 +490,9 @@ namespace ImageGear.ART
         /// <para> <paramref name="flipMode"/> - ImGearFlipModes</para>
         /// <para> The flip mode. The following flip modes are supported:</para>
         /// <para>    ImGearFlipModes.None - this value specifies the Normal orientation. Nothing is done.</para> 
-        /// <para>    ImGearFlipModes.Horizontal - this value specifies flipping across vertical axes.
+        /// <para>    ImGearFlipModes.HORIZONTAL - this value specifies flipping across vertical axes.
         /// The points that lie to the left of the vertical axes are flipped to the right and vice versa.</para> 
-        /// <para>    ImGearFlipModes.Vertical - this value specifies flipping across horizontal axes.
+        /// <para>    ImGearFlipModes.VERTICAL - this value specifies flipping across horizontal axes.
         /// The points that lie above the horizontal axes are flipped to down and vice versa.</para> 
         /// </summary>
         public override void Flip(ImGearPoint center, ImGearFlipModes flipMode)

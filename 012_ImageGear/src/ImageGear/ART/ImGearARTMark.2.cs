@@ -1404,15 +1404,15 @@ namespace ImageGear.ART {
 		
 			switch (angle)
 			{
-				case ImGearRotationValues.IGEAR_FLIP_RIGHT90: 
+				case ImGearRotationValues.VALUE_90: 
 					p = new ImGearPoint(center.X + center.Y - point.Y,
 											    center.Y + point.X - center.X);
 					break;
-				case ImGearRotationValues.IGEAR_FLIP_RIGHT180:
+				case ImGearRotationValues.VALUE_180:
 					p = new ImGearPoint (2 * center.X - point.X,
 											    2 * center.Y - point.Y);
 					break;
-				case ImGearRotationValues.IGEAR_FLIP_RIGHT270:
+				case ImGearRotationValues.VALUE_270:
 					p = new ImGearPoint (center.X + point.Y - center.Y,
 											    center.Y + center.X - point.X);
 					break;
@@ -1443,19 +1443,19 @@ namespace ImageGear.ART {
 
 			switch (angle)
 			{
-				case ImGearRotationValues.IGEAR_FLIP_RIGHT90: 
+				case ImGearRotationValues.VALUE_90: 
 					rect = new ImGearRectangle(center.X + center.Y - rectangle.Bottom,
 												center.Y - center.X + rectangle.Left,
 												rectangle.Height,
 												rectangle.Width);
 					break;
-				case ImGearRotationValues.IGEAR_FLIP_RIGHT180:
+				case ImGearRotationValues.VALUE_180:
 					rect = new ImGearRectangle (2 * center.X - rectangle.Right,
 												2 * center.Y - rectangle.Bottom, 
 												rectangle.Width, 
 												rectangle.Height);
 					break;
-				case ImGearRotationValues.IGEAR_FLIP_RIGHT270:
+				case ImGearRotationValues.VALUE_270:
 					rect = new ImGearRectangle (center.X - center.Y + rectangle.Top,
 												center.X + center.Y - rectangle.Right,
 												rectangle.Height, 
@@ -1473,7 +1473,7 @@ namespace ImageGear.ART {
 		#region Flipping Support
 		internal static ImGearPoint FlipPoint(ImGearPoint center, ImGearPoint point, ImGearFlipModes flipMode)
 		{
-			if (flipMode != ImGearFlipModes.IGEAR_FLIP_HORIZONTAL)
+			if (flipMode != ImGearFlipModes.HORIZONTAL)
 				return new ImGearPoint(point.X, 2 * center.Y - point.Y);
 
 			return new ImGearPoint(2 * center.X - point.X, point.Y);
@@ -1481,7 +1481,7 @@ namespace ImageGear.ART {
 
 		internal static ImGearRectangle FlipRectangle(ImGearPoint center, ImGearRectangle rectangle, ImGearFlipModes flipMode)
 		{
-			if (flipMode != ImGearFlipModes.IGEAR_FLIP_HORIZONTAL)
+			if (flipMode != ImGearFlipModes.HORIZONTAL)
 				return new ImGearRectangle(rectangle.Left, 2 * center.Y - rectangle.Bottom, rectangle.Width, rectangle.Height);
 
 			return new ImGearRectangle(2 * center.X - rectangle.Right, rectangle.Top, rectangle.Width, rectangle.Height);
@@ -1537,14 +1537,14 @@ namespace ImageGear.ART {
 
                 switch (rotation)
                 {
-                    case ImGearRotationValues.IGEAR_FLIP_RIGHT270:
+                    case ImGearRotationValues.VALUE_270:
                     current = NextOrientationClockwise(current);
                     current = NextOrientationClockwise(current);
                     current = NextOrientationClockwise(current); break;
-                    case ImGearRotationValues.IGEAR_FLIP_RIGHT180:
+                    case ImGearRotationValues.VALUE_180:
                     current = NextOrientationClockwise(current);
                     current = NextOrientationClockwise(current); break;
-                    case ImGearRotationValues.IGEAR_FLIP_RIGHT90:
+                    case ImGearRotationValues.VALUE_90:
                     current = NextOrientationClockwise(current); break;
                 }
 
@@ -1555,11 +1555,11 @@ namespace ImageGear.ART {
             {
                 switch (flip)
                 {
-                    case ImGearFlipModes.IGEAR_FLIP_HORIZONTAL:
+                    case ImGearFlipModes.HORIZONTAL:
                         current = ImGearARTMark.FlipOrientationHorizontally(current); break;
-                    case ImGearFlipModes.IGEAR_FLIP_VERTICAL:
+                    case ImGearFlipModes.VERTICAL:
                         current = ImGearARTMark.FlipOrientationHorizontally(current);
-                    current = ImGearARTMark.NextOrientationClockwise(current, ImGearRotationValues.IGEAR_FLIP_RIGHT180); break;
+                    current = ImGearARTMark.NextOrientationClockwise(current, ImGearRotationValues.VALUE_180); break;
                 }
 
                 return current;

@@ -63,19 +63,19 @@ namespace ImageGear.ART.ART30
 		/// </summary>
 		protected object XmlConvert_ToNative(object o)
 		{
-			if (o is ImGearARTXMLpoint)		return ART30Utils.Convert((ImGearARTXMLpoint)o);
-			if (o is ImGearARTXMLpin)		return ART30Utils.Convert((ImGearARTXMLpin)o);
-			if (o is ImGearARTXMLline)		return ART30Utils.Convert((ImGearARTXMLline)o);
-			if (o is ImGearARTXMLrect)		return ART30Utils.Convert((ImGearARTXMLrect)o);
-			if (o is ImGearARTXMLcallout)	return ART30Utils.Convert((ImGearARTXMLcallout)o);
-			if (o is ImGearARTXMLrgb)		return ART30Utils.Convert((ImGearARTXMLrgb)o);
+			if (o is ImGearARTXMLpoint)		return A.F.CreatePoint((ImGearARTXMLpoint)o);
+			if (o is ImGearARTXMLpin)		return A.F.CreatePin((ImGearARTXMLpin)o);
+			if (o is ImGearARTXMLline)		return A.F.CreateBorder((ImGearARTXMLline)o);
+			if (o is ImGearARTXMLrect)		return A.F.CreateRect((ImGearARTXMLrect)o);
+			if (o is ImGearARTXMLcallout)	return A.F.CreateCallout((ImGearARTXMLcallout)o);
+			if (o is ImGearARTXMLrgb)		return A.F.CreateColor((ImGearARTXMLrgb)o);
 			if (o is ImGearARTXMLthickness)
 			{
 				ImGearARTXMLthickness thick = (ImGearARTXMLthickness)o;
 				return new ImGearARTThickness(thick.Left, thick.Top, thick.Right, thick.Bottom);
 			}
 			if (o is ImGearARTXMLresolution)
-				return ART30Utils.Convert((ImGearARTXMLresolution)o);
+				return A.F.CreateResolution((ImGearARTXMLresolution)o);
 
 			return o;
 		}
@@ -86,21 +86,21 @@ namespace ImageGear.ART.ART30
 		/// </summary>
 		protected object XmlConvert_ToXml(object o)
 		{
-			if (o is IImGearPoint)			return ART30Utils.Convert((IImGearPoint)o);
-			if (o is ImGearARTPin)			return ART30Utils.Convert((int)((ImGearARTPin)o).Alignment, ((ImGearARTPin)o).Color);
-			if (o is ImGearARTBorder)		return ART30Utils.Convert((ImGearARTBorder)o);
+			if (o is IImGearPoint)			return A.F.CreateXMLpoint((IImGearPoint)o);
+			if (o is ImGearARTPin)			return A.F.CreateXMLpin((int)((ImGearARTPin)o).Alignment, ((ImGearARTPin)o).Color);
+			if (o is ImGearARTBorder)		return A.F.CreateXMLline((ImGearARTBorder)o);
 			if (o is IImGearRectangle)
 			{
-				return ART30Utils.Convert((IImGearRectangle)o);
+				return A.F.CreateXMLRect((IImGearRectangle)o);
 			}
-			if (o is ImGearARTCallout)		return ART30Utils.Convert((int)((ImGearARTCallout)o).Type, ((ImGearARTCallout)o).X, ((ImGearARTCallout)o).Y);
-			if (o is IImGearRGBQuad)		return ART30Utils.Convert((IImGearRGBQuad)o);
+			if (o is ImGearARTCallout)		return A.F.CreateXMLcallout((int)((ImGearARTCallout)o).Type, ((ImGearARTCallout)o).X, ((ImGearARTCallout)o).Y);
+			if (o is IImGearRGBQuad)		return A.F.CreateXMLrgb((IImGearRGBQuad)o);
 			if (o is ImGearARTThickness)
 			{
 				ImGearARTThickness thick = (ImGearARTThickness)o;
 				return new ImGearARTXMLthickness() { Left = thick.Left, Top = thick.Top, Right = thick.Right, Bottom = thick.Bottom };
 			}
-			if (o is ImGearResolution)		return ART30Utils.Convert((ImGearResolution)o);
+			if (o is ImGearResolution)		return A.F.CreateXMLresolution((ImGearResolution)o);
 			return o;
 		}
 	}
@@ -136,7 +136,7 @@ namespace ImageGear.ART.ART30
 			action.MarkID = m_wMarkID;
 			action.GroupName = m_groupName;
 			action.RecordGUID = RecordGUID;
-			action.MarkObj = ART30Utils.MarkOwnerToXml(m_markObject);
+			action.MarkObj = A.F.CreateXMLObject(m_markObject);
 
 			var ser = new XmlSerializer(typeof(ImGearARTHistoryAddMarkActionXML));
 			ser.Serialize(stm, action);
@@ -150,7 +150,7 @@ namespace ImageGear.ART.ART30
 			m_wMarkID = action.MarkID;
 			m_groupName = action.GroupName;
 			RecordGUID = action.RecordGUID;
-			m_markObject = new ART30Utils().CreateMarkFromXml(action.MarkObj);
+			m_markObject = new A.F().CreateMarkObject(action.MarkObj);
 		}
 
 		// Methods for implementation of Undo/Redo
@@ -208,7 +208,7 @@ namespace ImageGear.ART.ART30
 			action.MarkID = m_wMarkID;
 			action.GroupName = m_groupName;
 			action.RecordGUID = RecordGUID;
-			action.MarkObj = ART30Utils.MarkOwnerToXml(m_markObject);
+			action.MarkObj = A.F.CreateXMLObject(m_markObject);
 
 			var ser = new XmlSerializer(typeof(ImGearARTHistoryRemoveMarkActionXML));
 			ser.Serialize(stm, action);
@@ -222,7 +222,7 @@ namespace ImageGear.ART.ART30
 			m_wMarkID = action.MarkID;
 			m_groupName = action.GroupName;
 			RecordGUID = action.RecordGUID;
-			m_markObject = new ART30Utils().CreateMarkFromXml(action.MarkObj);
+			m_markObject = new A.F().CreateMarkObject(action.MarkObj);
 		}
 
 		// Methods for implementation of Undo/Redo
