@@ -66,8 +66,8 @@ namespace A
                                     // for every group.
                                     xmlMarkObject.ID = nMarkIDCount++;
                                 }
-                                OB lMarkObject = CreateMarkObject(xmlMarkObject);
-                                if (lMarkObject != null && lMarkObject.B != null)
+                                ImageGear.ART.Internal.ImGearARTGroupMember lMarkObject = CreateMarkObject(xmlMarkObject);
+                                if (lMarkObject != null && lMarkObject.Mark != null)
                                 {
                                     int nMarkObjectIndex = xmlPage.TB(lMarkObject, lGroup.Name);
                                     ImageGear.ART.ImGearARTMark Mark = null;
@@ -162,7 +162,7 @@ namespace A
             // every mark that was added.
             if (xmlARTPage.ZOrder != null)
             {
-                xmlPage.K.B(xmlARTPage.ZOrder);
+                xmlPage.markList.Reorder(xmlARTPage.ZOrder);
             }
             xmlPage.Orientation = new ImageGear.Core.ImGearOrientation((ImageGear.Core.ImGearOrientationModes)xmlARTPage.Orientation);
 
@@ -319,10 +319,10 @@ namespace A
         /// Builds one mark from its XML item. A type that no case handles leaves the mark null, and
         /// the method returns null; CreateSecureObjectData callers treat that as a dropped mark.
         /// </summary>
-        public A.OB CreateMarkObject(ImageGear.ART.XML.ImGearARTMarkObjectXML xmlMarkObject)
+        public ImageGear.ART.Internal.ImGearARTGroupMember CreateMarkObject(ImageGear.ART.XML.ImGearARTMarkObjectXML xmlMarkObject)
         {
             ImageGear.ART.ImGearARTMark lMark = null;
-            A.OB lMarkObject = null;
+            ImageGear.ART.Internal.ImGearARTGroupMember lMarkObject = null;
             switch (xmlMarkObject.ItemElementName)
             {
                 case ImageGear.ART.XML.ItemChoiceType.AUDIO:
@@ -429,7 +429,7 @@ namespace A
                 lViewPage.LoadEvents = _loadEvents;
                 lMark.ApplyState(lViewPage);
                 // The XML coordinates byte and ID are carried over unchanged.
-                lMarkObject = new A.OB(lMark, (ImageGear.ART.ImGearARTCoordinatesType)xmlMarkObject.CoordinatesType, xmlMarkObject.ID);
+                lMarkObject = new ImageGear.ART.Internal.ImGearARTGroupMember(lMark, (ImageGear.ART.ImGearARTCoordinatesType)xmlMarkObject.CoordinatesType, xmlMarkObject.ID);
             }
             return lMarkObject;
         }
@@ -593,16 +593,16 @@ namespace A
         }
         public static int[,] CreateColorPage(ImageGear.ART.ImGearARTPage page)
         {
-            // Rows follow the order of page.K; column 0 holds each object's D and column 1 holds a
+            // Rows follow the order of page.markList; column 0 holds each object's ID and column 1 holds a
             // view background colour for image marks only, leaving 0 for the others.
             int[,] colors = new int[page.MarkCount, 2];
             int i = 0;
-            foreach (A.OB ob in page.K)
+            foreach (ImageGear.ART.Internal.ImGearARTGroupMember ob in page.markList)
             {
-                colors[i, 0] = ob.D;
-                if (ob.B is ImageGear.ART.ImGearARTImage)
+                colors[i, 0] = ob.ID;
+                if (ob.Mark is ImageGear.ART.ImGearARTImage)
                 {
-                    ImageGear.ART.ImGearARTImage image = ob.B as ImageGear.ART.ImGearARTImage;
+                    ImageGear.ART.ImGearARTImage image = ob.Mark as ImageGear.ART.ImGearARTImage;
                     colors[i, 1] = image.GetViewBkColor();
                 }
                 i++;
@@ -624,11 +624,11 @@ namespace A
             xmlPage.AspectKind = (int)page.AspectKindNoAccessCheck;
 
             // save z-order
-            foreach (A.OB lOB in page.K)
+            foreach (ImageGear.ART.Internal.ImGearARTGroupMember lOB in page.markList)
             {
-                // Each object's D is appended in stacking order to build the string that
+                // Each object's ID is appended in stacking order to build the string that
                 // CreateARTPageBase reads back as ZOrder.
-                xmlPage.ZOrder = string.Format(DE.B(500), xmlPage.ZOrder, lOB.D);
+                xmlPage.ZOrder = string.Format(DE.B(500), xmlPage.ZOrder, lOB.ID);
             }
 
             // save all mark groups and objects
@@ -703,12 +703,12 @@ namespace A
             List<ImageGear.ART.XML.ImGearARTMarkObjectXML> objectList = new List<ImageGear.ART.XML.ImGearARTMarkObjectXML>();
             for (int i = 0; i < group.E.Count; i++)
             {
-                OB markObj = group.NB(i);
+                ImageGear.ART.Internal.ImGearARTGroupMember markObj = group.NB(i);
                 if (group.AccessController != null)
                 {
                     // Each mark is checked against the group's controller here and against its own
                     // controller again in CreateXMLObject; either one can exclude it.
-                    if (!group.AccessController.IsAccessAllowed(ImageGear.ART.ImGearARTAccessRights.Export, markObj.B))
+                    if (!group.AccessController.IsAccessAllowed(ImageGear.ART.ImGearARTAccessRights.Export, markObj.Mark))
                     {
                         continue;
                     }
@@ -730,29 +730,29 @@ namespace A
         /// <summary>
         /// Returns null when the mark's own controller denies export.
         /// </summary>
-        public static ImageGear.ART.XML.ImGearARTMarkObjectXML CreateXMLObject(OB artObj)
+        public static ImageGear.ART.XML.ImGearARTMarkObjectXML CreateXMLObject(ImageGear.ART.Internal.ImGearARTGroupMember artObj)
         {
-            if (artObj.B.AccessController != null)
+            if (artObj.Mark.AccessController != null)
             {
-                if (!artObj.B.AccessController.IsAccessAllowed(ImageGear.ART.ImGearARTAccessRights.Export, artObj.B))
+                if (!artObj.Mark.AccessController.IsAccessAllowed(ImageGear.ART.ImGearARTAccessRights.Export, artObj.Mark))
                 {
                     return null;
                 }
             }
 
             ImageGear.ART.XML.ImGearARTMarkObjectXML xmlMarkObject = new ImageGear.ART.XML.ImGearARTMarkObjectXML();
-            xmlMarkObject.CoordinatesType = (byte)artObj.C;
-            // XB is called before TB reads the item, so the XML is built from the mark's current
+            xmlMarkObject.CoordinatesType = (byte)artObj.CoordinatesType;
+            // ResetState is called before GetState reads the item, so the XML is built from the mark's current
             // state.
-            artObj.B.XB();
-            xmlMarkObject.Item = artObj.B.TB();
-            xmlMarkObject.ID = artObj.D;
-            xmlMarkObject.ItemElementName = GetXMLMarkType((ImageGear.ART.ImGearARTMark)artObj.B);
+            artObj.Mark.ResetState();
+            xmlMarkObject.Item = artObj.Mark.GetState();
+            xmlMarkObject.ID = artObj.ID;
+            xmlMarkObject.ItemElementName = GetXMLMarkType((ImageGear.ART.ImGearARTMark)artObj.Mark);
 
             // secure object data
-            if (artObj.B.SecureObjectData != null)
+            if (artObj.Mark.SecureObjectData != null)
             {
-                SetSecureObjectData(xmlMarkObject, artObj.B.SecureObjectData.GetSerializationString());
+                SetSecureObjectData(xmlMarkObject, artObj.Mark.SecureObjectData.GetSerializationString());
             }
             return xmlMarkObject;
         }

@@ -22,7 +22,7 @@ namespace ImageGear.ART
 		/// Used when loading from MC. The second argument, true, marks the image as embedded rather
 		/// than file-referenced.
 		/// </summary>
-		internal ImGearARTImageEmb(MC info): base()
+		internal ImGearARTImageEmb(ImGearARTMarkInfo info): base()
 		{
 			baseImage = new ImGearARTImage(info, true);
 		}
@@ -492,9 +492,9 @@ namespace ImageGear.ART
         /// <para> <paramref name="flipMode"/> - ImGearFlipModes</para>
         /// <para> The flip mode. The following flip modes are supported:</para>
         /// <para>    ImGearFlipModes.None - this value specifies the Normal orientation. Nothing is done.</para> 
-        /// <para>    ImGearFlipModes.Horizontal - this value specifies flipping across vertical axes.
+        /// <para>    ImGearFlipModes.HORIZONTAL - this value specifies flipping across vertical axes.
         /// The points that lie to the left of the vertical axes are flipped to the right and vice versa.</para> 
-        /// <para>    ImGearFlipModes.Vertical - this value specifies flipping across horizontal axes.
+        /// <para>    ImGearFlipModes.VERTICAL - this value specifies flipping across horizontal axes.
         /// The points that lie above the horizontal axes are flipped to down and vice versa.</para> 
         /// </summary>
         public override void Flip(ImGearPoint center, ImGearFlipModes flipMode)

@@ -11,6 +11,7 @@ using ImageGear.Core;
 using ImageGear.Display;
 using ImageGear.Formats;
 using ImageGear.ART.XML;
+using ImageGear.ART.Internal;
 namespace ImageGear.ART
 {
     #region ImGearARTPage
@@ -31,7 +32,7 @@ namespace ImageGear.ART
         #endregion
 
         internal ImGearARTPageXML pageXml;
-        internal XPMarkList markList = new XPMarkList();
+        internal ImGearARTMarkList markList = new ImGearARTMarkList();
         private bool marksChanged;
         private ImGearARTAccessController accessController;
         private IImGearRectangle bounds;
@@ -43,13 +44,13 @@ namespace ImageGear.ART
         /// </summary>
         /// <param name="id">ID to find.</param>
         /// <returns>Mark with ID.</returns>
-        internal ImGearARTEnvelop GetMarkById(int id)
+        internal ImGearARTGroupMember GetMarkById(int id)
         {
             // View access is checked on every mark visited, not only on the match. A denied mark
             // that comes earlier in the groups throws even when a different ID is being looked up.
             foreach (ImGearARTGroup group in groups.markGroupList)
             {
-                foreach (ImGearARTEnvelop markEnvelop in group.Marks)
+                foreach (ImGearARTGroupMember markEnvelop in group.Marks)
                 {
                     CheckAccess(ImGearARTAccessRights.View, markEnvelop.Mark);
                     if (markEnvelop.ID == id)
@@ -63,13 +64,13 @@ namespace ImageGear.ART
         /// <summary>
         /// Looking for mark by ID and returns the name of its group
         /// </summary>
-        internal ImGearARTEnvelop FindMark(int id, ref string groupName)
+        internal ImGearARTGroupMember FindMark(int id, ref string groupName)
         {
             // Unlike GetMarkById, access is checked only on the matching mark, so denied marks
             // that are merely passed over never throw.
             foreach (ImGearARTGroup group in groups.markGroupList)
             {
-                foreach (ImGearARTEnvelop markEnvelop in group.Marks)
+                foreach (ImGearARTGroupMember markEnvelop in group.Marks)
                 {
                     if (markEnvelop.ID == id)
                     {
@@ -85,11 +86,11 @@ namespace ImageGear.ART
         /// <summary>
         /// Looking for mark and returns the name of its group
         /// </summary>
-        internal ImGearARTEnvelop FindMark(ImGearARTMark mark, ref string groupName)
+        internal ImGearARTGroupMember FindMark(ImGearARTMark mark, ref string groupName)
         {
             foreach (ImGearARTGroup group in groups.markGroupList)
             {
-                foreach (ImGearARTEnvelop markEnvelop in group.Marks)
+                foreach (ImGearARTGroupMember markEnvelop in group.Marks)
                 {
                     if (markEnvelop.Mark == mark)
                     {
@@ -105,13 +106,13 @@ namespace ImageGear.ART
         /// <summary>
         /// Looking for the envelope of a mark
         /// </summary>
-        internal ImGearARTEnvelop GetMarkEnvelopByMark(ImGearARTMark mark)
+        internal ImGearARTGroupMember GetMarkEnvelopByMark(ImGearARTMark mark)
         {
             // As in GetMarkById, every visited mark must pass the View check, even the ones that
             // do not match.
             foreach (ImGearARTGroup group in groups.markGroupList)
             {
-                foreach (ImGearARTEnvelop markEnvelop in group.Marks)
+                foreach (ImGearARTGroupMember markEnvelop in group.Marks)
                 {
                     CheckAccess(ImGearARTAccessRights.View, markEnvelop.Mark);
                     if (markEnvelop.Mark == mark)
@@ -132,7 +133,7 @@ namespace ImageGear.ART
                 // and 1 drawn bottom to top give "3,7,1,". An empty page gives an empty string.
                 // History stores this string to undo reordering.
                 string retValue = string.Empty;
-                foreach (ImGearARTEnvelop markWrapper in markList)
+                foreach (ImGearARTGroupMember markWrapper in markList)
                     retValue = string.Format("{0}{1},",retValue,markWrapper.ID);
                 return retValue;
             }
@@ -178,7 +179,7 @@ namespace ImageGear.ART
                     int originalStartIndex = StartIndex;
                     startIndex = value;
                     if (History.IsEnabled)
-                        History.RecordProperty(this, propertyStartIndex, originalStartIndex, value);
+                        History.AddPageZoomChg(this, propertyStartIndex, originalStartIndex, value);
                     OnPropertyChanged(propertyStartIndex);
                 }
             }
@@ -211,7 +212,7 @@ namespace ImageGear.ART
                 string originalAuthor = Author;
                 author = value;
                 if (History.IsEnabled)
-                    History.RecordProperty(this, strAuthor, originalAuthor, value);
+                    History.AddPageZoomChg(this, strAuthor, originalAuthor, value);
             }
         }
         internal string AuthorNoAccessCheck
@@ -222,7 +223,7 @@ namespace ImageGear.ART
                 string originalAuthor = author;
                 author = value;
                 if (History.IsEnabled)
-                    History.RecordProperty(this, strAuthorNoAccessCheck, originalAuthor, value);
+                    History.AddPageZoomChg(this, strAuthorNoAccessCheck, originalAuthor, value);
             }
         }
 
@@ -237,7 +238,7 @@ namespace ImageGear.ART
                 string originalComments = Comments;
                 comments = value;
                 if (History.IsEnabled)
-                    History.RecordProperty(this, strComments, originalComments, value);
+                    History.AddPageZoomChg(this, strComments, originalComments, value);
             }
         }
         internal string CommentsNoAccessCheck
@@ -248,7 +249,7 @@ namespace ImageGear.ART
                 string originalComments = comments;
                 comments = value;
                 if (History.IsEnabled)
-                    History.RecordProperty(this, strCommentsNoAccessCheck, originalComments, value);
+                    History.AddPageZoomChg(this, strCommentsNoAccessCheck, originalComments, value);
             }
         }
 
@@ -263,7 +264,7 @@ namespace ImageGear.ART
                 string originalSubject = Subject;
                 subject = value;
                 if (History.IsEnabled)
-                    History.RecordProperty(this, strSubject, originalSubject, value);
+                    History.AddPageZoomChg(this, strSubject, originalSubject, value);
             }
         }
         internal string SubjectNoAccessCheck
@@ -274,7 +275,7 @@ namespace ImageGear.ART
                 string originalSubject = subject;
                 subject = value;
                 if (History.IsEnabled)
-                    History.RecordProperty(this, strSubjectNoAccessCheck, originalSubject, value);
+                    History.AddPageZoomChg(this, strSubjectNoAccessCheck, originalSubject, value);
             }
         }
         private string title = null;
@@ -288,7 +289,7 @@ namespace ImageGear.ART
                 string originalTitle = Title;
                 title = value;
                 if (History.IsEnabled)
-                    History.RecordProperty(this, strTitle, originalTitle, value);
+                    History.AddPageZoomChg(this, strTitle, originalTitle, value);
             }
         }
         internal string TitleNoAccessCheck
@@ -299,7 +300,7 @@ namespace ImageGear.ART
                 string originalTitle = title;
                 title = value;
                 if (History.IsEnabled)
-                    History.RecordProperty(this, strTitleNoAccessCheck, originalTitle, value);
+                    History.AddPageZoomChg(this, strTitleNoAccessCheck, originalTitle, value);
             }
         }
 
@@ -329,9 +330,9 @@ namespace ImageGear.ART
                 History.BeginGroupingHistory();
                 // Only rulers and poly-rulers hold an aspect kind. They are given the new kind
                 // while keeping their current measurement unit.
-                if (markList.heapSize != 0)
+                if (markList.Count != 0)
                 {
-                    foreach (ImGearARTEnvelop markWrapper in markList)
+                    foreach (ImGearARTGroupMember markWrapper in markList)
                     {
                         if (markWrapper.Mark is ImGearARTRuler)
                         {
@@ -351,7 +352,7 @@ namespace ImageGear.ART
                 aspectKind = value;
                 History.EndGroupingHistory();
                 if (History.IsEnabled)
-                    History.RecordProperty(this, propertyAspectKind, originalKind, value);
+                    History.AddPageZoomChg(this, propertyAspectKind, originalKind, value);
                 OnPropertyChanged(propertyAspectKind);
             }
         }
@@ -363,7 +364,7 @@ namespace ImageGear.ART
                 ImGearARTAspectKind originalKind = aspectKind;
                 aspectKind = value;
                 if (History.IsEnabled)
-                    History.RecordProperty(this, propertyAspectKindNoAccessCheck, originalKind, value);
+                    History.AddPageZoomChg(this, propertyAspectKindNoAccessCheck, originalKind, value);
             }
         }
 
@@ -378,7 +379,7 @@ namespace ImageGear.ART
                 ImageGear.Core.ImGearRasterPage originalPopupTextIcon = PopupTextIcon;
                 popupTextIcon = value;
                 if (History.IsEnabled)
-                    History.RecordProperty(this, propertyPopupTextIcon, originalPopupTextIcon, value);
+                    History.AddPageZoomChg(this, propertyPopupTextIcon, originalPopupTextIcon, value);
                 OnPropertyChanged(propertyPopupTextIcon);
             }
         }
@@ -398,7 +399,7 @@ namespace ImageGear.ART
                 foreach (ImGearARTGroup group in groups.markGroupList)
                 {
                     group.AccessController = accessController;
-                    foreach (ImGearARTEnvelop wrapper in group.Marks)
+                    foreach (ImGearARTGroupMember wrapper in group.Marks)
                         wrapper.Mark.AccessController = value;
                 }
                 if (accessController != null) accessController.Page = this;
@@ -419,7 +420,7 @@ namespace ImageGear.ART
                 IImGearResolution originalResolution = Resolution;
                 resolution = value;
                 if (History.IsEnabled)
-                    History.RecordProperty(this, propertyResolution, originalResolution, value);
+                    History.AddPageZoomChg(this, propertyResolution, originalResolution, value);
                 OnPropertyChanged(propertyResolution);
             }
         }
@@ -449,7 +450,7 @@ namespace ImageGear.ART
         internal void InitPage()
 		{
             groups = new ImGearARTGroupArray(this);
-            markList = new XPMarkList();
+            markList = new ImGearARTMarkList();
             orientation = new ImGearAnnotationOrientation(ImageGear.Core.ImGearOrientationModes.TOP_LEFT);
             bounds = null;
             marksChanged = false;
@@ -532,7 +533,7 @@ namespace ImageGear.ART
                     new ImGearCoordsConvertingForMarkDrawing(pageView, memoryHandle, imageConv); 
                 coordsConversion.PopupTextIcon = popupTextIcon;
 
-                foreach (ImGearARTEnvelop aMw in markList)
+                foreach (ImGearARTGroupMember aMw in markList)
                 {
                     // VISIBLE and SELECTED are filters. When set, hidden or unselected marks are
                     // skipped. When clear, every mark qualifies.
@@ -620,7 +621,7 @@ namespace ImageGear.ART
             }
             try
             {
-                foreach (ImGearARTEnvelop markEnvelop in markList)
+                foreach (ImGearARTGroupMember markEnvelop in markList)
                 {
                     // Marks the caller may not view are skipped silently instead of raising an
                     // access error.
@@ -713,7 +714,7 @@ namespace ImageGear.ART
                 placementDrawing.ImageResolution = new ImGearResolution(pageDisplay.Page.DIB.ImageResolution);
 
             List<int> hiddenMarkIds = GetHiddenMarkIds(Groups);
-            foreach (ImGearARTEnvelop markEnvelop in markList)
+            foreach (ImGearARTGroupMember markEnvelop in markList)
             {
                 if (AccessController != null && !AccessController.IsAccessAllowed(ImGearARTAccessRights.View, markEnvelop.Mark))
                     continue;
@@ -784,7 +785,7 @@ namespace ImageGear.ART
                 OnMarkChanged(new ImGearARTMarkEventArgs(e.Mark));
                 ImGearARTPointEventArgs peE = e as ImGearARTPointEventArgs;
                 if (peE != null && History.IsEnabled)
-                    History.RecordPointChanging(peE.Mark, peE.OriginalPoint, peE.CurrentPoint, peE.Point);
+                    History.AddPointChg(peE.Mark, peE.Index, peE.OriginalPoint, peE.CurrentPoint);
             }
         }
         private void MarkOn_PointAdded(object sender, ImGearARTMarkPointEventArgs e)
@@ -807,25 +808,25 @@ namespace ImageGear.ART
             ImGearARTMark m = sender as ImGearARTMark;
             if (m != null)
                 if (History.IsEnabled)
-                    History.RecordPropertyChanging(m, e.PropertyName, e.OldPropertyValue,
+                    History.AddPropChange(m, e.PropertyName, e.OldPropertyValue,
                         e.NewPropertyValue);
         }
         private void MarkOn_MarkMoved(object sender, ImGearARTMarkMoveEventArgs e)
         {
             ImGearARTMark m = sender as ImGearARTMark;
-            if (m != null) if (History.IsEnabled) History.RecordMovingChanging(m, e.OffsetX, e.OffsetY);
+            if (m != null) if (History.IsEnabled) History.AddMove(m, new ImGearPoint(e.OffsetX, e.OffsetY));
         }
 
         private void MarkOn_MarkRotated(object sender, ImGearARTMarkRotateEventArgs e)
         {
             ImGearARTMark m = sender as ImGearARTMark;
-            if (m != null) if (History.IsEnabled) History.RecordRotationChanging(m, e.Center, e.RotationAngle);
+            if (m != null) if (History.IsEnabled) History.AddRotate(m, e.Center, e.RotationAngle);
         }
 
         private void MarkOn_MarkFlipped(object sender, ImGearARTMarkFlipEventArgs e)
         {
             ImGearARTMark m = sender as ImGearARTMark;
-            if (m != null) if (History.IsEnabled) History.RecordFlipChanging(m, e.Center, e.FlipMode);
+            if (m != null) if (History.IsEnabled) History.AddFlip(m, e.Center, e.FlipMode);
         }
 
 
@@ -834,7 +835,7 @@ namespace ImageGear.ART
 		/// multi-point mark types listed below. RemoveMarkFromPage must unsubscribe exactly the
 		/// same set, or a removed mark keeps the page alive and keeps firing its handlers.
 		/// </summary>
-		internal void AddMarkToPageWithoutZorderRecord(ImGearARTEnvelop markEnvelop)
+		internal void AddMarkToPageWithoutZorderRecord(ImGearARTGroupMember markEnvelop)
 		{
             markEnvelop.Mark.PropertyChanged += new PropertyChangedEventHandler(MarkOn_PropertyChanged);
             markEnvelop.Mark.ARTPropertyChanged += 
@@ -886,7 +887,7 @@ namespace ImageGear.ART
         /// Mirrors AddMarkToPageWithoutZorderRecord. A new delegate on the same instance and method
         /// compares equal, so the -= calls remove the handlers that were added earlier.
         /// </summary>
-        internal void RemoveMarkFromPage(ImGearARTEnvelop markEnvelop)
+        internal void RemoveMarkFromPage(ImGearARTGroupMember markEnvelop)
 		{
             markEnvelop.Mark.PropertyChanged -= new PropertyChangedEventHandler(MarkOn_PropertyChanged);
             markEnvelop.Mark.ARTPropertyChanged -=
@@ -940,7 +941,7 @@ namespace ImageGear.ART
 		/// <param name="mark">Mark to be added</param>
 		/// <param name="groupName">Group name to be added mark</param>
 		/// <returns>Mark ID</returns>
-		internal int AddMark(ImGearARTEnvelop mark, string groupName)
+		internal int AddMark(ImGearARTGroupMember mark, string groupName)
 		{
   			// The group is added to before the drawing-order list, so the new mark is drawn on top
   			// of all existing marks.
@@ -957,7 +958,7 @@ namespace ImageGear.ART
         /// <param name="tm">Temp structure for added mark</param>
         /// <param name="groupIndex">Group where mark will be added</param>
         /// <returns>Mark ID</returns>
-		private int AddMark(ImGearARTEnvelop tm, int groupIndex)
+		private int AddMark(ImGearARTGroupMember tm, int groupIndex)
 		{
 			int idxMark = groups[groupIndex].AddMark(tm); //method to add mark to group
 			int newId = markList.Add(tm);
@@ -979,7 +980,7 @@ namespace ImageGear.ART
             // The ID is reserved before the Create access check. If that check throws, the ID is
             // skipped and not handed out again.
             int newId = NextFreeId();
-            ImGearARTEnvelop target = new ImGearARTEnvelop(mark, type, newId);//temp mark struct
+            ImGearARTGroupMember target = new ImGearARTGroupMember(mark, type, newId);//temp mark struct
             CheckAccess(ImGearARTAccessRights.Create, target.Mark);
             target.Mark.AccessController = AccessController;
             return AddMark(target, groupName);
@@ -997,7 +998,7 @@ namespace ImageGear.ART
             if (groups.Count == 0)
                 groups.Add(new ImGearARTGroup(strNewGroupName, null) { AccessController=accessController});
             int newId = NextFreeId();
-            ImGearARTEnvelop target = new ImGearARTEnvelop(mark, type, newId);//temp mark struct
+            ImGearARTGroupMember target = new ImGearARTGroupMember(mark, type, newId);//temp mark struct
             CheckAccess(ImGearARTAccessRights.Create, target.Mark);
             target.Mark.AccessController = AccessController;
             return AddMark(target, groupIndex);
@@ -1043,9 +1044,9 @@ namespace ImageGear.ART
             
             // We traverse in reverse order, because the last mark are drawn on the top.
             List<int> visibleIndexesOfMarks = GetHiddenMarkIds(Groups);
-            for (int i = markList.heapSize - 1; i >= 0; i--)
+            for (int i = markList.Count - 1; i >= 0; i--)
             {
-                ImGearARTEnvelop markWrapper = markList[i];
+                ImGearARTGroupMember markWrapper = markList[i];
                 if (AccessController != null)
                     if (!AccessController.IsAccessAllowed(ImGearARTAccessRights.View, markWrapper.Mark))
                         continue;
@@ -1129,7 +1130,7 @@ namespace ImageGear.ART
         /// <include file='XMLdoc.xml' path='docs/MarkSetCoordType/*'/>
         public void MarkSetCoordType(int markId, ImGearARTCoordinatesType type)
         {
-            ImGearARTEnvelop markEnvelop = GetMarkById(markId);
+            ImGearARTGroupMember markEnvelop = GetMarkById(markId);
             if (markEnvelop != null)
             {
                 CheckAccess(ImGearARTAccessRights.Edit, markEnvelop.Mark);
@@ -1143,7 +1144,7 @@ namespace ImageGear.ART
 		    CheckAccess(ImGearARTAccessRights.Edit, mark);
             // Every envelope holding the mark is updated, with no early exit.
             foreach( ImGearARTGroup group in groups)
-                foreach (ImGearARTEnvelop mw in group.Marks)
+                foreach (ImGearARTGroupMember mw in group.Marks)
                     if (mw.Mark == mark) mw.CoordinatesType = type;
         }
         /// <summary>
@@ -1160,7 +1161,7 @@ namespace ImageGear.ART
                 // edit are skipped one by one, without throwing.
                 if (AccessController == null || AccessController.IsAccessAllowed(ImGearARTAccessRights.View, grp))
                 {
-                    foreach(ImGearARTEnvelop markWrapper in grp.Marks)
+                    foreach(ImGearARTGroupMember markWrapper in grp.Marks)
                     {
                         if (AccessController != null)
                             if (!AccessController.IsAccessAllowed(ImGearARTAccessRights.Edit, markWrapper.Mark))
@@ -1206,7 +1207,7 @@ namespace ImageGear.ART
                     History.BeginGroupingHistory();
             }
             foreach (ImGearARTGroup group in Groups)
-                foreach (ImGearARTEnvelop markWrapper in group.Marks)
+                foreach (ImGearARTGroupMember markWrapper in group.Marks)
                 {
                     // Only marks whose state actually changes are recorded and raise
                     // MarkSelectionChanged.
@@ -1216,7 +1217,7 @@ namespace ImageGear.ART
                         if (History.IsEnabled)
                         {
                             if (History.IsSelectionRecorded)
-                                History.RecordSelection(markWrapper);
+                                History.AddSelect(markWrapper);
                         }
                         OnMarkSelectionChanged(new ImGearARTMarkEventArgs(markWrapper.Mark));
                     }
@@ -1230,7 +1231,7 @@ namespace ImageGear.ART
         /// <include file='XMLdoc.xml' path='docs/MarkGet/*'/>
         public ImGearARTMark MarkGet(int markId)
 		{
-            ImGearARTEnvelop markEnvelop = GetMarkById(markId);
+            ImGearARTGroupMember markEnvelop = GetMarkById(markId);
             if (markEnvelop != null)
             {
                 CheckAccess(ImGearARTAccessRights.View, markEnvelop.Mark);
@@ -1241,7 +1242,7 @@ namespace ImageGear.ART
         /// <include file='XMLdoc.xml' path='docs/MarkSelect/*'/>
         public void MarkSelect(int markId, bool state)
         {
-            ImGearARTEnvelop iM = GetMarkById(markId);
+            ImGearARTGroupMember iM = GetMarkById(markId);
             if (iM != null)
             {
                 CheckAccess(ImGearARTAccessRights.Edit, iM.Mark);
@@ -1249,7 +1250,7 @@ namespace ImageGear.ART
                 {
                     iM.IsSelected = state;
                     if (History.IsEnabled && History.IsSelectionRecorded)
-                        History.RecordSelection(iM);
+                        History.AddSelect(iM);
                     OnMarkSelectionChanged(new ImGearARTMarkEventArgs(iM.Mark));
                 }
             }
@@ -1260,7 +1261,7 @@ namespace ImageGear.ART
         {
             CheckAccess(ImGearARTAccessRights.Edit, mark);
             foreach (ImGearARTGroup group in this.Groups)
-                foreach (ImGearARTEnvelop markw in group.Marks)
+                foreach (ImGearARTGroupMember markw in group.Marks)
                     if (markw.Mark == mark)
                     {
                         if (markw.IsSelected != state)
@@ -1269,7 +1270,7 @@ namespace ImageGear.ART
                             if (History.IsEnabled)
                             {
                                 if (History.IsSelectionRecorded)
-                                    History.RecordSelection(markw);
+                                    History.AddSelect(markw);
                             }
                             OnMarkSelectionChanged(new ImGearARTMarkEventArgs(mark));
                         }
@@ -1284,7 +1285,7 @@ namespace ImageGear.ART
             {
                 for (int markInd = 0; markInd < group.Count; markInd++)
                 {
-                    ImGearARTEnvelop markw = (ImGearARTEnvelop)group.Marks[markInd];
+                    ImGearARTGroupMember markw = (ImGearARTGroupMember)group.Marks[markInd];
                     if (markw.ID == markId)
                     {
                         CheckAccess(ImGearARTAccessRights.Delete, markw.Mark);
@@ -1308,7 +1309,7 @@ namespace ImageGear.ART
             {
                 for (int i = 0; i < group.Marks.Count; i++)
                 {
-                    ImGearARTEnvelop markw = (ImGearARTEnvelop)group.Marks[i];
+                    ImGearARTGroupMember markw = (ImGearARTGroupMember)group.Marks[i];
                     if (markw.Mark == mark)
                     {
                         group.RemoveAt(i);
@@ -1330,7 +1331,7 @@ namespace ImageGear.ART
         {
             CheckAccess(ImGearARTAccessRights.View);
             foreach (ImGearARTGroup group in Groups)
-                foreach (ImGearARTEnvelop iM in group.Marks)
+                foreach (ImGearARTGroupMember iM in group.Marks)
                     if (iM.Mark == mark) return iM.IsSelected;
             return false;
         }
@@ -1339,7 +1340,7 @@ namespace ImageGear.ART
         public bool MarkIsSelected(int markId)
         {
             CheckAccess(ImGearARTAccessRights.View);
-            ImGearARTEnvelop iM = GetMarkById(markId);
+            ImGearARTGroupMember iM = GetMarkById(markId);
             if (iM != null) return iM.IsSelected;
             else return false;
         }
@@ -1431,7 +1432,7 @@ namespace ImageGear.ART
         {
             CheckAccess(ImGearARTAccessRights.Edit, mark);
 
-            ImGearARTEnvelop markEnvelop = GetMarkEnvelopByMark(mark);
+            ImGearARTGroupMember markEnvelop = GetMarkEnvelopByMark(mark);
             if (markEnvelop != null)
             {
                 // The previous order is captured before the move, but only when z-order is
@@ -1445,7 +1446,7 @@ namespace ImageGear.ART
                 OnMarkZOrderChanged(new ImGearARTMarkEventArgs(markEnvelop.Mark));
 
                 if (History.IsEnabled && History.IsZOrderRecorded) 
-                    History.RecordZOrder(ZOrder, originalZOrder);
+                    History.AddZoChg(ZOrder, originalZOrder);
             }
         }
 
@@ -1453,7 +1454,7 @@ namespace ImageGear.ART
         public void MarkBringToFront(int markId)
         {
             CheckAccess(ImGearARTAccessRights.Edit);
-            ImGearARTEnvelop markEnvelop = GetMarkById(markId);
+            ImGearARTGroupMember markEnvelop = GetMarkById(markId);
             if (markEnvelop != null)
             {
                 string originalZOrder = 
@@ -1464,7 +1465,7 @@ namespace ImageGear.ART
                 markList.Add(markEnvelop);
                 OnMarkZOrderChanged(new ImGearARTMarkEventArgs(markEnvelop.Mark));
 
-                if (History.IsEnabled && History.IsZOrderRecorded) History.RecordZOrder(ZOrder, originalZOrder);       
+                if (History.IsEnabled && History.IsZOrderRecorded) History.AddZoChg(ZOrder, originalZOrder);       
             }
         }
 
@@ -1474,7 +1475,7 @@ namespace ImageGear.ART
             CheckAccess(ImGearARTAccessRights.Edit);
             CheckAccess(ImGearARTAccessRights.Edit, mark);
             
-            ImGearARTEnvelop markEnvelop = GetMarkEnvelopByMark(mark);
+            ImGearARTGroupMember markEnvelop = GetMarkEnvelopByMark(mark);
             if (markEnvelop != null)
             {
                 string originalZOrder =
@@ -1486,7 +1487,7 @@ namespace ImageGear.ART
                 OnMarkZOrderChanged(new ImGearARTMarkEventArgs(markEnvelop.Mark));
 
                 if (History.IsEnabled && History.IsZOrderRecorded)
-                    History.RecordZOrder(ZOrder, originalZOrder);
+                    History.AddZoChg(ZOrder, originalZOrder);
             }
         }
 
@@ -1494,7 +1495,7 @@ namespace ImageGear.ART
         public void MarkSendToBack(int markId)
         {
             CheckAccess(ImGearARTAccessRights.Edit);
-            ImGearARTEnvelop markEnvelop = GetMarkById(markId);
+            ImGearARTGroupMember markEnvelop = GetMarkById(markId);
             if (markEnvelop != null)
             {
                 string originalZOrder = 
@@ -1507,7 +1508,7 @@ namespace ImageGear.ART
 
                 if (History.IsEnabled)
                 {
-                    if (History.IsZOrderRecorded) History.RecordZOrder(ZOrder, originalZOrder);
+                    if (History.IsZOrderRecorded) History.AddZoChg(ZOrder, originalZOrder);
                 }
             }
         }
@@ -1588,7 +1589,7 @@ namespace ImageGear.ART
                 IEnumerator iEM = tmpgr.Marks.GetEnumerator();
                 while (iEM.MoveNext())
                 {
-                    ImGearARTEnvelop k = (ImGearARTEnvelop)iEM.Current;
+                    ImGearARTGroupMember k = (ImGearARTGroupMember)iEM.Current;
                     int newId = target.AddMark((ImGearARTMark)k.Mark.Clone(),
                         k.CoordinatesType, tmpgr.Name);
                 }
@@ -1606,7 +1607,7 @@ namespace ImageGear.ART
             ImGearARTPage targetPage = new ImGearARTPage();
             for (int i = 0; i < group.Count; i++)
             {
-                ImGearARTEnvelop markw = group.GetMarkWrapperByIndex(i);
+                ImGearARTGroupMember markw = group.GetMarkWrapperByIndex(i);
                 targetPage.AddMark((ImGearARTMark)markw.Mark.Clone(), markw.CoordinatesType, group.Name);
             }
             if (remove) parentPage.Groups.Remove(group);            
@@ -1626,7 +1627,7 @@ namespace ImageGear.ART
             {
                 ImGearARTMark tmp_mark = (ImGearARTMark)enumM.Current;
                 string groupName = "";
-                ImGearARTEnvelop markw = page.FindMark(tmp_mark, ref groupName);
+                ImGearARTGroupMember markw = page.FindMark(tmp_mark, ref groupName);
                 if (markw != null)
                     targetPage.AddMark((ImGearARTMark)markw.Mark.Clone(), markw.CoordinatesType, groupName);
             }
@@ -1652,7 +1653,7 @@ namespace ImageGear.ART
             foreach (int id in marks)
             {
                 string groupName = "";
-                ImGearARTEnvelop markw = page.FindMark(id, ref groupName);
+                ImGearARTGroupMember markw = page.FindMark(id, ref groupName);
                 if (markw != null)
                     targetPage.AddMark((ImGearARTMark)markw.Mark.Clone(), markw.CoordinatesType, groupName);
             }
@@ -1809,7 +1810,7 @@ namespace ImageGear.ART
                     IImGearRectangle originalBounds = Bounds;
                     bounds = new ImGearRectangle(value);
                     if (History.IsEnabled)
-                        History.RecordProperty(this, propertyBounds, originalBounds, value);
+                        History.AddPageZoomChg(this, propertyBounds, originalBounds, value);
                     OnPropertyChanged(propertyBounds);
                 }
             }
@@ -1824,7 +1825,7 @@ namespace ImageGear.ART
                     IImGearRectangle originalBounds = bounds;
                     bounds = new ImGearRectangle(value);
                     if (History.IsEnabled)
-                        History.RecordProperty(this, propertyBoundsNoAccessCheck, originalBounds, value);
+                        History.AddPageZoomChg(this, propertyBoundsNoAccessCheck, originalBounds, value);
                     OnPropertyChanged(propertyBounds);
                 }
             }
@@ -1846,7 +1847,7 @@ namespace ImageGear.ART
                     IImGearOrientation originalOrientation = Orientation;
                     orientation = new ImGearAnnotationOrientation(value.Value);
                     if (History.IsEnabled)
-                        History.RecordProperty(this, strOrientation, originalOrientation, value);
+                        History.AddPageZoomChg(this, strOrientation, originalOrientation, value);
                     OnPropertyChanged(strOrientation);
                 }
             }
@@ -1861,7 +1862,7 @@ namespace ImageGear.ART
                     IImGearOrientation originalOrientation = orientation;
                     orientation = new ImGearAnnotationOrientation(value.Value);
                     if (History.IsEnabled)
-                        History.RecordProperty(this, propertyOrientation, originalOrientation, value);
+                        History.AddPageZoomChg(this, propertyOrientation, originalOrientation, value);
                     OnPropertyChanged(strOrientation);
                 }
             }

@@ -163,7 +163,7 @@ namespace ImageGear.ART {
         /// Initializes a new instance of the <b>ImGearARTPolyline</b> class.
         /// </summary>
         /// <param name="userData"></param>
-        internal ImGearARTPolyline(ImGearARTPolylineUserData userData)
+        internal ImGearARTPolyline(ImGearARTMarkInfo userData)
             : base(ImGearARTMarkType.POLYLINE) {
 
             _polyline.Bounds = ImGearARTUTConvert.ToImGearARTXMLrect(userData.Rectangle);
@@ -454,7 +454,7 @@ namespace ImageGear.ART {
             if (ud != null) {
                 ud.IsPointChanged = true;
             }
-            this.OnPointChanged(new ImGearARTMarkPointChangedEventArgs(index, oldPoint, point, this));
+            this.OnPointChanged(new ImGearARTPointEventArgs(index, oldPoint, point, this));
         }
 
 
@@ -530,7 +530,7 @@ namespace ImageGear.ART {
             if (ud != null) {
                 ud.IsPointChanged = true;
             }
-            OnPointsRemoved(new ImGearARTMarkPointsRemovedEventArgs(index, removedPoints, this));
+            OnPointsRemoved(new ImGearARTPointsRemovedEventArgs(index, removedPoints, this));
         }
 
 

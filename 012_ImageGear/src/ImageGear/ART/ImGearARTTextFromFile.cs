@@ -17,7 +17,7 @@ namespace ImageGear.ART
         /// Internal constructor that builds the mark from an ART_B instance. The text type is
         /// forced to FILE_NAME whatever that instance carries.
         /// </summary>
-        internal ImGearARTTextFromFile(ART_B A)
+        internal ImGearARTTextFromFile(ImGearARTMarkInfo A)
         {
             this.DB = new ImGearARTText(A);
             this.DB.TextType = ImGearARTTextType.FILE_NAME;
@@ -323,7 +323,7 @@ namespace ImageGear.ART
         }
 
         /// <summary>
-        /// AC, TB, UB, XB and YB forward to the wrapped text object unchanged, with no rights check
+        /// WriteToXml, GetState, Draw, ResetState and ApplyState forward to the wrapped text object unchanged, with no rights check
         /// and no event.
         /// </summary>
         internal override void WriteToXml(ImGearARTMarkInfo obj)
