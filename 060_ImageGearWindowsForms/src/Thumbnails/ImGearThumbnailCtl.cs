@@ -1124,7 +1124,7 @@ namespace ImageGear.Windows.Forms.Thumbnails
 			this.sort = sort;
 			// None keeps insertion order. UserSort without a comparer falls back to
 			// ComparerByTitle, whose Compare returns 0 for every pair under UserSort.
-			if (items != null && sort != ImGearSortOptions.NoSort)
+			if (items != null && sort != ImGearSortOptions.None)
 			{
 				if (sort == ImGearSortOptions.UserSort && sortComparer != null)
 					items.Sort(new IComparerAdaptor(sortComparer));
@@ -1671,13 +1671,13 @@ namespace ImageGear.Windows.Forms.Thumbnails
 		private void ThumbnailCtl_QueryContinueDrag(object sender, System.Windows.Forms.QueryContinueDragEventArgs e)
 		{
 			// Cancels drags leaving this control when dragging out is not enabled.
-			if (dragDropOptions == ImGearDragDropOptions.Disable || dragDropOptions == ImGearDragDropOptions.Drop)
+			if (dragDropOptions == ImGearDragDropOptions.None || dragDropOptions == ImGearDragDropOptions.Drop)
 				e.Action = DragAction.Cancel;
 		}
 
 		private void ThumbnailCtl_DragDrop(object sender, System.Windows.Forms.DragEventArgs e)
 		{
-			if (dragDropOptions == ImGearDragDropOptions.Disable || dragDropOptions == ImGearDragDropOptions.Drag)
+			if (dragDropOptions == ImGearDragDropOptions.None || dragDropOptions == ImGearDragDropOptions.Drag)
 				return;
 
 			// IsDrop is true only while this control's own DoDragDrop is running. Refusing the
@@ -1729,7 +1729,7 @@ namespace ImageGear.Windows.Forms.Thumbnails
 
 		private void ThumbnailCtl_DragEnter(object sender, System.Windows.Forms.DragEventArgs e)
 		{
-			if (dragDropOptions == ImGearDragDropOptions.Disable || dragDropOptions == ImGearDragDropOptions.Drag)
+			if (dragDropOptions == ImGearDragDropOptions.None || dragDropOptions == ImGearDragDropOptions.Drag)
 				e.Effect = DragDropEffects.None;
 		}
 
@@ -1739,7 +1739,7 @@ namespace ImageGear.Windows.Forms.Thumbnails
 
 		private void ThumbnailCtl_DragOver(object sender, System.Windows.Forms.DragEventArgs e)
 		{
-			if (dragDropOptions == ImGearDragDropOptions.Disable || dragDropOptions == ImGearDragDropOptions.Drag)
+			if (dragDropOptions == ImGearDragDropOptions.None || dragDropOptions == ImGearDragDropOptions.Drag)
 			{
 				e.Effect = DragDropEffects.None;
 				return;

@@ -14,7 +14,12 @@ namespace ImageGear.Windows.Forms.Thumbnails
 		Disable,
 		Drag,
 		Drop,
-		DragDrop
+		DragDrop,
+		// the names the thumbnail controls (this one and the WPF one) also use
+		None = Disable,
+		Save = Drag,
+		Load = Drop,
+		Both = DragDrop
 	}
 	
 	/// <summary>
@@ -25,7 +30,11 @@ namespace ImageGear.Windows.Forms.Thumbnails
 		NoSort,
 		TitleAscending,
 		TitleDescending,
-		UserSort
+		UserSort,
+		// the names the thumbnail controls (this one and the WPF one) also use
+		None = NoSort,
+		Ascending = TitleAscending,
+		Descending = TitleDescending
 	}
 
 	/// <summary>
