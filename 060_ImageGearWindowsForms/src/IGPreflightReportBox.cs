@@ -25,10 +25,10 @@ namespace ImageGear.Windows.Forms
 			// Any other profile keeps the plain title.
 			switch (profile)
 			{
-				case ImGearPDFPreflightProfile.PDFA1a:
+				case ImGearPDFPreflightProfile.PDFA_1A_2005:
 					title += ": Compliance with PDF/A-1a";
 					break;
-				case ImGearPDFPreflightProfile.PDFA1b:
+				case ImGearPDFPreflightProfile.PDFA_1B_2005:
 					title += ": Compliance with PDF/A-1b";
 					break;
 				case ImGearPDFPreflightProfile.PDFX3:
