@@ -3,6 +3,7 @@ using EvroLia.CharacterSetTools;
 using EvroLia.DocumentObjects;
 using EvroLia.DocumentObjects.Generic;
 using EvroLia.Geometry;
+using Constants = EvroLia.Geometry.Constants;
 
 namespace EvroLia.LogicalLayout
 {
@@ -60,7 +61,7 @@ namespace EvroLia.LogicalLayout
                 if (!isAWord || parent.FontSource == FontSource.Unknown)
                 {//fallback is only used for words or for parents that have a fontsource that is not yet set
                     FontFamily foundValidFontFamily = FontFamily.sansSerif; //choose sansSerif as first default
-                    FontStyle foundValidStyle = FontStyle.Undefined; //start with an unrealistic foundValidStyle
+                    FontStyle foundValidStyle = FontStyle.Unset; //start with an unrealistic foundValidStyle
                     int foundValidSize = -1;
                     FontSource foundValidSource = FontSource.Machine;
                     // Font info and family info are found separately: a child can carry valid
@@ -89,7 +90,7 @@ namespace EvroLia.LogicalLayout
                         for (int i = firstChildWithValidFontInformation + 1; i < count; i++)
                         {
                             bool hasValidFamily = true;
-                            if (parent.FontChildren[i].HasValidFontInfo(ref hasValidFamily))
+                            if (parent.FontChildren[i].HasValidFontInfo(out hasValidFamily))
                             {
                                 IFontProperty currentFont = parent.FontChildren[i].FontProperties[0];
                                 FontSource childrenFontSource = parent.FontChildren[i].FontSource;
@@ -110,9 +111,9 @@ namespace EvroLia.LogicalLayout
                                         isFirstFontNameChange = true;
                                     }
                                 }
-                                if (currentFont.FontStyle != foundValidStyle || foundValidStyle == FontStyle.Mixed)
+                                if (currentFont.FontStyle != foundValidStyle || foundValidStyle == FontStyle.Inhomogeneous)
                                 {
-                                    foundValidStyle = FontStyle.Mixed;
+                                    foundValidStyle = FontStyle.Inhomogeneous;
                                     isFirstFontStyleChange = true;
                                 }
                                 // -2 is the "mixed" marker for size and -1 the "unset" marker, so
@@ -145,7 +146,7 @@ namespace EvroLia.LogicalLayout
                                 // size to -1 (unset) and source to Machine. Style is kept unless
                                 // it is Mixed.
                                 foundValidSize = -1;
-                                if (foundValidStyle == FontStyle.Mixed)
+                                if (foundValidStyle == FontStyle.Inhomogeneous)
                                 {
                                     Word wordParent = parent as Word;
                                     FindRepresentativeStyle(wordParent, ref foundValidStyle);//Fallback style cannot be used when no font information is present --> Try to find most representative style
@@ -301,7 +302,7 @@ namespace EvroLia.LogicalLayout
                         currentStyle = heavy.FontProperties[0].FontStyle;
                     switch (currentStyle)
                     {
-                        case FontStyle.Undefined:
+                        case FontStyle.Unset:
                         case FontStyle.Unknown:
                             continue;
                         default:
@@ -317,7 +318,7 @@ namespace EvroLia.LogicalLayout
                     }
                 }
             }
-            style = FontStyle.Mixed;
+            style = FontStyle.Inhomogeneous;
             int highestOccurence = 0;
             foreach(var item in tallyDictionary)
             {
@@ -364,7 +365,7 @@ namespace EvroLia.LogicalLayout
                 }
             }
             FontFamily foundValidFontFamily = FontFamily.sansSerif; //choose sansSerif as first default
-            FontStyle foundValidStyle = FontStyle.Undefined; //start with an unrealistic foundValidStyle
+            FontStyle foundValidStyle = FontStyle.Unset; //start with an unrealistic foundValidStyle
             int foundValidSize = -1;
             FontSource foundValidFBoxSource = FontSource.Machine;
             int segmentCount = line.TextLineSegments.Count;
@@ -395,7 +396,7 @@ namespace EvroLia.LogicalLayout
                     for (int wordIndex = ((segmentIndex == segmentWithValidFontInfo) ? wordWithValidFontInfo + 1 : 0); wordIndex < currentSegmentWordCount; wordIndex++)
                     {
                         bool hasValidFamily = true;
-                        if (line.TextLineSegments[segmentIndex].Words[wordIndex].HasValidFontInfo(ref hasValidFamily))
+                        if (line.TextLineSegments[segmentIndex].Words[wordIndex].HasValidFontInfo(out hasValidFamily))
                         {
                             IFontProperty currentFont = line.TextLineSegments[segmentIndex].Words[wordIndex].FontProperties[0];
                             FontSource childrenSource = line.TextLineSegments[segmentIndex].Words[wordIndex].FontSource;
@@ -413,9 +414,9 @@ namespace EvroLia.LogicalLayout
                                     isFirstFontNameChange = true;
                                 }
                             }
-                            if (currentFont.FontStyle != foundValidStyle || foundValidStyle == FontStyle.Mixed)
+                            if (currentFont.FontStyle != foundValidStyle || foundValidStyle == FontStyle.Inhomogeneous)
                             {
-                                foundValidStyle = FontStyle.Mixed;
+                                foundValidStyle = FontStyle.Inhomogeneous;
                                 isFirstFontStyleChange = true;
                             }
                             if (currentFont.FontSize != foundValidSize || foundValidSize == -2)
@@ -458,7 +459,7 @@ namespace EvroLia.LogicalLayout
                 // Starts false, unlike the update loops, so a child counts as family-valid only if
                 // HasValidFontInfo sets the flag.
                 bool hasValidFamily = false;
-                bool foundValidFontChild = parent.FontChildren[i].HasValidFontInfo(ref hasValidFamily);
+                bool foundValidFontChild = parent.FontChildren[i].HasValidFontInfo(out hasValidFamily);
                 if (firstChildWithValidFontInformation == -1)
                 {
                     if (foundValidFontChild)
@@ -488,7 +489,7 @@ namespace EvroLia.LogicalLayout
                 for (int wordIndex = 0; wordIndex < currentSegmentWordCount; wordIndex++)
                 {
                     bool hasValidFamily = false;
-                    bool foundValidFontChild = line.TextLineSegments[segmentIndex].Words[wordIndex].HasValidFontInfo(ref hasValidFamily);
+                    bool foundValidFontChild = line.TextLineSegments[segmentIndex].Words[wordIndex].HasValidFontInfo(out hasValidFamily);
                     if (wordIndexFont == -1)
                     {
                         if (foundValidFontChild)
