@@ -8,7 +8,7 @@ namespace A
     {
         private object source;
         private bool isSelected;
-        private OB mark;
+        private ImageGear.ART.Internal.ImGearARTGroupMember mark;
         private string imageDecodePassword;
         private int resolutionX;
         private int resolutionY;
@@ -22,7 +22,7 @@ namespace A
             get { return this.isSelected; }
         }
 
-        internal OB Mark
+        internal ImageGear.ART.Internal.ImGearARTGroupMember Mark
         {
             get { return this.mark; }
         }
@@ -59,8 +59,8 @@ namespace A
             this.mark = null;
             if (markClassObject != null)
             {
-                markClassObject.YB(null);
-                this.mark = new OB(markClassObject, ImageGear.ART.ImGearARTCoordinatesType.IMAGE_COORD, index);
+                markClassObject.ApplyState(null);
+                this.mark = new ImageGear.ART.Internal.ImGearARTGroupMember(markClassObject, ImageGear.ART.ImGearARTCoordinatesType.IMAGE_COORD, index);
 
                 return true;
             }

@@ -46,7 +46,7 @@ namespace ImageGear.ART
 		/// <span class="code-SummaryComment"><summary></span>
 		/// Internal constructor
 		/// <span class="code-SummaryComment"></summary></span>
-		internal ImGearARTPoint(A.MC markData)
+		internal ImGearARTPoint(ImGearARTMarkInfo markData)
 			: base(ImGearARTMarkType.POINT)
 		{
 			// Only the top-left corner of the stored rectangle is used as the point.
@@ -243,7 +243,7 @@ namespace ImageGear.ART
 			get
 			{
 				BarcodeMeta(ImGearARTAccessRights.View);
-				// The type comes from the stored data, not a constant. It reads back whatever VB
+				// The type comes from the stored data, not a constant. It reads back whatever VersionInitialize
 				// last wrote.
 				return (ImGearARTMarkType)pointXml.Mark.Type;
 			}
@@ -355,7 +355,7 @@ namespace ImageGear.ART
 		#endregion Properties
 		#region Methods
 
-		internal override void AC(A.MC markData)
+		internal override void WriteToXml(ImGearARTMarkInfo markData)
 		{
 			// Only the top-left of the bounds is read back by the data constructor.
 			markData.OB = Bounds;
@@ -364,7 +364,7 @@ namespace ImageGear.ART
 			// Any opacity below 255 is recorded only as a flag, so the level itself is not kept in
 			// this record.
 			if (Opacity < 255) markData.O = 1;
-		} // ImGearARTPoint / AC
+		} // ImGearARTPoint / WriteToXml
 
 
 
@@ -376,16 +376,16 @@ namespace ImageGear.ART
 
 
 
-		internal override object TB()
+		internal override object GetState()
 		{
 			return GetPointXml();
-		} // ImGearARTPoint / TB
+		} // ImGearARTPoint / GetState
 
 
 
 
 
-		internal override void UB(A.MB context, Graphics graphics)
+		internal override void Draw(ImGearARTRenderingArgs context, Graphics graphics)
 		{
 			ImGearPoint r = new ImGearPoint(X, Y);
 			Point p = context.E.T(r);
@@ -405,38 +405,38 @@ namespace ImageGear.ART
 					}
 				}
 			}
-		} // ImGearARTPoint / UB
+		} // ImGearARTPoint / Draw
 
 
 
 
-		internal override void UB(A.J renderer, A.K view, A.G options)
+		internal override void Draw(ImGearARTMarkRenderer renderer, ImGearARTMarkRenderState view, ImGearARTDrawingSurface options)
 		{
 			// With no renderer nothing is drawn and no error is raised.
 			if (renderer != null)
 				renderer.Draw(this, view, options);
-		} // ImGearARTPoint / UB
+		} // ImGearARTPoint / Draw
 
 
 
 
-		internal override ImGearARTMarkHitTest WB(ImGearDoublePoint point, A.K view, A.G options, bool flag)
+		internal override ImGearARTMarkHitTest HitTest(ImGearDoublePoint point, ImGearARTMarkRenderState view, ImGearARTDrawingSurface options, bool flag)
 		{
 			// With no page-wide hit tester the point always reports OUTSIDE, so it cannot be hit.
 			if (ImGearARTPage.W != null)
 				return ImGearARTPage.W.IsInside(this, point, view, options, flag);
 			else return ImGearARTMarkHitTest.OUTSIDE;
-		} // ImGearARTPoint / WB
+		} // ImGearARTPoint / HitTest
 
 
 
 
-		internal override void VB(ImGearARTMarkType markType)
+		internal override void VersionInitialize(ImGearARTMarkType markType)
 		{
 			// The new type is written into the stored data, which is where the Type property reads
 			// from.
 			pointXml.Mark.Type = (int)markType;
-		} // ImGearARTPoint / VB
+		} // ImGearARTPoint / VersionInitialize
 
 
 
@@ -608,7 +608,7 @@ namespace ImageGear.ART
 
 
 
-		internal override void XB()
+		internal override void ResetState()
 		{
 			if (pointXml != null)
 			{
@@ -620,12 +620,12 @@ namespace ImageGear.ART
 					XC(pointXml.Mark);
 				}
 			} // if
-		} // ImGearARTPoint / XB
+		} // ImGearARTPoint / ResetState
 
 
 
 
-		internal override void YB(A.NB data)
+		internal override void ApplyState(ImGearARTMarkStateData data)
 		{
 			// The base value is cleared first, so an absent or empty stored value leaves it null
 			// instead of stale.
@@ -646,7 +646,7 @@ namespace ImageGear.ART
 					}
 				}
 			} // if
-		} // ImGearARTPoint / YB
+		} // ImGearARTPoint / ApplyState
 
 
 
