@@ -10,7 +10,6 @@ using EvroLia.TextSync.Auxiliary;
 using EvroLia.TextSync.Check;
 using EvroLia.TextSync.Find;
 using EvroLia.TextSync.Worker;
-using EvroLia.TextSync.Evaluate;
 
 namespace EvroLia.TextSync
 {

@@ -1,6 +1,5 @@
 using EvroLia.DocumentObjects;
 using System.Collections.Generic;
-using EvroLia.DocumentObjects.Auxiliary;
 using EvroLia.Graph;
 using System.Linq;
 using System;

@@ -28,7 +28,7 @@ namespace EvroLia.TextSync.Worker
                 // null list every block is listed whatever its direction.
                 if (twistTextBlockList != null)
                 {
-                    if (textBlock.Geometry.GetDirection() == Compass.NORTH)
+                    if (textBlock.Geometry.GetDirection() == Compass.North)
                     {
                         CreateSyncCharacterListFromBlock(syncCharacters, textBlock, ref segmNo, ref lineNo, ref blockNo);
                         // The block number only advances for blocks actually listed, so set-aside
