@@ -526,7 +526,7 @@ namespace EvroLia.ControlCenter
 		{
 			DirectedGraph_ReferenceBased_WithNodeList<CharacterProposalWithGraphInfo, int> graph =
 				new DirectedGraph_ReferenceBased_WithNodeList<CharacterProposalWithGraphInfo, int>();
-			CharGraphHelper.GenerateProposalGraph(segment.Characters, segment.GraphTopology, ref graph);
+			CharGraphHelper.GenerateProposalGraph(segment.Characters, segment.GraphTopology, out graph);
 			BeamSearch_ReferenceBased<CharacterProposalWithGraphInfo, int, AverageConfidenceProposal> pathFinder =
 				new BeamSearch_ReferenceBased<CharacterProposalWithGraphInfo, int, AverageConfidenceProposal>(100, graph);
 			pathFinder.FindPaths();
@@ -555,7 +555,7 @@ namespace EvroLia.ControlCenter
 					 int> graph = new DirectedGraph_ReferenceBased_WithNodeList
 					 <CharacterProposalWithGraphInfo, int>();
 			CharGraphHelper.GenerateProposalGraph(segment.Characters,
-																						segment.GraphTopology, ref graph);
+																						segment.GraphTopology, out graph);
 			// The beam width is 100 here, against 10 for the Character-based searches above.
 			BeamSearch_ReferenceBased<CharacterProposalWithGraphInfo, int,
 				PreferPdf_or_AverageConfidenceProposal> pathFinder = new
