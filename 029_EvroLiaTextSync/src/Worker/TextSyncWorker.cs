@@ -23,12 +23,13 @@ namespace EvroLia.TextSync.Worker
             {
                 TextBlock textBlock = (TextBlock)block;
 
-                // When a list for rotated blocks is supplied, only blocks whose geometry points
-                // NORTH are listed now and all others are set aside in twistTextBlockList. With a
-                // null list every block is listed whatever its direction.
+                // When a list for rotated blocks is supplied, only upright blocks are listed now
+                // (GetDirection gives East for upright text, which the code called NORTH) and all
+                // others are set aside in twistTextBlockList. With a null list every block is
+                // listed whatever its direction.
                 if (twistTextBlockList != null)
                 {
-                    if (textBlock.Geometry.GetDirection() == Compass.North)
+                    if (textBlock.Geometry.GetDirection() == Compass.East)
                     {
                         CreateSyncCharacterListFromBlock(syncCharacters, textBlock, ref segmNo, ref lineNo, ref blockNo);
                         // The block number only advances for blocks actually listed, so set-aside
