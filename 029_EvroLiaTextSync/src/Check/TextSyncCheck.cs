@@ -429,10 +429,12 @@ namespace EvroLia.TextSync.Check
 
         /// <summary>
         /// Compares the words of list 1 with their twins: a word (a segment that is not all
-        /// spaces) whose characters all have twins in one segment of list 2 is a word pair, and
-        /// the pair matches when both segments lie at the same position. With no word pair the
-        /// check cannot decide: geometryChecked stays false and the answer is true. Otherwise
-        /// geometryChecked is set and the answer is whether at least half of the pairs match.
+        /// spaces) whose characters all have twins is a word pair with the box around those twins,
+        /// and the pair matches when the word and that box lie at the same position (see
+        /// IsSamePosition). How the other list cuts its lines into segments does not matter. With no
+        /// word pair the check cannot decide: geometryChecked stays false and the answer is true.
+        /// Otherwise geometryChecked is set and the answer is whether at least half of the pairs
+        /// match.
         /// </summary>
         public static bool checkWordGeometryMatch(ref List<SyncCharacter> syncCharList1, ref List<SyncCharacter> syncCharList2, ref bool geometryChecked)
         {
@@ -448,8 +450,8 @@ namespace EvroLia.TextSync.Check
 
                 if (IsSpaceSegment(segm1)) continue;
 
-                TextLineSegment segm2 = null;
                 bool isPair = true;
+                int left = int.MaxValue, top = int.MaxValue, right = int.MinValue, bottom = int.MinValue;
 
                 foreach (SyncCharacter member in syncCharList1)
                 {
@@ -463,18 +465,24 @@ namespace EvroLia.TextSync.Check
 
                     foreach (int twinNo in member.Twins)
                     {
-                        TextLineSegment twinSegm = syncCharList2[twinNo].SourceTextLineSegment;
-                        if (segm2 == null) segm2 = twinSegm;
-                        if (twinSegm == null || twinSegm != segm2) isPair = false;
+                        SyncCharacter twin = syncCharList2[twinNo];
+                        left = Math.Min(left, twin.Left);
+                        top = Math.Min(top, twin.Top);
+                        right = Math.Max(right, twin.Right);
+                        bottom = Math.Max(bottom, twin.Bottom);
                     }
-
-                    if (!isPair) break;
                 }
 
-                if (isPair && segm2 != null)
+                if (isPair && left <= right)
                 {
                     pairs++;
-                    if (IsSamePosition(segm1.Geometry, segm2.Geometry)) matches++;
+                    IntParallelogram word = segm1.Geometry;
+                    DoubleVector2D twinsCenter = new DoubleVector2D((left + right) / 2.0, (top + bottom) / 2.0);
+                    if (word != null && IsPointInside(word.Center, left, top, right, bottom) &&
+                        IsPointInside(twinsCenter, word.Left, word.Top, word.Right, word.Bottom))
+                    {
+                        matches++;
+                    }
                 }
             }
 
@@ -513,7 +521,12 @@ namespace EvroLia.TextSync.Check
 
         private static bool IsPointInside(DoubleVector2D point, IntParallelogram geom)
         {
-            return point.X >= geom.Left && point.X <= geom.Right && point.Y >= geom.Top && point.Y <= geom.Bottom;
+            return IsPointInside(point, geom.Left, geom.Top, geom.Right, geom.Bottom);
+        }
+
+        private static bool IsPointInside(DoubleVector2D point, int left, int top, int right, int bottom)
+        {
+            return point.X >= left && point.X <= right && point.Y >= top && point.Y <= bottom;
         }
 
         private static DoubleVector2D ToDouble(IntVector2D v)
