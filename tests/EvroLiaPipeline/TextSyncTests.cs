@@ -29,7 +29,20 @@ internal static class SyncPages
         return page;
     }
 
+    /// <summary>A PDF page as the PDF text converter gives it: one segment per line, spaces included.</summary>
+    public static Page PdfLines(params string[] lines)
+    {
+        Page page = new Page();
+        AddBlock(page, Source.PDF, 255, 1, 96, 28, false, lines);
+        return page;
+    }
+
     public static void AddBlock(Page page, Source source, int confidence, int dx, int top, int height, params string[] lines)
+    {
+        AddBlock(page, source, confidence, dx, top, height, true, lines);
+    }
+
+    public static void AddBlock(Page page, Source source, int confidence, int dx, int top, int height, bool segmentPerWord, params string[] lines)
     {
         TextBlock block = new TextBlock();
         for (int l = 0; l < lines.Length; l++)
@@ -37,7 +50,7 @@ internal static class SyncPages
             TextLine line = new TextLine();
             int y = top + l * 60;
             int x = 100;
-            foreach (string word in lines[l].Split(' '))
+            foreach (string word in segmentPerWord ? lines[l].Split(' ') : new[] { lines[l] })
             {
                 TextLineSegment segment = new TextLineSegment();
                 foreach (char code in word)
@@ -49,7 +62,7 @@ internal static class SyncPages
                 }
                 segment.SetLinearTopology();
                 line.AddChild(segment);
-                x += Cell;
+                if (segmentPerWord) x += Cell;
             }
             block.AddChild(line);
         }
@@ -89,6 +102,18 @@ public class TextSyncTests
         Assert.All(SyncPages.Characters(result), c => Assert.Contains(c.Proposals, p => p.CodeSource == Source.PDF));
         // The PDF proposal (255) ranks before the OCR one (150).
         Assert.Equal(new[] { "HH", "ee", "ll", "l1", "oo", "ww", "oo", "rr", "ll", "dd" }, SyncPages.Readings(result));
+    }
+
+    [Fact]
+    public void Ocr_words_are_matched_with_a_pdf_line_cut_into_one_segment()
+    {
+        Page ocr = SyncPages.Ocr("Hel1o world");
+        Page pdf = SyncPages.PdfLines("Hello world");
+
+        Page result = new TextSynchronizer(ocr, pdf).SynchronizePages();
+
+        Assert.Contains("l1", SyncPages.Readings(result));
+        Assert.All(SyncPages.Characters(result).Where(c => !c.IsSpace()), c => Assert.Contains(c.Proposals, p => p.CodeSource == Source.PDF));
     }
 
     [Fact]
