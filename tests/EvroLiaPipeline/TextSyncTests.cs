@@ -88,6 +88,7 @@ internal static class SyncPages
     }
 }
 
+[Collection("EvroLia pipeline")]
 public class TextSyncTests
 {
     [Fact]
