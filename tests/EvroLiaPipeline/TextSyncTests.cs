@@ -1,6 +1,7 @@
 using System.Collections.Generic;
 using System.Linq;
 using EvroLia.DocumentObjects;
+using EvroLia.Geometry;
 using EvroLia.TextSync;
 using Xunit;
 
@@ -66,6 +67,24 @@ internal static class SyncPages
             }
             block.AddChild(line);
         }
+        page.AddChild(block);
+    }
+
+    /// <summary>A block of one word written upwards (turned by 90 degrees), from the baseline point (x, y).</summary>
+    public static void AddUpwardsBlock(Page page, Source source, int confidence, int x, int y, string word)
+    {
+        TextLineSegment segment = new TextLineSegment();
+        for (int i = 0; i < word.Length; i++)
+        {
+            Character character = new Character(new IntParallelogram(x, y - i * Cell, Cell - 2, Cell, -90));
+            character.AddChild(new CharacterProposal(word[i], source, new CodeConfidence(confidence)));
+            segment.AddChild(character);
+        }
+        segment.SetLinearTopology();
+        TextLine line = new TextLine();
+        line.AddChild(segment);
+        TextBlock block = new TextBlock();
+        block.AddChild(line);
         page.AddChild(block);
     }
 
@@ -154,6 +173,32 @@ public class TextSyncTests
 
         Assert.Equal("Hello world", SyncPages.Text(result));
         Assert.DoesNotContain(SyncPages.Characters(result).SelectMany(c => c.Proposals), p => p.CodeSource == Source.PDF);
+    }
+
+    [Fact]
+    public void Blocks_written_upwards_are_voted_block_by_block()
+    {
+        Page ocr = new Page();
+        SyncPages.AddUpwardsBlock(ocr, Source.OCR, 150, 300, 500, "Hel1o");
+        Page pdf = new Page();
+        SyncPages.AddUpwardsBlock(pdf, Source.PDF, 255, 301, 500, "Hello");
+
+        Page result = new TextSynchronizer(ocr, pdf).SynchronizePages();
+
+        Assert.Equal(new[] { "HH", "ee", "ll", "l1", "oo" }, SyncPages.Readings(result));
+    }
+
+    [Fact]
+    public void A_pdf_block_written_upwards_that_the_ocr_did_not_read_is_carried_over()
+    {
+        Page ocr = SyncPages.Ocr("Hello");
+        Page pdf = SyncPages.Pdf("Hello");
+        SyncPages.AddUpwardsBlock(pdf, Source.PDF, 255, 600, 500, "Side");
+
+        Page result = new TextSynchronizer(ocr, pdf).SynchronizePages();
+
+        Assert.Equal("Hello / Side", SyncPages.Text(result));
+        Assert.Equal(Compass.North, ((TextBlock)result.Blocks[1]).Geometry.GetDirection());
     }
 
     [Fact]
