@@ -295,9 +295,9 @@ namespace ImageGear.ART
 					int oldValue = X;
 					xmlRectangle.Bounds.X = value;
 					// Position, size, visibility, fill, border and opacity edits set flags on the
-					// mark's internal data when it is a MarkInternalData. If it is anything else,
+					// mark's internal data when it is a A.IRectangleMarkChangeTracker. If it is anything else,
 					// no flag is set.
-					MarkInternalData internalData = xmlRectangle.Mark.InternalData as MarkInternalData;
+					A.IRectangleMarkChangeTracker internalData = xmlRectangle.Mark.InternalData as A.IRectangleMarkChangeTracker;
 					if (internalData != null)
 					{
 						internalData.IsPositionChanged = true;
@@ -324,7 +324,7 @@ namespace ImageGear.ART
 				{
 					int oldValue = Y;
 					xmlRectangle.Bounds.Y = value;
-					MarkInternalData internalData = xmlRectangle.Mark.InternalData as MarkInternalData;
+					A.IRectangleMarkChangeTracker internalData = xmlRectangle.Mark.InternalData as A.IRectangleMarkChangeTracker;
 					if (internalData != null)
 					{
 						internalData.IsPositionChanged = true;
@@ -351,7 +351,7 @@ namespace ImageGear.ART
 				{
 					int oldValue = Width;
 					xmlRectangle.Bounds.Width = value;
-					MarkInternalData internalData = xmlRectangle.Mark.InternalData as MarkInternalData;
+					A.IRectangleMarkChangeTracker internalData = xmlRectangle.Mark.InternalData as A.IRectangleMarkChangeTracker;
 					if (internalData != null)
 					{
 						internalData.IsSizeChanged = true;
@@ -378,7 +378,7 @@ namespace ImageGear.ART
 				{
 					int oldValue = Height;
 					xmlRectangle.Bounds.Height = value;
-					MarkInternalData internalData = xmlRectangle.Mark.InternalData as MarkInternalData;
+					A.IRectangleMarkChangeTracker internalData = xmlRectangle.Mark.InternalData as A.IRectangleMarkChangeTracker;
 					if (internalData != null)
 					{
 						internalData.IsSizeChanged = true;
@@ -405,7 +405,7 @@ namespace ImageGear.ART
 				{
 					bool oldValue = Visible;
 					xmlRectangle.Mark.Visible = value;
-					MarkInternalData internalData = xmlRectangle.Mark.InternalData as MarkInternalData;
+					A.IRectangleMarkChangeTracker internalData = xmlRectangle.Mark.InternalData as A.IRectangleMarkChangeTracker;
 					if (internalData != null)
 					{
 						internalData.IsVisibilityChanged = true;
@@ -477,7 +477,7 @@ namespace ImageGear.ART
 				{
 					IImGearRGBQuad oldValue = FillColor;
 					xmlRectangle.FillColor = newFillColor;
-					MarkInternalData internalData = xmlRectangle.Mark.InternalData as MarkInternalData;
+					A.IRectangleMarkChangeTracker internalData = xmlRectangle.Mark.InternalData as A.IRectangleMarkChangeTracker;
 					if (internalData != null)
 					{
 						internalData.IsFillColorChanged = true;
@@ -518,7 +518,7 @@ namespace ImageGear.ART
 					{
 						ImGearARTBorder oldValue = Border;
 						xmlRectangle.Border = value.Line;
-						MarkInternalData internalData = xmlRectangle.Mark.InternalData as MarkInternalData;
+						A.IRectangleMarkChangeTracker internalData = xmlRectangle.Mark.InternalData as A.IRectangleMarkChangeTracker;
 						if (internalData != null)
 						{
 							internalData.IsBorderChanged = true;
@@ -532,7 +532,7 @@ namespace ImageGear.ART
 					{
 						ImGearARTBorder oldValue = Border;
 						xmlRectangle.Border = null;
-						MarkInternalData internalData = xmlRectangle.Mark.InternalData as MarkInternalData;
+						A.IRectangleMarkChangeTracker internalData = xmlRectangle.Mark.InternalData as A.IRectangleMarkChangeTracker;
 						if (internalData != null)
 						{
 							internalData.IsBorderChanged = true;
@@ -549,7 +549,7 @@ namespace ImageGear.ART
             // example after Border was replaced.
             if (((ImGearARTBorder)sender).Line == xmlRectangle.Border)
 			{
-				MarkInternalData internalData = xmlRectangle.Mark.InternalData as MarkInternalData;
+				A.IRectangleMarkChangeTracker internalData = xmlRectangle.Mark.InternalData as A.IRectangleMarkChangeTracker;
 				if (internalData != null)
 				{
 					internalData.IsBorderChanged = true;
@@ -562,7 +562,7 @@ namespace ImageGear.ART
 		{
 			if (((ImGearARTBorder)sender).Line == xmlRectangle.Border)
 			{
-				MarkInternalData internalData = xmlRectangle.Mark.InternalData as MarkInternalData;
+				A.IRectangleMarkChangeTracker internalData = xmlRectangle.Mark.InternalData as A.IRectangleMarkChangeTracker;
 				if (internalData != null)
 				{
 					internalData.IsBorderChanged = true;
@@ -612,7 +612,7 @@ namespace ImageGear.ART
 				{
 					int oldValue = Opacity;
 					xmlRectangle.Opacity = value;
-					MarkInternalData internalData = xmlRectangle.Mark.InternalData as MarkInternalData;
+					A.IRectangleMarkChangeTracker internalData = xmlRectangle.Mark.InternalData as A.IRectangleMarkChangeTracker;
 					if (internalData != null)
 					{
 						internalData.IsOpacityChanged = true;

@@ -146,9 +146,9 @@ namespace ImageGear.ART
                 {
                     int nOld = this.X;
                     m_EllipseXML.Bounds.X = value;
-                    // Internal data is optional; when it is not IXMLUserData, the value still
+                    // Internal data is optional; when it is not A.IEllipseMarkChangeTracker, the value still
                     // changes and the event still fires, but no dirty flag is recorded.
-                    IXMLUserData xmlUserData = m_EllipseXML.Mark.InternalData as IXMLUserData;
+                    A.IEllipseMarkChangeTracker xmlUserData = m_EllipseXML.Mark.InternalData as A.IEllipseMarkChangeTracker;
                     if (xmlUserData != null)
                     {
                         xmlUserData.IsPositionChanged = true;
@@ -177,7 +177,7 @@ namespace ImageGear.ART
                 {
                     int nOld = this.Y;
                     m_EllipseXML.Bounds.Y = value;
-                    IXMLUserData xmlUserData = m_EllipseXML.Mark.InternalData as IXMLUserData;
+                    A.IEllipseMarkChangeTracker xmlUserData = m_EllipseXML.Mark.InternalData as A.IEllipseMarkChangeTracker;
                     if (xmlUserData != null)
                     {
                         xmlUserData.IsPositionChanged = true;
@@ -204,7 +204,7 @@ namespace ImageGear.ART
                 {
                     int nOld = this.Width;
                     m_EllipseXML.Bounds.Width = value;
-                    IXMLUserData xmlUserData = m_EllipseXML.Mark.InternalData as IXMLUserData;
+                    A.IEllipseMarkChangeTracker xmlUserData = m_EllipseXML.Mark.InternalData as A.IEllipseMarkChangeTracker;
                     if (xmlUserData != null)
                     {
                         xmlUserData.IsSizeChanged = true;
@@ -232,7 +232,7 @@ namespace ImageGear.ART
                 {
                     int nOld = this.Height;
                     m_EllipseXML.Bounds.Height = value;
-                    IXMLUserData xmlUserData = m_EllipseXML.Mark.InternalData as IXMLUserData;
+                    A.IEllipseMarkChangeTracker xmlUserData = m_EllipseXML.Mark.InternalData as A.IEllipseMarkChangeTracker;
                     if (xmlUserData != null)
                     {
                         xmlUserData.IsSizeChanged = true;
@@ -261,7 +261,7 @@ namespace ImageGear.ART
                 {
                     bool nOld = this.Visible;
                     m_EllipseXML.Mark.Visible = value;
-                    IXMLUserData xmlUserData = m_EllipseXML.Mark.InternalData as IXMLUserData;
+                    A.IEllipseMarkChangeTracker xmlUserData = m_EllipseXML.Mark.InternalData as A.IEllipseMarkChangeTracker;
                     if (xmlUserData != null)
                     {
                         xmlUserData.IsVisibilityChanged = true;
@@ -352,7 +352,7 @@ namespace ImageGear.ART
                 {
                     IImGearRGBQuad nOld = this.FillColor;
                     m_EllipseXML.FillColor = rgb;
-                    IXMLUserData xmlUserData = m_EllipseXML.Mark.InternalData as IXMLUserData;
+                    A.IEllipseMarkChangeTracker xmlUserData = m_EllipseXML.Mark.InternalData as A.IEllipseMarkChangeTracker;
                     if (xmlUserData != null)
                     {
                         xmlUserData.IsFillColorChanged = true;
@@ -394,7 +394,7 @@ namespace ImageGear.ART
                     {
                         ImGearARTBorder nOld = this.Border;
                         m_EllipseXML.Border = value.m_border;
-                        IXMLUserData xmlUserData = m_EllipseXML.Mark.InternalData as IXMLUserData;
+                        A.IEllipseMarkChangeTracker xmlUserData = m_EllipseXML.Mark.InternalData as A.IEllipseMarkChangeTracker;
                         if (xmlUserData != null)
                         {
                             xmlUserData.IsBorderChanged = true;
@@ -409,7 +409,7 @@ namespace ImageGear.ART
                     {
                         ImGearARTBorder nOld = this.Border;
                         m_EllipseXML.Border = null;
-                        IXMLUserData xmlUserData = m_EllipseXML.Mark.InternalData as IXMLUserData;
+                        A.IEllipseMarkChangeTracker xmlUserData = m_EllipseXML.Mark.InternalData as A.IEllipseMarkChangeTracker;
                         if (xmlUserData != null)
                         {
                             xmlUserData.IsBorderChanged = true;
@@ -426,7 +426,7 @@ namespace ImageGear.ART
             // old wrappers cannot mark this ellipse dirty.
             if (((ImGearARTBorder)sender).m_border == m_EllipseXML.Border)
             {
-                IXMLUserData xmlUserData = m_EllipseXML.Mark.InternalData as IXMLUserData;
+                A.IEllipseMarkChangeTracker xmlUserData = m_EllipseXML.Mark.InternalData as A.IEllipseMarkChangeTracker;
                 if (xmlUserData != null)
                 {
                     xmlUserData.IsBorderChanged = true;
@@ -439,7 +439,7 @@ namespace ImageGear.ART
         {
             if (((ImGearARTBorder)sender).m_border == m_EllipseXML.Border)
             {
-                IXMLUserData xmlUserData = m_EllipseXML.Mark.InternalData as IXMLUserData;
+                A.IEllipseMarkChangeTracker xmlUserData = m_EllipseXML.Mark.InternalData as A.IEllipseMarkChangeTracker;
                 if (xmlUserData != null)
                 {
                     xmlUserData.IsBorderChanged = true;
@@ -468,7 +468,7 @@ namespace ImageGear.ART
                     int oldValue = this.Opacity;
                     m_EllipseXML.Opacity = value;
 
-                    IXMLUserData xmlUserData = m_EllipseXML.Mark.InternalData as IXMLUserData;
+                    A.IEllipseMarkChangeTracker xmlUserData = m_EllipseXML.Mark.InternalData as A.IEllipseMarkChangeTracker;
                     if (xmlUserData != null)
                     {
                         xmlUserData.IsOpacityChanged = true;

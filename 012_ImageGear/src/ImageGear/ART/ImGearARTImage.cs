@@ -282,7 +282,7 @@ namespace ImageGear.ART
                 {
                     int oldValue = X;
                     m_artXML.Bounds.X = value;
-                    ART_OBJECT_DATA data = m_artXML.Mark.InternalData as ART_OBJECT_DATA;
+                    A.IImageMarkChangeTracker data = m_artXML.Mark.InternalData as A.IImageMarkChangeTracker;
                     if (data != null)
                     {
                         data.IsPositionChanged = true;
@@ -307,7 +307,7 @@ namespace ImageGear.ART
                 {
                     int oldValue = Y;
                     m_artXML.Bounds.Y = value;
-                    ART_OBJECT_DATA data = m_artXML.Mark.InternalData as ART_OBJECT_DATA;
+                    A.IImageMarkChangeTracker data = m_artXML.Mark.InternalData as A.IImageMarkChangeTracker;
                     if (data != null)
                     {
                         data.IsPositionChanged = true;
@@ -332,7 +332,7 @@ namespace ImageGear.ART
                 {
                     int oldValue = Width;
                     m_artXML.Bounds.Width = value;
-                    ART_OBJECT_DATA data = m_artXML.Mark.InternalData as ART_OBJECT_DATA;
+                    A.IImageMarkChangeTracker data = m_artXML.Mark.InternalData as A.IImageMarkChangeTracker;
                     if (data != null)
                     {
                         data.IsSizeChanged = true;
@@ -357,7 +357,7 @@ namespace ImageGear.ART
                 {
                     int oldValue = Height;
                     m_artXML.Bounds.Height = value;
-                    ART_OBJECT_DATA data = m_artXML.Mark.InternalData as ART_OBJECT_DATA;
+                    A.IImageMarkChangeTracker data = m_artXML.Mark.InternalData as A.IImageMarkChangeTracker;
                     if (data != null)
                     {
                         data.IsSizeChanged = true;
@@ -385,7 +385,7 @@ namespace ImageGear.ART
                 {
                     bool oldValue = Visible;
                     m_artXML.Mark.Visible = value;
-                    ART_OBJECT_DATA data = m_artXML.Mark.InternalData as ART_OBJECT_DATA;
+                    A.IImageMarkChangeTracker data = m_artXML.Mark.InternalData as A.IImageMarkChangeTracker;
                     if (data != null)
                     {
                         data.IsVisibilityChanged = true;
@@ -446,7 +446,7 @@ namespace ImageGear.ART
                     m_pageDisplay.Page = value;
                     SetPageDisplayProperties();
 
-                    ART_OBJECT_DATA data = m_artXML.Mark.InternalData as ART_OBJECT_DATA;
+                    A.IImageMarkChangeTracker data = m_artXML.Mark.InternalData as A.IImageMarkChangeTracker;
                     if (data != null)
                     {
                         data.IsContentChanged = true;
@@ -507,7 +507,7 @@ namespace ImageGear.ART
                     }
                     if (fileNameChanged)
                     {
-                        ART_OBJECT_DATA data = m_artXML.Mark.InternalData as ART_OBJECT_DATA;
+                        A.IImageMarkChangeTracker data = m_artXML.Mark.InternalData as A.IImageMarkChangeTracker;
                         if (data != null)
                         {
                             data.IsContentChanged = true;
@@ -541,7 +541,7 @@ namespace ImageGear.ART
                 {
                     ImGearOrientationModes oldValue = Orientation;
                     m_artXML.Orientation = (int)value;
-                    ART_OBJECT_DATA data = m_artXML.Mark.InternalData as ART_OBJECT_DATA;
+                    A.IImageMarkChangeTracker data = m_artXML.Mark.InternalData as A.IImageMarkChangeTracker;
                     if (data != null)
                     {
                         data.IsOrientationChanged = true;
@@ -571,7 +571,7 @@ namespace ImageGear.ART
                 {
                     ImGearFitModes oldValue = FitMode;
                     m_artXML.FitMode = (int)value;
-                    ART_OBJECT_DATA data = m_artXML.Mark.InternalData as ART_OBJECT_DATA;
+                    A.IImageMarkChangeTracker data = m_artXML.Mark.InternalData as A.IImageMarkChangeTracker;
                     if (data != null)
                     {
                         data.IsFitModeChanged = true;
@@ -601,7 +601,7 @@ namespace ImageGear.ART
                 {
                     ImGearAlignmentHModes oldValue = AlignmentH;
                     m_artXML.AlignmentH = (int)value;
-                    ART_OBJECT_DATA data = m_artXML.Mark.InternalData as ART_OBJECT_DATA;
+                    A.IImageMarkChangeTracker data = m_artXML.Mark.InternalData as A.IImageMarkChangeTracker;
                     if (data != null)
                     {
                         data.IsAlignmentChanged = true;
@@ -631,7 +631,7 @@ namespace ImageGear.ART
                 {
                     ImGearAlignmentVModes oldValue = AlignmentV;
                     m_artXML.AlignmentV = (int)value;
-                    ART_OBJECT_DATA data = m_artXML.Mark.InternalData as ART_OBJECT_DATA;
+                    A.IImageMarkChangeTracker data = m_artXML.Mark.InternalData as A.IImageMarkChangeTracker;
                     if (data != null)
                     {
                         data.IsAlignmentChanged = true;
@@ -661,7 +661,7 @@ namespace ImageGear.ART
                 {
                     double oldValue = AspectRatio;
                     m_artXML.AspectRatio = value;
-                    ART_OBJECT_DATA data = m_artXML.Mark.InternalData as ART_OBJECT_DATA;
+                    A.IImageMarkChangeTracker data = m_artXML.Mark.InternalData as A.IImageMarkChangeTracker;
                     if (data != null)
                     {
                         data.IsAspectRatioChanged = true;
@@ -699,7 +699,7 @@ namespace ImageGear.ART
                     {
                         ImGearARTBorder oldValue = Border;
                         m_artXML.Border = value.ESBorderXML;
-                        ART_OBJECT_DATA data = m_artXML.Mark.InternalData as ART_OBJECT_DATA;
+                        A.IImageMarkChangeTracker data = m_artXML.Mark.InternalData as A.IImageMarkChangeTracker;
                         if (data != null)
                         {
                             data.IsBorderChanged = true;
@@ -711,7 +711,7 @@ namespace ImageGear.ART
                 {
                     ImGearARTBorder oldValue = Border;
                     m_artXML.Border = null;
-                    ART_OBJECT_DATA data = m_artXML.Mark.InternalData as ART_OBJECT_DATA;
+                    A.IImageMarkChangeTracker data = m_artXML.Mark.InternalData as A.IImageMarkChangeTracker;
                     if (data != null)
                     {
                         data.IsBorderChanged = true;

@@ -185,7 +185,7 @@ namespace ImageGear.ART
                 {
                     bool oldValue = Visible;
                     _line.Mark.Visible = value;
-                    ARTMarkData markData = _line.Mark.InternalData as ARTMarkData;
+                    A.ILineMarkChangeTracker markData = _line.Mark.InternalData as A.ILineMarkChangeTracker;
                     if (markData != null)
                     {
                         markData.IsVisibilityChanged = true;
@@ -269,7 +269,7 @@ namespace ImageGear.ART
                 {
                     ImGearPoint oldValue = StartPoint;                        
                     _line.Points[0] =  newValue;
-                    ARTMarkData markDataInfo = _line.Mark.InternalData as ARTMarkData;
+                    A.ILineMarkChangeTracker markDataInfo = _line.Mark.InternalData as A.ILineMarkChangeTracker;
                     if (markDataInfo != null)
                     {
                         markDataInfo.IsPointChanged = true;
@@ -294,7 +294,7 @@ namespace ImageGear.ART
                 {
                     ImGearPoint oldValue = EndPoint;                        
                     _line.Points[1] =  newValue;
-                    ARTMarkData markDataInfo = _line.Mark.InternalData as ARTMarkData;
+                    A.ILineMarkChangeTracker markDataInfo = _line.Mark.InternalData as A.ILineMarkChangeTracker;
                     if (markDataInfo != null)
                     {
                         markDataInfo.IsPointChanged = true;
@@ -319,7 +319,7 @@ namespace ImageGear.ART
                 {
                     IImGearRGBQuad oldValue = Color ;                        
                     _line.Line.Color = newValue;
-                    ARTMarkData markDataInfo = _line.Mark.InternalData as ARTMarkData;
+                    A.ILineMarkChangeTracker markDataInfo = _line.Mark.InternalData as A.ILineMarkChangeTracker;
                     if (markDataInfo != null)
                     {
                         markDataInfo.IsColorChanged = true;
@@ -341,7 +341,7 @@ namespace ImageGear.ART
                 {   
                     int oldValue = Width;                        
                     _line.Line.Width = value;
-                    ARTMarkData markDataInfo = _line.Mark.InternalData as ARTMarkData;
+                    A.ILineMarkChangeTracker markDataInfo = _line.Mark.InternalData as A.ILineMarkChangeTracker;
                     if (markDataInfo != null)
                     {
                         markDataInfo.IsWidthChanged = true;
@@ -363,7 +363,7 @@ namespace ImageGear.ART
                 {
                     ImGearARTPenStyle oldValue = Style;                        
                     _line.Line.Style = (int)value;
-                    ARTMarkData markDataInfo = _line.Mark.InternalData as ARTMarkData;
+                    A.ILineMarkChangeTracker markDataInfo = _line.Mark.InternalData as A.ILineMarkChangeTracker;
                     if (markDataInfo != null)
                     {
                         markDataInfo.IsStyleChanged = true;
@@ -390,7 +390,7 @@ namespace ImageGear.ART
                 {
                     IImGearRGBQuad oldValue = HeadFillColor ;                        
                     _line.FillColor = newValue;
-                    ARTMarkData markDataInfo = _line.Mark.InternalData as ARTMarkData;
+                    A.ILineMarkChangeTracker markDataInfo = _line.Mark.InternalData as A.ILineMarkChangeTracker;
                     if (markDataInfo != null)
                     {
                         markDataInfo.IsHeadFillColorChanged = true;
@@ -413,7 +413,7 @@ namespace ImageGear.ART
                 {
                     int oldValue = Opacity;                        
                     _line.Opacity = value;
-                    ARTMarkData markDataInfo = _line.Mark.InternalData as ARTMarkData;
+                    A.ILineMarkChangeTracker markDataInfo = _line.Mark.InternalData as A.ILineMarkChangeTracker;
                     if (markDataInfo != null)
                     {
                         markDataInfo.IsOpacityChanged = true;
@@ -435,7 +435,7 @@ namespace ImageGear.ART
                 {
                     ImGearARTLineHeadType oldValue = StartHeadType ;
                     _line.StartHead.Type = (byte)(ImGearARTLineHeadType)value ;
-                    ARTMarkData markDataInfo = _line.Mark.InternalData as ARTMarkData;
+                    A.ILineMarkChangeTracker markDataInfo = _line.Mark.InternalData as A.ILineMarkChangeTracker;
                     if (markDataInfo != null)
                     {
                         markDataInfo.IsStartHeadTypeChanged = true;
@@ -457,7 +457,7 @@ namespace ImageGear.ART
                 {
                     int oldValue = StartHeadAngle;
                     _line.StartHead.Angle = value ;
-                    ARTMarkData markDataInfo = _line.Mark.InternalData as ARTMarkData;
+                    A.ILineMarkChangeTracker markDataInfo = _line.Mark.InternalData as A.ILineMarkChangeTracker;
                     if (markDataInfo != null)
                     {
                         markDataInfo.IsStartAngleHeadChanged = true;
@@ -480,7 +480,7 @@ namespace ImageGear.ART
                 {
                     int oldValue = StartHeadLength;                        
                     _line.StartHead.Length = value ;
-                    ARTMarkData markDataInfo = _line.Mark.InternalData as ARTMarkData;
+                    A.ILineMarkChangeTracker markDataInfo = _line.Mark.InternalData as A.ILineMarkChangeTracker;
                     if (markDataInfo != null)
                     {
                         markDataInfo.IsStartHeadLengthChanged = true;
@@ -502,7 +502,7 @@ namespace ImageGear.ART
                 {
                     ImGearARTLineHeadType oldValue = EndHeadType;                        
                     _line.EndHead.Type = (byte)(ImGearARTLineHeadType)value;
-                    ARTMarkData markDataInfo = _line.Mark.InternalData as ARTMarkData;
+                    A.ILineMarkChangeTracker markDataInfo = _line.Mark.InternalData as A.ILineMarkChangeTracker;
                     if (markDataInfo != null)
                     {
                         markDataInfo.IsEndHeadTypeChanged = true;
@@ -524,7 +524,7 @@ namespace ImageGear.ART
                 {
                     int oldValue = EndHeadAngle;                        
                     _line.EndHead.Angle = value ;
-                    ARTMarkData markDataInfo = _line.Mark.InternalData as ARTMarkData;
+                    A.ILineMarkChangeTracker markDataInfo = _line.Mark.InternalData as A.ILineMarkChangeTracker;
                     if (markDataInfo != null)
                     {
                         markDataInfo.IsEndHeadAngleChanged = true;
@@ -546,7 +546,7 @@ namespace ImageGear.ART
                 {
                     int oldValue = EndHeadLength;                        
                     _line.EndHead.Length = value ;
-                    ARTMarkData markDataInfo = _line.Mark.InternalData as ARTMarkData;
+                    A.ILineMarkChangeTracker markDataInfo = _line.Mark.InternalData as A.ILineMarkChangeTracker;
                     if (markDataInfo != null)
                     {
                         markDataInfo.IsEndHeadLengthChanged = true;
@@ -576,7 +576,7 @@ namespace ImageGear.ART
                 {
                     ImGearARTCapStyle oldValue = CapStyle;                        
                     _line.CapStyle = tempValue;
-                    ARTMarkData markDataInfo = _line.Mark.InternalData as ARTMarkData;
+                    A.ILineMarkChangeTracker markDataInfo = _line.Mark.InternalData as A.ILineMarkChangeTracker;
                     if (markDataInfo != null)
                     {
                         markDataInfo.IsCapStyleChanged = true;
@@ -1205,7 +1205,7 @@ namespace ImageGear.ART
             {
                 OnPropertyChanged(PropertyName.StartPointPropertyName);
                 OnPropertyChanged(PropertyName.EndPointPropertyName);
-                ARTMarkData markDataInfo = _line.Mark.InternalData as ARTMarkData;
+                A.ILineMarkChangeTracker markDataInfo = _line.Mark.InternalData as A.ILineMarkChangeTracker;
                 if (markDataInfo != null)
                 {
                     markDataInfo.IsPointChanged = true;

@@ -223,7 +223,7 @@ namespace ImageGear.ART
                 {
                     bool oldPropertyValue = this.Visible;
                     m_polygon.Mark.Visible = value;
-                    MarkInternalData internalData = m_polygon.Mark.InternalData as MarkInternalData;
+                    A.IPolygonMarkChangeTracker internalData = m_polygon.Mark.InternalData as A.IPolygonMarkChangeTracker;
                     if (null != internalData)
                     {
                         internalData.IsVisibilityChanged = true;
@@ -298,7 +298,7 @@ namespace ImageGear.ART
                 {
                     ImGearARTFillRule oldPropertyValue = this.FillRule;
                     m_polygon.FillRule = (int)value;
-                    MarkInternalData internalData = m_polygon.Mark.InternalData as MarkInternalData;
+                    A.IPolygonMarkChangeTracker internalData = m_polygon.Mark.InternalData as A.IPolygonMarkChangeTracker;
                     if (null != internalData)
                     {
                         internalData.IsFillRuleChanged = true;
@@ -341,7 +341,7 @@ namespace ImageGear.ART
             CheckAccessRights(ImGearARTAccessRights.Resize);
             ImGearPoint pointOld = this.GetPoint(index);
             m_polygon.Points[index] = ArtXmlConverter.ToXmlPoint(point);
-            MarkInternalData internalData = m_polygon.Mark.InternalData as MarkInternalData;
+            A.IPolygonMarkChangeTracker internalData = m_polygon.Mark.InternalData as A.IPolygonMarkChangeTracker;
             if (null != internalData)
             {
                 internalData.IsPointChanged = true;
@@ -373,7 +373,7 @@ namespace ImageGear.ART
             // goes at Length - 1.
             Array.Resize(ref m_polygon.Points, this.NumberOfPoints + 1);
             m_polygon.Points[this.NumberOfPoints - 1] = ArtXmlConverter.ToXmlPoint(point);
-            MarkInternalData internalData = m_polygon.Mark.InternalData as MarkInternalData;
+            A.IPolygonMarkChangeTracker internalData = m_polygon.Mark.InternalData as A.IPolygonMarkChangeTracker;
             if (null != internalData)
             {
                 internalData.IsPointChanged = true;
@@ -408,7 +408,7 @@ namespace ImageGear.ART
                 oldPoints[ind] = ArtXmlConverter.ToPoint(m_polygon.Points[ind + index]);
             }
             m_polygon.Points = newPoints;
-            MarkInternalData internalData = m_polygon.Mark.InternalData as MarkInternalData;
+            A.IPolygonMarkChangeTracker internalData = m_polygon.Mark.InternalData as A.IPolygonMarkChangeTracker;
             if (null != internalData)
             {
                 internalData.IsPointChanged = true;
@@ -454,7 +454,7 @@ namespace ImageGear.ART
                 {
                     IImGearRGBQuad oldPropertyValue = this.FillColor;
                     m_polygon.FillColor = newRGB;
-                    MarkInternalData internalData = m_polygon.Mark.InternalData as MarkInternalData;
+                    A.IPolygonMarkChangeTracker internalData = m_polygon.Mark.InternalData as A.IPolygonMarkChangeTracker;
                     if (null != internalData)
                     {
                         internalData.IsFillColorChanged = true;
@@ -491,7 +491,7 @@ namespace ImageGear.ART
                     {
                         ImGearARTBorder oldPropertyValue = this.Border;
                         m_polygon.Border = value.XmlBorder;
-                        MarkInternalData internalData = m_polygon.Mark.InternalData as MarkInternalData;
+                        A.IPolygonMarkChangeTracker internalData = m_polygon.Mark.InternalData as A.IPolygonMarkChangeTracker;
                         if (null != internalData)
                         {
                             internalData.IsBorderChanged = true;
@@ -505,7 +505,7 @@ namespace ImageGear.ART
                     {
                         ImGearARTBorder oldPropertyValue = this.Border;
                         m_polygon.Border = null;
-                        MarkInternalData internalData = m_polygon.Mark.InternalData as MarkInternalData;
+                        A.IPolygonMarkChangeTracker internalData = m_polygon.Mark.InternalData as A.IPolygonMarkChangeTracker;
                         if (null != internalData)
                         {
                             internalData.IsBorderChanged = true;
@@ -531,7 +531,7 @@ namespace ImageGear.ART
                 {
                     int oldPropertyValue = this.Opacity;
                     m_polygon.Opacity = value;
-                    MarkInternalData internalData = m_polygon.Mark.InternalData as MarkInternalData;
+                    A.IPolygonMarkChangeTracker internalData = m_polygon.Mark.InternalData as A.IPolygonMarkChangeTracker;
                     if (null != internalData)
                     {
                         internalData.IsOpacityChanged = true;
@@ -711,7 +711,7 @@ namespace ImageGear.ART
             // wrapper from an older Border read is ignored.
             if ((object)((ImGearARTBorder)sender).XmlBorder == (object)m_polygon.Border)
             {
-                MarkInternalData internalData = m_polygon.Mark.InternalData as MarkInternalData;
+                A.IPolygonMarkChangeTracker internalData = m_polygon.Mark.InternalData as A.IPolygonMarkChangeTracker;
                 if (null != internalData)
                 {
                     internalData.IsBorderChanged = true;
@@ -725,7 +725,7 @@ namespace ImageGear.ART
         {
             if ((object)((ImGearARTBorder)sender).XmlBorder == (object)m_polygon.Border)
             {
-                MarkInternalData internalData = m_polygon.Mark.InternalData as MarkInternalData;
+                A.IPolygonMarkChangeTracker internalData = m_polygon.Mark.InternalData as A.IPolygonMarkChangeTracker;
                 if (null != internalData)
                 {
                     internalData.IsBorderChanged = true;
@@ -944,7 +944,7 @@ namespace ImageGear.ART
                 xmlPoint.X = xmlPoint.X + offsetX;
                 xmlPoint.Y = xmlPoint.Y + offsetY;
             }
-            MarkInternalData internalData = m_polygon.Mark.InternalData as MarkInternalData;
+            A.IPolygonMarkChangeTracker internalData = m_polygon.Mark.InternalData as A.IPolygonMarkChangeTracker;
             if (null != internalData)
             {
                 internalData.IsPointChanged = true;
@@ -966,7 +966,7 @@ namespace ImageGear.ART
                 m_polygon.Points[i] = ArtXmlConverter.ToXmlPoint(center2);
             }
 
-            MarkInternalData internalData = m_polygon.Mark.InternalData as MarkInternalData;
+            A.IPolygonMarkChangeTracker internalData = m_polygon.Mark.InternalData as A.IPolygonMarkChangeTracker;
             if (null != internalData)
             {
                 internalData.IsPointChanged = true;
@@ -986,7 +986,7 @@ namespace ImageGear.ART
                 m_polygon.Points[i] = ArtXmlConverter.ToXmlPoint(center2);
             }
 
-            MarkInternalData internalData = m_polygon.Mark.InternalData as MarkInternalData;
+            A.IPolygonMarkChangeTracker internalData = m_polygon.Mark.InternalData as A.IPolygonMarkChangeTracker;
             if (null != internalData)
             {
                 internalData.IsPointChanged = true;

@@ -324,7 +324,7 @@ namespace ImageGear.ART {
                 if (_polyline.Mark.Visible != value) {
                     bool oldValue = this.Visible;
                     _polyline.Mark.Visible = value;
-                    ImGearARTUserData ud = _polyline.Mark.InternalData as ImGearARTUserData;
+                    A.IPolylineMarkChangeTracker ud = _polyline.Mark.InternalData as A.IPolylineMarkChangeTracker;
                     if (ud != null) {
                         ud.IsVisibilityChanged = true;
                     }
@@ -450,7 +450,7 @@ namespace ImageGear.ART {
 
             _polyline.Points[index] = ImGearARTUTConvert.ToImGearARTXMLpoint(point);
 
-            ImGearARTUserData ud = _polyline.Mark.InternalData as ImGearARTUserData;
+            A.IPolylineMarkChangeTracker ud = _polyline.Mark.InternalData as A.IPolylineMarkChangeTracker;
             if (ud != null) {
                 ud.IsPointChanged = true;
             }
@@ -488,7 +488,7 @@ namespace ImageGear.ART {
             Array.Resize(ref _polyline.Points, NumberOfPoints + 1);
             _polyline.Points[NumberOfPoints - 1] = ImGearARTUTConvert.ToImGearARTXMLpoint(point);
 
-            ImGearARTUserData ud = _polyline.Mark.InternalData as ImGearARTUserData;
+            A.IPolylineMarkChangeTracker ud = _polyline.Mark.InternalData as A.IPolylineMarkChangeTracker;
             if (ud != null) {
                 ud.IsPointChanged = true;
             }
@@ -526,7 +526,7 @@ namespace ImageGear.ART {
             }
             _polyline.Points = newPoints;
 
-            ImGearARTUserData ud = _polyline.Mark.InternalData as ImGearARTUserData;
+            A.IPolylineMarkChangeTracker ud = _polyline.Mark.InternalData as A.IPolylineMarkChangeTracker;
             if (ud != null) {
                 ud.IsPointChanged = true;
             }
@@ -570,7 +570,7 @@ namespace ImageGear.ART {
                 if (_polyline.Line.Color != newColor) {
                     IImGearRGBQuad oldValue = this.Color;
                     _polyline.Line.Color = newColor;
-                    ImGearARTUserData ud = _polyline.Mark.InternalData as ImGearARTUserData;
+                    A.IPolylineMarkChangeTracker ud = _polyline.Mark.InternalData as A.IPolylineMarkChangeTracker;
                     if (ud != null) {
                         ud.IsColorChanged = true;
                     }
@@ -596,7 +596,7 @@ namespace ImageGear.ART {
                 if (_polyline.Line.Width != value) {
                     int oldValue = this.Width;
                     _polyline.Line.Width = value;
-                    ImGearARTUserData ud = _polyline.Mark.InternalData as ImGearARTUserData;
+                    A.IPolylineMarkChangeTracker ud = _polyline.Mark.InternalData as A.IPolylineMarkChangeTracker;
                     if (ud != null) {
                         ud.IsWidthChanged = true;
                     }
@@ -622,7 +622,7 @@ namespace ImageGear.ART {
                 if (_polyline.Line.Style != (int)value) {
                     ImGearARTPenStyle oldValue = this.Style;
                     _polyline.Line.Style = (int)value;
-                    ImGearARTUserData ud = _polyline.Mark.InternalData as ImGearARTUserData;
+                    A.IPolylineMarkChangeTracker ud = _polyline.Mark.InternalData as A.IPolylineMarkChangeTracker;
                     if (ud != null) {
                         ud.IsStyleChanged = true;
                     }
@@ -650,7 +650,7 @@ namespace ImageGear.ART {
                 if (_polyline.FillColor != newColor) {
                     IImGearRGBQuad oldValue = this.HeadFillColor;
                     _polyline.FillColor = newColor;
-                    ImGearARTUserData ud = _polyline.Mark.InternalData as ImGearARTUserData;
+                    A.IPolylineMarkChangeTracker ud = _polyline.Mark.InternalData as A.IPolylineMarkChangeTracker;
                     if (ud != null) {
                         ud.IsHeadFillColorChanged = true;
                     }
@@ -676,7 +676,7 @@ namespace ImageGear.ART {
                 if (_polyline.Opacity != value) {
                     int oldValue = this.Opacity;
                     _polyline.Opacity = value;
-                    ImGearARTUserData ud = _polyline.Mark.InternalData as ImGearARTUserData;
+                    A.IPolylineMarkChangeTracker ud = _polyline.Mark.InternalData as A.IPolylineMarkChangeTracker;
                     if (ud != null) {
                         ud.IsOpacityChanged = true;
                     }
@@ -702,7 +702,7 @@ namespace ImageGear.ART {
                 if (_polyline.Closed != value) {
                     bool oldValue = this.IsClosed;
                     _polyline.Closed = value;
-                    ImGearARTUserData ud = _polyline.Mark.InternalData as ImGearARTUserData;
+                    A.IPolylineMarkChangeTracker ud = _polyline.Mark.InternalData as A.IPolylineMarkChangeTracker;
                     if (ud != null) {
                         ud.IsClosedChanged = true;
                     }
@@ -727,7 +727,7 @@ namespace ImageGear.ART {
                 if (_polyline.StartHead.Type != (byte)value) {
                     ImGearARTLineHeadType oldValue = this.StartHeadType;
                     _polyline.StartHead.Type = (byte)value;
-                    ImGearARTUserData ud = _polyline.Mark.InternalData as ImGearARTUserData;
+                    A.IPolylineMarkChangeTracker ud = _polyline.Mark.InternalData as A.IPolylineMarkChangeTracker;
                     if (ud != null) {
                         ud.IsStartHeadTypeChanged = true;
                     }
@@ -753,7 +753,7 @@ namespace ImageGear.ART {
                 if (_polyline.StartHead.Angle != value) {
                     int oldValue = this.StartHeadAngle;
                     _polyline.StartHead.Angle = value;
-                    ImGearARTUserData ud = _polyline.Mark.InternalData as ImGearARTUserData;
+                    A.IPolylineMarkChangeTracker ud = _polyline.Mark.InternalData as A.IPolylineMarkChangeTracker;
                     if (ud != null) {
                         ud.IsStartHeadAngleChanged = true;
                     }
@@ -779,7 +779,7 @@ namespace ImageGear.ART {
                 if (_polyline.StartHead.Length != value) {
                     int oldValue = this.StartHeadLength;
                     _polyline.StartHead.Length = value;
-                    ImGearARTUserData ud = _polyline.Mark.InternalData as ImGearARTUserData;
+                    A.IPolylineMarkChangeTracker ud = _polyline.Mark.InternalData as A.IPolylineMarkChangeTracker;
                     if (ud != null) {
                         ud.IsStartHeadLengthChanged = true;
                     }
@@ -805,7 +805,7 @@ namespace ImageGear.ART {
                 if (_polyline.EndHead.Type != (byte)value) {
                     ImGearARTLineHeadType oldValue = this.EndHeadType;
                     _polyline.EndHead.Type = (byte)value;
-                    ImGearARTUserData ud = _polyline.Mark.InternalData as ImGearARTUserData;
+                    A.IPolylineMarkChangeTracker ud = _polyline.Mark.InternalData as A.IPolylineMarkChangeTracker;
                     if (ud != null) {
                         ud.IsEndHeadTypeChanged = true;
                     }
@@ -831,7 +831,7 @@ namespace ImageGear.ART {
                 if (_polyline.EndHead.Angle != value) {
                     int oldValue = this.EndHeadAngle;
                     _polyline.EndHead.Angle = value;
-                    ImGearARTUserData ud = _polyline.Mark.InternalData as ImGearARTUserData;
+                    A.IPolylineMarkChangeTracker ud = _polyline.Mark.InternalData as A.IPolylineMarkChangeTracker;
                     if (ud != null) {
                         ud.IsEndHeadAngleChanged = true;
                     }
@@ -857,7 +857,7 @@ namespace ImageGear.ART {
                 if (_polyline.EndHead.Length != value) {
                     int oldValue = this.EndHeadLength;
                     _polyline.EndHead.Length = value;
-                    ImGearARTUserData ud = _polyline.Mark.InternalData as ImGearARTUserData;
+                    A.IPolylineMarkChangeTracker ud = _polyline.Mark.InternalData as A.IPolylineMarkChangeTracker;
                     if (ud != null) {
                         ud.IsEndHeadLengthChanged = true;
                     }
@@ -884,7 +884,7 @@ namespace ImageGear.ART {
                 if (_polyline.CapStyle != newValue) {
                     ImGearARTCapStyle oldValue = this.CapStyle;
                     _polyline.CapStyle = newValue;
-                    ImGearARTUserData ud = _polyline.Mark.InternalData as ImGearARTUserData;
+                    A.IPolylineMarkChangeTracker ud = _polyline.Mark.InternalData as A.IPolylineMarkChangeTracker;
                     if (ud != null) {
                         ud.IsCapStyleChanged = true;
                     }
@@ -911,7 +911,7 @@ namespace ImageGear.ART {
                 if (_polyline.JoinStyle != newValue) {
                     ImGearARTJoinStyle oldValue = this.JoinStyle;
                     _polyline.JoinStyle = newValue;
-                    ImGearARTUserData ud = _polyline.Mark.InternalData as ImGearARTUserData;
+                    A.IPolylineMarkChangeTracker ud = _polyline.Mark.InternalData as A.IPolylineMarkChangeTracker;
                     if (ud != null) {
                         ud.IsJoinStyleChanged = true;
                     }
@@ -1186,7 +1186,7 @@ namespace ImageGear.ART {
                 p.X += offsetX;
                 p.Y += offsetY;
             }
-            ImGearARTUserData ud = _polyline.Mark.InternalData as ImGearARTUserData;
+            A.IPolylineMarkChangeTracker ud = _polyline.Mark.InternalData as A.IPolylineMarkChangeTracker;
             if (ud != null) {
                 ud.IsPointChanged = true;
             }
@@ -1207,7 +1207,7 @@ namespace ImageGear.ART {
                 Polyline.Points[i] = ImGearARTUTConvert.ToImGearARTXMLpoint(point);
             }
 
-            ImGearARTUserData ud = _polyline.Mark.InternalData as ImGearARTUserData;
+            A.IPolylineMarkChangeTracker ud = _polyline.Mark.InternalData as A.IPolylineMarkChangeTracker;
             if (ud != null) {
                 ud.IsPointChanged = true;
             }
@@ -1227,7 +1227,7 @@ namespace ImageGear.ART {
                 ImGearPoint point = ImGearARTMark.GetFlipPoint(center, ImGearARTUTConvert.ToImGearPoint(Polyline.Points[i]), flipMode);
                 Polyline.Points[i] = ImGearARTUTConvert.ToImGearARTXMLpoint(point);
             }
-            ImGearARTUserData ud = _polyline.Mark.InternalData as ImGearARTUserData;
+            A.IPolylineMarkChangeTracker ud = _polyline.Mark.InternalData as A.IPolylineMarkChangeTracker;
             if (ud != null) {
                 ud.IsPointChanged = true;
             }

@@ -149,9 +149,9 @@ namespace ImageGear.ART
 				int x = X;
 				Info().Bounds.X = value;
 
-				// Each change flag is set only when the internal data is a MarkInternalData. A
+				// Each change flag is set only when the internal data is a A.IContentMarkChangeTracker. A
 				// change event is raised in every case.
-				MarkInternalData markData = Info().Mark.InternalData as MarkInternalData;
+				A.IContentMarkChangeTracker markData = Info().Mark.InternalData as A.IContentMarkChangeTracker;
 				if (markData != null)
 				{
 					markData.IsPositionChanged = true;
@@ -180,7 +180,7 @@ namespace ImageGear.ART
 				int y = Y;
 				Info().Bounds.Y = value;
 
-				MarkInternalData markData = Info().Mark.InternalData as MarkInternalData;
+				A.IContentMarkChangeTracker markData = Info().Mark.InternalData as A.IContentMarkChangeTracker;
 				if (markData != null)
 				{
 					markData.IsPositionChanged = true;
@@ -209,7 +209,7 @@ namespace ImageGear.ART
 				int width = Width;
 				Info().Bounds.Width = value;
 
-				MarkInternalData markData = Info().Mark.InternalData as MarkInternalData;
+				A.IContentMarkChangeTracker markData = Info().Mark.InternalData as A.IContentMarkChangeTracker;
 				if (markData != null)
 				{
 					markData.IsSizeChanged = true;
@@ -238,7 +238,7 @@ namespace ImageGear.ART
 				int height = Height;
 				Info().Bounds.Height = value;
 
-				MarkInternalData markData = Info().Mark.InternalData as MarkInternalData;
+				A.IContentMarkChangeTracker markData = Info().Mark.InternalData as A.IContentMarkChangeTracker;
 				if (markData != null)
 				{
 					markData.IsSizeChanged = true;
@@ -267,7 +267,7 @@ namespace ImageGear.ART
 				bool visible = Visible;
 				Info().Mark.Visible = value;
 
-				MarkInternalData markData = Info().Mark.InternalData as MarkInternalData;
+				A.IContentMarkChangeTracker markData = Info().Mark.InternalData as A.IContentMarkChangeTracker;
 				if (markData != null)
 				{
 					markData.IsVisibilityChanged = true;
@@ -304,7 +304,7 @@ namespace ImageGear.ART
 				string text = Rtf;
 				SetRichTextProperty(value);
 
-				MarkInternalData markData = Info().Mark.InternalData as MarkInternalData;
+				A.IContentMarkChangeTracker markData = Info().Mark.InternalData as A.IContentMarkChangeTracker;
 				if (markData != null)
 				{
 					markData.IsContentChanged = true;
@@ -364,7 +364,7 @@ namespace ImageGear.ART
 				ImageGear.Core.ImGearOrientationModes orientation = Orientation;
 				Info().Orientation = (int)value;
 
-				MarkInternalData markData = Info().Mark.InternalData as MarkInternalData;
+				A.IContentMarkChangeTracker markData = Info().Mark.InternalData as A.IContentMarkChangeTracker;
 				if (markData != null)
 				{
 					markData.IsOrientationChanged = true;
@@ -393,7 +393,7 @@ namespace ImageGear.ART
 				int opacity = Opacity;
 				Info().Opacity = value;
 
-				MarkInternalData markData = Info().Mark.InternalData as MarkInternalData;
+				A.IContentMarkChangeTracker markData = Info().Mark.InternalData as A.IContentMarkChangeTracker;
 				if (markData != null)
 				{
 					markData.IsOpacityChanged = true;
@@ -434,7 +434,7 @@ namespace ImageGear.ART
 						Info().FillColor = ARTUtil.Convert(value);
 						m_richTextBox.BackColor = color;
 
-						MarkInternalData markData = Info().Mark.InternalData as MarkInternalData;
+						A.IContentMarkChangeTracker markData = Info().Mark.InternalData as A.IContentMarkChangeTracker;
 						if (markData != null)
 						{
 							markData.IsFillColorChanged = true;
@@ -449,7 +449,7 @@ namespace ImageGear.ART
 					Info().FillColor = null;
 					m_richTextBox.BackColor = System.Drawing.Color.White;
 
-					MarkInternalData markData = Info().Mark.InternalData as MarkInternalData;
+					A.IContentMarkChangeTracker markData = Info().Mark.InternalData as A.IContentMarkChangeTracker;
 					if (markData != null)
 					{
 						markData.IsFillColorChanged = true;
@@ -499,7 +499,7 @@ namespace ImageGear.ART
 				ImGearARTBorder oldBorder = this.Border;
 				Info().Border = (value == null) ? null : value.BorderInternal;
 
-				MarkInternalData markData = Info().Mark.InternalData as MarkInternalData;
+				A.IContentMarkChangeTracker markData = Info().Mark.InternalData as A.IContentMarkChangeTracker;
 				if (markData != null)
 				{
 					markData.IsBorderChanged = true;
@@ -514,7 +514,7 @@ namespace ImageGear.ART
             // Events from a wrapper whose border has since been replaced are ignored.
             if ((object)((ImGearARTBorder)sender).BorderInternal == (object)Info().Border)
             {
-                MarkInternalData markData = Info().Mark.InternalData as MarkInternalData;
+                A.IContentMarkChangeTracker markData = Info().Mark.InternalData as A.IContentMarkChangeTracker;
                 if (markData != null)
                 {
                     markData.IsBorderChanged = true;
@@ -747,7 +747,7 @@ namespace ImageGear.ART
 
 			if (offsetX != 0 || offsetY != 0)
 			{
-				MarkInternalData markData = Info().Mark.InternalData as MarkInternalData;
+				A.IContentMarkChangeTracker markData = Info().Mark.InternalData as A.IContentMarkChangeTracker;
 				if (markData != null)
 				{
 					markData.IsPositionChanged = true;

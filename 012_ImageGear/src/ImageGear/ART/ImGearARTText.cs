@@ -167,7 +167,7 @@ namespace ImageGear.ART
 				{
 					int x = this.X;
 					this.markXml.Bounds.X = value;
-					A.LD inernalData = this.markXml.Mark.InternalData as A.LD;
+					A.ITextMarkChangeTracker inernalData = this.markXml.Mark.InternalData as A.ITextMarkChangeTracker;
 					if (inernalData != null)
 					{
 						inernalData.IsPositionChanged = true;
@@ -190,7 +190,7 @@ namespace ImageGear.ART
 				{
 					int y = this.Y;
 					this.markXml.Bounds.Y = value;
-					A.LD inernalData = this.markXml.Mark.InternalData as A.LD;
+					A.ITextMarkChangeTracker inernalData = this.markXml.Mark.InternalData as A.ITextMarkChangeTracker;
 					if (inernalData != null)
 					{
 						inernalData.IsPositionChanged = true;
@@ -213,7 +213,7 @@ namespace ImageGear.ART
 				{
 					int width = this.Width;
 					this.markXml.Bounds.Width = value;
-					A.LD inernalData = this.markXml.Mark.InternalData as A.LD;
+					A.ITextMarkChangeTracker inernalData = this.markXml.Mark.InternalData as A.ITextMarkChangeTracker;
 					if (inernalData != null)
 					{
 						inernalData.IsSizeChanged = true;
@@ -236,7 +236,7 @@ namespace ImageGear.ART
 				{
 					int height = this.Height;
 					this.markXml.Bounds.Height = value;
-					A.LD inernalData = this.markXml.Mark.InternalData as A.LD;
+					A.ITextMarkChangeTracker inernalData = this.markXml.Mark.InternalData as A.ITextMarkChangeTracker;
 					if (inernalData != null)
 					{
 						inernalData.IsSizeChanged = true;
@@ -259,7 +259,7 @@ namespace ImageGear.ART
 				{
 					bool visible = this.Visible;
 					this.markXml.Mark.Visible = value;
-					A.LD inernalData = this.markXml.Mark.InternalData as A.LD;
+					A.ITextMarkChangeTracker inernalData = this.markXml.Mark.InternalData as A.ITextMarkChangeTracker;
 					if (inernalData != null)
 					{
 						inernalData.IsVisibilityChanged = true;
@@ -290,7 +290,7 @@ namespace ImageGear.ART
 				{
 					ImGearOrientationModes orientation = this.Orientation;
 					this.markXml.Orientation = (int)value;
-					A.LD inernalData = this.markXml.Mark.InternalData as A.LD;
+					A.ITextMarkChangeTracker inernalData = this.markXml.Mark.InternalData as A.ITextMarkChangeTracker;
 					if (inernalData != null)
 					{
 						inernalData.IsOrientationChanged = true;
@@ -313,7 +313,7 @@ namespace ImageGear.ART
 				{
 					ImGearAlignmentHModes alignmentH = this.AlignmentH;
 					this.markXml.Alignment = (int)this.AlignmentV | (int)value;
-					A.LD inernalData = this.markXml.Mark.InternalData as A.LD;
+					A.ITextMarkChangeTracker inernalData = this.markXml.Mark.InternalData as A.ITextMarkChangeTracker;
 					if (inernalData != null)
 					{
 						inernalData.IsAlignmentChanged = true;
@@ -336,7 +336,7 @@ namespace ImageGear.ART
 				{
 					ImGearAlignmentVModes alignmentV = this.AlignmentV;
 					this.markXml.Alignment = (int)this.AlignmentH | (int)value;
-					A.LD inernalData = this.markXml.Mark.InternalData as A.LD;
+					A.ITextMarkChangeTracker inernalData = this.markXml.Mark.InternalData as A.ITextMarkChangeTracker;
 					if (inernalData != null)
 					{
 						inernalData.IsAlignmentChanged = true;
@@ -404,7 +404,7 @@ namespace ImageGear.ART
 					{
                         this.LoadFileText();
 					}
-					A.LD inernalData = this.markXml.Mark.InternalData as A.LD;
+					A.ITextMarkChangeTracker inernalData = this.markXml.Mark.InternalData as A.ITextMarkChangeTracker;
 					if (inernalData != null)
 					{
 						inernalData.IsTextChanged = true;
@@ -464,7 +464,7 @@ namespace ImageGear.ART
 					{
                         this.LoadFileText();
 					}
-					A.LD inernalData = this.markXml.Mark.InternalData as A.LD;
+					A.ITextMarkChangeTracker inernalData = this.markXml.Mark.InternalData as A.ITextMarkChangeTracker;
 					if (inernalData != null)
 					{
 						inernalData.IsTextChanged = true;
@@ -492,7 +492,7 @@ namespace ImageGear.ART
 				{
 					IImGearRGBQuad textColor = this.TextColor;
 					this.markXml.TextColor = iMGear_ART_XML_rgb;
-					A.LD inernalData = this.markXml.Mark.InternalData as A.LD;
+					A.ITextMarkChangeTracker inernalData = this.markXml.Mark.InternalData as A.ITextMarkChangeTracker;
 					if (inernalData != null)
 					{
 						inernalData.IsTextColorChanged = true;
@@ -540,7 +540,7 @@ namespace ImageGear.ART
 				{
 					IImGearRGBQuad fillColor = this.FillColor;
 					this.markXml.FillColor = iMGear_ART_XML_rgb;
-					A.LD inernalData = this.markXml.Mark.InternalData as A.LD;
+					A.ITextMarkChangeTracker inernalData = this.markXml.Mark.InternalData as A.ITextMarkChangeTracker;
 					if (inernalData != null)
 					{
 						inernalData.IsFillColorChanged = true;
@@ -571,7 +571,7 @@ namespace ImageGear.ART
 					{
 						ImGearARTBorder border = this.Border;
 						this.markXml.Border = value.A;
-						A.LD inernalData = this.markXml.Mark.InternalData as A.LD;
+						A.ITextMarkChangeTracker inernalData = this.markXml.Mark.InternalData as A.ITextMarkChangeTracker;
 						if (inernalData != null)
 						{
 							inernalData.IsBorderChanged = true;
@@ -583,7 +583,7 @@ namespace ImageGear.ART
 				{
 					ImGearARTBorder border2 = this.Border;
 					this.markXml.Border = null;
-					A.LD inernalData2 = this.markXml.Mark.InternalData as A.LD;
+					A.ITextMarkChangeTracker inernalData2 = this.markXml.Mark.InternalData as A.ITextMarkChangeTracker;
 					if (inernalData2 != null)
 					{
 						inernalData2.IsBorderChanged = true;
@@ -597,7 +597,7 @@ namespace ImageGear.ART
 		{
 			if (((ImGearARTBorder)sender).A == this.markXml.Border)
 			{
-				A.LD inernalData = this.markXml.Mark.InternalData as A.LD;
+				A.ITextMarkChangeTracker inernalData = this.markXml.Mark.InternalData as A.ITextMarkChangeTracker;
 				if (inernalData != null)
 				{
 					inernalData.IsBorderChanged = true;
@@ -610,7 +610,7 @@ namespace ImageGear.ART
 		{
 			if (((ImGearARTBorder)sender).A == this.markXml.Border)
 			{
-				A.LD inernalData = this.markXml.Mark.InternalData as A.LD;
+				A.ITextMarkChangeTracker inernalData = this.markXml.Mark.InternalData as A.ITextMarkChangeTracker;
 				if (inernalData != null)
 				{
 					inernalData.IsBorderChanged = true;
@@ -640,7 +640,7 @@ namespace ImageGear.ART
 					{
 						ImGearARTPin pin = this.Pin;
 						this.markXml.Pin = value.A;
-						A.LD inernalData = this.markXml.Mark.InternalData as A.LD;
+						A.ITextMarkChangeTracker inernalData = this.markXml.Mark.InternalData as A.ITextMarkChangeTracker;
 						if (inernalData != null)
 						{
 							inernalData.IsPinChanged = true;
@@ -652,7 +652,7 @@ namespace ImageGear.ART
 				{
 					ImGearARTPin pin2 = this.Pin;
 					this.markXml.Pin = null;
-					A.LD inernalData2 = this.markXml.Mark.InternalData as A.LD;
+					A.ITextMarkChangeTracker inernalData2 = this.markXml.Mark.InternalData as A.ITextMarkChangeTracker;
 					if (inernalData2 != null)
 					{
 						inernalData2.IsPinChanged = true;
@@ -666,7 +666,7 @@ namespace ImageGear.ART
 		{
 			if (((ImGearARTPin)sender).A == this.markXml.Pin)
 			{
-				A.LD inernalData = this.markXml.Mark.InternalData as A.LD;
+				A.ITextMarkChangeTracker inernalData = this.markXml.Mark.InternalData as A.ITextMarkChangeTracker;
 				if (inernalData != null)
 				{
 					inernalData.IsPinChanged = true;
@@ -679,7 +679,7 @@ namespace ImageGear.ART
 		{
 			if (((ImGearARTPin)sender).A == this.markXml.Pin)
 			{
-				A.LD inernalData = this.markXml.Mark.InternalData as A.LD;
+				A.ITextMarkChangeTracker inernalData = this.markXml.Mark.InternalData as A.ITextMarkChangeTracker;
 				if (inernalData != null)
 				{
 					inernalData.IsPinChanged = true;
@@ -709,7 +709,7 @@ namespace ImageGear.ART
 					{
 						ImGearARTCallout callout = this.Callout;
 						this.markXml.Callout = value.A;
-						A.LD inernalData = this.markXml.Mark.InternalData as A.LD;
+						A.ITextMarkChangeTracker inernalData = this.markXml.Mark.InternalData as A.ITextMarkChangeTracker;
 						if (inernalData != null)
 						{
 							inernalData.IsCalloutChanged = true;
@@ -721,7 +721,7 @@ namespace ImageGear.ART
 				{
 					ImGearARTCallout callout2 = this.Callout;
 					this.markXml.Callout = null;
-					A.LD inernalData2 = this.markXml.Mark.InternalData as A.LD;
+					A.ITextMarkChangeTracker inernalData2 = this.markXml.Mark.InternalData as A.ITextMarkChangeTracker;
 					if (inernalData2 != null)
 					{
 						inernalData2.IsCalloutChanged = true;
@@ -735,7 +735,7 @@ namespace ImageGear.ART
 		{
 			if (((ImGearARTCallout)sender).A == this.markXml.Callout)
 			{
-				A.LD inernalData = this.markXml.Mark.InternalData as A.LD;
+				A.ITextMarkChangeTracker inernalData = this.markXml.Mark.InternalData as A.ITextMarkChangeTracker;
 				if (inernalData != null)
 				{
 					inernalData.IsCalloutChanged = true;
@@ -748,7 +748,7 @@ namespace ImageGear.ART
 		{
 			if (((ImGearARTCallout)sender).A == this.markXml.Callout)
 			{
-				A.LD inernalData = this.markXml.Mark.InternalData as A.LD;
+				A.ITextMarkChangeTracker inernalData = this.markXml.Mark.InternalData as A.ITextMarkChangeTracker;
 				if (inernalData != null)
 				{
 					inernalData.IsCalloutChanged = true;
@@ -770,7 +770,7 @@ namespace ImageGear.ART
 				{
 					int opacity = this.Opacity;
 					this.markXml.Opacity = value;
-					A.LD inernalData = this.markXml.Mark.InternalData as A.LD;
+					A.ITextMarkChangeTracker inernalData = this.markXml.Mark.InternalData as A.ITextMarkChangeTracker;
 					if (inernalData != null)
 					{
 						inernalData.IsOpacityChanged = true;
@@ -797,7 +797,7 @@ namespace ImageGear.ART
 				{
 					int textOpacity = this.markXml.TextOpacity;
 					this.markXml.TextOpacity = value;
-					A.LD inernalData = this.markXml.Mark.InternalData as A.LD;
+					A.ITextMarkChangeTracker inernalData = this.markXml.Mark.InternalData as A.ITextMarkChangeTracker;
 					if (inernalData != null)
 					{
 						inernalData.IsTextOpacityChanged = true;
@@ -821,7 +821,7 @@ namespace ImageGear.ART
 				{
 					bool borderShading = this.BorderShading;
 					this.markXml.BorderShading = b;
-					A.LD inernalData = this.markXml.Mark.InternalData as A.LD;
+					A.ITextMarkChangeTracker inernalData = this.markXml.Mark.InternalData as A.ITextMarkChangeTracker;
 					if (inernalData != null)
 					{
 						inernalData.IsBorderChanged = true;
@@ -844,7 +844,7 @@ namespace ImageGear.ART
 				{
 					string fontName = this.FontName;
 					this.markXml.Font.Name = value;
-					A.LD inernalData = this.markXml.Mark.InternalData as A.LD;
+					A.ITextMarkChangeTracker inernalData = this.markXml.Mark.InternalData as A.ITextMarkChangeTracker;
 					if (inernalData != null)
 					{
 						inernalData.IsFontChanged = true;
@@ -867,7 +867,7 @@ namespace ImageGear.ART
 				{
 					float fontSize = this.FontSize;
 					this.markXml.Font.Size = value;
-					A.LD inernalData = this.markXml.Mark.InternalData as A.LD;
+					A.ITextMarkChangeTracker inernalData = this.markXml.Mark.InternalData as A.ITextMarkChangeTracker;
 					if (inernalData != null)
 					{
 						inernalData.IsFontChanged = true;
@@ -890,7 +890,7 @@ namespace ImageGear.ART
 				{
 					ImGearARTFontStyles fontStyleART = this.FontStyleART;
 					this.markXml.Font.Style = (int)value;
-					A.LD inernalData = this.markXml.Mark.InternalData as A.LD;
+					A.ITextMarkChangeTracker inernalData = this.markXml.Mark.InternalData as A.ITextMarkChangeTracker;
 					if (inernalData != null)
 					{
 						inernalData.IsFontChanged = true;
@@ -913,7 +913,7 @@ namespace ImageGear.ART
 				{
 					bool fontDisablePPM = this.FontDisablePPM;
 					this.markXml.Font.DisablePPM = value;
-					A.LD inernalData = this.markXml.Mark.InternalData as A.LD;
+					A.ITextMarkChangeTracker inernalData = this.markXml.Mark.InternalData as A.ITextMarkChangeTracker;
 					if (inernalData != null)
 					{
 						inernalData.IsFontChanged = true;
@@ -1424,7 +1424,7 @@ namespace ImageGear.ART
 			}
 			if (offsetX != 0 || offsetY != 0)
 			{
-				A.LD inernalData = this.markXml.Mark.InternalData as A.LD;
+				A.ITextMarkChangeTracker inernalData = this.markXml.Mark.InternalData as A.ITextMarkChangeTracker;
 				if (inernalData != null)
 				{
 					inernalData.IsPositionChanged = true;
