@@ -29,12 +29,12 @@ namespace ImageGear.ART
 		public ImGearARTBorder(IImGearRGBQuad color, int width)
 		{
 			// The solid style is stored as 0.
-			Line=ARTXMLConverter.CreateLine(width, 0, color);
+			Line=A.F.CreateXMLline(width, 0, color);
 		}
 
 		public ImGearARTBorder(IImGearRGBQuad color, int width, ImGearARTPenStyle style)
 		{
-			Line=ARTXMLConverter.CreateLine(width, (int)style, color);
+			Line=A.F.CreateXMLline(width, (int)style, color);
 		}
 
 		/// <summary>
@@ -116,11 +116,11 @@ namespace ImageGear.ART
 		{
 			get
 			{
-				return ARTXMLConverter.ToRGBQuad(Line.Color);
+				return A.F.CreateColor(Line.Color);
 			}
 			set
 			{
-				ImGearARTXMLrgb newColor = ARTXMLConverter.ToXmlRgb(value);
+				ImGearARTXMLrgb newColor = A.F.CreateXMLrgb(value);
 				// Colors are compared as converted XML records, so assigning an equal color may
 				// still count as a change unless the record type defines value equality.
 				if( Line.Color != newColor )
@@ -190,7 +190,7 @@ namespace ImageGear.ART
 	/// </summary>
 	public class ImGearARTRectangle : ImGearARTMark, IImGearARTRectangle
 	{
-		ImGearARTRectangleXML xmlRectangle=ARTXMLConverter.CreateRectangle();
+		ImGearARTRectangleXML xmlRectangle=A.F.CreateXMLrectangle();
 
 		internal ImGearARTRectangle(ImGearARTRectangleXML xmlRect)
 			:base(ImGearARTMarkType.RECTANGLE)
@@ -201,14 +201,14 @@ namespace ImageGear.ART
 		internal ImGearARTRectangle(ImGearARTMarkInfo markData)
 			:base(ImGearARTMarkType.RECTANGLE)
 		{
-			xmlRectangle.Bounds=ARTXMLConverter.ToXmlRectangle(markData.Bounds);
+			xmlRectangle.Bounds=A.F.CreateXMLRect(markData.Bounds);
 
 			// Only the hollow legacy type carries a border; the filled, redaction and highlighter
 			// types keep just a fill color. Any other type gets bounds and no color at all.
 			switch( (ImGearARTMarkType)markData.Type )
 			{
 				case ImGearARTMarkType.HOLLOW_RECTANGLE:
-					xmlRectangle.Border=ARTXMLConverter.CreateLine(markData.LineWidth, markData.LinePattern, markData.Color);
+					xmlRectangle.Border=A.F.CreateXMLline(markData.LineWidth, markData.LinePattern, markData.Color);
 					break;
 				case ImGearARTMarkType.FILLED_RECTANGLE:
 					FillColor=markData.Color;
@@ -241,8 +241,8 @@ namespace ImageGear.ART
 		public ImGearARTRectangle(IImGearRectangle rect, IImGearRGBQuad fillColor)
 			: base(ImGearARTMarkType.RECTANGLE)
 		{
-			xmlRectangle.Bounds = ARTXMLConverter.ToXmlRectangle(rect);
-			xmlRectangle.FillColor = ARTXMLConverter.ToXmlRgb(fillColor);
+			xmlRectangle.Bounds = A.F.CreateXMLRect(rect);
+			xmlRectangle.FillColor = A.F.CreateXMLrgb(fillColor);
 		}
 
 		/// <summary>
@@ -255,8 +255,8 @@ namespace ImageGear.ART
 		public ImGearARTRectangle(IImGearRectangle rect, IImGearRGBQuad borderColor, ImGearARTPenStyle borderStyle, int borderWidth)
 			: base(ImGearARTMarkType.RECTANGLE)
 		{
-			xmlRectangle.Bounds = ARTXMLConverter.ToXmlRectangle(rect);
-			xmlRectangle.Border = ARTXMLConverter.CreateLine(borderWidth, (int)borderStyle, borderColor);
+			xmlRectangle.Bounds = A.F.CreateXMLRect(rect);
+			xmlRectangle.Border = A.F.CreateXMLline(borderWidth, (int)borderStyle, borderColor);
 		}
 
 		/// <summary>
@@ -271,9 +271,9 @@ namespace ImageGear.ART
 		public ImGearARTRectangle(IImGearRectangle rect, IImGearRGBQuad fillColor, IImGearRGBQuad borderColor, ImGearARTPenStyle borderStyle, int borderWidth, int opacity)
 			: base(ImGearARTMarkType.RECTANGLE)
 		{
-			xmlRectangle.Bounds = ARTXMLConverter.ToXmlRectangle(rect);
-			xmlRectangle.FillColor = ARTXMLConverter.ToXmlRgb(fillColor);
-			xmlRectangle.Border = ARTXMLConverter.CreateLine(borderWidth, (int)borderStyle, borderColor);
+			xmlRectangle.Bounds = A.F.CreateXMLRect(rect);
+			xmlRectangle.FillColor = A.F.CreateXMLrgb(fillColor);
+			xmlRectangle.Border = A.F.CreateXMLline(borderWidth, (int)borderStyle, borderColor);
 			xmlRectangle.Opacity=opacity;
 		}
 
@@ -467,12 +467,12 @@ namespace ImageGear.ART
 			get
 			{
 				CheckAccessRights(ImGearARTAccessRights.View);
-				return ARTXMLConverter.ToRGBQuad(xmlRectangle.FillColor);
+				return A.F.CreateColor(xmlRectangle.FillColor);
 			}
 			set
 			{
 				CheckAccessRights(ImGearARTAccessRights.Edit);
-				ImGearARTXMLrgb newFillColor=ARTXMLConverter.ToXmlRgb(value);
+				ImGearARTXMLrgb newFillColor=A.F.CreateXMLrgb(value);
 				if (xmlRectangle.FillColor != newFillColor)
 				{
 					IImGearRGBQuad oldValue = FillColor;
@@ -499,7 +499,7 @@ namespace ImageGear.ART
 			get
 			{
 				CheckAccessRights(ImGearARTAccessRights.View);
-				ImGearARTBorder border = ARTXMLConverter.ToBorder(xmlRectangle.Border);
+				ImGearARTBorder border = A.F.CreateBorder(xmlRectangle.Border);
 				if (border != null)
 				{
 					border.PropertyChanged += new PropertyChangedEventHandler(OnBorderPropertyChanged);
@@ -624,7 +624,7 @@ namespace ImageGear.ART
 
 		internal override void WriteToXml(ImGearARTMarkInfo markData)
 		{
-			markData.Bounds = ARTXMLConverter.ToRectangle(xmlRectangle.Bounds);
+			markData.Bounds = A.F.CreateRect(xmlRectangle.Bounds);
 			// Border is read several times here, and each read builds a new ImGearARTBorder and
 			// subscribes this mark to it.
 			if (Border != null)
@@ -811,7 +811,7 @@ namespace ImageGear.ART
 		/// <param name="rotationAngle">Angle of rotation.</param>
 		public override void Rotate(ImGearPoint center, ImGearRotationValues rotationAngle)
 		{
-			ImGearRectangle rect=ARTXMLConverter.ToRectangle(xmlRectangle.Bounds);
+			ImGearRectangle rect=A.F.CreateRect(xmlRectangle.Bounds);
 			rect=RotateRectangle(center, rect, rotationAngle);
 
 			// The rotated bounds are computed from a snapshot of the current bounds, then applied
@@ -832,7 +832,7 @@ namespace ImageGear.ART
 		/// <param name="flipMode">The type of flipping.</param>
 		public override void Flip(ImGearPoint center, ImGearFlipModes flipMode)
 		{
-			ImGearRectangle rect=ARTXMLConverter.ToRectangle(xmlRectangle.Bounds);
+			ImGearRectangle rect=A.F.CreateRect(xmlRectangle.Bounds);
 			rect=FlipRectangle(center, rect, flipMode);
 
 			bool bounds=BeginChange();
@@ -851,7 +851,7 @@ namespace ImageGear.ART
 			// If the mark is selected, its bounds are taken from the selection first and the
 			// selection is reapplied after scaling.
 			bool wasSelected = SetFromSelectionIfSelected();
-			ImGearRectangle rect=ARTXMLConverter.ToRectangle(xmlRectangle.Bounds);
+			ImGearRectangle rect=A.F.CreateRect(xmlRectangle.Bounds);
 			rect = ScaleRectangle(rect, scaleX, scaleY);
 			X = rect.Left;
 			Y = rect.Top;

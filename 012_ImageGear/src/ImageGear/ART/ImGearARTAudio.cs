@@ -45,7 +45,7 @@ namespace ImageGear.ART
 		/// Initialized before any constructor body runs, so the exchange XML constructor can write
 		/// Bounds into it; the owner-object constructor then replaces it.
 		/// </summary>
-		private ARTXML.ImGearARTAudioXML theOwner = ImGearARTUtils.NewImGearARTAudioXML();
+		private ARTXML.ImGearARTAudioXML theOwner = A.F.CreateXMLaudio();
 		/// <summary>
 		/// Constructor, lists the properties
 		/// with their default values.
@@ -246,7 +246,7 @@ namespace ImageGear.ART
 
 		internal override void WriteToXml(ImGearARTMarkInfo mark)
 		{
-			mark.rectangle = ImGearARTUtils.ConvertFromRectangle(this.theOwner.Bounds);
+			mark.rectangle = A.F.CreateRect(this.theOwner.Bounds);
 			WSXML.ImGearWSXMLsound snd = new WSXML.ImGearWSXMLsound();
 			snd.fileName = this.FileName;
 			mark.Add("audio",snd);
@@ -334,7 +334,7 @@ namespace ImageGear.ART
 		{
 			// The new rectangle is worked out before SAVE_POINTS, and all four fields are then
 			// written between save and restore.
-			ImGearRectangle rcMark = ImGearARTUtils.ConvertFromRectangle(this.theOwner.Bounds);			
+			ImGearRectangle rcMark = A.F.CreateRect(this.theOwner.Bounds);			
 			rcMark = ImGearARTMark.ROTATE_POINT(center,rcMark,rotationAngle);
 
 			this.SAVE_POINTS();			
@@ -359,7 +359,7 @@ namespace ImageGear.ART
 
 		public override void Flip(ImGearPoint center, ImGearFlipModes flipMode) 
 		{
-			ImGearRectangle rcAudio = ImGearARTUtils.ConvertFromRectangle(this.theOwner.Bounds);
+			ImGearRectangle rcAudio = A.F.CreateRect(this.theOwner.Bounds);
 			rcAudio = ImGearARTMark.FLIP_POINT(center,rcAudio,flipMode);
 
 			this.SAVE_POINTS();		
@@ -387,7 +387,7 @@ namespace ImageGear.ART
 			// The scale points are restored only when saving them succeeded.
 			bool fSavePoints = this.SAVE_SCALE_POINTS();
 
-			ImGearRectangle rcAudio = ImGearARTUtils.ConvertFromRectangle(this.theOwner.Bounds);
+			ImGearRectangle rcAudio = A.F.CreateRect(this.theOwner.Bounds);
 			rcAudio = ImGearARTMark.SCALE_POINT(rcAudio,scaleX,scaleY);
 
 			this.X = rcAudio.Left;

@@ -21,7 +21,7 @@ namespace ImageGear.ART
 		/// </summary>		
 		public ImGearARTButtonState State;
 
-		private ARTXML.ImGearARTButtonXML theOwner = ImGearARTUtils.NewImGearARTButtonXML();
+		private ARTXML.ImGearARTButtonXML theOwner = A.F.CreateXMLbutton();
 		internal ImGearARTButton(ARTXML.ImGearARTButtonXML theOwner)
 			: base(ImGearARTMarkType.BUTTON)
 		{
@@ -36,7 +36,7 @@ namespace ImageGear.ART
 			this.theOwner.Bounds = ImGearARTUtils.ConvertToRectangle(annot.rectangle);
 			this.FillColor = annot.Color;
 			this.TextColor =annot.color;
-			this.theOwner.Font = ImGearARTUtils.FontConvertFromWS(annot);
+			this.theOwner.Font = A.F.CreateXMLfont(annot);
 			// The exchange format carries only a flag, not an opacity value, so any non-zero flag
 			// maps to the fixed button opacity.
 			if (annot.fChanged!=0)
@@ -68,8 +68,8 @@ namespace ImageGear.ART
 			// Defaults to a mid-grey fill and black text; opacity and font keep whatever the new
 			// owner object starts with.
 			this.theOwner.Bounds = ImGearARTUtils.ConvertToRectangle(rect);
-			this.theOwner.FillColor = ImGearARTUtils.ConvertToRGB((byte)127,(byte)127, (byte)127);
-			this.theOwner.TextColor = ImGearARTUtils.ConvertToRGB((byte)0,(byte)0, (byte)0);
+			this.theOwner.FillColor = A.F.CreateXMLrgb((byte)127,(byte)127, (byte)127);
+			this.theOwner.TextColor = A.F.CreateXMLrgb((byte)0,(byte)0, (byte)0);
 			this.theOwner.Text = text;
 
 		}
@@ -274,13 +274,13 @@ namespace ImageGear.ART
 			get
 			{
 					this.DemandAccess(ImGearARTAccessRights.View);
-					return(ImGearARTUtils.ConvertFromRGB(this.theOwner.FillColor));
+					return(A.F.CreateColor(this.theOwner.FillColor));
 			}
 				
 			set
 			{
 					this.DemandAccess(ImGearARTAccessRights.Edit);
-					ARTXML.ImGearARTXMLrgb rgb  = ImGearARTUtils.ConvertToRGB(value);
+					ARTXML.ImGearARTXMLrgb rgb  = A.F.CreateXMLrgb(value);
 					// The values are cast to Object, so this compares references; a newly
 					// converted rgb is unlikely to be the same instance, so the event fires even
 					// when the colour has not changed.
@@ -301,13 +301,13 @@ namespace ImageGear.ART
 			get
 			{
 					this.DemandAccess(ImGearARTAccessRights.View);
-					return(ImGearARTUtils.ConvertFromRGB(this.theOwner.TextColor));
+					return(A.F.CreateColor(this.theOwner.TextColor));
 			}
 				
 			set
 			{
 					this.DemandAccess(ImGearARTAccessRights.Edit);
-					ARTXML.ImGearARTXMLrgb rgb  = ImGearARTUtils.ConvertToRGB(value);
+					ARTXML.ImGearARTXMLrgb rgb  = A.F.CreateXMLrgb(value);
 					if ((Object)this.theOwner.TextColor!=(Object) rgb)
 					{
 						IImGearRGBQuad oldValue = this.TextColor;
@@ -460,7 +460,7 @@ namespace ImageGear.ART
 
 		internal override void WriteToXml(ImGearARTMarkInfo mark)
 		{
-			mark.rectangle = ImGearARTUtils.ConvertFromRectangle(this.theOwner.Bounds);
+			mark.rectangle = A.F.CreateRect(this.theOwner.Bounds);
 			// Color carries the fill colour and color carries the text colour; the exchange XML
 			// constructor reads them back the same way.
 			mark.Color = new ImGearRGBQuad(this.FillColor);
@@ -473,7 +473,7 @@ namespace ImageGear.ART
 				mark.fChanged = 0x01;
 
 			}
-			ImGearARTUtils.FontConvertToWS(this.theOwner.Font,mark);
+			A.F.ConvertXMLFontToExFontLOGFONT(this.theOwner.Font,mark);
 			WSXML.ImGearWSXMLbutton button = new WSXML.ImGearWSXMLbutton();
 			button.text = this.Text;
 			mark.Add("button",button);
@@ -658,7 +658,7 @@ namespace ImageGear.ART
 
 		public override void Rotate(ImGearPoint center, ImGearRotationValues rotationAngle) 
 		{
-			ImGearRectangle rc = ImGearARTUtils.ConvertFromRectangle(this.theOwner.Bounds);
+			ImGearRectangle rc = A.F.CreateRect(this.theOwner.Bounds);
 			rc = ImGearARTMark.ROTATE_POINT(center,rc,rotationAngle);
 			
 			this.SAVE_POINTS();			
@@ -683,7 +683,7 @@ namespace ImageGear.ART
 
 		public override void Flip(ImGearPoint center, ImGearFlipModes flipMode) 
 		{
-			ImGearRectangle rc = ImGearARTUtils.ConvertFromRectangle(this.theOwner.Bounds);
+			ImGearRectangle rc = A.F.CreateRect(this.theOwner.Bounds);
 			rc = ImGearARTMark.FLIP_POINT(center,rc,flipMode);
 			
 			this.SAVE_POINTS();		
@@ -710,7 +710,7 @@ namespace ImageGear.ART
 		{  
 			bool fSavePoints = this.SAVE_SCALE_POINTS();
 
-			ImGearRectangle rc = ImGearARTUtils.ConvertFromRectangle(this.theOwner.Bounds);
+			ImGearRectangle rc = A.F.CreateRect(this.theOwner.Bounds);
 			rc = ImGearARTMark.SCALE_POINT(rc,scaleX,scaleY);
 			this.X = rc.Left;
 			this.Y = rc.Top;

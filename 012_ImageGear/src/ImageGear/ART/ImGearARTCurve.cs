@@ -40,7 +40,7 @@ namespace ImageGear.ART
 		/// The field initialiser runs before any constructor body. The internal XML constructor
 		/// then replaces this default object with the given one.
 		/// </summary>
-		private ImGearARTCurveXML _artCurveXML = ImGearARTXMLUtils.CreateCurve();
+		private ImGearARTCurveXML _artCurveXML = A.F.CreateXMLcurve();
 
 		/// <include file='event_summary.xml' path='Events/Event[@name="PointAdded"]/EventSummary/para[@id="main"]'/>
 		public event ImGearARTMarkPointEventHandler PointAdded;
@@ -174,7 +174,7 @@ namespace ImageGear.ART
 		{
 			CheckAccessRights(ImGearARTAccessRights.View);
 
-			return ImGearARTXMLUtils.FromXML(_artCurveXML.Points[index]);
+			return A.F.CreatePoint(_artCurveXML.Points[index]);
 		}
 
 		/// <include file='method_summary.xml' path='Methods/Method[@name="SetPoint"]/MethodSummary/para[@id="main"]'/>
@@ -183,7 +183,7 @@ namespace ImageGear.ART
 			CheckAccessRights(ImGearARTAccessRights.Resize);
 
 			ImGearPoint oldValue = GetPoint(index);
-			_artCurveXML.Points[index] = ImGearARTXMLUtils.ToXML(point);
+			_artCurveXML.Points[index] = A.F.CreateXMLpoint(point);
 
 
 			OnPointChanged(new ImGearARTPointEventArgs(index, oldValue, point, this));
@@ -201,7 +201,7 @@ namespace ImageGear.ART
 
 				for (int index = 0 ; index < points.GetLength(0) ; index++)
 				{
-					points[index] = ImGearARTXMLUtils.FromXML(_artCurveXML.Points[index].X, _artCurveXML.Points[index].Y);
+					points[index] = A.F.CreatePoint(_artCurveXML.Points[index].X, _artCurveXML.Points[index].Y);
 				}
 
 				return points;
@@ -221,7 +221,7 @@ namespace ImageGear.ART
 			// slot. That is why the new point goes at NumberOfPoints - 1.
 			Array.Resize(ref _artCurveXML.Points, NumberOfPoints + 1);
 
-			_artCurveXML.Points[NumberOfPoints - 1] = ImGearARTXMLUtils.ToXML(point);
+			_artCurveXML.Points[NumberOfPoints - 1] = A.F.CreateXMLpoint(point);
 
 			OnPointAdded(new ImGearARTMarkPointEventArgs(point, this));
 		}
@@ -260,7 +260,7 @@ namespace ImageGear.ART
 			// can report them. This must stay ahead of the assignment below.
 			ImGearPoint[] removedPoints = new ImGearPoint[count];
 			for (int i = 0; i < count; i++)
-				removedPoints[i] = ImGearARTXMLUtils.FromXML(_artCurveXML.Points[i + index]);
+				removedPoints[i] = A.F.CreatePoint(_artCurveXML.Points[i + index]);
 
 			_artCurveXML.Points = newPoints;
 
@@ -285,14 +285,14 @@ namespace ImageGear.ART
 			{
 				CheckAccessRights(ImGearARTAccessRights.View);
 				
-				return ImGearARTXMLUtils.FromXML(_artCurveXML.Line.Color);
+				return A.F.CreateColor(_artCurveXML.Line.Color);
 			}
 
 			set
 			{
                 CheckAccessRights(ImGearARTAccessRights.Edit);
 
-                ImGearARTXMLrgb newValue = ImGearARTXMLUtils.ToXML(value);
+                ImGearARTXMLrgb newValue = A.F.CreateXMLrgb(value);
 
                 // The comparison is between XML colour objects, so whether equal colours count as
                 // a change depends on that type's equality.
@@ -453,13 +453,13 @@ namespace ImageGear.ART
 		internal ImGearARTCurve(ImGearARTMarkInfo args) : base(ImGearARTMarkType.CURVE)
 		{
 			// Mark
-			_artCurveXML.Bounds = ImGearARTXMLUtils.ToXML(args.PageBounds);
+			_artCurveXML.Bounds = A.F.CreateXMLpoint(args.PageBounds);
 
 			// Two default points are placed first, so the mark is drawable and has valid bounds
 			// even when args carries no point tag. A points tag replaces this array entirely.
 			_artCurveXML.Points = new ImGearARTXMLpoint[2];
-			_artCurveXML.Points[0] = ImGearARTXMLUtils.CreatePoint();
-			_artCurveXML.Points[1] = ImGearARTXMLUtils.CreatePoint();
+			_artCurveXML.Points[0] = A.F.CreateXMLpoint();
+			_artCurveXML.Points[1] = A.F.CreateXMLpoint();
 
 			// Curve
 			Color = args.Color;
@@ -514,13 +514,13 @@ namespace ImageGear.ART
 
 			for (int index = 0; index < points.GetLength(0); index++)
 			{
-				_artCurveXML.Points[index] = ImGearARTXMLUtils.ToXML(points[index]);
+				_artCurveXML.Points[index] = A.F.CreateXMLpoint(points[index]);
 
 				boundsPage.Join(points[index]);
 			}
 
 
-			_artCurveXML.Bounds = ImGearARTXMLUtils.ToXML(boundsPage);
+			_artCurveXML.Bounds = A.F.CreateXMLRect(boundsPage);
 			
 			Color = color;
 		}
@@ -544,12 +544,12 @@ namespace ImageGear.ART
 
 			for (int index = 0; index < points.GetLength(0); index++)
 			{
-				_artCurveXML.Points[index] = ImGearARTXMLUtils.ToXML(points[index]);
+				_artCurveXML.Points[index] = A.F.CreateXMLpoint(points[index]);
 
 				boundsPage.Join(points[index]);
 			}
 
-			_artCurveXML.Bounds = ImGearARTXMLUtils.ToXML(boundsPage);
+			_artCurveXML.Bounds = A.F.CreateXMLRect(boundsPage);
 
 			Color = color;
 
@@ -564,7 +564,7 @@ namespace ImageGear.ART
 
 		internal override void WriteToXml(ImGearARTMarkInfo args)
 		{
-			args.PageBounds = ImGearARTXMLUtils.FromXML(_artCurveXML.Bounds);
+			args.PageBounds = A.F.CreateRect(_artCurveXML.Bounds);
 			args.Color = new ImGearRGBQuad(Color);
 			args.Width = Width;
 			args.Style = (int)Style;
@@ -614,7 +614,7 @@ namespace ImageGear.ART
 				System.Drawing.Point[] points = new System.Drawing.Point[_artCurveXML.Points.Length];
 				for (int i = 0; i < _artCurveXML.Points.Length; i++)
 				{
-					ImGearPoint point = ImGearARTXMLUtils.FromXML(_artCurveXML.Points[i].X, _artCurveXML.Points[i].Y);
+					ImGearPoint point = A.F.CreatePoint(_artCurveXML.Points[i].X, _artCurveXML.Points[i].Y);
 					points[i] = args._coords.DesignToScreenPoint(point);
 				}
                 // Cap styles other than Flat and Round leave the pen's caps as SetPenStyle left
@@ -701,8 +701,8 @@ namespace ImageGear.ART
 			// as it was. _OnMarkToXML recomputes the bounds before saving.
 			for (int index = 0 ; index < _artCurveXML.Points.Length ; index++)
 			{
-				ImGearPoint newPoint = ImGearARTMark._GetRotatedPoint(center, ImGearARTXMLUtils.FromXML(_artCurveXML.Points[index]), rotationAngle);
-				_artCurveXML.Points[index] = ImGearARTXMLUtils.ToXML(newPoint);
+				ImGearPoint newPoint = ImGearARTMark._GetRotatedPoint(center, A.F.CreatePoint(_artCurveXML.Points[index]), rotationAngle);
+				_artCurveXML.Points[index] = A.F.CreateXMLpoint(newPoint);
 			}
 
 			OnPropertyChanged(PropertyNames.Points);
@@ -714,8 +714,8 @@ namespace ImageGear.ART
 		{
 			for (int index = 0 ; index < _artCurveXML.Points.Length ; index++)
 			{
-				ImGearPoint newPoint = ImGearARTMark._GetFlippedPoint(center, ImGearARTXMLUtils.FromXML(_artCurveXML.Points[index]), flipMode);
-				_artCurveXML.Points[index] = ImGearARTXMLUtils.ToXML(newPoint);
+				ImGearPoint newPoint = ImGearARTMark._GetFlippedPoint(center, A.F.CreatePoint(_artCurveXML.Points[index]), flipMode);
+				_artCurveXML.Points[index] = A.F.CreateXMLpoint(newPoint);
 			}
 
 			OnPropertyChanged(PropertyNames.Points);
@@ -735,7 +735,7 @@ namespace ImageGear.ART
 			for (int index = 0; index < _artCurveXML.Points.Length; index++)
 			{
 				ImGearPoint newPoint = _GetScaledPoint(
-					ImGearARTXMLUtils.FromXML(_artCurveXML.Points[index]),
+					A.F.CreatePoint(_artCurveXML.Points[index]),
 					scaleX,
 					scaleY);
 				SetPoint(index, newPoint);
@@ -873,7 +873,7 @@ namespace ImageGear.ART
 			// Stored bounds can go stale after a rotate, flip or scale. They are refreshed from
 			// the points just before serialisation.
 			if(_artCurveXML != null)
-            _artCurveXML.Bounds = ImGearARTXMLUtils.ToXML((ImGearRectangle)this.Bounds);
+            _artCurveXML.Bounds = A.F.CreateXMLRect((ImGearRectangle)this.Bounds);
 
 			if (_artCurveXML!= null && _artCurveXML.Mark != null)
 			{

@@ -17,7 +17,7 @@ namespace ImageGear.ART
         /// XML object replaces it, so that object becomes the only state this mark reads and
         /// writes.
         /// </summary>
-        ImGearARTEllipseXML m_EllipseXML = ImGearARTUtilities.CreateEllipseXML();
+        ImGearARTEllipseXML m_EllipseXML = A.F.CreateXMLellipse();
 
         /// <summary>
         /// Wraps existing XML state directly, so later property changes write through to that same
@@ -47,7 +47,7 @@ namespace ImageGear.ART
                     FillColor = ellipse.Color;
                     break;
                 case ImGearARTMarkType.HOLLOW_ELLIPSE:
-                    m_EllipseXML.Border = ImGearARTUtilities.ConvertToImGearARTBorder(ellipse.BorderWidth,
+                    m_EllipseXML.Border = A.F.CreateXMLline(ellipse.BorderWidth,
                         ellipse.BorderStyle, ellipse.Color);
                     break;
             }
@@ -78,7 +78,7 @@ namespace ImageGear.ART
             : base(ImGearARTMarkType.ELLIPSE)
         {
             m_EllipseXML.Bounds = ImGearARTUtilities.ConvertFromImGearARTPublicRectangle(rect);
-            m_EllipseXML.FillColor = ImGearARTUtilities.ConvertToImGearARTXMLrgb(fillColor);
+            m_EllipseXML.FillColor = A.F.CreateXMLrgb(fillColor);
         }
 
         /// <summary>
@@ -96,7 +96,7 @@ namespace ImageGear.ART
             : base(ImGearARTMarkType.ELLIPSE)
         {
             m_EllipseXML.Bounds = ImGearARTUtilities.ConvertFromImGearARTPublicRectangle(rect);
-            m_EllipseXML.Border = ImGearARTUtilities.ConvertToImGearARTBorder(borderWidth,
+            m_EllipseXML.Border = A.F.CreateXMLline(borderWidth,
                 (int)borderStyle, borderColor);
         }
 
@@ -118,8 +118,8 @@ namespace ImageGear.ART
             : base(ImGearARTMarkType.ELLIPSE)
         {
             m_EllipseXML.Bounds = ImGearARTUtilities.ConvertFromImGearARTPublicRectangle(rect);
-            m_EllipseXML.FillColor = ImGearARTUtilities.ConvertToImGearARTXMLrgb(fillColor);
-            m_EllipseXML.Border = ImGearARTUtilities.ConvertToImGearARTBorder(borderWidth,
+            m_EllipseXML.FillColor = A.F.CreateXMLrgb(fillColor);
+            m_EllipseXML.Border = A.F.CreateXMLline(borderWidth,
                 (int)borderStyle, borderColor);
             // Opacity is stored as given, with no clamping to 0..255.
             m_EllipseXML.Opacity = opacity;
@@ -340,12 +340,12 @@ namespace ImageGear.ART
             get
             {
                 EntryPoint(ImGearARTAccessRights.View);
-                return ImGearARTUtilities.ConvertFromImGearARTXMLrgb(m_EllipseXML.FillColor);
+                return A.F.CreateColor(m_EllipseXML.FillColor);
             }
             set
             {
                 EntryPoint(ImGearARTAccessRights.Edit);
-                ImGearARTXMLrgb rgb = ImGearARTUtilities.ConvertToImGearARTXMLrgb(value);
+                ImGearARTXMLrgb rgb = A.F.CreateXMLrgb(value);
                 // Compares by reference to a newly converted object, so setting an equal color may
                 // still count as a change.
                 if (m_EllipseXML.FillColor != rgb)
@@ -375,7 +375,7 @@ namespace ImageGear.ART
                 // Each get returns a new wrapper and subscribes both handlers to it, so edits made
                 // through Border.X reach this mark. Holding many wrappers means many
                 // subscriptions.
-                ImGearARTBorder border = ImGearARTUtilities.ConvertFromImGearARTBorder(m_EllipseXML.Border);
+                ImGearARTBorder border = A.F.CreateBorder(m_EllipseXML.Border);
                 if (border != null)
                 {
                     border.PropertyChanged += new System.ComponentModel.PropertyChangedEventHandler(InnerObject_PropertyChanged);

@@ -38,7 +38,7 @@ namespace ImageGear.ART
         }
 
         EncryptionInfo m_EncryptionInfo;
-        ImGearARTEncryptionXML m_encryptionXML = ImGearARTUtilities.CreateEncryptionXML();
+        ImGearARTEncryptionXML m_encryptionXML = A.F.CreateXMLencryptionMark();
 
         internal ImGearARTEncryption(ImGearARTEncryptionXML ann)
             : base(ImGearARTMarkType.ENCRYPTION)
@@ -84,7 +84,7 @@ namespace ImageGear.ART
         {
             m_encryptionXML.Bounds = ImGearARTUtilities.ConvertFromImGearARTPublicRectangle(rect);
             // Data must exist before the Password setter runs, because the setter writes into it.
-            m_encryptionXML.Data = ImGearARTUtilities.AssignEncryptionData();
+            m_encryptionXML.Data = A.F.CreateXMLencryption();
             Password = password;
         }
 

@@ -28,7 +28,7 @@ namespace ImageGear.ART
 		/// Every property reads and writes this XML object directly; the constructor that takes an
 		/// XML object replaces this default instance.
 		/// </summary>
-		private ImGearARTHotSpotXML m_hotSpotXML = ImGearARTXMLConverter.CreateImGearARTHotSpotXML();
+		private ImGearARTHotSpotXML m_hotSpotXML = A.F.CreateXMLhotspot();
 
 		internal ImGearARTHotSpot(ImGearARTHotSpotXML xml)
 			: base(ImGearARTMarkType.HOTSPOT)
@@ -60,7 +60,7 @@ namespace ImageGear.ART
 			: base(ImGearARTMarkType.HOTSPOT)
 		{
 			m_hotSpotXML.Bounds = ImGearARTXMLConverter.ConvertRectangle(rect);
-			m_hotSpotXML.FillColor = ImGearARTXMLConverter.ConvertColorToXML(fillColor);
+			m_hotSpotXML.FillColor = A.F.CreateXMLrgb(fillColor);
 		}
 
 		/// <summary>
@@ -73,7 +73,7 @@ namespace ImageGear.ART
 			: base(ImGearARTMarkType.HOTSPOT)
 		{
 			m_hotSpotXML.Bounds = ImGearARTXMLConverter.ConvertRectangle(rect);
-			m_hotSpotXML.FillColor = ImGearARTXMLConverter.ConvertColorToXML(fillColor);
+			m_hotSpotXML.FillColor = A.F.CreateXMLrgb(fillColor);
 			m_hotSpotXML.Opacity = opacity;
 		}
 
@@ -233,14 +233,14 @@ namespace ImageGear.ART
 			get
 			{
 				CheckAccessRights(ImGearARTAccessRights.View);
-				return ImGearARTXMLConverter.ConvertColor(this.m_hotSpotXML.FillColor);
+				return A.F.CreateColor(this.m_hotSpotXML.FillColor);
 			}
 			set
 			{
 				CheckAccessRights(ImGearARTAccessRights.Edit);
 				// The setter converts to a new XML color on each call, so the reference check
 				// below nearly always sees a change and raises the event.
-				ImGearARTXMLrgb xmlvalue = ImGearARTXMLConverter.ConvertColorToXML(value);
+				ImGearARTXMLrgb xmlvalue = A.F.CreateXMLrgb(value);
 				if (!ReferenceEquals(m_hotSpotXML.FillColor, xmlvalue))
 				{
 					IImGearRGBQuad oldvalue = FillColor;

@@ -26,7 +26,7 @@ namespace ImageGear.ART
         private IImGearPageDisplay m_pageDisplay = null;
         
         // Creates the instance of ImGearImageXML class
-        private XML.ImGearARTImageXML m_artXML = ARTXmlConverter.CreateImageXML();
+        private XML.ImGearARTImageXML m_artXML = A.F.CreateXMLimage();
 
         #region Constructors
         ///////////////////////////////////////////////////////////////////////
@@ -133,7 +133,7 @@ namespace ImageGear.ART
         internal ImGearARTImage(IART.ARTImageRecord imageXml, bool loadImage)
             : base(ImGearARTMarkType.IMAGE)
         {
-			m_artXML.Bounds = ARTXmlConverter.ToXmlRectangle(imageXml.Bounds);
+			m_artXML.Bounds = A.F.CreateXMLRect(imageXml.Bounds);
 
             // Parse data
             ImGearOrientationModes orientation = ImGearOrientationModes.TOP_LEFT;
@@ -231,14 +231,14 @@ namespace ImageGear.ART
         /// <param name="rect"> Bounding rectangle. </param>
         public ImGearARTImage( IImGearRectangle rect ) : base(ImGearARTMarkType.IMAGE)
 		{
-			m_artXML.Bounds = ARTXmlConverter.ToXmlRectangle(rect);
+			m_artXML.Bounds = A.F.CreateXMLRect(rect);
 		}
         /// <summary> Constructor </summary>
         /// <param name="rect"> Bounding rectangle. </param>
         /// <param name="fileName"> The image file name. </param>
         public ImGearARTImage( IImGearRectangle rect, string fileName ) : base(ImGearARTMarkType.IMAGE)
 		{
-			m_artXML.Bounds = ARTXmlConverter.ToXmlRectangle(rect);
+			m_artXML.Bounds = A.F.CreateXMLRect(rect);
 			FileName = fileName;
 		}
         /// <summary> Constructor </summary>
@@ -246,7 +246,7 @@ namespace ImageGear.ART
         /// <param name="page"> The image page. </param>
         public ImGearARTImage( IImGearRectangle rect, ImGearPage page ) : base(ImGearARTMarkType.IMAGE)
 		{
-			m_artXML.Bounds = ARTXmlConverter.ToXmlRectangle(rect);
+			m_artXML.Bounds = A.F.CreateXMLRect(rect);
 			Page = page;
 		}
 		#endregion
@@ -682,7 +682,7 @@ namespace ImageGear.ART
             get
             {
                 CheckAccess(ImGearARTAccessRights.View);
-                ImGearARTBorder borderInfo = ARTXmlConverter.ToBorder(m_artXML.Border);
+                ImGearARTBorder borderInfo = A.F.CreateBorder(m_artXML.Border);
                 if (borderInfo != null)
                 {
                     borderInfo.PropertyChanged += new PropertyChangedEventHandler(OnBorderPropertyChanged);
@@ -903,7 +903,7 @@ namespace ImageGear.ART
         // Store bounds and orientation settings to the record
         internal override void WriteToXml(ImGearARTMarkInfo imageRecord)
         {
-            imageRecord.Bounds = ARTXmlConverter.ToRectangle(m_artXML.Bounds);
+            imageRecord.Bounds = A.F.CreateRect(m_artXML.Bounds);
             IART.ARTImageOrientation orientationCfg = new IART.ARTImageOrientation();
             switch (Orientation)
             {
@@ -974,7 +974,7 @@ namespace ImageGear.ART
                     // Store the transparency
                     if (Page.Transparency != null)
                     {
-                        m_artXML.TransparentColor = ARTXmlConverter.ToXmlColor(Page.Transparency.DisplayColor);
+                        m_artXML.TransparentColor = A.F.CreateXMLrgb(Page.Transparency.DisplayColor);
                     }
 
                     // Store the data
@@ -1206,7 +1206,7 @@ namespace ImageGear.ART
         /// <param name="rotationAngle"> Angle of rotation. </param>
         public override void Rotate(ImGearPoint center, ImGearRotationValues rotationAngle)
         {
-            ImGearRectangle boundingRect = ARTXmlConverter.ToRectangle(m_artXML.Bounds);
+            ImGearRectangle boundingRect = A.F.CreateRect(m_artXML.Bounds);
             boundingRect = RotateRectangle(center, boundingRect, rotationAngle);
 
             PrepareInvalidate();
@@ -1226,7 +1226,7 @@ namespace ImageGear.ART
         /// </param>
         public override void Flip(ImGearPoint center, ImGearFlipModes flipMode)
         {
-            ImGearRectangle boundingRect = ARTXmlConverter.ToRectangle(m_artXML.Bounds);
+            ImGearRectangle boundingRect = A.F.CreateRect(m_artXML.Bounds);
             boundingRect = FlipRectangle(center, boundingRect, flipMode);
 
             PrepareInvalidate();
@@ -1245,7 +1245,7 @@ namespace ImageGear.ART
         public override void Scale(double scaleX, double scaleY)
         {
             bool needUpdateDisplayRes = IsDisplayResolutionsUpdateNeeded();
-            ImGearRectangle boundingRect = ARTXmlConverter.ToRectangle(m_artXML.Bounds);
+            ImGearRectangle boundingRect = A.F.CreateRect(m_artXML.Bounds);
             boundingRect = ScaleRectangle(boundingRect, scaleX, scaleY);
 
             X = boundingRect.Left;

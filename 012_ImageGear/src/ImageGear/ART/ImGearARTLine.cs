@@ -18,7 +18,7 @@ namespace ImageGear.ART
     /// </summary>
     public class ImGearARTLine : ImGearARTMark , IImGearARTLine
     {
-        private ImGearARTLineXML _line = Utils.CreateLineXML();
+        private ImGearARTLineXML _line = A.F.CreateXMLlineMark();
 
         /// <summary>
         /// Wraps an XML record that already exists, without copying it. Property setters below
@@ -35,7 +35,7 @@ namespace ImageGear.ART
         /// </summary>
         internal ImGearARTLine(ImGearARTMarkInfo artMark) : base(ImGearARTMarkType.LINE)
         {
-            _line.Bounds  = Utils.ConvertToXMLRectangle(artMark.Bounds);
+            _line.Bounds  = A.F.CreateXMLRect(artMark.Bounds);
             Color = HeadFillColor = artMark.Color;
             // Both points start at the bounds corner, so a legacy mark that has no arrow or poly
             // property becomes a zero-length line at that corner.
@@ -103,7 +103,7 @@ namespace ImageGear.ART
         
            // The setters below write into _line.Points, so they assume the default XML holds at
            // least two points.
-           _line.Bounds =  Utils.ConvertToXMLRectangle(startPoint , endPoint);
+           _line.Bounds =  A.F.CreateXMLRect(startPoint , endPoint);
             StartPoint = new ImGearPoint(startPoint.X , startPoint.Y);
             EndPoint = new ImGearPoint(endPoint.X , endPoint.Y);
             // The head fill takes the line colour unless a caller gives one explicitly.
@@ -121,7 +121,7 @@ namespace ImageGear.ART
         public ImGearARTLine(ImGearPoint startPoint,ImGearPoint endPoint,
                                 IImGearRGBQuad color , ImGearARTPenStyle style , int width , int opacity) : base(ImGearARTMarkType.LINE) 
         {
-         _line.Bounds =  Utils.ConvertToXMLRectangle(startPoint , endPoint);
+         _line.Bounds =  A.F.CreateXMLRect(startPoint , endPoint);
          StartPoint = new ImGearPoint(startPoint.X , startPoint.Y);
          EndPoint = new ImGearPoint(endPoint.X , endPoint.Y);
          Color = HeadFillColor = color;
@@ -143,7 +143,7 @@ namespace ImageGear.ART
                                             IImGearRGBQuad headFillColor, ImGearARTLineHeadType startHeadType, int startHeadAngle, 
                                             int startHeadLength , ImGearARTLineHeadType endHeadType, int endHeadAngle , int endHeadLength) : base(ImGearARTMarkType.LINE)
         {
-            _line.Bounds =  Utils.ConvertToXMLRectangle(startPoint , endPoint);
+            _line.Bounds =  A.F.CreateXMLRect(startPoint , endPoint);
             StartPoint = new ImGearPoint(startPoint.X , startPoint.Y);
             EndPoint = new ImGearPoint(endPoint.X , endPoint.Y);
             Color = color;
@@ -257,13 +257,13 @@ namespace ImageGear.ART
         {
             get {
                 CheckAccess(ImGearARTAccessRights.View); 
-                return Utils.ConvertFromXMLPoint (_line.Points[0]);
+                return A.F.CreatePoint (_line.Points[0]);
             }
 
             set {
                 // Changing an endpoint needs Resize rights, not Edit rights.
                 CheckAccess(ImGearARTAccessRights.Resize); 
-                ImGearARTXMLpoint newValue = Utils.ConvertToXMLPoint(value);
+                ImGearARTXMLpoint newValue = A.F.CreateXMLpoint(value);
 
                 if(_line.Points[0] != newValue)
                 {
@@ -283,12 +283,12 @@ namespace ImageGear.ART
         {
             get {
                 CheckAccess(ImGearARTAccessRights.View); 
-                return Utils.ConvertFromXMLPoint (_line.Points[1]);
+                return A.F.CreatePoint (_line.Points[1]);
             }
 
             set {
                 CheckAccess(ImGearARTAccessRights.Resize); 
-                ImGearARTXMLpoint newValue = Utils.ConvertToXMLPoint(value);
+                ImGearARTXMLpoint newValue = A.F.CreateXMLpoint(value);
 
                 if(_line.Points[1] != newValue)
                 {
@@ -308,12 +308,12 @@ namespace ImageGear.ART
         {
             get {
                 CheckAccess(ImGearARTAccessRights.View); 
-                return Utils.ConvertFromXMLColor (_line.Line.Color);
+                return A.F.CreateColor (_line.Line.Color);
             }
 
             set {
                 CheckAccess(ImGearARTAccessRights.Edit); 
-                ImGearARTXMLrgb newValue = Utils.ConvertToXMLColor(value);
+                ImGearARTXMLrgb newValue = A.F.CreateXMLrgb(value);
 
                 if(_line.Line.Color != newValue)
                 {
@@ -377,12 +377,12 @@ namespace ImageGear.ART
         {
             get {
                 CheckAccess(ImGearARTAccessRights.View); 
-                return Utils.ConvertFromXMLColor (_line.FillColor);
+                return A.F.CreateColor (_line.FillColor);
             }
 
             set {
                 CheckAccess(ImGearARTAccessRights.Edit); 
-                ImGearARTXMLrgb newValue = Utils.ConvertToXMLColor(value);
+                ImGearARTXMLrgb newValue = A.F.CreateXMLrgb(value);
 
                 // The change test compares against the line colour, not the current fill colour.
                 // So a value equal to Color is ignored even when it differs from HeadFillColor.
@@ -592,7 +592,7 @@ namespace ImageGear.ART
         /// </summary>
         internal override void WriteToXml(ImGearARTMarkInfo artMark)
         {
-            artMark.Bounds = Utils.ConvertFromXMLRectangle(_line.Bounds);
+            artMark.Bounds = A.F.CreateRect(_line.Bounds);
             artMark.Color = new ImGearRGBQuad (Color);
             artMark.Thickness = Width;
             artMark.Style = (int)Style;
@@ -1224,8 +1224,8 @@ namespace ImageGear.ART
             bool flagHighLighter = RotateStart();            
             // The points are read from the XML before either one is reassigned, so the end point
             // is rotated from its original value and not from anything changed since.
-            StartPoint = RotatePoint(center, Utils.ConvertFromXMLPoint(_line.Points[0]), rotationAngle);
-            EndPoint = RotatePoint(center, Utils.ConvertFromXMLPoint(_line.Points[1]), rotationAngle);
+            StartPoint = RotatePoint(center, A.F.CreatePoint(_line.Points[0]), rotationAngle);
+            EndPoint = RotatePoint(center, A.F.CreatePoint(_line.Points[1]), rotationAngle);
             RotateEnd();            
             OnMarkRotated(center , rotationAngle);
         }
@@ -1237,8 +1237,8 @@ namespace ImageGear.ART
         public override void Flip(ImGearPoint center, ImGearFlipModes flipMode)
         {
             RotateStart();            
-            StartPoint = FlipPoint(center, Utils.ConvertFromXMLPoint(_line.Points[0]), flipMode);
-            EndPoint = FlipPoint(center, Utils.ConvertFromXMLPoint(_line.Points[1]), flipMode);
+            StartPoint = FlipPoint(center, A.F.CreatePoint(_line.Points[0]), flipMode);
+            EndPoint = FlipPoint(center, A.F.CreatePoint(_line.Points[1]), flipMode);
             bool headFlipped = RotateEnd();
             OnMarkFlipped(center , flipMode);
         }
@@ -1251,8 +1251,8 @@ namespace ImageGear.ART
         public override void Scale(double scaleX, double scaleY)
         {
             bool pointFlag = ScaleStart();
-            StartPoint = ScalePoint(Utils.ConvertFromXMLPoint(_line.Points[0]), scaleX, scaleY);
-            EndPoint = ScalePoint(Utils.ConvertFromXMLPoint(_line.Points[1]), scaleX, scaleY);
+            StartPoint = ScalePoint(A.F.CreatePoint(_line.Points[0]), scaleX, scaleY);
+            EndPoint = ScalePoint(A.F.CreatePoint(_line.Points[1]), scaleX, scaleY);
             // Head lengths and width are scaled together with the points so the arrow keeps its
             // proportions. Each assignment goes through a setter and raises its own change
             // notification.
@@ -1333,7 +1333,7 @@ namespace ImageGear.ART
             {
                 // The stored bounds are refreshed from the current endpoints before the mark is
                 // serialised, so the legacy file sees up-to-date bounds.
-                _line.Bounds = Utils.ConvertToXMLRectangle(Bounds);
+                _line.Bounds = A.F.CreateXMLRect(Bounds);
             }
             if (_line != null && _line.Mark !=null)
             {

@@ -72,7 +72,7 @@ namespace ImageGear.ART
 
 		#region Variables
 
-		private ImGearARTPolyRulerXML _polyRuler = ImGearARTXML.CreatePolyRuler();
+		private ImGearARTPolyRulerXML _polyRuler = A.F.CreateXMLpolyrule();
 
 		/// <summary>
 		/// Holds if legacy Ruler rendering is used. 

@@ -15,7 +15,7 @@ namespace ImageGear.ART
     public class ImGearARTPolygon : ImGearARTMark, IImGearARTPolygon
     {
         private ImGearARTJoinStyle m_joinStyle;
-        private XML.ImGearARTPolygonXML m_polygon = ArtXmlConverter.CreatePolygonXml();
+        private XML.ImGearARTPolygonXML m_polygon = A.F.CreateXMLpolygon();
 
         #region Constructors
 
@@ -33,12 +33,12 @@ namespace ImageGear.ART
             : base(ImGearARTMarkType.POLYGON)
         {
             // Setup the bounds rectantle.
-            m_polygon.Bounds = ArtXmlConverter.ToXmlRectangle(polygonMarkData.Bounds);
+            m_polygon.Bounds = A.F.CreateXMLRect(polygonMarkData.Bounds);
 
             // Setup the points.
             m_polygon.Points = new XML.ImGearARTXMLpoint[2];
-            m_polygon.Points[0] = ArtXmlConverter.CreateXmlPoint();
-            m_polygon.Points[1] = ArtXmlConverter.CreateXmlPoint();
+            m_polygon.Points[0] = A.F.CreateXMLpoint();
+            m_polygon.Points[1] = A.F.CreateXMLpoint();
 
             // Setup the border.
             switch ((ImGearARTMarkType)polygonMarkData.MarkType)
@@ -52,7 +52,7 @@ namespace ImageGear.ART
                 }
                 case ImGearARTMarkType.HOLLOW_POLYGON:
                 {
-                    m_polygon.Border = ArtXmlConverter.ToXmlBorder(polygonMarkData.LineWidth, polygonMarkData.LineStyle, polygonMarkData.Color);
+                    m_polygon.Border = A.F.CreateXMLline(polygonMarkData.LineWidth, polygonMarkData.LineStyle, polygonMarkData.Color);
                     break;
                 }
             }
@@ -104,10 +104,10 @@ namespace ImageGear.ART
             ImGearRectangle boundingRect = new ImGearRectangle(points[0].X, points[0].Y, 0, 0);
             for (int index = 0; index < points.Length; ++index)
             {
-                m_polygon.Points[index] = ArtXmlConverter.ToXmlPoint(points[index]);
+                m_polygon.Points[index] = A.F.CreateXMLpoint(points[index]);
                 boundingRect.Join(points[index]);
             }
-            m_polygon.Bounds = ArtXmlConverter.ToXmlRectangle(boundingRect);
+            m_polygon.Bounds = A.F.CreateXMLRect(boundingRect);
             this.FillColor = fillColor;
         }
 
@@ -119,11 +119,11 @@ namespace ImageGear.ART
             ImGearRectangle boundingRect = new ImGearRectangle(points[0].X, points[0].Y, 0, 0);
             for (int index = 0; index < points.Length; ++index)
             {
-                m_polygon.Points[index] = ArtXmlConverter.ToXmlPoint(points[index]);
+                m_polygon.Points[index] = A.F.CreateXMLpoint(points[index]);
                 boundingRect.Join(points[index]);
             }
-            m_polygon.Bounds = ArtXmlConverter.ToXmlRectangle(boundingRect);
-            m_polygon.Border = ArtXmlConverter.ToXmlBorder(borderWidth, (int)borderStyle, borderColor);
+            m_polygon.Bounds = A.F.CreateXMLRect(boundingRect);
+            m_polygon.Border = A.F.CreateXMLline(borderWidth, (int)borderStyle, borderColor);
         }
 
         //**************************************************************
@@ -134,12 +134,12 @@ namespace ImageGear.ART
             ImGearRectangle boundingRect = new ImGearRectangle(points[0].X, points[0].Y, 0, 0);
             for (int index = 0; index < points.Length; ++index)
             {
-                m_polygon.Points[index] = ArtXmlConverter.ToXmlPoint(points[index]);
+                m_polygon.Points[index] = A.F.CreateXMLpoint(points[index]);
                 boundingRect.Join(points[index]);
             }
-            m_polygon.Bounds = ArtXmlConverter.ToXmlRectangle(boundingRect);
+            m_polygon.Bounds = A.F.CreateXMLRect(boundingRect);
             this.FillColor = fillColor;
-            m_polygon.Border = ArtXmlConverter.ToXmlBorder(borderWidth, (int)borderStyle, borderColor);
+            m_polygon.Border = A.F.CreateXMLline(borderWidth, (int)borderStyle, borderColor);
             this.Opacity = opacity;
         }
 
@@ -332,7 +332,7 @@ namespace ImageGear.ART
         public ImGearPoint GetPoint(int index)
         {
             CheckAccessRights(ImGearARTAccessRights.View);
-            return ArtXmlConverter.ToPoint(m_polygon.Points[index]);
+            return A.F.CreatePoint(m_polygon.Points[index]);
         }
 
         //**************************************************************
@@ -340,7 +340,7 @@ namespace ImageGear.ART
         {
             CheckAccessRights(ImGearARTAccessRights.Resize);
             ImGearPoint pointOld = this.GetPoint(index);
-            m_polygon.Points[index] = ArtXmlConverter.ToXmlPoint(point);
+            m_polygon.Points[index] = A.F.CreateXMLpoint(point);
             A.IPolygonMarkChangeTracker internalData = m_polygon.Mark.InternalData as A.IPolygonMarkChangeTracker;
             if (null != internalData)
             {
@@ -359,7 +359,7 @@ namespace ImageGear.ART
                 ImGearPoint[] points = new ImGearPoint[this.NumberOfPoints];
                 for (int index = 0; index < points.Length; ++index)
                 {
-                    points[index] = ArtXmlConverter.ToPoint(m_polygon.Points[index].X, m_polygon.Points[index].Y);
+                    points[index] = A.F.CreatePoint(m_polygon.Points[index].X, m_polygon.Points[index].Y);
                 }
                 return points;
             }
@@ -372,7 +372,7 @@ namespace ImageGear.ART
             // After the resize, NumberOfPoints already includes the new slot, so the new point
             // goes at Length - 1.
             Array.Resize(ref m_polygon.Points, this.NumberOfPoints + 1);
-            m_polygon.Points[this.NumberOfPoints - 1] = ArtXmlConverter.ToXmlPoint(point);
+            m_polygon.Points[this.NumberOfPoints - 1] = A.F.CreateXMLpoint(point);
             A.IPolygonMarkChangeTracker internalData = m_polygon.Mark.InternalData as A.IPolygonMarkChangeTracker;
             if (null != internalData)
             {
@@ -405,7 +405,7 @@ namespace ImageGear.ART
             ImGearPoint[] oldPoints = new ImGearPoint[count];
             for (int ind = 0; ind < count; ++ind)
             {
-                oldPoints[ind] = ArtXmlConverter.ToPoint(m_polygon.Points[ind + index]);
+                oldPoints[ind] = A.F.CreatePoint(m_polygon.Points[ind + index]);
             }
             m_polygon.Points = newPoints;
             A.IPolygonMarkChangeTracker internalData = m_polygon.Mark.InternalData as A.IPolygonMarkChangeTracker;
@@ -439,12 +439,12 @@ namespace ImageGear.ART
             get
             {
                 CheckAccessRights(ImGearARTAccessRights.View);
-                return ArtXmlConverter.ToRgbQuad(m_polygon.FillColor);
+                return A.F.CreateColor(m_polygon.FillColor);
             }
             set
             {
                 CheckAccessRights(ImGearARTAccessRights.Edit);
-                XML.ImGearARTXMLrgb newRGB = ArtXmlConverter.ToXmlRgb(value);
+                XML.ImGearARTXMLrgb newRGB = A.F.CreateXMLrgb(value);
                 object newFillColor = m_polygon.FillColor;
 
                 // This is a reference comparison against a freshly converted object, so in
@@ -472,7 +472,7 @@ namespace ImageGear.ART
                 CheckAccessRights(ImGearARTAccessRights.View);
                 // Each read gives a new wrapper that is hooked to this mark, so edits to its
                 // properties flag the border as changed and notify listeners.
-                ImGearARTBorder border = ArtXmlConverter.ToBorder(m_polygon.Border);
+                ImGearARTBorder border = A.F.CreateBorder(m_polygon.Border);
                 if (null != border)
                 {
                     border.PropertyChanged += new System.ComponentModel.PropertyChangedEventHandler(this.border_PropertyChanged);
@@ -558,7 +558,7 @@ namespace ImageGear.ART
 
         internal override void WriteToXml(ImGearARTMarkInfo aOutBO)
         {
-            aOutBO.Bounds = ArtXmlConverter.ToRectangle(m_polygon.Bounds);
+            aOutBO.Bounds = A.F.CreateRect(m_polygon.Bounds);
             // When there is both a fill and a border, the fill colour overwrites the border
             // colour, because the legacy format keeps a single colour.
             if (this.Border != null)
@@ -747,7 +747,7 @@ namespace ImageGear.ART
             Point[] points = new Point[m_polygon.Points.Length + 1];
             for (int index = 0; index < m_polygon.Points.Length; ++index)
             {
-                ImGearPoint pt = ArtXmlConverter.ToPoint(m_polygon.Points[index].X, m_polygon.Points[index].Y);
+                ImGearPoint pt = A.F.CreatePoint(m_polygon.Points[index].X, m_polygon.Points[index].Y);
                 points[index] = GetRenderedPoint(aPC.PageRenderer, aPointBase, pt);
             }
             // The first point is repeated at the end so that DrawLines closes the outline.
@@ -884,7 +884,7 @@ namespace ImageGear.ART
             {
                 // The stored bounds are brought into line with the current points before the data
                 // is saved.
-                m_polygon.Bounds = ArtXmlConverter.ToXmlRectangle(this.Bounds);
+                m_polygon.Bounds = A.F.CreateXMLRect(this.Bounds);
             }
             if (m_polygon != null && m_polygon.Mark != null)
             {
@@ -962,8 +962,8 @@ namespace ImageGear.ART
             // alone. WriteBuffer recomputes the bounds later.
             for (int i = 0; i < m_polygon.Points.Length; ++i)
             {
-                ImGearPoint center2 = ImGearARTMark.RotatePoint(center, ArtXmlConverter.ToPoint(m_polygon.Points[i]), rotationAngle);
-                m_polygon.Points[i] = ArtXmlConverter.ToXmlPoint(center2);
+                ImGearPoint center2 = ImGearARTMark.RotatePoint(center, A.F.CreatePoint(m_polygon.Points[i]), rotationAngle);
+                m_polygon.Points[i] = A.F.CreateXMLpoint(center2);
             }
 
             A.IPolygonMarkChangeTracker internalData = m_polygon.Mark.InternalData as A.IPolygonMarkChangeTracker;
@@ -982,8 +982,8 @@ namespace ImageGear.ART
         {
             for (int i = 0; i < m_polygon.Points.Length; ++i)
             {
-                ImGearPoint center2 = ImGearARTMark.FlipPoint(center, ArtXmlConverter.ToPoint(m_polygon.Points[i]), flipMode);
-                m_polygon.Points[i] = ArtXmlConverter.ToXmlPoint(center2);
+                ImGearPoint center2 = ImGearARTMark.FlipPoint(center, A.F.CreatePoint(m_polygon.Points[i]), flipMode);
+                m_polygon.Points[i] = A.F.CreateXMLpoint(center2);
             }
 
             A.IPolygonMarkChangeTracker internalData = m_polygon.Mark.InternalData as A.IPolygonMarkChangeTracker;
@@ -1006,7 +1006,7 @@ namespace ImageGear.ART
             for (int i = 0; i < m_polygon.Points.Length; ++i)
             {
                 // SetPoint checks Resize rights and raises PointChanged for each point.
-                this.SetPoint(i, ImGearARTMark.ScalePoint(ArtXmlConverter.ToPoint(m_polygon.Points[i]), scaleX, scaleY));
+                this.SetPoint(i, ImGearARTMark.ScalePoint(A.F.CreatePoint(m_polygon.Points[i]), scaleX, scaleY));
             }
             if (m_polygon.Border != null)
             {

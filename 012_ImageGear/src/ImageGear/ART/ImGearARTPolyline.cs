@@ -139,7 +139,7 @@ namespace ImageGear.ART {
         }
 
 
-        private ImGearARTPolylineXML _polyline = ImGearARTUTConvert.CreatePolyline();
+        private ImGearARTPolylineXML _polyline = A.F.CreateXMLpolyline();
 
 
         /// <summary>
@@ -166,10 +166,10 @@ namespace ImageGear.ART {
         internal ImGearARTPolyline(ImGearARTMarkInfo userData)
             : base(ImGearARTMarkType.POLYLINE) {
 
-            _polyline.Bounds = ImGearARTUTConvert.ToImGearARTXMLrect(userData.Rectangle);
+            _polyline.Bounds = A.F.CreateXMLRect(userData.Rectangle);
             _polyline.Points = new ImGearARTXMLpoint[2];
-            _polyline.Points[0] = ImGearARTUTConvert.CreateImGearARTXMLpoint();
-            _polyline.Points[1] = ImGearARTUTConvert.CreateImGearARTXMLpoint();
+            _polyline.Points[0] = A.F.CreateXMLpoint();
+            _polyline.Points[1] = A.F.CreateXMLpoint();
             this.Color = this.HeadFillColor = userData.Color;
             this.Width = userData.Width;
             this.Style = (ImGearARTPenStyle)userData.Style;
@@ -212,10 +212,10 @@ namespace ImageGear.ART {
             _polyline.Points = new ImGearARTXMLpoint[points.Length];
             ImGearRectangle rect = new ImGearRectangle(points[0].X, points[0].Y, 0, 0);
             for (int i = 0; i < points.Length; i++) {
-                _polyline.Points[i] = ImGearARTUTConvert.ToImGearARTXMLpoint(points[i]);
+                _polyline.Points[i] = A.F.CreateXMLpoint(points[i]);
                 rect.Join(points[i]);
             }
-            _polyline.Bounds = ImGearARTUTConvert.ToImGearARTXMLrect(rect);
+            _polyline.Bounds = A.F.CreateXMLRect(rect);
             if (IsLegacyAppearanceModeEnabled) {
                 this.CapStyle = ImGearARTCapStyle.Round;
                 this.JoinStyle = ImGearARTJoinStyle.Round;
@@ -239,10 +239,10 @@ namespace ImageGear.ART {
             _polyline.Points = new ImGearARTXMLpoint[points.Length];
             ImGearRectangle rect = new ImGearRectangle(points[0].X, points[0].Y, 0, 0);
             for (int i = 0; i < points.Length; i++) {
-                _polyline.Points[i] = ImGearARTUTConvert.ToImGearARTXMLpoint(points[i]);
+                _polyline.Points[i] = A.F.CreateXMLpoint(points[i]);
                 rect.Join(points[i]);
             }
-            _polyline.Bounds = ImGearARTUTConvert.ToImGearARTXMLrect(rect);
+            _polyline.Bounds = A.F.CreateXMLRect(rect);
             this.Color = this.HeadFillColor = color;
             this.Style = style;
             this.Width = width;
@@ -284,10 +284,10 @@ namespace ImageGear.ART {
             _polyline.Points = new ImGearARTXMLpoint[points.Length];
             ImGearRectangle rect = new ImGearRectangle(points[0].X, points[0].Y, 0, 0);
             for (int i = 0; i < points.Length; i++) {
-                _polyline.Points[i] = ImGearARTUTConvert.ToImGearARTXMLpoint(points[i]);
+                _polyline.Points[i] = A.F.CreateXMLpoint(points[i]);
                 rect.Join(points[i]);
             }
-            _polyline.Bounds = ImGearARTUTConvert.ToImGearARTXMLrect(rect);
+            _polyline.Bounds = A.F.CreateXMLRect(rect);
             if (IsLegacyAppearanceModeEnabled) {
                 this.CapStyle = ImGearARTCapStyle.Round;
                 this.JoinStyle = ImGearARTJoinStyle.Round;
@@ -426,7 +426,7 @@ namespace ImageGear.ART {
         /// <seealso cref="ImGearARTPolyline.SetPoint"/>
         public ImGearPoint GetPoint(int index) {
             DoValidate(ImGearARTAccessRights.View);
-            return ImGearARTUTConvert.ToImGearPoint(_polyline.Points[index]);
+            return A.F.CreatePoint(_polyline.Points[index]);
         }
 
 
@@ -448,7 +448,7 @@ namespace ImageGear.ART {
 
             ImGearPoint oldPoint = this.GetPoint(index);
 
-            _polyline.Points[index] = ImGearARTUTConvert.ToImGearARTXMLpoint(point);
+            _polyline.Points[index] = A.F.CreateXMLpoint(point);
 
             A.IPolylineMarkChangeTracker ud = _polyline.Mark.InternalData as A.IPolylineMarkChangeTracker;
             if (ud != null) {
@@ -471,7 +471,7 @@ namespace ImageGear.ART {
                 DoValidate(ImGearARTAccessRights.View);
                 ImGearPoint[] points = new ImGearPoint[this.NumberOfPoints];
                 for (int i = 0; i < points.GetLength(0); i++) {
-                    points[i] = ImGearARTUTConvert.ToImGearPoint(_polyline.Points[i].X, _polyline.Points[i].Y);
+                    points[i] = A.F.CreatePoint(_polyline.Points[i].X, _polyline.Points[i].Y);
                 }
                 return points;
             }
@@ -486,7 +486,7 @@ namespace ImageGear.ART {
             DoValidate(ImGearARTAccessRights.Edit);
 
             Array.Resize(ref _polyline.Points, NumberOfPoints + 1);
-            _polyline.Points[NumberOfPoints - 1] = ImGearARTUTConvert.ToImGearARTXMLpoint(point);
+            _polyline.Points[NumberOfPoints - 1] = A.F.CreateXMLpoint(point);
 
             A.IPolylineMarkChangeTracker ud = _polyline.Mark.InternalData as A.IPolylineMarkChangeTracker;
             if (ud != null) {
@@ -522,7 +522,7 @@ namespace ImageGear.ART {
 
             ImGearPoint[] removedPoints = new ImGearPoint[count];
             for (int i = 0; i < count; i++) {
-                removedPoints[i] = ImGearARTUTConvert.ToImGearPoint(_polyline.Points[i + index]);
+                removedPoints[i] = A.F.CreatePoint(_polyline.Points[i + index]);
             }
             _polyline.Points = newPoints;
 
@@ -560,12 +560,12 @@ namespace ImageGear.ART {
         public IImGearRGBQuad Color {
             get {
                 this.DoValidate(ImGearARTAccessRights.View);
-                return ImGearARTUTConvert.ToImGearRGBQuad(_polyline.Line.Color);
+                return A.F.CreateColor(_polyline.Line.Color);
             }
 
             set {
                 this.DoValidate(ImGearARTAccessRights.Edit);
-                ImGearARTXMLrgb newColor = ImGearARTUTConvert.ToImGearARTXMLRGB(value);
+                ImGearARTXMLrgb newColor = A.F.CreateXMLrgb(value);
 
                 if (_polyline.Line.Color != newColor) {
                     IImGearRGBQuad oldValue = this.Color;
@@ -640,12 +640,12 @@ namespace ImageGear.ART {
         public IImGearRGBQuad HeadFillColor {
             get {
                 this.DoValidate(ImGearARTAccessRights.View);
-                return ImGearARTUTConvert.ToImGearRGBQuad(_polyline.FillColor);
+                return A.F.CreateColor(_polyline.FillColor);
             }
 
             set {
                 this.DoValidate(ImGearARTAccessRights.Edit);
-                ImGearARTXMLrgb newColor = ImGearARTUTConvert.ToImGearARTXMLRGB(value);
+                ImGearARTXMLrgb newColor = A.F.CreateXMLrgb(value);
 
                 if (_polyline.FillColor != newColor) {
                     IImGearRGBQuad oldValue = this.HeadFillColor;
@@ -927,7 +927,7 @@ namespace ImageGear.ART {
         /// <param name="widget">
         /// </param>
         internal override void WriteToXml(ImGearARTMarkInfo widget) {
-            widget.Rectangle = ImGearARTUTConvert.ToImGearRectangle(_polyline.Bounds);
+            widget.Rectangle = A.F.CreateRect(_polyline.Bounds);
             widget.Color = new ImGearRGBQuad(this.Color);
             widget.Width = this.Width;
             widget.Style = (int)this.Style;
@@ -1061,8 +1061,8 @@ namespace ImageGear.ART {
             
             System.Drawing.Point[] skipVertex = new System.Drawing.Point[Polyline.Points.Length];
             for (int i = 0; i < (Polyline.Points.Length - 1); i++) {
-                ImGearPoint startpt = ImGearARTUTConvert.ToImGearPoint(Polyline.Points[i].X, Polyline.Points[i].Y);
-                ImGearPoint endpt = ImGearARTUTConvert.ToImGearPoint(Polyline.Points[i + 1].X, Polyline.Points[i + 1].Y);
+                ImGearPoint startpt = A.F.CreatePoint(Polyline.Points[i].X, Polyline.Points[i].Y);
+                ImGearPoint endpt = A.F.CreatePoint(Polyline.Points[i + 1].X, Polyline.Points[i + 1].Y);
                 skipVertex[i] = ConvertWithOffset(rp.DPI, renderingOffset, startpt);
                 skipVertex[i + 1] = ConvertWithOffset(rp.DPI, renderingOffset, endpt);
             }
@@ -1203,8 +1203,8 @@ namespace ImageGear.ART {
         /// <seealso cref="OnMarkRotated"/>
         public override void Rotate(ImGearPoint center, ImGearRotationValues rotationAngle) {
             for (int i = 0; i < Polyline.Points.Length; i++) {
-                ImGearPoint point = ImGearARTMark.GetRotatePoint(center, ImGearARTUTConvert.ToImGearPoint(Polyline.Points[i]), rotationAngle);
-                Polyline.Points[i] = ImGearARTUTConvert.ToImGearARTXMLpoint(point);
+                ImGearPoint point = ImGearARTMark.GetRotatePoint(center, A.F.CreatePoint(Polyline.Points[i]), rotationAngle);
+                Polyline.Points[i] = A.F.CreateXMLpoint(point);
             }
 
             A.IPolylineMarkChangeTracker ud = _polyline.Mark.InternalData as A.IPolylineMarkChangeTracker;
@@ -1224,8 +1224,8 @@ namespace ImageGear.ART {
         /// <seealso cref="OnMarkFlipped"/>
         public override void Flip(ImGearPoint center, ImGearFlipModes flipMode) {
             for (int i = 0; i < Polyline.Points.Length; i++) {
-                ImGearPoint point = ImGearARTMark.GetFlipPoint(center, ImGearARTUTConvert.ToImGearPoint(Polyline.Points[i]), flipMode);
-                Polyline.Points[i] = ImGearARTUTConvert.ToImGearARTXMLpoint(point);
+                ImGearPoint point = ImGearARTMark.GetFlipPoint(center, A.F.CreatePoint(Polyline.Points[i]), flipMode);
+                Polyline.Points[i] = A.F.CreateXMLpoint(point);
             }
             A.IPolylineMarkChangeTracker ud = _polyline.Mark.InternalData as A.IPolylineMarkChangeTracker;
             if (ud != null) {
@@ -1245,7 +1245,7 @@ namespace ImageGear.ART {
         public override void Scale(double scaleX, double scaleY) {
             bool resize = this.ScalingOnResize;
             for (int i = 0; i < Polyline.Points.Length; i++) {
-                ImGearPoint point = ImGearARTUTConvert.ToImGearPoint(Polyline.Points[i]);
+                ImGearPoint point = A.F.CreatePoint(Polyline.Points[i]);
                 this.SetPoint(i, ImGearARTMark.GetScalePoint(point, scaleX, scaleY));
             }
             if (Polyline.StartHead != null) {
@@ -1302,7 +1302,7 @@ namespace ImageGear.ART {
 
         internal override void ResetState() {
             if (_polyline != null) {
-                _polyline.Bounds = ImGearARTUTConvert.ToImGearARTXMLrect(this.Bounds);
+                _polyline.Bounds = A.F.CreateXMLRect(this.Bounds);
             }
             if (_polyline != null) {
                 if (_polyline.Mark != null) {

@@ -26,12 +26,12 @@ namespace ImageGear.ART
 
 		#region Public MTAG's
 
-		ImGearARTPopupTextXML m_xmlObject = ImGearARTXMLConverter.CreatePopupTextXML();
+		ImGearARTPopupTextXML m_xmlObject = A.F.CreateXMLpopup();
 
 		public ImGearARTPopupText(IImGearRectangle rect, string text, IImGearRGBQuad textColor)
 			: base(ImGearARTMarkType.POPUPTEXT)
 		{
-			m_xmlObject.Bounds = ImGearARTXMLConverter.GetXMLRect(rect);
+			m_xmlObject.Bounds = A.F.CreateXMLRect(rect);
 			TextColor = textColor;
 			Text = text;
 			if (TextType == ImGearARTTextType.FILE_NAME)
@@ -43,7 +43,7 @@ namespace ImageGear.ART
 								int opacity, string fontName, float fontSize, ImGearARTFontStyles fontStyle, ImGearARTPin pin, ImGearARTCallout callout)
 			: base(ImGearARTMarkType.POPUPTEXT)
 		{
-			m_xmlObject.Bounds = ImGearARTXMLConverter.GetXMLRect(rect);
+			m_xmlObject.Bounds = A.F.CreateXMLRect(rect);
 			TextColor = textColor;
 			Text = text;
 			TextType = textType;
@@ -376,12 +376,12 @@ namespace ImageGear.ART
 			get
 			{
 				CheckAccessRights(ImGearARTAccessRights.View);
-				return ImGearARTXMLConverter.GetImGearRGBQuad( m_xmlObject.TextColor );
+				return A.F.CreateColor( m_xmlObject.TextColor );
 			}
 			set
 			{
 				CheckAccessRights(ImGearARTAccessRights.Edit);
-				ImGearARTXMLrgb tc = ImGearARTXMLConverter.GetXMLrgb(value);
+				ImGearARTXMLrgb tc = A.F.CreateXMLrgb(value);
 				if (m_xmlObject.TextColor != tc)
 				{
 					IImGearRGBQuad oldVal = TextColor;
@@ -396,7 +396,7 @@ namespace ImageGear.ART
 			get
 			{
 				CheckAccessRights(ImGearARTAccessRights.View);
-				return ImGearARTXMLConverter.GetRectangle(m_xmlObject.Bounds);
+				return A.F.CreateRect(m_xmlObject.Bounds);
 			}
 		}
 
@@ -405,12 +405,12 @@ namespace ImageGear.ART
 			get
 			{
 				CheckAccessRights(ImGearARTAccessRights.View);
-				return ImGearARTXMLConverter.GetImGearRGBQuad(m_xmlObject.FillColor);
+				return A.F.CreateColor(m_xmlObject.FillColor);
 			}
 			set
 			{
 				CheckAccessRights(ImGearARTAccessRights.Edit);
-				ImGearARTXMLrgb tc = ImGearARTXMLConverter.GetXMLrgb(value);
+				ImGearARTXMLrgb tc = A.F.CreateXMLrgb(value);
 				if (m_xmlObject.FillColor != tc)
 				{
 					IImGearRGBQuad oldVal = FillColor;
@@ -425,7 +425,7 @@ namespace ImageGear.ART
 			get
 			{
 				CheckAccessRights(ImGearARTAccessRights.View);
-				ImGearARTBorder retVal = ImGearARTXMLConverter.GetBorder(m_xmlObject.Border);
+				ImGearARTBorder retVal = A.F.CreateBorder(m_xmlObject.Border);
 				if (retVal != null)
 				{
 					retVal.PropertyChanged += new System.ComponentModel.PropertyChangedEventHandler(Border_PropertyChanged);
@@ -623,7 +623,7 @@ namespace ImageGear.ART
 		#region Internal MTAG's
 		internal override void WriteToXml(ImGearARTMarkInfo context)
 		{
-			context.Rectangle = ImGearARTXMLConverter.GetRectangle(m_xmlObject.Bounds);
+			context.Rectangle = A.F.CreateRect(m_xmlObject.Bounds);
 			context.BorderColor = new ImGearRGBQuad(TextColor);
 			if (Border != null)
 			{
@@ -632,7 +632,7 @@ namespace ImageGear.ART
 			}
 			if (Opacity < 255)
 				context.OpacityEnable = 1;
-			ImGearARTXMLConverter.GetXMLrgbFont(m_xmlObject.Font, context);
+			A.F.ConvertXMLFontToExFontLOGFONT(m_xmlObject.Font, context);
 
 			ImGearARTPageProps pageProps = new ImGearARTPageProps();
 			pageProps.Text = this.Text;
@@ -927,7 +927,7 @@ namespace ImageGear.ART
 
 		public override void Rotate(ImGearPoint center, ImGearRotationValues rotationAngle)
 		{
-			ImGearRectangle bounds = ImGearARTXMLConverter.GetRectangle(m_xmlObject.Bounds);
+			ImGearRectangle bounds = A.F.CreateRect(m_xmlObject.Bounds);
 			ImGearPoint anchor = new ImGearPoint(m_xmlObject.Bounds.X + m_xmlObject.AnchorX, m_xmlObject.Bounds.Y + m_xmlObject.AnchorY);
 
 			bounds = ImGearARTMark.RotateRectangle(center, bounds, rotationAngle);
@@ -952,7 +952,7 @@ namespace ImageGear.ART
 
 		public override void Flip(ImGearPoint center, ImGearFlipModes flipMode)
 		{
-			ImGearRectangle bounds = ImGearARTXMLConverter.GetRectangle(m_xmlObject.Bounds);
+			ImGearRectangle bounds = A.F.CreateRect(m_xmlObject.Bounds);
 			ImGearPoint anchor = new ImGearPoint(m_xmlObject.Bounds.X + m_xmlObject.AnchorX, m_xmlObject.Bounds.Y + m_xmlObject.AnchorY);
 
 			bounds = ImGearARTMark.FlipRectangle(center, bounds, flipMode);
@@ -979,7 +979,7 @@ namespace ImageGear.ART
 		{
 			bool textDialogVisible = IsTextDialogVisible();
 
-			ImGearRectangle bounds = ImGearARTXMLConverter.GetRectangle(m_xmlObject.Bounds);
+			ImGearRectangle bounds = A.F.CreateRect(m_xmlObject.Bounds);
 
 			bounds = ImGearARTMark.ScaleRectangle(bounds, scaleX, scaleY);
 

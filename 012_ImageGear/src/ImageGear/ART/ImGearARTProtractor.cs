@@ -54,7 +54,7 @@ namespace ImageGear.ART
     {
 
 
-        private ImGearARTProtractorXML m_xmlProtractor = ImGearARTMarkXMLUtil.CreateProtractorXML();
+        private ImGearARTProtractorXML m_xmlProtractor = A.F.CreateXMLprotractor();
 
         internal ImGearARTProtractor(ImGearARTProtractorXML protractorXML)
             : base(ImGearARTMarkType.PROTRACTOR)
@@ -73,7 +73,7 @@ namespace ImageGear.ART
             : base(ImGearARTMarkType.PROTRACTOR)
         {
 
-            m_xmlProtractor.Bounds = ImGearARTMarkXMLUtil.GetXMLRecFromRec(arcMark.Rectangle);
+            m_xmlProtractor.Bounds = A.F.CreateXMLRect(arcMark.Rectangle);
             Color = arcMark.Color;
             StartPoint = new ImGearPoint(m_xmlProtractor.Bounds.X, m_xmlProtractor.Bounds.Y);
             HeadPoint = StartPoint;
@@ -122,7 +122,7 @@ namespace ImageGear.ART
                 }
             }
 
-            m_xmlProtractor.Font = ImGearARTMarkXMLUtil.ExportMarkFont(arcMark);
+            m_xmlProtractor.Font = A.F.CreateXMLfont(arcMark);
 
         }
 
@@ -152,7 +152,7 @@ namespace ImageGear.ART
             ImGearRectangle rectangle = new ImGearRectangle(startPoint, endPoint);
             rectangle.Join(headPoint);
 
-            m_xmlProtractor.Bounds = ImGearARTMarkXMLUtil.GetXMLRecFromRec(rectangle);
+            m_xmlProtractor.Bounds = A.F.CreateXMLRect(rectangle);
         }
 
         /// <summary>
@@ -192,7 +192,7 @@ namespace ImageGear.ART
             ImGearRectangle rectangle = new ImGearRectangle(startPoint, endPoint);
             rectangle.Join(headPoint);
 
-            m_xmlProtractor.Bounds = ImGearARTMarkXMLUtil.GetXMLRecFromRec(rectangle);
+            m_xmlProtractor.Bounds = A.F.CreateXMLRect(rectangle);
         }
 
         /// <summary>
@@ -286,12 +286,12 @@ namespace ImageGear.ART
             get
             {
                 CheckAccess(ImGearARTAccessRights.View);
-                return ImGearARTMarkXMLUtil.ExportPoint(m_xmlProtractor.Points[0]);
+                return A.F.CreatePoint(m_xmlProtractor.Points[0]);
             }
             set
             {
                 CheckAccess(ImGearARTAccessRights.Resize);
-                ImGearARTXMLpoint newPoint = ImGearARTMarkXMLUtil.GetARTPoint(value);
+                ImGearARTXMLpoint newPoint = A.F.CreateXMLpoint(value);
                 // Points are compared as XML point objects. The point setters need Resize access,
                 // not Edit.
                 if (m_xmlProtractor.Points[0] != newPoint)
@@ -312,12 +312,12 @@ namespace ImageGear.ART
             get
             {
                 CheckAccess(ImGearARTAccessRights.View);
-                return ImGearARTMarkXMLUtil.ExportPoint(m_xmlProtractor.Points[1]);
+                return A.F.CreatePoint(m_xmlProtractor.Points[1]);
             }
             set
             {
                 CheckAccess(ImGearARTAccessRights.Resize);
-                ImGearARTXMLpoint newPoint = ImGearARTMarkXMLUtil.GetARTPoint(value);
+                ImGearARTXMLpoint newPoint = A.F.CreateXMLpoint(value);
                 if (m_xmlProtractor.Points[1] != newPoint)
                 {
                     ImGearPoint oldHeadPoint = HeadPoint;
@@ -336,12 +336,12 @@ namespace ImageGear.ART
             get
             {
                 CheckAccess(ImGearARTAccessRights.View);
-                return ImGearARTMarkXMLUtil.ExportPoint(m_xmlProtractor.Points[2]);
+                return A.F.CreatePoint(m_xmlProtractor.Points[2]);
             }
             set
             {
                 CheckAccess(ImGearARTAccessRights.Resize);
-                ImGearARTXMLpoint newPoint = ImGearARTMarkXMLUtil.GetARTPoint(value);
+                ImGearARTXMLpoint newPoint = A.F.CreateXMLpoint(value);
                 if (m_xmlProtractor.Points[2] != newPoint)
                 {
                     ImGearPoint oldEndPoint = EndPoint;
@@ -359,12 +359,12 @@ namespace ImageGear.ART
             get
             {
                 CheckAccess(ImGearARTAccessRights.View);
-                return ImGearARTMarkXMLUtil.ExportRGB(m_xmlProtractor.Line.Color);
+                return A.F.CreateColor(m_xmlProtractor.Line.Color);
             }
             set
             {
                 CheckAccess(ImGearARTAccessRights.Edit);
-                ImGearARTXMLrgb newColor = ImGearARTMarkXMLUtil.GetARTRGB(value);
+                ImGearARTXMLrgb newColor = A.F.CreateXMLrgb(value);
                 if (m_xmlProtractor.Line.Color != newColor)
                 {
                     IImGearRGBQuad oldColor = Color;
@@ -749,7 +749,7 @@ namespace ImageGear.ART
         /// </summary>
         internal override void WriteToXml(ImGearARTMarkInfo arcMark)
         {
-            arcMark.Rectangle = ImGearARTMarkXMLUtil.CreateImGearRectangle(m_xmlProtractor.Bounds);
+            arcMark.Rectangle = A.F.CreateRect(m_xmlProtractor.Bounds);
             arcMark.Color = new ImGearRGBQuad(Color);
             arcMark.LineStyle.LineWidth = Width;
             arcMark.LineStyle.LineStyle = (int)Style;
@@ -777,7 +777,7 @@ namespace ImageGear.ART
             protractorDataBlock.Precision = Precision;
             arcMark.AddData(ARTConstants.PROTRACTOR_DATA_BLOCK_TYPE, protractorDataBlock);
 
-            ImGearARTMarkXMLUtil.ExportMarkFont(m_xmlProtractor.Font, arcMark);
+            A.F.CreateXMLfont(m_xmlProtractor.Font, arcMark);
 
         }
 
@@ -1365,9 +1365,9 @@ namespace ImageGear.ART
         public override void Rotate(ImGearPoint center, ImGearRotationValues rotationAngle)
         {
             FixXML();
-            StartPoint = RotatePoint(center, ImGearARTMarkXMLUtil.ExportPoint(m_xmlProtractor.Points[0]), rotationAngle);
-            HeadPoint = RotatePoint(center, ImGearARTMarkXMLUtil.ExportPoint(m_xmlProtractor.Points[1]), rotationAngle);
-            EndPoint = RotatePoint(center, ImGearARTMarkXMLUtil.ExportPoint(m_xmlProtractor.Points[2]), rotationAngle);
+            StartPoint = RotatePoint(center, A.F.CreatePoint(m_xmlProtractor.Points[0]), rotationAngle);
+            HeadPoint = RotatePoint(center, A.F.CreatePoint(m_xmlProtractor.Points[1]), rotationAngle);
+            EndPoint = RotatePoint(center, A.F.CreatePoint(m_xmlProtractor.Points[2]), rotationAngle);
 
             bool forceBoundsCheck = Refreshup();
             OnMarkRotated(center, rotationAngle);
@@ -1382,9 +1382,9 @@ namespace ImageGear.ART
         public override void Flip(ImGearPoint center, ImGearFlipModes flipMode)
         {
             bool isRenderOnlyMark1 = FixXML();
-            StartPoint = FlipPoint(center, ImGearARTMarkXMLUtil.ExportPoint(m_xmlProtractor.Points[0]), flipMode);
-            HeadPoint = FlipPoint(center, ImGearARTMarkXMLUtil.ExportPoint(m_xmlProtractor.Points[1]), flipMode);
-            EndPoint = FlipPoint(center, ImGearARTMarkXMLUtil.ExportPoint(m_xmlProtractor.Points[2]), flipMode);
+            StartPoint = FlipPoint(center, A.F.CreatePoint(m_xmlProtractor.Points[0]), flipMode);
+            HeadPoint = FlipPoint(center, A.F.CreatePoint(m_xmlProtractor.Points[1]), flipMode);
+            EndPoint = FlipPoint(center, A.F.CreatePoint(m_xmlProtractor.Points[2]), flipMode);
             bool forceBoundsCheck = Refreshup();
 
             OnMarkFlipped(center, flipMode);
@@ -1399,9 +1399,9 @@ namespace ImageGear.ART
         public override void Scale(double scaleX, double scaleY)
         {
             bool isRenderOnlyMark1 = FixSubMarks();
-            StartPoint = ScalePoint(ImGearARTMarkXMLUtil.ExportPoint(m_xmlProtractor.Points[0]), scaleX, scaleY);
-            HeadPoint = ScalePoint(ImGearARTMarkXMLUtil.ExportPoint(m_xmlProtractor.Points[1]), scaleX, scaleY);
-            EndPoint = ScalePoint(ImGearARTMarkXMLUtil.ExportPoint(m_xmlProtractor.Points[2]), scaleX, scaleY);
+            StartPoint = ScalePoint(A.F.CreatePoint(m_xmlProtractor.Points[0]), scaleX, scaleY);
+            HeadPoint = ScalePoint(A.F.CreatePoint(m_xmlProtractor.Points[1]), scaleX, scaleY);
+            EndPoint = ScalePoint(A.F.CreatePoint(m_xmlProtractor.Points[2]), scaleX, scaleY);
             // The arc radius, font size and line width scale with the points, so the mark keeps
             // its look at the new size.
             ArcRadius = ScaleValue(m_xmlProtractor.ArcRadisus, scaleX, scaleY);
@@ -1595,7 +1595,7 @@ namespace ImageGear.ART
             {
                 if (m_xmlProtractor.Points[0] != null && m_xmlProtractor.Points[1] != null && m_xmlProtractor.Points[2] != null)
                 {
-                    m_xmlProtractor.Bounds = ImGearARTMarkXMLUtil.GetXMLRecFromRec(Bounds);
+                    m_xmlProtractor.Bounds = A.F.CreateXMLRect(Bounds);
                 }
             }
 

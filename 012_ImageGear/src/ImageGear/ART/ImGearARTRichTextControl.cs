@@ -112,7 +112,7 @@ namespace ImageGear.ART
 		{
 			// Info must exist before the TextChanged handler can fire, since that handler writes
 			// into Info.RTF.
-			Info = ARTUtil.CreateRichTextXML();
+			Info = A.F.CreateXMLrichText();
 			TextChanged += new EventHandler(richTextBox_TextChanged);
 			this.BackColor = System.Drawing.Color.White;
 			Font = new System.Drawing.Font(ImGearDynamicString.GetString(ImGearARTDString.DIDefaultFontName), 11);
