@@ -98,10 +98,10 @@ namespace ImageGear.ART
 			ImGearRectangle bounds = new ImGearRectangle(points[0].X, points[0].Y, 0, 0);
 			for (int i = 0; i < points.Length; ++i)
 			{
-				_polyRuler.Points[i] = ImGearARTXML.Convert(points[i]);
+				_polyRuler.Points[i] = A.F.CreateXMLpoint(points[i]);
 				bounds.Join(points[i]);
 			}
-			_polyRuler.Bounds = ImGearARTXML.Convert(bounds);
+			_polyRuler.Bounds = A.F.CreateXMLRect(bounds);
 
 			Color = color;
 			// The label defaults to the resource string. The XML-data constructor keeps whatever
@@ -123,10 +123,10 @@ namespace ImageGear.ART
 			ImGearRectangle bounds = new ImGearRectangle(points[0].X, points[0].Y, 0, 0);
 			for (int i = 0; i < points.Length; ++i)
 			{
-				_polyRuler.Points[i] = ImGearARTXML.Convert(points[i]);
+				_polyRuler.Points[i] = A.F.CreateXMLpoint(points[i]);
 				bounds.Join(points[i]);
 			}
-			_polyRuler.Bounds = ImGearARTXML.Convert(bounds);
+			_polyRuler.Bounds = A.F.CreateXMLRect(bounds);
 
 			Color = color;
 			Label = ImGearRes.GetString(ImGearResID.ARTPOLYRULERLABEL);
@@ -171,10 +171,10 @@ namespace ImageGear.ART
 			ImGearRectangle bounds = new ImGearRectangle(points[0].X, points[0].Y, 0, 0);
 			for (int i = 0; i < points.Length; ++i)
 			{
-				_polyRuler.Points[i] = ImGearARTXML.Convert(points[i]);
+				_polyRuler.Points[i] = A.F.CreateXMLpoint(points[i]);
 				bounds.Join(points[i]);
 			}
-			_polyRuler.Bounds = ImGearARTXML.Convert(bounds);
+			_polyRuler.Bounds = A.F.CreateXMLRect(bounds);
 
 			Color = color;
 			Width = width;
@@ -284,7 +284,7 @@ namespace ImageGear.ART
 				ImGearPoint[] result = new ImGearPoint[NumberOfPoints];
 				for (int i = 0; i < result.GetLength(0); ++i)
 				{
-					result[i] = ImGearARTXML.Convert(_polyRuler.Points[i].X, _polyRuler.Points[i].Y);
+					result[i] = A.F.CreatePoint(_polyRuler.Points[i].X, _polyRuler.Points[i].Y);
 				}
 				return result;
 			}
@@ -302,7 +302,7 @@ namespace ImageGear.ART
 			// After the resize, NumberOfPoints already reports the new length, so NumberOfPoints -
 			// 1 is the freshly added slot.
 			Array.Resize(ref _polyRuler.Points, NumberOfPoints + 1);
-			_polyRuler.Points[NumberOfPoints - 1] = ImGearARTXML.Convert(point);
+			_polyRuler.Points[NumberOfPoints - 1] = A.F.CreateXMLpoint(point);
 
 			OnPointAdded(new ImGearARTMarkPointEventArgs(point, this));
 		}
@@ -340,7 +340,7 @@ namespace ImageGear.ART
 			ImGearPoint[] eventPoints = new ImGearPoint[count];
 			for (int i = 0; i < count; i++)
 			{
-				eventPoints[i] = ImGearARTXML.Convert(_polyRuler.Points[i + index]);
+				eventPoints[i] = A.F.CreatePoint(_polyRuler.Points[i + index]);
 			}
 			// Stored bounds are not touched here. The Bounds property recomputes from the points,
 			// and UpdateXmlBounds copies the result into the XML later.
@@ -381,13 +381,13 @@ namespace ImageGear.ART
 			get
 			{
 				CheckState(ImGearARTAccessRights.View);
-				return ImGearARTXML.Convert(_polyRuler.Line.Color);
+				return A.F.CreateColor(_polyRuler.Line.Color);
 			}
 			set
 			{
 				CheckState(ImGearARTAccessRights.Edit);
 
-				ImGearARTXMLrgb newColor = ImGearARTXML.Convert(value);
+				ImGearARTXMLrgb newColor = A.F.CreateXMLrgb(value);
 				// The comparison uses the converted XML color, so setting an equal color raises no
 				// event.
 				if (_polyRuler.Line.Color != newColor)
@@ -965,7 +965,7 @@ namespace ImageGear.ART
 		public ImGearPoint GetPoint(int index)
 		{
 			CheckState(ImGearARTAccessRights.View);
-			return ImGearARTXML.Convert(_polyRuler.Points[index]);
+			return A.F.CreatePoint(_polyRuler.Points[index]);
 		}
 
 		/// <summary>
@@ -978,7 +978,7 @@ namespace ImageGear.ART
 			CheckState(ImGearARTAccessRights.Resize);
 			ImGearPoint oldPoint = GetPoint(index);
 
-			_polyRuler.Points[index] = ImGearARTXML.Convert(point);
+			_polyRuler.Points[index] = A.F.CreateXMLpoint(point);
 			OnPointChanged(new ImGearARTPointEventArgs(index, oldPoint, point, this));
 		}
 		#endregion ImGearARTPolyRuler methods
@@ -1020,8 +1020,8 @@ namespace ImageGear.ART
 			{
 				// Each point is rotated about the same center, so the segment lengths are
 				// preserved.
-				ImGearPoint rotated = RotatePoint(center, ImGearARTXML.Convert(_polyRuler.Points[i]), rotationAngle);
-				_polyRuler.Points[i] = ImGearARTXML.Convert(rotated);
+				ImGearPoint rotated = RotatePoint(center, A.F.CreatePoint(_polyRuler.Points[i]), rotationAngle);
+				_polyRuler.Points[i] = A.F.CreateXMLpoint(rotated);
 			}
 
 			OnPropertyChanged(ImGearRes.GetString(ImGearResID.MARKPOINTS));
@@ -1038,8 +1038,8 @@ namespace ImageGear.ART
 			// flip each segment point
 			for (int i = 0; i < _polyRuler.Points.Length; i++)
 			{
-				ImGearPoint flipped = FlipPoint(center, ImGearARTXML.Convert(_polyRuler.Points[i]), flipMode);
-				_polyRuler.Points[i] = ImGearARTXML.Convert(flipped);
+				ImGearPoint flipped = FlipPoint(center, A.F.CreatePoint(_polyRuler.Points[i]), flipMode);
+				_polyRuler.Points[i] = A.F.CreateXMLpoint(flipped);
 			}
 
 			OnPropertyChanged(ImGearRes.GetString(ImGearResID.MARKPOINTS));
@@ -1060,7 +1060,7 @@ namespace ImageGear.ART
 			// scale each segment point
 			for (int i = 0; i < _polyRuler.Points.Length; i++)
 			{
-				SetPoint(i, ScalePoint(ImGearARTXML.Convert(_polyRuler.Points[i]), scaleX, scaleY));
+				SetPoint(i, ScalePoint(A.F.CreatePoint(_polyRuler.Points[i]), scaleX, scaleY));
 			}
 
 			// Tick lengths, font size and line width scale along with the points, so the mark
@@ -1307,8 +1307,8 @@ namespace ImageGear.ART
 			// single point the loop does not run.
 			for (int i = 0; i < this._polyRuler.Points.Length - 1; i++)
 			{
-				ImGearPoint point0 = ImGearARTXML.Convert(this._polyRuler.Points[i].X, this._polyRuler.Points[i].Y);
-				ImGearPoint point1 = ImGearARTXML.Convert(this._polyRuler.Points[i + 1].X, this._polyRuler.Points[i + 1].Y);
+				ImGearPoint point0 = A.F.CreatePoint(this._polyRuler.Points[i].X, this._polyRuler.Points[i].Y);
+				ImGearPoint point1 = A.F.CreatePoint(this._polyRuler.Points[i + 1].X, this._polyRuler.Points[i + 1].Y);
 				drawPoints[i] = TranslatePoint(renderParams.RenderParams, outputOffset, point0);
 				drawPoints[i + 1] = TranslatePoint(renderParams.RenderParams, outputOffset, point1);
 			}
@@ -1839,7 +1839,7 @@ namespace ImageGear.ART
 		{
 			if (_polyRuler != null)
 			{
-				_polyRuler.Bounds = ImGearARTXML.Convert(Bounds);
+				_polyRuler.Bounds = A.F.CreateXMLRect(Bounds);
 			}
 
 			if ((_polyRuler != null) && (_polyRuler.Mark != null))

@@ -58,7 +58,7 @@ namespace ImageGear.ART
 		internal ImGearARTRichText(ImGearARTMarkInfo data)
 		: base(ImGearARTMarkType.RICH_TEXT)
 		{
-			Info().Bounds = ARTUtil.Convert((IImGearRectangle)data.Bounds);
+			Info().Bounds = A.F.CreateXMLRect((IImGearRectangle)data.Bounds);
 			foreach (MarkProperty property in data.Properties)
 			{
 				if (property.Value is RichTextMarkData)
@@ -84,7 +84,7 @@ namespace ImageGear.ART
 		public ImGearARTRichText(IImGearRectangle rect, string richText)
 		: base(ImGearARTMarkType.RICH_TEXT)
 		{
-			Info().Bounds = ARTUtil.Convert(rect);
+			Info().Bounds = A.F.CreateXMLRect(rect);
 			SetRichTextProperty(richText);
 
 			if (IsLegacyAppearanceModeEnabled)
@@ -103,7 +103,7 @@ namespace ImageGear.ART
 						 ImGearARTBorder border, int opacity)
 			: base(ImGearARTMarkType.RICH_TEXT)
 		{
-			Info().Bounds = ARTUtil.Convert(rect);
+			Info().Bounds = A.F.CreateXMLRect(rect);
 			SetRichTextProperty(richText);
 			this.FillColor = fillColor;
 			this.Border = border;
@@ -330,7 +330,7 @@ namespace ImageGear.ART
 			get
 			{
 				SecureCall(ImGearARTAccessRights.View);
-				return ARTUtil.Convert(Info().Bounds);
+				return A.F.CreateRect(Info().Bounds);
 			}
 		}
 
@@ -409,7 +409,7 @@ namespace ImageGear.ART
 			get
 			{
 				SecureCall(ImGearARTAccessRights.View);
-				return ARTUtil.Convert(Info().FillColor);
+				return A.F.CreateColor(Info().FillColor);
 			}
 			set
 			{
@@ -431,7 +431,7 @@ namespace ImageGear.ART
 					if (m_richTextBox.BackColor != color)
 					{
 						IImGearRGBQuad fillColor = FillColor;
-						Info().FillColor = ARTUtil.Convert(value);
+						Info().FillColor = A.F.CreateXMLrgb(value);
 						m_richTextBox.BackColor = color;
 
 						A.IContentMarkChangeTracker markData = Info().Mark.InternalData as A.IContentMarkChangeTracker;
@@ -468,7 +468,7 @@ namespace ImageGear.ART
 				SecureCall(ImGearARTAccessRights.View);
 				// Each read returns a fresh wrapper with handlers attached. Edits made through it
 				// are forwarded as mark events only while it still wraps the stored border object.
-				ImGearARTBorder border = ARTUtil.Convert(Info().Border);
+				ImGearARTBorder border = A.F.CreateBorder(Info().Border);
 				if (border != null)
 				{
 					border.PropertyChanged += new System.ComponentModel.PropertyChangedEventHandler(OnBorderPropertyChanged);
@@ -536,7 +536,7 @@ namespace ImageGear.ART
 
         internal override void WriteToXml(ImGearARTMarkInfo internalData)
         {
-			internalData.Bounds = ARTUtil.Convert(Info().Bounds);
+			internalData.Bounds = A.F.CreateRect(Info().Bounds);
 
 			RichTextMarkData data = new RichTextMarkData();
 			data.RTF = m_richTextBox.Rtf;
@@ -760,7 +760,7 @@ namespace ImageGear.ART
 		/// <include file="ImGear.Doc.xml" path="ImGear/ImGearARTRichText/method[@name='Rotate']/*" />
 		public override void Rotate(ImGearPoint center, ImGearRotationValues rotationAngle)
 		{
-			ImGearRectangle ll_V_rect = ARTUtil.Convert(Info().Bounds);
+			ImGearRectangle ll_V_rect = A.F.CreateRect(Info().Bounds);
 			ll_V_rect = ImGearARTMark.Rotate(center, ll_V_rect, rotationAngle);
 
 			// Rotate and Flip both call DoRotate before assigning bounds and UndoDoFlip after
@@ -783,7 +783,7 @@ namespace ImageGear.ART
 		/// <include file="ImGear.Doc.xml" path="ImGear/ImGearARTRichText/method[@name='Flip']/*" />
 		public override void Flip(ImGearPoint center, ImGearFlipModes flipMode)
 		{
-			ImGearRectangle ll_V_rect = ARTUtil.Convert(Info().Bounds);
+			ImGearRectangle ll_V_rect = A.F.CreateRect(Info().Bounds);
 			ll_V_rect = ImGearARTMark.Flip(center, ll_V_rect, flipMode);
 
 			DoRotate();
@@ -807,7 +807,7 @@ namespace ImageGear.ART
 			// applies to the unflipped geometry.
 			bool ll_V_nVertFlipChanged = UndoFlip();
 
-			ImGearRectangle ll_V_rect = ARTUtil.Convert(Info().Bounds);
+			ImGearRectangle ll_V_rect = A.F.CreateRect(Info().Bounds);
 			ll_V_rect = ImGearARTMark.Scale(ll_V_rect, scaleX, scaleY);
 
 			this.X = ll_V_rect.Left;
