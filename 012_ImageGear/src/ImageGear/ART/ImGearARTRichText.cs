@@ -761,7 +761,7 @@ namespace ImageGear.ART
 		public override void Rotate(ImGearPoint center, ImGearRotationValues rotationAngle)
 		{
 			ImGearRectangle ll_V_rect = A.F.CreateRect(Info().Bounds);
-			ll_V_rect = ImGearARTMark.Rotate(center, ll_V_rect, rotationAngle);
+			ll_V_rect = ImGearARTMark.RotateRectangleCounterClockwise(center, ll_V_rect, rotationAngle);
 
 			// Rotate and Flip both call DoRotate before assigning bounds and UndoDoFlip after
 			// setting orientation. Bounds go through the property setters, so each changed value
@@ -773,7 +773,7 @@ namespace ImageGear.ART
 			this.Width = ll_V_rect.Width;
 			this.Height = ll_V_rect.Height;
 
-			this.Orientation = ImGearARTMark.Rotate((ImageGear.Core.ImGearOrientationModes)Info().Orientation, rotationAngle);
+			this.Orientation = ImGearARTMark.NextOrientationClockwise((ImageGear.Core.ImGearOrientationModes)Info().Orientation, rotationAngle);
 
 			bool ll_V_nVertFlipChanged = UndoDoFlip();
 
@@ -784,7 +784,7 @@ namespace ImageGear.ART
 		public override void Flip(ImGearPoint center, ImGearFlipModes flipMode)
 		{
 			ImGearRectangle ll_V_rect = A.F.CreateRect(Info().Bounds);
-			ll_V_rect = ImGearARTMark.Flip(center, ll_V_rect, flipMode);
+			ll_V_rect = ImGearARTMark.FlipRectangle(center, ll_V_rect, flipMode);
 
 			DoRotate();
 
@@ -793,7 +793,7 @@ namespace ImageGear.ART
 			this.Width = ll_V_rect.Width;
 			this.Height = ll_V_rect.Height;
 
-			this.Orientation = ImGearARTMark.Rotate((ImageGear.Core.ImGearOrientationModes)Info().Orientation, flipMode);
+			this.Orientation = ImGearARTMark.NextOrientationClockwise((ImageGear.Core.ImGearOrientationModes)Info().Orientation, flipMode);
 
 			UndoDoFlip();
 
@@ -808,7 +808,7 @@ namespace ImageGear.ART
 			bool ll_V_nVertFlipChanged = UndoFlip();
 
 			ImGearRectangle ll_V_rect = A.F.CreateRect(Info().Bounds);
-			ll_V_rect = ImGearARTMark.Scale(ll_V_rect, scaleX, scaleY);
+			ll_V_rect = ImGearARTMark.ScaleRectangle(ll_V_rect, scaleX, scaleY);
 
 			this.X = ll_V_rect.Left;
 			this.Y = ll_V_rect.Top;
@@ -819,7 +819,7 @@ namespace ImageGear.ART
 			{
 				// The border width is scaled along with the bounds through the wrapper, so its
 				// change handler raises a border event.
-				this.Border.Width = ImGearARTMark.Scale(Info().Border.Width, scaleX, scaleY);
+				this.Border.Width = ImGearARTMark.EnlargeLine(Info().Border.Width, scaleX, scaleY);
 			}
 			if (ll_V_nVertFlipChanged)
 			{
