@@ -29,7 +29,7 @@ namespace ImageGear.ART
 		/// </summary>
 		internal ImGearARTAudio(ImGearARTMarkInfo annot) : base(ImGearARTMarkType.AUDIO)
 		{
-			this.theOwner.Bounds = ImGearARTUtils.ConvertToRectangle(annot.rectangle);
+			this.theOwner.Bounds = A.F.CreateXMLRect(annot.rectangle);
 			// When more than one sound holder is present, the last one wins, because each
 			// assignment overwrites FileName.
 			foreach (WSXML.ImGearWSXMLdataholder holder in annot.dataHolders)
@@ -60,7 +60,7 @@ namespace ImageGear.ART
 
 				// Writes the owner object directly rather than through the properties, so
 				// construction raises no change events and demands no access rights.
-				this.theOwner.Bounds = ImGearARTUtils.ConvertToRectangle(rect);
+				this.theOwner.Bounds = A.F.CreateXMLRect(rect);
 				this.theOwner.FileName = fileName;
 
 		}

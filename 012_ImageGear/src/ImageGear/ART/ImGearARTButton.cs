@@ -33,7 +33,7 @@ namespace ImageGear.ART
 		/// </summary>
 		internal ImGearARTButton(ImGearARTMarkInfo annot) : base(ImGearARTMarkType.BUTTON)
 		{
-			this.theOwner.Bounds = ImGearARTUtils.ConvertToRectangle(annot.rectangle);
+			this.theOwner.Bounds = A.F.CreateXMLRect(annot.rectangle);
 			this.FillColor = annot.Color;
 			this.TextColor =annot.color;
 			this.theOwner.Font = A.F.CreateXMLfont(annot);
@@ -67,7 +67,7 @@ namespace ImageGear.ART
 
 			// Defaults to a mid-grey fill and black text; opacity and font keep whatever the new
 			// owner object starts with.
-			this.theOwner.Bounds = ImGearARTUtils.ConvertToRectangle(rect);
+			this.theOwner.Bounds = A.F.CreateXMLRect(rect);
 			this.theOwner.FillColor = A.F.CreateXMLrgb((byte)127,(byte)127, (byte)127);
 			this.theOwner.TextColor = A.F.CreateXMLrgb((byte)0,(byte)0, (byte)0);
 			this.theOwner.Text = text;
@@ -106,7 +106,7 @@ namespace ImageGear.ART
 		{
 			// Unlike the short constructor, this goes through the property setters, so access is
 			// demanded and change events fire during construction.
-			this.theOwner.Bounds = ImGearARTUtils.ConvertToRectangle(rect);
+			this.theOwner.Bounds = A.F.CreateXMLRect(rect);
 			this.theOwner.Text = text;
 			this.TextColor = textColor;
 			this.FillColor = fillColor;

@@ -38,7 +38,7 @@ namespace ImageGear.ART
             : base(ImGearARTMarkType.ELLIPSE)
         {
 
-            m_EllipseXML.Bounds = ImGearARTUtilities.ConvertFromImGearARTPublicRectangle(ellipse.Bounds);
+            m_EllipseXML.Bounds = A.F.CreateXMLRect(ellipse.Bounds);
             switch ((ImGearARTMarkType)ellipse.Type)
             {
                 case ImGearARTMarkType.FILLED_ELLIPSE:
@@ -77,7 +77,7 @@ namespace ImageGear.ART
         public ImGearARTEllipse(IImGearRectangle rect, IImGearRGBQuad fillColor)
             : base(ImGearARTMarkType.ELLIPSE)
         {
-            m_EllipseXML.Bounds = ImGearARTUtilities.ConvertFromImGearARTPublicRectangle(rect);
+            m_EllipseXML.Bounds = A.F.CreateXMLRect(rect);
             m_EllipseXML.FillColor = A.F.CreateXMLrgb(fillColor);
         }
 
@@ -95,7 +95,7 @@ namespace ImageGear.ART
             ImGearARTPenStyle borderStyle, int borderWidth)
             : base(ImGearARTMarkType.ELLIPSE)
         {
-            m_EllipseXML.Bounds = ImGearARTUtilities.ConvertFromImGearARTPublicRectangle(rect);
+            m_EllipseXML.Bounds = A.F.CreateXMLRect(rect);
             m_EllipseXML.Border = A.F.CreateXMLline(borderWidth,
                 (int)borderStyle, borderColor);
         }
@@ -117,7 +117,7 @@ namespace ImageGear.ART
             ImGearARTPenStyle borderStyle, int borderWidth, int opacity)
             : base(ImGearARTMarkType.ELLIPSE)
         {
-            m_EllipseXML.Bounds = ImGearARTUtilities.ConvertFromImGearARTPublicRectangle(rect);
+            m_EllipseXML.Bounds = A.F.CreateXMLRect(rect);
             m_EllipseXML.FillColor = A.F.CreateXMLrgb(fillColor);
             m_EllipseXML.Border = A.F.CreateXMLline(borderWidth,
                 (int)borderStyle, borderColor);
@@ -485,7 +485,7 @@ namespace ImageGear.ART
         /// </summary>
         internal override void WriteToXml(ImGearARTMarkInfo pageInfo)
         {
-            pageInfo.Bounds = ImGearARTUtilities.ConvertFromImGearARTPublicRectangle(m_EllipseXML.Bounds);
+            pageInfo.Bounds = A.F.CreateRect(m_EllipseXML.Bounds);
             if (this.Border != null)
             {
                 pageInfo.Color = new ImGearRGBQuad(this.Border.Color);
@@ -699,7 +699,7 @@ namespace ImageGear.ART
         {
             // The new bounds are computed from a copy and then applied as a group. Width and
             // Height may swap for quarter turns.
-            ImGearRectangle bounds = ImGearARTUtilities.ConvertFromImGearARTPublicRectangle(m_EllipseXML.Bounds);
+            ImGearRectangle bounds = A.F.CreateRect(m_EllipseXML.Bounds);
             bounds = RotateRect(center, bounds, rotationAngle);
             BeginChange();
             X = bounds.Left;
@@ -712,7 +712,7 @@ namespace ImageGear.ART
 
         public override void Flip(ImGearPoint center, ImGearFlipModes flipMode)
         {
-            ImGearRectangle bounds = ImGearARTUtilities.ConvertFromImGearARTPublicRectangle(m_EllipseXML.Bounds);
+            ImGearRectangle bounds = A.F.CreateRect(m_EllipseXML.Bounds);
             bounds = FlipRect(center, bounds, flipMode);
             BeginChange();
             X = bounds.Left;
@@ -732,7 +732,7 @@ namespace ImageGear.ART
             // Border presence is read before the size changes so that it can be reapplied
             // afterwards.
             bool hasBorder = HasBorder();
-            ImGearRectangle bounds = ImGearARTUtilities.ConvertFromImGearARTPublicRectangle(m_EllipseXML.Bounds);
+            ImGearRectangle bounds = A.F.CreateRect(m_EllipseXML.Bounds);
             bounds = ScaleRect(bounds, scaleX, scaleY);
             X = bounds.Left;
             Y = bounds.Top;

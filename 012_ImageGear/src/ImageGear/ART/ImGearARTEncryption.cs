@@ -53,7 +53,7 @@ namespace ImageGear.ART
         internal ImGearARTEncryption(ImGearARTMarkInfo ann)
             : base(ImGearARTMarkType.ENCRYPTION)
         {
-            m_encryptionXML.Bounds = ImGearARTUtilities.ConvertFromImGearARTPublicRectangle(ann.Bounds);
+            m_encryptionXML.Bounds = A.F.CreateXMLRect(ann.Bounds);
             foreach (ImDataKeyValuePair pair in ann.Data)
             {
                 if (pair.Value is ImResEncryptionData)
@@ -82,7 +82,7 @@ namespace ImageGear.ART
         public ImGearARTEncryption(IImGearRectangle rect, string password)
             : base(ImGearARTMarkType.ENCRYPTION)
         {
-            m_encryptionXML.Bounds = ImGearARTUtilities.ConvertFromImGearARTPublicRectangle(rect);
+            m_encryptionXML.Bounds = A.F.CreateXMLRect(rect);
             // Data must exist before the Password setter runs, because the setter writes into it.
             m_encryptionXML.Data = A.F.CreateXMLencryption();
             Password = password;
@@ -296,7 +296,7 @@ namespace ImageGear.ART
 
         internal override void WriteToXml(ImGearARTMarkInfo pageInfo)
         {
-            pageInfo.Bounds = ImGearARTUtilities.ConvertFromImGearARTPublicRectangle(m_encryptionXML.Bounds);
+            pageInfo.Bounds = A.F.CreateRect(m_encryptionXML.Bounds);
             ImResEncryptionData resImData = new ImResEncryptionData();
             resImData.Password = m_encryptionXML.Data.Password;
             resImData.EncryptionMethod = m_encryptionXML.Data.Method;
@@ -397,7 +397,7 @@ namespace ImageGear.ART
 
         public override void Rotate(ImGearPoint center, ImGearRotationValues rotationAngle)
         {
-            ImGearRectangle bounds = ImGearARTUtilities.ConvertFromImGearARTPublicRectangle(m_encryptionXML.Bounds);
+            ImGearRectangle bounds = A.F.CreateRect(m_encryptionXML.Bounds);
             bounds = RotateRect(center, bounds, rotationAngle);
             BeginChange();
             X = bounds.Left;
@@ -410,7 +410,7 @@ namespace ImageGear.ART
 
         public override void Flip(ImGearPoint center, ImGearFlipModes flipMode)
         {
-            ImGearRectangle bounds = ImGearARTUtilities.ConvertFromImGearARTPublicRectangle(m_encryptionXML.Bounds);
+            ImGearRectangle bounds = A.F.CreateRect(m_encryptionXML.Bounds);
             bounds = FlipRect(center, bounds, flipMode);
             BeginChange();
             X = bounds.Left;
@@ -424,7 +424,7 @@ namespace ImageGear.ART
         public override void Scale(double scaleX, double scaleY)
         {
             bool hasBorder = HasBorder();
-            ImGearRectangle bounds = ImGearARTUtilities.ConvertFromImGearARTPublicRectangle(m_encryptionXML.Bounds);
+            ImGearRectangle bounds = A.F.CreateRect(m_encryptionXML.Bounds);
             bounds = ScaleRect(bounds, scaleX, scaleY);
             X = bounds.Left;
             Y = bounds.Top;

@@ -42,7 +42,7 @@ namespace ImageGear.ART
 
 			// Loading from an implementation object converts its bounds and fill color into the
 			// XML form; a nonzero highlighter flag maps to the highlighted opacity.
-			m_hotSpotXML.Bounds = ImGearARTXMLConverter.ConvertRectangle(objAsImp.Bounds);
+			m_hotSpotXML.Bounds = A.F.CreateXMLRect(objAsImp.Bounds);
 			// The fill color goes through the property setter, so it checks Edit rights and raises
 			// FillColor during construction.
 			this.FillColor = (IImGearRGBQuad)objAsImp.FillColor;
@@ -59,7 +59,7 @@ namespace ImageGear.ART
 		public ImGearARTHotSpot(IImGearRectangle rect, IImGearRGBQuad fillColor)
 			: base(ImGearARTMarkType.HOTSPOT)
 		{
-			m_hotSpotXML.Bounds = ImGearARTXMLConverter.ConvertRectangle(rect);
+			m_hotSpotXML.Bounds = A.F.CreateXMLRect(rect);
 			m_hotSpotXML.FillColor = A.F.CreateXMLrgb(fillColor);
 		}
 
@@ -72,7 +72,7 @@ namespace ImageGear.ART
 		public ImGearARTHotSpot(IImGearRectangle rect, IImGearRGBQuad fillColor, int opacity)
 			: base(ImGearARTMarkType.HOTSPOT)
 		{
-			m_hotSpotXML.Bounds = ImGearARTXMLConverter.ConvertRectangle(rect);
+			m_hotSpotXML.Bounds = A.F.CreateXMLRect(rect);
 			m_hotSpotXML.FillColor = A.F.CreateXMLrgb(fillColor);
 			m_hotSpotXML.Opacity = opacity;
 		}
@@ -279,7 +279,7 @@ namespace ImageGear.ART
 		{
 			// This is the reverse of the implementation constructor: any opacity below 255 is
 			// stored as the highlighter flag, and the exact opacity value is not carried over.
-			marks.Bounds = ImGearARTXMLConverter.ConvertRectangle(m_hotSpotXML.Bounds);
+			marks.Bounds = A.F.CreateRect(m_hotSpotXML.Bounds);
 			if (this.FillColor != null)
 				marks.FillColor = new ImGearRGBQuad(this.FillColor); // Make a copy, not a reference, to help prevent against stale info after checkin.
 			if (Opacity < 255)
@@ -344,7 +344,7 @@ namespace ImageGear.ART
 		public override void Rotate(ImGearPoint center, ImGearRotationValues rotationAngle)
 		{
 			// Don't need to check access rights, since Move and Resize each have their own check.
-			ImGearRectangle rect = ImGearARTXMLConverter.ConvertRectangle(m_hotSpotXML.Bounds);
+			ImGearRectangle rect = A.F.CreateRect(m_hotSpotXML.Bounds);
 			// The bounds are rotated as a rectangle, so a quarter turn swaps width and height; the
 			// setters then check Move and Resize rights.
 			rect = RotateBounds(center, rect, rotationAngle);
@@ -365,7 +365,7 @@ namespace ImageGear.ART
 		public override void Flip(ImGearPoint center, ImGearFlipModes flipMode)
 		{
 			// Don't need to check access rights, since Move and Resize each have their own check.
-			ImGearRectangle rect = ImGearARTXMLConverter.ConvertRectangle(m_hotSpotXML.Bounds);
+			ImGearRectangle rect = A.F.CreateRect(m_hotSpotXML.Bounds);
 			// Flipping only repositions the rectangle; the fill is a hatch, so no content needs to
 			// be mirrored.
 			rect = FlipBounds(center, rect, flipMode);
@@ -388,7 +388,7 @@ namespace ImageGear.ART
 			// here.
 			bool needCheckin = this.MarkNeedsCheckinCheckout();
 
-			ImGearRectangle rect = ImGearARTXMLConverter.ConvertRectangle(m_hotSpotXML.Bounds);
+			ImGearRectangle rect = A.F.CreateRect(m_hotSpotXML.Bounds);
 			rect = ScaleRect(rect, scaleX, scaleY);
 			this.X = rect.Left;
 			this.Y = rect.Top;
