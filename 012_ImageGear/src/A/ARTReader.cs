@@ -568,7 +568,7 @@ namespace A
 				// Go thru each group
                 foreach (ImGearARTGroup group in oArtPage.Groups)
                 {
-                    foreach (ImageGear.ART.Internal.ImGearARTGroupMember arto in group.E)
+                    foreach (ImageGear.ART.Internal.ImGearARTGroupMember arto in group.list)
                     {
                         if (ImGearARTMark.SerializedByFieldValues(arto.Mark))
                         {
@@ -794,7 +794,7 @@ namespace A
             if (artmark != null)
             {
                 ImageGear.ART.Internal.ImGearARTGroupMember arto = new ImageGear.ART.Internal.ImGearARTGroupMember(artmark, ImGearARTCoordinatesType.IMAGE_COORD, annoDataObjInfoBlock.IB());
-                oArtPage.TB(arto, annoDataObjInfoBlock.HB());
+                oArtPage.AddMark(arto, annoDataObjInfoBlock.HB());
             }
 
             return index;

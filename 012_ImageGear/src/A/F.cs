@@ -44,7 +44,7 @@ namespace A
             ImageGear.ART.ImGearARTPage xmlPage = new ImageGear.ART.ImGearARTPage();
             if (xmlARTPage.ARTGroup != null)
             {
-                xmlPage.L = xmlARTPage;
+                xmlPage.pageXml = xmlARTPage;
                 foreach (ImageGear.ART.XML.ImGearARTGroupXML xmlGroup in xmlARTPage.ARTGroup)
                 {
                     // A group with no name gets the same default name that CreateXMLGroup writes
@@ -69,7 +69,7 @@ namespace A
                                 ImageGear.ART.Internal.ImGearARTGroupMember lMarkObject = CreateMarkObject(xmlMarkObject);
                                 if (lMarkObject != null && lMarkObject.Mark != null)
                                 {
-                                    int nMarkObjectIndex = xmlPage.TB(lMarkObject, lGroup.Name);
+                                    int nMarkObjectIndex = xmlPage.AddMark(lMarkObject, lGroup.Name);
                                     ImageGear.ART.ImGearARTMark Mark = null;
                                     // The secure data is read from the XML before the callbacks
                                     // run, so the host receives the string exactly as it was
@@ -614,7 +614,7 @@ namespace A
             ImageGear.ART.XML.ImGearARTPageXML xmlPage = new ImageGear.ART.XML.ImGearARTPageXML();
             // Internal data comes from the XML the page was loaded from, if any, so it survives a
             // round trip.
-            xmlPage.InternalData = page.L != null ? page.L.InternalData : null;
+            xmlPage.InternalData = page.pageXml != null ? page.pageXml.InternalData : null;
 
             if (page.BoundsNoAccessCheck != null)
             {
@@ -632,9 +632,9 @@ namespace A
             }
 
             // save all mark groups and objects
-            xmlPage.ARTGroup = new ImageGear.ART.XML.ImGearARTGroupXML[page.J.Count];
+            xmlPage.ARTGroup = new ImageGear.ART.XML.ImGearARTGroupXML[page.groups.Count];
             int iGroup = 0;
-            foreach (ImageGear.ART.ImGearARTGroup lGroup in page.J)
+            foreach (ImageGear.ART.ImGearARTGroup lGroup in page.groups)
             {
                 ImageGear.ART.XML.ImGearARTGroupXML XMLGroup = CreateXMLGroup(lGroup);
                 if (XMLGroup != null)
@@ -690,10 +690,10 @@ namespace A
             }
 
             ImageGear.ART.XML.ImGearARTGroupXML xmlGroup = new ImageGear.ART.XML.ImGearARTGroupXML();
-            xmlGroup.Description = group.KB;
+            xmlGroup.Description = group.InternalDescription;
             // An empty group name is written as the default name, matching the fallback used on
             // load.
-            xmlGroup.Name = string.IsNullOrEmpty(group.JB) ? DE.B(479) : group.JB;
+            xmlGroup.Name = string.IsNullOrEmpty(group.InternalName) ? DE.B(479) : group.InternalName;
 
             if (group.SecureObjectData != null)
             {
@@ -701,9 +701,9 @@ namespace A
             }
 
             List<ImageGear.ART.XML.ImGearARTMarkObjectXML> objectList = new List<ImageGear.ART.XML.ImGearARTMarkObjectXML>();
-            for (int i = 0; i < group.E.Count; i++)
+            for (int i = 0; i < group.list.Count; i++)
             {
-                ImageGear.ART.Internal.ImGearARTGroupMember markObj = group.NB(i);
+                ImageGear.ART.Internal.ImGearARTGroupMember markObj = group.InternalGet(i);
                 if (group.AccessController != null)
                 {
                     // Each mark is checked against the group's controller here and against its own

@@ -213,7 +213,7 @@ namespace ImageGear.ART
                     
                     // The member is also dropped from the page's front-to-back list, so it no
                     // longer takes part in z-order.
-                    parentPage.list.Remove(remove);
+                    parentPage.markList.Remove(remove);
 
                     remove.list_item.ParentGroup = null;
                     remove.list_item = null;
@@ -328,20 +328,20 @@ namespace ImageGear.ART
             // The members are gathered in page order first, and removed in a second loop, because
             // the page list cannot change while it is being enumerated.
             ArrayList members = new ArrayList();
-            foreach (ImGearARTGroupMember mark in parentPage.list)
+            foreach (ImGearARTGroupMember mark in parentPage.markList)
             {
                 if (InternalContains(mark))
                     members.Add(mark);
             }
             foreach (ImGearARTGroupMember mark in members)
             {
-                parentPage.list.Remove(mark);
+                parentPage.markList.Remove(mark);
             }
             if (index == -1) // bring to front
             {
                 foreach (ImGearARTGroupMember mark in members)
                 {
-                    int j = parentPage.list.Add(mark);
+                    int j = parentPage.markList.Add(mark);
                     parentPage.LinkMark(mark.list_item);
                 }
             }
@@ -352,7 +352,7 @@ namespace ImageGear.ART
                 int j = 0;
                 foreach (ImGearARTGroupMember mark in members)
                 {
-                    parentPage.list.Insert(j++, mark);
+                    parentPage.markList.Insert(j++, mark);
                     parentPage.LinkMark(mark.list_item);
                 }
             }

@@ -42,7 +42,7 @@ namespace ImageGear.ART
                     // page's z-order.
                     foreach (ImGearARTGroupMember member in group.list)
                     {
-                        int j = parentPage.list.Add(member);
+                        int j = parentPage.markList.Add(member);
                     }
                 }
             }

@@ -50,7 +50,7 @@ namespace ImageGear.ART
             // that comes earlier in the groups throws even when a different ID is being looked up.
             foreach (ImGearARTGroup group in groups.markGroupList)
             {
-                foreach (ImGearARTGroupMember markEnvelop in group.Marks)
+                foreach (ImGearARTGroupMember markEnvelop in group.list)
                 {
                     CheckAccess(ImGearARTAccessRights.View, markEnvelop.Mark);
                     if (markEnvelop.ID == id)
@@ -70,7 +70,7 @@ namespace ImageGear.ART
             // that are merely passed over never throw.
             foreach (ImGearARTGroup group in groups.markGroupList)
             {
-                foreach (ImGearARTGroupMember markEnvelop in group.Marks)
+                foreach (ImGearARTGroupMember markEnvelop in group.list)
                 {
                     if (markEnvelop.ID == id)
                     {
@@ -90,7 +90,7 @@ namespace ImageGear.ART
         {
             foreach (ImGearARTGroup group in groups.markGroupList)
             {
-                foreach (ImGearARTGroupMember markEnvelop in group.Marks)
+                foreach (ImGearARTGroupMember markEnvelop in group.list)
                 {
                     if (markEnvelop.Mark == mark)
                     {
@@ -112,7 +112,7 @@ namespace ImageGear.ART
             // do not match.
             foreach (ImGearARTGroup group in groups.markGroupList)
             {
-                foreach (ImGearARTGroupMember markEnvelop in group.Marks)
+                foreach (ImGearARTGroupMember markEnvelop in group.list)
                 {
                     CheckAccess(ImGearARTAccessRights.View, markEnvelop.Mark);
                     if (markEnvelop.Mark == mark)
@@ -139,7 +139,7 @@ namespace ImageGear.ART
             }
         }
         #region page properties
-        ImGearARTGroupArray groups = null;
+        internal ImGearARTGroupArray groups = null;
         /// <summary>Gets the groups of the page.</summary>
         public ImGearARTGroupArray Groups { get { CheckAccess(ImGearARTAccessRights.View); return groups; } }
 
@@ -151,7 +151,7 @@ namespace ImageGear.ART
                 CheckAccess(ImGearARTAccessRights.View);
                 int retValue = 0;
                 foreach(ImGearARTGroup group in groups)
-                    retValue+=group.Marks.Count;
+                    retValue+=group.list.Count;
                 return retValue;
             }
         }
@@ -399,7 +399,7 @@ namespace ImageGear.ART
                 foreach (ImGearARTGroup group in groups.markGroupList)
                 {
                     group.AccessController = accessController;
-                    foreach (ImGearARTGroupMember wrapper in group.Marks)
+                    foreach (ImGearARTGroupMember wrapper in group.list)
                         wrapper.Mark.AccessController = value;
                 }
                 if (accessController != null) accessController.Page = this;
@@ -760,7 +760,7 @@ namespace ImageGear.ART
                     if (hiddenMarkIds == null)
                         hiddenMarkIds = new List<int>();
                     for (int i = 0; i < group.Count; i++)
-                        hiddenMarkIds.Add(group.GetMarkWrapperByIndex(i).ID);
+                        hiddenMarkIds.Add(group.InternalGet(i).ID);
                 }
             }
             // Sorting lets callers look up IDs with BinarySearch. The result is null when no group
@@ -946,7 +946,7 @@ namespace ImageGear.ART
   			// The group is added to before the drawing-order list, so the new mark is drawn on top
   			// of all existing marks.
   			ImGearARTGroup group = groups.GetGroup(groupName);
-			group.AddMark(mark); 
+			group.InternalAdd(mark); 
 
 			int newId = markList.Add(mark);
 			return mark.ID;
@@ -960,7 +960,7 @@ namespace ImageGear.ART
         /// <returns>Mark ID</returns>
 		private int AddMark(ImGearARTGroupMember tm, int groupIndex)
 		{
-			int idxMark = groups[groupIndex].AddMark(tm); //method to add mark to group
+			int idxMark = groups[groupIndex].InternalAdd(tm); //method to add mark to group
 			int newId = markList.Add(tm);
 			return tm.ID;
 		}
@@ -1144,7 +1144,7 @@ namespace ImageGear.ART
 		    CheckAccess(ImGearARTAccessRights.Edit, mark);
             // Every envelope holding the mark is updated, with no early exit.
             foreach( ImGearARTGroup group in groups)
-                foreach (ImGearARTGroupMember mw in group.Marks)
+                foreach (ImGearARTGroupMember mw in group.list)
                     if (mw.Mark == mark) mw.CoordinatesType = type;
         }
         /// <summary>
@@ -1161,7 +1161,7 @@ namespace ImageGear.ART
                 // edit are skipped one by one, without throwing.
                 if (AccessController == null || AccessController.IsAccessAllowed(ImGearARTAccessRights.View, grp))
                 {
-                    foreach(ImGearARTGroupMember markWrapper in grp.Marks)
+                    foreach(ImGearARTGroupMember markWrapper in grp.list)
                     {
                         if (AccessController != null)
                             if (!AccessController.IsAccessAllowed(ImGearARTAccessRights.Edit, markWrapper.Mark))
@@ -1207,7 +1207,7 @@ namespace ImageGear.ART
                     History.BeginGroupingHistory();
             }
             foreach (ImGearARTGroup group in Groups)
-                foreach (ImGearARTGroupMember markWrapper in group.Marks)
+                foreach (ImGearARTGroupMember markWrapper in group.list)
                 {
                     // Only marks whose state actually changes are recorded and raise
                     // MarkSelectionChanged.
@@ -1261,7 +1261,7 @@ namespace ImageGear.ART
         {
             CheckAccess(ImGearARTAccessRights.Edit, mark);
             foreach (ImGearARTGroup group in this.Groups)
-                foreach (ImGearARTGroupMember markw in group.Marks)
+                foreach (ImGearARTGroupMember markw in group.list)
                     if (markw.Mark == mark)
                     {
                         if (markw.IsSelected != state)
@@ -1285,7 +1285,7 @@ namespace ImageGear.ART
             {
                 for (int markInd = 0; markInd < group.Count; markInd++)
                 {
-                    ImGearARTGroupMember markw = (ImGearARTGroupMember)group.Marks[markInd];
+                    ImGearARTGroupMember markw = (ImGearARTGroupMember)group.list[markInd];
                     if (markw.ID == markId)
                     {
                         CheckAccess(ImGearARTAccessRights.Delete, markw.Mark);
@@ -1307,9 +1307,9 @@ namespace ImageGear.ART
             CheckAccess(ImGearARTAccessRights.Delete, mark);
             foreach (ImGearARTGroup group in groups)
             {
-                for (int i = 0; i < group.Marks.Count; i++)
+                for (int i = 0; i < group.list.Count; i++)
                 {
-                    ImGearARTGroupMember markw = (ImGearARTGroupMember)group.Marks[i];
+                    ImGearARTGroupMember markw = (ImGearARTGroupMember)group.list[i];
                     if (markw.Mark == mark)
                     {
                         group.RemoveAt(i);
@@ -1331,7 +1331,7 @@ namespace ImageGear.ART
         {
             CheckAccess(ImGearARTAccessRights.View);
             foreach (ImGearARTGroup group in Groups)
-                foreach (ImGearARTGroupMember iM in group.Marks)
+                foreach (ImGearARTGroupMember iM in group.list)
                     if (iM.Mark == mark) return iM.IsSelected;
             return false;
         }
@@ -1586,7 +1586,7 @@ namespace ImageGear.ART
             while (groupsEnum.MoveNext())
             {
                 ImGearARTGroup tmpgr = (ImGearARTGroup)groupsEnum.Current;
-                IEnumerator iEM = tmpgr.Marks.GetEnumerator();
+                IEnumerator iEM = tmpgr.list.GetEnumerator();
                 while (iEM.MoveNext())
                 {
                     ImGearARTGroupMember k = (ImGearARTGroupMember)iEM.Current;
@@ -1607,7 +1607,7 @@ namespace ImageGear.ART
             ImGearARTPage targetPage = new ImGearARTPage();
             for (int i = 0; i < group.Count; i++)
             {
-                ImGearARTGroupMember markw = group.GetMarkWrapperByIndex(i);
+                ImGearARTGroupMember markw = group.InternalGet(i);
                 targetPage.AddMark((ImGearARTMark)markw.Mark.Clone(), markw.CoordinatesType, group.Name);
             }
             if (remove) parentPage.Groups.Remove(group);            
