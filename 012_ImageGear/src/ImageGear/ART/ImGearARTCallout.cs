@@ -186,13 +186,13 @@ namespace ImageGear.ART
         {
             // Relays the change only if the sender still wraps the current line element, so events
             // from wrappers of a replaced line are dropped.
-            if ((object)((ImGearARTBorder)sender).border == (object)this.callout.Line)
+            if ((object)((ImGearARTBorder)sender).Line == (object)this.callout.Line)
                 OnPropertyChanged("Line");
         }
 
         void Line_ARTPropertyChanged(object sender, ImGearARTPropertyChangedEventArgs e)
         {
-            if ((object)((ImGearARTBorder)sender).border == (object)this.callout.Line)
+            if ((object)((ImGearARTBorder)sender).Line == (object)this.callout.Line)
                 OnPropertyChanged("Line_" + e.PropertyName, e.OldPropertyValue, e.NewPropertyValue);
         }
 

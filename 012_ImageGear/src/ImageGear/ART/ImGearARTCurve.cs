@@ -609,7 +609,7 @@ namespace ImageGear.ART
 				float designWidth = args._coords.DeviceToDesign(Width);
 				// The pen is not disposed here, so each draw leaves its release to the finalizer.
 				System.Drawing.Pen pen = new System.Drawing.Pen(args._GetColor(Opacity, (int)Color.Red, (int)Color.Green, (int)Color.Blue), designWidth);
-                ImGearARTBorder.SetPenStyle(pen, Style);
+                ImGearARTBorder.DASHSTYLE(pen, Style);
 
 				System.Drawing.Point[] points = new System.Drawing.Point[_artCurveXML.Points.Length];
 				for (int i = 0; i < _artCurveXML.Points.Length; i++)

@@ -390,10 +390,10 @@ namespace ImageGear.ART
                 {
                     // Compares the underlying border object by reference; assigning a wrapper that
                     // shares the current border does nothing.
-                    if (m_EllipseXML.Border != value.m_border)
+                    if (m_EllipseXML.Border != value.Line)
                     {
                         ImGearARTBorder nOld = this.Border;
-                        m_EllipseXML.Border = value.m_border;
+                        m_EllipseXML.Border = value.Line;
                         A.IEllipseMarkChangeTracker xmlUserData = m_EllipseXML.Mark.InternalData as A.IEllipseMarkChangeTracker;
                         if (xmlUserData != null)
                         {
@@ -424,7 +424,7 @@ namespace ImageGear.ART
         {
             // Events from wrappers whose underlying border has since been replaced are ignored, so
             // old wrappers cannot mark this ellipse dirty.
-            if (((ImGearARTBorder)sender).m_border == m_EllipseXML.Border)
+            if (((ImGearARTBorder)sender).Line == m_EllipseXML.Border)
             {
                 A.IEllipseMarkChangeTracker xmlUserData = m_EllipseXML.Mark.InternalData as A.IEllipseMarkChangeTracker;
                 if (xmlUserData != null)
@@ -437,7 +437,7 @@ namespace ImageGear.ART
 
         void innerObject_PropertyChanged(object sender, ImGearARTPropertyChangedEventArgs e)
         {
-            if (((ImGearARTBorder)sender).m_border == m_EllipseXML.Border)
+            if (((ImGearARTBorder)sender).Line == m_EllipseXML.Border)
             {
                 A.IEllipseMarkChangeTracker xmlUserData = m_EllipseXML.Mark.InternalData as A.IEllipseMarkChangeTracker;
                 if (xmlUserData != null)
@@ -626,7 +626,7 @@ namespace ImageGear.ART
                         System.Drawing.Pen pen = new System.Drawing.Pen(handler.Color(shapeOpacity,
                             Border.Color.Red, Border.Color.Green, Border.Color.Blue),
                             handler.PrimaryTransformer.ConvertToPixels(Border.Width));
-                        ImGearARTBorder.SetPenStyle(pen, Border.Style);
+                        ImGearARTBorder.DASHSTYLE(pen, Border.Style);
                         graphics.DrawEllipse(pen, arcRectangle);
                     }
                 }

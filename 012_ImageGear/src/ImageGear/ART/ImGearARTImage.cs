@@ -695,10 +695,10 @@ namespace ImageGear.ART
                 CheckAccess(ImGearARTAccessRights.Edit);
                 if (value != null)
                 {
-                    if (m_artXML.Border != value.ESBorderXML)
+                    if (m_artXML.Border != value.Line)
                     {
                         ImGearARTBorder oldValue = Border;
-                        m_artXML.Border = value.ESBorderXML;
+                        m_artXML.Border = value.Line;
                         A.IImageMarkChangeTracker data = m_artXML.Mark.InternalData as A.IImageMarkChangeTracker;
                         if (data != null)
                         {
@@ -740,7 +740,7 @@ namespace ImageGear.ART
 
         private void OnBorderPropertyChanged(object sender, PropertyChangedEventArgs e)
         {
-            if (((ImGearARTBorder)sender).ESBorderXML == m_artXML.Border)
+            if (((ImGearARTBorder)sender).Line == m_artXML.Border)
             {
                 this.OnPropertyChanged("Border");
             }
@@ -748,7 +748,7 @@ namespace ImageGear.ART
 
         private void OnBorderARTPropertyChanged(object sender, ImGearARTPropertyChangedEventArgs e)
         {
-            if (((ImGearARTBorder)sender).ESBorderXML == m_artXML.Border)
+            if (((ImGearARTBorder)sender).Line == m_artXML.Border)
             {
                 this.OnPropertyChanged("Border." + e.PropertyName, e.OldPropertyValue, e.NewPropertyValue);
             }
@@ -1151,7 +1151,7 @@ namespace ImageGear.ART
                 float nPenWidth = artRenderParam.DocViewerConvOut.GetViewerObjects(Border.Width);
 
                 Pen borderPen = new Pen(artRenderParam.ESGetColor(255, Border.Color.Red, Border.Color.Green, Border.Color.Blue), nPenWidth);
-                ImGearARTBorder.ESFormatDashStyle(borderPen, Border.Style);
+                ImGearARTBorder.DASHSTYLE(borderPen, Border.Style);
                 graph.DrawRectangle(borderPen, artImageRectangle);
             }
         }

@@ -901,7 +901,7 @@ namespace ImageGear.ART
             // bitmap is composited with the colour matrix.
             Color foregroundColor = markDrawOnGraphicsArgs.ColorConversion(255,Color.Red,Color.Green,Color.Blue );
             Pen foregroundPen = new Pen(foregroundColor, width);
-            ImGearARTBorder.SetARTPenStyle(foregroundPen, Style);
+            ImGearARTBorder.DASHSTYLE(foregroundPen, Style);
             // Set cap and join styles
             ImGearARTCapStyle capStyle = CapStyle ;
             switch (capStyle) 

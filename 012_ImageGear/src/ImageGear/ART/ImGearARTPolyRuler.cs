@@ -1322,7 +1322,7 @@ namespace ImageGear.ART
 			Pen pen = new Pen(color, penWidth);
 
 			// set style
-			ImGearARTBorder.SetPen(pen, this.Style);
+			ImGearARTBorder.DASHSTYLE(pen, this.Style);
 			switch (CapStyle)
 			{
 				case ImGearARTCapStyle.Flat:

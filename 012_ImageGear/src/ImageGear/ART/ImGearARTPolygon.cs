@@ -487,10 +487,10 @@ namespace ImageGear.ART
                 {
                     // Equality is by reference to the underlying XML border, so a wrapper from
                     // this.Border that was set back again raises no change.
-                    if ((object)m_polygon.Border != (object)value.XmlBorder)
+                    if ((object)m_polygon.Border != (object)value.Line)
                     {
                         ImGearARTBorder oldPropertyValue = this.Border;
-                        m_polygon.Border = value.XmlBorder;
+                        m_polygon.Border = value.Line;
                         A.IPolygonMarkChangeTracker internalData = m_polygon.Mark.InternalData as A.IPolygonMarkChangeTracker;
                         if (null != internalData)
                         {
@@ -709,7 +709,7 @@ namespace ImageGear.ART
         {
             // This reacts only if the wrapper still refers to this mark's current border. A stale
             // wrapper from an older Border read is ignored.
-            if ((object)((ImGearARTBorder)sender).XmlBorder == (object)m_polygon.Border)
+            if ((object)((ImGearARTBorder)sender).Line == (object)m_polygon.Border)
             {
                 A.IPolygonMarkChangeTracker internalData = m_polygon.Mark.InternalData as A.IPolygonMarkChangeTracker;
                 if (null != internalData)
@@ -723,7 +723,7 @@ namespace ImageGear.ART
         //**************************************************************
         private void border_ARTPropertyChanged(object sender, ImGearARTPropertyChangedEventArgs e)
         {
-            if ((object)((ImGearARTBorder)sender).XmlBorder == (object)m_polygon.Border)
+            if ((object)((ImGearARTBorder)sender).Line == (object)m_polygon.Border)
             {
                 A.IPolygonMarkChangeTracker internalData = m_polygon.Mark.InternalData as A.IPolygonMarkChangeTracker;
                 if (null != internalData)
@@ -803,7 +803,7 @@ namespace ImageGear.ART
                     }
                     // The dash style is applied after the caps so that DashCap is already set for
                     // dashed lines.
-                    ImGearARTBorder.ApplyPenStyle(borderPen, this.Border.Style);
+                    ImGearARTBorder.DASHSTYLE(borderPen, this.Border.Style);
                     aOutDisplayGraphics.DrawLines(borderPen, points);
                 }
             }

@@ -1050,7 +1050,7 @@ namespace ImageGear.ART {
                                 break;
                             }
                     }
-                    ImGearARTBorder.SetPenStyles(drawPen, this.Style);
+                    ImGearARTBorder.DASHSTYLE(drawPen, this.Style);
                 }
             }
             if (this.HeadFillColor != null) {

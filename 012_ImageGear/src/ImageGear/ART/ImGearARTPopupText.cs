@@ -439,10 +439,10 @@ namespace ImageGear.ART
 
 				if (value != null)
 				{
-					if (m_xmlObject.Border != value.Border)
+					if (m_xmlObject.Border != value.Line)
 					{
 						ImGearARTBorder oldVal = this.Border;
-						m_xmlObject.Border = value.Border;
+						m_xmlObject.Border = value.Line;
 						OnPropertyChanged("Border", oldVal, value);
 					}
 				}
@@ -457,13 +457,13 @@ namespace ImageGear.ART
 
 		void Border_PropertyChanged(object sender, PropertyChangedEventArgs e)
 		{
-			if( ((ImGearARTBorder)sender).Border == m_xmlObject.Border )
+			if( ((ImGearARTBorder)sender).Line == m_xmlObject.Border )
 				OnPropertyChanged("Border");				
 		}
 
 		void Border_ARTPropertyChanged(object sender, ImGearARTPropertyChangedEventArgs e)
 		{
-			if( ((ImGearARTBorder)sender).Border == m_xmlObject.Border )
+			if( ((ImGearARTBorder)sender).Line == m_xmlObject.Border )
 				OnPropertyChanged("Border." + e.PropertyName, e.OldPropertyValue, e.NewPropertyValue);
 		}
 

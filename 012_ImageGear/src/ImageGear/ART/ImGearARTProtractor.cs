@@ -859,7 +859,7 @@ namespace ImageGear.ART
             float thickness = displayProcessingData.ConvertLogicalToDeviceValue(Width);
             System.Drawing.Color penColor = displayProcessingData.ConvertRGBColorsToSystemColor(255, Color.Red, Color.Green, Color.Blue);
             System.Drawing.Pen attrPen = new System.Drawing.Pen(penColor, thickness);
-            ImGearARTBorder.SetArtPenStyle(attrPen, Style);
+            ImGearARTBorder.DASHSTYLE(attrPen, Style);
             switch (CapStyle)
             {
                 case ImGearARTCapStyle.Flat:

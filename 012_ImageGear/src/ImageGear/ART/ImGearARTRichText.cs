@@ -484,7 +484,7 @@ namespace ImageGear.ART
 				{
 					// Identity comparison: a different wrapper around the same internal border
 					// counts as unchanged, while an equal-valued copy counts as a change.
-					if ((object)Info().Border == (object)value.BorderInternal)
+					if ((object)Info().Border == (object)value.Line)
 					{
 						// There is no property changes happened.
 						return;
@@ -497,7 +497,7 @@ namespace ImageGear.ART
 				}
 
 				ImGearARTBorder oldBorder = this.Border;
-				Info().Border = (value == null) ? null : value.BorderInternal;
+				Info().Border = (value == null) ? null : value.Line;
 
 				A.IContentMarkChangeTracker markData = Info().Mark.InternalData as A.IContentMarkChangeTracker;
 				if (markData != null)
@@ -512,7 +512,7 @@ namespace ImageGear.ART
         void OnBorderPropertyChanged(object sender, System.ComponentModel.PropertyChangedEventArgs e)
         {
             // Events from a wrapper whose border has since been replaced are ignored.
-            if ((object)((ImGearARTBorder)sender).BorderInternal == (object)Info().Border)
+            if ((object)((ImGearARTBorder)sender).Line == (object)Info().Border)
             {
                 A.IContentMarkChangeTracker markData = Info().Mark.InternalData as A.IContentMarkChangeTracker;
                 if (markData != null)
@@ -526,7 +526,7 @@ namespace ImageGear.ART
 
         void OnARTBorderPropertyChanged(object sender, ImGearARTPropertyChangedEventArgs e)
         {
-            if((object)((ImGearARTBorder)sender).BorderInternal == (object)Info().Border)
+            if((object)((ImGearARTBorder)sender).Line == (object)Info().Border)
             {
                 // The event name is the border name with the inner property name appended, so
                 // listeners can tell which border field changed.
@@ -685,7 +685,7 @@ namespace ImageGear.ART
 						float ll_V_w = state.m_Converter.Scale(Border.Width);
 						System.Drawing.Pen myBorder = new Pen(printColor, ll_V_w);
 
-						ImGearARTBorder.MakePen(myBorder, Border.Style);
+						ImGearARTBorder.DASHSTYLE(myBorder, Border.Style);
 
 						gr.DrawRectangle(myBorder, rect);
 					}

@@ -705,7 +705,7 @@ namespace ImageGear.ART
 			int halfWidth = (int)System.Math.Max(1, (float)((penWidth + 1.0f) / 2.0f));
 			Color lineColor = renderInfo.Q(255, (int)Color.Red, (int)Color.Green, (int)Color.Blue);
 			Pen pen = new Pen(lineColor, penWidth);
-			ImGearARTBorder.D(pen, Style);
+			ImGearARTBorder.DASHSTYLE(pen, Style);
 			switch (CapStyle)
 			{
 				case ImGearARTCapStyle.Flat :

@@ -567,10 +567,10 @@ namespace ImageGear.ART
 				this.HD(ImGearARTAccessRights.Edit);
 				if (value != null)
 				{
-					if (this.markXml.Border != value.A)
+					if (this.markXml.Border != value.Line)
 					{
 						ImGearARTBorder border = this.Border;
-						this.markXml.Border = value.A;
+						this.markXml.Border = value.Line;
 						A.ITextMarkChangeTracker inernalData = this.markXml.Mark.InternalData as A.ITextMarkChangeTracker;
 						if (inernalData != null)
 						{
@@ -595,7 +595,7 @@ namespace ImageGear.ART
 
         private void Border_PropertyChanged(object sender, System.ComponentModel.PropertyChangedEventArgs e)
 		{
-			if (((ImGearARTBorder)sender).A == this.markXml.Border)
+			if (((ImGearARTBorder)sender).Line == this.markXml.Border)
 			{
 				A.ITextMarkChangeTracker inernalData = this.markXml.Mark.InternalData as A.ITextMarkChangeTracker;
 				if (inernalData != null)
@@ -608,7 +608,7 @@ namespace ImageGear.ART
 
         private void Border_ARTPropertyChanged(object sender, ImGearARTPropertyChangedEventArgs e)
 		{
-			if (((ImGearARTBorder)sender).A == this.markXml.Border)
+			if (((ImGearARTBorder)sender).Line == this.markXml.Border)
 			{
 				A.ITextMarkChangeTracker inernalData = this.markXml.Mark.InternalData as A.ITextMarkChangeTracker;
 				if (inernalData != null)
@@ -1106,7 +1106,7 @@ namespace ImageGear.ART
 					points[2].Y = (float)drawingNegativeRectangle.Y + num * 2f;
 					graphics.DrawLines(border, points);
 				}
-                ImGearARTBorder.D(border, this.Border.Style);
+                ImGearARTBorder.DASHSTYLE(border, this.Border.Style);
 			}
 			ImGearARTThickness padding2 = this.Padding;
 			if (padding2 != new ImGearARTThickness(0))
@@ -1308,7 +1308,7 @@ namespace ImageGear.ART
 						if (color3 != System.Drawing.Color.Transparent)
 						{
 							pen = new System.Drawing.Pen(color3, num3);
-							ImGearARTBorder.D(pen, this.Callout.Line.Style);
+							ImGearARTBorder.DASHSTYLE(pen, this.Callout.Line.Style);
 						}
 					}
 				}
