@@ -812,7 +812,7 @@ namespace ImageGear.ART
 		public override void Rotate(ImGearPoint center, ImGearRotationValues rotationAngle)
 		{
 			ImGearRectangle rect=A.F.CreateRect(xmlRectangle.Bounds);
-			rect=RotateRectangle(center, rect, rotationAngle);
+			rect=RotateRectangleCounterClockwise(center, rect, rotationAngle);
 
 			// The rotated bounds are computed from a snapshot of the current bounds, then applied
 			// field by field inside one change.
@@ -860,7 +860,7 @@ namespace ImageGear.ART
 			// The border width scales with the mark. Border wraps the stored line, so setting its
 			// Width updates the line and raises "Border.Width".
 			if (xmlRectangle.Border != null) 
-				Border.Width = ScaleLineWidth(xmlRectangle.Border.Width, scaleX, scaleY);
+				Border.Width = EnlargeLine(xmlRectangle.Border.Width, scaleX, scaleY);
 			if (wasSelected)
 				ApplySelection();
 			OnMarkScaled(scaleX, scaleY);

@@ -335,7 +335,7 @@ namespace ImageGear.ART
 			// The new rectangle is worked out before SAVE_POINTS, and all four fields are then
 			// written between save and restore.
 			ImGearRectangle rcMark = A.F.CreateRect(this.theOwner.Bounds);			
-			rcMark = ImGearARTMark.ROTATE_POINT(center,rcMark,rotationAngle);
+			rcMark = ImGearARTMark.RotateRectangleCounterClockwise(center,rcMark,rotationAngle);
 
 			this.SAVE_POINTS();			
 
@@ -360,7 +360,7 @@ namespace ImageGear.ART
 		public override void Flip(ImGearPoint center, ImGearFlipModes flipMode) 
 		{
 			ImGearRectangle rcAudio = A.F.CreateRect(this.theOwner.Bounds);
-			rcAudio = ImGearARTMark.FLIP_POINT(center,rcAudio,flipMode);
+			rcAudio = ImGearARTMark.FlipRectangle(center,rcAudio,flipMode);
 
 			this.SAVE_POINTS();		
 
@@ -388,7 +388,7 @@ namespace ImageGear.ART
 			bool fSavePoints = this.SAVE_SCALE_POINTS();
 
 			ImGearRectangle rcAudio = A.F.CreateRect(this.theOwner.Bounds);
-			rcAudio = ImGearARTMark.SCALE_POINT(rcAudio,scaleX,scaleY);
+			rcAudio = ImGearARTMark.ScaleRectangle(rcAudio,scaleX,scaleY);
 
 			this.X = rcAudio.Left;
 			this.Y = rcAudio.Top;

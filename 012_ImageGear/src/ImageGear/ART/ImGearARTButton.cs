@@ -659,7 +659,7 @@ namespace ImageGear.ART
 		public override void Rotate(ImGearPoint center, ImGearRotationValues rotationAngle) 
 		{
 			ImGearRectangle rc = A.F.CreateRect(this.theOwner.Bounds);
-			rc = ImGearARTMark.ROTATE_POINT(center,rc,rotationAngle);
+			rc = ImGearARTMark.RotateRectangleCounterClockwise(center,rc,rotationAngle);
 			
 			this.SAVE_POINTS();			
 
@@ -684,7 +684,7 @@ namespace ImageGear.ART
 		public override void Flip(ImGearPoint center, ImGearFlipModes flipMode) 
 		{
 			ImGearRectangle rc = A.F.CreateRect(this.theOwner.Bounds);
-			rc = ImGearARTMark.FLIP_POINT(center,rc,flipMode);
+			rc = ImGearARTMark.FlipRectangle(center,rc,flipMode);
 			
 			this.SAVE_POINTS();		
 
@@ -711,14 +711,14 @@ namespace ImageGear.ART
 			bool fSavePoints = this.SAVE_SCALE_POINTS();
 
 			ImGearRectangle rc = A.F.CreateRect(this.theOwner.Bounds);
-			rc = ImGearARTMark.SCALE_POINT(rc,scaleX,scaleY);
+			rc = ImGearARTMark.ScaleRectangle(rc,scaleX,scaleY);
 			this.X = rc.Left;
 			this.Y = rc.Top;
 			this.Width = rc.Width;
 			this.Height = rc.Height;
 			// Unlike the audio mark, scaling also resizes the font so the text stays in proportion
 			// to the button.
-			this.FontSize = ImGearARTMark.SCALE_SIZE(this.theOwner.Font.Size,scaleX,scaleY);	
+			this.FontSize = ImGearARTMark.EnlargeLineExactValue(this.theOwner.Font.Size,scaleX,scaleY);	
 			if (fSavePoints)
 			{
 				this.RESTORE_SCALE_POINTS();    

@@ -701,7 +701,7 @@ namespace ImageGear.ART
 			// as it was. _OnMarkToXML recomputes the bounds before saving.
 			for (int index = 0 ; index < _artCurveXML.Points.Length ; index++)
 			{
-				ImGearPoint newPoint = ImGearARTMark._GetRotatedPoint(center, A.F.CreatePoint(_artCurveXML.Points[index]), rotationAngle);
+				ImGearPoint newPoint = ImGearARTMark.RotatePointCounterClockwise(center, A.F.CreatePoint(_artCurveXML.Points[index]), rotationAngle);
 				_artCurveXML.Points[index] = A.F.CreateXMLpoint(newPoint);
 			}
 
@@ -714,7 +714,7 @@ namespace ImageGear.ART
 		{
 			for (int index = 0 ; index < _artCurveXML.Points.Length ; index++)
 			{
-				ImGearPoint newPoint = ImGearARTMark._GetFlippedPoint(center, A.F.CreatePoint(_artCurveXML.Points[index]), flipMode);
+				ImGearPoint newPoint = ImGearARTMark.FlipPoint(center, A.F.CreatePoint(_artCurveXML.Points[index]), flipMode);
 				_artCurveXML.Points[index] = A.F.CreateXMLpoint(newPoint);
 			}
 
@@ -743,7 +743,7 @@ namespace ImageGear.ART
 
 			//make sure mark width is not less than 1
 			if (_artCurveXML.Line != null)
-				Width = ImGearARTMark._GetScaledSize(_artCurveXML.Line.Width, scaleX, scaleY);
+				Width = ImGearARTMark.EnlargeLine(_artCurveXML.Line.Width, scaleX, scaleY);
 
 			if (isHandlersProceed)
 				_ResumeHandlers();

@@ -700,7 +700,7 @@ namespace ImageGear.ART
             // The new bounds are computed from a copy and then applied as a group. Width and
             // Height may swap for quarter turns.
             ImGearRectangle bounds = A.F.CreateRect(m_EllipseXML.Bounds);
-            bounds = RotateRect(center, bounds, rotationAngle);
+            bounds = RotateRectangleCounterClockwise(center, bounds, rotationAngle);
             BeginChange();
             X = bounds.Left;
             Y = bounds.Top;
@@ -713,7 +713,7 @@ namespace ImageGear.ART
         public override void Flip(ImGearPoint center, ImGearFlipModes flipMode)
         {
             ImGearRectangle bounds = A.F.CreateRect(m_EllipseXML.Bounds);
-            bounds = FlipRect(center, bounds, flipMode);
+            bounds = FlipRectangle(center, bounds, flipMode);
             BeginChange();
             X = bounds.Left;
             Y = bounds.Top;
@@ -733,7 +733,7 @@ namespace ImageGear.ART
             // afterwards.
             bool hasBorder = HasBorder();
             ImGearRectangle bounds = A.F.CreateRect(m_EllipseXML.Bounds);
-            bounds = ScaleRect(bounds, scaleX, scaleY);
+            bounds = ScaleRectangle(bounds, scaleX, scaleY);
             X = bounds.Left;
             Y = bounds.Top;
             Width = bounds.Width;
@@ -742,7 +742,7 @@ namespace ImageGear.ART
             {
                 // Assigning through a Border wrapper triggers the inner-object handler, which
                 // marks the border dirty.
-                Border.Width = ScaleBorderLineWidth(m_EllipseXML.Border.Width, scaleX, scaleY);
+                Border.Width = EnlargeLine(m_EllipseXML.Border.Width, scaleX, scaleY);
             }
             if (hasBorder)
             {

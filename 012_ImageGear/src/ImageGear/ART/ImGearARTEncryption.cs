@@ -398,7 +398,7 @@ namespace ImageGear.ART
         public override void Rotate(ImGearPoint center, ImGearRotationValues rotationAngle)
         {
             ImGearRectangle bounds = A.F.CreateRect(m_encryptionXML.Bounds);
-            bounds = RotateRect(center, bounds, rotationAngle);
+            bounds = RotateRectangleCounterClockwise(center, bounds, rotationAngle);
             BeginChange();
             X = bounds.Left;
             Y = bounds.Top;
@@ -411,7 +411,7 @@ namespace ImageGear.ART
         public override void Flip(ImGearPoint center, ImGearFlipModes flipMode)
         {
             ImGearRectangle bounds = A.F.CreateRect(m_encryptionXML.Bounds);
-            bounds = FlipRect(center, bounds, flipMode);
+            bounds = FlipRectangle(center, bounds, flipMode);
             BeginChange();
             X = bounds.Left;
             Y = bounds.Top;
@@ -425,7 +425,7 @@ namespace ImageGear.ART
         {
             bool hasBorder = HasBorder();
             ImGearRectangle bounds = A.F.CreateRect(m_encryptionXML.Bounds);
-            bounds = ScaleRect(bounds, scaleX, scaleY);
+            bounds = ScaleRectangle(bounds, scaleX, scaleY);
             X = bounds.Left;
             Y = bounds.Top;
             Width = bounds.Width;

@@ -463,7 +463,7 @@ namespace ImageGear.ART
 			// the border is null, only the points are scaled.
 			if (this.m_polygon.Border != null)
 			{
-				this.BorderWidth = ScaleBorderValue(this.m_polygon.Border.Width, scaleX, scaleY);
+				this.BorderWidth = EnlargeLine(this.m_polygon.Border.Width, scaleX, scaleY);
 			}
 			// Checkin happens only after every point and the border have been written, so the
 			// implementation receives the finished shape.

@@ -386,7 +386,7 @@ namespace ImageGear.ART
 			// need Move rights for X and Y and Resize rights for Width and Height and raise one
 			// event per changed value.
 			ImGearRectangle rect = m_rectangle.Bounds;
-			rect = ScaleRect(rect, scaleX, scaleY);
+			rect = ScaleRectangle(rect, scaleX, scaleY);
 			// Position is written before size, so listeners may briefly see the new origin with
 			// the old size.
 			this.X = rect.Left;
@@ -396,7 +396,7 @@ namespace ImageGear.ART
 
 			if (this.m_rectangle.Border != null)
 			{
-				this.BorderWidth = ScaleBorderValue(this.m_rectangle.Border.Width, scaleX, scaleY);
+				this.BorderWidth = EnlargeLine(this.m_rectangle.Border.Width, scaleX, scaleY);
 			}
 			// Checkin happens only after position, size and border have all been updated.
 			if (needCheckin) CheckinToMarkImplementation();

@@ -347,7 +347,7 @@ namespace ImageGear.ART
 			ImGearRectangle rect = A.F.CreateRect(m_hotSpotXML.Bounds);
 			// The bounds are rotated as a rectangle, so a quarter turn swaps width and height; the
 			// setters then check Move and Resize rights.
-			rect = RotateBounds(center, rect, rotationAngle);
+			rect = RotateRectangleCounterClockwise(center, rect, rotationAngle);
 
 			// side effect: we can rotate even if we dont have mark impl, the following properties are dependant on mark impl being around
 			bool needCheckin = BeginMarkImplementationEdit();
@@ -368,7 +368,7 @@ namespace ImageGear.ART
 			ImGearRectangle rect = A.F.CreateRect(m_hotSpotXML.Bounds);
 			// Flipping only repositions the rectangle; the fill is a hatch, so no content needs to
 			// be mirrored.
-			rect = FlipBounds(center, rect, flipMode);
+			rect = FlipRectangle(center, rect, flipMode);
 
 			bool needCheckin = BeginMarkImplementationEdit();
 
@@ -389,7 +389,7 @@ namespace ImageGear.ART
 			bool needCheckin = this.MarkNeedsCheckinCheckout();
 
 			ImGearRectangle rect = A.F.CreateRect(m_hotSpotXML.Bounds);
-			rect = ScaleRect(rect, scaleX, scaleY);
+			rect = ScaleRectangle(rect, scaleX, scaleY);
 			this.X = rect.Left;
 			this.Y = rect.Top;
 			this.Width = rect.Width;

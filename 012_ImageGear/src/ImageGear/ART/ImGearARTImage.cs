@@ -1207,7 +1207,7 @@ namespace ImageGear.ART
         public override void Rotate(ImGearPoint center, ImGearRotationValues rotationAngle)
         {
             ImGearRectangle boundingRect = A.F.CreateRect(m_artXML.Bounds);
-            boundingRect = RotateRectangle(center, boundingRect, rotationAngle);
+            boundingRect = RotateRectangleCounterClockwise(center, boundingRect, rotationAngle);
 
             PrepareInvalidate();
             X = boundingRect.Left;
@@ -1255,7 +1255,7 @@ namespace ImageGear.ART
 
             if (m_artXML.Border != null)
             {
-                Border.Width = ScaleBorderWidth(m_artXML.Border.Width, scaleX, scaleY);
+                Border.Width = EnlargeLine(m_artXML.Border.Width, scaleX, scaleY);
             }
 
             if (needUpdateDisplayRes)

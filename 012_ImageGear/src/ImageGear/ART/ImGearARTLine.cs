@@ -1224,8 +1224,8 @@ namespace ImageGear.ART
             bool flagHighLighter = RotateStart();            
             // The points are read from the XML before either one is reassigned, so the end point
             // is rotated from its original value and not from anything changed since.
-            StartPoint = RotatePoint(center, A.F.CreatePoint(_line.Points[0]), rotationAngle);
-            EndPoint = RotatePoint(center, A.F.CreatePoint(_line.Points[1]), rotationAngle);
+            StartPoint = RotatePointCounterClockwise(center, A.F.CreatePoint(_line.Points[0]), rotationAngle);
+            EndPoint = RotatePointCounterClockwise(center, A.F.CreatePoint(_line.Points[1]), rotationAngle);
             RotateEnd();            
             OnMarkRotated(center , rotationAngle);
         }
@@ -1258,15 +1258,15 @@ namespace ImageGear.ART
             // notification.
             if (_line.StartHead != null)
             {
-                StartHeadLength = ScaleLength(_line.StartHead.Length, scaleX, scaleY);
+                StartHeadLength = EnlargeLine(_line.StartHead.Length, scaleX, scaleY);
             }
             if (_line.EndHead != null)
             {
-                EndHeadLength = ScaleLength(_line.EndHead.Length, scaleX, scaleY);
+                EndHeadLength = EnlargeLine(_line.EndHead.Length, scaleX, scaleY);
             }
             if (_line.Line != null)
             {
-                Width = ScaleLength(_line.Line.Width, scaleX, scaleY);
+                Width = EnlargeLine(_line.Line.Width, scaleX, scaleY);
             }
             if (pointFlag)
             {

@@ -1020,7 +1020,7 @@ namespace ImageGear.ART
 			{
 				// Each point is rotated about the same center, so the segment lengths are
 				// preserved.
-				ImGearPoint rotated = RotatePoint(center, A.F.CreatePoint(_polyRuler.Points[i]), rotationAngle);
+				ImGearPoint rotated = RotatePointCounterClockwise(center, A.F.CreatePoint(_polyRuler.Points[i]), rotationAngle);
 				_polyRuler.Points[i] = A.F.CreateXMLpoint(rotated);
 			}
 
@@ -1065,12 +1065,12 @@ namespace ImageGear.ART
 
 			// Tick lengths, font size and line width scale along with the points, so the mark
 			// keeps its proportions.
-			StartLineLength = ScaleValue(_polyRuler.StartLineLength, scaleX, scaleY);
-			EndLineLength = ScaleValue(_polyRuler.EndLineLength, scaleX, scaleY);
-			FontSize = ScaleFloatValue(_polyRuler.Font.Size, scaleX, scaleY);
+			StartLineLength = EnlargeLine(_polyRuler.StartLineLength, scaleX, scaleY);
+			EndLineLength = EnlargeLine(_polyRuler.EndLineLength, scaleX, scaleY);
+			FontSize = EnlargeLineExactValue(_polyRuler.Font.Size, scaleX, scaleY);
 			if (_polyRuler.Line != null)
 			{
-				Width = ScaleValue(_polyRuler.Line.Width, scaleX, scaleY);
+				Width = EnlargeLine(_polyRuler.Line.Width, scaleX, scaleY);
 			}
 
 			if (recalc)
@@ -1457,7 +1457,7 @@ namespace ImageGear.ART
 				surfacePoint.Y += (int)Math.Round(rotationMoveRatio.Height);
 
 				RectangleF textRectF = new RectangleF(0, 0, textMeasurement.Width, textMeasurement.Height);
-				textRectF = TransformRectangle(textRectF, graphics);
+				textRectF = ConvertCoordinates(textRectF, graphics);
 
 				// measure does not render at angle, so we make a larger bit map then rotate it.
 				using (Bitmap drawingSurface = new Bitmap((int)textRectF.Width, (int)textRectF.Height, graphics))
@@ -1585,7 +1585,7 @@ namespace ImageGear.ART
 				// emulate rotated text rectangle
 				RectangleF textRectF = new RectangleF(0, 0, textMeasurement.Width, textMeasurement.Height);
 				// rotated rect
-				textRectF = TransformRectangle(textRectF, graphics);
+				textRectF = ConvertCoordinates(textRectF, graphics);
 
 				float width;
 				float height;

@@ -962,7 +962,7 @@ namespace ImageGear.ART
             // alone. WriteBuffer recomputes the bounds later.
             for (int i = 0; i < m_polygon.Points.Length; ++i)
             {
-                ImGearPoint center2 = ImGearARTMark.RotatePoint(center, A.F.CreatePoint(m_polygon.Points[i]), rotationAngle);
+                ImGearPoint center2 = ImGearARTMark.RotatePointCounterClockwise(center, A.F.CreatePoint(m_polygon.Points[i]), rotationAngle);
                 m_polygon.Points[i] = A.F.CreateXMLpoint(center2);
             }
 
@@ -1012,7 +1012,7 @@ namespace ImageGear.ART
             {
                 // The border width is scaled together with the geometry. Writing through the
                 // Border wrapper marks the border as changed by way of its handlers.
-                this.Border.Width = ImGearARTMark.ScaleLength((int)m_polygon.Border.Width, scaleX, scaleY);
+                this.Border.Width = ImGearARTMark.EnlargeLine((int)m_polygon.Border.Width, scaleX, scaleY);
             }
             if (suspendProp)
             {

@@ -1203,7 +1203,7 @@ namespace ImageGear.ART {
         /// <seealso cref="OnMarkRotated"/>
         public override void Rotate(ImGearPoint center, ImGearRotationValues rotationAngle) {
             for (int i = 0; i < Polyline.Points.Length; i++) {
-                ImGearPoint point = ImGearARTMark.GetRotatePoint(center, A.F.CreatePoint(Polyline.Points[i]), rotationAngle);
+                ImGearPoint point = ImGearARTMark.RotatePointCounterClockwise(center, A.F.CreatePoint(Polyline.Points[i]), rotationAngle);
                 Polyline.Points[i] = A.F.CreateXMLpoint(point);
             }
 
@@ -1224,7 +1224,7 @@ namespace ImageGear.ART {
         /// <seealso cref="OnMarkFlipped"/>
         public override void Flip(ImGearPoint center, ImGearFlipModes flipMode) {
             for (int i = 0; i < Polyline.Points.Length; i++) {
-                ImGearPoint point = ImGearARTMark.GetFlipPoint(center, A.F.CreatePoint(Polyline.Points[i]), flipMode);
+                ImGearPoint point = ImGearARTMark.FlipPoint(center, A.F.CreatePoint(Polyline.Points[i]), flipMode);
                 Polyline.Points[i] = A.F.CreateXMLpoint(point);
             }
             A.IPolylineMarkChangeTracker ud = _polyline.Mark.InternalData as A.IPolylineMarkChangeTracker;
@@ -1246,16 +1246,16 @@ namespace ImageGear.ART {
             bool resize = this.ScalingOnResize;
             for (int i = 0; i < Polyline.Points.Length; i++) {
                 ImGearPoint point = A.F.CreatePoint(Polyline.Points[i]);
-                this.SetPoint(i, ImGearARTMark.GetScalePoint(point, scaleX, scaleY));
+                this.SetPoint(i, ImGearARTMark.ScalePoint(point, scaleX, scaleY));
             }
             if (Polyline.StartHead != null) {
-                this.StartHeadLength = ImGearARTMark.GetScaleValue(Polyline.StartHead.Length, scaleX, scaleY);
+                this.StartHeadLength = ImGearARTMark.EnlargeLine(Polyline.StartHead.Length, scaleX, scaleY);
             }
             if (Polyline.EndHead != null) {
-                this.EndHeadLength = ImGearARTMark.GetScaleValue(Polyline.EndHead.Length, scaleX, scaleY);
+                this.EndHeadLength = ImGearARTMark.EnlargeLine(Polyline.EndHead.Length, scaleX, scaleY);
             }
             if (Polyline.Line != null) {
-                this.Width = ImGearARTMark.GetScaleValue(Polyline.Line.Width, scaleX, scaleY);
+                this.Width = ImGearARTMark.EnlargeLine(Polyline.Line.Width, scaleX, scaleY);
             }
             if (resize == true) {
                 bool result = this.SyncronizePageRelativeX();

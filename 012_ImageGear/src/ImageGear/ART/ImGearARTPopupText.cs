@@ -930,8 +930,8 @@ namespace ImageGear.ART
 			ImGearRectangle bounds = A.F.CreateRect(m_xmlObject.Bounds);
 			ImGearPoint anchor = new ImGearPoint(m_xmlObject.Bounds.X + m_xmlObject.AnchorX, m_xmlObject.Bounds.Y + m_xmlObject.AnchorY);
 
-			bounds = ImGearARTMark.RotateRectangle(center, bounds, rotationAngle);
-			anchor = ImGearARTMark.RotatePoint(center, anchor, rotationAngle);
+			bounds = ImGearARTMark.RotateRectangleCounterClockwise(center, bounds, rotationAngle);
+			anchor = ImGearARTMark.RotatePointCounterClockwise(center, anchor, rotationAngle);
 
 			HidePopupTextDialog();
 
@@ -943,7 +943,7 @@ namespace ImageGear.ART
 			this.AnchorX= anchor.X - bounds.Left;
 			this.AnchorY= anchor.Y - bounds.Top;
 
-			this.Orientation = ImGearARTMark.RotateOrientation((ImGearOrientationModes)m_xmlObject.Orientation, rotationAngle);
+			this.Orientation = ImGearARTMark.NextOrientationClockwise((ImGearOrientationModes)m_xmlObject.Orientation, rotationAngle);
 
 			bool customRepaint = RestorePopupTextDialog();
 
@@ -968,7 +968,7 @@ namespace ImageGear.ART
 			this.AnchorX= anchor.X - bounds.Left;
 			this.AnchorY= anchor.Y - bounds.Top;
 
-			this.Orientation = ImGearARTMark.RotateOrientation((ImGearOrientationModes)m_xmlObject.Orientation, flipMode);
+			this.Orientation = ImGearARTMark.NextOrientationClockwise((ImGearOrientationModes)m_xmlObject.Orientation, flipMode);
 
 			RestorePopupTextDialog();
 
@@ -988,17 +988,17 @@ namespace ImageGear.ART
 			this.Width = bounds.Width;
 			this.Height = bounds.Height;
 
-			FontSize = ImGearARTMark.ScaleFontSize(m_xmlObject.Font.Size, scaleX, scaleY);
+			FontSize = ImGearARTMark.EnlargeLineExactValue(m_xmlObject.Font.Size, scaleX, scaleY);
 
 			if (m_xmlObject.Padding != null)
 				Padding = new ImGearARTThickness(
-						ImGearARTMark.ScaleValue(m_xmlObject.Padding.Left, scaleX, scaleY),
-						ImGearARTMark.ScaleValue(m_xmlObject.Padding.Top, scaleX, scaleY),
-						ImGearARTMark.ScaleValue(m_xmlObject.Padding.Right, scaleX, scaleY),
-						ImGearARTMark.ScaleValue(m_xmlObject.Padding.Bottom, scaleX, scaleY));
+						ImGearARTMark.EnlargeLine(m_xmlObject.Padding.Left, scaleX, scaleY),
+						ImGearARTMark.EnlargeLine(m_xmlObject.Padding.Top, scaleX, scaleY),
+						ImGearARTMark.EnlargeLine(m_xmlObject.Padding.Right, scaleX, scaleY),
+						ImGearARTMark.EnlargeLine(m_xmlObject.Padding.Bottom, scaleX, scaleY));
 			
 			if (m_xmlObject.Border != null)
-				Border.Width = ImGearARTMark.ScaleValue(m_xmlObject.Border.Width, scaleX, scaleY);
+				Border.Width = ImGearARTMark.EnlargeLine(m_xmlObject.Border.Width, scaleX, scaleY);
 
 			if (textDialogVisible)
 				CreateTextDialogAfterScale();

@@ -1365,9 +1365,9 @@ namespace ImageGear.ART
         public override void Rotate(ImGearPoint center, ImGearRotationValues rotationAngle)
         {
             FixXML();
-            StartPoint = RotatePoint(center, A.F.CreatePoint(m_xmlProtractor.Points[0]), rotationAngle);
-            HeadPoint = RotatePoint(center, A.F.CreatePoint(m_xmlProtractor.Points[1]), rotationAngle);
-            EndPoint = RotatePoint(center, A.F.CreatePoint(m_xmlProtractor.Points[2]), rotationAngle);
+            StartPoint = RotatePointCounterClockwise(center, A.F.CreatePoint(m_xmlProtractor.Points[0]), rotationAngle);
+            HeadPoint = RotatePointCounterClockwise(center, A.F.CreatePoint(m_xmlProtractor.Points[1]), rotationAngle);
+            EndPoint = RotatePointCounterClockwise(center, A.F.CreatePoint(m_xmlProtractor.Points[2]), rotationAngle);
 
             bool forceBoundsCheck = Refreshup();
             OnMarkRotated(center, rotationAngle);
@@ -1404,10 +1404,10 @@ namespace ImageGear.ART
             EndPoint = ScalePoint(A.F.CreatePoint(m_xmlProtractor.Points[2]), scaleX, scaleY);
             // The arc radius, font size and line width scale with the points, so the mark keeps
             // its look at the new size.
-            ArcRadius = ScaleValue(m_xmlProtractor.ArcRadisus, scaleX, scaleY);
-            FontSize = ScaleFontPoints(m_xmlProtractor.Font.Size, scaleX, scaleY);
+            ArcRadius = EnlargeLine(m_xmlProtractor.ArcRadisus, scaleX, scaleY);
+            FontSize = EnlargeLineExactValue(m_xmlProtractor.Font.Size, scaleX, scaleY);
             if (m_xmlProtractor.Line != null)
-                Width = ScaleValue(m_xmlProtractor.Line.Width, scaleX, scaleY);
+                Width = EnlargeLine(m_xmlProtractor.Line.Width, scaleX, scaleY);
             if (isRenderOnlyMark1)
             {
                 bool forceBoundsCheck = BoundsCheck();
