@@ -193,7 +193,7 @@ namespace A
                 if (savingMode == ImGearSavingModes.Overwrite)
                 {
                     XmlSerializer oDocumentSerializer = new XmlSerializer(typeof(ImGearARTDocumentXML));
-                    ImGearARTDocumentXML documentXML = F.W(page);
+                    ImGearARTDocumentXML documentXML = F.CreateXMLDocument(page);
 
                     // Truncate first so no leftover bytes remain when the new document is shorter
                     // than the old content.
@@ -369,7 +369,7 @@ namespace A
                         stream.Position = current_pos;
 
                         XmlSerializer document_serializer = new XmlSerializer(typeof(ImGearARTDocumentXML));
-                        ImGearARTDocumentXML marksdocument = F.W(page);
+                        ImGearARTDocumentXML marksdocument = F.CreateXMLDocument(page);
 
                         document_serializer.Serialize(stream, marksdocument);
                     }
@@ -379,14 +379,14 @@ namespace A
         public static void SavePageXML(ImGearARTPage page, System.IO.Stream f)
         {
             XmlSerializer page_serializer = new XmlSerializer(typeof(ImGearARTPageXML));
-            ImGearARTPageXML pageXML = F.Y(page);
+            ImGearARTPageXML pageXML = F.CreateXMLPage(page);
 
             page_serializer.Serialize(f, pageXML);
         }
         public void SaveMark(ImGearARTMark mark, System.IO.Stream f)
         {
             XmlSerializer oMarkSerializer = new XmlSerializer(typeof(ImGearARTMarkObjectXML));
-            ImGearARTMarkObjectXML markXML = F.BB(mark);
+            ImGearARTMarkObjectXML markXML = F.CreateXMLObject(mark);
 
             oMarkSerializer.Serialize(f, markXML);
         }
@@ -637,7 +637,7 @@ namespace A
         private static void SaveMarksDocument(ImGearARTPage page, System.IO.Stream f)
         {
             XmlSerializer document_serializer = new XmlSerializer(typeof(ImGearARTDocumentXML));
-            ImGearARTDocumentXML pageXML = F.W(page);
+            ImGearARTDocumentXML pageXML = F.CreateXMLDocument(page);
 
             document_serializer.Serialize(f, pageXML);
         }

@@ -1027,61 +1027,61 @@ namespace A
             // Kinds that no case lists map to RESERVED, which CreateMarkObject does not handle.
             switch (mark.getDataServicesClass())
             {
-                case A.V.C:        // Audio
+                case ImageGear.ART.DataServicesClass.AudioMarkDataService:        // Audio
                     type = ImageGear.ART.XML.ItemChoiceType.AUDIO;
                     break;
-                case A.V.D:        // Button
+                case ImageGear.ART.DataServicesClass.ButtonMarkDataService:        // Button
                     type = ImageGear.ART.XML.ItemChoiceType.BUTTON;
                     break;
-                case A.V.B:        // Ellipse
+                case ImageGear.ART.DataServicesClass.EllipseMarkDataService:        // Ellipse
                     type = ImageGear.ART.XML.ItemChoiceType.ELLIPSE;
                     break;
-                case A.V.J:        // Encryption
+                case ImageGear.ART.DataServicesClass.EncryptionMarkDataService:        // Encryption
                     type = ImageGear.ART.XML.ItemChoiceType.ENCRYPTION;
                     break;
-                case A.V.L:        // HotSpot
+                case ImageGear.ART.DataServicesClass.HotspotMarkDataService:        // HotSpot
                     type = ImageGear.ART.XML.ItemChoiceType.HOTSPOT;
                     break;
-                case A.V.N:        // Image
+                case ImageGear.ART.DataServicesClass.ImageMarkDataService:        // Image
                     type = ImageGear.ART.XML.ItemChoiceType.IMAGE;
                     break;
-                case A.V.K:        // Line
+                case ImageGear.ART.DataServicesClass.LineMarkDataService:        // Line
                     type = ImageGear.ART.XML.ItemChoiceType.LINE;
                     break;
-                case A.V.F:        // Polygon
+                case ImageGear.ART.DataServicesClass.PolygonMarkDataService:        // Polygon
                     type = ImageGear.ART.XML.ItemChoiceType.POLYGON;
                     break;
-                case A.V.I:        // Polyline
+                case ImageGear.ART.DataServicesClass.PolylineMarkDataService:        // Polyline
                     type = ImageGear.ART.XML.ItemChoiceType.POLYLINE;
                     break;
-                case A.V.E:        // Protractor
+                case ImageGear.ART.DataServicesClass.ProtractorMarkDataService:        // Protractor
                     type = ImageGear.ART.XML.ItemChoiceType.PROTRACTOR;
                     break;
-                case A.V.G:        // Rectangle
+                case ImageGear.ART.DataServicesClass.RectangleMarkDataService:        // Rectangle
                     type = ImageGear.ART.XML.ItemChoiceType.RECTANGLE;
                     break;
-                case A.V.M:        // Rich Text
+                case ImageGear.ART.DataServicesClass.RichTextMarkDataService:        // Rich Text
                     type = ImageGear.ART.XML.ItemChoiceType.RICH_TEXT;
                     break;
-                case A.V.O:        // Ruler
+                case ImageGear.ART.DataServicesClass.RulerMarkDataService:        // Ruler
                     type = ImageGear.ART.XML.ItemChoiceType.RULER;
                     break;
-                case A.V.R:        // Polyruler
+                case ImageGear.ART.DataServicesClass.PolyRulerMarkDataService:        // Polyruler
                     type = ImageGear.ART.XML.ItemChoiceType.POLYRULER;
                     break;
-                case A.V.H:        // Text
+                case ImageGear.ART.DataServicesClass.TextMarkDataService:        // Text
                     type = ImageGear.ART.XML.ItemChoiceType.TEXT;
                     break;
-                case A.V.P:        // Point
+                case ImageGear.ART.DataServicesClass.PointMarkDataService:        // Point
                     type = ImageGear.ART.XML.ItemChoiceType.POINT;
                     break;
-                case A.V.Q:        // Curve
+                case ImageGear.ART.DataServicesClass.CurveMarkDataService:        // Curve
                     type = ImageGear.ART.XML.ItemChoiceType.CURVE;
                     break;
-                case A.V.S:        // Popup Text
+                case ImageGear.ART.DataServicesClass.PopupTextMarkDataService:        // Popup Text
                     type = ImageGear.ART.XML.ItemChoiceType.POPUPTEXT;
                     break;
-                case A.V.T:        // Custom
+                case ImageGear.ART.DataServicesClass.StandardCustomMarkDataService:        // Custom
                     type = ImageGear.ART.XML.ItemChoiceType.CUSTOM;
                     break;
             }

@@ -25,7 +25,7 @@ namespace ImageGear.ART
 		/// This default runs before every constructor body. The XML-data constructor then replaces
 		/// it with the caller's object, and the others fill it in place.
 		/// </summary>
-		private ImGearARTPointXML pointXml = A.F.UB();
+		private ImGearARTPointXML pointXml = A.F.CreateXMLpointMark();
 
 		#region Constructors
 
@@ -50,7 +50,7 @@ namespace ImageGear.ART
 			: base(ImGearARTMarkType.POINT)
 		{
 			// Only the top-left corner of the stored rectangle is used as the point.
-			pointXml.Point = A.F.P(new ImGearPoint((markData.OB.Left), (markData.OB.Top)));
+			pointXml.Point = A.F.CreateXMLpoint(new ImGearPoint((markData.OB.Left), (markData.OB.Top)));
 			// This goes through the Color property, so it checks the Edit right and may raise a
 			// change event during construction.
 			Color = markData.MB;
@@ -78,8 +78,8 @@ namespace ImageGear.ART
 			: base(ImGearARTMarkType.POINT)
 		{
 
-			pointXml.Point = A.F.P(point);
-			pointXml.Color = A.F.M(color);
+			pointXml.Point = A.F.CreateXMLpoint(point);
+			pointXml.Color = A.F.CreateXMLrgb(color);
 			// Without a given width the point is 1 unit wide, so it is drawn by default.
 			pointXml.Width = 1;
 		} // ImGearARTPoint / ctor
@@ -107,8 +107,8 @@ namespace ImageGear.ART
 			: base(ImGearARTMarkType.POINT)
 		{
 
-			pointXml.Point = A.F.P(point);
-			pointXml.Color = A.F.M(color);
+			pointXml.Point = A.F.CreateXMLpoint(point);
+			pointXml.Color = A.F.CreateXMLrgb(color);
 			pointXml.Width = width;
 			// Width and opacity are stored as given. A width of 0 makes the point not draw.
 			pointXml.Opacity = opacity;
@@ -279,13 +279,13 @@ namespace ImageGear.ART
 			get
 			{
 				BarcodeMeta(ImGearARTAccessRights.View);
-				return A.F.E(pointXml.Color);
+				return A.F.CreateColor(pointXml.Color);
 			}
 			set
 			{
 				BarcodeMeta(ImGearARTAccessRights.Edit);
 				// The new value is converted first, so the comparison is made in the stored form.
-				ImGearARTXMLrgb oldRGB = A.F.M(value);
+				ImGearARTXMLrgb oldRGB = A.F.CreateXMLrgb(value);
 				if (pointXml.Color != oldRGB)
 				{
 					IImGearRGBQuad oldValue = Color;

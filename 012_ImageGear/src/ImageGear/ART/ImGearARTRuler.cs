@@ -70,7 +70,7 @@ namespace ImageGear.ART
 		}
 		public ImGearARTRuler(ImGearPoint startPoint, ImGearPoint endPoint, IImGearRGBQuad color) : base(ImGearARTMarkType.RULER)
 		{
-			rulerXml.Bounds = A.F.L((ImageGear.Core.IImGearPoint)startPoint, (ImageGear.Core.IImGearPoint)endPoint);
+			rulerXml.Bounds = A.F.CreateXMLRect((ImageGear.Core.IImGearPoint)startPoint, (ImageGear.Core.IImGearPoint)endPoint);
 			StartPoint = new ImageGear.Core.ImGearPoint(startPoint.X, startPoint.Y);
 			EndPoint = new ImageGear.Core.ImGearPoint(endPoint.X, endPoint.Y);
 			Color = color;
@@ -80,7 +80,7 @@ namespace ImageGear.ART
 		}
 		public ImGearARTRuler(ImGearPoint startPoint, ImGearPoint endPoint, IImGearRGBQuad color, IImGearResolution resolution) : base(ImGearARTMarkType.RULER)
 		{
-			rulerXml.Bounds = A.F.L((ImageGear.Core.IImGearPoint)startPoint, (ImageGear.Core.IImGearPoint)endPoint);
+			rulerXml.Bounds = A.F.CreateXMLRect((ImageGear.Core.IImGearPoint)startPoint, (ImageGear.Core.IImGearPoint)endPoint);
 			StartPoint = new ImageGear.Core.ImGearPoint(startPoint.X, startPoint.Y);
 			EndPoint = new ImageGear.Core.ImGearPoint(endPoint.X, endPoint.Y);
 			Color = color;
@@ -102,7 +102,7 @@ namespace ImageGear.ART
 		}
 		public ImGearARTRuler(ImGearPoint startPoint, ImGearPoint endPoint, IImGearRGBQuad color, ImGearARTPenStyle style, int width, int opacity, int aspectNumeratorX, int aspectDenominatorX, int aspectNumeratorY, int aspectDenominatorY, int startLineLength, int endLineLength, int precision, string label, string fontName, float fontSize, ImGearARTFontStyles fontStyle) : base(ImGearARTMarkType.RULER)
 		{
-			rulerXml.Bounds = A.F.L((ImageGear.Core.IImGearPoint)startPoint, (ImageGear.Core.IImGearPoint)endPoint);
+			rulerXml.Bounds = A.F.CreateXMLRect((ImageGear.Core.IImGearPoint)startPoint, (ImageGear.Core.IImGearPoint)endPoint);
 			StartPoint = new ImageGear.Core.ImGearPoint(startPoint.X, startPoint.Y);
 			EndPoint = new ImageGear.Core.ImGearPoint(endPoint.X, endPoint.Y);
 			Color = color;
@@ -183,12 +183,12 @@ namespace ImageGear.ART
 			get
 			{
 				HD(ImGearARTAccessRights.View);
-				return A.F.w(rulerXml.Points[0]);
+				return A.F.CreatePoint(rulerXml.Points[0]);
 			}
 			set
 			{
 				HD(ImGearARTAccessRights.Resize);
-				ImageGear.ART.XML.ImGearARTXMLpoint newValue = A.F.P((ImageGear.Core.IImGearPoint)value);
+				ImageGear.ART.XML.ImGearARTXMLpoint newValue = A.F.CreateXMLpoint((ImageGear.Core.IImGearPoint)value);
 				if (rulerXml.Points[0] != newValue)
 				{
 					ImGearPoint oldValue = StartPoint;
@@ -202,12 +202,12 @@ namespace ImageGear.ART
 			get
 			{
 				HD(ImGearARTAccessRights.View);
-				return A.F.w(rulerXml.Points[1]);
+				return A.F.CreatePoint(rulerXml.Points[1]);
 			}
 			set
 			{
 				HD(ImGearARTAccessRights.Resize);
-				ImageGear.ART.XML.ImGearARTXMLpoint newValue = A.F.P((ImageGear.Core.IImGearPoint)value);
+				ImageGear.ART.XML.ImGearARTXMLpoint newValue = A.F.CreateXMLpoint((ImageGear.Core.IImGearPoint)value);
 				if (rulerXml.Points[1] != newValue)
 				{
 					ImGearPoint oldValue = EndPoint;
@@ -221,12 +221,12 @@ namespace ImageGear.ART
 			get
 			{
 				HD(ImGearARTAccessRights.View);
-				return A.F.E(rulerXml.Line.Color);
+				return A.F.CreateColor(rulerXml.Line.Color);
 			}
 			set
 			{
 				HD(ImGearARTAccessRights.Edit);
-				ImageGear.ART.XML.ImGearARTXMLrgb newValue = A.F.M(value);
+				ImageGear.ART.XML.ImGearARTXMLrgb newValue = A.F.CreateXMLrgb(value);
 				if (rulerXml.Line.Color != newValue)
 				{
 					IImGearRGBQuad oldValue = Color;
@@ -1111,16 +1111,16 @@ namespace ImageGear.ART
 		public override void Rotate(ImageGear.Core.ImGearPoint center, ImageGear.Core.ImGearRotationValues rotationAngle)
 		{
 			YC();
-			StartPoint = ImGearARTMark.ID(center, A.F.w(rulerXml.Points[0]), rotationAngle);
-			EndPoint = ImGearARTMark.ID(center, A.F.w(rulerXml.Points[1]), rotationAngle);
+			StartPoint = ImGearARTMark.ID(center, A.F.CreatePoint(rulerXml.Points[0]), rotationAngle);
+			EndPoint = ImGearARTMark.ID(center, A.F.CreatePoint(rulerXml.Points[1]), rotationAngle);
 			bool res = ZC();
 			OnMarkRotated(center, rotationAngle);
 		}
 		public override void Flip(ImageGear.Core.ImGearPoint center, ImageGear.Core.ImGearFlipModes flipMode)
 		{
 			bool res2 = YC();
-			StartPoint = ImGearARTMark.KD(center, A.F.w(rulerXml.Points[0]), flipMode);
-			EndPoint = ImGearARTMark.KD(center, A.F.w(rulerXml.Points[1]), flipMode);
+			StartPoint = ImGearARTMark.KD(center, A.F.CreatePoint(rulerXml.Points[0]), flipMode);
+			EndPoint = ImGearARTMark.KD(center, A.F.CreatePoint(rulerXml.Points[1]), flipMode);
 			bool res1 = ZC();
 			OnMarkFlipped(center, flipMode);
 		}
@@ -1131,8 +1131,8 @@ namespace ImageGear.ART
 		public override void Scale(double scaleX, double scaleY)
 		{
 			bool adjustFont = AD();
-			StartPoint = ImGearARTMark.MD(A.F.w(rulerXml.Points[0]), scaleX, scaleY);
-			EndPoint = ImGearARTMark.MD(A.F.w(rulerXml.Points[1]), scaleX, scaleY);
+			StartPoint = ImGearARTMark.MD(A.F.CreatePoint(rulerXml.Points[0]), scaleX, scaleY);
+			EndPoint = ImGearARTMark.MD(A.F.CreatePoint(rulerXml.Points[1]), scaleX, scaleY);
 			StartLineLength = ImGearARTMark.OD(rulerXml.StartLineLength, scaleX, scaleY);
 			EndLineLength = ImGearARTMark.OD(rulerXml.EndLineLength, scaleX, scaleY);
 			FontSize = ImGearARTMark.PD(rulerXml.Font.Size, scaleX, scaleY);
@@ -1192,7 +1192,7 @@ namespace ImageGear.ART
 		{
 			if (rulerXml != null)
 			{
-				rulerXml.Bounds = A.F.L((ImageGear.Core.IImGearRectangle)Bounds);
+				rulerXml.Bounds = A.F.CreateXMLRect((ImageGear.Core.IImGearRectangle)Bounds);
 			}
 			if (rulerXml != null)
 			{

@@ -24,12 +24,12 @@ namespace ImageGear.ART
 		private string fileText;
 		private TextBox editTextBox;
 		private ImGearARTText.p actualMarkType;
-		private ImGearARTTextXML markXml = A.F.HB();
+		private ImGearARTTextXML markXml = A.F.CreateXMLtext();
 
         public ImGearARTText(IImGearRectangle rect, string text, IImGearRGBQuad textColor)
             : base(ImGearARTMarkType.TEXT)
 		{
-			this.markXml.Bounds = A.F.L(rect);
+			this.markXml.Bounds = A.F.CreateXMLRect(rect);
 			this.TextColor = textColor;
 			this.Text = text;
 			if (this.TextType == ImGearARTTextType.FILE_NAME)
@@ -41,7 +41,7 @@ namespace ImageGear.ART
         public ImGearARTText(IImGearRectangle rect, string text, IImGearRGBQuad textColor, ImGearARTTextType textType, int textOpacity, IImGearRGBQuad fillColor, ImGearARTBorder border, bool isBorderShaded, int opacity, string fontName, float fontSize, ImGearARTFontStyles fontStyle, ImGearARTPin pin, ImGearARTCallout callout)
             : base(ImGearARTMarkType.TEXT)
 		{
-			this.markXml.Bounds = A.F.L(rect);
+			this.markXml.Bounds = A.F.CreateXMLRect(rect);
 			this.TextColor = textColor;
 			this.Text = text;
 			this.TextType = textType;
@@ -74,7 +74,7 @@ namespace ImageGear.ART
 		internal ImGearARTText(ImGearARTMarkInfo textMark)
             : base(ImGearARTMarkType.TEXT)
 		{
-			this.markXml.Bounds = A.F.L(textMark.OB);
+			this.markXml.Bounds = A.F.CreateXMLRect(textMark.OB);
 			switch ((ImGearARTMarkType)textMark.B)
 			{
 			case ImGearARTMarkType.TYPED_TEXT:
@@ -89,7 +89,7 @@ namespace ImageGear.ART
 			case ImGearARTMarkType.ATTACH_A_NOTE:
 				this.FillColor = textMark.MB;
 				this.TextColor = textMark.NB;
-				this.markXml.Border = A.F.Q(textMark.Q, textMark.R, (IImGearRGBQuad)new ImGearRGBQuad(0, 0, 0));
+				this.markXml.Border = A.F.CreateXMLline(textMark.Q, textMark.R, (IImGearRGBQuad)new ImGearRGBQuad(0, 0, 0));
 				this.BorderShading = true;
 				if (this.markXml.Border.Width == 0)
 				{
@@ -100,13 +100,13 @@ namespace ImageGear.ART
 				break;
 			case ImGearARTMarkType.PIN_UP_TEXT:
 				this.TextColor = textMark.MB;
-				this.markXml.Pin = A.F.R(0, textMark.NB);
+				this.markXml.Pin = A.F.CreateXMLpin(0, textMark.NB);
 				break;
 			case ImGearARTMarkType.CALLOUT:
 				this.TextColor = textMark.MB;
 				break;
 			}
-			this.markXml.Font = A.F.N(textMark);
+			this.markXml.Font = A.F.CreateXMLfont(textMark);
 			if (textMark.O != 0)
 			{
 				this.Opacity = A.MC.FB;
@@ -123,7 +123,7 @@ namespace ImageGear.ART
 					A.CC callouts = (A.CC)item.B;
 					if (callouts != null)
 					{
-						this.markXml.Callout = A.F.S(0, callouts.F[0].X, callouts.F[0].Y, new ImGearARTBorder(textMark.MB, textMark.Q, (ImGearARTPenStyle)textMark.R));
+						this.markXml.Callout = A.F.CreateXMLcallout(0, callouts.F[0].X, callouts.F[0].Y, new ImGearARTBorder(textMark.MB, textMark.Q, (ImGearARTPenStyle)textMark.R));
 					}
 				}
 			}
@@ -482,12 +482,12 @@ namespace ImageGear.ART
 			get
 			{
 				this.HD(ImGearARTAccessRights.View);
-				return A.F.E(this.markXml.TextColor);
+				return A.F.CreateColor(this.markXml.TextColor);
 			}
 			set
 			{
 				this.HD(ImGearARTAccessRights.Edit);
-				ImGearARTXMLrgb iMGear_ART_XML_rgb = A.F.M(value);
+				ImGearARTXMLrgb iMGear_ART_XML_rgb = A.F.CreateXMLrgb(value);
 				if (this.markXml.TextColor != iMGear_ART_XML_rgb)
 				{
 					IImGearRGBQuad textColor = this.TextColor;
@@ -506,7 +506,7 @@ namespace ImageGear.ART
 			get
 			{
 				this.HD(ImGearARTAccessRights.View);
-				return A.F.D(this.markXml.Bounds);
+				return A.F.CreateRect(this.markXml.Bounds);
 			}
 		}
         public override ImGearRectangle HitTestBounds
@@ -530,12 +530,12 @@ namespace ImageGear.ART
 			get
 			{
 				this.HD(ImGearARTAccessRights.View);
-				return A.F.E(this.markXml.FillColor);
+				return A.F.CreateColor(this.markXml.FillColor);
 			}
 			set
 			{
 				this.HD(ImGearARTAccessRights.Edit);
-				ImGearARTXMLrgb iMGear_ART_XML_rgb = A.F.M(value);
+				ImGearARTXMLrgb iMGear_ART_XML_rgb = A.F.CreateXMLrgb(value);
 				if (this.markXml.FillColor != iMGear_ART_XML_rgb)
 				{
 					IImGearRGBQuad fillColor = this.FillColor;
@@ -554,7 +554,7 @@ namespace ImageGear.ART
 			get
 			{
 				this.HD(ImGearARTAccessRights.View);
-				ImGearARTBorder iMGear_ART_Border = A.F.G(this.markXml.Border);
+				ImGearARTBorder iMGear_ART_Border = A.F.CreateBorder(this.markXml.Border);
 				if (iMGear_ART_Border != null)
 				{
                     iMGear_ART_Border.PropertyChanged += new System.ComponentModel.PropertyChangedEventHandler(this.Border_PropertyChanged);
@@ -623,7 +623,7 @@ namespace ImageGear.ART
 			get
 			{
 				this.HD(ImGearARTAccessRights.View);
-				ImGearARTPin iMGear_ART_Pin = A.F.H(this.markXml.Pin);
+				ImGearARTPin iMGear_ART_Pin = A.F.CreatePin(this.markXml.Pin);
 				if (iMGear_ART_Pin != null)
 				{
                     iMGear_ART_Pin.PropertyChanged += new System.ComponentModel.PropertyChangedEventHandler(this.Pin_PropertyChanged);
@@ -692,7 +692,7 @@ namespace ImageGear.ART
 			get
 			{
 				this.HD(ImGearARTAccessRights.View);
-				ImGearARTCallout iMGear_ART_Callout = A.F.I(this.markXml.Callout);
+				ImGearARTCallout iMGear_ART_Callout = A.F.CreateCallout(this.markXml.Callout);
 				if (iMGear_ART_Callout != null)
 				{
                     iMGear_ART_Callout.PropertyChanged += new System.ComponentModel.PropertyChangedEventHandler(this.Callout_PropertyChanged);
@@ -943,7 +943,7 @@ namespace ImageGear.ART
 
 		internal override void WriteToXml(ImGearARTMarkInfo textMark)
 		{
-			textMark.OB = A.F.D(this.markXml.Bounds);
+			textMark.OB = A.F.CreateRect(this.markXml.Bounds);
 			textMark.MB = new ImGearRGBQuad(this.TextColor);
 			if (this.Border != null)
 			{
@@ -966,7 +966,7 @@ namespace ImageGear.ART
 			{
 				textMark.O = 1;
 			}
-			A.F.O(this.markXml.Font, textMark);
+			A.F.ConvertXMLFontToExFontLOGFONT(this.markXml.Font, textMark);
 			A.KC text = new A.KC();
 			text.LB = this.Text;
 			textMark.GB(A.DE.B(2378), text);
@@ -1316,7 +1316,7 @@ namespace ImageGear.ART
 				{
 					pen = border;
 				}
-				System.Drawing.Point calloutPoint = modifiedStructure.E.T(A.F.w(this.X + this.Callout.X, this.Y + this.Callout.Y));
+				System.Drawing.Point calloutPoint = modifiedStructure.E.T(A.F.CreatePoint(this.X + this.Callout.X, this.Y + this.Callout.Y));
 				obj = this.Callout.F(graphics, pen, solidBrush, drawingNegativeRectangle, calloutPoint);
 			}
 			if (border == null)
@@ -1339,7 +1339,7 @@ namespace ImageGear.ART
 			base.DrawSelection(modifiedStructure, graphics);
 			if (this.Callout != null)
 			{
-				System.Drawing.Point point = modifiedStructure.E.T(A.F.w(this.X + this.Callout.X, this.Y + this.Callout.Y));
+				System.Drawing.Point point = modifiedStructure.E.T(A.F.CreatePoint(this.X + this.Callout.X, this.Y + this.Callout.Y));
 				System.Drawing.Brush brush = new System.Drawing.SolidBrush(base.AB);
 				System.Drawing.Pen pen = new System.Drawing.Pen(base.BB, 1f);
 				graphics.FillRectangle(brush, point.X - 2, point.Y - 2, 4, 4);
@@ -1435,11 +1435,11 @@ namespace ImageGear.ART
 
         public override void Rotate(ImGearPoint center, ImGearRotationValues rotationAngle)
 		{
-			ImGearRectangle bounds = A.F.D(this.markXml.Bounds);
+			ImGearRectangle bounds = A.F.CreateRect(this.markXml.Bounds);
 			bounds = ImGearARTMark.JD(center, bounds, rotationAngle);
 			if (this.markXml.Callout != null)
 			{
-				ImGearPoint imGearPoint = A.F.w(this.X + this.markXml.Callout.X, this.Y + this.markXml.Callout.Y);
+				ImGearPoint imGearPoint = A.F.CreatePoint(this.X + this.markXml.Callout.X, this.Y + this.markXml.Callout.Y);
 				imGearPoint = ImGearARTMark.ID(center, imGearPoint, rotationAngle);
 				this.markXml.Callout.X = imGearPoint.X - bounds.Left;
 				this.markXml.Callout.Y = imGearPoint.Y - bounds.Top;
@@ -1456,11 +1456,11 @@ namespace ImageGear.ART
 
         public override void Flip(ImGearPoint center, ImGearFlipModes flipMode)
 		{
-			ImGearRectangle bounds = A.F.D(this.markXml.Bounds);
+			ImGearRectangle bounds = A.F.CreateRect(this.markXml.Bounds);
 			bounds = ImGearARTMark.LD(center, bounds, flipMode);
 			if (this.markXml.Callout != null)
 			{
-				ImGearPoint imGearPoint = A.F.w(this.X + this.markXml.Callout.X, this.Y + this.markXml.Callout.Y);
+				ImGearPoint imGearPoint = A.F.CreatePoint(this.X + this.markXml.Callout.X, this.Y + this.markXml.Callout.Y);
 				imGearPoint = ImGearARTMark.KD(center, imGearPoint, flipMode);
 				this.markXml.Callout.X = imGearPoint.X - bounds.Left;
 				this.markXml.Callout.Y = imGearPoint.Y - bounds.Top;
@@ -1478,7 +1478,7 @@ namespace ImageGear.ART
         public override void Scale(double scaleX, double scaleY)
 		{
 			bool flag = this.AD();
-			ImGearRectangle bounds = A.F.D(this.markXml.Bounds);
+			ImGearRectangle bounds = A.F.CreateRect(this.markXml.Bounds);
 			bounds = ImGearARTMark.ND(bounds, scaleX, scaleY);
 			this.X = bounds.Left;
 			this.Y = bounds.Top;
