@@ -163,14 +163,14 @@ namespace A
             XmlSerializer oPageSerializer = new XmlSerializer(typeof(ImGearARTPageXML));
             ImGearARTPageXML pageXML = (ImGearARTPageXML)oPageSerializer.Deserialize(f);
 
-            return (new F()).B(pageXML);
+            return (new F()).CreateARTPageBase(pageXML);
         }
         public ImGearARTMark LoadMark(System.IO.Stream f)
         {
             XmlSerializer oMarkSerializer = new XmlSerializer(typeof(ImGearARTMarkObjectXML));
             ImGearARTMarkObjectXML markXML = (ImGearARTMarkObjectXML)oMarkSerializer.Deserialize(f);
 
-            ImGearARTMark mark = (new F()).K(markXML).B;
+            ImGearARTMark mark = (new F()).CreateMarkObject(markXML).Mark;
             return mark;
         }
         /// <summary>
@@ -415,7 +415,7 @@ namespace A
                     }
                     F loader = new F();
                     loader.LoadEvents = this.LoadEvents;
-                    page = loader.B(pageDocument.ARTPage[index]);
+                    page = loader.CreateARTPageBase(pageDocument.ARTPage[index]);
                 }
             }
             catch (ImGearException ex)
@@ -440,7 +440,7 @@ namespace A
                     f.Position = pos;
                     ImGearARTPageXML pageXML = (ImGearARTPageXML)oPageSerializer.Deserialize(f);
 
-                    page = (new F()).B(pageXML);
+                    page = (new F()).CreateARTPageBase(pageXML);
                 }
                 catch (Exception ex2)
                 {

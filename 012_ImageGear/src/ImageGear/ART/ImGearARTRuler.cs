@@ -10,7 +10,7 @@ namespace ImageGear.ART
 {
 	public class ImGearARTRuler : ImGearARTMark, IImGearARTRuler
 	{
-		private ImageGear.ART.XML.ImGearARTRulerXML rulerXml = global::A.F.PB();
+		private ImageGear.ART.XML.ImGearARTRulerXML rulerXml = global::A.F.CreateXMLrule();
 		private bool legacyRulerAppearance = ImGearART.IsLegacyRulerAppearanceModeEnabled;
 		internal ImGearARTRuler(ImageGear.ART.XML.ImGearARTRulerXML xml) : base(ImGearARTMarkType.RULER)
 		{
@@ -22,7 +22,7 @@ namespace ImageGear.ART
 		/// </summary>
 		internal ImGearARTRuler(ImGearARTMarkInfo source) : base(ImGearARTMarkType.RULER)
 		{
-			rulerXml.Bounds = global::A.F.L((ImageGear.Core.IImGearRectangle)source.OB);
+			rulerXml.Bounds = global::A.F.CreateXMLRect((ImageGear.Core.IImGearRectangle)source.OB);
 			Color = (ImageGear.Core.IImGearRGBQuad)source.MB;
 			// Both points start at the bounds origin, so a record without ruler data yields a
 			// zero-length ruler.
@@ -66,7 +66,7 @@ namespace ImageGear.ART
 					Label = labelData.LB;
 				}
 			}
-			rulerXml.Font = global::A.F.N(source);
+			rulerXml.Font = global::A.F.CreateXMLfont(source);
 		}
 		public ImGearARTRuler(ImGearPoint startPoint, ImGearPoint endPoint, IImGearRGBQuad color) : base(ImGearARTMarkType.RULER)
 		{
@@ -615,7 +615,7 @@ namespace ImageGear.ART
 		}
 		internal override void WriteToXml(ImGearARTMarkInfo target)
 		{
-			target.OB = global::A.F.D(rulerXml.Bounds);
+			target.OB = global::A.F.CreateRect(rulerXml.Bounds);
 			target.MB = new ImGearRGBQuad(Color);
 			target.Q = Width;
 			target.R = (int)Style;
@@ -638,7 +638,7 @@ namespace ImageGear.ART
 			rulerData.Y = EndLineLength;
 			rulerData.Z = Precision;
 			target.GB(global::A.DE.B(4031), rulerData);
-			global::A.F.O(rulerXml.Font, target);
+			global::A.F.ConvertXMLFontToExFontLOGFONT(rulerXml.Font, target);
 			A.KC labelData = new A.KC();
 			labelData.LB = Label;
 			target.GB(global::A.DE.B(2378), labelData);
