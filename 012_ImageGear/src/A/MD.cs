@@ -129,10 +129,10 @@ namespace A
             ImageGear.ART.NotateXpress.Xml.NotateXpressAnnotationsPageLayerRectangle annotation =
                 (ImageGear.ART.NotateXpress.Xml.NotateXpressAnnotationsPageLayerRectangle)this.source;
 
-            ImageGear.Core.IImGearRGBQuad fillColor = OD.B(annotation.FillColor);
+            ImageGear.Core.IImGearRGBQuad fillColor = XmlAnnotationConverter.GetColorFromHex(annotation.FillColor);
             ImageGear.ART.ImGearARTRectangle rectangle = new ImageGear.ART.ImGearARTRectangle(new ImageGear.Core.ImGearRectangle(new ImageGear.Core.ImGearPoint((int)annotation.BoundingRectangle[0].X, (int)annotation.BoundingRectangle[0].Y), new ImageGear.Core.ImGearPoint((int)annotation.BoundingRectangle[1].X, (int)annotation.BoundingRectangle[1].Y)), fillColor);
-            rectangle.Border = OD.C(annotation.PenColor, annotation.PenWidth);
-            rectangle.Opacity = OD.E(annotation.BackStyle);
+            rectangle.Border = XmlAnnotationConverter.GetImGearARTBorder(annotation.PenColor, annotation.PenWidth);
+            rectangle.Opacity = XmlAnnotationConverter.WPGetBSForColor(annotation.BackStyle);
             // A transparent back style drops the fill entirely after opacity is set, so only the
             // border is drawn.
             if (annotation.BackStyle == ImageGear.ART.NotateXpress.Xml.BackStyle.Transparent)
@@ -148,11 +148,11 @@ namespace A
             ImageGear.ART.NotateXpress.Xml.NotateXpressAnnotationsPageLayerBlockHighlight annotation =
                 (ImageGear.ART.NotateXpress.Xml.NotateXpressAnnotationsPageLayerBlockHighlight)this.source;
 
-            ImageGear.Core.IImGearRGBQuad fillColor = OD.B(annotation.FillColor);
+            ImageGear.Core.IImGearRGBQuad fillColor = XmlAnnotationConverter.GetColorFromHex(annotation.FillColor);
             ImageGear.ART.ImGearARTRectangle rectangle = new ImageGear.ART.ImGearARTRectangle(new ImageGear.Core.ImGearRectangle(new ImageGear.Core.ImGearPoint((int)annotation.BoundingRectangle[0].X, (int)annotation.BoundingRectangle[0].Y), new ImageGear.Core.ImGearPoint((int)annotation.BoundingRectangle[1].X, (int)annotation.BoundingRectangle[1].Y)), fillColor);
             // Block highlights always use the translucent opacity, whatever back style is stored,
             // and get no border.
-            rectangle.Opacity = OD.E(ImageGear.ART.NotateXpress.Xml.BackStyle.Translucent);
+            rectangle.Opacity = XmlAnnotationConverter.WPGetBSForColor(ImageGear.ART.NotateXpress.Xml.BackStyle.Translucent);
             rectangle.Visible = annotation.Visible;
             this.isSelected = annotation.Selected;
 
@@ -164,10 +164,10 @@ namespace A
             ImageGear.ART.NotateXpress.Xml.NotateXpressAnnotationsPageLayerEllipse annotation =
                 (ImageGear.ART.NotateXpress.Xml.NotateXpressAnnotationsPageLayerEllipse)this.source;
 
-            ImageGear.Core.IImGearRGBQuad fillColor = OD.B(annotation.FillColor);
+            ImageGear.Core.IImGearRGBQuad fillColor = XmlAnnotationConverter.GetColorFromHex(annotation.FillColor);
             ImageGear.ART.ImGearARTEllipse ellipse = new ImageGear.ART.ImGearARTEllipse(new ImageGear.Core.ImGearRectangle(new ImageGear.Core.ImGearPoint((int)annotation.BoundingRectangle[0].X, (int)annotation.BoundingRectangle[0].Y), new ImageGear.Core.ImGearPoint((int)annotation.BoundingRectangle[1].X, (int)annotation.BoundingRectangle[1].Y)), fillColor);
-            ellipse.Border = OD.C(annotation.PenColor, annotation.PenWidth);
-            ellipse.Opacity = OD.E(annotation.BackStyle);
+            ellipse.Border = XmlAnnotationConverter.GetImGearARTBorder(annotation.PenColor, annotation.PenWidth);
+            ellipse.Opacity = XmlAnnotationConverter.WPGetBSForColor(annotation.BackStyle);
             if (annotation.BackStyle == ImageGear.ART.NotateXpress.Xml.BackStyle.Transparent)
                 ellipse.FillColor = null;
             ellipse.Visible = annotation.Visible;
@@ -180,7 +180,7 @@ namespace A
         {
             ImageGear.ART.NotateXpress.Xml.NotateXpressAnnotationsPageLayerPolygon annotation =
                 (ImageGear.ART.NotateXpress.Xml.NotateXpressAnnotationsPageLayerPolygon)this.source;
-            ImageGear.Core.IImGearRGBQuad fillColor = OD.B(annotation.FillColor);
+            ImageGear.Core.IImGearRGBQuad fillColor = XmlAnnotationConverter.GetColorFromHex(annotation.FillColor);
             // One output point per stored point, each coordinate truncated to an integer pixel
             // position.
             ImageGear.Core.ImGearPoint[] points = new ImageGear.Core.ImGearPoint[annotation.Points.Length];
@@ -188,8 +188,8 @@ namespace A
             foreach (ImageGear.ART.NotateXpress.Xml.NotateXpressPointType point in annotation.Points)
                 points[pointIndex++] = new ImageGear.Core.ImGearPoint((int)point.X, (int)point.Y);
             ImageGear.ART.ImGearARTPolygon polygon = new ImageGear.ART.ImGearARTPolygon(points, fillColor);
-            polygon.Border = OD.C(annotation.PenColor, annotation.PenWidth);
-            polygon.Opacity = OD.E(annotation.BackStyle);
+            polygon.Border = XmlAnnotationConverter.GetImGearARTBorder(annotation.PenColor, annotation.PenWidth);
+            polygon.Opacity = XmlAnnotationConverter.WPGetBSForColor(annotation.BackStyle);
             // Non-zero filling makes self-intersecting outlines fill their overlapping areas
             // rather than leaving holes.
             polygon.FillRule = ImageGear.ART.ImGearARTFillRule.NonZero;
@@ -206,15 +206,15 @@ namespace A
             ImageGear.ART.NotateXpress.Xml.NotateXpressAnnotationsPageLayerPolyLine annotation =
                 (ImageGear.ART.NotateXpress.Xml.NotateXpressAnnotationsPageLayerPolyLine)this.source;
 
-            ImageGear.Core.IImGearRGBQuad penColor = OD.B(annotation.PenColor);
+            ImageGear.Core.IImGearRGBQuad penColor = XmlAnnotationConverter.GetColorFromHex(annotation.PenColor);
             ImageGear.Core.ImGearPoint[] points = new ImageGear.Core.ImGearPoint[annotation.Points.Length];
             int pointIndex = 0;
             foreach (ImageGear.ART.NotateXpress.Xml.NotateXpressPointType point in annotation.Points)
                 points[pointIndex++] = new ImageGear.Core.ImGearPoint((int)point.X, (int)point.Y);
             ImageGear.ART.ImGearARTPolyline polyline = new ImageGear.ART.ImGearARTPolyline(points, penColor);
-            polyline.Width = OD.D(annotation.PenWidth);
-            polyline.Style = OD.J(annotation.PenStyle);
-            polyline.Opacity = OD.F(annotation.PenFillStyle);
+            polyline.Width = XmlAnnotationConverter.TryParceInt(annotation.PenWidth);
+            polyline.Style = XmlAnnotationConverter.GetPenStyle(annotation.PenStyle);
+            polyline.Opacity = XmlAnnotationConverter.WPGetPFSForColor(annotation.PenFillStyle);
             // Arrow heads are filled with the pen colour so they match the stroke.
             polyline.HeadFillColor = penColor;
             polyline.Visible = annotation.Visible;
@@ -228,16 +228,16 @@ namespace A
             ImageGear.ART.NotateXpress.Xml.NotateXpressAnnotationsPageLayerFreehand annotation =
                 (ImageGear.ART.NotateXpress.Xml.NotateXpressAnnotationsPageLayerFreehand)this.source;
 
-            ImageGear.Core.IImGearRGBQuad penColor = OD.B(annotation.PenColor);
+            ImageGear.Core.IImGearRGBQuad penColor = XmlAnnotationConverter.GetColorFromHex(annotation.PenColor);
             ImageGear.Core.ImGearPoint[] points = new ImageGear.Core.ImGearPoint[annotation.Points.Length];
             int pointIndex = 0;
             foreach (ImageGear.ART.NotateXpress.Xml.NotateXpressPointType point in annotation.Points)
                 points[pointIndex++] = new ImageGear.Core.ImGearPoint((int)point.X, (int)point.Y);
             // Freehand strokes are drawn as polylines with the same settings as a polyline record.
             ImageGear.ART.ImGearARTPolyline polyline = new ImageGear.ART.ImGearARTPolyline(points, penColor);
-            polyline.Width = OD.D(annotation.PenWidth);
-            polyline.Style = OD.J(annotation.PenStyle);
-            polyline.Opacity = OD.F(annotation.PenFillStyle);
+            polyline.Width = XmlAnnotationConverter.TryParceInt(annotation.PenWidth);
+            polyline.Style = XmlAnnotationConverter.GetPenStyle(annotation.PenStyle);
+            polyline.Opacity = XmlAnnotationConverter.WPGetPFSForColor(annotation.PenFillStyle);
             polyline.HeadFillColor = penColor;
             polyline.Visible = annotation.Visible;
             this.isSelected = annotation.Selected;
@@ -250,7 +250,7 @@ namespace A
             ImageGear.ART.NotateXpress.Xml.NotateXpressAnnotationsPageLayerLine annotation =
                 (ImageGear.ART.NotateXpress.Xml.NotateXpressAnnotationsPageLayerLine)this.source;
 
-            ImageGear.Core.IImGearRGBQuad penColor = OD.B(annotation.PenColor);
+            ImageGear.Core.IImGearRGBQuad penColor = XmlAnnotationConverter.GetColorFromHex(annotation.PenColor);
             ImageGear.Core.ImGearPoint[] points = new ImageGear.Core.ImGearPoint[annotation.Points.Length];
             int pointIndex = 0;
             foreach (ImageGear.ART.NotateXpress.Xml.NotateXpressPointType point in annotation.Points)
@@ -264,16 +264,16 @@ namespace A
             // The head helper returns the head type and fills in length and angle through out
             // parameters, so the same two locals are reused for the start and then the end head;
             // the values must be assigned before the next call overwrites them.
-            line.StartHeadType = OD.I(annotation.BeginPointStyle, out headLength, out headAngle);
+            line.StartHeadType = XmlAnnotationConverter.GetLineEnds(annotation.BeginPointStyle, out headLength, out headAngle);
             line.StartHeadAngle = headAngle;
             line.StartHeadLength = headLength;
             line.HeadFillColor = penColor;
-            line.EndHeadType = OD.I(annotation.EndPointStyle, out headLength, out headAngle);
+            line.EndHeadType = XmlAnnotationConverter.GetLineEnds(annotation.EndPointStyle, out headLength, out headAngle);
             line.EndHeadAngle = headAngle;
             line.EndHeadLength = headLength;
-            line.Width = OD.D(annotation.PenWidth);
-            line.Style = OD.J(annotation.PenStyle);
-            line.Opacity = OD.F(annotation.PenFillStyle);
+            line.Width = XmlAnnotationConverter.TryParceInt(annotation.PenWidth);
+            line.Style = XmlAnnotationConverter.GetPenStyle(annotation.PenStyle);
+            line.Opacity = XmlAnnotationConverter.WPGetPFSForColor(annotation.PenFillStyle);
             line.Visible = annotation.Visible;
             this.isSelected = annotation.Selected;
 
@@ -285,26 +285,26 @@ namespace A
             ImageGear.ART.NotateXpress.Xml.NotateXpressAnnotationsPageLayerText annotation =
                 (ImageGear.ART.NotateXpress.Xml.NotateXpressAnnotationsPageLayerText)this.source;
 
-            ImageGear.Core.IImGearRGBQuad textColor = OD.B(annotation.TextColor);
+            ImageGear.Core.IImGearRGBQuad textColor = XmlAnnotationConverter.GetColorFromHex(annotation.TextColor);
             ImageGear.Core.ImGearRectangle bounds = new ImageGear.Core.ImGearRectangle(new ImageGear.Core.ImGearPoint((int)annotation.BoundingRectangle[0].X, (int)annotation.BoundingRectangle[0].Y), new ImageGear.Core.ImGearPoint((int)annotation.BoundingRectangle[1].X, (int)annotation.BoundingRectangle[1].Y));
             // Text is decrypted in place on the source record only when a password is set, so
             // loading the same record twice with a password would decrypt already decrypted text.
             if (!string.IsNullOrEmpty(this.ImageDecodePassword))
                 annotation.TextString = ND.B(annotation.TextString, this.ImageDecodePassword);
             ImageGear.ART.ImGearARTText text = new ImageGear.ART.ImGearARTText(bounds, annotation.TextString, textColor);
-            text.Border = OD.C(annotation.PenColor, annotation.PenWidth);
-            text.Opacity = OD.E(annotation.BackStyle);
-            text.FillColor = OD.B(annotation.BackColor);
-            text.AlignmentH = OD.K(annotation.TextJustification);
-            text.Orientation = OD.L(annotation.TextOrientation);
+            text.Border = XmlAnnotationConverter.GetImGearARTBorder(annotation.PenColor, annotation.PenWidth);
+            text.Opacity = XmlAnnotationConverter.WPGetBSForColor(annotation.BackStyle);
+            text.FillColor = XmlAnnotationConverter.GetColorFromHex(annotation.BackColor);
+            text.AlignmentH = XmlAnnotationConverter.GetHorzAlignmentFromType(annotation.TextJustification);
+            text.Orientation = XmlAnnotationConverter.GetOrientation(annotation.TextOrientation);
             // An empty font name is filled from the new mark's current font before the font
             // helpers read it, so the name passed on is never empty; this writes back into the
             // source record. Stamps and notes do not apply this fallback.
             if (string.IsNullOrEmpty(annotation.Font.Value))
                 annotation.Font.Value = text.FontName;
-            text.FontName = PD.A(annotation.Font);
-            text.FontSize = PD.B(annotation.Font);
-            text.FontStyleART = PD.C(annotation.Font);
+            text.FontName = XmlFontConverter.GetText(annotation.Font);
+            text.FontSize = XmlFontConverter.GetHeight(annotation.Font);
+            text.FontStyleART = XmlFontConverter.GetFontStyle(annotation.Font);
             text.FontDisablePPM = false;
             text.AutoSize = annotation.AutoSize == ImageGear.ART.NotateXpress.Xml.AutoSize.SizeToContents;
             if (annotation.BackStyle == ImageGear.ART.NotateXpress.Xml.BackStyle.Transparent)
@@ -320,19 +320,19 @@ namespace A
             ImageGear.ART.NotateXpress.Xml.NotateXpressAnnotationsPageLayerStamp annotation =
                 (ImageGear.ART.NotateXpress.Xml.NotateXpressAnnotationsPageLayerStamp)this.source;
 
-            ImageGear.Core.IImGearRGBQuad textColor = OD.B(annotation.TextColor);
+            ImageGear.Core.IImGearRGBQuad textColor = XmlAnnotationConverter.GetColorFromHex(annotation.TextColor);
             ImageGear.Core.ImGearRectangle bounds = new ImageGear.Core.ImGearRectangle(new ImageGear.Core.ImGearPoint((int)annotation.BoundingRectangle[0].X, (int)annotation.BoundingRectangle[0].Y), new ImageGear.Core.ImGearPoint((int)annotation.BoundingRectangle[1].X, (int)annotation.BoundingRectangle[1].Y));
             if (!string.IsNullOrEmpty(this.ImageDecodePassword))
                 annotation.TextString = ND.B(annotation.TextString, this.ImageDecodePassword);
             ImageGear.ART.ImGearARTText stamp = new ImageGear.ART.ImGearARTText(bounds, annotation.TextString, textColor);
-            stamp.Border = OD.C(annotation.PenColor, annotation.PenWidth);
-            stamp.Opacity = OD.E(annotation.BackStyle);
-            stamp.FillColor = OD.B(annotation.BackColor);
-            stamp.AlignmentH = OD.K(annotation.TextJustification);
-            stamp.Orientation = OD.L(annotation.TextOrientation);
-            stamp.FontName = PD.A(annotation.Font);
-            stamp.FontSize = PD.B(annotation.Font);
-            stamp.FontStyleART = PD.C(annotation.Font);
+            stamp.Border = XmlAnnotationConverter.GetImGearARTBorder(annotation.PenColor, annotation.PenWidth);
+            stamp.Opacity = XmlAnnotationConverter.WPGetBSForColor(annotation.BackStyle);
+            stamp.FillColor = XmlAnnotationConverter.GetColorFromHex(annotation.BackColor);
+            stamp.AlignmentH = XmlAnnotationConverter.GetHorzAlignmentFromType(annotation.TextJustification);
+            stamp.Orientation = XmlAnnotationConverter.GetOrientation(annotation.TextOrientation);
+            stamp.FontName = XmlFontConverter.GetText(annotation.Font);
+            stamp.FontSize = XmlFontConverter.GetHeight(annotation.Font);
+            stamp.FontStyleART = XmlFontConverter.GetFontStyle(annotation.Font);
             stamp.FontDisablePPM = false;
             stamp.AutoSize = annotation.AutoSize == ImageGear.ART.NotateXpress.Xml.AutoSize.SizeToContents;
             if (annotation.BackStyle == ImageGear.ART.NotateXpress.Xml.BackStyle.Transparent)
@@ -348,7 +348,7 @@ namespace A
             ImageGear.ART.NotateXpress.Xml.NotateXpressAnnotationsPageLayerNote annotation =
                 (ImageGear.ART.NotateXpress.Xml.NotateXpressAnnotationsPageLayerNote)this.source;
 
-            ImageGear.Core.IImGearRGBQuad textColor = OD.B(annotation.TextColor);
+            ImageGear.Core.IImGearRGBQuad textColor = XmlAnnotationConverter.GetColorFromHex(annotation.TextColor);
             // A note uses only the first corner of the stored rectangle and always gets a fixed
             // 150 by 100 box from there; AutoSize below may resize it to the text.
             ImageGear.Core.ImGearRectangle bounds = new ImageGear.Core.ImGearRectangle(new ImageGear.Core.ImGearPoint((int)annotation.BoundingRectangle[0].X, (int)annotation.BoundingRectangle[0].Y), new ImageGear.Core.ImGearPoint((int)annotation.BoundingRectangle[0].X + 150, (int)annotation.BoundingRectangle[0].Y + 100));
@@ -359,11 +359,11 @@ namespace A
             // The border colour is a default-constructed RGB quad rather than the stored pen
             // colour.
             note.Border = new ImageGear.ART.ImGearARTBorder(new ImageGear.Core.ImGearRGBQuad());
-            note.FillColor = OD.B(annotation.BackColor);
-            note.AlignmentH = OD.K(annotation.TextJustification);
-            note.FontName = PD.A(annotation.Font);
-            note.FontSize = PD.B(annotation.Font);
-            note.FontStyleART = PD.C(annotation.Font);
+            note.FillColor = XmlAnnotationConverter.GetColorFromHex(annotation.BackColor);
+            note.AlignmentH = XmlAnnotationConverter.GetHorzAlignmentFromType(annotation.TextJustification);
+            note.FontName = XmlFontConverter.GetText(annotation.Font);
+            note.FontSize = XmlFontConverter.GetHeight(annotation.Font);
+            note.FontStyleART = XmlFontConverter.GetFontStyle(annotation.Font);
             note.FontDisablePPM = false;
             note.AutoSize = true;
             note.Padding = new ImageGear.ART.ImGearARTThickness(20);
@@ -378,7 +378,7 @@ namespace A
             ImageGear.ART.NotateXpress.Xml.NotateXpressAnnotationsPageLayerRuler annotation =
                 (ImageGear.ART.NotateXpress.Xml.NotateXpressAnnotationsPageLayerRuler)this.source;
 
-            ImageGear.Core.IImGearRGBQuad penColor = OD.B(annotation.PenColor);
+            ImageGear.Core.IImGearRGBQuad penColor = XmlAnnotationConverter.GetColorFromHex(annotation.PenColor);
             // Uses the first two stored points as the ruler ends, so at least two are required.
             ImageGear.ART.ImGearARTRuler ruler = new ImageGear.ART.ImGearARTRuler(new ImageGear.Core.ImGearPoint((int)annotation.Points[0].X, (int)annotation.Points[0].Y), new ImageGear.Core.ImGearPoint((int)annotation.Points[1].X, (int)annotation.Points[1].Y), penColor);
             int value;
@@ -406,13 +406,13 @@ namespace A
 
             ruler.Visible = annotation.Visible;
             this.isSelected = annotation.Selected;
-            ruler.Opacity = OD.E(annotation.BackStyle);
+            ruler.Opacity = XmlAnnotationConverter.WPGetBSForColor(annotation.BackStyle);
             // The measurement unit and label are applied before the font so the label text is set
             // on a fully scaled ruler.
             this.ApplyMeasurement(ruler, annotation.MeasureChoice, annotation.ShowLength, annotation.ShowAbbreviations);
-            ruler.FontName = PD.A(annotation.Font);
-            ruler.FontSize = PD.B(annotation.Font);
-            ruler.FontStyleART = PD.C(annotation.Font);
+            ruler.FontName = XmlFontConverter.GetText(annotation.Font);
+            ruler.FontSize = XmlFontConverter.GetHeight(annotation.Font);
+            ruler.FontStyleART = XmlFontConverter.GetFontStyle(annotation.Font);
             ruler.FontDisablePPM = false;
 
             return ruler;
@@ -515,8 +515,8 @@ namespace A
                 new ImageGear.ART.ImGearARTImage(new ImageGear.Core.ImGearRectangle(new ImageGear.Core.ImGearPoint((int)annotation.BoundingRectangle[0].X, (int)annotation.BoundingRectangle[0].Y), new ImageGear.Core.ImGearPoint((int)annotation.BoundingRectangle[1].X, (int)annotation.BoundingRectangle[1].Y)));
             // The embedded image data is decoded with the same password used for text, which may
             // be null or empty here.
-            image.Page = OD.G(annotation.ImageData, this.ImageDecodePassword);
-            image.Border = OD.C(annotation.PenColor, annotation.PenWidth);
+            image.Page = XmlAnnotationConverter.WPGetBstr(annotation.ImageData, this.ImageDecodePassword);
+            image.Border = XmlAnnotationConverter.GetImGearARTBorder(annotation.PenColor, annotation.PenWidth);
             image.Visible = annotation.Visible;
             this.isSelected = annotation.Selected;
 
@@ -528,16 +528,16 @@ namespace A
             ImageGear.ART.NotateXpress.Xml.NotateXpressAnnotationsPageLayerProtractor annotation =
                 (ImageGear.ART.NotateXpress.Xml.NotateXpressAnnotationsPageLayerProtractor)this.source;
 
-            ImageGear.Core.IImGearRGBQuad penColor = OD.B(annotation.PenColor);
+            ImageGear.Core.IImGearRGBQuad penColor = XmlAnnotationConverter.GetColorFromHex(annotation.PenColor);
             // A protractor needs three stored points; fewer throws when indexing.
             ImageGear.ART.ImGearARTProtractor protractor = new ImageGear.ART.ImGearARTProtractor(new ImageGear.Core.ImGearPoint((int)annotation.Points[0].X, (int)annotation.Points[0].Y), new ImageGear.Core.ImGearPoint((int)annotation.Points[1].X, (int)annotation.Points[1].Y), new ImageGear.Core.ImGearPoint((int)annotation.Points[2].X, (int)annotation.Points[2].Y), penColor);
-            protractor.FontName = PD.A(annotation.Font);
-            protractor.FontSize = PD.B(annotation.Font);
-            protractor.FontStyleART = PD.C(annotation.Font);
+            protractor.FontName = XmlFontConverter.GetText(annotation.Font);
+            protractor.FontSize = XmlFontConverter.GetHeight(annotation.Font);
+            protractor.FontStyleART = XmlFontConverter.GetFontStyle(annotation.Font);
             protractor.FontDisablePPM = false;
-            protractor.Width = OD.D(annotation.PenWidth);
-            protractor.Style = OD.J(annotation.PenStyle);
-            protractor.Opacity = OD.F(annotation.PenFillStyle);
+            protractor.Width = XmlAnnotationConverter.TryParceInt(annotation.PenWidth);
+            protractor.Style = XmlAnnotationConverter.GetPenStyle(annotation.PenStyle);
+            protractor.Opacity = XmlAnnotationConverter.WPGetPFSForColor(annotation.PenFillStyle);
             // The angle label is shown only when the record says the flag was present and set; an
             // absent flag hides it.
             protractor.IsLabelVisible = annotation.ShowAngleSpecified ? annotation.ShowAngle : false;
