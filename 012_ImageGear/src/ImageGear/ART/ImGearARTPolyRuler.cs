@@ -1183,11 +1183,11 @@ namespace ImageGear.ART
 			{
 				// Two RotateLinePoints calls with angle 0 move each end of the segment by
 				// lineWidth. These become the base line that the tick is centered on.
-				ImGearPoint[] endPoints = ImGearARTLine.RotateLinePoints(points, 0, 0, lineWidth);
+				ImGearPoint[] endPoints = ImGearARTLine.GetHeadPoints(points, 0, 0, lineWidth);
 				Point[] localBorder = new Point[2];
 				localBorder[0].X = endPoints[0].X;
 				localBorder[0].Y = endPoints[0].Y;
-				endPoints = ImGearARTLine.RotateLinePoints(points, 0, 1, lineWidth);
+				endPoints = ImGearARTLine.GetHeadPoints(points, 0, 1, lineWidth);
 				localBorder[1].X = endPoints[1].X;
 				localBorder[1].Y = endPoints[1].Y;
 				endPoints[0].X = localBorder[0].X;
@@ -1196,10 +1196,10 @@ namespace ImageGear.ART
 				endPoints[1].Y = localBorder[1].Y;
 
 				// Get center point for cap for this version, we can treat cap as vertical.
-				ImGearPoint[] center = ImGearARTLine.RotateLinePoints(endPoints, Math.PI / 2.0, 0, lineHeadLength / 2);
+				ImGearPoint[] center = ImGearARTLine.GetHeadPoints(endPoints, Math.PI / 2.0, 0, lineHeadLength / 2);
 				localBorder[1].X = center[0].X;
 				localBorder[1].Y = center[0].Y;
-				center = ImGearARTLine.RotateLinePoints(endPoints, -Math.PI / 2.0, 0, lineHeadLength / 2);
+				center = ImGearARTLine.GetHeadPoints(endPoints, -Math.PI / 2.0, 0, lineHeadLength / 2);
 				localBorder[0].X = center[0].X;
 				localBorder[0].Y = center[0].Y;
 				g.DrawLines(pen, localBorder);

@@ -1071,14 +1071,14 @@ namespace ImageGear.ART {
                     ImGearPoint pt = this.GetPoint(0);
                     ImGearPoint pt2 = this.GetPoint(1);
                     if (this.Color != null) {
-                        ImGearARTLine.DrawLineHead(ref pt, pt2, this.StartHeadAngle, this.StartHeadLength, this.StartHeadType, g, (Width != 0) ? drawPen : null,
+                        ImGearARTLine.DrawHead(ref pt, pt2, this.StartHeadAngle, this.StartHeadLength, this.StartHeadType, g, (Width != 0) ? drawPen : null,
                         drawPenColor, headFillBrush, rp, renderingOffset);
                         skipVertex[0] = ConvertWithOffset(rp.DPI, renderingOffset, pt);
                     }
                     pt = this.GetPoint(NumberOfPoints - 1);
                     pt2 = this.GetPoint(NumberOfPoints - 2);
                     if (this.Color != null) {
-                        ImGearARTLine.DrawLineHead(ref pt, pt2, this.EndHeadAngle, this.EndHeadLength, this.EndHeadType, g, (Width != 0) ? drawPen : null,
+                        ImGearARTLine.DrawHead(ref pt, pt2, this.EndHeadAngle, this.EndHeadLength, this.EndHeadType, g, (Width != 0) ? drawPen : null,
                         drawPenColor, headFillBrush, rp, renderingOffset);
                         skipVertex[NumberOfPoints - 1] = ConvertWithOffset(rp.DPI, renderingOffset, pt);
                     }
@@ -1102,8 +1102,8 @@ namespace ImageGear.ART {
             ImGearPoint polylineBeforeEndPoint = this.SelectionPoints[this.SelectionPoints.Count - 2];
             // Calculate a rectangle that represents the upper left and bottom right corner of the polyline.
             System.Drawing.Point[] boundingPts = new System.Drawing.Point[6 + this.SelectionPoints.Count - 2];
-            System.Drawing.Point[] polylineHeadBoundingPts = ImGearARTLine.GetPolyHeadBoundingPts(rp.DPI, polylinePointOne, polylinePointTwo, this.StartHeadAngle, this.StartHeadLength, this.StartHeadType);
-            System.Drawing.Point[] polylineEndBoundingPts = ImGearARTLine.GetPolyHeadBoundingPts(rp.DPI, polylineEndPoint, polylineBeforeEndPoint, this.EndHeadAngle, this.EndHeadLength, this.EndHeadType);
+            System.Drawing.Point[] polylineHeadBoundingPts = ImGearARTLine.GetHeadPoints(rp.DPI, polylinePointOne, polylinePointTwo, this.StartHeadAngle, this.StartHeadLength, this.StartHeadType);
+            System.Drawing.Point[] polylineEndBoundingPts = ImGearARTLine.GetHeadPoints(rp.DPI, polylineEndPoint, polylineBeforeEndPoint, this.EndHeadAngle, this.EndHeadLength, this.EndHeadType);
             boundingPts[0] = polylineHeadBoundingPts[0];
             boundingPts[1] = polylineHeadBoundingPts[1];
             boundingPts[2] = polylineHeadBoundingPts[2];

@@ -1001,9 +1001,9 @@ namespace ImageGear.ART
         /// <param name="graphicsForMeasures">The Graphics object used to measure the label.</param>
         private Rectangle GetRenderBounds(ImGearDisplayProcessingData displayProcessingData, System.Drawing.Graphics graphicsForMeasures)
         {
-            System.Drawing.Point[] startSegment = ImGearARTLine.GetLinePoints(displayProcessingData, StartPoint, HeadPoint, 0, 0, ImGearARTLineHeadType.NONE);
-            System.Drawing.Point[] headSegment = ImGearARTLine.GetLinePoints(displayProcessingData, HeadPoint, StartPoint, 0, 0, ImGearARTLineHeadType.NONE);
-            System.Drawing.Point[] endSegment = ImGearARTLine.GetLinePoints(displayProcessingData, EndPoint, HeadPoint, 0, 0, ImGearARTLineHeadType.NONE);
+            System.Drawing.Point[] startSegment = ImGearARTLine.GetHeadPoints(displayProcessingData, StartPoint, HeadPoint, 0, 0, ImGearARTLineHeadType.NONE);
+            System.Drawing.Point[] headSegment = ImGearARTLine.GetHeadPoints(displayProcessingData, HeadPoint, StartPoint, 0, 0, ImGearARTLineHeadType.NONE);
+            System.Drawing.Point[] endSegment = ImGearARTLine.GetHeadPoints(displayProcessingData, EndPoint, HeadPoint, 0, 0, ImGearARTLineHeadType.NONE);
 
             System.Drawing.Point[] points = new System.Drawing.Point[startSegment.Length + headSegment.Length + endSegment.Length];
             startSegment.CopyTo(points, 0);

@@ -727,10 +727,10 @@ namespace ImageGear.ART
 			ImGearPoint[] pointsN = new ImGearPoint[2] { new ImGearPoint(startDevice.X, startDevice.Y), new ImGearPoint(endDevice.X, endDevice.Y) };
 			// The adjusted end points are also kept in points, so the end ticks below are placed
 			// at the inset ends rather than at the raw points.
-			points = ImGearARTLine.FE(pointsN, 0, 0, halfWidth);
+			points = ImGearARTLine.GetHeadPoints(pointsN, 0, 0, halfWidth);
 			pointsD[0].X = points[0].X;
 			pointsD[0].Y = points[0].Y;
-			points = ImGearARTLine.FE(pointsN, 0, 1, halfWidth);
+			points = ImGearARTLine.GetHeadPoints(pointsN, 0, 1, halfWidth);
 			pointsD[1].X = points[1].X;
 			pointsD[1].Y = points[1].Y;
 			points[0].X = pointsD[0].X;
@@ -743,19 +743,19 @@ namespace ImageGear.ART
 			// Legacy mode uses the tick length in raw device pixels. Otherwise it is scaled by the
 			// display, like the line width. Half goes to each side of the line.
 			int L2 = (int)((legacyRulerAppearance) ? StartLineLength : renderInfo.E.V(StartLineLength)) / 2;
-			sidePoints = ImGearARTLine.FE(points, System.Math.PI / 2, 0, L2);
+			sidePoints = ImGearARTLine.GetHeadPoints(points, System.Math.PI / 2, 0, L2);
 			pointsD[1].X = sidePoints[0].X;
 			pointsD[1].Y = sidePoints[0].Y;
-			sidePoints = ImGearARTLine.FE(points, -System.Math.PI / 2, 0, L2);
+			sidePoints = ImGearARTLine.GetHeadPoints(points, -System.Math.PI / 2, 0, L2);
 			pointsD[0].X = sidePoints[0].X;
 			pointsD[0].Y = sidePoints[0].Y;
 			if (Width != 0)
 				target.DrawLines(pen, pointsD);
 			L2 = (int)((legacyRulerAppearance) ? EndLineLength : renderInfo.E.V(EndLineLength)) / 2;
-			sidePoints = ImGearARTLine.FE(points, System.Math.PI / 2, 1, L2);
+			sidePoints = ImGearARTLine.GetHeadPoints(points, System.Math.PI / 2, 1, L2);
 			pointsD[1].X = sidePoints[0].X;
 			pointsD[1].Y = sidePoints[0].Y;
-			sidePoints = ImGearARTLine.FE(points, -System.Math.PI / 2, 1, L2);
+			sidePoints = ImGearARTLine.GetHeadPoints(points, -System.Math.PI / 2, 1, L2);
 			pointsD[0].X = sidePoints[0].X;
 			pointsD[0].Y = sidePoints[0].Y;
 			if (Width != 0)
@@ -852,8 +852,8 @@ namespace ImageGear.ART
 		/// </summary>
 		private Rectangle GetDrawBounds(A.MB renderInfo, Graphics graphics)
 		{
-			Point[] headPoints1 = ImGearARTLine.CE(renderInfo.E, StartPoint, EndPoint, 90, StartLineLength, ImGearARTLineHeadType.SLASH);
-			Point[] headPoints2 = ImGearARTLine.CE(renderInfo.E, EndPoint, StartPoint, 90, EndLineLength, ImGearARTLineHeadType.SLASH);
+			Point[] headPoints1 = ImGearARTLine.GetHeadPoints(renderInfo.E, StartPoint, EndPoint, 90, StartLineLength, ImGearARTLineHeadType.SLASH);
+			Point[] headPoints2 = ImGearARTLine.GetHeadPoints(renderInfo.E, EndPoint, StartPoint, 90, EndLineLength, ImGearARTLineHeadType.SLASH);
 			Point[] points = new Point[headPoints1.Length + headPoints2.Length];
 			int k = 0;
 			for (int i = 0; i < headPoints1.Length; i++)

@@ -135,12 +135,12 @@ namespace ImageGear.Demos
             {
                 ImGearPoint[] degPointA = new ImGearPoint[3];
 
-                ImGearPoint[] point1 = ImGearARTLine.CalculateLineEnds(points,
+                ImGearPoint[] point1 = ImGearARTLine.GetHeadPoints(points,
                     (double)nAngle * Math.PI / 180, 0, nLength + 1);
 
                 // The mirrored angle (360 − nAngle) gives the other barb of the arrow, symmetric
                 // about the line.
-                ImGearPoint[] point2 = ImGearARTLine.CalculateLineEnds(points,
+                ImGearPoint[] point2 = ImGearARTLine.GetHeadPoints(points,
                     (double)(360 - nAngle) * Math.PI / 180, 0, nLength + 1);
 
                 degPointA[0] = point1[0];
@@ -149,7 +149,7 @@ namespace ImageGear.Demos
 
                 // Point halfway along the head length on the shaft, where the solid pointer's back
                 // edges meet.
-                ImGearPoint[] point3 = ImGearARTLine.CalculateLineEnds(points, 0, 0, nLength / 2);
+                ImGearPoint[] point3 = ImGearARTLine.GetHeadPoints(points, 0, 0, nLength / 2);
 
                 AddJoinPoint(degPointA[1], degPointA[0], degPointA[2], nWidth, joinStyle);
 
@@ -161,9 +161,9 @@ namespace ImageGear.Demos
             {
                 ImGearPoint[] degPointA = new ImGearPoint[3];
 
-                ImGearPoint[] point1 = ImGearARTLine.CalculateLineEnds(points,
+                ImGearPoint[] point1 = ImGearARTLine.GetHeadPoints(points,
                     (double)nAngle * Math.PI / 180, 0, nLength + 1);
-                ImGearPoint[] point2 = ImGearARTLine.CalculateLineEnds(points,
+                ImGearPoint[] point2 = ImGearARTLine.GetHeadPoints(points,
                     (double)(360 - nAngle) * Math.PI / 180, 0, nLength + 1);
 
                 degPointA[0] = point1[0];
@@ -178,10 +178,10 @@ namespace ImageGear.Demos
             {
                 ImGearPoint[] degPointA = new ImGearPoint[3];
 
-                ImGearPoint[] point1 = ImGearARTLine.CalculateLineEnds(points,
+                ImGearPoint[] point1 = ImGearARTLine.GetHeadPoints(points,
                     (double)nAngle * Math.PI / 180, 0, nLength + 1);
 
-                ImGearPoint[] point2 = ImGearARTLine.CalculateLineEnds(points,
+                ImGearPoint[] point2 = ImGearARTLine.GetHeadPoints(points,
                     (double)(360 - nAngle) * Math.PI / 180, 0, nLength + 1);
 
                 degPointA[0] = point1[0];
@@ -235,12 +235,12 @@ namespace ImageGear.Demos
 
                 points = new ImGearPoint[2] { cptStart, cptEnd };
 
-                ImGearPoint[] angle1 = ImGearARTLine.CalculateLineEnds(points,
+                ImGearPoint[] angle1 = ImGearARTLine.GetHeadPoints(points,
                     (double)nAngle * Math.PI / 180, 0, nLength / 2 + 1);
 
                 // Points nAngle and nAngle − 180 lie opposite each other, so the slash runs
                 // through the start point from both sides.
-                ImGearPoint[] angle2 = ImGearARTLine.CalculateLineEnds(points,
+                ImGearPoint[] angle2 = ImGearARTLine.GetHeadPoints(points,
                     (double)(nAngle - 180) * Math.PI / 180, 0, nLength / 2 + 1);
 
                 // Averaging the ends of the two opposite projections gives the two ends of the
@@ -271,8 +271,8 @@ namespace ImageGear.Demos
 
                 // Perpendiculars on both sides of the segment, reaching half the stroke plus one
                 // pixel, mark how far a flat or square cap extends sideways.
-                ImGearPoint[] pts1 = ImGearARTLine.CalculateLineEnds(point1, Math.PI / 2, 0, nWidth / 2 + 1);
-                ImGearPoint[] pts2 = ImGearARTLine.CalculateLineEnds(point1, -Math.PI / 2, 0, nWidth / 2 + 1);
+                ImGearPoint[] pts1 = ImGearARTLine.GetHeadPoints(point1, Math.PI / 2, 0, nWidth / 2 + 1);
+                ImGearPoint[] pts2 = ImGearARTLine.GetHeadPoints(point1, -Math.PI / 2, 0, nWidth / 2 + 1);
 
                 m_list_pts.Add(new ImGearPoint((pts2[0].X + pts1[1].X) / 2, (pts2[0].Y + pts1[1].Y) / 2));
                 m_list_pts.Add(new ImGearPoint((pts2[1].X + pts1[0].X) / 2, (pts2[1].Y + pts1[0].Y) / 2));
@@ -324,7 +324,7 @@ namespace ImageGear.Demos
 
             // Extends from the midpoint of p1 and p2 through the corner by the miter length plus
             // half the stroke, giving the outermost tip of the join.
-            ImGearPoint[] angle = ImGearARTLine.CalculateLineEnds(points, 0, 1, nLength + nWidth / 2);
+            ImGearPoint[] angle = ImGearARTLine.GetHeadPoints(points, 0, 1, nLength + nWidth / 2);
 
             m_list_pts.Add(angle[0]);
         }
