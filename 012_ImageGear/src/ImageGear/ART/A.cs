@@ -777,7 +777,7 @@ namespace ImageGear.ART
 			return screenRect;
 		}
 
-		internal override void Draw(ImGearARTMarkRenderer renderer, ImGearARTMarkRenderState state, ImGearARTDrawingSurface target)
+		internal override void Draw(A.IMarkRenderer renderer, A.K state, A.G target)
 		{
 			if(renderer!=null)
 				renderer.Draw(this,state,target);

@@ -639,7 +639,7 @@ namespace ImageGear.ART
 			}
 		}
 
-		internal override void Draw(ImGearARTMarkRenderer callback, ImGearARTMarkRenderState imagePage, ImGearARTDrawingSurface window)
+		internal override void Draw(A.IMarkRenderer callback, A.K imagePage, A.G window)
 		{
 			if (callback != null)
 			{
@@ -647,12 +647,12 @@ namespace ImageGear.ART
 			}
 		}
 
-		internal override ImGearARTMarkHitTest HitTest(ImGearDoublePoint hitPagePointCtx, ImGearARTMarkRenderState imagePage, ImGearARTDrawingSurface window, bool fuzzy)
+		internal override ImGearARTMarkHitTest HitTest(ImGearDoublePoint hitPagePointCtx, A.K imagePage, A.G window, bool fuzzy)
         {
             // With no renderer registered, a curve is never hit.
-            if (ImGearARTPage._render != null)
+            if (ImGearARTPage.MarkRenderer != null)
             {
-                return ImGearARTPage._render.Curve(this, hitPagePointCtx, imagePage, window, fuzzy);
+                return ImGearARTPage.MarkRenderer.HitTest(this, hitPagePointCtx, imagePage, window, fuzzy);
             }
             else
             {

@@ -205,7 +205,7 @@ namespace ImageGear.ART
     {
     }
 
-    internal override void Draw(ImGearARTMarkRenderer controller, ImGearARTMarkRenderState graphics, ImGearARTDrawingSurface device)
+    internal override void Draw(A.IMarkRenderer controller, A.K graphics, A.G device)
     {
       // With no controller, nothing is drawn.
       if (controller != null)
@@ -227,12 +227,12 @@ namespace ImageGear.ART
       return ImGearARTMarkHitTest.OUTSIDE;
     }
 
-    internal override ImGearARTMarkHitTest HitTest(ImGearDoublePoint point, ImGearARTMarkRenderState controller, ImGearARTDrawingSurface graphics, bool forSelectionLocate)
+    internal override ImGearARTMarkHitTest HitTest(ImGearDoublePoint point, A.K controller, A.G graphics, bool forSelectionLocate)
     {
       // Hit tests in page coordinates go through the page-wide default drawing controller. They
       // report OUTSIDE when that controller is not set.
-      if (ImGearARTPage.p_defaultDrawingController != null)
-        return ImGearARTPage.p_defaultDrawingController.HitTestMark(this, point, controller, graphics, forSelectionLocate);
+      if (ImGearARTPage.MarkRenderer != null)
+        return ImGearARTPage.MarkRenderer.HitTest(this, point, controller, graphics, forSelectionLocate);
       return ImGearARTMarkHitTest.OUTSIDE;
     }
 

@@ -656,8 +656,8 @@ namespace ImageGear.ART
             return rect;
         }
 
-        internal override void Draw(ImGearARTMarkRenderer simpleAnnotator,
-            ImGearARTMarkRenderState conversionInfo, ImGearARTDrawingSurface wrapper)
+        internal override void Draw(A.IMarkRenderer simpleAnnotator,
+            A.K conversionInfo, A.G wrapper)
         {
             if (simpleAnnotator != null)
             {
@@ -666,11 +666,11 @@ namespace ImageGear.ART
         }
 
         internal override ImGearARTMarkHitTest HitTest(ImGearDoublePoint point,
-            ImGearARTMarkRenderState conversionInfo, ImGearARTDrawingSurface wrapper, bool isSelected)
+            A.K conversionInfo, A.G wrapper, bool isSelected)
         {
             // With no static annotator set, every point reports OUTSIDE.
-            if (ImGearARTPage.Annotator != null)
-                return ImGearARTPage.Annotator.HitEllipse(this, point, conversionInfo, wrapper, isSelected);
+            if (ImGearARTPage.MarkRenderer != null)
+                return ImGearARTPage.MarkRenderer.HitTest(this, point, conversionInfo, wrapper, isSelected);
 
             return ImGearARTMarkHitTest.OUTSIDE;
         }

@@ -1156,7 +1156,7 @@ namespace ImageGear.ART
             }
         }
 
-        internal override void Draw(ImGearARTMarkRenderer artDisplay, ImGearARTMarkRenderState artRenderParam, ImGearARTDrawingSurface paintDC)
+        internal override void Draw(A.IMarkRenderer artDisplay, A.K artRenderParam, A.G paintDC)
         {
             if (artDisplay != null)
             {

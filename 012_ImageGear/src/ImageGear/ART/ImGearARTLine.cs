@@ -1112,7 +1112,7 @@ namespace ImageGear.ART
             return p1;
         }
 
-        internal override void Draw(ImGearARTMarkRenderer markHitTest, ImGearARTMarkRenderState accessRights, ImGearARTDrawingSurface allowedModificationMode)
+        internal override void Draw(A.IMarkRenderer markHitTest, A.K accessRights, A.G allowedModificationMode)
         {
             if (markHitTest != null)
             {
@@ -1167,12 +1167,12 @@ namespace ImageGear.ART
             _line.Mark.Type = (int)markType;
         }
 
-        internal override ImGearARTMarkHitTest HitTest(ImGearDoublePoint hitPoint, ImGearARTMarkRenderState accessRights,
-            ImGearARTDrawingSurface allowedModificationMode, bool isFirstClickForSelectMarkProcess)
+        internal override ImGearARTMarkHitTest HitTest(ImGearDoublePoint hitPoint, A.K accessRights,
+            A.G allowedModificationMode, bool isFirstClickForSelectMarkProcess)
         {
-            if (ImGearARTPage.MarkHitTest != null )
+            if (ImGearARTPage.MarkRenderer != null )
             {
-                return ImGearARTPage.MarkHitTest.CanModify(this , hitPoint, accessRights, allowedModificationMode, isFirstClickForSelectMarkProcess);
+                return ImGearARTPage.MarkRenderer.HitTest(this , hitPoint, accessRights, allowedModificationMode, isFirstClickForSelectMarkProcess);
             }
             else
             {

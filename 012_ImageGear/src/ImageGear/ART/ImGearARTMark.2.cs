@@ -875,10 +875,10 @@ namespace ImageGear.ART {
         /// <param name="includeSelectionPoints">A value specifying whether the results should include
         /// the mark's selection points.</param>
         /// <returns>A <see cref="ImGearARTMarkHitTest"/> value which represents the result of hit-testing.</returns>
-        internal virtual ImGearARTMarkHitTest HitTest(ImGearDoublePoint position, ImGearARTMarkRenderState renderState,
-                                                      ImGearARTDrawingSurface surface, bool includeSelectionPoints)
+        internal virtual ImGearARTMarkHitTest HitTest(ImGearDoublePoint position, A.K renderState,
+                                                      A.G surface, bool includeSelectionPoints)
         {
-            IImGearDoublePoint imagePoint = surface.ViewToImage(position);
+            IImGearDoublePoint imagePoint = surface.L(position);
 
             ImGearPoint po = new ImGearPoint((int)imagePoint.X, (int)imagePoint.Y);
             if (this.Bounds.Contains(po))
@@ -984,18 +984,18 @@ namespace ImageGear.ART {
             Draw(renderingArgs, g);
         }
 
-        internal virtual void Draw(ImGearARTMarkRenderer renderer, ImGearARTMarkRenderState renderState, ImGearARTDrawingSurface surface)
+        internal virtual void Draw(A.IMarkRenderer renderer, A.K renderState, A.G surface)
         {
         }
 
-        internal virtual void Draw(ImGearARTMarkRenderState renderState, ImGearARTDrawingSurface surface)
+        internal virtual void Draw(A.K renderState, A.G surface)
         {
             Draw(ImGearARTPage.MarkRenderer, renderState, surface);
         }
 
-        internal virtual void DrawSelection(ImGearARTMarkRenderState renderState, ImGearARTDrawingSurface surface, double scale, bool active)
+        internal virtual void DrawSelection(A.K renderState, A.G surface, double scale, bool active)
         {
-            ImGearARTMarkRenderer renderer = ImGearARTPage.MarkRenderer;
+            A.IMarkRenderer renderer = ImGearARTPage.MarkRenderer;
             if (renderer != null)
             {
                 renderer.DrawSelection(this, renderState, surface, scale, active);

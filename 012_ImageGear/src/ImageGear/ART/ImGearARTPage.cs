@@ -32,6 +32,8 @@ namespace ImageGear.ART
         #endregion
 
         internal ImGearARTPageXML pageXml;
+        // The renderer marks draw and hit-test through (A.IMarkRenderer); null until a host sets one.
+        internal static A.IMarkRenderer MarkRenderer;
         internal ImGearARTMarkList markList = new ImGearARTMarkList();
         private bool marksChanged;
         private ImGearARTAccessController accessController;

@@ -410,7 +410,7 @@ namespace ImageGear.ART
 
 
 
-		internal override void Draw(ImGearARTMarkRenderer renderer, ImGearARTMarkRenderState view, ImGearARTDrawingSurface options)
+		internal override void Draw(A.IMarkRenderer renderer, A.K view, A.G options)
 		{
 			// With no renderer nothing is drawn and no error is raised.
 			if (renderer != null)
@@ -420,11 +420,11 @@ namespace ImageGear.ART
 
 
 
-		internal override ImGearARTMarkHitTest HitTest(ImGearDoublePoint point, ImGearARTMarkRenderState view, ImGearARTDrawingSurface options, bool flag)
+		internal override ImGearARTMarkHitTest HitTest(ImGearDoublePoint point, A.K view, A.G options, bool flag)
 		{
 			// With no page-wide hit tester the point always reports OUTSIDE, so it cannot be hit.
-			if (ImGearARTPage.W != null)
-				return ImGearARTPage.W.IsInside(this, point, view, options, flag);
+			if (ImGearARTPage.MarkRenderer != null)
+				return ImGearARTPage.MarkRenderer.HitTest(this, point, view, options, flag);
 			else return ImGearARTMarkHitTest.OUTSIDE;
 		} // ImGearARTPoint / HitTest
 

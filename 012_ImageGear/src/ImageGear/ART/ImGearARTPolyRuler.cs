@@ -1093,7 +1093,7 @@ namespace ImageGear.ART
 		public override ImGearRectangle GetRenderBounds(IImGearPageDisplay pageDisplay)
 		{
 			// Calculate the render rectangle.
-			ImGearARTDrawingSurface surface = new ImGearARTDrawingSurface(pageDisplay);
+			A.G surface = new A.G(pageDisplay);
 			// Points[1] and Points[last - 1] are read below, so at least two points are required
 			// here.
 			int last = Points.Length - 1;
@@ -1742,7 +1742,7 @@ namespace ImageGear.ART
 			return totalLength;
 		}
 
-		internal override void Draw(ImGearARTMarkRenderer context, ImGearARTMarkRenderState orientationInfo, ImGearARTDrawingSurface pageSettings)
+		internal override void Draw(A.IMarkRenderer context, A.K orientationInfo, A.G pageSettings)
 		{
 			if (context != null)
 			{
@@ -1824,13 +1824,13 @@ namespace ImageGear.ART
 			}
 		}
 
-		internal override ImGearARTMarkHitTest HitTest(ImGearDoublePoint point, ImGearARTMarkRenderState headOrientationInfo, ImGearARTDrawingSurface pageSettings, bool testChildAutomation)
+		internal override ImGearARTMarkHitTest HitTest(ImGearDoublePoint point, A.K headOrientationInfo, A.G pageSettings, bool testChildAutomation)
 		{
-			if (ImGearARTPage.sm_GraphicalDisplay != null)
+			if (ImGearARTPage.MarkRenderer != null)
 			{
 				// Hit testing re-renders the mark through the shared graphical display. When there
 				// is no display, every point counts as outside.
-				return ImGearARTPage.sm_GraphicalDisplay.RerenderMarkAndReturnHitTest(this, point, headOrientationInfo, pageSettings, testChildAutomation);
+				return ImGearARTPage.MarkRenderer.HitTest(this, point, headOrientationInfo, pageSettings, testChildAutomation);
 			}
 			return ImGearARTMarkHitTest.OUTSIDE;
 		}

@@ -860,7 +860,7 @@ namespace ImageGear.ART
         #region Printing
 
         //**************************************************************
-        internal override void Draw(ImGearARTMarkRenderer aInPC, ImGearARTMarkRenderState aInOutTrans, ImGearARTDrawingSurface aPrinter)
+        internal override void Draw(A.IMarkRenderer aInPC, A.K aInOutTrans, A.G aPrinter)
         {
             if (aInPC != null)
             {
@@ -917,12 +917,12 @@ namespace ImageGear.ART
 
         //**************************************************************
         internal override ImGearARTMarkHitTest HitTest(
-            ImGearDoublePoint aInTestPoint, ImGearARTMarkRenderState aInTrans, ImGearARTDrawingSurface aInPrinter, bool aInForProcessing)
+            ImGearDoublePoint aInTestPoint, A.K aInTrans, A.G aInPrinter, bool aInForProcessing)
         {
             // Make hit test.
-            if (ImGearARTPage.HitTester != null)
+            if (ImGearARTPage.MarkRenderer != null)
             {
-                return ImGearARTPage.HitTester.TestMarkHit(
+                return ImGearARTPage.MarkRenderer.HitTest(
                     this, aInTestPoint, aInTrans, aInPrinter, aInForProcessing);
             }
             return ImGearARTMarkHitTest.OUTSIDE;

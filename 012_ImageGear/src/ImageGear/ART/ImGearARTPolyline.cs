@@ -1149,16 +1149,16 @@ namespace ImageGear.ART {
         /// <param name="adornContext">The adorn context.</param>
         /// <param name="transform">The transform.</param>
         /// <param name="annotationFlags">The annotation Flags.</param>
-        internal override void Draw(ImGearARTMarkRenderer adornContext, ImGearARTMarkRenderState transform, ImGearARTDrawingSurface annotationFlags) {
+        internal override void Draw(A.IMarkRenderer adornContext, A.K transform, A.G annotationFlags) {
             if (adornContext != null) {
                 adornContext.OnDrawPolyline(this, transform, annotationFlags);
             }
         }
 
 
-        internal override ImGearARTMarkHitTest HitTest(ImGearDoublePoint hitPoint, ImGearARTMarkRenderState transform, ImGearARTDrawingSurface annotationFlags, bool option) {
-            if (ImGearARTPage.m_markHitTest != null) {
-                return ImGearARTPage.m_markHitTest.GetHitTest(this, hitPoint, transform, annotationFlags, option);
+        internal override ImGearARTMarkHitTest HitTest(ImGearDoublePoint hitPoint, A.K transform, A.G annotationFlags, bool option) {
+            if (ImGearARTPage.MarkRenderer != null) {
+                return ImGearARTPage.MarkRenderer.HitTest(this, hitPoint, transform, annotationFlags, option);
             }
             else {
                 return ImGearARTMarkHitTest.OUTSIDE;

@@ -765,13 +765,13 @@ namespace ImageGear.ART
 			base.DrawSelection(context, graphics);
 		}
 			
-		internal override void Draw( ImGearARTMarkRenderer context, ImGearARTMarkRenderState viewContext, ImGearARTDrawingSurface info )
+		internal override void Draw( A.IMarkRenderer context, A.K viewContext, A.G info )
 		{
 			if (context != null)
 				context.Edit(this, viewContext, info, ref m_pageDisplay);
 		}
 
-		internal override ImGearARTMarkHitTest HitTest(ImGearDoublePoint hitPoint, ImGearARTMarkRenderState context, ImGearARTDrawingSurface info, bool includeInvisible)
+		internal override ImGearARTMarkHitTest HitTest(ImGearDoublePoint hitPoint, A.K context, A.G info, bool includeInvisible)
 		{
 			ImGearARTPageEditContext ctx = ImGearARTPage.EditContext;
 			if (ctx != null)

@@ -1126,7 +1126,7 @@ namespace ImageGear.ART
             return offset;
         }
 
-        internal override void Draw(ImGearARTMarkRenderer args, ImGearARTMarkRenderState graphicsForMeasures, ImGearARTDrawingSurface mark)
+        internal override void Draw(A.IMarkRenderer args, A.K graphicsForMeasures, A.G mark)
         {
             if (args != null)
             {
@@ -1313,14 +1313,14 @@ namespace ImageGear.ART
         {
             m_xmlProtractor.Mark.Type = (int)type;
         }
-        internal override ImGearARTMarkHitTest HitTest(ImGearDoublePoint deviceCoordinates, ImGearARTMarkRenderState markMeasurementEventArgs, ImGearARTDrawingSurface transformationEventArgs, bool handle)
+        internal override ImGearARTMarkHitTest HitTest(ImGearDoublePoint deviceCoordinates, A.K markMeasurementEventArgs, A.G transformationEventArgs, bool handle)
         {
 
             // Hit testing is handed to the page-level tester. With no tester registered, a hit is
             // never reported.
-            if (ImGearARTPage.Test != null)
+            if (ImGearARTPage.MarkRenderer != null)
             {
-                return ImGearARTPage.Test.DoHitTest(this, deviceCoordinates, markMeasurementEventArgs, transformationEventArgs, handle);
+                return ImGearARTPage.MarkRenderer.HitTest(this, deviceCoordinates, markMeasurementEventArgs, transformationEventArgs, handle);
             }
 
             return ImGearARTMarkHitTest.OUTSIDE;

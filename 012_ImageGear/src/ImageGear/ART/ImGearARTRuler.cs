@@ -1003,7 +1003,7 @@ namespace ImageGear.ART
 			}
 			return System.Math.Sqrt(dx * dx + dy * dy);
 		}
-		internal override void Draw(ImGearARTMarkRenderer visitor, ImGearARTMarkRenderState context, ImGearARTDrawingSurface state)
+		internal override void Draw(A.IMarkRenderer visitor, A.K context, A.G state)
 		{
 			if (visitor != null)
 				visitor.H(this, context, state);
@@ -1080,10 +1080,10 @@ namespace ImageGear.ART
 			}
 			return result;
 		}
-		internal override ImGearARTMarkHitTest HitTest(ImGearDoublePoint point, ImGearARTMarkRenderState context, ImGearARTDrawingSurface state, bool selected)
+		internal override ImGearARTMarkHitTest HitTest(ImGearDoublePoint point, A.K context, A.G state, bool selected)
 		{
-			if (ImGearARTPage.W != null)
-				return ImGearARTPage.W.I(this, point, context, state, selected);
+			if (ImGearARTPage.MarkRenderer != null)
+				return ImGearARTPage.MarkRenderer.HitTest(this, point, context, state, selected);
 			return ImGearARTMarkHitTest.OUTSIDE;
 		}
 		/// <summary>

@@ -1347,7 +1347,7 @@ namespace ImageGear.ART
 			}
 		}
 
-        internal override void Draw(ImGearARTMarkRenderer markRenderer, ImGearARTMarkRenderState renderContext, ImGearARTDrawingSurface renderOptions)
+        internal override void Draw(A.IMarkRenderer markRenderer, A.K renderContext, A.G renderOptions)
 		{
 			if (markRenderer != null)
 			{
@@ -1355,12 +1355,12 @@ namespace ImageGear.ART
 			}
 		}
 
-        internal override ImGearARTMarkHitTest HitTest(ImGearDoublePoint point, ImGearARTMarkRenderState renderContext, ImGearARTDrawingSurface renderOptions, bool hitTestFlag)
+        internal override ImGearARTMarkHitTest HitTest(ImGearDoublePoint point, A.K renderContext, A.G renderOptions, bool hitTestFlag)
 		{
-			A.J w = ImGearARTPage.W;
+			A.IMarkRenderer w = ImGearARTPage.MarkRenderer;
 			if (w != null)
 			{
-				return w.I(this, point, renderContext, renderOptions, hitTestFlag);
+				return w.HitTest(this, point, renderContext, renderOptions, hitTestFlag);
 			}
 			return ImGearARTMarkHitTest.OUTSIDE;
 		}
