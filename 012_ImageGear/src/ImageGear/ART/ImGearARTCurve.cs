@@ -643,7 +643,7 @@ namespace ImageGear.ART
 		{
 			if (callback != null)
 			{
-				callback.Execute(this, imagePage, window);
+				callback.Draw(this, imagePage, window);
 			}
 		}
 

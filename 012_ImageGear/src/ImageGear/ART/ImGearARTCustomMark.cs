@@ -210,7 +210,7 @@ namespace ImageGear.ART
       // With no controller, nothing is drawn.
       if (controller != null)
       {
-        controller.GetView(this, graphics, device);
+        controller.Draw(this, graphics, device);
       }
     }
 

@@ -661,7 +661,7 @@ namespace ImageGear.ART
         {
             if (simpleAnnotator != null)
             {
-                simpleAnnotator.Transform(this, conversionInfo, wrapper);
+                simpleAnnotator.Draw(this, conversionInfo, wrapper);
             }
         }
 

@@ -1160,7 +1160,7 @@ namespace ImageGear.ART
         {
             if (artDisplay != null)
             {
-                artDisplay.PaintDoubleBuffered(this, artRenderParam, paintDC, ref m_pageDisplay);
+                artDisplay.Draw(this, artRenderParam, paintDC, ref m_pageDisplay);
             }
         }
 

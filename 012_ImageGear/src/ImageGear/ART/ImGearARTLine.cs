@@ -1116,7 +1116,7 @@ namespace ImageGear.ART
         {
             if (markHitTest != null)
             {
-                markHitTest.TestLine(this, accessRights, allowedModificationMode);
+                markHitTest.Draw(this, accessRights, allowedModificationMode);
             }
         }
 

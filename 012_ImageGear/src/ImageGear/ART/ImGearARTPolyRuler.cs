@@ -1746,7 +1746,7 @@ namespace ImageGear.ART
 		{
 			if (context != null)
 			{
-				context.Load(this, orientationInfo, pageSettings);
+				context.Draw(this, orientationInfo, pageSettings);
 			}
 		}
 

@@ -864,7 +864,7 @@ namespace ImageGear.ART
         {
             if (aInPC != null)
             {
-                aInPC.RenderMark(this, aInOutTrans, aPrinter);
+                aInPC.Draw(this, aInOutTrans, aPrinter);
             }
         }
         #endregion

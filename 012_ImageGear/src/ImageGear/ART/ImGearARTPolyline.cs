@@ -1151,7 +1151,7 @@ namespace ImageGear.ART {
         /// <param name="annotationFlags">The annotation Flags.</param>
         internal override void Draw(A.IMarkRenderer adornContext, A.K transform, A.G annotationFlags) {
             if (adornContext != null) {
-                adornContext.OnDrawPolyline(this, transform, annotationFlags);
+                adornContext.Draw(this, transform, annotationFlags);
             }
         }
 

@@ -768,7 +768,7 @@ namespace ImageGear.ART
 		internal override void Draw( A.IMarkRenderer context, A.K viewContext, A.G info )
 		{
 			if (context != null)
-				context.Edit(this, viewContext, info, ref m_pageDisplay);
+				context.Draw(this, viewContext, info, ref m_pageDisplay);
 		}
 
 		internal override ImGearARTMarkHitTest HitTest(ImGearDoublePoint hitPoint, A.K context, A.G info, bool includeInvisible)

@@ -1130,7 +1130,7 @@ namespace ImageGear.ART
         {
             if (args != null)
             {
-                args.FireMarkTransformationEvent(this, mark, graphicsForMeasures);
+                args.Draw(this, graphicsForMeasures, mark);
             }
         }
 

@@ -1006,7 +1006,7 @@ namespace ImageGear.ART
 		internal override void Draw(A.IMarkRenderer visitor, A.K context, A.G state)
 		{
 			if (visitor != null)
-				visitor.H(this, context, state);
+				visitor.Draw(this, context, state);
 		}
 		internal override void VersionInitialize(ImGearARTMarkType markType)
 		{

@@ -1351,7 +1351,7 @@ namespace ImageGear.ART
 		{
 			if (markRenderer != null)
 			{
-				markRenderer.H(this, renderContext, renderOptions);
+				markRenderer.Draw(this, renderContext, renderOptions);
 			}
 		}
 
