@@ -669,24 +669,24 @@ namespace ImageGear.ART
 			return InternalRectangle;
 		}
 
-		internal override void Draw(ImGearARTRenderingArgs context, Graphics graphics)
+		internal override void Draw(A.MB context, Graphics graphics)
 		{
 			Point origin = new Point();
 			ImGearRectangle markBounds = new ImGearRectangle(Bounds);
-			Rectangle markRect = MapMarkToScreenDC(context.Transform, origin, markBounds);
+			Rectangle markRect = MapMarkToScreenDC(context.Context, origin, markBounds);
 			int borderWidth = 1;
 			if(Border!=null)
 			{
 				if(Border.Color!=null)
-					borderWidth = context.Transform.ToScreenLength(Border.Width);
+					borderWidth = context.Context.ToScreenLength(Border.Width);
 			}
 
 			// With an active clip region the mark is skipped when its margin-padded screen bounds
 			// miss the clip rectangle.
-			if(context.ClipIndex!=-1 && context.ClipRectangle!=null)
+			if(context.Position!=-1 && context.DestinationRectangle!=null)
 			{
 				Rectangle screenBounds=GetScreenBounds(context);
-				if(!screenBounds.IntersectsWith(new Rectangle(context.ClipRectangle.Left,context.ClipRectangle.Top,context.ClipRectangle.Width,context.ClipRectangle.Height)))
+				if(!screenBounds.IntersectsWith(new Rectangle(context.DestinationRectangle.Left,context.DestinationRectangle.Top,context.DestinationRectangle.Width,context.DestinationRectangle.Height)))
 					return;
 			}
 			// Highlighter marks are drawn to an offscreen bitmap and blended with the page
@@ -697,9 +697,9 @@ namespace ImageGear.ART
 				Rectangle area = GetScreenBounds(context);
 				// When clipped, the bitmap covers only the part of the padded bounds inside the
 				// clip, and the mark rectangle is shifted to that bitmap's origin.
-				if(context.ClipIndex!=-1 && context.ClipRectangle!=null)
+				if(context.Position!=-1 && context.DestinationRectangle!=null)
 				{
-					Rectangle clip = new Rectangle(context.ClipRectangle.Left,context.ClipRectangle.Top,context.ClipRectangle.Width,context.ClipRectangle.Height);
+					Rectangle clip = new Rectangle(context.DestinationRectangle.Left,context.DestinationRectangle.Top,context.DestinationRectangle.Width,context.DestinationRectangle.Height);
 					area.Intersect(clip);
 					markRect.Offset(-area.Left, -area.Top);
 				}
@@ -718,7 +718,7 @@ namespace ImageGear.ART
 					{
 						DrawMark(markRect,context,bitmapGraphics);
 						Bitmap blended = null;
-						using(HighlighterBlender blender = new HighlighterBlender(context.SourceHandle,area,context.DisplayBackground))
+						using(HighlighterBlender blender = new HighlighterBlender(context.Host,area,context.DisplayBackground))
 							blended = blender.Blend(bitmap);
 						using(blended)
 							graphics.DrawImage(blended,area,0,0,blended.Width,blended.Height,GraphicsUnit.Pixel);
@@ -897,7 +897,7 @@ namespace ImageGear.ART
 		/// Any previous user string is cleared first. User data is restored only when the stored
 		/// array is non-empty.
 		/// </summary>
-		internal override void ApplyState(ImGearARTMarkStateData context)
+		internal override void ApplyState(A.NB context)
 		{
 			this.userString = null;
 			if (xmlRectangle != null && xmlRectangle.Mark != null && xmlRectangle.Mark.UserData != null)
@@ -1149,7 +1149,7 @@ namespace ImageGear.ART
             return rectangle.GetState();
         }
 
-        internal override void Draw(ImGearARTRenderingArgs context, Graphics graphics)
+        internal override void Draw(A.MB context, Graphics graphics)
         {
             rectangle.Draw(context, graphics);
         }
@@ -1165,7 +1165,7 @@ namespace ImageGear.ART
             rectangle.ResetState();
         }
 
-        internal override void ApplyState(ImGearARTMarkStateData context)
+        internal override void ApplyState(A.NB context)
         {
             rectangle.ApplyState(context);
         }

@@ -546,7 +546,7 @@ namespace ImageGear.ART
             return (m_oLine.GetState());
         }
 
-        internal override void Draw(ImGearARTRenderingArgs rstream, System.Drawing.Graphics g)
+        internal override void Draw(A.MB rstream, System.Drawing.Graphics g)
         {
             m_oLine.Draw(rstream, g);
         }
@@ -646,7 +646,7 @@ namespace ImageGear.ART
             m_oLine.ResetState();
         }
 
-        internal override void ApplyState(ImGearARTMarkStateData oSettings)
+        internal override void ApplyState(A.NB oSettings)
         {
             m_oLine.ApplyState(oSettings);
         }

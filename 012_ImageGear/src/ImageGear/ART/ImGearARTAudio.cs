@@ -263,7 +263,7 @@ namespace ImageGear.ART
 		/// Draws the embedded speaker bitmap stretched to fill the mark's bounds after they are
 		/// converted to display coordinates.
 		/// </summary>
-		internal override void Draw(ImGearARTRenderingArgs args, Graphics graphics)
+		internal override void Draw(A.MB args, Graphics graphics)
 		{
 			ImGearRectangle rcAudio = new ImGearRectangle(this.Bounds);			
 			Rectangle drawRect = args.PageDisplay.ConvertFromImage(rcAudio);
@@ -282,7 +282,7 @@ namespace ImageGear.ART
 		/// Hit-testing is done in image coordinates, so the display point is converted first; any
 		/// point inside the bounds counts as on the mark.
 		/// </summary>
-		internal override ImGearARTMarkHitTest HitTest(ImGearPoint point, ImGearARTRenderingArgs args, bool fViewPerspective)
+		internal override ImGearARTMarkHitTest HitTest(ImGearPoint point, A.MB args, bool fViewPerspective)
 		{
 			ImGearPoint pt = args.PageDisplay.ConvertToImage(point);
 			if (this.Bounds.Contains(pt))
@@ -436,7 +436,7 @@ namespace ImageGear.ART
 			}
 		}
 
-		internal override void ApplyState(ImGearARTMarkStateData context)
+		internal override void ApplyState(A.NB context)
 		{
 			//set the host to null
 			this.parent = null;

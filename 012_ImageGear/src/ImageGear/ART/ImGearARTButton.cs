@@ -500,33 +500,33 @@ namespace ImageGear.ART
 			}
 			return(255);
 		}
-		internal override void Draw(ImGearARTRenderingArgs args, Graphics graphics)
+		internal override void Draw(A.MB args, Graphics graphics)
 		{
 			ImGearRectangle rc = new ImGearRectangle(this.Bounds);			
 			Rectangle drawRect = args.PageDisplay.ConvertFromImage(rc);
 			// Fills first so the edges and text are drawn on top of it.
 			if (this.FillColor!=null)
 			{
-				SolidBrush sb = new SolidBrush(args.ToColor(this.theOwner.Opacity,this.FillColor.Red,this.FillColor.Green,this.FillColor.Blue));
+				SolidBrush sb = new SolidBrush(args.CreateColor(this.theOwner.Opacity,this.FillColor.Red,this.FillColor.Green,this.FillColor.Blue));
 				graphics.FillRectangle(sb,drawRect);
 			}
 			// The whole edge and text block depends on TextColor, yet it also reads FillColor to
 			// build the shading pens.
 			if (this.TextColor!=null)
 			{
-				SolidBrush sb = new SolidBrush(args.ToColor(this.theOwner.Opacity,this.TextColor.Red,this.TextColor.Green,this.TextColor.Blue));
+				SolidBrush sb = new SolidBrush(args.CreateColor(this.theOwner.Opacity,this.TextColor.Red,this.TextColor.Green,this.TextColor.Blue));
 				Font font = args.PageDisplay.ConvertFromImage(this.theOwner.Font, ImGearARTFontScaleMode.Default);
 				// Bevel pens: a 1.5 times lighter highlight, a half-strength mid shade and a
 				// quarter-strength dark outline, all made from the fill colour.
-				Pen penHigh = new Pen(args.ToColor(this.theOwner.Opacity,
+				Pen penHigh = new Pen(args.CreateColor(this.theOwner.Opacity,
 					ConvertToRGBvalue(this.FillColor.Red*1.5),
 					ConvertToRGBvalue(this.FillColor.Green*1.5),
 					ConvertToRGBvalue(this.FillColor.Blue*1.5)),1);
-				Pen penMid = new Pen(args.ToColor(this.theOwner.Opacity,
+				Pen penMid = new Pen(args.CreateColor(this.theOwner.Opacity,
 					ConvertToRGBvalue(this.FillColor.Red/2),
 					ConvertToRGBvalue(this.FillColor.Green/2),
 					ConvertToRGBvalue(this.FillColor.Blue/2)),1);
-				Pen penLow = new Pen(args.ToColor(this.theOwner.Opacity,
+				Pen penLow = new Pen(args.CreateColor(this.theOwner.Opacity,
 					ConvertToRGBvalue(this.FillColor.Red/4),
 					ConvertToRGBvalue(this.FillColor.Green/4),
 					ConvertToRGBvalue(this.FillColor.Blue/4)),1);
@@ -573,7 +573,7 @@ namespace ImageGear.ART
 				int TextR = (int)this.TextColor.Red;
 				int TextG = (int)this.TextColor.Green;
 				int TextB = (int)this.TextColor.Blue;
-				args.ToColor(TextR,TextG,TextB);		   						   		
+				args.CreateColor(TextR,TextG,TextB);		   						   		
 				// The text is drawn to a separate bitmap so it can be rotated or flipped with the
 				// page before being placed; a zero-sized button would give a zero-sized bitmap
 				// here.
@@ -612,7 +612,7 @@ namespace ImageGear.ART
 				bitmap.Dispose();						
 			}
 		}
-		internal override ImGearARTMarkHitTest HitTest(ImGearPoint point, ImGearARTRenderingArgs args, bool fViewPerspective)
+		internal override ImGearARTMarkHitTest HitTest(ImGearPoint point, A.MB args, bool fViewPerspective)
 		{
 			ImGearPoint pt = args.PageDisplay.ConvertToImage(point);
 			if (this.Bounds.Contains(pt))
@@ -764,7 +764,7 @@ namespace ImageGear.ART
 		/// The parent is cleared first so that a deserialized mark starts detached; user data and
 		/// attributes are restored only when some user data was saved.
 		/// </summary>
-		internal override void ApplyState(ImGearARTMarkStateData context)
+		internal override void ApplyState(A.NB context)
 		{
 			//set the host to null
 			this.parent = null;

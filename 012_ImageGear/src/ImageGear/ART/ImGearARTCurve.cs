@@ -598,7 +598,7 @@ namespace ImageGear.ART
 			return _ToXML();
 		}
 
-		internal override void Draw(ImGearARTRenderingArgs args, System.Drawing.Graphics graphicsCtx)
+		internal override void Draw(A.MB args, System.Drawing.Graphics graphicsCtx)
 		{
 			// A zero width or no colour draws nothing. This also avoids building a pen that GDI+
 			// would give a one-pixel width.
@@ -606,16 +606,16 @@ namespace ImageGear.ART
 			{
 				// Width is kept in device units, while the pen is used on a design-space context,
 				// so it is converted first.
-				float designWidth = args._coords.DeviceToDesign(Width);
+				float designWidth = args.Context.DeviceToDesign(Width);
 				// The pen is not disposed here, so each draw leaves its release to the finalizer.
-				System.Drawing.Pen pen = new System.Drawing.Pen(args._GetColor(Opacity, (int)Color.Red, (int)Color.Green, (int)Color.Blue), designWidth);
+				System.Drawing.Pen pen = new System.Drawing.Pen(args.CreateColor(Opacity, (int)Color.Red, (int)Color.Green, (int)Color.Blue), designWidth);
                 ImGearARTBorder.DASHSTYLE(pen, Style);
 
 				System.Drawing.Point[] points = new System.Drawing.Point[_artCurveXML.Points.Length];
 				for (int i = 0; i < _artCurveXML.Points.Length; i++)
 				{
 					ImGearPoint point = A.F.CreatePoint(_artCurveXML.Points[i].X, _artCurveXML.Points[i].Y);
-					points[i] = args._coords.DesignToScreenPoint(point);
+					points[i] = args.Context.DesignToScreenPoint(point);
 				}
                 // Cap styles other than Flat and Round leave the pen's caps as SetPenStyle left
                 // them.
@@ -883,7 +883,7 @@ namespace ImageGear.ART
 		}
 
         ///<summary>Called just after the mark is retrieved from the server (or from disk) so that it can assign data from the XML to its temporary.</summary>
-        internal override void ApplyState(ImGearARTMarkStateData infoCtx)
+        internal override void ApplyState(A.NB infoCtx)
 		{
 			// The cached model object is dropped so it is rebuilt from the freshly loaded XML.
 			_modelObject = null;

@@ -160,7 +160,7 @@ namespace ImageGear.ART
     /// <summary>
     /// The page link is always cleared after loading, whatever the XML content is.
     /// </summary>
-    internal override void ApplyState(ImGearARTMarkStateData context)
+    internal override void ApplyState(A.NB context)
     {
       m_relatedPage = null;
       if (m_customMark != null)
@@ -201,7 +201,7 @@ namespace ImageGear.ART
     /// <summary>
     /// This device overload draws nothing; drawing goes through the controller overload below.
     /// </summary>
-    internal override void Draw(ImGearARTRenderingArgs device, Graphics hdc)
+    internal override void Draw(A.MB device, Graphics hdc)
     {
     }
 
@@ -214,7 +214,7 @@ namespace ImageGear.ART
       }
     }
 
-    internal override ImGearARTMarkHitTest HitTest(ImGearPoint point, ImGearARTRenderingArgs device, bool forSelectionLocate)
+    internal override ImGearARTMarkHitTest HitTest(ImGearPoint point, A.MB device, bool forSelectionLocate)
     {
       // The controller is looked up by UserType. Each custom user type therefore decides its own
       // hit testing.

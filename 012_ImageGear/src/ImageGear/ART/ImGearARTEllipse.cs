@@ -521,13 +521,13 @@ namespace ImageGear.ART
             return GetImGearARTEllipseXML();
         }
 
-        internal override void Draw(ImGearARTRenderingArgs handler,
+        internal override void Draw(A.MB handler,
             System.Drawing.Graphics graphics)
         {
             System.Drawing.Point offset = new System.Drawing.Point();
             ImGearRectangle bounds = new ImGearRectangle(this.Bounds);
             // The zero offset makes this a plain transform to display coordinates.
-            System.Drawing.Rectangle objectRect = TranslateArtForDisplay(handler.PrimaryTransformer, offset, bounds);
+            System.Drawing.Rectangle objectRect = TranslateArtForDisplay(handler.Context, offset, bounds);
             // Margin around the shape in display pixels: 1 by default, or the border width
             // converted to pixels when the border has a color.
             int outlineOuterMargin = 1;
@@ -535,16 +535,16 @@ namespace ImageGear.ART
             {
                 if (Border.Color != null)
                 {
-                    outlineOuterMargin = handler.PrimaryTransformer.ConvertToPixels(Border.Width);
+                    outlineOuterMargin = handler.Context.ConvertToPixels(Border.Width);
                 }
             }
             // While a highlight area is active, marks whose padded rectangle misses it are skipped
             // entirely.
-            if (handler.HighlightIndex != -1 && handler.HighlightBounds != null)
+            if (handler.Position != -1 && handler.DestinationRectangle != null)
             {
                 System.Drawing.Rectangle highlightRect = GetObjectRectWithMargins(handler);
-                if (!highlightRect.IntersectsWith(new System.Drawing.Rectangle(handler.HighlightBounds.Left, 
-                    handler.HighlightBounds.Top, handler.HighlightBounds.Width, handler.HighlightBounds.Height)))
+                if (!highlightRect.IntersectsWith(new System.Drawing.Rectangle(handler.DestinationRectangle.Left, 
+                    handler.DestinationRectangle.Top, handler.DestinationRectangle.Width, handler.DestinationRectangle.Height)))
                 {
                     return;
                 }
@@ -555,9 +555,9 @@ namespace ImageGear.ART
             if (IsHighlighter && handler.m_highlighters != ImageGear.Display.ImGearPageDisplayHandler.HighlightMode.HighlightAllOpacities)
             {
                 System.Drawing.Rectangle highlightRect = GetObjectRectWithMargins(handler);
-                if (handler.HighlightIndex != -1 && handler.HighlightBounds != null)
+                if (handler.Position != -1 && handler.DestinationRectangle != null)
                 {
-                    System.Drawing.Rectangle limitsRect = new System.Drawing.Rectangle(handler.HighlightBounds.Left, handler.HighlightBounds.Top, handler.HighlightBounds.Width, handler.HighlightBounds.Height);
+                    System.Drawing.Rectangle limitsRect = new System.Drawing.Rectangle(handler.DestinationRectangle.Left, handler.DestinationRectangle.Top, handler.DestinationRectangle.Width, handler.DestinationRectangle.Height);
                     highlightRect.Intersect(limitsRect);
                     // Moves the shape into the bitmap's local coordinates, relative to the clipped
                     // highlight rectangle.
@@ -791,7 +791,7 @@ namespace ImageGear.ART
             }
         }
 
-        internal override void ApplyState(ImGearARTMarkStateData annotatorWrapper)
+        internal override void ApplyState(A.NB annotatorWrapper)
         {
             // Clears the cached annotator; handlers are restored only when saved data exists.
             m_annotator = null;

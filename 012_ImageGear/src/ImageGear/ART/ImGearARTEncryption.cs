@@ -360,18 +360,18 @@ namespace ImageGear.ART
             }
         }
 
-        internal override void Draw(ImGearARTRenderingArgs handler,
+        internal override void Draw(A.MB handler,
             System.Drawing.Graphics graphics)
         {
             // Nothing todo
         }
 
         internal override ImGearARTMarkHitTest HitTest(ImGearPoint point,
-            ImGearARTRenderingArgs handler, bool isSelected)
+            A.MB handler, bool isSelected)
         {
             // Converts the display point to image coordinates before testing it against the
             // bounds.
-            ImGearPoint realPoint = handler.PrimaryTransformer.ConvertToImageCoordinates(point);
+            ImGearPoint realPoint = handler.Context.ConvertToImageCoordinates(point);
             if (this.Bounds.Contains(realPoint))
             {
                 return ImGearARTMarkHitTest.ONMARK;
@@ -459,7 +459,7 @@ namespace ImageGear.ART
             }
         }
 
-        internal override void ApplyState(ImGearARTMarkStateData annotatorWrapper)
+        internal override void ApplyState(A.NB annotatorWrapper)
         {
             m_annotator = null;
             if (m_encryptionXML != null)

@@ -248,7 +248,7 @@ namespace ImageGear.ART
         }
 
         //====================================================================
-        internal override void Draw(ImGearARTRenderingArgs pageDrawInfo, Graphics graphics)
+        internal override void Draw(A.MB pageDrawInfo, Graphics graphics)
         {
             mEllipse.Draw(pageDrawInfo, graphics);
         }
@@ -329,7 +329,7 @@ namespace ImageGear.ART
         }
 
         //====================================================================
-        internal override void ApplyState(ImGearARTMarkStateData markCollection)
+        internal override void ApplyState(A.NB markCollection)
         {
             mEllipse.ApplyState(markCollection);
         }

@@ -273,7 +273,7 @@ namespace ImageGear.ART
         }
 
         //====================================================================
-        internal override void Draw(ImGearARTRenderingArgs pageDrawInfo, Graphics graphics)
+        internal override void Draw(A.MB pageDrawInfo, Graphics graphics)
         {
             mPolygon.Draw(pageDrawInfo, graphics);
         }
@@ -346,7 +346,7 @@ namespace ImageGear.ART
         }
 
         //====================================================================
-        internal override void ApplyState(ImGearARTMarkStateData markCollection)
+        internal override void ApplyState(A.NB markCollection)
         {
             mPolygon.ApplyState(markCollection);
         }

@@ -241,7 +241,7 @@ namespace ImageGear.ART
         }
 
         //====================================================================
-        internal override void Draw(ImGearARTRenderingArgs pageDrawInfo, Graphics graphics)
+        internal override void Draw(A.MB pageDrawInfo, Graphics graphics)
         {
             mRect.Draw(pageDrawInfo, graphics);
         }
@@ -318,7 +318,7 @@ namespace ImageGear.ART
         }
 
         //====================================================================
-        internal override void ApplyState(ImGearARTMarkStateData markCollection)
+        internal override void ApplyState(A.NB markCollection)
         {
             mRect.ApplyState(markCollection);
         }

@@ -521,7 +521,7 @@ namespace ImageGear.ART
         }
 
         /// <id>C15A6F68-9E16-45E7-AD39-F7D32009CFB2</id>
-        internal override void Draw(ImGearARTRenderingArgs gdi, Graphics dc)
+        internal override void Draw(A.MB gdi, Graphics dc)
         {
             // Drawing does not check access rights and raises no events.
             _implementation.Draw(gdi, dc);
@@ -664,7 +664,7 @@ namespace ImageGear.ART
         }
 
         /// <id>d067c121-abe1-4721-9320-a9c0e3f9e96b</id>
-        internal override void ApplyState(ImGearARTMarkStateData path)
+        internal override void ApplyState(A.NB path)
         {
             _implementation.ApplyState(path);
         }

@@ -297,7 +297,7 @@ namespace ImageGear.ART
         }
 
         /// <id>abbafb3b-b6b6-409b-b442-8aaaf29303d1</id>
-        internal override void Draw(ImGearARTRenderingArgs gdi, Graphics dc)
+        internal override void Draw(A.MB gdi, Graphics dc)
         {
             _implementation.Draw(gdi, dc);
         }
@@ -445,7 +445,7 @@ namespace ImageGear.ART
         }
 
         /// <id>d067c121-abe1-4721-9320-a9c0e3f9e96b</id>
-        internal override void ApplyState(ImGearARTMarkStateData path)
+        internal override void ApplyState(A.NB path)
         {
             _implementation.ApplyState(path);
         }

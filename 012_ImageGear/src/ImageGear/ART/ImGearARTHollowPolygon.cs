@@ -399,7 +399,7 @@ namespace ImageGear.ART
 		{
 			return m_polygon.GetState();
 		}
-		internal override void Draw(ImGearARTRenderingArgs renderingCtx, System.Drawing.Graphics graphics)
+		internal override void Draw(A.MB renderingCtx, System.Drawing.Graphics graphics)
 		{
 			// The join style is set on every draw because the appearance mode can change between
 			// draws; legacy mode uses round joins and the current mode uses miter joins.
@@ -481,7 +481,7 @@ namespace ImageGear.ART
 		{
 			this.m_polygon.ResetState();
 		}
-		internal override void ApplyState(ImGearARTMarkStateData marks)
+		internal override void ApplyState(A.NB marks)
 		{
 			this.m_polygon.ApplyState(marks);
 		}

@@ -334,7 +334,7 @@ namespace ImageGear.ART
 		{
 			return m_rectangle.GetState();
 		}
-		internal override void Draw(ImGearARTRenderingArgs renderingCtx, System.Drawing.Graphics graphics)
+		internal override void Draw(A.MB renderingCtx, System.Drawing.Graphics graphics)
 		{	
     	m_rectangle.DrawMark(renderingCtx, graphics);
 		}
@@ -413,7 +413,7 @@ namespace ImageGear.ART
 		{
 			this.m_rectangle.ResetState();
 		}
-		internal override void ApplyState(ImGearARTMarkStateData marks)
+		internal override void ApplyState(A.NB marks)
 		{
 			this.m_rectangle.ApplyState(marks);
 		}

@@ -296,13 +296,13 @@ namespace ImageGear.ART
 			return _GetMark();
 		}
 
-		internal override void Draw(ImGearARTRenderingArgs renderingCtx, System.Drawing.Graphics graphics)
+		internal override void Draw(A.MB renderingCtx, System.Drawing.Graphics graphics)
 		{
 			// Bounds are rebuilt from X, Y, Width and Height, each of which checks View rights
 			// while drawing.
 			ImGearRectangle r = new ImGearRectangle(this.Bounds);
 
-			System.Drawing.Rectangle nativeRect = renderingCtx.TransformationContext.ConvertImGearRectToNativeRect(r);
+			System.Drawing.Rectangle nativeRect = renderingCtx.Context.ConvertImGearRectToNativeRect(r);
 
 			// Without a fill color nothing is drawn at all. Otherwise a 20 percent hatch in the
 			// fill color at the stored opacity is used over a transparent background, so the image
@@ -423,7 +423,7 @@ namespace ImageGear.ART
 				SaveXMLMarkData(this.m_hotSpotXML.Mark);
 			}
 		}
-		internal override void ApplyState(ImGearARTMarkStateData marks)
+		internal override void ApplyState(A.NB marks)
 		{
 			// Existing user data is cleared first, so a mark loaded with empty or missing data
 			// ends up with no user data instead of a stale value.

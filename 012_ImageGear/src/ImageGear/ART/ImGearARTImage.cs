@@ -1033,9 +1033,9 @@ namespace ImageGear.ART
 		///////////////////////////////////////////////////////////////////////
 
         // Implement the OnPaint method.
-        internal override void Draw(ImGearARTRenderingArgs artRenderParam, Graphics graph)
+        internal override void Draw(A.MB artRenderParam, Graphics graph)
         {
-            Rectangle artImageRectangle = artRenderParam.DocViewerConvOut.GetArtBmpRectOnDevice(Bounds);
+            Rectangle artImageRectangle = artRenderParam.Context.GetArtBmpRectOnDevice(Bounds);
 
             // Paint the associated image
             if (Page != null)
@@ -1045,10 +1045,10 @@ namespace ImageGear.ART
                 Rectangle clipRect = artImageRectangle;
                 if (artRenderParam.bmpScaleFlag != -1)
                 {
-                    if (artRenderParam.CanvasRect != null)
+                    if (artRenderParam.DestinationRectangle != null)
                     {
                         // Quick clip
-                        Rectangle viewerApplyRect = new Rectangle(artRenderParam.CanvasRect.Left, artRenderParam.CanvasRect.Top, artRenderParam.CanvasRect.Width, artRenderParam.CanvasRect.Height);
+                        Rectangle viewerApplyRect = new Rectangle(artRenderParam.DestinationRectangle.Left, artRenderParam.DestinationRectangle.Top, artRenderParam.DestinationRectangle.Width, artRenderParam.DestinationRectangle.Height);
                         if (!artImageRectangle.IntersectsWith(viewerApplyRect))
                             return;
                     }
@@ -1081,18 +1081,18 @@ namespace ImageGear.ART
                 m_pageDisplay.Background.Mode = ImGearBackgroundModes.NONE;
 
                 ImGearOrientationModes oldOrientation = m_pageDisplay.Orientation.Value;
-                m_pageDisplay.Orientation.Value = (ImGearOrientation.Combine(new ImGearOrientation(artRenderParam.DocViewerConvOut.Orientation), new ImGearOrientation(oldOrientation)).Value);
+                m_pageDisplay.Orientation.Value = (ImGearOrientation.Combine(new ImGearOrientation(artRenderParam.Context.Orientation), new ImGearOrientation(oldOrientation)).Value);
 
                 // Fit mode
                 ART_FIT_PARAM fitParam = new ART_FIT_PARAM();
-                fitParam.Set(artRenderParam.DocViewerConvOut.Orientation, (ImGearFitModes)m_artXML.FitMode, (ImGearAlignmentHModes)m_artXML.AlignmentH, (ImGearAlignmentVModes)m_artXML.AlignmentV);
+                fitParam.Set(artRenderParam.Context.Orientation, (ImGearFitModes)m_artXML.FitMode, (ImGearAlignmentHModes)m_artXML.AlignmentH, (ImGearAlignmentVModes)m_artXML.AlignmentV);
                 m_pageDisplay.Layout.Alignment.Horizontal = fitParam.HorizontalAlignment;
                 m_pageDisplay.Layout.Alignment.Vertical = fitParam.VerticalAlignment;
                 m_pageDisplay.Layout.FitMode = fitParam.FitMode;
 
                 // Render
                 if (m_pageDisplay.InternalUseOnly() is ImGearPageDisplay)
-                    ((ImGearPageDisplay)m_pageDisplay.InternalUseOnly()).ESPaint(artRenderParam.PaintFlags, graph, artRenderParam.ImGearPaintDC, false, artBmpScaleFlag);
+                    ((ImGearPageDisplay)m_pageDisplay.InternalUseOnly()).ESPaint(artRenderParam.PaintFlags, graph, artRenderParam.Host, false, artBmpScaleFlag);
 
                 // Restore orientation
                 m_pageDisplay.Orientation.Value = oldOrientation;
@@ -1104,7 +1104,7 @@ namespace ImageGear.ART
                 graph.FillRectangle(brush, artImageRectangle);
 
                 // Draw the picture with text "Not Found"
-                ImGearOrientation graphOrietation = ImGearOrientation.Difference(artRenderParam.DocViewerConvOut.Orientation, Orientation);
+                ImGearOrientation graphOrietation = ImGearOrientation.Difference(artRenderParam.Context.Orientation, Orientation);
                 StringFormat drawFormat = new StringFormat();
                 drawFormat.Alignment = StringAlignment.Center;
                 drawFormat.LineAlignment = StringAlignment.Center;
@@ -1121,7 +1121,7 @@ namespace ImageGear.ART
                     nHeight = artImageRectangle.Height;
                 }
 
-                Color colorBack = artRenderParam.ESGetColor(255, 255, 255);
+                Color colorBack = artRenderParam.CreateColor(255, 255, 255);
                 Color colorText = Color.FromArgb(0, 0, 0);
                 if (colorText.ToArgb() == colorBack.ToArgb())
                 {
@@ -1148,9 +1148,9 @@ namespace ImageGear.ART
             // Paint the border
             if ((Border != null) && Border.Color != null && Border.Width != 0)
             {
-                float nPenWidth = artRenderParam.DocViewerConvOut.GetViewerObjects(Border.Width);
+                float nPenWidth = artRenderParam.Context.GetViewerObjects(Border.Width);
 
-                Pen borderPen = new Pen(artRenderParam.ESGetColor(255, Border.Color.Red, Border.Color.Green, Border.Color.Blue), nPenWidth);
+                Pen borderPen = new Pen(artRenderParam.CreateColor(255, Border.Color.Red, Border.Color.Green, Border.Color.Blue), nPenWidth);
                 ImGearARTBorder.DASHSTYLE(borderPen, Border.Style);
                 graph.DrawRectangle(borderPen, artImageRectangle);
             }
@@ -1166,10 +1166,10 @@ namespace ImageGear.ART
 
         // Implement the HitTest method
         // This function calculates if a point is in the image mark based on current rectangle.
-        internal override ImGearARTMarkHitTest HitTest(ImGearPoint viewerPoint, ImGearARTRenderingArgs artRenderParam, bool bFast)
+        internal override ImGearARTMarkHitTest HitTest(ImGearPoint viewerPoint, A.MB artRenderParam, bool bFast)
         {
             // Convert the coordinates
-            ImGearPoint pointOnBmp = artRenderParam.DocViewerConvOut.GetArtBmpPointOnDevice(viewerPoint);
+            ImGearPoint pointOnBmp = artRenderParam.Context.GetArtBmpPointOnDevice(viewerPoint);
 
             if (Bounds.Contains(pointOnBmp))
             {
@@ -1314,7 +1314,7 @@ namespace ImageGear.ART
             }
         }
 
-        internal override void ApplyState(ImGearARTMarkStateData loadContext)
+        internal override void ApplyState(A.NB loadContext)
         {
             this.Tag = null;
 

@@ -425,12 +425,12 @@ namespace ImageGear.ART
         }
 
 
-        internal override void Draw(ImGearARTRenderingArgs curTransInfo, Graphics gr)
+        internal override void Draw(A.MB curTransInfo, Graphics gr)
         {
             baseImage.Draw(curTransInfo, gr);
         }
 
-        internal override ImGearARTMarkHitTest HitTest(ImGearPoint pt, ImGearARTRenderingArgs curTransInfo, bool noSize)
+        internal override ImGearARTMarkHitTest HitTest(ImGearPoint pt, A.MB curTransInfo, bool noSize)
         {
             return baseImage.HitTest(pt, curTransInfo, noSize);
         }
@@ -542,7 +542,7 @@ namespace ImageGear.ART
             return baseImage.GetRenderBounds(pageDisplay);
         }
 
-        internal override void ApplyState(ImGearARTMarkStateData p)
+        internal override void ApplyState(A.NB p)
         {
             baseImage.ApplyState(p);
         }

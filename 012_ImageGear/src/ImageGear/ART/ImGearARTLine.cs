@@ -661,7 +661,7 @@ namespace ImageGear.ART
         /// separate bitmap lets opacity be applied through a colour matrix, and lets a highlighter
         /// be blended with the page background.
         /// </summary>
-        internal override void Draw(ImGearARTRenderingArgs markDrawOnGraphicsArgs, Graphics g)
+        internal override void Draw(A.MB markDrawOnGraphicsArgs, Graphics g)
         {
             // In bound-to-bitmap mode the graphics object already represents the mark's own area,
             // so the mark is drawn directly with no offset and no transparency pass.
@@ -675,14 +675,14 @@ namespace ImageGear.ART
 
             // When a refresh area is given, only the part of the mark inside it is drawn. The
             // bitmap origin moves to the clipped corner, so the drawing offset must move with it.
-            if (markDrawOnGraphicsArgs.RefreshBoundsIndex != -1 &&
-                markDrawOnGraphicsArgs.RefreshBounds != null)
+            if (markDrawOnGraphicsArgs.Position != -1 &&
+                markDrawOnGraphicsArgs.DestinationRectangle != null)
             {
                 Rectangle refreshRect = new Rectangle(
-                    markDrawOnGraphicsArgs.RefreshBounds.Left,
-                    markDrawOnGraphicsArgs.RefreshBounds.Top,
-                    markDrawOnGraphicsArgs.RefreshBounds.Width,
-                    markDrawOnGraphicsArgs.RefreshBounds.Height);
+                    markDrawOnGraphicsArgs.DestinationRectangle.Left,
+                    markDrawOnGraphicsArgs.DestinationRectangle.Top,
+                    markDrawOnGraphicsArgs.DestinationRectangle.Width,
+                    markDrawOnGraphicsArgs.DestinationRectangle.Height);
                 if (!markRect.IntersectsWith(refreshRect))
                 {
                     return;
@@ -1347,7 +1347,7 @@ namespace ImageGear.ART
         /// </summary>
         /// <param name="pageDisplay">the page display context</param>
         [CLSCompliant(false)]
-        internal override void ApplyState(ImGearARTMarkStateData pageDisplay)
+        internal override void ApplyState(A.NB pageDisplay)
         {
             _bhelper = null;            
             if (_line != null)

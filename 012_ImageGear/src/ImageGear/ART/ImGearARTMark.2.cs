@@ -64,13 +64,13 @@ namespace ImageGear.ART {
 
 		internal abstract void ResetState();
 
-		internal abstract void ApplyState(ImGearARTMarkStateData state);
+		internal abstract void ApplyState(A.NB state);
 
 		internal abstract object GetState();
 
 		internal abstract void VersionInitialize(ImGearARTMarkType markType);
 
-		internal abstract void Draw(ImGearARTRenderingArgs renderingArgs, Graphics g);
+		internal abstract void Draw(A.MB renderingArgs, Graphics g);
 		#endregion
 
 		#region Construction
@@ -903,10 +903,10 @@ namespace ImageGear.ART {
         /// <param name="includeSelectionPoints">A value specifying whether the results should include
         /// the mark's selection points.</param>
         /// <returns>A <see cref="ImGearARTMarkHitTest"/> value which represents the result of hit-testing.</returns>
-        internal virtual ImGearARTMarkHitTest HitTest(ImGearPoint position, ImGearARTRenderingArgs renderingArgs,
+        internal virtual ImGearARTMarkHitTest HitTest(ImGearPoint position, A.MB renderingArgs,
                                                       bool includeSelectionPoints)
         {
-            ImGearPoint imagePoint = renderingArgs.Transform.ViewToImage(position);
+            ImGearPoint imagePoint = renderingArgs.Context.ViewToImage(position);
             ImGearRectangle bounds = HitTestBounds;
 
             // add the border to catch the selection points
@@ -915,7 +915,7 @@ namespace ImageGear.ART {
 
             if (bounds.Contains(imagePoint))
             {
-                Rectangle viewBounds = renderingArgs.Transform.ImageToView(bounds);
+                Rectangle viewBounds = renderingArgs.Context.ImageToView(bounds);
 
                 if (viewBounds.Left < 0) viewBounds.X = 0;
                 if (viewBounds.Top < 0) viewBounds.Y = 0;
@@ -941,15 +941,15 @@ namespace ImageGear.ART {
                 testPoint.Y = testPoint.Y - viewBounds.Top;
 
                 ImGearPoint newOffset = new ImGearPoint();
-                IImGearPoint origOffset = renderingArgs.Transform.Offset;
+                IImGearPoint origOffset = renderingArgs.Context.Offset;
 
                 newOffset.X = viewBounds.Left;
                 newOffset.Y = viewBounds.Top;
 
-                renderingArgs.Transform.Offset = newOffset;
+                renderingArgs.Context.Offset = newOffset;
 
-                ImGearARTRenderingArgs.RenderingMode origMode = renderingArgs.Mode;
-                renderingArgs.Mode = ImGearARTRenderingArgs.RenderingMode.HitTest;
+                A.MB.ColorModes origMode = renderingArgs.Mode;
+                renderingArgs.Mode = A.MB.ColorModes.White;
 
                 this.Draw(renderingArgs, g);
 
@@ -957,7 +957,7 @@ namespace ImageGear.ART {
                     this.DrawSelection(renderingArgs, g);
 
                 renderingArgs.Mode = origMode;
-                renderingArgs.Transform.Offset = origOffset;
+                renderingArgs.Context.Offset = origOffset;
 
                 if ((testPoint.X >= 0) && (testPoint.X < width) && (testPoint.Y >= 0) && (testPoint.Y < height))
                 {
@@ -978,9 +978,9 @@ namespace ImageGear.ART {
         /// Draws the mark.
         /// </summary>
         /// <param name="renderingArgs">The rendering arguments defining the rendering process parameters.</param>
-        internal void Draw(ImGearARTRenderingArgs renderingArgs)
+        internal void Draw(A.MB renderingArgs)
         {
-            Graphics g = renderingArgs.Surface.GetGraphics();
+            Graphics g = renderingArgs.Host.Z();
             Draw(renderingArgs, g);
         }
 
@@ -1006,23 +1006,23 @@ namespace ImageGear.ART {
         /// Draws the mark selection points.
         /// </summary>
         /// <param name="renderingArgs">The rendering arguments defining the rendering process parameters.</param>
-        internal virtual void DrawSelection(ImGearARTRenderingArgs renderingArgs)
+        internal virtual void DrawSelection(A.MB renderingArgs)
         {
-            Graphics g = renderingArgs.Surface.GetGraphics();
+            Graphics g = renderingArgs.Host.Z();
             DrawSelection(renderingArgs, g);
         }
 
-        internal virtual void DrawSelection(ImGearARTRenderingArgs renderingArgs, Graphics g)
+        internal virtual void DrawSelection(A.MB renderingArgs, Graphics g)
         {
             switch (SelectionType)
             {
                 case ImGearARTSelectionType.Rectangle:
                     {
                         ImGearRectangle rect = Bounds;
-                        Rectangle renderRect = renderingArgs.Transform.ImageToView(rect);
+                        Rectangle renderRect = renderingArgs.Context.ImageToView(rect);
 
                         Brush marker = null;
-                        if (renderingArgs.Mode == ImGearARTRenderingArgs.RenderingMode.HitTest)
+                        if (renderingArgs.Mode == A.MB.ColorModes.White)
                             marker = new SolidBrush(System.Drawing.Color.White);
                         else
                             marker = new System.Drawing.Drawing2D.HatchBrush(System.Drawing.Drawing2D.HatchStyle.SmallCheckerBoard, m_SelectionBorderColor, m_SelectionFillColor);
@@ -1031,11 +1031,11 @@ namespace ImageGear.ART {
 
                         if (renderingArgs.ComputedRegion != -1)
                         {
-                            if (renderingArgs.DestinationBounds != null)
+                            if (renderingArgs.DestinationRectangle != null)
                             {
                                 Region origRgn = g.Clip;
                                 Region newRgn = new Region(renderRect);
-                                newRgn.Intersect(new Rectangle(renderingArgs.DestinationBounds.Left, renderingArgs.DestinationBounds.Top, renderingArgs.DestinationBounds.Width, renderingArgs.DestinationBounds.Height));
+                                newRgn.Intersect(new Rectangle(renderingArgs.DestinationRectangle.Left, renderingArgs.DestinationRectangle.Top, renderingArgs.DestinationRectangle.Width, renderingArgs.DestinationRectangle.Height));
                                 g.Clip = newRgn;
 
                                 g.DrawRectangle(pen, renderRect);
@@ -1055,11 +1055,11 @@ namespace ImageGear.ART {
 
                         foreach (ImGearPoint p in selectionPoints)
                         {
-                            Point rp = renderingArgs.Transform.ImageToView(p);
+                            Point rp = renderingArgs.Context.ImageToView(p);
 
                             if (renderingArgs.ComputedRegion != -1)
                             {
-                                if (renderingArgs.DestinationBounds != null)
+                                if (renderingArgs.DestinationRectangle != null)
                                 {
                                     Region origRgn = g.Clip;
                                     Rectangle restoreArea = new Rectangle(rp.X - SelectionPointSize / 2,
@@ -1068,7 +1068,7 @@ namespace ImageGear.ART {
                                                                  SelectionPointSize);
                                     Region newRgn = new Region(restoreArea);
 
-                                    newRgn.Intersect(new Rectangle(renderingArgs.DestinationBounds.Left, renderingArgs.DestinationBounds.Top, renderingArgs.DestinationBounds.Width, renderingArgs.DestinationBounds.Height));
+                                    newRgn.Intersect(new Rectangle(renderingArgs.DestinationRectangle.Left, renderingArgs.DestinationRectangle.Top, renderingArgs.DestinationRectangle.Width, renderingArgs.DestinationRectangle.Height));
 
                                     g.Clip = newRgn;
                                     g.FillRectangle(whiteBrush, restoreArea);

@@ -560,7 +560,7 @@ namespace ImageGear.ART
 		/// Drawing is left to the text mark. The note's fill, border and padding were all set on it
 		/// at construction.
 		/// </summary>
-		internal override void Draw(ImGearARTRenderingArgs context, Graphics graphics)
+		internal override void Draw(A.MB context, Graphics graphics)
 		{
 			textMark.Draw(context, graphics);
 		} // ImGearARTNote / Draw
@@ -789,7 +789,7 @@ namespace ImageGear.ART
 
 
 
-		internal override void ApplyState(ImGearARTMarkStateData data)
+		internal override void ApplyState(A.NB data)
 		{
 			textMark.ApplyState(data);
 		} // ImGearARTNote / ApplyState

@@ -529,10 +529,10 @@ namespace ImageGear.ART
             // Nothing is drawn or deleted when there is no bitmap, even with DELETE_MARKS set.
             if (bitmap != null)
             {
-                ImGearCoordsConvertToDevicePointsStrategy imageConv = new ImGearImageCoordsConverter(
-                    pageView, pageDisplay, this, memoryHandle.Graphics, offsetLeft, offsetTop);
-                ImGearCoordsConvertingForMarkDrawing coordsConversion = 
-                    new ImGearCoordsConvertingForMarkDrawing(pageView, memoryHandle, imageConv); 
+                A.Q imageConv = new ImGearImageCoordsConverter(
+                    pageView, pageDisplay, this, memoryHandle.Z(), offsetLeft, offsetTop);
+                A.MB coordsConversion = 
+                    new A.MB(pageView, memoryHandle, imageConv); 
                 coordsConversion.PopupTextIcon = popupTextIcon;
 
                 foreach (ImGearARTGroupMember aMw in markList)
@@ -555,7 +555,7 @@ namespace ImageGear.ART
                                 ImGearARTCustomDrawingController cdController = null;
                                 cdController = ImGearARTCustomDrawingController.GetCustomController(uType);
                                 if (cdController != null) cdController.Draw((ImGearARTCustomMark)aMw.Mark, coordsConversion,
-                                    coordsConversion.MemHandle.Graphics, false);
+                                    coordsConversion.Host.Z(), false);
                             }
                             else aMw.Mark.Draw(coordsConversion);
 
@@ -580,15 +580,15 @@ namespace ImageGear.ART
             // Nothing is drawn unless the handle is an ImGearMemoryHandle.
             if (!(memoryHandleBase is A.HAB)) return;
             A.HAB mH = memoryHandleBase as A.HAB;
-            ImGearCoordsConvertToDevicePointsStrategy imageConv = new ImGearImageCoordsConverter(
-                pageView, pageDisplay, this, mH.Graphics, offsetLeft, offsetTop);
+            A.Q imageConv = new ImGearImageCoordsConverter(
+                pageView, pageDisplay, this, mH.Z(), offsetLeft, offsetTop);
             // Marks in image coordinates follow the image transform, and all others use control
             // coordinates. One drawing context is built for each so the converter can be picked
             // per mark.
-            ImGearCoordsConvertToDevicePointsStrategy placementConv = new ImGearControlCoordsConverter(
-                pageView, pageDisplay, mH.Graphics);
+            A.Q placementConv = new ImGearControlCoordsConverter(
+                pageView, pageDisplay, mH.Z());
 
-            ImGearCoordsConvertingForMarkDrawing imageDrawing = new ImGearCoordsConvertingForMarkDrawing(
+            A.MB imageDrawing = new A.MB(
                 pageView, mH, imageConv, drawingPass);
             imageDrawing.HighQuality = highQuality;
             imageDrawing.AspectKind = AspectKind;
@@ -597,7 +597,7 @@ namespace ImageGear.ART
             if (pageDisplay != null && pageDisplay.Page != null && pageDisplay.Page.DIB != null)
                 imageDrawing.ImageResolution = new ImGearResolution(pageDisplay.Page.DIB.ImageResolution);
 
-            ImGearCoordsConvertingForMarkDrawing placementDrawing = new ImGearCoordsConvertingForMarkDrawing(
+            A.MB placementDrawing = new A.MB(
                 pageView, mH, placementConv, drawingPass);
             placementDrawing.HighQuality = highQuality;
             placementDrawing.AspectKind = AspectKind;
@@ -615,7 +615,7 @@ namespace ImageGear.ART
             // throws while drawing.
             if (drawingPass != -1)
             {
-                Graphics graphics = mH.Graphics;
+                Graphics graphics = mH.Z();
                 originalClip = graphics.Clip;
                 Region clip = new Region();
                 clip.Exclude(excludedArea);
@@ -643,7 +643,7 @@ namespace ImageGear.ART
                     }
                     if (!markEnvelop.Mark.Visible) continue;
 
-                    ImGearCoordsConvertingForMarkDrawing drawing = placementDrawing;
+                    A.MB drawing = placementDrawing;
                     // Image coordinates are honored only when the display has a page. Otherwise
                     // the mark is drawn in control coordinates.
                     if (markEnvelop.CoordinatesType == ImGearARTCoordinatesType.IMAGE_COORD && pageDisplay.Page != null)
@@ -656,7 +656,7 @@ namespace ImageGear.ART
                         ImGearARTCustomDrawingController cdController = ImGearARTCustomDrawingController.GetCustomController(
                             ((ImGearARTCustomMark)markEnvelop.Mark).UserType);
                         if (cdController != null) cdController.Draw((ImGearARTCustomMark)markEnvelop.Mark, drawing,
-                            drawing.MemHandle.Graphics, markEnvelop.IsSelected);
+                            drawing.Host.Z(), markEnvelop.IsSelected);
                     }
                     else
                     {
@@ -668,7 +668,7 @@ namespace ImageGear.ART
             finally
             {
                 if (drawingPass != -1)
-                    mH.Graphics.Clip = originalClip;
+                    mH.Z().Clip = originalClip;
             }
         }
 
@@ -686,31 +686,31 @@ namespace ImageGear.ART
             clipRectangle.Offset(offsetLeft, offsetTop);
             A.HAB drawingHandle = drawingHandleBase as A.HAB;
             A.HAB coordsHandle = coordsHandleBase as A.HAB;
-            ImGearCoordsConvertToDevicePointsStrategy imageConv = new ImGearImageCoordsConverter(
-                pageView, pageDisplay, this, coordsHandle.Graphics, offsetLeft, offsetTop);
-            ImGearCoordsConvertToDevicePointsStrategy placementConv = new ImGearControlCoordsConverter(
-                pageView, pageDisplay, coordsHandle.Graphics);
+            A.Q imageConv = new ImGearImageCoordsConverter(
+                pageView, pageDisplay, this, coordsHandle.Z(), offsetLeft, offsetTop);
+            A.Q placementConv = new ImGearControlCoordsConverter(
+                pageView, pageDisplay, coordsHandle.Z());
             // Both converters are moved to the drawing offset so that mark coordinates line up
             // with the offset clip rectangle.
             imageConv.Origin = new ImGearPoint(offsetLeft, offsetTop);
             placementConv.Origin = new ImGearPoint(offsetLeft, offsetTop);
 
-            ImGearCoordsConvertingForMarkDrawing imageDrawing = new ImGearCoordsConvertingForMarkDrawing(
+            A.MB imageDrawing = new A.MB(
                 pageView, drawingHandle, imageConv, drawingPass);
             imageDrawing.HighQuality = highQuality;
             imageDrawing.AspectKind = AspectKind;
             imageDrawing.PopupTextIcon = popupTextIcon;
-            imageDrawing.ClipRectangle = clipRectangle;
+            imageDrawing.DestinationRectangle = clipRectangle;
             imageDrawing.DisplayBackground = pageDisplay.Background.Color;
             if (pageDisplay != null && pageDisplay.Page != null && pageDisplay.Page.DIB != null)
                 imageDrawing.ImageResolution = new ImGearResolution(pageDisplay.Page.DIB.ImageResolution);
 
-            ImGearCoordsConvertingForMarkDrawing placementDrawing = new ImGearCoordsConvertingForMarkDrawing(
+            A.MB placementDrawing = new A.MB(
                 pageView, drawingHandle, placementConv, drawingPass);
             placementDrawing.HighQuality = highQuality;
             placementDrawing.AspectKind = AspectKind;
             placementDrawing.PopupTextIcon = popupTextIcon;
-            placementDrawing.ClipRectangle = clipRectangle;
+            placementDrawing.DestinationRectangle = clipRectangle;
             placementDrawing.DisplayBackground = pageDisplay.Background.Color;
             if (pageDisplay != null && pageDisplay.Page != null && pageDisplay.Page.DIB != null)
                 placementDrawing.ImageResolution = new ImGearResolution(pageDisplay.Page.DIB.ImageResolution);
@@ -731,7 +731,7 @@ namespace ImageGear.ART
                 }
                 if (!markEnvelop.Mark.Visible) continue;
 
-                ImGearCoordsConvertingForMarkDrawing drawing = placementDrawing;
+                A.MB drawing = placementDrawing;
                 if (markEnvelop.CoordinatesType == ImGearARTCoordinatesType.IMAGE_COORD && pageDisplay.Page != null)
                     drawing = imageDrawing;
                 if (markEnvelop.Mark.Type == ImGearARTMarkType.CUSTOM)
@@ -739,7 +739,7 @@ namespace ImageGear.ART
                     ImGearARTCustomDrawingController cdController = ImGearARTCustomDrawingController.GetCustomController(
                         ((ImGearARTCustomMark)markEnvelop.Mark).UserType);
                     if (cdController != null) cdController.Draw((ImGearARTCustomMark)markEnvelop.Mark, drawing,
-                        drawing.MemHandle.Graphics, markEnvelop.IsSelected);
+                        drawing.Host.Z(), markEnvelop.IsSelected);
                 }
                 else
                 {
@@ -1032,15 +1032,15 @@ namespace ImageGear.ART
         {
             CheckAccess(ImGearARTAccessRights.View);
 
-            ImGearCoordsConvertToDevicePointsStrategy imageConv = new ImGearImageCoordsConverter(
-                pageView, pageDisplay, this, mH.Graphics, offsetLeft, offsetTop);
-            ImGearCoordsConvertToDevicePointsStrategy placementConv = new ImGearControlCoordsConverter(
-                pageView, pageDisplay, mH.Graphics);
+            A.Q imageConv = new ImGearImageCoordsConverter(
+                pageView, pageDisplay, this, mH.Z(), offsetLeft, offsetTop);
+            A.Q placementConv = new ImGearControlCoordsConverter(
+                pageView, pageDisplay, mH.Z());
 
-            ImGearCoordsConvertingForMarkDrawing imageResolutionConv = new ImGearCoordsConvertingForMarkDrawing(
+            A.MB imageResolutionConv = new A.MB(
                 pageView, mH, imageConv);
             imageResolutionConv.PopupTextIcon = popupTextIcon;
-            ImGearCoordsConvertingForMarkDrawing placementResolutionConv = new ImGearCoordsConvertingForMarkDrawing(
+            A.MB placementResolutionConv = new A.MB(
                 pageView, mH, placementConv);
             placementResolutionConv.PopupTextIcon = popupTextIcon;
             

@@ -490,7 +490,7 @@ namespace ImageGear.ART
 
 
 
-        internal override void Draw(ImGearARTRenderingArgs context, Graphics graphics)
+        internal override void Draw(A.MB context, Graphics graphics)
         {
             // Padding is recomputed on every draw, not at construction, so switching the
             // appearance mode takes effect on the next paint.
@@ -680,7 +680,7 @@ namespace ImageGear.ART
 
 
 
-        internal override void ApplyState(ImGearARTMarkStateData data)
+        internal override void ApplyState(A.NB data)
         {
             textMark.ApplyState(data);
         } // ImGearARTPinUpText / ApplyState

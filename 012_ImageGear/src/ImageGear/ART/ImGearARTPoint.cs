@@ -385,13 +385,13 @@ namespace ImageGear.ART
 
 
 
-		internal override void Draw(ImGearARTRenderingArgs context, Graphics graphics)
+		internal override void Draw(A.MB context, Graphics graphics)
 		{
 			ImGearPoint r = new ImGearPoint(X, Y);
-			Point p = context.E.T(r);
+			Point p = context.Context.T(r);
 			// The width is converted with the same context as the position, so the dot scales with
 			// zoom.
-			float width = context.E.V(Width);
+			float width = context.Context.V(Width);
 			if (Color != null)
 			{
 				// A zero width draws nothing, and so does a null colour.
@@ -625,7 +625,7 @@ namespace ImageGear.ART
 
 
 
-		internal override void ApplyState(ImGearARTMarkStateData data)
+		internal override void ApplyState(A.NB data)
 		{
 			// The base value is cleared first, so an absent or empty stored value leaves it null
 			// instead of stale.

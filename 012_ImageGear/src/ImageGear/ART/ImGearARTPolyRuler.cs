@@ -1224,7 +1224,7 @@ namespace ImageGear.ART
 			return GetPolyRulerXML();
 		}
 
-		internal override void Draw(ImGearARTRenderingArgs renderParams, Graphics graphics)
+		internal override void Draw(A.MB renderParams, Graphics graphics)
 		{
 			// While resizing, the mark is drawn straight onto the target with no offset and no
 			// opacity pass.
@@ -1243,14 +1243,14 @@ namespace ImageGear.ART
 
 				// When a dirty region is active, the drawing is clipped to it. If the region and
 				// the mark do not overlap, nothing is drawn.
-				if (renderParams.DirtyRegionIndex != -1)
+				if (renderParams.Position != -1)
 				{
-					if (renderParams.DirtyRegion != null)
+					if (renderParams.DestinationRectangle != null)
 					{
 						// Does the target rectangle intersect with the clipping region?
 						// If so, only draw the intersecting portion.
-						Rectangle clippingRegion = new Rectangle(renderParams.DirtyRegion.Left, renderParams.DirtyRegion.Top,
-							renderParams.DirtyRegion.Width, renderParams.DirtyRegion.Height);
+						Rectangle clippingRegion = new Rectangle(renderParams.DestinationRectangle.Left, renderParams.DestinationRectangle.Top,
+							renderParams.DestinationRectangle.Width, renderParams.DestinationRectangle.Height);
 						if (localBounds.IntersectsWith(clippingRegion))
 						{
 							localBounds.Intersect(clippingRegion);
@@ -1852,7 +1852,7 @@ namespace ImageGear.ART
 
 		}
 
-		internal override void ApplyState(ImGearARTMarkStateData context)
+		internal override void ApplyState(A.NB context)
 		{
 			// Earlier parsed user data is cleared first, so a mark with empty UserData does not
 			// keep stale values.

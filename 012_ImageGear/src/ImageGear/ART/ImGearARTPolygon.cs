@@ -613,7 +613,7 @@ namespace ImageGear.ART
         }
 
         //**************************************************************
-        internal override void Draw(ImGearARTRenderingArgs aPC, Graphics displayGraphics)
+        internal override void Draw(A.MB aPC, Graphics displayGraphics)
         {
             if (aPC.Mode == RenderContext.RenderMode.Print)
             {
@@ -627,11 +627,11 @@ namespace ImageGear.ART
                 // bitmap. Print mode passes (0, 0) and draws straight onto the target graphics.
                 Point topLeftPoint = new Point(imgRect.Left, imgRect.Top);
                 // Adjust the render rectangle with the invalidate rectangle.
-                if ((aPC.InvalidateMode != -1) && (aPC.InvalidateRectangle != null))
+                if ((aPC.InvalidateMode != -1) && (aPC.DestinationRectangle != null))
                 {
                     // Check whether intersects with the invalidate rectangle.
-                    Rectangle invalidateRect = new Rectangle(aPC.InvalidateRectangle.Left, aPC.InvalidateRectangle.Top,
-                                                   aPC.InvalidateRectangle.Width, aPC.InvalidateRectangle.Height);
+                    Rectangle invalidateRect = new Rectangle(aPC.DestinationRectangle.Left, aPC.DestinationRectangle.Top,
+                                                   aPC.DestinationRectangle.Width, aPC.DestinationRectangle.Height);
                     if (imgRect.IntersectsWith(invalidateRect) == false)
                         return; // Nothing to paint.
 
@@ -894,7 +894,7 @@ namespace ImageGear.ART
         }
 
         //**************************************************************
-        internal override void ApplyState(ImGearARTMarkStateData aInMP)
+        internal override void ApplyState(A.NB aInMP)
         {
             // The cached page element is cleared so it is worked out again after a restore.
             m_pageElement = null;

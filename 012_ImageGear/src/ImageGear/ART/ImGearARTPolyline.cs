@@ -967,7 +967,7 @@ namespace ImageGear.ART {
         }
 
 
-        internal override void Draw(ImGearARTRenderingArgs rp, System.Drawing.Graphics g) {
+        internal override void Draw(A.MB rp, System.Drawing.Graphics g) {
             if (rp.RenderMode == RenderParams.ImGearARTRenderMode.NOANNOTATIONS) {
                 DrawPolyline(rp, g, new System.Drawing.Point(0, 0));
                 return;
@@ -976,8 +976,8 @@ namespace ImageGear.ART {
             System.Drawing.Rectangle renderBounds = GetRenderSize(rp);
             System.Drawing.Point renderingOffset = new System.Drawing.Point(renderBounds.Left, renderBounds.Top);
 
-            if (rp.Bitdepth != -1 && rp.Bound != null) {
-                System.Drawing.Rectangle clippedBounds = new System.Drawing.Rectangle(rp.Bound.Left, rp.Bound.Top, rp.Bound.Width, rp.Bound.Height);
+            if (rp.Bitdepth != -1 && rp.DestinationRectangle != null) {
+                System.Drawing.Rectangle clippedBounds = new System.Drawing.Rectangle(rp.DestinationRectangle.Left, rp.DestinationRectangle.Top, rp.DestinationRectangle.Width, rp.DestinationRectangle.Height);
                 if (!renderBounds.IntersectsWith(clippedBounds))
                     return;
 
@@ -1313,7 +1313,7 @@ namespace ImageGear.ART {
         }
 
 
-        internal override void ApplyState(ImGearARTMarkStateData context) {
+        internal override void ApplyState(A.NB context) {
             m_boundsInPixels = null;
             if (_polyline != null) {
                 if (_polyline.Mark != null) {

@@ -694,11 +694,11 @@ namespace ImageGear.ART
 		private ImGearARTText			m_textDialog;
 		private string					m_actualText;
 
-		internal override void Draw(ImGearARTRenderingArgs context, Graphics graphics)
+		internal override void Draw(A.MB context, Graphics graphics)
 		{
 			//draws the popup icon if it is not null
 			ImGearRectangle scRect = new ImGearRectangle( this.Bounds );
-			context.Transform.ConvertRect( scRect );
+			context.Context.ConvertRect( scRect );
 
 			//first thing to do is to create popup icon that will be displayed on the page
 			//we'll use ImGearPageDisplay to do that
@@ -712,7 +712,7 @@ namespace ImageGear.ART
 			else
 				m_pageDisplay = null;
 
-			Point deviceAnchor = context.Transform.ConvertPoint(new ImGearPoint(Bounds.Left + AnchorX, Bounds.Top + AnchorY));
+			Point deviceAnchor = context.Context.ConvertPoint(new ImGearPoint(Bounds.Left + AnchorX, Bounds.Top + AnchorY));
 
 			if (m_pageDisplay != null)
 			{
@@ -733,7 +733,7 @@ namespace ImageGear.ART
 				m_pageDisplay.Layout.FitMode = ImGearFitModes.ACTUAL_SIZE;
 
 				if (m_pageDisplay.InternalUseOnly() is ImGearPageDisplay)
-					((ImGearPageDisplay)m_pageDisplay.InternalUseOnly()).Draw(context.Graphics, graphics, context.ConvertToInks, false, context.InkColor);
+					((ImGearPageDisplay)m_pageDisplay.InternalUseOnly()).Draw(context.Graphics, graphics, context.CreateColor, false, context.InkColor);
 			}
 			else
 			{
@@ -760,7 +760,7 @@ namespace ImageGear.ART
 			}
 		}
 		
-		internal override void DrawSelection(ImGearARTRenderingArgs context, Graphics graphics)
+		internal override void DrawSelection(A.MB context, Graphics graphics)
 		{
 			base.DrawSelection(context, graphics);
 		}
@@ -782,13 +782,13 @@ namespace ImageGear.ART
 			return ImGearARTMarkHitTest.OUTSIDE;
 		}
 
-		internal override ImGearARTMarkHitTest HitTest(ImGearPoint pt, ImGearARTRenderingArgs context, bool includeInvisible)
+		internal override ImGearARTMarkHitTest HitTest(ImGearPoint pt, A.MB context, bool includeInvisible)
 		{
-			Point anchor = context.Transform.ConvertPoint(new ImGearPoint(this.X + this.AnchorX, this.Y + this.AnchorY));
+			Point anchor = context.Context.ConvertPoint(new ImGearPoint(this.X + this.AnchorX, this.Y + this.AnchorY));
 			IImGearSize sc = GetPopupIconImageSize();
 			ImGearRectangle rect = new ImGearRectangle(anchor.X - sc.cX / 2, anchor.Y - sc.cY / 2, sc.cX, sc.cY);
 
-			Rectangle drawingRect = context.Transform.ConvertRect(Bounds);
+			Rectangle drawingRect = context.Context.ConvertRect(Bounds);
 			Point drawingPt = new System.Drawing.Point(pt.X, pt.Y);
 
 			if (rect.Contains(pt))
@@ -820,7 +820,7 @@ namespace ImageGear.ART
 			}
 		}
 
-		internal override void ApplyState(ImGearARTMarkStateData pages)
+		internal override void ApplyState(A.NB pages)
 		{
 			this.Pages = null;
 

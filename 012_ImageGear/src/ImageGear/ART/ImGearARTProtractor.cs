@@ -793,7 +793,7 @@ namespace ImageGear.ART
             }
         }
 
-        internal override void Draw(ImGearARTRenderingArgs displayProcessingData, System.Drawing.Graphics gg)
+        internal override void Draw(A.MB displayProcessingData, System.Drawing.Graphics gg)
         {
             // Tile printing draws straight onto the target without the opacity bitmap, so Opacity
             // is not applied in that mode.
@@ -811,9 +811,9 @@ namespace ImageGear.ART
 
             if (displayProcessingData.RenderingTile != -1)
             {
-                if (displayProcessingData.CurrentRenderingTile != null)
+                if (displayProcessingData.Position != null)
                 {
-                    System.Drawing.Rectangle tile = new System.Drawing.Rectangle(displayProcessingData.CurrentRenderingTile.Left, displayProcessingData.CurrentRenderingTile.Top, displayProcessingData.CurrentRenderingTile.Width, displayProcessingData.CurrentRenderingTile.Height);
+                    System.Drawing.Rectangle tile = new System.Drawing.Rectangle(displayProcessingData.Position.Left, displayProcessingData.Position.Top, displayProcessingData.Position.Width, displayProcessingData.Position.Height);
 
                     // When tiling, only the part of the mark inside the current tile is rendered,
                     // and the bitmap origin moves to that part.
@@ -1610,7 +1610,7 @@ namespace ImageGear.ART
         /// The cached geometry is cleared so it is built again for the new coordinate system. Saved
         /// user data is replayed only when it is not empty.
         /// </summary>
-        internal override void ApplyState(ImGearARTMarkStateData cachedData)
+        internal override void ApplyState(A.NB cachedData)
         {
             m_imGearARTGeometry = null;
 

@@ -557,15 +557,15 @@ namespace ImageGear.ART
 		/// The text is rendered into an unrotated bitmap at screen resolution, then rotated or
 		/// flipped, scaled into the mark rectangle, and drawn with the mark opacity.
 		/// </summary>
-		internal override void Draw(ImGearARTRenderingArgs state, Graphics gr)
+		internal override void Draw(A.MB state, Graphics gr)
 		{
 			ImGearRectangle ll_V_RectL = new ImGearRectangle(this.Bounds);
 
-			Rectangle rect = state.m_Converter.Convert(ll_V_RectL);
+			Rectangle rect = state.Context.Convert(ll_V_RectL);
 			Point ll_V_Start;
-			if (state.m_boundsRect != null)
+			if (state.DestinationRectangle != null)
 			{
-				ll_V_Start = new Point(state.m_boundsRect.Left, state.m_boundsRect.Top);
+				ll_V_Start = new Point(state.DestinationRectangle.Left, state.DestinationRectangle.Top);
 			}
 			else
 			{
@@ -579,17 +579,17 @@ namespace ImageGear.ART
 
 			// The mark is culled when its bounds, widened by the border, miss the area being
 			// redrawn.
-			if (state.m_nTranCtrlIndex != -1 && state.m_boundsRect != null)
+			if (state.Position != -1 && state.DestinationRectangle != null)
 			{
 				Rectangle bound = GetBorderBounds(state);
-				if (!bound.IntersectsWith(new Rectangle(state.m_boundsRect.Left, state.m_boundsRect.Top, state.m_boundsRect.Width, state.m_boundsRect.Height)))
+				if (!bound.IntersectsWith(new Rectangle(state.DestinationRectangle.Left, state.DestinationRectangle.Top, state.DestinationRectangle.Width, state.DestinationRectangle.Height)))
 				{
 					return;
 				}
 			}
 			rect.Offset(-ll_V_Start.X, -ll_V_Start.Y);
 
-			ImGearOrientation orientation = ImGearOrientation.Compose(state.m_Converter.OrientationValue, Orientation);
+			ImGearOrientation orientation = ImGearOrientation.Compose(state.Context.OrientationValue, Orientation);
 
 			int w, h;
 			// For quarter-turn orientations, width and height are swapped so the bitmap has the
@@ -613,12 +613,12 @@ namespace ImageGear.ART
 				// on a 96 DPI screen, myScale = 2, so the destination size is halved before the
 				// converter scales it.
 				float myScale =  state.m_PageDisplay.CalculateScaleFactor().DpiX / ConfigurationUtility.ScreenDPI;
-				ll_V_dstRect.Width = state.m_Converter.Scale((int)(ll_V_dstRect.Width / myScale));
-				ll_V_dstRect.Height = state.m_Converter.Scale((int)(ll_V_dstRect.Height / myScale));
+				ll_V_dstRect.Width = state.Context.Scale((int)(ll_V_dstRect.Width / myScale));
+				ll_V_dstRect.Height = state.Context.Scale((int)(ll_V_dstRect.Height / myScale));
 			}
 			else
 			{
-				float myScale = state.m_Converter.PixelsPerMillimeter() / MARTConverter.ScreenPPM;
+				float myScale = state.Context.PixelsPerMillimeter() / MARTConverter.ScreenPPM;
 				// Clamping to 1 keeps the Bitmap constructor from getting a zero size when the
 				// mark is tiny at low zoom.
 				ll_V_dstRect.Width = System.Math.Max(1, (int)(ll_V_dstRect.Width / myScale));
@@ -646,7 +646,7 @@ namespace ImageGear.ART
 			{
 				if (FillColor != null)
 				{
-					System.Drawing.Color color = state.GetShadesColor(Info().Opacity, (int)FillColor.Red, (int)FillColor.Green, (int)FillColor.Blue);
+					System.Drawing.Color color = state.CreateColor(Info().Opacity, (int)FillColor.Red, (int)FillColor.Green, (int)FillColor.Blue);
 
 					System.Drawing.SolidBrush myBrush = new System.Drawing.SolidBrush(color);
 
@@ -680,9 +680,9 @@ namespace ImageGear.ART
 				{
 					if (Border.Color != null && Border.Width != 0)
 					{
-						System.Drawing.Color printColor = state.GetShadesColor(Info().Opacity, (int)Border.Color.Red, (int)Border.Color.Green, (int)Border.Color.Blue);
+						System.Drawing.Color printColor = state.CreateColor(Info().Opacity, (int)Border.Color.Red, (int)Border.Color.Green, (int)Border.Color.Blue);
 
-						float ll_V_w = state.m_Converter.Scale(Border.Width);
+						float ll_V_w = state.Context.Scale(Border.Width);
 						System.Drawing.Pen myBorder = new Pen(printColor, ll_V_w);
 
 						ImGearARTBorder.DASHSTYLE(myBorder, Border.Style);
@@ -709,9 +709,9 @@ namespace ImageGear.ART
 			return new Rectangle(rect.Left - borderWidth, rect.Top - borderWidth, rect.Width + 2 * borderWidth, rect.Height + 2 * borderWidth);
 		}
 
-		internal override ImGearARTMarkHitTest HitTest(ImageGear.Core.ImGearPoint pt, ImGearARTRenderingArgs state, bool isSelected)
+		internal override ImGearARTMarkHitTest HitTest(ImageGear.Core.ImGearPoint pt, A.MB state, bool isSelected)
 		{
-			ImageGear.Core.ImGearPoint point = state.m_Converter.Convert(pt);
+			ImageGear.Core.ImGearPoint point = state.Context.Convert(pt);
 
 			if (Bounds.Contains(point))
 			{
@@ -871,7 +871,7 @@ namespace ImageGear.ART
 		}
 
 		/// <include file="ImGear.Doc.xml" path="ImGear/ImGearARTRichText/method[@name='SetUserDataInternal2']/*" />
-		internal override void ApplyState(ImGearARTMarkStateData page)
+		internal override void ApplyState(A.NB page)
 		{
 			// The page reference is cleared first, even when there is no user data to apply.
 			base.Page = null;

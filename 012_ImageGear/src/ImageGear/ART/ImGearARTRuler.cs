@@ -651,7 +651,7 @@ namespace ImageGear.ART
 		{
 			return DC();
 		}
-		internal override void Draw(ImGearARTRenderingArgs renderInfo, System.Drawing.Graphics graphics)
+		internal override void Draw(A.MB renderInfo, System.Drawing.Graphics graphics)
 		{
             // In this mode the ruler draws straight to the target without an offscreen buffer, so
             // opacity is not applied.
@@ -697,9 +697,9 @@ namespace ImageGear.ART
 		{
 			ImGearPoint startPoint = StartPoint;
 			ImGearPoint endPoint = EndPoint;
-			Point startDevice = ToDevicePoint(renderInfo.E, origin, startPoint);
-			Point endDevice = ToDevicePoint(renderInfo.E, origin, endPoint);
-			float penWidth = renderInfo.E.V(Width);
+			Point startDevice = ToDevicePoint(renderInfo.Context, origin, startPoint);
+			Point endDevice = ToDevicePoint(renderInfo.Context, origin, endPoint);
+			float penWidth = renderInfo.Context.V(Width);
 			// The line is shortened by about half the pen width at each end. The floor of 1 keeps
 			// some inset even for thin pens.
 			int halfWidth = (int)System.Math.Max(1, (float)((penWidth + 1.0f) / 2.0f));
@@ -742,7 +742,7 @@ namespace ImageGear.ART
 				target.DrawLines(pen, pointsD);
 			// Legacy mode uses the tick length in raw device pixels. Otherwise it is scaled by the
 			// display, like the line width. Half goes to each side of the line.
-			int L2 = (int)((legacyRulerAppearance) ? StartLineLength : renderInfo.E.V(StartLineLength)) / 2;
+			int L2 = (int)((legacyRulerAppearance) ? StartLineLength : renderInfo.Context.V(StartLineLength)) / 2;
 			sidePoints = ImGearARTLine.GetHeadPoints(points, System.Math.PI / 2, 0, L2);
 			pointsD[1].X = sidePoints[0].X;
 			pointsD[1].Y = sidePoints[0].Y;
@@ -751,7 +751,7 @@ namespace ImageGear.ART
 			pointsD[0].Y = sidePoints[0].Y;
 			if (Width != 0)
 				target.DrawLines(pen, pointsD);
-			L2 = (int)((legacyRulerAppearance) ? EndLineLength : renderInfo.E.V(EndLineLength)) / 2;
+			L2 = (int)((legacyRulerAppearance) ? EndLineLength : renderInfo.Context.V(EndLineLength)) / 2;
 			sidePoints = ImGearARTLine.GetHeadPoints(points, System.Math.PI / 2, 1, L2);
 			pointsD[1].X = sidePoints[0].X;
 			pointsD[1].Y = sidePoints[0].Y;
@@ -790,14 +790,14 @@ namespace ImageGear.ART
 				}
 				sizeLabel.Y += 5;
 				sizeLabel.X += 5;
-				Point location = ToDevicePoint(renderInfo.E, origin, sizeLabel);
+				Point location = ToDevicePoint(renderInfo.Context, origin, sizeLabel);
 				// Physical units apply only when the display unit is ORIGINAL. Otherwise the
 				// length is in aspect-scaled pixels.
 				double len = CalculateLength(startPoint, endPoint, renderInfo != null && renderInfo.M == ImGearDisplayUnit.ORIGINAL ? renderInfo.N : null);
 				System.Drawing.StringFormat stf = System.Drawing.StringFormat.GenericDefault;
 				stf.Alignment = System.Drawing.StringAlignment.Near;
 				stf.LineAlignment = System.Drawing.StringAlignment.Near;
-				System.Drawing.Font textfont = renderInfo.E.O(rulerXml.Font);
+				System.Drawing.Font textfont = renderInfo.Context.O(rulerXml.Font);
 				SolidBrush textBrush = new SolidBrush(lineColor);
 				string format;
 				string precision = global::A.DE.B(777);
@@ -816,7 +816,7 @@ namespace ImageGear.ART
 				textSize = measureGraphics.MeasureString(format, textfont);
 				// The text is drawn unrotated and then rotated to match the display orientation.
 				// The offset keeps the rotated label anchored at the same corner.
-				System.Drawing.SizeF pos = GetLabelOffset(textSize, renderInfo.E.AB);
+				System.Drawing.SizeF pos = GetLabelOffset(textSize, renderInfo.Context.AB);
 				location.X = location.X + (int)System.Math.Round(pos.Width);
 				location.Y = location.Y + (int)System.Math.Round(pos.Height);
 				RectangleF r = new RectangleF(0, 0, textSize.Width, textSize.Height);
@@ -826,7 +826,7 @@ namespace ImageGear.ART
 				float wGDI, hGDI;
 				// For orientations that swap axes, width and height trade places so the
 				// destination rectangle matches the rotated bitmap.
-				if (ImGearPageDisplay.AC(renderInfo.E.AB))
+				if (ImGearPageDisplay.AC(renderInfo.Context.AB))
 				{
 					wGDI = r.Height;
 					hGDI = r.Width;
@@ -838,7 +838,7 @@ namespace ImageGear.ART
 				}
 				dc.TextRenderingHint = System.Drawing.Text.TextRenderingHint.AntiAlias;
 				dc.DrawString(format, textfont, textBrush, 0, 0, stf);
-				RotateFlipType rotationFlip = ImGearPageDisplay.BC(renderInfo.E.AB);
+				RotateFlipType rotationFlip = ImGearPageDisplay.BC(renderInfo.Context.AB);
 				bitmap.RotateFlip(rotationFlip);
 				Rectangle rect = new Rectangle(location.X, location.Y, (int)wGDI, (int)hGDI);
 				target.DrawImage(bitmap, rect, 0, 0, (int)wGDI, (int)hGDI, GraphicsUnit.Pixel);
@@ -852,8 +852,8 @@ namespace ImageGear.ART
 		/// </summary>
 		private Rectangle GetDrawBounds(A.MB renderInfo, Graphics graphics)
 		{
-			Point[] headPoints1 = ImGearARTLine.GetHeadPoints(renderInfo.E, StartPoint, EndPoint, 90, StartLineLength, ImGearARTLineHeadType.SLASH);
-			Point[] headPoints2 = ImGearARTLine.GetHeadPoints(renderInfo.E, EndPoint, StartPoint, 90, EndLineLength, ImGearARTLineHeadType.SLASH);
+			Point[] headPoints1 = ImGearARTLine.GetHeadPoints(renderInfo.Context, StartPoint, EndPoint, 90, StartLineLength, ImGearARTLineHeadType.SLASH);
+			Point[] headPoints2 = ImGearARTLine.GetHeadPoints(renderInfo.Context, EndPoint, StartPoint, 90, EndLineLength, ImGearARTLineHeadType.SLASH);
 			Point[] points = new Point[headPoints1.Length + headPoints2.Length];
 			int k = 0;
 			for (int i = 0; i < headPoints1.Length; i++)
@@ -873,14 +873,14 @@ namespace ImageGear.ART
 			}
 			// Pads by twice the scaled pen width, which is more than half of it, so caps and joins
 			// are not clipped.
-			int halfWidth = renderInfo.E.V(Width) * 2;
+			int halfWidth = renderInfo.Context.V(Width) * 2;
 			minX = System.Math.Max(0, minX - halfWidth);
 			minY = System.Math.Max(0, minY - halfWidth);
 			maxX += halfWidth;
 			maxY += halfWidth;
 			if (IsLabelVisible)
 			{
-				System.Drawing.Font textfont = renderInfo.E.O(rulerXml.Font);
+				System.Drawing.Font textfont = renderInfo.Context.O(rulerXml.Font);
 				string label;
 				int kk;
 				string labelValue;
@@ -908,7 +908,7 @@ namespace ImageGear.ART
 				textSize = graphics.MeasureString(label, textfont);
 				r = new RectangleF(0, 0, textSize.Width, textSize.Height);
 				r = CD(r, graphics);
-				if (ImGearPageDisplay.AC(renderInfo.E.AB))
+				if (ImGearPageDisplay.AC(renderInfo.Context.AB))
 				{
 					wGDI = r.Height;
 					hGDI = r.Width;
@@ -919,7 +919,7 @@ namespace ImageGear.ART
 					hGDI = r.Height;
 				}
 				rect = new Rectangle(0, 0, (int)wGDI, (int)hGDI);
-				pos = GetLabelOffset(textSize, renderInfo.E.AB);
+				pos = GetLabelOffset(textSize, renderInfo.Context.AB);
 				xLabel = (int)System.Math.Round((double)pos.Width);
 				yLabel = (int)System.Math.Round((double)pos.Height);
 				// The label margin is added on all sides because its corner depends on point order
@@ -1203,7 +1203,7 @@ namespace ImageGear.ART
 				}
 			}
 		}
-		internal override void ApplyState(ImGearARTMarkStateData context)
+		internal override void ApplyState(A.NB context)
 		{
 			X = null;
 			if (rulerXml != null)

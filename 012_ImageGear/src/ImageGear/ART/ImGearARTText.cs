@@ -1035,15 +1035,15 @@ namespace ImageGear.ART
             {
                 text = text.Remove(num, text.Length - num);
             }
-            Font font = modifiedStructure.E.O(this.markXml.Font, A.c.A);
+            Font font = modifiedStructure.Context.O(this.markXml.Font, A.c.A);
             StringFormat stringFormat = StringFormat.GenericTypographic;
             SizeF sizeF = graphics.MeasureString(text, font, 0, stringFormat);
-            ImGearOrientation finalOrientation = ImGearOrientation.L(modifiedStructure.E.AB, this.Orientation);
+            ImGearOrientation finalOrientation = ImGearOrientation.L(modifiedStructure.Context.AB, this.Orientation);
             if (!ImGearARTText.KeepsTextAxes(finalOrientation.Value))
             {
                 sizeF = new System.Drawing.SizeF(sizeF.Height, sizeF.Width);
             }
-            System.Drawing.Size size = modifiedStructure.E.Y(new ImGearSize
+            System.Drawing.Size size = modifiedStructure.Context.Y(new ImGearSize
             {
                 cX = (int)sizeF.Width + 1,
                 cY = (int)sizeF.Height + 1
@@ -1064,7 +1064,7 @@ namespace ImageGear.ART
             return true;
         }
 
-		internal override void Draw(ImGearARTRenderingArgs modifiedStructure, System.Drawing.Graphics graphics)
+		internal override void Draw(A.MB modifiedStructure, System.Drawing.Graphics graphics)
 		{
 			ImGearRectangle bounds;
 			if (this.AutoSize)
@@ -1081,7 +1081,7 @@ namespace ImageGear.ART
 			{
 				bounds = new ImGearRectangle(this.Bounds);
 			}
-			System.Drawing.Rectangle drawingNegativeRectangle = modifiedStructure.E.R(bounds);
+			System.Drawing.Rectangle drawingNegativeRectangle = modifiedStructure.Context.R(bounds);
 			System.Drawing.SolidBrush solidBrush = null;
 			if (this.FillColor != null)
 			{
@@ -1093,7 +1093,7 @@ namespace ImageGear.ART
 			if (this.Border != null && this.Border.Color != null && this.Border.Width > 0)
 			{
 				color = modifiedStructure.Q(this.markXml.Opacity, (int)this.Border.Color.Red, (int)this.Border.Color.Green, (int)this.Border.Color.Blue);
-				float num = modifiedStructure.E.V(this.Border.Width);
+				float num = modifiedStructure.Context.V(this.Border.Width);
 				border = new System.Drawing.Pen(color, num);
 				if (this.BorderShading)
 				{
@@ -1122,7 +1122,7 @@ namespace ImageGear.ART
 					return;
 				}
 			}
-			System.Drawing.Rectangle drawingNegativeRectangle2 = modifiedStructure.E.R(bounds);
+			System.Drawing.Rectangle drawingNegativeRectangle2 = modifiedStructure.Context.R(bounds);
 			StringFormat stringFormat = StringFormat.GenericTypographic;
 			StringAlignment stringAlignment = StringAlignment.Near;
 			if (this.AlignmentH == ImGearAlignmentHModes.CENTER)
@@ -1144,7 +1144,7 @@ namespace ImageGear.ART
 			}
 			stringFormat.Alignment = stringAlignment;
 			stringFormat.LineAlignment = stringAlignment2;
-			ImGearOrientation finalOrientation = ImGearOrientation.L(modifiedStructure.E.AB, this.Orientation);
+			ImGearOrientation finalOrientation = ImGearOrientation.L(modifiedStructure.Context.AB, this.Orientation);
 			System.Drawing.RectangleF rect = new System.Drawing.RectangleF((float)drawingNegativeRectangle2.Left, (float)drawingNegativeRectangle2.Top, (float)drawingNegativeRectangle2.Width, (float)drawingNegativeRectangle2.Height);
 			if (this.TextColor != null)
 			{
@@ -1163,7 +1163,7 @@ namespace ImageGear.ART
 					text = text.Remove(num2, text.Length - num2);
 				}
 				System.Drawing.SolidBrush solidBrush2 = new System.Drawing.SolidBrush(modifiedStructure.Q((int)this.TextColor.Red, (int)this.TextColor.Green, (int)this.TextColor.Blue));
-				Font modifiedFont = modifiedStructure.E.O(this.markXml.Font, A.c.A);
+				Font modifiedFont = modifiedStructure.Context.O(this.markXml.Font, A.c.A);
 				if (modifiedFont != null)
 				{
 					float width;
@@ -1255,7 +1255,7 @@ namespace ImageGear.ART
 					if (this.IsLegacyAppearanceModeEnabled && this.ActualMarkType == ImGearARTText.p.B)
 					{
 						ImGearRectangle bounds2 = new ImGearRectangle(this.X, this.Y, image.Width, image.Height);
-						destRect = modifiedStructure.E.R(bounds2);
+						destRect = modifiedStructure.Context.R(bounds2);
 					}
 					else
 					{
@@ -1295,7 +1295,7 @@ namespace ImageGear.ART
 					}
 					else
 					{
-						float num3 = modifiedStructure.E.V(this.Callout.Line.Width);
+						float num3 = modifiedStructure.Context.V(this.Callout.Line.Width);
 						System.Drawing.Color color3 = System.Drawing.Color.Transparent;
 						if (this.Callout.Line.Color != null)
 						{
@@ -1316,7 +1316,7 @@ namespace ImageGear.ART
 				{
 					pen = border;
 				}
-				System.Drawing.Point calloutPoint = modifiedStructure.E.T(A.F.CreatePoint(this.X + this.Callout.X, this.Y + this.Callout.Y));
+				System.Drawing.Point calloutPoint = modifiedStructure.Context.T(A.F.CreatePoint(this.X + this.Callout.X, this.Y + this.Callout.Y));
 				obj = this.Callout.F(graphics, pen, solidBrush, drawingNegativeRectangle, calloutPoint);
 			}
 			if (border == null)
@@ -1334,12 +1334,12 @@ namespace ImageGear.ART
 			}
 		}
 
-		internal override void DrawSelection(ImGearARTRenderingArgs modifiedStructure, System.Drawing.Graphics graphics)
+		internal override void DrawSelection(A.MB modifiedStructure, System.Drawing.Graphics graphics)
 		{
 			base.DrawSelection(modifiedStructure, graphics);
 			if (this.Callout != null)
 			{
-				System.Drawing.Point point = modifiedStructure.E.T(A.F.CreatePoint(this.X + this.Callout.X, this.Y + this.Callout.Y));
+				System.Drawing.Point point = modifiedStructure.Context.T(A.F.CreatePoint(this.X + this.Callout.X, this.Y + this.Callout.Y));
 				System.Drawing.Brush brush = new System.Drawing.SolidBrush(base.AB);
 				System.Drawing.Pen pen = new System.Drawing.Pen(base.BB, 1f);
 				graphics.FillRectangle(brush, point.X - 2, point.Y - 2, 4, 4);
@@ -1379,7 +1379,7 @@ namespace ImageGear.ART
             }
         }
 
-        internal override void ApplyState(ImGearARTMarkStateData context)
+        internal override void ApplyState(A.NB context)
         {
             base.X = null;
             if (this.markXml != null && this.markXml.Mark != null && this.markXml.Mark.UserData != null && this.markXml.Mark.UserData.Length > 0)

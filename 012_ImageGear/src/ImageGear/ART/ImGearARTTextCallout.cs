@@ -441,7 +441,7 @@ namespace ImageGear.ART
         /// <summary>
         /// Uses the supplied graphics object to paint both the text and the callout line.
         /// </summary>
-        internal override void Draw(ImGearARTRenderingArgs mc, System.Drawing.Graphics g)
+        internal override void Draw(A.MB mc, System.Drawing.Graphics g)
         {
             DB.Draw(mc, g);
         }
@@ -449,7 +449,7 @@ namespace ImageGear.ART
         /// <summary>
         /// Uses the supplied graphics object to paint callout line only.
         /// </summary>
-        internal override void DrawSelection(ImGearARTRenderingArgs mc, System.Drawing.Graphics g)
+        internal override void DrawSelection(A.MB mc, System.Drawing.Graphics g)
         {
             DB.DrawSelection(mc, g);
         }
@@ -609,7 +609,7 @@ namespace ImageGear.ART
             DB.ResetState();
         }
 
-        internal override void ApplyState(ImGearARTMarkStateData A)
+        internal override void ApplyState(A.NB A)
         {
             DB.ApplyState(A);
         }

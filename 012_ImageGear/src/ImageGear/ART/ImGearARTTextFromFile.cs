@@ -336,7 +336,7 @@ namespace ImageGear.ART
             return this.DB.GetState();
         }
 
-        internal override void Draw(ImGearARTRenderingArgs appearance, Graphics displayGraphics)
+        internal override void Draw(A.MB appearance, Graphics displayGraphics)
         {
             this.DB.Draw(appearance, displayGraphics);
         }
@@ -432,7 +432,7 @@ namespace ImageGear.ART
             this.DB.ResetState();
         }
 
-        internal override void ApplyState(ImGearARTMarkStateData z)
+        internal override void ApplyState(A.NB z)
         {
             this.DB.ApplyState(z);
         }

@@ -315,7 +315,7 @@ namespace ImageGear.ART
             return DB.GetState();
         }
 
-        internal override void Draw(ImGearARTRenderingArgs appearance, Graphics displayGraphics)
+        internal override void Draw(A.MB appearance, Graphics displayGraphics)
         {
             DB.Draw(appearance, displayGraphics);
         }
@@ -404,7 +404,7 @@ namespace ImageGear.ART
             this.DB.ResetState();
         }
 
-        internal override void ApplyState(ImGearARTMarkStateData z)
+        internal override void ApplyState(A.NB z)
         {
             this.DB.ApplyState(z);
         }
