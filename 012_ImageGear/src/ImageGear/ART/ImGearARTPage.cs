@@ -529,7 +529,7 @@ namespace ImageGear.ART
             // Nothing is drawn or deleted when there is no bitmap, even with DELETE_MARKS set.
             if (bitmap != null)
             {
-                A.Q imageConv = new ImGearImageCoordsConverter(
+                A.Q imageConv = new PageCoordinateConverter(
                     pageView, pageDisplay, this, memoryHandle.Z(), offsetLeft, offsetTop);
                 A.MB coordsConversion = 
                     new A.MB(pageView, memoryHandle, imageConv); 
@@ -580,12 +580,12 @@ namespace ImageGear.ART
             // Nothing is drawn unless the handle is an ImGearMemoryHandle.
             if (!(memoryHandleBase is A.HAB)) return;
             A.HAB mH = memoryHandleBase as A.HAB;
-            A.Q imageConv = new ImGearImageCoordsConverter(
+            A.Q imageConv = new PageCoordinateConverter(
                 pageView, pageDisplay, this, mH.Z(), offsetLeft, offsetTop);
             // Marks in image coordinates follow the image transform, and all others use control
             // coordinates. One drawing context is built for each so the converter can be picked
             // per mark.
-            A.Q placementConv = new ImGearControlCoordsConverter(
+            A.Q placementConv = new DirectCoordinateConverter(
                 pageView, pageDisplay, mH.Z());
 
             A.MB imageDrawing = new A.MB(
@@ -686,9 +686,9 @@ namespace ImageGear.ART
             clipRectangle.Offset(offsetLeft, offsetTop);
             A.HAB drawingHandle = drawingHandleBase as A.HAB;
             A.HAB coordsHandle = coordsHandleBase as A.HAB;
-            A.Q imageConv = new ImGearImageCoordsConverter(
+            A.Q imageConv = new PageCoordinateConverter(
                 pageView, pageDisplay, this, coordsHandle.Z(), offsetLeft, offsetTop);
-            A.Q placementConv = new ImGearControlCoordsConverter(
+            A.Q placementConv = new DirectCoordinateConverter(
                 pageView, pageDisplay, coordsHandle.Z());
             // Both converters are moved to the drawing offset so that mark coordinates line up
             // with the offset clip rectangle.
@@ -1032,9 +1032,9 @@ namespace ImageGear.ART
         {
             CheckAccess(ImGearARTAccessRights.View);
 
-            A.Q imageConv = new ImGearImageCoordsConverter(
+            A.Q imageConv = new PageCoordinateConverter(
                 pageView, pageDisplay, this, mH.Z(), offsetLeft, offsetTop);
-            A.Q placementConv = new ImGearControlCoordsConverter(
+            A.Q placementConv = new DirectCoordinateConverter(
                 pageView, pageDisplay, mH.Z());
 
             A.MB imageResolutionConv = new A.MB(
@@ -1093,7 +1093,7 @@ namespace ImageGear.ART
         public void ConvertCoordinates(IImGearScrollableView pageView, ImGearPageDisplay pageDisplay, System.Drawing.Graphics graphics, ImGearCoordConvModes mode, System.Array points)
         {
             CheckAccess(ImGearARTAccessRights.View);
-            ImGearImageCoordsConverter imageTraits = new ImGearImageCoordsConverter(
+            PageCoordinateConverter imageTraits = new PageCoordinateConverter(
                 pageView, pageDisplay, this, graphics, 0, 0);
             switch (mode)
             {
