@@ -692,7 +692,7 @@ namespace ImageGear.ART
 			// Highlighter marks are drawn to an offscreen bitmap and blended with the page
 			// underneath. In Burn mode this step is skipped and the mark is drawn straight onto
 			// the target.
-			if(IsHighlighter && context.Mode!=RenderContext.DrawMode.Burn)
+			if(IsHighlighter && context.Mode!=A.MB.DrawMode.Burn)
 			{
 				Rectangle area = GetScreenBounds(context);
 				// When clipped, the bitmap covers only the part of the padded bounds inside the
@@ -729,7 +729,7 @@ namespace ImageGear.ART
 				DrawMark(markRect,context,graphics);
 		}
 
-		private void DrawMark(Rectangle rect, RenderContext context, Graphics graphics)
+		private void DrawMark(Rectangle rect, A.MB context, Graphics graphics)
 		{
 			Rectangle drawRect=rect;
 			// Highlighters always draw fully opaque, because transparency comes from the blend
@@ -757,7 +757,7 @@ namespace ImageGear.ART
 			}
 		}
 
-		private Rectangle GetScreenBounds(RenderContext context)
+		private Rectangle GetScreenBounds(A.MB context)
 		{
 			Rectangle screenRect = context.Transform.ToScreenRectangle((IImGearRectangle)Bounds);
 			// The margin pads the bounds by the border width on every side, or by 1 when there is

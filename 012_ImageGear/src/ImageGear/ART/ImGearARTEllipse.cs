@@ -552,7 +552,7 @@ namespace ImageGear.ART
 
             // Highlighters are drawn into an off-screen bitmap that covers the padded rectangle,
             // then blended with the background and copied back.
-            if (IsHighlighter && handler.m_highlighters != ImageGear.Display.ImGearPageDisplayHandler.HighlightMode.HighlightAllOpacities)
+            if (IsHighlighter && handler.m_highlighters != A.MB.HighlightMode.HighlightAllOpacities)
             {
                 System.Drawing.Rectangle highlightRect = GetObjectRectWithMargins(handler);
                 if (handler.Position != -1 && handler.DestinationRectangle != null)
@@ -602,7 +602,7 @@ namespace ImageGear.ART
             }
         }
 
-        private void DrawEllipse(System.Drawing.Rectangle objectRect, ImageGear.Display.ImGearPageDisplayHandler handler, System.Drawing.Graphics graphics)
+        private void DrawEllipse(System.Drawing.Rectangle objectRect, A.MB handler, System.Drawing.Graphics graphics)
         {
             System.Drawing.Rectangle arcRectangle = objectRect;
             // Highlighters draw opaque because the blending step supplies the see-through look;
@@ -633,7 +633,7 @@ namespace ImageGear.ART
             }
         }
 
-        private System.Drawing.Rectangle GetObjectRectWithMargins(ImageGear.Display.ImGearPageDisplayHandler handler)
+        private System.Drawing.Rectangle GetObjectRectWithMargins(A.MB handler)
         {
 
             System.Drawing.Rectangle objectRect = handler.PrimaryTransformer.TransformRect(Bounds);

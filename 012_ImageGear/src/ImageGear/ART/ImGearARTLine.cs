@@ -775,7 +775,7 @@ namespace ImageGear.ART
         /// always include the endpoints (or boxes centred on them), so the line body is covered
         /// too.
         /// </summary>
-        private Rectangle GetDisplayRectangle(MarkDrawOnGraphicsArgs args)
+        private Rectangle GetDisplayRectangle(A.MB args)
         {
             Point[] headPoints1 = GetHeadPoints(args.PageDisplay, StartPoint, EndPoint, StartHeadAngle, StartHeadLength, StartHeadType);
             Point[] headPoints2 = GetHeadPoints(args.PageDisplay, EndPoint, StartPoint, EndHeadAngle, EndHeadLength, EndHeadType);
@@ -891,7 +891,7 @@ namespace ImageGear.ART
         /// ref) so the body stops at the base of a filled or open head instead of running through
         /// it; reversing the order would lose that adjustment.
         /// </summary>
-        private void DrawLineOnGraphics(MarkDrawOnGraphicsArgs markDrawOnGraphicsArgs, Graphics g, Point offSetPoint)
+        private void DrawLineOnGraphics(A.MB markDrawOnGraphicsArgs, Graphics g, Point offSetPoint)
         {
             ImGearPoint startPoint = StartPoint;
             ImGearPoint endPoint = EndPoint;
@@ -964,7 +964,7 @@ namespace ImageGear.ART
         internal static void DrawHead(ref ImGearPoint p1, ImGearPoint p2, int angle, int length,
             ImGearARTLineHeadType headType,
             Graphics graphics, Pen foregroundPen, Color foreground, Brush background,
-            MarkDrawOnGraphicsArgs markDrawOnGraphicsArgs, Point offSetPoint)
+            A.MB markDrawOnGraphicsArgs, Point offSetPoint)
         {
             ImGearPoint[] pointsArray = new ImGearPoint[2];
             pointsArray[0] = p1; pointsArray[1] = p2;

@@ -1228,7 +1228,7 @@ namespace ImageGear.ART
 		{
 			// While resizing, the mark is drawn straight onto the target with no offset and no
 			// opacity pass.
-			if (renderParams.Resizing == ImGearARTRenderParams.ResizingPhase.YES)
+			if (renderParams.Resizing == A.MB.ResizingPhase.YES)
 			{
 				// draw with offset (0, 0).
 				DrawContents(renderParams, graphics, new Point(0, 0), graphics);
@@ -1296,7 +1296,7 @@ namespace ImageGear.ART
 		/// <param name="outputGraphics">Where to draw.</param>
 		/// <param name="outputOffset">The amount to adjust the offsets by.</param>
 		/// <param name="graphics">Original graphics passed into the mark render method.</param>
-		private void DrawContents(ImGearARTRenderParams renderParams, Graphics outputGraphics, Point outputOffset, Graphics graphics)
+		private void DrawContents(A.MB renderParams, Graphics outputGraphics, Point outputOffset, Graphics graphics)
 		{
 			ImGearPoint startPoint = this.Points[0];
 			ImGearPoint endPoint = this.Points[this.Points.Length - 1];
@@ -1503,7 +1503,7 @@ namespace ImageGear.ART
 		/// <param name="renderParams">Current render parameters.</param>
 		/// <param name="graphics">Graphics object to use for rendering bounds calculation.</param>
 		/// <returns>Approximate mark rendering bounds.</returns>
-		private Rectangle GetRenderBounds(ImGearARTRenderParams renderParams, Graphics graphics)
+		private Rectangle GetRenderBounds(A.MB renderParams, Graphics graphics)
 		{
 			int minX = int.MaxValue;
 			int minY = int.MaxValue;

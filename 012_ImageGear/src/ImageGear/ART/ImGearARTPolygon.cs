@@ -615,7 +615,7 @@ namespace ImageGear.ART
         //**************************************************************
         internal override void Draw(A.MB aPC, Graphics displayGraphics)
         {
-            if (aPC.Mode == RenderContext.RenderMode.Print)
+            if (aPC.Mode == A.MB.RenderMode.Print)
             {
                 this.RenderMarkPolygon(aPC, displayGraphics, new Point(0, 0));
             }
@@ -741,7 +741,7 @@ namespace ImageGear.ART
         #region Rendering
 
         //**************************************************************
-        void RenderMarkPolygon(RenderContext aPC, Graphics aOutDisplayGraphics, Point aPointBase)
+        void RenderMarkPolygon(A.MB aPC, Graphics aOutDisplayGraphics, Point aPointBase)
         {
             // Rendering points.
             Point[] points = new Point[m_polygon.Points.Length + 1];
@@ -809,7 +809,7 @@ namespace ImageGear.ART
             }
         }
         //**************************************************************
-        Rectangle GetMarkBoundsRectangle(RenderContext aInPC)
+        Rectangle GetMarkBoundsRectangle(A.MB aInPC)
         {
             Point[] points = new Point[this.SelectionPoints.Count];
             for (int index = 0; index < this.SelectionPoints.Count; ++index)

@@ -968,7 +968,7 @@ namespace ImageGear.ART {
 
 
         internal override void Draw(A.MB rp, System.Drawing.Graphics g) {
-            if (rp.RenderMode == RenderParams.ImGearARTRenderMode.NOANNOTATIONS) {
+            if (rp.RenderMode == A.MB.ImGearARTRenderMode.NOANNOTATIONS) {
                 DrawPolyline(rp, g, new System.Drawing.Point(0, 0));
                 return;
             }
@@ -1014,7 +1014,7 @@ namespace ImageGear.ART {
         }
 
 
-        private void DrawPolyline(RenderParams rp, System.Drawing.Graphics g, System.Drawing.Point renderingOffset) {
+        private void DrawPolyline(A.MB rp, System.Drawing.Graphics g, System.Drawing.Point renderingOffset) {
             System.Drawing.Pen drawPen = null;
             System.Drawing.Color drawPenColor = System.Drawing.Color.Black;
             System.Drawing.Color fillPenColor = System.Drawing.Color.Black;
@@ -1095,7 +1095,7 @@ namespace ImageGear.ART {
         }
 
 
-        private System.Drawing.Rectangle GetRenderSize(RenderParams rp) {
+        private System.Drawing.Rectangle GetRenderSize(A.MB rp) {
             ImGearPoint polylinePointOne = this.SelectionPoints[0];
             ImGearPoint polylinePointTwo = this.SelectionPoints[1];
             ImGearPoint polylineEndPoint = this.SelectionPoints[this.SelectionPoints.Count - 1];

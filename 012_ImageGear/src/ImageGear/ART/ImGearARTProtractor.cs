@@ -846,7 +846,7 @@ namespace ImageGear.ART
                 }
             }
         }
-        void Render(ImGearDisplayProcessingData displayProcessingData, System.Drawing.Graphics gg, System.Drawing.Point relativeOrigin, System.Drawing.Graphics graphicsForMeasures)
+        void Render(A.MB displayProcessingData, System.Drawing.Graphics gg, System.Drawing.Point relativeOrigin, System.Drawing.Graphics graphicsForMeasures)
         {
             ImGearPoint startPoint = this.StartPoint;
             ImGearPoint headPoint = this.HeadPoint;
@@ -985,7 +985,7 @@ namespace ImageGear.ART
                     // is twice the limited distance, converted to device units, so it acts as a
                     // real radius. The ellipse is centred on the head by subtracting half the
                     // size.
-                    int attrArcRad = IsLegacyAppearanceModeEnabled ? (int)(ArcRadius * Math.Max(gg.DpiX, gg.DpiY) / ImGearDisplayProcessingData.INCH) : displayProcessingData.ConvertLogicalToDeviceValue(2 * (int)Math.Round(minDistance));
+                    int attrArcRad = IsLegacyAppearanceModeEnabled ? (int)(ArcRadius * Math.Max(gg.DpiX, gg.DpiY) / A.MB.INCH) : displayProcessingData.ConvertLogicalToDeviceValue(2 * (int)Math.Round(minDistance));
                     if (Width != 0)
                     {
                         gg.DrawArc(attrPen, pt4.X - attrArcRad / 2, pt4.Y - attrArcRad / 2, attrArcRad, attrArcRad, (float)sweepAnglesArc.Key, (float)sweepAnglesArc.Value); 
@@ -999,7 +999,7 @@ namespace ImageGear.ART
         /// </summary>
         /// <param name="displayProcessingData">Used to pass rendering info to the class.</param>
         /// <param name="graphicsForMeasures">The Graphics object used to measure the label.</param>
-        private Rectangle GetRenderBounds(ImGearDisplayProcessingData displayProcessingData, System.Drawing.Graphics graphicsForMeasures)
+        private Rectangle GetRenderBounds(A.MB displayProcessingData, System.Drawing.Graphics graphicsForMeasures)
         {
             System.Drawing.Point[] startSegment = ImGearARTLine.GetHeadPoints(displayProcessingData, StartPoint, HeadPoint, 0, 0, ImGearARTLineHeadType.NONE);
             System.Drawing.Point[] headSegment = ImGearARTLine.GetHeadPoints(displayProcessingData, HeadPoint, StartPoint, 0, 0, ImGearARTLineHeadType.NONE);
@@ -1076,7 +1076,7 @@ namespace ImageGear.ART
         /// Converts a page point to device space and then makes it relative to the bitmap origin,
         /// so drawing into the offscreen bitmap lands at the same place on screen.
         /// </summary>
-        private static Point ConvertPointRelative(ImGearDisplayProcessingData displayProcessingData,
+        private static Point ConvertPointRelative(A.MB displayProcessingData,
             System.Drawing.Point relativeOrigin, ImGearPoint point)
         {
             Point pt = displayProcessingData.ConvertPoint(point);
@@ -1140,7 +1140,7 @@ namespace ImageGear.ART
         /// Calculates the angles of the ellipse for representing the arc at the angle specified.
         /// </summary>
         /// <returns>First coordinate is the start angle, the second is the sweep angle.</returns>
-        private KeyValuePair<double, double> CalculateAnglesForArc(ImGearDisplayProcessingData displayProcessingData)
+        private KeyValuePair<double, double> CalculateAnglesForArc(A.MB displayProcessingData)
         {
             // With no arc radius, a zero start and zero sweep are returned without touching the
             // geometry.

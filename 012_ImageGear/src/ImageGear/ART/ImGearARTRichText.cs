@@ -655,7 +655,7 @@ namespace ImageGear.ART
 			}
 			else if (!m_inEditing)
 			{
-				if (state.m_DisplayType != ImGearMARTState._DisplayType.Print)
+				if (state.m_DisplayType != A.MB._DisplayType.Print)
 				{
 					// In legacy screen mode, the bitmap is resized to the target rectangle and run
 					// through the transparency pass against the page background. Source
@@ -698,7 +698,7 @@ namespace ImageGear.ART
 			m_richTextBox.Bounds = new Rectangle(rect.X, rect.Y, rect.Width, rect.Height);
 		}
 
-		private Rectangle GetBorderBounds(ImGearMARTState state)
+		private Rectangle GetBorderBounds(A.MB state)
 		{
 			Rectangle rect = state.m_Converter.Convert(this.Bounds);
 
