@@ -166,6 +166,11 @@ namespace ImageGear.Core
             SetDIB(dib);
         }
 
+        internal void A(ImGearDIB dib)
+        {
+            SetDIB(dib);
+        }
+
         internal ImGearMetadataHead InternalMetadata
         {
             get { return m_metadata; }
@@ -224,6 +229,39 @@ namespace ImageGear.Core
                 ImGearException.ThrowError(ImGearErrorCodes.OWNER_ALREADY_ASSIGNED);
             }
             m_owner = owner;
+        }
+
+        /// <summary>
+        /// Frees what the page holds outside managed memory; pages backed by a native engine
+        /// extend it. The base page holds nothing of the kind.
+        /// </summary>
+        internal virtual void ReleaseResources()
+        {
+        }
+
+        /// <summary>
+        /// Frees the page's native resources when its document lets it go.
+        /// </summary>
+        internal void ReleasePage()
+        {
+            ReleaseResources();
+        }
+
+        /// <summary>
+        /// Joins the page to a document; the page array calls it, and format pages extend it.
+        /// </summary>
+        internal virtual void WB(ImGearDocument owner)
+        {
+            SetDocument(owner);
+        }
+
+        /// <summary>
+        /// Releases the page from its document; the page array calls it, and format pages extend
+        /// it.
+        /// </summary>
+        internal virtual void XB()
+        {
+            ClearDocument();
         }
 
         /// <summary>
