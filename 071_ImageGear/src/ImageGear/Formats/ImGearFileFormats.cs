@@ -1014,10 +1014,10 @@ namespace ImageGear.Formats
 		{
 			saveFormat = ImGearSavingFormats.UNKNOWN;
 
-			if (stream.BaseStream is FileStream)
+			if (stream.BaseStream() is FileStream)
 			{
 				ImGearFileFilters filter = options != null && options.Filters != null ? options.Filters : m_Filters;
-				string fileName = ((FileStream)(stream.BaseStream)).Name;
+				string fileName = ((FileStream)(stream.BaseStream())).Name;
 				int point = fileName.LastIndexOf(ResourceStrings.ExtensionSeparator());
 				// point < Length - 1 excludes names ending in the separator, which would give an
 				// empty extension.
