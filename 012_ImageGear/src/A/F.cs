@@ -44,7 +44,7 @@ namespace A
             ImageGear.ART.ImGearARTPage xmlPage = new ImageGear.ART.ImGearARTPage();
             if (xmlARTPage.ARTGroup != null)
             {
-                xmlPage.L = xmlARTPage;
+                xmlPage.pageXml = xmlARTPage;
                 foreach (ImageGear.ART.XML.ImGearARTGroupXML xmlGroup in xmlARTPage.ARTGroup)
                 {
                     // A group with no name gets the same default name that CreateXMLGroup writes
@@ -69,7 +69,7 @@ namespace A
                                 ImageGear.ART.Internal.ImGearARTGroupMember lMarkObject = CreateMarkObject(xmlMarkObject);
                                 if (lMarkObject != null && lMarkObject.Mark != null)
                                 {
-                                    int nMarkObjectIndex = xmlPage.TB(lMarkObject, lGroup.Name);
+                                    int nMarkObjectIndex = xmlPage.AddMark(lMarkObject, lGroup.Name);
                                     ImageGear.ART.ImGearARTMark Mark = null;
                                     // The secure data is read from the XML before the callbacks
                                     // run, so the host receives the string exactly as it was
@@ -614,7 +614,7 @@ namespace A
             ImageGear.ART.XML.ImGearARTPageXML xmlPage = new ImageGear.ART.XML.ImGearARTPageXML();
             // Internal data comes from the XML the page was loaded from, if any, so it survives a
             // round trip.
-            xmlPage.InternalData = page.L != null ? page.L.InternalData : null;
+            xmlPage.InternalData = page.pageXml != null ? page.pageXml.InternalData : null;
 
             if (page.BoundsNoAccessCheck != null)
             {
@@ -632,9 +632,9 @@ namespace A
             }
 
             // save all mark groups and objects
-            xmlPage.ARTGroup = new ImageGear.ART.XML.ImGearARTGroupXML[page.J.Count];
+            xmlPage.ARTGroup = new ImageGear.ART.XML.ImGearARTGroupXML[page.groups.Count];
             int iGroup = 0;
-            foreach (ImageGear.ART.ImGearARTGroup lGroup in page.J)
+            foreach (ImageGear.ART.ImGearARTGroup lGroup in page.groups)
             {
                 ImageGear.ART.XML.ImGearARTGroupXML XMLGroup = CreateXMLGroup(lGroup);
                 if (XMLGroup != null)
@@ -690,10 +690,10 @@ namespace A
             }
 
             ImageGear.ART.XML.ImGearARTGroupXML xmlGroup = new ImageGear.ART.XML.ImGearARTGroupXML();
-            xmlGroup.Description = group.KB;
+            xmlGroup.Description = group.InternalDescription;
             // An empty group name is written as the default name, matching the fallback used on
             // load.
-            xmlGroup.Name = string.IsNullOrEmpty(group.JB) ? DE.B(479) : group.JB;
+            xmlGroup.Name = string.IsNullOrEmpty(group.InternalName) ? DE.B(479) : group.InternalName;
 
             if (group.SecureObjectData != null)
             {
@@ -701,9 +701,9 @@ namespace A
             }
 
             List<ImageGear.ART.XML.ImGearARTMarkObjectXML> objectList = new List<ImageGear.ART.XML.ImGearARTMarkObjectXML>();
-            for (int i = 0; i < group.E.Count; i++)
+            for (int i = 0; i < group.list.Count; i++)
             {
-                ImageGear.ART.Internal.ImGearARTGroupMember markObj = group.NB(i);
+                ImageGear.ART.Internal.ImGearARTGroupMember markObj = group.InternalGet(i);
                 if (group.AccessController != null)
                 {
                     // Each mark is checked against the group's controller here and against its own
@@ -1027,61 +1027,61 @@ namespace A
             // Kinds that no case lists map to RESERVED, which CreateMarkObject does not handle.
             switch (mark.getDataServicesClass())
             {
-                case A.V.C:        // Audio
+                case ImageGear.ART.DataServicesClass.AudioMarkDataService:        // Audio
                     type = ImageGear.ART.XML.ItemChoiceType.AUDIO;
                     break;
-                case A.V.D:        // Button
+                case ImageGear.ART.DataServicesClass.ButtonMarkDataService:        // Button
                     type = ImageGear.ART.XML.ItemChoiceType.BUTTON;
                     break;
-                case A.V.B:        // Ellipse
+                case ImageGear.ART.DataServicesClass.EllipseMarkDataService:        // Ellipse
                     type = ImageGear.ART.XML.ItemChoiceType.ELLIPSE;
                     break;
-                case A.V.J:        // Encryption
+                case ImageGear.ART.DataServicesClass.EncryptionMarkDataService:        // Encryption
                     type = ImageGear.ART.XML.ItemChoiceType.ENCRYPTION;
                     break;
-                case A.V.L:        // HotSpot
+                case ImageGear.ART.DataServicesClass.HotspotMarkDataService:        // HotSpot
                     type = ImageGear.ART.XML.ItemChoiceType.HOTSPOT;
                     break;
-                case A.V.N:        // Image
+                case ImageGear.ART.DataServicesClass.ImageMarkDataService:        // Image
                     type = ImageGear.ART.XML.ItemChoiceType.IMAGE;
                     break;
-                case A.V.K:        // Line
+                case ImageGear.ART.DataServicesClass.LineMarkDataService:        // Line
                     type = ImageGear.ART.XML.ItemChoiceType.LINE;
                     break;
-                case A.V.F:        // Polygon
+                case ImageGear.ART.DataServicesClass.PolygonMarkDataService:        // Polygon
                     type = ImageGear.ART.XML.ItemChoiceType.POLYGON;
                     break;
-                case A.V.I:        // Polyline
+                case ImageGear.ART.DataServicesClass.PolylineMarkDataService:        // Polyline
                     type = ImageGear.ART.XML.ItemChoiceType.POLYLINE;
                     break;
-                case A.V.E:        // Protractor
+                case ImageGear.ART.DataServicesClass.ProtractorMarkDataService:        // Protractor
                     type = ImageGear.ART.XML.ItemChoiceType.PROTRACTOR;
                     break;
-                case A.V.G:        // Rectangle
+                case ImageGear.ART.DataServicesClass.RectangleMarkDataService:        // Rectangle
                     type = ImageGear.ART.XML.ItemChoiceType.RECTANGLE;
                     break;
-                case A.V.M:        // Rich Text
+                case ImageGear.ART.DataServicesClass.RichTextMarkDataService:        // Rich Text
                     type = ImageGear.ART.XML.ItemChoiceType.RICH_TEXT;
                     break;
-                case A.V.O:        // Ruler
+                case ImageGear.ART.DataServicesClass.RulerMarkDataService:        // Ruler
                     type = ImageGear.ART.XML.ItemChoiceType.RULER;
                     break;
-                case A.V.R:        // Polyruler
+                case ImageGear.ART.DataServicesClass.PolyRulerMarkDataService:        // Polyruler
                     type = ImageGear.ART.XML.ItemChoiceType.POLYRULER;
                     break;
-                case A.V.H:        // Text
+                case ImageGear.ART.DataServicesClass.TextMarkDataService:        // Text
                     type = ImageGear.ART.XML.ItemChoiceType.TEXT;
                     break;
-                case A.V.P:        // Point
+                case ImageGear.ART.DataServicesClass.PointMarkDataService:        // Point
                     type = ImageGear.ART.XML.ItemChoiceType.POINT;
                     break;
-                case A.V.Q:        // Curve
+                case ImageGear.ART.DataServicesClass.CurveMarkDataService:        // Curve
                     type = ImageGear.ART.XML.ItemChoiceType.CURVE;
                     break;
-                case A.V.S:        // Popup Text
+                case ImageGear.ART.DataServicesClass.PopupTextMarkDataService:        // Popup Text
                     type = ImageGear.ART.XML.ItemChoiceType.POPUPTEXT;
                     break;
-                case A.V.T:        // Custom
+                case ImageGear.ART.DataServicesClass.StandardCustomMarkDataService:        // Custom
                     type = ImageGear.ART.XML.ItemChoiceType.CUSTOM;
                     break;
             }

@@ -139,7 +139,7 @@ namespace ImageGear.ART {
         }
 
 
-        private ImGearARTPolylineXML _polyline = ImGearARTUTConvert.CreatePolyline();
+        private ImGearARTPolylineXML _polyline = A.F.CreateXMLpolyline();
 
 
         /// <summary>
@@ -166,10 +166,10 @@ namespace ImageGear.ART {
         internal ImGearARTPolyline(ImGearARTMarkInfo userData)
             : base(ImGearARTMarkType.POLYLINE) {
 
-            _polyline.Bounds = ImGearARTUTConvert.ToImGearARTXMLrect(userData.Rectangle);
+            _polyline.Bounds = A.F.CreateXMLRect(userData.Rectangle);
             _polyline.Points = new ImGearARTXMLpoint[2];
-            _polyline.Points[0] = ImGearARTUTConvert.CreateImGearARTXMLpoint();
-            _polyline.Points[1] = ImGearARTUTConvert.CreateImGearARTXMLpoint();
+            _polyline.Points[0] = A.F.CreateXMLpoint();
+            _polyline.Points[1] = A.F.CreateXMLpoint();
             this.Color = this.HeadFillColor = userData.Color;
             this.Width = userData.Width;
             this.Style = (ImGearARTPenStyle)userData.Style;
@@ -212,10 +212,10 @@ namespace ImageGear.ART {
             _polyline.Points = new ImGearARTXMLpoint[points.Length];
             ImGearRectangle rect = new ImGearRectangle(points[0].X, points[0].Y, 0, 0);
             for (int i = 0; i < points.Length; i++) {
-                _polyline.Points[i] = ImGearARTUTConvert.ToImGearARTXMLpoint(points[i]);
+                _polyline.Points[i] = A.F.CreateXMLpoint(points[i]);
                 rect.Join(points[i]);
             }
-            _polyline.Bounds = ImGearARTUTConvert.ToImGearARTXMLrect(rect);
+            _polyline.Bounds = A.F.CreateXMLRect(rect);
             if (IsLegacyAppearanceModeEnabled) {
                 this.CapStyle = ImGearARTCapStyle.Round;
                 this.JoinStyle = ImGearARTJoinStyle.Round;
@@ -239,10 +239,10 @@ namespace ImageGear.ART {
             _polyline.Points = new ImGearARTXMLpoint[points.Length];
             ImGearRectangle rect = new ImGearRectangle(points[0].X, points[0].Y, 0, 0);
             for (int i = 0; i < points.Length; i++) {
-                _polyline.Points[i] = ImGearARTUTConvert.ToImGearARTXMLpoint(points[i]);
+                _polyline.Points[i] = A.F.CreateXMLpoint(points[i]);
                 rect.Join(points[i]);
             }
-            _polyline.Bounds = ImGearARTUTConvert.ToImGearARTXMLrect(rect);
+            _polyline.Bounds = A.F.CreateXMLRect(rect);
             this.Color = this.HeadFillColor = color;
             this.Style = style;
             this.Width = width;
@@ -284,10 +284,10 @@ namespace ImageGear.ART {
             _polyline.Points = new ImGearARTXMLpoint[points.Length];
             ImGearRectangle rect = new ImGearRectangle(points[0].X, points[0].Y, 0, 0);
             for (int i = 0; i < points.Length; i++) {
-                _polyline.Points[i] = ImGearARTUTConvert.ToImGearARTXMLpoint(points[i]);
+                _polyline.Points[i] = A.F.CreateXMLpoint(points[i]);
                 rect.Join(points[i]);
             }
-            _polyline.Bounds = ImGearARTUTConvert.ToImGearARTXMLrect(rect);
+            _polyline.Bounds = A.F.CreateXMLRect(rect);
             if (IsLegacyAppearanceModeEnabled) {
                 this.CapStyle = ImGearARTCapStyle.Round;
                 this.JoinStyle = ImGearARTJoinStyle.Round;
@@ -324,7 +324,7 @@ namespace ImageGear.ART {
                 if (_polyline.Mark.Visible != value) {
                     bool oldValue = this.Visible;
                     _polyline.Mark.Visible = value;
-                    ImGearARTUserData ud = _polyline.Mark.InternalData as ImGearARTUserData;
+                    A.IPolylineMarkChangeTracker ud = _polyline.Mark.InternalData as A.IPolylineMarkChangeTracker;
                     if (ud != null) {
                         ud.IsVisibilityChanged = true;
                     }
@@ -426,7 +426,7 @@ namespace ImageGear.ART {
         /// <seealso cref="ImGearARTPolyline.SetPoint"/>
         public ImGearPoint GetPoint(int index) {
             DoValidate(ImGearARTAccessRights.View);
-            return ImGearARTUTConvert.ToImGearPoint(_polyline.Points[index]);
+            return A.F.CreatePoint(_polyline.Points[index]);
         }
 
 
@@ -448,9 +448,9 @@ namespace ImageGear.ART {
 
             ImGearPoint oldPoint = this.GetPoint(index);
 
-            _polyline.Points[index] = ImGearARTUTConvert.ToImGearARTXMLpoint(point);
+            _polyline.Points[index] = A.F.CreateXMLpoint(point);
 
-            ImGearARTUserData ud = _polyline.Mark.InternalData as ImGearARTUserData;
+            A.IPolylineMarkChangeTracker ud = _polyline.Mark.InternalData as A.IPolylineMarkChangeTracker;
             if (ud != null) {
                 ud.IsPointChanged = true;
             }
@@ -471,7 +471,7 @@ namespace ImageGear.ART {
                 DoValidate(ImGearARTAccessRights.View);
                 ImGearPoint[] points = new ImGearPoint[this.NumberOfPoints];
                 for (int i = 0; i < points.GetLength(0); i++) {
-                    points[i] = ImGearARTUTConvert.ToImGearPoint(_polyline.Points[i].X, _polyline.Points[i].Y);
+                    points[i] = A.F.CreatePoint(_polyline.Points[i].X, _polyline.Points[i].Y);
                 }
                 return points;
             }
@@ -486,9 +486,9 @@ namespace ImageGear.ART {
             DoValidate(ImGearARTAccessRights.Edit);
 
             Array.Resize(ref _polyline.Points, NumberOfPoints + 1);
-            _polyline.Points[NumberOfPoints - 1] = ImGearARTUTConvert.ToImGearARTXMLpoint(point);
+            _polyline.Points[NumberOfPoints - 1] = A.F.CreateXMLpoint(point);
 
-            ImGearARTUserData ud = _polyline.Mark.InternalData as ImGearARTUserData;
+            A.IPolylineMarkChangeTracker ud = _polyline.Mark.InternalData as A.IPolylineMarkChangeTracker;
             if (ud != null) {
                 ud.IsPointChanged = true;
             }
@@ -522,11 +522,11 @@ namespace ImageGear.ART {
 
             ImGearPoint[] removedPoints = new ImGearPoint[count];
             for (int i = 0; i < count; i++) {
-                removedPoints[i] = ImGearARTUTConvert.ToImGearPoint(_polyline.Points[i + index]);
+                removedPoints[i] = A.F.CreatePoint(_polyline.Points[i + index]);
             }
             _polyline.Points = newPoints;
 
-            ImGearARTUserData ud = _polyline.Mark.InternalData as ImGearARTUserData;
+            A.IPolylineMarkChangeTracker ud = _polyline.Mark.InternalData as A.IPolylineMarkChangeTracker;
             if (ud != null) {
                 ud.IsPointChanged = true;
             }
@@ -560,17 +560,17 @@ namespace ImageGear.ART {
         public IImGearRGBQuad Color {
             get {
                 this.DoValidate(ImGearARTAccessRights.View);
-                return ImGearARTUTConvert.ToImGearRGBQuad(_polyline.Line.Color);
+                return A.F.CreateColor(_polyline.Line.Color);
             }
 
             set {
                 this.DoValidate(ImGearARTAccessRights.Edit);
-                ImGearARTXMLrgb newColor = ImGearARTUTConvert.ToImGearARTXMLRGB(value);
+                ImGearARTXMLrgb newColor = A.F.CreateXMLrgb(value);
 
                 if (_polyline.Line.Color != newColor) {
                     IImGearRGBQuad oldValue = this.Color;
                     _polyline.Line.Color = newColor;
-                    ImGearARTUserData ud = _polyline.Mark.InternalData as ImGearARTUserData;
+                    A.IPolylineMarkChangeTracker ud = _polyline.Mark.InternalData as A.IPolylineMarkChangeTracker;
                     if (ud != null) {
                         ud.IsColorChanged = true;
                     }
@@ -596,7 +596,7 @@ namespace ImageGear.ART {
                 if (_polyline.Line.Width != value) {
                     int oldValue = this.Width;
                     _polyline.Line.Width = value;
-                    ImGearARTUserData ud = _polyline.Mark.InternalData as ImGearARTUserData;
+                    A.IPolylineMarkChangeTracker ud = _polyline.Mark.InternalData as A.IPolylineMarkChangeTracker;
                     if (ud != null) {
                         ud.IsWidthChanged = true;
                     }
@@ -622,7 +622,7 @@ namespace ImageGear.ART {
                 if (_polyline.Line.Style != (int)value) {
                     ImGearARTPenStyle oldValue = this.Style;
                     _polyline.Line.Style = (int)value;
-                    ImGearARTUserData ud = _polyline.Mark.InternalData as ImGearARTUserData;
+                    A.IPolylineMarkChangeTracker ud = _polyline.Mark.InternalData as A.IPolylineMarkChangeTracker;
                     if (ud != null) {
                         ud.IsStyleChanged = true;
                     }
@@ -640,17 +640,17 @@ namespace ImageGear.ART {
         public IImGearRGBQuad HeadFillColor {
             get {
                 this.DoValidate(ImGearARTAccessRights.View);
-                return ImGearARTUTConvert.ToImGearRGBQuad(_polyline.FillColor);
+                return A.F.CreateColor(_polyline.FillColor);
             }
 
             set {
                 this.DoValidate(ImGearARTAccessRights.Edit);
-                ImGearARTXMLrgb newColor = ImGearARTUTConvert.ToImGearARTXMLRGB(value);
+                ImGearARTXMLrgb newColor = A.F.CreateXMLrgb(value);
 
                 if (_polyline.FillColor != newColor) {
                     IImGearRGBQuad oldValue = this.HeadFillColor;
                     _polyline.FillColor = newColor;
-                    ImGearARTUserData ud = _polyline.Mark.InternalData as ImGearARTUserData;
+                    A.IPolylineMarkChangeTracker ud = _polyline.Mark.InternalData as A.IPolylineMarkChangeTracker;
                     if (ud != null) {
                         ud.IsHeadFillColorChanged = true;
                     }
@@ -676,7 +676,7 @@ namespace ImageGear.ART {
                 if (_polyline.Opacity != value) {
                     int oldValue = this.Opacity;
                     _polyline.Opacity = value;
-                    ImGearARTUserData ud = _polyline.Mark.InternalData as ImGearARTUserData;
+                    A.IPolylineMarkChangeTracker ud = _polyline.Mark.InternalData as A.IPolylineMarkChangeTracker;
                     if (ud != null) {
                         ud.IsOpacityChanged = true;
                     }
@@ -702,7 +702,7 @@ namespace ImageGear.ART {
                 if (_polyline.Closed != value) {
                     bool oldValue = this.IsClosed;
                     _polyline.Closed = value;
-                    ImGearARTUserData ud = _polyline.Mark.InternalData as ImGearARTUserData;
+                    A.IPolylineMarkChangeTracker ud = _polyline.Mark.InternalData as A.IPolylineMarkChangeTracker;
                     if (ud != null) {
                         ud.IsClosedChanged = true;
                     }
@@ -727,7 +727,7 @@ namespace ImageGear.ART {
                 if (_polyline.StartHead.Type != (byte)value) {
                     ImGearARTLineHeadType oldValue = this.StartHeadType;
                     _polyline.StartHead.Type = (byte)value;
-                    ImGearARTUserData ud = _polyline.Mark.InternalData as ImGearARTUserData;
+                    A.IPolylineMarkChangeTracker ud = _polyline.Mark.InternalData as A.IPolylineMarkChangeTracker;
                     if (ud != null) {
                         ud.IsStartHeadTypeChanged = true;
                     }
@@ -753,7 +753,7 @@ namespace ImageGear.ART {
                 if (_polyline.StartHead.Angle != value) {
                     int oldValue = this.StartHeadAngle;
                     _polyline.StartHead.Angle = value;
-                    ImGearARTUserData ud = _polyline.Mark.InternalData as ImGearARTUserData;
+                    A.IPolylineMarkChangeTracker ud = _polyline.Mark.InternalData as A.IPolylineMarkChangeTracker;
                     if (ud != null) {
                         ud.IsStartHeadAngleChanged = true;
                     }
@@ -779,7 +779,7 @@ namespace ImageGear.ART {
                 if (_polyline.StartHead.Length != value) {
                     int oldValue = this.StartHeadLength;
                     _polyline.StartHead.Length = value;
-                    ImGearARTUserData ud = _polyline.Mark.InternalData as ImGearARTUserData;
+                    A.IPolylineMarkChangeTracker ud = _polyline.Mark.InternalData as A.IPolylineMarkChangeTracker;
                     if (ud != null) {
                         ud.IsStartHeadLengthChanged = true;
                     }
@@ -805,7 +805,7 @@ namespace ImageGear.ART {
                 if (_polyline.EndHead.Type != (byte)value) {
                     ImGearARTLineHeadType oldValue = this.EndHeadType;
                     _polyline.EndHead.Type = (byte)value;
-                    ImGearARTUserData ud = _polyline.Mark.InternalData as ImGearARTUserData;
+                    A.IPolylineMarkChangeTracker ud = _polyline.Mark.InternalData as A.IPolylineMarkChangeTracker;
                     if (ud != null) {
                         ud.IsEndHeadTypeChanged = true;
                     }
@@ -831,7 +831,7 @@ namespace ImageGear.ART {
                 if (_polyline.EndHead.Angle != value) {
                     int oldValue = this.EndHeadAngle;
                     _polyline.EndHead.Angle = value;
-                    ImGearARTUserData ud = _polyline.Mark.InternalData as ImGearARTUserData;
+                    A.IPolylineMarkChangeTracker ud = _polyline.Mark.InternalData as A.IPolylineMarkChangeTracker;
                     if (ud != null) {
                         ud.IsEndHeadAngleChanged = true;
                     }
@@ -857,7 +857,7 @@ namespace ImageGear.ART {
                 if (_polyline.EndHead.Length != value) {
                     int oldValue = this.EndHeadLength;
                     _polyline.EndHead.Length = value;
-                    ImGearARTUserData ud = _polyline.Mark.InternalData as ImGearARTUserData;
+                    A.IPolylineMarkChangeTracker ud = _polyline.Mark.InternalData as A.IPolylineMarkChangeTracker;
                     if (ud != null) {
                         ud.IsEndHeadLengthChanged = true;
                     }
@@ -884,7 +884,7 @@ namespace ImageGear.ART {
                 if (_polyline.CapStyle != newValue) {
                     ImGearARTCapStyle oldValue = this.CapStyle;
                     _polyline.CapStyle = newValue;
-                    ImGearARTUserData ud = _polyline.Mark.InternalData as ImGearARTUserData;
+                    A.IPolylineMarkChangeTracker ud = _polyline.Mark.InternalData as A.IPolylineMarkChangeTracker;
                     if (ud != null) {
                         ud.IsCapStyleChanged = true;
                     }
@@ -911,7 +911,7 @@ namespace ImageGear.ART {
                 if (_polyline.JoinStyle != newValue) {
                     ImGearARTJoinStyle oldValue = this.JoinStyle;
                     _polyline.JoinStyle = newValue;
-                    ImGearARTUserData ud = _polyline.Mark.InternalData as ImGearARTUserData;
+                    A.IPolylineMarkChangeTracker ud = _polyline.Mark.InternalData as A.IPolylineMarkChangeTracker;
                     if (ud != null) {
                         ud.IsJoinStyleChanged = true;
                     }
@@ -927,7 +927,7 @@ namespace ImageGear.ART {
         /// <param name="widget">
         /// </param>
         internal override void WriteToXml(ImGearARTMarkInfo widget) {
-            widget.Rectangle = ImGearARTUTConvert.ToImGearRectangle(_polyline.Bounds);
+            widget.Rectangle = A.F.CreateRect(_polyline.Bounds);
             widget.Color = new ImGearRGBQuad(this.Color);
             widget.Width = this.Width;
             widget.Style = (int)this.Style;
@@ -967,8 +967,8 @@ namespace ImageGear.ART {
         }
 
 
-        internal override void Draw(ImGearARTRenderingArgs rp, System.Drawing.Graphics g) {
-            if (rp.RenderMode == RenderParams.ImGearARTRenderMode.NOANNOTATIONS) {
+        internal override void Draw(A.MB rp, System.Drawing.Graphics g) {
+            if (rp.RenderMode == A.MB.ImGearARTRenderMode.NOANNOTATIONS) {
                 DrawPolyline(rp, g, new System.Drawing.Point(0, 0));
                 return;
             }
@@ -976,8 +976,8 @@ namespace ImageGear.ART {
             System.Drawing.Rectangle renderBounds = GetRenderSize(rp);
             System.Drawing.Point renderingOffset = new System.Drawing.Point(renderBounds.Left, renderBounds.Top);
 
-            if (rp.Bitdepth != -1 && rp.Bound != null) {
-                System.Drawing.Rectangle clippedBounds = new System.Drawing.Rectangle(rp.Bound.Left, rp.Bound.Top, rp.Bound.Width, rp.Bound.Height);
+            if (rp.Bitdepth != -1 && rp.DestinationRectangle != null) {
+                System.Drawing.Rectangle clippedBounds = new System.Drawing.Rectangle(rp.DestinationRectangle.Left, rp.DestinationRectangle.Top, rp.DestinationRectangle.Width, rp.DestinationRectangle.Height);
                 if (!renderBounds.IntersectsWith(clippedBounds))
                     return;
 
@@ -1014,7 +1014,7 @@ namespace ImageGear.ART {
         }
 
 
-        private void DrawPolyline(RenderParams rp, System.Drawing.Graphics g, System.Drawing.Point renderingOffset) {
+        private void DrawPolyline(A.MB rp, System.Drawing.Graphics g, System.Drawing.Point renderingOffset) {
             System.Drawing.Pen drawPen = null;
             System.Drawing.Color drawPenColor = System.Drawing.Color.Black;
             System.Drawing.Color fillPenColor = System.Drawing.Color.Black;
@@ -1050,7 +1050,7 @@ namespace ImageGear.ART {
                                 break;
                             }
                     }
-                    ImGearARTBorder.SetPenStyles(drawPen, this.Style);
+                    ImGearARTBorder.DASHSTYLE(drawPen, this.Style);
                 }
             }
             if (this.HeadFillColor != null) {
@@ -1061,8 +1061,8 @@ namespace ImageGear.ART {
             
             System.Drawing.Point[] skipVertex = new System.Drawing.Point[Polyline.Points.Length];
             for (int i = 0; i < (Polyline.Points.Length - 1); i++) {
-                ImGearPoint startpt = ImGearARTUTConvert.ToImGearPoint(Polyline.Points[i].X, Polyline.Points[i].Y);
-                ImGearPoint endpt = ImGearARTUTConvert.ToImGearPoint(Polyline.Points[i + 1].X, Polyline.Points[i + 1].Y);
+                ImGearPoint startpt = A.F.CreatePoint(Polyline.Points[i].X, Polyline.Points[i].Y);
+                ImGearPoint endpt = A.F.CreatePoint(Polyline.Points[i + 1].X, Polyline.Points[i + 1].Y);
                 skipVertex[i] = ConvertWithOffset(rp.DPI, renderingOffset, startpt);
                 skipVertex[i + 1] = ConvertWithOffset(rp.DPI, renderingOffset, endpt);
             }
@@ -1071,14 +1071,14 @@ namespace ImageGear.ART {
                     ImGearPoint pt = this.GetPoint(0);
                     ImGearPoint pt2 = this.GetPoint(1);
                     if (this.Color != null) {
-                        ImGearARTLine.DrawLineHead(ref pt, pt2, this.StartHeadAngle, this.StartHeadLength, this.StartHeadType, g, (Width != 0) ? drawPen : null,
+                        ImGearARTLine.DrawHead(ref pt, pt2, this.StartHeadAngle, this.StartHeadLength, this.StartHeadType, g, (Width != 0) ? drawPen : null,
                         drawPenColor, headFillBrush, rp, renderingOffset);
                         skipVertex[0] = ConvertWithOffset(rp.DPI, renderingOffset, pt);
                     }
                     pt = this.GetPoint(NumberOfPoints - 1);
                     pt2 = this.GetPoint(NumberOfPoints - 2);
                     if (this.Color != null) {
-                        ImGearARTLine.DrawLineHead(ref pt, pt2, this.EndHeadAngle, this.EndHeadLength, this.EndHeadType, g, (Width != 0) ? drawPen : null,
+                        ImGearARTLine.DrawHead(ref pt, pt2, this.EndHeadAngle, this.EndHeadLength, this.EndHeadType, g, (Width != 0) ? drawPen : null,
                         drawPenColor, headFillBrush, rp, renderingOffset);
                         skipVertex[NumberOfPoints - 1] = ConvertWithOffset(rp.DPI, renderingOffset, pt);
                     }
@@ -1095,15 +1095,15 @@ namespace ImageGear.ART {
         }
 
 
-        private System.Drawing.Rectangle GetRenderSize(RenderParams rp) {
+        private System.Drawing.Rectangle GetRenderSize(A.MB rp) {
             ImGearPoint polylinePointOne = this.SelectionPoints[0];
             ImGearPoint polylinePointTwo = this.SelectionPoints[1];
             ImGearPoint polylineEndPoint = this.SelectionPoints[this.SelectionPoints.Count - 1];
             ImGearPoint polylineBeforeEndPoint = this.SelectionPoints[this.SelectionPoints.Count - 2];
             // Calculate a rectangle that represents the upper left and bottom right corner of the polyline.
             System.Drawing.Point[] boundingPts = new System.Drawing.Point[6 + this.SelectionPoints.Count - 2];
-            System.Drawing.Point[] polylineHeadBoundingPts = ImGearARTLine.GetPolyHeadBoundingPts(rp.DPI, polylinePointOne, polylinePointTwo, this.StartHeadAngle, this.StartHeadLength, this.StartHeadType);
-            System.Drawing.Point[] polylineEndBoundingPts = ImGearARTLine.GetPolyHeadBoundingPts(rp.DPI, polylineEndPoint, polylineBeforeEndPoint, this.EndHeadAngle, this.EndHeadLength, this.EndHeadType);
+            System.Drawing.Point[] polylineHeadBoundingPts = ImGearARTLine.GetHeadPoints(rp.DPI, polylinePointOne, polylinePointTwo, this.StartHeadAngle, this.StartHeadLength, this.StartHeadType);
+            System.Drawing.Point[] polylineEndBoundingPts = ImGearARTLine.GetHeadPoints(rp.DPI, polylineEndPoint, polylineBeforeEndPoint, this.EndHeadAngle, this.EndHeadLength, this.EndHeadType);
             boundingPts[0] = polylineHeadBoundingPts[0];
             boundingPts[1] = polylineHeadBoundingPts[1];
             boundingPts[2] = polylineHeadBoundingPts[2];
@@ -1149,16 +1149,16 @@ namespace ImageGear.ART {
         /// <param name="adornContext">The adorn context.</param>
         /// <param name="transform">The transform.</param>
         /// <param name="annotationFlags">The annotation Flags.</param>
-        internal override void Draw(ImGearARTMarkRenderer adornContext, ImGearARTMarkRenderState transform, ImGearARTDrawingSurface annotationFlags) {
+        internal override void Draw(A.IMarkRenderer adornContext, A.K transform, A.G annotationFlags) {
             if (adornContext != null) {
-                adornContext.OnDrawPolyline(this, transform, annotationFlags);
+                adornContext.Draw(this, transform, annotationFlags);
             }
         }
 
 
-        internal override ImGearARTMarkHitTest HitTest(ImGearDoublePoint hitPoint, ImGearARTMarkRenderState transform, ImGearARTDrawingSurface annotationFlags, bool option) {
-            if (ImGearARTPage.m_markHitTest != null) {
-                return ImGearARTPage.m_markHitTest.GetHitTest(this, hitPoint, transform, annotationFlags, option);
+        internal override ImGearARTMarkHitTest HitTest(ImGearDoublePoint hitPoint, A.K transform, A.G annotationFlags, bool option) {
+            if (ImGearARTPage.MarkRenderer != null) {
+                return ImGearARTPage.MarkRenderer.HitTest(this, hitPoint, transform, annotationFlags, option);
             }
             else {
                 return ImGearARTMarkHitTest.OUTSIDE;
@@ -1186,7 +1186,7 @@ namespace ImageGear.ART {
                 p.X += offsetX;
                 p.Y += offsetY;
             }
-            ImGearARTUserData ud = _polyline.Mark.InternalData as ImGearARTUserData;
+            A.IPolylineMarkChangeTracker ud = _polyline.Mark.InternalData as A.IPolylineMarkChangeTracker;
             if (ud != null) {
                 ud.IsPointChanged = true;
             }
@@ -1203,11 +1203,11 @@ namespace ImageGear.ART {
         /// <seealso cref="OnMarkRotated"/>
         public override void Rotate(ImGearPoint center, ImGearRotationValues rotationAngle) {
             for (int i = 0; i < Polyline.Points.Length; i++) {
-                ImGearPoint point = ImGearARTMark.GetRotatePoint(center, ImGearARTUTConvert.ToImGearPoint(Polyline.Points[i]), rotationAngle);
-                Polyline.Points[i] = ImGearARTUTConvert.ToImGearARTXMLpoint(point);
+                ImGearPoint point = ImGearARTMark.RotatePointCounterClockwise(center, A.F.CreatePoint(Polyline.Points[i]), rotationAngle);
+                Polyline.Points[i] = A.F.CreateXMLpoint(point);
             }
 
-            ImGearARTUserData ud = _polyline.Mark.InternalData as ImGearARTUserData;
+            A.IPolylineMarkChangeTracker ud = _polyline.Mark.InternalData as A.IPolylineMarkChangeTracker;
             if (ud != null) {
                 ud.IsPointChanged = true;
             }
@@ -1224,10 +1224,10 @@ namespace ImageGear.ART {
         /// <seealso cref="OnMarkFlipped"/>
         public override void Flip(ImGearPoint center, ImGearFlipModes flipMode) {
             for (int i = 0; i < Polyline.Points.Length; i++) {
-                ImGearPoint point = ImGearARTMark.GetFlipPoint(center, ImGearARTUTConvert.ToImGearPoint(Polyline.Points[i]), flipMode);
-                Polyline.Points[i] = ImGearARTUTConvert.ToImGearARTXMLpoint(point);
+                ImGearPoint point = ImGearARTMark.FlipPoint(center, A.F.CreatePoint(Polyline.Points[i]), flipMode);
+                Polyline.Points[i] = A.F.CreateXMLpoint(point);
             }
-            ImGearARTUserData ud = _polyline.Mark.InternalData as ImGearARTUserData;
+            A.IPolylineMarkChangeTracker ud = _polyline.Mark.InternalData as A.IPolylineMarkChangeTracker;
             if (ud != null) {
                 ud.IsPointChanged = true;
             }
@@ -1245,17 +1245,17 @@ namespace ImageGear.ART {
         public override void Scale(double scaleX, double scaleY) {
             bool resize = this.ScalingOnResize;
             for (int i = 0; i < Polyline.Points.Length; i++) {
-                ImGearPoint point = ImGearARTUTConvert.ToImGearPoint(Polyline.Points[i]);
-                this.SetPoint(i, ImGearARTMark.GetScalePoint(point, scaleX, scaleY));
+                ImGearPoint point = A.F.CreatePoint(Polyline.Points[i]);
+                this.SetPoint(i, ImGearARTMark.ScalePoint(point, scaleX, scaleY));
             }
             if (Polyline.StartHead != null) {
-                this.StartHeadLength = ImGearARTMark.GetScaleValue(Polyline.StartHead.Length, scaleX, scaleY);
+                this.StartHeadLength = ImGearARTMark.EnlargeLine(Polyline.StartHead.Length, scaleX, scaleY);
             }
             if (Polyline.EndHead != null) {
-                this.EndHeadLength = ImGearARTMark.GetScaleValue(Polyline.EndHead.Length, scaleX, scaleY);
+                this.EndHeadLength = ImGearARTMark.EnlargeLine(Polyline.EndHead.Length, scaleX, scaleY);
             }
             if (Polyline.Line != null) {
-                this.Width = ImGearARTMark.GetScaleValue(Polyline.Line.Width, scaleX, scaleY);
+                this.Width = ImGearARTMark.EnlargeLine(Polyline.Line.Width, scaleX, scaleY);
             }
             if (resize == true) {
                 bool result = this.SyncronizePageRelativeX();
@@ -1302,7 +1302,7 @@ namespace ImageGear.ART {
 
         internal override void ResetState() {
             if (_polyline != null) {
-                _polyline.Bounds = ImGearARTUTConvert.ToImGearARTXMLrect(this.Bounds);
+                _polyline.Bounds = A.F.CreateXMLRect(this.Bounds);
             }
             if (_polyline != null) {
                 if (_polyline.Mark != null) {
@@ -1313,7 +1313,7 @@ namespace ImageGear.ART {
         }
 
 
-        internal override void ApplyState(ImGearARTMarkStateData context) {
+        internal override void ApplyState(A.NB context) {
             m_boundsInPixels = null;
             if (_polyline != null) {
                 if (_polyline.Mark != null) {
