@@ -33,6 +33,11 @@ namespace ImageGear.Formats
 			get { return this.Root_; }
 		}
 
+		internal ImGearMetadataTree FormatNode
+		{
+			get { return this.Root_; }
+		}
+
 		protected internal static string[] StringToStringArray(string value, char separator)
 		{
 			string[] result = null;

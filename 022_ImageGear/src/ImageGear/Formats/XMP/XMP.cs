@@ -94,8 +94,8 @@ namespace ImageGear.Formats.XMP
 		/// <value>An <see cref="ImGearDublinCoreXMPMetadata"/> object that holds Adobe DublinCore metadata.</value>
 		public Formats.XMP.DublinCore.ImGearDublinCoreXMPMetadata DublinCore
 		{
-			get { return Formats.XMP.DublinCore.ImGearDublinCoreXMPMetadata.GetStructure(I); }
-			set { Formats.XMP.DublinCore.ImGearDublinCoreXMPMetadata.SetStructure(I, value); }
+			get { return Formats.XMP.DublinCore.ImGearDublinCoreXMPMetadata.FindMetadata(I); }
+			set { Formats.XMP.DublinCore.ImGearDublinCoreXMPMetadata.AttachMetadata(I, value); }
 		}
 
 		/// <summary>
@@ -124,8 +124,8 @@ namespace ImageGear.Formats.XMP
 		/// <value>An <see cref="ImGearRightsManagementXMPMetadata"/> object that holds RightsManagement metadata.</value>
 		public Formats.XMP.RightsManagement.ImGearRightsManagementXMPMetadata RightsManagement
 		{
-			get { return Formats.XMP.RightsManagement.ImGearRightsManagementXMPMetadata.GetStructure(I); }
-			set { Formats.XMP.RightsManagement.ImGearRightsManagementXMPMetadata.SetStructure(I, value); }
+			get { return Formats.XMP.RightsManagement.ImGearRightsManagementXMPMetadata.Load(I); }
+			set { Formats.XMP.RightsManagement.ImGearRightsManagementXMPMetadata.Save(I, value); }
 		}
 		
 		/// <summary>
@@ -144,8 +144,8 @@ namespace ImageGear.Formats.XMP
 		/// <value>An <see cref="ImGearMediaManagementXMPMetadata"/> object that holds MediaManagement metadata.</value>
 		public Formats.XMP.MediaManagement.ImGearMediaManagementXMPMetadata MediaManagement
 		{
-			get { return Formats.XMP.MediaManagement.ImGearMediaManagementXMPMetadata.GetStructure(I); }
-			set { Formats.XMP.MediaManagement.ImGearMediaManagementXMPMetadata.SetStructure(I, value); }
+			get { return Formats.XMP.MediaManagement.ImGearMediaManagementXMPMetadata.OC(I); }
+			set { Formats.XMP.MediaManagement.ImGearMediaManagementXMPMetadata.PC(I, value); }
 		}
 
 		/// <summary>
@@ -154,8 +154,8 @@ namespace ImageGear.Formats.XMP
 		/// <value>An <see cref="ImGearDynamicMediaXMPMetadata"/> object that holds DynamicMedia metadata.</value>
 		public Formats.XMP.DynamicMedia.ImGearDynamicMediaXMPMetadata DynamicMedia
 		{
-			get { return Formats.XMP.DynamicMedia.ImGearDynamicMediaXMPMetadata.GetStructure(I); }
-			set { Formats.XMP.DynamicMedia.ImGearDynamicMediaXMPMetadata.SetStructure(I, value); }
+			get { return Formats.XMP.DynamicMedia.ImGearDynamicMediaXMPMetadata._GetMetadataBlock(I); }
+			set { Formats.XMP.DynamicMedia.ImGearDynamicMediaXMPMetadata._SetMetadataBlock(I, value); }
 		}
 
 		/// <summary>
@@ -164,8 +164,8 @@ namespace ImageGear.Formats.XMP
 		/// <value>An <see cref="ImGearPhotoshopXMPMetadata"/> object that holds Photoshop metadata.</value>
 		public Formats.XMP.Photoshop.ImGearPhotoshopXMPMetadata Photoshop
 		{
-			get { return Formats.XMP.Photoshop.ImGearPhotoshopXMPMetadata.GetStructure(I); }
-			set { Formats.XMP.Photoshop.ImGearPhotoshopXMPMetadata.SetStructure(I, value); }
+			get { return Formats.XMP.Photoshop.ImGearPhotoshopXMPMetadata.Load(I); }
+			set { Formats.XMP.Photoshop.ImGearPhotoshopXMPMetadata.Save(I, value); }
 		}
 
 		/// <summary>
@@ -186,8 +186,8 @@ namespace ImageGear.Formats.XMP
 		/// </remarks>
 		public Formats.XMP.TIFF.ImGearTIFFXMPMetadata TIFF
 		{
-			get { return Formats.XMP.TIFF.ImGearTIFFXMPMetadata.GetStructure(I); }
-			set { Formats.XMP.TIFF.ImGearTIFFXMPMetadata.SetStructure(I, value); }
+			get { return Formats.XMP.TIFF.ImGearTIFFXMPMetadata.Load(I); }
+			set { Formats.XMP.TIFF.ImGearTIFFXMPMetadata.Save(I, value); }
 		}
 
 		/// <summary>
@@ -208,8 +208,8 @@ namespace ImageGear.Formats.XMP
 		/// </remarks>
 		public Formats.XMP.EXIF.ImGearEXIFXMPMetadata EXIF
 		{
-			get { return Formats.XMP.EXIF.ImGearEXIFXMPMetadata.GetStructure(I); }
-			set { Formats.XMP.EXIF.ImGearEXIFXMPMetadata.SetStructure(I, value); }
+			get { return Formats.XMP.EXIF.ImGearEXIFXMPMetadata.GetMetadata(I); }
+			set { Formats.XMP.EXIF.ImGearEXIFXMPMetadata.SetMetadata(I, value); }
 		}
 
 		/// <summary>
@@ -230,8 +230,8 @@ namespace ImageGear.Formats.XMP
 		/// </remarks>
 		public Formats.XMP.EXIFAux.ImGearEXIFAuxXMPMetadata EXIFAux
 		{
-			get { return Formats.XMP.EXIFAux.ImGearEXIFAuxXMPMetadata.GetStructure(I); }
-			set { Formats.XMP.EXIFAux.ImGearEXIFAuxXMPMetadata.SetStructure(I, value); }
+			get { return Formats.XMP.EXIFAux.ImGearEXIFAuxXMPMetadata.GetMetadata(I); }
+			set { Formats.XMP.EXIFAux.ImGearEXIFAuxXMPMetadata.SetMetadata(I, value); }
 		}
 
 		/// <summary>
@@ -245,8 +245,8 @@ namespace ImageGear.Formats.XMP
 		/// </remarks>
 		public Formats.XMP.PagedText.ImGearPagedTextXMPMetadata PagedText
 		{
-			get { return Formats.XMP.PagedText.ImGearPagedTextXMPMetadata.GetStructure(I); }
-			set { Formats.XMP.PagedText.ImGearPagedTextXMPMetadata.SetStructure(I, value); }
+			get { return Formats.XMP.PagedText.ImGearPagedTextXMPMetadata.Load(I); }
+			set { Formats.XMP.PagedText.ImGearPagedTextXMPMetadata.Save(I, value); }
 		}
 
 		/// <summary>
@@ -255,8 +255,8 @@ namespace ImageGear.Formats.XMP
 		/// <value>An <see cref="ImGearIPTC4XMPCoreMetadata"/> object that holds IPTC metadata.</value>
 		public Formats.XMP.IPTC.ImGearIPTC4XMPCoreMetadata IPTC
 		{
-			get { return Formats.XMP.IPTC.ImGearIPTC4XMPCoreMetadata.GetStructure(I); }
-			set { Formats.XMP.IPTC.ImGearIPTC4XMPCoreMetadata.SetStructure(I, value); }
+			get { return Formats.XMP.IPTC.ImGearIPTC4XMPCoreMetadata.OC(I); }
+			set { Formats.XMP.IPTC.ImGearIPTC4XMPCoreMetadata.PC(I, value); }
 		}
 
 		#endregion

@@ -45,9 +45,9 @@ namespace ImageGear.Formats.XMP.PagedText
 
             if (node != null)
             {
-                if (node.Format == null || !(node.Format is ImGearPagedTextXMPMetadata))
-                    node.Format = new ImGearPagedTextXMPMetadata(node);
-                return node.Format as ImGearPagedTextXMPMetadata;
+                if (node.F == null || !(node.F is ImGearPagedTextXMPMetadata))
+                    node.F = new ImGearPagedTextXMPMetadata(node);
+                return node.F as ImGearPagedTextXMPMetadata;
             }
 
             return null;

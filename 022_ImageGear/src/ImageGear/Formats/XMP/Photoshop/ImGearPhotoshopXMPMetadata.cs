@@ -46,9 +46,9 @@ namespace ImageGear.Formats.XMP.Photoshop
 
             if (node != null)
             {
-                if (node.Format == null || !(node.Format is ImGearPhotoshopXMPMetadata))
-                    node.Format = new ImGearPhotoshopXMPMetadata(node);
-                return node.Format as ImGearPhotoshopXMPMetadata;
+                if (node.F == null || !(node.F is ImGearPhotoshopXMPMetadata))
+                    node.F = new ImGearPhotoshopXMPMetadata(node);
+                return node.F as ImGearPhotoshopXMPMetadata;
             }
 
             return null;

@@ -46,9 +46,9 @@ namespace ImageGear.Formats.XMP.RightsManagement
 
             if (node != null)
             {
-                if (node.Format == null || !(node.Format is ImGearRightsManagementXMPMetadata))
-                    node.Format = new ImGearRightsManagementXMPMetadata(node);
-                return node.Format as ImGearRightsManagementXMPMetadata;
+                if (node.F == null || !(node.F is ImGearRightsManagementXMPMetadata))
+                    node.F = new ImGearRightsManagementXMPMetadata(node);
+                return node.F as ImGearRightsManagementXMPMetadata;
             }
 
             return null;

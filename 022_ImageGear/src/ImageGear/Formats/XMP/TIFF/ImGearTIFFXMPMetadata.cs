@@ -54,9 +54,9 @@ namespace ImageGear.Formats.XMP.TIFF
             {
                 // A node may carry no wrapper yet, or a wrapper of another type; either way a new
                 // one is attached, so repeated loads return the same cached instance.
-                if (node.Format == null || !(node.Format is ImGearTIFFXMPMetadata))
-                    node.Format = new ImGearTIFFXMPMetadata(node);
-                return node.Format as ImGearTIFFXMPMetadata;
+                if (node.F == null || !(node.F is ImGearTIFFXMPMetadata))
+                    node.F = new ImGearTIFFXMPMetadata(node);
+                return node.F as ImGearTIFFXMPMetadata;
             }
             
             return null;
