@@ -94,5 +94,7 @@ namespace ImageGear.Core
 		internal ImGearMetadataTree FindFormat(string name) { return LookUpTreeByName(name); }
 
 		internal ImGearMetadataNode M(Enum tag) { return LookUp(tag); }
+		internal ImGearMetadataTree M(string name) { return LookUpTreeByName(name); }
+		internal ImGearMetadataTree GetTree(string name) { return LookUpTreeByName(name); }
 	}
 }

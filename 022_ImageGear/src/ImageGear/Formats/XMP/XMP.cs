@@ -668,6 +668,30 @@ namespace ImageGear.Formats.XMP
 		internal ImGearXMPRational _GetRational(string propertyName) { return ReadRational(propertyName); }
 		internal void _SetRational(string propertyName, ImGearXMPRational propertyValue) { WriteRational(propertyName, propertyValue); }
 
+		internal StructureField[] GetStructureElements(string nsPrefix, string propertyName, string structureNsPrefix) { return GetStructure(nsPrefix, propertyName, structureNsPrefix); }
+		internal void SetStructureElements(string nsPrefix, string propertyName, string structureNsPrefix, string structureNsUri, StructureField[] structureFields) { SetStructure(nsPrefix, propertyName, structureNsPrefix, structureNsUri, structureFields); }
+		internal StructureField[] JC(string nsPrefix, string propertyName, string structureNsPrefix) { return GetStructure(nsPrefix, propertyName, structureNsPrefix); }
+		internal void LC(string nsPrefix, string propertyName, string structureNsPrefix, string structureNsUri, StructureField[] structureFields) { SetStructure(nsPrefix, propertyName, structureNsPrefix, structureNsUri, structureFields); }
+
+		internal ImGearXMPInteger GetInteger(string propertyName) { return ReadInteger(propertyName); }
+		internal void SetInteger(string propertyName, ImGearXMPInteger propertyValue) { WriteInteger(propertyName, propertyValue); }
+		internal ImGearXMPInteger GetValue(string propertyName) { return ReadInteger(propertyName); }
+		internal void SetValue(string propertyName, ImGearXMPInteger propertyValue) { WriteInteger(propertyName, propertyValue); }
+		internal ImGearXMPSeq<ImGearXMPInteger> GetIntegerSeq(string propertyName) { return ReadIntegerSeq(propertyName); }
+		internal void SetIntegerSeq(string propertyName, ImGearXMPSeq<ImGearXMPInteger> propertyValue) { WriteIntegerSeq(propertyName, propertyValue); }
+		internal ImGearXMPSeq<ImGearXMPInteger> GetSeqInteger(string propertyName) { return ReadIntegerSeq(propertyName); }
+		internal void SetSeqInteger(string propertyName, ImGearXMPSeq<ImGearXMPInteger> propertyValue) { WriteIntegerSeq(propertyName, propertyValue); }
+		internal ImGearXMPSeq<ImGearXMPRational> GetRationalSeq(string propertyName) { return ReadRationalSeq(propertyName); }
+		internal void SetRationalSeq(string propertyName, ImGearXMPSeq<ImGearXMPRational> propertyValue) { WriteRationalSeq(propertyName, propertyValue); }
+		internal ImGearXMPBag<ImGearXMPString> GetStringBag(string propertyName) { return ReadTextBag(propertyName); }
+		internal void SetStringBag(string propertyName, ImGearXMPBag<ImGearXMPString> propertyValue) { WriteTextBag(propertyName, propertyValue); }
+		internal ImGearXMPBag<ImGearXMPString> MB(string propertyName) { return ReadTextBag(propertyName); }
+		internal void NB(string propertyName, ImGearXMPBag<ImGearXMPString> propertyValue) { WriteTextBag(propertyName, propertyValue); }
+		internal ImGearXMPLangAlt GetLangAlt(string propertyName) { return ReadAltLang(propertyName); }
+		internal void SetLangAlt(string propertyName, ImGearXMPLangAlt propertyValue) { WriteAltLang(propertyName, propertyValue); }
+		internal ImGearXMPLangAlt XB(string propertyName) { return ReadAltLang(propertyName); }
+		internal void YB(string propertyName, ImGearXMPLangAlt propertyValue) { WriteAltLang(propertyName, propertyValue); }
+
 		// The reads and writes below under the names the schema classes call them by.
 		internal ImGearXMPString GetString(string propertyName) { return ReadText(propertyName); }
 		internal void SetString(string propertyName, ImGearXMPString propertyValue) { WriteText(propertyName, propertyValue); }

@@ -85,7 +85,7 @@ namespace ImageGear.Formats.XMP.IPTC
 			{
 				text3 = MVC.B(5096);
 			}
-			EVC[] array = JC(text, name, text3);
+			StructureField[] array = JC(text, name, text3);
 			if (array != null)
 			{
 				return new ImGearXMPContactInfo(array);
@@ -97,7 +97,7 @@ namespace ImageGear.Formats.XMP.IPTC
 		/// </summary>
 		internal void VC(string name, ImGearXMPContactInfo contactInfo)
 		{
-			EVC[] vals = contactInfo?.TD();
+			StructureField[] vals = contactInfo?.TD();
 			string text = J(ImGearIPTC4XMPCoreMetadata.nodeName);
 			string text2 = MVC.B(5009);
 			string text3 = J(text2);

@@ -83,7 +83,7 @@ namespace ImageGear.Formats.XMP.MediaManagement
 			{
 				text3 = MVC.B(4317);
 			}
-			EVC[] array = JC(text, name, text3);
+			StructureField[] array = JC(text, name, text3);
 			if (array != null)
 			{
 				return new ImGearXMPResourceReference(array);
@@ -96,7 +96,7 @@ namespace ImageGear.Formats.XMP.MediaManagement
 		/// </summary>
 		internal void RC(string name, ImGearXMPResourceReference reference)
 		{
-			EVC[] vals = reference?.TD();
+			StructureField[] vals = reference?.TD();
 			string text = J(MVC.B(4150));
 			string text2 = MVC.B(4224);
 			string text3 = J(text2);
@@ -118,7 +118,7 @@ namespace ImageGear.Formats.XMP.MediaManagement
 			{
 				text3 = MVC.B(4425);
 			}
-			EVC[] array = JC(text, name, text3);
+			StructureField[] array = JC(text, name, text3);
 			if (array != null)
 			{
 				return new ImGearXMPResourceEvent(array);
@@ -127,7 +127,7 @@ namespace ImageGear.Formats.XMP.MediaManagement
 		}
 		internal void TC(string name, ImGearXMPResourceEvent resourceEvent)
 		{
-			EVC[] vals = resourceEvent?.TD();
+			StructureField[] vals = resourceEvent?.TD();
 			string text = J(MVC.B(4150));
 			string text2 = MVC.B(4328);
 			string text3 = J(text2);
