@@ -2,7 +2,6 @@ using System.Collections.Generic;
 using ImageGear.Core;
 using StructureField = A.StructureField;
 using ImageGear.Formats.Common;
-using ImageGear.Core.Metadata;
 
 namespace ImageGear.Formats.XMP.DynamicMedia
 {

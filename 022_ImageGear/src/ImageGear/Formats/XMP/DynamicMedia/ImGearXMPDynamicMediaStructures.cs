@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using ImageGear.Core;
 using StructureField = A.StructureField;
 using ImageGear.Formats.Common;
-using ImageGear.Core.Metadata;
 using System.IO;
 
 namespace ImageGear.Formats.XMP.DynamicMedia

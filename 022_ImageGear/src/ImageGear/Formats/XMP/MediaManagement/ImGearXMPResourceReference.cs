@@ -5,7 +5,6 @@ using StructureField = A.StructureField;
 
 
 
-using ImageGear.Core.Utils;
 
 namespace ImageGear.Formats.XMP.MediaManagement
 {

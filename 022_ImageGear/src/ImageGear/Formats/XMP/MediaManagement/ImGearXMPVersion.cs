@@ -7,7 +7,6 @@ using StructureField = A.StructureField;
 
 
 
-using ImageGear.Core.Utils;
 
 namespace ImageGear.Formats.XMP.MediaManagement
 {
