@@ -6,7 +6,12 @@ namespace Palettes;
 /// </summary>
 internal interface IFloatProperties
 {
-    double Resolution { get; set; }
+    double Resolution();
 
-    bool HasValue { get; set; }
+    void Resolution(double value);
+
+    bool HasValue();
+
+
+    void HasValue(bool value);
 }

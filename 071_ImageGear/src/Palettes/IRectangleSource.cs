@@ -8,5 +8,5 @@ namespace Palettes;
 /// </summary>
 internal interface IRectangleSource
 {
-    IImGearRectangle Bounds { get; }
+    IImGearRectangle Bounds();
 }
