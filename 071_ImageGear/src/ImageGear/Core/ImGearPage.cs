@@ -36,7 +36,7 @@ namespace ImageGear.Core
         /// <summary>
         /// Null after the parameterless constructor until SetDIB assigns a DIB.
         /// </summary>
-        private ImGearDIB m_dib;
+        internal ImGearDIB m_dib;
 
         /// <summary>
         /// Set and cleared only through SetDocument and ClearDocument, which keep a page in at most
@@ -136,6 +136,7 @@ namespace ImageGear.Core
         public ImGearDIB DIB
         {
             get { return m_dib; }
+            internal set { m_dib = value; }
         }
 
         /// <summary>
@@ -146,6 +147,44 @@ namespace ImageGear.Core
             // The reference is stored without copying, so the caller and the page share the DIB
             // afterwards.
             m_dib = dib;
+        }
+
+        /// <summary>
+        /// The page's DIB under the name the format code uses; setting it works like SetDIB.
+        /// </summary>
+        internal ImGearDIB VC
+        {
+            get { return m_dib; }
+            set { m_dib = value; }
+        }
+
+        /// <summary>
+        /// Replaces the page's DIB, as SetDIB does.
+        /// </summary>
+        internal void AttachDIB(ImGearDIB dib)
+        {
+            SetDIB(dib);
+        }
+
+        internal ImGearMetadataHead InternalMetadata
+        {
+            get { return m_metadata; }
+        }
+
+        /// <summary>
+        /// Crops the page (see ImGearProcessing.Crop).
+        /// </summary>
+        internal void Crop(int left, int top, int width, int height)
+        {
+            Processing.ImGearProcessing.Crop(this, left, top, width, height);
+        }
+
+        /// <summary>
+        /// Resizes the page (see ImGearProcessing.Resize).
+        /// </summary>
+        internal void Resize(int width, int height, Processing.ImGearInterpolationOptions options)
+        {
+            Processing.ImGearProcessing.Resize(this, width, height, options);
         }
 
         /// <summary>
@@ -188,6 +227,39 @@ namespace ImageGear.Core
         }
 
         /// <summary>
+        /// Frees what the page holds outside managed memory; pages backed by a native engine
+        /// extend it. The base page holds nothing of the kind.
+        /// </summary>
+        internal virtual void ReleaseResources()
+        {
+        }
+
+        /// <summary>
+        /// Frees the page's native resources when its document lets it go.
+        /// </summary>
+        internal void ReleasePage()
+        {
+            ReleaseResources();
+        }
+
+        /// <summary>
+        /// Joins the page to a document; the page array calls it, and format pages extend it.
+        /// </summary>
+        internal virtual void WB(ImGearDocument owner)
+        {
+            SetDocument(owner);
+        }
+
+        /// <summary>
+        /// Releases the page from its document; the page array calls it, and format pages extend
+        /// it.
+        /// </summary>
+        internal virtual void XB()
+        {
+            ClearDocument();
+        }
+
+        /// <summary>
         /// Removes the reference to the  container object.
         /// </summary>
         internal virtual void ClearDocument()
@@ -212,6 +284,24 @@ namespace ImageGear.Core
         internal virtual bool CanTransform()
         {
             return true;
+        }
+
+        /// <summary>
+        /// Whether a display paints its background around and under the page; the base page
+        /// asks for it.
+        /// </summary>
+        internal virtual bool NeedsBackground()
+        {
+            return true;
+        }
+
+        /// <summary>
+        /// Whether the page carries annotations a display must compose; the base page holds
+        /// none.
+        /// </summary>
+        internal virtual bool ContainsAnnotations()
+        {
+            return false;
         }
 
         /// <summary>
