@@ -111,7 +111,7 @@ public override bool IsFormat( BinaryStream stream )
     {
     if (!stream.HasAtLeast(0x4L))
         return false;
-    stream.ByteOrder = DrawMode.DrawNone;
+    stream.ByteOrder(DrawMode.DrawNone);
     short
         signature = stream.ReadInt16();
     if ((signature == BitmapSignature) || (signature == ArraySignature))
@@ -141,7 +141,7 @@ public override bool IsFormat( BinaryStream stream )
 // <returns>
 // number of pages
 // </returns> 
-public override int GetPageCount( BinaryStream stream, L options )
+public override int GetPageCount( BinaryStream stream, LoadParameters options )
     {
     MultiPageEntry
         entry = new MultiPageEntry();
@@ -149,9 +149,9 @@ public override int GetPageCount( BinaryStream stream, L options )
         pageCount = 1;
 
     // start of the file
-    Int64 start = stream.Position;
+    Int64 start = stream.Position();
 
-    stream.ByteOrder = DrawMode.DrawNone;
+    stream.ByteOrder(DrawMode.DrawNone);
     entry.Tag = stream.ReadInt16();
 
     if (entry.Tag == ArraySignature)
@@ -223,8 +223,8 @@ private void InitializeParameters()
     {
     parameters.A( new ImGearControlParameter( ResourceStrings.vW(), false ) );
     parameters.A( new ImGearControlParameter(ResourceStrings.EX(), 1) );
-    parameters.A(new ImGearControlParameter(ResourceStrings.vw(), false));
-    parameters.A(new ImGearControlParameter(ResourceStrings.vX(), 0));
+    parameters.Add(new ImGearControlParameter(ResourceStrings.vw(), false));
+    parameters.Add(new ImGearControlParameter(ResourceStrings.vX(), 0));
     }
 
 //*****************************************************************************
@@ -234,7 +234,7 @@ private void InitializeParameters()
 // <returns>
 // Instance of BitmapOptions
 // </returns>
-public override L CreateLoadState()
+public override LoadParameters CreateLoadState()
     {
     BitmapOptions
         options = new BitmapOptions();
@@ -594,7 +594,7 @@ private ImGearRGBQuad[] ReadPalette( BinaryStream stream, int bitCount, int colo
 public void ReadInfoHeader( BinaryStream stream, BitmapPage page, int headerSize, out ImGearRGBQuad[] palette, BitmapOptions options, bool readMetadata )
     {
     long 
-        start = stream.Position;
+        start = stream.Position();
 
     palette = null;
     page.PageKind = 0x00000001;
@@ -641,32 +641,32 @@ public void ReadInfoHeader( BinaryStream stream, BitmapPage page, int headerSize
         {
         page.GetMetadata().Children.Add(
                new ImGearMetadataLeaf(
-               ImGearMetadataFormats.BMP, (Int32)ImGearBMPTagIDs.IMAGEWIDTH,
+               ImGearMetadataFormats.BMP, (Int32)ImGearBMPTagIDs.SIZE,
                page.InfoHeader.HeaderSize, ImGearNativeDataTypes.UINT32, true )
                );
         page.GetMetadata().Children.Add(
             new ImGearMetadataLeaf( 
-            ImGearMetadataFormats.BMP, (Int32)ImGearBMPTagIDs.IMAGEHEIGHT,
+            ImGearMetadataFormats.BMP, (Int32)ImGearBMPTagIDs.WIDTH,
             page.InfoHeader.Width, ImGearNativeDataTypes.UINT32, true )
             );
         page.GetMetadata().Children.Add(
             new ImGearMetadataLeaf( 
-            ImGearMetadataFormats.BMP, (Int32)ImGearBMPTagIDs.PLANES,
+            ImGearMetadataFormats.BMP, (Int32)ImGearBMPTagIDs.HEIGHT,
             page.InfoHeader.Height, ImGearNativeDataTypes.UINT32, true )
             );
         page.GetMetadata().Children.Add(
             new ImGearMetadataLeaf(
-            ImGearMetadataFormats.BMP, (Int32)ImGearBMPTagIDs.BITCOUNT,
+            ImGearMetadataFormats.BMP, (Int32)ImGearBMPTagIDs.PLANES,
             page.InfoHeader.Planes, ImGearNativeDataTypes.UINT16, true )
             );
         page.GetMetadata().Children.Add(
             new ImGearMetadataLeaf(
-            ImGearMetadataFormats.BMP, (Int32)ImGearBMPTagIDs.COMPRESSION,
+            ImGearMetadataFormats.BMP, (Int32)ImGearBMPTagIDs.BITCOUNT,
             page.InfoHeader.BitCount, ImGearNativeDataTypes.UINT16, true )
             );
         page.GetMetadata().Children.Add(
             new ImGearMetadataLeaf(
-            ImGearMetadataFormats.BMP, (Int32)ImGearBMPTagIDs.IMAGESZ,
+            ImGearMetadataFormats.BMP, (Int32)ImGearBMPTagIDs.COMPRESSION,
             page.InfoHeader.Compression, ImGearNativeDataTypes.UINT32, true )
             );
         page.GetMetadata().Children.Add(
@@ -676,7 +676,7 @@ public void ReadInfoHeader( BinaryStream stream, BitmapPage page, int headerSize
             );
         page.GetMetadata().Children.Add(
             new ImGearMetadataLeaf( 
-            ImGearMetadataFormats.BMP, (Int32)ImGearBMPTagIDs.YPELESPERMETER,
+            ImGearMetadataFormats.BMP, (Int32)ImGearBMPTagIDs.YPELSPERMETER,
             page.InfoHeader.YPelsPerMeter, ImGearNativeDataTypes.UINT32, true )
             );
         page.GetMetadata().Children.Add(
@@ -794,7 +794,7 @@ public void ReadInfoHeader( BinaryStream stream, BitmapPage page, int headerSize
 
     // skip the rest of the header if it is longer than what was read
     long
-        bytesRead = stream.Position - start;
+        bytesRead = stream.Position() - start;
     if (bytesRead < (headerSize - 0x00000004))
         stream.Seek(headerSize - bytesRead - 0x00000004, global::Palettes.Compression.a);
 
@@ -826,7 +826,7 @@ public void ReadInfoHeader( BinaryStream stream, BitmapPage page, int headerSize
 // page attributes
 // </returns>
 //
-public override ImageDataBase ReadHeader( BinaryStream stream, int pageNumber, bool readMetadata, L options )
+public override ImageDataBase ReadHeader( BinaryStream stream, int pageNumber, bool readMetadata, LoadParameters options )
     {
     MultiPageEntry
         entry = new MultiPageEntry();
@@ -837,9 +837,9 @@ public override ImageDataBase ReadHeader( BinaryStream stream, int pageNumber, b
 
     ImGearRGBQuad[]
         palette = null;
-    page.PageStart = stream.Position;
+    page.PageStart = stream.Position();
 
-    stream.ByteOrder = DrawMode.DrawNone;
+    stream.ByteOrder(DrawMode.DrawNone);
     page.SetMetadata( new ImGearMetadataTree( ImGearMetadataFormats.BMP, 1 ) );
 
     // get first value
@@ -932,27 +932,27 @@ public override ImageDataBase ReadHeader( BinaryStream stream, int pageNumber, b
                         {
                         page.GetMetadata().Children.Add(
                             new ImGearMetadataLeaf(
-                            ImGearMetadataFormats.BMP, (Int32)ImGearBMPTagIDs.IMAGEWIDTH,
+                            ImGearMetadataFormats.BMP, (Int32)ImGearBMPTagIDs.SIZE,
                             page.CoreHeader.HeaderSize, ImGearNativeDataTypes.UINT32, true )
                             );
                         page.GetMetadata().Children.Add(
                             new ImGearMetadataLeaf(
-                            ImGearMetadataFormats.BMP, (Int32)ImGearBMPTagIDs.IMAGEHEIGHT,
+                            ImGearMetadataFormats.BMP, (Int32)ImGearBMPTagIDs.WIDTH,
                             page.CoreHeader.Width, ImGearNativeDataTypes.UINT16, true )
                             );
                         page.GetMetadata().Children.Add(
                             new ImGearMetadataLeaf(
-                            ImGearMetadataFormats.BMP, (Int32)ImGearBMPTagIDs.PLANES,
+                            ImGearMetadataFormats.BMP, (Int32)ImGearBMPTagIDs.HEIGHT,
                             page.CoreHeader.Height, ImGearNativeDataTypes.UINT16, true )
                             );
                         page.GetMetadata().Children.Add(
                             new ImGearMetadataLeaf(
-                            ImGearMetadataFormats.BMP, (Int32)ImGearBMPTagIDs.BITCOUNT,
+                            ImGearMetadataFormats.BMP, (Int32)ImGearBMPTagIDs.PLANES,
                             page.CoreHeader.Planes, ImGearNativeDataTypes.UINT16, true )
                             );
                         page.GetMetadata().Children.Add(
                             new ImGearMetadataLeaf(
-                            ImGearMetadataFormats.BMP, (Int32)ImGearBMPTagIDs.COMPRESSION,
+                            ImGearMetadataFormats.BMP, (Int32)ImGearBMPTagIDs.BITCOUNT,
                             page.CoreHeader.BitCount, ImGearNativeDataTypes.UINT16, true )
                             );
                         }
@@ -1007,32 +1007,32 @@ public override ImageDataBase ReadHeader( BinaryStream stream, int pageNumber, b
                         {
                         page.GetMetadata().Children.Add(
                             new ImGearMetadataLeaf(
-                            ImGearMetadataFormats.BMP, (Int32)ImGearBMPTagIDs.IMAGEWIDTH,
+                            ImGearMetadataFormats.BMP, (Int32)ImGearBMPTagIDs.SIZE,
                             page.Os2Header.HeaderSize, ImGearNativeDataTypes.UINT32, true )
                             );
                         page.GetMetadata().Children.Add(
                             new ImGearMetadataLeaf(
-                            ImGearMetadataFormats.BMP, (Int32)ImGearBMPTagIDs.IMAGEHEIGHT,
+                            ImGearMetadataFormats.BMP, (Int32)ImGearBMPTagIDs.WIDTH,
                             page.Os2Header.Width, ImGearNativeDataTypes.UINT32, true )
                             );
                         page.GetMetadata().Children.Add(
                             new ImGearMetadataLeaf(
-                            ImGearMetadataFormats.BMP, (Int32)ImGearBMPTagIDs.PLANES,
+                            ImGearMetadataFormats.BMP, (Int32)ImGearBMPTagIDs.HEIGHT,
                             page.Os2Header.Height, ImGearNativeDataTypes.UINT32, true )
                             );
                         page.GetMetadata().Children.Add(
                             new ImGearMetadataLeaf(
-                            ImGearMetadataFormats.BMP, (Int32)ImGearBMPTagIDs.BITCOUNT,
+                            ImGearMetadataFormats.BMP, (Int32)ImGearBMPTagIDs.PLANES,
                             page.Os2Header.Planes, ImGearNativeDataTypes.UINT16, true )
                             );
                         page.GetMetadata().Children.Add(
                             new ImGearMetadataLeaf(
-                            ImGearMetadataFormats.BMP, (Int32)ImGearBMPTagIDs.COMPRESSION,
+                            ImGearMetadataFormats.BMP, (Int32)ImGearBMPTagIDs.BITCOUNT,
                             page.Os2Header.BitCount, ImGearNativeDataTypes.UINT16, true )
                             );
                         page.GetMetadata().Children.Add(
                             new ImGearMetadataLeaf(
-                            ImGearMetadataFormats.BMP, (Int32)ImGearBMPTagIDs.IMAGESZ,
+                            ImGearMetadataFormats.BMP, (Int32)ImGearBMPTagIDs.COMPRESSION,
                             page.Os2Header.Compression, ImGearNativeDataTypes.UINT32, true )
                             );
                         page.GetMetadata().Children.Add(
@@ -1042,7 +1042,7 @@ public override ImageDataBase ReadHeader( BinaryStream stream, int pageNumber, b
                             );
                         page.GetMetadata().Children.Add(
                             new ImGearMetadataLeaf(
-                            ImGearMetadataFormats.BMP, (Int32)ImGearBMPTagIDs.YPELESPERMETER,
+                            ImGearMetadataFormats.BMP, (Int32)ImGearBMPTagIDs.YPELSPERMETER,
                             page.Os2Header.YPelsPerMeter, ImGearNativeDataTypes.UINT32, true )
                             );
                         page.GetMetadata().Children.Add(
@@ -1058,37 +1058,37 @@ public override ImageDataBase ReadHeader( BinaryStream stream, int pageNumber, b
 
                         page.GetMetadata().Children.Add(
                             new ImGearMetadataLeaf(
-                            ImGearMetadataFormats.BMP, (Int32)ImGearBMPTagIDs.RECORDING,
+                            ImGearMetadataFormats.BMP, (Int32)ImGearBMPTagIDs.UNITS,
                             page.Os2Header.Units, ImGearNativeDataTypes.UINT16, false )
                             );
                         page.GetMetadata().Children.Add(
                             new ImGearMetadataLeaf(
-                            ImGearMetadataFormats.BMP, (Int32)ImGearBMPTagIDs.RENDERING,
+                            ImGearMetadataFormats.BMP, (Int32)ImGearBMPTagIDs.RECORDING,
                             page.Os2Header.Recording, ImGearNativeDataTypes.UINT16, false )
                             );
                         page.GetMetadata().Children.Add(
                             new ImGearMetadataLeaf(
-                            ImGearMetadataFormats.BMP, (Int32)ImGearBMPTagIDs.SIZE1,
+                            ImGearMetadataFormats.BMP, (Int32)ImGearBMPTagIDs.RENDERING,
                             page.Os2Header.Rendering, ImGearNativeDataTypes.UINT16, false )
                             );
                         page.GetMetadata().Children.Add(
                             new ImGearMetadataLeaf(
-                            ImGearMetadataFormats.BMP, (Int32)ImGearBMPTagIDs.SIZE2,
+                            ImGearMetadataFormats.BMP, (Int32)ImGearBMPTagIDs.SIZE1,
                             page.Os2Header.Size1, ImGearNativeDataTypes.UINT32, false )
                             );
                         page.GetMetadata().Children.Add(
                             new ImGearMetadataLeaf(
-                            ImGearMetadataFormats.BMP, (Int32)ImGearBMPTagIDs.COLORENCODING,
+                            ImGearMetadataFormats.BMP, (Int32)ImGearBMPTagIDs.SIZE2,
                             page.Os2Header.Size2, ImGearNativeDataTypes.UINT32, false )
                             );
                         page.GetMetadata().Children.Add(
                             new ImGearMetadataLeaf(
-                            ImGearMetadataFormats.BMP, (Int32)ImGearBMPTagIDs.IDENTIFIER,
+                            ImGearMetadataFormats.BMP, (Int32)ImGearBMPTagIDs.COLORENCODING,
                             page.Os2Header.ColorEncoding, ImGearNativeDataTypes.UINT32, false )
                             );
                         page.GetMetadata().Children.Add(
                             new ImGearMetadataLeaf(
-                            ImGearMetadataFormats.BMP, (Int32)ImGearBMPTagIDs.UNITS,
+                            ImGearMetadataFormats.BMP, (Int32)ImGearBMPTagIDs.IDENTIFIER,
                             page.Os2Header.Identifier, ImGearNativeDataTypes.UINT32, false )
                             );
                         }
@@ -1137,7 +1137,7 @@ public override ImageDataBase ReadHeader( BinaryStream stream, int pageNumber, b
     // fill metadata
     if (readMetadata)
         page.GetMetadata().Children.Add(
-                    new ImGearMetadataLeaf(ImGearMetadataFormats.BMP, (Int32)ImGearBMPTagIDs.STRUCTSIZE,
+                    new ImGearMetadataLeaf(ImGearMetadataFormats.BMP, (Int32)ImGearBMPTagIDs.TYPE,
                     page.PageKind, ImGearNativeDataTypes.UINT32, false )
                     );
 
@@ -1877,7 +1877,7 @@ public static void WriteMetadata( BinaryStream source, BinaryStream target,
     {
     // store current position
     long
-        start = source.Position;
+        start = source.Position();
 
     BitmapInfoHeader
         header = ReadDibHeader(source);
@@ -1886,7 +1886,7 @@ public static void WriteMetadata( BinaryStream source, BinaryStream target,
 
     // copy the rest of a longer header
     int
-        remaining = header.HeaderSize - (int)(source.Position - start);
+        remaining = header.HeaderSize - (int)(source.Position() - start);
     if (remaining > 0)
         target.WriteBytes(source.ReadBytes(remaining));
 
@@ -1919,8 +1919,8 @@ public override void CopyPageMetadata( BinaryStream source, BinaryStream target,
     if (metadata.Child.Format != ImGearMetadataFormats.BMP || !(metadata.Child is ImGearMetadataTree))
         ImGearException.ThrowError(ImGearErrorCodes.WRONG_METADATA_FORMAT);
 
-    source.ByteOrder = DrawMode.DrawNone;
-    target.ByteOrder = DrawMode.DrawNone;
+    source.ByteOrder(DrawMode.DrawNone);
+    target.ByteOrder(DrawMode.DrawNone);
     short
         signature = source.ReadInt16();
     if (signature == ArraySignature)
@@ -1940,7 +1940,7 @@ public override void CopyPageMetadata( BinaryStream source, BinaryStream target,
 // Save the page into a BMP file.
 public override void SavePage( ImGearRasterPage page, BinaryStream stream, int pageNumber,
     ImGearCompressions compression, ImGearSavingModes savingMode,
-    ImGearSaveOptions saveOptions, L options )
+    ImGearSaveOptions saveOptions, LoadParameters options )
     {
     BitmapOptions
         bitmapOptions = (BitmapOptions)options;
@@ -1961,7 +1961,7 @@ public override void SavePage( ImGearRasterPage page, BinaryStream stream, int p
 
         // fill in the file size
         int
-            end = (int)stream.Position;
+            end = (int)stream.Position();
         int
             fileSize = (int)(end - (sizePosition - ImGearNativeDataTypeHelper.GetValueSize(ImGearNativeDataTypes.INT16)));
         stream.Seek(sizePosition, global::Palettes.Compression.A);
@@ -1971,7 +1971,7 @@ public override void SavePage( ImGearRasterPage page, BinaryStream stream, int p
         if (imageSizePosition != 0L)
             {
             ImGearRGBQuad[]
-                palette = context.Profile.cdj;
+                palette = context.Profile.Palette;
             int
                 imageSize = end - FileHeaderSize - Win3HeaderSize - (palette == null ? 0 : palette.Length * 4);
             stream.Seek(imageSizePosition, global::Palettes.Compression.A);
@@ -2120,7 +2120,7 @@ private void WritePalette( ImGearRGBQuad[] palette, BinaryStream stream, bool ha
 
         // save current position since the image size is written when the
         // data has been written
-        imageSizePosition = stream.Position;
+        imageSizePosition = stream.Position();
         stream.WriteInt32( header.InfoHeader.SizeImage );
         stream.WriteInt32( header.InfoHeader.XPelsPerMeter );
         stream.WriteInt32( header.InfoHeader.YPelsPerMeter );
@@ -2160,12 +2160,12 @@ private void WriteHeaders( ImGearRasterPage page, BinaryStream stream,
         fields = GetMetadataFields( page, ImGearMetadataFormats.BMP, 1 );
 
     ImGearRGBQuad[]
-        palette = context.Profile.cdj;
+        palette = context.Profile.Palette;
 
     SaveContext
         saveContext = (SaveContext)context.Tag;
 
-    stream.ByteOrder = DrawMode.DrawNone;
+    stream.ByteOrder(DrawMode.DrawNone);
 
     BitmapPage
         header = new BitmapPage();
@@ -2198,7 +2198,7 @@ private void WriteHeaders( ImGearRasterPage page, BinaryStream stream,
     stream.WriteInt16(header.FileHeader.Type);
     // save current position since the file size is written when the data
     // has been written
-    sizePosition = stream.Position;
+    sizePosition = stream.Position();
     stream.WriteInt32(header.FileHeader.Size);
     stream.WriteInt16(header.FileHeader.Reserved1);
     stream.WriteInt16(header.FileHeader.Reserved2);
@@ -2481,7 +2481,7 @@ private int[] GetChannelMasks( int[] depths, int bitCount )
 // The conversion or null if the page can't be saved with these settings.
 // </returns>
 public override ConversionContext CreateWriter(
-   ImGearRasterPage page, L options,
+   ImGearRasterPage page, LoadParameters options,
    ImGearCompressions compression, ImGearSaveOptions saveOptions, bool convert )
    {
    var
@@ -2649,7 +2649,7 @@ public class BitmapPage : ImageDataBase
 
 //*****************************************************************************
 // Options of the BMP format.
-public class BitmapOptions : L
+public class BitmapOptions : LoadParameters
     {
     public bool IsTopDown;
     public int HeaderVersion;

@@ -16,7 +16,7 @@ namespace PngCodec
         internal static bool IsJpegStream(BinaryStream stream, int offset)
         {
             bool flag = false;
-            long position = stream.Position;
+            long position = stream.Position();
             stream.Seek(offset, Palettes.Compression.Begin);
             if ((ushort)stream.ReadInt16() == 0xffd8)
             {
@@ -509,7 +509,7 @@ namespace PngCodec
             {
                 for (int i = 0; i < count; i++)
                 {
-                    data[offset + i] = BitFlipTable.Flip[data[offset + i]];
+                    data[offset + i] = BitReversal.Table[data[offset + i]];
                 }
             }
         }
@@ -528,7 +528,7 @@ namespace PngCodec
             {
                 for (int length = data.GetLength(0), i = 0; i < length; i++)
                 {
-                    data[i] = BitFlipTable.Flip[data[i]];
+                    data[i] = BitReversal.Table[data[i]];
                 }
             }
         }

@@ -52,7 +52,7 @@ namespace PngCodec
 			// Accepts only the GIF87a and GIF89a signatures, and needs at least 6 bytes to check
 			// them.
 			bool bResult = false;
-			stream.ByteOrder = DrawMode.DrawNone;
+			stream.ByteOrder(DrawMode.DrawNone);
 
 			// Signature and Version
 			if (stream.HasAtLeast(6))
@@ -71,13 +71,13 @@ namespace PngCodec
 			return bResult;
 		}
 
-		public override int GetPageCount(BinaryStream stream, L parameters)
+		public override int GetPageCount(BinaryStream stream, LoadParameters parameters)
 		{
-			stream.ByteOrder = DrawMode.DrawNone;
+			stream.ByteOrder(DrawMode.DrawNone);
 
 			// Counting frames reads the stream to its end, so the caller's position is restored
 			// afterwards.
-			long saveStreamPosition = stream.Position;                  // save start position
+			long saveStreamPosition = stream.Position();                  // save start position
 			GifFrameReader stub = new GifFrameReader();
 
 			// We'll skip header and parse blocks...
@@ -109,11 +109,11 @@ namespace PngCodec
 		}
 		private void InitializeParameters()
 		{
-			parameters.A(new ImGearControlParameter(ResourceStrings.fr(), (object)89));
-			parameters.A(new ImGearControlParameter(ResourceStrings.WL(), (object)false));
+			parameters.Add(new ImGearControlParameter(ResourceStrings.fr(), (object)89));
+			parameters.Add(new ImGearControlParameter(ResourceStrings.WL(), (object)false));
 		}
 
-		public override L CreateLoadState()
+		public override LoadParameters CreateLoadState()
 		{
 			GifLoadOptions param = new GifLoadOptions();
 			param.Version = (int)parameters.GetByName(ResourceStrings.fr()).Value;
@@ -148,9 +148,9 @@ namespace PngCodec
 			return result;
 		}
 
-		public override ImageDataBase ReadHeaderWithState(BinaryStream stream, int pageIndex, bool keepMetadata, L packageParameters, MetadataHeadHolder pageCallbackInfo, ImGearLoadOptions loadOptions)
+		public override ImageDataBase ReadHeaderWithState(BinaryStream stream, int pageIndex, bool keepMetadata, LoadParameters packageParameters, MetadataHeadHolder pageCallbackInfo, ImGearLoadOptions loadOptions)
 		{
-			stream.ByteOrder = DrawMode.DrawNone;
+			stream.ByteOrder(DrawMode.DrawNone);
 			stream.Seek(0, Compression.Start);
 
 			GifPage headRec = read_head(stream);
@@ -317,7 +317,7 @@ namespace PngCodec
 			return headRec;
 		}
 
-		public override ImageDataBase ReadHeader(BinaryStream stream, int pageIndex, bool keepMetadata, L packageParameters)
+		public override ImageDataBase ReadHeader(BinaryStream stream, int pageIndex, bool keepMetadata, LoadParameters packageParameters)
 		{
 			return this.ReadHeaderWithState(stream, pageIndex, keepMetadata, packageParameters, null, new ImGearLoadOptions());
 		}
@@ -380,10 +380,10 @@ namespace PngCodec
 
 		public override void CopyPageMetadata(BinaryStream inStream, BinaryStream outStream, ImGearMetadataHead metadata, int pageIndex)
 		{
-			long origOutStreamPosition = outStream.Position;
+			long origOutStreamPosition = outStream.Position();
 
-			inStream.ByteOrder = DrawMode.DrawNone;
-			outStream.ByteOrder = DrawMode.DrawNone;
+			inStream.ByteOrder(DrawMode.DrawNone);
+			outStream.ByteOrder(DrawMode.DrawNone);
 
 			try
 			{
@@ -450,7 +450,7 @@ namespace PngCodec
 		 int pageIndex, ImGearCompressions compression,
 		 ImGearSavingModes mode,
 		 ImGearSaveOptions saveOptions,
-		 L packageParameters)
+		 LoadParameters packageParameters)
 		{
 			using (ConversionContext formatProcessor = CreateWriter(source, packageParameters, compression, saveOptions, true))
 			{
@@ -461,7 +461,7 @@ namespace PngCodec
 
 				GifLoadOptions param = (GifLoadOptions)packageParameters;
 
-				stream.ByteOrder = DrawMode.DrawNone;
+				stream.ByteOrder(DrawMode.DrawNone);
 
 				GifPage headRec;
 				bool replaceVersion = false;
@@ -513,7 +513,7 @@ namespace PngCodec
 
 					// Bit Count to PackedFields 
 					headRec.ScreenDescriptor.PackedFields = (byte)((formatProcessor.Depths[0] - 1) | 0x80);
-					ImGearRGBQuad[] pColorTable = formatProcessor.Profile.cdj;
+					ImGearRGBQuad[] pColorTable = formatProcessor.Profile.Palette;
 					headRec.ScreenDescriptor.GlobalColorTable = new byte[pColorTable.Length * 3];
 					for (int i = 0; i < pColorTable.Length; i++)
 					{
@@ -638,7 +638,7 @@ namespace PngCodec
 
 			// The in-memory stream's position after encoding equals the number of compressed
 			// bytes, because writing started at 0.
-			int nTotalRest = (int)CompressedBuffer.Position;
+			int nTotalRest = (int)CompressedBuffer.Position();
 			byte iSectorSize = 0xFF;
 
 			CompressedBuffer.Seek(0, Compression.Start);
@@ -1224,7 +1224,7 @@ namespace PngCodec
 			}
 			// Text from all sub-blocks is joined together. On truncation, whatever was read before
 			// the end is returned.
-			int textDataSize = (int)TextData.Position;
+			int textDataSize = (int)TextData.Position();
 			TextData.Seek(0, Compression.Start);
 			return TextData.ReadBytes(textDataSize);
 		}
@@ -1258,11 +1258,11 @@ namespace PngCodec
 			return ((PageIndex)ss).GetPageCount();
 		}
 
-		public override PageIndex ReadDocumentHeader(BinaryStream stream, bool page, L load)
+		public override PageIndex ReadDocumentHeader(BinaryStream stream, bool page, LoadParameters load)
 		{
-			stream.ByteOrder = DrawMode.DrawNone;
+			stream.ByteOrder(DrawMode.DrawNone);
 
-			long saveStreamPosition = stream.Position;              // save start position
+			long saveStreamPosition = stream.Position();              // save start position
 
 			GifFrameReader stub = new GifFrameReader();
 
@@ -1422,7 +1422,7 @@ namespace PngCodec
 
 			// Prefers the palette of the writer's output profile and falls back to the source
 			// DIB's palette. Without either palette no transparency is written.
-			ImGearRGBQuad[] targetPalette = chosen_format.Profile.cdj != null ? chosen_format.Profile.cdj : source.DIB.Palette;
+			ImGearRGBQuad[] targetPalette = chosen_format.Profile.Palette != null ? chosen_format.Profile.Palette : source.DIB.Palette;
 			if (targetPalette == null)
 				return;
 
@@ -1828,7 +1828,7 @@ namespace PngCodec
 			stream.WriteByte(0);
 		}
 
-		public override ConversionContext CreateWriter(ImGearRasterPage source, L packageParameters, ImGearCompressions compression, ImGearSaveOptions saveOptions, bool writeColorTable)
+		public override ConversionContext CreateWriter(ImGearRasterPage source, LoadParameters packageParameters, ImGearCompressions compression, ImGearSaveOptions saveOptions, bool writeColorTable)
 		{
 			System.Collections.ArrayList LZWColorTable = new System.Collections.ArrayList(8);
 			for (int i = 1; i <= 8; i++)
@@ -1839,7 +1839,7 @@ namespace PngCodec
 			ConversionContext res = ConversionMatcher.PrepareSave(source, LZWColorTable, saveOptions, writeColorTable);
 			// GIF requires a palette. A writer that asks for a colour table but produces none is
 			// rejected.
-			if ((writeColorTable == true) && (res != null) && (res.Profile.cdj == null))
+			if ((writeColorTable == true) && (res != null) && (res.Profile.Palette == null))
 			{
 				ImGearException.ThrowError(ImGearErrorCodes.PARAMETER_HAS_INVALID_VALUE, ResourceStrings.g());
 			}
@@ -2129,7 +2129,7 @@ namespace PngCodec
 						//image block found signature
 						if (bBlockType == 0x2C)
 						{
-							blocksSize.Add((int)p.Position);
+							blocksSize.Add((int)p.Position());
 
 							GifFormat.skip_local_screen_descriptor(p);
 							// Skips the one-byte LZW minimum code size so that skip_data starts at
@@ -2184,7 +2184,7 @@ namespace PngCodec
 			}
 		}
 		private class GifLoadOptions
-			: L
+			: LoadParameters
 		{
 			public int Version;
 			public bool Interlaced;

@@ -22,14 +22,14 @@ namespace PngCodec {
                 int butter = 0;
 
                 // Application identifier string.
-                string keyword = ReadAppIdentifier(chunk, chunkLength, ref butter);
+                string keyword = ReadEightCharString(chunk, chunkLength, ref butter);
 
                 if (keyword != null && butter > 0) {
                     ImageGear.Core.ImGearMetadataLeaf xp5 = new ImageGear.Core.ImGearMetadataLeaf(ImageGear.Formats.ImGearMetadataFormats.PNG, 1883789745, keyword, ImageGear.Formats.ImGearNativeDataTypes.STRING, false);
                     xp.Children.Add(xp5);
 
                     // Authentication code.
-                    byte[] authCode = ReadAppAuthCode(chunk, chunkLength, ref butter);
+                    byte[] authCode = ReadThreeBytes(chunk, chunkLength, ref butter);
 
                     if (butter > 0) {
                         xp5 = new ImageGear.Core.ImGearMetadataLeaf(ImageGear.Formats.ImGearMetadataFormats.PNG, 1883789746, authCode, ImageGear.Formats.ImGearNativeDataTypes.UINT8, false);
@@ -37,7 +37,7 @@ namespace PngCodec {
 
                         // Real data, just need to store it as data.
                         // Check if this is an XMP packet then.
-                        byte[] response = ReadAppData(chunk, chunkLength, ref butter);
+                        byte[] response = ReadRemainingBytes(chunk, chunkLength, ref butter);
                         if (butter > 0) {
                             if (ieProfile.HasPhysical && keyword == Resources.ResourceStrings.bO() && authCode[0] == 'X' && authCode[1] == 'M' && authCode[2] == 'P') {
                                 ImageGear.Core.ImGearMetadataTree xp7 = global::App.ByteConversion.XmpCodec.ReadMetadata(new System.IO.MemoryStream(response));
@@ -84,13 +84,13 @@ namespace PngCodec {
                 // Set the chunk index to the start of the chunk.
                 int butter = 0;
 
-                byte b = ReadUInt8Field(chunk, chunkLength, ref butter, Resources.ResourceStrings.Xa());
+                byte b = ReadUInt8At(chunk, chunkLength, ref butter, Resources.ResourceStrings.Xa());
 
                 if (butter > 0) {
                     ImageGear.Core.ImGearMetadataLeaf xp5 = new ImageGear.Core.ImGearMetadataLeaf(ImageGear.Formats.ImGearMetadataFormats.PNG, 1883789742, b, ImageGear.Formats.ImGearNativeDataTypes.UINT8, false);
                     xp.Children.Add(xp5);
 
-                    b = ReadUInt8Field(chunk, chunkLength, ref butter, Resources.ResourceStrings.XB());
+                    b = ReadUInt8At(chunk, chunkLength, ref butter, Resources.ResourceStrings.XB());
 
                     if (butter > 0) {
                         xp5 = new ImageGear.Core.ImGearMetadataLeaf(ImageGear.Formats.ImGearMetadataFormats.PNG, 1883789743, (b != 0), ImageGear.Formats.ImGearNativeDataTypes.BOOL, false);
@@ -214,22 +214,22 @@ namespace PngCodec {
                                 xp5 = new ImageGear.Core.ImGearMetadataLeaf(ImageGear.Formats.ImGearMetadataFormats.PNG, 1883789751, size, ImageGear.Formats.ImGearNativeDataTypes.UINT32, false);
                                 xp.Children.Add(xp5);
 
-                                byte cell = ReadUInt8Field(chunk, chunkLength, ref butter, Resources.ResourceStrings.XE());
+                                byte cell = ReadUInt8At(chunk, chunkLength, ref butter, Resources.ResourceStrings.XE());
                                 if (butter > 0) {
                                     xp5 = new ImageGear.Core.ImGearMetadataLeaf(ImageGear.Formats.ImGearMetadataFormats.PNG, 1883789752, cell, ImageGear.Formats.ImGearNativeDataTypes.UINT8, false);
                                     xp.Children.Add(xp5);
 
-                                    cell = ReadUInt8Field(chunk, chunkLength, ref butter, Resources.ResourceStrings.Xe());
+                                    cell = ReadUInt8At(chunk, chunkLength, ref butter, Resources.ResourceStrings.Xe());
                                     if (butter > 0) {
                                         xp5 = new ImageGear.Core.ImGearMetadataLeaf(ImageGear.Formats.ImGearMetadataFormats.PNG, 1883789753, cell, ImageGear.Formats.ImGearNativeDataTypes.UINT8, false);
                                         xp.Children.Add(xp5);
 
-                                        byte[] color = ReadBytesField(chunk, chunkLength, ref butter, 3, Resources.ResourceStrings.XF());
+                                        byte[] color = ReadFixedBytes(chunk, chunkLength, ref butter, 3, Resources.ResourceStrings.XF());
                                         if (butter > 0) {
                                             xp5 = new ImageGear.Core.ImGearMetadataLeaf(ImageGear.Formats.ImGearMetadataFormats.PNG, 1883789754, color, ImageGear.Formats.ImGearNativeDataTypes.UINT8, false);
                                             xp.Children.Add(xp5);
 
-                                            color = ReadBytesField(chunk, chunkLength, ref butter, 3, Resources.ResourceStrings.Xf());
+                                            color = ReadFixedBytes(chunk, chunkLength, ref butter, 3, Resources.ResourceStrings.Xf());
                                             if (butter > 0) {
                                                 xp5 = new ImageGear.Core.ImGearMetadataLeaf(ImageGear.Formats.ImGearMetadataFormats.PNG, 1883789755, color, ImageGear.Formats.ImGearNativeDataTypes.UINT8, false);
                                                 xp.Children.Add(xp5);
@@ -534,9 +534,9 @@ namespace PngCodec {
             int extra = 0;
             byte b1, b2;
 
-            AlphaCompositeTransform.Inflater.CodeType codeType = AlphaCompositeTransform.Inflater.CodeType.E;
+            Inflater.CodeType codeType = Inflater.CodeType.E;
             global::App.ByteConversion.DrawMode order = global::App.ByteConversion.DrawMode.DrawAlt;
-            AlphaCompositeTransform.Inflater.InflateContext inflateStream = new AlphaCompositeTransform.Inflater.InflateContext();
+            Inflater.InflateContext inflateStream = new Inflater.InflateContext();
             inflateStream.A();
             long beh = 0;
 
@@ -566,17 +566,17 @@ namespace PngCodec {
                 badHeader = 1;
             }
 
-            codeType = (AlphaCompositeTransform.Inflater.CodeType)(short)((b1 >> 4) + 8);
+            codeType = (Inflater.CodeType)(short)((b1 >> 4) + 8);
 
             inflateStream.A();
             inflateStream.blf = len - 2;
 
             if (badHeader == 0) {
-                population = population + AlphaCompositeTransform.Inflater.A(ref inflateStream, gc, AlphaCompositeTransform.Inflater.BlockType.A, 0, codeType, 16384, 0);
+                population = population + Inflater.A(ref inflateStream, gc, Inflater.BlockType.A, 0, codeType, 16384, 0);
             }
 
             if ((population == 0) && (badHeader == 0)) {
-                population = population + AlphaCompositeTransform.Inflater.A(ref inflateStream, 32768L, ref beh);
+                population = population + Inflater.A(ref inflateStream, 32768L, ref beh);
 
                 while ((population == 0) && (beh != 0)) {
                     if (obuffer == null) {
@@ -589,10 +589,10 @@ namespace PngCodec {
                         population += 1;
                     } else {
                         global::App.ByteConversion.ArrayCodec.FillByteRange(obuffer, ndone, (int)beh + 2, 0);
-                        population = population + AlphaCompositeTransform.Inflater.A(ref inflateStream, obuffer, (long)ndone, beh);
+                        population = population + Inflater.A(ref inflateStream, obuffer, (long)ndone, beh);
                         ndone = ndone + (int)beh;
                     }
-                    population = population + AlphaCompositeTransform.Inflater.A(ref inflateStream, 32768L, ref beh);
+                    population = population + Inflater.A(ref inflateStream, 32768L, ref beh);
                 }
             }
 
@@ -601,7 +601,7 @@ namespace PngCodec {
                 sizebuff = ndone;
             }
 
-            AlphaCompositeTransform.Inflater.A(ref inflateStream);
+            Inflater.A(ref inflateStream);
 
             gc.Seek((long)offsetF, global::Palettes.Compression.A);
             gc.ByteOrder(order);
@@ -657,7 +657,7 @@ namespace PngCodec {
             int bV_len;
             int ey;
             int bqThreshold, height;
-            AlphaCompositeTransform.Inflater.InflateContext inflateStream = new AlphaCompositeTransform.Inflater.InflateContext();
+            Inflater.InflateContext inflateStream = new Inflater.InflateContext();
             inflateStream.A();
             bool bo = state.HasTime;
             int zz = 0;
@@ -691,7 +691,7 @@ namespace PngCodec {
 
             {
                 inflateStream.A();
-                inflateStream.bjt = AlphaCompositeTransform.Inflater.BlockType.B;
+                inflateStream.bjt = Inflater.BlockType.B;
 
                 if (header.InterlaceMethod == 1) {
                     int psize;
@@ -862,7 +862,7 @@ namespace PngCodec {
             if (inflateStream.blh != null) {
                 Discard(inflateStream.blh);
             }
-            AlphaCompositeTransform.Inflater.A(ref inflateStream);
+            Inflater.A(ref inflateStream);
 
             gc.ByteOrder(global::App.ByteConversion.DrawMode.DrawAlt);
             gc.Position();

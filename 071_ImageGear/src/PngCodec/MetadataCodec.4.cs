@@ -1072,7 +1072,7 @@ namespace PngCodec
             }
         }
 
-        public override void SavePage(ImGearRasterPage page, BinaryStream stream, int pageNumber, ImGearCompressions compression, ImGearSavingModes savingMode, ImGearSaveOptions saveOptions, CodecOptions codecOptions)
+        public override void SavePage(ImGearRasterPage page, BinaryStream stream, int pageNumber, ImGearCompressions compression, ImGearSavingModes savingMode, ImGearSaveOptions saveOptions, LoadParameters codecOptions)
         {
             ImGearRGBQuad[] palette;
             ImGearDIB dib = page.DIB;
@@ -1094,7 +1094,7 @@ namespace PngCodec
                 }
                 else
                 {
-                    palette = context.Profile.cdj;
+                    palette = context.Profile.Palette;
                 }
                 // Image data is encoded only when the header chunks were queued without error.
                 if (this.WriteImageChunks(stream, page, ref info, options, context, dib, palette) == 0)

@@ -77,8 +77,6 @@ namespace PngCodec
         private const int StartOffset = 0;
         private const int ZeroCount = 0;
 
-        public static Byte[] PngSignature;
-
         private static int AppendChunk(ChunkList chunks, byte[] name, byte[] data, int length)
         {
             PngChunk chunk = default(PngChunk);
@@ -124,18 +122,18 @@ namespace PngCodec
 
         private void AddControlParameters()
         {
-            parameters.A(new ImGearControlParameter(ResourceStrings.we(), 0));
-            parameters.A(new ImGearControlParameter(ResourceStrings.wF(), 0));
-            parameters.A(new ImGearControlParameter(ResourceStrings.wf(), 0));
-            parameters.A(new ImGearControlParameter(ResourceStrings.wG(), 6));
-            parameters.A(new ImGearControlParameter(ResourceStrings.wg(), true));
+            parameters.Add(new ImGearControlParameter(ResourceStrings.we(), 0));
+            parameters.Add(new ImGearControlParameter(ResourceStrings.wF(), 0));
+            parameters.Add(new ImGearControlParameter(ResourceStrings.wf(), 0));
+            parameters.Add(new ImGearControlParameter(ResourceStrings.wG(), 6));
+            parameters.Add(new ImGearControlParameter(ResourceStrings.wg(), true));
         }
 
         ///<summary>
         ///The method creates an "empty" ImGearPNGLoadOptions object filled with default values.
         ///<returns>ImGearPNGLoadOptions - PNG options structure</returns>
         /// </summary>
-        public override L CreateLoadState()
+        public override LoadParameters CreateLoadState()
         {
             PngLoadOptions options = new PngLoadOptions();
 
@@ -170,7 +168,7 @@ namespace PngCodec
             return false;
         }
 
-        public override int GetPageCount(BinaryStream stream, L options) {
+        public override int GetPageCount(BinaryStream stream, LoadParameters options) {
            return 1; 
         }
 
@@ -389,7 +387,7 @@ namespace PngCodec
             }
             return index;
         }
-        public override ImageDataBase ReadHeaderWithState(BinaryStream stream, int pageNumber, bool readMetadata, L options, MetadataHeadHolder holder, ImGearLoadOptions loadOptions) 
+        public override ImageDataBase ReadHeaderWithState(BinaryStream stream, int pageNumber, bool readMetadata, LoadParameters options, MetadataHeadHolder holder, ImGearLoadOptions loadOptions) 
         {
             var palette = new ImGearRGBQuad[256];
             var pngOptions = (PngLoadOptions)options;
@@ -427,7 +425,7 @@ namespace PngCodec
             return compression;
         }
 
-        public override ImageDataBase ReadHeader(BinaryStream stream, int pageNumber, bool readMetadata, L options)
+        public override ImageDataBase ReadHeader(BinaryStream stream, int pageNumber, bool readMetadata, LoadParameters options)
         {
             return ReadHeaderWithState(stream, pageNumber, readMetadata, options, null, null);
         }
@@ -517,21 +515,21 @@ namespace PngCodec
                             else if (chunkName == ResourceStrings.wJ()) { LoadPalette(ref state.Header, palette, data, length, crc); }
                             else if (chunkName == ResourceStrings.wH()) { state.RenderingIntent = state.RenderingIntent == 0 ? (int)position : state.RenderingIntent; dataFound = true; }
                             else if (chunkName == ResourceStrings.wh()) { done = true; }
-                            else if (chunkName == ResourceStrings.om()) { ReadTransparency(state, data, length); }
-                            else if (chunkName == ResourceStrings.oN()) { ReadGamma(stream, ref state, data, length); }
-                            else if (chunkName == ResourceStrings.on()) { ReadChromaticities(state, data, length); }
-                            else if (chunkName == ResourceStrings.oO()) { ReadSrgb(state, data, length); }
-                            else if (chunkName == ResourceStrings.oo()) { ReadIccProfileChunk(stream, dataOffset, ref state, data, length); }
-                            else if (chunkName == ResourceStrings.oP()) { ReadBackground(state, data, length); }
-                            else if (chunkName == ResourceStrings.op()) { ReadSignificantBits(state, data, length); }
-                            else if (chunkName == ResourceStrings.oQ()) { ReadSuggestedPalette(state, data, length); }
-                            else if (chunkName == ResourceStrings.oq()) { ReadHistogram(state, data, length); }
-                            else if (chunkName == ResourceStrings.oR()) { ReadTime(state, data, length); }
-                            else if (chunkName == ResourceStrings.@or()) { ReadPlainText(state, data, length); }
+                            else if (chunkName == ResourceStrings.om()) { ReadTransparencyChunk(state, data, length); }
+                            else if (chunkName == ResourceStrings.oN()) { ReadGammaChunk(stream, ref state, data, length); }
+                            else if (chunkName == ResourceStrings.on()) { ReadChromaticityChunk(state, data, length); }
+                            else if (chunkName == ResourceStrings.oO()) { ReadSrgbChunk(state, data, length); }
+                            else if (chunkName == ResourceStrings.oo()) { ReadIccpChunk(stream, dataOffset, ref state, data, length); }
+                            else if (chunkName == ResourceStrings.oP()) { ReadBackgroundChunk(state, data, length); }
+                            else if (chunkName == ResourceStrings.op()) { ReadSignificantBitsChunk(state, data, length); }
+                            else if (chunkName == ResourceStrings.oQ()) { ReadSuggestedPaletteChunk(state, data, length); }
+                            else if (chunkName == ResourceStrings.oq()) { ReadHistogramChunk(state, data, length); }
+                            else if (chunkName == ResourceStrings.oR()) { ReadTimeChunk(state, data, length); }
+                            else if (chunkName == ResourceStrings.@or()) { ReadPlainTextChunk(state, data, length); }
                             else if (chunkName == ResourceStrings.oS()) { ReadCompressedText(stream, dataOffset, ref state, data, length); }
                             else if (chunkName == ResourceStrings.os()) { ReadTextChunk(state, data); }
-                            else if (chunkName == ResourceStrings.oT()) { if (dataFound) { ImGearWarning.Raise(ImGearErrorCodes.INVALID_HEADER_FOR_FORMAT, ResourceStrings.wj()); } ReadPixelCalibration(state, data, length); }
-                            else if (chunkName == ResourceStrings.ot()) { if (dataFound) { ImGearWarning.Raise(ImGearErrorCodes.INVALID_HEADER_FOR_FORMAT, ResourceStrings.wK()); } ReadSubjectScale(state, data, length); }
+                            else if (chunkName == ResourceStrings.oT()) { if (dataFound) { ImGearWarning.Raise(ImGearErrorCodes.INVALID_HEADER_FOR_FORMAT, ResourceStrings.wj()); } ReadPhysicalCalibrationChunk(state, data, length); }
+                            else if (chunkName == ResourceStrings.ot()) { if (dataFound) { ImGearWarning.Raise(ImGearErrorCodes.INVALID_HEADER_FOR_FORMAT, ResourceStrings.wK()); } ReadPhysicalScaleChunk(state, data, length); }
                             else if (chunkName == ResourceStrings.oU()) { ReadInternationalText(state, data, length); }
                             else if (chunkName == ResourceStrings.ou()) { ReadFlagsChunk(state, data, length); }
                             else if (chunkName == ResourceStrings.oV()) { ReadPhysicalDimensions(state, data, length); }

@@ -32,7 +32,7 @@ namespace Annotations.Model
 
 		public override void Decode(Palettes.BinaryStream input, byte[] output, int offset, int count)
 		{
-			long num = input.Position;
+			long num = input.Position();
 			this.Reset();
 			int num2 = 0;
 			while (num2 < count)
@@ -40,13 +40,13 @@ namespace Annotations.Model
 				// A stream that returns -1 at end of data becomes header -1 here, so
 				// ShouldContinue is the only early stop.
 				sbyte b = (sbyte)input.ReadByte();
-				if (!this.ShouldContinue(b, input.Position - num))
+				if (!this.ShouldContinue(b, input.Position() - num))
 				{
 					break;
 				}
 				if (this.bitReversed)
 				{
-					b = (sbyte)BitReversal.A[(int)((byte)b)];
+					b = (sbyte)BitReversal.Table[(int)((byte)b)];
 				}
 				int num3;
 				// With runFlag 0, header bytes 0..127 take this branch: bytes are copied from the
@@ -64,7 +64,7 @@ namespace Annotations.Model
 					{
 						for (int i = 0; i < num3; i++)
 						{
-							output[offset + num2 + i] = BitReversal.A[(int)input.ReadByte()];
+							output[offset + num2 + i] = BitReversal.Table[(int)input.ReadByte()];
 						}
 					}
 					else
@@ -82,7 +82,7 @@ namespace Annotations.Model
 					byte b2 = input.ReadByte();
 					if (this.usesTable)
 					{
-						b2 = BitReversal.A[(int)b2];
+						b2 = BitReversal.Table[(int)b2];
 					}
 					ArrayCodec.FillByteRange(output, offset + num2, num3, b2);
 				}
