@@ -14,6 +14,7 @@ using System.ComponentModel;
 using System.IO;
 using System.Runtime.CompilerServices;
 using System.Text;
+using AccessFlags = Annotations.Attributes.AccessFlags;
 
 namespace HistoryActions
 {
@@ -29,7 +30,7 @@ namespace HistoryActions
     /// Field initializers run before either constructor body, so this is read before
     /// InitializeLicense in the parameterless constructor.
     /// </summary>
-    private bool licensed = ImageCodec.ForceOverwrite();
+    private bool licensed = ImageCodec.ForceOverwrite;
     private PropertyChangedEventHandler propertyChanged;
     private GroupChangedHandler attributeChanged;
     private ItemChangedHandler positionChanged;

@@ -3,6 +3,8 @@ using System.Runtime.Serialization;
 
 using ImageGear.Core;
 using ImageGear.Formats;
+using LangAltItem = A.LangAltItem;
+using StructureField = A.StructureField;
 
 namespace ImageGear.Formats.XMP
 {
@@ -260,7 +262,7 @@ namespace ImageGear.Formats.XMP
 
 		#region ImGearFormatMetadata overrides
 
-		internal override ImGearFormatMetadata Clone()
+		internal override ImGearFormatMetadata Duplicate()
 		{
 			// The tree is cloned, so the copy shares no nodes with this root.
 			return new ImGearXMPMetadataRoot(((ImGearMetadataNode)this.I).Clone() as ImGearMetadataTree);
@@ -486,7 +488,7 @@ namespace ImageGear.Formats.XMP
 			}
 		}
 
-		internal ImGearXMPLangAltItem[] ReadLangAlternative(string nsUri, string propertyName)
+		internal LangAltItem[] ReadLangAlternative(string nsUri, string propertyName)
 		{
 			ImGearMetadataTree node = FindProperty(nsUri, propertyName);
 
@@ -502,10 +504,10 @@ namespace ImageGear.Formats.XMP
 				return null;
 			}
 
-			// ImGearXMPLangAltItem is assigned through values[value].Lang without a new, so the
+			// LangAltItem is assigned through values[value].Key without a new, so the
 			// array elements are values. An item node with a missing leaf keeps that member at its
 			// default.
-			ImGearXMPLangAltItem[] values = new ImGearXMPLangAltItem[alternativeNode.Children.Count];
+			LangAltItem[] values = new LangAltItem[alternativeNode.Children.Count];
 
 			for (int value = 0; value < alternativeNode.Children.Count; ++value)
 			{
@@ -518,21 +520,21 @@ namespace ImageGear.Formats.XMP
 
 				if (langNode != null)
 				{
-					values[value].Lang = String.Copy(langNode.Data as String);
+					values[value].Key = String.Copy(langNode.Data as String);
 				}
 
 				ImGearMetadataLeaf valueNode = altItemNode.Children.GetLeaf(ImGearXMPTagIDs.PropertyItemAlternativeValueTag);
 
 				if (valueNode != null)
 				{
-					values[value].Value = String.Copy(valueNode.Data as String);
+					values[value].Text = String.Copy(valueNode.Data as String);
 				}
 			}
 
 			return values;
 		}
 
-		internal void WriteLangAlternative(string nsUri, string propertyName, ImGearXMPLangAltItem[] propertyValue)
+		internal void WriteLangAlternative(string nsUri, string propertyName, LangAltItem[] propertyValue)
 		{
 			String propertyQName = String.Format("{0}:{1}", nsUri, propertyName);
 
@@ -570,12 +572,12 @@ namespace ImageGear.Formats.XMP
 					itemPosition = alternativeNode.Children.Add(langAltItemNode);
 
 					ImGearMetadataLeaf valueNode = new ImGearMetadataLeaf(ImGearMetadataFormats.XMP, Convert.ToInt32(ImGearXMPTagIDs.PropertyItemAlternativeValueTag),
-						String.Copy(propertyValue[value].Value), ImGearNativeDataTypes.IG_DATA_STRING);
+						String.Copy(propertyValue[value].Text), ImGearNativeDataTypes.IG_DATA_STRING);
 
 					itemPosition = langAltItemNode.Children.Add(valueNode);
 
 					ImGearMetadataLeaf langNode = new ImGearMetadataLeaf(ImGearMetadataFormats.XMP, Convert.ToInt32(ImGearXMPTagIDs.PropertyItemValueTag),
-						String.Copy(propertyValue[value].Lang), ImGearNativeDataTypes.IG_DATA_STRING);
+						String.Copy(propertyValue[value].Key), ImGearNativeDataTypes.IG_DATA_STRING);
 
 					itemPosition = langAltItemNode.Children.Add(langNode);
 				}
@@ -610,14 +612,14 @@ namespace ImageGear.Formats.XMP
 			WriteSequence(nsUri, sequenceTag, propertyName, propertyValue);
 		}
 
-		internal ImGearXMPLangAltItem[] ReadPrefixedLangAlternative(string nsPrefix, string propertyName)
+		internal LangAltItem[] ReadPrefixedLangAlternative(string nsPrefix, string propertyName)
 		{
 			string nsUri = this.DefaultNamespaceUri(nsPrefix);
 
 			return ReadLangAlternative(nsUri, propertyName);
 		}
 
-		internal void WritePrefixedLangAlternative(string nsPrefix, string propertyName, ImGearXMPLangAltItem[] propertyValue)
+		internal void WritePrefixedLangAlternative(string nsPrefix, string propertyName, LangAltItem[] propertyValue)
 		{
 			string nsUri = this.DefaultNamespaceUri(nsPrefix);
 
@@ -630,7 +632,7 @@ namespace ImageGear.Formats.XMP
 		
 		internal ImGearXMPInteger ReadInteger(string propertyName)
 		{
-			return ImGearXMPInteger.CreateFrom(ReadPrefixedString(Prefix, propertyName));
+			return ImGearXMPInteger.Create(ReadPrefixedString(Prefix, propertyName));
 		}
 		
 		internal void WriteInteger(string propertyName, ImGearXMPInteger propertyValue)
@@ -640,10 +642,30 @@ namespace ImageGear.Formats.XMP
 			WritePrefixedString(Prefix, propertyName, value);
 		}
 
+		// The reads and writes below under the names the schema classes call them by.
+		internal ImGearXMPString GetString(string propertyName) { return ReadText(propertyName); }
+		internal void SetString(string propertyName, ImGearXMPString propertyValue) { WriteText(propertyName, propertyValue); }
+		internal ImGearXMPString _GetString(string propertyName) { return ReadText(propertyName); }
+		internal void _SetString(string propertyName, ImGearXMPString propertyValue) { WriteText(propertyName, propertyValue); }
+		internal ImGearXMPString GetValueExpl(string propertyName) { return ReadText(propertyName); }
+		internal void SetValueExpl(string propertyName, ImGearXMPString propertyValue) { WriteText(propertyName, propertyValue); }
+		internal ImGearXMPString IB(string propertyName) { return ReadText(propertyName); }
+		internal void JB(string propertyName, ImGearXMPString propertyValue) { WriteText(propertyName, propertyValue); }
+		internal ImGearXMPRational GetRational(string propertyName) { return ReadRational(propertyName); }
+		internal void SetRational(string propertyName, ImGearXMPRational propertyValue) { WriteRational(propertyName, propertyValue); }
+		internal ImGearXMPDate GetDate(string propertyName) { return ReadDate(propertyName); }
+		internal void SetDate(string propertyName, ImGearXMPDate propertyValue) { WriteDate(propertyName, propertyValue); }
+		internal ImGearXMPDate _GetDate(string propertyName) { return ReadDate(propertyName); }
+		internal void _SetDate(string propertyName, ImGearXMPDate propertyValue) { WriteDate(propertyName, propertyValue); }
+		internal ImGearXMPEnum<T> GetEnum<T>(string propertyName) where T : struct, IComparable, IFormattable, IConvertible { return ReadEnum<T>(propertyName); }
+		internal void SetEnum<T>(string propertyName, ImGearXMPEnum<T> propertyValue) where T : struct, IComparable, IFormattable, IConvertible { WriteEnum<T>(propertyName, propertyValue); }
+		internal ImGearXMPEnum<T> GetValueEnum<T>(string propertyName) where T : struct, IComparable, IFormattable, IConvertible { return ReadEnum<T>(propertyName); }
+		internal void SetValueEnum<T>(string propertyName, ImGearXMPEnum<T> propertyValue) where T : struct, IComparable, IFormattable, IConvertible { WriteEnum<T>(propertyName, propertyValue); }
+
 		internal ImGearXMPEnum<T> ReadEnum<T>(string propertyName)
 			where T: struct, IComparable, IFormattable, IConvertible
 		{
-			return ImGearXMPEnum<T>.CreateFrom(ReadPrefixedString(Prefix, propertyName));
+			return ImGearXMPEnum<T>.Create(ReadPrefixedString(Prefix, propertyName));
 		}
 		
 		internal void WriteEnum<T>(string propertyName, ImGearXMPEnum<T> propertyValue)
@@ -658,7 +680,7 @@ namespace ImageGear.Formats.XMP
 
 		internal ImGearXMPBoolean ReadBoolean(string propertyName)
 		{
-			return ImGearXMPBoolean.CreateFrom(ReadPrefixedString(Prefix, propertyName));
+			return ImGearXMPBoolean.Create(ReadPrefixedString(Prefix, propertyName));
 		}
 		
 		internal void WriteBoolean(string propertyName, ImGearXMPBoolean propertyValue)
@@ -670,7 +692,7 @@ namespace ImageGear.Formats.XMP
 
 		internal ImGearXMPReal ReadReal(string propertyName)
 		{
-			return ImGearXMPReal.CreateFrom(ReadPrefixedString(Prefix, propertyName));
+			return ImGearXMPReal.Create(ReadPrefixedString(Prefix, propertyName));
 		}
 		
 		internal void WriteReal(string propertyName, ImGearXMPReal propertyValue)
@@ -682,7 +704,7 @@ namespace ImageGear.Formats.XMP
 		
 		internal ImGearXMPDate ReadDate(string propertyName)
 		{
-			return ImGearXMPDate.CreateFrom(ReadPrefixedString(Prefix, propertyName));
+			return ImGearXMPDate.Create(ReadPrefixedString(Prefix, propertyName));
 		}
 		
 		internal void WriteDate(string propertyName, ImGearXMPDate propertyValue)
@@ -694,7 +716,7 @@ namespace ImageGear.Formats.XMP
 
 		internal ImGearXMPRational ReadRational(string propertyName)
 		{
-			return ImGearXMPRational.CreateFrom(ReadPrefixedString(Prefix, propertyName));
+			return ImGearXMPRational.FromString(ReadPrefixedString(Prefix, propertyName));
 		}
 		
 		internal void WriteRational(string propertyName, ImGearXMPRational propertyValue)
@@ -706,7 +728,7 @@ namespace ImageGear.Formats.XMP
 
 		internal ImGearXMPString ReadText(string propertyName)
 		{
-			return ImGearXMPString.CreateFrom(ReadPrefixedString(Prefix, propertyName));
+			return ImGearXMPString.Create(ReadPrefixedString(Prefix, propertyName));
 		}
 		
 		internal void WriteText(string propertyName, ImGearXMPString propertyValue)
@@ -732,7 +754,7 @@ namespace ImageGear.Formats.XMP
 				unitsPrefix = "http://ns.adobe.com/xap/1.0/sType/Dimensions#";
 			}
 
-			ImGearXMPStructureItem[] structureItems = ReadStructure(dimensionsNsUri, propertyName, unitsPrefix);
+			StructureField[] structureItems = ReadStructure(dimensionsNsUri, propertyName, unitsPrefix);
 
 			if (structureItems != null)
 			{
@@ -744,7 +766,7 @@ namespace ImageGear.Formats.XMP
 		
 		internal void WriteDimensions(string propertyName, ImGearXMPDimensions propertyValue)
 		{
-			ImGearXMPStructureItem[] structureItems = (propertyValue == null) ? null : propertyValue.GetAsItemArray();
+			StructureField[] structureItems = (propertyValue == null) ? null : propertyValue.GetFields();
 
 			string dimensionsNsUri = this.DefaultNamespaceUri(Prefix);
 
@@ -773,7 +795,7 @@ namespace ImageGear.Formats.XMP
 		
 		internal void WriteTextBag(string propertyName, ImGearXMPBag<ImGearXMPString> propertyValue)
 		{
-			String[] value = (propertyValue == null) ? null : propertyValue.GetAsItemArray();
+			String[] value = (propertyValue == null) ? null : propertyValue.ToStringArray();
 
 			WritePrefixedSequence(Prefix, propertyName, ImGearXMPTagIDs.PropertyItemOrderlessTag, value);
 		}
@@ -809,7 +831,7 @@ namespace ImageGear.Formats.XMP
 		
 		internal void WriteTextSeq(string propertyName, ImGearXMPSeq<ImGearXMPString> propertyValue)
 		{
-			String[] value = (propertyValue == null) ? null : propertyValue.GetAsItemArray();
+			String[] value = (propertyValue == null) ? null : propertyValue.ToStringArray();
 
 			WritePrefixedSequence(Prefix, propertyName, ImGearXMPTagIDs.PropertyItemOrderedTag, value);
 		}
@@ -827,7 +849,7 @@ namespace ImageGear.Formats.XMP
 		
 		internal void WriteIntegerSeq(string propertyName, ImGearXMPSeq<ImGearXMPInteger> propertyValue)
 		{
-			String[] value = (propertyValue == null) ? null : propertyValue.GetAsItemArray();
+			String[] value = (propertyValue == null) ? null : propertyValue.ToStringArray();
 
 			WritePrefixedSequence(Prefix, propertyName, ImGearXMPTagIDs.PropertyItemOrderedTag, value);
 		}
@@ -845,7 +867,7 @@ namespace ImageGear.Formats.XMP
 		
 		internal void WriteRationalSeq(string propertyName, ImGearXMPSeq<ImGearXMPRational> propertyValue)
 		{
-			String[] value = (propertyValue == null) ? null : propertyValue.GetAsItemArray();
+			String[] value = (propertyValue == null) ? null : propertyValue.ToStringArray();
 
 			WritePrefixedSequence(Prefix, propertyName, ImGearXMPTagIDs.PropertyItemOrderedTag, value);
 		}
@@ -863,14 +885,14 @@ namespace ImageGear.Formats.XMP
 		
 		internal void WriteTextAlt(string propertyName, ImGearXMPAlt<ImGearXMPString> propertyValue)
 		{
-			String[] value = (propertyValue == null) ? null : propertyValue.GetAsItemArray();
+			String[] value = (propertyValue == null) ? null : propertyValue.ToStringArray();
 
 			WritePrefixedSequence(Prefix, propertyName, ImGearXMPTagIDs.PropertyItemAlternativeTag, value);
 		}
 
 		internal ImGearXMPLangAlt ReadAltLang(string propertyName)
 		{
-			ImGearXMPLangAltItem[] values = ReadPrefixedLangAlternative(Prefix, propertyName);
+			LangAltItem[] values = ReadPrefixedLangAlternative(Prefix, propertyName);
 
 			if (values != null)
 			{
@@ -881,7 +903,7 @@ namespace ImageGear.Formats.XMP
 		
 		internal void WriteAltLang(string propertyName, ImGearXMPLangAlt propertyValue)
 		{
-			ImGearXMPLangAltItem[] value = (propertyValue == null) ? null : propertyValue.GetAsItemArray();
+			LangAltItem[] value = (propertyValue == null) ? null : propertyValue.GetItems();
 
 			WritePrefixedLangAlternative(Prefix, propertyName, value);
 		}
@@ -958,9 +980,9 @@ namespace ImageGear.Formats.XMP
 		{
 			T propertyItem = new T();
 
-			ImGearXMPStructureItem[] structureItems = ReadStructureFields(structureNode, structureNsUri);
+			StructureField[] structureItems = ReadStructureFields(structureNode, structureNsUri);
 
-			propertyItem.SetAsItemArray(structureItems);
+			propertyItem.AssignFields(structureItems);
 			
 			return propertyItem;
 		}
@@ -1016,7 +1038,7 @@ namespace ImageGear.Formats.XMP
 
 					itemPosition = arrayNode.Children.Add(arrayItemNode);
 
-					ImGearXMPStructureItem[] structureItems = propertyValue[index].GetAsItemArray();
+					StructureField[] structureItems = propertyValue[index].GetFields();
 
 					WriteStructure(arrayItemNode, structureNsUri, structureNsPrefix, structureItems);
 				}
@@ -1057,7 +1079,7 @@ namespace ImageGear.Formats.XMP
 		}
 
 
-		internal ImGearXMPStructureItem[] ReadStructure(string nsUri, string propertyName, string structureNsUri)
+		internal StructureField[] ReadStructure(string nsUri, string propertyName, string structureNsUri)
 		{
 			ImGearMetadataTree node = FindProperty(nsUri, propertyName);
 
@@ -1081,9 +1103,9 @@ namespace ImageGear.Formats.XMP
 		/// slots. A child that is not a tree, has a name outside structureNsUri, or has no value
 		/// leaf leaves its slot null, so callers must expect null entries.
 		/// </summary>
-		internal ImGearXMPStructureItem[] ReadStructureFields(ImGearMetadataTree structureNode, String structureNsUri)
+		internal StructureField[] ReadStructureFields(ImGearMetadataTree structureNode, String structureNsUri)
 		{
-			ImGearXMPStructureItem[] fields = new ImGearXMPStructureItem[structureNode.Children.Count];
+			StructureField[] fields = new StructureField[structureNode.Children.Count];
 
 			for (int index = 0; index < structureNode.Children.Count; ++index)
 			{
@@ -1104,7 +1126,7 @@ namespace ImageGear.Formats.XMP
 
 						if (valueNode != null)
 						{
-							fields[index] = new ImGearXMPStructureItem(name, valueNode.Data as String);
+							fields[index] = new StructureField(name, valueNode.Data as String);
 						}
 					}
 				}
@@ -1114,7 +1136,7 @@ namespace ImageGear.Formats.XMP
 		}
 
 		internal void WriteStructure(string nsUri, string propertyName, 
-			string structureNsUri, string structureNsPrefix, ImGearXMPStructureItem[] structureFields)
+			string structureNsUri, string structureNsPrefix, StructureField[] structureFields)
 		{
 			String propertyQName = String.Format("{0}:{1}", nsUri, propertyName);
 
@@ -1139,7 +1161,7 @@ namespace ImageGear.Formats.XMP
 		}
 
 		internal void WriteStructure(
-			ImGearMetadataTree propertyNode, string structureNsUri, string structureNsPrefix, ImGearXMPStructureItem[] structureFields)
+			ImGearMetadataTree propertyNode, string structureNsUri, string structureNsPrefix, StructureField[] structureFields)
 		{
 			// Ensure the namespace
 			ImGearMetadataTreeExtension.SetDefaultNamespaceUri(propertyNode, structureNsUri, structureNsPrefix);
@@ -1160,7 +1182,7 @@ namespace ImageGear.Formats.XMP
 				{
 					// Each field name is qualified as "uri:name". ReadStructureFields relies on
 					// this exact form to strip the URI and the colon.
-					String structureFieldQName = String.Format("{0}:{1}", structureNsUri, structureFields[index].Name);
+					String structureFieldQName = String.Format("{0}:{1}", structureNsUri, structureFields[index].Property);
 
 					ImGearMetadataTree fieldNode = new ImGearMetadataTree(
 						ImGearMetadataFormats.XMP, Convert.ToInt32(ImGearXMPTagIDs.PropertyItemTag), structureFieldQName);
