@@ -34,7 +34,7 @@ namespace ImageGear.ART
         /// filled ellipse takes the color as fill, a hollow one takes it as border, and any other
         /// type sets bounds only.
         /// </summary>
-        internal ImGearARTEllipse(ImGearPageInfo ellipse)
+        internal ImGearARTEllipse(ImGearARTMarkInfo ellipse)
             : base(ImGearARTMarkType.ELLIPSE)
         {
 
@@ -146,9 +146,9 @@ namespace ImageGear.ART
                 {
                     int nOld = this.X;
                     m_EllipseXML.Bounds.X = value;
-                    // Internal data is optional; when it is not IXMLUserData, the value still
+                    // Internal data is optional; when it is not A.IEllipseMarkChangeTracker, the value still
                     // changes and the event still fires, but no dirty flag is recorded.
-                    IXMLUserData xmlUserData = m_EllipseXML.Mark.InternalData as IXMLUserData;
+                    A.IEllipseMarkChangeTracker xmlUserData = m_EllipseXML.Mark.InternalData as A.IEllipseMarkChangeTracker;
                     if (xmlUserData != null)
                     {
                         xmlUserData.IsPositionChanged = true;
@@ -177,7 +177,7 @@ namespace ImageGear.ART
                 {
                     int nOld = this.Y;
                     m_EllipseXML.Bounds.Y = value;
-                    IXMLUserData xmlUserData = m_EllipseXML.Mark.InternalData as IXMLUserData;
+                    A.IEllipseMarkChangeTracker xmlUserData = m_EllipseXML.Mark.InternalData as A.IEllipseMarkChangeTracker;
                     if (xmlUserData != null)
                     {
                         xmlUserData.IsPositionChanged = true;
@@ -204,7 +204,7 @@ namespace ImageGear.ART
                 {
                     int nOld = this.Width;
                     m_EllipseXML.Bounds.Width = value;
-                    IXMLUserData xmlUserData = m_EllipseXML.Mark.InternalData as IXMLUserData;
+                    A.IEllipseMarkChangeTracker xmlUserData = m_EllipseXML.Mark.InternalData as A.IEllipseMarkChangeTracker;
                     if (xmlUserData != null)
                     {
                         xmlUserData.IsSizeChanged = true;
@@ -232,7 +232,7 @@ namespace ImageGear.ART
                 {
                     int nOld = this.Height;
                     m_EllipseXML.Bounds.Height = value;
-                    IXMLUserData xmlUserData = m_EllipseXML.Mark.InternalData as IXMLUserData;
+                    A.IEllipseMarkChangeTracker xmlUserData = m_EllipseXML.Mark.InternalData as A.IEllipseMarkChangeTracker;
                     if (xmlUserData != null)
                     {
                         xmlUserData.IsSizeChanged = true;
@@ -261,7 +261,7 @@ namespace ImageGear.ART
                 {
                     bool nOld = this.Visible;
                     m_EllipseXML.Mark.Visible = value;
-                    IXMLUserData xmlUserData = m_EllipseXML.Mark.InternalData as IXMLUserData;
+                    A.IEllipseMarkChangeTracker xmlUserData = m_EllipseXML.Mark.InternalData as A.IEllipseMarkChangeTracker;
                     if (xmlUserData != null)
                     {
                         xmlUserData.IsVisibilityChanged = true;
@@ -352,7 +352,7 @@ namespace ImageGear.ART
                 {
                     IImGearRGBQuad nOld = this.FillColor;
                     m_EllipseXML.FillColor = rgb;
-                    IXMLUserData xmlUserData = m_EllipseXML.Mark.InternalData as IXMLUserData;
+                    A.IEllipseMarkChangeTracker xmlUserData = m_EllipseXML.Mark.InternalData as A.IEllipseMarkChangeTracker;
                     if (xmlUserData != null)
                     {
                         xmlUserData.IsFillColorChanged = true;
@@ -394,7 +394,7 @@ namespace ImageGear.ART
                     {
                         ImGearARTBorder nOld = this.Border;
                         m_EllipseXML.Border = value.m_border;
-                        IXMLUserData xmlUserData = m_EllipseXML.Mark.InternalData as IXMLUserData;
+                        A.IEllipseMarkChangeTracker xmlUserData = m_EllipseXML.Mark.InternalData as A.IEllipseMarkChangeTracker;
                         if (xmlUserData != null)
                         {
                             xmlUserData.IsBorderChanged = true;
@@ -409,7 +409,7 @@ namespace ImageGear.ART
                     {
                         ImGearARTBorder nOld = this.Border;
                         m_EllipseXML.Border = null;
-                        IXMLUserData xmlUserData = m_EllipseXML.Mark.InternalData as IXMLUserData;
+                        A.IEllipseMarkChangeTracker xmlUserData = m_EllipseXML.Mark.InternalData as A.IEllipseMarkChangeTracker;
                         if (xmlUserData != null)
                         {
                             xmlUserData.IsBorderChanged = true;
@@ -426,7 +426,7 @@ namespace ImageGear.ART
             // old wrappers cannot mark this ellipse dirty.
             if (((ImGearARTBorder)sender).m_border == m_EllipseXML.Border)
             {
-                IXMLUserData xmlUserData = m_EllipseXML.Mark.InternalData as IXMLUserData;
+                A.IEllipseMarkChangeTracker xmlUserData = m_EllipseXML.Mark.InternalData as A.IEllipseMarkChangeTracker;
                 if (xmlUserData != null)
                 {
                     xmlUserData.IsBorderChanged = true;
@@ -439,7 +439,7 @@ namespace ImageGear.ART
         {
             if (((ImGearARTBorder)sender).m_border == m_EllipseXML.Border)
             {
-                IXMLUserData xmlUserData = m_EllipseXML.Mark.InternalData as IXMLUserData;
+                A.IEllipseMarkChangeTracker xmlUserData = m_EllipseXML.Mark.InternalData as A.IEllipseMarkChangeTracker;
                 if (xmlUserData != null)
                 {
                     xmlUserData.IsBorderChanged = true;
@@ -468,7 +468,7 @@ namespace ImageGear.ART
                     int oldValue = this.Opacity;
                     m_EllipseXML.Opacity = value;
 
-                    IXMLUserData xmlUserData = m_EllipseXML.Mark.InternalData as IXMLUserData;
+                    A.IEllipseMarkChangeTracker xmlUserData = m_EllipseXML.Mark.InternalData as A.IEllipseMarkChangeTracker;
                     if (xmlUserData != null)
                     {
                         xmlUserData.IsOpacityChanged = true;
@@ -483,7 +483,7 @@ namespace ImageGear.ART
         /// Writes legacy page info. The fill color is written after the border color, so a mark
         /// with both sends the fill color.
         /// </summary>
-        internal override void PrepareToSend(ImGearPageInfo pageInfo)
+        internal override void WriteToXml(ImGearARTMarkInfo pageInfo)
         {
             pageInfo.Bounds = ImGearARTUtilities.ConvertFromImGearARTPublicRectangle(m_EllipseXML.Bounds);
             if (this.Border != null)
@@ -516,12 +516,12 @@ namespace ImageGear.ART
             return m_EllipseXML;
         }
 
-        internal override object GetImGearARTMarkXML()
+        internal override object GetState()
         {
             return GetImGearARTEllipseXML();
         }
 
-        internal override void DoRender(ImageGear.Display.ImGearPageDisplayHandler handler,
+        internal override void Draw(ImGearARTRenderingArgs handler,
             System.Drawing.Graphics graphics)
         {
             System.Drawing.Point offset = new System.Drawing.Point();
@@ -656,8 +656,8 @@ namespace ImageGear.ART
             return rect;
         }
 
-        internal override void DoRender(ISimpleAnnotator simpleAnnotator,
-            ImGearDisplayConversionInfo conversionInfo, ImGearARTAnnotatorWrapper wrapper)
+        internal override void Draw(ImGearARTMarkRenderer simpleAnnotator,
+            ImGearARTMarkRenderState conversionInfo, ImGearARTDrawingSurface wrapper)
         {
             if (simpleAnnotator != null)
             {
@@ -666,7 +666,7 @@ namespace ImageGear.ART
         }
 
         internal override ImGearARTMarkHitTest HitTest(ImGearDoublePoint point,
-            ImGearDisplayConversionInfo conversionInfo, ImGearARTAnnotatorWrapper wrapper, bool isSelected)
+            ImGearARTMarkRenderState conversionInfo, ImGearARTDrawingSurface wrapper, bool isSelected)
         {
             // With no static annotator set, every point reports OUTSIDE.
             if (ImGearARTPage.Annotator != null)
@@ -675,7 +675,7 @@ namespace ImageGear.ART
             return ImGearARTMarkHitTest.OUTSIDE;
         }
 
-        internal override void SetMarkType(ImGearARTMarkType type)
+        internal override void VersionInitialize(ImGearARTMarkType type)
         {
             m_EllipseXML.Mark.Type = (int)type;
         }
@@ -781,7 +781,7 @@ namespace ImageGear.ART
             return p.GetBounds();
         }
 
-        internal override void SaveChangesToXML()
+        internal override void ResetState()
         {
             if (m_EllipseXML != null && m_EllipseXML.Mark != null)
             {
@@ -791,7 +791,7 @@ namespace ImageGear.ART
             }
         }
 
-        internal override void UpdateEventHandlers(ImGearARTWrapper annotatorWrapper)
+        internal override void ApplyState(ImGearARTMarkStateData annotatorWrapper)
         {
             // Clears the cached annotator; handlers are restored only when saved data exists.
             m_annotator = null;

@@ -17,7 +17,7 @@ namespace ImageGear.ART
         internal ImGearARTPolygon mPolygon = null;
 
 		//====================================================================
-		internal ImGearARTFilledPolygon(ImGearARTAppearance appearance)
+		internal ImGearARTFilledPolygon(ImGearARTMarkInfo appearance)
 		{
 			// Internal constructor used when a mark is rebuilt from an appearance.
 			mPolygon = new ImGearARTPolygon(appearance);
@@ -159,7 +159,7 @@ namespace ImageGear.ART
             mPolygon.SetPoint(index,point);
 
             // This event fires even when the new point equals the old one.
-            OnPointChanged(new ImGearARTMarkPointChangedEventArgs(index,oldPoint,point,this));
+            OnPointChanged(new ImGearARTPointEventArgs(index,oldPoint,point,this));
         }
 
         //====================================================================
@@ -194,7 +194,7 @@ namespace ImageGear.ART
 
             mPolygon.RemovePoints(index,count);
 
-            OnPointsRemoved(new ImGearARTMarkPointsRemovedEventArgs(index,removedPoints,this));
+            OnPointsRemoved(new ImGearARTPointsRemovedEventArgs(index,removedPoints,this));
         }
 
         //====================================================================
@@ -261,25 +261,25 @@ namespace ImageGear.ART
         }
 
         //====================================================================
-        internal override void ReapplyAppearance(ImGearARTAppearance appearance)
+        internal override void WriteToXml(ImGearARTMarkInfo appearance)
         {
-			mPolygon.ReapplyAppearance(appearance);
+			mPolygon.WriteToXml(appearance);
         }
 
         //====================================================================
-        internal override Object GetMarkRepresentationInternal()
+        internal override Object GetState()
         {
-            return mPolygon.GetMarkRepresentationInternal();
+            return mPolygon.GetState();
         }
 
         //====================================================================
-        internal override void DrawInternal(ImGearPageDrawInfo pageDrawInfo, Graphics graphics)
+        internal override void Draw(ImGearARTRenderingArgs pageDrawInfo, Graphics graphics)
         {
-            mPolygon.DrawInternal(pageDrawInfo, graphics);
+            mPolygon.Draw(pageDrawInfo, graphics);
         }
 
         //====================================================================
-		internal override void ReapplyShortcutInformation(ImGearARTMarkType oldType)
+		internal override void VersionInitialize(ImGearARTMarkType oldType)
 		{
 			//Nothing to do for polygon
 		}
@@ -340,15 +340,15 @@ namespace ImageGear.ART
         }
 
         //====================================================================
-        internal override void PrepareForSaveInternal()
+        internal override void ResetState()
         {
-            mPolygon.PrepareForSaveInternal();
+            mPolygon.ResetState();
         }
 
         //====================================================================
-        internal override void ReconstructInternal(ImGearARTMarkCollection markCollection)
+        internal override void ApplyState(ImGearARTMarkStateData markCollection)
         {
-            mPolygon.ReconstructInternal(markCollection);
+            mPolygon.ApplyState(markCollection);
         }
 
     }

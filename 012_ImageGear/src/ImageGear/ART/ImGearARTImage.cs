@@ -282,7 +282,7 @@ namespace ImageGear.ART
                 {
                     int oldValue = X;
                     m_artXML.Bounds.X = value;
-                    ART_OBJECT_DATA data = m_artXML.Mark.InternalData as ART_OBJECT_DATA;
+                    A.IImageMarkChangeTracker data = m_artXML.Mark.InternalData as A.IImageMarkChangeTracker;
                     if (data != null)
                     {
                         data.IsPositionChanged = true;
@@ -307,7 +307,7 @@ namespace ImageGear.ART
                 {
                     int oldValue = Y;
                     m_artXML.Bounds.Y = value;
-                    ART_OBJECT_DATA data = m_artXML.Mark.InternalData as ART_OBJECT_DATA;
+                    A.IImageMarkChangeTracker data = m_artXML.Mark.InternalData as A.IImageMarkChangeTracker;
                     if (data != null)
                     {
                         data.IsPositionChanged = true;
@@ -332,7 +332,7 @@ namespace ImageGear.ART
                 {
                     int oldValue = Width;
                     m_artXML.Bounds.Width = value;
-                    ART_OBJECT_DATA data = m_artXML.Mark.InternalData as ART_OBJECT_DATA;
+                    A.IImageMarkChangeTracker data = m_artXML.Mark.InternalData as A.IImageMarkChangeTracker;
                     if (data != null)
                     {
                         data.IsSizeChanged = true;
@@ -357,7 +357,7 @@ namespace ImageGear.ART
                 {
                     int oldValue = Height;
                     m_artXML.Bounds.Height = value;
-                    ART_OBJECT_DATA data = m_artXML.Mark.InternalData as ART_OBJECT_DATA;
+                    A.IImageMarkChangeTracker data = m_artXML.Mark.InternalData as A.IImageMarkChangeTracker;
                     if (data != null)
                     {
                         data.IsSizeChanged = true;
@@ -385,7 +385,7 @@ namespace ImageGear.ART
                 {
                     bool oldValue = Visible;
                     m_artXML.Mark.Visible = value;
-                    ART_OBJECT_DATA data = m_artXML.Mark.InternalData as ART_OBJECT_DATA;
+                    A.IImageMarkChangeTracker data = m_artXML.Mark.InternalData as A.IImageMarkChangeTracker;
                     if (data != null)
                     {
                         data.IsVisibilityChanged = true;
@@ -446,7 +446,7 @@ namespace ImageGear.ART
                     m_pageDisplay.Page = value;
                     SetPageDisplayProperties();
 
-                    ART_OBJECT_DATA data = m_artXML.Mark.InternalData as ART_OBJECT_DATA;
+                    A.IImageMarkChangeTracker data = m_artXML.Mark.InternalData as A.IImageMarkChangeTracker;
                     if (data != null)
                     {
                         data.IsContentChanged = true;
@@ -507,7 +507,7 @@ namespace ImageGear.ART
                     }
                     if (fileNameChanged)
                     {
-                        ART_OBJECT_DATA data = m_artXML.Mark.InternalData as ART_OBJECT_DATA;
+                        A.IImageMarkChangeTracker data = m_artXML.Mark.InternalData as A.IImageMarkChangeTracker;
                         if (data != null)
                         {
                             data.IsContentChanged = true;
@@ -541,7 +541,7 @@ namespace ImageGear.ART
                 {
                     ImGearOrientationModes oldValue = Orientation;
                     m_artXML.Orientation = (int)value;
-                    ART_OBJECT_DATA data = m_artXML.Mark.InternalData as ART_OBJECT_DATA;
+                    A.IImageMarkChangeTracker data = m_artXML.Mark.InternalData as A.IImageMarkChangeTracker;
                     if (data != null)
                     {
                         data.IsOrientationChanged = true;
@@ -571,7 +571,7 @@ namespace ImageGear.ART
                 {
                     ImGearFitModes oldValue = FitMode;
                     m_artXML.FitMode = (int)value;
-                    ART_OBJECT_DATA data = m_artXML.Mark.InternalData as ART_OBJECT_DATA;
+                    A.IImageMarkChangeTracker data = m_artXML.Mark.InternalData as A.IImageMarkChangeTracker;
                     if (data != null)
                     {
                         data.IsFitModeChanged = true;
@@ -601,7 +601,7 @@ namespace ImageGear.ART
                 {
                     ImGearAlignmentHModes oldValue = AlignmentH;
                     m_artXML.AlignmentH = (int)value;
-                    ART_OBJECT_DATA data = m_artXML.Mark.InternalData as ART_OBJECT_DATA;
+                    A.IImageMarkChangeTracker data = m_artXML.Mark.InternalData as A.IImageMarkChangeTracker;
                     if (data != null)
                     {
                         data.IsAlignmentChanged = true;
@@ -631,7 +631,7 @@ namespace ImageGear.ART
                 {
                     ImGearAlignmentVModes oldValue = AlignmentV;
                     m_artXML.AlignmentV = (int)value;
-                    ART_OBJECT_DATA data = m_artXML.Mark.InternalData as ART_OBJECT_DATA;
+                    A.IImageMarkChangeTracker data = m_artXML.Mark.InternalData as A.IImageMarkChangeTracker;
                     if (data != null)
                     {
                         data.IsAlignmentChanged = true;
@@ -661,7 +661,7 @@ namespace ImageGear.ART
                 {
                     double oldValue = AspectRatio;
                     m_artXML.AspectRatio = value;
-                    ART_OBJECT_DATA data = m_artXML.Mark.InternalData as ART_OBJECT_DATA;
+                    A.IImageMarkChangeTracker data = m_artXML.Mark.InternalData as A.IImageMarkChangeTracker;
                     if (data != null)
                     {
                         data.IsAspectRatioChanged = true;
@@ -699,7 +699,7 @@ namespace ImageGear.ART
                     {
                         ImGearARTBorder oldValue = Border;
                         m_artXML.Border = value.ESBorderXML;
-                        ART_OBJECT_DATA data = m_artXML.Mark.InternalData as ART_OBJECT_DATA;
+                        A.IImageMarkChangeTracker data = m_artXML.Mark.InternalData as A.IImageMarkChangeTracker;
                         if (data != null)
                         {
                             data.IsBorderChanged = true;
@@ -711,7 +711,7 @@ namespace ImageGear.ART
                 {
                     ImGearARTBorder oldValue = Border;
                     m_artXML.Border = null;
-                    ART_OBJECT_DATA data = m_artXML.Mark.InternalData as ART_OBJECT_DATA;
+                    A.IImageMarkChangeTracker data = m_artXML.Mark.InternalData as A.IImageMarkChangeTracker;
                     if (data != null)
                     {
                         data.IsBorderChanged = true;
@@ -901,7 +901,7 @@ namespace ImageGear.ART
 		///////////////////////////////////////////////////////////////////////
 
         // Store bounds and orientation settings to the record
-        internal override void SaveToRecord(IART.ARTImageRecord imageRecord)
+        internal override void WriteToXml(ImGearARTMarkInfo imageRecord)
         {
             imageRecord.Bounds = ARTXmlConverter.ToRectangle(m_artXML.Bounds);
             IART.ARTImageOrientation orientationCfg = new IART.ARTImageOrientation();
@@ -947,7 +947,7 @@ namespace ImageGear.ART
             return m_artXML;
         }
 
-        internal override object GetXMLObject()
+        internal override object GetState()
         {
             return GetImageXML();
         }
@@ -1033,7 +1033,7 @@ namespace ImageGear.ART
 		///////////////////////////////////////////////////////////////////////
 
         // Implement the OnPaint method.
-        internal override void OnPaint(ImGearARTRenderParam artRenderParam, Graphics graph)
+        internal override void Draw(ImGearARTRenderingArgs artRenderParam, Graphics graph)
         {
             Rectangle artImageRectangle = artRenderParam.DocViewerConvOut.GetArtBmpRectOnDevice(Bounds);
 
@@ -1156,7 +1156,7 @@ namespace ImageGear.ART
             }
         }
 
-        internal override void OnDoubleBuffPaint(ImGearARTDisplay artDisplay, ImGearARTRenderParam artRenderParam, ImGearPaintDC paintDC)
+        internal override void Draw(ImGearARTMarkRenderer artDisplay, ImGearARTMarkRenderState artRenderParam, ImGearARTDrawingSurface paintDC)
         {
             if (artDisplay != null)
             {
@@ -1166,7 +1166,7 @@ namespace ImageGear.ART
 
         // Implement the HitTest method
         // This function calculates if a point is in the image mark based on current rectangle.
-        internal override ImGearARTMarkHitTest OnHitTest(ImGearPoint viewerPoint, ImGearARTRenderParam artRenderParam, bool bFast)
+        internal override ImGearARTMarkHitTest HitTest(ImGearPoint viewerPoint, ImGearARTRenderingArgs artRenderParam, bool bFast)
         {
             // Convert the coordinates
             ImGearPoint pointOnBmp = artRenderParam.DocViewerConvOut.GetArtBmpPointOnDevice(viewerPoint);
@@ -1179,7 +1179,7 @@ namespace ImageGear.ART
         }
 
         // Set inner type
-        internal override void SetBaseType(ImGearARTMarkType imGearARTMarkType)
+        internal override void VersionInitialize(ImGearARTMarkType imGearARTMarkType)
         {
             m_artXML.Mark.Type = (int)imGearARTMarkType;
         }
@@ -1296,7 +1296,7 @@ namespace ImageGear.ART
         // Call back functions region
         ///////////////////////////////////////////////////////////////////////
         
-        internal override void OnSetObject()
+        internal override void ResetState()
         {
             if (m_artXML != null)
             {
@@ -1314,7 +1314,7 @@ namespace ImageGear.ART
             }
         }
 
-        internal override void OnGetObject(ImGearARTLoadContext loadContext)
+        internal override void ApplyState(ImGearARTMarkStateData loadContext)
         {
             this.Tag = null;
 

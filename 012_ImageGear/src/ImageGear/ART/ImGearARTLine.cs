@@ -33,7 +33,7 @@ namespace ImageGear.ART
         /// Builds a line from a legacy mark. Bounds are set first because the later point offsets
         /// read Bounds, and Bounds are derived from StartPoint and EndPoint.
         /// </summary>
-        internal ImGearARTLine(ARTMark artMark) : base(ImGearARTMarkType.LINE)
+        internal ImGearARTLine(ImGearARTMarkInfo artMark) : base(ImGearARTMarkType.LINE)
         {
             _line.Bounds  = Utils.ConvertToXMLRectangle(artMark.Bounds);
             Color = HeadFillColor = artMark.Color;
@@ -185,7 +185,7 @@ namespace ImageGear.ART
                 {
                     bool oldValue = Visible;
                     _line.Mark.Visible = value;
-                    ARTMarkData markData = _line.Mark.InternalData as ARTMarkData;
+                    A.ILineMarkChangeTracker markData = _line.Mark.InternalData as A.ILineMarkChangeTracker;
                     if (markData != null)
                     {
                         markData.IsVisibilityChanged = true;
@@ -269,7 +269,7 @@ namespace ImageGear.ART
                 {
                     ImGearPoint oldValue = StartPoint;                        
                     _line.Points[0] =  newValue;
-                    ARTMarkData markDataInfo = _line.Mark.InternalData as ARTMarkData;
+                    A.ILineMarkChangeTracker markDataInfo = _line.Mark.InternalData as A.ILineMarkChangeTracker;
                     if (markDataInfo != null)
                     {
                         markDataInfo.IsPointChanged = true;
@@ -294,7 +294,7 @@ namespace ImageGear.ART
                 {
                     ImGearPoint oldValue = EndPoint;                        
                     _line.Points[1] =  newValue;
-                    ARTMarkData markDataInfo = _line.Mark.InternalData as ARTMarkData;
+                    A.ILineMarkChangeTracker markDataInfo = _line.Mark.InternalData as A.ILineMarkChangeTracker;
                     if (markDataInfo != null)
                     {
                         markDataInfo.IsPointChanged = true;
@@ -319,7 +319,7 @@ namespace ImageGear.ART
                 {
                     IImGearRGBQuad oldValue = Color ;                        
                     _line.Line.Color = newValue;
-                    ARTMarkData markDataInfo = _line.Mark.InternalData as ARTMarkData;
+                    A.ILineMarkChangeTracker markDataInfo = _line.Mark.InternalData as A.ILineMarkChangeTracker;
                     if (markDataInfo != null)
                     {
                         markDataInfo.IsColorChanged = true;
@@ -341,7 +341,7 @@ namespace ImageGear.ART
                 {   
                     int oldValue = Width;                        
                     _line.Line.Width = value;
-                    ARTMarkData markDataInfo = _line.Mark.InternalData as ARTMarkData;
+                    A.ILineMarkChangeTracker markDataInfo = _line.Mark.InternalData as A.ILineMarkChangeTracker;
                     if (markDataInfo != null)
                     {
                         markDataInfo.IsWidthChanged = true;
@@ -363,7 +363,7 @@ namespace ImageGear.ART
                 {
                     ImGearARTPenStyle oldValue = Style;                        
                     _line.Line.Style = (int)value;
-                    ARTMarkData markDataInfo = _line.Mark.InternalData as ARTMarkData;
+                    A.ILineMarkChangeTracker markDataInfo = _line.Mark.InternalData as A.ILineMarkChangeTracker;
                     if (markDataInfo != null)
                     {
                         markDataInfo.IsStyleChanged = true;
@@ -390,7 +390,7 @@ namespace ImageGear.ART
                 {
                     IImGearRGBQuad oldValue = HeadFillColor ;                        
                     _line.FillColor = newValue;
-                    ARTMarkData markDataInfo = _line.Mark.InternalData as ARTMarkData;
+                    A.ILineMarkChangeTracker markDataInfo = _line.Mark.InternalData as A.ILineMarkChangeTracker;
                     if (markDataInfo != null)
                     {
                         markDataInfo.IsHeadFillColorChanged = true;
@@ -413,7 +413,7 @@ namespace ImageGear.ART
                 {
                     int oldValue = Opacity;                        
                     _line.Opacity = value;
-                    ARTMarkData markDataInfo = _line.Mark.InternalData as ARTMarkData;
+                    A.ILineMarkChangeTracker markDataInfo = _line.Mark.InternalData as A.ILineMarkChangeTracker;
                     if (markDataInfo != null)
                     {
                         markDataInfo.IsOpacityChanged = true;
@@ -435,7 +435,7 @@ namespace ImageGear.ART
                 {
                     ImGearARTLineHeadType oldValue = StartHeadType ;
                     _line.StartHead.Type = (byte)(ImGearARTLineHeadType)value ;
-                    ARTMarkData markDataInfo = _line.Mark.InternalData as ARTMarkData;
+                    A.ILineMarkChangeTracker markDataInfo = _line.Mark.InternalData as A.ILineMarkChangeTracker;
                     if (markDataInfo != null)
                     {
                         markDataInfo.IsStartHeadTypeChanged = true;
@@ -457,7 +457,7 @@ namespace ImageGear.ART
                 {
                     int oldValue = StartHeadAngle;
                     _line.StartHead.Angle = value ;
-                    ARTMarkData markDataInfo = _line.Mark.InternalData as ARTMarkData;
+                    A.ILineMarkChangeTracker markDataInfo = _line.Mark.InternalData as A.ILineMarkChangeTracker;
                     if (markDataInfo != null)
                     {
                         markDataInfo.IsStartAngleHeadChanged = true;
@@ -480,7 +480,7 @@ namespace ImageGear.ART
                 {
                     int oldValue = StartHeadLength;                        
                     _line.StartHead.Length = value ;
-                    ARTMarkData markDataInfo = _line.Mark.InternalData as ARTMarkData;
+                    A.ILineMarkChangeTracker markDataInfo = _line.Mark.InternalData as A.ILineMarkChangeTracker;
                     if (markDataInfo != null)
                     {
                         markDataInfo.IsStartHeadLengthChanged = true;
@@ -502,7 +502,7 @@ namespace ImageGear.ART
                 {
                     ImGearARTLineHeadType oldValue = EndHeadType;                        
                     _line.EndHead.Type = (byte)(ImGearARTLineHeadType)value;
-                    ARTMarkData markDataInfo = _line.Mark.InternalData as ARTMarkData;
+                    A.ILineMarkChangeTracker markDataInfo = _line.Mark.InternalData as A.ILineMarkChangeTracker;
                     if (markDataInfo != null)
                     {
                         markDataInfo.IsEndHeadTypeChanged = true;
@@ -524,7 +524,7 @@ namespace ImageGear.ART
                 {
                     int oldValue = EndHeadAngle;                        
                     _line.EndHead.Angle = value ;
-                    ARTMarkData markDataInfo = _line.Mark.InternalData as ARTMarkData;
+                    A.ILineMarkChangeTracker markDataInfo = _line.Mark.InternalData as A.ILineMarkChangeTracker;
                     if (markDataInfo != null)
                     {
                         markDataInfo.IsEndHeadAngleChanged = true;
@@ -546,7 +546,7 @@ namespace ImageGear.ART
                 {
                     int oldValue = EndHeadLength;                        
                     _line.EndHead.Length = value ;
-                    ARTMarkData markDataInfo = _line.Mark.InternalData as ARTMarkData;
+                    A.ILineMarkChangeTracker markDataInfo = _line.Mark.InternalData as A.ILineMarkChangeTracker;
                     if (markDataInfo != null)
                     {
                         markDataInfo.IsEndHeadLengthChanged = true;
@@ -576,7 +576,7 @@ namespace ImageGear.ART
                 {
                     ImGearARTCapStyle oldValue = CapStyle;                        
                     _line.CapStyle = tempValue;
-                    ARTMarkData markDataInfo = _line.Mark.InternalData as ARTMarkData;
+                    A.ILineMarkChangeTracker markDataInfo = _line.Mark.InternalData as A.ILineMarkChangeTracker;
                     if (markDataInfo != null)
                     {
                         markDataInfo.IsCapStyleChanged = true;
@@ -590,7 +590,7 @@ namespace ImageGear.ART
         /// Writes this line into a legacy mark. Points are stored relative to the bounds corner,
         /// which reverses the offset applied in the legacy constructor.
         /// </summary>
-        internal override void FillLegacyMark(ARTMark artMark)
+        internal override void WriteToXml(ImGearARTMarkInfo artMark)
         {
             artMark.Bounds = Utils.ConvertFromXMLRectangle(_line.Bounds);
             artMark.Color = new ImGearRGBQuad (Color);
@@ -651,7 +651,7 @@ namespace ImageGear.ART
             return _line;
         }
 
-        internal override object GetMarkXMLConverterInternal()
+        internal override object GetState()
         {
             return GetMarkXMLConverter();
         }
@@ -661,7 +661,7 @@ namespace ImageGear.ART
         /// separate bitmap lets opacity be applied through a colour matrix, and lets a highlighter
         /// be blended with the page background.
         /// </summary>
-        internal override void DrawOnGraphics(MarkDrawOnGraphicsArgs markDrawOnGraphicsArgs, Graphics g)
+        internal override void Draw(ImGearARTRenderingArgs markDrawOnGraphicsArgs, Graphics g)
         {
             // In bound-to-bitmap mode the graphics object already represents the mark's own area,
             // so the mark is drawn directly with no offset and no transparency pass.
@@ -1112,7 +1112,7 @@ namespace ImageGear.ART
             return p1;
         }
 
-        internal override void ExecuteHittest(IImGearMarkHitTest markHitTest, ImGearARTAccessRights accessRights, ImGearARTMarkModificationMode allowedModificationMode)
+        internal override void Draw(ImGearARTMarkRenderer markHitTest, ImGearARTMarkRenderState accessRights, ImGearARTDrawingSurface allowedModificationMode)
         {
             if (markHitTest != null)
             {
@@ -1162,13 +1162,13 @@ namespace ImageGear.ART
         }
         #endregion
 
-        internal override void SetMarkTypeByOpacity(ImGearARTMarkType markType)
+        internal override void VersionInitialize(ImGearARTMarkType markType)
         {
             _line.Mark.Type = (int)markType;
         }
 
-        internal override ImGearARTMarkHitTest CanModify(ImGearDoublePoint hitPoint, ImGearARTAccessRights accessRights,
-            ImGearARTMarkModificationMode allowedModificationMode, bool isFirstClickForSelectMarkProcess)
+        internal override ImGearARTMarkHitTest HitTest(ImGearDoublePoint hitPoint, ImGearARTMarkRenderState accessRights,
+            ImGearARTDrawingSurface allowedModificationMode, bool isFirstClickForSelectMarkProcess)
         {
             if (ImGearARTPage.MarkHitTest != null )
             {
@@ -1205,7 +1205,7 @@ namespace ImageGear.ART
             {
                 OnPropertyChanged(PropertyName.StartPointPropertyName);
                 OnPropertyChanged(PropertyName.EndPointPropertyName);
-                ARTMarkData markDataInfo = _line.Mark.InternalData as ARTMarkData;
+                A.ILineMarkChangeTracker markDataInfo = _line.Mark.InternalData as A.ILineMarkChangeTracker;
                 if (markDataInfo != null)
                 {
                     markDataInfo.IsPointChanged = true;
@@ -1327,7 +1327,7 @@ namespace ImageGear.ART
         /// <summary>
         /// get binary representation of the ART Mark
         /// </summary>        
-        internal override void WriteInternal()
+        internal override void ResetState()
         {            
             if (_line != null)
             {
@@ -1347,7 +1347,7 @@ namespace ImageGear.ART
         /// </summary>
         /// <param name="pageDisplay">the page display context</param>
         [CLSCompliant(false)]
-        internal override void ReadInternal(ImGearPageDisplay pageDisplay)
+        internal override void ApplyState(ImGearARTMarkStateData pageDisplay)
         {
             _bhelper = null;            
             if (_line != null)

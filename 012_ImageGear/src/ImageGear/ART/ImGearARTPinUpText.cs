@@ -27,7 +27,7 @@ namespace ImageGear.ART
         /// <span class="code-SummaryComment"><summary></span>
         /// Internal constructor.
         /// <span class="code-SummaryComment"></summary></span>
-        internal ImGearARTPinUpText(A.MC markData)
+        internal ImGearARTPinUpText(ImGearARTMarkInfo markData)
         {
             textMark = new ImGearARTText(markData);
             // Marks restored from data are tagged with the same actual type as marks created in
@@ -471,26 +471,26 @@ namespace ImageGear.ART
         /// <summary>
         /// Storing to mark data is delegated entirely to the text mark.
         /// </summary>
-        internal override void AC(A.MC markData)
+        internal override void WriteToXml(ImGearARTMarkInfo markData)
         {
-            textMark.AC(markData);
-        } // ImGearARTPinUpText / AC
+            textMark.WriteToXml(markData);
+        } // ImGearARTPinUpText / WriteToXml
 
 
 
 
 
-        internal override object TB()
+        internal override object GetState()
         {
             // The saved form is the text mark's own data, so it must carry the actual type set in
             // the constructors.
-            return textMark.TB();
-        } // ImGearARTPinUpText / TB
+            return textMark.GetState();
+        } // ImGearARTPinUpText / GetState
 
 
 
 
-        internal override void UB(A.MB context, Graphics graphics)
+        internal override void Draw(ImGearARTRenderingArgs context, Graphics graphics)
         {
             // Padding is recomputed on every draw, not at construction, so switching the
             // appearance mode takes effect on the next paint.
@@ -506,18 +506,18 @@ namespace ImageGear.ART
                 textMark.Padding = new ImGearARTThickness(0);
             } // else
             // The text mark is drawn only after padding is set, so layout uses the current mode.
-            textMark.UB(context, graphics);
+            textMark.Draw(context, graphics);
 
-        } // ImGearARTPinUpText / UB
+        } // ImGearARTPinUpText / Draw
 
 
 
         /// <summary>
         /// This is empty because a pin-up text keeps its fixed type.
         /// </summary>
-        internal override void VB(ImGearARTMarkType markType)
+        internal override void VersionInitialize(ImGearARTMarkType markType)
         {
-        } // ImGearARTPinUpText / VB
+        } // ImGearARTPinUpText / VersionInitialize
 
 
 
@@ -670,20 +670,20 @@ namespace ImageGear.ART
 
 
 
-        internal override void XB()
+        internal override void ResetState()
         {
             // Persisting the extra data is delegated to the text mark.
-            textMark.XB();
+            textMark.ResetState();
             
-        } // ImGearARTPinUpText / XB
+        } // ImGearARTPinUpText / ResetState
 
 
 
 
-        internal override void YB(A.NB data)
+        internal override void ApplyState(ImGearARTMarkStateData data)
         {
-            textMark.YB(data);
-        } // ImGearARTPinUpText / YB
+            textMark.ApplyState(data);
+        } // ImGearARTPinUpText / ApplyState
 
 
 

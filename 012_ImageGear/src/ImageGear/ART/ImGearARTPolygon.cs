@@ -29,7 +29,7 @@ namespace ImageGear.ART
             m_polygon = xmlART;
         }
 
-        internal ImGearARTPolygon(LegacyPolygonData polygonMarkData)
+        internal ImGearARTPolygon(ImGearARTMarkInfo polygonMarkData)
             : base(ImGearARTMarkType.POLYGON)
         {
             // Setup the bounds rectantle.
@@ -223,7 +223,7 @@ namespace ImageGear.ART
                 {
                     bool oldPropertyValue = this.Visible;
                     m_polygon.Mark.Visible = value;
-                    MarkInternalData internalData = m_polygon.Mark.InternalData as MarkInternalData;
+                    A.IPolygonMarkChangeTracker internalData = m_polygon.Mark.InternalData as A.IPolygonMarkChangeTracker;
                     if (null != internalData)
                     {
                         internalData.IsVisibilityChanged = true;
@@ -298,7 +298,7 @@ namespace ImageGear.ART
                 {
                     ImGearARTFillRule oldPropertyValue = this.FillRule;
                     m_polygon.FillRule = (int)value;
-                    MarkInternalData internalData = m_polygon.Mark.InternalData as MarkInternalData;
+                    A.IPolygonMarkChangeTracker internalData = m_polygon.Mark.InternalData as A.IPolygonMarkChangeTracker;
                     if (null != internalData)
                     {
                         internalData.IsFillRuleChanged = true;
@@ -341,7 +341,7 @@ namespace ImageGear.ART
             CheckAccessRights(ImGearARTAccessRights.Resize);
             ImGearPoint pointOld = this.GetPoint(index);
             m_polygon.Points[index] = ArtXmlConverter.ToXmlPoint(point);
-            MarkInternalData internalData = m_polygon.Mark.InternalData as MarkInternalData;
+            A.IPolygonMarkChangeTracker internalData = m_polygon.Mark.InternalData as A.IPolygonMarkChangeTracker;
             if (null != internalData)
             {
                 internalData.IsPointChanged = true;
@@ -373,7 +373,7 @@ namespace ImageGear.ART
             // goes at Length - 1.
             Array.Resize(ref m_polygon.Points, this.NumberOfPoints + 1);
             m_polygon.Points[this.NumberOfPoints - 1] = ArtXmlConverter.ToXmlPoint(point);
-            MarkInternalData internalData = m_polygon.Mark.InternalData as MarkInternalData;
+            A.IPolygonMarkChangeTracker internalData = m_polygon.Mark.InternalData as A.IPolygonMarkChangeTracker;
             if (null != internalData)
             {
                 internalData.IsPointChanged = true;
@@ -408,7 +408,7 @@ namespace ImageGear.ART
                 oldPoints[ind] = ArtXmlConverter.ToPoint(m_polygon.Points[ind + index]);
             }
             m_polygon.Points = newPoints;
-            MarkInternalData internalData = m_polygon.Mark.InternalData as MarkInternalData;
+            A.IPolygonMarkChangeTracker internalData = m_polygon.Mark.InternalData as A.IPolygonMarkChangeTracker;
             if (null != internalData)
             {
                 internalData.IsPointChanged = true;
@@ -454,7 +454,7 @@ namespace ImageGear.ART
                 {
                     IImGearRGBQuad oldPropertyValue = this.FillColor;
                     m_polygon.FillColor = newRGB;
-                    MarkInternalData internalData = m_polygon.Mark.InternalData as MarkInternalData;
+                    A.IPolygonMarkChangeTracker internalData = m_polygon.Mark.InternalData as A.IPolygonMarkChangeTracker;
                     if (null != internalData)
                     {
                         internalData.IsFillColorChanged = true;
@@ -491,7 +491,7 @@ namespace ImageGear.ART
                     {
                         ImGearARTBorder oldPropertyValue = this.Border;
                         m_polygon.Border = value.XmlBorder;
-                        MarkInternalData internalData = m_polygon.Mark.InternalData as MarkInternalData;
+                        A.IPolygonMarkChangeTracker internalData = m_polygon.Mark.InternalData as A.IPolygonMarkChangeTracker;
                         if (null != internalData)
                         {
                             internalData.IsBorderChanged = true;
@@ -505,7 +505,7 @@ namespace ImageGear.ART
                     {
                         ImGearARTBorder oldPropertyValue = this.Border;
                         m_polygon.Border = null;
-                        MarkInternalData internalData = m_polygon.Mark.InternalData as MarkInternalData;
+                        A.IPolygonMarkChangeTracker internalData = m_polygon.Mark.InternalData as A.IPolygonMarkChangeTracker;
                         if (null != internalData)
                         {
                             internalData.IsBorderChanged = true;
@@ -531,7 +531,7 @@ namespace ImageGear.ART
                 {
                     int oldPropertyValue = this.Opacity;
                     m_polygon.Opacity = value;
-                    MarkInternalData internalData = m_polygon.Mark.InternalData as MarkInternalData;
+                    A.IPolygonMarkChangeTracker internalData = m_polygon.Mark.InternalData as A.IPolygonMarkChangeTracker;
                     if (null != internalData)
                     {
                         internalData.IsOpacityChanged = true;
@@ -556,7 +556,7 @@ namespace ImageGear.ART
 
         #region ImGearARTMark property overridings
 
-        internal override void FillMarkData(LegacyPolygonData aOutBO)
+        internal override void WriteToXml(ImGearARTMarkInfo aOutBO)
         {
             aOutBO.Bounds = ArtXmlConverter.ToRectangle(m_polygon.Bounds);
             // When there is both a fill and a border, the fill colour overwrites the border
@@ -607,13 +607,13 @@ namespace ImageGear.ART
         }
 
         //**************************************************************
-        internal override object GetBufferData()
+        internal override object GetState()
         {
             return XPolygon;
         }
 
         //**************************************************************
-        internal override void Render(RenderContext aPC, Graphics displayGraphics)
+        internal override void Draw(ImGearARTRenderingArgs aPC, Graphics displayGraphics)
         {
             if (aPC.Mode == RenderContext.RenderMode.Print)
             {
@@ -711,7 +711,7 @@ namespace ImageGear.ART
             // wrapper from an older Border read is ignored.
             if ((object)((ImGearARTBorder)sender).XmlBorder == (object)m_polygon.Border)
             {
-                MarkInternalData internalData = m_polygon.Mark.InternalData as MarkInternalData;
+                A.IPolygonMarkChangeTracker internalData = m_polygon.Mark.InternalData as A.IPolygonMarkChangeTracker;
                 if (null != internalData)
                 {
                     internalData.IsBorderChanged = true;
@@ -725,7 +725,7 @@ namespace ImageGear.ART
         {
             if ((object)((ImGearARTBorder)sender).XmlBorder == (object)m_polygon.Border)
             {
-                MarkInternalData internalData = m_polygon.Mark.InternalData as MarkInternalData;
+                A.IPolygonMarkChangeTracker internalData = m_polygon.Mark.InternalData as A.IPolygonMarkChangeTracker;
                 if (null != internalData)
                 {
                     internalData.IsBorderChanged = true;
@@ -860,7 +860,7 @@ namespace ImageGear.ART
         #region Printing
 
         //**************************************************************
-        internal override void RenderWPF(WpfMarkRenderer aInPC, MarkTransform aInOutTrans, MarkPrinter aPrinter)
+        internal override void Draw(ImGearARTMarkRenderer aInPC, ImGearARTMarkRenderState aInOutTrans, ImGearARTDrawingSurface aPrinter)
         {
             if (aInPC != null)
             {
@@ -872,13 +872,13 @@ namespace ImageGear.ART
         #region Render update
 
         //**************************************************************
-        internal override void SaveMarkData(ImGearARTMarkType markType)
+        internal override void VersionInitialize(ImGearARTMarkType markType)
         {
             m_polygon.Mark.Type = (int)markType;
         }
 
         //**************************************************************
-        internal override void WriteBuffer()
+        internal override void ResetState()
         {
             if (m_polygon != null)
             {
@@ -894,7 +894,7 @@ namespace ImageGear.ART
         }
 
         //**************************************************************
-        internal override void RestoreMarkData(MarkRestoreContext aInMP)
+        internal override void ApplyState(ImGearARTMarkStateData aInMP)
         {
             // The cached page element is cleared so it is worked out again after a restore.
             m_pageElement = null;
@@ -916,8 +916,8 @@ namespace ImageGear.ART
         }
 
         //**************************************************************
-        internal override ImGearARTMarkHitTest TestMarkHit(
-            ImGearDoublePoint aInTestPoint, MarkTransform aInTrans, MarkPrinter aInPrinter, bool aInForProcessing)
+        internal override ImGearARTMarkHitTest HitTest(
+            ImGearDoublePoint aInTestPoint, ImGearARTMarkRenderState aInTrans, ImGearARTDrawingSurface aInPrinter, bool aInForProcessing)
         {
             // Make hit test.
             if (ImGearARTPage.HitTester != null)
@@ -944,7 +944,7 @@ namespace ImageGear.ART
                 xmlPoint.X = xmlPoint.X + offsetX;
                 xmlPoint.Y = xmlPoint.Y + offsetY;
             }
-            MarkInternalData internalData = m_polygon.Mark.InternalData as MarkInternalData;
+            A.IPolygonMarkChangeTracker internalData = m_polygon.Mark.InternalData as A.IPolygonMarkChangeTracker;
             if (null != internalData)
             {
                 internalData.IsPointChanged = true;
@@ -966,7 +966,7 @@ namespace ImageGear.ART
                 m_polygon.Points[i] = ArtXmlConverter.ToXmlPoint(center2);
             }
 
-            MarkInternalData internalData = m_polygon.Mark.InternalData as MarkInternalData;
+            A.IPolygonMarkChangeTracker internalData = m_polygon.Mark.InternalData as A.IPolygonMarkChangeTracker;
             if (null != internalData)
             {
                 internalData.IsPointChanged = true;
@@ -986,7 +986,7 @@ namespace ImageGear.ART
                 m_polygon.Points[i] = ArtXmlConverter.ToXmlPoint(center2);
             }
 
-            MarkInternalData internalData = m_polygon.Mark.InternalData as MarkInternalData;
+            A.IPolygonMarkChangeTracker internalData = m_polygon.Mark.InternalData as A.IPolygonMarkChangeTracker;
             if (null != internalData)
             {
                 internalData.IsPointChanged = true;

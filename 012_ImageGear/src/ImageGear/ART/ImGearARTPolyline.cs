@@ -163,7 +163,7 @@ namespace ImageGear.ART {
         /// Initializes a new instance of the <b>ImGearARTPolyline</b> class.
         /// </summary>
         /// <param name="userData"></param>
-        internal ImGearARTPolyline(ImGearARTPolylineUserData userData)
+        internal ImGearARTPolyline(ImGearARTMarkInfo userData)
             : base(ImGearARTMarkType.POLYLINE) {
 
             _polyline.Bounds = ImGearARTUTConvert.ToImGearARTXMLrect(userData.Rectangle);
@@ -324,7 +324,7 @@ namespace ImageGear.ART {
                 if (_polyline.Mark.Visible != value) {
                     bool oldValue = this.Visible;
                     _polyline.Mark.Visible = value;
-                    ImGearARTUserData ud = _polyline.Mark.InternalData as ImGearARTUserData;
+                    A.IPolylineMarkChangeTracker ud = _polyline.Mark.InternalData as A.IPolylineMarkChangeTracker;
                     if (ud != null) {
                         ud.IsVisibilityChanged = true;
                     }
@@ -450,11 +450,11 @@ namespace ImageGear.ART {
 
             _polyline.Points[index] = ImGearARTUTConvert.ToImGearARTXMLpoint(point);
 
-            ImGearARTUserData ud = _polyline.Mark.InternalData as ImGearARTUserData;
+            A.IPolylineMarkChangeTracker ud = _polyline.Mark.InternalData as A.IPolylineMarkChangeTracker;
             if (ud != null) {
                 ud.IsPointChanged = true;
             }
-            this.OnPointChanged(new ImGearARTMarkPointChangedEventArgs(index, oldPoint, point, this));
+            this.OnPointChanged(new ImGearARTPointEventArgs(index, oldPoint, point, this));
         }
 
 
@@ -488,7 +488,7 @@ namespace ImageGear.ART {
             Array.Resize(ref _polyline.Points, NumberOfPoints + 1);
             _polyline.Points[NumberOfPoints - 1] = ImGearARTUTConvert.ToImGearARTXMLpoint(point);
 
-            ImGearARTUserData ud = _polyline.Mark.InternalData as ImGearARTUserData;
+            A.IPolylineMarkChangeTracker ud = _polyline.Mark.InternalData as A.IPolylineMarkChangeTracker;
             if (ud != null) {
                 ud.IsPointChanged = true;
             }
@@ -526,11 +526,11 @@ namespace ImageGear.ART {
             }
             _polyline.Points = newPoints;
 
-            ImGearARTUserData ud = _polyline.Mark.InternalData as ImGearARTUserData;
+            A.IPolylineMarkChangeTracker ud = _polyline.Mark.InternalData as A.IPolylineMarkChangeTracker;
             if (ud != null) {
                 ud.IsPointChanged = true;
             }
-            OnPointsRemoved(new ImGearARTMarkPointsRemovedEventArgs(index, removedPoints, this));
+            OnPointsRemoved(new ImGearARTPointsRemovedEventArgs(index, removedPoints, this));
         }
 
 
@@ -570,7 +570,7 @@ namespace ImageGear.ART {
                 if (_polyline.Line.Color != newColor) {
                     IImGearRGBQuad oldValue = this.Color;
                     _polyline.Line.Color = newColor;
-                    ImGearARTUserData ud = _polyline.Mark.InternalData as ImGearARTUserData;
+                    A.IPolylineMarkChangeTracker ud = _polyline.Mark.InternalData as A.IPolylineMarkChangeTracker;
                     if (ud != null) {
                         ud.IsColorChanged = true;
                     }
@@ -596,7 +596,7 @@ namespace ImageGear.ART {
                 if (_polyline.Line.Width != value) {
                     int oldValue = this.Width;
                     _polyline.Line.Width = value;
-                    ImGearARTUserData ud = _polyline.Mark.InternalData as ImGearARTUserData;
+                    A.IPolylineMarkChangeTracker ud = _polyline.Mark.InternalData as A.IPolylineMarkChangeTracker;
                     if (ud != null) {
                         ud.IsWidthChanged = true;
                     }
@@ -622,7 +622,7 @@ namespace ImageGear.ART {
                 if (_polyline.Line.Style != (int)value) {
                     ImGearARTPenStyle oldValue = this.Style;
                     _polyline.Line.Style = (int)value;
-                    ImGearARTUserData ud = _polyline.Mark.InternalData as ImGearARTUserData;
+                    A.IPolylineMarkChangeTracker ud = _polyline.Mark.InternalData as A.IPolylineMarkChangeTracker;
                     if (ud != null) {
                         ud.IsStyleChanged = true;
                     }
@@ -650,7 +650,7 @@ namespace ImageGear.ART {
                 if (_polyline.FillColor != newColor) {
                     IImGearRGBQuad oldValue = this.HeadFillColor;
                     _polyline.FillColor = newColor;
-                    ImGearARTUserData ud = _polyline.Mark.InternalData as ImGearARTUserData;
+                    A.IPolylineMarkChangeTracker ud = _polyline.Mark.InternalData as A.IPolylineMarkChangeTracker;
                     if (ud != null) {
                         ud.IsHeadFillColorChanged = true;
                     }
@@ -676,7 +676,7 @@ namespace ImageGear.ART {
                 if (_polyline.Opacity != value) {
                     int oldValue = this.Opacity;
                     _polyline.Opacity = value;
-                    ImGearARTUserData ud = _polyline.Mark.InternalData as ImGearARTUserData;
+                    A.IPolylineMarkChangeTracker ud = _polyline.Mark.InternalData as A.IPolylineMarkChangeTracker;
                     if (ud != null) {
                         ud.IsOpacityChanged = true;
                     }
@@ -702,7 +702,7 @@ namespace ImageGear.ART {
                 if (_polyline.Closed != value) {
                     bool oldValue = this.IsClosed;
                     _polyline.Closed = value;
-                    ImGearARTUserData ud = _polyline.Mark.InternalData as ImGearARTUserData;
+                    A.IPolylineMarkChangeTracker ud = _polyline.Mark.InternalData as A.IPolylineMarkChangeTracker;
                     if (ud != null) {
                         ud.IsClosedChanged = true;
                     }
@@ -727,7 +727,7 @@ namespace ImageGear.ART {
                 if (_polyline.StartHead.Type != (byte)value) {
                     ImGearARTLineHeadType oldValue = this.StartHeadType;
                     _polyline.StartHead.Type = (byte)value;
-                    ImGearARTUserData ud = _polyline.Mark.InternalData as ImGearARTUserData;
+                    A.IPolylineMarkChangeTracker ud = _polyline.Mark.InternalData as A.IPolylineMarkChangeTracker;
                     if (ud != null) {
                         ud.IsStartHeadTypeChanged = true;
                     }
@@ -753,7 +753,7 @@ namespace ImageGear.ART {
                 if (_polyline.StartHead.Angle != value) {
                     int oldValue = this.StartHeadAngle;
                     _polyline.StartHead.Angle = value;
-                    ImGearARTUserData ud = _polyline.Mark.InternalData as ImGearARTUserData;
+                    A.IPolylineMarkChangeTracker ud = _polyline.Mark.InternalData as A.IPolylineMarkChangeTracker;
                     if (ud != null) {
                         ud.IsStartHeadAngleChanged = true;
                     }
@@ -779,7 +779,7 @@ namespace ImageGear.ART {
                 if (_polyline.StartHead.Length != value) {
                     int oldValue = this.StartHeadLength;
                     _polyline.StartHead.Length = value;
-                    ImGearARTUserData ud = _polyline.Mark.InternalData as ImGearARTUserData;
+                    A.IPolylineMarkChangeTracker ud = _polyline.Mark.InternalData as A.IPolylineMarkChangeTracker;
                     if (ud != null) {
                         ud.IsStartHeadLengthChanged = true;
                     }
@@ -805,7 +805,7 @@ namespace ImageGear.ART {
                 if (_polyline.EndHead.Type != (byte)value) {
                     ImGearARTLineHeadType oldValue = this.EndHeadType;
                     _polyline.EndHead.Type = (byte)value;
-                    ImGearARTUserData ud = _polyline.Mark.InternalData as ImGearARTUserData;
+                    A.IPolylineMarkChangeTracker ud = _polyline.Mark.InternalData as A.IPolylineMarkChangeTracker;
                     if (ud != null) {
                         ud.IsEndHeadTypeChanged = true;
                     }
@@ -831,7 +831,7 @@ namespace ImageGear.ART {
                 if (_polyline.EndHead.Angle != value) {
                     int oldValue = this.EndHeadAngle;
                     _polyline.EndHead.Angle = value;
-                    ImGearARTUserData ud = _polyline.Mark.InternalData as ImGearARTUserData;
+                    A.IPolylineMarkChangeTracker ud = _polyline.Mark.InternalData as A.IPolylineMarkChangeTracker;
                     if (ud != null) {
                         ud.IsEndHeadAngleChanged = true;
                     }
@@ -857,7 +857,7 @@ namespace ImageGear.ART {
                 if (_polyline.EndHead.Length != value) {
                     int oldValue = this.EndHeadLength;
                     _polyline.EndHead.Length = value;
-                    ImGearARTUserData ud = _polyline.Mark.InternalData as ImGearARTUserData;
+                    A.IPolylineMarkChangeTracker ud = _polyline.Mark.InternalData as A.IPolylineMarkChangeTracker;
                     if (ud != null) {
                         ud.IsEndHeadLengthChanged = true;
                     }
@@ -884,7 +884,7 @@ namespace ImageGear.ART {
                 if (_polyline.CapStyle != newValue) {
                     ImGearARTCapStyle oldValue = this.CapStyle;
                     _polyline.CapStyle = newValue;
-                    ImGearARTUserData ud = _polyline.Mark.InternalData as ImGearARTUserData;
+                    A.IPolylineMarkChangeTracker ud = _polyline.Mark.InternalData as A.IPolylineMarkChangeTracker;
                     if (ud != null) {
                         ud.IsCapStyleChanged = true;
                     }
@@ -911,7 +911,7 @@ namespace ImageGear.ART {
                 if (_polyline.JoinStyle != newValue) {
                     ImGearARTJoinStyle oldValue = this.JoinStyle;
                     _polyline.JoinStyle = newValue;
-                    ImGearARTUserData ud = _polyline.Mark.InternalData as ImGearARTUserData;
+                    A.IPolylineMarkChangeTracker ud = _polyline.Mark.InternalData as A.IPolylineMarkChangeTracker;
                     if (ud != null) {
                         ud.IsJoinStyleChanged = true;
                     }
@@ -926,7 +926,7 @@ namespace ImageGear.ART {
         /// </summary>
         /// <param name="widget">
         /// </param>
-        internal override void SetWidgetProperties(ImGearARTPolylineUserData widget) {
+        internal override void WriteToXml(ImGearARTMarkInfo widget) {
             widget.Rectangle = ImGearARTUTConvert.ToImGearRectangle(_polyline.Bounds);
             widget.Color = new ImGearRGBQuad(this.Color);
             widget.Width = this.Width;
@@ -962,12 +962,12 @@ namespace ImageGear.ART {
         }
 
 
-        internal override object GetUserData() {
+        internal override object GetState() {
             return this.Polyline;
         }
 
 
-        internal override void DrawMark(RenderParams rp, System.Drawing.Graphics g) {
+        internal override void Draw(ImGearARTRenderingArgs rp, System.Drawing.Graphics g) {
             if (rp.RenderMode == RenderParams.ImGearARTRenderMode.NOANNOTATIONS) {
                 DrawPolyline(rp, g, new System.Drawing.Point(0, 0));
                 return;
@@ -1149,14 +1149,14 @@ namespace ImageGear.ART {
         /// <param name="adornContext">The adorn context.</param>
         /// <param name="transform">The transform.</param>
         /// <param name="annotationFlags">The annotation Flags.</param>
-        internal override void AdornMark(AdornParams adornContext, ImGearARTTransform transform, ImGearARTAnnotationFlags annotationFlags) {
+        internal override void Draw(ImGearARTMarkRenderer adornContext, ImGearARTMarkRenderState transform, ImGearARTDrawingSurface annotationFlags) {
             if (adornContext != null) {
                 adornContext.OnDrawPolyline(this, transform, annotationFlags);
             }
         }
 
 
-        internal override ImGearARTMarkHitTest GetHitTest(ImGearDoublePoint hitPoint, ImGearARTTransform transform, ImGearARTAnnotationFlags annotationFlags, bool option) {
+        internal override ImGearARTMarkHitTest HitTest(ImGearDoublePoint hitPoint, ImGearARTMarkRenderState transform, ImGearARTDrawingSurface annotationFlags, bool option) {
             if (ImGearARTPage.m_markHitTest != null) {
                 return ImGearARTPage.m_markHitTest.GetHitTest(this, hitPoint, transform, annotationFlags, option);
             }
@@ -1166,7 +1166,7 @@ namespace ImageGear.ART {
         }
 
 
-        internal override void SetMarkType(ImGearARTMarkType type) {
+        internal override void VersionInitialize(ImGearARTMarkType type) {
             _polyline.Mark.Type = (int)type;
         }
 
@@ -1186,7 +1186,7 @@ namespace ImageGear.ART {
                 p.X += offsetX;
                 p.Y += offsetY;
             }
-            ImGearARTUserData ud = _polyline.Mark.InternalData as ImGearARTUserData;
+            A.IPolylineMarkChangeTracker ud = _polyline.Mark.InternalData as A.IPolylineMarkChangeTracker;
             if (ud != null) {
                 ud.IsPointChanged = true;
             }
@@ -1207,7 +1207,7 @@ namespace ImageGear.ART {
                 Polyline.Points[i] = ImGearARTUTConvert.ToImGearARTXMLpoint(point);
             }
 
-            ImGearARTUserData ud = _polyline.Mark.InternalData as ImGearARTUserData;
+            A.IPolylineMarkChangeTracker ud = _polyline.Mark.InternalData as A.IPolylineMarkChangeTracker;
             if (ud != null) {
                 ud.IsPointChanged = true;
             }
@@ -1227,7 +1227,7 @@ namespace ImageGear.ART {
                 ImGearPoint point = ImGearARTMark.GetFlipPoint(center, ImGearARTUTConvert.ToImGearPoint(Polyline.Points[i]), flipMode);
                 Polyline.Points[i] = ImGearARTUTConvert.ToImGearARTXMLpoint(point);
             }
-            ImGearARTUserData ud = _polyline.Mark.InternalData as ImGearARTUserData;
+            A.IPolylineMarkChangeTracker ud = _polyline.Mark.InternalData as A.IPolylineMarkChangeTracker;
             if (ud != null) {
                 ud.IsPointChanged = true;
             }
@@ -1300,7 +1300,7 @@ namespace ImageGear.ART {
         }
 
 
-        internal override void BeforePageSaveCallback() {
+        internal override void ResetState() {
             if (_polyline != null) {
                 _polyline.Bounds = ImGearARTUTConvert.ToImGearARTXMLrect(this.Bounds);
             }
@@ -1313,7 +1313,7 @@ namespace ImageGear.ART {
         }
 
 
-        internal override void AfterPageLoadCallback(ImGearARTLoadContext context) {
+        internal override void ApplyState(ImGearARTMarkStateData context) {
             m_boundsInPixels = null;
             if (_polyline != null) {
                 if (_polyline.Mark != null) {
