@@ -4,7 +4,7 @@ namespace ImageGear.Formats.PDF.Signatures
 
     /// <summary>
     /// Every completed change to the collection, including clear, remove, set and insert, calls
-    /// YOC.ZQ after the base handler, so dependent state never misses a change.
+    /// PdfEngine.LoadTrustedCertificates after the base handler, so dependent state never misses a change.
     /// </summary>
     public sealed class ImGearX509Certificate2Collection : X509Certificate2Collection
     {
@@ -15,25 +15,25 @@ namespace ImageGear.Formats.PDF.Signatures
         protected override void OnClearComplete()
         {
             base.OnClearComplete();
-            A.YOC.ZQ();
+            App.Pdf.PdfEngine.LoadTrustedCertificates();
         }
 
         protected override void OnRemoveComplete(int index, object value)
         {
             base.OnRemoveComplete(index, value);
-            A.YOC.ZQ();
+            App.Pdf.PdfEngine.LoadTrustedCertificates();
         }
 
         protected override void OnSetComplete(int index, object oldValue, object newValue)
         {
             base.OnSetComplete(index, oldValue, newValue);
-            A.YOC.ZQ();
+            App.Pdf.PdfEngine.LoadTrustedCertificates();
         }
 
         protected override void OnInsertComplete(int index, object value)
         {
             base.OnInsertComplete(index, value);
-            A.YOC.ZQ();
+            App.Pdf.PdfEngine.LoadTrustedCertificates();
         }
     }
 }

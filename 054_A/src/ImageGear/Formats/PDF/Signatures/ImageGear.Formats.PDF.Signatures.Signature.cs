@@ -321,7 +321,7 @@ namespace ImageGear.Formats.PDF.Signatures
 		/// <summary>
 		/// Used internally to dispose the object. Do not call directly. Call the public Dispose method instead.
 		/// </summary>
-		internal override void ImGearInternalDispose()
+		internal override void ReleaseNative()
 		{
 			// Clearing S after the delete means later calls see IntPtr.Zero instead of the freed
 			// pointer.

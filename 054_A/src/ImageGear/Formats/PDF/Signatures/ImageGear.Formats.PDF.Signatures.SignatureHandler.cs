@@ -47,7 +47,7 @@ namespace ImageGear.Formats.PDF.Signatures
 		/// <summary>
 		/// Internal implementation of IDisposable
 		/// </summary>
-		internal override void ImGearInternalDispose()
+		internal override void ReleaseNative()
 		{
 			// Unlinked first so the parent signature no longer refers to the native handler being
 			// deleted.
