@@ -198,7 +198,7 @@ namespace ImageGear.ART
 			xmlRectangle=xmlRect;
 		}
 
-		internal ImGearARTRectangle(ImGearARTXMLmarkData markData)
+		internal ImGearARTRectangle(ImGearARTMarkInfo markData)
 			:base(ImGearARTMarkType.RECTANGLE)
 		{
 			xmlRectangle.Bounds=ARTXMLConverter.ToXmlRectangle(markData.Bounds);
@@ -295,9 +295,9 @@ namespace ImageGear.ART
 					int oldValue = X;
 					xmlRectangle.Bounds.X = value;
 					// Position, size, visibility, fill, border and opacity edits set flags on the
-					// mark's internal data when it is a MarkInternalData. If it is anything else,
+					// mark's internal data when it is a A.IRectangleMarkChangeTracker. If it is anything else,
 					// no flag is set.
-					MarkInternalData internalData = xmlRectangle.Mark.InternalData as MarkInternalData;
+					A.IRectangleMarkChangeTracker internalData = xmlRectangle.Mark.InternalData as A.IRectangleMarkChangeTracker;
 					if (internalData != null)
 					{
 						internalData.IsPositionChanged = true;
@@ -324,7 +324,7 @@ namespace ImageGear.ART
 				{
 					int oldValue = Y;
 					xmlRectangle.Bounds.Y = value;
-					MarkInternalData internalData = xmlRectangle.Mark.InternalData as MarkInternalData;
+					A.IRectangleMarkChangeTracker internalData = xmlRectangle.Mark.InternalData as A.IRectangleMarkChangeTracker;
 					if (internalData != null)
 					{
 						internalData.IsPositionChanged = true;
@@ -351,7 +351,7 @@ namespace ImageGear.ART
 				{
 					int oldValue = Width;
 					xmlRectangle.Bounds.Width = value;
-					MarkInternalData internalData = xmlRectangle.Mark.InternalData as MarkInternalData;
+					A.IRectangleMarkChangeTracker internalData = xmlRectangle.Mark.InternalData as A.IRectangleMarkChangeTracker;
 					if (internalData != null)
 					{
 						internalData.IsSizeChanged = true;
@@ -378,7 +378,7 @@ namespace ImageGear.ART
 				{
 					int oldValue = Height;
 					xmlRectangle.Bounds.Height = value;
-					MarkInternalData internalData = xmlRectangle.Mark.InternalData as MarkInternalData;
+					A.IRectangleMarkChangeTracker internalData = xmlRectangle.Mark.InternalData as A.IRectangleMarkChangeTracker;
 					if (internalData != null)
 					{
 						internalData.IsSizeChanged = true;
@@ -405,7 +405,7 @@ namespace ImageGear.ART
 				{
 					bool oldValue = Visible;
 					xmlRectangle.Mark.Visible = value;
-					MarkInternalData internalData = xmlRectangle.Mark.InternalData as MarkInternalData;
+					A.IRectangleMarkChangeTracker internalData = xmlRectangle.Mark.InternalData as A.IRectangleMarkChangeTracker;
 					if (internalData != null)
 					{
 						internalData.IsVisibilityChanged = true;
@@ -477,7 +477,7 @@ namespace ImageGear.ART
 				{
 					IImGearRGBQuad oldValue = FillColor;
 					xmlRectangle.FillColor = newFillColor;
-					MarkInternalData internalData = xmlRectangle.Mark.InternalData as MarkInternalData;
+					A.IRectangleMarkChangeTracker internalData = xmlRectangle.Mark.InternalData as A.IRectangleMarkChangeTracker;
 					if (internalData != null)
 					{
 						internalData.IsFillColorChanged = true;
@@ -518,7 +518,7 @@ namespace ImageGear.ART
 					{
 						ImGearARTBorder oldValue = Border;
 						xmlRectangle.Border = value.Line;
-						MarkInternalData internalData = xmlRectangle.Mark.InternalData as MarkInternalData;
+						A.IRectangleMarkChangeTracker internalData = xmlRectangle.Mark.InternalData as A.IRectangleMarkChangeTracker;
 						if (internalData != null)
 						{
 							internalData.IsBorderChanged = true;
@@ -532,7 +532,7 @@ namespace ImageGear.ART
 					{
 						ImGearARTBorder oldValue = Border;
 						xmlRectangle.Border = null;
-						MarkInternalData internalData = xmlRectangle.Mark.InternalData as MarkInternalData;
+						A.IRectangleMarkChangeTracker internalData = xmlRectangle.Mark.InternalData as A.IRectangleMarkChangeTracker;
 						if (internalData != null)
 						{
 							internalData.IsBorderChanged = true;
@@ -549,7 +549,7 @@ namespace ImageGear.ART
             // example after Border was replaced.
             if (((ImGearARTBorder)sender).Line == xmlRectangle.Border)
 			{
-				MarkInternalData internalData = xmlRectangle.Mark.InternalData as MarkInternalData;
+				A.IRectangleMarkChangeTracker internalData = xmlRectangle.Mark.InternalData as A.IRectangleMarkChangeTracker;
 				if (internalData != null)
 				{
 					internalData.IsBorderChanged = true;
@@ -562,7 +562,7 @@ namespace ImageGear.ART
 		{
 			if (((ImGearARTBorder)sender).Line == xmlRectangle.Border)
 			{
-				MarkInternalData internalData = xmlRectangle.Mark.InternalData as MarkInternalData;
+				A.IRectangleMarkChangeTracker internalData = xmlRectangle.Mark.InternalData as A.IRectangleMarkChangeTracker;
 				if (internalData != null)
 				{
 					internalData.IsBorderChanged = true;
@@ -612,7 +612,7 @@ namespace ImageGear.ART
 				{
 					int oldValue = Opacity;
 					xmlRectangle.Opacity = value;
-					MarkInternalData internalData = xmlRectangle.Mark.InternalData as MarkInternalData;
+					A.IRectangleMarkChangeTracker internalData = xmlRectangle.Mark.InternalData as A.IRectangleMarkChangeTracker;
 					if (internalData != null)
 					{
 						internalData.IsOpacityChanged = true;
@@ -622,7 +622,7 @@ namespace ImageGear.ART
 			}
 		}
 
-		internal override void SetUpMarkData(ImGearARTXMLmarkData markData)
+		internal override void WriteToXml(ImGearARTMarkInfo markData)
 		{
 			markData.Bounds = ARTXMLConverter.ToRectangle(xmlRectangle.Bounds);
 			// Border is read several times here, and each read builds a new ImGearARTBorder and
@@ -664,12 +664,12 @@ namespace ImageGear.ART
 			}
 		}
 
-		internal override object GetInternalMarkData()
+		internal override object GetState()
 		{
 			return InternalRectangle;
 		}
 
-		internal override void DrawOn(RenderContext context, Graphics graphics)
+		internal override void Draw(ImGearARTRenderingArgs context, Graphics graphics)
 		{
 			Point origin = new Point();
 			ImGearRectangle markBounds = new ImGearRectangle(Bounds);
@@ -777,13 +777,13 @@ namespace ImageGear.ART
 			return screenRect;
 		}
 
-		internal override void CallRenderer(MarkRenderer renderer, MarkRenderState state, MarkRenderTarget target)
+		internal override void Draw(ImGearARTMarkRenderer renderer, ImGearARTMarkRenderState state, ImGearARTDrawingSurface target)
 		{
 			if(renderer!=null)
 				renderer.Draw(this,state,target);
 		}
 
-		internal override void ImplChangeType(ImGearARTMarkType type)
+		internal override void VersionInitialize(ImGearARTMarkType type)
 		{
 			xmlRectangle.Mark.Type=(int)type;
 		}
@@ -884,7 +884,7 @@ namespace ImageGear.ART
 			return builder.GetBounds();
 		}
 
-		internal override void SaveUserMarkData()
+		internal override void ResetState()
 		{
 			if (xmlRectangle != null && xmlRectangle.Mark != null)
 			{
@@ -897,7 +897,7 @@ namespace ImageGear.ART
 		/// Any previous user string is cleared first. User data is restored only when the stored
 		/// array is non-empty.
 		/// </summary>
-		internal override void RestoreUserMarkData(MarkLoadContext context)
+		internal override void ApplyState(ImGearARTMarkStateData context)
 		{
 			this.userString = null;
 			if (xmlRectangle != null && xmlRectangle.Mark != null && xmlRectangle.Mark.UserData != null)
@@ -925,7 +925,7 @@ namespace ImageGear.ART
     {
         internal ImGearARTRectangle rectangle;
 
-        internal ImGearARTRedaction(ImGearARTXMLmarkData markData)
+        internal ImGearARTRedaction(ImGearARTMarkInfo markData)
         {
             rectangle = new ImGearARTRectangle(markData);
         }
@@ -1139,35 +1139,35 @@ namespace ImageGear.ART
             }
         }
 
-        internal override void SetUpMarkData(ImGearARTXMLmarkData markData)
+        internal override void WriteToXml(ImGearARTMarkInfo markData)
         {
-            rectangle.SetUpMarkData(markData);
+            rectangle.WriteToXml(markData);
         }
 
-        internal override object GetInternalMarkData()
+        internal override object GetState()
         {
-            return rectangle.GetInternalMarkData();
+            return rectangle.GetState();
         }
 
-        internal override void DrawOn(RenderContext context, Graphics graphics)
+        internal override void Draw(ImGearARTRenderingArgs context, Graphics graphics)
         {
-            rectangle.DrawOn(context, graphics);
+            rectangle.Draw(context, graphics);
         }
 
         /// <summary>
         /// This is a no-op, so the reported type stays REDACTION.
         /// </summary>
-        internal override void ImplChangeType(ImGearARTMarkType type)
+        internal override void VersionInitialize(ImGearARTMarkType type)
         {
         }
-        internal override void SaveUserMarkData()
+        internal override void ResetState()
         {
-            rectangle.SaveUserMarkData();
+            rectangle.ResetState();
         }
 
-        internal override void RestoreUserMarkData(MarkLoadContext context)
+        internal override void ApplyState(ImGearARTMarkStateData context)
         {
-            rectangle.RestoreUserMarkData(context);
+            rectangle.ApplyState(context);
         }
 
         /// <summary>

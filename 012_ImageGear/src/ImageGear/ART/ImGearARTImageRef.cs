@@ -18,7 +18,7 @@ namespace ImageGear.ART
 		/// events around the shared ImGearARTImage.
 		/// </summary>
 		internal  ImGearARTImage baseImage = null;
-		internal ImGearARTImageRef(MC info): base()
+		internal ImGearARTImageRef(ImGearARTMarkInfo info): base()
 		{
 			// The second argument, false, loads the image as a file reference rather than as
 			// embedded data.
@@ -405,11 +405,11 @@ namespace ImageGear.ART
         #endregion
 
         #region System methods
-        internal override void PrepareForSerialize(MC info)
+        internal override void WriteToXml(ImGearARTMarkInfo info)
         {
             // The base image data is written first. The file name follows as its own event, tagged
             // through DE.B(4173).
-            baseImage.PrepareForSerialize(info);
+            baseImage.WriteToXml(info);
             // A null or empty file name writes no file-name event.
             if (FileName != null && FileName.Length > 0)
             {
@@ -419,26 +419,26 @@ namespace ImageGear.ART
             }
         }
 
-        internal override object GetForSerializeData()
+        internal override object GetState()
         {
-            return baseImage.GetForSerializeData();
+            return baseImage.GetState();
         }
 
 
-        internal override void DrawTempReadOnly(MB curTransInfo, Graphics gr)
+        internal override void Draw(ImGearARTRenderingArgs curTransInfo, Graphics gr)
         {
-            baseImage.DrawTempReadOnly(curTransInfo, gr);
+            baseImage.Draw(curTransInfo, gr);
         }
 
-        internal override ImGearARTMarkHitTest Contains(ImGearPoint pt, MB curTransInfo, bool noSize)
+        internal override ImGearARTMarkHitTest HitTest(ImGearPoint pt, ImGearARTRenderingArgs curTransInfo, bool noSize)
         {
-            return baseImage.Contains(pt, curTransInfo, noSize);
+            return baseImage.HitTest(pt, curTransInfo, noSize);
         }
 
         /// <summary>
         /// Accepts any mark type without checks.
         /// </summary>
-        internal override void CheckType(ImGearARTMarkType type)
+        internal override void VersionInitialize(ImGearARTMarkType type)
         {
         }
         #endregion
@@ -490,9 +490,9 @@ namespace ImageGear.ART
         /// <para> <paramref name="flipMode"/> - ImGearFlipModes</para>
         /// <para> The flip mode. The following flip modes are supported:</para>
         /// <para>    ImGearFlipModes.None - this value specifies the Normal orientation. Nothing is done.</para> 
-        /// <para>    ImGearFlipModes.Horizontal - this value specifies flipping across vertical axes.
+        /// <para>    ImGearFlipModes.HORIZONTAL - this value specifies flipping across vertical axes.
         /// The points that lie to the left of the vertical axes are flipped to the right and vice versa.</para> 
-        /// <para>    ImGearFlipModes.Vertical - this value specifies flipping across horizontal axes.
+        /// <para>    ImGearFlipModes.VERTICAL - this value specifies flipping across horizontal axes.
         /// The points that lie above the horizontal axes are flipped to down and vice versa.</para> 
         /// </summary>
         public override void Flip(ImGearPoint center, ImGearFlipModes flipMode)
@@ -542,14 +542,14 @@ namespace ImageGear.ART
             return baseImage.GetRenderBounds(pageDisplay);
         }
 
-        internal override void DrawTemp(NB p)
+        internal override void ApplyState(ImGearARTMarkStateData p)
         {
-            baseImage.DrawTemp(p);
+            baseImage.ApplyState(p);
         }
 
-        internal override void GetData()
+        internal override void ResetState()
         {
-            baseImage.GetData();
+            baseImage.ResetState();
         }
 
         #endregion

@@ -55,7 +55,7 @@ namespace ImageGear.ART
 		/// This rebuilds the mark from property data. Only RichTextMarkData values are applied, and
 		/// if several are present, the last valid one wins.
 		/// </summary>
-		internal ImGearARTRichText(MarkPropertyData data)
+		internal ImGearARTRichText(ImGearARTMarkInfo data)
 		: base(ImGearARTMarkType.RICH_TEXT)
 		{
 			Info().Bounds = ARTUtil.Convert((IImGearRectangle)data.Bounds);
@@ -149,9 +149,9 @@ namespace ImageGear.ART
 				int x = X;
 				Info().Bounds.X = value;
 
-				// Each change flag is set only when the internal data is a MarkInternalData. A
+				// Each change flag is set only when the internal data is a A.IContentMarkChangeTracker. A
 				// change event is raised in every case.
-				MarkInternalData markData = Info().Mark.InternalData as MarkInternalData;
+				A.IContentMarkChangeTracker markData = Info().Mark.InternalData as A.IContentMarkChangeTracker;
 				if (markData != null)
 				{
 					markData.IsPositionChanged = true;
@@ -180,7 +180,7 @@ namespace ImageGear.ART
 				int y = Y;
 				Info().Bounds.Y = value;
 
-				MarkInternalData markData = Info().Mark.InternalData as MarkInternalData;
+				A.IContentMarkChangeTracker markData = Info().Mark.InternalData as A.IContentMarkChangeTracker;
 				if (markData != null)
 				{
 					markData.IsPositionChanged = true;
@@ -209,7 +209,7 @@ namespace ImageGear.ART
 				int width = Width;
 				Info().Bounds.Width = value;
 
-				MarkInternalData markData = Info().Mark.InternalData as MarkInternalData;
+				A.IContentMarkChangeTracker markData = Info().Mark.InternalData as A.IContentMarkChangeTracker;
 				if (markData != null)
 				{
 					markData.IsSizeChanged = true;
@@ -238,7 +238,7 @@ namespace ImageGear.ART
 				int height = Height;
 				Info().Bounds.Height = value;
 
-				MarkInternalData markData = Info().Mark.InternalData as MarkInternalData;
+				A.IContentMarkChangeTracker markData = Info().Mark.InternalData as A.IContentMarkChangeTracker;
 				if (markData != null)
 				{
 					markData.IsSizeChanged = true;
@@ -267,7 +267,7 @@ namespace ImageGear.ART
 				bool visible = Visible;
 				Info().Mark.Visible = value;
 
-				MarkInternalData markData = Info().Mark.InternalData as MarkInternalData;
+				A.IContentMarkChangeTracker markData = Info().Mark.InternalData as A.IContentMarkChangeTracker;
 				if (markData != null)
 				{
 					markData.IsVisibilityChanged = true;
@@ -304,7 +304,7 @@ namespace ImageGear.ART
 				string text = Rtf;
 				SetRichTextProperty(value);
 
-				MarkInternalData markData = Info().Mark.InternalData as MarkInternalData;
+				A.IContentMarkChangeTracker markData = Info().Mark.InternalData as A.IContentMarkChangeTracker;
 				if (markData != null)
 				{
 					markData.IsContentChanged = true;
@@ -364,7 +364,7 @@ namespace ImageGear.ART
 				ImageGear.Core.ImGearOrientationModes orientation = Orientation;
 				Info().Orientation = (int)value;
 
-				MarkInternalData markData = Info().Mark.InternalData as MarkInternalData;
+				A.IContentMarkChangeTracker markData = Info().Mark.InternalData as A.IContentMarkChangeTracker;
 				if (markData != null)
 				{
 					markData.IsOrientationChanged = true;
@@ -393,7 +393,7 @@ namespace ImageGear.ART
 				int opacity = Opacity;
 				Info().Opacity = value;
 
-				MarkInternalData markData = Info().Mark.InternalData as MarkInternalData;
+				A.IContentMarkChangeTracker markData = Info().Mark.InternalData as A.IContentMarkChangeTracker;
 				if (markData != null)
 				{
 					markData.IsOpacityChanged = true;
@@ -434,7 +434,7 @@ namespace ImageGear.ART
 						Info().FillColor = ARTUtil.Convert(value);
 						m_richTextBox.BackColor = color;
 
-						MarkInternalData markData = Info().Mark.InternalData as MarkInternalData;
+						A.IContentMarkChangeTracker markData = Info().Mark.InternalData as A.IContentMarkChangeTracker;
 						if (markData != null)
 						{
 							markData.IsFillColorChanged = true;
@@ -449,7 +449,7 @@ namespace ImageGear.ART
 					Info().FillColor = null;
 					m_richTextBox.BackColor = System.Drawing.Color.White;
 
-					MarkInternalData markData = Info().Mark.InternalData as MarkInternalData;
+					A.IContentMarkChangeTracker markData = Info().Mark.InternalData as A.IContentMarkChangeTracker;
 					if (markData != null)
 					{
 						markData.IsFillColorChanged = true;
@@ -499,7 +499,7 @@ namespace ImageGear.ART
 				ImGearARTBorder oldBorder = this.Border;
 				Info().Border = (value == null) ? null : value.BorderInternal;
 
-				MarkInternalData markData = Info().Mark.InternalData as MarkInternalData;
+				A.IContentMarkChangeTracker markData = Info().Mark.InternalData as A.IContentMarkChangeTracker;
 				if (markData != null)
 				{
 					markData.IsBorderChanged = true;
@@ -514,7 +514,7 @@ namespace ImageGear.ART
             // Events from a wrapper whose border has since been replaced are ignored.
             if ((object)((ImGearARTBorder)sender).BorderInternal == (object)Info().Border)
             {
-                MarkInternalData markData = Info().Mark.InternalData as MarkInternalData;
+                A.IContentMarkChangeTracker markData = Info().Mark.InternalData as A.IContentMarkChangeTracker;
                 if (markData != null)
                 {
                     markData.IsBorderChanged = true;
@@ -534,7 +534,7 @@ namespace ImageGear.ART
             }
         }
 
-        internal override void OnInitInternalData(MarkPropertyData internalData)
+        internal override void WriteToXml(ImGearARTMarkInfo internalData)
         {
 			internalData.Bounds = ARTUtil.Convert(Info().Bounds);
 
@@ -548,7 +548,7 @@ namespace ImageGear.ART
 			return m_richTextBox.Info;
 		}
 
-		internal override System.Object GetXMLInfo()
+		internal override System.Object GetState()
 		{
 			return Info();
 		}
@@ -557,7 +557,7 @@ namespace ImageGear.ART
 		/// The text is rendered into an unrotated bitmap at screen resolution, then rotated or
 		/// flipped, scaled into the mark rectangle, and drawn with the mark opacity.
 		/// </summary>
-		internal override void Draw(ImGearMARTState state, Graphics gr)
+		internal override void Draw(ImGearARTRenderingArgs state, Graphics gr)
 		{
 			ImGearRectangle ll_V_RectL = new ImGearRectangle(this.Bounds);
 
@@ -709,7 +709,7 @@ namespace ImageGear.ART
 			return new Rectangle(rect.Left - borderWidth, rect.Top - borderWidth, rect.Width + 2 * borderWidth, rect.Height + 2 * borderWidth);
 		}
 
-		internal override ImGearARTMarkHitTest HitTest(ImageGear.Core.ImGearPoint pt, ImGearMARTState state, bool isSelected)
+		internal override ImGearARTMarkHitTest HitTest(ImageGear.Core.ImGearPoint pt, ImGearARTRenderingArgs state, bool isSelected)
 		{
 			ImageGear.Core.ImGearPoint point = state.m_Converter.Convert(pt);
 
@@ -723,7 +723,7 @@ namespace ImageGear.ART
 			}
 		}
 
-		internal override void SetType(ImGearARTMarkType type)
+		internal override void VersionInitialize(ImGearARTMarkType type)
 		{
 			Info().Mark.Type = (int)type;
 		}
@@ -747,7 +747,7 @@ namespace ImageGear.ART
 
 			if (offsetX != 0 || offsetY != 0)
 			{
-				MarkInternalData markData = Info().Mark.InternalData as MarkInternalData;
+				A.IContentMarkChangeTracker markData = Info().Mark.InternalData as A.IContentMarkChangeTracker;
 				if (markData != null)
 				{
 					markData.IsPositionChanged = true;
@@ -858,7 +858,7 @@ namespace ImageGear.ART
 		}
 
 		/// <include file="ImGear.Doc.xml" path="ImGear/ImGearARTRichText/method[@name='SetUserDataInternal']/*" />
-		internal override void SetUserDataInternal()
+		internal override void ResetState()
 		{
 			if (Info() == null)
 				return;
@@ -871,7 +871,7 @@ namespace ImageGear.ART
 		}
 
 		/// <include file="ImGear.Doc.xml" path="ImGear/ImGearARTRichText/method[@name='SetUserDataInternal2']/*" />
-		internal override void SetUserDataInternal(ARTPageInfo page)
+		internal override void ApplyState(ImGearARTMarkStateData page)
 		{
 			// The page reference is cleared first, even when there is no user data to apply.
 			base.Page = null;
