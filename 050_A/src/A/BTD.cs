@@ -23,16 +23,16 @@ namespace A
             int position = 0;
             foreach (QSD column in VUD.D(result))
             {
-                foreach (OSD value in VUD.F(column))
+                foreach (CharacterBox value in VUD.F(column))
                 {
                     if (position < BTD.Codes.Length)
                     {
                         var ch = BTD.Codes.Substring(position, 1);
-                        value.U = ByteString.CopyFrom(Encoding.Unicode.GetBytes(ch));
+                        value.RtUtf8 = ByteString.CopyFrom(Encoding.Unicode.GetBytes(ch));
                     }
                     else if (position % 10 == 0)
                     {
-                        value.U = ByteString.CopyFrom(Encoding.Unicode.GetBytes("{}"));
+                        value.RtUtf8 = ByteString.CopyFrom(Encoding.Unicode.GetBytes("{}"));
                     }
                     ++position;
                 }

@@ -44,9 +44,9 @@ namespace A {
           new pbr::GeneratedClrTypeInfo(typeof(global::A.RSD), global::A.RSD.G, new[]{ BVD.B(2155) }, null, null, null, null),
           new pbr::GeneratedClrTypeInfo(typeof(global::A.SSD), global::A.SSD.G, new[]{ BVD.B(2155) }, null, null, null, null),
           new pbr::GeneratedClrTypeInfo(typeof(global::A.TSD), global::A.TSD.N, new[]{ BVD.B(2155), BVD.B(2261), BVD.B(2278) }, null, null, null, null),
-          new pbr::GeneratedClrTypeInfo(typeof(global::A.USD), global::A.USD.CB, new[]{ BVD.B(2301), BVD.B(2312), BVD.B(2325), BVD.B(2338), BVD.B(2345), BVD.B(2368), BVD.B(2391), BVD.B(2414) }, null, null, null, null),
-          new pbr::GeneratedClrTypeInfo(typeof(global::A.VSD), global::A.VSD.G, new[]{ BVD.B(2437) }, null, null, null, null),
-          new pbr::GeneratedClrTypeInfo(typeof(global::A.WSD), global::A.WSD.G, new[]{ BVD.B(2444) }, null, null, null, null)
+          new pbr::GeneratedClrTypeInfo(typeof(global::A.USD), global::A.USD.Parser, new[]{ BVD.B(2301), BVD.B(2312), BVD.B(2325), BVD.B(2338), BVD.B(2345), BVD.B(2368), BVD.B(2391), BVD.B(2414) }, null, null, null, null),
+          new pbr::GeneratedClrTypeInfo(typeof(global::A.VSD), global::A.VSD.Parser, new[]{ BVD.B(2437) }, null, null, null, null),
+          new pbr::GeneratedClrTypeInfo(typeof(global::A.WSD), global::A.WSD.Parser, new[]{ BVD.B(2444) }, null, null, null, null)
         }));
         }
         #endregion

@@ -71,9 +71,9 @@ namespace A
                         {
                             PSD aCharacter = new PSD();
                             // Last level - Character token.
-                            foreach (OSD iOCRCharacter in theCharacter.Y)
+                            foreach (CharacterBox iOCRCharacter in theCharacter.Y)
                             {
-                                OSD character = iOCRCharacter;
+                                CharacterBox character = iOCRCharacter;
 
                                 // Is IpcCharacter filtered?
                                 PTD IpcCharacter = new CharacterToken(character);
@@ -100,13 +100,13 @@ namespace A
 
         private class CharacterToken : PTD
         {
-            private OSD mTrampoline;
-            internal CharacterToken(OSD iGCharacter)
+            private CharacterBox mTrampoline;
+            internal CharacterToken(CharacterBox iGCharacter)
             {
                 this.IpcCharacter = iGCharacter;
             }
 
-            private OSD IpcCharacter
+            private CharacterBox IpcCharacter
             {
                 get { return (this.mTrampoline); }
                 set { this.mTrampoline = value; }
@@ -116,7 +116,7 @@ namespace A
             {
                 // Matching works on the single char that VUD.B returns for the character's U
                 // value.
-                return (VUD.B(IpcCharacter.U));
+                return (VUD.B(IpcCharacter.RtUtf8));
             }
         }
 

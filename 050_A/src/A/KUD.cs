@@ -427,9 +427,9 @@ namespace A {
                         StringBuilder lineText = new StringBuilder();
                         foreach (PSD word in line.I)
                         {
-                            foreach (OSD character in word.Y)
+                            foreach (CharacterBox character in word.Y)
                             {
-                                lineText.Append(VUD.B(character.U));
+                                lineText.Append(VUD.B(character.RtUtf8));
                             }
                         }
                         writer.WriteLine(lineText.ToString());
@@ -539,23 +539,23 @@ namespace A {
                         // and maximum bottom.
                         ImGearRectangle wordRect = new ImGearRectangle()
                         {
-                            Left = word.Y[0].R.S,
-                            Right = word.Y[word.Y.Count - 1].R.Y,
+                            Left = word.Y[0].CBBox.Ltx,
+                            Right = word.Y[word.Y.Count - 1].CBBox.Rbx,
                             Top = int.MaxValue,
                             Bottom = int.MinValue
                         };
                         StringBuilder wordText = new StringBuilder();
-                        foreach (OSD character in word.Y)
+                        foreach (CharacterBox character in word.Y)
                         {
-                            if (character.R.BB > wordRect.Bottom)
+                            if (character.CBBox.Rby > wordRect.Bottom)
                             {
-                                wordRect.Bottom = character.R.BB;
+                                wordRect.Bottom = character.CBBox.Rby;
                             }
-                            if (character.R.V < wordRect.Top)
+                            if (character.CBBox.Lty < wordRect.Top)
                             {
-                                wordRect.Top = character.R.V;
+                                wordRect.Top = character.CBBox.Lty;
                             }
-                            wordText.Append(VUD.B(character.U));
+                            wordText.Append(VUD.B(character.RtUtf8));
                         }
                         string text = wordText.ToString();
                         // A word that is only "_" or "~" is written as a Def with just its width

@@ -74,9 +74,9 @@ namespace A
             {
                 foreach (QSD wordGroup in line.Groups)
                 {
-                    foreach (OSD word in VUD.F(wordGroup))
+                    foreach (CharacterBox word in VUD.F(wordGroup))
                     {
-                        sb.Append(VUD.B(word.U));
+                        sb.Append(VUD.B(word.RtUtf8));
                     }
                     sb.AppendLine();
                 }
@@ -88,14 +88,14 @@ namespace A
         }
         private void AppendPageLetters(List<ImGearOCRLetter> result, TSD page, UInt16 zoneIndex)
         {
-		    OSD lastSymbol=null;
+		    CharacterBox lastSymbol=null;
                     foreach (QSD wordGroup in VUD.D(page))
                     {
                         foreach (PSD textLine in wordGroup.I)
                         {
                             ImGearOCRFontFlags flags = VUD.H(textLine);
                             lastSymbol = null;
-                            foreach (OSD symbol in textLine.Y)
+                            foreach (CharacterBox symbol in textLine.Y)
                             {
                                 lastSymbol = symbol;
                                 ImGearOCRLetter pNewLetter = ImGearOCRLetter.J(symbol, textLine);
@@ -244,7 +244,7 @@ namespace A
                 ImGearRectangle rect = VUD.G(textLine.Y);
 
                 StringBuilder sb = new StringBuilder();
-                foreach (OSD word in textLine.Y) sb.Append(VUD.B(word.U));
+                foreach (CharacterBox word in textLine.Y) sb.Append(VUD.B(word.RtUtf8));
                 string text = sb.ToString();
                 if (!string.IsNullOrEmpty(text))
                 {
@@ -375,18 +375,18 @@ namespace A
                     {
                         foreach (QSD wordGroup in paragraph.I)
                             foreach (PSD textLine in wordGroup.I)
-                                foreach (OSD word in textLine.Y)
+                                foreach (CharacterBox word in textLine.Y)
                                 {
                                     // Only words with S set and all four of the R flags W, CB, T
                                     // and Z set add their box to the union.
                                     if(word.S==false) continue;
-                                    if(!(word.R.W && (word.R.CB && word.R.T &&  word.R.Z))) continue;
+                                    if(!(word.CBBox.HasLty && (word.CBBox.HasRby && word.CBBox.HasLtx &&  word.CBBox.HasRbx))) continue;
 
                                     ImGearRectangle letterRect = new ImGearRectangle();
-                                    letterRect.Top = word.R.V;
-                                    letterRect.Bottom = word.R.BB;
-                                    letterRect.Left = word.R.S;
-                                    letterRect.Right = word.R.Y;
+                                    letterRect.Top = word.CBBox.Lty;
+                                    letterRect.Bottom = word.CBBox.Rby;
+                                    letterRect.Left = word.CBBox.Ltx;
+                                    letterRect.Right = word.CBBox.Rbx;
                                     if (start)
                                     {
                                         union.CopyFrom(letterRect);

@@ -76,9 +76,9 @@ internal sealed class USD : Google.Protobuf.IMessage<USD>, Google.Protobuf.IMess
         [System.Diagnostics.DebuggerNonUserCode]
         public static Google.Protobuf.Reflection.MessageDescriptor Descriptor {
             get {
-                // Index 8 must match this message's position in LSD.B's message list, or
+                // Index 8 must match this message's position in CBResultReflection.Descriptor's message list, or
                 // reflection and JSON output use the wrong schema.
-                return LSD.B.MessageTypes[8];
+                return CBResultReflection.Descriptor.MessageTypes[8];
             }
         }
 

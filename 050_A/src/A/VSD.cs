@@ -37,8 +37,8 @@ namespace A {
         [System.Diagnostics.DebuggerNonUserCode]
         public static Google.Protobuf.Reflection.MessageDescriptor Descriptor {
             get {
-                // Index 9 must match this message's position in LSD.B's message list.
-                return LSD.B.MessageTypes[9];
+                // Index 9 must match this message's position in CBResultReflection.Descriptor's message list.
+                return CBResultReflection.Descriptor.MessageTypes[9];
             }
         }
 

@@ -54,11 +54,11 @@ namespace A
             }
         }
 
-        public static IEnumerable<OSD> F(this QSD item)
+        public static IEnumerable<CharacterBox> F(this QSD item)
         {
             foreach (PSD part in item.I)
             {
-                foreach (OSD element in part.Y)
+                foreach (CharacterBox element in part.Y)
                 {
                     yield return element;
                 }
@@ -69,24 +69,24 @@ namespace A
         /// Edges are inclusive, so the width is right minus left plus one. For example, left 10 and
         /// right 19 give a width of 10.
         /// </summary>
-        public static ImGearRectangle G(this OSD element) { return new ImGearRectangle(element.R.S, element.R.V, (element.R.Y - element.R.S) + 1, (element.R.BB - element.R.V) + 1); }
+        public static ImGearRectangle G(this CharacterBox element) { return new ImGearRectangle(element.CBBox.Ltx, element.CBBox.Lty, (element.CBBox.Rbx - element.CBBox.Ltx) + 1, (element.CBBox.Rby - element.CBBox.Lty) + 1); }
 
         /// <summary>
         /// With no elements the minimum and maximum values stay at their extremes, and the width
         /// and height arithmetic overflows.
         /// </summary>
-        public static ImGearRectangle G(this IEnumerable<OSD> elements)
+        public static ImGearRectangle G(this IEnumerable<CharacterBox> elements)
         {
             Int32 top = Int32.MaxValue;
             Int32 bottom = Int32.MinValue;
             Int32 left = Int32.MaxValue;
             Int32 right = Int32.MinValue;
-            foreach (OSD element in elements)
+            foreach (CharacterBox element in elements)
             {
-                top = Math.Min(top, element.R.V);
-                left = Math.Min(left, element.R.S);
-                bottom = Math.Max(bottom, element.R.BB);
-                right = Math.Max(right, element.R.Y);
+                top = Math.Min(top, element.CBBox.Lty);
+                left = Math.Min(left, element.CBBox.Ltx);
+                bottom = Math.Max(bottom, element.CBBox.Rby);
+                right = Math.Max(right, element.CBBox.Rbx);
             }
             return new ImGearRectangle(left, top, (right - left) + 1, (bottom - top) + 1);
         }

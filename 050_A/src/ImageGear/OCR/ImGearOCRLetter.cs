@@ -25,13 +25,13 @@ namespace ImageGear.OCR
         /// Builds a letter from engine character and font data. The engine rectangle has inclusive
         /// edges, so the width is right - left + 1.
         /// </summary>
-        internal static ImGearOCRLetter J(OSD character, PSD font)
+        internal static ImGearOCRLetter J(CharacterBox character, PSD font)
         {
             ImGearOCRLetter letter = new ImGearOCRLetter();
-            letter.Rect = new ImGearRectangle(character.R.S, character.R.V, (character.R.Y - character.R.S) + 1, (character.R.BB - character.R.V) + 1);
-            letter.Code = VUD.B(character.U);
+            letter.Rect = new ImGearRectangle(character.CBBox.Ltx, character.CBBox.Lty, (character.CBBox.Rbx - character.CBBox.Ltx) + 1, (character.CBBox.Rby - character.CBBox.Lty) + 1);
+            letter.Code = VUD.B(character.RtUtf8);
             // Scales a 0..1 score to a percentage, rounded. For example, 0.876 becomes 88.
-            letter.Confidence = (int) ((character.X * 100f) + 0.5);
+            letter.Confidence = (int) ((character.Score * 100f) + 0.5);
             // The baseline is the font's offset plus the capital height.
             letter.Baseline = font.LB + font.IB;
             letter.FontAttribute = VUD.H(font);
@@ -39,9 +39,9 @@ namespace ImageGear.OCR
             letter.CapitalLetterHeight = (ushort) font.IB;
             ImGearOCRLetter letter2 = letter;
             List<string> list = new List<string>();
-            foreach (MSD msd in character.AB)
+            foreach (SymbolCandidate msd in character.SymbolLattice)
             {
-                list.Add(VUD.C(msd.P));
+                list.Add(VUD.C(msd.RtUtf8));
             }
             letter2.AlternativeCharacters = new ReadOnlyCollection<string>(list);
             return letter2;
@@ -51,13 +51,13 @@ namespace ImageGear.OCR
         /// Creates a synthetic newline letter with zero width at the character's right edge. It has
         /// full confidence and no alternatives.
         /// </summary>
-        internal static ImGearOCRLetter K(OSD character)
+        internal static ImGearOCRLetter K(CharacterBox character)
         {
-            int x = character.R.Y;
+            int x = character.CBBox.Rbx;
             int width = 0;
             char newLineChar = '\n';
-            ImGearRectangle rectangle = new ImGearRectangle(x, character.R.V, width, (character.R.BB - character.R.V) + 1);
-            return new ImGearOCRLetter { Rect = rectangle, Code = newLineChar, Confidence = 100, Baseline = character.R.BB, AlternativeCharacters = new ReadOnlyCollection<string>(new List<string>()) };
+            ImGearRectangle rectangle = new ImGearRectangle(x, character.CBBox.Lty, width, (character.CBBox.Rby - character.CBBox.Lty) + 1);
+            return new ImGearOCRLetter { Rect = rectangle, Code = newLineChar, Confidence = 100, Baseline = character.CBBox.Rby, AlternativeCharacters = new ReadOnlyCollection<string>(new List<string>()) };
         }
 
         public ReadOnlyCollection<string> AlternativeCharacters
