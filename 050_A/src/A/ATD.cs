@@ -508,7 +508,7 @@ namespace A
             options.Bitonal.Threshold = threshold;
             options.Bitonal.Mode = ImGearBitonalReductionModes.BITONAL_REDUCE_SIMPLE_THRESHOLDING;
 
-            ImGearRasterProcessing.Reduce(page, new ImGearColorSpace(ImGearColorSpaceIDs.COLORSPACE_GRAYSCALE), new int[] { 1 }, ImGearReductionMethods.Bitonal, options);
+            ImGearRasterProcessing.Reduce(page, new ImGearColorSpace(ImGearColorSpaceIDs.COLORSPACE_GRAYSCALE), new int[] { 1 }, ImGearReductionMethods.BITONAL, options);
         }
 
         public void T(ImGearRasterPage page)

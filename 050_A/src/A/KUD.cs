@@ -1,6 +1,6 @@
 using ImageGear.Core;
 using ImageGear.Formats;
-using ImageGear.Formats.Pdf;
+using ImageGear.Formats.PDF;
 using ImageGear.OCR;
 using ImageGear.Processing;
 using System;
@@ -463,21 +463,21 @@ namespace A {
             MUD ocrPage = (MUD)page;
             YTD image = (YTD)page.Image;
             KUD ocr = (KUD)page.Parent;
-            ImGearRasterPage rasterPage = image.H();
+            ImGearRasterPage rasterPage = image.ExportTransformedOriginal();
             ImGearResolution resolution = (ImGearResolution)rasterPage.DIB.ImageResolution;
             // A zero resolution numerator would divide by zero below, so 96 dpi is assumed.
             // Example: a 96-pixel width becomes 96*1*1440/96 = 1440, which is one inch.
             if (resolution.XNumerator == 0 || resolution.YNumerator == 0)
             {
-                resolution.Units = ImGearResolutionUnits.INCH;
+                resolution.Units = ImGearResolutionUnits.INCHES;
                 resolution.YNumerator = resolution.XNumerator = 96;
                 resolution.YDenominator = resolution.XDenominator = 1;
             }
             // All coordinates below are pixels * denominator * 1440 / numerator. That gives
             // twentieths of a point only when the units are inches.
-            if (resolution.Units != ImGearResolutionUnits.INCH)
+            if (resolution.Units != ImGearResolutionUnits.INCHES)
             {
-                resolution.ConvertUnits(ImGearResolutionUnits.INCH);
+                resolution.ConvertUnits(ImGearResolutionUnits.INCHES);
             }
 
             writer.WriteStartElement("Document");

@@ -184,9 +184,9 @@ namespace A
         }
         private ImGearRasterPage GetEffectiveImage()
         {
-            ImGearRasterPage imageToOCR = this.image.H();
+            ImGearRasterPage imageToOCR = this.image.ExportTransformedOriginal();
             // The page is converted to gray before being written to the PDF; the conversion works
-            // on the page returned by image.H().
+            // on the page returned by image.ExportTransformedOriginal().
             if (imageToOCR.DIB.ColorSpace.Value != GrayColorSpace)
             {
                 ImageGear.Processing.ImGearRasterProcessing.ConvertColorSpace(imageToOCR, new ImGearColorSpace(GrayColorSpace));
@@ -212,7 +212,7 @@ namespace A
             if (Engine == null) throw new System.ObjectDisposedException(GetType().FullName);
             if (!ITD.B(ImGearOCRLicenseFeature.Ocr)) ImGearException.ThrowError(LicenseErrorCode, BVD.B(19654));
             // fonts
-            ImGearPDEFontCreateFlags flags = QUD.ZB(options);
+            ImGearPDEFontCreateFlags flags = OcrPdfHelper.GetFontCreateFlags(options);
             ImGearRasterPage imageToOCR = this.GetEffectiveImage();
 
  
@@ -377,9 +377,9 @@ namespace A
                             foreach (PSD textLine in wordGroup.I)
                                 foreach (CharacterBox word in textLine.Y)
                                 {
-                                    // Only words with S set and all four of the R flags W, CB, T
-                                    // and Z set add their box to the union.
-                                    if(word.S==false) continue;
+                                    // Only words with a box that has all four of its edges set
+                                    // add their box to the union.
+                                    if(word.HasCBBox==false) continue;
                                     if(!(word.CBBox.HasLty && (word.CBBox.HasRby && word.CBBox.HasLtx &&  word.CBBox.HasRbx))) continue;
 
                                     ImGearRectangle letterRect = new ImGearRectangle();
@@ -432,7 +432,7 @@ namespace A
             {
                 // no zones: use whole image with default filters
                 zones = new ImGearOCRZone[] { new ImGearOCRZone(new ImGearRectangle(this.image.Width, this.image.Height)) 
-                                            { Filter = Parent.Settings.A, FilterPlus=Parent.Settings.B }
+                                            { Filter = Parent.Settings.Filter, FilterPlus=Parent.Settings.PlusFilter }
                 };
             
             }
@@ -447,8 +447,8 @@ namespace A
 
             foreach (ImGearOCRZone zone in zones)
             {
-                ImageGear.OCR.ImGearOCRFilterName filter = zone.Filter;
-                ImageGear.OCR.ImGearOCRFilterName filterPlus = zone.FilterPlus;
+                ImageGear.OCR.ImGearOCRFilter filter = zone.Filter;
+                string filterPlus = zone.FilterPlus;
                 DTD op = new DTD();                
                 op.Zone = zone;
                 op.AutoOrient = Parent.Preprocessing.OrientationMode == ImageGear.OCR.ImGearOCROrientationMode.AUTO;
@@ -461,7 +461,7 @@ namespace A
                 // post-filtering replaces the stored page.
                 if (Engine.Settings.PostFilteringEnabled)
                 {
-                    rPage = KTD.A(filter, filterPlus, new List<string>(), result);
+                    rPage = KTD.Filter(filter, filterPlus, new List<string>(), result);
                 }
                 else
                 {

@@ -28,7 +28,7 @@ namespace A
                 default:
                     {
                         string desc = string.Format(BVD.B(19756), rotationAngle);
-                        ImageGear.Core.ImGearWarning.D(OrientationWarningCode, desc);
+                        ImageGear.Core.ImGearWarning.Raise(OrientationWarningCode, desc);
                         return ImGearOCROrientationMode.NO;
                     }
             }

@@ -721,7 +721,7 @@ namespace A
 		/// the color space forced when one is given. For example, fax compressions accept only
 		/// 1-bit indexed images, and JPEG excludes 1-bit and 4-bit indexed images.
 		/// </summary>
-		public static XY ConvertForCompression(ImGearRasterPage page,
+		public static App.Core.ConversionContext ConvertForCompression(ImGearRasterPage page,
 			bool convertFlag,
 			ImGearColorSpaceIDs forceColorSpace,
 			ImGearCompressions compress)
@@ -733,44 +733,44 @@ namespace A
 				case ImGearCompressions.NONE:
 				case ImGearCompressions.JPEG:
 				case ImGearCompressions.LZW:
-				case ImGearCompressions.RL:
-				case ImGearCompressions.LEMPELZIV:
+				case ImGearCompressions.RLE:
+				case ImGearCompressions.DEFLATE:
 				case ImGearCompressions.JPEG2000:
-					// Example: RL accepts 1-, 4- and 8-bit indexed images and 8-bit BGR, but not
+					// Example: RLE accepts 1-, 4- and 8-bit indexed images and 8-bit BGR, but not
 					// RGB or CMYK.
 					if (compress != ImGearCompressions.JPEG)
 					{
-						formats.Add(new EZ(ImGearColorSpaceIDs.I, 1, 0, null));
-						formats.Add(new EZ(ImGearColorSpaceIDs.I, 4, 0, null));
+						formats.Add(new App.Core.ChannelSpec(ImGearColorSpaceIDs.I, 1, 0, null));
+						formats.Add(new App.Core.ChannelSpec(ImGearColorSpaceIDs.I, 4, 0, null));
 					}
-					formats.Add(new EZ(ImGearColorSpaceIDs.I, 8, 0, null));
-					if (compress != ImGearCompressions.RL)
+					formats.Add(new App.Core.ChannelSpec(ImGearColorSpaceIDs.I, 8, 0, null));
+					if (compress != ImGearCompressions.RLE)
 					{
-						formats.Add(new EZ(ImGearColorSpaceIDs.RGB, 8, 0, null));
-						formats.Add(new EZ(ImGearColorSpaceIDs.CMYK, 8, 0, null));
+						formats.Add(new App.Core.ChannelSpec(ImGearColorSpaceIDs.RGB, 8, 0, null));
+						formats.Add(new App.Core.ChannelSpec(ImGearColorSpaceIDs.CMYK, 8, 0, null));
 					}
-					formats.Add(new EZ(ImGearColorSpaceIDs.BGR, 8, 0, null));
+					formats.Add(new App.Core.ChannelSpec(ImGearColorSpaceIDs.BGR, 8, 0, null));
 					break;
-				case ImGearCompressions.GROUP3FAX1D:
-				case ImGearCompressions.FAX2D:
-				case ImGearCompressions.GROUP42D:
-					formats.Add(new EZ(ImGearColorSpaceIDs.I, 1, 0, null));
+				case ImGearCompressions.CCITT_G3:
+				case ImGearCompressions.CCITT_G32D:
+				case ImGearCompressions.CCITT_G4:
+					formats.Add(new App.Core.ChannelSpec(ImGearColorSpaceIDs.I, 1, 0, null));
 					break;
 				default:
 					for (int bits = 1; bits <= 8; bits++)
 					{
-						formats.Add(new EZ(ImGearColorSpaceIDs.I, bits, 0, null));
+						formats.Add(new App.Core.ChannelSpec(ImGearColorSpaceIDs.I, bits, 0, null));
 					}
-					formats.Add(new EZ(ImGearColorSpaceIDs.RGB, 8, 0, null));
-					formats.Add(new EZ(ImGearColorSpaceIDs.CMYK, 8, 0, null));
-					formats.Add(new EZ(ImGearColorSpaceIDs.BGR, 8, 0, null));
-					formats.Add(new EZ(ImGearColorSpaceIDs.BGR, 16, 0, null));
+					formats.Add(new App.Core.ChannelSpec(ImGearColorSpaceIDs.RGB, 8, 0, null));
+					formats.Add(new App.Core.ChannelSpec(ImGearColorSpaceIDs.CMYK, 8, 0, null));
+					formats.Add(new App.Core.ChannelSpec(ImGearColorSpaceIDs.BGR, 8, 0, null));
+					formats.Add(new App.Core.ChannelSpec(ImGearColorSpaceIDs.BGR, 16, 0, null));
 					break;
 			}
 			saveOptions = ImGearSaveOptions.H;
 			saveOptions.ConversionMode = ImGearRasterConversionModes.Default;
 			saveOptions.ForceColorspace = forceColorSpace;
-			return GZ.U(page, formats, saveOptions, convertFlag, true);
+			return App.Core.ConversionMatcher.PrepareSaveWithFlag(page, formats, saveOptions, convertFlag, true);
 		}
 
 		/// <summary>
@@ -1032,9 +1032,9 @@ namespace A
 
 			switch (compress)
 			{
-				case (ImGearCompressions.GROUP3FAX1D):
-				case (ImGearCompressions.FAX2D):
-				case (ImGearCompressions.GROUP42D):
+				case (ImGearCompressions.CCITT_G3):
+				case (ImGearCompressions.CCITT_G32D):
+				case (ImGearCompressions.CCITT_G4):
 					filterSpec.Name		= new ImGearPDFAtom(BVD.B(20941));
 					encodeParams		= new ImGearPDFBasDict(doc, false, 2);
 					atom.String			= kidsDictKey;
@@ -1045,14 +1045,14 @@ namespace A
 					// <0 = 2D encoding - MR   
 					switch(compress)
 					{
-						case ImGearCompressions.FAX2D:
-							encodeParams.PutInt(atom, false, -1); // -1 for FAX2D
+						case ImGearCompressions.CCITT_G32D:
+							encodeParams.PutInt(atom, false, -1); // -1 for CCITT_G32D
 							break;
-						case ImGearCompressions.GROUP42D:
-							encodeParams.PutInt(atom, false, 4); // 4 for GROUP42D
+						case ImGearCompressions.CCITT_G4:
+							encodeParams.PutInt(atom, false, 4); // 4 for CCITT_G4
 							break;
-						case ImGearCompressions.GROUP3FAX1D:
-							encodeParams.PutInt(atom, false, 0); // 0 for GROUP3FAX1D
+						case ImGearCompressions.CCITT_G3:
+							encodeParams.PutInt(atom, false, 0); // 0 for CCITT_G3
 							break;
 					}
 					atom.String = "Colors";
@@ -1081,13 +1081,13 @@ namespace A
 					filterSpec.DecodeParams = encodeParams;
 					filterSpec.EncodeParams = encodeParams;
 					break;
-				case ImGearCompressions.RL:
+				case ImGearCompressions.RLE:
 					filterSpec.Name = new ImGearPDFAtom(ImGearCommonPDFDecodeFilters.RunLengthDecode);
 					break;
 				case (ImGearCompressions.LZW):
 					filterSpec.Name = new ImGearPDFAtom(ImGearCommonPDFDecodeFilters.LZWDecode);
 					break;
-				case (ImGearCompressions.LEMPELZIV):
+				case (ImGearCompressions.DEFLATE):
 					filterSpec.Name = new ImGearPDFAtom(ImGearCommonPDFDecodeFilters.FlateDecode);
 					break;
 				case ImGearCompressions.NONE:
@@ -1106,12 +1106,12 @@ namespace A
 		/// gives (100+7)&gt;&gt;3 = 13 bytes per row, and at 12 bits it gives 200 bytes.
 		/// </summary>
 		public static ImGearPDEImage GetPDEImage(ImGearDIB	page,
-			 XY info, ImGearPDFFixedMatrix matrix,
+			 App.Core.ConversionContext info, ImGearPDFFixedMatrix matrix,
 			 ImGearPDEColorSpace space,
 			 ImGearPDEFilterArray filters)
 		{
 			int bytesPerRow = 0;
-			int lineLength = DBB.N(info.C);
+			int lineLength = DBB.N(info.Depths);
 			switch(lineLength)
 			{
 				case 9: // 9 - 15 bits per pixel need 16 bit pixels
@@ -1134,17 +1134,17 @@ namespace A
 			int buffOffset = 0;
 			for (int i = 0; i < page.Height; i++)
 			{
-				ImGearArrayRef scanLine = info.K(page, i, info);
-				if (GDB.H(info.C) == default(GDB.EDB))
+				ImGearArrayRef scanLine = info.Layout(page, i, info);
+				if (Palettes.PixelRowUtil.GetPackingKind(info.Depths) == 0)
 				{
-					GDB.S((int[])scanLine.Content, imageData, buffOffset, bytesPerRow);
+					Palettes.PixelRowUtil.PackToBytes((int[])scanLine.Content, imageData, buffOffset, bytesPerRow);
 					buffOffset = buffOffset + bytesPerRow;
 				}
-				else if(info.C.Length == 1 && info.C[0] == 4)
+				else if(info.Depths.Length == 1 && info.Depths[0] == 4)
 				{
 					// Grayscale 4-bit needs special evrolia because
 					// Each scanline needs to be put to the left/right nybble
-					GDB.FB((byte[])scanLine.Content, scanLine.Offset, imageData, buffOffset, bytesPerRow * 2);
+					Palettes.BitPacker.b((byte[])scanLine.Content, scanLine.Offset, imageData, buffOffset, bytesPerRow * 2);
 					buffOffset += bytesPerRow * 2;
 				}
 				else
@@ -1312,32 +1312,32 @@ namespace A
 				switch (bitDepth)
 				{
 					case 1:
-						compress = ImGearCompressions.FAX2D;
+						compress = ImGearCompressions.CCITT_G32D;
 						break;
 					case 4:
 					case 8:
-						compress = ImGearCompressions.LEMPELZIV;
+						compress = ImGearCompressions.DEFLATE;
 						break;
 					case 24:
 						compress = ImGearCompressions.JPEG;
 						break;
 				}
 			}
-			using (XY info = ConvertForCompression(page, true, ImGearColorSpaceIDs.None, compress))
+			using (App.Core.ConversionContext info = ConvertForCompression(page, true, ImGearColorSpaceIDs.None, compress))
 			{
 				if (info == null)
 					ImGearException.ThrowError(ImGearErrorCodes.ImGearErrorConversionFailed, BVD.B(21179), 13);
 				// JPEG2000 with indexed data at 1, 4 or 8 bits requires a palette, so its absence
 				// is reported here before any encoding is done.
 				if (compress == ImGearCompressions.JPEG2000 &&
-					info.A.Value == ImGearColorSpaceIDs.I &&
-					(info.C[0] == 1 || info.C[0] == 4 || info.C[0] == 8) &&
-					info.B.B == null)
+					info.Space.Value == ImGearColorSpaceIDs.I &&
+					(info.Depths[0] == 1 || info.Depths[0] == 4 || info.Depths[0] == 8) &&
+					info.Profile.Palette == null)
 				{
 					ImGearException.ThrowError(ImGearErrorCodes.ImGearErrorInvalidPalette, BVD.B(21399));
 				}
-				int encodeBits = DBB.N(info.C);
-				using (ImGearPDEColorSpace space = GetColorSpace(encodeBits, info.B.B))
+				int encodeBits = DBB.N(info.Depths);
+				using (ImGearPDEColorSpace space = GetColorSpace(encodeBits, info.Profile.Palette))
 				{
 					ImGearPDFBasDict encodeParams = null;
 					try

@@ -22,10 +22,10 @@ namespace A
             // simpleEncoding selects the CreateFont overload that takes two encoding strings
             // instead of one.
             if (simpleEncoding)
-                return QUD.YB(fontname, BVD.B(19964), BVD.B(19975), createFlags);
+                return OcrPdfHelper.GetImGearPDEFont(fontname, BVD.B(19964), BVD.B(19975), createFlags);
 
             else
-                return QUD.YB(fontname, BVD.B(19996), createFlags);
+                return OcrPdfHelper.GetImGearPDEFont(fontname, BVD.B(19996), createFlags);
 
         }
         public ImGearPDEFont C(ImGearOCRFontFlags flags)

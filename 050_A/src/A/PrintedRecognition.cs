@@ -58,7 +58,7 @@ namespace A
 
         private double MeasureSkew(ImGearRasterPage page)
         {
-            return BS.Q(((ImGearPage)page).DIB, true);
+            return Imaging.SkewDetector.DetectSkewAngle(((ImGearPage)page).DIB, true);
         }
 
         public ImGearOCROrientationMode E(ImGearRasterPage page)
@@ -79,7 +79,7 @@ namespace A
 
         public void F(ImGearRasterPage page, double angle)
         {
-            ImGearProcessing.Rotate(page, angle, ImGearRotationModes.LayoutRaster, this.CreateFillPixel(page), ImGearInterpolations.Bilinear);
+            ImGearProcessing.Rotate(page, angle, ImGearRotationModes.LayoutRaster, this.CreateFillPixel(page), ImGearInterpolations.BILINEAR);
         }
 
         private ImGearPixel CreateFillPixel(ImGearRasterPage page)

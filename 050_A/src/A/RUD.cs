@@ -84,7 +84,7 @@ namespace A
 
             foreach (var font in this.usedFonts)
             {
-                QUD.LB(font, this.document, this.FontCreateFlags);
+                OcrPdfHelper.SaveFont(font, this.document, this.FontCreateFlags);
             }
             this.usedFonts.Clear();
         }
@@ -119,7 +119,7 @@ namespace A
 
                 // A page turned a quarter or three quarters shows its media box sideways, so width
                 // and height are swapped.
-                if (this.page.Rotation == ImGearRotationValues.R90 || this.page.Rotation == ImGearRotationValues.R270)
+                if (this.page.Rotation == ImGearRotationValues.VALUE_90 || this.page.Rotation == ImGearRotationValues.VALUE_270)
                 {
                     Int32 helper = numToUse;
                     numToUse = denomToUseaPageHeight;
@@ -139,9 +139,9 @@ namespace A
             {
                 // The three dictionaries are built in a chain, each one from the previous, so this
                 // order is required.
-                pdfaDictionary = QUD.DB(document);
-                pdfaSubDictionary = QUD.FB(document, pdfaDictionary);
-                pdfaLeafDictionary = QUD.HB(document, pdfaSubDictionary);
+                pdfaDictionary = OcrPdfHelper.StructRootDict(document);
+                pdfaSubDictionary = OcrPdfHelper.AddRootStructParent(document, pdfaDictionary);
+                pdfaLeafDictionary = OcrPdfHelper.MakeStructElem(document, pdfaSubDictionary);
             }
         }
 
@@ -151,7 +151,7 @@ namespace A
         /// </summary>
         public void W(ImGearRasterPage image, ImGearCompressions compression, Boolean insertFirst)
         {
-            using (ImGearPDEImage pdeImage = QUD.AC(document, image, compression, 0, 0, pageWidthPoints, pageHeightPoints))
+            using (ImGearPDEImage pdeImage = OcrPdfHelper.CreatePDEImage(document, image, compression, 0, 0, pageWidthPoints, pageHeightPoints))
             {
                 if (pdeImage != null)
                 {
@@ -167,7 +167,7 @@ namespace A
                             // For PDF/A the image is wrapped in its own content and inserted
                             // through the prepared dictionaries instead of directly.
                             imageContent.AddElement(-1, pdeImage);
-                            QUD.KB(this.document, this.page, this.content, this.pdfaDictionary, this.pdfaLeafDictionary, imageContent, position);
+                            OcrPdfHelper.AddKidToRoot(this.document, this.page, this.content, this.pdfaDictionary, this.pdfaLeafDictionary, imageContent, position);
                         }
                     }
                     else
@@ -209,7 +209,7 @@ namespace A
                 }
                 ImGearWarning.D(ImGearErrorCodes.NO_REPRESENTATION_FOUND, String.Format(BVD.B(21494), fontKind, font.GetAttributes().Name.String, characterString));
             }
-            using (ImGearPDEText pdeText = QUD.GB(text, font, fontSize, UnicodeText, left, bottom, width, !visibleText))
+            using (ImGearPDEText pdeText = OcrPdfHelper.GetMyText(text, font, fontSize, UnicodeText, left, bottom, width, !visibleText))
             {
                 this.content.AddElement(AfterLastElement, pdeText);
                 // Each font is recorded once, and only when create flags are set, so that X

@@ -94,6 +94,12 @@ namespace ImageGear.OCR
 		/// </summary>
 		public abstract void ResetToDefaultSettings();
 
+		/// <summary>
+		/// The file name a new dictionary is kept under in the temp folder; its extension gives the
+		/// code page, here the default LATIN1.
+		/// </summary>
+		internal const string DefaultDictionaryFileName = "DefaultDictionary.dic1252";
+
 		protected ImGearOCR(){}
 		
 		/// <summary>
