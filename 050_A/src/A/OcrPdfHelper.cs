@@ -876,7 +876,7 @@ namespace A
 		/// </summary>
 		private static double GetJpegQuality()
 		{
-			int q = ImGearCommonFormats.C().KB;
+			int q = ImGearCommonFormats.GetJpegCodec().Quality;
 			double r = 0;
 			if(q < 75)
 			{
@@ -900,7 +900,7 @@ namespace A
 			ImGearPDFBasArray		chromaSamplingArray,
 			ref uint				chromaSamplingCount)
 		{
-			ImGearDecimationTypes type = ImGearCommonFormats.C().LB;
+			ImGearDecimationTypes type = ImGearCommonFormats.GetJpegCodec().DecimationType;
 			if(imageSamplingArray != null && chromaSamplingArray != null)
 			{
 				switch(type)
