@@ -32,5 +32,9 @@ namespace ImageGear.OCR {
 
 		 {
 		}
+		/// <summary>
+		/// The numeric result the engine returned, for failures it reports.
+		/// </summary>
+		public int Value1 { get; set; }
 	}
 }
