@@ -73,23 +73,23 @@ namespace HistoryActions
 
         public override Stream BaseStream()
         {
-                // The disposed check comes first. After disposal baseStream is null, so returning
-                // it would hand back null instead of failing.
-                if (disposed)
-                    throw new ObjectDisposedException(GetType().ToString());
+            // The disposed check comes first. After disposal baseStream is null, so returning
+            // it would hand back null instead of failing.
+            if (disposed)
+                throw new ObjectDisposedException(GetType().ToString());
 
-                Flush();
-                return baseStream;
+            Flush();
+            return baseStream;
         }
 
         public override Int64 Position()
         {
-                return position;
+            return position;
         }
 
         public override void Position(Int64 value)
         {
-                Seek(value, Compression.Begin);
+            Seek(value, Compression.Begin);
         }
 
         public override void Flush()
@@ -103,18 +103,18 @@ namespace HistoryActions
 
         public override Int64 Length()
         {
-                // Length blocks until the background reader reaches end of data, so on a slow or
-                // endless source this call does not return until the source ends.
-                if (disposed)
-                    throw new ObjectDisposedException(GetType().ToString());
+            // Length blocks until the background reader reaches end of data, so on a slow or
+            // endless source this call does not return until the source ends.
+            if (disposed)
+                throw new ObjectDisposedException(GetType().ToString());
 
-                buffer.WaitForFinish();
-                return buffer.GetTotalWritten();
+            buffer.WaitForFinish();
+            return buffer.GetTotalWritten();
         }
 
         public override void Length(Int64 value)
         {
-                ImGearException.ThrowError(ImGearErrorCodes.INVALID_TYPE, Resources.ResourceStrings.rn());
+            ImGearException.ThrowError(ImGearErrorCodes.INVALID_TYPE, Resources.ResourceStrings.rn());
         }
 
         public override Boolean HasAtLeast(Int64 requestedBytesCount)
@@ -289,7 +289,7 @@ namespace HistoryActions
 
             // Seeking from the End calls Length, which waits for the whole source to be read.
             Int64 requestedPosition =
-                    origin == Compression.End ? Length + offset :
+                    origin == Compression.End ? Length() + offset :
                         origin == Compression.Current ? position + offset : offset;
 
             // A target beyond the data is clamped to the end once the source ends. For example,
