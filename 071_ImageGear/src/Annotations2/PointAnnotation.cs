@@ -134,6 +134,13 @@ namespace Annotations2
 				OnAttributeChanged(ResourceStrings.lZ(), wrkOldValue, value);
 			}
 		}
+
+		// IIntProperties reads and sets the point through the accessor methods above.
+		int IIntProperties.X { get { return X(); } set { SetX(value); } }
+		int IIntProperties.Y { get { return Y(); } set { SetY(value); } }
+		IImGearRGBQuad IIntProperties.Color { get { return Color(); } set { SetColor(value); } }
+		int IIntProperties.Width { get { return Width(); } set { SetWidth(value); } }
+		int IIntProperties.Opacity { get { return Opacity(); } set { SetOpacity(value); } }
 		/// <summary>
 		/// A fresh point mark is made for every instance. Constructors that take a header or a
 		/// point then overwrite its fields.
