@@ -309,7 +309,7 @@ namespace AnnotationCollections
     {
       // Only valid after AdvanceToNext has returned true; before that _index is -1, and after the
       // end _root_index is past the last group.
-      get { return _pages.Groups[_root_index].GetEntry( _index ).item; }
+      get { return _pages.Groups()[_root_index].GetEntry( _index ).item; }
     }
   }
 }

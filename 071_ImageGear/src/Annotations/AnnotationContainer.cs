@@ -65,7 +65,7 @@ namespace Annotations
             string old_value = Name;
             _name = value;
             if( IsTracking )
-               _owner.ChangeTracker.A( this, Resources.ResourceStrings.ls(), old_value, value );
+               _owner.ChangeTracker().A( this, Resources.ResourceStrings.ls(), old_value, value );
          }
       }
 
@@ -79,7 +79,7 @@ namespace Annotations
             string old_value = _name;
             _name = value;
             if( IsTracking )
-               _owner.ChangeTracker.A( this, Resources.ResourceStrings.rZ(), old_value, value );
+               _owner.ChangeTracker().A( this, Resources.ResourceStrings.rZ(), old_value, value );
          }
       }
 
@@ -120,7 +120,7 @@ namespace Annotations
             Alignment old_value = Category;
             _category = value;
             if( IsTracking )
-               _owner.ChangeTracker.A( this, Resources.ResourceStrings.rz(), old_value, value );
+               _owner.ChangeTracker().A( this, Resources.ResourceStrings.rz(), old_value, value );
          }
       }
 
@@ -140,7 +140,7 @@ namespace Annotations
             bool old_value = Visible;
             _visible = value;
             if( IsTracking )
-               _owner.ChangeTracker.A( this, Resources.ResourceStrings.EI(), old_value, value );
+               _owner.ChangeTracker().A( this, Resources.ResourceStrings.EI(), old_value, value );
          }
       }
 
@@ -152,7 +152,7 @@ namespace Annotations
             bool old_value = _visible;
             _visible = value;
             if( IsTracking )
-               _owner.ChangeTracker.A( this, Resources.ResourceStrings.SA(), old_value, value );
+               _owner.ChangeTracker().A( this, Resources.ResourceStrings.SA(), old_value, value );
          }
       }
 
@@ -202,7 +202,7 @@ namespace Annotations
       /// False while the group has no owner, so changes made before the group is added to a
       /// collection are never recorded.
       /// </summary>
-      private bool IsTracking { get { return _owner != null && _owner.ChangeTracker.A(); } }
+      private bool IsTracking { get { return _owner != null && _owner.ChangeTracker().A(); } }
 
       private void CheckAccess( AccessFlags access )
       {
@@ -291,8 +291,8 @@ namespace Annotations
          int pos = items.Add( entry );
          entry.item.SetContext( this );
          _owner.NotifyItemChanged( entry.item );
-         if( _owner.ChangeTracker.A() )
-            _owner.ChangeTracker.A( entry, Name );
+         if( _owner.ChangeTracker().A() )
+            _owner.ChangeTracker().A( entry, Name );
          return pos;
       }
 
@@ -320,13 +320,13 @@ namespace Annotations
             entry.item = null;
             items.RemoveAt( index );
             _owner.NotifyInvalidated( removed );
-            if( _owner.ChangeTracker.A() )
+            if( _owner.ChangeTracker().A() )
             {
                // The undo record rebuilds the entry from the clone with the original page, index
                // and selection, because the live entry's mark has just been set to null.
                SelectionItem copy = new SelectionItem( removed, entry.page, entry.index );
                copy.SetSelected( entry.IsSelected() );
-               _owner.ChangeTracker.a( copy, Name );
+               _owner.ChangeTracker().a( copy, Name );
             }
          }
       }
@@ -355,7 +355,7 @@ namespace Annotations
       {
          // The id list is captured only when tracking is active, so the before and after lists can
          // be recorded as a single reorder step.
-         string old_ids = _owner.ChangeTracker.A() && _owner.ChangeTracker.B() ? _owner.BuildIdList() : string.Empty;
+         string old_ids = _owner.ChangeTracker().A() && _owner.ChangeTracker().B() ? _owner.BuildIdList() : string.Empty;
          ArrayList moved = new ArrayList();
          // Collected in the owner's page order rather than the group's own order, so the moved
          // marks keep their relative order, e.g. page order x,g1,y,g2 with g1 and g2 in this group
@@ -389,8 +389,8 @@ namespace Annotations
             }
          }
 
-         if( _owner.ChangeTracker.A() && _owner.ChangeTracker.B() )
-            _owner.ChangeTracker.A( _owner.BuildIdList(), old_ids );
+         if( _owner.ChangeTracker().A() && _owner.ChangeTracker().B() )
+            _owner.ChangeTracker().A( _owner.BuildIdList(), old_ids );
       }
 
       /// <summary>
@@ -421,9 +421,9 @@ namespace Annotations
       {
          // Opens its own batch only when no batch is already open, so a call inside an outer batch
          // merges into it instead of closing it early.
-         bool in_batch = _owner.ChangeTracker.b();
-         if( _owner.ChangeTracker.A() && _owner.ChangeTracker.a() && !in_batch )
-            _owner.ChangeTracker.F();
+         bool in_batch = _owner.ChangeTracker().b();
+         if( _owner.ChangeTracker().A() && _owner.ChangeTracker().a() && !in_batch )
+            _owner.ChangeTracker().F();
 
          foreach( SelectionItem entry in items )
          {
@@ -434,14 +434,14 @@ namespace Annotations
             if( entry.IsSelected() != selected )
             {
                entry.SetSelected( selected );
-               if( _owner.ChangeTracker.A() && _owner.ChangeTracker.a() )
-                  _owner.ChangeTracker.A( entry );
+               if( _owner.ChangeTracker().A() && _owner.ChangeTracker().a() )
+                  _owner.ChangeTracker().A( entry );
                _owner.NotifyItemRemoved( entry.item );
             }
          }
 
-         if( _owner.ChangeTracker.A() && _owner.ChangeTracker.a() && !in_batch )
-            _owner.ChangeTracker.f();
+         if( _owner.ChangeTracker().A() && _owner.ChangeTracker().a() && !in_batch )
+            _owner.ChangeTracker().f();
       }
 
       /// <summary>
@@ -543,7 +543,7 @@ namespace Annotations
       {
          // Yields the entry's stored index rather than the mark, so the result is only valid after
          // MoveNext has returned true.
-         get { return _pages.Groups[_root_index].GetEntry( _index ).index; }
+         get { return _pages.Groups()[_root_index].GetEntry( _index ).index; }
       }
 
       /// <summary>Resets the enumerator</summary>

@@ -251,7 +251,7 @@ namespace Annotations2
             this.Validate(AccessFlags.ReadAccess());
             ImGearPoint first = this.GetPoint(0);
             ImGearRectangle r = new ImGearRectangle(first.X, first.Y, 0, 0);
-            for (int i = 1; i < this.Points.Count; i++)
+            for (int i = 1; i < this.Points().Count; i++)
             {
                 r.Join(this.GetPoint(i));
             }
@@ -276,8 +276,8 @@ namespace Annotations2
             this.Validate(AccessFlags.EditAccess());
             // The array grows by one and the new point goes in the last slot; Points is re-read
             // after the resize, so Count - 1 is that new slot.
-            Array.Resize(ref this.xml.Points, this.Points.Count + 1);
-            this.xml.Points[this.Points.Count - 1] = ArtPageConverter.ToPointXml(point);
+            Array.Resize(ref this.xml.Points, this.Points().Count + 1);
+            this.xml.Points[this.Points().Count - 1] = ArtPageConverter.ToPointXml(point);
             this.OnChanged(new PointEventArgs(point, this));
         }
 
@@ -286,13 +286,13 @@ namespace Annotations2
             this.Validate(AccessFlags.EditAccess());
             // Only the upper end is checked; a negative start or count is not rejected here and
             // fails later on array indexing or sizing.
-            if (start + count > this.Points.Count)
+            if (start + count > this.Points().Count)
             {
                 ImGearException.ThrowError(ImGearErrorCodes.PARAMETER_HAS_INVALID_VALUE, ResourceStrings.InvalidPointRange);
             }
             // Points before start keep their index and those after the removed range shift down by
             // count, e.g. 5 points with start 1 and count 2 keep indices 0, 3 and 4.
-            int newSize = this.Points.Count - count;
+            int newSize = this.Points().Count - count;
             ImGearARTXMLpoint[] newPoints = new ImGearARTXMLpoint[newSize];
             for (int i = 0; i < start; ++i)
             {
@@ -709,7 +709,7 @@ namespace Annotations2
                 converter.SetResolution(cDPI2);
                 // The resolution is rounded to a whole number; if it rounds to 0 the denominator
                 // is left unchanged, which avoids dividing by zero.
-                int factor = (int)Math.Round((double)converter.Resolution.XNumerator / converter.Resolution.XDenominator);
+                int factor = (int)Math.Round((double)converter.Resolution().XNumerator / converter.Resolution().XDenominator);
                 if (factor != 0)
                 {
                     // Dividing out the resolution gives the ratio per unit, e.g. denominator 3000
@@ -835,7 +835,7 @@ namespace Annotations2
             // Sums each segment between consecutive points; with zero or one point the loop does
             // not run and the length is 0. Points rebuilds a copy on every access, so each
             // iteration reads the XML several times.
-            for (int i = 0; i < Points.Count - 1; i++)
+            for (int i = 0; i < Points().Count - 1; i++)
             {
                 double dx;
                 double dy;
@@ -845,13 +845,13 @@ namespace Annotations2
                 if (this.GetAspectNumeratorX() == 0 && this.GetAspectDenominatorX() == 0 &&
                     this.GetAspectNumeratorY() == 0 && this.GetAspectDenominatorY() == 0)
                 {
-                    dx = Math.Abs(Points[i].X - Points[i + 1].X);
-                    dy = Math.Abs(Points[i].Y - Points[i + 1].Y);
+                    dx = Math.Abs(Points()[i].X - Points()[i + 1].X);
+                    dy = Math.Abs(Points()[i].Y - Points()[i + 1].Y);
                 }
                 else
                 {
-                    dx = (double)Math.Abs(Points[i].X - Points[i + 1].X) * this.GetAspectNumeratorX() / this.GetAspectDenominatorX();
-                    dy = (double)Math.Abs(Points[i].Y - Points[i + 1].Y) * this.GetAspectNumeratorY() / this.GetAspectDenominatorY();
+                    dx = (double)Math.Abs(Points()[i].X - Points()[i + 1].X) * this.GetAspectNumeratorX() / this.GetAspectDenominatorX();
+                    dy = (double)Math.Abs(Points()[i].Y - Points()[i + 1].Y) * this.GetAspectNumeratorY() / this.GetAspectDenominatorY();
                     if (cDPI != null)
                     {
                         // A resolution with both numerators zero is replaced by 300 per inch

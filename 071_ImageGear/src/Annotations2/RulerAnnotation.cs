@@ -699,8 +699,8 @@ namespace Annotations2
 							ResourceStrings.RulerDefaultResolutionFailed);					
 					DpiSettings dpiSettings = new DpiSettings();
 					dpiSettings.SetResolution( resolution);
-					int resolutionInUse = (int)Math.Round( (double)dpiSettings.Resolution.XNumerator /(double)
-						dpiSettings.Resolution.XDenominator);
+					int resolutionInUse = (int)Math.Round( (double)dpiSettings.Resolution().XNumerator /(double)
+						dpiSettings.Resolution().XDenominator);
 					// Integer division. For example, a denominator of 11811 divided by 300 gives
 					// 39. A zero resolution leaves the denominator unchanged, which avoids
 					// dividing by zero.

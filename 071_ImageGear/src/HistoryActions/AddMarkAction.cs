@@ -61,7 +61,7 @@ namespace HistoryActions
 		{
 			// When history is spooled, the entry was just read back from the stream, so it is used
 			// as it is; otherwise a clone is inserted so the stored history copy stays unchanged.
-			bool flag = page.ChangeTracker.Stream != null;
+			bool flag = page.ChangeTracker().Stream != null;
 			if (flag)
 			{
 				page.InsertNamed(this.entry, this.groupName);

@@ -55,7 +55,7 @@ namespace HistoryActions
 		{
 			// Uses the read-back entry when spooled and a clone otherwise, so the mark kept in
 			// memory is never the one placed on the page.
-			bool flag = page.ChangeTracker.Stream != null;
+			bool flag = page.ChangeTracker().Stream != null;
 			if (flag)
 			{
 				page.InsertNamed(this.entry, this.groupName);
