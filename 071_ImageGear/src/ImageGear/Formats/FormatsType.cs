@@ -513,6 +513,9 @@ namespace ImageGear.Formats
 		OBJ_DATA_PREV_FILE_FORMAT_VER = 201,
 		OBJ_DATA_PREV_DATA = 202,
 		// The names the metadata classes use for the tags above.
+		ObjectDataPreviewData = OBJ_DATA_PREV_DATA,
+		ObjectDataPreviewFileFormat = OBJ_DATA_PREV_FILE_FORMAT,
+		ObjectDataPreviewFileFormatVersion = OBJ_DATA_PREV_FILE_FORMAT_VER,
 		ActionAdvised = ACTION_ADVISED,
 		AudioDuration = AUDIO_DURATION,
 		AudioOutcue = AUDIO_OUTCUE,

@@ -214,16 +214,16 @@ namespace ImageGear.Formats.XMP.DynamicMedia
 
         /// <summary>
         /// Colorant fields take their inner prefix from the colorant schema's own namespace,
-        /// falling back to ImGearXMPColorant.Prefix. The outer property name still uses this
+        /// falling back to ImGearXMPColorant.COLORANTS_STRUCTURE_SUGGESTED_PREFIX. The outer property name still uses this
         /// block's prefix.
         /// </summary>
         internal ImGearXMPColorant _GetColorant(string name)
         {
             string mediaPrefix = _GetNamespacePrefix(_name);
-            string schema = ImGearXMPColorant.Namespace;
+            string schema = ImGearXMPColorant.COLORANTS_STRUCTURE_NAMESPACE;
             string schemaPrefix = _GetNamespacePrefix(schema);
             if (schemaPrefix == null)
-                schemaPrefix = ImGearXMPColorant.Prefix;
+                schemaPrefix = ImGearXMPColorant.COLORANTS_STRUCTURE_SUGGESTED_PREFIX;
 
             StructureField[] props = GetStructure(mediaPrefix, name, schemaPrefix);
             return props != null ? new ImGearXMPColorant(props) : null;
@@ -237,12 +237,12 @@ namespace ImageGear.Formats.XMP.DynamicMedia
         {
             StructureField[] props = value == null ? null : value.GetFields();
             string mediaPrefix = _GetNamespacePrefix(_name);
-            string schema = ImGearXMPColorant.Namespace;
+            string schema = ImGearXMPColorant.COLORANTS_STRUCTURE_NAMESPACE;
             string schemaPrefix = _GetNamespacePrefix(schema);
             if (schemaPrefix == null)
-                schemaPrefix = ImGearXMPColorant.Prefix;
+                schemaPrefix = ImGearXMPColorant.COLORANTS_STRUCTURE_SUGGESTED_PREFIX;
 
-            SetStructure(mediaPrefix, name, schemaPrefix, ImGearXMPColorant.Namespace, props);
+            SetStructure(mediaPrefix, name, schemaPrefix, ImGearXMPColorant.COLORANTS_STRUCTURE_NAMESPACE, props);
         }
 
         #endregion

@@ -64,7 +64,7 @@ namespace ImageGear.Formats.XMP.IPTC
 			{
 				ImGearException.ThrowError((ImGearErrorCodes)3, "Unable to add node to the tree. Node has incorrect name.");
 			}
-			ImGearMetadataNodeCollection children = tree.Children;
+			ImGearMetadataNodeList children = tree.Children;
 			string name = ImGearIPTC4XMPCoreMetadata.nodeName;
 			children.Remove(name);
 			if (metadata != null)

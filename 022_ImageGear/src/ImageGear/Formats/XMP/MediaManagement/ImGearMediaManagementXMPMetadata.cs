@@ -61,7 +61,7 @@ namespace ImageGear.Formats.XMP.MediaManagement
 			{
 				ImGearException.ThrowError((ImGearErrorCodes)3, "Unable to add node to the tree. Node has incorrect name.");
 			}
-			ImGearMetadataNodeCollection children = tree.Children;
+			ImGearMetadataNodeList children = tree.Children;
 			string name = MVC.B(4150);
 			// Removing before adding keeps at most one child under this name.
 			children.Remove(name);

@@ -92,8 +92,8 @@ namespace ImageGear.Formats.XMP.PagedText
         {
             // Structured items need their own namespace to be read, and both name and namespace to
             // be written.
-            get { return GetBag<ImGearXMPFont>("Fonts", ImGearXMPFont.Namespace); }
-            set { SetBag<ImGearXMPFont>("Fonts", ImGearXMPFont.Name, ImGearXMPFont.Namespace, value); }
+            get { return GetBag<ImGearXMPFont>("Fonts", ImGearXMPFont.FONT_STRUCTURE_NAMESPACE); }
+            set { SetBag<ImGearXMPFont>("Fonts", ImGearXMPFont.FONT_STRUCTURE_SUGGESTED_PREFIX, ImGearXMPFont.FONT_STRUCTURE_NAMESPACE, value); }
         }
         /// <summary>
         /// Gets/Sets Colorants
@@ -101,8 +101,8 @@ namespace ImageGear.Formats.XMP.PagedText
         public ImGearXMPSeq<ImGearXMPColorant> Colorants
         {
             // Colorants form an ordered sequence, unlike Fonts, which form an unordered bag.
-            get { return GetSeq<ImGearXMPColorant>("Colorants", ImGearXMPColorant.Namespace); }
-            set { SetSeq<ImGearXMPColorant>("Colorants", ImGearXMPColorant.Name, ImGearXMPColorant.Namespace, value); }
+            get { return GetSeq<ImGearXMPColorant>("Colorants", ImGearXMPColorant.COLORANTS_STRUCTURE_NAMESPACE); }
+            set { SetSeq<ImGearXMPColorant>("Colorants", ImGearXMPColorant.COLORANTS_STRUCTURE_SUGGESTED_PREFIX, ImGearXMPColorant.COLORANTS_STRUCTURE_NAMESPACE, value); }
         }
         /// <summary>
         /// Gets/Sets PlateNames
