@@ -542,6 +542,34 @@ namespace Annotations2
 
 		private ImGearARTPopupTextXML data = ArtPageConverter.CreatePopupTextXml();
 
+		// IDocumentProperties reads and sets the mark through the accessor methods above: the bounds origin is its
+		// left and top, the anchor its right and bottom; tools, anchor and layout are the horizontal alignment, the
+		// vertical alignment and the padding.
+		int IDocumentProperties.Left { get { return GetBoundsX(); } set { SetBoundsX(value); } }
+		int IDocumentProperties.Top { get { return GetBoundsY(); } set { SetBoundsY(value); } }
+		int IDocumentProperties.Right { get { return GetAnchorX(); } set { SetAnchorX(value); } }
+		int IDocumentProperties.Bottom { get { return GetAnchorY(); } set { SetAnchorY(value); } }
+		int IDocumentProperties.Width { get { return GetWidth(); } set { SetWidth(value); } }
+		int IDocumentProperties.Height { get { return GetHeight(); } set { SetHeight(value); } }
+		ImGearOrientationModes IDocumentProperties.OrientationMode { get { return GetOrientation(); } set { SetOrientation(value); } }
+		ToolFlags IDocumentProperties.Tools { get { return GetHorizontalAlign(); } set { SetHorizontalAlign(value); } }
+		AnchorPoint IDocumentProperties.Anchor { get { return GetVerticalAlign(); } set { SetVerticalAlign(value); } }
+		LayoutKey IDocumentProperties.Layout { get { return GetPadding(); } set { SetPadding(value); } }
+		string IDocumentProperties.Text { get { return GetText(); } set { SetText(value); } }
+		string IDocumentProperties.DisplayText { get { return GetDisplayText(); } set { SetDisplayText(value); } }
+		Direction IDocumentProperties.TextType { get { return GetTextType(); } set { SetTextType(value); } }
+		IImGearRGBQuad IDocumentProperties.TextColor { get { return GetTextColor(); } set { SetTextColor(value); } }
+		IImGearRGBQuad IDocumentProperties.FillColor { get { return GetFillColor(); } set { SetFillColor(value); } }
+		LineAnnotation IDocumentProperties.Border { get { return GetBorder(); } set { SetBorder(value); } }
+		int IDocumentProperties.Opacity { get { return GetOpacity(); } set { SetOpacity(value); } }
+		int IDocumentProperties.TextOpacity { get { return GetTextOpacity(); } set { SetTextOpacity(value); } }
+		string IDocumentProperties.FontName { get { return GetFontName(); } set { SetFontName(value); } }
+		float IDocumentProperties.FontSize { get { return GetFontSize(); } set { SetFontSize(value); } }
+		Capabilities IDocumentProperties.FontStyle { get { return GetFontStyle(); } set { SetFontStyle(value); } }
+		bool IDocumentProperties.FontDisablePpm { get { return GetDisablePpm(); } set { SetDisablePpm(value); } }
+		Orientation IDocumentProperties.TextTrimming { get { return GetTextTrimming(); } set { SetTextTrimming(value); } }
+		bool IDocumentProperties.AutoSize { get { return GetZOrder(); } set { SetAutoSize(value); } }
+
 		internal PopupTextMark(ImGearARTPopupTextXML popupText)
 			: base(ConversionCode.S)
 		{
