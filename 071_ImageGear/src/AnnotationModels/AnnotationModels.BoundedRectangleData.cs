@@ -337,6 +337,13 @@ namespace AnnotationModels
 			}
 		}
 
+		// IColorProperties reads and sets the mark through the accessor methods above; its border shading is the
+		// highlighter flag.
+		IImGearRGBQuad global::Annotations.Attributes.IColorProperties.FillColor { get { return GetFillColor(); } set { SetFillColor(value); } }
+		global::Annotations.Attributes.LineAnnotation global::Annotations.Attributes.IColorProperties.Border { get { return GetBorder(); } set { AddFlipped(value); } }
+		int global::Annotations.Attributes.IColorProperties.Opacity { get { return GetOpacity(); } set { SetOpacity(value); } }
+		bool global::Annotations.Attributes.IColorProperties.BorderShading { get { return GetIsHighlighter(); } set { SetIsHighlighter(value); } }
+
 		internal BoundedRectangleData(ImGearARTEllipseXML ellipseXml) : base(global::Palettes.ConversionCode.p)
 		{
 			this.ellipse = ellipseXml;

@@ -286,6 +286,10 @@ namespace AnnotationModels
 			}
 		}
 
+		// IShapeStyle's scale is the curve's tension.
+		float global::Annotations.Attributes.IShapeStyle.GetScale() { return GetTension(); }
+		void global::Annotations.Attributes.IShapeStyle.SetScale(float scale) { SetTension(scale); }
+
 		public int GetOpacity()
 		{
 			base.Validate(global::Annotations.Attributes.AccessFlags.ReadAccess());

@@ -542,6 +542,9 @@ namespace Annotations2
             }
         }
 
+		// IStyleProperties reads the pin through Pin() and sets it through ApplyState.
+		PinViewModel IStyleProperties.Pin { get { return Pin(); } set { ApplyState(value); } }
+
         private void OnPinPropertyChanged(object sender, PropertyChangedEventArgs e)
         {
             if ((object)((PinViewModel)sender).pin == (object)this.textXml.Pin)
