@@ -69,9 +69,9 @@ namespace Mail
 
         internal void InitReader()
         {
-            // This sets static reader state, so it affects every message rendered in the process.
+            // This sets static reader state, so it affects every message rendered in the process. The package
+            // keeps UseCustomHeaderStyle per reader: the readers' TryRead set it on the reader they make.
             MsgReader.Reader.SetCustomHeaderStyle(StringTable.GetString42());
-            MsgReader.Reader.UseCustomHeaderStyle = true;
         }
     }
 }

@@ -13,6 +13,7 @@ using C;
 using b;
 using ImageGear.Processing;
 using Resources;
+using Palettes;
 
 namespace Mail
 {
@@ -54,8 +55,7 @@ namespace Mail
                 bool useUTF8;
                 // preprocess the file so it is readable by PrinceXML
                 string result;
-                // The reader writes extracted files into tempPath. The HTML goes to the same
-                // folder and the converter runs there.
+                // The HTML goes to tempPath and the converter runs there.
                 m_Adapter.TryRead(tempPath, out useUTF8, out result);
                 result = FixPrinceXmlLimitation(result);
 
@@ -219,9 +219,38 @@ namespace Mail
 
         }
 
-        internal override ImGearRasterPage RasterizeScaled(int bitDepth, double resolutionX, double resolutionY)
+        internal override ImGearRasterPage RasterizeAt(int bitDepth, double resolutionX, double resolutionY)
         {
             return Convert(bitDepth, resolutionX, resolutionY, null);
+        }
+
+        public override ImGearRasterPage Rasterize(int bitDepth, int resolutionX, int resolutionY)
+        {
+            return Convert(bitDepth, resolutionX, resolutionY, null);
+        }
+
+        /// <summary>
+        /// The converter lays the message out on a Letter page of its own, so bounds, options and
+        /// resolution set from outside change nothing.
+        /// </summary>
+        internal override void SetBounds(IRectangleSource bounds)
+        {
+        }
+
+        internal override void ApplyOptions(IRectangleProperties options)
+        {
+        }
+
+        internal override void SetResolution(IFloatProperties resolution)
+        {
+        }
+
+        /// <summary>
+        /// A message page is only rendered: it grants no editing capabilities.
+        /// </summary>
+        internal override Permissions Capabilities()
+        {
+            return 0;
         }
 
         public override ImGearPage Clone()

@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Net.Mail;
+using System.Text;
 using ImageGear.Formats.Email;
 using MsgReader;
 using MsgReader.Mime;
@@ -25,7 +26,7 @@ namespace Mail
             Sender = m_Email.Headers.From?.MailAddress;
             // MinValue means no usable date, so SentOn stays null.
             if (m_Email.Headers.DateSent != DateTime.MinValue)
-                SentOn = m_Email.Headers.DateSent;
+                SentOn = m_Email.Headers.DateSent.UtcDateTime;
 
             foreach (var to in m_Email.Headers.To)
             {
@@ -71,16 +72,13 @@ namespace Mail
 
         public override void TryRead(string inputPath, out bool useUTF8, out string result)
         {
-            string outFileName = StringTable.GetString47();
-            ReaderHyperLinks hyperlinks = ReaderHyperLinks.None;
-            List<string> imageFiles;
-            string emailText;
-            List<string> attachmentList;
-            // Extracted files are written under inputPath, with hyperlinks set to None. The body
-            // text and header are then combined into result.
-            Reader.PreProcessEmlFile(m_Email, hyperlinks, inputPath, ref outFileName, out useUTF8, out emailText, out imageFiles, out attachmentList);
-            var emailHeader = Reader.ExtractEmlEmailHeader(m_Email, useUTF8, hyperlinks, imageFiles);
-            result = Reader.InjectHeader(emailText, emailHeader, null);
+            // The package (MsgReader 6) keeps its pre-processing, header extraction and header injection
+            // private; its public WriteEmlStreamEmail runs the same three steps, with hyperlinks off, and
+            // gives the body with the header injected as its first stream (inline images embedded in it).
+            var reader = new Reader { UseCustomHeaderStyle = true };
+            var streams = reader.WriteEmlStreamEmail(m_Email, false);
+            useUTF8 = true;
+            result = Encoding.UTF8.GetString(streams[0].ToArray());
         }
     }
 }

@@ -26,11 +26,11 @@ namespace Mail
             // means not MSG.
             try
             {
-                // if the msg file can be opened by OpenMcdf and the test stream exists,
+                // if the msg file can be opened by OpenMcdf (3.x: the root storage) and the test stream exists,
                 // then we have a valid MSG file.
-                using (var file = new CompoundFile(context.DataStream, CFSUpdateMode.ReadOnly, CFSConfiguration.LeaveOpen))
+                using (var file = RootStorage.Open(context.DataStream, StorageModeFlags.LeaveOpen))
                 {
-                    if (file.RootStorage.TryGetStream(StringTable.GetString52(), out _))
+                    if (file.TryOpenStream(StringTable.GetString52(), out _))
                         return true;
                 }
             }

@@ -24,7 +24,7 @@ namespace Mail
             if(!String.IsNullOrEmpty(m_Email.Sender.Email))
                 Sender = new MailAddress(m_Email.Sender.Email, m_Email.Sender.DisplayName);
             // Null when the message has no parsed headers.
-            SentOn = m_Email.Headers?.DateSent;
+            SentOn = m_Email.Headers?.DateSent.UtcDateTime;
 
             foreach (Storage.Recipient to in m_Email.Recipients)
             {
@@ -100,15 +100,14 @@ namespace Mail
 
         public override void TryRead(string inputPath, out bool useUTF8, out string result)
         {
-            // Extracted files go under inputPath. The body text and header HTML are combined into
-            // result.
-            var outFileName = StringTable.GetString47();
+            // The body text and header HTML are combined into result; nothing is written under inputPath.
+            // The package (MsgReader 6) keeps PreProcessMsgFile, the header extraction and InjectHeader
+            // private; its public ExtractMsgEmailBody runs the same three steps (hyperlinks off, no content
+            // type, header table on) with inline images embedded in the body.
             const ReaderHyperLinks hyperlinks = ReaderHyperLinks.None;
-            Reader.PreProcessMsgFile(m_Email, hyperlinks, inputPath, ref outFileName, out useUTF8,
-                                     out var emailText, out var _, out var imageFiles,
-                                     out var attachmentList);
-            var emailHeader = Reader.ExtractMsgEmailHeader(m_Email, useUTF8, hyperlinks, imageFiles);
-            result = Reader.InjectHeader(emailText, emailHeader, null);
+            var reader = new Reader { UseCustomHeaderStyle = true };
+            result = reader.ExtractMsgEmailBody(m_Email, hyperlinks, null, true);
+            useUTF8 = true;
         }
     }
 }
