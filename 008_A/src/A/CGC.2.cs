@@ -126,7 +126,7 @@ namespace A
             // source
             private XY rowReader;
 
-            private VGC parameters;
+            private TransferSyntaxEncoding parameters;
 
             private ImageGear.Core.ImGearRasterPage page;
 
@@ -150,7 +150,7 @@ namespace A
                 this.source = source;
             }
 
-            public OFC(VDB writer, ImageGear.Core.ImGearRasterPage page, XY rowReader, VGC parameters, CGC.SFC imageInfo, KFC.JFC options)
+            public OFC(VDB writer, ImageGear.Core.ImGearRasterPage page, XY rowReader, TransferSyntaxEncoding parameters, CGC.SFC imageInfo, KFC.JFC options)
             {
                 this.writer = writer;
                 this.page = page;
@@ -204,7 +204,7 @@ namespace A
                 get { return this.rowReader; }
             }
 
-            private VGC Parameters
+            private TransferSyntaxEncoding Parameters
             {
                 get { return this.parameters; }
             }
@@ -328,7 +328,7 @@ namespace A
 
             private void WriteCompressedFrame()
             {
-                switch (this.Parameters.A)
+                switch (this.Parameters.Syntax)
                 {
                     case ImageGear.Formats.DICOM.ImGearDICOMTransferSyntaxes.JPEG_BASELINE_PR_1:
                     case ImageGear.Formats.DICOM.ImGearDICOMTransferSyntaxes.JPEG_EXTENDED_PR_2_4:
@@ -589,7 +589,7 @@ namespace A
             {
                 WriteAction write = this.WriteUnsupported;
 
-                switch (this.Parameters.D)
+                switch (this.Parameters.Compression)
                 {
                     case ImageGear.Formats.ImGearCompressions.None:
                         switch (CGC.AW(this.RowReader.C))
@@ -685,7 +685,7 @@ namespace A
                 this.CB(tag, valueRepresentation, value);
             }
 
-            public PFC(VDB writer, ImageGear.Core.ImGearMetadataLeaf leaf, bool explicitVr, VGC parameters, CGC.AGC source, CGC.SFC imageInfo, KFC.JFC options, int pageIndex, KHC encoder)
+            public PFC(VDB writer, ImageGear.Core.ImGearMetadataLeaf leaf, bool explicitVr, TransferSyntaxEncoding parameters, CGC.AGC source, CGC.SFC imageInfo, KFC.JFC options, int pageIndex, KHC encoder)
             {
                 this.B = encoder;
                 // Writing from a raw source requires one; a null source raises an internal error.
@@ -737,7 +737,7 @@ namespace A
                 }
             }
 
-            public PFC(VDB writer, ImageGear.Core.ImGearMetadataLeaf leaf, bool explicitVr, ImageGear.Core.ImGearRasterPage page, XY rowReader, VGC parameters, CGC.SFC imageInfo, KFC.JFC options, int pageIndex, KHC encoder)
+            public PFC(VDB writer, ImageGear.Core.ImGearMetadataLeaf leaf, bool explicitVr, ImageGear.Core.ImGearRasterPage page, XY rowReader, TransferSyntaxEncoding parameters, CGC.SFC imageInfo, KFC.JFC options, int pageIndex, KHC encoder)
             {
                 this.B = encoder;
                 this.UB(writer, leaf.Tag, explicitVr, pageIndex);
@@ -880,16 +880,16 @@ namespace A
 
             private void V()
             {
-                UGC vrInfo = TGC.D(this.F);
+                ValueRepresentationInfo vrInfo = ValueRepresentationTable.Find(this.F);
 
                 if (CGC.EO)
                 {
                     CGC.NOB(QHC.B(244927));
-                    CGC.NOB(vrInfo.A);
+                    CGC.NOB(vrInfo.Code);
                     CGC.NOB(QHC.B(244927));
                 }
 
-                this.C.IB(IBB.A(vrInfo.A));
+                this.C.IB(IBB.A(vrInfo.Code));
             }
 
             private void W(object value)
@@ -1106,21 +1106,21 @@ namespace A
                 this.TB(length);
             }
 
-            private string DB(string value, UGC vrInfo)
+            private string DB(string value, ValueRepresentationInfo vrInfo)
             {
                 // Strings longer than the VR maximum are cut; shorter ones are padded with spaces
                 // only for Number of Frames.
-                if (vrInfo.B < value.Length)
+                if (vrInfo.MaxLength < value.Length)
                 {
-                    value = value.Remove(vrInfo.B, value.Length - vrInfo.B);
+                    value = value.Remove(vrInfo.MaxLength, value.Length - vrInfo.MaxLength);
                 }
-                else if (vrInfo.B > value.Length)
+                else if (vrInfo.MaxLength > value.Length)
                 {
-                    RGC padding = vrInfo.C;
+                    Padding padding = vrInfo.PadMode;
                     if (padding != 0)
                     {
-                        // Padding of kind RGC.B raises a warning rather than padding the string.
-                        if (padding == RGC.B)
+                        // Padding of kind Padding.PAD_9_20 raises a warning rather than padding the string.
+                        if (padding == Padding.PAD_9_20)
                         {
                             ImageGear.Core.ImGearWarning.D(ImageGear.Core.ImGearErrorCodes.DICOM_ILLEGAL_VALUE, QHC.B(244930) +
                                 System.Convert.ToString(this.RB) + QHC.B(245008));
@@ -1129,7 +1129,7 @@ namespace A
                     else if (this.RB == 0x00280008) // Number of Frames
                     {
                         // add blanks to the end of string
-                        string blanks = new string(' ', vrInfo.B - value.Length);
+                        string blanks = new string(' ', vrInfo.MaxLength - value.Length);
                         value += blanks;
                     }
                 }
@@ -1141,9 +1141,9 @@ namespace A
             {
                 bool fitLength = false;
 
-                UGC vrInfo = TGC.D(this.F);
-                // Fixed-length fitting applies only when the VR's padding kind is RGC.B or zero.
-                if (vrInfo.C == RGC.B || vrInfo.C == 0)
+                ValueRepresentationInfo vrInfo = ValueRepresentationTable.Find(this.F);
+                // Fixed-length fitting applies only when the VR's padding kind is Padding.PAD_9_20 or zero.
+                if (vrInfo.PadMode == Padding.PAD_9_20 || vrInfo.PadMode == 0)
                 {
                     fitLength = true;
                 }

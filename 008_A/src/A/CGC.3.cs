@@ -449,26 +449,26 @@ internal partial class CGC : LY
 
     public class QFC
     {
-        public OGC A;
-        public NGC B;
+        public SourceKind A;
+        public OrderKind B;
         public ImGearDICOMTransferSyntaxes C;
         public ImGearDICOMTransferSyntaxes D;
         public bool E;
         public QFC(ImGearDICOMTransferSyntaxes syntax)
         {
             C = syntax;
-            VGC info = SGC.B(syntax);
-            // A syntax that SGC cannot resolve resets every field to its defaults, just as the
+            TransferSyntaxEncoding info = TransferSyntaxEncodingTable.GetEncoding(syntax);
+            // A syntax that TransferSyntaxEncodingTable cannot resolve resets every field to its defaults, just as the
             // parameterless constructor does.
-            if (info.A == ImGearDICOMTransferSyntaxes.UNKNOWN)
+            if (info.Syntax == ImGearDICOMTransferSyntaxes.UNKNOWN)
             {
                 G();
                 return;
             }
 
-            // ABB 1 maps to NGC.C and ABB 0 to NGC.B; any other value falls back to NGC.A.
-            B = info.B == (ABB)1 ? NGC.C : (info.B == (ABB)0 ? NGC.B : NGC.A);
-            this.A = info.C ? OGC.A : OGC.B;
+            // ABB 1 maps to OrderKind.Third and ABB 0 to OrderKind.Second; any other value falls back to OrderKind.First.
+            B = info.Order == (ABB)1 ? OrderKind.Third : (info.Order == (ABB)0 ? OrderKind.Second : OrderKind.First);
+            this.A = info.ExplicitVR ? SourceKind.First : SourceKind.Second;
             D = ImGearDICOMTransferSyntaxes.UNKNOWN;
             E = false;
         }
@@ -478,15 +478,15 @@ internal partial class CGC : LY
         }
         public bool F(ImGearDICOMTransferSyntaxes syntax)
         {
-            VGC info = SGC.B(syntax);
-            // Two syntaxes match when their SGC entries share the same ABB value and the same
+            TransferSyntaxEncoding info = TransferSyntaxEncodingTable.GetEncoding(syntax);
+            // Two syntaxes match when their TransferSyntaxEncodingTable entries share the same ABB value and the same
             // flag; the UIDs themselves are not compared.
-            return I == info.B && J == info.C;
+            return I == info.Order && J == info.ExplicitVR;
         }
         private void G()
         {
-            B = NGC.A;
-            A = OGC.C;
+            B = OrderKind.First;
+            A = SourceKind.Third;
             C = ImGearDICOMTransferSyntaxes.UNKNOWN;
             D = ImGearDICOMTransferSyntaxes.UNKNOWN;
             E = false;
@@ -494,16 +494,16 @@ internal partial class CGC : LY
 
         public void H(string uid)
         {
-            VGC info = SGC.B(uid);
-            if (info.A == ImGearDICOMTransferSyntaxes.UNKNOWN)
+            TransferSyntaxEncoding info = TransferSyntaxEncodingTable.GetEncoding(uid);
+            if (info.Syntax == ImGearDICOMTransferSyntaxes.UNKNOWN)
             {
                 G();
                 return;
             }
 
-            B = info.B == (ABB)1 ? NGC.C : (info.B == (ABB)0 ? NGC.B : NGC.A);
-            this.A = info.C ? OGC.A : OGC.B;
-            C = info.A;
+            B = info.Order == (ABB)1 ? OrderKind.Third : (info.Order == (ABB)0 ? OrderKind.Second : OrderKind.First);
+            this.A = info.ExplicitVR ? SourceKind.First : SourceKind.Second;
+            C = info.Syntax;
             // A syntax set from a UID string also marks D as PART_10 and sets E; the constructor
             // that takes an enum leaves both cleared.
             D = ImGearDICOMTransferSyntaxes.PART_10;
@@ -514,7 +514,7 @@ internal partial class CGC : LY
         {
             get
             {
-                return SGC.B(C).B;
+                return TransferSyntaxEncodingTable.GetEncoding(C).Order;
             }
         }
 
@@ -522,7 +522,7 @@ internal partial class CGC : LY
         {
             get
             {
-                return SGC.B(C).C;
+                return TransferSyntaxEncodingTable.GetEncoding(C).ExplicitVR;
             }
         }
 
@@ -530,7 +530,7 @@ internal partial class CGC : LY
         {
             get
             {
-                return SGC.B(C).D;
+                return TransferSyntaxEncodingTable.GetEncoding(C).Compression;
             }
         }
     }

@@ -1029,7 +1029,7 @@ namespace A
                     elementStart = B.GB;
 
                     element.CD(explicitVr);
-                    done = (element.MC == KGC.C) || (element.MC == KGC.A);
+                    done = (element.MC == StatusKind.Third) || (element.MC == StatusKind.First);
 
                     if (!done)
                     {

@@ -293,7 +293,7 @@ namespace A
 				return ZGC.B( id );
 			}
 
-			KGC S( ImGearMetadataTree parent, YFC element )
+			StatusKind S( ImGearMetadataTree parent, YFC element )
 			{
 				bool explicitVR = C.J;
 				ImGearMetadataFormats metaFormat = ImGearMetadataFormats.DICOM;
@@ -308,20 +308,20 @@ namespace A
 				if( element.RC == CO )
 				{
 					while( element.SC != ImGearDICOMTagsIDs.ItemDelimitationItem
-						   && element.MC == KGC.B )
+						   && element.MC == StatusKind.Second )
 					{
 						element.CD( explicitVR );
-						if( element.MC != KGC.C )
+						if( element.MC != StatusKind.Third )
 						{
 							if( element.MC != 0 )
 							{
 								if( element.PC == ImGearDICOMValueRepresentations.SequenceOfItems )
 								{
-									KGC status = T( item, element );
+									StatusKind status = T( item, element );
 								}
 								else if( element.SC == ImGearDICOMTagsIDs.Item )
 								{
-									KGC status = S( item, element );
+									StatusKind status = S( item, element );
 								}
 								else
 								{
@@ -336,10 +336,10 @@ namespace A
 					uint offset = ( uint )B.GB;
 					uint length = element.RC;
 					while( length > B.GB - offset
-						   && element.MC == KGC.B )
+						   && element.MC == StatusKind.Second )
 					{
-						KGC status = element.CD( explicitVR );
-						if( element.MC != KGC.C )
+						StatusKind status = element.CD( explicitVR );
+						if( element.MC != StatusKind.Third )
 						{
 							if( element.MC != 0 )
 							{
@@ -361,7 +361,7 @@ namespace A
 				return element.MC;
 			}
 
-			KGC T( ImGearMetadataTree parent, YFC element )
+			StatusKind T( ImGearMetadataTree parent, YFC element )
 			{
 				bool explicitVR = C.J;
 				ImGearMetadataFormats metaFormat = ImGearMetadataFormats.DICOM;
@@ -378,21 +378,21 @@ namespace A
 				if( element.RC == CO )
 				{
 					while( element.SC != ImGearDICOMTagsIDs.SequenceDelimitationItem
-						   && element.MC == KGC.B )
+						   && element.MC == StatusKind.Second )
 					{
 						element.CD( explicitVR );
 
-						if( element.MC != KGC.C )
+						if( element.MC != StatusKind.Third )
 						{
 							if( element.MC != 0 )
 							{
 								if( element.PC == ImGearDICOMValueRepresentations.SequenceOfItems )
 								{
-									KGC status = T( sequence, element );
+									StatusKind status = T( sequence, element );
 								}
 								else if( element.SC == ImGearDICOMTagsIDs.Item )
 								{
-									KGC status = S( sequence, element );
+									StatusKind status = S( sequence, element );
 								}
 								else
 								{
@@ -410,21 +410,21 @@ namespace A
 					uint length = element.RC;
 
 					while( length > B.GB - offset
-						   && element.MC == KGC.B )
+						   && element.MC == StatusKind.Second )
 					{
-						KGC status = element.CD( explicitVR );
+						StatusKind status = element.CD( explicitVR );
 
-						if( element.MC != KGC.C )
+						if( element.MC != StatusKind.Third )
 						{
 							if( element.MC != 0 )
 							{
 								if( element.PC == ImGearDICOMValueRepresentations.SequenceOfItems )
 								{
-									KGC status2 = T( sequence, element );
+									StatusKind status2 = T( sequence, element );
 								}
 								else if( element.SC == ImGearDICOMTagsIDs.Item )
 								{
-									KGC status2 = S( sequence, element );
+									StatusKind status2 = S( sequence, element );
 								}
 								else
 								{
@@ -456,15 +456,15 @@ namespace A
 				// lastSequence is never reassigned, so top-level sequences and items always attach
 				// to the dataset.
 				ImGearMetadataTree lastSequence = dataset;
-				KGC retStatus;
+				StatusKind retStatus;
 
-				while( element.MC == KGC.B )
+				while( element.MC == StatusKind.Second )
 				{
 					retStatus = element.CD( explicitVR );
 
-					// Elements whose status is neither KGC.B nor KGC.D are skipped. The loop
-					// itself ends as soon as the status is no longer KGC.B.
-					if( element.MC != KGC.B && element.MC != KGC.D )
+					// Elements whose status is neither StatusKind.Second nor StatusKind.Fourth are skipped. The loop
+					// itself ends as soon as the status is no longer StatusKind.Second.
+					if( element.MC != StatusKind.Second && element.MC != StatusKind.Fourth )
 					{
 						continue;
 					}
@@ -567,7 +567,7 @@ namespace A
 				ushort C, D;
 				ImGearDICOMMetadataDictRecord E;
 				ImGearDICOMValueRepresentations V;
-				KGC K;
+				StatusKind K;
 				RFC L;
 				int M;
 				bool N;
@@ -583,7 +583,7 @@ namespace A
 				uint G;
 				object H;
 				YFC.XFC J;
-				UGC F;
+				ValueRepresentationInfo F;
 
 				public YFC( VDB stream, RFC dataset )
 				{
@@ -690,13 +690,13 @@ namespace A
 				private bool ValueFits()
 				{
 					// The whole value must fit in the stream. If it does not, the status becomes
-					// KGC.C, the count becomes 0 and the value becomes null, so later code sees no
+					// StatusKind.Third, the count becomes 0 and the value becomes null, so later code sees no
 					// value.
 					if( B.KB( B.GB + G ) )
 					{
 						return true;
 					}
-					K = KGC.C;
+					K = StatusKind.Third;
 					I = 0;
 					H = null;
 					return false;
@@ -1128,7 +1128,7 @@ namespace A
 					}
 				}
 
-				public KGC MC
+				public StatusKind MC
 				{
 					get
 					{
@@ -1156,11 +1156,11 @@ namespace A
 				{
 					get
 					{
-						return F.F;
+						return F.ValueRepresentation;
 					}
 					set
 					{
-						F.F = value;
+						F.ValueRepresentation = value;
 					}
 				}
 
@@ -1229,7 +1229,7 @@ namespace A
 					this.D = ( num = 0 );
 					this.C = num;
 					this.G = 0u;
-					K = KGC.B;
+					K = StatusKind.Second;
 					L = dataset;
 					M = 0;
 					O = 0u;
@@ -1253,7 +1253,7 @@ namespace A
 				public void ZC()
 				{
 					YC();
-					// A tag needs 4 bytes. If fewer remain, the status becomes KGC.A and the loops
+					// A tag needs 4 bytes. If fewer remain, the status becomes StatusKind.First and the loops
 					// stop.
 					if( B.KB( B.GB + 4L ) )
 					{
@@ -1273,7 +1273,7 @@ namespace A
 						if( record is ImGearDICOMMetadataDictRecord )
 						{
 							E = ( ImGearDICOMMetadataDictRecord )record;
-							F = TGC.D( E.ValueRepresentation );
+							F = ValueRepresentationTable.Find( E.ValueRepresentation );
 						}
 						else
 						{
@@ -1285,7 +1285,7 @@ namespace A
 																 ImGearDICOMValueRepresentations.Unknown,
 																 0x00000001 );
 
-							F = TGC.C;
+							F = ValueRepresentationTable.Default;
 						}
 						if( CGC.EO )
 						{
@@ -1298,7 +1298,7 @@ namespace A
 					}
 					else
 					{
-						K = KGC.A; // Unexpected end of file (wrong file)
+						K = StatusKind.First; // Unexpected end of file (wrong file)
 					}
 				}
 
@@ -1320,14 +1320,14 @@ namespace A
 								{
 									if( J.D[0] != '-' || J.D[1] != '-' )
 									{
-										F = TGC.D( IBB.E( 2, J.D, 0 ) );
+										F = ValueRepresentationTable.Find( IBB.E( 2, J.D, 0 ) );
 									}
 								}
 
 								if( CGC.EO )
 								{
 									CGC.NOB( QHC.B( 244927 ) );
-									CGC.NOB( F.F.ToString() );
+									CGC.NOB( F.ValueRepresentation.ToString() );
 									CGC.NOB( QHC.B( 244927 ) );
 									CGC.NOB( PC.ToString() );
 									CGC.NOB( QHC.B( 244927 ) );
@@ -1335,16 +1335,16 @@ namespace A
 							}
 							else
 							{
-								K = KGC.C;
+								K = StatusKind.Third;
 							}
 						}
 
-						if( F.F == ImGearDICOMValueRepresentations.OtherByteString
-							|| F.F == ImGearDICOMValueRepresentations.OtherFloatString
-							|| F.F == ImGearDICOMValueRepresentations.OtherWordString
-							|| F.F == ImGearDICOMValueRepresentations.SequenceOfItems
-							|| F.F == ImGearDICOMValueRepresentations.UnlimitedText
-							|| F.F == ImGearDICOMValueRepresentations.Unknown )
+						if( F.ValueRepresentation == ImGearDICOMValueRepresentations.OtherByteString
+							|| F.ValueRepresentation == ImGearDICOMValueRepresentations.OtherFloatString
+							|| F.ValueRepresentation == ImGearDICOMValueRepresentations.OtherWordString
+							|| F.ValueRepresentation == ImGearDICOMValueRepresentations.SequenceOfItems
+							|| F.ValueRepresentation == ImGearDICOMValueRepresentations.UnlimitedText
+							|| F.ValueRepresentation == ImGearDICOMValueRepresentations.Unknown )
 						{
 							if( A != ImGearDICOMTagsIDs.Item
 									&& A != ImGearDICOMTagsIDs.ItemDelimitationItem
@@ -1359,7 +1359,7 @@ namespace A
 								}
 								else
 								{
-									K = KGC.C;
+									K = StatusKind.Third;
 								}
 							}
 						}
@@ -1373,12 +1373,12 @@ namespace A
 					int n = explicitVR ? 2 : 4;
 					if( explicitVR )
 					{
-						if( F.F == ImGearDICOMValueRepresentations.OtherByteString
-							|| F.F == ImGearDICOMValueRepresentations.OtherFloatString
-							|| F.F == ImGearDICOMValueRepresentations.OtherWordString
-							|| F.F == ImGearDICOMValueRepresentations.SequenceOfItems
-							|| F.F == ImGearDICOMValueRepresentations.UnlimitedText
-							|| F.F == ImGearDICOMValueRepresentations.Unknown )
+						if( F.ValueRepresentation == ImGearDICOMValueRepresentations.OtherByteString
+							|| F.ValueRepresentation == ImGearDICOMValueRepresentations.OtherFloatString
+							|| F.ValueRepresentation == ImGearDICOMValueRepresentations.OtherWordString
+							|| F.ValueRepresentation == ImGearDICOMValueRepresentations.SequenceOfItems
+							|| F.ValueRepresentation == ImGearDICOMValueRepresentations.UnlimitedText
+							|| F.ValueRepresentation == ImGearDICOMValueRepresentations.Unknown )
 						{
 							n = sizeof( uint );
 						}
@@ -1426,7 +1426,7 @@ namespace A
 					}
 					else
 					{
-						K = KGC.C;
+						K = StatusKind.Third;
 					}
 				}
 			}

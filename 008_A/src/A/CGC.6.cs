@@ -26,7 +26,7 @@ namespace A
 			public PFC F;
 			private SFC sharedData;
 			private XY pageInfo;
-			private VGC syntaxCodec;
+			private TransferSyntaxEncoding syntaxCodec;
 			private ImageGear.Core.ImGearRasterPage rasterPage;
 			private AGC pixelReader;
 			private KHC characterSet = KHC.I;
@@ -52,7 +52,7 @@ namespace A
 				this.A = stream;
 				this.C = config;
 				this.dataSet = new QFC(config.ZC);
-				this.syntaxCodec = SGC.B(config.ZC);
+				this.syntaxCodec = TransferSyntaxEncodingTable.GetEncoding(config.ZC);
 				this.sharedData = shared;
 				this.pageInfo = info;
 				this.rasterPage = page;
@@ -167,16 +167,16 @@ namespace A
 			internal partial class YFC
 			{
                 /// <summary>
-                /// Reads one element header and its value. On each return, K is 0 or KGC.C if the
+                /// Reads one element header and its value. On each return, K is 0 or StatusKind.Third if the
                 /// tag or value representation could not be read.
                 /// </summary>
-                public KGC CD(bool A)
+                public StatusKind CD(bool A)
 				{
 					U = this.A;
 					V = PC;
 
 					ZC();
-					if (K == 0 || K == KGC.C) // did we read the tag id and the value representation successfully
+					if (K == 0 || K == StatusKind.Third) // did we read the tag id and the value representation successfully
 					{
 						return K;
 					}
@@ -193,13 +193,13 @@ namespace A
 					}
 
 					AD(A);
-					if (K == 0 || K == KGC.C) // did we read the tag id and the value representation successfully
+					if (K == 0 || K == StatusKind.Third) // did we read the tag id and the value representation successfully
 					{
 						return K;
 					}
 
 					BD(A);
-					if (K == 0 || K == KGC.C) // did we read the tag id and the value representation successfully
+					if (K == 0 || K == StatusKind.Third) // did we read the tag id and the value representation successfully
 					{
 						return K;
 					}
@@ -383,7 +383,7 @@ namespace A
 							}
 							else
 							{
-								K = KGC.C;
+								K = StatusKind.Third;
 							}
 
 							if (CGC.EO)
@@ -403,7 +403,7 @@ namespace A
 						// as the value for now.
 						((byte[])H)[0] = (byte)(0);
 
-						K = KGC.D;
+						K = StatusKind.Fourth;
 					}
 
 					// Elements after this one are read with the new character set.
@@ -426,9 +426,9 @@ namespace A
 					if (A) // compare or match the information we read for validation only
 					{
 						bool TmpCompareFlag = true;
-						if (F.F != ImageGear.Formats.DICOM.ImGearDICOMValueRepresentations.Unknown || F.F != ImageGear.Formats.DICOM.ImGearDICOMValueRepresentations.None)
+						if (F.ValueRepresentation != ImageGear.Formats.DICOM.ImGearDICOMValueRepresentations.Unknown || F.ValueRepresentation != ImageGear.Formats.DICOM.ImGearDICOMValueRepresentations.None)
 						{
-							if (F.F != E.ValueRepresentation)
+							if (F.ValueRepresentation != E.ValueRepresentation)
 							{
 								switch (this.A)
 								{
@@ -446,7 +446,7 @@ namespace A
 									case ImageGear.Formats.DICOM.ImGearDICOMTagsIDs.LUTDescriptor:
 										{
 											// these can have either of unsigned or signed short
-											if (F.F != ImageGear.Formats.DICOM.ImGearDICOMValueRepresentations.SignedShort || F.F != ImageGear.Formats.DICOM.ImGearDICOMValueRepresentations.UnsignedShort)
+											if (F.ValueRepresentation != ImageGear.Formats.DICOM.ImGearDICOMValueRepresentations.SignedShort || F.ValueRepresentation != ImageGear.Formats.DICOM.ImGearDICOMValueRepresentations.UnsignedShort)
 											{
 												TmpCompareFlag = true;
 											}
@@ -459,7 +459,7 @@ namespace A
 									case ImageGear.Formats.DICOM.ImGearDICOMTagsIDs.PixelData:
 										{
 											// Pixel Data can be either other byte string or other word string
-											if (F.F != ImageGear.Formats.DICOM.ImGearDICOMValueRepresentations.OtherByteString || F.F != ImageGear.Formats.DICOM.ImGearDICOMValueRepresentations.OtherWordString)
+											if (F.ValueRepresentation != ImageGear.Formats.DICOM.ImGearDICOMValueRepresentations.OtherByteString || F.ValueRepresentation != ImageGear.Formats.DICOM.ImGearDICOMValueRepresentations.OtherWordString)
 											{
 												TmpCompareFlag = true;
 											}
@@ -476,14 +476,14 @@ namespace A
 
 								// Short string and long string are taken as matching each other
 								// either way.
-								if ((F.F == ImageGear.Formats.DICOM.ImGearDICOMValueRepresentations.ShortString && E.ValueRepresentation == ImageGear.Formats.DICOM.ImGearDICOMValueRepresentations.LongString) ||
-									(F.F == ImageGear.Formats.DICOM.ImGearDICOMValueRepresentations.LongString && E.ValueRepresentation == ImageGear.Formats.DICOM.ImGearDICOMValueRepresentations.ShortString))
+								if ((F.ValueRepresentation == ImageGear.Formats.DICOM.ImGearDICOMValueRepresentations.ShortString && E.ValueRepresentation == ImageGear.Formats.DICOM.ImGearDICOMValueRepresentations.LongString) ||
+									(F.ValueRepresentation == ImageGear.Formats.DICOM.ImGearDICOMValueRepresentations.LongString && E.ValueRepresentation == ImageGear.Formats.DICOM.ImGearDICOMValueRepresentations.ShortString))
 								{
 									TmpCompareFlag = true;
 								}
 
 								// if no explicit, but implicit
-								if (F.F == 0)
+								if (F.ValueRepresentation == 0)
 								{
 									if (E.ValueRepresentation == ImageGear.Formats.DICOM.ImGearDICOMValueRepresentations.LongString ||
 										E.ValueRepresentation == ImageGear.Formats.DICOM.ImGearDICOMValueRepresentations.ShortString)

@@ -94,8 +94,8 @@ namespace A
         /// Normalized pixels are used only for compressions 7, 8 and 11, the same values that map
         /// to lossy JPEG, RLE and JPEG 2000 in GQ.
         /// </summary>
-        private static bool UseNormalizedPixels(VGC options) {
-            switch (options.D)
+        private static bool UseNormalizedPixels(TransferSyntaxEncoding options) {
+            switch (options.Compression)
             {
                 case (ImGearCompressions)7:
                 case (ImGearCompressions)8:
@@ -606,7 +606,7 @@ namespace A
         {
             bool found = false;
             // This value limits which byte-order passes below are tried; options must not be null.
-            IGC Endianness = options.VF; //use it externaly
+            StageKind Endianness = options.VF; //use it externaly
 
             //check magic word to see if it is any dcm file
             byte[] intBuf = null;
@@ -638,7 +638,7 @@ namespace A
                 // An endianness of 0 means no preference, so all three passes may run in turn,
                 // implicit little endian first, then explicit little endian, then explicit big
                 // endian. Each later pass runs only if the earlier ones found nothing.
-                if (Endianness == IGC.B || Endianness == 0)
+                if (Endianness == StageKind.Second || Endianness == 0)
                 {
                     stream.OB(0, RDB.IMG_BUFBEGIN);
                     // The byte order is reset before each pass because the one before may have
@@ -648,14 +648,14 @@ namespace A
                     found = new ZFC(stream, info, null, null).J(Value, 3, options.XC);
                     if (found)
                     {
-                        info.A = OGC.B;
+                        info.A = SourceKind.Second;
                         info.C = ImGearDICOMTransferSyntaxes.IMPLICIT_VR_LE;
                         info.D = ImGearDICOMTransferSyntaxes.AUTODETECT;
                         info.E = false;
                     }
                 }
 //load as LittleEndian
-                if (Endianness == IGC.E ||
+                if (Endianness == StageKind.Fifth ||
                    Endianness == 0
                    )
                 {
@@ -667,7 +667,7 @@ namespace A
                         found = new ZFC(stream, info, null, null).J(Value, 3, options.XC);
                         if (found)
                         {
-                            info.A = OGC.A;
+                            info.A = SourceKind.First;
                             info.C = ImGearDICOMTransferSyntaxes.EXPLICIT_VR_LE;
                             info.D = ImGearDICOMTransferSyntaxes.AUTODETECT;
                             info.E = false;
@@ -676,7 +676,7 @@ namespace A
                 }
 
 //load as BigEndian(must not be used in new applications)
-                if (Endianness == IGC.D || Endianness == 0)
+                if (Endianness == StageKind.Fourth || Endianness == 0)
                 {
                     if (!found)
                     {
@@ -688,7 +688,7 @@ namespace A
                         found = new ZFC(stream, info, null, null).J(Value, 3, options.XC);
                         if (found)
                         {
-                            info.A = OGC.A;
+                            info.A = SourceKind.First;
                             info.C = ImGearDICOMTransferSyntaxes.EXPLICIT_VR_BE;
                             info.D = ImGearDICOMTransferSyntaxes.AUTODETECT;
                             info.E = false;

@@ -1,4 +1,5 @@
 using System;
+using ByteOrder = A.ABB;
 
 namespace A
 {

@@ -22,7 +22,7 @@ namespace A
 	/// <summary>
 	/// Metadata dictionary for DICOM metadata
 	/// </summary>
-	internal class ImGearDICOMMetadataDictionary : FRADictionaryBase
+	internal class ImGearDICOMMetadataDictionary : App.ByteConversion.MetadataDictionaryBase
 	{
 
 		/// <summary>
@@ -190,7 +190,7 @@ namespace A
 
 			// The size must equal exactly the number of records the loops below write. A mismatch
 			// either throws IndexOutOfRangeException or leaves null slots at the end, which
-			// GetRecordCount would still count. The terms are: 256 for the low-byte range; 4 * 15
+			// GetCount would still count. The terms are: 256 for the low-byte range; 4 * 15
 			// = 60; 5 * 16 = 80; 6 * 4096 - 1 = 24575, because only the first template at i = 0 is
 			// skipped; 0xFFFF = 65535; and 256 times the length of the three group lists. Any edit
 			// to a template array or to a loop bound has to be matched here.
@@ -321,9 +321,9 @@ namespace A
 		/// </summary>
 		/// <param name="nIndex">Data record index</param>
 		/// <returns>Data record object</returns>
-		protected override IImGearMetadataDictRecord GetRecord(int nIndex)
+		protected override IImGearMetadataDictRecord GetAt(int nIndex)
 		{
-			// No bounds check: an index outside 0 to GetRecordCount() - 1 throws
+			// No bounds check: an index outside 0 to GetCount() - 1 throws
 			// IndexOutOfRangeException.
 			return m_arrMetadataDict[nIndex];
 		}
@@ -332,7 +332,7 @@ namespace A
 		/// Get data record count
 		/// </summary>
 		/// <returns></returns>
-		protected override int GetRecordCount()
+		protected override int GetCount()
 		{
 			// Counts every slot of the allocated array. This is only accurate because the
 			// constructor fills every slot.
@@ -351,7 +351,7 @@ namespace A
 		{
 			// The "is" test is also false when the base lookup returns null, so a missing tag
 			// reaches the placeholder branch, not a null return.
-			IImGearMetadataDictRecord record = base.GetRecordByTag(nTag);
+			IImGearMetadataDictRecord record = base.Lookup(nTag);
 			// A record of another record type, or no record at all, is replaced by a new
 			// placeholder. It carries the requested tag, the UnknownTag name, ApplicationEntity
 			// and multiplicity 0, and it is not stored in the table, so each call creates a fresh

@@ -406,31 +406,31 @@ namespace A
             /// Maps the selected transfer syntax to the internal syntax. Unknown, autodetect and
             /// any syntax not listed here all fall back to the same default.
             /// </summary>
-            public IGC VF
+            public StageKind VF
             {
                 get
                 {
-                    IGC syntax;
+                    StageKind syntax;
                     switch (this.WC)
                     {
                         case ImageGear.Formats.DICOM.ImGearDICOMTransferSyntaxes.UNKNOWN:
                         case ImageGear.Formats.DICOM.ImGearDICOMTransferSyntaxes.AUTODETECT:
-                            syntax = IGC.A;
+                            syntax = StageKind.First;
                             break;
                         case ImageGear.Formats.DICOM.ImGearDICOMTransferSyntaxes.IMPLICIT_VR_LE:
-                            syntax = IGC.B;
+                            syntax = StageKind.Second;
                             break;
                         case ImageGear.Formats.DICOM.ImGearDICOMTransferSyntaxes.EXPLICIT_VR_LE:
-                            syntax = IGC.E;
+                            syntax = StageKind.Fifth;
                             break;
                         case ImageGear.Formats.DICOM.ImGearDICOMTransferSyntaxes.EXPLICIT_VR_BE:
-                            syntax = IGC.D;
+                            syntax = StageKind.Fourth;
                             break;
                         case ImageGear.Formats.DICOM.ImGearDICOMTransferSyntaxes.PART_10:
-                            syntax = IGC.C;
+                            syntax = StageKind.Third;
                             break;
                         default:
-                            syntax = IGC.A;
+                            syntax = StageKind.First;
                             break;
                     }
                     return syntax;
