@@ -21,6 +21,21 @@ namespace A
         protected static bool dummyVar;
         protected const int DICOM_MAX_NESTING_LEVEL = 15;
 
+        // The short names under which the codec's other files call the members above.
+        protected const int VN = DICOM_PREAMBLE_SIZE;
+        protected const uint CO = DICOM_UNDEFINED_ITEM_LENGTH;
+        protected const int DO = DICOM_ITEM_MIN_LENGTH;
+        protected const int FO = DICOM_MAX_NESTING_LEVEL;
+        protected static bool EO { get { return dummyVar; } }
+        private static void MOB(string s) { print(s); }
+        private static void MOB(object o, string s) { print(o, s); }
+        private static void NOB(object o, string s) { printnonl(o, s); }
+        private static void NOB(string s) { printnonl(s); }
+        private static BY OOB(ImGearDICOMTransferSyntaxes TS) { return GetPn(TS); }
+        internal static int POB(VDB R) { return CombineAsUINT(R); }
+        private static bool QOB(TransferSyntaxEncoding options) { return UseNormalizedPixels(options); }
+        private static MBC.YZB CR(MBC.ZZB Status) { return ComponentUpImageLicense(Status); }
+
         /// <summary>
         /// Creates the filter.
         /// </summary>

@@ -1028,15 +1028,15 @@ namespace A
                {
                   if (this.CR.V != null)
                   {
-                     // The three tables are rebuilt from the Pixel Data tree under node 7 with the
-                     // last flag set, replacing the ones already held, whenever that node is a
+                     // The three tables are rebuilt from the Pixel Data tree under node 7 in the
+                     // stream's byte order, replacing the ones already held, whenever that node is a
                      // tree.
-                     ImGearMetadataNode node = B.Children.LookUp(7);
+                     ImGearMetadataNode node = YJ.H.Children.LookUp(7);
                      if (node is ImGearMetadataTree)
                      {
-                        this.CR.T = new CGC.LFC((ImGearMetadataTree)node, ImGearDICOMTagsIDs.RedPaletteColorLookupTableDescriptor, ImGearDICOMTagsIDs.RedPaletteColorLookupTableData, true);
-                        this.CR.U = new CGC.LFC((ImGearMetadataTree)node, ImGearDICOMTagsIDs.GreenPaletteColorLookupTableDescriptor, ImGearDICOMTagsIDs.GreenPaletteColorLookupTableData, true);
-                        this.CR.V = new CGC.LFC((ImGearMetadataTree)node, ImGearDICOMTagsIDs.BluePaletteColorLookupTableDescriptor, ImGearDICOMTagsIDs.BluePaletteColorLookupTableData, true);
+                        this.CR.T = new CGC.LFC((ImGearMetadataTree)node, ImGearDICOMTagsIDs.RedPaletteColorLookupTableDescriptor, ImGearDICOMTagsIDs.RedPaletteColorLookupTableData, this.EH.BC);
+                        this.CR.U = new CGC.LFC((ImGearMetadataTree)node, ImGearDICOMTagsIDs.GreenPaletteColorLookupTableDescriptor, ImGearDICOMTagsIDs.GreenPaletteColorLookupTableData, this.EH.BC);
+                        this.CR.V = new CGC.LFC((ImGearMetadataTree)node, ImGearDICOMTagsIDs.BluePaletteColorLookupTableDescriptor, ImGearDICOMTagsIDs.BluePaletteColorLookupTableData, this.EH.BC);
                      }
                      // With no table data, each channel becomes a 65536-entry identity table, so
                      // an index maps to itself and the three channels end up equal.
