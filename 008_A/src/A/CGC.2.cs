@@ -675,7 +675,7 @@ namespace A
             private CGC.AGC N;
             private CGC.OFC O;
             private bool P;
-            private readonly KHC B = KHC.I;
+            private readonly SpecificCharacterSet B = SpecificCharacterSet.Default;
             private ImageGear.Formats.DICOM.ImGearDICOMValueRepresentations F = ImageGear.Formats.DICOM.ImGearDICOMValueRepresentations.None;
 
             public PFC(VDB writer, int tag, ImageGear.Formats.DICOM.ImGearDICOMValueRepresentations valueRepresentation, object value, bool explicitVr)
@@ -685,7 +685,7 @@ namespace A
                 this.CB(tag, valueRepresentation, value);
             }
 
-            public PFC(VDB writer, ImageGear.Core.ImGearMetadataLeaf leaf, bool explicitVr, TransferSyntaxEncoding parameters, CGC.AGC source, CGC.SFC imageInfo, KFC.JFC options, int pageIndex, KHC encoder)
+            public PFC(VDB writer, ImageGear.Core.ImGearMetadataLeaf leaf, bool explicitVr, TransferSyntaxEncoding parameters, CGC.AGC source, CGC.SFC imageInfo, KFC.JFC options, int pageIndex, SpecificCharacterSet encoder)
             {
                 this.B = encoder;
                 // Writing from a raw source requires one; a null source raises an internal error.
@@ -737,7 +737,7 @@ namespace A
                 }
             }
 
-            public PFC(VDB writer, ImageGear.Core.ImGearMetadataLeaf leaf, bool explicitVr, ImageGear.Core.ImGearRasterPage page, XY rowReader, TransferSyntaxEncoding parameters, CGC.SFC imageInfo, KFC.JFC options, int pageIndex, KHC encoder)
+            public PFC(VDB writer, ImageGear.Core.ImGearMetadataLeaf leaf, bool explicitVr, ImageGear.Core.ImGearRasterPage page, XY rowReader, TransferSyntaxEncoding parameters, CGC.SFC imageInfo, KFC.JFC options, int pageIndex, SpecificCharacterSet encoder)
             {
                 this.B = encoder;
                 this.UB(writer, leaf.Tag, explicitVr, pageIndex);
@@ -1182,7 +1182,7 @@ namespace A
                     }
                 }
 
-                byte[] result = this.B.N(strings, this.F);
+                byte[] result = this.B.Encode(strings, this.F);
                 length = result.Length;
                 return result;
             }

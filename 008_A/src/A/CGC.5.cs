@@ -577,7 +577,7 @@ namespace A
 				bool S;
 				bool T;
 				WFC X;
-				KHC W = KHC.I;
+				SpecificCharacterSet W = SpecificCharacterSet.Default;
 				ImGearDICOMTagsIDs A, U;
 				VDB B;
 				uint G;
@@ -711,7 +711,7 @@ namespace A
 					I = ( int )G;
 					J.C = I;
 					B.MB( J.D, 0, I );
-					H = W.M( J.D, 0, I, vr );
+					H = W.Decode( J.D, 0, I, vr );
 				}
 
 				private void JB()

@@ -29,7 +29,7 @@ namespace A
 			private TransferSyntaxEncoding syntaxCodec;
 			private ImageGear.Core.ImGearRasterPage rasterPage;
 			private AGC pixelReader;
-			private KHC characterSet = KHC.I;
+			private SpecificCharacterSet characterSet = SpecificCharacterSet.Default;
 
 			public BGC(VDB stream, VDB wdbmp, SFC shareddat, KFC.JFC Config)
 			{
@@ -131,7 +131,7 @@ namespace A
 					string s = element.Data as string;
 					// The new character set is used for this element and every element written
 					// after it.
-					characterSet = (s != null) ? new KHC(s) : new KHC(element.Data as string[]);
+					characterSet = (s != null) ? new SpecificCharacterSet(s) : new SpecificCharacterSet(element.Data as string[]);
 				}
 				// With a pixel reader, pixel data comes from the source stream. Without one, it
 				// comes from the raster page.
@@ -410,7 +410,7 @@ namespace A
 					if (this.A == ImageGear.Formats.DICOM.ImGearDICOMTagsIDs.SpecificCharacterSet)
 					{
 						string s = H as string;
-						W = (s != null) ? new KHC(s) : new KHC(H as string[]);
+						W = (s != null) ? new SpecificCharacterSet(s) : new SpecificCharacterSet(H as string[]);
 					}
 					return K;
 				}

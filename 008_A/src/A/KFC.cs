@@ -1,7 +1,6 @@
 using System;
 using System.IO;
 using ImageGear.Core;
-using ImageGear.Art;
 using ImageGear.Formats.Common;
 
 namespace A

@@ -259,7 +259,7 @@ namespace ImageGear.Formats.DICOM
             transform2 = ImGearLinearTransform.CreateIdentity();
          }
          ImGearVOIWindow window = (this.VOI == null) ? ((depth > 0x10) ? ImGearVOIWindow.CreateFromMinMax64(0L, DICOMTagsStaticFunctions.TranslateBitsDeptToMaxValue(depth)) : ImGearVOIWindow.CreateFromMinMax(0, (int)DICOMTagsStaticFunctions.TranslateBitsDeptToMaxValue(depth))) : this.VOI.Window;
-         ImGearLinearTransform transform = window.ConvertToLinearTransform(depth);
+         ImGearLinearTransform transform = window.CalculateLinearTransform(depth);
          transform2.Slope *= transform.Slope;
          transform2.Intercept = (transform.Slope * transform2.Intercept) + transform.Intercept;
          if (this.Inverted)
@@ -407,7 +407,7 @@ namespace ImageGear.Formats.DICOM
             }
             else if ( this.VOI != null )
             {
-               displayModTransform = this.VOI.Window.ConvertToLinearTransform( displayDepth );
+               displayModTransform = this.VOI.Window.CalculateLinearTransform( displayDepth );
                maxVal = ( 1 << displayDepth );
             }
 
@@ -462,7 +462,7 @@ namespace ImageGear.Formats.DICOM
                   // Modality LUT
                   if ( modLut != null )
                   {
-                     val = ImGearHelper.Helper_Clip( modMinVal, val, modMaxVal );
+                     val = global::A.ImGearMath.Clamp( modMinVal, val, modMaxVal );
                      val = ToInt32(modLut.Table.GetValue((int)modLut.GetTableIndex(val)));
                   }
                   else if ( this.Modality != null )
@@ -478,7 +478,7 @@ namespace ImageGear.Formats.DICOM
                   // VOI LUT
                   if ( vmLut != null )
                   {
-                     val = ImGearHelper.Helper_Clip( vmMinVal, val, vmMaxVal );
+                     val = global::A.ImGearMath.Clamp( vmMinVal, val, vmMaxVal );
                      val = ToInt32(vmLut.Table.GetValue((int)vmLut.GetTableIndex(val)));
                   }
                   else
@@ -490,7 +490,7 @@ namespace ImageGear.Formats.DICOM
                   // Inversion
                   if ( this.Inverted )
                   {
-                     val = ImGearHelper.Helper_Clip( inverseMin, val, inverseMax );
+                     val = global::A.ImGearMath.Clamp( inverseMin, val, inverseMax );
                      val = ~val & presMaxVal;
                   }
                }
@@ -498,7 +498,7 @@ namespace ImageGear.Formats.DICOM
                // Presentation LUT
                if ( this.PresentationLUT != null )
                {
-                  val = ImGearHelper.Helper_Clip( presMinVal, val, presHigLim );
+                  val = global::A.ImGearMath.Clamp( presMinVal, val, presHigLim );
                   val = this.PresentationLUT[val];
                   val = ( int )( val * presMult + 0.5 );
                }
@@ -506,7 +506,7 @@ namespace ImageGear.Formats.DICOM
                // StandardDisplayLUT
                if ( this.StandardDisplayLUT != null )
                {
-                  val = ImGearHelper.Helper_Clip( standardDisplayMinVal, val, standardDisplayHigLim );
+                  val = global::A.ImGearMath.Clamp( standardDisplayMinVal, val, standardDisplayHigLim );
                   val = this.StandardDisplayLUT[val];
                   val = ( int )( val * standardDisplayMult + 0.5 );
                }
@@ -515,7 +515,7 @@ namespace ImageGear.Formats.DICOM
                val = ( int )( val * mult + 0.5 );
 
                // Apply Max and Min
-               val = ImGearHelper.Helper_Clip( outputMinVal, val, outputHigLim );
+               val = global::A.ImGearMath.Clamp( outputMinVal, val, outputHigLim );
 
                // Set index and value in table
                index = ( int )lut.GetTableIndex( scale );

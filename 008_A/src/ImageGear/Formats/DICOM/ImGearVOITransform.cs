@@ -28,6 +28,9 @@ public class ImGearVOITransform : ICloneable
 {
 	internal ushort Id;
 
+	// Number of entries of the LUT (its table length, at most 65535).
+	internal ushort RawEntries;
+
 
 	/// <summary>
 	/// This field holds VOI window.
@@ -82,6 +85,7 @@ public class ImGearVOITransform : ICloneable
 		if( this.LUT != null )
 			copy.LUT = this.LUT.Clone();
 		copy.Id = this.Id;
+		copy.RawEntries = this.RawEntries;
 
 		return copy;
 	}
@@ -121,6 +125,9 @@ public class ImGearVOITransform : ICloneable
 public class ImGearModalityTransform : ICloneable
 {
 	internal ushort Id;
+
+	// Number of entries of the LUT (its table length, at most 65535).
+	internal ushort RawEntries;
 
 
 	/// <summary>
@@ -184,6 +191,7 @@ public class ImGearModalityTransform : ICloneable
 		if( this.LUT != null )
 			copy.LUT = this.LUT.Clone();
 		copy.Id = this.Id;
+		copy.RawEntries = this.RawEntries;
 
 		return copy;
 	}
