@@ -413,7 +413,7 @@ namespace A
 
                             if (!(dicomOffset.Data is Array))
                             {
-                                AK.B = MGC.B(
+                                AK.B = PhotoInterpretationTable.GetInterpretation(
                                System.Convert.ToString(dicomOffset.Data));
                             }
                         }
