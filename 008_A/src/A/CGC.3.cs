@@ -91,7 +91,7 @@ internal partial class CGC : LY
                     {
                         IntStrList.Add(number.ToString());
                     }
-                    byte[] IntStrBytes = this.B.N(IntStrList, F);
+                    byte[] IntStrBytes = this.B.Encode(IntStrList, F);
                     size = IntStrBytes.Length;
                     result = IntStrBytes;
                     break;

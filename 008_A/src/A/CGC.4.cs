@@ -307,7 +307,7 @@ namespace A
                                     break;
                                 }
                             case 3:
-                                if (CR.R == ImageGear.Formats.DICOM.ImGearDICOMPlanarConfigurations.RGB)
+                                if (CR.R == ImageGear.Formats.DICOM.ImGearDICOMPlanarConfigurations.PIXEL_BY_PIXEL)
                                 {
                                     switch (CR.B)
                                     {

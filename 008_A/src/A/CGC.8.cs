@@ -926,7 +926,5 @@ internal partial class CGC : LY {
         }
         return reader;
     }
-    }
-}
 }
 }

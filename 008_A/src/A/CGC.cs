@@ -23,6 +23,7 @@ namespace A
 
         // The short names under which the codec's other files call the members above.
         protected const int VN = DICOM_PREAMBLE_SIZE;
+        protected const uint BO = DICOM_MAX_VALUE_LENGTH;
         protected const uint CO = DICOM_UNDEFINED_ITEM_LENGTH;
         protected const int DO = DICOM_ITEM_MIN_LENGTH;
         protected const int FO = DICOM_MAX_NESTING_LEVEL;
@@ -35,6 +36,7 @@ namespace A
         internal static int POB(VDB R) { return CombineAsUINT(R); }
         private static bool QOB(TransferSyntaxEncoding options) { return UseNormalizedPixels(options); }
         private static MBC.YZB CR(MBC.ZZB Status) { return ComponentUpImageLicense(Status); }
+        private static int AW(int[] array) { return BinaryLen(array); }
 
         /// <summary>
         /// Creates the filter.
