@@ -290,7 +290,7 @@ namespace A
 
 			bool R( ImGearDICOMTagsIDs id )
 			{
-				return ZGC.B( id );
+				return ImageTags.Contains( id );
 			}
 
 			StatusKind S( ImGearMetadataTree parent, YFC element )
