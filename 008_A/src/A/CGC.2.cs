@@ -634,7 +634,7 @@ namespace A
                         break;
 
                     case ImageGear.Formats.ImGearCompressions.RLE:
-                    case ImageGear.Formats.ImGearCompressions.JPEG60:
+                    case ImageGear.Formats.ImGearCompressions.JPEG:
                     case ImageGear.Formats.ImGearCompressions.JPEG2K:
                         // The empty item that opens the encapsulated pixel data is written only
                         // for the first frame; appended frames go straight into a new item.

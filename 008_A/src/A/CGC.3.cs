@@ -760,14 +760,14 @@ internal partial class CGC : LY
             {
                 switch (Q)
                 {
-                case ImGearResolutionUnits.PixelsPerMeter:
+                case ImGearResolutionUnits.METERS:
                     // Pixel spacing is in millimetres; e.g. 2000 pixels per metre over 1 gives 1 /
                     // (2000/1000) = 0.5 mm.
                     O = (_imageResolution.XDenominator / (_imageResolution.XNumerator / 1000.0));
                     P = (_imageResolution.YDenominator / (_imageResolution.YNumerator / 1000.0));
                     break;
 
-                case ImGearResolutionUnits.PixelsPerInch:
+                case ImGearResolutionUnits.INCHES:
                     // Inch resolutions are converted using 1000.0 as the numerator, whatever the
                     // unit.
                     O = (_imageResolution.XDenominator * (1000.0 / _imageResolution.XNumerator));
@@ -778,7 +778,7 @@ internal partial class CGC : LY
                     ImGearResolution newResolution = new ImGearResolution(_imageResolution.XNumerator, _imageResolution.XDenominator, _imageResolution.YNumerator, _imageResolution.YDenominator, Q);
                     // Units other than these two are converted to pixels per inch first, and Q is
                     // changed to match.
-                    Q = ImGearResolutionUnits.PixelsPerInch;
+                    Q = ImGearResolutionUnits.INCHES;
                     newResolution.ConvertUnits(Q);
                     O = (newResolution.XDenominator * (1000.0 / newResolution.XNumerator));
                     P = (newResolution.YDenominator * (1000.0 / newResolution.YNumerator));
@@ -844,7 +844,7 @@ internal partial class CGC : LY
             if (O != 0 && P != 0)
             {
                 resolution.Units = Q;
-                if (Q == ImGearResolutionUnits.PixelsPerInch)
+                if (Q == ImGearResolutionUnits.INCHES)
                 {
                     // The large fixed numerator keeps five decimal digits of the spacing in the
                     // integer denominator.
@@ -874,7 +874,7 @@ internal partial class CGC : LY
             else
             {
                 // With no spacing, a 0/1 resolution in pixels per metre is returned.
-                resolution.Units = ImGearResolutionUnits.PixelsPerMeter;
+                resolution.Units = ImGearResolutionUnits.METERS;
                 resolution.XNumerator = resolution.YNumerator = 0;
                 resolution.XDenominator = resolution.YDenominator = 1;
             }

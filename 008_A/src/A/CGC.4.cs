@@ -581,7 +581,7 @@ namespace A
                                         }
                                         else
                                         {
-                                            AK.Q = ImageGear.Core.ImGearResolutionUnits.CENTIMETER;
+                                            AK.Q = ImageGear.Core.ImGearResolutionUnits.CENTIMETERS;
                                         }
 
                                     }
@@ -617,7 +617,7 @@ namespace A
                                         }
                                         else
                                         {
-                                            AK.Q = ImageGear.Core.ImGearResolutionUnits.INCH;
+                                            AK.Q = ImageGear.Core.ImGearResolutionUnits.INCHES;
                                         }
                                     }
                                 }

@@ -532,7 +532,7 @@ namespace A
 
 							// Set byte order to little-endian
 							B.OB( 4, RDB.Current );
-							B.BC = ABB.Little;
+							B.BC = ABB.LittleEndian;
 
 							ImGearMetadataTree metaInformation = L();
 							int index = A.Children.Add( metaInformation );

@@ -428,7 +428,7 @@ internal partial class CGC : LY {
         Boolean removeSpacing = false;
         // Unitless resolution is written as an aspect ratio and real units as a spacing; the two
         // are never both kept, and if either would be written with zero values, both are removed.
-        if (info.Q == ImGearResolutionUnits.Unitless)
+        if (info.Q == ImGearResolutionUnits.NO_ABS)
         {
             if (info.P != 0 && info.O != 0)
             {
@@ -629,9 +629,8 @@ internal partial class CGC : LY {
                             file.OB(reader.CR.M, RDB.Begin);
                             reader.YJ.I((UInt32)frameCount);
                             reader.CR.S = frameCount - 1;
-                            if (syntax.Compression == ImGearCompressions.JPEGLossy8 ||
-                                syntax.Compression == ImGearCompressions.JPEGLossy12 ||
-                                syntax.Compression == ImGearCompressions.JPEGLossLess )
+                            // The lossy 8/12-bit and lossless JPEG syntaxes all carry the JPEG compression.
+                            if (syntax.Compression == ImGearCompressions.JPEG)
                             {
                                 // Allow full partial rewrite of JPEG.
                                 OFC rewriter = new OFC(file, page, bitmapInfo, syntax, info, options);

@@ -396,7 +396,7 @@ namespace A
                 ImageGear.Formats.DICOM.ImGearDICOMTransferSyntaxes.RLE,
                 ByteOrder.LITTLE_ENDIAN,
                 true,
-                ImageGear.Formats.ImGearCompressions.RUNLENGTH),
+                ImageGear.Formats.ImGearCompressions.RLE),
             new TransferSyntaxEncoding(
                 ImageGear.Formats.DICOM.ImGearDICOMTransferSyntaxes.JPEG_BASELINE_PR_1,
                 ByteOrder.LITTLE_ENDIAN,
