@@ -14,6 +14,11 @@ namespace ImageGear.Vector
     {
         internal IntPtr m_handle = IntPtr.Zero;
 
+        // The handle under the names the other vector classes give it: A (entities, containers, styles, views)
+        // and m_pObj (text objects, splines, surfaces).
+        internal IntPtr A { get { return m_handle; } set { m_handle = value; } }
+        internal IntPtr m_pObj { get { return m_handle; } set { m_handle = value; } }
+
         /// <summary>
         /// This function is to construct ImGearVectorObject Object.
         /// </summary>
