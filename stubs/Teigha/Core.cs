@@ -616,6 +616,32 @@ namespace Teigha.Core
         public OdGsPageParamsArray pageParams() { return m_pages; }
         public void setPageParams(OdGsPageParamsArray pages) { m_pages = pages; }
         public void setOutput(OdMemoryStream output) { m_output = output; }
+
+        // the document and export settings, kept as given
+        internal readonly Dictionary<string, object> Settings = new Dictionary<string, object>();
+
+        public void setVersion(int version) { Settings["version"] = version; }
+        public void setTitle(string value) { Settings["title"] = value; }
+        public void setAuthor(string value) { Settings["author"] = value; }
+        public void setSubject(string value) { Settings["subject"] = value; }
+        public void setKeywords(string value) { Settings["keywords"] = value; }
+        public void setCreator(string value) { Settings["creator"] = value; }
+        public void setProducer(string value) { Settings["producer"] = value; }
+        public void setHatchDPI(ushort dpi) { Settings["hatchDPI"] = dpi; }
+        public void setGeomDPI(ushort dpi) { Settings["geomDPI"] = dpi; }
+        public void setPRCMode(int mode) { Settings["prcMode"] = mode; }
+        public void setPRCAllInSingleView(bool on) { Settings["prcAllInSingleView"] = on; }
+        public void setZoomToExtents(bool on) { Settings["zoomToExtents"] = on; }
+        public void setEmbedFonts(bool on) { Settings["embedFonts"] = on; }
+        public void setSHXTextAsGeometry(bool on) { Settings["shxTextAsGeometry"] = on; }
+        public void setTTFTextAsGeometry(bool on) { Settings["ttfTextAsGeometry"] = on; }
+        public void setOptimizeGeometry(bool on) { Settings["optimizeGeometry"] = on; }
+        public void setEnableLayers(bool on) { Settings["enableLayers"] = on; }
+        public void setIncludeOffLayers(bool on) { Settings["includeOffLayers"] = on; }
+        public void setUseHLR(bool on) { Settings["useHLR"] = on; }
+        public void setEncoded(bool on) { Settings["encoded"] = on; }
+        public void setIncludeHyperlinks(bool on) { Settings["includeHyperlinks"] = on; }
+        public void setBackground(uint color) { Settings["background"] = color; }
     }
 
     /// <summary>PDF export: the stand-in writes no PDF and answers with an error code.</summary>

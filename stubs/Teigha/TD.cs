@@ -80,6 +80,23 @@ namespace Teigha.TD
 
         public string layer() { return m_layer; }
         public void setLayer(string layer) { m_layer = layer; }
+
+        private OdCmColor m_color = new OdCmColor();
+        private int m_lineWeight;
+
+        public OdCmColor color() { return m_color; }
+        public void setColor(OdCmColor color) { m_color = color; }
+        public int lineWeight() { return m_lineWeight; }
+        public void setLineWeight(int lineWeight) { m_lineWeight = lineWeight; }
+
+        /// <summary>Removes the entity from the block that holds it.</summary>
+        public void erase()
+        {
+            if (Owner != null)
+                Owner.Remove(this);
+        }
+
+        internal OdDbBlockTableRecord Owner;
     }
 
     public class OdCmColor
@@ -95,26 +112,65 @@ namespace Teigha.TD
     public class OdDbLine : OdDbEntity
     {
         public static OdDbLine createObject() { return new OdDbLine(); }
+
+        private OdGePoint3d m_start = new OdGePoint3d(), m_end = new OdGePoint3d();
+
+        public OdGePoint3d startPoint() { return new OdGePoint3d(m_start); }
+        public OdGePoint3d endPoint() { return new OdGePoint3d(m_end); }
+        public void setStartPoint(OdGePoint3d p) { m_start = new OdGePoint3d(p); }
+        public void setEndPoint(OdGePoint3d p) { m_end = new OdGePoint3d(p); }
     }
 
     public class OdDbCircle : OdDbEntity
     {
         public static OdDbCircle createObject() { return new OdDbCircle(); }
+
+        private OdGePoint3d m_center = new OdGePoint3d();
+        private double m_radius;
+
+        public OdGePoint3d center() { return new OdGePoint3d(m_center); }
+        public double radius() { return m_radius; }
+        public void setCenter(OdGePoint3d p) { m_center = new OdGePoint3d(p); }
+        public void setRadius(double r) { m_radius = r; }
     }
 
     public class OdDbFace : OdDbEntity
     {
         public static OdDbFace createObject() { return new OdDbFace(); }
+
+        private readonly OdGePoint3d[] m_vertices = { new OdGePoint3d(), new OdGePoint3d(), new OdGePoint3d(), new OdGePoint3d() };
+
+        public OdGePoint3d getVertexAt(ushort index) { return new OdGePoint3d(m_vertices[index]); }
+        public void setVertexAt(ushort index, OdGePoint3d p) { m_vertices[index] = new OdGePoint3d(p); }
     }
 
     public class OdDbText : OdDbEntity
     {
         public static OdDbText createObject() { return new OdDbText(); }
+
+        private OdGePoint3d m_position = new OdGePoint3d();
+        private string m_text = "";
+        private double m_height = 1;
+
+        public OdGePoint3d position() { return new OdGePoint3d(m_position); }
+        public string textString() { return m_text; }
+        public double height() { return m_height; }
+        public void setPosition(OdGePoint3d p) { m_position = new OdGePoint3d(p); }
+        public void setTextString(string text) { m_text = text; }
+        public void setHeight(double height) { m_height = height; }
     }
 
     public class OdDbMText : OdDbEntity
     {
         public static OdDbMText createObject() { return new OdDbMText(); }
+
+        private OdGePoint3d m_location = new OdGePoint3d();
+        private string m_contents = "";
+
+        public OdGePoint3d location() { return new OdGePoint3d(m_location); }
+        public string contents() { return m_contents; }
+        public void setLocation(OdGePoint3d p) { m_location = new OdGePoint3d(p); }
+        public void setContents(string contents) { m_contents = contents; }
     }
 
     public class OdDbAttribute : OdDbText
@@ -217,11 +273,17 @@ namespace Teigha.TD
         public OdDbObjectId appendOdDbEntity(OdDbEntity entity)
         {
             entity.Database = Database;
+            entity.Owner = this;
             m_entities.Add(entity);
             return new OdDbObjectId(entity);
         }
 
         public OdDbObjectIterator newIterator() { return new OdDbObjectIterator(m_entities); }
+
+        /// <summary>Holds an entity of another database too (its owner stays that database's block).</summary>
+        internal void Share(OdDbEntity entity) { m_entities.Add(entity); }
+
+        internal void Remove(OdDbEntity entity) { m_entities.Remove(entity); entity.Owner = null; }
         public OdDbObjectId getLayoutId() { return new OdDbObjectId(Layout); }
     }
 
@@ -349,7 +411,7 @@ namespace Teigha.TD
             OdDbDatabase copy = new OdDbDatabase();
             OdDbObjectIterator it = m_modelSpace.newIterator();
             for (; !it.done(); it.step())
-                copy.m_modelSpace.appendOdDbEntity((OdDbEntity)it.objectId().safeOpenObject());
+                copy.m_modelSpace.Share((OdDbEntity)it.objectId().safeOpenObject());
             return copy;
         }
 
