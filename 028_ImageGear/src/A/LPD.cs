@@ -144,6 +144,9 @@ namespace A
 		internal static extern int GI(IntPtr a, ref IntPtr b);
 		[DllImport(Library, EntryPoint = "vect_GJ")]
 		internal static extern int GJ(IntPtr a, ref int b);
+		/// <summary>Gets a page's default colour, the getter beside GM (which sets it).</summary>
+		[DllImport(Library, EntryPoint = "vect_FM")]
+		internal static extern int FM(IntPtr a, ref ImGearVectorColor b);
 		[DllImport(Library, EntryPoint = "vect_GM")]
 		internal static extern int GM(IntPtr a, ImGearVectorColor b);
 		[DllImport(Library, EntryPoint = "vect_GN")]
@@ -177,7 +180,7 @@ namespace A
 		[DllImport(Library, EntryPoint = "vect_IH")]
 		internal static extern int IH(IntPtr a, int b);
 		[DllImport(Library, EntryPoint = "vect_IN")]
-		internal static extern int IN(IntPtr a, IntPtr b, int c, ref int d);
+		internal static extern int IN(IntPtr a, string b, int c, ref int d);
 		[DllImport(Library, EntryPoint = "vect_IQ")]
 		internal static extern int IQ(IntPtr a, ref ImGearVectorPoint3D b);
 		[DllImport(Library, EntryPoint = "vect_J")]
@@ -333,7 +336,7 @@ namespace A
 		[DllImport(Library, EntryPoint = "vect_WF")]
 		internal static extern int WF(IntPtr a, float b);
 		[DllImport(Library, EntryPoint = "vect_WG")]
-		internal static extern int WG(IntPtr a, IntPtr b);
+		internal static extern int WG(IntPtr a, float b);
 		[DllImport(Library, EntryPoint = "vect_WH")]
 		internal static extern int WH(IntPtr a, ref ImGearVectorPoint3D b);
 		[DllImport(Library, EntryPoint = "vect_WJ")]

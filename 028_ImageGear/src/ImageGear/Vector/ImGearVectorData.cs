@@ -376,7 +376,7 @@ namespace ImageGear.Vector
             for (int i = 0; i < nCount; i++)
             {
                 int ret = ImVct.IMGEAR_VCT_GetFont(m_ptr, i, ref natFont);
-                if (natFont == font.m_ptr)
+                if (natFont == font.Handle)
                     return i;
             }
 
@@ -515,6 +515,48 @@ namespace ImageGear.Vector
             // Draws into the caller's DIB byte buffer instead of a window; hDIBSize is passed
             // along with the buffer.
             int ret = ImVct.IMGEAR_VCT_DrawVectorImageDIB(m_ptr, hDIB, hDIBSize, viewIndex, ref drawRect, ref updateRect, viewMode, fIgnoreDocClipping == true ? -1 : 0, fRed, fGreen, fBlue);
+        }
+
+        /// <summary>
+        /// Gives a raster entity the pixels of a page: the entity takes the page's size and its pixels as
+        /// opaque RGB colours, row by row (the CGM reader's cell arrays and tiles).
+        /// </summary>
+        internal static void J(IntPtr raster, ImGearPage page)
+        {
+            int width = page.DIB.Width;
+            ImGearVectorColor[] pColor = new ImGearVectorColor[width * page.DIB.Height];
+            ImColorMap cm = ImColorMap.AllocMapForBmpImage((ImGearRasterPage)page, new ImGearColorSpace(ImGearColorSpaceIDs.RGB));
+            byte[] arr = new byte[width * 3];
+            ImGearArrayRef destArray = new ImGearArrayRef(arr, 0);
+            int stride = 0;
+            if (page.DIB is LBB)
+                stride = (int)((LBB)(page.DIB)).GetStride();
+
+            int index = 0;
+            if (cm != null)
+            {
+                for (int j = 0; j < page.DIB.Height; j++)
+                {
+                    ImGearArrayRef pSrc;
+                    if (page.DIB is LBB)
+                        pSrc = new ImGearArrayRef(((LBB)(page.DIB)).m_pixels, j * stride);
+                    else
+                        pSrc = new ImGearArrayRef(((KBB)(page.DIB)).m_lines[j], 0);
+                    cm.Convert(pSrc, destArray, width);
+
+                    for (int i = 0, k = 0; i < width; ++i)
+                    {
+                        pColor[index].m_r = arr[k++];
+                        pColor[index].m_g = arr[k++];
+                        pColor[index].m_b = arr[k++];
+                        pColor[index].m_a = 255;
+                        index++;
+                    }
+                }
+            }
+
+            ImGearVectorMethod.ImGearVectorEntityRasterInit(raster, width, page.DIB.Height);
+            ImGearVectorMethod.ImGearVectorEntityRasterSetData(raster, pColor);
         }
 
         internal static void UpdatePageWithSelection(IntPtr pVector, ImGearPage page)

@@ -22,6 +22,16 @@ namespace ImageGear.Vector
 			public IntPtr height;
 		}
 
+		/// <summary>A view rectangle with inclusive right and bottom edges, pointer-sized as the engine takes it.</summary>
+		[StructLayout(LayoutKind.Sequential)]
+		internal struct IMGEAR_VCT_RECT
+		{
+			public IntPtr left;
+			public IntPtr top;
+			public IntPtr right;
+			public IntPtr bottom;
+		}
+
 		/// <summary>Wraps a native entity handle in the managed entity class for its type.</summary>
 		internal static ImGearVectorEntity ConvertNativeToEntity(IntPtr handle)
 		{
