@@ -6,8 +6,10 @@
 #include <stddef.h>
 #include <stdint.h>
 
+void *IMGEAR_VCT_GetDocument(void) { return NULL; }
 int32_t CLR(void) { return 0; }
 int32_t IMGEAR_VCT_CloseVect(void) { return 0; }
+int32_t IMGEAR_VCT_CopyVect(void) { return 0; }
 int32_t IMGEAR_VCT_CreateEntity(void) { return 0; }
 int32_t IMGEAR_VCT_CreateFont(void) { return 0; }
 int32_t IMGEAR_VCT_CreateGradientFilltype(void) { return 0; }
@@ -15,6 +17,7 @@ int32_t IMGEAR_VCT_CreateLayer(void) { return 0; }
 int32_t IMGEAR_VCT_CreateVect(void) { return 0; }
 int32_t IMGEAR_VCT_CreateView(void) { return 0; }
 int32_t IMGEAR_VCT_DeleteView(void) { return 0; }
+int32_t IMGEAR_VCT_DrawToBuffer(void) { return 0; }
 int32_t IMGEAR_VCT_DrawVectorImage(void) { return 0; }
 int32_t IMGEAR_VCT_DrawVectorImageDIB(void) { return 0; }
 int32_t IMGEAR_VCT_FindEntityIndex(void) { return 0; }
@@ -260,6 +263,7 @@ int32_t vect_FG(void) { return 0; }
 int32_t vect_FI(void) { return 0; }
 int32_t vect_FJ(void) { return 0; }
 int32_t vect_FK(void) { return 0; }
+int32_t vect_FM(void) { return 0; }
 int32_t vect_FN(void) { return 0; }
 int32_t vect_FO(void) { return 0; }
 int32_t vect_FP(void) { return 0; }
@@ -391,4 +395,4 @@ int32_t vect_ZE(void) { return 0; }
 int32_t vect_ZF(void) { return 0; }
 int32_t vect_ZJ(void) { return 0; }
 int32_t vect_ZO(void) { return 0; }
-void *IMGEAR_VCT_GetDocument(void) { return NULL; }
+void *IMGEAR_VCT_GetDefaultPalette(void) { return NULL; }

@@ -5,7 +5,7 @@
 #include <stdint.h>
 #include <string.h>
 
-typedef struct { int32_t width, height, color_space; void *document; void *extra; } u3d_load_result;
+typedef struct { int32_t width, height, color_space, depth; uint8_t palette[1024]; void *document; void *output; } u3d_load_result;
 
 static const char *stand_in_error = "U3D engine stand-in: U3D reading and writing are not available";
 static int32_t error_count = 0;

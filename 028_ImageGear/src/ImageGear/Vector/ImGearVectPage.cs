@@ -253,6 +253,13 @@ ImGearVectorPage, System.ICloneable {
             return m_vectorData;
         }
     }    
+
+    // The vector data under the name the formats give it.
+    internal ImGearVectorData HB {
+        get {
+            return m_vectorData;
+        }
+    }
     #endregion
 
     #endregion

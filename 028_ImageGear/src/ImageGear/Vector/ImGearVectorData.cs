@@ -517,6 +517,30 @@ namespace ImageGear.Vector
             int ret = ImVct.IMGEAR_VCT_DrawVectorImageDIB(m_ptr, hDIB, hDIBSize, viewIndex, ref drawRect, ref updateRect, viewMode, fIgnoreDocClipping == true ? -1 : 0, fRed, fGreen, fBlue);
         }
 
+        // The handle under the names the pages and the 3D visualization give it.
+        internal IntPtr A { get { return m_ptr; } set { m_ptr = value; } }
+        internal IntPtr m_handle { get { return m_ptr; } }
+
+        /// <summary>A copy of the vector document (for a cloned page).</summary>
+        internal IntPtr E()
+        {
+            IntPtr copy = IntPtr.Zero;
+            int ret = ImVct.IMGEAR_VCT_CopyVect(m_ptr, ref copy);
+            return copy;
+        }
+
+        /// <summary>The document's default palette (256 BGRA entries), or zero when it has none.</summary>
+        internal IntPtr F()
+        {
+            return ImVct.IMGEAR_VCT_GetDefaultPalette(m_ptr);
+        }
+
+        /// <summary>Draws the document (parameters.F) into parameters.G at the size, colour space and depth given.</summary>
+        internal void G(ref global::A.DPD parameters)
+        {
+            int ret = ImVct.IMGEAR_VCT_DrawToBuffer(ref parameters);
+        }
+
         /// <summary>
         /// Gives a raster entity the pixels of a page: the entity takes the page's size and its pixels as
         /// opaque RGB colours, row by row (the CGM reader's cell arrays and tiles).

@@ -145,6 +145,15 @@ namespace ImageGear.Vector
 		[DllImport(VectorLibrary)]
 		internal static extern int IMGEAR_VCT_SetViewRectangle(IntPtr a, int b, int c, ref ImVct.IMGEAR_VCT_RECT d);
 
+
+		// Copying, the default palette and drawing into a buffer: the pages call them through ImGearVectorData.E, F
+		// and G, whose entries are not named anywhere; these are the stand-in's names.
+		[DllImport(VectorLibrary)]
+		internal static extern int IMGEAR_VCT_CopyVect(IntPtr a, ref IntPtr b);
+		[DllImport(VectorLibrary)]
+		internal static extern IntPtr IMGEAR_VCT_GetDefaultPalette(IntPtr a);
+		[DllImport(VectorLibrary)]
+		internal static extern int IMGEAR_VCT_DrawToBuffer(ref global::A.DPD a);
 	}
 
 	/// <summary>The engine's DIB rectangle (a vector document's drawing bounds).</summary>

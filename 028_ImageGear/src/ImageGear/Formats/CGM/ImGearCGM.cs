@@ -41,8 +41,8 @@ namespace ImageGear.Formats.CGM
         {
             // The library path must be set before Initialize, which loads from it; an empty path
             // is passed through unchanged by the parameterless overload.
-            ImGearRegister.Loader.SetLibraryPath(path);
-            ImGearRegister.Initialize(ImGearRegister.Library);
+            A.LPD.C.E(path);
+            A.LPD.TO(A.LPD.A);
 
             return new ImGearCGMFormat();
         }   
