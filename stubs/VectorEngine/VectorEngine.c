@@ -7,6 +7,7 @@
 #include <stdint.h>
 
 void *IMGEAR_VCT_GetDocument(void) { return NULL; }
+void *IMGEAR_VCT_GetDefaultPalette(void) { return NULL; }
 int32_t CLR(void) { return 0; }
 int32_t IMGEAR_VCT_CloseVect(void) { return 0; }
 int32_t IMGEAR_VCT_CopyVect(void) { return 0; }
@@ -16,6 +17,7 @@ int32_t IMGEAR_VCT_CreateGradientFilltype(void) { return 0; }
 int32_t IMGEAR_VCT_CreateLayer(void) { return 0; }
 int32_t IMGEAR_VCT_CreateVect(void) { return 0; }
 int32_t IMGEAR_VCT_CreateView(void) { return 0; }
+int32_t IMGEAR_VCT_CropVect(void) { return 0; }
 int32_t IMGEAR_VCT_DeleteView(void) { return 0; }
 int32_t IMGEAR_VCT_DrawToBuffer(void) { return 0; }
 int32_t IMGEAR_VCT_DrawVectorImage(void) { return 0; }
@@ -39,6 +41,7 @@ int32_t IMGEAR_VCT_GetGradientFilltypeIndex(void) { return 0; }
 int32_t IMGEAR_VCT_GetGraphicsType(void) { return 0; }
 int32_t IMGEAR_VCT_GetHatchFilltypeIndex(void) { return 0; }
 int32_t IMGEAR_VCT_GetImageMask(void) { return 0; }
+int32_t IMGEAR_VCT_GetLastError(void) { return 0; }
 int32_t IMGEAR_VCT_GetLayer(void) { return 0; }
 int32_t IMGEAR_VCT_GetLayerCount(void) { return 0; }
 int32_t IMGEAR_VCT_GetLinetype(void) { return 0; }
@@ -53,6 +56,8 @@ int32_t IMGEAR_VCT_GetTransparency(void) { return 0; }
 int32_t IMGEAR_VCT_GetUnits(void) { return 0; }
 int32_t IMGEAR_VCT_GetView(void) { return 0; }
 int32_t IMGEAR_VCT_GetViewCount(void) { return 0; }
+int32_t IMGEAR_VCT_ResizeVect(void) { return 0; }
+int32_t IMGEAR_VCT_RotateVect(void) { return 0; }
 int32_t IMGEAR_VCT_SetActiveView(void) { return 0; }
 int32_t IMGEAR_VCT_SetGraphicsType(void) { return 0; }
 int32_t IMGEAR_VCT_SetSelectionBitmap(void) { return 0; }
@@ -395,4 +400,3 @@ int32_t vect_ZE(void) { return 0; }
 int32_t vect_ZF(void) { return 0; }
 int32_t vect_ZJ(void) { return 0; }
 int32_t vect_ZO(void) { return 0; }
-void *IMGEAR_VCT_GetDefaultPalette(void) { return NULL; }

@@ -320,7 +320,7 @@ ImGearVectorPage, System.ICloneable {
                 Param.R.Width, Param.R.Height);
 
             if (Param.Z != null) {
-                m_vectorData.I(
+                m_vectorData.DrawVectorImageDIB(
                     Param.Z,
                     Param.AB,
                     1,                          // always first view     
@@ -332,10 +332,10 @@ ImGearVectorPage, System.ICloneable {
                     Param.X,
                     Param.Y);                
             } else {
-                // The handle from O() is handed back through P() after loading. If H throws, that
+                // The handle from O() is handed back through P() after loading. If drawing throws, that
                 // call is skipped.
                 IntPtr pSceneFile = Param.P.O();
-                m_vectorData.H(
+                m_vectorData.DrawVectorImage(
                     pSceneFile,
                     Param.U, 
                     1,                          // always first view     

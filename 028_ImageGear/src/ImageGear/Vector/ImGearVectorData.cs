@@ -521,6 +521,30 @@ namespace ImageGear.Vector
         internal IntPtr A { get { return m_ptr; } set { m_ptr = value; } }
         internal IntPtr m_handle { get { return m_ptr; } }
 
+        /// <summary>Crops the document's drawing of a width by height page to the clip rectangle (adjusted to what it keeps).</summary>
+        internal void B(int width, int height, ref Rectangle clip)
+        {
+            ImVct.IMGEAR_VCT_RECT rect32 = new ImVct.IMGEAR_VCT_RECT();
+            rect32.left = (IntPtr)clip.Left;
+            rect32.top = (IntPtr)clip.Top;
+            rect32.right = (IntPtr)(clip.Left + clip.Width - 1);
+            rect32.bottom = (IntPtr)(clip.Top + clip.Height - 1);
+            int ret = ImVct.IMGEAR_VCT_CropVect(m_ptr, width, height, ref rect32);
+            clip = Rectangle.FromLTRB((int)rect32.left, (int)rect32.top, (int)rect32.right + 1, (int)rect32.bottom + 1);
+        }
+
+        /// <summary>Scales the document's drawing from the old page size to the new one.</summary>
+        internal void C(int oldWidth, int oldHeight, int newWidth, int newHeight)
+        {
+            int ret = ImVct.IMGEAR_VCT_ResizeVect(m_ptr, oldWidth, oldHeight, newWidth, newHeight);
+        }
+
+        /// <summary>Rotates the document's drawing by the angle (radians); with resize the page grows to hold it; gives back the scale factors.</summary>
+        internal void D(double angle, bool resize, ref double cos, ref double sin)
+        {
+            int ret = ImVct.IMGEAR_VCT_RotateVect(m_ptr, angle, resize, ref cos, ref sin);
+        }
+
         /// <summary>A copy of the vector document (for a cloned page).</summary>
         internal IntPtr E()
         {

@@ -146,8 +146,16 @@ namespace ImageGear.Vector
 		internal static extern int IMGEAR_VCT_SetViewRectangle(IntPtr a, int b, int c, ref ImVct.IMGEAR_VCT_RECT d);
 
 
-		// Copying, the default palette and drawing into a buffer: the pages call them through ImGearVectorData.E, F
-		// and G, whose entries are not named anywhere; these are the stand-in's names.
+		// The pending error, cropping, scaling, rotating, copying, the default palette and drawing into a buffer: the pages call them
+		// through ImErr and ImGearVectorData.B to G, whose entries are not named anywhere; these are the stand-in's names.
+		[DllImport(VectorLibrary)]
+		internal static extern int IMGEAR_VCT_GetLastError();
+		[DllImport(VectorLibrary)]
+		internal static extern int IMGEAR_VCT_CropVect(IntPtr a, int b, int c, ref IMGEAR_VCT_RECT d);
+		[DllImport(VectorLibrary)]
+		internal static extern int IMGEAR_VCT_ResizeVect(IntPtr a, int b, int c, int d, int e);
+		[DllImport(VectorLibrary)]
+		internal static extern int IMGEAR_VCT_RotateVect(IntPtr a, double b, bool c, ref double d, ref double e);
 		[DllImport(VectorLibrary)]
 		internal static extern int IMGEAR_VCT_CopyVect(IntPtr a, ref IntPtr b);
 		[DllImport(VectorLibrary)]
