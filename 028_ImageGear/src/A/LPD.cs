@@ -388,5 +388,185 @@ namespace A
 		[DllImport(Library, EntryPoint = "vect_ZO")]
 		internal static extern int ZO(IntPtr a, ref ImGearVectorColorEx b);
 
+
+		// entries the vector object classes call through global::A.LPD
+		[DllImport(Library, EntryPoint = "vect_AC")]
+		internal static extern int AC(IntPtr a, int b, ref float c);
+		[DllImport(Library, EntryPoint = "vect_AM")]
+		internal static extern int AM(IntPtr a, float b);
+		[DllImport(Library, EntryPoint = "vect_BC")]
+		internal static extern int BC(IntPtr a, int b, float c);
+		[DllImport(Library, EntryPoint = "vect_BE")]
+		internal static extern int BE(IntPtr a, byte[] b, int c);
+		[DllImport(Library, EntryPoint = "vect_BM")]
+		internal static extern int BM(IntPtr a, byte[] b, int c);
+		[DllImport(Library, EntryPoint = "vect_CC")]
+		internal static extern int CC(IntPtr a, int b, ref ImGearVectorColorEx c);
+		[DllImport(Library, EntryPoint = "vect_CM")]
+		internal static extern int CM(IntPtr a, byte[] b);
+		[DllImport(Library, EntryPoint = "vect_DC")]
+		internal static extern int DC(IntPtr a, int b, ImGearVectorColorEx c);
+		[DllImport(Library, EntryPoint = "vect_DF")]
+		internal static extern int DF(IntPtr a, int b);
+		[DllImport(Library, EntryPoint = "vect_EB")]
+		internal static extern int EB(IntPtr a, ref IntPtr b);
+		[DllImport(Library, EntryPoint = "vect_EC")]
+		internal static extern int EC(IntPtr a, ref ImGearVectorPoint3D b, ref ImGearVectorPoint3D c, ref int d);
+		[DllImport(Library, EntryPoint = "vect_EE")]
+		internal static extern int EE(IntPtr a, IntPtr b);
+		[DllImport(Library, EntryPoint = "vect_EM")]
+		internal static extern int EM(IntPtr a, float[] b);
+		[DllImport(Library, EntryPoint = "vect_FB")]
+		internal static extern int FB(IntPtr a, ref IntPtr b);
+		[DllImport(Library, EntryPoint = "vect_FC")]
+		internal static extern int FC(IntPtr a, ImGearVectorPoint3D b, ImGearVectorPoint3D c, int d);
+		[DllImport(Library, EntryPoint = "vect_FE")]
+		internal static extern int FE(IntPtr a, ref ImGearVectorMinMax b);
+		[DllImport(Library, EntryPoint = "vect_FF")]
+		internal static extern int FF(IntPtr a, IntPtr b, ref int c);
+		[DllImport(Library, EntryPoint = "vect_GB")]
+		internal static extern int GB(IntPtr a, ref ImGearVectorPoint2D b);
+		[DllImport(Library, EntryPoint = "vect_GC")]
+		internal static extern int GC(IntPtr a, ref ImGearVectorPoint3D b, ref ImGearVectorPoint3D c, ref float d, ref int e);
+		[DllImport(Library, EntryPoint = "vect_GE")]
+		internal static extern int GE(IntPtr a, IntPtr b);
+		[DllImport(Library, EntryPoint = "vect_HB")]
+		internal static extern int HB(IntPtr a, ref ImGearVectorPoint2D b);
+		[DllImport(Library, EntryPoint = "vect_HC")]
+		internal static extern int HC(IntPtr a, ImGearVectorPoint3D b, ImGearVectorPoint3D c, float d, int e);
+		[DllImport(Library, EntryPoint = "vect_HE")]
+		internal static extern int HE(IntPtr a);
+		[DllImport(Library, EntryPoint = "vect_HF")]
+		internal static extern int HF(IntPtr a, byte[] b, int c);
+		[DllImport(Library, EntryPoint = "vect_HM")]
+		internal static extern int HM(IntPtr a, ref int b);
+		[DllImport(Library, EntryPoint = "vect_HR")]
+		internal static extern int HR(IntPtr a, float b, float c, float d, float e, int f);
+		[DllImport(Library, EntryPoint = "vect_I")]
+		internal static extern int I(IntPtr a, int b, float c);
+		[DllImport(Library, EntryPoint = "vect_IB")]
+		internal static extern int IB(IntPtr a, ref ImGearVectorPoint2D b);
+		[DllImport(Library, EntryPoint = "vect_IC")]
+		internal static extern int IC(IntPtr a, int b);
+		[DllImport(Library, EntryPoint = "vect_IE")]
+		internal static extern int IE(IntPtr a, ref int b);
+		[DllImport(Library, EntryPoint = "vect_IF")]
+		internal static extern int IF(IntPtr a, string b);
+		[DllImport(Library, EntryPoint = "vect_IM")]
+		internal static extern int IM(IntPtr a, int b);
+		[DllImport(Library, EntryPoint = "vect_IP")]
+		internal static extern int IP(IntPtr a, ref ImGearVectorColorEx b);
+		[DllImport(Library, EntryPoint = "vect_JB")]
+		internal static extern int JB(IntPtr a, ref ImGearVectorPoint2D b);
+		[DllImport(Library, EntryPoint = "vect_JE")]
+		internal static extern int JE(IntPtr a, int b);
+		[DllImport(Library, EntryPoint = "vect_JM")]
+		internal static extern int JM(IntPtr a, float b, float c, float d);
+		[DllImport(Library, EntryPoint = "vect_JP")]
+		internal static extern int JP(IntPtr a, ref ImGearVectorColorEx b);
+		[DllImport(Library, EntryPoint = "vect_K")]
+		internal static extern int K(IntPtr a, int b, float c);
+		[DllImport(Library, EntryPoint = "vect_KB")]
+		internal static extern int KB(IntPtr a, ref float b);
+		[DllImport(Library, EntryPoint = "vect_KM")]
+		internal static extern int KM(IntPtr a, float b, float c, float d);
+		[DllImport(Library, EntryPoint = "vect_KP")]
+		internal static extern int KP(IntPtr a, int b);
+		[DllImport(Library, EntryPoint = "vect_L")]
+		internal static extern int L(IntPtr a, int b);
+		[DllImport(Library, EntryPoint = "vect_LB")]
+		internal static extern int LB(IntPtr a, float b);
+		[DllImport(Library, EntryPoint = "vect_LE")]
+		internal static extern int LE(IntPtr a, int b);
+		[DllImport(Library, EntryPoint = "vect_LP")]
+		internal static extern int LP(IntPtr a, int b);
+		[DllImport(Library, EntryPoint = "vect_M")]
+		internal static extern int M(IntPtr a);
+		[DllImport(Library, EntryPoint = "vect_MB")]
+		internal static extern int MB(IntPtr a, ref IntPtr b);
+		[DllImport(Library, EntryPoint = "vect_MC")]
+		internal static extern int MC(IntPtr a);
+		[DllImport(Library, EntryPoint = "vect_MM")]
+		internal static extern int MM(IntPtr a, int b);
+		[DllImport(Library, EntryPoint = "vect_MP")]
+		internal static extern int MP(IntPtr a, float b);
+		[DllImport(Library, EntryPoint = "vect_NB")]
+		internal static extern int NB(IntPtr a, ref int b);
+		[DllImport(Library, EntryPoint = "vect_NM")]
+		internal static extern int NM(IntPtr a, ref int b);
+		[DllImport(Library, EntryPoint = "vect_OB")]
+		internal static extern int OB(IntPtr a, ref IntPtr b);
+		[DllImport(Library, EntryPoint = "vect_OM")]
+		internal static extern int OM(IntPtr a, ref int b);
+		[DllImport(Library, EntryPoint = "vect_P")]
+		internal static extern int P(IntPtr a, ref int b);
+		[DllImport(Library, EntryPoint = "vect_PB")]
+		internal static extern int PB(IntPtr a, int b, ref IntPtr c);
+		[DllImport(Library, EntryPoint = "vect_PE")]
+		internal static extern int PE(IntPtr a, ImGearVectAttrib b);
+		[DllImport(Library, EntryPoint = "vect_PM")]
+		internal static extern int PM(IntPtr a, int b, ref IntPtr c);
+		[DllImport(Library, EntryPoint = "vect_QB")]
+		internal static extern int QB(IntPtr a, int b);
+		[DllImport(Library, EntryPoint = "vect_QM")]
+		internal static extern int QM(IntPtr a, float[] b);
+		[DllImport(Library, EntryPoint = "vect_R")]
+		internal static extern int R(IntPtr a, int b, ref IntPtr c);
+		[DllImport(Library, EntryPoint = "vect_RB")]
+		internal static extern int RB(IntPtr a, ref ImGearVectGradientType b);
+		[DllImport(Library, EntryPoint = "vect_RM")]
+		internal static extern int RM(IntPtr a, float[] b);
+		[DllImport(Library, EntryPoint = "vect_S")]
+		internal static extern int S(IntPtr a, ref int b);
+		[DllImport(Library, EntryPoint = "vect_SB")]
+		internal static extern int SB(IntPtr a, byte[] b, int c);
+		[DllImport(Library, EntryPoint = "vect_SC")]
+		internal static extern int SC(IntPtr a, string b);
+		[DllImport(Library, EntryPoint = "vect_SM")]
+		internal static extern int SM(IntPtr a, ref ImGearVectorPoint3D b);
+		[DllImport(Library, EntryPoint = "vect_T")]
+		internal static extern int T(IntPtr a, int b);
+		[DllImport(Library, EntryPoint = "vect_TB")]
+		internal static extern int TB(IntPtr a, ref int b);
+		[DllImport(Library, EntryPoint = "vect_TM")]
+		internal static extern int TM(IntPtr a, ref ImGearVectorPoint3D b);
+		[DllImport(Library, EntryPoint = "vect_UB")]
+		internal static extern int UB(IntPtr a, ref ImGearVectGradientSpreadMethod b);
+		[DllImport(Library, EntryPoint = "vect_UC")]
+		internal static extern int UC(IntPtr a, int b);
+		[DllImport(Library, EntryPoint = "vect_UM")]
+		internal static extern int UM(IntPtr a);
+		[DllImport(Library, EntryPoint = "vect_UP")]
+		internal static extern int UP(IntPtr a, ref float b);
+		[DllImport(Library, EntryPoint = "vect_V")]
+		internal static extern int V(IntPtr a, float b, float c, float d, float e);
+		[DllImport(Library, EntryPoint = "vect_VB")]
+		internal static extern int VB(IntPtr a, ImGearVectGradientSpreadMethod b);
+		[DllImport(Library, EntryPoint = "vect_VM")]
+		internal static extern int VM(IntPtr a, out ImGearVectCullFace b);
+		[DllImport(Library, EntryPoint = "vect_WB")]
+		internal static extern int WB(IntPtr a, float[] b);
+		[DllImport(Library, EntryPoint = "vect_WM")]
+		internal static extern int WM(IntPtr a, ImGearVectCullFace b);
+		[DllImport(Library, EntryPoint = "vect_X")]
+		internal static extern int X(IntPtr a, float[] b);
+		[DllImport(Library, EntryPoint = "vect_XB")]
+		internal static extern int XB(IntPtr a, float[] b);
+		[DllImport(Library, EntryPoint = "vect_XM")]
+		internal static extern int XM(IntPtr a, out float b);
+		[DllImport(Library, EntryPoint = "vect_YB")]
+		internal static extern int YB(IntPtr a, float b, ImGearVectorColorEx c);
+		[DllImport(Library, EntryPoint = "vect_YM")]
+		internal static extern int YM(IntPtr a, float b);
+		[DllImport(Library, EntryPoint = "vect_Z")]
+		internal static extern int Z(IntPtr a, float[] b);
+		[DllImport(Library, EntryPoint = "vect_ZB")]
+		internal static extern int ZB(IntPtr a, int b);
+		[DllImport(Library, EntryPoint = "vect_ZL")]
+		internal static extern int ZL(IntPtr a, ref float b);
+		[DllImport(Library, EntryPoint = "vect_ZM")]
+		internal static extern int ZM(IntPtr a, float[] b, int c, int[] d);
+		[DllImport(Library, EntryPoint = "vect_ZP")]
+		internal static extern int ZP(IntPtr a, IntPtr b);
 	}
 }
