@@ -6,8 +6,6 @@
 #include <stddef.h>
 #include <stdint.h>
 
-void *IMGEAR_VCT_GetDocument(void) { return NULL; }
-void *IMGEAR_VCT_GetDefaultPalette(void) { return NULL; }
 int32_t CLR(void) { return 0; }
 int32_t IMGEAR_VCT_CloseVect(void) { return 0; }
 int32_t IMGEAR_VCT_CopyVect(void) { return 0; }
