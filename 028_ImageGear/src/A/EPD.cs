@@ -1,8 +1,11 @@
+using System;
 using System.Text;
+using ImageGear.Vector;
+using ImageGear.Vector.Internal;
 
 namespace A
 {
-	/// <summary>Strings the native engines write into byte buffers.</summary>
+	/// <summary>Strings the native engines write into byte buffers, and entity handles they give back.</summary>
 	internal static class EPD
 	{
 		/// <summary>The text up to the first zero byte (or the whole buffer), in the system's ANSI code page.</summary>
@@ -12,6 +15,12 @@ namespace A
 			while (length < buffer.Length && buffer[length] != 0)
 				length++;
 			return Encoding.Default.GetString(buffer, 0, length);
+		}
+
+		/// <summary>Wraps a native entity handle in the managed entity class for its type (null for none).</summary>
+		internal static ImGearVectorEntity A(IntPtr handle)
+		{
+			return VectorEntityFactory.VectorEntity_createByEntityHandle(handle);
 		}
 	}
 }

@@ -247,7 +247,7 @@ namespace ImageGear.Vector
 		[DllImport(ImVct.VectorLibrary)]
 		internal static extern int ImGearVectorTextObjectGetText(IntPtr a, byte[] b, int c);
 		[DllImport(ImVct.VectorLibrary)]
-		internal static extern int ImGearVectorTextObjectGetTextWidth(IntPtr a, IntPtr b, ref float c);
+		internal static extern int ImGearVectorTextObjectGetTextWidth(IntPtr a, byte[] b, ref float c);
 		[DllImport(ImVct.VectorLibrary)]
 		internal static extern int ImGearVectorTextObjectSetCharBase(IntPtr a, float b);
 		[DllImport(ImVct.VectorLibrary)]
@@ -265,7 +265,7 @@ namespace ImageGear.Vector
 		[DllImport(ImVct.VectorLibrary)]
 		internal static extern int ImGearVectorTextObjectSetFontWidth(IntPtr a, float b);
 		[DllImport(ImVct.VectorLibrary)]
-		internal static extern int ImGearVectorTextObjectSetText(IntPtr a, IntPtr b);
+		internal static extern int ImGearVectorTextObjectSetText(IntPtr a, byte[] b);
 
 	}
 }
