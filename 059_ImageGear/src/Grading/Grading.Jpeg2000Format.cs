@@ -6,6 +6,7 @@ using System.Runtime.InteropServices;
 using ImageGear.Core;
 using ImageGear.Formats;
 using ImageGear.Formats.JPEG2K;
+using A;
 
 namespace Grading
 {
@@ -42,12 +43,12 @@ namespace Grading
 		}
 		#endregion
 
-		public override ParameterBlock CreateOptions()
+		public override BY CreateOptions()
 		{
 			return ImGearJPEG2K.ReadParameters( G );
 		}
 
-		public override ParameterBlock ConfigureOptions( HY.GY settings )
+		public override BY ConfigureOptions( HY.GY settings )
 		{
 			ImGearJPEG2K.Jpeg2KOptions options = ( ImGearJPEG2K.Jpeg2KOptions ) CreateOptions();
 
@@ -126,7 +127,7 @@ namespace Grading
 			return result;
 		}
 
-		public override Int32 GetPageCount( VDB stream, ParameterBlock parameters )
+		public override Int32 GetPageCount( VDB stream, BY parameters )
 		{
 			// Always one page, whatever the stream holds.
 			return 1;
@@ -165,7 +166,7 @@ namespace Grading
 			}
 		}
 
-		public override IY LoadRaster( VDB stream, Int32 pageIndex, Boolean flag, ParameterBlock parameters )
+		public override IY LoadRaster( VDB stream, Int32 pageIndex, Boolean flag, BY parameters )
 		{
 			System.Collections.Generic.Dictionary<VDB, long> dictionary = StreamPositions;
 			lock( dictionary )
@@ -263,7 +264,7 @@ namespace Grading
 			return page;
 		}
 
-		public override IY LoadRaster( VDB stream, Int32 pageIndex, Boolean flag, ParameterBlock parameters, CY state, ImGearLoadOptions loadOptions )
+		public override IY LoadRaster( VDB stream, Int32 pageIndex, Boolean flag, BY parameters, CY state, ImGearLoadOptions loadOptions )
 		{
 			IY page = LoadRaster( stream, pageIndex, flag, parameters );
 
@@ -401,7 +402,7 @@ namespace Grading
 			return values;
 		}
 
-		public override PageRegion GetCompatibleColorSpaces( ImGearRasterPage rasterPage, ParameterBlock parameters, ImGearCompressions compression, ImGearSaveOptions saveOptions, Boolean flag )
+		public override XY GetCompatibleColorSpaces( ImGearRasterPage rasterPage, BY parameters, ImGearCompressions compression, ImGearSaveOptions saveOptions, Boolean flag )
 		{
 			ArrayList formats = new ArrayList();
 
@@ -420,11 +421,11 @@ namespace Grading
 
 			return GZ.U( rasterPage, formats, saveOptions, flag );
 		}
-		public override void SaveImage( ImGearRasterPage rasterPage, VDB stream, Int32 pageIndex, ImGearCompressions compression, ImGearSavingModes savingMode, ImGearSaveOptions saveOptions, ParameterBlock parameters )
+		public override void SaveImage( ImGearRasterPage rasterPage, VDB stream, Int32 pageIndex, ImGearCompressions compression, ImGearSavingModes savingMode, ImGearSaveOptions saveOptions, BY parameters )
 		{
 			// The region is disposed in finally even if the save throws; a null region reaches the
 			// overload below, which raises SAVING_OPTIONS_MISMATCH.
-			PageRegion region = base.GQ( rasterPage, parameters, compression, saveOptions );
+			XY region = base.GQ( rasterPage, parameters, compression, saveOptions );
 
 			try
 			{
@@ -436,7 +437,7 @@ namespace Grading
 			}
 		}
 
-		public override void SaveImage( ImGearRasterPage rasterPage, VDB stream, Int32 pageIndex, ImGearCompressions compression, ImGearSavingModes savingMode, ImGearSaveOptions saveOptions, ParameterBlock parameters, PageRegion region )
+		public override void SaveImage( ImGearRasterPage rasterPage, VDB stream, Int32 pageIndex, ImGearCompressions compression, ImGearSavingModes savingMode, ImGearSaveOptions saveOptions, BY parameters, XY region )
 		{
 			if( region == null ) ImGearException.ThrowError( ImGearErrorCodes.SAVING_OPTIONS_MISMATCH, StringTable.ReadString( 93 ), ( Int32 ) ImGearFormats.JPEG2K, ( Int32 ) compression );
 
@@ -556,7 +557,7 @@ namespace Grading
 			}
 			#endregion
 
-			public void EncodePage( ImGearRasterPage rasterPage, MetadataValues values, ImGearJPEG2K.Jpeg2KOptions options, VDB stream, PageRegion region )
+			public void EncodePage( ImGearRasterPage rasterPage, MetadataValues values, ImGearJPEG2K.Jpeg2KOptions options, VDB stream, XY region )
 			{
 				ImGearJPEG2K.NativeOptions nativeOptions = new ImGearJPEG2K.NativeOptions( options, ImGearJPEG2KCompressions.LOSSY, 0 );
 				Jpeg2kNative.PageContext context = new Jpeg2kNative.PageContext();

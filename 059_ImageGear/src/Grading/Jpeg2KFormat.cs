@@ -4,6 +4,7 @@ using System.Runtime.InteropServices;
 using ImageGear.Core;
 using ImageGear.Formats;
 using ImageGear.Formats.JPEG2K;
+using A;
 
 namespace Grading
 {
@@ -64,7 +65,7 @@ namespace Grading
             ImGearJPEG2K.ApplyDefaults(G);
         }
 
-        public override ParameterBlock CreateNativeHandle()
+        public override BY CreateNativeHandle()
         {
             return ImGearJPEG2K.ReadParameters(G);
         }
@@ -102,7 +103,7 @@ namespace Grading
         /// Despite its name, this only asks the native layer for the page count and returns it. No
         /// pixels are written.
         /// </summary>
-        public override int EncodeToStream(VDB stream, ParameterBlock parameters)
+        public override int EncodeToStream(VDB stream, BY parameters)
         {
             ImGearJPEG2K.Jpeg2KOptions options = (ImGearJPEG2K.Jpeg2KOptions)parameters;
             ImGearJPEG2K.NativeOptions nativeOptions = new ImGearJPEG2K.NativeOptions(options, ImGearJPEG2KCompressions.LOSSY, 0);
@@ -133,7 +134,7 @@ namespace Grading
         /// Reads one page's header, metadata tree and palette without decoding pixels. pageIndex is
         /// passed through NativeOptions to select the page.
         /// </summary>
-        public override IY ReadPageInfo(VDB stream, int pageIndex, bool headerOnly, ParameterBlock parameters)
+        public override IY ReadPageInfo(VDB stream, int pageIndex, bool headerOnly, BY parameters)
         {
             ImGearJPEG2K.Jpeg2KOptions options = (ImGearJPEG2K.Jpeg2KOptions)parameters;
             Jpeg2KPage page = new Jpeg2KPage();
@@ -149,6 +150,7 @@ namespace Grading
                 // The native reader fills this head. Its Child becomes the page's metadata tree.
                 context.MetadataHead = new ImGearMetadataHead(ImGearMetadataFormats.JPEG2K);
                 ImGearJPEG2K.NativeOptions nativeOptions = new ImGearJPEG2K.NativeOptions(options, ImGearJPEG2KCompressions.LOSSY, pageIndex);
+                page.encodeParams = nativeOptions;
                 // firstChannel and inverted are never changed here, so ComponentCount always
                 // equals the channel count and IsInverted is always false.
                 int firstChannel = 0;
@@ -213,7 +215,7 @@ namespace Grading
             return page;
         }
 
-        public override IY ReadPageWithOptions(VDB stream, int pageIndex, bool headerOnly, ParameterBlock parameters, CY context, ImGearLoadOptions loadOptions)
+        public override IY ReadPageWithOptions(VDB stream, int pageIndex, bool headerOnly, BY parameters, CY context, ImGearLoadOptions loadOptions)
         {
             // Same as ReadPageInfo, then the XMP tree under the page metadata is replaced
             // according to loadOptions.
@@ -333,7 +335,7 @@ namespace Grading
         /// Offers the layouts the encoder accepts and lets GZ.U choose one for the page. The three
         /// palette layouts are offered only when the options request the full file format.
         /// </summary>
-        public override PageRegion BuildSaveInfo(ImGearRasterPage rasterPage, ParameterBlock parameters, ImGearCompressions compression, ImGearSaveOptions saveOptions, bool strict)
+        public override XY BuildSaveInfo(ImGearRasterPage rasterPage, BY parameters, ImGearCompressions compression, ImGearSaveOptions saveOptions, bool strict)
         {
             ArrayList candidates = new ArrayList();
             if (((ImGearJPEG2K.Jpeg2KOptions)parameters).FileFormat == ImGearJPEG2KType.FILE_FORMAT)
@@ -348,7 +350,7 @@ namespace Grading
             candidates.Add(new EZ(ImGearColorSpaceIDs.YCC, 8, 0, new TagHolder(ComponentType.Cmyk8)));
             // A null result means the page could not be matched or converted to any candidate. The
             // caller decides how to report that.
-            PageRegion region = GZ.U(rasterPage, candidates, saveOptions, strict);
+            XY region = GZ.U(rasterPage, candidates, saveOptions, strict);
             if (region == null)
             {
                 return null;
@@ -382,9 +384,9 @@ namespace Grading
         /// Saves one page. The region from GQ holds the converted pixel layout and is disposed when
         /// saving finishes.
         /// </summary>
-        public override void SavePage(ImGearRasterPage rasterPage, VDB stream, int pageIndex, ImGearCompressions compression, ImGearSavingModes savingMode, ImGearSaveOptions saveOptions, ParameterBlock parameters)
+        public override void SavePage(ImGearRasterPage rasterPage, VDB stream, int pageIndex, ImGearCompressions compression, ImGearSavingModes savingMode, ImGearSaveOptions saveOptions, BY parameters)
         {
-            using (PageRegion region = base.GQ(rasterPage, parameters, compression, saveOptions))
+            using (XY region = base.GQ(rasterPage, parameters, compression, saveOptions))
             {
                 if (region == null)
                 {
@@ -572,7 +574,7 @@ namespace Grading
             /// Encodes the page to the stream with lossy compression, passing the raster page's own
             /// metadata head to the encoder.
             /// </summary>
-            public void WriteTileData(ImGearRasterPage rasterPage, Jpeg2KFormat.MetadataLabels labels, ImGearJPEG2K.Jpeg2KOptions options, VDB stream, PageRegion region)
+            public void WriteTileData(ImGearRasterPage rasterPage, Jpeg2KFormat.MetadataLabels labels, ImGearJPEG2K.Jpeg2KOptions options, VDB stream, XY region)
             {
                 ImGearJPEG2K.NativeOptions nativeOptions = new ImGearJPEG2K.NativeOptions(options, ImGearJPEG2KCompressions.LOSSY, 0);
                 Jpeg2kNative.PageContext context = new Jpeg2kNative.PageContext();

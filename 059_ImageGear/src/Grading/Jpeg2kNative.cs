@@ -1,6 +1,7 @@
 using System;
 using System.Runtime.InteropServices;
 using System.Text;
+using A;
 
 namespace Grading
 {
@@ -270,7 +271,7 @@ namespace Grading
 		public delegate bool RasterReadCallback(nint ios, int row, out nint raster);
 
 		[return: MarshalAs(UnmanagedType.I4)]
-		public delegate int CreateDibCallback(out nint dib, int width, int height, ImageGear.Core.ImGearColorSpaceIDs colorSpace, int channelCount, int[] channelDepths);
+		public delegate int CreateDibCallback(out nint dib, int width, int height, ImageGear.Core.ImGearColorSpaceIDs colorSpace, int channelCount, [MarshalAs(UnmanagedType.LPArray, SizeParamIndex = 4)] int[] channelDepths);
 
 		[return: MarshalAs(UnmanagedType.I4)]
 		public delegate int FreeDibCallback(nint dib);
@@ -971,7 +972,7 @@ namespace Grading
 			{
 				GCHandle handle = GCHandle.FromIntPtr(ios);
 				Jpeg2kNative.PageContext context = handle.Target as Jpeg2kNative.PageContext;
-				if (context.RasterPage.DIB is KBB)
+				if (context.RasterPage.DIB is BilevelRunLengthDIB)
 				{
 					ImageGear.Core.ImGearArrayRef raster = context.RasterPage.DIB.GetRaster(row);
 					// 1-bit rows are packed to a 32-bit aligned byte count. For example, width 100
@@ -1004,6 +1005,38 @@ namespace Grading
 			{
 			}
 			return true;
+		}
+
+		/// <summary>
+		/// Despite its name, this writes one decoded row into the page. It is registered as the
+		/// row-write callback. The row comes in the layout ReadPageRaster hands over on save.
+		/// </summary>
+		public static int GetDibHeight(nint ios, nint buffer, int row, int length)
+		{
+			GCHandle handle = GCHandle.FromIntPtr(ios);
+			Jpeg2kNative.PageContext context = handle.Target as Jpeg2kNative.PageContext;
+			ImageGear.Core.ImGearDIB dib = context.RasterPage.DIB;
+			if (dib is BilevelRunLengthDIB)
+			{
+				byte[] array = new byte[length];
+				Marshal.Copy(buffer, array, 0, length);
+				int[] runs = Imaging.RunLengthHelpers.CreateRuns(dib.Width);
+				Imaging.RunLengthHelpers.PackedBitsToRuns(array, 0, runs, dib.Width);
+				((BilevelRunLengthDIB)dib).Rows[row] = Imaging.RunLengthHelpers.TrimRuns(runs);
+			}
+			else
+			{
+				ImageGear.Core.ImGearArrayRef raster = dib.GetRaster(row);
+				if (raster.Content is byte[])
+				{
+					Marshal.Copy(buffer, raster.Content as byte[], raster.Offset, length);
+				}
+				else if (raster.Content is short[])
+				{
+					Marshal.Copy(buffer, raster.Content as short[], raster.Offset, length / 2);
+				}
+			}
+			return 0;
 		}
 
 		/// <summary>
@@ -1892,7 +1925,7 @@ namespace Grading
 
 		public static void ReportErrorMessage(string message)
 		{
-			Jpeg2kNative.Logger.E(message);
+			Jpeg2kNative.Logger.Load(message);
 		}
 
 		/// <summary>

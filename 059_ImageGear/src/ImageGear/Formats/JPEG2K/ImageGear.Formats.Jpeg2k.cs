@@ -23,7 +23,7 @@ namespace ImageGear.Formats.JPEG2K
     /// Option block filled by ReadParameters. Padding, Tiled and Reserved are never taken from the
     /// format parameters; ReadParameters always sets them to 0, false and 0.
     /// </summary>
-    internal class Jpeg2KOptions : ParameterBlock
+    internal class Jpeg2KOptions : A.BY
     {
       public int Identifier;
       public ImGearJPEG2KModes Mode;
@@ -164,7 +164,7 @@ namespace ImageGear.Formats.JPEG2K
     /// a double, the cast throws InvalidCastException. The same happens if a lookup finds no
     /// parameter and returns null.
     /// </summary>
-    internal static ParameterBlock ReadParameters(ImGearFormatParameters FormatParameters)
+    internal static A.BY ReadParameters(ImGearFormatParameters FormatParameters)
     {
       ImGearJPEG2K.Jpeg2KOptions Options = new ImGearJPEG2K.Jpeg2KOptions();
       Options.Resolution = (int)FormatParameters.GetByName(StringTable.ReadString(231)).Value;
@@ -409,7 +409,7 @@ namespace ImageGear.Formats.JPEG2K
     /// order. It then serialises ExifMetadata to bytes. ExifMetadata is changed in place.
     /// </summary>
     private static Byte[] BuildExifData(ImGearMetadataTree ExifMetadata,
-      ImGearRasterPage Page, PageRegion SizeData, ImGearFormats LeadBuffer)
+      ImGearRasterPage Page, A.XY SizeData, ImGearFormats LeadBuffer)
     {
       MetadataCodec.MC(ExifMetadata, LeadBuffer);
       MetadataCodec.NC(ExifMetadata, ((ImGearPage)Page).Metadata);
@@ -424,7 +424,7 @@ namespace ImageGear.Formats.JPEG2K
     /// The caller must pass that child to RestoreMetadataChild afterwards, or the page keeps the
     /// substituted tree.
     /// </summary>
-    internal static ImGearMetadataNode InjectMetadataNode(ImGearRasterPage Page, PageRegion SizeData,
+    internal static ImGearMetadataNode InjectMetadataNode(ImGearRasterPage Page, A.XY SizeData,
       int ExifUUID, int ExifByteOrderGuidLabel, int ExifByteOrderTag,
       ImGearMetadataFormats NewFormat, ImGearFormats LeadBuffer,
       int ReservedLabel)
