@@ -54,7 +54,7 @@ namespace A
 			mapBits=map.BitsPerChannel;
 			mapSigned=map.Signed;
 			mapOffset=0;
-			mapData=((LBB)map).E;
+			mapData=((Annotations.Model.AlignedDib)map).E;
 			switch (mapBits)
 			{
 			case 8:
@@ -95,7 +95,7 @@ namespace A
 			}
 			mapWidth=map.Width;
 			mapHeight=map.Height;
-			mapStride=((LBB)map).X();
+			mapStride=((Annotations.Model.AlignedDib)map).X();
 			mapChannels=map.ChannelCount;
 			// Scale is divided by 2^(bits-8) here and by 2^bits again below, so the product of a
 			// gradient and a level stays in pixel units whatever the map depth; for 16 bits that
@@ -138,7 +138,7 @@ namespace A
 			{
 				return FB;
 			}
-			if (FB is LBB)
+			if (FB is Annotations.Model.AlignedDib)
 			{
 				return base.EH();
 			}
@@ -254,7 +254,7 @@ namespace A
 		public static ImGearDIB LJ(ImGearDIB image, ImGearDIB map, float amount, float zoom, int offsetX, int offsetY, float factor, bool invert, IImGearRectangle rect)
 		{
 			JAE jAE=new JAE(image,map,amount,zoom,offsetX,offsetY,factor,invert,rect);
-			if (image is LBB)
+			if (image is Annotations.Model.AlignedDib)
 			{
 				return jAE.EH();
 			}

@@ -160,7 +160,7 @@ namespace A
 		{
 			LAE lAE=new LAE(image,null,factor,null);
 			lAE.MJ(amplitude,xWave,yWave,xLength,xPhase,yLength,yPhase,angle);
-			if (image is LBB)
+			if (image is Annotations.Model.AlignedDib)
 			{
 				return lAE.EH();
 			}

@@ -30,7 +30,7 @@ namespace A
 								// Shear uses axis-aligned ramps, and Radial reuses the same ramps
 								// rotated by 45 degrees.
 								lAE.MJ(amplitude,CreateRamp(width,invert),CreateRamp(height,invert),width,0,height,0,(ImGearRipplePattern.HorizontalShear.Equals(pattern)?0:45));
-								if (image is LBB)
+								if (image is Annotations.Model.AlignedDib)
 								{
 									return lAE.EH();
 								}
@@ -39,28 +39,28 @@ namespace A
 							return image;
 						}
 						JAE jAE=new JAE(image,CreateMosaicMap(width,height),amplitude,1f,0,0,factor,invert,rect);
-						if (image is LBB)
+						if (image is Annotations.Model.AlignedDib)
 						{
 							return jAE.EH();
 						}
 						return jAE.FH();
 					}
 					JAE jAE2=new JAE(image,CreateDiamondMap(width,height),amplitude,1f,0,0,factor,invert,rect);
-					if (image is LBB)
+					if (image is Annotations.Model.AlignedDib)
 					{
 						return jAE2.EH();
 					}
 					return jAE2.FH();
 				}
 				JAE jAE3=new JAE(image,CreateFrameMap(width,height),amplitude,1f,0,0,factor,invert,rect);
-				if (image is LBB)
+				if (image is Annotations.Model.AlignedDib)
 				{
 					return jAE3.EH();
 				}
 				return jAE3.FH();
 			}
 			JAE jAE4=new JAE(image,CreatePyramidMap(width,height),amplitude,1f,0,0,factor,invert,rect);
-			if (image is LBB)
+			if (image is Annotations.Model.AlignedDib)
 			{
 				return jAE4.EH();
 			}
@@ -110,7 +110,7 @@ namespace A
 			{
 				16
 			};
-			LBB map=(LBB)ImGearDIB.M(width,height,new ImGearColorSpace(ImGearColorSpaceIDs.Gray),accessDepths,true);
+			Annotations.Model.AlignedDib map=(Annotations.Model.AlignedDib)ImGearDIB.M(width,height,new ImGearColorSpace(ImGearColorSpaceIDs.Gray),accessDepths,true);
 			ushort[] data=(ushort[])map.E;
 			// The level rises toward the centre along both axes, and each quadrant mirrors the
 			// top-left one, forming a pyramid; the peak approaches 65536, near the 16-bit limit.
@@ -153,7 +153,7 @@ namespace A
 			{
 				16
 			};
-			LBB map=(LBB)ImGearDIB.M(width,height,new ImGearColorSpace(ImGearColorSpaceIDs.Gray),accessDepths,true);
+			Annotations.Model.AlignedDib map=(Annotations.Model.AlignedDib)ImGearDIB.M(width,height,new ImGearColorSpace(ImGearColorSpaceIDs.Gray),accessDepths,true);
 			ushort[] data=(ushort[])map.E;
 			// Steps are doubled because only half the span is walked before the level mirrors back
 			// down.
@@ -217,7 +217,7 @@ namespace A
 			{
 				16
 			};
-			LBB map=(LBB)ImGearDIB.M(width,height,new ImGearColorSpace(ImGearColorSpaceIDs.Gray),accessDepths,true);
+			Annotations.Model.AlignedDib map=(Annotations.Model.AlignedDib)ImGearDIB.M(width,height,new ImGearColorSpace(ImGearColorSpaceIDs.Gray),accessDepths,true);
 			ushort[] data=(ushort[])map.E;
 			int stride=map.X();
 			// At most 10 concentric rectangles are drawn, stepping down by 3276 (about 65535/20)
@@ -258,7 +258,7 @@ namespace A
 			{
 				16
 			};
-			LBB map=(LBB)ImGearDIB.M(width,height,new ImGearColorSpace(ImGearColorSpaceIDs.Gray),accessDepths,true);
+			Annotations.Model.AlignedDib map=(Annotations.Model.AlignedDib)ImGearDIB.M(width,height,new ImGearColorSpace(ImGearColorSpaceIDs.Gray),accessDepths,true);
 			// Marked unsigned so that JAE recentres the values around the midpoint.
 			map.Signed=false;
 			ImGearMosaicFillParams imGearMosaicFillParams=new ImGearMosaicFillParams();

@@ -70,13 +70,13 @@ namespace A
 			if (style==ImGearShearFillStyle.Color)
 			{
 				Type elementType;
-				if (image is KBB)
+				if (image is Annotations.Model.DibBitmap)
 				{
 					elementType=typeof(byte);
 				}
 				else
 				{
-					elementType=((LBB)image).E.GetType().GetElementType();
+					elementType=((Annotations.Model.AlignedDib)image).E.GetType().GetElementType();
 				}
 				fillChannels=image.ChannelCount;
 				fillLine=Array.CreateInstance(elementType,length*image.ChannelCount);

@@ -44,13 +44,13 @@ namespace A
 			WF=new OAE();
 			VF=new OAE();
 			Type type;
-			if (image is KBB)
+			if (image is Annotations.Model.DibBitmap)
 			{
 				type=Type.GetType(EDE.B(0x17f));
 			}
 			else
 			{
-				type=((LBB)image).E.GetType().GetElementType();
+				type=((Annotations.Model.AlignedDib)image).E.GetType().GetElementType();
 			}
 			WF.F(this.C,XF+2*YF,ZF,type,channels);
 			VF.F(this.C,XF,0,type,channels);

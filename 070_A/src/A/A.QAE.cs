@@ -4,21 +4,21 @@ namespace A
 {
 	internal class QAE:IAE
 	{
-		private SXD xJitter;
+		private GaussianNoise xJitter;
 
-		private SXD yJitter;
+		private GaussianNoise yJitter;
 
 		/// <summary>
 		/// The amount is in sixteenths, so 16 gives a factor of 1.
 		/// </summary>
 		public QAE(ImGearDIB image, int xRange, int yRange, int amount, IImGearRectangle rect):base(image,null,(double)amount/16.0,false,rect)
 		{
-			xJitter=new SXD(xRange);
-			yJitter=new SXD(yRange);
+			xJitter=new GaussianNoise(xRange);
+			yJitter=new GaussianNoise(yRange);
 		}
 
 		/// <summary>
-		/// Each call draws new random offsets, so output differs from run to run unless SXD is
+		/// Each call draws new random offsets, so output differs from run to run unless GaussianNoise is
 		/// seeded.
 		/// </summary>
 		public override void DH(int row, int[] xCoords, int[] yCoords)
@@ -45,7 +45,7 @@ namespace A
 		public static ImGearDIB PJ(ImGearDIB image, int xRange, int yRange, int amount, IImGearRectangle rect)
 		{
 			QAE qAE=new QAE(image,xRange,yRange,amount,rect);
-			if (image is LBB)
+			if (image is Annotations.Model.AlignedDib)
 			{
 				return qAE.EH();
 			}

@@ -25,7 +25,7 @@ namespace A
       private int _coef;
       private int _q;
       private int _strt;
-      private LBB _dibPage;
+      private Annotations.Model.AlignedDib _dibPage;
       private Random _rnd;
 
       private int _MaxPixelValue;
@@ -45,7 +45,7 @@ namespace A
                   ImageGear.Core.IImGearRectangle roiRect):
          base(dibPage, roiRect)
       {
-         _dibPage = (LBB)dibPage;
+         _dibPage = (Annotations.Model.AlignedDib)dibPage;
 
          if (sigma < 0)
             sigma = 0;

@@ -86,17 +86,17 @@ namespace A
             {
                case 8:
                   _source_byte = (byte[])_pixel.A;
-                  _maska_byte = (byte[])((LBB)this.source).E;
+                  _maska_byte = (byte[])((Annotations.Model.AlignedDib)this.source).E;
                   break;
 
                case 16:
                   _source_word = (short[])_pixel.A;
-                  _maska_word = (short[])((LBB)this.source).E;
+                  _maska_word = (short[])((Annotations.Model.AlignedDib)this.source).E;
                   break;
 
                case 32:
                   _source_int = (int[])_pixel.A;
-                  _maska_int = (int[])((LBB)this.source).E;
+                  _maska_int = (int[])((Annotations.Model.AlignedDib)this.source).E;
                   break;
             }
          }
@@ -111,13 +111,13 @@ namespace A
          {
             int iChCnt = this.source.ChannelCount;
 
-            if (this.source is KBB)
+            if (this.source is Annotations.Model.DibBitmap)
             {
-               _pixel[0] = ((KBB)this.source).P(x, y);
+               _pixel[0] = ((Annotations.Model.DibBitmap)this.source).P(x, y);
             }
             else
             {
-               int i = ((LBB)this.source).AB(y) + (x * iChCnt);
+               int i = ((Annotations.Model.AlignedDib)this.source).AB(y) + (x * iChCnt);
 
                switch (this.source.BitsPerChannel)
                {
@@ -321,7 +321,7 @@ namespace A
          int w = info.max_x - info.min_x + 1;
          int h = info.max_y - info.min_y + 1;
 
-         KBB mask = ImGearROIMask.H(w, h, pixelMask, info.min_x, info.min_y);
+         Annotations.Model.DibBitmap mask = ImGearROIMask.H(w, h, pixelMask, info.min_x, info.min_y);
 
          return new ImGearROIMask(info.min_x, info.min_y, ImGearRasterPage.CreateFromDIB(mask));
       } // FindRegion(...)

@@ -31,7 +31,7 @@ namespace A
         }
 
         // Factory.
-        public static FftwPlan Create(int rows, int columns, FftwComplexBuffer input, FftwComplexBuffer output, JCE direction, ICE flags)
+        public static FftwPlan Create(int rows, int columns, FftwComplexBuffer input, FftwComplexBuffer output, JCE direction, TransformFlags flags)
         {
             FftwPlan plan = new FftwPlan();
 

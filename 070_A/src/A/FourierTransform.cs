@@ -13,7 +13,7 @@ namespace A
         {
         }
 
-        private delegate void TransformHandler(double[] inRe, double[] inIm, double[] outRe, double[] outIm, FCE nDirection, int nWidth, int nHeight);
+        private delegate void TransformHandler(double[] inRe, double[] inIm, double[] outRe, double[] outIm, TransformDirection nDirection, int nWidth, int nHeight);
 
         private static TransformHandler handler = null;
         private static bool initialized = false;
@@ -41,7 +41,7 @@ namespace A
             }
 
             ImGearLicense.J((ImGearLicenseFeature)38, EDE.B(927));
-            loader.E(path);
+            loader.Load(path);
 
             handler = new TransformHandler(NativeTransform);
 
@@ -56,7 +56,7 @@ namespace A
         /// Copies the complex object into flat row-major arrays, transforms them, and returns a new
         /// object.
         /// </summary>
-        internal static ImGearComplexObject Transform(ImGearComplexObject source, FCE direction, ImGearFFTScalingMethods scaling, bool shift)
+        internal static ImGearComplexObject Transform(ImGearComplexObject source, TransformDirection direction, ImGearFFTScalingMethods scaling, bool shift)
         {
             if (!FourierTransform.IsInitialized)
             {
@@ -104,7 +104,7 @@ namespace A
         /// </summary>
         internal static void Transform(
             double[] inRe, double[] inIm, double[] outRe, double[] outIm,
-            FCE direction, ImGearFFTScalingMethods scaling, bool shift, int width, int height)
+            TransformDirection direction, ImGearFFTScalingMethods scaling, bool shift, int width, int height)
         {
             if (!FourierTransform.IsInitialized)
             {
@@ -121,7 +121,7 @@ namespace A
             // centre of the spectrum.
             if (shift)
             {
-                if (direction == FCE.A)
+                if (direction == TransformDirection.Forward)
                 {
                     position = 0; stride = width;
                     for (index = 0; index < count; index++)
@@ -164,7 +164,7 @@ namespace A
             // to undo the shift.
             if (shift)
             {
-                if (direction == FCE.B)
+                if (direction == TransformDirection.Inverse)
                 {
                     position = 0; stride = width;
                     for (index = 0; index < count; index++)
@@ -185,7 +185,7 @@ namespace A
         /// </summary>
         private static void NativeTransform(
             double[] inRe, double[] inIm, double[] outRe, double[] outIm,
-            FCE direction, int width, int height)
+            TransformDirection direction, int width, int height)
         {
             int index;
             double[] interleaved = new double[inRe.Length * 2];
@@ -198,10 +198,10 @@ namespace A
             FftwComplexBuffer input = new FftwComplexBuffer(interleaved);
             FftwComplexBuffer output = new FftwComplexBuffer(input.Count);
             // A forward transform uses exponent sign -1 and an inverse uses +1.
-            JCE sign = (JCE)((direction == FCE.A) ? -1 : +1);
+            JCE sign = (JCE)((direction == TransformDirection.Forward) ? -1 : +1);
 
             // Height is passed as rows and width as columns, matching the row-major layout.
-            FftwPlan plan = FftwPlan.Create(height, width, input, output, sign, ICE.H);
+            FftwPlan plan = FftwPlan.Create(height, width, input, output, sign, TransformFlags.Bit6);
 
             plan.Execute(input, output);
 

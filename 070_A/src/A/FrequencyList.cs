@@ -9,7 +9,7 @@ namespace A
         protected FrequencyNode head; // Head
         protected FrequencyNode rear; // Rear
 
-        public FrequencyList(LBB dib)
+        public FrequencyList(Annotations.Model.AlignedDib dib)
         {
             int count = (dib.BitsPerChannel<=8) ? 256 : 65536;
             this.nodes = new FrequencyNode[count];

@@ -9,7 +9,7 @@ namespace A
         private short[] target;
         private short[] source;
 
-        public FrequencyListS16 ( LBB dib ):base(dib)
+        public FrequencyListS16 ( Annotations.Model.AlignedDib dib ):base(dib)
         {
             target = (short[]) dib.E;
         }

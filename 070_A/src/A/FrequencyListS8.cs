@@ -9,7 +9,7 @@ namespace A
         private sbyte[] target;
         private sbyte[] source;
 
-        public FrequencyListS8 ( LBB dib ):base(dib)
+        public FrequencyListS8 ( Annotations.Model.AlignedDib dib ):base(dib)
         {
             target = (sbyte[]) dib.E;
         }

@@ -9,7 +9,7 @@ namespace A
         private ushort[] target;
         private ushort[] source;
 
-        public FrequencyListU16 ( LBB dib ):base(dib)
+        public FrequencyListU16 ( Annotations.Model.AlignedDib dib ):base(dib)
         {
             target = (ushort[]) dib.E;
         }

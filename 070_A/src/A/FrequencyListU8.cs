@@ -9,7 +9,7 @@ namespace A
         private byte[] target;
         private byte[] source;
 
-        public FrequencyListU8 ( LBB dib ):base(dib)
+        public FrequencyListU8 ( Annotations.Model.AlignedDib dib ):base(dib)
         {
             // Results are written into the bitmap's own array, while reads come from the source
             // set by SetSource.

@@ -105,7 +105,7 @@ namespace A
 
 			Array.Clear(imaginary, 0, imaginary.Length);
 
-			HCE.F(real, imaginary, spectrumReal, spectrumImaginary, TransformDirection.Forward, ImGearFFTScalingMethods.UNITY, true, Width, Height);
+			FourierTransform.Transform(real, imaginary, spectrumReal, spectrumImaginary, TransformDirection.Forward, ImGearFFTScalingMethods.UNITY, true, Width, Height);
 
 			double[] filter = new double[size];
 
@@ -119,7 +119,7 @@ namespace A
 				spectrumImaginary[i] *= filter[i];
 			}
 
-			HCE.F(spectrumReal, spectrumImaginary, real, imaginary, TransformDirection.Inverse, ImGearFFTScalingMethods.N, true, Width, Height);
+			FourierTransform.Transform(spectrumReal, spectrumImaginary, real, imaginary, TransformDirection.Inverse, ImGearFFTScalingMethods.N, true, Width, Height);
 
 			byte[] pixels = new byte[size];
 

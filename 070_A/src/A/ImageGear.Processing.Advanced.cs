@@ -6,13 +6,13 @@ namespace A
 {
     internal class QuadWarpEffect : RK
     {
-        protected LBB source;
+        protected Annotations.Model.AlignedDib source;
 
         protected ImGearPoint corner1, corner2, corner3, corner4;
 
         protected ImGearPixel fillPixel;
 
-        public QuadWarpEffect(LBB dib, ImGearPoint point1, ImGearPoint point2, ImGearPoint point3, ImGearPoint point4, ImGearPixel fill, int startChannel, int channelCount, IImGearRectangle region) : base(dib, startChannel, channelCount, region)
+        public QuadWarpEffect(Annotations.Model.AlignedDib dib, ImGearPoint point1, ImGearPoint point2, ImGearPoint point3, ImGearPoint point4, ImGearPixel fill, int startChannel, int channelCount, IImGearRectangle region) : base(dib, startChannel, channelCount, region)
         {
             source = dib;
             corner1 = point1;
@@ -36,10 +36,10 @@ namespace A
         /// solves for the (u,v) point in the unit square that lands there and copies the nearest
         /// source pixel. The source is left untouched.
         /// </summary>
-        public LBB Transform()
+        public Annotations.Model.AlignedDib Transform()
         {
             int width = source.Width, height = source.Height;
-            LBB result = new LBB(width, height, source.ColorSpace, source.ChannelDepths, true);
+            Annotations.Model.AlignedDib result = new Annotations.Model.AlignedDib(width, height, source.ColorSpace, source.ChannelDepths, true);
             // Copies the source's non-pixel attributes onto the new image before pixel data is
             // written.
             ImGearDIB.N(result, source);
@@ -225,7 +225,7 @@ namespace A
         /// </summary>
         public static ImGearDIB Apply(ImGearDIB dib, ImGearPoint point1, ImGearPoint point2, ImGearPoint point3, ImGearPoint point4, ImGearPixel fill, int startChannel, int channelCount, IImGearRectangle region)
         {
-            LBB lBB = (LBB)dib;
+            Annotations.Model.AlignedDib lBB = (Annotations.Model.AlignedDib)dib;
             QuadWarpEffect effect = null;
             effect = new QuadWarpEffect(lBB, point1, point2, point3, point4, fill, startChannel, channelCount, region);
             if (effect != null)
@@ -240,7 +240,7 @@ namespace A
     {
         protected bool isVertical;
 
-        public CylinderEffect(LBB dib, int position, int radius, int depth, bool vertical, bool interpolate, ImGearPixel fill, int startChannel, int channelCount, IImGearRectangle region) : base(dib, new ImGearPoint(0, 0), radius, interpolate, fill, startChannel, channelCount, region)
+        public CylinderEffect(Annotations.Model.AlignedDib dib, int position, int radius, int depth, bool vertical, bool interpolate, ImGearPixel fill, int startChannel, int channelCount, IImGearRectangle region) : base(dib, new ImGearPoint(0, 0), radius, interpolate, fill, startChannel, channelCount, region)
         {
             if (vertical)
             {
@@ -360,7 +360,7 @@ namespace A
         /// </summary>
         public static ImGearDIB Apply(ImGearDIB dib, int position, int radius, int depth, bool vertical, bool interpolate, ImGearPixel fill, int startChannel, int channelCount, IImGearRectangle region)
         {
-            LBB lBB = (LBB)dib;
+            Annotations.Model.AlignedDib lBB = (Annotations.Model.AlignedDib)dib;
             CylinderEffect effect = new CylinderEffect(lBB, position, radius, depth, vertical, interpolate, fill, startChannel, channelCount, region);
             effect.RH();
             return lBB;
@@ -369,7 +369,7 @@ namespace A
 
     internal class SphereEffect : PZD
     {
-        public SphereEffect(LBB dib, ImGearPoint center, int radius, int depth, bool interpolate, ImGearPixel fill, int startChannel, int channelCount, IImGearRectangle region) : base(dib, center, radius, interpolate, fill, startChannel, channelCount, region)
+        public SphereEffect(Annotations.Model.AlignedDib dib, ImGearPoint center, int radius, int depth, bool interpolate, ImGearPixel fill, int startChannel, int channelCount, IImGearRectangle region) : base(dib, center, radius, interpolate, fill, startChannel, channelCount, region)
         {
             if (depth >= CE)
             {
@@ -433,7 +433,7 @@ namespace A
 
         public static ImGearDIB Apply(ImGearDIB dib, ImGearPoint center, int radius, int depth, bool interpolate, ImGearPixel fill, int startChannel, int channelCount, IImGearRectangle region)
         {
-            LBB lBB = (LBB)dib;
+            Annotations.Model.AlignedDib lBB = (Annotations.Model.AlignedDib)dib;
             SphereEffect effect = new SphereEffect(lBB, center, radius, depth, interpolate, fill, startChannel, channelCount, region);
             effect.RH();
             return lBB;
@@ -444,7 +444,7 @@ namespace A
     {
         protected double radiusX, radiusY;
 
-        public BulgeEffect(LBB dib, ImGearPoint center, float amount, int horizontalRadius, int verticalRadius, bool interpolate, ImGearPixel fill, int startChannel, int channelCount, IImGearRectangle region) : base(dib, center, 0, interpolate, fill, startChannel, channelCount, region)
+        public BulgeEffect(Annotations.Model.AlignedDib dib, ImGearPoint center, float amount, int horizontalRadius, int verticalRadius, bool interpolate, ImGearPixel fill, int startChannel, int channelCount, IImGearRectangle region) : base(dib, center, 0, interpolate, fill, startChannel, channelCount, region)
         {
             radiusX = horizontalRadius;
             radiusY = verticalRadius;
@@ -527,7 +527,7 @@ namespace A
 
         public static ImGearDIB Apply(ImGearDIB dib, ImGearPoint center, float amount, int horizontalRadius, int verticalRadius, bool interpolate, ImGearPixel fill, int startChannel, int channelCount, IImGearRectangle region)
         {
-            LBB lBB = (LBB)dib;
+            Annotations.Model.AlignedDib lBB = (Annotations.Model.AlignedDib)dib;
             BulgeEffect effect = new BulgeEffect(lBB, center, amount, horizontalRadius, verticalRadius, interpolate, fill, startChannel, channelCount, region);
             effect.RH();
             return lBB;
@@ -604,7 +604,7 @@ namespace A
 
         private ImGearPixel fillPixel;
 
-        private LBB source;
+        private Annotations.Model.AlignedDib source;
 
         private ushort[,] brushMask;
 
@@ -614,7 +614,7 @@ namespace A
 
         public BrushPainter(ImGearDIB dib, int radius, ImGearBrushType type, int softness, ImGearPixel fill)
         {
-            source = (LBB)dib;
+            source = (Annotations.Model.AlignedDib)dib;
             brushSize = radius * 2;
             brushType = type;
             // Softness is capped at three quarters of the radius, using integer division: radius
@@ -750,7 +750,7 @@ namespace A
             }
         }
 
-        private LBB Render()
+        private Annotations.Model.AlignedDib Render()
         {
             int x, y, channel, maskRow, maskCol, stroke;
             int width = source.Width;
@@ -764,7 +764,7 @@ namespace A
             {
                 return source;
             }
-            LBB result = new LBB(width, height, source.ColorSpace, source.ChannelDepths, true);
+            Annotations.Model.AlignedDib result = new Annotations.Model.AlignedDib(width, height, source.ColorSpace, source.ChannelDepths, true);
             ImGearDIB.N(result, source);
             sbyte[] srcS8 = null;
             byte[] srcU8 = null;
@@ -1182,12 +1182,12 @@ namespace A
         public virtual ImGearDIB ProcessPixels()
         {
             int col, row;
-            LBB sourceDib = (LBB)Source;
-            LBB result;
+            Annotations.Model.AlignedDib sourceDib = (Annotations.Model.AlignedDib)Source;
+            Annotations.Model.AlignedDib result;
             int height;
             int width = Source.Width;
             height = Source.Height;
-            result = (LBB)ImGearDIB.M(width, height, sourceDib.ColorSpace, sourceDib.ChannelDepths, true);
+            result = (Annotations.Model.AlignedDib)ImGearDIB.M(width, height, sourceDib.ColorSpace, sourceDib.ChannelDepths, true);
             ImGearDIB.N(result, sourceDib);
             int offset, rowOffset;
             int channels = sourceDib.ChannelCount;
@@ -1267,12 +1267,12 @@ namespace A
         public virtual ImGearDIB ProcessBilevel()
         {
             int col, row;
-            KBB sourceDib = (KBB)Source;
-            KBB result;
+            Annotations.Model.DibBitmap sourceDib = (Annotations.Model.DibBitmap)Source;
+            Annotations.Model.DibBitmap result;
             int height;
             int width = Source.Width;
             height = Source.Height;
-            result = (KBB)ImGearDIB.M(width, height, sourceDib.ColorSpace, sourceDib.ChannelDepths, true);
+            result = (Annotations.Model.DibBitmap)ImGearDIB.M(width, height, sourceDib.ColorSpace, sourceDib.ChannelDepths, true);
             // Rows are padded to a multiple of 32 bits: width 33 gives 64 bits, so 8 bytes per
             // row.
             int stride = ((width + 31) & -32) >> 3;

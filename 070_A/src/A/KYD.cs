@@ -9,7 +9,7 @@ namespace A {
     /// </summary>
     internal class KYD : QK {
         // private data	
-        protected LBB image;
+        protected Annotations.Model.AlignedDib image;
         protected float[] table;
         protected float[] channelFactors;
         protected float angularFrequency;
@@ -17,7 +17,7 @@ namespace A {
         protected float damping;
 
         // internal constructor
-        public KYD(LBB image, float[] channelFactors, float frequency, float phase, float damping, IImGearRectangle rectangle)
+        public KYD(Annotations.Model.AlignedDib image, float[] channelFactors, float frequency, float phase, float damping, IImGearRectangle rectangle)
             : base(image, rectangle) {
             this.image = image;
             this.channelFactors = channelFactors;

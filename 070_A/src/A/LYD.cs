@@ -12,7 +12,7 @@ namespace A {
         private int centerY;
 
         // constructor
-        public LYD(LBB image, ImGearPoint center, float[] channelFactors, float frequency, float phase, float damping, IImGearRectangle rectangle)
+        public LYD(Annotations.Model.AlignedDib image, ImGearPoint center, float[] channelFactors, float frequency, float phase, float damping, IImGearRectangle rectangle)
             : base(image, channelFactors, frequency, phase, damping, rectangle) {
             this.centerX = center.X;
             this.centerY = center.Y;

@@ -14,7 +14,7 @@ namespace A {
         private float diagonal;
 
         // constructor
-        public MYD(LBB image, float angle, float[] channelFactors, float frequency, float phase, float damping, IImGearRectangle rectangle)
+        public MYD(Annotations.Model.AlignedDib image, float angle, float[] channelFactors, float frequency, float phase, float damping, IImGearRectangle rectangle)
             : base(image, channelFactors, frequency, phase, damping, rectangle) {
             // Converts degrees to radians and rotates by -90°, so an angle of 0 gives waves moving
             // along the y axis.

@@ -11,7 +11,7 @@ namespace A {
         protected float[] waveform;
 
         // constructor
-        public NYD(LBB image, float[] waveShape, float[] channelFactors, float frequency, float phase, float damping, IImGearRectangle rectangle)
+        public NYD(Annotations.Model.AlignedDib image, float[] waveShape, float[] channelFactors, float frequency, float phase, float damping, IImGearRectangle rectangle)
             : base(image, channelFactors, frequency, phase, damping, rectangle) {
             // One period in pixels. For example, a frequency of 0.05 gives 20 samples.
             int length = (int)(2.0 * Math.PI / angularFrequency + 0.5);
@@ -63,7 +63,7 @@ namespace A {
         private int centerY;
 
         // constructor
-        public OYD(LBB image, ImGearPoint center, float[] waveShape, float[] channelFactors, float frequency, float phase, float damping, IImGearRectangle rectangle)
+        public OYD(Annotations.Model.AlignedDib image, ImGearPoint center, float[] waveShape, float[] channelFactors, float frequency, float phase, float damping, IImGearRectangle rectangle)
             : base(image, waveShape, channelFactors, frequency, phase, damping, rectangle) {
             this.centerX = center.X;
             this.centerY = center.Y;
@@ -112,7 +112,7 @@ namespace A {
         private float diagonal;
 
         // constructor
-        public PYD(LBB image, float angle, float[] waveShape, float[] channelFactors, float frequency, float phase, float damping, IImGearRectangle rectangle)
+        public PYD(Annotations.Model.AlignedDib image, float angle, float[] waveShape, float[] channelFactors, float frequency, float phase, float damping, IImGearRectangle rectangle)
             : base(image, waveShape, channelFactors, frequency, phase, damping, rectangle) {
             this.angle = (float)(angle * Math.PI / 180 - Math.PI / 2);
         }

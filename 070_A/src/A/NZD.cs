@@ -10,14 +10,14 @@ namespace A
     /// </summary>
     internal class NZD:QK
     {
-        private LBB dib;
+        private Annotations.Model.AlignedDib dib;
         private FrequencyList histogram;
 
         private int radius; // must be at least 2
 
         public NZD ( ImGearDIB image, int radius, IImGearRectangle rect ): base(image, rect)
         {
-            dib = (LBB) image;
+            dib = (Annotations.Model.AlignedDib) image;
 
             this.radius = radius;
 

@@ -9,7 +9,7 @@ namespace A {
         // Public class methods
         public static ImGearDIB A(ImGearDIB image, ImGearPoint center, float[] channelFactors, float frequency, float phase, float damping, IImGearRectangle rectangle) {
             // create new class and process
-            LYD filter = new LYD((LBB)image, center, channelFactors, frequency, phase, damping, rectangle);
+            LYD filter = new LYD((Annotations.Model.AlignedDib)image, center, channelFactors, frequency, phase, damping, rectangle);
             filter.RH();
 
             // done
@@ -18,7 +18,7 @@ namespace A {
 
         public static ImGearDIB B(ImGearDIB image, float angle, float[] channelFactors, float frequency, float phase, float damping, IImGearRectangle rectangle) {
             // create new class and process
-            MYD filter = new MYD((LBB)image, angle, channelFactors, frequency, phase, damping, rectangle);
+            MYD filter = new MYD((Annotations.Model.AlignedDib)image, angle, channelFactors, frequency, phase, damping, rectangle);
             filter.RH();
 
             // done
@@ -27,7 +27,7 @@ namespace A {
 
         public static ImGearDIB C(ImGearDIB image, ImGearPoint center, float[] waveShape, float[] channelFactors, float frequency, float phase, float damping, IImGearRectangle rectangle) {
             // create new class and process
-            OYD filter = new OYD((LBB)image, center, waveShape, channelFactors, frequency, phase, damping, rectangle);
+            OYD filter = new OYD((Annotations.Model.AlignedDib)image, center, waveShape, channelFactors, frequency, phase, damping, rectangle);
             filter.RH();
 
             // done
@@ -36,7 +36,7 @@ namespace A {
 
         public static ImGearDIB D(ImGearDIB image, float angle, float[] waveShape, float[] channelFactors, float frequency, float phase, float damping, IImGearRectangle rectangle) {
             // create new class and process
-            PYD filter = new PYD((LBB)image, angle, waveShape, channelFactors, frequency, phase, damping, rectangle);
+            PYD filter = new PYD((Annotations.Model.AlignedDib)image, angle, waveShape, channelFactors, frequency, phase, damping, rectangle);
             filter.RH();
 
             // done

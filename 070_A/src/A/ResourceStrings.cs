@@ -25,7 +25,7 @@ namespace A
 
             Stream sr = Assembly.GetExecutingAssembly().GetManifestResourceStream(s);
 
-            Resource = DDE.H(sr);
+            Resource = DDE.UnpackRawStream(sr);
          }
 
       }

@@ -45,7 +45,7 @@ namespace A
 
 			// Not centred, so the spread function placed from index 0 sits at the zero-frequency
 			// origin of the uncentred layout.
-			HCE.F(real, imaginary, imageReal, imageImaginary, TransformDirection.Forward, ImGearFFTScalingMethods.UNITY, false, width, height);
+			FourierTransform.Transform(real, imaginary, imageReal, imageImaginary, TransformDirection.Forward, ImGearFFTScalingMethods.UNITY, false, width, height);
 			// Reuses the real buffer as input for the spread function. The imaginary buffer is
 			// still all zero from the clear above.
 			Array.Clear(real, 0, real.Length);
@@ -62,9 +62,9 @@ namespace A
 			double[] spreadReal = new double[size];
 			double[] spreadImaginary = new double[size];
 
-			HCE.F(real, imaginary, spreadReal, spreadImaginary, TransformDirection.Forward, ImGearFFTScalingMethods.UNITY, false, width, height);
+			FourierTransform.Transform(real, imaginary, spreadReal, spreadImaginary, TransformDirection.Forward, ImGearFFTScalingMethods.UNITY, false, width, height);
 			Restore(imageReal, imageImaginary, spreadReal, spreadImaginary, size);
-			HCE.F(imageReal, imageImaginary, real, imaginary, TransformDirection.Inverse, ImGearFFTScalingMethods.N, false, width, height);
+			FourierTransform.Transform(imageReal, imageImaginary, real, imaginary, TransformDirection.Inverse, ImGearFFTScalingMethods.N, false, width, height);
 
 			byte[] pixels = new byte[size];
 

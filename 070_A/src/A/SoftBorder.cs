@@ -94,7 +94,7 @@ namespace A
                 return image;
 
             int i, j, ch;
-            LBB source = (LBB)image;
+            Annotations.Model.AlignedDib source = (Annotations.Model.AlignedDib)image;
 
             //number of channels
             int cc = source.ChannelCount;
@@ -109,7 +109,7 @@ namespace A
             borderWidth *= 2;
 
             //destination image
-            LBB dest = new LBB(w + borderWidth, h + borderWidth,  source.ColorSpace, source.ChannelDepths, true);
+            Annotations.Model.AlignedDib dest = new Annotations.Model.AlignedDib(w + borderWidth, h + borderWidth,  source.ColorSpace, source.ChannelDepths, true);
             ImGearDIB.N(dest, source);
 
             //border pixel coordinates step

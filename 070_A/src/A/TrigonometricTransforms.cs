@@ -13,10 +13,10 @@ namespace A
         }
 
         /// <summary>
-        /// Returns a new object of the same size; the source is only read. FCE.A selects the
+        /// Returns a new object of the same size; the source is only read. TransformDirection.Forward selects the
         /// forward cosine transform, any other value the inverse.
         /// </summary>
-        internal static ImageGear.FreqIP.ImGearComplexObject CosineTransform(ImageGear.FreqIP.ImGearComplexObject source, FCE direction)
+        internal static ImageGear.FreqIP.ImGearComplexObject CosineTransform(ImageGear.FreqIP.ImGearComplexObject source, TransformDirection direction)
         {
             // An invalid source is rejected before its width and height are read.
             if (!source.IsValid())
@@ -54,7 +54,7 @@ namespace A
                 realColumn = new double[height];
                 imagColumn = new double[height];
 
-                if (direction == FCE.A)
+                if (direction == TransformDirection.Forward)
                 {
                     for (outer = 0; outer < width; outer++)
                     {
@@ -114,7 +114,7 @@ namespace A
 
                 realColumn = new double[height];
 
-                if (direction == FCE.A)
+                if (direction == TransformDirection.Forward)
                 {
                     for (outer = 0; outer < width; outer++)
                     {
@@ -157,10 +157,10 @@ namespace A
         }
 
         /// <summary>
-        /// Same column-wise layout as CosineTransform, with the sine transforms; FCE.A selects
+        /// Same column-wise layout as CosineTransform, with the sine transforms; TransformDirection.Forward selects
         /// forward, any other value inverse.
         /// </summary>
-        internal static ImageGear.FreqIP.ImGearComplexObject SineTransform(ImageGear.FreqIP.ImGearComplexObject source, FCE direction)
+        internal static ImageGear.FreqIP.ImGearComplexObject SineTransform(ImageGear.FreqIP.ImGearComplexObject source, TransformDirection direction)
         {
             if (!source.IsValid())
             {
@@ -192,7 +192,7 @@ namespace A
 
                 // Forward and inverse differ only in the per-column call; the gather and scatter
                 // are identical.
-                if (direction == FCE.A)
+                if (direction == TransformDirection.Forward)
                 {
                     for (outer = 0; outer < width; outer++)
                     {
@@ -247,7 +247,7 @@ namespace A
 
                 realColumn = new double[height];
 
-                if (direction == FCE.A)
+                if (direction == TransformDirection.Forward)
                 {
                     for (outer = 0; outer < width; outer++)
                     {
@@ -331,7 +331,7 @@ namespace A
                     re[index] = data[last - index];
                 }
 
-                FourierTransform.Transform(re, im, re, im, FCE.A, ImageGear.FreqIP.ImGearFFTScalingMethods.UNITY, false, doubled, 1);
+                FourierTransform.Transform(re, im, re, im, TransformDirection.Forward, ImageGear.FreqIP.ImGearFFTScalingMethods.UNITY, false, doubled, 1);
             }
             else
             {
@@ -354,7 +354,7 @@ namespace A
                 }
                 im.Initialize();
 
-                FourierTransform.Transform(re, im, re, im, FCE.A, ImageGear.FreqIP.ImGearFFTScalingMethods.UNITY, false, length, 1);
+                FourierTransform.Transform(re, im, re, im, TransformDirection.Forward, ImageGear.FreqIP.ImGearFFTScalingMethods.UNITY, false, length, 1);
             }
 
             for (index = 0; index < length; index++)
@@ -399,7 +399,7 @@ namespace A
                 im[index] = imaginary[last - index];
             }
 
-            FourierTransform.Transform(re, im, re, im, FCE.A, ImageGear.FreqIP.ImGearFFTScalingMethods.UNITY, false, doubled, 1);
+            FourierTransform.Transform(re, im, re, im, TransformDirection.Forward, ImageGear.FreqIP.ImGearFFTScalingMethods.UNITY, false, doubled, 1);
 
             for (index = 0; index < length; index++)
             {
@@ -453,7 +453,7 @@ namespace A
                     offset++;
                 }
 
-                FourierTransform.Transform(re, im, re, im, FCE.B, ImageGear.FreqIP.ImGearFFTScalingMethods.UNITY, false, doubled, 1);
+                FourierTransform.Transform(re, im, re, im, TransformDirection.Inverse, ImageGear.FreqIP.ImGearFFTScalingMethods.UNITY, false, doubled, 1);
                 // Only the first N outputs of the 2N-point inverse FFT are the reconstructed
                 // samples.
                 Array.Copy(re, 0, data, 0, length);
@@ -469,7 +469,7 @@ namespace A
                     im[index] = sines[index] * data[index];
                 }
 
-                FourierTransform.Transform(re, im, re, im, FCE.B, ImageGear.FreqIP.ImGearFFTScalingMethods.UNITY, false, length, 1);
+                FourierTransform.Transform(re, im, re, im, TransformDirection.Inverse, ImageGear.FreqIP.ImGearFFTScalingMethods.UNITY, false, length, 1);
 
                 offset = 0;
                 // Undoes the forward even-length reorder: result j goes to position 2j and result
@@ -523,7 +523,7 @@ namespace A
                 offset++;
             }
 
-            FourierTransform.Transform(re, im, re, im, FCE.B, ImageGear.FreqIP.ImGearFFTScalingMethods.UNITY, false, doubled, 1);
+            FourierTransform.Transform(re, im, re, im, TransformDirection.Inverse, ImageGear.FreqIP.ImGearFFTScalingMethods.UNITY, false, doubled, 1);
 
             Array.Copy(re, 0, real, 0, length);
             Array.Copy(im, 0, imaginary, 0, length);
@@ -554,7 +554,7 @@ namespace A
                 re[index] = -data[extended - index - 1];
             }
 
-            FourierTransform.Transform(re, im, re, im, FCE.A, ImageGear.FreqIP.ImGearFFTScalingMethods.UNITY, false, extended, 1);
+            FourierTransform.Transform(re, im, re, im, TransformDirection.Forward, ImageGear.FreqIP.ImGearFFTScalingMethods.UNITY, false, extended, 1);
 
             for (index = 1; index < length + 1; index++)
             {
@@ -588,7 +588,7 @@ namespace A
                 re[index] = -real[extended - index - 1];
             }
 
-            FourierTransform.Transform(re, im, re, im, FCE.A, ImageGear.FreqIP.ImGearFFTScalingMethods.UNITY, false, extended, 1);
+            FourierTransform.Transform(re, im, re, im, TransformDirection.Forward, ImageGear.FreqIP.ImGearFFTScalingMethods.UNITY, false, extended, 1);
 
             for (index = 1; index < length + 1; index++)
             {

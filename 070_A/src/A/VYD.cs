@@ -21,7 +21,7 @@ namespace A {
     private double axisCos;
     private double[][] ringColors;
 
-    private LBB image;
+    private Annotations.Model.AlignedDib image;
 
     private sbyte[] sbyteData;
     private byte[] byteData;
@@ -38,7 +38,7 @@ namespace A {
       flare = settings;
       lightX = lightPoint.X;
       lightY = lightPoint.Y;
-      image = (LBB)source;
+      image = (Annotations.Model.AlignedDib)source;
       centerX = image.Width / 2;
       centerY = image.Height / 2;
       // Diagonal is stored as one hundred times the centre-to-corner distance, so element sizes

@@ -17,7 +17,7 @@ namespace A
 /// </summary>
 public static ImGearDIB A (ImGearDIB image, ImGearPixelateFillParams fillParams, ImGearPixelateCellParams cellParams, ImGearPixelateBorderParams borderParams, int firstChannel, int lastChannel, IImGearRectangle rect)
 {
-    LBB dib = (LBB) image;
+    Annotations.Model.AlignedDib dib = (Annotations.Model.AlignedDib) image;
     XYD processor = null;
     switch (dib.BitsPerChannel)
     {
@@ -50,7 +50,7 @@ public static ImGearDIB A (ImGearDIB image, ImGearPixelateFillParams fillParams,
 public static ImGearDIB B (ImGearDIB image, ImGearMosaicFillParams fillParams, ImGearMosaicCellParams cellParams, ImGearMosaicBorderParams borderParams, 
 	ImGearMosaicShadowParams shadowParams, double seed, int firstChannel, int lastChannel, IImGearRectangle rect)
 {
-    LBB dib = (LBB) image;
+    Annotations.Model.AlignedDib dib = (Annotations.Model.AlignedDib) image;
     MosaicProcessor processor = null;
     switch (dib.BitsPerChannel)
     {
@@ -106,7 +106,7 @@ internal class MosaicProcessor: BZD
     // Random Number
     private HAE random;
 
-    public MosaicProcessor (LBB dib, ImGearMosaicFillParams fillParams, ImGearMosaicCellParams cellParams, ImGearMosaicBorderParams borderParams, 
+    public MosaicProcessor (Annotations.Model.AlignedDib dib, ImGearMosaicFillParams fillParams, ImGearMosaicCellParams cellParams, ImGearMosaicBorderParams borderParams, 
         ImGearMosaicShadowParams shadowParams, double seed, int firstChannel, int lastChannel, IImGearRectangle rect) : base( dib, fillParams, cellParams, borderParams, shadowParams, firstChannel, lastChannel, rect)
     {
         // One flag per pixel of the C by D processing area, in row-major order. StampBrush and
@@ -512,7 +512,7 @@ internal class MosaicProcessor8: MosaicProcessor
 {
     private byte[] pixels;
 
-    public MosaicProcessor8 (LBB dib, ImGearMosaicFillParams fillParams, ImGearMosaicCellParams cellParams, ImGearMosaicBorderParams borderParams, 
+    public MosaicProcessor8 (Annotations.Model.AlignedDib dib, ImGearMosaicFillParams fillParams, ImGearMosaicCellParams cellParams, ImGearMosaicBorderParams borderParams, 
         ImGearMosaicShadowParams shadowParams, double seed, int firstChannel, int lastChannel, IImGearRectangle rect) : base( dib, fillParams, cellParams, borderParams, shadowParams, seed, firstChannel, lastChannel, rect)
     {
         pixels = (byte[]) dib.E;
@@ -615,7 +615,7 @@ internal class MosaicProcessor16: MosaicProcessor
 {
     private short[] pixels;
 
-    public MosaicProcessor16 (LBB dib, ImGearMosaicFillParams fillParams, ImGearMosaicCellParams cellParams, ImGearMosaicBorderParams borderParams, 
+    public MosaicProcessor16 (Annotations.Model.AlignedDib dib, ImGearMosaicFillParams fillParams, ImGearMosaicCellParams cellParams, ImGearMosaicBorderParams borderParams, 
         ImGearMosaicShadowParams shadowParams, double seed, int firstChannel, int lastChannel, IImGearRectangle rect) : base( dib, fillParams, cellParams, borderParams, shadowParams, seed, firstChannel, lastChannel, rect)
     {
         pixels = (short[]) dib.E;
@@ -726,7 +726,7 @@ internal class MosaicProcessor32: MosaicProcessor
 {
     private int[] pixels;
 
-    public MosaicProcessor32 (LBB dib, ImGearMosaicFillParams fillParams, ImGearMosaicCellParams cellParams, ImGearMosaicBorderParams borderParams, 
+    public MosaicProcessor32 (Annotations.Model.AlignedDib dib, ImGearMosaicFillParams fillParams, ImGearMosaicCellParams cellParams, ImGearMosaicBorderParams borderParams, 
         ImGearMosaicShadowParams shadowParams, double seed, int firstChannel, int lastChannel, IImGearRectangle rect) : base( dib, fillParams, cellParams, borderParams, shadowParams, seed, firstChannel, lastChannel, rect)
     {
         pixels = (int[]) dib.E;

@@ -176,7 +176,7 @@ namespace ImageGear.FreqIP
 
 		public static bool IsFFTWInitialized
 		{
-			get { return HCE.D; }
+			get { return FourierTransform.IsInitialized; }
 		}
 
 		public static bool InitializeFFTW()
@@ -187,7 +187,7 @@ namespace ImageGear.FreqIP
 
 		public static bool InitializeFFTW(string libraryPath)
 		{
-			return HCE.E(libraryPath);
+			return FourierTransform.Initialize(libraryPath);
 		}
 
 		/// <summary>
@@ -236,7 +236,7 @@ namespace ImageGear.FreqIP
 				ImGearException.ThrowError(ImGearErrorCodes.FREQIP_UNSUPPORTED_PAGE_TYPE_FOR_FILTERING);
 			}
 
-			OCE filter = new OCE(page, filterBrand, lowerCutoffFrequency, higherCutoffFrequency, filterOrder, rippleFactor);
+			BandPassFilter filter = new BandPassFilter(page, filterBrand, lowerCutoffFrequency, higherCutoffFrequency, filterOrder, rippleFactor);
 			filter.Apply();
 		}
 
@@ -251,7 +251,7 @@ namespace ImageGear.FreqIP
 				ImGearException.ThrowError(ImGearErrorCodes.FREQIP_UNSUPPORTED_PAGE_TYPE_FOR_FILTERING);
 			}
 
-			PCE filter = new PCE(page, filterBrand, lowerCutoffFrequency, higherCutoffFrequency, filterOrder, rippleFactor);
+			BandStopFilter filter = new BandStopFilter(page, filterBrand, lowerCutoffFrequency, higherCutoffFrequency, filterOrder, rippleFactor);
 			filter.Apply();
 		}
 
@@ -284,7 +284,7 @@ namespace ImageGear.FreqIP
 				ImGearException.ThrowError(ImGearErrorCodes.FREQIP_BROKEN_COMPLEX_OBJECT);
 			}
 
-			return HCE.F(value, TransformDirection.Forward, scalingMethod, useCenteredTransform);
+			return FourierTransform.Transform(value, TransformDirection.Forward, scalingMethod, useCenteredTransform);
 		}
 
 		public static ImGearComplexObject ForwardFFTFromImage(ImGearPage page, ImGearFFTScalingMethods scalingMethod, bool useCenteredTransform)
@@ -301,7 +301,7 @@ namespace ImageGear.FreqIP
 			}
 
 			// The page is wrapped with null as the second argument.
-			return HCE.F(new ImGearComplexObject(page, null), TransformDirection.Forward, scalingMethod, useCenteredTransform);
+			return FourierTransform.Transform(new ImGearComplexObject(page, null), TransformDirection.Forward, scalingMethod, useCenteredTransform);
 		}
 
 		public static ImGearComplexObject InverseFFT(ImGearComplexObject value, ImGearFFTScalingMethods scalingMethod, bool useCenteredTransform)
@@ -315,7 +315,7 @@ namespace ImageGear.FreqIP
 				ImGearException.ThrowError(ImGearErrorCodes.FREQIP_BROKEN_COMPLEX_OBJECT);
 			}
 
-			return HCE.F(value, TransformDirection.Inverse, scalingMethod, useCenteredTransform);
+			return FourierTransform.Transform(value, TransformDirection.Inverse, scalingMethod, useCenteredTransform);
 		}
 
 		public static ImGearPage InverseFFTToImage(ImGearComplexObject value, ImGearFFTScalingMethods scalingMethod, bool useCenteredTransform)
@@ -332,7 +332,7 @@ namespace ImageGear.FreqIP
 			double minimum;
 			double maximum;
 			// The minimum and maximum produced by the conversion are discarded.
-			return HCE.F(value, TransformDirection.Inverse, scalingMethod, useCenteredTransform).ToImage(ImGearCoObjConvType.REAL, out minimum, out maximum);
+			return FourierTransform.Transform(value, TransformDirection.Inverse, scalingMethod, useCenteredTransform).ToImage(ImGearCoObjConvType.REAL, out minimum, out maximum);
 		}
 
 		public static ImGearComplexObject ForwardDCT(ImGearComplexObject value)
@@ -346,7 +346,7 @@ namespace ImageGear.FreqIP
 				ImGearException.ThrowError(ImGearErrorCodes.FREQIP_BROKEN_COMPLEX_OBJECT);
 			}
 
-			return ECE.A(value, TransformDirection.Forward);
+			return TrigonometricTransforms.CosineTransform(value, TransformDirection.Forward);
 		}
 
 		public static ImGearComplexObject ForwardDCTFromImage(ImGearPage page)
@@ -360,7 +360,7 @@ namespace ImageGear.FreqIP
 				ImGearException.ThrowError(ImGearErrorCodes.FREQIP_UNSUPPORTED_PAGE_TYPE_FOR_CONVOLVING);
 			}
 
-			return ECE.A(new ImGearComplexObject(page, null), TransformDirection.Forward);
+			return TrigonometricTransforms.CosineTransform(new ImGearComplexObject(page, null), TransformDirection.Forward);
 		}
 
 		public static ImGearComplexObject InverseDCT(ImGearComplexObject value)
@@ -374,7 +374,7 @@ namespace ImageGear.FreqIP
 				ImGearException.ThrowError(ImGearErrorCodes.FREQIP_BROKEN_COMPLEX_OBJECT);
 			}
 
-			return ECE.A(value, TransformDirection.Inverse);
+			return TrigonometricTransforms.CosineTransform(value, TransformDirection.Inverse);
 		}
 
 		public static ImGearPage InverseDCTToImage(ImGearComplexObject value)
@@ -388,7 +388,7 @@ namespace ImageGear.FreqIP
 				ImGearException.ThrowError(ImGearErrorCodes.FREQIP_BROKEN_COMPLEX_OBJECT);
 			}
 
-			return ECE.A(value, TransformDirection.Inverse).ToImage(ImGearCoObjConvType.REAL);
+			return TrigonometricTransforms.CosineTransform(value, TransformDirection.Inverse).ToImage(ImGearCoObjConvType.REAL);
 		}
 
 		public static ImGearComplexObject ForwardDST(ImGearComplexObject value)
@@ -402,7 +402,7 @@ namespace ImageGear.FreqIP
 				ImGearException.ThrowError(ImGearErrorCodes.FREQIP_BROKEN_COMPLEX_OBJECT);
 			}
 
-			return ECE.B(value, TransformDirection.Forward);
+			return TrigonometricTransforms.SineTransform(value, TransformDirection.Forward);
 		}
 
 		public static ImGearComplexObject ForwardDSTFromImage(ImGearPage page)
@@ -416,7 +416,7 @@ namespace ImageGear.FreqIP
 				ImGearException.ThrowError(ImGearErrorCodes.FREQIP_UNSUPPORTED_PAGE_TYPE_FOR_CONVOLVING);
 			}
 
-			return ECE.B(new ImGearComplexObject(page, null), TransformDirection.Forward);
+			return TrigonometricTransforms.SineTransform(new ImGearComplexObject(page, null), TransformDirection.Forward);
 		}
 
 		public static ImGearComplexObject InverseDST(ImGearComplexObject value)
@@ -430,7 +430,7 @@ namespace ImageGear.FreqIP
 				ImGearException.ThrowError(ImGearErrorCodes.FREQIP_BROKEN_COMPLEX_OBJECT);
 			}
 
-			return ECE.B(value, TransformDirection.Inverse);
+			return TrigonometricTransforms.SineTransform(value, TransformDirection.Inverse);
 		}
 
 		public static ImGearPage InverseDSTToImage(ImGearComplexObject value)
@@ -444,7 +444,7 @@ namespace ImageGear.FreqIP
 				ImGearException.ThrowError(ImGearErrorCodes.FREQIP_BROKEN_COMPLEX_OBJECT);
 			}
 
-			return ECE.B(value, TransformDirection.Inverse).ToImage(ImGearCoObjConvType.REAL);
+			return TrigonometricTransforms.SineTransform(value, TransformDirection.Inverse).ToImage(ImGearCoObjConvType.REAL);
 		}
 
 		public static void WienerRestore(ImGearRasterPage page, double[] spreadFunctionVector, int spreadFunctionVectorSize, double wienerConstant)

@@ -10,13 +10,13 @@ namespace ImageGear.Processing
 	{
 		protected ImGearPoint m_Center;
 		protected int m_Radius;
-		protected LBB m_Image;
-		protected LBB m_Region;
+		protected Annotations.Model.AlignedDib m_Image;
+		protected Annotations.Model.AlignedDib m_Region;
 		protected double[] m_Displacements;
 		protected bool m_Interpolate;
 		protected ImGearPixel m_Background;
 
-		public DisplacementFilter( LBB image, ImGearPoint center, int radius, bool interpolate,
+		public DisplacementFilter( Annotations.Model.AlignedDib image, ImGearPoint center, int radius, bool interpolate,
 			ImGearPixel background, int firstChannel, int lastChannel, IImGearRectangle area )
 			: base( (ImGearDIB)image, firstChannel, lastChannel, area )
 		{
@@ -163,7 +163,7 @@ namespace ImageGear.Processing
 
 			// Pixels are read from a copy of the region, because the image is written in place and
 			// later pixels must still read unchanged source values.
-			m_Region = new LBB( copyWidth, copyHeight, m_Image.ColorSpace, m_Image.ChannelDepths, true );
+			m_Region = new Annotations.Model.AlignedDib( copyWidth, copyHeight, m_Image.ColorSpace, m_Image.ChannelDepths, true );
 			if( hasBackground )
 			{
 				for( int x = 0; x < copyWidth; x++ )

@@ -112,7 +112,7 @@ namespace ImageGear.Processing
         /// </summary>
         private static void BoostInternal(ImGearRasterPage page, double strength)
         {
-            new YXD(page, strength, false);
+            new SaturationFilter(page, strength, false);
         }
 
         /// <include file="advdoc.xml" path='ImageGear/Effects/Boost/*' />
@@ -133,7 +133,7 @@ namespace ImageGear.Processing
             // between them is bracketed by it.
             IYD auxSource = new IYD(page, Res.Effects);
 
-            new YXD(page, strength, true);
+            new SaturationFilter(page, strength, true);
 
             auxSource.End();
         }
@@ -1720,9 +1720,9 @@ namespace ImageGear.Processing
                 ImGearException.ThrowError(ErrorCannotApplyEffect);
             }
 
-            // A missing texture, or one whose DIB is a KBB, is rejected with the general effect
+            // A missing texture, or one whose DIB is a Annotations.Model.DibBitmap, is rejected with the general effect
             // error.
-            if (texture == null || texture.DIB is KBB)
+            if (texture == null || texture.DIB is Annotations.Model.DibBitmap)
             {
                 ImGearException.ThrowError(ErrorCannotApplyEffect);
             }
@@ -1879,33 +1879,33 @@ namespace ImageGear.Processing
 
             if (preset.Equals(ImGearMonochromeFilmPreset.AgfaPanAPX))
             {
-                new ZXD(page, new double[] { 0.4, 0.9, 0.62, 0.51, 0.35, 0.83, 0.4 });
+                new ColorizationFilter(page, new double[] { 0.4, 0.9, 0.62, 0.51, 0.35, 0.83, 0.4 });
             }
 
             if (preset.Equals(ImGearMonochromeFilmPreset.IIfordDelta))
             {
-                new ZXD(page, new double[] { 0.52, 0.65, 0.68, 0.7, 0.45, 0.65, 0.52 });
+                new ColorizationFilter(page, new double[] { 0.52, 0.65, 0.68, 0.7, 0.45, 0.65, 0.52 });
             }
 
             if (preset.Equals(ImGearMonochromeFilmPreset.IIfordFP4))
             {
-                new ZXD(page, new double[] { 0.45, 0.9, 0.65, 0.56, 0.4, 0.5, 0.45 });
+                new ColorizationFilter(page, new double[] { 0.45, 0.9, 0.65, 0.56, 0.4, 0.5, 0.45 });
             }
 
             if (preset.Equals(ImGearMonochromeFilmPreset.KodakTriX))
             {
-                new ZXD(page, new double[] { 0.38, 0.82, 0.63, 0.72, 0.68, 0.9, 0.38 });
+                new ColorizationFilter(page, new double[] { 0.38, 0.82, 0.63, 0.72, 0.68, 0.9, 0.38 });
             }
 
             if (preset.Equals(ImGearMonochromeFilmPreset.Linear))
             {
                 // Linear uses 0.5 in all seven positions.
-                new ZXD(page, new double[] { 0.5, 0.5, 0.5, 0.5, 0.5, 0.5, 0.5 });
+                new ColorizationFilter(page, new double[] { 0.5, 0.5, 0.5, 0.5, 0.5, 0.5, 0.5 });
             }
 
             if (preset.Equals(ImGearMonochromeFilmPreset.SilverHalide))
             {
-                new ZXD(page, new double[] { 0.05, 0.05, 0.05, 0.2, 0.7, 0.8, 0.05 });
+                new ColorizationFilter(page, new double[] { 0.05, 0.05, 0.05, 0.2, 0.7, 0.8, 0.05 });
             }
 
             auxSource.End();

@@ -78,9 +78,9 @@ namespace ImageGear.Processing
             if (!IsPageStandartAndFull(page))
                 return false;
 
-            // KBB images are refused by every check that tests for them, even when the color space
+            // Annotations.Model.DibBitmap images are refused by every check that tests for them, even when the color space
             // passes.
-            if(page.DIB is KBB)
+            if(page.DIB is Annotations.Model.DibBitmap)
                 return false;
 
             return true;
@@ -101,7 +101,7 @@ namespace ImageGear.Processing
             if (!IsPageStandartAndFull(page))
                 return false;
 
-            if(page.DIB is KBB)
+            if(page.DIB is Annotations.Model.DibBitmap)
                 return false;
 
             return true;
@@ -122,7 +122,7 @@ namespace ImageGear.Processing
             if (!IsPageStandartAndFull(page))
                 return false;
 
-            if(page.DIB is KBB)
+            if(page.DIB is Annotations.Model.DibBitmap)
                 return false;
 
             return true;
@@ -143,7 +143,7 @@ namespace ImageGear.Processing
             if (!IsPageStandartAndFull(page))
                 return false;
 
-            if(page.DIB is KBB)
+            if(page.DIB is Annotations.Model.DibBitmap)
                 return false;
             
             //bilevel
@@ -176,7 +176,7 @@ namespace ImageGear.Processing
             if (!IsPageStandartAndFull(page))
                 return false;
 
-            if(page.DIB is KBB)
+            if(page.DIB is Annotations.Model.DibBitmap)
                 return false;
             
             //bilevel
@@ -203,7 +203,7 @@ namespace ImageGear.Processing
             if (!IsPageStandartAndFull(page))
                 return false;
 
-            if(page.DIB is KBB)
+            if(page.DIB is Annotations.Model.DibBitmap)
                 return false;
             
             //bilevel
@@ -236,7 +236,7 @@ namespace ImageGear.Processing
             if (!IsPageStandartAndFull(page))
                 return false;
 
-            if(page.DIB is KBB)
+            if(page.DIB is Annotations.Model.DibBitmap)
                 return false;
             
             //bilevel
@@ -269,7 +269,7 @@ namespace ImageGear.Processing
             if (!IsPageStandartAndFull(page))
                 return false;
 
-            if(page.DIB is KBB)
+            if(page.DIB is Annotations.Model.DibBitmap)
                 return false;
 
             return true;
@@ -291,7 +291,7 @@ namespace ImageGear.Processing
 			if (!IsPageStandartAndFull(page))
 				return false;
 
-            if(page.DIB is KBB)
+            if(page.DIB is Annotations.Model.DibBitmap)
                 return false;
             
 			return true;
@@ -317,7 +317,7 @@ namespace ImageGear.Processing
 			{
 				return false;
 			}
-            if(page.DIB is KBB)
+            if(page.DIB is Annotations.Model.DibBitmap)
                 return false;
 
             //bilevel
@@ -348,7 +348,7 @@ namespace ImageGear.Processing
 			{
 				return false;
 			}
-            if(page.DIB is KBB)
+            if(page.DIB is Annotations.Model.DibBitmap)
                 return false;
 
             //bilevel
@@ -375,7 +375,7 @@ namespace ImageGear.Processing
             if (!IsPageStandartAndFull(page))
 				return false;
 
-            if(page.DIB is KBB)
+            if(page.DIB is Annotations.Model.DibBitmap)
                 return false;
             
 			return true;
@@ -396,7 +396,7 @@ namespace ImageGear.Processing
             if (!IsPageStandartAndFull(page))
                 return false;
 
-            if(page.DIB is KBB)
+            if(page.DIB is Annotations.Model.DibBitmap)
                 return false;
             
             return true;
@@ -417,7 +417,7 @@ namespace ImageGear.Processing
 			if (!IsPageStandartAndFull(page))
 				return false;
 
-            if(page.DIB is KBB)
+            if(page.DIB is Annotations.Model.DibBitmap)
                 return false;
             
             //bilevel
@@ -450,7 +450,7 @@ namespace ImageGear.Processing
 			if (!IsPageStandartAndFull(page))
 				return false;
 
-            if(page.DIB is KBB)
+            if(page.DIB is Annotations.Model.DibBitmap)
                 return false;
             
             //bilevel
@@ -483,7 +483,7 @@ namespace ImageGear.Processing
 			if (!IsPageStandartAndFull(page))
 				return false;
 
-            if(page.DIB is KBB)
+            if(page.DIB is Annotations.Model.DibBitmap)
                 return false;
             
 			return true;
@@ -506,11 +506,11 @@ namespace ImageGear.Processing
             // passes.
             if (!IsPageFull(page))
                 return false; 
-            if (page.DIB is KBB)
+            if (page.DIB is Annotations.Model.DibBitmap)
                 return false;
             if (!IsPageFull(previewPage))
                 return false; 
-            if (previewPage.DIB is KBB)
+            if (previewPage.DIB is Annotations.Model.DibBitmap)
                 return false;
             return true;
         }
@@ -527,11 +527,11 @@ namespace ImageGear.Processing
 		/// </returns>
 		public bool CanApplySolarize(ImGearRasterPage page)
 		{
-			// This check does not require LBB, only a non-KBB image. A paletted image passes only
+			// This check does not require Annotations.Model.AlignedDib, only a non-Annotations.Model.DibBitmap image. A paletted image passes only
 			// when DDB.E accepts its palette.
 			if(!IsPageFull(page))
 				return false;
-            if(page.DIB is KBB)
+            if(page.DIB is Annotations.Model.DibBitmap)
                 return false;
 
             if(page.DIB.Palette != null)
@@ -555,8 +555,8 @@ namespace ImageGear.Processing
 		{
 			if(!IsPageFull(page))
 				return false;
-			// Here the image must be LBB, and any palette at all is refused.
-			if(!(page.DIB is LBB))
+			// Here the image must be Annotations.Model.AlignedDib, and any palette at all is refused.
+			if(!(page.DIB is Annotations.Model.AlignedDib))
 				return false;
 			if( page.DIB.Palette != null)
 			{
@@ -580,7 +580,7 @@ namespace ImageGear.Processing
 		{
             if(!IsPageFull(page))
 				return false;
-            if(!(page.DIB is LBB))
+            if(!(page.DIB is Annotations.Model.AlignedDib))
                 return false;
 
             if(page.DIB.Palette!=null)
@@ -623,10 +623,10 @@ namespace ImageGear.Processing
 			if(!IsPageFull(page))
 				return false;
 			ImGearDIB pDIB = page.DIB;
-			if(!(pDIB is LBB))
+			if(!(pDIB is Annotations.Model.AlignedDib))
 				return false;
 
-			// With interpolation off, any palette passes, because only the LBB test applies.
+			// With interpolation off, any palette passes, because only the Annotations.Model.AlignedDib test applies.
 			if(interpolate)
 				if(pDIB.Palette != null)
 					if(!DDB.E(page.DIB.Palette) && !DDB.F(page.DIB.Palette))
@@ -711,7 +711,7 @@ namespace ImageGear.Processing
 		{
             if(!IsPageFull(page))
 				return false;
-            if(!(page.DIB is LBB))
+            if(!(page.DIB is Annotations.Model.AlignedDib))
                 return false;
             
 			return true;
@@ -731,7 +731,7 @@ namespace ImageGear.Processing
 		{
 			if (!IsPageFull(page))
 				return false;
-			if(!(page.DIB is LBB))
+			if(!(page.DIB is Annotations.Model.AlignedDib))
 				return false;
 
 			if( page.DIB.Palette != null )
@@ -756,7 +756,7 @@ namespace ImageGear.Processing
 		public bool CanApplyEdgeDetection(ImGearRasterPage page)
 		{
 			if(IsPageFull(page))
-				if(page.DIB is LBB)
+				if(page.DIB is Annotations.Model.AlignedDib)
 					return DV.D(page.DIB);
 			return false;
 		}
@@ -772,7 +772,7 @@ namespace ImageGear.Processing
 		/// </returns>
 		public bool CanApplyEdgeMap(ImGearRasterPage page)
 		{
-			return ( IsPageFull(page) && ( page.DIB is LBB ));
+			return ( IsPageFull(page) && ( page.DIB is Annotations.Model.AlignedDib ));
 		}
 
 		/// <summary>
@@ -789,7 +789,7 @@ namespace ImageGear.Processing
 		{
 			if (!IsPageFull(page))				
 				return false;
-			if(!(page.DIB is LBB))
+			if(!(page.DIB is Annotations.Model.AlignedDib))
 				return false;
 			if(page.DIB.Palette != null)
 			{
@@ -810,7 +810,7 @@ namespace ImageGear.Processing
 		/// </returns>
 		public bool CanApplySpatter(ImGearRasterPage page)
 		{
-            // Only fullness is required: no LBB, KBB or palette test applies.
+            // Only fullness is required: no Annotations.Model.AlignedDib, Annotations.Model.DibBitmap or palette test applies.
             return IsPageFull(page);
 		}
 
@@ -828,7 +828,7 @@ namespace ImageGear.Processing
 		{
 			if (!IsPageFull(page))
 				return false;
-			if(!(page.DIB is LBB))
+			if(!(page.DIB is Annotations.Model.AlignedDib))
 				return false;
 
 			if(page.DIB.Palette != null)
@@ -853,7 +853,7 @@ namespace ImageGear.Processing
 		{
 			if (!IsPageFull(page))
 				return false;
-			if(!(page.DIB is LBB))
+			if(!(page.DIB is Annotations.Model.AlignedDib))
 				return false;
 			if(page.DIB.Palette != null)
 			{
@@ -880,7 +880,7 @@ namespace ImageGear.Processing
 			if (!IsPageFull(page))
 				return false;
 
-			if(!(page.DIB is LBB))
+			if(!(page.DIB is Annotations.Model.AlignedDib))
 				return false;
 			return true;
 		}
@@ -900,7 +900,7 @@ namespace ImageGear.Processing
 			if (!IsPageFull(page))
                 return false;
 
-			if(!(page.DIB is LBB))
+			if(!(page.DIB is Annotations.Model.AlignedDib))
 				return false;
 
             // Only the low byte of the ID is compared, so Color variants that differ in the higher
@@ -943,7 +943,7 @@ namespace ImageGear.Processing
         {
             if (!IsPageFull(page))
                 return false;
-            if (!(page.DIB is LBB))
+            if (!(page.DIB is Annotations.Model.AlignedDib))
                 return false;
             if (page.DIB.Palette != null)
             {

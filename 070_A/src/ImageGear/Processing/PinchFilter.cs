@@ -9,7 +9,7 @@ namespace ImageGear.Processing
 	{
 		protected float m_Amount;
 
-		public PinchFilter( LBB image, ImGearPoint center, int radius, float amount, bool interpolate,
+		public PinchFilter( Annotations.Model.AlignedDib image, ImGearPoint center, int radius, float amount, bool interpolate,
 			ImGearPixel background, int firstChannel, int lastChannel, IImGearRectangle area )
 			: base( image, center, radius, interpolate, background, firstChannel, lastChannel, area )
 		{
@@ -54,7 +54,7 @@ namespace ImageGear.Processing
 		public static ImGearDIB Apply( ImGearDIB dib, ImGearPoint center, int radius, float amount, bool interpolate,
 			ImGearPixel background, int firstChannel, int lastChannel, IImGearRectangle area )
 		{
-			LBB image = (LBB)dib;
+			Annotations.Model.AlignedDib image = (Annotations.Model.AlignedDib)dib;
 			PinchFilter filter = new PinchFilter( image, center, radius, amount, interpolate, background, firstChannel, lastChannel, area );
 			filter.Apply();
 			return image;

@@ -7,7 +7,7 @@ namespace ImageGear.Processing
 	// Damped circular waves around the center that cover the whole processed area
 	internal class RippleFilter : DisplacementFilter
 	{
-		public RippleFilter( LBB image, ImGearPoint center, float amplitude, float frequency, float phase, float damping,
+		public RippleFilter( Annotations.Model.AlignedDib image, ImGearPoint center, float amplitude, float frequency, float phase, float damping,
 			bool interpolate, ImGearPixel background, int firstChannel, int lastChannel, IImGearRectangle area )
 			: base( image, center, 0, interpolate, background, firstChannel, lastChannel, area )
 		{
@@ -65,7 +65,7 @@ namespace ImageGear.Processing
 		public static ImGearDIB Apply( ImGearDIB dib, ImGearPoint center, float amplitude, float frequency, float phase, float damping,
 			bool interpolate, ImGearPixel background, int firstChannel, int lastChannel, IImGearRectangle area )
 		{
-			LBB image = (LBB)dib;
+			Annotations.Model.AlignedDib image = (Annotations.Model.AlignedDib)dib;
 			RippleFilter filter = new RippleFilter( image, center, amplitude, frequency, phase, damping,
 				interpolate, background, firstChannel, lastChannel, area );
 			filter.Apply();

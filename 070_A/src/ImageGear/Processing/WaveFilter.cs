@@ -14,7 +14,7 @@ namespace ImageGear.Processing
 		private double m_Cos;
 		private double m_Period;
 
-		public WaveFilter( LBB image, float angle, float amplitude, float frequency, float phase, float damping,
+		public WaveFilter( Annotations.Model.AlignedDib image, float angle, float amplitude, float frequency, float phase, float damping,
 			bool interpolate, ImGearPixel background, int firstChannel, int lastChannel, IImGearRectangle area )
 			: base( image, new ImGearPoint( 0, 0 ), 0, interpolate, background, firstChannel, lastChannel, area )
 		{
@@ -92,7 +92,7 @@ namespace ImageGear.Processing
 		public static ImGearDIB Apply( ImGearDIB dib, float angle, float amplitude, float frequency, float phase, float damping,
 			bool interpolate, ImGearPixel background, int firstChannel, int lastChannel, IImGearRectangle area )
 		{
-			LBB image = (LBB)dib;
+			Annotations.Model.AlignedDib image = (Annotations.Model.AlignedDib)dib;
 			WaveFilter filter = new WaveFilter( image, angle, amplitude, frequency, phase, damping,
 				interpolate, background, firstChannel, lastChannel, area );
 			filter.Apply();

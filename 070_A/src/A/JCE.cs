@@ -1,0 +1,11 @@
+namespace A
+{
+    /// <summary>
+    /// The sign of the exponent of a Fourier transform plan, as FFTW takes it: -1 forward, +1 backward.
+    /// </summary>
+    internal enum JCE
+    {
+        A = -1,
+        B = 1
+    }
+}
