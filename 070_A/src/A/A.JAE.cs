@@ -54,7 +54,7 @@ namespace A
 			mapBits=map.BitsPerChannel;
 			mapSigned=map.Signed;
 			mapOffset=0;
-			mapData=((Annotations.Model.AlignedDib)map).E;
+			mapData=((Annotations.Model.AlignedDib)map).ImageData;
 			switch (mapBits)
 			{
 			case 8:
@@ -95,7 +95,7 @@ namespace A
 			}
 			mapWidth=map.Width;
 			mapHeight=map.Height;
-			mapStride=((Annotations.Model.AlignedDib)map).X();
+			mapStride=((Annotations.Model.AlignedDib)map).GetRowStride();
 			mapChannels=map.ChannelCount;
 			// Scale is divided by 2^(bits-8) here and by 2^bits again below, so the product of a
 			// gradient and a level stays in pixel units whatever the map depth; for 16 bits that

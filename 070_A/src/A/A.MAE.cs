@@ -111,16 +111,16 @@ namespace A
 				16
 			};
 			Annotations.Model.AlignedDib map=(Annotations.Model.AlignedDib)ImGearDIB.M(width,height,new ImGearColorSpace(ImGearColorSpaceIDs.Gray),accessDepths,true);
-			ushort[] data=(ushort[])map.E;
+			ushort[] data=(ushort[])map.ImageData;
 			// The level rises toward the centre along both axes, and each quadrant mirrors the
 			// top-left one, forming a pyramid; the peak approaches 65536, near the 16-bit limit.
 			double rowStep=65536.0/(double)height;
 			double rowLevel=0.0;
 			for (int i=0;i<height/2;i++)
 			{
-				int topLeft=map.AB(i);
+				int topLeft=map.GetRowOffset(i);
 				int topRight=topLeft+width-1;
-				int bottomLeft=map.AB(height-i-1);
+				int bottomLeft=map.GetRowOffset(height-i-1);
 				int bottomRight=bottomLeft+width-1;
 				int end=topLeft+width/2;
 				double columnStep=65536.0/(double)width;
@@ -154,7 +154,7 @@ namespace A
 				16
 			};
 			Annotations.Model.AlignedDib map=(Annotations.Model.AlignedDib)ImGearDIB.M(width,height,new ImGearColorSpace(ImGearColorSpaceIDs.Gray),accessDepths,true);
-			ushort[] data=(ushort[])map.E;
+			ushort[] data=(ushort[])map.ImageData;
 			// Steps are doubled because only half the span is walked before the level mirrors back
 			// down.
 			double rowStep=65536.0/(double)height*2.0;
@@ -165,8 +165,8 @@ namespace A
 			double innerEnd=(double)height*slope;
 			for (int i=0;i<height/2;i++)
 			{
-				int top=map.AB(i);
-				int bottom=map.AB(height-i-1);
+				int top=map.GetRowOffset(i);
+				int bottom=map.GetRowOffset(height-i-1);
 				int end=top+width;
 				int middle=top+width/2;
 				double columnLevel=0.0;
@@ -218,8 +218,8 @@ namespace A
 				16
 			};
 			Annotations.Model.AlignedDib map=(Annotations.Model.AlignedDib)ImGearDIB.M(width,height,new ImGearColorSpace(ImGearColorSpaceIDs.Gray),accessDepths,true);
-			ushort[] data=(ushort[])map.E;
-			int stride=map.X();
+			ushort[] data=(ushort[])map.ImageData;
+			int stride=map.GetRowStride();
 			// At most 10 concentric rectangles are drawn, stepping down by 3276 (about 65535/20)
 			// from the outermost ring inward; the rest of the map keeps whatever the allocation
 			// left there.
@@ -228,8 +228,8 @@ namespace A
 			int levelStep=3276;
 			for (int i=0;i<rings;i++)
 			{
-				int top=map.AB(i)+i;
-				int bottom=map.AB(height-i-1)+i;
+				int top=map.GetRowOffset(i)+i;
+				int bottom=map.GetRowOffset(height-i-1)+i;
 				int end=top+width-2*i;
 				while (top<end)
 				{
@@ -237,8 +237,8 @@ namespace A
 					top++;
 					bottom++;
 				}
-				top=map.AB(i)+i;
-				int right=map.AB(i)+(width-i-1);
+				top=map.GetRowOffset(i)+i;
+				int right=map.GetRowOffset(i)+(width-i-1);
 				// The vertical edges are walked by stride, covering height-2i rows of ring i.
 				end=top+(height-2*i)*stride;
 				while (top<end)

@@ -76,7 +76,7 @@ namespace A
 				}
 				else
 				{
-					elementType=((Annotations.Model.AlignedDib)image).E.GetType().GetElementType();
+					elementType=((Annotations.Model.AlignedDib)image).ImageData.GetType().GetElementType();
 				}
 				fillChannels=image.ChannelCount;
 				fillLine=Array.CreateInstance(elementType,length*image.ChannelCount);

@@ -50,7 +50,7 @@ namespace A
 			}
 			else
 			{
-				type=((Annotations.Model.AlignedDib)image).E.GetType().GetElementType();
+				type=((Annotations.Model.AlignedDib)image).ImageData.GetType().GetElementType();
 			}
 			WF.F(this.C,XF+2*YF,ZF,type,channels);
 			VF.F(this.C,XF,0,type,channels);

@@ -28,17 +28,17 @@ namespace A
 			{
 				for (i=this.A;i<=E;i++)
 				{
-					double num=VE.G(xJitter.C(),i);
+					double num=VE.G(xJitter.GetNoise(),i);
 					xCoords[i]=(int)((double)i+UE.G(num,0));
-					num=XE.G(yJitter.C(),i);
+					num=XE.G(yJitter.GetNoise(),i);
 					yCoords[i]=(int)((double)row+WE.G(num,0));
 				}
 				return;
 			}
 			for (i=this.A;i<=E;i++)
 			{
-				xCoords[i]=i+xJitter.C();
-				yCoords[i]=row+yJitter.C();
+				xCoords[i]=i+xJitter.GetNoise();
+				yCoords[i]=row+yJitter.GetNoise();
 			}
 		}
 

@@ -154,21 +154,21 @@ namespace A
          // Rows B..F and columns A..E bound the processed region.
          for (y = B; y <= F; y++)   // main processing cycle
          {
-            pixBase = _dibPage.AB(y) + A * _dibPage.ChannelCount;
+            pixBase = _dibPage.GetRowOffset(y) + A * _dibPage.ChannelCount;
 
             if (pbPix != null)
             {
-               OK.A((byte[])_dibPage.E, pixBase, pbPix, _dibPage.ChannelCount, C);
+               OK.A((byte[])_dibPage.ImageData, pixBase, pbPix, _dibPage.ChannelCount, C);
                // The buffer starts at the first pixel of the region, so the offset is 0 and not
                // pixBase.
                NoiseRGB(pbPix, 0, channelCount, channelCount);
-               OK.B(pbPix, (byte[])_dibPage.E, pixBase, _dibPage.ChannelCount, C);
+               OK.B(pbPix, (byte[])_dibPage.ImageData, pixBase, _dibPage.ChannelCount, C);
             }
             else if (pwPix != null)
             {
-               PK.A((ushort[])_dibPage.E, pixBase, pwPix, _dibPage.ChannelCount, C);
+               PK.A((ushort[])_dibPage.ImageData, pixBase, pwPix, _dibPage.ChannelCount, C);
                NoiseRGB(pwPix, 0, channelCount, channelCount);
-               PK.B(pwPix, (ushort[])_dibPage.E, pixBase, _dibPage.ChannelCount, C);
+               PK.B(pwPix, (ushort[])_dibPage.ImageData, pixBase, _dibPage.ChannelCount, C);
             }
             else
             {
@@ -178,21 +178,21 @@ namespace A
                {         // subtask for every data row
                   case 8:
                      if (signed == true)
-                        NoiseRGB((sbyte[])_dibPage.E, pixBase, channelCount, _dibPage.ChannelCount);
+                        NoiseRGB((sbyte[])_dibPage.ImageData, pixBase, channelCount, _dibPage.ChannelCount);
                      else
-                        NoiseRGB((byte[])_dibPage.E, pixBase, channelCount, _dibPage.ChannelCount);
+                        NoiseRGB((byte[])_dibPage.ImageData, pixBase, channelCount, _dibPage.ChannelCount);
                      break;
                   case 16:
                      if (signed == true)
-                        NoiseRGB((short[])_dibPage.E, pixBase, channelCount, _dibPage.ChannelCount);
+                        NoiseRGB((short[])_dibPage.ImageData, pixBase, channelCount, _dibPage.ChannelCount);
                      else
-                        NoiseRGB((ushort[])_dibPage.E, pixBase, channelCount, _dibPage.ChannelCount);
+                        NoiseRGB((ushort[])_dibPage.ImageData, pixBase, channelCount, _dibPage.ChannelCount);
                      break;
                   case 32:
                      if (signed == true)
-                        NoiseRGB((int[])_dibPage.E, pixBase, channelCount, _dibPage.ChannelCount);
+                        NoiseRGB((int[])_dibPage.ImageData, pixBase, channelCount, _dibPage.ChannelCount);
                      else
-                        NoiseRGB((uint[])_dibPage.E, pixBase, channelCount, _dibPage.ChannelCount);
+                        NoiseRGB((uint[])_dibPage.ImageData, pixBase, channelCount, _dibPage.ChannelCount);
                      break;
                } // internal switch
             }

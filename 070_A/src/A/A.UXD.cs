@@ -86,17 +86,17 @@ namespace A
             {
                case 8:
                   _source_byte = (byte[])_pixel.A;
-                  _maska_byte = (byte[])((Annotations.Model.AlignedDib)this.source).E;
+                  _maska_byte = (byte[])((Annotations.Model.AlignedDib)this.source).ImageData;
                   break;
 
                case 16:
                   _source_word = (short[])_pixel.A;
-                  _maska_word = (short[])((Annotations.Model.AlignedDib)this.source).E;
+                  _maska_word = (short[])((Annotations.Model.AlignedDib)this.source).ImageData;
                   break;
 
                case 32:
                   _source_int = (int[])_pixel.A;
-                  _maska_int = (int[])((Annotations.Model.AlignedDib)this.source).E;
+                  _maska_int = (int[])((Annotations.Model.AlignedDib)this.source).ImageData;
                   break;
             }
          }
@@ -113,11 +113,11 @@ namespace A
 
             if (this.source is Annotations.Model.DibBitmap)
             {
-               _pixel[0] = ((Annotations.Model.DibBitmap)this.source).P(x, y);
+               _pixel[0] = ((Annotations.Model.DibBitmap)this.source).GetValue(x, y);
             }
             else
             {
-               int i = ((Annotations.Model.AlignedDib)this.source).AB(y) + (x * iChCnt);
+               int i = ((Annotations.Model.AlignedDib)this.source).GetRowOffset(y) + (x * iChCnt);
 
                switch (this.source.BitsPerChannel)
                {

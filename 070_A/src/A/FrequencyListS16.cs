@@ -11,7 +11,7 @@ namespace A
 
         public FrequencyListS16 ( Annotations.Model.AlignedDib dib ):base(dib)
         {
-            target = (short[]) dib.E;
+            target = (short[]) dib.ImageData;
         }
 
         public override void SetSource ( Array values )

@@ -11,7 +11,7 @@ namespace A
 
         public FrequencyListS8 ( Annotations.Model.AlignedDib dib ):base(dib)
         {
-            target = (sbyte[]) dib.E;
+            target = (sbyte[]) dib.ImageData;
         }
 
         public override void SetSource ( Array values )

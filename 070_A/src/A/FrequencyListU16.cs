@@ -11,7 +11,7 @@ namespace A
 
         public FrequencyListU16 ( Annotations.Model.AlignedDib dib ):base(dib)
         {
-            target = (ushort[]) dib.E;
+            target = (ushort[]) dib.ImageData;
         }
 
         public override void SetSource ( Array values )

@@ -13,7 +13,7 @@ namespace A
         {
             // Results are written into the bitmap's own array, while reads come from the source
             // set by SetSource.
-            target = (byte[]) dib.E;
+            target = (byte[]) dib.ImageData;
         }
 
         public override void SetSource ( Array values )

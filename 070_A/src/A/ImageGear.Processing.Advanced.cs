@@ -53,18 +53,18 @@ namespace A
             switch (bits)
             {
                 case 8:
-                    src8 = (byte[])source.E;
-                    dst8 = (byte[])result.E;
+                    src8 = (byte[])source.ImageData;
+                    dst8 = (byte[])result.ImageData;
                     break;
 
                 case 16:
-                    src16 = (short[])source.E;
-                    dst16 = (short[])result.E;
+                    src16 = (short[])source.ImageData;
+                    dst16 = (short[])result.ImageData;
                     break;
 
                 case 32:
-                    src32 = (int[])source.E;
-                    dst32 = (int[])result.E;
+                    src32 = (int[])source.ImageData;
+                    dst32 = (int[])result.ImageData;
                     break;
             }
             // Corners are used as a bilinear patch: corner1 maps to source (0,0), corner2 to u=1,
@@ -90,7 +90,7 @@ namespace A
             }
             for (int row = 0; row < height; ++row)
             {
-                var target = result.AB(row);
+                var target = result.GetRowOffset(row);
                 var dy = corner1.Y - row;
                 var rowB = dy * crossX + quadC;
                 var rowC = dy * edgeX1;
@@ -148,7 +148,7 @@ namespace A
                             // 0.5 this gives sourceX = 50; there is no interpolation.
                             var sourceX = (int)((width - 1) * u + 0.5);
                             var sourceY = (int)((height - 1) * v + 0.5);
-                            var offset = source.AB(sourceY) + sourceX * I;
+                            var offset = source.GetRowOffset(sourceY) + sourceX * I;
                             switch (bits)
                             {
                                 case 8:
@@ -755,7 +755,7 @@ namespace A
             int x, y, channel, maskRow, maskCol, stroke;
             int width = source.Width;
             int height = source.Height;
-            int stride = source.X();
+            int stride = source.GetRowStride();
             int channels = source.ChannelCount;
             int bits = source.BitsPerChannel;
             bool signed = source.Signed;
@@ -783,39 +783,39 @@ namespace A
                 case 8:
                     if (signed)
                     {
-                        srcS8 = (sbyte[])source.E;
-                        dstS8 = (sbyte[])result.E;
+                        srcS8 = (sbyte[])source.ImageData;
+                        dstS8 = (sbyte[])result.ImageData;
                     }
                     else
                     {
-                        srcU8 = (byte[])source.E;
-                        dstU8 = (byte[])result.E;
+                        srcU8 = (byte[])source.ImageData;
+                        dstU8 = (byte[])result.ImageData;
                     }
                     break;
 
                 case 16:
                     if (signed)
                     {
-                        srcS16 = (short[])source.E;
-                        dstS16 = (short[])result.E;
+                        srcS16 = (short[])source.ImageData;
+                        dstS16 = (short[])result.ImageData;
                     }
                     else
                     {
-                        srcU16 = (ushort[])source.E;
-                        dstU16 = (ushort[])result.E;
+                        srcU16 = (ushort[])source.ImageData;
+                        dstU16 = (ushort[])result.ImageData;
                     }
                     break;
 
                 case 32:
                     if (signed)
                     {
-                        srcS32 = (int[])source.E;
-                        dstS32 = (int[])result.E;
+                        srcS32 = (int[])source.ImageData;
+                        dstS32 = (int[])result.ImageData;
                     }
                     else
                     {
-                        srcU32 = (uint[])source.E;
-                        dstU32 = (uint[])result.E;
+                        srcU32 = (uint[])source.ImageData;
+                        dstU32 = (uint[])result.ImageData;
                     }
                     break;
             }
@@ -824,7 +824,7 @@ namespace A
             if (fillPixel != null)
             {
                 int index = 0;
-                Array fillRow = Array.CreateInstance(result.E.GetType().GetElementType(), width * channels);
+                Array fillRow = Array.CreateInstance(result.ImageData.GetType().GetElementType(), width * channels);
                 for (x = 0; x < width; x++)
                 {
                     switch (bits)
@@ -897,12 +897,12 @@ namespace A
                 {
                     // Assumes stride equals width*channels or more; the padding bytes past
                     // width*channels are left as created.
-                    Array.Copy(fillRow, 0, result.E, y * stride, width * channels);
+                    Array.Copy(fillRow, 0, result.ImageData, y * stride, width * channels);
                 }
             }
             else
             {
-                Array.Copy(source.E, 0, result.E, 0, height * stride);
+                Array.Copy(source.ImageData, 0, result.ImageData, 0, height * stride);
             }
             // Stroke spacing is roughly ((brushSize-softness)/2)^0.9, times 2 on a fill canvas and
             // 1.3 otherwise, using integer halving first. For brushSize 20 and softness 0 this is
@@ -1056,7 +1056,7 @@ namespace A
                         // at this pixel are rejected.
                         if (brushType == default(ImGearBrushType) && weight > depthMap[y, depthCol])
                         {
-                            Array.Copy(source.E, sourceOffset, result.E, target, channels);
+                            Array.Copy(source.ImageData, sourceOffset, result.ImageData, target, channels);
                             depthMap[y, depthCol] = (ushort)weight;
                         }
                     }
@@ -1191,7 +1191,7 @@ namespace A
             ImGearDIB.N(result, sourceDib);
             int offset, rowOffset;
             int channels = sourceDib.ChannelCount;
-            int stride = sourceDib.X();
+            int stride = sourceDib.GetRowStride();
             byte[] src8;
             short[] src16;
             int[] src32;
@@ -1199,12 +1199,12 @@ namespace A
             short[] dst16;
             int[] dst32;
             int bits = sourceDib.BitsPerChannel;
-            GetBuffers(bits, sourceDib.E, result.E, out src8, out src16, out src32, out dst8, out dst16, out dst32);
+            GetBuffers(bits, sourceDib.ImageData, result.ImageData, out src8, out src16, out src32, out dst8, out dst16, out dst32);
             int[] sourceX = new int[Source.Width];
             int[] sourceY = new int[Source.Width];
             for (row = B; row <= F; row++)
             {
-                rowOffset = result.AB(row) + A * channels;
+                rowOffset = result.GetRowOffset(row) + A * channels;
                 GetSourceRow(row, sourceX, sourceY);
                 for (col = A; col <= E; col++, rowOffset += channels)
                 {
@@ -1281,7 +1281,7 @@ namespace A
             int[] blankRow = GDB.M(width);
             for (row = 0; row < height; row++)
             {
-                int[] runs = sourceDib.D[row];
+                int[] runs = sourceDib.Rows[row];
                 // Rows that GDB.I reports as empty are replaced by a blank row before packing.
                 if (GDB.I(runs))
                 {
@@ -1334,7 +1334,7 @@ namespace A
                 transitions[count++] = width;
                 transitions[count++] = width;
                 transitions[0] = count;
-                result.D[row] = GDB.P(transitions);
+                result.Rows[row] = GDB.P(transitions);
             }
             return result;
         }

@@ -21,7 +21,7 @@ namespace A {
             this.size = size;
 
             // get image info
-            Type elementType = ((Annotations.Model.AlignedDib)image).E.GetType().GetElementType();
+            Type elementType = ((Annotations.Model.AlignedDib)image).ImageData.GetType().GetElementType();
 
             // create deleteting line
             this.deleteLine = new OAE();

@@ -56,7 +56,7 @@ namespace A {
             // table size from the image dimensions.
             TG();
 
-            Array pixels = image.E;
+            Array pixels = image.ImageData;
             sbyte[] sbytePixels = null;
             byte[] bytePixels = null;
             short[] shortPixels = null;
@@ -100,7 +100,7 @@ namespace A {
             for (y = B; y <= F; y++) {
                 // The row offset comes from AB, and x advances channel by channel, so offset
                 // always points at the first channel of the current pixel.
-                offset = image.AB(y);
+                offset = image.GetRowOffset(y);
 
                 for (x = A; x <= E; x++) {
                     // calculate distance of the pixel along the wave

@@ -49,21 +49,21 @@ namespace A
             int channels = dib.ChannelCount;  // - количество каналов в изображении
 
             // Create temporary image buffert
-            Array buffer = Array.CreateInstance( dib.E.GetType().GetElementType(), dib.E.Length);
+            Array buffer = Array.CreateInstance( dib.ImageData.GetType().GetElementType(), dib.ImageData.Length);
             // copy data from the image to the buffer
-            System.Array.Copy ( dib.E, 0 , buffer, 0, buffer.Length );
+            System.Array.Copy ( dib.ImageData, 0 , buffer, 0, buffer.Length );
 
             // the copy is the source of the pixel values
             histogram.SetSource ( buffer );
 
             // Размер строки в пикселах 
-            int stride = dib.X ();
+            int stride = dib.GetRowStride ();
 
             // Запускаем обработку
             for( row=B; row<=F; row++)
                 for( channel=0; channel<channels; channel++)
                 {
-                    target = dib.AB ( row ) + channel;
+                    target = dib.GetRowOffset ( row ) + channel;
                     histogram.Reset ();
 
                     // The window spans radius/2-1 samples before the centre and radius/2 after.

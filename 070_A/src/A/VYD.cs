@@ -60,25 +60,25 @@ namespace A {
       switch (image.BitsPerChannel) {
         case 8: {
             if (image.Signed) {
-              sbyteData = (sbyte[])image.E;
+              sbyteData = (sbyte[])image.ImageData;
             } else {
-              byteData = (byte[])image.E;
+              byteData = (byte[])image.ImageData;
             }
             break;
           }
         case 16: {
             if (image.Signed) {
-              shortData = (short[])image.E;
+              shortData = (short[])image.ImageData;
             } else {
-              ushortData = (ushort[])image.E;
+              ushortData = (ushort[])image.ImageData;
             }
             break;
           }
         case 32: {
             if (image.Signed) {
-              intData = (int[])image.E;
+              intData = (int[])image.ImageData;
             } else {
-              uintData = (uint[])image.E;
+              uintData = (uint[])image.ImageData;
             }
             break;
           }
@@ -589,7 +589,7 @@ namespace A {
 
       int Temp3 = image.ChannelCount;
       for (Temp2 = top; Temp2 <= bottom; Temp2 ++) {
-        int Temp4 = image.AB(Temp2) + left * Temp3;
+        int Temp4 = image.GetRowOffset(Temp2) + left * Temp3;
         for (Temp1 = left; Temp1 <= right; Temp1 ++) {
           int Temp5 = (Temp1 - discX) * (Temp1 - discX) + (Temp2 - discY) * (Temp2 - discY);
           if (Temp5 <= radius * radius) {
@@ -712,7 +712,7 @@ namespace A {
 
       int Temp5 = image.ChannelCount;
       for (Temp2 = top; Temp2 <= bottom; Temp2 ++) {
-        int Temp6 = image.AB(Temp2) + left * Temp5;
+        int Temp6 = image.GetRowOffset(Temp2) + left * Temp5;
         for (Temp1 = left; Temp1 <= right; Temp1 ++) {
           int Temp7 = hexX - Temp1;
           int Temp8 = hexY - Temp2;
@@ -843,7 +843,7 @@ namespace A {
       if (x < A || x > E || y < B || y > F) {
         return;
       }
-      BlendPixel(image.AB(y) + x * image.ChannelCount, strength, color);
+      BlendPixel(image.GetRowOffset(y) + x * image.ChannelCount, strength, color);
     }
 
     private void DrawLine(int x, int y, int endX, int endY, double strength, double[] color) {
@@ -936,7 +936,7 @@ namespace A {
 
       int Temp3 = image.ChannelCount;
       for (Temp2 = top; Temp2 <= bottom; Temp2 ++) {
-        int Temp4 = image.AB(Temp2) + left * Temp3;
+        int Temp4 = image.GetRowOffset(Temp2) + left * Temp3;
         for (Temp1 = left; Temp1 <= right; Temp1 ++) {
           int Temp5 = (Temp1 - ringX) * (Temp1 - ringX) + (Temp2 - ringY) * (Temp2 - ringY);
           if (Temp5 <= outerRadius * outerRadius && Temp5 >= innerRadius * innerRadius) {

@@ -515,7 +515,7 @@ internal class MosaicProcessor8: MosaicProcessor
     public MosaicProcessor8 (Annotations.Model.AlignedDib dib, ImGearMosaicFillParams fillParams, ImGearMosaicCellParams cellParams, ImGearMosaicBorderParams borderParams, 
         ImGearMosaicShadowParams shadowParams, double seed, int firstChannel, int lastChannel, IImGearRectangle rect) : base( dib, fillParams, cellParams, borderParams, shadowParams, seed, firstChannel, lastChannel, rect)
     {
-        pixels = (byte[]) dib.E;
+        pixels = (byte[]) dib.ImageData;
     }
 
     protected override void ApplyShadowRow ( int row, Array backRow, Array frontRow, int frontOffset, int backOffset )
@@ -618,7 +618,7 @@ internal class MosaicProcessor16: MosaicProcessor
     public MosaicProcessor16 (Annotations.Model.AlignedDib dib, ImGearMosaicFillParams fillParams, ImGearMosaicCellParams cellParams, ImGearMosaicBorderParams borderParams, 
         ImGearMosaicShadowParams shadowParams, double seed, int firstChannel, int lastChannel, IImGearRectangle rect) : base( dib, fillParams, cellParams, borderParams, shadowParams, seed, firstChannel, lastChannel, rect)
     {
-        pixels = (short[]) dib.E;
+        pixels = (short[]) dib.ImageData;
     }
 
     protected override void ApplyShadowRow ( int row, Array backRow, Array frontRow, int frontOffset, int backOffset )
@@ -729,7 +729,7 @@ internal class MosaicProcessor32: MosaicProcessor
     public MosaicProcessor32 (Annotations.Model.AlignedDib dib, ImGearMosaicFillParams fillParams, ImGearMosaicCellParams cellParams, ImGearMosaicBorderParams borderParams, 
         ImGearMosaicShadowParams shadowParams, double seed, int firstChannel, int lastChannel, IImGearRectangle rect) : base( dib, fillParams, cellParams, borderParams, shadowParams, seed, firstChannel, lastChannel, rect)
     {
-        pixels = (int[]) dib.E;
+        pixels = (int[]) dib.ImageData;
     }
 
     protected override void ApplyShadowRow ( int row, Array backRow, Array frontRow, int frontOffset, int backOffset )

@@ -96,23 +96,23 @@ namespace ImageGear.Processing
 			switch( m_Image.BitsPerChannel )
 			{
 				case 8:
-					image8 = (byte[])m_Image.E;
-					region8 = (byte[])m_Region.E;
+					image8 = (byte[])m_Image.ImageData;
+					region8 = (byte[])m_Region.ImageData;
 					break;
 				case 16:
-					image16 = (short[])m_Image.E;
-					region16 = (short[])m_Region.E;
+					image16 = (short[])m_Image.ImageData;
+					region16 = (short[])m_Region.ImageData;
 					break;
 				case 32:
-					image32 = (int[])m_Image.E;
-					region32 = (int[])m_Region.E;
+					image32 = (int[])m_Image.ImageData;
+					region32 = (int[])m_Region.ImageData;
 					break;
 			}
 		}
 
 		private int GetOffset( int x, int y )
 		{
-			return m_Image.AB( y + m_Center.Y ) + ( x + m_Center.X ) * I;
+			return m_Image.GetRowOffset( y + m_Center.Y ) + ( x + m_Center.X ) * I;
 		}
 
 		/// <summary>
@@ -180,7 +180,7 @@ namespace ImageGear.Processing
 			GetArrays( out image8, out image16, out image32, out region8, out region16, out region32 );
 
 			int bitsPerChannel = m_Image.BitsPerChannel;
-			int regionStride = m_Region.X();
+			int regionStride = m_Region.GetRowStride();
 			int channelSpan = K - J;
 			bool isSigned = m_Image.Signed;
 
