@@ -8,7 +8,7 @@ namespace A
     /// Band-reject mask; it uses the reciprocal of the band-pass mapping, so frequencies near the
     /// centre are rejected.
     /// </summary>
-    internal sealed class BandStopFilter : QCE
+    internal sealed class BandStopFilter : FrequencyFilterBase
     {
         public BandStopFilter(
                     ImGearRasterPage page,
@@ -19,88 +19,88 @@ namespace A
                     double ripple)
                     : base(page, filterBrand, firstFrequency, secondFrequency, order, ripple)
         {
-            if (!(this.F < this.E))
+            if (!(this.LowerCutoff < this.HigherCutoff))
             {
-                String message = "The cut-off frequency of the low pass filter must be greater than " + this.F.ToString("F5") + " but less than " + this.E.ToString("F5") + ".";
+                String message = "The cut-off frequency of the low pass filter must be greater than " + this.LowerCutoff.ToString("F5") + " but less than " + this.HigherCutoff.ToString("F5") + ".";
                 ImGearException.ThrowError((ImGearErrorCodes)3, message);
             }
         }
 
-        protected override void L(double[] spectrum)
+        protected override void BuildFilter(double[] spectrum)
         {
             int row, column;
             double distance, normalized;
-            double centerSquared = this.F * this.E;
-            double bandwidth = this.E - this.F;
-            double[] line = new double[this.A];
+            double centerSquared = this.LowerCutoff * this.HigherCutoff;
+            double bandwidth = this.HigherCutoff - this.LowerCutoff;
+            double[] line = new double[this.Width];
 
-            switch (H) // filter brand
+            switch (FilterBrand) // filter brand
             {
                 case ImGearFreqIPFilterBrands.IDEAL:
-                    for (row = 0; row < this.B; row++)
+                    for (row = 0; row < this.Height; row++)
                     {
-                        for (column = 0; column < this.A; column++)
+                        for (column = 0; column < this.Width; column++)
                         {
-                            distance = this.T(column, row);
+                            distance = this.Distance(column, row);
                             // At d = sqrt(F*E) the denominator is zero and the value becomes
                             // infinite. At d = 0 the result is 0, so DC passes.
                             normalized = (bandwidth * distance) / (centerSquared - (distance * distance));
                             normalized = Math.Abs(normalized);
-                            line[column] = this.N(normalized);
+                            line[column] = this.Ideal(normalized);
                         }
-                        System.Array.Copy(line, 0, spectrum, row * this.A, this.A);
+                        System.Array.Copy(line, 0, spectrum, row * this.Width, this.Width);
                     }
                     break;
                 case ImGearFreqIPFilterBrands.BUTTERWORTH:
-                    for (row = 0; row < this.B; row++)
+                    for (row = 0; row < this.Height; row++)
                     {
-                        for (column = 0; column < this.A; column++)
+                        for (column = 0; column < this.Width; column++)
                         {
-                            distance = this.T(column, row);
+                            distance = this.Distance(column, row);
                             normalized = (bandwidth * distance) / (centerSquared - (distance * distance));
                             normalized = Math.Abs(normalized);
-                            line[column] = this.O(normalized);
+                            line[column] = this.Butterworth(normalized);
                         }
-                        System.Array.Copy(line, 0, spectrum, row * this.A, this.A);
+                        System.Array.Copy(line, 0, spectrum, row * this.Width, this.Width);
                     }
                     break;
                 case ImGearFreqIPFilterBrands.GAUSSIAN:
-                    for (row = 0; row < this.B; row++)
+                    for (row = 0; row < this.Height; row++)
                     {
-                        for (column = 0; column < this.A; column++)
+                        for (column = 0; column < this.Width; column++)
                         {
-                            distance = this.T(column, row);
+                            distance = this.Distance(column, row);
                             normalized = (bandwidth * distance) / (centerSquared - (distance * distance));
                             normalized = Math.Abs(normalized);
-                            line[column] = this.P(normalized);
+                            line[column] = this.Gaussian(normalized);
                         }
-                        System.Array.Copy(line, 0, spectrum, row * this.A, this.A);
+                        System.Array.Copy(line, 0, spectrum, row * this.Width, this.Width);
                     }
                     break;
                 case ImGearFreqIPFilterBrands.CHEBYSHEV_I:
-                    for (row = 0; row < this.B; row++)
+                    for (row = 0; row < this.Height; row++)
                     {
-                        for (column = 0; column < this.A; column++)
+                        for (column = 0; column < this.Width; column++)
                         {
-                            distance = this.T(column, row);
+                            distance = this.Distance(column, row);
                             normalized = (bandwidth * distance) / (centerSquared - (distance * distance));
                             normalized = Math.Abs(normalized);
-                            line[column] = this.Q(normalized);
+                            line[column] = this.ChebyshevI(normalized);
                         }
-                        System.Array.Copy(line, 0, spectrum, row * this.A, this.A);
+                        System.Array.Copy(line, 0, spectrum, row * this.Width, this.Width);
                     }
                     break;
                 case ImGearFreqIPFilterBrands.CHEBYSHEV_II:
-                    for (row = 0; row < this.B; row++)
+                    for (row = 0; row < this.Height; row++)
                     {
-                        for (column = 0; column < this.A; column++)
+                        for (column = 0; column < this.Width; column++)
                         {
-                            distance = this.T(column, row);
+                            distance = this.Distance(column, row);
                             normalized = (bandwidth * distance) / (centerSquared - (distance * distance));
                             normalized = Math.Abs(normalized);
-                            line[column] = this.R(normalized);
+                            line[column] = this.ChebyshevII(normalized);
                         }
-                        System.Array.Copy(line, 0, spectrum, row * this.A, this.A);
+                        System.Array.Copy(line, 0, spectrum, row * this.Width, this.Width);
                     }
                     break;
                 // An unknown brand leaves the spectrum unwritten.
