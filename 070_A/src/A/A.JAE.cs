@@ -3,7 +3,7 @@ using ImageGear.Core;
 
 namespace A
 {
-	internal class JAE:IAE
+	internal class JAE:DisplacementEffect
 	{
 		private int mapWidth;
 
@@ -116,7 +116,7 @@ namespace A
 			{
 				y+=mapHeight;
 			}
-			TE=invert;
+			Initialized=invert;
 			for (index=0;index<columnLookup.Length;index++)
 			{
 				// Zoom stretches the tiling; with zoom 1 and offset 0, column i reads map column i
@@ -132,20 +132,20 @@ namespace A
 			scale/=(1<<map.BitsPerChannel);
 		}
 
-		public override ImGearDIB EH()
+		public override ImGearDIB ProcessPixels()
 		{
 			if (mapData==null)
 			{
-				return FB;
+				return Source;
 			}
-			if (FB is Annotations.Model.AlignedDib)
+			if (Source is Annotations.Model.AlignedDib)
 			{
-				return base.EH();
+				return base.ProcessPixels();
 			}
-			return base.FH();
+			return base.ProcessBilevel();
 		}
 
-		public override void DH(int row, int[] xCoords, int[] yCoords)
+		public override void GetSourceRow(int row, int[] xCoords, int[] yCoords)
 		{
 			// Neighbour rows and columns are clamped at the map edges, so edge gradients are
 			// one-sided differences rather than wrapping to the far side.
@@ -229,19 +229,19 @@ namespace A
 					}
 					break;
 				}
-				if (TE)
+				if (Initialized)
 				{
 					dx=-dx;
 					dy=-dy;
 				}
 				// When YE is set, displacements go through the VE/UE and XE/WE mappings instead of
 				// being applied directly.
-				if (YE)
+				if (Smooth)
 				{
-					double shift=VE.G(dx*level,x);
-					xCoords[x]=(int)UE.G(shift,0)+x;
-					shift=XE.G(dy*level,x);
-					yCoords[x]=(int)WE.G(shift,0)+row;
+					double shift=columnFilterX.Filter(dx*level,x);
+					xCoords[x]=(int)rowFilterX.Filter(shift,0)+x;
+					shift=columnFilterY.Filter(dy*level,x);
+					yCoords[x]=(int)rowFilterY.Filter(shift,0)+row;
 				}
 				else
 				{
@@ -256,9 +256,9 @@ namespace A
 			JAE jAE=new JAE(image,map,amount,zoom,offsetX,offsetY,factor,invert,rect);
 			if (image is Annotations.Model.AlignedDib)
 			{
-				return jAE.EH();
+				return jAE.ProcessPixels();
 			}
-			return jAE.FH();
+			return jAE.ProcessBilevel();
 		}
 	}
 }

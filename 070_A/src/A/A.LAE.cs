@@ -7,7 +7,7 @@ namespace A
 	/// Periodic wave warp: precomputed x and y offset tables are indexed by position modulo their
 	/// period, optionally along rotated axes.
 	/// </summary>
-	internal class LAE:IAE
+	internal class LAE:DisplacementEffect
 	{
 		private double sine;
 
@@ -63,8 +63,8 @@ namespace A
 			}
 			EF=new double[xPeriod];
 			FF=new double[yPeriod];
-			centerX=FB.Width/2;
-			centerY=FB.Height/2;
+			centerX=Source.Width/2;
+			centerY=Source.Height/2;
 			// The profiles are built from the raw lengths; KAE raises a count below 2 to 2, so at
 			// least period entries always exist for the phase index.
 			KAE xProfile=new KAE(xLength,xWave);
@@ -89,7 +89,7 @@ namespace A
 			}
 		}
 
-		public override void DH(int row, int[] xCoords, int[] yCoords)
+		public override void GetSourceRow(int row, int[] xCoords, int[] yCoords)
 		{
 			int i;
 			if (rotated)
@@ -112,12 +112,12 @@ namespace A
 					{
 						yIndex+=yPeriod;
 					}
-					if (YE)
+					if (Smooth)
 					{
-						double g=VE.G(EF[xIndex],i);
-						u+=UE.G(g,0);
-						g=XE.G(FF[yIndex],i);
-						v+=WE.G(g,0);
+						double g=columnFilterX.Filter(EF[xIndex],i);
+						u+=rowFilterX.Filter(g,0);
+						g=columnFilterY.Filter(FF[yIndex],i);
+						v+=rowFilterY.Filter(g,0);
 					}
 					else
 					{
@@ -141,12 +141,12 @@ namespace A
 				{
 					yIndex+=yPeriod;
 				}
-				if (YE)
+				if (Smooth)
 				{
-					double g=VE.G(EF[xIndex],i);
-					xCoords[i]=(int)UE.G(g,0)+i;
-					g=XE.G(FF[yIndex],i);
-					yCoords[i]=(int)WE.G(g,0)+row;
+					double g=columnFilterX.Filter(EF[xIndex],i);
+					xCoords[i]=(int)rowFilterX.Filter(g,0)+i;
+					g=columnFilterY.Filter(FF[yIndex],i);
+					yCoords[i]=(int)rowFilterY.Filter(g,0)+row;
 				}
 				else
 				{
@@ -162,9 +162,9 @@ namespace A
 			lAE.MJ(amplitude,xWave,yWave,xLength,xPhase,yLength,yPhase,angle);
 			if (image is Annotations.Model.AlignedDib)
 			{
-				return lAE.EH();
+				return lAE.ProcessPixels();
 			}
-			return lAE.FH();
+			return lAE.ProcessBilevel();
 		}
 	}
 }

@@ -2,7 +2,7 @@ using ImageGear.Core;
 
 namespace A
 {
-	internal class QAE:IAE
+	internal class QAE:DisplacementEffect
 	{
 		private GaussianNoise xJitter;
 
@@ -21,17 +21,17 @@ namespace A
 		/// Each call draws new random offsets, so output differs from run to run unless GaussianNoise is
 		/// seeded.
 		/// </summary>
-		public override void DH(int row, int[] xCoords, int[] yCoords)
+		public override void GetSourceRow(int row, int[] xCoords, int[] yCoords)
 		{
 			int i;
-			if (YE)
+			if (Smooth)
 			{
 				for (i=this.A;i<=E;i++)
 				{
-					double num=VE.G(xJitter.GetNoise(),i);
-					xCoords[i]=(int)((double)i+UE.G(num,0));
-					num=XE.G(yJitter.GetNoise(),i);
-					yCoords[i]=(int)((double)row+WE.G(num,0));
+					double num=columnFilterX.Filter(xJitter.GetNoise(),i);
+					xCoords[i]=(int)((double)i+rowFilterX.Filter(num,0));
+					num=columnFilterY.Filter(yJitter.GetNoise(),i);
+					yCoords[i]=(int)((double)row+rowFilterY.Filter(num,0));
 				}
 				return;
 			}
@@ -47,9 +47,9 @@ namespace A
 			QAE qAE=new QAE(image,xRange,yRange,amount,rect);
 			if (image is Annotations.Model.AlignedDib)
 			{
-				return qAE.EH();
+				return qAE.ProcessPixels();
 			}
-			return qAE.FH();
+			return qAE.ProcessBilevel();
 		}
 	}
 }

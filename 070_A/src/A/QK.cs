@@ -4,7 +4,7 @@ namespace A
 {
     /// <summary>
     /// Base of the filters that work on a rectangle of an image: the rectangle given, or the whole
-    /// image when none is given, limited to the image. A and B are its left and top, C and D its
+    /// image when none or an empty one is given, limited to the image. A and B are its left and top, C and D its
     /// width and height, E and F its last column and last row.
     /// </summary>
     internal class QK
@@ -22,7 +22,7 @@ namespace A
             int top = 0;
             int right = image.Width;
             int bottom = image.Height;
-            if (rect != null)
+            if (rect != null && !rect.IsEmpty())
             {
                 left = System.Math.Max(rect.Left, 0);
                 top = System.Math.Max(rect.Top, 0);

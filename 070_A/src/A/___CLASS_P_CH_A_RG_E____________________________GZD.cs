@@ -104,7 +104,7 @@ internal class MosaicProcessor: BZD
     protected double shadowFactor; // Shadow intensity factor
 
     // Random Number
-    private HAE random;
+    private SmoothingFilter random;
 
     public MosaicProcessor (Annotations.Model.AlignedDib dib, ImGearMosaicFillParams fillParams, ImGearMosaicCellParams cellParams, ImGearMosaicBorderParams borderParams, 
         ImGearMosaicShadowParams shadowParams, double seed, int firstChannel, int lastChannel, IImGearRectangle rect) : base( dib, fillParams, cellParams, borderParams, shadowParams, firstChannel, lastChannel, rect)
@@ -123,7 +123,7 @@ internal class MosaicProcessor: BZD
             fillColor[i] = GetChannelValue ( MD.Color, i, dib.Signed)*MD.Opacity;
         // The generator is seeded from the caller's seed, so the same seed gives the same
         // irregular borders.
-        random = new HAE (seed, 1);
+        random = new SmoothingFilter (seed, 1);
     }
 
     /// <summary>
@@ -240,7 +240,7 @@ internal class MosaicProcessor: BZD
 
         // Picks an integer in [-Irregularity, Irregularity] and doubles it before passing it to
         // the generator. An irregularity of 0 always yields offset input 0.
-        offset = random.G (2*PD.Next ( -OD.Irregularity, OD.Irregularity+1), 0);
+        offset = random.Filter (2*PD.Next ( -OD.Irregularity, OD.Irregularity+1), 0);
 
         return offset;
     }
