@@ -32,39 +32,39 @@ namespace A
 								lAE.MJ(amplitude,CreateRamp(width,invert),CreateRamp(height,invert),width,0,height,0,(ImGearRipplePattern.HorizontalShear.Equals(pattern)?0:45));
 								if (image is Annotations.Model.AlignedDib)
 								{
-									return lAE.EH();
+									return lAE.ProcessPixels();
 								}
-								return lAE.FH();
+								return lAE.ProcessBilevel();
 							}
 							return image;
 						}
 						JAE jAE=new JAE(image,CreateMosaicMap(width,height),amplitude,1f,0,0,factor,invert,rect);
 						if (image is Annotations.Model.AlignedDib)
 						{
-							return jAE.EH();
+							return jAE.ProcessPixels();
 						}
-						return jAE.FH();
+						return jAE.ProcessBilevel();
 					}
 					JAE jAE2=new JAE(image,CreateDiamondMap(width,height),amplitude,1f,0,0,factor,invert,rect);
 					if (image is Annotations.Model.AlignedDib)
 					{
-						return jAE2.EH();
+						return jAE2.ProcessPixels();
 					}
-					return jAE2.FH();
+					return jAE2.ProcessBilevel();
 				}
 				JAE jAE3=new JAE(image,CreateFrameMap(width,height),amplitude,1f,0,0,factor,invert,rect);
 				if (image is Annotations.Model.AlignedDib)
 				{
-					return jAE3.EH();
+					return jAE3.ProcessPixels();
 				}
-				return jAE3.FH();
+				return jAE3.ProcessBilevel();
 			}
 			JAE jAE4=new JAE(image,CreatePyramidMap(width,height),amplitude,1f,0,0,factor,invert,rect);
 			if (image is Annotations.Model.AlignedDib)
 			{
-				return jAE4.EH();
+				return jAE4.ProcessPixels();
 			}
-			return jAE4.FH();
+			return jAE4.ProcessBilevel();
 		}
 
 		/// <summary>

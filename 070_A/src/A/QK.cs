@@ -9,12 +9,12 @@ namespace A
     /// </summary>
     internal class QK
     {
-        protected int A;
-        protected int B;
-        protected int C;
-        protected int D;
-        protected int E;
-        protected int F;
+        internal int A;
+        internal int B;
+        internal int C;
+        internal int D;
+        internal int E;
+        internal int F;
 
         public QK(ImGearDIB image, IImGearRectangle rect)
         {

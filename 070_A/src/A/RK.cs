@@ -9,9 +9,9 @@ namespace A
     /// </summary>
     internal class RK : QK
     {
-        protected int I;
-        protected int J;
-        protected int K;
+        internal int I;
+        internal int J;
+        internal int K;
 
         public RK(ImGearDIB image, int firstChannel, int lastChannel, IImGearRectangle rect)
             : base(image, rect)

@@ -67,7 +67,7 @@ namespace ImageGear.Processing
             // as a duplicate of its bounding rectangle, which RestoreROI writes back afterwards.
             // Any other ROI is passed to the algorithm as its bounding rectangle. With no ROI, the
             // empty rectangle is passed.
-            ImGearRectangle rect = null;
+            ImGearRectangle rect = new ImGearRectangle(0, 0, 0, 0);
             ImGearRasterPage srcPage = page;
             if (page.ROI != null)
             {
@@ -764,7 +764,7 @@ namespace ImageGear.Processing
                 ImGearException.ThrowError(ErrorCannotApplyEffect);
             }
 
-            ImGearRectangle rect = null;
+            ImGearRectangle rect = new ImGearRectangle(0, 0, 0, 0);
             ImGearRasterPage srcPage = page;
             if (page.ROI != null)
             {
@@ -800,7 +800,7 @@ namespace ImageGear.Processing
                 ImGearException.ThrowError(ErrorCannotApplyEffect);
             }
 
-            ImGearRectangle rect = null;
+            ImGearRectangle rect = new ImGearRectangle(0, 0, 0, 0);
             ImGearRasterPage srcPage = page;
             if (page.ROI != null)
             {
@@ -834,7 +834,7 @@ namespace ImageGear.Processing
                 ImGearException.ThrowError(ErrorCannotApplyEffect);
             }
 
-            ImGearRectangle rect = null;
+            ImGearRectangle rect = new ImGearRectangle(0, 0, 0, 0);
             ImGearRasterPage srcPage = page;
             // When the ROI is a mask, the cell parameters are copied before changes, so the
             // caller's object keeps its values.
@@ -899,7 +899,7 @@ namespace ImageGear.Processing
                 ImGearException.ThrowError(ErrorCannotApplyEffect);
             }
 
-            ImGearRectangle rect = null;
+            ImGearRectangle rect = new ImGearRectangle(0, 0, 0, 0);
             ImGearRasterPage srcPage = page;
             if (page.ROI != null)
             {
@@ -939,7 +939,7 @@ namespace ImageGear.Processing
                 ImGearException.ThrowError(ErrorCannotApplyEffect);
             }
 
-            ImGearRectangle rect = null;
+            ImGearRectangle rect = new ImGearRectangle(0, 0, 0, 0);
             ImGearRasterPage srcPage = page;
             if (page.ROI != null)
             {
@@ -984,7 +984,7 @@ namespace ImageGear.Processing
                 ImGearException.ThrowError(ErrorCannotApplyEffect);
             }
 
-            ImGearRectangle rect = null;
+            ImGearRectangle rect = new ImGearRectangle(0, 0, 0, 0);
             ImGearRasterPage srcPage = page;
             if (page.ROI != null)
             {
@@ -1022,7 +1022,7 @@ namespace ImageGear.Processing
                 ImGearException.ThrowError(ErrorCannotApplyEffect);
             }
 
-            ImGearRectangle rect = null;
+            ImGearRectangle rect = new ImGearRectangle(0, 0, 0, 0);
             ImGearRasterPage srcPage = page;
             if (page.ROI != null)
             {
@@ -1055,7 +1055,7 @@ namespace ImageGear.Processing
         /// <include file="advdoc.xml" path='ImageGear/Effects/RadialWave/*'/>
         public static void RadialWave(ImGearRasterPage page, ImGearPoint center, float amplitude, float frequency, float phase, float attenuation, bool interpolate, ImGearPixel color)
         {
-            ImGearRectangle rect = null;
+            ImGearRectangle rect = new ImGearRectangle(0, 0, 0, 0);
             ImGearRasterPage srcPage = page;
             if (page.ROI != null)
             {
@@ -1088,7 +1088,7 @@ namespace ImageGear.Processing
         /// <include file="advdoc.xml" path='ImageGear/Effects/DirectionalWave/*'/>
         public static void DirectionalWave(ImGearRasterPage page, float angle, float amplitude, float frequency, float phase, float attenuation, bool interpolate, ImGearPixel color)
         {
-            ImGearRectangle rect = null;
+            ImGearRectangle rect = new ImGearRectangle(0, 0, 0, 0);
             ImGearRasterPage srcPage = page;
             if (page.ROI != null)
             {
@@ -1133,7 +1133,7 @@ namespace ImageGear.Processing
                 ImGearException.ThrowError(ErrorCannotApplyEdgeDetection);
             }
 
-            ImGearRectangle rect = null;
+            ImGearRectangle rect = new ImGearRectangle(0, 0, 0, 0);
             ImGearRasterPage srcPage = page;
             if (page.ROI != null)
             {
@@ -1177,7 +1177,7 @@ namespace ImageGear.Processing
                 ImGearException.ThrowError(ErrorCannotApplyEffect);
             }
 
-            ImGearRectangle rect = null;
+            ImGearRectangle rect = new ImGearRectangle(0, 0, 0, 0);
             ImGearRasterPage srcPage = page;
             if (page.ROI != null)
             {
@@ -1211,7 +1211,7 @@ namespace ImageGear.Processing
                 ImGearException.ThrowError(ErrorCannotApplyEffect);
             }
 
-            ImGearRectangle rect = null;
+            ImGearRectangle rect = new ImGearRectangle(0, 0, 0, 0);
             ImGearRasterPage srcPage = page;
             if (page.ROI != null)
             {
@@ -1257,7 +1257,7 @@ namespace ImageGear.Processing
                 ImGearException.ThrowError(ErrorCannotApplyEffect);
             }
 
-            ImGearRectangle rect = null;
+            ImGearRectangle rect = new ImGearRectangle(0, 0, 0, 0);
             ImGearRasterPage srcPage = page;
             if (page.ROI != null)
             {
@@ -1292,7 +1292,7 @@ namespace ImageGear.Processing
                 ImGearException.ThrowError(ErrorCannotApplyEffect);
             }
 
-            ImGearRectangle rect = null;
+            ImGearRectangle rect = new ImGearRectangle(0, 0, 0, 0);
             ImGearRasterPage srcPage = page;
             if (page.ROI != null)
             {
@@ -1326,7 +1326,7 @@ namespace ImageGear.Processing
                 ImGearException.ThrowError(ErrorCannotApplyEffect);
             }
 
-            ImGearRectangle rect = null;
+            ImGearRectangle rect = new ImGearRectangle(0, 0, 0, 0);
             ImGearRasterPage srcPage = page;
             if (page.ROI != null)
             {
@@ -1360,7 +1360,7 @@ namespace ImageGear.Processing
                 ImGearException.ThrowError(ErrorCannotApplyEffect);
             }
 
-            ImGearRectangle rect = null;
+            ImGearRectangle rect = new ImGearRectangle(0, 0, 0, 0);
             ImGearRasterPage srcPage = page;
             if (page.ROI != null)
             {
@@ -1395,7 +1395,7 @@ namespace ImageGear.Processing
                 ImGearException.ThrowError(ErrorCannotApplyEffect);
             }
 
-            ImGearRectangle rect = null;
+            ImGearRectangle rect = new ImGearRectangle(0, 0, 0, 0);
             ImGearRasterPage srcPage = page;
             if (page.ROI != null)
             {
@@ -1430,7 +1430,7 @@ namespace ImageGear.Processing
                 ImGearException.ThrowError(ErrorCannotApplyEffect);
             }
 
-            ImGearRectangle rect = null;
+            ImGearRectangle rect = new ImGearRectangle(0, 0, 0, 0);
             ImGearRasterPage srcPage = page;
             if (page.ROI != null)
             {
@@ -1479,7 +1479,7 @@ namespace ImageGear.Processing
             }
             /*end 1*/
 
-            ImGearRectangle rect = null;
+            ImGearRectangle rect = new ImGearRectangle(0, 0, 0, 0);
             ImGearRasterPage srcPage = page;
             if (page.ROI != null)
             {
@@ -1560,7 +1560,7 @@ namespace ImageGear.Processing
                 ImGearException.ThrowError(ErrorCannotApplyEffect);
             }
 
-            ImGearRectangle rect = null;
+            ImGearRectangle rect = new ImGearRectangle(0, 0, 0, 0);
             ImGearRasterPage srcPage = page;
             if (page.ROI != null)
             {
@@ -1653,7 +1653,7 @@ namespace ImageGear.Processing
                 ImGearException.ThrowError(ErrorCannotApplyEffect);
             }
 
-            ImGearRectangle rect = null;
+            ImGearRectangle rect = new ImGearRectangle(0, 0, 0, 0);
             ImGearRasterPage srcPage = page;
             if (page.ROI != null)
             {
@@ -1687,7 +1687,7 @@ namespace ImageGear.Processing
                 ImGearException.ThrowError(ErrorCannotApplyEffect);
             }
 
-            ImGearRectangle rect = null;
+            ImGearRectangle rect = new ImGearRectangle(0, 0, 0, 0);
             ImGearRasterPage srcPage = page;
             if (page.ROI != null)
             {
@@ -1727,7 +1727,7 @@ namespace ImageGear.Processing
                 ImGearException.ThrowError(ErrorCannotApplyEffect);
             }
 
-            ImGearRectangle rect = null;
+            ImGearRectangle rect = new ImGearRectangle(0, 0, 0, 0);
             ImGearRasterPage srcPage = page;
             if (page.ROI != null)
             {
@@ -1767,7 +1767,7 @@ namespace ImageGear.Processing
                 ImGearException.ThrowError(ErrorInvalidParameter);
             }
 
-            ImGearRectangle rect = null;
+            ImGearRectangle rect = new ImGearRectangle(0, 0, 0, 0);
             ImGearRasterPage srcPage = page;
             if (page.ROI != null)
             {
