@@ -236,7 +236,7 @@ namespace A
         }
     }
 
-    internal class CylinderEffect : PZD
+    internal class CylinderEffect : DisplacementFilter
     {
         protected bool isVertical;
 
@@ -244,42 +244,42 @@ namespace A
         {
             if (vertical)
             {
-                BE.Y = position;
+                m_Center.Y = position;
             }
             else
             {
-                BE.X = position;
+                m_Center.X = position;
             }
             isVertical = vertical;
-            // Depth is clamped to strictly inside (-CE, CE) so the square root below stays real
-            // and extent stays below CE.
-            if (depth >= CE)
+            // Depth is clamped to strictly inside (-m_Radius, m_Radius) so the square root below stays real
+            // and extent stays below m_Radius.
+            if (depth >= m_Radius)
             {
-                depth = CE - 1;
+                depth = m_Radius - 1;
             }
-            else if (depth <= -CE)
+            else if (depth <= -m_Radius)
             {
-                depth = -CE + 1;
+                depth = -m_Radius + 1;
             }
             int absDepth = ((depth < 0) ? (-depth) : depth);
-            // extent is the half-chord of a circle of radius CE at distance absDepth from its
-            // edge: sqrt(d*(2R-d)). With CE = 100 and depth 20 this is sqrt(20*180) = 60.
-            int extent = (int)System.Math.Sqrt((double)absDepth * (double)(2 * CE - absDepth) + 0.5);
+            // extent is the half-chord of a circle of radius m_Radius at distance absDepth from its
+            // edge: sqrt(d*(2R-d)). With m_Radius = 100 and depth 20 this is sqrt(20*180) = 60.
+            int extent = (int)System.Math.Sqrt((double)absDepth * (double)(2 * m_Radius - absDepth) + 0.5);
             if (extent > 0)
             {
-                double step = 1.0 / (double)CE;
-                double ratio = (double)extent / (double)CE;
-                EE = new double[extent];
+                double step = 1.0 / (double)m_Radius;
+                double ratio = (double)extent / (double)m_Radius;
+                m_Displacements = new double[extent];
                 if (depth > 0)
                 {
-                    EE[0] = 0.0;
-                    // For positive depth EE[i] is chosen so that EE[i]*i follows the circle
-                    // profile scaled to reach extent at the edge, with EE[0] = 0 as the centre.
+                    m_Displacements[0] = 0.0;
+                    // For positive depth m_Displacements[i] is chosen so that m_Displacements[i]*i follows the circle
+                    // profile scaled to reach extent at the edge, with m_Displacements[0] = 0 as the centre.
                     double scale = (double)extent / (1.0 - System.Math.Sqrt(1.0 - ratio * ratio));
                     int i = 1;
                     for (double t = step; i < extent; ++i, t += step)
                     {
-                        EE[i] = (1.0 - System.Math.Sqrt(1.0 - t * t)) * scale / (double)i;
+                        m_Displacements[i] = (1.0 - System.Math.Sqrt(1.0 - t * t)) * scale / (double)i;
                     }
                 }
                 else
@@ -288,20 +288,20 @@ namespace A
                     // outermost entry is near 1; unlike SphereEffect, the first entry is set to
                     // scale directly and the loop starts at t = step.
                     double scale = 1.0 / System.Math.Sqrt(1.0 - ratio * ratio);
-                    EE[0] = scale;
+                    m_Displacements[0] = scale;
                     int j = 1;
                     for (double t = step; j < extent; ++j, t += step)
                     {
-                        EE[j] = System.Math.Sqrt(1.0 - t * t) * scale;
+                        m_Displacements[j] = System.Math.Sqrt(1.0 - t * t) * scale;
                     }
                 }
             }
-            // From here on CE holds the effect extent, not the radius passed in; CH and the base
+            // From here on m_Radius holds the effect extent, not the radius passed in; CH and the base
             // class use this smaller value.
-            CE = extent;
+            m_Radius = extent;
         }
 
-        public override double AH(int x, int y)
+        public override double GetDistance(int x, int y)
         {
             // Only the distance across the cylinder axis matters; the other coordinate keeps its
             // position.
@@ -313,7 +313,7 @@ namespace A
             return distance;
         }
 
-        public override void BH(double factor, int x, int y, out double mappedX, out double mappedY)
+        public override void GetSourcePosition(double factor, int x, int y, out double mappedX, out double mappedY)
         {
             if (isVertical)
             {
@@ -328,21 +328,21 @@ namespace A
         }
 
         /// <summary>
-        /// Limits work to a band 2*CE-1 wide around the axis, spanning the whole image along it.
+        /// Limits work to a band 2*m_Radius-1 wide around the axis, spanning the whole image along it.
         /// </summary>
-        public override void CH(out int minX, out int maxX, out int minY, out int maxY)
+        public override void GetBounds(out int minX, out int maxX, out int minY, out int maxY)
         {
             if (isVertical)
             {
                 minX = 0;
                 maxX = C - 1;
-                minY = -CE + 1;
-                maxY = CE - 1;
+                minY = -m_Radius + 1;
+                maxY = m_Radius - 1;
             }
             else
             {
-                minX = -CE + 1;
-                maxX = CE - 1;
+                minX = -m_Radius + 1;
+                maxX = m_Radius - 1;
                 minY = 0;
                 maxY = D - 1;
             }
@@ -362,63 +362,63 @@ namespace A
         {
             Annotations.Model.AlignedDib lBB = (Annotations.Model.AlignedDib)dib;
             CylinderEffect effect = new CylinderEffect(lBB, position, radius, depth, vertical, interpolate, fill, startChannel, channelCount, region);
-            effect.RH();
+            effect.Apply();
             return lBB;
         }
     }
 
-    internal class SphereEffect : PZD
+    internal class SphereEffect : DisplacementFilter
     {
         public SphereEffect(Annotations.Model.AlignedDib dib, ImGearPoint center, int radius, int depth, bool interpolate, ImGearPixel fill, int startChannel, int channelCount, IImGearRectangle region) : base(dib, center, radius, interpolate, fill, startChannel, channelCount, region)
         {
-            if (depth >= CE)
+            if (depth >= m_Radius)
             {
-                depth = CE - 1;
+                depth = m_Radius - 1;
             }
-            else if (depth <= -CE)
+            else if (depth <= -m_Radius)
             {
-                depth = -CE + 1;
+                depth = -m_Radius + 1;
             }
             int absDepth = ((depth < 0) ? (-depth) : depth);
-            int extent = (int)System.Math.Sqrt((double)absDepth * (double)(2 * CE - absDepth) + 0.5);
+            int extent = (int)System.Math.Sqrt((double)absDepth * (double)(2 * m_Radius - absDepth) + 0.5);
             if (extent > 0)
             {
-                double step = 1.0 / (double)CE;
-                double ratio = (double)extent / (double)CE;
-                EE = new double[extent];
+                double step = 1.0 / (double)m_Radius;
+                double ratio = (double)extent / (double)m_Radius;
+                m_Displacements = new double[extent];
                 if (depth > 0)
                 {
-                    EE[0] = 0.0;
+                    m_Displacements[0] = 0.0;
                     double scale = (double)extent / (1.0 - System.Math.Sqrt(1.0 - ratio * ratio));
                     int i = 1;
                     for (double t = step; i < extent; ++i, t += step)
                     {
-                        EE[i] = (1.0 - System.Math.Sqrt(1.0 - t * t)) * scale / (double)i;
+                        m_Displacements[i] = (1.0 - System.Math.Sqrt(1.0 - t * t)) * scale / (double)i;
                     }
                 }
                 else
                 {
                     double scale = 1.0 / System.Math.Sqrt(1.0 - ratio * ratio);
-                    // Unlike the cylinder, the negative-depth table starts at t = 0, so EE[0] is
+                    // Unlike the cylinder, the negative-depth table starts at t = 0, so m_Displacements[0] is
                     // the full scale value.
                     int j = 0;
                     for (double t = 0.0; j < extent; ++j, t += step)
                     {
-                        EE[j] = System.Math.Sqrt(1.0 - t * t) * scale;
+                        m_Displacements[j] = System.Math.Sqrt(1.0 - t * t) * scale;
                     }
                 }
             }
-            CE = extent;
+            m_Radius = extent;
         }
 
-        public override double AH(int x, int y)
+        public override double GetDistance(int x, int y)
         {
             // Radial distance from the centre; x*x + y*y is int arithmetic and can overflow for
             // very large offsets.
             return System.Math.Sqrt(x * x + y * y);
         }
 
-        public override void BH(double factor, int x, int y, out double mappedX, out double mappedY)
+        public override void GetSourcePosition(double factor, int x, int y, out double mappedX, out double mappedY)
         {
             mappedY = y * factor;
             mappedX = x * factor;
@@ -435,12 +435,12 @@ namespace A
         {
             Annotations.Model.AlignedDib lBB = (Annotations.Model.AlignedDib)dib;
             SphereEffect effect = new SphereEffect(lBB, center, radius, depth, interpolate, fill, startChannel, channelCount, region);
-            effect.RH();
+            effect.Apply();
             return lBB;
         }
     }
 
-    internal class BulgeEffect : PZD
+    internal class BulgeEffect : DisplacementFilter
     {
         protected double radiusX, radiusY;
 
@@ -459,13 +459,13 @@ namespace A
             float strength = ((amount < 0) ? (0f - amount) : amount);
             // The table length is the larger radius; AH stretches the shorter axis so both radii
             // index the same table.
-            CE = ((radiusX > radiusY) ? ((int)radiusX) : ((int)radiusY));
-            if (CE > 0)
+            m_Radius = ((radiusX > radiusY) ? ((int)radiusX) : ((int)radiusY));
+            if (m_Radius > 0)
             {
-                double step = 1.0 / (double)CE;
-                EE = new double[CE];
-                double scaled = System.Math.Sqrt(strength) / (double)CE;
-                // curvature = 4*(sqrt(strength)/CE)^4. For strength 16 and CE 4 this is 4*1 = 4,
+                double step = 1.0 / (double)m_Radius;
+                m_Displacements = new double[m_Radius];
+                double scaled = System.Math.Sqrt(strength) / (double)m_Radius;
+                // curvature = 4*(sqrt(strength)/m_Radius)^4. For strength 16 and m_Radius 4 this is 4*1 = 4,
                 // and norm = 1/sqrt(5).
                 double curvature = 4.0 * scaled * scaled * scaled * scaled;
                 double norm = 1.0 / System.Math.Sqrt(1.0 + curvature);
@@ -475,26 +475,26 @@ namespace A
                 if (amount > 0f)
                 {
                     int i = 0;
-                    for (double t = 0.0; i < CE; ++i, t += step)
+                    for (double t = 0.0; i < m_Radius; ++i, t += step)
                     {
-                        EE[i] = norm * System.Math.Sqrt(1.0 + curvature * t * t);
+                        m_Displacements[i] = norm * System.Math.Sqrt(1.0 + curvature * t * t);
                     }
                 }
                 else
                 {
                     int j = 0;
-                    for (double t = step; j < CE; ++j, t += step)
+                    for (double t = step; j < m_Radius; ++j, t += step)
                     {
-                        EE[j] = 2.0 - norm * System.Math.Sqrt(1.0 + curvature * t * t);
+                        m_Displacements[j] = 2.0 - norm * System.Math.Sqrt(1.0 + curvature * t * t);
                     }
                 }
             }
         }
 
-        public override double AH(int x, int y)
+        public override double GetDistance(int x, int y)
         {
             // Scales the shorter axis up to the longer one so the ellipse becomes a circle of
-            // radius CE. A zero shorter radius divides by zero and gives infinity here.
+            // radius m_Radius. A zero shorter radius divides by zero and gives infinity here.
             if (radiusX > radiusY)
             {
                 double scaledY = (double)y * radiusX / radiusY;
@@ -504,13 +504,13 @@ namespace A
             return System.Math.Sqrt(scaledX * scaledX + y * y);
         }
 
-        public override void BH(double factor, int x, int y, out double mappedX, out double mappedY)
+        public override void GetSourcePosition(double factor, int x, int y, out double mappedX, out double mappedY)
         {
             mappedY = y * factor;
             mappedX = x * factor;
         }
 
-        public override void CH(out int minX, out int maxX, out int minY, out int maxY)
+        public override void GetBounds(out int minX, out int maxX, out int minY, out int maxY)
         {
             minX = (int)(-radiusX + 1.0);
             maxX = (int)(radiusX - 1.0);
@@ -529,7 +529,7 @@ namespace A
         {
             Annotations.Model.AlignedDib lBB = (Annotations.Model.AlignedDib)dib;
             BulgeEffect effect = new BulgeEffect(lBB, center, amount, horizontalRadius, verticalRadius, interpolate, fill, startChannel, channelCount, region);
-            effect.RH();
+            effect.Apply();
             return lBB;
         }
     }
