@@ -1,0 +1,13 @@
+namespace A {
+    /// <summary>
+    /// One ring of a lens flare: A its radius relative to the image diagonal, B the position along
+    /// the line through the centre, C its width relative to the diagonal, D its strength. Plain data,
+    /// no behaviour.
+    /// </summary>
+    internal struct TYD {
+        public double A;
+        public double B;
+        public double C;
+        public double D;
+    }
+}
