@@ -269,7 +269,7 @@ namespace ImageGear.FreqIP
 			// Calls to the convolution routine are serialised across threads.
 			lock (syncRoot)
 			{
-				DCE.A(page, matrix, matrixWidth, matrixHeight, normalizer, addResultToOriginalPixels);
+				ImageGear.Processing.Internal.ConvolutionFilter.Apply(page, matrix, matrixWidth, matrixHeight, normalizer, addResultToOriginalPixels);
 			}
 		}
 

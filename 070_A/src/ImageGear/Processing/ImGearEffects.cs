@@ -30,7 +30,7 @@ namespace ImageGear.Processing
         /// </summary>
         private static void VerifyRasterPage(ImGearRasterPage page)
         {
-            if (! ImageGear.Processing.ImGearEffects.Verifier.A(page))
+            if (! ImageGear.Processing.ImGearEffects.Verifier.IsPageFull(page))
             {
                 ImGearException.ThrowError(ErrorInvalidParameter, EDE.B(126));
             }
@@ -372,7 +372,7 @@ namespace ImageGear.Processing
 
             // The glow receives 1 - darkenBy, so darkenBy 0.3 passes 0.7 and darkenBy 0 passes 1.
             WYD glow = new WYD(page, lights, 1 - darkenBy);
-            glow.DoJobs();
+            glow.D();
 
             for (int i = 0; i < lights.Length; i++)
             {
@@ -409,7 +409,7 @@ namespace ImageGear.Processing
 
             WYD glow = new WYD(page, lights, 1 - darkenBy);
             // The glow is computed from the source page but rendered only into previewPage.
-            glow.PreviewSingleJob(previewPage);
+            glow.E(previewPage);
 
             for (int i = 0; i < lights.Length; i++)
             {

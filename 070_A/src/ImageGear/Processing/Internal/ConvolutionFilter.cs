@@ -17,7 +17,7 @@ namespace ImageGear.Processing.Internal {
     /// unsigned range of the channel.
     /// </summary>
     internal static void Apply(ImGearRasterPage page, int[] kernel, int kernelWidth, int kernelHeight, double factor, bool addSource) {
-      GenericImage image = page.DIB as GenericImage;
+      Annotations.Model.AlignedDib image = page.DIB as Annotations.Model.AlignedDib;
       int width = image.Width;
       int height = image.Height;
       int channelCount = image.ChannelCount;
@@ -237,8 +237,8 @@ namespace ImageGear.Processing.Internal {
       }
       // The forward transforms use UNITY scaling and the inverse uses N scaling, so the round trip
       // returns the convolution at the original amplitude.
-      FFTProcessor.Transform2D(dataReal, dataImaginary, dataReal, dataImaginary, FFTDirection.Forward, ImGearFFTScalingMethods.UNITY, false, dimensions[0], dimensions[1]);
-      FFTProcessor.Transform2D(kernelReal, kernelImaginary, kernelReal, kernelImaginary, FFTDirection.Forward, ImGearFFTScalingMethods.UNITY, false, dimensions[0], dimensions[1]);
+      A.FourierTransform.Transform(dataReal, dataImaginary, dataReal, dataImaginary, A.TransformDirection.Forward, ImGearFFTScalingMethods.UNITY, false, dimensions[0], dimensions[1]);
+      A.FourierTransform.Transform(kernelReal, kernelImaginary, kernelReal, kernelImaginary, A.TransformDirection.Forward, ImGearFFTScalingMethods.UNITY, false, dimensions[0], dimensions[1]);
       for (int y = 0; y < paddedHeight; y++) {
         for (int x = 0; x < paddedWidth; x++) {
           index = paddedWidth * y + x;
@@ -249,7 +249,7 @@ namespace ImageGear.Processing.Internal {
           dataReal[index] = real;
         }
       }
-      FFTProcessor.Transform2D(dataReal, dataImaginary, dataReal, dataImaginary, FFTDirection.Inverse, ImGearFFTScalingMethods.N, false, dimensions[0], dimensions[1]);
+      A.FourierTransform.Transform(dataReal, dataImaginary, dataReal, dataImaginary, A.TransformDirection.Inverse, ImGearFFTScalingMethods.N, false, dimensions[0], dimensions[1]);
       index = 0;
       // This skips (k-1)/2 rows and columns, which centres the kernel on each pixel. With a 3x3
       // kernel it reads padded rows and columns 1 through size.
