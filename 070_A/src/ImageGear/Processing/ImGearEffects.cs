@@ -753,7 +753,7 @@ namespace ImageGear.Processing
             }
 
             // The detected area replaces any ROI already set on the page.
-            page.ROI = (ImGearROI)XXD.B(page.DIB, point, checker);
+            page.ROI = (ImGearROI)RegionFinder.FindRegion(page.DIB, point, checker);
         }
 
         /// <include file="advdoc.xml" path='ImageGear/Effects/ProcessArea/*'/>
@@ -923,7 +923,7 @@ namespace ImageGear.Processing
                 }
             }
 
-            srcPage.RunningCommand = RZD.A(srcPage.DIB, center, radius, strength, interpolate, color, 0, -1, rect);
+            srcPage.RunningCommand = PinchEffect.Apply(srcPage.DIB, center, radius, strength, interpolate, color, 0, -1, rect);
 
             if (srcPage != page)
             {
@@ -968,7 +968,7 @@ namespace ImageGear.Processing
                 }
             }
 
-            srcPage.RunningCommand = ZZD.A(srcPage.DIB, distance, radius, height, horizontal, interpolate, color, 0, -1, rect);
+            srcPage.RunningCommand = Cylinder.Apply(srcPage.DIB, distance, radius, height, horizontal, interpolate, color, 0, -1, rect);
 
             if (srcPage != page)
             {
@@ -1006,7 +1006,7 @@ namespace ImageGear.Processing
                 }
             }
 
-            srcPage.RunningCommand = BAE.A(srcPage.DIB, center, radius, height, interpolate, color, 0, -1, rect);
+            srcPage.RunningCommand = Sphere.Apply(srcPage.DIB, center, radius, height, interpolate, color, 0, -1, rect);
 
             if (srcPage != page)
             {
@@ -1044,7 +1044,7 @@ namespace ImageGear.Processing
                 }
             }
 
-            srcPage.RunningCommand = DAE.A(srcPage.DIB, center, strength, radiusX, radiusY, interpolate, color, 0, -1, rect);
+            srcPage.RunningCommand = Bulge.Apply(srcPage.DIB, center, strength, radiusX, radiusY, interpolate, color, 0, -1, rect);
 
             if (srcPage != page)
             {
@@ -1077,7 +1077,7 @@ namespace ImageGear.Processing
                 }
             }
 
-            srcPage.RunningCommand = TZD.A(srcPage.DIB, center, amplitude, frequency, phase, attenuation, interpolate, color, 0, -1, rect);
+            srcPage.RunningCommand = RippleEffect.Apply(srcPage.DIB, center, amplitude, frequency, phase, attenuation, interpolate, color, 0, -1, rect);
 
             if (srcPage != page)
             {
@@ -1106,7 +1106,7 @@ namespace ImageGear.Processing
                 }
             }
 
-            srcPage.RunningCommand = VZD.A(srcPage.DIB, angle, amplitude, frequency, phase, attenuation, interpolate, color, 0, -1, rect);
+            srcPage.RunningCommand = WaveEffect.Apply(srcPage.DIB, angle, amplitude, frequency, phase, attenuation, interpolate, color, 0, -1, rect);
 
             if (srcPage != page)
             {
@@ -1229,7 +1229,7 @@ namespace ImageGear.Processing
                 }
             }
 
-            srcPage.RunningCommand = XZD.A(srcPage.DIB, point0, point1, point2, point3, color, 0, -1, rect);
+            srcPage.RunningCommand = QuadWarp.Apply(srcPage.DIB, point0, point1, point2, point3, color, 0, -1, rect);
 
             if (srcPage != page)
             {
@@ -1545,7 +1545,7 @@ namespace ImageGear.Processing
                 }
             }
             // The point fill works on the page's DIB with no rectangle argument.
-            page.RunningCommand = GAE.J(page.DIB, pointSize, pointType, smoothness, color);
+            page.RunningCommand = BrushPainter.Apply(page.DIB, pointSize, pointType, smoothness, color);
             if (srcPage != page)
             {
                 page.RestoreROI(srcPage);
