@@ -522,7 +522,7 @@ internal class MosaicProcessor8: MosaicProcessor
     {
         // Unlike FillRow, this offset does not add this.A*I, so it starts at the row's first
         // pixel.
-        int offset = FB.AB ( row );
+        int offset = FB.GetRowOffset ( row );
         byte[] back = (byte[]) backRow;
         byte[] front = (byte[]) frontRow;
         int rowLength = C*I;
@@ -596,7 +596,7 @@ internal class MosaicProcessor8: MosaicProcessor
 
     protected override void FillRow ( int row )
     {
-        int offset = FB.AB ( row ) + this.A*I;
+        int offset = FB.GetRowOffset ( row ) + this.A*I;
         int maskIndex = row*C;
         for ( int x=0; x<C; x++, offset+=I )
         {
@@ -623,7 +623,7 @@ internal class MosaicProcessor16: MosaicProcessor
 
     protected override void ApplyShadowRow ( int row, Array backRow, Array frontRow, int frontOffset, int backOffset )
     {
-        int offset = FB.AB ( row );
+        int offset = FB.GetRowOffset ( row );
         short[] back = (short[]) backRow;
         short[] front = (short[]) frontRow;
         int rowLength = C*I;
@@ -693,7 +693,7 @@ internal class MosaicProcessor16: MosaicProcessor
 
     protected override void FillRow ( int row )
     {
-        int offset = FB.AB ( row ) + this.A*I;
+        int offset = FB.GetRowOffset ( row ) + this.A*I;
         int maskIndex = row*C;
         bool signed = FB.Signed;
         for ( int x=0; x<C; x++, offset+=I )
@@ -734,7 +734,7 @@ internal class MosaicProcessor32: MosaicProcessor
 
     protected override void ApplyShadowRow ( int row, Array backRow, Array frontRow, int frontOffset, int backOffset )
     {
-        int offset = FB.AB ( row );
+        int offset = FB.GetRowOffset ( row );
         int[] back = (int[]) backRow;
         int[] front = (int[]) frontRow;
         int rowLength = C*I;
@@ -777,7 +777,7 @@ internal class MosaicProcessor32: MosaicProcessor
 
     protected override void FillRow ( int row )
     {
-        int offset = FB.AB ( row ) + this.A*I;
+        int offset = FB.GetRowOffset ( row ) + this.A*I;
         int maskIndex = row*C;
         for ( int x=0; x<C; x++, offset+=I )
         {
