@@ -509,7 +509,7 @@ namespace ImageGear.Processing
             // allowance. The pixel allowance is the same for all three channels.
             double[] allowBrightnessChange = new double[] { mixingSettings.AllowBrightnessChange, mixingSettings.AllowColorChange, mixingSettings.AllowColorChange };
             double[] allowPixelsChange = new double[] { mixingSettings.AllowPixelsChange, mixingSettings.AllowPixelsChange, mixingSettings.AllowPixelsChange };
-            return matchingMatrix.PicturizeImages(distributionSettings.MaxRepeatCount, allowBrightnessChange, allowPixelsChange);
+            return matchingMatrix.MakeResultingImage(distributionSettings.MaxRepeatCount, allowBrightnessChange, allowPixelsChange);
         }
 
         /// <include file="advdoc.xml" path='ImageGear/Effects/ToyCamera/*' />
