@@ -568,11 +568,11 @@ namespace A
 				// Go thru each group
                 foreach (ImGearARTGroup group in oArtPage.Groups)
                 {
-                    foreach (OB arto in group.E)
+                    foreach (ImageGear.ART.Internal.ImGearARTGroupMember arto in group.list)
                     {
-                        if (ImGearARTMark.GD(arto.B))
+                        if (ImGearARTMark.SerializedByFieldValues(arto.Mark))
                         {
-                            or = ConvertToOiMarkObj(arto.B);
+                            or = ConvertToOiMarkObj(arto.Mark);
 
                             // In legacy-compatible output, marks of newer types are left out,
                             // matching the reader that stops at them.
@@ -606,7 +606,7 @@ namespace A
                                 // on the mark.
                                 MC.PB(pFile, or);
 
-                                ZB oZ = new ZB(arto.D);
+                                ZB oZ = new ZB(arto.ID);
                                 or.GB(DE.B(3980), oZ);
                                 BC oP = new BC(group.Name);
                                 or.GB(DE.B(3963), oP);
@@ -660,7 +660,7 @@ namespace A
             or.F = annoMarkObj.Bounds.Bottom;
 
             //Interface to virtual function
-            annoMarkObj.AC(or);
+            annoMarkObj.WriteToXml(or);
             return or;
         }
 
@@ -793,8 +793,8 @@ namespace A
             }
             if (artmark != null)
             {
-                OB arto = new OB(artmark, ImGearARTCoordinatesType.IMAGE_COORD, annoDataObjInfoBlock.IB());
-                oArtPage.TB(arto, annoDataObjInfoBlock.HB());
+                ImageGear.ART.Internal.ImGearARTGroupMember arto = new ImageGear.ART.Internal.ImGearARTGroupMember(artmark, ImGearARTCoordinatesType.IMAGE_COORD, annoDataObjInfoBlock.IB());
+                oArtPage.AddMark(arto, annoDataObjInfoBlock.HB());
             }
 
             return index;

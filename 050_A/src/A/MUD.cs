@@ -74,9 +74,9 @@ namespace A
             {
                 foreach (QSD wordGroup in line.Groups)
                 {
-                    foreach (OSD word in VUD.F(wordGroup))
+                    foreach (CharacterBox word in VUD.F(wordGroup))
                     {
-                        sb.Append(VUD.B(word.U));
+                        sb.Append(VUD.B(word.RtUtf8));
                     }
                     sb.AppendLine();
                 }
@@ -88,14 +88,14 @@ namespace A
         }
         private void AppendPageLetters(List<ImGearOCRLetter> result, TSD page, UInt16 zoneIndex)
         {
-		    OSD lastSymbol=null;
+		    CharacterBox lastSymbol=null;
                     foreach (QSD wordGroup in VUD.D(page))
                     {
                         foreach (PSD textLine in wordGroup.I)
                         {
                             ImGearOCRFontFlags flags = VUD.H(textLine);
                             lastSymbol = null;
-                            foreach (OSD symbol in textLine.Y)
+                            foreach (CharacterBox symbol in textLine.Y)
                             {
                                 lastSymbol = symbol;
                                 ImGearOCRLetter pNewLetter = ImGearOCRLetter.J(symbol, textLine);
@@ -184,9 +184,9 @@ namespace A
         }
         private ImGearRasterPage GetEffectiveImage()
         {
-            ImGearRasterPage imageToOCR = this.image.H();
+            ImGearRasterPage imageToOCR = this.image.ExportTransformedOriginal();
             // The page is converted to gray before being written to the PDF; the conversion works
-            // on the page returned by image.H().
+            // on the page returned by image.ExportTransformedOriginal().
             if (imageToOCR.DIB.ColorSpace.Value != GrayColorSpace)
             {
                 ImageGear.Processing.ImGearRasterProcessing.ConvertColorSpace(imageToOCR, new ImGearColorSpace(GrayColorSpace));
@@ -212,7 +212,7 @@ namespace A
             if (Engine == null) throw new System.ObjectDisposedException(GetType().FullName);
             if (!ITD.B(ImGearOCRLicenseFeature.Ocr)) ImGearException.ThrowError(LicenseErrorCode, BVD.B(19654));
             // fonts
-            ImGearPDEFontCreateFlags flags = QUD.ZB(options);
+            ImGearPDEFontCreateFlags flags = OcrPdfHelper.GetFontCreateFlags(options);
             ImGearRasterPage imageToOCR = this.GetEffectiveImage();
 
  
@@ -244,7 +244,7 @@ namespace A
                 ImGearRectangle rect = VUD.G(textLine.Y);
 
                 StringBuilder sb = new StringBuilder();
-                foreach (OSD word in textLine.Y) sb.Append(VUD.B(word.U));
+                foreach (CharacterBox word in textLine.Y) sb.Append(VUD.B(word.RtUtf8));
                 string text = sb.ToString();
                 if (!string.IsNullOrEmpty(text))
                 {
@@ -375,18 +375,18 @@ namespace A
                     {
                         foreach (QSD wordGroup in paragraph.I)
                             foreach (PSD textLine in wordGroup.I)
-                                foreach (OSD word in textLine.Y)
+                                foreach (CharacterBox word in textLine.Y)
                                 {
-                                    // Only words with S set and all four of the R flags W, CB, T
-                                    // and Z set add their box to the union.
-                                    if(word.S==false) continue;
-                                    if(!(word.R.W && (word.R.CB && word.R.T &&  word.R.Z))) continue;
+                                    // Only words with a box that has all four of its edges set
+                                    // add their box to the union.
+                                    if(word.HasCBBox==false) continue;
+                                    if(!(word.CBBox.HasLty && (word.CBBox.HasRby && word.CBBox.HasLtx &&  word.CBBox.HasRbx))) continue;
 
                                     ImGearRectangle letterRect = new ImGearRectangle();
-                                    letterRect.Top = word.R.V;
-                                    letterRect.Bottom = word.R.BB;
-                                    letterRect.Left = word.R.S;
-                                    letterRect.Right = word.R.Y;
+                                    letterRect.Top = word.CBBox.Lty;
+                                    letterRect.Bottom = word.CBBox.Rby;
+                                    letterRect.Left = word.CBBox.Ltx;
+                                    letterRect.Right = word.CBBox.Rbx;
                                     if (start)
                                     {
                                         union.CopyFrom(letterRect);
@@ -432,7 +432,7 @@ namespace A
             {
                 // no zones: use whole image with default filters
                 zones = new ImGearOCRZone[] { new ImGearOCRZone(new ImGearRectangle(this.image.Width, this.image.Height)) 
-                                            { Filter = Parent.Settings.A, FilterPlus=Parent.Settings.B }
+                                            { Filter = Parent.Settings.Filter, FilterPlus=Parent.Settings.PlusFilter }
                 };
             
             }
@@ -447,8 +447,8 @@ namespace A
 
             foreach (ImGearOCRZone zone in zones)
             {
-                ImageGear.OCR.ImGearOCRFilterName filter = zone.Filter;
-                ImageGear.OCR.ImGearOCRFilterName filterPlus = zone.FilterPlus;
+                ImageGear.OCR.ImGearOCRFilter filter = zone.Filter;
+                string filterPlus = zone.FilterPlus;
                 DTD op = new DTD();                
                 op.Zone = zone;
                 op.AutoOrient = Parent.Preprocessing.OrientationMode == ImageGear.OCR.ImGearOCROrientationMode.AUTO;
@@ -461,7 +461,7 @@ namespace A
                 // post-filtering replaces the stored page.
                 if (Engine.Settings.PostFilteringEnabled)
                 {
-                    rPage = KTD.A(filter, filterPlus, new List<string>(), result);
+                    rPage = KTD.Filter(filter, filterPlus, new List<string>(), result);
                 }
                 else
                 {

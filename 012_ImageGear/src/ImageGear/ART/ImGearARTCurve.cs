@@ -40,7 +40,7 @@ namespace ImageGear.ART
 		/// The field initialiser runs before any constructor body. The internal XML constructor
 		/// then replaces this default object with the given one.
 		/// </summary>
-		private ImGearARTCurveXML _artCurveXML = ImGearARTXMLUtils.CreateCurve();
+		private ImGearARTCurveXML _artCurveXML = A.F.CreateXMLcurve();
 
 		/// <include file='event_summary.xml' path='Events/Event[@name="PointAdded"]/EventSummary/para[@id="main"]'/>
 		public event ImGearARTMarkPointEventHandler PointAdded;
@@ -174,7 +174,7 @@ namespace ImageGear.ART
 		{
 			CheckAccessRights(ImGearARTAccessRights.View);
 
-			return ImGearARTXMLUtils.FromXML(_artCurveXML.Points[index]);
+			return A.F.CreatePoint(_artCurveXML.Points[index]);
 		}
 
 		/// <include file='method_summary.xml' path='Methods/Method[@name="SetPoint"]/MethodSummary/para[@id="main"]'/>
@@ -183,10 +183,10 @@ namespace ImageGear.ART
 			CheckAccessRights(ImGearARTAccessRights.Resize);
 
 			ImGearPoint oldValue = GetPoint(index);
-			_artCurveXML.Points[index] = ImGearARTXMLUtils.ToXML(point);
+			_artCurveXML.Points[index] = A.F.CreateXMLpoint(point);
 
 
-			OnPointChanged(new ImGearARTMarkPointChangedEventArgs(index, oldValue, point, this));
+			OnPointChanged(new ImGearARTPointEventArgs(index, oldValue, point, this));
 		}
 
 		/// <include file='property_summary.xml' path='Properties/Property[@name="Points"]/PropertySummary/para[@id="main"]'/>
@@ -201,7 +201,7 @@ namespace ImageGear.ART
 
 				for (int index = 0 ; index < points.GetLength(0) ; index++)
 				{
-					points[index] = ImGearARTXMLUtils.FromXML(_artCurveXML.Points[index].X, _artCurveXML.Points[index].Y);
+					points[index] = A.F.CreatePoint(_artCurveXML.Points[index].X, _artCurveXML.Points[index].Y);
 				}
 
 				return points;
@@ -221,7 +221,7 @@ namespace ImageGear.ART
 			// slot. That is why the new point goes at NumberOfPoints - 1.
 			Array.Resize(ref _artCurveXML.Points, NumberOfPoints + 1);
 
-			_artCurveXML.Points[NumberOfPoints - 1] = ImGearARTXMLUtils.ToXML(point);
+			_artCurveXML.Points[NumberOfPoints - 1] = A.F.CreateXMLpoint(point);
 
 			OnPointAdded(new ImGearARTMarkPointEventArgs(point, this));
 		}
@@ -260,7 +260,7 @@ namespace ImageGear.ART
 			// can report them. This must stay ahead of the assignment below.
 			ImGearPoint[] removedPoints = new ImGearPoint[count];
 			for (int i = 0; i < count; i++)
-				removedPoints[i] = ImGearARTXMLUtils.FromXML(_artCurveXML.Points[i + index]);
+				removedPoints[i] = A.F.CreatePoint(_artCurveXML.Points[i + index]);
 
 			_artCurveXML.Points = newPoints;
 
@@ -285,14 +285,14 @@ namespace ImageGear.ART
 			{
 				CheckAccessRights(ImGearARTAccessRights.View);
 				
-				return ImGearARTXMLUtils.FromXML(_artCurveXML.Line.Color);
+				return A.F.CreateColor(_artCurveXML.Line.Color);
 			}
 
 			set
 			{
                 CheckAccessRights(ImGearARTAccessRights.Edit);
 
-                ImGearARTXMLrgb newValue = ImGearARTXMLUtils.ToXML(value);
+                ImGearARTXMLrgb newValue = A.F.CreateXMLrgb(value);
 
                 // The comparison is between XML colour objects, so whether equal colours count as
                 // a change depends on that type's equality.
@@ -450,16 +450,16 @@ namespace ImageGear.ART
 		/// <para> This constructor is designed for internal use, when ImageGear .NET reads an ART file. </para> 
 		/// </remarks>
 		/// <include file='method_summary.xml' path='Methods/Method[@name="IImGearARTMark.Create(Object obj, ImGearARTPage page, ImGearRectangle pageBounds)"]/OverloadSummary/para[@id="main"]'/>
-		internal ImGearARTCurve(ImGearARTMarkArgs args) : base(ImGearARTMarkType.CURVE)
+		internal ImGearARTCurve(ImGearARTMarkInfo args) : base(ImGearARTMarkType.CURVE)
 		{
 			// Mark
-			_artCurveXML.Bounds = ImGearARTXMLUtils.ToXML(args.PageBounds);
+			_artCurveXML.Bounds = A.F.CreateXMLpoint(args.PageBounds);
 
 			// Two default points are placed first, so the mark is drawable and has valid bounds
 			// even when args carries no point tag. A points tag replaces this array entirely.
 			_artCurveXML.Points = new ImGearARTXMLpoint[2];
-			_artCurveXML.Points[0] = ImGearARTXMLUtils.CreatePoint();
-			_artCurveXML.Points[1] = ImGearARTXMLUtils.CreatePoint();
+			_artCurveXML.Points[0] = A.F.CreateXMLpoint();
+			_artCurveXML.Points[1] = A.F.CreateXMLpoint();
 
 			// Curve
 			Color = args.Color;
@@ -514,13 +514,13 @@ namespace ImageGear.ART
 
 			for (int index = 0; index < points.GetLength(0); index++)
 			{
-				_artCurveXML.Points[index] = ImGearARTXMLUtils.ToXML(points[index]);
+				_artCurveXML.Points[index] = A.F.CreateXMLpoint(points[index]);
 
 				boundsPage.Join(points[index]);
 			}
 
 
-			_artCurveXML.Bounds = ImGearARTXMLUtils.ToXML(boundsPage);
+			_artCurveXML.Bounds = A.F.CreateXMLRect(boundsPage);
 			
 			Color = color;
 		}
@@ -544,12 +544,12 @@ namespace ImageGear.ART
 
 			for (int index = 0; index < points.GetLength(0); index++)
 			{
-				_artCurveXML.Points[index] = ImGearARTXMLUtils.ToXML(points[index]);
+				_artCurveXML.Points[index] = A.F.CreateXMLpoint(points[index]);
 
 				boundsPage.Join(points[index]);
 			}
 
-			_artCurveXML.Bounds = ImGearARTXMLUtils.ToXML(boundsPage);
+			_artCurveXML.Bounds = A.F.CreateXMLRect(boundsPage);
 
 			Color = color;
 
@@ -562,9 +562,9 @@ namespace ImageGear.ART
 			Opacity = opacity;
 		}
 
-		internal override void _ToArgs(ImGearARTMarkArgs args)
+		internal override void WriteToXml(ImGearARTMarkInfo args)
 		{
-			args.PageBounds = ImGearARTXMLUtils.FromXML(_artCurveXML.Bounds);
+			args.PageBounds = A.F.CreateRect(_artCurveXML.Bounds);
 			args.Color = new ImGearRGBQuad(Color);
 			args.Width = Width;
 			args.Style = (int)Style;
@@ -593,12 +593,12 @@ namespace ImageGear.ART
 			return _artCurveXML;
 		}
 
-		internal override Object _ToXMLObject()
+		internal override Object GetState()
 		{
 			return _ToXML();
 		}
 
-		internal override void _OnDraw(ImGearARTDrawArgs args, System.Drawing.Graphics graphicsCtx)
+		internal override void Draw(A.MB args, System.Drawing.Graphics graphicsCtx)
 		{
 			// A zero width or no colour draws nothing. This also avoids building a pen that GDI+
 			// would give a one-pixel width.
@@ -606,16 +606,16 @@ namespace ImageGear.ART
 			{
 				// Width is kept in device units, while the pen is used on a design-space context,
 				// so it is converted first.
-				float designWidth = args._coords.DeviceToDesign(Width);
+				float designWidth = args.Context.DeviceToDesign(Width);
 				// The pen is not disposed here, so each draw leaves its release to the finalizer.
-				System.Drawing.Pen pen = new System.Drawing.Pen(args._GetColor(Opacity, (int)Color.Red, (int)Color.Green, (int)Color.Blue), designWidth);
-                ImGearARTBorder.SetPenStyle(pen, Style);
+				System.Drawing.Pen pen = new System.Drawing.Pen(args.CreateColor(Opacity, (int)Color.Red, (int)Color.Green, (int)Color.Blue), designWidth);
+                ImGearARTBorder.DASHSTYLE(pen, Style);
 
 				System.Drawing.Point[] points = new System.Drawing.Point[_artCurveXML.Points.Length];
 				for (int i = 0; i < _artCurveXML.Points.Length; i++)
 				{
-					ImGearPoint point = ImGearARTXMLUtils.FromXML(_artCurveXML.Points[i].X, _artCurveXML.Points[i].Y);
-					points[i] = args._coords.DesignToScreenPoint(point);
+					ImGearPoint point = A.F.CreatePoint(_artCurveXML.Points[i].X, _artCurveXML.Points[i].Y);
+					points[i] = args.Context.DesignToScreenPoint(point);
 				}
                 // Cap styles other than Flat and Round leave the pen's caps as SetPenStyle left
                 // them.
@@ -639,20 +639,20 @@ namespace ImageGear.ART
 			}
 		}
 
-		internal override void _OnCallBack(ImGearARTMarkCallback callback, ImGearARTImagePage imagePage, ImGearARTWindow window)
+		internal override void Draw(A.IMarkRenderer callback, A.K imagePage, A.G window)
 		{
 			if (callback != null)
 			{
-				callback.Execute(this, imagePage, window);
+				callback.Draw(this, imagePage, window);
 			}
 		}
 
-		internal override ImGearARTMarkHitTest _OnHitTest(ImGearDoublePoint hitPagePointCtx, ImGearARTImagePage imagePage, ImGearARTWindow window, bool fuzzy)
+		internal override ImGearARTMarkHitTest HitTest(ImGearDoublePoint hitPagePointCtx, A.K imagePage, A.G window, bool fuzzy)
         {
             // With no renderer registered, a curve is never hit.
-            if (ImGearARTPage._render != null)
+            if (ImGearARTPage.MarkRenderer != null)
             {
-                return ImGearARTPage._render.Curve(this, hitPagePointCtx, imagePage, window, fuzzy);
+                return ImGearARTPage.MarkRenderer.HitTest(this, hitPagePointCtx, imagePage, window, fuzzy);
             }
             else
             {
@@ -661,7 +661,7 @@ namespace ImageGear.ART
 		}
 
 
-		internal override void _SetMarkType(ImGearARTMarkType type)
+		internal override void VersionInitialize(ImGearARTMarkType type)
 		{
 			_artCurveXML.Mark.Type = (int)type;
 		}
@@ -701,8 +701,8 @@ namespace ImageGear.ART
 			// as it was. _OnMarkToXML recomputes the bounds before saving.
 			for (int index = 0 ; index < _artCurveXML.Points.Length ; index++)
 			{
-				ImGearPoint newPoint = ImGearARTMark._GetRotatedPoint(center, ImGearARTXMLUtils.FromXML(_artCurveXML.Points[index]), rotationAngle);
-				_artCurveXML.Points[index] = ImGearARTXMLUtils.ToXML(newPoint);
+				ImGearPoint newPoint = ImGearARTMark.RotatePointCounterClockwise(center, A.F.CreatePoint(_artCurveXML.Points[index]), rotationAngle);
+				_artCurveXML.Points[index] = A.F.CreateXMLpoint(newPoint);
 			}
 
 			OnPropertyChanged(PropertyNames.Points);
@@ -714,8 +714,8 @@ namespace ImageGear.ART
 		{
 			for (int index = 0 ; index < _artCurveXML.Points.Length ; index++)
 			{
-				ImGearPoint newPoint = ImGearARTMark._GetFlippedPoint(center, ImGearARTXMLUtils.FromXML(_artCurveXML.Points[index]), flipMode);
-				_artCurveXML.Points[index] = ImGearARTXMLUtils.ToXML(newPoint);
+				ImGearPoint newPoint = ImGearARTMark.FlipPoint(center, A.F.CreatePoint(_artCurveXML.Points[index]), flipMode);
+				_artCurveXML.Points[index] = A.F.CreateXMLpoint(newPoint);
 			}
 
 			OnPropertyChanged(PropertyNames.Points);
@@ -735,7 +735,7 @@ namespace ImageGear.ART
 			for (int index = 0; index < _artCurveXML.Points.Length; index++)
 			{
 				ImGearPoint newPoint = _GetScaledPoint(
-					ImGearARTXMLUtils.FromXML(_artCurveXML.Points[index]),
+					A.F.CreatePoint(_artCurveXML.Points[index]),
 					scaleX,
 					scaleY);
 				SetPoint(index, newPoint);
@@ -743,7 +743,7 @@ namespace ImageGear.ART
 
 			//make sure mark width is not less than 1
 			if (_artCurveXML.Line != null)
-				Width = ImGearARTMark._GetScaledSize(_artCurveXML.Line.Width, scaleX, scaleY);
+				Width = ImGearARTMark.EnlargeLine(_artCurveXML.Line.Width, scaleX, scaleY);
 
 			if (isHandlersProceed)
 				_ResumeHandlers();
@@ -868,12 +868,12 @@ namespace ImageGear.ART
 		#endregion
 
         ///<summary>Called just before the mark is sent to the server (or to disk) so that it can assign its temporary data to the XML. </summary>
-		internal override void _OnMarkToXML()
+		internal override void ResetState()
 		{
 			// Stored bounds can go stale after a rotate, flip or scale. They are refreshed from
 			// the points just before serialisation.
 			if(_artCurveXML != null)
-            _artCurveXML.Bounds = ImGearARTXMLUtils.ToXML((ImGearRectangle)this.Bounds);
+            _artCurveXML.Bounds = A.F.CreateXMLRect((ImGearRectangle)this.Bounds);
 
 			if (_artCurveXML!= null && _artCurveXML.Mark != null)
 			{
@@ -883,7 +883,7 @@ namespace ImageGear.ART
 		}
 
         ///<summary>Called just after the mark is retrieved from the server (or from disk) so that it can assign data from the XML to its temporary.</summary>
-        internal override void _OnMarkFromXML(ImGearARTReadInfo infoCtx)
+        internal override void ApplyState(A.NB infoCtx)
 		{
 			// The cached model object is dropped so it is rebuilt from the freshly loaded XML.
 			_modelObject = null;

@@ -138,7 +138,7 @@ namespace ImageGear.ART
     /// <summary>
     /// Nothing is written unless both the XML object and its Mark exist.
     /// </summary>
-    internal override void PreSerialize()
+    internal override void ResetState()
     {
       if (m_customMark != null)
       {
@@ -160,7 +160,7 @@ namespace ImageGear.ART
     /// <summary>
     /// The page link is always cleared after loading, whatever the XML content is.
     /// </summary>
-    internal override void PostDeSerialize(StreamingContext context)
+    internal override void ApplyState(A.NB context)
     {
       m_relatedPage = null;
       if (m_customMark != null)
@@ -190,7 +190,7 @@ namespace ImageGear.ART
       return this.m_customMark;
     }
 
-    internal override object GetXMLObject()
+    internal override object GetState()
     {
       return GetCustomMarkXML();
     }
@@ -201,20 +201,20 @@ namespace ImageGear.ART
     /// <summary>
     /// This device overload draws nothing; drawing goes through the controller overload below.
     /// </summary>
-    internal override void Paint(ImGearARTDevice device, Graphics hdc)
+    internal override void Draw(A.MB device, Graphics hdc)
     {
     }
 
-    internal override void Paint(ImGearARTController controller, ImGearARTGraphics graphics, ImGearARTDevice device)
+    internal override void Draw(A.IMarkRenderer controller, A.K graphics, A.G device)
     {
       // With no controller, nothing is drawn.
       if (controller != null)
       {
-        controller.GetView(this, graphics, device);
+        controller.Draw(this, graphics, device);
       }
     }
 
-    internal override ImGearARTMarkHitTest HitTestPointInDevice(ImGearPoint point, ImGearARTDevice device, bool forSelectionLocate)
+    internal override ImGearARTMarkHitTest HitTest(ImGearPoint point, A.MB device, bool forSelectionLocate)
     {
       // The controller is looked up by UserType. Each custom user type therefore decides its own
       // hit testing.
@@ -227,16 +227,16 @@ namespace ImageGear.ART
       return ImGearARTMarkHitTest.OUTSIDE;
     }
 
-    internal override ImGearARTMarkHitTest HitTestPointInPage(ImGearDoublePoint point, ImGearARTController controller, ImGearARTGraphics graphics, bool forSelectionLocate)
+    internal override ImGearARTMarkHitTest HitTest(ImGearDoublePoint point, A.K controller, A.G graphics, bool forSelectionLocate)
     {
       // Hit tests in page coordinates go through the page-wide default drawing controller. They
       // report OUTSIDE when that controller is not set.
-      if (ImGearARTPage.p_defaultDrawingController != null)
-        return ImGearARTPage.p_defaultDrawingController.HitTestMark(this, point, controller, graphics, forSelectionLocate);
+      if (ImGearARTPage.MarkRenderer != null)
+        return ImGearARTPage.MarkRenderer.HitTest(this, point, controller, graphics, forSelectionLocate);
       return ImGearARTMarkHitTest.OUTSIDE;
     }
 
-    internal override void SetType(ImGearARTMarkType type)
+    internal override void VersionInitialize(ImGearARTMarkType type)
     {
       // This requires the XML Mark to exist.
       m_customMark.Mark.Type = (int)type;

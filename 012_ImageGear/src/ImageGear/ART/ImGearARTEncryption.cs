@@ -38,7 +38,7 @@ namespace ImageGear.ART
         }
 
         EncryptionInfo m_EncryptionInfo;
-        ImGearARTEncryptionXML m_encryptionXML = ImGearARTUtilities.CreateEncryptionXML();
+        ImGearARTEncryptionXML m_encryptionXML = A.F.CreateXMLencryptionMark();
 
         internal ImGearARTEncryption(ImGearARTEncryptionXML ann)
             : base(ImGearARTMarkType.ENCRYPTION)
@@ -50,10 +50,10 @@ namespace ImageGear.ART
         /// Rebuilds the mark from page info. Only data entries of the encryption type are read;
         /// with several such entries, the last one wins.
         /// </summary>
-        internal ImGearARTEncryption(ImGearPageInfo ann)
+        internal ImGearARTEncryption(ImGearARTMarkInfo ann)
             : base(ImGearARTMarkType.ENCRYPTION)
         {
-            m_encryptionXML.Bounds = ImGearARTUtilities.ConvertFromImGearARTPublicRectangle(ann.Bounds);
+            m_encryptionXML.Bounds = A.F.CreateXMLRect(ann.Bounds);
             foreach (ImDataKeyValuePair pair in ann.Data)
             {
                 if (pair.Value is ImResEncryptionData)
@@ -82,9 +82,9 @@ namespace ImageGear.ART
         public ImGearARTEncryption(IImGearRectangle rect, string password)
             : base(ImGearARTMarkType.ENCRYPTION)
         {
-            m_encryptionXML.Bounds = ImGearARTUtilities.ConvertFromImGearARTPublicRectangle(rect);
+            m_encryptionXML.Bounds = A.F.CreateXMLRect(rect);
             // Data must exist before the Password setter runs, because the setter writes into it.
-            m_encryptionXML.Data = ImGearARTUtilities.AssignEncryptionData();
+            m_encryptionXML.Data = A.F.CreateXMLencryption();
             Password = password;
         }
 
@@ -294,9 +294,9 @@ namespace ImageGear.ART
             }
         }
 
-        internal override void PrepareToSend(ImGearPageInfo pageInfo)
+        internal override void WriteToXml(ImGearARTMarkInfo pageInfo)
         {
-            pageInfo.Bounds = ImGearARTUtilities.ConvertFromImGearARTPublicRectangle(m_encryptionXML.Bounds);
+            pageInfo.Bounds = A.F.CreateRect(m_encryptionXML.Bounds);
             ImResEncryptionData resImData = new ImResEncryptionData();
             resImData.Password = m_encryptionXML.Data.Password;
             resImData.EncryptionMethod = m_encryptionXML.Data.Method;
@@ -309,7 +309,7 @@ namespace ImageGear.ART
             return m_encryptionXML;
         }
 
-        internal override object GetImGearARTMarkXML()
+        internal override object GetState()
         {
             return GetImGearARTEncryptionXML();
         }
@@ -360,18 +360,18 @@ namespace ImageGear.ART
             }
         }
 
-        internal override void DoRender(ImageGear.Display.ImGearPageDisplayHandler handler,
+        internal override void Draw(A.MB handler,
             System.Drawing.Graphics graphics)
         {
             // Nothing todo
         }
 
         internal override ImGearARTMarkHitTest HitTest(ImGearPoint point,
-            ImageGear.Display.ImGearPageDisplayHandler handler, bool isSelected)
+            A.MB handler, bool isSelected)
         {
             // Converts the display point to image coordinates before testing it against the
             // bounds.
-            ImGearPoint realPoint = handler.PrimaryTransformer.ConvertToImageCoordinates(point);
+            ImGearPoint realPoint = handler.Context.ConvertToImageCoordinates(point);
             if (this.Bounds.Contains(realPoint))
             {
                 return ImGearARTMarkHitTest.ONMARK;
@@ -379,7 +379,7 @@ namespace ImageGear.ART
             return ImGearARTMarkHitTest.OUTSIDE;
         }
 
-        internal override void SetMarkType(ImGearARTMarkType type)
+        internal override void VersionInitialize(ImGearARTMarkType type)
         {
             m_encryptionXML.Mark.Type = (int)type;
         }
@@ -397,8 +397,8 @@ namespace ImageGear.ART
 
         public override void Rotate(ImGearPoint center, ImGearRotationValues rotationAngle)
         {
-            ImGearRectangle bounds = ImGearARTUtilities.ConvertFromImGearARTPublicRectangle(m_encryptionXML.Bounds);
-            bounds = RotateRect(center, bounds, rotationAngle);
+            ImGearRectangle bounds = A.F.CreateRect(m_encryptionXML.Bounds);
+            bounds = RotateRectangleCounterClockwise(center, bounds, rotationAngle);
             BeginChange();
             X = bounds.Left;
             Y = bounds.Top;
@@ -410,8 +410,8 @@ namespace ImageGear.ART
 
         public override void Flip(ImGearPoint center, ImGearFlipModes flipMode)
         {
-            ImGearRectangle bounds = ImGearARTUtilities.ConvertFromImGearARTPublicRectangle(m_encryptionXML.Bounds);
-            bounds = FlipRect(center, bounds, flipMode);
+            ImGearRectangle bounds = A.F.CreateRect(m_encryptionXML.Bounds);
+            bounds = FlipRectangle(center, bounds, flipMode);
             BeginChange();
             X = bounds.Left;
             Y = bounds.Top;
@@ -424,8 +424,8 @@ namespace ImageGear.ART
         public override void Scale(double scaleX, double scaleY)
         {
             bool hasBorder = HasBorder();
-            ImGearRectangle bounds = ImGearARTUtilities.ConvertFromImGearARTPublicRectangle(m_encryptionXML.Bounds);
-            bounds = ScaleRect(bounds, scaleX, scaleY);
+            ImGearRectangle bounds = A.F.CreateRect(m_encryptionXML.Bounds);
+            bounds = ScaleRectangle(bounds, scaleX, scaleY);
             X = bounds.Left;
             Y = bounds.Top;
             Width = bounds.Width;
@@ -450,7 +450,7 @@ namespace ImageGear.ART
             return p.GetBounds();
         }
 
-        internal override void SaveChangesToXML()
+        internal override void ResetState()
         {
             if (m_encryptionXML != null && m_encryptionXML.Mark != null)
             {
@@ -459,7 +459,7 @@ namespace ImageGear.ART
             }
         }
 
-        internal override void UpdateEventHandlers(ImGearARTWrapper annotatorWrapper)
+        internal override void ApplyState(A.NB annotatorWrapper)
         {
             m_annotator = null;
             if (m_encryptionXML != null)

@@ -60,7 +60,7 @@ namespace ImageGear.ART
                 // sync up history
                 if (HistoryIsOn)
                 {
-                    parentPage.History.RecordGroupStructureChanged(this, StringTable.Get(2750), oldName, value);
+                    parentPage.History.AddRedConcealChg(this, StringTable.Get(2750), oldName, value);
                 }
             }
         }
@@ -80,7 +80,7 @@ namespace ImageGear.ART
                 // sync up history
                 if (HistoryIsOn)
                 {
-                    parentPage.History.RecordGroupStructureChanged(this, StringTable.Get(3007), oldName, value);
+                    parentPage.History.AddRedConcealChg(this, StringTable.Get(3007), oldName, value);
                 }
             }
         }
@@ -123,7 +123,7 @@ namespace ImageGear.ART
                 access = value;
                 // sync up history
                 if (HistoryIsOn)
-                    parentPage.History.RecordGroupStructureChanged(this, StringTable.Get(3042), oldaccess, value);
+                    parentPage.History.AddRedConcealChg(this, StringTable.Get(3042), oldaccess, value);
             }
         }
         public bool Visible
@@ -140,7 +140,7 @@ namespace ImageGear.ART
                 visible = value;
                 // sync up history
                 if (HistoryIsOn)
-                    parentPage.History.RecordGroupStructureChanged(this, StringTable.Get(800), oldvis, value);
+                    parentPage.History.AddRedConcealChg(this, StringTable.Get(800), oldvis, value);
             }
         }
         internal bool InternalVisible
@@ -155,7 +155,7 @@ namespace ImageGear.ART
                 visible = value;
                 // sync up history
                 if (HistoryIsOn)
-                    parentPage.History.RecordGroupStructureChanged(this, StringTable.Get(3055),
+                    parentPage.History.AddRedConcealChg(this, StringTable.Get(3055),
                         oldvis, value);
             }
         }
@@ -183,7 +183,7 @@ namespace ImageGear.ART
             parentPage.AddMarkToAccessController(member.list_item);
 
             if (parentPage.History.IsEnabled)
-                parentPage.History.RecordAddGroupMemberDone(member, Name);
+                parentPage.History.AddAdd(member, Name);
             return index;
         }
         
@@ -213,7 +213,7 @@ namespace ImageGear.ART
                     
                     // The member is also dropped from the page's front-to-back list, so it no
                     // longer takes part in z-order.
-                    parentPage.list.Remove(remove);
+                    parentPage.markList.Remove(remove);
 
                     remove.list_item.ParentGroup = null;
                     remove.list_item = null;
@@ -226,7 +226,7 @@ namespace ImageGear.ART
                         // selection state, so undo can restore it.
                         ImGearARTGroupMember mem = new ImGearARTGroupMember(removedMark, remove.COORDINATES, remove.list_item_id);
                         mem.SELECTED = remove.SELECTED;
-                        parentPage.History.RecordRemoveGroupMemberDone(mem, Name);
+                        parentPage.History.AddRemove(mem, Name);
                     }
                 }
             }
@@ -328,20 +328,20 @@ namespace ImageGear.ART
             // The members are gathered in page order first, and removed in a second loop, because
             // the page list cannot change while it is being enumerated.
             ArrayList members = new ArrayList();
-            foreach (ImGearARTGroupMember mark in parentPage.list)
+            foreach (ImGearARTGroupMember mark in parentPage.markList)
             {
                 if (InternalContains(mark))
                     members.Add(mark);
             }
             foreach (ImGearARTGroupMember mark in members)
             {
-                parentPage.list.Remove(mark);
+                parentPage.markList.Remove(mark);
             }
             if (index == -1) // bring to front
             {
                 foreach (ImGearARTGroupMember mark in members)
                 {
-                    int j = parentPage.list.Add(mark);
+                    int j = parentPage.markList.Add(mark);
                     parentPage.LinkMark(mark.list_item);
                 }
             }
@@ -352,13 +352,13 @@ namespace ImageGear.ART
                 int j = 0;
                 foreach (ImGearARTGroupMember mark in members)
                 {
-                    parentPage.list.Insert(j++, mark);
+                    parentPage.markList.Insert(j++, mark);
                     parentPage.LinkMark(mark.list_item);
                 }
             }
             
             if (parentPage.History.IsEnabled && parentPage.History.IsZOrderRecorded)
-                parentPage.History.RecordZOrderChanged(parentPage.ZOrder, oldZOrder);
+                parentPage.History.AddZoChg(parentPage.ZOrder, oldZOrder);
         }
         public void BringToFront()
         {
@@ -413,7 +413,7 @@ namespace ImageGear.ART
                     member.SELECTED = state;
 
                     if (parentPage.History.IsEnabled && parentPage.History.IsSelectionRecorded)
-                        parentPage.History.RecordMarkSelectionChanged(member);
+                        parentPage.History.AddSelect(member);
                     parentPage.NotifyMarkModified(member.list_item);
                 }
             }

@@ -404,7 +404,7 @@ namespace ImageGear.ART
 		/// </summary>
 		/// <param name="o">Description of the action.</param>
 		/// <param name="psgroupname">Group the mark was added into.</param>
-		internal void AddAdd(ART30.MarkOwner o, string psgroupname)
+		internal void AddAdd(Internal.ImGearARTGroupMember o, string psgroupname)
 		{
 			if (!LoggingIsOn)
 				return;
@@ -415,13 +415,13 @@ namespace ImageGear.ART
 			{
 				// Make a "deep" copy of the mark to prevent modifications of it from affecting
 				// the stored object.
-				ART30.MarkOwner markOwner = new ART30.MarkOwner(
-					(ImGearARTMark)o.Mark.Clone(), o.OwnerPage, o.ID);
+				Internal.ImGearARTGroupMember markOwner = new Internal.ImGearARTGroupMember(
+					(ImGearARTMark)o.Mark.Clone(), o.COORDINATES, o.ID);
 				// The copy gets a new group holding only the name and description, so it is not
 				// tied to the live group.
 				ImGearARTGroup group = new ImGearARTGroup(o.Mark.ParentGroup.Name, o.Mark.ParentGroup.Description);
 				markOwner.Mark.ParentGroup = group;
-				markOwner.Selected = o.Selected;
+				markOwner.SELECTED = o.SELECTED;
 
 				o = markOwner;
 			}
@@ -435,7 +435,7 @@ namespace ImageGear.ART
 		/// </summary>
 		/// <param name="o">Description of the action.</param>
 		/// <param name="psgroupname">Group the mark was removed from.</param>
-		internal void AddRemove(ART30.MarkOwner o, string psgroupname)
+		internal void AddRemove(Internal.ImGearARTGroupMember o, string psgroupname)
 		{
 			if (!LoggingIsOn)
 				return;
@@ -464,15 +464,14 @@ namespace ImageGear.ART
 		/// <summary>
 		/// Logs a mark zorder change action.
 		/// </summary>
-		/// <param name="m">Description of the action.</param>
-		/// <param name="wNewIdx">New mark z-order.</param>
-		/// <param name="wOldIdx">Previous mark z-order.</param>
-		internal void AddZoChg(ImGearARTMark m, int wNewIdx, int wOldIdx)
+		/// <param name="psnewzorder">New z-order of the page's marks.</param>
+		/// <param name="psoldzorder">Previous z-order of the page's marks.</param>
+		internal void AddZoChg(string psnewzorder, string psoldzorder)
 		{
 			if (!LoggingIsOn)
 				return;
 
-			Enter(new ART30.ZOChgAction(RecordGUID, m, wNewIdx, wOldIdx));
+			Enter(new ART30.ZOChgAction(RecordGUID, psnewzorder, psoldzorder));
 			NotifyOfEvent();
 		}
 
@@ -510,7 +509,7 @@ namespace ImageGear.ART
 		/// Logs a mark selection status action.
 		/// </summary>
 		/// <param name="o">Description of the action.</param>
-		internal void AddSelect(ART30.MarkOwner o)
+		internal void AddSelect(Internal.ImGearARTGroupMember o)
 		{
 			if (!LoggingIsOn)
 				return;

@@ -26,7 +26,7 @@ namespace ImageGear.ART
 		/// <summary>
 		/// Wraps an implementation object loaded from a mark set; all state lives in m_rectangle.
 		/// </summary>
-		internal ImGearARTHollowRectangle(ImGearARTMarkImplementation objAsImp)
+		internal ImGearARTHollowRectangle(ImGearARTMarkInfo objAsImp)
 		{
 			this.m_rectangle = new ImGearARTRectangle(objAsImp);
 		}
@@ -325,21 +325,21 @@ namespace ImageGear.ART
 
 		#endregion
 		#region protected ImGearARTMarkImplementation overrides
-		internal override void AttachMarkImpl(ImGearARTMarkImplementation marks)
+		internal override void WriteToXml(ImGearARTMarkInfo marks)
 		{
-			m_rectangle.AttachMarkImpl(marks);
+			m_rectangle.WriteToXml(marks);
 		}
 
-		internal override object GetMark()
+		internal override object GetState()
 		{
-			return m_rectangle.GetMark();
+			return m_rectangle.GetState();
 		}
-		internal override void DrawMark(ImGearARTMarkRenderContext renderingCtx, System.Drawing.Graphics graphics)
+		internal override void Draw(A.MB renderingCtx, System.Drawing.Graphics graphics)
 		{	
     	m_rectangle.DrawMark(renderingCtx, graphics);
 		}
 
-		internal override void SetType(ImGearARTMarkType type)
+		internal override void VersionInitialize(ImGearARTMarkType type)
 		{
 			//just a hollow rectangle...
 		}
@@ -386,7 +386,7 @@ namespace ImageGear.ART
 			// need Move rights for X and Y and Resize rights for Width and Height and raise one
 			// event per changed value.
 			ImGearRectangle rect = m_rectangle.Bounds;
-			rect = ScaleRect(rect, scaleX, scaleY);
+			rect = ScaleRectangle(rect, scaleX, scaleY);
 			// Position is written before size, so listeners may briefly see the new origin with
 			// the old size.
 			this.X = rect.Left;
@@ -396,7 +396,7 @@ namespace ImageGear.ART
 
 			if (this.m_rectangle.Border != null)
 			{
-				this.BorderWidth = ScaleBorderValue(this.m_rectangle.Border.Width, scaleX, scaleY);
+				this.BorderWidth = EnlargeLine(this.m_rectangle.Border.Width, scaleX, scaleY);
 			}
 			// Checkin happens only after position, size and border have all been updated.
 			if (needCheckin) CheckinToMarkImplementation();
@@ -409,13 +409,13 @@ namespace ImageGear.ART
 		}
     #endregion
 
-		internal override void SaveXMLUserData()
+		internal override void ResetState()
 		{
-			this.m_rectangle.SaveXMLUserData();
+			this.m_rectangle.ResetState();
 		}
-		internal override void LoadXMLUserData(ImGearARTMarkCollection marks)
+		internal override void ApplyState(A.NB marks)
 		{
-			this.m_rectangle.LoadXMLUserData(marks);
+			this.m_rectangle.ApplyState(marks);
 		}
 	}
 }

@@ -26,7 +26,7 @@ namespace ImageGear.ART
         private IImGearPageDisplay m_pageDisplay = null;
         
         // Creates the instance of ImGearImageXML class
-        private XML.ImGearARTImageXML m_artXML = ARTXmlConverter.CreateImageXML();
+        private XML.ImGearARTImageXML m_artXML = A.F.CreateXMLimage();
 
         #region Constructors
         ///////////////////////////////////////////////////////////////////////
@@ -133,7 +133,7 @@ namespace ImageGear.ART
         internal ImGearARTImage(IART.ARTImageRecord imageXml, bool loadImage)
             : base(ImGearARTMarkType.IMAGE)
         {
-			m_artXML.Bounds = ARTXmlConverter.ToXmlRectangle(imageXml.Bounds);
+			m_artXML.Bounds = A.F.CreateXMLRect(imageXml.Bounds);
 
             // Parse data
             ImGearOrientationModes orientation = ImGearOrientationModes.TOP_LEFT;
@@ -231,14 +231,14 @@ namespace ImageGear.ART
         /// <param name="rect"> Bounding rectangle. </param>
         public ImGearARTImage( IImGearRectangle rect ) : base(ImGearARTMarkType.IMAGE)
 		{
-			m_artXML.Bounds = ARTXmlConverter.ToXmlRectangle(rect);
+			m_artXML.Bounds = A.F.CreateXMLRect(rect);
 		}
         /// <summary> Constructor </summary>
         /// <param name="rect"> Bounding rectangle. </param>
         /// <param name="fileName"> The image file name. </param>
         public ImGearARTImage( IImGearRectangle rect, string fileName ) : base(ImGearARTMarkType.IMAGE)
 		{
-			m_artXML.Bounds = ARTXmlConverter.ToXmlRectangle(rect);
+			m_artXML.Bounds = A.F.CreateXMLRect(rect);
 			FileName = fileName;
 		}
         /// <summary> Constructor </summary>
@@ -246,7 +246,7 @@ namespace ImageGear.ART
         /// <param name="page"> The image page. </param>
         public ImGearARTImage( IImGearRectangle rect, ImGearPage page ) : base(ImGearARTMarkType.IMAGE)
 		{
-			m_artXML.Bounds = ARTXmlConverter.ToXmlRectangle(rect);
+			m_artXML.Bounds = A.F.CreateXMLRect(rect);
 			Page = page;
 		}
 		#endregion
@@ -282,7 +282,7 @@ namespace ImageGear.ART
                 {
                     int oldValue = X;
                     m_artXML.Bounds.X = value;
-                    ART_OBJECT_DATA data = m_artXML.Mark.InternalData as ART_OBJECT_DATA;
+                    A.IImageMarkChangeTracker data = m_artXML.Mark.InternalData as A.IImageMarkChangeTracker;
                     if (data != null)
                     {
                         data.IsPositionChanged = true;
@@ -307,7 +307,7 @@ namespace ImageGear.ART
                 {
                     int oldValue = Y;
                     m_artXML.Bounds.Y = value;
-                    ART_OBJECT_DATA data = m_artXML.Mark.InternalData as ART_OBJECT_DATA;
+                    A.IImageMarkChangeTracker data = m_artXML.Mark.InternalData as A.IImageMarkChangeTracker;
                     if (data != null)
                     {
                         data.IsPositionChanged = true;
@@ -332,7 +332,7 @@ namespace ImageGear.ART
                 {
                     int oldValue = Width;
                     m_artXML.Bounds.Width = value;
-                    ART_OBJECT_DATA data = m_artXML.Mark.InternalData as ART_OBJECT_DATA;
+                    A.IImageMarkChangeTracker data = m_artXML.Mark.InternalData as A.IImageMarkChangeTracker;
                     if (data != null)
                     {
                         data.IsSizeChanged = true;
@@ -357,7 +357,7 @@ namespace ImageGear.ART
                 {
                     int oldValue = Height;
                     m_artXML.Bounds.Height = value;
-                    ART_OBJECT_DATA data = m_artXML.Mark.InternalData as ART_OBJECT_DATA;
+                    A.IImageMarkChangeTracker data = m_artXML.Mark.InternalData as A.IImageMarkChangeTracker;
                     if (data != null)
                     {
                         data.IsSizeChanged = true;
@@ -385,7 +385,7 @@ namespace ImageGear.ART
                 {
                     bool oldValue = Visible;
                     m_artXML.Mark.Visible = value;
-                    ART_OBJECT_DATA data = m_artXML.Mark.InternalData as ART_OBJECT_DATA;
+                    A.IImageMarkChangeTracker data = m_artXML.Mark.InternalData as A.IImageMarkChangeTracker;
                     if (data != null)
                     {
                         data.IsVisibilityChanged = true;
@@ -446,7 +446,7 @@ namespace ImageGear.ART
                     m_pageDisplay.Page = value;
                     SetPageDisplayProperties();
 
-                    ART_OBJECT_DATA data = m_artXML.Mark.InternalData as ART_OBJECT_DATA;
+                    A.IImageMarkChangeTracker data = m_artXML.Mark.InternalData as A.IImageMarkChangeTracker;
                     if (data != null)
                     {
                         data.IsContentChanged = true;
@@ -507,7 +507,7 @@ namespace ImageGear.ART
                     }
                     if (fileNameChanged)
                     {
-                        ART_OBJECT_DATA data = m_artXML.Mark.InternalData as ART_OBJECT_DATA;
+                        A.IImageMarkChangeTracker data = m_artXML.Mark.InternalData as A.IImageMarkChangeTracker;
                         if (data != null)
                         {
                             data.IsContentChanged = true;
@@ -541,7 +541,7 @@ namespace ImageGear.ART
                 {
                     ImGearOrientationModes oldValue = Orientation;
                     m_artXML.Orientation = (int)value;
-                    ART_OBJECT_DATA data = m_artXML.Mark.InternalData as ART_OBJECT_DATA;
+                    A.IImageMarkChangeTracker data = m_artXML.Mark.InternalData as A.IImageMarkChangeTracker;
                     if (data != null)
                     {
                         data.IsOrientationChanged = true;
@@ -571,7 +571,7 @@ namespace ImageGear.ART
                 {
                     ImGearFitModes oldValue = FitMode;
                     m_artXML.FitMode = (int)value;
-                    ART_OBJECT_DATA data = m_artXML.Mark.InternalData as ART_OBJECT_DATA;
+                    A.IImageMarkChangeTracker data = m_artXML.Mark.InternalData as A.IImageMarkChangeTracker;
                     if (data != null)
                     {
                         data.IsFitModeChanged = true;
@@ -601,7 +601,7 @@ namespace ImageGear.ART
                 {
                     ImGearAlignmentHModes oldValue = AlignmentH;
                     m_artXML.AlignmentH = (int)value;
-                    ART_OBJECT_DATA data = m_artXML.Mark.InternalData as ART_OBJECT_DATA;
+                    A.IImageMarkChangeTracker data = m_artXML.Mark.InternalData as A.IImageMarkChangeTracker;
                     if (data != null)
                     {
                         data.IsAlignmentChanged = true;
@@ -631,7 +631,7 @@ namespace ImageGear.ART
                 {
                     ImGearAlignmentVModes oldValue = AlignmentV;
                     m_artXML.AlignmentV = (int)value;
-                    ART_OBJECT_DATA data = m_artXML.Mark.InternalData as ART_OBJECT_DATA;
+                    A.IImageMarkChangeTracker data = m_artXML.Mark.InternalData as A.IImageMarkChangeTracker;
                     if (data != null)
                     {
                         data.IsAlignmentChanged = true;
@@ -661,7 +661,7 @@ namespace ImageGear.ART
                 {
                     double oldValue = AspectRatio;
                     m_artXML.AspectRatio = value;
-                    ART_OBJECT_DATA data = m_artXML.Mark.InternalData as ART_OBJECT_DATA;
+                    A.IImageMarkChangeTracker data = m_artXML.Mark.InternalData as A.IImageMarkChangeTracker;
                     if (data != null)
                     {
                         data.IsAspectRatioChanged = true;
@@ -682,7 +682,7 @@ namespace ImageGear.ART
             get
             {
                 CheckAccess(ImGearARTAccessRights.View);
-                ImGearARTBorder borderInfo = ARTXmlConverter.ToBorder(m_artXML.Border);
+                ImGearARTBorder borderInfo = A.F.CreateBorder(m_artXML.Border);
                 if (borderInfo != null)
                 {
                     borderInfo.PropertyChanged += new PropertyChangedEventHandler(OnBorderPropertyChanged);
@@ -695,11 +695,11 @@ namespace ImageGear.ART
                 CheckAccess(ImGearARTAccessRights.Edit);
                 if (value != null)
                 {
-                    if (m_artXML.Border != value.ESBorderXML)
+                    if (m_artXML.Border != value.Line)
                     {
                         ImGearARTBorder oldValue = Border;
-                        m_artXML.Border = value.ESBorderXML;
-                        ART_OBJECT_DATA data = m_artXML.Mark.InternalData as ART_OBJECT_DATA;
+                        m_artXML.Border = value.Line;
+                        A.IImageMarkChangeTracker data = m_artXML.Mark.InternalData as A.IImageMarkChangeTracker;
                         if (data != null)
                         {
                             data.IsBorderChanged = true;
@@ -711,7 +711,7 @@ namespace ImageGear.ART
                 {
                     ImGearARTBorder oldValue = Border;
                     m_artXML.Border = null;
-                    ART_OBJECT_DATA data = m_artXML.Mark.InternalData as ART_OBJECT_DATA;
+                    A.IImageMarkChangeTracker data = m_artXML.Mark.InternalData as A.IImageMarkChangeTracker;
                     if (data != null)
                     {
                         data.IsBorderChanged = true;
@@ -740,7 +740,7 @@ namespace ImageGear.ART
 
         private void OnBorderPropertyChanged(object sender, PropertyChangedEventArgs e)
         {
-            if (((ImGearARTBorder)sender).ESBorderXML == m_artXML.Border)
+            if (((ImGearARTBorder)sender).Line == m_artXML.Border)
             {
                 this.OnPropertyChanged("Border");
             }
@@ -748,7 +748,7 @@ namespace ImageGear.ART
 
         private void OnBorderARTPropertyChanged(object sender, ImGearARTPropertyChangedEventArgs e)
         {
-            if (((ImGearARTBorder)sender).ESBorderXML == m_artXML.Border)
+            if (((ImGearARTBorder)sender).Line == m_artXML.Border)
             {
                 this.OnPropertyChanged("Border." + e.PropertyName, e.OldPropertyValue, e.NewPropertyValue);
             }
@@ -901,9 +901,9 @@ namespace ImageGear.ART
 		///////////////////////////////////////////////////////////////////////
 
         // Store bounds and orientation settings to the record
-        internal override void SaveToRecord(IART.ARTImageRecord imageRecord)
+        internal override void WriteToXml(ImGearARTMarkInfo imageRecord)
         {
-            imageRecord.Bounds = ARTXmlConverter.ToRectangle(m_artXML.Bounds);
+            imageRecord.Bounds = A.F.CreateRect(m_artXML.Bounds);
             IART.ARTImageOrientation orientationCfg = new IART.ARTImageOrientation();
             switch (Orientation)
             {
@@ -947,7 +947,7 @@ namespace ImageGear.ART
             return m_artXML;
         }
 
-        internal override object GetXMLObject()
+        internal override object GetState()
         {
             return GetImageXML();
         }
@@ -974,7 +974,7 @@ namespace ImageGear.ART
                     // Store the transparency
                     if (Page.Transparency != null)
                     {
-                        m_artXML.TransparentColor = ARTXmlConverter.ToXmlColor(Page.Transparency.DisplayColor);
+                        m_artXML.TransparentColor = A.F.CreateXMLrgb(Page.Transparency.DisplayColor);
                     }
 
                     // Store the data
@@ -1033,9 +1033,9 @@ namespace ImageGear.ART
 		///////////////////////////////////////////////////////////////////////
 
         // Implement the OnPaint method.
-        internal override void OnPaint(ImGearARTRenderParam artRenderParam, Graphics graph)
+        internal override void Draw(A.MB artRenderParam, Graphics graph)
         {
-            Rectangle artImageRectangle = artRenderParam.DocViewerConvOut.GetArtBmpRectOnDevice(Bounds);
+            Rectangle artImageRectangle = artRenderParam.Context.GetArtBmpRectOnDevice(Bounds);
 
             // Paint the associated image
             if (Page != null)
@@ -1045,10 +1045,10 @@ namespace ImageGear.ART
                 Rectangle clipRect = artImageRectangle;
                 if (artRenderParam.bmpScaleFlag != -1)
                 {
-                    if (artRenderParam.CanvasRect != null)
+                    if (artRenderParam.DestinationRectangle != null)
                     {
                         // Quick clip
-                        Rectangle viewerApplyRect = new Rectangle(artRenderParam.CanvasRect.Left, artRenderParam.CanvasRect.Top, artRenderParam.CanvasRect.Width, artRenderParam.CanvasRect.Height);
+                        Rectangle viewerApplyRect = new Rectangle(artRenderParam.DestinationRectangle.Left, artRenderParam.DestinationRectangle.Top, artRenderParam.DestinationRectangle.Width, artRenderParam.DestinationRectangle.Height);
                         if (!artImageRectangle.IntersectsWith(viewerApplyRect))
                             return;
                     }
@@ -1081,18 +1081,18 @@ namespace ImageGear.ART
                 m_pageDisplay.Background.Mode = ImGearBackgroundModes.NONE;
 
                 ImGearOrientationModes oldOrientation = m_pageDisplay.Orientation.Value;
-                m_pageDisplay.Orientation.Value = (ImGearOrientation.Combine(new ImGearOrientation(artRenderParam.DocViewerConvOut.Orientation), new ImGearOrientation(oldOrientation)).Value);
+                m_pageDisplay.Orientation.Value = (ImGearOrientation.Combine(new ImGearOrientation(artRenderParam.Context.Orientation), new ImGearOrientation(oldOrientation)).Value);
 
                 // Fit mode
                 ART_FIT_PARAM fitParam = new ART_FIT_PARAM();
-                fitParam.Set(artRenderParam.DocViewerConvOut.Orientation, (ImGearFitModes)m_artXML.FitMode, (ImGearAlignmentHModes)m_artXML.AlignmentH, (ImGearAlignmentVModes)m_artXML.AlignmentV);
+                fitParam.Set(artRenderParam.Context.Orientation, (ImGearFitModes)m_artXML.FitMode, (ImGearAlignmentHModes)m_artXML.AlignmentH, (ImGearAlignmentVModes)m_artXML.AlignmentV);
                 m_pageDisplay.Layout.Alignment.Horizontal = fitParam.HorizontalAlignment;
                 m_pageDisplay.Layout.Alignment.Vertical = fitParam.VerticalAlignment;
                 m_pageDisplay.Layout.FitMode = fitParam.FitMode;
 
                 // Render
                 if (m_pageDisplay.InternalUseOnly() is ImGearPageDisplay)
-                    ((ImGearPageDisplay)m_pageDisplay.InternalUseOnly()).ESPaint(artRenderParam.PaintFlags, graph, artRenderParam.ImGearPaintDC, false, artBmpScaleFlag);
+                    ((ImGearPageDisplay)m_pageDisplay.InternalUseOnly()).ESPaint(artRenderParam.PaintFlags, graph, artRenderParam.Host, false, artBmpScaleFlag);
 
                 // Restore orientation
                 m_pageDisplay.Orientation.Value = oldOrientation;
@@ -1104,7 +1104,7 @@ namespace ImageGear.ART
                 graph.FillRectangle(brush, artImageRectangle);
 
                 // Draw the picture with text "Not Found"
-                ImGearOrientation graphOrietation = ImGearOrientation.Difference(artRenderParam.DocViewerConvOut.Orientation, Orientation);
+                ImGearOrientation graphOrietation = ImGearOrientation.Difference(artRenderParam.Context.Orientation, Orientation);
                 StringFormat drawFormat = new StringFormat();
                 drawFormat.Alignment = StringAlignment.Center;
                 drawFormat.LineAlignment = StringAlignment.Center;
@@ -1121,7 +1121,7 @@ namespace ImageGear.ART
                     nHeight = artImageRectangle.Height;
                 }
 
-                Color colorBack = artRenderParam.ESGetColor(255, 255, 255);
+                Color colorBack = artRenderParam.CreateColor(255, 255, 255);
                 Color colorText = Color.FromArgb(0, 0, 0);
                 if (colorText.ToArgb() == colorBack.ToArgb())
                 {
@@ -1148,28 +1148,28 @@ namespace ImageGear.ART
             // Paint the border
             if ((Border != null) && Border.Color != null && Border.Width != 0)
             {
-                float nPenWidth = artRenderParam.DocViewerConvOut.GetViewerObjects(Border.Width);
+                float nPenWidth = artRenderParam.Context.GetViewerObjects(Border.Width);
 
-                Pen borderPen = new Pen(artRenderParam.ESGetColor(255, Border.Color.Red, Border.Color.Green, Border.Color.Blue), nPenWidth);
-                ImGearARTBorder.ESFormatDashStyle(borderPen, Border.Style);
+                Pen borderPen = new Pen(artRenderParam.CreateColor(255, Border.Color.Red, Border.Color.Green, Border.Color.Blue), nPenWidth);
+                ImGearARTBorder.DASHSTYLE(borderPen, Border.Style);
                 graph.DrawRectangle(borderPen, artImageRectangle);
             }
         }
 
-        internal override void OnDoubleBuffPaint(ImGearARTDisplay artDisplay, ImGearARTRenderParam artRenderParam, ImGearPaintDC paintDC)
+        internal override void Draw(A.IMarkRenderer artDisplay, A.K artRenderParam, A.G paintDC)
         {
             if (artDisplay != null)
             {
-                artDisplay.PaintDoubleBuffered(this, artRenderParam, paintDC, ref m_pageDisplay);
+                artDisplay.Draw(this, artRenderParam, paintDC, ref m_pageDisplay);
             }
         }
 
         // Implement the HitTest method
         // This function calculates if a point is in the image mark based on current rectangle.
-        internal override ImGearARTMarkHitTest OnHitTest(ImGearPoint viewerPoint, ImGearARTRenderParam artRenderParam, bool bFast)
+        internal override ImGearARTMarkHitTest HitTest(ImGearPoint viewerPoint, A.MB artRenderParam, bool bFast)
         {
             // Convert the coordinates
-            ImGearPoint pointOnBmp = artRenderParam.DocViewerConvOut.GetArtBmpPointOnDevice(viewerPoint);
+            ImGearPoint pointOnBmp = artRenderParam.Context.GetArtBmpPointOnDevice(viewerPoint);
 
             if (Bounds.Contains(pointOnBmp))
             {
@@ -1179,7 +1179,7 @@ namespace ImageGear.ART
         }
 
         // Set inner type
-        internal override void SetBaseType(ImGearARTMarkType imGearARTMarkType)
+        internal override void VersionInitialize(ImGearARTMarkType imGearARTMarkType)
         {
             m_artXML.Mark.Type = (int)imGearARTMarkType;
         }
@@ -1206,8 +1206,8 @@ namespace ImageGear.ART
         /// <param name="rotationAngle"> Angle of rotation. </param>
         public override void Rotate(ImGearPoint center, ImGearRotationValues rotationAngle)
         {
-            ImGearRectangle boundingRect = ARTXmlConverter.ToRectangle(m_artXML.Bounds);
-            boundingRect = RotateRectangle(center, boundingRect, rotationAngle);
+            ImGearRectangle boundingRect = A.F.CreateRect(m_artXML.Bounds);
+            boundingRect = RotateRectangleCounterClockwise(center, boundingRect, rotationAngle);
 
             PrepareInvalidate();
             X = boundingRect.Left;
@@ -1226,7 +1226,7 @@ namespace ImageGear.ART
         /// </param>
         public override void Flip(ImGearPoint center, ImGearFlipModes flipMode)
         {
-            ImGearRectangle boundingRect = ARTXmlConverter.ToRectangle(m_artXML.Bounds);
+            ImGearRectangle boundingRect = A.F.CreateRect(m_artXML.Bounds);
             boundingRect = FlipRectangle(center, boundingRect, flipMode);
 
             PrepareInvalidate();
@@ -1245,7 +1245,7 @@ namespace ImageGear.ART
         public override void Scale(double scaleX, double scaleY)
         {
             bool needUpdateDisplayRes = IsDisplayResolutionsUpdateNeeded();
-            ImGearRectangle boundingRect = ARTXmlConverter.ToRectangle(m_artXML.Bounds);
+            ImGearRectangle boundingRect = A.F.CreateRect(m_artXML.Bounds);
             boundingRect = ScaleRectangle(boundingRect, scaleX, scaleY);
 
             X = boundingRect.Left;
@@ -1255,7 +1255,7 @@ namespace ImageGear.ART
 
             if (m_artXML.Border != null)
             {
-                Border.Width = ScaleBorderWidth(m_artXML.Border.Width, scaleX, scaleY);
+                Border.Width = EnlargeLine(m_artXML.Border.Width, scaleX, scaleY);
             }
 
             if (needUpdateDisplayRes)
@@ -1296,7 +1296,7 @@ namespace ImageGear.ART
         // Call back functions region
         ///////////////////////////////////////////////////////////////////////
         
-        internal override void OnSetObject()
+        internal override void ResetState()
         {
             if (m_artXML != null)
             {
@@ -1314,7 +1314,7 @@ namespace ImageGear.ART
             }
         }
 
-        internal override void OnGetObject(ImGearARTLoadContext loadContext)
+        internal override void ApplyState(A.NB loadContext)
         {
             this.Tag = null;
 

@@ -27,7 +27,7 @@ namespace ImageGear.ART
 		/// <span class="code-SummaryComment"><summary></span>
 		/// Internal constructor.
 		/// <span class="code-SummaryComment"></summary></span>
-		internal ImGearARTNote(A.MC markData)
+		internal ImGearARTNote(ImGearARTMarkInfo markData)
 		{
 			// Marks rebuilt from stored mark data get their text attributes from that data, so
 			// only the padding is set here.
@@ -535,10 +535,10 @@ namespace ImageGear.ART
 		/// This writes the note's state into the mark data record by delegating entirely to the
 		/// text mark.
 		/// </summary>
-		internal override void AC(A.MC markData)
+		internal override void WriteToXml(ImGearARTMarkInfo markData)
 		{
-			textMark.AC(markData);
-		} // ImGearARTNote / AC
+			textMark.WriteToXml(markData);
+		} // ImGearARTNote / WriteToXml
 
 
 
@@ -548,10 +548,10 @@ namespace ImageGear.ART
 		/// The returned object comes from the text mark, so a saved note stores the text mark's
 		/// data.
 		/// </summary>
-		internal override object TB()
+		internal override object GetState()
 		{
-			return textMark.TB();
-		} // ImGearARTNote / TB
+			return textMark.GetState();
+		} // ImGearARTNote / GetState
 
 
 
@@ -560,19 +560,19 @@ namespace ImageGear.ART
 		/// Drawing is left to the text mark. The note's fill, border and padding were all set on it
 		/// at construction.
 		/// </summary>
-		internal override void UB(A.MB context, Graphics graphics)
+		internal override void Draw(A.MB context, Graphics graphics)
 		{
-			textMark.UB(context, graphics);
-		} // ImGearARTNote / UB
+			textMark.Draw(context, graphics);
+		} // ImGearARTNote / Draw
 
 
 
 		/// <summary>
 		/// This is intentionally empty: a note does not store a changed mark type.
 		/// </summary>
-		internal override void VB(ImGearARTMarkType markType)
+		internal override void VersionInitialize(ImGearARTMarkType markType)
 		{
-		} // ImGearARTNote / VB
+		} // ImGearARTNote / VersionInitialize
 
 
 
@@ -780,19 +780,19 @@ namespace ImageGear.ART
 
 
 
-		internal override void XB()
+		internal override void ResetState()
 		{
 			// Saving and restoring of the note's extra data are handled by the text mark.
-			textMark.XB();
-		} // ImGearARTNote / XB
+			textMark.ResetState();
+		} // ImGearARTNote / ResetState
 
 
 
 
-		internal override void YB(A.NB data)
+		internal override void ApplyState(A.NB data)
 		{
-			textMark.YB(data);
-		} // ImGearARTNote / YB
+			textMark.ApplyState(data);
+		} // ImGearARTNote / ApplyState
 
 
 

@@ -26,12 +26,12 @@ namespace ImageGear.ART
 
 		#region Public MTAG's
 
-		ImGearARTPopupTextXML m_xmlObject = ImGearARTXMLConverter.CreatePopupTextXML();
+		ImGearARTPopupTextXML m_xmlObject = A.F.CreateXMLpopup();
 
 		public ImGearARTPopupText(IImGearRectangle rect, string text, IImGearRGBQuad textColor)
 			: base(ImGearARTMarkType.POPUPTEXT)
 		{
-			m_xmlObject.Bounds = ImGearARTXMLConverter.GetXMLRect(rect);
+			m_xmlObject.Bounds = A.F.CreateXMLRect(rect);
 			TextColor = textColor;
 			Text = text;
 			if (TextType == ImGearARTTextType.FILE_NAME)
@@ -43,7 +43,7 @@ namespace ImageGear.ART
 								int opacity, string fontName, float fontSize, ImGearARTFontStyles fontStyle, ImGearARTPin pin, ImGearARTCallout callout)
 			: base(ImGearARTMarkType.POPUPTEXT)
 		{
-			m_xmlObject.Bounds = ImGearARTXMLConverter.GetXMLRect(rect);
+			m_xmlObject.Bounds = A.F.CreateXMLRect(rect);
 			TextColor = textColor;
 			Text = text;
 			TextType = textType;
@@ -376,12 +376,12 @@ namespace ImageGear.ART
 			get
 			{
 				CheckAccessRights(ImGearARTAccessRights.View);
-				return ImGearARTXMLConverter.GetImGearRGBQuad( m_xmlObject.TextColor );
+				return A.F.CreateColor( m_xmlObject.TextColor );
 			}
 			set
 			{
 				CheckAccessRights(ImGearARTAccessRights.Edit);
-				ImGearARTXMLrgb tc = ImGearARTXMLConverter.GetXMLrgb(value);
+				ImGearARTXMLrgb tc = A.F.CreateXMLrgb(value);
 				if (m_xmlObject.TextColor != tc)
 				{
 					IImGearRGBQuad oldVal = TextColor;
@@ -396,7 +396,7 @@ namespace ImageGear.ART
 			get
 			{
 				CheckAccessRights(ImGearARTAccessRights.View);
-				return ImGearARTXMLConverter.GetRectangle(m_xmlObject.Bounds);
+				return A.F.CreateRect(m_xmlObject.Bounds);
 			}
 		}
 
@@ -405,12 +405,12 @@ namespace ImageGear.ART
 			get
 			{
 				CheckAccessRights(ImGearARTAccessRights.View);
-				return ImGearARTXMLConverter.GetImGearRGBQuad(m_xmlObject.FillColor);
+				return A.F.CreateColor(m_xmlObject.FillColor);
 			}
 			set
 			{
 				CheckAccessRights(ImGearARTAccessRights.Edit);
-				ImGearARTXMLrgb tc = ImGearARTXMLConverter.GetXMLrgb(value);
+				ImGearARTXMLrgb tc = A.F.CreateXMLrgb(value);
 				if (m_xmlObject.FillColor != tc)
 				{
 					IImGearRGBQuad oldVal = FillColor;
@@ -425,7 +425,7 @@ namespace ImageGear.ART
 			get
 			{
 				CheckAccessRights(ImGearARTAccessRights.View);
-				ImGearARTBorder retVal = ImGearARTXMLConverter.GetBorder(m_xmlObject.Border);
+				ImGearARTBorder retVal = A.F.CreateBorder(m_xmlObject.Border);
 				if (retVal != null)
 				{
 					retVal.PropertyChanged += new System.ComponentModel.PropertyChangedEventHandler(Border_PropertyChanged);
@@ -439,10 +439,10 @@ namespace ImageGear.ART
 
 				if (value != null)
 				{
-					if (m_xmlObject.Border != value.Border)
+					if (m_xmlObject.Border != value.Line)
 					{
 						ImGearARTBorder oldVal = this.Border;
-						m_xmlObject.Border = value.Border;
+						m_xmlObject.Border = value.Line;
 						OnPropertyChanged("Border", oldVal, value);
 					}
 				}
@@ -457,13 +457,13 @@ namespace ImageGear.ART
 
 		void Border_PropertyChanged(object sender, PropertyChangedEventArgs e)
 		{
-			if( ((ImGearARTBorder)sender).Border == m_xmlObject.Border )
+			if( ((ImGearARTBorder)sender).Line == m_xmlObject.Border )
 				OnPropertyChanged("Border");				
 		}
 
 		void Border_ARTPropertyChanged(object sender, ImGearARTPropertyChangedEventArgs e)
 		{
-			if( ((ImGearARTBorder)sender).Border == m_xmlObject.Border )
+			if( ((ImGearARTBorder)sender).Line == m_xmlObject.Border )
 				OnPropertyChanged("Border." + e.PropertyName, e.OldPropertyValue, e.NewPropertyValue);
 		}
 
@@ -621,9 +621,9 @@ namespace ImageGear.ART
 		#endregion
 
 		#region Internal MTAG's
-		internal override void Draw(ImGearARTPageDrawContext context)
+		internal override void WriteToXml(ImGearARTMarkInfo context)
 		{
-			context.Rectangle = ImGearARTXMLConverter.GetRectangle(m_xmlObject.Bounds);
+			context.Rectangle = A.F.CreateRect(m_xmlObject.Bounds);
 			context.BorderColor = new ImGearRGBQuad(TextColor);
 			if (Border != null)
 			{
@@ -632,7 +632,7 @@ namespace ImageGear.ART
 			}
 			if (Opacity < 255)
 				context.OpacityEnable = 1;
-			ImGearARTXMLConverter.GetXMLrgbFont(m_xmlObject.Font, context);
+			A.F.ConvertXMLFontToExFontLOGFONT(m_xmlObject.Font, context);
 
 			ImGearARTPageProps pageProps = new ImGearARTPageProps();
 			pageProps.Text = this.Text;
@@ -644,7 +644,7 @@ namespace ImageGear.ART
 			return m_xmlObject;
 		}
 
-		internal override object GetXmlObject()
+		internal override object GetState()
 		{
 			return GetPopupTextXmlObject();
 		}
@@ -694,11 +694,11 @@ namespace ImageGear.ART
 		private ImGearARTText			m_textDialog;
 		private string					m_actualText;
 
-		internal override void Draw(ImGearARTPageDrawContextBase context, Graphics graphics)
+		internal override void Draw(A.MB context, Graphics graphics)
 		{
 			//draws the popup icon if it is not null
 			ImGearRectangle scRect = new ImGearRectangle( this.Bounds );
-			context.Transform.ConvertRect( scRect );
+			context.Context.ConvertRect( scRect );
 
 			//first thing to do is to create popup icon that will be displayed on the page
 			//we'll use ImGearPageDisplay to do that
@@ -712,7 +712,7 @@ namespace ImageGear.ART
 			else
 				m_pageDisplay = null;
 
-			Point deviceAnchor = context.Transform.ConvertPoint(new ImGearPoint(Bounds.Left + AnchorX, Bounds.Top + AnchorY));
+			Point deviceAnchor = context.Context.ConvertPoint(new ImGearPoint(Bounds.Left + AnchorX, Bounds.Top + AnchorY));
 
 			if (m_pageDisplay != null)
 			{
@@ -733,7 +733,7 @@ namespace ImageGear.ART
 				m_pageDisplay.Layout.FitMode = ImGearFitModes.ACTUAL_SIZE;
 
 				if (m_pageDisplay.InternalUseOnly() is ImGearPageDisplay)
-					((ImGearPageDisplay)m_pageDisplay.InternalUseOnly()).Draw(context.Graphics, graphics, context.ConvertToInks, false, context.InkColor);
+					((ImGearPageDisplay)m_pageDisplay.InternalUseOnly()).Draw(context.Graphics, graphics, context.CreateColor, false, context.InkColor);
 			}
 			else
 			{
@@ -760,18 +760,18 @@ namespace ImageGear.ART
 			}
 		}
 		
-		internal override void Draw3D(ImGearARTPageDrawContextBase context, Graphics graphics)
+		internal override void DrawSelection(A.MB context, Graphics graphics)
 		{
-			base.Draw3D(context, graphics);
+			base.DrawSelection(context, graphics);
 		}
 			
-		internal override void EditInternal( ImGearARTPageEditContext context, ImGearARTPageViewContext viewContext, ImGearARTPageEditInfo info )
+		internal override void Draw( A.IMarkRenderer context, A.K viewContext, A.G info )
 		{
 			if (context != null)
-				context.Edit(this, viewContext, info, ref m_pageDisplay);
+				context.Draw(this, viewContext, info, ref m_pageDisplay);
 		}
 
-		internal override ImGearARTMarkHitTest HitTest(ImGearDoublePoint hitPoint, ImGearARTPageViewContext context, ImGearARTPageEditInfo info, bool includeInvisible)
+		internal override ImGearARTMarkHitTest HitTest(ImGearDoublePoint hitPoint, A.K context, A.G info, bool includeInvisible)
 		{
 			ImGearARTPageEditContext ctx = ImGearARTPage.EditContext;
 			if (ctx != null)
@@ -782,13 +782,13 @@ namespace ImageGear.ART
 			return ImGearARTMarkHitTest.OUTSIDE;
 		}
 
-		internal override ImGearARTMarkHitTest HitTest(ImGearPoint pt, ImGearARTPageDrawContextBase context, bool includeInvisible)
+		internal override ImGearARTMarkHitTest HitTest(ImGearPoint pt, A.MB context, bool includeInvisible)
 		{
-			Point anchor = context.Transform.ConvertPoint(new ImGearPoint(this.X + this.AnchorX, this.Y + this.AnchorY));
+			Point anchor = context.Context.ConvertPoint(new ImGearPoint(this.X + this.AnchorX, this.Y + this.AnchorY));
 			IImGearSize sc = GetPopupIconImageSize();
 			ImGearRectangle rect = new ImGearRectangle(anchor.X - sc.cX / 2, anchor.Y - sc.cY / 2, sc.cX, sc.cY);
 
-			Rectangle drawingRect = context.Transform.ConvertRect(Bounds);
+			Rectangle drawingRect = context.Context.ConvertRect(Bounds);
 			Point drawingPt = new System.Drawing.Point(pt.X, pt.Y);
 
 			if (rect.Contains(pt))
@@ -803,12 +803,12 @@ namespace ImageGear.ART
 			return ImGearARTMarkHitTest.OUTSIDE;
 		}
 
-		internal override void SetType(ImGearARTMarkType type)
+		internal override void VersionInitialize(ImGearARTMarkType type)
 		{
 			m_xmlObject.Mark.Type = (int)type;
 		}
 
-		internal override void PrepareXML()
+		internal override void ResetState()
 		{
 			if (m_xmlObject != null)
 			{
@@ -820,7 +820,7 @@ namespace ImageGear.ART
 			}
 		}
 
-		internal override void UpdateFromXML(ImGearARTPages pages)
+		internal override void ApplyState(A.NB pages)
 		{
 			this.Pages = null;
 
@@ -855,7 +855,7 @@ namespace ImageGear.ART
 
 			ImGearARTXMLrect artRect = new ImGearARTXMLrect(){X = x, Y = y, Width = Width, Height = Height};
 
-			ImGearARTPopupTextXML popupTextXml = (ImGearARTPopupTextXML)this.GetXmlObject();
+			ImGearARTPopupTextXML popupTextXml = (ImGearARTPopupTextXML)this.GetState();
 
 			ImGearARTTextXML textXml = new ImGearARTTextXML()
 										{
@@ -927,11 +927,11 @@ namespace ImageGear.ART
 
 		public override void Rotate(ImGearPoint center, ImGearRotationValues rotationAngle)
 		{
-			ImGearRectangle bounds = ImGearARTXMLConverter.GetRectangle(m_xmlObject.Bounds);
+			ImGearRectangle bounds = A.F.CreateRect(m_xmlObject.Bounds);
 			ImGearPoint anchor = new ImGearPoint(m_xmlObject.Bounds.X + m_xmlObject.AnchorX, m_xmlObject.Bounds.Y + m_xmlObject.AnchorY);
 
-			bounds = ImGearARTMark.RotateRectangle(center, bounds, rotationAngle);
-			anchor = ImGearARTMark.RotatePoint(center, anchor, rotationAngle);
+			bounds = ImGearARTMark.RotateRectangleCounterClockwise(center, bounds, rotationAngle);
+			anchor = ImGearARTMark.RotatePointCounterClockwise(center, anchor, rotationAngle);
 
 			HidePopupTextDialog();
 
@@ -943,7 +943,7 @@ namespace ImageGear.ART
 			this.AnchorX= anchor.X - bounds.Left;
 			this.AnchorY= anchor.Y - bounds.Top;
 
-			this.Orientation = ImGearARTMark.RotateOrientation((ImGearOrientationModes)m_xmlObject.Orientation, rotationAngle);
+			this.Orientation = ImGearARTMark.NextOrientationClockwise((ImGearOrientationModes)m_xmlObject.Orientation, rotationAngle);
 
 			bool customRepaint = RestorePopupTextDialog();
 
@@ -952,7 +952,7 @@ namespace ImageGear.ART
 
 		public override void Flip(ImGearPoint center, ImGearFlipModes flipMode)
 		{
-			ImGearRectangle bounds = ImGearARTXMLConverter.GetRectangle(m_xmlObject.Bounds);
+			ImGearRectangle bounds = A.F.CreateRect(m_xmlObject.Bounds);
 			ImGearPoint anchor = new ImGearPoint(m_xmlObject.Bounds.X + m_xmlObject.AnchorX, m_xmlObject.Bounds.Y + m_xmlObject.AnchorY);
 
 			bounds = ImGearARTMark.FlipRectangle(center, bounds, flipMode);
@@ -968,7 +968,7 @@ namespace ImageGear.ART
 			this.AnchorX= anchor.X - bounds.Left;
 			this.AnchorY= anchor.Y - bounds.Top;
 
-			this.Orientation = ImGearARTMark.RotateOrientation((ImGearOrientationModes)m_xmlObject.Orientation, flipMode);
+			this.Orientation = ImGearARTMark.NextOrientationClockwise((ImGearOrientationModes)m_xmlObject.Orientation, flipMode);
 
 			RestorePopupTextDialog();
 
@@ -979,7 +979,7 @@ namespace ImageGear.ART
 		{
 			bool textDialogVisible = IsTextDialogVisible();
 
-			ImGearRectangle bounds = ImGearARTXMLConverter.GetRectangle(m_xmlObject.Bounds);
+			ImGearRectangle bounds = A.F.CreateRect(m_xmlObject.Bounds);
 
 			bounds = ImGearARTMark.ScaleRectangle(bounds, scaleX, scaleY);
 
@@ -988,17 +988,17 @@ namespace ImageGear.ART
 			this.Width = bounds.Width;
 			this.Height = bounds.Height;
 
-			FontSize = ImGearARTMark.ScaleFontSize(m_xmlObject.Font.Size, scaleX, scaleY);
+			FontSize = ImGearARTMark.EnlargeLineExactValue(m_xmlObject.Font.Size, scaleX, scaleY);
 
 			if (m_xmlObject.Padding != null)
 				Padding = new ImGearARTThickness(
-						ImGearARTMark.ScaleValue(m_xmlObject.Padding.Left, scaleX, scaleY),
-						ImGearARTMark.ScaleValue(m_xmlObject.Padding.Top, scaleX, scaleY),
-						ImGearARTMark.ScaleValue(m_xmlObject.Padding.Right, scaleX, scaleY),
-						ImGearARTMark.ScaleValue(m_xmlObject.Padding.Bottom, scaleX, scaleY));
+						ImGearARTMark.EnlargeLine(m_xmlObject.Padding.Left, scaleX, scaleY),
+						ImGearARTMark.EnlargeLine(m_xmlObject.Padding.Top, scaleX, scaleY),
+						ImGearARTMark.EnlargeLine(m_xmlObject.Padding.Right, scaleX, scaleY),
+						ImGearARTMark.EnlargeLine(m_xmlObject.Padding.Bottom, scaleX, scaleY));
 			
 			if (m_xmlObject.Border != null)
-				Border.Width = ImGearARTMark.ScaleValue(m_xmlObject.Border.Width, scaleX, scaleY);
+				Border.Width = ImGearARTMark.EnlargeLine(m_xmlObject.Border.Width, scaleX, scaleY);
 
 			if (textDialogVisible)
 				CreateTextDialogAfterScale();
