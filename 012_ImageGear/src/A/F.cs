@@ -44,7 +44,7 @@ namespace A
             ImageGear.ART.ImGearARTPage xmlPage = new ImageGear.ART.ImGearARTPage();
             if (xmlARTPage.ARTGroup != null)
             {
-                xmlPage.L = xmlARTPage;
+                xmlPage.pageXml = xmlARTPage;
                 foreach (ImageGear.ART.XML.ImGearARTGroupXML xmlGroup in xmlARTPage.ARTGroup)
                 {
                     // A group with no name gets the same default name that CreateXMLGroup writes
@@ -66,10 +66,10 @@ namespace A
                                     // for every group.
                                     xmlMarkObject.ID = nMarkIDCount++;
                                 }
-                                OB lMarkObject = CreateMarkObject(xmlMarkObject);
-                                if (lMarkObject != null && lMarkObject.B != null)
+                                ImageGear.ART.Internal.ImGearARTGroupMember lMarkObject = CreateMarkObject(xmlMarkObject);
+                                if (lMarkObject != null && lMarkObject.Mark != null)
                                 {
-                                    int nMarkObjectIndex = xmlPage.TB(lMarkObject, lGroup.Name);
+                                    int nMarkObjectIndex = xmlPage.AddMark(lMarkObject, lGroup.Name);
                                     ImageGear.ART.ImGearARTMark Mark = null;
                                     // The secure data is read from the XML before the callbacks
                                     // run, so the host receives the string exactly as it was
@@ -162,7 +162,7 @@ namespace A
             // every mark that was added.
             if (xmlARTPage.ZOrder != null)
             {
-                xmlPage.K.B(xmlARTPage.ZOrder);
+                xmlPage.markList.Reorder(xmlARTPage.ZOrder);
             }
             xmlPage.Orientation = new ImageGear.Core.ImGearOrientation((ImageGear.Core.ImGearOrientationModes)xmlARTPage.Orientation);
 
@@ -319,105 +319,105 @@ namespace A
         /// Builds one mark from its XML item. A type that no case handles leaves the mark null, and
         /// the method returns null; CreateSecureObjectData callers treat that as a dropped mark.
         /// </summary>
-        public A.OB CreateMarkObject(ImageGear.ART.XML.ImGearARTMarkObjectXML xmlMarkObject)
+        public ImageGear.ART.Internal.ImGearARTGroupMember CreateMarkObject(ImageGear.ART.XML.ImGearARTMarkObjectXML xmlMarkObject)
         {
             ImageGear.ART.ImGearARTMark lMark = null;
-            A.OB lMarkObject = null;
+            ImageGear.ART.Internal.ImGearARTGroupMember lMarkObject = null;
             switch (xmlMarkObject.ItemElementName)
             {
                 case ImageGear.ART.XML.ItemChoiceType.AUDIO:
                     {
-                        lMark = ImageGear.ART.ImGearARTMark.DD((ImageGear.ART.XML.ImGearARTAudioXML)xmlMarkObject.Item);
+                        lMark = ImageGear.ART.ImGearARTMark.FromXml((ImageGear.ART.XML.ImGearARTAudioXML)xmlMarkObject.Item);
                         break;
                     }
                 case ImageGear.ART.XML.ItemChoiceType.BUTTON:
                     {
-                        lMark = ImageGear.ART.ImGearARTMark.DD((ImageGear.ART.XML.ImGearARTButtonXML)xmlMarkObject.Item);
+                        lMark = ImageGear.ART.ImGearARTMark.FromXml((ImageGear.ART.XML.ImGearARTButtonXML)xmlMarkObject.Item);
                         break;
                     }
                 case ImageGear.ART.XML.ItemChoiceType.ELLIPSE:
                     {
-                        lMark = ImageGear.ART.ImGearARTMark.DD((ImageGear.ART.XML.ImGearARTEllipseXML)xmlMarkObject.Item);
+                        lMark = ImageGear.ART.ImGearARTMark.FromXml((ImageGear.ART.XML.ImGearARTEllipseXML)xmlMarkObject.Item);
                         break;
                     }
                 case ImageGear.ART.XML.ItemChoiceType.ENCRYPTION:
                     {
-                        lMark = ImageGear.ART.ImGearARTMark.DD((ImageGear.ART.XML.ImGearARTEncryptionXML)xmlMarkObject.Item);
+                        lMark = ImageGear.ART.ImGearARTMark.FromXml((ImageGear.ART.XML.ImGearARTEncryptionXML)xmlMarkObject.Item);
                         break;
                     }
                 case ImageGear.ART.XML.ItemChoiceType.HOTSPOT:
                     {
-                        lMark = ImageGear.ART.ImGearARTMark.DD((ImageGear.ART.XML.ImGearARTHotSpotXML)xmlMarkObject.Item);
+                        lMark = ImageGear.ART.ImGearARTMark.FromXml((ImageGear.ART.XML.ImGearARTHotSpotXML)xmlMarkObject.Item);
                         break;
                     }
                 case ImageGear.ART.XML.ItemChoiceType.LINE:
                     {
-                        lMark = ImageGear.ART.ImGearARTMark.DD((ImageGear.ART.XML.ImGearARTLineXML)xmlMarkObject.Item);
+                        lMark = ImageGear.ART.ImGearARTMark.FromXml((ImageGear.ART.XML.ImGearARTLineXML)xmlMarkObject.Item);
                         break;
                     }
                 case ImageGear.ART.XML.ItemChoiceType.POLYLINE:
                     {
-                        lMark = ImageGear.ART.ImGearARTMark.DD((ImageGear.ART.XML.ImGearARTPolylineXML)xmlMarkObject.Item);
+                        lMark = ImageGear.ART.ImGearARTMark.FromXml((ImageGear.ART.XML.ImGearARTPolylineXML)xmlMarkObject.Item);
                         break;
                     }
                 case ImageGear.ART.XML.ItemChoiceType.POLYGON:
                     {
-                        lMark = ImageGear.ART.ImGearARTMark.DD((ImageGear.ART.XML.ImGearARTPolygonXML)xmlMarkObject.Item);
+                        lMark = ImageGear.ART.ImGearARTMark.FromXml((ImageGear.ART.XML.ImGearARTPolygonXML)xmlMarkObject.Item);
                         break;
                     }
                 case ImageGear.ART.XML.ItemChoiceType.RULER:
                     {
-                        lMark = ImageGear.ART.ImGearARTMark.DD((ImageGear.ART.XML.ImGearARTRulerXML)xmlMarkObject.Item);
+                        lMark = ImageGear.ART.ImGearARTMark.FromXml((ImageGear.ART.XML.ImGearARTRulerXML)xmlMarkObject.Item);
                         break;
                     }
                 case ImageGear.ART.XML.ItemChoiceType.POLYRULER:
                     {
-                        lMark = ImageGear.ART.ImGearARTMark.DD((ImageGear.ART.XML.ImGearARTPolyRulerXML)xmlMarkObject.Item);
+                        lMark = ImageGear.ART.ImGearARTMark.FromXml((ImageGear.ART.XML.ImGearARTPolyRulerXML)xmlMarkObject.Item);
                         break;
                     }
                 case ImageGear.ART.XML.ItemChoiceType.PROTRACTOR:
                     {
-                        lMark = ImageGear.ART.ImGearARTMark.DD((ImageGear.ART.XML.ImGearARTProtractorXML)xmlMarkObject.Item);
+                        lMark = ImageGear.ART.ImGearARTMark.FromXml((ImageGear.ART.XML.ImGearARTProtractorXML)xmlMarkObject.Item);
                         break;
                     }
                 case ImageGear.ART.XML.ItemChoiceType.RECTANGLE:
                     {
-                        lMark = ImageGear.ART.ImGearARTMark.DD((ImageGear.ART.XML.ImGearARTRectangleXML)xmlMarkObject.Item);
+                        lMark = ImageGear.ART.ImGearARTMark.FromXml((ImageGear.ART.XML.ImGearARTRectangleXML)xmlMarkObject.Item);
                         break;
                     }
                 case ImageGear.ART.XML.ItemChoiceType.TEXT:
                     {
-                        lMark = ImageGear.ART.ImGearARTMark.DD((ImageGear.ART.XML.ImGearARTTextXML)xmlMarkObject.Item);
+                        lMark = ImageGear.ART.ImGearARTMark.FromXml((ImageGear.ART.XML.ImGearARTTextXML)xmlMarkObject.Item);
                         break;
                     }
                 case ImageGear.ART.XML.ItemChoiceType.RICH_TEXT:
                     {
-                        lMark = ImageGear.ART.ImGearARTMark.DD((ImageGear.ART.XML.ImGearARTRichTextXML)xmlMarkObject.Item);
+                        lMark = ImageGear.ART.ImGearARTMark.FromXml((ImageGear.ART.XML.ImGearARTRichTextXML)xmlMarkObject.Item);
                         break;
                     }
                 case ImageGear.ART.XML.ItemChoiceType.IMAGE:
                     {
-                        lMark = ImageGear.ART.ImGearARTMark.DD((ImageGear.ART.XML.ImGearARTImageXML)xmlMarkObject.Item);
+                        lMark = ImageGear.ART.ImGearARTMark.FromXml((ImageGear.ART.XML.ImGearARTImageXML)xmlMarkObject.Item);
                         break;
                     }
                 case ImageGear.ART.XML.ItemChoiceType.POINT:
                     {
-                        lMark = ImageGear.ART.ImGearARTMark.DD((ImageGear.ART.XML.ImGearARTPointXML)xmlMarkObject.Item);
+                        lMark = ImageGear.ART.ImGearARTMark.FromXml((ImageGear.ART.XML.ImGearARTPointXML)xmlMarkObject.Item);
                         break;
                     }
                 case ImageGear.ART.XML.ItemChoiceType.CURVE:
                     {
-                        lMark = ImageGear.ART.ImGearARTMark.DD((ImageGear.ART.XML.ImGearARTCurveXML)xmlMarkObject.Item);
+                        lMark = ImageGear.ART.ImGearARTMark.FromXml((ImageGear.ART.XML.ImGearARTCurveXML)xmlMarkObject.Item);
                         break;
                     }
                 case ImageGear.ART.XML.ItemChoiceType.CUSTOM:
                     {
-                        lMark = ImageGear.ART.ImGearARTMark.DD((ImageGear.ART.XML.ImGearARTCustomMarkXML)xmlMarkObject.Item);
+                        lMark = ImageGear.ART.ImGearARTMark.FromXml((ImageGear.ART.XML.ImGearARTCustomMarkXML)xmlMarkObject.Item);
                         break;
                     }
                 case ImageGear.ART.XML.ItemChoiceType.POPUPTEXT:
                     {
-                        lMark = ImageGear.ART.ImGearARTMark.DD((ImageGear.ART.XML.ImGearARTPopupTextXML)xmlMarkObject.Item);
+                        lMark = ImageGear.ART.ImGearARTMark.FromXml((ImageGear.ART.XML.ImGearARTPopupTextXML)xmlMarkObject.Item);
                         break;
                     }
             }
@@ -427,9 +427,9 @@ namespace A
                 // The load events are handed on so that callbacks raised while the mark is
                 // attached also reach the host.
                 lViewPage.LoadEvents = _loadEvents;
-                lMark.YB(lViewPage);
+                lMark.ApplyState(lViewPage);
                 // The XML coordinates byte and ID are carried over unchanged.
-                lMarkObject = new A.OB(lMark, (ImageGear.ART.ImGearARTCoordinatesType)xmlMarkObject.CoordinatesType, xmlMarkObject.ID);
+                lMarkObject = new ImageGear.ART.Internal.ImGearARTGroupMember(lMark, (ImageGear.ART.ImGearARTCoordinatesType)xmlMarkObject.CoordinatesType, xmlMarkObject.ID);
             }
             return lMarkObject;
         }
@@ -593,16 +593,16 @@ namespace A
         }
         public static int[,] CreateColorPage(ImageGear.ART.ImGearARTPage page)
         {
-            // Rows follow the order of page.K; column 0 holds each object's D and column 1 holds a
+            // Rows follow the order of page.markList; column 0 holds each object's ID and column 1 holds a
             // view background colour for image marks only, leaving 0 for the others.
             int[,] colors = new int[page.MarkCount, 2];
             int i = 0;
-            foreach (A.OB ob in page.K)
+            foreach (ImageGear.ART.Internal.ImGearARTGroupMember ob in page.markList)
             {
-                colors[i, 0] = ob.D;
-                if (ob.B is ImageGear.ART.ImGearARTImage)
+                colors[i, 0] = ob.ID;
+                if (ob.Mark is ImageGear.ART.ImGearARTImage)
                 {
-                    ImageGear.ART.ImGearARTImage image = ob.B as ImageGear.ART.ImGearARTImage;
+                    ImageGear.ART.ImGearARTImage image = ob.Mark as ImageGear.ART.ImGearARTImage;
                     colors[i, 1] = image.GetViewBkColor();
                 }
                 i++;
@@ -614,7 +614,7 @@ namespace A
             ImageGear.ART.XML.ImGearARTPageXML xmlPage = new ImageGear.ART.XML.ImGearARTPageXML();
             // Internal data comes from the XML the page was loaded from, if any, so it survives a
             // round trip.
-            xmlPage.InternalData = page.L != null ? page.L.InternalData : null;
+            xmlPage.InternalData = page.pageXml != null ? page.pageXml.InternalData : null;
 
             if (page.BoundsNoAccessCheck != null)
             {
@@ -624,17 +624,17 @@ namespace A
             xmlPage.AspectKind = (int)page.AspectKindNoAccessCheck;
 
             // save z-order
-            foreach (A.OB lOB in page.K)
+            foreach (ImageGear.ART.Internal.ImGearARTGroupMember lOB in page.markList)
             {
-                // Each object's D is appended in stacking order to build the string that
+                // Each object's ID is appended in stacking order to build the string that
                 // CreateARTPageBase reads back as ZOrder.
-                xmlPage.ZOrder = string.Format(DE.B(500), xmlPage.ZOrder, lOB.D);
+                xmlPage.ZOrder = string.Format(DE.B(500), xmlPage.ZOrder, lOB.ID);
             }
 
             // save all mark groups and objects
-            xmlPage.ARTGroup = new ImageGear.ART.XML.ImGearARTGroupXML[page.J.Count];
+            xmlPage.ARTGroup = new ImageGear.ART.XML.ImGearARTGroupXML[page.groups.Count];
             int iGroup = 0;
-            foreach (ImageGear.ART.ImGearARTGroup lGroup in page.J)
+            foreach (ImageGear.ART.ImGearARTGroup lGroup in page.groups)
             {
                 ImageGear.ART.XML.ImGearARTGroupXML XMLGroup = CreateXMLGroup(lGroup);
                 if (XMLGroup != null)
@@ -690,10 +690,10 @@ namespace A
             }
 
             ImageGear.ART.XML.ImGearARTGroupXML xmlGroup = new ImageGear.ART.XML.ImGearARTGroupXML();
-            xmlGroup.Description = group.KB;
+            xmlGroup.Description = group.InternalDescription;
             // An empty group name is written as the default name, matching the fallback used on
             // load.
-            xmlGroup.Name = string.IsNullOrEmpty(group.JB) ? DE.B(479) : group.JB;
+            xmlGroup.Name = string.IsNullOrEmpty(group.InternalName) ? DE.B(479) : group.InternalName;
 
             if (group.SecureObjectData != null)
             {
@@ -701,14 +701,14 @@ namespace A
             }
 
             List<ImageGear.ART.XML.ImGearARTMarkObjectXML> objectList = new List<ImageGear.ART.XML.ImGearARTMarkObjectXML>();
-            for (int i = 0; i < group.E.Count; i++)
+            for (int i = 0; i < group.list.Count; i++)
             {
-                OB markObj = group.NB(i);
+                ImageGear.ART.Internal.ImGearARTGroupMember markObj = group.InternalGet(i);
                 if (group.AccessController != null)
                 {
                     // Each mark is checked against the group's controller here and against its own
                     // controller again in CreateXMLObject; either one can exclude it.
-                    if (!group.AccessController.IsAccessAllowed(ImageGear.ART.ImGearARTAccessRights.Export, markObj.B))
+                    if (!group.AccessController.IsAccessAllowed(ImageGear.ART.ImGearARTAccessRights.Export, markObj.Mark))
                     {
                         continue;
                     }
@@ -730,29 +730,29 @@ namespace A
         /// <summary>
         /// Returns null when the mark's own controller denies export.
         /// </summary>
-        public static ImageGear.ART.XML.ImGearARTMarkObjectXML CreateXMLObject(OB artObj)
+        public static ImageGear.ART.XML.ImGearARTMarkObjectXML CreateXMLObject(ImageGear.ART.Internal.ImGearARTGroupMember artObj)
         {
-            if (artObj.B.AccessController != null)
+            if (artObj.Mark.AccessController != null)
             {
-                if (!artObj.B.AccessController.IsAccessAllowed(ImageGear.ART.ImGearARTAccessRights.Export, artObj.B))
+                if (!artObj.Mark.AccessController.IsAccessAllowed(ImageGear.ART.ImGearARTAccessRights.Export, artObj.Mark))
                 {
                     return null;
                 }
             }
 
             ImageGear.ART.XML.ImGearARTMarkObjectXML xmlMarkObject = new ImageGear.ART.XML.ImGearARTMarkObjectXML();
-            xmlMarkObject.CoordinatesType = (byte)artObj.C;
-            // XB is called before TB reads the item, so the XML is built from the mark's current
+            xmlMarkObject.CoordinatesType = (byte)artObj.CoordinatesType;
+            // ResetState is called before GetState reads the item, so the XML is built from the mark's current
             // state.
-            artObj.B.XB();
-            xmlMarkObject.Item = artObj.B.TB();
-            xmlMarkObject.ID = artObj.D;
-            xmlMarkObject.ItemElementName = GetXMLMarkType((ImageGear.ART.ImGearARTMark)artObj.B);
+            artObj.Mark.ResetState();
+            xmlMarkObject.Item = artObj.Mark.GetState();
+            xmlMarkObject.ID = artObj.ID;
+            xmlMarkObject.ItemElementName = GetXMLMarkType((ImageGear.ART.ImGearARTMark)artObj.Mark);
 
             // secure object data
-            if (artObj.B.SecureObjectData != null)
+            if (artObj.Mark.SecureObjectData != null)
             {
-                SetSecureObjectData(xmlMarkObject, artObj.B.SecureObjectData.GetSerializationString());
+                SetSecureObjectData(xmlMarkObject, artObj.Mark.SecureObjectData.GetSerializationString());
             }
             return xmlMarkObject;
         }
@@ -765,8 +765,8 @@ namespace A
         {
             ImageGear.ART.XML.ImGearARTMarkObjectXML xmlMarkObject = new ImageGear.ART.XML.ImGearARTMarkObjectXML();
             xmlMarkObject.CoordinatesType = 1;
-            mark.XB();
-            xmlMarkObject.Item = mark.TB();
+            mark.ResetState();
+            xmlMarkObject.Item = mark.GetState();
             xmlMarkObject.ID = -1;
             xmlMarkObject.ItemElementName = GetXMLMarkType((ImageGear.ART.ImGearARTMark)mark);
             return xmlMarkObject;
@@ -1025,63 +1025,63 @@ namespace A
         {
             ImageGear.ART.XML.ItemChoiceType type = ImageGear.ART.XML.ItemChoiceType.RESERVED;
             // Kinds that no case lists map to RESERVED, which CreateMarkObject does not handle.
-            switch (mark.ED())
+            switch (mark.getDataServicesClass())
             {
-                case A.V.C:        // Audio
+                case ImageGear.ART.DataServicesClass.AudioMarkDataService:        // Audio
                     type = ImageGear.ART.XML.ItemChoiceType.AUDIO;
                     break;
-                case A.V.D:        // Button
+                case ImageGear.ART.DataServicesClass.ButtonMarkDataService:        // Button
                     type = ImageGear.ART.XML.ItemChoiceType.BUTTON;
                     break;
-                case A.V.B:        // Ellipse
+                case ImageGear.ART.DataServicesClass.EllipseMarkDataService:        // Ellipse
                     type = ImageGear.ART.XML.ItemChoiceType.ELLIPSE;
                     break;
-                case A.V.J:        // Encryption
+                case ImageGear.ART.DataServicesClass.EncryptionMarkDataService:        // Encryption
                     type = ImageGear.ART.XML.ItemChoiceType.ENCRYPTION;
                     break;
-                case A.V.L:        // HotSpot
+                case ImageGear.ART.DataServicesClass.HotspotMarkDataService:        // HotSpot
                     type = ImageGear.ART.XML.ItemChoiceType.HOTSPOT;
                     break;
-                case A.V.N:        // Image
+                case ImageGear.ART.DataServicesClass.ImageMarkDataService:        // Image
                     type = ImageGear.ART.XML.ItemChoiceType.IMAGE;
                     break;
-                case A.V.K:        // Line
+                case ImageGear.ART.DataServicesClass.LineMarkDataService:        // Line
                     type = ImageGear.ART.XML.ItemChoiceType.LINE;
                     break;
-                case A.V.F:        // Polygon
+                case ImageGear.ART.DataServicesClass.PolygonMarkDataService:        // Polygon
                     type = ImageGear.ART.XML.ItemChoiceType.POLYGON;
                     break;
-                case A.V.I:        // Polyline
+                case ImageGear.ART.DataServicesClass.PolylineMarkDataService:        // Polyline
                     type = ImageGear.ART.XML.ItemChoiceType.POLYLINE;
                     break;
-                case A.V.E:        // Protractor
+                case ImageGear.ART.DataServicesClass.ProtractorMarkDataService:        // Protractor
                     type = ImageGear.ART.XML.ItemChoiceType.PROTRACTOR;
                     break;
-                case A.V.G:        // Rectangle
+                case ImageGear.ART.DataServicesClass.RectangleMarkDataService:        // Rectangle
                     type = ImageGear.ART.XML.ItemChoiceType.RECTANGLE;
                     break;
-                case A.V.M:        // Rich Text
+                case ImageGear.ART.DataServicesClass.RichTextMarkDataService:        // Rich Text
                     type = ImageGear.ART.XML.ItemChoiceType.RICH_TEXT;
                     break;
-                case A.V.O:        // Ruler
+                case ImageGear.ART.DataServicesClass.RulerMarkDataService:        // Ruler
                     type = ImageGear.ART.XML.ItemChoiceType.RULER;
                     break;
-                case A.V.R:        // Polyruler
+                case ImageGear.ART.DataServicesClass.PolyRulerMarkDataService:        // Polyruler
                     type = ImageGear.ART.XML.ItemChoiceType.POLYRULER;
                     break;
-                case A.V.H:        // Text
+                case ImageGear.ART.DataServicesClass.TextMarkDataService:        // Text
                     type = ImageGear.ART.XML.ItemChoiceType.TEXT;
                     break;
-                case A.V.P:        // Point
+                case ImageGear.ART.DataServicesClass.PointMarkDataService:        // Point
                     type = ImageGear.ART.XML.ItemChoiceType.POINT;
                     break;
-                case A.V.Q:        // Curve
+                case ImageGear.ART.DataServicesClass.CurveMarkDataService:        // Curve
                     type = ImageGear.ART.XML.ItemChoiceType.CURVE;
                     break;
-                case A.V.S:        // Popup Text
+                case ImageGear.ART.DataServicesClass.PopupTextMarkDataService:        // Popup Text
                     type = ImageGear.ART.XML.ItemChoiceType.POPUPTEXT;
                     break;
-                case A.V.T:        // Custom
+                case ImageGear.ART.DataServicesClass.StandardCustomMarkDataService:        // Custom
                     type = ImageGear.ART.XML.ItemChoiceType.CUSTOM;
                     break;
             }

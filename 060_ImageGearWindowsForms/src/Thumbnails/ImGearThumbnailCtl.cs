@@ -877,9 +877,9 @@ namespace ImageGear.Windows.Forms.Thumbnails
 				}
 
 				// NONE means detection found no known format.
-				if (format != null && format.ID != ImGearFormats.NONE)
+				if (format != null && format.FormatId != ImGearFormats.NONE)
 				{
-					return new ImGearLoadingSelection(new ImGearLocalFile(fileName), format.ID);
+					return new ImGearLoadingSelection(new ImGearLocalFile(fileName), format.FormatId);
 				}
 			}
 			return null;

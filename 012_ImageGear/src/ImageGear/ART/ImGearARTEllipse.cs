@@ -17,7 +17,7 @@ namespace ImageGear.ART
         /// XML object replaces it, so that object becomes the only state this mark reads and
         /// writes.
         /// </summary>
-        ImGearARTEllipseXML m_EllipseXML = ImGearARTUtilities.CreateEllipseXML();
+        ImGearARTEllipseXML m_EllipseXML = A.F.CreateXMLellipse();
 
         /// <summary>
         /// Wraps existing XML state directly, so later property changes write through to that same
@@ -34,11 +34,11 @@ namespace ImageGear.ART
         /// filled ellipse takes the color as fill, a hollow one takes it as border, and any other
         /// type sets bounds only.
         /// </summary>
-        internal ImGearARTEllipse(ImGearPageInfo ellipse)
+        internal ImGearARTEllipse(ImGearARTMarkInfo ellipse)
             : base(ImGearARTMarkType.ELLIPSE)
         {
 
-            m_EllipseXML.Bounds = ImGearARTUtilities.ConvertFromImGearARTPublicRectangle(ellipse.Bounds);
+            m_EllipseXML.Bounds = A.F.CreateXMLRect(ellipse.Bounds);
             switch ((ImGearARTMarkType)ellipse.Type)
             {
                 case ImGearARTMarkType.FILLED_ELLIPSE:
@@ -47,7 +47,7 @@ namespace ImageGear.ART
                     FillColor = ellipse.Color;
                     break;
                 case ImGearARTMarkType.HOLLOW_ELLIPSE:
-                    m_EllipseXML.Border = ImGearARTUtilities.ConvertToImGearARTBorder(ellipse.BorderWidth,
+                    m_EllipseXML.Border = A.F.CreateXMLline(ellipse.BorderWidth,
                         ellipse.BorderStyle, ellipse.Color);
                     break;
             }
@@ -77,8 +77,8 @@ namespace ImageGear.ART
         public ImGearARTEllipse(IImGearRectangle rect, IImGearRGBQuad fillColor)
             : base(ImGearARTMarkType.ELLIPSE)
         {
-            m_EllipseXML.Bounds = ImGearARTUtilities.ConvertFromImGearARTPublicRectangle(rect);
-            m_EllipseXML.FillColor = ImGearARTUtilities.ConvertToImGearARTXMLrgb(fillColor);
+            m_EllipseXML.Bounds = A.F.CreateXMLRect(rect);
+            m_EllipseXML.FillColor = A.F.CreateXMLrgb(fillColor);
         }
 
         /// <summary>
@@ -95,8 +95,8 @@ namespace ImageGear.ART
             ImGearARTPenStyle borderStyle, int borderWidth)
             : base(ImGearARTMarkType.ELLIPSE)
         {
-            m_EllipseXML.Bounds = ImGearARTUtilities.ConvertFromImGearARTPublicRectangle(rect);
-            m_EllipseXML.Border = ImGearARTUtilities.ConvertToImGearARTBorder(borderWidth,
+            m_EllipseXML.Bounds = A.F.CreateXMLRect(rect);
+            m_EllipseXML.Border = A.F.CreateXMLline(borderWidth,
                 (int)borderStyle, borderColor);
         }
 
@@ -117,9 +117,9 @@ namespace ImageGear.ART
             ImGearARTPenStyle borderStyle, int borderWidth, int opacity)
             : base(ImGearARTMarkType.ELLIPSE)
         {
-            m_EllipseXML.Bounds = ImGearARTUtilities.ConvertFromImGearARTPublicRectangle(rect);
-            m_EllipseXML.FillColor = ImGearARTUtilities.ConvertToImGearARTXMLrgb(fillColor);
-            m_EllipseXML.Border = ImGearARTUtilities.ConvertToImGearARTBorder(borderWidth,
+            m_EllipseXML.Bounds = A.F.CreateXMLRect(rect);
+            m_EllipseXML.FillColor = A.F.CreateXMLrgb(fillColor);
+            m_EllipseXML.Border = A.F.CreateXMLline(borderWidth,
                 (int)borderStyle, borderColor);
             // Opacity is stored as given, with no clamping to 0..255.
             m_EllipseXML.Opacity = opacity;
@@ -146,9 +146,9 @@ namespace ImageGear.ART
                 {
                     int nOld = this.X;
                     m_EllipseXML.Bounds.X = value;
-                    // Internal data is optional; when it is not IXMLUserData, the value still
+                    // Internal data is optional; when it is not A.IEllipseMarkChangeTracker, the value still
                     // changes and the event still fires, but no dirty flag is recorded.
-                    IXMLUserData xmlUserData = m_EllipseXML.Mark.InternalData as IXMLUserData;
+                    A.IEllipseMarkChangeTracker xmlUserData = m_EllipseXML.Mark.InternalData as A.IEllipseMarkChangeTracker;
                     if (xmlUserData != null)
                     {
                         xmlUserData.IsPositionChanged = true;
@@ -177,7 +177,7 @@ namespace ImageGear.ART
                 {
                     int nOld = this.Y;
                     m_EllipseXML.Bounds.Y = value;
-                    IXMLUserData xmlUserData = m_EllipseXML.Mark.InternalData as IXMLUserData;
+                    A.IEllipseMarkChangeTracker xmlUserData = m_EllipseXML.Mark.InternalData as A.IEllipseMarkChangeTracker;
                     if (xmlUserData != null)
                     {
                         xmlUserData.IsPositionChanged = true;
@@ -204,7 +204,7 @@ namespace ImageGear.ART
                 {
                     int nOld = this.Width;
                     m_EllipseXML.Bounds.Width = value;
-                    IXMLUserData xmlUserData = m_EllipseXML.Mark.InternalData as IXMLUserData;
+                    A.IEllipseMarkChangeTracker xmlUserData = m_EllipseXML.Mark.InternalData as A.IEllipseMarkChangeTracker;
                     if (xmlUserData != null)
                     {
                         xmlUserData.IsSizeChanged = true;
@@ -232,7 +232,7 @@ namespace ImageGear.ART
                 {
                     int nOld = this.Height;
                     m_EllipseXML.Bounds.Height = value;
-                    IXMLUserData xmlUserData = m_EllipseXML.Mark.InternalData as IXMLUserData;
+                    A.IEllipseMarkChangeTracker xmlUserData = m_EllipseXML.Mark.InternalData as A.IEllipseMarkChangeTracker;
                     if (xmlUserData != null)
                     {
                         xmlUserData.IsSizeChanged = true;
@@ -261,7 +261,7 @@ namespace ImageGear.ART
                 {
                     bool nOld = this.Visible;
                     m_EllipseXML.Mark.Visible = value;
-                    IXMLUserData xmlUserData = m_EllipseXML.Mark.InternalData as IXMLUserData;
+                    A.IEllipseMarkChangeTracker xmlUserData = m_EllipseXML.Mark.InternalData as A.IEllipseMarkChangeTracker;
                     if (xmlUserData != null)
                     {
                         xmlUserData.IsVisibilityChanged = true;
@@ -340,19 +340,19 @@ namespace ImageGear.ART
             get
             {
                 EntryPoint(ImGearARTAccessRights.View);
-                return ImGearARTUtilities.ConvertFromImGearARTXMLrgb(m_EllipseXML.FillColor);
+                return A.F.CreateColor(m_EllipseXML.FillColor);
             }
             set
             {
                 EntryPoint(ImGearARTAccessRights.Edit);
-                ImGearARTXMLrgb rgb = ImGearARTUtilities.ConvertToImGearARTXMLrgb(value);
+                ImGearARTXMLrgb rgb = A.F.CreateXMLrgb(value);
                 // Compares by reference to a newly converted object, so setting an equal color may
                 // still count as a change.
                 if (m_EllipseXML.FillColor != rgb)
                 {
                     IImGearRGBQuad nOld = this.FillColor;
                     m_EllipseXML.FillColor = rgb;
-                    IXMLUserData xmlUserData = m_EllipseXML.Mark.InternalData as IXMLUserData;
+                    A.IEllipseMarkChangeTracker xmlUserData = m_EllipseXML.Mark.InternalData as A.IEllipseMarkChangeTracker;
                     if (xmlUserData != null)
                     {
                         xmlUserData.IsFillColorChanged = true;
@@ -375,7 +375,7 @@ namespace ImageGear.ART
                 // Each get returns a new wrapper and subscribes both handlers to it, so edits made
                 // through Border.X reach this mark. Holding many wrappers means many
                 // subscriptions.
-                ImGearARTBorder border = ImGearARTUtilities.ConvertFromImGearARTBorder(m_EllipseXML.Border);
+                ImGearARTBorder border = A.F.CreateBorder(m_EllipseXML.Border);
                 if (border != null)
                 {
                     border.PropertyChanged += new System.ComponentModel.PropertyChangedEventHandler(InnerObject_PropertyChanged);
@@ -390,11 +390,11 @@ namespace ImageGear.ART
                 {
                     // Compares the underlying border object by reference; assigning a wrapper that
                     // shares the current border does nothing.
-                    if (m_EllipseXML.Border != value.m_border)
+                    if (m_EllipseXML.Border != value.Line)
                     {
                         ImGearARTBorder nOld = this.Border;
-                        m_EllipseXML.Border = value.m_border;
-                        IXMLUserData xmlUserData = m_EllipseXML.Mark.InternalData as IXMLUserData;
+                        m_EllipseXML.Border = value.Line;
+                        A.IEllipseMarkChangeTracker xmlUserData = m_EllipseXML.Mark.InternalData as A.IEllipseMarkChangeTracker;
                         if (xmlUserData != null)
                         {
                             xmlUserData.IsBorderChanged = true;
@@ -409,7 +409,7 @@ namespace ImageGear.ART
                     {
                         ImGearARTBorder nOld = this.Border;
                         m_EllipseXML.Border = null;
-                        IXMLUserData xmlUserData = m_EllipseXML.Mark.InternalData as IXMLUserData;
+                        A.IEllipseMarkChangeTracker xmlUserData = m_EllipseXML.Mark.InternalData as A.IEllipseMarkChangeTracker;
                         if (xmlUserData != null)
                         {
                             xmlUserData.IsBorderChanged = true;
@@ -424,9 +424,9 @@ namespace ImageGear.ART
         {
             // Events from wrappers whose underlying border has since been replaced are ignored, so
             // old wrappers cannot mark this ellipse dirty.
-            if (((ImGearARTBorder)sender).m_border == m_EllipseXML.Border)
+            if (((ImGearARTBorder)sender).Line == m_EllipseXML.Border)
             {
-                IXMLUserData xmlUserData = m_EllipseXML.Mark.InternalData as IXMLUserData;
+                A.IEllipseMarkChangeTracker xmlUserData = m_EllipseXML.Mark.InternalData as A.IEllipseMarkChangeTracker;
                 if (xmlUserData != null)
                 {
                     xmlUserData.IsBorderChanged = true;
@@ -437,9 +437,9 @@ namespace ImageGear.ART
 
         void innerObject_PropertyChanged(object sender, ImGearARTPropertyChangedEventArgs e)
         {
-            if (((ImGearARTBorder)sender).m_border == m_EllipseXML.Border)
+            if (((ImGearARTBorder)sender).Line == m_EllipseXML.Border)
             {
-                IXMLUserData xmlUserData = m_EllipseXML.Mark.InternalData as IXMLUserData;
+                A.IEllipseMarkChangeTracker xmlUserData = m_EllipseXML.Mark.InternalData as A.IEllipseMarkChangeTracker;
                 if (xmlUserData != null)
                 {
                     xmlUserData.IsBorderChanged = true;
@@ -468,7 +468,7 @@ namespace ImageGear.ART
                     int oldValue = this.Opacity;
                     m_EllipseXML.Opacity = value;
 
-                    IXMLUserData xmlUserData = m_EllipseXML.Mark.InternalData as IXMLUserData;
+                    A.IEllipseMarkChangeTracker xmlUserData = m_EllipseXML.Mark.InternalData as A.IEllipseMarkChangeTracker;
                     if (xmlUserData != null)
                     {
                         xmlUserData.IsOpacityChanged = true;
@@ -483,9 +483,9 @@ namespace ImageGear.ART
         /// Writes legacy page info. The fill color is written after the border color, so a mark
         /// with both sends the fill color.
         /// </summary>
-        internal override void PrepareToSend(ImGearPageInfo pageInfo)
+        internal override void WriteToXml(ImGearARTMarkInfo pageInfo)
         {
-            pageInfo.Bounds = ImGearARTUtilities.ConvertFromImGearARTPublicRectangle(m_EllipseXML.Bounds);
+            pageInfo.Bounds = A.F.CreateRect(m_EllipseXML.Bounds);
             if (this.Border != null)
             {
                 pageInfo.Color = new ImGearRGBQuad(this.Border.Color);
@@ -516,18 +516,18 @@ namespace ImageGear.ART
             return m_EllipseXML;
         }
 
-        internal override object GetImGearARTMarkXML()
+        internal override object GetState()
         {
             return GetImGearARTEllipseXML();
         }
 
-        internal override void DoRender(ImageGear.Display.ImGearPageDisplayHandler handler,
+        internal override void Draw(A.MB handler,
             System.Drawing.Graphics graphics)
         {
             System.Drawing.Point offset = new System.Drawing.Point();
             ImGearRectangle bounds = new ImGearRectangle(this.Bounds);
             // The zero offset makes this a plain transform to display coordinates.
-            System.Drawing.Rectangle objectRect = TranslateArtForDisplay(handler.PrimaryTransformer, offset, bounds);
+            System.Drawing.Rectangle objectRect = TranslateArtForDisplay(handler.Context, offset, bounds);
             // Margin around the shape in display pixels: 1 by default, or the border width
             // converted to pixels when the border has a color.
             int outlineOuterMargin = 1;
@@ -535,16 +535,16 @@ namespace ImageGear.ART
             {
                 if (Border.Color != null)
                 {
-                    outlineOuterMargin = handler.PrimaryTransformer.ConvertToPixels(Border.Width);
+                    outlineOuterMargin = handler.Context.ConvertToPixels(Border.Width);
                 }
             }
             // While a highlight area is active, marks whose padded rectangle misses it are skipped
             // entirely.
-            if (handler.HighlightIndex != -1 && handler.HighlightBounds != null)
+            if (handler.Position != -1 && handler.DestinationRectangle != null)
             {
                 System.Drawing.Rectangle highlightRect = GetObjectRectWithMargins(handler);
-                if (!highlightRect.IntersectsWith(new System.Drawing.Rectangle(handler.HighlightBounds.Left, 
-                    handler.HighlightBounds.Top, handler.HighlightBounds.Width, handler.HighlightBounds.Height)))
+                if (!highlightRect.IntersectsWith(new System.Drawing.Rectangle(handler.DestinationRectangle.Left, 
+                    handler.DestinationRectangle.Top, handler.DestinationRectangle.Width, handler.DestinationRectangle.Height)))
                 {
                     return;
                 }
@@ -552,12 +552,12 @@ namespace ImageGear.ART
 
             // Highlighters are drawn into an off-screen bitmap that covers the padded rectangle,
             // then blended with the background and copied back.
-            if (IsHighlighter && handler.m_highlighters != ImageGear.Display.ImGearPageDisplayHandler.HighlightMode.HighlightAllOpacities)
+            if (IsHighlighter && handler.m_highlighters != A.MB.HighlightMode.HighlightAllOpacities)
             {
                 System.Drawing.Rectangle highlightRect = GetObjectRectWithMargins(handler);
-                if (handler.HighlightIndex != -1 && handler.HighlightBounds != null)
+                if (handler.Position != -1 && handler.DestinationRectangle != null)
                 {
-                    System.Drawing.Rectangle limitsRect = new System.Drawing.Rectangle(handler.HighlightBounds.Left, handler.HighlightBounds.Top, handler.HighlightBounds.Width, handler.HighlightBounds.Height);
+                    System.Drawing.Rectangle limitsRect = new System.Drawing.Rectangle(handler.DestinationRectangle.Left, handler.DestinationRectangle.Top, handler.DestinationRectangle.Width, handler.DestinationRectangle.Height);
                     highlightRect.Intersect(limitsRect);
                     // Moves the shape into the bitmap's local coordinates, relative to the clipped
                     // highlight rectangle.
@@ -602,7 +602,7 @@ namespace ImageGear.ART
             }
         }
 
-        private void DrawEllipse(System.Drawing.Rectangle objectRect, ImageGear.Display.ImGearPageDisplayHandler handler, System.Drawing.Graphics graphics)
+        private void DrawEllipse(System.Drawing.Rectangle objectRect, A.MB handler, System.Drawing.Graphics graphics)
         {
             System.Drawing.Rectangle arcRectangle = objectRect;
             // Highlighters draw opaque because the blending step supplies the see-through look;
@@ -626,14 +626,14 @@ namespace ImageGear.ART
                         System.Drawing.Pen pen = new System.Drawing.Pen(handler.Color(shapeOpacity,
                             Border.Color.Red, Border.Color.Green, Border.Color.Blue),
                             handler.PrimaryTransformer.ConvertToPixels(Border.Width));
-                        ImGearARTBorder.SetPenStyle(pen, Border.Style);
+                        ImGearARTBorder.DASHSTYLE(pen, Border.Style);
                         graphics.DrawEllipse(pen, arcRectangle);
                     }
                 }
             }
         }
 
-        private System.Drawing.Rectangle GetObjectRectWithMargins(ImageGear.Display.ImGearPageDisplayHandler handler)
+        private System.Drawing.Rectangle GetObjectRectWithMargins(A.MB handler)
         {
 
             System.Drawing.Rectangle objectRect = handler.PrimaryTransformer.TransformRect(Bounds);
@@ -656,26 +656,26 @@ namespace ImageGear.ART
             return rect;
         }
 
-        internal override void DoRender(ISimpleAnnotator simpleAnnotator,
-            ImGearDisplayConversionInfo conversionInfo, ImGearARTAnnotatorWrapper wrapper)
+        internal override void Draw(A.IMarkRenderer simpleAnnotator,
+            A.K conversionInfo, A.G wrapper)
         {
             if (simpleAnnotator != null)
             {
-                simpleAnnotator.Transform(this, conversionInfo, wrapper);
+                simpleAnnotator.Draw(this, conversionInfo, wrapper);
             }
         }
 
         internal override ImGearARTMarkHitTest HitTest(ImGearDoublePoint point,
-            ImGearDisplayConversionInfo conversionInfo, ImGearARTAnnotatorWrapper wrapper, bool isSelected)
+            A.K conversionInfo, A.G wrapper, bool isSelected)
         {
             // With no static annotator set, every point reports OUTSIDE.
-            if (ImGearARTPage.Annotator != null)
-                return ImGearARTPage.Annotator.HitEllipse(this, point, conversionInfo, wrapper, isSelected);
+            if (ImGearARTPage.MarkRenderer != null)
+                return ImGearARTPage.MarkRenderer.HitTest(this, point, conversionInfo, wrapper, isSelected);
 
             return ImGearARTMarkHitTest.OUTSIDE;
         }
 
-        internal override void SetMarkType(ImGearARTMarkType type)
+        internal override void VersionInitialize(ImGearARTMarkType type)
         {
             m_EllipseXML.Mark.Type = (int)type;
         }
@@ -699,8 +699,8 @@ namespace ImageGear.ART
         {
             // The new bounds are computed from a copy and then applied as a group. Width and
             // Height may swap for quarter turns.
-            ImGearRectangle bounds = ImGearARTUtilities.ConvertFromImGearARTPublicRectangle(m_EllipseXML.Bounds);
-            bounds = RotateRect(center, bounds, rotationAngle);
+            ImGearRectangle bounds = A.F.CreateRect(m_EllipseXML.Bounds);
+            bounds = RotateRectangleCounterClockwise(center, bounds, rotationAngle);
             BeginChange();
             X = bounds.Left;
             Y = bounds.Top;
@@ -712,8 +712,8 @@ namespace ImageGear.ART
 
         public override void Flip(ImGearPoint center, ImGearFlipModes flipMode)
         {
-            ImGearRectangle bounds = ImGearARTUtilities.ConvertFromImGearARTPublicRectangle(m_EllipseXML.Bounds);
-            bounds = FlipRect(center, bounds, flipMode);
+            ImGearRectangle bounds = A.F.CreateRect(m_EllipseXML.Bounds);
+            bounds = FlipRectangle(center, bounds, flipMode);
             BeginChange();
             X = bounds.Left;
             Y = bounds.Top;
@@ -732,8 +732,8 @@ namespace ImageGear.ART
             // Border presence is read before the size changes so that it can be reapplied
             // afterwards.
             bool hasBorder = HasBorder();
-            ImGearRectangle bounds = ImGearARTUtilities.ConvertFromImGearARTPublicRectangle(m_EllipseXML.Bounds);
-            bounds = ScaleRect(bounds, scaleX, scaleY);
+            ImGearRectangle bounds = A.F.CreateRect(m_EllipseXML.Bounds);
+            bounds = ScaleRectangle(bounds, scaleX, scaleY);
             X = bounds.Left;
             Y = bounds.Top;
             Width = bounds.Width;
@@ -742,7 +742,7 @@ namespace ImageGear.ART
             {
                 // Assigning through a Border wrapper triggers the inner-object handler, which
                 // marks the border dirty.
-                Border.Width = ScaleBorderLineWidth(m_EllipseXML.Border.Width, scaleX, scaleY);
+                Border.Width = EnlargeLine(m_EllipseXML.Border.Width, scaleX, scaleY);
             }
             if (hasBorder)
             {
@@ -781,7 +781,7 @@ namespace ImageGear.ART
             return p.GetBounds();
         }
 
-        internal override void SaveChangesToXML()
+        internal override void ResetState()
         {
             if (m_EllipseXML != null && m_EllipseXML.Mark != null)
             {
@@ -791,7 +791,7 @@ namespace ImageGear.ART
             }
         }
 
-        internal override void UpdateEventHandlers(ImGearARTWrapper annotatorWrapper)
+        internal override void ApplyState(A.NB annotatorWrapper)
         {
             // Clears the cached annotator; handlers are restored only when saved data exists.
             m_annotator = null;

@@ -28,7 +28,7 @@ namespace ImageGear.ART
 		/// Every property reads and writes this XML object directly; the constructor that takes an
 		/// XML object replaces this default instance.
 		/// </summary>
-		private ImGearARTHotSpotXML m_hotSpotXML = ImGearARTXMLConverter.CreateImGearARTHotSpotXML();
+		private ImGearARTHotSpotXML m_hotSpotXML = A.F.CreateXMLhotspot();
 
 		internal ImGearARTHotSpot(ImGearARTHotSpotXML xml)
 			: base(ImGearARTMarkType.HOTSPOT)
@@ -36,13 +36,13 @@ namespace ImageGear.ART
 			this.m_hotSpotXML = xml;
 		}
 
-		internal ImGearARTHotSpot(ImGearARTMarkImplementation objAsImp)
+		internal ImGearARTHotSpot(ImGearARTMarkInfo objAsImp)
 			: base(ImGearARTMarkType.HOTSPOT)
 		{
 
 			// Loading from an implementation object converts its bounds and fill color into the
 			// XML form; a nonzero highlighter flag maps to the highlighted opacity.
-			m_hotSpotXML.Bounds = ImGearARTXMLConverter.ConvertRectangle(objAsImp.Bounds);
+			m_hotSpotXML.Bounds = A.F.CreateXMLRect(objAsImp.Bounds);
 			// The fill color goes through the property setter, so it checks Edit rights and raises
 			// FillColor during construction.
 			this.FillColor = (IImGearRGBQuad)objAsImp.FillColor;
@@ -59,8 +59,8 @@ namespace ImageGear.ART
 		public ImGearARTHotSpot(IImGearRectangle rect, IImGearRGBQuad fillColor)
 			: base(ImGearARTMarkType.HOTSPOT)
 		{
-			m_hotSpotXML.Bounds = ImGearARTXMLConverter.ConvertRectangle(rect);
-			m_hotSpotXML.FillColor = ImGearARTXMLConverter.ConvertColorToXML(fillColor);
+			m_hotSpotXML.Bounds = A.F.CreateXMLRect(rect);
+			m_hotSpotXML.FillColor = A.F.CreateXMLrgb(fillColor);
 		}
 
 		/// <summary>
@@ -72,8 +72,8 @@ namespace ImageGear.ART
 		public ImGearARTHotSpot(IImGearRectangle rect, IImGearRGBQuad fillColor, int opacity)
 			: base(ImGearARTMarkType.HOTSPOT)
 		{
-			m_hotSpotXML.Bounds = ImGearARTXMLConverter.ConvertRectangle(rect);
-			m_hotSpotXML.FillColor = ImGearARTXMLConverter.ConvertColorToXML(fillColor);
+			m_hotSpotXML.Bounds = A.F.CreateXMLRect(rect);
+			m_hotSpotXML.FillColor = A.F.CreateXMLrgb(fillColor);
 			m_hotSpotXML.Opacity = opacity;
 		}
 
@@ -233,14 +233,14 @@ namespace ImageGear.ART
 			get
 			{
 				CheckAccessRights(ImGearARTAccessRights.View);
-				return ImGearARTXMLConverter.ConvertColor(this.m_hotSpotXML.FillColor);
+				return A.F.CreateColor(this.m_hotSpotXML.FillColor);
 			}
 			set
 			{
 				CheckAccessRights(ImGearARTAccessRights.Edit);
 				// The setter converts to a new XML color on each call, so the reference check
 				// below nearly always sees a change and raises the event.
-				ImGearARTXMLrgb xmlvalue = ImGearARTXMLConverter.ConvertColorToXML(value);
+				ImGearARTXMLrgb xmlvalue = A.F.CreateXMLrgb(value);
 				if (!ReferenceEquals(m_hotSpotXML.FillColor, xmlvalue))
 				{
 					IImGearRGBQuad oldvalue = FillColor;
@@ -275,11 +275,11 @@ namespace ImageGear.ART
 		}
 		#endregion
 		#region protected ImGearARTMarkImplementation overrides
-		internal override void AttachMarkImpl(ImGearARTMarkImplementation marks)
+		internal override void WriteToXml(ImGearARTMarkInfo marks)
 		{
 			// This is the reverse of the implementation constructor: any opacity below 255 is
 			// stored as the highlighter flag, and the exact opacity value is not carried over.
-			marks.Bounds = ImGearARTXMLConverter.ConvertRectangle(m_hotSpotXML.Bounds);
+			marks.Bounds = A.F.CreateRect(m_hotSpotXML.Bounds);
 			if (this.FillColor != null)
 				marks.FillColor = new ImGearRGBQuad(this.FillColor); // Make a copy, not a reference, to help prevent against stale info after checkin.
 			if (Opacity < 255)
@@ -291,18 +291,18 @@ namespace ImageGear.ART
 			return m_hotSpotXML;
 		}
 
-		internal override object GetMark()
+		internal override object GetState()
 		{
 			return _GetMark();
 		}
 
-		internal override void DrawMark(ImGearARTMarkRenderContext renderingCtx, System.Drawing.Graphics graphics)
+		internal override void Draw(A.MB renderingCtx, System.Drawing.Graphics graphics)
 		{
 			// Bounds are rebuilt from X, Y, Width and Height, each of which checks View rights
 			// while drawing.
 			ImGearRectangle r = new ImGearRectangle(this.Bounds);
 
-			System.Drawing.Rectangle nativeRect = renderingCtx.TransformationContext.ConvertImGearRectToNativeRect(r);
+			System.Drawing.Rectangle nativeRect = renderingCtx.Context.ConvertImGearRectToNativeRect(r);
 
 			// Without a fill color nothing is drawn at all. Otherwise a 20 percent hatch in the
 			// fill color at the stored opacity is used over a transparent background, so the image
@@ -317,7 +317,7 @@ namespace ImageGear.ART
 			}
 		}
 
-		internal override void SetType(ImGearARTMarkType type)
+		internal override void VersionInitialize(ImGearARTMarkType type)
 		{
 			m_hotSpotXML.Mark.Type = (int)type;
 		}
@@ -344,10 +344,10 @@ namespace ImageGear.ART
 		public override void Rotate(ImGearPoint center, ImGearRotationValues rotationAngle)
 		{
 			// Don't need to check access rights, since Move and Resize each have their own check.
-			ImGearRectangle rect = ImGearARTXMLConverter.ConvertRectangle(m_hotSpotXML.Bounds);
+			ImGearRectangle rect = A.F.CreateRect(m_hotSpotXML.Bounds);
 			// The bounds are rotated as a rectangle, so a quarter turn swaps width and height; the
 			// setters then check Move and Resize rights.
-			rect = RotateBounds(center, rect, rotationAngle);
+			rect = RotateRectangleCounterClockwise(center, rect, rotationAngle);
 
 			// side effect: we can rotate even if we dont have mark impl, the following properties are dependant on mark impl being around
 			bool needCheckin = BeginMarkImplementationEdit();
@@ -365,10 +365,10 @@ namespace ImageGear.ART
 		public override void Flip(ImGearPoint center, ImGearFlipModes flipMode)
 		{
 			// Don't need to check access rights, since Move and Resize each have their own check.
-			ImGearRectangle rect = ImGearARTXMLConverter.ConvertRectangle(m_hotSpotXML.Bounds);
+			ImGearRectangle rect = A.F.CreateRect(m_hotSpotXML.Bounds);
 			// Flipping only repositions the rectangle; the fill is a hatch, so no content needs to
 			// be mirrored.
-			rect = FlipBounds(center, rect, flipMode);
+			rect = FlipRectangle(center, rect, flipMode);
 
 			bool needCheckin = BeginMarkImplementationEdit();
 
@@ -388,8 +388,8 @@ namespace ImageGear.ART
 			// here.
 			bool needCheckin = this.MarkNeedsCheckinCheckout();
 
-			ImGearRectangle rect = ImGearARTXMLConverter.ConvertRectangle(m_hotSpotXML.Bounds);
-			rect = ScaleRect(rect, scaleX, scaleY);
+			ImGearRectangle rect = A.F.CreateRect(m_hotSpotXML.Bounds);
+			rect = ScaleRectangle(rect, scaleX, scaleY);
 			this.X = rect.Left;
 			this.Y = rect.Top;
 			this.Width = rect.Width;
@@ -412,7 +412,7 @@ namespace ImageGear.ART
 		}
     #endregion
 
-		internal override void SaveXMLUserData()
+		internal override void ResetState()
 		{
 			// User data is written only when both the XML object and its mark record exist;
 			// otherwise the save does nothing.
@@ -423,7 +423,7 @@ namespace ImageGear.ART
 				SaveXMLMarkData(this.m_hotSpotXML.Mark);
 			}
 		}
-		internal override void LoadXMLUserData(ImGearARTMarkCollection marks)
+		internal override void ApplyState(A.NB marks)
 		{
 			// Existing user data is cleared first, so a mark loaded with empty or missing data
 			// ends up with no user data instead of a stale value.

@@ -18,7 +18,7 @@ namespace ImageGear.ART
     /// </summary>
     public class ImGearARTLine : ImGearARTMark , IImGearARTLine
     {
-        private ImGearARTLineXML _line = Utils.CreateLineXML();
+        private ImGearARTLineXML _line = A.F.CreateXMLlineMark();
 
         /// <summary>
         /// Wraps an XML record that already exists, without copying it. Property setters below
@@ -33,9 +33,9 @@ namespace ImageGear.ART
         /// Builds a line from a legacy mark. Bounds are set first because the later point offsets
         /// read Bounds, and Bounds are derived from StartPoint and EndPoint.
         /// </summary>
-        internal ImGearARTLine(ARTMark artMark) : base(ImGearARTMarkType.LINE)
+        internal ImGearARTLine(ImGearARTMarkInfo artMark) : base(ImGearARTMarkType.LINE)
         {
-            _line.Bounds  = Utils.ConvertToXMLRectangle(artMark.Bounds);
+            _line.Bounds  = A.F.CreateXMLRect(artMark.Bounds);
             Color = HeadFillColor = artMark.Color;
             // Both points start at the bounds corner, so a legacy mark that has no arrow or poly
             // property becomes a zero-length line at that corner.
@@ -103,7 +103,7 @@ namespace ImageGear.ART
         
            // The setters below write into _line.Points, so they assume the default XML holds at
            // least two points.
-           _line.Bounds =  Utils.ConvertToXMLRectangle(startPoint , endPoint);
+           _line.Bounds =  A.F.CreateXMLRect(startPoint , endPoint);
             StartPoint = new ImGearPoint(startPoint.X , startPoint.Y);
             EndPoint = new ImGearPoint(endPoint.X , endPoint.Y);
             // The head fill takes the line colour unless a caller gives one explicitly.
@@ -121,7 +121,7 @@ namespace ImageGear.ART
         public ImGearARTLine(ImGearPoint startPoint,ImGearPoint endPoint,
                                 IImGearRGBQuad color , ImGearARTPenStyle style , int width , int opacity) : base(ImGearARTMarkType.LINE) 
         {
-         _line.Bounds =  Utils.ConvertToXMLRectangle(startPoint , endPoint);
+         _line.Bounds =  A.F.CreateXMLRect(startPoint , endPoint);
          StartPoint = new ImGearPoint(startPoint.X , startPoint.Y);
          EndPoint = new ImGearPoint(endPoint.X , endPoint.Y);
          Color = HeadFillColor = color;
@@ -143,7 +143,7 @@ namespace ImageGear.ART
                                             IImGearRGBQuad headFillColor, ImGearARTLineHeadType startHeadType, int startHeadAngle, 
                                             int startHeadLength , ImGearARTLineHeadType endHeadType, int endHeadAngle , int endHeadLength) : base(ImGearARTMarkType.LINE)
         {
-            _line.Bounds =  Utils.ConvertToXMLRectangle(startPoint , endPoint);
+            _line.Bounds =  A.F.CreateXMLRect(startPoint , endPoint);
             StartPoint = new ImGearPoint(startPoint.X , startPoint.Y);
             EndPoint = new ImGearPoint(endPoint.X , endPoint.Y);
             Color = color;
@@ -185,7 +185,7 @@ namespace ImageGear.ART
                 {
                     bool oldValue = Visible;
                     _line.Mark.Visible = value;
-                    ARTMarkData markData = _line.Mark.InternalData as ARTMarkData;
+                    A.ILineMarkChangeTracker markData = _line.Mark.InternalData as A.ILineMarkChangeTracker;
                     if (markData != null)
                     {
                         markData.IsVisibilityChanged = true;
@@ -257,19 +257,19 @@ namespace ImageGear.ART
         {
             get {
                 CheckAccess(ImGearARTAccessRights.View); 
-                return Utils.ConvertFromXMLPoint (_line.Points[0]);
+                return A.F.CreatePoint (_line.Points[0]);
             }
 
             set {
                 // Changing an endpoint needs Resize rights, not Edit rights.
                 CheckAccess(ImGearARTAccessRights.Resize); 
-                ImGearARTXMLpoint newValue = Utils.ConvertToXMLPoint(value);
+                ImGearARTXMLpoint newValue = A.F.CreateXMLpoint(value);
 
                 if(_line.Points[0] != newValue)
                 {
                     ImGearPoint oldValue = StartPoint;                        
                     _line.Points[0] =  newValue;
-                    ARTMarkData markDataInfo = _line.Mark.InternalData as ARTMarkData;
+                    A.ILineMarkChangeTracker markDataInfo = _line.Mark.InternalData as A.ILineMarkChangeTracker;
                     if (markDataInfo != null)
                     {
                         markDataInfo.IsPointChanged = true;
@@ -283,18 +283,18 @@ namespace ImageGear.ART
         {
             get {
                 CheckAccess(ImGearARTAccessRights.View); 
-                return Utils.ConvertFromXMLPoint (_line.Points[1]);
+                return A.F.CreatePoint (_line.Points[1]);
             }
 
             set {
                 CheckAccess(ImGearARTAccessRights.Resize); 
-                ImGearARTXMLpoint newValue = Utils.ConvertToXMLPoint(value);
+                ImGearARTXMLpoint newValue = A.F.CreateXMLpoint(value);
 
                 if(_line.Points[1] != newValue)
                 {
                     ImGearPoint oldValue = EndPoint;                        
                     _line.Points[1] =  newValue;
-                    ARTMarkData markDataInfo = _line.Mark.InternalData as ARTMarkData;
+                    A.ILineMarkChangeTracker markDataInfo = _line.Mark.InternalData as A.ILineMarkChangeTracker;
                     if (markDataInfo != null)
                     {
                         markDataInfo.IsPointChanged = true;
@@ -308,18 +308,18 @@ namespace ImageGear.ART
         {
             get {
                 CheckAccess(ImGearARTAccessRights.View); 
-                return Utils.ConvertFromXMLColor (_line.Line.Color);
+                return A.F.CreateColor (_line.Line.Color);
             }
 
             set {
                 CheckAccess(ImGearARTAccessRights.Edit); 
-                ImGearARTXMLrgb newValue = Utils.ConvertToXMLColor(value);
+                ImGearARTXMLrgb newValue = A.F.CreateXMLrgb(value);
 
                 if(_line.Line.Color != newValue)
                 {
                     IImGearRGBQuad oldValue = Color ;                        
                     _line.Line.Color = newValue;
-                    ARTMarkData markDataInfo = _line.Mark.InternalData as ARTMarkData;
+                    A.ILineMarkChangeTracker markDataInfo = _line.Mark.InternalData as A.ILineMarkChangeTracker;
                     if (markDataInfo != null)
                     {
                         markDataInfo.IsColorChanged = true;
@@ -341,7 +341,7 @@ namespace ImageGear.ART
                 {   
                     int oldValue = Width;                        
                     _line.Line.Width = value;
-                    ARTMarkData markDataInfo = _line.Mark.InternalData as ARTMarkData;
+                    A.ILineMarkChangeTracker markDataInfo = _line.Mark.InternalData as A.ILineMarkChangeTracker;
                     if (markDataInfo != null)
                     {
                         markDataInfo.IsWidthChanged = true;
@@ -363,7 +363,7 @@ namespace ImageGear.ART
                 {
                     ImGearARTPenStyle oldValue = Style;                        
                     _line.Line.Style = (int)value;
-                    ARTMarkData markDataInfo = _line.Mark.InternalData as ARTMarkData;
+                    A.ILineMarkChangeTracker markDataInfo = _line.Mark.InternalData as A.ILineMarkChangeTracker;
                     if (markDataInfo != null)
                     {
                         markDataInfo.IsStyleChanged = true;
@@ -377,12 +377,12 @@ namespace ImageGear.ART
         {
             get {
                 CheckAccess(ImGearARTAccessRights.View); 
-                return Utils.ConvertFromXMLColor (_line.FillColor);
+                return A.F.CreateColor (_line.FillColor);
             }
 
             set {
                 CheckAccess(ImGearARTAccessRights.Edit); 
-                ImGearARTXMLrgb newValue = Utils.ConvertToXMLColor(value);
+                ImGearARTXMLrgb newValue = A.F.CreateXMLrgb(value);
 
                 // The change test compares against the line colour, not the current fill colour.
                 // So a value equal to Color is ignored even when it differs from HeadFillColor.
@@ -390,7 +390,7 @@ namespace ImageGear.ART
                 {
                     IImGearRGBQuad oldValue = HeadFillColor ;                        
                     _line.FillColor = newValue;
-                    ARTMarkData markDataInfo = _line.Mark.InternalData as ARTMarkData;
+                    A.ILineMarkChangeTracker markDataInfo = _line.Mark.InternalData as A.ILineMarkChangeTracker;
                     if (markDataInfo != null)
                     {
                         markDataInfo.IsHeadFillColorChanged = true;
@@ -413,7 +413,7 @@ namespace ImageGear.ART
                 {
                     int oldValue = Opacity;                        
                     _line.Opacity = value;
-                    ARTMarkData markDataInfo = _line.Mark.InternalData as ARTMarkData;
+                    A.ILineMarkChangeTracker markDataInfo = _line.Mark.InternalData as A.ILineMarkChangeTracker;
                     if (markDataInfo != null)
                     {
                         markDataInfo.IsOpacityChanged = true;
@@ -435,7 +435,7 @@ namespace ImageGear.ART
                 {
                     ImGearARTLineHeadType oldValue = StartHeadType ;
                     _line.StartHead.Type = (byte)(ImGearARTLineHeadType)value ;
-                    ARTMarkData markDataInfo = _line.Mark.InternalData as ARTMarkData;
+                    A.ILineMarkChangeTracker markDataInfo = _line.Mark.InternalData as A.ILineMarkChangeTracker;
                     if (markDataInfo != null)
                     {
                         markDataInfo.IsStartHeadTypeChanged = true;
@@ -457,7 +457,7 @@ namespace ImageGear.ART
                 {
                     int oldValue = StartHeadAngle;
                     _line.StartHead.Angle = value ;
-                    ARTMarkData markDataInfo = _line.Mark.InternalData as ARTMarkData;
+                    A.ILineMarkChangeTracker markDataInfo = _line.Mark.InternalData as A.ILineMarkChangeTracker;
                     if (markDataInfo != null)
                     {
                         markDataInfo.IsStartAngleHeadChanged = true;
@@ -480,7 +480,7 @@ namespace ImageGear.ART
                 {
                     int oldValue = StartHeadLength;                        
                     _line.StartHead.Length = value ;
-                    ARTMarkData markDataInfo = _line.Mark.InternalData as ARTMarkData;
+                    A.ILineMarkChangeTracker markDataInfo = _line.Mark.InternalData as A.ILineMarkChangeTracker;
                     if (markDataInfo != null)
                     {
                         markDataInfo.IsStartHeadLengthChanged = true;
@@ -502,7 +502,7 @@ namespace ImageGear.ART
                 {
                     ImGearARTLineHeadType oldValue = EndHeadType;                        
                     _line.EndHead.Type = (byte)(ImGearARTLineHeadType)value;
-                    ARTMarkData markDataInfo = _line.Mark.InternalData as ARTMarkData;
+                    A.ILineMarkChangeTracker markDataInfo = _line.Mark.InternalData as A.ILineMarkChangeTracker;
                     if (markDataInfo != null)
                     {
                         markDataInfo.IsEndHeadTypeChanged = true;
@@ -524,7 +524,7 @@ namespace ImageGear.ART
                 {
                     int oldValue = EndHeadAngle;                        
                     _line.EndHead.Angle = value ;
-                    ARTMarkData markDataInfo = _line.Mark.InternalData as ARTMarkData;
+                    A.ILineMarkChangeTracker markDataInfo = _line.Mark.InternalData as A.ILineMarkChangeTracker;
                     if (markDataInfo != null)
                     {
                         markDataInfo.IsEndHeadAngleChanged = true;
@@ -546,7 +546,7 @@ namespace ImageGear.ART
                 {
                     int oldValue = EndHeadLength;                        
                     _line.EndHead.Length = value ;
-                    ARTMarkData markDataInfo = _line.Mark.InternalData as ARTMarkData;
+                    A.ILineMarkChangeTracker markDataInfo = _line.Mark.InternalData as A.ILineMarkChangeTracker;
                     if (markDataInfo != null)
                     {
                         markDataInfo.IsEndHeadLengthChanged = true;
@@ -576,7 +576,7 @@ namespace ImageGear.ART
                 {
                     ImGearARTCapStyle oldValue = CapStyle;                        
                     _line.CapStyle = tempValue;
-                    ARTMarkData markDataInfo = _line.Mark.InternalData as ARTMarkData;
+                    A.ILineMarkChangeTracker markDataInfo = _line.Mark.InternalData as A.ILineMarkChangeTracker;
                     if (markDataInfo != null)
                     {
                         markDataInfo.IsCapStyleChanged = true;
@@ -590,9 +590,9 @@ namespace ImageGear.ART
         /// Writes this line into a legacy mark. Points are stored relative to the bounds corner,
         /// which reverses the offset applied in the legacy constructor.
         /// </summary>
-        internal override void FillLegacyMark(ARTMark artMark)
+        internal override void WriteToXml(ImGearARTMarkInfo artMark)
         {
-            artMark.Bounds = Utils.ConvertFromXMLRectangle(_line.Bounds);
+            artMark.Bounds = A.F.CreateRect(_line.Bounds);
             artMark.Color = new ImGearRGBQuad (Color);
             artMark.Thickness = Width;
             artMark.Style = (int)Style;
@@ -651,7 +651,7 @@ namespace ImageGear.ART
             return _line;
         }
 
-        internal override object GetMarkXMLConverterInternal()
+        internal override object GetState()
         {
             return GetMarkXMLConverter();
         }
@@ -661,7 +661,7 @@ namespace ImageGear.ART
         /// separate bitmap lets opacity be applied through a colour matrix, and lets a highlighter
         /// be blended with the page background.
         /// </summary>
-        internal override void DrawOnGraphics(MarkDrawOnGraphicsArgs markDrawOnGraphicsArgs, Graphics g)
+        internal override void Draw(A.MB markDrawOnGraphicsArgs, Graphics g)
         {
             // In bound-to-bitmap mode the graphics object already represents the mark's own area,
             // so the mark is drawn directly with no offset and no transparency pass.
@@ -675,14 +675,14 @@ namespace ImageGear.ART
 
             // When a refresh area is given, only the part of the mark inside it is drawn. The
             // bitmap origin moves to the clipped corner, so the drawing offset must move with it.
-            if (markDrawOnGraphicsArgs.RefreshBoundsIndex != -1 &&
-                markDrawOnGraphicsArgs.RefreshBounds != null)
+            if (markDrawOnGraphicsArgs.Position != -1 &&
+                markDrawOnGraphicsArgs.DestinationRectangle != null)
             {
                 Rectangle refreshRect = new Rectangle(
-                    markDrawOnGraphicsArgs.RefreshBounds.Left,
-                    markDrawOnGraphicsArgs.RefreshBounds.Top,
-                    markDrawOnGraphicsArgs.RefreshBounds.Width,
-                    markDrawOnGraphicsArgs.RefreshBounds.Height);
+                    markDrawOnGraphicsArgs.DestinationRectangle.Left,
+                    markDrawOnGraphicsArgs.DestinationRectangle.Top,
+                    markDrawOnGraphicsArgs.DestinationRectangle.Width,
+                    markDrawOnGraphicsArgs.DestinationRectangle.Height);
                 if (!markRect.IntersectsWith(refreshRect))
                 {
                     return;
@@ -775,7 +775,7 @@ namespace ImageGear.ART
         /// always include the endpoints (or boxes centred on them), so the line body is covered
         /// too.
         /// </summary>
-        private Rectangle GetDisplayRectangle(MarkDrawOnGraphicsArgs args)
+        private Rectangle GetDisplayRectangle(A.MB args)
         {
             Point[] headPoints1 = GetHeadPoints(args.PageDisplay, StartPoint, EndPoint, StartHeadAngle, StartHeadLength, StartHeadType);
             Point[] headPoints2 = GetHeadPoints(args.PageDisplay, EndPoint, StartPoint, EndHeadAngle, EndHeadLength, EndHeadType);
@@ -891,7 +891,7 @@ namespace ImageGear.ART
         /// ref) so the body stops at the base of a filled or open head instead of running through
         /// it; reversing the order would lose that adjustment.
         /// </summary>
-        private void DrawLineOnGraphics(MarkDrawOnGraphicsArgs markDrawOnGraphicsArgs, Graphics g, Point offSetPoint)
+        private void DrawLineOnGraphics(A.MB markDrawOnGraphicsArgs, Graphics g, Point offSetPoint)
         {
             ImGearPoint startPoint = StartPoint;
             ImGearPoint endPoint = EndPoint;
@@ -901,7 +901,7 @@ namespace ImageGear.ART
             // bitmap is composited with the colour matrix.
             Color foregroundColor = markDrawOnGraphicsArgs.ColorConversion(255,Color.Red,Color.Green,Color.Blue );
             Pen foregroundPen = new Pen(foregroundColor, width);
-            ImGearARTBorder.SetARTPenStyle(foregroundPen, Style);
+            ImGearARTBorder.DASHSTYLE(foregroundPen, Style);
             // Set cap and join styles
             ImGearARTCapStyle capStyle = CapStyle ;
             switch (capStyle) 
@@ -964,7 +964,7 @@ namespace ImageGear.ART
         internal static void DrawHead(ref ImGearPoint p1, ImGearPoint p2, int angle, int length,
             ImGearARTLineHeadType headType,
             Graphics graphics, Pen foregroundPen, Color foreground, Brush background,
-            MarkDrawOnGraphicsArgs markDrawOnGraphicsArgs, Point offSetPoint)
+            A.MB markDrawOnGraphicsArgs, Point offSetPoint)
         {
             ImGearPoint[] pointsArray = new ImGearPoint[2];
             pointsArray[0] = p1; pointsArray[1] = p2;
@@ -1112,11 +1112,11 @@ namespace ImageGear.ART
             return p1;
         }
 
-        internal override void ExecuteHittest(IImGearMarkHitTest markHitTest, ImGearARTAccessRights accessRights, ImGearARTMarkModificationMode allowedModificationMode)
+        internal override void Draw(A.IMarkRenderer markHitTest, A.K accessRights, A.G allowedModificationMode)
         {
             if (markHitTest != null)
             {
-                markHitTest.TestLine(this, accessRights, allowedModificationMode);
+                markHitTest.Draw(this, accessRights, allowedModificationMode);
             }
         }
 
@@ -1162,17 +1162,17 @@ namespace ImageGear.ART
         }
         #endregion
 
-        internal override void SetMarkTypeByOpacity(ImGearARTMarkType markType)
+        internal override void VersionInitialize(ImGearARTMarkType markType)
         {
             _line.Mark.Type = (int)markType;
         }
 
-        internal override ImGearARTMarkHitTest CanModify(ImGearDoublePoint hitPoint, ImGearARTAccessRights accessRights,
-            ImGearARTMarkModificationMode allowedModificationMode, bool isFirstClickForSelectMarkProcess)
+        internal override ImGearARTMarkHitTest HitTest(ImGearDoublePoint hitPoint, A.K accessRights,
+            A.G allowedModificationMode, bool isFirstClickForSelectMarkProcess)
         {
-            if (ImGearARTPage.MarkHitTest != null )
+            if (ImGearARTPage.MarkRenderer != null )
             {
-                return ImGearARTPage.MarkHitTest.CanModify(this , hitPoint, accessRights, allowedModificationMode, isFirstClickForSelectMarkProcess);
+                return ImGearARTPage.MarkRenderer.HitTest(this , hitPoint, accessRights, allowedModificationMode, isFirstClickForSelectMarkProcess);
             }
             else
             {
@@ -1205,7 +1205,7 @@ namespace ImageGear.ART
             {
                 OnPropertyChanged(PropertyName.StartPointPropertyName);
                 OnPropertyChanged(PropertyName.EndPointPropertyName);
-                ARTMarkData markDataInfo = _line.Mark.InternalData as ARTMarkData;
+                A.ILineMarkChangeTracker markDataInfo = _line.Mark.InternalData as A.ILineMarkChangeTracker;
                 if (markDataInfo != null)
                 {
                     markDataInfo.IsPointChanged = true;
@@ -1224,8 +1224,8 @@ namespace ImageGear.ART
             bool flagHighLighter = RotateStart();            
             // The points are read from the XML before either one is reassigned, so the end point
             // is rotated from its original value and not from anything changed since.
-            StartPoint = RotatePoint(center, Utils.ConvertFromXMLPoint(_line.Points[0]), rotationAngle);
-            EndPoint = RotatePoint(center, Utils.ConvertFromXMLPoint(_line.Points[1]), rotationAngle);
+            StartPoint = RotatePointCounterClockwise(center, A.F.CreatePoint(_line.Points[0]), rotationAngle);
+            EndPoint = RotatePointCounterClockwise(center, A.F.CreatePoint(_line.Points[1]), rotationAngle);
             RotateEnd();            
             OnMarkRotated(center , rotationAngle);
         }
@@ -1237,8 +1237,8 @@ namespace ImageGear.ART
         public override void Flip(ImGearPoint center, ImGearFlipModes flipMode)
         {
             RotateStart();            
-            StartPoint = FlipPoint(center, Utils.ConvertFromXMLPoint(_line.Points[0]), flipMode);
-            EndPoint = FlipPoint(center, Utils.ConvertFromXMLPoint(_line.Points[1]), flipMode);
+            StartPoint = FlipPoint(center, A.F.CreatePoint(_line.Points[0]), flipMode);
+            EndPoint = FlipPoint(center, A.F.CreatePoint(_line.Points[1]), flipMode);
             bool headFlipped = RotateEnd();
             OnMarkFlipped(center , flipMode);
         }
@@ -1251,22 +1251,22 @@ namespace ImageGear.ART
         public override void Scale(double scaleX, double scaleY)
         {
             bool pointFlag = ScaleStart();
-            StartPoint = ScalePoint(Utils.ConvertFromXMLPoint(_line.Points[0]), scaleX, scaleY);
-            EndPoint = ScalePoint(Utils.ConvertFromXMLPoint(_line.Points[1]), scaleX, scaleY);
+            StartPoint = ScalePoint(A.F.CreatePoint(_line.Points[0]), scaleX, scaleY);
+            EndPoint = ScalePoint(A.F.CreatePoint(_line.Points[1]), scaleX, scaleY);
             // Head lengths and width are scaled together with the points so the arrow keeps its
             // proportions. Each assignment goes through a setter and raises its own change
             // notification.
             if (_line.StartHead != null)
             {
-                StartHeadLength = ScaleLength(_line.StartHead.Length, scaleX, scaleY);
+                StartHeadLength = EnlargeLine(_line.StartHead.Length, scaleX, scaleY);
             }
             if (_line.EndHead != null)
             {
-                EndHeadLength = ScaleLength(_line.EndHead.Length, scaleX, scaleY);
+                EndHeadLength = EnlargeLine(_line.EndHead.Length, scaleX, scaleY);
             }
             if (_line.Line != null)
             {
-                Width = ScaleLength(_line.Line.Width, scaleX, scaleY);
+                Width = EnlargeLine(_line.Line.Width, scaleX, scaleY);
             }
             if (pointFlag)
             {
@@ -1327,13 +1327,13 @@ namespace ImageGear.ART
         /// <summary>
         /// get binary representation of the ART Mark
         /// </summary>        
-        internal override void WriteInternal()
+        internal override void ResetState()
         {            
             if (_line != null)
             {
                 // The stored bounds are refreshed from the current endpoints before the mark is
                 // serialised, so the legacy file sees up-to-date bounds.
-                _line.Bounds = Utils.ConvertToXMLRectangle(Bounds);
+                _line.Bounds = A.F.CreateXMLRect(Bounds);
             }
             if (_line != null && _line.Mark !=null)
             {
@@ -1347,7 +1347,7 @@ namespace ImageGear.ART
         /// </summary>
         /// <param name="pageDisplay">the page display context</param>
         [CLSCompliant(false)]
-        internal override void ReadInternal(ImGearPageDisplay pageDisplay)
+        internal override void ApplyState(A.NB pageDisplay)
         {
             _bhelper = null;            
             if (_line != null)

@@ -25,7 +25,7 @@ namespace ImageGear.ART
 		/// This default runs before every constructor body. The XML-data constructor then replaces
 		/// it with the caller's object, and the others fill it in place.
 		/// </summary>
-		private ImGearARTPointXML pointXml = A.F.UB();
+		private ImGearARTPointXML pointXml = A.F.CreateXMLpointMark();
 
 		#region Constructors
 
@@ -46,11 +46,11 @@ namespace ImageGear.ART
 		/// <span class="code-SummaryComment"><summary></span>
 		/// Internal constructor
 		/// <span class="code-SummaryComment"></summary></span>
-		internal ImGearARTPoint(A.MC markData)
+		internal ImGearARTPoint(ImGearARTMarkInfo markData)
 			: base(ImGearARTMarkType.POINT)
 		{
 			// Only the top-left corner of the stored rectangle is used as the point.
-			pointXml.Point = A.F.P(new ImGearPoint((markData.OB.Left), (markData.OB.Top)));
+			pointXml.Point = A.F.CreateXMLpoint(new ImGearPoint((markData.OB.Left), (markData.OB.Top)));
 			// This goes through the Color property, so it checks the Edit right and may raise a
 			// change event during construction.
 			Color = markData.MB;
@@ -78,8 +78,8 @@ namespace ImageGear.ART
 			: base(ImGearARTMarkType.POINT)
 		{
 
-			pointXml.Point = A.F.P(point);
-			pointXml.Color = A.F.M(color);
+			pointXml.Point = A.F.CreateXMLpoint(point);
+			pointXml.Color = A.F.CreateXMLrgb(color);
 			// Without a given width the point is 1 unit wide, so it is drawn by default.
 			pointXml.Width = 1;
 		} // ImGearARTPoint / ctor
@@ -107,8 +107,8 @@ namespace ImageGear.ART
 			: base(ImGearARTMarkType.POINT)
 		{
 
-			pointXml.Point = A.F.P(point);
-			pointXml.Color = A.F.M(color);
+			pointXml.Point = A.F.CreateXMLpoint(point);
+			pointXml.Color = A.F.CreateXMLrgb(color);
 			pointXml.Width = width;
 			// Width and opacity are stored as given. A width of 0 makes the point not draw.
 			pointXml.Opacity = opacity;
@@ -243,7 +243,7 @@ namespace ImageGear.ART
 			get
 			{
 				BarcodeMeta(ImGearARTAccessRights.View);
-				// The type comes from the stored data, not a constant. It reads back whatever VB
+				// The type comes from the stored data, not a constant. It reads back whatever VersionInitialize
 				// last wrote.
 				return (ImGearARTMarkType)pointXml.Mark.Type;
 			}
@@ -279,13 +279,13 @@ namespace ImageGear.ART
 			get
 			{
 				BarcodeMeta(ImGearARTAccessRights.View);
-				return A.F.E(pointXml.Color);
+				return A.F.CreateColor(pointXml.Color);
 			}
 			set
 			{
 				BarcodeMeta(ImGearARTAccessRights.Edit);
 				// The new value is converted first, so the comparison is made in the stored form.
-				ImGearARTXMLrgb oldRGB = A.F.M(value);
+				ImGearARTXMLrgb oldRGB = A.F.CreateXMLrgb(value);
 				if (pointXml.Color != oldRGB)
 				{
 					IImGearRGBQuad oldValue = Color;
@@ -355,7 +355,7 @@ namespace ImageGear.ART
 		#endregion Properties
 		#region Methods
 
-		internal override void AC(A.MC markData)
+		internal override void WriteToXml(ImGearARTMarkInfo markData)
 		{
 			// Only the top-left of the bounds is read back by the data constructor.
 			markData.OB = Bounds;
@@ -364,7 +364,7 @@ namespace ImageGear.ART
 			// Any opacity below 255 is recorded only as a flag, so the level itself is not kept in
 			// this record.
 			if (Opacity < 255) markData.O = 1;
-		} // ImGearARTPoint / AC
+		} // ImGearARTPoint / WriteToXml
 
 
 
@@ -376,22 +376,22 @@ namespace ImageGear.ART
 
 
 
-		internal override object TB()
+		internal override object GetState()
 		{
 			return GetPointXml();
-		} // ImGearARTPoint / TB
+		} // ImGearARTPoint / GetState
 
 
 
 
 
-		internal override void UB(A.MB context, Graphics graphics)
+		internal override void Draw(A.MB context, Graphics graphics)
 		{
 			ImGearPoint r = new ImGearPoint(X, Y);
-			Point p = context.E.T(r);
+			Point p = context.Context.T(r);
 			// The width is converted with the same context as the position, so the dot scales with
 			// zoom.
-			float width = context.E.V(Width);
+			float width = context.Context.V(Width);
 			if (Color != null)
 			{
 				// A zero width draws nothing, and so does a null colour.
@@ -405,38 +405,38 @@ namespace ImageGear.ART
 					}
 				}
 			}
-		} // ImGearARTPoint / UB
+		} // ImGearARTPoint / Draw
 
 
 
 
-		internal override void UB(A.J renderer, A.K view, A.G options)
+		internal override void Draw(A.IMarkRenderer renderer, A.K view, A.G options)
 		{
 			// With no renderer nothing is drawn and no error is raised.
 			if (renderer != null)
 				renderer.Draw(this, view, options);
-		} // ImGearARTPoint / UB
+		} // ImGearARTPoint / Draw
 
 
 
 
-		internal override ImGearARTMarkHitTest WB(ImGearDoublePoint point, A.K view, A.G options, bool flag)
+		internal override ImGearARTMarkHitTest HitTest(ImGearDoublePoint point, A.K view, A.G options, bool flag)
 		{
 			// With no page-wide hit tester the point always reports OUTSIDE, so it cannot be hit.
-			if (ImGearARTPage.W != null)
-				return ImGearARTPage.W.IsInside(this, point, view, options, flag);
+			if (ImGearARTPage.MarkRenderer != null)
+				return ImGearARTPage.MarkRenderer.HitTest(this, point, view, options, flag);
 			else return ImGearARTMarkHitTest.OUTSIDE;
-		} // ImGearARTPoint / WB
+		} // ImGearARTPoint / HitTest
 
 
 
 
-		internal override void VB(ImGearARTMarkType markType)
+		internal override void VersionInitialize(ImGearARTMarkType markType)
 		{
 			// The new type is written into the stored data, which is where the Type property reads
 			// from.
 			pointXml.Mark.Type = (int)markType;
-		} // ImGearARTPoint / VB
+		} // ImGearARTPoint / VersionInitialize
 
 
 
@@ -608,7 +608,7 @@ namespace ImageGear.ART
 
 
 
-		internal override void XB()
+		internal override void ResetState()
 		{
 			if (pointXml != null)
 			{
@@ -620,12 +620,12 @@ namespace ImageGear.ART
 					XC(pointXml.Mark);
 				}
 			} // if
-		} // ImGearARTPoint / XB
+		} // ImGearARTPoint / ResetState
 
 
 
 
-		internal override void YB(A.NB data)
+		internal override void ApplyState(A.NB data)
 		{
 			// The base value is cleared first, so an absent or empty stored value leaves it null
 			// instead of stale.
@@ -646,7 +646,7 @@ namespace ImageGear.ART
 					}
 				}
 			} // if
-		} // ImGearARTPoint / YB
+		} // ImGearARTPoint / ApplyState
 
 
 

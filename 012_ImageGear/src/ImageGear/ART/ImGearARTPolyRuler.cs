@@ -72,7 +72,7 @@ namespace ImageGear.ART
 
 		#region Variables
 
-		private ImGearARTPolyRulerXML _polyRuler = ImGearARTXML.CreatePolyRuler();
+		private ImGearARTPolyRulerXML _polyRuler = A.F.CreateXMLpolyrule();
 
 		/// <summary>
 		/// Holds if legacy Ruler rendering is used. 
@@ -98,10 +98,10 @@ namespace ImageGear.ART
 			ImGearRectangle bounds = new ImGearRectangle(points[0].X, points[0].Y, 0, 0);
 			for (int i = 0; i < points.Length; ++i)
 			{
-				_polyRuler.Points[i] = ImGearARTXML.Convert(points[i]);
+				_polyRuler.Points[i] = A.F.CreateXMLpoint(points[i]);
 				bounds.Join(points[i]);
 			}
-			_polyRuler.Bounds = ImGearARTXML.Convert(bounds);
+			_polyRuler.Bounds = A.F.CreateXMLRect(bounds);
 
 			Color = color;
 			// The label defaults to the resource string. The XML-data constructor keeps whatever
@@ -123,10 +123,10 @@ namespace ImageGear.ART
 			ImGearRectangle bounds = new ImGearRectangle(points[0].X, points[0].Y, 0, 0);
 			for (int i = 0; i < points.Length; ++i)
 			{
-				_polyRuler.Points[i] = ImGearARTXML.Convert(points[i]);
+				_polyRuler.Points[i] = A.F.CreateXMLpoint(points[i]);
 				bounds.Join(points[i]);
 			}
-			_polyRuler.Bounds = ImGearARTXML.Convert(bounds);
+			_polyRuler.Bounds = A.F.CreateXMLRect(bounds);
 
 			Color = color;
 			Label = ImGearRes.GetString(ImGearResID.ARTPOLYRULERLABEL);
@@ -171,10 +171,10 @@ namespace ImageGear.ART
 			ImGearRectangle bounds = new ImGearRectangle(points[0].X, points[0].Y, 0, 0);
 			for (int i = 0; i < points.Length; ++i)
 			{
-				_polyRuler.Points[i] = ImGearARTXML.Convert(points[i]);
+				_polyRuler.Points[i] = A.F.CreateXMLpoint(points[i]);
 				bounds.Join(points[i]);
 			}
-			_polyRuler.Bounds = ImGearARTXML.Convert(bounds);
+			_polyRuler.Bounds = A.F.CreateXMLRect(bounds);
 
 			Color = color;
 			Width = width;
@@ -284,7 +284,7 @@ namespace ImageGear.ART
 				ImGearPoint[] result = new ImGearPoint[NumberOfPoints];
 				for (int i = 0; i < result.GetLength(0); ++i)
 				{
-					result[i] = ImGearARTXML.Convert(_polyRuler.Points[i].X, _polyRuler.Points[i].Y);
+					result[i] = A.F.CreatePoint(_polyRuler.Points[i].X, _polyRuler.Points[i].Y);
 				}
 				return result;
 			}
@@ -302,7 +302,7 @@ namespace ImageGear.ART
 			// After the resize, NumberOfPoints already reports the new length, so NumberOfPoints -
 			// 1 is the freshly added slot.
 			Array.Resize(ref _polyRuler.Points, NumberOfPoints + 1);
-			_polyRuler.Points[NumberOfPoints - 1] = ImGearARTXML.Convert(point);
+			_polyRuler.Points[NumberOfPoints - 1] = A.F.CreateXMLpoint(point);
 
 			OnPointAdded(new ImGearARTMarkPointEventArgs(point, this));
 		}
@@ -340,12 +340,12 @@ namespace ImageGear.ART
 			ImGearPoint[] eventPoints = new ImGearPoint[count];
 			for (int i = 0; i < count; i++)
 			{
-				eventPoints[i] = ImGearARTXML.Convert(_polyRuler.Points[i + index]);
+				eventPoints[i] = A.F.CreatePoint(_polyRuler.Points[i + index]);
 			}
 			// Stored bounds are not touched here. The Bounds property recomputes from the points,
 			// and UpdateXmlBounds copies the result into the XML later.
 			_polyRuler.Points = removedPoints;
-			OnPointsRemoved(new ImGearARTMarkPointsRemovedEventArgs(index, eventPoints, this));
+			OnPointsRemoved(new ImGearARTPointsRemovedEventArgs(index, eventPoints, this));
 		}
 
 		/// <summary>
@@ -381,13 +381,13 @@ namespace ImageGear.ART
 			get
 			{
 				CheckState(ImGearARTAccessRights.View);
-				return ImGearARTXML.Convert(_polyRuler.Line.Color);
+				return A.F.CreateColor(_polyRuler.Line.Color);
 			}
 			set
 			{
 				CheckState(ImGearARTAccessRights.Edit);
 
-				ImGearARTXMLrgb newColor = ImGearARTXML.Convert(value);
+				ImGearARTXMLrgb newColor = A.F.CreateXMLrgb(value);
 				// The comparison uses the converted XML color, so setting an equal color raises no
 				// event.
 				if (_polyRuler.Line.Color != newColor)
@@ -965,7 +965,7 @@ namespace ImageGear.ART
 		public ImGearPoint GetPoint(int index)
 		{
 			CheckState(ImGearARTAccessRights.View);
-			return ImGearARTXML.Convert(_polyRuler.Points[index]);
+			return A.F.CreatePoint(_polyRuler.Points[index]);
 		}
 
 		/// <summary>
@@ -978,8 +978,8 @@ namespace ImageGear.ART
 			CheckState(ImGearARTAccessRights.Resize);
 			ImGearPoint oldPoint = GetPoint(index);
 
-			_polyRuler.Points[index] = ImGearARTXML.Convert(point);
-			OnPointChanged(new ImGearARTMarkPointChangedEventArgs(index, oldPoint, point, this));
+			_polyRuler.Points[index] = A.F.CreateXMLpoint(point);
+			OnPointChanged(new ImGearARTPointEventArgs(index, oldPoint, point, this));
 		}
 		#endregion ImGearARTPolyRuler methods
 
@@ -1020,8 +1020,8 @@ namespace ImageGear.ART
 			{
 				// Each point is rotated about the same center, so the segment lengths are
 				// preserved.
-				ImGearPoint rotated = RotatePoint(center, ImGearARTXML.Convert(_polyRuler.Points[i]), rotationAngle);
-				_polyRuler.Points[i] = ImGearARTXML.Convert(rotated);
+				ImGearPoint rotated = RotatePointCounterClockwise(center, A.F.CreatePoint(_polyRuler.Points[i]), rotationAngle);
+				_polyRuler.Points[i] = A.F.CreateXMLpoint(rotated);
 			}
 
 			OnPropertyChanged(ImGearRes.GetString(ImGearResID.MARKPOINTS));
@@ -1038,8 +1038,8 @@ namespace ImageGear.ART
 			// flip each segment point
 			for (int i = 0; i < _polyRuler.Points.Length; i++)
 			{
-				ImGearPoint flipped = FlipPoint(center, ImGearARTXML.Convert(_polyRuler.Points[i]), flipMode);
-				_polyRuler.Points[i] = ImGearARTXML.Convert(flipped);
+				ImGearPoint flipped = FlipPoint(center, A.F.CreatePoint(_polyRuler.Points[i]), flipMode);
+				_polyRuler.Points[i] = A.F.CreateXMLpoint(flipped);
 			}
 
 			OnPropertyChanged(ImGearRes.GetString(ImGearResID.MARKPOINTS));
@@ -1060,17 +1060,17 @@ namespace ImageGear.ART
 			// scale each segment point
 			for (int i = 0; i < _polyRuler.Points.Length; i++)
 			{
-				SetPoint(i, ScalePoint(ImGearARTXML.Convert(_polyRuler.Points[i]), scaleX, scaleY));
+				SetPoint(i, ScalePoint(A.F.CreatePoint(_polyRuler.Points[i]), scaleX, scaleY));
 			}
 
 			// Tick lengths, font size and line width scale along with the points, so the mark
 			// keeps its proportions.
-			StartLineLength = ScaleValue(_polyRuler.StartLineLength, scaleX, scaleY);
-			EndLineLength = ScaleValue(_polyRuler.EndLineLength, scaleX, scaleY);
-			FontSize = ScaleFloatValue(_polyRuler.Font.Size, scaleX, scaleY);
+			StartLineLength = EnlargeLine(_polyRuler.StartLineLength, scaleX, scaleY);
+			EndLineLength = EnlargeLine(_polyRuler.EndLineLength, scaleX, scaleY);
+			FontSize = EnlargeLineExactValue(_polyRuler.Font.Size, scaleX, scaleY);
 			if (_polyRuler.Line != null)
 			{
-				Width = ScaleValue(_polyRuler.Line.Width, scaleX, scaleY);
+				Width = EnlargeLine(_polyRuler.Line.Width, scaleX, scaleY);
 			}
 
 			if (recalc)
@@ -1093,7 +1093,7 @@ namespace ImageGear.ART
 		public override ImGearRectangle GetRenderBounds(IImGearPageDisplay pageDisplay)
 		{
 			// Calculate the render rectangle.
-			ImGearARTDrawingSurface surface = new ImGearARTDrawingSurface(pageDisplay);
+			A.G surface = new A.G(pageDisplay);
 			// Points[1] and Points[last - 1] are read below, so at least two points are required
 			// here.
 			int last = Points.Length - 1;
@@ -1183,11 +1183,11 @@ namespace ImageGear.ART
 			{
 				// Two RotateLinePoints calls with angle 0 move each end of the segment by
 				// lineWidth. These become the base line that the tick is centered on.
-				ImGearPoint[] endPoints = ImGearARTLine.RotateLinePoints(points, 0, 0, lineWidth);
+				ImGearPoint[] endPoints = ImGearARTLine.GetHeadPoints(points, 0, 0, lineWidth);
 				Point[] localBorder = new Point[2];
 				localBorder[0].X = endPoints[0].X;
 				localBorder[0].Y = endPoints[0].Y;
-				endPoints = ImGearARTLine.RotateLinePoints(points, 0, 1, lineWidth);
+				endPoints = ImGearARTLine.GetHeadPoints(points, 0, 1, lineWidth);
 				localBorder[1].X = endPoints[1].X;
 				localBorder[1].Y = endPoints[1].Y;
 				endPoints[0].X = localBorder[0].X;
@@ -1196,10 +1196,10 @@ namespace ImageGear.ART
 				endPoints[1].Y = localBorder[1].Y;
 
 				// Get center point for cap for this version, we can treat cap as vertical.
-				ImGearPoint[] center = ImGearARTLine.RotateLinePoints(endPoints, Math.PI / 2.0, 0, lineHeadLength / 2);
+				ImGearPoint[] center = ImGearARTLine.GetHeadPoints(endPoints, Math.PI / 2.0, 0, lineHeadLength / 2);
 				localBorder[1].X = center[0].X;
 				localBorder[1].Y = center[0].Y;
-				center = ImGearARTLine.RotateLinePoints(endPoints, -Math.PI / 2.0, 0, lineHeadLength / 2);
+				center = ImGearARTLine.GetHeadPoints(endPoints, -Math.PI / 2.0, 0, lineHeadLength / 2);
 				localBorder[0].X = center[0].X;
 				localBorder[0].Y = center[0].Y;
 				g.DrawLines(pen, localBorder);
@@ -1219,16 +1219,16 @@ namespace ImageGear.ART
 			return _polyRuler;
 		}
 
-		internal override object GetData()
+		internal override object GetState()
 		{
 			return GetPolyRulerXML();
 		}
 
-		internal override void Draw(ImGearARTRenderParams renderParams, Graphics graphics)
+		internal override void Draw(A.MB renderParams, Graphics graphics)
 		{
 			// While resizing, the mark is drawn straight onto the target with no offset and no
 			// opacity pass.
-			if (renderParams.Resizing == ImGearARTRenderParams.ResizingPhase.YES)
+			if (renderParams.Resizing == A.MB.ResizingPhase.YES)
 			{
 				// draw with offset (0, 0).
 				DrawContents(renderParams, graphics, new Point(0, 0), graphics);
@@ -1243,14 +1243,14 @@ namespace ImageGear.ART
 
 				// When a dirty region is active, the drawing is clipped to it. If the region and
 				// the mark do not overlap, nothing is drawn.
-				if (renderParams.DirtyRegionIndex != -1)
+				if (renderParams.Position != -1)
 				{
-					if (renderParams.DirtyRegion != null)
+					if (renderParams.DestinationRectangle != null)
 					{
 						// Does the target rectangle intersect with the clipping region?
 						// If so, only draw the intersecting portion.
-						Rectangle clippingRegion = new Rectangle(renderParams.DirtyRegion.Left, renderParams.DirtyRegion.Top,
-							renderParams.DirtyRegion.Width, renderParams.DirtyRegion.Height);
+						Rectangle clippingRegion = new Rectangle(renderParams.DestinationRectangle.Left, renderParams.DestinationRectangle.Top,
+							renderParams.DestinationRectangle.Width, renderParams.DestinationRectangle.Height);
 						if (localBounds.IntersectsWith(clippingRegion))
 						{
 							localBounds.Intersect(clippingRegion);
@@ -1296,7 +1296,7 @@ namespace ImageGear.ART
 		/// <param name="outputGraphics">Where to draw.</param>
 		/// <param name="outputOffset">The amount to adjust the offsets by.</param>
 		/// <param name="graphics">Original graphics passed into the mark render method.</param>
-		private void DrawContents(ImGearARTRenderParams renderParams, Graphics outputGraphics, Point outputOffset, Graphics graphics)
+		private void DrawContents(A.MB renderParams, Graphics outputGraphics, Point outputOffset, Graphics graphics)
 		{
 			ImGearPoint startPoint = this.Points[0];
 			ImGearPoint endPoint = this.Points[this.Points.Length - 1];
@@ -1307,8 +1307,8 @@ namespace ImageGear.ART
 			// single point the loop does not run.
 			for (int i = 0; i < this._polyRuler.Points.Length - 1; i++)
 			{
-				ImGearPoint point0 = ImGearARTXML.Convert(this._polyRuler.Points[i].X, this._polyRuler.Points[i].Y);
-				ImGearPoint point1 = ImGearARTXML.Convert(this._polyRuler.Points[i + 1].X, this._polyRuler.Points[i + 1].Y);
+				ImGearPoint point0 = A.F.CreatePoint(this._polyRuler.Points[i].X, this._polyRuler.Points[i].Y);
+				ImGearPoint point1 = A.F.CreatePoint(this._polyRuler.Points[i + 1].X, this._polyRuler.Points[i + 1].Y);
 				drawPoints[i] = TranslatePoint(renderParams.RenderParams, outputOffset, point0);
 				drawPoints[i + 1] = TranslatePoint(renderParams.RenderParams, outputOffset, point1);
 			}
@@ -1322,7 +1322,7 @@ namespace ImageGear.ART
 			Pen pen = new Pen(color, penWidth);
 
 			// set style
-			ImGearARTBorder.SetPen(pen, this.Style);
+			ImGearARTBorder.DASHSTYLE(pen, this.Style);
 			switch (CapStyle)
 			{
 				case ImGearARTCapStyle.Flat:
@@ -1457,7 +1457,7 @@ namespace ImageGear.ART
 				surfacePoint.Y += (int)Math.Round(rotationMoveRatio.Height);
 
 				RectangleF textRectF = new RectangleF(0, 0, textMeasurement.Width, textMeasurement.Height);
-				textRectF = TransformRectangle(textRectF, graphics);
+				textRectF = ConvertCoordinates(textRectF, graphics);
 
 				// measure does not render at angle, so we make a larger bit map then rotate it.
 				using (Bitmap drawingSurface = new Bitmap((int)textRectF.Width, (int)textRectF.Height, graphics))
@@ -1503,7 +1503,7 @@ namespace ImageGear.ART
 		/// <param name="renderParams">Current render parameters.</param>
 		/// <param name="graphics">Graphics object to use for rendering bounds calculation.</param>
 		/// <returns>Approximate mark rendering bounds.</returns>
-		private Rectangle GetRenderBounds(ImGearARTRenderParams renderParams, Graphics graphics)
+		private Rectangle GetRenderBounds(A.MB renderParams, Graphics graphics)
 		{
 			int minX = int.MaxValue;
 			int minY = int.MaxValue;
@@ -1585,7 +1585,7 @@ namespace ImageGear.ART
 				// emulate rotated text rectangle
 				RectangleF textRectF = new RectangleF(0, 0, textMeasurement.Width, textMeasurement.Height);
 				// rotated rect
-				textRectF = TransformRectangle(textRectF, graphics);
+				textRectF = ConvertCoordinates(textRectF, graphics);
 
 				float width;
 				float height;
@@ -1742,15 +1742,15 @@ namespace ImageGear.ART
 			return totalLength;
 		}
 
-		internal override void ProcessData(ImGearARTLoadingContext context, ImGearARTHeadOrientationInfo orientationInfo, ImGearARTPageSettingsForRendering pageSettings)
+		internal override void Draw(A.IMarkRenderer context, A.K orientationInfo, A.G pageSettings)
 		{
 			if (context != null)
 			{
-				context.Load(this, orientationInfo, pageSettings);
+				context.Draw(this, orientationInfo, pageSettings);
 			}
 		}
 
-		internal override void UpdateGroup(ImGearARTMarkType group)
+		internal override void VersionInitialize(ImGearARTMarkType group)
 		{
 			// Only the stored mark type changes. The points and the style are kept.
 			_polyRuler.Mark.Type = (int)group;
@@ -1824,22 +1824,22 @@ namespace ImageGear.ART
 			}
 		}
 
-		internal override ImGearARTMarkHitTest HitTest(ImGearDoublePoint point, ImGearARTHeadOrientationInfo headOrientationInfo, ImGearARTPageSettingsForRendering pageSettings, bool testChildAutomation)
+		internal override ImGearARTMarkHitTest HitTest(ImGearDoublePoint point, A.K headOrientationInfo, A.G pageSettings, bool testChildAutomation)
 		{
-			if (ImGearARTPage.sm_GraphicalDisplay != null)
+			if (ImGearARTPage.MarkRenderer != null)
 			{
 				// Hit testing re-renders the mark through the shared graphical display. When there
 				// is no display, every point counts as outside.
-				return ImGearARTPage.sm_GraphicalDisplay.RerenderMarkAndReturnHitTest(this, point, headOrientationInfo, pageSettings, testChildAutomation);
+				return ImGearARTPage.MarkRenderer.HitTest(this, point, headOrientationInfo, pageSettings, testChildAutomation);
 			}
 			return ImGearARTMarkHitTest.OUTSIDE;
 		}
 
-		internal override void UpdateXmlBounds()
+		internal override void ResetState()
 		{
 			if (_polyRuler != null)
 			{
-				_polyRuler.Bounds = ImGearARTXML.Convert(Bounds);
+				_polyRuler.Bounds = A.F.CreateXMLRect(Bounds);
 			}
 
 			if ((_polyRuler != null) && (_polyRuler.Mark != null))
@@ -1852,7 +1852,7 @@ namespace ImageGear.ART
 
 		}
 
-		internal override void LoadXmlData(ImGearARTXmlLoadingContext context)
+		internal override void ApplyState(A.NB context)
 		{
 			// Earlier parsed user data is cleared first, so a mark with empty UserData does not
 			// keep stale values.

@@ -55,10 +55,10 @@ namespace ImageGear.ART
 		/// This rebuilds the mark from property data. Only RichTextMarkData values are applied, and
 		/// if several are present, the last valid one wins.
 		/// </summary>
-		internal ImGearARTRichText(MarkPropertyData data)
+		internal ImGearARTRichText(ImGearARTMarkInfo data)
 		: base(ImGearARTMarkType.RICH_TEXT)
 		{
-			Info().Bounds = ARTUtil.Convert((IImGearRectangle)data.Bounds);
+			Info().Bounds = A.F.CreateXMLRect((IImGearRectangle)data.Bounds);
 			foreach (MarkProperty property in data.Properties)
 			{
 				if (property.Value is RichTextMarkData)
@@ -84,7 +84,7 @@ namespace ImageGear.ART
 		public ImGearARTRichText(IImGearRectangle rect, string richText)
 		: base(ImGearARTMarkType.RICH_TEXT)
 		{
-			Info().Bounds = ARTUtil.Convert(rect);
+			Info().Bounds = A.F.CreateXMLRect(rect);
 			SetRichTextProperty(richText);
 
 			if (IsLegacyAppearanceModeEnabled)
@@ -103,7 +103,7 @@ namespace ImageGear.ART
 						 ImGearARTBorder border, int opacity)
 			: base(ImGearARTMarkType.RICH_TEXT)
 		{
-			Info().Bounds = ARTUtil.Convert(rect);
+			Info().Bounds = A.F.CreateXMLRect(rect);
 			SetRichTextProperty(richText);
 			this.FillColor = fillColor;
 			this.Border = border;
@@ -149,9 +149,9 @@ namespace ImageGear.ART
 				int x = X;
 				Info().Bounds.X = value;
 
-				// Each change flag is set only when the internal data is a MarkInternalData. A
+				// Each change flag is set only when the internal data is a A.IContentMarkChangeTracker. A
 				// change event is raised in every case.
-				MarkInternalData markData = Info().Mark.InternalData as MarkInternalData;
+				A.IContentMarkChangeTracker markData = Info().Mark.InternalData as A.IContentMarkChangeTracker;
 				if (markData != null)
 				{
 					markData.IsPositionChanged = true;
@@ -180,7 +180,7 @@ namespace ImageGear.ART
 				int y = Y;
 				Info().Bounds.Y = value;
 
-				MarkInternalData markData = Info().Mark.InternalData as MarkInternalData;
+				A.IContentMarkChangeTracker markData = Info().Mark.InternalData as A.IContentMarkChangeTracker;
 				if (markData != null)
 				{
 					markData.IsPositionChanged = true;
@@ -209,7 +209,7 @@ namespace ImageGear.ART
 				int width = Width;
 				Info().Bounds.Width = value;
 
-				MarkInternalData markData = Info().Mark.InternalData as MarkInternalData;
+				A.IContentMarkChangeTracker markData = Info().Mark.InternalData as A.IContentMarkChangeTracker;
 				if (markData != null)
 				{
 					markData.IsSizeChanged = true;
@@ -238,7 +238,7 @@ namespace ImageGear.ART
 				int height = Height;
 				Info().Bounds.Height = value;
 
-				MarkInternalData markData = Info().Mark.InternalData as MarkInternalData;
+				A.IContentMarkChangeTracker markData = Info().Mark.InternalData as A.IContentMarkChangeTracker;
 				if (markData != null)
 				{
 					markData.IsSizeChanged = true;
@@ -267,7 +267,7 @@ namespace ImageGear.ART
 				bool visible = Visible;
 				Info().Mark.Visible = value;
 
-				MarkInternalData markData = Info().Mark.InternalData as MarkInternalData;
+				A.IContentMarkChangeTracker markData = Info().Mark.InternalData as A.IContentMarkChangeTracker;
 				if (markData != null)
 				{
 					markData.IsVisibilityChanged = true;
@@ -304,7 +304,7 @@ namespace ImageGear.ART
 				string text = Rtf;
 				SetRichTextProperty(value);
 
-				MarkInternalData markData = Info().Mark.InternalData as MarkInternalData;
+				A.IContentMarkChangeTracker markData = Info().Mark.InternalData as A.IContentMarkChangeTracker;
 				if (markData != null)
 				{
 					markData.IsContentChanged = true;
@@ -330,7 +330,7 @@ namespace ImageGear.ART
 			get
 			{
 				SecureCall(ImGearARTAccessRights.View);
-				return ARTUtil.Convert(Info().Bounds);
+				return A.F.CreateRect(Info().Bounds);
 			}
 		}
 
@@ -364,7 +364,7 @@ namespace ImageGear.ART
 				ImageGear.Core.ImGearOrientationModes orientation = Orientation;
 				Info().Orientation = (int)value;
 
-				MarkInternalData markData = Info().Mark.InternalData as MarkInternalData;
+				A.IContentMarkChangeTracker markData = Info().Mark.InternalData as A.IContentMarkChangeTracker;
 				if (markData != null)
 				{
 					markData.IsOrientationChanged = true;
@@ -393,7 +393,7 @@ namespace ImageGear.ART
 				int opacity = Opacity;
 				Info().Opacity = value;
 
-				MarkInternalData markData = Info().Mark.InternalData as MarkInternalData;
+				A.IContentMarkChangeTracker markData = Info().Mark.InternalData as A.IContentMarkChangeTracker;
 				if (markData != null)
 				{
 					markData.IsOpacityChanged = true;
@@ -409,7 +409,7 @@ namespace ImageGear.ART
 			get
 			{
 				SecureCall(ImGearARTAccessRights.View);
-				return ARTUtil.Convert(Info().FillColor);
+				return A.F.CreateColor(Info().FillColor);
 			}
 			set
 			{
@@ -431,10 +431,10 @@ namespace ImageGear.ART
 					if (m_richTextBox.BackColor != color)
 					{
 						IImGearRGBQuad fillColor = FillColor;
-						Info().FillColor = ARTUtil.Convert(value);
+						Info().FillColor = A.F.CreateXMLrgb(value);
 						m_richTextBox.BackColor = color;
 
-						MarkInternalData markData = Info().Mark.InternalData as MarkInternalData;
+						A.IContentMarkChangeTracker markData = Info().Mark.InternalData as A.IContentMarkChangeTracker;
 						if (markData != null)
 						{
 							markData.IsFillColorChanged = true;
@@ -449,7 +449,7 @@ namespace ImageGear.ART
 					Info().FillColor = null;
 					m_richTextBox.BackColor = System.Drawing.Color.White;
 
-					MarkInternalData markData = Info().Mark.InternalData as MarkInternalData;
+					A.IContentMarkChangeTracker markData = Info().Mark.InternalData as A.IContentMarkChangeTracker;
 					if (markData != null)
 					{
 						markData.IsFillColorChanged = true;
@@ -468,7 +468,7 @@ namespace ImageGear.ART
 				SecureCall(ImGearARTAccessRights.View);
 				// Each read returns a fresh wrapper with handlers attached. Edits made through it
 				// are forwarded as mark events only while it still wraps the stored border object.
-				ImGearARTBorder border = ARTUtil.Convert(Info().Border);
+				ImGearARTBorder border = A.F.CreateBorder(Info().Border);
 				if (border != null)
 				{
 					border.PropertyChanged += new System.ComponentModel.PropertyChangedEventHandler(OnBorderPropertyChanged);
@@ -484,7 +484,7 @@ namespace ImageGear.ART
 				{
 					// Identity comparison: a different wrapper around the same internal border
 					// counts as unchanged, while an equal-valued copy counts as a change.
-					if ((object)Info().Border == (object)value.BorderInternal)
+					if ((object)Info().Border == (object)value.Line)
 					{
 						// There is no property changes happened.
 						return;
@@ -497,9 +497,9 @@ namespace ImageGear.ART
 				}
 
 				ImGearARTBorder oldBorder = this.Border;
-				Info().Border = (value == null) ? null : value.BorderInternal;
+				Info().Border = (value == null) ? null : value.Line;
 
-				MarkInternalData markData = Info().Mark.InternalData as MarkInternalData;
+				A.IContentMarkChangeTracker markData = Info().Mark.InternalData as A.IContentMarkChangeTracker;
 				if (markData != null)
 				{
 					markData.IsBorderChanged = true;
@@ -512,9 +512,9 @@ namespace ImageGear.ART
         void OnBorderPropertyChanged(object sender, System.ComponentModel.PropertyChangedEventArgs e)
         {
             // Events from a wrapper whose border has since been replaced are ignored.
-            if ((object)((ImGearARTBorder)sender).BorderInternal == (object)Info().Border)
+            if ((object)((ImGearARTBorder)sender).Line == (object)Info().Border)
             {
-                MarkInternalData markData = Info().Mark.InternalData as MarkInternalData;
+                A.IContentMarkChangeTracker markData = Info().Mark.InternalData as A.IContentMarkChangeTracker;
                 if (markData != null)
                 {
                     markData.IsBorderChanged = true;
@@ -526,7 +526,7 @@ namespace ImageGear.ART
 
         void OnARTBorderPropertyChanged(object sender, ImGearARTPropertyChangedEventArgs e)
         {
-            if((object)((ImGearARTBorder)sender).BorderInternal == (object)Info().Border)
+            if((object)((ImGearARTBorder)sender).Line == (object)Info().Border)
             {
                 // The event name is the border name with the inner property name appended, so
                 // listeners can tell which border field changed.
@@ -534,9 +534,9 @@ namespace ImageGear.ART
             }
         }
 
-        internal override void OnInitInternalData(MarkPropertyData internalData)
+        internal override void WriteToXml(ImGearARTMarkInfo internalData)
         {
-			internalData.Bounds = ARTUtil.Convert(Info().Bounds);
+			internalData.Bounds = A.F.CreateRect(Info().Bounds);
 
 			RichTextMarkData data = new RichTextMarkData();
 			data.RTF = m_richTextBox.Rtf;
@@ -548,7 +548,7 @@ namespace ImageGear.ART
 			return m_richTextBox.Info;
 		}
 
-		internal override System.Object GetXMLInfo()
+		internal override System.Object GetState()
 		{
 			return Info();
 		}
@@ -557,15 +557,15 @@ namespace ImageGear.ART
 		/// The text is rendered into an unrotated bitmap at screen resolution, then rotated or
 		/// flipped, scaled into the mark rectangle, and drawn with the mark opacity.
 		/// </summary>
-		internal override void Draw(ImGearMARTState state, Graphics gr)
+		internal override void Draw(A.MB state, Graphics gr)
 		{
 			ImGearRectangle ll_V_RectL = new ImGearRectangle(this.Bounds);
 
-			Rectangle rect = state.m_Converter.Convert(ll_V_RectL);
+			Rectangle rect = state.Context.Convert(ll_V_RectL);
 			Point ll_V_Start;
-			if (state.m_boundsRect != null)
+			if (state.DestinationRectangle != null)
 			{
-				ll_V_Start = new Point(state.m_boundsRect.Left, state.m_boundsRect.Top);
+				ll_V_Start = new Point(state.DestinationRectangle.Left, state.DestinationRectangle.Top);
 			}
 			else
 			{
@@ -579,17 +579,17 @@ namespace ImageGear.ART
 
 			// The mark is culled when its bounds, widened by the border, miss the area being
 			// redrawn.
-			if (state.m_nTranCtrlIndex != -1 && state.m_boundsRect != null)
+			if (state.Position != -1 && state.DestinationRectangle != null)
 			{
 				Rectangle bound = GetBorderBounds(state);
-				if (!bound.IntersectsWith(new Rectangle(state.m_boundsRect.Left, state.m_boundsRect.Top, state.m_boundsRect.Width, state.m_boundsRect.Height)))
+				if (!bound.IntersectsWith(new Rectangle(state.DestinationRectangle.Left, state.DestinationRectangle.Top, state.DestinationRectangle.Width, state.DestinationRectangle.Height)))
 				{
 					return;
 				}
 			}
 			rect.Offset(-ll_V_Start.X, -ll_V_Start.Y);
 
-			ImGearOrientation orientation = ImGearOrientation.Compose(state.m_Converter.OrientationValue, Orientation);
+			ImGearOrientation orientation = ImGearOrientation.Compose(state.Context.OrientationValue, Orientation);
 
 			int w, h;
 			// For quarter-turn orientations, width and height are swapped so the bitmap has the
@@ -613,12 +613,12 @@ namespace ImageGear.ART
 				// on a 96 DPI screen, myScale = 2, so the destination size is halved before the
 				// converter scales it.
 				float myScale =  state.m_PageDisplay.CalculateScaleFactor().DpiX / ConfigurationUtility.ScreenDPI;
-				ll_V_dstRect.Width = state.m_Converter.Scale((int)(ll_V_dstRect.Width / myScale));
-				ll_V_dstRect.Height = state.m_Converter.Scale((int)(ll_V_dstRect.Height / myScale));
+				ll_V_dstRect.Width = state.Context.Scale((int)(ll_V_dstRect.Width / myScale));
+				ll_V_dstRect.Height = state.Context.Scale((int)(ll_V_dstRect.Height / myScale));
 			}
 			else
 			{
-				float myScale = state.m_Converter.PixelsPerMillimeter() / MARTConverter.ScreenPPM;
+				float myScale = state.Context.PixelsPerMillimeter() / MARTConverter.ScreenPPM;
 				// Clamping to 1 keeps the Bitmap constructor from getting a zero size when the
 				// mark is tiny at low zoom.
 				ll_V_dstRect.Width = System.Math.Max(1, (int)(ll_V_dstRect.Width / myScale));
@@ -646,7 +646,7 @@ namespace ImageGear.ART
 			{
 				if (FillColor != null)
 				{
-					System.Drawing.Color color = state.GetShadesColor(Info().Opacity, (int)FillColor.Red, (int)FillColor.Green, (int)FillColor.Blue);
+					System.Drawing.Color color = state.CreateColor(Info().Opacity, (int)FillColor.Red, (int)FillColor.Green, (int)FillColor.Blue);
 
 					System.Drawing.SolidBrush myBrush = new System.Drawing.SolidBrush(color);
 
@@ -655,7 +655,7 @@ namespace ImageGear.ART
 			}
 			else if (!m_inEditing)
 			{
-				if (state.m_DisplayType != ImGearMARTState._DisplayType.Print)
+				if (state.m_DisplayType != A.MB._DisplayType.Print)
 				{
 					// In legacy screen mode, the bitmap is resized to the target rectangle and run
 					// through the transparency pass against the page background. Source
@@ -680,12 +680,12 @@ namespace ImageGear.ART
 				{
 					if (Border.Color != null && Border.Width != 0)
 					{
-						System.Drawing.Color printColor = state.GetShadesColor(Info().Opacity, (int)Border.Color.Red, (int)Border.Color.Green, (int)Border.Color.Blue);
+						System.Drawing.Color printColor = state.CreateColor(Info().Opacity, (int)Border.Color.Red, (int)Border.Color.Green, (int)Border.Color.Blue);
 
-						float ll_V_w = state.m_Converter.Scale(Border.Width);
+						float ll_V_w = state.Context.Scale(Border.Width);
 						System.Drawing.Pen myBorder = new Pen(printColor, ll_V_w);
 
-						ImGearARTBorder.MakePen(myBorder, Border.Style);
+						ImGearARTBorder.DASHSTYLE(myBorder, Border.Style);
 
 						gr.DrawRectangle(myBorder, rect);
 					}
@@ -698,7 +698,7 @@ namespace ImageGear.ART
 			m_richTextBox.Bounds = new Rectangle(rect.X, rect.Y, rect.Width, rect.Height);
 		}
 
-		private Rectangle GetBorderBounds(ImGearMARTState state)
+		private Rectangle GetBorderBounds(A.MB state)
 		{
 			Rectangle rect = state.m_Converter.Convert(this.Bounds);
 
@@ -709,9 +709,9 @@ namespace ImageGear.ART
 			return new Rectangle(rect.Left - borderWidth, rect.Top - borderWidth, rect.Width + 2 * borderWidth, rect.Height + 2 * borderWidth);
 		}
 
-		internal override ImGearARTMarkHitTest HitTest(ImageGear.Core.ImGearPoint pt, ImGearMARTState state, bool isSelected)
+		internal override ImGearARTMarkHitTest HitTest(ImageGear.Core.ImGearPoint pt, A.MB state, bool isSelected)
 		{
-			ImageGear.Core.ImGearPoint point = state.m_Converter.Convert(pt);
+			ImageGear.Core.ImGearPoint point = state.Context.Convert(pt);
 
 			if (Bounds.Contains(point))
 			{
@@ -723,7 +723,7 @@ namespace ImageGear.ART
 			}
 		}
 
-		internal override void SetType(ImGearARTMarkType type)
+		internal override void VersionInitialize(ImGearARTMarkType type)
 		{
 			Info().Mark.Type = (int)type;
 		}
@@ -747,7 +747,7 @@ namespace ImageGear.ART
 
 			if (offsetX != 0 || offsetY != 0)
 			{
-				MarkInternalData markData = Info().Mark.InternalData as MarkInternalData;
+				A.IContentMarkChangeTracker markData = Info().Mark.InternalData as A.IContentMarkChangeTracker;
 				if (markData != null)
 				{
 					markData.IsPositionChanged = true;
@@ -760,8 +760,8 @@ namespace ImageGear.ART
 		/// <include file="ImGear.Doc.xml" path="ImGear/ImGearARTRichText/method[@name='Rotate']/*" />
 		public override void Rotate(ImGearPoint center, ImGearRotationValues rotationAngle)
 		{
-			ImGearRectangle ll_V_rect = ARTUtil.Convert(Info().Bounds);
-			ll_V_rect = ImGearARTMark.Rotate(center, ll_V_rect, rotationAngle);
+			ImGearRectangle ll_V_rect = A.F.CreateRect(Info().Bounds);
+			ll_V_rect = ImGearARTMark.RotateRectangleCounterClockwise(center, ll_V_rect, rotationAngle);
 
 			// Rotate and Flip both call DoRotate before assigning bounds and UndoDoFlip after
 			// setting orientation. Bounds go through the property setters, so each changed value
@@ -773,7 +773,7 @@ namespace ImageGear.ART
 			this.Width = ll_V_rect.Width;
 			this.Height = ll_V_rect.Height;
 
-			this.Orientation = ImGearARTMark.Rotate((ImageGear.Core.ImGearOrientationModes)Info().Orientation, rotationAngle);
+			this.Orientation = ImGearARTMark.NextOrientationClockwise((ImageGear.Core.ImGearOrientationModes)Info().Orientation, rotationAngle);
 
 			bool ll_V_nVertFlipChanged = UndoDoFlip();
 
@@ -783,8 +783,8 @@ namespace ImageGear.ART
 		/// <include file="ImGear.Doc.xml" path="ImGear/ImGearARTRichText/method[@name='Flip']/*" />
 		public override void Flip(ImGearPoint center, ImGearFlipModes flipMode)
 		{
-			ImGearRectangle ll_V_rect = ARTUtil.Convert(Info().Bounds);
-			ll_V_rect = ImGearARTMark.Flip(center, ll_V_rect, flipMode);
+			ImGearRectangle ll_V_rect = A.F.CreateRect(Info().Bounds);
+			ll_V_rect = ImGearARTMark.FlipRectangle(center, ll_V_rect, flipMode);
 
 			DoRotate();
 
@@ -793,7 +793,7 @@ namespace ImageGear.ART
 			this.Width = ll_V_rect.Width;
 			this.Height = ll_V_rect.Height;
 
-			this.Orientation = ImGearARTMark.Rotate((ImageGear.Core.ImGearOrientationModes)Info().Orientation, flipMode);
+			this.Orientation = ImGearARTMark.NextOrientationClockwise((ImageGear.Core.ImGearOrientationModes)Info().Orientation, flipMode);
 
 			UndoDoFlip();
 
@@ -807,8 +807,8 @@ namespace ImageGear.ART
 			// applies to the unflipped geometry.
 			bool ll_V_nVertFlipChanged = UndoFlip();
 
-			ImGearRectangle ll_V_rect = ARTUtil.Convert(Info().Bounds);
-			ll_V_rect = ImGearARTMark.Scale(ll_V_rect, scaleX, scaleY);
+			ImGearRectangle ll_V_rect = A.F.CreateRect(Info().Bounds);
+			ll_V_rect = ImGearARTMark.ScaleRectangle(ll_V_rect, scaleX, scaleY);
 
 			this.X = ll_V_rect.Left;
 			this.Y = ll_V_rect.Top;
@@ -819,7 +819,7 @@ namespace ImageGear.ART
 			{
 				// The border width is scaled along with the bounds through the wrapper, so its
 				// change handler raises a border event.
-				this.Border.Width = ImGearARTMark.Scale(Info().Border.Width, scaleX, scaleY);
+				this.Border.Width = ImGearARTMark.EnlargeLine(Info().Border.Width, scaleX, scaleY);
 			}
 			if (ll_V_nVertFlipChanged)
 			{
@@ -858,7 +858,7 @@ namespace ImageGear.ART
 		}
 
 		/// <include file="ImGear.Doc.xml" path="ImGear/ImGearARTRichText/method[@name='SetUserDataInternal']/*" />
-		internal override void SetUserDataInternal()
+		internal override void ResetState()
 		{
 			if (Info() == null)
 				return;
@@ -871,7 +871,7 @@ namespace ImageGear.ART
 		}
 
 		/// <include file="ImGear.Doc.xml" path="ImGear/ImGearARTRichText/method[@name='SetUserDataInternal2']/*" />
-		internal override void SetUserDataInternal(ARTPageInfo page)
+		internal override void ApplyState(A.NB page)
 		{
 			// The page reference is cleared first, even when there is no user data to apply.
 			base.Page = null;
