@@ -1,9 +1,40 @@
 namespace A
 {
+	using System;
+	using ImageGear.Core;
+
 	/// <summary>
-	/// Base of the bitmap descriptor YDB. Nothing reads a descriptor through this base.
+	/// Parameters for drawing a page into a bitmap (YDB holds them): P the device, Q the clip, R the clip after
+	/// rotation, S the source image size, T the orientation, U a device-dependent bitmap, V, W and X the image size,
+	/// physical and logical resolution flags, Y interlacing, Z with AB and BB the device-independent bitmap bytes,
+	/// their offset and length.
 	/// </summary>
-	internal abstract class XDB
+	internal interface XDB
 	{
+		MBB P { get; set; }
+
+		IImGearRectangle Q { get; }
+
+		IImGearRectangle R { get; }
+
+		IImGearRectangle S { get; }
+
+		ImGearOrientationModes T { get; set; }
+
+		IntPtr U { get; set; }
+
+		byte V { get; set; }
+
+		byte W { get; set; }
+
+		byte X { get; set; }
+
+		bool Y { get; set; }
+
+		byte[] Z { get; set; }
+
+		int AB { get; set; }
+
+		int BB { get; set; }
 	}
 }

@@ -1,0 +1,23 @@
+namespace A
+{
+	using ImageGear.Core;
+
+	/// <summary>
+	/// Crop parameters of a page: B is the rectangle kept (BEB holds it).
+	/// </summary>
+	internal interface AEB
+	{
+		IImGearRectangle B { get; }
+	}
+
+	/// <summary>
+	/// Rotation parameters of a page (DEB holds them): C is the angle in degrees, D whether the page is resized to
+	/// hold the rotated content.
+	/// </summary>
+	internal interface CEB
+	{
+		double C { get; set; }
+
+		bool D { get; set; }
+	}
+}
