@@ -1006,7 +1006,7 @@ namespace A
                 string filler = TFB.B(17195);
                 int start = position + marker.Length;
                 int rest = start + filler.Length;
-                byte[] hash = ICB.B(IBB.A(string.Concat(text.Substring(0, start), filler, text.Substring(rest, text.Length - rest))));
+                byte[] hash = ImGearMd5Hash.ComputeHash(IBB.A(string.Concat(text.Substring(0, start), filler, text.Substring(rest, text.Length - rest))));
                 string hex = string.Empty;
                 foreach (byte b in hash)
                 {

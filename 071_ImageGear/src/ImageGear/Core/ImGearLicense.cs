@@ -51,7 +51,7 @@ namespace ImageGear.Core
 
 		internal static void SetEvaluationMode(bool internalCheck)
 		{
-			profileHolder.set_Enabled(internalCheck);
+			profileHolder.Enabled = internalCheck;
 		}
 
 		/// <include file='ImGearOnline.xml' path='doc/members/member[@name="M_ImageGear_Core_ImGearLicense_GetStatus"]/*' />
@@ -78,7 +78,7 @@ namespace ImageGear.Core
 		{
 			Palettes.LicenseValidator license;
 
-			if (profileHolder.TryGetProfile(out license) || profileHolder.get_Enabled())
+			if (profileHolder.TryGetProfile(out license) || profileHolder.Enabled)
 			{
 				return page;
 			}
@@ -96,7 +96,7 @@ namespace ImageGear.Core
 		internal static TPage RequireLicensedOperation<TPage>(TPage page, App.ByteConversion.IPageProvider<TPage> opt) where TPage : ImGearPage
 		{
 			Palettes.LicenseValidator license;
-			if (profileHolder.TryGetProfile(out license) || profileHolder.get_Enabled())
+			if (profileHolder.TryGetProfile(out license) || profileHolder.Enabled)
 			{
 				return page;
 			}
