@@ -66,8 +66,8 @@ public abstract class ImGearAnnotationPage : INotifyPropertyChanged
     /// Rendering hooks that derived pages implement. The device and coordinates come from the page
     /// display that calls them.
     /// </summary>
-    internal abstract void HB(IImGearScrollableView view, ImGearPageDisplay pageDisplay, MBB device, int left, int top, int right, int bottom, bool redraw, object state, int index);
+    internal abstract void DrawMarks(IImGearScrollableView view, ImGearPageDisplay pageDisplay, MBB device, int left, int top, int right, int bottom, bool redraw, object state, int index);
 
-    internal abstract void IB(IImGearScrollableView view, ImGearPageDisplay pageDisplay, MBB device, MBB targetDevice, int x, int y, bool redraw, object state, int index, ImageGear.Core.IImGearRectangle rect);
+    internal abstract void DrawMarksInRectangle(IImGearScrollableView view, ImGearPageDisplay pageDisplay, MBB device, MBB targetDevice, int x, int y, bool redraw, object state, int index, ImageGear.Core.IImGearRectangle rect);
 }
 }

@@ -1933,8 +1933,8 @@ namespace ImageGear.Display
 				bool vVisible = pageView.IsScrollBarVisible(ImGearScrollBarType.VERTICAL);
 				ImGearSize hSize = pageView.GetScrollBarDimensions(ImGearScrollBarType.HORIZONTAL);
 				ImGearSize vSize = pageView.GetScrollBarDimensions(ImGearScrollBarType.VERTICAL);
-				int hScrollHeight = hSize.cY;
-				int vScrollWidth = vSize.cX;
+				int hScrollHeight = hSize.Height;
+				int vScrollWidth = vSize.Width;
 				if (!hVisible && (scrollBarFlags & 0x01) != 0)
 				{
 					rect.Bottom -= hScrollHeight;
@@ -2715,13 +2715,13 @@ namespace ImageGear.Display
 			if (annotationDisplay1 != null)
 			{
 				ImGearRectangle rect = new ImGearRectangle(xPos, yPos, xSize, ySize);
-				annotationDisplay1.DrawBuffered(pageView, this, bufferDevice, param_Win32Window, xPos, yPos, doPrint, null, viewBufferSize, rect);
+				annotationDisplay1.DrawMarksInRectangle(pageView, this, bufferDevice, param_Win32Window, xPos, yPos, doPrint, null, viewBufferSize, rect);
 			}
 
 			if (annotationDisplay2 != null)
 			{
 				ImGearRectangle rect = new ImGearRectangle(xPos, yPos, xSize, ySize);
-				annotationDisplay2.DrawBuffered(pageView, this, bufferDevice, param_Win32Window, xPos, yPos, doPrint, null, viewBufferSize, rect);
+				annotationDisplay2.DrawMarksInRectangle(pageView, this, bufferDevice, param_Win32Window, xPos, yPos, doPrint, null, viewBufferSize, rect);
 			}
 
 			// Transfer the buffer into the window at "xPos, yPos".
@@ -2802,12 +2802,12 @@ namespace ImageGear.Display
 			// recorded by the last raster draw.
 			if (annotationDisplay1 != null)
 			{
-				annotationDisplay1.Draw(pageView, this, memDevice, drawnImageBounds.Left, drawnImageBounds.Top, drawnImageBounds.Width, drawnImageBounds.Height, doPrint, null, viewBufferSize);
+				annotationDisplay1.DrawMarks(pageView, this, memDevice, drawnImageBounds.Left, drawnImageBounds.Top, drawnImageBounds.Width, drawnImageBounds.Height, doPrint, null, viewBufferSize);
 			}
 
 			if (annotationDisplay2 != null)
 			{
-				annotationDisplay2.Draw(pageView, this, memDevice, drawnImageBounds.Left, drawnImageBounds.Top, drawnImageBounds.Width, drawnImageBounds.Height, doPrint, null, viewBufferSize);
+				annotationDisplay2.DrawMarks(pageView, this, memDevice, drawnImageBounds.Left, drawnImageBounds.Top, drawnImageBounds.Width, drawnImageBounds.Height, doPrint, null, viewBufferSize);
 			}
 
 			RESETPRINTFLAGLAYOUT(pageView, memDevice, doPrint);
@@ -3160,7 +3160,7 @@ namespace ImageGear.Display
 		/// </summary>
 		internal System.Drawing.Size ConvertSize(IImGearScrollableView pageView, System.Drawing.Graphics graphics, ImGearCoordConvModes mode, IImGearSize size)
 		{
-			System.Drawing.Size result = new System.Drawing.Size(size.cX, size.cY);
+			System.Drawing.Size result = new System.Drawing.Size(size.Width, size.Height);
 			if (page == null)
 			{
 				return result;
@@ -3178,8 +3178,8 @@ namespace ImageGear.Display
 				_Draw_UpdateRectangles(page, pageView, device, ref layout, ref drawRect, ref pageDrawRect, ref deviceRect, ref clipRect, ref pageRect);
 				double xScale = (double)drawRect.Width / (double)layout.ImageRectangle.Width;
 				double yScale = (double)drawRect.Height / (double)layout.ImageRectangle.Height;
-				result.Width = (int)(xScale * size.cX + 0.5);
-				result.Height = (int)(yScale * size.cY + 0.5);
+				result.Width = (int)(xScale * size.Width + 0.5);
+				result.Height = (int)(yScale * size.Height + 0.5);
 			}
 			return result;
 		}
@@ -3632,7 +3632,7 @@ namespace ImageGear.Display
 			{
 				switch (resample.Method)
 				{
-					case ImGearResampleModes.NEAREST_NEIGHBOR:
+					case ImGearResampleModes.NONE:
 						return ImageScaleMode.NearestNeighbor;
 					case ImGearResampleModes.BILINEAR:
 						return ImageScaleMode.Bilinear;

@@ -669,7 +669,7 @@ internal class IGBackground : IImGearBackground, IImGearDisplayObject, INotifyPr
 
     public void InitToDefault()
     {
-        m_mode = ImGearBackgroundModes.SOLID_COLOR;
+        m_mode = ImGearBackgroundModes.UNDER_IMAGE | ImGearBackgroundModes.BEYOND_IMAGE;
         m_color = default(ImGearRGBQuad);
         m_secondaryColor = default(ImGearRGBQuad);
         m_color.Blue = 127;
