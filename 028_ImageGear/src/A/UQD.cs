@@ -1120,7 +1120,7 @@ namespace A
             int length = (reader.JB < 256L) ? ((int)reader.JB) : 256;
             byte[] buffer = new byte[length];
             reader.MB(buffer, 0, length);
-            reader.OB(0L, RDB.JB);
+            reader.OB(0L, RDB.Begin);
             byte labelTerminator = 0;
 
             // Leading spaces are ignored. A buffer made only of spaces runs the index off the end.
@@ -1358,7 +1358,7 @@ namespace A
                     return true;
                 }
             }
-            reader.OB(start, RDB.JB);
+            reader.OB(start, RDB.Begin);
             return false;
         }
 
@@ -1822,7 +1822,7 @@ namespace A
             while (c == '\t' || c == '\n' || c == '\r' || c == ' ' || c == ',');
 
             // Steps back one byte so the token loop sees the first non-separator character itself.
-            reader.OB(-1L, RDB._11D81852);
+            reader.OB(-1L, RDB.Current);
             int i;
             for (i = 0; i < MaxTokenLength; i++)
             {
@@ -1844,7 +1844,7 @@ namespace A
                     // read and the number ends there.
                     if (c >= 'A' && c <= 'Z')
                     {
-                        reader.OB(-1L, RDB._11D81852);
+                        reader.OB(-1L, RDB.Current);
                         break;
                     }
                     this.tokenBuffer[i] = c;
@@ -2023,7 +2023,7 @@ namespace A
                 c = char.ToUpper(c);
                 if (c == EscapeChar)
                 {
-                    reader.OB(-1L, RDB._11D81852);
+                    reader.OB(-1L, RDB.Current);
                     return;
                 }
 
@@ -2069,7 +2069,7 @@ namespace A
                     {
                         // Not the language switch tag: rewind to just after '%' and read it again
                         // as a numeric mode.
-                        reader.OB((long)position, RDB.JB);
+                        reader.OB((long)position, RDB.Begin);
                         c = (char)reader.LB();
                         c = char.ToUpper(c);
                         if (c == '-')
@@ -2372,7 +2372,7 @@ namespace A
 
                 length++;
             }
-            reader.OB((long)(-(length + 1)), RDB._11D81852);
+            reader.OB((long)(-(length + 1)), RDB.Current);
             byte[] bytes = new byte[length + 1];
             reader.MB(bytes, 0, length);
             bytes[length] = 0;
@@ -2986,7 +2986,7 @@ namespace A
                     while (quoted != 34);
                 }
             }
-            reader.OB(-1L, RDB._11D81852);
+            reader.OB(-1L, RDB.Current);
         }
 
         /// <summary>
@@ -4030,7 +4030,7 @@ namespace A
                     while (quoted != 34);
                 }
             }
-            reader.OB(-1L, RDB._11D81852);
+            reader.OB(-1L, RDB.Current);
         }
 
         private void SkipPointPair(VDB reader)
