@@ -1,6 +1,6 @@
 using ImageGear.Core;
 using ImageGear.Formats;
-using ImageGear.Formats.Pdf;
+using ImageGear.Formats.PDF;
 using ImageGear.OCR;
 using ImageGear.Processing;
 using System;
@@ -427,9 +427,9 @@ namespace A {
                         StringBuilder lineText = new StringBuilder();
                         foreach (PSD word in line.I)
                         {
-                            foreach (OSD character in word.Y)
+                            foreach (CharacterBox character in word.Y)
                             {
-                                lineText.Append(VUD.B(character.U));
+                                lineText.Append(VUD.B(character.RtUtf8));
                             }
                         }
                         writer.WriteLine(lineText.ToString());
@@ -463,21 +463,21 @@ namespace A {
             MUD ocrPage = (MUD)page;
             YTD image = (YTD)page.Image;
             KUD ocr = (KUD)page.Parent;
-            ImGearRasterPage rasterPage = image.H();
+            ImGearRasterPage rasterPage = image.ExportTransformedOriginal();
             ImGearResolution resolution = (ImGearResolution)rasterPage.DIB.ImageResolution;
             // A zero resolution numerator would divide by zero below, so 96 dpi is assumed.
             // Example: a 96-pixel width becomes 96*1*1440/96 = 1440, which is one inch.
             if (resolution.XNumerator == 0 || resolution.YNumerator == 0)
             {
-                resolution.Units = ImGearResolutionUnits.INCH;
+                resolution.Units = ImGearResolutionUnits.INCHES;
                 resolution.YNumerator = resolution.XNumerator = 96;
                 resolution.YDenominator = resolution.XDenominator = 1;
             }
             // All coordinates below are pixels * denominator * 1440 / numerator. That gives
             // twentieths of a point only when the units are inches.
-            if (resolution.Units != ImGearResolutionUnits.INCH)
+            if (resolution.Units != ImGearResolutionUnits.INCHES)
             {
-                resolution.ConvertUnits(ImGearResolutionUnits.INCH);
+                resolution.ConvertUnits(ImGearResolutionUnits.INCHES);
             }
 
             writer.WriteStartElement("Document");
@@ -539,23 +539,23 @@ namespace A {
                         // and maximum bottom.
                         ImGearRectangle wordRect = new ImGearRectangle()
                         {
-                            Left = word.Y[0].R.S,
-                            Right = word.Y[word.Y.Count - 1].R.Y,
+                            Left = word.Y[0].CBBox.Ltx,
+                            Right = word.Y[word.Y.Count - 1].CBBox.Rbx,
                             Top = int.MaxValue,
                             Bottom = int.MinValue
                         };
                         StringBuilder wordText = new StringBuilder();
-                        foreach (OSD character in word.Y)
+                        foreach (CharacterBox character in word.Y)
                         {
-                            if (character.R.BB > wordRect.Bottom)
+                            if (character.CBBox.Rby > wordRect.Bottom)
                             {
-                                wordRect.Bottom = character.R.BB;
+                                wordRect.Bottom = character.CBBox.Rby;
                             }
-                            if (character.R.V < wordRect.Top)
+                            if (character.CBBox.Lty < wordRect.Top)
                             {
-                                wordRect.Top = character.R.V;
+                                wordRect.Top = character.CBBox.Lty;
                             }
-                            wordText.Append(VUD.B(character.U));
+                            wordText.Append(VUD.B(character.RtUtf8));
                         }
                         string text = wordText.ToString();
                         // A word that is only "_" or "~" is written as a Def with just its width

@@ -9,9 +9,9 @@ namespace A
         private short[] target;
         private short[] source;
 
-        public FrequencyListS16 ( LBB dib ):base(dib)
+        public FrequencyListS16 ( Annotations.Model.AlignedDib dib ):base(dib)
         {
-            target = (short[]) dib.E;
+            target = (short[]) dib.ImageData;
         }
 
         public override void SetSource ( Array values )

@@ -17,7 +17,7 @@ namespace A
 /// </summary>
 public static ImGearDIB A (ImGearDIB image, ImGearPixelateFillParams fillParams, ImGearPixelateCellParams cellParams, ImGearPixelateBorderParams borderParams, int firstChannel, int lastChannel, IImGearRectangle rect)
 {
-    LBB dib = (LBB) image;
+    Annotations.Model.AlignedDib dib = (Annotations.Model.AlignedDib) image;
     XYD processor = null;
     switch (dib.BitsPerChannel)
     {
@@ -50,7 +50,7 @@ public static ImGearDIB A (ImGearDIB image, ImGearPixelateFillParams fillParams,
 public static ImGearDIB B (ImGearDIB image, ImGearMosaicFillParams fillParams, ImGearMosaicCellParams cellParams, ImGearMosaicBorderParams borderParams, 
 	ImGearMosaicShadowParams shadowParams, double seed, int firstChannel, int lastChannel, IImGearRectangle rect)
 {
-    LBB dib = (LBB) image;
+    Annotations.Model.AlignedDib dib = (Annotations.Model.AlignedDib) image;
     MosaicProcessor processor = null;
     switch (dib.BitsPerChannel)
     {
@@ -104,9 +104,9 @@ internal class MosaicProcessor: BZD
     protected double shadowFactor; // Shadow intensity factor
 
     // Random Number
-    private HAE random;
+    private SmoothingFilter random;
 
-    public MosaicProcessor (LBB dib, ImGearMosaicFillParams fillParams, ImGearMosaicCellParams cellParams, ImGearMosaicBorderParams borderParams, 
+    public MosaicProcessor (Annotations.Model.AlignedDib dib, ImGearMosaicFillParams fillParams, ImGearMosaicCellParams cellParams, ImGearMosaicBorderParams borderParams, 
         ImGearMosaicShadowParams shadowParams, double seed, int firstChannel, int lastChannel, IImGearRectangle rect) : base( dib, fillParams, cellParams, borderParams, shadowParams, firstChannel, lastChannel, rect)
     {
         // One flag per pixel of the C by D processing area, in row-major order. StampBrush and
@@ -123,7 +123,7 @@ internal class MosaicProcessor: BZD
             fillColor[i] = GetChannelValue ( MD.Color, i, dib.Signed)*MD.Opacity;
         // The generator is seeded from the caller's seed, so the same seed gives the same
         // irregular borders.
-        random = new HAE (seed, 1);
+        random = new SmoothingFilter (seed, 1);
     }
 
     /// <summary>
@@ -240,7 +240,7 @@ internal class MosaicProcessor: BZD
 
         // Picks an integer in [-Irregularity, Irregularity] and doubles it before passing it to
         // the generator. An irregularity of 0 always yields offset input 0.
-        offset = random.G (2*PD.Next ( -OD.Irregularity, OD.Irregularity+1), 0);
+        offset = random.Filter (2*PD.Next ( -OD.Irregularity, OD.Irregularity+1), 0);
 
         return offset;
     }
@@ -512,17 +512,17 @@ internal class MosaicProcessor8: MosaicProcessor
 {
     private byte[] pixels;
 
-    public MosaicProcessor8 (LBB dib, ImGearMosaicFillParams fillParams, ImGearMosaicCellParams cellParams, ImGearMosaicBorderParams borderParams, 
+    public MosaicProcessor8 (Annotations.Model.AlignedDib dib, ImGearMosaicFillParams fillParams, ImGearMosaicCellParams cellParams, ImGearMosaicBorderParams borderParams, 
         ImGearMosaicShadowParams shadowParams, double seed, int firstChannel, int lastChannel, IImGearRectangle rect) : base( dib, fillParams, cellParams, borderParams, shadowParams, seed, firstChannel, lastChannel, rect)
     {
-        pixels = (byte[]) dib.E;
+        pixels = (byte[]) dib.ImageData;
     }
 
     protected override void ApplyShadowRow ( int row, Array backRow, Array frontRow, int frontOffset, int backOffset )
     {
         // Unlike FillRow, this offset does not add this.A*I, so it starts at the row's first
         // pixel.
-        int offset = FB.AB ( row );
+        int offset = FB.GetRowOffset ( row );
         byte[] back = (byte[]) backRow;
         byte[] front = (byte[]) frontRow;
         int rowLength = C*I;
@@ -596,7 +596,7 @@ internal class MosaicProcessor8: MosaicProcessor
 
     protected override void FillRow ( int row )
     {
-        int offset = FB.AB ( row ) + this.A*I;
+        int offset = FB.GetRowOffset ( row ) + this.A*I;
         int maskIndex = row*C;
         for ( int x=0; x<C; x++, offset+=I )
         {
@@ -615,15 +615,15 @@ internal class MosaicProcessor16: MosaicProcessor
 {
     private short[] pixels;
 
-    public MosaicProcessor16 (LBB dib, ImGearMosaicFillParams fillParams, ImGearMosaicCellParams cellParams, ImGearMosaicBorderParams borderParams, 
+    public MosaicProcessor16 (Annotations.Model.AlignedDib dib, ImGearMosaicFillParams fillParams, ImGearMosaicCellParams cellParams, ImGearMosaicBorderParams borderParams, 
         ImGearMosaicShadowParams shadowParams, double seed, int firstChannel, int lastChannel, IImGearRectangle rect) : base( dib, fillParams, cellParams, borderParams, shadowParams, seed, firstChannel, lastChannel, rect)
     {
-        pixels = (short[]) dib.E;
+        pixels = (short[]) dib.ImageData;
     }
 
     protected override void ApplyShadowRow ( int row, Array backRow, Array frontRow, int frontOffset, int backOffset )
     {
-        int offset = FB.AB ( row );
+        int offset = FB.GetRowOffset ( row );
         short[] back = (short[]) backRow;
         short[] front = (short[]) frontRow;
         int rowLength = C*I;
@@ -693,7 +693,7 @@ internal class MosaicProcessor16: MosaicProcessor
 
     protected override void FillRow ( int row )
     {
-        int offset = FB.AB ( row ) + this.A*I;
+        int offset = FB.GetRowOffset ( row ) + this.A*I;
         int maskIndex = row*C;
         bool signed = FB.Signed;
         for ( int x=0; x<C; x++, offset+=I )
@@ -726,15 +726,15 @@ internal class MosaicProcessor32: MosaicProcessor
 {
     private int[] pixels;
 
-    public MosaicProcessor32 (LBB dib, ImGearMosaicFillParams fillParams, ImGearMosaicCellParams cellParams, ImGearMosaicBorderParams borderParams, 
+    public MosaicProcessor32 (Annotations.Model.AlignedDib dib, ImGearMosaicFillParams fillParams, ImGearMosaicCellParams cellParams, ImGearMosaicBorderParams borderParams, 
         ImGearMosaicShadowParams shadowParams, double seed, int firstChannel, int lastChannel, IImGearRectangle rect) : base( dib, fillParams, cellParams, borderParams, shadowParams, seed, firstChannel, lastChannel, rect)
     {
-        pixels = (int[]) dib.E;
+        pixels = (int[]) dib.ImageData;
     }
 
     protected override void ApplyShadowRow ( int row, Array backRow, Array frontRow, int frontOffset, int backOffset )
     {
-        int offset = FB.AB ( row );
+        int offset = FB.GetRowOffset ( row );
         int[] back = (int[]) backRow;
         int[] front = (int[]) frontRow;
         int rowLength = C*I;
@@ -777,7 +777,7 @@ internal class MosaicProcessor32: MosaicProcessor
 
     protected override void FillRow ( int row )
     {
-        int offset = FB.AB ( row ) + this.A*I;
+        int offset = FB.GetRowOffset ( row ) + this.A*I;
         int maskIndex = row*C;
         for ( int x=0; x<C; x++, offset+=I )
         {

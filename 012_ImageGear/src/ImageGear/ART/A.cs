@@ -29,12 +29,12 @@ namespace ImageGear.ART
 		public ImGearARTBorder(IImGearRGBQuad color, int width)
 		{
 			// The solid style is stored as 0.
-			Line=ARTXMLConverter.CreateLine(width, 0, color);
+			Line=A.F.CreateXMLline(width, 0, color);
 		}
 
 		public ImGearARTBorder(IImGearRGBQuad color, int width, ImGearARTPenStyle style)
 		{
-			Line=ARTXMLConverter.CreateLine(width, (int)style, color);
+			Line=A.F.CreateXMLline(width, (int)style, color);
 		}
 
 		/// <summary>
@@ -116,11 +116,11 @@ namespace ImageGear.ART
 		{
 			get
 			{
-				return ARTXMLConverter.ToRGBQuad(Line.Color);
+				return A.F.CreateColor(Line.Color);
 			}
 			set
 			{
-				ImGearARTXMLrgb newColor = ARTXMLConverter.ToXmlRgb(value);
+				ImGearARTXMLrgb newColor = A.F.CreateXMLrgb(value);
 				// Colors are compared as converted XML records, so assigning an equal color may
 				// still count as a change unless the record type defines value equality.
 				if( Line.Color != newColor )
@@ -190,7 +190,7 @@ namespace ImageGear.ART
 	/// </summary>
 	public class ImGearARTRectangle : ImGearARTMark, IImGearARTRectangle
 	{
-		ImGearARTRectangleXML xmlRectangle=ARTXMLConverter.CreateRectangle();
+		ImGearARTRectangleXML xmlRectangle=A.F.CreateXMLrectangle();
 
 		internal ImGearARTRectangle(ImGearARTRectangleXML xmlRect)
 			:base(ImGearARTMarkType.RECTANGLE)
@@ -201,14 +201,14 @@ namespace ImageGear.ART
 		internal ImGearARTRectangle(ImGearARTMarkInfo markData)
 			:base(ImGearARTMarkType.RECTANGLE)
 		{
-			xmlRectangle.Bounds=ARTXMLConverter.ToXmlRectangle(markData.Bounds);
+			xmlRectangle.Bounds=A.F.CreateXMLRect(markData.Bounds);
 
 			// Only the hollow legacy type carries a border; the filled, redaction and highlighter
 			// types keep just a fill color. Any other type gets bounds and no color at all.
 			switch( (ImGearARTMarkType)markData.Type )
 			{
 				case ImGearARTMarkType.HOLLOW_RECTANGLE:
-					xmlRectangle.Border=ARTXMLConverter.CreateLine(markData.LineWidth, markData.LinePattern, markData.Color);
+					xmlRectangle.Border=A.F.CreateXMLline(markData.LineWidth, markData.LinePattern, markData.Color);
 					break;
 				case ImGearARTMarkType.FILLED_RECTANGLE:
 					FillColor=markData.Color;
@@ -241,8 +241,8 @@ namespace ImageGear.ART
 		public ImGearARTRectangle(IImGearRectangle rect, IImGearRGBQuad fillColor)
 			: base(ImGearARTMarkType.RECTANGLE)
 		{
-			xmlRectangle.Bounds = ARTXMLConverter.ToXmlRectangle(rect);
-			xmlRectangle.FillColor = ARTXMLConverter.ToXmlRgb(fillColor);
+			xmlRectangle.Bounds = A.F.CreateXMLRect(rect);
+			xmlRectangle.FillColor = A.F.CreateXMLrgb(fillColor);
 		}
 
 		/// <summary>
@@ -255,8 +255,8 @@ namespace ImageGear.ART
 		public ImGearARTRectangle(IImGearRectangle rect, IImGearRGBQuad borderColor, ImGearARTPenStyle borderStyle, int borderWidth)
 			: base(ImGearARTMarkType.RECTANGLE)
 		{
-			xmlRectangle.Bounds = ARTXMLConverter.ToXmlRectangle(rect);
-			xmlRectangle.Border = ARTXMLConverter.CreateLine(borderWidth, (int)borderStyle, borderColor);
+			xmlRectangle.Bounds = A.F.CreateXMLRect(rect);
+			xmlRectangle.Border = A.F.CreateXMLline(borderWidth, (int)borderStyle, borderColor);
 		}
 
 		/// <summary>
@@ -271,9 +271,9 @@ namespace ImageGear.ART
 		public ImGearARTRectangle(IImGearRectangle rect, IImGearRGBQuad fillColor, IImGearRGBQuad borderColor, ImGearARTPenStyle borderStyle, int borderWidth, int opacity)
 			: base(ImGearARTMarkType.RECTANGLE)
 		{
-			xmlRectangle.Bounds = ARTXMLConverter.ToXmlRectangle(rect);
-			xmlRectangle.FillColor = ARTXMLConverter.ToXmlRgb(fillColor);
-			xmlRectangle.Border = ARTXMLConverter.CreateLine(borderWidth, (int)borderStyle, borderColor);
+			xmlRectangle.Bounds = A.F.CreateXMLRect(rect);
+			xmlRectangle.FillColor = A.F.CreateXMLrgb(fillColor);
+			xmlRectangle.Border = A.F.CreateXMLline(borderWidth, (int)borderStyle, borderColor);
 			xmlRectangle.Opacity=opacity;
 		}
 
@@ -295,9 +295,9 @@ namespace ImageGear.ART
 					int oldValue = X;
 					xmlRectangle.Bounds.X = value;
 					// Position, size, visibility, fill, border and opacity edits set flags on the
-					// mark's internal data when it is a MarkInternalData. If it is anything else,
+					// mark's internal data when it is a A.IRectangleMarkChangeTracker. If it is anything else,
 					// no flag is set.
-					MarkInternalData internalData = xmlRectangle.Mark.InternalData as MarkInternalData;
+					A.IRectangleMarkChangeTracker internalData = xmlRectangle.Mark.InternalData as A.IRectangleMarkChangeTracker;
 					if (internalData != null)
 					{
 						internalData.IsPositionChanged = true;
@@ -324,7 +324,7 @@ namespace ImageGear.ART
 				{
 					int oldValue = Y;
 					xmlRectangle.Bounds.Y = value;
-					MarkInternalData internalData = xmlRectangle.Mark.InternalData as MarkInternalData;
+					A.IRectangleMarkChangeTracker internalData = xmlRectangle.Mark.InternalData as A.IRectangleMarkChangeTracker;
 					if (internalData != null)
 					{
 						internalData.IsPositionChanged = true;
@@ -351,7 +351,7 @@ namespace ImageGear.ART
 				{
 					int oldValue = Width;
 					xmlRectangle.Bounds.Width = value;
-					MarkInternalData internalData = xmlRectangle.Mark.InternalData as MarkInternalData;
+					A.IRectangleMarkChangeTracker internalData = xmlRectangle.Mark.InternalData as A.IRectangleMarkChangeTracker;
 					if (internalData != null)
 					{
 						internalData.IsSizeChanged = true;
@@ -378,7 +378,7 @@ namespace ImageGear.ART
 				{
 					int oldValue = Height;
 					xmlRectangle.Bounds.Height = value;
-					MarkInternalData internalData = xmlRectangle.Mark.InternalData as MarkInternalData;
+					A.IRectangleMarkChangeTracker internalData = xmlRectangle.Mark.InternalData as A.IRectangleMarkChangeTracker;
 					if (internalData != null)
 					{
 						internalData.IsSizeChanged = true;
@@ -405,7 +405,7 @@ namespace ImageGear.ART
 				{
 					bool oldValue = Visible;
 					xmlRectangle.Mark.Visible = value;
-					MarkInternalData internalData = xmlRectangle.Mark.InternalData as MarkInternalData;
+					A.IRectangleMarkChangeTracker internalData = xmlRectangle.Mark.InternalData as A.IRectangleMarkChangeTracker;
 					if (internalData != null)
 					{
 						internalData.IsVisibilityChanged = true;
@@ -467,17 +467,17 @@ namespace ImageGear.ART
 			get
 			{
 				CheckAccessRights(ImGearARTAccessRights.View);
-				return ARTXMLConverter.ToRGBQuad(xmlRectangle.FillColor);
+				return A.F.CreateColor(xmlRectangle.FillColor);
 			}
 			set
 			{
 				CheckAccessRights(ImGearARTAccessRights.Edit);
-				ImGearARTXMLrgb newFillColor=ARTXMLConverter.ToXmlRgb(value);
+				ImGearARTXMLrgb newFillColor=A.F.CreateXMLrgb(value);
 				if (xmlRectangle.FillColor != newFillColor)
 				{
 					IImGearRGBQuad oldValue = FillColor;
 					xmlRectangle.FillColor = newFillColor;
-					MarkInternalData internalData = xmlRectangle.Mark.InternalData as MarkInternalData;
+					A.IRectangleMarkChangeTracker internalData = xmlRectangle.Mark.InternalData as A.IRectangleMarkChangeTracker;
 					if (internalData != null)
 					{
 						internalData.IsFillColorChanged = true;
@@ -499,7 +499,7 @@ namespace ImageGear.ART
 			get
 			{
 				CheckAccessRights(ImGearARTAccessRights.View);
-				ImGearARTBorder border = ARTXMLConverter.ToBorder(xmlRectangle.Border);
+				ImGearARTBorder border = A.F.CreateBorder(xmlRectangle.Border);
 				if (border != null)
 				{
 					border.PropertyChanged += new PropertyChangedEventHandler(OnBorderPropertyChanged);
@@ -518,7 +518,7 @@ namespace ImageGear.ART
 					{
 						ImGearARTBorder oldValue = Border;
 						xmlRectangle.Border = value.Line;
-						MarkInternalData internalData = xmlRectangle.Mark.InternalData as MarkInternalData;
+						A.IRectangleMarkChangeTracker internalData = xmlRectangle.Mark.InternalData as A.IRectangleMarkChangeTracker;
 						if (internalData != null)
 						{
 							internalData.IsBorderChanged = true;
@@ -532,7 +532,7 @@ namespace ImageGear.ART
 					{
 						ImGearARTBorder oldValue = Border;
 						xmlRectangle.Border = null;
-						MarkInternalData internalData = xmlRectangle.Mark.InternalData as MarkInternalData;
+						A.IRectangleMarkChangeTracker internalData = xmlRectangle.Mark.InternalData as A.IRectangleMarkChangeTracker;
 						if (internalData != null)
 						{
 							internalData.IsBorderChanged = true;
@@ -549,7 +549,7 @@ namespace ImageGear.ART
             // example after Border was replaced.
             if (((ImGearARTBorder)sender).Line == xmlRectangle.Border)
 			{
-				MarkInternalData internalData = xmlRectangle.Mark.InternalData as MarkInternalData;
+				A.IRectangleMarkChangeTracker internalData = xmlRectangle.Mark.InternalData as A.IRectangleMarkChangeTracker;
 				if (internalData != null)
 				{
 					internalData.IsBorderChanged = true;
@@ -562,7 +562,7 @@ namespace ImageGear.ART
 		{
 			if (((ImGearARTBorder)sender).Line == xmlRectangle.Border)
 			{
-				MarkInternalData internalData = xmlRectangle.Mark.InternalData as MarkInternalData;
+				A.IRectangleMarkChangeTracker internalData = xmlRectangle.Mark.InternalData as A.IRectangleMarkChangeTracker;
 				if (internalData != null)
 				{
 					internalData.IsBorderChanged = true;
@@ -612,7 +612,7 @@ namespace ImageGear.ART
 				{
 					int oldValue = Opacity;
 					xmlRectangle.Opacity = value;
-					MarkInternalData internalData = xmlRectangle.Mark.InternalData as MarkInternalData;
+					A.IRectangleMarkChangeTracker internalData = xmlRectangle.Mark.InternalData as A.IRectangleMarkChangeTracker;
 					if (internalData != null)
 					{
 						internalData.IsOpacityChanged = true;
@@ -624,7 +624,7 @@ namespace ImageGear.ART
 
 		internal override void WriteToXml(ImGearARTMarkInfo markData)
 		{
-			markData.Bounds = ARTXMLConverter.ToRectangle(xmlRectangle.Bounds);
+			markData.Bounds = A.F.CreateRect(xmlRectangle.Bounds);
 			// Border is read several times here, and each read builds a new ImGearARTBorder and
 			// subscribes this mark to it.
 			if (Border != null)
@@ -669,37 +669,37 @@ namespace ImageGear.ART
 			return InternalRectangle;
 		}
 
-		internal override void Draw(ImGearARTRenderingArgs context, Graphics graphics)
+		internal override void Draw(A.MB context, Graphics graphics)
 		{
 			Point origin = new Point();
 			ImGearRectangle markBounds = new ImGearRectangle(Bounds);
-			Rectangle markRect = MapMarkToScreenDC(context.Transform, origin, markBounds);
+			Rectangle markRect = MapMarkToScreenDC(context.Context, origin, markBounds);
 			int borderWidth = 1;
 			if(Border!=null)
 			{
 				if(Border.Color!=null)
-					borderWidth = context.Transform.ToScreenLength(Border.Width);
+					borderWidth = context.Context.ToScreenLength(Border.Width);
 			}
 
 			// With an active clip region the mark is skipped when its margin-padded screen bounds
 			// miss the clip rectangle.
-			if(context.ClipIndex!=-1 && context.ClipRectangle!=null)
+			if(context.Position!=-1 && context.DestinationRectangle!=null)
 			{
 				Rectangle screenBounds=GetScreenBounds(context);
-				if(!screenBounds.IntersectsWith(new Rectangle(context.ClipRectangle.Left,context.ClipRectangle.Top,context.ClipRectangle.Width,context.ClipRectangle.Height)))
+				if(!screenBounds.IntersectsWith(new Rectangle(context.DestinationRectangle.Left,context.DestinationRectangle.Top,context.DestinationRectangle.Width,context.DestinationRectangle.Height)))
 					return;
 			}
 			// Highlighter marks are drawn to an offscreen bitmap and blended with the page
 			// underneath. In Burn mode this step is skipped and the mark is drawn straight onto
 			// the target.
-			if(IsHighlighter && context.Mode!=RenderContext.DrawMode.Burn)
+			if(IsHighlighter && context.Mode!=A.MB.DrawMode.Burn)
 			{
 				Rectangle area = GetScreenBounds(context);
 				// When clipped, the bitmap covers only the part of the padded bounds inside the
 				// clip, and the mark rectangle is shifted to that bitmap's origin.
-				if(context.ClipIndex!=-1 && context.ClipRectangle!=null)
+				if(context.Position!=-1 && context.DestinationRectangle!=null)
 				{
-					Rectangle clip = new Rectangle(context.ClipRectangle.Left,context.ClipRectangle.Top,context.ClipRectangle.Width,context.ClipRectangle.Height);
+					Rectangle clip = new Rectangle(context.DestinationRectangle.Left,context.DestinationRectangle.Top,context.DestinationRectangle.Width,context.DestinationRectangle.Height);
 					area.Intersect(clip);
 					markRect.Offset(-area.Left, -area.Top);
 				}
@@ -718,7 +718,7 @@ namespace ImageGear.ART
 					{
 						DrawMark(markRect,context,bitmapGraphics);
 						Bitmap blended = null;
-						using(HighlighterBlender blender = new HighlighterBlender(context.SourceHandle,area,context.DisplayBackground))
+						using(HighlighterBlender blender = new HighlighterBlender(context.Host,area,context.DisplayBackground))
 							blended = blender.Blend(bitmap);
 						using(blended)
 							graphics.DrawImage(blended,area,0,0,blended.Width,blended.Height,GraphicsUnit.Pixel);
@@ -729,7 +729,7 @@ namespace ImageGear.ART
 				DrawMark(markRect,context,graphics);
 		}
 
-		private void DrawMark(Rectangle rect, RenderContext context, Graphics graphics)
+		private void DrawMark(Rectangle rect, A.MB context, Graphics graphics)
 		{
 			Rectangle drawRect=rect;
 			// Highlighters always draw fully opaque, because transparency comes from the blend
@@ -757,7 +757,7 @@ namespace ImageGear.ART
 			}
 		}
 
-		private Rectangle GetScreenBounds(RenderContext context)
+		private Rectangle GetScreenBounds(A.MB context)
 		{
 			Rectangle screenRect = context.Transform.ToScreenRectangle((IImGearRectangle)Bounds);
 			// The margin pads the bounds by the border width on every side, or by 1 when there is
@@ -777,7 +777,7 @@ namespace ImageGear.ART
 			return screenRect;
 		}
 
-		internal override void Draw(ImGearARTMarkRenderer renderer, ImGearARTMarkRenderState state, ImGearARTDrawingSurface target)
+		internal override void Draw(A.IMarkRenderer renderer, A.K state, A.G target)
 		{
 			if(renderer!=null)
 				renderer.Draw(this,state,target);
@@ -811,8 +811,8 @@ namespace ImageGear.ART
 		/// <param name="rotationAngle">Angle of rotation.</param>
 		public override void Rotate(ImGearPoint center, ImGearRotationValues rotationAngle)
 		{
-			ImGearRectangle rect=ARTXMLConverter.ToRectangle(xmlRectangle.Bounds);
-			rect=RotateRectangle(center, rect, rotationAngle);
+			ImGearRectangle rect=A.F.CreateRect(xmlRectangle.Bounds);
+			rect=RotateRectangleCounterClockwise(center, rect, rotationAngle);
 
 			// The rotated bounds are computed from a snapshot of the current bounds, then applied
 			// field by field inside one change.
@@ -832,7 +832,7 @@ namespace ImageGear.ART
 		/// <param name="flipMode">The type of flipping.</param>
 		public override void Flip(ImGearPoint center, ImGearFlipModes flipMode)
 		{
-			ImGearRectangle rect=ARTXMLConverter.ToRectangle(xmlRectangle.Bounds);
+			ImGearRectangle rect=A.F.CreateRect(xmlRectangle.Bounds);
 			rect=FlipRectangle(center, rect, flipMode);
 
 			bool bounds=BeginChange();
@@ -851,7 +851,7 @@ namespace ImageGear.ART
 			// If the mark is selected, its bounds are taken from the selection first and the
 			// selection is reapplied after scaling.
 			bool wasSelected = SetFromSelectionIfSelected();
-			ImGearRectangle rect=ARTXMLConverter.ToRectangle(xmlRectangle.Bounds);
+			ImGearRectangle rect=A.F.CreateRect(xmlRectangle.Bounds);
 			rect = ScaleRectangle(rect, scaleX, scaleY);
 			X = rect.Left;
 			Y = rect.Top;
@@ -860,7 +860,7 @@ namespace ImageGear.ART
 			// The border width scales with the mark. Border wraps the stored line, so setting its
 			// Width updates the line and raises "Border.Width".
 			if (xmlRectangle.Border != null) 
-				Border.Width = ScaleLineWidth(xmlRectangle.Border.Width, scaleX, scaleY);
+				Border.Width = EnlargeLine(xmlRectangle.Border.Width, scaleX, scaleY);
 			if (wasSelected)
 				ApplySelection();
 			OnMarkScaled(scaleX, scaleY);
@@ -897,7 +897,7 @@ namespace ImageGear.ART
 		/// Any previous user string is cleared first. User data is restored only when the stored
 		/// array is non-empty.
 		/// </summary>
-		internal override void ApplyState(ImGearARTMarkStateData context)
+		internal override void ApplyState(A.NB context)
 		{
 			this.userString = null;
 			if (xmlRectangle != null && xmlRectangle.Mark != null && xmlRectangle.Mark.UserData != null)
@@ -1149,7 +1149,7 @@ namespace ImageGear.ART
             return rectangle.GetState();
         }
 
-        internal override void Draw(ImGearARTRenderingArgs context, Graphics graphics)
+        internal override void Draw(A.MB context, Graphics graphics)
         {
             rectangle.Draw(context, graphics);
         }
@@ -1165,7 +1165,7 @@ namespace ImageGear.ART
             rectangle.ResetState();
         }
 
-        internal override void ApplyState(ImGearARTMarkStateData context)
+        internal override void ApplyState(A.NB context)
         {
             rectangle.ApplyState(context);
         }

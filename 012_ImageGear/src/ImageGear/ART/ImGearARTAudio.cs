@@ -29,7 +29,7 @@ namespace ImageGear.ART
 		/// </summary>
 		internal ImGearARTAudio(ImGearARTMarkInfo annot) : base(ImGearARTMarkType.AUDIO)
 		{
-			this.theOwner.Bounds = ImGearARTUtils.ConvertToRectangle(annot.rectangle);
+			this.theOwner.Bounds = A.F.CreateXMLRect(annot.rectangle);
 			// When more than one sound holder is present, the last one wins, because each
 			// assignment overwrites FileName.
 			foreach (WSXML.ImGearWSXMLdataholder holder in annot.dataHolders)
@@ -45,7 +45,7 @@ namespace ImageGear.ART
 		/// Initialized before any constructor body runs, so the exchange XML constructor can write
 		/// Bounds into it; the owner-object constructor then replaces it.
 		/// </summary>
-		private ARTXML.ImGearARTAudioXML theOwner = ImGearARTUtils.NewImGearARTAudioXML();
+		private ARTXML.ImGearARTAudioXML theOwner = A.F.CreateXMLaudio();
 		/// <summary>
 		/// Constructor, lists the properties
 		/// with their default values.
@@ -60,7 +60,7 @@ namespace ImageGear.ART
 
 				// Writes the owner object directly rather than through the properties, so
 				// construction raises no change events and demands no access rights.
-				this.theOwner.Bounds = ImGearARTUtils.ConvertToRectangle(rect);
+				this.theOwner.Bounds = A.F.CreateXMLRect(rect);
 				this.theOwner.FileName = fileName;
 
 		}
@@ -246,7 +246,7 @@ namespace ImageGear.ART
 
 		internal override void WriteToXml(ImGearARTMarkInfo mark)
 		{
-			mark.rectangle = ImGearARTUtils.ConvertFromRectangle(this.theOwner.Bounds);
+			mark.rectangle = A.F.CreateRect(this.theOwner.Bounds);
 			WSXML.ImGearWSXMLsound snd = new WSXML.ImGearWSXMLsound();
 			snd.fileName = this.FileName;
 			mark.Add("audio",snd);
@@ -263,7 +263,7 @@ namespace ImageGear.ART
 		/// Draws the embedded speaker bitmap stretched to fill the mark's bounds after they are
 		/// converted to display coordinates.
 		/// </summary>
-		internal override void Draw(ImGearARTRenderingArgs args, Graphics graphics)
+		internal override void Draw(A.MB args, Graphics graphics)
 		{
 			ImGearRectangle rcAudio = new ImGearRectangle(this.Bounds);			
 			Rectangle drawRect = args.PageDisplay.ConvertFromImage(rcAudio);
@@ -282,7 +282,7 @@ namespace ImageGear.ART
 		/// Hit-testing is done in image coordinates, so the display point is converted first; any
 		/// point inside the bounds counts as on the mark.
 		/// </summary>
-		internal override ImGearARTMarkHitTest HitTest(ImGearPoint point, ImGearARTRenderingArgs args, bool fViewPerspective)
+		internal override ImGearARTMarkHitTest HitTest(ImGearPoint point, A.MB args, bool fViewPerspective)
 		{
 			ImGearPoint pt = args.PageDisplay.ConvertToImage(point);
 			if (this.Bounds.Contains(pt))
@@ -334,8 +334,8 @@ namespace ImageGear.ART
 		{
 			// The new rectangle is worked out before SAVE_POINTS, and all four fields are then
 			// written between save and restore.
-			ImGearRectangle rcMark = ImGearARTUtils.ConvertFromRectangle(this.theOwner.Bounds);			
-			rcMark = ImGearARTMark.ROTATE_POINT(center,rcMark,rotationAngle);
+			ImGearRectangle rcMark = A.F.CreateRect(this.theOwner.Bounds);			
+			rcMark = ImGearARTMark.RotateRectangleCounterClockwise(center,rcMark,rotationAngle);
 
 			this.SAVE_POINTS();			
 
@@ -359,8 +359,8 @@ namespace ImageGear.ART
 
 		public override void Flip(ImGearPoint center, ImGearFlipModes flipMode) 
 		{
-			ImGearRectangle rcAudio = ImGearARTUtils.ConvertFromRectangle(this.theOwner.Bounds);
-			rcAudio = ImGearARTMark.FLIP_POINT(center,rcAudio,flipMode);
+			ImGearRectangle rcAudio = A.F.CreateRect(this.theOwner.Bounds);
+			rcAudio = ImGearARTMark.FlipRectangle(center,rcAudio,flipMode);
 
 			this.SAVE_POINTS();		
 
@@ -387,8 +387,8 @@ namespace ImageGear.ART
 			// The scale points are restored only when saving them succeeded.
 			bool fSavePoints = this.SAVE_SCALE_POINTS();
 
-			ImGearRectangle rcAudio = ImGearARTUtils.ConvertFromRectangle(this.theOwner.Bounds);
-			rcAudio = ImGearARTMark.SCALE_POINT(rcAudio,scaleX,scaleY);
+			ImGearRectangle rcAudio = A.F.CreateRect(this.theOwner.Bounds);
+			rcAudio = ImGearARTMark.ScaleRectangle(rcAudio,scaleX,scaleY);
 
 			this.X = rcAudio.Left;
 			this.Y = rcAudio.Top;
@@ -436,7 +436,7 @@ namespace ImageGear.ART
 			}
 		}
 
-		internal override void ApplyState(ImGearARTMarkStateData context)
+		internal override void ApplyState(A.NB context)
 		{
 			//set the host to null
 			this.parent = null;

@@ -21,7 +21,7 @@ namespace ImageGear.ART
 		/// </summary>		
 		public ImGearARTButtonState State;
 
-		private ARTXML.ImGearARTButtonXML theOwner = ImGearARTUtils.NewImGearARTButtonXML();
+		private ARTXML.ImGearARTButtonXML theOwner = A.F.CreateXMLbutton();
 		internal ImGearARTButton(ARTXML.ImGearARTButtonXML theOwner)
 			: base(ImGearARTMarkType.BUTTON)
 		{
@@ -33,10 +33,10 @@ namespace ImageGear.ART
 		/// </summary>
 		internal ImGearARTButton(ImGearARTMarkInfo annot) : base(ImGearARTMarkType.BUTTON)
 		{
-			this.theOwner.Bounds = ImGearARTUtils.ConvertToRectangle(annot.rectangle);
+			this.theOwner.Bounds = A.F.CreateXMLRect(annot.rectangle);
 			this.FillColor = annot.Color;
 			this.TextColor =annot.color;
-			this.theOwner.Font = ImGearARTUtils.FontConvertFromWS(annot);
+			this.theOwner.Font = A.F.CreateXMLfont(annot);
 			// The exchange format carries only a flag, not an opacity value, so any non-zero flag
 			// maps to the fixed button opacity.
 			if (annot.fChanged!=0)
@@ -67,9 +67,9 @@ namespace ImageGear.ART
 
 			// Defaults to a mid-grey fill and black text; opacity and font keep whatever the new
 			// owner object starts with.
-			this.theOwner.Bounds = ImGearARTUtils.ConvertToRectangle(rect);
-			this.theOwner.FillColor = ImGearARTUtils.ConvertToRGB((byte)127,(byte)127, (byte)127);
-			this.theOwner.TextColor = ImGearARTUtils.ConvertToRGB((byte)0,(byte)0, (byte)0);
+			this.theOwner.Bounds = A.F.CreateXMLRect(rect);
+			this.theOwner.FillColor = A.F.CreateXMLrgb((byte)127,(byte)127, (byte)127);
+			this.theOwner.TextColor = A.F.CreateXMLrgb((byte)0,(byte)0, (byte)0);
 			this.theOwner.Text = text;
 
 		}
@@ -106,7 +106,7 @@ namespace ImageGear.ART
 		{
 			// Unlike the short constructor, this goes through the property setters, so access is
 			// demanded and change events fire during construction.
-			this.theOwner.Bounds = ImGearARTUtils.ConvertToRectangle(rect);
+			this.theOwner.Bounds = A.F.CreateXMLRect(rect);
 			this.theOwner.Text = text;
 			this.TextColor = textColor;
 			this.FillColor = fillColor;
@@ -274,13 +274,13 @@ namespace ImageGear.ART
 			get
 			{
 					this.DemandAccess(ImGearARTAccessRights.View);
-					return(ImGearARTUtils.ConvertFromRGB(this.theOwner.FillColor));
+					return(A.F.CreateColor(this.theOwner.FillColor));
 			}
 				
 			set
 			{
 					this.DemandAccess(ImGearARTAccessRights.Edit);
-					ARTXML.ImGearARTXMLrgb rgb  = ImGearARTUtils.ConvertToRGB(value);
+					ARTXML.ImGearARTXMLrgb rgb  = A.F.CreateXMLrgb(value);
 					// The values are cast to Object, so this compares references; a newly
 					// converted rgb is unlikely to be the same instance, so the event fires even
 					// when the colour has not changed.
@@ -301,13 +301,13 @@ namespace ImageGear.ART
 			get
 			{
 					this.DemandAccess(ImGearARTAccessRights.View);
-					return(ImGearARTUtils.ConvertFromRGB(this.theOwner.TextColor));
+					return(A.F.CreateColor(this.theOwner.TextColor));
 			}
 				
 			set
 			{
 					this.DemandAccess(ImGearARTAccessRights.Edit);
-					ARTXML.ImGearARTXMLrgb rgb  = ImGearARTUtils.ConvertToRGB(value);
+					ARTXML.ImGearARTXMLrgb rgb  = A.F.CreateXMLrgb(value);
 					if ((Object)this.theOwner.TextColor!=(Object) rgb)
 					{
 						IImGearRGBQuad oldValue = this.TextColor;
@@ -460,7 +460,7 @@ namespace ImageGear.ART
 
 		internal override void WriteToXml(ImGearARTMarkInfo mark)
 		{
-			mark.rectangle = ImGearARTUtils.ConvertFromRectangle(this.theOwner.Bounds);
+			mark.rectangle = A.F.CreateRect(this.theOwner.Bounds);
 			// Color carries the fill colour and color carries the text colour; the exchange XML
 			// constructor reads them back the same way.
 			mark.Color = new ImGearRGBQuad(this.FillColor);
@@ -473,7 +473,7 @@ namespace ImageGear.ART
 				mark.fChanged = 0x01;
 
 			}
-			ImGearARTUtils.FontConvertToWS(this.theOwner.Font,mark);
+			A.F.ConvertXMLFontToExFontLOGFONT(this.theOwner.Font,mark);
 			WSXML.ImGearWSXMLbutton button = new WSXML.ImGearWSXMLbutton();
 			button.text = this.Text;
 			mark.Add("button",button);
@@ -500,33 +500,33 @@ namespace ImageGear.ART
 			}
 			return(255);
 		}
-		internal override void Draw(ImGearARTRenderingArgs args, Graphics graphics)
+		internal override void Draw(A.MB args, Graphics graphics)
 		{
 			ImGearRectangle rc = new ImGearRectangle(this.Bounds);			
 			Rectangle drawRect = args.PageDisplay.ConvertFromImage(rc);
 			// Fills first so the edges and text are drawn on top of it.
 			if (this.FillColor!=null)
 			{
-				SolidBrush sb = new SolidBrush(args.ToColor(this.theOwner.Opacity,this.FillColor.Red,this.FillColor.Green,this.FillColor.Blue));
+				SolidBrush sb = new SolidBrush(args.CreateColor(this.theOwner.Opacity,this.FillColor.Red,this.FillColor.Green,this.FillColor.Blue));
 				graphics.FillRectangle(sb,drawRect);
 			}
 			// The whole edge and text block depends on TextColor, yet it also reads FillColor to
 			// build the shading pens.
 			if (this.TextColor!=null)
 			{
-				SolidBrush sb = new SolidBrush(args.ToColor(this.theOwner.Opacity,this.TextColor.Red,this.TextColor.Green,this.TextColor.Blue));
+				SolidBrush sb = new SolidBrush(args.CreateColor(this.theOwner.Opacity,this.TextColor.Red,this.TextColor.Green,this.TextColor.Blue));
 				Font font = args.PageDisplay.ConvertFromImage(this.theOwner.Font, ImGearARTFontScaleMode.Default);
 				// Bevel pens: a 1.5 times lighter highlight, a half-strength mid shade and a
 				// quarter-strength dark outline, all made from the fill colour.
-				Pen penHigh = new Pen(args.ToColor(this.theOwner.Opacity,
+				Pen penHigh = new Pen(args.CreateColor(this.theOwner.Opacity,
 					ConvertToRGBvalue(this.FillColor.Red*1.5),
 					ConvertToRGBvalue(this.FillColor.Green*1.5),
 					ConvertToRGBvalue(this.FillColor.Blue*1.5)),1);
-				Pen penMid = new Pen(args.ToColor(this.theOwner.Opacity,
+				Pen penMid = new Pen(args.CreateColor(this.theOwner.Opacity,
 					ConvertToRGBvalue(this.FillColor.Red/2),
 					ConvertToRGBvalue(this.FillColor.Green/2),
 					ConvertToRGBvalue(this.FillColor.Blue/2)),1);
-				Pen penLow = new Pen(args.ToColor(this.theOwner.Opacity,
+				Pen penLow = new Pen(args.CreateColor(this.theOwner.Opacity,
 					ConvertToRGBvalue(this.FillColor.Red/4),
 					ConvertToRGBvalue(this.FillColor.Green/4),
 					ConvertToRGBvalue(this.FillColor.Blue/4)),1);
@@ -573,7 +573,7 @@ namespace ImageGear.ART
 				int TextR = (int)this.TextColor.Red;
 				int TextG = (int)this.TextColor.Green;
 				int TextB = (int)this.TextColor.Blue;
-				args.ToColor(TextR,TextG,TextB);		   						   		
+				args.CreateColor(TextR,TextG,TextB);		   						   		
 				// The text is drawn to a separate bitmap so it can be rotated or flipped with the
 				// page before being placed; a zero-sized button would give a zero-sized bitmap
 				// here.
@@ -612,7 +612,7 @@ namespace ImageGear.ART
 				bitmap.Dispose();						
 			}
 		}
-		internal override ImGearARTMarkHitTest HitTest(ImGearPoint point, ImGearARTRenderingArgs args, bool fViewPerspective)
+		internal override ImGearARTMarkHitTest HitTest(ImGearPoint point, A.MB args, bool fViewPerspective)
 		{
 			ImGearPoint pt = args.PageDisplay.ConvertToImage(point);
 			if (this.Bounds.Contains(pt))
@@ -658,8 +658,8 @@ namespace ImageGear.ART
 
 		public override void Rotate(ImGearPoint center, ImGearRotationValues rotationAngle) 
 		{
-			ImGearRectangle rc = ImGearARTUtils.ConvertFromRectangle(this.theOwner.Bounds);
-			rc = ImGearARTMark.ROTATE_POINT(center,rc,rotationAngle);
+			ImGearRectangle rc = A.F.CreateRect(this.theOwner.Bounds);
+			rc = ImGearARTMark.RotateRectangleCounterClockwise(center,rc,rotationAngle);
 			
 			this.SAVE_POINTS();			
 
@@ -683,8 +683,8 @@ namespace ImageGear.ART
 
 		public override void Flip(ImGearPoint center, ImGearFlipModes flipMode) 
 		{
-			ImGearRectangle rc = ImGearARTUtils.ConvertFromRectangle(this.theOwner.Bounds);
-			rc = ImGearARTMark.FLIP_POINT(center,rc,flipMode);
+			ImGearRectangle rc = A.F.CreateRect(this.theOwner.Bounds);
+			rc = ImGearARTMark.FlipRectangle(center,rc,flipMode);
 			
 			this.SAVE_POINTS();		
 
@@ -710,15 +710,15 @@ namespace ImageGear.ART
 		{  
 			bool fSavePoints = this.SAVE_SCALE_POINTS();
 
-			ImGearRectangle rc = ImGearARTUtils.ConvertFromRectangle(this.theOwner.Bounds);
-			rc = ImGearARTMark.SCALE_POINT(rc,scaleX,scaleY);
+			ImGearRectangle rc = A.F.CreateRect(this.theOwner.Bounds);
+			rc = ImGearARTMark.ScaleRectangle(rc,scaleX,scaleY);
 			this.X = rc.Left;
 			this.Y = rc.Top;
 			this.Width = rc.Width;
 			this.Height = rc.Height;
 			// Unlike the audio mark, scaling also resizes the font so the text stays in proportion
 			// to the button.
-			this.FontSize = ImGearARTMark.SCALE_SIZE(this.theOwner.Font.Size,scaleX,scaleY);	
+			this.FontSize = ImGearARTMark.EnlargeLineExactValue(this.theOwner.Font.Size,scaleX,scaleY);	
 			if (fSavePoints)
 			{
 				this.RESTORE_SCALE_POINTS();    
@@ -764,7 +764,7 @@ namespace ImageGear.ART
 		/// The parent is cleared first so that a deserialized mark starts detached; user data and
 		/// attributes are restored only when some user data was saved.
 		/// </summary>
-		internal override void ApplyState(ImGearARTMarkStateData context)
+		internal override void ApplyState(A.NB context)
 		{
 			//set the host to null
 			this.parent = null;

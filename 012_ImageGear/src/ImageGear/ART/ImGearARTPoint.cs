@@ -25,7 +25,7 @@ namespace ImageGear.ART
 		/// This default runs before every constructor body. The XML-data constructor then replaces
 		/// it with the caller's object, and the others fill it in place.
 		/// </summary>
-		private ImGearARTPointXML pointXml = A.F.UB();
+		private ImGearARTPointXML pointXml = A.F.CreateXMLpointMark();
 
 		#region Constructors
 
@@ -50,7 +50,7 @@ namespace ImageGear.ART
 			: base(ImGearARTMarkType.POINT)
 		{
 			// Only the top-left corner of the stored rectangle is used as the point.
-			pointXml.Point = A.F.P(new ImGearPoint((markData.OB.Left), (markData.OB.Top)));
+			pointXml.Point = A.F.CreateXMLpoint(new ImGearPoint((markData.OB.Left), (markData.OB.Top)));
 			// This goes through the Color property, so it checks the Edit right and may raise a
 			// change event during construction.
 			Color = markData.MB;
@@ -78,8 +78,8 @@ namespace ImageGear.ART
 			: base(ImGearARTMarkType.POINT)
 		{
 
-			pointXml.Point = A.F.P(point);
-			pointXml.Color = A.F.M(color);
+			pointXml.Point = A.F.CreateXMLpoint(point);
+			pointXml.Color = A.F.CreateXMLrgb(color);
 			// Without a given width the point is 1 unit wide, so it is drawn by default.
 			pointXml.Width = 1;
 		} // ImGearARTPoint / ctor
@@ -107,8 +107,8 @@ namespace ImageGear.ART
 			: base(ImGearARTMarkType.POINT)
 		{
 
-			pointXml.Point = A.F.P(point);
-			pointXml.Color = A.F.M(color);
+			pointXml.Point = A.F.CreateXMLpoint(point);
+			pointXml.Color = A.F.CreateXMLrgb(color);
 			pointXml.Width = width;
 			// Width and opacity are stored as given. A width of 0 makes the point not draw.
 			pointXml.Opacity = opacity;
@@ -279,13 +279,13 @@ namespace ImageGear.ART
 			get
 			{
 				BarcodeMeta(ImGearARTAccessRights.View);
-				return A.F.E(pointXml.Color);
+				return A.F.CreateColor(pointXml.Color);
 			}
 			set
 			{
 				BarcodeMeta(ImGearARTAccessRights.Edit);
 				// The new value is converted first, so the comparison is made in the stored form.
-				ImGearARTXMLrgb oldRGB = A.F.M(value);
+				ImGearARTXMLrgb oldRGB = A.F.CreateXMLrgb(value);
 				if (pointXml.Color != oldRGB)
 				{
 					IImGearRGBQuad oldValue = Color;
@@ -385,13 +385,13 @@ namespace ImageGear.ART
 
 
 
-		internal override void Draw(ImGearARTRenderingArgs context, Graphics graphics)
+		internal override void Draw(A.MB context, Graphics graphics)
 		{
 			ImGearPoint r = new ImGearPoint(X, Y);
-			Point p = context.E.T(r);
+			Point p = context.Context.T(r);
 			// The width is converted with the same context as the position, so the dot scales with
 			// zoom.
-			float width = context.E.V(Width);
+			float width = context.Context.V(Width);
 			if (Color != null)
 			{
 				// A zero width draws nothing, and so does a null colour.
@@ -410,7 +410,7 @@ namespace ImageGear.ART
 
 
 
-		internal override void Draw(ImGearARTMarkRenderer renderer, ImGearARTMarkRenderState view, ImGearARTDrawingSurface options)
+		internal override void Draw(A.IMarkRenderer renderer, A.K view, A.G options)
 		{
 			// With no renderer nothing is drawn and no error is raised.
 			if (renderer != null)
@@ -420,11 +420,11 @@ namespace ImageGear.ART
 
 
 
-		internal override ImGearARTMarkHitTest HitTest(ImGearDoublePoint point, ImGearARTMarkRenderState view, ImGearARTDrawingSurface options, bool flag)
+		internal override ImGearARTMarkHitTest HitTest(ImGearDoublePoint point, A.K view, A.G options, bool flag)
 		{
 			// With no page-wide hit tester the point always reports OUTSIDE, so it cannot be hit.
-			if (ImGearARTPage.W != null)
-				return ImGearARTPage.W.IsInside(this, point, view, options, flag);
+			if (ImGearARTPage.MarkRenderer != null)
+				return ImGearARTPage.MarkRenderer.HitTest(this, point, view, options, flag);
 			else return ImGearARTMarkHitTest.OUTSIDE;
 		} // ImGearARTPoint / HitTest
 
@@ -625,7 +625,7 @@ namespace ImageGear.ART
 
 
 
-		internal override void ApplyState(ImGearARTMarkStateData data)
+		internal override void ApplyState(A.NB data)
 		{
 			// The base value is cleared first, so an absent or empty stored value leaves it null
 			// instead of stale.

@@ -15,7 +15,7 @@ namespace ImageGear.ART
     public class ImGearARTPolygon : ImGearARTMark, IImGearARTPolygon
     {
         private ImGearARTJoinStyle m_joinStyle;
-        private XML.ImGearARTPolygonXML m_polygon = ArtXmlConverter.CreatePolygonXml();
+        private XML.ImGearARTPolygonXML m_polygon = A.F.CreateXMLpolygon();
 
         #region Constructors
 
@@ -33,12 +33,12 @@ namespace ImageGear.ART
             : base(ImGearARTMarkType.POLYGON)
         {
             // Setup the bounds rectantle.
-            m_polygon.Bounds = ArtXmlConverter.ToXmlRectangle(polygonMarkData.Bounds);
+            m_polygon.Bounds = A.F.CreateXMLRect(polygonMarkData.Bounds);
 
             // Setup the points.
             m_polygon.Points = new XML.ImGearARTXMLpoint[2];
-            m_polygon.Points[0] = ArtXmlConverter.CreateXmlPoint();
-            m_polygon.Points[1] = ArtXmlConverter.CreateXmlPoint();
+            m_polygon.Points[0] = A.F.CreateXMLpoint();
+            m_polygon.Points[1] = A.F.CreateXMLpoint();
 
             // Setup the border.
             switch ((ImGearARTMarkType)polygonMarkData.MarkType)
@@ -52,7 +52,7 @@ namespace ImageGear.ART
                 }
                 case ImGearARTMarkType.HOLLOW_POLYGON:
                 {
-                    m_polygon.Border = ArtXmlConverter.ToXmlBorder(polygonMarkData.LineWidth, polygonMarkData.LineStyle, polygonMarkData.Color);
+                    m_polygon.Border = A.F.CreateXMLline(polygonMarkData.LineWidth, polygonMarkData.LineStyle, polygonMarkData.Color);
                     break;
                 }
             }
@@ -104,10 +104,10 @@ namespace ImageGear.ART
             ImGearRectangle boundingRect = new ImGearRectangle(points[0].X, points[0].Y, 0, 0);
             for (int index = 0; index < points.Length; ++index)
             {
-                m_polygon.Points[index] = ArtXmlConverter.ToXmlPoint(points[index]);
+                m_polygon.Points[index] = A.F.CreateXMLpoint(points[index]);
                 boundingRect.Join(points[index]);
             }
-            m_polygon.Bounds = ArtXmlConverter.ToXmlRectangle(boundingRect);
+            m_polygon.Bounds = A.F.CreateXMLRect(boundingRect);
             this.FillColor = fillColor;
         }
 
@@ -119,11 +119,11 @@ namespace ImageGear.ART
             ImGearRectangle boundingRect = new ImGearRectangle(points[0].X, points[0].Y, 0, 0);
             for (int index = 0; index < points.Length; ++index)
             {
-                m_polygon.Points[index] = ArtXmlConverter.ToXmlPoint(points[index]);
+                m_polygon.Points[index] = A.F.CreateXMLpoint(points[index]);
                 boundingRect.Join(points[index]);
             }
-            m_polygon.Bounds = ArtXmlConverter.ToXmlRectangle(boundingRect);
-            m_polygon.Border = ArtXmlConverter.ToXmlBorder(borderWidth, (int)borderStyle, borderColor);
+            m_polygon.Bounds = A.F.CreateXMLRect(boundingRect);
+            m_polygon.Border = A.F.CreateXMLline(borderWidth, (int)borderStyle, borderColor);
         }
 
         //**************************************************************
@@ -134,12 +134,12 @@ namespace ImageGear.ART
             ImGearRectangle boundingRect = new ImGearRectangle(points[0].X, points[0].Y, 0, 0);
             for (int index = 0; index < points.Length; ++index)
             {
-                m_polygon.Points[index] = ArtXmlConverter.ToXmlPoint(points[index]);
+                m_polygon.Points[index] = A.F.CreateXMLpoint(points[index]);
                 boundingRect.Join(points[index]);
             }
-            m_polygon.Bounds = ArtXmlConverter.ToXmlRectangle(boundingRect);
+            m_polygon.Bounds = A.F.CreateXMLRect(boundingRect);
             this.FillColor = fillColor;
-            m_polygon.Border = ArtXmlConverter.ToXmlBorder(borderWidth, (int)borderStyle, borderColor);
+            m_polygon.Border = A.F.CreateXMLline(borderWidth, (int)borderStyle, borderColor);
             this.Opacity = opacity;
         }
 
@@ -223,7 +223,7 @@ namespace ImageGear.ART
                 {
                     bool oldPropertyValue = this.Visible;
                     m_polygon.Mark.Visible = value;
-                    MarkInternalData internalData = m_polygon.Mark.InternalData as MarkInternalData;
+                    A.IPolygonMarkChangeTracker internalData = m_polygon.Mark.InternalData as A.IPolygonMarkChangeTracker;
                     if (null != internalData)
                     {
                         internalData.IsVisibilityChanged = true;
@@ -298,7 +298,7 @@ namespace ImageGear.ART
                 {
                     ImGearARTFillRule oldPropertyValue = this.FillRule;
                     m_polygon.FillRule = (int)value;
-                    MarkInternalData internalData = m_polygon.Mark.InternalData as MarkInternalData;
+                    A.IPolygonMarkChangeTracker internalData = m_polygon.Mark.InternalData as A.IPolygonMarkChangeTracker;
                     if (null != internalData)
                     {
                         internalData.IsFillRuleChanged = true;
@@ -332,7 +332,7 @@ namespace ImageGear.ART
         public ImGearPoint GetPoint(int index)
         {
             CheckAccessRights(ImGearARTAccessRights.View);
-            return ArtXmlConverter.ToPoint(m_polygon.Points[index]);
+            return A.F.CreatePoint(m_polygon.Points[index]);
         }
 
         //**************************************************************
@@ -340,8 +340,8 @@ namespace ImageGear.ART
         {
             CheckAccessRights(ImGearARTAccessRights.Resize);
             ImGearPoint pointOld = this.GetPoint(index);
-            m_polygon.Points[index] = ArtXmlConverter.ToXmlPoint(point);
-            MarkInternalData internalData = m_polygon.Mark.InternalData as MarkInternalData;
+            m_polygon.Points[index] = A.F.CreateXMLpoint(point);
+            A.IPolygonMarkChangeTracker internalData = m_polygon.Mark.InternalData as A.IPolygonMarkChangeTracker;
             if (null != internalData)
             {
                 internalData.IsPointChanged = true;
@@ -359,7 +359,7 @@ namespace ImageGear.ART
                 ImGearPoint[] points = new ImGearPoint[this.NumberOfPoints];
                 for (int index = 0; index < points.Length; ++index)
                 {
-                    points[index] = ArtXmlConverter.ToPoint(m_polygon.Points[index].X, m_polygon.Points[index].Y);
+                    points[index] = A.F.CreatePoint(m_polygon.Points[index].X, m_polygon.Points[index].Y);
                 }
                 return points;
             }
@@ -372,8 +372,8 @@ namespace ImageGear.ART
             // After the resize, NumberOfPoints already includes the new slot, so the new point
             // goes at Length - 1.
             Array.Resize(ref m_polygon.Points, this.NumberOfPoints + 1);
-            m_polygon.Points[this.NumberOfPoints - 1] = ArtXmlConverter.ToXmlPoint(point);
-            MarkInternalData internalData = m_polygon.Mark.InternalData as MarkInternalData;
+            m_polygon.Points[this.NumberOfPoints - 1] = A.F.CreateXMLpoint(point);
+            A.IPolygonMarkChangeTracker internalData = m_polygon.Mark.InternalData as A.IPolygonMarkChangeTracker;
             if (null != internalData)
             {
                 internalData.IsPointChanged = true;
@@ -405,10 +405,10 @@ namespace ImageGear.ART
             ImGearPoint[] oldPoints = new ImGearPoint[count];
             for (int ind = 0; ind < count; ++ind)
             {
-                oldPoints[ind] = ArtXmlConverter.ToPoint(m_polygon.Points[ind + index]);
+                oldPoints[ind] = A.F.CreatePoint(m_polygon.Points[ind + index]);
             }
             m_polygon.Points = newPoints;
-            MarkInternalData internalData = m_polygon.Mark.InternalData as MarkInternalData;
+            A.IPolygonMarkChangeTracker internalData = m_polygon.Mark.InternalData as A.IPolygonMarkChangeTracker;
             if (null != internalData)
             {
                 internalData.IsPointChanged = true;
@@ -439,12 +439,12 @@ namespace ImageGear.ART
             get
             {
                 CheckAccessRights(ImGearARTAccessRights.View);
-                return ArtXmlConverter.ToRgbQuad(m_polygon.FillColor);
+                return A.F.CreateColor(m_polygon.FillColor);
             }
             set
             {
                 CheckAccessRights(ImGearARTAccessRights.Edit);
-                XML.ImGearARTXMLrgb newRGB = ArtXmlConverter.ToXmlRgb(value);
+                XML.ImGearARTXMLrgb newRGB = A.F.CreateXMLrgb(value);
                 object newFillColor = m_polygon.FillColor;
 
                 // This is a reference comparison against a freshly converted object, so in
@@ -454,7 +454,7 @@ namespace ImageGear.ART
                 {
                     IImGearRGBQuad oldPropertyValue = this.FillColor;
                     m_polygon.FillColor = newRGB;
-                    MarkInternalData internalData = m_polygon.Mark.InternalData as MarkInternalData;
+                    A.IPolygonMarkChangeTracker internalData = m_polygon.Mark.InternalData as A.IPolygonMarkChangeTracker;
                     if (null != internalData)
                     {
                         internalData.IsFillColorChanged = true;
@@ -472,7 +472,7 @@ namespace ImageGear.ART
                 CheckAccessRights(ImGearARTAccessRights.View);
                 // Each read gives a new wrapper that is hooked to this mark, so edits to its
                 // properties flag the border as changed and notify listeners.
-                ImGearARTBorder border = ArtXmlConverter.ToBorder(m_polygon.Border);
+                ImGearARTBorder border = A.F.CreateBorder(m_polygon.Border);
                 if (null != border)
                 {
                     border.PropertyChanged += new System.ComponentModel.PropertyChangedEventHandler(this.border_PropertyChanged);
@@ -487,11 +487,11 @@ namespace ImageGear.ART
                 {
                     // Equality is by reference to the underlying XML border, so a wrapper from
                     // this.Border that was set back again raises no change.
-                    if ((object)m_polygon.Border != (object)value.XmlBorder)
+                    if ((object)m_polygon.Border != (object)value.Line)
                     {
                         ImGearARTBorder oldPropertyValue = this.Border;
-                        m_polygon.Border = value.XmlBorder;
-                        MarkInternalData internalData = m_polygon.Mark.InternalData as MarkInternalData;
+                        m_polygon.Border = value.Line;
+                        A.IPolygonMarkChangeTracker internalData = m_polygon.Mark.InternalData as A.IPolygonMarkChangeTracker;
                         if (null != internalData)
                         {
                             internalData.IsBorderChanged = true;
@@ -505,7 +505,7 @@ namespace ImageGear.ART
                     {
                         ImGearARTBorder oldPropertyValue = this.Border;
                         m_polygon.Border = null;
-                        MarkInternalData internalData = m_polygon.Mark.InternalData as MarkInternalData;
+                        A.IPolygonMarkChangeTracker internalData = m_polygon.Mark.InternalData as A.IPolygonMarkChangeTracker;
                         if (null != internalData)
                         {
                             internalData.IsBorderChanged = true;
@@ -531,7 +531,7 @@ namespace ImageGear.ART
                 {
                     int oldPropertyValue = this.Opacity;
                     m_polygon.Opacity = value;
-                    MarkInternalData internalData = m_polygon.Mark.InternalData as MarkInternalData;
+                    A.IPolygonMarkChangeTracker internalData = m_polygon.Mark.InternalData as A.IPolygonMarkChangeTracker;
                     if (null != internalData)
                     {
                         internalData.IsOpacityChanged = true;
@@ -558,7 +558,7 @@ namespace ImageGear.ART
 
         internal override void WriteToXml(ImGearARTMarkInfo aOutBO)
         {
-            aOutBO.Bounds = ArtXmlConverter.ToRectangle(m_polygon.Bounds);
+            aOutBO.Bounds = A.F.CreateRect(m_polygon.Bounds);
             // When there is both a fill and a border, the fill colour overwrites the border
             // colour, because the legacy format keeps a single colour.
             if (this.Border != null)
@@ -613,9 +613,9 @@ namespace ImageGear.ART
         }
 
         //**************************************************************
-        internal override void Draw(ImGearARTRenderingArgs aPC, Graphics displayGraphics)
+        internal override void Draw(A.MB aPC, Graphics displayGraphics)
         {
-            if (aPC.Mode == RenderContext.RenderMode.Print)
+            if (aPC.Mode == A.MB.RenderMode.Print)
             {
                 this.RenderMarkPolygon(aPC, displayGraphics, new Point(0, 0));
             }
@@ -627,11 +627,11 @@ namespace ImageGear.ART
                 // bitmap. Print mode passes (0, 0) and draws straight onto the target graphics.
                 Point topLeftPoint = new Point(imgRect.Left, imgRect.Top);
                 // Adjust the render rectangle with the invalidate rectangle.
-                if ((aPC.InvalidateMode != -1) && (aPC.InvalidateRectangle != null))
+                if ((aPC.InvalidateMode != -1) && (aPC.DestinationRectangle != null))
                 {
                     // Check whether intersects with the invalidate rectangle.
-                    Rectangle invalidateRect = new Rectangle(aPC.InvalidateRectangle.Left, aPC.InvalidateRectangle.Top,
-                                                   aPC.InvalidateRectangle.Width, aPC.InvalidateRectangle.Height);
+                    Rectangle invalidateRect = new Rectangle(aPC.DestinationRectangle.Left, aPC.DestinationRectangle.Top,
+                                                   aPC.DestinationRectangle.Width, aPC.DestinationRectangle.Height);
                     if (imgRect.IntersectsWith(invalidateRect) == false)
                         return; // Nothing to paint.
 
@@ -709,9 +709,9 @@ namespace ImageGear.ART
         {
             // This reacts only if the wrapper still refers to this mark's current border. A stale
             // wrapper from an older Border read is ignored.
-            if ((object)((ImGearARTBorder)sender).XmlBorder == (object)m_polygon.Border)
+            if ((object)((ImGearARTBorder)sender).Line == (object)m_polygon.Border)
             {
-                MarkInternalData internalData = m_polygon.Mark.InternalData as MarkInternalData;
+                A.IPolygonMarkChangeTracker internalData = m_polygon.Mark.InternalData as A.IPolygonMarkChangeTracker;
                 if (null != internalData)
                 {
                     internalData.IsBorderChanged = true;
@@ -723,9 +723,9 @@ namespace ImageGear.ART
         //**************************************************************
         private void border_ARTPropertyChanged(object sender, ImGearARTPropertyChangedEventArgs e)
         {
-            if ((object)((ImGearARTBorder)sender).XmlBorder == (object)m_polygon.Border)
+            if ((object)((ImGearARTBorder)sender).Line == (object)m_polygon.Border)
             {
-                MarkInternalData internalData = m_polygon.Mark.InternalData as MarkInternalData;
+                A.IPolygonMarkChangeTracker internalData = m_polygon.Mark.InternalData as A.IPolygonMarkChangeTracker;
                 if (null != internalData)
                 {
                     internalData.IsBorderChanged = true;
@@ -741,13 +741,13 @@ namespace ImageGear.ART
         #region Rendering
 
         //**************************************************************
-        void RenderMarkPolygon(RenderContext aPC, Graphics aOutDisplayGraphics, Point aPointBase)
+        void RenderMarkPolygon(A.MB aPC, Graphics aOutDisplayGraphics, Point aPointBase)
         {
             // Rendering points.
             Point[] points = new Point[m_polygon.Points.Length + 1];
             for (int index = 0; index < m_polygon.Points.Length; ++index)
             {
-                ImGearPoint pt = ArtXmlConverter.ToPoint(m_polygon.Points[index].X, m_polygon.Points[index].Y);
+                ImGearPoint pt = A.F.CreatePoint(m_polygon.Points[index].X, m_polygon.Points[index].Y);
                 points[index] = GetRenderedPoint(aPC.PageRenderer, aPointBase, pt);
             }
             // The first point is repeated at the end so that DrawLines closes the outline.
@@ -803,13 +803,13 @@ namespace ImageGear.ART
                     }
                     // The dash style is applied after the caps so that DashCap is already set for
                     // dashed lines.
-                    ImGearARTBorder.ApplyPenStyle(borderPen, this.Border.Style);
+                    ImGearARTBorder.DASHSTYLE(borderPen, this.Border.Style);
                     aOutDisplayGraphics.DrawLines(borderPen, points);
                 }
             }
         }
         //**************************************************************
-        Rectangle GetMarkBoundsRectangle(RenderContext aInPC)
+        Rectangle GetMarkBoundsRectangle(A.MB aInPC)
         {
             Point[] points = new Point[this.SelectionPoints.Count];
             for (int index = 0; index < this.SelectionPoints.Count; ++index)
@@ -860,11 +860,11 @@ namespace ImageGear.ART
         #region Printing
 
         //**************************************************************
-        internal override void Draw(ImGearARTMarkRenderer aInPC, ImGearARTMarkRenderState aInOutTrans, ImGearARTDrawingSurface aPrinter)
+        internal override void Draw(A.IMarkRenderer aInPC, A.K aInOutTrans, A.G aPrinter)
         {
             if (aInPC != null)
             {
-                aInPC.RenderMark(this, aInOutTrans, aPrinter);
+                aInPC.Draw(this, aInOutTrans, aPrinter);
             }
         }
         #endregion
@@ -884,7 +884,7 @@ namespace ImageGear.ART
             {
                 // The stored bounds are brought into line with the current points before the data
                 // is saved.
-                m_polygon.Bounds = ArtXmlConverter.ToXmlRectangle(this.Bounds);
+                m_polygon.Bounds = A.F.CreateXMLRect(this.Bounds);
             }
             if (m_polygon != null && m_polygon.Mark != null)
             {
@@ -894,7 +894,7 @@ namespace ImageGear.ART
         }
 
         //**************************************************************
-        internal override void ApplyState(ImGearARTMarkStateData aInMP)
+        internal override void ApplyState(A.NB aInMP)
         {
             // The cached page element is cleared so it is worked out again after a restore.
             m_pageElement = null;
@@ -917,12 +917,12 @@ namespace ImageGear.ART
 
         //**************************************************************
         internal override ImGearARTMarkHitTest HitTest(
-            ImGearDoublePoint aInTestPoint, ImGearARTMarkRenderState aInTrans, ImGearARTDrawingSurface aInPrinter, bool aInForProcessing)
+            ImGearDoublePoint aInTestPoint, A.K aInTrans, A.G aInPrinter, bool aInForProcessing)
         {
             // Make hit test.
-            if (ImGearARTPage.HitTester != null)
+            if (ImGearARTPage.MarkRenderer != null)
             {
-                return ImGearARTPage.HitTester.TestMarkHit(
+                return ImGearARTPage.MarkRenderer.HitTest(
                     this, aInTestPoint, aInTrans, aInPrinter, aInForProcessing);
             }
             return ImGearARTMarkHitTest.OUTSIDE;
@@ -944,7 +944,7 @@ namespace ImageGear.ART
                 xmlPoint.X = xmlPoint.X + offsetX;
                 xmlPoint.Y = xmlPoint.Y + offsetY;
             }
-            MarkInternalData internalData = m_polygon.Mark.InternalData as MarkInternalData;
+            A.IPolygonMarkChangeTracker internalData = m_polygon.Mark.InternalData as A.IPolygonMarkChangeTracker;
             if (null != internalData)
             {
                 internalData.IsPointChanged = true;
@@ -962,11 +962,11 @@ namespace ImageGear.ART
             // alone. WriteBuffer recomputes the bounds later.
             for (int i = 0; i < m_polygon.Points.Length; ++i)
             {
-                ImGearPoint center2 = ImGearARTMark.RotatePoint(center, ArtXmlConverter.ToPoint(m_polygon.Points[i]), rotationAngle);
-                m_polygon.Points[i] = ArtXmlConverter.ToXmlPoint(center2);
+                ImGearPoint center2 = ImGearARTMark.RotatePointCounterClockwise(center, A.F.CreatePoint(m_polygon.Points[i]), rotationAngle);
+                m_polygon.Points[i] = A.F.CreateXMLpoint(center2);
             }
 
-            MarkInternalData internalData = m_polygon.Mark.InternalData as MarkInternalData;
+            A.IPolygonMarkChangeTracker internalData = m_polygon.Mark.InternalData as A.IPolygonMarkChangeTracker;
             if (null != internalData)
             {
                 internalData.IsPointChanged = true;
@@ -982,11 +982,11 @@ namespace ImageGear.ART
         {
             for (int i = 0; i < m_polygon.Points.Length; ++i)
             {
-                ImGearPoint center2 = ImGearARTMark.FlipPoint(center, ArtXmlConverter.ToPoint(m_polygon.Points[i]), flipMode);
-                m_polygon.Points[i] = ArtXmlConverter.ToXmlPoint(center2);
+                ImGearPoint center2 = ImGearARTMark.FlipPoint(center, A.F.CreatePoint(m_polygon.Points[i]), flipMode);
+                m_polygon.Points[i] = A.F.CreateXMLpoint(center2);
             }
 
-            MarkInternalData internalData = m_polygon.Mark.InternalData as MarkInternalData;
+            A.IPolygonMarkChangeTracker internalData = m_polygon.Mark.InternalData as A.IPolygonMarkChangeTracker;
             if (null != internalData)
             {
                 internalData.IsPointChanged = true;
@@ -1006,13 +1006,13 @@ namespace ImageGear.ART
             for (int i = 0; i < m_polygon.Points.Length; ++i)
             {
                 // SetPoint checks Resize rights and raises PointChanged for each point.
-                this.SetPoint(i, ImGearARTMark.ScalePoint(ArtXmlConverter.ToPoint(m_polygon.Points[i]), scaleX, scaleY));
+                this.SetPoint(i, ImGearARTMark.ScalePoint(A.F.CreatePoint(m_polygon.Points[i]), scaleX, scaleY));
             }
             if (m_polygon.Border != null)
             {
                 // The border width is scaled together with the geometry. Writing through the
                 // Border wrapper marks the border as changed by way of its handlers.
-                this.Border.Width = ImGearARTMark.ScaleLength((int)m_polygon.Border.Width, scaleX, scaleY);
+                this.Border.Width = ImGearARTMark.EnlargeLine((int)m_polygon.Border.Width, scaleX, scaleY);
             }
             if (suspendProp)
             {

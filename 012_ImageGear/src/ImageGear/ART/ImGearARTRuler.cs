@@ -10,7 +10,7 @@ namespace ImageGear.ART
 {
 	public class ImGearARTRuler : ImGearARTMark, IImGearARTRuler
 	{
-		private ImageGear.ART.XML.ImGearARTRulerXML rulerXml = global::A.F.PB();
+		private ImageGear.ART.XML.ImGearARTRulerXML rulerXml = global::A.F.CreateXMLrule();
 		private bool legacyRulerAppearance = ImGearART.IsLegacyRulerAppearanceModeEnabled;
 		internal ImGearARTRuler(ImageGear.ART.XML.ImGearARTRulerXML xml) : base(ImGearARTMarkType.RULER)
 		{
@@ -22,7 +22,7 @@ namespace ImageGear.ART
 		/// </summary>
 		internal ImGearARTRuler(ImGearARTMarkInfo source) : base(ImGearARTMarkType.RULER)
 		{
-			rulerXml.Bounds = global::A.F.L((ImageGear.Core.IImGearRectangle)source.OB);
+			rulerXml.Bounds = global::A.F.CreateXMLRect((ImageGear.Core.IImGearRectangle)source.OB);
 			Color = (ImageGear.Core.IImGearRGBQuad)source.MB;
 			// Both points start at the bounds origin, so a record without ruler data yields a
 			// zero-length ruler.
@@ -66,11 +66,11 @@ namespace ImageGear.ART
 					Label = labelData.LB;
 				}
 			}
-			rulerXml.Font = global::A.F.N(source);
+			rulerXml.Font = global::A.F.CreateXMLfont(source);
 		}
 		public ImGearARTRuler(ImGearPoint startPoint, ImGearPoint endPoint, IImGearRGBQuad color) : base(ImGearARTMarkType.RULER)
 		{
-			rulerXml.Bounds = A.F.L((ImageGear.Core.IImGearPoint)startPoint, (ImageGear.Core.IImGearPoint)endPoint);
+			rulerXml.Bounds = A.F.CreateXMLRect((ImageGear.Core.IImGearPoint)startPoint, (ImageGear.Core.IImGearPoint)endPoint);
 			StartPoint = new ImageGear.Core.ImGearPoint(startPoint.X, startPoint.Y);
 			EndPoint = new ImageGear.Core.ImGearPoint(endPoint.X, endPoint.Y);
 			Color = color;
@@ -80,7 +80,7 @@ namespace ImageGear.ART
 		}
 		public ImGearARTRuler(ImGearPoint startPoint, ImGearPoint endPoint, IImGearRGBQuad color, IImGearResolution resolution) : base(ImGearARTMarkType.RULER)
 		{
-			rulerXml.Bounds = A.F.L((ImageGear.Core.IImGearPoint)startPoint, (ImageGear.Core.IImGearPoint)endPoint);
+			rulerXml.Bounds = A.F.CreateXMLRect((ImageGear.Core.IImGearPoint)startPoint, (ImageGear.Core.IImGearPoint)endPoint);
 			StartPoint = new ImageGear.Core.ImGearPoint(startPoint.X, startPoint.Y);
 			EndPoint = new ImageGear.Core.ImGearPoint(endPoint.X, endPoint.Y);
 			Color = color;
@@ -102,7 +102,7 @@ namespace ImageGear.ART
 		}
 		public ImGearARTRuler(ImGearPoint startPoint, ImGearPoint endPoint, IImGearRGBQuad color, ImGearARTPenStyle style, int width, int opacity, int aspectNumeratorX, int aspectDenominatorX, int aspectNumeratorY, int aspectDenominatorY, int startLineLength, int endLineLength, int precision, string label, string fontName, float fontSize, ImGearARTFontStyles fontStyle) : base(ImGearARTMarkType.RULER)
 		{
-			rulerXml.Bounds = A.F.L((ImageGear.Core.IImGearPoint)startPoint, (ImageGear.Core.IImGearPoint)endPoint);
+			rulerXml.Bounds = A.F.CreateXMLRect((ImageGear.Core.IImGearPoint)startPoint, (ImageGear.Core.IImGearPoint)endPoint);
 			StartPoint = new ImageGear.Core.ImGearPoint(startPoint.X, startPoint.Y);
 			EndPoint = new ImageGear.Core.ImGearPoint(endPoint.X, endPoint.Y);
 			Color = color;
@@ -183,12 +183,12 @@ namespace ImageGear.ART
 			get
 			{
 				HD(ImGearARTAccessRights.View);
-				return A.F.w(rulerXml.Points[0]);
+				return A.F.CreatePoint(rulerXml.Points[0]);
 			}
 			set
 			{
 				HD(ImGearARTAccessRights.Resize);
-				ImageGear.ART.XML.ImGearARTXMLpoint newValue = A.F.P((ImageGear.Core.IImGearPoint)value);
+				ImageGear.ART.XML.ImGearARTXMLpoint newValue = A.F.CreateXMLpoint((ImageGear.Core.IImGearPoint)value);
 				if (rulerXml.Points[0] != newValue)
 				{
 					ImGearPoint oldValue = StartPoint;
@@ -202,12 +202,12 @@ namespace ImageGear.ART
 			get
 			{
 				HD(ImGearARTAccessRights.View);
-				return A.F.w(rulerXml.Points[1]);
+				return A.F.CreatePoint(rulerXml.Points[1]);
 			}
 			set
 			{
 				HD(ImGearARTAccessRights.Resize);
-				ImageGear.ART.XML.ImGearARTXMLpoint newValue = A.F.P((ImageGear.Core.IImGearPoint)value);
+				ImageGear.ART.XML.ImGearARTXMLpoint newValue = A.F.CreateXMLpoint((ImageGear.Core.IImGearPoint)value);
 				if (rulerXml.Points[1] != newValue)
 				{
 					ImGearPoint oldValue = EndPoint;
@@ -221,12 +221,12 @@ namespace ImageGear.ART
 			get
 			{
 				HD(ImGearARTAccessRights.View);
-				return A.F.E(rulerXml.Line.Color);
+				return A.F.CreateColor(rulerXml.Line.Color);
 			}
 			set
 			{
 				HD(ImGearARTAccessRights.Edit);
-				ImageGear.ART.XML.ImGearARTXMLrgb newValue = A.F.M(value);
+				ImageGear.ART.XML.ImGearARTXMLrgb newValue = A.F.CreateXMLrgb(value);
 				if (rulerXml.Line.Color != newValue)
 				{
 					IImGearRGBQuad oldValue = Color;
@@ -615,7 +615,7 @@ namespace ImageGear.ART
 		}
 		internal override void WriteToXml(ImGearARTMarkInfo target)
 		{
-			target.OB = global::A.F.D(rulerXml.Bounds);
+			target.OB = global::A.F.CreateRect(rulerXml.Bounds);
 			target.MB = new ImGearRGBQuad(Color);
 			target.Q = Width;
 			target.R = (int)Style;
@@ -638,7 +638,7 @@ namespace ImageGear.ART
 			rulerData.Y = EndLineLength;
 			rulerData.Z = Precision;
 			target.GB(global::A.DE.B(4031), rulerData);
-			global::A.F.O(rulerXml.Font, target);
+			global::A.F.ConvertXMLFontToExFontLOGFONT(rulerXml.Font, target);
 			A.KC labelData = new A.KC();
 			labelData.LB = Label;
 			target.GB(global::A.DE.B(2378), labelData);
@@ -651,7 +651,7 @@ namespace ImageGear.ART
 		{
 			return DC();
 		}
-		internal override void Draw(ImGearARTRenderingArgs renderInfo, System.Drawing.Graphics graphics)
+		internal override void Draw(A.MB renderInfo, System.Drawing.Graphics graphics)
 		{
             // In this mode the ruler draws straight to the target without an offscreen buffer, so
             // opacity is not applied.
@@ -697,15 +697,15 @@ namespace ImageGear.ART
 		{
 			ImGearPoint startPoint = StartPoint;
 			ImGearPoint endPoint = EndPoint;
-			Point startDevice = ToDevicePoint(renderInfo.E, origin, startPoint);
-			Point endDevice = ToDevicePoint(renderInfo.E, origin, endPoint);
-			float penWidth = renderInfo.E.V(Width);
+			Point startDevice = ToDevicePoint(renderInfo.Context, origin, startPoint);
+			Point endDevice = ToDevicePoint(renderInfo.Context, origin, endPoint);
+			float penWidth = renderInfo.Context.V(Width);
 			// The line is shortened by about half the pen width at each end. The floor of 1 keeps
 			// some inset even for thin pens.
 			int halfWidth = (int)System.Math.Max(1, (float)((penWidth + 1.0f) / 2.0f));
 			Color lineColor = renderInfo.Q(255, (int)Color.Red, (int)Color.Green, (int)Color.Blue);
 			Pen pen = new Pen(lineColor, penWidth);
-			ImGearARTBorder.D(pen, Style);
+			ImGearARTBorder.DASHSTYLE(pen, Style);
 			switch (CapStyle)
 			{
 				case ImGearARTCapStyle.Flat :
@@ -727,10 +727,10 @@ namespace ImageGear.ART
 			ImGearPoint[] pointsN = new ImGearPoint[2] { new ImGearPoint(startDevice.X, startDevice.Y), new ImGearPoint(endDevice.X, endDevice.Y) };
 			// The adjusted end points are also kept in points, so the end ticks below are placed
 			// at the inset ends rather than at the raw points.
-			points = ImGearARTLine.FE(pointsN, 0, 0, halfWidth);
+			points = ImGearARTLine.GetHeadPoints(pointsN, 0, 0, halfWidth);
 			pointsD[0].X = points[0].X;
 			pointsD[0].Y = points[0].Y;
-			points = ImGearARTLine.FE(pointsN, 0, 1, halfWidth);
+			points = ImGearARTLine.GetHeadPoints(pointsN, 0, 1, halfWidth);
 			pointsD[1].X = points[1].X;
 			pointsD[1].Y = points[1].Y;
 			points[0].X = pointsD[0].X;
@@ -742,20 +742,20 @@ namespace ImageGear.ART
 				target.DrawLines(pen, pointsD);
 			// Legacy mode uses the tick length in raw device pixels. Otherwise it is scaled by the
 			// display, like the line width. Half goes to each side of the line.
-			int L2 = (int)((legacyRulerAppearance) ? StartLineLength : renderInfo.E.V(StartLineLength)) / 2;
-			sidePoints = ImGearARTLine.FE(points, System.Math.PI / 2, 0, L2);
+			int L2 = (int)((legacyRulerAppearance) ? StartLineLength : renderInfo.Context.V(StartLineLength)) / 2;
+			sidePoints = ImGearARTLine.GetHeadPoints(points, System.Math.PI / 2, 0, L2);
 			pointsD[1].X = sidePoints[0].X;
 			pointsD[1].Y = sidePoints[0].Y;
-			sidePoints = ImGearARTLine.FE(points, -System.Math.PI / 2, 0, L2);
+			sidePoints = ImGearARTLine.GetHeadPoints(points, -System.Math.PI / 2, 0, L2);
 			pointsD[0].X = sidePoints[0].X;
 			pointsD[0].Y = sidePoints[0].Y;
 			if (Width != 0)
 				target.DrawLines(pen, pointsD);
-			L2 = (int)((legacyRulerAppearance) ? EndLineLength : renderInfo.E.V(EndLineLength)) / 2;
-			sidePoints = ImGearARTLine.FE(points, System.Math.PI / 2, 1, L2);
+			L2 = (int)((legacyRulerAppearance) ? EndLineLength : renderInfo.Context.V(EndLineLength)) / 2;
+			sidePoints = ImGearARTLine.GetHeadPoints(points, System.Math.PI / 2, 1, L2);
 			pointsD[1].X = sidePoints[0].X;
 			pointsD[1].Y = sidePoints[0].Y;
-			sidePoints = ImGearARTLine.FE(points, -System.Math.PI / 2, 1, L2);
+			sidePoints = ImGearARTLine.GetHeadPoints(points, -System.Math.PI / 2, 1, L2);
 			pointsD[0].X = sidePoints[0].X;
 			pointsD[0].Y = sidePoints[0].Y;
 			if (Width != 0)
@@ -790,14 +790,14 @@ namespace ImageGear.ART
 				}
 				sizeLabel.Y += 5;
 				sizeLabel.X += 5;
-				Point location = ToDevicePoint(renderInfo.E, origin, sizeLabel);
+				Point location = ToDevicePoint(renderInfo.Context, origin, sizeLabel);
 				// Physical units apply only when the display unit is ORIGINAL. Otherwise the
 				// length is in aspect-scaled pixels.
 				double len = CalculateLength(startPoint, endPoint, renderInfo != null && renderInfo.M == ImGearDisplayUnit.ORIGINAL ? renderInfo.N : null);
 				System.Drawing.StringFormat stf = System.Drawing.StringFormat.GenericDefault;
 				stf.Alignment = System.Drawing.StringAlignment.Near;
 				stf.LineAlignment = System.Drawing.StringAlignment.Near;
-				System.Drawing.Font textfont = renderInfo.E.O(rulerXml.Font);
+				System.Drawing.Font textfont = renderInfo.Context.O(rulerXml.Font);
 				SolidBrush textBrush = new SolidBrush(lineColor);
 				string format;
 				string precision = global::A.DE.B(777);
@@ -816,7 +816,7 @@ namespace ImageGear.ART
 				textSize = measureGraphics.MeasureString(format, textfont);
 				// The text is drawn unrotated and then rotated to match the display orientation.
 				// The offset keeps the rotated label anchored at the same corner.
-				System.Drawing.SizeF pos = GetLabelOffset(textSize, renderInfo.E.AB);
+				System.Drawing.SizeF pos = GetLabelOffset(textSize, renderInfo.Context.AB);
 				location.X = location.X + (int)System.Math.Round(pos.Width);
 				location.Y = location.Y + (int)System.Math.Round(pos.Height);
 				RectangleF r = new RectangleF(0, 0, textSize.Width, textSize.Height);
@@ -826,7 +826,7 @@ namespace ImageGear.ART
 				float wGDI, hGDI;
 				// For orientations that swap axes, width and height trade places so the
 				// destination rectangle matches the rotated bitmap.
-				if (ImGearPageDisplay.AC(renderInfo.E.AB))
+				if (ImGearPageDisplay.AC(renderInfo.Context.AB))
 				{
 					wGDI = r.Height;
 					hGDI = r.Width;
@@ -838,7 +838,7 @@ namespace ImageGear.ART
 				}
 				dc.TextRenderingHint = System.Drawing.Text.TextRenderingHint.AntiAlias;
 				dc.DrawString(format, textfont, textBrush, 0, 0, stf);
-				RotateFlipType rotationFlip = ImGearPageDisplay.BC(renderInfo.E.AB);
+				RotateFlipType rotationFlip = ImGearPageDisplay.BC(renderInfo.Context.AB);
 				bitmap.RotateFlip(rotationFlip);
 				Rectangle rect = new Rectangle(location.X, location.Y, (int)wGDI, (int)hGDI);
 				target.DrawImage(bitmap, rect, 0, 0, (int)wGDI, (int)hGDI, GraphicsUnit.Pixel);
@@ -852,8 +852,8 @@ namespace ImageGear.ART
 		/// </summary>
 		private Rectangle GetDrawBounds(A.MB renderInfo, Graphics graphics)
 		{
-			Point[] headPoints1 = ImGearARTLine.CE(renderInfo.E, StartPoint, EndPoint, 90, StartLineLength, ImGearARTLineHeadType.SLASH);
-			Point[] headPoints2 = ImGearARTLine.CE(renderInfo.E, EndPoint, StartPoint, 90, EndLineLength, ImGearARTLineHeadType.SLASH);
+			Point[] headPoints1 = ImGearARTLine.GetHeadPoints(renderInfo.Context, StartPoint, EndPoint, 90, StartLineLength, ImGearARTLineHeadType.SLASH);
+			Point[] headPoints2 = ImGearARTLine.GetHeadPoints(renderInfo.Context, EndPoint, StartPoint, 90, EndLineLength, ImGearARTLineHeadType.SLASH);
 			Point[] points = new Point[headPoints1.Length + headPoints2.Length];
 			int k = 0;
 			for (int i = 0; i < headPoints1.Length; i++)
@@ -873,14 +873,14 @@ namespace ImageGear.ART
 			}
 			// Pads by twice the scaled pen width, which is more than half of it, so caps and joins
 			// are not clipped.
-			int halfWidth = renderInfo.E.V(Width) * 2;
+			int halfWidth = renderInfo.Context.V(Width) * 2;
 			minX = System.Math.Max(0, minX - halfWidth);
 			minY = System.Math.Max(0, minY - halfWidth);
 			maxX += halfWidth;
 			maxY += halfWidth;
 			if (IsLabelVisible)
 			{
-				System.Drawing.Font textfont = renderInfo.E.O(rulerXml.Font);
+				System.Drawing.Font textfont = renderInfo.Context.O(rulerXml.Font);
 				string label;
 				int kk;
 				string labelValue;
@@ -908,7 +908,7 @@ namespace ImageGear.ART
 				textSize = graphics.MeasureString(label, textfont);
 				r = new RectangleF(0, 0, textSize.Width, textSize.Height);
 				r = CD(r, graphics);
-				if (ImGearPageDisplay.AC(renderInfo.E.AB))
+				if (ImGearPageDisplay.AC(renderInfo.Context.AB))
 				{
 					wGDI = r.Height;
 					hGDI = r.Width;
@@ -919,7 +919,7 @@ namespace ImageGear.ART
 					hGDI = r.Height;
 				}
 				rect = new Rectangle(0, 0, (int)wGDI, (int)hGDI);
-				pos = GetLabelOffset(textSize, renderInfo.E.AB);
+				pos = GetLabelOffset(textSize, renderInfo.Context.AB);
 				xLabel = (int)System.Math.Round((double)pos.Width);
 				yLabel = (int)System.Math.Round((double)pos.Height);
 				// The label margin is added on all sides because its corner depends on point order
@@ -1003,10 +1003,10 @@ namespace ImageGear.ART
 			}
 			return System.Math.Sqrt(dx * dx + dy * dy);
 		}
-		internal override void Draw(ImGearARTMarkRenderer visitor, ImGearARTMarkRenderState context, ImGearARTDrawingSurface state)
+		internal override void Draw(A.IMarkRenderer visitor, A.K context, A.G state)
 		{
 			if (visitor != null)
-				visitor.H(this, context, state);
+				visitor.Draw(this, context, state);
 		}
 		internal override void VersionInitialize(ImGearARTMarkType markType)
 		{
@@ -1080,10 +1080,10 @@ namespace ImageGear.ART
 			}
 			return result;
 		}
-		internal override ImGearARTMarkHitTest HitTest(ImGearDoublePoint point, ImGearARTMarkRenderState context, ImGearARTDrawingSurface state, bool selected)
+		internal override ImGearARTMarkHitTest HitTest(ImGearDoublePoint point, A.K context, A.G state, bool selected)
 		{
-			if (ImGearARTPage.W != null)
-				return ImGearARTPage.W.I(this, point, context, state, selected);
+			if (ImGearARTPage.MarkRenderer != null)
+				return ImGearARTPage.MarkRenderer.HitTest(this, point, context, state, selected);
 			return ImGearARTMarkHitTest.OUTSIDE;
 		}
 		/// <summary>
@@ -1111,16 +1111,16 @@ namespace ImageGear.ART
 		public override void Rotate(ImageGear.Core.ImGearPoint center, ImageGear.Core.ImGearRotationValues rotationAngle)
 		{
 			YC();
-			StartPoint = ImGearARTMark.ID(center, A.F.w(rulerXml.Points[0]), rotationAngle);
-			EndPoint = ImGearARTMark.ID(center, A.F.w(rulerXml.Points[1]), rotationAngle);
+			StartPoint = ImGearARTMark.ID(center, A.F.CreatePoint(rulerXml.Points[0]), rotationAngle);
+			EndPoint = ImGearARTMark.ID(center, A.F.CreatePoint(rulerXml.Points[1]), rotationAngle);
 			bool res = ZC();
 			OnMarkRotated(center, rotationAngle);
 		}
 		public override void Flip(ImageGear.Core.ImGearPoint center, ImageGear.Core.ImGearFlipModes flipMode)
 		{
 			bool res2 = YC();
-			StartPoint = ImGearARTMark.KD(center, A.F.w(rulerXml.Points[0]), flipMode);
-			EndPoint = ImGearARTMark.KD(center, A.F.w(rulerXml.Points[1]), flipMode);
+			StartPoint = ImGearARTMark.KD(center, A.F.CreatePoint(rulerXml.Points[0]), flipMode);
+			EndPoint = ImGearARTMark.KD(center, A.F.CreatePoint(rulerXml.Points[1]), flipMode);
 			bool res1 = ZC();
 			OnMarkFlipped(center, flipMode);
 		}
@@ -1131,8 +1131,8 @@ namespace ImageGear.ART
 		public override void Scale(double scaleX, double scaleY)
 		{
 			bool adjustFont = AD();
-			StartPoint = ImGearARTMark.MD(A.F.w(rulerXml.Points[0]), scaleX, scaleY);
-			EndPoint = ImGearARTMark.MD(A.F.w(rulerXml.Points[1]), scaleX, scaleY);
+			StartPoint = ImGearARTMark.MD(A.F.CreatePoint(rulerXml.Points[0]), scaleX, scaleY);
+			EndPoint = ImGearARTMark.MD(A.F.CreatePoint(rulerXml.Points[1]), scaleX, scaleY);
 			StartLineLength = ImGearARTMark.OD(rulerXml.StartLineLength, scaleX, scaleY);
 			EndLineLength = ImGearARTMark.OD(rulerXml.EndLineLength, scaleX, scaleY);
 			FontSize = ImGearARTMark.PD(rulerXml.Font.Size, scaleX, scaleY);
@@ -1192,7 +1192,7 @@ namespace ImageGear.ART
 		{
 			if (rulerXml != null)
 			{
-				rulerXml.Bounds = A.F.L((ImageGear.Core.IImGearRectangle)Bounds);
+				rulerXml.Bounds = A.F.CreateXMLRect((ImageGear.Core.IImGearRectangle)Bounds);
 			}
 			if (rulerXml != null)
 			{
@@ -1203,7 +1203,7 @@ namespace ImageGear.ART
 				}
 			}
 		}
-		internal override void ApplyState(ImGearARTMarkStateData context)
+		internal override void ApplyState(A.NB context)
 		{
 			X = null;
 			if (rulerXml != null)
