@@ -4,7 +4,7 @@ using HistoryActions;
 namespace ImageGear.Core
 {
 	/// <include file='ImGearOnline.xml' path='doc/members/member[@name="T_ImageGear_Core_ImGearLicense"]/*' />
-	public sealed class ImGearLicense
+	public sealed partial class ImGearLicense
 	{
 		public enum ImGearLicenseStatus
 		{
