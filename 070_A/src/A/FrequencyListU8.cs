@@ -9,11 +9,11 @@ namespace A
         private byte[] target;
         private byte[] source;
 
-        public FrequencyListU8 ( LBB dib ):base(dib)
+        public FrequencyListU8 ( Annotations.Model.AlignedDib dib ):base(dib)
         {
             // Results are written into the bitmap's own array, while reads come from the source
             // set by SetSource.
-            target = (byte[]) dib.E;
+            target = (byte[]) dib.ImageData;
         }
 
         public override void SetSource ( Array values )

@@ -6,13 +6,13 @@ namespace A
 {
     internal class QuadWarpEffect : RK
     {
-        protected LBB source;
+        protected Annotations.Model.AlignedDib source;
 
         protected ImGearPoint corner1, corner2, corner3, corner4;
 
         protected ImGearPixel fillPixel;
 
-        public QuadWarpEffect(LBB dib, ImGearPoint point1, ImGearPoint point2, ImGearPoint point3, ImGearPoint point4, ImGearPixel fill, int startChannel, int channelCount, IImGearRectangle region) : base(dib, startChannel, channelCount, region)
+        public QuadWarpEffect(Annotations.Model.AlignedDib dib, ImGearPoint point1, ImGearPoint point2, ImGearPoint point3, ImGearPoint point4, ImGearPixel fill, int startChannel, int channelCount, IImGearRectangle region) : base(dib, startChannel, channelCount, region)
         {
             source = dib;
             corner1 = point1;
@@ -36,10 +36,10 @@ namespace A
         /// solves for the (u,v) point in the unit square that lands there and copies the nearest
         /// source pixel. The source is left untouched.
         /// </summary>
-        public LBB Transform()
+        public Annotations.Model.AlignedDib Transform()
         {
             int width = source.Width, height = source.Height;
-            LBB result = new LBB(width, height, source.ColorSpace, source.ChannelDepths, true);
+            Annotations.Model.AlignedDib result = new Annotations.Model.AlignedDib(width, height, source.ColorSpace, source.ChannelDepths, true);
             // Copies the source's non-pixel attributes onto the new image before pixel data is
             // written.
             ImGearDIB.N(result, source);
@@ -53,18 +53,18 @@ namespace A
             switch (bits)
             {
                 case 8:
-                    src8 = (byte[])source.E;
-                    dst8 = (byte[])result.E;
+                    src8 = (byte[])source.ImageData;
+                    dst8 = (byte[])result.ImageData;
                     break;
 
                 case 16:
-                    src16 = (short[])source.E;
-                    dst16 = (short[])result.E;
+                    src16 = (short[])source.ImageData;
+                    dst16 = (short[])result.ImageData;
                     break;
 
                 case 32:
-                    src32 = (int[])source.E;
-                    dst32 = (int[])result.E;
+                    src32 = (int[])source.ImageData;
+                    dst32 = (int[])result.ImageData;
                     break;
             }
             // Corners are used as a bilinear patch: corner1 maps to source (0,0), corner2 to u=1,
@@ -90,7 +90,7 @@ namespace A
             }
             for (int row = 0; row < height; ++row)
             {
-                var target = result.AB(row);
+                var target = result.GetRowOffset(row);
                 var dy = corner1.Y - row;
                 var rowB = dy * crossX + quadC;
                 var rowC = dy * edgeX1;
@@ -148,7 +148,7 @@ namespace A
                             // 0.5 this gives sourceX = 50; there is no interpolation.
                             var sourceX = (int)((width - 1) * u + 0.5);
                             var sourceY = (int)((height - 1) * v + 0.5);
-                            var offset = source.AB(sourceY) + sourceX * I;
+                            var offset = source.GetRowOffset(sourceY) + sourceX * I;
                             switch (bits)
                             {
                                 case 8:
@@ -225,7 +225,7 @@ namespace A
         /// </summary>
         public static ImGearDIB Apply(ImGearDIB dib, ImGearPoint point1, ImGearPoint point2, ImGearPoint point3, ImGearPoint point4, ImGearPixel fill, int startChannel, int channelCount, IImGearRectangle region)
         {
-            LBB lBB = (LBB)dib;
+            Annotations.Model.AlignedDib lBB = (Annotations.Model.AlignedDib)dib;
             QuadWarpEffect effect = null;
             effect = new QuadWarpEffect(lBB, point1, point2, point3, point4, fill, startChannel, channelCount, region);
             if (effect != null)
@@ -236,50 +236,50 @@ namespace A
         }
     }
 
-    internal class CylinderEffect : PZD
+    internal class CylinderEffect : DisplacementFilter
     {
         protected bool isVertical;
 
-        public CylinderEffect(LBB dib, int position, int radius, int depth, bool vertical, bool interpolate, ImGearPixel fill, int startChannel, int channelCount, IImGearRectangle region) : base(dib, new ImGearPoint(0, 0), radius, interpolate, fill, startChannel, channelCount, region)
+        public CylinderEffect(Annotations.Model.AlignedDib dib, int position, int radius, int depth, bool vertical, bool interpolate, ImGearPixel fill, int startChannel, int channelCount, IImGearRectangle region) : base(dib, new ImGearPoint(0, 0), radius, interpolate, fill, startChannel, channelCount, region)
         {
             if (vertical)
             {
-                BE.Y = position;
+                m_Center.Y = position;
             }
             else
             {
-                BE.X = position;
+                m_Center.X = position;
             }
             isVertical = vertical;
-            // Depth is clamped to strictly inside (-CE, CE) so the square root below stays real
-            // and extent stays below CE.
-            if (depth >= CE)
+            // Depth is clamped to strictly inside (-m_Radius, m_Radius) so the square root below stays real
+            // and extent stays below m_Radius.
+            if (depth >= m_Radius)
             {
-                depth = CE - 1;
+                depth = m_Radius - 1;
             }
-            else if (depth <= -CE)
+            else if (depth <= -m_Radius)
             {
-                depth = -CE + 1;
+                depth = -m_Radius + 1;
             }
             int absDepth = ((depth < 0) ? (-depth) : depth);
-            // extent is the half-chord of a circle of radius CE at distance absDepth from its
-            // edge: sqrt(d*(2R-d)). With CE = 100 and depth 20 this is sqrt(20*180) = 60.
-            int extent = (int)System.Math.Sqrt((double)absDepth * (double)(2 * CE - absDepth) + 0.5);
+            // extent is the half-chord of a circle of radius m_Radius at distance absDepth from its
+            // edge: sqrt(d*(2R-d)). With m_Radius = 100 and depth 20 this is sqrt(20*180) = 60.
+            int extent = (int)System.Math.Sqrt((double)absDepth * (double)(2 * m_Radius - absDepth) + 0.5);
             if (extent > 0)
             {
-                double step = 1.0 / (double)CE;
-                double ratio = (double)extent / (double)CE;
-                EE = new double[extent];
+                double step = 1.0 / (double)m_Radius;
+                double ratio = (double)extent / (double)m_Radius;
+                m_Displacements = new double[extent];
                 if (depth > 0)
                 {
-                    EE[0] = 0.0;
-                    // For positive depth EE[i] is chosen so that EE[i]*i follows the circle
-                    // profile scaled to reach extent at the edge, with EE[0] = 0 as the centre.
+                    m_Displacements[0] = 0.0;
+                    // For positive depth m_Displacements[i] is chosen so that m_Displacements[i]*i follows the circle
+                    // profile scaled to reach extent at the edge, with m_Displacements[0] = 0 as the centre.
                     double scale = (double)extent / (1.0 - System.Math.Sqrt(1.0 - ratio * ratio));
                     int i = 1;
                     for (double t = step; i < extent; ++i, t += step)
                     {
-                        EE[i] = (1.0 - System.Math.Sqrt(1.0 - t * t)) * scale / (double)i;
+                        m_Displacements[i] = (1.0 - System.Math.Sqrt(1.0 - t * t)) * scale / (double)i;
                     }
                 }
                 else
@@ -288,20 +288,20 @@ namespace A
                     // outermost entry is near 1; unlike SphereEffect, the first entry is set to
                     // scale directly and the loop starts at t = step.
                     double scale = 1.0 / System.Math.Sqrt(1.0 - ratio * ratio);
-                    EE[0] = scale;
+                    m_Displacements[0] = scale;
                     int j = 1;
                     for (double t = step; j < extent; ++j, t += step)
                     {
-                        EE[j] = System.Math.Sqrt(1.0 - t * t) * scale;
+                        m_Displacements[j] = System.Math.Sqrt(1.0 - t * t) * scale;
                     }
                 }
             }
-            // From here on CE holds the effect extent, not the radius passed in; CH and the base
+            // From here on m_Radius holds the effect extent, not the radius passed in; CH and the base
             // class use this smaller value.
-            CE = extent;
+            m_Radius = extent;
         }
 
-        public override double AH(int x, int y)
+        public override double GetDistance(int x, int y)
         {
             // Only the distance across the cylinder axis matters; the other coordinate keeps its
             // position.
@@ -313,7 +313,7 @@ namespace A
             return distance;
         }
 
-        public override void BH(double factor, int x, int y, out double mappedX, out double mappedY)
+        public override void GetSourcePosition(double factor, int x, int y, out double mappedX, out double mappedY)
         {
             if (isVertical)
             {
@@ -328,21 +328,21 @@ namespace A
         }
 
         /// <summary>
-        /// Limits work to a band 2*CE-1 wide around the axis, spanning the whole image along it.
+        /// Limits work to a band 2*m_Radius-1 wide around the axis, spanning the whole image along it.
         /// </summary>
-        public override void CH(out int minX, out int maxX, out int minY, out int maxY)
+        public override void GetBounds(out int minX, out int maxX, out int minY, out int maxY)
         {
             if (isVertical)
             {
                 minX = 0;
                 maxX = C - 1;
-                minY = -CE + 1;
-                maxY = CE - 1;
+                minY = -m_Radius + 1;
+                maxY = m_Radius - 1;
             }
             else
             {
-                minX = -CE + 1;
-                maxX = CE - 1;
+                minX = -m_Radius + 1;
+                maxX = m_Radius - 1;
                 minY = 0;
                 maxY = D - 1;
             }
@@ -360,65 +360,65 @@ namespace A
         /// </summary>
         public static ImGearDIB Apply(ImGearDIB dib, int position, int radius, int depth, bool vertical, bool interpolate, ImGearPixel fill, int startChannel, int channelCount, IImGearRectangle region)
         {
-            LBB lBB = (LBB)dib;
+            Annotations.Model.AlignedDib lBB = (Annotations.Model.AlignedDib)dib;
             CylinderEffect effect = new CylinderEffect(lBB, position, radius, depth, vertical, interpolate, fill, startChannel, channelCount, region);
-            effect.RH();
+            effect.Apply();
             return lBB;
         }
     }
 
-    internal class SphereEffect : PZD
+    internal class SphereEffect : DisplacementFilter
     {
-        public SphereEffect(LBB dib, ImGearPoint center, int radius, int depth, bool interpolate, ImGearPixel fill, int startChannel, int channelCount, IImGearRectangle region) : base(dib, center, radius, interpolate, fill, startChannel, channelCount, region)
+        public SphereEffect(Annotations.Model.AlignedDib dib, ImGearPoint center, int radius, int depth, bool interpolate, ImGearPixel fill, int startChannel, int channelCount, IImGearRectangle region) : base(dib, center, radius, interpolate, fill, startChannel, channelCount, region)
         {
-            if (depth >= CE)
+            if (depth >= m_Radius)
             {
-                depth = CE - 1;
+                depth = m_Radius - 1;
             }
-            else if (depth <= -CE)
+            else if (depth <= -m_Radius)
             {
-                depth = -CE + 1;
+                depth = -m_Radius + 1;
             }
             int absDepth = ((depth < 0) ? (-depth) : depth);
-            int extent = (int)System.Math.Sqrt((double)absDepth * (double)(2 * CE - absDepth) + 0.5);
+            int extent = (int)System.Math.Sqrt((double)absDepth * (double)(2 * m_Radius - absDepth) + 0.5);
             if (extent > 0)
             {
-                double step = 1.0 / (double)CE;
-                double ratio = (double)extent / (double)CE;
-                EE = new double[extent];
+                double step = 1.0 / (double)m_Radius;
+                double ratio = (double)extent / (double)m_Radius;
+                m_Displacements = new double[extent];
                 if (depth > 0)
                 {
-                    EE[0] = 0.0;
+                    m_Displacements[0] = 0.0;
                     double scale = (double)extent / (1.0 - System.Math.Sqrt(1.0 - ratio * ratio));
                     int i = 1;
                     for (double t = step; i < extent; ++i, t += step)
                     {
-                        EE[i] = (1.0 - System.Math.Sqrt(1.0 - t * t)) * scale / (double)i;
+                        m_Displacements[i] = (1.0 - System.Math.Sqrt(1.0 - t * t)) * scale / (double)i;
                     }
                 }
                 else
                 {
                     double scale = 1.0 / System.Math.Sqrt(1.0 - ratio * ratio);
-                    // Unlike the cylinder, the negative-depth table starts at t = 0, so EE[0] is
+                    // Unlike the cylinder, the negative-depth table starts at t = 0, so m_Displacements[0] is
                     // the full scale value.
                     int j = 0;
                     for (double t = 0.0; j < extent; ++j, t += step)
                     {
-                        EE[j] = System.Math.Sqrt(1.0 - t * t) * scale;
+                        m_Displacements[j] = System.Math.Sqrt(1.0 - t * t) * scale;
                     }
                 }
             }
-            CE = extent;
+            m_Radius = extent;
         }
 
-        public override double AH(int x, int y)
+        public override double GetDistance(int x, int y)
         {
             // Radial distance from the centre; x*x + y*y is int arithmetic and can overflow for
             // very large offsets.
             return System.Math.Sqrt(x * x + y * y);
         }
 
-        public override void BH(double factor, int x, int y, out double mappedX, out double mappedY)
+        public override void GetSourcePosition(double factor, int x, int y, out double mappedX, out double mappedY)
         {
             mappedY = y * factor;
             mappedX = x * factor;
@@ -433,18 +433,18 @@ namespace A
 
         public static ImGearDIB Apply(ImGearDIB dib, ImGearPoint center, int radius, int depth, bool interpolate, ImGearPixel fill, int startChannel, int channelCount, IImGearRectangle region)
         {
-            LBB lBB = (LBB)dib;
+            Annotations.Model.AlignedDib lBB = (Annotations.Model.AlignedDib)dib;
             SphereEffect effect = new SphereEffect(lBB, center, radius, depth, interpolate, fill, startChannel, channelCount, region);
-            effect.RH();
+            effect.Apply();
             return lBB;
         }
     }
 
-    internal class BulgeEffect : PZD
+    internal class BulgeEffect : DisplacementFilter
     {
         protected double radiusX, radiusY;
 
-        public BulgeEffect(LBB dib, ImGearPoint center, float amount, int horizontalRadius, int verticalRadius, bool interpolate, ImGearPixel fill, int startChannel, int channelCount, IImGearRectangle region) : base(dib, center, 0, interpolate, fill, startChannel, channelCount, region)
+        public BulgeEffect(Annotations.Model.AlignedDib dib, ImGearPoint center, float amount, int horizontalRadius, int verticalRadius, bool interpolate, ImGearPixel fill, int startChannel, int channelCount, IImGearRectangle region) : base(dib, center, 0, interpolate, fill, startChannel, channelCount, region)
         {
             radiusX = horizontalRadius;
             radiusY = verticalRadius;
@@ -459,13 +459,13 @@ namespace A
             float strength = ((amount < 0) ? (0f - amount) : amount);
             // The table length is the larger radius; AH stretches the shorter axis so both radii
             // index the same table.
-            CE = ((radiusX > radiusY) ? ((int)radiusX) : ((int)radiusY));
-            if (CE > 0)
+            m_Radius = ((radiusX > radiusY) ? ((int)radiusX) : ((int)radiusY));
+            if (m_Radius > 0)
             {
-                double step = 1.0 / (double)CE;
-                EE = new double[CE];
-                double scaled = System.Math.Sqrt(strength) / (double)CE;
-                // curvature = 4*(sqrt(strength)/CE)^4. For strength 16 and CE 4 this is 4*1 = 4,
+                double step = 1.0 / (double)m_Radius;
+                m_Displacements = new double[m_Radius];
+                double scaled = System.Math.Sqrt(strength) / (double)m_Radius;
+                // curvature = 4*(sqrt(strength)/m_Radius)^4. For strength 16 and m_Radius 4 this is 4*1 = 4,
                 // and norm = 1/sqrt(5).
                 double curvature = 4.0 * scaled * scaled * scaled * scaled;
                 double norm = 1.0 / System.Math.Sqrt(1.0 + curvature);
@@ -475,26 +475,26 @@ namespace A
                 if (amount > 0f)
                 {
                     int i = 0;
-                    for (double t = 0.0; i < CE; ++i, t += step)
+                    for (double t = 0.0; i < m_Radius; ++i, t += step)
                     {
-                        EE[i] = norm * System.Math.Sqrt(1.0 + curvature * t * t);
+                        m_Displacements[i] = norm * System.Math.Sqrt(1.0 + curvature * t * t);
                     }
                 }
                 else
                 {
                     int j = 0;
-                    for (double t = step; j < CE; ++j, t += step)
+                    for (double t = step; j < m_Radius; ++j, t += step)
                     {
-                        EE[j] = 2.0 - norm * System.Math.Sqrt(1.0 + curvature * t * t);
+                        m_Displacements[j] = 2.0 - norm * System.Math.Sqrt(1.0 + curvature * t * t);
                     }
                 }
             }
         }
 
-        public override double AH(int x, int y)
+        public override double GetDistance(int x, int y)
         {
             // Scales the shorter axis up to the longer one so the ellipse becomes a circle of
-            // radius CE. A zero shorter radius divides by zero and gives infinity here.
+            // radius m_Radius. A zero shorter radius divides by zero and gives infinity here.
             if (radiusX > radiusY)
             {
                 double scaledY = (double)y * radiusX / radiusY;
@@ -504,13 +504,13 @@ namespace A
             return System.Math.Sqrt(scaledX * scaledX + y * y);
         }
 
-        public override void BH(double factor, int x, int y, out double mappedX, out double mappedY)
+        public override void GetSourcePosition(double factor, int x, int y, out double mappedX, out double mappedY)
         {
             mappedY = y * factor;
             mappedX = x * factor;
         }
 
-        public override void CH(out int minX, out int maxX, out int minY, out int maxY)
+        public override void GetBounds(out int minX, out int maxX, out int minY, out int maxY)
         {
             minX = (int)(-radiusX + 1.0);
             maxX = (int)(radiusX - 1.0);
@@ -527,9 +527,9 @@ namespace A
 
         public static ImGearDIB Apply(ImGearDIB dib, ImGearPoint center, float amount, int horizontalRadius, int verticalRadius, bool interpolate, ImGearPixel fill, int startChannel, int channelCount, IImGearRectangle region)
         {
-            LBB lBB = (LBB)dib;
+            Annotations.Model.AlignedDib lBB = (Annotations.Model.AlignedDib)dib;
             BulgeEffect effect = new BulgeEffect(lBB, center, amount, horizontalRadius, verticalRadius, interpolate, fill, startChannel, channelCount, region);
-            effect.RH();
+            effect.Apply();
             return lBB;
         }
     }
@@ -604,7 +604,7 @@ namespace A
 
         private ImGearPixel fillPixel;
 
-        private LBB source;
+        private Annotations.Model.AlignedDib source;
 
         private ushort[,] brushMask;
 
@@ -614,7 +614,7 @@ namespace A
 
         public BrushPainter(ImGearDIB dib, int radius, ImGearBrushType type, int softness, ImGearPixel fill)
         {
-            source = (LBB)dib;
+            source = (Annotations.Model.AlignedDib)dib;
             brushSize = radius * 2;
             brushType = type;
             // Softness is capped at three quarters of the radius, using integer division: radius
@@ -750,12 +750,12 @@ namespace A
             }
         }
 
-        private LBB Render()
+        private Annotations.Model.AlignedDib Render()
         {
             int x, y, channel, maskRow, maskCol, stroke;
             int width = source.Width;
             int height = source.Height;
-            int stride = source.X();
+            int stride = source.GetRowStride();
             int channels = source.ChannelCount;
             int bits = source.BitsPerChannel;
             bool signed = source.Signed;
@@ -764,7 +764,7 @@ namespace A
             {
                 return source;
             }
-            LBB result = new LBB(width, height, source.ColorSpace, source.ChannelDepths, true);
+            Annotations.Model.AlignedDib result = new Annotations.Model.AlignedDib(width, height, source.ColorSpace, source.ChannelDepths, true);
             ImGearDIB.N(result, source);
             sbyte[] srcS8 = null;
             byte[] srcU8 = null;
@@ -783,39 +783,39 @@ namespace A
                 case 8:
                     if (signed)
                     {
-                        srcS8 = (sbyte[])source.E;
-                        dstS8 = (sbyte[])result.E;
+                        srcS8 = (sbyte[])source.ImageData;
+                        dstS8 = (sbyte[])result.ImageData;
                     }
                     else
                     {
-                        srcU8 = (byte[])source.E;
-                        dstU8 = (byte[])result.E;
+                        srcU8 = (byte[])source.ImageData;
+                        dstU8 = (byte[])result.ImageData;
                     }
                     break;
 
                 case 16:
                     if (signed)
                     {
-                        srcS16 = (short[])source.E;
-                        dstS16 = (short[])result.E;
+                        srcS16 = (short[])source.ImageData;
+                        dstS16 = (short[])result.ImageData;
                     }
                     else
                     {
-                        srcU16 = (ushort[])source.E;
-                        dstU16 = (ushort[])result.E;
+                        srcU16 = (ushort[])source.ImageData;
+                        dstU16 = (ushort[])result.ImageData;
                     }
                     break;
 
                 case 32:
                     if (signed)
                     {
-                        srcS32 = (int[])source.E;
-                        dstS32 = (int[])result.E;
+                        srcS32 = (int[])source.ImageData;
+                        dstS32 = (int[])result.ImageData;
                     }
                     else
                     {
-                        srcU32 = (uint[])source.E;
-                        dstU32 = (uint[])result.E;
+                        srcU32 = (uint[])source.ImageData;
+                        dstU32 = (uint[])result.ImageData;
                     }
                     break;
             }
@@ -824,7 +824,7 @@ namespace A
             if (fillPixel != null)
             {
                 int index = 0;
-                Array fillRow = Array.CreateInstance(result.E.GetType().GetElementType(), width * channels);
+                Array fillRow = Array.CreateInstance(result.ImageData.GetType().GetElementType(), width * channels);
                 for (x = 0; x < width; x++)
                 {
                     switch (bits)
@@ -897,12 +897,12 @@ namespace A
                 {
                     // Assumes stride equals width*channels or more; the padding bytes past
                     // width*channels are left as created.
-                    Array.Copy(fillRow, 0, result.E, y * stride, width * channels);
+                    Array.Copy(fillRow, 0, result.ImageData, y * stride, width * channels);
                 }
             }
             else
             {
-                Array.Copy(source.E, 0, result.E, 0, height * stride);
+                Array.Copy(source.ImageData, 0, result.ImageData, 0, height * stride);
             }
             // Stroke spacing is roughly ((brushSize-softness)/2)^0.9, times 2 on a fill canvas and
             // 1.3 otherwise, using integer halving first. For brushSize 20 and softness 0 this is
@@ -1056,7 +1056,7 @@ namespace A
                         // at this pixel are rejected.
                         if (brushType == default(ImGearBrushType) && weight > depthMap[y, depthCol])
                         {
-                            Array.Copy(source.E, sourceOffset, result.E, target, channels);
+                            Array.Copy(source.ImageData, sourceOffset, result.ImageData, target, channels);
                             depthMap[y, depthCol] = (ushort)weight;
                         }
                     }
@@ -1182,16 +1182,16 @@ namespace A
         public virtual ImGearDIB ProcessPixels()
         {
             int col, row;
-            LBB sourceDib = (LBB)Source;
-            LBB result;
+            Annotations.Model.AlignedDib sourceDib = (Annotations.Model.AlignedDib)Source;
+            Annotations.Model.AlignedDib result;
             int height;
             int width = Source.Width;
             height = Source.Height;
-            result = (LBB)ImGearDIB.M(width, height, sourceDib.ColorSpace, sourceDib.ChannelDepths, true);
+            result = (Annotations.Model.AlignedDib)ImGearDIB.M(width, height, sourceDib.ColorSpace, sourceDib.ChannelDepths, true);
             ImGearDIB.N(result, sourceDib);
             int offset, rowOffset;
             int channels = sourceDib.ChannelCount;
-            int stride = sourceDib.X();
+            int stride = sourceDib.GetRowStride();
             byte[] src8;
             short[] src16;
             int[] src32;
@@ -1199,12 +1199,12 @@ namespace A
             short[] dst16;
             int[] dst32;
             int bits = sourceDib.BitsPerChannel;
-            GetBuffers(bits, sourceDib.E, result.E, out src8, out src16, out src32, out dst8, out dst16, out dst32);
+            GetBuffers(bits, sourceDib.ImageData, result.ImageData, out src8, out src16, out src32, out dst8, out dst16, out dst32);
             int[] sourceX = new int[Source.Width];
             int[] sourceY = new int[Source.Width];
             for (row = B; row <= F; row++)
             {
-                rowOffset = result.AB(row) + A * channels;
+                rowOffset = result.GetRowOffset(row) + A * channels;
                 GetSourceRow(row, sourceX, sourceY);
                 for (col = A; col <= E; col++, rowOffset += channels)
                 {
@@ -1267,12 +1267,12 @@ namespace A
         public virtual ImGearDIB ProcessBilevel()
         {
             int col, row;
-            KBB sourceDib = (KBB)Source;
-            KBB result;
+            Annotations.Model.DibBitmap sourceDib = (Annotations.Model.DibBitmap)Source;
+            Annotations.Model.DibBitmap result;
             int height;
             int width = Source.Width;
             height = Source.Height;
-            result = (KBB)ImGearDIB.M(width, height, sourceDib.ColorSpace, sourceDib.ChannelDepths, true);
+            result = (Annotations.Model.DibBitmap)ImGearDIB.M(width, height, sourceDib.ColorSpace, sourceDib.ChannelDepths, true);
             // Rows are padded to a multiple of 32 bits: width 33 gives 64 bits, so 8 bytes per
             // row.
             int stride = ((width + 31) & -32) >> 3;
@@ -1281,7 +1281,7 @@ namespace A
             int[] blankRow = GDB.M(width);
             for (row = 0; row < height; row++)
             {
-                int[] runs = sourceDib.D[row];
+                int[] runs = sourceDib.Rows[row];
                 // Rows that GDB.I reports as empty are replaced by a blank row before packing.
                 if (GDB.I(runs))
                 {
@@ -1334,7 +1334,7 @@ namespace A
                 transitions[count++] = width;
                 transitions[count++] = width;
                 transitions[0] = count;
-                result.D[row] = GDB.P(transitions);
+                result.Rows[row] = GDB.P(transitions);
             }
             return result;
         }
