@@ -24,7 +24,7 @@ namespace A
 		{
 		}// ImGearWordFormatHandler()
 
-		internal WMC( HKC.IKC documentFactory ) : base( documentFactory )
+		internal WMC( IKC documentFactory ) : base( documentFactory )
 		{
 		} // Constructor
 		#endregion Constructor
@@ -112,7 +112,7 @@ namespace A
 				throw new NotSupportedException( "SaveDocument can save supports ImGearWordDocument objects only" );
 			}
 			// save document
-			wordDocument.PB( sink, pageNumber, savingMode, saveOptions );
+			wordDocument.Save( sink, pageNumber, savingMode, saveOptions );
 		}// SaveDocument()
 
 
@@ -125,7 +125,7 @@ namespace A
 		{
 			// Both boolean flags are ignored for Word documents, and the first argument is always
 			// null.
-			return ImGearWordDocument.KB( null, fileName, pageIndex, pageCount, dataLength );
+			return ImGearWordDocument.LoadWithOptions( null, fileName, pageIndex, pageCount, dataLength );
 		}// CreateWordDocumentFromFile()
 
 		/// <summary>

@@ -55,9 +55,17 @@ namespace ImageGear.Formats.Office
         OC_INVALID_DOCUMENT_TYPE,
         OC_OUT_OF_MEMORY,
         OC_DOCUMENT_LOAD_FAILED,
+        /// <summary>
+        /// The name the Word document's loader uses for OC_DOCUMENT_LOAD_FAILED (same value).
+        /// </summary>
+        OC_DOCUMENT_LOAD_FAILURE = OC_DOCUMENT_LOAD_FAILED,
         OC_DOCUMENT_NOT_FOUND,
 
         OC_DOCUMENT_CONVERSION_FAILURE,
+        /// <summary>
+        /// The name the Word document's loader uses for OC_DOCUMENT_CONVERSION_FAILURE (same value).
+        /// </summary>
+        OC_CONVERSION_LOAD_FAILURE = OC_DOCUMENT_CONVERSION_FAILURE,
         OC_DOCUMENT_REPAGINATE_FAILURE,
         OC_LIM_NOT_FOUND,
         OC_DOCUMENT_INVALID_PROPERTIES,

@@ -4,19 +4,20 @@ using System.Linq;
 using System.Text;
 using System.Runtime.InteropServices;
 using System.Windows;
+using A;
 using ImageGear.Core;
 using ImageGear.Formats.PDF;
 using ImageGear.Formats.Utils;
 
 namespace ImageGear.Formats.Office
 {
-    public class ImGearWordDocument : ImGearDocument, IImGearOfficeConvertable
+    public class ImGearWordDocument : ImGearDocument, IKC
     {
         #region Private properties
         private IntPtr mdocumentHandle;
         private string mfilePath;
         private long mfileSize;
-        private PDFWorker officeWorker;
+        private WNC officeWorker;
         private ImGearPDFDocument miPDFDocument;
         private int mPdfPageCount;
         private int mPageCount;
@@ -43,7 +44,7 @@ namespace ImageGear.Formats.Office
         /// <param name="pdfPageCount"></param>
         /// <param name="fileSize"></param>
         /// <param name="filePath"></param>
-        internal ImGearWordDocument(PDFWorker worker, ImGearPDFDocument doc, IntPtr officeHandle, int pdfPageCount, long fileSize, string filePath)
+        internal ImGearWordDocument(WNC worker, ImGearPDFDocument doc, IntPtr officeHandle, int pdfPageCount, long fileSize, string filePath)
             : base()
         {
             this.miPDFDocument = doc;
@@ -54,7 +55,7 @@ namespace ImageGear.Formats.Office
 
             // Register this object with the worker...
             this.officeWorker = worker;
-            officeWorker.RegisterOfficeDocument(this);
+            officeWorker.H(this);
 
             // Set additional members
             if (doc != null)
@@ -162,7 +163,7 @@ namespace ImageGear.Formats.Office
                 case ImGearWordFormats.MSRichText:
                     // Rich text is used only when its filter is registered. Otherwise the output
                     // silently stays Word 2007 XML.
-                    if (ImGearFileFormats.Filters.Contains((ImGearFormats)ImGearOfficeFormats.MSRichText))
+                    if (ImGearFileFormats.Filters.Contains(ImGearFormats.RTF))
                         options = WorkerDocumentType.MSRichText;
                     break;
             }
@@ -171,7 +172,7 @@ namespace ImageGear.Formats.Office
 
             try
             {
-                int errorCode = OFFICECORE_DLL_Support.OC_OpenInputDocumentFromFile(inputFilePath, ref officeHandle, ImGearLoadOptions.DefaultFlags);
+                int errorCode = LNC.L(inputFilePath, ref officeHandle, ImGearLoadOptions.DefaultFlags);
                 // A licensing-key failure is reported as a registration error, and every other
                 // non-zero code as an internal error. A zero code with a null handle is also
                 // treated as a load failure.
@@ -183,7 +184,7 @@ namespace ImageGear.Formats.Office
                 else if (officeHandle == IntPtr.Zero)
                     ImGearException.ThrowError(ImGearErrorCodes.INTERNAL_ERROR, string.Format(CoreStringLoader.Load("OC_COULDNT_OPEN_FILE_ERROR_CODE"), (int)ImGearOfficeCoreErrorCodes.OC_DOCUMENT_LOAD_FAILURE));
 
-                errorCode = OFFICECORE_DLL_Support.OC_OutputDocumentAsFormat(officeHandle, outputFilePath, options);
+                errorCode = LNC.AB(officeHandle, outputFilePath, options);
                 if (errorCode == (int)ImGearOfficeCoreErrorCodes.OC_INVALID_KEY)
                     ImGearException.ThrowError(ImGearErrorCodes.PDF_MUST_BE_REGISTERED, string.Format(CoreStringLoader.Load("OC_FOLLOW_USER_MANUAL_INSTRUCTIONS")));
                 else if (errorCode != 0)
@@ -202,7 +203,7 @@ namespace ImageGear.Formats.Office
                 // The native handle is closed on every path, including after a successful
                 // conversion, because this method never hands it to a document object.
                 if (officeHandle != IntPtr.Zero)
-                    OFFICECORE_DLL_Support.OC_CloseDocument(officeHandle);
+                    LNC.Q(officeHandle);
             }
         }
 
@@ -256,15 +257,15 @@ namespace ImageGear.Formats.Office
             CheckDisposed();
 
             // Set up for repagination.
-            int errorCode = OFFICECORE_DLL_Support.OC_SetOuput_Width(mdocumentHandle, pageWidth);
+            int errorCode = LNC.C(mdocumentHandle, pageWidth);
             if (errorCode != 0)
                 ImGearException.ThrowError(ImGearErrorCodes.INVALID_PARAMETER, CoreStringLoader.Load("OC_INTERNAL_ERROR"));
 
-            errorCode = OFFICECORE_DLL_Support.OC_SetOuput_Height(mdocumentHandle, pageHeight);
+            errorCode = LNC.D(mdocumentHandle, pageHeight);
             if (errorCode != 0)
                 ImGearException.ThrowError(ImGearErrorCodes.INVALID_PARAMETER, CoreStringLoader.Load("OC_INTERNAL_ERROR"));
 
-            errorCode = OFFICECORE_DLL_Support.OC_SetRenderOptions(mdocumentHandle, (int)renderOptions);
+            errorCode = LNC.G(mdocumentHandle, (int)renderOptions);
             if (errorCode != 0)
                 ImGearException.ThrowError(ImGearErrorCodes.INVALID_PARAMETER, CoreStringLoader.Load("OC_OC_SET_RENDER_ERROR"));
 
@@ -276,7 +277,7 @@ namespace ImageGear.Formats.Office
             try
             {
                 //Repaginate and update the pdf document....
-                ImGearOfficeCoreErrorCodes resultingError = (ImGearOfficeCoreErrorCodes)OFFICECORE_DLL_Support.OC_ProcessDocument(mdocumentHandle, 0);
+                ImGearOfficeCoreErrorCodes resultingError = (ImGearOfficeCoreErrorCodes)LNC.P(mdocumentHandle, 0);
                 switch (resultingError)
                 {
                     case ImGearOfficeCoreErrorCodes.OC_NO_ERROR:
@@ -285,7 +286,7 @@ namespace ImageGear.Formats.Office
                         {
                             // For a repaginate failure, the engine's own message text is what the
                             // exception carries, and it is reported as a parameter problem.
-                            IntPtr messageText = OFFICECORE_DLL_Support.OC_GetErrorMessage(mdocumentHandle);
+                            IntPtr messageText = LNC.W(mdocumentHandle);
                             string errorMsg = Marshal.PtrToStringUni(messageText);
 
                             ImGearException.ThrowError(ImGearErrorCodes.INVALID_PARAMETER, errorMsg);
@@ -297,7 +298,7 @@ namespace ImageGear.Formats.Office
                 }
 
                 IntPtr buffer = IntPtr.Zero;
-                resultingError = (ImGearOfficeCoreErrorCodes)OFFICECORE_DLL_Support.OC_GetGeneratedPdfFileName(mdocumentHandle, ref buffer);
+                resultingError = (ImGearOfficeCoreErrorCodes)LNC.O(mdocumentHandle, ref buffer);
                 if (resultingError != ImGearOfficeCoreErrorCodes.OC_NO_ERROR)
                 {
                     ImGearException.ThrowError(ImGearErrorCodes.INTERNAL_ERROR, string.Format(CoreStringLoader.Load("OC_UNKNOWN_REPAGINATE_ERROR"), resultingError));
@@ -308,7 +309,7 @@ namespace ImageGear.Formats.Office
 
                 using (FileStream pdfBufferFile = new FileStream(resultingPdfBufferFile, FileMode.Open, FileAccess.Read))
                 {
-                    officeWorker.ExecuteInComGuiThread(delegate()
+                    officeWorker.J(delegate()
                     {
                         miPDFDocument = ImGearFileFormats.LoadAutodetect(pdfBufferFile, 0, -1, new ImGearLoadOptions { Format = ImGearFormats.PDF }) as ImGearPDFDocument;
                         // Each page is indexed once inside the GUI thread, so every page object
@@ -398,7 +399,7 @@ namespace ImageGear.Formats.Office
                                                    : ImGearPDFContextFlags.AccurateTextExtraction;
 
             // Check to see if output stream is "seekable" (supports BeginWrite/EndWrite)...
-            UnbufferedStream bufferedOutput = UnbufferedStream.UnattachedStream(outputStream);
+            VDB bufferedOutput = VDB.VB(outputStream);
 
             // Loop over the specified pages: extract text from the PDF page and match up the text to the Word document content...
             while (startPage < endPage)
@@ -406,7 +407,7 @@ namespace ImageGear.Formats.Office
                 // Each page gets a fresh buffer, so text from one page never bleeds into the split
                 // points of the next.
                 MemoryStream pageTextStream = new MemoryStream();
-                officeWorker.ExecuteInComGuiThread(delegate()
+                officeWorker.J(delegate()
                 {
                     // Extract text from PDF page for this Word page...
                     this.miPDFDocument.ExtractText(startPage, 1, textExtractFlags, pageTextStream);
@@ -421,7 +422,7 @@ namespace ImageGear.Formats.Office
 
                 // Calculate text split points (pass header/page/footer)...                
                 IntPtr pageHeaderStr = IntPtr.Zero;
-                OFFICECORE_DLL_Support.OC_GetPageHeaderText(mdocumentHandle, startPage, ref pageHeaderStr);
+                LNC.U(mdocumentHandle, startPage, ref pageHeaderStr);
                 // Object-replacement markers followed by a newline are removed before splitting on
                 // CR, so that each remaining line can be found in the extracted page text. Empty
                 // lines are dropped, so a blank header yields an empty list and splitIndex1 stays
@@ -429,7 +430,7 @@ namespace ImageGear.Formats.Office
                 string[] pageHeaderTextMatchList = Marshal.PtrToStringUni(pageHeaderStr).Replace("\xFFFC\n", string.Empty).Split(new string[] { "\r" }, StringSplitOptions.RemoveEmptyEntries);
 
                 IntPtr pageFooterStr = IntPtr.Zero;
-                OFFICECORE_DLL_Support.OC_GetPageFooterText(mdocumentHandle, startPage, ref pageFooterStr);
+                LNC.V(mdocumentHandle, startPage, ref pageFooterStr);
                 string[] pageFooterTextMatchList = Marshal.PtrToStringUni(pageFooterStr).Replace("\xFFFC\n", string.Empty).Split(new string[] { "\r" }, StringSplitOptions.RemoveEmptyEntries);
 
                 // Find header body and footer sections...
@@ -572,7 +573,7 @@ namespace ImageGear.Formats.Office
 
                 // Write text to stream...
                 byte[] bytesToWrite = options.Encoding.GetBytes(strToWrite);
-                bufferedOutput.Write(bytesToWrite);
+                bufferedOutput.IB(bytesToWrite, 0, bytesToWrite.Length);
 
                 startPage++;
             }   // end of while() - page loop
@@ -580,7 +581,7 @@ namespace ImageGear.Formats.Office
 
         #region IImGearOfficeConvertable Members
 
-        ImGearDocument IImGearOfficeConvertable.LoadFromFile(byte[] filePathAsBytes, long offset, int pageNumber, int pageCount, long fileSize)
+        ImGearDocument IKC.IB(byte[] filePathAsBytes, long offset, int pageNumber, int pageCount, long fileSize)
         {
             // Local variable...
             ImGearWordDocument worker = new ImGearWordDocument();
@@ -605,7 +606,7 @@ namespace ImageGear.Formats.Office
             try
             {
                 // fileSize is passed where ConvertFile passes load flags.
-                int errorCode = OFFICECORE_DLL_Support.OC_OpenInputDocumentFromFile(fileName, ref wordHandle, fileSize);
+                int errorCode = LNC.L(fileName, ref wordHandle, fileSize);
                 if (errorCode != 0)
                 {
                     if (errorCode == (int)ImGearOfficeCoreErrorCodes.OC_INVALID_KEY)
@@ -639,7 +640,7 @@ namespace ImageGear.Formats.Office
                     if (handle != null)
                         handle.Dispose(true);
                     else
-                        OFFICECORE_DLL_Support.OC_CloseDocument(wordHandle);
+                        LNC.Q(wordHandle);
 
                     handle = null;
                 }
@@ -662,14 +663,14 @@ namespace ImageGear.Formats.Office
                     return (null);
 
                 // Get the filename of the document...
-                errorCode = OFFICECORE_DLL_Support.OC_GetFilename(wordHandle, ref outputFilePath);
+                errorCode = LNC.N(wordHandle, ref outputFilePath);
                 if (errorCode != 0)
                 {
                     ImGearException.ThrowError(ImGearErrorCodes.INTERNAL_ERROR, string.Format(CoreStringLoader.Load("OC_COULDNT_OPEN_FILE_ERROR_CODE"), errorCode));
                 }
                 fileName = Marshal.PtrToStringUni(outputFilePath);
 
-                PDFWorker officeWorker = PDFWorker.CreateWorker();
+                WNC officeWorker = WNC.G();
 
                 // A pdfPageCount of 0 means only the page size is wanted. The returned document
                 // has no PDF, no native handle and no pages.
@@ -677,7 +678,7 @@ namespace ImageGear.Formats.Office
                 {
                     double pageWidth = 0;
                     double pageHeight = 0;
-                    errorCode = OFFICECORE_DLL_Support.OC_GetOutputPageSize(wordHandle, pageCount, ref pageWidth, ref pageHeight);
+                    errorCode = LNC.S(wordHandle, pageCount, ref pageWidth, ref pageHeight);
                     if (errorCode != 0)
                     {
                         ImGearException.ThrowError(ImGearErrorCodes.INTERNAL_ERROR, string.Format(CoreStringLoader.Load("OC_COULDNT_OPEN_FILE_ERROR_CODE"), errorCode));
@@ -695,28 +696,28 @@ namespace ImageGear.Formats.Office
                 if (pageCount < 0)
                     pageCount = 0;
 
-                int nextPage = OFFICECORE_DLL_Support.OC_SetNextPageToProcess(wordHandle, pageCount);
-                OFFICECORE_DLL_Support.OC_SetPDFPageCountToUse(wordHandle, pdfPageCount);
+                int nextPage = LNC.H(wordHandle, pageCount);
+                LNC.I(wordHandle, pdfPageCount);
                 // When reloading from an existing document, its current page size and render
                 // options are reapplied before processing. Return codes from these setters are
                 // ignored.
                 if (worker != null)
                 {
                     //process current document settings passed in
-                    int value = OFFICECORE_DLL_Support.OC_SetOuput_Width(wordHandle, worker.mPageWidth);
-                    value = OFFICECORE_DLL_Support.OC_SetOuput_Height(wordHandle, worker.mPageHeight);
-                    value = OFFICECORE_DLL_Support.OC_SetRenderOptions(wordHandle, (int)worker.mRenderOptions);
+                    int value = LNC.C(wordHandle, worker.mPageWidth);
+                    value = LNC.D(wordHandle, worker.mPageHeight);
+                    value = LNC.G(wordHandle, (int)worker.mRenderOptions);
                 }
 
                 //Repaginate and update the pdf document....
-                errorCode = OFFICECORE_DLL_Support.OC_ProcessDocument(wordHandle, 0);
+                errorCode = LNC.P(wordHandle, 0);
                 if (errorCode != 0)
                 {
                     ImGearException.ThrowError(ImGearErrorCodes.INTERNAL_ERROR, string.Format(CoreStringLoader.Load("OC_COULDNT_OPEN_FILE_ERROR_CODE"), errorCode));
                 }
 
                 IntPtr bufferFile = IntPtr.Zero;
-                errorCode = OFFICECORE_DLL_Support.OC_GetGeneratedPdfFileName(wordHandle, ref bufferFile);
+                errorCode = LNC.O(wordHandle, ref bufferFile);
                 if (errorCode != 0)
                 {
                     ImGearException.ThrowError(ImGearErrorCodes.INTERNAL_ERROR, string.Format(CoreStringLoader.Load("OC_COULDNT_OPEN_FILE_ERROR_CODE"), errorCode));
@@ -726,7 +727,7 @@ namespace ImageGear.Formats.Office
                 using (FileStream pdfBufferFile = new FileStream(resultingPdfBufferFile, FileMode.Open, FileAccess.Read))
                 {
                     ImGearWordDocument newDoc = null;
-                    officeWorker.ExecuteInComGuiThread(delegate()
+                    officeWorker.J(delegate()
                     {
                         tempPdfDoc = ImGearFileFormats.LoadAutodetect(pdfBufferFile, 0, -1, new ImGearLoadOptions { Format = ImGearFormats.PDF }) as ImGearPDFDocument;
                         for (int pageIndex = 0; pageIndex < tempPdfDoc.Pages.Count; pageIndex++)
@@ -765,7 +766,7 @@ namespace ImageGear.Formats.Office
             return (null);
         }
 
-        internal void Save(UnbufferedStream stream, int format, ImGearSavingModes mode, ImGearSaveOptions options)
+        internal void Save(VDB stream, int format, ImGearSavingModes mode, ImGearSaveOptions options)
         {
             // Only format 0 and overwrite mode are accepted. The actual Word format comes from
             // ImGearWordSaveOptions, and defaults to Word 2007 XML.
@@ -789,7 +790,7 @@ namespace ImageGear.Formats.Office
                         break;
 
                     case ImGearWordFormats.MSRichText:
-                        if (ImGearFileFormats.Filters.Contains((ImGearFormats)ImGearOfficeFormats.MSRichText))
+                        if (ImGearFileFormats.Filters.Contains(ImGearFormats.RTF))
                             saveOptions = WorkerDocumentType.MSRichText;
                         break;
                 }
@@ -801,7 +802,7 @@ namespace ImageGear.Formats.Office
             try
             {
                 // Save out the document to a temp file path
-                int errorCode = OFFICECORE_DLL_Support.OC_OutputDocumentAsFormat(this.mdocumentHandle, outTempFilePath, saveOptions);
+                int errorCode = LNC.AB(this.mdocumentHandle, outTempFilePath, saveOptions);
                 if (errorCode == (int)ImGearOfficeCoreErrorCodes.OC_INVALID_KEY)
                     ImGearException.ThrowError(ImGearErrorCodes.PDF_MUST_BE_REGISTERED, string.Format(CoreStringLoader.Load("OC_FOLLOW_USER_MANUAL_INSTRUCTIONS")));
                 else if (errorCode != 0)
@@ -816,7 +817,7 @@ namespace ImageGear.Formats.Office
                     // The file is copied in 1 KB chunks until Read returns 0, so the whole
                     // converted file reaches the stream.
                     while ((bytesRead = tempSource.Read(tempStream, 0, tempStream.Length)) > 0)
-                        stream.Write(tempStream, 0, bytesRead);
+                        stream.IB(tempStream, 0, bytesRead);
                 }
             }
             catch (System.Exception ex)
@@ -836,7 +837,7 @@ namespace ImageGear.Formats.Office
 
         internal void InitializeHelper()
         {
-            officeWorker.RegisterOfficeDocument(this);
+            officeWorker.H(this);
             if (miPDFDocument != null)
             {
                 this.mPageCount = miPDFDocument.Pages.Count;
@@ -852,13 +853,13 @@ namespace ImageGear.Formats.Office
 
             try
             {
-                int errorCode = OFFICECORE_DLL_Support.OC_OpenInputDocumentFromBuffer(byteFilePathBuffer, (int)offset, ref officeHandle, fileSize);
+                int errorCode = LNC.M(byteFilePathBuffer, (int)offset, ref officeHandle, fileSize);
                 // Path, handle and size are stored only after both the open and the filename query
                 // succeed. A handle opened before a failed filename query is closed in finally.
                 if (errorCode == 0 && officeHandle != IntPtr.Zero)
                 {
                     IntPtr fileNamePtr = IntPtr.Zero;
-                    errorCode = OFFICECORE_DLL_Support.OC_GetFilename(officeHandle, ref fileNamePtr);
+                    errorCode = LNC.N(officeHandle, ref fileNamePtr);
                     if (errorCode == 0)
                     {
                         this.mfilePath = Marshal.PtrToStringUni(fileNamePtr);
@@ -886,7 +887,7 @@ namespace ImageGear.Formats.Office
             {
                 if (exceptionThrown)
                 {
-                    OFFICECORE_DLL_Support.OC_CloseDocument(officeHandle);
+                    LNC.Q(officeHandle);
                     this.mfilePath = string.Empty;
                     this.mdocumentHandle = IntPtr.Zero;
                 }
@@ -902,7 +903,7 @@ namespace ImageGear.Formats.Office
 
             try
             {
-                errorCode = OFFICECORE_DLL_Support.OC_GetFilename(mdocumentHandle, ref fileNamePtr);
+                errorCode = LNC.N(mdocumentHandle, ref fileNamePtr);
                 if (errorCode != 0)
                     ImGearException.ThrowError(ImGearErrorCodes.INTERNAL_ERROR, string.Format(CoreStringLoader.Load("OC_COULDNT_OPEN_FILE_ERROR_CODE"), errorCode));
                 else if (fileNamePtr == IntPtr.Zero)
@@ -915,7 +916,7 @@ namespace ImageGear.Formats.Office
                 {
                     double pageWidth = 0;
                     double pageHeight = 0;
-                    errorCode = OFFICECORE_DLL_Support.OC_GetOutputPageSize(mdocumentHandle, mPdfPageCount, ref pageWidth, ref pageHeight);
+                    errorCode = LNC.S(mdocumentHandle, mPdfPageCount, ref pageWidth, ref pageHeight);
                     if (errorCode != 0)
                     {
                         ImGearException.ThrowError(ImGearErrorCodes.INTERNAL_ERROR, string.Format(CoreStringLoader.Load("OC_COULDNT_OPEN_FILE_ERROR_CODE"), errorCode));
@@ -931,23 +932,23 @@ namespace ImageGear.Formats.Office
                 if (mPdfPageCount < 0)
                     mPdfPageCount = 0;
 
-                OFFICECORE_DLL_Support.OC_SetNextPageToProcess(mdocumentHandle, mPdfPageCount);
-                OFFICECORE_DLL_Support.OC_SetPDFPageCountToUse(mdocumentHandle, mPageCount);
+                LNC.H(mdocumentHandle, mPdfPageCount);
+                LNC.I(mdocumentHandle, mPageCount);
                 if (worker != null)
                 {
                     //process current document settings passed in
-                    OFFICECORE_DLL_Support.OC_SetOuput_Width(mdocumentHandle, worker.mPageWidth);
-                    OFFICECORE_DLL_Support.OC_SetOuput_Height(mdocumentHandle, worker.mPageHeight);
-                    OFFICECORE_DLL_Support.OC_SetRenderOptions(mdocumentHandle, (int)worker.mRenderOptions);
+                    LNC.C(mdocumentHandle, worker.mPageWidth);
+                    LNC.D(mdocumentHandle, worker.mPageHeight);
+                    LNC.G(mdocumentHandle, (int)worker.mRenderOptions);
                 }
 
                 //Repaginate and update the pdf document....
-                errorCode = OFFICECORE_DLL_Support.OC_ProcessDocument(mdocumentHandle, 0);
+                errorCode = LNC.P(mdocumentHandle, 0);
                 if (errorCode != 0)
                     ImGearException.ThrowError(ImGearErrorCodes.INTERNAL_ERROR, string.Format(CoreStringLoader.Load("OC_COULDNT_OPEN_FILE_ERROR_CODE"), errorCode));
 
                 IntPtr bufferFile = IntPtr.Zero;
-                errorCode = OFFICECORE_DLL_Support.OC_GetGeneratedPdfFileName(mdocumentHandle, ref bufferFile);
+                errorCode = LNC.O(mdocumentHandle, ref bufferFile);
                 if (errorCode != 0)
                     ImGearException.ThrowError(ImGearErrorCodes.INTERNAL_ERROR, string.Format(CoreStringLoader.Load("OC_COULDNT_OPEN_FILE_ERROR_CODE"), errorCode));
 
@@ -988,7 +989,7 @@ namespace ImageGear.Formats.Office
                 // miPDFDocument is replaced only when the load produced a PDF document.
                 using (FileStream pdfBufferFile = new FileStream(filePath, FileMode.Open, FileAccess.Read))
                 {
-                    officeWorker.ExecuteInComGuiThread(delegate()
+                    officeWorker.J(delegate()
                     {
                         pdfDocument = ImGearFileFormats.LoadAutodetect(pdfBufferFile, 0, -1, new ImGearLoadOptions { Format = ImGearFormats.PDF }) as ImGearPDFDocument;
                         for (int pageIndex = 0; pageIndex < pdfDocument.Pages.Count; pageIndex++)
@@ -1012,7 +1013,7 @@ namespace ImageGear.Formats.Office
         {
             // A new worker is created before the PDF is generated, because LoadPDFFile and
             // InitializeHelper both depend on officeWorker.
-            officeWorker = PDFWorker.CreateWorker();
+            officeWorker = WNC.G();
             string filePath = GeneratePdfFile(worker);
             ImGearOfficeCoreErrorCodes errorCode = LoadPDFFile(filePath);
             InitializeHelper();
@@ -1028,7 +1029,7 @@ namespace ImageGear.Formats.Office
             }
         }
 
-        internal override bool SaveToStream(UnbufferedStream stream, int pageNumber, int savingMode, int savingFormat)
+        internal override bool SaveToStream(VDB stream, int pageNumber, int savingMode, int savingFormat)
         {
             bool result = false;
             // Format 49 is handed straight to the PDF document's own saver. Every other format
@@ -1036,14 +1037,14 @@ namespace ImageGear.Formats.Office
             // thrown.
             if (savingFormat == 49)
             {
-                officeWorker.ExecuteInComGuiThread(delegate() { result = miPDFDocument.SaveToStream(stream, pageNumber, savingMode, savingFormat); });
+                officeWorker.J(delegate() { result = miPDFDocument.SaveToStream(stream, pageNumber, savingMode, savingFormat); });
                 return result;
             }
             else
             {
                 try
                 {
-                    officeWorker.ExecuteInComGuiThread(delegate() { ImGearFileFormats.SaveDocument(miPDFDocument, stream.BaseStream, pageNumber, (ImGearSavingModes)savingMode, (ImGearSavingFormats)savingFormat, null); });
+                    officeWorker.J(delegate() { ImGearFileFormats.SaveDocument(miPDFDocument, stream.FB, pageNumber, (ImGearSavingModes)savingMode, (ImGearSavingFormats)savingFormat, null); });
                     return true;
                 }
                 catch (System.Exception)
@@ -1076,13 +1077,13 @@ namespace ImageGear.Formats.Office
                         // worker registration is removed last. Both happen only for explicit
                         // disposal, not from the finalizer path.
                         if (mdocumentHandle != IntPtr.Zero)
-                            OFFICECORE_DLL_Support.OC_CloseDocument(mdocumentHandle);
+                            LNC.Q(mdocumentHandle);
 
                         // Need to cleanup ...
                         CleanupInnerCache();
 
                         if (officeWorker != null)
-                            officeWorker.DeregisterResource(this);
+                            officeWorker.I(this);
                     }
                 }
             }
@@ -1133,11 +1134,11 @@ namespace ImageGear.Formats.Office
                     if (page == null)
                         continue;
 
-                    officeWorker.DeregisterResource(page);
+                    officeWorker.I(page);
                     GC.SuppressFinalize(page);
                 }
 
-                officeWorker.ExecuteInComGuiThread(CleanupDocument);
+                officeWorker.J(CleanupDocument);
             }
 
             // cleanup the ImGearWordPages
