@@ -2,6 +2,7 @@ using System;
 using System.Text;
 using System.Runtime.InteropServices;
 using System.IO;
+using A;
 using ImageGear.Core;
 using ImageGear.Processing;
 using ImageGear.Formats.PDF;
@@ -28,7 +29,7 @@ namespace ImageGear.Formats.Office
         private readonly int HorizPageBreak;
         private readonly int VertPageBreak;
 
-        private readonly ExcelSheetManager m_pManager;
+        private readonly WNC m_pManager;
         private ImGearPDFDocument m_SheetPdf;
         private ImGearExcelBookDocument m_Book;
         /// <summary>
@@ -41,7 +42,7 @@ namespace ImageGear.Formats.Office
 
         #region Constructors
 
-        internal ImGearExcelBookPage(ExcelSheetManager pManager, ImGearExcelBookDocument doc,
+        internal ImGearExcelBookPage(WNC pManager, ImGearExcelBookDocument doc,
             ImGearPDFDocument SheetPdf,
             int index,
             int leftMargin, int topMargin, int rightMargin, int bottomMargin,
@@ -118,9 +119,9 @@ namespace ImageGear.Formats.Office
 
                 try
                 {
-                    // Saving the sheet PDF is wrapped in GetSheetAsPdf, as are the other sheet PDF
+                    // Saving the sheet PDF is wrapped in the worker queue (J), as are the other sheet PDF
                     // accesses in this class.
-                    m_pManager.GetSheetAsPdf(delegate()
+                    m_pManager.J(delegate()
                     {
                         using (FileStream stream = new FileStream(tempFilePath, FileMode.OpenOrCreate, FileAccess.Write))
                         {
@@ -188,7 +189,7 @@ namespace ImageGear.Formats.Office
             Dispose_Check();
 
             ImGearPDFDocument clonedPdfDoc = null;
-            m_pManager.GetSheetAsPdf(
+            m_pManager.J(
             delegate()
             {
                 clonedPdfDoc = this.m_SheetPdf.Clone() as ImGearPDFDocument;
@@ -387,7 +388,7 @@ namespace ImageGear.Formats.Office
                                         doc.PageArea.Top = (int)(Math.Round(wrk.Top + topMargin));
                                         doc.PageArea.Bottom = (int)(Math.Round(wrk.Bottom - bottomMargin));
                                     }
-                                    this.m_pManager.GetSheetAsPdf(() => sheetPage.ISFISave(doc));
+                                    this.m_pManager.J(() => sheetPage.ISFISave(doc));
                                 }
                             }
                             // Steps back by page extent minus both margins so consecutive pages
@@ -424,7 +425,7 @@ namespace ImageGear.Formats.Office
                                         doc.PageArea.Top = (int)(Math.Round(wrk.Top + bottomMargin));
                                         doc.PageArea.Bottom = (int)(Math.Round(wrk.Bottom - topMargin));
                                     }
-                                    this.m_pManager.GetSheetAsPdf(() => sheetPage.ISFISave(doc));
+                                    this.m_pManager.J(() => sheetPage.ISFISave(doc));
                                 }
 
                             }
@@ -460,7 +461,7 @@ namespace ImageGear.Formats.Office
                                         doc.PageArea.Left = (int)(Math.Round(wrk.Left + topMargin));
                                         doc.PageArea.Right = (int)(Math.Round(wrk.Right - bottomMargin));
                                     }
-                                    this.m_pManager.GetSheetAsPdf(() => sheetPage.ISFISave(doc));
+                                    this.m_pManager.J(() => sheetPage.ISFISave(doc));
                                 }
                             }
 
@@ -495,7 +496,7 @@ namespace ImageGear.Formats.Office
                                         doc.PageArea.Left = (int)(Math.Round(wrk.Left + bottomMargin));
                                         doc.PageArea.Right = (int)Math.Round(wrk.Right - topMargin);
                                     }
-                                    this.m_pManager.GetSheetAsPdf(() => sheetPage.ISFISave(doc));
+                                    this.m_pManager.J(() => sheetPage.ISFISave(doc));
                                 }
                             }
                             wrk.Offset(workingWidth - topMargin - bottomMargin, 0);
@@ -557,13 +558,13 @@ namespace ImageGear.Formats.Office
         }
 
         /// <summary>
-        /// Disposal of the sheet PDF is routed through GetSheetAsPdf like the other sheet PDF
+        /// Disposal of the sheet PDF is routed through the worker queue (J) like the other sheet PDF
         /// accesses.
         /// </summary>
         internal void CloseSheetPdf()
         {
             if (m_SheetPdf != null)
-                m_pManager.GetSheetAsPdf(DisposeSheetPdf);
+                m_pManager.J(DisposeSheetPdf);
         }
 
         /// <summary>
@@ -611,7 +612,7 @@ namespace ImageGear.Formats.Office
                         {
                             ImGearLoadOptions options = new ImGearLoadOptions();
                             options.Format = ImGearFormats.PDF;
-                            m_pManager.GetSheetAsPdf(delegate()
+                            m_pManager.J(delegate()
                             {
                                 SheetPdf = ImGearFileFormats.LoadFromStream(stream, 0, -1, options) as ImGearPDFDocument;
                                 if(SheetPdf != null)
@@ -689,7 +690,7 @@ namespace ImageGear.Formats.Office
         internal void ReleaseSheet()
         {
             this.CloseSheetPdf();
-            m_pManager.RemovePageVisible(this);
+            m_pManager.I(this);
             System.GC.SuppressFinalize(this);
         }
 
@@ -706,7 +707,7 @@ namespace ImageGear.Formats.Office
 
             try
             {
-                m_pManager.GetSheetAsPdf(() => ImGearFileFormats.SaveToStream(this.m_SheetPdf, sfiPage.MarshalObject, pagePos, (ImGearSavingModes)saveMode, (ImGearSavingFormats)saveFormat, null));
+                m_pManager.J(() => ImGearFileFormats.SaveToStream(this.m_SheetPdf, sfiPage.MarshalObject, pagePos, (ImGearSavingModes)saveMode, (ImGearSavingFormats)saveFormat, null));
                 return true;
             }
             catch (Exception)
@@ -834,7 +835,7 @@ namespace ImageGear.Formats.Office
 
                     ImGearRasterPage pxlInRange = null;
 
-                    this.m_pManager.GetSheetAsPdf(() => pxlInRange = pdfPage.Rasterize(bitDepth, rasterWidth, rasterHeight));
+                    this.m_pManager.J(() => pxlInRange = pdfPage.Rasterize(bitDepth, rasterWidth, rasterHeight));
                     ImGearProcessing.Crop(pxlInRange, 0, topMargin, pxlInRange.DIB.Width, (pxlInRange.DIB.Height - topMargin - bottomMargin));
                     ImGearRasterProcessing.Merge(rasterPage, pxlInRange, 0, nextTop, ImGearMergeModes.Copy);
                     // The next page is pasted directly below the cropped height just merged.

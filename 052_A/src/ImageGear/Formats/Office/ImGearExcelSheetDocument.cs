@@ -117,7 +117,7 @@ namespace ImageGear.Formats.Office
             m_EngineManager = engineManager;
             // Registered before the pages so the document is tracked even if building a page
             // throws.
-            m_EngineManager.AddObject(this);
+            m_EngineManager.H(this);
 
             if (m_PDFDocument != null)
             {
@@ -128,7 +128,7 @@ namespace ImageGear.Formats.Office
                     // Convert a page and add to sheet document
                     ImGearExcelSheetPage sheetPage = new ImGearExcelSheetPage(m_EngineManager, this, m_PDFDocument.Pages[pageIndex] as ImGearPDFPage, pageIndex);
                     int index = m_Pages.Add(sheetPage);
-                    m_EngineManager.AddObject(sheetPage);
+                    m_EngineManager.H(sheetPage);
                 }
 
                 // A zero width or height means no size was given; the first page's bitmap size is
@@ -261,7 +261,7 @@ namespace ImageGear.Formats.Office
             // The size is copied before the lock so the clone keeps this sheet's size rather than
             // re-deriving it from its first page.
             Size pageSize = new Size(PageWidth, PageHeight);
-            m_EngineManager.RunWithReadLockAction(
+            m_EngineManager.J(
                 delegate
                 {
                     // The PDF document is cloned under the read lock so no writer changes it
@@ -303,7 +303,7 @@ namespace ImageGear.Formats.Office
             // Any exception from saving is swallowed and reported only as a false return.
             try
 			{
-                m_EngineManager.RunWithReadLockAction(
+                m_EngineManager.J(
                     delegate
 					{
                         // The whole underlying PDF document is saved; pageIndex is passed through
@@ -378,7 +378,7 @@ namespace ImageGear.Formats.Office
 					for (int pO = 0; pO < Pages.Count; pO++)
 					{
 						Pages[pO].XB();
-						(Pages[pO] as ImGearExcelSheetPage).EngineManager.RemoveObject(Pages[pO]);
+						(Pages[pO] as ImGearExcelSheetPage).EngineManager.I(Pages[pO]);
 						GC.SuppressFinalize(Pages[pO]);
 					}
                     if (m_PDFDocument != null)
@@ -387,7 +387,7 @@ namespace ImageGear.Formats.Office
                         {
                             // The PDF document is disposed under the read lock so it is not freed
                             // while another call is using it.
-                            m_EngineManager.RunWithReadLockAction(DisposeActionDelegate);
+                            m_EngineManager.J(DisposeActionDelegate);
                         }
                         // Cleared so no later call reaches a disposed PDF document.
                         m_PDFDocument = null;

@@ -41,7 +41,7 @@ namespace ImageGear.Formats.Office
             m_PageIndex = pageIndex;
 
             m_EngineManager = engineManager;
-            m_EngineManager.AddObject(this);
+            m_EngineManager.H(this);
         }
         #endregion
 
@@ -75,7 +75,7 @@ namespace ImageGear.Formats.Office
                 ImGearPDFPage pdfPage = null;
                 try
                 {
-                    m_EngineManager.RunWithReadLockAction(
+                    m_EngineManager.J(
                       delegate
                       {
                           // OpenOrCreate is used because the temp file already exists; only
@@ -179,7 +179,7 @@ namespace ImageGear.Formats.Office
             if (m_PdfPage != null)
             {
                 ImGearPDFPage pdfClone = null;
-                m_EngineManager.RunWithReadLockAction(
+                m_EngineManager.J(
                     delegate
                     {
                         pdfClone = m_PdfPage.Clone() as ImGearPDFPage;
@@ -223,7 +223,7 @@ namespace ImageGear.Formats.Office
             // Returns null instead of throwing when there is no PDF page.
             if (m_PdfPage != null)
 			{
-				m_EngineManager.RunWithReadLockAction(
+				m_EngineManager.J(
 					delegate
 					{
                         rasterizedPage = m_PdfPage.Rasterize();
@@ -256,7 +256,7 @@ namespace ImageGear.Formats.Office
 			}
             if (m_PdfPage != null)
 			{
-				m_EngineManager.RunWithReadLockAction(
+				m_EngineManager.J(
 					delegate
 					{
                         rasterizedPage = m_PdfPage.Rasterize(bitDepth, resolutionX, resolutionY);
@@ -303,7 +303,7 @@ namespace ImageGear.Formats.Office
 			}
             if (m_PdfPage != null)
 			{
-				m_EngineManager.RunWithReadLockAction(
+				m_EngineManager.J(
 					delegate
 					{
                         // Always renders at 24 bits per pixel; the fractional part of each
@@ -325,7 +325,7 @@ namespace ImageGear.Formats.Office
             ValidateObject();
             if (m_PdfPage != null)
 			{
-				m_EngineManager.RunWithReadLockAction(
+				m_EngineManager.J(
 					delegate
 					{
                         rasterizedPage = m_PdfPage.EC(bitDepth, destWidth, destHeight);
@@ -349,7 +349,7 @@ namespace ImageGear.Formats.Office
 
             if (m_PdfPage != null)
 			{
-				m_EngineManager.RunWithReadLockAction(
+				m_EngineManager.J(
 					delegate
 					{
                         rasterizedPage = m_PdfPage.Rasterize( position, size, 24, destWidth, destHeight );
@@ -408,7 +408,7 @@ namespace ImageGear.Formats.Office
             // Does nothing for a page with no PDF page or one already deleted.
             if (m_PdfPage != null && m_PageIndex >= 0)
             {
-                m_EngineManager.RunWithReadLockAction(
+                m_EngineManager.J(
                     delegate
                     {
                         m_PdfPage.CC(mode);
@@ -485,7 +485,7 @@ namespace ImageGear.Formats.Office
 			// Any save failure is swallowed and reported only as false.
 			try
 			{
-                m_EngineManager.RunWithReadLockAction(
+                m_EngineManager.J(
                     delegate
                     {
                         ImGearFileFormats.Save(m_PdfPage, stream, pageIndex, (ImGearSavingModes)filter, (ImGearSavingFormats)format, null);
@@ -525,7 +525,7 @@ namespace ImageGear.Formats.Office
         {
             // PDF disposal errors are swallowed so the page is still unregistered and its
             // finalizer suppressed.
-            m_EngineManager.RunWithReadLockAction(
+            m_EngineManager.J(
                 delegate
                 {
                     try
@@ -540,7 +540,7 @@ namespace ImageGear.Formats.Office
                     }
                 }
             );
-            m_EngineManager.RemoveObject(this);
+            m_EngineManager.I(this);
             GC.SuppressFinalize(this);
         }
         #endregion
