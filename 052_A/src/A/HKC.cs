@@ -59,7 +59,7 @@ namespace A
       {
         throw new NotSupportedException(LOC.B(501));
       }
-      long loadOptions = ImGearLoadOptions.R;
+      long loadOptions = ImGearLoadOptions.DefaultOfficeTimeout;
       if (A.O.ContainsKey(LOC.B(622)))
       {
         loadOptions = (long)A.O[LOC.B(622)];
@@ -110,7 +110,7 @@ namespace A
       IntPtr handle = IntPtr.Zero;
       try
       {
-        long loadOptions = ImGearLoadOptions.R;
+        long loadOptions = ImGearLoadOptions.DefaultOfficeTimeout;
         if (A.O.ContainsKey(LOC.B(622)))
         {
           loadOptions = (long)A.O[LOC.B(622)];

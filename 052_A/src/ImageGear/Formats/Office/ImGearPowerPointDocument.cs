@@ -3,6 +3,7 @@ using System.IO;
 using System.Runtime.InteropServices;
 
 using ImageGear.Common;
+using A;
 using ImageGear.Core;
 using ImageGear.Formats.PDF;
 
@@ -27,7 +28,7 @@ namespace ImageGear.Formats.Office
     private readonly string m_FileName;
     private readonly ImGearPDFDocument m_PDFDoc;
     private readonly int m_StartPage;
-    private readonly ImGearOfficeEnvironment OfficeEnvironment;
+    private readonly WNC OfficeEnvironment;
     private readonly long m_LoadFlags;
     private int m_PageCount;
     private double m_PageWidth;
@@ -37,7 +38,7 @@ namespace ImageGear.Formats.Office
     /// Pages are built only when a PDF document is supplied; with a null one the instance carries
     /// just a page size and no page array.
     /// </summary>
-    internal ImGearPowerPointDocument(ImGearOfficeEnvironment env, ImGearPDFDocument pdfDoc, IntPtr worker, int startPage, long loadFlags, string fileName)
+    internal ImGearPowerPointDocument(WNC env, ImGearPDFDocument pdfDoc, IntPtr worker, int startPage, long loadFlags, string fileName)
     {
       m_PDFDoc = pdfDoc;
       m_Worker = worker;
@@ -47,7 +48,7 @@ namespace ImageGear.Formats.Office
       OfficeEnvironment = env;
       // Registration comes first so that the environment knows about this document even if the
       // page setup below throws.
-      OfficeEnvironment.AddDocument(this);
+      OfficeEnvironment.H(this);
 
       if (pdfDoc != null)
       {
@@ -178,7 +179,7 @@ namespace ImageGear.Formats.Office
 
       try
       {
-        int errorCode = NativeMethods.INativeMPPM.ELAPSTRTE(inputFilePath, ref worker, ImGearLoadOptions.DefaultLoadFlags);
+        int errorCode = LNC.L(inputFilePath, ref worker, ImGearLoadOptions.DefaultOfficeTimeout);
         if (errorCode != 0)
         {
           // A native code of 13 is reported as a full disk; every other nonzero code is reported
@@ -200,7 +201,7 @@ namespace ImageGear.Formats.Office
             String.Format(LocaleTable.Value(1092), 6));
         }
 
-        errorCode = NativeMethods.INativeMPPM.ELAPSSTRE(worker, outputFilePath, docType);
+        errorCode = LNC.AB(worker, outputFilePath, docType);
         if (errorCode == 13)
         {
           ImGearException.ThrowError(ImGearErrorCodes.ImageDiskFull,
@@ -225,7 +226,7 @@ namespace ImageGear.Formats.Office
         // The worker is closed on every path, success or failure, once it has been opened.
         if (worker != IntPtr.Zero)
         {
-          NativeMethods.INativeMPPM.ECLSEEND(worker);
+          LNC.Q(worker);
         }
       }
     }
@@ -296,14 +297,14 @@ namespace ImageGear.Formats.Office
       // LineBreakOrder selects unprocessed text; every other method selects processed text.
       ImGearPDFContextFlags extractionFlag = options.ExtractionMethod == ImGearPowerPointTextExtractionMethod.LineBreakOrder ? ImGearPDFContextFlags.ExtractUnprocessedText : ImGearPDFContextFlags.ExtractProcessedText;
 
-      PntWriter writer = PntWriter.PntWriterCreate(outputStream);
+      VDB writer = VDB.VB(outputStream);
 
       for (int currentPage = startPage; currentPage < startPage + count; ++currentPage)
       {
         var textStreamSave = new MemoryStream();
         // PDF calls go through the environment's worker thread, like the other PDF operations
         // here.
-        OfficeEnvironment.ExecuteInWorkerThread(() =>
+        OfficeEnvironment.J(() =>
         {
           m_PDFDoc.ExtractText(currentPage, 1, extractionFlag, textStreamSave);
         });
@@ -323,7 +324,7 @@ namespace ImageGear.Formats.Office
 
         byte[] bytes = options.ExtractionEncoding.GetBytes(text);
 
-        writer.AddPntWriterItem(bytes);
+        writer.IB(bytes, 0, bytes.Length);
       }
     }
 
@@ -345,7 +346,7 @@ namespace ImageGear.Formats.Office
       try
       {
         // open the document
-        int retCode = NativeMethods.INativeMPPM.ELAPSTRTE(fileName, ref workerDoc, loadFlags);
+        int retCode = LNC.L(fileName, ref workerDoc, loadFlags);
         if (retCode != 0)
         {
           if (retCode == 13)
@@ -393,7 +394,7 @@ namespace ImageGear.Formats.Office
           }
           else
           {
-            NativeMethods.INativeMPPM.ECLSEEND(workerDoc);
+            LNC.Q(workerDoc);
           }
           result = null;
         }
@@ -416,7 +417,7 @@ namespace ImageGear.Formats.Office
       try
       {
         // open the document
-        int retCode = NativeMethods.INativeMPPM.ELAPSTRAY(fileData, (int)fileSize, ref workerDoc, loadFlags);
+        int retCode = LNC.M(fileData, (int)fileSize, ref workerDoc, loadFlags);
         if (retCode != 0)
         {
           ImGearException.ThrowError(ImGearErrorCodes.FileCorrupt,
@@ -454,7 +455,7 @@ namespace ImageGear.Formats.Office
           }
           else
           {
-            NativeMethods.INativeMPPM.ECLSEEND(workerDoc);
+            LNC.Q(workerDoc);
           }
           result = null;
         }
@@ -478,11 +479,11 @@ namespace ImageGear.Formats.Office
 
       string tempPdfPath = string.Empty;
 
-      ImGearOfficeEnvironment env = ImGearOfficeEnvironment.GetOfficeEnvironment();
+      WNC env = WNC.G();
 
       try
       {
-        int retCode = NativeMethods.INativeMPPM.ELAPGSTRE(worker, ref ptr);
+        int retCode = LNC.N(worker, ref ptr);
         if (retCode != 0)
         {
           ImGearException.ThrowError(ImGearErrorCodes.FileCorrupt,
@@ -508,7 +509,7 @@ namespace ImageGear.Formats.Office
           double width = 0.0;
           double height = 0.0;
 
-          retCode = NativeMethods.INativeMPPM.ELAPGSPGSZ(worker, startPage, ref width, ref height);
+          retCode = LNC.S(worker, startPage, ref width, ref height);
           if (retCode != 0)
           {
             ImGearException.ThrowError(ImGearErrorCodes.FileCorrupt,
@@ -523,7 +524,7 @@ namespace ImageGear.Formats.Office
         }
 
         short pageCount = 0;
-        retCode = NativeMethods.INativeMPPM.ELAPGPCNT(worker, ref pageCount);
+        retCode = LNC.R(worker, ref pageCount);
         if (retCode != 0)
         {
           ImGearException.ThrowError(ImGearErrorCodes.FileCorrupt,
@@ -537,7 +538,7 @@ namespace ImageGear.Formats.Office
           double width = 0.0;
           double height = 0.0;
 
-          retCode = NativeMethods.INativeMPPM.ELAPGSPGSZ(worker, 0, ref width, ref height);
+          retCode = LNC.S(worker, 0, ref width, ref height);
           if (retCode != 0)
           {
             ImGearException.ThrowError(ImGearErrorCodes.FileCorrupt,
@@ -549,10 +550,10 @@ namespace ImageGear.Formats.Office
           }
         }
 
-        int firstSlide = NativeMethods.INativeMPPM.ELAPFPIDX(worker, startPage);
-        int lastSlide = NativeMethods.INativeMPPM.ELAPLPIDX(worker, count);
+        int firstSlide = LNC.H(worker, startPage);
+        int lastSlide = LNC.I(worker, count);
 
-        retCode = NativeMethods.INativeMPPM.ELAPLODCV(worker, 0);
+        retCode = LNC.P(worker, 0);
         if (retCode != 0)
         {
           ImGearException.ThrowError(ImGearErrorCodes.FileCorrupt,
@@ -560,7 +561,7 @@ namespace ImageGear.Formats.Office
         }
 
         ptr = IntPtr.Zero;
-        retCode = NativeMethods.INativeMPPM.ELAPCNVTE(worker, ref ptr);
+        retCode = LNC.O(worker, ref ptr);
         if (retCode != 0)
         {
           ImGearException.ThrowError(ImGearErrorCodes.FileCorrupt,
@@ -574,7 +575,7 @@ namespace ImageGear.Formats.Office
           ImGearLoadOptions options = new ImGearLoadOptions();
           options.Format = ImGearFormats.Pdf;
 
-          env.ExecuteInWorkerThread(() =>
+          env.J(() =>
           {
             // The file stream is read inside the worker-thread call, so it must stay open until
             // that call returns, which is why the call sits inside the using block.
@@ -638,13 +639,13 @@ namespace ImageGear.Formats.Office
     /// <summary>
     /// Errors are not rethrown here; any failure is reported only as a false return value.
     /// </summary>
-    internal override bool SavePdfInternal(PntWriter writer, int pageIndex, int savingMode, int savingFormat)
+    internal override bool SavePdfInternal(VDB writer, int pageIndex, int savingMode, int savingFormat)
     {
       try
       {
-        OfficeEnvironment.ExecuteInWorkerThread(() =>
+        OfficeEnvironment.J(() =>
         {
-          ImGearFileFormats.SaveDocument(m_PDFDoc, writer.BaseStream, pageIndex, (ImGearSavingModes)savingMode, (ImGearSavingFormats)savingFormat, null);
+          ImGearFileFormats.SaveDocument(m_PDFDoc, writer.FB, pageIndex, (ImGearSavingModes)savingMode, (ImGearSavingFormats)savingFormat, null);
         });
 
         return true;
@@ -655,7 +656,7 @@ namespace ImageGear.Formats.Office
       }
     }
 
-    internal void SaveInternal(PntWriter writer, int index1, ImGearSavingModes savingMode, ImGearSaveOptions options)
+    internal void SaveInternal(VDB writer, int index1, ImGearSavingModes savingMode, ImGearSaveOptions options)
     {
       // Only index 0 with no saving mode is accepted; this saves the whole presentation as one new
       // file.
@@ -687,7 +688,7 @@ namespace ImageGear.Formats.Office
 
       try
       {
-        int retCode = NativeMethods.INativeMPPM.ELAPSSTRE(m_Worker, outputFilePath, outputDocType);
+        int retCode = LNC.AB(m_Worker, outputFilePath, outputDocType);
         if (retCode == 13)
         {
           ImGearException.ThrowError(ImGearErrorCodes.ImageDiskFull,
@@ -705,7 +706,7 @@ namespace ImageGear.Formats.Office
           int numRead;
           while ((numRead = tsf.Read(buf, 0, buf.Length)) > 0)
           {
-            writer.AddPntWriterItem(buf, 0, numRead);
+            writer.IB(buf, 0, numRead);
           }
         }
       }
@@ -752,7 +753,7 @@ namespace ImageGear.Formats.Office
               // created just so they can be unregistered.
               foreach (ImGearPowerPointPage page in pages)
               {
-                OfficeEnvironment.RemovePage(page);
+                OfficeEnvironment.I(page);
               }
 
               pages.IsReadOnly = false;
@@ -782,15 +783,15 @@ namespace ImageGear.Formats.Office
         if (m_PDFDoc != null)
         {
           // The PDF document is disposed on the worker thread, like the other PDF operations here.
-          OfficeEnvironment.ExecuteInWorkerThread(DisposeManagedResources);
+          OfficeEnvironment.J(DisposeManagedResources);
         }
 
-        OfficeEnvironment.RemoveDocument(this);
+        OfficeEnvironment.I(this);
       }
 
       if (m_Worker != IntPtr.Zero)
       {
-        int retCode = NativeMethods.INativeMPPM.ECLSEEND(m_Worker);
+        int retCode = LNC.Q(m_Worker);
       }
     }
 
@@ -824,7 +825,7 @@ namespace ImageGear.Formats.Office
       double height = 0.0;
 
       // The page size always comes from the first slide, and a failure here aborts construction.
-      int retCode = NativeMethods.INativeMPPM.ELAPGSPGSZ(m_Worker, 0, ref width, ref height);
+      int retCode = LNC.S(m_Worker, 0, ref width, ref height);
       if (retCode == 0)
       {
         PageWidth = width;

@@ -172,7 +172,7 @@ namespace ImageGear.Formats.Office
 
             try
             {
-                int errorCode = LNC.L(inputFilePath, ref officeHandle, ImGearLoadOptions.DefaultFlags);
+                int errorCode = LNC.L(inputFilePath, ref officeHandle, ImGearLoadOptions.DefaultOfficeTimeout);
                 // A licensing-key failure is reported as a registration error, and every other
                 // non-zero code as an internal error. A zero code with a null handle is also
                 // treated as a load failure.
