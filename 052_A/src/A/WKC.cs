@@ -175,17 +175,17 @@ namespace A
             {
                 throw new NotSupportedException(LOC.B(2172));
             }
-            powerPointDoc.PB(stream, pageIndex, savingMode, options);
+            powerPointDoc.SaveInternal(stream, pageIndex, savingMode, options);
         }
 
         internal override ImGearDocument JQ(string fileName, int countPages, int loadOption, long wmfCvtResolution, bool fromDLB, bool fromSaveDB)
         {
-            return ImageGear.Formats.Office.ImGearPowerPointDocument.MB((ImageGear.Formats.Office.ImGearPowerPointDocument)null, fileName, countPages, loadOption, wmfCvtResolution);
+            return ImageGear.Formats.Office.ImGearPowerPointDocument.GetInternal((ImageGear.Formats.Office.ImGearPowerPointDocument)null, fileName, countPages, loadOption, wmfCvtResolution);
         }
 
         internal override ImGearDocument JQ(byte[] buffer, long bufferSize, int countPages, int loadOption, long wmfCvtResolution, bool fromDLB, bool fromSaveDB)
         {
-            return ImageGear.Formats.Office.ImGearPowerPointDocument.MB((ImageGear.Formats.Office.ImGearPowerPointDocument)null, buffer, bufferSize, countPages, loadOption, wmfCvtResolution);
+            return ImageGear.Formats.Office.ImGearPowerPointDocument.GetInternal((ImageGear.Formats.Office.ImGearPowerPointDocument)null, buffer, bufferSize, countPages, loadOption, wmfCvtResolution);
         }
 
         /// <summary>
