@@ -1262,15 +1262,15 @@ namespace A
                     }
                     else if (dummuObject is ImGearWordPage)
                     {
-                        (dummuObject as ImGearWordPage).FD();
+                        (dummuObject as ImGearWordPage).Destroy();
                     }
                     else if (dummuObject is ImGearExcelBookPage)
                     {
-                        (dummuObject as ImGearExcelBookPage).FD();
+                        (dummuObject as ImGearExcelBookPage).ReleaseSheet();
                     }
                     else if (dummuObject is ImGearExcelSheetPage)
                     {
-                        (dummuObject as ImGearExcelSheetPage).FD();
+                        (dummuObject as ImGearExcelSheetPage).ProperDispose();
                     }
                     else if (dummuObject is ImGearPowerPointPage)
                     {

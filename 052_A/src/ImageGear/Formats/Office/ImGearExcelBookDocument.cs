@@ -516,7 +516,7 @@ namespace ImageGear.Formats.Office
 							if (page != null)
 							{
 								((ImGearPage)page).XB ();
-								page.FD ();
+								page.ReleaseSheet ();
 							}
 						}
 						if (VB.C != IntPtr.Zero)
