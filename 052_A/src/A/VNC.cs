@@ -2,7 +2,7 @@ using System;
 using System.IO;
 using System.IO.Packaging;
 using System.Linq;
-using HKC;
+using static A.HKC;
 using ImageGear.Formats.Office;
 
 namespace A

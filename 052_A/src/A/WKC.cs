@@ -68,7 +68,7 @@ namespace A
             }
             
             // if no ForcedResolution, we take the default one
-            long whiteResolution = ImGearLoadOptions.R;
+            long whiteResolution = ImGearLoadOptions.DefaultOfficeTimeout;
             // in loadOptions we may have another value
             if (((Dictionary<string, object>)stream.O).ContainsKey(LOC.B(622)))
             {
@@ -225,7 +225,7 @@ namespace A
                     // conversion, because LNC.P converts using that state.
                     LNC.H(handle, pageIndex);
                     LNC.I(handle, 1);
-                    result = LNC.P(handle, IntPtr.Zero);
+                    result = LNC.P(handle, 0);
                     if (result != 0)
                     {
                         ImGearException.ThrowError(ImGearErrorCodes.DocumentLoadingError,

@@ -82,7 +82,7 @@ namespace ImageGear.Formats.Office
 			IntPtr hFile = IntPtr.Zero;
 			try
 			{
-				int nLodE = WorkerEngine.L(inputFilePath, ref hFile, ImGearLoadOptions.R);
+				int nLodE = WorkerEngine.L(inputFilePath, ref hFile, ImGearLoadOptions.DefaultOfficeTimeout);
 				if (nLodE != 0)
 				{
 					if (nLodE == ErrorPasswordProtected)

@@ -78,7 +78,7 @@ namespace ImageGear.Formats.Office
                 base.DIB.ImageResolution = new ImGearResolution(96, 1, 96, 1, ImGearResolutionUnits.INCHES);
             }
 
-            pManager.SetPageVisible(this);
+            pManager.H(this);
 
             this.InitializeProperties();
         }
