@@ -245,15 +245,15 @@ namespace ImageGear.Formats.Office
             {
                 // Native settings are applied to the shared workbook manager before the new PDF is
                 // generated, so InitializeSheetPdf picks them up.
-                if (ExcelNativeMethods.PI_GetSheetCount(m_Book.m_ExcelData.m_hManager, m_Index) != 0)
+                if (LNC.J(m_Book.VB.C, m_Index) != 0)
                     ImGearException.ThrowError(ImGearErrorCodes.InvalidParameter, Res.GetString("IFS_Sheet_Shall_Not_Have_Index"));
-                if (ExcelNativeMethods.PI_SetPageWidth(m_Book.m_ExcelData.m_hManager, pageWidth) != 0)
+                if (LNC.C(m_Book.VB.C, pageWidth) != 0)
                     ImGearException.ThrowError(ImGearErrorCodes.InvalidParameter, Res.GetString("IFS_Invalid_Page_Width"));
-                if (ExcelNativeMethods.PI_SetPageHeight(m_Book.m_ExcelData.m_hManager, pageHeight) != 0)
+                if (LNC.D(m_Book.VB.C, pageHeight) != 0)
                     ImGearException.ThrowError(ImGearErrorCodes.InvalidParameter, Res.GetString("IFS_Invalid_Page_Height"));
-                if (ExcelNativeMethods.PI_SetPageOrder(m_Book.m_ExcelData.m_hManager, (int)pageOrder) != 0)
+                if (LNC.E(m_Book.VB.C, (int)pageOrder) != 0)
                     ImGearException.ThrowError(ImGearErrorCodes.InvalidParameter, Res.GetString("IFS_Invalid_PageOrder"));
-                if (ExcelNativeMethods.PI_SetUsePrintArea(m_Book.m_ExcelData.m_hManager, usePrintArea) != 0)
+                if (LNC.F(m_Book.VB.C, usePrintArea) != 0)
                     ImGearException.ThrowError(ImGearErrorCodes.InvalidParameter, Res.GetString("IFS_Set_UsePrintArea_Failed"));
             }
 
@@ -586,7 +586,7 @@ namespace ImageGear.Formats.Office
 
             // Zero is success; the PDF is generated only when the native call accepts this sheet
             // index.
-            int rc = ExcelNativeMethods.PI_GetSheetCount(m_Book.m_ExcelData.m_hManager, m_Index);
+            int rc = LNC.J(m_Book.VB.C, m_Index);
 
             if (rc == 0)
             {
@@ -595,12 +595,12 @@ namespace ImageGear.Formats.Office
                 {
                     // Output mode 0 is set before asking for the PDF file name; a failure here
                     // falls to the error branches below.
-                    rc = ExcelNativeMethods.PI_SetOutputMode(m_Book.m_ExcelData.m_hManager, 0);
+                    rc = LNC.P(m_Book.VB.C, 0);
 
                     IntPtr pfilename = IntPtr.Zero;
                     if (rc == 0)
                     {
-                        rc = ExcelNativeMethods.PI_GetPDFFileName(m_Book.m_ExcelData.m_hManager, ref pfilename);
+                        rc = LNC.O(m_Book.VB.C, ref pfilename);
                         if (rc != 0)
                             ImGearException.ThrowError(ImGearErrorCodes.ExternalLibraryError, string.Format(Res.GetString("PI_Error"), rc));
                     }
@@ -636,7 +636,7 @@ namespace ImageGear.Formats.Office
                     }
                     else if (rc == (int)PX_ReturnCode.PI_PDF_WritingError)
                     {
-                        string error = Marshal.PtrToStringUni(ExcelNativeMethods.PI_GetLastError(m_Book.m_ExcelData.m_hManager));
+                        string error = Marshal.PtrToStringUni(LNC.W(m_Book.VB.C));
                         ImGearException.ThrowError(ImGearErrorCodes.InvalidParameter, error);
                     }
                     else
@@ -675,7 +675,7 @@ namespace ImageGear.Formats.Office
             if (m_Book != null)
             {
                 // A failed native query is treated as not hidden.
-                if (ExcelNativeMethods.PI_GetSheetIsHidden(m_Book.m_ExcelData.m_hManager, m_Index, ref Value) != 0)
+                if (LNC.T(m_Book.VB.C, m_Index, ref Value) != 0)
                     Value = false;
                 IsHidden = Value;
             }
