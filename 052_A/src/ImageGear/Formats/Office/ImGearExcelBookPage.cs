@@ -799,8 +799,8 @@ namespace ImageGear.Formats.Office
                 zoomFactorH = (double)resolutionX / DIB.GetXResolution();
                 zoomFactorV = (double)resolutionY / DIB.GetYResolution();
                 // Rendering DPI for each PDF page: the zoom factor times 72 points per inch.
-                rasterWidth = (int)Math.Round(zoomFactorH * ImGearWordPage.PointsPerInch);
-                rasterHeight = (int)Math.Round(zoomFactorV * ImGearWordPage.PointsPerInch);
+                rasterWidth = (int)Math.Round(zoomFactorH * ImGearWordPage.UnitDips);
+                rasterHeight = (int)Math.Round(zoomFactorV * ImGearWordPage.UnitDips);
                 // Seam margins scaled to the output resolution, then cropped from each page so
                 // stacked pages do not repeat shared rows.
                 int topInPages = (int)Math.Round(zoomFactorV * (TopMargin + HorizPageBreak));

@@ -808,13 +808,13 @@ namespace ImageGear.Formats.Office
       {
         ImGearPDFPage page = m_PDFDoc.Pages[i] as ImGearPDFPage;
 
-        // Each page bitmap is scaled by Dpi/PptDpi using integer division, so fractional pixels
+        // Each page bitmap is scaled by ED/DD (screen over PDF resolution) using integer division, so fractional pixels
         // are dropped.
-        int newWidth = page.DIB.Width * ImGearPowerPointPage.Dpi / ImGearPowerPointPage.PptDpi;
-        int newHeight = page.DIB.Height * ImGearPowerPointPage.Dpi / ImGearPowerPointPage.PptDpi;
+        int newWidth = page.DIB.Width * ImGearPowerPointPage.ED / ImGearPowerPointPage.DD;
+        int newHeight = page.DIB.Height * ImGearPowerPointPage.ED / ImGearPowerPointPage.DD;
 
         page.InternalDIB = ImGearDIB.Create(newWidth, newHeight, page.DIB.ColorSpace, page.DIB.ChannelDepths, false);
-        page.DIB.ImageResolution = new ImGearResolution((int)ImGearPowerPointPage.Dpi, 1, (int)ImGearPowerPointPage.Dpi, 1, ImGearResolutionUnits.Inch);
+        page.DIB.ImageResolution = new ImGearResolution((int)ImGearPowerPointPage.ED, 1, (int)ImGearPowerPointPage.ED, 1, ImGearResolutionUnits.Inch);
       }
 
     }

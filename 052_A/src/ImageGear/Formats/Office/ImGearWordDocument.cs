@@ -1101,13 +1101,13 @@ namespace ImageGear.Formats.Office
             {
                 ImGearPDFPage pdfPage = this.miPDFDocument.Pages[pageCount] as ImGearPDFPage;
                 // Each page gets a second bitmap scaled from the conversion resolution to the Word
-                // resolution. For example, with resolutions of 96 and 200, a 1700-pixel-wide page
-                // becomes 1700*96/200 = 816.
-                int dibWidth = (pdfPage.DIB.Width * ImGearWordPage.ToWordResolutionValue) / ImGearWordPage.ConversionResolutionValue;
-                int dibHeight = (pdfPage.DIB.Height * ImGearWordPage.ToWordResolutionValue) / ImGearWordPage.ConversionResolutionValue;
+                // resolution (the page's 72 DIPs to the 96 DPI screen): a 612-pixel-wide page
+                // becomes 612*96/72 = 816.
+                int dibWidth = (pdfPage.DIB.Width * ImGearWordPage.ScreenResolution) / ImGearWordPage.UnitDips;
+                int dibHeight = (pdfPage.DIB.Height * ImGearWordPage.ScreenResolution) / ImGearWordPage.UnitDips;
                 pdfPage.SizedDIB = ImGearDIB.Create(dibWidth, dibHeight, pdfPage.DIB.ColorSpace, pdfPage.DIB.ChannelDepths, false);
 
-                pdfPage.DIB.ImageResolution = new ImGearResolution(ImGearWordPage.ToWordResolutionValue, 1, ImGearWordPage.ToWordResolutionValue, 1, ImGearResolutionUnits.INCH);
+                pdfPage.DIB.ImageResolution = new ImGearResolution(ImGearWordPage.ScreenResolution, 1, ImGearWordPage.ScreenResolution, 1, ImGearResolutionUnits.INCH);
                 ImGearWordPage wordPage = new ImGearWordPage(officeWorker, this.miPDFDocument.Pages[pageCount] as ImGearPDFPage, pageCount);
                 int index = m_Pages.Add(wordPage);
             }
