@@ -453,7 +453,7 @@ namespace ImageGear.Formats.Office
                         {
                             // Index -2 appends each page's sheets after those already inserted,
                             // keeping workbook sheet order.
-                            pdf.InsertPages(-2, page.SC, 0, page.SC.Pages.Count, ImGearPDFInsertFlags.ALL);
+                            pdf.InsertPages(-2, page.SheetPdfDocument, 0, page.SheetPdfDocument.Pages.Count, ImGearPDFInsertFlags.ALL);
                         }
 
                         ImGearFileFormats.J(

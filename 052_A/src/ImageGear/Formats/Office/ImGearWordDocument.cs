@@ -7,7 +7,6 @@ using System.Windows;
 using A;
 using ImageGear.Core;
 using ImageGear.Formats.PDF;
-using ImageGear.Formats.Utils;
 
 namespace ImageGear.Formats.Office
 {
