@@ -73,6 +73,11 @@ namespace ImageGear.Formats.Office
         OC_CACHE_FILE_EMPTY,
 
         OC_LIM_IS_FULL,
+        /// <summary>
+        /// The name the Word document gives code 13 (same value): the PowerPoint document and WKC
+        /// handle a native 13 at the same places, with the same message.
+        /// </summary>
+        OC_INVALID_KEY = OC_LIM_IS_FULL,
 
         /// <summary>
         /// Fixed values, set apart from the sequential codes. They stay the same however many
