@@ -65,7 +65,7 @@ namespace A
 			VJB.TJB pFmtOpts = (VJB.TJB)FmtOpts;
 
 			// pImg is the address of the image to load
-			ImageGear.Core.ImGearRasterImage pImg = sgiPage.DIB;
+			ImageGear.Core.ImGearDIB pImg = sgiPage.DIB;
 
 			// A zero offset means the image data follows the header directly, so the stream is
 			// left where header parsing stopped instead of seeking.

@@ -50,7 +50,7 @@ namespace A
 			ZJB.XJB pFmtOpts = (ZJB.XJB)FmtOpts;
 
 			// pImg is the address of the image to load
-			ImageGear.Core.ImGearRasterImage pImg = matPage.DIB;
+			ImageGear.Core.ImGearDIB pImg = matPage.DIB;
 
 			// Inversion is requested only for id types 0 and 2; every other type decodes without
 			// inverting.

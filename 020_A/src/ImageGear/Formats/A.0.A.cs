@@ -39,7 +39,7 @@ namespace ImageGear.Formats
    filters.Add(new A.DKB());
    filters.Add(new A.BMB());
    filters.Add(new A.FMB());
-   filters.Add(new A.QIB());
+   filters.Add(new A.IlbmFormat());
    filters.Add(new A.DNB());
    filters.Add(new A.XGB());
    filters.Add(new A.RGB());
@@ -365,6 +365,10 @@ internal class MOB {
      s = string.Intern(s);
       return s;
  }
+
+  internal static string GetString(int A) {
+   return B(A);
+  }
 
 }
 }

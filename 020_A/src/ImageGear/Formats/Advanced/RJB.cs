@@ -7,7 +7,7 @@ using ImageGear.Formats;
 
 
 
-namespace ImageGear.Formats.Advanced
+namespace A
 {
 	internal class RJB : LY
     {
@@ -348,18 +348,18 @@ namespace ImageGear.Formats.Advanced
             if (readMetadata)
             {
                 retVal.AL = new ImGearMetadataTree(ImGearMetadataFormats.IMG_META_PICT, 6);
-                retVal.AL.Children.Add(new ImGearMetadataLeaf(ImGearMetadataFormats.IMG_META_PICT, 1001u, retVal.VB.D.D, ImGearNativeDataTypes.IMG_TYPE_I4, false));
-                int heightIndex = retVal.AL.Children.Add(new ImGearMetadataLeaf(ImGearMetadataFormats.IMG_META_PICT, 1002u, retVal.VB.D.E, ImGearNativeDataTypes.IMG_TYPE_I4, false));
+                retVal.AL.Children.Add(new ImGearMetadataLeaf(ImGearMetadataFormats.IMG_META_PICT, 1001, retVal.VB.D.D, ImGearNativeDataTypes.IMG_TYPE_I4, false));
+                int heightIndex = retVal.AL.Children.Add(new ImGearMetadataLeaf(ImGearMetadataFormats.IMG_META_PICT, 1002, retVal.VB.D.E, ImGearNativeDataTypes.IMG_TYPE_I4, false));
 
-                retVal.AL.Children.Add(new ImGearMetadataLeaf(ImGearMetadataFormats.IMG_META_PICT, 1003u, retVal.VB.D.I, ImGearNativeDataTypes.IMG_TYPE_I4, false));
-                int resolutionIndex = retVal.AL.Children.Add(new ImGearMetadataLeaf(ImGearMetadataFormats.IMG_META_PICT, 1004u, retVal.D.XResolution, ImGearNativeDataTypes.IMG_TYPE_I4, false));
-                retVal.AL.Children.Add(new ImGearMetadataLeaf(ImGearMetadataFormats.IMG_META_PICT, 1005u, retVal.D.YResolution, ImGearNativeDataTypes.IMG_TYPE_I4, false));
+                retVal.AL.Children.Add(new ImGearMetadataLeaf(ImGearMetadataFormats.IMG_META_PICT, 1003, retVal.VB.D.I, ImGearNativeDataTypes.IMG_TYPE_I4, false));
+                int resolutionIndex = retVal.AL.Children.Add(new ImGearMetadataLeaf(ImGearMetadataFormats.IMG_META_PICT, 1004, retVal.D.XResolution, ImGearNativeDataTypes.IMG_TYPE_I4, false));
+                retVal.AL.Children.Add(new ImGearMetadataLeaf(ImGearMetadataFormats.IMG_META_PICT, 1005, retVal.D.YResolution, ImGearNativeDataTypes.IMG_TYPE_I4, false));
 
-                int entryIndex = retVal.AL.Children.Add(new ImGearMetadataLeaf(ImGearMetadataFormats.IMG_META_PICT, 1006u, retVal.VB.D.H, ImGearNativeDataTypes.IMG_TYPE_I2, false));
-                retVal.AL.Children.Add(new ImGearMetadataLeaf(ImGearMetadataFormats.IMG_META_PICT, 1007u, retVal.D.UnitBase, ImGearNativeDataTypes.IMG_TYPE_I2, false));
+                int entryIndex = retVal.AL.Children.Add(new ImGearMetadataLeaf(ImGearMetadataFormats.IMG_META_PICT, 1006, retVal.VB.D.H, ImGearNativeDataTypes.IMG_TYPE_I2, false));
+                retVal.AL.Children.Add(new ImGearMetadataLeaf(ImGearMetadataFormats.IMG_META_PICT, 1007, retVal.D.UnitBase, ImGearNativeDataTypes.IMG_TYPE_I2, false));
 
-                retVal.AL.Children.Add(new ImGearMetadataLeaf(ImGearMetadataFormats.IMG_META_PICT, 1008u, retVal.VB.D.F, ImGearNativeDataTypes.IMG_TYPE_I2, false));
-                retVal.AL.Children.Add(new ImGearMetadataLeaf(ImGearMetadataFormats.IMG_META_PICT, 1009u, retVal.VB.D.K, ImGearNativeDataTypes.IMG_TYPE_I4, false));
+                retVal.AL.Children.Add(new ImGearMetadataLeaf(ImGearMetadataFormats.IMG_META_PICT, 1008, retVal.VB.D.F, ImGearNativeDataTypes.IMG_TYPE_I2, false));
+                retVal.AL.Children.Add(new ImGearMetadataLeaf(ImGearMetadataFormats.IMG_META_PICT, 1009, retVal.VB.D.K, ImGearNativeDataTypes.IMG_TYPE_I4, false));
             }
 
             return retVal;
@@ -849,6 +849,36 @@ namespace ImageGear.Formats.Advanced
 		    PresentationTextData = 3555629824u,
 		    MapCodedFont = 3551234560u,
 		    Unknown = 201491456u
+        }
+
+
+        /// <summary>
+        /// The same field identifiers under the short names the label-document filter NLB uses.
+        /// </summary>
+        internal enum MJB : uint
+        {
+            A = StructuredFieldId.BeginOverlay,
+            B = StructuredFieldId.EndOverlay,
+            C = StructuredFieldId.BeginImage,
+            D = StructuredFieldId.EndImage,
+            E = StructuredFieldId.ImageDataDescriptor,
+            F = StructuredFieldId.BeginDocument,
+            G = StructuredFieldId.EndDocument,
+            H = StructuredFieldId.BeginPage,
+            I = StructuredFieldId.EndPage,
+            J = StructuredFieldId.BeginActiveEnvironmentGroup,
+            K = StructuredFieldId.EndActiveEnvironmentGroup,
+            L = StructuredFieldId.ImagePictureData,
+            M = StructuredFieldId.PageDescriptor,
+            N = StructuredFieldId.PresentationTextDescriptor,
+            O = StructuredFieldId.BeginObjectEnvironmentGroup,
+            P = StructuredFieldId.EndObjectEnvironmentGroup,
+            Q = StructuredFieldId.ObjectAreaDescriptor,
+            R = StructuredFieldId.ObjectAreaPosition,
+            S = StructuredFieldId.BeginPresentationText,
+            T = StructuredFieldId.PresentationTextData,
+            U = StructuredFieldId.MapCodedFont,
+            V = StructuredFieldId.Unknown
         }
 
 
