@@ -458,7 +458,7 @@ namespace A {
                 ImGearRasterProcessing.AdjustContrast(page, contrast, 0, 1);
                 if (((page.DIB.ColorSpace.Value == ImGearColorSpaceIDs.CFA) 
                             && (raw.FG != null))) {
-                    YR.A(page, ((IImGearRectangle)(area)), raw.FG, raw.JG, new UR());
+                    ImGearRasterProcessing.Demosaic(page, area, raw.FG, raw.JG, new Imaging.ProcessorBase());
                 }
                 if (raw.GN) {
                     ImGearProcessing.Rotate(page, 45, ImGearRotationModes.ImageGearRotateCrop, null);
