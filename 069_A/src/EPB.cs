@@ -83,7 +83,7 @@ namespace A
 				byte[] data = stream.LC((int)rowBytes);
 				if (words)
 				{
-					bool littleEndian = stream.BC == ABB.E;
+					bool littleEndian = stream.BC == ABB.LittleEndian;
 					for (int column = 0; column < rawWidth; column++)
 					{
 						int low = data[2 * column + (littleEndian ? 0 : 1)];
