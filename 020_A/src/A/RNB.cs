@@ -1165,6 +1165,9 @@ namespace A
 
         public class XpmHeaderInfo : IY
         {
+            // the header's palette and metadata tree under the names this filter uses
+            public ImGearRGBQuad[] CLRTable { get { return CL; } set { CL = value; } }
+            public ImGearMetadataTree MetadataTree { get { return AL; } set { AL = value; } }
             public int Width;
             public int Height;
             public int HotSpotX;
