@@ -162,8 +162,8 @@ namespace A {
       line[1] = tail;
       switch (type) {
       case ImGearARTLineHeadType.Arrow:
-        ImGearPoint[] arrowLeft = EXD.E(line, angle * Math.PI / 180, 0, size);
-        ImGearPoint[] arrowRight = EXD.E(line, -angle * Math.PI / 180, 0, size);
+        ImGearPoint[] arrowLeft = GeometryHelper.GetPerpendicularSegment(line, angle * Math.PI / 180, 0, size);
+        ImGearPoint[] arrowRight = GeometryHelper.GetPerpendicularSegment(line, -angle * Math.PI / 180, 0, size);
         headPoints = new ImGearPoint[ 3 ];
         headPoints[0] = arrowLeft[0];
         headPoints[1] = tip;
@@ -171,10 +171,10 @@ namespace A {
         style = LineHead.LineHeadStyle.Filled;
         break;
       case ImGearARTLineHeadType.OpenArrow:
-        ImGearPoint[] openLeft = EXD.E(line, angle * Math.PI / 180, 0, size);
-        ImGearPoint[] openRight = EXD.E(line, -angle * Math.PI / 180, 0, size);
+        ImGearPoint[] openLeft = GeometryHelper.GetPerpendicularSegment(line, angle * Math.PI / 180, 0, size);
+        ImGearPoint[] openRight = GeometryHelper.GetPerpendicularSegment(line, -angle * Math.PI / 180, 0, size);
         headPoints = new ImGearPoint[ 3 ];
-        ImGearPoint[] openBase = EXD.E(line, 0, 0, size);
+        ImGearPoint[] openBase = GeometryHelper.GetPerpendicularSegment(line, 0, 0, size);
         headPoints[0] = openLeft[0];
         headPoints[1] = tip;
         headPoints[2] = openRight[0];
@@ -184,9 +184,9 @@ namespace A {
         style = LineHead.LineHeadStyle.Open;
         break;
       case ImGearARTLineHeadType.DoubleArrow:
-        ImGearPoint[] doubleLeft = EXD.E(line, angle * Math.PI / 180, 0, size);
-        ImGearPoint[] doubleRight = EXD.E(line, -angle * Math.PI / 180, 0, size);
-        ImGearPoint[] doubleBase = EXD.E(line, 0, 0, size);
+        ImGearPoint[] doubleLeft = GeometryHelper.GetPerpendicularSegment(line, angle * Math.PI / 180, 0, size);
+        ImGearPoint[] doubleRight = GeometryHelper.GetPerpendicularSegment(line, -angle * Math.PI / 180, 0, size);
+        ImGearPoint[] doubleBase = GeometryHelper.GetPerpendicularSegment(line, 0, 0, size);
 
         headPoints = new ImGearPoint[ 3 ];
         headPoints[0] = doubleLeft[0];
@@ -200,11 +200,11 @@ namespace A {
         style = LineHead.LineHeadStyle.Closed;
         break;
       case ImGearARTLineHeadType.DoubleOpenArrow:
-        ImGearPoint[] doubleOpenLeft = EXD.E(line, angle * Math.PI / 180, 0, size);
-        ImGearPoint[] doubleOpenRight = EXD.E(line, -angle * Math.PI / 180, 0, size);
+        ImGearPoint[] doubleOpenLeft = GeometryHelper.GetPerpendicularSegment(line, angle * Math.PI / 180, 0, size);
+        ImGearPoint[] doubleOpenRight = GeometryHelper.GetPerpendicularSegment(line, -angle * Math.PI / 180, 0, size);
         // Half the size places the middle vertex halfway down the head, giving the inner notch of
         // the double arrow.
-        ImGearPoint[] doubleOpenMiddle = EXD.E(line, 0, 0, size / 2);
+        ImGearPoint[] doubleOpenMiddle = GeometryHelper.GetPerpendicularSegment(line, 0, 0, size / 2);
 
         headPoints = new ImGearPoint[ 4 ];
         headPoints[0] = doubleOpenLeft[0];
@@ -219,8 +219,8 @@ namespace A {
         ImGearDoublePoint[] doubleLine = new ImGearDoublePoint[2];
         doubleLine[0] = new ImGearDoublePoint(tip.X, tip.Y);
         doubleLine[1] = new ImGearDoublePoint(tail.X, tail.Y);
-        ImGearDoublePoint[] circleFirst = EXD.E(doubleLine, angle * Math.PI / 180, 0, size);
-        ImGearDoublePoint[] circleSecond = EXD.E(doubleLine, -angle * Math.PI / 180, 0, size);
+        ImGearDoublePoint[] circleFirst = GeometryHelper.GetPerpendicularSegment(doubleLine, angle * Math.PI / 180, 0, size);
+        ImGearDoublePoint[] circleSecond = GeometryHelper.GetPerpendicularSegment(doubleLine, -angle * Math.PI / 180, 0, size);
 
         // The two stored points are the opposite ends of a diameter through the tip. With first
         // wing F, (3*tip - F)/2 and (F + tip)/2 lie on either side of tip, each half of (F - tip)

@@ -22,7 +22,7 @@ namespace A
 		{
 			// The pointer is converted once, so it is compared in the same space as GetLines and
 			// CreateLabel.
-			System.Windows.Point P = EXD.ZWD.I(this.converter.L(this.point));
+			System.Windows.Point P = GeometryHelper.VectorMath.ToPoint(this.converter.L(this.point));
 			ImGearPoint[][] array = PolyRulerRenderer.GetLines(this.mark, this.converter);
 			for (int i = 0; i < array.Length; i++)
 			{
@@ -31,11 +31,11 @@ namespace A
 				{
 					System.Windows.Point[] array2 = new System.Windows.Point[]
 					{
-						EXD.ZWD.I(array[i][j]),
-						EXD.ZWD.I(array[i][j + 1])
+						GeometryHelper.VectorMath.ToPoint(array[i][j]),
+						GeometryHelper.VectorMath.ToPoint(array[i][j + 1])
 					};
-					EXD.AXD axd = new EXD.AXD(P, array2, this.mark.Width);
-					if (axd.I())
+					GeometryHelper.SegmentHitTester axd = new GeometryHelper.SegmentHitTester(P, array2, this.mark.Width);
+					if (axd.Contains())
 					{
 						return ImGearARTMarkHitTest.Full;
 					}
@@ -50,7 +50,7 @@ namespace A
 				new System.Windows.Point((double)(label.X + label.Width), (double)(label.Y + label.Height)),
 				new System.Windows.Point(label.X, (double)(label.Y + label.Height))
 			};
-			if (new EXD.YWD(P, array3).E())
+			if (new GeometryHelper.PolygonHitTester(P, array3).Contains())
 			{
 				return ImGearARTMarkHitTest.Full;
 			}

@@ -101,18 +101,18 @@ namespace A
 				start.X,
 				start.Y
 			};
-			double[] interval = EXD.ZWD.A(EXD.ZWD.F(new double[]
+			double[] interval = GeometryHelper.VectorMath.Normal(GeometryHelper.VectorMath.Subtract(new double[]
 			{
 				next.X,
 				next.Y
 			}, array));
 			// The reversed vector gives the second tick end, so the two ends lie length/2 either
 			// side of start.
-			double[] interval2 = EXD.ZWD.G(interval, -1.0);
-			double[] interval3 = EXD.ZWD.G(interval, length / 2.0);
-			double[] interval4 = EXD.ZWD.G(interval2, length / 2.0);
-			ImGearPoint item = EXD.ZWD.K(EXD.ZWD.E(array, interval3));
-			ImGearPoint item2 = EXD.ZWD.K(EXD.ZWD.E(array, interval4));
+			double[] interval2 = GeometryHelper.VectorMath.Multiply(interval, -1.0);
+			double[] interval3 = GeometryHelper.VectorMath.Multiply(interval, length / 2.0);
+			double[] interval4 = GeometryHelper.VectorMath.Multiply(interval2, length / 2.0);
+			ImGearPoint item = GeometryHelper.VectorMath.ToGearPoint(GeometryHelper.VectorMath.Add(array, interval3));
+			ImGearPoint item2 = GeometryHelper.VectorMath.ToGearPoint(GeometryHelper.VectorMath.Add(array, interval4));
 			return new ImGearPoint[]
 			{
 				item,
@@ -241,7 +241,7 @@ namespace A
 					}
 					int strokeWidth = base.Converter.K(base.Mark.Width);
 					polyline.StrokeThickness = (double)strokeWidth;
-					polyline.Stroke = new SolidColorBrush(EXD.A(255, base.Mark.Color));
+					polyline.Stroke = new SolidColorBrush(GeometryHelper.ToColor(255, base.Mark.Color));
 					QWD<ImGearARTPolyRuler, object>.SetDashPattern(polyline.StrokeDashArray, base.Mark.Style);
 					// Cap and join styles not listed keep the WPF defaults.
 					switch (base.Mark.CapStyle)

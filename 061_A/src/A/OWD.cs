@@ -54,28 +54,28 @@ namespace A
       // The start-to-end direction is turned into a unit vector so the marker half-lengths below
       // come out in the same units as the converted lengths; if both points coincide the result
       // depends on what A does with a zero vector.
-      double[] rulerVector = EXD.ZWD.A(EXD.ZWD.F(endVector, startVector));
-      double[] rulerVectorNegative = EXD.ZWD.G(rulerVector, -1.0);
+      double[] rulerVector = GeometryHelper.VectorMath.Normal(GeometryHelper.VectorMath.Subtract(endVector, startVector));
+      double[] rulerVectorNegative = GeometryHelper.VectorMath.Multiply(rulerVector, -1.0);
 
       // point 1 marker line
-      double[] xLineVectorPlus = EXD.ZWD.G(rulerVector, startLineLength / 2);
+      double[] xLineVectorPlus = GeometryHelper.VectorMath.Multiply(rulerVector, startLineLength / 2);
       // The marker is centred on the start point, so each half reaches length/2 along and against
       // the ruler direction; for a length of 10 the ends sit 5 units either side.
-      double[] xLineVectorMinus = EXD.ZWD.G(rulerVectorNegative, startLineLength / 2);
+      double[] xLineVectorMinus = GeometryHelper.VectorMath.Multiply(rulerVectorNegative, startLineLength / 2);
 
       points[1] = new ImGearPoint[2] {
-        EXD.ZWD.K(EXD.ZWD.E(startVector, xLineVectorPlus)),
-        EXD.ZWD.K(EXD.ZWD.E(startVector, xLineVectorMinus))
+        GeometryHelper.VectorMath.ToGearPoint(GeometryHelper.VectorMath.Add(startVector, xLineVectorPlus)),
+        GeometryHelper.VectorMath.ToGearPoint(GeometryHelper.VectorMath.Add(startVector, xLineVectorMinus))
       };
 
       // point 2 marker line
-      xLineVectorPlus = EXD.ZWD.G(rulerVector, endLineLength / 2);
+      xLineVectorPlus = GeometryHelper.VectorMath.Multiply(rulerVector, endLineLength / 2);
       // Same construction at the end point, reusing the two vectors with the end line length.
-      xLineVectorMinus = EXD.ZWD.G(rulerVectorNegative, endLineLength / 2);
+      xLineVectorMinus = GeometryHelper.VectorMath.Multiply(rulerVectorNegative, endLineLength / 2);
 
       points[2] = new ImGearPoint[2] {
-        EXD.ZWD.K(EXD.ZWD.E(endVector, xLineVectorPlus)),
-        EXD.ZWD.K(EXD.ZWD.E(endVector, xLineVectorMinus))
+        GeometryHelper.VectorMath.ToGearPoint(GeometryHelper.VectorMath.Add(endVector, xLineVectorPlus)),
+        GeometryHelper.VectorMath.ToGearPoint(GeometryHelper.VectorMath.Add(endVector, xLineVectorMinus))
       };
 
       // Always three lines, in the order main line, start marker, end marker; the renderer and the

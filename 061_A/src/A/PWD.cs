@@ -37,7 +37,7 @@ namespace A
     public ImGearARTMarkHitTest E()
     {
       // get the point and convert to image coordinates
-      Point hitPoint = EXD.ZWD.I(m_pc.L(m_point));
+      Point hitPoint = GeometryHelper.VectorMath.ToPoint(m_pc.L(m_point));
 
 
       // Hit test the ruler lines
@@ -48,24 +48,24 @@ namespace A
       for (int linecounter = 0; linecounter < points.Length; linecounter++)
       {
         // get line and use hit tester
-        EXD.AXD args = new EXD.AXD(hitPoint, new Point[] {
-          EXD.ZWD.I(points[linecounter][0]), 
-          EXD.ZWD.I(points[linecounter][1]) }, m_mark.Width);
+        GeometryHelper.SegmentHitTester args = new GeometryHelper.SegmentHitTester(hitPoint, new Point[] {
+          GeometryHelper.VectorMath.ToPoint(points[linecounter][0]), 
+          GeometryHelper.VectorMath.ToPoint(points[linecounter][1]) }, m_mark.Width);
 
-        if (args.I())
+        if (args.Contains())
           return ImGearARTMarkHitTest.Mark;
       }
 
       // Hit test text mark
       ImGearARTText mark = OWD.N(m_mark, m_pc, m_parameters);
       // The four corners are listed in order around the rectangle, starting top-left.
-      EXD.YWD argstext = new EXD.YWD(hitPoint, new Point[] {
+      GeometryHelper.PolygonHitTester argstext = new GeometryHelper.PolygonHitTester(hitPoint, new Point[] {
         new Point(mark.X, mark.Y),
         new Point(mark.X + mark.Width, mark.Y),
         new Point(mark.X + mark.Width, mark.Y + mark.Height),
         new Point(mark.X,mark.Y + mark.Height) });
 
-      if (argstext.E())
+      if (argstext.Contains())
         return ImGearARTMarkHitTest.Mark;
 
       return ImGearARTMarkHitTest.OutsideOfMark;

@@ -174,7 +174,7 @@ namespace A
     {
       // With no pattern for the style the existing dashes are cleared, giving a solid line;
       // otherwise the entries are appended without clearing, so the collection should start empty.
-      double[] dashPattern = EXD.F(style);
+      double[] dashPattern = GeometryHelper.GetDashPattern(style);
       if (null == dashPattern)
       {
         dashArray.Clear();

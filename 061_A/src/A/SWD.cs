@@ -76,7 +76,7 @@ namespace A
             stackPanel.Children.Add(text);
             items.Add(stackPanel);
             text.Text = Mark.ActualText;
-            text.Foreground = new SolidColorBrush(EXD.A(Mark.TextOpacity, Mark.TextColor));
+            text.Foreground = new SolidColorBrush(GeometryHelper.ToColor(Mark.TextOpacity, Mark.TextColor));
             // Word-ellipsis trimming needs a single line, so wrapping is turned off in that case;
             // every other mode wraps.
             if (Mark.TextTrimming == ImGearARTTextTrimming.WordEllipsis)
@@ -129,14 +129,14 @@ namespace A
 
                 point = Converter.K(point);
                 Point endingPoint = new System.Windows.Point(point.X, point.Y);
-                System.Windows.Point[] startingPoints = EXD.B(endingPoint, bounds);
+                System.Windows.Point[] startingPoints = GeometryHelper.GetArrowPoints(endingPoint, bounds);
 
                 if (Mark.Callout.Type == ImGearARTCalloutType.Triangle)
                 {
-                    // The triangle is built from the two side points given by EXD.B, and the
+                    // The triangle is built from the two side points given by GetArrowPoints, and the
                     // callout end is added last. AddBorders depends on the tip being the final
                     // point.
-                    var trianglePoints = EXD.C(startingPoints[1], startingPoints[2], bounds);
+                    var trianglePoints = GeometryHelper.GetOutlinePoints(startingPoints[1], startingPoints[2], bounds);
                     var triangle = BWD.K(Mark.Opacity, Mark.FillColor, null, null, trianglePoints);
                     triangle.Points.Add(endingPoint);
                     items.Add(triangle);
@@ -157,15 +157,15 @@ namespace A
                         // A line with no colour of its own borrows the border colour. If there is
                         // no border either, the line's own colour is passed as it stands.
                         if (Mark.Callout.Line.Color == null && Mark.Border != null)
-                            line.Stroke = new SolidColorBrush(EXD.A(Mark.Opacity, Mark.Border.Color));
+                            line.Stroke = new SolidColorBrush(GeometryHelper.ToColor(Mark.Opacity, Mark.Border.Color));
                         else
-                            line.Stroke = new SolidColorBrush(EXD.A(Mark.Opacity, Mark.Callout.Line.Color));
+                            line.Stroke = new SolidColorBrush(GeometryHelper.ToColor(Mark.Opacity, Mark.Callout.Line.Color));
                         line.StrokeThickness = ToStrokeThickness(Mark.Callout.Line.Width);
                         SetDashPattern(line.StrokeDashArray, Mark.Callout.Line.Style);
                     }
                     else if (Mark.Border != null)
                     {
-                        line.Stroke = new SolidColorBrush(EXD.A(Mark.Opacity, Mark.Border.Color));
+                        line.Stroke = new SolidColorBrush(GeometryHelper.ToColor(Mark.Opacity, Mark.Border.Color));
                         line.StrokeThickness = ToStrokeThickness(Mark.Border.Width);
                         SetDashPattern(line.StrokeDashArray, Mark.Border.Style);
                     }
@@ -186,7 +186,7 @@ namespace A
         {
             if (Mark.Border != null)
             {
-                helperObject.Stroke = new SolidColorBrush(EXD.A(Mark.Opacity, Mark.Border.Color));
+                helperObject.Stroke = new SolidColorBrush(GeometryHelper.ToColor(Mark.Opacity, Mark.Border.Color));
                 helperObject.StrokeThickness = ToStrokeThickness(Mark.Border.Width);
                 SetDashPattern(helperObject.StrokeDashArray, Mark.Border.Style);
             }
@@ -197,7 +197,7 @@ namespace A
             {
                 var polyLine = new Polyline();
                 polyLine.StrokeThickness = ToStrokeThickness(Mark.Border.Width);
-                polyLine.Stroke = new SolidColorBrush(EXD.A(Mark.Opacity, Mark.Border.Color));
+                polyLine.Stroke = new SolidColorBrush(GeometryHelper.ToColor(Mark.Opacity, Mark.Border.Color));
                 SetDashPattern(polyLine.StrokeDashArray, Mark.Border.Style);
                 foreach (var p in points) polyLine.Points.Add(p);
                 items.Add(polyLine);
@@ -210,14 +210,14 @@ namespace A
             if (Mark.Callout.Line != null)
             {
                 arrow.StrokeThickness = ToStrokeThickness(Mark.Callout.Line.Width);
-                arrow.Stroke = new SolidColorBrush(EXD.A(Mark.Opacity, Mark.Callout.Line.Color));
+                arrow.Stroke = new SolidColorBrush(GeometryHelper.ToColor(Mark.Opacity, Mark.Callout.Line.Color));
                 arrow.Stretch = Stretch.None;
                 SetDashPattern(arrow.StrokeDashArray, Mark.Callout.Line.Style);
             }
             else if (Mark.Border != null)
             {
                 arrow.StrokeThickness = ToStrokeThickness(Mark.Border.Width);
-                arrow.Stroke = new SolidColorBrush(EXD.A(Mark.Opacity, Mark.Border.Color));
+                arrow.Stroke = new SolidColorBrush(GeometryHelper.ToColor(Mark.Opacity, Mark.Border.Color));
                 arrow.Stretch = Stretch.None;
                 SetDashPattern(arrow.StrokeDashArray, Mark.Border.Style);
             }

@@ -115,7 +115,7 @@ namespace A
                 System.Windows.Point calloutTip = default(System.Windows.Point);
                 calloutTip.X = calloutOffset.X + markRectangle.Left;
                 calloutTip.Y = calloutOffset.Y + markRectangle.Top;
-                System.Windows.Point[] calloutPoints = EXD.B(calloutTip, markRectangle);
+                System.Windows.Point[] calloutPoints = GeometryHelper.GetArrowPoints(calloutTip, markRectangle);
                 if (this.textMark.Callout.Type == ImGearARTCalloutType.Line)
                 {
                     // The line width comes from the callout line, else from the border, else zero;
@@ -123,12 +123,12 @@ namespace A
                     int lineWidth = (this.textMark.Callout.Line != null) ? this.textMark.Callout.Line.Width : ((this.textMark.Border != null) ? this.textMark.Border.Width : 0);
                     if (lineWidth > 0)
                     {
-                        EXD.AXD lineHit = new EXD.AXD(new System.Windows.Point((double)devicePoint.X, (double)devicePoint.Y), new System.Windows.Point[]
+                        GeometryHelper.SegmentHitTester lineHit = new GeometryHelper.SegmentHitTester(new System.Windows.Point((double)devicePoint.X, (double)devicePoint.Y), new System.Windows.Point[]
                         {
                             calloutPoints[0],
                             calloutTip
                         }, lineWidth);
-                        if (lineHit.I())
+                        if (lineHit.Contains())
                         {
                             return ImGearARTMarkHitTest.Inside;
                         }
@@ -136,7 +136,7 @@ namespace A
                 }
                 else if (this.textMark.Callout.Type == ImGearARTCalloutType.Quad)
                 {
-                    EXD.YWD quadHit = new EXD.YWD(new System.Windows.Point((double)devicePoint.X, (double)devicePoint.Y), new System.Windows.Point[]
+                    GeometryHelper.PolygonHitTester quadHit = new GeometryHelper.PolygonHitTester(new System.Windows.Point((double)devicePoint.X, (double)devicePoint.Y), new System.Windows.Point[]
                     {
                         calloutPoints[1],
                         calloutTip,
@@ -144,19 +144,19 @@ namespace A
                     });
                     // A point inside the triangle of the quad callout counts as inside, before its
                     // outline is tested as a border.
-                    if (quadHit.E())
+                    if (quadHit.Contains())
                     {
                         return ImGearARTMarkHitTest.Inside;
                     }
                     if (((this.textMark.Callout.Line != null) ? this.textMark.Callout.Line.Width : ((this.textMark.Border != null) ? this.textMark.Border.Width : 0)) > 0)
                     {
-                        EXD.BXD quadBorderHit = new EXD.BXD(new System.Windows.Point((double)devicePoint.X, (double)devicePoint.Y), new System.Windows.Point[]
+                        GeometryHelper.PolylineHitTester quadBorderHit = new GeometryHelper.PolylineHitTester(new System.Windows.Point((double)devicePoint.X, (double)devicePoint.Y), new System.Windows.Point[]
                         {
                             calloutPoints[1],
                             calloutTip,
                             calloutPoints[2]
                         }, (this.textMark.Callout.Line == null) ? this.textMark.Width : this.textMark.Callout.Line.Width);
-                        if (quadBorderHit.I())
+                        if (quadBorderHit.Contains())
                         {
                             return ImGearARTMarkHitTest.Border;
                         }
@@ -174,8 +174,8 @@ namespace A
                     new System.Windows.Point((double)this.textMark.Bounds.Left, (double)this.textMark.Bounds.Bottom),
                     new System.Windows.Point((double)this.textMark.Bounds.Left, (double)this.textMark.Bounds.Top)
                 };
-                EXD.BXD borderHit = new EXD.BXD(new System.Windows.Point((double)devicePoint.X, (double)devicePoint.Y), points, this.textMark.Width);
-                if (borderHit.I())
+                GeometryHelper.PolylineHitTester borderHit = new GeometryHelper.PolylineHitTester(new System.Windows.Point((double)devicePoint.X, (double)devicePoint.Y), points, this.textMark.Width);
+                if (borderHit.Contains())
                 {
                     return ImGearARTMarkHitTest.Border;
                 }

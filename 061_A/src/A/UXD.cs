@@ -121,7 +121,7 @@ namespace A {
                 Converter.K(this.Mark.Width);
             // For some reason, the color should be opaqued
             polyline.Stroke =
-                new SolidColorBrush(EXD.A((int)byte.MaxValue, this.Mark.Color));
+                new SolidColorBrush(GeometryHelper.ToColor((int)byte.MaxValue, this.Mark.Color));
 
             // Line cap style effects end caps and start caps
             switch (this.Mark.CapStyle) {
@@ -210,7 +210,7 @@ namespace A {
 
                 // 2. create a path
                 Path b = new System.Windows.Shapes.Path();
-                b.Stroke = new SolidColorBrush(EXD.A((int)byte.MaxValue, Mark.Color));
+                b.Stroke = new SolidColorBrush(GeometryHelper.ToColor((int)byte.MaxValue, Mark.Color));
                 b.StrokeThickness = Converter.K((double)Mark.Width);
 
                 PathGeometry p = new PathGeometry();
@@ -269,20 +269,20 @@ namespace A {
 
             double scaledCenterRadius = Converter.K(protractorRadius);
 
-            double[] scaledHeadPoint = EXD.ZWD.H(headPoint);
-            double[] scaledStartPoint = EXD.ZWD.H(startPoint);
-            double[] scaledEndPoint = EXD.ZWD.H(endPoint);
+            double[] scaledHeadPoint = GeometryHelper.VectorMath.ToVector(headPoint);
+            double[] scaledStartPoint = GeometryHelper.VectorMath.ToVector(startPoint);
+            double[] scaledEndPoint = GeometryHelper.VectorMath.ToVector(endPoint);
 
             // make start relative to the head point
             double[] temp;
-            temp = EXD.ZWD.F(scaledStartPoint,
+            temp = GeometryHelper.VectorMath.Subtract(scaledStartPoint,
                 scaledHeadPoint);
 
             scaledStartPoint[0] = temp[0];
             scaledStartPoint[1] = temp[1];
 
             // make end relative to the head point
-            temp = EXD.ZWD.F(scaledEndPoint,
+            temp = GeometryHelper.VectorMath.Subtract(scaledEndPoint,
                              scaledHeadPoint);
             scaledEndPoint[0] = temp[0];
             scaledEndPoint[1] = temp[1];
@@ -290,23 +290,23 @@ namespace A {
             // scale both directions to the arc radius
 
             double[] startDirection =
-                EXD.ZWD.G(scaledStartPoint,
-                          scaledCenterRadius / EXD.ZWD.D(scaledStartPoint));
+                GeometryHelper.VectorMath.Multiply(scaledStartPoint,
+                          scaledCenterRadius / GeometryHelper.VectorMath.Length(scaledStartPoint));
 
             double[] endDirection =
-                EXD.ZWD.G(scaledEndPoint,
-                          scaledCenterRadius / EXD.ZWD.D(scaledEndPoint));
+                GeometryHelper.VectorMath.Multiply(scaledEndPoint,
+                          scaledCenterRadius / GeometryHelper.VectorMath.Length(scaledEndPoint));
 
             // calculate endpoints
             double[] evidarDippingStart =
-                EXD.ZWD.E(scaledHeadPoint, startDirection);
+                GeometryHelper.VectorMath.Add(scaledHeadPoint, startDirection);
 
             double[] evidarDippingEnd =
-                EXD.ZWD.E(scaledHeadPoint, endDirection);
+                GeometryHelper.VectorMath.Add(scaledHeadPoint, endDirection);
 
             return new ImGearDoublePoint[] {
-                EXD.ZWD.L(evidarDippingStart),
-                EXD.ZWD.L(evidarDippingEnd) };
+                GeometryHelper.VectorMath.ToGearDoublePoint(evidarDippingStart),
+                GeometryHelper.VectorMath.ToGearDoublePoint(evidarDippingEnd) };
         }
 
         static System.Windows.Point[] GetOrderedArcPoints(ImGearDoublePoint[] sOPoints,
@@ -338,10 +338,10 @@ namespace A {
                 (ImGearDoublePoint p) => new System.Windows.Point(p.X, p.Y);
 
             // vectors from the head point to the arc endpoints
-            double[] vector1 = EXD.ZWD.F(EXD.ZWD.H(sOPoints[0]),
-                                 EXD.ZWD.H(headPoint));
-            double[] vector2 = EXD.ZWD.F(EXD.ZWD.H(sOPoints[1]),
-                                 EXD.ZWD.H(headPoint));
+            double[] vector1 = GeometryHelper.VectorMath.Subtract(GeometryHelper.VectorMath.ToVector(sOPoints[0]),
+                                 GeometryHelper.VectorMath.ToVector(headPoint));
+            double[] vector2 = GeometryHelper.VectorMath.Subtract(GeometryHelper.VectorMath.ToVector(sOPoints[1]),
+                                 GeometryHelper.VectorMath.ToVector(headPoint));
 
             vector1 = triple(vector1);
             vector2 = triple(vector2);
@@ -436,13 +436,13 @@ namespace A {
             rect.Height = rectangle.Height;
 
             // assign brush
-            Color mediaColor = EXD.A(opacity, color);
+            Color mediaColor = GeometryHelper.ToColor(opacity, color);
             rect.Fill = new SolidColorBrush(mediaColor);
 
             // Without a pen colour the stroke is transparent, so only the fill shows.
             Color strokeColor = Colors.Transparent;
             if (penColor != null) {
-                strokeColor = EXD.A(opacity, penColor);
+                strokeColor = GeometryHelper.ToColor(opacity, penColor);
             }
             // The stroke thickness and dash pattern are set only when given, otherwise the WPF
             // defaults remain.
@@ -486,27 +486,27 @@ namespace A {
         /// </summary>
         public ImGearARTMarkHitTest E() {
             System.Windows.Point location =
-                EXD.ZWD.I(converter.L(this.originalPoint));
+                GeometryHelper.VectorMath.ToPoint(converter.L(this.originalPoint));
 
             // I
             // check string 1
-            EXD.AXD groove_String_a = new EXD.AXD(location,
+            GeometryHelper.SegmentHitTester groove_String_a = new GeometryHelper.SegmentHitTester(location,
                 new System.Windows.Point[] {
-                EXD.ZWD.I(mark.StartPoint),
-                EXD.ZWD.I(mark.HeadPoint)
+                GeometryHelper.VectorMath.ToPoint(mark.StartPoint),
+                GeometryHelper.VectorMath.ToPoint(mark.HeadPoint)
                 }, mark.Width);
-            if (groove_String_a.I()) {
+            if (groove_String_a.Contains()) {
                 return ImGearARTMarkHitTest.HitTestInside;
             }
 
             // II
             // check string 2            
-            EXD.AXD groove_String_b = new EXD.AXD(location,
+            GeometryHelper.SegmentHitTester groove_String_b = new GeometryHelper.SegmentHitTester(location,
                 new System.Windows.Point[] {
-                EXD.ZWD.I(mark.HeadPoint),
-                EXD.ZWD.I(mark.EndPoint)
+                GeometryHelper.VectorMath.ToPoint(mark.HeadPoint),
+                GeometryHelper.VectorMath.ToPoint(mark.EndPoint)
                 }, mark.Width);
-            if (groove_String_b.I()) {
+            if (groove_String_b.Contains()) {
                 return ImGearARTMarkHitTest.HitTestInside;
             }
 
@@ -523,7 +523,7 @@ namespace A {
                     JWD.ProtractorArtText(mark, converter);
 
             // use polygon hit testing on the label rectangle
-            EXD.YWD t = new EXD.YWD(location,
+            GeometryHelper.PolygonHitTester t = new GeometryHelper.PolygonHitTester(location,
                     new System.Windows.Point[] {
                             new System.Windows.Point(uiText.X, uiText.Y),
                             new System.Windows.Point(uiText.X + uiText.Width, uiText.Y),
@@ -531,7 +531,7 @@ namespace A {
                                               uiText.Y + uiText.Height),
                             new System.Windows.Point(uiText.X, uiText.Y + uiText.Height)
                     });
-            if (t.E()) {
+            if (t.Contains()) {
                 return ImGearARTMarkHitTest.HitTestInside;
             }
 

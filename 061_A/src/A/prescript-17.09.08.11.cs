@@ -42,7 +42,7 @@ namespace A
             ellipse.Width = size;
             ellipse.Height = size;
             // Painting.
-            System.Windows.Media.Color color = EXD.A(Mark.Opacity, Mark.Color);
+            System.Windows.Media.Color color = GeometryHelper.ToColor(Mark.Opacity, Mark.Color);
             ellipse.Fill = new System.Windows.Media.SolidColorBrush(color);
             elements.Add(ellipse);
 
@@ -138,7 +138,7 @@ namespace A
             if (Mark.Border != null)
             {
                 borderWidth = Converter.K(Mark.Border.Width);
-                borderColor = EXD.A(transparency, Mark.Border.Color);
+                borderColor = GeometryHelper.ToColor(transparency, Mark.Border.Color);
             }
             // The border width and color stay null when there is no border, so K leaves the WPF
             // stroke defaults untouched.
@@ -171,7 +171,7 @@ namespace A
             {
                 polygon.Points.Add(points[i]);
             }
-            Color color = EXD.A(transparency, fillColor);
+            Color color = GeometryHelper.ToColor(transparency, fillColor);
             polygon.Fill = new System.Windows.Media.SolidColorBrush(color);
             if (borderWidth.HasValue)
             {
@@ -206,16 +206,16 @@ namespace A
         public ImGearARTMarkHitTest E()
         {
             // Point coordinates in transformed points.
-            var point = EXD.D(converter.L(hitPoint));
+            var point = GeometryHelper.ToPoint(converter.L(hitPoint));
 
             // ImGearARTMark points.
-            var markPoints = EXD.D(mark.SelectionPoints);
+            var markPoints = GeometryHelper.ToPoints(mark.SelectionPoints);
 
             // Apply hit test to the internal of the polygon, excluding the stroke.
-            var hittest1 = new EXD.YWD(point, markPoints);
+            var hittest1 = new GeometryHelper.PolygonHitTester(point, markPoints);
             // The interior is tested first, so a click that is both inside the shape and on the
             // border returns from here.
-            if(hittest1.E())
+            if(hittest1.Contains())
             {
                 return ImGearARTMarkHitTest.InsideMark;
             }
@@ -224,8 +224,8 @@ namespace A
             {
                 // The unconverted border width is used because the test runs in mark coordinates.
                 int strokeSize = mark.Border.Width;
-                var hittest2 = new EXD.BXD(point, markPoints, strokeSize);
-                if (hittest2.I())
+                var hittest2 = new GeometryHelper.PolylineHitTester(point, markPoints, strokeSize);
+                if (hittest2.Contains())
                 {
                     return ImGearARTMarkHitTest.InsideMark;
                 }
@@ -267,14 +267,14 @@ namespace A
 
             if (!Mark.IsClosed)
             {
-                IXD startSegment = new IXD(points[0], points[1]);
+                LineHeadMaker startSegment = new LineHeadMaker(points[0], points[1]);
                 // With exactly two points, the start segment and the end segment are the same
                 // segment.
-                IXD endSegment = new IXD(points[points.Count - 2], points[points.Count - 1]);
+                LineHeadMaker endSegment = new LineHeadMaker(points[points.Count - 2], points[points.Count - 1]);
 
                 if (Mark.StartHeadType != ImGearARTLineHeadType.None)
                 {
-                    IXD.HXD startHead = startSegment.F(IXD.FXD.A, Mark.StartHeadAngle, Mark.StartHeadLength, Mark.StartHeadType);
+                    LineHeadMaker.LineHead startHead = startSegment.CreateHead(LineHeadMaker.LineEnd.Start, Mark.StartHeadAngle, Mark.StartHeadLength, Mark.StartHeadType);
 
                     System.Windows.Shapes.Shape head1 = CreateHead(startHead);
                     if (head1 != null)
@@ -284,7 +284,7 @@ namespace A
                 }
                 if (Mark.EndHeadType != ImGearARTLineHeadType.None)
                 {
-                    IXD.HXD endHead = endSegment.F(IXD.FXD.B, Mark.EndHeadAngle, Mark.EndHeadLength, Mark.EndHeadType);
+                    LineHeadMaker.LineHead endHead = endSegment.CreateHead(LineHeadMaker.LineEnd.End, Mark.EndHeadAngle, Mark.EndHeadLength, Mark.EndHeadType);
 
                     System.Windows.Shapes.Shape head2 = CreateHead(endHead);
                     if (head2 != null)
@@ -335,7 +335,7 @@ namespace A
             // Painting.
             int size = Converter.K(Mark.Width);
             polyline.StrokeThickness = size;
-            polyline.Stroke = new System.Windows.Media.SolidColorBrush(EXD.A(255, Mark.Color));
+            polyline.Stroke = new System.Windows.Media.SolidColorBrush(GeometryHelper.ToColor(255, Mark.Color));
             // Cap and join styles not listed here keep the WPF Polyline defaults.
             switch (Mark.CapStyle)
             {
@@ -369,41 +369,41 @@ namespace A
             return null;
         }
 
-        private System.Windows.Shapes.Shape CreateHead(IXD.HXD head)
+        private System.Windows.Shapes.Shape CreateHead(LineHeadMaker.LineHead head)
         {
             // Transform the head points.
-            if (head.H != null)
+            if (head.Points != null)
             {
-                Converter.K(head.H);
+                Converter.K(head.Points);
             }
-            else if (head.I != null)
+            else if (head.DoublePoints != null)
             {
-                Converter.K(head.I);
+                Converter.K(head.DoublePoints);
             }
             else
             {
                 return null;
             }
 
-            if (head.G == IXD.HXD.GXD.A)
+            if (head.Style == LineHeadMaker.LineHead.LineHeadStyle.Open)
             {
                 // Draw the head as an open polyline.
                 System.Windows.Shapes.Polyline polyline = new System.Windows.Shapes.Polyline();
-                if (head.H != null)
+                if (head.Points != null)
                 {
-                    foreach (ImGearPoint point in head.H)
+                    foreach (ImGearPoint point in head.Points)
                     {
                         polyline.Points.Add(new System.Windows.Point(point.X, point.Y));
                     }
                 }
                 else
                 {
-                    foreach (ImGearDoublePoint point in head.I)
+                    foreach (ImGearDoublePoint point in head.DoublePoints)
                     {
                         polyline.Points.Add(new System.Windows.Point(point.X, point.Y));
                     }
                 }
-                polyline.Stroke = new System.Windows.Media.SolidColorBrush(EXD.A(255, Mark.Color));
+                polyline.Stroke = new System.Windows.Media.SolidColorBrush(GeometryHelper.ToColor(255, Mark.Color));
                 polyline.StrokeThickness = Converter.K(Mark.Width);
                 SetDashPattern(polyline.StrokeDashArray, Mark.Style);
                 switch (Mark.CapStyle)
@@ -424,50 +424,50 @@ namespace A
 
                 return polyline;
             }
-            else if (head.G == IXD.HXD.GXD.B || head.G == IXD.HXD.GXD.C)
+            else if (head.Style == LineHeadMaker.LineHead.LineHeadStyle.Filled || head.Style == LineHeadMaker.LineHead.LineHeadStyle.Closed)
             {
                 // Draw the head as a polygon.
                 int headWidth = Converter.K(Mark.Width);
 
-                if (head.L)
+                if (head.IsRhombus)
                 {
-                    if (head.I != null)
+                    if (head.DoublePoints != null)
                     {
-                        if (head.I[0].X != head.I[2].X)
+                        if (head.DoublePoints[0].X != head.DoublePoints[2].X)
                         {
-                            double pointX = (head.I[0].X + head.I[2].X) / 2.0;
-                            double distance = Math.Abs(head.I[2].X - head.I[0].X) / 2.0;
-                            head.I[1] = new ImGearDoublePoint(pointX, head.I[0].Y + distance);
-                            head.I[3] = new ImGearDoublePoint(pointX, head.I[0].Y - distance);
+                            double pointX = (head.DoublePoints[0].X + head.DoublePoints[2].X) / 2.0;
+                            double distance = Math.Abs(head.DoublePoints[2].X - head.DoublePoints[0].X) / 2.0;
+                            head.DoublePoints[1] = new ImGearDoublePoint(pointX, head.DoublePoints[0].Y + distance);
+                            head.DoublePoints[3] = new ImGearDoublePoint(pointX, head.DoublePoints[0].Y - distance);
                         }
                         else
                         {
-                            double pointX = (head.I[1].X + head.I[3].X) / 2.0;
-                            double distance = Math.Abs(head.I[1].X - head.I[3].X) / 2.0;
-                            head.I[0] = new ImGearDoublePoint(pointX, head.I[1].Y + distance);
-                            head.I[2] = new ImGearDoublePoint(pointX, head.I[1].Y - distance);
+                            double pointX = (head.DoublePoints[1].X + head.DoublePoints[3].X) / 2.0;
+                            double distance = Math.Abs(head.DoublePoints[1].X - head.DoublePoints[3].X) / 2.0;
+                            head.DoublePoints[0] = new ImGearDoublePoint(pointX, head.DoublePoints[1].Y + distance);
+                            head.DoublePoints[2] = new ImGearDoublePoint(pointX, head.DoublePoints[1].Y - distance);
                         }
                     }
                 }
                 System.Windows.Shapes.Polygon polygon = new System.Windows.Shapes.Polygon();
-                if (head.H != null)
+                if (head.Points != null)
                 {
-                    foreach (ImGearPoint point in head.H)
+                    foreach (ImGearPoint point in head.Points)
                     {
                         polygon.Points.Add(new System.Windows.Point(point.X, point.Y));
                     }
                 }
                 else
                 {
-                    foreach (ImGearDoublePoint point in head.I)
+                    foreach (ImGearDoublePoint point in head.DoublePoints)
                     {
                         polygon.Points.Add(new System.Windows.Point(point.X, point.Y));
                     }
                 }
                 // Head type C is outlined only; B also gets the head fill color.
-                if (head.G != IXD.HXD.GXD.C)
-                    polygon.Fill = new System.Windows.Media.SolidColorBrush(EXD.A(255, Mark.HeadFillColor));
-                polygon.Stroke = new System.Windows.Media.SolidColorBrush(EXD.A(255, Mark.Color));
+                if (head.Style != LineHeadMaker.LineHead.LineHeadStyle.Closed)
+                    polygon.Fill = new System.Windows.Media.SolidColorBrush(GeometryHelper.ToColor(255, Mark.HeadFillColor));
+                polygon.Stroke = new System.Windows.Media.SolidColorBrush(GeometryHelper.ToColor(255, Mark.Color));
                 polygon.StrokeThickness = headWidth;
                 SetDashPattern(polygon.StrokeDashArray, Mark.Style);
                 switch (Mark.CapStyle)
@@ -488,22 +488,22 @@ namespace A
 
                 return polygon;
             }
-            else if (head.G == IXD.HXD.GXD.D)
+            else if (head.Style == LineHeadMaker.LineHead.LineHeadStyle.FilledSquare)
             {
                 // Draw circle.
                 int headWidth = Converter.K(Mark.Width);
                 // The circle head is centered on H[0], so this branch assumes H is set. The
                 // diameter J goes through the converter.
-                double circleDiameter = Converter.K(head.J);
-                double top = head.H[0].Y - circleDiameter / 2.0;
-                double left = head.H[0].X - circleDiameter / 2.0;
+                double circleDiameter = Converter.K(head.Size);
+                double top = head.Points[0].Y - circleDiameter / 2.0;
+                double left = head.Points[0].X - circleDiameter / 2.0;
                 System.Windows.Shapes.Ellipse circle = new System.Windows.Shapes.Ellipse()
                 {
                     Height = circleDiameter,
                     Width = circleDiameter,
                     StrokeThickness = headWidth
                 };
-                System.Windows.Media.Color strokeColor = EXD.A(255, Mark.Color);
+                System.Windows.Media.Color strokeColor = GeometryHelper.ToColor(255, Mark.Color);
                 circle.Stroke = new System.Windows.Media.SolidColorBrush(strokeColor);
                 SetDashPattern(circle.StrokeDashArray, Mark.Style);
                 System.Windows.Controls.Canvas.SetLeft(circle, left);
@@ -539,7 +539,7 @@ namespace A
             // Mark's points.
             var points = mark.SelectionPoints;
             // Point coordinates in transformed points.
-            var point = EXD.D(converter.L(hitPoint));
+            var point = GeometryHelper.ToPoint(converter.L(hitPoint));
             // ImGearARTMark points.
             System.Windows.Point[] markPoints = null;
             if (mark.IsClosed)
@@ -547,17 +547,17 @@ namespace A
                 markPoints = new System.Windows.Point[points.Count + 1];
                 // As in the drawing code, a closed mark repeats its first point so the closing
                 // segment is tested too.
-                EXD.D(points).CopyTo(markPoints, 0);
+                GeometryHelper.ToPoints(points).CopyTo(markPoints, 0);
                 markPoints[points.Count] = markPoints[0];
             }
             else
             {
-                markPoints = EXD.D(points);
+                markPoints = GeometryHelper.ToPoints(points);
             }
 
             // Hit test for the stroke of the polyline.
-            var hittest1 = new EXD.BXD(point, markPoints, mark.Width);
-            if (hittest1.I())
+            var hittest1 = new GeometryHelper.PolylineHitTester(point, markPoints, mark.Width);
+            if (hittest1.Contains())
             {
                 return ImGearARTMarkHitTest.InsideMark;
             }
@@ -597,40 +597,40 @@ namespace A
         private bool CheckOneHead(System.Windows.Point point, ImGearPoint start, ImGearPoint next, int angle, int length, ImGearARTLineHeadType headType)
         {
             // Calculate vertices of the head.
-            IXD segment = new IXD(start, next);
-            IXD.HXD head = segment.F(IXD.FXD.A, angle, length, headType);
+            LineHeadMaker segment = new LineHeadMaker(start, next);
+            LineHeadMaker.LineHead head = segment.CreateHead(LineHeadMaker.LineEnd.Start, angle, length, headType);
 
             // Convert to ImGearPoint for convenience.
-            ImGearPoint[] points = head.H;
+            ImGearPoint[] points = head.Points;
             if (points == null)
             {
-                points = new ImGearPoint[head.I.Length];
-                for (int i = 0; i < head.I.Length; i++)
+                points = new ImGearPoint[head.DoublePoints.Length];
+                for (int i = 0; i < head.DoublePoints.Length; i++)
                 {
                     // Double head points are rounded to whole numbers, so the test can differ from
                     // the drawn head by up to half a unit.
-                    points[i] = new ImGearPoint((int)Math.Round(head.I[i].X), (int)Math.Round(head.I[i].Y));
+                    points[i] = new ImGearPoint((int)Math.Round(head.DoublePoints[i].X), (int)Math.Round(head.DoublePoints[i].Y));
                 }
             }
 
-            if (head.G == IXD.HXD.GXD.B)
+            if (head.Style == LineHeadMaker.LineHead.LineHeadStyle.Filled)
             {
-                var hittest1 = new EXD.YWD(point, EXD.D(points));
-                if (hittest1.E())
+                var hittest1 = new GeometryHelper.PolygonHitTester(point, GeometryHelper.ToPoints(points));
+                if (hittest1.Contains())
                 {
                     return true;
                 }
             }
-            else if (head.G == IXD.HXD.GXD.A || head.G == IXD.HXD.GXD.C)
+            else if (head.Style == LineHeadMaker.LineHead.LineHeadStyle.Open || head.Style == LineHeadMaker.LineHead.LineHeadStyle.Closed)
             {
                 // H is set only for type C, which changes how BXD tests the outline.
-                var hittest1 = new EXD.BXD(point, EXD.D(points), mark.Width){H = head.G == IXD.HXD.GXD.C};
-                if (hittest1.I())
+                var hittest1 = new GeometryHelper.PolylineHitTester(point, GeometryHelper.ToPoints(points), mark.Width){IsClosed = head.Style == LineHeadMaker.LineHead.LineHeadStyle.Closed};
+                if (hittest1.Contains())
                 {
                     return true;
                 }
             }
-            else if (head.G == IXD.HXD.GXD.D)
+            else if (head.Style == LineHeadMaker.LineHead.LineHeadStyle.FilledSquare)
             {
                 // The circle's stroke band runs from (length - width)/2 to (length + width)/2
                 // around the center. A click counts only if it falls outside the inner circle and
@@ -639,11 +639,11 @@ namespace A
                 double circleRadiusExternal = (length + mark.Width) / 2.0;
                 double circleRadiusInternal = (length - mark.Width) / 2.0;
 
-                var hittest1 = new EXD.CXD(EXD.D(points[0]), circleRadiusInternal);
-                if (!hittest1.C(point))
+                var hittest1 = new GeometryHelper.CircleHitTester(GeometryHelper.ToPoint(points[0]), circleRadiusInternal);
+                if (!hittest1.Contains(point))
                 {
-                    var hittest2 = new EXD.CXD(EXD.D(points[0]), circleRadiusExternal);
-                    return hittest2.C(point);
+                    var hittest2 = new GeometryHelper.CircleHitTester(GeometryHelper.ToPoint(points[0]), circleRadiusExternal);
+                    return hittest2.Contains(point);
                 }
             }
 
