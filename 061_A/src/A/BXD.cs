@@ -24,7 +24,7 @@ namespace ImageGear.Display
             // Registers the vector page renderer only when none is set, so calling Initialize
             // again keeps any renderer already assigned.
             if (ImageGear.Core.ImGearVectorPage.WpfRenderer == null)
-                ImageGear.Core.ImGearVectorPage.WpfRenderer = new A.MVD();
+                ImageGear.Core.ImGearVectorPage.WpfRenderer = new ImGearNetDisplayEngine();
         }
     }
 }

@@ -665,11 +665,11 @@ namespace A
             // even when it is not part of any visual tree.
             content.Measure(new System.Windows.Size(content.RenderSize.Width, content.RenderSize.Height));
             content.Arrange(new Rect(0.0, 0.0, content.RenderSize.Width, content.RenderSize.Height));
-            NVD nVD = new NVD((int)num, (int)num2);
-            nVD.F(content, null);
+            BitmapRasterizer nVD = new BitmapRasterizer((int)num, (int)num2);
+            nVD.Draw(content, null);
             BmpBitmapEncoder bmpBitmapEncoder = new BmpBitmapEncoder();
             MemoryStream memoryStream = new MemoryStream();
-            bmpBitmapEncoder.Frames.Add(BitmapFrame.Create(nVD.C));
+            bmpBitmapEncoder.Frames.Add(BitmapFrame.Create(nVD.Bitmap));
             bmpBitmapEncoder.Save(memoryStream);
             // The BMP stream is rewound before being loaded as the image source.
             memoryStream.Seek(0L, SeekOrigin.Begin);

@@ -132,7 +132,7 @@ namespace A
 						G = this.pageDisplay.Page.Transparency.DisplayColor.Green,
 						B = this.pageDisplay.Page.Transparency.DisplayColor.Blue
 					};
-					new JXD(image, knockoutcolor).C();
+					new TransparentColorApplier(image, knockoutcolor).Apply();
 				}
 				// Visibility follows the mark, so a hidden note keeps its canvas but does not show
 				// it.

@@ -111,7 +111,7 @@ namespace ImageGear.Display
             if (!ue.Dispatcher.CheckAccess())
             {
                 result =
-                    DispatcherHelper.InvokeSynchronously(ue.Dispatcher, true, DispatcherPriority.Normal, d1) as ImGearRasterPage;
+                    global::A.FVD.A(ue.Dispatcher, true, DispatcherPriority.Normal, d1) as ImGearRasterPage;
             }
             else
             {
@@ -413,7 +413,7 @@ namespace ImageGear.Display
             // if not in the same thread, call it via the thread's dispatcher and wait
             if (!content.Dispatcher.CheckAccess())
             {
-                return DispatcherHelper.InvokeSynchronously(content.Dispatcher, true, DispatcherPriority.Normal, rasterize) as BitmapRasterizer;
+                return global::A.FVD.A(content.Dispatcher, true, DispatcherPriority.Normal, rasterize) as BitmapRasterizer;
             }
 
             return rasterize();

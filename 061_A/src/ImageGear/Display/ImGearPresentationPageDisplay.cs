@@ -122,7 +122,7 @@ namespace ImageGear.Display
         /// </summary>
         static ImGearPresentationPageDisplay()
         {
-            ImageGear.ART.ImGearARTPage.W = new RVD();
+            ImageGear.ART.ImGearARTPage.MarkRenderer = new RVD();
             m_AnnotationController = new SVD();
             ImGearPresentation.Initialize();
         }
@@ -406,7 +406,7 @@ namespace ImageGear.Display
         }
 
         /// <summary>
-        /// Renders the raster in horizontal strips into one NVD buffer that covers the whole
+        /// Renders the raster in horizontal strips into one BitmapRasterizer buffer that covers the whole
         /// target, then hands that buffer to the device once at the end. It always returns null.
         /// </summary>
         private ImGearRasterPage DrawRasterStrips(MBB device, ImGearRenderSettings renderSettings, ref LAB layoutInfo, ref ImGearRectangle imageRect, ref ImGearRectangle fullImageRect, ref ImGearRectangle adjustedRect, ref ImGearRectangle clientBounds, System.Windows.Media.Transform transform, bool skipOutput)
@@ -434,11 +434,11 @@ namespace ImageGear.Display
                 //Get the strip height from the total rectangle.
                 stripHeight = GetStripHeight(ref stripRect, ref layoutInfo);
 
-            NVD DIB_nvd;
+            BitmapRasterizer DIB_nvd;
             if (isWpfScale)
-                DIB_nvd = new NVD(sourceRect.Width, sourceRect.Height);
+                DIB_nvd = new BitmapRasterizer(sourceRect.Width, sourceRect.Height);
             else
-                DIB_nvd = new NVD(adjustedRect.Width, adjustedRect.Height);
+                DIB_nvd = new BitmapRasterizer(adjustedRect.Width, adjustedRect.Height);
 
             System.Windows.Media.TranslateTransform offset = new System.Windows.Media.TranslateTransform();
 
@@ -484,7 +484,7 @@ namespace ImageGear.Display
                     {
                         imD = IS.F(m_PageDisplay.O, imGearLUT, m_PageDisplay.J, m_PageDisplay.S);
                         if (imD != null)
-                            DIB_nvd.F(imD.M, imD.V, imD.W, new ImGearColorSpace(ImGearColorSpaceIDs.CieLabD50), (int)offset.Y);
+                            DIB_nvd.Draw(imD.M, imD.V, imD.W, new ImGearColorSpace(ImGearColorSpaceIDs.CieLabD50), (int)offset.Y);
                     }
                 if (imD == null)
                 {
@@ -492,7 +492,7 @@ namespace ImageGear.Display
                     imD = IS.E(m_PageDisplay.O, imGearLUT, m_PageDisplay.J, layoutInfo.P.Color, m_PageDisplay.S, imProfile);
 
                     if (!imD.T())
-                        DIB_nvd.F(imD.M, (int)offset.Y, m_PageDisplay.L.Transparency);
+                        DIB_nvd.Draw(imD.M, (int)offset.Y, m_PageDisplay.L.Transparency);
                 }
 
                 m_PageDisplay.O.K.A.B += stripHeight;
@@ -502,13 +502,13 @@ namespace ImageGear.Display
 
             if (!skipOutput)
             {
-                DIB_nvd.E();
+                DIB_nvd.Clear();
                 if (!m_blnClientRendering)
                 {
                     ImGearLicense.G(false);
                     object licensed = ImGearLicense.H(DIB_nvd);
                 }
-                clientDevice.R(DIB_nvd.C, transform,
+                clientDevice.R(DIB_nvd.Bitmap, transform,
                     renderSettings.ImageScaleSettings,
                     m_blnClientRendering,
                     m_PageDisplay.Name);
@@ -706,14 +706,14 @@ namespace ImageGear.Display
                         m_PageDisplay.J, m_PageDisplay.S);
                     if (imD != null)
                     {
-                        NVD DIB_nvd;
+                        BitmapRasterizer DIB_nvd;
                         if (renderSettings.ImageScaleSettings is ImGearNativeDisplayScaleSettings)
-                            DIB_nvd = new NVD(fullImageRect.Width, fullImageRect.Height);
+                            DIB_nvd = new BitmapRasterizer(fullImageRect.Width, fullImageRect.Height);
                         else
-                            DIB_nvd = new NVD(adjustedRect.Width, adjustedRect.Height);
+                            DIB_nvd = new BitmapRasterizer(adjustedRect.Width, adjustedRect.Height);
 
-                        DIB_nvd.F(imD.M, imD.V, imD.W, new ImGearColorSpace(ImGearColorSpaceIDs.CieLabD50), 0);
-                        pageBitmap = DIB_nvd.C;
+                        DIB_nvd.Draw(imD.M, imD.V, imD.W, new ImGearColorSpace(ImGearColorSpaceIDs.CieLabD50), 0);
+                        pageBitmap = DIB_nvd.Bitmap;
                     }
                 }
             if (pageBitmap == null)
@@ -752,7 +752,7 @@ namespace ImageGear.Display
             // The transparency flag is stored for later hit tests, and only when settings are
             // passed. Calls with null settings keep the previous value.
             if (renderSettings != null)
-                m_blnIsRenderSettingsTransparencyColorSet = renderSettings.H;
+                m_blnIsRenderSettingsTransparencyColorSet = renderSettings.ForceRasterize;
 
             //Ask it to calculate the clip rect, bitmap and transform.
             LAB lab = new LAB();
@@ -852,7 +852,7 @@ namespace ImageGear.Display
                                 // is drawn, the offset is 0,0 and the scale is used without the
                                 // factor.
                                 if (m_PageDisplay.M != null || m_PageDisplay.N != null)
-                                    DrawAnnotations(pageView, device, backgroundTRect.Left, backgroundTRect.Top, false, renderSettings.AnnotationScaleSettings, renderSettings.G * m_dblTempDPI, renderSettings.H);
+                                    DrawAnnotations(pageView, device, backgroundTRect.Left, backgroundTRect.Top, false, renderSettings.AnnotationScaleSettings, renderSettings.RenderThreshold * m_dblTempDPI, renderSettings.ForceRasterize);
                                 else
                                     clientDevice.Y();
                             }
@@ -871,7 +871,7 @@ namespace ImageGear.Display
                     if (!m_PageDisplay.KB())
                     {
                         if (m_PageDisplay.M != null)
-                            DrawAnnotations(pageView, device, 0, 0, false, renderSettings.AnnotationScaleSettings, renderSettings.G, renderSettings.H);
+                            DrawAnnotations(pageView, device, 0, 0, false, renderSettings.AnnotationScaleSettings, renderSettings.RenderThreshold, renderSettings.ForceRasterize);
                         else
                             clientDevice.Y();
                     }
@@ -932,10 +932,10 @@ namespace ImageGear.Display
 
                 if (imgWpf.Source is BitmapSource)
                 {
-                    NVD DIB = new NVD(imgWpf.Source as BitmapSource);
-                    DIB.F(canvas, transform);
-                    DIB.E();
-                    imPage = DIB.D();
+                    BitmapRasterizer DIB = new BitmapRasterizer(imgWpf.Source as BitmapSource);
+                    DIB.Draw(canvas, transform);
+                    DIB.Clear();
+                    imPage = DIB.Extract();
                     imPage.DIB.ImageResolution = Page.DIB.ImageResolution;
                     imPage.Orientation.Value = Page.Orientation.Value;
                     if (Page.Metadata.Child != null)
@@ -956,10 +956,10 @@ namespace ImageGear.Display
                     size.Height = Page.DIB.Height;
                 }
 
-                NVD DIB = new NVD((int)size.Width, (int)size.Height);
-                DIB.F(canvas, transform);
-                DIB.E();
-                imPage = DIB.D();
+                BitmapRasterizer DIB = new BitmapRasterizer((int)size.Width, (int)size.Height);
+                DIB.Draw(canvas, transform);
+                DIB.Clear();
+                imPage = DIB.Extract();
                 imPage.DIB.ImageResolution = Page.DIB.ImageResolution;
                 imPage.Orientation.Value = Page.Orientation.Value;
                 if (Page.Metadata.Child != null)

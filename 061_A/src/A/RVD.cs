@@ -1,0 +1,189 @@
+using System.Windows.Controls;
+using System.Windows.Media;
+using ImageGear.ART;
+using ImageGear.Core;
+using ImageGear.Display;
+
+namespace A
+{
+    /// <summary>
+    /// The WPF mark renderer the page display installs as ImGearARTPage.MarkRenderer: each mark
+    /// hands itself to the overload of its type, which builds that type's QWD renderer on the
+    /// context's layer canvas, or its hit tester. Mark types with no WPF renderer (line, ellipse,
+    /// image, curve) draw nothing and are never hit.
+    /// </summary>
+    internal class RVD : IMarkRenderer
+    {
+        public void BeginDraw(K context)
+        {
+            // Each pass draws the marks again, so the layer starts empty.
+            OVD parameters = context as OVD;
+            if (parameters != null && parameters.K != null)
+                parameters.K.Children.Clear();
+        }
+
+        public void EndDraw(K context)
+        {
+        }
+
+        public void DrawSelection(ImGearARTMark mark, K context, G converter, double scale, bool isSelected)
+        {
+            OVD parameters = context as OVD;
+            if (!isSelected || parameters == null || parameters.K == null)
+                return;
+            IImGearRectangle bounds = converter.K(mark.Bounds);
+            System.Windows.Shapes.Rectangle selection = new System.Windows.Shapes.Rectangle();
+            selection.Width = bounds.Width;
+            selection.Height = bounds.Height;
+            selection.Stroke = Brushes.Blue;
+            selection.StrokeThickness = 1;
+            selection.StrokeDashArray.Add(2);
+            selection.StrokeDashArray.Add(2);
+            Canvas.SetLeft(selection, bounds.Left);
+            Canvas.SetTop(selection, bounds.Top);
+            parameters.K.Children.Add(selection);
+        }
+
+        public void Draw(ImGearARTRectangle mark, K context, G converter)
+        {
+            new MWD(mark, (OVD)context, converter).E();
+        }
+
+        public void Draw(ImGearARTText mark, K context, G converter)
+        {
+            new SWD(mark, (OVD)context, converter).E();
+        }
+
+        public void Draw(ImGearARTImage mark, K context, G converter, ref IImGearPageDisplay pageDisplay)
+        {
+        }
+
+        public void Draw(ImGearARTPolygon mark, K context, G converter)
+        {
+            new BWD(mark, (OVD)context, converter).E();
+        }
+
+        public void Draw(ImGearARTPolyline mark, K context, G converter)
+        {
+            new DWD(mark, (OVD)context, converter).E();
+        }
+
+        public void Draw(ImGearARTLine mark, K context, G converter)
+        {
+        }
+
+        public void Draw(ImGearARTEllipse mark, K context, G converter)
+        {
+        }
+
+        public void Draw(ImGearARTRuler mark, K context, G converter)
+        {
+            new OWD(mark, (OVD)context, converter).E();
+        }
+
+        public void Draw(ImGearARTPolyRuler mark, K context, G converter)
+        {
+            new PolyRulerRenderer(mark, (OVD)context, converter).E();
+        }
+
+        public void Draw(ImGearARTProtractor mark, K context, G converter)
+        {
+            new JWD(mark, (OVD)context, converter).E();
+        }
+
+        public void Draw(ImGearARTPoint mark, K context, G converter)
+        {
+            new ZVD(mark, (OVD)context, converter).E();
+        }
+
+        public void Draw(ImGearARTCurve mark, K context, G converter)
+        {
+        }
+
+        public void Draw(ImGearARTCustomMark mark, K context, G converter)
+        {
+            // A user type with no registered controller is not drawn.
+            ImGearARTCustomPresentationController controller = ImGearARTCustomPresentationController.GetCustomController(mark.UserType);
+            if (controller != null)
+                controller.Internal_Draw(mark, context, converter);
+        }
+
+        public void Draw(ImGearARTPopupText mark, K context, G converter, ref IImGearPageDisplay pageDisplay)
+        {
+            new PopupTextRenderer(mark, (OVD)context, converter, pageDisplay as ImGearPresentationPageDisplay).E();
+        }
+
+        public ImGearARTMarkHitTest HitTest(ImGearARTLine mark, ImGearDoublePoint point, K context, G converter, bool isSelected)
+        {
+            return ImGearARTMarkHitTest.OUTSIDE;
+        }
+
+        public ImGearARTMarkHitTest HitTest(ImGearARTText mark, ImGearDoublePoint point, K context, G converter, bool isSelected)
+        {
+            return new TWD(point, mark, new TextBlock(), context, converter).F();
+        }
+
+        public ImGearARTMarkHitTest HitTest(ImGearARTEllipse mark, ImGearDoublePoint point, K context, G converter, bool isSelected)
+        {
+            return ImGearARTMarkHitTest.OUTSIDE;
+        }
+
+        public ImGearARTMarkHitTest HitTest(ImGearARTPolygon mark, ImGearDoublePoint point, K context, G converter, bool isSelected)
+        {
+            return new CWD(point, mark, context, converter).E();
+        }
+
+        public ImGearARTMarkHitTest HitTest(ImGearARTPolyline mark, ImGearDoublePoint point, K context, G converter, bool isSelected)
+        {
+            return new EWD(point, mark, context, converter).E();
+        }
+
+        public ImGearARTMarkHitTest HitTest(ImGearARTRectangle mark, ImGearDoublePoint point, K context, G converter, bool isSelected)
+        {
+            return new NWD(point, mark, context, converter).E();
+        }
+
+        public ImGearARTMarkHitTest HitTest(ImGearARTRuler mark, ImGearDoublePoint point, K context, G converter, bool isSelected)
+        {
+            return new PWD(point, mark, context, converter).E();
+        }
+
+        public ImGearARTMarkHitTest HitTest(ImGearARTPolyRuler mark, ImGearDoublePoint point, K context, G converter, bool isSelected)
+        {
+            return new PolyRulerHitTester(point, mark, context, converter).HitTest();
+        }
+
+        public ImGearARTMarkHitTest HitTest(ImGearARTProtractor mark, ImGearDoublePoint point, K context, G converter, bool isSelected)
+        {
+            return new LWD(point, mark, context, converter).E();
+        }
+
+        public ImGearARTMarkHitTest HitTest(ImGearARTPoint mark, ImGearDoublePoint point, K context, G converter, bool isSelected)
+        {
+            return new AWD(point, mark, context, converter).E();
+        }
+
+        public ImGearARTMarkHitTest HitTest(ImGearARTCurve mark, ImGearDoublePoint point, K context, G converter, bool isSelected)
+        {
+            return ImGearARTMarkHitTest.OUTSIDE;
+        }
+
+        public ImGearARTMarkHitTest HitTest(ImGearARTMark mark, ImGearDoublePoint point, K context, G converter, bool isSelected)
+        {
+            return ImGearARTMarkHitTest.OUTSIDE;
+        }
+
+        public ImGearARTMarkHitTest HitTest(ImGearARTCustomMark mark, ImGearDoublePoint point, K context, G converter, bool isSelected)
+        {
+            ImGearARTCustomPresentationController controller = ImGearARTCustomPresentationController.GetCustomController(mark.UserType);
+            if (controller == null)
+                return ImGearARTMarkHitTest.OUTSIDE;
+            return controller.Internal_HitTest(mark, context, converter, point);
+        }
+
+        public ImGearARTMarkHitTest HitTest(ImGearARTPopupText mark, ImGearDoublePoint point, K context, G converter, bool isSelected)
+        {
+            return new PopupTextHitTester(point, mark, context, converter).HitTest();
+        }
+    }
+}
