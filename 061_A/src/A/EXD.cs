@@ -91,6 +91,13 @@ namespace A
         public HVD() : this(default(ImGearRectangle))
         {
         }
+        /// <summary>
+        /// A WPF device draws through WPF elements and has no GDI+ Graphics.
+        /// </summary>
+        public Graphics Z()
+        {
+            return null;
+        }
         public GraphicsUnit K
         {
             get

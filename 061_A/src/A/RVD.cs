@@ -1,3 +1,6 @@
+using System;
+using System.IO;
+using System.Reflection;
 using System.Windows.Controls;
 using System.Windows.Media;
 using ImageGear.ART;
@@ -14,6 +17,44 @@ namespace A
     /// </summary>
     internal class RVD : IMarkRenderer
     {
+        /// <summary>
+        /// Opens an embedded resource of this assembly by the end of its name (manifest names
+        /// carry a namespace prefix); the first match wins, null when nothing matches.
+        /// </summary>
+        public static Stream J(string resourceName)
+        {
+            Assembly currentAssembly = Assembly.GetExecutingAssembly();
+            foreach (string resourceInAssembly in currentAssembly.GetManifestResourceNames())
+            {
+                if (resourceInAssembly.EndsWith(resourceName))
+                    return currentAssembly.GetManifestResourceStream(resourceInAssembly);
+            }
+            return null;
+        }
+
+        /// <summary>
+        /// Gets the child canvas of a page display by its name; with no name, the first child
+        /// canvas whose first child is an image.
+        /// </summary>
+        public static Canvas O(Canvas drawingCanvas, string name)
+        {
+            foreach (var child in drawingCanvas.Children)
+            {
+                if (child.GetType() == typeof(Canvas))
+                {
+                    Canvas pageDisplayCanvas = child as Canvas;
+                    if (name == null)
+                    {
+                        if (pageDisplayCanvas.Children[0] is System.Windows.Controls.Image)
+                            return pageDisplayCanvas;
+                    }
+                    else if (String.CompareOrdinal(pageDisplayCanvas.Name, name) == 0)
+                        return pageDisplayCanvas;
+                }
+            }
+            return null;
+        }
+
         public void BeginDraw(K context)
         {
             // Each pass draws the marks again, so the layer starts empty.

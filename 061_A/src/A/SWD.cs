@@ -175,7 +175,7 @@ namespace A
             if (addRectangle)
             {
                 // Create rectangle.
-                var rect = MWD.K(bounds, this.Mark.Opacity, this.Mark.FillColor);
+                var rect = MWD.GetUIRectangle(bounds, this.Mark.Opacity, this.Mark.FillColor);
                 items.Add(rect);
                 helperObject = rect;
             }
@@ -462,8 +462,8 @@ namespace A
             // Unless PPM scaling is disabled, the point size goes through the converter so the
             // text follows the zoom; otherwise it is scaled only by the fixed ratio G.A / G.B.
             textBlock.FontSize = !mark.FontDisablePPM ?
-                  (float)cv.M(mark.FontSize, G.A) :
-                  (float)mark.FontSize * (G.A / G.B);
+                  (float)cv.M(mark.FontSize, global::A.G.A) :
+                  (float)mark.FontSize * (global::A.G.A / global::A.G.B);
             textBlock.FontFamily = new FontFamily(mark.FontName);
 
             if ((mark.FontStyleART & ImGearARTFontStyle.Bold) == ImGearARTFontStyle.Bold)

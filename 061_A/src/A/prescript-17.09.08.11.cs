@@ -305,8 +305,8 @@ namespace A
                     polylinePoints[i].X = point.X;
                     polylinePoints[i].Y = point.Y;
                 }
-                var p1 = Converter.K(startSegment.D);
-                var p2 = Converter.K(endSegment.E);
+                var p1 = Converter.K(startSegment.Start);
+                var p2 = Converter.K(endSegment.End);
 
                 polylinePoints[0] = new System.Windows.Point(p1.X, p1.Y);
                 polylinePoints[points.Count - 1] = new System.Windows.Point(p2.X, p2.Y);
