@@ -6,7 +6,7 @@ using ImageGear.ART;
 using ImageGear.Core;
 using ImageGear.Windows.Controls;
 
-namespace Drarivan.ImagXpressSdk
+namespace A
 {
     //Class for the Annotator Polyline.
     internal class GIE : ImGearAnnotatorPolyController

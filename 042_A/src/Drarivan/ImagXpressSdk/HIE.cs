@@ -5,7 +5,7 @@ using ImageGear.ART;
 using ImageGear.Core;
 using ImageGear.Windows.Controls;
 
-namespace Drarivan.ImagXpressSdk
+namespace A
 {
     //Class for the Annotator Image.
     internal class HIE : ImGearAnnotatorRectangleController

@@ -6,7 +6,7 @@ using ImageGear.Windows.Controls;
 using ImageGear.ART;
 using System.Windows;
 
-namespace Drarivan.ImagXpressSdk
+namespace A
 {
     //Class used once a mouse click happens on the image.
     internal class IIE

@@ -5,7 +5,7 @@ using ImageGear.Display;
 using System.Collections;
 using ImageGear.Windows.Controls;
 
-namespace Drarivan.ImagXpressSdk
+namespace A
 {
     //Class for the Annotator Line.
     internal class JIE : ImGearAnnotatorPolyController

@@ -7,7 +7,7 @@ using ImageGear.ART;
 using System.Windows.Controls;
 using ImageGear.Display;
 
-namespace Drarivan.ImagXpressSdk
+namespace A
 {
     // Used to sort clicking points for the cursors.
     internal class KIE : IComparer

@@ -7,7 +7,7 @@ using ImageGear.Windows.Controls;
 using System.Windows.Shapes;
 using System.Windows.Media;
 
-namespace Drarivan.ImagXpressSdk
+namespace A
 {
     //This class manages the context menus.
     internal class LIE

@@ -6,7 +6,7 @@ using ImageGear.Windows.Controls;
 using ImageGear.ART;
 
 
-namespace Drarivan.ImagXpressSdk
+namespace A
 {
     /// <summary>
     /// This class handles the context menu for the shape classes, namely

@@ -15,6 +15,7 @@ using System.Windows.Shapes;
 using ImageGear.ART;
 using ImageGear.Core;
 using ImageGear.Display;
+using A;
 
 namespace ImageGear.Windows.Controls
 {    
@@ -869,20 +870,20 @@ namespace ImageGear.Windows.Controls
 
             // Controllers are registered by the mark type's short name. GetPropertiesWindow looks
             // them up with that same name.
-            ImGearAnnotatorMarkController.RegisterCustomController(typeof(ImGearARTRectangle).Name, new AnnotatorRectangleMarkController());
+            ImGearAnnotatorMarkController.RegisterCustomController(typeof(ImGearARTRectangle).Name, new PJE());
             ImGearAnnotatorMarkController.RegisterCustomController(typeof(ImGearARTEllipse).Name, new AnnotatorEllipseMarkController());
-            ImGearAnnotatorMarkController.RegisterCustomController(ReferenceResource.GetString(143), new AnnotatorTextMarkController());
-            ImGearAnnotatorMarkController.RegisterCustomController(typeof(ImGearARTImage).Name, new AnnotatorImageMarkController());
-            ImGearAnnotatorMarkController.RegisterCustomController(typeof(ImGearARTText).Name, new AnnotatorTextEditorMarkController());
-            ImGearAnnotatorMarkController.RegisterCustomController(typeof(ImGearARTPoint).Name, new AnnotatorPointMarkController());
-            ImGearAnnotatorMarkController.RegisterCustomController(typeof(ImGearARTLine).Name, new AnnotatorLineMarkController());
-            ImGearAnnotatorMarkController.RegisterCustomController(typeof(ImGearARTPolyline).Name, new AnnotatorPolyLineMarkController());
-            ImGearAnnotatorMarkController.RegisterCustomController(typeof(ImGearARTRuler).Name, new AnnotatorRulerMarkController());
-            ImGearAnnotatorMarkController.RegisterCustomController(typeof(ImGearARTPolyRuler).Name, new AnnotatorPolyRulerMarkController());
-            ImGearAnnotatorMarkController.RegisterCustomController(typeof(ImGearARTPolygon).Name, new AnnotatorPolygonMarkController());
-            ImGearAnnotatorMarkController.RegisterCustomController(typeof(ImGearARTProtractor).Name, new AnnotatorProtractorMarkController());
+            ImGearAnnotatorMarkController.RegisterCustomController(ReferenceResource.GetString(143), new TextController());
+            ImGearAnnotatorMarkController.RegisterCustomController(typeof(ImGearARTImage).Name, new HIE());
+            ImGearAnnotatorMarkController.RegisterCustomController(typeof(ImGearARTText).Name, new TextController());
+            ImGearAnnotatorMarkController.RegisterCustomController(typeof(ImGearARTPoint).Name, new FJE());
+            ImGearAnnotatorMarkController.RegisterCustomController(typeof(ImGearARTLine).Name, new JIE());
+            ImGearAnnotatorMarkController.RegisterCustomController(typeof(ImGearARTPolyline).Name, new HJE());
+            ImGearAnnotatorMarkController.RegisterCustomController(typeof(ImGearARTRuler).Name, new RulerController());
+            ImGearAnnotatorMarkController.RegisterCustomController(typeof(ImGearARTPolyRuler).Name, new IJE());
+            ImGearAnnotatorMarkController.RegisterCustomController(typeof(ImGearARTPolygon).Name, new GJE());
+            ImGearAnnotatorMarkController.RegisterCustomController(typeof(ImGearARTProtractor).Name, new OJE());
             ImGearAnnotatorMarkController.RegisterCustomController(typeof(ImGearARTCurve).Name, new AnnotatorCurveMarkController());
-            ImGearAnnotatorMarkController.RegisterCustomController(typeof(ImGearARTPopupText).Name, new AnnotatorPopupTextMarkController());
+            ImGearAnnotatorMarkController.RegisterCustomController(typeof(ImGearARTPopupText).Name, new JJE());
         }      
 
         internal void EndInteractionMode()

@@ -6,7 +6,7 @@ using System.Windows.Input;
 using ImageGear.ART;
 using ImageGear.Core;
 using ImageGear.Display;
-using Drarivan.ImagXpressSdk;
+using A;
 
 namespace ImageGear.Windows.Controls
 {
