@@ -136,7 +136,7 @@ namespace A
         /// <summary>
         /// This method updates the reference to a new control. It does nothing by default.
         /// </summary>
-        public virtual void Update() {
+        public virtual void N() {
             // When overridden within a derived class, updates the reference to a new control when a
             // link has been broken (i.e. the control has been replaced by a new instance)
         }
@@ -174,19 +174,19 @@ namespace A
         #region Event Handlers
 
         // Handles mouse down at the given point
-        public abstract void OnMouseDown(double x, double y);
+        public abstract void I(double x, double y);
 
         // Handles mouse up at the given point
-        public abstract void OnMouseUp(double x, double y);
+        public abstract void J(double x, double y);
 
         // Handles mouse move to the given point
-        public abstract void OnMouseMove(double x, double y);
+        public abstract void K(double x, double y);
 
         // Handles mouse double click at the given point
-        public abstract void OnMouseDoubleClick(double x, double y);
+        public abstract void L(double x, double y);
 
         // Subscribes the method the can handle changes to Annotator
-        internal abstract void OnAnnotate(object sender, EventArgs e);
+        internal abstract void M(object sender, EventArgs e);
 
         #endregion Event Handlers
 

@@ -1,0 +1,14 @@
+namespace A
+{
+	/// <summary>
+	/// Hidden-string lookup of the mark controllers. The encrypted string data is not in the
+	/// repository, so each lookup returns a stable token made of its number.
+	/// </summary>
+	internal static class YJE
+	{
+		internal static string B(int id)
+		{
+			return "#" + id;
+		}
+	}
+}
