@@ -55,6 +55,12 @@ namespace A
         #endregion
 
         protected BIE annotator;
+
+        // The menus of the single marks reach the annotator by this name.
+        protected BIE A
+        {
+            get { return annotator; }
+        }
         private ImGearARTMark selectedMark;
         /// <summary>
         /// The copy itself is done by the annotator; this class only routes the element to it.
