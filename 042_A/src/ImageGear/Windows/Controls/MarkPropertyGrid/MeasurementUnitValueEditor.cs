@@ -14,7 +14,7 @@ namespace ImageGear.Windows.Controls.MarkPropertyGrid
 
         public override void InitializeCombo()
         {
-            MeasurementUnit mu = new MeasurementUnit();
+            global::A.MeasurementUnitDictionary mu = new global::A.MeasurementUnitDictionary();
             // Every item in Values must be an ImGearARTMeasurementUnit, since the foreach cast
             // throws on any other type; items keep their order.
             foreach (ImGearARTMeasurementUnit unt in mu.Values)

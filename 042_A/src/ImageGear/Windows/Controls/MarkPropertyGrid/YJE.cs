@@ -326,7 +326,7 @@ namespace ImageGear.Windows.Controls.MarkPropertyGrid
     internal sealed class PropertyWrapperRuler : ArtMarkPropertyWrapper
     {
         private ImageGear.ART.ImGearARTRuler mark;
-        private MeasurementUnitTable measurementUnits;
+        private global::A.MeasurementUnitDictionary measurementUnits;
         public PropertyWrapperRuler(ImageGear.ART.ImGearARTMark mark, ImageGear.Core.IImGearResolution res)
         {
             resolution = res;
@@ -334,7 +334,7 @@ namespace ImageGear.Windows.Controls.MarkPropertyGrid
             this.mark = (ImageGear.ART.ImGearARTRuler)mark;
             MarkTypeName = "Ruler";
             // This table maps unit abbreviations back to units when the label is read.
-            measurementUnits = new MeasurementUnitTable();
+            measurementUnits = new global::A.MeasurementUnitDictionary();
         }
         /// <summary>
         /// Gets or sets the opacity.
@@ -710,7 +710,7 @@ namespace ImageGear.Windows.Controls.MarkPropertyGrid
     internal sealed class PropertyWrapperPolyRuler : ArtMarkPropertyWrapper
     {
         private ImageGear.ART.ImGearARTPolyRuler mark;
-        private MeasurementUnitTable measurementUnits;
+        private global::A.MeasurementUnitDictionary measurementUnits;
         public PropertyWrapperPolyRuler(ImageGear.ART.ImGearARTMark mark, ImageGear.Core.IImGearResolution res)
         {
             // Here the typed cast comes first. If the mark is of another kind, the constructor
@@ -719,7 +719,7 @@ namespace ImageGear.Windows.Controls.MarkPropertyGrid
             untypedMark = mark;
             MarkTypeName = "Poly Ruler";
             resolution = res;
-            measurementUnits = new MeasurementUnitTable();
+            measurementUnits = new global::A.MeasurementUnitDictionary();
         }
         /// <summary>
         /// Gets or sets the opacity.
