@@ -22,6 +22,12 @@ namespace ImageGear.Windows.Controls.MarkPropertyGrid
             RIGHT_TOP,
             RIGHT_BOTTOM
         }
+
+        // The readable names carry the pin alignment's own values.
+        internal static ReadableImGearARTPinAlignment ConvertToReadable(ImGearARTPinAlignment alignment)
+        {
+            return (ReadableImGearARTPinAlignment)(int)alignment;
+        }
         protected ImGearARTMark untypedMark;
         protected IImGearResolution resolution;
         protected ImGearARTBorder border;

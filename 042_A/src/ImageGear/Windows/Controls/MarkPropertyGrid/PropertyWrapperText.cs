@@ -470,7 +470,7 @@ namespace ImageGear.Windows.Controls.MarkPropertyGrid
             }
             set
             {
-                this.pin.Alignment = value;
+                this.pin.Alignment = (ImGearARTPinAlignment)value;
                 // The pin is written back only while it is showing. Otherwise the edit waits in
                 // the local copy.
                 if (this.mark.Pin != null)
