@@ -193,14 +193,14 @@ namespace A
 
             ImGearPoint[] imagePoints = this.ConvertToImagePoints(points);
             // If the starting point fails the limiter check, the drag is ignored.
-            if (this.InteractionLimiter.E(imagePoints[0]))
+            if (this.InteractionLimiter.IsOutsideImage(imagePoints[0]))
             {
                 return;
             }
 
             // The limiter gets the view points, and its result drives only the lightweight
             // preview.
-            ImGearPoint[] limitedPoints = this.InteractionLimiter.D(points);
+            ImGearPoint[] limitedPoints = this.InteractionLimiter.ClipWindowPoints(points);
 
             if (null != this.graphics)
             {
@@ -272,7 +272,7 @@ namespace A
             ImGearPoint[] imagePoints = this.ConvertToImagePoints(points);
             // A release whose starting point fails the limiter check creates nothing and, because
             // of this early return, also skips Abort, so the preview stays.
-            if (this.InteractionLimiter.E(imagePoints[0]))
+            if (this.InteractionLimiter.IsOutsideImage(imagePoints[0]))
             {
                 return;
             }
@@ -284,7 +284,7 @@ namespace A
                 (!this.HasNoMoves(points)))
             {
                 // Points are brought within the image before the mark is built from them.
-                this.InteractionLimiter.C(imagePoints);
+                this.InteractionLimiter.Clip(imagePoints);
 
                 if (null != this.graphics)
                 {

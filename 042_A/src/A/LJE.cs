@@ -53,7 +53,7 @@ namespace A {
             ImGearAnnotatorCreateMarkData createMarkData) {
             // Only the last collected point counts, so an empty point list would throw on the
             // index below.
-            ImGearPoint[] ppts = GetPointsFromEnumerable(points);
+            ImGearPoint[] ppts = CopyPoints(points);
             ImGearARTPoint newPoint = mark as ImGearARTPoint;
             newPoint.X = ppts[ppts.Length - 1].X;
             newPoint.Y = ppts[ppts.Length - 1].Y;
@@ -72,7 +72,7 @@ namespace A {
             ImGearARTMark mark, IEnumerable<ImGearPoint> points, ImGearAnnotatorCreateMarkData createMarkData) {
             // The last point wins, the same as in DrawInProgressMark, so the final mark lands
             // where the drag ended.
-            ImGearPoint[] ppts = GetPointsFromEnumerable(points);
+            ImGearPoint[] ppts = CopyPoints(points);
             ImGearARTPoint point = mark as ImGearARTPoint;
             point.X = ppts[ppts.Length - 1].X;
             point.Y = ppts[ppts.Length - 1].Y;
@@ -116,7 +116,7 @@ namespace A {
         public override ImGearARTMark DrawInProgressMark(
             ImGearARTMark mark, IEnumerable<ImGearPoint> points, ImGearARTPresentationState presentationState,
             ImGearAnnotatorCreateMarkData createMarkData) {
-            ImGearPoint[] ppts = GetPointsFromEnumerable(points);
+            ImGearPoint[] ppts = CopyPoints(points);
             ImGearARTPolygon markAsPolygon = mark as ImGearARTPolygon;
 
             // When the mouse has produced more points than the mark holds, a new vertex is
@@ -142,7 +142,7 @@ namespace A {
         /// clicks keep adding vertices.
         /// </summary>
         public override bool CanCreateMark(IEnumerable<ImGearPoint> points, ImGearAnnotatorCreateMarkData createMarkData) {
-            ImGearPoint[] ppts = GetPointsFromEnumerable(points);
+            ImGearPoint[] ppts = CopyPoints(points);
             if ((!createMarkData.IsDoubleClick) || (ppts.Length < 3)) {
                 return false;
             }
@@ -184,7 +184,7 @@ namespace A {
             ImGearARTMark mark, IEnumerable<ImGearPoint> points, ImGearARTPresentationState presentationState,
             ImGearAnnotatorCreateMarkData createMarkData) {
             // This follows the same append-or-replace rule as the polygon controller.
-            ImGearPoint[] ppts = GetPointsFromEnumerable(points);
+            ImGearPoint[] ppts = CopyPoints(points);
             ImGearARTPolyline polyline = mark as ImGearARTPolyline;
             ReadOnlyCollection<ImGearPoint> markPoints = (polyline as ImGearARTSelection).SelectionPoints;
 
@@ -226,7 +226,7 @@ namespace A {
         /// A polyline is created only on a double click with at least 3 collected points.
         /// </summary>
         public override bool CanCreateMark(IEnumerable<ImGearPoint> points, ImGearAnnotatorCreateMarkData createMarkData) {
-            ImGearPoint[] ppts = GetPointsFromEnumerable(points);
+            ImGearPoint[] ppts = CopyPoints(points);
             if ((!createMarkData.IsDoubleClick) || (ppts.Length < 3)) {
                 return false;
             }
@@ -363,7 +363,7 @@ namespace A {
             // This uses the append-or-replace rule of the poly controllers: a point is appended
             // when the mouse gives more points than the mark has, otherwise the last two are
             // replaced.
-            ImGearPoint[] ppts = GetPointsFromEnumerable(points);
+            ImGearPoint[] ppts = CopyPoints(points);
             ReadOnlyCollection<ImGearPoint> markPoints = (mark as ImGearARTSelection).SelectionPoints;
 
             if (markPoints.Count < ppts.Length) {
@@ -389,7 +389,7 @@ namespace A {
         /// A ruler is created only on a double click with at least 3 collected points.
         /// </summary>
         public override bool CanCreateMark(IEnumerable<ImGearPoint> points, ImGearAnnotatorCreateMarkData createMarkData) {
-            ImGearPoint[] ppts = GetPointsFromEnumerable(points);
+            ImGearPoint[] ppts = CopyPoints(points);
             if ((!createMarkData.IsDoubleClick) || (ppts.Length < 3)) {
                 return false;
             }
@@ -516,7 +516,7 @@ namespace A {
             // The box starts at the first point and has a fixed size of 150 by 100 image units,
             // converted to device units. Nothing changes while G, its page or the page DIB is
             // null.
-            ImGearPoint[] ppts = GetPointsFromEnumerable(points);
+            ImGearPoint[] ppts = CopyPoints(points);
 
             // Convert points to proper range
             if (G != null) {

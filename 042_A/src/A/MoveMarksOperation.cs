@@ -53,7 +53,7 @@ namespace A
                     // raw offset.
                     IImGearRectangle selectionBounds = this.GetSelectedMarksBounds();
 
-                    this.InteractionLimiter.C(selectionBounds, ref dx, ref dy);
+                    this.InteractionLimiter.Clip(selectionBounds, ref dx, ref dy);
                 }
             }
 

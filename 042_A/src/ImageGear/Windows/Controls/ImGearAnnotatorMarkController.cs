@@ -69,6 +69,12 @@ namespace ImageGear.Windows.Controls
             set { annotator = value; }
         }
 
+        // The controllers of the marks reach the annotator by this name.
+        internal BIE F
+        {
+            get { return annotator; }
+        }
+
         internal IImGearPageDisplay PageDisplay
         {
             get { return pageDisplay; }
