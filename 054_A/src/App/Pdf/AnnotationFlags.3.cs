@@ -86,7 +86,7 @@ namespace App.Pdf {
 
             ImageGear.Formats.PDF.ImGearPDFAnnotation u = new ImageGear.Formats.PDF.ImGearPDFAnnotation(v);
 
-            ImageGear.Formats.PDF.ImGearPDFBasObj x = u.B();
+            ImageGear.Formats.PDF.ImGearPDFBasObj x = u.GetDictionary();
 
             // The action and border entries are written only when the underlying object is a
             // dictionary. Otherwise the annotation is added without them.

@@ -272,8 +272,8 @@ internal partial class AnnotationFlags : ImGearPDFObject {
       dict.PutInt(new ImGearPDFAtom(ResourceStrings.GO()), false, rotation); 
     } 
   } 
-  private void WriteEnumEntry(ImGearPDFBasDict dict, Core.Rotation rotation) { 
-    if (rotation != Core.Rotation.Deg0) { 
+  private void WriteEnumEntry(ImGearPDFBasDict dict, global::Core.Rotation rotation) { 
+    if (rotation != global::Core.Rotation.Deg0) { 
       dict.PutInt(new ImGearPDFAtom(ResourceStrings.GO()), false, (int)rotation); 
     } 
   } 

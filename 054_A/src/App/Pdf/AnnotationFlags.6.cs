@@ -9,6 +9,7 @@ namespace App.Pdf
     using ImageGear.Core;
     using ImageGear.Formats.PDF;
     using ImageGear.Formats.PDF.Forms;
+    using Core = global::Core;
 
     /// <summary>
     /// Represents the PDF page to convert and save.
@@ -1004,7 +1005,7 @@ namespace App.Pdf
                 // GUID string. An existing non-empty string is kept.
                 var name = new ImGearPDFAtom(ResourceStrings.fn());
 
-                using (var dict = (ImGearPDFBasDict)annotation.AnnotationDictionary)
+                using (var dict = (ImGearPDFBasDict)annotation.GetDictionary())
                 {
                     if (dict.Known(name))
                     {

@@ -405,7 +405,7 @@ namespace App.Pdf
 				{
 					ImGearPDFAnnotation annot = new ImGearPDFAnnotation(pdAnot);
 
-					ImGearPDFBasObj data = annot.Dictionary;
+					ImGearPDFBasObj data = annot.GetDictionary();
 					if (data != null)
 					{
 						// Annotations whose dictionary is not a dictionary object, or whose
