@@ -382,7 +382,7 @@ namespace ImageGear.Formats.PDF
     {
       try
       {
-        CPDEElement_SetGState(NativeHandle, graphicState.GetInternalIGStruct());
+        CPDEElement_SetGState(NativeHandle, graphicState.GetID());
         CheckNativeError(false);
       }
       catch (Exception e)

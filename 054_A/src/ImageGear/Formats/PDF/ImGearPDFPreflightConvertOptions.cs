@@ -27,8 +27,8 @@ namespace ImageGear.Formats.PDF
         {
             try
             {
-                S = CreateConversionOptions(profile, startPage, pageCount);
-                ER(false);
+                NativeHandle = CreateConversionOptions(profile, startPage, pageCount);
+                CheckNativeError(false);
                 if (ImageGear.Core.ImGearColorProfileManager.RgbProfile != null)
                 {
                     OutputIntentColorProfile = ImageGear.Core.ImGearColorProfileManager.RgbProfile;
@@ -41,7 +41,7 @@ namespace ImageGear.Formats.PDF
             }
             catch (Exception ex)
             {
-                DR(ex);
+                ThrowNativeError(ex);
             }
         }
         /// <summary>
@@ -97,9 +97,9 @@ namespace ImageGear.Formats.PDF
             set { preflightProfile = value; }
         }
 
-        internal override void IC()
+        internal override void ReleaseNative()
         {
-            DeleteConversionOptions(S);
+            DeleteConversionOptions(NativeHandle);
         }
     }
 }

@@ -9,6 +9,8 @@ namespace ImageGear.Formats.PDF
         CHAR = 2,
         PAGE_SPACE = 4,
         GET_BOUNDS = 8,
+        TEXT_RUN = RUN,
+        NewRun = RUN,
     }
 
     public enum ImGearPDEImageAttrFlags : int
@@ -20,6 +22,9 @@ namespace ImageGear.Formats.PDF
         INDEXED = 16,
         MASKED_BY_POSITION = 32,
         MASKED_BY_COLOR = 64,
+        External = EXTERNAL,
+        IsIndexed = INDEXED,
+        HAS_DECODE = HAVE_DECODE,
     }
 
     public enum ImGearPDEFontCreateNeedFlags : int
@@ -118,6 +123,12 @@ namespace ImageGear.Formats.PDF
         CREATE_GID_OVERRIDE = 32,
         CREATE_TO_UNICODE = 64,
         CREATE_ALL_WIDTHS = 128,
+        None = 0,
+        Embed = CREATE_EMBEDDED,
+        Subset = CREATE_SUBSET,
+        EncodeByGID = ENCODE_BY_GID,
+        ToUnicode = CREATE_TO_UNICODE,
+        Widths = CREATE_ALL_WIDTHS,
     }
 
     public enum ImGearPDEFontFlags : int
@@ -138,6 +149,7 @@ namespace ImageGear.Formats.PDF
         NAME_AND_CHARSET = 1,
         FONT_TYPE = 2,
         WRITING_MODE = 4,
+        None = 0,
     }
 
     public enum ImGearPDESysFontPackageType : int
@@ -311,6 +323,11 @@ namespace ImageGear.Formats.PDF
         REVISION_4 = 4,
         REVISION_5 = 5,
         REVISION_6 = 6,
+        R2 = REVISION_2,
+        R3 = REVISION_3,
+        R4 = REVISION_4,
+        R5 = REVISION_5,
+        R6 = REVISION_6,
     }
 
     public enum ImGearPDFSaveFlags : int
@@ -408,6 +425,7 @@ namespace ImageGear.Formats.PDF
     {
         DECODED = 0,
         ENCODED = 1,
+        None = DECODED,
     }
 
     public enum ImGearPDFBookmarkFlags : int
@@ -449,6 +467,7 @@ namespace ImageGear.Formats.PDF
         /// </summary>
         ALL = 4096,
         THREADS = 2,
+        INSERT_ALL = ALL,
     }
 
     public enum ImGearPDFOCMDVisPolicy : int
@@ -499,6 +518,9 @@ namespace ImageGear.Formats.PDF
         NONE = 1,
         ASCII_85 = 2,
         ASCII_HEX = 3,
+        Binary = NONE,
+        ASCII85 = ASCII_85,
+        ASCIIHex = ASCII_HEX,
     }
 
     public enum ImGearPDFWordFinderVersion : short
@@ -510,6 +532,7 @@ namespace ImageGear.Formats.PDF
         VERSION_2 = 2,
         VERSION_3 = 3,
         VERSION_4 = 4,
+        Current = LATEST_VERSION,
     }
 
     public enum ImGearPDFXFAContentTypes : int

@@ -9,6 +9,7 @@ using App.Pdf;
 using DigitalSignatures;
 using ImageGear.Core;
 using ImageGear.Formats.PDF;
+using JetBrains.Annotations;
 #pragma warning disable 1591
 
 namespace ImageGear.Formats.PDF.Forms

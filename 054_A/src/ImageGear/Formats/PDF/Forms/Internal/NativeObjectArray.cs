@@ -3,6 +3,7 @@ using System.Collections;
 using System.Collections.Generic;
 using App.Pdf;
 using ImageGear.Core;
+using JetBrains.Annotations;
 #pragma warning disable 1591
 
 namespace ImageGear.Formats.PDF.Forms.Internal
