@@ -389,7 +389,7 @@ namespace Core
         /// </summary>
         private void ValidateInfoEntry(string key)
         {
-            string infoValue = document.GetNativeDocument().C(key);
+            string infoValue = document.GetNativeDocument().GetInfo(key);
             if (infoValue != null && infoValue != string.Empty)
             {
                 string metadataValue;
@@ -915,11 +915,11 @@ namespace Core
             PreflightReport item = new PreflightReport(code, Mode.Maximum, message, 0);
             PreflightReport group = null;
             // A null child list means no group exists yet, so a new one is created.
-            if (report.ReadOnlyChildren() != null)
+            if (report.ReadOnlyChildren != null)
             {
-                foreach (PreflightReport child in report.ReadOnlyChildren())
+                foreach (PreflightReport child in report.ReadOnlyChildren)
                 {
-                    if (child.Code() == CharacterCode.Code31)
+                    if (child.Code == CharacterCode.Code31)
                     {
                         group = child;
                         break;
@@ -929,9 +929,9 @@ namespace Core
             if (group == null)
             {
                 group = new PreflightReport(CharacterCode.Code31, Mode.Maximum, ResourceStrings.dW(), 0);
-                report.ChildItems().Insert(0, group);
+                report.ChildItems.Insert(0, group);
             }
-            group.ChildItems().Add(item);
+            group.ChildItems.Add(item);
         }
 
         /// <summary>

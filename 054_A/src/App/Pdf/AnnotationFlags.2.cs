@@ -219,7 +219,7 @@ namespace App.Pdf
 								this.WriteFixedRectArray(annotDict, rectBounds);
 							}
 
-							if ( writeAll || rectangleInfo.Selected() )
+							if ( writeAll || rectangleInfo.Selected )
 							{
 								this.WriteAlphaValue(annotDict, rectXML.Opacity);
 							}
@@ -272,7 +272,7 @@ namespace App.Pdf
 			MarkupFlagSet ellipseInfo = ellipseXML.Mark.InternalData as MarkupFlagSet;
 			bool writeAll = ellipseInfo == null || !object.ReferenceEquals(artPage.InternalData, this);
 
-			if ( writeAll || ellipseInfo.AnyFlagSet() )
+			if ( writeAll || ellipseInfo.AnyFlagSet )
 			{
 				// get annotation dictionary
 				ImGearPDFBasObj pdfbdObj = pdfMarkup.GetDictionary();
@@ -286,34 +286,34 @@ namespace App.Pdf
 						{
 							ImGearPDFBasDict annotDict = (ImGearPDFBasDict)pdfbdObj;
 
-							if ( writeAll || ellipseInfo.Flag1() )
+							if ( writeAll || ellipseInfo.Flag1 )
 							{
 								this.ApplyVisibility(ellipseXML.Mark, pdfMarkup);
 							}
 
 							this.AddInfoEntries(annotDict, ResourceStrings.CircleSubtype());
 
-							if ( writeAll || ellipseInfo.Flag2()|| ellipseInfo.Flag3() )
+							if ( writeAll || ellipseInfo.Flag2|| ellipseInfo.Flag3 )
 							{
 								this.WriteFixedRectArray(annotDict, rectBounds);
 							}
 
-							if ( writeAll || ellipseInfo.Flag6() )
+							if ( writeAll || ellipseInfo.Flag6 )
 							{
 								this.WriteAlphaValue(annotDict, ellipseXML.Opacity);
 							}
 
-							if ( writeAll || ellipseInfo.Flag4() )
+							if ( writeAll || ellipseInfo.Flag4 )
 							{
 								this.WriteLineColorArray(annotDict, ellipseXML.Border);
 							}
 
-							if ( writeAll || ellipseInfo.Flag5() )
+							if ( writeAll || ellipseInfo.Flag5 )
 							{
 								this.WriteStrokeColor(annotDict, ellipseXML.FillColor);
 							}
 
-							if ( writeAll || !ellipseInfo.OnlyFirstFlag() )
+							if ( writeAll || !ellipseInfo.OnlyFirstFlag )
 							{
 								string strAppearance = string.Empty;
 								ImGearPDFBasDict resources = new ImGearPDFBasDict(document, false, 1u);
@@ -351,7 +351,7 @@ namespace App.Pdf
 			TextFieldFlagSet lineInfo = lineXML.Mark.InternalData as TextFieldFlagSet;
 			bool writeAll = lineInfo == null || !object.ReferenceEquals(artPage.InternalData, this);
 
-			if ( writeAll || lineInfo.AnyFlagSet() )
+			if ( writeAll || lineInfo.AnyFlagSet )
 			{
 				// get annotation dictionary
 				ImGearPDFBasObj pdfbdObj = pdfMarkup.GetDictionary();
@@ -365,41 +365,41 @@ namespace App.Pdf
 						{
 							ImGearPDFBasDict annotDict = (ImGearPDFBasDict)pdfbdObj;
 
-							if ( writeAll || lineInfo.Flag1() )
+							if ( writeAll || lineInfo.Flag1 )
 							{
 								this.ApplyVisibility(lineXML.Mark, pdfMarkup);
 							}
 
 							this.AddInfoEntries(annotDict, ResourceStrings.LineType());
 
-							if ( writeAll || lineInfo.Flag2() )
+							if ( writeAll || lineInfo.Flag2 )
 							{
 								this.WriteFixedRectArray(annotDict, rectBounds);
 								this.WriteLinePointsFixed(annotDict, lineXML.Points, artPage.Orientation);
 							}
 
-							if ( writeAll || lineInfo.Flag6() )
+							if ( writeAll || lineInfo.Flag6 )
 							{
 								this.WriteAlphaValue(annotDict, lineXML.Opacity);
 							}
 
-							if ( writeAll || lineInfo.Flag5() || lineInfo.Flag3() || lineInfo.Flag4() )
+							if ( writeAll || lineInfo.Flag5 || lineInfo.Flag3 || lineInfo.Flag4 )
 							{
 								this.WriteLineColorArray(annotDict, lineXML.Line);
 							}
 
-							if ( writeAll || lineInfo.Flag7() )
+							if ( writeAll || lineInfo.Flag7 )
 							{
 								this.WriteStrokeColor(annotDict, lineXML.FillColor);
 							}
 
-							if ( writeAll || lineInfo.Flag9() || lineInfo.Flag10() || lineInfo.Flag8() || lineInfo.Flag14() ||
-								lineInfo.Flag12() || lineInfo.Flag13() || lineInfo.Flag11() )
+							if ( writeAll || lineInfo.Flag9 || lineInfo.Flag10 || lineInfo.Flag8 || lineInfo.Flag14 ||
+								lineInfo.Flag12 || lineInfo.Flag13 || lineInfo.Flag11 )
 							{
 								this.WriteLineEndings(annotDict, lineXML.StartHead, lineXML.EndHead);
 							}
 
-							if ( writeAll || !lineInfo.OnlyFirstFlag() )
+							if ( writeAll || !lineInfo.OnlyFirstFlag )
 							{
 								string strAppearance = string.Empty;
 								ImGearPDFBasDict resources = new ImGearPDFBasDict(document, false, 1u);
@@ -437,7 +437,7 @@ namespace App.Pdf
 			ChoiceFlagSet polylineInfo = polylineXML.Mark.InternalData as ChoiceFlagSet;
 			bool writeAll = polylineInfo == null || !object.ReferenceEquals(artPage.InternalData, this);
 
-			if ( writeAll || polylineInfo.AnyFlagSet() )
+			if ( writeAll || polylineInfo.AnyFlagSet )
 			{
 				// get annotation dictionary
 				ImGearPDFBasObj pdfbdObj = pdfMarkup.GetDictionary();
@@ -451,41 +451,41 @@ namespace App.Pdf
 						{
 							ImGearPDFBasDict annotDict = (ImGearPDFBasDict)pdfbdObj;
 
-							if ( writeAll || polylineInfo.Flag1() )
+							if ( writeAll || polylineInfo.Flag1 )
 							{
 								this.ApplyVisibility(polylineXML.Mark, pdfMarkup);
 							}
 
 							this.AddInfoEntries(annotDict, ResourceStrings.PolyLineSubtype());
 
-							if ( writeAll || polylineInfo.Flag2() )
+							if ( writeAll || polylineInfo.Flag2 )
 							{
 								this.WriteFixedRectArray(annotDict, rectBounds);
 								this.WritePolylinePoints(annotDict, polylineXML.Points, artPage.Orientation);
 							}
 
-							if ( writeAll || polylineInfo.Flag7() )
+							if ( writeAll || polylineInfo.Flag7 )
 							{
 								this.WriteAlphaValue(annotDict, polylineXML.Opacity);
 							}
 
-							if ( writeAll || polylineInfo.Flag8() )
+							if ( writeAll || polylineInfo.Flag8 )
 							{
 								this.WriteStrokeColor(annotDict, polylineXML.FillColor);
 							}
 
-							if ( writeAll || polylineInfo.Flag4() || polylineInfo.Flag5() || polylineInfo.Flag3() )
+							if ( writeAll || polylineInfo.Flag4 || polylineInfo.Flag5 || polylineInfo.Flag3 )
 							{
 								this.WriteLineColorArray(annotDict, polylineXML.Line);
 							}
 
-							if ( writeAll || polylineInfo.Flag9() || polylineInfo.Flag10() || polylineInfo.Flag11() ||
-								polylineInfo.Flag12() || polylineInfo.Flag13() || polylineInfo.Flag14() )
+							if ( writeAll || polylineInfo.Flag9 || polylineInfo.Flag10 || polylineInfo.Flag11 ||
+								polylineInfo.Flag12 || polylineInfo.Flag13 || polylineInfo.Flag14 )
 							{
 								this.WriteLineEndings(annotDict, polylineXML.StartHead, polylineXML.EndHead);
 							}
 
-							if ( writeAll || !polylineInfo.OnlyFirstFlag() )
+							if ( writeAll || !polylineInfo.OnlyFirstFlag )
 							{
 								string strAppearance = string.Empty;
 								ImGearPDFBasDict resources = new ImGearPDFBasDict(document, false, 1u);
@@ -523,7 +523,7 @@ namespace App.Pdf
 			SignatureFlagSet polygonInfo = polygonXML.Mark.InternalData as SignatureFlagSet;
 			bool writeAll = polygonInfo == null || !object.ReferenceEquals(artPage.InternalData, this);
 
-			if ( writeAll || polygonInfo.AnyFlagSet() )
+			if ( writeAll || polygonInfo.AnyFlagSet )
 			{
 				// get annotation dictionary
 				ImGearPDFBasObj pdfbdObj = pdfMarkup.GetDictionary();
@@ -537,35 +537,35 @@ namespace App.Pdf
 						{
 							ImGearPDFBasDict annotDict = (ImGearPDFBasDict)pdfbdObj;
 
-							if ( writeAll || polygonInfo.Flag1() )
+							if ( writeAll || polygonInfo.Flag1 )
 							{
 								this.ApplyVisibility(polygonXML.Mark, pdfMarkup);
 							}
 
 							this.AddInfoEntries(annotDict, ResourceStrings.PolygonType());
 
-							if ( writeAll || polygonInfo.Flag2() )
+							if ( writeAll || polygonInfo.Flag2 )
 							{
 								this.WriteFixedRectArray(annotDict, rectBounds);
 								this.WritePolylinePoints(annotDict, polygonXML.Points, artPage.Orientation);
 							}
 
-							if ( writeAll || polygonInfo.Flag5() )
+							if ( writeAll || polygonInfo.Flag5 )
 							{
 								this.WriteAlphaValue(annotDict, polygonXML.Opacity);
 							}
 
-							if ( writeAll || polygonInfo.Flag4() || polygonInfo.Flag2() )
+							if ( writeAll || polygonInfo.Flag4 || polygonInfo.Flag2 )
 							{
 								this.WriteLineColorArray(annotDict, polygonXML.Border);
 							}
 
-							if ( writeAll || polygonInfo.Flag3() )
+							if ( writeAll || polygonInfo.Flag3 )
 							{
 								this.WriteStrokeColor(annotDict, polygonXML.FillColor);
 							}
 
-							if ( writeAll || !polygonInfo.OnlyFirstFlag() )
+							if ( writeAll || !polygonInfo.OnlyFirstFlag )
 							{
 								string strAppearance = string.Empty;
 								ImGearPDFBasDict resources = new ImGearPDFBasDict(document, false, 1u);
@@ -608,7 +608,7 @@ namespace App.Pdf
 			ActionFlagSet textInfo = textXML.Mark.InternalData as ActionFlagSet;
 			bool writeAll = textInfo == null || !object.ReferenceEquals(artPage.InternalData, this);
 
-			if ( writeAll || textInfo.AnyFlagSet() )
+			if ( writeAll || textInfo.AnyFlagSet )
 			{
 				// get annotation dictionary
 				ImGearPDFBasObj pdfbdObj = pdfMarkup.GetDictionary();
@@ -622,26 +622,26 @@ namespace App.Pdf
 						{
 							ImGearPDFBasDict annotDict = (ImGearPDFBasDict)pdfbdObj;
 
-							if ( writeAll || textInfo.Flag3() )
+							if ( writeAll || textInfo.Flag3 )
 							{
 								this.ApplyVisibility(textXML.Mark, pdfMarkup);
 							}
 
 							this.AddInfoEntries(annotDict, ResourceStrings.FreeTextSubtype());
 
-							if ( writeAll || textInfo.Flag1() || textInfo.Flag2() || textInfo.Flag4() )
+							if ( writeAll || textInfo.Flag1 || textInfo.Flag2 || textInfo.Flag4 )
 							{
 								this.WriteFixedRectArray(annotDict, rectBounds);
 							}
 
-							if ( writeAll || textInfo.Flag14() || textInfo.Flag13() )
+							if ( writeAll || textInfo.Flag14 || textInfo.Flag13 )
 							{
 								adjRectBounds = new ImGearPDFFixedRect(rectBounds.Left, rectBounds.Top, rectBounds.Right, rectBounds.Bottom);
 								this.WriteCalloutAnnotation(annotDict, textXML, textXML.Callout, artPage.Orientation, textXML.Bounds, rectBounds, ref strTextNoFonts);
 								this.WriteFixedRectArray(annotDict, rectBounds);
 							}
 
-							if ( writeAll || textInfo.Flag10() )
+							if ( writeAll || textInfo.Flag10 )
 							{
 								this.WriteAlphaValue(annotDict, textXML.Opacity);
 							}
@@ -664,12 +664,12 @@ namespace App.Pdf
 
 							ImGearPDFFixedRect textBounds = this.RotatedRect(renderOrientation, textXML.Bounds);
 
-							if ( writeAll || textInfo.Flag9() )
+							if ( writeAll || textInfo.Flag9 )
 							{
 								this.WriteLineColorString(annotDict, textXML.Border);
 							}
 
-							if ( writeAll || textInfo.Flag8() )
+							if ( writeAll || textInfo.Flag8 )
 							{
 								this.WriteFillColor(annotDict, textXML.FillColor);
 							}
@@ -703,12 +703,12 @@ namespace App.Pdf
 
 							strText = this.BuildRichTextValue(annotDict, arrTextGroups);
 
-							if ( writeAll || textInfo.Flag6() )
+							if ( writeAll || textInfo.Flag6 )
 							{
 								this.WriteStringEntry(annotDict, strText);
 							}
 
-							if ( writeAll || !textInfo.OnlyFirstFlag() )
+							if ( writeAll || !textInfo.OnlyFirstFlag )
 							{
 								string strAppearance = string.Empty;
 								ImGearPDFBasDict resources = new ImGearPDFBasDict(document, false, 1u);

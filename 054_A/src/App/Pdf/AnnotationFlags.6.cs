@@ -400,14 +400,14 @@ namespace App.Pdf
                 // The arguments copy exactly one page, this page's PageNumber, from the owning
                 // document.
                 output.InsertPages(0, Document, PageNumber, 1, true);
-                output.Save(flags, startPage, pageCount, context);
+                output.SaveToStream(flags, startPage, pageCount, context);
             }
             finally
             {
                 // This uses the same flag test as above, so the handle is re-attached only when it
                 // was released before the save.
                 if ((flags & ImGearPDFSaveFlags.LINEARIZED) > 0)
-                    SetAnnotationHandle(Document.GetPageHandle(PageNumber));
+                    SetAnnotationHandle(Document.AcquirePage(PageNumber));
             }
         }
 
@@ -1197,7 +1197,7 @@ namespace App.Pdf
                     IsMixed() ||
                     IsDisabled() ||
                     IsRequired() ||
-                    Selected();
+                    Selected;
             }
 
             /// <summary>
@@ -1210,7 +1210,7 @@ namespace App.Pdf
                     !IsMixed() &&
                     !IsDisabled() &&
                     !IsRequired() &&
-                    !Selected();
+                    !Selected;
             }
 
             public bool IsOn()

@@ -198,7 +198,7 @@ namespace ImageGear.Formats.PDF
 				IntPtr resourcePtr = IntPtr.Zero;
 				// The Cos document handle is disposed after the conversion, and both dictionaries
 				// are wrapped inside this block.
-				using ( CosDocumentHandle cosDocument = document.CosDocument( ) )
+				using ( CosDocumentHandle cosDocument = document.CosDocument )
 				{
 					CPDEContent_ToCosDict( NativeHandle, cosDocument.NativeHandle, ref contentPtr, ref resourcePtr );
 					CheckNativeError( false );

@@ -582,7 +582,7 @@ public sealed class ImGearPDEFont : ImGearPDEObject
         {
             // The Cos document handle is disposed as soon as the native call returns, so it must
             // not be kept beyond this block.
-            using (App.Pdf.CosDocumentHandle doc = document.GetNativeDocument().GetCosDocument())
+            using (App.Pdf.CosDocumentHandle doc = document.GetNativeDocument().CosDocument)
             {
                 CPDEFont_CreateToUnicodeNow(NativeHandle, doc.NativeHandle);
                 CheckNativeError();
@@ -600,7 +600,7 @@ public sealed class ImGearPDEFont : ImGearPDEObject
     {
         try
         {
-            using (App.Pdf.CosDocumentHandle doc = document.GetNativeDocument().GetCosDocument())
+            using (App.Pdf.CosDocumentHandle doc = document.GetNativeDocument().CosDocument)
             {
                 CPDEFont_CreateWidthsNow(NativeHandle, doc.NativeHandle);
                 CheckNativeError();
@@ -618,7 +618,7 @@ public sealed class ImGearPDEFont : ImGearPDEObject
     {
         try
         {
-            using (App.Pdf.CosDocumentHandle doc = document.GetNativeDocument().GetCosDocument())
+            using (App.Pdf.CosDocumentHandle doc = document.GetNativeDocument().CosDocument)
             {
                 CPDEFont_EmbedNow(NativeHandle, doc.NativeHandle);
                 CheckNativeError();
@@ -636,7 +636,7 @@ public sealed class ImGearPDEFont : ImGearPDEObject
     {
         try
         {
-            using (App.Pdf.CosDocumentHandle doc = document.GetNativeDocument().GetCosDocument())
+            using (App.Pdf.CosDocumentHandle doc = document.GetNativeDocument().CosDocument)
             {
                 CPDEFont_EmbedNowDontSubset(NativeHandle, doc.NativeHandle);
                 CheckNativeError();
@@ -673,7 +673,7 @@ public sealed class ImGearPDEFont : ImGearPDEObject
     {
         try
         {
-            using (App.Pdf.CosDocumentHandle doc = document.GetNativeDocument().GetCosDocument())
+            using (App.Pdf.CosDocumentHandle doc = document.GetNativeDocument().CosDocument)
             {
                 CPDEFont_GetWidthsNow(NativeHandle, doc.NativeHandle);
                 CheckNativeError();
@@ -691,7 +691,7 @@ public sealed class ImGearPDEFont : ImGearPDEObject
     {
         try
         {
-            using (App.Pdf.CosDocumentHandle doc = document.GetNativeDocument().GetCosDocument())
+            using (App.Pdf.CosDocumentHandle doc = document.GetNativeDocument().CosDocument)
             {
                 CPDEFont_SubsetNow(NativeHandle, doc.NativeHandle);
                 CheckNativeError();

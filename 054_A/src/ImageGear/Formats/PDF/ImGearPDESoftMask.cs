@@ -62,7 +62,7 @@ namespace ImageGear.Formats.PDF
             {
                 // The COS document handle is disposed as soon as creation returns, so the native
                 // mask must not depend on it staying open.
-                using (CosDocumentHandle cosDocument = document.GetNativeDocument().CosDocument())
+                using (CosDocumentHandle cosDocument = document.GetNativeDocument().CosDocument)
                 {
                     // A null form is passed as a zero handle, which the documentation allows.
                     NativeHandle = CPDESoftMask_Create(cosDocument.NativeHandle, type, ((form == null) ? IntPtr.Zero : form.NativeHandle));
@@ -86,7 +86,7 @@ namespace ImageGear.Formats.PDF
             try
             {
                 // Same as the public constructor, but taking the native document directly.
-                using (CosDocumentHandle cosDocument = document.CosDocument())
+                using (CosDocumentHandle cosDocument = document.CosDocument)
                 {
                     NativeHandle = CPDESoftMask_Create(cosDocument.NativeHandle, type, ((form == null) ? IntPtr.Zero : form.NativeHandle));
                     CheckNativeError(false);

@@ -110,7 +110,7 @@ namespace ImageGear.Formats.PDF
 		{
 			try
 			{
-                using (CosDocumentHandle cosDocument = document.GetNativeDocument().CosDocument())
+                using (CosDocumentHandle cosDocument = document.GetNativeDocument().CosDocument)
                 {
                     // Unlike the internal overload, no CheckNativeError follows this creation, so
                     // a native failure is not reported here.
@@ -134,7 +134,7 @@ namespace ImageGear.Formats.PDF
 		{
 			try
 			{
-                using (CosDocumentHandle cosDocument = document.CosDocument())
+                using (CosDocumentHandle cosDocument = document.CosDocument)
                 {
                     // The COS handle is released right after creation, as in the soft mask
                     // constructors.

@@ -85,7 +85,7 @@ namespace ImageGear.Formats.PDF
         {
             get
             {
-                return GetNativeDocument().LayerCount();
+                return GetNativeDocument().LayerCount;
             }
         }
 
@@ -120,7 +120,7 @@ namespace ImageGear.Formats.PDF
         {
             get
             {
-                return GetNativeDocument().XfaContentType();
+                return GetNativeDocument().XfaContentType;
             }
         }
 
@@ -202,7 +202,7 @@ namespace ImageGear.Formats.PDF
             m_Pages = pages;
             m_Pages.OwnerDocument = this;
             SetPageOffset(0);
-            SetPageCount(pdfDoc.PageCount());
+            SetPageCount(pdfDoc.PageCount);
         }
 
         /// <summary>
@@ -380,7 +380,7 @@ namespace ImageGear.Formats.PDF
         public ImGearPDFDictionary CreateDictionary(
             ImGearPDFLayer[] layers, ImGearPDFOCMDVisPolicy visibilityPolicy)
         {
-            return GetNativeDocument().CreateDictionary(layers, visibilityPolicy);
+            return GetNativeDocument().CreateOcmd(layers, visibilityPolicy);
         }
 
         /// <summary>
@@ -495,7 +495,7 @@ namespace ImageGear.Formats.PDF
         /// </summary>
         private bool IsWholeDocument(int value, int startPage)
         {
-            return (value == -3 || (startPage == 0 && value == GetNativeDocument().PageCount())) || value <= 0;
+            return (value == -3 || (startPage == 0 && value == GetNativeDocument().PageCount)) || value <= 0;
         }
 
         /// <summary>Saves a PDF file to an existing stream.</summary>
@@ -613,7 +613,7 @@ namespace ImageGear.Formats.PDF
                     else
                     {
                         supportDocument = PdfDocument.Create();
-                        GetNativeDocument().CopySettingsTo(supportDocument);
+                        GetNativeDocument().CopySecurityTo(supportDocument);
                         supportDocument.InsertPages(-1, GetNativeDocument(), startPage, pageCount, 0);
                         savedDocument = supportDocument;
                     }
@@ -639,7 +639,7 @@ namespace ImageGear.Formats.PDF
                     if (savedDocument == null)
                     {
                         supportDocument = PdfDocument.Create();
-                        this.GetNativeDocument().CopySettingsTo(supportDocument);
+                        this.GetNativeDocument().CopySecurityTo(supportDocument);
                         savedDocument = supportDocument;
                     }
 
@@ -647,7 +647,7 @@ namespace ImageGear.Formats.PDF
                     if (this.IsWholeDocument(pageCount, startPage))
                     {
                         startPage = 0;
-                        pageCount = this.GetNativeDocument().PageCount();
+                        pageCount = this.GetNativeDocument().PageCount;
                     }
 
                     switch (saveMode)
@@ -739,12 +739,12 @@ namespace ImageGear.Formats.PDF
                     if (format == ImGearSavingFormats.PDF ||
                         (int)format == 65549)
                     {
-                        savedDocument.Save(saveOptions, saveImageQuality, saveMaxComponents, outputStream);
+                        savedDocument.SaveToStream(saveOptions, saveImageQuality, saveMaxComponents, outputStream);
                     }
                     else if (format == ImGearSavingFormats.PS ||
                         (int)format == 65551)
                     {
-                        savedDocument.SavePostScript(psPrinterType, psPrinterLevel, psEncoding, outputStream);
+                        savedDocument.ExportPostScript(psPrinterType, psPrinterLevel, psEncoding, outputStream);
                     }
                     else
                     {
@@ -762,12 +762,12 @@ namespace ImageGear.Formats.PDF
                     if (format == ImGearSavingFormats.PDF ||
                         (int)format == 65549)
                     {
-                        savedDocument.Save(savedPagesSide, saveOptions, saveImageQuality, saveMaxComponents, fileName);
+                        savedDocument.SaveToFile(savedPagesSide, saveOptions, saveImageQuality, saveMaxComponents, fileName);
                     }
                     else if (format == ImGearSavingFormats.PS ||
                         (int)format == 65551)
                     {
-                        savedDocument.SavePostScript(psPrinterType, psPrinterLevel, psEncoding, fileName);
+                        savedDocument.ExportPostScript(psPrinterType, psPrinterLevel, psEncoding, fileName);
                     }
                     else
                     {
@@ -822,7 +822,7 @@ namespace ImageGear.Formats.PDF
                 if (outputStream.GetBaseStream().CanWrite)
                 {
                     outputStream.BeginWrite();
-                    GetNativeDocument().SaveCompressed(saveOptions, saveImageQuality, saveMaxComponents, outputStream, options, isFirstInitialisation);
+                    GetNativeDocument().SaveCompressedToStream(saveOptions, saveImageQuality, saveMaxComponents, outputStream, options, isFirstInitialisation);
                     outputStream.EndWrite();
                     outputStream.Dispose();
                     RefreshMetadata();
@@ -833,7 +833,7 @@ namespace ImageGear.Formats.PDF
                     string fileName = ((FileStream)outputStream.GetBaseStream()).Name;
                     outputStream.Dispose();
                     stream.Close();
-                    GetNativeDocument().SaveCompressed(Corner.Top, saveOptions, saveImageQuality, saveMaxComponents, fileName, options, isFirstInitialisation);
+                    GetNativeDocument().SaveCompressedToFile(Corner.Top, saveOptions, saveImageQuality, saveMaxComponents, fileName, options, isFirstInitialisation);
                     RefreshMetadata();
                 }
             }
@@ -885,7 +885,7 @@ namespace ImageGear.Formats.PDF
             // When the target is the file the document was opened from, it is opened read-only,
             // which sends the save down the write-by-name path instead of writing through this
             // stream.
-            if (GetNativeDocument().IsSourceFile(fileName))
+            if (GetNativeDocument().IsSame(fileName))
             {
                 using (Stream theStream = new FileStream(fileName, FileMode.Open, FileAccess.Read))
                 {
@@ -1029,7 +1029,7 @@ namespace ImageGear.Formats.PDF
                 // an oversized or -3 count stops at the last page and a non-positive count
                 // extracts nothing.
                 for (page = startPageNumber;
-                     page < System.Math.Min(startPageNumber + pageCount, this.GetNativeDocument().PageCount());
+                     page < System.Math.Min(startPageNumber + pageCount, this.GetNativeDocument().PageCount);
                      page++)
                 {
                     int CharCount = 0;
@@ -1237,7 +1237,7 @@ namespace ImageGear.Formats.PDF
         internal void ResetPageRange()
         {
             // update core document handles
-            if (this.GetPageOffset() != 0 || this.GetPageOffset() + this.GetPageCount() != this.GetNativeDocument().PageCount())
+            if (this.GetPageOffset() != 0 || this.GetPageOffset() + this.GetPageCount() != this.GetNativeDocument().PageCount)
             {
                 PdfDocument updPDFDoc = PdfDocument.Create();
                 updPDFDoc.InsertPages(-1, this.GetNativeDocument(), 0, this.GetPageCount(), 0);
@@ -1680,7 +1680,7 @@ namespace ImageGear.Formats.PDF
 
         internal void SaveCompressedFile(string fileName)
         {
-            if (GetNativeDocument().IsSourceFile(fileName))
+            if (GetNativeDocument().IsSame(fileName))
             {
                 using (System.IO.Stream theStream = new System.IO.FileStream(
                     fileName, System.IO.FileMode.Open, System.IO.FileAccess.Read))
@@ -1737,7 +1737,7 @@ namespace ImageGear.Formats.PDF
 
         internal void SaveCompressedToFile(string fileName, ImGearCompressOptions compressOptions)
         {
-            if (GetNativeDocument().IsSourceFile(fileName))
+            if (GetNativeDocument().IsSame(fileName))
             {
                 using (System.IO.Stream theStream = new System.IO.FileStream(
                     fileName, System.IO.FileMode.Open, System.IO.FileAccess.Read))

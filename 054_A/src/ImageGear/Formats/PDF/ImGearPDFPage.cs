@@ -503,7 +503,7 @@ namespace ImageGear.Formats.PDF
         {
             // The smoothing flags are read from the filter parameters of the document's own
             // format.
-            ImGearPDFSmoothFlags smooth = (ImGearPDFSmoothFlags)ImGearFileFormats.Filters.Get(this.nativePage.Document.Format()).Parameters.GetByName(ResourceStrings.aY()).Value;
+            ImGearPDFSmoothFlags smooth = (ImGearPDFSmoothFlags)ImGearFileFormats.Filters.Get(this.nativePage.Document.Format).Parameters.GetByName(ResourceStrings.aY()).Value;
             ImageGear.Core.ImGearRGBQuad[] palette = null;
             int[] channels = null;
             ImageGear.Core.ImGearColorSpaceIDs colorSpace = ImGearColorSpaceIDs.RGB;
@@ -573,9 +573,9 @@ namespace ImageGear.Formats.PDF
         /// <remarks>Note: PDF page can be rasterized only to 1, 8, 24, and 32 bit DIB.</remarks>
         public override ImageGear.Core.ImGearRasterPage Rasterize()
         {
-            int bitDepth = (int)ImGearFileFormats.Filters.Get(this.nativePage.Document.Format()).Parameters.GetByName(ResourceStrings.aX()).Value;
-            int x = (int)ImGearFileFormats.Filters.Get(this.nativePage.Document.Format()).Parameters.GetByName(ResourceStrings.E()).Value;
-            int y = (int)ImGearFileFormats.Filters.Get(this.nativePage.Document.Format()).Parameters.GetByName(ResourceStrings.e()).Value;
+            int bitDepth = (int)ImGearFileFormats.Filters.Get(this.nativePage.Document.Format).Parameters.GetByName(ResourceStrings.aX()).Value;
+            int x = (int)ImGearFileFormats.Filters.Get(this.nativePage.Document.Format).Parameters.GetByName(ResourceStrings.E()).Value;
+            int y = (int)ImGearFileFormats.Filters.Get(this.nativePage.Document.Format).Parameters.GetByName(ResourceStrings.e()).Value;
             return RasterizeAt(bitDepth, x, y);
         }
         /// <inheritdoc/>
@@ -692,7 +692,7 @@ namespace ImageGear.Formats.PDF
 
         private void RenderScaled(ImageGear.Core.ImGearDIB dib, ImageGear.Core.ImGearDoubleRectangle outputRatio, double scaleX, double scaleY)
         {
-            ImGearPDFSmoothFlags smooth = (ImGearPDFSmoothFlags)ImGearFileFormats.Filters.Get(this.nativePage.Document.Format()).Parameters.GetByName(ResourceStrings.aY()).Value;
+            ImGearPDFSmoothFlags smooth = (ImGearPDFSmoothFlags)ImGearFileFormats.Filters.Get(this.nativePage.Document.Format).Parameters.GetByName(ResourceStrings.aY()).Value;
 
             ImageGear.Core.ImGearArrayRef image;
             // As in RenderToDib, a row-based 1-bit DIB needs a scratch buffer sized with the
@@ -845,8 +845,8 @@ namespace ImageGear.Formats.PDF
             _a.PdfDocument wrapDoc = _a.PdfDocument.Create();
             // The page is copied into a temporary one-page document. The new page wraps page 0 of
             // that copy and receives a clone of this DIB.
-            wrapDoc.A(-1, this.GetNativePage().Document, this.GetNativePage().PageNumber, 1, 0);
-            ImGearPDFPage outPage = new ImGearPDFPage(wrapDoc.a(0), ((ImageGear.Core.ImGearMetadataNode)base.Metadata).Format);
+            wrapDoc.InsertPages(-1, this.GetNativePage().Document, this.GetNativePage().PageNumber, 1, 0);
+            ImGearPDFPage outPage = new ImGearPDFPage(wrapDoc.GetPage(0), ((ImageGear.Core.ImGearMetadataNode)base.Metadata).Format);
             outPage.A( this.DIB.Clone() );
             // The temporary document is disposed right after the page is built from it.
             wrapDoc.Dispose();

@@ -213,7 +213,7 @@ namespace ImageGear.Formats.PDF {
 				AnnotationFlags page_real;
 				if(page is ImGearPDFPage) {
 					page_real = ((ImGearPDFPage)page).GetNativePage();
-					file.A(-2, page_real);
+					file.InsertPage(-2, page_real);
 				}
 				else if(page is ImGearVectorPage) {
 					// Vector pages cannot be saved as PDF and are rejected before anything is
@@ -281,7 +281,7 @@ namespace ImageGear.Formats.PDF {
 				AnnotationFlags page_real;
 				if(page is ImGearPDFPage) {
 					page_real = ((ImGearPDFPage)page).GetNativePage();
-					file.A(index, page_real);
+					file.InsertPage(index, page_real);
 				}
 				else if(page is ImGearVectorPage) {
 					ImGearException.ThrowError(ImGearErrorCodes.GlobalUnsupported);
@@ -316,7 +316,7 @@ namespace ImageGear.Formats.PDF {
 			if(base[index] != null && base[index] is ImGearPDFPage) {
 				((ImGearPDFPage)base[index]).Dispose();
 			}
-			DOC.GetNativeDocument().A(index, 1);
+			DOC.GetNativeDocument().DeletePages(index, 1);
 			// removing page
 			base.RemoveAt(index);
 			this.RenumberPages(index);
@@ -348,7 +348,7 @@ namespace ImageGear.Formats.PDF {
 				if(base[index] == null) {
 					ImGearPDFDocument DOC = (ImGearPDFDocument)this.A;
 					PdfDocument native = DOC.GetNativeDocument();
-					base[index] = (new ImGearPDFPage(native.a(DOC.GetPageOffset()+index), ((ImGearMetadataNode)DOC.Metadata).Format));
+					base[index] = (new ImGearPDFPage(native.GetPage(DOC.GetPageOffset()+index), ((ImGearMetadataNode)DOC.Metadata).Format));
 				}
 				return base[index];
 			}
@@ -444,7 +444,7 @@ namespace Core {
 			int num = 0;
 			// The document is opened only to count its pages and is released straight away.
 			PdfDocument document = PdfDocument.OpenWithPassword(aa, settings.Password);
-			num = document.PageCount();
+			num = document.PageCount;
 			document.Dispose();
 			return num;
 		}
@@ -461,7 +461,7 @@ namespace Core {
 			
 			ImGearPDFPage result  = null;
 			native = PdfDocument.OpenWithPassword(aa, settings.Password);
-			result = new ImGearPDFPage(native.a(ab), ImGearMetadataFormats.Pdf);
+			result = new ImGearPDFPage(native.GetPage(ab), ImGearMetadataFormats.Pdf);
 			// Null placeholders fill indexes 0 to ab-1, so the loaded page lands at index ab and
 			// gets PageNumber ab.
 			for(int i =0; i<ab; i++) {
@@ -547,20 +547,20 @@ namespace Core {
 				}
 
 				// trying to set parameters
-				page_real.A(file);
+				page_real.CopySecurityTo(file);
 				
 				switch(ae) {
 					case ImGearSavingModes.AlwaysOverwrite:
-						file.A(-1, page_real, index, 1, 0);
+						file.InsertPages(-1, page_real, index, 1, 0);
 						break;
 					case ImGearSavingModes.TryAppend:
-						file.A(-2, page_real, index, 1, 0);
+						file.InsertPages(-2, page_real, index, 1, 0);
 						break;
 					case ImGearSavingModes.OverwritePageRange:
-						file.A(ac, page_real, index, 1, 0);
+						file.InsertPages(ac, page_real, index, 1, 0);
 						break;
 					case ImGearSavingModes.AppendNewDocument:
-						file.A(ac, page_real, index, 1, true);
+						file.ReplacePages(ac, page_real, index, 1, true);
 						break;
 				}
 
@@ -569,13 +569,13 @@ namespace Core {
 				if(this.HasPreflightOptions(af)) {
 					ImGearPDFDocument preflightDocument = new ImGearPDFDocument(file, global::DigitalSignatures.OpenFlags.RdWr);
 					ImGearPDFDocumentPageArray array = (ImGearPDFDocumentPageArray) preflightDocument.Pages;
-					for(int i=0; i<file.PageCount(); i++)
+					for(int i=0; i<file.PageCount; i++)
 						array.AddPage(null);
 					this.RunPreflight(preflightDocument, af);
 				}
 
 				ab.A(0, global::C.WriteFlags.Set);
-				file.A(DPP.SaveFlags, DPP.StartPage, DPP.EndPage, ab);
+				file.SaveToStream(DPP.SaveFlags, DPP.StartPage, DPP.EndPage, ab);
 
 				// Only the source document is disposed here. The target is always disposed in the
 				// finally block, even when saving fails.
@@ -630,15 +630,15 @@ namespace Core {
 			// ab = 12, index is 9.
 			if(ab < 0)
 				index = 0;
-			else if (ab >= native.PageCount())
-				index = native.PageCount()-1;
+			else if (ab >= native.PageCount)
+				index = native.PageCount-1;
 			else
 				index = ab;
 			int count = 0;
 			// A negative or too-large count is cut to the pages left. For example, with 10 pages,
 			// index 2 and ac = 20, count is 8.
-			if(ac < 0 || ac > native.PageCount() - index)
-				count = native.PageCount()-index;
+			if(ac < 0 || ac > native.PageCount - index)
+				count = native.PageCount-index;
 			else
 				count = ac;
 			// Only null slots are added here, so pages load on first access through the indexer.
@@ -713,7 +713,7 @@ namespace Core {
 					// of the temporary file.
 					for(int i = 0; i < aa.Pages.Count; i++) {
 						ImGearPage getPageRes = ImGearLicense.A(aa.Pages[i]);
-						file.A(file.PageCount(),getPageRes, ad, DPP.TextEncoding, DPP.EmbedFonts, DPP.Resolution, DPP.ColorDepth, csi);
+						file.A(file.PageCount,getPageRes, ad, DPP.TextEncoding, DPP.EmbedFonts, DPP.Resolution, DPP.ColorDepth, csi);
 					}
 				}
 				else {
@@ -721,7 +721,7 @@ namespace Core {
 				}
 				
 				// trying to set parameters
-				file.A(target);
+				file.CopySecurityTo(target);
 					
 				int index = 0;
 				int page_count = aa.Pages.Count;
@@ -734,16 +734,16 @@ namespace Core {
 						
 				switch(ae) {
 					case ImGearSavingModes.AlwaysOverwrite:
-						target.A(-1, file, index, page_count, 0);
+						target.InsertPages(-1, file, index, page_count, 0);
 						break;
 					case ImGearSavingModes.TryAppend:
-						target.A(-2, file, index, page_count, 0);
+						target.InsertPages(-2, file, index, page_count, 0);
 						break;
 					case ImGearSavingModes.OverwritePageRange:
-						target.A(ac, file, index, page_count, 0);
+						target.InsertPages(ac, file, index, page_count, 0);
 						break;
 					case ImGearSavingModes.AppendNewDocument:
-						target.A(ac, file, index, page_count, true);
+						target.ReplacePages(ac, file, index, page_count, true);
 						break;
 				}
 				
@@ -764,13 +764,13 @@ namespace Core {
 					}
 					
 					string m_description = System.Text.Encoding.UTF8.GetString(array);
-					target.D(m_description);
+					target.SetXapMetadata(m_description);
 				}
 
 				if(this.HasPreflightOptions(af)) {
 					ImGearPDFDocument preflightDocument = new ImGearPDFDocument(target, global::DigitalSignatures.OpenFlags.RdWr);
 					ImGearPDFDocumentPageArray array = (ImGearPDFDocumentPageArray) preflightDocument.Pages;
-					for(int i=0; i<target.PageCount(); i++)
+					for(int i=0; i<target.PageCount; i++)
 						array.AddPage(null);
 					this.RunPreflight(preflightDocument, af);
 				}
@@ -779,9 +779,9 @@ namespace Core {
 
 				using (ImGearPDFDocument doc = new ImGearPDFDocument())
 				{
-					for (int i = 0; i < target.PageCount(); i++)
+					for (int i = 0; i < target.PageCount; i++)
 					{
-						using (ImGearPDFPage test = new ImGearPDFPage(target.a(i), ImGearMetadataFormats.Pdf))
+						using (ImGearPDFPage test = new ImGearPDFPage(target.GetPage(i), ImGearMetadataFormats.Pdf))
 						{
 							test.A(doc);
 							ImGearLicense.A<ImGearPDFPage>(test, (global::b.IVisitor<ImGearPDFPage>)renderer);
@@ -789,7 +789,7 @@ namespace Core {
 					}
 				}
 
-				target.A(DPP.SaveFlags, DPP.StartPage, DPP.EndPage, ab);
+				target.SaveToStream(DPP.SaveFlags, DPP.StartPage, DPP.EndPage, ab);
 			}
 			finally {
 				// The target is always disposed. The source is disposed only when this method
