@@ -903,7 +903,7 @@ namespace Core
                 if (!this.renderingFlattened && ClipContainsText(element))
                 {
                     document = CreateElementDocument(element);
-                    document.GetNativeDocument().RepairStructure();
+                    document.GetNativeDocument().ConvertTextToPaths();
                     documentPage = (ImageGear.Formats.PDF.ImGearPDFPage)document.Pages[0];
                     using (ImageGear.Formats.PDF.ImGearPDEContent content = documentPage.GetContent())
                     {
@@ -1331,7 +1331,7 @@ namespace Core
                     // next AddElement load a fresh template and open a new wrapper element.
                     exporter.templateDocument.Dispose();
                     exporter.templateDocument = null;
-                    flattened.GetNativeDocument().RepairStructure();
+                    flattened.GetNativeDocument().ConvertTextToPaths();
                     // While this flag is set, RenderContent skips TEXT elements, skips a PATH at
                     // index 0, draws other paths directly through RenderPath, and does not push
                     // the ColorSpaceWriter. Batched text therefore reaches the SVG only through

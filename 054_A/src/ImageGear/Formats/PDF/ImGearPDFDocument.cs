@@ -349,7 +349,7 @@ namespace ImageGear.Formats.PDF
         /// <required_ext>None.</required_ext>
         public ImGearPDFLayer CreateLayer(string name)
         {
-            return GetNativeDocument().CreateLayer(name);
+            return GetNativeDocument().GetLayer(name);
         }
 
         /// <summary>Removes the layer from the document.</summary>
@@ -626,12 +626,12 @@ namespace ImageGear.Formats.PDF
                     switch (ImGearPDF.DetectFormat(outputStream))
                     {
                         case ImGearMetadataFormats.ImgTPDF:
-                            supportDocument = PdfDocument.CreateForStream(
+                            supportDocument = PdfDocument.OpenWithPassword(
                                 outputStream, calRGBProfileName);
                             savedDocument = supportDocument;
                             break;
                         case ImGearMetadataFormats.ImgTPS:
-                            supportDocument = PdfDocument.CreateForStream(
+                            supportDocument = PdfDocument.OpenConverted(
                                 outputStream, jpegQuality, printerColors, imagingProfileName, isUseBinary);
                             savedDocument = supportDocument;
                             break;

@@ -221,7 +221,7 @@ namespace ImageGear.Formats.PDF {
 					ImGearException.ThrowError(ImGearErrorCodes.GlobalUnsupported);
 				}
 				else {
-					file.A(-2, page, comp, txe, iet, igb, igg, ImGearColorSpaceIDs.Unknown);
+					file.InsertImagePage(-2, page, comp, txe, iet, igb, igg, ImGearColorSpaceIDs.Unknown);
 				}
 				// The native document is updated first, then the managed list, then page numbers
 				// and the count, so that all three agree.
@@ -287,7 +287,7 @@ namespace ImageGear.Formats.PDF {
 					ImGearException.ThrowError(ImGearErrorCodes.GlobalUnsupported);
 				}
 				else {
-					file.A(index, page, comp, txe, iet, igb, igg, ImGearColorSpaceIDs.Unknown);
+					file.InsertImagePage(index, page, comp, txe, iet, igb, igg, ImGearColorSpaceIDs.Unknown);
 				}
 				// adding page
 				base.Insert(index, page);
@@ -539,7 +539,7 @@ namespace Core {
 					}
 					
 					ImGearPage getPageRes = ImGearLicense.A(aa);
-					page_real.A(0, getPageRes, ad, DPP.TextEncoding, DPP.EmbedFonts, DPP.Resolution, DPP.ColorDepth, ago);
+					page_real.InsertImagePage(0, getPageRes, ad, DPP.TextEncoding, DPP.EmbedFonts, DPP.Resolution, DPP.ColorDepth, ago);
 					index = 0;
 				}
 				else {
@@ -713,7 +713,7 @@ namespace Core {
 					// of the temporary file.
 					for(int i = 0; i < aa.Pages.Count; i++) {
 						ImGearPage getPageRes = ImGearLicense.A(aa.Pages[i]);
-						file.A(file.PageCount,getPageRes, ad, DPP.TextEncoding, DPP.EmbedFonts, DPP.Resolution, DPP.ColorDepth, csi);
+						file.InsertImagePage(file.PageCount,getPageRes, ad, DPP.TextEncoding, DPP.EmbedFonts, DPP.Resolution, DPP.ColorDepth, csi);
 					}
 				}
 				else {
