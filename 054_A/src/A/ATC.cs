@@ -22,10 +22,10 @@ namespace A
             this.document = document;
             // The native array handle is taken once, when the list is built, and every later count
             // and index read goes through it.
-            this.S = GetDocumentSignatureArray(document.PDFDoc.S);
+            this.NativeHandle = GetDocumentSignatureArray(document.GetNativeDocument().NativeHandle);
         }
 
-        internal override void IC()
+        internal override void ReleaseNative()
         {
         }
 
@@ -45,7 +45,7 @@ namespace A
             if (!this.signatureCache.ContainsKey(handle))
             {
                 this.version++;
-                this.signatureCache[handle] = Signature.OJB(handle);
+                this.signatureCache[handle] = Signature.CreateInitializedSignature(handle);
             }
             return this.signatureCache[handle];
         }
@@ -107,20 +107,20 @@ namespace A
                 // the getter throws out of range, so a bad index never returns null.
                 try
                 {
-                    IntPtr signature = GetSignature(this.S, index);
-                    this.ER(false);
+                    IntPtr signature = GetSignature(this.NativeHandle, index);
+                    this.CheckNativeError(false);
                     if (signature != IntPtr.Zero)
                     {
                         if (!this.signatureCache.ContainsKey(signature))
                         {
-                            this.signatureCache[signature] = Signature.OJB(signature);
+                            this.signatureCache[signature] = Signature.CreateInitializedSignature(signature);
                         }
                         return this.signatureCache[signature];
                     }
                 }
                 catch (Exception exception)
                 {
-                    this.DR(exception);
+                    this.ThrowNativeError(exception);
                 }
                 throw new ArgumentOutOfRangeException(CVC.B(27158));
             }
@@ -177,12 +177,12 @@ namespace A
                 int num = 0;
                 try
                 {
-                    num = GetSignatureCount(this.S);
-                    this.ER(false);
+                    num = GetSignatureCount(this.NativeHandle);
+                    this.CheckNativeError(false);
                 }
                 catch (Exception exception)
                 {
-                    this.DR(exception);
+                    this.ThrowNativeError(exception);
                 }
                 return num;
             }

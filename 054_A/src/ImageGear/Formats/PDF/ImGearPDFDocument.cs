@@ -27,7 +27,7 @@ namespace ImageGear.Formats.PDF
         private int documentPageCount;
         private int pageOffset;
         private Form form;
-        private IList<Signature2> itemList;
+        private IList<ImageGear.Formats.PDF.Signatures.Signature> itemList;
         private static readonly string[] docManagementNoInclude = new string[3]
         {
             ResourceStrings.PageLayout(),
@@ -103,7 +103,7 @@ namespace ImageGear.Formats.PDF
         }
 
         [ExcludeFromCodeCoverage]
-        internal IList<Signature2> ItemList
+        internal IList<ImageGear.Formats.PDF.Signatures.Signature> ItemList
         {
             get
             {
@@ -113,6 +113,18 @@ namespace ImageGear.Formats.PDF
             {
                 itemList = value;
             }
+        }
+
+        /// <summary>Gets the digital signatures of the document.</summary>
+        public IList<ImageGear.Formats.PDF.Signatures.Signature> Signatures
+        {
+            get { return ItemList; }
+        }
+
+        /// <summary>Verifies the digital signatures of the document.</summary>
+        public ImageGear.Formats.PDF.Signatures.SignatureVerificationResult VerifySignatures()
+        {
+            return (ImageGear.Formats.PDF.Signatures.SignatureVerificationResult)GetNativeDocument().VerifySignatures();
         }
 
         /// <summary>Gets the type of XFA content of the document.</summary>
@@ -153,7 +165,7 @@ namespace ImageGear.Formats.PDF
             {
                 Form = new Form(this, false);
             }
-            ItemList = new SignatureCollection(this);
+            ItemList = new A.ATC(this);
         }
 
         /// <summary>
@@ -192,7 +204,7 @@ namespace ImageGear.Formats.PDF
             {
                 Form = new Form(this, false);
             }
-            ItemList = new SignatureCollection(this);
+            ItemList = new A.ATC(this);
         }
 
         private ImGearPDFDocument(PdfDocument pdfDoc, ImGearMetadataHead metadata, ImGearPDFDocumentPageArray pages)

@@ -24,18 +24,18 @@ namespace ImageGear.Formats.PDF.Forms
             base(pNativeObject, documentToAccessFrom)
         {}
         [ExcludeFromCodeCoverage]
-        internal Signature2 Signature
+        public ImageGear.Formats.PDF.Signatures.Signature Signature
         {
             get
             {
                 try
                 {
-                    // The native handle is mapped back to a managed Signature2 through the
-                    // document's SignatureCollection.
+                    // The native handle is mapped back to a managed Signature through the
+                    // document's signature list.
                     IntPtr pSig = CPDFSignatureAcroformField_GetSignature(NativeHandle);
                     CheckNativeError(false);
 
-                    return ((SignatureCollection)Document.ItemList).CPDFBaseGetErrorLevel(pSig);
+                    return ((A.ATC)Document.ItemList).GJB(pSig);
                 }
                 catch (Exception ex)
                 {
@@ -48,7 +48,7 @@ namespace ImageGear.Formats.PDF.Forms
             {
                 try
                 {
-                    SignatureCollection nativeFactory = (SignatureCollection)Document.ItemList;
+                    A.ATC nativeFactory = (A.ATC)Document.ItemList;
 
                     // The current handle is read first so that reassigning the same signature, or
                     // null over null, returns without touching native state.
@@ -61,12 +61,12 @@ namespace ImageGear.Formats.PDF.Forms
 
                     // A signature already cached belongs to another field, so reusing it is
                     // rejected before the old signature is cleared.
-                    if(nativeFactory.IsCached(pNewSignature))
+                    if(nativeFactory.JJB(pNewSignature))
                         ImGearException.ThrowError(ImGearErrorCodes.IG_ERR_ALREADYUSED, Error.image_in_use);
 
                     // The old signature is dropped from the collection before the native swap, so
                     // the cache never holds two signatures for this field.
-                    nativeFactory.CPDFBaseClearError(pCurrentSignature);
+                    nativeFactory.IJB(pCurrentSignature);
 
                     CPDFSignatureAcroformField_SetSignature(NativeHandle, pNewSignature);
                     CheckNativeError(false);
@@ -74,7 +74,7 @@ namespace ImageGear.Formats.PDF.Forms
                     // Only a non-null signature is registered; assigning null leaves the field
                     // unsigned with nothing cached.
                     if (value != null)
-                        nativeFactory.RegisterSignature(value);
+                        nativeFactory.HJB(value);
                 }
                 catch (Exception ex)
                 {

@@ -58,12 +58,12 @@ namespace ImageGear.Formats.PDF.Signatures
 			{
 				// Creates a new native certification signature on the document. Failures go to the
 				// document's handler, not this object's, and construction still completes.
-				this.S = igPDFSignature_CreateCertificationSignature( document.PDFDoc.S );
+				this.S = igPDFSignature_CreateCertificationSignature( document.GetNativeDocument().NativeHandle );
 				this.EvaluateAndThrow();
 			}
 			catch (Exception e)
 			{
-				document.PDFDoc.HandleThrownException( e );
+				document.GetNativeDocument().ThrowNativeError( e );
 			}
 		}
 

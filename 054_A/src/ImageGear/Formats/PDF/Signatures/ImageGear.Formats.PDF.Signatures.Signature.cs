@@ -11,6 +11,11 @@ namespace ImageGear.Formats.PDF.Signatures
 	/// </summary>
 	public abstract class Signature : ImGearPDFObject
 	{
+		// The signature classes name the base's handle and error checks as the engine wrapper's older version did.
+		internal IntPtr S { get { return NativeHandle; } set { NativeHandle = value; } }
+		internal void EvaluateAndThrow() { CheckNativeError(); }
+		internal void HandleThrownException(Exception e) { ThrowNativeError(e); }
+
 		/// <summary>
 		/// Retrieves signer name of the signature. 
 		/// If there are other signatures for this document, it 

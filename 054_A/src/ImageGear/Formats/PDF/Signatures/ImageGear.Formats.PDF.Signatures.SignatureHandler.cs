@@ -10,6 +10,11 @@ namespace ImageGear.Formats.PDF.Signatures
 	/// </summary>
 	public abstract class SignatureHandler : ImGearPDFObject
 	{
+		// The signature classes name the base's handle and error checks as the engine wrapper's older version did.
+		internal IntPtr S { get { return NativeHandle; } set { NativeHandle = value; } }
+		internal void EvaluateAndThrow() { CheckNativeError(); }
+		internal void HandleThrownException(Exception e) { ThrowNativeError(e); }
+
 		/// <summary>
 		/// DataToSign appends bytes to the native buffer and SignData finalizes that buffer into
 		/// signature bytes. All data must therefore be appended before SignData.
@@ -238,7 +243,7 @@ namespace ImageGear.Formats.PDF.Signatures
 			try
 			{
 				// Hands the document and signature dictionary handles to the native handler.
-				IntPtr retVal = igPDFSignatureHandler_PrepareSignature( this.S, document.PDFDoc.S, dictionary.S );
+				IntPtr retVal = igPDFSignatureHandler_PrepareSignature( this.S, document.GetNativeDocument().NativeHandle, dictionary.NativeHandle );
 				this.EvaluateAndThrow();
 			}
 			catch (Exception e)

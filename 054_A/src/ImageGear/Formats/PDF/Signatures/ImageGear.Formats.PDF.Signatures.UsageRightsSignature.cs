@@ -28,12 +28,12 @@ namespace ImageGear.Formats.PDF.Signatures
 			{
 				// Creates a new native usage rights signature on the document. Failures go to the
 				// document's handler, not this object's, and construction still completes.
-				this.S = igPDFSignature_CreateUsageRightsSignature( document.PDFDoc.S );
+				this.S = igPDFSignature_CreateUsageRightsSignature( document.GetNativeDocument().NativeHandle );
 				this.EvaluateAndThrow();
 			}
 			catch (Exception e)
 			{
-				document.PDFDoc.HandleThrownException( e );
+				document.GetNativeDocument().ThrowNativeError( e );
 			}
 		}
 
