@@ -13,7 +13,7 @@ namespace App.Pdf
         /// Marks the cache as stale. With bUI set, it also refreshes the parent's widgets for check
         /// boxes and radio groups, whose look depends on their options.
         /// </summary>
-        internal void RefreshParent(bool bUI)
+        internal void Refresh(bool bUI)
         {
             base.MarkChanged();
             if (bUI)
@@ -34,7 +34,7 @@ namespace App.Pdf
         {
             // Any change to the option list also triggers the widget refresh for button-type
             // parents.
-            RefreshParent(true);
+            Refresh(true);
         }
         #region Access methods
 

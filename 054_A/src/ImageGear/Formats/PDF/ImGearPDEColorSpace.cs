@@ -490,7 +490,7 @@ namespace ImageGear.Formats.PDF
                     return null;
                 // The handle is wrapped only if the native object reports the SYSFONT type. Any
                 // other type leaves val null, and callers must handle null as "not found".
-                if (ImGearPDEObject._GetObjectType(sysFont) == ImGearPDEType.SYSFONT)
+                if (ImGearPDEObject.CPDEObject_GetType(sysFont) == ImGearPDEType.SYSFONT)
                 {
                     val = new ImGearPDFSysFont(sysFont);
                 }
@@ -523,7 +523,7 @@ namespace ImageGear.Formats.PDF
                 // yields null.
                 if (sysFont == IntPtr.Zero)
                     return null;
-                if (ImGearPDEObject._GetObjectType(sysFont) == ImGearPDEType.SYSFONT)
+                if (ImGearPDEObject.CPDEObject_GetType(sysFont) == ImGearPDEType.SYSFONT)
                 {
                     val = new ImGearPDFSysFont(sysFont);
                 }

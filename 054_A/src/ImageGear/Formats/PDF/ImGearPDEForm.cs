@@ -201,10 +201,9 @@ namespace ImageGear.Formats.PDF
 		#region Internal Member Functions
 
 		/// <summary>
-		/// Despite its name, this returns the form matrix, filled in place by the native call into
-		/// a new matrix.
+		/// Returns the form matrix, filled in place by the native call into a new matrix.
 		/// </summary>
-		internal ImGearPDFFixedMatrix GetFillOpacity()
+		internal ImGearPDFFixedMatrix GetFormMatrix()
 		{
 			ImGearPDFFixedMatrix retval = new ImGearPDFFixedMatrix();
 			try

@@ -571,10 +571,9 @@ namespace ImageGear.Formats.PDF
       }
     }
     /// <summary>
-    /// Despite its name, this returns the clip's element count via the no-throw native call, and it
-    /// hides the base opacity getter.
+    /// Returns the clip's element count via the no-throw native call.
     /// </summary>
-    internal new int GetFillOpacity()
+    internal int GetElementCount()
     {
       int retVal = 0;
       try

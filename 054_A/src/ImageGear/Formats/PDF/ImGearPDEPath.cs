@@ -166,7 +166,7 @@ namespace ImageGear.Formats.PDF
 			return data;
 		}
 
-		internal float[] GetStrokeOpacity()
+		internal float[] GetPoints()
 		{
 			float[] data = null;
 			try

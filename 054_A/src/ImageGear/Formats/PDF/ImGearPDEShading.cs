@@ -48,7 +48,7 @@ namespace ImageGear.Formats.PDF
 		/// Gets the entire PDF object representation of the shading element.
 		/// </summary>
 		/// <returns>The PDF object of the shading element, as opposed to the dictionary object, see GetDictionary.</returns>
-		internal ImGearPDFBasObj GetFillOpacity()
+		internal ImGearPDFBasObj GetShadingObject()
 		{
 			// Despite its name, this returns the whole COS object rather than the dictionary,
 			// without the usual try/catch wrapper.

@@ -6,11 +6,16 @@ namespace ImageGear.Formats.PDF
     /// <summary>
     /// Colour of a graphic state: its colour space and the values in it.
     /// </summary>
-    public class ImGearPDEColorSpec
+    public class ImGearPDEColorSpec : IDisposable
     {
         public ImGearPDEColorSpace Space { get; set; }
 
         public ImGearPDEColorValue Value { get; set; } = new ImGearPDEColorValue();
+
+        /// <summary>Holds no native resources: the colour space belongs to its caller.</summary>
+        public void Dispose()
+        {
+        }
     }
 
     /// <summary>
@@ -34,6 +39,19 @@ namespace ImageGear.Formats.PDF
         public int[] Color
         {
             get { return value.A; }
+            set { Array.Copy(value, this.value.A, Math.Min(value.Length, this.value.A.Length)); }
+        }
+
+        /// <summary>The pattern of a Pattern colour, or null.</summary>
+        internal ImGearPDEElement ColorObj
+        {
+            get { return value.ColorObj == IntPtr.Zero ? null : ImGearPDEElement.FromHandle(value.ColorObj); }
+        }
+
+        /// <summary>The component values of a DeviceN colour, or null.</summary>
+        internal ImGearPDEElement ColorObj2
+        {
+            get { return value.ColorObj2 == IntPtr.Zero ? null : ImGearPDEElement.FromHandle(value.ColorObj2); }
         }
 
         internal global::Core.ImGearPDEImageCreateInfo GetValue()
@@ -54,9 +72,9 @@ namespace ImageGear.Formats.PDF
         internal ImGearPDEGraphicState(global::Core.NativeGraphicState state)
         {
             FillColorSpec = state.FillSpace == IntPtr.Zero ? new ImGearPDEColorSpec()
-                : new ImGearPDEColorSpec { Space = new ImGearPDEColorSpace(state.FillSpace), Value = new ImGearPDEColorValue(new global::Core.ImGearPDEImageCreateInfo { A = state.FillValue }) };
+                : new ImGearPDEColorSpec { Space = new ImGearPDEColorSpace(state.FillSpace), Value = new ImGearPDEColorValue(new global::Core.ImGearPDEImageCreateInfo { A = state.FillValue, ColorObj = state.FillObj, ColorObj2 = state.FillObj2 }) };
             StrokeColorSpec = state.StrokeSpace == IntPtr.Zero ? new ImGearPDEColorSpec()
-                : new ImGearPDEColorSpec { Space = new ImGearPDEColorSpace(state.StrokeSpace), Value = new ImGearPDEColorValue(new global::Core.ImGearPDEImageCreateInfo { A = state.StrokeValue }) };
+                : new ImGearPDEColorSpec { Space = new ImGearPDEColorSpace(state.StrokeSpace), Value = new ImGearPDEColorValue(new global::Core.ImGearPDEImageCreateInfo { A = state.StrokeValue, ColorObj = state.StrokeObj, ColorObj2 = state.StrokeObj2 }) };
             LineWidth = state.LineWidth;
             MiterLimit = state.MiterLimit;
             Flatness = state.Flatness;
@@ -83,11 +101,15 @@ namespace ImageGear.Formats.PDF
             {
                 state.FillSpace = FillColorSpec.Space.NativeHandle;
                 Array.Copy(FillColorSpec.Value.Color, state.FillValue, state.FillValue.Length);
+                state.FillObj = FillColorSpec.Value.GetValue().ColorObj;
+                state.FillObj2 = FillColorSpec.Value.GetValue().ColorObj2;
             }
             if (StrokeColorSpec != null && StrokeColorSpec.Space != null)
             {
                 state.StrokeSpace = StrokeColorSpec.Space.NativeHandle;
                 Array.Copy(StrokeColorSpec.Value.Color, state.StrokeValue, state.StrokeValue.Length);
+                state.StrokeObj = StrokeColorSpec.Value.GetValue().ColorObj;
+                state.StrokeObj2 = StrokeColorSpec.Value.GetValue().ColorObj2;
             }
             state.LineWidth = LineWidth;
             state.MiterLimit = MiterLimit;
@@ -291,20 +313,29 @@ namespace Core
         public IntPtr FillSpace;
         [MarshalAs(UnmanagedType.ByValArray, SizeConst = 16)]
         public int[] FillValue = new int[16];
+        public IntPtr FillObj;
+        public IntPtr FillObj2;
         public IntPtr StrokeSpace;
         [MarshalAs(UnmanagedType.ByValArray, SizeConst = 16)]
         public int[] StrokeValue = new int[16];
+        public IntPtr StrokeObj;
+        public IntPtr StrokeObj2;
         public int LineWidth;
         public int MiterLimit;
         public int Flatness;
     }
 
-    /// <summary>Colour values as the engine reads them (A: one value per component).</summary>
+    /// <summary>
+    /// A colour value as the engine reads it: A holds one value per component; ColorObj and ColorObj2 the
+    /// pattern or DeviceN objects of colours in those spaces.
+    /// </summary>
     [StructLayout(LayoutKind.Sequential)]
     internal class ImGearPDEImageCreateInfo
     {
         [MarshalAs(UnmanagedType.ByValArray, SizeConst = 16)]
         public int[] A = new int[16];
+        public IntPtr ColorObj;
+        public IntPtr ColorObj2;
     }
 
     /// <summary>Filter spec as the engine reads it: atoms and dictionary handles.</summary>
@@ -357,5 +388,46 @@ namespace Core
         {
             return ToArgb();
         }
+    }
+}
+
+namespace ImageGear.Formats.PDF
+{
+    /// <summary>Attributes of a PostScript XObject element, as the engine reads and fills them.</summary>
+    [StructLayout(LayoutKind.Sequential)]
+    public class ImGearPDEPSAttrs
+    {
+    }
+
+    /// <summary>Information on a system font, as the engine fills it.</summary>
+    [StructLayout(LayoutKind.Sequential)]
+    public class ImGearPDEFontInfo
+    {
+    }
+
+    /// <summary>Attributes of a PDE content, as the engine fills them.</summary>
+    [StructLayout(LayoutKind.Sequential)]
+    public class ImGearPDEContentAttrs
+    {
+    }
+
+    /// <summary>Parameters of a font made from a system font.</summary>
+    public class ImGearPDEFontCreateFromSysFontParams
+    {
+        private readonly global::Core.ImGearLowerLevelFontParamsInternal parameters = new global::Core.ImGearLowerLevelFontParamsInternal();
+
+        internal global::Core.ImGearLowerLevelFontParamsInternal GetInternalStructure()
+        {
+            return parameters;
+        }
+    }
+}
+
+namespace Core
+{
+    /// <summary>Parameters of a font made from a system font, as the engine reads them.</summary>
+    [StructLayout(LayoutKind.Sequential)]
+    internal class ImGearLowerLevelFontParamsInternal
+    {
     }
 }
