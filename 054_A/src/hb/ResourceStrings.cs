@@ -39,6 +39,7 @@ namespace hb
 		internal static string aR() { return "ResourceStrings.aR"; }
 		internal static string ar() { return "ResourceStrings.ar"; }
 		internal static string aS() { return "ResourceStrings.aS"; }
+		internal static string @as() { return "ResourceStrings.as"; }
 		internal static string Ascii85InvalidData() { return "ResourceStrings.Ascii85InvalidData"; }
 		internal static string Ascii85NullData() { return "ResourceStrings.Ascii85NullData"; }
 		internal static string Ascii85Overflow() { return "ResourceStrings.Ascii85Overflow"; }
@@ -333,6 +334,7 @@ namespace hb
 		internal static string DO() { return "ResourceStrings.DO"; }
 		internal static string Do() { return "ResourceStrings.Do"; }
 		internal static string dO() { return "ResourceStrings.dO"; }
+		internal static string @do() { return "ResourceStrings.do"; }
 		internal static string DP() { return "ResourceStrings.DP"; }
 		internal static string Dp() { return "ResourceStrings.Dp"; }
 		internal static string dP() { return "ResourceStrings.dP"; }

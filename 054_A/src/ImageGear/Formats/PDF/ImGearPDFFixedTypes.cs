@@ -38,6 +38,12 @@ namespace ImageGear.Formats.PDF
         public int D;
         public int H;
         public int V;
+
+        /// <summary>Sets every entry to zero.</summary>
+        public void Empty()
+        {
+            A = B = C = D = H = V = 0;
+        }
     }
 
     /// <summary>

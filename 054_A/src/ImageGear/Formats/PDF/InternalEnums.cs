@@ -366,6 +366,7 @@ namespace ImageGear.Formats.PDF
         CAN_PRINT = 4,
         CAN_EDIT = 8,
         CAN_COPY = 16,
+        NONE = 0,
     }
 
     public enum ImGearPDFStdSecurityMethod : int
@@ -533,6 +534,7 @@ namespace ImageGear.Formats.PDF
         VERSION_3 = 3,
         VERSION_4 = 4,
         Current = LATEST_VERSION,
+        IMG_WORD_FINDER_VER2 = VERSION_2,
     }
 
     public enum ImGearPDFXFAContentTypes : int

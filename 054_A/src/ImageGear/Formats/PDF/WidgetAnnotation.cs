@@ -623,6 +623,7 @@ namespace ImageGear.Formats.PDF
                     CheckNativeError(false);
 
                     StringBuilder sb = new StringBuilder(bufferSizeInBytes);
+                    global::Core.StringMarshaler NativeStrings = (global::Core.StringMarshaler)global::Core.StringMarshaler.GetInstance(null);
                     // The builder is padded to the measured length so the marshalled buffer covers
                     // the whole caption.
                     NativeStrings.PadBuilder(bufferSizeInBytes, ref sb);
