@@ -172,7 +172,7 @@ namespace ImageGear.Formats.PDF
         {
             get
             {
-                ImageGear.Formats.PDF.Forms.Field field = null;
+                ImageGear.Formats.PDF.Forms.Field @field = null;
 
                 try
                 {
@@ -189,7 +189,7 @@ namespace ImageGear.Formats.PDF
                         int index = array.IndexOfHandle(ptr);
                         // The result of IndexOfHandle is used without a check, so a handle missing
                         // from Form.Fields shows up as an indexer error inside the catch below.
-                        field = array[index];
+                        @field = array[index];
                     }
                 }
                 catch (Exception e)
@@ -197,7 +197,7 @@ namespace ImageGear.Formats.PDF
                     base.ThrowNativeError(e);
                 }
 
-                return field;
+                return @field;
             }
             set
             {
