@@ -207,7 +207,7 @@ namespace ImageGear.Formats.PDF {
 			int nIndex = -1;
 			// A null page leaves the array and the native document untouched and returns -1.
 			if(page != null) {
-				ImGearPDFDocument DOC = (ImGearPDFDocument)this.A;
+				ImGearPDFDocument DOC = (ImGearPDFDocument)this.Document;
 				DOC.ResetPageRange();
 				PdfDocument file = DOC.GetNativeDocument();
 				AnnotationFlags page_real;
@@ -242,7 +242,7 @@ namespace ImageGear.Formats.PDF {
 		public override void Clear() {
 			// The count is taken before the loop, because each RemoveAt shrinks it. Removing index
 			// 0 each time empties the array one native page at a time, front to back.
-			ImGearPDFDocument DOC = (ImGearPDFDocument)this.A;
+			ImGearPDFDocument DOC = (ImGearPDFDocument)this.Document;
 			DOC.ResetPageRange();
 			int pc= DOC.Pages.Count;
 			for(int i =0; i<pc; i++)
@@ -275,7 +275,7 @@ namespace ImageGear.Formats.PDF {
 			
 			// A null page is ignored and nothing changes.
 			if(page != null) {
-				ImGearPDFDocument DOC = (ImGearPDFDocument)this.A;
+				ImGearPDFDocument DOC = (ImGearPDFDocument)this.Document;
 				DOC.ResetPageRange();
 				PdfDocument file = DOC.GetNativeDocument();
 				AnnotationFlags page_real;
@@ -310,7 +310,7 @@ namespace ImageGear.Formats.PDF {
 			if(index<0 || index>= this.Count)
 				ImGearException.ThrowError(ImGearErrorCodes.GlobalArgument);
 				
-			ImGearPDFDocument DOC = (ImGearPDFDocument)this.A;
+			ImGearPDFDocument DOC = (ImGearPDFDocument)this.Document;
 			DOC.ResetPageRange();
 			//clean
 			if(base[index] != null && base[index] is ImGearPDFPage) {
@@ -346,7 +346,7 @@ namespace ImageGear.Formats.PDF {
 				// cached. The native index is the document's page offset plus the array index. For
 				// example, with offset 3 and index 0, native page 3 is loaded.
 				if(base[index] == null) {
-					ImGearPDFDocument DOC = (ImGearPDFDocument)this.A;
+					ImGearPDFDocument DOC = (ImGearPDFDocument)this.Document;
 					PdfDocument native = DOC.GetNativeDocument();
 					base[index] = (new ImGearPDFPage(native.GetPage(DOC.GetPageOffset()+index), ((ImGearMetadataNode)DOC.Metadata).Format));
 				}
