@@ -1,7 +1,7 @@
 using System.Collections.Generic;
 using ImageGear.Core;
+using StructureField = A.StructureField;
 using ImageGear.Formats.Common;
-using ImageGear.Core.Metadata;
 
 namespace ImageGear.Formats.XMP.DynamicMedia
 {
@@ -94,7 +94,7 @@ namespace ImageGear.Formats.XMP.DynamicMedia
             if (schemaPrefix == null)
                 schemaPrefix = ImGearXMPMarker.Prefix;
 
-            OutputMetadataProperty[] props = GetStructure(mediaPrefix, name, schemaPrefix);
+            StructureField[] props = GetStructure(mediaPrefix, name, schemaPrefix);
             // Null when the field is absent. Otherwise every call builds a new object from the
             // stored properties, so editing the result does not change the metadata until it is
             // assigned back.
@@ -108,7 +108,7 @@ namespace ImageGear.Formats.XMP.DynamicMedia
         /// </summary>
         internal void _SetProjectRef(string name, ImGearXMPProjectLink value)
         {
-            OutputMetadataProperty[] props = value == null ? null : value._GetProperties();
+            StructureField[] props = value == null ? null : value.GetFields();
             string mediaPrefix = _GetNamespacePrefix(_name);
             string schema = ImGearXMPMarker.Namespace;
             string schemaPrefix = _GetNamespacePrefix(schema);
@@ -130,7 +130,7 @@ namespace ImageGear.Formats.XMP.DynamicMedia
             if (schemaPrefix == null)
                 schemaPrefix = ImGearXMPMarker.Prefix;
 
-            OutputMetadataProperty[] props = GetStructure(mediaPrefix, name, schemaPrefix);
+            StructureField[] props = GetStructure(mediaPrefix, name, schemaPrefix);
             // Null means no time is stored under this name.
             return props != null ? new ImGearXMPTime(props) : null;
         }
@@ -141,7 +141,7 @@ namespace ImageGear.Formats.XMP.DynamicMedia
         /// </summary>
         internal void _SetTime(string name, ImGearXMPTime value)
         {
-            OutputMetadataProperty[] props = value == null ? null : value._GetProperties();
+            StructureField[] props = value == null ? null : value.GetFields();
             string mediaPrefix = _GetNamespacePrefix(_name);
             string schema = ImGearXMPMarker.Namespace;
             string schemaPrefix = _GetNamespacePrefix(schema);
@@ -163,7 +163,7 @@ namespace ImageGear.Formats.XMP.DynamicMedia
             if (schemaPrefix == null)
                 schemaPrefix = ImGearXMPMarker.Prefix;
 
-            OutputMetadataProperty[] props = GetStructure(mediaPrefix, name, schemaPrefix);
+            StructureField[] props = GetStructure(mediaPrefix, name, schemaPrefix);
             return props != null ? new ImGearXMPTimeScaleStretch(props) : null;
         }
 
@@ -172,7 +172,7 @@ namespace ImageGear.Formats.XMP.DynamicMedia
         /// </summary>
         internal void _SetTimeScaleStretch(string name, ImGearXMPTimeScaleStretch value)
         {
-            OutputMetadataProperty[] props = value == null ? null : value._GetProperties();
+            StructureField[] props = value == null ? null : value.GetFields();
             string mediaPrefix = _GetNamespacePrefix(_name);
             string schema = ImGearXMPMarker.Namespace;
             string schemaPrefix = _GetNamespacePrefix(schema);
@@ -193,7 +193,7 @@ namespace ImageGear.Formats.XMP.DynamicMedia
             if (schemaPrefix == null)
                 schemaPrefix = ImGearXMPMarker.Prefix;
 
-            OutputMetadataProperty[] props = GetStructure(mediaPrefix, name, schemaPrefix);
+            StructureField[] props = GetStructure(mediaPrefix, name, schemaPrefix);
             return props != null ? new ImGearXMPBeatSpliceStretch(props) : null;
         }
 
@@ -202,7 +202,7 @@ namespace ImageGear.Formats.XMP.DynamicMedia
         /// </summary>
         internal void _SetBeatSpliceStretch(string name, ImGearXMPBeatSpliceStretch value)
         {
-            OutputMetadataProperty[] props = value == null ? null : value._GetProperties();
+            StructureField[] props = value == null ? null : value.GetFields();
             string mediaPrefix = _GetNamespacePrefix(_name);
             string schema = ImGearXMPMarker.Namespace;
             string schemaPrefix = _GetNamespacePrefix(schema);
@@ -214,18 +214,18 @@ namespace ImageGear.Formats.XMP.DynamicMedia
 
         /// <summary>
         /// Colorant fields take their inner prefix from the colorant schema's own namespace,
-        /// falling back to ImGearXMPColorant.Prefix. The outer property name still uses this
+        /// falling back to ImGearXMPColorant.COLORANTS_STRUCTURE_SUGGESTED_PREFIX. The outer property name still uses this
         /// block's prefix.
         /// </summary>
         internal ImGearXMPColorant _GetColorant(string name)
         {
             string mediaPrefix = _GetNamespacePrefix(_name);
-            string schema = ImGearXMPColorant.Namespace;
+            string schema = ImGearXMPColorant.COLORANTS_STRUCTURE_NAMESPACE;
             string schemaPrefix = _GetNamespacePrefix(schema);
             if (schemaPrefix == null)
-                schemaPrefix = ImGearXMPColorant.Prefix;
+                schemaPrefix = ImGearXMPColorant.COLORANTS_STRUCTURE_SUGGESTED_PREFIX;
 
-            OutputMetadataProperty[] props = GetStructure(mediaPrefix, name, schemaPrefix);
+            StructureField[] props = GetStructure(mediaPrefix, name, schemaPrefix);
             return props != null ? new ImGearXMPColorant(props) : null;
         }
 
@@ -235,14 +235,14 @@ namespace ImageGear.Formats.XMP.DynamicMedia
         /// </summary>
         internal void _SetColorant(string name, ImGearXMPColorant value)
         {
-            OutputMetadataProperty[] props = value == null ? null : value._GetProperties();
+            StructureField[] props = value == null ? null : value.GetFields();
             string mediaPrefix = _GetNamespacePrefix(_name);
-            string schema = ImGearXMPColorant.Namespace;
+            string schema = ImGearXMPColorant.COLORANTS_STRUCTURE_NAMESPACE;
             string schemaPrefix = _GetNamespacePrefix(schema);
             if (schemaPrefix == null)
-                schemaPrefix = ImGearXMPColorant.Prefix;
+                schemaPrefix = ImGearXMPColorant.COLORANTS_STRUCTURE_SUGGESTED_PREFIX;
 
-            SetStructure(mediaPrefix, name, schemaPrefix, ImGearXMPColorant.Namespace, props);
+            SetStructure(mediaPrefix, name, schemaPrefix, ImGearXMPColorant.COLORANTS_STRUCTURE_NAMESPACE, props);
         }
 
         #endregion
