@@ -32,6 +32,8 @@ namespace ImageGear.ART
         #endregion
 
         internal ImGearARTPageXML pageXml;
+        // The renderer marks draw and hit-test through (A.IMarkRenderer); null until a host sets one.
+        internal static A.IMarkRenderer MarkRenderer;
         internal ImGearARTMarkList markList = new ImGearARTMarkList();
         private bool marksChanged;
         private ImGearARTAccessController accessController;
@@ -50,7 +52,7 @@ namespace ImageGear.ART
             // that comes earlier in the groups throws even when a different ID is being looked up.
             foreach (ImGearARTGroup group in groups.markGroupList)
             {
-                foreach (ImGearARTGroupMember markEnvelop in group.Marks)
+                foreach (ImGearARTGroupMember markEnvelop in group.list)
                 {
                     CheckAccess(ImGearARTAccessRights.View, markEnvelop.Mark);
                     if (markEnvelop.ID == id)
@@ -70,7 +72,7 @@ namespace ImageGear.ART
             // that are merely passed over never throw.
             foreach (ImGearARTGroup group in groups.markGroupList)
             {
-                foreach (ImGearARTGroupMember markEnvelop in group.Marks)
+                foreach (ImGearARTGroupMember markEnvelop in group.list)
                 {
                     if (markEnvelop.ID == id)
                     {
@@ -90,7 +92,7 @@ namespace ImageGear.ART
         {
             foreach (ImGearARTGroup group in groups.markGroupList)
             {
-                foreach (ImGearARTGroupMember markEnvelop in group.Marks)
+                foreach (ImGearARTGroupMember markEnvelop in group.list)
                 {
                     if (markEnvelop.Mark == mark)
                     {
@@ -112,7 +114,7 @@ namespace ImageGear.ART
             // do not match.
             foreach (ImGearARTGroup group in groups.markGroupList)
             {
-                foreach (ImGearARTGroupMember markEnvelop in group.Marks)
+                foreach (ImGearARTGroupMember markEnvelop in group.list)
                 {
                     CheckAccess(ImGearARTAccessRights.View, markEnvelop.Mark);
                     if (markEnvelop.Mark == mark)
@@ -139,7 +141,7 @@ namespace ImageGear.ART
             }
         }
         #region page properties
-        ImGearARTGroupArray groups = null;
+        internal ImGearARTGroupArray groups = null;
         /// <summary>Gets the groups of the page.</summary>
         public ImGearARTGroupArray Groups { get { CheckAccess(ImGearARTAccessRights.View); return groups; } }
 
@@ -151,7 +153,7 @@ namespace ImageGear.ART
                 CheckAccess(ImGearARTAccessRights.View);
                 int retValue = 0;
                 foreach(ImGearARTGroup group in groups)
-                    retValue+=group.Marks.Count;
+                    retValue+=group.list.Count;
                 return retValue;
             }
         }
@@ -399,7 +401,7 @@ namespace ImageGear.ART
                 foreach (ImGearARTGroup group in groups.markGroupList)
                 {
                     group.AccessController = accessController;
-                    foreach (ImGearARTGroupMember wrapper in group.Marks)
+                    foreach (ImGearARTGroupMember wrapper in group.list)
                         wrapper.Mark.AccessController = value;
                 }
                 if (accessController != null) accessController.Page = this;
@@ -527,10 +529,10 @@ namespace ImageGear.ART
             // Nothing is drawn or deleted when there is no bitmap, even with DELETE_MARKS set.
             if (bitmap != null)
             {
-                ImGearCoordsConvertToDevicePointsStrategy imageConv = new ImGearImageCoordsConverter(
-                    pageView, pageDisplay, this, memoryHandle.Graphics, offsetLeft, offsetTop);
-                ImGearCoordsConvertingForMarkDrawing coordsConversion = 
-                    new ImGearCoordsConvertingForMarkDrawing(pageView, memoryHandle, imageConv); 
+                A.Q imageConv = new PageCoordinateConverter(
+                    pageView, pageDisplay, this, memoryHandle.Z(), offsetLeft, offsetTop);
+                A.MB coordsConversion = 
+                    new A.MB(pageView, memoryHandle, imageConv); 
                 coordsConversion.PopupTextIcon = popupTextIcon;
 
                 foreach (ImGearARTGroupMember aMw in markList)
@@ -553,7 +555,7 @@ namespace ImageGear.ART
                                 ImGearARTCustomDrawingController cdController = null;
                                 cdController = ImGearARTCustomDrawingController.GetCustomController(uType);
                                 if (cdController != null) cdController.Draw((ImGearARTCustomMark)aMw.Mark, coordsConversion,
-                                    coordsConversion.MemHandle.Graphics, false);
+                                    coordsConversion.Host.Z(), false);
                             }
                             else aMw.Mark.Draw(coordsConversion);
 
@@ -578,15 +580,15 @@ namespace ImageGear.ART
             // Nothing is drawn unless the handle is an ImGearMemoryHandle.
             if (!(memoryHandleBase is A.HAB)) return;
             A.HAB mH = memoryHandleBase as A.HAB;
-            ImGearCoordsConvertToDevicePointsStrategy imageConv = new ImGearImageCoordsConverter(
-                pageView, pageDisplay, this, mH.Graphics, offsetLeft, offsetTop);
+            A.Q imageConv = new PageCoordinateConverter(
+                pageView, pageDisplay, this, mH.Z(), offsetLeft, offsetTop);
             // Marks in image coordinates follow the image transform, and all others use control
             // coordinates. One drawing context is built for each so the converter can be picked
             // per mark.
-            ImGearCoordsConvertToDevicePointsStrategy placementConv = new ImGearControlCoordsConverter(
-                pageView, pageDisplay, mH.Graphics);
+            A.Q placementConv = new DirectCoordinateConverter(
+                pageView, pageDisplay, mH.Z());
 
-            ImGearCoordsConvertingForMarkDrawing imageDrawing = new ImGearCoordsConvertingForMarkDrawing(
+            A.MB imageDrawing = new A.MB(
                 pageView, mH, imageConv, drawingPass);
             imageDrawing.HighQuality = highQuality;
             imageDrawing.AspectKind = AspectKind;
@@ -595,7 +597,7 @@ namespace ImageGear.ART
             if (pageDisplay != null && pageDisplay.Page != null && pageDisplay.Page.DIB != null)
                 imageDrawing.ImageResolution = new ImGearResolution(pageDisplay.Page.DIB.ImageResolution);
 
-            ImGearCoordsConvertingForMarkDrawing placementDrawing = new ImGearCoordsConvertingForMarkDrawing(
+            A.MB placementDrawing = new A.MB(
                 pageView, mH, placementConv, drawingPass);
             placementDrawing.HighQuality = highQuality;
             placementDrawing.AspectKind = AspectKind;
@@ -613,7 +615,7 @@ namespace ImageGear.ART
             // throws while drawing.
             if (drawingPass != -1)
             {
-                Graphics graphics = mH.Graphics;
+                Graphics graphics = mH.Z();
                 originalClip = graphics.Clip;
                 Region clip = new Region();
                 clip.Exclude(excludedArea);
@@ -641,7 +643,7 @@ namespace ImageGear.ART
                     }
                     if (!markEnvelop.Mark.Visible) continue;
 
-                    ImGearCoordsConvertingForMarkDrawing drawing = placementDrawing;
+                    A.MB drawing = placementDrawing;
                     // Image coordinates are honored only when the display has a page. Otherwise
                     // the mark is drawn in control coordinates.
                     if (markEnvelop.CoordinatesType == ImGearARTCoordinatesType.IMAGE_COORD && pageDisplay.Page != null)
@@ -654,7 +656,7 @@ namespace ImageGear.ART
                         ImGearARTCustomDrawingController cdController = ImGearARTCustomDrawingController.GetCustomController(
                             ((ImGearARTCustomMark)markEnvelop.Mark).UserType);
                         if (cdController != null) cdController.Draw((ImGearARTCustomMark)markEnvelop.Mark, drawing,
-                            drawing.MemHandle.Graphics, markEnvelop.IsSelected);
+                            drawing.Host.Z(), markEnvelop.IsSelected);
                     }
                     else
                     {
@@ -666,7 +668,7 @@ namespace ImageGear.ART
             finally
             {
                 if (drawingPass != -1)
-                    mH.Graphics.Clip = originalClip;
+                    mH.Z().Clip = originalClip;
             }
         }
 
@@ -684,31 +686,31 @@ namespace ImageGear.ART
             clipRectangle.Offset(offsetLeft, offsetTop);
             A.HAB drawingHandle = drawingHandleBase as A.HAB;
             A.HAB coordsHandle = coordsHandleBase as A.HAB;
-            ImGearCoordsConvertToDevicePointsStrategy imageConv = new ImGearImageCoordsConverter(
-                pageView, pageDisplay, this, coordsHandle.Graphics, offsetLeft, offsetTop);
-            ImGearCoordsConvertToDevicePointsStrategy placementConv = new ImGearControlCoordsConverter(
-                pageView, pageDisplay, coordsHandle.Graphics);
+            A.Q imageConv = new PageCoordinateConverter(
+                pageView, pageDisplay, this, coordsHandle.Z(), offsetLeft, offsetTop);
+            A.Q placementConv = new DirectCoordinateConverter(
+                pageView, pageDisplay, coordsHandle.Z());
             // Both converters are moved to the drawing offset so that mark coordinates line up
             // with the offset clip rectangle.
             imageConv.Origin = new ImGearPoint(offsetLeft, offsetTop);
             placementConv.Origin = new ImGearPoint(offsetLeft, offsetTop);
 
-            ImGearCoordsConvertingForMarkDrawing imageDrawing = new ImGearCoordsConvertingForMarkDrawing(
+            A.MB imageDrawing = new A.MB(
                 pageView, drawingHandle, imageConv, drawingPass);
             imageDrawing.HighQuality = highQuality;
             imageDrawing.AspectKind = AspectKind;
             imageDrawing.PopupTextIcon = popupTextIcon;
-            imageDrawing.ClipRectangle = clipRectangle;
+            imageDrawing.DestinationRectangle = clipRectangle;
             imageDrawing.DisplayBackground = pageDisplay.Background.Color;
             if (pageDisplay != null && pageDisplay.Page != null && pageDisplay.Page.DIB != null)
                 imageDrawing.ImageResolution = new ImGearResolution(pageDisplay.Page.DIB.ImageResolution);
 
-            ImGearCoordsConvertingForMarkDrawing placementDrawing = new ImGearCoordsConvertingForMarkDrawing(
+            A.MB placementDrawing = new A.MB(
                 pageView, drawingHandle, placementConv, drawingPass);
             placementDrawing.HighQuality = highQuality;
             placementDrawing.AspectKind = AspectKind;
             placementDrawing.PopupTextIcon = popupTextIcon;
-            placementDrawing.ClipRectangle = clipRectangle;
+            placementDrawing.DestinationRectangle = clipRectangle;
             placementDrawing.DisplayBackground = pageDisplay.Background.Color;
             if (pageDisplay != null && pageDisplay.Page != null && pageDisplay.Page.DIB != null)
                 placementDrawing.ImageResolution = new ImGearResolution(pageDisplay.Page.DIB.ImageResolution);
@@ -729,7 +731,7 @@ namespace ImageGear.ART
                 }
                 if (!markEnvelop.Mark.Visible) continue;
 
-                ImGearCoordsConvertingForMarkDrawing drawing = placementDrawing;
+                A.MB drawing = placementDrawing;
                 if (markEnvelop.CoordinatesType == ImGearARTCoordinatesType.IMAGE_COORD && pageDisplay.Page != null)
                     drawing = imageDrawing;
                 if (markEnvelop.Mark.Type == ImGearARTMarkType.CUSTOM)
@@ -737,7 +739,7 @@ namespace ImageGear.ART
                     ImGearARTCustomDrawingController cdController = ImGearARTCustomDrawingController.GetCustomController(
                         ((ImGearARTCustomMark)markEnvelop.Mark).UserType);
                     if (cdController != null) cdController.Draw((ImGearARTCustomMark)markEnvelop.Mark, drawing,
-                        drawing.MemHandle.Graphics, markEnvelop.IsSelected);
+                        drawing.Host.Z(), markEnvelop.IsSelected);
                 }
                 else
                 {
@@ -760,7 +762,7 @@ namespace ImageGear.ART
                     if (hiddenMarkIds == null)
                         hiddenMarkIds = new List<int>();
                     for (int i = 0; i < group.Count; i++)
-                        hiddenMarkIds.Add(group.GetMarkWrapperByIndex(i).ID);
+                        hiddenMarkIds.Add(group.InternalGet(i).ID);
                 }
             }
             // Sorting lets callers look up IDs with BinarySearch. The result is null when no group
@@ -946,7 +948,7 @@ namespace ImageGear.ART
   			// The group is added to before the drawing-order list, so the new mark is drawn on top
   			// of all existing marks.
   			ImGearARTGroup group = groups.GetGroup(groupName);
-			group.AddMark(mark); 
+			group.InternalAdd(mark); 
 
 			int newId = markList.Add(mark);
 			return mark.ID;
@@ -960,7 +962,7 @@ namespace ImageGear.ART
         /// <returns>Mark ID</returns>
 		private int AddMark(ImGearARTGroupMember tm, int groupIndex)
 		{
-			int idxMark = groups[groupIndex].AddMark(tm); //method to add mark to group
+			int idxMark = groups[groupIndex].InternalAdd(tm); //method to add mark to group
 			int newId = markList.Add(tm);
 			return tm.ID;
 		}
@@ -1030,15 +1032,15 @@ namespace ImageGear.ART
         {
             CheckAccess(ImGearARTAccessRights.View);
 
-            ImGearCoordsConvertToDevicePointsStrategy imageConv = new ImGearImageCoordsConverter(
-                pageView, pageDisplay, this, mH.Graphics, offsetLeft, offsetTop);
-            ImGearCoordsConvertToDevicePointsStrategy placementConv = new ImGearControlCoordsConverter(
-                pageView, pageDisplay, mH.Graphics);
+            A.Q imageConv = new PageCoordinateConverter(
+                pageView, pageDisplay, this, mH.Z(), offsetLeft, offsetTop);
+            A.Q placementConv = new DirectCoordinateConverter(
+                pageView, pageDisplay, mH.Z());
 
-            ImGearCoordsConvertingForMarkDrawing imageResolutionConv = new ImGearCoordsConvertingForMarkDrawing(
+            A.MB imageResolutionConv = new A.MB(
                 pageView, mH, imageConv);
             imageResolutionConv.PopupTextIcon = popupTextIcon;
-            ImGearCoordsConvertingForMarkDrawing placementResolutionConv = new ImGearCoordsConvertingForMarkDrawing(
+            A.MB placementResolutionConv = new A.MB(
                 pageView, mH, placementConv);
             placementResolutionConv.PopupTextIcon = popupTextIcon;
             
@@ -1091,7 +1093,7 @@ namespace ImageGear.ART
         public void ConvertCoordinates(IImGearScrollableView pageView, ImGearPageDisplay pageDisplay, System.Drawing.Graphics graphics, ImGearCoordConvModes mode, System.Array points)
         {
             CheckAccess(ImGearARTAccessRights.View);
-            ImGearImageCoordsConverter imageTraits = new ImGearImageCoordsConverter(
+            PageCoordinateConverter imageTraits = new PageCoordinateConverter(
                 pageView, pageDisplay, this, graphics, 0, 0);
             switch (mode)
             {
@@ -1144,7 +1146,7 @@ namespace ImageGear.ART
 		    CheckAccess(ImGearARTAccessRights.Edit, mark);
             // Every envelope holding the mark is updated, with no early exit.
             foreach( ImGearARTGroup group in groups)
-                foreach (ImGearARTGroupMember mw in group.Marks)
+                foreach (ImGearARTGroupMember mw in group.list)
                     if (mw.Mark == mark) mw.CoordinatesType = type;
         }
         /// <summary>
@@ -1161,7 +1163,7 @@ namespace ImageGear.ART
                 // edit are skipped one by one, without throwing.
                 if (AccessController == null || AccessController.IsAccessAllowed(ImGearARTAccessRights.View, grp))
                 {
-                    foreach(ImGearARTGroupMember markWrapper in grp.Marks)
+                    foreach(ImGearARTGroupMember markWrapper in grp.list)
                     {
                         if (AccessController != null)
                             if (!AccessController.IsAccessAllowed(ImGearARTAccessRights.Edit, markWrapper.Mark))
@@ -1207,7 +1209,7 @@ namespace ImageGear.ART
                     History.BeginGroupingHistory();
             }
             foreach (ImGearARTGroup group in Groups)
-                foreach (ImGearARTGroupMember markWrapper in group.Marks)
+                foreach (ImGearARTGroupMember markWrapper in group.list)
                 {
                     // Only marks whose state actually changes are recorded and raise
                     // MarkSelectionChanged.
@@ -1261,7 +1263,7 @@ namespace ImageGear.ART
         {
             CheckAccess(ImGearARTAccessRights.Edit, mark);
             foreach (ImGearARTGroup group in this.Groups)
-                foreach (ImGearARTGroupMember markw in group.Marks)
+                foreach (ImGearARTGroupMember markw in group.list)
                     if (markw.Mark == mark)
                     {
                         if (markw.IsSelected != state)
@@ -1285,7 +1287,7 @@ namespace ImageGear.ART
             {
                 for (int markInd = 0; markInd < group.Count; markInd++)
                 {
-                    ImGearARTGroupMember markw = (ImGearARTGroupMember)group.Marks[markInd];
+                    ImGearARTGroupMember markw = (ImGearARTGroupMember)group.list[markInd];
                     if (markw.ID == markId)
                     {
                         CheckAccess(ImGearARTAccessRights.Delete, markw.Mark);
@@ -1307,9 +1309,9 @@ namespace ImageGear.ART
             CheckAccess(ImGearARTAccessRights.Delete, mark);
             foreach (ImGearARTGroup group in groups)
             {
-                for (int i = 0; i < group.Marks.Count; i++)
+                for (int i = 0; i < group.list.Count; i++)
                 {
-                    ImGearARTGroupMember markw = (ImGearARTGroupMember)group.Marks[i];
+                    ImGearARTGroupMember markw = (ImGearARTGroupMember)group.list[i];
                     if (markw.Mark == mark)
                     {
                         group.RemoveAt(i);
@@ -1331,7 +1333,7 @@ namespace ImageGear.ART
         {
             CheckAccess(ImGearARTAccessRights.View);
             foreach (ImGearARTGroup group in Groups)
-                foreach (ImGearARTGroupMember iM in group.Marks)
+                foreach (ImGearARTGroupMember iM in group.list)
                     if (iM.Mark == mark) return iM.IsSelected;
             return false;
         }
@@ -1586,7 +1588,7 @@ namespace ImageGear.ART
             while (groupsEnum.MoveNext())
             {
                 ImGearARTGroup tmpgr = (ImGearARTGroup)groupsEnum.Current;
-                IEnumerator iEM = tmpgr.Marks.GetEnumerator();
+                IEnumerator iEM = tmpgr.list.GetEnumerator();
                 while (iEM.MoveNext())
                 {
                     ImGearARTGroupMember k = (ImGearARTGroupMember)iEM.Current;
@@ -1607,7 +1609,7 @@ namespace ImageGear.ART
             ImGearARTPage targetPage = new ImGearARTPage();
             for (int i = 0; i < group.Count; i++)
             {
-                ImGearARTGroupMember markw = group.GetMarkWrapperByIndex(i);
+                ImGearARTGroupMember markw = group.InternalGet(i);
                 targetPage.AddMark((ImGearARTMark)markw.Mark.Clone(), markw.CoordinatesType, group.Name);
             }
             if (remove) parentPage.Groups.Remove(group);            

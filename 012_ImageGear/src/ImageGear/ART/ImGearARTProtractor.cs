@@ -54,7 +54,7 @@ namespace ImageGear.ART
     {
 
 
-        private ImGearARTProtractorXML m_xmlProtractor = ImGearARTMarkXMLUtil.CreateProtractorXML();
+        private ImGearARTProtractorXML m_xmlProtractor = A.F.CreateXMLprotractor();
 
         internal ImGearARTProtractor(ImGearARTProtractorXML protractorXML)
             : base(ImGearARTMarkType.PROTRACTOR)
@@ -73,7 +73,7 @@ namespace ImageGear.ART
             : base(ImGearARTMarkType.PROTRACTOR)
         {
 
-            m_xmlProtractor.Bounds = ImGearARTMarkXMLUtil.GetXMLRecFromRec(arcMark.Rectangle);
+            m_xmlProtractor.Bounds = A.F.CreateXMLRect(arcMark.Rectangle);
             Color = arcMark.Color;
             StartPoint = new ImGearPoint(m_xmlProtractor.Bounds.X, m_xmlProtractor.Bounds.Y);
             HeadPoint = StartPoint;
@@ -122,7 +122,7 @@ namespace ImageGear.ART
                 }
             }
 
-            m_xmlProtractor.Font = ImGearARTMarkXMLUtil.ExportMarkFont(arcMark);
+            m_xmlProtractor.Font = A.F.CreateXMLfont(arcMark);
 
         }
 
@@ -152,7 +152,7 @@ namespace ImageGear.ART
             ImGearRectangle rectangle = new ImGearRectangle(startPoint, endPoint);
             rectangle.Join(headPoint);
 
-            m_xmlProtractor.Bounds = ImGearARTMarkXMLUtil.GetXMLRecFromRec(rectangle);
+            m_xmlProtractor.Bounds = A.F.CreateXMLRect(rectangle);
         }
 
         /// <summary>
@@ -192,7 +192,7 @@ namespace ImageGear.ART
             ImGearRectangle rectangle = new ImGearRectangle(startPoint, endPoint);
             rectangle.Join(headPoint);
 
-            m_xmlProtractor.Bounds = ImGearARTMarkXMLUtil.GetXMLRecFromRec(rectangle);
+            m_xmlProtractor.Bounds = A.F.CreateXMLRect(rectangle);
         }
 
         /// <summary>
@@ -286,12 +286,12 @@ namespace ImageGear.ART
             get
             {
                 CheckAccess(ImGearARTAccessRights.View);
-                return ImGearARTMarkXMLUtil.ExportPoint(m_xmlProtractor.Points[0]);
+                return A.F.CreatePoint(m_xmlProtractor.Points[0]);
             }
             set
             {
                 CheckAccess(ImGearARTAccessRights.Resize);
-                ImGearARTXMLpoint newPoint = ImGearARTMarkXMLUtil.GetARTPoint(value);
+                ImGearARTXMLpoint newPoint = A.F.CreateXMLpoint(value);
                 // Points are compared as XML point objects. The point setters need Resize access,
                 // not Edit.
                 if (m_xmlProtractor.Points[0] != newPoint)
@@ -312,12 +312,12 @@ namespace ImageGear.ART
             get
             {
                 CheckAccess(ImGearARTAccessRights.View);
-                return ImGearARTMarkXMLUtil.ExportPoint(m_xmlProtractor.Points[1]);
+                return A.F.CreatePoint(m_xmlProtractor.Points[1]);
             }
             set
             {
                 CheckAccess(ImGearARTAccessRights.Resize);
-                ImGearARTXMLpoint newPoint = ImGearARTMarkXMLUtil.GetARTPoint(value);
+                ImGearARTXMLpoint newPoint = A.F.CreateXMLpoint(value);
                 if (m_xmlProtractor.Points[1] != newPoint)
                 {
                     ImGearPoint oldHeadPoint = HeadPoint;
@@ -336,12 +336,12 @@ namespace ImageGear.ART
             get
             {
                 CheckAccess(ImGearARTAccessRights.View);
-                return ImGearARTMarkXMLUtil.ExportPoint(m_xmlProtractor.Points[2]);
+                return A.F.CreatePoint(m_xmlProtractor.Points[2]);
             }
             set
             {
                 CheckAccess(ImGearARTAccessRights.Resize);
-                ImGearARTXMLpoint newPoint = ImGearARTMarkXMLUtil.GetARTPoint(value);
+                ImGearARTXMLpoint newPoint = A.F.CreateXMLpoint(value);
                 if (m_xmlProtractor.Points[2] != newPoint)
                 {
                     ImGearPoint oldEndPoint = EndPoint;
@@ -359,12 +359,12 @@ namespace ImageGear.ART
             get
             {
                 CheckAccess(ImGearARTAccessRights.View);
-                return ImGearARTMarkXMLUtil.ExportRGB(m_xmlProtractor.Line.Color);
+                return A.F.CreateColor(m_xmlProtractor.Line.Color);
             }
             set
             {
                 CheckAccess(ImGearARTAccessRights.Edit);
-                ImGearARTXMLrgb newColor = ImGearARTMarkXMLUtil.GetARTRGB(value);
+                ImGearARTXMLrgb newColor = A.F.CreateXMLrgb(value);
                 if (m_xmlProtractor.Line.Color != newColor)
                 {
                     IImGearRGBQuad oldColor = Color;
@@ -749,7 +749,7 @@ namespace ImageGear.ART
         /// </summary>
         internal override void WriteToXml(ImGearARTMarkInfo arcMark)
         {
-            arcMark.Rectangle = ImGearARTMarkXMLUtil.CreateImGearRectangle(m_xmlProtractor.Bounds);
+            arcMark.Rectangle = A.F.CreateRect(m_xmlProtractor.Bounds);
             arcMark.Color = new ImGearRGBQuad(Color);
             arcMark.LineStyle.LineWidth = Width;
             arcMark.LineStyle.LineStyle = (int)Style;
@@ -777,7 +777,7 @@ namespace ImageGear.ART
             protractorDataBlock.Precision = Precision;
             arcMark.AddData(ARTConstants.PROTRACTOR_DATA_BLOCK_TYPE, protractorDataBlock);
 
-            ImGearARTMarkXMLUtil.ExportMarkFont(m_xmlProtractor.Font, arcMark);
+            A.F.CreateXMLfont(m_xmlProtractor.Font, arcMark);
 
         }
 
@@ -793,7 +793,7 @@ namespace ImageGear.ART
             }
         }
 
-        internal override void Draw(ImGearARTRenderingArgs displayProcessingData, System.Drawing.Graphics gg)
+        internal override void Draw(A.MB displayProcessingData, System.Drawing.Graphics gg)
         {
             // Tile printing draws straight onto the target without the opacity bitmap, so Opacity
             // is not applied in that mode.
@@ -811,9 +811,9 @@ namespace ImageGear.ART
 
             if (displayProcessingData.RenderingTile != -1)
             {
-                if (displayProcessingData.CurrentRenderingTile != null)
+                if (displayProcessingData.Position != null)
                 {
-                    System.Drawing.Rectangle tile = new System.Drawing.Rectangle(displayProcessingData.CurrentRenderingTile.Left, displayProcessingData.CurrentRenderingTile.Top, displayProcessingData.CurrentRenderingTile.Width, displayProcessingData.CurrentRenderingTile.Height);
+                    System.Drawing.Rectangle tile = new System.Drawing.Rectangle(displayProcessingData.Position.Left, displayProcessingData.Position.Top, displayProcessingData.Position.Width, displayProcessingData.Position.Height);
 
                     // When tiling, only the part of the mark inside the current tile is rendered,
                     // and the bitmap origin moves to that part.
@@ -846,7 +846,7 @@ namespace ImageGear.ART
                 }
             }
         }
-        void Render(ImGearDisplayProcessingData displayProcessingData, System.Drawing.Graphics gg, System.Drawing.Point relativeOrigin, System.Drawing.Graphics graphicsForMeasures)
+        void Render(A.MB displayProcessingData, System.Drawing.Graphics gg, System.Drawing.Point relativeOrigin, System.Drawing.Graphics graphicsForMeasures)
         {
             ImGearPoint startPoint = this.StartPoint;
             ImGearPoint headPoint = this.HeadPoint;
@@ -859,7 +859,7 @@ namespace ImageGear.ART
             float thickness = displayProcessingData.ConvertLogicalToDeviceValue(Width);
             System.Drawing.Color penColor = displayProcessingData.ConvertRGBColorsToSystemColor(255, Color.Red, Color.Green, Color.Blue);
             System.Drawing.Pen attrPen = new System.Drawing.Pen(penColor, thickness);
-            ImGearARTBorder.SetArtPenStyle(attrPen, Style);
+            ImGearARTBorder.DASHSTYLE(attrPen, Style);
             switch (CapStyle)
             {
                 case ImGearARTCapStyle.Flat:
@@ -985,7 +985,7 @@ namespace ImageGear.ART
                     // is twice the limited distance, converted to device units, so it acts as a
                     // real radius. The ellipse is centred on the head by subtracting half the
                     // size.
-                    int attrArcRad = IsLegacyAppearanceModeEnabled ? (int)(ArcRadius * Math.Max(gg.DpiX, gg.DpiY) / ImGearDisplayProcessingData.INCH) : displayProcessingData.ConvertLogicalToDeviceValue(2 * (int)Math.Round(minDistance));
+                    int attrArcRad = IsLegacyAppearanceModeEnabled ? (int)(ArcRadius * Math.Max(gg.DpiX, gg.DpiY) / A.MB.INCH) : displayProcessingData.ConvertLogicalToDeviceValue(2 * (int)Math.Round(minDistance));
                     if (Width != 0)
                     {
                         gg.DrawArc(attrPen, pt4.X - attrArcRad / 2, pt4.Y - attrArcRad / 2, attrArcRad, attrArcRad, (float)sweepAnglesArc.Key, (float)sweepAnglesArc.Value); 
@@ -999,11 +999,11 @@ namespace ImageGear.ART
         /// </summary>
         /// <param name="displayProcessingData">Used to pass rendering info to the class.</param>
         /// <param name="graphicsForMeasures">The Graphics object used to measure the label.</param>
-        private Rectangle GetRenderBounds(ImGearDisplayProcessingData displayProcessingData, System.Drawing.Graphics graphicsForMeasures)
+        private Rectangle GetRenderBounds(A.MB displayProcessingData, System.Drawing.Graphics graphicsForMeasures)
         {
-            System.Drawing.Point[] startSegment = ImGearARTLine.GetLinePoints(displayProcessingData, StartPoint, HeadPoint, 0, 0, ImGearARTLineHeadType.NONE);
-            System.Drawing.Point[] headSegment = ImGearARTLine.GetLinePoints(displayProcessingData, HeadPoint, StartPoint, 0, 0, ImGearARTLineHeadType.NONE);
-            System.Drawing.Point[] endSegment = ImGearARTLine.GetLinePoints(displayProcessingData, EndPoint, HeadPoint, 0, 0, ImGearARTLineHeadType.NONE);
+            System.Drawing.Point[] startSegment = ImGearARTLine.GetHeadPoints(displayProcessingData, StartPoint, HeadPoint, 0, 0, ImGearARTLineHeadType.NONE);
+            System.Drawing.Point[] headSegment = ImGearARTLine.GetHeadPoints(displayProcessingData, HeadPoint, StartPoint, 0, 0, ImGearARTLineHeadType.NONE);
+            System.Drawing.Point[] endSegment = ImGearARTLine.GetHeadPoints(displayProcessingData, EndPoint, HeadPoint, 0, 0, ImGearARTLineHeadType.NONE);
 
             System.Drawing.Point[] points = new System.Drawing.Point[startSegment.Length + headSegment.Length + endSegment.Length];
             startSegment.CopyTo(points, 0);
@@ -1076,7 +1076,7 @@ namespace ImageGear.ART
         /// Converts a page point to device space and then makes it relative to the bitmap origin,
         /// so drawing into the offscreen bitmap lands at the same place on screen.
         /// </summary>
-        private static Point ConvertPointRelative(ImGearDisplayProcessingData displayProcessingData,
+        private static Point ConvertPointRelative(A.MB displayProcessingData,
             System.Drawing.Point relativeOrigin, ImGearPoint point)
         {
             Point pt = displayProcessingData.ConvertPoint(point);
@@ -1126,11 +1126,11 @@ namespace ImageGear.ART
             return offset;
         }
 
-        internal override void Draw(ImGearARTMarkRenderer args, ImGearARTMarkRenderState graphicsForMeasures, ImGearARTDrawingSurface mark)
+        internal override void Draw(A.IMarkRenderer args, A.K graphicsForMeasures, A.G mark)
         {
             if (args != null)
             {
-                args.FireMarkTransformationEvent(this, mark, graphicsForMeasures);
+                args.Draw(this, graphicsForMeasures, mark);
             }
         }
 
@@ -1140,7 +1140,7 @@ namespace ImageGear.ART
         /// Calculates the angles of the ellipse for representing the arc at the angle specified.
         /// </summary>
         /// <returns>First coordinate is the start angle, the second is the sweep angle.</returns>
-        private KeyValuePair<double, double> CalculateAnglesForArc(ImGearDisplayProcessingData displayProcessingData)
+        private KeyValuePair<double, double> CalculateAnglesForArc(A.MB displayProcessingData)
         {
             // With no arc radius, a zero start and zero sweep are returned without touching the
             // geometry.
@@ -1313,14 +1313,14 @@ namespace ImageGear.ART
         {
             m_xmlProtractor.Mark.Type = (int)type;
         }
-        internal override ImGearARTMarkHitTest HitTest(ImGearDoublePoint deviceCoordinates, ImGearARTMarkRenderState markMeasurementEventArgs, ImGearARTDrawingSurface transformationEventArgs, bool handle)
+        internal override ImGearARTMarkHitTest HitTest(ImGearDoublePoint deviceCoordinates, A.K markMeasurementEventArgs, A.G transformationEventArgs, bool handle)
         {
 
             // Hit testing is handed to the page-level tester. With no tester registered, a hit is
             // never reported.
-            if (ImGearARTPage.Test != null)
+            if (ImGearARTPage.MarkRenderer != null)
             {
-                return ImGearARTPage.Test.DoHitTest(this, deviceCoordinates, markMeasurementEventArgs, transformationEventArgs, handle);
+                return ImGearARTPage.MarkRenderer.HitTest(this, deviceCoordinates, markMeasurementEventArgs, transformationEventArgs, handle);
             }
 
             return ImGearARTMarkHitTest.OUTSIDE;
@@ -1365,9 +1365,9 @@ namespace ImageGear.ART
         public override void Rotate(ImGearPoint center, ImGearRotationValues rotationAngle)
         {
             FixXML();
-            StartPoint = RotatePoint(center, ImGearARTMarkXMLUtil.ExportPoint(m_xmlProtractor.Points[0]), rotationAngle);
-            HeadPoint = RotatePoint(center, ImGearARTMarkXMLUtil.ExportPoint(m_xmlProtractor.Points[1]), rotationAngle);
-            EndPoint = RotatePoint(center, ImGearARTMarkXMLUtil.ExportPoint(m_xmlProtractor.Points[2]), rotationAngle);
+            StartPoint = RotatePointCounterClockwise(center, A.F.CreatePoint(m_xmlProtractor.Points[0]), rotationAngle);
+            HeadPoint = RotatePointCounterClockwise(center, A.F.CreatePoint(m_xmlProtractor.Points[1]), rotationAngle);
+            EndPoint = RotatePointCounterClockwise(center, A.F.CreatePoint(m_xmlProtractor.Points[2]), rotationAngle);
 
             bool forceBoundsCheck = Refreshup();
             OnMarkRotated(center, rotationAngle);
@@ -1382,9 +1382,9 @@ namespace ImageGear.ART
         public override void Flip(ImGearPoint center, ImGearFlipModes flipMode)
         {
             bool isRenderOnlyMark1 = FixXML();
-            StartPoint = FlipPoint(center, ImGearARTMarkXMLUtil.ExportPoint(m_xmlProtractor.Points[0]), flipMode);
-            HeadPoint = FlipPoint(center, ImGearARTMarkXMLUtil.ExportPoint(m_xmlProtractor.Points[1]), flipMode);
-            EndPoint = FlipPoint(center, ImGearARTMarkXMLUtil.ExportPoint(m_xmlProtractor.Points[2]), flipMode);
+            StartPoint = FlipPoint(center, A.F.CreatePoint(m_xmlProtractor.Points[0]), flipMode);
+            HeadPoint = FlipPoint(center, A.F.CreatePoint(m_xmlProtractor.Points[1]), flipMode);
+            EndPoint = FlipPoint(center, A.F.CreatePoint(m_xmlProtractor.Points[2]), flipMode);
             bool forceBoundsCheck = Refreshup();
 
             OnMarkFlipped(center, flipMode);
@@ -1399,15 +1399,15 @@ namespace ImageGear.ART
         public override void Scale(double scaleX, double scaleY)
         {
             bool isRenderOnlyMark1 = FixSubMarks();
-            StartPoint = ScalePoint(ImGearARTMarkXMLUtil.ExportPoint(m_xmlProtractor.Points[0]), scaleX, scaleY);
-            HeadPoint = ScalePoint(ImGearARTMarkXMLUtil.ExportPoint(m_xmlProtractor.Points[1]), scaleX, scaleY);
-            EndPoint = ScalePoint(ImGearARTMarkXMLUtil.ExportPoint(m_xmlProtractor.Points[2]), scaleX, scaleY);
+            StartPoint = ScalePoint(A.F.CreatePoint(m_xmlProtractor.Points[0]), scaleX, scaleY);
+            HeadPoint = ScalePoint(A.F.CreatePoint(m_xmlProtractor.Points[1]), scaleX, scaleY);
+            EndPoint = ScalePoint(A.F.CreatePoint(m_xmlProtractor.Points[2]), scaleX, scaleY);
             // The arc radius, font size and line width scale with the points, so the mark keeps
             // its look at the new size.
-            ArcRadius = ScaleValue(m_xmlProtractor.ArcRadisus, scaleX, scaleY);
-            FontSize = ScaleFontPoints(m_xmlProtractor.Font.Size, scaleX, scaleY);
+            ArcRadius = EnlargeLine(m_xmlProtractor.ArcRadisus, scaleX, scaleY);
+            FontSize = EnlargeLineExactValue(m_xmlProtractor.Font.Size, scaleX, scaleY);
             if (m_xmlProtractor.Line != null)
-                Width = ScaleValue(m_xmlProtractor.Line.Width, scaleX, scaleY);
+                Width = EnlargeLine(m_xmlProtractor.Line.Width, scaleX, scaleY);
             if (isRenderOnlyMark1)
             {
                 bool forceBoundsCheck = BoundsCheck();
@@ -1595,7 +1595,7 @@ namespace ImageGear.ART
             {
                 if (m_xmlProtractor.Points[0] != null && m_xmlProtractor.Points[1] != null && m_xmlProtractor.Points[2] != null)
                 {
-                    m_xmlProtractor.Bounds = ImGearARTMarkXMLUtil.GetXMLRecFromRec(Bounds);
+                    m_xmlProtractor.Bounds = A.F.CreateXMLRect(Bounds);
                 }
             }
 
@@ -1610,7 +1610,7 @@ namespace ImageGear.ART
         /// The cached geometry is cleared so it is built again for the new coordinate system. Saved
         /// user data is replayed only when it is not empty.
         /// </summary>
-        internal override void ApplyState(ImGearARTMarkStateData cachedData)
+        internal override void ApplyState(A.NB cachedData)
         {
             m_imGearARTGeometry = null;
 

@@ -24,12 +24,12 @@ namespace ImageGear.ART
 		private string fileText;
 		private TextBox editTextBox;
 		private ImGearARTText.p actualMarkType;
-		private ImGearARTTextXML markXml = A.F.HB();
+		private ImGearARTTextXML markXml = A.F.CreateXMLtext();
 
         public ImGearARTText(IImGearRectangle rect, string text, IImGearRGBQuad textColor)
             : base(ImGearARTMarkType.TEXT)
 		{
-			this.markXml.Bounds = A.F.L(rect);
+			this.markXml.Bounds = A.F.CreateXMLRect(rect);
 			this.TextColor = textColor;
 			this.Text = text;
 			if (this.TextType == ImGearARTTextType.FILE_NAME)
@@ -41,7 +41,7 @@ namespace ImageGear.ART
         public ImGearARTText(IImGearRectangle rect, string text, IImGearRGBQuad textColor, ImGearARTTextType textType, int textOpacity, IImGearRGBQuad fillColor, ImGearARTBorder border, bool isBorderShaded, int opacity, string fontName, float fontSize, ImGearARTFontStyles fontStyle, ImGearARTPin pin, ImGearARTCallout callout)
             : base(ImGearARTMarkType.TEXT)
 		{
-			this.markXml.Bounds = A.F.L(rect);
+			this.markXml.Bounds = A.F.CreateXMLRect(rect);
 			this.TextColor = textColor;
 			this.Text = text;
 			this.TextType = textType;
@@ -74,7 +74,7 @@ namespace ImageGear.ART
 		internal ImGearARTText(ImGearARTMarkInfo textMark)
             : base(ImGearARTMarkType.TEXT)
 		{
-			this.markXml.Bounds = A.F.L(textMark.OB);
+			this.markXml.Bounds = A.F.CreateXMLRect(textMark.OB);
 			switch ((ImGearARTMarkType)textMark.B)
 			{
 			case ImGearARTMarkType.TYPED_TEXT:
@@ -89,7 +89,7 @@ namespace ImageGear.ART
 			case ImGearARTMarkType.ATTACH_A_NOTE:
 				this.FillColor = textMark.MB;
 				this.TextColor = textMark.NB;
-				this.markXml.Border = A.F.Q(textMark.Q, textMark.R, (IImGearRGBQuad)new ImGearRGBQuad(0, 0, 0));
+				this.markXml.Border = A.F.CreateXMLline(textMark.Q, textMark.R, (IImGearRGBQuad)new ImGearRGBQuad(0, 0, 0));
 				this.BorderShading = true;
 				if (this.markXml.Border.Width == 0)
 				{
@@ -100,13 +100,13 @@ namespace ImageGear.ART
 				break;
 			case ImGearARTMarkType.PIN_UP_TEXT:
 				this.TextColor = textMark.MB;
-				this.markXml.Pin = A.F.R(0, textMark.NB);
+				this.markXml.Pin = A.F.CreateXMLpin(0, textMark.NB);
 				break;
 			case ImGearARTMarkType.CALLOUT:
 				this.TextColor = textMark.MB;
 				break;
 			}
-			this.markXml.Font = A.F.N(textMark);
+			this.markXml.Font = A.F.CreateXMLfont(textMark);
 			if (textMark.O != 0)
 			{
 				this.Opacity = A.MC.FB;
@@ -123,7 +123,7 @@ namespace ImageGear.ART
 					A.CC callouts = (A.CC)item.B;
 					if (callouts != null)
 					{
-						this.markXml.Callout = A.F.S(0, callouts.F[0].X, callouts.F[0].Y, new ImGearARTBorder(textMark.MB, textMark.Q, (ImGearARTPenStyle)textMark.R));
+						this.markXml.Callout = A.F.CreateXMLcallout(0, callouts.F[0].X, callouts.F[0].Y, new ImGearARTBorder(textMark.MB, textMark.Q, (ImGearARTPenStyle)textMark.R));
 					}
 				}
 			}
@@ -482,12 +482,12 @@ namespace ImageGear.ART
 			get
 			{
 				this.HD(ImGearARTAccessRights.View);
-				return A.F.E(this.markXml.TextColor);
+				return A.F.CreateColor(this.markXml.TextColor);
 			}
 			set
 			{
 				this.HD(ImGearARTAccessRights.Edit);
-				ImGearARTXMLrgb iMGear_ART_XML_rgb = A.F.M(value);
+				ImGearARTXMLrgb iMGear_ART_XML_rgb = A.F.CreateXMLrgb(value);
 				if (this.markXml.TextColor != iMGear_ART_XML_rgb)
 				{
 					IImGearRGBQuad textColor = this.TextColor;
@@ -506,7 +506,7 @@ namespace ImageGear.ART
 			get
 			{
 				this.HD(ImGearARTAccessRights.View);
-				return A.F.D(this.markXml.Bounds);
+				return A.F.CreateRect(this.markXml.Bounds);
 			}
 		}
         public override ImGearRectangle HitTestBounds
@@ -530,12 +530,12 @@ namespace ImageGear.ART
 			get
 			{
 				this.HD(ImGearARTAccessRights.View);
-				return A.F.E(this.markXml.FillColor);
+				return A.F.CreateColor(this.markXml.FillColor);
 			}
 			set
 			{
 				this.HD(ImGearARTAccessRights.Edit);
-				ImGearARTXMLrgb iMGear_ART_XML_rgb = A.F.M(value);
+				ImGearARTXMLrgb iMGear_ART_XML_rgb = A.F.CreateXMLrgb(value);
 				if (this.markXml.FillColor != iMGear_ART_XML_rgb)
 				{
 					IImGearRGBQuad fillColor = this.FillColor;
@@ -554,7 +554,7 @@ namespace ImageGear.ART
 			get
 			{
 				this.HD(ImGearARTAccessRights.View);
-				ImGearARTBorder iMGear_ART_Border = A.F.G(this.markXml.Border);
+				ImGearARTBorder iMGear_ART_Border = A.F.CreateBorder(this.markXml.Border);
 				if (iMGear_ART_Border != null)
 				{
                     iMGear_ART_Border.PropertyChanged += new System.ComponentModel.PropertyChangedEventHandler(this.Border_PropertyChanged);
@@ -567,10 +567,10 @@ namespace ImageGear.ART
 				this.HD(ImGearARTAccessRights.Edit);
 				if (value != null)
 				{
-					if (this.markXml.Border != value.A)
+					if (this.markXml.Border != value.Line)
 					{
 						ImGearARTBorder border = this.Border;
-						this.markXml.Border = value.A;
+						this.markXml.Border = value.Line;
 						A.ITextMarkChangeTracker inernalData = this.markXml.Mark.InternalData as A.ITextMarkChangeTracker;
 						if (inernalData != null)
 						{
@@ -595,7 +595,7 @@ namespace ImageGear.ART
 
         private void Border_PropertyChanged(object sender, System.ComponentModel.PropertyChangedEventArgs e)
 		{
-			if (((ImGearARTBorder)sender).A == this.markXml.Border)
+			if (((ImGearARTBorder)sender).Line == this.markXml.Border)
 			{
 				A.ITextMarkChangeTracker inernalData = this.markXml.Mark.InternalData as A.ITextMarkChangeTracker;
 				if (inernalData != null)
@@ -608,7 +608,7 @@ namespace ImageGear.ART
 
         private void Border_ARTPropertyChanged(object sender, ImGearARTPropertyChangedEventArgs e)
 		{
-			if (((ImGearARTBorder)sender).A == this.markXml.Border)
+			if (((ImGearARTBorder)sender).Line == this.markXml.Border)
 			{
 				A.ITextMarkChangeTracker inernalData = this.markXml.Mark.InternalData as A.ITextMarkChangeTracker;
 				if (inernalData != null)
@@ -623,7 +623,7 @@ namespace ImageGear.ART
 			get
 			{
 				this.HD(ImGearARTAccessRights.View);
-				ImGearARTPin iMGear_ART_Pin = A.F.H(this.markXml.Pin);
+				ImGearARTPin iMGear_ART_Pin = A.F.CreatePin(this.markXml.Pin);
 				if (iMGear_ART_Pin != null)
 				{
                     iMGear_ART_Pin.PropertyChanged += new System.ComponentModel.PropertyChangedEventHandler(this.Pin_PropertyChanged);
@@ -692,7 +692,7 @@ namespace ImageGear.ART
 			get
 			{
 				this.HD(ImGearARTAccessRights.View);
-				ImGearARTCallout iMGear_ART_Callout = A.F.I(this.markXml.Callout);
+				ImGearARTCallout iMGear_ART_Callout = A.F.CreateCallout(this.markXml.Callout);
 				if (iMGear_ART_Callout != null)
 				{
                     iMGear_ART_Callout.PropertyChanged += new System.ComponentModel.PropertyChangedEventHandler(this.Callout_PropertyChanged);
@@ -943,7 +943,7 @@ namespace ImageGear.ART
 
 		internal override void WriteToXml(ImGearARTMarkInfo textMark)
 		{
-			textMark.OB = A.F.D(this.markXml.Bounds);
+			textMark.OB = A.F.CreateRect(this.markXml.Bounds);
 			textMark.MB = new ImGearRGBQuad(this.TextColor);
 			if (this.Border != null)
 			{
@@ -966,7 +966,7 @@ namespace ImageGear.ART
 			{
 				textMark.O = 1;
 			}
-			A.F.O(this.markXml.Font, textMark);
+			A.F.ConvertXMLFontToExFontLOGFONT(this.markXml.Font, textMark);
 			A.KC text = new A.KC();
 			text.LB = this.Text;
 			textMark.GB(A.DE.B(2378), text);
@@ -1035,15 +1035,15 @@ namespace ImageGear.ART
             {
                 text = text.Remove(num, text.Length - num);
             }
-            Font font = modifiedStructure.E.O(this.markXml.Font, A.c.A);
+            Font font = modifiedStructure.Context.O(this.markXml.Font, A.c.A);
             StringFormat stringFormat = StringFormat.GenericTypographic;
             SizeF sizeF = graphics.MeasureString(text, font, 0, stringFormat);
-            ImGearOrientation finalOrientation = ImGearOrientation.L(modifiedStructure.E.AB, this.Orientation);
+            ImGearOrientation finalOrientation = ImGearOrientation.L(modifiedStructure.Context.AB, this.Orientation);
             if (!ImGearARTText.KeepsTextAxes(finalOrientation.Value))
             {
                 sizeF = new System.Drawing.SizeF(sizeF.Height, sizeF.Width);
             }
-            System.Drawing.Size size = modifiedStructure.E.Y(new ImGearSize
+            System.Drawing.Size size = modifiedStructure.Context.Y(new ImGearSize
             {
                 cX = (int)sizeF.Width + 1,
                 cY = (int)sizeF.Height + 1
@@ -1064,7 +1064,7 @@ namespace ImageGear.ART
             return true;
         }
 
-		internal override void Draw(ImGearARTRenderingArgs modifiedStructure, System.Drawing.Graphics graphics)
+		internal override void Draw(A.MB modifiedStructure, System.Drawing.Graphics graphics)
 		{
 			ImGearRectangle bounds;
 			if (this.AutoSize)
@@ -1081,7 +1081,7 @@ namespace ImageGear.ART
 			{
 				bounds = new ImGearRectangle(this.Bounds);
 			}
-			System.Drawing.Rectangle drawingNegativeRectangle = modifiedStructure.E.R(bounds);
+			System.Drawing.Rectangle drawingNegativeRectangle = modifiedStructure.Context.R(bounds);
 			System.Drawing.SolidBrush solidBrush = null;
 			if (this.FillColor != null)
 			{
@@ -1093,7 +1093,7 @@ namespace ImageGear.ART
 			if (this.Border != null && this.Border.Color != null && this.Border.Width > 0)
 			{
 				color = modifiedStructure.Q(this.markXml.Opacity, (int)this.Border.Color.Red, (int)this.Border.Color.Green, (int)this.Border.Color.Blue);
-				float num = modifiedStructure.E.V(this.Border.Width);
+				float num = modifiedStructure.Context.V(this.Border.Width);
 				border = new System.Drawing.Pen(color, num);
 				if (this.BorderShading)
 				{
@@ -1106,7 +1106,7 @@ namespace ImageGear.ART
 					points[2].Y = (float)drawingNegativeRectangle.Y + num * 2f;
 					graphics.DrawLines(border, points);
 				}
-                ImGearARTBorder.D(border, this.Border.Style);
+                ImGearARTBorder.DASHSTYLE(border, this.Border.Style);
 			}
 			ImGearARTThickness padding2 = this.Padding;
 			if (padding2 != new ImGearARTThickness(0))
@@ -1122,7 +1122,7 @@ namespace ImageGear.ART
 					return;
 				}
 			}
-			System.Drawing.Rectangle drawingNegativeRectangle2 = modifiedStructure.E.R(bounds);
+			System.Drawing.Rectangle drawingNegativeRectangle2 = modifiedStructure.Context.R(bounds);
 			StringFormat stringFormat = StringFormat.GenericTypographic;
 			StringAlignment stringAlignment = StringAlignment.Near;
 			if (this.AlignmentH == ImGearAlignmentHModes.CENTER)
@@ -1144,7 +1144,7 @@ namespace ImageGear.ART
 			}
 			stringFormat.Alignment = stringAlignment;
 			stringFormat.LineAlignment = stringAlignment2;
-			ImGearOrientation finalOrientation = ImGearOrientation.L(modifiedStructure.E.AB, this.Orientation);
+			ImGearOrientation finalOrientation = ImGearOrientation.L(modifiedStructure.Context.AB, this.Orientation);
 			System.Drawing.RectangleF rect = new System.Drawing.RectangleF((float)drawingNegativeRectangle2.Left, (float)drawingNegativeRectangle2.Top, (float)drawingNegativeRectangle2.Width, (float)drawingNegativeRectangle2.Height);
 			if (this.TextColor != null)
 			{
@@ -1163,7 +1163,7 @@ namespace ImageGear.ART
 					text = text.Remove(num2, text.Length - num2);
 				}
 				System.Drawing.SolidBrush solidBrush2 = new System.Drawing.SolidBrush(modifiedStructure.Q((int)this.TextColor.Red, (int)this.TextColor.Green, (int)this.TextColor.Blue));
-				Font modifiedFont = modifiedStructure.E.O(this.markXml.Font, A.c.A);
+				Font modifiedFont = modifiedStructure.Context.O(this.markXml.Font, A.c.A);
 				if (modifiedFont != null)
 				{
 					float width;
@@ -1255,7 +1255,7 @@ namespace ImageGear.ART
 					if (this.IsLegacyAppearanceModeEnabled && this.ActualMarkType == ImGearARTText.p.B)
 					{
 						ImGearRectangle bounds2 = new ImGearRectangle(this.X, this.Y, image.Width, image.Height);
-						destRect = modifiedStructure.E.R(bounds2);
+						destRect = modifiedStructure.Context.R(bounds2);
 					}
 					else
 					{
@@ -1295,7 +1295,7 @@ namespace ImageGear.ART
 					}
 					else
 					{
-						float num3 = modifiedStructure.E.V(this.Callout.Line.Width);
+						float num3 = modifiedStructure.Context.V(this.Callout.Line.Width);
 						System.Drawing.Color color3 = System.Drawing.Color.Transparent;
 						if (this.Callout.Line.Color != null)
 						{
@@ -1308,7 +1308,7 @@ namespace ImageGear.ART
 						if (color3 != System.Drawing.Color.Transparent)
 						{
 							pen = new System.Drawing.Pen(color3, num3);
-							ImGearARTBorder.D(pen, this.Callout.Line.Style);
+							ImGearARTBorder.DASHSTYLE(pen, this.Callout.Line.Style);
 						}
 					}
 				}
@@ -1316,7 +1316,7 @@ namespace ImageGear.ART
 				{
 					pen = border;
 				}
-				System.Drawing.Point calloutPoint = modifiedStructure.E.T(A.F.w(this.X + this.Callout.X, this.Y + this.Callout.Y));
+				System.Drawing.Point calloutPoint = modifiedStructure.Context.T(A.F.CreatePoint(this.X + this.Callout.X, this.Y + this.Callout.Y));
 				obj = this.Callout.F(graphics, pen, solidBrush, drawingNegativeRectangle, calloutPoint);
 			}
 			if (border == null)
@@ -1334,12 +1334,12 @@ namespace ImageGear.ART
 			}
 		}
 
-		internal override void DrawSelection(ImGearARTRenderingArgs modifiedStructure, System.Drawing.Graphics graphics)
+		internal override void DrawSelection(A.MB modifiedStructure, System.Drawing.Graphics graphics)
 		{
 			base.DrawSelection(modifiedStructure, graphics);
 			if (this.Callout != null)
 			{
-				System.Drawing.Point point = modifiedStructure.E.T(A.F.w(this.X + this.Callout.X, this.Y + this.Callout.Y));
+				System.Drawing.Point point = modifiedStructure.Context.T(A.F.CreatePoint(this.X + this.Callout.X, this.Y + this.Callout.Y));
 				System.Drawing.Brush brush = new System.Drawing.SolidBrush(base.AB);
 				System.Drawing.Pen pen = new System.Drawing.Pen(base.BB, 1f);
 				graphics.FillRectangle(brush, point.X - 2, point.Y - 2, 4, 4);
@@ -1347,20 +1347,20 @@ namespace ImageGear.ART
 			}
 		}
 
-        internal override void Draw(ImGearARTMarkRenderer markRenderer, ImGearARTMarkRenderState renderContext, ImGearARTDrawingSurface renderOptions)
+        internal override void Draw(A.IMarkRenderer markRenderer, A.K renderContext, A.G renderOptions)
 		{
 			if (markRenderer != null)
 			{
-				markRenderer.H(this, renderContext, renderOptions);
+				markRenderer.Draw(this, renderContext, renderOptions);
 			}
 		}
 
-        internal override ImGearARTMarkHitTest HitTest(ImGearDoublePoint point, ImGearARTMarkRenderState renderContext, ImGearARTDrawingSurface renderOptions, bool hitTestFlag)
+        internal override ImGearARTMarkHitTest HitTest(ImGearDoublePoint point, A.K renderContext, A.G renderOptions, bool hitTestFlag)
 		{
-			A.J w = ImGearARTPage.W;
+			A.IMarkRenderer w = ImGearARTPage.MarkRenderer;
 			if (w != null)
 			{
-				return w.I(this, point, renderContext, renderOptions, hitTestFlag);
+				return w.HitTest(this, point, renderContext, renderOptions, hitTestFlag);
 			}
 			return ImGearARTMarkHitTest.OUTSIDE;
 		}
@@ -1379,7 +1379,7 @@ namespace ImageGear.ART
             }
         }
 
-        internal override void ApplyState(ImGearARTMarkStateData context)
+        internal override void ApplyState(A.NB context)
         {
             base.X = null;
             if (this.markXml != null && this.markXml.Mark != null && this.markXml.Mark.UserData != null && this.markXml.Mark.UserData.Length > 0)
@@ -1435,11 +1435,11 @@ namespace ImageGear.ART
 
         public override void Rotate(ImGearPoint center, ImGearRotationValues rotationAngle)
 		{
-			ImGearRectangle bounds = A.F.D(this.markXml.Bounds);
+			ImGearRectangle bounds = A.F.CreateRect(this.markXml.Bounds);
 			bounds = ImGearARTMark.JD(center, bounds, rotationAngle);
 			if (this.markXml.Callout != null)
 			{
-				ImGearPoint imGearPoint = A.F.w(this.X + this.markXml.Callout.X, this.Y + this.markXml.Callout.Y);
+				ImGearPoint imGearPoint = A.F.CreatePoint(this.X + this.markXml.Callout.X, this.Y + this.markXml.Callout.Y);
 				imGearPoint = ImGearARTMark.ID(center, imGearPoint, rotationAngle);
 				this.markXml.Callout.X = imGearPoint.X - bounds.Left;
 				this.markXml.Callout.Y = imGearPoint.Y - bounds.Top;
@@ -1456,11 +1456,11 @@ namespace ImageGear.ART
 
         public override void Flip(ImGearPoint center, ImGearFlipModes flipMode)
 		{
-			ImGearRectangle bounds = A.F.D(this.markXml.Bounds);
+			ImGearRectangle bounds = A.F.CreateRect(this.markXml.Bounds);
 			bounds = ImGearARTMark.LD(center, bounds, flipMode);
 			if (this.markXml.Callout != null)
 			{
-				ImGearPoint imGearPoint = A.F.w(this.X + this.markXml.Callout.X, this.Y + this.markXml.Callout.Y);
+				ImGearPoint imGearPoint = A.F.CreatePoint(this.X + this.markXml.Callout.X, this.Y + this.markXml.Callout.Y);
 				imGearPoint = ImGearARTMark.KD(center, imGearPoint, flipMode);
 				this.markXml.Callout.X = imGearPoint.X - bounds.Left;
 				this.markXml.Callout.Y = imGearPoint.Y - bounds.Top;
@@ -1478,7 +1478,7 @@ namespace ImageGear.ART
         public override void Scale(double scaleX, double scaleY)
 		{
 			bool flag = this.AD();
-			ImGearRectangle bounds = A.F.D(this.markXml.Bounds);
+			ImGearRectangle bounds = A.F.CreateRect(this.markXml.Bounds);
 			bounds = ImGearARTMark.ND(bounds, scaleX, scaleY);
 			this.X = bounds.Left;
 			this.Y = bounds.Top;
