@@ -31,7 +31,8 @@ namespace Core
     }
 
     /// <summary>
-    /// Reads one number of a Cos array: as a 16.16 fixed value (uint index) or as a double (int index).
+    /// Reads one number of a Cos array: as a 16.16 fixed value (uint index) or as a double (int index); or a single
+    /// number as an integer.
     /// </summary>
     internal static class C
     {
@@ -42,6 +43,12 @@ namespace Core
                 ImGearPDFBasFixed fixedNumber = item as ImGearPDFBasFixed;
                 return fixedNumber != null ? fixedNumber.Value : ImGearPDF.IntToFixed(((ImGearPDFBasInt)item).Value);
             }
+        }
+
+        /// <summary>The value of an integer or fixed number, as an integer.</summary>
+        internal static int A(ImGearPDFBasObj number)
+        {
+            return (int)ImGearPDF.NumericToDouble(number);
         }
 
         internal static double A(ImGearPDFBasArray array, int index)

@@ -99,8 +99,8 @@ namespace Core
                 // Fonts are gathered from all three maps: deduplicated SVG elements, named
                 // resources and cached images.
                 this.writer.AddFontResources(this.svgElementsById);
-                this.writer.AddFontResources(this.resourcesById);
-                this.writer.AddFontResources(this.imageCache.imagesByKey);
+                this.writer.AddResourceImages(this.resourcesById);
+                this.writer.AddCachedImages(this.imageCache.imagesByKey);
                 this.writer.Save(stream);
                 result = true;
 
@@ -195,9 +195,9 @@ namespace Core
         private void RenderAnnotations(SvgExportOptions options)
         {
             // The annotation count is read once before the loop starts.
-            for (int count = this.page.GetNativePage().GetAnnotationCount(), index = 0; index < count; index++)
+            for (int count = this.page.GetNativePage().CountAnnotations(), index = 0; index < count; index++)
             {
-                ImageGear.Formats.PDF.ImGearPDFAnnotation annotation = this.page.GetNativePage().GetAnnotation(index);
+                ImageGear.Formats.PDF.ImGearPDFAnnotation annotation = this.page.GetNativePage().GetAnnotationAt(index);
                 try
                 {
                     renderingAnnotation = true;
@@ -257,7 +257,7 @@ namespace Core
 
                         if ((options.GetAcroFormFeatures() & acroFormFeature) == acroFormFeature)
                         {
-                            using (ImageGear.Formats.PDF.ImGearPDEForm form = this.page.GetNativePage().GetAppearanceManager().GetAppearanceForm(annotation))
+                            using (ImageGear.Formats.PDF.ImGearPDEForm form = this.page.GetNativePage().Document.CreateFormFromAnnotation(annotation))
                             {
                                 if (form != null)
                                 {
@@ -341,7 +341,7 @@ namespace Core
             bool pushColorSpaces = !this.renderingFlattened;
             if (pushColorSpaces)
             {
-                this.writer.ColorSpaceWriter.Push(content);
+                this.writer.ColorSpaceWriter.PushColorSpaces(content);
             }
 
             // This push is always made and always popped in the finally block.
@@ -519,7 +519,7 @@ namespace Core
                 this.writer.PopColorSpaces();
                 if (pushColorSpaces)
                 {
-                    this.writer.ColorSpaceWriter.Pop();
+                    this.writer.ColorSpaceWriter.PopColorSpaces();
                 }
             }
         }

@@ -399,7 +399,7 @@ namespace App.Pdf
                 output.CreatePage(-1, (IImGearRectangle)pageSize).Dispose();
                 // The arguments copy exactly one page, this page's PageNumber, from the owning
                 // document.
-                output.InsertPages(0, Document, PageNumber, 1, true);
+                output.InsertPages(0, Document, PageNumber, 1, ImGearPDF.ToUINT16(true));
                 output.SaveToStream(flags, startPage, pageCount, context);
             }
             finally
@@ -433,7 +433,7 @@ namespace App.Pdf
             ImGearRectangle pageSize = new ImGearRectangle(612, 792);
             PdfDocument output = PdfDocument.Create();
             output.CreatePage(-1, (IImGearRectangle)pageSize).Dispose();
-            output.InsertPages(0, Document, PageNumber, 1, true);
+            output.InsertPages(0, Document, PageNumber, 1, ImGearPDF.ToUINT16(true));
             output.ExportPostScript(type, level, encoding, context);
         }
 

@@ -33,7 +33,7 @@ namespace App.Pdf
             }
             else
             {
-                ImGearResolution resolution = image.DIB.ImageResolution;
+                IImGearResolution resolution = image.DIB.ImageResolution;
                 double dpiX = resolution.XDenominator > 0 ? (double)resolution.XNumerator / resolution.XDenominator : 0;
                 double dpiY = resolution.YDenominator > 0 ? (double)resolution.YNumerator / resolution.YDenominator : 0;
                 pageWidth = dpiX <= 0 ? image.DIB.Width : (int)(image.DIB.Width * ImGearPDF.PointsPerInch / dpiX);

@@ -249,19 +249,19 @@ namespace App.Pdf
 				}
 				else
 				{
-					text = exporter.imageCache.A(image, ImageData, ColorName, ImageSize.Width, ImageSize.Height).a;
+					text = exporter.imageCache.GetOrAddImage(image, ImageData, ColorName, ImageSize.Width, ImageSize.Height).Id;
 				}
 			}
 			else
 			{
-				text = exporter.imageCache.A(image).a;
+				text = exporter.imageCache.FindCachedImage(image).Id;
 			}
 			ResultMarkup = text;
 		}
 
 		private bool HasCachedImage(ImGearPDEImage pdeImage)
 		{
-			return exporter.imageCache.A(pdeImage) != null;
+			return exporter.imageCache.FindCachedImage(pdeImage) != null;
 		}
 
 		private void SavePng(ImGearPage page, MemoryStream stream)

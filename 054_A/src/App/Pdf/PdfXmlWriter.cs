@@ -310,8 +310,8 @@ namespace App.Pdf
 			ResourceTriple i = this.ColorSpaceStack.Peek();
 			if (i != null)
 			{
-				rgbXml = ColorSpaceDecoder.ExtractIccProfile(i.Primary.A);
-				cmykXml = ColorSpaceDecoder.ExtractIccProfile(i.Secondary.A);
+				rgbXml = ColorSpaceDecoder.ExtractIccProfile(i.Primary.Resource);
+				cmykXml = ColorSpaceDecoder.ExtractIccProfile(i.Secondary.Resource);
 			}
 			this.SetColorProfiles(rgbXml, cmykXml, ImGearColorProfileManager.RenderingIntent);
 		}

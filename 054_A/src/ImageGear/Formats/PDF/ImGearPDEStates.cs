@@ -202,9 +202,9 @@ namespace ImageGear.Formats.PDF
             catch (Exception e) { ThrowNativeError(e); }
         }
 
-        internal ImGearPDEFilterArray(IntPtr nativeObject)
+        /// <summary>An empty array for the engine to fill with <paramref name="count"/> filters.</summary>
+        internal ImGearPDEFilterArray(int count) : this()
         {
-            NativeHandle = nativeObject;
         }
 
         internal IntPtr nativeObject

@@ -678,7 +678,7 @@ namespace ImageGear.Formats.PDF
                         case ImGearSavingModes.OVERLAY:
                             // Overlay passes true instead of insert flags, so these pages are
                             // merged onto the existing ones rather than inserted.
-                            savedDocument.InsertPages(startPageInStream, this.GetNativeDocument(), startPage, pageCount, true);
+                            savedDocument.InsertPages(startPageInStream, this.GetNativeDocument(), startPage, pageCount, ImGearPDF.ToUINT16(true));
                             savedPagesSide = Corner.Center;
                             break;
                     }

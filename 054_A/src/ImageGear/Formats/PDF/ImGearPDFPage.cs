@@ -112,7 +112,7 @@ namespace ImageGear.Formats.PDF
                 parameters.SetAnnotationFeatures((ImageGear.Formats.PDF.ToSVG.ImGearPDFToSVGAnnotationFeatures)formatParameters.GetByName(ResourceStrings.aN()).Value);
                 parameters.SetAcroFormFeatures((ImageGear.Formats.PDF.ToSVG.ImGearPDFToSVGAcroformFeatures)formatParameters.GetByName(ResourceStrings.an()).Value);
 
-                converter.A(this, stream.a() as System.IO.FileStream, parameters);
+                converter.Export(this, stream.a() as System.IO.FileStream, parameters);
 			}
 			catch (ImageGear.Core.ImGearException)
 			{

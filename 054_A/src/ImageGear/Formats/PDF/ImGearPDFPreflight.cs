@@ -209,7 +209,7 @@ namespace ImageGear.Formats.PDF
             ImGearMetadataNode pdfaMetdata = null;
             // The XMP packet written by the native conversion is parsed back into a metadata node
             // so it can be attached to the managed metadata tree.
-            string output = stream.XapMetadata;
+            string output = stream.XapMetadata();
             byte[] bytes = Encoding.UTF8.GetBytes(output);
             using (Stream streamM = new System.IO.MemoryStream(bytes))
             {

@@ -828,7 +828,7 @@ namespace Core {
 			ColorConversionOptions2 options = this.GetPreflightOptions(ab);
 			if(options != null) {
 				ImGearPDFPreflight preflight = new ImGearPDFPreflight(aa);
-				if(preflight.VerifyAndFix(options).a() == 0) {
+				if(preflight.VerifyAndFix(options).Status == 0) {
 					return true;
 				} else {
 					return false;
