@@ -40,5 +40,11 @@ namespace App.Pdf {
 		public TristimulusValue Start;
 		public TristimulusValue End;
 		public double[] Samples;
+
+		/// <summary>Annotation handlers that tell whether any change flag is set.</summary>
+		internal interface IFlagged { bool HasAnyFlag(); }
+
+		/// <summary>Annotation handlers that tell whether any state is set.</summary>
+		internal interface IToggleable { bool HasAnyState(); }
 	}
 }
