@@ -17,6 +17,8 @@ namespace ImageGear.Formats.PDF
         private static extern IntPtr CPDFAnnotation_GetSubtype(IntPtr annot);
         [DllImport("igpdfnu", EntryPoint = "CPDFAnnotation_GetRect")]
         private static extern void CPDFAnnotation_GetRect(IntPtr annot, [In, Out] ImGearPDFFixedRect rect);
+        [DllImport("igpdfnu", EntryPoint = "CPDFAnnotation_SetRect")]
+        private static extern void CPDFAnnotation_SetRect(IntPtr annot, [In] ImGearPDFFixedRect rect);
         [DllImport("igpdfnu", EntryPoint = "CPDFAnnotation_GetFlags")]
         private static extern int CPDFAnnotation_GetFlags(IntPtr annot);
         [DllImport("igpdfnu", EntryPoint = "CPDFAnnotation_SetFlags")]
@@ -75,6 +77,15 @@ namespace ImageGear.Formats.PDF
                 }
                 catch (Exception e) { ThrowNativeError(e); }
                 return rect;
+            }
+            set
+            {
+                try
+                {
+                    CPDFAnnotation_SetRect(NativeHandle, value);
+                    CheckNativeError();
+                }
+                catch (Exception e) { ThrowNativeError(e); }
             }
         }
 

@@ -32,7 +32,10 @@ namespace ImageGear.Formats.PDF.Forms
         /// <summary>
         /// Specifies a signature field.
         /// </summary>
-        SignatureField
+        SignatureField,
+        Text = TextField,
+        ComboBox = ComboBoxField,
+        ListBox = ListBoxField
     };
 
     /// <summary>
