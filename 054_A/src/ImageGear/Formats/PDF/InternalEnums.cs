@@ -509,6 +509,8 @@ namespace ImageGear.Formats.PDF
         SMOOTH_LINE_ART = 2,
         SMOOTH_IMAGE = 4,
         ENHANCE_THIN_LINES = 8,
+        Text = SMOOTH_TEXT,
+        Image = SMOOTH_IMAGE,
     }
 
     public enum ImGearPDFTextEncoding : int
