@@ -957,6 +957,43 @@ IGAPI void CPDEElement_SetStrokeOpacity(void *pdeElement, void *document, int32_
 	return;
 }
 
+IGAPI void CPDEFilterArray_AddSpec(void *array, void *spec)
+{
+	ig_trace("CPDEFilterArray_AddSpec");
+	(void)spec;
+	(void)array;
+	return;
+}
+
+IGAPI void * CPDEFilterArray_Create(void)
+{
+	ig_trace("CPDEFilterArray_Create");
+	ig_obj *o = ig_new("CPDEFilterArray", NULL);
+	return o;
+}
+
+IGAPI void CPDEFilterArray_Delete(void *array)
+{
+	ig_trace("CPDEFilterArray_Delete");
+	ig_delete(array);
+	return;
+}
+
+IGAPI int32_t CPDEFilterArray_GetCount(void *array)
+{
+	ig_trace("CPDEFilterArray_GetCount");
+	return (int32_t)ig_prop_int(array, "Count");
+}
+
+IGAPI void CPDEFilterArray_GetSpec(void *array, int32_t index, void *spec)
+{
+	ig_trace("CPDEFilterArray_GetSpec");
+	(void)spec;
+	(void)index;
+	(void)array;
+	return;
+}
+
 IGAPI void * CPDEFont_CreatePDEFont(void *attributes, int32_t firstCharacterIndex, int32_t lastCharacterIndex, int16_t *widths, const char **glyphNames, void *encodingBaseName, void *fontStream, int32_t length, int32_t encryptedPartLength, int32_t remainingPartLength, void *pdfDoc)
 {
 	ig_trace("CPDEFont_CreatePDEFont");
@@ -2258,6 +2295,65 @@ IGAPI void CPDFAcroform_SetTextJustification(void *hForm, int32_t nJustification
 {
 	ig_trace("CPDFAcroform_SetTextJustification");
 	ig_set_int(hForm, "TextJustification", (long long)nJustification);
+	return;
+}
+
+IGAPI void CPDFAnnotation_Dispose(void *annot)
+{
+	ig_trace("CPDFAnnotation_Dispose");
+	ig_delete(annot);
+	return;
+}
+
+IGAPI void * CPDFAnnotation_GetDictionary(void *annot)
+{
+	ig_trace("CPDFAnnotation_GetDictionary");
+	return ig_prop_ptr(annot, "Dictionary");
+}
+
+IGAPI int32_t CPDFAnnotation_GetFlags(void *annot)
+{
+	ig_trace("CPDFAnnotation_GetFlags");
+	return (int32_t)ig_prop_int(annot, "Flags");
+}
+
+IGAPI int32_t CPDFAnnotation_GetPageIndex(void *annot)
+{
+	ig_trace("CPDFAnnotation_GetPageIndex");
+	return (int32_t)ig_prop_int(annot, "PageIndex");
+}
+
+IGAPI void CPDFAnnotation_GetRect(void *annot, IGFixedRect *rect)
+{
+	ig_trace("CPDFAnnotation_GetRect");
+	ig_prop_bytes_out(annot, "Rect", rect, sizeof *rect);
+	return;
+}
+
+IGAPI void * CPDFAnnotation_GetSubtype(void *annot)
+{
+	ig_trace("CPDFAnnotation_GetSubtype");
+	return ig_prop_ptr(annot, "Subtype");
+}
+
+IGAPI void CPDFAnnotation_SetFlags(void *annot, int32_t flags)
+{
+	ig_trace("CPDFAnnotation_SetFlags");
+	ig_set_int(annot, "Flags", (long long)flags);
+	return;
+}
+
+IGAPI void CPDFAnnotation_SetPageIndex(void *annot, int32_t pageIndex)
+{
+	ig_trace("CPDFAnnotation_SetPageIndex");
+	ig_set_int(annot, "PageIndex", (long long)pageIndex);
+	return;
+}
+
+IGAPI void CPDFAnnotation_SetRect(void *annot, IGFixedRect *rect)
+{
+	ig_trace("CPDFAnnotation_SetRect");
+	if (rect) ig_set_bytes(annot, "Rect", rect, sizeof *rect);
 	return;
 }
 
