@@ -9,7 +9,7 @@ namespace A {
     /// </summary>
     internal class KYD : QK {
         // private data	
-        protected LBB image;
+        protected Annotations.Model.AlignedDib image;
         protected float[] table;
         protected float[] channelFactors;
         protected float angularFrequency;
@@ -17,7 +17,7 @@ namespace A {
         protected float damping;
 
         // internal constructor
-        public KYD(LBB image, float[] channelFactors, float frequency, float phase, float damping, IImGearRectangle rectangle)
+        public KYD(Annotations.Model.AlignedDib image, float[] channelFactors, float frequency, float phase, float damping, IImGearRectangle rectangle)
             : base(image, rectangle) {
             this.image = image;
             this.channelFactors = channelFactors;
@@ -56,7 +56,7 @@ namespace A {
             // table size from the image dimensions.
             TG();
 
-            Array pixels = image.E;
+            Array pixels = image.ImageData;
             sbyte[] sbytePixels = null;
             byte[] bytePixels = null;
             short[] shortPixels = null;
@@ -100,7 +100,7 @@ namespace A {
             for (y = B; y <= F; y++) {
                 // The row offset comes from AB, and x advances channel by channel, so offset
                 // always points at the first channel of the current pixel.
-                offset = image.AB(y);
+                offset = image.GetRowOffset(y);
 
                 for (x = A; x <= E; x++) {
                     // calculate distance of the pixel along the wave
