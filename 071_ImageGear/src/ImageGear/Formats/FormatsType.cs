@@ -88,6 +88,7 @@ namespace ImageGear.Formats
 		Office = 6001,
 		// Other names the metadata classes use for the formats above.
 		JPEG = JPG,
+		TIFF = TIF,
 		EXIFFILE = EXIF,
 		EXIF_FormatName = EXIF,
 		EXIF_GPSIFD = EXIF_GPS,

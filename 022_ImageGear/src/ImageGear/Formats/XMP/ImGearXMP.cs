@@ -986,7 +986,7 @@ namespace ImageGear.Formats.XMP
 			for (int i = 0; i < value.Length; ++i)
 			{
 				string name = value[i].Property;
-                uint hash = StringHash.Compute(name);
+                uint hash = SimplifiedMetadata.StringHash.ComputeHash(name);
                 #region switch(name)
                 switch (hash)
                 {

@@ -155,7 +155,7 @@ namespace ImageGear.Formats.XMP
 				string name = value[i].Property;
                 // The hash selects a case and the name test inside confirms it. Unknown names are
                 // skipped, and later duplicates overwrite earlier ones.
-                uint hash = StringHash.Compute(name);
+                uint hash = SimplifiedMetadata.StringHash.ComputeHash(name);
                 #region switch(name)
                 switch (hash)
                 {

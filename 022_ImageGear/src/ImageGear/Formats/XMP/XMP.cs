@@ -692,6 +692,23 @@ namespace ImageGear.Formats.XMP
 		internal ImGearXMPLangAlt XB(string propertyName) { return ReadAltLang(propertyName); }
 		internal void YB(string propertyName, ImGearXMPLangAlt propertyValue) { WriteAltLang(propertyName, propertyValue); }
 
+		internal ImGearXMPBoolean GetBoolean(string propertyName) { return ReadBoolean(propertyName); }
+		internal void SetBoolean(string propertyName, ImGearXMPBoolean propertyValue) { WriteBoolean(propertyName, propertyValue); }
+		internal ImGearXMPDimensions GetDimensions(string propertyName) { return ReadDimensions(propertyName); }
+		internal void SetDimensions(string propertyName, ImGearXMPDimensions propertyValue) { WriteDimensions(propertyName, propertyValue); }
+		internal ImGearXMPDimensions _GetDimensions(string propertyName) { return ReadDimensions(propertyName); }
+		internal void _SetDimensions(string propertyName, ImGearXMPDimensions propertyValue) { WriteDimensions(propertyName, propertyValue); }
+		internal ImGearXMPSeq<ImGearXMPString> GetStringSeq(string propertyName) { return ReadTextSeq(propertyName); }
+		internal void SetStringSeq(string propertyName, ImGearXMPSeq<ImGearXMPString> propertyValue) { WriteTextSeq(propertyName, propertyValue); }
+		internal ImGearXMPSeq<ImGearXMPString> OB(string propertyName) { return ReadTextSeq(propertyName); }
+		internal void QB(string propertyName, ImGearXMPSeq<ImGearXMPString> propertyValue) { WriteTextSeq(propertyName, propertyValue); }
+		internal ImGearXMPDate EB(string propertyName) { return ReadDate(propertyName); }
+		internal void FB(string propertyName, ImGearXMPDate propertyValue) { WriteDate(propertyName, propertyValue); }
+		internal ImGearXMPInteger W(string propertyName) { return ReadInteger(propertyName); }
+		internal void X(string propertyName, ImGearXMPInteger propertyValue) { WriteInteger(propertyName, propertyValue); }
+		internal ImGearXMPSeq<T> ZB<T>(string propertyName, string structureNsPrefix) where T : ImGearXMPStructure, new() { return ReadStructureSeq<T>(propertyName, structureNsPrefix); }
+		internal void DC<T>(string propertyName, string structureNsUri, string structureNsPrefix, ImGearXMPSeq<T> propertyValue) where T : ImGearXMPStructure, new() { WriteStructureSeq<T>(propertyName, structureNsUri, structureNsPrefix, propertyValue); }
+
 		// The reads and writes below under the names the schema classes call them by.
 		internal ImGearXMPString GetString(string propertyName) { return ReadText(propertyName); }
 		internal void SetString(string propertyName, ImGearXMPString propertyValue) { WriteText(propertyName, propertyValue); }

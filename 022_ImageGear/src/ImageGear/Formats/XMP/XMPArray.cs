@@ -30,7 +30,7 @@ namespace ImageGear.Formats.XMP
             for ( int i = 0; i < values.Length; i++ )
             {
                 T val = new T();
-                val.SD( values[i] );
+                val.SetValue( values[i] );
                 m_List.Add( val );
             }
         }

@@ -74,7 +74,7 @@ namespace ImageGear.Formats.XMP.EXIF
 				}
 				else if (name == "Values")
 				{
-					values = ImGearXMPSeq<ImGearXMPInteger>.D(items[i].Value);
+					values = ImGearXMPSeq<ImGearXMPInteger>.FromString(items[i].Value);
 				}
 			}
 		}

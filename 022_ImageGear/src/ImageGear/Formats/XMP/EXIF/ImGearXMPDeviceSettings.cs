@@ -74,7 +74,7 @@ namespace ImageGear.Formats.XMP.EXIF
 				}
 				else if (name == "Settings")
 				{
-					settings = ImGearXMPSeq<ImGearXMPString>.D(values[i].Value);
+					settings = ImGearXMPSeq<ImGearXMPString>.FromString(values[i].Value);
 				}
 			}
 		}

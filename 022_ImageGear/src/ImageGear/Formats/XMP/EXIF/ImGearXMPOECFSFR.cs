@@ -87,11 +87,11 @@ namespace ImageGear.Formats.XMP.EXIF
 				}
 				else if (name == "Names")
 				{
-					names = ImGearXMPSeq<ImGearXMPString>.D(items[i].Value);
+					names = ImGearXMPSeq<ImGearXMPString>.FromString(items[i].Value);
 				}
 				else if (name == "Values")
 				{
-					values = ImGearXMPSeq<ImGearXMPRational>.D(items[i].Value);
+					values = ImGearXMPSeq<ImGearXMPRational>.FromString(items[i].Value);
 				}
 			}
 		}

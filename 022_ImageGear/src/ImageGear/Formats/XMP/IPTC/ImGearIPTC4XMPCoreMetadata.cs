@@ -97,7 +97,7 @@ namespace ImageGear.Formats.XMP.IPTC
 		/// </summary>
 		internal void VC(string name, ImGearXMPContactInfo contactInfo)
 		{
-			StructureField[] vals = contactInfo?.TD();
+			StructureField[] vals = contactInfo?.GetFields();
 			string text = J(ImGearIPTC4XMPCoreMetadata.nodeName);
 			string text2 = MVC.B(5009);
 			string text3 = J(text2);

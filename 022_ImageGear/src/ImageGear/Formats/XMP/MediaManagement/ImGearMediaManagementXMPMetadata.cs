@@ -96,7 +96,7 @@ namespace ImageGear.Formats.XMP.MediaManagement
 		/// </summary>
 		internal void RC(string name, ImGearXMPResourceReference reference)
 		{
-			StructureField[] vals = reference?.TD();
+			StructureField[] vals = reference?.GetFields();
 			string text = J(MVC.B(4150));
 			string text2 = MVC.B(4224);
 			string text3 = J(text2);
@@ -127,7 +127,7 @@ namespace ImageGear.Formats.XMP.MediaManagement
 		}
 		internal void TC(string name, ImGearXMPResourceEvent resourceEvent)
 		{
-			StructureField[] vals = resourceEvent?.TD();
+			StructureField[] vals = resourceEvent?.GetFields();
 			string text = J(MVC.B(4150));
 			string text2 = MVC.B(4328);
 			string text3 = J(text2);
