@@ -16,7 +16,7 @@ namespace A
       {
         return null;
       }
-      ImageGear.Core.ImGearMetadataTree tree = NZB.CB(head);
+      ImageGear.Core.ImGearMetadataTree tree = App.Core.TiffMetadataWriter.GetTiffTree(head);
       if (tree != null)
       {
         if ((tree.F == null) || (!(tree.F is ImageGear.Formats.TIF.ImGearTIFFMetadata)))
@@ -31,7 +31,7 @@ namespace A
     public void SetFormatMetadata(ImageGear.Core.ImGearMetadataHead head, ImageGear.Formats.ImGearFormatMetadata metadata)
     {
       ImageGear.Core.ImGearMetadataTree tree = (metadata != null) ? metadata.I : null;
-      NZB.DB(head, tree);
+      App.Core.TiffMetadataWriter.SetTiffTree(head, tree);
     }
 
     public ImageGear.Formats.ImGearMetadataFormats MetadataFormat
