@@ -437,14 +437,14 @@ namespace A
                     ImGearRGBQuad textBackColor = new ImGearRGBQuad(255, 255, 0);
                     ImGearRGBQuad textColor = new ImGearRGBQuad(0, 0, 0);
                     newMark = new ImGearARTText(bounds, "", textColor, ImGearARTTextType.Normal, -1, textBackColor,
-                        new ImGearARTBorder(textBorderColor, LineWidth, ImGearARTPenStyle.Solid), false, FillTransparency, YJE.B(132), FontSize, FontStyle, null, null);
+                        new ImGearARTBorder(textBorderColor, LineWidth, ImGearARTPenStyle.SOLID), false, FillTransparency, YJE.B(132), FontSize, FontStyle, null, null);
                     break;
 
                 case ImGearARTMarkType.Ellipse:
 
                     ImGearRGBQuad ellipseFillColor = new ImGearRGBQuad(255, 255, 0);
                     ImGearRGBQuad ellipseBorderColor = new ImGearRGBQuad(0, 0, 0);
-                    newMark = new ImGearARTEllipse(bounds, ellipseFillColor, ellipseBorderColor, ImGearARTPenStyle.Solid, LineWidth, FillTransparency);
+                    newMark = new ImGearARTEllipse(bounds, ellipseFillColor, ellipseBorderColor, ImGearARTPenStyle.SOLID, LineWidth, FillTransparency);
                     break;
 
                 case ImGearARTMarkType.Rectangle:
@@ -452,32 +452,32 @@ namespace A
                     ImGearRGBQuad rectangleFillColor = new ImGearRGBQuad(255, 0, 0);
                     ImGearRGBQuad rectangleBorderColor = new ImGearRGBQuad(0, 0, 0);
                     newMark = new ImGearARTRectangle(
-                        bounds, rectangleFillColor, rectangleBorderColor, ImGearARTPenStyle.Solid, LineWidth, FillTransparency);
+                        bounds, rectangleFillColor, rectangleBorderColor, ImGearARTPenStyle.SOLID, LineWidth, FillTransparency);
                     break;
 
                 case ImGearARTMarkType.Line:
 
                     ImGearRGBQuad lineColor = new ImGearRGBQuad(255, 0, 255);
-                    newMark = new ImGearARTLine(points[0], points[1], lineColor, ImGearARTPenStyle.Solid, LineWidth, FillTransparency);
+                    newMark = new ImGearARTLine(points[0], points[1], lineColor, ImGearARTPenStyle.SOLID, LineWidth, FillTransparency);
                     break;
 
                 case ImGearARTMarkType.Polyline:
 
                     ImGearRGBQuad polylineColor = new ImGearRGBQuad(0, 255, 0);
-                    newMark = new ImGearARTPolyline(points, polylineColor, ImGearARTPenStyle.Solid, LineWidth, FillTransparency, this.IsClosed(points));
+                    newMark = new ImGearARTPolyline(points, polylineColor, ImGearARTPenStyle.SOLID, LineWidth, FillTransparency, this.IsClosed(points));
                     break;
 
                 case ImGearARTMarkType.Freehand:
 
                     ImGearRGBQuad freehandColor = new ImGearRGBQuad(0, 255, 255);
-                    newMark = new ImGearARTPolyline(points, freehandColor, ImGearARTPenStyle.Solid, LineWidth, FillTransparency, this.IsClosed(points));
+                    newMark = new ImGearARTPolyline(points, freehandColor, ImGearARTPenStyle.SOLID, LineWidth, FillTransparency, this.IsClosed(points));
                     break;
 
                 case ImGearARTMarkType.Polygon:
 
                     ImGearRGBQuad polygonFillColor = new ImGearRGBQuad(0, 0, 255);
                     ImGearRGBQuad polygonBorderColor = new ImGearRGBQuad(0, 0, 0);
-                    newMark = new ImGearARTPolygon(points, polygonFillColor, polygonBorderColor, ImGearARTPenStyle.Solid, LineWidth, FillTransparency);
+                    newMark = new ImGearARTPolygon(points, polygonFillColor, polygonBorderColor, ImGearARTPenStyle.SOLID, LineWidth, FillTransparency);
                     break;
 
                 case ImGearARTMarkType.Ruler:
@@ -556,7 +556,7 @@ namespace A
                 case ImGearARTMarkType.Curve:
 
                     ImGearRGBQuad curveColor = new ImGearRGBQuad(255, 255, 255);
-                    newMark = new ImGearARTCurve(points, curveColor, ImGearARTPenStyle.Solid, LineWidth, 0.6f, FillTransparency);
+                    newMark = new ImGearARTCurve(points, curveColor, ImGearARTPenStyle.SOLID, LineWidth, 0.6f, FillTransparency);
                     break;
 
                 case ImGearARTMarkType.Protractor:

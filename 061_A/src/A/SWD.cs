@@ -466,14 +466,14 @@ namespace A
                   (float)mark.FontSize * (global::A.G.A / global::A.G.B);
             textBlock.FontFamily = new FontFamily(mark.FontName);
 
-            if ((mark.FontStyleART & ImGearARTFontStyle.Bold) == ImGearARTFontStyle.Bold)
+            if ((mark.FontStyleART & ImGearARTFontStyles.Bold) == ImGearARTFontStyles.Bold)
                 textBlock.FontWeight = FontWeights.Bold;
-            if ((mark.FontStyleART & ImGearARTFontStyle.Italic) == ImGearARTFontStyle.Italic)
+            if ((mark.FontStyleART & ImGearARTFontStyles.Italic) == ImGearARTFontStyles.Italic)
                 textBlock.FontStyle = FontStyles.Italic;
 
-            if ((mark.FontStyleART & ImGearARTFontStyle.Strikethrough) == ImGearARTFontStyle.Strikethrough)
+            if ((mark.FontStyleART & ImGearARTFontStyles.Strikeout) == ImGearARTFontStyles.Strikeout)
                 textBlock.TextDecorations.Add(TextDecorations.Strikethrough);
-            if ((mark.FontStyleART & ImGearARTFontStyle.Underline) == ImGearARTFontStyle.Underline)
+            if ((mark.FontStyleART & ImGearARTFontStyles.Underline) == ImGearARTFontStyles.Underline)
                 textBlock.TextDecorations.Add(TextDecorations.Underline);
         }
 

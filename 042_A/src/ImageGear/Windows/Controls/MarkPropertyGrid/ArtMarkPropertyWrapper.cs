@@ -220,7 +220,7 @@ namespace ImageGear.Windows.Controls.MarkPropertyGrid
             // stays detached until BorderVisible is set true.
             this.border = mark.Border;
             if ( this.border == null )
-                this.border = new ImGearARTBorder(new ImGearRGBQuad(0, 0, 0), 1, ImGearARTPenStyle.Solid);
+                this.border = new ImGearARTBorder(new ImGearRGBQuad(0, 0, 0), 1, ImGearARTPenStyle.SOLID);
         }
 
         #region Border
@@ -402,7 +402,7 @@ namespace ImageGear.Windows.Controls.MarkPropertyGrid
             // Border getters never dereference null.
             this.border = mark.Border;
             if ( this.border == null )
-                this.border = new ImGearARTBorder(new ImGearRGBQuad(0, 0, 0), 1, ImGearARTPenStyle.Solid);
+                this.border = new ImGearARTBorder(new ImGearRGBQuad(0, 0, 0), 1, ImGearARTPenStyle.SOLID);
         }
 
         #region Border
@@ -566,7 +566,7 @@ namespace ImageGear.Windows.Controls.MarkPropertyGrid
             // would hide the field.
             this.border = this.mark.Border;
             if ( this.border == null )
-                this.border = new ImGearARTBorder(new ImGearRGBQuad(0, 0, 0), 1, ImGearARTPenStyle.Solid);
+                this.border = new ImGearARTBorder(new ImGearRGBQuad(0, 0, 0), 1, ImGearARTPenStyle.SOLID);
         }
 
         #region Border

@@ -362,14 +362,14 @@ namespace ImageGear.Windows.Controls.MarkPropertyGrid
             {
                 // Tests the masked value against the flag's numeric value: bold 1, italic 2,
                 // underline 4. A flag with a different value would always read false.
-                return (int)(this.mark.FontStyleART & ImageGear.ART.ImGearARTFontStyles.imGearARTFontStyleBold) == 1;
+                return (int)(this.mark.FontStyleART & ImageGear.ART.ImGearARTFontStyles.Bold) == 1;
             }
             set
             {
                 if (value)
-                    this.mark.FontStyleART |= ImageGear.ART.ImGearARTFontStyles.imGearARTFontStyleBold;
+                    this.mark.FontStyleART |= ImageGear.ART.ImGearARTFontStyles.Bold;
                 else
-                    this.mark.FontStyleART = this.mark.FontStyleART & ~ImageGear.ART.ImGearARTFontStyles.imGearARTFontStyleBold;
+                    this.mark.FontStyleART = this.mark.FontStyleART & ~ImageGear.ART.ImGearARTFontStyles.Bold;
                 this.OnPropertyChanged("FontStyle");
             }
         }
@@ -380,14 +380,14 @@ namespace ImageGear.Windows.Controls.MarkPropertyGrid
         {
             get
             {
-                return (int)(this.mark.FontStyleART & ImageGear.ART.ImGearARTFontStyles.imGearARTFontStyleItalic) == 2;
+                return (int)(this.mark.FontStyleART & ImageGear.ART.ImGearARTFontStyles.Italic) == 2;
             }
             set
             {
                 if (value)
-                    this.mark.FontStyleART |= ImageGear.ART.ImGearARTFontStyles.imGearARTFontStyleItalic;
+                    this.mark.FontStyleART |= ImageGear.ART.ImGearARTFontStyles.Italic;
                 else
-                    this.mark.FontStyleART = this.mark.FontStyleART & ~ImageGear.ART.ImGearARTFontStyles.imGearARTFontStyleItalic;
+                    this.mark.FontStyleART = this.mark.FontStyleART & ~ImageGear.ART.ImGearARTFontStyles.Italic;
                 this.OnPropertyChanged("FontStyle");
             }
         }
@@ -398,14 +398,14 @@ namespace ImageGear.Windows.Controls.MarkPropertyGrid
         {
             get
             {
-                return (int)(this.mark.FontStyleART & ImageGear.ART.ImGearARTFontStyles.imGearARTFontStyleUnderline) == 4;
+                return (int)(this.mark.FontStyleART & ImageGear.ART.ImGearARTFontStyles.Underline) == 4;
             }
             set
             {
                 if (value)
-                    this.mark.FontStyleART |= ImageGear.ART.ImGearARTFontStyles.imGearARTFontStyleUnderline;
+                    this.mark.FontStyleART |= ImageGear.ART.ImGearARTFontStyles.Underline;
                 else
-                    this.mark.FontStyleART = this.mark.FontStyleART & ~ImageGear.ART.ImGearARTFontStyles.imGearARTFontStyleUnderline;
+                    this.mark.FontStyleART = this.mark.FontStyleART & ~ImageGear.ART.ImGearARTFontStyles.Underline;
                 this.OnPropertyChanged("FontStyle");
             }
         }
@@ -421,7 +421,7 @@ namespace ImageGear.Windows.Controls.MarkPropertyGrid
             this.border = this.mark.Border;
             if (this.border != null)
                 return;
-            this.border = new ImGearARTBorder((IImGearRGBQuad)new ImGearRGBQuad(0, 0, 0), 1, ImageGear.ART.ImGearARTPenStyle.imGearARTPenStyleSolid);
+            this.border = new ImGearARTBorder((IImGearRGBQuad)new ImGearRGBQuad(0, 0, 0), 1, ImageGear.ART.ImGearARTPenStyle.SOLID);
         }
     }
 }

@@ -558,14 +558,14 @@ namespace ImageGear.Windows.Controls.MarkPropertyGrid
             {
                 // Tests the masked value against the flag's numeric value: bold 1, italic 2,
                 // underline 4.
-                return (int)(this.mark.FontStyleART & ImageGear.ART.ImGearARTFontStyles.imGearARTFontStyleBold) == 1;
+                return (int)(this.mark.FontStyleART & ImageGear.ART.ImGearARTFontStyles.Bold) == 1;
             }
             set
             {
                 if (value)
-                    this.mark.FontStyleART |= ImageGear.ART.ImGearARTFontStyles.imGearARTFontStyleBold;
+                    this.mark.FontStyleART |= ImageGear.ART.ImGearARTFontStyles.Bold;
                 else
-                    this.mark.FontStyleART = this.mark.FontStyleART & ~ImageGear.ART.ImGearARTFontStyles.imGearARTFontStyleBold;
+                    this.mark.FontStyleART = this.mark.FontStyleART & ~ImageGear.ART.ImGearARTFontStyles.Bold;
                 this.OnPropertyChanged("FontStyle");
             }
         }
@@ -576,14 +576,14 @@ namespace ImageGear.Windows.Controls.MarkPropertyGrid
         {
             get
             {
-                return (int)(this.mark.FontStyleART & ImageGear.ART.ImGearARTFontStyles.imGearARTFontStyleItalic) == 2;
+                return (int)(this.mark.FontStyleART & ImageGear.ART.ImGearARTFontStyles.Italic) == 2;
             }
             set
             {
                 if (value)
-                    this.mark.FontStyleART |= ImageGear.ART.ImGearARTFontStyles.imGearARTFontStyleItalic;
+                    this.mark.FontStyleART |= ImageGear.ART.ImGearARTFontStyles.Italic;
                 else
-                    this.mark.FontStyleART = this.mark.FontStyleART & ~ImageGear.ART.ImGearARTFontStyles.imGearARTFontStyleItalic;
+                    this.mark.FontStyleART = this.mark.FontStyleART & ~ImageGear.ART.ImGearARTFontStyles.Italic;
                 this.OnPropertyChanged("FontStyle");
             }
         }
@@ -594,14 +594,14 @@ namespace ImageGear.Windows.Controls.MarkPropertyGrid
         {
             get
             {
-                return (int)(this.mark.FontStyleART & ImageGear.ART.ImGearARTFontStyles.imGearARTFontStyleUnderline) == 4;
+                return (int)(this.mark.FontStyleART & ImageGear.ART.ImGearARTFontStyles.Underline) == 4;
             }
             set
             {
                 if (value)
-                    this.mark.FontStyleART |= ImageGear.ART.ImGearARTFontStyles.imGearARTFontStyleUnderline;
+                    this.mark.FontStyleART |= ImageGear.ART.ImGearARTFontStyles.Underline;
                 else
-                    this.mark.FontStyleART = this.mark.FontStyleART & ~ImageGear.ART.ImGearARTFontStyles.imGearARTFontStyleUnderline;
+                    this.mark.FontStyleART = this.mark.FontStyleART & ~ImageGear.ART.ImGearARTFontStyles.Underline;
                 this.OnPropertyChanged("FontStyle");
             }
         }
@@ -614,7 +614,7 @@ namespace ImageGear.Windows.Controls.MarkPropertyGrid
             this.MarkTypeName = "Text";
             this.border = this.mark.Border;
             if (this.border == null)
-                this.border = new ImGearARTBorder((IImGearRGBQuad)new ImGearRGBQuad(0, 0, 0), 1, ImageGear.ART.ImGearARTPenStyle.imGearARTPenStyleSolid);
+                this.border = new ImGearARTBorder((IImGearRGBQuad)new ImGearRGBQuad(0, 0, 0), 1, ImageGear.ART.ImGearARTPenStyle.SOLID);
             // Each missing part gets a default here so that editing works before the part is first
             // turned on.
             this.callout = this.mark.Callout;
@@ -632,7 +632,7 @@ namespace ImageGear.Windows.Controls.MarkPropertyGrid
                 this.calloutborder = this.mark.Callout.Line;
             if (this.calloutborder != null)
                 return;
-            this.calloutborder = new ImGearARTBorder((IImGearRGBQuad)new ImGearRGBQuad(0, 0, 0), 1, ImageGear.ART.ImGearARTPenStyle.imGearARTPenStyleSolid);
+            this.calloutborder = new ImGearARTBorder((IImGearRGBQuad)new ImGearRGBQuad(0, 0, 0), 1, ImageGear.ART.ImGearARTPenStyle.SOLID);
         }
     }
 }

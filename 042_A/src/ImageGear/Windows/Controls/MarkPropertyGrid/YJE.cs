@@ -32,7 +32,7 @@ namespace ImageGear.Windows.Controls.MarkPropertyGrid
             {
                 // The default is a black, solid border of width 0. It is not attached to the mark
                 // here, so BorderVisible still reports false until the user turns it on.
-                border = new ImageGear.ART.ImGearARTBorder(new ImageGear.Core.ImGearRGBQuad(0, 0, 0), 0, ImageGear.ART.ImGearARTPenStyle.Solid);
+                border = new ImageGear.ART.ImGearARTBorder(new ImageGear.Core.ImGearRGBQuad(0, 0, 0), 0, ImageGear.ART.ImGearARTPenStyle.SOLID);
             }
         }
         /// <summary>
