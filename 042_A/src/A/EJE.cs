@@ -30,7 +30,7 @@ namespace A {
         /// 0.
         /// </summary>
         public EJE() {
-            Reset();
+            I();
         }
 
         public long PointInsertionTime {
@@ -38,25 +38,25 @@ namespace A {
             set { m_lPointInsertionTime = value; }
         }
 
-        public ImGearPoint[] CurrentPointArray {
+        public ImGearPoint[] G {
             get { return m_aPoints; }
         }
 
-        public bool SamePointDown {
+        public bool H {
             get { return m_bSamePointDown; }
         }
 
         /// <summary>
         /// This method resets the point array.
         /// </summary>
-        public void Reset() {
+        public void I() {
             m_aPoints = new ImGearPoint[1];
         }
 
         /// <summary>
         /// This method moves first point to the new location.
         /// </summary>
-        public void Move_FirstPoint(double x, double y) {
+        public void J(double x, double y) {
             // Coordinates are truncated to int, so 3.9 becomes 3.
             m_aPoints[0].X = (int)x;
             m_aPoints[0].Y = (int)y;
@@ -65,7 +65,7 @@ namespace A {
         /// <summary>
         /// This method moves last point to the new location.
         /// </summary>
-        public void Move_LastPoint(double x, double y) {
+        public void K(double x, double y) {
             m_aPoints[m_aPoints.Length - 1].X = (int)x;
             m_aPoints[m_aPoints.Length - 1].Y = (int)y;
         }
@@ -74,7 +74,7 @@ namespace A {
         /// This method checks the distance between a provided point and the stored points. If it's within the threshold
         /// and the enclosed loop is large enough, it removes points starting from that point and ending with the last point.
         /// </summary>
-        public bool Remove_Loop(
+        public bool L(
             double x, double y, double dMaxVertexDistance, double dMaxSegmentPercent, ref ImGearARTMark oMark,
             ImGearARTMarkType objMarkType) {
             // The scan runs from the last point down to index 1, so point 0 is never a loop start.
@@ -91,7 +91,7 @@ namespace A {
                     // passes.
                     if (dPerimeter * dPerimeter / dArea > dMaxSegmentPercent) {
                         bRemoved = true;
-                        Remove_MarkEvent(i, ref oMark, objMarkType);
+                        M(i, ref oMark, objMarkType);
                         break;
                     }
                 }
@@ -136,7 +136,7 @@ namespace A {
         /// <summary>
         /// Removes points starting from nStart till the last point stored in an array.
         /// </summary>
-        public virtual void Remove_MarkEvent(int nStart, ref ImGearARTMark oMark, ImGearARTMarkType objMarkType) {
+        public virtual void M(int nStart, ref ImGearARTMark oMark, ImGearARTMarkType objMarkType) {
             // With only one point stored, nothing is removed, neither from the array nor from the
             // mark.
             if (m_aPoints.Length > 1) {
@@ -177,7 +177,7 @@ namespace A {
         /// <remarks> 
         /// When bCheckEvent is set, new points appear only when enough time has elapsed since previous point insertion.
         /// </remarks>
-        public void Add_Point(double x, double y, bool bCheckEvent) {
+        public void P(double x, double y, bool bCheckEvent) {
             if (bCheckEvent) {
                 // A tick is 100 ns, so 10000 ticks make one millisecond and PointInsertionTime is
                 // in milliseconds, 250 by default.
@@ -207,7 +207,7 @@ namespace A {
         /// <summary>
         /// This method removes the last point.
         /// </summary>
-        public void Remove_LastPoint() {
+        public void Q() {
             // The first point is never removed, so the array keeps at least one point.
             if (m_aPoints.Length > 1) {
                 // Keep all points except the last one

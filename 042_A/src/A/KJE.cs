@@ -24,22 +24,22 @@ namespace A
         /// </summary>
         public KJE(AIE obj) {
             m_manager = obj;
-            m_annCtrlData.PointInsertionTime = m_manager.AnnotatorManager.LG();
+            B.PointInsertionTime = m_manager.AnnotatorManager.LG();
         }
 
-        protected AIE Manager {
+        protected AIE O {
             get { return this.m_manager; }
         }
 
         // Returns the flag from Manager
-        protected bool Modifiable {
+        protected bool P {
             get { return this.m_manager.IsModifiable; }
         }
 
         /// <summary>
         /// Returns the control Manager manages, if any.
         /// </summary>
-        public BIE Annotator {
+        public BIE Q {
             get {
                 return this.m_manager.AnnotatorManager;
             }
@@ -48,16 +48,16 @@ namespace A
         /// <summary>
         /// Returns ARTPage , access to the annotation layer - if ImGearEditor is assigned.
         /// </summary>
-        public virtual ImGearARTPage ArtPage {
+        public virtual ImGearARTPage H {
             get {
-                if (Annotator == null) {
+                if (Q == null) {
                     return null;
                 }
-                else if (Annotator.ImageView == null) {
+                else if (Q.ImageView == null) {
                     return null;
                 }
                 else {
-                    return Annotator.ImageView.ARTPage as ImGearARTPage;
+                    return Q.ImageView.ARTPage as ImGearARTPage;
                 }
             }
         }
@@ -70,7 +70,7 @@ namespace A
         /// It tests the point and the points up to two pixels left, right, above and below it.
         /// If none of them hits then it returns -1.
         /// </remarks>
-        public int CheckHit(double x, double y) {
+        public int R(double x, double y) {
             // The order is centre, then 1 and 2 pixels horizontally, then 1 and 2 pixels
             // vertically. The first hit wins, so nearer offsets take priority.
             ImGearDoublePoint[] points = new ImGearDoublePoint[] {
@@ -88,9 +88,9 @@ namespace A
             // If access is denied, the result is -1, because nHit only changes after a call
             // returns.
             try {
-                if (Annotator.ImageView != null) {
+                if (Q.ImageView != null) {
                     for (int i = 0; i < points.Length; i++) {
-                        nHit = Annotator.ImageView.HitTestCanvas(points[i], Annotator, Annotator.UF, 0, 0);
+                        nHit = Q.ImageView.HitTestCanvas(points[i], Q, Q.UF, 0, 0);
                         if (nHit >= 0) {
                             break;
                         }
@@ -108,7 +108,7 @@ namespace A
         /// It tests the point and the points up to two pixels left, right, above and below it.
         /// If none of them hits then it returns -1.
         /// </remarks>
-        public int CheckHit2(double x, double y) {
+        public int S(double x, double y) {
             ImGearDoublePoint[] points = new ImGearDoublePoint[] {
                 new ImGearDoublePoint(x, y),
                 new ImGearDoublePoint(x - 1d, y),
@@ -121,10 +121,10 @@ namespace A
                 new ImGearDoublePoint(x, y + 2d)
             };
             int nHit = -1;
-            // Unlike CheckHit, an access exception from LD is not caught here.
-            if (Annotator.ImageView != null) {
+            // Unlike R, an access exception from LD is not caught here.
+            if (Q.ImageView != null) {
                 for (int i = 0; i < points.Length; i++) {
-                    nHit = Annotator.ImageView.LD(points[i], Annotator, Annotator.UF, 0, 0);
+                    nHit = Q.ImageView.LD(points[i], Q, Q.UF, 0, 0);
                     if (nHit >= 0) {
                         break;
                     }
@@ -144,22 +144,22 @@ namespace A
         /// <summary>
         /// This method closes the open popup texts on the page. It returns true if any was open.
         /// </summary>
-        protected bool ClosePopups() {
+        protected bool T() {
             bool bClose = false;
-            if (this.ArtPage != null) {
+            if (this.H != null) {
                 // Without View rights, no popup is touched and false is returned.
-                if (!Utils.CheckARTDocument(ArtPage, ImGearARTAccessRights.View)) {
+                if (!Utils.CheckARTDocument(H, ImGearARTAccessRights.View)) {
                     return bClose;
                 }
 
-                foreach (ImGearARTMark mark in this.ArtPage) {
+                foreach (ImGearARTMark mark in this.H) {
                     ImGearARTMark tempMark = mark;
                     // Close popup mark's text
                     ImGearARTPopupText popupText = tempMark as ImGearARTPopupText;
                     if (popupText != null) {
                         // Only popups the page allows editing are closed. Others stay open and do
                         // not affect the result.
-                        if (Utils.CheckARTDocument(ArtPage, ImGearARTAccessRights.Edit, tempMark)) {
+                        if (Utils.CheckARTDocument(H, ImGearARTAccessRights.Edit, tempMark)) {
                             if (popupText.IsOpen) {
                                 bClose = true;
                             }
@@ -193,6 +193,6 @@ namespace A
         /// <summary>
         /// Keeps the points of the mark being drawn.
         /// </summary>
-        protected EJE m_annCtrlData = new EJE();
+        protected EJE B = new EJE();
     }
 }
