@@ -76,7 +76,7 @@ namespace A
             stackPanel.Children.Add(text);
             items.Add(stackPanel);
             text.Text = Mark.ActualText;
-            text.Foreground = new SolidColorBrush(EXD.A(Mark.TextOpacity, Mark.TextColor));
+            text.Foreground = new SolidColorBrush(GeometryHelper.ToColor(Mark.TextOpacity, Mark.TextColor));
             // Word-ellipsis trimming needs a single line, so wrapping is turned off in that case;
             // every other mode wraps.
             if (Mark.TextTrimming == ImGearARTTextTrimming.WordEllipsis)
@@ -129,14 +129,14 @@ namespace A
 
                 point = Converter.K(point);
                 Point endingPoint = new System.Windows.Point(point.X, point.Y);
-                System.Windows.Point[] startingPoints = EXD.B(endingPoint, bounds);
+                System.Windows.Point[] startingPoints = GeometryHelper.GetArrowPoints(endingPoint, bounds);
 
                 if (Mark.Callout.Type == ImGearARTCalloutType.Triangle)
                 {
-                    // The triangle is built from the two side points given by EXD.B, and the
+                    // The triangle is built from the two side points given by GetArrowPoints, and the
                     // callout end is added last. AddBorders depends on the tip being the final
                     // point.
-                    var trianglePoints = EXD.C(startingPoints[1], startingPoints[2], bounds);
+                    var trianglePoints = GeometryHelper.GetOutlinePoints(startingPoints[1], startingPoints[2], bounds);
                     var triangle = BWD.K(Mark.Opacity, Mark.FillColor, null, null, trianglePoints);
                     triangle.Points.Add(endingPoint);
                     items.Add(triangle);
@@ -157,15 +157,15 @@ namespace A
                         // A line with no colour of its own borrows the border colour. If there is
                         // no border either, the line's own colour is passed as it stands.
                         if (Mark.Callout.Line.Color == null && Mark.Border != null)
-                            line.Stroke = new SolidColorBrush(EXD.A(Mark.Opacity, Mark.Border.Color));
+                            line.Stroke = new SolidColorBrush(GeometryHelper.ToColor(Mark.Opacity, Mark.Border.Color));
                         else
-                            line.Stroke = new SolidColorBrush(EXD.A(Mark.Opacity, Mark.Callout.Line.Color));
+                            line.Stroke = new SolidColorBrush(GeometryHelper.ToColor(Mark.Opacity, Mark.Callout.Line.Color));
                         line.StrokeThickness = ToStrokeThickness(Mark.Callout.Line.Width);
                         SetDashPattern(line.StrokeDashArray, Mark.Callout.Line.Style);
                     }
                     else if (Mark.Border != null)
                     {
-                        line.Stroke = new SolidColorBrush(EXD.A(Mark.Opacity, Mark.Border.Color));
+                        line.Stroke = new SolidColorBrush(GeometryHelper.ToColor(Mark.Opacity, Mark.Border.Color));
                         line.StrokeThickness = ToStrokeThickness(Mark.Border.Width);
                         SetDashPattern(line.StrokeDashArray, Mark.Border.Style);
                     }
@@ -175,7 +175,7 @@ namespace A
             if (addRectangle)
             {
                 // Create rectangle.
-                var rect = MWD.K(bounds, this.Mark.Opacity, this.Mark.FillColor);
+                var rect = MWD.GetUIRectangle(bounds, this.Mark.Opacity, this.Mark.FillColor);
                 items.Add(rect);
                 helperObject = rect;
             }
@@ -186,7 +186,7 @@ namespace A
         {
             if (Mark.Border != null)
             {
-                helperObject.Stroke = new SolidColorBrush(EXD.A(Mark.Opacity, Mark.Border.Color));
+                helperObject.Stroke = new SolidColorBrush(GeometryHelper.ToColor(Mark.Opacity, Mark.Border.Color));
                 helperObject.StrokeThickness = ToStrokeThickness(Mark.Border.Width);
                 SetDashPattern(helperObject.StrokeDashArray, Mark.Border.Style);
             }
@@ -197,7 +197,7 @@ namespace A
             {
                 var polyLine = new Polyline();
                 polyLine.StrokeThickness = ToStrokeThickness(Mark.Border.Width);
-                polyLine.Stroke = new SolidColorBrush(EXD.A(Mark.Opacity, Mark.Border.Color));
+                polyLine.Stroke = new SolidColorBrush(GeometryHelper.ToColor(Mark.Opacity, Mark.Border.Color));
                 SetDashPattern(polyLine.StrokeDashArray, Mark.Border.Style);
                 foreach (var p in points) polyLine.Points.Add(p);
                 items.Add(polyLine);
@@ -210,14 +210,14 @@ namespace A
             if (Mark.Callout.Line != null)
             {
                 arrow.StrokeThickness = ToStrokeThickness(Mark.Callout.Line.Width);
-                arrow.Stroke = new SolidColorBrush(EXD.A(Mark.Opacity, Mark.Callout.Line.Color));
+                arrow.Stroke = new SolidColorBrush(GeometryHelper.ToColor(Mark.Opacity, Mark.Callout.Line.Color));
                 arrow.Stretch = Stretch.None;
                 SetDashPattern(arrow.StrokeDashArray, Mark.Callout.Line.Style);
             }
             else if (Mark.Border != null)
             {
                 arrow.StrokeThickness = ToStrokeThickness(Mark.Border.Width);
-                arrow.Stroke = new SolidColorBrush(EXD.A(Mark.Opacity, Mark.Border.Color));
+                arrow.Stroke = new SolidColorBrush(GeometryHelper.ToColor(Mark.Opacity, Mark.Border.Color));
                 arrow.Stretch = Stretch.None;
                 SetDashPattern(arrow.StrokeDashArray, Mark.Border.Style);
             }
@@ -462,18 +462,18 @@ namespace A
             // Unless PPM scaling is disabled, the point size goes through the converter so the
             // text follows the zoom; otherwise it is scaled only by the fixed ratio G.A / G.B.
             textBlock.FontSize = !mark.FontDisablePPM ?
-                  (float)cv.M(mark.FontSize, G.A) :
-                  (float)mark.FontSize * (G.A / G.B);
+                  (float)cv.M(mark.FontSize, global::A.G.A) :
+                  (float)mark.FontSize * (global::A.G.A / global::A.G.B);
             textBlock.FontFamily = new FontFamily(mark.FontName);
 
-            if ((mark.FontStyleART & ImGearARTFontStyle.Bold) == ImGearARTFontStyle.Bold)
+            if ((mark.FontStyleART & ImGearARTFontStyles.Bold) == ImGearARTFontStyles.Bold)
                 textBlock.FontWeight = FontWeights.Bold;
-            if ((mark.FontStyleART & ImGearARTFontStyle.Italic) == ImGearARTFontStyle.Italic)
+            if ((mark.FontStyleART & ImGearARTFontStyles.Italic) == ImGearARTFontStyles.Italic)
                 textBlock.FontStyle = FontStyles.Italic;
 
-            if ((mark.FontStyleART & ImGearARTFontStyle.Strikethrough) == ImGearARTFontStyle.Strikethrough)
+            if ((mark.FontStyleART & ImGearARTFontStyles.Strikeout) == ImGearARTFontStyles.Strikeout)
                 textBlock.TextDecorations.Add(TextDecorations.Strikethrough);
-            if ((mark.FontStyleART & ImGearARTFontStyle.Underline) == ImGearARTFontStyle.Underline)
+            if ((mark.FontStyleART & ImGearARTFontStyles.Underline) == ImGearARTFontStyles.Underline)
                 textBlock.TextDecorations.Add(TextDecorations.Underline);
         }
 

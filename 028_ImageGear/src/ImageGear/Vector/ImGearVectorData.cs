@@ -376,7 +376,7 @@ namespace ImageGear.Vector
             for (int i = 0; i < nCount; i++)
             {
                 int ret = ImVct.IMGEAR_VCT_GetFont(m_ptr, i, ref natFont);
-                if (natFont == font.m_ptr)
+                if (natFont == font.Handle)
                     return i;
             }
 
@@ -515,6 +515,96 @@ namespace ImageGear.Vector
             // Draws into the caller's DIB byte buffer instead of a window; hDIBSize is passed
             // along with the buffer.
             int ret = ImVct.IMGEAR_VCT_DrawVectorImageDIB(m_ptr, hDIB, hDIBSize, viewIndex, ref drawRect, ref updateRect, viewMode, fIgnoreDocClipping == true ? -1 : 0, fRed, fGreen, fBlue);
+        }
+
+        // The handle under the names the pages and the 3D visualization give it.
+        internal IntPtr A { get { return m_ptr; } set { m_ptr = value; } }
+        internal IntPtr m_handle { get { return m_ptr; } }
+
+        /// <summary>Crops the document's drawing of a width by height page to the clip rectangle (adjusted to what it keeps).</summary>
+        internal void B(int width, int height, ref Rectangle clip)
+        {
+            ImVct.IMGEAR_VCT_RECT rect32 = new ImVct.IMGEAR_VCT_RECT();
+            rect32.left = (IntPtr)clip.Left;
+            rect32.top = (IntPtr)clip.Top;
+            rect32.right = (IntPtr)(clip.Left + clip.Width - 1);
+            rect32.bottom = (IntPtr)(clip.Top + clip.Height - 1);
+            int ret = ImVct.IMGEAR_VCT_CropVect(m_ptr, width, height, ref rect32);
+            clip = Rectangle.FromLTRB((int)rect32.left, (int)rect32.top, (int)rect32.right + 1, (int)rect32.bottom + 1);
+        }
+
+        /// <summary>Scales the document's drawing from the old page size to the new one.</summary>
+        internal void C(int oldWidth, int oldHeight, int newWidth, int newHeight)
+        {
+            int ret = ImVct.IMGEAR_VCT_ResizeVect(m_ptr, oldWidth, oldHeight, newWidth, newHeight);
+        }
+
+        /// <summary>Rotates the document's drawing by the angle (radians); with resize the page grows to hold it; gives back the scale factors.</summary>
+        internal void D(double angle, bool resize, ref double cos, ref double sin)
+        {
+            int ret = ImVct.IMGEAR_VCT_RotateVect(m_ptr, angle, resize, ref cos, ref sin);
+        }
+
+        /// <summary>A copy of the vector document (for a cloned page).</summary>
+        internal IntPtr E()
+        {
+            IntPtr copy = IntPtr.Zero;
+            int ret = ImVct.IMGEAR_VCT_CopyVect(m_ptr, ref copy);
+            return copy;
+        }
+
+        /// <summary>The document's default palette (256 BGRA entries), or zero when it has none.</summary>
+        internal IntPtr F()
+        {
+            return ImVct.IMGEAR_VCT_GetDefaultPalette(m_ptr);
+        }
+
+        /// <summary>Draws the document (parameters.F) into parameters.G at the size, colour space and depth given.</summary>
+        internal void G(ref global::A.DPD parameters)
+        {
+            int ret = ImVct.IMGEAR_VCT_DrawToBuffer(ref parameters);
+        }
+
+        /// <summary>
+        /// Gives a raster entity the pixels of a page: the entity takes the page's size and its pixels as
+        /// opaque RGB colours, row by row (the CGM reader's cell arrays and tiles).
+        /// </summary>
+        internal static void J(IntPtr raster, ImGearPage page)
+        {
+            int width = page.DIB.Width;
+            ImGearVectorColor[] pColor = new ImGearVectorColor[width * page.DIB.Height];
+            ImColorMap cm = ImColorMap.AllocMapForBmpImage((ImGearRasterPage)page, new ImGearColorSpace(ImGearColorSpaceIDs.RGB));
+            byte[] arr = new byte[width * 3];
+            ImGearArrayRef destArray = new ImGearArrayRef(arr, 0);
+            int stride = 0;
+            if (page.DIB is LBB)
+                stride = (int)((LBB)(page.DIB)).GetStride();
+
+            int index = 0;
+            if (cm != null)
+            {
+                for (int j = 0; j < page.DIB.Height; j++)
+                {
+                    ImGearArrayRef pSrc;
+                    if (page.DIB is LBB)
+                        pSrc = new ImGearArrayRef(((LBB)(page.DIB)).m_pixels, j * stride);
+                    else
+                        pSrc = new ImGearArrayRef(((KBB)(page.DIB)).m_lines[j], 0);
+                    cm.Convert(pSrc, destArray, width);
+
+                    for (int i = 0, k = 0; i < width; ++i)
+                    {
+                        pColor[index].m_r = arr[k++];
+                        pColor[index].m_g = arr[k++];
+                        pColor[index].m_b = arr[k++];
+                        pColor[index].m_a = 255;
+                        index++;
+                    }
+                }
+            }
+
+            ImGearVectorMethod.ImGearVectorEntityRasterInit(raster, width, page.DIB.Height);
+            ImGearVectorMethod.ImGearVectorEntityRasterSetData(raster, pColor);
         }
 
         internal static void UpdatePageWithSelection(IntPtr pVector, ImGearPage page)

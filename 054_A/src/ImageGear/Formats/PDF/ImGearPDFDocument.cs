@@ -27,7 +27,7 @@ namespace ImageGear.Formats.PDF
         private int documentPageCount;
         private int pageOffset;
         private Form form;
-        private IList<Signature2> itemList;
+        private IList<ImageGear.Formats.PDF.Signatures.Signature> itemList;
         private static readonly string[] docManagementNoInclude = new string[3]
         {
             ResourceStrings.PageLayout(),
@@ -85,7 +85,7 @@ namespace ImageGear.Formats.PDF
         {
             get
             {
-                return GetNativeDocument().LayerCount();
+                return GetNativeDocument().LayerCount;
             }
         }
 
@@ -103,7 +103,7 @@ namespace ImageGear.Formats.PDF
         }
 
         [ExcludeFromCodeCoverage]
-        internal IList<Signature2> ItemList
+        internal IList<ImageGear.Formats.PDF.Signatures.Signature> ItemList
         {
             get
             {
@@ -115,12 +115,24 @@ namespace ImageGear.Formats.PDF
             }
         }
 
+        /// <summary>Gets the digital signatures of the document.</summary>
+        public IList<ImageGear.Formats.PDF.Signatures.Signature> Signatures
+        {
+            get { return ItemList; }
+        }
+
+        /// <summary>Verifies the digital signatures of the document.</summary>
+        public ImageGear.Formats.PDF.Signatures.SignatureVerificationResult VerifySignatures()
+        {
+            return (ImageGear.Formats.PDF.Signatures.SignatureVerificationResult)GetNativeDocument().VerifySignatures();
+        }
+
         /// <summary>Gets the type of XFA content of the document.</summary>
         public ImGearPDFXFAContentTypes XFAContentType
         {
             get
             {
-                return GetNativeDocument().XfaContentType();
+                return GetNativeDocument().XfaContentType;
             }
         }
 
@@ -153,7 +165,7 @@ namespace ImageGear.Formats.PDF
             {
                 Form = new Form(this, false);
             }
-            ItemList = new SignatureCollection(this);
+            ItemList = new A.ATC(this);
         }
 
         /// <summary>
@@ -192,7 +204,7 @@ namespace ImageGear.Formats.PDF
             {
                 Form = new Form(this, false);
             }
-            ItemList = new SignatureCollection(this);
+            ItemList = new A.ATC(this);
         }
 
         private ImGearPDFDocument(PdfDocument pdfDoc, ImGearMetadataHead metadata, ImGearPDFDocumentPageArray pages)
@@ -202,7 +214,7 @@ namespace ImageGear.Formats.PDF
             m_Pages = pages;
             m_Pages.OwnerDocument = this;
             SetPageOffset(0);
-            SetPageCount(pdfDoc.PageCount());
+            SetPageCount(pdfDoc.PageCount);
         }
 
         /// <summary>
@@ -349,7 +361,7 @@ namespace ImageGear.Formats.PDF
         /// <required_ext>None.</required_ext>
         public ImGearPDFLayer CreateLayer(string name)
         {
-            return GetNativeDocument().CreateLayer(name);
+            return GetNativeDocument().GetLayer(name);
         }
 
         /// <summary>Removes the layer from the document.</summary>
@@ -380,7 +392,7 @@ namespace ImageGear.Formats.PDF
         public ImGearPDFDictionary CreateDictionary(
             ImGearPDFLayer[] layers, ImGearPDFOCMDVisPolicy visibilityPolicy)
         {
-            return GetNativeDocument().CreateDictionary(layers, visibilityPolicy);
+            return GetNativeDocument().CreateOcmd(layers, visibilityPolicy);
         }
 
         /// <summary>
@@ -495,7 +507,7 @@ namespace ImageGear.Formats.PDF
         /// </summary>
         private bool IsWholeDocument(int value, int startPage)
         {
-            return (value == -3 || (startPage == 0 && value == GetNativeDocument().PageCount())) || value <= 0;
+            return (value == -3 || (startPage == 0 && value == GetNativeDocument().PageCount)) || value <= 0;
         }
 
         /// <summary>Saves a PDF file to an existing stream.</summary>
@@ -613,7 +625,7 @@ namespace ImageGear.Formats.PDF
                     else
                     {
                         supportDocument = PdfDocument.Create();
-                        GetNativeDocument().CopySettingsTo(supportDocument);
+                        GetNativeDocument().CopySecurityTo(supportDocument);
                         supportDocument.InsertPages(-1, GetNativeDocument(), startPage, pageCount, 0);
                         savedDocument = supportDocument;
                     }
@@ -626,12 +638,12 @@ namespace ImageGear.Formats.PDF
                     switch (ImGearPDF.DetectFormat(outputStream))
                     {
                         case ImGearMetadataFormats.ImgTPDF:
-                            supportDocument = PdfDocument.CreateForStream(
+                            supportDocument = PdfDocument.OpenWithPassword(
                                 outputStream, calRGBProfileName);
                             savedDocument = supportDocument;
                             break;
                         case ImGearMetadataFormats.ImgTPS:
-                            supportDocument = PdfDocument.CreateForStream(
+                            supportDocument = PdfDocument.OpenConverted(
                                 outputStream, jpegQuality, printerColors, imagingProfileName, isUseBinary);
                             savedDocument = supportDocument;
                             break;
@@ -639,7 +651,7 @@ namespace ImageGear.Formats.PDF
                     if (savedDocument == null)
                     {
                         supportDocument = PdfDocument.Create();
-                        this.GetNativeDocument().CopySettingsTo(supportDocument);
+                        this.GetNativeDocument().CopySecurityTo(supportDocument);
                         savedDocument = supportDocument;
                     }
 
@@ -647,7 +659,7 @@ namespace ImageGear.Formats.PDF
                     if (this.IsWholeDocument(pageCount, startPage))
                     {
                         startPage = 0;
-                        pageCount = this.GetNativeDocument().PageCount();
+                        pageCount = this.GetNativeDocument().PageCount;
                     }
 
                     switch (saveMode)
@@ -666,7 +678,7 @@ namespace ImageGear.Formats.PDF
                         case ImGearSavingModes.OVERLAY:
                             // Overlay passes true instead of insert flags, so these pages are
                             // merged onto the existing ones rather than inserted.
-                            savedDocument.InsertPages(startPageInStream, this.GetNativeDocument(), startPage, pageCount, true);
+                            savedDocument.InsertPages(startPageInStream, this.GetNativeDocument(), startPage, pageCount, ImGearPDF.ToUINT16(true));
                             savedPagesSide = Corner.Center;
                             break;
                     }
@@ -739,12 +751,12 @@ namespace ImageGear.Formats.PDF
                     if (format == ImGearSavingFormats.PDF ||
                         (int)format == 65549)
                     {
-                        savedDocument.Save(saveOptions, saveImageQuality, saveMaxComponents, outputStream);
+                        savedDocument.SaveToStream(saveOptions, saveImageQuality, saveMaxComponents, outputStream);
                     }
                     else if (format == ImGearSavingFormats.PS ||
                         (int)format == 65551)
                     {
-                        savedDocument.SavePostScript(psPrinterType, psPrinterLevel, psEncoding, outputStream);
+                        savedDocument.ExportPostScript(psPrinterType, psPrinterLevel, psEncoding, outputStream);
                     }
                     else
                     {
@@ -762,12 +774,12 @@ namespace ImageGear.Formats.PDF
                     if (format == ImGearSavingFormats.PDF ||
                         (int)format == 65549)
                     {
-                        savedDocument.Save(savedPagesSide, saveOptions, saveImageQuality, saveMaxComponents, fileName);
+                        savedDocument.SaveToFile(savedPagesSide, saveOptions, saveImageQuality, saveMaxComponents, fileName);
                     }
                     else if (format == ImGearSavingFormats.PS ||
                         (int)format == 65551)
                     {
-                        savedDocument.SavePostScript(psPrinterType, psPrinterLevel, psEncoding, fileName);
+                        savedDocument.ExportPostScript(psPrinterType, psPrinterLevel, psEncoding, fileName);
                     }
                     else
                     {
@@ -822,7 +834,7 @@ namespace ImageGear.Formats.PDF
                 if (outputStream.GetBaseStream().CanWrite)
                 {
                     outputStream.BeginWrite();
-                    GetNativeDocument().SaveCompressed(saveOptions, saveImageQuality, saveMaxComponents, outputStream, options, isFirstInitialisation);
+                    GetNativeDocument().SaveCompressedToStream(saveOptions, saveImageQuality, saveMaxComponents, outputStream, options, isFirstInitialisation);
                     outputStream.EndWrite();
                     outputStream.Dispose();
                     RefreshMetadata();
@@ -833,7 +845,7 @@ namespace ImageGear.Formats.PDF
                     string fileName = ((FileStream)outputStream.GetBaseStream()).Name;
                     outputStream.Dispose();
                     stream.Close();
-                    GetNativeDocument().SaveCompressed(Corner.Top, saveOptions, saveImageQuality, saveMaxComponents, fileName, options, isFirstInitialisation);
+                    GetNativeDocument().SaveCompressedToFile(Corner.Top, saveOptions, saveImageQuality, saveMaxComponents, fileName, options, isFirstInitialisation);
                     RefreshMetadata();
                 }
             }
@@ -885,7 +897,7 @@ namespace ImageGear.Formats.PDF
             // When the target is the file the document was opened from, it is opened read-only,
             // which sends the save down the write-by-name path instead of writing through this
             // stream.
-            if (GetNativeDocument().IsSourceFile(fileName))
+            if (GetNativeDocument().IsSame(fileName))
             {
                 using (Stream theStream = new FileStream(fileName, FileMode.Open, FileAccess.Read))
                 {
@@ -1029,7 +1041,7 @@ namespace ImageGear.Formats.PDF
                 // an oversized or -3 count stops at the last page and a non-positive count
                 // extracts nothing.
                 for (page = startPageNumber;
-                     page < System.Math.Min(startPageNumber + pageCount, this.GetNativeDocument().PageCount());
+                     page < System.Math.Min(startPageNumber + pageCount, this.GetNativeDocument().PageCount);
                      page++)
                 {
                     int CharCount = 0;
@@ -1237,7 +1249,7 @@ namespace ImageGear.Formats.PDF
         internal void ResetPageRange()
         {
             // update core document handles
-            if (this.GetPageOffset() != 0 || this.GetPageOffset() + this.GetPageCount() != this.GetNativeDocument().PageCount())
+            if (this.GetPageOffset() != 0 || this.GetPageOffset() + this.GetPageCount() != this.GetNativeDocument().PageCount)
             {
                 PdfDocument updPDFDoc = PdfDocument.Create();
                 updPDFDoc.InsertPages(-1, this.GetNativeDocument(), 0, this.GetPageCount(), 0);
@@ -1680,7 +1692,7 @@ namespace ImageGear.Formats.PDF
 
         internal void SaveCompressedFile(string fileName)
         {
-            if (GetNativeDocument().IsSourceFile(fileName))
+            if (GetNativeDocument().IsSame(fileName))
             {
                 using (System.IO.Stream theStream = new System.IO.FileStream(
                     fileName, System.IO.FileMode.Open, System.IO.FileAccess.Read))
@@ -1737,7 +1749,7 @@ namespace ImageGear.Formats.PDF
 
         internal void SaveCompressedToFile(string fileName, ImGearCompressOptions compressOptions)
         {
-            if (GetNativeDocument().IsSourceFile(fileName))
+            if (GetNativeDocument().IsSame(fileName))
             {
                 using (System.IO.Stream theStream = new System.IO.FileStream(
                     fileName, System.IO.FileMode.Open, System.IO.FileAccess.Read))
