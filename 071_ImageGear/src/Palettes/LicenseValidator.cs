@@ -524,7 +524,7 @@ namespace Palettes
 
             if (markerIndex >= 0)
             {
-                byte[] hash = Md5Hash.A(ByteStringCodec.A(text.Substring(0, markerIndex + ResourceStrings.Qg().Length) +
+                byte[] hash = Md5Hash.ComputeHash(ByteStringCodec.A(text.Substring(0, markerIndex + ResourceStrings.Qg().Length) +
                                               ResourceStrings.QH() +
                                               text.Substring(markerIndex + ResourceStrings.Qg().Length + ResourceStrings.QH().Length,
                                                             text.Length -

@@ -49,6 +49,24 @@ namespace App.ByteConversion {
             return Encoding.UTF8.GetBytes(text);
         }
 
+        /// <summary>The string up to the first zero byte, or the whole buffer when there is none.</summary>
+        public static string A(byte[] buffer) {
+            int length = Array.IndexOf(buffer, (byte)0);
+            return Latin1.GetString(buffer, 0, length < 0 ? buffer.Length : length);
+        }
+
+        /// <summary>The decimal number written in count ASCII digits from offset; a character that is not a digit ends it.</summary>
+        public static int A(byte[] buffer, int offset, int count) {
+            int value = 0;
+            for (int i = offset; i < offset + count && i < buffer.Length; i++) {
+                if (buffer[i] < (byte)'0' || buffer[i] > (byte)'9') {
+                    break;
+                }
+                value = value * 10 + (buffer[i] - '0');
+            }
+            return value;
+        }
+
         /// <summary>The UTF-8 bytes of a document held in a string.</summary>
         public static byte[] a(string text) {
             return text == null ? null : Encoding.UTF8.GetBytes(text);
