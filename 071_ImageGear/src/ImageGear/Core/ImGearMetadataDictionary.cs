@@ -35,8 +35,8 @@ namespace ImageGear.Core
 			if(CustomFormats!=null && CustomFormats.Count>0) {
 				for(int i=0; i<CustomFormats.Count; ++i) {
 					ListMetadataDict ssl = (ListMetadataDict)CustomFormats[i];
-					if(ssl.cxk==format) {
-						r = ssl.a(tag);
+					if(ssl.m_format==format) {
+						r = ssl.Lookup(tag);
 						if(r!=null) {
 							return r;
 						}
@@ -46,14 +46,14 @@ namespace ImageGear.Core
 			MetadataDictionaryBase ssk = null;
 			if(BuiltInFormats!=null) {
 				foreach(MetadataDictionaryBase sk in BuiltInFormats) {
-					if(sk.cxk==format) {
+					if(sk.m_format==format) {
 						ssk = sk;
 						break;
 					}
 				}
 			}
 			if(ssk!=null) {
-				r = ssk.a(tag);
+				r = ssk.Lookup(tag);
 				if(r!=null) {
 					return r;
 				}
@@ -67,13 +67,13 @@ namespace ImageGear.Core
 			if(CustomFormats!=null) {
 				for(int i=0; i<CustomFormats.Count; ++i) {
 					ListMetadataDict t = (ListMetadataDict)CustomFormats[i];
-					if(t.cxk==format) {
-						t.A(record);
+					if(t.m_format==format) {
+						t.Add(record);
 						return;
 					}
 				}
 				ListMetadataDict cxq = new ListMetadataDict(format, format.ToString());
-				cxq.A(record);
+				cxq.Add(record);
 				CustomFormats.Add(cxq);
 			}
 		}
@@ -88,8 +88,8 @@ namespace ImageGear.Core
 		internal static string GetFormatName(ImGearMetadataFormats k) {
 			if(BuiltInFormats!=null) {
 				foreach(MetadataDictionaryBase n in BuiltInFormats) {
-					if(n.cxk==k) {
-						return n.cxl;
+					if(n.m_format==k) {
+						return n.m_name;
 					}
 				}
 			}
