@@ -96,5 +96,6 @@ namespace ImageGear.Core
 		internal ImGearMetadataNode M(Enum tag) { return LookUp(tag); }
 		internal ImGearMetadataTree M(string name) { return LookUpTreeByName(name); }
 		internal ImGearMetadataTree GetTree(string name) { return LookUpTreeByName(name); }
+		internal ImGearMetadataTree GetByName(string name) { return LookUpTreeByName(name); }
 	}
 }

@@ -709,6 +709,10 @@ namespace ImageGear.Formats.XMP
 		internal ImGearXMPSeq<T> ZB<T>(string propertyName, string structureNsPrefix) where T : ImGearXMPStructure, new() { return ReadStructureSeq<T>(propertyName, structureNsPrefix); }
 		internal void DC<T>(string propertyName, string structureNsUri, string structureNsPrefix, ImGearXMPSeq<T> propertyValue) where T : ImGearXMPStructure, new() { WriteStructureSeq<T>(propertyName, structureNsUri, structureNsPrefix, propertyValue); }
 
+		internal ImGearXMPString GetStringProperty(string propertyName) { return ReadText(propertyName); }
+		internal void SetStringProperty(string propertyName, ImGearXMPString propertyValue) { WriteText(propertyName, propertyValue); }
+		internal ImGearXMPSeq<ImGearXMPString> GetStringSeqOrBag(string propertyName) { return ReadTextBagSeq(propertyName); }
+
 		// The reads and writes below under the names the schema classes call them by.
 		internal ImGearXMPString GetString(string propertyName) { return ReadText(propertyName); }
 		internal void SetString(string propertyName, ImGearXMPString propertyValue) { WriteText(propertyName, propertyValue); }

@@ -86,7 +86,7 @@ namespace ImageGear.Formats.XMP.DublinCore
         /// </summary>
         internal new ImGearXMPSeq<ImGearXMPDate> ResolveNamespace(string tag)
         {
-            string[] values = GetArrayValuesByPrefix(NamespacePrefix, ImGearXMPTagIDs.Seq, tag);
+            string[] values = ReadPrefixedSequence(Prefix, ImGearXMPTagIDs.Seq, tag);
 
             if (values == null)
                 return null;
@@ -99,9 +99,9 @@ namespace ImageGear.Formats.XMP.DublinCore
         /// </summary>
         internal void SetIntegerSeq(string tag, ImGearXMPSeq<ImGearXMPDate> value)
         {
-            String[] aszVal = value == null ? null : value.ToArray();
+            String[] aszVal = value == null ? null : value.ToStringArray();
 
-            SetArrayValuesByPrefix(NamespacePrefix, tag, ImGearXMPTagIDs.Seq, aszVal);
+            WritePrefixedSequence(Prefix, tag, ImGearXMPTagIDs.Seq, aszVal);
         }
 
         #endregion Tags Getters/Setters
@@ -144,12 +144,12 @@ namespace ImageGear.Formats.XMP.DublinCore
             get
             {
                 // Reading accepts either an ordered or an unordered array. Writing through
-                // SetIntegerSeq always produces an ordered sequence.
+                // WriteTextSeq always produces an ordered sequence.
                 return GetStringSeqOrBag(Resources.ResourceStrings.CreatorTag());
             }
             set
             {
-                SetIntegerSeq(Resources.ResourceStrings.CreatorTag(), value);
+                WriteTextSeq(Resources.ResourceStrings.CreatorTag(), value);
             }
         }
 
