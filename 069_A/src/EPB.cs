@@ -173,34 +173,44 @@ namespace A
 		}
 
 		/// <summary>
-		/// Takes the sensor values a camera writes in its TIFF directory into the image info: width
-		/// (256), height (257), bits per sample (258), samples per pixel (277) and the first strip
-		/// offset (273).
+		/// Completes the image info from a camera's TIFF directory where the filter has not read a
+		/// value itself: make (271) and model (272), width (256), height (257), bits per sample
+		/// (258), samples per pixel (277) and the first strip offset (273).
 		/// </summary>
 		internal static void NY(EPB.ZOB info, ImGearMetadataTree metadata)
 		{
-			ImGearMetadataLeaf leaf = EPB.JY(metadata, 256);
-			if (leaf != null)
+			ImGearMetadataLeaf leaf = EPB.JY(metadata, 271);
+			if (leaf != null && string.IsNullOrEmpty(info.ME) && leaf.Data is string)
+			{
+				info.ME = ((string)leaf.Data).Trim();
+			}
+			leaf = EPB.JY(metadata, 272);
+			if (leaf != null && string.IsNullOrEmpty(info.NE) && leaf.Data is string)
+			{
+				info.NE = ((string)leaf.Data).Trim();
+			}
+			leaf = EPB.JY(metadata, 256);
+			if (leaf != null && info.GE == 0)
 			{
 				info.GE = SCC.WEB(leaf.Data);
 			}
 			leaf = EPB.JY(metadata, 257);
-			if (leaf != null)
+			if (leaf != null && info.FE == 0)
 			{
 				info.FE = SCC.WEB(leaf.Data);
 			}
 			leaf = EPB.JY(metadata, 258);
-			if (leaf != null)
+			if (leaf != null && info.JE == 0)
 			{
 				info.JE = SCC.WEB(leaf.Data);
 			}
 			leaf = EPB.JY(metadata, 277);
-			if (leaf != null)
+			if (leaf != null && info.KE == 0)
 			{
 				info.KE = SCC.WEB(leaf.Data);
 			}
 			leaf = EPB.JY(metadata, 273);
-			if (leaf != null)
+			if (leaf != null && info.LE == 0)
 			{
 				info.LE = SCC.WEB(leaf.Data);
 			}
