@@ -2369,7 +2369,7 @@ namespace ImageGear.Formats.IPTC
         /// </summary>
         internal ImGearIPTCObjectTypeReference? ToObjectTypeReference(string s)
         {
-            object o = ImGearIPTCObjectTypeReference.ValueOf(s);
+            object o = ImGearIPTCObjectTypeReference.Parse(s);
             if (o != null)
                 return (ImGearIPTCObjectTypeReference)o;
             return null;
@@ -2858,7 +2858,7 @@ namespace ImageGear.Formats.IPTC
                 return null;
             ImGearIPTCObjectAttributeReference[] oars = new ImGearIPTCObjectAttributeReference[ss.Length];
             for (int i = 0; i < ss.Length; i++)
-                oars[i] = (ImGearIPTCObjectAttributeReference)ImGearIPTCObjectAttributeReference.ValueOf(ss[i]);
+                oars[i] = (ImGearIPTCObjectAttributeReference)ImGearIPTCObjectAttributeReference.Parse(ss[i]);
             return oars;
         }
 
@@ -2886,7 +2886,7 @@ namespace ImageGear.Formats.IPTC
                 return null;
             ImGearIPTCSubjectReference[] srs = new ImGearIPTCSubjectReference[ss.Length];
             for (int i = 0; i < ss.Length; i++)
-                srs[i] = (ImGearIPTCSubjectReference)ImGearIPTCSubjectReference.ValueOf(ss[i]);
+                srs[i] = (ImGearIPTCSubjectReference)ImGearIPTCSubjectReference.Parse(ss[i]);
             return srs;
         }
 

@@ -65,7 +65,7 @@ namespace ImageGear.Formats.XMP.EXIF
         /// </summary>
         internal static ImGearEXIFXMPMetadata GetMetadata(ImGearMetadataTree tree)
         {
-            ImGearMetadataTree subtree = tree.Children[name];
+            ImGearMetadataTree subtree = tree.Children.GetTree(name);
 
             if (subtree != null)
             {
@@ -655,7 +655,7 @@ namespace ImageGear.Formats.XMP.EXIFAux
         /// </summary>
         internal static ImGearEXIFAuxXMPMetadata GetMetadata(ImGearMetadataTree tree)
         {
-            ImGearMetadataTree subtree = tree.Children[name];
+            ImGearMetadataTree subtree = tree.Children.GetTree(name);
 
             if (subtree != null)
             {
