@@ -9,6 +9,7 @@ namespace App.Pdf
     using ImageGear.Core;
     using ImageGear.Formats.PDF;
     using ImageGear.Formats.PDF.Forms;
+    using Core = global::Core;
 
     /// <summary>
     /// Represents the PDF page to convert and save.
@@ -398,15 +399,15 @@ namespace App.Pdf
                 output.CreatePage(-1, (IImGearRectangle)pageSize).Dispose();
                 // The arguments copy exactly one page, this page's PageNumber, from the owning
                 // document.
-                output.InsertPages(0, Document, PageNumber, 1, true);
-                output.Save(flags, startPage, pageCount, context);
+                output.InsertPages(0, Document, PageNumber, 1, ImGearPDF.ToUINT16(true));
+                output.SaveToStream(flags, startPage, pageCount, context);
             }
             finally
             {
                 // This uses the same flag test as above, so the handle is re-attached only when it
                 // was released before the save.
                 if ((flags & ImGearPDFSaveFlags.LINEARIZED) > 0)
-                    SetAnnotationHandle(Document.GetPageHandle(PageNumber));
+                    SetAnnotationHandle(Document.AcquirePage(PageNumber));
             }
         }
 
@@ -432,7 +433,7 @@ namespace App.Pdf
             ImGearRectangle pageSize = new ImGearRectangle(612, 792);
             PdfDocument output = PdfDocument.Create();
             output.CreatePage(-1, (IImGearRectangle)pageSize).Dispose();
-            output.InsertPages(0, Document, PageNumber, 1, true);
+            output.InsertPages(0, Document, PageNumber, 1, ImGearPDF.ToUINT16(true));
             output.ExportPostScript(type, level, encoding, context);
         }
 
@@ -1004,7 +1005,7 @@ namespace App.Pdf
                 // GUID string. An existing non-empty string is kept.
                 var name = new ImGearPDFAtom(ResourceStrings.fn());
 
-                using (var dict = (ImGearPDFBasDict)annotation.AnnotationDictionary)
+                using (var dict = (ImGearPDFBasDict)annotation.GetDictionary())
                 {
                     if (dict.Known(name))
                     {
@@ -1196,7 +1197,7 @@ namespace App.Pdf
                     IsMixed() ||
                     IsDisabled() ||
                     IsRequired() ||
-                    Selected();
+                    Selected;
             }
 
             /// <summary>
@@ -1209,7 +1210,7 @@ namespace App.Pdf
                     !IsMixed() &&
                     !IsDisabled() &&
                     !IsRequired() &&
-                    !Selected();
+                    !Selected;
             }
 
             public bool IsOn()

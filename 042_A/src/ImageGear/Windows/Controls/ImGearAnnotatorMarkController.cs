@@ -6,7 +6,7 @@ using System.Windows.Input;
 using ImageGear.ART;
 using ImageGear.Core;
 using ImageGear.Display;
-using Drarivan.ImagXpressSdk;
+using A;
 
 namespace ImageGear.Windows.Controls
 {
@@ -67,6 +67,12 @@ namespace ImageGear.Windows.Controls
         {
             get { return annotator; }
             set { annotator = value; }
+        }
+
+        // The controllers of the marks reach the annotator by this name.
+        internal BIE F
+        {
+            get { return annotator; }
         }
 
         internal IImGearPageDisplay PageDisplay
