@@ -1,7 +1,8 @@
 /*
  * Stand-in for the Windows "kernel32.dll" functions that 002_Drarivan's worker loader calls, for Linux,
  * where Mono looks DllImport("kernel32.dll") up as libkernel32.so; also the private-profile (ini file)
- * calls of 060_ImageGearWindowsForms, read and write, in their 8-bit and wide forms. Library loading goes over
+ * calls of 060_ImageGearWindowsForms, read and write, in their 8-bit and wide forms; the memory handle calls
+ * of 057_ImageGear (TWAIN containers and transferred images). Library loading goes over
  * dlopen/dlsym/dlclose; paths, ini files and the system information are this machine's. Strings are the
  * 8-bit (UTF-8) char* Mono passes for CharSet.Auto and CharSet.Ansi on Linux; '\' in a path is taken as
  * a separator, as Windows does.
@@ -526,4 +527,24 @@ EXPORT void GetNativeSystemInfo(SYSTEM_INFO *info)
     info->numberOfProcessors = cpus > 0 ? (uint32_t)cpus : 1;
     info->activeProcessorMask = info->numberOfProcessors >= sizeof(uintptr_t) * 8
         ? ~(uintptr_t)0 : (((uintptr_t)1 << info->numberOfProcessors) - 1);
+}
+
+/* Memory handles: here a handle is the block itself (as for fixed memory on Windows), allocated with malloc
+ * (Mono's Marshal.AllocHGlobal, the TWAIN stand-in); locking answers its address, unlocking leaves no lock. */
+EXPORT void *GlobalLock(void *mem)
+{
+    return mem;
+}
+
+EXPORT int GlobalUnlock(void *mem)
+{
+    (void)mem;
+    return 0;
+}
+
+/* NULL when freed, as on Windows. */
+EXPORT void *GlobalFree(void *mem)
+{
+    free(mem);
+    return NULL;
 }
