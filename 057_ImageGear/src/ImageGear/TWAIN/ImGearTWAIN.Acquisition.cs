@@ -76,12 +76,7 @@ namespace ImageGear.TWAIN
         [DllImport("twain_32.dll", EntryPoint = "DSM_Entry")]
         private static extern ushort DSM_Entry19(IntPtr origin, IntPtr dest, uint dg, ushort dat, ushort msg, IntPtr data);
 
-        [DllImport("kernel32.dll")]
-        private static extern IntPtr GlobalLock(IntPtr hMem);
-
-        [DllImport("kernel32.dll")]
-        private static extern bool GlobalUnlock(IntPtr hMem);
-
+        // GlobalLock and GlobalUnlock are ImGearCap's
         [DllImport("kernel32.dll")]
         private static extern IntPtr GlobalFree(IntPtr hMem);
 
@@ -552,7 +547,7 @@ namespace ImageGear.TWAIN
         /// </summary>
         private static ImGearPage PageFromDIB(IntPtr hDib)
         {
-            IntPtr header = GlobalLock(hDib);
+            IntPtr header = ImGearCap.GlobalLock(hDib);
             if (header == IntPtr.Zero)
             {
                 ImGearException.ThrowError(ImGearErrorCodes.TwainOutOfMemory, TW_USERINTERFACE_DEF_CS.cNotEnoughMemory);
@@ -621,7 +616,7 @@ namespace ImageGear.TWAIN
             }
             finally
             {
-                GlobalUnlock(hDib);
+                ImGearCap.GlobalUnlock(hDib);
             }
         }
     }
