@@ -307,7 +307,7 @@ namespace A
                                     break;
                                 }
                             case 3:
-                                if (CR.R == ImageGear.Formats.DICOM.ImGearDICOMPlanarConfigurations.RGB)
+                                if (CR.R == ImageGear.Formats.DICOM.ImGearDICOMPlanarConfigurations.PIXEL_BY_PIXEL)
                                 {
                                     switch (CR.B)
                                     {
@@ -413,7 +413,7 @@ namespace A
 
                             if (!(dicomOffset.Data is Array))
                             {
-                                AK.B = MGC.B(
+                                AK.B = PhotoInterpretationTable.GetInterpretation(
                                System.Convert.ToString(dicomOffset.Data));
                             }
                         }
@@ -581,7 +581,7 @@ namespace A
                                         }
                                         else
                                         {
-                                            AK.Q = ImageGear.Core.ImGearResolutionUnits.CENTIMETER;
+                                            AK.Q = ImageGear.Core.ImGearResolutionUnits.CENTIMETERS;
                                         }
 
                                     }
@@ -617,7 +617,7 @@ namespace A
                                         }
                                         else
                                         {
-                                            AK.Q = ImageGear.Core.ImGearResolutionUnits.INCH;
+                                            AK.Q = ImageGear.Core.ImGearResolutionUnits.INCHES;
                                         }
                                     }
                                 }
@@ -1029,7 +1029,7 @@ namespace A
                     elementStart = B.GB;
 
                     element.CD(explicitVr);
-                    done = (element.MC == KGC.C) || (element.MC == KGC.A);
+                    done = (element.MC == StatusKind.Third) || (element.MC == StatusKind.First);
 
                     if (!done)
                     {

@@ -21,6 +21,23 @@ namespace A
         protected static bool dummyVar;
         protected const int DICOM_MAX_NESTING_LEVEL = 15;
 
+        // The short names under which the codec's other files call the members above.
+        protected const int VN = DICOM_PREAMBLE_SIZE;
+        protected const uint BO = DICOM_MAX_VALUE_LENGTH;
+        protected const uint CO = DICOM_UNDEFINED_ITEM_LENGTH;
+        protected const int DO = DICOM_ITEM_MIN_LENGTH;
+        protected const int FO = DICOM_MAX_NESTING_LEVEL;
+        protected static bool EO { get { return dummyVar; } }
+        private static void MOB(string s) { print(s); }
+        private static void MOB(object o, string s) { print(o, s); }
+        private static void NOB(object o, string s) { printnonl(o, s); }
+        private static void NOB(string s) { printnonl(s); }
+        private static BY OOB(ImGearDICOMTransferSyntaxes TS) { return GetPn(TS); }
+        internal static int POB(VDB R) { return CombineAsUINT(R); }
+        private static bool QOB(TransferSyntaxEncoding options) { return UseNormalizedPixels(options); }
+        private static MBC.YZB CR(MBC.ZZB Status) { return ComponentUpImageLicense(Status); }
+        private static int AW(int[] array) { return BinaryLen(array); }
+
         /// <summary>
         /// Creates the filter.
         /// </summary>
@@ -94,8 +111,8 @@ namespace A
         /// Normalized pixels are used only for compressions 7, 8 and 11, the same values that map
         /// to lossy JPEG, RLE and JPEG 2000 in GQ.
         /// </summary>
-        private static bool UseNormalizedPixels(VGC options) {
-            switch (options.D)
+        private static bool UseNormalizedPixels(TransferSyntaxEncoding options) {
+            switch (options.Compression)
             {
                 case (ImGearCompressions)7:
                 case (ImGearCompressions)8:
@@ -606,7 +623,7 @@ namespace A
         {
             bool found = false;
             // This value limits which byte-order passes below are tried; options must not be null.
-            IGC Endianness = options.VF; //use it externaly
+            StageKind Endianness = options.VF; //use it externaly
 
             //check magic word to see if it is any dcm file
             byte[] intBuf = null;
@@ -638,7 +655,7 @@ namespace A
                 // An endianness of 0 means no preference, so all three passes may run in turn,
                 // implicit little endian first, then explicit little endian, then explicit big
                 // endian. Each later pass runs only if the earlier ones found nothing.
-                if (Endianness == IGC.B || Endianness == 0)
+                if (Endianness == StageKind.Second || Endianness == 0)
                 {
                     stream.OB(0, RDB.IMG_BUFBEGIN);
                     // The byte order is reset before each pass because the one before may have
@@ -648,14 +665,14 @@ namespace A
                     found = new ZFC(stream, info, null, null).J(Value, 3, options.XC);
                     if (found)
                     {
-                        info.A = OGC.B;
+                        info.A = SourceKind.Second;
                         info.C = ImGearDICOMTransferSyntaxes.IMPLICIT_VR_LE;
                         info.D = ImGearDICOMTransferSyntaxes.AUTODETECT;
                         info.E = false;
                     }
                 }
 //load as LittleEndian
-                if (Endianness == IGC.E ||
+                if (Endianness == StageKind.Fifth ||
                    Endianness == 0
                    )
                 {
@@ -667,7 +684,7 @@ namespace A
                         found = new ZFC(stream, info, null, null).J(Value, 3, options.XC);
                         if (found)
                         {
-                            info.A = OGC.A;
+                            info.A = SourceKind.First;
                             info.C = ImGearDICOMTransferSyntaxes.EXPLICIT_VR_LE;
                             info.D = ImGearDICOMTransferSyntaxes.AUTODETECT;
                             info.E = false;
@@ -676,7 +693,7 @@ namespace A
                 }
 
 //load as BigEndian(must not be used in new applications)
-                if (Endianness == IGC.D || Endianness == 0)
+                if (Endianness == StageKind.Fourth || Endianness == 0)
                 {
                     if (!found)
                     {
@@ -688,7 +705,7 @@ namespace A
                         found = new ZFC(stream, info, null, null).J(Value, 3, options.XC);
                         if (found)
                         {
-                            info.A = OGC.A;
+                            info.A = SourceKind.First;
                             info.C = ImGearDICOMTransferSyntaxes.EXPLICIT_VR_BE;
                             info.D = ImGearDICOMTransferSyntaxes.AUTODETECT;
                             info.E = false;
