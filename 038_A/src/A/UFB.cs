@@ -538,7 +538,7 @@ namespace A
           ImGearPoint endPoint,
           IImGearRGBQuad color,
           IGMprLineResizeMode resizeMode)
-          : base(null)
+          : base((System.Collections.Generic.IDictionary<string, string>)null)
         {
             // New points are built from the coordinates, so the mark's points are separate objects
             // from the caller's.
