@@ -1,6 +1,7 @@
 using ImageGear.ART;
 using ImageGear.Core;
 using ImageGear.Windows.Controls;
+using IGMprLineResizeMode = ImageGear.Dicom.Forms.IGMprLineResizeMode;
 
 namespace A
 {
@@ -14,7 +15,7 @@ namespace A
         public override void Resize(ImGearARTMark mark, ImGearPoint point,
           ImGearAnnotatorMarkControllerData markControllerData)
         {
-            BKE line = mark as BKE;
+            WFB line = mark as WFB;
 
             // When the mode is None, the drag leaves the line unchanged.
             if (line == null || line.ResizeMode == IGMprLineResizeMode.None)

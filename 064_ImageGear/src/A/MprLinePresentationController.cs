@@ -9,7 +9,7 @@ using System.Windows.Shapes;
 namespace A
 {
     /// <summary>
-    /// Draws and hit-tests the reference lines of the MPR views, which are BKE marks, on the
+    /// Draws and hit-tests the reference lines of the MPR views, which are WFB marks, on the
     /// annotation canvas.
     /// </summary>
     internal class MprLinePresentationController : ImageGear.ART.ImGearARTCustomPresentationController
@@ -23,7 +23,7 @@ namespace A
 
         public override void Draw(ImGearARTCustomMark mark, ImGearARTPresentationState presentationState)
         {
-            BKE bke = mark as BKE;
+            WFB bke = mark as WFB;
             if (bke == null)
                 return;
 
@@ -53,7 +53,7 @@ namespace A
           ImageGear.ART.ImGearARTPresentationState presentationState,
           ImageGear.Core.ImGearDoublePoint devicePoint)
         {
-            BKE markLine = mark as BKE;
+            WFB markLine = mark as WFB;
 
             if (markLine == null)
                 return ImGearARTMarkHitTest.None;
@@ -134,7 +134,7 @@ namespace A
             second = temp;
         }
 
-        private static void DrawPoints(IEnumerable<ImGearPoint> points, ImGearARTPresentationState presentationState, BKE markLine)
+        private static void DrawPoints(IEnumerable<ImGearPoint> points, ImGearARTPresentationState presentationState, WFB markLine)
         {
             // With an integer r, r / 2 is 4, so each 8-pixel dot is centred on its point.
             int r = 8;
@@ -150,7 +150,7 @@ namespace A
             }
         }
 
-        private void DrawLine(ImGearPoint[] points, ImGearARTPresentationState presentationState, BKE markLine)
+        private void DrawLine(ImGearPoint[] points, ImGearARTPresentationState presentationState, WFB markLine)
         {
             if (points.Length == 2)
             {

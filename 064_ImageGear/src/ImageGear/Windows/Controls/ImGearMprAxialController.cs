@@ -6,6 +6,7 @@ using ImageGear.Core;
 using ImageGear.Display;
 using ImageGear.Formats.DICOM;
 using ImageGear.Formats.DICOM.Extensions;
+using IGMprViewType = ImageGear.Dicom.Forms.IGMprViewType;
 
 namespace ImageGear.Windows.Controls
 {
@@ -88,7 +89,7 @@ namespace ImageGear.Windows.Controls
         /// Gives the reference line for a linked view, or null when that line is not shown or the
         /// view type has no line.
         /// </summary>
-        internal override BKE GetPagesViewTypeEffectiveReferenceLine(IGMprViewType viewType)
+        internal override WFB GetPagesViewTypeEffectiveReferenceLine(IGMprViewType viewType)
         {
             int index;
             switch (viewType)
@@ -151,7 +152,7 @@ namespace ImageGear.Windows.Controls
             {
                 if (CoronalDisplay != null)
                 {
-                    BKE line = CreateCoronalLine(Settings.CoronalLineBrush);
+                    WFB line = CreateCoronalLine(Settings.CoronalLineBrush);
                     line.ViewType = IGMprViewType.Coronal;
                     // The returned mark id is kept so the line can later be removed or recoloured.
                     coronalLineId = AddPageMark(line);
@@ -196,7 +197,7 @@ namespace ImageGear.Windows.Controls
             {
                 if (SagittalDisplay != null)
                 {
-                    BKE line = CreateSagittalLine(Settings.SagittalLineBrush);
+                    WFB line = CreateSagittalLine(Settings.SagittalLineBrush);
                     line.ViewType = IGMprViewType.Sagittal;
                     sagittalLineId = AddPageMark(line);
                 }
@@ -238,7 +239,7 @@ namespace ImageGear.Windows.Controls
             {
                 if (ObliqueDisplay != null)
                 {
-                    BKE line = CreateObliqueLine(Settings.ObliqueLineBrush);
+                    WFB line = CreateObliqueLine(Settings.ObliqueLineBrush);
                     line.ViewType = IGMprViewType.Oblique;
                     obliqueLineId = AddPageMark(line);
                 }
@@ -331,17 +332,17 @@ namespace ImageGear.Windows.Controls
                 {
                     if(coronalLineId >= 0)
                     {
-                        (artPage.MarkGet(coronalLineId) as BKE).Color = new ImGearRGBQuad(Settings.CoronalLineBrush.Color.R, Settings.CoronalLineBrush.Color.G, Settings.CoronalLineBrush.Color.B);
+                        (artPage.MarkGet(coronalLineId) as WFB).Color = new ImGearRGBQuad(Settings.CoronalLineBrush.Color.R, Settings.CoronalLineBrush.Color.G, Settings.CoronalLineBrush.Color.B);
                     }
 
                     if (sagittalLineId >= 0)
                     {
-                        (artPage.MarkGet(sagittalLineId) as BKE).Color = new ImGearRGBQuad(Settings.SagittalLineBrush.Color.R, Settings.SagittalLineBrush.Color.G, Settings.SagittalLineBrush.Color.B);
+                        (artPage.MarkGet(sagittalLineId) as WFB).Color = new ImGearRGBQuad(Settings.SagittalLineBrush.Color.R, Settings.SagittalLineBrush.Color.G, Settings.SagittalLineBrush.Color.B);
                     }
 
                     if (obliqueLineId >= 0)
                     {
-                        (artPage.MarkGet(obliqueLineId) as BKE).Color = new ImGearRGBQuad(Settings.ObliqueLineBrush.Color.R, Settings.ObliqueLineBrush.Color.G, Settings.ObliqueLineBrush.Color.B);
+                        (artPage.MarkGet(obliqueLineId) as WFB).Color = new ImGearRGBQuad(Settings.ObliqueLineBrush.Color.R, Settings.ObliqueLineBrush.Color.G, Settings.ObliqueLineBrush.Color.B);
                     }
                 }
             }

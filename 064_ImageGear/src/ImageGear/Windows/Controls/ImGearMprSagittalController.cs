@@ -5,6 +5,8 @@ using ImageGear.ART;
 using ImageGear.Core;
 using ImageGear.Display;
 using ImageGear.Formats.DICOM;
+using A;
+using IGMprViewType = ImageGear.Dicom.Forms.IGMprViewType;
 
 namespace ImageGear.Windows.Controls
 {
@@ -129,7 +131,7 @@ namespace ImageGear.Windows.Controls
         #region Internal Methods
 
         // returns mark by view type
-        internal override ImGearMprMark GetMark(IGMprViewType forViewType)
+        internal override WFB GetMark(IGMprViewType forViewType)
         {
             // Only the axial, coronal and oblique lines can exist on a sagittal page, so any other
             // view type falls through to -1 and gets null.
@@ -181,7 +183,7 @@ namespace ImageGear.Windows.Controls
             {
                 // The coronal line is drawn vertical on the sagittal slice, and its colour is
                 // taken from the settings at the moment of creation.
-                ImGearMprMark mark = CreateVerticalLineMark(Settings.CoronalLineBrush);
+                WFB mark = CreateVerticalLineMark(Settings.CoronalLineBrush);
                 mark.ViewType = IGMprViewType.Coronal;
                 _coronalLineMarkIndex = AddMark(mark);
             }
@@ -216,7 +218,7 @@ namespace ImageGear.Windows.Controls
             {
                 // The line starts in the current oblique colour and is kept in step afterwards by
                 // Settings_PropertyChanged.
-                ImGearMprMark mark = CreateObliqueLineMark(Settings.ObliqueLineBrush);
+                WFB mark = CreateObliqueLineMark(Settings.ObliqueLineBrush);
                 mark.ViewType = IGMprViewType.Oblique;
                 _obliqueLineMarkIndex = AddMark(mark);
             }
@@ -245,7 +247,7 @@ namespace ImageGear.Windows.Controls
             if ((_axialLineMarkIndex < 0) && (AxialDisplay != null))
             {
                 // The axial line runs horizontally across the sagittal slice.
-                ImGearMprMark mark = CreateHorizontalLineMark(Settings.AxialLineBrush);
+                WFB mark = CreateHorizontalLineMark(Settings.AxialLineBrush);
                 mark.ViewType = IGMprViewType.Axial;
                 _axialLineMarkIndex = AddMark(mark);
             }
@@ -323,11 +325,11 @@ namespace ImageGear.Windows.Controls
                     // Only R, G and B are copied, so the alpha of a settings brush never reaches
                     // the mark.
                     if (_coronalLineMarkIndex >= 0)
-                        ((((ImGearARTPage)((ImGearPageDisplay)PageDisplay.InternalUseOnly()).InternalARTPage).MarkGet(_coronalLineMarkIndex)) as ImGearMprMark).Color = new ImGearRGBQuad((int)Settings.CoronalLineBrush.Color.R, (int)Settings.CoronalLineBrush.Color.G, (int)Settings.CoronalLineBrush.Color.B);
+                        ((((ImGearARTPage)((ImGearPageDisplay)PageDisplay.InternalUseOnly()).InternalARTPage).MarkGet(_coronalLineMarkIndex)) as WFB).Color = new ImGearRGBQuad((int)Settings.CoronalLineBrush.Color.R, (int)Settings.CoronalLineBrush.Color.G, (int)Settings.CoronalLineBrush.Color.B);
                     if (_axialLineMarkIndex >= 0)
-                        ((((ImGearARTPage)((ImGearPageDisplay)PageDisplay.InternalUseOnly()).InternalARTPage).MarkGet(_axialLineMarkIndex)) as ImGearMprMark).Color = new ImGearRGBQuad((int)Settings.AxialLineBrush.Color.R, (int)Settings.AxialLineBrush.Color.G, (int)Settings.AxialLineBrush.Color.B);
+                        ((((ImGearARTPage)((ImGearPageDisplay)PageDisplay.InternalUseOnly()).InternalARTPage).MarkGet(_axialLineMarkIndex)) as WFB).Color = new ImGearRGBQuad((int)Settings.AxialLineBrush.Color.R, (int)Settings.AxialLineBrush.Color.G, (int)Settings.AxialLineBrush.Color.B);
                     if (_obliqueLineMarkIndex >= 0)
-                        ((((ImGearARTPage)((ImGearPageDisplay)PageDisplay.InternalUseOnly()).InternalARTPage).MarkGet(_obliqueLineMarkIndex)) as ImGearMprMark).Color = new ImGearRGBQuad((int)Settings.ObliqueLineBrush.Color.R, (int)Settings.ObliqueLineBrush.Color.G, (int)Settings.ObliqueLineBrush.Color.B);
+                        ((((ImGearARTPage)((ImGearPageDisplay)PageDisplay.InternalUseOnly()).InternalARTPage).MarkGet(_obliqueLineMarkIndex)) as WFB).Color = new ImGearRGBQuad((int)Settings.ObliqueLineBrush.Color.R, (int)Settings.ObliqueLineBrush.Color.G, (int)Settings.ObliqueLineBrush.Color.B);
                 }
         }
     }
