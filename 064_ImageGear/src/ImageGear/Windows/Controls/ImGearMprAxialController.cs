@@ -5,7 +5,7 @@ using A;
 using ImageGear.Core;
 using ImageGear.Display;
 using ImageGear.Formats.DICOM;
-using ImageGear.Formats.DICOM.Extensions;
+using ImageGear.ART;
 using IGMprViewType = ImageGear.Dicom.Forms.IGMprViewType;
 
 namespace ImageGear.Windows.Controls
@@ -89,7 +89,7 @@ namespace ImageGear.Windows.Controls
         /// Gives the reference line for a linked view, or null when that line is not shown or the
         /// view type has no line.
         /// </summary>
-        internal override WFB GetPagesViewTypeEffectiveReferenceLine(IGMprViewType viewType)
+        internal override WFB GetMark(IGMprViewType viewType)
         {
             int index;
             switch (viewType)
@@ -117,10 +117,10 @@ namespace ImageGear.Windows.Controls
                 return null;
             }
 
-            return GetPageMarkAt(index);
+            return GetMarkByIndex(index);
         }
 
-        internal override ImGearPresentationPageDisplay GetPresentationPageDisplayCorrespondingToViewType(IGMprViewType viewType)
+        internal override ImGearPresentationPageDisplay GetPageDisplay(IGMprViewType viewType)
         {
             switch (viewType)
             {
@@ -152,10 +152,10 @@ namespace ImageGear.Windows.Controls
             {
                 if (CoronalDisplay != null)
                 {
-                    WFB line = CreateCoronalLine(Settings.CoronalLineBrush);
+                    WFB line = CreateHorizontalLineMark(Settings.CoronalLineBrush);
                     line.ViewType = IGMprViewType.Coronal;
                     // The returned mark id is kept so the line can later be removed or recoloured.
-                    coronalLineId = AddPageMark(line);
+                    coronalLineId = AddMark(line);
                 }
             }
         }
@@ -173,7 +173,7 @@ namespace ImageGear.Windows.Controls
             {
                 if (CoronalDisplay == null)
                 {
-                    var artPage = PageDisplay.InternalUseOnly().InternalARTPage;
+                    var artPage = (ImGearARTPage)((ImGearPageDisplay)PageDisplay.InternalUseOnly()).InternalARTPage;
 
                     if (artPage != null)
                     {
@@ -197,9 +197,9 @@ namespace ImageGear.Windows.Controls
             {
                 if (SagittalDisplay != null)
                 {
-                    WFB line = CreateSagittalLine(Settings.SagittalLineBrush);
+                    WFB line = CreateVerticalLineMark(Settings.SagittalLineBrush);
                     line.ViewType = IGMprViewType.Sagittal;
-                    sagittalLineId = AddPageMark(line);
+                    sagittalLineId = AddMark(line);
                 }
             }
         }
@@ -217,7 +217,7 @@ namespace ImageGear.Windows.Controls
                 // null.
                 if (SagittalDisplay == null)
                 {
-                    var artPage = PageDisplay.InternalUseOnly().InternalARTPage;
+                    var artPage = (ImGearARTPage)((ImGearPageDisplay)PageDisplay.InternalUseOnly()).InternalARTPage;
 
                     if (artPage != null)
                     {
@@ -239,9 +239,9 @@ namespace ImageGear.Windows.Controls
             {
                 if (ObliqueDisplay != null)
                 {
-                    WFB line = CreateObliqueLine(Settings.ObliqueLineBrush);
+                    WFB line = CreateObliqueLineMark(Settings.ObliqueLineBrush);
                     line.ViewType = IGMprViewType.Oblique;
-                    obliqueLineId = AddPageMark(line);
+                    obliqueLineId = AddMark(line);
                 }
             }
         }
@@ -259,7 +259,7 @@ namespace ImageGear.Windows.Controls
                 // null.
                 if (ObliqueDisplay == null)
                 {
-                    var artPage = PageDisplay.InternalUseOnly().InternalARTPage;
+                    var artPage = (ImGearARTPage)((ImGearPageDisplay)PageDisplay.InternalUseOnly()).InternalARTPage;
 
                     if (artPage != null)
                     {
@@ -326,7 +326,7 @@ namespace ImageGear.Windows.Controls
             {
                 // Only lines that have a mark id are recoloured; hidden lines get their colour
                 // from Settings when they are next created.
-                var artPage = PageDisplay.InternalUseOnly().InternalARTPage;
+                var artPage = (ImGearARTPage)((ImGearPageDisplay)PageDisplay.InternalUseOnly()).InternalARTPage;
 
                 if (artPage != null)
                 {

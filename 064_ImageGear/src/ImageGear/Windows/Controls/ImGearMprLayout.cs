@@ -1,4 +1,5 @@
 using ImageGear.Core;
+using IGMprViewType = ImageGear.Dicom.Forms.IGMprViewType;
 
 namespace ImageGear.Windows.Controls
 {
@@ -26,5 +27,10 @@ namespace ImageGear.Windows.Controls
         {
             get { return endPoint; }
         }
+
+        /// <summary>
+        /// The plane shown through this part of the slice.
+        /// </summary>
+        internal IGMprViewType ViewType { get; set; }
     }
 }
