@@ -44,6 +44,14 @@ namespace ImageGear.Windows.Controls
         public static readonly DependencyProperty MaximumPageNumberProperty =
             DependencyProperty.Register("MaximumPageNumber", typeof(int), typeof(ImGearMprController), new PropertyMetadata(0));
 
+        static ImGearMprController()
+        {
+            // The reference lines are drawn through MprLinePresentationController and dragged
+            // through MprLineAnnotatorController, found by the mark's user type.
+            ImGearARTCustomPresentationController.RegisterCustomController(typeof(WFB).Name, new MprLinePresentationController());
+            ImGearAnnotatorMarkController.RegisterCustomController(typeof(WFB).Name, new MprLineAnnotatorController());
+        }
+
         private readonly ImGearMprSettings settings = new ImGearMprSettings();
         private ImGearDocumentPageArray pages;
         private ImGearMprViewType pagesViewType;
