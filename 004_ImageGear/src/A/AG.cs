@@ -5,7 +5,7 @@ using ImageGear.ART.Forms;
 using ImageGear.Core;
 using ImageGear.Windows.Forms;
 
-namespace A { class TypedTextMarkController : WF {
+namespace A { class TypedTextMarkController : BoxMarkController {
   /// <summary>
   /// Builds a typed-text note from the annotator's template, sized to the dragged rectangle.
   /// </summary>

@@ -402,7 +402,7 @@ namespace A
         }
     }
 
-    internal class CalloutMarkController : WF
+    internal class CalloutMarkController : BoxMarkController
     {
         public CalloutMarkController()
         {
@@ -575,7 +575,7 @@ namespace A
         }
     }
 
-    internal class PinUpMarkController : WF
+    internal class PinUpMarkController : BoxMarkController
     {
         public PinUpMarkController()
         {

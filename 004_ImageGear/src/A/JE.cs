@@ -465,7 +465,7 @@ namespace A
         /// </summary>
         private void UpdatePolyControllerMarkState()
         {
-            if (markController is ImGearARTFormsFreehandMarkController)
+            if (markController is FreeHandController)
             {
                 artForms.PolyMarkCurrentTemplateClosed = false;
                 if (artForms.Templates.Freehand != null)
@@ -473,7 +473,7 @@ namespace A
                     artForms.PolyMarkCurrentTemplateClosed = artForms.Templates.Freehand.IsClosed;
                 }
             }
-            else if (markController is ImGearARTFormsPolylineMarkController)
+            else if (markController is PolylineMarkController)
             {
                 artForms.PolyMarkCurrentTemplateClosed = false;
                 if (artForms.Templates.Polyline != null)
@@ -497,116 +497,116 @@ namespace A
             string str = "";
             switch(markType)
             {
-                case ImGearARTMarkType.ANNOTATION: 
-                    str = StringResDispatcherARTEn.getString(1229);
+                case ImGearARTMarkType.AUDIO: 
+                    str = EG.B(1229);
                     break;
                 case ImGearARTMarkType.ARROW:
-                    str = StringResDispatcherARTEn.getString(1256);
+                    str = EG.B(1256);
                     break;
-                case ImGearARTMarkType.BLACKEN:
-                    str = StringResDispatcherARTEn.getString(884);
+                case ImGearARTMarkType.REDACTION:
+                    str = EG.B(884);
                     break;
-                case ImGearARTMarkType.BLACKENRECT: 
-                    str = StringResDispatcherARTEn.getString(1079);
+                case ImGearARTMarkType.FILLED_RECTANGLE: 
+                    str = EG.B(1079);
                     break;
-                case ImGearARTMarkType.CROP: 
-                    str = StringResDispatcherARTEn.getString(813);
+                case ImGearARTMarkType.RULER: 
+                    str = EG.B(813);
                     break;
-                case ImGearARTMarkType.CUSTOM: 
-                    str = StringResDispatcherARTEn.getString(796);
+                case ImGearARTMarkType.CURVE: 
+                    str = EG.B(796);
                     break;
                 case ImGearARTMarkType.ELLIPSE: 
-                    str = StringResDispatcherARTEn.getString(1157);
+                    str = EG.B(1157);
                     break;
                 case ImGearARTMarkType.ENCRYPTION: 
-                    str = StringResDispatcherARTEn.getString(1172);
+                    str = EG.B(1172);
                     break;
-                case ImGearARTMarkType.FREEHAND: 
-                    str = StringResDispatcherARTEn.getString(1193);
+                case ImGearARTMarkType.FREEHAND_LINE: 
+                    str = EG.B(1193);
                     break;
-                case ImGearARTMarkType.HIGHLIGHT: 
-                    str = StringResDispatcherARTEn.getString(1006);
+                case ImGearARTMarkType.HIGHLIGHTER: 
+                    str = EG.B(1006);
                     break;
                 case ImGearARTMarkType.LINE: 
-                    str = StringResDispatcherARTEn.getString(975);
+                    str = EG.B(975);
                     break;
-                case ImGearARTMarkType.NOTE: 
-                    str = StringResDispatcherARTEn.getString(1309);
+                case ImGearARTMarkType.ATTACH_A_NOTE: 
+                    str = EG.B(1309);
                     break;
-                case ImGearARTMarkType.POINTER: 
-                    str = StringResDispatcherARTEn.getString(1060);
+                case ImGearARTMarkType.POINT: 
+                    str = EG.B(1060);
                     break;
                 case ImGearARTMarkType.POLYLINE: 
-                    str = StringResDispatcherARTEn.getString(1119);
+                    str = EG.B(1119);
                     break;
                 case ImGearARTMarkType.RECTANGLE: 
-                    str = StringResDispatcherARTEn.getString(1092);
+                    str = EG.B(1092);
                     break;
-                case ImGearARTMarkType.SCALE: 
-                    str = StringResDispatcherARTEn.getString(822);
+                case ImGearARTMarkType.HOLLOW_RECTANGLE: 
+                    str = EG.B(822);
                     break;
-                case ImGearARTMarkType.SCALEBOTTOM_LEFT:
-                    str = StringResDispatcherARTEn.getString(833);
+                case ImGearARTMarkType.HOLLOW_ELLIPSE:
+                    str = EG.B(833);
                     break;
-                case ImGearARTMarkType.SCALEBOTTOM_RIGHT:
-                    str = StringResDispatcherARTEn.getString(844);
+                case ImGearARTMarkType.FILLED_ELLIPSE:
+                    str = EG.B(844);
                     break;
-                case ImGearARTMarkType.SCALETOP_LEFT: 
-                    str = StringResDispatcherARTEn.getString(1146);
+                case ImGearARTMarkType.BUTTON: 
+                    str = EG.B(1146);
                     break;
-                case ImGearARTMarkType.SCALETOP_RIGHT:
-                    str = StringResDispatcherARTEn.getString(895);
+                case ImGearARTMarkType.HOLLOW_POLYGON:
+                    str = EG.B(895);
                     break;
-	            case ImGearARTMarkType.TAPE:
-                    str = StringResDispatcherARTEn.getString(948); 
+	            case ImGearARTMarkType.POLYRULER:
+                    str = EG.B(948); 
                     break;
-	            case ImGearARTMarkType.TRIANGLE:
-                    str = StringResDispatcherARTEn.getString(921); 
+	            case ImGearARTMarkType.PROTRACTOR:
+                    str = EG.B(921); 
                     break;
-                case ImGearARTMarkType.RICHTEXT:
-                    str = StringResDispatcherARTEn.getString(1414);
+                case ImGearARTMarkType.RICH_TEXT:
+                    str = EG.B(1414);
                     break;
                 case ImGearARTMarkType.TEXT:
-                    str = StringResDispatcherARTEn.getString(1285);
+                    str = EG.B(1285);
                     break;
-                case ImGearARTMarkType.MASK:
-                    str = StringResDispatcherARTEn.getString(1037);
+                case ImGearARTMarkType.HOTSPOT:
+                    str = EG.B(1037);
                     break;
-                case ImGearARTMarkType.TEXTFROMFILE:
-                    str = StringResDispatcherARTEn.getString(1332);
+                case ImGearARTMarkType.TEXT_FROM_FILE:
+                    str = EG.B(1332);
                     break;
-                case ImGearARTMarkType.TEXTSTAMP:
-                    str = StringResDispatcherARTEn.getString(1357);
+                case ImGearARTMarkType.TEXT_STAMP:
+                    str = EG.B(1357);
                     break;
-                case ImGearARTMarkType.TYPEDTEXT:
-                    str = StringResDispatcherARTEn.getString(1376);
+                case ImGearARTMarkType.TYPED_TEXT:
+                    str = EG.B(1376);
                     break;
-                case ImGearARTMarkType.TEXTCALLOUT:
-                    str = StringResDispatcherARTEn.getString(1294);
+                case ImGearARTMarkType.CALLOUT:
+                    str = EG.B(1294);
                     break;
-                case ImGearARTMarkType.LABEL:
-                    str = StringResDispatcherARTEn.getString(1395);
+                case ImGearARTMarkType.PIN_UP_TEXT:
+                    str = EG.B(1395);
                     break;
                 case ImGearARTMarkType.POPUPTEXT:
-                    str = StringResDispatcherARTEn.getString(1431);
+                    str = EG.B(1431);
                     break;
-                case ImGearARTMarkType.STAMP:
-                    str = StringResDispatcherARTEn.getString(1218);
+                case ImGearARTMarkType.IMAGE_EMBEDDED:
+                    str = EG.B(1218);
                     break;
                 case ImGearARTMarkType.IMAGE:
-                    str = StringResDispatcherARTEn.getString(777);
+                    str = EG.B(777);
                     break;
-                case ImGearARTMarkType.IMAGEREFERENCE:
-                    str = StringResDispatcherARTEn.getString(762);
+                case ImGearARTMarkType.IMAGE_REFERENCE:
+                    str = EG.B(762);
                     break;
-                case ImGearARTMarkType.FILLEDPOLYGON:
-                    str = StringResDispatcherARTEn.getString(865);
+                case ImGearARTMarkType.FILLED_POLYGON:
+                    str = EG.B(865);
                     break;
                 case ImGearARTMarkType.POLYGON:
-                    str = StringResDispatcherARTEn.getString(906);
+                    str = EG.B(906);
                     break;
-                case ImGearARTMarkType.USERDEFINED:
-                    str = StringResDispatcherARTEn.getString(12710);
+                case ImGearARTMarkType.CUSTOM:
+                    str = EG.B(12710);
                     break;
                 }
             return str;
@@ -639,7 +639,7 @@ namespace A
                     {
                         if (markController != null)
                         {
-                            markController.ReleaseData(ActiveMark);
+                            markController.FinalizeBounds(ActiveMark);
                         }
                         LockToPoly(button, userType);
                     }
@@ -830,11 +830,11 @@ namespace A
                     // is rolled back and not added.
                     if (localMode == EE.CREATE &&
                         (artViewSettings.Button == ImGearARTMarkType.POLYGON ||
-                         artViewSettings.Button == ImGearARTMarkType.CUSTOM ||
-                         artViewSettings.Button == ImGearARTMarkType.FILLEDPOLYGON ||
-                         artViewSettings.Button == ImGearARTMarkType.SCALETOP_RIGHT ||
-                         artViewSettings.Button == ImGearARTMarkType.TAPE ||
-                         artViewSettings.Button == ImGearARTMarkType.TRIANGLE))
+                         artViewSettings.Button == ImGearARTMarkType.CURVE ||
+                         artViewSettings.Button == ImGearARTMarkType.FILLED_POLYGON ||
+                         artViewSettings.Button == ImGearARTMarkType.HOLLOW_POLYGON ||
+                         artViewSettings.Button == ImGearARTMarkType.POLYRULER ||
+                         artViewSettings.Button == ImGearARTMarkType.PROTRACTOR))
                     {
                         if (!RollbackPolyPoints(e.X, e.Y))
                         {
@@ -885,7 +885,7 @@ namespace A
                                 {
                                     switch (ActiveMark.Type)
                                     {
-                                        case ImGearARTMarkType.RICHTEXT:
+                                        case ImGearARTMarkType.RICH_TEXT:
                                             rtfbar = new ImGearARTRTFToolBar(PageView, (ImGearARTRichText)ActiveMark);
                                             rtfbar.Show();
                                             ((ImGearARTRichText)ActiveMark).BeginEdit(View, View.Display);
@@ -893,19 +893,19 @@ namespace A
                                         case ImGearARTMarkType.TEXT:
                                             ((ImGearARTText)ActiveMark).BeginEdit(View, View.Display);
                                             break;
-                                        case ImGearARTMarkType.TEXTCALLOUT:
+                                        case ImGearARTMarkType.CALLOUT:
                                             ((ImGearARTTextCallout)ActiveMark).BeginEdit(View, View.Display);
                                             break;
-                                        case ImGearARTMarkType.NOTE:
+                                        case ImGearARTMarkType.ATTACH_A_NOTE:
                                             ((ImGearARTNote)ActiveMark).BeginEdit(View, View.Display);
                                             break;
-                                        case ImGearARTMarkType.TEXTFROMFILE:
+                                        case ImGearARTMarkType.TEXT_FROM_FILE:
                                             ((ImGearARTTextFromFile)ActiveMark).BeginEdit(View, View.Display);
                                             break;
-                                        case ImGearARTMarkType.TEXTSTAMP:
+                                        case ImGearARTMarkType.TEXT_STAMP:
                                             ((ImGearARTTextStamp)ActiveMark).BeginEdit(View, View.Display);
                                             break;
-                                        case ImGearARTMarkType.TYPEDTEXT:
+                                        case ImGearARTMarkType.TYPED_TEXT:
                                             ((ImGearARTTypedText)ActiveMark).BeginEdit(View, View.Display);
                                             break;
                                         case ImGearARTMarkType.POPUPTEXT:
@@ -984,18 +984,18 @@ namespace A
                         View.Update();
 
                         ContextMenu contextMenu = new ContextMenu();
-                        contextMenu.MenuItems.Add(StringResDispatcherARTEn.getString(8357), new EventHandler(MenuEditCut_Click));
-                        contextMenu.MenuItems.Add(StringResDispatcherARTEn.getString(8364), new EventHandler(MenuEditCopy_Click));
-                        contextMenu.MenuItems.Add(StringResDispatcherARTEn.getString(8384), new EventHandler(MenuEditClear_Click));
+                        contextMenu.MenuItems.Add(EG.B(8357), new EventHandler(MenuEditCut_Click));
+                        contextMenu.MenuItems.Add(EG.B(8364), new EventHandler(MenuEditCopy_Click));
+                        contextMenu.MenuItems.Add(EG.B(8384), new EventHandler(MenuEditClear_Click));
                         // The text with key 8033 appears three times in the menu without a
                         // handler. The keys 8033 and 12554 entries do nothing when clicked.
-                        contextMenu.MenuItems.Add(StringResDispatcherARTEn.getString(8033));
-                        contextMenu.MenuItems.Add(StringResDispatcherARTEn.getString(12723), new EventHandler(MenuEditBringToFront_Click));
-                        contextMenu.MenuItems.Add(StringResDispatcherARTEn.getString(12748), new EventHandler(MenuEditSendToBack_Click));
-                        contextMenu.MenuItems.Add(StringResDispatcherARTEn.getString(8033));
-                        contextMenu.MenuItems.Add(StringResDispatcherARTEn.getString(12769), new EventHandler(MenuCustomMarkConfigureClick));
-                        contextMenu.MenuItems.Add(StringResDispatcherARTEn.getString(8033));
-                        contextMenu.MenuItems.Add(StringResDispatcherARTEn.getString(12554));
+                        contextMenu.MenuItems.Add(EG.B(8033));
+                        contextMenu.MenuItems.Add(EG.B(12723), new EventHandler(MenuEditBringToFront_Click));
+                        contextMenu.MenuItems.Add(EG.B(12748), new EventHandler(MenuEditSendToBack_Click));
+                        contextMenu.MenuItems.Add(EG.B(8033));
+                        contextMenu.MenuItems.Add(EG.B(12769), new EventHandler(MenuCustomMarkConfigureClick));
+                        contextMenu.MenuItems.Add(EG.B(8033));
+                        contextMenu.MenuItems.Add(EG.B(12554));
                         contextMenu.Show(View, new Point(e.X, e.Y));
                     }
                 }
@@ -1208,9 +1208,9 @@ namespace A
                         // When the toolbar option is checked, or when there is no toolbar, a
                         // freehand stroke is built by the controller looked up under the CUSTOM
                         // type name instead of the freehand controller.
-                        if (markController is ImGearARTFormsFreehandMarkController && IsPolyMarkCreationAllowed(artForms))
+                        if (markController is FreeHandController && IsPolyMarkCreationAllowed(artForms))
                         {
-                            ImGearARTFormsMarkController polyController = ImGearARTFormsMarkController.GetCustomController(StringResDispatcherARTEn.getString(796));
+                            ImGearARTFormsMarkController polyController = ImGearARTFormsMarkController.GetCustomController(EG.B(796));
                             if (polyController != null)
                             {
                                 newMark = polyController.CreateMark(slimPoints, createData);
@@ -1275,7 +1275,7 @@ namespace A
                     ((ImGearARTEncryption)newMark).Encrypt(PageView.Page);
                     SetMode(EE.START, ImGearARTMarkType.NONE);
                     break;
-                case ImGearARTMarkType.RICHTEXT:
+                case ImGearARTMarkType.RICH_TEXT:
                     // Text marks are unselected before the inline editor opens, so selection
                     // handles do not overlay the editor.
                     artPage.MarkSelect(newMark, false);
@@ -1294,19 +1294,19 @@ namespace A
                     ((ImGearARTText)newMark).BeginEdit(View, View.Display);
                     ActiveMark = newMark;
                     break;
-                case ImGearARTMarkType.TEXTCALLOUT:
+                case ImGearARTMarkType.CALLOUT:
                     artPage.MarkSelect(newMark, false);
                     SetMode(EE.START, ImGearARTMarkType.NONE);
                     ((ImGearARTTextCallout)newMark).BeginEdit(View, View.Display);
                     ActiveMark = newMark;
                     break;
-                case ImGearARTMarkType.NOTE:
+                case ImGearARTMarkType.ATTACH_A_NOTE:
                     artPage.MarkSelect(newMark, false);
                     SetMode(EE.START, ImGearARTMarkType.NONE);
                     ((ImGearARTNote)newMark).BeginEdit(View, View.Display);
                     ActiveMark = newMark;
                     break;
-                case ImGearARTMarkType.TYPEDTEXT:
+                case ImGearARTMarkType.TYPED_TEXT:
                     artPage.MarkSelect(newMark, false);
                     SetMode(EE.START, ImGearARTMarkType.NONE);
                     ((ImGearARTTypedText)newMark).BeginEdit(View, View.Display);
@@ -1455,7 +1455,7 @@ namespace A
                 case EE.CREATE:
                     // Freehand collects points on every move. Other tools only update the trailing
                     // point, which OnMouseDown extends on each click.
-                    if (artViewSettings.Button == ImGearARTMarkType.FREEHAND)
+                    if (artViewSettings.Button == ImGearARTMarkType.FREEHAND_LINE)
                     {
                         if (!RollbackPolyPoints(e.X, e.Y))
                         {

@@ -9,7 +9,7 @@ namespace A
 	/// <summary>
 	/// Two-point ruler.
 	/// </summary>
-	internal class RulerMarkController : KF
+	internal class RulerMarkController : LineMarkController
 	{
 		public RulerMarkController()
 		{

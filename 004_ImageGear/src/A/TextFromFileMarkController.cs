@@ -10,7 +10,7 @@ namespace A {
     /// Creates a text-from-file note over the dragged rectangle by cloning the annotator's
     /// template, and resizes it by copying the new bounds.
     /// </summary>
-    class TextFromFileMarkController : WF {
+    class TextFromFileMarkController : BoxMarkController {
         public override ImGearARTMark CreateMark(IEnumerable<ImGearPoint> points, ImGearARTFormsCreateMarkData createData) {
             ImGearPoint[] corners = ImGearARTFormsMarkController.E(points);
             // Either drag direction gives the same box; the +1 counts both corner pixels, so

@@ -5,7 +5,7 @@ using ImageGear.ART.Forms;
 using ImageGear.Core;
 using ImageGear.Windows.Forms;
 
-namespace A { class TextStampMarkController : WF {
+namespace A { class TextStampMarkController : BoxMarkController {
   /// <summary>
   /// Same pattern as the other note controllers, but the stamp text is the time of creation.
   /// </summary>

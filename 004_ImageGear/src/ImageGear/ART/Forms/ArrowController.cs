@@ -10,7 +10,7 @@ namespace ImageGear.ART.Forms {
     /// <summary>
     /// Arrow marks are created from the first two gathered points, start then end.
     /// </summary>
-    internal class ArrowController : MarkController {
+    internal class ArrowController : A.LineMarkController {
         #region Constructors
         public ArrowController() : base() { }
         #endregion Constructors

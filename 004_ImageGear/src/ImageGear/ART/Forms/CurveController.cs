@@ -40,7 +40,7 @@ namespace ImageGear.ART.Forms {
         private static void DrawCurve(Graphics g, ImGearPoint[] points) {
             // This pen is created on each preview call and released after drawing. DrawCurve needs
             // at least two points.
-            Pen pen = new Pen(BACK);
+            Pen pen = new Pen(PreviewColor);
             Point[] pts = new Point[points.Length];
             int cnt = 0;
             foreach (ImGearPoint p in points) {

@@ -7,7 +7,7 @@ namespace ImageGear.ART.Forms {
     using ImageGear.Display;
     #endregion using
 
-    internal class FilledEllipseController : EllipseController {
+    internal class FilledEllipseController : A.EllipseMarkController {
         #region Constructors
         public FilledEllipseController() {
         }

@@ -6,7 +6,7 @@ namespace ImageGear.ART.Forms {
     using ImageGear.Display;
     #endregion using
 
-    internal class FilledPolygonController : PolygonController {
+    internal class FilledPolygonController : A.PolygonMarkController {
         #region Constructors
         public FilledPolygonController() : base() {
         }

@@ -22,10 +22,10 @@ namespace ImageGear.ART.Forms {
         /// </summary>
         public override ImGearARTMark CreateMark(IEnumerable<ImGearPoint> points, ImGearARTFormsCreateMarkData createData) {
             ImGearPoint[] p = GetPoints(points);
-            ImGearPoint[] dp = GetDecimatedPoints(createData.Annotator, p);
+            ImGearPoint[] dp = ConvertLogicalToScreen(createData.Annotator, p);
             ImGearARTPolyline line = (ImGearARTPolyline)createData.Annotator.Templates.Freehand.Clone();
             ImGearARTFreeLine m = new ImGearARTFreeLine(p, line.Color, line.Width, false,
-                                        GetArcs(createData.Annotator, dp));
+                                        IsTemplateClosed(createData.Annotator, dp));
             m.Visible = line.Visible;
             if (ImGearART.IsLegacyAppearanceModeEnabled) {
                 m.Color = new ImGearRGBQuad(255, 0, 0);

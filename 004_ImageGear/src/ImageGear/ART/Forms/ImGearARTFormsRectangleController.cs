@@ -154,7 +154,7 @@ namespace ImageGear.ART.Forms
 			ImGearPoint[] convertedPoints = GetArrayOfPoints(points);
 
 			// The pen is created on each call and not disposed here.
-			Pen pen = new Pen(MarkColor);
+			Pen pen = new Pen(PreviewColor);
 
 			// Width and height add 1 so both end pixels are covered: corners at 10 and 14 give a
 			// width of 5.
@@ -183,7 +183,7 @@ namespace ImageGear.ART.Forms
 			ImGearPoint[] convertedPoints = GetArrayOfPoints(points);
 
 			// The brush is created on each call and not disposed here.
-			SolidBrush solidBrush = new SolidBrush(MarkColor);
+			SolidBrush solidBrush = new SolidBrush(PreviewColor);
 
 			// The +1 keeps a zero-size drag visible as a single pixel instead of nothing.
 			g.FillRectangle(solidBrush,
@@ -257,7 +257,7 @@ namespace ImageGear.ART.Forms
 			// After conversion a rotated or flipped page can put the points in a different order;
 			// sorting restores a fixed order so the index tests below mean the same thing for
 			// every orientation.
-			ImGearPointComparer comparer = new ImGearPointComparer();
+			NameComparer comparer = new NameComparer();
 			Array.Sort(points, comparer);
 
 			// We can now see if the mouse has landed on one of the 8 corners.
@@ -724,6 +724,42 @@ namespace ImageGear.ART.Forms
 
 		#endregion
 		
+		// the names the controllers call the drawing and point helpers by
+		internal static void J(Graphics g, IEnumerable<ImGearPoint> points)
+		{
+			InternalDrawRectangle(g, points);
+		}
+
+		internal static ImGearPoint[] GetArrayOfPoints(IEnumerable<ImGearPoint> points)
+		{
+			return CreatePoints(points);
+		}
+
+		/// <summary>
+		/// The page correction a handle hit is translated through: the combined orientation of
+		/// page, display and image, flipped to its non-flipped equivalent.
+		/// </summary>
+		internal static ImGearOrientationModes OrientationCorrection(ImGearARTFormsMarkControllerData markControllerData)
+		{
+			return InternalFlipCorrection(GetCombinedOrientation(markControllerData));
+		}
+
+		/// <summary>
+		/// The orientation a new mark takes on a page of the given orientation: the one that,
+		/// combined with the page's, gives the upright TOP_LEFT, so the mark reads upright.
+		/// </summary>
+		internal static ImGearOrientationModes M(ImGearOrientationModes pageOrientation)
+		{
+			foreach (ImGearOrientationModes mode in Enum.GetValues(typeof(ImGearOrientationModes)))
+			{
+				if (ImGearOrientation.Combine(new ImGearOrientation(pageOrientation), new ImGearOrientation(mode)).Value == ImGearOrientationModes.TOP_LEFT)
+				{
+					return mode;
+				}
+			}
+			return ImGearOrientationModes.TOP_LEFT;
+		}
+
 		#region --- private methods ---
 		/// <summary>
 		/// Resizes the supplied rectangle.

@@ -2,7 +2,7 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.Windows.Forms;
-using ImageGear.Art;
+using ImageGear.ART;
 using ImageGear.Core;
 using System.Drawing;
 using ImageGear.Display;
@@ -142,6 +142,13 @@ namespace ImageGear.ART.Forms
             return result.ToArray();
         }
 
+        // the names the mark controllers call CreatePoints and PreviewColor by
+        internal static ImGearPoint[] E(IEnumerable<ImGearPoint> points) { return CreatePoints(points); }
+
+        internal static ImGearPoint[] GetPoints(IEnumerable<ImGearPoint> points) { return CreatePoints(points); }
+
+        internal static Color D { get { return PreviewColor; } }
+
         internal static ImGearOrientationModes GetCombinedOrientation(ImGearARTFormsMarkControllerData markControllerData)
         {
             // The orientation of the annotator page and of its display are combined first, then
@@ -159,7 +166,7 @@ namespace ImageGear.ART.Forms
             return (ImGearOrientation.Combine(combinedOrientation, pageOrientation)).Value;
         }
 
-        internal virtual void UpdateResizeProjection(ImGearARTMark mark)
+        internal virtual void FinalizeBounds(ImGearARTMark mark)
         {
         }
 
@@ -178,7 +185,7 @@ namespace ImageGear.ART.Forms
             Graphics graphics = markControllerData.Annotator.PageView.CreateGraphics();
             markControllerData.Annotator.Page.ConvertCoordinates((IImGearScrollableView)markControllerData.Annotator.PageView,
                 markControllerData.Annotator.PageView.Display, graphics, ImGearCoordConvModes.RealToScreen, points);
-            IComparer comparer = new PointComparer();
+            IComparer comparer = new NameComparer();
             Array.Sort(points, comparer);
 
             // The square is built in page coordinates and converted to screen, where rotation or

@@ -7,7 +7,7 @@ namespace ImageGear.ART.Forms {
     using ImageGear.Display;
     #endregion using
 
-    internal class NoteController : TextController {
+    internal class NoteController : A.BoxMarkController {
         #region Constructors
         public NoteController() {
         }
