@@ -164,7 +164,7 @@ namespace A
                 if (localMode == EE.CREATE)
                 {
                     ImGearARTFormsPreviewData previewData = new ImGearARTFormsPreviewData(e.graphics, artForms, customData);
-                    ImGearPoint[] points = SlimCurrentMousePoints(currentMousePoints.ToArray());
+                    ImGearPoint[] points = SlimCurrentMousePoints(currentMousePoints.GetPoints());
 
                     if (points != null && points.Length > 1)
                     {
@@ -648,7 +648,7 @@ namespace A
 
                     // START always restarts with a single tracking point, which OnMouseMove keeps
                     // on the cursor.
-                    currentMousePoints = new MousePointList(workArea, 1);
+                    currentMousePoints = new LineI(workArea, 1);
                     ActiveMark = null;
 
                     if (artViewSettings != null)
@@ -714,7 +714,7 @@ namespace A
                 points[i].X = currentMousePoints[i].X;
                 points[i].Y = currentMousePoints[i].Y;
             }
-            artPage.ConvertCoordinates(View, View.Display, coordinatesType, ImGearCoordConvModes.DEVICE_TO_IMAGE, points);
+            artPage.ConvertCoordinates(View, View.Display, DisplayRectangle, ImGearCoordConvModes.DEVICE_TO_IMAGE, points);
 
             return points;
         }
@@ -838,18 +838,19 @@ namespace A
                     {
                         if (!RollbackPolyPoints(e.X, e.Y))
                         {
-                            currentMousePoints.Add(new Point(e.X, e.Y));
+                            currentMousePoints.AddPoint(new Point(e.X, e.Y));
                         }
                     }
                     else
                     {
-                        currentMousePoints.Add(new Point(e.X, e.Y));
+                        currentMousePoints.AddPoint(new Point(e.X, e.Y));
                     }
                 }
                 else
                 {
-                    // A double click (Clicks > 1) finishes the point list and adds no point.
-                    currentMousePoints.Finish();
+                    // A double click (Clicks > 1) finishes the point list: the trailing point that follows
+                    // the cursor is dropped and no point is added.
+                    currentMousePoints.RemoveLastPoint();
                 }
 
                 switch (localMode)
@@ -929,7 +930,7 @@ namespace A
                                     SetMode(EE.RESIZE, ImGearARTMarkType.NONE);
                                 }
                             }
-                            else if (!workArea.IsOutside(new Point(e.X, e.Y)))
+                            else if (!workArea.OuterPoint(new Point(e.X, e.Y)))
                             {
                                 artPage.SelectMarks(false);
                                 // An InternalARTPage display does not support rubber-band
@@ -1395,11 +1396,11 @@ namespace A
                         {
                             // In Image mode the whole selection's bounds are clamped inside the
                             // work area, so no selected mark is pushed off the image.
-                            workArea.ClampOffset(selectionBounds, ref dx, ref dy);
+                            workArea.ConstrictDelta(selectionBounds, ref dx, ref dy);
                         }
                         else if (interactionArea == ImGearARTInteractionArea.View)
                         {
-                            IImGearPoint clampedPoint = workArea.ClampPoint(points[1]);
+                            IImGearPoint clampedPoint = workArea.ConvertBounds(points[1]);
                             int offsetX = clampedPoint.X - points[1].X;
                             int offsetY = clampedPoint.Y - points[1].Y;
 
@@ -1459,7 +1460,7 @@ namespace A
                     {
                         if (!RollbackPolyPoints(e.X, e.Y))
                         {
-                            currentMousePoints.Add(new Point(e.X, e.Y));
+                            currentMousePoints.AddPoint(new Point(e.X, e.Y));
                         }
                     }
                     break;
@@ -1549,7 +1550,7 @@ namespace A
                             rolledBack = true;
                             // Drops every point after index i, so the loop the cursor just closed
                             // is cut off the path and the new click or move point is not added.
-                            currentMousePoints.RemoveAfter(i);
+                            currentMousePoints.ChangePoints(i);
                             break;
                         }
                     }

@@ -12,8 +12,8 @@ namespace ImageGear.ART.Forms {
     /// or the visible view. Any other area passes values through unchanged.
     /// </summary>
     internal class CoordinateConverter {
-        private MouseMode _mm;
-        internal CoordinateConverter(MouseMode mm) {
+        private A.IE _mm;
+        internal CoordinateConverter(A.IE mm) {
             _mm = mm;
         }
         /// <summary>

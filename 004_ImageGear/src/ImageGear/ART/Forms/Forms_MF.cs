@@ -21,6 +21,11 @@ namespace ImageGear.ART.Forms {
                 return POINT.Length;
             }
         }
+        internal int Count {
+            get {
+                return Length;
+            }
+        }
         internal virtual Point this[int index] {
             get {
                 return POINT[index];

@@ -126,7 +126,7 @@ namespace ImageGear.ART.Forms
                     case ImGearARTModes.RUN:
                         if (Manager != null)
                             Manager.AB();
-                        Manager = new KE(Manager.CB, Manager.U);
+                        Manager = new SelectMode(Manager.CB, Manager.U);
                         CopyManagerSettings(originalManager);
                         // Leaving edit mode clears the selection on the page, so no marks stay
                         // selected in run or view mode.
@@ -137,7 +137,7 @@ namespace ImageGear.ART.Forms
                     case ImGearARTModes.VIEW:
                         if (Manager != null)
                             Manager.AB();
-                        Manager = new LE(Manager.CB, Manager.U);
+                        Manager = new NullMode(Manager.CB, Manager.U);
                         CopyManagerSettings(originalManager);
                         Manager.U.SelectMarks(false);
                         if(Manager.CB != null)

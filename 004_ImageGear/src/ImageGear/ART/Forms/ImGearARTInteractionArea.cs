@@ -6,6 +6,8 @@ namespace ImageGear.ART.Forms
 	public enum ImGearARTInteractionArea
 	{
 		Device,
+		// the device area is the page view's visible area: moves and points are kept inside it
+		View = Device,
 		Image,
 		Unbound
 	}

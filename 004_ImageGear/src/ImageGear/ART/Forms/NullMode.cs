@@ -11,34 +11,34 @@ namespace ImageGear.ART.Forms {
     /// Mouse mode that ignores clicks but still keeps the arrow cursor and records the pointer
     /// position.
     /// </summary>
-    internal sealed class NullMode : MouseMode {
+    internal sealed class NullMode : A.IE {
         public NullMode(ImGearPageView pageView, ImGearARTPage artPage)
             : base(pageView, artPage) {
             FormBypass();
         }
 
-        public override void MouseMove(int x, int y) {
+        public override void UpdateCursor(int x, int y) {
             pageView.Cursor = Cursors.Arrow;
         }
 
-        public override void MouseDown(object sender, MouseEventArgs e) {
+        public override void OnMouseDown(object sender, MouseEventArgs e) {
         }
 
-        public override void MouseUp(object sender, MouseEventArgs e) {
+        public override void OnMouseUp(object sender, MouseEventArgs e) {
         }
 
-        public override void MouseMove(object sender, MouseEventArgs e) {
+        public override void OnMouseMove(object sender, MouseEventArgs e) {
             if (e.Button == MouseButtons.None) {
-                MouseMove(e.X, e.Y);
+                UpdateCursor(e.X, e.Y);
             }
             // The last point is still recorded so that a mode switched in later sees the current
             // position.
             mousePoints[mousePoints.Length - 1] = new Point(e.X, e.Y);
         }
 
-        public override void Deactivate() {
+        public override void Detach() {
         }
-        internal override void ARTCtrl_MarkChanged(object sender, EventArgs e) {
+        internal override void OnResetMode(object sender, EventArgs e) {
         }
     }
 }

@@ -13,7 +13,7 @@ namespace ImageGear.ART.Forms {
     /// Mouse mode for interacting with existing marks: hovering over a hot spot shows a hand
     /// cursor, and a left click acts on the mark type under the pointer.
     /// </summary>
-    internal sealed class SelectMode : MouseMode {
+    internal sealed class SelectMode : A.IE {
         #region Constructors
         public SelectMode(ImGearPageView pageView, ImGearARTPage artPage)
             : base(pageView, artPage) {
@@ -52,7 +52,7 @@ namespace ImageGear.ART.Forms {
 
         #region Event Handlers
 
-        public override void MouseMove(int x, int y) {
+        public override void UpdateCursor(int x, int y) {
             if (HotSpotMarkIndex(x, y) >= 0) {
                 pageView.Cursor = Cursors.Hand;
             }
@@ -67,7 +67,7 @@ namespace ImageGear.ART.Forms {
         /// A press away from any mark deactivates the current one; only the left button acts on a
         /// mark.
         /// </summary>
-        public override void MouseDown(object sender, MouseEventArgs e) {
+        public override void OnMouseDown(object sender, MouseEventArgs e) {
             int hotSpot = HotSpotMarkIndex(e.X, e.Y);
             bool res = FormBypass();
             if (hotSpot < 0) {
@@ -177,7 +177,7 @@ namespace ImageGear.ART.Forms {
             }
             activeMark = mark;
         }
-        public override void MouseUp(object sender, MouseEventArgs e) {
+        public override void OnMouseUp(object sender, MouseEventArgs e) {
             MouseButtons button = e.Button;
             switch (button) {
                 case MouseButtons.Left:
@@ -203,9 +203,9 @@ namespace ImageGear.ART.Forms {
             }
         }
 
-        public override void MouseMove(object sender, MouseEventArgs e) {
+        public override void OnMouseMove(object sender, MouseEventArgs e) {
             if (e.Button == MouseButtons.None) {
-                MouseMove(e.X, e.Y);
+                UpdateCursor(e.X, e.Y);
             }
             // The last slot of mousePoints always holds the latest pointer position, in view
             // coordinates.
@@ -225,10 +225,10 @@ namespace ImageGear.ART.Forms {
                     break;
             }
         }
-        public override void Deactivate() {
+        public override void Detach() {
             ActivateMark(null);
         }
-        internal override void ARTCtrl_MarkChanged(object sender, EventArgs e) {
+        internal override void OnResetMode(object sender, EventArgs e) {
         }
         #endregion Event Handlers
     }
