@@ -300,7 +300,7 @@ namespace A
                 // The stream is opened read-only and is closed when the using block ends,
                 // including on the return inside it. The page is built while the file is still
                 // open.
-                ImGearPage imGearPage = ImGearFileFormats.D(fileStream, 0);
+                ImGearPage imGearPage = ImGearFileFormats.LoadPage(fileStream, 0);
 
                 // Position, size and orientation come from the drag, and the loaded page supplies
                 // the content.

@@ -18,7 +18,7 @@ namespace A
 		public override ImGearARTMark CreateMark(IEnumerable<ImGearPoint> points, ImGearARTFormsCreateMarkData createData)
 		{
 			ImGearPoint[] allPoints = ImGearARTFormsMarkController.E(points);
-			ImGearPoint[] pointsToCreate = ImGearARTFormsPolyController.H(createData.Annotator, allPoints);
+			ImGearPoint[] pointsToCreate = ImGearARTFormsPolyController.ConvertLogicalToScreen(createData.Annotator, allPoints);
 			ImGearARTPolyline polyLineTemplate = createData.Annotator.Templates.Polyline;
 			ImGearARTPolyline polyline = (ImGearARTPolyline)polyLineTemplate.Clone();
 			// The clone may carry the template's own points. Clearing them first means the mark
@@ -30,7 +30,7 @@ namespace A
 			}
 			// Closed state is decided from the point set returned above, while the mark itself
 			// receives all the points.
-			polyline.IsClosed = ImGearARTFormsPolyController.G(createData.Annotator, pointsToCreate);
+			polyline.IsClosed = ImGearARTFormsPolyController.IsTemplateClosed(createData.Annotator, pointsToCreate);
 			polyline.CapStyle = ((ImGearART.IsLegacyAppearanceModeEnabled) ? ImGearARTCapStyle.None : polyLineTemplate.CapStyle);
 			polyline.JoinStyle = ((ImGearART.IsLegacyAppearanceModeEnabled) ? ImGearARTJoinStyle.Miter : polyLineTemplate.JoinStyle);
 			if (ImGearART.IsLegacyAppearanceModeEnabled)

@@ -38,7 +38,7 @@ namespace A
 			// Nothing is drawn until there are at least two points.
 			if (ImGearARTFormsMarkController.E(points).Length >= 2)
 			{
-				ImGearARTFormsPolyController.I(previewData.Graphics, previewData.Annotator, ImGearARTFormsMarkController.E(points));
+				ImGearARTFormsPolyController.DrawPreview(previewData.Graphics, previewData.Annotator, ImGearARTFormsMarkController.E(points));
 			}
 		}
 		public override bool CanCreateMark(IEnumerable<ImGearPoint> points, ImGearARTFormsCreateMarkData createData)

@@ -5,8 +5,8 @@ namespace ImageGear.ART.Forms {
 
     #region Sound Player class
     /// <summary>
-    /// Plays a sound file through the Windows PlaySound call with SND_FILENAME, so the string is
-    /// treated as a file path.
+    /// Plays a sound file, the string treated as a file path (as the Windows PlaySound call with
+    /// SND_FILENAME did): through System.Media.SoundPlayer, which Mono has on every platform.
     /// </summary>
     internal class SoundPlayer {
         private const int SND_FILENAME = 0x00020000;
@@ -15,9 +15,16 @@ namespace ImageGear.ART.Forms {
         private static extern int PlaySound(string Filename, int hMod, int dwFlags);
         public SoundPlayer() { ; }
 
-        // Use Windows API to play PCM/WAVE.
+        // Plays PCM/WAVE and waits until it ends; like PlaySound, a file that can't be played
+        // only fails to sound.
         internal static void Play(string soundFile) {
-            int retos = PlaySound(soundFile, 0, /*flags:*/SND_FILENAME);
+            try {
+                using (System.Media.SoundPlayer player = new System.Media.SoundPlayer(soundFile)) {
+                    player.PlaySync();
+                }
+            }
+            catch (System.Exception) {
+            }
         }
     }
     #endregion Sound Player class
