@@ -51,6 +51,14 @@ namespace ImageGear.Windows.Controls
         /// This is the rectangle drawn while zooming, and its style is bound to SelectionStyle.
         /// </summary>
         internal Rectangle _selectionRectPresenter;
+
+        /// <summary>
+        /// The rectangle that draws the selection on the page view's canvas (the name PageView uses).
+        /// </summary>
+        internal Rectangle A
+        {
+            get { return _selectionRectPresenter; }
+        }
         private Cursor _cursor;
 
         #region Public Constructors

@@ -55,6 +55,14 @@ namespace ImageGear.Windows.Controls
 
         internal Rectangle _selectionRectPresenter;
 
+        /// <summary>
+        /// The rectangle that draws the selection on the page view's canvas (the name PageView uses).
+        /// </summary>
+        internal Rectangle A
+        {
+            get { return _selectionRectPresenter; }
+        }
+
         #region Public Constructors
 
         /// <summary>

@@ -33,9 +33,9 @@ namespace ImageGear.Windows.Controls
       // The control's own dependency properties are the binding source for its template and item
       // templates, so the data context is the control itself.
       this.DataContext = this;
-      pageDimFullImageCache = new A.IHE<ImGearThumbnailPage, ThumbnailCacheEntry>(100000000);
+      pageDimFullImageCache = new LruCache<ImGearThumbnailPage, ThumbnailCacheEntry>(100000000);
       aRTPageCache = new ImGearReadOnlyDictionary<ImGearThumbnailPage, ImGearARTPage>(new Dictionary<ImGearThumbnailPage, ImGearARTPage>());
-      fullImageCache = new A.IHE<ImGearThumbnailPage, ImGearPage>(100000000);
+      fullImageCache = new LruCache<ImGearThumbnailPage, ImGearPage>(100000000);
 
       // Only critical binding errors are traced. Containers are bound before their page display
       // exists, so lesser binding failures would otherwise be reported for every item.
@@ -108,11 +108,11 @@ namespace ImageGear.Windows.Controls
       }
     }
 
-    private A.IHE<ImGearThumbnailPage, ThumbnailCacheEntry> pageDimFullImageCache;
+    private LruCache<ImGearThumbnailPage, ThumbnailCacheEntry> pageDimFullImageCache;
     private ImGearReadOnlyDictionary<ImGearThumbnailPage, ImGearARTPage> aRTPageCache;
-    private A.IHE<ImGearThumbnailPage, ImGearPage> fullImageCache;
+    private LruCache<ImGearThumbnailPage, ImGearPage> fullImageCache;
     int selectedItemIndex = -1;
-    private A.KHE artCh;
+    private PropertyWatcher artCh;
     private System.Threading.Semaphore m_Semaphore;
     /// <summary>
     /// Entries are compared by Item reference (see ThumbnailLoadArgs.Equals), so each item has at
@@ -172,17 +172,17 @@ namespace ImageGear.Windows.Controls
               }
             }
 
-            if (pageDimFullImageCache.F(thumbnailPage))
+            if (pageDimFullImageCache.Contains(thumbnailPage))
             {
-              pageDimFullImageCache.H(thumbnailPage);
+              pageDimFullImageCache.Remove(thumbnailPage);
             }
-            if (fullImageCache.F(thumbnailPage))
+            if (fullImageCache.Contains(thumbnailPage))
             {
-              fullImageCache.H(thumbnailPage);
+              fullImageCache.Remove(thumbnailPage);
             }
             if (aRTPageCache.ContainsKey(thumbnailPage))
             {
-              aRTPageCache.D(thumbnailPage);
+              aRTPageCache.RemoveItem(thumbnailPage);
             }
           }
         }
@@ -414,13 +414,13 @@ namespace ImageGear.Windows.Controls
               item.BackgroundWorker.CancelAsync();
             }
           }
-          if (pageDimFullImageCache.F(thumbnailPage))
+          if (pageDimFullImageCache.Contains(thumbnailPage))
           {
-            pageDimFullImageCache.H(thumbnailPage);
+            pageDimFullImageCache.Remove(thumbnailPage);
           }
-          if (fullImageCache.F(thumbnailPage))
+          if (fullImageCache.Contains(thumbnailPage))
           {
-            fullImageCache.H(thumbnailPage);
+            fullImageCache.Remove(thumbnailPage);
           }
         }
       }
@@ -454,13 +454,13 @@ namespace ImageGear.Windows.Controls
             item.BackgroundWorker.CancelAsync();
           }
         }
-        if (pageDimFullImageCache.F(thumbnailPage))
+        if (pageDimFullImageCache.Contains(thumbnailPage))
         {
-          pageDimFullImageCache.H(thumbnailPage);
+          pageDimFullImageCache.Remove(thumbnailPage);
         }
-        if (fullImageCache.F(thumbnailPage))
+        if (fullImageCache.Contains(thumbnailPage))
         {
-          fullImageCache.H(thumbnailPage);
+          fullImageCache.Remove(thumbnailPage);
         }
       }
       this.Items.Refresh();
@@ -576,11 +576,11 @@ namespace ImageGear.Windows.Controls
             // display would keep writing into the cache under the newly selected index.
             if (artCh != null)
             {
-              artCh.C -= m_NotifierARTPage_ValueChanged;
-              artCh.F();
+              artCh.ValueChanged -= m_NotifierARTPage_ValueChanged;
+              artCh.Dispose();
             }
-            artCh = new A.KHE(SelectedPageDisplay, A.PHE.B(2961));
-            artCh.C += m_NotifierARTPage_ValueChanged;
+            artCh = new PropertyWatcher(SelectedPageDisplay, A.PHE.B(2961));
+            artCh.ValueChanged += m_NotifierARTPage_ValueChanged;
             // In-memory sources need no loading and no preloading, so the method returns here.
             return;
           }
@@ -604,11 +604,11 @@ namespace ImageGear.Windows.Controls
 
             if (artCh != null)
             {
-              artCh.C -= m_NotifierARTPage_ValueChanged;
-              artCh.F();
+              artCh.ValueChanged -= m_NotifierARTPage_ValueChanged;
+              artCh.Dispose();
             }
-            artCh = new A.KHE(SelectedPageDisplay, A.PHE.B(2961));
-            artCh.C += m_NotifierARTPage_ValueChanged;
+            artCh = new PropertyWatcher(SelectedPageDisplay, A.PHE.B(2961));
+            artCh.ValueChanged += m_NotifierARTPage_ValueChanged;
             return;
           }
           else
@@ -667,7 +667,7 @@ namespace ImageGear.Windows.Controls
         // Unlike other cache access, this locks on the wrapper object, not on its Source.
         lock (_page)
         {
-          aRTPageCache.E(_page, SelectedPageDisplay.ARTPage as ImGearARTPage);
+          aRTPageCache.SetItem(_page, SelectedPageDisplay.ARTPage as ImGearARTPage);
 
           // The container can be null when it has been virtualized away. The cache still holds the
           // marks for when it is regenerated.
@@ -702,9 +702,9 @@ namespace ImageGear.Windows.Controls
           arg.ARTPage = new ImGearARTPage();
         }
 
-        if (pageDimFullImageCache.F(arg.ThumbnailPage))
+        if (pageDimFullImageCache.Contains(arg.ThumbnailPage))
         {
-          ThumbnailCacheEntry ce = pageDimFullImageCache.E(arg.ThumbnailPage);
+          ThumbnailCacheEntry ce = pageDimFullImageCache.Get(arg.ThumbnailPage);
           // A cached thumbnail entry with a null Page records a page that failed to load earlier,
           // so no full-size load is tried.
           if (ce.Page == null)
@@ -721,9 +721,9 @@ namespace ImageGear.Windows.Controls
           arg.Scale = 1;
         }
 
-        if (fullImageCache.F(arg.ThumbnailPage))
+        if (fullImageCache.Contains(arg.ThumbnailPage))
         {
-          arg.Page = fullImageCache.E(arg.ThumbnailPage);
+          arg.Page = fullImageCache.Get(arg.ThumbnailPage);
           e.Result = arg;
         }
         else
@@ -742,7 +742,7 @@ namespace ImageGear.Windows.Controls
               // avoid dividing by zero, and such a page is cached with size 0.
               size = page.DIB.Height * ((page.DIB.Width * page.DIB.BitsPerChannel * page.DIB.ChannelCount + 31) & ~0x1f) / page.DIB.BitsPerChannel;
             }
-            fullImageCache.G(arg.ThumbnailPage, page, size);
+            fullImageCache.Add(arg.ThumbnailPage, page, size);
             arg.Page = page;
             e.Result = arg;
 
@@ -775,16 +775,16 @@ namespace ImageGear.Windows.Controls
           {
             // The page is taken from the cache again instead of from arg.Page, so the display
             // always uses the cached instance.
-            if (fullImageCache.F(arg.ThumbnailPage))
+            if (fullImageCache.Contains(arg.ThumbnailPage))
             {
-              SelectedPageDisplay = new ImGearPresentationPageDisplay(fullImageCache.E(arg.ThumbnailPage), arg.ARTPage);
+              SelectedPageDisplay = new ImGearPresentationPageDisplay(fullImageCache.Get(arg.ThumbnailPage), arg.ARTPage);
               if (artCh != null)
               {
-                artCh.C -= m_NotifierARTPage_ValueChanged;
-                artCh.F();
+                artCh.ValueChanged -= m_NotifierARTPage_ValueChanged;
+                artCh.Dispose();
               }
-              artCh = new A.KHE(SelectedPageDisplay, A.PHE.B(2961));
-              artCh.C += m_NotifierARTPage_ValueChanged;
+              artCh = new PropertyWatcher(SelectedPageDisplay, A.PHE.B(2961));
+              artCh.ValueChanged += m_NotifierARTPage_ValueChanged;
             }
           }
         }
@@ -823,7 +823,7 @@ namespace ImageGear.Windows.Controls
       {
         // Already cached, possibly by the selected-item loader that holds the same source lock, so
         // there is nothing to do.
-        if (fullImageCache.F(page))
+        if (fullImageCache.Contains(page))
         {
           return;
         }
@@ -838,7 +838,7 @@ namespace ImageGear.Windows.Controls
           {
             size = gearPage.DIB.Height * ((gearPage.DIB.Width * gearPage.DIB.BitsPerChannel * gearPage.DIB.ChannelCount + 31) & ~0x1f) / gearPage.DIB.BitsPerChannel;
           }
-          fullImageCache.G(page, gearPage, size);
+          fullImageCache.Add(page, gearPage, size);
         }
         catch (System.Exception)
         {
@@ -914,7 +914,7 @@ namespace ImageGear.Windows.Controls
             {
               int firstVisible = -1;
               int lastVisible = -1;
-              panel.J(out firstVisible, out lastVisible);
+              panel.GetVisibleRange(out firstVisible, out lastVisible);
               // currentIndex is the old position. The test "new item before firstVisible, old item
               // within the visible range" means the move crossed the top edge of the view.
               if (currentIndex - 1 < firstVisible && currentIndex >= firstVisible && currentIndex <= lastVisible)
@@ -947,7 +947,7 @@ namespace ImageGear.Windows.Controls
             {
               int firstVisible = -1;
               int lastVisible = -1;
-              panel.J(out firstVisible, out lastVisible);
+              panel.GetVisibleRange(out firstVisible, out lastVisible);
               if (currentIndex + 1 > lastVisible && currentIndex >= firstVisible && currentIndex <= lastVisible)
               {
                 panel.LineDown();
@@ -968,7 +968,7 @@ namespace ImageGear.Windows.Controls
 
       if (panel != null)
       {
-        int numCols = panel.O();
+        int numCols = panel.CalculateChildrenPerRow();
         if (SelectedItems != null && SelectedItems.Count > 0)
         {
           int currentIndex = this.Items.IndexOf(this.SelectedItem);
@@ -977,7 +977,7 @@ namespace ImageGear.Windows.Controls
             SelectedItem = this.Items[currentIndex - numCols];
             int firstVisible = -1;
             int lastVisible = -1;
-            panel.J(out firstVisible, out lastVisible);
+            panel.GetVisibleRange(out firstVisible, out lastVisible);
             if (currentIndex - numCols < firstVisible && currentIndex >= firstVisible && currentIndex <= lastVisible)
             {
               panel.LineUp();
@@ -997,7 +997,7 @@ namespace ImageGear.Windows.Controls
 
       if (panel != null)
       {
-        int numCols = panel.O();
+        int numCols = panel.CalculateChildrenPerRow();
         if (SelectedItems != null)
         {
           if (SelectedItems.Count > 0)
@@ -1008,7 +1008,7 @@ namespace ImageGear.Windows.Controls
               SelectedItem = this.Items[currentIndex + numCols];
               int firstVisible = -1;
               int lastVisible = -1;
-              panel.J(out firstVisible, out lastVisible);
+              panel.GetVisibleRange(out firstVisible, out lastVisible);
               if (currentIndex + numCols > lastVisible && currentIndex >= firstVisible && currentIndex <= lastVisible)
               {
                 panel.LineDown();
@@ -1199,7 +1199,7 @@ namespace ImageGear.Windows.Controls
             args.ARTPage = new ImGearARTPage();
             args.A = page;
             OnMarksLoading(args);
-            aRTPageCache.C(page, args.ARTPage);
+            aRTPageCache.AddItem(page, args.ARTPage);
 
             //just in case the user requested a reload of all art page and the
             //marks are already being displayed
@@ -1241,7 +1241,7 @@ namespace ImageGear.Windows.Controls
         if (panel != null)
         {
           // need to set offset to row in which the item is in
-          int numCols = panel.O();
+          int numCols = panel.CalculateChildrenPerRow();
           int row = index / numCols;
           if (panel.ScrollDirection == ImGearScrollDirection.Vertical)
           {
@@ -1369,7 +1369,7 @@ namespace ImageGear.Windows.Controls
         if (panel != null)
         {
           this.UpdateLayout();
-          panel.P();
+          panel.ScrollToEnd();
         }
       }
     }
@@ -1748,7 +1748,7 @@ namespace ImageGear.Windows.Controls
       ImGearVirtualizingWrapPanel panel = GetVisualChildOfType<ImGearVirtualizingWrapPanel>(this);
       if (panel != null)
       {
-        int numCols = panel.O();
+        int numCols = panel.CalculateChildrenPerRow();
         if (SelectedItems != null)
         {
           if (SelectedItems.Count > 0)
@@ -1789,7 +1789,7 @@ namespace ImageGear.Windows.Controls
       ImGearVirtualizingWrapPanel panel = GetVisualChildOfType<ImGearVirtualizingWrapPanel>(this);
       if (panel != null)
       {
-        int numCols = panel.O();
+        int numCols = panel.CalculateChildrenPerRow();
         if (SelectedItems != null)
         {
           if (SelectedItems.Count > 0)
@@ -2055,14 +2055,14 @@ namespace ImageGear.Windows.Controls
           // handler.
           OnMarksLoading(args);
           o.ARTPage = args.ARTPage;
-          aRTPageCache.C(o.ThumbnailPage, o.ARTPage);
+          aRTPageCache.AddItem(o.ThumbnailPage, o.ARTPage);
         }
 
         ///////// so it loads if it's cached
-        if (pageDimFullImageCache.F(o.ThumbnailPage))
+        if (pageDimFullImageCache.Contains(o.ThumbnailPage))
         {
           ImGearARTPage art = null;
-          ThumbnailCacheEntry sc = pageDimFullImageCache.E(o.ThumbnailPage);
+          ThumbnailCacheEntry sc = pageDimFullImageCache.Get(o.ThumbnailPage);
           // An entry with a null Page marks an earlier failed load. The container is prepared
           // empty, and no new load is tried until the entry is cleared by a reload.
           if (sc.Page == null)
@@ -2199,9 +2199,9 @@ namespace ImageGear.Windows.Controls
 
       lock (arg.ThumbnailPage.Source)
       {
-        if (pageDimFullImageCache.F(arg.ThumbnailPage))
+        if (pageDimFullImageCache.Contains(arg.ThumbnailPage))
         {
-          arg.Page = pageDimFullImageCache.E(arg.ThumbnailPage).Page;
+          arg.Page = pageDimFullImageCache.Get(arg.ThumbnailPage).Page;
           e.Result = arg;
         }
         else
@@ -2267,7 +2267,7 @@ namespace ImageGear.Windows.Controls
                 // and 144*1728/8 = 31104.
                 bytes = page.DIB.Height * ((page.DIB.Width * page.DIB.BitsPerChannel * page.DIB.ChannelCount + 31) & ~0x1f) / page.DIB.BitsPerChannel;
               }
-              pageDimFullImageCache.G(arg.ThumbnailPage, je, bytes);
+              pageDimFullImageCache.Add(arg.ThumbnailPage, je, bytes);
             }
             else
             {
@@ -2276,7 +2276,7 @@ namespace ImageGear.Windows.Controls
               ThumbnailCacheEntry ef = new ThumbnailCacheEntry();
               ef.Page = null;
 
-              pageDimFullImageCache.G(arg.ThumbnailPage, ef, 0);
+              pageDimFullImageCache.Add(arg.ThumbnailPage, ef, 0);
             }
           }
           catch (System.Exception)
@@ -2284,7 +2284,7 @@ namespace ImageGear.Windows.Controls
             ThumbnailCacheEntry errorEntry = new ThumbnailCacheEntry();
             errorEntry.Page = null;
 
-            pageDimFullImageCache.G(arg.ThumbnailPage, errorEntry, 0);
+            pageDimFullImageCache.Add(arg.ThumbnailPage, errorEntry, 0);
           }
           // e.Result is set on every path that is not cancelled, including failures. The
           // completion handler then always gets an argument to queue.

@@ -115,8 +115,8 @@ namespace ImageGear.Windows.Controls
         /// </summary>
         public event ImageGear.Display.ImGearScrollChangedEventHandler ScrollChanged
         {
-            add { SD += value; }
-            remove { SD -= value; }
+            add { m_ScrollChanged += value; }
+            remove { m_ScrollChanged -= value; }
         }
 
         /// <summary>
@@ -130,9 +130,9 @@ namespace ImageGear.Windows.Controls
             // for it.
             if (this.CheckAccess())
             {
-                if (SD != null)
+                if (m_ScrollChanged != null)
                 {
-                    SD(this, e);
+                    m_ScrollChanged(this, e);
                 }
                 switch (e.ScrollChangeType)
                 {
@@ -240,7 +240,7 @@ namespace ImageGear.Windows.Controls
             }
             else
             {
-                this.Dispatcher.BeginInvoke(DispatcherPriority.Normal, SD, this, e);
+                this.Dispatcher.BeginInvoke(DispatcherPriority.Normal, m_ScrollChanged, this, e);
             }
         }
 
@@ -424,8 +424,8 @@ namespace ImageGear.Windows.Controls
         /// </summary>
         public event ImGearMarkCreatingEventHandler MarkCreating
         {
-            add { ZD += value; }
-            remove { ZD -= value; }
+            add { m_MarkCreating += value; }
+            remove { m_MarkCreating -= value; }
         }
 
         /// <summary>
@@ -436,9 +436,9 @@ namespace ImageGear.Windows.Controls
         {
             // Handlers run synchronously on the calling thread, so changes they make to the args
             // are visible to the caller afterwards.
-            if (ZD != null)
+            if (m_MarkCreating != null)
             {
-                ZD(this, e);
+                m_MarkCreating(this, e);
             }
         }
         #endregion
@@ -450,7 +450,7 @@ namespace ImageGear.Windows.Controls
         /// </summary>
         public ScrollBarIncrement HorizontalSmallChange
         {
-            get { return AE; }
+            get { return m_HorizontalSmallIncrement; }
         }
 
         /// <summary>
@@ -458,7 +458,7 @@ namespace ImageGear.Windows.Controls
         /// </summary>
         public ScrollBarIncrement HorizontalLargeChange
         {
-            get { return BE; }
+            get { return m_HorizontalLargeIncrement; }
         }
 
         /// <summary>
@@ -466,7 +466,7 @@ namespace ImageGear.Windows.Controls
         /// </summary>
         public ScrollBarIncrement VerticalSmallChange
         {
-            get { return CE; }
+            get { return m_VerticalSmallIncrement; }
         }
 
         /// <summary>
@@ -474,7 +474,7 @@ namespace ImageGear.Windows.Controls
         /// </summary>
         public ScrollBarIncrement VerticalLargeChange
         {
-            get { return DE; }
+            get { return m_VerticalLargeIncrement; }
         }
         #endregion
 
@@ -486,8 +486,8 @@ namespace ImageGear.Windows.Controls
         /// </summary>
         public event System.EventHandler<FileOpeningEventArgs> FileOpening
         {
-            add { EE += value; }
-            remove { EE -= value; }
+            add { m_FileOpening += value; }
+            remove { m_FileOpening -= value; }
         }
 
         /// <summary>
@@ -495,8 +495,8 @@ namespace ImageGear.Windows.Controls
         /// </summary>
         public event System.EventHandler<FileOpenedEventArgs> FileOpened
         {
-            add { FE += value; }
-            remove { FE -= value; }
+            add { m_FileOpened += value; }
+            remove { m_FileOpened -= value; }
         }
         #endregion
 
@@ -585,9 +585,9 @@ namespace ImageGear.Windows.Controls
                     // Handlers see the option values copied from the dependency properties and may
                     // change them. Only Cancel stops the open; with no handler, the defaults are
                     // used as they are.
-                    if (EE != null)
+                    if (m_FileOpening != null)
                     {
-                        EE(this, fileOpeningEventArgs);
+                        m_FileOpening(this, fileOpeningEventArgs);
                         if (fileOpeningEventArgs.Cancel)
                         {
                             return;
@@ -697,10 +697,10 @@ namespace ImageGear.Windows.Controls
                     }
 
                     // Notify the user that the page has been opened
-                    if (FE != null)
+                    if (m_FileOpened != null)
                     {
                         FileOpenedEventArgs fileOpenedEventArgs = new FileOpenedEventArgs(file, fileOpeningEventArgs.PageNumber, imagePage, imageDocument, annotationPage);
-                        FE(this, fileOpenedEventArgs);
+                        m_FileOpened(this, fileOpenedEventArgs);
                     }
 
                     // Update the display

@@ -9,7 +9,6 @@ using System.Windows.Media;
 
 using ImageGear.Core;
 using ImageGear.Formats;
-using ImageGear.Formats.Pdf;
 using ImageGear.ART;
 using ImageGear.Display;
 using ImageGear.Windows;
@@ -92,12 +91,12 @@ namespace ImageGear.Windows.Controls
 						case ImGearMouseTool.None:
 							break;
 						case ImGearMouseTool.HandPan:
-							if (!GE && IsHandPanEnabled)
+							if (!m_MouseScrolling && IsHandPanEnabled)
 							{
 								{
 									if (MouseToolSettings.HandPan.InteractionArea == ImGearInteractionArea.Image)
 									{
-										if (!IsPointInImage(new Point(e.GetPosition(this).X, e.GetPosition(this).Y)))
+										if (!IsPointValid(new Point(e.GetPosition(this).X, e.GetPosition(this).Y)))
 											break;
 									}
 								}
@@ -105,14 +104,14 @@ namespace ImageGear.Windows.Controls
 								// OnMouseMove can scroll by the total drag distance from the
 								// press, rather than by incremental deltas.
 								HE = Display.GetScrollInfo(this);
-								IE = e.GetPosition(this);
+								m_MouseStart = e.GetPosition(this);
 
 								// The pan-active flag is set only if capture succeeds. Without
 								// capture, no moves or releases outside the control would arrive
 								// to end the pan.
 								if (CaptureMouse())
 								{
-									GE = true;
+									m_MouseScrolling = true;
 								}
 							}
 							break;
@@ -121,36 +120,36 @@ namespace ImageGear.Windows.Controls
 							{
 								if (MouseToolSettings.Magnifier.Height > 0)
 								{
-									if (W == null)
+									if (m_MagnifierWindow == null)
 									{
-										W = new PageView();
-										W.Loaded += new RoutedEventHandler(pageView_Loaded);
-										W.ElementHorizontalScrollBar = new ScrollBar();
-										W.ElementVerticalScrollBar = new ScrollBar();
+										m_MagnifierWindow = new PageView();
+										m_MagnifierWindow.Loaded += new RoutedEventHandler(pageView_Loaded);
+										m_MagnifierWindow.ElementHorizontalScrollBar = new ScrollBar();
+										m_MagnifierWindow.ElementVerticalScrollBar = new ScrollBar();
 									}
 									else
 									{
-										if (ElementCanvas.Children.Contains(W))
+										if (ElementCanvas.Children.Contains(m_MagnifierWindow))
 										{
-											ElementCanvas.Children.Remove(W);
+											ElementCanvas.Children.Remove(m_MagnifierWindow);
 										}
 									}
 									// A new display over the same page is created on every press,
 									// and this view's display settings are copied into it before W
 									// is added to the canvas.
-									W.Display = new ImGearPresentationPageDisplay(Display.Page);
-									W.Width = MouseToolSettings.Magnifier.Width;
-									W.Height = MouseToolSettings.Magnifier.Height;
+									m_MagnifierWindow.Display = new ImGearPresentationPageDisplay(Display.Page);
+									m_MagnifierWindow.Width = MouseToolSettings.Magnifier.Width;
+									m_MagnifierWindow.Height = MouseToolSettings.Magnifier.Height;
 									// The cursor is hidden while the lens is shown, and restored
 									// to the magnifier cursor on mouse up.
 									this.Cursor = Cursors.None;
-									CopyDisplayToDisplay(Display, W.Display);
+									CopyDisplayToDisplay(Display, m_MagnifierWindow.Display);
 
 									V.X = e.GetPosition(this).X;
 									V.Y = e.GetPosition(this).Y;
 
-									ElementCanvas.Children.Add(W);
-									Panel.SetZIndex(W, 0);
+									ElementCanvas.Children.Add(m_MagnifierWindow);
+									Panel.SetZIndex(m_MagnifierWindow, 0);
 								}
 							}
 							break;
@@ -161,7 +160,7 @@ namespace ImageGear.Windows.Controls
 							{
 								if (MouseToolSettings.RectangleZoom.InteractionArea==ImGearInteractionArea.Image)
 								{
-									if (!IsPointInImage(U))
+									if (!IsPointValid(U))
 										break;
 								}
 							}
@@ -176,7 +175,7 @@ namespace ImageGear.Windows.Controls
 							{
 								if(MouseToolSettings.Select.InteractionArea==ImGearInteractionArea.Image)
 								{
-									if(!IsPointInImage(U))
+									if(!IsPointValid(U))
 										return;
 								}
 							}
@@ -192,7 +191,7 @@ namespace ImageGear.Windows.Controls
 								{
 									if (MouseToolSettings.ZoomIn.InteractionArea == ImGearInteractionArea.Image)
 									{
-										if (!IsPointInImage(new Point(e.GetPosition(this).X, e.GetPosition(this).Y)))
+										if (!IsPointValid(new Point(e.GetPosition(this).X, e.GetPosition(this).Y)))
 											break;
 									}
 
@@ -213,7 +212,7 @@ namespace ImageGear.Windows.Controls
 								{
 									if (MouseToolSettings.ZoomOut.InteractionArea == ImGearInteractionArea.Image)
 									{
-										if (!IsPointInImage(new Point(e.GetPosition(this).X, e.GetPosition(this).Y)))
+										if (!IsPointValid(new Point(e.GetPosition(this).X, e.GetPosition(this).Y)))
 											break;
 									}
 
@@ -274,24 +273,24 @@ namespace ImageGear.Windows.Controls
 					case ImGearMouseTool.ZoomOut:
 						break;
 					case ImGearMouseTool.HandPan:
-						if (GE)
+						if (m_MouseScrolling)
 						{
 							Point currentMousePosition = e.GetPosition(this);
 							// Dragging right or down decreases the scroll position, so the page
 							// follows the cursor. For example, with a press at x=100 and a current
 							// x of 130, the horizontal position drops by 30.
 							ImGearScrollInfo newScrollInfo = Display.ScrollTo(this,
-								HE.Horizontal.Pos + (int)(IE.X - currentMousePosition.X),
-								HE.Vertical.Pos + (int)(IE.Y - currentMousePosition.Y));
+								HE.Horizontal.Pos + (int)(m_MouseStart.X - currentMousePosition.X),
+								HE.Vertical.Pos + (int)(m_MouseStart.Y - currentMousePosition.Y));
 							Update(true);
 						}
 						break;
 					case ImGearMouseTool.Magnifier:
-						if (W != null)
+						if (m_MagnifierWindow != null)
 						{
-							if (W.Display != null)
+							if (m_MagnifierWindow.Display != null)
 							{
-								if (ElementCanvas.Children.Contains(W))
+								if (ElementCanvas.Children.Contains(m_MagnifierWindow))
 								{
 									this.Cursor = Cursors.None;
 									V.X = e.GetPosition(this).X;
@@ -310,7 +309,7 @@ namespace ImageGear.Windows.Controls
 								{
 									if (MouseToolSettings.RectangleZoom.InteractionArea == ImGearInteractionArea.Image)
 									{
-										if (!IsPointInImage(new Point(e.GetPosition(this).X, e.GetPosition(this).Y)))
+										if (!IsPointValid(new Point(e.GetPosition(this).X, e.GetPosition(this).Y)))
 											break;
 									}
 									// The anchor and the current point can be in any order. Min
@@ -337,7 +336,7 @@ namespace ImageGear.Windows.Controls
 								{
 									if(MouseToolSettings.Select.InteractionArea==ImGearInteractionArea.Image)
 									{
-										if(!IsPointInImage(new Point(e.GetPosition(this).X, e.GetPosition(this).Y)))
+										if(!IsPointValid(new Point(e.GetPosition(this).X, e.GetPosition(this).Y)))
 											break;
 									}
 									Canvas.SetLeft(MouseToolSettings.Select.A, Math.Min(e.GetPosition(this).X, U.X));
@@ -396,7 +395,7 @@ namespace ImageGear.Windows.Controls
 						case ImGearMouseTool.ZoomOut:
 							break;
 						case ImGearMouseTool.HandPan:
-							if (GE)
+							if (m_MouseScrolling)
 							{
 								HandlePanMouseUp();
 							}
@@ -491,12 +490,12 @@ namespace ImageGear.Windows.Controls
 			// at 0.5 gives W an absolute zoom of 1.0, fixed on both axes.
 			double magXZoom = MouseToolSettings.Magnifier.Zoom * zoomInfo.Horizontal.Value;
 			double magYZoom = MouseToolSettings.Magnifier.Zoom * zoomInfo.Vertical.Value;
-			W.Display.UpdateZoomFrom(new ImGearZoomInfo(magXZoom, magYZoom, true, true));
-			W.Update(true);
+			m_MagnifierWindow.Display.UpdateZoomFrom(new ImGearZoomInfo(magXZoom, magYZoom, true, true));
+			m_MagnifierWindow.Update(true);
 			MoveMagnifier();
 			// W is raised above the other canvas children only after it has been positioned.
 			// OnMouseDown inserts it at z-index 0.
-			Panel.SetZIndex(W, 1);
+			Panel.SetZIndex(m_MagnifierWindow, 1);
 		}
 
 		private void HandleMouseDown(double x, double y)
@@ -506,7 +505,7 @@ namespace ImageGear.Windows.Controls
 
 		private void MoveMagnifier()
 		{
-			if ((W == null) || (W.Display == null))
+			if ((m_MagnifierWindow == null) || (m_MagnifierWindow.Display == null))
 				return;
 
 			// The magnifier window is centred on the cursor and then pushed back inside the
@@ -523,8 +522,8 @@ namespace ImageGear.Windows.Controls
 			if (top + MouseToolSettings.Magnifier.Height > ActualHeight)
 				top = ActualHeight - MouseToolSettings.Magnifier.Height;
 
-			Canvas.SetLeft(W, left);
-			Canvas.SetTop(W, top);
+			Canvas.SetLeft(m_MagnifierWindow, left);
+			Canvas.SetTop(m_MagnifierWindow, top);
 
 			ImGearPoint[] pts = new ImGearPoint[1];
 			// The magnifier centre is converted from device to image coordinates in this view,
@@ -535,8 +534,8 @@ namespace ImageGear.Windows.Controls
 			Display.ConvertCoordinates(this, ImGearCoordConvModes.DeviceToImage, pts);
 			// Scrolling W to 0,0 first makes the following ImageToDevice conversion independent of
 			// W's previous scroll position.
-			ImGearScrollInfo scrollInfo = W.Display.ScrollTo(W, 0, 0);
-			W.Display.ConvertCoordinates(W, ImGearCoordConvModes.ImageToDevice, pts);
+			ImGearScrollInfo scrollInfo = m_MagnifierWindow.Display.ScrollTo(m_MagnifierWindow, 0, 0);
+			m_MagnifierWindow.Display.ConvertCoordinates(m_MagnifierWindow, ImGearCoordConvModes.ImageToDevice, pts);
 
 			// Subtracting half the magnifier size centres the magnified point in W. For example, a
 			// point at 900,600 in W's content with a 200x150 magnifier scrolls W to 800,525.
@@ -547,8 +546,8 @@ namespace ImageGear.Windows.Controls
 			int destinationTop = Convert.ToInt32(pts[0].Y - MouseToolSettings.Magnifier.Height / 2);
 			if (destinationTop < 0)
 				destinationTop = 0;
-			W.Display.ScrollTo(W, destinationLeft, destinationTop);
-			W.Update(true);
+			m_MagnifierWindow.Display.ScrollTo(m_MagnifierWindow, destinationLeft, destinationTop);
+			m_MagnifierWindow.Update(true);
 		}
 
 		private void HandleMouseMove(double x, double y)
@@ -563,17 +562,17 @@ namespace ImageGear.Windows.Controls
 
 		private void HandlePanMouseUp()
 		{
-			GE = false;
+			m_MouseScrolling = false;
 			this.ReleaseMouseCapture();
 		}
 
 		private void HandleMagnifierMouseUp()
 		{
-			if (W == null)
+			if (m_MagnifierWindow == null)
 				return;
-			if (ElementCanvas.Children.Contains(W))
+			if (ElementCanvas.Children.Contains(m_MagnifierWindow))
 			{
-				ElementCanvas.Children.Remove(W);
+				ElementCanvas.Children.Remove(m_MagnifierWindow);
 			}
 		}
 		private void PageView_MouseLeave(object sender, MouseEventArgs e)
@@ -647,7 +646,7 @@ namespace ImageGear.Windows.Controls
             ImGearScrollInfo scrollInfo = new ImGearScrollInfo();
             scrollInfo.Horizontal.Mode = ImGearScrollBarModes.NotVisible;
             scrollInfo.Vertical.Mode = ImGearScrollBarModes.NotVisible;
-            destinationDisplay.UpdateScrollFrom(W, scrollInfo);
+            destinationDisplay.UpdateScrollFrom(m_MagnifierWindow, scrollInfo);
 
             destinationDisplay.AntiAliasing.Method = sourceDisplay.AntiAliasing.Method;
             destinationDisplay.AntiAliasing.Threshold = sourceDisplay.AntiAliasing.Threshold;

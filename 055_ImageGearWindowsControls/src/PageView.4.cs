@@ -325,11 +325,11 @@ namespace ImageGear.Windows.Controls
             if (AnnotationScaleSettings is ImGearWpfDisplayScaleSettings)
                 (AnnotationScaleSettings as ImGearWpfDisplayScaleSettings).UpdateLayoutOnly = true;
 
-            // PD is raised after drawing and after the layout-only reset, so handlers see the
+            // m_Updated is raised after drawing and after the layout-only reset, so handlers see the
             // finished canvas and settings already back to layout-only.
-            if (PD != null)
+            if (m_Updated != null)
             {
-                PD(this, new EventArgs());
+                m_Updated(this, new EventArgs());
             }
         }
 

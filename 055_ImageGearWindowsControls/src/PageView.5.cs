@@ -4,6 +4,7 @@ using System.Windows.Controls;
 using System.Windows.Data;
 using ImageGear.ART;
 using ImageGear.Display;
+using StringTable = ResourceStrings.StringTable;
 
 namespace ImageGear.Windows.Controls
 {

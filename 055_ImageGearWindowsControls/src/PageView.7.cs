@@ -6,12 +6,8 @@ using System.Windows.Input;
 using System.Windows.Data;
 using System.Windows.Media;
 using ImageGear.Core;
-using ImageGear.Core.System;
 using ImageGear.Display;
-using ImageGear.Core.Utilities;
-using ImageGear.Tools;
 using ImageGear.ART;
-using ImageGear.Codec.Stream;
 
 
 namespace ImageGear.Windows.Controls
