@@ -1197,7 +1197,7 @@ namespace ImageGear.Windows.Controls
           {
             ImGearMarksLoadingEventArgs args = new ImGearMarksLoadingEventArgs();
             args.ARTPage = new ImGearARTPage();
-            args.A = page;
+            args._item = page;
             OnMarksLoading(args);
             aRTPageCache.AddItem(page, args.ARTPage);
 
@@ -2049,7 +2049,7 @@ namespace ImageGear.Windows.Controls
         {
           ImGearMarksLoadingEventArgs args = new ImGearMarksLoadingEventArgs();
           args.ARTPage = new ImGearARTPage();
-          args.A = o.ThumbnailPage;
+          args._item = o.ThumbnailPage;
           // MarksLoading is raised only on the first preparation of a page. Later preparations
           // reuse the cached ART page, so edits made in the viewer are not overwritten by the
           // handler.

@@ -615,7 +615,7 @@ namespace ImageGear.Windows.Controls
 			pageView.scrollViewWatcher3.ValueChanged += pageView.notifier_ValueChanged;
 			// The view is refreshed once, after all bindings exist, so the first draw uses the new
 			// page's settings rather than a partial mix of old and new ones.
-			pageView.UpdateView();
+			pageView.Update();
 		}
 
 		/// <summary>

@@ -352,6 +352,7 @@ namespace ImageGear.Windows.Controls
         public PageView()
         {
             IsTabStop = true;
+            m_ARTAnnotationEditor = new ARTAnnotationEditor(this);
             SizeChanged += ImGearPageView_SizeChanged;
             KeyDown += ImGearPageView_KeyDown;
             KeyUp += ImGearPageView_KeyUp;

@@ -5,7 +5,7 @@ using ImageGear.Display;
 namespace ImageGear.Windows.Controls.Annotations.ART
 {
     /// <summary>
-    /// Mouse input of the page view's annotation page with the mark selection tool: a press
+    /// Mouse input of the page view's annotation page in Edit mode: a press
     /// selects the topmost mark under the pointer (or clears the selection on empty space), a drag
     /// moves the selected marks, a release ends the drag. Coordinates come in as device (control)
     /// points and are turned into image points through the view's display.
@@ -37,7 +37,7 @@ namespace ImageGear.Windows.Controls.Annotations.ART
         public void K(double x, double y)
         {
             ImGearARTPage page = manager.Page;
-            if (page == null)
+            if (page == null || manager.View.AnnotationMode != ImGearAnnotationMode.Edit)
                 return;
 
             ImGearPoint p = ToImage(x, y);
