@@ -149,20 +149,20 @@ namespace A
         {
             ImageGear.Core.ImGearMetadataTree target;
             target = tree;
-            CreateMetadataConverter().B((BitmapMetadata)metadata.GetQuery(KLE.B(0x1B71)), (target));
+            CreateMetadataConverter().ReadMetadata((BitmapMetadata)metadata.GetQuery(KLE.B(0x1B71)), (target));
         }
 
-        static CLE CreateMetadataConverter()
+        static MetadataConverter CreateMetadataConverter()
         {
-            CLE RetVal = new CLE();
+            MetadataConverter RetVal = new MetadataConverter();
 
             // The converter's mapping list is the union of all six tables, in this order.
-            RetVal.A.AddRange(DLE.A);
-            RetVal.A.AddRange(DLE.B);
-            RetVal.A.AddRange(DLE.C);
-            RetVal.A.AddRange(DLE.D);
-            RetVal.A.AddRange(DLE.E);
-            RetVal.A.AddRange(DLE.F);
+            RetVal.Definitions.AddRange(HDPhotoMetadataTags.BaseTags);
+            RetVal.Definitions.AddRange(HDPhotoMetadataTags.ExifTags);
+            RetVal.Definitions.AddRange(HDPhotoMetadataTags.InteropTags);
+            RetVal.Definitions.AddRange(HDPhotoMetadataTags.GpsTags);
+            RetVal.Definitions.AddRange(HDPhotoMetadataTags.IptcTags);
+            RetVal.Definitions.AddRange(HDPhotoMetadataTags.PhotoshopTags);
 
             return RetVal;
         }
@@ -370,7 +370,7 @@ namespace A
                 BitmapMetadata RetVal = new BitmapMetadata(KLE.B(0x1B62));
                 // This value is written before the converter adds the page's tags.
                 RetVal.SetQuery(KLE.B(0x1C51), 0x00001000u);
-                CreateMetadataConverter().C(RetVal, KLE.B(0x1B71), KLE.B(0x8B0), (ImageGear.Core.ImGearMetadataTree)page.Metadata.Child);
+                CreateMetadataConverter().WriteMetadata(RetVal, KLE.B(0x1B71), KLE.B(0x8B0), (ImageGear.Core.ImGearMetadataTree)page.Metadata.Child);
                 return RetVal;
             }
             catch (Exception ex)
@@ -380,43 +380,43 @@ namespace A
             return null;
         }
 
-        internal class WmpPixelFormats : TKE
+        internal class WmpPixelFormats : PixelFormatTable
         {
             public WmpPixelFormats()
             {
                 // Formats in this list are stored as they are, each paired with its own
                 // descriptor.
-                A = new RKE[] { 
-                                new RKE(System.Windows.Media.PixelFormats.BlackWhite, QKE.A),
-                                new RKE(System.Windows.Media.PixelFormats.BlackWhite, QKE.E),
-                                new RKE(System.Windows.Media.PixelFormats.Gray8, QKE.H),
-                                new RKE(System.Windows.Media.PixelFormats.Gray16, QKE.I),
-                                new RKE(System.Windows.Media.PixelFormats.Bgr24, QKE.J),
-                                new RKE(System.Windows.Media.PixelFormats.Rgb24, QKE.J),
-                                new RKE(System.Windows.Media.PixelFormats.Bgra32, QKE.L),
-                                new RKE(System.Windows.Media.PixelFormats.Pbgra32, QKE.N),
-                                new RKE(System.Windows.Media.PixelFormats.Rgb48, QKE.K),
-                                new RKE(System.Windows.Media.PixelFormats.Rgba64, QKE.M),
-                                new RKE(System.Windows.Media.PixelFormats.Prgba64, QKE.O),
-                                new RKE(System.Windows.Media.PixelFormats.Cmyk32, QKE.P)};
+                formatPairs = new FormatPair[] { 
+                                new FormatPair(System.Windows.Media.PixelFormats.BlackWhite, StandardPixelFormats.Indexed1),
+                                new FormatPair(System.Windows.Media.PixelFormats.BlackWhite, StandardPixelFormats.Gray1),
+                                new FormatPair(System.Windows.Media.PixelFormats.Gray8, StandardPixelFormats.Gray8),
+                                new FormatPair(System.Windows.Media.PixelFormats.Gray16, StandardPixelFormats.Gray16),
+                                new FormatPair(System.Windows.Media.PixelFormats.Bgr24, StandardPixelFormats.Rgb24),
+                                new FormatPair(System.Windows.Media.PixelFormats.Rgb24, StandardPixelFormats.Rgb24),
+                                new FormatPair(System.Windows.Media.PixelFormats.Bgra32, StandardPixelFormats.Rgba32),
+                                new FormatPair(System.Windows.Media.PixelFormats.Pbgra32, StandardPixelFormats.PremultipliedRgba32),
+                                new FormatPair(System.Windows.Media.PixelFormats.Rgb48, StandardPixelFormats.Rgb48),
+                                new FormatPair(System.Windows.Media.PixelFormats.Rgba64, StandardPixelFormats.Rgba64),
+                                new FormatPair(System.Windows.Media.PixelFormats.Prgba64, StandardPixelFormats.PremultipliedRgba64),
+                                new FormatPair(System.Windows.Media.PixelFormats.Cmyk32, StandardPixelFormats.Cmyk32)};
 
                 // Each pair names a source format and the format it is turned into before saving.
                 // For example, Indexed8 becomes Rgb24 and Gray32Float becomes Gray16.
-                B = new SKE[] {
-                                new SKE(System.Windows.Media.PixelFormats.Indexed1, System.Windows.Media.PixelFormats.Rgb24),
-                                new SKE(System.Windows.Media.PixelFormats.Indexed2, System.Windows.Media.PixelFormats.Rgb24),
-                                new SKE(System.Windows.Media.PixelFormats.Indexed4, System.Windows.Media.PixelFormats.Rgb24),
-                                new SKE(System.Windows.Media.PixelFormats.Indexed8, System.Windows.Media.PixelFormats.Rgb24),
-                                new SKE(System.Windows.Media.PixelFormats.Gray2, System.Windows.Media.PixelFormats.Gray8),
-                                new SKE(System.Windows.Media.PixelFormats.Gray4, System.Windows.Media.PixelFormats.Gray8),
-                                new SKE(System.Windows.Media.PixelFormats.Bgr555, System.Windows.Media.PixelFormats.Rgb24),
-                                new SKE(System.Windows.Media.PixelFormats.Bgr565, System.Windows.Media.PixelFormats.Rgb24),
-                                new SKE(System.Windows.Media.PixelFormats.Bgr32, System.Windows.Media.PixelFormats.Rgb24),
-                                new SKE(System.Windows.Media.PixelFormats.Bgr101010, System.Windows.Media.PixelFormats.Rgb48),
-                                new SKE(System.Windows.Media.PixelFormats.Rgb128Float, System.Windows.Media.PixelFormats.Rgb48),
-                                new SKE(System.Windows.Media.PixelFormats.Gray32Float, System.Windows.Media.PixelFormats.Gray16),
-                                new SKE(System.Windows.Media.PixelFormats.Rgba128Float, System.Windows.Media.PixelFormats.Rgba64),
-                                new SKE(System.Windows.Media.PixelFormats.Prgba128Float, System.Windows.Media.PixelFormats.Prgba64)};
+                conversionPairs = new ConversionPair[] {
+                                new ConversionPair(System.Windows.Media.PixelFormats.Indexed1, System.Windows.Media.PixelFormats.Rgb24),
+                                new ConversionPair(System.Windows.Media.PixelFormats.Indexed2, System.Windows.Media.PixelFormats.Rgb24),
+                                new ConversionPair(System.Windows.Media.PixelFormats.Indexed4, System.Windows.Media.PixelFormats.Rgb24),
+                                new ConversionPair(System.Windows.Media.PixelFormats.Indexed8, System.Windows.Media.PixelFormats.Rgb24),
+                                new ConversionPair(System.Windows.Media.PixelFormats.Gray2, System.Windows.Media.PixelFormats.Gray8),
+                                new ConversionPair(System.Windows.Media.PixelFormats.Gray4, System.Windows.Media.PixelFormats.Gray8),
+                                new ConversionPair(System.Windows.Media.PixelFormats.Bgr555, System.Windows.Media.PixelFormats.Rgb24),
+                                new ConversionPair(System.Windows.Media.PixelFormats.Bgr565, System.Windows.Media.PixelFormats.Rgb24),
+                                new ConversionPair(System.Windows.Media.PixelFormats.Bgr32, System.Windows.Media.PixelFormats.Rgb24),
+                                new ConversionPair(System.Windows.Media.PixelFormats.Bgr101010, System.Windows.Media.PixelFormats.Rgb48),
+                                new ConversionPair(System.Windows.Media.PixelFormats.Rgb128Float, System.Windows.Media.PixelFormats.Rgb48),
+                                new ConversionPair(System.Windows.Media.PixelFormats.Gray32Float, System.Windows.Media.PixelFormats.Gray16),
+                                new ConversionPair(System.Windows.Media.PixelFormats.Rgba128Float, System.Windows.Media.PixelFormats.Rgba64),
+                                new ConversionPair(System.Windows.Media.PixelFormats.Prgba128Float, System.Windows.Media.PixelFormats.Prgba64)};
             }
         }
 
@@ -426,7 +426,7 @@ namespace A
             {
                 // The WMP pixel-format table decides which conversions this converter applies when
                 // reading and writing pages.
-                this.A = new WmpPixelFormats();
+                this.m_FormatMap = new WmpPixelFormats();
             }
         }
 

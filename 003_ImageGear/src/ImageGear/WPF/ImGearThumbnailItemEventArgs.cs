@@ -621,7 +621,7 @@ public class ImGearXPSDocument : ImGearDocument, ICloneable
     {
         XpsMetadataMap ret = new XpsMetadataMap();
 
-        ret.A.AddRange(DLE.H);
+        ret.Definitions.AddRange(HDPhotoMetadataTags.SupplementalTags);
 
         return ret;
     }
@@ -1245,7 +1245,7 @@ using ImageGear.Formats;
 
 #region Metadata class
 
-internal class XpsMetadataMap : CLE
+internal class XpsMetadataMap : MetadataConverter
 {
 
     public XpsMetadataMap()
@@ -1258,22 +1258,22 @@ internal class XpsMetadataMap : CLE
         Type packageProperties = typeof(PackageProperties);
 
 
-        foreach (BLE me in this.A)
+        foreach (MetadataDefinition me in this.Definitions)
         {
-            if (me.H == ImGearMetadataFormats.Dublin)
+            if (me.ImageGearFormat == ImGearMetadataFormats.Dublin)
             {
                 object metaValue = null;
 
-                PropertyInfo propertyInfo = packageProperties.GetProperty(me.J);
+                PropertyInfo propertyInfo = packageProperties.GetProperty(me.QualifiedName);
                 if (propertyInfo != null)
                     metaValue = propertyInfo.GetValue(pp, null);
 
                 if (metaValue == null)
                     metaValue = "";
 
-                ImGearNativeDataTypes ndt = I(metaValue);
+                ImGearNativeDataTypes ndt = GetNativeType(metaValue);
 
-                int indexer = md.Children.Add(new ImGearMetadataLeaf(me.H, me.K, metaValue, ndt, me.I));
+                int indexer = md.Children.Add(new ImGearMetadataLeaf(me.ImageGearFormat, me.TagType, metaValue, ndt, me.AvalonName));
             }
         }
     }
@@ -1290,13 +1290,13 @@ internal class XpsMetadataMap : CLE
                 ImGearMetadataLeaf metaLeaf = (ImGearMetadataLeaf)enumer.Current;
                 if (metaLeaf.Format == ImGearMetadataFormats.Dublin)
                 {
-                    BLE me = H("", metaLeaf.Format, metaLeaf.Tag);
+                    MetadataDefinition me = FindDefinition("", metaLeaf.Format, metaLeaf.Tag);
                     if (me != null)
                     {
                         object v = metaLeaf.Data;
                         if ((!(v is String)) || (!(((String)v) == "")))
                         {
-                            PropertyInfo propertyInfo = packageProperties.GetProperty(me.J);
+                            PropertyInfo propertyInfo = packageProperties.GetProperty(me.QualifiedName);
                             if (propertyInfo != null)
                             {
                                 propertyInfo.SetValue(pp, v, null);

@@ -11,11 +11,11 @@ namespace ImageGear.WPF.BitmapSourceConversion
 
     public class ImGearBitmapSourceConverter
     {
-        internal TKE m_FormatMap;
+        internal PixelFormatTable m_FormatMap;
 
         public ImGearBitmapSourceConverter()
         {
-            m_FormatMap = new TKE();
+            m_FormatMap = new PixelFormatTable();
         }
 
         private static int[] GetBitsPerChannel(PKE format)
@@ -75,7 +75,7 @@ namespace ImageGear.WPF.BitmapSourceConversion
 
         internal void FillPage(BitmapSource bitmapSource, ImGearPage page)
         {
-            VKE converter = VKE.K(bitmapSource.Format, m_FormatMap);
+            ScanlineConverter converter = ScanlineConverter.FromMediaFormat(bitmapSource.Format, m_FormatMap);
 
             // The row stride is rounded up to 32 bits. A width of 10 at 24 bpp gives (240+31)&-32
             // = 256 bits, which is 32 bytes.
@@ -177,30 +177,30 @@ namespace ImageGear.WPF.BitmapSourceConversion
             {
                 if (page.DIB.BitDepth == 1)
                 {
-                    return QKE.E;
+                    return StandardPixelFormats.Gray1;
                 }
                 if (page.DIB.BitDepth == 2)
                 {
-                    return QKE.F;
+                    return StandardPixelFormats.Gray2;
                 }
                 if (page.DIB.BitDepth == 4)
                 {
-                    return QKE.G;
+                    return StandardPixelFormats.Gray4;
                 }
             }
             else if (page.DIB.ColorSpace.Value == ImGearColorSpaceIDs.IGC_GRAY)
             {
                 if (page.DIB.BitDepth == 1)
                 {
-                    return QKE.A;
+                    return StandardPixelFormats.Indexed1;
                 }
                 if (page.DIB.BitDepth == 2)
                 {
-                    return QKE.B;
+                    return StandardPixelFormats.Indexed2;
                 }
                 if (page.DIB.BitDepth == 4)
                 {
-                    return QKE.C;
+                    return StandardPixelFormats.Indexed4;
                 }
             }
             return new PKE(page.DIB.ColorSpace.Value, page.DIB.ChannelCount, page.DIB.BitsPerChannel);
