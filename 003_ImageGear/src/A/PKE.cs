@@ -8,6 +8,26 @@ namespace A
         internal int ChannelCount;
         internal int BitsPerChannel;
 
+        // The same three values under the names the pixel format table and the scanline
+        // converters use.
+        internal ImGearColorSpaceIDs A
+        {
+            get { return ColorSpace; }
+            set { ColorSpace = value; }
+        }
+
+        internal int B
+        {
+            get { return ChannelCount; }
+            set { ChannelCount = value; }
+        }
+
+        internal int C
+        {
+            get { return BitsPerChannel; }
+            set { BitsPerChannel = value; }
+        }
+
         internal PKE(ImGearColorSpaceIDs colorSpace, int channelCount, int bitsPerChannel)
         {
             this.ColorSpace = colorSpace;

@@ -180,7 +180,7 @@ namespace A
             // The frame is converted by the WMP-specific converter, so its pixel format limits
             // apply.
             BitmapSource bm = GetFrame(header);
-            Page = (ImageGear.Core.ImGearRasterPage)CreateConverter().C(bm);
+            Page = (ImageGear.Core.ImGearRasterPage)CreateConverter().CreatePage(bm);
             
             ((ImageGear.Core.ImGearPage)Page).Metadata.Child = info.AL;
             return (Page);
@@ -189,7 +189,7 @@ namespace A
         public override void FillPageData(ImageGear.Core.ImGearRasterPage page, ImGearFormatFile file, IY header)
         {
             BitmapSource source = GetFrame(header);
-            CreateConverter().F(source, page);
+            CreateConverter().FillPage(source, page);
         }
 
         public override void UpdatePage(ImageGear.Core.ImGearRasterPage page, IY header)
@@ -215,7 +215,7 @@ namespace A
             WmpPageInfo info = (WmpPageInfo)header;
             RetVal = (BitmapSource)info.Decoder.Frames[info.FrameIndex];
 
-            RetVal = CreateConverter().I(RetVal);
+            RetVal = CreateConverter().ConvertToSupportedFormat(RetVal);
             return RetVal;
         }
 
@@ -226,7 +226,7 @@ namespace A
             // Supplies the pixel formats WMP can store, so saving picks a matching format or a
             // conversion for the page.
             WmpPixelFormats pixelFormats = new WmpPixelFormats();
-            ArrayList Formats = pixelFormats.F();
+            ArrayList Formats = pixelFormats.GetSupportedFormats();
             RetVal = GZ.U(page, Formats, options, strict);
 
             return (RetVal);

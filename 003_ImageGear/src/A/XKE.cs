@@ -152,7 +152,7 @@ namespace A {
         {
             // This is true when a matching image format was found. The 40, 80 and 64 bits per
             // pixel fallbacks also count as supported.
-            return PKE.E(null, this.FindImageFormat(format));
+            return null != this.FindImageFormat(format);
         }
 
         /// <summary>
@@ -244,7 +244,7 @@ namespace A {
 
             // A null result means the media format is in neither the pair table nor the bit-depth
             // fallbacks.
-            if (PKE.D(ret, null))
+            if (ret == null)
             {
                 ImageGear.Core.ImGearException.ThrowError(ImageGear.Core.ImGearErrorCodes.BaseInvalidPixelFormat, string.Format(KLE.B(2103)));
             }
@@ -328,9 +328,9 @@ namespace A {
         {
             for (int i = this.formatPairs.Length; i-- > 0; )
             {
-                // PKE.D compares with the table entry. The result is PixelFormats.Default when
+                // The == compares with the table entry. The result is PixelFormats.Default when
                 // nothing matches, and callers test for that value.
-                if (PKE.D(pixels, this.formatPairs[i].ImageFormat))
+                if (pixels == this.formatPairs[i].ImageFormat)
                 {
                     return this.formatPairs[i].MediaFormat;
                 }

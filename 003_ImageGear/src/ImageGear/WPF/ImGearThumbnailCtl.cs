@@ -984,9 +984,9 @@ ImGearThumbnailCtl));
                 if (DragDropOptions == ImGearWindowsFormsThumbnailsImGearDragDropOptions.Both ||
                     DragDropOptions == ImGearWindowsFormsThumbnailsImGearDragDropOptions.Save)
                 {
-                    m_dragDropHelper.HandleMouseDown();
+                    m_dragDropHelper.PrepareDrag();
                 }
-                m_dragDropHelper.HandleMouseDown();
+                m_dragDropHelper.PrepareDrag();
             }
         }
 
@@ -1040,7 +1040,7 @@ ImGearThumbnailCtl));
 
             // A drop that started from this control's own drag is ignored, so its items are not
             // added again.
-            if (m_dragDropHelper.DragSelfInitiated)
+            if (m_dragDropHelper.IsDragging)
             {
                 e.Handled = true;
                 return;
@@ -1146,7 +1146,7 @@ ImGearThumbnailCtl));
             if (DragDropOptions != ImGearWindowsFormsThumbnailsImGearDragDropOptions.None &&
                 DragDropOptions != ImGearWindowsFormsThumbnailsImGearDragDropOptions.Load)
             {
-                m_dragDropHelper.HandleMouseMove(this, _thumbnailsList, e);
+                m_dragDropHelper.StartDrag(this, _thumbnailsList, e);
             }
             // Any mouse movement over the control closes the magnifier.
             ClearMagnifierForm();
@@ -1644,7 +1644,7 @@ ImGearThumbnailCtl));
         /// appended.
         /// </summary>
         volatile int m_directoryFileCount = 0;
-        private ThumbnailDragDropHelper m_dragDropHelper = new ThumbnailDragDropHelper();
+        private ThumbnailDragHelper m_dragDropHelper = new ThumbnailDragHelper();
         /// <summary>
         /// A single converter that all items of this control use.
         /// </summary>

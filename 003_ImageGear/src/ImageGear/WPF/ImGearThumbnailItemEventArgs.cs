@@ -880,7 +880,7 @@ public class ImGearXPSDocument : ImGearDocument, ICloneable
                     rimage = ((ImGearVectorPage)page).Rasterize();
                 }
 
-                global::A.ILE.FLE w2W = new global::A.ILE.FLE();
+                global::A.WmpFormat.WmpBitmapSourceConverter w2W = new global::A.WmpFormat.WmpBitmapSourceConverter();
                 bs = w2W.BitmapSourceFromImGearPage(rimage);
             }
 

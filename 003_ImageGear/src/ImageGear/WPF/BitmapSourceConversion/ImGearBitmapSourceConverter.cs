@@ -32,7 +32,7 @@ namespace ImageGear.WPF.BitmapSourceConversion
         {
             // The WPF pixel format is mapped to colour space, channel count and bits per channel.
             // Every channel gets the same depth.
-            PKE format = m_FormatMap.E(bitmapSource.Format);
+            PKE format = m_FormatMap.GetImageFormat(bitmapSource.Format);
             int[] bitsPerChannel = GetBitsPerChannel(format);
             ImGearColorSpace space = new ImGearColorSpace(format.ColorSpace);
             return new ImGearRasterPage(bitmapSource.PixelWidth, bitmapSource.PixelHeight, space, bitsPerChannel, true);
@@ -94,7 +94,7 @@ namespace ImageGear.WPF.BitmapSourceConversion
                 // Rows are copied one at a time through reused single-row buffers, so memory stays
                 // at one row whatever the image height.
                 bitmapSource.CopyPixels(new System.Windows.Int32Rect(0, pixelHeight, page.DIB.Width, 1), srcPixels.A, stride, 0);
-                converter.J(srcPixels, destPixels, (uint)bitmapSource.PixelWidth);
+                converter.Convert(srcPixels, destPixels, (uint)bitmapSource.PixelWidth);
                 page.DIB.UpdateRowFrom(0, pixelHeight, destPixels);
                 pixelHeight++;
             }
@@ -152,13 +152,13 @@ namespace ImageGear.WPF.BitmapSourceConversion
             PixelFormat format = bitmapSource.Format;
             // Supported formats pass through unchanged. Any other format is converted to the
             // format the map pairs it with.
-            if (m_FormatMap.C(format))
+            if (m_FormatMap.IsSupported(format))
             {
                 source = bitmapSource;
             }
             else
             {
-                PixelFormat pixelFormat = m_FormatMap.D(format);
+                PixelFormat pixelFormat = m_FormatMap.ToSupportedFormat(format);
                 FormatConvertedBitmap bitmap = new FormatConvertedBitmap();
                 bitmap.BeginInit();
                 bitmap.Source = bitmapSource;
@@ -216,6 +216,45 @@ namespace ImageGear.WPF.BitmapSourceConversion
                 return null;
             }
             return BitmapSourceFromBitmap(originalBitmap);
+        }
+
+        /// <summary>
+        /// Makes a WPF bitmap of the page: the page's pixel format is mapped to the media format
+        /// the format table pairs it with, each row is converted by the scanline converter for
+        /// it, and the page's palette and resolution (96 dpi when it has none) are carried over.
+        /// </summary>
+        public BitmapSource BitmapSourceFromImGearPage(ImGearPage page)
+        {
+            PKE pixels = GetPixelFormatInfo(page);
+            PixelFormat mediaFormat = m_FormatMap.GetMediaFormat(pixels);
+            ScanlineConverter converter = ScanlineConverter.FromImageFormat(pixels, m_FormatMap);
+
+            int width = page.DIB.Width;
+            int height = page.DIB.Height;
+            // Rows are aligned to 32 bits, as in FillPage.
+            int stride = (width * mediaFormat.BitsPerPixel + 0x1f & -32) >> 3;
+            byte[] buffer = new byte[stride * height];
+
+            ImGearPixelArray destPixels = new ImGearPixelArray(width, mediaFormat.Masks.Count, mediaFormat.BitsPerPixel / mediaFormat.Masks.Count);
+            for (int y = 0; y < height; y++)
+            {
+                ImGearPixelArray srcPixels = page.DIB.GetRowCopy(0, y, width);
+                converter.Convert(srcPixels, destPixels, (uint)width);
+                System.Buffer.BlockCopy(destPixels.A, 0, buffer, y * stride, Math.Min(stride, System.Buffer.ByteLength(destPixels.A)));
+            }
+
+            double dpiX = page.DIB.GetResolutionX();
+            double dpiY = page.DIB.GetResolutionY();
+            if (dpiX <= 0.0)
+                dpiX = 96.0;
+            if (dpiY <= 0.0)
+                dpiY = 96.0;
+
+            BitmapPalette palette = null;
+            if (mediaFormat.Palettized)
+                palette = BitmapPaletteFromPage(page);
+
+            return BitmapSource.Create(width, height, dpiX, dpiY, mediaFormat, palette, buffer, stride);
         }
 
         public BitmapSource BitmapSourceFromBitmap(System.Drawing.Bitmap bitmap)

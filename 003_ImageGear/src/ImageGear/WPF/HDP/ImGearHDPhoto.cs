@@ -27,7 +27,7 @@ namespace ImageGear.WPF.HDP
         public static IImGearFormat CreateHDPhotoFormat()
         {
             ImGearLicense.J(HDPhotoFeature, KLE.B(6253));
-            return ILE.KOB();
+            return WmpFormat.Create();
         }
     }
 }
