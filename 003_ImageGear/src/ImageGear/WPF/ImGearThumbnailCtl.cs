@@ -604,7 +604,7 @@ ImGearThumbnailCtl));
             {
                // Every item reformats when a colour or the selection mode changes. The cost grows
                // with the item count.
-               li.FormatData();
+               li.RefreshColors();
             }
         }
 
@@ -838,7 +838,7 @@ ImGearThumbnailCtl));
             // Existing items pick up the new image size at once.
             foreach (ImGearThumbnailItem emp in _thumbnailsList)
             {
-                emp.UpdateImageSize();
+                emp.LoadSelectedPage();
             }
         }
 
@@ -1644,7 +1644,7 @@ ImGearThumbnailCtl));
         /// appended.
         /// </summary>
         volatile int m_directoryFileCount = 0;
-        private ThumbnailDragHelper m_dragDropHelper = new ThumbnailDragHelper();
+        private global::A.ThumbnailDragHelper m_dragDropHelper = new global::A.ThumbnailDragHelper();
         /// <summary>
         /// A single converter that all items of this control use.
         /// </summary>

@@ -174,14 +174,14 @@ namespace ImageGear.WPF
 
 				if (artPage == null)
 				{
-                    image = parent.E.ThumbnailFromImGearPage(localPage,nWidth, nHeight, Colors.Transparent, dpiX, dpiY,
+                    image = parent._bitmapSourceConverter.ThumbnailFromImGearPage(localPage,nWidth, nHeight, Colors.Transparent, dpiX, dpiY,
                         ImGearInterpolationOptions.GetDefault(nInterpolation));
 				}
 				else
 				{
 					ImageGear.Display.ImGearPageDisplay v = new ImGearPageDisplay(localPage, artPage);
                     ImGearPage burnInPage = ART.ImGearART.BurnIn(localPage, artPage, ART.ImGearARTBurnInOptions.Default, null);
-                    image = parent.E.ThumbnailFromImGearPage(burnInPage, nWidth, nHeight, Colors.Transparent, dpiX, dpiY,
+                    image = parent._bitmapSourceConverter.ThumbnailFromImGearPage(burnInPage, nWidth, nHeight, Colors.Transparent, dpiX, dpiY,
                         ImGearInterpolationOptions.GetDefault(nInterpolation));
 				}
 

@@ -579,7 +579,7 @@ public class ImGearXPSDocument : ImGearDocument, ICloneable
             FixedDocumentSequence rootFixedDoc = m_xpsDocument.GetFixedDocumentSequence();
             for (int pageNumber = pageFrom; pageNumber < pageFrom + count; pageNumber++)
             {
-                ImGearXPSPage page = ImGearXPSPage.QF(rootFixedDoc, pageNumber);
+                ImGearXPSPage page = ImGearXPSPage.GetImGearXPSPage(rootFixedDoc, pageNumber);
 
                 if (page == null)
                     break;
@@ -759,9 +759,9 @@ public class ImGearXPSDocument : ImGearDocument, ICloneable
                 ContainerVisual containerVisual = new ContainerVisual();
 
 
-                FixedPage fixedPage = (FixedPage)image.UB.Visual;
-                fixedPage.Width = image.UB.Size.Width;
-                fixedPage.Height = image.UB.Size.Height;
+                FixedPage fixedPage = (FixedPage)image.m_FixedPage.Visual;
+                fixedPage.Width = image.m_FixedPage.Size.Width;
+                fixedPage.Height = image.m_FixedPage.Size.Height;
 
                 int q = containerVisual.Children.Add(fixedPage);
 
@@ -1273,7 +1273,7 @@ internal class XpsMetadataMap : MetadataConverter
 
                 ImGearNativeDataTypes ndt = GetNativeType(metaValue);
 
-                int indexer = md.Children.Add(new ImGearMetadataLeaf(me.ImageGearFormat, me.TagType, metaValue, ndt, me.AvalonName));
+                int indexer = md.Children.Add(new ImGearMetadataLeaf(me.ImageGearFormat, me.TagType, metaValue, ndt, me.IsBlob));
             }
         }
     }

@@ -251,7 +251,7 @@ namespace ImageGear.WPF.BitmapSourceConversion
                 dpiY = 96.0;
 
             BitmapPalette palette = null;
-            if (mediaFormat.Palettized)
+            if (mediaFormat == PixelFormats.Indexed1 || mediaFormat == PixelFormats.Indexed2 || mediaFormat == PixelFormats.Indexed4 || mediaFormat == PixelFormats.Indexed8)
                 palette = BitmapPaletteFromPage(page);
 
             return BitmapSource.Create(width, height, dpiX, dpiY, mediaFormat, palette, buffer, stride);

@@ -192,7 +192,7 @@ namespace ImageGear.WPF.XPS
 		// converts IImGearRectangle to string
 		private string RectangleToString(IImGearRectangle rectangle)
 		{
-			return string.Concat(new object[] { A.KLE.B(1799), rectangle.Left, A.KLE.B(1802), rectangle.Top, A.KLE.B(1802), rectangle.Width, A.KLE.B(1802), rectangle.Height, A.KLE.B(1805) });
+			return string.Concat(new object[] { global::A.KLE.B(1799), rectangle.Left, global::A.KLE.B(1802), rectangle.Top, global::A.KLE.B(1802), rectangle.Width, global::A.KLE.B(1802), rectangle.Height, global::A.KLE.B(1805) });
 		}
 
 		// Create the 24 bit RGB DIB of the page size at 96 dpi
@@ -476,8 +476,8 @@ namespace ImageGear.WPF.XPS
 		///</remarks>
 		public override ImageGear.Core.ImGearRasterPage Rasterize()
 		{
-			int resolutionX = (int)ImGearFileFormats.Filters.Get(ImGearFormats.XPS).Parameters.GetByName(A.KLE.B(1688)).Value;
-			int resolutionY = (int)ImGearFileFormats.Filters.Get(ImGearFormats.XPS).Parameters.GetByName(A.KLE.B(1711)).Value;
+			int resolutionX = (int)ImGearFileFormats.Filters.Get(ImGearFormats.XPS).Parameters.GetByName(global::A.KLE.B(1688)).Value;
+			int resolutionY = (int)ImGearFileFormats.Filters.Get(ImGearFormats.XPS).Parameters.GetByName(global::A.KLE.B(1711)).Value;
 			double ratioX = resolutionX / 96.0;
 			double ratioY = resolutionY / 96.0;
 			return Rasterize(ratioX, ratioY, resolutionX, resolutionY);
