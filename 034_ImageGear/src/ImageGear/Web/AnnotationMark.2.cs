@@ -319,12 +319,12 @@ namespace ImageGear.Web
         /// Fills data from the internal data into an XmlTextWriter element
         /// </summary>
         /// <param name="stringBuilder">The stringBuilder to put the data into</param>
-        internal override void FillXml(ref StringBuilder stringBuilder)
+        internal override void OB(ref StringBuilder stringBuilder)
         {
             // The mark type and namespace header come first, then the shared base fields, then the
             // polygon-specific fields.
             stringBuilder.AppendFormat(StringCtrl.MarkAndType, GlobalMarkType.Polygon, typeof(PolygonMark).Namespace.ToString());
-            base.FillXml(ref stringBuilder);
+            base.OB(ref stringBuilder);
 
             // Boolean values are written in lower case so the decoded-list constructors, which
             // compare lower-cased text, can read them back.
@@ -344,9 +344,9 @@ namespace ImageGear.Web
         /// Convert mark from internal to ImGearARTMarkObject used for XML interop
         /// </summary>
         /// <returns>ImGearARTMarkObjectXML</returns>
-        internal override ImGearARTMarkObjectXML ToXMLMarkObject()
+        internal override ImGearARTMarkObjectXML MB()
         {
-            ImGearARTMarkObjectXML xmlMark = base.ToXMLMarkObject();
+            ImGearARTMarkObjectXML xmlMark = base.MB();
             xmlMark.ItemElementName = ItemChoiceType.Polygon;
             ImGearARTPolygonXML polygonXML = new ImGearARTPolygonXML();
             // A hidden border writes no Border element at all. On reading back, a missing border
@@ -400,7 +400,7 @@ namespace ImageGear.Web
         /// Convert mark from internal to ImGearART type Art Annotations
         /// </summary>
         /// <returns>ImGearARTMark</returns>
-        internal override ImGearARTMark ToArtMark()
+        internal override ImGearARTMark NB()
         {
             ImGearARTPolygon polygon = null;
             ImGearCoreNS.ImGearRGBQuad rgbColorBorder, rgbColorFill;
@@ -806,10 +806,10 @@ namespace ImageGear.Web
         #endregion
 
         #region Internal methods
-        internal override void FillXml(ref StringBuilder stringBuilder)
+        internal override void OB(ref StringBuilder stringBuilder)
         {
             stringBuilder.AppendFormat(StringCtrl.MarkAndType, GlobalMarkType.Polyline, typeof(PolyLineMark).Namespace.ToString());
-            base.FillXml(ref stringBuilder);
+            base.OB(ref stringBuilder);
             stringBuilder.AppendFormat(CultureInfo.InvariantCulture, StringCtrl.IsClosed, m_isClosed.ToString(CultureInfo.InvariantCulture).ToLower(CultureInfo.InvariantCulture));
 
             stringBuilder.AppendFormat(CultureInfo.InvariantCulture, StringCtrl.HeadFillColor, m_headFillColor.ToLower(CultureInfo.InvariantCulture));
@@ -832,9 +832,9 @@ namespace ImageGear.Web
 
         }
 
-        internal override ImGearARTMarkObjectXML ToXMLMarkObject()
+        internal override ImGearARTMarkObjectXML MB()
         {
-            ImGearARTMarkObjectXML xmlMark = base.ToXMLMarkObject();
+            ImGearARTMarkObjectXML xmlMark = base.MB();
             // The polyline is stored under the Line element choice rather than a dedicated
             // polyline choice.
             xmlMark.ItemElementName = ItemChoiceType.Line;
@@ -886,7 +886,7 @@ namespace ImageGear.Web
             return xmlMark;
         }
 
-        internal override ImGearARTMark ToArtMark()
+        internal override ImGearARTMark NB()
         {
             ImGearARTPolyline polyline;
             ImGearCoreNS.ImGearRGBQuad rgbBorderColor, rgbFillColor;

@@ -249,14 +249,14 @@ namespace ImageGear.Web
         /// visibility, fill color, then fill visibility. Booleans and the color are lower-cased so
         /// the client sees "true", "false" and lower-case color names whatever the culture.
         /// </summary>
-        internal override void InternalAppendStringValue(
+        internal override void OB(
             ref StringBuilder p_stringBuilder)
         {
             StringBuilder markTypeString = p_stringBuilder.AppendFormat(
                 R.GetString("MarkTypeFormat"),
                 R.GetString("ArtEllipseString"),
                 typeof(EllipseMark).Namespace.ToString());
-            base.InternalAppendStringValue(ref p_stringBuilder);
+            base.OB(ref p_stringBuilder);
             StringBuilder outlineVisibleStr = p_stringBuilder.AppendFormat(
                 R.GetString("OutlineVisibleFormat"),
                 p_fillBorder.ToString(CultureInfo.InvariantCulture).ToLower(CultureInfo.InvariantCulture));
@@ -278,9 +278,9 @@ namespace ImageGear.Web
         /// is hidden or has no color. When the record is read back, each missing element becomes a
         /// hidden border or a hidden, black fill.
         /// </summary>
-        internal override ImGearARTMarkObjectXML GetXMLMarkObject()
+        internal override ImGearARTMarkObjectXML MB()
         {
-            ImGearARTMarkObjectXML markObject = base.GetXMLMarkObject();
+            ImGearARTMarkObjectXML markObject = base.MB();
             markObject.ItemElementName = ItemChoiceType.ellipse;
             ImGearARTEllipseXML xmlEllipse = new ImGearARTEllipseXML();
             if (p_fillBorder)
@@ -312,7 +312,7 @@ namespace ImageGear.Web
         /// Builds a drawable toolkit ellipse. It chooses one of four constructors by which parts
         /// are shown: fill and border, border only, fill only, or neither.
         /// </summary>
-        internal override ImGearARTMark GetARTMark()
+        internal override ImGearARTMark NB()
         {
             ImGearARTEllipse ellipse = null;
             ImGearRectangle ellipseRectangle = new ImGearRectangle();
@@ -709,14 +709,14 @@ namespace ImageGear.Web
         /// head type, angle and length, end head type, angle and length, fill visibility, and the
         /// points last. Numbers use the invariant culture so decimals always use a dot.
         /// </summary>
-        internal override void InternalAppendStringValue(
+        internal override void OB(
             ref StringBuilder p_stringBuilder)
         {
             p_stringBuilder.AppendFormat(
                 R.GetString("MarkTypeFormat"),
                 R.GetString("ArtLinesString"),
                 typeof(LineMark).Namespace.ToString());
-            base.InternalAppendStringValue(ref p_stringBuilder);
+            base.OB(ref p_stringBuilder);
             p_stringBuilder.AppendFormat(CultureInfo.InvariantCulture,
                 R.GetString("FillFormat"),
                 p_FillColor.ToLower(CultureInfo.InvariantCulture));
@@ -749,9 +749,9 @@ namespace ImageGear.Web
         /// The head fill is written only when it is shown and has a color. Reading the record back
         /// turns a missing fill into a hidden one.
         /// </summary>
-        internal override ImGearARTMarkObjectXML GetXMLMarkObject()
+        internal override ImGearARTMarkObjectXML MB()
         {
-            ImGearARTMarkObjectXML markObject = base.GetXMLMarkObject();
+            ImGearARTMarkObjectXML markObject = base.MB();
             markObject.ItemElementName = ItemChoiceType.line;
             ImGearARTLineXML xmlLine = new ImGearARTLineXML();
             if (p_fillFillColor && p_FillColor != null)
@@ -802,7 +802,7 @@ namespace ImageGear.Web
             return markObject;
         }
 
-        internal override ImGearARTMark GetARTMark()
+        internal override ImGearARTMark NB()
         {
             ImGearARTLine line = null;
             ImGearRGBQuad lineColor, fillColor;

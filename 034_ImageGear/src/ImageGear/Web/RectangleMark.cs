@@ -291,13 +291,13 @@ public bool Lv
 /// This method serializes all the read Rectangle Object properties to string value.
 /// </summary>
 /// <param name="stringValue">Serialized string value will be placed at its reference.</param>
-internal override void Serialize(ref StringBuilder stringValue)
+internal override void OB(ref StringBuilder stringValue)
 {
     // The mark type comes first, followed by the shared fields from the base class, then the
     // rectangle's own fields.
     stringValue.AppendFormat(ImageMarkStrings.ERR_ARRAY_FORMAT_MARKER, Utility.GetMarkString(ImageMarkStrings.KEY_MARK_TYPE), typeof(RectangleMark).Namespace.ToString());
 
-    base.Serialize(ref stringValue);
+    base.OB(ref stringValue);
 
     // Booleans are lower-cased so the client receives "true" or "false".
     stringValue.AppendFormat(ImageMarkStrings.ERR_LINE_VISIBLE_FORMAT, (_border.ToString(CultureInfo.InvariantCulture).ToLower(CultureInfo.InvariantCulture)));
@@ -317,9 +317,9 @@ internal override void Serialize(ref StringBuilder stringValue)
 
 }
 
-internal override ImageGear.ART.XML.ImGearARTMarkObjectXML CreateART_XML_Mark()
+internal override ImageGear.ART.XML.ImGearARTMarkObjectXML MB()
 {
-    ART.XML.ImGearARTMarkObjectXML mark = base.CreateART_XML_Mark();
+    ART.XML.ImGearARTMarkObjectXML mark = base.MB();
 
     mark.ItemElementName = ART.XML.ItemChoiceType.Rectangle;
 
@@ -360,7 +360,7 @@ internal override ImageGear.ART.XML.ImGearARTMarkObjectXML CreateART_XML_Mark()
     return mark;
 }
 
-internal override ART.ImGearARTMark CreateART_Mark()
+internal override ART.ImGearARTMark NB()
 {
     ART.ImGearARTRectangle rectangleMark = null;
     Core.ImGearRectangle bounds = new Core.ImGearRectangle();

@@ -847,12 +847,12 @@ namespace ImageGear.Web
         /// <summary>
         /// Build a query as a string with all mark properties
         /// </summary>
-        internal override void BuildRequestString(ref StringBuilder queryString)
+        internal override void OB(ref StringBuilder queryString)
         {
             // The type name must come before the base properties so the receiver knows which mark
             // type the following fields belong to.
             StringBuilder existingString = queryString.AppendFormat(InternalService.TypeFormat, InternalService.TextMarkTypeName, typeof(TextMark).Namespace.ToString());
-            base.BuildRequestString(ref queryString);
+            base.OB(ref queryString);
             queryString.AppendFormat(InternalService.LineVisibleFormat, _showlinecolor.ToString(CultureInfo.InvariantCulture).ToLower(CultureInfo.InvariantCulture));
             StringBuilder ColorHex = queryString.AppendFormat(CultureInfo.InvariantCulture, InternalService.FillColorFormat, new object[] { _fillcolor.ToLower(CultureInfo.InvariantCulture) });
             queryString.AppendFormat(CultureInfo.InvariantCulture, InternalService.FillVisibleFormat, new object[] { _fillvisibility.ToString(CultureInfo.InvariantCulture).ToLower(CultureInfo.InvariantCulture) });
@@ -902,9 +902,9 @@ namespace ImageGear.Web
         /// <summary>
         /// Generates a new ART XML for this mark.
         /// </summary>
-        internal override ImGearARTMarkObjectXML BuildXmlMark()
+        internal override ImGearARTMarkObjectXML MB()
         {
-            ImGearARTMarkObjectXML markObject = base.BuildXmlMark();
+            ImGearARTMarkObjectXML markObject = base.MB();
             markObject.ItemElementName = ItemChoiceType.Text;
 
             ImGearARTTextXML markLocation = new ImGearARTTextXML();
@@ -993,7 +993,7 @@ namespace ImageGear.Web
         /// <summary>
         /// Generates and returns a new mark from this instance.
         /// </summary>
-        internal override ImGearARTMark BuildMark()
+        internal override ImGearARTMark NB()
         {
             ImGearARTText markResult = null;
             ImGearRectangle bounds = new ImGearRectangle();

@@ -83,7 +83,7 @@ namespace ImageGear.Web.DataProviders
                                                                     string markupLayerRecordId,
                                                                     NameValueCollection contextData)
         {
-            return new SqlArtDocumentDataConnection(this, documentIdentifier, markupLayerRecordId);
+            return new MarkupSqlArtDocumentDataConnection(this, documentIdentifier, markupLayerRecordId);
         }
         #endregion
 

@@ -37,9 +37,9 @@ namespace ImageGear.Web.DataProviders
         }
     }
 
-    internal class SqlArtDocumentDataConnection : MarkupArtDocumentDataConnection
+    internal class MarkupSqlArtDocumentDataConnection : MarkupArtDocumentDataConnection
     {
-        public SqlArtDocumentDataConnection(MarkupSqlArtDataConnection artDataConnection, string documentIdentifier, string markupLayerRecordID)
+        public MarkupSqlArtDocumentDataConnection(MarkupSqlArtDataConnection artDataConnection, string documentIdentifier, string markupLayerRecordID)
             : base(artDataConnection, documentIdentifier, markupLayerRecordID, null)
         {
         }
