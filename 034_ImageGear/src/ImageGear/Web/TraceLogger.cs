@@ -162,5 +162,13 @@ namespace ImageGear.Web {
             return false;
         }
 
+        // The names the component pool and the reflection loader (K.cs) call this logger by.
+        internal static TraceLogger Default { get { return Instance; } }
+        internal void TraceError( int id, string message, params Object[] args ) { Error( id, message, args ); }
+        internal void TraceCritical( int id, string message, params Object[] args ) { Critical( id, message, args ); }
+        internal void TraceWarning( string message, params Object[] args ) { Warning( 0, message, args ); }
+        internal void TraceInformation( string message, params Object[] args ) { Information( message, args ); }
+        internal bool ShouldTrace( System.Diagnostics.SourceLevels level ) { return IsEnabled( level ); }
+
     }
 }

@@ -1,5 +1,5 @@
 using global::A;
-using global::A.KFE;
+using static global::A.KFE;
 using System;
 using System.Configuration;
 using System.Configuration.Provider;
