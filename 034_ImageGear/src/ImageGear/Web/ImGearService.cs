@@ -19,7 +19,7 @@ namespace ImageGear.Web {
     using System.Net;
     using System.Web;
     using System.Xml.Serialization;
-    using ImageGear.Art;
+    using ImageGear.ART;
     using ImageGear.Core;
     using ImageGear.Formats;
     using ImageGear.Web.UI;
@@ -611,7 +611,7 @@ namespace ImageGear.Web {
                 {
                     document = UnencodeIdentifier(encodedDocumentIdentifier);
                     ArtConnection ac = new ArtConnection((string.IsNullOrEmpty(document[1]) ? DataProviderParameters.ReadConfigValue("UploadProvider") : document[1]));
-                    rm = ac.Read(document[0], nPage);
+                    rm = ac.ReadMarks(document[0], nPage);
                 }
             }
             catch (ImGearException x)
@@ -658,7 +658,7 @@ namespace ImageGear.Web {
                 {
                     document = UnencodeIdentifier(encodedDocumentIdentifier);
                     ArtConnection ac = new ArtConnection((string.IsNullOrEmpty(document[1]) ? DataProviderParameters.ReadConfigValue("UploadProvider") : document[1]));
-                    retCode = (int)ac.Save(document[0], nPage, art.m);
+                    retCode = (int)ac.WriteMarks(document[0], nPage, art.m);
                 }
             }
             catch (ImGearException x)
@@ -724,7 +724,7 @@ namespace ImageGear.Web {
                             }
                         }
                     }
-                    retCode = (int)ac.Save(document[0], nPage, art.a, art.m, deletions);
+                    retCode = (int)ac.WriteMarks(document[0], nPage, art.a, art.m, deletions);
                 }
             }
             catch (ImGearException x)
@@ -768,7 +768,7 @@ namespace ImageGear.Web {
                     ArtConnection ac = new ArtConnection((string.IsNullOrEmpty(document[1]) ? DataProviderParameters.ReadConfigValue("UploadProvider") : document[1]));
                     List<AnnotationMark> marks = new List<AnnotationMark>();
                     marks.Add(art.m);
-                    retCode = (int)ac.Save(document[0], nPage, null, marks, null);
+                    retCode = (int)ac.WriteMarks(document[0], nPage, null, marks, null);
                 }
             }
             catch (ImGearException x)
@@ -817,7 +817,7 @@ namespace ImageGear.Web {
                     if(int.TryParse(identity, out nIdentity))
                     {
                         deletions.Add(nIdentity);
-                        retCode = (int)ac.Save(document[0], nPage, null, null, deletions);
+                        retCode = (int)ac.WriteMarks(document[0], nPage, null, null, deletions);
                     }
                     else
                         // This makes the code "fall through" the Web status will be set
@@ -971,7 +971,7 @@ namespace ImageGear.Web {
                     using (System.Transactions.TransactionScope tr = new System.Transactions.TransactionScope(System.Transactions.TransactionScopeOption.Required))
                     using (Stream stm = doc.Read())
                     {
-                        layer = MarkupLayer.Parse(stm);
+                        layer = MarkupLayer.StreamToMarkupLayer(stm);
                         tr.Complete();
                     }
                 }
@@ -1017,7 +1017,7 @@ namespace ImageGear.Web {
                 using (MarkupArtDocumentDataConnection doc = con.OpenDocument(document[0], null))
                 using (System.Transactions.TransactionScope tr = new System.Transactions.TransactionScope(System.Transactions.TransactionScopeOption.Required))
                 {
-                    name = doc.Create(markupLayer.ToStream());
+                    name = doc.Create(markupLayer.GetArtXmlStream());
                     tr.Complete();
                 }
                 if (null != name)
@@ -1070,10 +1070,10 @@ namespace ImageGear.Web {
                     {
                         using (MemoryStream memstr = new MemoryStream())
                         {
-                            MarkupSerializer.Layer.Serialize(memstr, markupLayer.GetXDocument());
+                            global::A.EFE.C.Serialize(memstr, markupLayer.CreateServerArtDocumentXml());
                             Constants.Exchange<MemoryStream>(memstr, new MemoryStream());
                         }
-                        doc.Update(markupLayer.ToStream());
+                        doc.Update(markupLayer.GetArtXmlStream());
                         WebOperationContext.Current.OutgoingResponse.StatusCode = HttpStatusCode.OK;
                         tr.Complete();
                     }
@@ -1264,7 +1264,7 @@ namespace ImageGear.Web {
                 if (provider is ImageDataProvider)
                 {
                     ImageDataProvider imgProvider = provider as ImageDataProvider;
-                    using (ImageDocumentDataConnection doc = imgProvider.OpenImageData().OpenDocument(imgProvider.JB(SName), SMode))
+                    using (ImageDocumentDataConnection doc = imgProvider.OpenImageData().OpenDocument(imgProvider.FindIdentifier(SName), SMode))
                     using (System.Transactions.TransactionScope ats = new System.Transactions.TransactionScope(System.Transactions.TransactionScopeOption.Required))
                     {
                         ms.Seek(0, System.IO.SeekOrigin.Begin);
@@ -2029,11 +2029,11 @@ namespace ImageGear.Web {
                     if (string.IsNullOrEmpty(encoding))
                     {
                         provider = ImageDataProviderManager.DefaultProvider as ImageDataProvider;
-                        sourceStream = imgProvider.GetImage(imgProvider.JB(document[0]));
+                        sourceStream = imgProvider.GetImage(imgProvider.FindIdentifier(document[0]));
                     }
                     else
                         using (ImageDataConnection con = imgProvider.OpenImageData())
-                        using (ImageDocumentDataConnection doc = con.OpenDocument(imgProvider.JB(document[0]), DataProviderParameters.ReadConfigValue("UploadMode")))
+                        using (ImageDocumentDataConnection doc = con.OpenDocument(imgProvider.FindIdentifier(document[0]), DataProviderParameters.ReadConfigValue("UploadMode")))
                         {
                             sourceStream = doc.Read();
                         }
@@ -2244,7 +2244,7 @@ namespace ImageGear.Web {
                 long npos = sourceStream.Seek(0, SeekOrigin.Begin);
                 sourceStream.Read(content, 0, (int)sourceStream.Length);
                 sourceStream.Close();
-                Response = ImageComponentData._attributesParse(System.Text.Encoding.ASCII.GetString(content));
+                Response = ImageComponentData.TokenizeInput(System.Text.Encoding.ASCII.GetString(content));
                 // The parsed list alternates names and values. Drop the names so that
                 // only the values remain, in order.
                 {

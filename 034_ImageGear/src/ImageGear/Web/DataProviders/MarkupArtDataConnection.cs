@@ -63,7 +63,7 @@ namespace ImageGear.Web.DataProviders
         /// <param name="markupLayerRecordId">The markup layer record id.</param>
         /// <param name="connectionContextData">source dependant, may be null or empty - can be used to track the connection source</param>
         /// <returns>created MarkupArtDocumentDataConnection object for this connection and document id.</returns>
-        public abstract MarkupArtDocumentDataConnection OpenDocument(string documentIdentifier, string markupLayerRecordId, NameValueCollection connectionContextData);
+        public abstract MarkupArtDocumentDataConnection OpenDocument(string documentIdentifier, string markupLayerRecordId, NameValueCollection connectionContextData = null);
 
         /// <summary>
         /// Returns the list of available markup layers for the specified document.

@@ -1,0 +1,14 @@
+namespace ImageGear.Web
+{
+    /// <summary>
+    /// Hidden strings of the web parts (this part and the web service call <see cref="Get"/>). Their encrypted
+    /// data is not in the repository: each call returns a stable token made of its number.
+    /// </summary>
+    internal static class StringTable
+    {
+        internal static string Get(int id)
+        {
+            return "#" + id.ToString(System.Globalization.CultureInfo.InvariantCulture);
+        }
+    }
+}
