@@ -294,37 +294,37 @@ namespace ImageGear.Web
 									ImGearARTMark current = enumerator.Current;
 									switch (current.Type)
 									{
-									case ImGearARTMarkType.Line:
+									case ImGearARTMarkType.LINE:
 									{
 										ImGearARTLine line = current as ImGearARTLine;
 										list.Add(new LineMark(line));
 										break;
 									}
-									case ImGearARTMarkType.Polyline:
+									case ImGearARTMarkType.POLYLINE:
 									{
 										ImGearARTPolyline polyline = current as ImGearARTPolyline;
 										list.Add(new PolyLineMark(polyline));
 										break;
 									}
-									case ImGearARTMarkType.Text:
+									case ImGearARTMarkType.TEXT:
 									{
 										ImGearARTText text = current as ImGearARTText;
 										list.Add(new TextMark(text));
 										break;
 									}
-									case ImGearARTMarkType.Rectangle:
+									case ImGearARTMarkType.RECTANGLE:
 									{
 										ImGearARTRectangle rectangle = current as ImGearARTRectangle;
 										list.Add(new RectangleMark(rectangle));
 										break;
 									}
-									case ImGearARTMarkType.Ellipse:
+									case ImGearARTMarkType.ELLIPSE:
 									{
 										ImGearARTEllipse ellipse = current as ImGearARTEllipse;
 										list.Add(new EllipseMark(ellipse));
 										break;
 									}
-									case ImGearARTMarkType.Polygon:
+									case ImGearARTMarkType.POLYGON:
 									{
 										ImGearARTPolygon polygon = current as ImGearARTPolygon;
 										list.Add(new PolygonMark(polygon));
@@ -397,19 +397,19 @@ namespace ImageGear.Web
 									{
 										switch (enumerator.Current.Type)
 										{
-										case ImGearARTMarkType.Line:
+										case ImGearARTMarkType.LINE:
 											num++;
 											break;
-										case ImGearARTMarkType.Polyline:
+										case ImGearARTMarkType.POLYLINE:
 											num++;
 											break;
-										case ImGearARTMarkType.Text:
+										case ImGearARTMarkType.TEXT:
 											num++;
 											break;
-										case ImGearARTMarkType.Ellipse:
+										case ImGearARTMarkType.ELLIPSE:
 											num++;
 											break;
-										case ImGearARTMarkType.Polygon:
+										case ImGearARTMarkType.POLYGON:
 											num++;
 											break;
 										}
@@ -533,7 +533,7 @@ namespace ImageGear.Web
 			if (values.ContainsKey(GHE.B(517)))
 			{
 				ArrayList arrayList = (ArrayList)values[GHE.B(517)];
-				this.O = ImGearService.F((string)arrayList[0]);
+				this.O = ImGearService.Parse_Double((string)arrayList[0]);
 			}
 			if (values.ContainsKey(GHE.B(520)))
 			{
@@ -543,7 +543,7 @@ namespace ImageGear.Web
 			if (values.ContainsKey(GHE.B(525)))
 			{
 				ArrayList arrayList = (ArrayList)values[GHE.B(525)];
-				this.Lw = ImGearService.F((string)arrayList[0]);
+				this.Lw = ImGearService.Parse_Double((string)arrayList[0]);
 			}
 			if (values.ContainsKey(GHE.B(530)))
 			{
@@ -562,7 +562,7 @@ namespace ImageGear.Web
 				ArrayList arrayList5 = (ArrayList)sortedList[GHE.B(555)];
 				// Width and height default to 1, not 0, when their text does not parse, so a
 				// malformed size still gives a non-empty rectangle.
-				this.R = new RectangleF(ImGearService.G((string)arrayList2[0], 0f), ImGearService.G((string)arrayList3[0], 0f), ImGearService.G((string)arrayList4[0], 1f), ImGearService.G((string)arrayList5[0], 1f));
+				this.R = new RectangleF(ImGearService.Parse_Float((string)arrayList2[0], 0f), ImGearService.Parse_Float((string)arrayList3[0], 0f), ImGearService.Parse_Float((string)arrayList4[0], 1f), ImGearService.Parse_Float((string)arrayList5[0], 1f));
 			}
 		}
 
@@ -582,7 +582,7 @@ namespace ImageGear.Web
 					SortedList sortedList = (SortedList)arrayList[i];
 					ArrayList arrayList2 = (ArrayList)sortedList[GHE.B(538)];
 					ArrayList arrayList3 = (ArrayList)sortedList[GHE.B(541)];
-					array[i] = new PointF(ImGearService.G((string)arrayList2[0]), ImGearService.G((string)arrayList3[0]));
+					array[i] = new PointF(ImGearService.Parse_Float((string)arrayList2[0]), ImGearService.Parse_Float((string)arrayList3[0]));
 				}
 			}
 			points = array;

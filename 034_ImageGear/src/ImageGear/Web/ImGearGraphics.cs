@@ -301,7 +301,7 @@ namespace ImageGear.Web
             xmlEllipse.Mark.Visible = Visible;
             // The mark type is written as the toolkit's integer enum value, and the user data is
             // always written as empty here.
-            xmlEllipse.Mark.Type = ((int)ImGearARTMarkType.Ellipse);
+            xmlEllipse.Mark.Type = ((int)ImGearARTMarkType.ELLIPSE);
             xmlEllipse.Mark.UserData = string.Empty;
             xmlEllipse.Opacity = Convert.ToInt32(Opacity);
             markObject.Item = xmlEllipse;
@@ -793,7 +793,7 @@ namespace ImageGear.Web
             }
             xmlLine.Mark = new ImGearARTMarkXML();
             xmlLine.Mark.Visible = Visible;
-            xmlLine.Mark.Type = ((int)ImGearARTMarkType.Line);
+            xmlLine.Mark.Type = ((int)ImGearARTMarkType.LINE);
             xmlLine.Mark.UserData = string.Empty;
             xmlLine.Opacity = Convert.ToInt32(Opacity);
             markObject.Item = xmlLine;

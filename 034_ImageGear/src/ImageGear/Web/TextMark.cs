@@ -15,7 +15,6 @@ using System.ServiceModel.Web;
 using ImageGear.Core;
 using ImageGear.Display;  
 
-using PenStyle = ImageGear.ART.ImGearARTPenStyle;
 using AlignmentVerticleModes = ImageGear.Display.ImGearAlignmentVModes;
 using AlignmentHorizontalModes = ImageGear.Display.ImGearAlignmentHModes;
 
