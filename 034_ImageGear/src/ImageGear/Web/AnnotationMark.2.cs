@@ -17,6 +17,7 @@ using System.Windows;
 
 using PointF = System.Drawing.PointF;
 using Rectangle = System.Drawing.Rectangle;
+using GlobalMarkType = ImageGear.Web.MarkType;
 
 namespace ImageGear.Web
 {
@@ -655,13 +656,13 @@ namespace ImageGear.Web
             if (simplyDecodedMark.ContainsKey(StringCtrl.StartHeadAngle))
             {
                 outputs = (ArrayList)simplyDecodedMark[StringCtrl.StartHeadAngle];
-                m_startHeadAngle = ImGearService.ParseDouble((string)outputs[0], 15);
+                m_startHeadAngle = ImGearService.Parse_Double((string)outputs[0], 15);
             }
 
             if (simplyDecodedMark.ContainsKey(StringCtrl.StartHeadLength))
             {
                 outputs = (ArrayList)simplyDecodedMark[StringCtrl.StartHeadLength];
-                m_startHeadLength = ImGearService.ParseDouble((string)outputs[0], 25);
+                m_startHeadLength = ImGearService.Parse_Double((string)outputs[0], 25);
             }
 
             if (simplyDecodedMark.ContainsKey(StringCtrl.StartHeadType))
@@ -677,13 +678,13 @@ namespace ImageGear.Web
             if (simplyDecodedMark.ContainsKey(StringCtrl.EntHeadAngle))
             {
                 outputs = (ArrayList)simplyDecodedMark[StringCtrl.EntHeadAngle];
-                m_endHeadAngle = ImGearService.ParseDouble((string)outputs[0], 15);
+                m_endHeadAngle = ImGearService.Parse_Double((string)outputs[0], 15);
             }
 
             if (simplyDecodedMark.ContainsKey(StringCtrl.EntHeadLength))
             {
                 outputs = (ArrayList)simplyDecodedMark[StringCtrl.EntHeadLength];
-                m_endHeadLength = ImGearService.ParseDouble((string)outputs[0], 25);
+                m_endHeadLength = ImGearService.Parse_Double((string)outputs[0], 25);
             }
 
             if (simplyDecodedMark.ContainsKey(StringCtrl.EndHeadType))

@@ -16,7 +16,7 @@ using System.Text;
 namespace ImageGear.Web
 {
 	[DataContract, KnownType(typeof(AnnotationMark))]
-	public class AnnotationMark
+	public partial class AnnotationMark
 	{
 		private MarkType markType;
 

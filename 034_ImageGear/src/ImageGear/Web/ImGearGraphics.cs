@@ -648,12 +648,12 @@ namespace ImageGear.Web
             if (markSortedList.ContainsKey("sthal"))
             {
                 ArrayList sthalValues = (ArrayList)markSortedList["sthal"];
-                p_FromHeadAngle = ImGearService.GetValue((string)sthalValues[0], 15);
+                p_FromHeadAngle = ImGearService.Parse_Double((string)sthalValues[0], 15);
             }
             if (markSortedList.ContainsKey("sthll"))
             {
                 ArrayList sthllValues = (ArrayList)markSortedList["sthll"];
-                p_FromHeadLength = ImGearService.GetValue((string)sthllValues[0], 25);
+                p_FromHeadLength = ImGearService.Parse_Double((string)sthllValues[0], 25);
             }
             if (markSortedList.ContainsKey("sthlt"))
             {
@@ -668,14 +668,14 @@ namespace ImageGear.Web
             if (markSortedList.ContainsKey("ptheal"))
             {
                 ArrayList ptheal = (ArrayList)markSortedList["ptheal"];
-                p_ToHeadAngle = ImGearService.GetValue((string)ptheal[0], 15);
+                p_ToHeadAngle = ImGearService.Parse_Double((string)ptheal[0], 15);
             }
             // "ptheaL" sets the end-head length, and "ptheal" above sets its angle. The two keys
             // differ only in the case of the last letter.
             if (markSortedList.ContainsKey("ptheaL"))
             {
                 ArrayList ptheaL = (ArrayList)markSortedList["ptheaL"];
-                p_ToHeadLength = ImGearService.GetValue((string)ptheaL[0], 25);
+                p_ToHeadLength = ImGearService.Parse_Double((string)ptheaL[0], 25);
             }
             if (markSortedList.ContainsKey("pthelt"))
             {

@@ -397,7 +397,7 @@ namespace ImageGear.Web
             {
                 ArrayList parameter = (ArrayList)(markobject["to"]);
                 // Text opacity falls back to 255 when the string cannot be converted.
-                _markertextopacity = ImGearService.ConvertDoubleValueFromString((string)parameter[0], 255);
+                _markertextopacity = ImGearService.Parse_Double((string)parameter[0], 255);
             }
 
             if (markobject.ContainsKey("tor"))
@@ -418,7 +418,7 @@ namespace ImageGear.Web
             {
                 ArrayList parameter = (ArrayList)(markobject["fs"]);
                 // Font size falls back to 11.5, the same value used as the default above.
-                _markerfontsize = ImGearService.ConvertDoubleValueFromString((string)parameter[0], 11.5);
+                _markerfontsize = ImGearService.Parse_Double((string)parameter[0], 11.5);
             }
 
             if (markobject.ContainsKey("fst"))
@@ -485,7 +485,7 @@ namespace ImageGear.Web
                 if (markobject.ContainsKey("clw"))
                 {
                     ArrayList parameter = (ArrayList)(markobject["clw"]);
-                    _calloutwidth = ImGearService.ConvertDoubleValueFromString((string)parameter[0]);
+                    _calloutwidth = ImGearService.Parse_Double((string)parameter[0]);
                 }
 
                 if (markobject.ContainsKey("ct"))
@@ -508,7 +508,7 @@ namespace ImageGear.Web
                     ArrayList asizeParams = (ArrayList)(ccc["x"]);
                     ArrayList wValParams = (ArrayList)(ccc["y"]);
 
-                    _callcoordinate = new PointF(ImGearService.ConvertfloatValueFromString((string)asizeParams[0]), ImGearService.ConvertfloatValueFromString((string)wValParams[0]));
+                    _callcoordinate = new PointF(ImGearService.Parse_Float((string)asizeParams[0]), ImGearService.Parse_Float((string)wValParams[0]));
                 }
             }
             if (markobject.ContainsKey("lv"))
