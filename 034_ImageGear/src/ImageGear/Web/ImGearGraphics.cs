@@ -253,18 +253,18 @@ namespace ImageGear.Web
             ref StringBuilder p_stringBuilder)
         {
             StringBuilder markTypeString = p_stringBuilder.AppendFormat(
-                R.GetString("MarkTypeFormat"),
-                R.GetString("ArtEllipseString"),
+                SR.GetString("MarkTypeFormat"),
+                SR.GetString("ArtEllipseString"),
                 typeof(EllipseMark).Namespace.ToString());
             base.OB(ref p_stringBuilder);
             StringBuilder outlineVisibleStr = p_stringBuilder.AppendFormat(
-                R.GetString("OutlineVisibleFormat"),
+                SR.GetString("OutlineVisibleFormat"),
                 p_fillBorder.ToString(CultureInfo.InvariantCulture).ToLower(CultureInfo.InvariantCulture));
             StringBuilder fillStr = p_stringBuilder.AppendFormat(CultureInfo.InvariantCulture,
-                R.GetString("FillFormat"),
+                SR.GetString("FillFormat"),
                 p_FillColor.ToLower(CultureInfo.InvariantCulture));
             p_stringBuilder.AppendFormat(CultureInfo.InvariantCulture,
-                R.GetString("FillVisibleFormat"),
+                SR.GetString("FillVisibleFormat"),
                 p_fillFillColor.ToString(CultureInfo.InvariantCulture).ToLower(CultureInfo.InvariantCulture));
             // The format strings come from resources and may end with a comma separator. A
             // trailing comma is dropped so the ellipse's entry ends cleanly.
@@ -713,35 +713,35 @@ namespace ImageGear.Web
             ref StringBuilder p_stringBuilder)
         {
             p_stringBuilder.AppendFormat(
-                R.GetString("MarkTypeFormat"),
-                R.GetString("ArtLinesString"),
+                SR.GetString("MarkTypeFormat"),
+                SR.GetString("ArtLinesString"),
                 typeof(LineMark).Namespace.ToString());
             base.OB(ref p_stringBuilder);
             p_stringBuilder.AppendFormat(CultureInfo.InvariantCulture,
-                R.GetString("FillFormat"),
+                SR.GetString("FillFormat"),
                 p_FillColor.ToLower(CultureInfo.InvariantCulture));
             // Head types are written as their integer values, which the settings-list constructor
             // parses back with int.TryParse.
             StringBuilder startHeadType = p_stringBuilder.AppendFormat(CultureInfo.InvariantCulture,
-                R.GetString("StartHeadTypeFormat"),
+                SR.GetString("StartHeadTypeFormat"),
                 ((int)p_FromHeadType).ToString(CultureInfo.InvariantCulture));
             StringBuilder startHeadAngle = p_stringBuilder.AppendFormat(CultureInfo.InvariantCulture,
-                R.GetString("StartHeadAngleFormat"),
+                SR.GetString("StartHeadAngleFormat"),
                 p_FromHeadAngle.ToString(CultureInfo.InvariantCulture));
             StringBuilder startHeadLength = p_stringBuilder.AppendFormat(CultureInfo.InvariantCulture,
-                R.GetString("StartHeadLengthFormat"),
+                SR.GetString("StartHeadLengthFormat"),
                 p_FromHeadLength.ToString(CultureInfo.InvariantCulture));
             p_stringBuilder.AppendFormat(CultureInfo.InvariantCulture,
-                R.GetString("EndHeadTypeFormat"),
+                SR.GetString("EndHeadTypeFormat"),
                 ((int)p_ToHeadType).ToString(CultureInfo.InvariantCulture));
             p_stringBuilder.AppendFormat(CultureInfo.InvariantCulture,
-                R.GetString("EndHeadAngleFormat"),
+                SR.GetString("EndHeadAngleFormat"),
                 p_ToHeadAngle.ToString(CultureInfo.InvariantCulture));
             StringBuilder endHeadLength = p_stringBuilder.AppendFormat(CultureInfo.InvariantCulture,
-                R.GetString("EndHeadLengthFormat"),
+                SR.GetString("EndHeadLengthFormat"),
                 p_ToHeadLength.ToString(CultureInfo.InvariantCulture));
             p_stringBuilder.AppendFormat(CultureInfo.InvariantCulture,
-                R.GetString("FillVisibleFormat"),
+                SR.GetString("FillVisibleFormat"),
                 p_fillFillColor.ToString(CultureInfo.InvariantCulture).ToLower(CultureInfo.InvariantCulture));
             InternalAppendStringValuePoints(ref p_stringBuilder, p_Points);
         }

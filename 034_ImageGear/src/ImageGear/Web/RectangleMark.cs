@@ -68,7 +68,7 @@ namespace ImageGear.Web
                 {
                     _border = true;
 
-                    this.m_lineColor = ImageGear.Web.Utility.ConvertHEXColor((Int32)rectangleMark.Border.Color.Red,
+                    this.m_lineColor = ColorConvert.ConvertRGBToHex((Int32)rectangleMark.Border.Color.Red,
                                                                         (Int32)rectangleMark.Border.Color.Green,
                                                                         (Int32)rectangleMark.Border.Color.Blue);
 
@@ -97,7 +97,7 @@ namespace ImageGear.Web
             // A missing fill colour means unfilled; black is stored only as a placeholder.
             if (null != rectangleMark.FillColor)
             {
-                this.m_fillColor = ImageGear.Web.Utility.ConvertHEXColor((Int32)rectangleMark.FillColor.Red, (Int32)rectangleMark.FillColor.Green, (Int32)rectangleMark.FillColor.Blue);
+                this.m_fillColor = ColorConvert.ConvertRGBToHex((Int32)rectangleMark.FillColor.Red, (Int32)rectangleMark.FillColor.Green, (Int32)rectangleMark.FillColor.Blue);
                 m_filled = true;
             }
             else
@@ -134,7 +134,7 @@ namespace ImageGear.Web
                 {
                     _border = true;
 
-                    this.m_lineColor = ImageGear.Web.Utility.ConvertHEXColor(mark.Border.Color.Red, mark.Border.Color.Green, mark.Border.Color.Blue);
+                    this.m_lineColor = ColorConvert.ConvertRGBToHex(mark.Border.Color.Red, mark.Border.Color.Green, mark.Border.Color.Blue);
                     this.m_lineWidth = mark.Border.Width;
                     this.m_lineStyle = (ImageGear.Web.PenStyle)mark.Border.Style;
                 }
@@ -158,7 +158,7 @@ this.m_lineStyle = ImageGear.Web.PenStyle.Solid;
 
 if (null != mark.FillColor)
 {
-    this.m_fillColor = ImageGear.Web.Utility.ConvertHEXColor(mark.FillColor.Red, mark.FillColor.Green, mark.FillColor.Blue);
+    this.m_fillColor = ColorConvert.ConvertRGBToHex(mark.FillColor.Red, mark.FillColor.Green, mark.FillColor.Blue);
     m_filled = true;
 }
 else
@@ -192,16 +192,16 @@ internal RectangleMark(SortedList arrayParams)
     //Verify the geometry first
     this.VerifyGeometry(arrayParams);
 
-    if (arrayParams.ContainsKey(Utility.GetMarkString(ImageMarkStrings.KEY_MARK_FILL_COLOR)))
+    if (arrayParams.ContainsKey(ImageMarkStrings.GetMarkString(ImageMarkStrings.KEY_MARK_FILL_COLOR)))
     {
-        ArrayList colorValue = (ArrayList)arrayParams[Utility.GetMarkString(ImageMarkStrings.KEY_MARK_FILL_COLOR)];
+        ArrayList colorValue = (ArrayList)arrayParams[ImageMarkStrings.GetMarkString(ImageMarkStrings.KEY_MARK_FILL_COLOR)];
         // The colour string is taken as sent, without checking its format.
         m_fillColor = (string)colorValue[0];
     }
 
-    if (arrayParams.ContainsKey(Utility.GetMarkString(ImageMarkStrings.KEY_RECTANGLE_BORDER)))
+    if (arrayParams.ContainsKey(ImageMarkStrings.GetMarkString(ImageMarkStrings.KEY_RECTANGLE_BORDER)))
     {
-        ArrayList borderValue = (ArrayList)arrayParams[Utility.GetMarkString(ImageMarkStrings.KEY_RECTANGLE_BORDER)];
+        ArrayList borderValue = (ArrayList)arrayParams[ImageMarkStrings.GetMarkString(ImageMarkStrings.KEY_RECTANGLE_BORDER)];
 
         // Only "true", in any case and ignoring surrounding spaces, turns the border on; any other
         // text turns it off.
@@ -215,9 +215,9 @@ internal RectangleMark(SortedList arrayParams)
         }
     }
 
-    if (arrayParams.ContainsKey(Utility.GetMarkString(ImageMarkStrings.KEY_RECTANGLE_FILLED)))
+    if (arrayParams.ContainsKey(ImageMarkStrings.GetMarkString(ImageMarkStrings.KEY_RECTANGLE_FILLED)))
     {
-        ArrayList fillValue = (ArrayList)arrayParams[Utility.GetMarkString(ImageMarkStrings.KEY_RECTANGLE_FILLED)];
+        ArrayList fillValue = (ArrayList)arrayParams[ImageMarkStrings.GetMarkString(ImageMarkStrings.KEY_RECTANGLE_FILLED)];
 
         // The same parsing rule as the border flag: anything other than "true" means unfilled.
         if (((string)fillValue[0]).ToLower(CultureInfo.InvariantCulture).Trim() == "true")
@@ -295,7 +295,7 @@ internal override void OB(ref StringBuilder stringValue)
 {
     // The mark type comes first, followed by the shared fields from the base class, then the
     // rectangle's own fields.
-    stringValue.AppendFormat(ImageMarkStrings.ERR_ARRAY_FORMAT_MARKER, Utility.GetMarkString(ImageMarkStrings.KEY_MARK_TYPE), typeof(RectangleMark).Namespace.ToString());
+    stringValue.AppendFormat(ImageMarkStrings.ERR_ARRAY_FORMAT_MARKER, ImageMarkStrings.GetMarkString(ImageMarkStrings.KEY_MARK_TYPE), typeof(RectangleMark).Namespace.ToString());
 
     base.OB(ref stringValue);
 
@@ -336,7 +336,7 @@ internal override ImageGear.ART.XML.ImGearARTMarkObjectXML MB()
     if (m_filled && null != m_fillColor)
     {
         rectangle.FillColor = new ART.XML.ImGearARTXMLrgb();
-        byte[] colors = ImageGear.Web.Utility.GetRGB(m_fillColor);
+        byte[] colors = ColorConvert.ConvertHexToRGB(m_fillColor);
         rectangle.FillColor.Red = colors[0];
         rectangle.FillColor.Green = colors[1];
         rectangle.FillColor.Blue = colors[2];
@@ -381,11 +381,11 @@ internal override ART.ImGearARTMark NB()
     // other branches pass only what is present, so opacity is applied afterwards.
     if (m_filled && null != m_fillColor && _border)
     {
-        byte[] colors = ImageGear.Web.Utility.GetRGB(m_fillColor);
+        byte[] colors = ColorConvert.ConvertHexToRGB(m_fillColor);
 
         Core.ImGearRGBQuad QuadForFill = new Core.ImGearRGBQuad((Int32)colors[0], (Int32)colors[1], (Int32)colors[2]);
 
-        colors = ImageGear.Web.Utility.GetRGB(m_lineColor);
+        colors = ColorConvert.ConvertHexToRGB(m_lineColor);
         Core.ImGearRGBQuad QuadForBorder = new Core.ImGearRGBQuad((Int32)colors[0], (Int32)colors[1], (Int32)colors[2]);
 
         border = Convert.ToInt32(m_lineWidth);
@@ -397,7 +397,7 @@ internal override ART.ImGearARTMark NB()
     {
         if (_border)
         {
-            byte[] colors = ImageGear.Web.Utility.GetRGB(m_lineColor);
+            byte[] colors = ColorConvert.ConvertHexToRGB(m_lineColor);
             Core.ImGearRGBQuad QuadForBorder = new Core.ImGearRGBQuad((Int32)colors[0], (Int32)colors[1], (Int32)colors[2]);
             border = Convert.ToInt32(m_lineWidth);
             rectangleMark = new ART.ImGearARTRectangle(bounds, QuadForBorder, style, border);
@@ -405,7 +405,7 @@ internal override ART.ImGearARTMark NB()
         else if (m_filled && null != m_fillColor)
         {
 
-            byte[] colors = ImageGear.Web.Utility.GetRGB(m_fillColor);
+            byte[] colors = ColorConvert.ConvertHexToRGB(m_fillColor);
             Core.ImGearRGBQuad quadForFill = new Core.ImGearRGBQuad((Int32)colors[0], (Int32)colors[1], (Int32)colors[2]);
             rectangleMark = new ART.ImGearARTRectangle(bounds, quadForFill);
         }
