@@ -15,7 +15,6 @@ using ImageGear.Core;
 using ImageGear.Display;
 using ImageGear.Formats;
 using ImageGear.Formats.CAD;
-using ImageGear.Formats.CameraRaw;
 using ImageGear.Formats.CGM;
 using ImageGear.Formats.DICOM;
 using ImageGear.Formats.DWF;
@@ -319,7 +318,7 @@ namespace ImageGear.Web
                 IImGearFormat docFormat = ImGearFileFormats.Detect(sourceStream);
                 this.componentData.ImageSourceStream = null; // so Json won't tries to reset it to zero.
 
-                IntermediateDocumentInformation docInfo = new IntermediateDocumentInformation { formatId = (int)docFormat.ID, format = docFormat.Name };
+                IntermediateDocumentInformation docInfo = new IntermediateDocumentInformation { formatId = (int)docFormat.FormatId, format = docFormat.Name };
                 docInfo.SerializeToStream(this.ImageDataRequest.ImageDestinationStream);
 
                 if (this.logger != null)
@@ -330,7 +329,7 @@ namespace ImageGear.Web
                             this.ImageDataRequest.ImageDestinationStream.Length, this.ImageDataRequest.ImageDestinationStream.Position));
 
                         this.logger.LogVerbose(string.Format(System.Globalization.CultureInfo.InvariantCulture,
-                            "Thread: {0} Query of Document Format succeded. Format.ID is {1}.", this.componentData.ThreadIdentity, docFormat.ID.ToString()));
+                            "Thread: {0} Query of Document Format succeded. Format.ID is {1}.", this.componentData.ThreadIdentity, docFormat.FormatId.ToString()));
                     }
                 }
 
@@ -394,13 +393,13 @@ namespace ImageGear.Web
 
                     IImGearFormat docFormat = ImGearFileFormats.Detect(sourceStream);
                     this.ProcessFormatForVectorProperties(docFormat);
-                    int pageCount = ImGearFileFormats.GetPageCount(sourceStream, docFormat.ID);
+                    int pageCount = ImGearFileFormats.GetPageCount(sourceStream, docFormat.FormatId);
 
                     // GetPageCount does not support PowerPoint, so we have to load the document to get a page count.
                     if (pageCount <= 0)
                     {
                         ImGearLoadOptions options = new ImGearLoadOptions();
-                        options.Format = docFormat.ID;
+                        options.Format = docFormat.FormatId;
                         ImGearLicense.L();
                         using (ImGearDocument newDocument = ImGearFileFormats.LoadDocument(sourceStream, 0, -1, options))
                         {
@@ -410,7 +409,7 @@ namespace ImageGear.Web
 
                     IntermediateDocumentInformation docInfo = new IntermediateDocumentInformation();
                     docInfo.contentType = docFormat.MIMEType;
-                    docInfo.formatId = (int)docFormat.ID;
+                    docInfo.formatId = (int)docFormat.FormatId;
                     docInfo.format = docFormat.Name;
                     docInfo.formatDescription = docFormat.FullName;
                     docInfo.pageCount = pageCount;
@@ -429,7 +428,7 @@ namespace ImageGear.Web
                         if (this.logger.LogEnabled(System.Diagnostics.SourceLevels.Verbose))
                         {
                             string inspectString = string.Format(System.Globalization.CultureInfo.InvariantCulture,
-                                "Thread: {0} Document {1} was detected. Query of Document Information succeded.", this.componentData.ThreadIdentity, docFormat.ID.ToString());
+                                "Thread: {0} Document {1} was detected. Query of Document Information succeded.", this.componentData.ThreadIdentity, docFormat.FormatId.ToString());
                             this.logger.LogVerbose(inspectString);
                         }
                     }
@@ -493,10 +492,10 @@ namespace ImageGear.Web
 
                     IImGearFormat docFormat = ImGearFileFormats.Detect(sourceStream);
                     this.ProcessFormatForVectorProperties(docFormat);
-                    int pageCount = ImGearFileFormats.GetPageCount(sourceStream, docFormat.ID);
+                    int pageCount = ImGearFileFormats.GetPageCount(sourceStream, docFormat.FormatId);
 
                     ImGearLoadOptions options = new ImGearLoadOptions();
-                    options.Format = docFormat.ID;
+                    options.Format = docFormat.FormatId;
                     ImGearLicense.L();
 
                     // GetPageCount does not support PowerPoint, so we have to load the document to get a page count.
@@ -528,7 +527,7 @@ namespace ImageGear.Web
                     if (this.logger.LogEnabled(System.Diagnostics.SourceLevels.Verbose))
                     {
                         string inspectString = string.Format(System.Globalization.CultureInfo.InvariantCulture,
-                            "Thread: {0} Document {1} was detected. Query of Page Information succeded.", this.componentData.ThreadIdentity, docFormat.ID.ToString());
+                            "Thread: {0} Document {1} was detected. Query of Page Information succeded.", this.componentData.ThreadIdentity, docFormat.FormatId.ToString());
                         this.logger.LogVerbose(inspectString);
                     }
                 }
@@ -1148,7 +1147,7 @@ namespace ImageGear.Web
                         using(MemoryStream artxmlstream = new MemoryStream())
                         {
                             // Only the marks are saved.
-                            ImGearART.SavePage(artPage, artxmlstream, i, ImGearSavingModes.OVERWRITE, ImGearARTSaveType.Marks);
+                            ImGearART.SavePage(artPage, artxmlstream, i, ImGearSavingModes.OVERWRITE, ImGearARTSaveType.XML);
                             if(img is ImGearPDFPage)
                             {
                                 (img as ImGearPDFPage).Dispose();
@@ -1275,7 +1274,7 @@ namespace ImageGear.Web
                 this.AddToPegColl(@"bitDepth=" + page.DIB.BitDepth.ToString(System.Globalization.CultureInfo.InvariantCulture) + @"&");
             }
 
-            if (format.ID == ImGearFormats.ExcelSheet)
+            if (format.FormatId == ImGearFormats.ExcelSheet)
             {
                 if (this.Repaginate(this.componentData.QueryOptions))
                 {
@@ -1445,7 +1444,7 @@ namespace ImageGear.Web
             }
             else
             {
-                string fileName = this.componentData.GetAFileName();
+                string fileName = this.componentData.GetImageFilePath();
                 if (pngPageRequested)
                 {
                     fileName = fileName + @".png";
@@ -1467,7 +1466,7 @@ namespace ImageGear.Web
             }
 
             // Create an intermediate file, this prevents blocking the file from use until processing has completed.
-            intermediateFile = this.componentData.GetAFileName();
+            intermediateFile = this.componentData.GetImageFilePath();
 
             if (pngPageRequested)
             {
@@ -1660,7 +1659,7 @@ namespace ImageGear.Web
                 }
                 else
                 {
-                    String intermediateFile = this.componentData.GetAFileName();
+                    String intermediateFile = this.componentData.GetImageFilePath();
                     this.componentData.ImageDestinationStream = new FileStream(intermediateFile, FileMode.Create, FileAccess.ReadWrite);
                     this.componentData.ImageDestinationStream.Write(buffer, 0, buffer.Length);
                 }
@@ -2424,28 +2423,28 @@ namespace ImageGear.Web
         /// <param name="docFormat"> the format as returned by ImGearFileFormats.Detect </param>
         private void ProcessFormatForVectorProperties(IImGearFormat docFormat)
         {
-            if (docFormat.ID == ImGearFormats.PDF || docFormat.ID == ImGearFormats.PS)
+            if (docFormat.FormatId == ImGearFormats.PDF || docFormat.FormatId == ImGearFormats.PS)
             {
                 this.vectorImage = true;
                 this.vectFormatImage = true;
                 this.svgCompliant = true;
             }
-            else if (docFormat.ID == ImGearFormats.RTF || docFormat.ID == ImGearFormats.Word ||
-                        docFormat.ID == ImGearFormats.ExcelSheet || docFormat.ID == ImGearFormats.PowerPoint)
+            else if (docFormat.FormatId == ImGearFormats.RTF || docFormat.FormatId == ImGearFormats.Word ||
+                        docFormat.FormatId == ImGearFormats.ExcelSheet || docFormat.FormatId == ImGearFormats.PowerPoint)
             {
                 this.vectorImage = false;
                 this.vectFormatImage = true;
                 this.svgCompliant = true;
             }
-            else if (docFormat.ID == ImGearFormats.AutodeskDWG || docFormat.ID == ImGearFormats.AutodeskDXF)
+            else if (docFormat.FormatId == ImGearFormats.AutodeskDWG || docFormat.FormatId == ImGearFormats.AutodeskDXF)
             {
                 this.vectorImage = false;
                 this.vectFormatImage = true;
                 this.svgCompliant = false;
             }
-            else if (docFormat.ID == ImGearFormats.AutodeskDWF || docFormat.ID == ImGearFormats.DGN ||
-                 docFormat.ID == ImGearFormats.U3D || docFormat.ID == ImGearFormats.HPGL ||
-                        docFormat.ID == ImGearFormats.CGM || docFormat.ID == ImGearFormats.SVG)
+            else if (docFormat.FormatId == ImGearFormats.AutodeskDWF || docFormat.FormatId == ImGearFormats.DGN ||
+                 docFormat.FormatId == ImGearFormats.U3D || docFormat.FormatId == ImGearFormats.HPGL ||
+                        docFormat.FormatId == ImGearFormats.CGM || docFormat.FormatId == ImGearFormats.SVG)
             {
                 this.vectorImage = false;
                 this.vectFormatImage = true;
@@ -2478,7 +2477,7 @@ namespace ImageGear.Web
                 {
                     // Check for individual format type.
                     featureString = featureString.ToLower(System.Globalization.CultureInfo.InvariantCulture);
-                    this.pdfFEList = ImageComponentData.TokenizeAppSetting(featureString);
+                    this.pdfFEList = ImageComponentData.TokenizeInput(featureString);
                     if (this.pdfFEList.Contains(@"cad"))
                     {
                         this.featureFlags &= ~FEATURE_CAD;
@@ -2560,13 +2559,13 @@ namespace ImageGear.Web
 
                 NameValueCollection nvc = this.componentData.QueryOptions;
                 ImGearLoadOptions options = new ImGearLoadOptions();
-                options.Format = pageFormat.ID;
+                options.Format = pageFormat.FormatId;
                 ImGearLicense.L();
                 ImGearDocument loadedDocument = null;
                 ImGearPage loadedPage = null;
 
-                if (pageFormat.ID == ImGearFormats.RTF || pageFormat.ID == ImGearFormats.Word
-                    || pageFormat.ID == ImGearFormats.PowerPoint || pageFormat.ID == ImGearFormats.ExcelSheet)
+                if (pageFormat.FormatId == ImGearFormats.RTF || pageFormat.FormatId == ImGearFormats.Word
+                    || pageFormat.FormatId == ImGearFormats.PowerPoint || pageFormat.FormatId == ImGearFormats.ExcelSheet)
                 {
                     loadedDocument = this.SafeServerLoadImGearDocument(sourceStream, options);
                     loadedPage = loadedDocument.Pages[0];
@@ -2599,14 +2598,14 @@ namespace ImageGear.Web
                 {
                     this.ScaleVectorImageForThumbnail(ref loadedPage);
                 }
-                else if (pageFormat.ID == ImGearFormats.RTF ||
-                         pageFormat.ID == ImGearFormats.Word ||
-                         pageFormat.ID == ImGearFormats.PowerPoint ||
-                         pageFormat.ID == ImGearFormats.ExcelSheet)
+                else if (pageFormat.FormatId == ImGearFormats.RTF ||
+                         pageFormat.FormatId == ImGearFormats.Word ||
+                         pageFormat.FormatId == ImGearFormats.PowerPoint ||
+                         pageFormat.FormatId == ImGearFormats.ExcelSheet)
                 {
                     this.ScaleReflowPageImage(ref loadedPage, pageFormat, nvc);
                 }
-                else if (pageFormat.ID == ImGearFormats.SVG)
+                else if (pageFormat.FormatId == ImGearFormats.SVG)
                 {
                     this.ScaleSVG(ref loadedPage);
                 }
@@ -2614,7 +2613,7 @@ namespace ImageGear.Web
                 {
                     this.SetVectorGraphicsType(ref loadedPage, pageFormat, nvc);
                 }
-                else if (ImGearFileFormats.IsCameraRawFormat(pageFormat) || pageFormat.ID == ImGearFormats.DNG)
+                else if (ImGearFileFormats.IsCameraRawFormat(pageFormat) || pageFormat.FormatId == ImGearFormats.DNG)
                 {
                     this.SetFileFormatParameters(pageFormat, nvc);
                 }
@@ -2789,12 +2788,12 @@ namespace ImageGear.Web
                 scale1 = dpi;
             }
 
-            if (format.ID == ImGearFormats.RTF || format.ID == ImGearFormats.Word)
+            if (format.FormatId == ImGearFormats.RTF || format.FormatId == ImGearFormats.Word)
             {
                 ImGearWordPage dest = (ImGearWordPage)page;
                 page = dest.Rasterize(scale, scale1);
             }
-            else if (format.ID == ImGearFormats.ExcelSheet)
+            else if (format.FormatId == ImGearFormats.ExcelSheet)
             {
                 ImGearExcelBookPage dest = (ImGearExcelBookPage)page;
                 if (this.Repaginate(queryValues))
@@ -2871,7 +2870,7 @@ namespace ImageGear.Web
                 string threadValue = null;
 
                 // Get the format parameters
-                ImGearFormatParameters formatParams = ImGearFileFormats.Filters.Get(format.ID).Parameters;
+                ImGearFormatParameters formatParams = ImGearFileFormats.Filters.Get(format.FormatId).Parameters;
 
                 if (queryValues != null)
                 {
@@ -2912,7 +2911,7 @@ namespace ImageGear.Web
                         formatParams.GetByName(threadName).Value = true;
                     }
 
-                    if (format.ID == ImGearFormats.DNG)
+                    if (format.FormatId == ImGearFormats.DNG)
                     {
                         threadName = @"embedded_preview";
                         threadValue = queryValues[threadName];

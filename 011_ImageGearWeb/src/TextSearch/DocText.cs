@@ -187,9 +187,9 @@ namespace ImageGear.Web.TextSearch
         /// Each glyph rectangle becomes one double array, so Rectangles holds one entry per
         /// rectangle in the order the enumeration yields them.
         /// </summary>
-        internal void SetRectangles( IEnumerable<ImageGear.Web.Utility.Rect> rects )
+        internal void SetRectangles( IEnumerable<Rectcle> rects )
         {
-            Rectangles = ImageGear.Web.Utility.Rect.RectArray(rects);
+            Rectangles = Rectcle.TranslateListForOutput(rects);
         }
 
         /// <summary>

@@ -5,7 +5,6 @@ using System.Linq;
 using ImageGear.Core;
 using ImageGear.Formats;
 using ImageGear.Formats.PDF;
-using ImageGear.Web.Processor;
 using ImageGear.Web.TextSearch;
 
 
@@ -24,7 +23,7 @@ namespace ImageGear.Web.TextSearch
         /// <param name="pageHeight">Height of the page to flip the page vertically for web coordinates calculation</param>
         /// <param name="textBuffer">String builder to store all the page text.</param>
         /// <param name="chars">List of structures to store position of the document text.</param>
-        static void GetDocumentTextFieldPresentation(ImGearPDEContent content, double pageHeight, ref System.Text.StringBuilder textBuffer, ref List<CharInfo> chars)
+        static void GetDocumentTextFieldPresentation(ImGearPDEContent content, double pageHeight, ref System.Text.StringBuilder textBuffer, ref List<Rectcle> chars)
         {
             // Walks the page content depth first, so text inside containers is appended in the
             // same order as it appears in the element tree.
@@ -55,16 +54,16 @@ namespace ImageGear.Web.TextSearch
                         { 
                             string charText = text.GetText(ImGearPDETextFlags.CHAR, j);
                             pageContent = textBuffer.Append(charText);//store full page text
-                            // One CharInfo entry per character of charText keeps chars aligned
+                            // One Rectcle entry per character of charText keeps chars aligned
                             // index for index with textBuffer, which the client relies on to map a
                             // match back to rectangles.
-                            chars.AddRange(new CharInfo(pageHeight, text.GetBBox(ImGearPDETextFlags.CHAR, j)).OneChar(charText.Length)); //store char rectangle details and flip it vertically for browser standard too.                            
+                            chars.AddRange(new Rectcle(pageHeight, text.GetBBox(ImGearPDETextFlags.CHAR, j)).SplitRectcleByTiledLength(charText.Length)); //store char rectangle details and flip it vertically for browser standard too.                            
                         }
                         pageContent = textBuffer.Append('\n');//add new line character as extracted text from pdf page doesn't have new line and without that we can not highlight full text for a query passed.
                         // The added newline also needs a matching entry to keep that alignment; it
                         // copies the last char's box with zero width so a highlight never extends
                         // past the line.
-                        chars.Add(chars.Last().Clone().WithWidth(0d)); // make one empty char as highligh result text shouldn't span to this new line char.
+                        chars.Add(chars.Last().Clone().SetWidth(0d)); // make one empty char as highligh result text shouldn't span to this new line char.
                     }
                 }
             }
@@ -91,7 +90,7 @@ namespace ImageGear.Web.TextSearch
             // downward.
             int pageHeight = System.Math.Abs(page.CropRectangle.Height);//make height always non -ve for flipping it.
             System.Text.StringBuilder contetnt = new System.Text.StringBuilder();
-            List<CharInfo> chars = new List<CharInfo>();
+            List<Rectcle> chars = new List<Rectcle>();
             GetDocumentTextFieldPresentation(page.GetContent(), pageHeight, ref contetnt, ref chars);
             return new TextPage
             {
@@ -99,7 +98,7 @@ namespace ImageGear.Web.TextSearch
                 Width = page.CropRectangle.Width,
                 Height = pageHeight,
                 Text = contetnt.ToString(),
-                Rectangles = CharInfo.RectsFromChars(chars)
+                Rectangles = Rectcle.TranslateListForOutput(chars)
             };
         }
         /// <summary>
@@ -159,7 +158,7 @@ namespace ImageGear.Web.TextSearch
             ImGearFormats format = ImGearFormats.UNKNOWN;
             try
             {
-                format = ImGearFileFormats.Detect(stream).ID;
+                format = ImGearFileFormats.Detect(stream).FormatId;
             } catch (Exception) { }
             TextDocument toReturn = GetDocTextFieldPresentation(stream, format, pageFrom, pageTo);
             if (!stream.Equals(file))

@@ -161,7 +161,7 @@ namespace ImageGear.Web.TextSearch
       ImGearFormats format = default(ImGearFormats);
       // If detection throws, the default enum value is used. Unless that value is PDF, the pages
       // come back as error pages.
-      try { format = ImGearFileFormats.Detect(loadedStream).ID; }
+      try { format = ImGearFileFormats.Detect(loadedStream).FormatId; }
       catch (Exception) { /* Keep the default format if detection fails */ }
 
       TextDocument searchDocument = TextSearchHelper.__RetrieveDocumentInformation(loadedStream, format, pageStart, pageEnd);
