@@ -78,7 +78,7 @@ namespace ImageGear.Web.DataProviders
             string markupIndexFullFileName =
                 Path.GetFullPath(Path.Combine(_typedProvider.ArtStorageRootPath, markupIndexFileName));
 
-            Diagnostics.Trace("documentIdentifier = {0}, MarkupIndexFileNameFormat = {1}, janitizedDocumentIdentifier = {2}, markupIndexFileName = {3}, markupIndexFullFileName = {4}"
+            TraceLogger.Instance.Verbose("documentIdentifier = {0}, MarkupIndexFileNameFormat = {1}, janitizedDocumentIdentifier = {2}, markupIndexFileName = {3}, markupIndexFullFileName = {4}"
               , documentIdentifier
               , _typedProvider.MarkupIndexFileNameFormat
               , janitizedDocumentIdentifier
@@ -93,7 +93,7 @@ namespace ImageGear.Web.DataProviders
                 if (_typedProvider.UseMarkupIndexFileCache)
                 {
                     infos = MarkupIndexCache[documentIdentifier] as List<MarkupLayerInfo>;
-                    Diagnostics.Trace("Reading from markup index file cache: documentIdentifier = {0}, markup infos = {1}"
+                    TraceLogger.Instance.Verbose("Reading from markup index file cache: documentIdentifier = {0}, markup infos = {1}"
                       , documentIdentifier
                       , FormatMarkupLayerInfos(infos)
                     );
@@ -124,14 +124,14 @@ namespace ImageGear.Web.DataProviders
                             {
                                 infos = stream.ParseMarkupIndexXml();
                             }
-                            Diagnostics.Trace("Read markup index file: markupIndexFileName = {0}, markup infos = {1}"
+                            TraceLogger.Instance.Verbose("Read markup index file: markupIndexFileName = {0}, markup infos = {1}"
                               , markupIndexFileName
                               , FormatMarkupLayerInfos(infos)
                             );
                         }
                         catch (Exception ex)
                         {
-                            Trace.Default.Write(-1
+                            DataProviderTrace.Default.Write(-1
                               , LogEntryMessages.MarkupFileArtDataConnection_List_List_Exception
                               , _typedProvider.ProviderName
                               , documentIdentifier
@@ -207,7 +207,7 @@ namespace ImageGear.Web.DataProviders
                                           name = name
                                       }
                                     );
-                                    Diagnostics.Trace("Read markup file: fileName = {0}, name = {1}"
+                                    TraceLogger.Instance.Verbose("Read markup file: fileName = {0}, name = {1}"
                                       , artFileInfo.Name
                                       , FormatMarkupLayerInfo(documentLayerRecordId, name)
                                     );
@@ -215,7 +215,7 @@ namespace ImageGear.Web.DataProviders
                             }
                             catch (Exception ex)
                             {
-                                Trace.Default.Write(-1
+                                DataProviderTrace.Default.Write(-1
                                   , LogEntryMessages.MarkupFileArtDataConnection_List_List_Exception
                                   , Provider.ProviderName
                                   , documentIdentifier
@@ -227,7 +227,7 @@ namespace ImageGear.Web.DataProviders
                     }
                     catch (Exception ex)
                     {
-                        Trace.Default.Write(-1
+                        DataProviderTrace.Default.Write(-1
                           , LogEntryMessages.MarkupFileArtDataConnection_List_List_Exception
                           , Provider.ProviderName
                           , documentIdentifier
@@ -256,7 +256,7 @@ namespace ImageGear.Web.DataProviders
                         if (MarkupIndexCache[documentIdentifier] == null)
                         {
                             MarkupIndexCache[documentIdentifier] = infos;
-                            Diagnostics.Trace("Writing into markup index file cache: documentIdentifier = {0}, markup infos = {1}"
+                            TraceLogger.Instance.Verbose("Writing into markup index file cache: documentIdentifier = {0}, markup infos = {1}"
                               , documentIdentifier
                               , FormatMarkupLayerInfos(infos)
                             );
@@ -283,14 +283,14 @@ namespace ImageGear.Web.DataProviders
                             artFileConnection = new FileConnection(markupIndexFileName, false, _typedProvider.ArtStorageRootPath);
                         }
                         artFileConnection.Write(infos.FormatMarkupIndexXml());
-                        Diagnostics.Trace("Wrote markup index file: markupIndexFileName = {0}, markup infos = {1}"
+                        TraceLogger.Instance.Verbose("Wrote markup index file: markupIndexFileName = {0}, markup infos = {1}"
                           , markupIndexFileName
                           , FormatMarkupLayerInfos(infos)
                         );
                     }
                     catch (Exception ex)
                     {
-                        Trace.Default.Write(-1
+                        DataProviderTrace.Default.Write(-1
                           , LogEntryMessages.MarkupFileArtDataConnection_List_List_Exception
                           , _typedProvider.ProviderName
                           , documentIdentifier
@@ -525,7 +525,7 @@ namespace ImageGear.Web.DataProviders
                     }
                     catch (Exception ex)
                     {
-                        Trace.Default.Write(-1
+                        DataProviderTrace.Default.Write(-1
                           , LogEntryMessages.MarkupFileArtDataConnection_Write_UpdateMarkupIndex_Exception
                           , _typedProvider.ProviderName
                           , markupIndexFullFileName

@@ -84,7 +84,7 @@ namespace ImageGear.Web.DataProviders
 
             if (String.IsNullOrEmpty(fileName))
             {
-                Trace.Default.Write(2, "IronForge.Server.Services.DataProviders.FileImageDataConnection.Read(): Filename is null or empty", new object[0]);
+                DataProviderTrace.Default.Write(2, "IronForge.Server.Services.DataProviders.FileImageDataConnection.Read(): Filename is null or empty", new object[0]);
                 return null;
             }
 
@@ -149,7 +149,7 @@ namespace ImageGear.Web.DataProviders
 
             if (String.IsNullOrEmpty(fileName))
             {
-                Trace.Default.Write(2, "IronForge.Server.Services.DataProviders.FileImageDataConnection.Read(): Filename is null or empty", new object[0]);
+                DataProviderTrace.Default.Write(2, "IronForge.Server.Services.DataProviders.FileImageDataConnection.Read(): Filename is null or empty", new object[0]);
                 return;
             }
 
@@ -206,7 +206,7 @@ namespace ImageGear.Web.DataProviders
                 int lvl = 2;
                 string buf = string.Format(CultureInfo.InvariantCulture,
                     "IronForge.Server.Services.DataProviders.FileImageDataConnection.Read(): Filename is null or empty", new object[0]);
-                Trace.Default.Write(lvl, buf, new object[0]);
+                DataProviderTrace.Default.Write(lvl, buf, new object[0]);
                 return;
             }
 

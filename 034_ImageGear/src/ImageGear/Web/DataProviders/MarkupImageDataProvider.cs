@@ -271,5 +271,25 @@ namespace ImageGear.Web.DataProviders
 			}
 		}
 		#endregion invokes
+
+		/// <summary>
+		/// Logs a configuration message of the provider: the error levels as errors, a warning as a warning,
+		/// information as information.
+		/// </summary>
+		internal void LogMessage(Info.eLevel level, string message)
+		{
+			switch (level)
+			{
+				case Info.eLevel.Information:
+					TraceLogger.Instance.Information(message);
+					break;
+				case Info.eLevel.Warning:
+					TraceLogger.Instance.Warning(0, message);
+					break;
+				default:
+					TraceLogger.Instance.Error(0, message);
+					break;
+			}
+		}
 	}
 }
