@@ -298,7 +298,7 @@ namespace ImageGear.Web.DataProviders
 
       // The connection registers itself with its parent on construction and is removed again in
       // Dispose, so the parent tracks only open document connections.
-      _image_data_connection.Add(this);
+      _image_data_connection.AddDataConnection(this);
     }
 
     #endregion
@@ -376,7 +376,7 @@ namespace ImageGear.Web.DataProviders
     /// </summary>
     internal virtual void Dispose(bool disposing)
     {
-      _image_data_connection.Remove(this);
+      _image_data_connection.RemoveDataConnection(this);
       Closed();
     }
 

@@ -85,7 +85,7 @@ namespace ImageGear.Web.DataProviders
 			// leaves ArtMiddleware null.
 			if (artMiddleware != null)
 			{
-				ArtMiddleware = ImageDataProviderManager.GetArtMiddleware<MarkupArtMiddleware>(artMiddleware);
+				ArtMiddleware = ImageDataProviderManager.CreateInstanceFromType<MarkupArtMiddleware>(artMiddleware, null);
 				if (ArtMiddleware == null)
 				{
 					Logger.Fatal("ArtMiddlewareConfigurationError", artMiddleware, Name);
@@ -110,7 +110,7 @@ namespace ImageGear.Web.DataProviders
 			{
 				try
 				{
-					var art = MarkupLayer.CreateArtDocument(stream);
+					var art = MarkupLayer.StreamToArtDocumentXmlServer(stream);
 
 					try
 					{
@@ -131,7 +131,7 @@ namespace ImageGear.Web.DataProviders
 						// The original stream is disposed and replaced by the reserialized
 						// document, so the caller must use the new reference.
 						stream.Dispose();
-						stream = MarkupLayer.SaveArtDocument(art);
+						stream = MarkupLayer.ConvertDocToStream(art);
 						}
 					else
 					{
@@ -161,7 +161,7 @@ namespace ImageGear.Web.DataProviders
 			{
 				try
 				{
-					var art = MarkupLayer.CreateArtDocument(stream);
+					var art = MarkupLayer.StreamToArtDocumentXmlServer(stream);
 
 					try
 					{
@@ -179,7 +179,7 @@ namespace ImageGear.Web.DataProviders
 					if (art != null && markupLayerRecordId != null)
 					{
 						stream.Dispose();
-						stream = MarkupLayer.SaveArtDocument(art);
+						stream = MarkupLayer.ConvertDocToStream(art);
 					}
 					else
 					{
@@ -206,7 +206,7 @@ namespace ImageGear.Web.DataProviders
 			{
 				try
 				{
-					var art = MarkupLayer.CreateArtDocument(stream);
+					var art = MarkupLayer.StreamToArtDocumentXmlServer(stream);
 
 					try
 					{
@@ -222,7 +222,7 @@ namespace ImageGear.Web.DataProviders
 					if (art != null)
 					{
 						stream.Dispose();
-						stream = MarkupLayer.SaveArtDocument(art);
+						stream = MarkupLayer.ConvertDocToStream(art);
 					}
 					else
 					{
@@ -271,6 +271,22 @@ namespace ImageGear.Web.DataProviders
 			}
 		}
 		#endregion invokes
+
+		/// <summary>
+		/// The image hooks of the document connections (read, write, create). The provider has middleware for art
+		/// only (<see cref="ArtMiddleware"/>), so the image stream passes unchanged.
+		/// </summary>
+		internal void InvokeImageOnRead(ref Stream stream, string documentIdentifier, NameValueCollection documentContextData)
+		{
+		}
+
+		internal void InvokeImageOnWrite(ref Stream stream, string documentIdentifier, NameValueCollection documentContextData)
+		{
+		}
+
+		internal void InvokeImageOnCreate(ref Stream stream, string documentIdentifier, NameValueCollection documentContextData)
+		{
+		}
 
 		/// <summary>
 		/// Logs a configuration message of the provider: the error levels as errors, a warning as a warning,

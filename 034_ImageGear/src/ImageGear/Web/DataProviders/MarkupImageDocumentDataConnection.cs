@@ -62,7 +62,7 @@ namespace ImageGear.Web.DataProviders
             this.DocumentContextData = documentContextData;
             // Registration runs last, after every property is set, so the owner sees a fully
             // initialised document connection when it is notified.
-            this.ImageDataConnection.ConnectionCreated(this);
+            this.ImageDataConnection.AddOpenDocument(this);
         }
 
         #endregion
@@ -156,7 +156,7 @@ namespace ImageGear.Web.DataProviders
         {
             // The owner is told first, then the subclass's Closed hook runs; nothing here guards
             // against a second call, so Closed must tolerate being invoked again.
-            this.ImageDataConnection.ConnectionClosed(this);
+            this.ImageDataConnection.RemoveOpenDocument(this);
             this.Closed();
         }
 

@@ -6,7 +6,8 @@ namespace ImageGear.Web.DataProviders
     // one writes to the assembly's TraceLogger. Message keys name resource strings whose data is not in the
     // repository: a key is written as a token made of its name.
 
-    /// <summary>The providers' trace: Write logs an error with an id, TraceEvent an event of a given type.</summary>
+    /// <summary>The providers' trace: Write logs an error with an id, TraceEvent an event (information unless a
+    /// type is given).</summary>
     internal sealed class DataProviderTrace
     {
         internal static readonly DataProviderTrace Default = new DataProviderTrace();
@@ -23,6 +24,17 @@ namespace ImageGear.Web.DataProviders
         internal void TraceEvent(TraceEventType eventType, string message)
         {
             TraceLogger.Instance.Write(eventType, 0, message);
+        }
+
+        /// <summary>An information event.</summary>
+        internal void TraceEvent(string message)
+        {
+            TraceLogger.Instance.Information(message);
+        }
+
+        internal bool ShouldTrace(SourceLevels level)
+        {
+            return TraceLogger.Instance.IsEnabled(level);
         }
     }
 
