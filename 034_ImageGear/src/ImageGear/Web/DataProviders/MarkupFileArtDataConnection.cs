@@ -1,5 +1,6 @@
 using A;
 using ImageGear.Web.MarkupLayers;
+using ImageGear.Web.Utilities;
 using System;
 using System.Collections.Generic;
 using System.Collections.Specialized;
@@ -122,7 +123,7 @@ namespace ImageGear.Web.DataProviders
                             }
                             using (Stream stream = artFileConnection.Read())
                             {
-                                infos = stream.ParseMarkupIndexXml();
+                                infos = MarkupLayerUtility.MakeListFromMarkupStream(stream);
                             }
                             TraceLogger.Instance.Verbose("Read markup index file: markupIndexFileName = {0}, markup infos = {1}"
                               , markupIndexFileName
@@ -196,7 +197,7 @@ namespace ImageGear.Web.DataProviders
 
                                     using (Stream stream = artFileConnection.Read())
                                     {
-                                        name = stream.ParseMarkupNameLine();
+                                        name = MarkupLayerUtility.GetPageNameFromARTStream(stream);
                                     }
 
                                     infos.Add(
@@ -282,7 +283,7 @@ namespace ImageGear.Web.DataProviders
                         {
                             artFileConnection = new FileConnection(markupIndexFileName, false, _typedProvider.ArtStorageRootPath);
                         }
-                        artFileConnection.Write(infos.FormatMarkupIndexXml());
+                        artFileConnection.Write(MarkupLayerUtility.MakeMarkupStreamFromList(infos));
                         TraceLogger.Instance.Verbose("Wrote markup index file: markupIndexFileName = {0}, markup infos = {1}"
                           , markupIndexFileName
                           , FormatMarkupLayerInfos(infos)
@@ -457,7 +458,7 @@ namespace ImageGear.Web.DataProviders
                   Path.GetFullPath(Path.Combine(_typedProvider.ArtStorageRootPath, markupIndexFileName))
                 ;
 
-                string name = markupFileData.ParseMarkupNameLine();
+                string name = MarkupLayerUtility.GetPageNameFromARTStream(markupFileData);
 
                 List<MarkupLayerInfo> infos = List(documentIdentifier);
 
@@ -514,13 +515,13 @@ namespace ImageGear.Web.DataProviders
                                 _fileConnections.Add(markupIndexFileName, artFileConnection);
                             }
 
-                            artFileConnection.Write(infos.FormatMarkupIndexXml());
+                            artFileConnection.Write(MarkupLayerUtility.MakeMarkupStreamFromList(infos));
                         }
                         else
                         {
                             FileConnection artFileConnection = new FileConnection(markupIndexFileName, false, _typedProvider.ArtStorageRootPath);
 
-                            artFileConnection.Write(infos.FormatMarkupIndexXml());
+                            artFileConnection.Write(MarkupLayerUtility.MakeMarkupStreamFromList(infos));
                         }
                     }
                     catch (Exception ex)

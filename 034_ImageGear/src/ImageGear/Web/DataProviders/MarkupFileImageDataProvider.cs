@@ -582,7 +582,7 @@ namespace ImageGear.Web.DataProviders
 		/// <param name="replacement">The Replacement string.</param>
 		/// <exclude />
 		[EditorBrowsable(EditorBrowsableState.Never)]
-		public string ReplaceInvalidFileNameCharacters(string filename, string replacement)
+		public string ReplaceInvalidFileNameCharacters(string filename, string replacement = "_")
 		{
 			// The regex is static and shared by all provider instances, and it is built lazily
 			// without a lock.

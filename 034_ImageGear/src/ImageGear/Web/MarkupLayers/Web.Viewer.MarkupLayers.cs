@@ -608,9 +608,9 @@ namespace ImageGear.Web.MarkupLayers
             {
                 // Returns null when the stream does not hold an ART document, and the MarkupLayer
                 // constructor then produces an empty layer.
-                if (ART.XML.ImGearARTDocumentXmlSerializer.CanDeserialize(reader))
+                if (global::A.EFE.C.CanDeserialize(reader))
                 {
-                    imGearDoc = ART.XML.ImGearARTDocumentXmlSerializer.Deserialize(reader) as ART.XML.ImGearARTDocumentXML;
+                    imGearDoc = global::A.EFE.C.Deserialize(reader) as ART.XML.ImGearARTDocumentXML;
                 }
             }
 
@@ -638,7 +638,7 @@ namespace ImageGear.Web.MarkupLayers
                     ? XmlWriter.Create(memStream, new XmlWriterSettings() { Indent = true })
                     : XmlWriter.Create(memStream))
                 {
-                    ART.XML.ImGearARTDocumentXmlSerializer.Serialize(writer, imGearDoc);
+                    global::A.EFE.C.Serialize(writer, imGearDoc);
 
                     return memStream.ToProcessedMemoryStream();
                 }

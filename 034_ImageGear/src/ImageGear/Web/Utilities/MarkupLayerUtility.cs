@@ -109,9 +109,9 @@ namespace ImageGear.Web.Utilities
             {
                 using (XmlReader xmlReader = XmlReader.Create(ms))
                 {
-                    if (ImGearARTDocumentXMLSerializer.CanDeserialize(xmlReader))
+                    if (global::A.EFE.C.CanDeserialize(xmlReader))
                     {
-                        ImGearARTDocumentXML artDocXml = ImGearARTDocumentXMLSerializer.Deserialize(xmlReader) as ImGearARTDocumentXML;
+                        ImGearARTDocumentXML artDocXml = global::A.EFE.C.Deserialize(xmlReader) as ImGearARTDocumentXML;
                         // Each level is checked for null and for being empty, so a document with
                         // no pages or no groups falls through to the default name.
                         if (artDocXml != null && artDocXml.ARTPage != null && artDocXml.ARTPage.Length > 0 && artDocXml.ARTPage[0].ARTGroup != null && artDocXml.ARTPage[0].ARTGroup.Length > 0)
