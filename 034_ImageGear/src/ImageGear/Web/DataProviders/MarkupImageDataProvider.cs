@@ -292,7 +292,7 @@ namespace ImageGear.Web.DataProviders
 		/// Logs a configuration message of the provider: the error levels as errors, a warning as a warning,
 		/// information as information.
 		/// </summary>
-		internal void LogMessage(Info.eLevel level, string message)
+		internal static void LogMessage(Info.eLevel level, string message)
 		{
 			switch (level)
 			{

@@ -141,16 +141,16 @@ namespace ImageGear.Web.DataProviders
             // miss reads straight from the database without tracking a stream.
             if (!this.isEnlisted)
             {
-                CachedDocument documentToCache = null;
+                CachedImage documentToCache = null;
                 if (HttpContext.Current != null && this.provider.UseCache)
                 {
                     documentToCache =
-                        (CachedDocument)HttpContext.Current.Cache.Get(documentId);
+                        (CachedImage)HttpContext.Current.Cache.Get(documentId);
                 }
 
                 if (documentToCache != null)
                 {
-                    return new MemoryStream(documentToCache.Data);
+                    return new MemoryStream(documentToCache.ImageBytes);
                 }
                 else
                 {

@@ -24,7 +24,7 @@ namespace ImageGear.Web.DataProviders
   /// <see cref="ImageGear.Web.DataProviders.ImageDataProvider"/>  provider base class.
   /// </remarks>
   [EditorBrowsable(EditorBrowsableState.Never)]
-  public class SqlImageDataProvider : ImageDataProvider
+  public partial class SqlImageDataProvider : ImageDataProvider
   {
     /// <summary>
     /// Internal codes for how a configured command string runs: plain SQL text or a stored
@@ -549,7 +549,7 @@ namespace ImageGear.Web.DataProviders
       		string str = ex.Message;
       		int lg = (int)KnownEvents.ConfigurationWarning;
       		string logMessage = string.Format(CultureInfo.InvariantCulture, SR.GetString(SR.SQLIDP_constructor_sqldependencyFailed));
-      		logger.Log(lg, logMessage);
+      		logger.Log((KnownEvents)lg, logMessage);
             enableCaching = false;
       		enableSqlCacheDependency = false;
       		isSqlDependencyStarted = false;
@@ -878,19 +878,19 @@ namespace ImageGear.Web.DataProviders
         return null;
       }
 
-      CachedImageItem cachedItem = null;
+      CachedImage cachedItem = null;
       // The document identifier is the cache key, shared with anything else stored in the
       // application cache under the same string.
       if (HttpContext.Current != null && saveRetrievedNames)
       {
-        cachedItem = (CachedImageItem)HttpContext.Current.Cache.Get(documentIdentifier);
+        cachedItem = (CachedImage)HttpContext.Current.Cache.Get(documentIdentifier);
       }
 
       if (cachedItem != null)
       {
         // Each caller gets a new stream over the cached array. The array itself is shared, so
         // callers must not write into it.
-        return new MemoryStream(cachedItem.Data);
+        return new MemoryStream(cachedItem.ImageBytes);
       }
 
       // Throws NullReferenceException if the configured connection name is missing from
@@ -917,13 +917,13 @@ namespace ImageGear.Web.DataProviders
           if (isDBIdentifierLengthSpecified)
           {
             command.Parameters.Add(databaseIdentifier, databaseIdentifierType, databaseIdentifierLength);
-            command.Parameters[databaseIdentifier].SqlValue = new SqlIdentifierValue(databaseIdentifierType, documentIdentifier).ToSqlValue();
+            command.Parameters[databaseIdentifier].SqlValue = new Internals.SqlImageParameter(databaseIdentifierType, documentIdentifier).ToSqlValue();
           }
           else
           {
             SqlParameter parameter = new SqlParameter(databaseIdentifier, documentIdentifier);
             command.Parameters.Add(parameter);
-            command.Parameters[databaseIdentifier].SqlValue = new SqlIdentifierValue(databaseIdentifierType, documentIdentifier).ToSqlValue();
+            command.Parameters[databaseIdentifier].SqlValue = new Internals.SqlImageParameter(databaseIdentifierType, documentIdentifier).ToSqlValue();
           }
         }
         catch (Exception ex)
@@ -949,18 +949,18 @@ namespace ImageGear.Web.DataProviders
             }
 
             reader.Read();
-            cachedItem = new CachedImageItem();
+            cachedItem = new CachedImage();
             // The "as" cast gives null for a non-binary column, and the MemoryStream constructor
             // then throws. The catch below turns that into a logged null return.
-            cachedItem.Data = reader.GetValue(reader.GetOrdinal(imageDataField)) as byte[];
-            MemoryStream imageStream = new MemoryStream(cachedItem.Data);
+            cachedItem.ImageBytes = reader.GetValue(reader.GetOrdinal(imageDataField)) as byte[];
+            MemoryStream imageStream = new MemoryStream(cachedItem.ImageBytes);
             if (HttpContext.Current != null && saveRetrievedNames)
             {
               if (isSqlDependencyStarted)
               {
                 // Only items at or below the byte limit are cached. With the default that is
                 // 524288 bytes.
-                if (cachedItem.Data.Length <= cacheableImageItemSizeLimitKB)
+                if (cachedItem.ImageBytes.Length <= cacheableImageItemSizeLimitKB)
                 {
                   // The dependency is built from the command that was just run, so a change to the
                   // rows that query returned evicts the entry.
@@ -1021,11 +1021,11 @@ namespace ImageGear.Web.DataProviders
             fileStream = new FileStream(Path.Combine(filePath, fileName), FileMode.Open, FileAccess.Read);
             if (saveRetrievedNames && fileStream.Length <= cacheableImageItemSizeLimitKB)
             {
-              cachedItem = new CachedImageItem();
-              cachedItem.Data = new byte[fileStream.Length];
+              cachedItem = new CachedImage();
+              cachedItem.ImageBytes = new byte[fileStream.Length];
               // The file is read into the cache and then rewound, so the caller still reads it
               // from the start.
-              fileStream.Read(cachedItem.Data, 0, Convert.ToInt32(fileStream.Length));
+              fileStream.Read(cachedItem.ImageBytes, 0, Convert.ToInt32(fileStream.Length));
               fileStream.Seek(0, SeekOrigin.Begin);
               HttpContext.Current.Cache.Insert(documentIdentifier, cachedItem, null, DateTime.MaxValue, TimeSpan.FromMinutes(cacheExpirationMinutes));
             }

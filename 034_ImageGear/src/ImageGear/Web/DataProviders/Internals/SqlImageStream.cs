@@ -256,17 +256,17 @@ namespace ImageGear.Web.DataProviders.Internals
 
                     if (r.HasRows)
                     {
-                        var documentToCache = new CachedDocument();
+                        var documentToCache = new CachedImage();
                         r.Read();
 
                         // In database mode the image bytes come from ImageColumnName and are
                         // cached under the document id.
                         if (this.dataProvider.StoreImageInDatabase)
                         {
-                            documentToCache.Data =
+                            documentToCache.ImageBytes =
                                 r.GetValue(r.GetOrdinal(this.dataProvider.ImageColumnName)) as byte[];
 
-                            documentStream = new MemoryStream(documentToCache.Data);
+                            documentStream = new MemoryStream(documentToCache.ImageBytes);
 
                             if (HttpContext.Current != null && this.dataProvider.UseCache)
                             {
@@ -275,7 +275,7 @@ namespace ImageGear.Web.DataProviders.Internals
                                 // cached here.
                                 if (this.dataProvider.UseSqlCacheDependency)
                                 {
-                                         if ((HttpContext.Current != null) && documentToCache.Data.Length <=
+                                         if ((HttpContext.Current != null) && documentToCache.ImageBytes.Length <=
                                         this.dataProvider.MaxCacheSize)
                                     {
                                         var signal = new SqlCacheDependency(command);
@@ -325,9 +325,9 @@ namespace ImageGear.Web.DataProviders.Internals
                                     // The whole file is buffered into the cache only if it is no
                                     // larger than MaxCacheSize, and the stream is then rewound so
                                     // the caller still reads from offset 0.
-                                    documentToCache.Data = new byte[blobStream.Length];
+                                    documentToCache.ImageBytes = new byte[blobStream.Length];
                                     blobStream.Read(
-                                        documentToCache.Data,
+                                        documentToCache.ImageBytes,
                                         0,
                                         Convert.ToInt32(blobStream.Length));
                                     blobStream.Seek(0, SeekOrigin.Begin);
