@@ -146,7 +146,7 @@ namespace ImageGear.Web
                     m_visibleBorderColor = true;
                     m_borderColor = ColorCtrl.ToString(artPolygon.Border.Color.Red, artPolygon.Border.Color.Green, artPolygon.Border.Color.Blue);
                     m_borderWidth = artPolygon.Border.Width;
-                    m_borderStyle = artPolygon.Border.Style;
+                    m_borderStyle = (PenStyle)artPolygon.Border.Style;
                 }
                 else
                 {
@@ -412,7 +412,7 @@ namespace ImageGear.Web
             int opacityBorder = Convert.ToInt32(m_opacity);
             opacityFill = opacityBorder;
             PenStyle borderStyle = m_borderStyle;
-            imGearArtPenStyleBorder = borderStyle;
+            imGearArtPenStyleBorder = (ImGearARTPenStyle)borderStyle;
             byte[] rgb = ColorCtrl.GetComponentsFromWebColor(m_borderColor);
             rgbColorBorder = new ImGearCoreNS.ImGearRGBQuad((int)rgb[0], (int)rgb[1], (int)rgb[2]);
             widthBorder = Convert.ToInt32(m_borderWidth);
@@ -558,7 +558,7 @@ namespace ImageGear.Web
                                                artPolyLine.Color.Green,
                                                artPolyLine.Color.Blue);
             m_borderWidth = artPolyLine.Width;
-            m_borderStyle = artPolyLine.Style;
+            m_borderStyle = (PenStyle)artPolyLine.Style;
 
             m_opacity = artPolyLine.Opacity;
             m_visible = artPolyLine.Visible;
@@ -576,10 +576,10 @@ namespace ImageGear.Web
             }
             m_startHeadAngle = artPolyLine.StartHeadAngle;
             m_startHeadLength = artPolyLine.StartHeadLength;
-            m_startHeadType = artPolyLine.StartHeadType;
+            m_startHeadType = (LineHeadType)artPolyLine.StartHeadType;
             m_endHeadAngle = artPolyLine.EndHeadAngle;
             m_endHeadLength = artPolyLine.EndHeadLength;
-            m_endHeadType = artPolyLine.EndHeadType;
+            m_endHeadType = (LineHeadType)artPolyLine.EndHeadType;
             m_isClosed = artPolyLine.IsClosed;
             if (artPolyLine.HeadFillColor != null)
             {
@@ -898,15 +898,15 @@ namespace ImageGear.Web
             ImGearCoreNS.ImGearPoint[] points;
             int startHeadAngle, startHeadLength;
             int endHeadAngle, endHeadLength;
-            ImGearARTLineHeadType startHeadtype = m_startHeadType,
-                                  endHeadtype = m_endHeadType;
+            ImGearARTLineHeadType startHeadtype = (ImGearARTLineHeadType)m_startHeadType,
+                                  endHeadtype = (ImGearARTLineHeadType)m_endHeadType;
             startHeadAngle = Convert.ToInt32(m_startHeadAngle);
             startHeadLength = Convert.ToInt32(m_startHeadLength);
             endHeadAngle = Convert.ToInt32(m_endHeadAngle);
             endHeadLength = Convert.ToInt32(m_endHeadLength);
             opacity = Convert.ToInt32(m_opacity);
             PenStyle borderStyle = m_borderStyle;
-            imGearArtPenStyle = borderStyle;
+            imGearArtPenStyle = (ImGearARTPenStyle)borderStyle;
             components = ColorCtrl.GetComponentsFromWebColor(m_borderColor);
             rgbBorderColor = new ImGearCoreNS.ImGearRGBQuad((int)components[0], (int)components[1], (int)components[2]);
 

@@ -15,10 +15,8 @@ using System.Xml.Linq;
 using ImageGear.Core;
 using ImageGear.ART;
 using ImageGear.ART.XML;
-using ImageGear.Draw;
 using ImageGear.Formats;
 using ImageGear.Formats.Common;
-using ImageGear.Filters;
 
 namespace ImageGear.Web
 {
@@ -159,7 +157,7 @@ namespace ImageGear.Web
                     p_fillBorder = true;
                     this.BorderColor = ColorConvert.ConvertRGBToHex(ellipse.Border.Color.Red, ellipse.Border.Color.Green, ellipse.Border.Color.Blue); ;
                     this.BorderWidth = ellipse.Border.Width;
-                    this.BorderStyle = ellipse.Border.Style;
+                    this.BorderStyle = (PenStyle)ellipse.Border.Style;
                 }
                 else
                 {
@@ -328,7 +326,7 @@ namespace ImageGear.Web
             // give Left 10 and Right 50.
             ellipseRectangle.Right = ellipseRectangle.Left + Convert.ToInt32(Bounds.Width);
             ellipseRectangle.Bottom = ellipseRectangle.Top + Convert.ToInt32(Bounds.Height);
-            penStyle = BorderStyle;
+            penStyle = (ImGearARTPenStyle)BorderStyle;
             byte[] fillColorBytes;
             // This branch needs both the fill and the border. It is the only branch that passes
             // opacity to the constructor.
@@ -593,7 +591,7 @@ namespace ImageGear.Web
             SetBounds(line.Bounds.Left, line.Bounds.Top, line.Bounds.Width, line.Bounds.Height);
             this.BorderColor = ColorConvert.ConvertRGBToHex(line.Color.Red, line.Color.Green, line.Color.Blue);
             this.BorderWidth = line.Width;
-            this.BorderStyle = line.Style;
+            this.BorderStyle = (PenStyle)line.Style;
 
             Opacity = line.Opacity;
             Visible = line.Visible;
@@ -606,11 +604,11 @@ namespace ImageGear.Web
 
             p_FromHeadAngle = line.StartHeadAngle;
             p_FromHeadLength = line.StartHeadLength;
-            p_FromHeadType = line.StartHeadType;
+            p_FromHeadType = (LineHeadType)line.StartHeadType;
 
             p_ToHeadAngle = line.EndHeadAngle;
             p_ToHeadLength = line.EndHeadLength;
-            p_ToHeadType = line.EndHeadType;
+            p_ToHeadType = (LineHeadType)line.EndHeadType;
             if (line.HeadFillColor != null)
             {
                 p_FillColor = ColorConvert.ConvertRGBToHex(line.HeadFillColor.Red, line.HeadFillColor.Green,
@@ -812,15 +810,15 @@ namespace ImageGear.Web
             byte[] fillColorBytes;
             ImGearPoint startPoint, endPoint;
             int fromHeadAngle, fromHeadLength;
-            ImGearARTLineHeadType fromHeadType = p_FromHeadType;
+            ImGearARTLineHeadType fromHeadType = (ImGearARTLineHeadType)p_FromHeadType;
             fromHeadAngle = Convert.ToInt32(p_FromHeadAngle);
             fromHeadLength = Convert.ToInt32(p_FromHeadLength);
             int toHeadAngle, toHeadLength;
-            ImGearARTLineHeadType toHeadType = p_ToHeadType;
+            ImGearARTLineHeadType toHeadType = (ImGearARTLineHeadType)p_ToHeadType;
             toHeadAngle = Convert.ToInt32(p_ToHeadAngle);
             toHeadLength = Convert.ToInt32(p_ToHeadLength);
             opacity = Convert.ToInt32(Opacity);
-            penStyle = BorderStyle;
+            penStyle = (ImGearARTPenStyle)BorderStyle;
             fillColorBytes = ColorConvert.ConvertHexToRGB(BorderColor);
             lineColor = new ImGearRGBQuad(fillColorBytes[0], fillColorBytes[1],
             fillColorBytes[2]);

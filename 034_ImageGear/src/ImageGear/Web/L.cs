@@ -125,8 +125,8 @@ namespace ImageGear.Web
             Boolean done = Int64.TryParse(imageHeight, out this.imageHeight);
             // Resolutions go through ImGearService.GetResolution with 72 as the fallback argument,
             // rather than a plain parse.
-            this.imageXResolution = ImGearService.GetResolution(imageXResolution, 72d);
-            this.imageYResolution = ImGearService.GetResolution(imageYResolution, 72d);
+            this.imageXResolution = ImGearService.Parse_Double(imageXResolution, 72d);
+            this.imageYResolution = ImGearService.Parse_Double(imageYResolution, 72d);
             done = int.TryParse(imageBitDepth, out this.imageBitDepth);
             done = Int64.TryParse(fileImageCount, out this.fileImageCount);
             this.contentType = igContentType;

@@ -375,7 +375,7 @@ internal override ART.ImGearARTMark NB()
     bounds.Right = bounds.Left + Convert.ToInt32(m_boundingRectangle.Width);
     bounds.Bottom = bounds.Top + Convert.ToInt32(m_boundingRectangle.Height);
 
-    ART.ImGearARTPenStyle style = m_lineStyle;
+    ART.ImGearARTPenStyle style = (ART.ImGearARTPenStyle)m_lineStyle;
     Int32 border = 0;
     // Fill and border together use the constructor that takes both colours, width and opacity; the
     // other branches pass only what is present, so opacity is applied afterwards.

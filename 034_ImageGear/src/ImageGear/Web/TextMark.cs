@@ -55,8 +55,8 @@ namespace ImageGear.Web
             : base(MarkType.Text)
         {
             _markertext = string.Empty;
-            _markertextalignment = AlignmentHorizontalModes.Left;
-            _markertextverticalalignment = AlignmentVerticleModes.Top;
+            _markertextalignment = AlignmentHorizontalModes.LEFT;
+            _markertextverticalalignment = AlignmentVerticleModes.TOP;
             _markertextcolor = "000000";
             _markertextopacity = 255;
             _markertextrotation = OrientationModes.Top_Left;
@@ -238,7 +238,7 @@ namespace ImageGear.Web
                     _showlinecolor = true;
                     Lc = EUtility.RGBToHexString(markobject.Border.Color.Red, markobject.Border.Color.Green, markobject.Border.Color.Blue);
                     Lw = markobject.Border.Width;
-                    Ls = markobject.Border.Style;
+                    Ls = (PenStyle)markobject.Border.Style;
                 }
                 else
                 {
@@ -281,10 +281,10 @@ namespace ImageGear.Web
             {
                 _markertextopacity = 255;
             }
-            _markertextrotation = markobject.Orientation;
+            _markertextrotation = (OrientationModes)markobject.Orientation;
             _markerfontfamily = markobject.FontName;
             _markerfontsize = markobject.FontSize;
-            _markerfontstyle = markobject.FontStyleART;
+            _markerfontstyle = (FontStyles)markobject.FontStyleART;
 
             if (markobject.Callout != null)
             {
@@ -311,7 +311,7 @@ namespace ImageGear.Web
                         }
 
                     }
-                    _calloutstyle = markobject.Callout.Line.Style;
+                    _calloutstyle = (PenStyle)markobject.Callout.Line.Style;
                     _calloutwidth = markobject.Callout.Line.Width;
                 }
                 else
@@ -322,7 +322,7 @@ namespace ImageGear.Web
                     _calloutwidth = 0;
                 }
 
-                _calluttype = markobject.Callout.Type;
+                _calluttype = (CalloutType)markobject.Callout.Type;
                 _callcoordinate = new PointF(markobject.Callout.X, markobject.Callout.Y);
             }
             else
@@ -344,8 +344,8 @@ namespace ImageGear.Web
             : base(MarkType.Text)
         {
             _markertext = string.Empty;
-            _markertextalignment = AlignmentHorizontalModes.Left;
-            _markertextverticalalignment = AlignmentVerticleModes.Top;
+            _markertextalignment = AlignmentHorizontalModes.LEFT;
+            _markertextverticalalignment = AlignmentVerticleModes.TOP;
             _markertextcolor = "000000";
             _markertextopacity = 255;
             _markertextrotation = OrientationModes.Top_Left;
@@ -1023,11 +1023,11 @@ namespace ImageGear.Web
 
             markResult.FontName = _markerfontfamily;
             markResult.FontSize = (float)_markerfontsize;
-            markResult.FontStyleART = _markerfontstyle;
-            markResult.Orientation = _markertextrotation;
+            markResult.FontStyleART = (ImGearARTFontStyles)_markerfontstyle;
+            markResult.Orientation = (ImGearOrientationModes)_markertextrotation;
             markResult.AlignmentH = _markertextalignment;
             markResult.AlignmentV = _markertextverticalalignment;
-            markResult.TextType = ImGearARTTextType.ascii;
+            markResult.TextType = ImGearARTTextType.DIRECT_TEXT;
 
             // Fill is applied only when the border is also visible; a mark with a fill but a
             // hidden border is built without fill.
@@ -1044,7 +1044,7 @@ namespace ImageGear.Web
                 cthickness = Convert.ToInt32(Lw);
                 string linecolor = Lc;
                 byte[] cl = EUtility.HexStringToRGB(linecolor);
-                border = new ImGearARTBorder(new ImGearRGBQuad(cl[0], cl[1], cl[2]), cthickness, style);
+                border = new ImGearARTBorder(new ImGearRGBQuad(cl[0], cl[1], cl[2]), cthickness, (ImGearARTPenStyle)style);
                 markResult.Border = border;
                 markResult.BorderShading = false;
             }
@@ -1052,7 +1052,7 @@ namespace ImageGear.Web
             /*Making callout object*/
             if (_showcallout || _callouthasline)
             {
-                callout = new ImGearARTCallout(_calluttype, Convert.ToInt32(_callcoordinate.X), Convert.ToInt32(_callcoordinate.Y));
+                callout = new ImGearARTCallout((ImGearARTCalloutType)_calluttype, Convert.ToInt32(_callcoordinate.X), Convert.ToInt32(_callcoordinate.Y));
 
                 if (_callouthasline)
                 {
@@ -1082,7 +1082,7 @@ namespace ImageGear.Web
                         callout.Line.Color.Blue = cl[2];
                         callout.Line.Width = Convert.ToInt32(_calloutwidth);
                     }
-                    callout.Line.Style = _calloutstyle;
+                    callout.Line.Style = (ImGearARTPenStyle)_calloutstyle;
                 }
                 markResult.Callout = callout;
             }

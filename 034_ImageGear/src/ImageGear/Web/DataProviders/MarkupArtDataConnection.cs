@@ -165,7 +165,7 @@ namespace ImageGear.Web.DataProviders
                     MarkupArtDocumentDataConnection mDataProvider = this.OpenDocument(documentIdentifier, layerId, contextData);
                     try
                     {
-                        System.IO.Stream stream = xmlArtPages[page].ConvertToStream();
+                        System.IO.Stream stream = global::A.StreamUtilities.ToMemoryStream(xmlArtPages[page]);
                         if (mLayers.Any(m => m.layerRecordId == layerId))
                         {
                             mDataProvider.Update(stream);

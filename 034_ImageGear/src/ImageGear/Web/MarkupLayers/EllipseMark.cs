@@ -66,7 +66,7 @@ namespace ImageGear.Web.MarkupLayers {
 				xml.Mark										= new ImageGear.ART.XML.ImGearARTMarkXML();
 			// The mark type is set on every call, whatever the input held.
 			xml.Mark.Type									= 601;
-			xml.Mark.UserDataAttributes						= AjaxDictionary<String>.ToUserDataAttributes(data);
+			xml.Mark.UserDataAttributes						= AjaxDictionary<String>.GetUserDataAttributes(data);
 			xml.Opacity										= opacity;
 			if(xml.Bounds != null) {
 				// Convert.ToInt32 rounds half to even, so 2.5 becomes 2 and 3.5 becomes 4.

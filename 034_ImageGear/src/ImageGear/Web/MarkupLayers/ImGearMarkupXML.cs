@@ -119,7 +119,7 @@ namespace ImageGear.Web.MarkupLayers
             // 604 is the polygon type code written into the mark header; the polyline, rectangle
             // and text marks write 502, 600 and 605.
             s_mark.Mark.Type = 604;
-            s_mark.Mark.UserDataAttributes = AjaxDictionary<string>.ToNameValuePairs(data);
+            s_mark.Mark.UserDataAttributes = AjaxDictionary<string>.GetUserDataAttributes(data);
             s_mark.Points = new ImGearARTXMLpoint[points.Count];
             for (int i = 0; i < points.Count; ++i)
             {
@@ -268,7 +268,7 @@ namespace ImageGear.Web.MarkupLayers
             }
 
             s_mark.Mark.Type = 502;
-            s_mark.Mark.UserDataAttributes = AjaxDictionary<string>.ToNameValuePairs(data);
+            s_mark.Mark.UserDataAttributes = AjaxDictionary<string>.GetUserDataAttributes(data);
             s_mark.Points = new ImGearARTXMLpoint[points.Count];
             for (int i = 0; i < points.Count; ++i)
             {
@@ -390,7 +390,7 @@ namespace ImageGear.Web.MarkupLayers
             }
 
             s_mark.Mark.Type = 600;
-            s_mark.Mark.UserDataAttributes = AjaxDictionary<string>.ToNameValuePairs(data);
+            s_mark.Mark.UserDataAttributes = AjaxDictionary<string>.GetUserDataAttributes(data);
 
             s_mark.Opacity = opacity;
 
@@ -579,7 +579,7 @@ namespace ImageGear.Web.MarkupLayers
             }
 
             s_mark.Mark.Type = 605;
-            s_mark.Mark.UserDataAttributes = AjaxDictionary<string>.ToNameValuePairs(data);
+            s_mark.Mark.UserDataAttributes = AjaxDictionary<string>.GetUserDataAttributes(data);
             s_mark.Text = String.Copy(text);
 
             if (s_mark.TextColor != null)

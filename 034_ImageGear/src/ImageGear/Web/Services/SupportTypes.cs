@@ -40,4 +40,11 @@ namespace ImageGear.Web.Services
    }
 
    delegate void ServiceEventHandler(object sender, ServiceEventArgs e);
+
+   /// <summary>
+   /// The arguments of a service event (<see cref="ServiceEventHandler"/>); it carries nothing of its own.
+   /// </summary>
+   class ServiceEventArgs : System.EventArgs
+   {
+   }
 }
