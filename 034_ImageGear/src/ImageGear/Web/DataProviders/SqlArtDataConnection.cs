@@ -5,6 +5,7 @@ namespace ImageGear.Web.DataProviders
   using System.IO;
   using System.Transactions;
   using System.Web.Configuration;
+  using ImageGear.Web.DataProviders.Internals;
 
   /// <summary>
   /// The sql art data connection.
@@ -15,7 +16,7 @@ namespace ImageGear.Web.DataProviders
     /// <summary>
     /// A dictionary that contains all modified documents in the current transaction scope.
     /// </summary>
-    private Dictionary<string, SqlArtDocumentData> transactedDocumentsData = new Dictionary<string, SqlArtDocumentData>();
+    private Dictionary<string, SqlImageStream> transactedDocumentsData = new Dictionary<string, SqlImageStream>();
     /// <summary>
     /// Opened in the constructor and kept open until Closed, and shared by every document read or
     /// written through this connection.
@@ -67,9 +68,9 @@ namespace ImageGear.Web.DataProviders
     {
       // Transacted changes are made permanent only here, after the transaction manager reports
       // success.
-      foreach (KeyValuePair<string, SqlArtDocumentData> transactedDocument in this.transactedDocumentsData)
+      foreach (KeyValuePair<string, SqlImageStream> transactedDocument in this.transactedDocumentsData)
       {
-        transactedDocument.Value.CommitTransactedData();
+        transactedDocument.Value.Commit();
       }
 
       ClearTransactionalData();
@@ -85,9 +86,9 @@ namespace ImageGear.Web.DataProviders
     public void InDoubt(Enlistment enlistment)
     {
       // An unknown outcome is handled like a rollback: the pending changes are discarded.
-      foreach (KeyValuePair<string, SqlArtDocumentData> transactedDocument in this.transactedDocumentsData)
+      foreach (KeyValuePair<string, SqlImageStream> transactedDocument in this.transactedDocumentsData)
       {
-        transactedDocument.Value.DeleteTransactedData();
+        transactedDocument.Value.Rollback();
       }
 
       ClearTransactionalData();
@@ -110,9 +111,9 @@ namespace ImageGear.Web.DataProviders
     /// <param name="enlistment">The enlistment.</param>
     public void Rollback(Enlistment enlistment)
     {
-      foreach (KeyValuePair<string, SqlArtDocumentData> transactedDocument in this.transactedDocumentsData)
+      foreach (KeyValuePair<string, SqlImageStream> transactedDocument in this.transactedDocumentsData)
       {
-        transactedDocument.Value.DeleteTransactedData();
+        transactedDocument.Value.Rollback();
       }
 
       ClearTransactionalData();
@@ -131,11 +132,11 @@ namespace ImageGear.Web.DataProviders
       // per call.
       this.OpenTranscationalData();
 
-      SqlArtDocumentData sqlDocumentData;
+      SqlImageStream sqlDocumentData;
       if (!this.wasOpenedInTransaction)
       {
-        sqlDocumentData = new SqlArtDocumentData(documentIdentifier, false, this.dataProvider, this.sqlConnection);
-        return sqlDocumentData.GetDocumentDataStream();
+        sqlDocumentData = new SqlImageStream(documentIdentifier, false, this.dataProvider, this.sqlConnection);
+        return sqlDocumentData.ReadText();
       }
       else
       {
@@ -143,11 +144,11 @@ namespace ImageGear.Web.DataProviders
         // sees the pending write.
         if (!this.transactedDocumentsData.TryGetValue(documentIdentifier, out sqlDocumentData))
         {
-          sqlDocumentData = new SqlArtDocumentData(documentIdentifier, true, this.dataProvider, this.sqlConnection);
+          sqlDocumentData = new SqlImageStream(documentIdentifier, true, this.dataProvider, this.sqlConnection);
           this.transactedDocumentsData.Add(documentIdentifier, sqlDocumentData);
         }
 
-        return sqlDocumentData.GetDocumentDataStream();
+        return sqlDocumentData.ReadText();
       }
     }
 
@@ -160,22 +161,22 @@ namespace ImageGear.Web.DataProviders
     {
       this.OpenTranscationalData();
 
-      SqlArtDocumentData sqlDocumentData;
+      SqlImageStream sqlDocumentData;
       // Outside a transaction, the write goes straight through a new untransacted data object.
       if (!this.wasOpenedInTransaction)
       {
-        sqlDocumentData = new SqlArtDocumentData(documentIdentifier, false, this.dataProvider, this.sqlConnection);
-        sqlDocumentData.SetDocumentDataStream(stream);
+        sqlDocumentData = new SqlImageStream(documentIdentifier, false, this.dataProvider, this.sqlConnection);
+        sqlDocumentData.WriteText(stream);
         return;
       }
 
       if (!this.transactedDocumentsData.TryGetValue(documentIdentifier, out sqlDocumentData))
       {
-        sqlDocumentData = new SqlArtDocumentData(documentIdentifier, true, this.dataProvider, this.sqlConnection);
+        sqlDocumentData = new SqlImageStream(documentIdentifier, true, this.dataProvider, this.sqlConnection);
         this.transactedDocumentsData.Add(documentIdentifier, sqlDocumentData);
       }
 
-      sqlDocumentData.SetDocumentDataStream(stream);
+      sqlDocumentData.WriteText(stream);
     }
 
     /// <summary>

@@ -26,6 +26,7 @@ namespace ImageGear.Web.DataProviders
     private const string ARTDATA_IMAGEFORMAT_FIELD = "artDataField";
     private const string ARTDATA_IDENTIFIER_FIELD_LENGTH = "artFieldParameterLength";
     private const string ARTDATA_IDENTIFIER_TYPE = "artFieldParameterDatabaseType";
+    private const string ARTDATA_IDENTIFIER_FIELD = "artUpdateParameter";
 
     private const string STORED_PROCS_LAST_MODIFIED_PARAM = "storedProcsLastModifiedParam";
     private const string UPDATE_TIME_FIELD = "updateTimeField";
@@ -33,7 +34,6 @@ namespace ImageGear.Web.DataProviders
     private const string CACHENAMES_WHENREQUEST = "cacheNamesWhenRequest";
     private const string SAVE_RETRIEVED_NAMES_ClIENTCODE = "saveRetrievedNamesClientCode";
     private const string FILEPATH = "filePath";
-    private const string ARTDATA_IDENTIFIER_FIELD = "artDataIdentifierField";
 
     private const string PARAM_TYPE_TEXT = "Text";
     private const string PARAM_TYPE_STORED_PROC = "StoredProcedure";

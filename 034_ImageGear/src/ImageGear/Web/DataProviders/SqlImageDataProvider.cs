@@ -631,7 +631,7 @@ namespace ImageGear.Web.DataProviders
         {
           int eventType = (int)KnownEvents.ConfigurationError;
           string logMessage = string.Format(CultureInfo.InvariantCulture, SR.GetString(SR.SQLIDP_Constructor_FilePathMissing));
-          logger.Log(eventType, logMessage);
+          logger.Log((KnownEvents)eventType, logMessage);
           throw new ConfigurationErrorsException(SR.GetString(SR.SQLIDP_Constructor_FilePathMissing));
         }
 
@@ -647,7 +647,7 @@ namespace ImageGear.Web.DataProviders
           {
             int eventType = (int)KnownEvents.ConfigurationError;
             string logMessage = string.Format(CultureInfo.InvariantCulture, SR.GetString(SR.SQLIDP_Constructor_VrootFailure));
-            logger.Log(eventType, logMessage);
+            logger.Log((KnownEvents)eventType, logMessage);
             throw new ConfigurationErrorsException(logMessage);
           }
         }
@@ -658,7 +658,7 @@ namespace ImageGear.Web.DataProviders
           {
             int eventType = (int)KnownEvents.ConfigurationError;
             string logMessage = string.Format(CultureInfo.InvariantCulture, SR.GetString(SR.SQLIDP_Constructor_FilePathEmpty));
-            logger.Log(eventType, logMessage);
+            logger.Log((KnownEvents)eventType, logMessage);
             throw new ConfigurationErrorsException(logMessage);
           }
 
@@ -668,7 +668,7 @@ namespace ImageGear.Web.DataProviders
           {
             int eventType = (int)KnownEvents.ConfigurationError;
             string logMessage = string.Format(CultureInfo.InvariantCulture, SR.GetString(SR.SQLIDP_Constructor_FilePathNotExist));
-            logger.Log(eventType, logMessage);
+            logger.Log((KnownEvents)eventType, logMessage);
             throw new ConfigurationErrorsException(logMessage);
           }
       }

@@ -411,7 +411,7 @@ namespace ImageGear.Web.MarkupLayers
         internal MarkupLayer(ART.XML.ImGearARTDocumentXML xmlDocServer)
         {
             // Without a licence the layer stays empty: no name, no marks.
-            if (!Licensing.IsLicensed())
+            if (!global::A.FFE.J())
             {
                 return;
             }

@@ -317,9 +317,9 @@ namespace ImageGear.Web.DataProviders.Internals
                             if (!string.IsNullOrEmpty(filepath))
                             {
                                 var currentDocStream =
-                                    new LocalStorage(
+                                    new FileDataDetails(
                                         filepath, this.isTransactioning, this.dataProvider.LocalStoragePath, null);
-                                blobStream = currentDocStream.OpenRead();
+                                blobStream = currentDocStream.OpenStream();
                                 if (HttpContext.Current != null && this.dataProvider.UseCache && blobStream.Length <= this.dataProvider.MaxCacheSize)
                                 {
                                     // The whole file is buffered into the cache only if it is no
@@ -422,8 +422,8 @@ namespace ImageGear.Web.DataProviders.Internals
 
                         // The file is written before the SQL command runs, so a failing command
                         // can leave the file behind.
-                        var mpath = new LocalStorage(this.documentId, this.isTransactioning, this.dataProvider.LocalStoragePath, null);
-                        mpath.Write(stream);
+                        var mpath = new FileDataDetails(this.documentId, this.isTransactioning, this.dataProvider.LocalStoragePath, null);
+                        mpath.SaveFileContents(stream);
                         dataParam = new SqlParameter(this.dataProvider.ImageParameterName, this.documentId);
                         command.Parameters.Add(dataParam);
                     }
