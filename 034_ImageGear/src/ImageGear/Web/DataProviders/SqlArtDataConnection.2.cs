@@ -3,6 +3,7 @@ using System.Data.SqlClient;
 using System.IO;
 using System.Web;
 using ImageGear.Utility;
+using ImageGear.Web.PageProcessors;
 
 namespace ImageGear.Web.DataProviders
 {
