@@ -356,7 +356,7 @@ namespace A
                 groupNode.Objects = new ImGearARTMarkObjectXML[1];
                 ImGearARTMarkObjectXML item = new ImGearARTMarkObjectXML();
                 item.CoordinatesType = 1;
-                item.ItemElementName = ItemChoiceType.EllipseElementName;
+                item.ItemElementName = ItemChoiceType.ELLIPSE;
                 item.ID = 0;
                 item.Item = new ImGearARTEllipseXML();
 
@@ -411,7 +411,7 @@ namespace A
                 groupNode.Objects = new ImGearARTMarkObjectXML[1];
                 ImGearARTMarkObjectXML item = new ImGearARTMarkObjectXML();
                 item.CoordinatesType = 1;
-                item.ItemElementName = ItemChoiceType.EllipseElementName;
+                item.ItemElementName = ItemChoiceType.ELLIPSE;
                 item.ID = 0;
                 item.Item = new ImGearARTEllipseXML();
 

@@ -348,7 +348,7 @@ namespace ImageGear.Web
         internal override ImGearARTMarkObjectXML MB()
         {
             ImGearARTMarkObjectXML xmlMark = base.MB();
-            xmlMark.ItemElementName = ItemChoiceType.Polygon;
+            xmlMark.ItemElementName = ItemChoiceType.POLYGON;
             ImGearARTPolygonXML polygonXML = new ImGearARTPolygonXML();
             // A hidden border writes no Border element at all. On reading back, a missing border
             // becomes black with width 0 and the visible flag set to false.
@@ -838,7 +838,7 @@ namespace ImageGear.Web
             ImGearARTMarkObjectXML xmlMark = base.MB();
             // The polyline is stored under the Line element choice rather than a dedicated
             // polyline choice.
-            xmlMark.ItemElementName = ItemChoiceType.Line;
+            xmlMark.ItemElementName = ItemChoiceType.LINE;
             ImGearARTPolylineXML polylineXML = new ImGearARTPolylineXML();
             // The head fill colour follows the same rule as the polygon fill: it is left out when
             // hidden, and on reading back it becomes black with the flag set to false.

@@ -160,22 +160,22 @@ namespace ImageGear.Web
 				switch (this.T)
 				{
 				case MarkType.Line:
-					result = ItemChoiceType.Line;
+					result = ItemChoiceType.LINE;
 					break;
 				case MarkType.Text:
-					result = ItemChoiceType.Text;
+					result = ItemChoiceType.TEXT;
 					break;
 				case MarkType.Polygon:
-					result = ItemChoiceType.Polygon;
+					result = ItemChoiceType.POLYGON;
 					break;
 				case MarkType.Polyline:
-					result = ItemChoiceType.Polyline;
+					result = ItemChoiceType.POLYLINE;
 					break;
 				case MarkType.Ellipse:
-					result = ItemChoiceType.Ellipse;
+					result = ItemChoiceType.ELLIPSE;
 					break;
 				case MarkType.Rectangle:
-					result = ItemChoiceType.Rectangle;
+					result = ItemChoiceType.RECTANGLE;
 					break;
 				default:
 					result = ItemChoiceType.Freehand;
@@ -450,22 +450,22 @@ namespace ImageGear.Web
 			ItemChoiceType itemElementName = markObject.ItemElementName;
 			switch (itemElementName)
 			{
-			case ItemChoiceType.Ellipse:
+			case ItemChoiceType.ELLIPSE:
 				result = new EllipseMark(markObject);
 				break;
-			case ItemChoiceType.Line:
+			case ItemChoiceType.LINE:
 				result = new LineMark(markObject);
 				break;
-			case ItemChoiceType.Polygon:
+			case ItemChoiceType.POLYGON:
 				result = new PolygonMark(markObject);
 				break;
-			case ItemChoiceType.Polyline:
+			case ItemChoiceType.POLYLINE:
 				result = new PolyLineMark(markObject);
 				break;
-			case ItemChoiceType.Rectangle:
+			case ItemChoiceType.RECTANGLE:
 				result = new RectangleMark(markObject);
 				break;
-			case ItemChoiceType.Text:
+			case ItemChoiceType.TEXT:
 				result = new TextMark(markObject);
 				break;
 			}

@@ -279,7 +279,7 @@ namespace ImageGear.Web
         internal override ImGearARTMarkObjectXML MB()
         {
             ImGearARTMarkObjectXML markObject = base.MB();
-            markObject.ItemElementName = ItemChoiceType.ellipse;
+            markObject.ItemElementName = ItemChoiceType.ELLIPSE;
             ImGearARTEllipseXML xmlEllipse = new ImGearARTEllipseXML();
             if (p_fillBorder)
             {
@@ -750,7 +750,7 @@ namespace ImageGear.Web
         internal override ImGearARTMarkObjectXML MB()
         {
             ImGearARTMarkObjectXML markObject = base.MB();
-            markObject.ItemElementName = ItemChoiceType.line;
+            markObject.ItemElementName = ItemChoiceType.LINE;
             ImGearARTLineXML xmlLine = new ImGearARTLineXML();
             if (p_fillFillColor && p_FillColor != null)
             {

@@ -321,7 +321,7 @@ internal override ImageGear.ART.XML.ImGearARTMarkObjectXML MB()
 {
     ART.XML.ImGearARTMarkObjectXML mark = base.MB();
 
-    mark.ItemElementName = ART.XML.ItemChoiceType.Rectangle;
+    mark.ItemElementName = ART.XML.ItemChoiceType.RECTANGLE;
 
     ART.XML.ImGearARTRectangleXML rectangle = new ART.XML.ImGearARTRectangleXML();
     // Leaving Border unset when there is no border matches the XML-reading constructor, which

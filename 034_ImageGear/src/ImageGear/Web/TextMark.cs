@@ -904,7 +904,7 @@ namespace ImageGear.Web
         internal override ImGearARTMarkObjectXML MB()
         {
             ImGearARTMarkObjectXML markObject = base.MB();
-            markObject.ItemElementName = ItemChoiceType.Text;
+            markObject.ItemElementName = ItemChoiceType.TEXT;
 
             ImGearARTTextXML markLocation = new ImGearARTTextXML();
             byte[] clred = null;

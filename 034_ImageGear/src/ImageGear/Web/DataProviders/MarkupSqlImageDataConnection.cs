@@ -8,7 +8,6 @@ using System.Transactions;
 using System.Web;
 using System.Collections.Specialized;
 using System.Web.Configuration;
-using ImageGear.Utility;
 using ImageGear.Web.PageProcessors;
 
 namespace ImageGear.Web.DataProviders

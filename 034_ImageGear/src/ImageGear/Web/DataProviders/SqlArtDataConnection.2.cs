@@ -2,7 +2,6 @@ using System;
 using System.Data.SqlClient;
 using System.IO;
 using System.Web;
-using ImageGear.Utility;
 using ImageGear.Web.PageProcessors;
 
 namespace ImageGear.Web.DataProviders

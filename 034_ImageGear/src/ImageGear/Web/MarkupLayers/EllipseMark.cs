@@ -52,7 +52,7 @@ namespace ImageGear.Web.MarkupLayers {
 			// A mark that is not yet an ellipse is replaced with a new ellipse holding empty
 			// parts, so the assignments below always have targets.
 			if(xml == null) {
-				mark.ItemElementName							= ImageGear.ART.XML.ItemChoiceType.Ellipse;
+				mark.ItemElementName							= ImageGear.ART.XML.ItemChoiceType.ELLIPSE;
 				mark.Item									= xml = new ImageGear.ART.XML.ImGearARTEllipseXML {
 					Bounds										= new ImageGear.ART.XML.ImGearARTXMLrect(),
 					Border										= new ImageGear.ART.XML.ImGearARTXMLline {

@@ -104,7 +104,7 @@ namespace ImageGear.Web.MarkupLayers
             ImGearARTPolygonXML s_mark = mark.Item as ImGearARTPolygonXML;
             if (s_mark == null)
             {
-                mark.ItemElementName = ItemChoiceType.ARTPolygon;
+                mark.ItemElementName = ItemChoiceType.POLYGON;
                 mark.Item = (s_mark = new ImGearARTPolygonXML { Bounds = new ImGearARTXMLrect(), 
                                                                 Border = new ImGearARTXMLline { Color = new ImGearARTXMLrgb() },
                                                                 FillColor = new ImGearARTXMLrgb()
@@ -256,7 +256,7 @@ namespace ImageGear.Web.MarkupLayers
             ImGearARTPolylineXML s_mark = mark.Item as ImGearARTPolylineXML;
             if (s_mark == null)
             {
-                mark.ItemElementName = ItemChoiceType.ARTPolyline;
+                mark.ItemElementName = ItemChoiceType.POLYLINE;
                 mark.Item = (s_mark = new ImGearARTPolylineXML { Bounds = new ImGearARTXMLrect(),
                                                                  Line = new ImGearARTXMLline { Color = new ImGearARTXMLrgb() }
                                                                });
@@ -377,7 +377,7 @@ namespace ImageGear.Web.MarkupLayers
             ImGearARTRectangleXML s_mark = mark.Item as ImGearARTRectangleXML;
             if (s_mark == null)
             {
-                mark.ItemElementName = ItemChoiceType.ARTRectangle;
+                mark.ItemElementName = ItemChoiceType.RECTANGLE;
                 mark.Item = (s_mark = new ImGearARTRectangleXML { Bounds = new ImGearARTXMLrect(), 
                                                                   Border = new ImGearARTXMLline { Color = new ImGearARTXMLrgb() },
                                                                   FillColor = new ImGearARTXMLrgb()
@@ -566,7 +566,7 @@ namespace ImageGear.Web.MarkupLayers
             ImGearARTTextXML s_mark = mark.Item as ImGearARTTextXML;
             if (s_mark == null)
             {
-                mark.ItemElementName = ItemChoiceType.ARTText;
+                mark.ItemElementName = ItemChoiceType.TEXT;
                 mark.Item = (s_mark = new ImGearARTTextXML { TextColor = new ImGearARTXMLrgb(), Font = new ImGearARTXMLfont(), Bounds = new ImGearARTXMLrect(),
                                                              Border = new ImGearARTXMLline { Color = new ImGearARTXMLrgb() },
                                                              FillColor = new ImGearARTXMLrgb()

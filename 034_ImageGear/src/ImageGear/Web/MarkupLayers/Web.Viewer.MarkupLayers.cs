@@ -295,7 +295,7 @@ namespace ImageGear.Web.MarkupLayers
             {
                 // ItemElementName must match the Item type so the serializer writes the Line
                 // element.
-                mark.ItemElementName = ART.XML.ItemChoiceType.Line;
+                mark.ItemElementName = ART.XML.ItemChoiceType.LINE;
                 mark.Item = lineXmlMark = new ART.XML.ImGearARTLineXML()
                 {
                     Bounds = new ART.XML.ImGearARTXMLrect(),
@@ -507,20 +507,20 @@ namespace ImageGear.Web.MarkupLayers
             // Export and any unknown kind fall through to the null return.
             switch (serverMark.ItemElementName)
             {
-                case ART.XML.ItemChoiceType.Line:
+                case ART.XML.ItemChoiceType.LINE:
                     return new LineMark(serverMark, pageNumber);
-                case ART.XML.ItemChoiceType.Polygon:
+                case ART.XML.ItemChoiceType.POLYGON:
                     return new PolygonMark(serverMark, pageNumber);
-                case ART.XML.ItemChoiceType.Polyline:
+                case ART.XML.ItemChoiceType.POLYLINE:
                     return new PolylineMark(serverMark, pageNumber);
-                case ART.XML.ItemChoiceType.Rectangle:
+                case ART.XML.ItemChoiceType.RECTANGLE:
                     return new RectangleMark(serverMark, pageNumber);
-                case ART.XML.ItemChoiceType.Text:
+                case ART.XML.ItemChoiceType.TEXT:
                     return new TextMark(serverMark, pageNumber);
                 case ART.XML.ItemChoiceType.Export:
                 default:
                     break;
-                case ART.XML.ItemChoiceType.Ellipse:
+                case ART.XML.ItemChoiceType.ELLIPSE:
                     return new EllipseMark(serverMark, pageNumber);
             }
 

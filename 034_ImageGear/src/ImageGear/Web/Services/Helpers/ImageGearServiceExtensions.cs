@@ -168,11 +168,11 @@ namespace ImageGear.Web.Services.Helpers
                 // value is passed as a plain string.
                 if (size > 0 && sqlType.HasValue)
                 {
-                    Command.Parameters.Add(parameterName, sqlType.Value, size).Value = new SqlParameterValue(sqlType.Value, parameterValue).GetValue();
+                    Command.Parameters.Add(parameterName, sqlType.Value, size).Value = new global::ImageGear.Web.DataProviders.Internals.SqlImageParameter(sqlType.Value, parameterValue).ToSqlValue();
                 }
                 else if (sqlType.HasValue)
                 {
-                    Command.Parameters.Add(parameterName, sqlType.Value).Value = new SqlParameterValue(sqlType.Value, parameterValue).GetValue();
+                    Command.Parameters.Add(parameterName, sqlType.Value).Value = new global::ImageGear.Web.DataProviders.Internals.SqlImageParameter(sqlType.Value, parameterValue).ToSqlValue();
                 }
                 else
                 {
@@ -208,7 +208,7 @@ namespace ImageGear.Web.Services.Helpers
             // The message uses InvariantCulture so logged values look the same on every server; a
             // null value is written as "null".
             string error = string.Format(System.Globalization.CultureInfo.InvariantCulture, StringTable.Get(23972), CommandText, parameterName, parameterValue != null ? parameterValue.ToString() : "null", pae.Message);
-            ImageGear.Web.Log.Write(-1, error);
+            TraceLogger.Instance.Error(-1, error);
             // The error is logged before it is thrown, so it is recorded even if a caller catches
             // the InvalidDataException.
             throw new InvalidDataException(error);
