@@ -188,12 +188,12 @@ namespace ImageGear.Web.Services
                {
                   // The value is converted to the CLR type of sqlDbType before binding, so a bad
                   // value fails here and is reported by parameter name.
-                  default: Command.Parameters.Add(parameterName, sqlDbType.Value, size).Value = new global::ImageGear.Web.DataProviders.Internals.SqlImageParameter(sqlDbType.Value, value).ToSqlValue(); break;
+                  default: Command.Parameters.Add(parameterName, sqlDbType.Value, size).Value = new SQLParameterConversion(sqlDbType.Value, value).AsObject(); break;
                }
             }
             else if(sqlDbType.HasValue)
             {
-               Command.Parameters.Add(parameterName, sqlDbType.Value).Value = new global::ImageGear.Web.DataProviders.Internals.SqlImageParameter(sqlDbType.Value, value).ToSqlValue();
+               Command.Parameters.Add(parameterName, sqlDbType.Value).Value = new SQLParameterConversion(sqlDbType.Value, value).AsObject();
             }
             else
             {
@@ -227,7 +227,7 @@ namespace ImageGear.Web.Services
          // A null value makes value.ToString() throw NullReferenceException here, which hides the
          // original error.
          string message = string.Format(CultureInfo.InvariantCulture, "{0}: {1} '{2}' '{3}'", this.CommandText, parameterName, value.ToString(), ex.Message);
-         TraceLogger.Default.TraceError(-1, message);
+         ImageGearTrace.TraceError(-1, message);
          // Throws after the trace, so the callers' return after the catch is never reached on
          // failure.
          throw new InvalidDataException(message);
