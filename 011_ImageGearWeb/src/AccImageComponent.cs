@@ -2755,9 +2755,9 @@ namespace ImageGear.Web
             }
             else
             {
-                ImGearSize rasterSize;
-                rasterSize.cX = Convert.ToInt32(this.componentData.ImageCropBox.Width);
-                rasterSize.cY = Convert.ToInt32(this.componentData.ImageCropBox.Height);
+                ImGearSize rasterSize = new ImGearSize();
+                rasterSize.Width = Convert.ToInt32(this.componentData.ImageCropBox.Width);
+                rasterSize.Height = Convert.ToInt32(this.componentData.ImageCropBox.Height);
 
                 ImGearDoublePoint offset = new ImGearDoublePoint(this.componentData.ImageCropBox.X, (double)this.componentData.ImageCropBox.Y);
                 destPage = pdfPage.Rasterize(offset, rasterSize, page.DIB.BitDepth, scale, scale1);
