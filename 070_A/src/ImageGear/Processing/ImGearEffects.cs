@@ -30,7 +30,7 @@ namespace ImageGear.Processing
         /// </summary>
         private static void VerifyRasterPage(ImGearRasterPage page)
         {
-            if (! ImageGear.Processing.ImGearEffects.Verifier.A(page))
+            if (! ImageGear.Processing.ImGearEffects.Verifier.IsPageFull(page))
             {
                 ImGearException.ThrowError(ErrorInvalidParameter, EDE.B(126));
             }
@@ -67,7 +67,7 @@ namespace ImageGear.Processing
             // as a duplicate of its bounding rectangle, which RestoreROI writes back afterwards.
             // Any other ROI is passed to the algorithm as its bounding rectangle. With no ROI, the
             // empty rectangle is passed.
-            ImGearRectangle rect = ImGearRectangle.Empty;
+            ImGearRectangle rect = new ImGearRectangle(0, 0, 0, 0);
             ImGearRasterPage srcPage = page;
             if (page.ROI != null)
             {
@@ -112,7 +112,7 @@ namespace ImageGear.Processing
         /// </summary>
         private static void BoostInternal(ImGearRasterPage page, double strength)
         {
-            new YXD(page, strength, false);
+            new SaturationFilter(page, strength, false);
         }
 
         /// <include file="advdoc.xml" path='ImageGear/Effects/Boost/*' />
@@ -133,7 +133,7 @@ namespace ImageGear.Processing
             // between them is bracketed by it.
             IYD auxSource = new IYD(page, Res.Effects);
 
-            new YXD(page, strength, true);
+            new SaturationFilter(page, strength, true);
 
             auxSource.End();
         }
@@ -372,7 +372,7 @@ namespace ImageGear.Processing
 
             // The glow receives 1 - darkenBy, so darkenBy 0.3 passes 0.7 and darkenBy 0 passes 1.
             WYD glow = new WYD(page, lights, 1 - darkenBy);
-            glow.DoJobs();
+            glow.D();
 
             for (int i = 0; i < lights.Length; i++)
             {
@@ -409,7 +409,7 @@ namespace ImageGear.Processing
 
             WYD glow = new WYD(page, lights, 1 - darkenBy);
             // The glow is computed from the source page but rendered only into previewPage.
-            glow.PreviewSingleJob(previewPage);
+            glow.E(previewPage);
 
             for (int i = 0; i < lights.Length; i++)
             {
@@ -509,7 +509,7 @@ namespace ImageGear.Processing
             // allowance. The pixel allowance is the same for all three channels.
             double[] allowBrightnessChange = new double[] { mixingSettings.AllowBrightnessChange, mixingSettings.AllowColorChange, mixingSettings.AllowColorChange };
             double[] allowPixelsChange = new double[] { mixingSettings.AllowPixelsChange, mixingSettings.AllowPixelsChange, mixingSettings.AllowPixelsChange };
-            return matchingMatrix.PicturizeImages(distributionSettings.MaxRepeatCount, allowBrightnessChange, allowPixelsChange);
+            return matchingMatrix.MakeResultingImage(distributionSettings.MaxRepeatCount, allowBrightnessChange, allowPixelsChange);
         }
 
         /// <include file="advdoc.xml" path='ImageGear/Effects/ToyCamera/*' />
@@ -753,7 +753,7 @@ namespace ImageGear.Processing
             }
 
             // The detected area replaces any ROI already set on the page.
-            page.ROI = (ImGearROI)XXD.B(page.DIB, point, checker);
+            page.ROI = (ImGearROI)RegionFinder.FindRegion(page.DIB, point, checker);
         }
 
         /// <include file="advdoc.xml" path='ImageGear/Effects/ProcessArea/*'/>
@@ -764,7 +764,7 @@ namespace ImageGear.Processing
                 ImGearException.ThrowError(ErrorCannotApplyEffect);
             }
 
-            ImGearRectangle rect = ImGearRectangle.Empty;
+            ImGearRectangle rect = new ImGearRectangle(0, 0, 0, 0);
             ImGearRasterPage srcPage = page;
             if (page.ROI != null)
             {
@@ -800,7 +800,7 @@ namespace ImageGear.Processing
                 ImGearException.ThrowError(ErrorCannotApplyEffect);
             }
 
-            ImGearRectangle rect = ImGearRectangle.Empty;
+            ImGearRectangle rect = new ImGearRectangle(0, 0, 0, 0);
             ImGearRasterPage srcPage = page;
             if (page.ROI != null)
             {
@@ -834,7 +834,7 @@ namespace ImageGear.Processing
                 ImGearException.ThrowError(ErrorCannotApplyEffect);
             }
 
-            ImGearRectangle rect = ImGearRectangle.Empty;
+            ImGearRectangle rect = new ImGearRectangle(0, 0, 0, 0);
             ImGearRasterPage srcPage = page;
             // When the ROI is a mask, the cell parameters are copied before changes, so the
             // caller's object keeps its values.
@@ -899,7 +899,7 @@ namespace ImageGear.Processing
                 ImGearException.ThrowError(ErrorCannotApplyEffect);
             }
 
-            ImGearRectangle rect = ImGearRectangle.Empty;
+            ImGearRectangle rect = new ImGearRectangle(0, 0, 0, 0);
             ImGearRasterPage srcPage = page;
             if (page.ROI != null)
             {
@@ -923,7 +923,7 @@ namespace ImageGear.Processing
                 }
             }
 
-            srcPage.RunningCommand = RZD.A(srcPage.DIB, center, radius, strength, interpolate, color, 0, -1, rect);
+            srcPage.RunningCommand = PinchEffect.Apply(srcPage.DIB, center, radius, strength, interpolate, color, 0, -1, rect);
 
             if (srcPage != page)
             {
@@ -939,7 +939,7 @@ namespace ImageGear.Processing
                 ImGearException.ThrowError(ErrorCannotApplyEffect);
             }
 
-            ImGearRectangle rect = ImGearRectangle.Empty;
+            ImGearRectangle rect = new ImGearRectangle(0, 0, 0, 0);
             ImGearRasterPage srcPage = page;
             if (page.ROI != null)
             {
@@ -968,7 +968,7 @@ namespace ImageGear.Processing
                 }
             }
 
-            srcPage.RunningCommand = ZZD.A(srcPage.DIB, distance, radius, height, horizontal, interpolate, color, 0, -1, rect);
+            srcPage.RunningCommand = Cylinder.Apply(srcPage.DIB, distance, radius, height, horizontal, interpolate, color, 0, -1, rect);
 
             if (srcPage != page)
             {
@@ -984,7 +984,7 @@ namespace ImageGear.Processing
                 ImGearException.ThrowError(ErrorCannotApplyEffect);
             }
 
-            ImGearRectangle rect = ImGearRectangle.Empty;
+            ImGearRectangle rect = new ImGearRectangle(0, 0, 0, 0);
             ImGearRasterPage srcPage = page;
             if (page.ROI != null)
             {
@@ -1006,7 +1006,7 @@ namespace ImageGear.Processing
                 }
             }
 
-            srcPage.RunningCommand = BAE.A(srcPage.DIB, center, radius, height, interpolate, color, 0, -1, rect);
+            srcPage.RunningCommand = Sphere.Apply(srcPage.DIB, center, radius, height, interpolate, color, 0, -1, rect);
 
             if (srcPage != page)
             {
@@ -1022,7 +1022,7 @@ namespace ImageGear.Processing
                 ImGearException.ThrowError(ErrorCannotApplyEffect);
             }
 
-            ImGearRectangle rect = ImGearRectangle.Empty;
+            ImGearRectangle rect = new ImGearRectangle(0, 0, 0, 0);
             ImGearRasterPage srcPage = page;
             if (page.ROI != null)
             {
@@ -1044,7 +1044,7 @@ namespace ImageGear.Processing
                 }
             }
 
-            srcPage.RunningCommand = DAE.A(srcPage.DIB, center, strength, radiusX, radiusY, interpolate, color, 0, -1, rect);
+            srcPage.RunningCommand = Bulge.Apply(srcPage.DIB, center, strength, radiusX, radiusY, interpolate, color, 0, -1, rect);
 
             if (srcPage != page)
             {
@@ -1055,7 +1055,7 @@ namespace ImageGear.Processing
         /// <include file="advdoc.xml" path='ImageGear/Effects/RadialWave/*'/>
         public static void RadialWave(ImGearRasterPage page, ImGearPoint center, float amplitude, float frequency, float phase, float attenuation, bool interpolate, ImGearPixel color)
         {
-            ImGearRectangle rect = ImGearRectangle.Empty;
+            ImGearRectangle rect = new ImGearRectangle(0, 0, 0, 0);
             ImGearRasterPage srcPage = page;
             if (page.ROI != null)
             {
@@ -1077,7 +1077,7 @@ namespace ImageGear.Processing
                 }
             }
 
-            srcPage.RunningCommand = TZD.A(srcPage.DIB, center, amplitude, frequency, phase, attenuation, interpolate, color, 0, -1, rect);
+            srcPage.RunningCommand = RippleEffect.Apply(srcPage.DIB, center, amplitude, frequency, phase, attenuation, interpolate, color, 0, -1, rect);
 
             if (srcPage != page)
             {
@@ -1088,7 +1088,7 @@ namespace ImageGear.Processing
         /// <include file="advdoc.xml" path='ImageGear/Effects/DirectionalWave/*'/>
         public static void DirectionalWave(ImGearRasterPage page, float angle, float amplitude, float frequency, float phase, float attenuation, bool interpolate, ImGearPixel color)
         {
-            ImGearRectangle rect = ImGearRectangle.Empty;
+            ImGearRectangle rect = new ImGearRectangle(0, 0, 0, 0);
             ImGearRasterPage srcPage = page;
             if (page.ROI != null)
             {
@@ -1106,7 +1106,7 @@ namespace ImageGear.Processing
                 }
             }
 
-            srcPage.RunningCommand = VZD.A(srcPage.DIB, angle, amplitude, frequency, phase, attenuation, interpolate, color, 0, -1, rect);
+            srcPage.RunningCommand = WaveEffect.Apply(srcPage.DIB, angle, amplitude, frequency, phase, attenuation, interpolate, color, 0, -1, rect);
 
             if (srcPage != page)
             {
@@ -1133,7 +1133,7 @@ namespace ImageGear.Processing
                 ImGearException.ThrowError(ErrorCannotApplyEdgeDetection);
             }
 
-            ImGearRectangle rect = ImGearRectangle.Empty;
+            ImGearRectangle rect = new ImGearRectangle(0, 0, 0, 0);
             ImGearRasterPage srcPage = page;
             if (page.ROI != null)
             {
@@ -1177,7 +1177,7 @@ namespace ImageGear.Processing
                 ImGearException.ThrowError(ErrorCannotApplyEffect);
             }
 
-            ImGearRectangle rect = ImGearRectangle.Empty;
+            ImGearRectangle rect = new ImGearRectangle(0, 0, 0, 0);
             ImGearRasterPage srcPage = page;
             if (page.ROI != null)
             {
@@ -1211,7 +1211,7 @@ namespace ImageGear.Processing
                 ImGearException.ThrowError(ErrorCannotApplyEffect);
             }
 
-            ImGearRectangle rect = ImGearRectangle.Empty;
+            ImGearRectangle rect = new ImGearRectangle(0, 0, 0, 0);
             ImGearRasterPage srcPage = page;
             if (page.ROI != null)
             {
@@ -1229,7 +1229,7 @@ namespace ImageGear.Processing
                 }
             }
 
-            srcPage.RunningCommand = XZD.A(srcPage.DIB, point0, point1, point2, point3, color, 0, -1, rect);
+            srcPage.RunningCommand = QuadWarp.Apply(srcPage.DIB, point0, point1, point2, point3, color, 0, -1, rect);
 
             if (srcPage != page)
             {
@@ -1257,7 +1257,7 @@ namespace ImageGear.Processing
                 ImGearException.ThrowError(ErrorCannotApplyEffect);
             }
 
-            ImGearRectangle rect = ImGearRectangle.Empty;
+            ImGearRectangle rect = new ImGearRectangle(0, 0, 0, 0);
             ImGearRasterPage srcPage = page;
             if (page.ROI != null)
             {
@@ -1292,7 +1292,7 @@ namespace ImageGear.Processing
                 ImGearException.ThrowError(ErrorCannotApplyEffect);
             }
 
-            ImGearRectangle rect = ImGearRectangle.Empty;
+            ImGearRectangle rect = new ImGearRectangle(0, 0, 0, 0);
             ImGearRasterPage srcPage = page;
             if (page.ROI != null)
             {
@@ -1326,7 +1326,7 @@ namespace ImageGear.Processing
                 ImGearException.ThrowError(ErrorCannotApplyEffect);
             }
 
-            ImGearRectangle rect = ImGearRectangle.Empty;
+            ImGearRectangle rect = new ImGearRectangle(0, 0, 0, 0);
             ImGearRasterPage srcPage = page;
             if (page.ROI != null)
             {
@@ -1360,7 +1360,7 @@ namespace ImageGear.Processing
                 ImGearException.ThrowError(ErrorCannotApplyEffect);
             }
 
-            ImGearRectangle rect = ImGearRectangle.Empty;
+            ImGearRectangle rect = new ImGearRectangle(0, 0, 0, 0);
             ImGearRasterPage srcPage = page;
             if (page.ROI != null)
             {
@@ -1395,7 +1395,7 @@ namespace ImageGear.Processing
                 ImGearException.ThrowError(ErrorCannotApplyEffect);
             }
 
-            ImGearRectangle rect = ImGearRectangle.Empty;
+            ImGearRectangle rect = new ImGearRectangle(0, 0, 0, 0);
             ImGearRasterPage srcPage = page;
             if (page.ROI != null)
             {
@@ -1430,7 +1430,7 @@ namespace ImageGear.Processing
                 ImGearException.ThrowError(ErrorCannotApplyEffect);
             }
 
-            ImGearRectangle rect = ImGearRectangle.Empty;
+            ImGearRectangle rect = new ImGearRectangle(0, 0, 0, 0);
             ImGearRasterPage srcPage = page;
             if (page.ROI != null)
             {
@@ -1479,7 +1479,7 @@ namespace ImageGear.Processing
             }
             /*end 1*/
 
-            ImGearRectangle rect = ImGearRectangle.Empty;
+            ImGearRectangle rect = new ImGearRectangle(0, 0, 0, 0);
             ImGearRasterPage srcPage = page;
             if (page.ROI != null)
             {
@@ -1545,7 +1545,7 @@ namespace ImageGear.Processing
                 }
             }
             // The point fill works on the page's DIB with no rectangle argument.
-            page.RunningCommand = GAE.J(page.DIB, pointSize, pointType, smoothness, color);
+            page.RunningCommand = BrushPainter.Apply(page.DIB, pointSize, pointType, smoothness, color);
             if (srcPage != page)
             {
                 page.RestoreROI(srcPage);
@@ -1560,7 +1560,7 @@ namespace ImageGear.Processing
                 ImGearException.ThrowError(ErrorCannotApplyEffect);
             }
 
-            ImGearRectangle rect = ImGearRectangle.Empty;
+            ImGearRectangle rect = new ImGearRectangle(0, 0, 0, 0);
             ImGearRasterPage srcPage = page;
             if (page.ROI != null)
             {
@@ -1653,7 +1653,7 @@ namespace ImageGear.Processing
                 ImGearException.ThrowError(ErrorCannotApplyEffect);
             }
 
-            ImGearRectangle rect = ImGearRectangle.Empty;
+            ImGearRectangle rect = new ImGearRectangle(0, 0, 0, 0);
             ImGearRasterPage srcPage = page;
             if (page.ROI != null)
             {
@@ -1687,7 +1687,7 @@ namespace ImageGear.Processing
                 ImGearException.ThrowError(ErrorCannotApplyEffect);
             }
 
-            ImGearRectangle rect = ImGearRectangle.Empty;
+            ImGearRectangle rect = new ImGearRectangle(0, 0, 0, 0);
             ImGearRasterPage srcPage = page;
             if (page.ROI != null)
             {
@@ -1720,14 +1720,14 @@ namespace ImageGear.Processing
                 ImGearException.ThrowError(ErrorCannotApplyEffect);
             }
 
-            // A missing texture, or one whose DIB is a KBB, is rejected with the general effect
+            // A missing texture, or one whose DIB is a Annotations.Model.DibBitmap, is rejected with the general effect
             // error.
-            if (texture == null || texture.DIB is KBB)
+            if (texture == null || texture.DIB is Annotations.Model.DibBitmap)
             {
                 ImGearException.ThrowError(ErrorCannotApplyEffect);
             }
 
-            ImGearRectangle rect = ImGearRectangle.Empty;
+            ImGearRectangle rect = new ImGearRectangle(0, 0, 0, 0);
             ImGearRasterPage srcPage = page;
             if (page.ROI != null)
             {
@@ -1767,7 +1767,7 @@ namespace ImageGear.Processing
                 ImGearException.ThrowError(ErrorInvalidParameter);
             }
 
-            ImGearRectangle rect = ImGearRectangle.Empty;
+            ImGearRectangle rect = new ImGearRectangle(0, 0, 0, 0);
             ImGearRasterPage srcPage = page;
             if (page.ROI != null)
             {
@@ -1879,33 +1879,33 @@ namespace ImageGear.Processing
 
             if (preset.Equals(ImGearMonochromeFilmPreset.AgfaPanAPX))
             {
-                new ZXD(page, new double[] { 0.4, 0.9, 0.62, 0.51, 0.35, 0.83, 0.4 });
+                new ColorizationFilter(page, new double[] { 0.4, 0.9, 0.62, 0.51, 0.35, 0.83, 0.4 });
             }
 
             if (preset.Equals(ImGearMonochromeFilmPreset.IIfordDelta))
             {
-                new ZXD(page, new double[] { 0.52, 0.65, 0.68, 0.7, 0.45, 0.65, 0.52 });
+                new ColorizationFilter(page, new double[] { 0.52, 0.65, 0.68, 0.7, 0.45, 0.65, 0.52 });
             }
 
             if (preset.Equals(ImGearMonochromeFilmPreset.IIfordFP4))
             {
-                new ZXD(page, new double[] { 0.45, 0.9, 0.65, 0.56, 0.4, 0.5, 0.45 });
+                new ColorizationFilter(page, new double[] { 0.45, 0.9, 0.65, 0.56, 0.4, 0.5, 0.45 });
             }
 
             if (preset.Equals(ImGearMonochromeFilmPreset.KodakTriX))
             {
-                new ZXD(page, new double[] { 0.38, 0.82, 0.63, 0.72, 0.68, 0.9, 0.38 });
+                new ColorizationFilter(page, new double[] { 0.38, 0.82, 0.63, 0.72, 0.68, 0.9, 0.38 });
             }
 
             if (preset.Equals(ImGearMonochromeFilmPreset.Linear))
             {
                 // Linear uses 0.5 in all seven positions.
-                new ZXD(page, new double[] { 0.5, 0.5, 0.5, 0.5, 0.5, 0.5, 0.5 });
+                new ColorizationFilter(page, new double[] { 0.5, 0.5, 0.5, 0.5, 0.5, 0.5, 0.5 });
             }
 
             if (preset.Equals(ImGearMonochromeFilmPreset.SilverHalide))
             {
-                new ZXD(page, new double[] { 0.05, 0.05, 0.05, 0.2, 0.7, 0.8, 0.05 });
+                new ColorizationFilter(page, new double[] { 0.05, 0.05, 0.05, 0.2, 0.7, 0.8, 0.05 });
             }
 
             auxSource.End();

@@ -64,7 +64,7 @@ namespace ImageGear.Formats.XMP.IPTC
 			{
 				ImGearException.ThrowError((ImGearErrorCodes)3, "Unable to add node to the tree. Node has incorrect name.");
 			}
-			ImGearMetadataNodeCollection children = tree.Children;
+			ImGearMetadataNodeList children = tree.Children;
 			string name = ImGearIPTC4XMPCoreMetadata.nodeName;
 			children.Remove(name);
 			if (metadata != null)
@@ -97,7 +97,7 @@ namespace ImageGear.Formats.XMP.IPTC
 		/// </summary>
 		internal void VC(string name, ImGearXMPContactInfo contactInfo)
 		{
-			StructureField[] vals = contactInfo?.TD();
+			StructureField[] vals = contactInfo?.GetFields();
 			string text = J(ImGearIPTC4XMPCoreMetadata.nodeName);
 			string text2 = MVC.B(5009);
 			string text3 = J(text2);
