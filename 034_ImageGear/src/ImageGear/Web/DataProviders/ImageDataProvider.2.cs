@@ -217,11 +217,11 @@ namespace ImageGear.Web.DataProviders
           ProviderSettings provider = section.Providers[i];
           if (provider.Name == null)
           {
-            D.F(-1, "Warning: Provider at {0} doesn't have a name - skipping it", new object[] { i });
+            KFE.D.F(-1, "Warning: Provider at {0} doesn't have a name - skipping it", new object[] { i });
           }
           else if (provider.Type == null)
           {
-            D.F(-1, "Warning: Provider at {0} doesn't have a type - skipping it", new object[] { i });
+            KFE.D.F(-1, "Warning: Provider at {0} doesn't have a type - skipping it", new object[] { i });
           }
           else
           {
@@ -231,12 +231,12 @@ namespace ImageGear.Web.DataProviders
               // TryAdd fails on a second entry with the same name; the first registration is kept.
               if (!_providers.TryAdd(provider.Name, provider_instance))
               {
-                D.F(-1, "Warning: Provider at {0} has duplicate name \"{1}\" ({2}) - skipping it", new object[] { i, provider.Name, provider.Type });
+                KFE.D.F(-1, "Warning: Provider at {0} has duplicate name \"{1}\" ({2}) - skipping it", new object[] { i, provider.Name, provider.Type });
               }
             }
             else
             {
-              D.F(-1, "Warning: Provider at {0} cannot be found \"{1}\" ({2}) - skipping it", new object[] { i, provider.Name, provider.Type });
+              KFE.D.F(-1, "Warning: Provider at {0} cannot be found \"{1}\" ({2}) - skipping it", new object[] { i, provider.Name, provider.Type });
             }
           }
         }
@@ -247,14 +247,14 @@ namespace ImageGear.Web.DataProviders
         _parse_token = section.ParseToken;
         if (_default_provider == null)
         {
-          D.F(-1, "Warning: There isn't any defined provider", new object[0]);
+          KFE.D.F(-1, "Warning: There isn't any defined provider", new object[0]);
           throw new ArgumentException(GHE.B(27169));
         }
 
       }
       catch (Exception exception)
       {
-        D.F(-1, "Exception: {0}", new object[] { exception.Message });
+        KFE.D.F(-1, "Exception: {0}", new object[] { exception.Message });
         // Rethrowing the caught variable resets its stack trace to this line.
         throw exception;
       }
