@@ -82,7 +82,7 @@ namespace ImageGear.Formats.Office
 			IntPtr hFile = IntPtr.Zero;
 			try
 			{
-				int nLodE = WorkerEngine.L(inputFilePath, ref hFile, ImGearLoadOptions.R);
+				int nLodE = WorkerEngine.L(inputFilePath, ref hFile, ImGearLoadOptions.DefaultOfficeTimeout);
 				if (nLodE != 0)
 				{
 					if (nLodE == ErrorPasswordProtected)
@@ -453,7 +453,7 @@ namespace ImageGear.Formats.Office
                         {
                             // Index -2 appends each page's sheets after those already inserted,
                             // keeping workbook sheet order.
-                            pdf.InsertPages(-2, page.SC, 0, page.SC.Pages.Count, ImGearPDFInsertFlags.ALL);
+                            pdf.InsertPages(-2, page.SheetPdfDocument, 0, page.SheetPdfDocument.Pages.Count, ImGearPDFInsertFlags.ALL);
                         }
 
                         ImGearFileFormats.J(
@@ -516,7 +516,7 @@ namespace ImageGear.Formats.Office
 							if (page != null)
 							{
 								((ImGearPage)page).XB ();
-								page.FD ();
+								page.ReleaseSheet ();
 							}
 						}
 						if (VB.C != IntPtr.Zero)
