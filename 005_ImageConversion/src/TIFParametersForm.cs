@@ -94,7 +94,7 @@ namespace ImageConversion
         private void SetDefaultValues()
         {
             CompressionMethod = ImGearCompressions.Codec_CCITTMH_1D;
-            StripMode = ImGearStripModes.StripModeDefault;
+            StripMode = ImGearStripModes.FIXED_COUNT;
             numericUpDownHCount.Value = Math.Min(10, numericUpDownHCount.Maximum);
             numericUpDownVCount.Value = Math.Min(10, numericUpDownVCount.Maximum);
             numericUpDownSizeWidth.Value = Math.Min(64, numericUpDownSizeWidth.Maximum);

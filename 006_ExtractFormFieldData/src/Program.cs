@@ -276,7 +276,12 @@ FormFieldDataExtractor.exe [-f <path>] [-n <fieldName>] [-o <path>]
 					logger.WriteLine("   Type: {0}", fieldInformation.Type);
 					logger.WriteLine("   Data:");
 						
-					var choiceOptionData = (ChoiceOptionDatum[])fieldInformation.Data;
+					if (fieldInformation.Type == FieldType.Text)
+						foreach (var value in (string[])fieldInformation.Data)
+							logger.WriteLine("      {0}", value);
+					else
+					{
+						var choiceOptionData = (ChoiceOptionDatum[])fieldInformation.Data;
 						
 						for (var i = 0; i < choiceOptionData.Length; ++i)
 						{
@@ -288,6 +293,7 @@ FormFieldDataExtractor.exe [-f <path>] [-n <fieldName>] [-o <path>]
 							logger.WriteLine("         Value:    {0}", choiceOption.Value);
 							logger.WriteLine("         Selected: {0}", choiceOption.IsSelected);
 						}
+					}
 				}
 			}
 			catch (InvalidCastException)

@@ -10,7 +10,6 @@ using ImageGear.Formats;
 using ImageGear.Processing;
 using ImageGear.Processing.ImageClean;
 using ImageGear.Windows.Forms;
-using ImageGear.Processing.Advanced;
 
 
 namespace ProcessingAndCleanup
@@ -442,8 +441,8 @@ namespace ProcessingAndCleanup
                     DeskewStripMenuItem.Enabled = ImGearRasterProcessing.Verifier.CanApplyDeskew((ImGearRasterPage)igPage);
                     despeckleToolStripMenuItem.Enabled = ImGearRasterProcessing.Verifier.CanApplyDespeckle((ImGearRasterPage)igPage);
                     medianFilterToolStripMenuItem.Enabled = ImGearRasterProcessing.Verifier.CanApplyFilterWithMedian((ImGearRasterPage)igPage);
-                    erodeToolStripMenuItem.Enabled = ImGearRasterProcessing.Verifier.CanApplyDilate((ImGearRasterPage)igPage);
-                    dilateToolStripMenuItem.Enabled = ImGearRasterProcessing.Verifier.CanApplyErode((ImGearRasterPage)igPage);
+                    erodeToolStripMenuItem.Enabled = ImGearRasterProcessing.Verifier.CanApplyErode((ImGearRasterPage)igPage);
+                    dilateToolStripMenuItem.Enabled = ImGearRasterProcessing.Verifier.CanApplyDilate((ImGearRasterPage)igPage);
                     openToolStripMenuItem.Enabled = ImGearRasterProcessing.Verifier.CanApplyOpen((ImGearRasterPage)igPage);
                     closeToolStripMenuItem.Enabled = ImGearRasterProcessing.Verifier.CanApplyClose((ImGearRasterPage)igPage);
                     blackAndWhiteToolStripMenuItem.Enabled = ImGearRasterProcessing.Verifier.CanApplyReduce((ImGearRasterPage)igPage, ImGearReductionMethods.Bitonal);
@@ -696,7 +695,7 @@ namespace ProcessingAndCleanup
         private void erodeToolStripMenuItem_Click(object sender, EventArgs e)
         {
             igPageUndo = igPageDestination.Clone();
-            ImGearRasterProcessing.Dilate(igPageDestination, morphoMatrix);
+            ImGearRasterProcessing.Erode(igPageDestination, morphoMatrix);
 
             // Must update an existing ImGearDisplayPort instance, because it might contain non-default display properties
             PopulateImageGearPageDisplay(igPageDestination, igPageViewDestination, igPageViewSource.Display.GetZoomInfo(igPageViewSource));
@@ -706,7 +705,7 @@ namespace ProcessingAndCleanup
         private void dilateToolStripMenuItem_Click(object sender, EventArgs e)
         {
             igPageUndo = igPageDestination.Clone();
-            ImGearRasterProcessing.Erode(igPageDestination, morphoMatrix);
+            ImGearRasterProcessing.Dilate(igPageDestination, morphoMatrix);
 
             // Must update an existing ImGearDisplayPort instance, because it might contain non-default display properties
             PopulateImageGearPageDisplay(igPageDestination, igPageViewDestination, igPageViewSource.Display.GetZoomInfo(igPageViewSource));
