@@ -125,11 +125,11 @@ namespace AddWatermarkToImage
 						ImGearLoadOptions loadOptions = new ImGearLoadOptions();
 						// The detected format is passed back in so LoadPage does not detect it
 						// again on the same stream.
-						loadOptions.Format = formatType.ID;
+						loadOptions.Format = formatType.FormatId;
 
 						// Check the file format is supported by this sample.
-						if (formatType.ID != (ImGearFormats)14 &&
-							formatType.ID != (ImGearFormats)1 && formatType.ID != (ImGearFormats)46 && formatType.ID != (ImGearFormats)20)
+						if (formatType.FormatId != (ImGearFormats)14 &&
+							formatType.FormatId != (ImGearFormats)1 && formatType.FormatId != (ImGearFormats)46 && formatType.FormatId != (ImGearFormats)20)
 						{
 							throw new Exception("Sample cannot work with given file format.");
 						}
