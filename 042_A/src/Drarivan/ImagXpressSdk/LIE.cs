@@ -7,7 +7,7 @@ using ImageGear.Windows.Controls;
 using System.Windows.Shapes;
 using System.Windows.Media;
 
-namespace Drarivan.ImagXpressSdk
+namespace A
 {
     //This class manages the context menus.
     internal class LIE
@@ -55,6 +55,12 @@ namespace Drarivan.ImagXpressSdk
         #endregion
 
         protected BIE annotator;
+
+        // The menus of the single marks reach the annotator by this name.
+        protected BIE A
+        {
+            get { return annotator; }
+        }
         private ImGearARTMark selectedMark;
         /// <summary>
         /// The copy itself is done by the annotator; this class only routes the element to it.
