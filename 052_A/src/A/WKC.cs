@@ -68,7 +68,7 @@ namespace A
             }
             
             // if no ForcedResolution, we take the default one
-            long whiteResolution = ImGearLoadOptions.R;
+            long whiteResolution = ImGearLoadOptions.DefaultOfficeTimeout;
             // in loadOptions we may have another value
             if (((Dictionary<string, object>)stream.O).ContainsKey(LOC.B(622)))
             {
@@ -175,17 +175,17 @@ namespace A
             {
                 throw new NotSupportedException(LOC.B(2172));
             }
-            powerPointDoc.PB(stream, pageIndex, savingMode, options);
+            powerPointDoc.SaveInternal(stream, pageIndex, savingMode, options);
         }
 
         internal override ImGearDocument JQ(string fileName, int countPages, int loadOption, long wmfCvtResolution, bool fromDLB, bool fromSaveDB)
         {
-            return ImageGear.Formats.Office.ImGearPowerPointDocument.MB((ImageGear.Formats.Office.ImGearPowerPointDocument)null, fileName, countPages, loadOption, wmfCvtResolution);
+            return ImageGear.Formats.Office.ImGearPowerPointDocument.GetInternal((ImageGear.Formats.Office.ImGearPowerPointDocument)null, fileName, countPages, loadOption, wmfCvtResolution);
         }
 
         internal override ImGearDocument JQ(byte[] buffer, long bufferSize, int countPages, int loadOption, long wmfCvtResolution, bool fromDLB, bool fromSaveDB)
         {
-            return ImageGear.Formats.Office.ImGearPowerPointDocument.MB((ImageGear.Formats.Office.ImGearPowerPointDocument)null, buffer, bufferSize, countPages, loadOption, wmfCvtResolution);
+            return ImageGear.Formats.Office.ImGearPowerPointDocument.GetInternal((ImageGear.Formats.Office.ImGearPowerPointDocument)null, buffer, bufferSize, countPages, loadOption, wmfCvtResolution);
         }
 
         /// <summary>
@@ -225,7 +225,7 @@ namespace A
                     // conversion, because LNC.P converts using that state.
                     LNC.H(handle, pageIndex);
                     LNC.I(handle, 1);
-                    result = LNC.P(handle, IntPtr.Zero);
+                    result = LNC.P(handle, 0);
                     if (result != 0)
                     {
                         ImGearException.ThrowError(ImGearErrorCodes.DocumentLoadingError,

@@ -15,7 +15,6 @@ using System.ServiceModel.Web;
 using ImageGear.Core;
 using ImageGear.Display;  
 
-using PenStyle = ImageGear.ART.ImGearARTPenStyle;
 using AlignmentVerticleModes = ImageGear.Display.ImGearAlignmentVModes;
 using AlignmentHorizontalModes = ImageGear.Display.ImGearAlignmentHModes;
 
@@ -56,8 +55,8 @@ namespace ImageGear.Web
             : base(MarkType.Text)
         {
             _markertext = string.Empty;
-            _markertextalignment = AlignmentHorizontalModes.Left;
-            _markertextverticalalignment = AlignmentVerticleModes.Top;
+            _markertextalignment = AlignmentHorizontalModes.LEFT;
+            _markertextverticalalignment = AlignmentVerticleModes.TOP;
             _markertextcolor = "000000";
             _markertextopacity = 255;
             _markertextrotation = OrientationModes.Top_Left;
@@ -239,7 +238,7 @@ namespace ImageGear.Web
                     _showlinecolor = true;
                     Lc = EUtility.RGBToHexString(markobject.Border.Color.Red, markobject.Border.Color.Green, markobject.Border.Color.Blue);
                     Lw = markobject.Border.Width;
-                    Ls = markobject.Border.Style;
+                    Ls = (PenStyle)markobject.Border.Style;
                 }
                 else
                 {
@@ -282,10 +281,10 @@ namespace ImageGear.Web
             {
                 _markertextopacity = 255;
             }
-            _markertextrotation = markobject.Orientation;
+            _markertextrotation = (OrientationModes)markobject.Orientation;
             _markerfontfamily = markobject.FontName;
             _markerfontsize = markobject.FontSize;
-            _markerfontstyle = markobject.FontStyleART;
+            _markerfontstyle = (FontStyles)markobject.FontStyleART;
 
             if (markobject.Callout != null)
             {
@@ -312,7 +311,7 @@ namespace ImageGear.Web
                         }
 
                     }
-                    _calloutstyle = markobject.Callout.Line.Style;
+                    _calloutstyle = (PenStyle)markobject.Callout.Line.Style;
                     _calloutwidth = markobject.Callout.Line.Width;
                 }
                 else
@@ -323,7 +322,7 @@ namespace ImageGear.Web
                     _calloutwidth = 0;
                 }
 
-                _calluttype = markobject.Callout.Type;
+                _calluttype = (CalloutType)markobject.Callout.Type;
                 _callcoordinate = new PointF(markobject.Callout.X, markobject.Callout.Y);
             }
             else
@@ -345,8 +344,8 @@ namespace ImageGear.Web
             : base(MarkType.Text)
         {
             _markertext = string.Empty;
-            _markertextalignment = AlignmentHorizontalModes.Left;
-            _markertextverticalalignment = AlignmentVerticleModes.Top;
+            _markertextalignment = AlignmentHorizontalModes.LEFT;
+            _markertextverticalalignment = AlignmentVerticleModes.TOP;
             _markertextcolor = "000000";
             _markertextopacity = 255;
             _markertextrotation = OrientationModes.Top_Left;
@@ -398,7 +397,7 @@ namespace ImageGear.Web
             {
                 ArrayList parameter = (ArrayList)(markobject["to"]);
                 // Text opacity falls back to 255 when the string cannot be converted.
-                _markertextopacity = ImGearService.ConvertDoubleValueFromString((string)parameter[0], 255);
+                _markertextopacity = ImGearService.Parse_Double((string)parameter[0], 255);
             }
 
             if (markobject.ContainsKey("tor"))
@@ -419,7 +418,7 @@ namespace ImageGear.Web
             {
                 ArrayList parameter = (ArrayList)(markobject["fs"]);
                 // Font size falls back to 11.5, the same value used as the default above.
-                _markerfontsize = ImGearService.ConvertDoubleValueFromString((string)parameter[0], 11.5);
+                _markerfontsize = ImGearService.Parse_Double((string)parameter[0], 11.5);
             }
 
             if (markobject.ContainsKey("fst"))
@@ -486,7 +485,7 @@ namespace ImageGear.Web
                 if (markobject.ContainsKey("clw"))
                 {
                     ArrayList parameter = (ArrayList)(markobject["clw"]);
-                    _calloutwidth = ImGearService.ConvertDoubleValueFromString((string)parameter[0]);
+                    _calloutwidth = ImGearService.Parse_Double((string)parameter[0]);
                 }
 
                 if (markobject.ContainsKey("ct"))
@@ -509,7 +508,7 @@ namespace ImageGear.Web
                     ArrayList asizeParams = (ArrayList)(ccc["x"]);
                     ArrayList wValParams = (ArrayList)(ccc["y"]);
 
-                    _callcoordinate = new PointF(ImGearService.ConvertfloatValueFromString((string)asizeParams[0]), ImGearService.ConvertfloatValueFromString((string)wValParams[0]));
+                    _callcoordinate = new PointF(ImGearService.Parse_Float((string)asizeParams[0]), ImGearService.Parse_Float((string)wValParams[0]));
                 }
             }
             if (markobject.ContainsKey("lv"))
@@ -847,12 +846,12 @@ namespace ImageGear.Web
         /// <summary>
         /// Build a query as a string with all mark properties
         /// </summary>
-        internal override void BuildRequestString(ref StringBuilder queryString)
+        internal override void OB(ref StringBuilder queryString)
         {
             // The type name must come before the base properties so the receiver knows which mark
             // type the following fields belong to.
             StringBuilder existingString = queryString.AppendFormat(InternalService.TypeFormat, InternalService.TextMarkTypeName, typeof(TextMark).Namespace.ToString());
-            base.BuildRequestString(ref queryString);
+            base.OB(ref queryString);
             queryString.AppendFormat(InternalService.LineVisibleFormat, _showlinecolor.ToString(CultureInfo.InvariantCulture).ToLower(CultureInfo.InvariantCulture));
             StringBuilder ColorHex = queryString.AppendFormat(CultureInfo.InvariantCulture, InternalService.FillColorFormat, new object[] { _fillcolor.ToLower(CultureInfo.InvariantCulture) });
             queryString.AppendFormat(CultureInfo.InvariantCulture, InternalService.FillVisibleFormat, new object[] { _fillvisibility.ToString(CultureInfo.InvariantCulture).ToLower(CultureInfo.InvariantCulture) });
@@ -902,10 +901,10 @@ namespace ImageGear.Web
         /// <summary>
         /// Generates a new ART XML for this mark.
         /// </summary>
-        internal override ImGearARTMarkObjectXML BuildXmlMark()
+        internal override ImGearARTMarkObjectXML MB()
         {
-            ImGearARTMarkObjectXML markObject = base.BuildXmlMark();
-            markObject.ItemElementName = ItemChoiceType.Text;
+            ImGearARTMarkObjectXML markObject = base.MB();
+            markObject.ItemElementName = ItemChoiceType.TEXT;
 
             ImGearARTTextXML markLocation = new ImGearARTTextXML();
             byte[] clred = null;
@@ -993,7 +992,7 @@ namespace ImageGear.Web
         /// <summary>
         /// Generates and returns a new mark from this instance.
         /// </summary>
-        internal override ImGearARTMark BuildMark()
+        internal override ImGearARTMark NB()
         {
             ImGearARTText markResult = null;
             ImGearRectangle bounds = new ImGearRectangle();
@@ -1024,11 +1023,11 @@ namespace ImageGear.Web
 
             markResult.FontName = _markerfontfamily;
             markResult.FontSize = (float)_markerfontsize;
-            markResult.FontStyleART = _markerfontstyle;
-            markResult.Orientation = _markertextrotation;
+            markResult.FontStyleART = (ImGearARTFontStyles)_markerfontstyle;
+            markResult.Orientation = (ImGearOrientationModes)_markertextrotation;
             markResult.AlignmentH = _markertextalignment;
             markResult.AlignmentV = _markertextverticalalignment;
-            markResult.TextType = ImGearARTTextType.ascii;
+            markResult.TextType = ImGearARTTextType.DIRECT_TEXT;
 
             // Fill is applied only when the border is also visible; a mark with a fill but a
             // hidden border is built without fill.
@@ -1045,7 +1044,7 @@ namespace ImageGear.Web
                 cthickness = Convert.ToInt32(Lw);
                 string linecolor = Lc;
                 byte[] cl = EUtility.HexStringToRGB(linecolor);
-                border = new ImGearARTBorder(new ImGearRGBQuad(cl[0], cl[1], cl[2]), cthickness, style);
+                border = new ImGearARTBorder(new ImGearRGBQuad(cl[0], cl[1], cl[2]), cthickness, (ImGearARTPenStyle)style);
                 markResult.Border = border;
                 markResult.BorderShading = false;
             }
@@ -1053,7 +1052,7 @@ namespace ImageGear.Web
             /*Making callout object*/
             if (_showcallout || _callouthasline)
             {
-                callout = new ImGearARTCallout(_calluttype, Convert.ToInt32(_callcoordinate.X), Convert.ToInt32(_callcoordinate.Y));
+                callout = new ImGearARTCallout((ImGearARTCalloutType)_calluttype, Convert.ToInt32(_callcoordinate.X), Convert.ToInt32(_callcoordinate.Y));
 
                 if (_callouthasline)
                 {
@@ -1083,7 +1082,7 @@ namespace ImageGear.Web
                         callout.Line.Color.Blue = cl[2];
                         callout.Line.Width = Convert.ToInt32(_calloutwidth);
                     }
-                    callout.Line.Style = _calloutstyle;
+                    callout.Line.Style = (ImGearARTPenStyle)_calloutstyle;
                 }
                 markResult.Callout = callout;
             }

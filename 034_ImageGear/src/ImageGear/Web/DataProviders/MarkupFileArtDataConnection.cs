@@ -1,5 +1,6 @@
 using A;
 using ImageGear.Web.MarkupLayers;
+using ImageGear.Web.Utilities;
 using System;
 using System.Collections.Generic;
 using System.Collections.Specialized;
@@ -78,7 +79,7 @@ namespace ImageGear.Web.DataProviders
             string markupIndexFullFileName =
                 Path.GetFullPath(Path.Combine(_typedProvider.ArtStorageRootPath, markupIndexFileName));
 
-            Diagnostics.Trace("documentIdentifier = {0}, MarkupIndexFileNameFormat = {1}, janitizedDocumentIdentifier = {2}, markupIndexFileName = {3}, markupIndexFullFileName = {4}"
+            TraceLogger.Instance.Verbose("documentIdentifier = {0}, MarkupIndexFileNameFormat = {1}, janitizedDocumentIdentifier = {2}, markupIndexFileName = {3}, markupIndexFullFileName = {4}"
               , documentIdentifier
               , _typedProvider.MarkupIndexFileNameFormat
               , janitizedDocumentIdentifier
@@ -93,7 +94,7 @@ namespace ImageGear.Web.DataProviders
                 if (_typedProvider.UseMarkupIndexFileCache)
                 {
                     infos = MarkupIndexCache[documentIdentifier] as List<MarkupLayerInfo>;
-                    Diagnostics.Trace("Reading from markup index file cache: documentIdentifier = {0}, markup infos = {1}"
+                    TraceLogger.Instance.Verbose("Reading from markup index file cache: documentIdentifier = {0}, markup infos = {1}"
                       , documentIdentifier
                       , FormatMarkupLayerInfos(infos)
                     );
@@ -122,16 +123,16 @@ namespace ImageGear.Web.DataProviders
                             }
                             using (Stream stream = artFileConnection.Read())
                             {
-                                infos = stream.ParseMarkupIndexXml();
+                                infos = MarkupLayerUtility.MakeListFromMarkupStream(stream);
                             }
-                            Diagnostics.Trace("Read markup index file: markupIndexFileName = {0}, markup infos = {1}"
+                            TraceLogger.Instance.Verbose("Read markup index file: markupIndexFileName = {0}, markup infos = {1}"
                               , markupIndexFileName
                               , FormatMarkupLayerInfos(infos)
                             );
                         }
                         catch (Exception ex)
                         {
-                            Trace.Default.Write(-1
+                            DataProviderTrace.Default.Write(-1
                               , LogEntryMessages.MarkupFileArtDataConnection_List_List_Exception
                               , _typedProvider.ProviderName
                               , documentIdentifier
@@ -196,7 +197,7 @@ namespace ImageGear.Web.DataProviders
 
                                     using (Stream stream = artFileConnection.Read())
                                     {
-                                        name = stream.ParseMarkupNameLine();
+                                        name = MarkupLayerUtility.GetPageNameFromARTStream(stream);
                                     }
 
                                     infos.Add(
@@ -207,7 +208,7 @@ namespace ImageGear.Web.DataProviders
                                           name = name
                                       }
                                     );
-                                    Diagnostics.Trace("Read markup file: fileName = {0}, name = {1}"
+                                    TraceLogger.Instance.Verbose("Read markup file: fileName = {0}, name = {1}"
                                       , artFileInfo.Name
                                       , FormatMarkupLayerInfo(documentLayerRecordId, name)
                                     );
@@ -215,7 +216,7 @@ namespace ImageGear.Web.DataProviders
                             }
                             catch (Exception ex)
                             {
-                                Trace.Default.Write(-1
+                                DataProviderTrace.Default.Write(-1
                                   , LogEntryMessages.MarkupFileArtDataConnection_List_List_Exception
                                   , Provider.ProviderName
                                   , documentIdentifier
@@ -227,7 +228,7 @@ namespace ImageGear.Web.DataProviders
                     }
                     catch (Exception ex)
                     {
-                        Trace.Default.Write(-1
+                        DataProviderTrace.Default.Write(-1
                           , LogEntryMessages.MarkupFileArtDataConnection_List_List_Exception
                           , Provider.ProviderName
                           , documentIdentifier
@@ -256,7 +257,7 @@ namespace ImageGear.Web.DataProviders
                         if (MarkupIndexCache[documentIdentifier] == null)
                         {
                             MarkupIndexCache[documentIdentifier] = infos;
-                            Diagnostics.Trace("Writing into markup index file cache: documentIdentifier = {0}, markup infos = {1}"
+                            TraceLogger.Instance.Verbose("Writing into markup index file cache: documentIdentifier = {0}, markup infos = {1}"
                               , documentIdentifier
                               , FormatMarkupLayerInfos(infos)
                             );
@@ -282,15 +283,15 @@ namespace ImageGear.Web.DataProviders
                         {
                             artFileConnection = new FileConnection(markupIndexFileName, false, _typedProvider.ArtStorageRootPath);
                         }
-                        artFileConnection.Write(infos.FormatMarkupIndexXml());
-                        Diagnostics.Trace("Wrote markup index file: markupIndexFileName = {0}, markup infos = {1}"
+                        artFileConnection.Write(MarkupLayerUtility.MakeMarkupStreamFromList(infos));
+                        TraceLogger.Instance.Verbose("Wrote markup index file: markupIndexFileName = {0}, markup infos = {1}"
                           , markupIndexFileName
                           , FormatMarkupLayerInfos(infos)
                         );
                     }
                     catch (Exception ex)
                     {
-                        Trace.Default.Write(-1
+                        DataProviderTrace.Default.Write(-1
                           , LogEntryMessages.MarkupFileArtDataConnection_List_List_Exception
                           , _typedProvider.ProviderName
                           , documentIdentifier
@@ -457,7 +458,7 @@ namespace ImageGear.Web.DataProviders
                   Path.GetFullPath(Path.Combine(_typedProvider.ArtStorageRootPath, markupIndexFileName))
                 ;
 
-                string name = markupFileData.ParseMarkupNameLine();
+                string name = MarkupLayerUtility.GetPageNameFromARTStream(markupFileData);
 
                 List<MarkupLayerInfo> infos = List(documentIdentifier);
 
@@ -514,18 +515,18 @@ namespace ImageGear.Web.DataProviders
                                 _fileConnections.Add(markupIndexFileName, artFileConnection);
                             }
 
-                            artFileConnection.Write(infos.FormatMarkupIndexXml());
+                            artFileConnection.Write(MarkupLayerUtility.MakeMarkupStreamFromList(infos));
                         }
                         else
                         {
                             FileConnection artFileConnection = new FileConnection(markupIndexFileName, false, _typedProvider.ArtStorageRootPath);
 
-                            artFileConnection.Write(infos.FormatMarkupIndexXml());
+                            artFileConnection.Write(MarkupLayerUtility.MakeMarkupStreamFromList(infos));
                         }
                     }
                     catch (Exception ex)
                     {
-                        Trace.Default.Write(-1
+                        DataProviderTrace.Default.Write(-1
                           , LogEntryMessages.MarkupFileArtDataConnection_Write_UpdateMarkupIndex_Exception
                           , _typedProvider.ProviderName
                           , markupIndexFullFileName

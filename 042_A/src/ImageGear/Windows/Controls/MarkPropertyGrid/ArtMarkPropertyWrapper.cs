@@ -22,6 +22,12 @@ namespace ImageGear.Windows.Controls.MarkPropertyGrid
             RIGHT_TOP,
             RIGHT_BOTTOM
         }
+
+        // The readable names carry the pin alignment's own values.
+        internal static ReadableImGearARTPinAlignment ConvertToReadable(ImGearARTPinAlignment alignment)
+        {
+            return (ReadableImGearARTPinAlignment)(int)alignment;
+        }
         protected ImGearARTMark untypedMark;
         protected IImGearResolution resolution;
         protected ImGearARTBorder border;
@@ -214,7 +220,7 @@ namespace ImageGear.Windows.Controls.MarkPropertyGrid
             // stays detached until BorderVisible is set true.
             this.border = mark.Border;
             if ( this.border == null )
-                this.border = new ImGearARTBorder(new ImGearRGBQuad(0, 0, 0), 1, ImGearARTPenStyle.Solid);
+                this.border = new ImGearARTBorder(new ImGearRGBQuad(0, 0, 0), 1, ImGearARTPenStyle.SOLID);
         }
 
         #region Border
@@ -396,7 +402,7 @@ namespace ImageGear.Windows.Controls.MarkPropertyGrid
             // Border getters never dereference null.
             this.border = mark.Border;
             if ( this.border == null )
-                this.border = new ImGearARTBorder(new ImGearRGBQuad(0, 0, 0), 1, ImGearARTPenStyle.Solid);
+                this.border = new ImGearARTBorder(new ImGearRGBQuad(0, 0, 0), 1, ImGearARTPenStyle.SOLID);
         }
 
         #region Border
@@ -560,7 +566,7 @@ namespace ImageGear.Windows.Controls.MarkPropertyGrid
             // would hide the field.
             this.border = this.mark.Border;
             if ( this.border == null )
-                this.border = new ImGearARTBorder(new ImGearRGBQuad(0, 0, 0), 1, ImGearARTPenStyle.Solid);
+                this.border = new ImGearARTBorder(new ImGearRGBQuad(0, 0, 0), 1, ImGearARTPenStyle.SOLID);
         }
 
         #region Border
