@@ -1941,7 +1941,7 @@ namespace ImageGear.Windows.Controls
 
         // The thumbnail scale is passed to the display, because the page was resized and marks are
         // kept in full-page coordinates.
-        myPageDisplay.XD = gs.Scale;
+        myPageDisplay.ResizeFactor = gs.Scale;
         gs.Container.SetValue(ImGearThumbnailListItem.CaptionProperty, gs.Caption);
         gs.Container.SetValue(ImGearThumbnailListItem.PageNumberProperty, gs.PageNumber);
         gs.Container.SetValue(ImGearThumbnailListItem.PageCountProperty, gs.PageCount);
