@@ -604,7 +604,7 @@ ImGearThumbnailCtl));
             {
                // Every item reformats when a colour or the selection mode changes. The cost grows
                // with the item count.
-               li.FormatData();
+               li.RefreshColors();
             }
         }
 
@@ -838,7 +838,7 @@ ImGearThumbnailCtl));
             // Existing items pick up the new image size at once.
             foreach (ImGearThumbnailItem emp in _thumbnailsList)
             {
-                emp.UpdateImageSize();
+                emp.LoadSelectedPage();
             }
         }
 
@@ -984,9 +984,9 @@ ImGearThumbnailCtl));
                 if (DragDropOptions == ImGearWindowsFormsThumbnailsImGearDragDropOptions.Both ||
                     DragDropOptions == ImGearWindowsFormsThumbnailsImGearDragDropOptions.Save)
                 {
-                    m_dragDropHelper.HandleMouseDown();
+                    m_dragDropHelper.PrepareDrag();
                 }
-                m_dragDropHelper.HandleMouseDown();
+                m_dragDropHelper.PrepareDrag();
             }
         }
 
@@ -1040,7 +1040,7 @@ ImGearThumbnailCtl));
 
             // A drop that started from this control's own drag is ignored, so its items are not
             // added again.
-            if (m_dragDropHelper.DragSelfInitiated)
+            if (m_dragDropHelper.IsDragging)
             {
                 e.Handled = true;
                 return;
@@ -1146,7 +1146,7 @@ ImGearThumbnailCtl));
             if (DragDropOptions != ImGearWindowsFormsThumbnailsImGearDragDropOptions.None &&
                 DragDropOptions != ImGearWindowsFormsThumbnailsImGearDragDropOptions.Load)
             {
-                m_dragDropHelper.HandleMouseMove(this, _thumbnailsList, e);
+                m_dragDropHelper.StartDrag(this, _thumbnailsList, e);
             }
             // Any mouse movement over the control closes the magnifier.
             ClearMagnifierForm();
@@ -1644,7 +1644,7 @@ ImGearThumbnailCtl));
         /// appended.
         /// </summary>
         volatile int m_directoryFileCount = 0;
-        private ThumbnailDragDropHelper m_dragDropHelper = new ThumbnailDragDropHelper();
+        private global::A.ThumbnailDragHelper m_dragDropHelper = new global::A.ThumbnailDragHelper();
         /// <summary>
         /// A single converter that all items of this control use.
         /// </summary>

@@ -104,7 +104,7 @@ namespace ImageGear.Web.MarkupLayers
             ImGearARTPolygonXML s_mark = mark.Item as ImGearARTPolygonXML;
             if (s_mark == null)
             {
-                mark.ItemElementName = ItemChoiceType.ARTPolygon;
+                mark.ItemElementName = ItemChoiceType.POLYGON;
                 mark.Item = (s_mark = new ImGearARTPolygonXML { Bounds = new ImGearARTXMLrect(), 
                                                                 Border = new ImGearARTXMLline { Color = new ImGearARTXMLrgb() },
                                                                 FillColor = new ImGearARTXMLrgb()
@@ -119,7 +119,7 @@ namespace ImageGear.Web.MarkupLayers
             // 604 is the polygon type code written into the mark header; the polyline, rectangle
             // and text marks write 502, 600 and 605.
             s_mark.Mark.Type = 604;
-            s_mark.Mark.UserDataAttributes = AjaxDictionary<string>.ToNameValuePairs(data);
+            s_mark.Mark.UserDataAttributes = AjaxDictionary<string>.GetUserDataAttributes(data);
             s_mark.Points = new ImGearARTXMLpoint[points.Count];
             for (int i = 0; i < points.Count; ++i)
             {
@@ -256,7 +256,7 @@ namespace ImageGear.Web.MarkupLayers
             ImGearARTPolylineXML s_mark = mark.Item as ImGearARTPolylineXML;
             if (s_mark == null)
             {
-                mark.ItemElementName = ItemChoiceType.ARTPolyline;
+                mark.ItemElementName = ItemChoiceType.POLYLINE;
                 mark.Item = (s_mark = new ImGearARTPolylineXML { Bounds = new ImGearARTXMLrect(),
                                                                  Line = new ImGearARTXMLline { Color = new ImGearARTXMLrgb() }
                                                                });
@@ -268,7 +268,7 @@ namespace ImageGear.Web.MarkupLayers
             }
 
             s_mark.Mark.Type = 502;
-            s_mark.Mark.UserDataAttributes = AjaxDictionary<string>.ToNameValuePairs(data);
+            s_mark.Mark.UserDataAttributes = AjaxDictionary<string>.GetUserDataAttributes(data);
             s_mark.Points = new ImGearARTXMLpoint[points.Count];
             for (int i = 0; i < points.Count; ++i)
             {
@@ -377,7 +377,7 @@ namespace ImageGear.Web.MarkupLayers
             ImGearARTRectangleXML s_mark = mark.Item as ImGearARTRectangleXML;
             if (s_mark == null)
             {
-                mark.ItemElementName = ItemChoiceType.ARTRectangle;
+                mark.ItemElementName = ItemChoiceType.RECTANGLE;
                 mark.Item = (s_mark = new ImGearARTRectangleXML { Bounds = new ImGearARTXMLrect(), 
                                                                   Border = new ImGearARTXMLline { Color = new ImGearARTXMLrgb() },
                                                                   FillColor = new ImGearARTXMLrgb()
@@ -390,7 +390,7 @@ namespace ImageGear.Web.MarkupLayers
             }
 
             s_mark.Mark.Type = 600;
-            s_mark.Mark.UserDataAttributes = AjaxDictionary<string>.ToNameValuePairs(data);
+            s_mark.Mark.UserDataAttributes = AjaxDictionary<string>.GetUserDataAttributes(data);
 
             s_mark.Opacity = opacity;
 
@@ -566,7 +566,7 @@ namespace ImageGear.Web.MarkupLayers
             ImGearARTTextXML s_mark = mark.Item as ImGearARTTextXML;
             if (s_mark == null)
             {
-                mark.ItemElementName = ItemChoiceType.ARTText;
+                mark.ItemElementName = ItemChoiceType.TEXT;
                 mark.Item = (s_mark = new ImGearARTTextXML { TextColor = new ImGearARTXMLrgb(), Font = new ImGearARTXMLfont(), Bounds = new ImGearARTXMLrect(),
                                                              Border = new ImGearARTXMLline { Color = new ImGearARTXMLrgb() },
                                                              FillColor = new ImGearARTXMLrgb()
@@ -579,7 +579,7 @@ namespace ImageGear.Web.MarkupLayers
             }
 
             s_mark.Mark.Type = 605;
-            s_mark.Mark.UserDataAttributes = AjaxDictionary<string>.ToNameValuePairs(data);
+            s_mark.Mark.UserDataAttributes = AjaxDictionary<string>.GetUserDataAttributes(data);
             s_mark.Text = String.Copy(text);
 
             if (s_mark.TextColor != null)

@@ -2,6 +2,7 @@ using System;
 using System.Text;
 using System.Runtime.InteropServices;
 using System.IO;
+using A;
 using ImageGear.Core;
 using ImageGear.Processing;
 using ImageGear.Formats.PDF;
@@ -28,7 +29,7 @@ namespace ImageGear.Formats.Office
         private readonly int HorizPageBreak;
         private readonly int VertPageBreak;
 
-        private readonly ExcelSheetManager m_pManager;
+        private readonly WNC m_pManager;
         private ImGearPDFDocument m_SheetPdf;
         private ImGearExcelBookDocument m_Book;
         /// <summary>
@@ -41,7 +42,7 @@ namespace ImageGear.Formats.Office
 
         #region Constructors
 
-        internal ImGearExcelBookPage(ExcelSheetManager pManager, ImGearExcelBookDocument doc,
+        internal ImGearExcelBookPage(WNC pManager, ImGearExcelBookDocument doc,
             ImGearPDFDocument SheetPdf,
             int index,
             int leftMargin, int topMargin, int rightMargin, int bottomMargin,
@@ -77,7 +78,7 @@ namespace ImageGear.Formats.Office
                 base.DIB.ImageResolution = new ImGearResolution(96, 1, 96, 1, ImGearResolutionUnits.INCHES);
             }
 
-            pManager.SetPageVisible(this);
+            pManager.H(this);
 
             this.InitializeProperties();
         }
@@ -118,9 +119,9 @@ namespace ImageGear.Formats.Office
 
                 try
                 {
-                    // Saving the sheet PDF is wrapped in GetSheetAsPdf, as are the other sheet PDF
+                    // Saving the sheet PDF is wrapped in the worker queue (J), as are the other sheet PDF
                     // accesses in this class.
-                    m_pManager.GetSheetAsPdf(delegate()
+                    m_pManager.J(delegate()
                     {
                         using (FileStream stream = new FileStream(tempFilePath, FileMode.OpenOrCreate, FileAccess.Write))
                         {
@@ -188,7 +189,7 @@ namespace ImageGear.Formats.Office
             Dispose_Check();
 
             ImGearPDFDocument clonedPdfDoc = null;
-            m_pManager.GetSheetAsPdf(
+            m_pManager.J(
             delegate()
             {
                 clonedPdfDoc = this.m_SheetPdf.Clone() as ImGearPDFDocument;
@@ -244,15 +245,15 @@ namespace ImageGear.Formats.Office
             {
                 // Native settings are applied to the shared workbook manager before the new PDF is
                 // generated, so InitializeSheetPdf picks them up.
-                if (ExcelNativeMethods.PI_GetSheetCount(m_Book.m_ExcelData.m_hManager, m_Index) != 0)
+                if (LNC.J(m_Book.VB.C, m_Index) != 0)
                     ImGearException.ThrowError(ImGearErrorCodes.InvalidParameter, Res.GetString("IFS_Sheet_Shall_Not_Have_Index"));
-                if (ExcelNativeMethods.PI_SetPageWidth(m_Book.m_ExcelData.m_hManager, pageWidth) != 0)
+                if (LNC.C(m_Book.VB.C, pageWidth) != 0)
                     ImGearException.ThrowError(ImGearErrorCodes.InvalidParameter, Res.GetString("IFS_Invalid_Page_Width"));
-                if (ExcelNativeMethods.PI_SetPageHeight(m_Book.m_ExcelData.m_hManager, pageHeight) != 0)
+                if (LNC.D(m_Book.VB.C, pageHeight) != 0)
                     ImGearException.ThrowError(ImGearErrorCodes.InvalidParameter, Res.GetString("IFS_Invalid_Page_Height"));
-                if (ExcelNativeMethods.PI_SetPageOrder(m_Book.m_ExcelData.m_hManager, (int)pageOrder) != 0)
+                if (LNC.E(m_Book.VB.C, (int)pageOrder) != 0)
                     ImGearException.ThrowError(ImGearErrorCodes.InvalidParameter, Res.GetString("IFS_Invalid_PageOrder"));
-                if (ExcelNativeMethods.PI_SetUsePrintArea(m_Book.m_ExcelData.m_hManager, usePrintArea) != 0)
+                if (LNC.F(m_Book.VB.C, usePrintArea) != 0)
                     ImGearException.ThrowError(ImGearErrorCodes.InvalidParameter, Res.GetString("IFS_Set_UsePrintArea_Failed"));
             }
 
@@ -387,7 +388,7 @@ namespace ImageGear.Formats.Office
                                         doc.PageArea.Top = (int)(Math.Round(wrk.Top + topMargin));
                                         doc.PageArea.Bottom = (int)(Math.Round(wrk.Bottom - bottomMargin));
                                     }
-                                    this.m_pManager.GetSheetAsPdf(() => sheetPage.ISFISave(doc));
+                                    this.m_pManager.J(() => sheetPage.ISFISave(doc));
                                 }
                             }
                             // Steps back by page extent minus both margins so consecutive pages
@@ -424,7 +425,7 @@ namespace ImageGear.Formats.Office
                                         doc.PageArea.Top = (int)(Math.Round(wrk.Top + bottomMargin));
                                         doc.PageArea.Bottom = (int)(Math.Round(wrk.Bottom - topMargin));
                                     }
-                                    this.m_pManager.GetSheetAsPdf(() => sheetPage.ISFISave(doc));
+                                    this.m_pManager.J(() => sheetPage.ISFISave(doc));
                                 }
 
                             }
@@ -460,7 +461,7 @@ namespace ImageGear.Formats.Office
                                         doc.PageArea.Left = (int)(Math.Round(wrk.Left + topMargin));
                                         doc.PageArea.Right = (int)(Math.Round(wrk.Right - bottomMargin));
                                     }
-                                    this.m_pManager.GetSheetAsPdf(() => sheetPage.ISFISave(doc));
+                                    this.m_pManager.J(() => sheetPage.ISFISave(doc));
                                 }
                             }
 
@@ -495,7 +496,7 @@ namespace ImageGear.Formats.Office
                                         doc.PageArea.Left = (int)(Math.Round(wrk.Left + bottomMargin));
                                         doc.PageArea.Right = (int)Math.Round(wrk.Right - topMargin);
                                     }
-                                    this.m_pManager.GetSheetAsPdf(() => sheetPage.ISFISave(doc));
+                                    this.m_pManager.J(() => sheetPage.ISFISave(doc));
                                 }
                             }
                             wrk.Offset(workingWidth - topMargin - bottomMargin, 0);
@@ -557,13 +558,13 @@ namespace ImageGear.Formats.Office
         }
 
         /// <summary>
-        /// Disposal of the sheet PDF is routed through GetSheetAsPdf like the other sheet PDF
+        /// Disposal of the sheet PDF is routed through the worker queue (J) like the other sheet PDF
         /// accesses.
         /// </summary>
         internal void CloseSheetPdf()
         {
             if (m_SheetPdf != null)
-                m_pManager.GetSheetAsPdf(DisposeSheetPdf);
+                m_pManager.J(DisposeSheetPdf);
         }
 
         /// <summary>
@@ -585,7 +586,7 @@ namespace ImageGear.Formats.Office
 
             // Zero is success; the PDF is generated only when the native call accepts this sheet
             // index.
-            int rc = ExcelNativeMethods.PI_GetSheetCount(m_Book.m_ExcelData.m_hManager, m_Index);
+            int rc = LNC.J(m_Book.VB.C, m_Index);
 
             if (rc == 0)
             {
@@ -594,12 +595,12 @@ namespace ImageGear.Formats.Office
                 {
                     // Output mode 0 is set before asking for the PDF file name; a failure here
                     // falls to the error branches below.
-                    rc = ExcelNativeMethods.PI_SetOutputMode(m_Book.m_ExcelData.m_hManager, 0);
+                    rc = LNC.P(m_Book.VB.C, 0);
 
                     IntPtr pfilename = IntPtr.Zero;
                     if (rc == 0)
                     {
-                        rc = ExcelNativeMethods.PI_GetPDFFileName(m_Book.m_ExcelData.m_hManager, ref pfilename);
+                        rc = LNC.O(m_Book.VB.C, ref pfilename);
                         if (rc != 0)
                             ImGearException.ThrowError(ImGearErrorCodes.ExternalLibraryError, string.Format(Res.GetString("PI_Error"), rc));
                     }
@@ -611,7 +612,7 @@ namespace ImageGear.Formats.Office
                         {
                             ImGearLoadOptions options = new ImGearLoadOptions();
                             options.Format = ImGearFormats.PDF;
-                            m_pManager.GetSheetAsPdf(delegate()
+                            m_pManager.J(delegate()
                             {
                                 SheetPdf = ImGearFileFormats.LoadFromStream(stream, 0, -1, options) as ImGearPDFDocument;
                                 if(SheetPdf != null)
@@ -635,7 +636,7 @@ namespace ImageGear.Formats.Office
                     }
                     else if (rc == (int)PX_ReturnCode.PI_PDF_WritingError)
                     {
-                        string error = Marshal.PtrToStringUni(ExcelNativeMethods.PI_GetLastError(m_Book.m_ExcelData.m_hManager));
+                        string error = Marshal.PtrToStringUni(LNC.W(m_Book.VB.C));
                         ImGearException.ThrowError(ImGearErrorCodes.InvalidParameter, error);
                     }
                     else
@@ -674,7 +675,7 @@ namespace ImageGear.Formats.Office
             if (m_Book != null)
             {
                 // A failed native query is treated as not hidden.
-                if (ExcelNativeMethods.PI_GetSheetIsHidden(m_Book.m_ExcelData.m_hManager, m_Index, ref Value) != 0)
+                if (LNC.T(m_Book.VB.C, m_Index, ref Value) != 0)
                     Value = false;
                 IsHidden = Value;
             }
@@ -689,7 +690,7 @@ namespace ImageGear.Formats.Office
         internal void ReleaseSheet()
         {
             this.CloseSheetPdf();
-            m_pManager.RemovePageVisible(this);
+            m_pManager.I(this);
             System.GC.SuppressFinalize(this);
         }
 
@@ -706,7 +707,7 @@ namespace ImageGear.Formats.Office
 
             try
             {
-                m_pManager.GetSheetAsPdf(() => ImGearFileFormats.SaveToStream(this.m_SheetPdf, sfiPage.MarshalObject, pagePos, (ImGearSavingModes)saveMode, (ImGearSavingFormats)saveFormat, null));
+                m_pManager.J(() => ImGearFileFormats.SaveToStream(this.m_SheetPdf, sfiPage.MarshalObject, pagePos, (ImGearSavingModes)saveMode, (ImGearSavingFormats)saveFormat, null));
                 return true;
             }
             catch (Exception)
@@ -798,8 +799,8 @@ namespace ImageGear.Formats.Office
                 zoomFactorH = (double)resolutionX / DIB.GetXResolution();
                 zoomFactorV = (double)resolutionY / DIB.GetYResolution();
                 // Rendering DPI for each PDF page: the zoom factor times 72 points per inch.
-                rasterWidth = (int)Math.Round(zoomFactorH * ImGearWordPage.PointsPerInch);
-                rasterHeight = (int)Math.Round(zoomFactorV * ImGearWordPage.PointsPerInch);
+                rasterWidth = (int)Math.Round(zoomFactorH * ImGearWordPage.UnitDips);
+                rasterHeight = (int)Math.Round(zoomFactorV * ImGearWordPage.UnitDips);
                 // Seam margins scaled to the output resolution, then cropped from each page so
                 // stacked pages do not repeat shared rows.
                 int topInPages = (int)Math.Round(zoomFactorV * (TopMargin + HorizPageBreak));
@@ -834,7 +835,7 @@ namespace ImageGear.Formats.Office
 
                     ImGearRasterPage pxlInRange = null;
 
-                    this.m_pManager.GetSheetAsPdf(() => pxlInRange = pdfPage.Rasterize(bitDepth, rasterWidth, rasterHeight));
+                    this.m_pManager.J(() => pxlInRange = pdfPage.Rasterize(bitDepth, rasterWidth, rasterHeight));
                     ImGearProcessing.Crop(pxlInRange, 0, topMargin, pxlInRange.DIB.Width, (pxlInRange.DIB.Height - topMargin - bottomMargin));
                     ImGearRasterProcessing.Merge(rasterPage, pxlInRange, 0, nextTop, ImGearMergeModes.Copy);
                     // The next page is pasted directly below the cropped height just merged.
