@@ -1207,7 +1207,7 @@ namespace A
                     if (markController.CanCreateMark(slimPoints, createData))
                     {
                         // When the toolbar option is checked, or when there is no toolbar, a
-                        // freehand stroke is built by the controller looked up under the CUSTOM
+                        // freehand stroke is built by the controller looked up under the CURVE
                         // type name instead of the freehand controller.
                         if (markController is FreeHandController && IsPolyMarkCreationAllowed(artForms))
                         {
