@@ -4,7 +4,6 @@ using System.Windows.Forms;
 using ImageGear.Core;
 using System.Drawing;
 using ImageGear.Display;
-using ImageGear.ART.Forms.Interaction;
 
 namespace ImageGear.ART.Forms
 {
