@@ -579,7 +579,7 @@ public class ImGearXPSDocument : ImGearDocument, ICloneable
             FixedDocumentSequence rootFixedDoc = m_xpsDocument.GetFixedDocumentSequence();
             for (int pageNumber = pageFrom; pageNumber < pageFrom + count; pageNumber++)
             {
-                ImGearXPSPage page = ImGearXPSPage.QF(rootFixedDoc, pageNumber);
+                ImGearXPSPage page = ImGearXPSPage.GetImGearXPSPage(rootFixedDoc, pageNumber);
 
                 if (page == null)
                     break;
@@ -621,7 +621,7 @@ public class ImGearXPSDocument : ImGearDocument, ICloneable
     {
         XpsMetadataMap ret = new XpsMetadataMap();
 
-        ret.A.AddRange(DLE.H);
+        ret.Definitions.AddRange(HDPhotoMetadataTags.SupplementalTags);
 
         return ret;
     }
@@ -759,9 +759,9 @@ public class ImGearXPSDocument : ImGearDocument, ICloneable
                 ContainerVisual containerVisual = new ContainerVisual();
 
 
-                FixedPage fixedPage = (FixedPage)image.UB.Visual;
-                fixedPage.Width = image.UB.Size.Width;
-                fixedPage.Height = image.UB.Size.Height;
+                FixedPage fixedPage = (FixedPage)image.m_FixedPage.Visual;
+                fixedPage.Width = image.m_FixedPage.Size.Width;
+                fixedPage.Height = image.m_FixedPage.Size.Height;
 
                 int q = containerVisual.Children.Add(fixedPage);
 
@@ -880,7 +880,7 @@ public class ImGearXPSDocument : ImGearDocument, ICloneable
                     rimage = ((ImGearVectorPage)page).Rasterize();
                 }
 
-                global::A.ILE.FLE w2W = new global::A.ILE.FLE();
+                global::A.WmpFormat.WmpBitmapSourceConverter w2W = new global::A.WmpFormat.WmpBitmapSourceConverter();
                 bs = w2W.BitmapSourceFromImGearPage(rimage);
             }
 
@@ -1245,7 +1245,7 @@ using ImageGear.Formats;
 
 #region Metadata class
 
-internal class XpsMetadataMap : CLE
+internal class XpsMetadataMap : MetadataConverter
 {
 
     public XpsMetadataMap()
@@ -1258,22 +1258,22 @@ internal class XpsMetadataMap : CLE
         Type packageProperties = typeof(PackageProperties);
 
 
-        foreach (BLE me in this.A)
+        foreach (MetadataDefinition me in this.Definitions)
         {
-            if (me.H == ImGearMetadataFormats.Dublin)
+            if (me.ImageGearFormat == ImGearMetadataFormats.Dublin)
             {
                 object metaValue = null;
 
-                PropertyInfo propertyInfo = packageProperties.GetProperty(me.J);
+                PropertyInfo propertyInfo = packageProperties.GetProperty(me.QualifiedName);
                 if (propertyInfo != null)
                     metaValue = propertyInfo.GetValue(pp, null);
 
                 if (metaValue == null)
                     metaValue = "";
 
-                ImGearNativeDataTypes ndt = I(metaValue);
+                ImGearNativeDataTypes ndt = GetNativeType(metaValue);
 
-                int indexer = md.Children.Add(new ImGearMetadataLeaf(me.H, me.K, metaValue, ndt, me.I));
+                int indexer = md.Children.Add(new ImGearMetadataLeaf(me.ImageGearFormat, me.TagType, metaValue, ndt, me.IsBlob));
             }
         }
     }
@@ -1290,13 +1290,13 @@ internal class XpsMetadataMap : CLE
                 ImGearMetadataLeaf metaLeaf = (ImGearMetadataLeaf)enumer.Current;
                 if (metaLeaf.Format == ImGearMetadataFormats.Dublin)
                 {
-                    BLE me = H("", metaLeaf.Format, metaLeaf.Tag);
+                    MetadataDefinition me = FindDefinition("", metaLeaf.Format, metaLeaf.Tag);
                     if (me != null)
                     {
                         object v = metaLeaf.Data;
                         if ((!(v is String)) || (!(((String)v) == "")))
                         {
-                            PropertyInfo propertyInfo = packageProperties.GetProperty(me.J);
+                            PropertyInfo propertyInfo = packageProperties.GetProperty(me.QualifiedName);
                             if (propertyInfo != null)
                             {
                                 propertyInfo.SetValue(pp, v, null);
