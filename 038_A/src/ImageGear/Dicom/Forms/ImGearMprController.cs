@@ -196,24 +196,35 @@ namespace ImageGear.Dicom.Forms
         }
 
         /// <summary>
-        /// Renders the plane through the given area of the current slice over the depth range Z1 ..
-        /// Z2 - 1: the slice itself for the whole slice area, otherwise one image row per depth
-        /// sampled along the line from the area's start to its end. The page is rebuilt from the
-        /// stack when rebuild is true, or else taken from the page view when it shows that slice.
+        /// Renders the plane through the given area of the current slice, from its start to its
+        /// end, over the depth range Z1 .. Z2 - 1: one image row per depth, sampled along the line.
+        /// With show set, the views linked to the reference line that covers this area get the page.
         /// </summary>
-        public ImGearRasterPage GetRenderedPage(ImGearRectangle area, bool rebuild)
+        public ImGearRasterPage GetRenderedPage(ImGearRectangle area, bool show)
         {
             if (pages == null || pages.Count == 0)
                 return null;
 
-            ImGearRectangle whole = new ImGearRectangle(0, 0, right - left, bottom - top);
-            if (area.Left == whole.Left && area.Top == whole.Top && area.Right == whole.Right && area.Bottom == whole.Bottom)
+            ImGearRasterPage page = RenderLine(area.StartPoint, area.EndPoint);
+            if (show)
             {
-                if (!rebuild && pageView.Page is ImGearRasterPage)
-                    return (ImGearRasterPage)pageView.Page;
-                return RenderSlice(pageNumber);
+                foreach (IGMprViewType viewType in Enum.GetValues(typeof(IGMprViewType)))
+                {
+                    A.WFB line = FB(viewType);
+                    ICollection<ImGearPageView> views = GB(viewType);
+                    if (line == null || views == null)
+                        continue;
+                    ImGearRectangle lineArea = new ImGearRectangle(line.StartPoint, line.EndPoint);
+                    if (lineArea.Left != area.Left || lineArea.Top != area.Top || lineArea.Right != area.Right || lineArea.Bottom != area.Bottom)
+                        continue;
+                    foreach (ImGearPageView view in views)
+                    {
+                        view.Page = page;
+                        view.Update();
+                    }
+                }
             }
-            return RenderLine(area.StartPoint, area.EndPoint);
+            return page;
         }
 
         public void MouseDown(object sender, MouseEventArgs e)

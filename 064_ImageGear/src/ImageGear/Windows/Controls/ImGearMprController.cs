@@ -24,7 +24,7 @@ namespace ImageGear.Windows.Controls
         /// Identifies the <see cref="PageDisplay"/> dependency property.
         /// </summary>
         public static readonly DependencyProperty PageDisplayProperty =
-            DependencyProperty.Register("PageDisplay", typeof(ImGearPresentationPageDisplay), typeof(ImGearMprController), new PropertyMetadata(null));
+            DependencyProperty.Register("PageDisplay", typeof(ImGearPresentationPageDisplay), typeof(ImGearMprController), new PropertyMetadata(null, OnPageDisplayChanged));
 
         /// <summary>
         /// Identifies the <see cref="PageNumber"/> dependency property.
@@ -359,6 +359,17 @@ namespace ImageGear.Windows.Controls
         {
             ImGearARTPage artPage = GetARTPage(false);
             return artPage == null ? null : artPage.MarkGet(index) as WFB;
+        }
+
+        /// <summary>
+        /// A new display shows the current slice at once, so reference lines can be put on it.
+        /// </summary>
+        private static void OnPageDisplayChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
+        {
+            ImGearMprController controller = (ImGearMprController)d;
+            ImGearPresentationPageDisplay display = e.NewValue as ImGearPresentationPageDisplay;
+            if (display != null && controller.pages != null && controller.pages.Count > 0)
+                display.Page = controller.RenderSlice(controller.PageNumber);
         }
 
         private static void OnPageNumberChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
