@@ -6,7 +6,6 @@ using ImageGear.Core;
 using ImageGear.Evaluation;
 using ImageGear.Formats.Common;
 using ImageGear.Formats.DICOM;
-using ImageGear.Formats.Tiff;
 using ImageGear.Formats.SimplifiedMetadata;
 
 namespace MedicalAndDicom_WPF
