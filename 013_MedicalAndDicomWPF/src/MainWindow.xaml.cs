@@ -174,7 +174,7 @@ namespace MedicalAndDicom_WPF
                 ImGearWinForms.RegisterExceptionHandler();
 
                 // we get flicker when scrolling in Refresh mode
-                this.igPageView1.UpdateMode = ImGearUpdateMode.ImGearUpdate;
+                this.igPageView1.UpdateMode = ImGearUpdateMode.Automatic;
             }
             catch (Exception ex)
             {
@@ -326,7 +326,7 @@ namespace MedicalAndDicom_WPF
                 resolution.YNumerator = (int)xy;
             }
 
-            resolution.Units = ImGearResolutionUnits.ImGearResolutionUnitPTPoint;
+            resolution.Units = ImGearResolutionUnits.INCHES;
         }
 
         private void ZoomPage(double zoomCoef, bool isFixed)
@@ -646,7 +646,7 @@ namespace MedicalAndDicom_WPF
                 scrollInfo.InitToDefault();
                 display.UpdateScrollFrom(igPageView1, scrollInfo);
 
-                display.Layout.FitMode = ImGearFitModes.ImGearFitBest;
+                display.Layout.FitMode = ImGearFitModes.FIT_TO_DEVICE;
 
                 // The margin is 48 device-independent units, which is half an inch at 96 per inch,
                 // applied on every side. For example, a printable width of 816 leaves 720 for the
@@ -665,7 +665,7 @@ namespace MedicalAndDicom_WPF
                 // chosen render settings.
                 if (IsHighlighterPresent(display.ARTPage))
                 {
-                    display.Layout.FitMode = ImGearFitModes.ImGearFitByWidthAndHeight;
+                    display.Layout.FitMode = ImGearFitModes.FIT_TO_DEVICE;
 
                     int width;
                     int height;
@@ -673,10 +673,10 @@ namespace MedicalAndDicom_WPF
                     // they are; for all other orientations they are swapped.
                     switch (display.Orientation.Value)
                     {
-                        case ImGearOrientationModes.ImGearOrient90:
-                        case ImGearOrientationModes.ImGearOrient270:
-                        case ImGearOrientationModes.ImGearOrient90Flipped:
-                        case ImGearOrientationModes.ImGearOrient270Flipped:
+                        case ImGearOrientationModes.RIGHT_TOP:
+                        case ImGearOrientationModes.LEFT_BOTTOM:
+                        case ImGearOrientationModes.LEFT_TOP:
+                        case ImGearOrientationModes.RIGHT_BOTTOM:
                             width = display.Page.DIB.Width;
                             height = display.Page.DIB.Height;
                             break;
@@ -750,7 +750,7 @@ namespace MedicalAndDicom_WPF
                         // The imported page replaces the current annotations entirely, including
                         // the overlay text. A null result from LoadPage is assigned here as well.
                         this.igPageView1.Display.ARTPage = tempPage;
-                        this.igToolbar1.MouseTool = ImGearMouseTool.EccMove;
+                        this.igToolbar1.MouseTool = ImGearMouseTool.SelectMark;
                     }
                     catch (Exception ex)
                     {
@@ -814,14 +814,14 @@ namespace MedicalAndDicom_WPF
         #region RotateRight
         private void RotateRight_Executed(Object target, ExecutedRoutedEventArgs e)
         {
-            RotatePage(ImGearRotationValues.ImGearRotation90);
+            RotatePage(ImGearRotationValues.VALUE_90);
         }
         #endregion
 
         #region RotateLeft
         private void RotateLeft_Executed(Object target, ExecutedRoutedEventArgs e)
         {
-            RotatePage(ImGearRotationValues.ImGearRotation270);
+            RotatePage(ImGearRotationValues.VALUE_270);
         }
         #endregion
 
@@ -1014,7 +1014,7 @@ namespace MedicalAndDicom_WPF
                 visualizerWindow.Owner = this;
                 try
                 {
-                    visualizerWindow.InitializeMprVisualizer(document.Pages, ImGearMprViewType.ImGearAxial);
+                    visualizerWindow.InitializeMprVisualizer(document.Pages, ImGearMprViewType.Axial);
                     visualizerWindow.ShowDialog();
                 }
                 catch(ImGearException ex)
@@ -1155,7 +1155,7 @@ namespace MedicalAndDicom_WPF
             ImGearARTText artText = new ImGearARTText(textRect, bothText, color);
             artText.AutoSize = true;
             artText.FontSize = 14;
-            ((ImGearARTPage)this.igPageView1.Display.ARTPage).AddMark(artText, ImGearARTCoordinatesType.ImGearARTUsePage);
+            ((ImGearARTPage)this.igPageView1.Display.ARTPage).AddMark(artText, ImGearARTCoordinatesType.IMAGE_COORD);
 
             this.DisplayAnnotationMenuItems(true);
             #endregion

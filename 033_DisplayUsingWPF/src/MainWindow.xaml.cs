@@ -353,25 +353,25 @@ namespace DisplayUsingWPF
 		{
 			// The rotate operation changes the page in memory, so it is checked for the page first
 			// and refused with a message when it does not apply.
-			if (!ImGearProcessing.Verifier.CanApplyRotate(igPage, ImGearRotationValues.Right))
+			if (!ImGearProcessing.Verifier.CanApplyRotate(igPage, ImGearRotationValues.VALUE_90))
 			{
 				MessageBox.Show("Image processing function not applicable to the given page.", "", MessageBoxButton.OK);
 				return;
 			}
 
-			ImGearProcessing.Rotate(igPage, ImGearRotationValues.Right);
+			ImGearProcessing.Rotate(igPage, ImGearRotationValues.VALUE_90);
 			imGearPageView.Update();
 		}
 
 		private void OnMenuItemRotateLeftClick(object sender, RoutedEventArgs e)
 		{
-			if (!ImGearProcessing.Verifier.CanApplyRotate(igPage, ImGearRotationValues.Left))
+			if (!ImGearProcessing.Verifier.CanApplyRotate(igPage, ImGearRotationValues.VALUE_270))
 			{
 				MessageBox.Show("Image processing function not applicable to the given page.", "", MessageBoxButton.OK);
 				return;
 			}
 
-			ImGearProcessing.Rotate(igPage, ImGearRotationValues.Left);
+			ImGearProcessing.Rotate(igPage, ImGearRotationValues.VALUE_270);
 			imGearPageView.Update();
 		}
 

@@ -132,7 +132,7 @@ namespace AnnotateImageAndPDF_WPF
 				ImGearWinForms.RegisterExceptionHandler();
 
 				// UpdateReplace is the update mode used by the page view from the start.
-				igPageView1.UpdateMode = ImGearUpdateMode.UpdateReplace;
+				igPageView1.UpdateMode = ImGearUpdateMode.Automatic;
 			}
 			catch (Exception ex)
 			{
@@ -291,7 +291,7 @@ namespace AnnotateImageAndPDF_WPF
 			}
 
 			// The numerators are dots per inch, so the unit must be set to inch to match them.
-			resolution.Units = ImGearResolutionUnits.Inch;
+			resolution.Units = ImGearResolutionUnits.INCHES;
 		}
 
 
@@ -354,11 +354,11 @@ namespace AnnotateImageAndPDF_WPF
 		{
 			switch (rotationValue)
 			{
-				case ImGearRotationValues.Right90:
+				case ImGearRotationValues.VALUE_90:
 					// A quarter turn to the right maps (x, y) to (height - y, x). For example, on
 					// a 200 x 100 page the center (100, 50) becomes (50, 100).
 					return new ImGearPoint(igPageView1.Page.DIB.Height - center.Y, center.X);
-				case ImGearRotationValues.Left90:
+				case ImGearRotationValues.VALUE_270:
 					// A quarter turn to the left maps (x, y) to (y, width - x).
 					return new ImGearPoint(center.Y, igPageView1.Page.DIB.Width - center.X);
 				default:
@@ -383,7 +383,7 @@ namespace AnnotateImageAndPDF_WPF
 				// between the new and old center, so it stays on the same spot of the rotated
 				// image.
 				artPage.Rotate(centerPoint, rotationValue);
-				ImGearPoint centerPointShift = CalculateCenterPointShift(centerPoint, ImGearRotationValues.Right90);
+				ImGearPoint centerPointShift = CalculateCenterPointShift(centerPoint, ImGearRotationValues.VALUE_90);
 
 				foreach(ImGearARTMark mark in artPage)
 				{
@@ -478,7 +478,7 @@ namespace AnnotateImageAndPDF_WPF
 						{
 							// If the file already carries marks, the cursor tool is switched on so
 							// that they can be selected right away.
-							igToolbar1.MouseTool = ImGearMouseTool.ArtCursor;
+							igToolbar1.MouseTool = ImGearMouseTool.SelectMark;
 						}
 
 						(igPageView1.Display.ARTPage as ImGearARTPage).MarkAdded -= new ImGearARTMarkEventHandler(MainWindow_MarkAdded);
@@ -660,7 +660,7 @@ namespace AnnotateImageAndPDF_WPF
 				scrollInfo.InitToDefault();
 				imGearPresentationPageDisplay.UpdateScrollFrom(igPageView1, scrollInfo);
 
-				imGearPresentationPageDisplay.Layout.FitMode = ImGearFitModes.ActualSize;
+				imGearPresentationPageDisplay.Layout.FitMode = ImGearFitModes.ACTUAL_SIZE;
 
 				// Here we mimic the margins of the print dialog with the margins on the canvas itself.
 
@@ -680,17 +680,17 @@ namespace AnnotateImageAndPDF_WPF
 				{
 					// The page is drawn at its rotated pixel size into a bitmap, and the Image
 					// then stretches it to fit the printable area.
-					imGearPresentationPageDisplay.Layout.FitMode = ImGearFitModes.Fit;
+					imGearPresentationPageDisplay.Layout.FitMode = ImGearFitModes.FIT_TO_DEVICE;
 
 					int pageWidth, pageHeight;
 
 					// Get page height and width respecting rotations.
 					switch(imGearPresentationPageDisplay.Orientation.Value)
 					{
-						case ImGearOrientationModes.TopLeft:
-						case ImGearOrientationModes.TopRight:
-						case ImGearOrientationModes.BottomRight:
-						case ImGearOrientationModes.BottomLeft:
+						case ImGearOrientationModes.TOP_LEFT:
+						case ImGearOrientationModes.TOP_RIGHT:
+						case ImGearOrientationModes.BOTTOM_RIGHT:
+						case ImGearOrientationModes.BOTTOM_LEFT:
 							pageWidth = imGearPresentationPageDisplay.Page.DIB.Width;
 							pageHeight = imGearPresentationPageDisplay.Page.DIB.Height;
 							break;
@@ -774,7 +774,7 @@ namespace AnnotateImageAndPDF_WPF
 						}
 
 						igPageView1.Display.ARTPage = page;
-						igToolbar1.MouseTool = ImGearMouseTool.ArtCursor;
+						igToolbar1.MouseTool = ImGearMouseTool.SelectMark;
 					}
 					catch(Exception ex)
 					{
@@ -846,7 +846,7 @@ namespace AnnotateImageAndPDF_WPF
 		/// </summary>
 		private void RotateRight_Executed(object target, ExecutedRoutedEventArgs e)
 		{
-			RotatePage(ImGearRotationValues.Right90);
+			RotatePage(ImGearRotationValues.VALUE_90);
 		}
 
 		/// <summary>
@@ -854,7 +854,7 @@ namespace AnnotateImageAndPDF_WPF
 		/// </summary>
 		private void RotateLeft_Executed(object target, ExecutedRoutedEventArgs e)
 		{
-			RotatePage(ImGearRotationValues.Left90);
+			RotatePage(ImGearRotationValues.VALUE_270);
 		}
 
 		/// <summary>
