@@ -87,7 +87,7 @@ namespace MedicalAndDicom_WPF
                     {
                         //If the value is an ImGearRationalInt, display it in the form of 'Numerator/Denominator'
                         //Else, display it as-is without converting into strings
-                        if (metadataLeaf.Data is ImGearRationalInt && metadataLeaf.NativeType is ImGearNativeDataTypes && (ImGearNativeDataTypes)metadataLeaf.NativeType == ImGearNativeDataTypes.RationalInt)
+                        if (metadataLeaf.Data is ImGearRationalInt && metadataLeaf.NativeType is ImGearNativeDataTypes && (ImGearNativeDataTypes)metadataLeaf.NativeType == ImGearNativeDataTypes.RATIONAL_INT32)
                         {
                             ImGearRationalInt rational = (ImGearRationalInt)metadataLeaf.Data;
                             // Both parts are printed as uint, so a rational 1 over 2 shows as

@@ -82,7 +82,7 @@ namespace MedicalAndDicom_WPF
                 //If the value is an ImGearRationalInt, display it in the form of 'Numerator/Denominator'
                 //Else, display it as-is without converting into strings
                 value = metadataLeaf.Data is ImGearRationalInt && metadataLeaf.NativeType is ImGearNativeDataTypes &&
-                    (ImGearNativeDataTypes)metadataLeaf.NativeType == ImGearNativeDataTypes.RationalInt
+                    (ImGearNativeDataTypes)metadataLeaf.NativeType == ImGearNativeDataTypes.RATIONAL_INT32
                     ? ((uint)((ImGearRationalInt)metadataLeaf.Data).Numerator).ToString() + "/" + ((uint)((ImGearRationalInt)metadataLeaf.Data).Denominator).ToString()
                     : metadataLeaf.Data.ToString();
             }
@@ -220,7 +220,7 @@ namespace MedicalAndDicom_WPF
                     metadataLeaf.NativeType = nameObj; 
                 }
                 else
-                    metadataLeaf.NativeType = ImGearNativeDataTypes.Unrecognized; 
+                    metadataLeaf.NativeType = ImGearNativeDataTypes.UNKNOWN; 
             }
 
             // The dialog closes on OK in every case, including for arrays, where nothing was
@@ -246,25 +246,25 @@ namespace MedicalAndDicom_WPF
                 // on culture. RationalInt has no case here and keeps the text.
                 switch ((ImGearNativeDataTypes)dataType)
                 {
-                    case ImGearNativeDataTypes.Unrecognized:
+                    case ImGearNativeDataTypes.UNKNOWN:
                         return text;
                     case ImGearNativeDataTypes.Char:
                         return Convert.ToChar(text);
                     case ImGearNativeDataTypes.Byte:
                         return Convert.ToByte(text);
-                    case ImGearNativeDataTypes.SShort:
+                    case ImGearNativeDataTypes.INT16:
                         return Convert.ToInt16(text);
                     case ImGearNativeDataTypes.UShort:
                         return Convert.ToUInt16(text);
-                    case ImGearNativeDataTypes.SLong:
+                    case ImGearNativeDataTypes.INT32:
                         return Convert.ToInt32(text);
                     case ImGearNativeDataTypes.ULong:
                         return Convert.ToUInt32(text);
                     case ImGearNativeDataTypes.Boolean:
                         return Convert.ToBoolean(text);
-                    case ImGearNativeDataTypes.Binary:
+                    case ImGearNativeDataTypes.RAW_DATA:
                         return text;
-                    case ImGearNativeDataTypes.RationalUInt:
+                    case ImGearNativeDataTypes.RATIONAL_UINT32:
                         return ImGearRationalInt.FromString(text);
                     case ImGearNativeDataTypes.Float:
                         return Convert.ToSingle(text);
@@ -272,9 +272,9 @@ namespace MedicalAndDicom_WPF
                         return Convert.ToDouble(text);
                     case ImGearNativeDataTypes.SByte:
                         return Convert.ToByte(text);
-                    case ImGearNativeDataTypes.SLongLong:
+                    case ImGearNativeDataTypes.INT64:
                         return Convert.ToInt64(text);
-                    case ImGearNativeDataTypes.ULongLong:
+                    case ImGearNativeDataTypes.UINT64:
                         return Convert.ToUInt64(text);
                     default:
                         return text;
