@@ -1,0 +1,1 @@
+<%@ Application Inherits="HTML5Viewer.MvcApplication" Language="C#" %>
