@@ -36,7 +36,7 @@ namespace A {
 		internal string EncodedDocumentIdentifier {
 			get {
 				if (!string.IsNullOrEmpty(DocumentIdentifier))
-					return VDE.A(DocumentIdentifier);
+					return EncodingHelper.EncodeUrlToken(DocumentIdentifier);
 				return null;
 			}
 		}

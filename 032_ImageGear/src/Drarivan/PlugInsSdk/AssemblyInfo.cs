@@ -9,7 +9,7 @@ using System.Web;
 // Use ComVisible attribute to specify that assembly is not visible to COM components
 [assembly: ComVisible(false)]
 [assembly: CLSCompliant(true)]
-[assembly: AssemblyKeyFile(@"..\Common\ImageGearFramework.snk")]
+// The strong-name key file (..\Common\ImageGearFramework.snk) is not in the repository: built unsigned.
 
 namespace Drarivan.PlugInsSdk
 {

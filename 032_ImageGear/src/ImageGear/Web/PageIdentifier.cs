@@ -50,7 +50,7 @@ namespace ImageGear.Web
             {
                 if (!string.IsNullOrEmpty(this.DocumentIdentifier))
                 {
-                    return EncodingUtility.EncodeToUrlToken(this.DocumentIdentifier);
+                    return A.EncodingHelper.EncodeUrlToken(this.DocumentIdentifier);
                 }
                 return null;
             }

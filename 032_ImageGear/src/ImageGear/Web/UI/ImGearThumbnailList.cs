@@ -61,7 +61,7 @@ namespace ImageGear.Web.UI
         /// <summary>
         /// The documents bound to the list.
         /// </summary>
-        private List<ImGearDocument> documentList = new List<ImGearDocument>();
+        private List<A.DocumentPageItem> documentList = new List<A.DocumentPageItem>();
 
         /// <summary>
         /// The document identifier field.
@@ -222,14 +222,14 @@ namespace ImageGear.Web.UI
                 // keeps the user-agent logging off in those cases.
                 if(System.Web.HttpContext.Current!=null)
                 {
-                    if (ImageGearWebServicesUtils.Logger != null)
+                    if (A.TraceLogger.Instance != null)
                     {
                         // Information-level logging of the browser user agent. It is built only
                         // when the logger has that level enabled.
-                        if (ImageGearWebServicesUtils.Logger.Level(System.Diagnostics.SourceLevels.Information))
+                        if (A.TraceLogger.Instance.IsEnabled(System.Diagnostics.SourceLevels.Information))
                         {
                             string userAgent = String.Format(CultureInfo.InvariantCulture, ImageGear.Web.Services.Strings.ThumbnailListUserAgentIs, this.Context.Request.UserAgent);
-                            ImageGearWebServicesUtils.Logger.WriteInformation(userAgent);
+                            A.TraceLogger.Instance.Information(userAgent);
                         }
                     }
                 }
@@ -850,12 +850,12 @@ namespace ImageGear.Web.UI
             {
                 if (string.IsNullOrEmpty(docIdField))
                 {
-                    if (ImageGearWebServicesUtils.Logger != null)
+                    if (A.TraceLogger.Instance != null)
                     {
-                        if (ImageGearWebServicesUtils.Logger.Level(System.Diagnostics.SourceLevels.Information))
+                        if (A.TraceLogger.Instance.IsEnabled(System.Diagnostics.SourceLevels.Information))
                         {
                             string urlFormat = String.Format(CultureInfo.InvariantCulture, ImageGear.Web.Services.Strings.ThumbnailListUrlFormat);
-                            ImageGearWebServicesUtils.Logger.WriteInformation(urlFormat);
+                            A.TraceLogger.Instance.Information(urlFormat);
                         }
                     }
                 }
@@ -863,7 +863,7 @@ namespace ImageGear.Web.UI
                 this.documentList.Clear();
                 foreach (object item in dataSource)
                 {
-                    ImGearDocument doc = new ImGearDocument();
+                    A.DocumentPageItem doc = new A.DocumentPageItem();
 
                     // In design mode nothing is added, so the designer renders no thumbnails.
                     if (!this.DesignMode)
@@ -877,12 +877,12 @@ namespace ImageGear.Web.UI
                         }
                         else
                         {
-                            if (ImageGearWebServicesUtils.Logger != null)
+                            if (A.TraceLogger.Instance != null)
                             {
-                                if (ImageGearWebServicesUtils.Logger.Level(System.Diagnostics.SourceLevels.Information))
+                                if (A.TraceLogger.Instance.IsEnabled(System.Diagnostics.SourceLevels.Information))
                                 {
                                     string docFormat = String.Format(CultureInfo.InvariantCulture, ImageGear.Web.Services.Strings.ThumbnailListDocumentIdentifier);
-                                    ImageGearWebServicesUtils.Logger.WriteInformation(docFormat);
+                                    A.TraceLogger.Instance.Information(docFormat);
                                 }
                             }
                         }
@@ -1048,7 +1048,7 @@ namespace ImageGear.Web.UI
                     strBaseUri = this.ResolveUrl(ImageServicePath);
                 }
                 else
-                    strBaseUri = PageView.RetrieveServiceUrl(ImageServicePath);
+                    strBaseUri = PageView.BuildAbsoluteUrl(ImageServicePath);
             }
             else
             {
@@ -1056,7 +1056,7 @@ namespace ImageGear.Web.UI
                 // RetrieveServiceUrl. An empty path keeps the request-relative default.
                 if (!String.IsNullOrEmpty(ImageServicePath))
                 {
-                    strBaseUri = PageView.RetrieveServiceUrl(ImageServicePath);
+                    strBaseUri = PageView.BuildAbsoluteUrl(ImageServicePath);
                 }
             }
             // Overwrites ImageServicePath with the resolved absolute or rooted URL. RenderContents
@@ -1171,7 +1171,7 @@ namespace ImageGear.Web.UI
                             {
                                 // The identifier comes back from the client encoded and is decoded
                                 // before it is compared with the bound identifiers.
-                                page.DocumentIdentifier = ImageGearWebUtils.DecodeDocumentIdentifier((string)pageState["documentIdentifier"]);
+                                page.DocumentIdentifier = A.EncodingHelper.DecodeUrlToken((string)pageState["documentIdentifier"]);
                             }
                             else if (key.Equals("pageNumber"))
                             {
@@ -1283,13 +1283,13 @@ namespace ImageGear.Web.UI
                             this.ResolveUrl(ImageServicePath);
                         }
                         else
-                            PageView.RetrieveServiceUrl(ImageServicePath);
+                            PageView.BuildAbsoluteUrl(ImageServicePath);
                     }
                     else
                     {
                         if (!String.IsNullOrEmpty(ImageServicePath))
                         {
-                            PageView.RetrieveServiceUrl(ImageServicePath);
+                            PageView.BuildAbsoluteUrl(ImageServicePath);
                         }
                     }
                     writer.RenderBeginTag(HtmlTextWriterTag.Img);
@@ -1326,7 +1326,7 @@ namespace ImageGear.Web.UI
                     documentData += "setDocuments([";
                     for (int i = 0; i < documentList.Count; i++)
                     {
-                        ImGearDocument doc = this.documentList[i];
+                        A.DocumentPageItem doc = this.documentList[i];
                         if (this.IncludeAllPages)
                         {
                             // Document mode sends one entry per bound document. includeAllPages
@@ -1360,7 +1360,7 @@ namespace ImageGear.Web.UI
                     for (int i = 0; i < documentList.Count; i++)
                     {
                         pageNumberstring = "";
-                        ImGearDocument doc = this.documentList[i];
+                        A.DocumentPageItem doc = this.documentList[i];
                         // Items without a document identifier are only logged and get no
                         // identifier, service path or page fields.
                         if (!string.IsNullOrEmpty(doc.DocumentIdentifier))
@@ -1377,12 +1377,12 @@ namespace ImageGear.Web.UI
                                 }
                                 catch (Exception ex)
                                 {
-                                    if (ImageGearWebServicesUtils.Logger != null)
+                                    if (A.TraceLogger.Instance != null)
                                     {
-                                        if (ImageGearWebServicesUtils.Logger.Level(System.Diagnostics.SourceLevels.Information))
+                                        if (A.TraceLogger.Instance.IsEnabled(System.Diagnostics.SourceLevels.Information))
                                         {
                                             string pageNumberCompatible = String.Format(CultureInfo.InvariantCulture, ImageGear.Web.Services.Strings.ThumbnailListPageNumberIsNot + ex.Message);
-                                            ImageGearWebServicesUtils.Logger.WriteInformation(pageNumberCompatible);
+                                            A.TraceLogger.Instance.Information(pageNumberCompatible);
                                         }
                                     }
                                     // Text that cannot be parsed is emitted as a quoted JavaScript
@@ -1392,12 +1392,12 @@ namespace ImageGear.Web.UI
                             }
                             else
                             {
-                                if (ImageGearWebServicesUtils.Logger != null)
+                                if (A.TraceLogger.Instance != null)
                                 {
-                                    if (ImageGearWebServicesUtils.Logger.Level(System.Diagnostics.SourceLevels.Information))
+                                    if (A.TraceLogger.Instance.IsEnabled(System.Diagnostics.SourceLevels.Information))
                                     {
                                         string pageNumberNull = String.Format(CultureInfo.InvariantCulture, ImageGear.Web.Services.Strings.ThumbnailListPageNumberNull);
-                                        ImageGearWebServicesUtils.Logger.WriteInformation(pageNumberNull);
+                                        A.TraceLogger.Instance.Information(pageNumberNull);
                                     }
                                 }
                             }
@@ -1447,12 +1447,12 @@ namespace ImageGear.Web.UI
                         }
                         else
                         {
-                            if (ImageGearWebServicesUtils.Logger != null)
+                            if (A.TraceLogger.Instance != null)
                             {
-                                if (ImageGearWebServicesUtils.Logger.Level(System.Diagnostics.SourceLevels.Information))
+                                if (A.TraceLogger.Instance.IsEnabled(System.Diagnostics.SourceLevels.Information))
                                 {
                                     string pageDetails = String.Format(CultureInfo.InvariantCulture, ImageGear.Web.Services.Strings.ThumbnailListDocIdentifier);
-                                    ImageGearWebServicesUtils.Logger.WriteInformation(pageDetails);
+                                    A.TraceLogger.Instance.Information(pageDetails);
                                 }
                             }
 

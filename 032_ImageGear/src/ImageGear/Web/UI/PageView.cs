@@ -112,7 +112,7 @@ namespace ImageGear.Web.UI
             {
                 if (!String.IsNullOrEmpty(DocumentIdentifier))
                 {
-                    return SecurityHandler.EncodeString(DocumentIdentifier); ;
+                    return A.EncodingHelper.EncodeUrlToken(DocumentIdentifier); ;
                 }
 
                 return null;
@@ -301,7 +301,7 @@ namespace ImageGear.Web.UI
 
             set
             {
-                if (value == FitType.BestFit || value == FitType.Rectangle || value == FitType.FullWidth || value == FitType.FullHeight || value == FitType.ActualSize || value == FitType.OneToOne)
+                if (value == FitType.FullImage || value == FitType.Rectangle || value == FitType.FullWidth || value == FitType.FullHeight || value == FitType.ActualSize || value == FitType.OneToOne)
                 {
                     this._viewFitType = value;
                 }
@@ -929,13 +929,13 @@ namespace ImageGear.Web.UI
                 if ( this.Width.IsEmpty )
                     this.Width = Unit.Pixel(254);
 
-            if (DebugLogger.Logger != null && DebugLogger.Logger.ShouldLog(System.Diagnostics.SourceLevels.Information))
+            if (A.TraceLogger.Instance != null && A.TraceLogger.Instance.IsEnabled(System.Diagnostics.SourceLevels.Information))
             {
                 string browserType = String.Format(CultureInfo.InvariantCulture, Resources.LogBrowserType, Context.Request.UserAgent);
-                DebugLogger.Logger.LogInformation(browserType);
+                A.TraceLogger.Instance.Information(browserType);
                 HttpBrowserCapabilities bc = Context.Request.Browser;
                 string httpCapabilities = String.Format(CultureInfo.InvariantCulture, Resources.LogHttpBrowserCapabilities, bc.Browser, bc.EcmaScriptVersion, bc.Crawler);
-                DebugLogger.Logger.LogInformation(httpCapabilities);
+                A.TraceLogger.Instance.Information(httpCapabilities);
             }
             }
         }
@@ -1128,7 +1128,7 @@ namespace ImageGear.Web.UI
 
                 if (((string)enumerator.Key).Equals("id"))
                 {
-                    this.DocumentIdentifier = SecurityHandler.DecodeString((string)ClientViewerState["id"]);
+                    this.DocumentIdentifier = A.EncodingHelper.DecodeUrlToken((string)ClientViewerState["id"]);
                 }
                 else if (((string)enumerator.Key).Equals("arIsOn"))
                 {
@@ -1156,7 +1156,7 @@ namespace ImageGear.Web.UI
                 }
                 else if (((string)enumerator.Key).Equals("artContents"))
                 {
-                    this._artBufferStr = SecurityHandler.DecodeString((string)ClientViewerState["artContents"].ToString());
+                    this._artBufferStr = A.EncodingHelper.DecodeUrlToken((string)ClientViewerState["artContents"].ToString());
                     if (this.ArtEnableMode == ArtEnableOption.ReadWrite)
                     {
                         try
@@ -1169,7 +1169,7 @@ namespace ImageGear.Web.UI
                         }
                         catch (Exception ex)
                         {
-                            DebugLogger.Logger.Log(-4, "Cannot save annotations after page loading. The exception: " + ex.Message);
+                            A.TraceLogger.Instance.Error(-4, "Cannot save annotations after page loading. The exception: " + ex.Message);
                         }
                     }
                 }
@@ -1364,7 +1364,7 @@ namespace ImageGear.Web.UI
             state.Append(ClientViewerState["arIsOn"].ToString().ToLower());
 
             state.Append(",");
-            if ((VectorFormatsRendering)ClientViewerState["vectorFormatsRendering"] == VectorFormatsRendering.Flash)
+            if ((VectorFormatsRendering)ClientViewerState["vectorFormatsRendering"] == VectorFormatsRendering.Raster)
                 state.Append("vectorFormatsRendering: 1");
             else
                 state.Append("vectorFormatsRendering: 0");
@@ -1413,7 +1413,7 @@ namespace ImageGear.Web.UI
                     {
                         artificial = art.Read(identifiers[0], this.PageNumber);
                     }
-                    string artificialInReadableForm = SecurityHandler.EncodeArtContents(artificial);
+                    string artificialInReadableForm = A.EncodingHelper.QuoteJsonString(artificial);
                     state.Append(", artContents: ");
                     state.Append(artificialInReadableForm);
                 }
@@ -1423,7 +1423,7 @@ namespace ImageGear.Web.UI
                     state.Append(Environment.NewLine);
                     state.Append(ex.Message);
                     state.Append(Environment.NewLine);
-                    DebugLogger.Logger.Log(-4, "Cannot read JSON after saving it on HDD. The exception: " + ex.Message);
+                    A.TraceLogger.Instance.Error(-4, "Cannot read JSON after saving it on HDD. The exception: " + ex.Message);
 
                 }
             }

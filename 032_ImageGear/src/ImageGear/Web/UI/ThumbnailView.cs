@@ -59,9 +59,9 @@ namespace ImageGear.Web.UI {
 			this.postedState = string.Empty;
 			this.ImageHandlerUrl = StringTable.GetString(2530);
 			this.ArtEnableMode = ArtEnableOption.ReadWrite;
-			if (HttpContext.Current != null && UDE.D != null && UDE.D.P(System.Diagnostics.SourceLevels.Information)) {
+			if (HttpContext.Current != null && TraceLogger.Instance != null && TraceLogger.Instance.IsEnabled(System.Diagnostics.SourceLevels.Information)) {
 				string message = string.Format(CultureInfo.InvariantCulture, StringTable.GetString(5149), new object[]{this.Context.Request.UserAgent});
-				UDE.D.I(message, new object[0]);
+				TraceLogger.Instance.Information(message, new object[0]);
 			}
 		}
 
@@ -80,7 +80,7 @@ namespace ImageGear.Web.UI {
 		public string EncodedDocumentIdentifier {
 			get {
 				if (!string.IsNullOrEmpty(DocumentIdentifier))
-					return VDE.A(DocumentIdentifier);
+					return EncodingHelper.EncodeUrlToken(DocumentIdentifier);
 				return null;
 			}
 		}
@@ -322,7 +322,7 @@ namespace ImageGear.Web.UI {
 					using(ArtConnection connection = new ArtConnection(identifierParts[1])) {
 						art = connection.Read(identifierParts[0], this.PageNumber);
 					}
-					encodedArt = VDE.C(art);
+					encodedArt = EncodingHelper.QuoteJsonString(art);
 					script.Append(StringTable.GetString(4274));
 					script.Append(encodedArt);
 				}
@@ -331,7 +331,7 @@ namespace ImageGear.Web.UI {
 					script.Append(StringTable.GetString(114));
 					script.Append(HttpUtility.JavaScriptStringEncode(ex.Message));
 					script.Append(StringTable.GetString(114));
-					UDE.D.F((-4), StringTable.GetString(4330) + ex.Message);
+					TraceLogger.Instance.Error((-4), StringTable.GetString(4330) + ex.Message);
 				}
 			script.Append(StringTable.GetString(1486));
 			return script.ToString();
@@ -347,10 +347,10 @@ namespace ImageGear.Web.UI {
 				if (ImageHandlerUrl.StartsWith(StringTable.GetString(1606), StringComparison.OrdinalIgnoreCase) || ImageHandlerUrl.StartsWith(StringTable.GetString(1615), StringComparison.OrdinalIgnoreCase))
 					serviceUrl = this.ResolveUrl(ImageHandlerUrl);
 				else
-					serviceUrl = PageView.NB(ImageHandlerUrl);
+					serviceUrl = PageView.BuildAbsoluteUrl(ImageHandlerUrl);
 			}
 			else if (!string.IsNullOrEmpty(ImageHandlerUrl))
-				serviceUrl = PageView.NB(ImageHandlerUrl);
+				serviceUrl = PageView.BuildAbsoluteUrl(ImageHandlerUrl);
 			descriptor.AddProperty(StringTable.GetString(4500), serviceUrl);
 			descriptor.AddProperty(StringTable.GetString(4531), PageViewID);
 			descriptor.AddProperty(StringTable.GetString(1659), ClientDebug);
@@ -396,7 +396,7 @@ namespace ImageGear.Web.UI {
 			Dictionary<string, object> state = serializer.DeserializeObject(fieldsValue) as Dictionary<string, object>;
 			if (state.ContainsKey(StringTable.GetString(2347)))
 			{
-				DocumentIdentifier = VDE.B(state[StringTable.GetString(2347)] as string);
+				DocumentIdentifier = EncodingHelper.DecodeUrlToken(state[StringTable.GetString(2347)] as string);
 			}
 			if (state.ContainsKey(StringTable.GetString(2398)))
 				PageNumber = (int) state[StringTable.GetString(2398)];
@@ -404,7 +404,7 @@ namespace ImageGear.Web.UI {
 				Selected = (bool) state[StringTable.GetString(4712)];
 			if (state.ContainsKey(StringTable.GetString(4770)))
 			{
-				artData = VDE.B(state[StringTable.GetString(4770)].ToString());
+				artData = EncodingHelper.DecodeUrlToken(state[StringTable.GetString(4770)].ToString());
 				if (ArtEnableMode == ArtEnableOption.ReadWrite) {
 					try {
 						string[] identifierParts = ImGearService.UnencodeIdentifier(DocumentIdentifier, false);
@@ -413,7 +413,7 @@ namespace ImageGear.Web.UI {
 						connection.Close();
 					}
 					catch (Exception ex) {
-						UDE.D.F((-4), StringTable.GetString(4793) + ex.Message);
+						TraceLogger.Instance.Error((-4), StringTable.GetString(4793) + ex.Message);
 					}
 				}
 			}
@@ -465,10 +465,10 @@ namespace ImageGear.Web.UI {
 						if (ImageHandlerUrl.StartsWith(StringTable.GetString(1606), StringComparison.OrdinalIgnoreCase) || ImageHandlerUrl.StartsWith(StringTable.GetString(1615), StringComparison.OrdinalIgnoreCase))
 							serviceUrl = this.ResolveUrl(ImageHandlerUrl);
 						else
-							serviceUrl = PageView.NB(ImageHandlerUrl);
+							serviceUrl = PageView.BuildAbsoluteUrl(ImageHandlerUrl);
 					}
 					else if (!string.IsNullOrEmpty(ImageHandlerUrl))
-						serviceUrl = PageView.NB(ImageHandlerUrl);
+						serviceUrl = PageView.BuildAbsoluteUrl(ImageHandlerUrl);
 					writer.AddAttribute(HtmlTextWriterAttribute.Src, serviceUrl + StringTable.GetString(5042) + this.EncodedDocumentIdentifier + StringTable.GetString(5055) + this.PageNumber.ToString(CultureInfo.InvariantCulture) + StringTable.GetString(5058));
 					writer.RenderBeginTag(HtmlTextWriterTag.Img);
 					writer.RenderEndTag();
