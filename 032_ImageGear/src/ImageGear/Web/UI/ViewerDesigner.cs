@@ -1,5 +1,4 @@
 using System;
-using ImageGear.Web.UI.Internal;
 using System.Xml;
 using System.Collections;
 using System.Diagnostics;
@@ -30,7 +29,7 @@ namespace ImageGear.Web.UI
     ///  Provides a design-time user interface for ImageGear.Web.UI controls.
     /// </summary>
     [EditorBrowsable(EditorBrowsableState.Never)]
-    public class ViewerDesigner : ControlDesigner
+    public partial class ViewerDesigner : ControlDesigner
     {
         private string ControlLocation;
         private string ControlType = string.Empty;

@@ -1,7 +1,15 @@
 // The PageView control on the client: shows the page the server names (state id, pageNumberActual) from the
 // image service (imageHandlerUrl) and, before the page posts back, writes its state as JSON into the hidden field
 // named by clientSideState, which the server reads back (LoadClientViewerState).
+// The server creates the control twice on its element: once from its script descriptor (settings:
+// imageHandlerUrl, clientSideState, ...) and once from its state script (id, pageNumberActual, ...). The second
+// creation gets the first control back, so both sets of properties land on one control.
 ImageGear.Web.UI.PageView = function (element) {
+    var existing = element.control;
+    if (existing instanceof ImageGear.Web.UI.PageView) {
+        Sys.Application.removeComponent(existing);
+        return existing;
+    }
     ImageGear.Web.UI.PageView.initializeBase(this, [element]);
 };
 
@@ -13,7 +21,12 @@ ImageGear.Web.UI.PageView.prototype = {
         var form = this.get_element().form || document.forms[0];
         if (form) $addHandler(form, 'submit', this._submitHandler);
         this._form = form;
-        if (this._id) this.openPage();
+        if (this._id && this._imageHandlerUrl) this.openPage();
+    },
+
+    updated: function () {
+        ImageGear.Web.UI.PageView.callBaseMethod(this, 'updated');
+        if (this._id && this._imageHandlerUrl) this.openPage();
     },
 
     dispose: function () {

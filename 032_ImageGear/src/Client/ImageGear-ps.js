@@ -30,3 +30,5 @@ ImageGear.Web.UI.raise = function (component, name, args) {
     var handler = component.get_events().getHandler(name);
     if (handler) handler(component, args || Sys.EventArgs.Empty);
 };
+
+if (typeof(Sys) !== 'undefined') Sys.Application.notifyScriptLoaded();
