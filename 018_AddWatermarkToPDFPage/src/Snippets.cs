@@ -31,7 +31,7 @@ namespace AddWatermarkToPDFPage
           new ImGearRectangle(0, 0, width, height),
           text, //text
           new ImGearRGBQuad(255, 0, 0), //textEncodingColor
-          ImGearARTTextType.ARTText, //textType
+          ImGearARTTextType.DIRECT_TEXT, //textType
           100, //textAlphaAmount
           new ImGearRGBQuad(255, 0, 0), //fillColor
           new ImGearARTBorder(new ImGearRGBQuad(0, 0, 255), 2), //border
@@ -43,7 +43,7 @@ namespace AddWatermarkToPDFPage
           null, //pin
           null //callout
           );
-        igArtPage.AddMark(igArtText, ImGearARTCoordinatesType.ScreenImageCoordinate);
+        igArtPage.AddMark(igArtText, ImGearARTCoordinatesType.IMAGE_COORD);
 
         //Commit changes to PDF page.
         ImGearART.SavePage(igArtPage, pdfPage);

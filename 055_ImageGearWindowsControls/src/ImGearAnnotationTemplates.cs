@@ -32,10 +32,10 @@ namespace ImageGear.Windows.Controls
             ImGearRGBQuad color = new ImGearRGBQuad(0, 0, 0);
             ImGearRGBQuad fillColor = new ImGearRGBQuad(0, 0, 0);
 
-            const ImGearARTTextType TextType = ImGearARTTextType.Plain;
+            const ImGearARTTextType TextType = ImGearARTTextType.DIRECT_TEXT;
             const ImGearARTPenStyle PenStyle = ImGearARTPenStyle.Solid;
 
-            ImGearARTFontStyles fontStyles = ImGearARTFontStyles.FontStyleRegular;
+            ImGearARTFontStyles fontStyles = ImGearARTFontStyles.Regular;
 
             // The rectangle and the two-point array are shared by several templates, so they start
             // out empty or at default positions. Changing one of these objects in place could

@@ -388,7 +388,7 @@ namespace ImageGear.Windows.Controls
                     ARTPage.RemoveMarks();
                     if (value != null)
                     {
-                        ARTPage.AddMark(value, ImGearARTCoordinatesType.Device);
+                        ARTPage.AddMark(value, ImGearARTCoordinatesType.DEVICE_COORD);
                     }
                     // Passing true keeps O true, so the preview redraw only updates non-scaling
                     // objects.

@@ -713,7 +713,7 @@ namespace ImageGear.Windows.Controls
                             int itemsCount = this.X.Items.Add(Z.BindCommands(PageContextMenu.AnnotationItems.PopupText[nIndex1]));
                         }
                         break;
-                    case ImGearARTMarkType.Custom:
+                    case ImGearARTMarkType.CUSTOM:
 
                         // A custom mark's items are looked up by the mark's runtime class name.
                         // When no entry exists, only the common items are shown.

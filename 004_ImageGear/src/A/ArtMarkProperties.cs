@@ -49,11 +49,11 @@ namespace A
                     ((ImGearARTHollowRectangle)mark).BorderColor = new ImGearColor(color.R, color.G, color.B);
                     break;
 
-                case ImGearARTMarkType.Highlighter:
+                case ImGearARTMarkType.HIGHLIGHTER:
                     ((ImGearARTHighlighter)mark).FillColor = new ImGearColor(color.R, color.G, color.B);
                     break;
 
-                case ImGearARTMarkType.Redaction:
+                case ImGearARTMarkType.REDACTION:
                     ((ImGearARTRedaction)mark).FillColor = new ImGearColor(color.R, color.G, color.B);
                     break;
                     
@@ -115,15 +115,15 @@ namespace A
                     ((ImGearARTNote)mark).FillColor = new ImGearColor(color.R, color.G, color.B);
                     break;
 
-                case ImGearARTMarkType.TextFromFile:
+                case ImGearARTMarkType.TEXT_FROM_FILE:
                     ((ImGearARTTextFromFile)mark).TextColor = new ImGearColor(color.R, color.G, color.B);
                     break;
 
-                case ImGearARTMarkType.TextStamp:
+                case ImGearARTMarkType.TEXT_STAMP:
                     ((ImGearARTTextStamp)mark).TextColor = new ImGearColor(color.R, color.G, color.B);
                     break;
 
-                case ImGearARTMarkType.TypedText:
+                case ImGearARTMarkType.TYPED_TEXT:
                     ((ImGearARTTypedText)mark).TextColor = new ImGearColor(color.R, color.G, color.B);
                     break;
 

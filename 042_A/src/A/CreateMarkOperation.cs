@@ -90,7 +90,7 @@ namespace A
 
             // When the viewer condition holds, the preview is drawn by MarkCreationGraphics and no
             // mark exists until Finish; user-object marks always take the in-progress mark path.
-            if (this.viewer.J.DG() && markType != ImGearARTMarkType.UserObject)
+            if (this.viewer.J.DG() && markType != ImGearARTMarkType.CUSTOM)
             {
                 this.graphics = new MarkCreationGraphics(markType, this.viewer.J.BG(), this.viewer.J.CG(), this.viewer.J.HG(), this.viewer.J.JG());
             }
@@ -280,7 +280,7 @@ namespace A
             // Point and Pin marks are created even without pointer movement; other types need at
             // least one move.
             if ((ImGearARTMarkType.Point == this.markType) ||
-                (ImGearARTMarkType.Pin == this.markType) ||
+                (ImGearARTMarkType.PIN_UP_TEXT == this.markType) ||
                 (!this.HasNoMoves(points)))
             {
                 // Points are brought within the image before the mark is built from them.
@@ -436,7 +436,7 @@ namespace A
                     ImGearRGBQuad textBorderColor = new ImGearRGBQuad(0, 0, 0);
                     ImGearRGBQuad textBackColor = new ImGearRGBQuad(255, 255, 0);
                     ImGearRGBQuad textColor = new ImGearRGBQuad(0, 0, 0);
-                    newMark = new ImGearARTText(bounds, "", textColor, ImGearARTTextType.Normal, -1, textBackColor,
+                    newMark = new ImGearARTText(bounds, "", textColor, ImGearARTTextType.DIRECT_TEXT, -1, textBackColor,
                         new ImGearARTBorder(textBorderColor, LineWidth, ImGearARTPenStyle.SOLID), false, FillTransparency, YJE.B(132), FontSize, FontStyle, null, null);
                     break;
 

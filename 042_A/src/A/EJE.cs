@@ -143,7 +143,7 @@ namespace A {
                 if (oMark != null) {
                     // The mark keeps its first nStart points. Mark types not listed here are left
                     // untouched.
-                    if ((objMarkType == ImGearARTMarkType.Polyline) || (objMarkType == ImGearARTMarkType.BezierCurve)) {
+                    if ((objMarkType == ImGearARTMarkType.Polyline) || (objMarkType == ImGearARTMarkType.CURVE)) {
                         int numberOfPoints = (oMark as ImGearARTPolyline).SelectionPoints.Count;
                         (oMark as ImGearARTPolyline).RemovePoints(nStart, numberOfPoints - nStart);
                     } else if (objMarkType == ImGearARTMarkType.Polygon) {

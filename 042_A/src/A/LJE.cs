@@ -319,7 +319,7 @@ namespace A {
                     // not use the image resolution.
                     if (F.NF.ARTPage is ImGearARTPage) {
                         if ((F.NF.ARTPage as ImGearARTPage).AspectKind ==
-                            ImGearARTAspectKind.Isotropic) {
+                            ImGearARTAspectKind.Absolute) {
                             // Units are in millimeters
                             measure = new ImGearARTPolyRuler(ppts, props.Color);
                             measure.AspectNumeratorX = ImGearARTMeasurementUnit.Millimeter.AspectNumerator;

@@ -161,7 +161,7 @@ namespace A {
       line[0] = tip;
       line[1] = tail;
       switch (type) {
-      case ImGearARTLineHeadType.Arrow:
+      case ImGearARTLineHeadType.SOLID:
         ImGearPoint[] arrowLeft = GeometryHelper.GetPerpendicularSegment(line, angle * Math.PI / 180, 0, size);
         ImGearPoint[] arrowRight = GeometryHelper.GetPerpendicularSegment(line, -angle * Math.PI / 180, 0, size);
         headPoints = new ImGearPoint[ 3 ];
@@ -170,7 +170,7 @@ namespace A {
         headPoints[2] = arrowRight[0];
         style = LineHead.LineHeadStyle.Filled;
         break;
-      case ImGearARTLineHeadType.OpenArrow:
+      case ImGearARTLineHeadType.POINTER:
         ImGearPoint[] openLeft = GeometryHelper.GetPerpendicularSegment(line, angle * Math.PI / 180, 0, size);
         ImGearPoint[] openRight = GeometryHelper.GetPerpendicularSegment(line, -angle * Math.PI / 180, 0, size);
         headPoints = new ImGearPoint[ 3 ];
@@ -183,7 +183,7 @@ namespace A {
         tip = openBase[0];
         style = LineHead.LineHeadStyle.Open;
         break;
-      case ImGearARTLineHeadType.DoubleArrow:
+      case ImGearARTLineHeadType.OPEN:
         ImGearPoint[] doubleLeft = GeometryHelper.GetPerpendicularSegment(line, angle * Math.PI / 180, 0, size);
         ImGearPoint[] doubleRight = GeometryHelper.GetPerpendicularSegment(line, -angle * Math.PI / 180, 0, size);
         ImGearPoint[] doubleBase = GeometryHelper.GetPerpendicularSegment(line, 0, 0, size);
@@ -199,7 +199,7 @@ namespace A {
         }
         style = LineHead.LineHeadStyle.Closed;
         break;
-      case ImGearARTLineHeadType.DoubleOpenArrow:
+      case ImGearARTLineHeadType.POINTER_SOLID:
         ImGearPoint[] doubleOpenLeft = GeometryHelper.GetPerpendicularSegment(line, angle * Math.PI / 180, 0, size);
         ImGearPoint[] doubleOpenRight = GeometryHelper.GetPerpendicularSegment(line, -angle * Math.PI / 180, 0, size);
         // Half the size places the middle vertex halfway down the head, giving the inner notch of
@@ -215,7 +215,7 @@ namespace A {
         tip = doubleOpenMiddle[0];
         style = LineHead.LineHeadStyle.Open;
         break;
-      case ImGearARTLineHeadType.Circle:
+      case ImGearARTLineHeadType.CIRCLE:
         ImGearDoublePoint[] doubleLine = new ImGearDoublePoint[2];
         doubleLine[0] = new ImGearDoublePoint(tip.X, tip.Y);
         doubleLine[1] = new ImGearDoublePoint(tail.X, tail.Y);
@@ -241,7 +241,7 @@ namespace A {
         headPoints = new ImGearPoint[1];
         headPoints[0] = tip;
         break;
-      case ImGearARTLineHeadType.Square:
+      case ImGearARTLineHeadType.SQUARE:
         style = LineHead.LineHeadStyle.Closed;
 
         // Integer division: an odd size gives a square one unit smaller, for example size 5 gives
@@ -256,7 +256,7 @@ namespace A {
         };
 
         break;
-        case ImGearARTLineHeadType.Rhombus:
+        case ImGearARTLineHeadType.DIAMOND:
           style = LineHead.LineHeadStyle.Closed;
 
           ImGearDoublePoint P = new ImGearDoublePoint(tip.X, tip.Y);

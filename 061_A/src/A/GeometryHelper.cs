@@ -402,25 +402,25 @@ namespace A
 		{
 			switch (style)
 			{
-				case ImGearARTPenStyle.IG_ART_PEN_DASH:
+				case ImGearARTPenStyle.DASH:
 					return new double[] { 3, 1 };
-				case ImGearARTPenStyle.IG_ART_PEN_DOT:
+				case ImGearARTPenStyle.DOT:
 					return new double[] { 1, 1 };
-				case ImGearARTPenStyle.IG_ART_PEN_DASHDOT:
+				case ImGearARTPenStyle.DASHDOT:
 					return new double[] { 3, 1, 1, 1 };
-				case ImGearARTPenStyle.IG_ART_PEN_DASHDOTDOT:
+				case ImGearARTPenStyle.DASHDOTDOT:
 					return new double[] { 3, 1, 1, 1, 1, 1 };
-				case ImGearARTPenStyle.IG_ART_PEN_SHORT_DASH:
+				case ImGearARTPenStyle.PDFDASH1:
 					return new double[] { 2, 2 };
-				case ImGearARTPenStyle.IG_ART_PEN_SHORT_DOT:
+				case ImGearARTPenStyle.PDFDASH2:
 					return new double[] { 3, 3 };
-				case ImGearARTPenStyle.IG_ART_PEN_SHORT_DASHDOT:
+				case ImGearARTPenStyle.PDFDASH3:
 					return new double[] { 4, 4 };
-				case ImGearARTPenStyle.IG_ART_PEN_SHORT_DASHDOTDOT:
+				case ImGearARTPenStyle.PDFDASH4:
 					return new double[] { 4, 3, 2, 3 };
-				case ImGearARTPenStyle.IG_ART_PEN_LONG_DASH:
+				case ImGearARTPenStyle.PDFDASH5:
 					return new double[] { 4, 3, 16, 3 };
-				case ImGearARTPenStyle.IG_ART_PEN_LONG_DOT:
+				case ImGearARTPenStyle.PDFDASH6:
 					return new double[] { 8, 4, 4, 4 };
 				default :
 					return null;

@@ -57,7 +57,7 @@ namespace A
 		public static ImGearARTText CreateLabel(ImGearARTPolyRuler mark, G converter, K parameters)
 		{
 			string text = FormatLabel(mark, parameters);
-			ImGearARTText imGearARTText = new ImGearARTText(default(ImGearRectangle), text, mark.Color, ImGearARTTextType.Background, mark.Opacity, null, null, false, 0, mark.FontName, mark.FontSize, mark.FontStyleART, null, null);
+			ImGearARTText imGearARTText = new ImGearARTText(default(ImGearRectangle), text, mark.Color, ImGearARTTextType.DIRECT_TEXT, mark.Opacity, null, null, false, 0, mark.FontName, mark.FontSize, mark.FontStyleART, null, null);
 			System.Windows.Size size = SWD.TB(imGearARTText, converter);
 			double width = converter.L(size.Width);
 			double height = converter.L(size.Height);
@@ -185,7 +185,7 @@ namespace A
 					dy = (double)Math.Abs(selectionPoints[i].Y - selectionPoints[i + 1].Y) * (double)mark.AspectNumeratorY / (double)mark.AspectDenominatorY;
 					// With a fixed resolution the scaled deltas are divided by the image
 					// resolution and then by 39.37.
-					if (parameters != null && parameters.AspectKind == ImGearARTAspectKind.FixedResolution && parameters.ImageResolution != null)
+					if (parameters != null && parameters.AspectKind == ImGearARTAspectKind.Absolute && parameters.ImageResolution != null)
 					{
 						ImGearResolution imGearResolution = ImGearARTPolyRuler.KC(parameters.ImageResolution);
 						dx *= (double)imGearResolution.XDenominator / (double)imGearResolution.XNumerator;

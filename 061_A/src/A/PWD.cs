@@ -68,7 +68,7 @@ namespace A
       if (argstext.Contains())
         return ImGearARTMarkHitTest.Mark;
 
-      return ImGearARTMarkHitTest.OutsideOfMark;
+      return ImGearARTMarkHitTest.OUTSIDE;
     }
   }
 }

@@ -131,7 +131,7 @@ namespace A
                 Point endingPoint = new System.Windows.Point(point.X, point.Y);
                 System.Windows.Point[] startingPoints = GeometryHelper.GetArrowPoints(endingPoint, bounds);
 
-                if (Mark.Callout.Type == ImGearARTCalloutType.Triangle)
+                if (Mark.Callout.Type == ImGearARTCalloutType.TRIANGLE)
                 {
                     // The triangle is built from the two side points given by GetArrowPoints, and the
                     // callout end is added last. AddBorders depends on the tip being the final
@@ -346,17 +346,17 @@ namespace A
                     return startingPoint;
 
                 // Lower-left corner of the artwork
-                case ImGearARTPinAlignment.LowerLeft:
+                case ImGearARTPinAlignment.LEFT_BOTTOM:
                     // One, two and three corners away from the start are the lower-left,
                     // lower-right and upper-left corners as they look on screen.
                     return MoveAlongCorners(points, startingPoint, counterClockWise ? -1 : 1);
 
                 // Lower-right corner of the artwork
-                case ImGearARTPinAlignment.LowerRight:
+                case ImGearARTPinAlignment.RIGHT_BOTTOM:
                     return MoveAlongCorners(points, startingPoint, counterClockWise ? -2 : 2);
 
                 // Upper-left corner of the artwork
-                case ImGearARTPinAlignment.UpperLeft:
+                case ImGearARTPinAlignment.LEFT_TOP:
                     return MoveAlongCorners(points, startingPoint, counterClockWise ? -3 : 3);
             }
 

@@ -134,7 +134,7 @@ namespace A
                         }
                     }
                 }
-                else if (this.textMark.Callout.Type == ImGearARTCalloutType.Quad)
+                else if (this.textMark.Callout.Type == ImGearARTCalloutType.TRIANGLE)
                 {
                     GeometryHelper.PolygonHitTester quadHit = new GeometryHelper.PolygonHitTester(new System.Windows.Point((double)devicePoint.X, (double)devicePoint.Y), new System.Windows.Point[]
                     {

@@ -48,7 +48,7 @@ namespace A {
             ImGearARTText uiText = new ImGearARTText(new ImGearRectangle(),
                 angle,
                 mark.Color,
-                ImGearARTTextType.ppmt,
+                ImGearARTTextType.DIRECT_TEXT,
                 mark.Opacity,
                 null,
                 null,

@@ -149,7 +149,7 @@ namespace A
             }
 
             // Draw polygon with holes according to the fill rule of the mark.
-            if (Mark.FillRule == ImGearARTFillRule.Nonzero)
+            if (Mark.FillRule == ImGearARTFillRule.NonZero)
             {
                 // Any other fill rule keeps the WPF default for Polygon, which is EvenOdd.
                 polygon.FillRule = System.Windows.Media.FillRule.Nonzero;

@@ -180,7 +180,7 @@ namespace ImageGear.WPF
 				else
 				{
 					ImageGear.Display.ImGearPageDisplay v = new ImGearPageDisplay(localPage, artPage);
-                    ImGearPage burnInPage = ART.ImGearART.BurnIn(localPage, artPage, ART.ImGearARTBurnInOptions.Default, null);
+                    ImGearPage burnInPage = ART.ImGearART.BurnIn(localPage, artPage, ART.ImGearARTBurnInOptions.ALL, null);
                     image = parent._bitmapSourceConverter.ThumbnailFromImGearPage(burnInPage, nWidth, nHeight, Colors.Transparent, dpiX, dpiY,
                         ImGearInterpolationOptions.GetDefault(nInterpolation));
 				}

@@ -751,7 +751,25 @@ namespace ImageGear.ART
         POLYRULER       = 607,
         POPUPTEXT       = 608,
 
-        CUSTOM          = 800
+        CUSTOM          = 800,
+
+        /// <summary>
+        /// Names other parts give the same kinds (their enum versions); each has the value of the
+        /// name it is set to.
+        /// </summary>
+        NONE = SELECT,
+        Line = LINE, FreeLine = FREEHAND_LINE, Freehand = FREEHAND_LINE,
+        HollowRectangle = HOLLOW_RECTANGLE, FilledRectangle = FILLED_RECTANGLE, Note = ATTACH_A_NOTE,
+        FilledPolygon = FILLED_POLYGON, HollowPolygon = HOLLOW_POLYGON, Polyline = POLYLINE,
+        FilledEllipse = FILLED_ELLIPSE, HollowEllipse = HOLLOW_ELLIPSE, Arrow = ARROW, HotSpot = HOTSPOT,
+        Ruler = RULER, Protractor = PROTRACTOR, Button = BUTTON, PinUpText = PIN_UP_TEXT, RichText = RICH_TEXT,
+        Point = POINT, Curve = CURVE, TextCallout = CALLOUT, Rectangle = RECTANGLE, Ellipse = ELLIPSE,
+        Polygon = POLYGON, Text = TEXT, Image = IMAGE, PolyRuler = POLYRULER, PopupText = POPUPTEXT,
+        eAMT_3D = IMAGE, eAMT_BUTTON = BUTTON,
+        iartnMTLine = LINE, iartnMTFreehand = FREEHAND_LINE, iartnMTPolyline = POLYLINE, iartnMTRuler = RULER,
+        iartnMTProtractor = PROTRACTOR, iartnMTPoint = POINT, iartnMTCurve = CURVE, iartnMTRectangle = RECTANGLE,
+        iartnMTEllipse = ELLIPSE, iartnMTPolygon = POLYGON, iartnMTText = TEXT, iartnMTImage = IMAGE,
+        iartnMTPolyRuler = POLYRULER, iartnMTPopupText = POPUPTEXT, iartnMTCustom = CUSTOM
     }
 
     public enum ImGearARTAccess  
@@ -782,7 +800,8 @@ namespace ImageGear.ART
 	    PDFDASH3 = 7,
 	    PDFDASH4 = 8,
 	    PDFDASH5 = 9,
-	    PDFDASH6 = 10
+	    PDFDASH6 = 10,
+        Solid = SOLID
 	
     }
 
@@ -796,14 +815,25 @@ namespace ImageGear.ART
         SQUARE = 5, 
         DIAMOND = 6,
         CIRCLE = 7,
-        SLASH = 8
+        SLASH = 8,
+        /// <summary>A filled square; the presentation draws it, the bounds code here has no case for it.</summary>
+        SquareFilled = 9,
+        None = NONE
     }
 
     public enum ImGearARTMarkHitTest 
     {
         OUTSIDE = 1, 
         INBOUNDARY = 2, 
-        ONMARK = 3
+        ONMARK = 3,
+
+        /// <summary>
+        /// Names the presentation parts give the same results: a miss, a hit on a handle or the
+        /// outline, a hit on the mark.
+        /// </summary>
+        None = OUTSIDE, Outside = OUTSIDE, OutsideMark = OUTSIDE, HitTestOutside = OUTSIDE, Miss = OUTSIDE,
+        Border = INBOUNDARY, Handle = INBOUNDARY, HitMarkUnit = INBOUNDARY,
+        Inside = ONMARK, InsideMark = ONMARK, HitTestInside = ONMARK, Mark = ONMARK, Hit = ONMARK, Full = ONMARK, Filled = ONMARK
     }
 
     public enum ImGearARTPinAlignment 
@@ -816,13 +846,16 @@ namespace ImageGear.ART
         /// and formatting the value may give either name.
         /// </summary>
         RIGHT_BOTTON = 3, 
-        RIGHT_BOTTOM = 3 
+        RIGHT_BOTTOM = 3,
+        /// <summary>Centre of the first text line at its baseline; drawn by the presentation.</summary>
+        BaselineCenter = 4
     }
     
     public enum ImGearARTCalloutType
     {
         LINE = 0, 
-        TRIANGLE = 1
+        TRIANGLE = 1,
+        Line = LINE
     }
 
     /// <summary>
@@ -841,19 +874,24 @@ namespace ImageGear.ART
     public enum ImGearARTSelectionType
     {
         Rectangle = 1,
-        PointList = 2
+        PointList = 2,
+        Points = PointList
     }
 
     public enum ImGearARTTextType
     {
         DIRECT_TEXT = 0, 
-        FILE_NAME = 1
+        FILE_NAME = 1,
+        Fixed = DIRECT_TEXT,
+        imGearARTTextTypeUnicode = DIRECT_TEXT
     }
 
     public enum ImGearARTCapStyle
     {
         Flat = 0,
-        Round = 1
+        Round = 1,
+        /// <summary>Other names of the flat cap (the presentation draws them flat).</summary>
+        None = Flat, Square = Flat, Bevel = Flat
     }
 
     public enum ImGearARTFillRule 
@@ -865,13 +903,15 @@ namespace ImageGear.ART
     public enum ImGearARTJoinStyle
     {
         Miter = 0,
-        Round = 1
+        Round = 1,
+        Mitered = Miter
     }
 
     public enum ImGearARTAspectKind
     {
         Relative = 0,
-        Absolute = 1
+        Absolute = 1,
+        Static = Absolute
     }
 
 	/// <summary>

@@ -1149,7 +1149,7 @@ namespace ImageGear.ART
 			A.N builder = new A.N(pageDisplay);
 			builder.F(StartPoint, EndPoint, Width, ImGearARTCapStyle.Flat);
 			builder.F(EndPoint, StartPoint, Width, ImGearARTCapStyle.Flat);
-			ImGearARTJoinStyle jointStyle = CapStyle == ImGearARTCapStyle.Round ? ImGearARTJoinStyle.Round : ImGearARTJoinStyle.Flat;
+			ImGearARTJoinStyle jointStyle = CapStyle == ImGearARTCapStyle.Round ? ImGearARTJoinStyle.Round : ImGearARTJoinStyle.Miter;
 			builder.E(StartPoint, EndPoint, ImGearARTLineHeadType.SLASH, StartLineLength, 90, Width, CapStyle, jointStyle);
 			builder.E(EndPoint, StartPoint, ImGearARTLineHeadType.SLASH, EndLineLength, 90, Width, CapStyle, jointStyle);
 			if (IsLabelVisible)

@@ -157,7 +157,7 @@ namespace ImageGear.Demos
 
                 AddJoinPoint(degPointA[2], degPointA[1], point3[0], nWidth, joinStyle);
             }
-            else if (linetypeHead == ImGearARTLineHeadType.CAPSTYLE)
+            else if (linetypeHead == ImGearARTLineHeadType.POINTER)
             {
                 ImGearPoint[] degPointA = new ImGearPoint[3];
 

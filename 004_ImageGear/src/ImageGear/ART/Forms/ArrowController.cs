@@ -34,7 +34,7 @@ namespace ImageGear.ART.Forms {
                 // Legacy appearance replaces the template colour and head with red and a filled
                 // head.
                 arrow.Color = new ImGearRGBQuad(255, 0, 0);
-                arrow.HeadType = ImGearARTLineHeadType.eAHT_FILLED;
+                arrow.HeadType = ImGearARTLineHeadType.SOLID;
             }
             return arrow;
         }

@@ -1,5 +1,6 @@
 using System;
 using System.Drawing;
+using System.Linq;
 using System.Windows.Forms;
 
 namespace ImageGear.ART.Forms
@@ -60,7 +61,7 @@ namespace ImageGear.ART.Forms
             Controls.Add(panel);
 
             btnSelect = AddButton(ImGearARTMarkType.SELECT);
-            foreach (ImGearARTMarkType markType in Enum.GetValues(typeof(ImGearARTMarkType)))
+            foreach (ImGearARTMarkType markType in Enum.GetValues(typeof(ImGearARTMarkType)).Cast<ImGearARTMarkType>().Distinct())
             {
                 if (markType == ImGearARTMarkType.SELECT || markType == ImGearARTMarkType.CUSTOM)
                 {

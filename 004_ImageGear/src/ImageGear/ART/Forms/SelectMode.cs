@@ -86,12 +86,12 @@ namespace ImageGear.ART.Forms {
                                     image3DToolBar.OnMouseDown(e);
                                 }
                                 break;
-                            case ImGearARTMarkType.eAMT_AUDIO:
+                            case ImGearARTMarkType.AUDIO:
                                 // Plays the named file without waiting on the result of the call.
                                 SoundPlayer.Play(((ImGearARTAudio)mark).FileName);
                                 break;
                             case ImGearARTMarkType.eAMT_BUTTON:
-                                ((ImGearARTButton)mark).State = ImGearARTButtonState.eABS_PRESSED;
+                                ((ImGearARTButton)mark).State = ImGearARTButtonState.PRESSED;
                                 // The pressed button is kept as the active mark so MouseUp can
                                 // release it and raise the push event.
                                 activeMark = mark;
@@ -100,7 +100,7 @@ namespace ImageGear.ART.Forms {
                             // The mark is removed only when the typed text matches its password
                             // exactly. A wrong entry shows a warning and keeps the mark, and a
                             // cancelled dialog leaves it unchanged.
-                            case ImGearARTMarkType.eAMT_ENCRYPTION:
+                            case ImGearARTMarkType.ENCRYPTION:
                                 InputBox inputBox = new InputBox(ImGearART.Local[5055], ImGearART.Local[5054],
                                     string.Empty, true);
                                 if (inputBox.ShowDialog() == DialogResult.OK) {
@@ -119,11 +119,11 @@ namespace ImageGear.ART.Forms {
                                 activeMark = mark;
                                 this.pageView.Update();
                                 break;
-                            case ImGearARTMarkType.eAMT_HOT_SPOT:
+                            case ImGearARTMarkType.HOTSPOT:
                                 if (OnHotSpotHit != null)
                                     OnHotSpotHit((ImGearARTHotSpot)mark);
                                 break;
-                            case ImGearARTMarkType.eAMT_POPUP_TEXT:
+                            case ImGearARTMarkType.POPUPTEXT:
                                 ((ImGearARTPopupText)mark).IsOpen = true;
                                 break;
                         }
@@ -186,7 +186,7 @@ namespace ImageGear.ART.Forms {
                     if (activeMark != null) {
                         switch (activeMark.Type) {
                             case ImGearARTMarkType.eAMT_BUTTON:
-                                ((ImGearARTButton)activeMark).State = ImGearARTButtonState.eABS_RELEASED;
+                                ((ImGearARTButton)activeMark).State = ImGearARTButtonState.NORMAL;
                                 if (OnGButtonPushed != null)
                                     OnGButtonPushed((ImGearARTButton)activeMark);
                                 activeMark = null;

@@ -74,7 +74,7 @@ namespace ImageGear.Windows.Controls
 
             // On a page whose aspect kind is Image, the ruler measures in millimetres through the
             // aspect fields instead of by resolution.
-            if (F.NF != null && F.NF.ARTPage != null && F.NF.ARTPage is ImGearARTPage && ((ImGearARTPage)F.NF.ARTPage).AspectKind == ImGearARTAspectKind.Image)
+            if (F.NF != null && F.NF.ARTPage != null && F.NF.ARTPage is ImGearARTPage && ((ImGearARTPage)F.NF.ARTPage).AspectKind == ImGearARTAspectKind.Absolute)
             {
                 newruler = new ImGearARTRuler(oldruler.StartPoint, oldruler.EndPoint, oldruler.Color);
                 newruler.AspectNumeratorX = ImGearARTMeasurementUnit.Millimeter.AspectNumerator;
@@ -116,7 +116,7 @@ namespace ImageGear.Windows.Controls
             {
                 mark = new ImGearARTProtractor(new ImGearPoint(ptPoints[0].X, ptPoints[0].Y), new ImGearPoint(ptPoints[1].X, ptPoints[1].Y), new ImGearPoint(ptPoints[1].X, ptPoints[1].Y), ((ImGearARTRuler)mark).Color);
                 F.FH().RemoveMarks();
-                int id = F.FH().AddMark(mark, ImGearARTCoordinatesType.DoublePreciseOrig);
+                int id = F.FH().AddMark(mark, ImGearARTCoordinatesType.IMAGE_COORD);
                 mark = F.FH().MarkGet(id);
             }
             else

@@ -619,11 +619,11 @@ namespace ImageGear.Windows.Controls.MarkPropertyGrid
             // turned on.
             this.callout = this.mark.Callout;
             if (this.callout == null)
-                this.callout = new ImGearARTCallout(ImageGear.ART.ImGearARTCalloutType.imGearARTCalloutTypeLowerMiddle, this.mark.Bounds.Width, this.mark.Bounds.Height * 3 / 2);
+                this.callout = new ImGearARTCallout(ImageGear.ART.ImGearARTCalloutType.LINE, this.mark.Bounds.Width, this.mark.Bounds.Height * 3 / 2);
             this.pin = this.mark.Pin;
             // The default pin uses the RGB value (200, 200, 0) and top-left alignment.
             if (this.pin == null)
-                this.pin = new ImGearARTPin((IImGearRGBQuad)new ImGearRGBQuad(200, 200, 0), ImageGear.ART.ImGearARTPinAlignment.imGearARTPinAlignmentTopLeft);
+                this.pin = new ImGearARTPin((IImGearRGBQuad)new ImGearRGBQuad(200, 200, 0), ImageGear.ART.ImGearARTPinAlignment.LEFT_TOP);
             this.calloutborder = (ImGearARTBorder)null;
             // The callout line is read from the mark's real callout, not the default one, so a
             // callout created here starts with no line copy and falls back to a black, 1-wide
