@@ -59,7 +59,7 @@ namespace ImageGear.Windows.Controls
                 FillOpacity,
                 FontName,
                 FontSize,
-                fontStyles);
+                fontStyles, null, null);
 
             // Unlike Text, which uses FillOpacity, the popup text is created with an opacity of
             // 255, which is fully opaque.
@@ -75,7 +75,7 @@ namespace ImageGear.Windows.Controls
                 255,
                 FontName,
                 FontSize,
-                fontStyles);
+                fontStyles, null, null);
 
             // Each shape's colors must be assigned before the constructor that reads them, so this
             // reassignment order matters.

@@ -187,7 +187,7 @@ namespace A
 					// resolution and then by 39.37.
 					if (parameters != null && parameters.AspectKind == ImGearARTAspectKind.Absolute && parameters.ImageResolution != null)
 					{
-						ImGearResolution imGearResolution = ImGearARTPolyRuler.KC(parameters.ImageResolution);
+						ImGearResolution imGearResolution = ImGearARTPolyRuler.EnsureResolution(parameters.ImageResolution);
 						dx *= (double)imGearResolution.XDenominator / (double)imGearResolution.XNumerator;
 						dy *= (double)imGearResolution.YDenominator / (double)imGearResolution.YNumerator;
 						dx /= 39.37;

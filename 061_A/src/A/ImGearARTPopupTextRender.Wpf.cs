@@ -35,12 +35,12 @@ namespace A
 			}
 			if (base.Mark.IsOpen && base.Mark.Visible)
 			{
-				ImGearARTText imGearARTText = base.Mark.PC();
+				ImGearARTText imGearARTText = base.Mark.CreateTextDialog();
 				if (imGearARTText != null)
 				{
 					new SWD(imGearARTText, base.Parameters, base.Converter).FB(A);
 					// Stores the laid-out text box on the mark.
-					base.Mark.QC(imGearARTText.X, imGearARTText.Y, imGearARTText.Width, imGearARTText.Height);
+					base.Mark.SetXYWH(imGearARTText.X, imGearARTText.Y, imGearARTText.Width, imGearARTText.Height);
 				}
 			}
 			return null;

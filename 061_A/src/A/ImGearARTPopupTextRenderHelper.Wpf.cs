@@ -20,7 +20,7 @@ namespace A
 		public ImGearARTMarkHitTest HitTest()
 		{
 			IImGearPoint imGearPoint = this.converter.K(new ImGearPoint(this.mark.X + this.mark.AnchorX, this.mark.Y + this.mark.AnchorY));
-			IImGearSize imGearSize = this.mark.OC();
+			IImGearSize imGearSize = this.mark.GetPopupIconImageSize();
 			// The icon box is centred on the converted anchor, as DrawIcon places it.
 			ImGearRectangle imGearRectangle = new ImGearRectangle(imGearPoint.X - imGearSize.cX / 2, imGearPoint.Y - imGearSize.cY / 2, imGearSize.cX, imGearSize.cY);
 			IImGearRectangle imGearRectangle2 = this.converter.K(this.mark.Bounds);

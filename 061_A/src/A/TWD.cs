@@ -111,7 +111,7 @@ namespace A
             {
                 // The callout position is an offset from the top-left corner of the mark, so the
                 // tip is moved by that corner.
-                IImGearPoint calloutOffset = global::A.F.F(this.textMark.Callout.X, this.textMark.Callout.Y);
+                IImGearPoint calloutOffset = global::A.F.CreatePoint(this.textMark.Callout.X, this.textMark.Callout.Y);
                 System.Windows.Point calloutTip = default(System.Windows.Point);
                 calloutTip.X = calloutOffset.X + markRectangle.Left;
                 calloutTip.Y = calloutOffset.Y + markRectangle.Top;

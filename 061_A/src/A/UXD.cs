@@ -375,7 +375,7 @@ namespace A {
             vector1[1].X = mark.StartPoint.X;
             vector1[1].Y = mark.StartPoint.Y;
             double vector1Angle =
-                ImGearARTProtractor.KE(mark, vector1);
+                ImGearARTProtractor.CalculateSingleAngle(mark, vector1);
 
             ImGearPoint[] vector2 = new ImGearPoint[2];
             vector2[0].X = mark.HeadPoint.X;
@@ -383,7 +383,7 @@ namespace A {
             vector2[1].X = mark.EndPoint.X;
             vector2[1].Y = mark.EndPoint.Y;
             double vector2Angle =
-                ImGearARTProtractor.KE(mark, vector2);
+                ImGearARTProtractor.CalculateSingleAngle(mark, vector2);
 
             // Folds the difference into the range 0..180, so the label always shows the smaller
             // angle between the two arms. For example, 350 - 10 = 340, which becomes 360 - 340 =

@@ -30,6 +30,22 @@ namespace ImageGear.ART
         // metadata tag that holds the ART data of a raster page
         private const int ART30DataTag = 32932;
 
+        /// <summary>
+        /// The component's own strings (captions and messages of its dialogs), read by number.
+        /// </summary>
+        internal static readonly LocalStrings Local = new LocalStrings();
+
+        /// <summary>
+        /// String table read by number; the texts are hidden, so each number answers its token "#n".
+        /// </summary>
+        internal sealed class LocalStrings
+        {
+            internal string this[int index]
+            {
+                get { return "#" + index; }
+            }
+        }
+
         #endregion fields
 
         #region construction/destruction
