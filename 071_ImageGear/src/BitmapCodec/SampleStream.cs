@@ -33,5 +33,21 @@ namespace BitmapCodec
 		public abstract void WriteNext();
 
 		public abstract void WriteSamples(uint[] samples);
+
+		// the names ColorReducer calls the row buffer, the read and the write by
+		public uint[] ajc
+		{
+			get { return this.Samples; }
+		}
+
+		public uint[] a()
+		{
+			return this.ReadNext();
+		}
+
+		public void B()
+		{
+			this.WriteNext();
+		}
 	}
 }

@@ -1,5 +1,4 @@
 using ImageGear.Core;
-using ImageGear.Core.Diagnostics;
 using BitmapCodec;
 using BitmapFormats;
 using TransformLayout = Conversion.ColorTransform.TransformLayout;

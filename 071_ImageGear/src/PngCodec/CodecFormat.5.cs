@@ -5,8 +5,6 @@ using Palettes;
 using ColorTransforms;
 using ImageGear.Core;
 using ImageGear.Formats;
-using ImageGear.Private;
-using ImageGear.Utilities;
 using App.ByteConversion;
 namespace PngCodec
 {

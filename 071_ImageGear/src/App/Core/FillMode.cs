@@ -13,4 +13,10 @@ internal enum FillMode
     Fill4,
     Fill5,
     Fill6,
+    // the names ConversionMatcher's table uses: indexed, grey, RGB, the other spaces, none
+    Secondary = Fill0,
+    Primary = Fill1,
+    Quaternary = Fill3,
+    Other = Fill4,
+    Unknown = Fill5,
 }

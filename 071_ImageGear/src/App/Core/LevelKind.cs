@@ -11,4 +11,10 @@ internal enum LevelKind
     Level2,
     Level3,
     Level4,
+    // the names ConversionMatcher ranks by (lower ranks better)
+    Exact = Level0,
+    Close = Level1,
+    Reduced = Level2,
+    Partial = Level3,
+    Unsupported = Level4,
 }

@@ -1,3 +1,5 @@
+using ImageGear.Processing;
+
 namespace ImageGear.Core
 {
 	public struct ImGearChannelRange

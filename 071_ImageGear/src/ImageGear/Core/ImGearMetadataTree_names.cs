@@ -84,6 +84,10 @@ namespace ImageGear.Core
 		internal ImGearMetadataLeaf A(Enum tag) { return LookUpLeafByEnum(tag); }
 		internal ImGearMetadataLeaf FindLeaf(Enum tag) { return LookUpLeafByEnum(tag); }
 		internal ImGearMetadataLeaf GetLeaf(Enum tag) { return LookUpLeafByEnum(tag); }
+		// the XMP codec looks trees up by number and name and adds nodes under the same short name
+		internal ImGearMetadataTree A(int tag) { return LookUpTreeByTag(tag); }
+		internal ImGearMetadataTree A(string name) { return LookUpTreeByName(name); }
+		internal int A(ImGearMetadataNode node) { return Add(node); }
 
 		internal ImGearMetadataTree a(Enum tag) { return LookUpTreeByEnum(tag); }
 		internal ImGearMetadataTree LookUpTree(Enum tag) { return LookUpTreeByEnum(tag); }

@@ -26,6 +26,12 @@ namespace ImageGear.Formats
 		PS = 15,
 		TIF = 20,
 		ICO = 26,
+		// the pixel formats the XMP codec also names, numbered as ImGearFormats
+		PCX = 12,
+		WMF = 30,
+		PSD = 48,
+		SVG = 49,
+		WEBP = 51,
 		// metadata formats
 		// EXIF/DCF format
 		EXIF = 1100,
@@ -307,6 +313,14 @@ namespace ImageGear.Formats
 	{
 		FORMAT = (int)ImGearMetadataFormats.PDF,
 		XMP = 14,
+	};
+	/// <summary>PostScript metadata: the XMP tree (also called METADATA), numbered like the PDF one.</summary>
+	[Serializable]
+	public enum ImGearPSTagIDs
+	{
+		FORMAT = (int)ImGearMetadataFormats.PS,
+		XMP = 14,
+		METADATA = XMP,
 	};
 	[Serializable]
 	public enum ImGearPHOTOSHOPTagIDs

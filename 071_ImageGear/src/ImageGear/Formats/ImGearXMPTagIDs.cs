@@ -3,9 +3,10 @@ using System;
 namespace ImageGear.Formats
 {
 	/// <summary>
-	/// Node ids of an XMP metadata tree, 0 to 14 as the metadata dictionary lists them: the root,
-	/// one context per schema (prefix, URI, description, property list), and per property its
-	/// value, structure or array (ordered Seq, orderless Bag, alternative Alt) whose items are 12.
+	/// Node ids of an XMP metadata tree, the numbers the XMP codec (XmpCodec) writes and reads: the
+	/// root, one context per schema (about, namespace entries with prefix and URI, property list),
+	/// and per property its value, array (ordered Seq, orderless Bag, alternative Alt) whose items
+	/// are 12, structure 14 and qualifiers 15.
 	/// The short names (Properties, Seq, ...) are the spellings other callers use.
 	/// </summary>
 	[Serializable]
@@ -13,19 +14,20 @@ namespace ImageGear.Formats
 	{
 		RootTag = 0,
 		ContextTag = 1,
-		ContextNamespacePrefixTag = 2,
-		ContextNamespaceUriTag = 3,
-		ContextDescrTag = 4,
-		ContextDataPropertyListTag = 5,
-		PropertyItemTag = 6,
-		PropertyItemValueTag = 7,
-		PropertyItemStructureTag = 8,
+		ContextDescrTag = 2,
+		ContextNamespaceTag = 3,
+		ContextNamespacePrefixTag = 4,
+		ContextNamespaceUriTag = 5,
+		ContextDataPropertyListTag = 6,
+		PropertyItemTag = 7,
+		PropertyItemValueTag = 8,
 		PropertyItemOrderedTag = 9,
 		PropertyItemOrderlessTag = 10,
 		PropertyItemAlternativeTag = 11,
 		PropertyItemArrayItemTag = 12,
 		PropertyItemAlternativeValueTag = 13,
-		Qualifiers = 14,
+		PropertyItemStructureTag = 14,
+		Qualifiers = 15,
 
 		Prefix = ContextNamespacePrefixTag,
 		PREFIX = ContextNamespacePrefixTag,
