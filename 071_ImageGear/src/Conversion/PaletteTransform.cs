@@ -63,7 +63,7 @@ namespace  Conversion {
 			this.sourceEndpoint.Remapper.Bind(sourceRow, count);
 			this.destinationEndpoint.Remapper.Bind(destinationRow, count);
 			this.sourceEndpoint.Remapper.Fetch();
-			System.Array.Copy(this.sourceEndpoint.Remapper.Buffer().Content, this.sourceEndpoint.Remapper.Buffer().Offset, this.destinationEndpoint.Remapper.Buffer().Content, this.destinationEndpoint.Remapper.Buffer().Offset, count * this.sourceEndpoint.Depths.Length);
+			System.Array.Copy(this.sourceEndpoint.Remapper.Buffer.Content, this.sourceEndpoint.Remapper.Buffer.Offset, this.destinationEndpoint.Remapper.Buffer.Content, this.destinationEndpoint.Remapper.Buffer.Offset, count * this.sourceEndpoint.Depths.Length);
 			this.destinationEndpoint.Remapper.Commit();
 		}
 

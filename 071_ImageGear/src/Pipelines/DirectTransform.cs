@@ -89,7 +89,7 @@ namespace  Pipelines {
 			sourceEndpoint.Remapper.Fetch();
 			// Copies count pixels multiplied by the channel count, relying on the equal channel
 			// counts checked by CanConvert.
-			System.Array.Copy(sourceEndpoint.Remapper.Buffer().Content, sourceEndpoint.Remapper.Buffer().Offset, destinationEndpoint.Remapper.Buffer().Content, destinationEndpoint.Remapper.Buffer().Offset, count * destinationEndpoint.Depths.Length);
+			System.Array.Copy(sourceEndpoint.Remapper.Buffer.Content, sourceEndpoint.Remapper.Buffer.Offset, destinationEndpoint.Remapper.Buffer.Content, destinationEndpoint.Remapper.Buffer.Offset, count * destinationEndpoint.Depths.Length);
 			destinationEndpoint.Remapper.Commit();
 		}
 

@@ -176,14 +176,14 @@ namespace  Pipelines {
 			this.sourceEndpoint.Remapper.Bind(sourceRow, count);
 			this.destinationEndpoint.Remapper.Bind(destinationRow, count);
 			this.sourceEndpoint.Remapper.Fetch();
-			this.firstStage.Assign(this.sourceEndpoint.Remapper.Buffer(), count);
-			this.secondStage.Convert(this.firstStage.Buffer(), this.sourceEndpoint.Depths.Length, this.destinationEndpoint.Remapper.Buffer(), this.destinationEndpoint.Depths.Length, count);
+			this.firstStage.Assign(this.sourceEndpoint.Remapper.Buffer, count);
+			this.secondStage.Convert(this.firstStage.Buffer, this.sourceEndpoint.Depths.Length, this.destinationEndpoint.Remapper.Buffer, this.destinationEndpoint.Depths.Length, count);
 			// Runs after the second stage, so the first stage both prepares the input and finishes
 			// the output.
-			this.firstStage.Process(this.destinationEndpoint.Remapper.Buffer(), count);
+			this.firstStage.Process(this.destinationEndpoint.Remapper.Buffer, count);
 			// Extras are copied from the widened source buffer after colour conversion so the
 			// stages cannot overwrite them.
-			this.remapper.Remap(this.sourceEndpoint.Remapper.Buffer(), this.destinationEndpoint.Remapper.Buffer(), count);
+			this.remapper.Remap(this.sourceEndpoint.Remapper.Buffer, this.destinationEndpoint.Remapper.Buffer, count);
 			this.destinationEndpoint.Remapper.Commit();
 		}
 

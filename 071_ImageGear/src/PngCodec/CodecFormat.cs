@@ -872,14 +872,14 @@ namespace PngCodec
 		private bool IsReducedImage(ImGearMetadataTree tree)
 		{
 			bool reduced = false;
-			ImGearMetadataLeaf leaf = tree.Children.LookUp(ImGearTIFTagIDs.NEW_SUBFILE_TYPE);
+			ImGearMetadataLeaf leaf = tree.Children.LookUpLeafByEnum(ImGearTIFTagIDs.NEW_SUBFILE_TYPE);
 			if (leaf != null)
 			{
 				reduced = (ReadInt(leaf.Data) & 1) == 1;
 			}
 			else
 			{
-				leaf = tree.Children.LookUp(ImGearTIFTagIDs.SUBFILE_TYPE);
+				leaf = tree.Children.LookUpLeafByEnum(ImGearTIFTagIDs.SUBFILE_TYPE);
 				if (leaf != null && leaf.Data is short)
 				{
 					reduced = ReadInt(leaf.Data) == 2;

@@ -9,6 +9,7 @@ using ImageGear.Formats;
 using Imaging;
 using Palettes;
 using Resources;
+using ColorTransform = Conversion.ColorTransform;
 
 namespace App.Core
 {

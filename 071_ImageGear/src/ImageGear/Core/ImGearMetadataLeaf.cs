@@ -57,6 +57,12 @@ namespace ImageGear.Core
         {
             Init(format, tag, data, nativeType, ignoredOnSave, null);
         }
+
+        // the ICO codec leaves out ignoredOnSave: the leaf is saved
+        internal ImGearMetadataLeaf(ImGearMetadataFormats format, int tag, object data, object nativeType)
+        {
+            Init(format, tag, data, nativeType, false, null);
+        }
         #endregion
 
         #region Public Interface

@@ -88,6 +88,10 @@ namespace ImageGear.Core
 		internal ImGearMetadataTree A(int tag) { return LookUpTreeByTag(tag); }
 		internal ImGearMetadataTree A(string name) { return LookUpTreeByName(name); }
 		internal int A(ImGearMetadataNode node) { return Add(node); }
+		internal int P(ImGearMetadataNode node) { return Add(node); }
+		internal ImGearMetadataLeaf LookUpByPath(Enum[] path) { return LookUpLeafByPath(path); }
+		internal ImGearMetadataLeaf LookUpLeafByTag(Enum tag) { return LookUpLeafByEnum(tag); }
+		internal ImGearMetadataTree GetChildTreeByTag(Enum tag) { return LookUpTreeByEnum(tag); }
 
 		internal ImGearMetadataTree a(Enum tag) { return LookUpTreeByEnum(tag); }
 		internal ImGearMetadataTree LookUpTree(Enum tag) { return LookUpTreeByEnum(tag); }

@@ -32,6 +32,9 @@ namespace ImageGear.Formats
 		PSD = 48,
 		SVG = 49,
 		WEBP = 51,
+		// the spellings the IPTC and TIFF writers use for the same values
+		PHOTOSHOP3 = PSD,
+		NATIVE_TIF = TIF,
 		// metadata formats
 		// EXIF/DCF format
 		EXIF = 1100,

@@ -241,7 +241,7 @@ namespace ImageGear.Processing
 				// Vector rotation is stored as a value that carries the angle. HasValue marks
 				// EXPAND mode, so KEEP and EXPAND differ only by that flag.
 				ResolutionValue trans = new ResolutionValue(angle);
-				trans.HasValue = mode == ImGearRotationModes.EXPAND;
+				trans.HasValue(mode == ImGearRotationModes.EXPAND);
 
 				vectorPage.SetResolution(trans);
 				return;
@@ -312,7 +312,7 @@ namespace ImageGear.Processing
 			{
 				ImGearVectorPage vectorPage = (ImGearVectorPage)page;
 				ResolutionValue trans = new ResolutionValue(angle);
-				trans.HasValue = mode == ImGearRotationModes.EXPAND;
+				trans.HasValue(mode == ImGearRotationModes.EXPAND);
 				vectorPage.SetResolution(trans);
 				return;
 			}
@@ -376,7 +376,7 @@ namespace ImageGear.Processing
 				// The vector angle is the enum's numeric value times 90. HasValue is always true
 				// because right-angle turns are treated as expanding.
 				ResolutionValue trans = new ResolutionValue((double)rotationValue * 90);
-				trans.HasValue = true;
+				trans.HasValue(true);
 				vectorPage.SetResolution(trans);
 				return;
 			}

@@ -6,6 +6,7 @@ using Conversion;
 using ImageGear.Core;
 using Imaging;
 using Palettes;
+using ColorTransform = Conversion.ColorTransform;
 
 namespace ImageGear.Processing {
 	/// <summary>
