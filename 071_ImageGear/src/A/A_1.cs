@@ -659,7 +659,7 @@ namespace A
             }
 
             // A zero from DBB.H would cause a division by zero below, so it is rejected first.
-            Int32 maxValue = (Int32)DBB.H(bits);
+            Int32 maxValue = (Int32)App.ByteConversion.MathUtil.BITMASK[bits];
             Int32 half = maxValue / 2;
             if (maxValue == 0)
                 return false;
@@ -688,7 +688,7 @@ namespace A
                 bits++;
             }
 
-            Int32 maxValue = (Int32)DBB.H(bits);
+            Int32 maxValue = (Int32)App.ByteConversion.MathUtil.BITMASK[bits];
             Int32 half = maxValue / 2;
             if (maxValue == 0)
                 return false;
@@ -724,8 +724,8 @@ namespace A
         {
             ImGearRGBQuad[] palette = I(bitDepth);
 
-            Int32 denominator = (Int32)HCB.C[bitDepth];
-            Int32 rounding = (Int32)HCB.D[bitDepth];
+            Int32 denominator = (Int32)App.ByteConversion.MathUtil.BITMASK[bitDepth];
+            Int32 rounding = (Int32)App.ByteConversion.MathUtil.BITROUND[bitDepth];
             Int32 index = palette.Length;
             // Counts down so that every index from Length − 1 to 0 is written exactly once. An
             // empty palette writes nothing.
@@ -746,8 +746,8 @@ namespace A
         public static ImGearRGBQuad[] K(Int32 bitDepth)
         {
             ImGearRGBQuad[] palette = I(bitDepth);
-            Int32 denominator = (Int32)HCB.C[bitDepth];
-            Int32 rounding = (Int32)HCB.D[bitDepth];
+            Int32 denominator = (Int32)App.ByteConversion.MathUtil.BITMASK[bitDepth];
+            Int32 rounding = (Int32)App.ByteConversion.MathUtil.BITROUND[bitDepth];
             Int32 index = palette.Length;
             while (index-- != 0)
             {
@@ -783,8 +783,8 @@ namespace A
         {
             ImGearRGBQuad[] result = I(bitDepth);
 
-            Int32 denominator = (Int32)HCB.C[bitDepth];
-            Int32 rounding = (Int32)HCB.D[bitDepth];
+            Int32 denominator = (Int32)App.ByteConversion.MathUtil.BITMASK[bitDepth];
+            Int32 rounding = (Int32)App.ByteConversion.MathUtil.BITROUND[bitDepth];
             Int32 lastIndex = palette.Length - 1;
             Int32 index = result.Length;
             while (index-- != 0)

@@ -9,6 +9,9 @@ namespace A
 {
 	internal class TBB
 	{
+		// the hidden message the library loader fails with (a stable token, see PLAN.md)
+		internal static readonly string A = "TBB.A";
+
 		public TBB( string pLibraryName, string pVersion )
 		{
 			mHandle = IntPtr.Zero;			

@@ -51,6 +51,12 @@ namespace ImageGear.Core
 			_description = description;
 		}
 
+		/// <summary>Raise, under the short name most callers use.</summary>
+		internal static void D(ImGearErrorCodes errorCode, string description)
+		{
+			Raise(errorCode, description);
+		}
+
 		/// <summary>
 		/// Does nothing when no handler is set. Otherwise the handler runs on the caller's thread.
 		/// </summary>
