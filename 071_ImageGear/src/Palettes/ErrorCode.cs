@@ -79,4 +79,11 @@ internal enum ErrorCode
     Error66 = 66, // 0x00000042
     Error67 = 67, // 0x00000043
     Error68 = 68, // 0x00000044
+    // the feature codes ImGearLicense.RequireFeature is asked for: the core, processing, the common
+    // formats and document loading
+    B = Error1,
+    Processing = Error2,
+    IMG_PROC = Processing,
+    InitializeCommonFormats = Error3,
+    LoadDocument = Error4,
 }

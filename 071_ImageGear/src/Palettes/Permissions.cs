@@ -16,4 +16,13 @@ internal enum Permissions
     Print = 256, // 0x00000100
     Copy = 512, // 0x00000200
     All = 783, // 0x0000030F
+    // what a vector page can do itself (ImGearVectorPage.Capabilities), asked by the processing
+    // verifier and the thumbnail maker; a page lacking one is rasterized or refused
+    None = 0,
+    Rotate = 16,
+    Flip = 32,
+    Crop = 64,
+    Resize = 128,
+    Thumbnail = 1024,
+    VECTOR = 2048,
 }

@@ -491,7 +491,7 @@ namespace PngCodec
             }
             int dimension;
             int num;
-            this.ComputeTileLayout(h, page.DIB.Width, page.DIB.Height, out dimension, out num);
+            ComputeTileLayout(h, page.DIB.Width, page.DIB.Height, out dimension, out num);
             ConversionContext.SaveSettings option = new ConversionContext.SaveSettings(saveOptions);
             option.UseColorMatch = forSave;
             option.Conversions = arrayList;

@@ -506,6 +506,18 @@ namespace PngCodec
 				get { return ImGearNativeDataTypeHelper.GetValueSize( NativeType ) * Count; }
 			}
 
+			/// <summary>The value size in bytes (ValueByteSize), as the maker-note reader calls it.</summary>
+			public Int32 Size
+			{
+				get { return ValueByteSize; }
+			}
+
+			/// <summary>The offset of the data (ValueOrOffset), as the maker-note reader calls it.</summary>
+			public Int32 Offset
+			{
+				get { return ValueOrOffset; }
+			}
+
 			/// <summary>
 			/// Retrieve one long from given position.
 			/// </summary>

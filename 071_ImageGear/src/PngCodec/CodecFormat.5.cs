@@ -123,7 +123,10 @@ namespace PngCodec
 			Double = 10,
 			Quarter = 11,
 			Full = 12,
-			Custom = 13
+			Custom = 13,
+			// the TIFF field types the page-number update writes: SHORT 3, LONG 4
+			Short = Large,
+			Long = Wide
 		}
 		public class BufferWriter : ScanlineEncoder
 		{

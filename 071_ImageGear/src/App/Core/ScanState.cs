@@ -9,4 +9,8 @@ internal enum ScanState
     Initial,
     Running,
     Finished,
+    // the same numbers as the common metadata's tags: the root, the compression, the resolution layer count
+    A = Initial,
+    a = Running,
+    B = Finished,
 }

@@ -92,6 +92,11 @@ namespace ImageGear.Core
 		internal ImGearMetadataLeaf LookUpByPath(Enum[] path) { return LookUpLeafByPath(path); }
 		internal ImGearMetadataLeaf LookUpLeafByTag(Enum tag) { return LookUpLeafByEnum(tag); }
 		internal ImGearMetadataTree GetChildTreeByTag(Enum tag) { return LookUpTreeByEnum(tag); }
+		internal ImGearMetadataTree Find(Enum tag) { return LookUpTreeByEnum(tag); }
+		internal ImGearMetadataTree FindTree(Enum[] path) { return LookUpTreeByEnumPath(path); }
+		internal ImGearMetadataTree LookUpTree(Enum[] path) { return LookUpTreeByEnumPath(path); }
+		internal ImGearMetadataTree a(Enum[] path) { return LookUpTreeByEnumPath(path); }
+		internal ImGearMetadataTree Get(Enum[] path) { return LookUpTreeByEnumPath(path); }
 
 		internal ImGearMetadataTree a(Enum tag) { return LookUpTreeByEnum(tag); }
 		internal ImGearMetadataTree LookUpTree(Enum tag) { return LookUpTreeByEnum(tag); }

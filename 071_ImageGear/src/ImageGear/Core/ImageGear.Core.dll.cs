@@ -519,7 +519,9 @@ namespace ImageGear.Core
 		INCHES,
 		CENTIMETERS,
 		TEN_INCHES,
-		TEN_CENTIMETERS
+		TEN_CENTIMETERS,
+		// the spelling the BMP codec uses
+		NONE = NO_ABS
 	}
 	/// <summary>
 	/// These values are indexes 0 to 3, not degrees. For example, VALUE_270 is 3, so use a mapping

@@ -208,6 +208,11 @@ namespace ImageGear.Formats {
 
 
     // Inserts reference on parameter into collection
+    // Add, as the BMP codec calls it
+    internal void A(ImGearControlParameter param) {
+      Add(param);
+    }
+
     internal void Add(ImGearControlParameter param) {
       // No duplicate check; GetByName will only ever find the first of two parameters with the
       // same name.
