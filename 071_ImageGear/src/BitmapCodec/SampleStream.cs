@@ -49,5 +49,16 @@ namespace BitmapCodec
 		{
 			this.WriteNext();
 		}
+
+		// the names the resampler reads one pixel at a column and writes the row by
+		public uint[] ReadPixel(int index)
+		{
+			return this.ReadAt(index);
+		}
+
+		public void WritePixel()
+		{
+			this.WriteNext();
+		}
 	}
 }

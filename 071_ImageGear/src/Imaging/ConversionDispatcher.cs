@@ -108,7 +108,7 @@ namespace  Imaging {
 		/// </summary>
 		public static ColorTransform BuildTransform(ImGearRasterPage page, ImGearColorSpace destination, int[] depths, ConversionOptions options, ColorTransform.TransformContext context) {
 			bool useProfile = !options.DirectOnly && !context.UsedProfileTransform && ProfileTransformHelper.RequiresProfileConversion(page, destination);
-			bool useOperation = !options.DirectOnly && !context.UsedLutTransform && OperationFactory.IsRequired(page, destination);
+			bool useOperation = !options.DirectOnly && !context.UsedLutTransform && OperationFactory.RequiresCompositing(page, destination);
 			if (useProfile) {
 				// The profile stage works at a fixed alignment, so the transform's working depth
 				// is forced to match it.
@@ -118,9 +118,9 @@ namespace  Imaging {
 			if (useOperation) {
 				// When both stages are used they share one working buffer, so the profile
 				// alignment must equal the lookup layout's bit count.
-				Guard.RequireTrue(!useProfile || ProfileTransformHelper.DefaultAlignment == OperationFactory.GetLayout().Bits);
+				Guard.RequireTrue(!useProfile || ProfileTransformHelper.DefaultAlignment == OperationFactory.DefaultLayout.Bits);
 				context.UsedLutTransform = true;
-				context.ForcedDepth = OperationFactory.GetLayout().Bits;
+				context.ForcedDepth = OperationFactory.DefaultLayout.Bits;
 				// The lookup stage also covers extra channels, so those are widened to the working
 				// depth as well.
 				context.ApplyExtras = true;

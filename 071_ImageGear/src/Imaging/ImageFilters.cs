@@ -628,7 +628,7 @@ namespace Imaging
 					{
 						int value = 0;
 						for ( index = 0; index < kernel.Width; index++ )
-							value = value + ( sums[ column + index ] * kernel.RowWeights[ index ] );
+							value = value + ( sums[ column + index ] * kernel.Row[ index ] );
 
 						// Example: a flat area of 100 with both weight vectors summing to Sigma
 						// gives 100 * Sigma^2 / Sigma^2 = 100.

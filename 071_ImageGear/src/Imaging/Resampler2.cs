@@ -168,7 +168,7 @@ namespace Imaging
 					ImageGear.Processing.ImGearBicubicInterpolationOptions bicubicOptions = 
 						(ImageGear.Processing.ImGearBicubicInterpolationOptions) options;
 					
-					RenderBicubic (dib, org, bicubicOptions.Sharpness, bicubicOptions.ParameterB, bicubicOptions.ParameterC);
+					RenderBicubic (dib, org, bicubicOptions.Sharpness, bicubicOptions.ParameterB(), bicubicOptions.ParameterC());
 				}
 				else
 					ImageGear.Core.ImGearException.ThrowError (ImageGear.Core.ImGearErrorCodes.IP_FUNCTION_NOT_APPLICABLE_TO_DIB);

@@ -1047,7 +1047,7 @@ namespace Imaging
       int nSinB = (num3 >= 0.0) ? ((int)(num3 * 8192.0 + 0.5)) : ((int)(num3 * 8192.0 - 0.5));
       // An interpolation value matching none of the three branches leaves the destination as it
       // was created.
-      if (ae == ImGearInterpolations.DO_NONE)
+      if (ae == ImGearInterpolations.NONE)
       {
         Rotator.TransformNearest(aa2, rotated, array5, nSinA, nSinB);
       }

@@ -8,4 +8,6 @@ internal enum Alignment
 {
     Near = 1,
     Far = 2,
+    // the name the licence validator's version check uses
+    AlignEnd = Far,
 }

@@ -34,6 +34,35 @@ namespace Palettes
 			BitPacker.PackBits(row, buffer, offset, count);
 		}
 
+		/// <summary>
+		/// Packs <paramref name="width"/> pixels of one byte each (the low bit) into 1 bit each,
+		/// first pixel in the high bit, into <paramref name="count"/> bytes of the target (the GIF
+		/// reader's bilevel rows).
+		/// </summary>
+		public static void a(byte[] source, int sourceOffset, byte[] target, int count, int width)
+		{
+			Array.Clear(target, 0, Math.Min(count, target.Length));
+			for (int i = 0; i < width && (i >> 3) < count; i++)
+			{
+				if ((source[sourceOffset + i] & 1) != 0)
+				{
+					target[i >> 3] |= (byte)(0x80 >> (i & 7));
+				}
+			}
+		}
+
+		/// <summary>
+		/// Spreads <paramref name="width"/> 1-bit pixels, first pixel in the high bit, to one byte
+		/// each from <paramref name="targetOffset"/> (the GIF writer's bilevel rows).
+		/// </summary>
+		public static void A(byte[] source, int sourceOffset, byte[] target, int targetOffset, int width)
+		{
+			for (int i = 0; i < width; i++)
+			{
+				target[targetOffset + i] = (byte)((source[sourceOffset + (i >> 3)] >> (7 - (i & 7))) & 1);
+			}
+		}
+
 		public static int[] b(int width)
 		{
 			return BitPacker.AllocateRow(width);

@@ -66,6 +66,12 @@ namespace Palettes
 		/// <summary>
 		/// Steps are bytes between successive pixels; count is the number of pixels.
 		/// </summary>
+		// Transform, as the display's pixel processors call it
+		public void A( Byte[] source, int sourceOffset, int sourceStep, Byte[] target, int targetOffset, int targetStep, int count )
+		{
+			Transform( source, sourceOffset, sourceStep, target, targetOffset, targetStep, count );
+		}
+
 		public void Transform( Byte[] source, int sourceOffset, int sourceStep, Byte[] target, int targetOffset, int targetStep, int count )
 		{
 			GCHandle sourceHandle = new GCHandle();

@@ -1047,6 +1047,18 @@ namespace PngCodec
             return channels;
         }
 
+        /// <summary>
+        /// Brings a resolution to units a TIFF file can state (inches, centimetres or none): metres
+        /// and tens of inches or centimetres become inches.
+        /// </summary>
+        public static void UpdateResolution(ref ImGearResolution resolution)
+        {
+            if (resolution.Units != ImGearResolutionUnits.INCHES && resolution.Units != ImGearResolutionUnits.CENTIMETERS && resolution.Units != ImGearResolutionUnits.NO_ABS)
+            {
+                resolution.ConvertUnits(ImGearResolutionUnits.INCHES);
+            }
+        }
+
         public static ImGearResolution GetResolution(ImGearMetadataTree tree)
         {
             return BuildResolution(tree, ImGearResolutionUnits.INCHES);

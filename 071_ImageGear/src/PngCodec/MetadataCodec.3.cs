@@ -190,12 +190,12 @@ namespace PngCodec {
                 ieProfile.Metadata.Children.Add(xp);
 
                 int butter = 0;
-                int left = ReadInt32Field(chunk, chunkLength, ref butter, Resources.ResourceStrings.XC(), global::App.ByteConversion.DrawMode.DrawNone);
+                int left = ReadInt32At(chunk, chunkLength, ref butter, Resources.ResourceStrings.XC(), global::App.ByteConversion.DrawMode.DrawNone);
                 if (butter > 0) {
                     ImageGear.Core.ImGearMetadataLeaf xp5 = new ImageGear.Core.ImGearMetadataLeaf(ImageGear.Formats.ImGearMetadataFormats.PNG, 1883789748, left, ImageGear.Formats.ImGearNativeDataTypes.INT32, false);
                     xp.Children.Add(xp5);
 
-                    int top = ReadInt32Field(chunk, chunkLength, ref butter, Resources.ResourceStrings.Xc(), global::App.ByteConversion.DrawMode.DrawNone);
+                    int top = ReadInt32At(chunk, chunkLength, ref butter, Resources.ResourceStrings.Xc(), global::App.ByteConversion.DrawMode.DrawNone);
                     if (butter > 0) {
                         xp5 = new ImageGear.Core.ImGearMetadataLeaf(ImageGear.Formats.ImGearMetadataFormats.PNG, 1883789749, top, ImageGear.Formats.ImGearNativeDataTypes.INT32, false);
                         xp.Children.Add(xp5);

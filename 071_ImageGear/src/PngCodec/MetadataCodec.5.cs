@@ -713,7 +713,7 @@ namespace PngCodec
             if (q.Profile.ColorProfile != null && q.Profile.ColorProfile.ProfileData != null)
             {
                 ImGearColorProfile profile = q.Profile.ColorProfile;
-                byte[] array = ByteStringCodec.A(profile.A());
+                byte[] array = ByteStringCodec.A(profile.Description);
                 // The profile name is cut to 79 bytes, the most a PNG chunk keyword may hold,
                 // before the two zero bytes are appended.
                 if (array.Length > 79)

@@ -21,6 +21,10 @@ namespace Resources
 		internal static string AltTapeNameTag() { return "ResourceStrings.AltTapeNameTag"; }
 		internal static string AnchorName() { return "ResourceStrings.AnchorName"; }
 		internal static string ApplyOptionsNotImplemented() { return "ResourceStrings.ApplyOptionsNotImplemented"; }
+		internal static string @if() { return "ResourceStrings.if"; }
+		internal static string @in() { return "ResourceStrings.in"; }
+		internal static string @is() { return "ResourceStrings.is"; }
+		internal static string @or() { return "ResourceStrings.or"; }
 		internal static string ar() { return "ResourceStrings.ar"; }
 		internal static string AreaPropertyName() { return "ResourceStrings.AreaPropertyName"; }
 		internal static string ArtistTag() { return "ResourceStrings.ArtistTag"; }

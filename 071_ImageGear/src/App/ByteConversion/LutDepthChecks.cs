@@ -41,6 +41,23 @@ namespace App.ByteConversion
 			return 0;
 		}
 
+		/// <summary>Whether every channel of the list has the given depth (the display's 8-bit fast path).</summary>
+		public static bool A(int[] channelDepths, int bits)
+		{
+			if (channelDepths == null || channelDepths.Length == 0)
+			{
+				return false;
+			}
+			foreach (int depth in channelDepths)
+			{
+				if (depth != bits)
+				{
+					return false;
+				}
+			}
+			return true;
+		}
+
 		public static int GetStorageBits(int bits)
 		{
 			return A(bits);

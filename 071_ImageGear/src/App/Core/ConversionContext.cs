@@ -87,6 +87,9 @@ namespace App.Core
         {
             public ImGearColorProfile ColorProfile;
             public ImGearRGBQuad[] Palette;
+            // the white point chromaticities (x, y) of the page's colour, when known; without them the
+            // TIFF writer drops its white point and primary tags
+            public double[] WhitePoint;
         }
     }
 }

@@ -87,6 +87,12 @@ namespace ImageGear.Core
 			return red == green && green == blue;
 		}
 
+		/// <summary>Whether red, green and blue all equal the given level (a bitonal palette check).</summary>
+		public bool IsGray(byte level)
+		{
+			return red == level && green == level && blue == level;
+		}
+
 		private void OnPropertyChanged(string name)
 		{
 			PropertyChangedEventHandler handler = PropertyChanged;

@@ -34,7 +34,9 @@ namespace ImageGear.Formats
 		WEBP = 51,
 		// the spellings the IPTC and TIFF writers use for the same values
 		PHOTOSHOP3 = PSD,
-		NATIVE_TIF = TIF,
+		// the memory (native) format, which holds a TIFF tree under its FORMAT tag
+		NATIVE = 7,
+		NATIVE_TIF = NATIVE,
 		// metadata formats
 		// EXIF/DCF format
 		EXIF = 1100,
