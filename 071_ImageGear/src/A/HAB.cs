@@ -141,13 +141,13 @@ internal class HAB : MBB
                 return m_bitmap;
             }
 
-            System.Reflection.FieldInfo field = m_graphics.GetType().GetField("__hdc", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic);
-            if (null == field)
+            System.Reflection.FieldInfo @field = m_graphics.GetType().GetField("__hdc", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic);
+            if (null == @field)
             {
                 return null;
             }
 
-            return field.GetValue(m_graphics) as Bitmap;
+            return @field.GetValue(m_graphics) as Bitmap;
         }
 
         set

@@ -94,7 +94,7 @@ namespace A
 
         static ImGearMath()
         {
-            MaxValues = new uint[DBB.E + 1];
+            MaxValues = new uint[App.ByteConversion.LutDepthChecks.MaxLUTDepth + 1];
             for (int i = 1; i < MaxValues.Length; i++)
             {
                 // Largest value that fits in i bits, e.g. i = 8 gives 255. The shift is split into
@@ -104,7 +104,7 @@ namespace A
             }
 
             // Index 0 in both tables is left at 0.
-            HalfRanges = new uint[DBB.E + 1];
+            HalfRanges = new uint[App.ByteConversion.LutDepthChecks.MaxLUTDepth + 1];
             for (int i = 2; i < HalfRanges.Length; i++)
             {
                 // Midpoint of an i-bit range, e.g. i = 8 gives 128; a 1-bit range gets 0.

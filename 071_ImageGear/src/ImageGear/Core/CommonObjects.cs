@@ -994,6 +994,13 @@ namespace ImageGear.Core
 	/// </summary>
     public struct ImGearEllipse : IImGearEllipse, IImGearShape
 	{
+        /// <summary>An ellipse inscribed in the box of the two corners.</summary>
+        public ImGearEllipse(ImGearPoint leftTop, ImGearPoint rightBottom)
+        {
+            m_LeftTop = leftTop;
+            m_RightBottom = rightBottom;
+        }
+
         public ImGearPoint LeftTop { get { return m_LeftTop; } set { m_LeftTop = value; } }
         public ImGearPoint RightBottom { get { return m_RightBottom; } set { m_RightBottom = value; } }
 

@@ -182,6 +182,7 @@ public enum ImGearColorSpaceIDs
     Alpha = A,
     ALPHA = A,
     ImGCDSIDAlpha = A,
+    AlphaFirst = A,
     Premultiplied = P,
     PremultipliedAlpha = P,
     Extra = Ex,

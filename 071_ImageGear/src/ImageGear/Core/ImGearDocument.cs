@@ -72,6 +72,15 @@ namespace ImageGear.Core
 		{
 		}
 
+		/// <summary>
+		/// Lets a document kind save itself to the stream in its own way; false (the default) hands
+		/// the save to the format handler page by page.
+		/// </summary>
+		internal virtual bool SaveDocumentOptimization(Palettes.BinaryStream stream, int startPageInFile, int mode, int saveFormat, ImageGear.Formats.ImGearSaveOptions saveOptions)
+		{
+			return false;
+		}
+
 		internal virtual void HB(ImGearPage page)
 		{
 			InitializePage(page);

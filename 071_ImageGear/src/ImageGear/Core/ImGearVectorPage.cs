@@ -35,6 +35,20 @@ namespace ImageGear.Core
 		}
 
 		/// <summary>
+		/// Draws the page on a display device. Each vector page kind draws itself; the base draws
+		/// nothing.
+		/// </summary>
+		internal virtual void DrawVector(ImageGear.Display.VectorParams parameters)
+		{
+		}
+
+		/// <summary>The page rendered as a raster page, as printing draws it.</summary>
+		internal virtual ImGearRasterPage GetRenderedPage()
+		{
+			return Rasterize();
+		}
+
+		/// <summary>
 		/// By default resizing is not supported and throws NOT_IMPLEMENTED_YET. Subclasses that
 		/// support resizing override this.
 		/// </summary>

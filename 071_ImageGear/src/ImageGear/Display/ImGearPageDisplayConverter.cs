@@ -85,7 +85,7 @@ namespace ImageGear.Display
 						string setting = pair[1].Trim();
 						// Keys are dispatched by hash and then compared exactly, so key matching
 						// is case-sensitive and unknown keys are skipped.
-						switch (global::A.RFB.KB(key))
+						switch (global::A.StringHash.Fnv1a(key))
 						{
 						case 198753739u:
 							if (key == TFB.B(10221))
