@@ -29,7 +29,7 @@ namespace ImageGear.Formats {
 			if (context.Child == null)
 				return null;
 			// The tree is looked up again on every call and is never cached.
-			ImGearMetadataTree tree = MetadataTreeAccessor.GetFormatTree(context);
+			ImGearMetadataTree tree = App.Core.IptcSerializer.GetIptcTree(context);
 			if (tree == null)
 				return null;
 			// A tree that is missing format metadata or holds another kind gets a fresh
@@ -49,7 +49,7 @@ namespace ImageGear.Formats {
 			// A null formatMetadata passes a null tree, so the format tree is set to null rather
 			// than left unchanged.
 			ImGearMetadataTree tree = formatMetadata is not null ? formatMetadata.Tree : null;
-			MetadataTreeAccessor.SetFormatTree(context, tree);
+			App.Core.IptcSerializer.SetIptcTree(context, tree);
 		}
 
 		/// <summary>

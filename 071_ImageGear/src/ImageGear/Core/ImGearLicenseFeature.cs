@@ -78,6 +78,8 @@ namespace ImageGear.Core
 		REC_PDF_XPS,
 		BARCODE_1D2D,
 		BARCODE_UNLIMITED_SPEED,
-		FORMATS_OFFICE
+		FORMATS_OFFICE,
+		// the name the simplified metadata checks its licence by
+		SimplifiedMetadata = FORMATS_METADATA
 	}
 }

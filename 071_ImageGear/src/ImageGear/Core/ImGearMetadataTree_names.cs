@@ -93,6 +93,7 @@ namespace ImageGear.Core
 		internal ImGearMetadataLeaf LookUpLeafByTag(Enum tag) { return LookUpLeafByEnum(tag); }
 		internal ImGearMetadataTree GetChildTreeByTag(Enum tag) { return LookUpTreeByEnum(tag); }
 		internal ImGearMetadataTree Find(Enum tag) { return LookUpTreeByEnum(tag); }
+		internal ImGearMetadataNode GetMetadataNode(int tag) { return LookUp(tag); }
 		internal ImGearMetadataTree FindTree(Enum[] path) { return LookUpTreeByEnumPath(path); }
 		internal ImGearMetadataTree LookUpTree(Enum[] path) { return LookUpTreeByEnumPath(path); }
 		internal ImGearMetadataTree a(Enum[] path) { return LookUpTreeByEnumPath(path); }

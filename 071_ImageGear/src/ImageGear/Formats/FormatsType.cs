@@ -417,6 +417,8 @@ namespace ImageGear.Formats
 		/// 7168 is 0x1C00.
 		/// </summary>
 		IPTC_FORMAT = 7168,
+		// the root tag of the simplified IPTC tree (ImGearIPTCMetadata)
+		ImGearIPTCTagsAll = IPTC_FORMAT,
 	};
 	[Serializable]
 	public enum ImGearIPTCRecord1EnvDatasetTags

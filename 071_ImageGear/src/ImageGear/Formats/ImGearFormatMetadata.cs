@@ -38,6 +38,16 @@ namespace ImageGear.Formats
 			get { return this.Root_; }
 		}
 
+		internal ImGearMetadataTree Element
+		{
+			get { return this.Root_; }
+		}
+
+		internal ImGearMetadataTree _Parent
+		{
+			get { return this.Root_; }
+		}
+
 		protected internal static string[] StringToStringArray(string value, char separator)
 		{
 			string[] result = null;

@@ -4,7 +4,7 @@ namespace ImageGear.Formats
 {
 	/// <summary>
 	/// Node ids of an XMP metadata tree, the numbers the XMP codec (XmpCodec) writes and reads: the
-	/// root, one context per schema (about, namespace entries with prefix and URI, property list),
+	/// root, one context per schema (about, namespace description items with prefix and URI, property list),
 	/// and per property its value, array (ordered Seq, orderless Bag, alternative Alt) whose items
 	/// are 12, structure 14 and qualifiers 15.
 	/// The short names (Properties, Seq, ...) are the spellings other callers use.
@@ -14,8 +14,8 @@ namespace ImageGear.Formats
 	{
 		RootTag = 0,
 		ContextTag = 1,
-		ContextDescrTag = 2,
-		ContextNamespaceTag = 3,
+		ContextAboutTag = 2,
+		ContextDescrTag = 3,
 		ContextNamespacePrefixTag = 4,
 		ContextNamespaceUriTag = 5,
 		ContextDataPropertyListTag = 6,

@@ -20,7 +20,7 @@ namespace ImageGear.Formats.SimplifiedMetadata
 		public ImGearFormatMetadata GetFormatMetadata(ImGearMetadataHead head)
 		{
 			if (head.Child == null) return null;
-			ImGearMetadataTree tree = EXIFMetadataTreeHelper.FindEXIFMetadataSubtree(head);
+			ImGearMetadataTree tree = App.Core.TiffMetadataWriter.GetTiffTree(head);
 			if (tree != null)
 			{
 				if (tree.TreeMeta == null || !(tree.TreeMeta is ImGearEXIFMetadata))
@@ -36,7 +36,7 @@ namespace ImageGear.Formats.SimplifiedMetadata
 		{
 			// A null meta hands a null tree to the helper instead of throwing.
 			ImGearMetadataTree tree = meta != null ? meta.tree : null;
-			EXIFMetadataTreeHelper.AddMetadataSubtree(head, tree);
+			App.Core.TiffMetadataWriter.SetTiffTree(head, tree);
 		}
 
 		public ImGearMetadataFormats MetadataFormat

@@ -706,6 +706,16 @@ namespace ImageGear.Formats.XMP
 		internal void FB(string propertyName, ImGearXMPDate propertyValue) { WriteDate(propertyName, propertyValue); }
 		internal ImGearXMPInteger W(string propertyName) { return ReadInteger(propertyName); }
 		internal void X(string propertyName, ImGearXMPInteger propertyValue) { WriteInteger(propertyName, propertyValue); }
+		// the structure arrays under the names the dynamic media and paged text schemas use: the item's
+		// namespace to read, its prefix and namespace to write
+		internal ImGearXMPSeq<T> _GetStructureSeq<T>(string propertyName, string structureNs) where T : ImGearXMPStructure, new() { return ReadStructureSeq<T>(propertyName, structureNs); }
+		internal void _SetStructureSeq<T>(string propertyName, string structureNsPrefix, string structureNsUri, ImGearXMPSeq<T> propertyValue) where T : ImGearXMPStructure, new() { WriteStructureSeq<T>(propertyName, structureNsUri, structureNsPrefix, propertyValue); }
+		internal ImGearXMPBag<T> _GetStructureBag<T>(string propertyName, string structureNs) where T : ImGearXMPStructure, new() { return ReadStructureBag<T>(propertyName, structureNs); }
+		internal void _SetStructureBag<T>(string propertyName, string structureNsPrefix, string structureNsUri, ImGearXMPBag<T> propertyValue) where T : ImGearXMPStructure, new() { WriteStructureBag<T>(propertyName, structureNsUri, structureNsPrefix, propertyValue); }
+		internal ImGearXMPSeq<T> GetSeq<T>(string propertyName, string structureNs) where T : ImGearXMPStructure, new() { return ReadStructureSeq<T>(propertyName, structureNs); }
+		internal void SetSeq<T>(string propertyName, string structureNsPrefix, string structureNsUri, ImGearXMPSeq<T> propertyValue) where T : ImGearXMPStructure, new() { WriteStructureSeq<T>(propertyName, structureNsUri, structureNsPrefix, propertyValue); }
+		internal ImGearXMPBag<T> GetBag<T>(string propertyName, string structureNs) where T : ImGearXMPStructure, new() { return ReadStructureBag<T>(propertyName, structureNs); }
+		internal void SetBag<T>(string propertyName, string structureNsPrefix, string structureNsUri, ImGearXMPBag<T> propertyValue) where T : ImGearXMPStructure, new() { WriteStructureBag<T>(propertyName, structureNsUri, structureNsPrefix, propertyValue); }
 		internal ImGearXMPSeq<T> ZB<T>(string propertyName, string structureNsPrefix) where T : ImGearXMPStructure, new() { return ReadStructureSeq<T>(propertyName, structureNsPrefix); }
 		internal void DC<T>(string propertyName, string structureNsUri, string structureNsPrefix, ImGearXMPSeq<T> propertyValue) where T : ImGearXMPStructure, new() { WriteStructureSeq<T>(propertyName, structureNsUri, structureNsPrefix, propertyValue); }
 
