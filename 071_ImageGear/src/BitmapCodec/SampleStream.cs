@@ -33,5 +33,32 @@ namespace BitmapCodec
 		public abstract void WriteNext();
 
 		public abstract void WriteSamples(uint[] samples);
+
+		// the names ColorReducer calls the row buffer, the read and the write by
+		public uint[] ajc
+		{
+			get { return this.Samples; }
+		}
+
+		public uint[] a()
+		{
+			return this.ReadNext();
+		}
+
+		public void B()
+		{
+			this.WriteNext();
+		}
+
+		// the names the resampler reads one pixel at a column and writes the row by
+		public uint[] ReadPixel(int index)
+		{
+			return this.ReadAt(index);
+		}
+
+		public void WritePixel()
+		{
+			this.WriteNext();
+		}
 	}
 }

@@ -5,8 +5,6 @@ using Palettes;
 using ColorTransforms;
 using ImageGear.Core;
 using ImageGear.Formats;
-using ImageGear.Private;
-using ImageGear.Utilities;
 using App.ByteConversion;
 namespace PngCodec
 {
@@ -125,7 +123,10 @@ namespace PngCodec
 			Double = 10,
 			Quarter = 11,
 			Full = 12,
-			Custom = 13
+			Custom = 13,
+			// the TIFF field types the page-number update writes: SHORT 3, LONG 4
+			Short = Large,
+			Long = Wide
 		}
 		public class BufferWriter : ScanlineEncoder
 		{

@@ -519,7 +519,9 @@ namespace ImageGear.Core
 		INCHES,
 		CENTIMETERS,
 		TEN_INCHES,
-		TEN_CENTIMETERS
+		TEN_CENTIMETERS,
+		// the spelling the BMP codec uses
+		NONE = NO_ABS
 	}
 	/// <summary>
 	/// These values are indexes 0 to 3, not degrees. For example, VALUE_270 is 3, so use a mapping
@@ -1386,6 +1388,27 @@ namespace ImageGear.Formats
 		JP2 = 45,
 		JPX = 47,
 		WMP = 50,
+		// Formats ImGearMetadataHead.SetTargetFormat names that no part numbers: in the free slots.
+		NATIVE = 7,
+		DIB = 8,
+		SPC = 16,
+		JBIG = 17,
+		MTV = 18,
+		TGA = 19,
+		FPX = 21,
+		JPC = 22,
+		MNG = 23,
+		GFF = 24,
+		XPM = 25,
+		WMF = 30,
+		EMF = 38,
+		DICOM = 39,
+		DOC = 40,
+		XLS = 41,
+		PPT = 43,
+		SVGZ = 44,
+		PSD = 48,
+		WEBP = 51,
 		// The spellings the callers use for the same values.
 		NONE = UNKNOWN,
 		None = UNKNOWN,

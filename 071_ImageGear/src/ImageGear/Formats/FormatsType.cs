@@ -26,6 +26,17 @@ namespace ImageGear.Formats
 		PS = 15,
 		TIF = 20,
 		ICO = 26,
+		// the pixel formats the XMP codec also names, numbered as ImGearFormats
+		PCX = 12,
+		WMF = 30,
+		PSD = 48,
+		SVG = 49,
+		WEBP = 51,
+		// the spellings the IPTC and TIFF writers use for the same values
+		PHOTOSHOP3 = PSD,
+		// the memory (native) format, which holds a TIFF tree under its FORMAT tag
+		NATIVE = 7,
+		NATIVE_TIF = NATIVE,
 		// metadata formats
 		// EXIF/DCF format
 		EXIF = 1100,
@@ -308,6 +319,14 @@ namespace ImageGear.Formats
 		FORMAT = (int)ImGearMetadataFormats.PDF,
 		XMP = 14,
 	};
+	/// <summary>PostScript metadata: the XMP tree (also called METADATA), numbered like the PDF one.</summary>
+	[Serializable]
+	public enum ImGearPSTagIDs
+	{
+		FORMAT = (int)ImGearMetadataFormats.PS,
+		XMP = 14,
+		METADATA = XMP,
+	};
 	[Serializable]
 	public enum ImGearPHOTOSHOPTagIDs
 	{
@@ -398,6 +417,8 @@ namespace ImageGear.Formats
 		/// 7168 is 0x1C00.
 		/// </summary>
 		IPTC_FORMAT = 7168,
+		// the root tag of the simplified IPTC tree (ImGearIPTCMetadata)
+		ImGearIPTCTagsAll = IPTC_FORMAT,
 	};
 	[Serializable]
 	public enum ImGearIPTCRecord1EnvDatasetTags
