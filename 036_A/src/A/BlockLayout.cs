@@ -2,6 +2,7 @@ using System.Drawing;
 using System.Globalization;
 using System.Linq;
 using System.Text;
+using ImageGear.Comparison;
 
 namespace A
 {
@@ -30,14 +31,14 @@ namespace A
         public override string ToString()
         {
             StringBuilder builder = new StringBuilder();
-            builder.Append(TH.B(494));
-            builder.Append((((int) this.left)).ToString(CultureInfo.InvariantCulture) + TH.B(10));
-            builder.Append((((int) this.top)).ToString(CultureInfo.InvariantCulture) + TH.B(10));
-            builder.Append((((int) this.right)).ToString(CultureInfo.InvariantCulture) + TH.B(10));
+            builder.Append(StringTerms.Get(494));
+            builder.Append((((int) this.left)).ToString(CultureInfo.InvariantCulture) + StringTerms.Get(10));
+            builder.Append((((int) this.top)).ToString(CultureInfo.InvariantCulture) + StringTerms.Get(10));
+            builder.Append((((int) this.right)).ToString(CultureInfo.InvariantCulture) + StringTerms.Get(10));
             builder.Append((((int) this.bottom)).ToString(CultureInfo.InvariantCulture));
-            builder.Append(TH.B(497));
-            builder.Append(TH.B(500) + this.LinesCount.ToString(CultureInfo.InvariantCulture));
-            builder.Append(TH.B(503) + this.WordsCount.ToString(CultureInfo.InvariantCulture));
+            builder.Append(StringTerms.Get(497));
+            builder.Append(StringTerms.Get(500) + this.LinesCount.ToString(CultureInfo.InvariantCulture));
+            builder.Append(StringTerms.Get(503) + this.WordsCount.ToString(CultureInfo.InvariantCulture));
             return builder.ToString();
         }
 

@@ -4,6 +4,7 @@ using System.Drawing;
 using System.Linq;
 using System.Text;
 using ImageGear.Core;
+using ImageGear.Comparison;
 
 namespace A
 {
@@ -41,7 +42,7 @@ namespace A
             StringBuilder builder = new StringBuilder(0x3e8);
             foreach (MH current in this.words)
             {
-                builder.Append(TH.B(468) + (current.Element as BH).Text + TH.B(471));
+                builder.Append(StringTerms.Get(468) + (current.Element as TextItem).Text + StringTerms.Get(471));
             }
             return builder.ToString();
         }

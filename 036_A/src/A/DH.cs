@@ -12,17 +12,17 @@ namespace A
     /// Builds the element lists that the comparison runs on. Both builders accept only PDF
     /// documents and throw ArgumentException for any other document type.
     /// </summary>
-    static internal class DH
+    static internal class DocumentTextAccessor
     {       
         /********************** Text elements processing methods ********************************/
 
-        static public IList<AH> A(ImGearDocument A, TextComparisonOptions B)
+        static public IList<ComparisonItem> GetText(ImGearDocument A, TextComparisonOptions B)
         {
             // If no options are given, the defaults are used, so a null options argument is never
             // an error.
             if (B == null) B = new TextComparisonOptions();
 
-            List<AH> C = new List<AH>(0);
+            List<ComparisonItem> C = new List<ComparisonItem>(0);
 
             int pageCount = A.Pages.Count;
             if (A is ImGearPDFDocument)
@@ -43,18 +43,18 @@ namespace A
 
                             string word = E.String;                            
 
-                            // XG.A gives one entry per character, with no quads and no font. XG.B
-                            // gives one entry per word, with its quads, font name and size. Any
+                            // Character gives one entry per character, with no quads and no font.
+                            // Word gives one entry per word, with its quads, font name and size. Any
                             // other mode throws.
-                            switch(B.A)
+                            switch(B.TextOption)
                             {
-                                case XG.A:
+                                case TextComparisonMode.Character:
                                     for (int k = 0; k < word.Length; k++)
                                     {
-                                        C.Add(new BH(word[k].ToString(), i, null, null, 0));
+                                        C.Add(new TextItem(word[k].ToString(), i, null, null, 0));
                                     }
                                     break;
-                                case XG.B:
+                                case TextComparisonMode.Word:
                                     IList<ImGearPDFFixedQuad> quads = new List<ImGearPDFFixedQuad>();
                                     if (E.QuadCount > 0)
                                     {
@@ -80,10 +80,10 @@ namespace A
                                     }
                                     // The font size comes back in fixed-point form and is
                                     // converted to a float in points.
-                                    C.Add(new BH(word, i, quads, fontName, (float)ImGearPDF.FixedToDouble(fontSize)));
+                                    C.Add(new TextItem(word, i, quads, fontName, (float)ImGearPDF.FixedToDouble(fontSize)));
                                     break;
                                 default:
-                                    throw new NotSupportedException("Unsupported comparison mode: " + B.A.ToString() + ".");
+                                    throw new NotSupportedException("Unsupported comparison mode: " + B.TextOption.ToString() + ".");
                             }
                         }
                         D.ReleaseWordList(i);
@@ -98,11 +98,11 @@ namespace A
             return C;
         }
 
-        static public IList<AH> B(ImGearDocument A, ImageComparisonOptions B)
+        static public IList<ComparisonItem> GetImages(ImGearDocument A, ImageComparisonOptions B)
         {
             if (B == null) B = new ImageComparisonOptions();
             
-            List<AH> entries = new List<AH>(0);
+            List<ComparisonItem> entries = new List<ComparisonItem>(0);
 
             int pageCount = A.Pages.Count;
             if (A is ImGearPDFDocument)
@@ -127,14 +127,14 @@ namespace A
                                 (float)ImGearPDF.FixedToDouble(bbox.Right - bbox.Left),
                                 (float)ImGearPDF.FixedToDouble(bbox.Bottom - bbox.Top)
                             );
-                            entries.Add(new CH(C, i, D));
+                            entries.Add(new ImageItem(C, i, D));
                         }
                     }
                 }
 
-                // The images are sorted with the AH.J comparison, so the list order does not
-                // simply follow the finder's order.
-                entries.Sort(AH.J);
+                // The images are sorted with the CompareBoundingBox comparison, so the list order
+                // does not simply follow the finder's order.
+                entries.Sort(ComparisonItem.CompareBoundingBox);
             }
             else
             {

@@ -9,30 +9,30 @@ namespace A
 {
     /// <summary>
     /// Holds the element lists and change lists from one comparison and renders them as a result
-    /// PDF. A and C are the original and new text lists. B and D are the original and new image
-    /// lists. G holds the page rectangles.
+    /// PDF. OldText and NewText are the original and new text lists. OldImages and NewImages are
+    /// the original and new image lists. Boxes holds the page rectangles.
     /// </summary>
-    internal class EH : IComparisonResult
+    internal class ComparisonResult : IComparisonResult
     {
         #region Results Collection
         #region Text Compare
-        internal IList<AH> A = null;
-        internal IList<AH> B = null;
+        internal IList<ComparisonItem> OldText = null;
+        internal IList<ComparisonItem> NewText = null;
         #endregion
 
         #region Image Compare
-        internal IList<AH> C = null;
-        internal IList<AH> D = null;
+        internal IList<ComparisonItem> OldImages = null;
+        internal IList<ComparisonItem> NewImages = null;
         #endregion
 
-        internal List<ImGearRectangle> G;
+        internal List<ImGearRectangle> Boxes;
         #endregion
         #region Changes collection
-        private IList<ZG> E;
+        private IList<ChangeList> E;
         /// <summary>
         /// Returns a change string list.
         /// </summary>
-        internal IList<ZG> TextChangeList
+        internal IList<ChangeList> TextChangeList
         {
             get { return E; }
             set 
@@ -40,11 +40,11 @@ namespace A
                 E = value; 
             }
         }
-        private IList<ZG> F;
+        private IList<ChangeList> F;
         /// <summary>
         /// Returns a change string list.
         /// </summary>
-        internal IList<ZG> ImageChangeList
+        internal IList<ChangeList> ImageChangeList
         {
             get { return F; }
             set { F = value; }
@@ -69,7 +69,7 @@ namespace A
         }
         #endregion
 
-        public EH()
+        public ComparisonResult()
         {
         }
 
@@ -114,8 +114,8 @@ namespace A
             // Text is drawn first and images second. Both passes add pages through the same
             // page-growing helper, so the page count ends up at the highest page that either pass
             // used.
-            OH.A(pdfResult, G, TextChangeList, this.A, C, outputOptions);
-            OH.G(pdfResult, G, ImageChangeList, B, D, outputOptions);
+            OH.A(pdfResult, Boxes, TextChangeList, OldText, NewText, outputOptions);
+            OH.G(pdfResult, Boxes, ImageChangeList, OldImages, NewImages, outputOptions);
             // A comparison with no elements still returns a document with one blank page, not an
             // empty one.
             if (((ImGearDocument)pdfResult).Pages.Count == 0)

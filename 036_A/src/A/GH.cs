@@ -10,10 +10,10 @@ namespace A
 {
     /// <summary>
     /// Wraps a native markup placer that draws insert and delete highlights straight into the
-    /// content streams of pages. S holds the native handle. It is created in the constructor and
-    /// freed in IC.
+    /// content streams of pages. NativeHandle holds the native handle. It is created in the
+    /// constructor and freed in ReleaseNative.
     /// </summary>
-    class GH : ImGearPDFObject, FH
+    class GH : ImGearPDFObject, IChangeMarker
     {
         [DllImport("igPDFnu.dll", EntryPoint = "CPDFMarkupPlacer_Create")]
         private static extern IntPtr CreateMarkupPlacer();
@@ -26,7 +26,7 @@ namespace A
                                                    [MarshalAs(UnmanagedType.LPWStr)]
                                                    string description,
                                                     [In]
-                                                   IH[] quads,
+                                                   IntPairSet[] quads,
                                                    int quadsCount,
                                                    IntPtr contentStream,
                                                    CRC value);
@@ -48,14 +48,14 @@ namespace A
                                                     [MarshalAs(UnmanagedType.LPWStr)]
                                                    string description,
                                                     [In]
-                                                   IH[] quads,
+                                                   IntPairSet[] quads,
                                                    int quadsCount,
                                                    IntPtr contentStream,
                                                     CRC value);
 
         public GH()
         {
-            S = CreateMarkupPlacer();
+            NativeHandle = CreateMarkupPlacer();
         }
 
         /// <summary>
@@ -67,15 +67,15 @@ namespace A
             Dispose();
         }
 
-        internal override void IC()
+        internal override void ReleaseNative()
         {
-            DeleteMarkupPlacer(S);
+            DeleteMarkupPlacer(NativeHandle);
         }
 
         #region Mark methods
 
-        // Marks the CH object as deleted with a bounding box of the given color.
-        public void EC(ImGearDocument A, CH B, Color color)
+        // Marks the ImageItem object as deleted with a bounding box of the given color.
+        public void MarkDeletedBlock(ImGearDocument A, ImageItem B, Color color)
         {
             // B.PageNumber must already exist in A. The callers make sure of this by creating the
             // page before marking it.
@@ -83,26 +83,26 @@ namespace A
             CRC crc = CRC.H(color);
             // The bounding box is converted to fixed-point values. The native call then receives
             // the raw handle of the page's content object.
-            MarkImageDeleted(S, ConvertToFixedRect(B.BBox), ((ImGearPDFObject)pageOriginal.TC).S, crc);
+            MarkImageDeleted(NativeHandle, ConvertToFixedRect(B.BBox), ((ImGearPDFObject)pageOriginal.GetNativePage()).NativeHandle, crc);
         }
 
-        // Marks the CH object as inserted with a bounding box of the given color.
-        public void FC(ImGearDocument A, CH B, Color color)
+        // Marks the ImageItem object as inserted with a bounding box of the given color.
+        public void MarkInsertedBlock(ImGearDocument A, ImageItem B, Color color)
         {
             ImGearPDFPage page2 = ((ImGearDocument)DocumentToPdfDocument(A)).Pages[B.PageNumber] as ImGearPDFPage;
             CRC crc = CRC.H(color);
-            MarkImageInserted(S, ConvertToFixedRect(B.BBox), ((ImGearPDFObject)page2.TC).S, crc);
+            MarkImageInserted(NativeHandle, ConvertToFixedRect(B.BBox), ((ImGearPDFObject)page2.GetNativePage()).NativeHandle, crc);
         }
 
-        // Marks the BH object as deleted with a highlight of the given color.
-        public void HC(ImGearDocument A, BH B, Color color)
+        // Marks the TextItem object as deleted with a highlight of the given color.
+        public void MarkDeletedWord(ImGearDocument A, TextItem B, Color color)
         {
             ImGearPDFPage pageOriginal = ((ImGearDocument)DocumentToPdfDocument(A)).Pages[B.PageNumber] as ImGearPDFPage;
             CRC crc = CRC.H(color);
 
-            // Each quad is copied into the blittable IH layout, because the native call expects an
+            // Each quad is copied into the blittable IntPairSet layout, because the native call expects an
             // array with the count passed separately.
-            IH[] quads = new IH[B.Quads.Count];
+            IntPairSet[] quads = new IntPairSet[B.Quads.Count];
             for (int i = 0; i < B.Quads.Count; i ++)
             {
                 quads[i] = ConvertToFixedQuad(B.Quads[i]);
@@ -110,22 +110,22 @@ namespace A
 
             // The word's quads are used as they stand. A word with no quads passes an empty array
             // and a count of 0.
-            MarkWordDeleted(S, B.ToString(), quads, quads.Length, ((ImGearPDFObject)pageOriginal.TC).S, crc);
+            MarkWordDeleted(NativeHandle, B.ToString(), quads, quads.Length, ((ImGearPDFObject)pageOriginal.GetNativePage()).NativeHandle, crc);
         }
 
-        // Marks the BH object as inserted with a highlight of the given color.
-        public void GC(ImGearDocument A, BH B, Color color)
+        // Marks the TextItem object as inserted with a highlight of the given color.
+        public void MarkInsertedWord(ImGearDocument A, TextItem B, Color color)
         {
             ImGearPDFPage page2 = ((ImGearDocument)DocumentToPdfDocument(A)).Pages[B.PageNumber] as ImGearPDFPage;
             CRC crc = CRC.H(color);
 
-            IH[] quads = new IH[B.Quads.Count];
+            IntPairSet[] quads = new IntPairSet[B.Quads.Count];
             for (int i = 0; i < B.Quads.Count; i++)
             {
                 quads[i] = ConvertToFixedQuad(B.Quads[i]);
             }
 
-            MarkWordInserted(S, B.ToString(), quads, quads.Length, ((ImGearPDFObject)page2.TC).S, crc);
+            MarkWordInserted(NativeHandle, B.ToString(), quads, quads.Length, ((ImGearPDFObject)page2.GetNativePage()).NativeHandle, crc);
         }
         #endregion
 
@@ -155,16 +155,16 @@ namespace A
             return dest;
         }
 
-        private IH ConvertToFixedQuad(ImGearPDFFixedQuad src)
+        private IntPairSet ConvertToFixedQuad(ImGearPDFFixedQuad src)
         {
-            // The corners are copied into their fixed slots, A top-left, B top-right, C
-            // bottom-left and D bottom-right. H maps to the first coordinate and V to the second.
-            return new IH()
+            // The corners are copied into their fixed slots, First top-left, Second top-right, Third
+            // bottom-left and Fourth bottom-right. H maps to the first coordinate and V to the second.
+            return new IntPairSet()
             {
-                A = new HH() { A = src.TopLeft.H, B = src.TopLeft.V},
-                B = new HH() { A = src.TopRight.H, B = src.TopRight.V},
-                C = new HH() { A = src.BottomLeft.H, B = src.BottomLeft.V},
-                D = new HH() { A = src.BottomRight.H, B = src.BottomRight.V},
+                First = new IntPair() { First = src.TopLeft.H, Second = src.TopLeft.V},
+                Second = new IntPair() { First = src.TopRight.H, Second = src.TopRight.V},
+                Third = new IntPair() { First = src.BottomLeft.H, Second = src.BottomLeft.V},
+                Fourth = new IntPair() { First = src.BottomRight.H, Second = src.BottomRight.V},
             };
         }
         #endregion

@@ -1,5 +1,6 @@
 using ImageGear.Core;
 using System.Drawing;
+using ImageGear.Comparison;
 
 namespace A
 {
@@ -8,9 +9,9 @@ namespace A
     /// </summary>
     internal interface IChangeMarker
     {
-        void MarkDeletedBlock(ImGearDocument document, CH block, Color color);
-        void MarkInsertedBlock(ImGearDocument document, CH block, Color color);
-        void MarkDeletedWord(ImGearDocument document, BH word, Color color);
-        void MarkInsertedWord(ImGearDocument document, BH word, Color color);
+        void MarkDeletedBlock(ImGearDocument document, ImageItem block, Color color);
+        void MarkInsertedBlock(ImGearDocument document, ImageItem block, Color color);
+        void MarkDeletedWord(ImGearDocument document, TextItem word, Color color);
+        void MarkInsertedWord(ImGearDocument document, TextItem word, Color color);
     }
 }

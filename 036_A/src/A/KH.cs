@@ -6,24 +6,24 @@ using ImageGear.Comparison;
 
 namespace A
 {
-    class KH<T>
+    class KParray<T>
     {
         /// <summary>
         /// This is the same sub-range view as JH, but over an IList. Changes to the source list's
-        /// length after construction are not tracked, so C can become stale.
+        /// length after construction are not tracked, so Count can become stale.
         /// </summary>
         private readonly IList<T> _array;
         private readonly int _start;
-        public readonly int C;
+        public readonly int Count;
 
-        public KH()
+        public KParray()
         {
             this._array = null;
             this._start = 0;
-            this.C = 0;
+            this.Count = 0;
         }
 
-        public KH(IList<T> array, int start)
+        public KParray(IList<T> array, int start)
         {
             // Start may equal Count, which gives an empty view.
             if (start < 0 || start > array.Count)
@@ -33,10 +33,10 @@ namespace A
 
             this._array = array;
             this._start = start;
-            this.C = array.Count - start;
+            this.Count = array.Count - start;
         }
 
-        public KH(IList<T> array, int start, int count)
+        public KParray(IList<T> array, int start, int count)
         {
             if (count < 0 || start < 0 || start + count > array.Count)
             {
@@ -45,12 +45,12 @@ namespace A
 
             this._array = array;
             this._start = start;
-            this.C = count;
+            this.Count = count;
         }
 
-        public KH(KH<T> other, int start)
+        public KParray(KParray<T> other, int start)
         {
-            if (start < 0 || start > other.C)
+            if (start < 0 || start > other.Count)
             {
                 throw new IndexOutOfRangeException();
             }
@@ -59,27 +59,27 @@ namespace A
             // reads the base list from index 5.
             this._array = other._array;
             this._start = other._start + start;
-            this.C = other.C - start;
+            this.Count = other.Count - start;
         }
 
-        public KH(KH<T> other, int start, int count)
+        public KParray(KParray<T> other, int start, int count)
         {
-            if (count < 0 || start < 0 || start + count > other.C)
+            if (count < 0 || start < 0 || start + count > other.Count)
             {
                 throw new IndexOutOfRangeException();
             }
 
             this._array = other._array;
             this._start = other._start + start;
-            this.C = count;
+            this.Count = count;
         }
 
         public T this[int index]
         {
             get
             {
-                // The bounds are those of the view, 0 up to C, not those of the underlying list.
-                if (index < 0 || index >= this.C)
+                // The bounds are those of the view, 0 up to Count, not those of the underlying list.
+                if (index < 0 || index >= this.Count)
                 {
                     throw new IndexOutOfRangeException();
                 }
@@ -89,7 +89,7 @@ namespace A
 
             set
             {
-                if (index < 0 || index >= this.C)
+                if (index < 0 || index >= this.Count)
                 {
                     throw new IndexOutOfRangeException();
                 }

@@ -24,8 +24,8 @@ namespace A
 
         #region Properties
 
-        AH m_element;
-        internal AH Element
+        ComparisonItem m_element;
+        internal ComparisonItem Element
         {
             get { return m_element; }
             set { m_element = value; }
@@ -53,7 +53,7 @@ namespace A
         }
         #endregion
 
-        internal MH(AH element, LH type, RectangleF newBBox)
+        internal MH(ComparisonItem element, LH type, RectangleF newBBox)
         {
             this.Element = element;
             this.Type = type;
@@ -65,7 +65,7 @@ namespace A
 
     /// <summary>
     /// Walks the original and new element lists together and yields one MH per step. Change entries
-    /// of type YG.A consume original elements as deletions. Entries of type YG.B consume new
+    /// of type DELETE consume original elements as deletions. Entries of type INSERT consume new
     /// elements as insertions. Everything else is yielded as a matched pair. The object is its own
     /// enumerator, so GetEnumerator resets the shared state and two loops cannot run over it at
     /// once.
@@ -74,7 +74,7 @@ namespace A
     {
         #region Construcrution
         // Constructor
-        internal NH(IList<AH> originalElements, IList<AH> newElements, IList<ZG> changes)
+        internal NH(IList<ComparisonItem> originalElements, IList<ComparisonItem> newElements, IList<ChangeList> changes)
         {
             this.m_changes = changes;
             this.m_originalElements = originalElements;
@@ -84,13 +84,13 @@ namespace A
         #endregion
 
         #region Private variables
-        private IList<ZG> m_changes;
+        private IList<ChangeList> m_changes;
         private int m_currentChangeOldIndex;
         private int m_currentChangeNewIndex;
 
         private int m_nPositionInOriginal;
         private int m_nPositionInNew;
-        private YG m_currentChangeType;
+        private CListOp m_currentChangeType;
         private int m_currentChangeLength;
 
         private int m_totalChangedEntriesCount = -1;
@@ -103,16 +103,16 @@ namespace A
         #region Methods
 
         // Returns the number of items in collection "elementList" plus the lengths of all insertions
-        private int GetSizeForChangelist(IList<AH> elementList)
+        private int GetSizeForChangelist(IList<ComparisonItem> elementList)
         {
             // The total number of steps is the original count plus all inserted lengths. For
             // example, 10 original elements and insertions of 2 and 3 give 15 steps.
             int sum = elementList.Count;
             if (this.m_changes != null)
             {
-                foreach (ZG change in this.m_changes)
+                foreach (ChangeList change in this.m_changes)
                 {
-                    if (change.Type == YG.B)
+                    if (change.Type == CListOp.INSERT)
                     {
                         sum += change.Length;
                     }
@@ -121,11 +121,11 @@ namespace A
             return sum;
         }
 
-        // Finds the next change entry of the current change type ("YG.A" for the original collection,
-        // "YG.B" for the new one). If no further entry exists, the index is set to the count of the change list.
+        // Finds the next change entry of the current change type ("DELETE" for the original collection,
+        // "INSERT" for the new one). If no further entry exists, the index is set to the count of the change list.
         private void GetNextChange()
         {
-            int currentIndex = m_currentChangeType == YG.A ? m_currentChangeOldIndex : m_currentChangeNewIndex;
+            int currentIndex = m_currentChangeType == CListOp.DELETE ? m_currentChangeOldIndex : m_currentChangeNewIndex;
             int result = -1;
             if (currentIndex >= m_changes.Count)
                 result = currentIndex;
@@ -142,7 +142,7 @@ namespace A
                     }
                 }
             }
-            if (m_currentChangeType == YG.A)
+            if (m_currentChangeType == CListOp.DELETE)
                 m_currentChangeOldIndex = result;
             else
                 m_currentChangeNewIndex = result;
@@ -167,7 +167,7 @@ namespace A
                     if (this.CurrentChangeOld.PositionOld == this.m_nPositionInOriginal)
                     {
                         this.m_currentChangeLength = this.CurrentChangeOld.Length;
-                        this.m_currentChangeType = YG.A;
+                        this.m_currentChangeType = CListOp.DELETE;
                         element = this.NextMHForChangeEntry();
                     }
                 }
@@ -178,7 +178,7 @@ namespace A
                     if (this.CurrentChangeNew.PositionNew == this.m_nPositionInNew)
                     {
                         this.m_currentChangeLength = this.CurrentChangeNew.Length;
-                        this.m_currentChangeType = YG.B;
+                        this.m_currentChangeType = CListOp.INSERT;
                         element = this.NextMHForChangeEntry();
                     }
                 }
@@ -208,12 +208,12 @@ namespace A
         // Gets the initial enumerator
         private void GetFirstMatchElement()
         {
-            // Both indexes start at -1, so this finds the first YG.B entry and then the first YG.A
+            // Both indexes start at -1, so this finds the first INSERT entry and then the first DELETE
             // entry.
-            this.m_currentChangeType = YG.B;
+            this.m_currentChangeType = CListOp.INSERT;
             GetNextChange();
 
-            this.m_currentChangeType = YG.A;
+            this.m_currentChangeType = CListOp.DELETE;
             GetNextChange();
         }
 
@@ -223,14 +223,14 @@ namespace A
             MH element = null;
             switch (this.m_currentChangeType)
             {
-                case YG.A:
+                case CListOp.DELETE:
                     // The position is read once for the element and then incremented in the BBox
                     // argument. Both reads see the same index because arguments are evaluated left
                     // to right.
                     element = new MH(this.m_originalElements[this.m_nPositionInOriginal], MH.LH.A,
                         this.m_originalElements[this.m_nPositionInOriginal++].BBox);
                     break;
-                case YG.B:
+                case CListOp.INSERT:
                     element = new MH(this.m_newElements[this.m_nPositionInNew], MH.LH.B,
                         this.m_newElements[this.m_nPositionInNew++].BBox);
                     break;
@@ -245,7 +245,7 @@ namespace A
         #endregion
 
         #region Properties
-        ZG CurrentChangeOld
+        ChangeList CurrentChangeOld
         {
             get
             {
@@ -256,7 +256,7 @@ namespace A
             }
         }
 
-        ZG CurrentChangeNew
+        ChangeList CurrentChangeNew
         {
             get
             {
@@ -292,8 +292,8 @@ namespace A
 
         #region IEnumerator Members
         // Collections that are being compared
-        private IList<AH> m_originalElements;
-        private IList<AH> m_newElements;
+        private IList<ComparisonItem> m_originalElements;
+        private IList<ComparisonItem> m_newElements;
 
         object System.Collections.IEnumerator.Current
         {

@@ -14,29 +14,29 @@ namespace A
     /// </summary>
     static internal class OH
     {
-        static internal void A(ImGearPDFDocument A, List<ImGearRectangle> B, IList<ZG> C, IList<AH> D, IList<AH> E, OutputOptions F)
+        static internal void A(ImGearPDFDocument A, List<ImGearRectangle> B, IList<ChangeList> C, IList<ComparisonItem> D, IList<ComparisonItem> E, OutputOptions F)
         {
             NH matchingElements = new NH(D, E, C);
 
-            RH pageComparer = new RH(B, matchingElements);
+            ParagraphArranger pageComparer = new ParagraphArranger(B, matchingElements);
 
             // The page comparer must run before enumeration, because it works on the same
             // enumerator object.
-            pageComparer.G();
+            pageComparer.Arrange();
 
             int lastPageNumber = -1;
             ImGearPDFPage currentPage = null;
             ImGearPDEContent pdeContent = null;
             Dictionary<string, ImGearPDEFont> fontCache = new Dictionary<string, ImGearPDEFont>();
 
-            Color insertColor = F == null ? OutputOptions.B : F.InsertColor;
-            Color deleteColor = F == null ? OutputOptions.A : F.DeleteColor;
+            Color insertColor = F == null ? OutputOptions.DefaultInsertColor : F.InsertColor;
+            Color deleteColor = F == null ? OutputOptions.DefaultDeleteColor : F.DeleteColor;
 
             using (GH albmh = new GH())
             {
                 foreach (MH matchingElement in matchingElements)
                 {
-                    BH element = matchingElement.Element as BH;
+                    TextItem element = matchingElement.Element as TextItem;
                     if (element != null)
                     {
                         // Pages are filled in increasing order. The content of the previous page
@@ -66,15 +66,15 @@ namespace A
                         // The highlight uses quads measured from the text as it was redrawn, not
                         // the source quads, so marks line up with the output glyphs. For unchanged
                         // elements, the text is drawn but not marked.
-                        BH newElement = new BH(element.Text, lastPageNumber, quads, "", 0);
+                        TextItem newElement = new TextItem(element.Text, lastPageNumber, quads, "", 0);
 
                         if (matchingElement.Type == MH.LH.B)
                         {
-                            albmh.GC(A, newElement, insertColor);
+                            albmh.MarkInsertedWord(A, newElement, insertColor);
                         }
                         else if (matchingElement.Type == MH.LH.A)
                         {
-                            albmh.HC(A, newElement, deleteColor);
+                            albmh.MarkDeletedWord(A, newElement, deleteColor);
                         }
                     }
                 }
@@ -116,7 +116,7 @@ namespace A
             }
         }
 
-        static private ImGearPDEText CreatePDEText(BH element, Dictionary<string, ImGearPDEFont> fontCache)
+        static private ImGearPDEText CreatePDEText(TextItem element, Dictionary<string, ImGearPDEFont> fontCache)
         {
             ImGearPDEText text = new ImGearPDEText();
             // The font falls back to Helvetica. If that lookup also fails, the text is added with
@@ -181,17 +181,17 @@ namespace A
             return graphicState;
         }
 
-        static internal void G(ImGearPDFDocument A, List<ImGearRectangle> B, IList<ZG> C, IList<AH> D, IList<AH> E, OutputOptions F)
+        static internal void G(ImGearPDFDocument A, List<ImGearRectangle> B, IList<ChangeList> C, IList<ComparisonItem> D, IList<ComparisonItem> E, OutputOptions F)
         {
             NH matchingImages = new NH(D, E, C);
             using (GH imagesPlacer = new GH())
             {
-                Color insertColor = F == null ? OutputOptions.B : F.InsertColor;
-                Color deleteColor = F == null ? OutputOptions.A : F.DeleteColor;
+                Color insertColor = F == null ? OutputOptions.DefaultInsertColor : F.InsertColor;
+                Color deleteColor = F == null ? OutputOptions.DefaultDeleteColor : F.DeleteColor;
 
                 foreach (MH matchingImage in matchingImages)
                 {
-                    CH image = matchingImage.Element as CH;
+                    ImageItem image = matchingImage.Element as ImageItem;
                     if (image != null)
                     {
                         ImGearPDFPage currentPage = AddPage(A, B, image.PageNumber);
@@ -207,11 +207,11 @@ namespace A
                         
                         if (matchingImage.Type == MH.LH.B)
                         {
-                            imagesPlacer.FC(A, image, insertColor);
+                            imagesPlacer.MarkInsertedBlock(A, image, insertColor);
                         }
                         else if(matchingImage.Type == MH.LH.A)
                         {
-                            imagesPlacer.EC(A, image, deleteColor);
+                            imagesPlacer.MarkDeletedBlock(A, image, deleteColor);
                         }
                     }
                 }

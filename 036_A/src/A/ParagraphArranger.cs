@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Text;
 using ImageGear.Core;
+using ImageGear.Comparison;
 
 namespace A
 {
@@ -32,7 +33,7 @@ namespace A
                 StringBuilder builder = new StringBuilder();
                 foreach (BlockLayout layout in this.layouts)
                 {
-                    builder.Append(TH.B(506) + layout.ToString() + TH.B(509));
+                    builder.Append(StringTerms.Get(506) + layout.ToString() + StringTerms.Get(509));
                 }
                 return builder.ToString();
             }

@@ -9,6 +9,7 @@ using System.Security.Cryptography;
 using ImageGear.Core;
 using ImageGear.Formats.PDF;
 using ImageGear.Formats;
+using A;
 
 namespace ImageGear.Comparison
 {

@@ -1,0 +1,29 @@
+using System;
+using System.Drawing;
+using System.Runtime.InteropServices;
+
+using ImageGear.Formats.PDF;
+
+namespace A
+{
+    /// <summary>
+    /// The markup color handed by value to the native markup placer: red, green and blue in the
+    /// engine's fixed-point form, 0 to 1.0.
+    /// </summary>
+    [StructLayout(LayoutKind.Sequential)]
+    internal struct CRC
+    {
+        internal int Red;
+        internal int Green;
+        internal int Blue;
+
+        internal static CRC H(Color color)
+        {
+            CRC value = new CRC();
+            value.Red = ImGearPDF.DoubleToFixed(color.R / 255.0);
+            value.Green = ImGearPDF.DoubleToFixed(color.G / 255.0);
+            value.Blue = ImGearPDF.DoubleToFixed(color.B / 255.0);
+            return value;
+        }
+    }
+}
