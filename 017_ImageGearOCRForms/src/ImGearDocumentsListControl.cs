@@ -5,7 +5,7 @@ using System.Windows.Forms;
 
 using ImageGear.Core;
 using ImageGear.Formats;
-using ImageGear.Formats.Pdf;
+using ImageGear.Formats.PDF;
 using ImageGear.Processing;
 
 namespace ImageGear.OCR.Forms
@@ -188,7 +188,7 @@ namespace ImageGear.OCR.Forms
 			int resampleWidth = (int)Math.Round(igRasterPage.DIB.Width * zoom);
 			int resampleHeight = (int)Math.Round(igRasterPage.DIB.Height * zoom);
 
-			ImGearInterpolationOptions options = ImGearInterpolationOptions.GetDefault(ImGearInterpolations.HighQualityBicubic);
+			ImGearInterpolationOptions options = ImGearInterpolationOptions.GetDefault(ImGearInterpolations.BICUBIC);
 
 			ImGearRasterPage page64 = (ImGearRasterPage)ImGearProcessing.CreateThumbnail(igRasterPage, resampleWidth, resampleHeight, options);
 

@@ -180,10 +180,10 @@ namespace ImageGear.OCR.Forms
                         // the group as it was.
                         switch (ocrPage.Parent.Preprocessing.ReductionMode)
                         {
-                            case ImGearOCRReductionMode.ImGearOCRReductionNone: radioButtonBinarizationNo.Checked = true; break;
-                            case ImGearOCRReductionMode.ImGearOCRReductionAuto: radioButtonBinarizationAuto.Checked = true; break;
-                            case ImGearOCRReductionMode.ImGearOCRReductionManual: radioButtonBinarizationSet.Checked = true; break;
-                            case ImGearOCRReductionMode.ImGearOCRReductionGlobal: radioButtonBinarizationGlobal.Checked = true; break;
+                            case ImGearOCRReductionMode.NO: radioButtonBinarizationNo.Checked = true; break;
+                            case ImGearOCRReductionMode.AUTO: radioButtonBinarizationAuto.Checked = true; break;
+                            case ImGearOCRReductionMode.SET: radioButtonBinarizationSet.Checked = true; break;
+                            case ImGearOCRReductionMode.GLOBAL: radioButtonBinarizationGlobal.Checked = true; break;
                         }
 
                         // Only 1-bit pages may skip binarization
@@ -208,9 +208,9 @@ namespace ImageGear.OCR.Forms
 
                         switch (ocrPage.Parent.Preprocessing.InversionMode)
                         {
-                            case ImGearOCRInvertMode.ImGearOCRInvertNo: radioButtonInversionNo.Checked = true; break;
-                            case ImGearOCRInvertMode.ImGearOCRInvertYes: radioButtonInversionYes.Checked = true; break;
-                            case ImGearOCRInvertMode.ImGearOCRInvertAuto: radioButtonInversionAuto.Checked = true; break;
+                            case ImGearOCRInvertMode.NO: radioButtonInversionNo.Checked = true; break;
+                            case ImGearOCRInvertMode.YES: radioButtonInversionYes.Checked = true; break;
+                            case ImGearOCRInvertMode.AUTO: radioButtonInversionAuto.Checked = true; break;
                         }
 
                         // Despeckle and inversion are only shown here. The check box and the
@@ -219,15 +219,15 @@ namespace ImageGear.OCR.Forms
                         checkBoxDespeckle.Checked = ocrPage.Parent.Preprocessing.DespeckleMode;
                         switch (ocrPage.Parent.Preprocessing.OrientationMode)
                         {
-                            case ImGearOCROrientationMode.ImGearOCROrientationNo: radioButtonOrientationNo.Checked = true; break;
-                            case ImGearOCROrientationMode.ImGearOCROrientationAuto: radioButtonOrientationAuto.Checked = true; break;
-                            case ImGearOCROrientationMode.ImGearOCROrientationFlip: radioButtonOrientationFlipped.Checked = true; break;
-                            case ImGearOCROrientationMode.ImGearOCROrientationRight: radioButtonOrientationRight.Checked = true; break;
-                            case ImGearOCROrientationMode.ImGearOCROrientationDown: radioButtonOrientationDown.Checked = true; break;
-                            case ImGearOCROrientationMode.ImGearOCROrientationLeft: radioButtonOrientationLeft.Checked = true; break;
-                            case ImGearOCROrientationMode.ImGearOCROrientationFlipRight: radioButtonOrientationFlippedRight.Checked = true; break;
-                            case ImGearOCROrientationMode.ImGearOCROrientationFlipDown: radioButtonOrientationFlippedDown.Checked = true; break;
-                            case ImGearOCROrientationMode.ImGearOCROrientationFlipLeft: radioButtonOrientationFlippedLeft.Checked = true; break;
+                            case ImGearOCROrientationMode.NO: radioButtonOrientationNo.Checked = true; break;
+                            case ImGearOCROrientationMode.AUTO: radioButtonOrientationAuto.Checked = true; break;
+                            case ImGearOCROrientationMode.FLIPPED: radioButtonOrientationFlipped.Checked = true; break;
+                            case ImGearOCROrientationMode.RIGHT: radioButtonOrientationRight.Checked = true; break;
+                            case ImGearOCROrientationMode.DOWN: radioButtonOrientationDown.Checked = true; break;
+                            case ImGearOCROrientationMode.LEFT: radioButtonOrientationLeft.Checked = true; break;
+                            case ImGearOCROrientationMode.RIGHT_FLIPPED: radioButtonOrientationFlippedRight.Checked = true; break;
+                            case ImGearOCROrientationMode.DOWN_FLIPPED: radioButtonOrientationFlippedDown.Checked = true; break;
+                            case ImGearOCROrientationMode.LEFT_FLIPPED: radioButtonOrientationFlippedLeft.Checked = true; break;
                         }
                         // Cleared only on the non-null path. The flag is never raised when the
                         // page becomes null.
@@ -272,7 +272,7 @@ namespace ImageGear.OCR.Forms
                 // checked. Only the newly checked button writes, so each user choice sets
                 // OrientationMode once.
                 if (radioButtonOrientationNo.Checked)
-                    ocrPage.Parent.Preprocessing.OrientationMode = ImGearOCROrientationMode.ImGearOCROrientationNo;
+                    ocrPage.Parent.Preprocessing.OrientationMode = ImGearOCROrientationMode.NO;
             }
         }
 
@@ -289,7 +289,7 @@ namespace ImageGear.OCR.Forms
             if (!IsUpdatingNow)
             {
                 if (radioButtonOrientationAuto.Checked)
-                    ocrPage.Parent.Preprocessing.OrientationMode = ImGearOCROrientationMode.ImGearOCROrientationAuto;
+                    ocrPage.Parent.Preprocessing.OrientationMode = ImGearOCROrientationMode.AUTO;
             }
         }
 
@@ -306,7 +306,7 @@ namespace ImageGear.OCR.Forms
             if (!IsUpdatingNow)
             {
                 if (radioButtonOrientationFlipped.Checked)
-                    ocrPage.Parent.Preprocessing.OrientationMode = ImGearOCROrientationMode.ImGearOCROrientationFlip;
+                    ocrPage.Parent.Preprocessing.OrientationMode = ImGearOCROrientationMode.FLIPPED;
             }
         }
 
@@ -323,7 +323,7 @@ namespace ImageGear.OCR.Forms
             if (!IsUpdatingNow)
             {
                 if (radioButtonOrientationRight.Checked)
-                    ocrPage.Parent.Preprocessing.OrientationMode = ImGearOCROrientationMode.ImGearOCROrientationRight;
+                    ocrPage.Parent.Preprocessing.OrientationMode = ImGearOCROrientationMode.RIGHT;
             }
         }
 
@@ -340,7 +340,7 @@ namespace ImageGear.OCR.Forms
             if (!IsUpdatingNow)
             {
                 if (radioButtonOrientationDown.Checked)
-                    ocrPage.Parent.Preprocessing.OrientationMode = ImGearOCROrientationMode.ImGearOCROrientationDown;
+                    ocrPage.Parent.Preprocessing.OrientationMode = ImGearOCROrientationMode.DOWN;
             }
         }
 
@@ -357,7 +357,7 @@ namespace ImageGear.OCR.Forms
             if (!IsUpdatingNow)
             {
                 if (radioButtonOrientationLeft.Checked)
-                    ocrPage.Parent.Preprocessing.OrientationMode = ImGearOCROrientationMode.ImGearOCROrientationLeft;
+                    ocrPage.Parent.Preprocessing.OrientationMode = ImGearOCROrientationMode.LEFT;
             }
         }
 
@@ -374,7 +374,7 @@ namespace ImageGear.OCR.Forms
             if (!IsUpdatingNow)
             {
                 if (radioButtonOrientationFlippedRight.Checked)
-                    ocrPage.Parent.Preprocessing.OrientationMode = ImGearOCROrientationMode.ImGearOCROrientationFlipRight;
+                    ocrPage.Parent.Preprocessing.OrientationMode = ImGearOCROrientationMode.RIGHT_FLIPPED;
             }
         }
 
@@ -391,7 +391,7 @@ namespace ImageGear.OCR.Forms
             if (!IsUpdatingNow)
             {
                 if (radioButtonOrientationFlippedDown.Checked)
-                    ocrPage.Parent.Preprocessing.OrientationMode = ImGearOCROrientationMode.ImGearOCROrientationFlipDown;
+                    ocrPage.Parent.Preprocessing.OrientationMode = ImGearOCROrientationMode.DOWN_FLIPPED;
             }
         }
 
@@ -408,7 +408,7 @@ namespace ImageGear.OCR.Forms
             if (!IsUpdatingNow)
             {
                 if (radioButtonOrientationFlippedLeft.Checked)
-                    ocrPage.Parent.Preprocessing.OrientationMode = ImGearOCROrientationMode.ImGearOCROrientationFlipLeft;
+                    ocrPage.Parent.Preprocessing.OrientationMode = ImGearOCROrientationMode.LEFT_FLIPPED;
             }
         }
 
