@@ -312,7 +312,7 @@ namespace OCRLanguageSelection
                         using (MemoryStream recogStrm = new MemoryStream())
                         {
                             // Set the direct text format settings.
-                            recognitionEngine.Settings.DirectTextFormat = ImGearOCRDirectTextFormat.PlainText;
+                            recognitionEngine.Settings.DirectTextFormat = ImGearOCRDirectTextFormat.SimpleText;
 
                             // Write the recognized text to the stream.
                             recognitionEngine.WriteDirectText(page, recogStrm);
@@ -416,7 +416,7 @@ namespace OCRLanguageSelection
         private void recognizeEnglishToolStripMenuItem_Click(object sender, EventArgs e)
         {
             recognitionEngine.Settings.LanguageEnabled.DisableAll();
-            recognitionEngine.Settings.LanguageEnabled[ImGearOCRLanguage.ENGLISH] = true;
+            recognitionEngine.Settings.LanguageEnabled[ImGearOCRLanguage.English] = true;
             RecognizeAllPages();
         }
 
@@ -430,8 +430,8 @@ namespace OCRLanguageSelection
             inputFileName = Path.Combine(defaultImagesPath, "OCRLanguageSelectionDemo.png");
             LoadInputFile();
             recognitionEngine.Settings.LanguageEnabled.DisableAll();
-            recognitionEngine.Settings.LanguageEnabled[ImGearOCRLanguage.ENGLISH] = true;
-            recognitionEngine.Settings.LanguageEnabled[ImGearOCRLanguage.SWEDISH] = true;
+            recognitionEngine.Settings.LanguageEnabled[ImGearOCRLanguage.English] = true;
+            recognitionEngine.Settings.LanguageEnabled[ImGearOCRLanguage.Swedish] = true;
             RecognizeAllPages();
         }
 
@@ -480,7 +480,7 @@ namespace OCRLanguageSelection
                 ImGearResolution res = new ImGearResolution(resolution.XNumerator, resolution.XDenominator,
                     resolution.YNumerator, resolution.YDenominator, resolution.Units);
 
-                res.ConvertUnits(ImGearResolutionUnits.DotsPerInch);
+                res.ConvertUnits(ImGearResolutionUnits.INCHES);
 
                 // Example: 300/1 after conversion gives 300.0 dpi, which is accepted. A record of
                 // 50/1 falls below 75 and is replaced.
@@ -492,7 +492,7 @@ namespace OCRLanguageSelection
                 {
                     // This writes to the page's own resolution object rather than the copy res, so
                     // the 96 dpi value stays on the document page.
-                    resolution.Units = ImGearResolutionUnits.DotsPerInch;
+                    resolution.Units = ImGearResolutionUnits.INCHES;
                     resolution.XNumerator = 96;
                     resolution.XDenominator = 1;
                     resolution.YNumerator = 96;
