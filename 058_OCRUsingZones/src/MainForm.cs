@@ -153,7 +153,7 @@ namespace OCRUsingZones
               igPage = igDocument.Pages[0];
 
               igPageView1.Page = igPage;
-              igPageView1.Display.Layout.FitMode = ImageGearDisplayTypes.ImGearFitModes.FitWidth;
+              igPageView1.Display.Layout.FitMode = ImageGearDisplayTypes.ImGearFitModes.FIT_TO_WIDTH;
               igPageView1.Display.Background.Color.Red = igPageView1.Display.Background.Color.Green = igPageView1.Display.Background.Color.Blue = 96;
 
               zonesToolStripMenuItem.Enabled = viewToolStripMenuItem.Enabled = true;
@@ -418,7 +418,7 @@ namespace OCRUsingZones
           ocrPage.Recognize();
           using (MemoryStream recognizedTextMemoryStream = new MemoryStream())
           {
-            recognitionEngine.Settings.DirectTextFormat = ImageGearOCRTypes.ImGearOCRDirectTextFormat.Normal;
+            recognitionEngine.Settings.DirectTextFormat = ImageGearOCRTypes.ImGearOCRDirectTextFormat.SimpleText;
             recognitionEngine.WriteDirectText(ocrPage, recognizedTextMemoryStream);
             // WriteDirectText leaves the stream at its end, so Position is reset before reading,
             // or ReadToEnd would return nothing.
