@@ -65,9 +65,10 @@ public enum ImGearColorSpaceIDs
     CMYKEx = CMYK | Ex, 
 
     /// <summary>
-    /// Unknown equals the Ex bit alone, so its base under ColorMask is NONE.
+    /// Unknown is NONE, the unset value: the save options and the conversion matcher leave a space
+    /// at it to mean "not chosen", and the matcher compares masked IDs with it.
     /// </summary>
-    Unknown = Ex,
+    Unknown = NONE,
 
     // Base models of raw camera data: a colour filter array sample, or undecoded sensor data.
     CFA     = 12,
