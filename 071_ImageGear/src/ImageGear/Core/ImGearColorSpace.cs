@@ -78,9 +78,13 @@ namespace ImageGear.Core
 			get { return ColorChannelCount + AlphaChannelCount; }
 		}
 
+		/// <summary>
+		/// The channels before the extra ones: colour and alpha (the conversion pipelines size and
+		/// widen a pixel's non-extra channels by it).
+		/// </summary>
 		public int GetColorChannelCount()
 		{
-			return ColorChannelCount;
+			return ColorChannelCount + AlphaChannelCount;
 		}
 
 		/// <summary>The number of colour and alpha channels.</summary>
