@@ -102,7 +102,7 @@ namespace CreateCADEntity
          entity.Center = new double[3] { 0, 0, 0 };
          entity.Radius = 5;
          entity.Color = new byte[] { 0, 0, 255 };
-         entity.LineWeight = LineWeight.hw211;
+         entity.LineWeight = LineWeight.lineWeight211;
          addEntity(entity);
       }
       private void createRuler_Click(object sender, EventArgs e)
