@@ -34,7 +34,9 @@ namespace ImageGear.Formats
 		WEBP = 51,
 		// the spellings the IPTC and TIFF writers use for the same values
 		PHOTOSHOP3 = PSD,
-		NATIVE_TIF = TIF,
+		// the memory (native) format, which holds a TIFF tree under its FORMAT tag
+		NATIVE = 7,
+		NATIVE_TIF = NATIVE,
 		// metadata formats
 		// EXIF/DCF format
 		EXIF = 1100,
@@ -415,6 +417,8 @@ namespace ImageGear.Formats
 		/// 7168 is 0x1C00.
 		/// </summary>
 		IPTC_FORMAT = 7168,
+		// the root tag of the simplified IPTC tree (ImGearIPTCMetadata)
+		ImGearIPTCTagsAll = IPTC_FORMAT,
 	};
 	[Serializable]
 	public enum ImGearIPTCRecord1EnvDatasetTags
