@@ -384,7 +384,7 @@ namespace App.Pdf
 
         #region Saving
 
-        public void SaveDocument(ImGearPDFSaveFlags flags, int startPage, int pageCount, global::C.SaveContext context)
+        public void SaveDocument(ImGearPDFSaveFlags flags, int startPage, int pageCount, global::Palettes.BinaryStream context)
         {
             try
             {
@@ -428,7 +428,7 @@ namespace App.Pdf
         /// Unlike SaveDocument, this method has no native-error wrapping, so exceptions from the
         /// output document reach the caller unchanged.
         /// </summary>
-        public void ExportPostScript(ImGearPSType type, ImGearPSLevel level, ImGearPDFTextEncoding encoding, global::C.SaveContext context)
+        public void ExportPostScript(ImGearPSType type, ImGearPSLevel level, ImGearPDFTextEncoding encoding, global::Palettes.BinaryStream context)
         {
             ImGearRectangle pageSize = new ImGearRectangle(612, 792);
             PdfDocument output = PdfDocument.Create();

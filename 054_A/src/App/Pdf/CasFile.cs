@@ -134,7 +134,7 @@ namespace App.Pdf
 			}
 		}
 
-		public void CopyToStream(int s, global::C.SaveContext t)
+		public void CopyToStream(int s, global::Palettes.BinaryStream t)
 		{
 			// The data is copied in chunks of at most 32768 bytes. The last chunk shrinks to the
 			// bytes left, so 70000 bytes copy as 32768 + 32768 + 2464.
@@ -162,10 +162,10 @@ namespace App.Pdf
 				s -= x;
 			}
 			// The target is rewound so it can be read from the start.
-			t.Seek(0, global::C.WriteFlags.Begin);
+			t.Seek(0, global::Palettes.Compression.Begin);
 		}
 
-		public int WriteFromStream(global::C.SaveContext s)
+		public int WriteFromStream(global::Palettes.BinaryStream s)
 		{
 			long t = 0;
 			int u = 0;
@@ -175,7 +175,7 @@ namespace App.Pdf
 				// Everything from the current position to the end of s is written, and s is put
 				// back to that position afterwards.
 				t = s.GetPosition();
-				s.Seek(0, global::C.WriteFlags.End);
+				s.Seek(0, global::Palettes.Compression.End);
 				u = (int)(s.GetPosition() - t);
 				int x = 64 * 1024;
 				byte[] z = new byte[x];
@@ -187,7 +187,7 @@ namespace App.Pdf
 					}
 					// Each chunk is read from start plus the bytes written so far, so a short
 					// native write re-reads the unwritten bytes next time.
-					s.Seek(t + v, global::C.WriteFlags.Begin);
+					s.Seek(t + v, global::Palettes.Compression.Begin);
 					s.Read(z, 0, x);
 					try
 					{
@@ -207,7 +207,7 @@ namespace App.Pdf
 			finally
 			{
 				// The original position is restored on success and on failure.
-				s.Seek(t, global::C.WriteFlags.Begin);
+				s.Seek(t, global::Palettes.Compression.Begin);
 			}
 			return v;
 		}

@@ -1,5 +1,5 @@
 using DigitalSignatures;
-using C;
+using SaveContext = Palettes.BinaryStream; using WriteFlags = Palettes.Compression; using OpenFlags = App.Core.PageMode;
 using System;
 using System.Collections;
 using System.IO;
@@ -838,7 +838,7 @@ namespace App.Pdf
         /// pick the first usable one. The final argument true is passed here but not in
         /// ConvertToRgb.
         /// </summary>
-        internal SaveDescriptor ConvertForCompression(ImGearPage page, Boolean allowCopy, ImGearColorSpaceIDs colorSpace, ImGearCompressions compression)
+        internal global::App.Core.ConversionContext ConvertForCompression(ImGearPage page, Boolean allowCopy, ImGearColorSpaceIDs colorSpace, ImGearCompressions compression)
         {
             ArrayList arrayList = new ArrayList();
 
@@ -897,7 +897,7 @@ namespace App.Pdf
         /// <summary>
         /// Converts a page to 8-bit-per-channel RGB only, with default save options.
         /// </summary>
-        private SaveDescriptor ConvertToRgb(ImGearPage page, bool allowCopy)
+        private global::App.Core.ConversionContext ConvertToRgb(ImGearPage page, bool allowCopy)
         {
             ArrayList arrayList = new ArrayList();
             arrayList.Add(new PixelFormatEntry(ImGearColorSpaceIDs.RGB, 8, 0, null));        // RGB

@@ -1,6 +1,7 @@
 namespace App.Pdf
 {
     using ImageGear.Core;
+    using SaveContext = Palettes.BinaryStream; using WriteFlags = Palettes.Compression;
     using ImageGear.Formats.PDF;
     using System;
     using System.IO;

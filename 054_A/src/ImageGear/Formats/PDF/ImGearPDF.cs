@@ -2,6 +2,7 @@ using System;
 using System.IO;
 using System.Text;
 using App.Pdf;
+using SaveContext = Palettes.BinaryStream; using WriteFlags = Palettes.Compression;
 using ImageGear.Core;
 using ImageGear.Formats.PDF.Signatures;
 

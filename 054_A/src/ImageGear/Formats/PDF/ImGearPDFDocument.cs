@@ -5,7 +5,7 @@ using System.IO;
 using System.Text;
 using System.Xml;
 using App.Pdf;
-using C;
+using SaveContext = Palettes.BinaryStream; using WriteFlags = Palettes.Compression; using OpenFlags = App.Core.PageMode;
 using Core;
 using DigitalSignatures;
 using ImageGear.Core;
@@ -1480,7 +1480,7 @@ namespace ImageGear.Formats.PDF
             GetNativeDocument().RemoveXfa();
         }
 
-        internal override bool ExportSvgPages(SaveContext stream, int startPage, int pageCount, int format)
+        internal override bool SaveDocumentOptimization(SaveContext stream, int startPage, int pageCount, int format, ImGearSaveOptions saveOptions)
         {
             // only PDF pages can be exported as SVG
             if (format != 49 || Pages.Count <= 0 ||

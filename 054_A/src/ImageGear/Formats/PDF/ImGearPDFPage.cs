@@ -2,7 +2,7 @@ using System;
 using ImageGear.Core;
 
 using _a = App.Pdf;
-using _C = C;
+using _C = Imaging;
 using _A = Core;
 using hb;
 
@@ -31,7 +31,7 @@ namespace ImageGear.Formats.PDF
         internal const int FixedPointOne = 65536;
 
         /// <inheritdoc/>
-		internal override _C.PageKind GetPageKind() { return _C.PageKind.Pdf; }
+		internal override Palettes.Permissions Capabilities() { return Palettes.Permissions.Crop | Palettes.Permissions.Rotate; }
 
 		#endregion
 
@@ -92,7 +92,7 @@ namespace ImageGear.Formats.PDF
 		// Private methods
 
 		/// <inheritdoc/>
-		internal override bool ExportToFile(_C.SaveContext stream, int width, int height, int bitDepth)
+		internal override bool HandlesRegion(global::Palettes.BinaryStream stream, int width, int height, int bitDepth)
 		{
 			// Only bit depth 49 with a file stream takes this route; false means nothing was
 			// written.
@@ -152,7 +152,7 @@ namespace ImageGear.Formats.PDF
 		// Private properties
 
         /// <inheritdoc/>
-		internal override ImGearVectorPage GetSourcePage() { return null; }
+		internal override ImGearVectorPage ParentPage() { return null; }
 
 		//--------------------------------------
 		// Internal methods
@@ -313,7 +313,7 @@ namespace ImageGear.Formats.PDF
             int realByteWid = this.GetStride32(data.Width, data.BitDepth);
             // Row-based 1-bit DIBs have no contiguous buffer, so a scratch buffer is always
             // allocated for them.
-            if (data is F.RasterRowsDib)
+            if (data is A.BilevelRunLengthDIB)
             {
                 int byteStore = byteWid * data.Height;
                 image = new ImageGear.Core.ImGearArrayRef(new byte[byteStore]);
@@ -333,18 +333,18 @@ namespace ImageGear.Formats.PDF
             this.nativePage.DrawSmoothRectangle(smooth, (uint)data.BitDepth, rect, orientation, (byte[])image.Content, image.Content.Length, byteWid);
             //--------------------------------------
             //Fill the DIB
-            if (data is F.RasterRowsDib)
+            if (data is A.BilevelRunLengthDIB)
             {
-                F.RasterRowsDib mono = (F.RasterRowsDib)data;
+                A.BilevelRunLengthDIB mono = (A.BilevelRunLengthDIB)data;
                 byte[] line = new byte[byteWid];
                 // Each scratch row is unpacked into one int per pixel, then repacked into the form
                 // the row-based DIB stores.
-                int[] bits = _C.ArrayHelper.b(data.Width);
+                int[] bits = _C.RunLengthHelpers.CreateRuns(data.Width);
                 for (int i = 0; i < data.Height; i++)
                 {
                     Array.Copy((byte[])image.Content, i*byteWid, line, 0, byteWid);
-                    _C.ArrayHelper.A(line, 0, bits, data.Width);
-                    mono.A[i] = _C.ArrayHelper.b(bits);
+                    _C.RunLengthHelpers.PackedBitsToRuns(line, 0, bits, data.Width);
+                    mono.Rows[i] = _C.RunLengthHelpers.TrimRuns(bits);
                 }
                 return;
             }
@@ -438,12 +438,12 @@ namespace ImageGear.Formats.PDF
 
             return rect;
         }
-        internal override void Crop(_C.RenderContext e)
+        internal override void SetBounds(Palettes.IRectangleSource e)
         {
             // The page rotation is read before the crop box changes, so that the new DIB is sized
             // in displayed orientation.
             _A.Rotation pageRot = this.nativePage.GetPageRotation();
-            ImageGear.Core.ImGearRectangle uncrop = this.GetUncroppedRectangle(e.A());
+            ImageGear.Core.ImGearRectangle uncrop = this.GetUncroppedRectangle(e.Bounds());
             // The crop box is narrowed first. The DIB is then replaced by one with the new size,
             // and its pixels are copied from the old one.
             this.SetCropBox(uncrop);
@@ -455,7 +455,7 @@ namespace ImageGear.Formats.PDF
             base.A(dib);
         }
 
-        internal override void FlushDisplay(_C.ResetContext r)
+        internal override void ApplyOptions(Palettes.IRectangleProperties r)
         {
         }
         //-------
@@ -697,7 +697,7 @@ namespace ImageGear.Formats.PDF
             ImageGear.Core.ImGearArrayRef image;
             // As in RenderToDib, a row-based 1-bit DIB needs a scratch buffer sized with the
             // engine's platform stride. Other DIBs are rendered in place.
-            if (dib is F.RasterRowsDib)
+            if (dib is A.BilevelRunLengthDIB)
             {
                 int byteStore = this.GetPlatformStride(dib.Width, dib.BitDepth) * dib.Height;
                 image = new ImageGear.Core.ImGearArrayRef(new byte[byteStore]);
@@ -715,24 +715,24 @@ namespace ImageGear.Formats.PDF
                         scaleY );
             //--------------------------------------
 
-            if (dib is F.RasterRowsDib)
+            if (dib is A.BilevelRunLengthDIB)
             {
-                F.RasterRowsDib mono = (F.RasterRowsDib)dib;
+                A.BilevelRunLengthDIB mono = (A.BilevelRunLengthDIB)dib;
                 //--------------------
                 int byteWid = this.GetPlatformStride(dib.Width, dib.BitDepth);
                 byte[] line = new byte[byteWid];
-                int[] bits = _C.ArrayHelper.b(dib.Width);
+                int[] bits = _C.RunLengthHelpers.CreateRuns(dib.Width);
                 for (int i = 0; i < dib.Height; i++)
                 {
                     Array.Copy((byte[])image.Content, i * byteWid, line, 0, byteWid);
-                    _C.ArrayHelper.A(line, 0, bits, dib.Width);
-                    mono.A[i] = _C.ArrayHelper.b(bits);
+                    _C.RunLengthHelpers.PackedBitsToRuns(line, 0, bits, dib.Width);
+                    mono.Rows[i] = _C.RunLengthHelpers.TrimRuns(bits);
                 }
             }
         }
         
         /// <inheritdoc/>
-        internal override ImageGear.Core.ImGearRasterPage RasterizeDefault()
+        internal override ImageGear.Core.ImGearRasterPage GetRenderedPage()
         {
             int bitDepth = (int)ImGearFileFormats.Filters.Get(ImGearFormats.PDF).Parameters.GetByName(ResourceStrings.ax()).Value;
             int x = (int)ImGearFileFormats.Filters.Get(ImGearFormats.PDF).Parameters.GetByName(ResourceStrings.aW()).Value;
@@ -741,7 +741,7 @@ namespace ImageGear.Formats.PDF
         }
 
         /// <inheritdoc/>
-        internal override ImageGear.Core.ImGearRasterPage RasterizeScaled(int bitDepth, double resolutionX, double resolutionY)
+        internal override ImageGear.Core.ImGearRasterPage RasterizeAt(int bitDepth, double resolutionX, double resolutionY)
         {
             // Passing ImGearPDF.C() as the factor turns a scale into a resolution; for example, a
             // scale of 2 becomes twice that value.
@@ -764,9 +764,9 @@ namespace ImageGear.Formats.PDF
 		}
         //----------------
         /// <inheritdoc/>
-        internal override void Rotate(_C.RotateContext e)
+        internal override void SetResolution(Palettes.IFloatProperties e)
         {
-            int angle = (int)e.A();
+            int angle = (int)e.Resolution();
             int newAngle = (int)this.nativePage.GetPageRotation();
             // Assumes both angles are below 360, so one subtraction is enough. For example, 270
             // plus 180 gives 450, which becomes 90.
@@ -789,12 +789,12 @@ namespace ImageGear.Formats.PDF
             }
         }
 
-		internal override object GetNativeKey()
+		internal override object GetUserData()
 		{
 			return this.GetNativePage().ToArtPageXml();
 		}
 
-		internal override void SetNativeValue(object key, object data)
+		internal override void Bind(object key, object data)
 		{
 			this.GetNativePage().ApplyChanges(key, data);
 		}
@@ -859,7 +859,7 @@ namespace ImageGear.Formats.PDF
         }
         //----------------		
         /// <inheritdoc/>
-        internal override bool SupportsFormat(ImGearSavingFormats compression)
+        internal override bool CanSaveAs(ImGearSavingFormats compression)
         {
             if (compression == ImGearSavingFormats.SVG)
                 return true;

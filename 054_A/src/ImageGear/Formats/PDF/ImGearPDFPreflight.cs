@@ -1,5 +1,5 @@
 using App.Pdf;
-using b;
+using OpenFlags = App.Core.PageMode;
 using Core;
 using DigitalSignatures;
 using hb;

@@ -410,7 +410,7 @@ namespace Core {
 		}
 	}
 	
-	internal partial class PdfFormatHandler : global::h.ImageFormatBase {
+	internal partial class PdfFormatHandler : global::AnnotationModels.FormatBase {
 		[System.Runtime.InteropServices.DllImport("igpdfnu", EntryPoint="CPDFEngine_GetXFAAllowed")]
 		private static extern bool GetXfaAllowedNative();
 		[System.Runtime.InteropServices.DllImport("igpdfnu", EntryPoint="CPDFEngine_SetXFAAllowed")]
@@ -433,13 +433,13 @@ namespace Core {
 		/// <summary>
 		/// True only when the stream is detected as a PDF, so other formats are not claimed.
 		/// </summary>
-		public override bool a(global::C.SaveContext aa) {
+		public override bool IsFormat(global::Palettes.BinaryStream aa) {
 			if(ImGearPDF.A(aa) == ImGearMetadataFormats.Pdf) {
 			 	return true;
 			}
 			return false;
 		}
-		public override int GetPageCount(global::C.SaveContext aa, global::DigitalSignatures.FormatContext ab) {
+		public override int GetPageCount(global::Palettes.BinaryStream aa, global::App.Core.LoadParameters ab) {
 			PdfSaveSettings settings = (PdfSaveSettings) ab;
 			int num = 0;
 			// The document is opened only to count its pages and is released straight away.
@@ -449,12 +449,12 @@ namespace Core {
 			return num;
 		}
 		
-		public override ImGearRasterPage LoadRasterPage(global::C.SaveContext aa, int ab, global::DigitalSignatures.OpenFlags ac, global::DigitalSignatures.FormatContext ad) {
+		public override ImGearRasterPage LoadRasterPage(global::Palettes.BinaryStream aa, int ab, global::App.Core.PageMode ac, global::App.Core.LoadParameters ad) {
 			//PDF not support this
 			return null;
 		}
 		
-		public override ImGearPage LoadPage(global::C.SaveContext aa, int ab, global::DigitalSignatures.OpenFlags ac, global::DigitalSignatures.FormatContext ad) {
+		public override ImGearPage LoadPage(global::Palettes.BinaryStream aa, int ab, global::App.Core.PageMode ac, global::App.Core.LoadParameters ad) {
 			PdfDocument native = null;
 			
 			PdfSaveSettings settings = (PdfSaveSettings) ad;
@@ -473,7 +473,7 @@ namespace Core {
 			return result;
 		}
 		
-		public override void SavePage(ImGearPage aa, global::C.SaveContext ab, int ac, ImGearCompressions ad, ImGearSavingModes ae, ImGearSaveOptions af, global::DigitalSignatures.FormatContext ag) {
+		public override void SavePage(ImGearPage aa, global::Palettes.BinaryStream ab, int ac, ImGearCompressions ad, ImGearSavingModes ae, ImGearSaveOptions af, global::App.Core.LoadParameters ag) {
 			ImGearLicense.A(global::C.LicenseKind.PdfSave, hb.ResourceStrings.T());
 			PdfPageRenderer renderer = new PdfPageRenderer();
 			global::b.u decorator = aa as global::b.u;
@@ -522,7 +522,7 @@ namespace Core {
 				if(aa is ImGearPDFPage) {
 					page_real = ((ImGearPDFPage)aa).GetNativePage().Document;
 					index = ((ImGearPDFPage)aa).GetNativePage().PageNumber;
-					ImGearLicense.A<ImGearPDFPage>(aa as ImGearPDFPage, (global::b.IVisitor<ImGearPDFPage>)renderer);
+					ImGearLicense.A<ImGearPDFPage>(aa as ImGearPDFPage, (global::App.ByteConversion.IPageProvider<ImGearPDFPage>)renderer);
 					page_real_need_to_be_disposed = false;
 				}
 				else if(aa is IPageProvider) {
@@ -567,14 +567,14 @@ namespace Core {
 				// Preflight wraps the merged file in a document with one lazy slot per page before
 				// verifying it.
 				if(this.HasPreflightOptions(af)) {
-					ImGearPDFDocument preflightDocument = new ImGearPDFDocument(file, global::DigitalSignatures.OpenFlags.RdWr);
+					ImGearPDFDocument preflightDocument = new ImGearPDFDocument(file, global::App.Core.PageMode.RdWr);
 					ImGearPDFDocumentPageArray array = (ImGearPDFDocumentPageArray) preflightDocument.Pages;
 					for(int i=0; i<file.PageCount; i++)
 						array.AddPage(null);
 					this.RunPreflight(preflightDocument, af);
 				}
 
-				ab.A(0, global::C.WriteFlags.Set);
+				ab.A(0, global::Palettes.Compression.Set);
 				file.SaveToStream(DPP.SaveFlags, DPP.StartPage, DPP.EndPage, ab);
 
 				// Only the source document is disposed here. The target is always disposed in the
@@ -592,7 +592,7 @@ namespace Core {
 		/// Returns an empty head when the stream does not load as a PDF document. A loaded PDF
 		/// document is disposed after its metadata is taken.
 		/// </summary>
-		public override ImGearMetadataHead LoadMetadata(global::C.SaveContext aa, ImGearLoadOptions ab) {
+		public override ImGearMetadataHead ReadMetadata(global::Palettes.BinaryStream aa, ImGearLoadOptions ab) {
 			ImGearMetadataHead result = new ImGearMetadataHead();
 			ImGearDocument document = ImGearFileFormats.LoadDocument(aa.a(), 0,0);
 			if(document is ImGearPDFDocument) {
@@ -602,11 +602,11 @@ namespace Core {
 			}
 			return result;
 		}
-		public override ImGearMetadataHead LoadEmptyMetadata(global::C.SaveContext aa, int ab, ImGearLoadOptions ac) {
+		public override ImGearMetadataHead ReadPageMetadata(global::Palettes.BinaryStream aa, int ab, ImGearLoadOptions ac) {
 			
 			return new ImGearMetadataHead() { Child = new ImGearMetadataTree(ImGearMetadataFormats.Pdf, 13)};
 		}
-		public override void SaveMetadata(global::C.SaveContext aa, global::C.SaveContext ab, ImGearMetadataHead ac) {
+		public override void WriteMetadata(global::Palettes.BinaryStream aa, global::Palettes.BinaryStream ab, ImGearMetadataHead ac) {
 			// The whole document is loaded, given the new metadata head, and written to the output
 			// stream in overwrite mode.
 			ImGearDocument document = ImGearFileFormats.LoadDocument(aa.a(), 0,-1);
@@ -618,7 +618,7 @@ namespace Core {
 		}
 		
 		
-		public override ImGearDocument LoadDocument(global::C.SaveContext aa, int ab, int ac, global::DigitalSignatures.OpenFlags ad, global::DigitalSignatures.FormatContext ae) {
+		public override ImGearDocument LoadDocument(global::Palettes.BinaryStream aa, int ab, int ac, global::App.Core.PageMode ad, global::App.Core.LoadParameters ae) {
 			
 			PdfSaveSettings settings = (PdfSaveSettings) ae;
 			
@@ -654,7 +654,7 @@ namespace Core {
 			return result;
 		}
 		
-		public override void SaveDocument(ImGearDocument aa, global::C.SaveContext ab, int ac, ImGearCompressions ad, ImGearSavingModes ae, ImGearSaveOptions af, global::DigitalSignatures.FormatContext ag) {
+		public override void SaveDocument(ImGearDocument aa, global::Palettes.BinaryStream ab, int ac, ImGearCompressions ad, ImGearSavingModes ae, ImGearSaveOptions af, global::App.Core.LoadParameters ag) {
 			ImGearLicense.A(global::C.LicenseKind.PdfSave, hb.ResourceStrings.T());
 			PdfPageRenderer renderer = new PdfPageRenderer();
 			if(ad == ImGearCompressions.None)
@@ -768,14 +768,14 @@ namespace Core {
 				}
 
 				if(this.HasPreflightOptions(af)) {
-					ImGearPDFDocument preflightDocument = new ImGearPDFDocument(target, global::DigitalSignatures.OpenFlags.RdWr);
+					ImGearPDFDocument preflightDocument = new ImGearPDFDocument(target, global::App.Core.PageMode.RdWr);
 					ImGearPDFDocumentPageArray array = (ImGearPDFDocumentPageArray) preflightDocument.Pages;
 					for(int i=0; i<target.PageCount; i++)
 						array.AddPage(null);
 					this.RunPreflight(preflightDocument, af);
 				}
 
-				ab.A(0, global::C.WriteFlags.Set);
+				ab.A(0, global::Palettes.Compression.Set);
 
 				using (ImGearPDFDocument doc = new ImGearPDFDocument())
 				{
@@ -784,7 +784,7 @@ namespace Core {
 						using (ImGearPDFPage test = new ImGearPDFPage(target.GetPage(i), ImGearMetadataFormats.Pdf))
 						{
 							test.A(doc);
-							ImGearLicense.A<ImGearPDFPage>(test, (global::b.IVisitor<ImGearPDFPage>)renderer);
+							ImGearLicense.A<ImGearPDFPage>(test, (global::App.ByteConversion.IPageProvider<ImGearPDFPage>)renderer);
 						}
 					}
 				}
@@ -801,8 +801,21 @@ namespace Core {
 			}
 		}
 		
-		public override bool CanSavePage(ImGearPage aa, ImGearCompressions ab, ImGearSaveOptions ac) {
+		public override bool CanSave(ImGearPage aa, ImGearCompressions ab, ImGearSaveOptions ac) {
 			return ImGearPDF.A(aa, ab, ac);
+		}
+		
+		// the settings the handler reads, taken from the PDF filter's parameters as the page array takes them
+		public override global::App.Core.LoadParameters CreateLoadState() {
+			ImGearFormatParameters parameters = ImGearFileFormats.Filters.Get(ImGearFormats.Pdf).Parameters;
+			PdfSaveSettings settings = new PdfSaveSettings();
+			settings.TextEncoding = (ImGearPDFTextEncoding)parameters.GetByName(hb.ResourceStrings.aG()).Value;
+			settings.EmbedFonts = (bool)parameters.GetByName(hb.ResourceStrings.@as()).Value;
+			settings.Resolution = (int)parameters.GetByName(hb.ResourceStrings.aT()).Value;
+			settings.ColorDepth = (int)parameters.GetByName(hb.ResourceStrings.at()).Value;
+			settings.Compression = (ImGearCompressions)parameters.GetByName(hb.ResourceStrings.aU()).Value;
+			settings.EndPage = -1;
+			return settings;
 		}
 		
 		private bool HasPreflightOptions(ImGearSaveOptions aa) {
@@ -863,7 +876,7 @@ namespace Core {
 			return allowed != 0;
 		}
 		
-		private class PdfSaveSettings : global::DigitalSignatures.FormatContext {
+		private class PdfSaveSettings : global::App.Core.LoadParameters {
 			public ImGearPDFTextEncoding TextEncoding;
 			public bool EmbedFonts;
 			public int Resolution;
