@@ -522,6 +522,9 @@ namespace ImageGear.Core
 		TEN_CENTIMETERS,
 		// the spelling the BMP codec uses
 		NONE = NO_ABS
+		,
+		// the PDF library's (054) spelling
+		Inches = INCHES
 	}
 	/// <summary>
 	/// These values are indexes 0 to 3, not degrees. For example, VALUE_270 is 3, so use a mapping
@@ -904,6 +907,11 @@ namespace ImageGear.Formats
 		PackBits = PACKED_BITS,
 		CcittG4 = CCITT_G4,
 		CCITT_G3_2D = CCITT_G32D,
+		// the PDF library's (054) names; JBIG2 has no other name here
+		JBIG2 = 18,
+		JBig2 = JBIG2,
+		CCITTG4 = CCITT_G4,
+		RLE_TIFF = HUFFMAN,
 	}
 	public enum ImGearDCRAWTagIDs : System.Int32
 	{
@@ -1431,6 +1439,11 @@ namespace ImageGear.Formats
 		FF_CALS = CAL,
 		FF_PCX = PCX,
 		IMG_FF_GEM = GEM,
+		// the PDF library's (054) names: its filters, the converted PostScript one named XFA/Xdp there
+		ImgFPDF = PDF,
+		ImgFPS = PS,
+		XFA = PS,
+		Xdp = PS,
 	}
 	public enum ImGearGEMTagIDs : System.Int32
 	{

@@ -111,6 +111,17 @@ namespace ImageGear.Formats
 		ImGearFormatIPTCPreObjectData = IPTC_PreObjDataset,
 		IPTC_PreObjectDataset = IPTC_PreObjDataset,
 		ImGearFormatIPTCObjectData = IPTC_ObjDataset,
+		// the spellings the PDF library (054) uses: its metadata trees and leaves, the detected formats
+		// (the converted PostScript format is named XFA/Xdp there) and the unrecognized stream
+		Pdf = PDF,
+		Pdf2 = PDF,
+		Image = PDF,
+		ImgTPDF = PDF,
+		ImgTPS = PS,
+		XFA = PS,
+		Xdp = PS,
+		Xmp = XMP,
+		NOT_RECOGNIZED = UNKNOWN,
 
 	};
 	[Serializable]
@@ -828,6 +839,10 @@ namespace ImageGear.Formats
 		INT64,
 		UINT64,
 		VARIABLE_UINT
+		,
+		// the PDF library's (054) spellings
+		String = STRING,
+		IMG_NDT_STRING = STRING,
 	}
 	[Serializable]
 	public enum ImGearIMTTagIDs
