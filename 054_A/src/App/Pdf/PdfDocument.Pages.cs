@@ -100,20 +100,20 @@ namespace App.Pdf
 
             int[] horizontal;
             int[] vertical;
-            switch (ImGearCommonFormats.GetJpegOptions().Decimation)
+            switch (ImGearCommonFormats.GetJpegOptions().DecimationType)
             {
-                case ImGearDecimationTypes.DECIMATE_111111: horizontal = new int[] { 1, 1, 1 }; vertical = new int[] { 1, 1, 1 }; break;
-                case ImGearDecimationTypes.DECIMATE_211111: horizontal = new int[] { 2, 1, 1 }; vertical = new int[] { 1, 1, 1 }; break;
-                case ImGearDecimationTypes.DECIMATE_111211: horizontal = new int[] { 1, 1, 1 }; vertical = new int[] { 2, 1, 1 }; break;
-                case ImGearDecimationTypes.DECIMATE_211211: horizontal = new int[] { 2, 1, 1 }; vertical = new int[] { 2, 1, 1 }; break;
-                case ImGearDecimationTypes.DECIMATE_222211: horizontal = new int[] { 2, 2, 2 }; vertical = new int[] { 2, 1, 1 }; break;
-                case ImGearDecimationTypes.DECIMATE_411211: horizontal = new int[] { 4, 1, 1 }; vertical = new int[] { 2, 1, 1 }; break;
-                case ImGearDecimationTypes.DECIMATE_211411: horizontal = new int[] { 2, 1, 1 }; vertical = new int[] { 4, 1, 1 }; break;
-                case ImGearDecimationTypes.DECIMATE_411111: horizontal = new int[] { 4, 1, 1 }; vertical = new int[] { 1, 1, 1 }; break;
-                case ImGearDecimationTypes.DECIMATE_111411: horizontal = new int[] { 1, 1, 1 }; vertical = new int[] { 4, 1, 1 }; break;
-                case ImGearDecimationTypes.DECIMATE_422111: horizontal = new int[] { 4, 2, 2 }; vertical = new int[] { 1, 1, 1 }; break;
-                case ImGearDecimationTypes.DECIMATE_111422: horizontal = new int[] { 1, 1, 1 }; vertical = new int[] { 4, 2, 2 }; break;
-                case ImGearDecimationTypes.DECIMATE_422422: horizontal = new int[] { 4, 2, 2 }; vertical = new int[] { 4, 2, 2 }; break;
+                case ImageGear.Formats.JPG.ImGearDecimationTypes.Decim_1x1_1x1_1x1: horizontal = new int[] { 1, 1, 1 }; vertical = new int[] { 1, 1, 1 }; break;
+                case ImageGear.Formats.JPG.ImGearDecimationTypes.Decim_2x1_1x1_1x1: horizontal = new int[] { 2, 1, 1 }; vertical = new int[] { 1, 1, 1 }; break;
+                case ImageGear.Formats.JPG.ImGearDecimationTypes.Decim_1x2_1x1_1x1: horizontal = new int[] { 1, 1, 1 }; vertical = new int[] { 2, 1, 1 }; break;
+                case ImageGear.Formats.JPG.ImGearDecimationTypes.Decim_2x2_1x1_1x1: horizontal = new int[] { 2, 1, 1 }; vertical = new int[] { 2, 1, 1 }; break;
+                case ImageGear.Formats.JPG.ImGearDecimationTypes.Decim_2x2_2x1_2x1: horizontal = new int[] { 2, 2, 2 }; vertical = new int[] { 2, 1, 1 }; break;
+                case ImageGear.Formats.JPG.ImGearDecimationTypes.Decim_4x2_1x1_1x1: horizontal = new int[] { 4, 1, 1 }; vertical = new int[] { 2, 1, 1 }; break;
+                case ImageGear.Formats.JPG.ImGearDecimationTypes.Decim_2x4_1x1_1x1: horizontal = new int[] { 2, 1, 1 }; vertical = new int[] { 4, 1, 1 }; break;
+                case ImageGear.Formats.JPG.ImGearDecimationTypes.Decim_4x1_1x1_1x1: horizontal = new int[] { 4, 1, 1 }; vertical = new int[] { 1, 1, 1 }; break;
+                case ImageGear.Formats.JPG.ImGearDecimationTypes.Decim_1x4_1x1_1x1: horizontal = new int[] { 1, 1, 1 }; vertical = new int[] { 4, 1, 1 }; break;
+                case ImageGear.Formats.JPG.ImGearDecimationTypes.Decim_4x1_2x1_2x1: horizontal = new int[] { 4, 2, 2 }; vertical = new int[] { 1, 1, 1 }; break;
+                case ImageGear.Formats.JPG.ImGearDecimationTypes.Decim_1x4_1x2_1x2: horizontal = new int[] { 1, 1, 1 }; vertical = new int[] { 4, 2, 2 }; break;
+                case ImageGear.Formats.JPG.ImGearDecimationTypes.Decim_4x4_2x2_2x2: horizontal = new int[] { 4, 2, 2 }; vertical = new int[] { 4, 2, 2 }; break;
                 default: return; // other modes leave the arrays unfilled
             }
             for (int i = 0; i < 3; i++)

@@ -561,7 +561,7 @@ namespace ImageGear.Formats.PDF
             //--------
             this.RenderToDib((outputPage).DIB,
                     outputRc, 
-                    ImageGear.Core.ImGearOrientationModes.TopLeft, 
+                    ImageGear.Core.ImGearOrientationModes.TOP_LEFT, 
                     smooth);
 
             (outputPage).Metadata.Child = base.Metadata.Child.Clone();
