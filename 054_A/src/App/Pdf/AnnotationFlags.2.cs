@@ -43,47 +43,47 @@ namespace App.Pdf
 			// handle individual annotation types
 			switch(objXML.ItemElementName)
 			{
-				case ItemChoiceType.ImageXML:
+				case ItemChoiceType.IMAGE:
 					visible = ((ImGearARTImageXML)objXML.Item).Mark.Visible;
 					this.WriteImageAppearance(pdfMarkup, objXML, artPage, markupParam);
 					break;
 
-				case ItemChoiceType.RectangleXML:
+				case ItemChoiceType.RECTANGLE:
 					ImGearARTRectangleXML rectXML = (ImGearARTRectangleXML)objXML.Item;
 					visible = rectXML.Mark.Visible;
 					boundsRect = this.ComputeAnnotationRect( rectXML.Bounds.X, rectXML.Bounds.Y, rectXML.Bounds.Width, rectXML.Bounds.Height, artPage.Orientation );
 					this.WriteRectangleAppearance(pdfMarkup, objXML, artPage, boundsRect);
 					break;
 
-				case ItemChoiceType.EllipseXML:
+				case ItemChoiceType.ELLIPSE:
 					ImGearARTEllipseXML ellipseXML = (ImGearARTEllipseXML)objXML.Item;
 					visible = ellipseXML.Mark.Visible;
 					boundsRect = this.ComputeAnnotationRect( ellipseXML.Bounds.X, ellipseXML.Bounds.Y, ellipseXML.Bounds.Width, ellipseXML.Bounds.Height, artPage.Orientation );
 					this.WriteEllipseAppearance(pdfMarkup, objXML, artPage, boundsRect);
 					break;
 
-				case ItemChoiceType.LineXML:
+				case ItemChoiceType.LINE:
 					ImGearARTLineXML lineXML = (ImGearARTLineXML)objXML.Item;
 					visible = lineXML.Mark.Visible;
 					boundsRect = this.ComputeAnnotationRect( lineXML.Bounds.X, lineXML.Bounds.Y, lineXML.Bounds.Width, lineXML.Bounds.Height, artPage.Orientation );
 					this.WriteLineAppearance(pdfMarkup, objXML, artPage, boundsRect);
 					break;
 
-				case ItemChoiceType.PolylineXML:
+				case ItemChoiceType.POLYLINE:
 					ImGearARTPolylineXML polylineXML = (ImGearARTPolylineXML)objXML.Item;
 					visible = polylineXML.Mark.Visible;
 					boundsRect = this.ComputeAnnotationRect( polylineXML.Bounds.X, polylineXML.Bounds.Y, polylineXML.Bounds.Width, polylineXML.Bounds.Height, artPage.Orientation );
 					this.WritePolylineAppearance(pdfMarkup, objXML, artPage, boundsRect);
 					break;
 
-				case ItemChoiceType.PolygonXML:
+				case ItemChoiceType.POLYGON:
 					ImGearARTPolygonXML polygonXML = (ImGearARTPolygonXML)objXML.Item;
 					visible = polygonXML.Mark.Visible;
 					boundsRect = this.ComputeAnnotationRect( polygonXML.Bounds.X, polygonXML.Bounds.Y, polygonXML.Bounds.Width, polygonXML.Bounds.Height, artPage.Orientation );
 					this.WritePolygonAppearance(pdfMarkup, objXML, artPage, boundsRect);
 					break;
 
-				case ItemChoiceType.TextXML:
+				case ItemChoiceType.TEXT:
 					ImGearARTTextXML textXML = (ImGearARTTextXML)objXML.Item;
 					visible = textXML.Mark.Visible;
 					boundsRect = this.ComputeAnnotationRect( textXML.Bounds.X, textXML.Bounds.Y, textXML.Bounds.Width, textXML.Bounds.Height, artPage.Orientation );
@@ -852,56 +852,56 @@ namespace App.Pdf
 							// find annotation by itemtype and custom data
 							switch(artObjXML.ItemElementName)
 							{
-								case ItemChoiceType.EllipseXML:
+								case ItemChoiceType.ELLIPSE:
 									if ( strType == ResourceStrings.CircleType() )
 									{
 										markInfo = ((ImGearARTEllipseXML)artObjXML.Item).Mark.InternalData as AnnotationHandler;
 									}
 									break;
 
-								case ItemChoiceType.ImageXML:
+								case ItemChoiceType.IMAGE:
 									if ( strType == ResourceStrings.StampType() )
 									{
 										markInfo = ((ImGearARTImageXML)artObjXML.Item).Mark.InternalData as AnnotationHandler;
 									}
 									break;
 
-								case ItemChoiceType.LineXML:
+								case ItemChoiceType.LINE:
 									if ( strType == ResourceStrings.LineType() )
 									{
 										markInfo = ((ImGearARTLineXML)artObjXML.Item).Mark.InternalData as AnnotationHandler;
 									}
 									break;
 
-								case ItemChoiceType.PolygonXML:
+								case ItemChoiceType.POLYGON:
 									if ( strType == ResourceStrings.PolygonType() )
 									{
 										markInfo = ((ImGearARTPolygonXML)artObjXML.Item).Mark.InternalData as AnnotationHandler;
 									}
 									break;
 
-								case ItemChoiceType.PolylineXML:
+								case ItemChoiceType.POLYLINE:
 									if ( strType == ResourceStrings.PolyLineType())
 									{
 										markInfo = ((ImGearARTPolylineXML)artObjXML.Item).Mark.InternalData as AnnotationHandler;
 									}
 									break;
 
-								case ItemChoiceType.RectangleXML:
+								case ItemChoiceType.RECTANGLE:
 									if ( strType == ResourceStrings.SquareType() )
 									{
 										markInfo = ((ImGearARTRectangleXML)artObjXML.Item).Mark.InternalData as AnnotationHandler;
 									}
 									break;
 
-								case ItemChoiceType.RichTextXML:
+								case ItemChoiceType.RICH_TEXT:
 									if ( strType == ResourceStrings.FreeTextType())
 									{
 										markInfo = ((ImGearARTRichTextXML)artObjXML.Item).Mark.InternalData as AnnotationHandler;
 									}
 									break;
 
-								case ItemChoiceType.TextXML:
+								case ItemChoiceType.TEXT:
 									if ( strType == ResourceStrings.FreeTextType())
 									{
 										markInfo = ((ImGearARTTextXML)artObjXML.Item).Mark.InternalData as AnnotationHandler;
@@ -909,7 +909,7 @@ namespace App.Pdf
 									break;
 
 								// custom objects not supported
-								case ItemChoiceType.Any:
+								case ItemChoiceType.CUSTOM:
 									break;
 							}
 
@@ -938,40 +938,40 @@ namespace App.Pdf
 			// get mark information
 			switch(objXML.ItemElementName)
 			{
-				case ItemChoiceType.EllipseXML:
+				case ItemChoiceType.ELLIPSE:
 					markInfo = ((ImGearARTEllipseXML)objXML.Item).Mark.InternalData as AnnotationHandler;
 					break;
 
-				case ItemChoiceType.ImageXML:
+				case ItemChoiceType.IMAGE:
 					markInfo = ((ImGearARTImageXML)objXML.Item).Mark.InternalData as AnnotationHandler;
 					break;
 
-				case ItemChoiceType.LineXML:
+				case ItemChoiceType.LINE:
 					markInfo = ((ImGearARTLineXML)objXML.Item).Mark.InternalData as AnnotationHandler;
 					break;
 
-				case ItemChoiceType.PolygonXML:
+				case ItemChoiceType.POLYGON:
 					markInfo = ((ImGearARTPolygonXML)objXML.Item).Mark.InternalData as AnnotationHandler;
 					break;
 
-				case ItemChoiceType.PolylineXML:
+				case ItemChoiceType.POLYLINE:
 					markInfo = ((ImGearARTPolylineXML)objXML.Item).Mark.InternalData as AnnotationHandler;
 					break;
 
-				case ItemChoiceType.RectangleXML:
+				case ItemChoiceType.RECTANGLE:
 					markInfo = ((ImGearARTRectangleXML)objXML.Item).Mark.InternalData as AnnotationHandler;
 					break;
 
-				case ItemChoiceType.RichTextXML:
+				case ItemChoiceType.RICH_TEXT:
 					markInfo = ((ImGearARTRichTextXML)objXML.Item).Mark.InternalData as AnnotationHandler;
 					break;
 
-				case ItemChoiceType.TextXML:
+				case ItemChoiceType.TEXT:
 					markInfo = ((ImGearARTTextXML)objXML.Item).Mark.InternalData as AnnotationHandler;
 					break;
 
 				// custom objects not supported
-				case ItemChoiceType.Any:
+				case ItemChoiceType.CUSTOM:
 					break;
 			}
 

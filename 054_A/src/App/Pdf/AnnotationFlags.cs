@@ -423,32 +423,32 @@ namespace App.Pdf
 							if (subtypeString == hb.ResourceStrings.ImageSubtype())
 							{
 								item = BuildImage(annot, d);
-								typeMarkup = ImageGear.ART.XML.ItemChoiceType.ImageMarkup;
+								typeMarkup = ImageGear.ART.XML.ItemChoiceType.IMAGE;
 							}
 							else if (subtypeString == hb.ResourceStrings.RectangleSubtype())
 							{
 								item = BuildRectangle(annot, d);
-								typeMarkup = ImageGear.ART.XML.ItemChoiceType.RectangleMarkup;
+								typeMarkup = ImageGear.ART.XML.ItemChoiceType.RECTANGLE;
 							}
 							else if (subtypeString == hb.ResourceStrings.EllipseSubtype())
 							{
 								item = BuildEllipse(annot, d);
-								typeMarkup = ImageGear.ART.XML.ItemChoiceType.EllipseMarkup;
+								typeMarkup = ImageGear.ART.XML.ItemChoiceType.ELLIPSE;
 							}
 							else if (subtypeString == hb.ResourceStrings.LineSubtype())
 							{
 								item = BuildLine(annot, d);
-								typeMarkup = ImageGear.ART.XML.ItemChoiceType.LineMarkup;
+								typeMarkup = ImageGear.ART.XML.ItemChoiceType.LINE;
 							}
 							else if (subtypeString == hb.ResourceStrings.PolylineSubtype())
 							{
 								item = BuildPolyline(annot, d);
-								typeMarkup = ImageGear.ART.XML.ItemChoiceType.PolylineMarkup;
+								typeMarkup = ImageGear.ART.XML.ItemChoiceType.POLYLINE;
 							}
 							else if (subtypeString == hb.ResourceStrings.PolygonSubtype())
 							{
 								item = BuildPolygon(annot, d);
-								typeMarkup = ImageGear.ART.XML.ItemChoiceType.PolygonMarkup;
+								typeMarkup = ImageGear.ART.XML.ItemChoiceType.POLYGON;
 							}
 							else if (subtypeString == hb.ResourceStrings.FreeTextSubtype())
 							{
@@ -456,7 +456,7 @@ namespace App.Pdf
 								// first run supplies the font, text and colour.
 								ArrayList font_info = ParseRichTextRuns(d);
 								item = BuildText(annot, d, font_info);
-								typeMarkup = ImageGear.ART.XML.ItemChoiceType.TextMarkup;
+								typeMarkup = ImageGear.ART.XML.ItemChoiceType.TEXT;
 							}
 							if (item != null)
 							{
@@ -799,31 +799,31 @@ namespace App.Pdf
 
 			switch (markupObject.ItemElementName)
 			{
-				case ImageGear.ART.XML.ItemChoiceType.ImageMarkup:
+				case ImageGear.ART.XML.ItemChoiceType.IMAGE:
 					annot = CreateImageAnnotation(markupObject, markup.Orientation, out annotPos);
 					pdfAdd = WriteImageAppearance(annot, markupObject, markup, data);
 					break;
-				case ImageGear.ART.XML.ItemChoiceType.RectangleMarkup:
+				case ImageGear.ART.XML.ItemChoiceType.RECTANGLE:
 					annot = CreateRectangleAnnotation(markupObject, markup.Orientation, out annotPos);
 					pdfAdd = WriteRectangleAppearance(annot, markupObject, markup, annotPos);
 					break;
-				case ImageGear.ART.XML.ItemChoiceType.EllipseMarkup:
+				case ImageGear.ART.XML.ItemChoiceType.ELLIPSE:
 					annot = CreateEllipseAnnotation(markupObject, markup.Orientation, out annotPos);
 					pdfAdd = WriteEllipseAppearance(annot, markupObject, markup, annotPos);
 					break;
-				case ImageGear.ART.XML.ItemChoiceType.LineMarkup:
+				case ImageGear.ART.XML.ItemChoiceType.LINE:
 					annot = CreateLineAnnotation(markupObject, markup.Orientation, out annotPos);
 					pdfAdd = WriteLineAppearance(annot, markupObject, markup, annotPos);
 					break;
-				case ImageGear.ART.XML.ItemChoiceType.PolylineMarkup:
+				case ImageGear.ART.XML.ItemChoiceType.POLYLINE:
 					annot = CreatePolylineAnnotation(markupObject, markup.Orientation, out annotPos);
 					pdfAdd = WritePolylineAppearance(annot, markupObject, markup, annotPos);
 					break;
-				case ImageGear.ART.XML.ItemChoiceType.PolygonMarkup:
+				case ImageGear.ART.XML.ItemChoiceType.POLYGON:
 					annot = CreatePolygonAnnotation(markupObject, markup.Orientation, out annotPos);
 					pdfAdd = WritePolygonAppearance(annot, markupObject, markup, annotPos);
 					break;
-				case ImageGear.ART.XML.ItemChoiceType.TextMarkup:
+				case ImageGear.ART.XML.ItemChoiceType.TEXT:
 					annot = CreateTextAnnotation(markupObject, markup.Orientation, out annotPos);
 					pdfAdd = WriteTextAppearance(annot, markupObject, markup, annotPos);
 					break;

@@ -174,9 +174,9 @@ namespace App.Pdf
 			{
 				// Everything from the current position to the end of s is written, and s is put
 				// back to that position afterwards.
-				t = s.GetPosition();
+				t = s.Position();
 				s.Seek(0, global::Palettes.Compression.End);
-				u = (int)(s.GetPosition() - t);
+				u = (int)(s.Position() - t);
 				int x = 64 * 1024;
 				byte[] z = new byte[x];
 				while (u > 0)

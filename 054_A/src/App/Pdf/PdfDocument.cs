@@ -360,7 +360,7 @@ namespace App.Pdf
             {
                 // The format is detected from the open stream, and for PDF the open below uses the
                 // stream's file name. An unrecognized format returns null.
-                iGearMetaFormat = ImGearPDF.DetectFormat(SaveContext.FromStream(fs));
+                iGearMetaFormat = ImGearPDF.DetectFormat(SaveContext.OpenStream(fs));
                 switch (iGearMetaFormat)
                 {
                     case ImGearMetadataFormats.PDF:
@@ -413,12 +413,12 @@ namespace App.Pdf
             long curPos = 0;
             try
             {
-                curPos = source.GetPosition();
+                curPos = source.Position();
                 //move to end to get stream length
                 source.Seek(0, WriteFlags.End);
                 // The length is measured from the current position to the end, so reading starts
                 // where the caller left the stream. The cast to int limits this to 2 GiB.
-                int length = (int)(source.GetPosition() - curPos);
+                int length = (int)(source.Position() - curPos);
                 if (length > 0)
                 {
                     //reset to current position
@@ -457,14 +457,14 @@ namespace App.Pdf
             // file name without recreating it from the memory image.  If an XDP is actually being process
             // (especially a dynamic XDP), the static PDF functions require the XDP file name.
 
-            if (source.GetBaseStream() is FileStream
-                       && FileExists(source.GetBaseStream())) //exists
+            if (source.BaseStream() is FileStream
+                       && FileExists(source.BaseStream())) //exists
             {
 
                 try
             {
                     // NOTE: Not specific to a dynamic XFA.  Could be either dynamic or static...
-                    String tmpPath = ImGearPDF.ConvertXfaToPdf(((FileStream)source.GetBaseStream()).Name, desiredDpi, numColumns, password, flatten);
+                    String tmpPath = ImGearPDF.ConvertXfaToPdf(((FileStream)source.BaseStream()).Name, desiredDpi, numColumns, password, flatten);
                     pdDoc = new PdfDocument(ImGearFormats.XFA, tmpPath, hb.ResourceStrings.K());
                     return pdDoc;
                 }
@@ -480,10 +480,10 @@ namespace App.Pdf
             long curPos = 0;
             try
             {
-                curPos = stm.GetPosition();
+                curPos = stm.Position();
                 //move to end to get stream length
                 stm.Seek(0, WriteFlags.End);
-                int length = (int)(stm.GetPosition() - curPos);
+                int length = (int)(stm.Position() - curPos);
                 if (length > 0)
                 {                   
                     //reset to current position
@@ -1976,7 +1976,7 @@ namespace App.Pdf
             // file remain.
             using (FileStream fs = new FileStream(path, FileMode.OpenOrCreate, FileAccess.Write, FileShare.None))
             {
-                ExportPostScript(psType, psLevel, encoding, SaveContext.FromStream(fs));
+                ExportPostScript(psType, psLevel, encoding, SaveContext.OpenStream(fs));
             }
         }
 
@@ -2117,13 +2117,13 @@ namespace App.Pdf
 
             public BufferedStreamWriter()
             {
-                this.buffer = SaveContext.CreateMemory();
+                this.buffer = SaveContext.CreateInMemory();
             }
 
             public BufferedStreamWriter(long requestedNumBytes)
             {
                 this.numBytes = requestedNumBytes;
-                this.buffer = SaveContext.CreateMemory();
+                this.buffer = SaveContext.CreateInMemory();
             }
 
             /// <summary>
@@ -2145,14 +2145,14 @@ namespace App.Pdf
                 if (this.buffer.GetLength() >= this.numBytes)
                 {
                     this.buffer.CopyTo(fStream);
-                    this.buffer.Clear();
+                    this.buffer.Truncate();
                 }
             }
 
             public void Flush()
             {
                 this.buffer.CopyTo(this.fStream);
-                this.buffer.Clear();
+                this.buffer.Truncate();
             }
         };
 

@@ -140,17 +140,17 @@ namespace App.Pdf
             {
                 // The caller's position is saved first so the finally block can put the stream
                 // back where it was, whether conversion succeeds or throws.
-                position = inputStream.B();
+                position = inputStream.Position();
                 inputStream.A(StreamAccess.Read);
-                inputStream.A(0L, WriteFlags.End);
+                inputStream.Seek(0L, WriteFlags.End);
                 // Seeking to the end and reading the position gives the stream length; the cast to
                 // int limits input to int.MaxValue bytes.
-                int count = (int) inputStream.B();
+                int count = (int) inputStream.Position();
                 // Reading starts from the saved position, not from zero, so count covers the whole
                 // stream only when the caller's position was 0; otherwise the read asks for more
                 // bytes than remain.
-                inputStream.A(position, WriteFlags.Begin);
-                byte[] buffer = inputStream.A(count);
+                inputStream.Seek(position, WriteFlags.Begin);
+                byte[] buffer = inputStream.ReadBytes(count);
                 byte[] pByteBuf = buffer;
                 // First pass with a null result buffer and length 0 only asks the native side for
                 // the size of the PDF it will produce.
@@ -162,8 +162,8 @@ namespace App.Pdf
                 this.CheckNativeError(false);
                 // The result context copies the bytes and is rewound to 0, so the caller can read
                 // the PDF from its start.
-                stream = SaveContext.A(buffer, 0, nDataLength, ByteArrayMode.Copy);
-                stream.A(0L, WriteFlags.Begin);
+                stream = SaveContext.FromBuffer(buffer, 0, nDataLength, Palettes.Interpolation.ReadWrite);
+                stream.Seek(0L, WriteFlags.Begin);
             }
             catch (Exception exception)
             {
@@ -171,7 +171,7 @@ namespace App.Pdf
             }
             finally
             {
-                inputStream.A(position, WriteFlags.Begin);
+                inputStream.Seek(position, WriteFlags.Begin);
             }
             return stream;
         }

@@ -193,7 +193,7 @@ namespace ImageGear.Formats.PDF
         /// </summary>
         internal static ImGearMetadataFormats DetectFormat(SaveContext stream)
         {
-            long position = stream.GetPosition();
+            long position = stream.Position();
             try
             {
                 byte[] head = new byte[1024];

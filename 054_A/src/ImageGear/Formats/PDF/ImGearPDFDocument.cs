@@ -552,7 +552,7 @@ namespace ImageGear.Formats.PDF
             // used even if no license is available for "Processing" operations
             ImGearLicense.Require(LicenseKind.Generation, ResourceStrings.SaveMethodBegins());
             bool isUseStreamStorage = true;
-            using (SaveContext outputStream = SaveContext.Create(stream))
+            using (SaveContext outputStream = SaveContext.OpenStream(stream))
             {
                 IImGearFormat pdfFormat = ImGearFileFormats.Filters.Get(ImGearFormats.ImgFPDF);
 
@@ -688,9 +688,9 @@ namespace ImageGear.Formats.PDF
                 if (format == ImGearSavingFormats.UNKNOWN)
                 {
                     ImGearFormats imgTypeFile = ImGearFormats.None;
-                    if (outputStream.GetBaseStream() is FileStream)
+                    if (outputStream.BaseStream() is FileStream)
                     {
-                        string fileName = ((FileStream)outputStream.GetBaseStream()).Name;
+                        string fileName = ((FileStream)outputStream.BaseStream()).Name;
                         int extSeparator = fileName.LastIndexOf(ResourceStrings.ExtensionSeparator());
                         if (extSeparator >= 0 && extSeparator < fileName.Length - 1)
                         {
@@ -743,7 +743,7 @@ namespace ImageGear.Formats.PDF
                 // A writable base stream is written in place; otherwise the stream is closed and
                 // the native library reopens the file by name, so the stream must be a FileStream
                 // here.
-                if (outputStream.GetBaseStream().CanWrite)
+                if (outputStream.BaseStream().CanWrite)
                 {
                     outputStream.BeginWrite();
                     // The numeric values are accepted as aliases of the PDF and PostScript formats
@@ -765,7 +765,7 @@ namespace ImageGear.Formats.PDF
                 }
                 else
                 {
-                    string fileName = ((FileStream)outputStream.GetBaseStream()).Name;
+                    string fileName = ((FileStream)outputStream.BaseStream()).Name;
                     outputStream.Dispose();
                     stream.Close();
                     // Once the stream has been closed it must not be ended, disposed or flushed
@@ -818,7 +818,7 @@ namespace ImageGear.Formats.PDF
         private void Save(Stream stream, ImGearCompressOptions options)
         {
             ImGearLicense.Require(LicenseKind.Generation, ResourceStrings.SaveMethodBegins());
-            using (SaveContext outputStream = SaveContext.Create(stream))
+            using (SaveContext outputStream = SaveContext.OpenStream(stream))
             {
                 // Result Parameters for PDF format
                 IImGearFormat format = ImGearFileFormats.Filters.Get(ImGearFormats.ImgFPDF);
@@ -831,7 +831,7 @@ namespace ImageGear.Formats.PDF
                 // metadata may itself change it.
                 bool isFirstInitialisation = GetNativeDocument().IsModified();
                 WriteMetadata(m_Metadata);
-                if (outputStream.GetBaseStream().CanWrite)
+                if (outputStream.BaseStream().CanWrite)
                 {
                     outputStream.BeginWrite();
                     GetNativeDocument().SaveCompressedToStream(saveOptions, saveImageQuality, saveMaxComponents, outputStream, options, isFirstInitialisation);
@@ -842,7 +842,7 @@ namespace ImageGear.Formats.PDF
                 }
                 else
                 {
-                    string fileName = ((FileStream)outputStream.GetBaseStream()).Name;
+                    string fileName = ((FileStream)outputStream.BaseStream()).Name;
                     outputStream.Dispose();
                     stream.Close();
                     GetNativeDocument().SaveCompressedToFile(Corner.Top, saveOptions, saveImageQuality, saveMaxComponents, fileName, options, isFirstInitialisation);
@@ -1013,7 +1013,7 @@ namespace ImageGear.Formats.PDF
             ImGearPDFContextFlags options,
             Stream outputStream)
         {
-            SaveContext writer = SaveContext.Create(outputStream);
+            SaveContext writer = SaveContext.OpenStream(outputStream);
 
             ImGearPDFWordFinder wordFinder = null;
             ImGearPDFWord pdfWord = null;
@@ -1509,7 +1509,7 @@ namespace ImageGear.Formats.PDF
                     cvtOptions.SetAcroFormFeatures((ImGearPDFToSVGAcroformFeatures)parameters.GetByName(ResourceStrings.SVGAcroformFeatures()).Value);
 
                     // call page conversion
-                    outputPage.Export(Pages[0] as ImGearPDFPage, stream.GetBaseStream(), cvtOptions);
+                    outputPage.Export(Pages[0] as ImGearPDFPage, stream.BaseStream(), cvtOptions);
                     return true;
                 }
 
@@ -1638,7 +1638,7 @@ namespace ImageGear.Formats.PDF
                 mainDocument.DocumentElement.SetAttribute(ResourceStrings.SVGWidth(), totalWidth.ToString());
                 mainDocument.DocumentElement.SetAttribute(ResourceStrings.SVGHeight(), totalHeight.ToString());
 
-                mainDocument.Save(stream.GetBaseStream());
+                mainDocument.Save(stream.BaseStream());
             }
             catch (ImGearException)
             {

@@ -96,7 +96,7 @@ namespace ImageGear.Formats.PDF
 		{
 			// Only bit depth 49 with a file stream takes this route; false means nothing was
 			// written.
-			if(bitDepth != 49 || !(stream.a() is System.IO.FileStream))
+			if(bitDepth != 49 || !(stream.BaseStream() is System.IO.FileStream))
 			{
 				return false;
 			}
@@ -112,7 +112,7 @@ namespace ImageGear.Formats.PDF
                 parameters.SetAnnotationFeatures((ImageGear.Formats.PDF.ToSVG.ImGearPDFToSVGAnnotationFeatures)formatParameters.GetByName(ResourceStrings.aN()).Value);
                 parameters.SetAcroFormFeatures((ImageGear.Formats.PDF.ToSVG.ImGearPDFToSVGAcroformFeatures)formatParameters.GetByName(ResourceStrings.an()).Value);
 
-                converter.Export(this, stream.a() as System.IO.FileStream, parameters);
+                converter.Export(this, stream.BaseStream() as System.IO.FileStream, parameters);
 			}
 			catch (ImageGear.Core.ImGearException)
 			{

@@ -574,7 +574,7 @@ namespace Core {
 					this.RunPreflight(preflightDocument, af);
 				}
 
-				ab.A(0, global::Palettes.Compression.Set);
+				ab.Seek(0, global::Palettes.Compression.Set);
 				file.SaveToStream(DPP.SaveFlags, DPP.StartPage, DPP.EndPage, ab);
 
 				// Only the source document is disposed here. The target is always disposed in the
@@ -594,7 +594,7 @@ namespace Core {
 		/// </summary>
 		public override ImGearMetadataHead ReadMetadata(global::Palettes.BinaryStream aa, ImGearLoadOptions ab) {
 			ImGearMetadataHead result = new ImGearMetadataHead();
-			ImGearDocument document = ImGearFileFormats.LoadDocument(aa.a(), 0,0);
+			ImGearDocument document = ImGearFileFormats.LoadDocument(aa.BaseStream(), 0,0);
 			if(document is ImGearPDFDocument) {
 				ImGearPDFDocument pdfDoc = document as ImGearPDFDocument;
 				result = pdfDoc.Metadata;
@@ -609,10 +609,10 @@ namespace Core {
 		public override void WriteMetadata(global::Palettes.BinaryStream aa, global::Palettes.BinaryStream ab, ImGearMetadataHead ac) {
 			// The whole document is loaded, given the new metadata head, and written to the output
 			// stream in overwrite mode.
-			ImGearDocument document = ImGearFileFormats.LoadDocument(aa.a(), 0,-1);
+			ImGearDocument document = ImGearFileFormats.LoadDocument(aa.BaseStream(), 0,-1);
 			if(document is ImGearPDFDocument) {
 				(document as ImGearPDFDocument).SetMetadataHead(ac);
-				(document as ImGearPDFDocument).SaveToStream(ab.a(), ImGearSavingFormats.Pdf, 0, 0, -1, ImGearSavingModes.AlwaysOverwrite);
+				(document as ImGearPDFDocument).SaveToStream(ab.BaseStream(), ImGearSavingFormats.Pdf, 0, 0, -1, ImGearSavingModes.AlwaysOverwrite);
 				(document as ImGearPDFDocument).Dispose();
 			}
 		}
@@ -775,7 +775,7 @@ namespace Core {
 					this.RunPreflight(preflightDocument, af);
 				}
 
-				ab.A(0, global::Palettes.Compression.Set);
+				ab.Seek(0, global::Palettes.Compression.Set);
 
 				using (ImGearPDFDocument doc = new ImGearPDFDocument())
 				{
