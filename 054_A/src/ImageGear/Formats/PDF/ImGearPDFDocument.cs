@@ -550,7 +550,7 @@ namespace ImageGear.Formats.PDF
         {
             // must be called the first always, so that "Generation Mode" can be
             // used even if no license is available for "Processing" operations
-            ImGearLicense.Require(LicenseKind.Generation, ResourceStrings.SaveMethodBegins());
+            ImGearLicense.CheckFeature(ImGearLicenseFeature.PDF, ResourceStrings.SaveMethodBegins());
             bool isUseStreamStorage = true;
             using (SaveContext outputStream = SaveContext.OpenStream(stream))
             {
@@ -817,7 +817,7 @@ namespace ImageGear.Formats.PDF
 
         private void Save(Stream stream, ImGearCompressOptions options)
         {
-            ImGearLicense.Require(LicenseKind.Generation, ResourceStrings.SaveMethodBegins());
+            ImGearLicense.CheckFeature(ImGearLicenseFeature.PDF, ResourceStrings.SaveMethodBegins());
             using (SaveContext outputStream = SaveContext.OpenStream(stream))
             {
                 // Result Parameters for PDF format
@@ -857,7 +857,7 @@ namespace ImageGear.Formats.PDF
         /// </summary>
         private void EnsureLayersProcessingPermissions()
         {
-            if (!ImGearLicense.RequiresPageCheck())
+            if (!ImGearLicense.IsLicensed())
             {
                 return;
             }
@@ -865,7 +865,7 @@ namespace ImageGear.Formats.PDF
             PdfPageRenderer cb = new PdfPageRenderer();
             for (int i = 0; i < Pages.Count; i++)
             {
-                ImGearLicense.CheckPage<ImGearPDFPage>(Pages[i] as ImGearPDFPage, cb);
+                ImGearLicense.RequireLicensedOperation<ImGearPDFPage>(Pages[i] as ImGearPDFPage, cb);
             }
         }
 

@@ -474,7 +474,7 @@ namespace Core {
 		}
 		
 		public override void SavePage(ImGearPage aa, global::Palettes.BinaryStream ab, int ac, ImGearCompressions ad, ImGearSavingModes ae, ImGearSaveOptions af, global::App.Core.LoadParameters ag) {
-			ImGearLicense.A(global::C.LicenseKind.PdfSave, hb.ResourceStrings.T());
+			ImGearLicense.CheckFeature(ImGearLicenseFeature.PDF, hb.ResourceStrings.T());
 			PdfPageRenderer renderer = new PdfPageRenderer();
 			global::b.u decorator = aa as global::b.u;
 			// Decorated pages are saved through the document path instead, starting at page 0.
@@ -522,7 +522,7 @@ namespace Core {
 				if(aa is ImGearPDFPage) {
 					page_real = ((ImGearPDFPage)aa).GetNativePage().Document;
 					index = ((ImGearPDFPage)aa).GetNativePage().PageNumber;
-					ImGearLicense.A<ImGearPDFPage>(aa as ImGearPDFPage, (global::App.ByteConversion.IPageProvider<ImGearPDFPage>)renderer);
+					ImGearLicense.RequireLicensedOperation<ImGearPDFPage>(aa as ImGearPDFPage, (global::App.ByteConversion.IPageProvider<ImGearPDFPage>)renderer);
 					page_real_need_to_be_disposed = false;
 				}
 				else if(aa is IPageProvider) {
@@ -538,7 +538,7 @@ namespace Core {
 						ago = af.ForceColorspace;
 					}
 					
-					ImGearPage getPageRes = ImGearLicense.A(aa);
+					ImGearPage getPageRes = ImGearLicense.RequirePageLicense(aa);
 					page_real.InsertImagePage(0, getPageRes, ad, DPP.TextEncoding, DPP.EmbedFonts, DPP.Resolution, DPP.ColorDepth, ago);
 					index = 0;
 				}
@@ -655,7 +655,7 @@ namespace Core {
 		}
 		
 		public override void SaveDocument(ImGearDocument aa, global::Palettes.BinaryStream ab, int ac, ImGearCompressions ad, ImGearSavingModes ae, ImGearSaveOptions af, global::App.Core.LoadParameters ag) {
-			ImGearLicense.A(global::C.LicenseKind.PdfSave, hb.ResourceStrings.T());
+			ImGearLicense.CheckFeature(ImGearLicenseFeature.PDF, hb.ResourceStrings.T());
 			PdfPageRenderer renderer = new PdfPageRenderer();
 			if(ad == ImGearCompressions.None)
 				ad = ImGearCompressions.CCITTG4;
@@ -712,7 +712,7 @@ namespace Core {
 					// Non-PDF documents are rebuilt page by page, each appended at the current end
 					// of the temporary file.
 					for(int i = 0; i < aa.Pages.Count; i++) {
-						ImGearPage getPageRes = ImGearLicense.A(aa.Pages[i]);
+						ImGearPage getPageRes = ImGearLicense.RequirePageLicense(aa.Pages[i]);
 						file.InsertImagePage(file.PageCount,getPageRes, ad, DPP.TextEncoding, DPP.EmbedFonts, DPP.Resolution, DPP.ColorDepth, csi);
 					}
 				}
@@ -784,7 +784,7 @@ namespace Core {
 						using (ImGearPDFPage test = new ImGearPDFPage(target.GetPage(i), ImGearMetadataFormats.Pdf))
 						{
 							test.A(doc);
-							ImGearLicense.A<ImGearPDFPage>(test, (global::App.ByteConversion.IPageProvider<ImGearPDFPage>)renderer);
+							ImGearLicense.RequireLicensedOperation<ImGearPDFPage>(test, (global::App.ByteConversion.IPageProvider<ImGearPDFPage>)renderer);
 						}
 					}
 				}
