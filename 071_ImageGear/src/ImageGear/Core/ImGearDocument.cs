@@ -13,6 +13,8 @@ namespace ImageGear.Core
 		internal ImGearDocumentPageArray m_Pages;
 		private bool disposed;
 		private ImGearMetadataHead metadata = new ImGearMetadataHead();
+		/// <summary>The metadata, under the name the PDF document (054) sets it by.</summary>
+		internal ImGearMetadataHead m_Metadata { get { return metadata; } set { metadata = value; } }
 
 		public ImGearDocument()
 		{
