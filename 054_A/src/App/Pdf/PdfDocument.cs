@@ -854,18 +854,18 @@ namespace App.Pdf
                     // JPEG skips the 1-bit and 4-bit entries, so its lowest candidate is 8-bit.
                     if (compression != ImGearCompressions.JPEG)
                     {
-                    arrayList.Add(new PixelFormatEntry(ImGearColorSpaceIDs.BILEVEL, 1, 0, null));
-                    arrayList.Add(new PixelFormatEntry(ImGearColorSpaceIDs.BILEVEL, 4, 0, null));
+                    arrayList.Add(new global::App.Core.ChannelSpec(ImGearColorSpaceIDs.BILEVEL, 1, 0, null));
+                    arrayList.Add(new global::App.Core.ChannelSpec(ImGearColorSpaceIDs.BILEVEL, 4, 0, null));
                     }
-                    arrayList.Add(new PixelFormatEntry(ImGearColorSpaceIDs.BILEVEL, 8, 0, null));
+                    arrayList.Add(new global::App.Core.ChannelSpec(ImGearColorSpaceIDs.BILEVEL, 8, 0, null));
                     // RLE skips the 8-bit BW and greyscale entries and goes from 8-bit bilevel
                     // straight to RGB.
                     if (compression != ImGearCompressions.RLE)
                     {
-                    arrayList.Add(new PixelFormatEntry(ImGearColorSpaceIDs.BW, 8, 0, null));
-                    arrayList.Add(new PixelFormatEntry(ImGearColorSpaceIDs.GREYSCALE, 8, 0, null));
+                    arrayList.Add(new global::App.Core.ChannelSpec(ImGearColorSpaceIDs.BW, 8, 0, null));
+                    arrayList.Add(new global::App.Core.ChannelSpec(ImGearColorSpaceIDs.GREYSCALE, 8, 0, null));
                     }
-                    arrayList.Add(new PixelFormatEntry(ImGearColorSpaceIDs.RGB, 8, 0, null));
+                    arrayList.Add(new global::App.Core.ChannelSpec(ImGearColorSpaceIDs.RGB, 8, 0, null));
                     break;
 
                 // CCITT compression only accepts 1-bit bilevel input, so no other format is
@@ -873,25 +873,25 @@ namespace App.Pdf
                 case ImGearCompressions.CCITT_G3:
                 case ImGearCompressions.CCITT_G4:
                 case ImGearCompressions.CCITT_G32D:
-                    arrayList.Add(new PixelFormatEntry(ImGearColorSpaceIDs.BILEVEL, 1, 0, null));
+                    arrayList.Add(new global::App.Core.ChannelSpec(ImGearColorSpaceIDs.BILEVEL, 1, 0, null));
                     break;
 
                 // Any other compression accepts every bilevel depth from 1 to 8, plus BW, grey,
                 // 24-bit RGB and 16-bit RGB.
                 default:
                     for (int i = 1; i <= 8; i++)                                                    // All BW and LUT
-                        arrayList.Add(new PixelFormatEntry(ImGearColorSpaceIDs.BILEVEL, i, 0, null));
-                    arrayList.Add(new PixelFormatEntry(ImGearColorSpaceIDs.BW, 8, 0, null));
-                    arrayList.Add(new PixelFormatEntry(ImGearColorSpaceIDs.GREYSCALE, 8, 0, null));
-                    arrayList.Add(new PixelFormatEntry(ImGearColorSpaceIDs.RGB, 8, 0, null));        // RGB
-                    arrayList.Add(new PixelFormatEntry(ImGearColorSpaceIDs.RGB, 16, 0, null));       // RGB565
+                        arrayList.Add(new global::App.Core.ChannelSpec(ImGearColorSpaceIDs.BILEVEL, i, 0, null));
+                    arrayList.Add(new global::App.Core.ChannelSpec(ImGearColorSpaceIDs.BW, 8, 0, null));
+                    arrayList.Add(new global::App.Core.ChannelSpec(ImGearColorSpaceIDs.GREYSCALE, 8, 0, null));
+                    arrayList.Add(new global::App.Core.ChannelSpec(ImGearColorSpaceIDs.RGB, 8, 0, null));        // RGB
+                    arrayList.Add(new global::App.Core.ChannelSpec(ImGearColorSpaceIDs.RGB, 16, 0, null));       // RGB565
                     break;
             }
-            ImGearSaveOptions options = ImGearSaveOptions.Default;
+            ImGearSaveOptions options = new ImGearSaveOptions();
             options.ForceColorspace = colorSpace;
 
             // Get bitmap from page, allocate a new one if necessary.  
-            return PixelConverter.Convert(page, arrayList, options, allowCopy, true);
+            return global::App.Core.ConversionMatcher.PrepareSaveWithFlag(page, arrayList, options, allowCopy, true);
         }
 
         /// <summary>
@@ -900,9 +900,9 @@ namespace App.Pdf
         private global::App.Core.ConversionContext ConvertToRgb(ImGearPage page, bool allowCopy)
         {
             ArrayList arrayList = new ArrayList();
-            arrayList.Add(new PixelFormatEntry(ImGearColorSpaceIDs.RGB, 8, 0, null));        // RGB
+            arrayList.Add(new global::App.Core.ChannelSpec(ImGearColorSpaceIDs.RGB, 8, 0, null));        // RGB
 
-            return PixelConverter.Convert(page, arrayList, ImGearSaveOptions.Default, allowCopy); 
+            return global::App.Core.ConversionMatcher.PrepareSave(page, arrayList, new ImGearSaveOptions(), allowCopy); 
         }
 
         /// <summary>
@@ -1547,7 +1547,7 @@ namespace App.Pdf
                 // Temporarily point this object to the acquired document for the user's callback
                 IntPtr target = this.NativeHandle;
                 this.NativeHandle = acquiredDoc;
-                ImGearPDFDocument pdfDoc = new ImGearPDFDocument(this, OpenFlags.InternalUse);
+                ImGearPDFDocument pdfDoc = new ImGearPDFDocument(this, OpenFlags.LoadImage);
                 authorized = ImGearPDFDocument.authCallback(pdfDoc, ImGearPDFDocument.authUserData);
                 pdfDoc.SetNativeDocument(null);
                 pdfDoc.Dispose();
@@ -2138,11 +2138,11 @@ namespace App.Pdf
 
             public void Write(byte[] data)
             {
-                this.buffer.Write(data);
+                this.buffer.Write(data, 0, data.Length);
 
                 // Data is copied to the target once 32 KiB or more has been buffered. A single
                 // large write is passed on whole.
-                if (this.buffer.GetLength() >= this.numBytes)
+                if (this.buffer.Length() >= this.numBytes)
                 {
                     this.buffer.CopyTo(fStream);
                     this.buffer.Truncate();

@@ -160,7 +160,7 @@ namespace ImageGear.Formats.PDF
             }
 
             m_Pages = new ImGearPDFDocumentPageArray();
-            m_Pages.OwnerDocument = this;
+            m_Pages.Document = this;
             if (Form.IsNativeFieldValid(GetNativeDocument()))
             {
                 Form = new Form(this, false);
@@ -199,7 +199,7 @@ namespace ImageGear.Formats.PDF
             }
 
             m_Pages = new ImGearPDFDocumentPageArray();
-            m_Pages.OwnerDocument = this;
+            m_Pages.Document = this;
             if (Form.IsNativeFieldValid(GetNativeDocument()))
             {
                 Form = new Form(this, false);
@@ -212,7 +212,7 @@ namespace ImageGear.Formats.PDF
             SetNativeDocument(pdfDoc);
             m_Metadata = metadata;
             m_Pages = pages;
-            m_Pages.OwnerDocument = this;
+            m_Pages.Document = this;
             SetPageOffset(0);
             SetPageCount(pdfDoc.PageCount);
         }

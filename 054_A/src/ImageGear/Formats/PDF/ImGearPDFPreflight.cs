@@ -163,7 +163,7 @@ namespace ImageGear.Formats.PDF
                 }
 
                 // Create new document for converted data
-                newDocument = new ImGearPDFDocument(stream, OpenFlags.USE_DOCUMENT_PAGES_INFO);
+                newDocument = new ImGearPDFDocument(stream, OpenFlags.None);
                 // Ownership of the stream now belongs to the new document; clearing the local
                 // keeps the finally block from disposing it a second time.
                 stream = null;

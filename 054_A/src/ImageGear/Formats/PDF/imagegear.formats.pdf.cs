@@ -567,7 +567,7 @@ namespace Core {
 				// Preflight wraps the merged file in a document with one lazy slot per page before
 				// verifying it.
 				if(this.HasPreflightOptions(af)) {
-					ImGearPDFDocument preflightDocument = new ImGearPDFDocument(file, global::App.Core.PageMode.RdWr);
+					ImGearPDFDocument preflightDocument = new ImGearPDFDocument(file, global::App.Core.PageMode.None);
 					ImGearPDFDocumentPageArray array = (ImGearPDFDocumentPageArray) preflightDocument.Pages;
 					for(int i=0; i<file.PageCount; i++)
 						array.AddPage(null);
@@ -768,7 +768,7 @@ namespace Core {
 				}
 
 				if(this.HasPreflightOptions(af)) {
-					ImGearPDFDocument preflightDocument = new ImGearPDFDocument(target, global::App.Core.PageMode.RdWr);
+					ImGearPDFDocument preflightDocument = new ImGearPDFDocument(target, global::App.Core.PageMode.None);
 					ImGearPDFDocumentPageArray array = (ImGearPDFDocumentPageArray) preflightDocument.Pages;
 					for(int i=0; i<target.PageCount; i++)
 						array.AddPage(null);
