@@ -805,7 +805,7 @@ namespace Core
             ImageGear.Formats.PDF.ImGearPDFDocument document = null;
             using (MemoryStream stream = new MemoryStream())
             {
-                ImageGear.Formats.ImGearFileFormats.Save(this.templateDocument, stream, 0,
+                ImageGear.Formats.ImGearFileFormats.SaveDocument(this.templateDocument, stream, 0,
                     ImageGear.Formats.ImGearSavingModes.OVERWRITE, ImageGear.Formats.ImGearSavingFormats.PDF, null);
                 stream.Position = 0;
                 document = (ImageGear.Formats.PDF.ImGearPDFDocument)ImageGear.Formats.ImGearFileFormats.LoadDocument(stream, 0, 1);
@@ -1322,7 +1322,7 @@ namespace Core
                         // That document is rendered instead of the batched elements themselves.
                         // Position is reset to 0 so LoadDocument reads from the start of what Save
                         // wrote.
-                        ImageGear.Formats.ImGearFileFormats.Save(exporter.templateDocument, stream, 0,
+                        ImageGear.Formats.ImGearFileFormats.SaveDocument(exporter.templateDocument, stream, 0,
                             ImageGear.Formats.ImGearSavingModes.OVERWRITE, ImageGear.Formats.ImGearSavingFormats.PDF, null);
                         stream.Position = 0;
                         flattened = (ImageGear.Formats.PDF.ImGearPDFDocument)ImageGear.Formats.ImGearFileFormats.LoadDocument(stream, 0, 1);

@@ -132,7 +132,7 @@ namespace App.Pdf
 							{
 								using ( MemoryStream stream = new MemoryStream(imageXML.Data) )
 								{
-									ImGearFileFormats.DetectFormat(stream, 0);
+									ImGearFileFormats.Detect(stream);
 								}
 
 								pData = imageXML.Data;
@@ -147,7 +147,7 @@ namespace App.Pdf
 									}
 
 									stream.Position = 0;
-									ImGearFileFormats.DetectFormat(stream, 0);
+									ImGearFileFormats.Detect(stream);
 									pData = stream.GetBuffer();
 								}
 							}
@@ -170,7 +170,7 @@ namespace App.Pdf
 								}
 								catch (Exception)
 								{
-									ImGearWarning.Add(ImGearErrorCodes.CannotReadMarkupImage, string.Format(ResourceStrings.CannotExportImageMessage(), imageXML.FileName));
+									ImGearWarning.Raise(ImGearErrorCodes.CannotReadMarkupImage, string.Format(ResourceStrings.CannotExportImageMessage(), imageXML.FileName));
 								}
 							}
 						}

@@ -1405,7 +1405,7 @@ namespace App.Pdf
                 // exception. Any other failure is rethrown.
                 if (ImGearPDFObject.CPDFBaseGetErrorStatus(this.NativeHandle, sb, 256u) == -5531 && sb.ToString() == hb.ResourceStrings.fF())
                 {
-                    ImGearWarning.Add(ImGearErrorCodes.ERR_IGPDF_XFA_ALREADY_INITIALIZED, hb.ResourceStrings.ff());
+                    ImGearWarning.Raise(ImGearErrorCodes.ERR_IGPDF_XFA_ALREADY_INITIALIZED, hb.ResourceStrings.ff());
                 }
                 else
                     this.ThrowNativeError(e);

@@ -274,13 +274,13 @@ namespace App.Pdf
 			{
 				imGearSaveOptions.EmbedColorProfile = false;
 			}
-			ImGearFileFormats.A(page, stream, 0, ImGearSavingModes.COPY_THROUGH, ImGearSavingFormats.PNG, imGearSaveOptions);
+			ImGearFileFormats.SavePage(page, stream, 0, ImGearSavingModes.COPY_THROUGH, ImGearSavingFormats.PNG, imGearSaveOptions);
 		}
 
 		private void SaveJpeg(ImGearPage page, MemoryStream stream)
 		{
 			ColorName = ResourceStrings.eo();
-			ImGearFileFormats.A(page, stream, 0, ImGearSavingModes.COPY_THROUGH, ImGearSavingFormats.JPEG);
+			ImGearFileFormats.SavePage(page, stream, 0, ImGearSavingModes.COPY_THROUGH, ImGearSavingFormats.JPEG);
 		}
 
 		private void ApplyPositionMask(ImGearPDEImageAttrs attributes)
@@ -626,7 +626,7 @@ namespace App.Pdf
 		{
 			using (MemoryStream memoryStream = new MemoryStream())
 			{
-				ImGearFileFormats.A(page, memoryStream, 0, ImGearSavingModes.COPY_THROUGH, ImGearSavingFormats.PNG);
+				ImGearFileFormats.SavePage(page, memoryStream, 0, ImGearSavingModes.COPY_THROUGH, ImGearSavingFormats.PNG);
 				byte[] array = memoryStream.ToArray();
 				Tag = new ResourceInfo();
 				Tag.Name = Convert.ToBase64String(array);

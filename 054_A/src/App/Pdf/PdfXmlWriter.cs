@@ -1492,7 +1492,7 @@ namespace App.Pdf
 			imGearSaveOptions.EmbedColorProfile = false;
 			using (MemoryStream memoryStream = new MemoryStream())
 			{
-				global::ImageGear.Formats.ImGearFileFormats.A(t, memoryStream, 0, ImGearSavingModes.OVERWRITE, s2, imGearSaveOptions);
+				global::ImageGear.Formats.ImGearFileFormats.SavePage(t, memoryStream, 0, ImGearSavingModes.OVERWRITE, s2, imGearSaveOptions);
 				stringBuilder.Append(Convert.ToBase64String(memoryStream.ToArray()));
 			}
 			XmlAttribute xmlAttribute = this.Document.CreateAttribute(hb.ResourceStrings.Fi(), hb.ResourceStrings.FJ(), hb.ResourceStrings.Fj());

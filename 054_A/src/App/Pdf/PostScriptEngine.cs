@@ -216,7 +216,7 @@ namespace App.Pdf
             {
                 if (ImGearWarning.AddWarning != null)
                 {
-                    ImGearWarning.A(ImGearErrorCodes.IG_ERROR_FILE_NOT_FOUND, ResourceStrings.gK() + AtmFileName + ResourceStrings.ai());
+                    ImGearWarning.Raise(ImGearErrorCodes.IG_ERROR_FILE_NOT_FOUND, ResourceStrings.gK() + AtmFileName + ResourceStrings.ai());
                 }
                 flag = false;
             }
@@ -224,7 +224,7 @@ namespace App.Pdf
             {
                 if (ImGearWarning.AddWarning != null)
                 {
-                    ImGearWarning.A(ImGearErrorCodes.IG_ERROR_FILE_NOT_FOUND, ResourceStrings.gK() + StartupFileName + ResourceStrings.ai());
+                    ImGearWarning.Raise(ImGearErrorCodes.IG_ERROR_FILE_NOT_FOUND, ResourceStrings.gK() + StartupFileName + ResourceStrings.ai());
                 }
                 flag = false;
             }
@@ -232,7 +232,7 @@ namespace App.Pdf
             {
                 if (ImGearWarning.AddWarning != null)
                 {
-                    ImGearWarning.A(ImGearErrorCodes.IG_ERROR_FILE_NOT_FOUND, ResourceStrings.gK() + VmFileName + ResourceStrings.ai());
+                    ImGearWarning.Raise(ImGearErrorCodes.IG_ERROR_FILE_NOT_FOUND, ResourceStrings.gK() + VmFileName + ResourceStrings.ai());
                 }
                 flag = false;
             }

@@ -404,7 +404,7 @@ namespace ImageGear.Formats.PDF
 				{
 					if (ImGearWarning.AddWarning != null)
 					{
-						ImGearWarning.RaiseWarning(ImGearErrorCodes.PDFErrorCodeDLLNet,
+						ImGearWarning.Raise(ImGearErrorCodes.PDFErrorCodeDLLNet,
 							errorStringBuilder.ToString());
 					}
 				}

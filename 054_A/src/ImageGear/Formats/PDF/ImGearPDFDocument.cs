@@ -1141,7 +1141,7 @@ namespace ImageGear.Formats.PDF
                         // depend on the platform.
                         Encoding destEnc = Encoding.GetEncoding(0);
                         byte[] bytes = destEnc.GetBytes(token);
-                        writer.Write(bytes);
+                        writer.Write(bytes, 0, bytes.Length);
 
                         pdfStyle.Dispose();
                         pdfWord.Dispose();

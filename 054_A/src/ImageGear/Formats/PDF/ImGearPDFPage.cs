@@ -352,7 +352,7 @@ namespace ImageGear.Formats.PDF
             // length and dropping the extra padding.
             if (byteWid != realByteWid)
             {
-                F.RasterDib indexDIB = data as F.RasterDib;
+                A.InterleavedDIB indexDIB = data as A.InterleavedDIB;
                 for (int i = 0; i < ((ImageGear.Core.ImGearDIB)indexDIB).Height; i++)
                 {
                     ImageGear.Core.ImGearArrayRef row = ((ImageGear.Core.ImGearDIB)indexDIB).GetRaster(i);
@@ -588,7 +588,7 @@ namespace ImageGear.Formats.PDF
 		public ImageGear.Core.ImGearRasterPage Rasterize(ImageGear.Core.ImGearDoublePoint location, ImageGear.Core.ImGearSize size, int bitDepth, double resolutionX, double resolutionY)
 		{
 			// Zero or negative sizes and resolutions are rejected before any allocation.
-			if (size.cX <= 0 || size.cY <= 0)
+			if (size.Width <= 0 || size.Height <= 0)
 				ImageGear.Core.ImGearException.ThrowError(ImageGear.Core.ImGearErrorCodes.BadParameterInvalidValue, ResourceStrings.Bd());
 			if (resolutionX <= 0.0 || resolutionY <= 0.0)
 				ImageGear.Core.ImGearException.ThrowError(ImageGear.Core.ImGearErrorCodes.BadParameterInvalidValue, ResourceStrings.BE());
@@ -640,12 +640,12 @@ namespace ImageGear.Formats.PDF
 			//---------------------------
 			ImageGear.Core.ImGearDoubleRectangle outputRatio = new ImageGear.Core.ImGearDoubleRectangle();
 			outputRatio.Left = location.X;
-			outputRatio.Right = location.X + size.cX;
+			outputRatio.Right = location.X + size.Width;
 			outputRatio.Top = location.Y;
-			outputRatio.Bottom = location.Y + size.cY;
+			outputRatio.Bottom = location.Y + size.Height;
 			//---------------------
-			int w = size.cX; 
-			int h = size.cY;
+			int w = size.Width; 
+			int h = size.Height;
 			ImageGear.Core.ImGearRasterPage outputPage = new ImageGear.Core.ImGearRasterPage( w, h, new ImageGear.Core.ImGearColorSpace(colorSpace), channels, true);
 			(outputPage).DIB.Palette = palette;
 			// The resolution is stored as a fraction, so a fractional dpi keeps its digits. For

@@ -366,6 +366,7 @@ namespace ImageGear.Formats.PDF
         CAN_PRINT = 4,
         CAN_EDIT = 8,
         CAN_COPY = 16,
+        IS_ALLOWED_ASSEMBLE = 1024,
         NONE = 0,
     }
 
