@@ -1338,7 +1338,7 @@ namespace Core
                         // reports both the missing tree and the missing or malformed packet.
                         if (stream.Length > 0L)
                         {
-                            tree = global::b.MetadataSerializer.a(stream);
+                            tree = global::App.ByteConversion.XmpCodec.ReadMetadata(stream);
                             if (tree != null)
                             {
                                 // The tree returned to Validate is marked as XMP so later

@@ -165,7 +165,7 @@ namespace App.Pdf
 
 									using ( Stream memStream = new MemoryStream(pData) )
 									{
-										ImGearFileFormats.DetectFormat(memStream, 0);
+										ImGearFileFormats.Detect(memStream);
 									}
 								}
 								catch (Exception)

@@ -697,7 +697,7 @@ namespace ImageGear.Formats.PDF
                             string fileExt = fileName.Substring(
                                 extSeparator + 1, fileName.Length - extSeparator - 1).ToLower();
 
-                            foreach (global::e.FormatFilter filter in ImGearFileFormats.Filters)
+                            foreach (IImGearFormat filter in ImGearFileFormats.Filters)
                             {
                                 string[] extensions = ((IImGearFormat)filter).DefaultExtension.ToLower().Split(new char[] { ';' });
                                 foreach (string ext in extensions)
@@ -1325,7 +1325,7 @@ namespace ImageGear.Formats.PDF
                     {
                         if (stream.Length > 0)
                         {
-                            mdata = global::b.MetadataSerializer.Parse(stream);
+                            mdata = global::App.ByteConversion.XmpCodec.ReadMetadata(stream);
                             if (mdata != null)
                             {
                                 mdata.Format = ImGearMetadataFormats.ImgTPDF;
@@ -1354,7 +1354,7 @@ namespace ImageGear.Formats.PDF
                 {
                     if (stream.Length > 0)
                     {
-                        mdata = global::b.MetadataSerializer.Parse(stream);
+                        mdata = global::App.ByteConversion.XmpCodec.ReadMetadata(stream);
                         if (mdata != null)
                         {
                             mdata.Format = ImGearMetadataFormats.ImgTPDF;
@@ -1464,7 +1464,7 @@ namespace ImageGear.Formats.PDF
 
             if (mdata != null)
             {
-                outbuffer = global::b.MetadataSerializer.Serialize(mdata);
+                outbuffer = global::App.ByteConversion.XmpCodec.ToXmlBytes(mdata);
             }
 
             // A null metadata head writes an empty XMP string to the native document.

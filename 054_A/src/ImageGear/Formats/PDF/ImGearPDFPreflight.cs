@@ -213,7 +213,7 @@ namespace ImageGear.Formats.PDF
             byte[] bytes = Encoding.UTF8.GetBytes(output);
             using (Stream streamM = new System.IO.MemoryStream(bytes))
             {
-                pdfaMetdata = MetadataSerializer.a(streamM);
+                pdfaMetdata = global::App.ByteConversion.XmpCodec.ReadMetadata(streamM);
             }
 
             // If the packet cannot be parsed, the document is returned with no conversion metadata

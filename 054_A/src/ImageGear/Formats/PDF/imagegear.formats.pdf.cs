@@ -425,7 +425,7 @@ namespace Core {
 		}
 		
 		private PdfFormatHandler() {
-			ImGearVersion.A();
+			ImGearVersion.RequireX64Process();
 			b();
 			C();
 		}
@@ -476,10 +476,10 @@ namespace Core {
 		public override void SavePage(ImGearPage aa, global::Palettes.BinaryStream ab, int ac, ImGearCompressions ad, ImGearSavingModes ae, ImGearSaveOptions af, global::App.Core.LoadParameters ag) {
 			ImGearLicense.CheckFeature(ImGearLicenseFeature.PDF, hb.ResourceStrings.T());
 			PdfPageRenderer renderer = new PdfPageRenderer();
-			global::b.u decorator = aa as global::b.u;
+			global::App.ByteConversion.IDocumentSource decorator = aa as global::App.ByteConversion.IDocumentSource;
 			// Decorated pages are saved through the document path instead, starting at page 0.
 			if(decorator != null) {
-				this.SaveDocument(decorator.A(), ab, 0, ad, ae, af, ag);
+				this.SaveDocument(decorator.Document, ab, 0, ad, ae, af, ag);
 				return;
 			}
 			
@@ -699,8 +699,8 @@ namespace Core {
 					file = ((ImGearPDFDocument)aa).GetNativeDocument();
 					file_need_to_be_disposed = false;
 				}
-				else if (aa is global::b.u) {
-					file = (((global::b.u)aa).A() as ImGearPDFDocument).GetNativeDocument();
+				else if (aa is global::App.ByteConversion.IDocumentSource) {
+					file = (((global::App.ByteConversion.IDocumentSource)aa).Document as ImGearPDFDocument).GetNativeDocument();
 					file_need_to_be_disposed = true;
 				}
 				else if(aa != null) {
@@ -760,7 +760,7 @@ namespace Core {
 					
 					byte[] array = new byte[0];
 					if(metadata != null) {
-						array = global::b.MetadataSerializer.B(metadata);
+						array = global::App.ByteConversion.XmpCodec.ToXmlBytes(metadata);
 					}
 					
 					string m_description = System.Text.Encoding.UTF8.GetString(array);
