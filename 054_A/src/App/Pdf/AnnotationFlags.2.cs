@@ -652,7 +652,7 @@ namespace App.Pdf
 							if ( rotation != Rotation.Deg0 )
 							{
 								// build angle for orientation and rotation
-								ImGearOrientation orientation = ImGearOrientation.Combine((ImGearOrientationModes)textXML.Orientation, OrientationHelper.ToOrientationMode(rotation, false));
+								ImGearOrientation orientation = ImGearOrientation.CombineModes((ImGearOrientationModes)textXML.Orientation, OrientationHelper.ToOrientationMode(rotation, false));
 								this.WriteIntEntry(annotDict, (int)orientation.Value);
 								renderOrientation = (int)orientation.Value;
 							}

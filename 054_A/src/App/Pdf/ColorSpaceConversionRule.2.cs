@@ -1,4 +1,5 @@
 using ImageGear.Core;
+using ImageGear.Processing;
 using ImageGear.Formats.PDF;
 
 namespace App.Pdf
@@ -7,7 +8,7 @@ namespace App.Pdf
     {
         /// <summary>
         /// Converts one colour given as PDF fixed-point components from one colour space to another: each
-        /// component is scaled to a byte, a one-pixel transform of the core (A.PQ, A.LR) runs, and the result is scaled back;
+        /// component is scaled to a byte, the core's raster colour conversion runs on a one-pixel page, and the result is scaled back;
         /// e.g. a fixed value of 0.5 becomes byte 127.
         /// </summary>
         private int[] ConvertColorValues(int[] color, ImGearColorSpaceIDs sourceSpace, ImGearColorSpaceIDs destSpace)
@@ -26,18 +27,23 @@ namespace App.Pdf
             ImGearArrayRef sourceRaster = new ImGearArrayRef(sourceBytes, 0);
 
             int[] destDepths = new int[destColorSpace.ColorChannelCount];
-            byte[] destBytes = new byte[destColorSpace.ColorChannelCount];
             for (int channel = 0; channel < destDepths.Length; channel++)
                 destDepths[channel] = 8;
-            ImGearArrayRef destRaster = new ImGearArrayRef(destBytes, 0);
 
-            A.PQ.NQ transferOptions = new A.PQ.NQ();
-            transferOptions.B = false;
-            A.LR transform = (A.LR)A.PQ.D(sourceColorSpace, null, sourceDepths, destColorSpace, destDepths, transferOptions, default(A.SQ.QQ));
-            transform.Q(sourceRaster, destRaster, 1);
+            // A one-pixel page lets the core's raster colour conversion run on a single colour.
+            ImGearRasterPage page = new ImGearRasterPage(1, 1, sourceColorSpace, sourceDepths, true);
+            ImGearPixel pixel = new ImGearPixel(sourceDepths.Length, 8);
+            for (int channel = 0; channel < sourceDepths.Length; channel++)
+                pixel[channel] = sourceBytes[channel];
+            page.DIB.UpdatePixelFrom(0, 0, pixel);
+            ImGearRasterProcessing.ConvertColorSpace(page, destColorSpace, false);
+            ImGearRasterProcessing.ChangeChannelDepths(page, destDepths);
+            pixel = page.DIB.GetPixelCopy(0, 0);
+            byte[] destBytes = new byte[destDepths.Length];
+            for (int channel = 0; channel < destDepths.Length; channel++)
+                destBytes[channel] = (byte)pixel[channel];
 
             int[] result = new int[7];
-            destBytes = (byte[])destRaster.Content;
             for (int channel = 0; channel < destDepths.Length; channel++)
                 result[channel] = ImGearPDF.DoubleToFixed(destBytes[channel] / (double)0xFF);
             return result;

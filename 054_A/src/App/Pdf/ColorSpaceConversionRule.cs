@@ -240,7 +240,7 @@ namespace App.Pdf
             array.Put(new ImGearPDFAtom(ResourceStrings.aF()), new ImGearPDFBasName(newDocument.GetNativeDocument(), false, new ImGearPDFAtom(ResourceStrings.gt())));
             array.Put(new ImGearPDFAtom(ResourceStrings.gU()), new ImGearPDFBasString(newDocument.GetNativeDocument(), false, ResourceStrings.K()));
             array.Put(new ImGearPDFAtom(ResourceStrings.gu()), new ImGearPDFBasString(newDocument.GetNativeDocument(), false, ResourceStrings.gV()));
-            array.Put(new ImGearPDFAtom(ResourceStrings.gv()), new ImGearPDFBasString(newDocument.GetNativeDocument(), false, opts.ColorProfile.A()));
+            array.Put(new ImGearPDFAtom(ResourceStrings.gv()), new ImGearPDFBasString(newDocument.GetNativeDocument(), false, opts.ColorProfile.Description));
             array.Put(new ImGearPDFAtom(ResourceStrings.gW()), new ImGearPDFBasString(newDocument.GetNativeDocument(), false, ResourceStrings.gw()));
             array.Put(new ImGearPDFAtom(ResourceStrings.gX()), profileData);
 

@@ -404,7 +404,7 @@ namespace App.Pdf {
 			ImGearRasterProcessing.ConvertColorSpace(page, output, false);
 			ImGearRasterProcessing.ChangeChannelDepths(page, output_depths);
 			pix = page.DIB.GetPixelCopy(0, 0);
-			s.A(pix);
+			s.CopyFrom(pix);
 			return s;
 		}
 		private string ConvertDeviceN(int[] s, ImGearPDEColorSpace t) {

@@ -2133,7 +2133,7 @@ namespace App.Pdf
             public void SetTarget(SaveContext aStream)
             {
                 this.fStream = aStream;
-                this.fStream.Prepare();
+                this.fStream.Flush();
             }
 
             public void Write(byte[] data)

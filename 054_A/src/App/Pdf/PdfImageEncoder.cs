@@ -519,7 +519,7 @@ namespace App.Pdf
 						int value = iMGearPDFBasInt.Value;
 						int value2 = iMGearPDFBasInt2.Value;
 						byte[] value3 = maskStream.Value;
-						return ImGearPDEImage.BuildRasterPage(value, value2, 1, 1, 1, value3, null, null, true, new ImGearRGBQuad(byte.MaxValue));
+						return ImGearPDEImage.BuildRasterPage(value, value2, 1, 1, 1, value3, null, null, true, new ImGearRGBQuad(byte.MaxValue, byte.MaxValue, byte.MaxValue));
 					}
 				}
 			}

@@ -707,7 +707,7 @@ namespace ImageGear.Formats.PDF
                                     // matches "pdf".
                                     if (ext.EndsWith(fileExt))
                                     {
-                                        imgTypeFile = ((IImGearFormat)filter).ID;
+                                        imgTypeFile = ((IImGearFormat)filter).FormatId;
                                         break;
                                     }
                                 }
@@ -745,7 +745,7 @@ namespace ImageGear.Formats.PDF
                 // here.
                 if (outputStream.BaseStream().CanWrite)
                 {
-                    outputStream.BeginWrite();
+                    outputStream.Flush();
                     // The numeric values are accepted as aliases of the PDF and PostScript formats
                     // in both branches.
                     if (format == ImGearSavingFormats.PDF ||
@@ -796,7 +796,7 @@ namespace ImageGear.Formats.PDF
 
                 if (isUseStreamStorage)
                 {
-                    outputStream.EndWrite();
+                    outputStream.Flush();
                     outputStream.Dispose();
                 }
             }
@@ -833,9 +833,9 @@ namespace ImageGear.Formats.PDF
                 WriteMetadata(m_Metadata);
                 if (outputStream.BaseStream().CanWrite)
                 {
-                    outputStream.BeginWrite();
+                    outputStream.Flush();
                     GetNativeDocument().SaveCompressedToStream(saveOptions, saveImageQuality, saveMaxComponents, outputStream, options, isFirstInitialisation);
-                    outputStream.EndWrite();
+                    outputStream.Flush();
                     outputStream.Dispose();
                     RefreshMetadata();
                     stream.Flush();

@@ -783,7 +783,7 @@ namespace Core {
 					{
 						using (ImGearPDFPage test = new ImGearPDFPage(target.GetPage(i), ImGearMetadataFormats.Pdf))
 						{
-							test.A(doc);
+							test.SetDocument(doc);
 							ImGearLicense.RequireLicensedOperation<ImGearPDFPage>(test, (global::App.ByteConversion.IPageProvider<ImGearPDFPage>)renderer);
 						}
 					}
