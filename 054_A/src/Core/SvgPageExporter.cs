@@ -8,7 +8,7 @@ using ImageGear.Formats.PDF.ToSVG;
 
 namespace Core
 {
-    internal sealed class SvgPageExporter
+    internal sealed partial class SvgPageExporter
     {
         internal int documentIndex;
         internal ImageGear.Formats.PDF.ImGearPDFPage page;

@@ -726,6 +726,10 @@ namespace hb
 		internal static string PageLabels() { return "ResourceStrings.PageLabels"; }
 		internal static string PageLayout() { return "ResourceStrings.PageLayout"; }
 		internal static string PageMode() { return "ResourceStrings.PageMode"; }
+		internal static string PdfExtension() { return "ResourceStrings.PdfExtension"; }
+		internal static string PdfFormatName() { return "ResourceStrings.PdfFormatName"; }
+		internal static string PdfFullFormatName() { return "ResourceStrings.PdfFullFormatName"; }
+		internal static string PdfMimeType() { return "ResourceStrings.PdfMimeType"; }
 		internal static string PlaneRGB() { return "ResourceStrings.PlaneRGB"; }
 		internal static string PlaneRGBFormat() { return "ResourceStrings.PlaneRGBFormat"; }
 		internal static string PolygonSubtype() { return "ResourceStrings.PolygonSubtype"; }

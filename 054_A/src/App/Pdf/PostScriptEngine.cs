@@ -141,7 +141,7 @@ namespace App.Pdf
                 // The caller's position is saved first so the finally block can put the stream
                 // back where it was, whether conversion succeeds or throws.
                 position = inputStream.Position();
-                inputStream.A(StreamAccess.Read);
+                inputStream.Flush();
                 inputStream.Seek(0L, WriteFlags.End);
                 // Seeking to the end and reading the position gives the stream length; the cast to
                 // int limits input to int.MaxValue bytes.
