@@ -1,0 +1,115 @@
+using System;
+using System.IO;
+using ImageGear.Core;
+using ImageGear.Formats;
+using ImageGear.Formats.PDF;
+using ImageGear.Formats.PDF.Forms;
+using Xunit;
+
+namespace Tests.PDF;
+
+// The PDF library (054) over the stand-in for its native engine (stubs/igpdfnu), unlicensed, as a program
+// starts it: initialise the engine, register the PDF filter, create a document, save it.
+public class PdfLibraryTests
+{
+    static PdfLibraryTests()
+    {
+        ImGearCommonFormats.Initialize();
+        ImGearFileFormats.Filters.Insert(0, ImGearPDF.CreatePDFFormat());
+    }
+
+    // a rectangle given top-left down, as the programs build it (PDF space is bottom-left based)
+    private static ImGearPDFFixedRect Rect(int left, int top, int width, int height)
+    {
+        ImGearPDFFixedRect rect = new ImGearPDFFixedRect();
+        rect.Left = ImGearPDF.IntToFixed(left);
+        rect.Top = ImGearPDF.IntToFixed(top);
+        rect.Right = ImGearPDF.IntToFixed(left + width);
+        rect.Bottom = ImGearPDF.IntToFixed(top - height);
+        return rect;
+    }
+
+    [Fact]
+    public void The_engine_initialises_and_terminates_and_every_call_reaches_the_stand_in()
+    {
+        string trace = Path.GetTempFileName();
+        Environment.SetEnvironmentVariable("IGPDFNU_TRACE", trace);
+        try
+        {
+            ImGearPDF.Initialize();
+            ImGearPDF.Terminate();
+        }
+        finally
+        {
+            Environment.SetEnvironmentVariable("IGPDFNU_TRACE", null);
+        }
+        string[] calls = File.ReadAllLines(trace);
+        File.Delete(trace);
+        Assert.NotEmpty(calls);
+        Assert.Contains(calls, c => c.StartsWith("CPDFEngine", StringComparison.Ordinal));
+    }
+
+    [Fact]
+    public void The_PDF_filter_is_registered_with_the_parameters_the_library_reads()
+    {
+        IImGearFormat filter = ImGearFileFormats.Filters.Get(ImGearFormats.PDF);
+        Assert.NotNull(filter);
+        Assert.Equal(ImGearFormats.PDF, filter.FormatId);
+        // the page array reads the image-page settings from the filter when a raster page is added
+        Assert.NotNull(filter.Parameters.GetByName(hb.ResourceStrings.aU()));
+    }
+
+    [Fact]
+    public void A_document_gets_pages_and_a_text_field()
+    {
+        ImGearPDF.Initialize();
+        try
+        {
+            using (ImGearPDFDocument document = new ImGearPDFDocument())
+            {
+                document.CreateNewPage(-1, Rect(0, 792, 612, 792));
+                document.CreateNewPage(-1, Rect(0, 792, 612, 792));
+                Assert.Equal(2, document.Pages.Count);
+
+                ImGearPDFPage page = (ImGearPDFPage)document.Pages[0];
+                document.CreateForm();
+                TextField field = document.Form.CreateTextField("name", page, Rect(72, 700, 200, 20));
+                Assert.NotNull(field);
+                Assert.Single(document.Form.Fields);
+            }
+        }
+        finally
+        {
+            ImGearPDF.Terminate();
+        }
+    }
+
+    [Fact]
+    public void Saving_is_refused_by_the_engine_and_the_refusal_reaches_the_caller()
+    {
+        ImGearPDF.Initialize();
+        try
+        {
+            using (ImGearPDFDocument document = new ImGearPDFDocument())
+            using (MemoryStream stream = new MemoryStream())
+            {
+                document.CreateNewPage(-1, Rect(0, 792, 612, 792));
+                Assert.ThrowsAny<ImGearException>(() =>
+                    document.Save(stream, ImGearSavingFormats.PDF, 0, 0, -1, ImGearSavingModes.OVERWRITE));
+            }
+        }
+        finally
+        {
+            ImGearPDF.Terminate();
+        }
+    }
+
+    [Fact]
+    public void Fixed_point_values_are_16_16()
+    {
+        Assert.Equal(0x10000, ImGearPDF.IntToFixed(1));
+        Assert.Equal(-0x20000, ImGearPDF.IntToFixed(-2));
+        Assert.Equal(0x18000, ImGearPDF.DoubleToFixed(1.5));
+        Assert.Equal(0.25, ImGearPDF.FixedToDouble(0x4000));
+    }
+}
