@@ -7,5 +7,7 @@ namespace ImageGear.Formats.PDF
         /// </summary>
         PDF_ORDER = 2,
         XY_ORDER = 4,
+        /// <summary>The order a text search reads words in: by position on the page.</summary>
+        Search = XY_ORDER,
     }
 }

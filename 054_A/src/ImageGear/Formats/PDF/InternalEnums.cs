@@ -11,6 +11,8 @@ namespace ImageGear.Formats.PDF
         GET_BOUNDS = 8,
         TEXT_RUN = RUN,
         NewRun = RUN,
+        // the exact bounds of the glyphs rather than of the font's box
+        ExactBBox = 16,
     }
 
     public enum ImGearPDEImageAttrFlags : int
@@ -382,7 +384,9 @@ namespace ImageGear.Formats.PDF
     public enum ImGearPDFPreflightProfile : int
     {
         PDFA_1A_2005 = 0,
+        PDFA_1B_2005 = 1,
         PDFA_2B_2011 = 3,
+        PDFX3 = 4,
     }
 
     public enum ImGearJbig2CompressionLevel : int

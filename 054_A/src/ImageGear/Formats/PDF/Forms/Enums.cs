@@ -35,7 +35,12 @@ namespace ImageGear.Formats.PDF.Forms
         SignatureField,
         Text = TextField,
         ComboBox = ComboBoxField,
-        ListBox = ListBoxField
+        ListBox = ListBoxField,
+        /// <summary>
+        /// Specifies a choice field that is neither shown as a combo box nor as a list box (its own value: callers
+        /// switch on it beside ComboBox and ListBox).
+        /// </summary>
+        Choice = 8
     };
 
     /// <summary>
