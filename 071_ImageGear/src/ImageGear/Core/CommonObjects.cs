@@ -30,6 +30,12 @@ namespace ImageGear.Core
         /// </value>
 		public Int32 Height { get { return m_cY; } set { m_cY = value; } }
 
+		/// <summary>Width, under the short name many callers use.</summary>
+		public Int32 cX { get { return m_cX; } set { m_cX = value; } }
+
+		/// <summary>Height, under the short name many callers use.</summary>
+		public Int32 cY { get { return m_cY; } set { m_cY = value; } }
+
 
 		// Structure indicating the size of the image area in pixels. Structure size of 2 fields.
 		private Int32 m_cX;		// Number of pixels horizontally. 

@@ -457,6 +457,14 @@ public interface IImGearSize
     {
         get; set;
     }
+    int cX
+    {
+        get; set;
+    }
+    int cY
+    {
+        get; set;
+    }
 }
 
 public delegate void ImGearAddWarning(ImGearWarning warning);
