@@ -18,8 +18,8 @@ namespace A
         /// </summary>
         public OrientedAlignment()
         {
-            this.HorizontalAlignment = ImGearAlignmentHModes.Left;
-            this.VerticalAlignment = ImGearAlignmentVModes.Top;
+            this.HorizontalAlignment = ImGearAlignmentHModes.LEFT;
+            this.VerticalAlignment = ImGearAlignmentVModes.TOP;
             this.FitMode = default(ImGearFitModes);
         }
         public ImGearAlignmentHModes HorizontalAlignment
@@ -65,13 +65,13 @@ namespace A
         {
             switch (imGearOrientation)
             {
-                case ImGearOrientationModes.TopLeft:
+                case ImGearOrientationModes.TOP_LEFT:
                     {
                         this.HorizontalAlignment = horizontalAlignment;
                         this.VerticalAlignment = verticalAlignment;
                     }
                     break;
-                case ImGearOrientationModes.TopRight:
+                case ImGearOrientationModes.TOP_RIGHT:
                     {
                         // Orientation with the origin at the top right is flipped horizontally, so
                         // left and right swap while vertical stays as asked.
@@ -79,13 +79,13 @@ namespace A
                         this.VerticalAlignment = verticalAlignment;
                     }
                     break;
-                case ImGearOrientationModes.BottomRight:
+                case ImGearOrientationModes.BOTTOM_RIGHT:
                     {
                         this.HorizontalAlignment = this.MirrorHorizontal(horizontalAlignment);
                         this.VerticalAlignment = this.MirrorVertical(verticalAlignment);
                     }
                     break;
-                case ImGearOrientationModes.BottomLeft:
+                case ImGearOrientationModes.BOTTOM_LEFT:
                     {
                         this.HorizontalAlignment = horizontalAlignment;
                         this.VerticalAlignment = this.MirrorVertical(verticalAlignment);
@@ -93,13 +93,13 @@ namespace A
                     break;
                 // Orientations starting with Left or Right have rows and columns swapped, so the
                 // vertical request drives the horizontal result and the other way round.
-                case ImGearOrientationModes.LeftTop:
+                case ImGearOrientationModes.LEFT_TOP:
                     {
                         this.HorizontalAlignment = this.VerticalToHorizontal(verticalAlignment);
                         this.VerticalAlignment = this.HorizontalToVertical(horizontalAlignment);
                     }
                     break;
-                case ImGearOrientationModes.RightTop:
+                case ImGearOrientationModes.RIGHT_TOP:
                     {
                         // For example, a Top request here becomes Right, and a Left request
                         // becomes Top.
@@ -107,7 +107,7 @@ namespace A
                         this.VerticalAlignment = this.HorizontalToVertical(horizontalAlignment);
                     }
                     break;
-                case ImGearOrientationModes.RightBottom:
+                case ImGearOrientationModes.RIGHT_BOTTOM:
                     {
                         // Both axes are swapped and reversed: Top becomes Right, Left becomes
                         // Bottom, and Center stays Center.
@@ -115,7 +115,7 @@ namespace A
                         this.VerticalAlignment = this.HorizontalToVerticalReversed(horizontalAlignment);
                     }
                     break;
-                case ImGearOrientationModes.LeftBottom:
+                case ImGearOrientationModes.LEFT_BOTTOM:
                     {
                         this.HorizontalAlignment = this.VerticalToHorizontal(verticalAlignment);
                         this.VerticalAlignment = this.HorizontalToVerticalReversed(horizontalAlignment);
@@ -126,20 +126,20 @@ namespace A
             }
             // Width and height trade places for the four swapped orientations, so fit to width
             // must become fit to height and the reverse. Other fit modes pass through unchanged.
-            if (fitMode == ImGearFitModes.FitToWidth || fitMode == ImGearFitModes.FitToHeight)
+            if (fitMode == ImGearFitModes.FIT_TO_WIDTH || fitMode == ImGearFitModes.FIT_TO_HEIGHT)
             {
-                if (imGearOrientation == ImGearOrientationModes.LeftTop ||
-                    imGearOrientation == ImGearOrientationModes.RightTop ||
-                    imGearOrientation == ImGearOrientationModes.RightBottom ||
-                    imGearOrientation == ImGearOrientationModes.LeftBottom)
+                if (imGearOrientation == ImGearOrientationModes.LEFT_TOP ||
+                    imGearOrientation == ImGearOrientationModes.RIGHT_TOP ||
+                    imGearOrientation == ImGearOrientationModes.RIGHT_BOTTOM ||
+                    imGearOrientation == ImGearOrientationModes.LEFT_BOTTOM)
                 {
-                    if (fitMode == ImGearFitModes.FitToWidth)
+                    if (fitMode == ImGearFitModes.FIT_TO_WIDTH)
                     {
-                        this.FitMode = ImGearFitModes.FitToHeight;
+                        this.FitMode = ImGearFitModes.FIT_TO_HEIGHT;
                     }
-                    else if (fitMode == ImGearFitModes.FitToHeight)
+                    else if (fitMode == ImGearFitModes.FIT_TO_HEIGHT)
                     {
-                        this.FitMode = ImGearFitModes.FitToWidth;
+                        this.FitMode = ImGearFitModes.FIT_TO_WIDTH;
                     }
                     // Return early so the swapped fit mode is not overwritten by the line below.
                     return;
@@ -154,17 +154,17 @@ namespace A
         {
             switch (alignment)
             {
-                case ImGearAlignmentHModes.Left:
-                    return ImGearAlignmentHModes.Right;
-                case ImGearAlignmentHModes.Right:
-                    return ImGearAlignmentHModes.Left;
+                case ImGearAlignmentHModes.LEFT:
+                    return ImGearAlignmentHModes.RIGHT;
+                case ImGearAlignmentHModes.RIGHT:
+                    return ImGearAlignmentHModes.LEFT;
                 default:
                     return alignment;
             }
         }
         private ImGearAlignmentVModes MirrorVertical(ImGearAlignmentVModes alignment)
         {
-            return (alignment == ImGearAlignmentVModes.Top) ? ImGearAlignmentVModes.Bottom : ((alignment == ImGearAlignmentVModes.Bottom) ? ImGearAlignmentVModes.Top : alignment);
+            return (alignment == ImGearAlignmentVModes.TOP) ? ImGearAlignmentVModes.BOTTOM : ((alignment == ImGearAlignmentVModes.BOTTOM) ? ImGearAlignmentVModes.TOP : alignment);
         }
         /// <summary>
         /// Any value other than Left or Right, including Center, becomes Center.
@@ -173,23 +173,23 @@ namespace A
         {
             switch (alignment)
             {
-                case ImGearAlignmentHModes.Left:
+                case ImGearAlignmentHModes.LEFT:
                     {
-                        return ImGearAlignmentVModes.Top;
+                        return ImGearAlignmentVModes.TOP;
                     }
-                case ImGearAlignmentHModes.Right:
+                case ImGearAlignmentHModes.RIGHT:
                     {
-                        return ImGearAlignmentVModes.Bottom;
+                        return ImGearAlignmentVModes.BOTTOM;
                     }
                 default:
                     {
-                        return ImGearAlignmentVModes.Center;
+                        return ImGearAlignmentVModes.CENTER;
                     }
             }
         }
         private ImGearAlignmentHModes VerticalToHorizontal(ImGearAlignmentVModes alignment)
         {
-            return (alignment == ImGearAlignmentVModes.Top) ? ImGearAlignmentHModes.Left : ((alignment == ImGearAlignmentVModes.Bottom) ? ImGearAlignmentHModes.Right : ImGearAlignmentHModes.Center);
+            return (alignment == ImGearAlignmentVModes.TOP) ? ImGearAlignmentHModes.LEFT : ((alignment == ImGearAlignmentVModes.BOTTOM) ? ImGearAlignmentHModes.RIGHT : ImGearAlignmentHModes.CENTER);
         }
         /// <summary>
         /// Reversed mapping used when the swapped axis also runs backwards: Left becomes Bottom and
@@ -197,11 +197,11 @@ namespace A
         /// </summary>
         private ImGearAlignmentVModes HorizontalToVerticalReversed(ImGearAlignmentHModes alignment)
         {
-            return (alignment == ImGearAlignmentHModes.Left) ? ImGearAlignmentVModes.Bottom : ((alignment == ImGearAlignmentHModes.Right) ? ImGearAlignmentVModes.Top : ImGearAlignmentVModes.Center);
+            return (alignment == ImGearAlignmentHModes.LEFT) ? ImGearAlignmentVModes.BOTTOM : ((alignment == ImGearAlignmentHModes.RIGHT) ? ImGearAlignmentVModes.TOP : ImGearAlignmentVModes.CENTER);
         }
         private ImGearAlignmentHModes VerticalToHorizontalReversed(ImGearAlignmentVModes alignment)
         {
-            return (alignment == ImGearAlignmentVModes.Top) ? ImGearAlignmentHModes.Right : ((alignment == ImGearAlignmentVModes.Bottom) ? ImGearAlignmentHModes.Left : ImGearAlignmentHModes.Center);
+            return (alignment == ImGearAlignmentVModes.TOP) ? ImGearAlignmentHModes.RIGHT : ((alignment == ImGearAlignmentVModes.BOTTOM) ? ImGearAlignmentHModes.LEFT : ImGearAlignmentHModes.CENTER);
         }
     }
     public class AssemblyInfoAttribute : Attribute

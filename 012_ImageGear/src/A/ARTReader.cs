@@ -556,7 +556,7 @@ namespace A
 			pFile.IB(stANB.B);
 
 			/* get the orientation */
-			int iRotation = (int)ImGearOrientation.M(oArtPage.Orientation.Value);
+			int iRotation = (int)ImGearOrientation.ToRotationValue(oArtPage.Orientation.Value);
 			// The orientation block is written only when the page is rotated. A missing block
 			// reads back as TOP_LEFT.
 			if (0 != iRotation)

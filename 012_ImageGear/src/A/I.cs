@@ -89,7 +89,7 @@ namespace A
 			// Orientation is applied in image space before the display maps to device, and the
 			// reverse order is used in L.
 			this.N( _pv.Page, _vw, ImGearCoordConvModes.IMAGE_TO_DEVICE, p );
-			_pv.CD( _vw, _parent, ImGearCoordConvModes.IMAGE_TO_DEVICE, p );
+			_pv.ConvertCoordinates( _vw, _parent.Z(), ImGearCoordConvModes.IMAGE_TO_DEVICE, p );
 
 			// Orientation can swap or mirror corners, so the rectangle is rebuilt from the smaller
 			// and larger coordinates.
@@ -160,12 +160,12 @@ namespace A
             }
 
 			this.N( _pv.Page, _vw, ImGearCoordConvModes.IMAGE_TO_DEVICE, points );
-			_pv.CD( _vw, _parent, ImGearCoordConvModes.IMAGE_TO_DEVICE, points );
+			_pv.ConvertCoordinates( _vw, _parent.Z(), ImGearCoordConvModes.IMAGE_TO_DEVICE, points );
 		}
 
 		public override void L( Array points )
 		{
-			_pv.CD( _vw, _parent, ImGearCoordConvModes.DEVICE_TO_IMAGE, points );
+			_pv.ConvertCoordinates( _vw, _parent.Z(), ImGearCoordConvModes.DEVICE_TO_IMAGE, points );
 			this.N( _pv.Page, _vw, ImGearCoordConvModes.DEVICE_TO_IMAGE, points );
 
             if (_EnlargementRatio != 1.0)
@@ -237,7 +237,7 @@ namespace A
             p[0].Y = Convert.ToInt32(dbl_y);
 
 			this.N( _pv.Page, _vw, ImGearCoordConvModes.IMAGE_TO_DEVICE, p );
-			_pv.CD( _vw, _parent, ImGearCoordConvModes.IMAGE_TO_DEVICE, p );
+			_pv.ConvertCoordinates( _vw, _parent.Z(), ImGearCoordConvModes.IMAGE_TO_DEVICE, p );
 
 			int x = p[0].X - _LastObjectOrigin.X;
 			int y = p[0].Y - _LastObjectOrigin.Y;

@@ -128,7 +128,7 @@ namespace A
         {
             ImGearSize emptyImGearSize = new ImGearSize();
 
-            if (ImGearPageDisplay.AC(C))
+            if (ImGearPageDisplay.IsTransposed(C))
             {
                 emptyImGearSize.cX = B;
 

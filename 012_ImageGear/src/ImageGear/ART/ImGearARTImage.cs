@@ -92,7 +92,7 @@ namespace ImageGear.ART
                     }
                     catch (Exception e)
                     {
-                        ImGearWarning.PropagateWarning(ImGearErrorCodes.ART_FORMAT_DOES_NOT_MATCH_ITS_ID, string.Format(ARTRes.strWARNING_WRONG_ART_STREAM_AT_DESERIALIZATION, e));
+                        ImGearWarning.Raise(ImGearErrorCodes.ART_FORMAT_DOES_NOT_MATCH_ITS_ID, string.Format(ARTRes.strWARNING_WRONG_ART_STREAM_AT_DESERIALIZATION, e));
                     }
                 }
             }
@@ -215,7 +215,7 @@ namespace ImageGear.ART
                         }
                         catch (Exception e)
                         {
-                            ImGearWarning.PropagateWarning(ImGearErrorCodes.ART_FORMAT_DOES_NOT_MATCH_ITS_ID, string.Format(ARTRes.strWARNING_WRONG_ART_STREAM_AT_DESERIALIZATION, e));
+                            ImGearWarning.Raise(ImGearErrorCodes.ART_FORMAT_DOES_NOT_MATCH_ITS_ID, string.Format(ARTRes.strWARNING_WRONG_ART_STREAM_AT_DESERIALIZATION, e));
                         }
                     }
                 }

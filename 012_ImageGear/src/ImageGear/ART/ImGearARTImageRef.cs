@@ -321,9 +321,9 @@ namespace ImageGear.ART
         /// 
         /// <para> When the image is scaled it is almost impossible to make the image precisely fit into the mark. </para>
         /// <para> AlignmentH and AlignmentV determine how the image is placed into the mark:</para>
-        /// <para>  ImGearAlignmentHModes.Left - the image left side is placed flush with the mark left side; any horizontal surplus space is placed on the right side of the image.</para>
-        /// <para>  ImGearAlignmentHModes.Center - any horizontal surplus space is distributed equally onto the left and right sides of the image.</para>
-        /// <para>  ImGearAlignmentHModes.Right - the image right side is placed flush with the mark right side; any horizontal surplus space is placed on the left side of the image.</para>
+        /// <para>  ImGearAlignmentHModes.LEFT - the image left side is placed flush with the mark left side; any horizontal surplus space is placed on the right side of the image.</para>
+        /// <para>  ImGearAlignmentHModes.CENTER - any horizontal surplus space is distributed equally onto the left and right sides of the image.</para>
+        /// <para>  ImGearAlignmentHModes.RIGHT - the image right side is placed flush with the mark right side; any horizontal surplus space is placed on the left side of the image.</para>
         /// </summary>
         public ImGearAlignmentHModes AlignmentH
         {
@@ -350,9 +350,9 @@ namespace ImageGear.ART
         /// <para> When the image is scaled it is almost impossible to make the image precisely fit into the mark.</para>
         /// 	
         /// <para> AlignmentH and AlignmentV determine how the image is placed into the mark:</para> 
-        /// <para>  ImGearAlignmentVModes.Top - the image top side is placed flush with the mark top side; any vertical surplus space is placed on the bottom side of the image.</para>
-        /// <para>  ImGearAlignmentVModes.Center - any vertical surplus space is distributed equally onto the top and bottom sides of the image.</para>
-        /// <para>  ImGearAlignmentVModes.Bottom - the image bottom side is placed flush with the mark bottom side; any vertical surplus space is placed on the top side of the image.</para>
+        /// <para>  ImGearAlignmentVModes.TOP - the image top side is placed flush with the mark top side; any vertical surplus space is placed on the bottom side of the image.</para>
+        /// <para>  ImGearAlignmentVModes.CENTER - any vertical surplus space is distributed equally onto the top and bottom sides of the image.</para>
+        /// <para>  ImGearAlignmentVModes.BOTTOM - the image bottom side is placed flush with the mark bottom side; any vertical surplus space is placed on the top side of the image.</para>
         /// </summary>
         public ImGearAlignmentVModes AlignmentV
         {

@@ -379,7 +379,7 @@ namespace ImageGear.ART {
 				}
 				catch (SerializationException)
 				{
-                    ImGearWarning.Throw(ImGearErrorCodes.EXCEPTION_ART_USER_DATA_FAIL_SERIALIZATION, SERIALIZING_USER_DATA_FAILED_TEXT);
+                    ImGearWarning.Raise(ImGearErrorCodes.EXCEPTION_ART_USER_DATA_FAIL_SERIALIZATION, SERIALIZING_USER_DATA_FAILED_TEXT);
 				}
 				finally
 				{
@@ -423,7 +423,7 @@ namespace ImageGear.ART {
                     }
                     catch (SerializationException)
                     {
-                        ImGearWarning.Throw(ImGearErrorCodes.EXCEPTION_ART_USER_DATA_FAIL_DESERIALIZATION, DESERIALIZING_USER_DATA_FAILED_TEXT);
+                        ImGearWarning.Raise(ImGearErrorCodes.EXCEPTION_ART_USER_DATA_FAIL_DESERIALIZATION, DESERIALIZING_USER_DATA_FAILED_TEXT);
                     }
                     catch (Exception)  // keep the raw string since some legacy mark may not have proper user data
                     {

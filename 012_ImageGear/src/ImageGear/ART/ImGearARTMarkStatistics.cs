@@ -120,7 +120,7 @@ namespace ImageGear.ART
                     _resolution.XNumerator = 300;
                     _resolution.YNumerator = 300;
                     _resolution.XDenominator = _resolution.YDenominator = 1;
-                    _resolution.Units = ImGearResolutionUnits.Inches;
+                    _resolution.Units = ImGearResolutionUnits.INCHES;
                 }
 
                 if (_resolution.Units == ImGearResolutionUnits.Meters)
@@ -133,7 +133,7 @@ namespace ImageGear.ART
                     _resolution.XDenominator = 1000000;
                     _resolution.YNumerator = 300000000;
                     _resolution.YDenominator = 1000000;
-                    _resolution.Units = ImGearResolutionUnits.Inches;
+                    _resolution.Units = ImGearResolutionUnits.INCHES;
                 }
 
                 // Both axes end up in points before ConvertAspect, which combines them with the

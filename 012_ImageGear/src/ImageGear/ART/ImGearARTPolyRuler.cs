@@ -132,7 +132,7 @@ namespace ImageGear.ART
 			Label = ImGearRes.GetString(ImGearResID.ARTPOLYRULERLABEL);
 
 			// ensure current units are pixels per meter:
-			resolution.ConvertUnits(ImGearResolutionUnits.METER);
+			resolution.ConvertUnits(ImGearResolutionUnits.METERS);
 
 			// make all sides of polyruler 1:1000 of distance in meters:
 			AspectNumeratorX = AspectNumeratorY = 1000;
@@ -1467,7 +1467,7 @@ namespace ImageGear.ART
 					float height;
 					// For quarter-turn rotations the bitmap's width and height swap after
 					// RotateFlip, so the destination size uses them swapped.
-					if (ImGearPageDisplay.CalculateRotateAngle(renderParams.RenderParams.Rotation))
+					if (ImGearPageDisplay.IsTransposed(renderParams.RenderParams.Rotation))
 					{
 						width = textRectF.Height;
 						height = textRectF.Width;
@@ -1589,7 +1589,7 @@ namespace ImageGear.ART
 
 				float width;
 				float height;
-				if (ImGearPageDisplay.CalculateRotateAngle(renderParams.RenderParams.Rotation))
+				if (ImGearPageDisplay.IsTransposed(renderParams.RenderParams.Rotation))
 				{
 					width = textRectF.Height;
 					height = textRectF.Width;
@@ -1886,7 +1886,7 @@ namespace ImageGear.ART
 				result.XNumerator = 300;
 				result.YNumerator = 300;
 				result.XDenominator = result.YDenominator = 1;
-				result.Units = ImGearResolutionUnits.INCH;
+				result.Units = ImGearResolutionUnits.INCHES;
 			}
 
 			return result;

@@ -939,7 +939,7 @@ namespace ImageGear.ART
                 System.Drawing.Graphics graph = System.Drawing.Graphics.FromImage(bitmap);
                 float rotatedWidth;
                 float rotatedHeight;
-                if (ImGearPageDisplay.IsOrientationRotated(displayProcessingData.Orientation))
+                if (ImGearPageDisplay.IsTransposed(displayProcessingData.Orientation))
                 {
                     rotatedWidth = attrTextRectF.Height;
                     rotatedHeight = attrTextRectF.Width;
@@ -1045,7 +1045,7 @@ namespace ImageGear.ART
                 attrTextRectF = GetEffectiveRectangleRendered(attrTextRectF, graphicsForMeasures);
                 float w, h;
 
-                if (ImGearPageDisplay.IsOrientationRotated(displayProcessingData.Orientation))
+                if (ImGearPageDisplay.IsTransposed(displayProcessingData.Orientation))
                 {
                     w = attrTextRectF.Height;
                     h = attrTextRectF.Width;

@@ -589,7 +589,7 @@ namespace ImageGear.ART
 			}
 			rect.Offset(-ll_V_Start.X, -ll_V_Start.Y);
 
-			ImGearOrientation orientation = ImGearOrientation.Compose(state.Context.OrientationValue, Orientation);
+			ImGearOrientation orientation = ImGearOrientation.Combine(state.Context.OrientationValue, Orientation);
 
 			int w, h;
 			// For quarter-turn orientations, width and height are swapped so the bitmap has the

@@ -87,7 +87,7 @@ namespace ImageGear.ART
 			Label = A.DE.B(1780);
 			// Converts the resolution to meters first, so the rounded numerator/denominator below
 			// is pixels per meter. This call acts on the caller's resolution object.
-			resolution.ConvertUnits(ImGearResolutionUnits.METER);
+			resolution.ConvertUnits(ImGearResolutionUnits.METERS);
 			// Numerator 1000 over pixels per meter makes one pixel equal 1000/ppm of a meter. At
 			// 300 dpi (11811 px/m), 11811 pixels measure 1000.
 			int pixelNumerator = 1000;
@@ -826,7 +826,7 @@ namespace ImageGear.ART
 				float wGDI, hGDI;
 				// For orientations that swap axes, width and height trade places so the
 				// destination rectangle matches the rotated bitmap.
-				if (ImGearPageDisplay.AC(renderInfo.Context.AB))
+				if (ImGearPageDisplay.IsTransposed(renderInfo.Context.AB))
 				{
 					wGDI = r.Height;
 					hGDI = r.Width;
@@ -838,7 +838,7 @@ namespace ImageGear.ART
 				}
 				dc.TextRenderingHint = System.Drawing.Text.TextRenderingHint.AntiAlias;
 				dc.DrawString(format, textfont, textBrush, 0, 0, stf);
-				RotateFlipType rotationFlip = ImGearPageDisplay.BC(renderInfo.Context.AB);
+				RotateFlipType rotationFlip = ImGearPageDisplay.mappingRotateFlipType(renderInfo.Context.AB);
 				bitmap.RotateFlip(rotationFlip);
 				Rectangle rect = new Rectangle(location.X, location.Y, (int)wGDI, (int)hGDI);
 				target.DrawImage(bitmap, rect, 0, 0, (int)wGDI, (int)hGDI, GraphicsUnit.Pixel);
@@ -908,7 +908,7 @@ namespace ImageGear.ART
 				textSize = graphics.MeasureString(label, textfont);
 				r = new RectangleF(0, 0, textSize.Width, textSize.Height);
 				r = CD(r, graphics);
-				if (ImGearPageDisplay.AC(renderInfo.Context.AB))
+				if (ImGearPageDisplay.IsTransposed(renderInfo.Context.AB))
 				{
 					wGDI = r.Height;
 					hGDI = r.Width;
@@ -1076,7 +1076,7 @@ namespace ImageGear.ART
 				result.XNumerator = (300);
 				result.YNumerator = (300);
 				result.XDenominator = (result.YDenominator = 1);
-				result.Units = (ImageGear.Core.ImGearResolutionUnits.INCH);
+				result.Units = (ImageGear.Core.ImGearResolutionUnits.INCHES);
 			}
 			return result;
 		}

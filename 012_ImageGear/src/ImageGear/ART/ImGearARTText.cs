@@ -1038,7 +1038,7 @@ namespace ImageGear.ART
             Font font = modifiedStructure.Context.O(this.markXml.Font, A.c.A);
             StringFormat stringFormat = StringFormat.GenericTypographic;
             SizeF sizeF = graphics.MeasureString(text, font, 0, stringFormat);
-            ImGearOrientation finalOrientation = ImGearOrientation.L(modifiedStructure.Context.AB, this.Orientation);
+            ImGearOrientation finalOrientation = ImGearOrientation.Combine(modifiedStructure.Context.AB, this.Orientation);
             if (!ImGearARTText.KeepsTextAxes(finalOrientation.Value))
             {
                 sizeF = new System.Drawing.SizeF(sizeF.Height, sizeF.Width);
@@ -1138,13 +1138,13 @@ namespace ImageGear.ART
 			{
 				stringAlignment2 = StringAlignment.Center;
 			}
-			if (this.AlignmentV == ImGearAlignmentVModes.BOTTON)
+			if (this.AlignmentV == ImGearAlignmentVModes.BOTTOM)
 			{
 				stringAlignment2 = StringAlignment.Far;
 			}
 			stringFormat.Alignment = stringAlignment;
 			stringFormat.LineAlignment = stringAlignment2;
-			ImGearOrientation finalOrientation = ImGearOrientation.L(modifiedStructure.Context.AB, this.Orientation);
+			ImGearOrientation finalOrientation = ImGearOrientation.Combine(modifiedStructure.Context.AB, this.Orientation);
 			System.Drawing.RectangleF rect = new System.Drawing.RectangleF((float)drawingNegativeRectangle2.Left, (float)drawingNegativeRectangle2.Top, (float)drawingNegativeRectangle2.Width, (float)drawingNegativeRectangle2.Height);
 			if (this.TextColor != null)
 			{
@@ -1168,7 +1168,7 @@ namespace ImageGear.ART
 				{
 					float width;
 					float height;
-					if (ImGearPageDisplay.AC(finalOrientation.Value))
+					if (ImGearPageDisplay.IsTransposed(finalOrientation.Value))
 					{
 						width = rect.Height;
 						height = rect.Width;
@@ -1193,7 +1193,7 @@ namespace ImageGear.ART
 					graphics2.TextRenderingHint = System.Drawing.Text.TextRenderingHint.AntiAlias;
 					SizeF sizeF = graphics2.MeasureString(text, modifiedFont, (int)rectangleF.Width, stringFormat);
 					graphics2.DrawString(text, modifiedFont, solidBrush2, new RectangleF(rectangleF.Left, rectangleF.Top, rectangleF.Width, System.Math.Max(rectangleF.Height, sizeF.Height + 1f)), stringFormat);
-					RotateFlipType rotateFlipType = ImGearPageDisplay.BC(finalOrientation.Value);
+					RotateFlipType rotateFlipType = ImGearPageDisplay.mappingRotateFlipType(finalOrientation.Value);
                     bitmap.RotateFlip(rotateFlipType);
 					ImageAttributes imageAttributes = new ImageAttributes();
 					ColorMatrix colorMatrix;
@@ -1795,7 +1795,7 @@ namespace ImageGear.ART
                 case ImGearAlignmentVModes.CENTER:
                     stringFormat.LineAlignment = StringAlignment.Center;
                     break;
-                case ImGearAlignmentVModes.BOTTON:
+                case ImGearAlignmentVModes.BOTTOM:
                     stringFormat.LineAlignment = StringAlignment.Far;
                     break;
                 default:
@@ -1819,7 +1819,7 @@ namespace ImageGear.ART
                     size = ImGearARTText.MeasureTextExtent(actualText, modifiedFont, stringFormat, graphics);
                 }
             }
-            ImGearOrientation finalOrientation = ImGearOrientation.L(renderer.AB, this.Orientation);
+            ImGearOrientation finalOrientation = ImGearOrientation.Combine(renderer.AB, this.Orientation);
             if (!ImGearARTText.KeepsTextAxes(finalOrientation.Value))
             {
                 size = new SizeF(size.Height, size.Width);
@@ -1946,7 +1946,7 @@ namespace ImageGear.ART
                 case ImGearAlignmentVModes.CENTER:
                     stringFormat.LineAlignment = StringAlignment.Center;
                     break;
-                case ImGearAlignmentVModes.BOTTON:
+                case ImGearAlignmentVModes.BOTTOM:
                     stringFormat.LineAlignment = StringAlignment.Far;
                     break;
                 default:

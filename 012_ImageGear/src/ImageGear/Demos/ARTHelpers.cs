@@ -46,7 +46,7 @@ namespace ImageGear.Demos
                 dwBottom = Math.Max(dwBottom, point.Y);
             }
 
-            ImGearOrientationModes modePortrait = ImGearOrientationModes.TopLeft;
+            ImGearOrientationModes modePortrait = ImGearOrientationModes.TOP_LEFT;
             if (m_display != null)
             {
                 ImGearARTPage imgArtPage = m_display.ARTPage as ImGearARTPage;
@@ -58,10 +58,10 @@ namespace ImageGear.Demos
 
             switch (modePortrait)
             {
-                case ImGearOrientationModes.LeftTop:
-                case ImGearOrientationModes.RightTop:
-                case ImGearOrientationModes.RightBottom:
-                case ImGearOrientationModes.LeftBottom:
+                case ImGearOrientationModes.LEFT_TOP:
+                case ImGearOrientationModes.RIGHT_TOP:
+                case ImGearOrientationModes.RIGHT_BOTTOM:
+                case ImGearOrientationModes.LEFT_BOTTOM:
                     // For the four rotated orientations the page's X and Y axes are swapped, so
                     // the rectangle is built with top/bottom as the horizontal span and left/right
                     // as the vertical span.
@@ -425,7 +425,7 @@ namespace ImageGear.Demos
         private Int32 m_nVY;
         private Int32 m_nVmpp;
 
-        private ImGearResolution m_rRes = new ImGearResolution(ImGearResolutionUnits.RU_METER);
+        private ImGearResolution m_rRes = new ImGearResolution(ImGearResolutionUnits.METERS);
 
         #region Constructor
         public ARTResolutionHelper()
@@ -496,11 +496,11 @@ namespace ImageGear.Demos
                     m_rRes.XNumerator = 300;
                     m_rRes.YNumerator = 300;
                     m_rRes.XDenominator = m_rRes.YDenominator = 1;
-                    m_rRes.Units = ImGearResolutionUnits.RU_INCH;
+                    m_rRes.Units = ImGearResolutionUnits.INCHES;
                 }
 
                 // convert the aspect ratio resolution units into inches
-                if (m_rRes.Units == ImGearResolutionUnits.RU_ASPECT_RATIO)
+                if (m_rRes.Units == ImGearResolutionUnits.NO_ABS)
                 {
                     // Aspect-ratio units carry no physical size, so Y is pinned to 300 per inch
                     // and X is scaled by the X/Y ratio, both in millionths. Example: a 2:1 ratio
@@ -509,11 +509,11 @@ namespace ImageGear.Demos
                     m_rRes.XDenominator = 1000000;
                     m_rRes.YNumerator = 300000000;
                     m_rRes.YDenominator = 1000000;
-                    m_rRes.Units = ImGearResolutionUnits.RU_INCH;
+                    m_rRes.Units = ImGearResolutionUnits.INCHES;
                 }
 
                 // always convert the resolution to meters for internal use
-                m_rRes.ConvertUnits(ImGearResolutionUnits.RU_METER);
+                m_rRes.ConvertUnits(ImGearResolutionUnits.METERS);
             }
 
         }

@@ -212,7 +212,7 @@ namespace ImageGear.ART.Internal
 		public ImGearOrientationModes ViewOrientation
 		{
 			get{
-				ImGearOrientation result = new ImGearOrientation(ImGearOrientationModes.TopLeft);
+				ImGearOrientation result = new ImGearOrientation(ImGearOrientationModes.TOP_LEFT);
 				return result.Value;
 			}
 		}

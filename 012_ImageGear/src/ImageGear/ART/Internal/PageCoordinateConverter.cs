@@ -40,8 +40,8 @@ namespace ImageGear.ART.Internal
 			_displayToConvert		= display;
 			_graphicsToConvert		= graphics;
 			_pageToConvert			= artPage;
-			_coordConvModeFromPage	= ImGearCoordConvModes.FromPage;
-			_coordConvModeToPage	= ImGearCoordConvModes.ToPage;
+			_coordConvModeFromPage	= ImGearCoordConvModes.IMAGE_TO_DEVICE;
+			_coordConvModeToPage	= ImGearCoordConvModes.DEVICE_TO_IMAGE;
 			_pageDisplay			= pageDisplay;
 
 			_xCoordOffset = xCoordOffset;
@@ -406,11 +406,11 @@ namespace ImageGear.ART.Internal
 				ImGearPoint[] pts = (ImGearPoint[]) points;
 				// FromPage and ToPage call different mappings because the rotated orientations
 				// need the inverse of each other.
-				if(convMode == ImGearCoordConvModes.FromPage)
+				if(convMode == ImGearCoordConvModes.IMAGE_TO_DEVICE)
 				{
 					FlipAndNegatePoint(imagePage, view, graphics, convMode, pts);
 				}
-				else if(convMode == ImGearCoordConvModes.ToPage)
+				else if(convMode == ImGearCoordConvModes.DEVICE_TO_IMAGE)
 				{
 					FlipAndRotatePoints(imagePage, view, graphics, convMode, pts);
 				}
@@ -437,39 +437,39 @@ namespace ImageGear.ART.Internal
 
 				switch(artPageOrientation)
 				{
-				case ImGearOrientationModes.TopLeft:
+				case ImGearOrientationModes.TOP_LEFT:
 					// With TopLeft, the method returns on the first point. This is safe only
 					// because every point shares one orientation, so the remaining points need no
 					// change either.
 					return;
-				case ImGearOrientationModes.TopRight:
+				case ImGearOrientationModes.TOP_RIGHT:
 					xCoordLocal = pageWidth - xCoordLocal;
 					break;
-				case ImGearOrientationModes.BottomRight:
+				case ImGearOrientationModes.BOTTOM_RIGHT:
 					xCoordLocal = pageWidth - xCoordLocal;
 					yCoordLocal = pageHeight - yCoordLocal;
 					break;
-				case ImGearOrientationModes.BottomLeft:
+				case ImGearOrientationModes.BOTTOM_LEFT:
 					yCoordLocal = pageHeight - yCoordLocal;
 					break;
 				// For the rotated modes, x is reflected against pageWidth and y against
 				// pageHeight, using the rectangle returned by GetRectangle for this view.
-				case ImGearOrientationModes.RightBottom:
+				case ImGearOrientationModes.RIGHT_BOTTOM:
 					temp = xCoordLocal;
 					xCoordLocal = pageWidth - yCoordLocal;
 					yCoordLocal = pageHeight - temp;
 					break;
-				case ImGearOrientationModes.RightTop:
+				case ImGearOrientationModes.RIGHT_TOP:
 					temp = xCoordLocal;
 					xCoordLocal = pageWidth - yCoordLocal;
 					yCoordLocal = temp;
 					break;
-				case ImGearOrientationModes.LeftTop:
+				case ImGearOrientationModes.LEFT_TOP:
 					temp = xCoordLocal;
 					xCoordLocal = yCoordLocal;
 					yCoordLocal = temp;
 					break;
-				case ImGearOrientationModes.LeftBottom:
+				case ImGearOrientationModes.LEFT_BOTTOM:
 					temp = xCoordLocal;
 					xCoordLocal = yCoordLocal;
 					yCoordLocal = pageHeight - temp;
@@ -496,32 +496,32 @@ namespace ImageGear.ART.Internal
 
 			switch(artPageOrientation)
 			{
-			case ImGearOrientationModes.TopLeft:
+			case ImGearOrientationModes.TOP_LEFT:
 				return;
-			case ImGearOrientationModes.TopRight:
+			case ImGearOrientationModes.TOP_RIGHT:
 				doX = true;
 				break;
-			case ImGearOrientationModes.BottomRight:
+			case ImGearOrientationModes.BOTTOM_RIGHT:
 				theta = 180;
 				break;
-			case ImGearOrientationModes.BottomLeft:
+			case ImGearOrientationModes.BOTTOM_LEFT:
 				doY = true;
 				break;
-			case ImGearOrientationModes.LeftTop:
+			case ImGearOrientationModes.LEFT_TOP:
 				theta = 270;
 				flip = true;
 				doY = true;
 				break;
-			case ImGearOrientationModes.RightTop:
+			case ImGearOrientationModes.RIGHT_TOP:
 				theta = 90;
 				flip = true;
 				break;
-			case ImGearOrientationModes.RightBottom:
+			case ImGearOrientationModes.RIGHT_BOTTOM:
 				theta = 90;
 				flip = true;
 				doY = true;
 				break;
-			case ImGearOrientationModes.LeftBottom:
+			case ImGearOrientationModes.LEFT_BOTTOM:
 				theta = 270;
 				flip = true;
 				break;
@@ -584,37 +584,37 @@ namespace ImageGear.ART.Internal
 
 				switch(artPageOrientation)
 				{
-				case ImGearOrientationModes.TopLeft:
+				case ImGearOrientationModes.TOP_LEFT:
 					return;
-				case ImGearOrientationModes.TopRight:
+				case ImGearOrientationModes.TOP_RIGHT:
 					xCoordLocal = pageWidth - xCoordLocal;
 					break;
-				case ImGearOrientationModes.BottomRight:
+				case ImGearOrientationModes.BOTTOM_RIGHT:
 					xCoordLocal = pageWidth - xCoordLocal;
 					yCoordLocal = pageHeight - yCoordLocal;
 					break;
-				case ImGearOrientationModes.BottomLeft:
+				case ImGearOrientationModes.BOTTOM_LEFT:
 					yCoordLocal = pageHeight - yCoordLocal;
 					break;
 				// These rotated cases pair pageHeight with x and pageWidth with y, which is the
 				// reverse of FlipAndNegatePoint. For example, in LeftTop on a page with width 100
 				// and height 200, the point (10, 20) maps to (180, 90).
-				case ImGearOrientationModes.LeftTop:
+				case ImGearOrientationModes.LEFT_TOP:
 					temp = xCoordLocal;
 					xCoordLocal = pageHeight - yCoordLocal;  
 					yCoordLocal = pageWidth - temp;
 					break;
-				case ImGearOrientationModes.RightTop:
+				case ImGearOrientationModes.RIGHT_TOP:
 					temp = xCoordLocal;
 					xCoordLocal = yCoordLocal;  
 					yCoordLocal = -temp + pageWidth;
 					break;
-				case ImGearOrientationModes.RightBottom:
+				case ImGearOrientationModes.RIGHT_BOTTOM:
 					temp = xCoordLocal;
 					xCoordLocal = yCoordLocal;
 					yCoordLocal = temp;
 					break;
-				case ImGearOrientationModes.LeftBottom:
+				case ImGearOrientationModes.LEFT_BOTTOM:
 					temp = xCoordLocal;
 					xCoordLocal = -yCoordLocal + pageHeight;
 					yCoordLocal = temp;  
@@ -640,16 +640,16 @@ namespace ImageGear.ART.Internal
 
 			switch(artPageOrientation)
 			{
-			case ImGearOrientationModes.TopLeft:
+			case ImGearOrientationModes.TOP_LEFT:
 				return;
-			case ImGearOrientationModes.BottomRight:
+			case ImGearOrientationModes.BOTTOM_RIGHT:
 				theta = 180;
 				break;
-			case ImGearOrientationModes.RightTop:
+			case ImGearOrientationModes.RIGHT_TOP:
 				theta = 270;
 				flip = true;
 				break;
-			case ImGearOrientationModes.LeftBottom:
+			case ImGearOrientationModes.LEFT_BOTTOM:
 				theta = 90;
 				flip = true;
 				break;
@@ -684,7 +684,7 @@ namespace ImageGear.ART.Internal
 			get{
 				// TopLeft is the identity, so combining it first yields the page orientation. When
 				// the page and page display are null, the result stays TopLeft.
-				ImGearOrientation result = new ImGearOrientation(ImGearOrientationModes.TopLeft);
+				ImGearOrientation result = new ImGearOrientation(ImGearOrientationModes.TOP_LEFT);
 				if(_pageToConvert != null){
 					result = ImGearOrientation.Combine(
 						result.Value, _pageToConvert.Orientation.Value);
