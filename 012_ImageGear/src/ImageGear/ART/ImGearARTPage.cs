@@ -38,7 +38,7 @@ namespace ImageGear.ART
         private bool marksChanged;
         private ImGearARTAccessController accessController;
         private IImGearRectangle bounds;
-        private ImGearAnnotationOrientation orientation;
+        private ImGearOrientation orientation;
         private int startIndex = -1;
 
         /// <summary>
@@ -453,7 +453,7 @@ namespace ImageGear.ART
 		{
             groups = new ImGearARTGroupArray(this);
             markList = new ImGearARTMarkList();
-            orientation = new ImGearAnnotationOrientation(ImageGear.Core.ImGearOrientationModes.TOP_LEFT);
+            orientation = new ImGearOrientation(ImageGear.Core.ImGearOrientationModes.TOP_LEFT);
             bounds = null;
             marksChanged = false;
 		}
@@ -574,7 +574,7 @@ namespace ImageGear.ART
         /// <summary>
         /// Draws the marks of the page.
         /// </summary>
-        internal override void HB(IImGearScrollableView pageView, ImGearPageDisplay pageDisplay, A.MBB memoryHandleBase,
+        internal override void DrawMarks(IImGearScrollableView pageView, ImGearPageDisplay pageDisplay, A.MBB memoryHandleBase,
             int offsetLeft, int offsetTop, int width, int height, bool highQuality, object context, int drawingPass)
         {
             // Nothing is drawn unless the handle is an ImGearMemoryHandle.
@@ -675,7 +675,7 @@ namespace ImageGear.ART
         /// <summary>
         /// Draws the marks of the page that fall into the clip rectangle.
         /// </summary>
-        internal override void IB(IImGearScrollableView pageView, ImGearPageDisplay pageDisplay,
+        internal override void DrawMarksInRectangle(IImGearScrollableView pageView, ImGearPageDisplay pageDisplay,
             A.MBB drawingHandleBase, A.MBB coordsHandleBase, int offsetLeft, int offsetTop,
             bool highQuality, object context, int drawingPass, IImGearRectangle clipRectangle)
         {
@@ -1847,7 +1847,7 @@ namespace ImageGear.ART
                 if (orientation.Value != value.Value)// we need this comparison because we not call Record method if values are equal
                 {
                     IImGearOrientation originalOrientation = Orientation;
-                    orientation = new ImGearAnnotationOrientation(value.Value);
+                    orientation = new ImGearOrientation(value.Value);
                     if (History.IsEnabled)
                         History.AddPageZoomChg(this, strOrientation, originalOrientation, value);
                     OnPropertyChanged(strOrientation);
@@ -1862,7 +1862,7 @@ namespace ImageGear.ART
                 if (orientation.Value != value.Value)// we need this comparison because we not call Record method if values are equal
                 {
                     IImGearOrientation originalOrientation = orientation;
-                    orientation = new ImGearAnnotationOrientation(value.Value);
+                    orientation = new ImGearOrientation(value.Value);
                     if (History.IsEnabled)
                         History.AddPageZoomChg(this, propertyOrientation, originalOrientation, value);
                     OnPropertyChanged(strOrientation);
