@@ -120,7 +120,7 @@ namespace A
         }
 
         /// <summary>
-        /// The width and height are swapped when ImGearPageDisplay.AC returns true for the
+        /// The width and height are swapped when ImGearPageDisplay.IsTransposed returns true for the
         /// orientation; for example A=100, B=50 gives cX=50, cY=100 in that case and cX=100, cY=50
         /// otherwise.
         /// </summary>

@@ -2,10 +2,11 @@ using System;
 using System.Drawing;
 using ImageGear.Core;
 using ImageGear.Display;
+using ImageGear.ART.XML;
 
 namespace ImageGear.ART.Internal
 {
-	internal class DirectCoordinateConverter : ICoordinateConverter
+	internal class DirectCoordinateConverter : A.Q
 	{
 		private ImGearPoint _origin;
 		
@@ -216,5 +217,21 @@ namespace ImageGear.ART.Internal
 				return result.Value;
 			}
 		}
+
+		#region A.Q
+		Font A.Q.O(ImGearARTXMLfont font) { return ScaleFont(font); }
+
+		Font A.Q.O(ImGearARTXMLfont font, float destinationResolutionDpi) { return ScaleFont(font, destinationResolutionDpi); }
+
+		Rectangle A.Q.R(IImGearRectangle sourceRect) { return ConvertCoordinatesToDisplay(sourceRect); }
+
+		Point A.Q.T(IImGearPoint sourcePoint) { return ConvertCoordinatesToDisplay(sourcePoint); }
+
+		int A.Q.V(int size) { return AdjustToMinimumSize(size); }
+
+		Size A.Q.Y(IImGearSize sourceSize) { return ConvertSizeToDisplay(sourceSize); }
+
+		ImGearOrientationModes A.Q.AB { get { return ViewOrientation; } }
+		#endregion
 	}
 }

@@ -7,7 +7,7 @@ using ImageGear.ART.XML;
 
 namespace ImageGear.ART.Internal
 {
-	internal class PageCoordinateConverter : ICoordinateConverter
+	internal class PageCoordinateConverter : A.Q
 	{
 		/// <summary>
 		/// Two-slot scratch buffer shared by every rectangle and point conversion, so an instance
@@ -697,5 +697,21 @@ namespace ImageGear.ART.Internal
 			}
 		}
 		#endregion properties
+
+		#region A.Q
+		Font A.Q.O(ImGearARTXMLfont font) { return ScaleFont(font); }
+
+		Font A.Q.O(ImGearARTXMLfont font, float destinationResolutionDpi) { return ScaleFont(font, destinationResolutionDpi); }
+
+		Rectangle A.Q.R(IImGearRectangle sourceRect) { return ConvertCoordinatesToDisplay(sourceRect); }
+
+		Point A.Q.T(IImGearPoint sourcePoint) { return ConvertCoordinatesToDisplay(sourcePoint); }
+
+		int A.Q.V(int size) { return AdjustToMinimumSize(size); }
+
+		Size A.Q.Y(IImGearSize sourceSize) { return ConvertSizeToDisplay(sourceSize); }
+
+		ImGearOrientationModes A.Q.AB { get { return ViewOrientation; } }
+		#endregion
 	}
 }
