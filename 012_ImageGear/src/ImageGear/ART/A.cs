@@ -737,7 +737,7 @@ namespace ImageGear.ART
 			int alpha = IsHighlighter ? 255 : xmlRectangle.Opacity;
 			if(FillColor!=null)
 			{
-				SolidBrush brush=new SolidBrush(context.MakeColor(alpha,FillColor.Red,FillColor.Green,FillColor.Blue));
+				SolidBrush brush=new SolidBrush(context.CreateColor(alpha,FillColor.Red,FillColor.Green,FillColor.Blue));
 				graphics.FillRectangle(brush,drawRect);
 			}
 			if(Border!=null)
@@ -748,8 +748,8 @@ namespace ImageGear.ART
 					// pen as a one-pixel line.
 					if(Border.Width!=0)
 					{
-						float penWidth=context.Transform.ToScreenLength(Border.Width);
-						Pen pen=new Pen(context.MakeColor(alpha,Border.Color.Red,Border.Color.Green,Border.Color.Blue),penWidth);
+						float penWidth=context.Context.V(Border.Width);
+						Pen pen=new Pen(context.CreateColor(alpha,Border.Color.Red,Border.Color.Green,Border.Color.Blue),penWidth);
 						ImGearARTBorder.DASHSTYLE(pen, Border.Style);
 						graphics.DrawRectangle(pen,drawRect);
 					}
@@ -759,19 +759,19 @@ namespace ImageGear.ART
 
 		private Rectangle GetScreenBounds(A.MB context)
 		{
-			Rectangle screenRect = context.Transform.ToScreenRectangle((IImGearRectangle)Bounds);
+			Rectangle screenRect = context.Context.R((IImGearRectangle)Bounds);
 			// The margin pads the bounds by the border width on every side, or by 1 when there is
 			// no border. For example, a 10x10 mark with a 3-pixel border at scale 1 gives 16x16
 			// bounds starting at (-3, -3) relative to the mark.
 			int margin = Border == null ? 1 : Border.Width;
 			// Keep 1 pixel for non-selected rectangles, it seems required for non-selected mark
-			margin = context.Transform.ToScreenLength(margin);
+			margin = context.Context.V(margin);
 			return new Rectangle(screenRect.Left - margin, screenRect.Top - margin, screenRect.Width + 2 * margin, screenRect.Height + 2 * margin);
 		}
 
-		private static Rectangle MapMarkToScreenDC(ScreenTransform transform, Point origin, ImGearRectangle rect)
+		private static Rectangle MapMarkToScreenDC(A.Q transform, Point origin, ImGearRectangle rect)
 		{
-			Rectangle screenRect = transform.ToScreenRectangle(rect);
+			Rectangle screenRect = transform.R(rect);
 			screenRect.X = screenRect.X - origin.X;
 			screenRect.Y = screenRect.Y - origin.Y;
 			return screenRect;

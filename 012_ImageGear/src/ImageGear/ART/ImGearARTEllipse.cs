@@ -610,7 +610,7 @@ namespace ImageGear.ART
             int shapeOpacity = IsHighlighter ? 255 : m_EllipseXML.Opacity;
             if (FillColor != null)
             {
-                System.Drawing.SolidBrush brush = new System.Drawing.SolidBrush(handler.Color(shapeOpacity,
+                System.Drawing.SolidBrush brush = new System.Drawing.SolidBrush(handler.CreateColor(shapeOpacity,
                     FillColor.Red, FillColor.Green,
                     FillColor.Blue));
                 graphics.FillEllipse(brush, arcRectangle);
@@ -623,9 +623,9 @@ namespace ImageGear.ART
                     // one-pixel line.
                     if (Border.Width != 0)
                     {
-                        System.Drawing.Pen pen = new System.Drawing.Pen(handler.Color(shapeOpacity,
+                        System.Drawing.Pen pen = new System.Drawing.Pen(handler.CreateColor(shapeOpacity,
                             Border.Color.Red, Border.Color.Green, Border.Color.Blue),
-                            handler.PrimaryTransformer.ConvertToPixels(Border.Width));
+                            handler.Context.V(Border.Width));
                         ImGearARTBorder.DASHSTYLE(pen, Border.Style);
                         graphics.DrawEllipse(pen, arcRectangle);
                     }
@@ -636,21 +636,21 @@ namespace ImageGear.ART
         private System.Drawing.Rectangle GetObjectRectWithMargins(A.MB handler)
         {
 
-            System.Drawing.Rectangle objectRect = handler.PrimaryTransformer.TransformRect(Bounds);
+            System.Drawing.Rectangle objectRect = handler.Context.R(Bounds);
             // The margin is in image units before conversion. Unlike DoRender, a border with no
             // color still counts its width here.
             int outlineOuterMargin = Border == null ? 1 : Border.Width;
-            outlineOuterMargin = handler.PrimaryTransformer.ConvertToPixels(outlineOuterMargin);
+            outlineOuterMargin = handler.Context.V(outlineOuterMargin);
             // Grows the rectangle on every side. For example, a 10x20 rectangle with a 2-pixel
             // margin becomes 14x24, shifted by (-2,-2).
             return new System.Drawing.Rectangle(objectRect.Left - outlineOuterMargin, objectRect.Top - outlineOuterMargin,
                 objectRect.Width + 2 * outlineOuterMargin, objectRect.Height + 2 * outlineOuterMargin);
         }
 
-        private static System.Drawing.Rectangle TranslateArtForDisplay(ImGearImageTransformer imageTransformer,
+        private static System.Drawing.Rectangle TranslateArtForDisplay(A.Q imageTransformer,
             System.Drawing.Point offset, ImGearRectangle artRect)
         {
-            System.Drawing.Rectangle rect = imageTransformer.TransformRect(artRect);
+            System.Drawing.Rectangle rect = imageTransformer.R(artRect);
             rect.X -= offset.X;
             rect.Y -= offset.Y;
             return rect;

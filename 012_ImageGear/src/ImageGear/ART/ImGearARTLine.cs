@@ -899,7 +899,7 @@ namespace ImageGear.ART
             float width = (float)markDrawOnGraphicsArgs.PageDisplay.DpiConversion.ConvertDocLengthToVisualControl(Width);
             // Alpha is fixed at 255 here because transparency is applied afterwards, when the
             // bitmap is composited with the colour matrix.
-            Color foregroundColor = markDrawOnGraphicsArgs.ColorConversion(255,Color.Red,Color.Green,Color.Blue );
+            Color foregroundColor = markDrawOnGraphicsArgs.CreateColor(255,Color.Red,Color.Green,Color.Blue );
             Pen foregroundPen = new Pen(foregroundColor, width);
             ImGearARTBorder.DASHSTYLE(foregroundPen, Style);
             // Set cap and join styles
@@ -923,7 +923,7 @@ namespace ImageGear.ART
             Brush backgroundBrush = null;
             if (HeadFillColor != null)
             {
-                backgroundColor = markDrawOnGraphicsArgs.ColorConversion(255,HeadFillColor.Red, HeadFillColor.Green, HeadFillColor.Blue);
+                backgroundColor = markDrawOnGraphicsArgs.CreateColor(255,HeadFillColor.Red, HeadFillColor.Green, HeadFillColor.Blue);
                 backgroundBrush = new SolidBrush(backgroundColor);
             }
 

@@ -759,7 +759,7 @@ namespace ImageGear.ART
             {
                 // The fill is drawn at alpha 255. Translucency is applied only later through the
                 // colour matrix, so the fill and border are faded as one.
-                SolidBrush fillBrush = new SolidBrush(aPC.ToColor(255,
+                SolidBrush fillBrush = new SolidBrush(aPC.CreateColor(255,
                                                               (int)this.FillColor.Red,
                                                               (int)this.FillColor.Green,
                                                               (int)this.FillColor.Blue));
@@ -776,7 +776,7 @@ namespace ImageGear.ART
                 if (this.Border.Width != 0)
                 {
                     float borderWidthPx = aPC.PageRenderer.ToDeviceLength(this.Border.Width);
-                    Pen borderPen = new Pen(aPC.ToColor(255,
+                    Pen borderPen = new Pen(aPC.CreateColor(255,
                                                     (int)this.Border.Color.Red,
                                                     (int)this.Border.Color.Green,
                                                     (int)this.Border.Color.Blue),
