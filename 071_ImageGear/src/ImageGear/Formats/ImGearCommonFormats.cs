@@ -44,6 +44,15 @@ namespace ImageGear.Formats
 			RegisterFormats();
 		}
 
+		/// <summary>
+		/// Initialize with the path to the native binaries of the common formats. No native
+		/// path is built here, so the formats are initialized and the path is not used.
+		/// </summary>
+		public static void Initialize(string binaryPath)
+		{
+			Initialize();
+		}
+
 
 		internal static void RegisterFormats()
 		{
@@ -83,6 +92,18 @@ namespace ImageGear.Formats
 		{
 			// Throws if JPEG is not registered, which is the case before Initialize.
 			return (JpegFormat.JpegOptions)((FormatBase)ImGearFileFormats.DefaultFilters.Get(ImGearFormats.JPG)).CreateLoadState();
+		}
+
+		/// <summary>The registered JPEG format (under the name the other parts call).</summary>
+		internal static JpegFormat B()
+		{
+			return (JpegFormat)ImGearFileFormats.DefaultFilters.Get(ImGearFormats.JPG);
+		}
+
+		/// <summary>GetJpegCodec under the name the other parts call.</summary>
+		internal static JpegFormat.JpegOptions C()
+		{
+			return GetJpegCodec();
 		}
 
 		// initializes the filter collection with common formats
