@@ -1,0 +1,91 @@
+using ImageGear.Core;
+using ImageGear.Processing;
+using ImageGear.Processing.ImageClean;
+using Xunit;
+
+namespace Tests.Core;
+
+public class ProcessingTests
+{
+    private static ImGearRasterPage MakeRgbPage(int width, int height)
+    {
+        ImGearRasterPage page = new ImGearRasterPage(width, height, new ImGearColorSpace(ImGearColorSpaceIDs.RGB), new[] { 8, 8, 8 }, true);
+        for (int y = 0; y < height; y++)
+            for (int x = 0; x < width; x++)
+            {
+                ImGearPixel p = new ImGearPixel(3, 8);
+                p[0] = x * 10; p[1] = y * 10; p[2] = 7;
+                page.DIB.UpdatePixelFrom(x, y, p);
+            }
+        return page;
+    }
+
+    private static int[] Rgb(ImGearRasterPage page, int x, int y)
+    {
+        ImGearPixel p = page.DIB.GetPixelCopy(x, y);
+        return new[] { p[0], p[1], p[2] };
+    }
+
+    [Fact]
+    public void RotateFlipCropAndResizeMovePixels()
+    {
+        ImGearRasterPage page = MakeRgbPage(6, 4);
+        ImGearProcessing.Rotate(page, ImGearRotationValues.VALUE_90);
+        Assert.Equal(4, page.DIB.Width);
+        Assert.Equal(6, page.DIB.Height);
+        // clockwise: the old top-left corner goes to the top-right
+        Assert.Equal(new[] { 0, 0, 7 }, Rgb(page, 3, 0));
+
+        page = MakeRgbPage(6, 4);
+        ImGearProcessing.Flip(page, ImGearFlipModes.HORIZONTAL);
+        Assert.Equal(new[] { 50, 0, 7 }, Rgb(page, 0, 0));
+
+        page = MakeRgbPage(6, 4);
+        ImGearProcessing.Crop(page, 2, 1, 3, 2);
+        Assert.Equal(3, page.DIB.Width);
+        Assert.Equal(2, page.DIB.Height);
+        Assert.Equal(new[] { 20, 10, 7 }, Rgb(page, 0, 0));
+
+        page = MakeRgbPage(6, 4);
+        ImGearProcessing.Resize(page, 12, 8, new ImGearNearestNeighborInterpolationOptions());
+        Assert.Equal(12, page.DIB.Width);
+        Assert.Equal(8, page.DIB.Height);
+        Assert.Equal(new[] { 50, 30, 7 }, Rgb(page, 11, 7));
+    }
+
+    [Fact]
+    public void ConvertsColourSpaceAndReducesColours()
+    {
+        ImGearRasterPage page = MakeRgbPage(6, 4);
+        ImGearRasterProcessing.ConvertColorSpace(page, new ImGearColorSpace(ImGearColorSpaceIDs.Gy));
+        Assert.Equal(1, page.DIB.ChannelCount);
+        Assert.Equal(ImGearColorSpaceIDs.Gy, page.DIB.ColorSpace.Value);
+
+        page = MakeRgbPage(6, 4);
+        ImGearRasterProcessing.Reduce(page, new ImGearColorSpace(ImGearColorSpaceIDs.I), new[] { 1 }, ImGearReductionMethods.BITONAL, new ImGearReductionOptions());
+        Assert.Equal(1, page.DIB.BitDepth);
+        Assert.Equal(ImGearColorSpaceIDs.I, page.DIB.ColorSpace.Value);
+    }
+
+    [Fact]
+    public void ImageCleanRemovesLinesAndPunchHoles()
+    {
+        // a 200 dpi bilevel page (white) with a long black horizontal line and a round black hole
+        ImGearRasterPage page = new ImGearRasterPage(400, 300, new ImGearColorSpace(ImGearColorSpaceIDs.I), new[] { 1 }, true);
+        page.DIB.ImageResolution = new ImGearResolution(200, 1, 200, 1, ImGearResolutionUnits.INCHES);
+        ImGearPixel black = new ImGearPixel(1, 1);
+        for (int x = 20; x < 380; x++)
+            for (int y = 150; y < 152; y++)
+                page.DIB.UpdatePixelFrom(x, y, black);
+        for (int y = 40; y < 80; y++)
+            for (int x = 20; x < 60; x++)
+                if ((x - 40) * (x - 40) + (y - 60) * (y - 60) <= 20 * 20)
+                    page.DIB.UpdatePixelFrom(x, y, black);
+
+        ImGearIC.RemoveLines(page, new ImGearICLineOptions());
+        Assert.Equal(1, page.DIB.GetPixelCopy(200, 150)[0]);
+
+        ImGearIC.RemovePunchHoles(page, new ImGearICPunchHoleOptions());
+        Assert.Equal(1, page.DIB.GetPixelCopy(40, 60)[0]);
+    }
+}
