@@ -134,9 +134,14 @@ namespace Palettes
 
 		// Run-length rows of bilevel images (see RunLengthRows).
 
+		/// <summary>
+		/// A row with no storage (an image row never set is null). The bilevel row adapter and the
+		/// row merger put a full-width run in its place; a scratch row given to the adapter to write
+		/// into has storage and is written in place.
+		/// </summary>
 		public static bool IsEmptyRow(int[] row)
 		{
-			return RunLengthRows.IsEmpty(row);
+			return row == null || row.Length < RunLengthRows.Overhead;
 		}
 
 		public static bool a(int[] row)
