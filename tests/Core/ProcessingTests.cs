@@ -70,17 +70,23 @@ public class ProcessingTests
     [Fact]
     public void ImageCleanRemovesLinesAndPunchHoles()
     {
-        // a 200 dpi bilevel page (white) with a long black horizontal line and a round black hole
-        ImGearRasterPage page = new ImGearRasterPage(400, 300, new ImGearColorSpace(ImGearColorSpaceIDs.I), new[] { 1 }, true);
+        // a white 200 dpi page with a long black horizontal line and a round black hole, made bilevel
+        // the way a program gets a scan: through the colour reducer, which writes every row
+        ImGearRasterPage page = new ImGearRasterPage(400, 300, new ImGearColorSpace(ImGearColorSpaceIDs.RGB), new[] { 8, 8, 8 }, true);
+        ImGearPixel white = new ImGearPixel(3, 8);
+        white[0] = white[1] = white[2] = 255;
+        for (int y = 0; y < 300; y++)
+            for (int x = 0; x < 400; x++)
+            {
+                bool line = x >= 20 && x < 380 && y >= 150 && y < 152;
+                bool hole = (x - 40) * (x - 40) + (y - 60) * (y - 60) <= 20 * 20;
+                if (!line && !hole)
+                    page.DIB.UpdatePixelFrom(x, y, white);
+            }
+        ImGearRasterProcessing.Reduce(page, new ImGearColorSpace(ImGearColorSpaceIDs.I), new[] { 1 }, ImGearReductionMethods.BITONAL, new ImGearReductionOptions());
         page.DIB.ImageResolution = new ImGearResolution(200, 1, 200, 1, ImGearResolutionUnits.INCHES);
-        ImGearPixel black = new ImGearPixel(1, 1);
-        for (int x = 20; x < 380; x++)
-            for (int y = 150; y < 152; y++)
-                page.DIB.UpdatePixelFrom(x, y, black);
-        for (int y = 40; y < 80; y++)
-            for (int x = 20; x < 60; x++)
-                if ((x - 40) * (x - 40) + (y - 60) * (y - 60) <= 20 * 20)
-                    page.DIB.UpdatePixelFrom(x, y, black);
+        Assert.Equal(0, page.DIB.GetPixelCopy(200, 150)[0]);
+        Assert.Equal(0, page.DIB.GetPixelCopy(40, 60)[0]);
 
         ImGearIC.RemoveLines(page, new ImGearICLineOptions());
         Assert.Equal(1, page.DIB.GetPixelCopy(200, 150)[0]);
