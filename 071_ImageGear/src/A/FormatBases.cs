@@ -7,6 +7,66 @@ namespace A
     /// <summary>The format handler base: AnnotationModels.FormatBase.</summary>
     internal abstract class HY : AnnotationModels.FormatBase
     {
+        // The short names the parts' format handlers override (JP IsFormat, WO GetPageCount, KP LoadPage,
+        // LP LoadRasterPage, MP LoadDocument, NP SavePage, OP SaveDocument, PP CreateLoadState, CP CanSave),
+        // on the short-named stream VDB, and the fields A (formatId), B (formatName), C (defaultExtension),
+        // D (mimeType), F (fullFormatName).
+        public abstract bool JP(VDB A);
+        public abstract int WO(VDB A, BY B);
+        public abstract ImageGear.Core.ImGearPage KP(VDB A, int B, App.Core.PageMode C, BY D);
+        public abstract ImageGear.Core.ImGearRasterPage LP(VDB A, int B, App.Core.PageMode C, BY D);
+        public abstract ImageGear.Core.ImGearDocument MP(VDB A, int B, int C, App.Core.PageMode D, BY E);
+        public abstract void NP(ImageGear.Core.ImGearPage A, VDB B, int C, ImageGear.Formats.ImGearCompressions D,
+            ImageGear.Formats.ImGearSavingModes E, ImageGear.Formats.ImGearSaveOptions F, BY G);
+        public abstract void OP(ImageGear.Core.ImGearDocument A, VDB B, int C, ImageGear.Formats.ImGearCompressions D,
+            ImageGear.Formats.ImGearSavingModes E, ImageGear.Formats.ImGearSaveOptions F, BY G);
+        public abstract BY PP();
+        public abstract bool CP(ImageGear.Core.ImGearPage A, ImageGear.Formats.ImGearCompressions B, ImageGear.Formats.ImGearSaveOptions C);
+
+        protected ImageGear.Formats.ImGearFormats A { get { return formatId; } set { formatId = value; } }
+        protected string B { get { return formatName; } set { formatName = value; } }
+        protected string C { get { return defaultExtension; } set { defaultExtension = value; } }
+        protected string D { get { return mimeType; } set { mimeType = value; } }
+        protected string F { get { return fullFormatName; } set { fullFormatName = value; } }
+
+        // The short-named reader over the same stream, at the same position.
+        static VDB V(Palettes.BinaryStream stream)
+        {
+            VDB v = VDB.WB(stream.BaseStream());
+            v.GB = stream.Position();
+            return v;
+        }
+
+        // Writes what the short-named writer holds and moves the stream to its end.
+        static void W(Palettes.BinaryStream stream, VDB v)
+        {
+            v.HB();
+            stream.Position(v.GB);
+        }
+
+        public override bool IsFormat(Palettes.BinaryStream stream) { return JP(V(stream)); }
+        public override int GetPageCount(Palettes.BinaryStream stream, App.Core.LoadParameters loadOptions) { return WO(V(stream), (BY)loadOptions); }
+        public override ImageGear.Core.ImGearPage LoadPage(Palettes.BinaryStream stream, int pageNumber, App.Core.PageMode allocator, App.Core.LoadParameters loadOptions) { return KP(V(stream), pageNumber, allocator, (BY)loadOptions); }
+        public override ImageGear.Core.ImGearRasterPage LoadRasterPage(Palettes.BinaryStream stream, int pageNumber, App.Core.PageMode allocator, App.Core.LoadParameters loadOptions) { return LP(V(stream), pageNumber, allocator, (BY)loadOptions); }
+        public override ImageGear.Core.ImGearDocument LoadDocument(Palettes.BinaryStream stream, int firstPage, int lastPage, App.Core.PageMode allocator, App.Core.LoadParameters loadOptions) { return MP(V(stream), firstPage, lastPage, allocator, (BY)loadOptions); }
+        public override App.Core.LoadParameters CreateLoadState() { return PP(); }
+        public override bool CanSave(ImageGear.Core.ImGearPage page, ImageGear.Formats.ImGearCompressions compression, ImageGear.Formats.ImGearSaveOptions options) { return CP(page, compression, options); }
+
+        public override void SavePage(ImageGear.Core.ImGearPage page, Palettes.BinaryStream stream, int destinationPageNumber, ImageGear.Formats.ImGearCompressions compression,
+            ImageGear.Formats.ImGearSavingModes mode, ImageGear.Formats.ImGearSaveOptions saveOptions, App.Core.LoadParameters loadOptions)
+        {
+            VDB v = V(stream);
+            NP(page, v, destinationPageNumber, compression, mode, saveOptions, (BY)loadOptions);
+            W(stream, v);
+        }
+
+        public override void SaveDocument(ImageGear.Core.ImGearDocument document, Palettes.BinaryStream stream, int lastPage, ImageGear.Formats.ImGearCompressions compression,
+            ImageGear.Formats.ImGearSavingModes mode, ImageGear.Formats.ImGearSaveOptions saveOptions, App.Core.LoadParameters loadOptions)
+        {
+            VDB v = V(stream);
+            OP(document, v, lastPage, compression, mode, saveOptions, (BY)loadOptions);
+            W(stream, v);
+        }
     }
 
     /// <summary>The raster format base: ColorTransforms.RasterCodecBase.</summary>
