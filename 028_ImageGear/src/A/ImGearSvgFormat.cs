@@ -1,3 +1,4 @@
+using MY = App.Core.PageMode;
 using System.Security;
 using System.Security.Permissions;
 using System.Windows;

@@ -1,3 +1,4 @@
+using MY = App.Core.PageMode;
 using ImageGear.Core;
 using System.Drawing.Imaging;
 

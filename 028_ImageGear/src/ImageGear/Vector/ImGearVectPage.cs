@@ -180,12 +180,12 @@ ImGearVectorPage, System.ICloneable {
     #region virtual functions
 
     [PermissionSet(SecurityAction.Assert, Name = "FullTrust")]
-    internal override void BC(AEB Param) {
-        CropCore(Param); 
+    internal override void SetBounds(Palettes.IRectangleSource Param) {
+        CropCore(new BEB(Param.Bounds().Left, Param.Bounds().Top, Param.Bounds().Width, Param.Bounds().Height)); 
     }/* BC */
     [PermissionSet(SecurityAction.Assert, Name = "FullTrust")]
-    internal override void CC(XDB Param) {
-        LoadSceneCore(Param);
+    internal override void ApplyOptions(Palettes.IRectangleProperties Param) {
+        LoadSceneCore((XDB)Param);
     }/* CC */
 
     [PermissionSet(SecurityAction.Assert, Name = "FullTrust")]
@@ -222,13 +222,13 @@ ImGearVectorPage, System.ICloneable {
     /// ResX and ResY here are direct scale factors, not DPI.
     /// </summary>
     [PermissionSet(SecurityAction.Assert, Name = "FullTrust")]
-    internal override ImGearRasterPage EC(int BitDepth, double ResX, double ResY) {
+    internal override ImGearRasterPage RasterizeAt(int BitDepth, double ResX, double ResY) {
         return RasterizeCore((int)(DIB.Width * ResX + 0.5), (int)(DIB.Height * ResY + 0.5));
     }
 
     [PermissionSet(SecurityAction.Assert, Name = "FullTrust")]
-    internal override void DC(CEB Param) {
-        RotateCore(Param);
+    internal override void SetResolution(Palettes.IFloatProperties Param) {
+        RotateCore(new DEB(Param.Resolution()) { D = Param.HasValue() });
     }/* DC */
 
     [PermissionSet(SecurityAction.Assert, Name = "FullTrust")]
@@ -237,12 +237,12 @@ ImGearVectorPage, System.ICloneable {
     }/* Clone */
 
     [PermissionSet(SecurityAction.Assert, Name = "FullTrust")]
-    internal override void GC(int Width, int Height) {
+    internal override void SetSize(int Width, int Height) {
         ResizeCore(Width, Height);
     }/* GC */
 
     [PermissionSet(SecurityAction.Assert, Name = "FullTrust")]
-    internal override void HC(int Width, int Height,
+    internal override void SetRegion(int Width, int Height,
         int OffX, int OffY) {
         ResizeCanvasCore(Width, Height, OffX, OffY);
     }/* HC */
@@ -268,27 +268,23 @@ ImGearVectorPage, System.ICloneable {
     /// <summary>
     /// Vector pages always answer false here.
     /// </summary>
-    internal override Boolean YB() {
+    internal Boolean YB() {
         return false;
     }/* YB */
 
-    internal override Boolean ZB() {
+    internal Boolean ZB() {
         if (ImGearLicense.I)
             return true;
        
         return false;
     }/* ZB */
 
-    internal override int KC {
-        get {
+    internal override int ClearDocument() {
             return 32;
-        }
     }/* KC */
 
-    internal override EEB LC {
-        get { 
-            return EEB.IO_NONE; 
-        }
+    internal override Palettes.Permissions Capabilities() {
+            return Palettes.Permissions.None; 
     }/* LC */
 
     #endregion

@@ -1,3 +1,4 @@
+using MY = App.Core.PageMode;
 namespace ImageGear.Formats.Vector.Internal {
     using A;
     using ImageGear.Core;
