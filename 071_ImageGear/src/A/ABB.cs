@@ -31,6 +31,8 @@ namespace A
         Begin = A,
         Current = B,
         End = C,
+        SEEK_SET = A,
+        SEEK_CUR = B,
     }
 
     /// <summary>

@@ -28,6 +28,8 @@ namespace A
         protected string C { get { return defaultExtension; } set { defaultExtension = value; } }
         protected string D { get { return mimeType; } set { mimeType = value; } }
         protected string F { get { return fullFormatName; } set { fullFormatName = value; } }
+        protected ImageGear.Formats.ImGearFormatParameters G { get { return parameters; } }
+        protected ImageGear.Formats.ImGearFormatParameters H { get { return saveParameters; } }
 
         // The short-named reader over the same stream, at the same position.
         static VDB V(Palettes.BinaryStream stream)

@@ -72,6 +72,14 @@ namespace A
 				ImGearException.ThrowError( ImGearErrorCodes.CANT_LOAD_LIBRARY, "Can't load " + mLibraryName + ". Maybe this library is missing in Redistinstall directory.");
 		}
 			
+		/// <summary>The folder the vector formats (028) name for the library before its engine is started.</summary>
+		internal void E(string pDirectory)
+		{
+			Directory = pDirectory;
+		}
+
+		internal string Directory { get; private set; }
+
 		public IntPtr Handle
 		{
 			get 

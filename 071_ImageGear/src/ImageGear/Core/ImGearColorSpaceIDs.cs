@@ -42,6 +42,7 @@ public enum ImGearColorSpaceIDs
 
     /// A in bit field means AX has an alpha channel
     A         = 0x0100, 
+    MASK      = A,
 
     /// P in bit field meands AX is premultiplied with it's alpha channel
     P       = 0x0200,

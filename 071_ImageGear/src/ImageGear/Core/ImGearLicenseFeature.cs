@@ -80,6 +80,10 @@ namespace ImageGear.Core
 		BARCODE_UNLIMITED_SPEED,
 		FORMATS_OFFICE,
 		// the name the simplified metadata checks its licence by
-		SimplifiedMetadata = FORMATS_METADATA
+		SimplifiedMetadata = FORMATS_METADATA,
+		// the names the vector and CAD formats (028) check their licences by
+		Vector = FORMATS_VECTOR,
+		RT_3D_U3D = U3D,
+		PDF_READ = PDF
 	}
 }

@@ -57,6 +57,12 @@ namespace ImageGear.Core
 			Raise(errorCode, description);
 		}
 
+		/// <summary>Raise, under the name the vector code (028) uses.</summary>
+		internal static void Warn(ImGearErrorCodes errorCode, string description)
+		{
+			Raise(errorCode, description);
+		}
+
 		/// <summary>
 		/// Does nothing when no handler is set. Otherwise the handler runs on the caller's thread.
 		/// </summary>

@@ -521,7 +521,8 @@ namespace ImageGear.Core
 		TEN_INCHES,
 		TEN_CENTIMETERS,
 		// the spelling the BMP codec uses
-		NONE = NO_ABS
+		NONE = NO_ABS,
+		RESOLUTION_UNIT_INCH = INCHES
 	}
 	/// <summary>
 	/// These values are indexes 0 to 3, not degrees. For example, VALUE_270 is 3, so use a mapping
@@ -1409,6 +1410,16 @@ namespace ImageGear.Formats
 		SVGZ = 44,
 		PSD = 48,
 		WEBP = 51,
+		// The vector and CAD formats (028) and the TIFF variants a DWF page embeds: in the free slots.
+		CGM = 52,
+		HPGL = 53,
+		DWF = 54,
+		U3D = 55,
+		DWG = 56,
+		DXF = 57,
+		DGN = 58,
+		TIFF_G4 = 59,
+		TIFF_J = 60,
 		// The spellings the callers use for the same values.
 		NONE = UNKNOWN,
 		None = UNKNOWN,
@@ -1431,6 +1442,11 @@ namespace ImageGear.Formats
 		FF_CALS = CAL,
 		FF_PCX = PCX,
 		IMG_FF_GEM = GEM,
+		FF_DWF = DWF,
+		RT_U3D = U3D,
+		FF_JPEG2000 = JP2,
+		FF_TIFF_G4 = TIFF_G4,
+		FF_TIFF_J = TIFF_J,
 	}
 	public enum ImGearGEMTagIDs : System.Int32
 	{

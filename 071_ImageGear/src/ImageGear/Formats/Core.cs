@@ -213,6 +213,11 @@ namespace ImageGear.Formats {
       Add(param);
     }
 
+    // and B, as the vector formats call it
+    internal void B(ImGearControlParameter param) {
+      Add(param);
+    }
+
     internal void Add(ImGearControlParameter param) {
       // No duplicate check; GetByName will only ever find the first of two parameters with the
       // same name.

@@ -85,6 +85,7 @@ namespace ImageGear.Formats
 		RT_JPEG = JPG,
 		ImGearFormatJFIF = JPG,
 		RT_SVG = SVG,
+		RT_JPEG_2000 = ImGearFormatJP2,
 	}
 
 	/// <summary>
