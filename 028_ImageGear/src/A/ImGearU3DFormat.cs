@@ -360,7 +360,7 @@ namespace A
         /// </summary>
         private uint ParseTexture([MarshalAs(UnmanagedType.LPArray)] ref byte[] lpOutBuffer)
         {
-            ImGearPage page = ImGearFileFormats.D(new System.IO.MemoryStream(m_textureBuffer), 0);
+            ImGearPage page = ImGearFileFormats.LoadPage(new System.IO.MemoryStream(m_textureBuffer), 0);
 
             int _nWidth = page.DIB.Width;
             int _nHeight = page.DIB.Height;
@@ -430,7 +430,7 @@ namespace A
             if (_nFormat == 40/*HYBRID_COLOR_24*/) _nSavingFormat = ImGearSavingFormats.RT_JPEG_2000;
 
             MemoryStream ms = new MemoryStream();
-            ImGearFileFormats.I(page, ms, 0, ImGearSavingModes.RT_CREATE_OVERWRITE, _nSavingFormat);
+            ImGearFileFormats.SavePage(page, ms, 0, ImGearSavingModes.RT_CREATE_OVERWRITE, _nSavingFormat);
             UInt32 _nDocSize = (uint)ms.Length;
 
             lpRGBDocument = new byte[_nDocSize];

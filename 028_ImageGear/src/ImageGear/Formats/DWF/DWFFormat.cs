@@ -149,9 +149,9 @@ namespace ImageGear.Formats.DWF {
             ImGearDocument documentL = new ImGearDocument();  
             Int32 i;
             
-            // A negative count means all pages; the count comes from the base class.
+            // A negative count means all pages; the count comes from WO.
             if (count_pages < 0)
-                count_pages = base.WO(stream);
+                count_pages = WO(stream, _params);
             
             // The stream is read once and shared, so each page reuses the same bytes instead of
             // reading the stream again.
@@ -203,7 +203,7 @@ namespace ImageGear.Formats.DWF {
                 if (nPageDataTypeL == 0) {   // 0 - raster,            1 - vector
                     byte[] rasterL = new byte[nPageDataSizeL];
                     DWFEngine.ReadRasterPage(pContextL, start_page, rasterL, nPageDataSizeL);
-                    pageL = ImGearFileFormats.D(new MemoryStream(rasterL), 0);
+                    pageL = ImGearFileFormats.LoadPage(new MemoryStream(rasterL), 0);
 
 
                     DoCheckErrorCondition();
@@ -272,7 +272,7 @@ namespace ImageGear.Formats.DWF {
 
                     MemoryStream mem = new MemoryStream();
 
-                    ImGearFileFormats.I(rasterPage, mem, 0, ImGearSavingModes.ISM_DEFAULT, ImGearSavingFormats.FF_BMP);
+                    ImGearFileFormats.SavePage(rasterPage, mem, 0, ImGearSavingModes.ISM_DEFAULT, ImGearSavingFormats.FF_BMP);
                     // GetBuffer returns the whole internal array, which may be longer than the
                     // written data. That full length is what gets passed on.
                     bitstreamL = mem.GetBuffer();
