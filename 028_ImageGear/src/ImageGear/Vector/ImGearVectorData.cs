@@ -577,8 +577,8 @@ namespace ImageGear.Vector
             byte[] arr = new byte[width * 3];
             ImGearArrayRef destArray = new ImGearArrayRef(arr, 0);
             int stride = 0;
-            if (page.DIB is LBB)
-                stride = (int)((LBB)(page.DIB)).GetStride();
+            if (page.DIB is global::A.InterleavedDIB)
+                stride = (int)((global::A.InterleavedDIB)(page.DIB)).GetRowStride();
 
             int index = 0;
             if (cm != null)
@@ -586,8 +586,8 @@ namespace ImageGear.Vector
                 for (int j = 0; j < page.DIB.Height; j++)
                 {
                     ImGearArrayRef pSrc;
-                    if (page.DIB is LBB)
-                        pSrc = new ImGearArrayRef(((LBB)(page.DIB)).m_pixels, j * stride);
+                    if (page.DIB is global::A.InterleavedDIB)
+                        pSrc = new ImGearArrayRef(((global::A.InterleavedDIB)(page.DIB)).ImageData, j * stride);
                     else
                         pSrc = new ImGearArrayRef(((KBB)(page.DIB)).m_lines[j], 0);
                     cm.Convert(pSrc, destArray, width);
@@ -646,11 +646,11 @@ namespace ImageGear.Vector
             byte[] arr = new byte[len * count];
             ImGearArrayRef destArray = new ImGearArrayRef(arr, 0);
 
-            // Stride stays 0 for pages that are not LBB; those are read line by line through
+            // Stride stays 0 for pages that are not interleaved; those are read line by line through
             // m_lines, so the stride is only needed for the single contiguous pixel buffer.
             int stride = 0;
-            if (page.DIB is LBB)
-                stride = (int)((LBB)(page.DIB)).GetStride();
+            if (page.DIB is global::A.InterleavedDIB)
+                stride = (int)((global::A.InterleavedDIB)(page.DIB)).GetRowStride();
 
             int index = 0;
             // If no colour map could be allocated, no rows are converted and pColor stays all
@@ -663,8 +663,8 @@ namespace ImageGear.Vector
                 {
                     int k = 0;
                     ImGearArrayRef pSrc;
-                    if (page.DIB is LBB)                    
-                        pSrc = new ImGearArrayRef(((LBB)(page.DIB)).m_pixels, j * stride);                    
+                    if (page.DIB is global::A.InterleavedDIB)                    
+                        pSrc = new ImGearArrayRef(((global::A.InterleavedDIB)(page.DIB)).ImageData, j * stride);                    
                     else                    
                         pSrc = new ImGearArrayRef(((KBB)(page.DIB)).m_lines[j], 0);
                     
