@@ -589,7 +589,7 @@ namespace ImageGear.Vector
                     if (page.DIB is global::A.InterleavedDIB)
                         pSrc = new ImGearArrayRef(((global::A.InterleavedDIB)(page.DIB)).ImageData, j * stride);
                     else
-                        pSrc = new ImGearArrayRef(((KBB)(page.DIB)).m_lines[j], 0);
+                        pSrc = new ImGearArrayRef(((global::A.BilevelRunLengthDIB)(page.DIB)).Rows[j], 0);
                     cm.Convert(pSrc, destArray, width);
 
                     for (int i = 0, k = 0; i < width; ++i)
@@ -647,7 +647,7 @@ namespace ImageGear.Vector
             ImGearArrayRef destArray = new ImGearArrayRef(arr, 0);
 
             // Stride stays 0 for pages that are not interleaved; those are read line by line through
-            // m_lines, so the stride is only needed for the single contiguous pixel buffer.
+            // Rows, so the stride is only needed for the single contiguous pixel buffer.
             int stride = 0;
             if (page.DIB is global::A.InterleavedDIB)
                 stride = (int)((global::A.InterleavedDIB)(page.DIB)).GetRowStride();
@@ -666,7 +666,7 @@ namespace ImageGear.Vector
                     if (page.DIB is global::A.InterleavedDIB)                    
                         pSrc = new ImGearArrayRef(((global::A.InterleavedDIB)(page.DIB)).ImageData, j * stride);                    
                     else                    
-                        pSrc = new ImGearArrayRef(((KBB)(page.DIB)).m_lines[j], 0);
+                        pSrc = new ImGearArrayRef(((global::A.BilevelRunLengthDIB)(page.DIB)).Rows[j], 0);
                     
                     // Converts exactly one row of len pixels into arr, so arr must hold len times
                     // count bytes; it is reused for every row.
