@@ -314,8 +314,8 @@ namespace ImageGear.Vector
             int[] cBPCs = { 8, 8, 8, 8 };
             ImGearVectorColor[] imageData = new ImGearVectorColor[imageHeight * imageWidth];
 
-            ImGearArrayRef outRastRef = ImGearArrayExtension.Create(cBPCs, imageWidth);
-            IPixelConvert convertRGB = ConvertFactory.CreateFactory(tmpPage, new ImGearColorSpace(ImGearColorSpaceIDs.RGB | ImGearColorSpaceIDs.ALPHA), cBPCs);
+            ImGearArrayRef outRastRef = new ImGearArrayRef(new byte[4 * imageWidth], 0);
+            ImColorMap convertRGB = ImColorMap.AllocMapForBmpImage(tmpPage, new ImGearColorSpace(ImGearColorSpaceIDs.RGB | ImGearColorSpaceIDs.ALPHA));
 
             //Copy image data to block
             for (i = 0; i < imageHeight; i++)
