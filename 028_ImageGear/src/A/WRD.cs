@@ -2668,7 +2668,7 @@ namespace A
 				case 3:
 				case 4:
 					ACDBF.LB();
-					GWB decoder=new GWB(false,false);
+					global::Accessors.FaxDecoder decoder=new global::Accessors.FaxDecoder(false,false);
 					int[] depths=new int[]{1};
 					page=new ImageGear.Core.ImGearRasterPage(tile_w,tile_h,new ImageGear.Core.ImGearColorSpace((ImageGear.Core.ImGearColorSpaceIDs)3),depths,true);
 					page.DIB.Palette=new ImageGear.Core.ImGearRGBQuad[2];
@@ -2679,13 +2679,13 @@ namespace A
 					page.DIB.Palette[1].Green=255;
 					page.DIB.Palette[1].Blue=255;
 					if (compression==2) {
-						decoder.M(ACDBF,0,page.DIB,tile_h,0);
+						decoder.RenderRegion(global::Palettes.BinaryStream.OpenStream(ACDBF.FB),0,page.DIB,tile_h,0);
 					}
 					else if (compression==3) {
-						decoder.L(ACDBF,0,page.DIB,tile_h,0,true,true,false);
+						decoder.Render(global::Palettes.BinaryStream.OpenStream(ACDBF.FB),0,page.DIB,tile_h,0,true,true,false);
 					}
 					else {
-						decoder.P(ACDBF,0,page.DIB,tile_h,0);
+						decoder.Redraw(global::Palettes.BinaryStream.OpenStream(ACDBF.FB),0,page.DIB,tile_h,0);
 					}
 					break;
 				case 6:
