@@ -374,19 +374,18 @@ namespace A
 
             ArrayList items = new ArrayList();
 
-            items.Add(new EZ(ImGearColorSpaceIDs.RT_COLORSPACE_RGB, 8, 0, null));
-            XY.WY convAttributes = new XY.WY();
-            convAttributes.A = true;
-            convAttributes.B = ImGearRasterConversionModes.RT_RASTER_CONVERSION_MAX_VALUE;
-            convAttributes.C = items;
-            convAttributes.D = true;
-            XY convitems = GZ.U(page, convAttributes);
-            int _nCount = convitems.A;
-            int _nBpp = convitems.C.Length;
+            items.Add(new App.Core.ChannelSpec(ImGearColorSpaceIDs.RT_COLORSPACE_RGB, 8, 0, null));
+            App.Core.ConversionContext.SaveSettings convAttributes = new App.Core.ConversionContext.SaveSettings();
+            convAttributes.UseColorMatch = true;
+            convAttributes.ConversionMode = ImGearRasterConversionModes.RT_RASTER_CONVERSION_MAX_VALUE;
+            convAttributes.Conversions = items;
+            convAttributes.SkipProfile = true;
+            App.Core.ConversionContext convitems = App.Core.ConversionMatcher.BuildSaveResult(page, convAttributes);
+            int _nBpp = convitems.Depths.Length;
 
             for (int i = 0; i < _nHeight; ++i)
             {
-                ImGearArrayRef _raster = convitems.K(page.DIB, i, convitems);
+                ImGearArrayRef _raster = App.Core.ConversionMatcher.GetRasterRef(page.DIB, i, convitems);
                 byte[] lpData = (byte[])_raster.Content;
                 int nOffset = _raster.Offset;
                 // Each source row starts at a padded row stride of 4*_w bytes, but only 4*_nWidth
