@@ -1,3 +1,4 @@
+using MY = App.Core.PageMode;
 using System;
 using System.IO;
 using System.Collections;
@@ -359,7 +360,7 @@ namespace A
         /// </summary>
         private uint ParseTexture([MarshalAs(UnmanagedType.LPArray)] ref byte[] lpOutBuffer)
         {
-            ImGearPage page = ImGearFileFormats.D(new System.IO.MemoryStream(m_textureBuffer), 0);
+            ImGearPage page = ImGearFileFormats.LoadPage(new System.IO.MemoryStream(m_textureBuffer), 0);
 
             int _nWidth = page.DIB.Width;
             int _nHeight = page.DIB.Height;
@@ -373,19 +374,18 @@ namespace A
 
             ArrayList items = new ArrayList();
 
-            items.Add(new EZ(ImGearColorSpaceIDs.RT_COLORSPACE_RGB, 8, 0, null));
-            XY.WY convAttributes = new XY.WY();
-            convAttributes.A = true;
-            convAttributes.B = ImGearRasterConversionModes.RT_RASTER_CONVERSION_MAX_VALUE;
-            convAttributes.C = items;
-            convAttributes.D = true;
-            XY convitems = GZ.U(page, convAttributes);
-            int _nCount = convitems.A;
-            int _nBpp = convitems.C.Length;
+            items.Add(new App.Core.ChannelSpec(ImGearColorSpaceIDs.RT_COLORSPACE_RGB, 8, 0, null));
+            App.Core.ConversionContext.SaveSettings convAttributes = new App.Core.ConversionContext.SaveSettings();
+            convAttributes.UseColorMatch = true;
+            convAttributes.ConversionMode = ImGearRasterConversionModes.RT_RASTER_CONVERSION_MAX_VALUE;
+            convAttributes.Conversions = items;
+            convAttributes.SkipProfile = true;
+            App.Core.ConversionContext convitems = App.Core.ConversionMatcher.BuildSaveResult(page, convAttributes);
+            int _nBpp = convitems.Depths.Length;
 
             for (int i = 0; i < _nHeight; ++i)
             {
-                ImGearArrayRef _raster = convitems.K(page.DIB, i, convitems);
+                ImGearArrayRef _raster = App.Core.ConversionMatcher.GetRasterRef(page.DIB, i, convitems);
                 byte[] lpData = (byte[])_raster.Content;
                 int nOffset = _raster.Offset;
                 // Each source row starts at a padded row stride of 4*_w bytes, but only 4*_nWidth
@@ -429,7 +429,7 @@ namespace A
             if (_nFormat == 40/*HYBRID_COLOR_24*/) _nSavingFormat = ImGearSavingFormats.RT_JPEG_2000;
 
             MemoryStream ms = new MemoryStream();
-            ImGearFileFormats.I(page, ms, 0, ImGearSavingModes.RT_CREATE_OVERWRITE, _nSavingFormat);
+            ImGearFileFormats.SavePage(page, ms, 0, ImGearSavingModes.RT_CREATE_OVERWRITE, _nSavingFormat);
             UInt32 _nDocSize = (uint)ms.Length;
 
             lpRGBDocument = new byte[_nDocSize];
