@@ -305,8 +305,9 @@ namespace ImageGear.Formats.XMP
 		protected ImGearXMPFormatMetadata()
 			: base(new ImGearMetadataTree(ImGearMetadataFormats.XMP, Convert.ToInt32(ImGearXMPTagIDs.ContextTag)))
 		{
-			// Node context data
-			I.Name = this.Prefix;
+			// Node context data: named by its namespace URI, as the schema blocks find, replace and attach it
+			// and as the XMP codec names a schema tree
+			I.Name = this.Uri;
 
 			// Node context data / description item
 			ImGearMetadataTree descriptionItem = new ImGearMetadataTree(ImGearMetadataFormats.XMP, Convert.ToInt32(ImGearXMPTagIDs.ContextDescrTag));
