@@ -32,10 +32,10 @@ namespace ImageGear.Windows.Controls
             ImGearRGBQuad color = new ImGearRGBQuad(0, 0, 0);
             ImGearRGBQuad fillColor = new ImGearRGBQuad(0, 0, 0);
 
-            const ImGearARTTextType TextType = ImGearARTTextType.Plain;
+            const ImGearARTTextType TextType = ImGearARTTextType.DIRECT_TEXT;
             const ImGearARTPenStyle PenStyle = ImGearARTPenStyle.Solid;
 
-            ImGearARTFontStyles fontStyles = ImGearARTFontStyles.FontStyleRegular;
+            ImGearARTFontStyles fontStyles = ImGearARTFontStyles.Regular;
 
             // The rectangle and the two-point array are shared by several templates, so they start
             // out empty or at default positions. Changing one of these objects in place could
@@ -59,7 +59,7 @@ namespace ImageGear.Windows.Controls
                 FillOpacity,
                 FontName,
                 FontSize,
-                fontStyles);
+                fontStyles, null, null);
 
             // Unlike Text, which uses FillOpacity, the popup text is created with an opacity of
             // 255, which is fully opaque.
@@ -75,7 +75,7 @@ namespace ImageGear.Windows.Controls
                 255,
                 FontName,
                 FontSize,
-                fontStyles);
+                fontStyles, null, null);
 
             // Each shape's colors must be assigned before the constructor that reads them, so this
             // reassignment order matters.

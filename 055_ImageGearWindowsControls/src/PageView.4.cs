@@ -325,11 +325,11 @@ namespace ImageGear.Windows.Controls
             if (AnnotationScaleSettings is ImGearWpfDisplayScaleSettings)
                 (AnnotationScaleSettings as ImGearWpfDisplayScaleSettings).UpdateLayoutOnly = true;
 
-            // PD is raised after drawing and after the layout-only reset, so handlers see the
+            // m_Updated is raised after drawing and after the layout-only reset, so handlers see the
             // finished canvas and settings already back to layout-only.
-            if (PD != null)
+            if (m_Updated != null)
             {
-                PD(this, new EventArgs());
+                m_Updated(this, new EventArgs());
             }
         }
 
@@ -388,7 +388,7 @@ namespace ImageGear.Windows.Controls
                     ARTPage.RemoveMarks();
                     if (value != null)
                     {
-                        ARTPage.AddMark(value, ImGearARTCoordinatesType.Device);
+                        ARTPage.AddMark(value, ImGearARTCoordinatesType.DEVICE_COORD);
                     }
                     // Passing true keeps O true, so the preview redraw only updates non-scaling
                     // objects.

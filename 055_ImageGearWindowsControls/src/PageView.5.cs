@@ -4,6 +4,7 @@ using System.Windows.Controls;
 using System.Windows.Data;
 using ImageGear.ART;
 using ImageGear.Display;
+using StringTable = ResourceStrings.StringTable;
 
 namespace ImageGear.Windows.Controls
 {
@@ -614,7 +615,7 @@ namespace ImageGear.Windows.Controls
 			pageView.scrollViewWatcher3.ValueChanged += pageView.notifier_ValueChanged;
 			// The view is refreshed once, after all bindings exist, so the first draw uses the new
 			// page's settings rather than a partial mix of old and new ones.
-			pageView.UpdateView();
+			pageView.Update();
 		}
 
 		/// <summary>

@@ -17,6 +17,7 @@ using System.Windows;
 
 using PointF = System.Drawing.PointF;
 using Rectangle = System.Drawing.Rectangle;
+using GlobalMarkType = ImageGear.Web.MarkType;
 
 namespace ImageGear.Web
 {
@@ -145,7 +146,7 @@ namespace ImageGear.Web
                     m_visibleBorderColor = true;
                     m_borderColor = ColorCtrl.ToString(artPolygon.Border.Color.Red, artPolygon.Border.Color.Green, artPolygon.Border.Color.Blue);
                     m_borderWidth = artPolygon.Border.Width;
-                    m_borderStyle = artPolygon.Border.Style;
+                    m_borderStyle = (PenStyle)artPolygon.Border.Style;
                 }
                 else
                 {
@@ -319,12 +320,12 @@ namespace ImageGear.Web
         /// Fills data from the internal data into an XmlTextWriter element
         /// </summary>
         /// <param name="stringBuilder">The stringBuilder to put the data into</param>
-        internal override void FillXml(ref StringBuilder stringBuilder)
+        internal override void OB(ref StringBuilder stringBuilder)
         {
             // The mark type and namespace header come first, then the shared base fields, then the
             // polygon-specific fields.
             stringBuilder.AppendFormat(StringCtrl.MarkAndType, GlobalMarkType.Polygon, typeof(PolygonMark).Namespace.ToString());
-            base.FillXml(ref stringBuilder);
+            base.OB(ref stringBuilder);
 
             // Boolean values are written in lower case so the decoded-list constructors, which
             // compare lower-cased text, can read them back.
@@ -344,10 +345,10 @@ namespace ImageGear.Web
         /// Convert mark from internal to ImGearARTMarkObject used for XML interop
         /// </summary>
         /// <returns>ImGearARTMarkObjectXML</returns>
-        internal override ImGearARTMarkObjectXML ToXMLMarkObject()
+        internal override ImGearARTMarkObjectXML MB()
         {
-            ImGearARTMarkObjectXML xmlMark = base.ToXMLMarkObject();
-            xmlMark.ItemElementName = ItemChoiceType.Polygon;
+            ImGearARTMarkObjectXML xmlMark = base.MB();
+            xmlMark.ItemElementName = ItemChoiceType.POLYGON;
             ImGearARTPolygonXML polygonXML = new ImGearARTPolygonXML();
             // A hidden border writes no Border element at all. On reading back, a missing border
             // becomes black with width 0 and the visible flag set to false.
@@ -400,7 +401,7 @@ namespace ImageGear.Web
         /// Convert mark from internal to ImGearART type Art Annotations
         /// </summary>
         /// <returns>ImGearARTMark</returns>
-        internal override ImGearARTMark ToArtMark()
+        internal override ImGearARTMark NB()
         {
             ImGearARTPolygon polygon = null;
             ImGearCoreNS.ImGearRGBQuad rgbColorBorder, rgbColorFill;
@@ -411,7 +412,7 @@ namespace ImageGear.Web
             int opacityBorder = Convert.ToInt32(m_opacity);
             opacityFill = opacityBorder;
             PenStyle borderStyle = m_borderStyle;
-            imGearArtPenStyleBorder = borderStyle;
+            imGearArtPenStyleBorder = (ImGearARTPenStyle)borderStyle;
             byte[] rgb = ColorCtrl.GetComponentsFromWebColor(m_borderColor);
             rgbColorBorder = new ImGearCoreNS.ImGearRGBQuad((int)rgb[0], (int)rgb[1], (int)rgb[2]);
             widthBorder = Convert.ToInt32(m_borderWidth);
@@ -557,7 +558,7 @@ namespace ImageGear.Web
                                                artPolyLine.Color.Green,
                                                artPolyLine.Color.Blue);
             m_borderWidth = artPolyLine.Width;
-            m_borderStyle = artPolyLine.Style;
+            m_borderStyle = (PenStyle)artPolyLine.Style;
 
             m_opacity = artPolyLine.Opacity;
             m_visible = artPolyLine.Visible;
@@ -575,10 +576,10 @@ namespace ImageGear.Web
             }
             m_startHeadAngle = artPolyLine.StartHeadAngle;
             m_startHeadLength = artPolyLine.StartHeadLength;
-            m_startHeadType = artPolyLine.StartHeadType;
+            m_startHeadType = (LineHeadType)artPolyLine.StartHeadType;
             m_endHeadAngle = artPolyLine.EndHeadAngle;
             m_endHeadLength = artPolyLine.EndHeadLength;
-            m_endHeadType = artPolyLine.EndHeadType;
+            m_endHeadType = (LineHeadType)artPolyLine.EndHeadType;
             m_isClosed = artPolyLine.IsClosed;
             if (artPolyLine.HeadFillColor != null)
             {
@@ -655,13 +656,13 @@ namespace ImageGear.Web
             if (simplyDecodedMark.ContainsKey(StringCtrl.StartHeadAngle))
             {
                 outputs = (ArrayList)simplyDecodedMark[StringCtrl.StartHeadAngle];
-                m_startHeadAngle = ImGearService.ParseDouble((string)outputs[0], 15);
+                m_startHeadAngle = ImGearService.Parse_Double((string)outputs[0], 15);
             }
 
             if (simplyDecodedMark.ContainsKey(StringCtrl.StartHeadLength))
             {
                 outputs = (ArrayList)simplyDecodedMark[StringCtrl.StartHeadLength];
-                m_startHeadLength = ImGearService.ParseDouble((string)outputs[0], 25);
+                m_startHeadLength = ImGearService.Parse_Double((string)outputs[0], 25);
             }
 
             if (simplyDecodedMark.ContainsKey(StringCtrl.StartHeadType))
@@ -677,13 +678,13 @@ namespace ImageGear.Web
             if (simplyDecodedMark.ContainsKey(StringCtrl.EntHeadAngle))
             {
                 outputs = (ArrayList)simplyDecodedMark[StringCtrl.EntHeadAngle];
-                m_endHeadAngle = ImGearService.ParseDouble((string)outputs[0], 15);
+                m_endHeadAngle = ImGearService.Parse_Double((string)outputs[0], 15);
             }
 
             if (simplyDecodedMark.ContainsKey(StringCtrl.EntHeadLength))
             {
                 outputs = (ArrayList)simplyDecodedMark[StringCtrl.EntHeadLength];
-                m_endHeadLength = ImGearService.ParseDouble((string)outputs[0], 25);
+                m_endHeadLength = ImGearService.Parse_Double((string)outputs[0], 25);
             }
 
             if (simplyDecodedMark.ContainsKey(StringCtrl.EndHeadType))
@@ -806,10 +807,10 @@ namespace ImageGear.Web
         #endregion
 
         #region Internal methods
-        internal override void FillXml(ref StringBuilder stringBuilder)
+        internal override void OB(ref StringBuilder stringBuilder)
         {
             stringBuilder.AppendFormat(StringCtrl.MarkAndType, GlobalMarkType.Polyline, typeof(PolyLineMark).Namespace.ToString());
-            base.FillXml(ref stringBuilder);
+            base.OB(ref stringBuilder);
             stringBuilder.AppendFormat(CultureInfo.InvariantCulture, StringCtrl.IsClosed, m_isClosed.ToString(CultureInfo.InvariantCulture).ToLower(CultureInfo.InvariantCulture));
 
             stringBuilder.AppendFormat(CultureInfo.InvariantCulture, StringCtrl.HeadFillColor, m_headFillColor.ToLower(CultureInfo.InvariantCulture));
@@ -832,12 +833,12 @@ namespace ImageGear.Web
 
         }
 
-        internal override ImGearARTMarkObjectXML ToXMLMarkObject()
+        internal override ImGearARTMarkObjectXML MB()
         {
-            ImGearARTMarkObjectXML xmlMark = base.ToXMLMarkObject();
+            ImGearARTMarkObjectXML xmlMark = base.MB();
             // The polyline is stored under the Line element choice rather than a dedicated
             // polyline choice.
-            xmlMark.ItemElementName = ItemChoiceType.Line;
+            xmlMark.ItemElementName = ItemChoiceType.LINE;
             ImGearARTPolylineXML polylineXML = new ImGearARTPolylineXML();
             // The head fill colour follows the same rule as the polygon fill: it is left out when
             // hidden, and on reading back it becomes black with the flag set to false.
@@ -886,7 +887,7 @@ namespace ImageGear.Web
             return xmlMark;
         }
 
-        internal override ImGearARTMark ToArtMark()
+        internal override ImGearARTMark NB()
         {
             ImGearARTPolyline polyline;
             ImGearCoreNS.ImGearRGBQuad rgbBorderColor, rgbFillColor;
@@ -897,15 +898,15 @@ namespace ImageGear.Web
             ImGearCoreNS.ImGearPoint[] points;
             int startHeadAngle, startHeadLength;
             int endHeadAngle, endHeadLength;
-            ImGearARTLineHeadType startHeadtype = m_startHeadType,
-                                  endHeadtype = m_endHeadType;
+            ImGearARTLineHeadType startHeadtype = (ImGearARTLineHeadType)m_startHeadType,
+                                  endHeadtype = (ImGearARTLineHeadType)m_endHeadType;
             startHeadAngle = Convert.ToInt32(m_startHeadAngle);
             startHeadLength = Convert.ToInt32(m_startHeadLength);
             endHeadAngle = Convert.ToInt32(m_endHeadAngle);
             endHeadLength = Convert.ToInt32(m_endHeadLength);
             opacity = Convert.ToInt32(m_opacity);
             PenStyle borderStyle = m_borderStyle;
-            imGearArtPenStyle = borderStyle;
+            imGearArtPenStyle = (ImGearARTPenStyle)borderStyle;
             components = ColorCtrl.GetComponentsFromWebColor(m_borderColor);
             rgbBorderColor = new ImGearCoreNS.ImGearRGBQuad((int)components[0], (int)components[1], (int)components[2]);
 

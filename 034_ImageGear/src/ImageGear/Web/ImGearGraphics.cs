@@ -15,10 +15,8 @@ using System.Xml.Linq;
 using ImageGear.Core;
 using ImageGear.ART;
 using ImageGear.ART.XML;
-using ImageGear.Draw;
 using ImageGear.Formats;
 using ImageGear.Formats.Common;
-using ImageGear.Filters;
 
 namespace ImageGear.Web
 {
@@ -159,7 +157,7 @@ namespace ImageGear.Web
                     p_fillBorder = true;
                     this.BorderColor = ColorConvert.ConvertRGBToHex(ellipse.Border.Color.Red, ellipse.Border.Color.Green, ellipse.Border.Color.Blue); ;
                     this.BorderWidth = ellipse.Border.Width;
-                    this.BorderStyle = ellipse.Border.Style;
+                    this.BorderStyle = (PenStyle)ellipse.Border.Style;
                 }
                 else
                 {
@@ -249,22 +247,22 @@ namespace ImageGear.Web
         /// visibility, fill color, then fill visibility. Booleans and the color are lower-cased so
         /// the client sees "true", "false" and lower-case color names whatever the culture.
         /// </summary>
-        internal override void InternalAppendStringValue(
+        internal override void OB(
             ref StringBuilder p_stringBuilder)
         {
             StringBuilder markTypeString = p_stringBuilder.AppendFormat(
-                R.GetString("MarkTypeFormat"),
-                R.GetString("ArtEllipseString"),
+                SR.GetString("MarkTypeFormat"),
+                SR.GetString("ArtEllipseString"),
                 typeof(EllipseMark).Namespace.ToString());
-            base.InternalAppendStringValue(ref p_stringBuilder);
+            base.OB(ref p_stringBuilder);
             StringBuilder outlineVisibleStr = p_stringBuilder.AppendFormat(
-                R.GetString("OutlineVisibleFormat"),
+                SR.GetString("OutlineVisibleFormat"),
                 p_fillBorder.ToString(CultureInfo.InvariantCulture).ToLower(CultureInfo.InvariantCulture));
             StringBuilder fillStr = p_stringBuilder.AppendFormat(CultureInfo.InvariantCulture,
-                R.GetString("FillFormat"),
+                SR.GetString("FillFormat"),
                 p_FillColor.ToLower(CultureInfo.InvariantCulture));
             p_stringBuilder.AppendFormat(CultureInfo.InvariantCulture,
-                R.GetString("FillVisibleFormat"),
+                SR.GetString("FillVisibleFormat"),
                 p_fillFillColor.ToString(CultureInfo.InvariantCulture).ToLower(CultureInfo.InvariantCulture));
             // The format strings come from resources and may end with a comma separator. A
             // trailing comma is dropped so the ellipse's entry ends cleanly.
@@ -278,10 +276,10 @@ namespace ImageGear.Web
         /// is hidden or has no color. When the record is read back, each missing element becomes a
         /// hidden border or a hidden, black fill.
         /// </summary>
-        internal override ImGearARTMarkObjectXML GetXMLMarkObject()
+        internal override ImGearARTMarkObjectXML MB()
         {
-            ImGearARTMarkObjectXML markObject = base.GetXMLMarkObject();
-            markObject.ItemElementName = ItemChoiceType.ellipse;
+            ImGearARTMarkObjectXML markObject = base.MB();
+            markObject.ItemElementName = ItemChoiceType.ELLIPSE;
             ImGearARTEllipseXML xmlEllipse = new ImGearARTEllipseXML();
             if (p_fillBorder)
             {
@@ -301,7 +299,7 @@ namespace ImageGear.Web
             xmlEllipse.Mark.Visible = Visible;
             // The mark type is written as the toolkit's integer enum value, and the user data is
             // always written as empty here.
-            xmlEllipse.Mark.Type = ((int)ImGearARTMarkType.Ellipse);
+            xmlEllipse.Mark.Type = ((int)ImGearARTMarkType.ELLIPSE);
             xmlEllipse.Mark.UserData = string.Empty;
             xmlEllipse.Opacity = Convert.ToInt32(Opacity);
             markObject.Item = xmlEllipse;
@@ -312,7 +310,7 @@ namespace ImageGear.Web
         /// Builds a drawable toolkit ellipse. It chooses one of four constructors by which parts
         /// are shown: fill and border, border only, fill only, or neither.
         /// </summary>
-        internal override ImGearARTMark GetARTMark()
+        internal override ImGearARTMark NB()
         {
             ImGearARTEllipse ellipse = null;
             ImGearRectangle ellipseRectangle = new ImGearRectangle();
@@ -328,7 +326,7 @@ namespace ImageGear.Web
             // give Left 10 and Right 50.
             ellipseRectangle.Right = ellipseRectangle.Left + Convert.ToInt32(Bounds.Width);
             ellipseRectangle.Bottom = ellipseRectangle.Top + Convert.ToInt32(Bounds.Height);
-            penStyle = BorderStyle;
+            penStyle = (ImGearARTPenStyle)BorderStyle;
             byte[] fillColorBytes;
             // This branch needs both the fill and the border. It is the only branch that passes
             // opacity to the constructor.
@@ -593,7 +591,7 @@ namespace ImageGear.Web
             SetBounds(line.Bounds.Left, line.Bounds.Top, line.Bounds.Width, line.Bounds.Height);
             this.BorderColor = ColorConvert.ConvertRGBToHex(line.Color.Red, line.Color.Green, line.Color.Blue);
             this.BorderWidth = line.Width;
-            this.BorderStyle = line.Style;
+            this.BorderStyle = (PenStyle)line.Style;
 
             Opacity = line.Opacity;
             Visible = line.Visible;
@@ -606,11 +604,11 @@ namespace ImageGear.Web
 
             p_FromHeadAngle = line.StartHeadAngle;
             p_FromHeadLength = line.StartHeadLength;
-            p_FromHeadType = line.StartHeadType;
+            p_FromHeadType = (LineHeadType)line.StartHeadType;
 
             p_ToHeadAngle = line.EndHeadAngle;
             p_ToHeadLength = line.EndHeadLength;
-            p_ToHeadType = line.EndHeadType;
+            p_ToHeadType = (LineHeadType)line.EndHeadType;
             if (line.HeadFillColor != null)
             {
                 p_FillColor = ColorConvert.ConvertRGBToHex(line.HeadFillColor.Red, line.HeadFillColor.Green,
@@ -648,12 +646,12 @@ namespace ImageGear.Web
             if (markSortedList.ContainsKey("sthal"))
             {
                 ArrayList sthalValues = (ArrayList)markSortedList["sthal"];
-                p_FromHeadAngle = ImGearService.GetValue((string)sthalValues[0], 15);
+                p_FromHeadAngle = ImGearService.Parse_Double((string)sthalValues[0], 15);
             }
             if (markSortedList.ContainsKey("sthll"))
             {
                 ArrayList sthllValues = (ArrayList)markSortedList["sthll"];
-                p_FromHeadLength = ImGearService.GetValue((string)sthllValues[0], 25);
+                p_FromHeadLength = ImGearService.Parse_Double((string)sthllValues[0], 25);
             }
             if (markSortedList.ContainsKey("sthlt"))
             {
@@ -668,14 +666,14 @@ namespace ImageGear.Web
             if (markSortedList.ContainsKey("ptheal"))
             {
                 ArrayList ptheal = (ArrayList)markSortedList["ptheal"];
-                p_ToHeadAngle = ImGearService.GetValue((string)ptheal[0], 15);
+                p_ToHeadAngle = ImGearService.Parse_Double((string)ptheal[0], 15);
             }
             // "ptheaL" sets the end-head length, and "ptheal" above sets its angle. The two keys
             // differ only in the case of the last letter.
             if (markSortedList.ContainsKey("ptheaL"))
             {
                 ArrayList ptheaL = (ArrayList)markSortedList["ptheaL"];
-                p_ToHeadLength = ImGearService.GetValue((string)ptheaL[0], 25);
+                p_ToHeadLength = ImGearService.Parse_Double((string)ptheaL[0], 25);
             }
             if (markSortedList.ContainsKey("pthelt"))
             {
@@ -709,39 +707,39 @@ namespace ImageGear.Web
         /// head type, angle and length, end head type, angle and length, fill visibility, and the
         /// points last. Numbers use the invariant culture so decimals always use a dot.
         /// </summary>
-        internal override void InternalAppendStringValue(
+        internal override void OB(
             ref StringBuilder p_stringBuilder)
         {
             p_stringBuilder.AppendFormat(
-                R.GetString("MarkTypeFormat"),
-                R.GetString("ArtLinesString"),
+                SR.GetString("MarkTypeFormat"),
+                SR.GetString("ArtLinesString"),
                 typeof(LineMark).Namespace.ToString());
-            base.InternalAppendStringValue(ref p_stringBuilder);
+            base.OB(ref p_stringBuilder);
             p_stringBuilder.AppendFormat(CultureInfo.InvariantCulture,
-                R.GetString("FillFormat"),
+                SR.GetString("FillFormat"),
                 p_FillColor.ToLower(CultureInfo.InvariantCulture));
             // Head types are written as their integer values, which the settings-list constructor
             // parses back with int.TryParse.
             StringBuilder startHeadType = p_stringBuilder.AppendFormat(CultureInfo.InvariantCulture,
-                R.GetString("StartHeadTypeFormat"),
+                SR.GetString("StartHeadTypeFormat"),
                 ((int)p_FromHeadType).ToString(CultureInfo.InvariantCulture));
             StringBuilder startHeadAngle = p_stringBuilder.AppendFormat(CultureInfo.InvariantCulture,
-                R.GetString("StartHeadAngleFormat"),
+                SR.GetString("StartHeadAngleFormat"),
                 p_FromHeadAngle.ToString(CultureInfo.InvariantCulture));
             StringBuilder startHeadLength = p_stringBuilder.AppendFormat(CultureInfo.InvariantCulture,
-                R.GetString("StartHeadLengthFormat"),
+                SR.GetString("StartHeadLengthFormat"),
                 p_FromHeadLength.ToString(CultureInfo.InvariantCulture));
             p_stringBuilder.AppendFormat(CultureInfo.InvariantCulture,
-                R.GetString("EndHeadTypeFormat"),
+                SR.GetString("EndHeadTypeFormat"),
                 ((int)p_ToHeadType).ToString(CultureInfo.InvariantCulture));
             p_stringBuilder.AppendFormat(CultureInfo.InvariantCulture,
-                R.GetString("EndHeadAngleFormat"),
+                SR.GetString("EndHeadAngleFormat"),
                 p_ToHeadAngle.ToString(CultureInfo.InvariantCulture));
             StringBuilder endHeadLength = p_stringBuilder.AppendFormat(CultureInfo.InvariantCulture,
-                R.GetString("EndHeadLengthFormat"),
+                SR.GetString("EndHeadLengthFormat"),
                 p_ToHeadLength.ToString(CultureInfo.InvariantCulture));
             p_stringBuilder.AppendFormat(CultureInfo.InvariantCulture,
-                R.GetString("FillVisibleFormat"),
+                SR.GetString("FillVisibleFormat"),
                 p_fillFillColor.ToString(CultureInfo.InvariantCulture).ToLower(CultureInfo.InvariantCulture));
             InternalAppendStringValuePoints(ref p_stringBuilder, p_Points);
         }
@@ -749,10 +747,10 @@ namespace ImageGear.Web
         /// The head fill is written only when it is shown and has a color. Reading the record back
         /// turns a missing fill into a hidden one.
         /// </summary>
-        internal override ImGearARTMarkObjectXML GetXMLMarkObject()
+        internal override ImGearARTMarkObjectXML MB()
         {
-            ImGearARTMarkObjectXML markObject = base.GetXMLMarkObject();
-            markObject.ItemElementName = ItemChoiceType.line;
+            ImGearARTMarkObjectXML markObject = base.MB();
+            markObject.ItemElementName = ItemChoiceType.LINE;
             ImGearARTLineXML xmlLine = new ImGearARTLineXML();
             if (p_fillFillColor && p_FillColor != null)
             {
@@ -793,7 +791,7 @@ namespace ImageGear.Web
             }
             xmlLine.Mark = new ImGearARTMarkXML();
             xmlLine.Mark.Visible = Visible;
-            xmlLine.Mark.Type = ((int)ImGearARTMarkType.Line);
+            xmlLine.Mark.Type = ((int)ImGearARTMarkType.LINE);
             xmlLine.Mark.UserData = string.Empty;
             xmlLine.Opacity = Convert.ToInt32(Opacity);
             markObject.Item = xmlLine;
@@ -802,7 +800,7 @@ namespace ImageGear.Web
             return markObject;
         }
 
-        internal override ImGearARTMark GetARTMark()
+        internal override ImGearARTMark NB()
         {
             ImGearARTLine line = null;
             ImGearRGBQuad lineColor, fillColor;
@@ -812,15 +810,15 @@ namespace ImageGear.Web
             byte[] fillColorBytes;
             ImGearPoint startPoint, endPoint;
             int fromHeadAngle, fromHeadLength;
-            ImGearARTLineHeadType fromHeadType = p_FromHeadType;
+            ImGearARTLineHeadType fromHeadType = (ImGearARTLineHeadType)p_FromHeadType;
             fromHeadAngle = Convert.ToInt32(p_FromHeadAngle);
             fromHeadLength = Convert.ToInt32(p_FromHeadLength);
             int toHeadAngle, toHeadLength;
-            ImGearARTLineHeadType toHeadType = p_ToHeadType;
+            ImGearARTLineHeadType toHeadType = (ImGearARTLineHeadType)p_ToHeadType;
             toHeadAngle = Convert.ToInt32(p_ToHeadAngle);
             toHeadLength = Convert.ToInt32(p_ToHeadLength);
             opacity = Convert.ToInt32(Opacity);
-            penStyle = BorderStyle;
+            penStyle = (ImGearARTPenStyle)BorderStyle;
             fillColorBytes = ColorConvert.ConvertHexToRGB(BorderColor);
             lineColor = new ImGearRGBQuad(fillColorBytes[0], fillColorBytes[1],
             fillColorBytes[2]);

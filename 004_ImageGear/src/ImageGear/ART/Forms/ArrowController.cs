@@ -10,7 +10,7 @@ namespace ImageGear.ART.Forms {
     /// <summary>
     /// Arrow marks are created from the first two gathered points, start then end.
     /// </summary>
-    internal class ArrowController : MarkController {
+    internal class ArrowController : A.LineMarkController {
         #region Constructors
         public ArrowController() : base() { }
         #endregion Constructors
@@ -34,7 +34,7 @@ namespace ImageGear.ART.Forms {
                 // Legacy appearance replaces the template colour and head with red and a filled
                 // head.
                 arrow.Color = new ImGearRGBQuad(255, 0, 0);
-                arrow.HeadType = ImGearARTLineHeadType.eAHT_FILLED;
+                arrow.HeadType = ImGearARTLineHeadType.SOLID;
             }
             return arrow;
         }

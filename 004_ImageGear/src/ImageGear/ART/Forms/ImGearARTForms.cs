@@ -126,7 +126,7 @@ namespace ImageGear.ART.Forms
                     case ImGearARTModes.RUN:
                         if (Manager != null)
                             Manager.AB();
-                        Manager = new KE(Manager.CB, Manager.U);
+                        Manager = new SelectMode(Manager.CB, Manager.U);
                         CopyManagerSettings(originalManager);
                         // Leaving edit mode clears the selection on the page, so no marks stay
                         // selected in run or view mode.
@@ -137,7 +137,7 @@ namespace ImageGear.ART.Forms
                     case ImGearARTModes.VIEW:
                         if (Manager != null)
                             Manager.AB();
-                        Manager = new LE(Manager.CB, Manager.U);
+                        Manager = new NullMode(Manager.CB, Manager.U);
                         CopyManagerSettings(originalManager);
                         Manager.U.SelectMarks(false);
                         if(Manager.CB != null)
@@ -398,42 +398,42 @@ namespace ImageGear.ART.Forms
         /// </summary>
         private static void RegisterDefaultCustomMarkTypes()
         {
-            RegisterCustomMarkType(EG.B(762), new JF());
-            RegisterCustomMarkType(EG.B(777), new SF());
-            RegisterCustomMarkType(EG.B(796), new OF());
-            RegisterCustomMarkType(EG.B(813), new KF());
-            RegisterCustomMarkType(EG.B(822), new QE());
-            RegisterCustomMarkType(EG.B(833), new VF());
-            RegisterCustomMarkType(EG.B(844), new RF());
-            RegisterCustomMarkType(EG.B(865), new PF());
-            RegisterCustomMarkType(EG.B(884), new HF());
-            RegisterCustomMarkType(EG.B(895), new TE());
-            RegisterCustomMarkType(EG.B(906), new NF());
-            RegisterCustomMarkType(EG.B(921), new BF());
-            RegisterCustomMarkType(EG.B(948), new WE());
-            RegisterCustomMarkType(EG.B(975), new CF());
-            RegisterCustomMarkType(EG.B(1006), new XE());
-            RegisterCustomMarkType(EG.B(1037), new ZE());
-            RegisterCustomMarkType(EG.B(1060), new TF());
-            RegisterCustomMarkType(EG.B(1079), new SE());
-            RegisterCustomMarkType(EG.B(1092), new AF());
-            RegisterCustomMarkType(EG.B(1119), new VE());
-            RegisterCustomMarkType(EG.B(1146), new MF());
-            RegisterCustomMarkType(EG.B(1157), new DF());
-            RegisterCustomMarkType(EG.B(1172), new UE());
-            RegisterCustomMarkType(EG.B(1193), new YE());
-            RegisterCustomMarkType(EG.B(1218), new EF());
-            RegisterCustomMarkType(EG.B(1229), new FF());
-            RegisterCustomMarkType(EG.B(1256), new GF());
-            RegisterCustomMarkType(EG.B(1285), new XF());
-            RegisterCustomMarkType(EG.B(1294), new IF());
-            RegisterCustomMarkType(EG.B(1309), new RE());
-            RegisterCustomMarkType(EG.B(1332), new YF());
-            RegisterCustomMarkType(EG.B(1357), new ZF());
-            RegisterCustomMarkType(EG.B(1376), new AG());
-            RegisterCustomMarkType(EG.B(1395), new LF());
-            RegisterCustomMarkType(EG.B(1414), new UF());
-            RegisterCustomMarkType(EG.B(1431), new QF());
+            RegisterCustomMarkType(EG.B(762), new ReferencedImageMarkController());
+            RegisterCustomMarkType(EG.B(777), new ImageMarkController());
+            RegisterCustomMarkType(EG.B(796), new CurveController());
+            RegisterCustomMarkType(EG.B(813), new RulerMarkController());
+            RegisterCustomMarkType(EG.B(822), new HollowRectangleMarkController());
+            RegisterCustomMarkType(EG.B(833), new HollowEllipseMarkController());
+            RegisterCustomMarkType(EG.B(844), new FilledEllipseController());
+            RegisterCustomMarkType(EG.B(865), new FilledPolygonController());
+            RegisterCustomMarkType(EG.B(884), new RedactionMarkController());
+            RegisterCustomMarkType(EG.B(895), new HollowPolygonMarkController());
+            RegisterCustomMarkType(EG.B(906), new PolygonMarkController());
+            RegisterCustomMarkType(EG.B(921), new ProtractorMarkController());
+            RegisterCustomMarkType(EG.B(948), new PolyRulerMarkController());
+            RegisterCustomMarkType(EG.B(975), new LineMarkController());
+            RegisterCustomMarkType(EG.B(1006), new HighlightMarkController());
+            RegisterCustomMarkType(EG.B(1037), new HotSpotMarkController());
+            RegisterCustomMarkType(EG.B(1060), new PointMarkController());
+            RegisterCustomMarkType(EG.B(1079), new FilledRectangleController());
+            RegisterCustomMarkType(EG.B(1092), new RectangleMarkController());
+            RegisterCustomMarkType(EG.B(1119), new PolylineMarkController());
+            RegisterCustomMarkType(EG.B(1146), new ButtonController());
+            RegisterCustomMarkType(EG.B(1157), new EllipseMarkController());
+            RegisterCustomMarkType(EG.B(1172), new EncryptionController());
+            RegisterCustomMarkType(EG.B(1193), new FreeHandController());
+            RegisterCustomMarkType(EG.B(1218), new EmbeddedImageMarkController());
+            RegisterCustomMarkType(EG.B(1229), new AudioMarkController());
+            RegisterCustomMarkType(EG.B(1256), new ArrowController());
+            RegisterCustomMarkType(EG.B(1285), new TextMarkController());
+            RegisterCustomMarkType(EG.B(1294), new CalloutMarkController());
+            RegisterCustomMarkType(EG.B(1309), new NoteController());
+            RegisterCustomMarkType(EG.B(1332), new TextFromFileMarkController());
+            RegisterCustomMarkType(EG.B(1357), new TextStampMarkController());
+            RegisterCustomMarkType(EG.B(1376), new TypedTextMarkController());
+            RegisterCustomMarkType(EG.B(1395), new PinUpMarkController());
+            RegisterCustomMarkType(EG.B(1414), new RichTextMarkController());
+            RegisterCustomMarkType(EG.B(1431), new PopupTextMarkController());
         }
 
         private void NotificationSelect(ImGearARTMarkType markType)

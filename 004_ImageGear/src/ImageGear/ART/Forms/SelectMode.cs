@@ -13,7 +13,7 @@ namespace ImageGear.ART.Forms {
     /// Mouse mode for interacting with existing marks: hovering over a hot spot shows a hand
     /// cursor, and a left click acts on the mark type under the pointer.
     /// </summary>
-    internal sealed class SelectMode : MouseMode {
+    internal sealed class SelectMode : A.IE {
         #region Constructors
         public SelectMode(ImGearPageView pageView, ImGearARTPage artPage)
             : base(pageView, artPage) {
@@ -52,7 +52,7 @@ namespace ImageGear.ART.Forms {
 
         #region Event Handlers
 
-        public override void MouseMove(int x, int y) {
+        public override void UpdateCursor(int x, int y) {
             if (HotSpotMarkIndex(x, y) >= 0) {
                 pageView.Cursor = Cursors.Hand;
             }
@@ -67,7 +67,7 @@ namespace ImageGear.ART.Forms {
         /// A press away from any mark deactivates the current one; only the left button acts on a
         /// mark.
         /// </summary>
-        public override void MouseDown(object sender, MouseEventArgs e) {
+        public override void OnMouseDown(object sender, MouseEventArgs e) {
             int hotSpot = HotSpotMarkIndex(e.X, e.Y);
             bool res = FormBypass();
             if (hotSpot < 0) {
@@ -86,12 +86,12 @@ namespace ImageGear.ART.Forms {
                                     image3DToolBar.OnMouseDown(e);
                                 }
                                 break;
-                            case ImGearARTMarkType.eAMT_AUDIO:
+                            case ImGearARTMarkType.AUDIO:
                                 // Plays the named file without waiting on the result of the call.
                                 SoundPlayer.Play(((ImGearARTAudio)mark).FileName);
                                 break;
                             case ImGearARTMarkType.eAMT_BUTTON:
-                                ((ImGearARTButton)mark).State = ImGearARTButtonState.eABS_PRESSED;
+                                ((ImGearARTButton)mark).State = ImGearARTButtonState.PRESSED;
                                 // The pressed button is kept as the active mark so MouseUp can
                                 // release it and raise the push event.
                                 activeMark = mark;
@@ -100,7 +100,7 @@ namespace ImageGear.ART.Forms {
                             // The mark is removed only when the typed text matches its password
                             // exactly. A wrong entry shows a warning and keeps the mark, and a
                             // cancelled dialog leaves it unchanged.
-                            case ImGearARTMarkType.eAMT_ENCRYPTION:
+                            case ImGearARTMarkType.ENCRYPTION:
                                 InputBox inputBox = new InputBox(ImGearART.Local[5055], ImGearART.Local[5054],
                                     string.Empty, true);
                                 if (inputBox.ShowDialog() == DialogResult.OK) {
@@ -119,11 +119,11 @@ namespace ImageGear.ART.Forms {
                                 activeMark = mark;
                                 this.pageView.Update();
                                 break;
-                            case ImGearARTMarkType.eAMT_HOT_SPOT:
+                            case ImGearARTMarkType.HOTSPOT:
                                 if (OnHotSpotHit != null)
                                     OnHotSpotHit((ImGearARTHotSpot)mark);
                                 break;
-                            case ImGearARTMarkType.eAMT_POPUP_TEXT:
+                            case ImGearARTMarkType.POPUPTEXT:
                                 ((ImGearARTPopupText)mark).IsOpen = true;
                                 break;
                         }
@@ -177,7 +177,7 @@ namespace ImageGear.ART.Forms {
             }
             activeMark = mark;
         }
-        public override void MouseUp(object sender, MouseEventArgs e) {
+        public override void OnMouseUp(object sender, MouseEventArgs e) {
             MouseButtons button = e.Button;
             switch (button) {
                 case MouseButtons.Left:
@@ -186,7 +186,7 @@ namespace ImageGear.ART.Forms {
                     if (activeMark != null) {
                         switch (activeMark.Type) {
                             case ImGearARTMarkType.eAMT_BUTTON:
-                                ((ImGearARTButton)activeMark).State = ImGearARTButtonState.eABS_RELEASED;
+                                ((ImGearARTButton)activeMark).State = ImGearARTButtonState.NORMAL;
                                 if (OnGButtonPushed != null)
                                     OnGButtonPushed((ImGearARTButton)activeMark);
                                 activeMark = null;
@@ -203,9 +203,9 @@ namespace ImageGear.ART.Forms {
             }
         }
 
-        public override void MouseMove(object sender, MouseEventArgs e) {
+        public override void OnMouseMove(object sender, MouseEventArgs e) {
             if (e.Button == MouseButtons.None) {
-                MouseMove(e.X, e.Y);
+                UpdateCursor(e.X, e.Y);
             }
             // The last slot of mousePoints always holds the latest pointer position, in view
             // coordinates.
@@ -225,10 +225,10 @@ namespace ImageGear.ART.Forms {
                     break;
             }
         }
-        public override void Deactivate() {
+        public override void Detach() {
             ActivateMark(null);
         }
-        internal override void ARTCtrl_MarkChanged(object sender, EventArgs e) {
+        internal override void OnResetMode(object sender, EventArgs e) {
         }
         #endregion Event Handlers
     }

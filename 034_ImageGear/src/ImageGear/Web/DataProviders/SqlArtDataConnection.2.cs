@@ -2,7 +2,7 @@ using System;
 using System.Data.SqlClient;
 using System.IO;
 using System.Web;
-using ImageGear.Utility;
+using ImageGear.Web.PageProcessors;
 
 namespace ImageGear.Web.DataProviders
 {
@@ -37,9 +37,9 @@ namespace ImageGear.Web.DataProviders
         }
     }
 
-    internal class SqlArtDocumentDataConnection : MarkupArtDocumentDataConnection
+    internal class MarkupSqlArtDocumentDataConnection : MarkupArtDocumentDataConnection
     {
-        public SqlArtDocumentDataConnection(MarkupSqlArtDataConnection artDataConnection, string documentIdentifier, string markupLayerRecordID)
+        public MarkupSqlArtDocumentDataConnection(MarkupSqlArtDataConnection artDataConnection, string documentIdentifier, string markupLayerRecordID)
             : base(artDataConnection, documentIdentifier, markupLayerRecordID, null)
         {
         }

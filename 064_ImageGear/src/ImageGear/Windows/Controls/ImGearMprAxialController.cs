@@ -5,7 +5,8 @@ using A;
 using ImageGear.Core;
 using ImageGear.Display;
 using ImageGear.Formats.DICOM;
-using ImageGear.Formats.DICOM.Extensions;
+using ImageGear.ART;
+using IGMprViewType = ImageGear.Dicom.Forms.IGMprViewType;
 
 namespace ImageGear.Windows.Controls
 {
@@ -88,7 +89,7 @@ namespace ImageGear.Windows.Controls
         /// Gives the reference line for a linked view, or null when that line is not shown or the
         /// view type has no line.
         /// </summary>
-        internal override BKE GetPagesViewTypeEffectiveReferenceLine(IGMprViewType viewType)
+        internal override WFB GetMark(IGMprViewType viewType)
         {
             int index;
             switch (viewType)
@@ -116,10 +117,10 @@ namespace ImageGear.Windows.Controls
                 return null;
             }
 
-            return GetPageMarkAt(index);
+            return GetMarkByIndex(index);
         }
 
-        internal override ImGearPresentationPageDisplay GetPresentationPageDisplayCorrespondingToViewType(IGMprViewType viewType)
+        internal override ImGearPresentationPageDisplay GetPageDisplay(IGMprViewType viewType)
         {
             switch (viewType)
             {
@@ -151,10 +152,10 @@ namespace ImageGear.Windows.Controls
             {
                 if (CoronalDisplay != null)
                 {
-                    BKE line = CreateCoronalLine(Settings.CoronalLineBrush);
+                    WFB line = CreateHorizontalLineMark(Settings.CoronalLineBrush);
                     line.ViewType = IGMprViewType.Coronal;
                     // The returned mark id is kept so the line can later be removed or recoloured.
-                    coronalLineId = AddPageMark(line);
+                    coronalLineId = AddMark(line);
                 }
             }
         }
@@ -172,7 +173,7 @@ namespace ImageGear.Windows.Controls
             {
                 if (CoronalDisplay == null)
                 {
-                    var artPage = PageDisplay.InternalUseOnly().InternalARTPage;
+                    var artPage = (ImGearARTPage)((ImGearPageDisplay)PageDisplay.InternalUseOnly()).InternalARTPage;
 
                     if (artPage != null)
                     {
@@ -196,9 +197,9 @@ namespace ImageGear.Windows.Controls
             {
                 if (SagittalDisplay != null)
                 {
-                    BKE line = CreateSagittalLine(Settings.SagittalLineBrush);
+                    WFB line = CreateVerticalLineMark(Settings.SagittalLineBrush);
                     line.ViewType = IGMprViewType.Sagittal;
-                    sagittalLineId = AddPageMark(line);
+                    sagittalLineId = AddMark(line);
                 }
             }
         }
@@ -216,7 +217,7 @@ namespace ImageGear.Windows.Controls
                 // null.
                 if (SagittalDisplay == null)
                 {
-                    var artPage = PageDisplay.InternalUseOnly().InternalARTPage;
+                    var artPage = (ImGearARTPage)((ImGearPageDisplay)PageDisplay.InternalUseOnly()).InternalARTPage;
 
                     if (artPage != null)
                     {
@@ -238,9 +239,9 @@ namespace ImageGear.Windows.Controls
             {
                 if (ObliqueDisplay != null)
                 {
-                    BKE line = CreateObliqueLine(Settings.ObliqueLineBrush);
+                    WFB line = CreateObliqueLineMark(Settings.ObliqueLineBrush);
                     line.ViewType = IGMprViewType.Oblique;
-                    obliqueLineId = AddPageMark(line);
+                    obliqueLineId = AddMark(line);
                 }
             }
         }
@@ -258,7 +259,7 @@ namespace ImageGear.Windows.Controls
                 // null.
                 if (ObliqueDisplay == null)
                 {
-                    var artPage = PageDisplay.InternalUseOnly().InternalARTPage;
+                    var artPage = (ImGearARTPage)((ImGearPageDisplay)PageDisplay.InternalUseOnly()).InternalARTPage;
 
                     if (artPage != null)
                     {
@@ -325,23 +326,23 @@ namespace ImageGear.Windows.Controls
             {
                 // Only lines that have a mark id are recoloured; hidden lines get their colour
                 // from Settings when they are next created.
-                var artPage = PageDisplay.InternalUseOnly().InternalARTPage;
+                var artPage = (ImGearARTPage)((ImGearPageDisplay)PageDisplay.InternalUseOnly()).InternalARTPage;
 
                 if (artPage != null)
                 {
                     if(coronalLineId >= 0)
                     {
-                        (artPage.MarkGet(coronalLineId) as BKE).Color = new ImGearRGBQuad(Settings.CoronalLineBrush.Color.R, Settings.CoronalLineBrush.Color.G, Settings.CoronalLineBrush.Color.B);
+                        (artPage.MarkGet(coronalLineId) as WFB).Color = new ImGearRGBQuad(Settings.CoronalLineBrush.Color.R, Settings.CoronalLineBrush.Color.G, Settings.CoronalLineBrush.Color.B);
                     }
 
                     if (sagittalLineId >= 0)
                     {
-                        (artPage.MarkGet(sagittalLineId) as BKE).Color = new ImGearRGBQuad(Settings.SagittalLineBrush.Color.R, Settings.SagittalLineBrush.Color.G, Settings.SagittalLineBrush.Color.B);
+                        (artPage.MarkGet(sagittalLineId) as WFB).Color = new ImGearRGBQuad(Settings.SagittalLineBrush.Color.R, Settings.SagittalLineBrush.Color.G, Settings.SagittalLineBrush.Color.B);
                     }
 
                     if (obliqueLineId >= 0)
                     {
-                        (artPage.MarkGet(obliqueLineId) as BKE).Color = new ImGearRGBQuad(Settings.ObliqueLineBrush.Color.R, Settings.ObliqueLineBrush.Color.G, Settings.ObliqueLineBrush.Color.B);
+                        (artPage.MarkGet(obliqueLineId) as WFB).Color = new ImGearRGBQuad(Settings.ObliqueLineBrush.Color.R, Settings.ObliqueLineBrush.Color.G, Settings.ObliqueLineBrush.Color.B);
                     }
                 }
             }
