@@ -14,6 +14,11 @@ namespace ImageGear.Core
 			this.Count = count;
 		}
 
+		/// <summary>All channels of the colour space.</summary>
+		public ImGearChannelRange(ImGearColorSpace colorSpace) : this(colorSpace, ImGearChannelGroups.ALL)
+		{
+		}
+
 		/// <summary>
 		/// Builds the channel span for one group of the colour space. A Count of -1 means "from
 		/// Start to the last channel", and 0 means the group is empty or not recognised.

@@ -80,6 +80,8 @@ namespace ImageGear.Core
 		BARCODE_UNLIMITED_SPEED,
 		FORMATS_OFFICE,
 		// the name the simplified metadata checks its licence by
-		SimplifiedMetadata = FORMATS_METADATA
+		SimplifiedMetadata = FORMATS_METADATA,
+		// the name the effects check their licence by
+		ImGearProcessing = PROCESSING
 	}
 }

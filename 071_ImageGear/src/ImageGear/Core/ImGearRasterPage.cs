@@ -163,6 +163,14 @@ namespace ImageGear.Core
 		/// Writes the pixels of a page made by <see cref="DuplicateRect"/> back where they came
 		/// from, only those inside this page's region of interest.
 		/// </summary>
+		/// <summary>
+		/// Applies the page's DICOM display settings (window and level) to its pixels before an
+		/// operation; this page model keeps no such settings, so the pixels stay as they are.
+		/// </summary>
+		internal void ZC()
+		{
+		}
+
 		internal void RestoreROI(ImGearRasterPage copy)
 		{
 			A(copy);

@@ -470,7 +470,10 @@ namespace ImageGear.Core
 	public enum ImGearFlipModes : System.Int32
 	{
 		HORIZONTAL,
-		VERTICAL
+		VERTICAL,
+		// Names 070_A uses for the values above
+		ImGHorizontalMirror = HORIZONTAL,
+		ImGVerticalMirror = VERTICAL
 	}
 	public enum ImGearMaskChannelModes : System.Int32
 	{

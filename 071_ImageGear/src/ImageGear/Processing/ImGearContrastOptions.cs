@@ -23,5 +23,8 @@ using ImageGear.Core;
   public class ImGearContrastOptions {
     public ImGearContrastOptions() {
     }
+
+    /// <summary>When set, the page's DICOM display settings are not applied before the operation.</summary>
+    public bool IgnoreDICOMDisplaySettings { get; set; }
   }
 }

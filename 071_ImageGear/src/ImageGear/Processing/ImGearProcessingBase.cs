@@ -43,7 +43,9 @@ namespace ImageGear.Processing
 		// Points
 		Points = 0,
 		// Sticker
-		Sticker
+		Sticker,
+		// Circle (the name 070_A uses)
+		GEAR_BRUSH_CIRCLE
 	}
 
 	#endregion // ImGearBrushType
@@ -103,7 +105,9 @@ namespace ImageGear.Processing
 		// Based on the actual pixel data
 		PIXEL,
 		// Based on the actual pixel data and only applies with grayscale images 
-		AUTO
+		AUTO,
+		// Solarize's comparison (values at or below the threshold), the name 070_A uses
+		lessEqual
 	}
 
 	#endregion // ImGearContrastModes
@@ -153,6 +157,16 @@ namespace ImageGear.Processing
 		SouthEast = 6,
 		// North East
 		NorthEast = 7
+		,
+		// Names 070_A uses for the values above
+		Top = North,
+		Left = West,
+		Bottom = South,
+		Right = East,
+		LeftTop = NorthWest,
+		LeftBottom = SouthWest,
+		RightBottom = SouthEast,
+		RightTop = NorthEast
 
 	}
 
@@ -345,6 +359,10 @@ namespace ImageGear.Processing
 		Rainbow,
 		// 35mm prime lens flare
 		Prime35mm,
+		// Flare types 070_A's LensFlare names
+		OMagnificentSeven,
+		TwoFiveMMPrime,
+		FiftyThreeMM,
 	}
 
 	#endregion // enum ImGearLensFlareType
@@ -377,6 +395,9 @@ namespace ImageGear.Processing
 		/// </summary>
 		NOT,
 		OVER
+		,
+		// The name 070_A uses: the merged page is copied over
+		ImGMergeModeCopy = OVER
 	}
 
 	#endregion	// enum ImGearMergeModes	
@@ -394,6 +415,10 @@ namespace ImageGear.Processing
 		Polar,
 		// Spiderweb
 		Spiderweb,
+		// Cell types 070_A's mosaic names
+		Circular,
+		Baroque,
+		Diamond,
 	};
 
 	#endregion // ImGearMosaicType
@@ -419,6 +444,14 @@ namespace ImageGear.Processing
 		Martian,
 		// As seen on the moon
 		Moonlight,
+		// Presets 070_A's NightVision names
+		Standard,
+		HomeCopier,
+		PocketCamera,
+		DualCamera,
+		NumberOne,
+		NumberTwo,
+		NumberThree,
 	}
 
 	#endregion // enum ImGearNightVisionPresets
@@ -503,6 +536,13 @@ namespace ImageGear.Processing
 		Pattern4,
 		// Ripple Pattern 5
 		Pattern5,
+		// Patterns 070_A's Ripple names
+		Bidirectional,
+		DiamondInside,
+		Diamond,
+		Elliptical,
+		HorizontalShear,
+		Radial,
 	}
 
 	#endregion // enum ImGearRipplePattern
@@ -541,6 +581,11 @@ namespace ImageGear.Processing
 		RepeatEdge,
 		// Repeats the whole image
 		RepeatRaster,
+		// Names 070_A's shear uses: Color fills the gap with the colour, Repeat wraps the line round
+		Color = FillColor,
+		Repeat = RepeatRaster,
+		// Clip caps the shift at the line's length
+		Clip = RepeatRaster + 1,
 	}
 
 	#endregion // ImGearShearFillStyle
