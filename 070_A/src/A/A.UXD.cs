@@ -321,7 +321,7 @@ namespace A
          int w = info.max_x - info.min_x + 1;
          int h = info.max_y - info.min_y + 1;
 
-         Annotations.Model.DibBitmap mask = ImGearROIMask.H(w, h, pixelMask, info.min_x, info.min_y);
+         Annotations.Model.DibBitmap mask = ImGearROIMask.CreateFromBoolGrid(w, h, pixelMask, info.min_x, info.min_y);
 
          return new ImGearROIMask(info.min_x, info.min_y, ImGearRasterPage.CreateFromDIB(mask));
       } // FindRegion(...)

@@ -87,8 +87,8 @@ namespace A
 
             //resize for output
             ImGearBicubicInterpolationOptions resizeOption = new ImGearBicubicInterpolationOptions();
-            resizeOption.H = beadSize;
-            resizeOption.I = beadSize;
+            resizeOption.ParameterB(beadSize);
+            resizeOption.ParameterC(beadSize);
             int borderMargin = 0;
             ImGearProcessing.Resize(lTopPg, lTopPg.DIB.Width - borderMargin, lTopPg.DIB.Height - borderMargin, resizeOption);
             ImGearProcessing.Resize(rTopPg, rTopPg.DIB.Width - borderMargin, rTopPg.DIB.Height - borderMargin, resizeOption);

@@ -22,7 +22,7 @@ namespace A {
             RYD.bitsPerChannel = 8;
 
             // work region
-            ImGearRectangle region = IX.C(image, rectangle);
+            ImGearRectangle region = Imaging.RectangleHelper.ResolveRectangle(image, rectangle);
             int width = region.Width;
             int height = region.Height;
 

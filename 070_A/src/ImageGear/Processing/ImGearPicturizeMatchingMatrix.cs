@@ -92,11 +92,11 @@ namespace ImageGear.Processing
 			for( int i = 0; i < Cells.Length; i++ )
 			{
 				Cells[i] = (ImGearRasterPage)((ImGearPage)m_PreprocessedCollection.m_CellImages[i]).Clone();
-				ImGearInterpolationOptions options = new ImGearInterpolationOptions(ImGearInterpolations.Bilinear,ImGearInterpolationWeights.Default);
+				ImGearInterpolationOptions options = new ImGearInterpolationOptions(ImGearInterpolations.BILINEAR,Imaging.ResizeMode.FixedSize);
 				((ImGearPage)Cells[i]).Resize( width, height, options );
 			}
 
-			ImGearInterpolationOptions options1 = new ImGearInterpolationOptions(ImGearInterpolations.Bilinear,ImGearInterpolationWeights.Default);
+			ImGearInterpolationOptions options1 = new ImGearInterpolationOptions(ImGearInterpolations.BILINEAR,Imaging.ResizeMode.FixedSize);
 			((ImGearPage)ResultImage).Resize( width*m_PreprocessedCollection.cellHorCount,
 				height*m_PreprocessedCollection.cellVertCount, options1 );
 

@@ -132,7 +132,7 @@ namespace ImageGear.Processing
 					((ImGearRasterPage)TheImage).ConvertColorSpace(new ImGearColorSpace(ImGearColorSpaceIDs.RGB));
 					((ImGearRasterPage)TheImage).ChangeChannelDepths(new int[]{8,8,8});
                 
-					ImGearInterpolationOptions opt1 = new ImGearInterpolationOptions(ImGearInterpolations.Default,ImGearInterpolationWeights.Default);
+					ImGearInterpolationOptions opt1 = new ImGearInterpolationOptions(ImGearInterpolations.NONE,Imaging.ResizeMode.FixedSize);
 					((ImGearPage)TheImage).Resize( newWidth , newHeight , opt1 );
 					// Cropping the centre keeps equal margins on both sides; with newWidth 100 and
 					// cellWidth 50 the crop starts at column 25.
@@ -193,7 +193,7 @@ namespace ImageGear.Processing
 						newWidth = this.cellWidth;
 				}
 
-				ImGearInterpolationOptions opt1 = new ImGearInterpolationOptions(ImGearInterpolations.Default,ImGearInterpolationWeights.Default);
+				ImGearInterpolationOptions opt1 = new ImGearInterpolationOptions(ImGearInterpolations.NONE,Imaging.ResizeMode.FixedSize);
 				((ImGearPage)TheImage).Resize( newWidth , newHeight , opt1 );
 				TheImage.Crop(( newWidth - this.cellWidth ) /2, (newHeight - cellHeight)/2,  
 					this.cellWidth, cellHeight);
