@@ -42,6 +42,9 @@ namespace A
 			// once per instance.
 			if (IntPtr.Zero != mHandle) 
 				return;
+			// Off Windows, Mono's DllImport finds the native library next to the assembly itself.
+			if (Environment.OSVersion.Platform == PlatformID.Unix)
+				return;
 
 			string wPath = Environment.CurrentDirectory;
 			if(pDirectory != "")

@@ -165,7 +165,7 @@ namespace ImageGear.Core
 		/// </summary>
 		/// <summary>
 		/// Applies the page's DICOM display settings (window and level) to its pixels before an
-		/// operation; this page model keeps no such settings, so the pixels stay as they are.
+		/// operation. The code does not show how they are applied, so the pixels stay as they are.
 		/// </summary>
 		internal void ZC()
 		{

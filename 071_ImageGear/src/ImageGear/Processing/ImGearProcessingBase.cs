@@ -106,7 +106,7 @@ namespace ImageGear.Processing
 		PIXEL,
 		// Based on the actual pixel data and only applies with grayscale images 
 		AUTO,
-		// Solarize's comparison (values at or below the threshold), the name 070_A uses
+		// Solarize's comparison mode, the name 070_A uses
 		lessEqual
 	}
 
