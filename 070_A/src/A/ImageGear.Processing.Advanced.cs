@@ -1278,16 +1278,16 @@ namespace A
             int stride = ((width + 31) & -32) >> 3;
             byte[] packed = new byte[height * stride];
             int offset = 0;
-            int[] blankRow = GDB.M(width);
+            int[] blankRow = Imaging.RunLengthHelpers.CreateBlankRuns(width);
             for (row = 0; row < height; row++)
             {
                 int[] runs = sourceDib.Rows[row];
-                // Rows that GDB.I reports as empty are replaced by a blank row before packing.
-                if (GDB.I(runs))
+                // Rows that IsEmpty reports as empty are replaced by a blank row before packing.
+                if (Imaging.RunLengthHelpers.IsEmpty(runs))
                 {
                     runs = blankRow;
                 }
-                GDB.S(runs, packed, offset, -1);
+                Imaging.RunLengthHelpers.RunsToPackedBits(runs, packed, offset, -1);
                 offset += stride;
             }
             int[] sourceX = new int[width];
@@ -1334,7 +1334,7 @@ namespace A
                 transitions[count++] = width;
                 transitions[count++] = width;
                 transitions[0] = count;
-                result.Rows[row] = GDB.P(transitions);
+                result.Rows[row] = Imaging.RunLengthHelpers.TrimRuns(transitions);
             }
             return result;
         }
