@@ -1,6 +1,6 @@
 using System;
 using ImageGear.Core;
-using ImageGear.Processing;
+using ImageGear.FreqIP;
 using Xunit;
 
 namespace Tests.Effects;
@@ -10,7 +10,7 @@ public class FrequencyTests
     [Fact]
     public void ForwardThenInverseFftGivesThePageBack()
     {
-        ImGearRasterPage page = new ImGearRasterPage(16, 8, new ImGearColorSpace(ImGearColorSpaceIDs.I), new[] { 8 }, true);
+        ImGearRasterPage page = new ImGearRasterPage(16, 8, new ImGearColorSpace(ImGearColorSpaceIDs.Gy), new[] { 8 }, true);
         for (int y = 0; y < 8; y++)
             for (int x = 0; x < 16; x++)
             {

@@ -23,7 +23,7 @@ namespace A
 
          ImGearColorSpaceIDs id = ctSrc.Value;
          // Convert to gray scale
-         ImGearRasterProcessing.ConvertColorSpace(page2, new ImGearColorSpace(ImGearColorSpaceIDs.I));
+         ImGearRasterProcessing.ConvertColorSpace(page2, new ImGearColorSpace(ImGearColorSpaceIDs.Gy));
          ImGearRasterProcessing.ConvertColorSpace(page1, new ImGearColorSpace(ImGearColorSpaceIDs.HLS), false);
 
          int w = page1.DIB.Width;

@@ -193,7 +193,7 @@ namespace ImageGear.FreqIP {
       // infinity.
       double mult = destRangeMax / (maxV - minV);
 
-      ImGearRasterPage resPage = new ImGearRasterPage(width, height, new ImGearColorSpace(ImGearColorSpaceIDs.I), new int[] { destBitDepth }, true);
+      ImGearRasterPage resPage = new ImGearRasterPage(width, height, new ImGearColorSpace(ImGearColorSpaceIDs.Gy), new int[] { destBitDepth }, true);
 
       ImGearArrayRef rasterRef;
       int rowOffset;
@@ -369,7 +369,7 @@ namespace ImageGear.FreqIP {
       ImGearColorSpace cs = page.DIB.ColorSpace;
       int cn = page.DIB.ChannelCount;
       int bitDepth = page.DIB.BitDepth;
-      if(cs.Value != ImGearColorSpaceIDs.I ||
+      if(cs.Value != ImGearColorSpaceIDs.Gy ||
         cn != 1 ||
         (bitDepth != 8 && bitDepth != 16 && bitDepth != 32)) {
           ImGearException.ThrowError(ImGearErrorCodes.UnsupportedColorspace);

@@ -24,7 +24,7 @@ namespace ImageGear.Processing.Internal {
       int bitsPerChannel = image.BitsPerChannel;
       int bitDepth = image.BitDepth;
       ImGearColorSpace colorSpace = image.ColorSpace;
-      bool isGray = colorSpace.Value == ImGearColorSpaceIDs.I && channelCount == 1 && (bitDepth == 8 || bitDepth == 16 || bitDepth == 32);
+      bool isGray = colorSpace.Value == ImGearColorSpaceIDs.Gy && channelCount == 1 && (bitDepth == 8 || bitDepth == 16 || bitDepth == 32);
       // Besides 1-channel gray images, any colour space whose low byte is 1 passes; everything
       // else throws InvalidParameter.
       if (!isGray && ((int)colorSpace.Value & 0xFF) != 1) {
