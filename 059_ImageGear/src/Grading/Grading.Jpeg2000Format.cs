@@ -43,21 +43,21 @@ namespace Grading
 		}
 		#endregion
 
-		public override BY CreateOptions()
+		public override App.Core.LoadParameters CreateLoadState()
 		{
 			return ImGearJPEG2K.ReadParameters( G );
 		}
 
-		public override BY ConfigureOptions( HY.GY settings )
+		public override App.Core.LoadParameters GetLoadState( LoadFlags settings )
 		{
-			ImGearJPEG2K.Jpeg2KOptions options = ( ImGearJPEG2K.Jpeg2KOptions ) CreateOptions();
+			ImGearJPEG2K.Jpeg2KOptions options = ( ImGearJPEG2K.Jpeg2KOptions ) CreateLoadState();
 
-			// settings.A picks a raw codestream over a JP2 file, and settings.B picks the
+			// settings.Secondary picks a raw codestream over a JP2 file, and settings.Primary picks the
 			// reversible filter over the irreversible one.
-			if( settings.A ) options.FileFormat = ImGearJPEG2KType.CODESTREAM;
+			if( settings.Secondary ) options.FileFormat = ImGearJPEG2KType.CODESTREAM;
 			else options.FileFormat = ImGearJPEG2KType.FILE_FORMAT;
 
-			if( settings.B ) options.Filter = ImGearJPEG2KFilters.REVERSIBLE;
+			if( settings.Primary ) options.Filter = ImGearJPEG2KFilters.REVERSIBLE;
 			else options.Filter = ImGearJPEG2KFilters.IRREVERSIBLE;
 
 			return options;
@@ -98,8 +98,9 @@ namespace Grading
 		/// bytes, checks the box type at bytes 4 to 7 and the brand at bytes 20 to 22, and leaves
 		/// the stream advanced past those bytes on this path.
 		/// </summary>
-		public override Boolean IsJp2File( VDB stream )
+		public override Boolean IsFormat( Palettes.BinaryStream binaryStream )
 		{
+			VDB stream = BinaryStreamReader.Of( binaryStream );
 			Boolean result = IsCodestreamSignature( stream );
 
 			try
@@ -127,7 +128,7 @@ namespace Grading
 			return result;
 		}
 
-		public override Int32 GetPageCount( VDB stream, BY parameters )
+		public override Int32 GetPageCount( Palettes.BinaryStream binaryStream, App.Core.LoadParameters parameters )
 		{
 			// Always one page, whatever the stream holds.
 			return 1;
@@ -166,8 +167,9 @@ namespace Grading
 			}
 		}
 
-		public override IY LoadRaster( VDB stream, Int32 pageIndex, Boolean flag, BY parameters )
+		public override App.Core.ImageDataBase ReadHeader( Palettes.BinaryStream binaryStream, Int32 pageIndex, Boolean flag, App.Core.LoadParameters parameters )
 		{
+			VDB stream = BinaryStreamReader.Of( binaryStream );
 			System.Collections.Generic.Dictionary<VDB, long> dictionary = StreamPositions;
 			lock( dictionary )
 			{
@@ -264,9 +266,9 @@ namespace Grading
 			return page;
 		}
 
-		public override IY LoadRaster( VDB stream, Int32 pageIndex, Boolean flag, BY parameters, CY state, ImGearLoadOptions loadOptions )
+		public override App.Core.ImageDataBase ReadHeaderWithState( Palettes.BinaryStream stream, Int32 pageIndex, Boolean flag, App.Core.LoadParameters parameters, App.Core.MetadataHeadHolder state, ImGearLoadOptions loadOptions )
 		{
-			IY page = LoadRaster( stream, pageIndex, flag, parameters );
+			IY page = ( IY ) ReadHeader( stream, pageIndex, flag, parameters );
 
 			ImGearJPEG2K.ReplaceXmpTree( page.AL, loadOptions, 28, 29, 30, ImGearMetadataFormats.JPEG2K, 31 );
 
@@ -289,7 +291,7 @@ namespace Grading
 			return colorSpace;
 		}
 
-		public override ImGearRasterPage CreateRasterPage( IY data )
+		public override ImGearRasterPage CreatePage( App.Core.ImageDataBase data )
 		{
 			PageData page = ( PageData ) data;
 
@@ -308,8 +310,9 @@ namespace Grading
 			return rasterPage;
 		}
 
-		public override void SaveRasterPage( ImGearRasterPage rasterPage, VDB stream, IY data )
+		public override void ApplyHeader( ImGearRasterPage rasterPage, Palettes.BinaryStream binaryStream, App.Core.ImageDataBase data )
 		{
+			VDB stream = BinaryStreamReader.Of( binaryStream );
 			lock( StreamPositions )
 			{
 				// Seeks back to the position recorded when this stream was loaded; a stream never
@@ -402,7 +405,7 @@ namespace Grading
 			return values;
 		}
 
-		public override XY GetCompatibleColorSpaces( ImGearRasterPage rasterPage, BY parameters, ImGearCompressions compression, ImGearSaveOptions saveOptions, Boolean flag )
+		public override App.Core.ConversionContext CreateWriter( ImGearRasterPage rasterPage, App.Core.LoadParameters parameters, ImGearCompressions compression, ImGearSaveOptions saveOptions, Boolean flag )
 		{
 			ArrayList formats = new ArrayList();
 
@@ -421,11 +424,12 @@ namespace Grading
 
 			return GZ.U( rasterPage, formats, saveOptions, flag );
 		}
-		public override void SaveImage( ImGearRasterPage rasterPage, VDB stream, Int32 pageIndex, ImGearCompressions compression, ImGearSavingModes savingMode, ImGearSaveOptions saveOptions, BY parameters )
+		public override void SavePage( ImGearRasterPage rasterPage, Palettes.BinaryStream binaryStream, Int32 pageIndex, ImGearCompressions compression, ImGearSavingModes savingMode, ImGearSaveOptions saveOptions, App.Core.LoadParameters parameters )
 		{
+			VDB stream = BinaryStreamReader.Of( binaryStream );
 			// The region is disposed in finally even if the save throws; a null region reaches the
 			// overload below, which raises SAVING_OPTIONS_MISMATCH.
-			XY region = base.GQ( rasterPage, parameters, compression, saveOptions );
+			XY region = ( XY ) base.CreateWriter( rasterPage, parameters, compression, saveOptions );
 
 			try
 			{
@@ -437,7 +441,7 @@ namespace Grading
 			}
 		}
 
-		public override void SaveImage( ImGearRasterPage rasterPage, VDB stream, Int32 pageIndex, ImGearCompressions compression, ImGearSavingModes savingMode, ImGearSaveOptions saveOptions, BY parameters, XY region )
+		public void SaveImage( ImGearRasterPage rasterPage, VDB stream, Int32 pageIndex, ImGearCompressions compression, ImGearSavingModes savingMode, ImGearSaveOptions saveOptions, App.Core.LoadParameters parameters, XY region )
 		{
 			if( region == null ) ImGearException.ThrowError( ImGearErrorCodes.SAVING_OPTIONS_MISMATCH, StringTable.ReadString( 93 ), ( Int32 ) ImGearFormats.JPEG2K, ( Int32 ) compression );
 
@@ -453,8 +457,10 @@ namespace Grading
 			ImGearJPEG2K.RestoreMetadataChild( rasterPage, savedNode );
 		}
 
-		public override void WriteMetadata( VDB source, VDB destination, ImGearMetadataHead metadata, Int32 pageIndex )
+		public override void CopyPageMetadata( Palettes.BinaryStream sourceStream, Palettes.BinaryStream destinationStream, ImGearMetadataHead metadata, Int32 pageIndex )
 		{
+			VDB source = BinaryStreamReader.Of( sourceStream );
+			VDB destination = BinaryStreamReader.Of( destinationStream );
 			Jpeg2kNative.PageContext sourceContext = new Jpeg2kNative.PageContext();
 			Jpeg2kNative.PageContext destinationContext = new Jpeg2kNative.PageContext();
 			IntPtr sourceHandle = IntPtr.Zero;
@@ -473,7 +479,7 @@ namespace Grading
 				sourceHandle = GCHandle.ToIntPtr( GCHandle.Alloc( sourceContext ) );
 				destinationHandle = GCHandle.ToIntPtr( GCHandle.Alloc( destinationContext ) );
 
-				ImGearJPEG2K.Jpeg2KOptions options = ( ImGearJPEG2K.Jpeg2KOptions ) CreateOptions();
+				ImGearJPEG2K.Jpeg2KOptions options = ( ImGearJPEG2K.Jpeg2KOptions ) CreateLoadState();
 				ImGearMetadataLeaf leaf = ( ( ImGearMetadataTree ) metadata.Child ).Children.L( ImGearJP2TagIDs.CSTY );
 				
 				if (leaf != null)

@@ -65,7 +65,7 @@ namespace Grading
             ImGearJPEG2K.ApplyDefaults(G);
         }
 
-        public override BY CreateNativeHandle()
+        public override App.Core.LoadParameters CreateLoadState()
         {
             return ImGearJPEG2K.ReadParameters(G);
         }
@@ -74,8 +74,9 @@ namespace Grading
         /// Checks fixed byte positions in the first 23 bytes. Shorter streams, and any exception
         /// while reading, count as no match rather than an error.
         /// </summary>
-        public override bool IsFileSignature(VDB stream)
+        public override bool IsFormat(Palettes.BinaryStream binaryStream)
         {
+            VDB stream = BinaryStreamReader.Of(binaryStream);
             bool isMatch = false;
             try
             {
@@ -103,8 +104,9 @@ namespace Grading
         /// Despite its name, this only asks the native layer for the page count and returns it. No
         /// pixels are written.
         /// </summary>
-        public override int EncodeToStream(VDB stream, BY parameters)
+        public override int GetPageCount(Palettes.BinaryStream binaryStream, App.Core.LoadParameters parameters)
         {
+            VDB stream = BinaryStreamReader.Of(binaryStream);
             ImGearJPEG2K.Jpeg2KOptions options = (ImGearJPEG2K.Jpeg2KOptions)parameters;
             ImGearJPEG2K.NativeOptions nativeOptions = new ImGearJPEG2K.NativeOptions(options, ImGearJPEG2KCompressions.LOSSY, 0);
             Jpeg2kNative.PageContext context = new Jpeg2kNative.PageContext();
@@ -134,8 +136,9 @@ namespace Grading
         /// Reads one page's header, metadata tree and palette without decoding pixels. pageIndex is
         /// passed through NativeOptions to select the page.
         /// </summary>
-        public override IY ReadPageInfo(VDB stream, int pageIndex, bool headerOnly, BY parameters)
+        public override App.Core.ImageDataBase ReadHeader(Palettes.BinaryStream binaryStream, int pageIndex, bool headerOnly, App.Core.LoadParameters parameters)
         {
+            VDB stream = BinaryStreamReader.Of(binaryStream);
             ImGearJPEG2K.Jpeg2KOptions options = (ImGearJPEG2K.Jpeg2KOptions)parameters;
             Jpeg2KPage page = new Jpeg2KPage();
             Jpeg2kNative.PageContext context = new Jpeg2kNative.PageContext();
@@ -215,11 +218,11 @@ namespace Grading
             return page;
         }
 
-        public override IY ReadPageWithOptions(VDB stream, int pageIndex, bool headerOnly, BY parameters, CY context, ImGearLoadOptions loadOptions)
+        public override App.Core.ImageDataBase ReadHeaderWithState(Palettes.BinaryStream stream, int pageIndex, bool headerOnly, App.Core.LoadParameters parameters, App.Core.MetadataHeadHolder context, ImGearLoadOptions loadOptions)
         {
             // Same as ReadPageInfo, then the XMP tree under the page metadata is replaced
             // according to loadOptions.
-            IY page = ReadPageInfo(stream, pageIndex, headerOnly, parameters);
+            IY page = (IY)ReadHeader(stream, pageIndex, headerOnly, parameters);
             ImGearJPEG2K.ReplaceXmpTree(page.AL, loadOptions, 28, 29, 30, ImGearMetadataFormats.JPEG2K, 31);
             return page;
         }
@@ -228,7 +231,7 @@ namespace Grading
         /// Builds an empty raster page from header values. Resolution is stored as whole pixels per
         /// metre with a denominator of 1.
         /// </summary>
-        public override ImGearRasterPage ToRasterPage(IY pageInfo)
+        public override ImGearRasterPage CreatePage(App.Core.ImageDataBase pageInfo)
         {
             Jpeg2KPage page = (Jpeg2KPage)pageInfo;
             int[] channelDepths;
@@ -248,8 +251,9 @@ namespace Grading
         /// Decodes pixel data into rasterPage. The stream is rewound first because the native
         /// reader parses the file from the start.
         /// </summary>
-        public override void WritePageData(ImGearRasterPage rasterPage, VDB stream, IY pageInfo)
+        public override void ApplyHeader(ImGearRasterPage rasterPage, Palettes.BinaryStream binaryStream, App.Core.ImageDataBase pageInfo)
         {
+            VDB stream = BinaryStreamReader.Of(binaryStream);
             stream.GB = 0;
             Jpeg2KPage page = (Jpeg2KPage)pageInfo;
             Jpeg2kNative.PageContext context = new Jpeg2kNative.PageContext();
@@ -335,7 +339,7 @@ namespace Grading
         /// Offers the layouts the encoder accepts and lets GZ.U choose one for the page. The three
         /// palette layouts are offered only when the options request the full file format.
         /// </summary>
-        public override XY BuildSaveInfo(ImGearRasterPage rasterPage, BY parameters, ImGearCompressions compression, ImGearSaveOptions saveOptions, bool strict)
+        public override App.Core.ConversionContext CreateWriter(ImGearRasterPage rasterPage, App.Core.LoadParameters parameters, ImGearCompressions compression, ImGearSaveOptions saveOptions, bool strict)
         {
             ArrayList candidates = new ArrayList();
             if (((ImGearJPEG2K.Jpeg2KOptions)parameters).FileFormat == ImGearJPEG2KType.FILE_FORMAT)
@@ -384,9 +388,10 @@ namespace Grading
         /// Saves one page. The region from GQ holds the converted pixel layout and is disposed when
         /// saving finishes.
         /// </summary>
-        public override void SavePage(ImGearRasterPage rasterPage, VDB stream, int pageIndex, ImGearCompressions compression, ImGearSavingModes savingMode, ImGearSaveOptions saveOptions, BY parameters)
+        public override void SavePage(ImGearRasterPage rasterPage, Palettes.BinaryStream binaryStream, int pageIndex, ImGearCompressions compression, ImGearSavingModes savingMode, ImGearSaveOptions saveOptions, App.Core.LoadParameters parameters)
         {
-            using (XY region = base.GQ(rasterPage, parameters, compression, saveOptions))
+            VDB stream = BinaryStreamReader.Of(binaryStream);
+            using (XY region = (XY)base.CreateWriter(rasterPage, parameters, compression, saveOptions))
             {
                 if (region == null)
                 {
@@ -418,8 +423,10 @@ namespace Grading
         /// Copies metadata of one page from source to target through the native layer. The target
         /// context needs a raster page that holds only the metadata head.
         /// </summary>
-        public override void TransferMetadata(VDB source, VDB target, ImGearMetadataHead metadata, int pageIndex)
+        public override void CopyPageMetadata(Palettes.BinaryStream sourceStream, Palettes.BinaryStream targetStream, ImGearMetadataHead metadata, int pageIndex)
         {
+            VDB source = BinaryStreamReader.Of(sourceStream);
+            VDB target = BinaryStreamReader.Of(targetStream);
             Jpeg2kNative.PageContext sourceContext = new Jpeg2kNative.PageContext();
             Jpeg2kNative.PageContext targetContext = new Jpeg2kNative.PageContext();
             IntPtr sourceHandle = IntPtr.Zero;
@@ -435,7 +442,7 @@ namespace Grading
                 targetContext.RasterPage = new ImGearRasterPage((ImGearDIB)null, (ImGearROI)null, targetContext.MetadataHead, (IImGearOrientation)null, (IImGearDICOMDisplaySettings)null, (ImGearColorProfile)null);
                 sourceHandle = GCHandle.ToIntPtr(GCHandle.Alloc(sourceContext));
                 targetHandle = GCHandle.ToIntPtr(GCHandle.Alloc(targetContext));
-                ImGearJPEG2K.NativeOptions nativeOptions = new ImGearJPEG2K.NativeOptions((ImGearJPEG2K.Jpeg2KOptions)CreateNativeHandle(), ImGearJPEG2KCompressions.LOSSY, 0);
+                ImGearJPEG2K.NativeOptions nativeOptions = new ImGearJPEG2K.NativeOptions((ImGearJPEG2K.Jpeg2KOptions)CreateLoadState(), ImGearJPEG2KCompressions.LOSSY, 0);
                 // The default options are used, with FileFormat forced to 0 for this update.
                 nativeOptions.FileFormat = 0;
                 Jpeg2kNative.IgNetJpxUpdatePageMetadata(sourceHandle, targetHandle, ref nativeOptions, 0);
