@@ -82,6 +82,8 @@ namespace ImageGear.Core
 		// the name the simplified metadata checks its licence by
 		SimplifiedMetadata = FORMATS_METADATA,
 		// the name the effects check their licence by
-		ImGearProcessing = PROCESSING
+		ImGearProcessing = PROCESSING,
+		// the name the JPEG 2000 formats check their licence by
+		JPEG_2000_FORMAT = JPEG2K
 	}
 }

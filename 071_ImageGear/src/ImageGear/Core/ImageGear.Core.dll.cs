@@ -1390,6 +1390,8 @@ namespace ImageGear.Formats
 		IMG = 42,
 		JP2 = 45,
 		JPX = 47,
+		// the name 059's JPEG 2000 format gives its id
+		JPEG2K = JP2,
 		WMP = 50,
 		// Formats ImGearMetadataHead.SetTargetFormat names that no part numbers: in the free slots.
 		NATIVE = 7,

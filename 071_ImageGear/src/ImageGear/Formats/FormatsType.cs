@@ -21,6 +21,11 @@ namespace ImageGear.Formats
 		CLP = 3,
 		GIF = 5,
 		JPG = 46,
+		// JPEG 2000, numbered as ImGearFormats (the JP2 and JPX tag ids' FORMAT); JPEG2K is the name 059 uses
+		JP2 = 45,
+		JPX = 47,
+		JPEG2K = JP2,
+		None = UNKNOWN,
 		PDF = 13,
 		PNG = 14,
 		PS = 15,
@@ -770,7 +775,20 @@ namespace ImageGear.Formats
 		UUID = 28,
 		UUID_ID = 29,
 		UUID_DATA = 30,
-		XMP = 31
+		XMP = 31,
+		// Names 059's JPEG 2000 code uses: the managed numbers its native tags map to (ToManagedTag)
+		// and the numbers of the values it fills from them (Id1001, Id1002, Name1003, Id1005, Text1006)
+		None = 0,
+		JP2Signature = FORMAT,
+		JP2Colourspec = COMPRESSION,
+		JP2ImageHeader = IPR,
+		JP2ImageResolution = 5,
+		JP2XML = XML,
+		RSIZ = ALPHA_CHANNELS,
+		XTSIZ = COMPRESSION,
+		TILE_OFFSET = IPR,
+		CSTY = TYPE,
+		TILE_LAYOUT = XML
 	};
 
 	[Serializable]
@@ -827,7 +845,14 @@ namespace ImageGear.Formats
 		RAW_DATA,
 		INT64,
 		UINT64,
-		VARIABLE_UINT
+		VARIABLE_UINT,
+		// Names 059's JPEG 2000 metadata reader uses (bytes, ints, text, floats, raw data; none)
+		None = UNKNOWN,
+		UI8 = UINT8,
+		T6X = INT32,
+		T3U = STRING,
+		T4D = FLOAT,
+		T4R = RAW_DATA
 	}
 	[Serializable]
 	public enum ImGearIMTTagIDs
