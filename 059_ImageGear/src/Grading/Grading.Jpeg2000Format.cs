@@ -30,22 +30,22 @@ namespace Grading
 
 		private void InitializeFormatInfo()
 		{
-			A = ImGearFormats.JPEG2K;
-			B = StringTable.ReadString( 1 );
-			C = StringTable.ReadString( 8 );
-			D = StringTable.ReadString( 27 );
-			F = StringTable.ReadString( 74 );
+			formatId = ImGearFormats.JPEG2K;
+			formatName = StringTable.ReadString( 1 );
+			fullFormatName = StringTable.ReadString( 8 );
+			defaultExtension = StringTable.ReadString( 27 );
+			mimeType = StringTable.ReadString( 74 );
 		}
 
 		private void InitializeDefaults()
 		{
-			ImGearJPEG2K.ApplyDefaults( G );
+			ImGearJPEG2K.ApplyDefaults( parameters );
 		}
 		#endregion
 
 		public override App.Core.LoadParameters CreateLoadState()
 		{
-			return ImGearJPEG2K.ReadParameters( G );
+			return ImGearJPEG2K.ReadParameters( parameters );
 		}
 
 		public override App.Core.LoadParameters GetLoadState( LoadFlags settings )
@@ -89,7 +89,7 @@ namespace Grading
 			}
 			finally
 			{
-				stream.OB( position, RDB.BEGIN );
+				stream.OB( position, RDB.Begin );
 			}
 			return result;
 		}
@@ -303,7 +303,7 @@ namespace Grading
 
 			// Resolution is stored as a whole number over 1 per inch; ResolutionX and ResolutionY
 			// are never set on load here, so they stay 0.
-			rasterPage.DIB.ImageResolution = new ImGearResolution( page.ResolutionX, 1, page.ResolutionY, 1, ImGearResolutionUnits.INCH );
+			rasterPage.DIB.ImageResolution = new ImGearResolution( page.ResolutionX, 1, page.ResolutionY, 1, ImGearResolutionUnits.INCHES );
 			rasterPage.DIB.Palette = page.CL;
 			rasterPage.Metadata.Child = page.AL;
 

@@ -53,21 +53,21 @@ namespace Grading
 
         private void InitializeFormatInfo()
         {
-            A = ImGearFormats.JPEG2K;
-            B = StringTable.ReadString(781);
-            C = StringTable.ReadString(788);
-            D = StringTable.ReadString(829);
-            F = StringTable.ReadString(840);
+            formatId = ImGearFormats.JPEG2K;
+            formatName = StringTable.ReadString(781);
+            fullFormatName = StringTable.ReadString(788);
+            defaultExtension = StringTable.ReadString(829);
+            mimeType = StringTable.ReadString(840);
         }
 
         private void InitializeDefaults()
         {
-            ImGearJPEG2K.ApplyDefaults(G);
+            ImGearJPEG2K.ApplyDefaults(parameters);
         }
 
         public override App.Core.LoadParameters CreateLoadState()
         {
-            return ImGearJPEG2K.ReadParameters(G);
+            return ImGearJPEG2K.ReadParameters(parameters);
         }
 
         /// <summary>

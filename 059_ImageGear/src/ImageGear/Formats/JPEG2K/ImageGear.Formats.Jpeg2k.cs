@@ -116,45 +116,45 @@ namespace ImageGear.Formats.JPEG2K
     internal static void ApplyDefaults(ImGearFormatParameters FormatParameters)
     {
       // Resolution defaults to 0.
-      FormatParameters.B(
+      FormatParameters.Add(
         new ImGearControlParameter(StringTable.ReadString(231), 0));
-      FormatParameters.B(
+      FormatParameters.Add(
         new ImGearControlParameter(StringTable.ReadString(250), ImGearJPEG2KFilters.AUTO));
-      FormatParameters.B(
+      FormatParameters.Add(
         new ImGearControlParameter(StringTable.ReadString(277), ImGearJPEG2KType.FILE_FORMAT));
-      FormatParameters.B(
+      FormatParameters.Add(
         new ImGearControlParameter(StringTable.ReadString(298), 0));
-      FormatParameters.B(
+      FormatParameters.Add(
         new ImGearControlParameter(StringTable.ReadString(325), 0));
-      FormatParameters.B(
+      FormatParameters.Add(
         new ImGearControlParameter(StringTable.ReadString(344), 0));
       // Layers defaults to -1.
-      FormatParameters.B(
+      FormatParameters.Add(
         new ImGearControlParameter(StringTable.ReadString(365), -1));
-      FormatParameters.B(
+      FormatParameters.Add(
         new ImGearControlParameter(StringTable.ReadString(392), ImGearJPEG2KModes.FAST));
       // TargetRatio defaults to -1.0. It is stored as a double literal because ReadParameters
       // unboxes it with a (double) cast.
-      FormatParameters.B(
+      FormatParameters.Add(
         new ImGearControlParameter(StringTable.ReadString(401), -1.0));
       // ResolutionLevels defaults to 64.
-      FormatParameters.B(
+      FormatParameters.Add(
         new ImGearControlParameter(StringTable.ReadString(434), 64));
-      FormatParameters.B(
+      FormatParameters.Add(
         new ImGearControlParameter(StringTable.ReadString(461), true));
-      FormatParameters.B(
+      FormatParameters.Add(
         new ImGearControlParameter(StringTable.ReadString(484), ImGearJPEG2KProgressionOrders.LRCP));
-      FormatParameters.B(
+      FormatParameters.Add(
         new ImGearControlParameter(StringTable.ReadString(517), ImGearJPEG2KCodeBlockStyles.ALL_OFF));
       // LayerRates defaults to an empty Double[] rather than null, so NativeOptions can read its
       // Length.
-      FormatParameters.B(
+      FormatParameters.Add(
         new ImGearControlParameter(StringTable.ReadString(546), new Double[0]));
       // PrecinctWidth, PrecinctHeight and Threads all default to 0.
-      FormatParameters.B(new ImGearControlParameter(StringTable.ReadString(573), 0));
-      FormatParameters.B(new ImGearControlParameter(StringTable.ReadString(592), 0));
-      FormatParameters.B(new ImGearControlParameter(StringTable.ReadString(613), 0));
-      FormatParameters.B(new ImGearControlParameter(StringTable.ReadString(650), 
+      FormatParameters.Add(new ImGearControlParameter(StringTable.ReadString(573), 0));
+      FormatParameters.Add(new ImGearControlParameter(StringTable.ReadString(592), 0));
+      FormatParameters.Add(new ImGearControlParameter(StringTable.ReadString(613), 0));
+      FormatParameters.Add(new ImGearControlParameter(StringTable.ReadString(650), 
         ImGearJPEG2KCpuOptimizationMode.EnableAll));
     } // ApplyDefaults.
 
