@@ -17,6 +17,11 @@ namespace A
     /// <summary>A page's header data: App.Core.ImageDataBase.</summary>
     internal abstract class IY : App.Core.ImageDataBase
     {
+        /// <summary>The page's metadata tree, under the short name the format parts use.</summary>
+        internal ImageGear.Core.ImGearMetadataTree AL { get { return metadata; } set { metadata = value; } }
+
+        /// <summary>The page's palette, under the short name the format parts use.</summary>
+        internal ImageGear.Core.ImGearRGBQuad[] CL { get { return palette; } set { palette = value; } }
     }
 
     /// <summary>Thumbnail and embedded-image header data: Accessors.SharedImageData.</summary>
