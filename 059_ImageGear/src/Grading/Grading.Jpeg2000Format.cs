@@ -285,8 +285,8 @@ namespace Grading
 
 			if( mode == 0 ) colorSpace = new ImGearColorSpace( id );
 			else
-			if( mode == 1 ) colorSpace = new ImGearColorSpace( id | ImGearColorSpaceIDs.UNITE );
-			else colorSpace = new ImGearColorSpace( id | ImGearColorSpaceIDs.UNITE | ImGearColorSpaceIDs.POST );
+			if( mode == 1 ) colorSpace = new ImGearColorSpace( id | ImGearColorSpaceIDs.A );
+			else colorSpace = new ImGearColorSpace( id | ImGearColorSpaceIDs.A | ImGearColorSpaceIDs.P );
 
 			return colorSpace;
 		}
@@ -413,23 +413,23 @@ namespace Grading
 			// RGB 8/16 and I 8 targets are always offered.
 			if( ( ( ImGearJPEG2K.Jpeg2KOptions ) parameters ).FileFormat == ImGearJPEG2KType.FILE_FORMAT )
 			{
-				Int32 index1 = formats.Add( new EZ( ImGearColorSpaceIDs.GRAYSCALE, 1, 0, null ) );
-				Int32 index2 = formats.Add( new EZ( ImGearColorSpaceIDs.GRAYSCALE, 4, 0, null ) );
-				Int32 index3 = formats.Add( new EZ( ImGearColorSpaceIDs.GRAYSCALE, 8, 0, null ) );
+				Int32 index1 = formats.Add( new App.Core.ChannelSpec( ImGearColorSpaceIDs.GRAYSCALE, 1, 0, null ) );
+				Int32 index2 = formats.Add( new App.Core.ChannelSpec( ImGearColorSpaceIDs.GRAYSCALE, 4, 0, null ) );
+				Int32 index3 = formats.Add( new App.Core.ChannelSpec( ImGearColorSpaceIDs.GRAYSCALE, 8, 0, null ) );
 			}
 
-			Int32 index4 = formats.Add( new EZ( ImGearColorSpaceIDs.RGB, 8, 0, null ) );
-			Int32 index5 = formats.Add( new EZ( ImGearColorSpaceIDs.RGB, 16, 0, null ) );
-			Int32 index6 = formats.Add( new EZ( ImGearColorSpaceIDs.I, 8, 0, null ) );
+			Int32 index4 = formats.Add( new App.Core.ChannelSpec( ImGearColorSpaceIDs.RGB, 8, 0, null ) );
+			Int32 index5 = formats.Add( new App.Core.ChannelSpec( ImGearColorSpaceIDs.RGB, 16, 0, null ) );
+			Int32 index6 = formats.Add( new App.Core.ChannelSpec( ImGearColorSpaceIDs.I, 8, 0, null ) );
 
-			return GZ.U( rasterPage, formats, saveOptions, flag );
+			return App.Core.ConversionMatcher.PrepareSave( rasterPage, formats, saveOptions, flag );
 		}
 		public override void SavePage( ImGearRasterPage rasterPage, Palettes.BinaryStream binaryStream, Int32 pageIndex, ImGearCompressions compression, ImGearSavingModes savingMode, ImGearSaveOptions saveOptions, App.Core.LoadParameters parameters )
 		{
 			VDB stream = BinaryStreamReader.Of( binaryStream );
 			// The region is disposed in finally even if the save throws; a null region reaches the
 			// overload below, which raises SAVING_OPTIONS_MISMATCH.
-			XY region = ( XY ) base.CreateWriter( rasterPage, parameters, compression, saveOptions );
+			App.Core.ConversionContext region = base.CreateWriter( rasterPage, parameters, compression, saveOptions );
 
 			try
 			{
@@ -441,7 +441,7 @@ namespace Grading
 			}
 		}
 
-		public void SaveImage( ImGearRasterPage rasterPage, VDB stream, Int32 pageIndex, ImGearCompressions compression, ImGearSavingModes savingMode, ImGearSaveOptions saveOptions, App.Core.LoadParameters parameters, XY region )
+		public void SaveImage( ImGearRasterPage rasterPage, VDB stream, Int32 pageIndex, ImGearCompressions compression, ImGearSavingModes savingMode, ImGearSaveOptions saveOptions, App.Core.LoadParameters parameters, App.Core.ConversionContext region )
 		{
 			if( region == null ) ImGearException.ThrowError( ImGearErrorCodes.SAVING_OPTIONS_MISMATCH, StringTable.ReadString( 93 ), ( Int32 ) ImGearFormats.JPEG2K, ( Int32 ) compression );
 
@@ -563,7 +563,7 @@ namespace Grading
 			}
 			#endregion
 
-			public void EncodePage( ImGearRasterPage rasterPage, MetadataValues values, ImGearJPEG2K.Jpeg2KOptions options, VDB stream, XY region )
+			public void EncodePage( ImGearRasterPage rasterPage, MetadataValues values, ImGearJPEG2K.Jpeg2KOptions options, VDB stream, App.Core.ConversionContext region )
 			{
 				ImGearJPEG2K.NativeOptions nativeOptions = new ImGearJPEG2K.NativeOptions( options, ImGearJPEG2KCompressions.LOSSY, 0 );
 				Jpeg2kNative.PageContext context = new Jpeg2kNative.PageContext();

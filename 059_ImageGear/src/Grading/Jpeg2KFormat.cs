@@ -336,7 +336,7 @@ namespace Grading
         }
 
         /// <summary>
-        /// Offers the layouts the encoder accepts and lets GZ.U choose one for the page. The three
+        /// Offers the layouts the encoder accepts and lets PrepareSave choose one for the page. The three
         /// palette layouts are offered only when the options request the full file format.
         /// </summary>
         public override App.Core.ConversionContext CreateWriter(ImGearRasterPage rasterPage, App.Core.LoadParameters parameters, ImGearCompressions compression, ImGearSaveOptions saveOptions, bool strict)
@@ -344,24 +344,24 @@ namespace Grading
             ArrayList candidates = new ArrayList();
             if (((ImGearJPEG2K.Jpeg2KOptions)parameters).FileFormat == ImGearJPEG2KType.FILE_FORMAT)
             {
-                candidates.Add(new EZ(ImGearColorSpaceIDs.RGB, 1, 0, new TagHolder(ComponentType.Indexed1)));
-                candidates.Add(new EZ(ImGearColorSpaceIDs.RGB, 4, 0, new TagHolder(ComponentType.Indexed4)));
-                candidates.Add(new EZ(ImGearColorSpaceIDs.RGB, 8, 0, new TagHolder(ComponentType.Indexed8)));
+                candidates.Add(new App.Core.ChannelSpec(ImGearColorSpaceIDs.RGB, 1, 0, new TagHolder(ComponentType.Indexed1)));
+                candidates.Add(new App.Core.ChannelSpec(ImGearColorSpaceIDs.RGB, 4, 0, new TagHolder(ComponentType.Indexed4)));
+                candidates.Add(new App.Core.ChannelSpec(ImGearColorSpaceIDs.RGB, 8, 0, new TagHolder(ComponentType.Indexed8)));
             }
-            candidates.Add(new EZ(ImGearColorSpaceIDs.GRAY, 8, 0, new TagHolder(ComponentType.Rgb8)));
-            candidates.Add(new EZ(ImGearColorSpaceIDs.GRAY, 16, 0, new TagHolder(ComponentType.Rgb16)));
-            candidates.Add(new EZ(ImGearColorSpaceIDs.CMYK, 8, 0, new TagHolder(ComponentType.Gray8)));
-            candidates.Add(new EZ(ImGearColorSpaceIDs.YCC, 8, 0, new TagHolder(ComponentType.Cmyk8)));
+            candidates.Add(new App.Core.ChannelSpec(ImGearColorSpaceIDs.GRAY, 8, 0, new TagHolder(ComponentType.Rgb8)));
+            candidates.Add(new App.Core.ChannelSpec(ImGearColorSpaceIDs.GRAY, 16, 0, new TagHolder(ComponentType.Rgb16)));
+            candidates.Add(new App.Core.ChannelSpec(ImGearColorSpaceIDs.CMYK, 8, 0, new TagHolder(ComponentType.Gray8)));
+            candidates.Add(new App.Core.ChannelSpec(ImGearColorSpaceIDs.YCC, 8, 0, new TagHolder(ComponentType.Cmyk8)));
             // A null result means the page could not be matched or converted to any candidate. The
             // caller decides how to report that.
-            XY region = GZ.U(rasterPage, candidates, saveOptions, strict);
+            App.Core.ConversionContext region = App.Core.ConversionMatcher.PrepareSave(rasterPage, candidates, saveOptions, strict);
             if (region == null)
             {
                 return null;
             }
             // Every known tag passes through unchanged. Only a tag outside the enum raises an
             // error.
-            switch (((TagHolder)region.G).Kind)
+            switch (((TagHolder)region.Tag).Kind)
             {
                 case ComponentType.Indexed1:
                     break;
@@ -391,7 +391,7 @@ namespace Grading
         public override void SavePage(ImGearRasterPage rasterPage, Palettes.BinaryStream binaryStream, int pageIndex, ImGearCompressions compression, ImGearSavingModes savingMode, ImGearSaveOptions saveOptions, App.Core.LoadParameters parameters)
         {
             VDB stream = BinaryStreamReader.Of(binaryStream);
-            using (XY region = (XY)base.CreateWriter(rasterPage, parameters, compression, saveOptions))
+            using (App.Core.ConversionContext region = base.CreateWriter(rasterPage, parameters, compression, saveOptions))
             {
                 if (region == null)
                 {
@@ -581,7 +581,7 @@ namespace Grading
             /// Encodes the page to the stream with lossy compression, passing the raster page's own
             /// metadata head to the encoder.
             /// </summary>
-            public void WriteTileData(ImGearRasterPage rasterPage, Jpeg2KFormat.MetadataLabels labels, ImGearJPEG2K.Jpeg2KOptions options, VDB stream, XY region)
+            public void WriteTileData(ImGearRasterPage rasterPage, Jpeg2KFormat.MetadataLabels labels, ImGearJPEG2K.Jpeg2KOptions options, VDB stream, App.Core.ConversionContext region)
             {
                 ImGearJPEG2K.NativeOptions nativeOptions = new ImGearJPEG2K.NativeOptions(options, ImGearJPEG2KCompressions.LOSSY, 0);
                 Jpeg2kNative.PageContext context = new Jpeg2kNative.PageContext();

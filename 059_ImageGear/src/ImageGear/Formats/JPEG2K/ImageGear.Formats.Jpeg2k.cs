@@ -409,7 +409,7 @@ namespace ImageGear.Formats.JPEG2K
     /// order. It then serialises ExifMetadata to bytes. ExifMetadata is changed in place.
     /// </summary>
     private static Byte[] BuildExifData(ImGearMetadataTree ExifMetadata,
-      ImGearRasterPage Page, A.XY SizeData, ImGearFormats LeadBuffer)
+      ImGearRasterPage Page, App.Core.ConversionContext SizeData, ImGearFormats LeadBuffer)
     {
       MetadataCodec.MC(ExifMetadata, LeadBuffer);
       MetadataCodec.NC(ExifMetadata, ((ImGearPage)Page).Metadata);
@@ -424,7 +424,7 @@ namespace ImageGear.Formats.JPEG2K
     /// The caller must pass that child to RestoreMetadataChild afterwards, or the page keeps the
     /// substituted tree.
     /// </summary>
-    internal static ImGearMetadataNode InjectMetadataNode(ImGearRasterPage Page, A.XY SizeData,
+    internal static ImGearMetadataNode InjectMetadataNode(ImGearRasterPage Page, App.Core.ConversionContext SizeData,
       int ExifUUID, int ExifByteOrderGuidLabel, int ExifByteOrderTag,
       ImGearMetadataFormats NewFormat, ImGearFormats LeadBuffer,
       int ReservedLabel)
