@@ -276,8 +276,8 @@ namespace Grading
 		}
 
 		/// <summary>
-		/// mode 0 uses the id as given, mode 1 adds UNITE, and any other value adds both UNITE and
-		/// POST.
+		/// mode 0 uses the id as given, mode 1 adds alpha (A), and any other value adds both alpha and
+		/// premultiplied (P).
 		/// </summary>
 		static public ImGearColorSpace CreateColorSpace( ImGearColorSpaceIDs id, Int32 mode)
 		{
