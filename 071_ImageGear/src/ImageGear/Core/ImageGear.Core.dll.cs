@@ -470,7 +470,10 @@ namespace ImageGear.Core
 	public enum ImGearFlipModes : System.Int32
 	{
 		HORIZONTAL,
-		VERTICAL
+		VERTICAL,
+		// Names 070_A uses for the values above
+		ImGHorizontalMirror = HORIZONTAL,
+		ImGVerticalMirror = VERTICAL
 	}
 	public enum ImGearMaskChannelModes : System.Int32
 	{
@@ -1388,6 +1391,8 @@ namespace ImageGear.Formats
 		IMG = 42,
 		JP2 = 45,
 		JPX = 47,
+		// the name 059's JPEG 2000 format gives its id
+		JPEG2K = JP2,
 		WMP = 50,
 		// Formats ImGearMetadataHead.SetTargetFormat names that no part numbers: in the free slots.
 		NATIVE = 7,
