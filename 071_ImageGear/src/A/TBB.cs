@@ -42,6 +42,9 @@ namespace A
 			// once per instance.
 			if (IntPtr.Zero != mHandle) 
 				return;
+			// Off Windows, Mono's DllImport finds the native library next to the assembly itself.
+			if (Environment.OSVersion.Platform == PlatformID.Unix)
+				return;
 
 			string wPath = Environment.CurrentDirectory;
 			if(pDirectory != "")
@@ -72,6 +75,14 @@ namespace A
 				ImGearException.ThrowError( ImGearErrorCodes.CANT_LOAD_LIBRARY, "Can't load " + mLibraryName + ". Maybe this library is missing in Redistinstall directory.");
 		}
 			
+		/// <summary>The folder the vector formats (028) name for the library before its engine is started.</summary>
+		internal void E(string pDirectory)
+		{
+			Directory = pDirectory;
+		}
+
+		internal string Directory { get; private set; }
+
 		public IntPtr Handle
 		{
 			get 

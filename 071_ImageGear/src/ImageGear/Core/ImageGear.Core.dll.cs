@@ -470,7 +470,10 @@ namespace ImageGear.Core
 	public enum ImGearFlipModes : System.Int32
 	{
 		HORIZONTAL,
-		VERTICAL
+		VERTICAL,
+		// Names 070_A uses for the values above
+		ImGHorizontalMirror = HORIZONTAL,
+		ImGVerticalMirror = VERTICAL
 	}
 	public enum ImGearMaskChannelModes : System.Int32
 	{
@@ -521,8 +524,8 @@ namespace ImageGear.Core
 		TEN_INCHES,
 		TEN_CENTIMETERS,
 		// the spelling the BMP codec uses
-		NONE = NO_ABS
-		,
+		NONE = NO_ABS,
+		RESOLUTION_UNIT_INCH = INCHES,
 		// the PDF library's (054) spelling
 		Inches = INCHES
 	}
@@ -1395,6 +1398,8 @@ namespace ImageGear.Formats
 		IMG = 42,
 		JP2 = 45,
 		JPX = 47,
+		// the name 059's JPEG 2000 format gives its id
+		JPEG2K = JP2,
 		WMP = 50,
 		// Formats ImGearMetadataHead.SetTargetFormat names that no part numbers: in the free slots.
 		NATIVE = 7,
@@ -1417,6 +1422,16 @@ namespace ImageGear.Formats
 		SVGZ = 44,
 		PSD = 48,
 		WEBP = 51,
+		// The vector and CAD formats (028) and the TIFF variants a DWF page embeds: in the free slots.
+		CGM = 52,
+		HPGL = 53,
+		DWF = 54,
+		U3D = 55,
+		DWG = 56,
+		DXF = 57,
+		DGN = 58,
+		TIFF_G4 = 59,
+		TIFF_J = 60,
 		// The spellings the callers use for the same values.
 		NONE = UNKNOWN,
 		None = UNKNOWN,
@@ -1439,6 +1454,11 @@ namespace ImageGear.Formats
 		FF_CALS = CAL,
 		FF_PCX = PCX,
 		IMG_FF_GEM = GEM,
+		FF_DWF = DWF,
+		RT_U3D = U3D,
+		FF_JPEG2000 = JP2,
+		FF_TIFF_G4 = TIFF_G4,
+		FF_TIFF_J = TIFF_J,
 		// the PDF library's (054) names: its filters, the converted PostScript one named XFA/Xdp there
 		ImgFPDF = PDF,
 		ImgFPS = PS,
