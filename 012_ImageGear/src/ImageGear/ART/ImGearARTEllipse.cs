@@ -62,7 +62,7 @@ namespace ImageGear.ART
             {
                 if (ellipse.IsHighlighter != 0)
                 {
-                    Opacity = ImGearPageInfo.DefaultHighlighterOpacity;
+                    Opacity = A.MC.FB;
                 }
             }
         }

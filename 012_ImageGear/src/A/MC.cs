@@ -1,0 +1,265 @@
+// The marks name this record ImGearARTMarkInfo; the reader names it MC. It is one record.
+global using ImGearARTMarkInfo = A.MC;
+
+using System;
+using System.Collections.Generic;
+using System.Drawing;
+using ImageGear.Core;
+using ImageGear.ART.ART30.WindowsAPI;
+
+namespace A
+{
+	/// <summary>
+	/// One mark of the legacy annotation stream: the fixed 164-byte mark record (type, bounds, two colours,
+	/// highlighting, transparency, line size, two points, an ANSI LOGFONT, four flags and ten reserved words)
+	/// followed by the named blocks attached to the mark (group number, group name, points, text...).
+	/// The reader fills the short fields; the marks read and write them through the named properties.
+	/// </summary>
+	internal class MC
+	{
+		/// <summary>Opacity a mark gets when it is read as a highlighter.</summary>
+		internal const int FB = 128;
+
+		// mark type (ImGearARTMarkType)
+		internal int B;
+		// bounds: left, top, right, bottom
+		internal int C;
+		internal int D;
+		internal int E;
+		internal int F;
+		// main and second colour
+		internal ImGearRGBQuad G;
+		internal ImGearRGBQuad H;
+		// highlighting and transparency flags
+		internal int I;
+		internal int J;
+		// line size
+		internal int K;
+		// starting point (the line style) and end point
+		internal int L;
+		internal int M;
+		// font: the record's LOGFONT and the Font made from it
+		internal LOGFONT T = new LOGFONT();
+		internal Font U;
+		// minimizable, time, visible, permissions
+		internal int R;
+		internal int S;
+		internal int N;
+		internal int V;
+		// reserved words; Y[9] set to 1 marks a font that keeps its size on every resolution
+		internal int[] Y = new int[11];
+		// the raster page an encryption mark was read with
+		internal ImGearRasterPage EB;
+
+		// named blocks attached to the mark, in stream order
+		private readonly List<KeyValuePair<string, VB>> m_blocks = new List<KeyValuePair<string, VB>>();
+
+		internal int Type
+		{
+			get { return B; }
+			set { B = value; }
+		}
+
+		internal ImGearRectangle Bounds
+		{
+			get { return new ImGearRectangle(C, D, E - C, F - D); }
+			set
+			{
+				C = value.Left;
+				D = value.Top;
+				E = value.Right;
+				F = value.Bottom;
+			}
+		}
+
+		internal ImGearRGBQuad Color
+		{
+			get { return G; }
+			set { G = value; }
+		}
+
+		internal int BorderWidth
+		{
+			get { return K; }
+			set { K = value; }
+		}
+
+		internal int BorderStyle
+		{
+			get { return L; }
+			set { L = value; }
+		}
+
+		internal int IsHighlighter
+		{
+			get { return I; }
+			set { I = value; }
+		}
+
+		/// <summary>Attaches a named block to the mark.</summary>
+		internal void GB(string name, VB block)
+		{
+			m_blocks.Add(new KeyValuePair<string, VB>(name, block));
+		}
+
+		/// <summary>The first attached block of the given name, or null.</summary>
+		internal VB OB(string name)
+		{
+			foreach (KeyValuePair<string, VB> block in m_blocks)
+			{
+				if (block.Key == name)
+				{
+					return block.Value;
+				}
+			}
+			return null;
+		}
+
+		/// <summary>The group member number the mark was written with, 0 when it has none.</summary>
+		internal int IB()
+		{
+			ZB block = OB(DE.B(3980)) as ZB;
+			return block == null ? 0 : block.A;
+		}
+
+		/// <summary>The group name the mark was written with, or null.</summary>
+		internal string HB()
+		{
+			BC block = OB(DE.B(3963)) as BC;
+			return block == null ? null : block.A;
+		}
+
+		/// <summary>Writes the attached blocks, each as a named block of the mark.</summary>
+		internal void KB(VDB output)
+		{
+			foreach (KeyValuePair<string, VB> block in m_blocks)
+			{
+				LB(UB.C, block.Key, block.Value, output);
+			}
+		}
+
+		/// <summary>Writes a named block for the whole page.</summary>
+		internal static void JB(string name, VB block, VDB output)
+		{
+			LB(UB.A, name, block, output);
+		}
+
+		// tag, 8-byte name, payload length, payload
+		private static void LB(UB kind, string name, VB block, VDB output)
+		{
+			VDB payload = VDB.ZB();
+			block.WriteTo(payload);
+			payload.OB(0, RDB.Begin);
+			byte[] data = payload.LC((int)payload.JB);
+			byte[] rawName = new byte[8];
+			byte[] nameBytes = IBB.A(name);
+			Array.Copy(nameBytes, rawName, Math.Min(8, nameBytes.Length));
+			output.IB((int)kind);
+			output.IB(12);
+			output.IB(rawName);
+			output.IB(data.Length);
+			output.IB(data);
+		}
+
+		/// <summary>Reads a mark record.</summary>
+		internal static MC QB(VDB input)
+		{
+			MC mark = new MC();
+			mark.B = input.FC();
+			mark.C = input.FC();
+			mark.D = input.FC();
+			mark.E = input.FC();
+			mark.F = input.FC();
+			mark.G = ReadColor(input);
+			mark.H = ReadColor(input);
+			mark.I = input.FC();
+			mark.J = input.FC();
+			mark.K = input.FC();
+			mark.L = input.FC();
+			mark.M = input.FC();
+			mark.T.lfHeight = input.FC();
+			mark.T.lfWidth = input.FC();
+			mark.T.lfEscapement = input.FC();
+			mark.T.lfOrientation = input.FC();
+			mark.T.lfWeight = input.FC();
+			mark.T.lfItalic = input.LB();
+			mark.T.lfUnderline = input.LB();
+			mark.T.lfStrikeOut = input.LB();
+			mark.T.lfCharSet = input.LB();
+			mark.T.lfOutPrecision = input.LB();
+			mark.T.lfClipPrecision = input.LB();
+			mark.T.lfQuality = input.LB();
+			mark.T.lfPitchAndFamily = input.LB();
+			mark.T.lfFaceName = IBB.E(input.LC(32));
+			mark.R = input.FC();
+			mark.S = input.FC();
+			mark.N = input.FC();
+			mark.V = input.FC();
+			for (int i = 0; i < 10; i++)
+			{
+				mark.Y[i] = input.FC();
+			}
+			return mark;
+		}
+
+		/// <summary>Writes a mark record (its attached blocks are written by KB).</summary>
+		internal static void PB(VDB output, MC mark)
+		{
+			output.IB(mark.B);
+			output.IB(mark.C);
+			output.IB(mark.D);
+			output.IB(mark.E);
+			output.IB(mark.F);
+			WriteColor(output, mark.G);
+			WriteColor(output, mark.H);
+			output.IB(mark.I);
+			output.IB(mark.J);
+			output.IB(mark.K);
+			output.IB(mark.L);
+			output.IB(mark.M);
+			output.IB(mark.T.lfHeight);
+			output.IB(mark.T.lfWidth);
+			output.IB(mark.T.lfEscapement);
+			output.IB(mark.T.lfOrientation);
+			output.IB(mark.T.lfWeight);
+			output.IB(mark.T.lfItalic);
+			output.IB(mark.T.lfUnderline);
+			output.IB(mark.T.lfStrikeOut);
+			output.IB(mark.T.lfCharSet);
+			output.IB(mark.T.lfOutPrecision);
+			output.IB(mark.T.lfClipPrecision);
+			output.IB(mark.T.lfQuality);
+			output.IB(mark.T.lfPitchAndFamily);
+			byte[] face = new byte[32];
+			byte[] faceBytes = IBB.A(mark.T.lfFaceName ?? string.Empty);
+			Array.Copy(faceBytes, face, Math.Min(31, faceBytes.Length));
+			output.IB(face);
+			output.IB(mark.R);
+			output.IB(mark.S);
+			output.IB(mark.N);
+			output.IB(mark.V);
+			for (int i = 0; i < 10; i++)
+			{
+				output.IB(mark.Y[i]);
+			}
+		}
+
+		// an RGBQUAD: blue, green, red, reserved
+		private static ImGearRGBQuad ReadColor(VDB input)
+		{
+			byte blue = input.LB();
+			byte green = input.LB();
+			byte red = input.LB();
+			byte reserved = input.LB();
+			return new ImGearRGBQuad(red, green, blue, reserved);
+		}
+
+		private static void WriteColor(VDB output, ImGearRGBQuad color)
+		{
+			output.IB(color.Blue);
+			output.IB(color.Green);
+			output.IB(color.Red);
+			output.IB(color.Reserved);
+		}
+	}
+}

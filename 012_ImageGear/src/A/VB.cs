@@ -1,0 +1,101 @@
+using System;
+
+namespace A
+{
+	/// <summary>
+	/// A data block of the legacy annotation stream: the payload of a named block (the reader's PB reads one
+	/// from a declared length, WriteTo writes it back). Page-level blocks go to the info list, mark-level ones
+	/// to their mark.
+	/// </summary>
+	internal abstract class VB
+	{
+		internal abstract void WriteTo(VDB output);
+	}
+
+	/// <summary>The tag kinds of the legacy annotation stream.</summary>
+	internal enum UB
+	{
+		// a named block for the whole page
+		A = 2,
+		// a mark record (MC)
+		B = 5,
+		// a named block for the mark read last
+		C = 6
+	}
+
+	/// <summary>Block holding the group member number of a mark.</summary>
+	internal class ZB : VB
+	{
+		internal int A;
+
+		internal ZB()
+		{
+		}
+
+		internal ZB(int id)
+		{
+			A = id;
+		}
+
+		internal static ZB PB(VDB input, uint length)
+		{
+			return new ZB(input.FC());
+		}
+
+		internal override void WriteTo(VDB output)
+		{
+			output.IB(A);
+		}
+	}
+
+	/// <summary>Block holding the group name of a mark, a zero-terminated string.</summary>
+	internal class BC : VB
+	{
+		internal string A;
+
+		internal BC()
+		{
+		}
+
+		internal BC(string name)
+		{
+			A = name;
+		}
+
+		internal static BC PB(VDB input, uint length)
+		{
+			return new BC(IBB.E(input.LC((int)length)));
+		}
+
+		internal override void WriteTo(VDB output)
+		{
+			output.IB(IBB.A(A ?? string.Empty));
+			output.IB((byte)0);
+		}
+	}
+
+	/// <summary>Block holding the page rotation in quarter turns.</summary>
+	internal class YB : VB
+	{
+		internal int A;
+
+		internal YB()
+		{
+		}
+
+		internal YB(int rotation)
+		{
+			A = rotation;
+		}
+
+		internal static YB PB(VDB input, uint length)
+		{
+			return new YB(input.FC());
+		}
+
+		internal override void WriteTo(VDB output)
+		{
+			output.IB(A);
+		}
+	}
+}
