@@ -51,6 +51,10 @@ namespace A
 		// the raster page an encryption mark was read with
 		internal ImGearRasterPage EB;
 
+		// data holders the marks add beside the fields (a sound, a button's text...)
+		internal System.Collections.Generic.List<ImageGear.ART.WSXML.ImGearWSXMLdataholder> dataHolders =
+			new System.Collections.Generic.List<ImageGear.ART.WSXML.ImGearWSXMLdataholder>();
+
 		// named blocks attached to the mark, in stream order
 		private readonly List<KeyValuePair<string, VB>> m_blocks = new List<KeyValuePair<string, VB>>();
 
@@ -94,6 +98,12 @@ namespace A
 		{
 			get { return I; }
 			set { I = value; }
+		}
+
+		/// <summary>Adds a data holder to the mark.</summary>
+		internal void Add(string name, object data)
+		{
+			dataHolders.Add(new ImageGear.ART.WSXML.ImGearWSXMLdataholder(name, data));
 		}
 
 		/// <summary>Attaches a named block to the mark.</summary>

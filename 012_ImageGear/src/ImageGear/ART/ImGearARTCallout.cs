@@ -7,7 +7,6 @@ namespace ImageGear.ART
     using System.ComponentModel;
 
     using ImageGear.Core;
-    using ImageGear.Utilities;
     using ImageGear.ART.XML;
 
 

@@ -1,8 +1,6 @@
 using System;
 using ImageGear.Display;
 using ImageGear.Core;
-using ImageGear.Annotation;
-using ImageGear.Annotation.Types;
 using ImageGear.ART;
 using ImageGear.ART.XML;
 namespace ImageGear.ART

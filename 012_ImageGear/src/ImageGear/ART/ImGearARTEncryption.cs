@@ -3,8 +3,6 @@ using System.Text;
 using ImageGear.Core;
 using ImageGear.Display;
 using ImageGear.Processing;
-using ImageGear.Annotation;
-using ImageGear.Annotation.Types;
 using ImageGear.ART;
 using ImageGear.ART.XML;
 namespace ImageGear.ART

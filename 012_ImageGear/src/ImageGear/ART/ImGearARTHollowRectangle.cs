@@ -2,7 +2,6 @@ using System;
 using ImageGear.ART.XML;
 using ImageGear.Core;
 using ImageGear.Display;
-using ImageGear.ART.Selection;
 
 namespace ImageGear.ART
 {

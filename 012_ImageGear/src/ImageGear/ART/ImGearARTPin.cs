@@ -6,7 +6,6 @@ namespace ImageGear.ART
     using System.ComponentModel;
 
     using ImageGear.Core;
-    using ImageGear.Utilities;
     using ImageGear.ART.XML;
 
 

@@ -8,7 +8,6 @@ using System.Windows.Forms;
 
 using System.Drawing;
 using ImageGear.Core;
-using ImageGear.Utility;
 
 using ImageGear.Display;
 using ImageGear.ART.XML;

@@ -10,7 +10,6 @@ using ImageGear.Core;
 using ImageGear.Display;
 using ImageGear.ART.XML;
 using ImageGear.Formats.Vector.XML;
-using ImageGear.ART.Utilities;
 
 namespace ImageGear.ART
 {
