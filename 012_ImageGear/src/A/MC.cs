@@ -56,7 +56,7 @@ namespace A
 			new System.Collections.Generic.List<ImageGear.ART.WSXML.ImGearWSXMLdataholder>();
 
 		// named blocks attached to the mark, in stream order
-		private readonly List<KeyValuePair<string, VB>> m_blocks = new List<KeyValuePair<string, VB>>();
+		internal XB DB = new XB();
 
 		internal int Type
 		{
@@ -109,17 +109,17 @@ namespace A
 		/// <summary>Attaches a named block to the mark.</summary>
 		internal void GB(string name, VB block)
 		{
-			m_blocks.Add(new KeyValuePair<string, VB>(name, block));
+			DB.B(new WB(name, block));
 		}
 
 		/// <summary>The first attached block of the given name, or null.</summary>
 		internal VB OB(string name)
 		{
-			foreach (KeyValuePair<string, VB> block in m_blocks)
+			foreach (WB block in DB)
 			{
-				if (block.Key == name)
+				if (block.A == name)
 				{
-					return block.Value;
+					return block.B;
 				}
 			}
 			return null;
@@ -142,9 +142,9 @@ namespace A
 		/// <summary>Writes the attached blocks, each as a named block of the mark.</summary>
 		internal void KB(VDB output)
 		{
-			foreach (KeyValuePair<string, VB> block in m_blocks)
+			foreach (WB block in DB)
 			{
-				LB(UB.C, block.Key, block.Value, output);
+				LB(UB.C, block.A, block.B, output);
 			}
 		}
 
