@@ -1309,8 +1309,8 @@ namespace ImageGear.ART
 			{
 				ImGearPoint point0 = A.F.CreatePoint(this._polyRuler.Points[i].X, this._polyRuler.Points[i].Y);
 				ImGearPoint point1 = A.F.CreatePoint(this._polyRuler.Points[i + 1].X, this._polyRuler.Points[i + 1].Y);
-				drawPoints[i] = TranslatePoint(renderParams.RenderParams, outputOffset, point0);
-				drawPoints[i + 1] = TranslatePoint(renderParams.RenderParams, outputOffset, point1);
+				drawPoints[i] = TranslatePoint(renderParams.Context, outputOffset, point0);
+				drawPoints[i + 1] = TranslatePoint(renderParams.Context, outputOffset, point1);
 			}
 
 			// find render size
@@ -1408,7 +1408,7 @@ namespace ImageGear.ART
 				}
 				textPoint.Y += 5;
 				textPoint.X += 5;
-				Point surfacePoint = TranslatePoint(renderParams.RenderParams, outputOffset, textPoint);
+				Point surfacePoint = TranslatePoint(renderParams.Context, outputOffset, textPoint);
 
 				// calculate text measurement values
 				IImGearResolution resolution = renderParams != null && renderParams.ARTPage.AspectKind == ImGearARTAspectKind.Absolute ? renderParams.ARTPage.Resolution : null;
@@ -1641,9 +1641,9 @@ namespace ImageGear.ART
 		/// <param name="offset">Offsets points by this much.</param>
 		/// <param name="point">Point to convert.</param>
 		/// <returns>Point converted to pixels.</returns>
-		private static Point TranslatePoint(ImGearARTViewParams renderParams, Point offset, ImGearPoint point)
+		private static Point TranslatePoint(A.Q renderParams, Point offset, ImGearPoint point)
 		{
-			Point pt = renderParams.MapFromAbsoluteToView(point);
+			Point pt = renderParams.T(point);
 			pt.X -= offset.X;
 			pt.Y -= offset.Y;
 			return pt;

@@ -748,7 +748,7 @@ namespace ImageGear.ART
             for (int index = 0; index < m_polygon.Points.Length; ++index)
             {
                 ImGearPoint pt = A.F.CreatePoint(m_polygon.Points[index].X, m_polygon.Points[index].Y);
-                points[index] = GetRenderedPoint(aPC.PageRenderer, aPointBase, pt);
+                points[index] = GetRenderedPoint(aPC.Context, aPointBase, pt);
             }
             // The first point is repeated at the end so that DrawLines closes the outline.
             // FillPolygon closes the shape by itself either way.
@@ -847,10 +847,10 @@ namespace ImageGear.ART
         }
 
         //**************************************************************
-        static Point GetRenderedPoint(PageRenderer pageRender, Point renuderingTL, ImGearPoint imgPoint)
+        static Point GetRenderedPoint(A.Q pageRender, Point renuderingTL, ImGearPoint imgPoint)
         {
             // Bitmap rendering.
-            Point renderedPoint = pageRender.ToDevicePoint(imgPoint);
+            Point renderedPoint = pageRender.T(imgPoint);
             renderedPoint.X = renderedPoint.X - renuderingTL.X;
             renderedPoint.Y = renderedPoint.Y - renuderingTL.Y;
             return renderedPoint;

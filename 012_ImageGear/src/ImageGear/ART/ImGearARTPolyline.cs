@@ -1063,8 +1063,8 @@ namespace ImageGear.ART {
             for (int i = 0; i < (Polyline.Points.Length - 1); i++) {
                 ImGearPoint startpt = A.F.CreatePoint(Polyline.Points[i].X, Polyline.Points[i].Y);
                 ImGearPoint endpt = A.F.CreatePoint(Polyline.Points[i + 1].X, Polyline.Points[i + 1].Y);
-                skipVertex[i] = ConvertWithOffset(rp.DPI, renderingOffset, startpt);
-                skipVertex[i + 1] = ConvertWithOffset(rp.DPI, renderingOffset, endpt);
+                skipVertex[i] = ConvertWithOffset(rp.Context, renderingOffset, startpt);
+                skipVertex[i + 1] = ConvertWithOffset(rp.Context, renderingOffset, endpt);
             }
             if (IsClosed == false) {
                 if (NumberOfPoints >= 2) {
@@ -1073,14 +1073,14 @@ namespace ImageGear.ART {
                     if (this.Color != null) {
                         ImGearARTLine.DrawHead(ref pt, pt2, this.StartHeadAngle, this.StartHeadLength, this.StartHeadType, g, (Width != 0) ? drawPen : null,
                         drawPenColor, headFillBrush, rp, renderingOffset);
-                        skipVertex[0] = ConvertWithOffset(rp.DPI, renderingOffset, pt);
+                        skipVertex[0] = ConvertWithOffset(rp.Context, renderingOffset, pt);
                     }
                     pt = this.GetPoint(NumberOfPoints - 1);
                     pt2 = this.GetPoint(NumberOfPoints - 2);
                     if (this.Color != null) {
                         ImGearARTLine.DrawHead(ref pt, pt2, this.EndHeadAngle, this.EndHeadLength, this.EndHeadType, g, (Width != 0) ? drawPen : null,
                         drawPenColor, headFillBrush, rp, renderingOffset);
-                        skipVertex[NumberOfPoints - 1] = ConvertWithOffset(rp.DPI, renderingOffset, pt);
+                        skipVertex[NumberOfPoints - 1] = ConvertWithOffset(rp.Context, renderingOffset, pt);
                     }
                 }
             }
@@ -1135,8 +1135,8 @@ namespace ImageGear.ART {
 
 
         // Convert point to Windows coordinates with offset
-        private static System.Drawing.Point ConvertWithOffset(ImGearARTDPI dpi, System.Drawing.Point renderingOffset, ImGearPoint point) {
-            System.Drawing.Point convertedPoint = dpi.A2P(point);
+        private static System.Drawing.Point ConvertWithOffset(A.Q dpi, System.Drawing.Point renderingOffset, ImGearPoint point) {
+            System.Drawing.Point convertedPoint = dpi.T(point);
             convertedPoint.X = convertedPoint.X - renderingOffset.X;
             convertedPoint.Y = convertedPoint.Y - renderingOffset.Y;
             return convertedPoint;

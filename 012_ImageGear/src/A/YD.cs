@@ -1,0 +1,74 @@
+using System;
+using System.Collections.Generic;
+using ImageGear.Core;
+using ImageGear.ART.NotateXpress.Xml;
+
+namespace A
+{
+	/// <summary>
+	/// A length unit of the ruler: E/F units per meter (for pixels, units per pixel), and its label in
+	/// the float (G) and integer (H) forms.
+	/// </summary>
+	internal class XD
+	{
+		internal int E;
+		internal int F;
+		internal string G;
+		internal string H;
+
+		internal XD(int numerator, int denominator, string label)
+		{
+			E = numerator;
+			F = denominator;
+			G = label;
+			H = label;
+		}
+	}
+
+	/// <summary>The ruler's length units; the angle units are not lengths and have no entry.</summary>
+	internal class YD : Dictionary<Measurement, XD>
+	{
+		internal YD()
+		{
+			Add(Measurement.Inches, new XD(10000, 254, Measurement.Inches.ToString()));
+			Add(Measurement.Feet, new XD(10000, 3048, Measurement.Feet.ToString()));
+			Add(Measurement.Yards, new XD(10000, 9144, Measurement.Yards.ToString()));
+			Add(Measurement.Miles, new XD(1000, 1609344, Measurement.Miles.ToString()));
+			Add(Measurement.Micrometers, new XD(1000000, 1, Measurement.Micrometers.ToString()));
+			Add(Measurement.Millimeters, new XD(1000, 1, Measurement.Millimeters.ToString()));
+			Add(Measurement.Centimeters, new XD(100, 1, Measurement.Centimeters.ToString()));
+			Add(Measurement.Decimeters, new XD(10, 1, Measurement.Decimeters.ToString()));
+			Add(Measurement.Meters, new XD(1, 1, Measurement.Meters.ToString()));
+			Add(Measurement.Dekameters, new XD(1, 10, Measurement.Dekameters.ToString()));
+			Add(Measurement.Kilometers, new XD(1, 1000, Measurement.Kilometers.ToString()));
+			Add(Measurement.Points, new XD(720000, 254, Measurement.Points.ToString()));
+			Add(Measurement.Pixels, new XD(1, 1, Measurement.Pixels.ToString()));
+			Add(Measurement.Twips, new XD(14400000, 254, Measurement.Twips.ToString()));
+		}
+	}
+
+	/// <summary>
+	/// A unit (K) taken at an image resolution (L): M() gives the ruler ratios, a length in pixels times
+	/// G/I (X) or H/J (Y) being the length in the unit.
+	/// </summary>
+	internal class ZD
+	{
+		internal XD K;
+		internal IImGearResolution L;
+		internal int G;
+		internal int H;
+		internal int I;
+		internal int J;
+
+		internal void M()
+		{
+			// pixels per meter, on a copy so the caller's resolution keeps its units
+			ImGearResolution perMeter = new ImGearResolution(L.XNumerator, L.XDenominator, L.YNumerator, L.YDenominator, L.Units);
+			perMeter.ConvertUnits(ImGearResolutionUnits.METERS);
+			G = K.E;
+			H = K.E;
+			I = K.F * (int)Math.Round((double)perMeter.XNumerator / (double)perMeter.XDenominator);
+			J = K.F * (int)Math.Round((double)perMeter.YNumerator / (double)perMeter.YDenominator);
+		}
+	}
+}
