@@ -106,6 +106,18 @@ namespace A
 			dataHolders.Add(new ImageGear.ART.WSXML.ImGearWSXMLdataholder(name, data));
 		}
 
+		/// <summary>The drawings an image mark keeps here (held among the data holders).</summary>
+		internal System.Collections.Generic.List<ImageGear.ART.WSXML.ImGearWSXMLdataholder> Drawings
+		{
+			get { return dataHolders; }
+		}
+
+		/// <summary>Adds a drawing of an image mark.</summary>
+		internal void AddDrawing(string name, object data)
+		{
+			dataHolders.Add(new ImageGear.ART.IART.ARTDrawing(name, data));
+		}
+
 		/// <summary>Attaches a named block to the mark.</summary>
 		internal void GB(string name, VB block)
 		{

@@ -130,7 +130,7 @@ namespace ImageGear.ART
             }
         }
 
-        internal ImGearARTImage(IART.ARTImageRecord imageXml, bool loadImage)
+        internal ImGearARTImage(ImGearARTMarkInfo imageXml, bool loadImage)
             : base(ImGearARTMarkType.IMAGE)
         {
 			m_artXML.Bounds = A.F.CreateXMLRect(imageXml.Bounds);
