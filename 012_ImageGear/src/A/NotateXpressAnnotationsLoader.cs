@@ -15,11 +15,11 @@ namespace A
         /// </summary>
         ImGearARTLoadEvents mLoadEvents = null;
         /// <summary>
-        /// One document manager serves every call. Its IncorrectXmlCompatibility state supplies the
+        /// One document manager serves every call. Its Elements list supplies the
         /// unknown content and the version index used by the LoadUnknown* helpers, so they depend
         /// on the last LoadPage call on this instance.
         /// </summary>
-        NotateXpressXmlDocumentManager mNotateXpressXmlDocumentManager = new NotateXpressXmlDocumentManager();
+        ImageGear.ART.NotateXpress.Internal.NotateXpressAnnotationsReader mNotateXpressXmlDocumentManager = new ImageGear.ART.NotateXpress.Internal.NotateXpressAnnotationsReader();
 
         /// <summary>Initializes a new instance of the <see cref="NotateXpressAnnotationsLoader" /> class.</summary>
         /// <overloads>Initializes a new instance of the <see cref="NotateXpressAnnotationsLoader" /> class.</overloads>
@@ -51,7 +51,7 @@ namespace A
         {
             // This is static and needs no instance or events. It only forwards to the document
             // manager's check.
-            return NotateXpressXmlDocumentManager.IsSupported(stream);
+            return ImageGear.ART.NotateXpress.Internal.NotateXpressAnnotationsReader.IsNotateXpressStream(stream);
         }
 
         /// <summary>Reads annotations from a XML stream and returns one annotation <see cref="ImGearARTPage" /> object that corresponds to the type of annotations contained in the stream.</summary>
@@ -76,7 +76,7 @@ namespace A
                 // including one thrown by an event handler, comes out as the same
                 // FileFormatInvalid error.
                 ImageGear.ART.NotateXpress.Xml.NotateXpressAnnotationsPage annotationsPage =
-                mNotateXpressXmlDocumentManager.LoadPage(stream, pageIndex);
+                mNotateXpressXmlDocumentManager.ReadPage(stream, pageIndex);
 
                 if (annotationsPage != null)
                 {
@@ -413,7 +413,7 @@ namespace A
         /// </summary>
         void LoadUnknownAttributes(ImageGear.ART.NotateXpress.Xml.NotateXpressAnnotationsPage xmlObject, ImGearARTPage imgObject)
         {
-            NotateXpressUnknownContent att1 = mNotateXpressXmlDocumentManager.IncorrectXmlCompatibility.GetUnknownContent(xmlObject);
+            ImageGear.ART.NotateXpress.Internal.AnnotationElementData att1 = mNotateXpressXmlDocumentManager.Elements.FindByItem(xmlObject);
 
             if (att1 != null)
             {
@@ -445,17 +445,17 @@ namespace A
         /// </summary>
         void LoadUnknownAttributes(ImageGear.ART.NotateXpress.Xml.NotateXpressAnnotationsPageLayer xmlObject, ImGearARTGroup imgObject)
         {
-            NotateXpressUnknownContent att1 = null;
+            ImageGear.ART.NotateXpress.Internal.AnnotationElementData att1 = null;
 
             // A negative version index means no versioned compatibility data exists. In that case
             // the plain unknown-content lookup is used.
-            if (mNotateXpressXmlDocumentManager.IncorrectXmlCompatibility.GetVersionIndex() >= 0)
+            if (mNotateXpressXmlDocumentManager.Elements.GetLastIndex() >= 0)
             {
-                att1 = mNotateXpressXmlDocumentManager.IncorrectXmlCompatibility.GetVersionedUnknownContent(xmlObject);
+                att1 = mNotateXpressXmlDocumentManager.Elements.FindNextByItem(xmlObject);
             }
             else
             {
-                att1 = mNotateXpressXmlDocumentManager.IncorrectXmlCompatibility.GetUnknownContent(xmlObject);
+                att1 = mNotateXpressXmlDocumentManager.Elements.FindByItem(xmlObject);
             }
             
 
@@ -487,15 +487,15 @@ namespace A
         /// </summary>
         void LoadUnknownAttributes(object xmlObject, ImGearARTMark imgObject)
         {
-            NotateXpressUnknownContent att1 = null;
+            ImageGear.ART.NotateXpress.Internal.AnnotationElementData att1 = null;
 
-            if (mNotateXpressXmlDocumentManager.IncorrectXmlCompatibility.GetVersionIndex() >= 0)
+            if (mNotateXpressXmlDocumentManager.Elements.GetLastIndex() >= 0)
             {
-                att1 = mNotateXpressXmlDocumentManager.IncorrectXmlCompatibility.GetVersionedUnknownContent(xmlObject);
+                att1 = mNotateXpressXmlDocumentManager.Elements.FindNextByItem(xmlObject);
             }
             else
             {
-                att1 = mNotateXpressXmlDocumentManager.IncorrectXmlCompatibility.GetUnknownContent(xmlObject);
+                att1 = mNotateXpressXmlDocumentManager.Elements.FindByItem(xmlObject);
             }
 
             if (att1 != null)
@@ -528,15 +528,15 @@ namespace A
         {
             if (LoadEvents.DroppedMark != null)
             {
-                NotateXpressUnknownContent att1 = null;
+                ImageGear.ART.NotateXpress.Internal.AnnotationElementData att1 = null;
 
-                if (mNotateXpressXmlDocumentManager.IncorrectXmlCompatibility.GetVersionIndex() >= 0)
+                if (mNotateXpressXmlDocumentManager.Elements.GetLastIndex() >= 0)
                 {
-                    att1 = mNotateXpressXmlDocumentManager.IncorrectXmlCompatibility.GetVersionedUnknownContent(xmlObject);
+                    att1 = mNotateXpressXmlDocumentManager.Elements.FindNextByItem(xmlObject);
                 }
                 else
                 {
-                    att1 = mNotateXpressXmlDocumentManager.IncorrectXmlCompatibility.GetUnknownContent(xmlObject);
+                    att1 = mNotateXpressXmlDocumentManager.Elements.FindByItem(xmlObject);
                 }
 
                 if (att1 != null)
