@@ -9,7 +9,6 @@ using System.Collections.Generic;
 using ImageGear.Core;
 using ImageGear.Display;
 using ImageGear.ART.XML;
-using ImageGear.Formats.Vector.XML;
 
 namespace ImageGear.ART
 {
