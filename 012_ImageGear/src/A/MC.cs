@@ -27,22 +27,22 @@ namespace A
 		internal int D;
 		internal int E;
 		internal int F;
-		// main and second colour
-		internal ImGearRGBQuad G;
-		internal ImGearRGBQuad H;
-		// highlighting and transparency flags
-		internal int I;
+		// main colour (line, fill) and second colour (text, pin)
+		internal ImGearRGBQuad MB;
+		internal ImGearRGBQuad NB;
+		// highlighting flag (drawn see-through) and transparency flag
+		internal int O;
 		internal int J;
-		// line size
-		internal int K;
-		// starting point (the line style) and end point
-		internal int L;
+		// line size and line style (ImGearARTPenStyle)
+		internal int Q;
+		internal int R;
+		// end point
 		internal int M;
 		// font: the record's LOGFONT and the Font made from it
 		internal LOGFONT T = new LOGFONT();
 		internal Font U;
 		// minimizable, time, visible, permissions
-		internal int R;
+		internal int L;
 		internal int S;
 		internal int N;
 		internal int V;
@@ -58,13 +58,21 @@ namespace A
 		// named blocks attached to the mark, in stream order
 		internal XB DB = new XB();
 
+		// the names the marks read the fields by
+
 		internal int Type
 		{
 			get { return B; }
 			set { B = value; }
 		}
 
-		internal ImGearRectangle Bounds
+		internal int MarkType
+		{
+			get { return B; }
+			set { B = value; }
+		}
+
+		internal ImGearRectangle OB
 		{
 			get { return new ImGearRectangle(C, D, E - C, F - D); }
 			set
@@ -76,28 +84,88 @@ namespace A
 			}
 		}
 
+		internal ImGearRectangle Bounds
+		{
+			get { return OB; }
+			set { OB = value; }
+		}
+
+		internal ImGearRectangle Rectangle
+		{
+			get { return OB; }
+			set { OB = value; }
+		}
+
+		internal ImGearRectangle rectangle
+		{
+			get { return OB; }
+			set { OB = value; }
+		}
+
 		internal ImGearRGBQuad Color
 		{
-			get { return G; }
-			set { G = value; }
+			get { return MB; }
+			set { MB = value; }
 		}
 
 		internal int BorderWidth
 		{
-			get { return K; }
-			set { K = value; }
+			get { return Q; }
+			set { Q = value; }
+		}
+
+		internal int LineWidth
+		{
+			get { return Q; }
+			set { Q = value; }
+		}
+
+		internal int Width
+		{
+			get { return Q; }
+			set { Q = value; }
 		}
 
 		internal int BorderStyle
 		{
-			get { return L; }
-			set { L = value; }
+			get { return R; }
+			set { R = value; }
+		}
+
+		internal int LineStyle
+		{
+			get { return R; }
+			set { R = value; }
+		}
+
+		internal int Style
+		{
+			get { return R; }
+			set { R = value; }
 		}
 
 		internal int IsHighlighter
 		{
-			get { return I; }
-			set { I = value; }
+			get { return O; }
+			set { O = value; }
+		}
+
+		internal int Highlight
+		{
+			get { return O; }
+			set { O = value; }
+		}
+
+		internal int Opacity
+		{
+			get { return O; }
+			set { O = value; }
+		}
+
+		internal int Transparent
+		{
+			get { return O; }
+			set { O = value; }
 		}
 
 		/// <summary>Adds a data holder to the mark.</summary>
@@ -125,7 +193,7 @@ namespace A
 		}
 
 		/// <summary>The first attached block of the given name, or null.</summary>
-		internal VB OB(string name)
+		internal VB FindBlock(string name)
 		{
 			foreach (WB block in DB)
 			{
@@ -140,14 +208,14 @@ namespace A
 		/// <summary>The group member number the mark was written with, 0 when it has none.</summary>
 		internal int IB()
 		{
-			ZB block = OB(DE.B(3980)) as ZB;
+			ZB block = FindBlock(DE.B(3980)) as ZB;
 			return block == null ? 0 : block.A;
 		}
 
 		/// <summary>The group name the mark was written with, or null.</summary>
 		internal string HB()
 		{
-			BC block = OB(DE.B(3963)) as BC;
+			BC block = FindBlock(DE.B(3963)) as BC;
 			return block == null ? null : block.A;
 		}
 
@@ -192,12 +260,12 @@ namespace A
 			mark.D = input.FC();
 			mark.E = input.FC();
 			mark.F = input.FC();
-			mark.G = ReadColor(input);
-			mark.H = ReadColor(input);
-			mark.I = input.FC();
+			mark.MB = ReadColor(input);
+			mark.NB = ReadColor(input);
+			mark.O = input.FC();
 			mark.J = input.FC();
-			mark.K = input.FC();
-			mark.L = input.FC();
+			mark.Q = input.FC();
+			mark.R = input.FC();
 			mark.M = input.FC();
 			mark.T.lfHeight = input.FC();
 			mark.T.lfWidth = input.FC();
@@ -213,7 +281,7 @@ namespace A
 			mark.T.lfQuality = input.LB();
 			mark.T.lfPitchAndFamily = input.LB();
 			mark.T.lfFaceName = IBB.E(input.LC(32));
-			mark.R = input.FC();
+			mark.L = input.FC();
 			mark.S = input.FC();
 			mark.N = input.FC();
 			mark.V = input.FC();
@@ -232,12 +300,12 @@ namespace A
 			output.IB(mark.D);
 			output.IB(mark.E);
 			output.IB(mark.F);
-			WriteColor(output, mark.G);
-			WriteColor(output, mark.H);
-			output.IB(mark.I);
+			WriteColor(output, mark.MB);
+			WriteColor(output, mark.NB);
+			output.IB(mark.O);
 			output.IB(mark.J);
-			output.IB(mark.K);
-			output.IB(mark.L);
+			output.IB(mark.Q);
+			output.IB(mark.R);
 			output.IB(mark.M);
 			output.IB(mark.T.lfHeight);
 			output.IB(mark.T.lfWidth);
@@ -256,7 +324,7 @@ namespace A
 			byte[] faceBytes = IBB.A(mark.T.lfFaceName ?? string.Empty);
 			Array.Copy(faceBytes, face, Math.Min(31, faceBytes.Length));
 			output.IB(face);
-			output.IB(mark.R);
+			output.IB(mark.L);
 			output.IB(mark.S);
 			output.IB(mark.N);
 			output.IB(mark.V);

@@ -208,7 +208,7 @@ namespace ImageGear.ART
 			switch( (ImGearARTMarkType)markData.Type )
 			{
 				case ImGearARTMarkType.HOLLOW_RECTANGLE:
-					xmlRectangle.Border=A.F.CreateXMLline(markData.LineWidth, markData.LinePattern, markData.Color);
+					xmlRectangle.Border=A.F.CreateXMLline(markData.LineWidth, markData.R, markData.Color);
 					break;
 				case ImGearARTMarkType.FILLED_RECTANGLE:
 					FillColor=markData.Color;
@@ -631,7 +631,7 @@ namespace ImageGear.ART
 			{
 				markData.Color = new ImGearRGBQuad(Border.Color);
 				markData.LineWidth = Border.Width;
-				markData.LinePattern = (int)Border.Style;
+				markData.R = (int)Border.Style;
 			}
 			// Fill color is written after the border color, so a mark with both saves the fill
 			// color in the single Color field and loses the border color.

@@ -35,11 +35,11 @@ namespace ImageGear.ART
 		{
 			this.theOwner.Bounds = A.F.CreateXMLRect(annot.rectangle);
 			this.FillColor = annot.Color;
-			this.TextColor =annot.color;
+			this.TextColor =annot.NB;
 			this.theOwner.Font = A.F.CreateXMLfont(annot);
 			// The exchange format carries only a flag, not an opacity value, so any non-zero flag
 			// maps to the fixed button opacity.
-			if (annot.fChanged!=0)
+			if (annot.O!=0)
 			{
 				this.Opacity = WSXML.ImGearWSXMLannotation.ART_BUTTON_OPACITY;
 			}
@@ -465,12 +465,12 @@ namespace ImageGear.ART
 			// constructor reads them back the same way.
 			mark.Color = new ImGearRGBQuad(this.FillColor);
 			
-			mark.color= new ImGearRGBQuad(this.TextColor);
+			mark.NB= new ImGearRGBQuad(this.TextColor);
 			// Only opacities below 255 set the flag, so a fully opaque button writes no opacity
 			// information.
 			if (this.Opacity<255)
 			{
-				mark.fChanged = 0x01;
+				mark.O = 0x01;
 
 			}
 			A.F.ConvertXMLFontToExFontLOGFONT(this.theOwner.Font,mark);

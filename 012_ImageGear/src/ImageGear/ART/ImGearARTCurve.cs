@@ -453,7 +453,7 @@ namespace ImageGear.ART
 		internal ImGearARTCurve(ImGearARTMarkInfo args) : base(ImGearARTMarkType.CURVE)
 		{
 			// Mark
-			_artCurveXML.Bounds = A.F.CreateXMLpoint(args.PageBounds);
+			_artCurveXML.Bounds = A.F.CreateXMLpoint(args.Bounds);
 
 			// Two default points are placed first, so the mark is drawable and has valid bounds
 			// even when args carries no point tag. A points tag replaces this array entirely.
@@ -473,7 +473,7 @@ namespace ImageGear.ART
 			}
 
 			// Tags
-			ImGearRectangle boundsPage = args.PageBounds;
+			ImGearRectangle boundsPage = args.Bounds;
 			foreach (object argsCol in args.ArgsCol)
 			{
 				ImGearARTTagArgs argsC = (ImGearARTTagArgs)argsCol;
@@ -564,7 +564,7 @@ namespace ImageGear.ART
 
 		internal override void WriteToXml(ImGearARTMarkInfo args)
 		{
-			args.PageBounds = A.F.CreateRect(_artCurveXML.Bounds);
+			args.Bounds = A.F.CreateRect(_artCurveXML.Bounds);
 			args.Color = new ImGearRGBQuad(Color);
 			args.Width = Width;
 			args.Style = (int)Style;

@@ -59,11 +59,11 @@ namespace ImageGear.ART
                     ImResEncryptionData data = (ImResEncryptionData)pair.Value;
                     m_encryptionXML.Data.Password = data.Password;
                     m_encryptionXML.Data.Method = data.EncryptionMethod;
-                    if (ann.RasterPage != null)
+                    if (ann.EB != null)
                     {
                         // Having a raster page marks the area as already applied, using the bounds
                         // and password just read.
-                        m_EncryptionInfo = new EncryptionInfo(ann.RasterPage,
+                        m_EncryptionInfo = new EncryptionInfo(ann.EB,
                             new ImGearROIRectangle(this.X, this.Y, this.Width, this.Height), this.Password);
                     }
                 }

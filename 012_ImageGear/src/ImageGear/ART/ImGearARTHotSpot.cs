@@ -44,7 +44,7 @@ namespace ImageGear.ART
 			m_hotSpotXML.Bounds = A.F.CreateXMLRect(objAsImp.Bounds);
 			// The fill color goes through the property setter, so it checks Edit rights and raises
 			// FillColor during construction.
-			this.FillColor = (IImGearRGBQuad)objAsImp.FillColor;
+			this.FillColor = (IImGearRGBQuad)objAsImp.MB;
 			if (objAsImp.IsHighlighter != 0)
 				Opacity = ImGearARTMarkImplementation.HIGHLIGHTED_MARK_OPACITY;
 		}
@@ -280,7 +280,7 @@ namespace ImageGear.ART
 			// stored as the highlighter flag, and the exact opacity value is not carried over.
 			marks.Bounds = A.F.CreateRect(m_hotSpotXML.Bounds);
 			if (this.FillColor != null)
-				marks.FillColor = new ImGearRGBQuad(this.FillColor); // Make a copy, not a reference, to help prevent against stale info after checkin.
+				marks.MB = new ImGearRGBQuad(this.FillColor); // Make a copy, not a reference, to help prevent against stale info after checkin.
 			if (Opacity < 255)
 				marks.IsHighlighter = 1;
 		}

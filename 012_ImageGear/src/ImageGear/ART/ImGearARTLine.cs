@@ -41,7 +41,7 @@ namespace ImageGear.ART
             // property becomes a zero-length line at that corner.
             StartPoint = new ImGearPoint(_line.Bounds.X,_line.Bounds.Y);
             EndPoint = StartPoint;
-            Width =artMark.Thickness;
+            Width =artMark.Q;
             Style = (ImGearARTPenStyle)artMark.Style;
 
             if(IsLegacyAppearanceModeEnabled)
@@ -594,7 +594,7 @@ namespace ImageGear.ART
         {
             artMark.Bounds = A.F.CreateRect(_line.Bounds);
             artMark.Color = new ImGearRGBQuad (Color);
-            artMark.Thickness = Width;
+            artMark.Q = Width;
             artMark.Style = (int)Style;
             if (!IsLegacyAppearanceModeEnabled)
             {

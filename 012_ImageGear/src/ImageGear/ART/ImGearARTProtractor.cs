@@ -77,8 +77,8 @@ namespace ImageGear.ART
             HeadPoint = StartPoint;
             EndPoint = StartPoint;
 
-            Width = arcMark.LineStyle.LineWidth;
-            Style = (ImGearARTPenStyle)arcMark.LineStyle.LineStyle;
+            Width = arcMark.Q;
+            Style = (ImGearARTPenStyle)arcMark.R;
             if (arcMark.Styles != 0)
             {
                 Opacity = ART_GEOMETRIC_ARC.FILLED;
@@ -749,8 +749,8 @@ namespace ImageGear.ART
         {
             arcMark.Rectangle = A.F.CreateRect(m_xmlProtractor.Bounds);
             arcMark.Color = new ImGearRGBQuad(Color);
-            arcMark.LineStyle.LineWidth = Width;
-            arcMark.LineStyle.LineStyle = (int)Style;
+            arcMark.Q = Width;
+            arcMark.R = (int)Style;
             if (Opacity < 255)
             {
                 arcMark.Styles = 1;
