@@ -415,7 +415,7 @@ namespace ImageGear.ART
             {
                 AC fi = new AC();
                 fi._fileName = FileName;
-                info.AddEvent(DE.B(4173), fi);
+                info.GB(DE.B(4173), fi);
             }
         }
 
