@@ -143,7 +143,7 @@ namespace A
 
 			// This flag is read once per page, so changing it while the page is being read has no
 			// effect until the next page.
-			bLegacyMode = ImGearART.G(W.T).B;
+			bLegacyMode = ImGearART.IsLegacyAppearanceModeEnabled;
 			stSize = NC.C(Input);
 
 			// The single & evaluates both operands. Parsing stops at the end of the buffer or when
