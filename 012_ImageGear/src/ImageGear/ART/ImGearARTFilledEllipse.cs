@@ -39,7 +39,7 @@ namespace ImageGear.ART
             // opacity stays fully opaque at 255. Otherwise highlighting is expressed only as the
             // reduced HighlightedOpacity.
             mEllipse.Opacity = isHighlighted
-                ? (IsLegacyAppearanceModeEnabled ? 255 : ImGearARTAppearance.HighlightedOpacity) : 255;
+                ? (IsLegacyAppearanceModeEnabled ? 255 : A.MC.FB) : 255;
             
             // The flag is set only in legacy mode. In the newer mode it keeps the wrapped shape's
             // default.
@@ -216,7 +216,7 @@ namespace ImageGear.ART
                 {
                     // Either value maps to a fixed opacity. Setting false therefore resets any
                     // custom opacity to 255.
-                    int opacity = value ? ImGearARTAppearance.HighlightedOpacity : 255;
+                    int opacity = value ? A.MC.FB : 255;
                     if (mEllipse.Opacity != opacity)
                     {
                         // The old value is worked out from the current opacity before it is

@@ -36,7 +36,7 @@ namespace ImageGear.ART
             // Legacy mode keeps opacity at 255 and marks highlighting with IsHighlighter. The
             // newer mode uses only HighlightedOpacity.
             mPolygon.Opacity = isHighlighted
-                ? (IsLegacyAppearanceModeEnabled ? 255 : ImGearARTAppearance.HighlightedOpacity) : 255;
+                ? (IsLegacyAppearanceModeEnabled ? 255 : A.MC.FB) : 255;
             
             if (IsLegacyAppearanceModeEnabled)
                 mPolygon.IsHighlighter = isHighlighted;
@@ -243,7 +243,7 @@ namespace ImageGear.ART
                 if (!IsLegacyAppearanceModeEnabled)
                 {
                     // Setting false restores full opacity at 255 and discards any custom value.
-                    int opacity = value ? ImGearARTAppearance.HighlightedOpacity : 255;
+                    int opacity = value ? A.MC.FB : 255;
                     if (mPolygon.Opacity != opacity)
                     {
                         Boolean oldValue = mPolygon.Opacity < 255;

@@ -34,7 +34,7 @@ namespace ImageGear.ART
 			mRect = new ImGearARTRectangle(rect,fillColor); 
             // The newer mode marks highlighting only through HighlightedOpacity.
             mRect.Opacity = isHighlighted
-                ? (IsLegacyAppearanceModeEnabled ? 255 : ImGearARTAppearance.HighlightedOpacity) : 255;
+                ? (IsLegacyAppearanceModeEnabled ? 255 : A.MC.FB) : 255;
 
             // In legacy mode the flag carries highlighting, and opacity is forced back to fully
             // opaque at 255.
@@ -211,7 +211,7 @@ namespace ImageGear.ART
                 if (!IsLegacyAppearanceModeEnabled)
                 {
                     // Setting false resets opacity to 255 and discards any custom value.
-                    int opacity = value ? ImGearARTAppearance.HighlightedOpacity : 255;
+                    int opacity = value ? A.MC.FB : 255;
                     if (mRect.Opacity != opacity)
                     {
                         Boolean oldValue = mRect.Opacity < 255;

@@ -118,7 +118,7 @@ namespace ImageGear.ART
             // always draws at full alpha 255 and relies on the IsHighlighter flag instead. For
             // example, isHighlighted true outside legacy mode gives HighlightOpacity, while false
             // gives 255.
-            int lineAlpha = (!isHighlighted || IsLegacyAppearanceModeEnabled) ? 255 : ImGearARTGDI.HighlightOpacity;
+            int lineAlpha = (!isHighlighted || IsLegacyAppearanceModeEnabled) ? 255 : A.MC.FB;
             _implementation = new ImGearARTPolyline(points, color, ImGearARTPenStyle.SOLID, width, lineAlpha, isClosed);
             // The flag is set only in legacy mode, so the Highlight getter can read one source per
             // mode: opacity outside legacy mode, IsHighlighter inside it.
@@ -454,7 +454,7 @@ namespace ImageGear.ART
                 {
                     // Outside legacy mode, Highlight only switches opacity between
                     // HighlightOpacity and 255; it does not touch IsHighlighter.
-                    int Opacity = (value) ? ImGearARTGDI.HighlightOpacity : 255;
+                    int Opacity = (value) ? A.MC.FB : 255;
                     if (_implementation.Opacity != Opacity)
                     {
                         // The old value is worked out from opacity before it is overwritten, so

@@ -73,7 +73,7 @@ namespace ImageGear.ART
             _implementation = new ImGearARTRectangle(rect, fillColor);
             // The fill is always made translucent, whatever alpha fillColor has; outside legacy
             // mode this opacity is the only thing that marks it as a highlighter.
-            _implementation.Opacity = ImGearARTGDI.HighlightOpacity;
+            _implementation.Opacity = A.MC.FB;
 
             if (IsLegacyAppearanceModeEnabled)
             {

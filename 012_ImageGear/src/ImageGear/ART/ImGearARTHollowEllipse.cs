@@ -50,7 +50,7 @@ namespace ImageGear.ART
             _implementation = new ImGearARTEllipse(rect, borderColor, ImGearARTPenStyle.SOLID, borderWidth);
             // Same rule as the freeline: outside legacy mode highlighting is reduced opacity, and
             // legacy mode keeps alpha 255 and uses IsHighlighter instead.
-            _implementation.Opacity = (!isHighlighted || IsLegacyAppearanceModeEnabled) ? 255 : ImGearARTGDI.HighlightOpacity;
+            _implementation.Opacity = (!isHighlighted || IsLegacyAppearanceModeEnabled) ? 255 : A.MC.FB;
             // The flag is set only in legacy mode, matching the mode split in the Highlight
             // property.
             if (IsLegacyAppearanceModeEnabled)
@@ -303,7 +303,7 @@ namespace ImageGear.ART
                 {
                     // Only the opacity switches between HighlightOpacity and 255; IsHighlighter is
                     // left alone.
-                    int Opacity = (value) ? ImGearARTGDI.HighlightOpacity : 255;
+                    int Opacity = (value) ? A.MC.FB : 255;
                     if (_implementation.Opacity != Opacity)
                     {
                         // The old state is taken from the opacity before it is overwritten, so the
