@@ -27,6 +27,8 @@ namespace ImageGear.ART {
 		// history transactions
 		internal bool AD() { return BeginMarkHistoryTransaction(); }
 		internal bool BD() { return EndMarkHistoryTransaction(); }
+		internal bool BeginChange() { return BeginMarkGroupedHistoryTransaction(); }
+		internal bool EndChange() { return EndMarkGroupedHistoryTransaction(); }
 
 		// user data
 		internal String RC() { return GetUserData(); }
