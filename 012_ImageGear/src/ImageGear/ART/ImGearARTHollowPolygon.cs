@@ -63,7 +63,7 @@ namespace ImageGear.ART
 			this.m_polygon = new ImGearARTPolygon(points, borderColor, ImGearARTPenStyle.SOLID, borderWidth);
 			// Legacy appearance keeps full opacity and marks the polygon as a highlighter instead,
 			// so the two modes store the highlight in different fields.
-			m_polygon.Opacity = (isHighlighted) ? ( IsLegacyAppearanceModeEnabled ? 255 : ImGearARTMarkImplementation.HIGHLIGHTED_MARK_OPACITY) : 255;
+			m_polygon.Opacity = (isHighlighted) ? ( IsLegacyAppearanceModeEnabled ? 255 : A.MC.FB) : 255;
 			if (isHighlighted && IsLegacyAppearanceModeEnabled)
 				this.m_polygon.IsHighlighter = true;
 		}
@@ -374,7 +374,7 @@ namespace ImageGear.ART
 				{
 					// Outside legacy mode the highlight is stored only as opacity, and any value
 					// below 255 reads back as highlighted.
-					int newValue = value == true ? ImGearARTMarkImplementation.HIGHLIGHTED_MARK_OPACITY : 255;
+					int newValue = value == true ? A.MC.FB : 255;
 					if (m_polygon.Opacity != newValue)
 					{
 						// The old value is derived from opacity before it is overwritten, so

@@ -59,7 +59,7 @@ namespace ImageGear.ART
 			this.m_rectangle = new ImGearARTRectangle(rect, borderColor, ImGearARTPenStyle.SOLID, borderWidth);
 			// As for the polygon, legacy appearance uses the highlighter flag at full opacity, and
 			// the current mode uses reduced opacity.
-			m_rectangle.Opacity = (isHighlighted) ? (IsLegacyAppearanceModeEnabled ? 255 : ImGearARTMarkImplementation.HIGHLIGHTED_MARK_OPACITY) : 255;
+			m_rectangle.Opacity = (isHighlighted) ? (IsLegacyAppearanceModeEnabled ? 255 : A.MC.FB) : 255;
 			if (isHighlighted && IsLegacyAppearanceModeEnabled)
 				this.m_rectangle.IsHighlighter = true;
 		}
@@ -309,7 +309,7 @@ namespace ImageGear.ART
 				}
 				else
 				{
-					int newValue = value == true ? ImGearARTMarkImplementation.HIGHLIGHTED_MARK_OPACITY : 255;
+					int newValue = value == true ? A.MC.FB : 255;
 					// Only a real change in stored opacity raises Highlight, so setting the same
 					// state twice raises it once.
 					if (m_rectangle.Opacity != newValue)

@@ -46,7 +46,7 @@ namespace ImageGear.ART
 			// FillColor during construction.
 			this.FillColor = (IImGearRGBQuad)objAsImp.MB;
 			if (objAsImp.IsHighlighter != 0)
-				Opacity = ImGearARTMarkImplementation.HIGHLIGHTED_MARK_OPACITY;
+				Opacity = A.MC.FB;
 		}
 
 
