@@ -29,6 +29,8 @@ namespace ImageGear.ART {
 		internal bool BD() { return EndMarkHistoryTransaction(); }
 		internal bool BeginChange() { return BeginMarkGroupedHistoryTransaction(); }
 		internal bool EndChange() { return EndMarkGroupedHistoryTransaction(); }
+		internal bool YC() { return BeginMarkGroupedHistoryTransaction(); }
+		internal bool ZC() { return EndMarkGroupedHistoryTransaction(); }
 
 		// user data
 		internal String RC() { return GetUserData(); }

@@ -1035,7 +1035,7 @@ namespace ImageGear.ART
             {
                 text = text.Remove(num, text.Length - num);
             }
-            Font font = modifiedStructure.Context.O(this.markXml.Font, A.c.A);
+            Font font = modifiedStructure.Context.O(this.markXml.Font, ImageGear.ART.Internal.PageCoordinateConverter._DEFAULT_DPI);
             StringFormat stringFormat = StringFormat.GenericTypographic;
             SizeF sizeF = graphics.MeasureString(text, font, 0, stringFormat);
             ImGearOrientation finalOrientation = ImGearOrientation.Combine(modifiedStructure.Context.AB, this.Orientation);
@@ -1163,7 +1163,7 @@ namespace ImageGear.ART
 					text = text.Remove(num2, text.Length - num2);
 				}
 				System.Drawing.SolidBrush solidBrush2 = new System.Drawing.SolidBrush(modifiedStructure.Q((int)this.TextColor.Red, (int)this.TextColor.Green, (int)this.TextColor.Blue));
-				Font modifiedFont = modifiedStructure.Context.O(this.markXml.Font, A.c.A);
+				Font modifiedFont = modifiedStructure.Context.O(this.markXml.Font, ImageGear.ART.Internal.PageCoordinateConverter._DEFAULT_DPI);
 				if (modifiedFont != null)
 				{
 					float width;
@@ -1640,7 +1640,7 @@ namespace ImageGear.ART
 			try
 			{
 				Graphics graphics = ((UserControl)pageView).CreateGraphics();
-				A.Q iMGear_ART_renderer_row = new A.c(pageView, pageDisplay, (ImGearARTPage)pageDisplay.ARTPage, graphics, 0, 0);
+				A.Q iMGear_ART_renderer_row = new ImageGear.ART.Internal.PageCoordinateConverter(pageView, pageDisplay, (ImGearARTPage)pageDisplay.ARTPage, graphics, 0, 0);
 				System.Drawing.Rectangle rectangle = iMGear_ART_renderer_row.R(this.Bounds);
 				this.editTextBox = new TextBox();
 				this.editTextBox.Multiline = true;
@@ -1662,7 +1662,7 @@ namespace ImageGear.ART
 				{
 					this.editTextBox.BackColor = System.Drawing.Color.White;
 				}
-				this.editTextBox.Font = iMGear_ART_renderer_row.O(this.markXml.Font, A.c.A);
+				this.editTextBox.Font = iMGear_ART_renderer_row.O(this.markXml.Font, ImageGear.ART.Internal.PageCoordinateConverter._DEFAULT_DPI);
 				if (this.AutoSize)
 				{
 					this.editTextBox.Left = rectangle.Left - this.editTextBox.Margin.Left;
@@ -1771,11 +1771,11 @@ namespace ImageGear.ART
             A.Q renderer;
             if (this.ParentGroup == null || this.ParentGroup.ParentPage == null)
             {
-                renderer = new A.c(pageView, (ImGearPageDisplay)pageDisplay, (ImGearARTPage)pageDisplay.ARTPage, graphics, 0, 0);
+                renderer = new ImageGear.ART.Internal.PageCoordinateConverter(pageView, (ImGearPageDisplay)pageDisplay, (ImGearARTPage)pageDisplay.ARTPage, graphics, 0, 0);
             }
             else
             {
-                renderer = new A.c(pageView, (ImGearPageDisplay)pageDisplay, this.ParentGroup.ParentPage, graphics, 0, 0);
+                renderer = new ImageGear.ART.Internal.PageCoordinateConverter(pageView, (ImGearPageDisplay)pageDisplay, this.ParentGroup.ParentPage, graphics, 0, 0);
             }
             StringFormat stringFormat = StringFormat.GenericTypographic;
             switch (this.AlignmentH)
@@ -1805,7 +1805,7 @@ namespace ImageGear.ART
             System.Drawing.Rectangle rectangle = renderer.R(bounds);
             SizeF sizeF = new SizeF(rectangle.Width, rectangle.Height);
             SizeF size = sizeF;
-            System.Drawing.Font modifiedFont = renderer.O(this.markXml.Font, A.c.A);
+            System.Drawing.Font modifiedFont = renderer.O(this.markXml.Font, ImageGear.ART.Internal.PageCoordinateConverter._DEFAULT_DPI);
             graphics.PageUnit = GraphicsUnit.Pixel;
             graphics.TextRenderingHint = System.Drawing.Text.TextRenderingHint.AntiAlias;
             if (autoFitMode != ImGearARTTextAutoFitMode.None)
@@ -1925,7 +1925,7 @@ namespace ImageGear.ART
             {
                 page = this.ParentGroup.ParentPage;
             }
-            A.Q renderer = new A.c(pageView, (ImGearPageDisplay)pageDisplay, page, graphics, 0, 0);
+            A.Q renderer = new ImageGear.ART.Internal.PageCoordinateConverter(pageView, (ImGearPageDisplay)pageDisplay, page, graphics, 0, 0);
             
             StringFormat stringFormat = StringFormat.GenericTypographic;
             switch (this.AlignmentH)
@@ -1957,7 +1957,7 @@ namespace ImageGear.ART
             System.Drawing.Rectangle rectangle = renderer.R(bounds);
             SizeF sizeF = new SizeF(rectangle.Width, rectangle.Height);
 
-            System.Drawing.Font modifiedFont = renderer.O(this.markXml.Font, A.c.A);
+            System.Drawing.Font modifiedFont = renderer.O(this.markXml.Font, ImageGear.ART.Internal.PageCoordinateConverter._DEFAULT_DPI);
 
             graphics.PageUnit = GraphicsUnit.Pixel;
             graphics.TextRenderingHint = System.Drawing.Text.TextRenderingHint.AntiAlias;
