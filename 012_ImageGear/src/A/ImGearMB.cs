@@ -96,6 +96,15 @@ namespace A
             set { this.mDisplayBackground = value; }
         }
 
+        /// <summary>The page's popup text icon, drawn by popup text marks.</summary>
+        public ImGearRasterPage PopupTextIcon { get; set; }
+
+        /// <summary>Whether the page asked for high-quality drawing.</summary>
+        public bool HighQuality { get; set; }
+
+        /// <summary>Resolution of the image the marks are drawn over.</summary>
+        public IImGearResolution ImageResolution { get; set; }
+
         /// <summary>
         /// Every mode except White uses the given channels, so an unlisted enum value also draws in
         /// normal color; White replaces every color with opaque white.

@@ -399,7 +399,7 @@ namespace ImageGear.ART
 				{
 					// Opacity is combined with the colour channels when the pen is made. The pen
 					// is disposed after a single ellipse.
-					using (Pen t = new Pen(context.Q(pointXml.Opacity, Color.Red, Color.Green,  Color.Blue),width))
+					using (Pen t = new Pen(context.CreateColor(pointXml.Opacity, Color.Red, Color.Green,  Color.Blue),width))
 					{
 						graphics.DrawEllipse(t, p.X, p.Y, width, width);
 					}

@@ -666,9 +666,9 @@ namespace ImageGear.ART
 			// skipped entirely, and the buffer is shrunk to the visible part.
 			if (renderInfo.L != -1)
 			{
-				if (renderInfo.P != null)
+				if (renderInfo.DestinationRectangle != null)
 				{
-					Rectangle clip = new Rectangle(renderInfo.P.Left, renderInfo.P.Top, renderInfo.P.Width, renderInfo.P.Height);
+					Rectangle clip = new Rectangle(renderInfo.DestinationRectangle.Left, renderInfo.DestinationRectangle.Top, renderInfo.DestinationRectangle.Width, renderInfo.DestinationRectangle.Height);
 					if (!bounds.IntersectsWith(clip))
 						return;
 					bounds.Intersect(clip);
@@ -703,7 +703,7 @@ namespace ImageGear.ART
 			// The line is shortened by about half the pen width at each end. The floor of 1 keeps
 			// some inset even for thin pens.
 			int halfWidth = (int)System.Math.Max(1, (float)((penWidth + 1.0f) / 2.0f));
-			Color lineColor = renderInfo.Q(255, (int)Color.Red, (int)Color.Green, (int)Color.Blue);
+			Color lineColor = renderInfo.CreateColor(255, (int)Color.Red, (int)Color.Green, (int)Color.Blue);
 			Pen pen = new Pen(lineColor, penWidth);
 			ImGearARTBorder.DASHSTYLE(pen, Style);
 			switch (CapStyle)

@@ -1085,14 +1085,14 @@ namespace ImageGear.ART
 			System.Drawing.SolidBrush solidBrush = null;
 			if (this.FillColor != null)
 			{
-				solidBrush = new System.Drawing.SolidBrush(modifiedStructure.Q(this.markXml.Opacity, (int)this.FillColor.Red, (int)this.FillColor.Green, (int)this.FillColor.Blue));
+				solidBrush = new System.Drawing.SolidBrush(modifiedStructure.CreateColor(this.markXml.Opacity, (int)this.FillColor.Red, (int)this.FillColor.Green, (int)this.FillColor.Blue));
 				graphics.FillRectangle(solidBrush, drawingNegativeRectangle);
 			}
 			System.Drawing.Color color = System.Drawing.Color.Transparent;
 			System.Drawing.Pen border = null;
 			if (this.Border != null && this.Border.Color != null && this.Border.Width > 0)
 			{
-				color = modifiedStructure.Q(this.markXml.Opacity, (int)this.Border.Color.Red, (int)this.Border.Color.Green, (int)this.Border.Color.Blue);
+				color = modifiedStructure.CreateColor(this.markXml.Opacity, (int)this.Border.Color.Red, (int)this.Border.Color.Green, (int)this.Border.Color.Blue);
 				float num = modifiedStructure.Context.V(this.Border.Width);
 				border = new System.Drawing.Pen(color, num);
 				if (this.BorderShading)
@@ -1162,7 +1162,7 @@ namespace ImageGear.ART
 				{
 					text = text.Remove(num2, text.Length - num2);
 				}
-				System.Drawing.SolidBrush solidBrush2 = new System.Drawing.SolidBrush(modifiedStructure.Q((int)this.TextColor.Red, (int)this.TextColor.Green, (int)this.TextColor.Blue));
+				System.Drawing.SolidBrush solidBrush2 = new System.Drawing.SolidBrush(modifiedStructure.CreateColor((int)this.TextColor.Red, (int)this.TextColor.Green, (int)this.TextColor.Blue));
 				Font modifiedFont = modifiedStructure.Context.O(this.markXml.Font, ImageGear.ART.Internal.PageCoordinateConverter._DEFAULT_DPI);
 				if (modifiedFont != null)
 				{
@@ -1299,7 +1299,7 @@ namespace ImageGear.ART
 						System.Drawing.Color color3 = System.Drawing.Color.Transparent;
 						if (this.Callout.Line.Color != null)
 						{
-							color3 = modifiedStructure.Q(this.markXml.Opacity, (int)this.Callout.Line.Color.Red, (int)this.Callout.Line.Color.Green, (int)this.Callout.Line.Color.Blue);
+							color3 = modifiedStructure.CreateColor(this.markXml.Opacity, (int)this.Callout.Line.Color.Red, (int)this.Callout.Line.Color.Green, (int)this.Callout.Line.Color.Blue);
 						}
 						else
 						{
