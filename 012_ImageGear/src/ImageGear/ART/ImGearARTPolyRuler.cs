@@ -1314,7 +1314,7 @@ namespace ImageGear.ART
 			}
 
 			// find render size
-			float penWidth = renderParams.RenderParams.MapFromAbsoluteToViewX(this.Width);
+			float penWidth = renderParams.Context.V(this.Width);
 			// (Width + 1) / 2 is the half-width used to offset the end ticks, with at least 1. For
 			// example, a view width of 3 gives 2.
 			int fullPenWidth = (int)Math.Max(1, (penWidth + 1) / 2); // arrow bottom lines still need to be computed with original formula to avoid gaps in rendering
@@ -1363,7 +1363,7 @@ namespace ImageGear.ART
 
 			// In legacy appearance the tick length is used as given in view pixels. Otherwise it
 			// is mapped from image units, so it scales with zoom.
-			DrawPipes(outputGraphics, this.Width != 0 ? pen : null, fullPenWidth, curPolyline, this.isLegacyRulerAppearance ? this.StartLineLength : renderParams.RenderParams.MapFromAbsoluteToViewX(this.StartLineLength));
+			DrawPipes(outputGraphics, this.Width != 0 ? pen : null, fullPenWidth, curPolyline, this.isLegacyRulerAppearance ? this.StartLineLength : renderParams.Context.V(this.StartLineLength));
 
 			// End Head (the parallel lines)
 			curPolyline[0].X = drawPoints[drawPoints.Length - 1].X;
@@ -1371,7 +1371,7 @@ namespace ImageGear.ART
 			curPolyline[1].X = drawPoints[drawPoints.Length - 2].X;
 			curPolyline[1].Y = drawPoints[drawPoints.Length - 2].Y;
 
-			DrawPipes(outputGraphics, this.Width != 0 ? pen : null, fullPenWidth, curPolyline, this.isLegacyRulerAppearance ? this.EndLineLength : renderParams.RenderParams.MapFromAbsoluteToViewX(this.EndLineLength));
+			DrawPipes(outputGraphics, this.Width != 0 ? pen : null, fullPenWidth, curPolyline, this.isLegacyRulerAppearance ? this.EndLineLength : renderParams.Context.V(this.EndLineLength));
 
 			// render text
 			if (this.IsLabelVisible)
@@ -1420,7 +1420,7 @@ namespace ImageGear.ART
 				format.LineAlignment = StringAlignment.Near;
 
 				// create the font
-				Font localFont = renderParams.RenderParams.ResolveFontSize(this._polyRuler.Font);
+				Font localFont = renderParams.Context.O(this._polyRuler.Font);
 
 				// create brush used for drawing text
 				SolidBrush textBrush = new SolidBrush(color);
@@ -1452,7 +1452,7 @@ namespace ImageGear.ART
 				textMeasurement = graphics.MeasureString(text, localFont);
 
 				// adjust surface point if rotated
-				SizeF rotationMoveRatio = RotateOffsets(textMeasurement, renderParams.RenderParams.Rotation);
+				SizeF rotationMoveRatio = RotateOffsets(textMeasurement, renderParams.Context.AB);
 				surfacePoint.X += (int)Math.Round(rotationMoveRatio.Width);
 				surfacePoint.Y += (int)Math.Round(rotationMoveRatio.Height);
 
@@ -1467,7 +1467,7 @@ namespace ImageGear.ART
 					float height;
 					// For quarter-turn rotations the bitmap's width and height swap after
 					// RotateFlip, so the destination size uses them swapped.
-					if (ImGearPageDisplay.IsTransposed(renderParams.RenderParams.Rotation))
+					if (ImGearPageDisplay.IsTransposed(renderParams.Context.AB))
 					{
 						width = textRectF.Height;
 						height = textRectF.Width;
@@ -1482,7 +1482,7 @@ namespace ImageGear.ART
 					// The text is drawn unrotated at (0, 0), and the whole bitmap is then rotated
 					// or flipped to match the view orientation.
 					g2.DrawString(text, localFont, textBrush, 0, 0, format);
-					RotateFlipType rotationValue = ImGearPageDisplay.CalculateRotateFlip(renderParams.RenderParams.Rotation);
+					RotateFlipType rotationValue = ImGearPageDisplay.CalculateRotateFlip(renderParams.Context.AB);
 					drawingSurface.RotateFlip(rotationValue);
 
 					outputGraphics.DrawImage(
@@ -1531,10 +1531,10 @@ namespace ImageGear.ART
 				}
 			}
 
-			Point pt = renderParams.RenderParams.MapFromAbsoluteToView(new ImGearPoint(minX, minY));
+			Point pt = renderParams.Context.T(new ImGearPoint(minX, minY));
 			minX = pt.X;
 			minY = pt.Y;
-			pt = renderParams.RenderParams.MapFromAbsoluteToView(new ImGearPoint(maxX, maxY));
+			pt = renderParams.Context.T(new ImGearPoint(maxX, maxY));
 			maxX = pt.X;
 			maxY = pt.Y;
 
@@ -1556,7 +1556,7 @@ namespace ImageGear.ART
 
 			// The padding is twice the view pen width, so wide strokes and end ticks are not
 			// clipped. The minimum is clamped at 0 to keep the rectangle non-negative.
-			int scaledWidth = renderParams.RenderParams.MapFromAbsoluteToViewX(this.Width) * 2;
+			int scaledWidth = renderParams.Context.V(this.Width) * 2;
 			// ensure this is a rectangle where X, Y >= 0
 			minX = Math.Max(0, minX - scaledWidth);
 			minY = Math.Max(0, minY - scaledWidth);
@@ -1566,7 +1566,7 @@ namespace ImageGear.ART
 			if (this.IsLabelVisible)
 			{
 				// Create the font.
-				Font localFont = renderParams.RenderParams.ResolveFontSize(this._polyRuler.Font);
+				Font localFont = renderParams.Context.O(this._polyRuler.Font);
 
 				// Calculate text value.
 				int value = 0x7fffffff;
@@ -1589,7 +1589,7 @@ namespace ImageGear.ART
 
 				float width;
 				float height;
-				if (ImGearPageDisplay.IsTransposed(renderParams.RenderParams.Rotation))
+				if (ImGearPageDisplay.IsTransposed(renderParams.Context.AB))
 				{
 					width = textRectF.Height;
 					height = textRectF.Width;
@@ -1604,7 +1604,7 @@ namespace ImageGear.ART
 				Rectangle rect = new Rectangle(0, 0, (int)width, (int)height);
 
 				// adjust drawing rectangle for rotation.
-				SizeF rotationMoveRatio = RotateOffsets(textMeasurement, renderParams.RenderParams.Rotation);
+				SizeF rotationMoveRatio = RotateOffsets(textMeasurement, renderParams.Context.AB);
 				int offSetX = (int)Math.Round(rotationMoveRatio.Width);
 				int offSetY = (int)Math.Round(rotationMoveRatio.Height);
 
