@@ -1023,7 +1023,7 @@ namespace ImageGear.ART {
             if (this.Color != null) {
                 // only draw if the line width is greater than 0
                 if (Width != 0) {
-                    float lineWidth = rp.DPI.ARTUnitsToPixels(this.Width);
+                    float lineWidth = rp.Context.V(this.Width);
                     drawPenColor = rp.Combine(255, (int)this.Color.Red, (int)this.Color.Green, (int)this.Color.Blue);
                     drawPen = new System.Drawing.Pen(drawPenColor, lineWidth);
                     switch (CapStyle) {
@@ -1111,7 +1111,7 @@ namespace ImageGear.ART {
             boundingPts[4] = polylineEndBoundingPts[1];
             boundingPts[5] = polylineEndBoundingPts[2];
             for (int i = 1; i < (this.SelectionPoints.Count - 1); i++) {
-                boundingPts[5 + i] = rp.DPI.A2P(SelectionPoints[i]);
+                boundingPts[5 + i] = rp.Context.T(SelectionPoints[i]);
             }
             int x1 = boundingPts[0].X;
             int y1 = boundingPts[0].Y;
@@ -1125,7 +1125,7 @@ namespace ImageGear.ART {
             }
             // And since we pad the polyline so the end points our visible
             // we need to create a border just a little outside the polyline.
-            int pad = rp.DPI.ARTUnitsToPixels(this.Width);
+            int pad = rp.Context.V(this.Width);
             x1 -= 3 * pad;
             y1 -= 3 * pad;
             x2 += 3 * pad;
