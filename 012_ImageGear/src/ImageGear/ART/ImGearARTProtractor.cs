@@ -937,7 +937,7 @@ namespace ImageGear.ART
                 System.Drawing.Graphics graph = System.Drawing.Graphics.FromImage(bitmap);
                 float rotatedWidth;
                 float rotatedHeight;
-                if (ImGearPageDisplay.IsTransposed(displayProcessingData.Orientation))
+                if (ImGearPageDisplay.IsTransposed(displayProcessingData.Context.AB))
                 {
                     rotatedWidth = attrTextRectF.Height;
                     rotatedHeight = attrTextRectF.Width;
@@ -949,13 +949,13 @@ namespace ImageGear.ART
                 }
                 graph.TextRenderingHint = System.Drawing.Text.TextRenderingHint.AntiAlias;
                 graph.DrawString(text, font, solidBrush, 0, 0, format);
-                RotateFlipType flipType = ImGearPageDisplay.GetFlipType(displayProcessingData.Orientation);
+                RotateFlipType flipType = ImGearPageDisplay.GetFlipType(displayProcessingData.Context.AB);
                 bitmap.RotateFlip(flipType);
 
                 // The label is anchored at the head point. GetOffsetToDrawLabel moves it so that
                 // it stays on the same side of the head after the orientation change.
                 System.Drawing.Rectangle attrRecto = new System.Drawing.Rectangle(pt2.X, pt2.Y, (int)rotatedWidth, (int)rotatedHeight);
-                System.Drawing.SizeF attrOffset = GetOffsetToDrawLabel(attrTextSizeF, displayProcessingData.Orientation);
+                System.Drawing.SizeF attrOffset = GetOffsetToDrawLabel(attrTextSizeF, displayProcessingData.Context.AB);
                 attrRecto.X += (int)Math.Round(attrOffset.Width);
                 attrRecto.Y += (int)Math.Round(attrOffset.Height);
                 gg.DrawImage(bitmap, attrRecto, 0, 0, (int)rotatedWidth, (int)rotatedHeight, GraphicsUnit.Pixel);
@@ -1043,7 +1043,7 @@ namespace ImageGear.ART
                 attrTextRectF = GetEffectiveRectangleRendered(attrTextRectF, graphicsForMeasures);
                 float w, h;
 
-                if (ImGearPageDisplay.IsTransposed(displayProcessingData.Orientation))
+                if (ImGearPageDisplay.IsTransposed(displayProcessingData.Context.AB))
                 {
                     w = attrTextRectF.Height;
                     h = attrTextRectF.Width;
@@ -1055,7 +1055,7 @@ namespace ImageGear.ART
                 }
 
                 System.Drawing.Rectangle textBounds = new System.Drawing.Rectangle(0, 0, (int)w, (int)h);
-                System.Drawing.SizeF offset = GetOffsetToDrawLabel(attrTextSizeF, displayProcessingData.Orientation);
+                System.Drawing.SizeF offset = GetOffsetToDrawLabel(attrTextSizeF, displayProcessingData.Context.AB);
 
                 int ww = (int)Math.Round(offset.Width);
                 int hh = (int)Math.Round(offset.Height);
@@ -1077,7 +1077,7 @@ namespace ImageGear.ART
         private static Point ConvertPointRelative(A.MB displayProcessingData,
             System.Drawing.Point relativeOrigin, ImGearPoint point)
         {
-            Point pt = displayProcessingData.ConvertPoint(point);
+            Point pt = displayProcessingData.Context.T(point);
             pt.X -= relativeOrigin.X;
             pt.Y -= relativeOrigin.Y;
 
@@ -1190,9 +1190,9 @@ namespace ImageGear.ART
                     return new double[] { point.X, point.Y };
                 };
 
-            double[] pt0 = convertPoint(displayProcessingData.ConvertPoint(StartPoint));
-            double[] pt1 = convertPoint(displayProcessingData.ConvertPoint(HeadPoint));
-            double[] pt2 = convertPoint(displayProcessingData.ConvertPoint(EndPoint));
+            double[] pt0 = convertPoint(displayProcessingData.Context.T(StartPoint));
+            double[] pt1 = convertPoint(displayProcessingData.Context.T(HeadPoint));
+            double[] pt2 = convertPoint(displayProcessingData.Context.T(EndPoint));
 
             double[] out0 = subtractCoordinates(pt0, pt1);
             double[] out2 = subtractCoordinates(pt2, pt1);

@@ -1038,7 +1038,7 @@ namespace ImageGear.ART
             Font font = modifiedStructure.Context.O(this.markXml.Font, ImageGear.ART.Internal.PageCoordinateConverter._DEFAULT_DPI);
             StringFormat stringFormat = StringFormat.GenericTypographic;
             SizeF sizeF = graphics.MeasureString(text, font, 0, stringFormat);
-            ImGearOrientation finalOrientation = ImGearOrientation.Combine(modifiedStructure.Context.AB, this.Orientation);
+            ImGearOrientation finalOrientation = ImGearOrientation.Combine(new ImGearOrientation(modifiedStructure.Context.AB), new ImGearOrientation(this.Orientation));
             if (!ImGearARTText.KeepsTextAxes(finalOrientation.Value))
             {
                 sizeF = new System.Drawing.SizeF(sizeF.Height, sizeF.Width);
@@ -1144,7 +1144,7 @@ namespace ImageGear.ART
 			}
 			stringFormat.Alignment = stringAlignment;
 			stringFormat.LineAlignment = stringAlignment2;
-			ImGearOrientation finalOrientation = ImGearOrientation.Combine(modifiedStructure.Context.AB, this.Orientation);
+			ImGearOrientation finalOrientation = ImGearOrientation.Combine(new ImGearOrientation(modifiedStructure.Context.AB), new ImGearOrientation(this.Orientation));
 			System.Drawing.RectangleF rect = new System.Drawing.RectangleF((float)drawingNegativeRectangle2.Left, (float)drawingNegativeRectangle2.Top, (float)drawingNegativeRectangle2.Width, (float)drawingNegativeRectangle2.Height);
 			if (this.TextColor != null)
 			{
@@ -1819,7 +1819,7 @@ namespace ImageGear.ART
                     size = ImGearARTText.MeasureTextExtent(actualText, modifiedFont, stringFormat, graphics);
                 }
             }
-            ImGearOrientation finalOrientation = ImGearOrientation.Combine(renderer.AB, this.Orientation);
+            ImGearOrientation finalOrientation = ImGearOrientation.Combine(new ImGearOrientation(renderer.AB), new ImGearOrientation(this.Orientation));
             if (!ImGearARTText.KeepsTextAxes(finalOrientation.Value))
             {
                 size = new SizeF(size.Height, size.Width);

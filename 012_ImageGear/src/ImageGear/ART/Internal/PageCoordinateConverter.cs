@@ -687,7 +687,7 @@ namespace ImageGear.ART.Internal
 				ImGearOrientation result = new ImGearOrientation(ImGearOrientationModes.TOP_LEFT);
 				if(_pageToConvert != null){
 					result = ImGearOrientation.Combine(
-						result.Value, _pageToConvert.Orientation.Value);
+						result, _pageToConvert.Orientation);
 				}
 				if(_pageDisplay != null){
 					result = ImGearOrientation.Combine(
