@@ -23,6 +23,7 @@ namespace ImageGear.ART {
 		internal void BarcodeMeta(ImGearARTAccessRights accessToCheck) { CheckAccess(accessToCheck); }
 		internal void HD(ImGearARTAccessRights accessToCheck) { CheckAccess(accessToCheck); }
 		internal void AA(ImGearARTAccessRights accessToCheck) { CheckAccess(accessToCheck); }
+		internal void VerifyDenyRights(ImGearARTAccessRights accessToCheck) { CheckAccess(accessToCheck); }
 
 		// history transactions
 		internal bool AD() { return BeginMarkHistoryTransaction(); }

@@ -50,7 +50,7 @@ namespace ImageGear.ART
         {
             // View access is checked on every mark visited, not only on the match. A denied mark
             // that comes earlier in the groups throws even when a different ID is being looked up.
-            foreach (ImGearARTGroup group in groups.markGroupList)
+            foreach (ImGearARTGroup group in groups.list)
             {
                 foreach (ImGearARTGroupMember markEnvelop in group.list)
                 {
@@ -70,7 +70,7 @@ namespace ImageGear.ART
         {
             // Unlike GetMarkById, access is checked only on the matching mark, so denied marks
             // that are merely passed over never throw.
-            foreach (ImGearARTGroup group in groups.markGroupList)
+            foreach (ImGearARTGroup group in groups.list)
             {
                 foreach (ImGearARTGroupMember markEnvelop in group.list)
                 {
@@ -90,7 +90,7 @@ namespace ImageGear.ART
         /// </summary>
         internal ImGearARTGroupMember FindMark(ImGearARTMark mark, ref string groupName)
         {
-            foreach (ImGearARTGroup group in groups.markGroupList)
+            foreach (ImGearARTGroup group in groups.list)
             {
                 foreach (ImGearARTGroupMember markEnvelop in group.list)
                 {
@@ -112,7 +112,7 @@ namespace ImageGear.ART
         {
             // As in GetMarkById, every visited mark must pass the View check, even the ones that
             // do not match.
-            foreach (ImGearARTGroup group in groups.markGroupList)
+            foreach (ImGearARTGroup group in groups.list)
             {
                 foreach (ImGearARTGroupMember markEnvelop in group.list)
                 {
@@ -398,7 +398,7 @@ namespace ImageGear.ART
                 if (accessController != null) accessController.Page = null;
                 accessController = value;
                 groups.AccessController = value;
-                foreach (ImGearARTGroup group in groups.markGroupList)
+                foreach (ImGearARTGroup group in groups.list)
                 {
                     group.AccessController = accessController;
                     foreach (ImGearARTGroupMember wrapper in group.list)
