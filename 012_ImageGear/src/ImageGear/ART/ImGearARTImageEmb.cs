@@ -419,7 +419,7 @@ namespace ImageGear.ART
             JC il = new JC();
             il._page = Page;
 
-            info.AddEvent(DE.B(4014), il);
+            info.GB(DE.B(4014), il);
         }
 
         internal override object GetState()

@@ -32,6 +32,10 @@ namespace ImageGear.ART {
 		internal bool EndChange() { return EndMarkGroupedHistoryTransaction(); }
 		internal bool YC() { return BeginMarkGroupedHistoryTransaction(); }
 		internal bool ZC() { return EndMarkGroupedHistoryTransaction(); }
+		internal bool StartTransaction() { return BeginMarkGroupedHistoryTransaction(); }
+		internal bool EndTransaction() { return EndMarkGroupedHistoryTransaction(); }
+		internal bool SuspendShortcutAutoSave() { return BeginMarkGroupedHistoryTransaction(); }
+		internal bool ResumeShortcutAutoSave() { return EndMarkGroupedHistoryTransaction(); }
 
 		// user data
 		internal String RC() { return GetUserData(); }
@@ -50,6 +54,7 @@ namespace ImageGear.ART {
 		internal static ImGearRectangle LD(ImGearPoint center, ImGearRectangle rectangle, ImGearFlipModes flipMode) { return FlipRectangle(center, rectangle, flipMode); }
 		internal static ImGearPoint MD(ImGearPoint point, double scaleX, double scaleY) { return ScalePoint(point, scaleX, scaleY); }
 		internal static ImGearRectangle ND(ImGearRectangle rectangle, double scaleX, double scaleY) { return ScaleRectangle(rectangle, scaleX, scaleY); }
+		internal static ImGearRectangle ApplyScaling(ImGearRectangle rectangle, double scaleX, double scaleY) { return ScaleRectangle(rectangle, scaleX, scaleY); }
 		internal static int OD(float lineWidth, double scaleX, double scaleY) { return EnlargeLine(lineWidth, scaleX, scaleY); }
 		internal static float PD(float lineWidth, double scaleX, double scaleY) { return EnlargeLineExactValue(lineWidth, scaleX, scaleY); }
 		internal static ImGearOrientationModes QD(ImGearOrientationModes current, ImGearRotationValues rotation) { return NextOrientationClockwise(current, rotation); }
