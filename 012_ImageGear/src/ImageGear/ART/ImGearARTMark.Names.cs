@@ -55,6 +55,7 @@ namespace ImageGear.ART {
 		internal static ImGearPoint MD(ImGearPoint point, double scaleX, double scaleY) { return ScalePoint(point, scaleX, scaleY); }
 		internal static ImGearRectangle ND(ImGearRectangle rectangle, double scaleX, double scaleY) { return ScaleRectangle(rectangle, scaleX, scaleY); }
 		internal static ImGearRectangle ApplyScaling(ImGearRectangle rectangle, double scaleX, double scaleY) { return ScaleRectangle(rectangle, scaleX, scaleY); }
+		internal static ImGearRectangle ScaleRectangleForVectorMark(ImGearRectangle rectangle, double scaleX, double scaleY) { return ScaleRectangle(rectangle, scaleX, scaleY); }
 		internal static int OD(float lineWidth, double scaleX, double scaleY) { return EnlargeLine(lineWidth, scaleX, scaleY); }
 		internal static float PD(float lineWidth, double scaleX, double scaleY) { return EnlargeLineExactValue(lineWidth, scaleX, scaleY); }
 		internal static ImGearOrientationModes QD(ImGearOrientationModes current, ImGearRotationValues rotation) { return NextOrientationClockwise(current, rotation); }
