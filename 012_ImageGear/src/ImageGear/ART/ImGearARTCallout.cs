@@ -24,12 +24,12 @@ namespace ImageGear.ART
         }
         public ImGearARTCallout(ImGearARTCalloutType type, int pointX, int pointY)
         {
-            this.callout = ImGearARTFactory.CreateCallout((int)type, pointX, pointY);
+            this.callout = A.F.CreateXMLcallout((int)type, pointX, pointY);
         }
 
         public ImGearARTCallout(ImGearARTCalloutType type, int pointX, int pointY, ImGearARTBorder line)
         {
-            this.callout = ImGearARTFactory.CreateCallout((int)type, pointX, pointY, line);
+            this.callout = A.F.CreateXMLcallout((int)type, pointX, pointY, line);
         }
         #region INotifyPropertyChanged Members
 
@@ -155,7 +155,7 @@ namespace ImageGear.ART
             {
                 // Builds a new border wrapper and subscribes to it on every read. Wrappers already
                 // handed out stay subscribed to this callout.
-                ImGearARTBorder result = ImGearARTLoader.Border(this.callout.Line);
+                ImGearARTBorder result = A.F.CreateBorder(this.callout.Line);
                 if (result != null)
                 {
                     result.PropertyChanged += Line_PropertyChanged;
@@ -166,7 +166,7 @@ namespace ImageGear.ART
 
             set
             {
-                ImGearARTXMLline newValue = ImGearARTSaver.Border(value);
+                ImGearARTXMLline newValue = A.F.CreateXMLline(value);
                 // Compares references after conversion, so the result depends on whether the
                 // converter returns the stored element for an unchanged border.
                 if ((object)this.callout.Line != (object)newValue)

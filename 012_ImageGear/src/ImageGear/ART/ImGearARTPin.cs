@@ -25,12 +25,12 @@ namespace ImageGear.ART
         {
             // Passes alignment 0 to the factory, so this pin takes whatever alignment the value 0
             // stands for.
-            this.pin = ImGearARTFactory.CreatePin(0, color);
+            this.pin = A.F.CreateXMLpin(0, color);
         }
 
         public ImGearARTPin(IImGearRGBQuad color, ImGearARTPinAlignment alignment)
         {
-            this.pin = ImGearARTFactory.CreatePin((int)alignment, color);
+            this.pin = A.F.CreateXMLpin((int)alignment, color);
         }
         #region INotifyPropertyChanged Members
 
@@ -110,12 +110,12 @@ namespace ImageGear.ART
             {
                 // Builds a color object on each read, so two reads may not return the same
                 // instance.
-                return ImGearARTLoader.RGBToColor(this.pin.Color);
+                return A.F.CreateColor(this.pin.Color);
             }
 
             set
             {
-                ImGearARTXMLrgb newValue = ImGearARTSaver.colorToRGB(value);
+                ImGearARTXMLrgb newValue = A.F.CreateXMLrgb(value);
                 // Compares references, not color values. A freshly converted color is a different
                 // object from the stored one, so this usually counts as a change even when the
                 // color is the same.
