@@ -229,7 +229,7 @@ namespace A
                             // Any ImageGear error while decoding the icon leaves the icon null, so
                             // a corrupt icon never stops the page from loading. Errors that are
                             // not ImageGear exceptions, such as bad Base64, still propagate.
-                            popupTextIcon = ImageGear.Formats.ImGearFileFormats.D((Stream)stream, 0) as ImageGear.Core.ImGearRasterPage;
+                            popupTextIcon = ImageGear.Formats.ImGearFileFormats.LoadPage((Stream)stream, 0) as ImageGear.Core.ImGearRasterPage;
                         }
                     }
                 }
@@ -665,7 +665,7 @@ namespace A
                     {
                         // The icon is saved with the fixed saving mode and format constants so
                         // that CreatePopupTextIcon can decode it.
-                        ImageGear.Formats.ImGearFileFormats.I(popupIconPage, outputStream, 0, PopupIconSavingMode, PopupIconSavingFormat, null);
+                        ImageGear.Formats.ImGearFileFormats.SavePage(popupIconPage, outputStream.FB, 0, PopupIconSavingMode, PopupIconSavingFormat, null);
                         outputStream.OB(0L, 0);
                         byte[] blob = stream.ToArray();
                         iconString = Convert.ToBase64String(blob);

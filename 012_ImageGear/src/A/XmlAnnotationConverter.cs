@@ -129,7 +129,7 @@ namespace A
             buff.IB(bytesD, 0, bytesD.Length);
             buff.GB = 0;
             // load image
-            return (ImGearRasterPage)ImGearFileFormats.D(buff, 0);
+            return (ImGearRasterPage)ImGearFileFormats.LoadPage(buff.FB, 0);
         }
 
         /// <summary>
