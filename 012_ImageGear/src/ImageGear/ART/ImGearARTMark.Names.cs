@@ -23,10 +23,19 @@ namespace ImageGear.ART {
 		internal void BarcodeMeta(ImGearARTAccessRights accessToCheck) { CheckAccess(accessToCheck); }
 		internal void HD(ImGearARTAccessRights accessToCheck) { CheckAccess(accessToCheck); }
 		internal void AA(ImGearARTAccessRights accessToCheck) { CheckAccess(accessToCheck); }
+		internal void VerifyDenyRights(ImGearARTAccessRights accessToCheck) { CheckAccess(accessToCheck); }
 
 		// history transactions
 		internal bool AD() { return BeginMarkHistoryTransaction(); }
 		internal bool BD() { return EndMarkHistoryTransaction(); }
+		internal bool BeginChange() { return BeginMarkGroupedHistoryTransaction(); }
+		internal bool EndChange() { return EndMarkGroupedHistoryTransaction(); }
+		internal bool YC() { return BeginMarkGroupedHistoryTransaction(); }
+		internal bool ZC() { return EndMarkGroupedHistoryTransaction(); }
+		internal bool StartTransaction() { return BeginMarkGroupedHistoryTransaction(); }
+		internal bool EndTransaction() { return EndMarkGroupedHistoryTransaction(); }
+		internal bool SuspendShortcutAutoSave() { return BeginMarkGroupedHistoryTransaction(); }
+		internal bool ResumeShortcutAutoSave() { return EndMarkGroupedHistoryTransaction(); }
 
 		// user data
 		internal String RC() { return GetUserData(); }
@@ -45,6 +54,8 @@ namespace ImageGear.ART {
 		internal static ImGearRectangle LD(ImGearPoint center, ImGearRectangle rectangle, ImGearFlipModes flipMode) { return FlipRectangle(center, rectangle, flipMode); }
 		internal static ImGearPoint MD(ImGearPoint point, double scaleX, double scaleY) { return ScalePoint(point, scaleX, scaleY); }
 		internal static ImGearRectangle ND(ImGearRectangle rectangle, double scaleX, double scaleY) { return ScaleRectangle(rectangle, scaleX, scaleY); }
+		internal static ImGearRectangle ApplyScaling(ImGearRectangle rectangle, double scaleX, double scaleY) { return ScaleRectangle(rectangle, scaleX, scaleY); }
+		internal static ImGearRectangle ScaleRectangleForVectorMark(ImGearRectangle rectangle, double scaleX, double scaleY) { return ScaleRectangle(rectangle, scaleX, scaleY); }
 		internal static int OD(float lineWidth, double scaleX, double scaleY) { return EnlargeLine(lineWidth, scaleX, scaleY); }
 		internal static float PD(float lineWidth, double scaleX, double scaleY) { return EnlargeLineExactValue(lineWidth, scaleX, scaleY); }
 		internal static ImGearOrientationModes QD(ImGearOrientationModes current, ImGearRotationValues rotation) { return NextOrientationClockwise(current, rotation); }

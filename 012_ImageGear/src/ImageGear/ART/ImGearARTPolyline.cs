@@ -1023,7 +1023,7 @@ namespace ImageGear.ART {
             if (this.Color != null) {
                 // only draw if the line width is greater than 0
                 if (Width != 0) {
-                    float lineWidth = rp.DPI.ARTUnitsToPixels(this.Width);
+                    float lineWidth = rp.Context.V(this.Width);
                     drawPenColor = rp.Combine(255, (int)this.Color.Red, (int)this.Color.Green, (int)this.Color.Blue);
                     drawPen = new System.Drawing.Pen(drawPenColor, lineWidth);
                     switch (CapStyle) {
@@ -1063,8 +1063,8 @@ namespace ImageGear.ART {
             for (int i = 0; i < (Polyline.Points.Length - 1); i++) {
                 ImGearPoint startpt = A.F.CreatePoint(Polyline.Points[i].X, Polyline.Points[i].Y);
                 ImGearPoint endpt = A.F.CreatePoint(Polyline.Points[i + 1].X, Polyline.Points[i + 1].Y);
-                skipVertex[i] = ConvertWithOffset(rp.DPI, renderingOffset, startpt);
-                skipVertex[i + 1] = ConvertWithOffset(rp.DPI, renderingOffset, endpt);
+                skipVertex[i] = ConvertWithOffset(rp.Context, renderingOffset, startpt);
+                skipVertex[i + 1] = ConvertWithOffset(rp.Context, renderingOffset, endpt);
             }
             if (IsClosed == false) {
                 if (NumberOfPoints >= 2) {
@@ -1073,14 +1073,14 @@ namespace ImageGear.ART {
                     if (this.Color != null) {
                         ImGearARTLine.DrawHead(ref pt, pt2, this.StartHeadAngle, this.StartHeadLength, this.StartHeadType, g, (Width != 0) ? drawPen : null,
                         drawPenColor, headFillBrush, rp, renderingOffset);
-                        skipVertex[0] = ConvertWithOffset(rp.DPI, renderingOffset, pt);
+                        skipVertex[0] = ConvertWithOffset(rp.Context, renderingOffset, pt);
                     }
                     pt = this.GetPoint(NumberOfPoints - 1);
                     pt2 = this.GetPoint(NumberOfPoints - 2);
                     if (this.Color != null) {
                         ImGearARTLine.DrawHead(ref pt, pt2, this.EndHeadAngle, this.EndHeadLength, this.EndHeadType, g, (Width != 0) ? drawPen : null,
                         drawPenColor, headFillBrush, rp, renderingOffset);
-                        skipVertex[NumberOfPoints - 1] = ConvertWithOffset(rp.DPI, renderingOffset, pt);
+                        skipVertex[NumberOfPoints - 1] = ConvertWithOffset(rp.Context, renderingOffset, pt);
                     }
                 }
             }
@@ -1111,7 +1111,7 @@ namespace ImageGear.ART {
             boundingPts[4] = polylineEndBoundingPts[1];
             boundingPts[5] = polylineEndBoundingPts[2];
             for (int i = 1; i < (this.SelectionPoints.Count - 1); i++) {
-                boundingPts[5 + i] = rp.DPI.A2P(SelectionPoints[i]);
+                boundingPts[5 + i] = rp.Context.T(SelectionPoints[i]);
             }
             int x1 = boundingPts[0].X;
             int y1 = boundingPts[0].Y;
@@ -1125,7 +1125,7 @@ namespace ImageGear.ART {
             }
             // And since we pad the polyline so the end points our visible
             // we need to create a border just a little outside the polyline.
-            int pad = rp.DPI.ARTUnitsToPixels(this.Width);
+            int pad = rp.Context.V(this.Width);
             x1 -= 3 * pad;
             y1 -= 3 * pad;
             x2 += 3 * pad;
@@ -1135,8 +1135,8 @@ namespace ImageGear.ART {
 
 
         // Convert point to Windows coordinates with offset
-        private static System.Drawing.Point ConvertWithOffset(ImGearARTDPI dpi, System.Drawing.Point renderingOffset, ImGearPoint point) {
-            System.Drawing.Point convertedPoint = dpi.A2P(point);
+        private static System.Drawing.Point ConvertWithOffset(A.Q dpi, System.Drawing.Point renderingOffset, ImGearPoint point) {
+            System.Drawing.Point convertedPoint = dpi.T(point);
             convertedPoint.X = convertedPoint.X - renderingOffset.X;
             convertedPoint.Y = convertedPoint.Y - renderingOffset.Y;
             return convertedPoint;

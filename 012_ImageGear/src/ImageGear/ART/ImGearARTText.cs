@@ -1035,10 +1035,10 @@ namespace ImageGear.ART
             {
                 text = text.Remove(num, text.Length - num);
             }
-            Font font = modifiedStructure.Context.O(this.markXml.Font, A.c.A);
+            Font font = modifiedStructure.Context.O(this.markXml.Font, ImageGear.ART.Internal.PageCoordinateConverter._DEFAULT_DPI);
             StringFormat stringFormat = StringFormat.GenericTypographic;
             SizeF sizeF = graphics.MeasureString(text, font, 0, stringFormat);
-            ImGearOrientation finalOrientation = ImGearOrientation.Combine(modifiedStructure.Context.AB, this.Orientation);
+            ImGearOrientation finalOrientation = ImGearOrientation.Combine(new ImGearOrientation(modifiedStructure.Context.AB), new ImGearOrientation(this.Orientation));
             if (!ImGearARTText.KeepsTextAxes(finalOrientation.Value))
             {
                 sizeF = new System.Drawing.SizeF(sizeF.Height, sizeF.Width);
@@ -1085,14 +1085,14 @@ namespace ImageGear.ART
 			System.Drawing.SolidBrush solidBrush = null;
 			if (this.FillColor != null)
 			{
-				solidBrush = new System.Drawing.SolidBrush(modifiedStructure.Q(this.markXml.Opacity, (int)this.FillColor.Red, (int)this.FillColor.Green, (int)this.FillColor.Blue));
+				solidBrush = new System.Drawing.SolidBrush(modifiedStructure.CreateColor(this.markXml.Opacity, (int)this.FillColor.Red, (int)this.FillColor.Green, (int)this.FillColor.Blue));
 				graphics.FillRectangle(solidBrush, drawingNegativeRectangle);
 			}
 			System.Drawing.Color color = System.Drawing.Color.Transparent;
 			System.Drawing.Pen border = null;
 			if (this.Border != null && this.Border.Color != null && this.Border.Width > 0)
 			{
-				color = modifiedStructure.Q(this.markXml.Opacity, (int)this.Border.Color.Red, (int)this.Border.Color.Green, (int)this.Border.Color.Blue);
+				color = modifiedStructure.CreateColor(this.markXml.Opacity, (int)this.Border.Color.Red, (int)this.Border.Color.Green, (int)this.Border.Color.Blue);
 				float num = modifiedStructure.Context.V(this.Border.Width);
 				border = new System.Drawing.Pen(color, num);
 				if (this.BorderShading)
@@ -1144,7 +1144,7 @@ namespace ImageGear.ART
 			}
 			stringFormat.Alignment = stringAlignment;
 			stringFormat.LineAlignment = stringAlignment2;
-			ImGearOrientation finalOrientation = ImGearOrientation.Combine(modifiedStructure.Context.AB, this.Orientation);
+			ImGearOrientation finalOrientation = ImGearOrientation.Combine(new ImGearOrientation(modifiedStructure.Context.AB), new ImGearOrientation(this.Orientation));
 			System.Drawing.RectangleF rect = new System.Drawing.RectangleF((float)drawingNegativeRectangle2.Left, (float)drawingNegativeRectangle2.Top, (float)drawingNegativeRectangle2.Width, (float)drawingNegativeRectangle2.Height);
 			if (this.TextColor != null)
 			{
@@ -1162,8 +1162,8 @@ namespace ImageGear.ART
 				{
 					text = text.Remove(num2, text.Length - num2);
 				}
-				System.Drawing.SolidBrush solidBrush2 = new System.Drawing.SolidBrush(modifiedStructure.Q((int)this.TextColor.Red, (int)this.TextColor.Green, (int)this.TextColor.Blue));
-				Font modifiedFont = modifiedStructure.Context.O(this.markXml.Font, A.c.A);
+				System.Drawing.SolidBrush solidBrush2 = new System.Drawing.SolidBrush(modifiedStructure.CreateColor((int)this.TextColor.Red, (int)this.TextColor.Green, (int)this.TextColor.Blue));
+				Font modifiedFont = modifiedStructure.Context.O(this.markXml.Font, ImageGear.ART.Internal.PageCoordinateConverter._DEFAULT_DPI);
 				if (modifiedFont != null)
 				{
 					float width;
@@ -1299,7 +1299,7 @@ namespace ImageGear.ART
 						System.Drawing.Color color3 = System.Drawing.Color.Transparent;
 						if (this.Callout.Line.Color != null)
 						{
-							color3 = modifiedStructure.Q(this.markXml.Opacity, (int)this.Callout.Line.Color.Red, (int)this.Callout.Line.Color.Green, (int)this.Callout.Line.Color.Blue);
+							color3 = modifiedStructure.CreateColor(this.markXml.Opacity, (int)this.Callout.Line.Color.Red, (int)this.Callout.Line.Color.Green, (int)this.Callout.Line.Color.Blue);
 						}
 						else
 						{
@@ -1640,7 +1640,7 @@ namespace ImageGear.ART
 			try
 			{
 				Graphics graphics = ((UserControl)pageView).CreateGraphics();
-				A.Q iMGear_ART_renderer_row = new A.c(pageView, pageDisplay, (ImGearARTPage)pageDisplay.ARTPage, graphics, 0, 0);
+				A.Q iMGear_ART_renderer_row = new ImageGear.ART.Internal.PageCoordinateConverter(pageView, pageDisplay, (ImGearARTPage)pageDisplay.ARTPage, graphics, 0, 0);
 				System.Drawing.Rectangle rectangle = iMGear_ART_renderer_row.R(this.Bounds);
 				this.editTextBox = new TextBox();
 				this.editTextBox.Multiline = true;
@@ -1662,7 +1662,7 @@ namespace ImageGear.ART
 				{
 					this.editTextBox.BackColor = System.Drawing.Color.White;
 				}
-				this.editTextBox.Font = iMGear_ART_renderer_row.O(this.markXml.Font, A.c.A);
+				this.editTextBox.Font = iMGear_ART_renderer_row.O(this.markXml.Font, ImageGear.ART.Internal.PageCoordinateConverter._DEFAULT_DPI);
 				if (this.AutoSize)
 				{
 					this.editTextBox.Left = rectangle.Left - this.editTextBox.Margin.Left;
@@ -1771,11 +1771,11 @@ namespace ImageGear.ART
             A.Q renderer;
             if (this.ParentGroup == null || this.ParentGroup.ParentPage == null)
             {
-                renderer = new A.c(pageView, (ImGearPageDisplay)pageDisplay, (ImGearARTPage)pageDisplay.ARTPage, graphics, 0, 0);
+                renderer = new ImageGear.ART.Internal.PageCoordinateConverter(pageView, (ImGearPageDisplay)pageDisplay, (ImGearARTPage)pageDisplay.ARTPage, graphics, 0, 0);
             }
             else
             {
-                renderer = new A.c(pageView, (ImGearPageDisplay)pageDisplay, this.ParentGroup.ParentPage, graphics, 0, 0);
+                renderer = new ImageGear.ART.Internal.PageCoordinateConverter(pageView, (ImGearPageDisplay)pageDisplay, this.ParentGroup.ParentPage, graphics, 0, 0);
             }
             StringFormat stringFormat = StringFormat.GenericTypographic;
             switch (this.AlignmentH)
@@ -1805,7 +1805,7 @@ namespace ImageGear.ART
             System.Drawing.Rectangle rectangle = renderer.R(bounds);
             SizeF sizeF = new SizeF(rectangle.Width, rectangle.Height);
             SizeF size = sizeF;
-            System.Drawing.Font modifiedFont = renderer.O(this.markXml.Font, A.c.A);
+            System.Drawing.Font modifiedFont = renderer.O(this.markXml.Font, ImageGear.ART.Internal.PageCoordinateConverter._DEFAULT_DPI);
             graphics.PageUnit = GraphicsUnit.Pixel;
             graphics.TextRenderingHint = System.Drawing.Text.TextRenderingHint.AntiAlias;
             if (autoFitMode != ImGearARTTextAutoFitMode.None)
@@ -1819,7 +1819,7 @@ namespace ImageGear.ART
                     size = ImGearARTText.MeasureTextExtent(actualText, modifiedFont, stringFormat, graphics);
                 }
             }
-            ImGearOrientation finalOrientation = ImGearOrientation.Combine(renderer.AB, this.Orientation);
+            ImGearOrientation finalOrientation = ImGearOrientation.Combine(new ImGearOrientation(renderer.AB), new ImGearOrientation(this.Orientation));
             if (!ImGearARTText.KeepsTextAxes(finalOrientation.Value))
             {
                 size = new SizeF(size.Height, size.Width);
@@ -1925,7 +1925,7 @@ namespace ImageGear.ART
             {
                 page = this.ParentGroup.ParentPage;
             }
-            A.Q renderer = new A.c(pageView, (ImGearPageDisplay)pageDisplay, page, graphics, 0, 0);
+            A.Q renderer = new ImageGear.ART.Internal.PageCoordinateConverter(pageView, (ImGearPageDisplay)pageDisplay, page, graphics, 0, 0);
             
             StringFormat stringFormat = StringFormat.GenericTypographic;
             switch (this.AlignmentH)
@@ -1957,7 +1957,7 @@ namespace ImageGear.ART
             System.Drawing.Rectangle rectangle = renderer.R(bounds);
             SizeF sizeF = new SizeF(rectangle.Width, rectangle.Height);
 
-            System.Drawing.Font modifiedFont = renderer.O(this.markXml.Font, A.c.A);
+            System.Drawing.Font modifiedFont = renderer.O(this.markXml.Font, ImageGear.ART.Internal.PageCoordinateConverter._DEFAULT_DPI);
 
             graphics.PageUnit = GraphicsUnit.Pixel;
             graphics.TextRenderingHint = System.Drawing.Text.TextRenderingHint.AntiAlias;
