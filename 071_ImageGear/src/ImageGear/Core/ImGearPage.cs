@@ -286,6 +286,14 @@ namespace ImageGear.Core
             return true;
         }
 
+        /// <summary>
+        /// Whether the page holds pixels or drawing; a page that is no vector page holds pixels.
+        /// </summary>
+        internal virtual ImGearPageKind GetKind()
+        {
+            return this is ImGearVectorPage ? ImGearPageKind.Vector : ImGearPageKind.Raster;
+        }
+
         internal virtual bool CanTransform()
         {
             return true;
