@@ -189,17 +189,17 @@ namespace Mail
                         break;
                     case 1:
                         ImGearRasterProcessing.Reduce(imgPage, new ImGearColorSpace(ImGearColorSpaceIDs.IG_CS_RGB),
-                                                      new[] { 1 }, ImGearReductionMethods.IG_REDUCTION_ORDERED,
+                                                      new[] { 1 }, ImGearReductionMethods.BAYER,
                                                       null);
                         break;
                     case 4:
                         ImGearRasterProcessing.Reduce(imgPage, new ImGearColorSpace(ImGearColorSpaceIDs.IG_CS_RGB),
-                                                      new[] { 4 }, ImGearReductionMethods.IG_REDUCTION_UNIFORM,
+                                                      new[] { 4 }, ImGearReductionMethods.SCALE,
                                                       null);
                         break;
                     case 8:
                         ImGearRasterProcessing.Reduce(imgPage, new ImGearColorSpace(ImGearColorSpaceIDs.IG_CS_RGB),
-                                                      new[] { 8 }, ImGearReductionMethods.IG_REDUCTION_UNIFORM,
+                                                      new[] { 8 }, ImGearReductionMethods.SCALE,
                                                       null);
                         break;
                 }

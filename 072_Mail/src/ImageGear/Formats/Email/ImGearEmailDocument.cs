@@ -93,15 +93,15 @@ namespace ImageGear.Formats.Email
             }
         }
 
-        internal override bool SaveDocument(ImGearInputSource context, int pageNumber, int modeOrImageFormat, int formatOrCompression,
-                                      object saveOptions)
+        internal override bool SaveDocumentOptimization(Palettes.BinaryStream context, int pageNumber, int modeOrImageFormat, int formatOrCompression,
+                                      ImGearSaveOptions saveOptions)
         {
             // Only the low 16 bits are compared with the PDF format id. Any other format returns
             // false and nothing is written.
             if ((formatOrCompression & 0xFFFF) == (int)ImGearFormats.Pdf)
             {
                 // Saves the single page, or null when the document has no pages.
-                ImGearFileFormats.SaveDocument(Pages.Count > 0 ? Pages[0] : null, context, pageNumber, (ImGearSavingModes)modeOrImageFormat,
+                ImGearFileFormats.SavePage(Pages.Count > 0 ? Pages[0] : null, context.BaseStream(), pageNumber, (ImGearSavingModes)modeOrImageFormat,
                                       (ImGearSavingFormats)formatOrCompression, (ImGearSaveOptions)saveOptions);
                 return true;
             }
