@@ -49,6 +49,21 @@ IGAPI int32_t CPDFEngine_GetInitCount(void *handle)
 	return (int32_t)ig_prop_int(handle, "InitCount");
 }
 
+/* whether XFA forms are read: the PDF filter's "XFAAllowed" parameter, kept for the process */
+static int32_t xfa_allowed;
+
+IGAPI int32_t CPDFEngine_GetXFAAllowed(void)
+{
+	ig_trace("CPDFEngine_GetXFAAllowed");
+	return xfa_allowed;
+}
+
+IGAPI void CPDFEngine_SetXFAAllowed(int32_t allowed)
+{
+	ig_trace("CPDFEngine_SetXFAAllowed");
+	xfa_allowed = allowed != 0;
+}
+
 /* ---------- documents ---------- */
 
 static ig_obj *doc_of(void *handle)
@@ -659,11 +674,14 @@ IGAPI void CPDEContent_AddElement(void *content, int32_t precedingIndex, void *e
 		ig_fail(c, IG_STATUS_ARGUMENT, "CPDEContent_AddElement: no element");
 		return;
 	}
-	/* after the element at precedingIndex; -1 puts it first */
-	if (precedingIndex < -1 || precedingIndex >= c->nitems) {
+	/* after the element at precedingIndex; -1 puts it first, an index past the last element
+	 * appends (the callers pass 2147483646 for "after the last") */
+	if (precedingIndex < -1) {
 		ig_index_error(c, "CPDEContent_AddElement", precedingIndex);
 		return;
 	}
+	if (precedingIndex >= c->nitems)
+		precedingIndex = c->nitems - 1;
 	ig_insert(c, precedingIndex + 1, e);
 }
 

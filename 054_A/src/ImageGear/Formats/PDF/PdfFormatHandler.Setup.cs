@@ -46,6 +46,11 @@ namespace Core {
 			parameters.Add(new ImGearControlParameter(hb.ResourceStrings.Options(), ImGearPDFSaveFlags.FULL));
 			parameters.Add(new ImGearControlParameter(hb.ResourceStrings.ImageQuality(), 75));
 			parameters.Add(new ImGearControlParameter(hb.ResourceStrings.MaxImageComponents(), 4));
+			// whether XFA forms are read, under the name the programs set it by; kept by the engine
+			ImGearControlParameter xfaAllowed = new ImGearControlParameter("XFAAllowed", false);
+			xfaAllowed.AddValueGetter(GetXfaAllowed);
+			xfaAllowed.AddValueSetter(SetXfaAllowed);
+			parameters.Add(xfaAllowed);
 		}
 	}
 }
