@@ -1152,6 +1152,8 @@ IGAPI int32_t CPDFAcroformField_IndexOfWidget(void *field, void *widget)
 	return ig_index_of(field_of(field), ig_get(widget));
 }
 
+static ig_obj *new_option(void *field, const wchar_t *exportValue, const wchar_t *label);
+
 IGAPI void *CPDFAcroformField_AttachNewWidget(void *field, void *page, IGFixedRect *rect)
 {
 	ig_trace("CPDFAcroformField_AttachNewWidget");
@@ -1164,6 +1166,12 @@ IGAPI void *CPDFAcroformField_AttachNewWidget(void *field, void *page, IGFixedRe
 	}
 	ig_obj *w = new_widget(pageData, rect, (int32_t)ig_prop_int(f, "FieldType"));
 	attach_widget(f, w);
+	/* a radio button added to a group is one more option of it, in the order the widgets come */
+	if (ig_prop_int(f, "FieldType") == FT_RADIO) {
+		ig_obj *o = new_option(field, NULL, NULL);
+		if (o != NULL)
+			ig_set_ptr(o, "Widget", w);
+	}
 	return w;
 }
 
