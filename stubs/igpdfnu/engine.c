@@ -80,7 +80,10 @@ static void modified(ig_obj *doc)
 IGAPI void *CPDFDocument_Create(void)
 {
 	ig_trace("CPDFDocument_Create");
-	return ig_new("CPDDoc", NULL);
+	ig_obj *doc = ig_new("CPDDoc", NULL);
+	/* a new document is a PDF: the engine's format code 56, which 054 reads as ImGearFormats.PDF */
+	ig_set_int(doc, "Format", 56);
+	return doc;
 }
 
 /* Opening is refused: the document comes back in error state, as the engine reports a file it
