@@ -49,6 +49,21 @@ IGAPI int32_t CPDFEngine_GetInitCount(void *handle)
 	return (int32_t)ig_prop_int(handle, "InitCount");
 }
 
+/* whether XFA forms are read: the PDF filter's "XFAAllowed" parameter, kept for the process */
+static int32_t xfa_allowed;
+
+IGAPI int32_t CPDFEngine_GetXFAAllowed(void)
+{
+	ig_trace("CPDFEngine_GetXFAAllowed");
+	return xfa_allowed;
+}
+
+IGAPI void CPDFEngine_SetXFAAllowed(int32_t allowed)
+{
+	ig_trace("CPDFEngine_SetXFAAllowed");
+	xfa_allowed = allowed != 0;
+}
+
 /* ---------- documents ---------- */
 
 static ig_obj *doc_of(void *handle)
@@ -65,7 +80,10 @@ static void modified(ig_obj *doc)
 IGAPI void *CPDFDocument_Create(void)
 {
 	ig_trace("CPDFDocument_Create");
-	return ig_new("CPDDoc", NULL);
+	ig_obj *doc = ig_new("CPDDoc", NULL);
+	/* a new document is a PDF: the engine's format code 56, which 054 reads as ImGearFormats.PDF */
+	ig_set_int(doc, "Format", 56);
+	return doc;
 }
 
 /* Opening is refused: the document comes back in error state, as the engine reports a file it
@@ -659,11 +677,14 @@ IGAPI void CPDEContent_AddElement(void *content, int32_t precedingIndex, void *e
 		ig_fail(c, IG_STATUS_ARGUMENT, "CPDEContent_AddElement: no element");
 		return;
 	}
-	/* after the element at precedingIndex; -1 puts it first */
-	if (precedingIndex < -1 || precedingIndex >= c->nitems) {
+	/* after the element at precedingIndex; -1 puts it first, an index past the last element
+	 * appends (the callers pass 2147483646 for "after the last") */
+	if (precedingIndex < -1) {
 		ig_index_error(c, "CPDEContent_AddElement", precedingIndex);
 		return;
 	}
+	if (precedingIndex >= c->nitems)
+		precedingIndex = c->nitems - 1;
 	ig_insert(c, precedingIndex + 1, e);
 }
 
@@ -1134,6 +1155,8 @@ IGAPI int32_t CPDFAcroformField_IndexOfWidget(void *field, void *widget)
 	return ig_index_of(field_of(field), ig_get(widget));
 }
 
+static ig_obj *new_option(void *field, const wchar_t *exportValue, const wchar_t *label);
+
 IGAPI void *CPDFAcroformField_AttachNewWidget(void *field, void *page, IGFixedRect *rect)
 {
 	ig_trace("CPDFAcroformField_AttachNewWidget");
@@ -1146,6 +1169,12 @@ IGAPI void *CPDFAcroformField_AttachNewWidget(void *field, void *page, IGFixedRe
 	}
 	ig_obj *w = new_widget(pageData, rect, (int32_t)ig_prop_int(f, "FieldType"));
 	attach_widget(f, w);
+	/* a radio button added to a group is one more option of it, in the order the widgets come */
+	if (ig_prop_int(f, "FieldType") == FT_RADIO) {
+		ig_obj *o = new_option(field, NULL, NULL);
+		if (o != NULL)
+			ig_set_ptr(o, "Widget", w);
+	}
 	return w;
 }
 
