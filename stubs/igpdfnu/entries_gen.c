@@ -3856,3 +3856,17 @@ IGAPI void CPS_HandleCatch(void)
 	return;
 }
 
+IGAPI int32_t PDPref_GetAllowRelaxedSyntax(int32_t *p0)
+{
+	ig_trace("PDPref_GetAllowRelaxedSyntax");
+	if (p0) *p0 = 0;
+	return (int32_t)ig_prop_int(NULL, "AllowRelaxedSyntax");
+}
+
+IGAPI int32_t PDPref_SetAllowRelaxedSyntax(int32_t p0)
+{
+	ig_trace("PDPref_SetAllowRelaxedSyntax");
+	(void)p0;
+	return 0;
+}
+

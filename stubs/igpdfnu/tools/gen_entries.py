@@ -83,7 +83,7 @@ for f, s in texts.items():
 decls = []
 for f in files:
     s = texts[f]
-    for m in re.finditer(r'\[\s*DllImport\s*\(', s):
+    for m in re.finditer(r'\[\s*(?:System\.Runtime\.InteropServices\.)?DllImport\s*\(', s):
         a = m.end() - 1; b = close_of(s, a, '(', ')')
         args = split_top(s[a + 1:b])
         if args[0] not in LIBS:
