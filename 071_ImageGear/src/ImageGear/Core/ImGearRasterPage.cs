@@ -43,6 +43,13 @@ namespace ImageGear.Core
 			this.colorProfile = colorProfile;
 		}
 
+		/// <summary>Creates a page sharing the given DIB, metadata and orientation, with DICOM display settings (059's shape).</summary>
+		internal ImGearRasterPage(ImGearDIB dib, ImGearROI roi, ImGearMetadataHead metadata, IImGearOrientation orientation, IImGearDICOMDisplaySettings dicomDisplaySettings, ImGearColorProfile colorProfile)
+			: this(dib, roi, metadata, orientation, colorProfile)
+		{
+			this.dicomDisplaySettings = dicomDisplaySettings;
+		}
+
 		/// <summary>Gets or sets the colour profile of the pixels (null when none is attached).</summary>
 		public ImGearColorProfile ColorProfile
 		{

@@ -831,6 +831,15 @@ namespace ImageGear.Formats
 		UUID_ID = 29,
 		UUID_DATA = 30,
 		XMP = 31,
+		// the tags 059's JPEG 2000 codec maps by their native box numbers (2, 3, 6; the free
+		// numbers 22 and 23 for the Java labels), distinct because they stand beside XML and UUID
+		// as case labels; None for a native tag with no name
+		None = 0,
+		JP2Signature = 2,
+		JP2ImageHeader = 3,
+		JP2Colourspec = 6,
+		JAVA_CLASS = 22,
+		JAVA_TEXT = 23,
 	};
 	/// <summary>
 	/// Only UNKNOWN has an explicit value, and the rest follow in order: INT8 is 1, UINT8 is 2, and
@@ -857,6 +866,9 @@ namespace ImageGear.Formats
 		INT64,
 		UINT64,
 		VARIABLE_UINT,
+		// 059's JPEG 2000 metadata: a 16-byte identifier and a byte stream (new types, at the end)
+		GUID = 17,
+		STREAM = 18,
 		// Names 059's JPEG 2000 metadata reader uses (bytes, ints, text, floats, raw data; none)
 		None = UNKNOWN,
 		UI8 = UINT8,
