@@ -480,7 +480,7 @@ namespace Grading
 				destinationHandle = GCHandle.ToIntPtr( GCHandle.Alloc( destinationContext ) );
 
 				ImGearJPEG2K.Jpeg2KOptions options = ( ImGearJPEG2K.Jpeg2KOptions ) CreateLoadState();
-				ImGearMetadataLeaf leaf = ( ( ImGearMetadataTree ) metadata.Child ).Children.L( ImGearJP2TagIDs.CSTY );
+				ImGearMetadataLeaf leaf = ( ( ImGearMetadataTree ) metadata.Child ).Children.FindLeaf( ImGearJP2TagIDs.CSTY );
 				
 				if (leaf != null)
 				{

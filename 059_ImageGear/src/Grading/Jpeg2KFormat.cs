@@ -167,7 +167,7 @@ namespace Grading
                 handle = GCHandle.FromIntPtr(dibHandle);
                 Jpeg2kNative.DibHandle dib = handle.Target as Jpeg2kNative.DibHandle;
                 page.AL = context.MetadataHead.Child as ImGearMetadataTree;
-                page.AL.M();
+                page.AL.ClearParent();
                 channelCount = dib.ChannelCount;
                 // Only the first channel's depth is kept. ToRasterPage then applies that one depth
                 // to every channel.

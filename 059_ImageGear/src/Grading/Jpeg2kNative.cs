@@ -978,7 +978,7 @@ namespace Grading
 					// 1-bit rows are packed to a 32-bit aligned byte count. For example, width 100
 					// becomes 128 bits, so 16 bytes.
 					byte[] array = new byte[(context.RasterPage.DIB.Width + 31 & -32) >> 3];
-					GDB.S((int[])raster.Content, array, 0, array.Length);
+					Palettes.D.a((int[])raster.Content, array, 0, array.Length);
 					Marshal.Copy(array, 0, context.ColorBuffer, array.Length);
 				}
 				else
@@ -1063,7 +1063,7 @@ namespace Grading
 					byte[] array = new byte[byteCount];
 					Marshal.Copy(source, array, 0, byteCount);
 					byte[] array2 = new byte[destinationSize];
-					GDB.Z(array, 0, array2, 0, Math.Min(pixelCount, destinationSize));
+					Palettes.D.A(array, 0, array2, 0, Math.Min(pixelCount, destinationSize));
 					Marshal.Copy(array2, 0, destination, destinationSize);
 					return 0;
 				}
@@ -1678,11 +1678,11 @@ namespace Grading
 					{
 						return 0;
 					}
-					// itemType 2 strings are encoded with IBB.C and zero-terminated. Others go
+					// itemType 2 strings are encoded as UTF-8 and zero-terminated. Others go
 					// through ANSI with a single NUL, which is counted in the length.
 					if (itemType == 2u)
 					{
-						byte[] array2 = IBB.C(text);
+						byte[] array2 = App.ByteConversion.ByteStringCodec.UTF8BufferEncode(text);
 						bufferSize = array2.Length + 2;
 						newValueLength = array2.Length;
 						newValue = Jpeg2kNative.ExportedMalloc(bufferSize);

@@ -266,7 +266,7 @@ namespace ImageGear.Formats.JPEG2K
 
     /// <summary>
     /// Works only when XMP parsing is requested. It looks for an Exif label tree whose byte order
-    /// leaf holds the 16-byte GUID in MetadataCodec.H. It then decodes the stream leaf in that tree
+    /// leaf holds the 16-byte GUID in App.ByteConversion.XmpCodec.ExtensionTrailer. It then decodes the stream leaf in that tree
     /// and puts the decoded tree in the stream leaf's place. Any null or mismatch at any level
     /// leaves the metadata unchanged.
     /// </summary>
@@ -320,7 +320,7 @@ namespace ImageGear.Formats.JPEG2K
                         {
                           // Bytes are compared one by one, and the first difference ends the
                           // match.
-                          if (ByteOrderGuidCandidate[i] != MetadataCodec.H[i])
+                          if (ByteOrderGuidCandidate[i] != App.ByteConversion.XmpCodec.ExtensionTrailer[i])
                           {
                             ByteOrderGuidFound = false;
                             break;
@@ -353,8 +353,8 @@ namespace ImageGear.Formats.JPEG2K
                               try
                               {
                                 ImGearMetadataTree Buffer =
-                                  (ImGearMetadataTree)MetadataCodec.
-                                    O(new System.IO.MemoryStream(ExifData,
+                                  (ImGearMetadataTree)App.ByteConversion.XmpCodec.
+                                    ReadMetadata(new System.IO.MemoryStream(ExifData,
                                       false));
                                 if (Buffer != null)
                                 {
@@ -411,12 +411,12 @@ namespace ImageGear.Formats.JPEG2K
     private static Byte[] BuildExifData(ImGearMetadataTree ExifMetadata,
       ImGearRasterPage Page, App.Core.ConversionContext SizeData, ImGearFormats LeadBuffer)
     {
-      MetadataCodec.MC(ExifMetadata, LeadBuffer);
-      MetadataCodec.NC(ExifMetadata, ((ImGearPage)Page).Metadata);
-      MetadataCodec.OC(ExifMetadata, ((ImGearPage)Page).Metadata);
-      MetadataCodec.RC(ExifMetadata, (ImGearPage)Page, SizeData);
+      App.ByteConversion.XmpCodec.SetMimeType(ExifMetadata, LeadBuffer);
+      App.ByteConversion.XmpCodec.ApplyTiffFromHead(ExifMetadata, ((ImGearPage)Page).Metadata);
+      App.ByteConversion.XmpCodec.ApplyExifFromHead(ExifMetadata, ((ImGearPage)Page).Metadata);
+      App.ByteConversion.XmpCodec.ApplyPageProperties(ExifMetadata, (ImGearPage)Page, SizeData);
 
-      return MetadataCodec.GB(ExifMetadata);
+      return App.ByteConversion.XmpCodec.ToXmlBytes(ExifMetadata);
     } // BuildExifData.
     
     /// <summary>
@@ -443,7 +443,7 @@ namespace ImageGear.Formats.JPEG2K
         ((ImGearPage)Page).Metadata.Child = ReturnValue.Clone();
         
         // Trying to get already existed new metadata (i.e. old Exif metadata).
-        ImGearMetadataTree TempMetadata = MetadataCodec.AC(((ImGearPage)Page).Metadata);
+        ImGearMetadataTree TempMetadata = App.ByteConversion.XmpCodec.FindXmpNode(((ImGearPage)Page).Metadata);
         // If there is no Exif data, the clone is left as it is.
         if (TempMetadata != null)
         {
@@ -467,7 +467,7 @@ namespace ImageGear.Formats.JPEG2K
       {
         // The source metadata is in another format, so Exif is wrapped in a new UUID tree under a
         // fresh root.
-        ImGearMetadataTree TempMetadata = MetadataCodec.AC(((ImGearPage)Page).Metadata);
+        ImGearMetadataTree TempMetadata = App.ByteConversion.XmpCodec.FindXmpNode(((ImGearPage)Page).Metadata);
 
         // No EXIF tree in original file. Create one.
         if (TempMetadata != null)
@@ -489,7 +489,7 @@ namespace ImageGear.Formats.JPEG2K
           // Put byte order "Guid" into Exif UUID.
           ImGearMetadataLeaf ExifByteOrderGuid =
             new ImGearMetadataLeaf(NewFormat, ExifByteOrderGuidLabel,
-            MetadataCodec.H, ImGearNativeDataTypes.GUID, false);
+            App.ByteConversion.XmpCodec.ExtensionTrailer, ImGearNativeDataTypes.GUID, false);
 
           // The GUID leaf is added before the stream leaf. ReplaceXmpTree only replaces a stream
           // leaf at an index greater than 0.
