@@ -88,6 +88,10 @@ namespace ImageGear.Core
 		// the name the effects check their licence by
 		ImGearProcessing = PROCESSING,
 		// the name the JPEG 2000 formats check their licence by
-		JPEG_2000_FORMAT = JPEG2K
+		JPEG_2000_FORMAT = JPEG2K,
+		// the names the OCR library (050) checks its licences by
+		OcrEnabled = REC_OCR,
+		FormattedOutputEnabled = REC_PDF_XPS,
+		AsianOcrEnabled = REC_OCR_ASIAN
 	}
 }

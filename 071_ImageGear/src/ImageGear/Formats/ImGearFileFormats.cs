@@ -1338,5 +1338,45 @@ namespace ImageGear.Formats
 		internal static ImGearFileFilters SecondaryFilters { get { return m_SystemFilters; } }
 
 		#endregion
+		/// <summary>
+		/// A 24-bit bitmap holding the pixels of a page of 8-bit RGB samples, with its resolution (the reverse of
+		/// ImGearRasterPage.CreateFromImage). The caller disposes it.
+		/// </summary>
+		internal static System.Drawing.Bitmap ExportPageToBitmap(ImGearPage page)
+		{
+			ImGearDIB dib = page.DIB;
+			int width = dib.Width;
+			int height = dib.Height;
+			System.Drawing.Bitmap bitmap = new System.Drawing.Bitmap(width, height, System.Drawing.Imaging.PixelFormat.Format24bppRgb);
+			System.Drawing.Imaging.BitmapData data = bitmap.LockBits(new System.Drawing.Rectangle(0, 0, width, height),
+				System.Drawing.Imaging.ImageLockMode.WriteOnly, System.Drawing.Imaging.PixelFormat.Format24bppRgb);
+			try
+			{
+				byte[] line = new byte[Math.Abs(data.Stride)];
+				for (int y = 0; y < height; y++)
+				{
+					ImGearArrayRef raster = dib.GetRaster(y);
+					byte[] samples = (byte[])raster.Content;
+					int offset = raster.Offset;
+					for (int x = 0; x < width; x++)
+					{
+						line[x * 3 + 2] = samples[offset++];
+						line[x * 3 + 1] = samples[offset++];
+						line[x * 3] = samples[offset++];
+					}
+					System.Runtime.InteropServices.Marshal.Copy(line, 0, new IntPtr(data.Scan0.ToInt64() + (long)y * data.Stride), line.Length);
+				}
+			}
+			finally
+			{
+				bitmap.UnlockBits(data);
+			}
+			var resolution = dib.ImageResolution;
+			if (resolution.XNumerator > 0 && resolution.YNumerator > 0)
+			{
+				bitmap.SetResolution((float)resolution.XNumerator / Math.Max(resolution.XDenominator, 1), (float)resolution.YNumerator / Math.Max(resolution.YDenominator, 1));
+			}
+			return bitmap;
+		}
 	}
 } //namespace

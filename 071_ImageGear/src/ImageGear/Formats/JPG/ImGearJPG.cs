@@ -27,6 +27,19 @@ namespace ImageGear.Formats.JPG
 		Decim_1x4_1x2_1x2,
 		// Downsampling to 4x4 for Y and 2x2 for both Cb and Cr (4x4, 2x2, 2x2)
 		Decim_4x4_2x2_2x2,
+		// the names the OCR library's PDF output (050) reads the decimation by
+		itobAuto = Decim_1x1_1x1_1x1,
+		itob1Chroma2 = Decim_2x1_1x1_1x1,
+		itob2Chroma1 = Decim_1x2_1x1_1x1,
+		itob2Chroma2 = Decim_2x2_1x1_1x1,
+		itobAll2Chroma1 = Decim_2x2_2x1_2x1,
+		itob4Chroma1 = Decim_4x2_1x1_1x1,
+		itob2Chroma4 = Decim_2x4_1x1_1x1,
+		itobAll4Chroma1 = Decim_4x1_1x1_1x1,
+		itob2Chroma2and1 = Decim_1x4_1x1_1x1,
+		itob2Chroma1and2 = Decim_4x1_2x1_2x1,
+		itob2Chroma2and2 = Decim_1x4_1x2_1x2,
+		itob4Chroma2and2 = Decim_4x4_2x2_2x2,
 	}
 	/// <summary>
 	/// Lossy is 0, so a zeroed options field selects lossy compression.
