@@ -499,14 +499,14 @@ namespace A
 
             // The threshold is set again after clamping to 0..255. The value in this initializer
             // is overwritten.
-            ImGearReductionOptions options = new ImGearReductionOptions() { Bitonal = { Threshold = threshold, Mode = ImGearBitonalReductionModes.BITONAL_REDUCE_SIMPLE_THRESHOLDING } };
+            ImGearReductionOptions options = new ImGearReductionOptions() { Bitonal = { Threshold = threshold, Mode = ImGearBitonalReductionModes.GRAYSCALE } };
             if (threshold < 0)
                 threshold = 0;
             else if (threshold > 255)
                 threshold = 255;
 
             options.Bitonal.Threshold = threshold;
-            options.Bitonal.Mode = ImGearBitonalReductionModes.BITONAL_REDUCE_SIMPLE_THRESHOLDING;
+            options.Bitonal.Mode = ImGearBitonalReductionModes.GRAYSCALE;
 
             ImGearRasterProcessing.Reduce(page, new ImGearColorSpace(ImGearColorSpaceIDs.COLORSPACE_GRAYSCALE), new int[] { 1 }, ImGearReductionMethods.BITONAL, options);
         }

@@ -767,7 +767,7 @@ namespace A
 					formats.Add(new App.Core.ChannelSpec(ImGearColorSpaceIDs.BGR, 16, 0, null));
 					break;
 			}
-			saveOptions = ImGearSaveOptions.H;
+			saveOptions = new ImGearSaveOptions();
 			saveOptions.ConversionMode = ImGearRasterConversionModes.Default;
 			saveOptions.ForceColorspace = forceColorSpace;
 			return App.Core.ConversionMatcher.PrepareSaveWithFlag(page, formats, saveOptions, convertFlag, true);
@@ -1155,10 +1155,10 @@ namespace A
 			}
 
 			ImGearPDEImageAttrs attrs = new ImGearPDEImageAttrs();
-			attrs.Flags = ImGearPDEImageAttrFlags.Image;
-			// An indexed color space also needs the IntDecode flag on the image.
+			attrs.Flags = ImGearPDEImageAttrFlags.EXTERNAL;
+			// An indexed color space also needs the INDEXED flag on the image.
 			if(space.Name.String == BVD.B(20870))
-				attrs.Flags |= ImGearPDEImageAttrFlags.IntDecode;
+				attrs.Flags |= ImGearPDEImageAttrFlags.INDEXED;
 			attrs.Width = page.Width;
 			attrs.Height = page.Height;
 			// Depths of 1 to 7 and 16 are kept as they are. Every other depth, including 24, is

@@ -79,7 +79,7 @@ namespace A
 
         public void F(ImGearRasterPage page, double angle)
         {
-            ImGearProcessing.Rotate(page, angle, ImGearRotationModes.LayoutRaster, this.CreateFillPixel(page), ImGearInterpolations.BILINEAR);
+            ImGearProcessing.Rotate(page, angle, ImGearRotationModes.CLIP, this.CreateFillPixel(page), ImGearInterpolations.BILINEAR);
         }
 
         private ImGearPixel CreateFillPixel(ImGearRasterPage page)
