@@ -23,6 +23,11 @@ namespace ImageGear.OCR
         /// <summary>
         /// character data w/ paragraph, font, and (xml) information.
         /// </summary>
-        XmlWithCoordinates
+        XmlWithCoordinates,
+
+        /// <summary>
+        /// the name 015 uses for SimpleText.
+        /// </summary>
+        PlainText = SimpleText
     }
 }
