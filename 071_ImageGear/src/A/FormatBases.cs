@@ -72,12 +72,12 @@ namespace A
     }
 
     /// <summary>The raster format base: ColorTransforms.RasterCodecBase.</summary>
-    internal abstract class LY : ColorTransforms.RasterCodecBase
+    internal abstract partial class LY : ColorTransforms.RasterCodecBase
     {
     }
 
     /// <summary>A page's header data: App.Core.ImageDataBase.</summary>
-    internal abstract class IY : App.Core.ImageDataBase
+    internal abstract partial class IY : App.Core.ImageDataBase
     {
         /// <summary>The page's metadata tree, under the short name the format parts use.</summary>
         internal ImageGear.Core.ImGearMetadataTree AL { get { return metadata; } set { metadata = value; } }
@@ -87,7 +87,7 @@ namespace A
     }
 
     /// <summary>Thumbnail and embedded-image header data: Accessors.SharedImageData.</summary>
-    internal abstract class JY : Accessors.SharedImageData
+    internal abstract partial class JY : Accessors.SharedImageData
     {
     }
 
@@ -115,7 +115,7 @@ namespace A
 namespace A
 {
     /// <summary>A strip decoder: App.ByteConversion.ScanlineDecoder.</summary>
-    internal abstract class TZ : App.ByteConversion.ScanlineDecoder
+    internal abstract partial class TZ : App.ByteConversion.ScanlineDecoder
     {
     }
 

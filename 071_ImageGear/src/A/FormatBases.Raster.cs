@@ -1,0 +1,136 @@
+namespace A
+{
+    // The short names the parts' raster format handlers, page headers and strip decoders override,
+    // each forwarding the readable core member it stands for.
+
+    internal abstract partial class LY
+    {
+        // JP IsFormat, WO GetPageCount, PP CreateLoadState, RP ReadHeader, TP ApplyHeader, UP CreatePage,
+        // EQ SavePage, GQ CreateWriter, CQ ReadDocumentHeader, ZP ReadThumbnailHeader, AQ WriteThumbnail,
+        // BQ CreateThumbnailPage, on the short-named stream VDB.
+        public abstract bool JP(VDB A);
+        public abstract int WO(VDB A, BY B);
+        public abstract BY PP();
+        public abstract IY RP(VDB A, int B, bool C, BY D);
+        public abstract void TP(ImageGear.Core.ImGearRasterPage A, VDB B, IY C);
+        public abstract ImageGear.Core.ImGearRasterPage UP(IY A);
+        public abstract void EQ(ImageGear.Core.ImGearRasterPage A, VDB B, int C, ImageGear.Formats.ImGearCompressions D,
+            ImageGear.Formats.ImGearSavingModes E, ImageGear.Formats.ImGearSaveOptions F, BY G);
+        public abstract XY GQ(ImageGear.Core.ImGearRasterPage A, BY B, ImageGear.Formats.ImGearCompressions C, ImageGear.Formats.ImGearSaveOptions D, bool E);
+        public virtual KY CQ(VDB A, bool B, BY C) { return null; }
+        public virtual JY ZP(VDB A, int B, bool C, BY D) { return null; }
+        public virtual void AQ(ImageGear.Core.ImGearRasterPage A, VDB B, JY C) { }
+        public virtual ImageGear.Core.ImGearRasterPage BQ(JY A) { return null; }
+
+        // The short-named reader over the same stream, at the same position.
+        static VDB V(Palettes.BinaryStream stream)
+        {
+            VDB v = VDB.WB(stream.BaseStream());
+            v.GB = stream.Position();
+            return v;
+        }
+
+        // Moves the stream to where the short-named reader stands.
+        static void R(Palettes.BinaryStream stream, VDB v)
+        {
+            stream.Position(v.GB);
+        }
+
+        // Writes what the short-named writer holds and moves the stream to its end.
+        static void W(Palettes.BinaryStream stream, VDB v)
+        {
+            v.HB();
+            stream.Position(v.GB);
+        }
+
+        public override bool IsFormat(Palettes.BinaryStream stream) { return JP(V(stream)); }
+        public override int GetPageCount(Palettes.BinaryStream stream, App.Core.LoadParameters loadOptions) { return WO(V(stream), (BY)loadOptions); }
+        public override App.Core.LoadParameters CreateLoadState() { return PP(); }
+
+        public override App.Core.ImageDataBase ReadHeader(Palettes.BinaryStream stream, int pageIndex, bool headerOnly, App.Core.LoadParameters paletteInfo)
+        {
+            VDB v = V(stream);
+            IY info = RP(v, pageIndex, headerOnly, (BY)paletteInfo);
+            R(stream, v);
+            return info;
+        }
+
+        public override void ApplyHeader(ImageGear.Core.ImGearRasterPage dataContainer, Palettes.BinaryStream stream, App.Core.ImageDataBase info)
+        {
+            VDB v = V(stream);
+            TP(dataContainer, v, (IY)info);
+            R(stream, v);
+        }
+
+        public override ImageGear.Core.ImGearRasterPage CreatePage(App.Core.ImageDataBase info) { return UP((IY)info); }
+
+        public override void SavePage(ImageGear.Core.ImGearRasterPage page, Palettes.BinaryStream stream, int page_index, ImageGear.Formats.ImGearCompressions compression,
+            ImageGear.Formats.ImGearSavingModes mode, ImageGear.Formats.ImGearSaveOptions options, App.Core.LoadParameters paletteInfo)
+        {
+            VDB v = V(stream);
+            EQ(page, v, page_index, compression, mode, options, (BY)paletteInfo);
+            W(stream, v);
+        }
+
+        public override App.Core.ConversionContext CreateWriter(ImageGear.Core.ImGearRasterPage page, App.Core.LoadParameters paletteInfo, ImageGear.Formats.ImGearCompressions compression,
+            ImageGear.Formats.ImGearSaveOptions options, bool dataPresent)
+        {
+            return GQ(page, (BY)paletteInfo, compression, options, dataPresent);
+        }
+
+        public override App.Core.PageIndex ReadDocumentHeader(Palettes.BinaryStream stream, bool headerOnly, App.Core.LoadParameters paletteInfo)
+        {
+            VDB v = V(stream);
+            KY index = CQ(v, headerOnly, (BY)paletteInfo);
+            R(stream, v);
+            return index;
+        }
+
+        public override Accessors.SharedImageData ReadThumbnailHeader(Palettes.BinaryStream stream, int pageIndex, bool headerOnly, App.Core.LoadParameters paletteInfo)
+        {
+            VDB v = V(stream);
+            JY info = ZP(v, pageIndex, headerOnly, (BY)paletteInfo);
+            R(stream, v);
+            return info;
+        }
+
+        public override void WriteThumbnail(ImageGear.Core.ImGearRasterPage dataContainer, Palettes.BinaryStream stream, Accessors.SharedImageData h)
+        {
+            VDB v = V(stream);
+            AQ(dataContainer, v, (JY)h);
+            W(stream, v);
+        }
+
+        public override ImageGear.Core.ImGearRasterPage CreateThumbnailPage(Accessors.SharedImageData h) { return BQ((JY)h); }
+    }
+
+    internal abstract partial class IY
+    {
+        /// <summary>The page's compression, under the short name the format parts use.</summary>
+        public abstract ImageGear.Formats.ImGearCompressions ZK { get; }
+
+        public override ImageGear.Formats.ImGearCompressions Compression { get { return ZK; } }
+    }
+
+    internal abstract partial class JY
+    {
+        /// <summary>The thumbnail's compression, under the short name the format parts use.</summary>
+        public abstract ImageGear.Formats.ImGearCompressions ZK { get; }
+
+        public override ImageGear.Formats.ImGearCompressions Compression { get { return ZK; } }
+    }
+
+    internal abstract partial class TZ
+    {
+        /// <summary>Decodes count bytes into output at offset, from the short-named stream VDB.</summary>
+        public abstract void DB(VDB A, byte[] B, int C, int D);
+
+        public override void Decode(Palettes.BinaryStream input, byte[] output, int offset, int count)
+        {
+            VDB v = VDB.WB(input.BaseStream());
+            v.GB = input.Position();
+            DB(v, output, offset, count);
+            input.Position(v.GB);
+        }
+    }
+}
