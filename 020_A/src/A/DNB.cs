@@ -1,3 +1,5 @@
+using KBB = A.BilevelRunLengthDIB;
+using LBB = A.InterleavedDIB;
 using ImageGear.Core;
 using ImageGear.Formats;
 using System;

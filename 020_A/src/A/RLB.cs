@@ -1,3 +1,5 @@
+using KBB = A.BilevelRunLengthDIB;
+using LBB = A.InterleavedDIB;
 using System.Collections;
 
 using ImageGear.Core;

@@ -506,17 +506,17 @@ namespace A
             return returnByte;
         }
 
-        public override BY CreateOptions()
+        public override BY PP()
         {
             return new XpmOptions();
         }
 
-        public override int MaxBytesCountForCheck(VDB src, BY options)
+        public override int WO(VDB src, BY options)
         {
             return 1;
         }
 
-        public override XY GetConversionInfo(ImGearRasterPage page, BY options, ImGearCompressions compression, ImGearSaveOptions saveOptions, bool throwException)
+        public override XY GQ(ImGearRasterPage page, BY options, ImGearCompressions compression, ImGearSaveOptions saveOptions, bool throwException)
         {
             _ = (XpmOptions)options;
 
@@ -766,9 +766,9 @@ namespace A
             return;
         }
 
-        public override void SaveImage(ImGearRasterPage page, VDB dest, int pageNumber, ImGearCompressions compression, ImGearSavingModes savingMode, ImGearSaveOptions saveOptions, BY options)
+        public override void EQ(ImGearRasterPage page, VDB dest, int pageNumber, ImGearCompressions compression, ImGearSavingModes savingMode, ImGearSaveOptions saveOptions, BY options)
         {
-            using (XY info = base.GetConversionInfo(page, options, compression, saveOptions))
+            using (XY info = base.GQ(page, options, compression, saveOptions))
             {
                 if (info == null)
                     ImGearException.ThrowError(ImGearErrorCodes.COMPRESSION_NOT_SUPPORTED, MOB.GetString(31), (int)ImGearFormats.XPM, (int)compression);
@@ -779,7 +779,7 @@ namespace A
             }
         }
 
-        public override ImGearRasterPage CreatePage(IY info)
+        public override ImGearRasterPage UP(IY info)
         {
             XpmHeaderInfo ImageInfo = (XpmHeaderInfo)info;
             ImGearRasterPage pImage = null;
@@ -875,7 +875,7 @@ namespace A
         ////////////////////////////////////////////////////////////////////
         // Verifies that the buffer contains an XPM file
 
-        public override bool IsFile(VDB src)
+        public override bool JP(VDB src)
         {
             bool bRes = false;
             int toRead = 7;              // how many bytes we work with.            
@@ -928,7 +928,7 @@ namespace A
         }
         //////////////////////////////////////////////////////////////
         ///////
-        public override IY GetPageInfo(VDB src, int pageIndex, bool getMetadata, BY options)
+        public override IY RP(VDB src, int pageIndex, bool getMetadata, BY options)
         {
             XpmHeaderInfo info = new XpmHeaderInfo();
             info.ReadHeader(src);
@@ -1018,7 +1018,7 @@ namespace A
             return pMap;
         }
 
-        public override void GetImageRaster(ImGearRasterPage page, VDB src, IY info)
+        public override void TP(ImGearRasterPage page, VDB src, IY info)
         {
             NameMapEntry modeInf = default(NameMapEntry);
             String editLine;
@@ -1521,7 +1521,7 @@ namespace A
                     ImGearException.ThrowError(ImGearErrorCodes.INVALID_FILE_FORMAT, MOB.GetString(13019));
             }
 
-            public override ImGearCompressions Compression
+            public override ImGearCompressions ZK
             {
                 get { return ImGearCompressions.UNCOMPRESSED; }
             }
