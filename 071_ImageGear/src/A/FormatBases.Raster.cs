@@ -102,6 +102,22 @@ namespace A
         }
 
         public override ImageGear.Core.ImGearRasterPage CreateThumbnailPage(Accessors.SharedImageData h) { return BQ((JY)h); }
+
+        /// <summary>The conversion a page needs before it is saved, with its data present: CreateWriter.</summary>
+        public XY GQ(ImageGear.Core.ImGearRasterPage A, BY B, ImageGear.Formats.ImGearCompressions C, ImageGear.Formats.ImGearSaveOptions D)
+        {
+            return (XY)CreateWriter(A, B, C, D);
+        }
+    }
+
+    internal partial class XY
+    {
+        // The short names the format parts use: A the target colour space, B the colour profile (B.B its
+        // palette), C the channel depths, K the row getter (called as K(dib, row, this)).
+        internal ImageGear.Core.ImGearColorSpace A { get { return Space; } set { Space = value; } }
+        internal ColorProfileData B { get { return Profile; } set { Profile = value; } }
+        internal int[] C { get { return Depths; } set { Depths = value; } }
+        internal App.Core.ProcessCallback K { get { return Layout; } set { Layout = value; } }
     }
 
     internal abstract partial class IY

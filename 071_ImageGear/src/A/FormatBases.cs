@@ -102,7 +102,7 @@ namespace A
     }
 
     /// <summary>The conversion a page needs before it is saved: App.Core.ConversionContext.</summary>
-    internal class XY : App.Core.ConversionContext
+    internal partial class XY : App.Core.ConversionContext
     {
     }
 

@@ -90,6 +90,9 @@ namespace App.Core
             // the white point chromaticities (x, y) of the page's colour, when known; without them the
             // TIFF writer drops its white point and primary tags
             public double[] WhitePoint;
+
+            /// <summary>The palette, under the short name the format parts use.</summary>
+            internal ImGearRGBQuad[] B { get { return Palette; } }
         }
     }
 }
