@@ -702,7 +702,7 @@ namespace A
             for (int i = 0; i < src.DIB.Height; i++)
             {
                 source = inf.GetColormapOneRaster(src.DIB, i, inf);
-                switch (inf.ChannelDepths.Length * inf.ChannelDepths[0])
+                switch (inf.C.Length * inf.C[0])
                 {
                     case 1:
                         GDB.Convert1To8((int[])source.Content,
