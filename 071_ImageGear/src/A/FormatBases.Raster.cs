@@ -22,6 +22,14 @@ namespace A
         public virtual void AQ(ImageGear.Core.ImGearRasterPage A, VDB B, JY C) { }
         public virtual ImageGear.Core.ImGearRasterPage BQ(JY A) { return null; }
 
+        protected ImageGear.Formats.ImGearFormats A { get { return formatId; } set { formatId = value; } }
+        protected string B { get { return formatName; } set { formatName = value; } }
+        protected string C { get { return defaultExtension; } set { defaultExtension = value; } }
+        protected string D { get { return mimeType; } set { mimeType = value; } }
+        protected string F { get { return fullFormatName; } set { fullFormatName = value; } }
+        protected ImageGear.Formats.ImGearFormatParameters G { get { return parameters; } }
+        protected ImageGear.Formats.ImGearFormatParameters H { get { return saveParameters; } }
+
         // The short-named reader over the same stream, at the same position.
         static VDB V(Palettes.BinaryStream stream)
         {

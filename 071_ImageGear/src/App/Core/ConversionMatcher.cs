@@ -554,7 +554,7 @@ namespace App.Core
 		public static ConversionContext SelectConversion(ImGearDIB dib, ArrayList candidates, ImGearRasterConversionModes mode, bool trace)
 		{
 			ColorSpaceInfo info = new ColorSpaceInfo(dib);
-			ConversionContext result = new ConversionContext();
+			ConversionContext result = new global::A.XY(); // the short-named context the format parts cast to
 			if (TryFindConversionWithPalette(info, result, candidates, dib.Palette) && mode == ImGearRasterConversionModes.DEFAULT)
 			{
 				if (TraceEnabled && trace)
