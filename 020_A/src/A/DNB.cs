@@ -1,5 +1,3 @@
-using KBB = A.BilevelRunLengthDIB;
-using LBB = A.InterleavedDIB;
 using ImageGear.Core;
 using ImageGear.Formats;
 using System;

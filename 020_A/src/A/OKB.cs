@@ -1,5 +1,3 @@
-using KBB = A.BilevelRunLengthDIB;
-using LBB = A.InterleavedDIB;
 using System;
 using System.Collections;
 using System.IO;

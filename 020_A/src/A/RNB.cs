@@ -525,7 +525,7 @@ namespace A
             for (int depth = 1; depth <= 8; depth++)
                 supported.Add(new EZ(ImGearColorSpaceIDs.I, depth, 0, null));
 
-            XY info = GZ.GetConversionInfo(page, supported, saveOptions, throwException);
+            XY info = GZ.U(page, supported, saveOptions, throwException);
             if (throwException && info != null)
             {
                 if (info.Destination.Palette == null)
