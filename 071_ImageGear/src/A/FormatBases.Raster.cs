@@ -7,16 +7,17 @@ namespace A
     {
         // JP IsFormat, WO GetPageCount, PP CreateLoadState, RP ReadHeader, TP ApplyHeader, UP CreatePage,
         // EQ SavePage, GQ CreateWriter, CQ ReadDocumentHeader, ZP ReadThumbnailHeader, AQ WriteThumbnail,
-        // BQ CreateThumbnailPage, on the short-named stream VDB.
-        public abstract bool JP(VDB A);
-        public abstract int WO(VDB A, BY B);
-        public abstract BY PP();
-        public abstract IY RP(VDB A, int B, bool C, BY D);
-        public abstract void TP(ImageGear.Core.ImGearRasterPage A, VDB B, IY C);
-        public abstract ImageGear.Core.ImGearRasterPage UP(IY A);
-        public abstract void EQ(ImageGear.Core.ImGearRasterPage A, VDB B, int C, ImageGear.Formats.ImGearCompressions D,
-            ImageGear.Formats.ImGearSavingModes E, ImageGear.Formats.ImGearSaveOptions F, BY G);
-        public abstract XY GQ(ImageGear.Core.ImGearRasterPage A, BY B, ImageGear.Formats.ImGearCompressions C, ImageGear.Formats.ImGearSaveOptions D, bool E);
+        // BQ CreateThumbnailPage, on the short-named stream VDB. A handler that overrides the readable
+        // members itself leaves these at their defaults.
+        public virtual bool JP(VDB A) { return false; }
+        public virtual int WO(VDB A, BY B) { return 0; }
+        public virtual BY PP() { return null; }
+        public virtual IY RP(VDB A, int B, bool C, BY D) { return null; }
+        public virtual void TP(ImageGear.Core.ImGearRasterPage A, VDB B, IY C) { }
+        public virtual ImageGear.Core.ImGearRasterPage UP(IY A) { return null; }
+        public virtual void EQ(ImageGear.Core.ImGearRasterPage A, VDB B, int C, ImageGear.Formats.ImGearCompressions D,
+            ImageGear.Formats.ImGearSavingModes E, ImageGear.Formats.ImGearSaveOptions F, BY G) { }
+        public virtual XY GQ(ImageGear.Core.ImGearRasterPage A, BY B, ImageGear.Formats.ImGearCompressions C, ImageGear.Formats.ImGearSaveOptions D, bool E) { return null; }
         public virtual KY CQ(VDB A, bool B, BY C) { return null; }
         public virtual JY ZP(VDB A, int B, bool C, BY D) { return null; }
         public virtual void AQ(ImageGear.Core.ImGearRasterPage A, VDB B, JY C) { }
@@ -130,16 +131,18 @@ namespace A
 
     internal abstract partial class IY
     {
-        /// <summary>The page's compression, under the short name the format parts use.</summary>
-        public abstract ImageGear.Formats.ImGearCompressions ZK { get; }
+        /// <summary>The page's compression, under the short name the format parts use (a page that
+        /// overrides Compression itself leaves it at its default).</summary>
+        public virtual ImageGear.Formats.ImGearCompressions ZK { get { return default(ImageGear.Formats.ImGearCompressions); } }
 
         public override ImageGear.Formats.ImGearCompressions Compression { get { return ZK; } }
     }
 
     internal abstract partial class JY
     {
-        /// <summary>The thumbnail's compression, under the short name the format parts use.</summary>
-        public abstract ImageGear.Formats.ImGearCompressions ZK { get; }
+        /// <summary>The thumbnail's compression, under the short name the format parts use (a thumbnail
+        /// that overrides Compression itself leaves it at its default).</summary>
+        public virtual ImageGear.Formats.ImGearCompressions ZK { get { return default(ImageGear.Formats.ImGearCompressions); } }
 
         public override ImageGear.Formats.ImGearCompressions Compression { get { return ZK; } }
     }
