@@ -16,6 +16,8 @@ namespace A
         BigEndian = B,
         MSBFirst = B,
         HiLo = B,
+        LITTLE_ENDIAN = A,
+        BIG_ENDIAN = B,
     }
 
     /// <summary>
@@ -33,6 +35,10 @@ namespace A
         End = C,
         SEEK_SET = A,
         SEEK_CUR = B,
+        IMG_BUFBEGIN = A,
+        RDB_BEGIN = A,
+        E_IGSEEK_SET = A,
+        E_IGSEEK_CURRENT = B,
     }
 
     /// <summary>
