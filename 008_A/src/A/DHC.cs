@@ -1,3 +1,4 @@
+using MY = App.Core.PageMode;
 namespace A
 {
     using ImageGear.Core;

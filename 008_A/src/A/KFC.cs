@@ -1,3 +1,4 @@
+using MY = App.Core.PageMode;
 using System;
 using System.IO;
 using ImageGear.Core;
@@ -7,7 +8,7 @@ namespace A
 {
     class KFC : HY
     {
-        private FY m_loadingSequence;
+        private HY m_loadingSequence;
         private LY m_directoryDecoder;
         protected const int VN = 128;
         protected const int WN = 4;
