@@ -54,6 +54,57 @@ namespace A
         public override App.Core.LoadParameters CreateLoadState() { return PP(); }
         public override bool CanSave(ImageGear.Core.ImGearPage page, ImageGear.Formats.ImGearCompressions compression, ImageGear.Formats.ImGearSaveOptions options) { return CP(page, compression, options); }
 
+        // The short names of the metadata members and the detailed detection (EP WriteMetadata, FP ReadMetadata,
+        // GP ReadPageMetadata, HP CopyMetadata, IP CopyPageMetadata, JP LoadDetailed); left alone they do what the
+        // core's readable members do.
+        public virtual void EP(VDB A, VDB B, ImageGear.Core.ImGearMetadataHead C) { ImageGear.Core.ImGearException.ThrowError(ImageGear.Core.ImGearErrorCodes.NOT_IMPLEMENTED_YET, Resources.ResourceStrings.SI()); }
+        public virtual ImageGear.Core.ImGearMetadataHead FP(VDB A, ImageGear.Formats.ImGearLoadOptions B) { return new ImageGear.Core.ImGearMetadataHead(); }
+        public virtual ImageGear.Core.ImGearMetadataHead GP(VDB A, int B, ImageGear.Formats.ImGearLoadOptions C)
+        {
+            if (B < 0)
+                ImageGear.Core.ImGearException.ThrowError(ImageGear.Core.ImGearErrorCodes.PAGE_NOT_PRESENT, Resources.ResourceStrings.Si());
+            return new ImageGear.Core.ImGearMetadataHead();
+        }
+        public virtual void HP(VDB A, VDB B, ImageGear.Core.ImGearMetadataHead C) { ImageGear.Core.ImGearException.ThrowError(ImageGear.Core.ImGearErrorCodes.NOT_IMPLEMENTED_YET, Resources.ResourceStrings.SI()); }
+        public virtual void IP(VDB A, VDB B, ImageGear.Core.ImGearMetadataHead C, int D) { ImageGear.Core.ImGearException.ThrowError(ImageGear.Core.ImGearErrorCodes.NOT_IMPLEMENTED_YET, Resources.ResourceStrings.SI()); }
+        public virtual bool JP(VDB A, ref CY B, BY C, ImageGear.Formats.ImGearLoadOptions D) { detectNotOverridden = true; return false; }
+
+        // Set by the default JP(VDB, ref CY, ...): the format does not override it, so the core's detection runs.
+        bool detectNotOverridden;
+
+        public override bool LoadDetailed(Palettes.BinaryStream stream, ref App.Core.MetadataHeadHolder info, App.Core.LoadParameters readParams, ImageGear.Formats.ImGearLoadOptions loadOptions)
+        {
+            CY c = info as CY ?? new CY();
+            detectNotOverridden = false;
+            bool result = JP(V(stream), ref c, (BY)readParams, loadOptions);
+            if (detectNotOverridden)
+                return base.LoadDetailed(stream, ref info, readParams, loadOptions);
+            if (info == null || info is CY)
+                info = c;
+            return result;
+        }
+
+        public override void WriteMetadata(Palettes.BinaryStream stream, Palettes.BinaryStream reader, ImageGear.Core.ImGearMetadataHead metadata)
+        {
+            VDB v = V(reader);
+            EP(V(stream), v, metadata);
+            W(reader, v);
+        }
+        public override ImageGear.Core.ImGearMetadataHead ReadMetadata(Palettes.BinaryStream stream, ImageGear.Formats.ImGearLoadOptions loadOptions) { return FP(V(stream), loadOptions); }
+        public override ImageGear.Core.ImGearMetadataHead ReadPageMetadata(Palettes.BinaryStream stream, int pageNumber, ImageGear.Formats.ImGearLoadOptions loadOptions) { return GP(V(stream), pageNumber, loadOptions); }
+        public override void CopyMetadata(Palettes.BinaryStream stream, Palettes.BinaryStream reader, ImageGear.Core.ImGearMetadataHead metadata)
+        {
+            VDB v = V(reader);
+            HP(V(stream), v, metadata);
+            W(reader, v);
+        }
+        public override void CopyPageMetadata(Palettes.BinaryStream stream, Palettes.BinaryStream reader, ImageGear.Core.ImGearMetadataHead metadata, int pageNo)
+        {
+            VDB v = V(reader);
+            IP(V(stream), v, metadata, pageNo);
+            W(reader, v);
+        }
+
         public override void SavePage(ImageGear.Core.ImGearPage page, Palettes.BinaryStream stream, int destinationPageNumber, ImageGear.Formats.ImGearCompressions compression,
             ImageGear.Formats.ImGearSavingModes mode, ImageGear.Formats.ImGearSaveOptions saveOptions, App.Core.LoadParameters loadOptions)
         {
@@ -143,6 +194,11 @@ namespace A
 
         /// <summary>The page's palette, under the short name the format parts use.</summary>
         internal ImageGear.Core.ImGearRGBQuad[] CL { get { return palette; } set { palette = value; } }
+
+        /// <summary>The page's compression, under the short name the format parts override.</summary>
+        public virtual ImageGear.Formats.ImGearCompressions ZK { get { ImageGear.Core.ImGearException.ThrowError(ImageGear.Core.ImGearErrorCodes.NOT_IMPLEMENTED_YET, Resources.ResourceStrings.SI()); return default(ImageGear.Formats.ImGearCompressions); } }
+
+        public override ImageGear.Formats.ImGearCompressions Compression { get { return ZK; } }
     }
 
     /// <summary>Thumbnail and embedded-image header data: Accessors.SharedImageData.</summary>
