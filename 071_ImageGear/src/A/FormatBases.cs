@@ -241,5 +241,18 @@ namespace A
             : base(monoChrome)
         {
         }
+
+        // The short names the parts' PackBits decoders override (EB Reset, FB ShouldContinue, GB GetRunLength: the
+        // copy count, HB GetLiteralLength: the repeat count) and their decoding over the short-named stream VDB (DB).
+        public abstract void EB();
+        public abstract bool FB(sbyte A, long B);
+        public abstract int GB(sbyte A);
+        public abstract int HB(sbyte A);
+        public abstract void DB(VDB A, byte[] B, int C, int D);
+
+        public override void Reset() { EB(); }
+        public override bool ShouldContinue(sbyte code, long currentInPosition) { return FB(code, currentInPosition); }
+        public override int GetRunLength(sbyte code) { return GB(code); }
+        public override int GetLiteralLength(sbyte code) { return HB(code); }
     }
 }
