@@ -242,14 +242,14 @@ public struct ImGearVOIWindow
 		// overflow Int32.
 		if( inputDepth > 16 )
 		{
-			long min = isSigned ? (long)DBB.J( inputDepth ) : DBB.I( inputDepth );
-			long max = isSigned ? (long)DBB.K( inputDepth ) : DBB.H( inputDepth );
+			long min = isSigned ? (long)App.ByteConversion.LutDepthChecks.GetMinForDepth( inputDepth ) : App.ByteConversion.LutDepthChecks.GetUnsignedMinForDepth( inputDepth );
+			long max = isSigned ? (long)App.ByteConversion.LutDepthChecks.GetMaxForDepth( inputDepth ) : App.ByteConversion.LutDepthChecks.GetUnsignedMaxForDepth( inputDepth );
 
 			return ImGearVOIWindow.CreateFromMinMax64( min, max );
 		}
 
-		int min32 = isSigned ? DBB.J( inputDepth ) : (Int32)DBB.I( inputDepth );
-		int max32 = isSigned ? DBB.K( inputDepth ) : (Int32)DBB.H( inputDepth );
+		int min32 = isSigned ? (Int32)App.ByteConversion.LutDepthChecks.GetMinForDepth( inputDepth ) : (Int32)App.ByteConversion.LutDepthChecks.GetUnsignedMinForDepth( inputDepth );
+		int max32 = isSigned ? (Int32)App.ByteConversion.LutDepthChecks.GetMaxForDepth( inputDepth ) : (Int32)App.ByteConversion.LutDepthChecks.GetUnsignedMaxForDepth( inputDepth );
 
 		return ImGearVOIWindow.CreateFromMinMax( min32, max32 );
 	}
@@ -405,12 +405,12 @@ public struct ImGearVOIWindow
 
 	/// <summary>
 	/// Builds a slope/intercept that maps the window [Min64, Max64] onto output levels
-	/// 0..DBB.H(bitsStored).
+	/// 0..2^bitsStored - 1.
 	/// </summary>
 	internal ImGearLinearTransform CalculateLinearTransform( int bitsStored )
 	{
 		long minOutput = 0;
-		long maxOutput = DBB.H( bitsStored );
+		long maxOutput = App.ByteConversion.LutDepthChecks.GetUnsignedMaxForDepth( bitsStored );
 
 		ImGearLinearTransform transform = default(ImGearLinearTransform);
 		// The slope is the number of output levels divided by the number of window levels, both
