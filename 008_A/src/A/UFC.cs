@@ -1,3 +1,5 @@
+using LBB = A.InterleavedDIB;
+using JZ = A.KZ;
 using ImageGear.Core;
 using ImageGear.Processing;
 using ImageGear.Formats.DICOM;
