@@ -54,6 +54,57 @@ namespace A
         public override App.Core.LoadParameters CreateLoadState() { return PP(); }
         public override bool CanSave(ImageGear.Core.ImGearPage page, ImageGear.Formats.ImGearCompressions compression, ImageGear.Formats.ImGearSaveOptions options) { return CP(page, compression, options); }
 
+        // The short names of the metadata members and the detailed detection (EP WriteMetadata, FP ReadMetadata,
+        // GP ReadPageMetadata, HP CopyMetadata, IP CopyPageMetadata, JP LoadDetailed); left alone they do what the
+        // core's readable members do.
+        public virtual void EP(VDB A, VDB B, ImageGear.Core.ImGearMetadataHead C) { ImageGear.Core.ImGearException.ThrowError(ImageGear.Core.ImGearErrorCodes.NOT_IMPLEMENTED_YET, Resources.ResourceStrings.SI()); }
+        public virtual ImageGear.Core.ImGearMetadataHead FP(VDB A, ImageGear.Formats.ImGearLoadOptions B) { return new ImageGear.Core.ImGearMetadataHead(); }
+        public virtual ImageGear.Core.ImGearMetadataHead GP(VDB A, int B, ImageGear.Formats.ImGearLoadOptions C)
+        {
+            if (B < 0)
+                ImageGear.Core.ImGearException.ThrowError(ImageGear.Core.ImGearErrorCodes.PAGE_NOT_PRESENT, Resources.ResourceStrings.Si());
+            return new ImageGear.Core.ImGearMetadataHead();
+        }
+        public virtual void HP(VDB A, VDB B, ImageGear.Core.ImGearMetadataHead C) { ImageGear.Core.ImGearException.ThrowError(ImageGear.Core.ImGearErrorCodes.NOT_IMPLEMENTED_YET, Resources.ResourceStrings.SI()); }
+        public virtual void IP(VDB A, VDB B, ImageGear.Core.ImGearMetadataHead C, int D) { ImageGear.Core.ImGearException.ThrowError(ImageGear.Core.ImGearErrorCodes.NOT_IMPLEMENTED_YET, Resources.ResourceStrings.SI()); }
+        public virtual bool JP(VDB A, ref CY B, BY C, ImageGear.Formats.ImGearLoadOptions D) { detectNotOverridden = true; return false; }
+
+        // Set by the default JP(VDB, ref CY, ...): the format does not override it, so the core's detection runs.
+        bool detectNotOverridden;
+
+        public override bool LoadDetailed(Palettes.BinaryStream stream, ref App.Core.MetadataHeadHolder info, App.Core.LoadParameters readParams, ImageGear.Formats.ImGearLoadOptions loadOptions)
+        {
+            CY c = info as CY ?? new CY();
+            detectNotOverridden = false;
+            bool result = JP(V(stream), ref c, (BY)readParams, loadOptions);
+            if (detectNotOverridden)
+                return base.LoadDetailed(stream, ref info, readParams, loadOptions);
+            if (info == null || info is CY)
+                info = c;
+            return result;
+        }
+
+        public override void WriteMetadata(Palettes.BinaryStream stream, Palettes.BinaryStream reader, ImageGear.Core.ImGearMetadataHead metadata)
+        {
+            VDB v = V(reader);
+            EP(V(stream), v, metadata);
+            W(reader, v);
+        }
+        public override ImageGear.Core.ImGearMetadataHead ReadMetadata(Palettes.BinaryStream stream, ImageGear.Formats.ImGearLoadOptions loadOptions) { return FP(V(stream), loadOptions); }
+        public override ImageGear.Core.ImGearMetadataHead ReadPageMetadata(Palettes.BinaryStream stream, int pageNumber, ImageGear.Formats.ImGearLoadOptions loadOptions) { return GP(V(stream), pageNumber, loadOptions); }
+        public override void CopyMetadata(Palettes.BinaryStream stream, Palettes.BinaryStream reader, ImageGear.Core.ImGearMetadataHead metadata)
+        {
+            VDB v = V(reader);
+            HP(V(stream), v, metadata);
+            W(reader, v);
+        }
+        public override void CopyPageMetadata(Palettes.BinaryStream stream, Palettes.BinaryStream reader, ImageGear.Core.ImGearMetadataHead metadata, int pageNo)
+        {
+            VDB v = V(reader);
+            IP(V(stream), v, metadata, pageNo);
+            W(reader, v);
+        }
+
         public override void SavePage(ImageGear.Core.ImGearPage page, Palettes.BinaryStream stream, int destinationPageNumber, ImageGear.Formats.ImGearCompressions compression,
             ImageGear.Formats.ImGearSavingModes mode, ImageGear.Formats.ImGearSaveOptions saveOptions, App.Core.LoadParameters loadOptions)
         {
@@ -74,6 +125,65 @@ namespace A
     /// <summary>The raster format base: ColorTransforms.RasterCodecBase.</summary>
     internal abstract partial class LY : ColorTransforms.RasterCodecBase
     {
+        // The short names the parts' raster formats override (PP CreateLoadState, WO GetPageCount, JP IsFormat
+        // and LoadDetailed, RP ReadHeader and ReadHeaderWithState, TP ApplyHeader, UP CreatePage, EQ SavePage,
+        // GQ CreateWriter, CQ ReadDocumentHeader), on the short-named stream VDB. A format overrides either these or
+        // the readable names; short ones left alone throw, as the core's unimplemented members do.
+        public virtual BY PP() { ImageGear.Core.ImGearException.ThrowError(ImageGear.Core.ImGearErrorCodes.NOT_IMPLEMENTED_YET, Resources.ResourceStrings.SI()); return null; }
+        public virtual int WO(VDB A, BY B) { ImageGear.Core.ImGearException.ThrowError(ImageGear.Core.ImGearErrorCodes.NOT_IMPLEMENTED_YET, Resources.ResourceStrings.SI()); return 0; }
+        public virtual bool JP(VDB A) { ImageGear.Core.ImGearException.ThrowError(ImageGear.Core.ImGearErrorCodes.NOT_IMPLEMENTED_YET, Resources.ResourceStrings.SI()); return false; }
+        public virtual bool JP(VDB A, ref CY B, BY C, ImageGear.Formats.ImGearLoadOptions D) { detectNotOverridden = true; return false; }
+        public virtual IY RP(VDB A, int B, bool C, BY D) { ImageGear.Core.ImGearException.ThrowError(ImageGear.Core.ImGearErrorCodes.NOT_IMPLEMENTED_YET, Resources.ResourceStrings.SI()); return null; }
+        public virtual IY RP(VDB A, int B, bool C, BY D, CY E, ImageGear.Formats.ImGearLoadOptions F) { return RP(A, B, C, D); }
+        public virtual void TP(ImageGear.Core.ImGearRasterPage A, VDB B, IY C) { ImageGear.Core.ImGearException.ThrowError(ImageGear.Core.ImGearErrorCodes.NOT_IMPLEMENTED_YET, Resources.ResourceStrings.SI()); }
+        public virtual ImageGear.Core.ImGearRasterPage UP(IY A) { ImageGear.Core.ImGearException.ThrowError(ImageGear.Core.ImGearErrorCodes.NOT_IMPLEMENTED_YET, Resources.ResourceStrings.SI()); return null; }
+        public virtual void EQ(ImageGear.Core.ImGearRasterPage A, VDB B, int C, ImageGear.Formats.ImGearCompressions D,
+            ImageGear.Formats.ImGearSavingModes E, ImageGear.Formats.ImGearSaveOptions F, BY G) { ImageGear.Core.ImGearException.ThrowError(ImageGear.Core.ImGearErrorCodes.NOT_IMPLEMENTED_YET, Resources.ResourceStrings.SI()); }
+        public virtual XY GQ(ImageGear.Core.ImGearRasterPage A, BY B, ImageGear.Formats.ImGearCompressions C, ImageGear.Formats.ImGearSaveOptions D, bool E) { ImageGear.Core.ImGearException.ThrowError(ImageGear.Core.ImGearErrorCodes.NOT_IMPLEMENTED_YET, Resources.ResourceStrings.SI()); return null; }
+        public virtual KY CQ(VDB A, bool B, BY C) { return null; }
+
+        // The short-named reader over the same stream, at the same position.
+        static VDB V(Palettes.BinaryStream stream)
+        {
+            VDB v = VDB.WB(stream.BaseStream());
+            v.GB = stream.Position();
+            return v;
+        }
+
+        // Set by the default JP(VDB, ref CY, ...): the format does not override it, so the core's detection runs.
+        bool detectNotOverridden;
+
+        public override App.Core.LoadParameters CreateLoadState() { return PP(); }
+        public override int GetPageCount(Palettes.BinaryStream stream, App.Core.LoadParameters loadOptions) { return WO(V(stream), (BY)loadOptions); }
+        public override bool IsFormat(Palettes.BinaryStream stream) { return JP(V(stream)); }
+
+        public override bool LoadDetailed(Palettes.BinaryStream stream, ref App.Core.MetadataHeadHolder info, App.Core.LoadParameters readParams, ImageGear.Formats.ImGearLoadOptions loadOptions)
+        {
+            CY c = info as CY ?? new CY();
+            detectNotOverridden = false;
+            bool result = JP(V(stream), ref c, (BY)readParams, loadOptions);
+            if (detectNotOverridden)
+                return base.LoadDetailed(stream, ref info, readParams, loadOptions);
+            if (info == null || info is CY)
+                info = c;
+            return result;
+        }
+
+        public override App.Core.ImageDataBase ReadHeader(Palettes.BinaryStream stream, int pageIndex, bool headerOnly, App.Core.LoadParameters paletteInfo) { return RP(V(stream), pageIndex, headerOnly, (BY)paletteInfo); }
+        public override App.Core.ImageDataBase ReadHeaderWithState(Palettes.BinaryStream stream, int pageIndex, bool headerOnly, App.Core.LoadParameters paletteInfo, App.Core.MetadataHeadHolder tiledImageInfo, ImageGear.Formats.ImGearLoadOptions options) { return RP(V(stream), pageIndex, headerOnly, (BY)paletteInfo, tiledImageInfo as CY, options); }
+        public override void ApplyHeader(ImageGear.Core.ImGearRasterPage dataContainer, Palettes.BinaryStream stream, App.Core.ImageDataBase info) { TP(dataContainer, V(stream), (IY)info); }
+        public override ImageGear.Core.ImGearRasterPage CreatePage(App.Core.ImageDataBase info) { return UP((IY)info); }
+        public override App.Core.ConversionContext CreateWriter(ImageGear.Core.ImGearRasterPage page, App.Core.LoadParameters paletteInfo, ImageGear.Formats.ImGearCompressions compression, ImageGear.Formats.ImGearSaveOptions options, bool dataPresent) { return GQ(page, (BY)paletteInfo, compression, options, dataPresent); }
+        public override App.Core.PageIndex ReadDocumentHeader(Palettes.BinaryStream stream, bool headerOnly, App.Core.LoadParameters paletteInfo) { return CQ(V(stream), headerOnly, (BY)paletteInfo); }
+
+        public override void SavePage(ImageGear.Core.ImGearRasterPage page, Palettes.BinaryStream stream, int page_index, ImageGear.Formats.ImGearCompressions compression,
+            ImageGear.Formats.ImGearSavingModes mode, ImageGear.Formats.ImGearSaveOptions options, App.Core.LoadParameters paletteInfo)
+        {
+            VDB v = V(stream);
+            EQ(page, v, page_index, compression, mode, options, (BY)paletteInfo);
+            v.HB();
+            stream.Position(v.GB);
+        }
     }
 
     /// <summary>A page's header data: App.Core.ImageDataBase.</summary>
@@ -84,6 +194,11 @@ namespace A
 
         /// <summary>The page's palette, under the short name the format parts use.</summary>
         internal ImageGear.Core.ImGearRGBQuad[] CL { get { return palette; } set { palette = value; } }
+
+        /// <summary>The page's compression, under the short name the format parts override.</summary>
+        public virtual ImageGear.Formats.ImGearCompressions ZK { get { ImageGear.Core.ImGearException.ThrowError(ImageGear.Core.ImGearErrorCodes.NOT_IMPLEMENTED_YET, Resources.ResourceStrings.SI()); return default(ImageGear.Formats.ImGearCompressions); } }
+
+        public override ImageGear.Formats.ImGearCompressions Compression { get { return ZK; } }
     }
 
     /// <summary>Thumbnail and embedded-image header data: Accessors.SharedImageData.</summary>
@@ -126,5 +241,18 @@ namespace A
             : base(monoChrome)
         {
         }
+
+        // The short names the parts' PackBits decoders override (EB Reset, FB ShouldContinue, GB GetRunLength: the
+        // copy count, HB GetLiteralLength: the repeat count) and their decoding over the short-named stream VDB (DB).
+        public abstract void EB();
+        public abstract bool FB(sbyte A, long B);
+        public abstract int GB(sbyte A);
+        public abstract int HB(sbyte A);
+        public abstract void DB(VDB A, byte[] B, int C, int D);
+
+        public override void Reset() { EB(); }
+        public override bool ShouldContinue(sbyte code, long currentInPosition) { return FB(code, currentInPosition); }
+        public override int GetRunLength(sbyte code) { return GB(code); }
+        public override int GetLiteralLength(sbyte code) { return HB(code); }
     }
 }
