@@ -125,37 +125,13 @@ namespace A
     /// <summary>The raster format base: ColorTransforms.RasterCodecBase.</summary>
     internal abstract partial class LY : ColorTransforms.RasterCodecBase
     {
-        // The short names the parts' raster formats override (PP CreateLoadState, WO GetPageCount, JP IsFormat
-        // and LoadDetailed, RP ReadHeader and ReadHeaderWithState, TP ApplyHeader, UP CreatePage, EQ SavePage,
-        // GQ CreateWriter, CQ ReadDocumentHeader), on the short-named stream VDB. A format overrides either these or
-        // the readable names; short ones left alone throw, as the core's unimplemented members do.
-        public virtual BY PP() { ImageGear.Core.ImGearException.ThrowError(ImageGear.Core.ImGearErrorCodes.NOT_IMPLEMENTED_YET, Resources.ResourceStrings.SI()); return null; }
-        public virtual int WO(VDB A, BY B) { ImageGear.Core.ImGearException.ThrowError(ImageGear.Core.ImGearErrorCodes.NOT_IMPLEMENTED_YET, Resources.ResourceStrings.SI()); return 0; }
-        public virtual bool JP(VDB A) { ImageGear.Core.ImGearException.ThrowError(ImageGear.Core.ImGearErrorCodes.NOT_IMPLEMENTED_YET, Resources.ResourceStrings.SI()); return false; }
+        // The detailed detection (JP with the metadata holder: LoadDetailed) and the header read with state (RP with
+        // six arguments: ReadHeaderWithState) under their short names; the other short names are in FormatBases.Raster.cs.
         public virtual bool JP(VDB A, ref CY B, BY C, ImageGear.Formats.ImGearLoadOptions D) { detectNotOverridden = true; return false; }
-        public virtual IY RP(VDB A, int B, bool C, BY D) { ImageGear.Core.ImGearException.ThrowError(ImageGear.Core.ImGearErrorCodes.NOT_IMPLEMENTED_YET, Resources.ResourceStrings.SI()); return null; }
         public virtual IY RP(VDB A, int B, bool C, BY D, CY E, ImageGear.Formats.ImGearLoadOptions F) { return RP(A, B, C, D); }
-        public virtual void TP(ImageGear.Core.ImGearRasterPage A, VDB B, IY C) { ImageGear.Core.ImGearException.ThrowError(ImageGear.Core.ImGearErrorCodes.NOT_IMPLEMENTED_YET, Resources.ResourceStrings.SI()); }
-        public virtual ImageGear.Core.ImGearRasterPage UP(IY A) { ImageGear.Core.ImGearException.ThrowError(ImageGear.Core.ImGearErrorCodes.NOT_IMPLEMENTED_YET, Resources.ResourceStrings.SI()); return null; }
-        public virtual void EQ(ImageGear.Core.ImGearRasterPage A, VDB B, int C, ImageGear.Formats.ImGearCompressions D,
-            ImageGear.Formats.ImGearSavingModes E, ImageGear.Formats.ImGearSaveOptions F, BY G) { ImageGear.Core.ImGearException.ThrowError(ImageGear.Core.ImGearErrorCodes.NOT_IMPLEMENTED_YET, Resources.ResourceStrings.SI()); }
-        public virtual XY GQ(ImageGear.Core.ImGearRasterPage A, BY B, ImageGear.Formats.ImGearCompressions C, ImageGear.Formats.ImGearSaveOptions D, bool E) { ImageGear.Core.ImGearException.ThrowError(ImageGear.Core.ImGearErrorCodes.NOT_IMPLEMENTED_YET, Resources.ResourceStrings.SI()); return null; }
-        public virtual KY CQ(VDB A, bool B, BY C) { return null; }
-
-        // The short-named reader over the same stream, at the same position.
-        static VDB V(Palettes.BinaryStream stream)
-        {
-            VDB v = VDB.WB(stream.BaseStream());
-            v.GB = stream.Position();
-            return v;
-        }
 
         // Set by the default JP(VDB, ref CY, ...): the format does not override it, so the core's detection runs.
         bool detectNotOverridden;
-
-        public override App.Core.LoadParameters CreateLoadState() { return PP(); }
-        public override int GetPageCount(Palettes.BinaryStream stream, App.Core.LoadParameters loadOptions) { return WO(V(stream), (BY)loadOptions); }
-        public override bool IsFormat(Palettes.BinaryStream stream) { return JP(V(stream)); }
 
         public override bool LoadDetailed(Palettes.BinaryStream stream, ref App.Core.MetadataHeadHolder info, App.Core.LoadParameters readParams, ImageGear.Formats.ImGearLoadOptions loadOptions)
         {
@@ -169,21 +145,7 @@ namespace A
             return result;
         }
 
-        public override App.Core.ImageDataBase ReadHeader(Palettes.BinaryStream stream, int pageIndex, bool headerOnly, App.Core.LoadParameters paletteInfo) { return RP(V(stream), pageIndex, headerOnly, (BY)paletteInfo); }
         public override App.Core.ImageDataBase ReadHeaderWithState(Palettes.BinaryStream stream, int pageIndex, bool headerOnly, App.Core.LoadParameters paletteInfo, App.Core.MetadataHeadHolder tiledImageInfo, ImageGear.Formats.ImGearLoadOptions options) { return RP(V(stream), pageIndex, headerOnly, (BY)paletteInfo, tiledImageInfo as CY, options); }
-        public override void ApplyHeader(ImageGear.Core.ImGearRasterPage dataContainer, Palettes.BinaryStream stream, App.Core.ImageDataBase info) { TP(dataContainer, V(stream), (IY)info); }
-        public override ImageGear.Core.ImGearRasterPage CreatePage(App.Core.ImageDataBase info) { return UP((IY)info); }
-        public override App.Core.ConversionContext CreateWriter(ImageGear.Core.ImGearRasterPage page, App.Core.LoadParameters paletteInfo, ImageGear.Formats.ImGearCompressions compression, ImageGear.Formats.ImGearSaveOptions options, bool dataPresent) { return GQ(page, (BY)paletteInfo, compression, options, dataPresent); }
-        public override App.Core.PageIndex ReadDocumentHeader(Palettes.BinaryStream stream, bool headerOnly, App.Core.LoadParameters paletteInfo) { return CQ(V(stream), headerOnly, (BY)paletteInfo); }
-
-        public override void SavePage(ImageGear.Core.ImGearRasterPage page, Palettes.BinaryStream stream, int page_index, ImageGear.Formats.ImGearCompressions compression,
-            ImageGear.Formats.ImGearSavingModes mode, ImageGear.Formats.ImGearSaveOptions options, App.Core.LoadParameters paletteInfo)
-        {
-            VDB v = V(stream);
-            EQ(page, v, page_index, compression, mode, options, (BY)paletteInfo);
-            v.HB();
-            stream.Position(v.GB);
-        }
     }
 
     /// <summary>A page's header data: App.Core.ImageDataBase.</summary>
@@ -195,10 +157,6 @@ namespace A
         /// <summary>The page's palette, under the short name the format parts use.</summary>
         internal ImageGear.Core.ImGearRGBQuad[] CL { get { return palette; } set { palette = value; } }
 
-        /// <summary>The page's compression, under the short name the format parts override.</summary>
-        public virtual ImageGear.Formats.ImGearCompressions ZK { get { ImageGear.Core.ImGearException.ThrowError(ImageGear.Core.ImGearErrorCodes.NOT_IMPLEMENTED_YET, Resources.ResourceStrings.SI()); return default(ImageGear.Formats.ImGearCompressions); } }
-
-        public override ImageGear.Formats.ImGearCompressions Compression { get { return ZK; } }
     }
 
     /// <summary>Thumbnail and embedded-image header data: Accessors.SharedImageData.</summary>
