@@ -1,3 +1,4 @@
+using MY = App.Core.PageMode;
 using System;
 using System.Collections.Generic;
 using System.Linq;

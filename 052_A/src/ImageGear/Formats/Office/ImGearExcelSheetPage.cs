@@ -319,7 +319,7 @@ namespace ImageGear.Formats.Office
         /// <summary>
         /// No range check here; width and height go straight to the PDF page.
         /// </summary>
-        internal override ImageGear.Core.ImGearRasterPage EC(int bitDepth, double destWidth, double destHeight)
+        internal override ImageGear.Core.ImGearRasterPage RasterizeAt(int bitDepth, double destWidth, double destHeight)
         {
             ImGearRasterPage rasterizedPage = null;
             ValidateObject();
@@ -328,7 +328,7 @@ namespace ImageGear.Formats.Office
 				m_EngineManager.J(
 					delegate
 					{
-                        rasterizedPage = m_PdfPage.EC(bitDepth, destWidth, destHeight);
+                        rasterizedPage = m_PdfPage.RasterizeAt(bitDepth, destWidth, destHeight);
 					}
 				);
             }
@@ -365,7 +365,7 @@ namespace ImageGear.Formats.Office
         /// </summary>
         /// <param name="DashStyle">The new ImGearVectorPageDashStyle attribute.</param>
         #region DashStyle
-        internal override void BC(AEB DashStyle)
+        internal override void SetBounds( Palettes.IRectangleSource DashStyle)
 		{
 			ImGearException.ThrowError(ImGearErrorCodes.NotImplemented, LOC.B(4336));
 		}
@@ -377,7 +377,7 @@ namespace ImageGear.Formats.Office
         /// </summary>
         /// <param name="FillMode">The new ImGearVectorPageRule attribute.</param>
         #region FillMode
-        internal override void DC(CEB FillMode)
+        internal override void SetResolution( Palettes.IFloatProperties FillMode)
 		{
 			ImGearException.ThrowError(ImGearErrorCodes.NotImplemented, LOC.B(4449));
 		}
@@ -392,7 +392,7 @@ namespace ImageGear.Formats.Office
         /// <param name="TextColor">The new ImGearVectorPageColor attribute.</param>
         /// <param name="BackColor">The new ImGearVectorPageColor attribute.</param>
         #region SetColors
-        internal override void HC(int FillColor, int StrokeColor, int TextColor, int BackColor)
+        internal override void SetRegion(int FillColor, int StrokeColor, int TextColor, int BackColor)
 		{
 			ImGearException.ThrowError(ImGearErrorCodes.NotImplemented, LOC.B(4566));
 		}
@@ -403,7 +403,7 @@ namespace ImageGear.Formats.Office
         /// </summary>
         /// <param name="mode">The ImGearVectorPageLineCapMode mode.</param>
         #region LineCapMode
-        internal override void CC(XDB mode)
+        internal override void ApplyOptions( Palettes.IRectangleProperties mode)
         {
             // Does nothing for a page with no PDF page or one already deleted.
             if (m_PdfPage != null && m_PageIndex >= 0)
@@ -411,7 +411,7 @@ namespace ImageGear.Formats.Office
                 m_EngineManager.J(
                     delegate
                     {
-                        m_PdfPage.CC(mode);
+                        m_PdfPage.ApplyOptions(mode);
                     }
                 );
             }
@@ -463,7 +463,7 @@ namespace ImageGear.Formats.Office
 
         #region ImGearVectorPage class functions
 
-        internal override bool OC(ImGearSavingFormats fmt)
+        internal override bool CanSaveAs(ImGearSavingFormats fmt)
 		{
 			// Only the sheet document format can be saved natively.
 			return fmt == ImGearSavingFormats.ExcelSheetDocument;
@@ -514,7 +514,7 @@ namespace ImageGear.Formats.Office
 		/// </summary>
 		#endregion
 		#region InvalidateDrawCache_M
-		internal override void PC()
+		internal override void ReleaseResources()
 		{
             // Releasing the render cache does nothing here, so this call has no effect.
             ReleaseRenderCache();

@@ -9,7 +9,7 @@ namespace ImageGear.Formats.Office
     /// <summary>
     /// The <see cref="ImGearPowerPointPage"/> class represents a power point page.
     /// </summary>
-	public class ImGearPowerPointPage : ImGearVectorPage, TRC
+	public class ImGearPowerPointPage : ImGearVectorPage, A.TRC
     {
         /// <summary>
         /// Each operation on the wrapped PDF page goes through this manager's J, and the page
@@ -45,13 +45,13 @@ namespace ImageGear.Formats.Office
             FD();
         }
 
-        #region TRC Members
+        #region A.TRC Members
 
         /// <summary>
         /// Returns a separate copy of the page, made by saving it to a temporary PDF and reading it
         /// back. Changes made to the copy do not reach this page.
         /// </summary>
-        ImGearPDFPage TRC.TC
+        ImGearPDFPage A.TRC.TC
         {
             get
             {
@@ -102,7 +102,7 @@ namespace ImageGear.Formats.Office
                 {
                     // The value is read from a fresh PDF copy, so each access does a full save and
                     // reload.
-                    return ((ImGearVectorPage)((TRC)this).TC).LC;
+                    return ((ImGearVectorPage)((A.TRC)this).TC).LC;
                 }
                 else
                 {
@@ -227,14 +227,14 @@ namespace ImageGear.Formats.Office
             System.GC.SuppressFinalize(this);
         }
 
-        internal override ImGearRasterPage EC(int bitDepth, double width, double height)
+        internal override ImGearRasterPage RasterizeAt(int bitDepth, double width, double height)
         {
           ImGearRasterPage rasterized = null;
           if (currentPDFPage != null)
           {
             this.manager.J( new WNC.TNC( ()=>
             {
-              rasterized = ((ImGearVectorPage)currentPDFPage).EC(bitDepth, width, height);
+              rasterized = ((ImGearVectorPage)currentPDFPage).RasterizeAt(bitDepth, width, height);
             } ) );
           }
           return rasterized;
@@ -259,29 +259,29 @@ namespace ImageGear.Formats.Office
 
         #endregion
 
-        internal override void BC(AEB value)
+        internal override void SetBounds( Palettes.IRectangleSource value)
         {
             ImGearException.ThrowError(ImGearErrorCodes.MethodInvalid, LOC.B(2826));
         }
 
-        internal override void DC(CEB rotation)
+        internal override void SetResolution( Palettes.IFloatProperties rotation)
         {
             manager.J(new WNC.TNC(delegate
             {
                 //convert from ImGearRotationAngles to ImGearRotationValues 
-                ImGearRotationValues value = (ImGearRotationValues)(Math.Abs((int)rotation.C % 360) / 90);
+                ImGearRotationValues value = (ImGearRotationValues)(Math.Abs((int)rotation.Resolution() % 360) / 90);
                 ImGearProcessing.Rotate(currentPDFPage, value);
                 // The rotation changes the page's DIB, so VC is read again from the rotated page.
                 VC = ((ImGearPage)currentPDFPage).DIB;
             }));
         }
 
-        internal override void HC(int left, int top, int rght, int bottm)
+        internal override void SetRegion(int left, int top, int rght, int bottm)
         {
             ImGearException.ThrowError(ImGearErrorCodes.MethodInvalid, LOC.B(2949));
         }
 
-        internal override void CC(XDB dataSource)
+        internal override void ApplyOptions( Palettes.IRectangleProperties dataSource)
         {
             if (currentPDFPage != null)
             {
@@ -291,7 +291,7 @@ namespace ImageGear.Formats.Office
                 {
                     manager.J(new WNC.TNC(delegate
                     {
-                        ((ImGearVectorPage)currentPDFPage).CC(dataSource);
+                        ((ImGearVectorPage)currentPDFPage).ApplyOptions(dataSource);
                     }));
                 }
             }
@@ -309,7 +309,7 @@ namespace ImageGear.Formats.Office
           index = -1;
         }
 
-        internal override bool OC(ImGearSavingFormats format)
+        internal override bool CanSaveAs(ImGearSavingFormats format)
         {
           if( format == ImGearSavingFormats.MsPowerPoint )
           {
@@ -318,7 +318,7 @@ namespace ImageGear.Formats.Office
           return false;
         }
 
-        internal override void PC()
+        internal override void ReleaseResources()
         {
             ReleaseRenderCache();
         }

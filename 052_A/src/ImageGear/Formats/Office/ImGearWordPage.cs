@@ -16,7 +16,7 @@ namespace ImageGear.Formats.Office
     /// <summary>
 	/// Summary description for ImGearWordPage.
 	/// </summary>
-	public class ImGearWordPage : ImGearVectorPage, TRC
+	public class ImGearWordPage : ImGearVectorPage, A.TRC
 	{
 		#region Static
 		/// <summary>
@@ -86,7 +86,7 @@ namespace ImageGear.Formats.Office
 		/// Extracts and returns a copy of the PDF stub page.
 		/// </summary>
 		/// <returns>Copy of the PDF stub page.</returns>
-		ImGearPDFPage TRC.TC
+		ImGearPDFPage A.TRC.TC
 		{
 			get	
 			{
@@ -268,13 +268,13 @@ namespace ImageGear.Formats.Office
             GC.SuppressFinalize( this );
         }// Destroy()
 
-        internal override ImGearRasterPage EC( int bitDepth, double scaleX, double scaleY )
+        internal override ImGearRasterPage RasterizeAt( int bitDepth, double scaleX, double scaleY )
 		{
 			ThrowExceptionIfInvalidState();
 
 			ImGearRasterPage resultRasterPage = null;
 			m_officeComWrapper.J( () => {
-				resultRasterPage = m_PDFPageStub.EC( bitDepth, scaleX, scaleY );
+				resultRasterPage = m_PDFPageStub.RasterizeAt( bitDepth, scaleX, scaleY );
 			});
 
 			// The resolution is rebuilt from page resolution times scale, rounded to nearest. For
@@ -301,7 +301,7 @@ namespace ImageGear.Formats.Office
 		}
 
 
-		internal override void BC( AEB cropParams )
+		internal override void SetBounds( Palettes.IRectangleSource cropParams )
 		{
 			ImGearException.ThrowError( ImGearErrorCodes.MethodNotSupported, LOC.B( 7651 ) );
 		}// cropping is not supported
@@ -311,7 +311,7 @@ namespace ImageGear.Formats.Office
 		/// Rotates the page.
 		/// </summary>
 		/// <param name="rotateParams">Rotation paramaters</param>
-		internal override void DC( CEB rotateParams )
+		internal override void SetResolution( Palettes.IFloatProperties rotateParams )
 		{
 			m_officeComWrapper.J(
 				() =>
@@ -326,7 +326,7 @@ namespace ImageGear.Formats.Office
 		}// DoRotate
 
 
-		internal override void HC( int x, int y, int width, int height )
+		internal override void SetRegion( int x, int y, int width, int height )
 		{
 			ImGearException.ThrowError( ImGearErrorCodes.MethodNotSupported, LOC.B( 7762 ) );
 		}
@@ -336,13 +336,13 @@ namespace ImageGear.Formats.Office
 		/// Redacts the page.
 		/// </summary>
 		/// <param name="imGearPageRedactParams">Paramaters for redaction.</param>
-		internal override void CC( XDB imGearPageRedactParams )
+		internal override void ApplyOptions( Palettes.IRectangleProperties imGearPageRedactParams )
 		{
 			// On a disposed page, or one with no stub, redaction is skipped silently instead of
 			// throwing.
 			if ( m_PDFPageStub != null && m_disposed >= 0 )
 				m_officeComWrapper.J(
-					() => { m_PDFPageStub.CC( imGearPageRedactParams ); 
+					() => { m_PDFPageStub.ApplyOptions( imGearPageRedactParams ); 
 			} );
 		}// DoRedact
 
@@ -381,7 +381,7 @@ namespace ImageGear.Formats.Office
 		/// </summary>
 		/// <param name="format">Format to check.</param>
 		/// <returns>True if the format is supported, false otherwise.</returns>
-		internal override bool OC( ImGearSavingFormats format )
+		internal override bool CanSaveAs( ImGearSavingFormats format )
 		{
 			// PDF only
 			if ( format == ImGearSavingFormats.PDF )
