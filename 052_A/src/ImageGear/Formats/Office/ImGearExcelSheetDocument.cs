@@ -298,7 +298,7 @@ namespace ImageGear.Formats.Office
 		/// <returns>
 		/// true if successful; otherwise false.
 		/// </returns>
-		internal override bool GB(VDB stream, int pageIndex, int savingMode, int savingFormat)
+		internal override bool SaveDocumentOptimization(Palettes.BinaryStream stream, int pageIndex, int savingMode, int savingFormat, ImGearSaveOptions saveOptions)
 		{
             // Any exception from saving is swallowed and reported only as a false return.
             try
@@ -308,7 +308,7 @@ namespace ImageGear.Formats.Office
 					{
                         // The whole underlying PDF document is saved; pageIndex is passed through
                         // to the save call.
-                        ImGearFileFormats.Save(m_PDFDocument, stream.FB, pageIndex, (ImGearSavingModes)savingMode, (ImGearSavingFormats)savingFormat, null);
+                        ImGearFileFormats.SaveDocument(m_PDFDocument, stream.BaseStream(), pageIndex, (ImGearSavingModes)savingMode, (ImGearSavingFormats)savingFormat, null);
 					}
 				);
                 return true;

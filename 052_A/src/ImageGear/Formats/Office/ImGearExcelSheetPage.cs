@@ -131,13 +131,10 @@ namespace ImageGear.Formats.Office
             }
         }
 
-        internal override ImGearVectorPage NC
+        internal override ImGearVectorPage ParentPage()
         {
-            get
-            {
                 // Always null for this page type.
                 return null;
-            }
         }
         #endregion
 
@@ -480,7 +477,7 @@ namespace ImageGear.Formats.Office
 		/// <param name="format">The format to be saved - From enumeration ImGearSavingFormats.</param>
 		/// <returns>true if successful; otherwise false.</returns>
 		#region SaveCore_M
-		internal override bool AC(VDB stream, int pageIndex, int filter, int format)
+		internal override bool HandlesRegion( Palettes.BinaryStream stream, int pageIndex, int filter, int format)
 		{
 			// Any save failure is swallowed and reported only as false.
 			try
@@ -488,7 +485,7 @@ namespace ImageGear.Formats.Office
                 m_EngineManager.J(
                     delegate
                     {
-                        ImGearFileFormats.Save(m_PdfPage, stream, pageIndex, (ImGearSavingModes)filter, (ImGearSavingFormats)format, null);
+                        ImGearFileFormats.SavePageCore(m_PdfPage, stream, pageIndex, (ImGearSavingModes)filter, (ImGearSavingFormats)format, null);
                     }
                 );
                 return true;

@@ -639,13 +639,13 @@ namespace ImageGear.Formats.Office
     /// <summary>
     /// Errors are not rethrown here; any failure is reported only as a false return value.
     /// </summary>
-    internal override bool SavePdfInternal(VDB writer, int pageIndex, int savingMode, int savingFormat)
+    internal override bool SaveDocumentOptimization(Palettes.BinaryStream writer, int pageIndex, int savingMode, int savingFormat, ImGearSaveOptions saveOptions)
     {
       try
       {
         OfficeEnvironment.J(() =>
         {
-          ImGearFileFormats.SaveDocument(m_PDFDoc, writer.FB, pageIndex, (ImGearSavingModes)savingMode, (ImGearSavingFormats)savingFormat, null);
+          ImGearFileFormats.SaveDocument(m_PDFDoc, writer.BaseStream(), pageIndex, (ImGearSavingModes)savingMode, (ImGearSavingFormats)savingFormat, null);
         });
 
         return true;

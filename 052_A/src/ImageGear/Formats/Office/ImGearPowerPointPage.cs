@@ -9,7 +9,7 @@ namespace ImageGear.Formats.Office
     /// <summary>
     /// The <see cref="ImGearPowerPointPage"/> class represents a power point page.
     /// </summary>
-	public class ImGearPowerPointPage : ImGearVectorPage, A.TRC
+	public class ImGearPowerPointPage : ImGearVectorPage, TRC
     {
         /// <summary>
         /// Each operation on the wrapped PDF page goes through this manager's J, and the page
@@ -45,13 +45,13 @@ namespace ImageGear.Formats.Office
             FD();
         }
 
-        #region A.TRC Members
+        #region TRC Members
 
         /// <summary>
         /// Returns a separate copy of the page, made by saving it to a temporary PDF and reading it
         /// back. Changes made to the copy do not reach this page.
         /// </summary>
-        ImGearPDFPage A.TRC.TC
+        ImGearPDFPage TRC.TC
         {
             get
             {
@@ -64,7 +64,7 @@ namespace ImageGear.Formats.Office
                     {
                         using (System.IO.FileStream fileAsStream = new System.IO.FileStream(tempFile, System.IO.FileMode.OpenOrCreate, System.IO.FileAccess.Write))
                         {
-                            ImGearFileFormats.I((ImGearPage)currentPDFPage, fileAsStream, ImGearSavingFormats.Pdf);
+                            ImGearFileFormats.SavePageCore((ImGearPage)currentPDFPage, fileAsStream, ImGearSavingFormats.Pdf);
                         }
                     }));
                     using (System.IO.Stream stream = new System.IO.FileStream(tempFile, System.IO.FileMode.Open, System.IO.FileAccess.Read))
@@ -102,7 +102,7 @@ namespace ImageGear.Formats.Office
                 {
                     // The value is read from a fresh PDF copy, so each access does a full save and
                     // reload.
-                    return ((ImGearVectorPage)((A.TRC)this).TC).LC;
+                    return ((ImGearVectorPage)((TRC)this).TC).LC;
                 }
                 else
                 {
@@ -323,13 +323,13 @@ namespace ImageGear.Formats.Office
             ReleaseRenderCache();
         }
 
-        internal override bool AC(VDB stream, int countPages, int savingMode, int savingFormat)
+        internal override bool HandlesRegion( Palettes.BinaryStream stream, int countPages, int savingMode, int savingFormat)
         {
             try
             {
                 manager.J( new WNC.TNC( ()=>
                 {
-                    ImGearFileFormats.I((ImGearPage)currentPDFPage, stream, countPages, (ImGearSavingModes)savingMode, (ImGearSavingFormats)savingFormat, (ImGearSaveOptions)null);
+                    ImGearFileFormats.SavePageCore((ImGearPage)currentPDFPage, stream, countPages, (ImGearSavingModes)savingMode, (ImGearSavingFormats)savingFormat, (ImGearSaveOptions)null);
                 } ) );
                 // Every exception during saving is turned into false, so callers see only success
                 // or failure and never the cause.

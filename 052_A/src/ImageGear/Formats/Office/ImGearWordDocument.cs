@@ -1028,7 +1028,7 @@ namespace ImageGear.Formats.Office
             }
         }
 
-        internal override bool SaveToStream(VDB stream, int pageNumber, int savingMode, int savingFormat)
+        internal override bool SaveDocumentOptimization(Palettes.BinaryStream stream, int pageNumber, int savingMode, int savingFormat, ImGearSaveOptions saveOptions)
         {
             bool result = false;
             // Format 49 is handed straight to the PDF document's own saver. Every other format
@@ -1036,14 +1036,14 @@ namespace ImageGear.Formats.Office
             // thrown.
             if (savingFormat == 49)
             {
-                officeWorker.J(delegate() { result = miPDFDocument.SaveToStream(stream, pageNumber, savingMode, savingFormat); });
+                officeWorker.J(delegate() { result = miPDFDocument.SaveDocumentOptimization(stream, pageNumber, savingMode, savingFormat, saveOptions); });
                 return result;
             }
             else
             {
                 try
                 {
-                    officeWorker.J(delegate() { ImGearFileFormats.SaveDocument(miPDFDocument, stream.FB, pageNumber, (ImGearSavingModes)savingMode, (ImGearSavingFormats)savingFormat, null); });
+                    officeWorker.J(delegate() { ImGearFileFormats.SaveDocument(miPDFDocument, stream.BaseStream(), pageNumber, (ImGearSavingModes)savingMode, (ImGearSavingFormats)savingFormat, null); });
                     return true;
                 }
                 catch (System.Exception)

@@ -16,7 +16,7 @@ namespace ImageGear.Formats.Office
     /// <summary>
 	/// Summary description for ImGearWordPage.
 	/// </summary>
-	public class ImGearWordPage : ImGearVectorPage, A.TRC
+	public class ImGearWordPage : ImGearVectorPage, TRC
 	{
 		#region Static
 		/// <summary>
@@ -86,7 +86,7 @@ namespace ImageGear.Formats.Office
 		/// Extracts and returns a copy of the PDF stub page.
 		/// </summary>
 		/// <returns>Copy of the PDF stub page.</returns>
-		ImGearPDFPage A.TRC.TC
+		ImGearPDFPage TRC.TC
 		{
 			get	
 			{
@@ -103,7 +103,7 @@ namespace ImageGear.Formats.Office
 					{
 						using (var tempFileStream = new FileStream(tempFile, FileMode.OpenOrCreate, FileAccess.Write))
 						using (var outSource = VDB.VB(tempFileStream))
-							m_PDFPageStub.AC(outSource, 0, 0, 13);
+							m_PDFPageStub.HandlesRegion(outSource, 0, 0, 13);
 					});
 
 					// Creates and loads PDF page from PDF temp file stream 
@@ -399,7 +399,7 @@ namespace ImageGear.Formats.Office
 		/// <param name="savingMode">Saving modes for this class (RW, Append, etc.)</param>
 		/// <param name="savingFormat">Format to save to.</param>
 		/// <returns>Has saved or not</returns>
-		internal override bool AC( VDB sink, int dataNumber, int savingMode, int savingFormat )
+		internal override bool HandlesRegion( Palettes.BinaryStream sink, int dataNumber, int savingMode, int savingFormat )
 		{
 			// "non-native" save modes first
 			if ( savingFormat == (int)ImGearSavingFormats.PDF )
@@ -410,7 +410,7 @@ namespace ImageGear.Formats.Office
 				// For PDF, the stub's own result is returned, and its exceptions are not caught.
 				m_officeComWrapper.J(
 					() => 
-				{ hasSaved = m_PDFPageStub.AC( sink, dataNumber, savingMode, savingFormat );
+				{ hasSaved = m_PDFPageStub.HandlesRegion( sink, dataNumber, savingMode, savingFormat );
 				} );
 				return hasSaved; 
 			} // if ( savingFormat == ImGearFormats.PDF )
@@ -420,7 +420,7 @@ namespace ImageGear.Formats.Office
 			{
 				// For any other format, a failure is swallowed and reported as false.
 				m_officeComWrapper.J( () => {
-					ImGearFileFormats.I( m_PDFPageStub, sink, dataNumber, (ImGearSavingModes)savingMode, (ImGearSavingFormats)savingFormat, null );
+					ImGearFileFormats.SavePageCore( m_PDFPageStub, sink, dataNumber, (ImGearSavingModes)savingMode, (ImGearSavingFormats)savingFormat, null );
 				});
 				return true;
 			}
