@@ -107,6 +107,9 @@ namespace ImageGear.Core
 
 		internal abstract ImGearRasterPage RasterizeAt(int bitDepth, double resolutionX, double resolutionY);
 
+		/// <summary>Resolution kind of the image data; a page with nothing of its own reports the default.</summary>
+		internal virtual global::A.EEB LC { get { return global::A.EEB.DEFAULT; } }
+
 
 		/// <summary>
 		/// True only when every bit of capability is present. A capability made of several flags
