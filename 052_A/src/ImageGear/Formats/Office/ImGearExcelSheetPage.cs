@@ -460,6 +460,9 @@ namespace ImageGear.Formats.Office
 
         #region ImGearVectorPage class functions
 
+        // cropping, rotation and region edits are all not implemented for a sheet page
+        internal override Palettes.Permissions Capabilities() { return Palettes.Permissions.None; }
+
         internal override bool CanSaveAs(ImGearSavingFormats fmt)
 		{
 			// Only the sheet document format can be saved natively.

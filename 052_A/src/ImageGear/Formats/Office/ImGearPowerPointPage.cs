@@ -309,6 +309,9 @@ namespace ImageGear.Formats.Office
           index = -1;
         }
 
+        // rotation goes to the PDF page; cropping and region edits are refused
+        internal override Palettes.Permissions Capabilities() { return Palettes.Permissions.Rotate; }
+
         internal override bool CanSaveAs(ImGearSavingFormats format)
         {
           if( format == ImGearSavingFormats.MsPowerPoint )

@@ -381,6 +381,9 @@ namespace ImageGear.Formats.Office
 		/// </summary>
 		/// <param name="format">Format to check.</param>
 		/// <returns>True if the format is supported, false otherwise.</returns>
+		// rotation goes to the PDF page stub; cropping and region edits are refused
+		internal override Palettes.Permissions Capabilities() { return Palettes.Permissions.Rotate; }
+
 		internal override bool CanSaveAs( ImGearSavingFormats format )
 		{
 			// PDF only
