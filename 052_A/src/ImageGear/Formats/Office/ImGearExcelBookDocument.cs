@@ -421,11 +421,12 @@ namespace ImageGear.Formats.Office
 
 		//***************************************************************************
 		// FUNCTION: GB
-		internal override bool GB(
-			VDB stream, 
+		internal override bool SaveDocumentOptimization(
+			Palettes.BinaryStream stream, 
 			int nPage,
 			int nTotalCount, 
-			int nDesiredFormat)
+			int nDesiredFormat,
+			ImGearSaveOptions saveOptions)
 		{
 			// Only the low 16 bits are compared for 13 and 15, so those codes may carry flags in
 			// the upper bits; 49 must match exactly. Any other format returns false so the caller
@@ -456,9 +457,9 @@ namespace ImageGear.Formats.Office
                             pdf.InsertPages(-2, page.SheetPdfDocument, 0, page.SheetPdfDocument.Pages.Count, ImGearPDFInsertFlags.ALL);
                         }
 
-                        ImGearFileFormats.J(
+                        ImGearFileFormats.SaveDocument(
                             pdf, 
-                            stream.FB, 
+                            stream.BaseStream(), 
                             nPage,
                             (ImGearSavingModes)nTotalCount, 
                             (ImGearSavingFormats)nDesiredFormat,
