@@ -527,7 +527,10 @@ namespace ImageGear.Core
 		NONE = NO_ABS,
 		RESOLUTION_UNIT_INCH = INCHES,
 		// the PDF library's (054) spelling
-		Inches = INCHES
+		Inches = INCHES,
+		// the office formats' (052) spellings
+		Inch = INCHES,
+		INCH = INCHES
 	}
 	/// <summary>
 	/// These values are indexes 0 to 3, not degrees. For example, VALUE_270 is 3, so use a mapping
@@ -1464,6 +1467,11 @@ namespace ImageGear.Formats
 		ImgFPS = PS,
 		XFA = PS,
 		Xdp = PS,
+		// the office formats' (052) names for their handlers' ids
+		Word = DOCX,
+		MsWordxFile = DOCX,
+		Excel = XLSX,
+		MsPowerPoint = PPTX,
 	}
 	public enum ImGearGEMTagIDs : System.Int32
 	{

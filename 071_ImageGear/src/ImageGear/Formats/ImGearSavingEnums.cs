@@ -86,6 +86,9 @@ namespace ImageGear.Formats
 		ImGearFormatJFIF = JPG,
 		RT_SVG = SVG,
 		RT_JPEG_2000 = ImGearFormatJP2,
+		// the office pages' (052) native saving formats
+		MsPowerPoint = (int)ImGearFormats.PPTX,
+		ExcelSheetDocument = (int)ImGearFormats.XLSX,
 	}
 
 	/// <summary>
