@@ -339,7 +339,7 @@ namespace A
             internal void Load()
             {
                 // The temporary PDF holds one page, so page 0 is the converted slide.
-                Holder.Page = (ImGearPDFPage)ImGearFileFormats.D(Stream, 0);
+                Holder.Page = (ImGearPDFPage)ImGearFileFormats.LoadPage(Stream, 0);
             }
         }
     }

@@ -83,16 +83,16 @@ namespace ImageGear.Formats.Office
                           // page.
                           using (FileStream stream = new FileStream(tempFileName, FileMode.OpenOrCreate, FileAccess.Write))
                           {
-                              using (VDB imGearIOStream = VDB.VB(stream))
+                              using (Palettes.BinaryStream imGearIOStream = Palettes.BinaryStream.OpenStream(stream))
                               {
-                                  m_PdfPage.AC(imGearIOStream, 0, 0, 13);
+                                  ImGearFileFormats.SavePageCore(m_PdfPage, imGearIOStream, 0, (ImGearSavingModes)0, (ImGearSavingFormats)13);
                               }
                           }
                       }
                     );
                     using (FileStream stream = new FileStream(tempFileName, FileMode.Open, FileAccess.Read))
                     {
-                        pdfPage = ImGearFileFormats.LoadPDFFile(stream, 0, null) as ImGearPDFPage;
+                        pdfPage = ImGearFileFormats.LoadPage(stream, 0, null) as ImGearPDFPage;
                     }
                 }
                 finally

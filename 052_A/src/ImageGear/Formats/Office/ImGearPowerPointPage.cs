@@ -64,12 +64,12 @@ namespace ImageGear.Formats.Office
                     {
                         using (System.IO.FileStream fileAsStream = new System.IO.FileStream(tempFile, System.IO.FileMode.OpenOrCreate, System.IO.FileAccess.Write))
                         {
-                            ImGearFileFormats.SavePageCore((ImGearPage)currentPDFPage, fileAsStream, ImGearSavingFormats.Pdf);
+                            ImGearFileFormats.SavePage((ImGearPage)currentPDFPage, fileAsStream, ImGearSavingFormats.Pdf);
                         }
                     }));
                     using (System.IO.Stream stream = new System.IO.FileStream(tempFile, System.IO.FileMode.Open, System.IO.FileAccess.Read))
                     {                        
-                        pdfPage = ImGearFileFormats.D(stream, 0, (ImGearLoadOptions)null) as ImGearPDFPage;
+                        pdfPage = ImGearFileFormats.LoadPage(stream, 0, (ImGearLoadOptions)null) as ImGearPDFPage;
                     }
                 }
                 finally

@@ -310,7 +310,7 @@ namespace ImageGear.Formats.Office
                 {
                     officeWorker.J(delegate()
                     {
-                        miPDFDocument = ImGearFileFormats.LoadAutodetect(pdfBufferFile, 0, -1, new ImGearLoadOptions { Format = ImGearFormats.PDF }) as ImGearPDFDocument;
+                        miPDFDocument = ImGearFileFormats.LoadDocument(pdfBufferFile, 0, -1, new ImGearLoadOptions { Format = ImGearFormats.PDF }) as ImGearPDFDocument;
                         // Each page is indexed once inside the GUI thread, so every page object
                         // gets created there rather than later on another thread.
                         for (int pageCount = 0; pageCount < miPDFDocument.Pages.Count; pageCount++)
@@ -728,7 +728,7 @@ namespace ImageGear.Formats.Office
                     ImGearWordDocument newDoc = null;
                     officeWorker.J(delegate()
                     {
-                        tempPdfDoc = ImGearFileFormats.LoadAutodetect(pdfBufferFile, 0, -1, new ImGearLoadOptions { Format = ImGearFormats.PDF }) as ImGearPDFDocument;
+                        tempPdfDoc = ImGearFileFormats.LoadDocument(pdfBufferFile, 0, -1, new ImGearLoadOptions { Format = ImGearFormats.PDF }) as ImGearPDFDocument;
                         for (int pageIndex = 0; pageIndex < tempPdfDoc.Pages.Count; pageIndex++)
                         {
                             tempPdfDoc.Pages.Contains(tempPdfDoc.Pages[pageIndex]);
@@ -990,7 +990,7 @@ namespace ImageGear.Formats.Office
                 {
                     officeWorker.J(delegate()
                     {
-                        pdfDocument = ImGearFileFormats.LoadAutodetect(pdfBufferFile, 0, -1, new ImGearLoadOptions { Format = ImGearFormats.PDF }) as ImGearPDFDocument;
+                        pdfDocument = ImGearFileFormats.LoadDocument(pdfBufferFile, 0, -1, new ImGearLoadOptions { Format = ImGearFormats.PDF }) as ImGearPDFDocument;
                         for (int pageIndex = 0; pageIndex < pdfDocument.Pages.Count; pageIndex++)
                         {
                             pdfDocument.Pages.Contains(pdfDocument.Pages[pageIndex]);

@@ -102,13 +102,13 @@ namespace ImageGear.Formats.Office
 					m_officeComWrapper.J(() =>
 					{
 						using (var tempFileStream = new FileStream(tempFile, FileMode.OpenOrCreate, FileAccess.Write))
-						using (var outSource = VDB.VB(tempFileStream))
-							m_PDFPageStub.HandlesRegion(outSource, 0, 0, 13);
+						using (var outSource = Palettes.BinaryStream.OpenStream(tempFileStream))
+							ImGearFileFormats.SavePageCore(m_PDFPageStub, outSource, 0, (ImGearSavingModes)0, (ImGearSavingFormats)13);
 					});
 
 					// Creates and loads PDF page from PDF temp file stream 
 					using (var tempFileStream = new FileStream(tempFile, FileMode.Open, FileAccess.Read))
-						pdfPageStub = ImGearFileFormats.D(tempFileStream, 0, null) as ImGearPDFPage;
+						pdfPageStub = ImGearFileFormats.LoadPage(tempFileStream, 0, null) as ImGearPDFPage;
 				}
 				finally
 				{
@@ -318,7 +318,7 @@ namespace ImageGear.Formats.Office
 				{
 					// The angle is reduced to quarter turns. For example, 270 gives 3, -90 gives 1
 					// because the absolute value is taken, and 45 gives 0.
-					ImGearRotationValues angle = ( ImGearRotationValues )( Math.Abs( ( int )rotateParams.C % 360 ) / 90 );
+					ImGearRotationValues angle = ( ImGearRotationValues )( Math.Abs( (int)rotateParams.Resolution() % 360 ) / 90 );
 					ImGearProcessing.Rotate( m_PDFPageStub, angle ); 
 				});
 			// Rotation can swap width and height, so the image info is re-read from the stub.
