@@ -295,7 +295,7 @@ namespace ImageGear.Formats.Office
       }
 
       // LineBreakOrder selects unprocessed text; every other method selects processed text.
-      ImGearPDFContextFlags extractionFlag = options.ExtractionMethod == ImGearPowerPointTextExtractionMethod.LineBreakOrder ? ImGearPDFContextFlags.ExtractUnprocessedText : ImGearPDFContextFlags.ExtractProcessedText;
+      ImGearPDFContextFlags extractionFlag = options.ExtractionMethod == ImGearPowerPointTextExtractionMethod.LineBreakOrder ? ImGearPDFContextFlags.PDF_ORDER : ImGearPDFContextFlags.XY_ORDER;
 
       VDB writer = VDB.VB(outputStream);
 
@@ -813,7 +813,7 @@ namespace ImageGear.Formats.Office
         int newWidth = page.DIB.Width * ImGearPowerPointPage.ED / ImGearPowerPointPage.DD;
         int newHeight = page.DIB.Height * ImGearPowerPointPage.ED / ImGearPowerPointPage.DD;
 
-        page.InternalDIB = ImGearDIB.Create(newWidth, newHeight, page.DIB.ColorSpace, page.DIB.ChannelDepths, false);
+        page.VC = ImGearDIB.Create(newWidth, newHeight, page.DIB.ColorSpace, page.DIB.ChannelDepths, false);
         page.DIB.ImageResolution = new ImGearResolution((int)ImGearPowerPointPage.ED, 1, (int)ImGearPowerPointPage.ED, 1, ImGearResolutionUnits.Inch);
       }
 

@@ -394,8 +394,8 @@ namespace ImageGear.Formats.Office
             // page count: 5 pages, start 3, count 10 gives end 3 + min(10, 2) = 5.
             int endPage = (pageCount < 0) ? m_Pages.Count : (startPage + Math.Min(pageCount, m_Pages.Count - startPage));
             ImGearPDFContextFlags textExtractFlags = (options.Method == ImGearWordTextExtractionMethod.LineBreakOrder)
-                                                   ? ImGearPDFContextFlags.TextExtraction
-                                                   : ImGearPDFContextFlags.AccurateTextExtraction;
+                                                   ? ImGearPDFContextFlags.PDF_ORDER
+                                                   : ImGearPDFContextFlags.XY_ORDER;
 
             // Check to see if output stream is "seekable" (supports BeginWrite/EndWrite)...
             VDB bufferedOutput = VDB.VB(outputStream);
@@ -1104,7 +1104,7 @@ namespace ImageGear.Formats.Office
                 // becomes 612*96/72 = 816.
                 int dibWidth = (pdfPage.DIB.Width * ImGearWordPage.ScreenResolution) / ImGearWordPage.UnitDips;
                 int dibHeight = (pdfPage.DIB.Height * ImGearWordPage.ScreenResolution) / ImGearWordPage.UnitDips;
-                pdfPage.SizedDIB = ImGearDIB.Create(dibWidth, dibHeight, pdfPage.DIB.ColorSpace, pdfPage.DIB.ChannelDepths, false);
+                pdfPage.VC = ImGearDIB.Create(dibWidth, dibHeight, pdfPage.DIB.ColorSpace, pdfPage.DIB.ChannelDepths, false);
 
                 pdfPage.DIB.ImageResolution = new ImGearResolution(ImGearWordPage.ScreenResolution, 1, ImGearWordPage.ScreenResolution, 1, ImGearResolutionUnits.INCH);
                 ImGearWordPage wordPage = new ImGearWordPage(officeWorker, this.miPDFDocument.Pages[pageCount] as ImGearPDFPage, pageCount);
