@@ -9,5 +9,6 @@ namespace A
         DEFAULT = 0,
         BlackAndWhite = 1,
         Power = 2,
+        NOT_SUPPORTED = 3,
     }
 }
