@@ -151,7 +151,7 @@ namespace ImageGear.Formats.Office
 
         #region Events
 
-        internal override E_ISFI_ReturnCode Excel_ISFIVectorPage
+        internal override EEB LC
         {
             get
             {
@@ -159,15 +159,15 @@ namespace ImageGear.Formats.Office
 
                 // A sheet with no PDF pages reports NOT_SUPPORTED.
                 if (this.m_SheetPdf.Pages.Count > 0)
-                    return ((this.m_SheetPdf.Pages[0] as ImGearPDFPage).Excel_ISFIVectorPage);
+                    return ((this.m_SheetPdf.Pages[0] as ImGearPDFPage).LC);
 
-                return E_ISFI_ReturnCode.NOT_SUPPORTED;
+                return EEB.NOT_SUPPORTED;
             }
         }
 
-        internal override ImGearVectorPage NativeVectorPage
+        internal override ImGearVectorPage ParentPage()
         {
-            get { return null; }
+            return null;
         }
 
         internal ImGearPDFDocument SheetPdfDocument
@@ -289,7 +289,7 @@ namespace ImageGear.Formats.Office
 
         #region ISFI Methods
 
-        internal override ImGearRasterPage ISFIRasterize(int flags, double resolutionX, double resolutionY)
+        internal override ImGearRasterPage RasterizeAt(int flags, double resolutionX, double resolutionY)
         {
             Dispose_Check();
 
@@ -298,37 +298,37 @@ namespace ImageGear.Formats.Office
             return this.Rasterize(flags, (int)((resolutionX * DIB.GetXResolution()) + 0.5), (int)((resolutionY * DIB.GetYResolution()) + 0.5));
         }
 
-        internal override void ISFIInitializeClip(E_ISFI_ClipOperation clipOp)
+        internal override void SetBounds(Palettes.IRectangleSource clipOp)
         {
             ImGearException.ThrowError(ImGearErrorCodes.NotSupported, Res.GetString("IFS_Operation_Not_Supported"));
         }
 
-        internal override void ISFIInitializeSmoothing(E_ISFI_SmoothType smoothType)
+        internal override void SetResolution(Palettes.IFloatProperties smoothType)
         {
             ImGearException.ThrowError(ImGearErrorCodes.NotSupported, Res.GetString("IFS_Operation_Not_Supported"));
         }
 
-        internal override void ISFIResetSmoothing(int size, int minInvalidSize, int maxInvalidSize, int lowerGrayThreshold)
+        internal override void SetRegion(int size, int minInvalidSize, int maxInvalidSize, int lowerGrayThreshold)
         {
             ImGearException.ThrowError(ImGearErrorCodes.NotSupported, Res.GetString("IFS_Operation_Not_Supported"));
         }
 
-        internal override void ISFISave(IExcel_ISFIDocument doc)
+        internal override void ApplyOptions(Palettes.IRectangleProperties doc)
         {
             // Nothing is written for a disposed page or when there is no sheet PDF.
             if (m_SheetPdf != null && m_Index >= 0)
             {
                 if (m_SheetPdf.Pages.Count > 0)
                 {
-                    ImGearRectangle workingArea = new ImGearRectangle(doc.WorkingArea);
-                    ImGearRectangle pageArea = new ImGearRectangle(doc.PageArea);
+                    ImGearRectangle workingArea = new ImGearRectangle(doc.DestinationRectangle);
+                    ImGearRectangle pageArea = new ImGearRectangle(doc.ClipRectangle);
                     // With a non-empty page area, output is clipped and the loop stops once the
                     // strip leaves that area.
-                    bool paginate = (doc.PageArea != null) && !doc.PageArea.IsEmpty();
-                    bool isRotated = doc.Orientation == ImGearOrientationModes.RIGHT_BOTTOM ||
-                        doc.Orientation == ImGearOrientationModes.LEFT_BOTTOM ||
-                        doc.Orientation == ImGearOrientationModes.LEFT_TOP ||
-                        doc.Orientation == ImGearOrientationModes.RIGHT_TOP;
+                    bool paginate = (doc.ClipRectangle != null) && !doc.ClipRectangle.IsEmpty();
+                    bool isRotated = doc.OrientationMode == ImGearOrientationModes.RIGHT_BOTTOM ||
+                        doc.OrientationMode == ImGearOrientationModes.LEFT_BOTTOM ||
+                        doc.OrientationMode == ImGearOrientationModes.LEFT_TOP ||
+                        doc.OrientationMode == ImGearOrientationModes.RIGHT_TOP;
                     // workingWidth is the extent along the stacking axis scaled to one PDF page:
                     // the full strip extent times pageHeight / stripHeight.
                     double workingWidth = isRotated ? workingArea.Width : workingArea.Height;
@@ -337,13 +337,13 @@ namespace ImageGear.Formats.Office
                         new ImGearDoubleRectangle(workingArea.Left, workingArea.Top, workingArea.Width, workingWidth);
                     // For bottom-up or right-to-left orientations the first page sits at the far
                     // end of the working area, so the window starts there.
-                    if (doc.Orientation == ImGearOrientationModes.BOTTOM_LEFT ||
-                            doc.Orientation == ImGearOrientationModes.BOTTOM_RIGHT)
+                    if (doc.OrientationMode == ImGearOrientationModes.BOTTOM_LEFT ||
+                            doc.OrientationMode == ImGearOrientationModes.BOTTOM_RIGHT)
                     {
                         wrk.Offset(0, -(workingArea.Height - workingWidth));
                     }
-                    else if (doc.Orientation == ImGearOrientationModes.RIGHT_BOTTOM ||
-                             doc.Orientation == ImGearOrientationModes.RIGHT_TOP)
+                    else if (doc.OrientationMode == ImGearOrientationModes.RIGHT_BOTTOM ||
+                             doc.OrientationMode == ImGearOrientationModes.RIGHT_TOP)
                     {
                         wrk.Offset(-(workingArea.Width - workingWidth), 0);
                     }
@@ -352,43 +352,43 @@ namespace ImageGear.Formats.Office
                     double sourceScale = isRotated ? (workingArea.Width / (double)DIB.Height) : (workingArea.Height / (double)DIB.Height);
                     double topMargin = (TopMargin + HorizPageBreak) * sourceScale;
                     double bottomMargin = (BottomMargin + VertPageBreak) * sourceScale;
-                    // Each iteration narrows doc.WorkingArea and doc.PageArea to one PDF page,
+                    // Each iteration narrows doc.DestinationRectangle and doc.ClipRectangle to one PDF page,
                     // trims the shared margins at interior seams, saves it, then slides the window
                     // by one page minus the overlap.
                     for (int i = 0; i < m_SheetPdf.Pages.Count; ++i)
                     {
                         ImGearPDFPage sheetPage = m_SheetPdf.Pages[i] as ImGearPDFPage;
-                        if (doc.Orientation == ImGearOrientationModes.TOP_LEFT ||
-                            doc.Orientation == ImGearOrientationModes.TOP_RIGHT)
+                        if (doc.OrientationMode == ImGearOrientationModes.TOP_LEFT ||
+                            doc.OrientationMode == ImGearOrientationModes.TOP_RIGHT)
                         {
-                            doc.WorkingArea.Top = (int)(Math.Round(wrk.Top));
-                            doc.WorkingArea.Bottom = (int)(Math.Round(wrk.Bottom));
+                            doc.DestinationRectangle.Top = (int)(Math.Round(wrk.Top));
+                            doc.DestinationRectangle.Bottom = (int)(Math.Round(wrk.Bottom));
                             if (sheetPage != null)
                             {
-                                if (doc.WorkingArea.Bottom > 0)
+                                if (doc.DestinationRectangle.Bottom > 0)
                                 {
                                     // The first page keeps its leading edge; only its trailing
                                     // seam is trimmed, and a single page is saved uncropped.
                                     if (i == 0)
                                     {
-                                        doc.PageArea.Top = doc.WorkingArea.Top;
+                                        doc.ClipRectangle.Top = doc.DestinationRectangle.Top;
                                         if (m_SheetPdf.Pages.Count == 1)
-                                            doc.PageArea.Bottom = doc.WorkingArea.Bottom;
+                                            doc.ClipRectangle.Bottom = doc.DestinationRectangle.Bottom;
                                         else
-                                            doc.PageArea.Bottom = (int)Math.Round(wrk.Bottom - bottomMargin);
+                                            doc.ClipRectangle.Bottom = (int)Math.Round(wrk.Bottom - bottomMargin);
 
                                     }
                                     else if (i == m_SheetPdf.Pages.Count - 1)
                                     {
-                                        doc.PageArea.Top = (int)(Math.Round(wrk.Top + topMargin));
-                                        doc.PageArea.Bottom = doc.WorkingArea.Bottom;
+                                        doc.ClipRectangle.Top = (int)(Math.Round(wrk.Top + topMargin));
+                                        doc.ClipRectangle.Bottom = doc.DestinationRectangle.Bottom;
                                     }
                                     else
                                     {
-                                        doc.PageArea.Top = (int)(Math.Round(wrk.Top + topMargin));
-                                        doc.PageArea.Bottom = (int)(Math.Round(wrk.Bottom - bottomMargin));
+                                        doc.ClipRectangle.Top = (int)(Math.Round(wrk.Top + topMargin));
+                                        doc.ClipRectangle.Bottom = (int)(Math.Round(wrk.Bottom - bottomMargin));
                                     }
-                                    this.m_pManager.J(() => sheetPage.ISFISave(doc));
+                                    this.m_pManager.J(() => sheetPage.ApplyOptions(doc));
                                 }
                             }
                             // Steps back by page extent minus both margins so consecutive pages
@@ -397,35 +397,35 @@ namespace ImageGear.Formats.Office
                             if (paginate && wrk.Top >= pageArea.Bottom)
                                 break;
                         }
-                        else if (doc.Orientation == ImGearOrientationModes.BOTTOM_LEFT ||
-                        doc.Orientation == ImGearOrientationModes.BOTTOM_RIGHT)
+                        else if (doc.OrientationMode == ImGearOrientationModes.BOTTOM_LEFT ||
+                        doc.OrientationMode == ImGearOrientationModes.BOTTOM_RIGHT)
                         {
-                            doc.WorkingArea.Top = (int)(Math.Round(wrk.Top));
-                            doc.WorkingArea.Bottom = (int)(Math.Round(wrk.Bottom));
+                            doc.DestinationRectangle.Top = (int)(Math.Round(wrk.Top));
+                            doc.DestinationRectangle.Bottom = (int)(Math.Round(wrk.Bottom));
                             if (sheetPage != null)
                             {
-                                if (!paginate || doc.WorkingArea.Top < pageArea.Bottom)
+                                if (!paginate || doc.DestinationRectangle.Top < pageArea.Bottom)
                                 {
                                     if (i == 0)
                                     {
                                         if (m_SheetPdf.Pages.Count == 1)
-                                            doc.PageArea.Top = doc.WorkingArea.Top;
+                                            doc.ClipRectangle.Top = doc.DestinationRectangle.Top;
                                         else
-                                            doc.PageArea.Top = (int)Math.Round(wrk.Top + bottomMargin);
+                                            doc.ClipRectangle.Top = (int)Math.Round(wrk.Top + bottomMargin);
 
-                                        doc.PageArea.Bottom = doc.WorkingArea.Bottom;
+                                        doc.ClipRectangle.Bottom = doc.DestinationRectangle.Bottom;
                                     }
                                     else if (i == m_SheetPdf.Pages.Count - 1)
                                     {
-                                        doc.PageArea.Top = doc.WorkingArea.Top;
-                                        doc.PageArea.Bottom = (int)(Math.Round(wrk.Bottom - topMargin));
+                                        doc.ClipRectangle.Top = doc.DestinationRectangle.Top;
+                                        doc.ClipRectangle.Bottom = (int)(Math.Round(wrk.Bottom - topMargin));
                                     }
                                     else
                                     {
-                                        doc.PageArea.Top = (int)(Math.Round(wrk.Top + bottomMargin));
-                                        doc.PageArea.Bottom = (int)(Math.Round(wrk.Bottom - topMargin));
+                                        doc.ClipRectangle.Top = (int)(Math.Round(wrk.Top + bottomMargin));
+                                        doc.ClipRectangle.Bottom = (int)(Math.Round(wrk.Bottom - topMargin));
                                     }
-                                    this.m_pManager.J(() => sheetPage.ISFISave(doc));
+                                    this.m_pManager.J(() => sheetPage.ApplyOptions(doc));
                                 }
 
                             }
@@ -434,34 +434,34 @@ namespace ImageGear.Formats.Office
                             if (paginate && wrk.Bottom <= 0)
                                 break;
                         }
-                        else if (doc.Orientation == ImGearOrientationModes.LEFT_TOP ||
-                        doc.Orientation == ImGearOrientationModes.LEFT_BOTTOM)
+                        else if (doc.OrientationMode == ImGearOrientationModes.LEFT_TOP ||
+                        doc.OrientationMode == ImGearOrientationModes.LEFT_BOTTOM)
                         {
-                            doc.WorkingArea.Left = (int)(Math.Round(wrk.Left));
-                            doc.WorkingArea.Right = (int)(Math.Round(wrk.Right));
+                            doc.DestinationRectangle.Left = (int)(Math.Round(wrk.Left));
+                            doc.DestinationRectangle.Right = (int)(Math.Round(wrk.Right));
                             if (sheetPage != null)
                             {
-                                if (!paginate || doc.WorkingArea.Right > 0)
+                                if (!paginate || doc.DestinationRectangle.Right > 0)
                                 {
                                     if (i == 0)
                                     {
-                                        doc.PageArea.Left = doc.WorkingArea.Left;
+                                        doc.ClipRectangle.Left = doc.DestinationRectangle.Left;
                                         if (m_SheetPdf.Pages.Count == 1)
-                                            doc.PageArea.Right = doc.WorkingArea.Right;
+                                            doc.ClipRectangle.Right = doc.DestinationRectangle.Right;
                                         else
-                                            doc.PageArea.Right = (int)Math.Round(wrk.Right - bottomMargin);
+                                            doc.ClipRectangle.Right = (int)Math.Round(wrk.Right - bottomMargin);
                                     }
                                     else if (i == m_SheetPdf.Pages.Count - 1)
                                     {
-                                        doc.PageArea.Left = (int)(Math.Round(wrk.Left + topMargin));
-                                        doc.PageArea.Right = doc.WorkingArea.Right;
+                                        doc.ClipRectangle.Left = (int)(Math.Round(wrk.Left + topMargin));
+                                        doc.ClipRectangle.Right = doc.DestinationRectangle.Right;
                                     }
                                     else
                                     {
-                                        doc.PageArea.Left = (int)(Math.Round(wrk.Left + topMargin));
-                                        doc.PageArea.Right = (int)(Math.Round(wrk.Right - bottomMargin));
+                                        doc.ClipRectangle.Left = (int)(Math.Round(wrk.Left + topMargin));
+                                        doc.ClipRectangle.Right = (int)(Math.Round(wrk.Right - bottomMargin));
                                     }
-                                    this.m_pManager.J(() => sheetPage.ISFISave(doc));
+                                    this.m_pManager.J(() => sheetPage.ApplyOptions(doc));
                                 }
                             }
 
@@ -471,32 +471,32 @@ namespace ImageGear.Formats.Office
                         }
                         else
                         {
-                            doc.WorkingArea.Left = (int)(Math.Round(wrk.Left));
-                            doc.WorkingArea.Right = (int)(Math.Round(wrk.Right));
+                            doc.DestinationRectangle.Left = (int)(Math.Round(wrk.Left));
+                            doc.DestinationRectangle.Right = (int)(Math.Round(wrk.Right));
                             if (sheetPage != null)
                             {
-                                if (!paginate || doc.WorkingArea.Left < pageArea.Right)
+                                if (!paginate || doc.DestinationRectangle.Left < pageArea.Right)
                                 {
                                     if (i == 0)
                                     {
                                         if (m_SheetPdf.Pages.Count == 1)
-                                            doc.PageArea.Left = doc.WorkingArea.Left;
+                                            doc.ClipRectangle.Left = doc.DestinationRectangle.Left;
                                         else
-                                            doc.PageArea.Left = (int)Math.Round(wrk.Left + bottomMargin);
+                                            doc.ClipRectangle.Left = (int)Math.Round(wrk.Left + bottomMargin);
 
-                                        doc.PageArea.Right = doc.WorkingArea.Right;
+                                        doc.ClipRectangle.Right = doc.DestinationRectangle.Right;
                                     }
                                     else if (i == m_SheetPdf.Pages.Count - 1)
                                     {
-                                        doc.PageArea.Left = doc.WorkingArea.Left;
-                                        doc.PageArea.Right = (int)Math.Round(wrk.Right - topMargin);
+                                        doc.ClipRectangle.Left = doc.DestinationRectangle.Left;
+                                        doc.ClipRectangle.Right = (int)Math.Round(wrk.Right - topMargin);
                                     }
                                     else
                                     {
-                                        doc.PageArea.Left = (int)(Math.Round(wrk.Left + bottomMargin));
-                                        doc.PageArea.Right = (int)Math.Round(wrk.Right - topMargin);
+                                        doc.ClipRectangle.Left = (int)(Math.Round(wrk.Left + bottomMargin));
+                                        doc.ClipRectangle.Right = (int)Math.Round(wrk.Right - topMargin);
                                     }
-                                    this.m_pManager.J(() => sheetPage.ISFISave(doc));
+                                    this.m_pManager.J(() => sheetPage.ApplyOptions(doc));
                                 }
                             }
                             wrk.Offset(workingWidth - topMargin - bottomMargin, 0);
@@ -505,30 +505,30 @@ namespace ImageGear.Formats.Office
                         }
                     }
                     // Restores the caller's rectangles, which were mutated page by page above.
-                    doc.WorkingArea.Left = workingArea.Left;
-                    doc.WorkingArea.Top = workingArea.Top;
-                    doc.WorkingArea.Right = workingArea.Right;
-                    doc.WorkingArea.Bottom = workingArea.Bottom;
-                    doc.PageArea.Left = pageArea.Left;
-                    doc.PageArea.Top = pageArea.Top;
-                    doc.PageArea.Right = pageArea.Right;
-                    doc.PageArea.Bottom = pageArea.Bottom;
+                    doc.DestinationRectangle.Left = workingArea.Left;
+                    doc.DestinationRectangle.Top = workingArea.Top;
+                    doc.DestinationRectangle.Right = workingArea.Right;
+                    doc.DestinationRectangle.Bottom = workingArea.Bottom;
+                    doc.ClipRectangle.Left = pageArea.Left;
+                    doc.ClipRectangle.Top = pageArea.Top;
+                    doc.ClipRectangle.Right = pageArea.Right;
+                    doc.ClipRectangle.Bottom = pageArea.Bottom;
                 }
             }
         }
 
-        internal override void ISFITerminate(ImGearDocument doc)
+        internal override void WB(ImGearDocument doc)
         {
             Dispose_Check();
 
-            base.ISFITerminate(doc);
+            base.WB(doc);
         }
 
-        internal override void ISFIDestroy()
+        internal override void XB()
         {
             Dispose_Check();
 
-            base.ISFIDestroy();
+            base.XB();
             m_Index = -1;
         }
 
@@ -537,7 +537,7 @@ namespace ImageGear.Formats.Office
         #endregion
 
         /// <summary>
-        /// Throws ObjectDisposedException once ISFIDestroy has set the index to -1.
+        /// Throws ObjectDisposedException once XB has set the index to -1.
         /// </summary>
         internal void Dispose_Check()
         {
@@ -545,14 +545,17 @@ namespace ImageGear.Formats.Office
                 throw new ObjectDisposedException(Res.GetString("IFS_Object_Disposed"), innerException: null);
         }
 
-        internal override bool ISFISupport(ImGearSavingFormats formatId)
+        // clipping, smoothing and region edits are all not supported for a book page
+        internal override Palettes.Permissions Capabilities() { return Palettes.Permissions.None; }
+
+        internal override bool CanSaveAs(ImGearSavingFormats formatId)
         {
             if (formatId == ImGearSavingFormats.PXLNative)
                 return true;
             return false;
         }
 
-        internal override void ReleaseCache()
+        internal override void ReleaseResources()
         {
             this.ReleaseRenderCache();
         }
@@ -696,7 +699,7 @@ namespace ImageGear.Formats.Office
 
         #region Implementation
 
-        internal override bool ISFISaveUsingPXL(IExcel_IPXLPage sfiPage, int pagePos, int saveMode, int saveFormat)
+        internal override bool HandlesRegion(Palettes.BinaryStream sfiPage, int pagePos, int saveMode, int saveFormat)
         {
             // Only the low 16 bits are compared for PDF and two-stage formats, so flag bits above
             // them are allowed; PXLNative must match exactly.
@@ -707,7 +710,7 @@ namespace ImageGear.Formats.Office
 
             try
             {
-                m_pManager.J(() => ImGearFileFormats.SaveToStream(this.m_SheetPdf, sfiPage.MarshalObject, pagePos, (ImGearSavingModes)saveMode, (ImGearSavingFormats)saveFormat, null));
+                m_pManager.J(() => ImGearFileFormats.SaveDocument(this.m_SheetPdf, sfiPage.BaseStream(), pagePos, (ImGearSavingModes)saveMode, (ImGearSavingFormats)saveFormat, null));
                 return true;
             }
             catch (Exception)
