@@ -89,6 +89,9 @@ namespace ImageGear.Formats
 		// the office pages' (052) native saving formats
 		MsPowerPoint = (int)ImGearFormats.PPTX,
 		ExcelSheetDocument = (int)ImGearFormats.XLSX,
+		// the Excel book page's native saves: the workbook itself, and the binary workbook
+		PXLNative = ExcelSheetDocument,
+		TwoStagePXLClientOnly = (int)ImGearFormats.XLS,
 	}
 
 	/// <summary>
