@@ -132,7 +132,7 @@ namespace ImageGear.Formats.Office
                     using (FileStream stream = new FileStream(tempFilePath, FileMode.Open, FileAccess.Read))
                     {
                         // Null if the loaded file is not a PDF document.
-                        doc = ImGearFileFormats.LoadFromStream(stream) as ImGearPDFDocument;
+                        doc = ImGearFileFormats.LoadDocument(stream) as ImGearPDFDocument;
                     }
                 }
                 finally
@@ -270,7 +270,7 @@ namespace ImageGear.Formats.Office
         {
             Dispose_Check();
 
-            return RasterizeInternal(24, DIB.GetXResolution(), DIB.GetYResolution());
+            return RasterizeInternal(24, (int)DIB.GetXResolution(), (int)DIB.GetYResolution());
         }
 
         public override ImGearRasterPage Rasterize(int bitDepth, int resolutionX, int resolutionY)
@@ -617,7 +617,7 @@ namespace ImageGear.Formats.Office
                             options.Format = ImGearFormats.PDF;
                             m_pManager.J(delegate()
                             {
-                                SheetPdf = ImGearFileFormats.LoadFromStream(stream, 0, -1, options) as ImGearPDFDocument;
+                                SheetPdf = ImGearFileFormats.LoadDocument(stream, 0, -1, options) as ImGearPDFDocument;
                                 if(SheetPdf != null)
                                 {
                                     for(int i = 0, count = SheetPdf.Pages.Count; i < count;++i)
@@ -840,7 +840,7 @@ namespace ImageGear.Formats.Office
 
                     this.m_pManager.J(() => pxlInRange = pdfPage.Rasterize(bitDepth, rasterWidth, rasterHeight));
                     ImGearProcessing.Crop(pxlInRange, 0, topMargin, pxlInRange.DIB.Width, (pxlInRange.DIB.Height - topMargin - bottomMargin));
-                    ImGearRasterProcessing.Merge(rasterPage, pxlInRange, 0, nextTop, ImGearMergeModes.Copy);
+                    ImGearRasterProcessing.Merge(rasterPage, pxlInRange, 0, nextTop, ImGearMergeModes.OVER);
                     // The next page is pasted directly below the cropped height just merged.
                     nextTop += pxlInRange.DIB.Height;
                 }
