@@ -1,3 +1,4 @@
+using MY = App.Core.PageMode;
 using System;
 using System.Collections.Generic;
 using ImageGear.Core;
@@ -338,7 +339,7 @@ namespace A
             internal void Load()
             {
                 // The temporary PDF holds one page, so page 0 is the converted slide.
-                Holder.Page = (ImGearPDFPage)ImGearFileFormats.D(Stream, 0);
+                Holder.Page = (ImGearPDFPage)ImGearFileFormats.LoadPage(Stream, 0);
             }
         }
     }

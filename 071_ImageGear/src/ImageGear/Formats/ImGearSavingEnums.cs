@@ -86,6 +86,12 @@ namespace ImageGear.Formats
 		ImGearFormatJFIF = JPG,
 		RT_SVG = SVG,
 		RT_JPEG_2000 = ImGearFormatJP2,
+		// the office pages' (052) native saving formats
+		MsPowerPoint = (int)ImGearFormats.PPTX,
+		ExcelSheetDocument = (int)ImGearFormats.XLSX,
+		// the Excel book page's native saves: the workbook itself, and the binary workbook
+		PXLNative = ExcelSheetDocument,
+		TwoStagePXLClientOnly = (int)ImGearFormats.XLS,
 	}
 
 	/// <summary>

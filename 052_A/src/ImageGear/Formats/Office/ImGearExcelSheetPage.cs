@@ -83,16 +83,16 @@ namespace ImageGear.Formats.Office
                           // page.
                           using (FileStream stream = new FileStream(tempFileName, FileMode.OpenOrCreate, FileAccess.Write))
                           {
-                              using (VDB imGearIOStream = VDB.VB(stream))
+                              using (Palettes.BinaryStream imGearIOStream = Palettes.BinaryStream.OpenStream(stream))
                               {
-                                  m_PdfPage.AC(imGearIOStream, 0, 0, 13);
+                                  ImGearFileFormats.SavePageCore(m_PdfPage, imGearIOStream, 0, (ImGearSavingModes)0, (ImGearSavingFormats)13);
                               }
                           }
                       }
                     );
                     using (FileStream stream = new FileStream(tempFileName, FileMode.Open, FileAccess.Read))
                     {
-                        pdfPage = ImGearFileFormats.LoadPDFFile(stream, 0, null) as ImGearPDFPage;
+                        pdfPage = ImGearFileFormats.LoadPage(stream, 0, null) as ImGearPDFPage;
                     }
                 }
                 finally
@@ -131,13 +131,10 @@ namespace ImageGear.Formats.Office
             }
         }
 
-        internal override ImGearVectorPage NC
+        internal override ImGearVectorPage ParentPage()
         {
-            get
-            {
                 // Always null for this page type.
                 return null;
-            }
         }
         #endregion
 
@@ -319,7 +316,7 @@ namespace ImageGear.Formats.Office
         /// <summary>
         /// No range check here; width and height go straight to the PDF page.
         /// </summary>
-        internal override ImageGear.Core.ImGearRasterPage EC(int bitDepth, double destWidth, double destHeight)
+        internal override ImageGear.Core.ImGearRasterPage RasterizeAt(int bitDepth, double destWidth, double destHeight)
         {
             ImGearRasterPage rasterizedPage = null;
             ValidateObject();
@@ -328,7 +325,7 @@ namespace ImageGear.Formats.Office
 				m_EngineManager.J(
 					delegate
 					{
-                        rasterizedPage = m_PdfPage.EC(bitDepth, destWidth, destHeight);
+                        rasterizedPage = m_PdfPage.RasterizeAt(bitDepth, destWidth, destHeight);
 					}
 				);
             }
@@ -365,7 +362,7 @@ namespace ImageGear.Formats.Office
         /// </summary>
         /// <param name="DashStyle">The new ImGearVectorPageDashStyle attribute.</param>
         #region DashStyle
-        internal override void BC(AEB DashStyle)
+        internal override void SetBounds( Palettes.IRectangleSource DashStyle)
 		{
 			ImGearException.ThrowError(ImGearErrorCodes.NotImplemented, LOC.B(4336));
 		}
@@ -377,7 +374,7 @@ namespace ImageGear.Formats.Office
         /// </summary>
         /// <param name="FillMode">The new ImGearVectorPageRule attribute.</param>
         #region FillMode
-        internal override void DC(CEB FillMode)
+        internal override void SetResolution( Palettes.IFloatProperties FillMode)
 		{
 			ImGearException.ThrowError(ImGearErrorCodes.NotImplemented, LOC.B(4449));
 		}
@@ -392,7 +389,7 @@ namespace ImageGear.Formats.Office
         /// <param name="TextColor">The new ImGearVectorPageColor attribute.</param>
         /// <param name="BackColor">The new ImGearVectorPageColor attribute.</param>
         #region SetColors
-        internal override void HC(int FillColor, int StrokeColor, int TextColor, int BackColor)
+        internal override void SetRegion(int FillColor, int StrokeColor, int TextColor, int BackColor)
 		{
 			ImGearException.ThrowError(ImGearErrorCodes.NotImplemented, LOC.B(4566));
 		}
@@ -403,7 +400,7 @@ namespace ImageGear.Formats.Office
         /// </summary>
         /// <param name="mode">The ImGearVectorPageLineCapMode mode.</param>
         #region LineCapMode
-        internal override void CC(XDB mode)
+        internal override void ApplyOptions( Palettes.IRectangleProperties mode)
         {
             // Does nothing for a page with no PDF page or one already deleted.
             if (m_PdfPage != null && m_PageIndex >= 0)
@@ -411,7 +408,7 @@ namespace ImageGear.Formats.Office
                 m_EngineManager.J(
                     delegate
                     {
-                        m_PdfPage.CC(mode);
+                        m_PdfPage.ApplyOptions(mode);
                     }
                 );
             }
@@ -463,7 +460,10 @@ namespace ImageGear.Formats.Office
 
         #region ImGearVectorPage class functions
 
-        internal override bool OC(ImGearSavingFormats fmt)
+        // cropping, rotation and region edits are all not implemented for a sheet page
+        internal override Palettes.Permissions Capabilities() { return Palettes.Permissions.None; }
+
+        internal override bool CanSaveAs(ImGearSavingFormats fmt)
 		{
 			// Only the sheet document format can be saved natively.
 			return fmt == ImGearSavingFormats.ExcelSheetDocument;
@@ -480,7 +480,7 @@ namespace ImageGear.Formats.Office
 		/// <param name="format">The format to be saved - From enumeration ImGearSavingFormats.</param>
 		/// <returns>true if successful; otherwise false.</returns>
 		#region SaveCore_M
-		internal override bool AC(VDB stream, int pageIndex, int filter, int format)
+		internal override bool HandlesRegion( Palettes.BinaryStream stream, int pageIndex, int filter, int format)
 		{
 			// Any save failure is swallowed and reported only as false.
 			try
@@ -488,7 +488,7 @@ namespace ImageGear.Formats.Office
                 m_EngineManager.J(
                     delegate
                     {
-                        ImGearFileFormats.Save(m_PdfPage, stream, pageIndex, (ImGearSavingModes)filter, (ImGearSavingFormats)format, null);
+                        ImGearFileFormats.SavePageCore(m_PdfPage, stream, pageIndex, (ImGearSavingModes)filter, (ImGearSavingFormats)format, null);
                     }
                 );
                 return true;
@@ -514,7 +514,7 @@ namespace ImageGear.Formats.Office
 		/// </summary>
 		#endregion
 		#region InvalidateDrawCache_M
-		internal override void PC()
+		internal override void ReleaseResources()
 		{
             // Releasing the render cache does nothing here, so this call has no effect.
             ReleaseRenderCache();

@@ -295,7 +295,7 @@ namespace ImageGear.Formats.Office
       }
 
       // LineBreakOrder selects unprocessed text; every other method selects processed text.
-      ImGearPDFContextFlags extractionFlag = options.ExtractionMethod == ImGearPowerPointTextExtractionMethod.LineBreakOrder ? ImGearPDFContextFlags.ExtractUnprocessedText : ImGearPDFContextFlags.ExtractProcessedText;
+      ImGearPDFContextFlags extractionFlag = options.ExtractionMethod == ImGearPowerPointTextExtractionMethod.LineBreakOrder ? ImGearPDFContextFlags.PDF_ORDER : ImGearPDFContextFlags.XY_ORDER;
 
       VDB writer = VDB.VB(outputStream);
 
@@ -639,13 +639,13 @@ namespace ImageGear.Formats.Office
     /// <summary>
     /// Errors are not rethrown here; any failure is reported only as a false return value.
     /// </summary>
-    internal override bool SavePdfInternal(VDB writer, int pageIndex, int savingMode, int savingFormat)
+    internal override bool SaveDocumentOptimization(Palettes.BinaryStream writer, int pageIndex, int savingMode, int savingFormat, ImGearSaveOptions saveOptions)
     {
       try
       {
         OfficeEnvironment.J(() =>
         {
-          ImGearFileFormats.SaveDocument(m_PDFDoc, writer.FB, pageIndex, (ImGearSavingModes)savingMode, (ImGearSavingFormats)savingFormat, null);
+          ImGearFileFormats.SaveDocument(m_PDFDoc, writer.BaseStream(), pageIndex, (ImGearSavingModes)savingMode, (ImGearSavingFormats)savingFormat, null);
         });
 
         return true;
@@ -813,7 +813,7 @@ namespace ImageGear.Formats.Office
         int newWidth = page.DIB.Width * ImGearPowerPointPage.ED / ImGearPowerPointPage.DD;
         int newHeight = page.DIB.Height * ImGearPowerPointPage.ED / ImGearPowerPointPage.DD;
 
-        page.InternalDIB = ImGearDIB.Create(newWidth, newHeight, page.DIB.ColorSpace, page.DIB.ChannelDepths, false);
+        page.VC = ImGearDIB.Create(newWidth, newHeight, page.DIB.ColorSpace, page.DIB.ChannelDepths, false);
         page.DIB.ImageResolution = new ImGearResolution((int)ImGearPowerPointPage.ED, 1, (int)ImGearPowerPointPage.ED, 1, ImGearResolutionUnits.Inch);
       }
 

@@ -64,12 +64,12 @@ namespace ImageGear.Formats.Office
                     {
                         using (System.IO.FileStream fileAsStream = new System.IO.FileStream(tempFile, System.IO.FileMode.OpenOrCreate, System.IO.FileAccess.Write))
                         {
-                            ImGearFileFormats.I((ImGearPage)currentPDFPage, fileAsStream, ImGearSavingFormats.Pdf);
+                            ImGearFileFormats.SavePage((ImGearPage)currentPDFPage, fileAsStream, ImGearSavingFormats.Pdf);
                         }
                     }));
                     using (System.IO.Stream stream = new System.IO.FileStream(tempFile, System.IO.FileMode.Open, System.IO.FileAccess.Read))
                     {                        
-                        pdfPage = ImGearFileFormats.D(stream, 0, (ImGearLoadOptions)null) as ImGearPDFPage;
+                        pdfPage = ImGearFileFormats.LoadPage(stream, 0, (ImGearLoadOptions)null) as ImGearPDFPage;
                     }
                 }
                 finally
@@ -227,14 +227,14 @@ namespace ImageGear.Formats.Office
             System.GC.SuppressFinalize(this);
         }
 
-        internal override ImGearRasterPage EC(int bitDepth, double width, double height)
+        internal override ImGearRasterPage RasterizeAt(int bitDepth, double width, double height)
         {
           ImGearRasterPage rasterized = null;
           if (currentPDFPage != null)
           {
             this.manager.J( new WNC.TNC( ()=>
             {
-              rasterized = ((ImGearVectorPage)currentPDFPage).EC(bitDepth, width, height);
+              rasterized = ((ImGearVectorPage)currentPDFPage).RasterizeAt(bitDepth, width, height);
             } ) );
           }
           return rasterized;
@@ -259,29 +259,29 @@ namespace ImageGear.Formats.Office
 
         #endregion
 
-        internal override void BC(AEB value)
+        internal override void SetBounds( Palettes.IRectangleSource value)
         {
             ImGearException.ThrowError(ImGearErrorCodes.MethodInvalid, LOC.B(2826));
         }
 
-        internal override void DC(CEB rotation)
+        internal override void SetResolution( Palettes.IFloatProperties rotation)
         {
             manager.J(new WNC.TNC(delegate
             {
                 //convert from ImGearRotationAngles to ImGearRotationValues 
-                ImGearRotationValues value = (ImGearRotationValues)(Math.Abs((int)rotation.C % 360) / 90);
+                ImGearRotationValues value = (ImGearRotationValues)(Math.Abs((int)rotation.Resolution() % 360) / 90);
                 ImGearProcessing.Rotate(currentPDFPage, value);
                 // The rotation changes the page's DIB, so VC is read again from the rotated page.
                 VC = ((ImGearPage)currentPDFPage).DIB;
             }));
         }
 
-        internal override void HC(int left, int top, int rght, int bottm)
+        internal override void SetRegion(int left, int top, int rght, int bottm)
         {
             ImGearException.ThrowError(ImGearErrorCodes.MethodInvalid, LOC.B(2949));
         }
 
-        internal override void CC(XDB dataSource)
+        internal override void ApplyOptions( Palettes.IRectangleProperties dataSource)
         {
             if (currentPDFPage != null)
             {
@@ -291,7 +291,7 @@ namespace ImageGear.Formats.Office
                 {
                     manager.J(new WNC.TNC(delegate
                     {
-                        ((ImGearVectorPage)currentPDFPage).CC(dataSource);
+                        ((ImGearVectorPage)currentPDFPage).ApplyOptions(dataSource);
                     }));
                 }
             }
@@ -309,7 +309,10 @@ namespace ImageGear.Formats.Office
           index = -1;
         }
 
-        internal override bool OC(ImGearSavingFormats format)
+        // rotation goes to the PDF page; cropping and region edits are refused
+        internal override Palettes.Permissions Capabilities() { return Palettes.Permissions.Rotate; }
+
+        internal override bool CanSaveAs(ImGearSavingFormats format)
         {
           if( format == ImGearSavingFormats.MsPowerPoint )
           {
@@ -318,18 +321,18 @@ namespace ImageGear.Formats.Office
           return false;
         }
 
-        internal override void PC()
+        internal override void ReleaseResources()
         {
             ReleaseRenderCache();
         }
 
-        internal override bool AC(VDB stream, int countPages, int savingMode, int savingFormat)
+        internal override bool HandlesRegion( Palettes.BinaryStream stream, int countPages, int savingMode, int savingFormat)
         {
             try
             {
                 manager.J( new WNC.TNC( ()=>
                 {
-                    ImGearFileFormats.I((ImGearPage)currentPDFPage, stream, countPages, (ImGearSavingModes)savingMode, (ImGearSavingFormats)savingFormat, (ImGearSaveOptions)null);
+                    ImGearFileFormats.SavePageCore((ImGearPage)currentPDFPage, stream, countPages, (ImGearSavingModes)savingMode, (ImGearSavingFormats)savingFormat, (ImGearSaveOptions)null);
                 } ) );
                 // Every exception during saving is turned into false, so callers see only success
                 // or failure and never the cause.

@@ -310,7 +310,7 @@ namespace ImageGear.Formats.Office
                 {
                     officeWorker.J(delegate()
                     {
-                        miPDFDocument = ImGearFileFormats.LoadAutodetect(pdfBufferFile, 0, -1, new ImGearLoadOptions { Format = ImGearFormats.PDF }) as ImGearPDFDocument;
+                        miPDFDocument = ImGearFileFormats.LoadDocument(pdfBufferFile, 0, -1, new ImGearLoadOptions { Format = ImGearFormats.PDF }) as ImGearPDFDocument;
                         // Each page is indexed once inside the GUI thread, so every page object
                         // gets created there rather than later on another thread.
                         for (int pageCount = 0; pageCount < miPDFDocument.Pages.Count; pageCount++)
@@ -394,8 +394,8 @@ namespace ImageGear.Formats.Office
             // page count: 5 pages, start 3, count 10 gives end 3 + min(10, 2) = 5.
             int endPage = (pageCount < 0) ? m_Pages.Count : (startPage + Math.Min(pageCount, m_Pages.Count - startPage));
             ImGearPDFContextFlags textExtractFlags = (options.Method == ImGearWordTextExtractionMethod.LineBreakOrder)
-                                                   ? ImGearPDFContextFlags.TextExtraction
-                                                   : ImGearPDFContextFlags.AccurateTextExtraction;
+                                                   ? ImGearPDFContextFlags.PDF_ORDER
+                                                   : ImGearPDFContextFlags.XY_ORDER;
 
             // Check to see if output stream is "seekable" (supports BeginWrite/EndWrite)...
             VDB bufferedOutput = VDB.VB(outputStream);
@@ -728,7 +728,7 @@ namespace ImageGear.Formats.Office
                     ImGearWordDocument newDoc = null;
                     officeWorker.J(delegate()
                     {
-                        tempPdfDoc = ImGearFileFormats.LoadAutodetect(pdfBufferFile, 0, -1, new ImGearLoadOptions { Format = ImGearFormats.PDF }) as ImGearPDFDocument;
+                        tempPdfDoc = ImGearFileFormats.LoadDocument(pdfBufferFile, 0, -1, new ImGearLoadOptions { Format = ImGearFormats.PDF }) as ImGearPDFDocument;
                         for (int pageIndex = 0; pageIndex < tempPdfDoc.Pages.Count; pageIndex++)
                         {
                             tempPdfDoc.Pages.Contains(tempPdfDoc.Pages[pageIndex]);
@@ -990,7 +990,7 @@ namespace ImageGear.Formats.Office
                 {
                     officeWorker.J(delegate()
                     {
-                        pdfDocument = ImGearFileFormats.LoadAutodetect(pdfBufferFile, 0, -1, new ImGearLoadOptions { Format = ImGearFormats.PDF }) as ImGearPDFDocument;
+                        pdfDocument = ImGearFileFormats.LoadDocument(pdfBufferFile, 0, -1, new ImGearLoadOptions { Format = ImGearFormats.PDF }) as ImGearPDFDocument;
                         for (int pageIndex = 0; pageIndex < pdfDocument.Pages.Count; pageIndex++)
                         {
                             pdfDocument.Pages.Contains(pdfDocument.Pages[pageIndex]);
@@ -1028,7 +1028,7 @@ namespace ImageGear.Formats.Office
             }
         }
 
-        internal override bool SaveToStream(VDB stream, int pageNumber, int savingMode, int savingFormat)
+        internal override bool SaveDocumentOptimization(Palettes.BinaryStream stream, int pageNumber, int savingMode, int savingFormat, ImGearSaveOptions saveOptions)
         {
             bool result = false;
             // Format 49 is handed straight to the PDF document's own saver. Every other format
@@ -1036,14 +1036,14 @@ namespace ImageGear.Formats.Office
             // thrown.
             if (savingFormat == 49)
             {
-                officeWorker.J(delegate() { result = miPDFDocument.SaveToStream(stream, pageNumber, savingMode, savingFormat); });
+                officeWorker.J(delegate() { result = miPDFDocument.SaveDocumentOptimization(stream, pageNumber, savingMode, savingFormat, saveOptions); });
                 return result;
             }
             else
             {
                 try
                 {
-                    officeWorker.J(delegate() { ImGearFileFormats.SaveDocument(miPDFDocument, stream.FB, pageNumber, (ImGearSavingModes)savingMode, (ImGearSavingFormats)savingFormat, null); });
+                    officeWorker.J(delegate() { ImGearFileFormats.SaveDocument(miPDFDocument, stream.BaseStream(), pageNumber, (ImGearSavingModes)savingMode, (ImGearSavingFormats)savingFormat, null); });
                     return true;
                 }
                 catch (System.Exception)
@@ -1104,7 +1104,7 @@ namespace ImageGear.Formats.Office
                 // becomes 612*96/72 = 816.
                 int dibWidth = (pdfPage.DIB.Width * ImGearWordPage.ScreenResolution) / ImGearWordPage.UnitDips;
                 int dibHeight = (pdfPage.DIB.Height * ImGearWordPage.ScreenResolution) / ImGearWordPage.UnitDips;
-                pdfPage.SizedDIB = ImGearDIB.Create(dibWidth, dibHeight, pdfPage.DIB.ColorSpace, pdfPage.DIB.ChannelDepths, false);
+                pdfPage.VC = ImGearDIB.Create(dibWidth, dibHeight, pdfPage.DIB.ColorSpace, pdfPage.DIB.ChannelDepths, false);
 
                 pdfPage.DIB.ImageResolution = new ImGearResolution(ImGearWordPage.ScreenResolution, 1, ImGearWordPage.ScreenResolution, 1, ImGearResolutionUnits.INCH);
                 ImGearWordPage wordPage = new ImGearWordPage(officeWorker, this.miPDFDocument.Pages[pageCount] as ImGearPDFPage, pageCount);

@@ -102,13 +102,13 @@ namespace ImageGear.Formats.Office
 					m_officeComWrapper.J(() =>
 					{
 						using (var tempFileStream = new FileStream(tempFile, FileMode.OpenOrCreate, FileAccess.Write))
-						using (var outSource = VDB.VB(tempFileStream))
-							m_PDFPageStub.AC(outSource, 0, 0, 13);
+						using (var outSource = Palettes.BinaryStream.OpenStream(tempFileStream))
+							ImGearFileFormats.SavePageCore(m_PDFPageStub, outSource, 0, (ImGearSavingModes)0, (ImGearSavingFormats)13);
 					});
 
 					// Creates and loads PDF page from PDF temp file stream 
 					using (var tempFileStream = new FileStream(tempFile, FileMode.Open, FileAccess.Read))
-						pdfPageStub = ImGearFileFormats.D(tempFileStream, 0, null) as ImGearPDFPage;
+						pdfPageStub = ImGearFileFormats.LoadPage(tempFileStream, 0, null) as ImGearPDFPage;
 				}
 				finally
 				{
@@ -268,13 +268,13 @@ namespace ImageGear.Formats.Office
             GC.SuppressFinalize( this );
         }// Destroy()
 
-        internal override ImGearRasterPage EC( int bitDepth, double scaleX, double scaleY )
+        internal override ImGearRasterPage RasterizeAt( int bitDepth, double scaleX, double scaleY )
 		{
 			ThrowExceptionIfInvalidState();
 
 			ImGearRasterPage resultRasterPage = null;
 			m_officeComWrapper.J( () => {
-				resultRasterPage = m_PDFPageStub.EC( bitDepth, scaleX, scaleY );
+				resultRasterPage = m_PDFPageStub.RasterizeAt( bitDepth, scaleX, scaleY );
 			});
 
 			// The resolution is rebuilt from page resolution times scale, rounded to nearest. For
@@ -301,7 +301,7 @@ namespace ImageGear.Formats.Office
 		}
 
 
-		internal override void BC( AEB cropParams )
+		internal override void SetBounds( Palettes.IRectangleSource cropParams )
 		{
 			ImGearException.ThrowError( ImGearErrorCodes.MethodNotSupported, LOC.B( 7651 ) );
 		}// cropping is not supported
@@ -311,14 +311,14 @@ namespace ImageGear.Formats.Office
 		/// Rotates the page.
 		/// </summary>
 		/// <param name="rotateParams">Rotation paramaters</param>
-		internal override void DC( CEB rotateParams )
+		internal override void SetResolution( Palettes.IFloatProperties rotateParams )
 		{
 			m_officeComWrapper.J(
 				() =>
 				{
 					// The angle is reduced to quarter turns. For example, 270 gives 3, -90 gives 1
 					// because the absolute value is taken, and 45 gives 0.
-					ImGearRotationValues angle = ( ImGearRotationValues )( Math.Abs( ( int )rotateParams.C % 360 ) / 90 );
+					ImGearRotationValues angle = ( ImGearRotationValues )( Math.Abs( (int)rotateParams.Resolution() % 360 ) / 90 );
 					ImGearProcessing.Rotate( m_PDFPageStub, angle ); 
 				});
 			// Rotation can swap width and height, so the image info is re-read from the stub.
@@ -326,7 +326,7 @@ namespace ImageGear.Formats.Office
 		}// DoRotate
 
 
-		internal override void HC( int x, int y, int width, int height )
+		internal override void SetRegion( int x, int y, int width, int height )
 		{
 			ImGearException.ThrowError( ImGearErrorCodes.MethodNotSupported, LOC.B( 7762 ) );
 		}
@@ -336,13 +336,13 @@ namespace ImageGear.Formats.Office
 		/// Redacts the page.
 		/// </summary>
 		/// <param name="imGearPageRedactParams">Paramaters for redaction.</param>
-		internal override void CC( XDB imGearPageRedactParams )
+		internal override void ApplyOptions( Palettes.IRectangleProperties imGearPageRedactParams )
 		{
 			// On a disposed page, or one with no stub, redaction is skipped silently instead of
 			// throwing.
 			if ( m_PDFPageStub != null && m_disposed >= 0 )
 				m_officeComWrapper.J(
-					() => { m_PDFPageStub.CC( imGearPageRedactParams ); 
+					() => { m_PDFPageStub.ApplyOptions( imGearPageRedactParams ); 
 			} );
 		}// DoRedact
 
@@ -381,7 +381,10 @@ namespace ImageGear.Formats.Office
 		/// </summary>
 		/// <param name="format">Format to check.</param>
 		/// <returns>True if the format is supported, false otherwise.</returns>
-		internal override bool OC( ImGearSavingFormats format )
+		// rotation goes to the PDF page stub; cropping and region edits are refused
+		internal override Palettes.Permissions Capabilities() { return Palettes.Permissions.Rotate; }
+
+		internal override bool CanSaveAs( ImGearSavingFormats format )
 		{
 			// PDF only
 			if ( format == ImGearSavingFormats.PDF )
@@ -399,7 +402,7 @@ namespace ImageGear.Formats.Office
 		/// <param name="savingMode">Saving modes for this class (RW, Append, etc.)</param>
 		/// <param name="savingFormat">Format to save to.</param>
 		/// <returns>Has saved or not</returns>
-		internal override bool AC( VDB sink, int dataNumber, int savingMode, int savingFormat )
+		internal override bool HandlesRegion( Palettes.BinaryStream sink, int dataNumber, int savingMode, int savingFormat )
 		{
 			// "non-native" save modes first
 			if ( savingFormat == (int)ImGearSavingFormats.PDF )
@@ -410,7 +413,7 @@ namespace ImageGear.Formats.Office
 				// For PDF, the stub's own result is returned, and its exceptions are not caught.
 				m_officeComWrapper.J(
 					() => 
-				{ hasSaved = m_PDFPageStub.AC( sink, dataNumber, savingMode, savingFormat );
+				{ hasSaved = m_PDFPageStub.HandlesRegion( sink, dataNumber, savingMode, savingFormat );
 				} );
 				return hasSaved; 
 			} // if ( savingFormat == ImGearFormats.PDF )
@@ -420,7 +423,7 @@ namespace ImageGear.Formats.Office
 			{
 				// For any other format, a failure is swallowed and reported as false.
 				m_officeComWrapper.J( () => {
-					ImGearFileFormats.I( m_PDFPageStub, sink, dataNumber, (ImGearSavingModes)savingMode, (ImGearSavingFormats)savingFormat, null );
+					ImGearFileFormats.SavePageCore( m_PDFPageStub, sink, dataNumber, (ImGearSavingModes)savingMode, (ImGearSavingFormats)savingFormat, null );
 				});
 				return true;
 			}
