@@ -16,6 +16,9 @@ namespace A
         BigEndian = B,
         MSBFirst = B,
         HiLo = B,
+        // the spellings the camera RAW formats (069) use: D big-endian ("MM"), E little-endian ("II")
+        D = B,
+        E = A,
     }
 
     /// <summary>

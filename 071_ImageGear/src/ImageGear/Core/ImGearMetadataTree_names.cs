@@ -83,6 +83,7 @@ namespace ImageGear.Core
 	{
 		internal ImGearMetadataLeaf A(Enum tag) { return LookUpLeafByEnum(tag); }
 		internal ImGearMetadataLeaf FindLeaf(Enum tag) { return LookUpLeafByEnum(tag); }
+		internal ImGearMetadataLeaf L(Enum tag) { return LookUpLeafByEnum(tag); }
 		internal ImGearMetadataLeaf GetLeaf(Enum tag) { return LookUpLeafByEnum(tag); }
 		// the XMP codec looks trees up by number and name and adds nodes under the same short name
 		internal ImGearMetadataTree A(int tag) { return LookUpTreeByTag(tag); }

@@ -26,6 +26,9 @@ namespace ImageGear.Core
 
 		public int Denominator { get; set; }
 
+		// the camera RAW formats (069) read rational tags as doubles
+		public double ToDouble() { return (double)Numerator / Denominator; }
+
 		/// <summary>Reads "numerator/denominator"; other text throws FormatException.</summary>
 		public static ImGearRationalInt FromString(string text)
 		{

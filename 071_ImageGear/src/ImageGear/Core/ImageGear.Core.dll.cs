@@ -1432,6 +1432,9 @@ namespace ImageGear.Formats
 		DGN = 58,
 		TIFF_G4 = 59,
 		TIFF_J = 60,
+		// The camera RAW formats (069): in the free slots.
+		DNG = 61,
+		RAW_IIQ_FILE_FORMAT = 62,
 		// The spellings the callers use for the same values.
 		NONE = UNKNOWN,
 		None = UNKNOWN,

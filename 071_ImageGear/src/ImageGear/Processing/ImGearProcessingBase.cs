@@ -291,6 +291,9 @@ namespace ImageGear.Processing
 		D50,
 		// ISO Studio Tungsten
 		ISOStudioTungsten,
+		// the spellings the DNG format (069) uses
+		StandardLampA = StandardA,
+		DeviceD65 = D65,
 		// Some sort of other light source
 		Other = 255
 	}

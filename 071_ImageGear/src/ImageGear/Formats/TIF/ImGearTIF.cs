@@ -54,6 +54,8 @@ namespace ImageGear.Formats.TIF
 	public enum ImGearTIFFCompression
 	{
 		Uncompressed = 1,
+		// the spelling the DNG format (069) uses
+		ImageGearTIFFNone = Uncompressed,
 		CCITT_1D,
 		GROUP_3,
 		GROUP_4,
