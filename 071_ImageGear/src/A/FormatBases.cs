@@ -186,6 +186,9 @@ namespace A
     /// <summary>Thumbnail and embedded-image header data: Accessors.SharedImageData.</summary>
     internal abstract class JY : Accessors.SharedImageData
     {
+        /// <summary>The compression, under the short name the format parts override (ZK).</summary>
+        public override ImageGear.Formats.ImGearCompressions Compression { get { return ZK; } }
+        public virtual ImageGear.Formats.ImGearCompressions ZK { get { throw new System.NotImplementedException(); } }
     }
 
     /// <summary>A document's page offsets and metadata: App.Core.PageIndex.</summary>
