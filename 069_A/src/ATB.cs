@@ -162,11 +162,11 @@ namespace A
 
 			if( tiffFilter.JP( stream, ref context ) == true )
 			{
-				SCC.HCC tiffInfo;
+				SCC.TagWriter tiffInfo;
 
 				ImGearMetadataHead head;
 
-				tiffInfo = ( SCC.HCC ) tiffFilter.RP( stream, 0, true, tiffFilter.PP(), new CY(), new ImGearLoadOptions() );
+				tiffInfo = ( SCC.TagWriter ) tiffFilter.RP( stream, 0, true, tiffFilter.PP(), new CY(), new ImGearLoadOptions() );
 
 				if( tiffInfo.AL != null )
 				{

@@ -1,2 +1,5 @@
 // The short names this part's formats use for classes the core holds under their readable names.
 global using LBB = A.InterleavedDIB;
+// 014's TIFF filter SCC and JPEG filter WZB are left out there as twins of the core's readable codecs
+global using SCC = PngCodec.CodecFormat;
+global using WZB = PngCodec.JpegFormat;

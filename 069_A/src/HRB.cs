@@ -66,9 +66,9 @@ namespace A {
             if (loadMetadata) {
                 raw.MM(((ImGearMetadataTree)(metadata.Clone())));
             }
-            SCC.KCC tiffOptions = ((SCC.KCC)(new SCC().PP()));
+            SCC.FormatOptions tiffOptions = ((SCC.FormatOptions)(new SCC().PP()));
             tiffOptions.QC = true;
-            raw.NF = ((SCC.HCC)(((LY)(raw.OF)).RP(stream, pageIndex, loadMetadata, tiffOptions, detection, loadOptions)));
+            raw.NF = ((SCC.TagWriter)(((LY)(raw.OF)).RP(stream, pageIndex, loadMetadata, tiffOptions, detection, loadOptions)));
             raw.LM(metadata, options);
             HRB.CRB rawOptions = ((HRB.CRB)(options));
             raw.PF = new HRB.CRB();
@@ -281,7 +281,7 @@ namespace A {
                         tileData = stream.LC((((int)(stream.JB)) - raw.NF.XG[tile]));
                     }
                     VDB tileStream = VDB.YB(tileData);
-                    ImGearRasterPage tilePage = ((ImGearRasterPage)(tileFilter.KP(tileStream, 0, global::A.MY.ImGearTIFF, new WZB.UZB())));
+                    ImGearRasterPage tilePage = ((ImGearRasterPage)(tileFilter.KP(tileStream, 0, global::A.MY.ImGearTIFF, new WZB.JpegOptions())));
                     if ((raw.NF.XG.GetLength(0) > 1)) {
                         int bitsPerChannel = tilePage.DIB.BitsPerChannel;
                         if (((bitsPerChannel == 16) 
@@ -573,7 +573,7 @@ namespace A {
         public override void EQ(ImGearRasterPage page, VDB stream, int pageIndex, ImGearCompressions compression, ImGearSavingModes savingMode, ImGearSaveOptions saveOptions, BY options) {
         }
         
-        public class CRB: SCC.KCC {
+        public class CRB: SCC.FormatOptions {
             
             public bool J;
             
@@ -630,7 +630,7 @@ namespace A {
         
         internal class FRB: IY {
             
-            public SCC.HCC NF;
+            public SCC.TagWriter NF;
             
             public SCC OF;
             
@@ -1003,7 +1003,7 @@ namespace A {
                     foreach (ImGearMetadataNode node in rawTree.Children) {
                         this.NF.AL.Children.Add(node.Clone());
                     }
-                    this.NF.DP(new SCC.KCC(), this.CG);
+                    this.NF.DP(new SCC.FormatOptions(), this.CG);
                     this.EG = rawTree;
                     this.FE = this.NF.F;
                     this.GE = this.NF.E;

@@ -190,7 +190,7 @@ namespace A
 			{
 				stream.OB(0L, (RDB)0);
 				SCC tiffFilter = (SCC)(object)ImGearFileFormats.Filters.Get((ImGearFormats)20);
-				SCC.HCC tiffInfo = (SCC.HCC)(object)((LY)tiffFilter).RP(stream, 0, true, ((HY)tiffFilter).PP(), new CY(), loadOptions);
+				SCC.TagWriter tiffInfo = (SCC.TagWriter)(object)((LY)tiffFilter).RP(stream, 0, true, ((HY)tiffFilter).PP(), new CY(), loadOptions);
 				if (((IY)tiffInfo).AL != null)
 				{
 					if (((IY)tiffInfo).AL.Children.Count > 0)
@@ -254,7 +254,7 @@ namespace A
 			SCC tiffFilter = (SCC)(object)ImGearFileFormats.Filters.Get((ImGearFormats)20);
 			if (((HY)tiffFilter).JP(stream, ref detection))
 			{
-				SCC.HCC tiffInfo = (SCC.HCC)(object)((LY)tiffFilter).RP(stream, 0, true, ((HY)tiffFilter).PP(), new CY(), new ImGearLoadOptions());
+				SCC.TagWriter tiffInfo = (SCC.TagWriter)(object)((LY)tiffFilter).RP(stream, 0, true, ((HY)tiffFilter).PP(), new CY(), new ImGearLoadOptions());
 				if (((IY)tiffInfo).AL != null)
 				{
 					if (((IY)tiffInfo).AL.Children.Count > 0)
@@ -294,7 +294,7 @@ namespace A
 				return;
 			}
 			stream.OB(hPB.KF, (RDB)0);
-			MBC.AB((LBB)(object)((ImGearPage)page).DIB, stream, ((WZB.TZB)(object)hPB.JF).YI);
+			MBC.AB((LBB)(object)((ImGearPage)page).DIB, stream, ((WZB.JpegFrameReader)(object)hPB.JF).YI);
 		}
 
 		internal class FPB

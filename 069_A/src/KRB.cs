@@ -100,7 +100,7 @@ namespace A
       if (tiffFilter. JP(stream, ref context))
       {
         // The whole TIFF is parsed here only to get its metadata tree; pixel data is not read.
-        SCC.HCC tiffInfo = (SCC.HCC) tiffFilter. RP(stream, 0, true, tiffFilter. PP(), new CY(), new ImageGear.Formats.ImGearLoadOptions());
+        SCC.TagWriter tiffInfo = (SCC.TagWriter) tiffFilter. RP(stream, 0, true, tiffFilter. PP(), new CY(), new ImageGear.Formats.ImGearLoadOptions());
         if (tiffInfo. AL != null)
         {
           if (tiffInfo. AL.Children.Count > 0)
@@ -155,7 +155,7 @@ namespace A
         SCC tiffFilter = (SCC) (object) ImageGear.Formats.ImGearFileFormats.Filters. Get((ImageGear.Formats. ImGearFormats)20);
         using (VDB previewStream = VDB.YB(leaf. Data as byte[]))
         {
-          SCC.HCC previewInfo = (SCC.HCC) tiffFilter. RP(previewStream, 0, true, tiffFilter. PP(), new CY(), new ImageGear.Formats.ImGearLoadOptions());
+          SCC.TagWriter previewInfo = (SCC.TagWriter) tiffFilter. RP(previewStream, 0, true, tiffFilter. PP(), new CY(), new ImageGear.Formats.ImGearLoadOptions());
           if (previewInfo. AL != null)
           {
             if (previewInfo. AL.Children.Count > 0)

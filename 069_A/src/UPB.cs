@@ -1454,7 +1454,7 @@ namespace A
         internal class ThumbnailReader : JY
         {
             public int Offset;
-            public WZB.TZB Thumb;
+            public WZB.JpegFrameReader Thumb;
             public LY ThumbFormat;
 
             public ThumbnailReader(VDB stm)
@@ -1464,7 +1464,7 @@ namespace A
                 {
                     stm.OB(Offset, SeekBegin);
                     ThumbFormat = ImGearCommonFormats.B();
-                    Thumb = (WZB.TZB)ThumbFormat.RP(stm, 0, true, (BY)ImGearCommonFormats.C(), new CY(), new ImGearLoadOptions());
+                    Thumb = (WZB.JpegFrameReader)ThumbFormat.RP(stm, 0, true, (BY)ImGearCommonFormats.C(), new CY(), new ImGearLoadOptions());
                 }
             }
 
