@@ -498,7 +498,9 @@ namespace ImageGear.Core
 		LEFT_TOP = 5,
 		RIGHT_TOP = 6,
 		RIGHT_BOTTOM = 7,
-		LEFT_BOTTOM = 8
+		LEFT_BOTTOM = 8,
+		// the spelling the camera RAW formats (069) use
+		TopLeft = TOP_LEFT
 	}
 	/// <summary>
 	/// PERCEPTUAL is 0 and is therefore the default value.

@@ -400,7 +400,9 @@ namespace ImageGear.Processing
 		OVER
 		,
 		// The name 070_A uses: the merged page is copied over
-		ImGMergeModeCopy = OVER
+		ImGMergeModeCopy = OVER,
+		// the name the DNG format (069) uses to paste its tiles in: OR
+		ImageGearMergePasteOr = OR
 	}
 
 	#endregion	// enum ImGearMergeModes	
@@ -564,7 +566,9 @@ namespace ImageGear.Processing
 		/// <summary>
 		/// Expand the image during rotation
 		/// </summary>
-		EXPAND
+		EXPAND,
+		// the spelling the DNG format (069) uses
+		ImageGearRotateCrop = CLIP
 	}
 
 	#endregion	// enum ImGearRotationModes	
