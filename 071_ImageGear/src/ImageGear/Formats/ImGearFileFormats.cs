@@ -1336,6 +1336,8 @@ namespace ImageGear.Formats
 		/// </summary>
 		private static ImGearFileFilters m_SystemFilters = new ImGearFileFilters(false);
 		internal static ImGearFileFilters SecondaryFilters { get { return m_SystemFilters; } }
+		// the short name the format parts (014, 020, 069) register their filters in the second collection under
+		internal static ImGearFileFilters P { get { return m_SystemFilters; } }
 
 		#endregion
 		/// <summary>
