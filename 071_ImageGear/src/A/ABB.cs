@@ -18,6 +18,9 @@ namespace A
         HiLo = B,
         LITTLE_ENDIAN = A,
         BIG_ENDIAN = B,
+        // the spellings the camera RAW formats (069) use: D big-endian ("MM"), E little-endian ("II")
+        D = B,
+        E = A,
     }
 
     /// <summary>

@@ -498,7 +498,9 @@ namespace ImageGear.Core
 		LEFT_TOP = 5,
 		RIGHT_TOP = 6,
 		RIGHT_BOTTOM = 7,
-		LEFT_BOTTOM = 8
+		LEFT_BOTTOM = 8,
+		// the spelling the camera RAW formats (069) use
+		TopLeft = TOP_LEFT
 	}
 	/// <summary>
 	/// PERCEPTUAL is 0 and is therefore the default value.
@@ -1435,6 +1437,9 @@ namespace ImageGear.Formats
 		DGN = 58,
 		TIFF_G4 = 59,
 		TIFF_J = 60,
+		// The camera RAW formats (069): in the free slots.
+		DNG = 61,
+		RAW_IIQ_FILE_FORMAT = 62,
 		// The spellings the callers use for the same values.
 		NONE = UNKNOWN,
 		None = UNKNOWN,
