@@ -73,14 +73,7 @@ public class CharacterSetToolsTests
         segment.AddChild(first);
         segment.AddChild(second);
         segment.AddChild(third);
-        var line = new TextLine();
-        line.AddChild(segment);
-        var block = new TextBlock();
-        block.AddChild(line);
-        var page = new Page();
-        page.AddChild(block);
-        var doc = new Document();
-        doc.AddPage(page);
+        var doc = TextDocuments.DocumentOf(segment);
 
         new SuspiciousCodeReplacer(TextDocuments.English()).ProcessSuspiciousCodes(doc, true);
 

@@ -127,14 +127,7 @@ public class LogicalLayoutTests
             segment.AddChild(character);
             x += 12;
         }
-        var line = new TextLine();
-        line.AddChild(segment);
-        var block = new TextBlock();
-        block.AddChild(line);
-        var page = new Page();
-        page.AddChild(block);
-        var doc = new Document();
-        doc.AddPage(page);
+        var doc = TextDocuments.DocumentOf(segment);
 
         new IndexedFontResolver(TextDocuments.English()).ProcessIndexedFonts(doc);
 

@@ -49,5 +49,19 @@ internal static class TextDocuments
         return sb.ToString();
     }
 
+    /// <summary>A one-page document holding the segment in one line of one block.</summary>
+    public static Document DocumentOf(TextLineSegment segment)
+    {
+        var line = new TextLine();
+        line.AddChild(segment);
+        var block = new TextBlock();
+        block.AddChild(line);
+        var page = new Page();
+        page.AddChild(block);
+        var doc = new Document();
+        doc.AddPage(page);
+        return doc;
+    }
+
     public static TextLineSegment FirstSegment(Page page) => ((TextBlock)page.Blocks[0]).TextLines[0].TextLineSegments[0];
 }
