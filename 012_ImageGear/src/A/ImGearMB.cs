@@ -105,6 +105,21 @@ namespace A
         /// <summary>Resolution of the image the marks are drawn over.</summary>
         public IImGearResolution ImageResolution { get; set; }
 
+        /// <summary>The page display as the marks see it, over Context.</summary>
+        public MBPageDisplay PageDisplay
+        {
+            get { return new MBPageDisplay(this); }
+        }
+
+        /// <summary>The control drawn into, when the view is one.</summary>
+        public System.Windows.Forms.Control DestinationControl
+        {
+            get { return this.View as System.Windows.Forms.Control; }
+        }
+
+        /// <summary>-1 while no clip region was computed for the drawing.</summary>
+        public int ComputedRegion = -1;
+
         /// <summary>
         /// Every mode except White uses the given channels, so an unlisted enum value also draws in
         /// normal color; White replaces every color with opaque white.

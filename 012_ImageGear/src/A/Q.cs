@@ -27,5 +27,17 @@ namespace A
         ImGearOrientationModes AB { get; }
 
         IImGearPoint Origin { get; set; }
+
+        /// <summary>Maps a display point back to the page (the inverse of T).</summary>
+        ImGearPoint ViewToImage(IImGearPoint viewPoint);
+
+        /// <summary>R under the name the hit test and selection drawing call.</summary>
+        Rectangle ImageToView(IImGearRectangle imageRect);
+
+        /// <summary>T under the name the hit test and selection drawing call.</summary>
+        Point ImageToView(IImGearPoint imagePoint);
+
+        /// <summary>Origin under the name the hit test calls.</summary>
+        IImGearPoint Offset { get; set; }
     }
 }

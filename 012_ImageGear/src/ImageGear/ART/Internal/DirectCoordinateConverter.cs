@@ -232,6 +232,14 @@ namespace ImageGear.ART.Internal
 		Size A.Q.Y(IImGearSize sourceSize) { return ConvertSizeToDisplay(sourceSize); }
 
 		ImGearOrientationModes A.Q.AB { get { return ViewOrientation; } }
+
+		ImGearPoint A.Q.ViewToImage(IImGearPoint viewPoint) { return ConvertCoordinatesToLed(viewPoint); }
+
+		Rectangle A.Q.ImageToView(IImGearRectangle imageRect) { return ConvertCoordinatesToDisplay(imageRect); }
+
+		Point A.Q.ImageToView(IImGearPoint imagePoint) { return ConvertCoordinatesToDisplay(imagePoint); }
+
+		IImGearPoint A.Q.Offset { get { return Origin; } set { Origin = value; } }
 		#endregion
 	}
 }
