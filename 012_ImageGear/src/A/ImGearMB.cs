@@ -30,7 +30,10 @@ namespace A
         {
             Normal = 0,
 
-            White = 1
+            White = 1,
+
+            /// <summary>Drawn for burning in: highlighters go straight onto the target, unblended.</summary>
+            Burn = 2
         };
 
         public MB.ColorModes Mode;

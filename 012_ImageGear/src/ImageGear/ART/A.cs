@@ -229,7 +229,7 @@ namespace ImageGear.ART
 			{
 				if( markData.Transparent != 0)
 				{
-					Opacity=ImGearARTXMLmarkData.TRANSPARENCY_LEVEL;
+					Opacity=A.MC.FB;
 				}
 			}
 		}
@@ -678,7 +678,7 @@ namespace ImageGear.ART
 			if(Border!=null)
 			{
 				if(Border.Color!=null)
-					borderWidth = context.Context.ToScreenLength(Border.Width);
+					borderWidth = context.Context.V(Border.Width);
 			}
 
 			// With an active clip region the mark is skipped when its margin-padded screen bounds
@@ -692,7 +692,7 @@ namespace ImageGear.ART
 			// Highlighter marks are drawn to an offscreen bitmap and blended with the page
 			// underneath. In Burn mode this step is skipped and the mark is drawn straight onto
 			// the target.
-			if(IsHighlighter && context.Mode!=A.MB.DrawMode.Burn)
+			if(IsHighlighter && context.Mode!=A.MB.ColorModes.Burn)
 			{
 				Rectangle area = GetScreenBounds(context);
 				// When clipped, the bitmap covers only the part of the padded bounds inside the
@@ -850,7 +850,7 @@ namespace ImageGear.ART
 		{
 			// If the mark is selected, its bounds are taken from the selection first and the
 			// selection is reapplied after scaling.
-			bool wasSelected = SetFromSelectionIfSelected();
+			bool wasSelected = BeginChange();
 			ImGearRectangle rect=A.F.CreateRect(xmlRectangle.Bounds);
 			rect = ScaleRectangle(rect, scaleX, scaleY);
 			X = rect.Left;
@@ -862,34 +862,34 @@ namespace ImageGear.ART
 			if (xmlRectangle.Border != null) 
 				Border.Width = EnlargeLine(xmlRectangle.Border.Width, scaleX, scaleY);
 			if (wasSelected)
-				ApplySelection();
+				EndChange();
 			OnMarkScaled(scaleX, scaleY);
 		}
 
 		public override ImGearRectangle GetRenderBounds(IImGearPageDisplay pageDisplay)
 		{
-			RenderBoundsBuilder builder = new RenderBoundsBuilder(pageDisplay);
+			A.N builder = new A.N(pageDisplay);
 			if(FillColor!=null||Border!=null)
 			{
 				// The stroke is centered on the edge, so half the device width plus 1 pixel is
 				// added for rounding. For example, a 5-pixel border adds 5/2+1 = 3 on each side.
 				// No border, or a border with no color, adds nothing.
-				int bc = Border==null ? 0 : Border.Color==null ? 0 : (builder.ToDeviceLength(Border.Width)/2+1);
-				builder.AddPoint(new ImGearPoint(X - bc, Y - bc));
-				builder.AddPoint(new ImGearPoint(X + Width + bc, Y + Height + bc));
+				int bc = Border==null ? 0 : Border.Color==null ? 0 : (builder.J(Border.Width)/2+1);
+				builder.I(new ImGearPoint(X - bc, Y - bc));
+				builder.I(new ImGearPoint(X + Width + bc, Y + Height + bc));
 			}
 			// The bounds are extended so that selection handles also fall inside the area to
 			// repaint.
-			builder.AddSelectionPoints(SelectionType, SelectionPoints, 4, Bounds, 4);
-			return builder.GetBounds();
+			builder.H(SelectionType, SelectionPoints, 4, Bounds, 4);
+			return builder.C();
 		}
 
 		internal override void ResetState()
 		{
 			if (xmlRectangle != null && xmlRectangle.Mark != null)
 			{
-				xmlRectangle.Mark.UserData = GetUserMarkData();
-				SaveUserMarkStrings(xmlRectangle.Mark);
+				xmlRectangle.Mark.UserData = RC();
+				XC(xmlRectangle.Mark);
             }
 		}
 
@@ -899,13 +899,13 @@ namespace ImageGear.ART
 		/// </summary>
 		internal override void ApplyState(A.NB context)
 		{
-			this.userString = null;
+			this.m_UserData = null;
 			if (xmlRectangle != null && xmlRectangle.Mark != null && xmlRectangle.Mark.UserData != null)
 			{
 				if (xmlRectangle.Mark.UserData.Length > 0)
 				{
-					UserMarkDataToStruct(xmlRectangle.Mark.UserData);
-					UpdateUserData(xmlRectangle.Mark);
+					TC(xmlRectangle.Mark.UserData);
+					VC(xmlRectangle.Mark);
 				}
 			}
 		}
@@ -1208,7 +1208,7 @@ namespace ImageGear.ART
 
         public override void Scale(double scaleX, double scaleY)
         {
-            bool wasSelected = SetFromSelectionIfSelected();
+            bool wasSelected = BeginChange();
             // Scaling goes through the wrapper's setters, so each change is reported on the
             // wrapper as well as on the inner rectangle. Border width is not scaled here.
             ImGearRectangle rect = rectangle.Bounds;
@@ -1218,7 +1218,7 @@ namespace ImageGear.ART
             Width = rect.Width;
             Height = rect.Height;
             if (wasSelected)
-                ApplySelection();
+                EndChange();
             OnMarkScaled(scaleX, scaleY);
         }
 

@@ -441,17 +441,17 @@ namespace ImageGear.ART
             int metadataTag = 0;
             if (page is ImGearRasterPage)
             {
-                ImGearMemoryStream stream = ImGearMemoryStream.CreateMemoryStream();
+                A.VDB stream = A.VDB.ZB();
 
                 A.ARTReader img = new A.ARTReader();
                 img.ExportINFOBlockInfo(artPage, stream, null, false);
-                stream.Seek(0, ImGearSeekOrigin.End);
+                stream.OB(0, A.RDB.End);
                 // The serialized length must fit in an int, because it is read back as a single
                 // byte array.
-                int streamLength = (int)stream.Position;
-                stream.Seek(0, ImGearSeekOrigin.Begin);
+                int streamLength = (int)stream.GB;
+                stream.OB(0, A.RDB.Begin);
 
-                byte[] buffer = stream.ReadBytes(streamLength);
+                byte[] buffer = stream.LC(streamLength);
 
                 metaDataFormat = ImGearMetadataFormats.UNKNOWN;
                 data = buffer;
@@ -467,18 +467,18 @@ namespace ImageGear.ART
                         // a tree.
                         metaTree.Children.Remove(metadataTag);
                         ImGearMetadataLeaf newLeaf = new ImGearMetadataLeaf(
-                            metaDataFormat, metadataTag, data, ImGearNativeDataTypes.BLOB, false);
+                            metaDataFormat, metadataTag, data, ImGearNativeDataTypes.UINT8, false);
                         metaTree.Children.Add(newLeaf);
                     }
                 }
 
-                page.ImGearMarkList = A.F.CreateXMLPage(artPage);
+                page.userData = A.F.CreateXMLPage(artPage);
             }
             else if (page is ImGearVectorPage)
             {
-                ((ImGearVectorPage)page).SetXmlAnnotations(
+                ((ImGearVectorPage)page).Bind(
                     A.F.CreateXMLPage(artPage),
-                    ART30.ART30Utils.SavePageSettings(artPage));
+                    A.F.CreateColorPage(artPage));
             }
 
             artPage.MarksChangedNoAccessCheck = false;
@@ -502,8 +502,7 @@ namespace ImageGear.ART
                     if (leaf != null && leaf is ImGearMetadataLeaf)
                     {
                         byte[] data = (byte[])((ImGearMetadataLeaf)leaf).Data;
-                        ImGearMemoryStream stream = ImGearMemoryStream.CreateMemoryStream(
-                            data, 0, data.Length, ImGearStreamDispose.DisposeData);
+                        A.VDB stream = A.VDB.YB(data, 0, data.Length, A.TDB.Read);
 
                         A.ARTReader img = new A.ARTReader();
                         artPage = new ImGearARTPage();
@@ -514,11 +513,11 @@ namespace ImageGear.ART
                         }
                         // The raster page is passed along only when the page really is a raster
                         // page; otherwise null is passed.
-                        img.ImportINFOBlock(artPage, stream, (int)stream.DataSize, null, rasterPage);
+                        img.ImportINFOBlock(artPage, stream, (int)stream.JB, null, rasterPage);
                     }
                     else if (page is ImGearVectorPage)
                     {
-                        object xmlMarkList = ((ImGearVectorPage)page).GetXmlAnnotations();
+                        object xmlMarkList = ((ImGearVectorPage)page).GetUserData();
                         if (xmlMarkList is ImageGear.ART.XML.ImGearARTPageXML)
                         {
                             artPage = new A.F().CreateARTPageBase((ImageGear.ART.XML.ImGearARTPageXML)xmlMarkList);
@@ -595,11 +594,11 @@ namespace ImageGear.ART
                 ImGearException.Throw(ImGearErrorCodes.E_MISC_ERROR, ImGearResources.GetImGearString(2570), _e);
             }
 
-            ImGearARTDrawingObject drawingObject = new ImGearARTDrawingObject(graphics, view);
-            drawingObject.BitmapToDraw = bitmap;
-            artPage.Burn(page, bitmap, view, display, drawingObject, burnOptions, groupIndexes);
+            A.HAB drawingObject = new A.HAB(graphics, view);
+            drawingObject.AB = bitmap;
+            artPage.BurnInMarks(page, bitmap, view, display, drawingObject, burnOptions, groupIndexes);
 
-            ImGearPage pageRet = (ImGearPage)ImagePageFactory.CreateFromImage((Image)bitmap);
+            ImGearPage pageRet = (ImGearPage)ImGearRasterPage.CreateFromImage(bitmap);
             pageRet.DIB.ImageResolution = page.DIB.ImageResolution;
 
             return pageRet;
