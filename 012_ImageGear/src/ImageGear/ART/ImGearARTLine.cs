@@ -56,37 +56,28 @@ namespace ImageGear.ART
             {
                 if(artMark.Opacity!=0)
                 {
-                    Opacity=ARTMark.TransparencyColor;
+                    Opacity=A.MC.FB;
                 }
             }
             
-            foreach(ARTProperty property in artMark.Properties)
+            foreach(A.WB property in artMark.DB)
             {
-                if(property.Data is ARTArrow)
+                if(property.B is A.DC)
                 {
-                    ARTArrow artArrow = (ARTArrow)property.Data;
-                    // Legacy arrow and poly points are stored relative to the bounds corner, so
-                    // they are shifted back to page coordinates. Bounds here already reflects the
-                    // points assigned so far.
-                    ImGearPoint tempPoint = artArrow._points.array[0];
-                    tempPoint.Offset(Bounds.Left,Bounds.Top);
-                    StartPoint = tempPoint;
-                    tempPoint = artArrow._points.array[1];
-                    tempPoint.Offset(Bounds.Left,Bounds.Top);
-                    EndPoint = tempPoint;
-                    // Only the first head is read from the legacy arrow; the end head keeps its
-                    // defaults.
-                    StartHeadType = (ImGearARTLineHeadType)artArrow.Head1Type;
-                    StartHeadAngle = artArrow.Head1Angle;
-                    StartHeadLength = artArrow.Head1Length;
+                    // The legacy arrow block holds only the head type of the first head; the end
+                    // head keeps its defaults.
+                    StartHeadType = (ImGearARTLineHeadType)((A.DC)property.B).J;
                 }
-                else if(property.Data is ARTPoly)
+                else if(property.B is A.CC)
                 {
-                    ARTPoly artPoly = (ARTPoly)property.Data;
-                    ImGearPoint tempPoint = artPoly._points[0];
+                    // Legacy points are stored relative to the bounds corner, so they are shifted
+                    // back to page coordinates. Bounds here already reflects the points assigned
+                    // so far.
+                    A.CC artPoly = (A.CC)property.B;
+                    ImGearPoint tempPoint = artPoly.F[0];
                     tempPoint.Offset(Bounds.Left,Bounds.Top);
                     StartPoint = tempPoint;
-                    tempPoint = artPoly._points[1];
+                    tempPoint = artPoly.F[1];
                     tempPoint.Offset(Bounds.Left,Bounds.Top);
                     EndPoint = tempPoint;
 
@@ -614,33 +605,25 @@ namespace ImageGear.ART
             {
                 case ImGearARTMarkType.LINE:
                     {
-                        ARTPoly artPoly = new ARTPoly(2);
-                        artPoly._points[0] = StartPoint;
-                        artPoly._points[1] = EndPoint;
+                        A.CC artPoly = new A.CC(2);
+                        artPoly.F[0] = StartPoint;
+                        artPoly.F[1] = EndPoint;
 
                         // Bounds is recomputed from StartPoint and EndPoint on every access, so
                         // the offset uses the current endpoints.
-                        artPoly._points[0].Offset(-Bounds.Left, -Bounds.Top);
-                        artPoly._points[1].Offset(-Bounds.Left, -Bounds.Top);
-                        artMark.SetProperty(ARTLibMarkType.ART_MARK_PROPERTY_POLY, artPoly);
+                        artPoly.F[0].Offset(-Bounds.Left, -Bounds.Top);
+                        artPoly.F[1].Offset(-Bounds.Left, -Bounds.Top);
+                        artMark.GB(A.DE.B(4031), artPoly);
                     }
                     break;
                 case ImGearARTMarkType.ARROW:
                     {
-                        ARTArrow artArrow = new ARTArrow();
-                        artArrow._points.array[0] = StartPoint;
-                        artArrow._points.array[1] = EndPoint;
+                        // The legacy arrow holds only one head type, so the end head's settings
+                        // are not written.
+                        A.DC artArrow = new A.DC();
+                        artArrow.J = (int)StartHeadType;
 
-                        artArrow._points.array[0].Offset(-Bounds.Left, -Bounds.Top);
-                        artArrow._points.array[1].Offset(-Bounds.Left, -Bounds.Top);
-
-                        // The legacy arrow holds only one head, so the end head's settings are not
-                        // written.
-                        artArrow.Head1Type = (int)StartHeadType;
-                        artArrow.Head1Angle = (int)StartHeadAngle;
-                        artArrow.Head1Length = (int)StartHeadLength;
-
-                        artMark.SetProperty(ARTLibMarkType.ART_MARK_PROPERTY_POLY, artArrow);
+                        artMark.GB(A.DE.B(4031), artArrow);
                     }
                     break;
             }
@@ -821,7 +804,7 @@ namespace ImageGear.ART
         /// rectangle. Arrow-like heads give three points (one side, the tip, the other side);
         /// circle, square and diamond give four corners of a box centred on mainPoint.
         /// </summary>
-        internal static Point[] GetHeadPoints(IImGearPageDisplay pageDisplay, ImGearPoint mainPoint, ImGearPoint otherPoint, int angle, int length, ImGearARTLineHeadType type)
+        internal static Point[] GetHeadPoints(A.MBPageDisplay pageDisplay, ImGearPoint mainPoint, ImGearPoint otherPoint, int angle, int length, ImGearARTLineHeadType type)
         {
             ImGearPoint[] headSidePoints = new ImGearPoint[] { mainPoint, otherPoint };
             ImGearPoint[] headDisplaySidePoints1 = GetHeadPoints(
@@ -1104,7 +1087,7 @@ namespace ImageGear.ART
             }
         }
 
-        private static Point ConvertToDisplayPoint(IImGearPageDisplay pageDisplay, ImGearPoint p, Point offsetPoint)
+        private static Point ConvertToDisplayPoint(A.MBPageDisplay pageDisplay, ImGearPoint p, Point offsetPoint)
         {
             Point p1 = pageDisplay.DpiConversion.ConvertDocPointToVisualControl(p);
             p1.X = p1.X - offsetPoint.X;
