@@ -710,8 +710,8 @@ namespace ImageGear.ART
                     if (IsHighlighter)
                     {
                         Bitmap backgroundBitmap = null;
-                        using (HighLighterBitmapHelper hL = new HighLighterBitmapHelper(
-                            markDrawOnGraphicsArgs.PageDisplay,
+                        using (HighlighterBlender hL = new HighlighterBlender(
+                            markDrawOnGraphicsArgs.Host,
                             new Rectangle(
                             markRect.Left,
                             markRect.Top,
@@ -722,7 +722,7 @@ namespace ImageGear.ART
                             // The helper combines the drawn line with the display background over
                             // the same rectangle, and the combined image is what gets drawn. The
                             // bitmap it returns is disposed in the using block that follows.
-                            backgroundBitmap = hL.GetFinalImage(drawingBitmap);
+                            backgroundBitmap = hL.Blend(drawingBitmap);
                         }
                         using (backgroundBitmap)
                         {
@@ -1204,12 +1204,12 @@ namespace ImageGear.ART
         /// <param name="rotationAngle">The angle by which to rotate the mark. This can be one of the values from ImGearRotationValues. </param> 
         public override void Rotate(ImGearPoint center, ImGearRotationValues rotationAngle)
         {
-            bool flagHighLighter = RotateStart();            
+            bool flagHighLighter = BeginChange();            
             // The points are read from the XML before either one is reassigned, so the end point
             // is rotated from its original value and not from anything changed since.
             StartPoint = RotatePointCounterClockwise(center, A.F.CreatePoint(_line.Points[0]), rotationAngle);
             EndPoint = RotatePointCounterClockwise(center, A.F.CreatePoint(_line.Points[1]), rotationAngle);
-            RotateEnd();            
+            EndChange();            
             OnMarkRotated(center , rotationAngle);
         }
 
@@ -1219,10 +1219,10 @@ namespace ImageGear.ART
         /// </summary>
         public override void Flip(ImGearPoint center, ImGearFlipModes flipMode)
         {
-            RotateStart();            
+            BeginChange();            
             StartPoint = FlipPoint(center, A.F.CreatePoint(_line.Points[0]), flipMode);
             EndPoint = FlipPoint(center, A.F.CreatePoint(_line.Points[1]), flipMode);
-            bool headFlipped = RotateEnd();
+            bool headFlipped = EndChange();
             OnMarkFlipped(center , flipMode);
         }
 
@@ -1233,7 +1233,7 @@ namespace ImageGear.ART
         /// <param name="scaleY"> double - Scaling value to be applied in the y direction. </param>    
         public override void Scale(double scaleX, double scaleY)
         {
-            bool pointFlag = ScaleStart();
+            bool pointFlag = BeginChange();
             StartPoint = ScalePoint(A.F.CreatePoint(_line.Points[0]), scaleX, scaleY);
             EndPoint = ScalePoint(A.F.CreatePoint(_line.Points[1]), scaleX, scaleY);
             // Head lengths and width are scaled together with the points so the arrow keeps its
@@ -1253,7 +1253,7 @@ namespace ImageGear.ART
             }
             if (pointFlag)
             {
-                bool changedHead = ScaleFontAndStringIndent();
+                bool changedHead = EndChange();
             }
             OnMarkScaled(scaleX , scaleY);
         }
@@ -1265,16 +1265,16 @@ namespace ImageGear.ART
         /// <returns>The render bound rectangle</returns>
         public override ImGearRectangle GetRenderBounds(IImGearPageDisplay pageDisplay)
         {
-            BoundsHelper bhelper = new BoundsHelper(pageDisplay);
-            bhelper.AddPoint(this.StartPoint, this.EndPoint, this.Width, this.CapStyle);
-            bhelper.AddPoint(this.EndPoint, this.StartPoint, this.Width, this.CapStyle);
+            A.N bhelper = new A.N(pageDisplay);
+            bhelper.F(this.StartPoint, this.EndPoint, this.Width, this.CapStyle);
+            bhelper.F(this.EndPoint, this.StartPoint, this.Width, this.CapStyle);
             // A round cap implies round joins for the bounds of the head outline; any other cap
             // uses join value 0.
             ImGearARTJoinStyle joinStyle = CapStyle == ImGearARTCapStyle.Round ?
                                              ImGearARTJoinStyle.Round : 0;
             if (_line.StartHead != null)
             {
-                bhelper.AddHeadPoints(
+                bhelper.E(
                                                 StartPoint,
                                                 EndPoint,
                                                  StartHeadType,
@@ -1286,7 +1286,7 @@ namespace ImageGear.ART
             }
             if (_line.EndHead != null)
             {
-                bhelper.AddHeadPoints(
+                bhelper.E(
                                                 EndPoint,
                                                 StartPoint,
                                                 EndHeadType,
@@ -1298,11 +1298,11 @@ namespace ImageGear.ART
             }
             // The boundary adds a 4-unit margin around the selection points and the bounds,
             // presumably for selection handles.
-            bhelper.AddBoundaryRect(
+            bhelper.H(
                                 SelectionType, SelectionPoints,
                                 4, Bounds, 4);
 
-            return bhelper.GetBoundsRectangle();
+            return bhelper.C();
         }
         
         #region legacy file support
@@ -1320,8 +1320,8 @@ namespace ImageGear.ART
             }
             if (_line != null && _line.Mark !=null)
             {
-                _line.Mark.UserData = SerializeMarkTree();
-                OnWritten(_line.Mark);
+                _line.Mark.UserData = RC();
+                XC(_line.Mark);
             }
         }
                 
@@ -1332,7 +1332,7 @@ namespace ImageGear.ART
         [CLSCompliant(false)]
         internal override void ApplyState(A.NB pageDisplay)
         {
-            _bhelper = null;            
+            m_UserData = null;            
             if (_line != null)
             {
                 if (_line.Mark != null && _line.Mark.UserData !=null )
@@ -1341,8 +1341,8 @@ namespace ImageGear.ART
                         // the current state unchanged.
                         if (_line.Mark.UserData.Length > 0)
                         {
-                            DeserializeMarkTree(_line.Mark.UserData);
-                            OnReaded(_line.Mark);
+                            TC(_line.Mark.UserData);
+                            VC(_line.Mark);
                         }     
                 }            
             }
