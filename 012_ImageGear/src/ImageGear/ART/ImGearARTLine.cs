@@ -648,7 +648,7 @@ namespace ImageGear.ART
         {
             // In bound-to-bitmap mode the graphics object already represents the mark's own area,
             // so the mark is drawn directly with no offset and no transparency pass.
-            if (markDrawOnGraphicsArgs.DrawContentsMode == DrawContentsMode.DrawBoundToBitmap)
+            if (markDrawOnGraphicsArgs.DrawContentsMode == A.DrawContentsMode.DrawBoundToBitmap)
             {
                 DrawLineOnGraphics(markDrawOnGraphicsArgs, g,new Point(0,0));
                 return;

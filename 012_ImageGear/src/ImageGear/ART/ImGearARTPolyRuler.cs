@@ -924,11 +924,11 @@ namespace ImageGear.ART
 						ImGearException.ThrowError(ImGearErrorCodes.ART_NORESOLUTION, ImGearRes.GetString(ImGearResID.ERRNORESOLUTION));
 					}
 
-					ImGearARTDistanceMeasurementConverter converter = new ImGearARTDistanceMeasurementConverter();
-					converter.Resolution = sourceResolution;
+					A.O converter = new A.O();
+					converter.L = sourceResolution;
 					// The factor is rounded to an int. A value that rounds to 0 is skipped so the
 					// division below never divides by zero.
-					int imageMultiplier = (int)Math.Round((double)converter.Resolution.XNumerator / converter.Resolution.XDenominator);
+					int imageMultiplier = (int)Math.Round((double)converter.L.XNumerator / converter.L.XDenominator);
 					if (imageMultiplier != 0)
 					{
 						aspectDenominator /= imageMultiplier;
@@ -1055,7 +1055,7 @@ namespace ImageGear.ART
 		{
 			// The auto-recalculate flag is read before the SetPoint calls below, which raise
 			// events and property changes.
-			bool recalc = GetAutoRecalculate();
+			bool recalc = BeginChange();
 
 			// scale each segment point
 			for (int i = 0; i < _polyRuler.Points.Length; i++)
@@ -1075,7 +1075,7 @@ namespace ImageGear.ART
 
 			if (recalc)
 			{
-				RecalculateLengthValuesOnResolutionChanged();
+				EndChange();
 			}
 
 			OnMarkScaled(scaleX, scaleY);
@@ -1093,7 +1093,7 @@ namespace ImageGear.ART
 		public override ImGearRectangle GetRenderBounds(IImGearPageDisplay pageDisplay)
 		{
 			// Calculate the render rectangle.
-			A.G surface = new A.G(pageDisplay);
+			A.N surface = new A.N(pageDisplay);
 			// Points[1] and Points[last - 1] are read below, so at least two points are required
 			// here.
 			int last = Points.Length - 1;
@@ -1105,21 +1105,21 @@ namespace ImageGear.ART
 			{
 				if (i == 0)
 				{
-					surface.ExpandToContainPolylineLineHead(Points[i], Points[i + 1], Width, CapStyle);
+					surface.F(Points[i], Points[i + 1], Width, CapStyle);
 				}
 				else if (i == last)
 				{
-					surface.ExpandToContainPolylineLineHead(Points[i], Points[i - 1], Width, CapStyle);
+					surface.F(Points[i], Points[i - 1], Width, CapStyle);
 				}
 				else
 				{
-					surface.ExpandToContainPolylineLineBody(Points[i], Points[i - 1], Points[i + 1], Width, JoinStyle);
+					surface.G(Points[i], Points[i - 1], Points[i + 1], Width, JoinStyle);
 				}
 			}
 
 			// Start and End lines polyline (horizontal or vertical).
-			surface.ExpandToContainPolylineLineHead(Points[0], Points[1], ImGearARTLineHeadType.SLASH, this.StartLineLength, 90, Width, CapStyle, JoinStyle);
-			surface.ExpandToContainPolylineLineHead(Points[last], Points[last - 1], ImGearARTLineHeadType.SLASH, this.EndLineLength, 90, Width, CapStyle, JoinStyle);
+			surface.E(Points[0], Points[1], ImGearARTLineHeadType.SLASH, this.StartLineLength, 90, Width, CapStyle, JoinStyle);
+			surface.E(Points[last], Points[last - 1], ImGearARTLineHeadType.SLASH, this.EndLineLength, 90, Width, CapStyle, JoinStyle);
 
 			// Text.
 			if (this.IsLabelVisible)
@@ -1155,7 +1155,7 @@ namespace ImageGear.ART
 					}
 				}
 				double value = this.CalcRulerLength(resolution);
-				surface.ExpandToContainText(
+				surface.D(
 					textPoint,
 					value,
 					_polyRuler.Font,
@@ -1164,9 +1164,9 @@ namespace ImageGear.ART
 			}
 
 			// Selection
-			surface.ExpandToContainSelection(SelectionType, SelectionPoints, 4, Bounds, 4);
+			surface.H(SelectionType, SelectionPoints, 4, Bounds, 4);
 
-			return surface.RenderBounds;
+			return surface.C();
 		}
 
 		/// <summary>
@@ -1228,7 +1228,7 @@ namespace ImageGear.ART
 		{
 			// While resizing, the mark is drawn straight onto the target with no offset and no
 			// opacity pass.
-			if (renderParams.Resizing == A.MB.ResizingPhase.YES)
+			if (renderParams.DrawContentsMode == A.DrawContentsMode.DrawBoundToBitmap)
 			{
 				// draw with offset (0, 0).
 				DrawContents(renderParams, graphics, new Point(0, 0), graphics);
@@ -1318,7 +1318,7 @@ namespace ImageGear.ART
 			// (Width + 1) / 2 is the half-width used to offset the end ticks, with at least 1. For
 			// example, a view width of 3 gives 2.
 			int fullPenWidth = (int)Math.Max(1, (penWidth + 1) / 2); // arrow bottom lines still need to be computed with original formula to avoid gaps in rendering
-			Color color = renderParams.GetColor(255, this.Color.Red, this.Color.Green, this.Color.Blue);
+			Color color = renderParams.CreateColor(255, this.Color.Red, this.Color.Green, this.Color.Blue);
 			Pen pen = new Pen(color, penWidth);
 
 			// set style
@@ -1411,7 +1411,7 @@ namespace ImageGear.ART
 				Point surfacePoint = TranslatePoint(renderParams.Context, outputOffset, textPoint);
 
 				// calculate text measurement values
-				IImGearResolution resolution = renderParams != null && renderParams.ARTPage.AspectKind == ImGearARTAspectKind.Absolute ? renderParams.ARTPage.Resolution : null;
+				IImGearResolution resolution = renderParams != null && renderParams.AspectKind == ImGearARTAspectKind.Absolute ? renderParams.ImageResolution : null;
 				double currentValue = this.CalcRulerLength(resolution);
 
 				// create string format object used for aligment
@@ -1482,7 +1482,7 @@ namespace ImageGear.ART
 					// The text is drawn unrotated at (0, 0), and the whole bitmap is then rotated
 					// or flipped to match the view orientation.
 					g2.DrawString(text, localFont, textBrush, 0, 0, format);
-					RotateFlipType rotationValue = ImGearPageDisplay.CalculateRotateFlip(renderParams.Context.AB);
+					RotateFlipType rotationValue = ImGearPageDisplay.mappingRotateFlipType(renderParams.Context.AB);
 					drawingSurface.RotateFlip(rotationValue);
 
 					outputGraphics.DrawImage(
@@ -1797,12 +1797,12 @@ namespace ImageGear.ART
 				}
 
 				// execute the converter to get the new numerators and denominators
-				ImGearARTDistanceMeasurementConverter converter = new ImGearARTDistanceMeasurementConverter();
-				converter.Resolution = source;
-				converter.StartUnit = measurementUnit;
+				A.O converter = new A.O();
+				converter.L = source;
+				converter.K = measurementUnit;
 				// Calculate must run after Resolution and StartUnit are set, because the
 				// Destination values are read from its result.
-				converter.Calculate();
+				converter.M();
 
 				var history = this.ParentGroup.ParentPage.History;
 				var oldHistoryEnabled = history.IsEnabled && !history.IsGroupingHistoryOn;
@@ -1810,10 +1810,10 @@ namespace ImageGear.ART
 				{
 					this.ParentGroup.ParentPage.History.BeginGroupingHistory();
 				}
-				this.AspectNumeratorX = converter.DestinationNumeratorX;
-				this.AspectDenominatorX = converter.DestinationDenominatorX;
-				this.AspectNumeratorY = converter.DestinationNumeratorY;
-				this.AspectDenominatorY = converter.DestinationDenominatorY;
+				this.AspectNumeratorX = converter.G;
+				this.AspectDenominatorX = converter.I;
+				this.AspectNumeratorY = converter.H;
+				this.AspectDenominatorY = converter.J;
 				this.Label = measurementUnit.Abbreviation;
 
 				// turn on history if it was on before this call
@@ -1846,8 +1846,8 @@ namespace ImageGear.ART
 			{
 				// The sub-XML is written into UserData before the group data is updated, so both
 				// are saved with the mark.
-				_polyRuler.Mark.UserData = GetSubXML();
-				UpdateGroupData(_polyRuler.Mark);
+				_polyRuler.Mark.UserData = RC();
+				XC(_polyRuler.Mark);
 			}
 
 		}
@@ -1856,15 +1856,15 @@ namespace ImageGear.ART
 		{
 			// Earlier parsed user data is cleared first, so a mark with empty UserData does not
 			// keep stale values.
-			parsedUserData = null;
+			m_UserData = null;
 			if ((_polyRuler != null) && (_polyRuler.Mark != null))
 			{
 				if (_polyRuler.Mark.UserData != null)
 				{
 					if (_polyRuler.Mark.UserData.Length > 0)
 					{
-						ParseSubXML(_polyRuler.Mark.UserData);
-						RestoreGroupData(_polyRuler.Mark);
+						TC(_polyRuler.Mark.UserData);
+						VC(_polyRuler.Mark);
 					}
 				}
 			}

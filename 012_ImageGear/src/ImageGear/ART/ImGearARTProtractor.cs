@@ -79,9 +79,9 @@ namespace ImageGear.ART
 
             Width = arcMark.Q;
             Style = (ImGearARTPenStyle)arcMark.R;
-            if (arcMark.Styles != 0)
+            if (arcMark.Opacity != 0)
             {
-                Opacity = ART_GEOMETRIC_ARC.FILLED;
+                Opacity = A.MC.FB;
             }
 
             if (IsLegacyAppearanceModeEnabled)
@@ -91,13 +91,11 @@ namespace ImageGear.ART
             }
 
             // If more than one protractor block is present, the last one wins.
-            IEnumerator enumVARecords = arcMark.VARecords.GetEnumerator();
-            while (enumVARecords.MoveNext())
+            foreach (A.WB vaRecord in arcMark.DB)
             {
-                ART_VA_RECORD vaRecord = (ART_VA_RECORD)enumVARecords.Current;
-                if (vaRecord.Data is ProtractorDataBlock)
+                if (vaRecord.B is A.GC)
                 {
-                    ProtractorDataBlock protractorDataBlock = (ProtractorDataBlock)vaRecord.Data;
+                    ProtractorDataBlock protractorDataBlock = ProtractorDataBlock.FromBytes(((A.GC)vaRecord.B).A);
 
                     ImGearPoint point = protractorDataBlock.Point[0];
                     point.Offset(m_xmlProtractor.Bounds.X, m_xmlProtractor.Bounds.Y);
@@ -753,7 +751,7 @@ namespace ImageGear.ART
             arcMark.R = (int)Style;
             if (Opacity < 255)
             {
-                arcMark.Styles = 1;
+                arcMark.Opacity = 1;
             }
 
             ProtractorDataBlock protractorDataBlock = new ProtractorDataBlock();
@@ -773,9 +771,9 @@ namespace ImageGear.ART
             protractorDataBlock.DenominatorY = AspectDenominatorY;
             protractorDataBlock.ArcRadiusSize = ArcRadius;
             protractorDataBlock.Precision = Precision;
-            arcMark.AddData(ARTConstants.PROTRACTOR_DATA_BLOCK_TYPE, protractorDataBlock);
+            arcMark.GB(A.DE.B(4031), protractorDataBlock);
 
-            A.F.CreateXMLfont(m_xmlProtractor.Font, arcMark);
+            A.F.ConvertXMLFontToExFontLOGFONT(m_xmlProtractor.Font, arcMark);
 
         }
 
@@ -795,7 +793,7 @@ namespace ImageGear.ART
         {
             // Tile printing draws straight onto the target without the opacity bitmap, so Opacity
             // is not applied in that mode.
-            if (displayProcessingData.PrinterMode == ImGearARTPage.PRINT_MODES.TILE_PRINTING)
+            if (displayProcessingData.DrawContentsMode == A.DrawContentsMode.DrawBoundToBitmap)
             {
                 Render(displayProcessingData, gg, new System.Drawing.Point(), gg);
                 return;
@@ -807,11 +805,11 @@ namespace ImageGear.ART
             Rectangle pageRec = GetRenderBounds(displayProcessingData, gg);
             System.Drawing.Point pt = new System.Drawing.Point(pageRec.Left, pageRec.Top);
 
-            if (displayProcessingData.RenderingTile != -1)
+            if (displayProcessingData.Position != -1)
             {
-                if (displayProcessingData.Position != null)
+                if (displayProcessingData.DestinationRectangle != null)
                 {
-                    System.Drawing.Rectangle tile = new System.Drawing.Rectangle(displayProcessingData.Position.Left, displayProcessingData.Position.Top, displayProcessingData.Position.Width, displayProcessingData.Position.Height);
+                    System.Drawing.Rectangle tile = new System.Drawing.Rectangle(displayProcessingData.DestinationRectangle.Left, displayProcessingData.DestinationRectangle.Top, displayProcessingData.DestinationRectangle.Width, displayProcessingData.DestinationRectangle.Height);
 
                     // When tiling, only the part of the mark inside the current tile is rendered,
                     // and the bitmap origin moves to that part.
@@ -854,8 +852,8 @@ namespace ImageGear.ART
             System.Drawing.Point pt2 = ConvertPointRelative(displayProcessingData, relativeOrigin, headPoint);
             System.Drawing.Point pt3 = ConvertPointRelative(displayProcessingData, relativeOrigin, endPoint);
 
-            float thickness = displayProcessingData.ConvertLogicalToDeviceValue(Width);
-            System.Drawing.Color penColor = displayProcessingData.ConvertRGBColorsToSystemColor(255, Color.Red, Color.Green, Color.Blue);
+            float thickness = displayProcessingData.Context.V(Width);
+            System.Drawing.Color penColor = displayProcessingData.CreateColor(255, Color.Red, Color.Green, Color.Blue);
             System.Drawing.Pen attrPen = new System.Drawing.Pen(penColor, thickness);
             ImGearARTBorder.DASHSTYLE(attrPen, Style);
             switch (CapStyle)
@@ -918,7 +916,7 @@ namespace ImageGear.ART
                 format.Alignment = System.Drawing.StringAlignment.Near;
                 format.LineAlignment = StringAlignment.Near;
 
-                System.Drawing.Font font = displayProcessingData.CreateFont(this.m_xmlProtractor.Font);
+                System.Drawing.Font font = displayProcessingData.Context.O(this.m_xmlProtractor.Font);
                 System.Drawing.SolidBrush solidBrush = new System.Drawing.SolidBrush(penColor);
                 string attrPrec = "0";
                 // The format gets one ".0" per digit, up to 10, so precision 2 gives "0.0.0". A
@@ -929,7 +927,7 @@ namespace ImageGear.ART
                 attrTextSizeF = graphicsForMeasures.MeasureString(text, font);
 
                 System.Drawing.RectangleF attrTextRectF = new System.Drawing.RectangleF(0, 0, attrTextSizeF.Width, attrTextSizeF.Height);
-                attrTextRectF = GetEffectiveRectangleRendered(attrTextRectF, graphicsForMeasures);
+                attrTextRectF = ConvertCoordinates(attrTextRectF, graphicsForMeasures);
                 // The label is drawn into its own bitmap first, so it can be rotated or flipped to
                 // match the display orientation before it is placed. When the orientation is
                 // rotated, the width and height swap.
@@ -949,7 +947,7 @@ namespace ImageGear.ART
                 }
                 graph.TextRenderingHint = System.Drawing.Text.TextRenderingHint.AntiAlias;
                 graph.DrawString(text, font, solidBrush, 0, 0, format);
-                RotateFlipType flipType = ImGearPageDisplay.GetFlipType(displayProcessingData.Context.AB);
+                RotateFlipType flipType = ImGearPageDisplay.mappingRotateFlipType(displayProcessingData.Context.AB);
                 bitmap.RotateFlip(flipType);
 
                 // The label is anchored at the head point. GetOffsetToDrawLabel moves it so that
@@ -983,7 +981,7 @@ namespace ImageGear.ART
                     // is twice the limited distance, converted to device units, so it acts as a
                     // real radius. The ellipse is centred on the head by subtracting half the
                     // size.
-                    int attrArcRad = IsLegacyAppearanceModeEnabled ? (int)(ArcRadius * Math.Max(gg.DpiX, gg.DpiY) / A.MB.INCH) : displayProcessingData.ConvertLogicalToDeviceValue(2 * (int)Math.Round(minDistance));
+                    int attrArcRad = IsLegacyAppearanceModeEnabled ? (int)(ArcRadius * Math.Max(gg.DpiX, gg.DpiY) / A.G.A) : displayProcessingData.Context.V(2 * (int)Math.Round(minDistance));
                     if (Width != 0)
                     {
                         gg.DrawArc(attrPen, pt4.X - attrArcRad / 2, pt4.Y - attrArcRad / 2, attrArcRad, attrArcRad, (float)sweepAnglesArc.Key, (float)sweepAnglesArc.Value); 
@@ -999,9 +997,9 @@ namespace ImageGear.ART
         /// <param name="graphicsForMeasures">The Graphics object used to measure the label.</param>
         private Rectangle GetRenderBounds(A.MB displayProcessingData, System.Drawing.Graphics graphicsForMeasures)
         {
-            System.Drawing.Point[] startSegment = ImGearARTLine.GetHeadPoints(displayProcessingData, StartPoint, HeadPoint, 0, 0, ImGearARTLineHeadType.NONE);
-            System.Drawing.Point[] headSegment = ImGearARTLine.GetHeadPoints(displayProcessingData, HeadPoint, StartPoint, 0, 0, ImGearARTLineHeadType.NONE);
-            System.Drawing.Point[] endSegment = ImGearARTLine.GetHeadPoints(displayProcessingData, EndPoint, HeadPoint, 0, 0, ImGearARTLineHeadType.NONE);
+            System.Drawing.Point[] startSegment = ImGearARTLine.GetHeadPoints(displayProcessingData.PageDisplay, StartPoint, HeadPoint, 0, 0, ImGearARTLineHeadType.NONE);
+            System.Drawing.Point[] headSegment = ImGearARTLine.GetHeadPoints(displayProcessingData.PageDisplay, HeadPoint, StartPoint, 0, 0, ImGearARTLineHeadType.NONE);
+            System.Drawing.Point[] endSegment = ImGearARTLine.GetHeadPoints(displayProcessingData.PageDisplay, EndPoint, HeadPoint, 0, 0, ImGearARTLineHeadType.NONE);
 
             System.Drawing.Point[] points = new System.Drawing.Point[startSegment.Length + headSegment.Length + endSegment.Length];
             startSegment.CopyTo(points, 0);
@@ -1025,7 +1023,7 @@ namespace ImageGear.ART
 
             int b = 0;
 
-            b = displayProcessingData.ConvertLogicalToDeviceValue((int)(Width + ArcRadius)) * 2;
+            b = displayProcessingData.Context.V((int)(Width + ArcRadius)) * 2;
             minXCoordinate = Math.Max(0, minXCoordinate - b);
             minYCoordinate = Math.Max(0, minYCoordinate - b);
             maxXCoordinate += b;
@@ -1033,14 +1031,14 @@ namespace ImageGear.ART
 
             if (IsLabelVisible)
             {
-                System.Drawing.Font font = displayProcessingData.CreateFont(this.m_xmlProtractor.Font);
+                System.Drawing.Font font = displayProcessingData.Context.O(this.m_xmlProtractor.Font);
                 string attrPrec = "0";
                 for (int i = Math.Max(0, Math.Min(Precision, 10)); i-- > 0; ) attrPrec += ".0";
                 // Only the format string is measured, not the real angle text, so the label
                 // allowance comes from the width of the digit pattern.
                 System.Drawing.SizeF attrTextSizeF = graphicsForMeasures.MeasureString(attrPrec, font);
                 System.Drawing.RectangleF attrTextRectF = new RectangleF(0, 0, attrTextSizeF.Width, attrTextSizeF.Height);
-                attrTextRectF = GetEffectiveRectangleRendered(attrTextRectF, graphicsForMeasures);
+                attrTextRectF = ConvertCoordinates(attrTextRectF, graphicsForMeasures);
                 float w, h;
 
                 if (ImGearPageDisplay.IsTransposed(displayProcessingData.Context.AB))
@@ -1362,12 +1360,12 @@ namespace ImageGear.ART
         /// <seealso cref="ImGearARTLine.Rotate"/>
         public override void Rotate(ImGearPoint center, ImGearRotationValues rotationAngle)
         {
-            FixXML();
+            BeginChange();
             StartPoint = RotatePointCounterClockwise(center, A.F.CreatePoint(m_xmlProtractor.Points[0]), rotationAngle);
             HeadPoint = RotatePointCounterClockwise(center, A.F.CreatePoint(m_xmlProtractor.Points[1]), rotationAngle);
             EndPoint = RotatePointCounterClockwise(center, A.F.CreatePoint(m_xmlProtractor.Points[2]), rotationAngle);
 
-            bool forceBoundsCheck = Refreshup();
+            bool forceBoundsCheck = EndChange();
             OnMarkRotated(center, rotationAngle);
         }
 
@@ -1379,11 +1377,11 @@ namespace ImageGear.ART
         /// <seealso cref="ImGearARTLine.Flip"/>
         public override void Flip(ImGearPoint center, ImGearFlipModes flipMode)
         {
-            bool isRenderOnlyMark1 = FixXML();
+            bool isRenderOnlyMark1 = BeginChange();
             StartPoint = FlipPoint(center, A.F.CreatePoint(m_xmlProtractor.Points[0]), flipMode);
             HeadPoint = FlipPoint(center, A.F.CreatePoint(m_xmlProtractor.Points[1]), flipMode);
             EndPoint = FlipPoint(center, A.F.CreatePoint(m_xmlProtractor.Points[2]), flipMode);
-            bool forceBoundsCheck = Refreshup();
+            bool forceBoundsCheck = EndChange();
 
             OnMarkFlipped(center, flipMode);
         }
@@ -1396,7 +1394,7 @@ namespace ImageGear.ART
         /// <seealso cref="ImGearARTLine.Scale"/>
         public override void Scale(double scaleX, double scaleY)
         {
-            bool isRenderOnlyMark1 = FixSubMarks();
+            bool isRenderOnlyMark1 = BeginChange();
             StartPoint = ScalePoint(A.F.CreatePoint(m_xmlProtractor.Points[0]), scaleX, scaleY);
             HeadPoint = ScalePoint(A.F.CreatePoint(m_xmlProtractor.Points[1]), scaleX, scaleY);
             EndPoint = ScalePoint(A.F.CreatePoint(m_xmlProtractor.Points[2]), scaleX, scaleY);
@@ -1408,7 +1406,7 @@ namespace ImageGear.ART
                 Width = EnlargeLine(m_xmlProtractor.Line.Width, scaleX, scaleY);
             if (isRenderOnlyMark1)
             {
-                bool forceBoundsCheck = BoundsCheck();
+                bool forceBoundsCheck = EndChange();
             }
             OnMarkScaled(scaleX, scaleY);
         }
@@ -1421,10 +1419,10 @@ namespace ImageGear.ART
         /// <returns>Bounding rectangle</returns>
         public override ImGearRectangle GetRenderBounds(IImGearPageDisplay pageDisplay)
         {
-            RenderControl control = new RenderControl(pageDisplay);
-            control.CreateLine(StartPoint, HeadPoint, Width, CapStyle);
-            control.CreateLine(EndPoint, HeadPoint, Width, CapStyle);
-            control.CreateLine(HeadPoint, StartPoint, EndPoint, Width, JoinStyle);
+            A.N control = new A.N(pageDisplay);
+            control.F(StartPoint, HeadPoint, Width, CapStyle);
+            control.F(EndPoint, HeadPoint, Width, CapStyle);
+            control.G(HeadPoint, StartPoint, EndPoint, Width, JoinStyle);
 
             // recalculate startAngle & sweepAngle once again since mark coordinates may be changed
             ImGearPoint[] attrPoints = new ImGearPoint[] { HeadPoint, StartPoint };
@@ -1444,13 +1442,13 @@ namespace ImageGear.ART
             double d1 = Math.Sqrt(Math.Pow(StartPoint.X - HeadPoint.X, 2) + Math.Pow(StartPoint.Y - HeadPoint.Y, 2));
             double d2 = Math.Sqrt(Math.Pow(EndPoint.X - HeadPoint.X, 2) + Math.Pow(EndPoint.Y - HeadPoint.Y, 2));
             int minDist = (int)(Math.Min(Math.Min(d1, d2), ArcRadius));
-            minDist += control.ScaleSize(Width);
-            minDist = control.ScaleSize(minDist);
+            minDist += control.J(Width);
+            minDist = control.J(minDist);
 
             // Y is subtracted because CalculateSingleAngle measures with Y upward while page Y
             // grows downward.
-            control.IncludePoint(new ImGearPoint(HeadPoint.X + (int)Math.Round(minDist * Math.Cos(attrAngle1 * Math.PI / 180)), HeadPoint.Y - (int)Math.Round(minDist * Math.Sin(attrAngle1 * Math.PI / 180))));
-            control.IncludePoint(new ImGearPoint(HeadPoint.X + (int)Math.Round(minDist * Math.Cos(attrAngle2 * Math.PI / 180)), HeadPoint.Y - (int)Math.Round(minDist * Math.Sin(attrAngle2 * Math.PI / 180))));
+            control.I(new ImGearPoint(HeadPoint.X + (int)Math.Round(minDist * Math.Cos(attrAngle1 * Math.PI / 180)), HeadPoint.Y - (int)Math.Round(minDist * Math.Sin(attrAngle1 * Math.PI / 180))));
+            control.I(new ImGearPoint(HeadPoint.X + (int)Math.Round(minDist * Math.Cos(attrAngle2 * Math.PI / 180)), HeadPoint.Y - (int)Math.Round(minDist * Math.Sin(attrAngle2 * Math.PI / 180))));
             // Negative angles, such as the -90 from coincident points, are moved into [0, 360) so
             // they fit the quadrant table.
             if (attrAngle1 < 0)
@@ -1563,24 +1561,24 @@ namespace ImageGear.ART
                     attrCN.Y += minDist;
                 }
             }
-            control.IncludePoint(new ImGearPoint(HeadPoint.X + attrCN.X, HeadPoint.Y + attrCN.Y));
+            control.I(new ImGearPoint(HeadPoint.X + attrCN.X, HeadPoint.Y + attrCN.Y));
             // When the arms are almost opposite (a difference between 179 and 181 degrees), the
             // arc may cover either half. Both opposite extremes are included so the bounds hold
             // whichever half is drawn.
             if (Math.Abs(attrAngle1 - attrAngle2) > 179 && Math.Abs(attrAngle1 - attrAngle2) < 181)
             {
-                control.IncludePoint(new ImGearPoint(HeadPoint.X - attrCN.X, HeadPoint.Y - attrCN.Y));
+                control.I(new ImGearPoint(HeadPoint.X - attrCN.X, HeadPoint.Y - attrCN.Y));
             }
 
             if (IsLabelVisible)
             {
                 ImGearPoint attrCenter = new ImGearPoint(HeadPoint.X, HeadPoint.Y);
-                control.IncludeLabel(attrCenter, attrSweepAngle, m_xmlProtractor.Font, Precision, "0"); 
+                control.D(attrCenter, attrSweepAngle, m_xmlProtractor.Font, Precision, "0"); 
             }
             // Adds room for the selection handles around the selection points and the plain
             // bounds.
-            control.ControlMark(this.SelectionType, this.SelectionPoints, 4, Bounds, 4);
-            return control.GetRectangle();
+            control.H(this.SelectionType, this.SelectionPoints, 4, Bounds, 4);
+            return control.C();
         }
 
         /// <summary>
@@ -1599,8 +1597,8 @@ namespace ImageGear.ART
 
             if (m_xmlProtractor != null && m_xmlProtractor.Mark != null)
             {
-                m_xmlProtractor.Mark.UserData = FireMarkEventWriteData();
-                FireMarkEventAfterWriteData(m_xmlProtractor.Mark);
+                m_xmlProtractor.Mark.UserData = RC();
+                XC(m_xmlProtractor.Mark);
             }
         }
 
@@ -1610,7 +1608,7 @@ namespace ImageGear.ART
         /// </summary>
         internal override void ApplyState(A.NB cachedData)
         {
-            m_imGearARTGeometry = null;
+            m_UserData = null;
 
             if (m_xmlProtractor != null)
             {
@@ -1618,8 +1616,8 @@ namespace ImageGear.ART
                 {
                     if (m_xmlProtractor.Mark.UserData.Length > 0)
                     {
-                        FireMarkEventReadData(m_xmlProtractor.Mark.UserData);
-                        FireMarkEventResetData(m_xmlProtractor.Mark);
+                        TC(m_xmlProtractor.Mark.UserData);
+                        VC(m_xmlProtractor.Mark);
                     }
                 }
             }

@@ -655,7 +655,7 @@ namespace ImageGear.ART
 		{
             // In this mode the ruler draws straight to the target without an offscreen buffer, so
             // opacity is not applied.
-            if (renderInfo.J == global::A.MB.LB.B)
+            if (renderInfo.DrawContentsMode == global::A.DrawContentsMode.DrawBoundToBitmap)
 			{
 				DrawRuler(renderInfo, graphics, new Point(0, 0), graphics);
 				return;
@@ -664,7 +664,7 @@ namespace ImageGear.ART
 			Point origin = new Point(bounds.Left, bounds.Top);
 			// Clipping is applied only when both conditions hold. Drawing outside the clip is
 			// skipped entirely, and the buffer is shrunk to the visible part.
-			if (renderInfo.L != -1)
+			if (renderInfo.Position != -1)
 			{
 				if (renderInfo.DestinationRectangle != null)
 				{
@@ -791,9 +791,9 @@ namespace ImageGear.ART
 				sizeLabel.Y += 5;
 				sizeLabel.X += 5;
 				Point location = ToDevicePoint(renderInfo.Context, origin, sizeLabel);
-				// Physical units apply only when the display unit is ORIGINAL. Otherwise the
-				// length is in aspect-scaled pixels.
-				double len = CalculateLength(startPoint, endPoint, renderInfo != null && renderInfo.M == ImGearDisplayUnit.ORIGINAL ? renderInfo.N : null);
+				// Physical units apply only on absolute pages, with the image resolution, as in
+				// GetRenderBounds. Otherwise the length is in aspect-scaled pixels.
+				double len = CalculateLength(startPoint, endPoint, renderInfo != null && renderInfo.AspectKind == ImGearARTAspectKind.Absolute ? renderInfo.ImageResolution : null);
 				System.Drawing.StringFormat stf = System.Drawing.StringFormat.GenericDefault;
 				stf.Alignment = System.Drawing.StringAlignment.Near;
 				stf.LineAlignment = System.Drawing.StringAlignment.Near;
@@ -820,7 +820,7 @@ namespace ImageGear.ART
 				location.X = location.X + (int)System.Math.Round(pos.Width);
 				location.Y = location.Y + (int)System.Math.Round(pos.Height);
 				RectangleF r = new RectangleF(0, 0, textSize.Width, textSize.Height);
-				r = CD(r, measureGraphics);
+				r = ConvertCoordinates(r, measureGraphics);
 				Bitmap bitmap = new Bitmap((int)r.Width, (int)r.Height, measureGraphics);
 				Graphics dc = Graphics.FromImage(bitmap);
 				float wGDI, hGDI;
@@ -852,8 +852,8 @@ namespace ImageGear.ART
 		/// </summary>
 		private Rectangle GetDrawBounds(A.MB renderInfo, Graphics graphics)
 		{
-			Point[] headPoints1 = ImGearARTLine.GetHeadPoints(renderInfo.Context, StartPoint, EndPoint, 90, StartLineLength, ImGearARTLineHeadType.SLASH);
-			Point[] headPoints2 = ImGearARTLine.GetHeadPoints(renderInfo.Context, EndPoint, StartPoint, 90, EndLineLength, ImGearARTLineHeadType.SLASH);
+			Point[] headPoints1 = ImGearARTLine.GetHeadPoints(renderInfo.PageDisplay, StartPoint, EndPoint, 90, StartLineLength, ImGearARTLineHeadType.SLASH);
+			Point[] headPoints2 = ImGearARTLine.GetHeadPoints(renderInfo.PageDisplay, EndPoint, StartPoint, 90, EndLineLength, ImGearARTLineHeadType.SLASH);
 			Point[] points = new Point[headPoints1.Length + headPoints2.Length];
 			int k = 0;
 			for (int i = 0; i < headPoints1.Length; i++)
@@ -907,7 +907,7 @@ namespace ImageGear.ART
 				label = String.Format(global::A.DE.B(785), label, labelValue);
 				textSize = graphics.MeasureString(label, textfont);
 				r = new RectangleF(0, 0, textSize.Width, textSize.Height);
-				r = CD(r, graphics);
+				r = ConvertCoordinates(r, graphics);
 				if (ImGearPageDisplay.IsTransposed(renderInfo.Context.AB))
 				{
 					wGDI = r.Height;
@@ -947,22 +947,22 @@ namespace ImageGear.ART
 		{
 			switch (orientation)
 			{
-				case ImGearOrientationModes.BOTTOMLEFT:
+				case ImGearOrientationModes.BOTTOM_LEFT:
 					return new System.Drawing.SizeF(0, -size.Height);
-				case ImGearOrientationModes.BOTTOMRIGHT:
+				case ImGearOrientationModes.BOTTOM_RIGHT:
 					return new System.Drawing.SizeF(-size.Width, -size.Height);
-				case ImGearOrientationModes.LEFTBOTTOM:
+				case ImGearOrientationModes.LEFT_BOTTOM:
 					return new System.Drawing.SizeF(0, -size.Width);
-				case ImGearOrientationModes.RIGHTBOTTOM:
+				case ImGearOrientationModes.RIGHT_BOTTOM:
 					return new System.Drawing.SizeF(-size.Height, -size.Width);
-				case ImGearOrientationModes.RIGHTTOP:
+				case ImGearOrientationModes.RIGHT_TOP:
 					// Measures the pixel distance between the two points, scaling each axis by its
 					// aspect ratio. When all four aspect values are zero, the raw pixel distance
 					// is used.
 					return new System.Drawing.SizeF(-size.Height, 0);
-				case ImGearOrientationModes.TOPRIGHT:
+				case ImGearOrientationModes.TOP_RIGHT:
 					return new System.Drawing.SizeF(-size.Width, 0);
-				case ImGearOrientationModes.TOPLEFT:
+				case ImGearOrientationModes.TOP_LEFT:
 				default:
 					return new System.Drawing.SizeF(0, 0);
 			}
@@ -1205,7 +1205,7 @@ namespace ImageGear.ART
 		}
 		internal override void ApplyState(A.NB context)
 		{
-			X = null;
+			m_UserData = null;
 			if (rulerXml != null)
 			{
 				if (rulerXml.Mark != null && rulerXml.Mark.UserData != null)
