@@ -56,37 +56,28 @@ namespace ImageGear.ART
             {
                 if(artMark.Opacity!=0)
                 {
-                    Opacity=ARTMark.TransparencyColor;
+                    Opacity=A.MC.FB;
                 }
             }
             
-            foreach(ARTProperty property in artMark.Properties)
+            foreach(A.WB property in artMark.DB)
             {
-                if(property.Data is ARTArrow)
+                if(property.B is A.DC)
                 {
-                    ARTArrow artArrow = (ARTArrow)property.Data;
-                    // Legacy arrow and poly points are stored relative to the bounds corner, so
-                    // they are shifted back to page coordinates. Bounds here already reflects the
-                    // points assigned so far.
-                    ImGearPoint tempPoint = artArrow._points.array[0];
-                    tempPoint.Offset(Bounds.Left,Bounds.Top);
-                    StartPoint = tempPoint;
-                    tempPoint = artArrow._points.array[1];
-                    tempPoint.Offset(Bounds.Left,Bounds.Top);
-                    EndPoint = tempPoint;
-                    // Only the first head is read from the legacy arrow; the end head keeps its
-                    // defaults.
-                    StartHeadType = (ImGearARTLineHeadType)artArrow.Head1Type;
-                    StartHeadAngle = artArrow.Head1Angle;
-                    StartHeadLength = artArrow.Head1Length;
+                    // The legacy arrow block holds only the head type of the first head; the end
+                    // head keeps its defaults.
+                    StartHeadType = (ImGearARTLineHeadType)((A.DC)property.B).J;
                 }
-                else if(property.Data is ARTPoly)
+                else if(property.B is A.CC)
                 {
-                    ARTPoly artPoly = (ARTPoly)property.Data;
-                    ImGearPoint tempPoint = artPoly._points[0];
+                    // Legacy points are stored relative to the bounds corner, so they are shifted
+                    // back to page coordinates. Bounds here already reflects the points assigned
+                    // so far.
+                    A.CC artPoly = (A.CC)property.B;
+                    ImGearPoint tempPoint = artPoly.F[0];
                     tempPoint.Offset(Bounds.Left,Bounds.Top);
                     StartPoint = tempPoint;
-                    tempPoint = artPoly._points[1];
+                    tempPoint = artPoly.F[1];
                     tempPoint.Offset(Bounds.Left,Bounds.Top);
                     EndPoint = tempPoint;
 
@@ -614,33 +605,25 @@ namespace ImageGear.ART
             {
                 case ImGearARTMarkType.LINE:
                     {
-                        ARTPoly artPoly = new ARTPoly(2);
-                        artPoly._points[0] = StartPoint;
-                        artPoly._points[1] = EndPoint;
+                        A.CC artPoly = new A.CC(2);
+                        artPoly.F[0] = StartPoint;
+                        artPoly.F[1] = EndPoint;
 
                         // Bounds is recomputed from StartPoint and EndPoint on every access, so
                         // the offset uses the current endpoints.
-                        artPoly._points[0].Offset(-Bounds.Left, -Bounds.Top);
-                        artPoly._points[1].Offset(-Bounds.Left, -Bounds.Top);
-                        artMark.SetProperty(ARTLibMarkType.ART_MARK_PROPERTY_POLY, artPoly);
+                        artPoly.F[0].Offset(-Bounds.Left, -Bounds.Top);
+                        artPoly.F[1].Offset(-Bounds.Left, -Bounds.Top);
+                        artMark.GB(A.DE.B(4031), artPoly);
                     }
                     break;
                 case ImGearARTMarkType.ARROW:
                     {
-                        ARTArrow artArrow = new ARTArrow();
-                        artArrow._points.array[0] = StartPoint;
-                        artArrow._points.array[1] = EndPoint;
+                        // The legacy arrow holds only one head type, so the end head's settings
+                        // are not written.
+                        A.DC artArrow = new A.DC();
+                        artArrow.J = (int)StartHeadType;
 
-                        artArrow._points.array[0].Offset(-Bounds.Left, -Bounds.Top);
-                        artArrow._points.array[1].Offset(-Bounds.Left, -Bounds.Top);
-
-                        // The legacy arrow holds only one head, so the end head's settings are not
-                        // written.
-                        artArrow.Head1Type = (int)StartHeadType;
-                        artArrow.Head1Angle = (int)StartHeadAngle;
-                        artArrow.Head1Length = (int)StartHeadLength;
-
-                        artMark.SetProperty(ARTLibMarkType.ART_MARK_PROPERTY_POLY, artArrow);
+                        artMark.GB(A.DE.B(4031), artArrow);
                     }
                     break;
             }
@@ -665,7 +648,7 @@ namespace ImageGear.ART
         {
             // In bound-to-bitmap mode the graphics object already represents the mark's own area,
             // so the mark is drawn directly with no offset and no transparency pass.
-            if (markDrawOnGraphicsArgs.DrawContentsMode == DrawContentsMode.DrawBoundToBitmap)
+            if (markDrawOnGraphicsArgs.DrawContentsMode == A.DrawContentsMode.DrawBoundToBitmap)
             {
                 DrawLineOnGraphics(markDrawOnGraphicsArgs, g,new Point(0,0));
                 return;
@@ -727,8 +710,8 @@ namespace ImageGear.ART
                     if (IsHighlighter)
                     {
                         Bitmap backgroundBitmap = null;
-                        using (HighLighterBitmapHelper hL = new HighLighterBitmapHelper(
-                            markDrawOnGraphicsArgs.PageDisplay,
+                        using (HighlighterBlender hL = new HighlighterBlender(
+                            markDrawOnGraphicsArgs.Host,
                             new Rectangle(
                             markRect.Left,
                             markRect.Top,
@@ -739,7 +722,7 @@ namespace ImageGear.ART
                             // The helper combines the drawn line with the display background over
                             // the same rectangle, and the combined image is what gets drawn. The
                             // bitmap it returns is disposed in the using block that follows.
-                            backgroundBitmap = hL.GetFinalImage(drawingBitmap);
+                            backgroundBitmap = hL.Blend(drawingBitmap);
                         }
                         using (backgroundBitmap)
                         {
@@ -821,7 +804,7 @@ namespace ImageGear.ART
         /// rectangle. Arrow-like heads give three points (one side, the tip, the other side);
         /// circle, square and diamond give four corners of a box centred on mainPoint.
         /// </summary>
-        internal static Point[] GetHeadPoints(IImGearPageDisplay pageDisplay, ImGearPoint mainPoint, ImGearPoint otherPoint, int angle, int length, ImGearARTLineHeadType type)
+        internal static Point[] GetHeadPoints(A.MBPageDisplay pageDisplay, ImGearPoint mainPoint, ImGearPoint otherPoint, int angle, int length, ImGearARTLineHeadType type)
         {
             ImGearPoint[] headSidePoints = new ImGearPoint[] { mainPoint, otherPoint };
             ImGearPoint[] headDisplaySidePoints1 = GetHeadPoints(
@@ -1104,7 +1087,7 @@ namespace ImageGear.ART
             }
         }
 
-        private static Point ConvertToDisplayPoint(IImGearPageDisplay pageDisplay, ImGearPoint p, Point offsetPoint)
+        private static Point ConvertToDisplayPoint(A.MBPageDisplay pageDisplay, ImGearPoint p, Point offsetPoint)
         {
             Point p1 = pageDisplay.DpiConversion.ConvertDocPointToVisualControl(p);
             p1.X = p1.X - offsetPoint.X;
@@ -1221,12 +1204,12 @@ namespace ImageGear.ART
         /// <param name="rotationAngle">The angle by which to rotate the mark. This can be one of the values from ImGearRotationValues. </param> 
         public override void Rotate(ImGearPoint center, ImGearRotationValues rotationAngle)
         {
-            bool flagHighLighter = RotateStart();            
+            bool flagHighLighter = BeginChange();            
             // The points are read from the XML before either one is reassigned, so the end point
             // is rotated from its original value and not from anything changed since.
             StartPoint = RotatePointCounterClockwise(center, A.F.CreatePoint(_line.Points[0]), rotationAngle);
             EndPoint = RotatePointCounterClockwise(center, A.F.CreatePoint(_line.Points[1]), rotationAngle);
-            RotateEnd();            
+            EndChange();            
             OnMarkRotated(center , rotationAngle);
         }
 
@@ -1236,10 +1219,10 @@ namespace ImageGear.ART
         /// </summary>
         public override void Flip(ImGearPoint center, ImGearFlipModes flipMode)
         {
-            RotateStart();            
+            BeginChange();            
             StartPoint = FlipPoint(center, A.F.CreatePoint(_line.Points[0]), flipMode);
             EndPoint = FlipPoint(center, A.F.CreatePoint(_line.Points[1]), flipMode);
-            bool headFlipped = RotateEnd();
+            bool headFlipped = EndChange();
             OnMarkFlipped(center , flipMode);
         }
 
@@ -1250,7 +1233,7 @@ namespace ImageGear.ART
         /// <param name="scaleY"> double - Scaling value to be applied in the y direction. </param>    
         public override void Scale(double scaleX, double scaleY)
         {
-            bool pointFlag = ScaleStart();
+            bool pointFlag = BeginChange();
             StartPoint = ScalePoint(A.F.CreatePoint(_line.Points[0]), scaleX, scaleY);
             EndPoint = ScalePoint(A.F.CreatePoint(_line.Points[1]), scaleX, scaleY);
             // Head lengths and width are scaled together with the points so the arrow keeps its
@@ -1270,7 +1253,7 @@ namespace ImageGear.ART
             }
             if (pointFlag)
             {
-                bool changedHead = ScaleFontAndStringIndent();
+                bool changedHead = EndChange();
             }
             OnMarkScaled(scaleX , scaleY);
         }
@@ -1282,16 +1265,16 @@ namespace ImageGear.ART
         /// <returns>The render bound rectangle</returns>
         public override ImGearRectangle GetRenderBounds(IImGearPageDisplay pageDisplay)
         {
-            BoundsHelper bhelper = new BoundsHelper(pageDisplay);
-            bhelper.AddPoint(this.StartPoint, this.EndPoint, this.Width, this.CapStyle);
-            bhelper.AddPoint(this.EndPoint, this.StartPoint, this.Width, this.CapStyle);
+            A.N bhelper = new A.N(pageDisplay);
+            bhelper.F(this.StartPoint, this.EndPoint, this.Width, this.CapStyle);
+            bhelper.F(this.EndPoint, this.StartPoint, this.Width, this.CapStyle);
             // A round cap implies round joins for the bounds of the head outline; any other cap
             // uses join value 0.
             ImGearARTJoinStyle joinStyle = CapStyle == ImGearARTCapStyle.Round ?
                                              ImGearARTJoinStyle.Round : 0;
             if (_line.StartHead != null)
             {
-                bhelper.AddHeadPoints(
+                bhelper.E(
                                                 StartPoint,
                                                 EndPoint,
                                                  StartHeadType,
@@ -1303,7 +1286,7 @@ namespace ImageGear.ART
             }
             if (_line.EndHead != null)
             {
-                bhelper.AddHeadPoints(
+                bhelper.E(
                                                 EndPoint,
                                                 StartPoint,
                                                 EndHeadType,
@@ -1315,11 +1298,11 @@ namespace ImageGear.ART
             }
             // The boundary adds a 4-unit margin around the selection points and the bounds,
             // presumably for selection handles.
-            bhelper.AddBoundaryRect(
+            bhelper.H(
                                 SelectionType, SelectionPoints,
                                 4, Bounds, 4);
 
-            return bhelper.GetBoundsRectangle();
+            return bhelper.C();
         }
         
         #region legacy file support
@@ -1337,8 +1320,8 @@ namespace ImageGear.ART
             }
             if (_line != null && _line.Mark !=null)
             {
-                _line.Mark.UserData = SerializeMarkTree();
-                OnWritten(_line.Mark);
+                _line.Mark.UserData = RC();
+                XC(_line.Mark);
             }
         }
                 
@@ -1349,7 +1332,7 @@ namespace ImageGear.ART
         [CLSCompliant(false)]
         internal override void ApplyState(A.NB pageDisplay)
         {
-            _bhelper = null;            
+            m_UserData = null;            
             if (_line != null)
             {
                 if (_line.Mark != null && _line.Mark.UserData !=null )
@@ -1358,8 +1341,8 @@ namespace ImageGear.ART
                         // the current state unchanged.
                         if (_line.Mark.UserData.Length > 0)
                         {
-                            DeserializeMarkTree(_line.Mark.UserData);
-                            OnReaded(_line.Mark);
+                            TC(_line.Mark.UserData);
+                            VC(_line.Mark);
                         }     
                 }            
             }
