@@ -311,13 +311,12 @@ namespace ImageGear.ART
 		{ 
 			this.DemandAccess(ImGearARTAccessRights.Move);
 
-			// The saved points are put back after X and Y change, so the setters' own effects on
-			// them do not survive the move.
-			this.SAVE_POINTS();
+			// X and Y change inside one grouped history entry, so the move undoes as one step.
+			this.BeginChange();
 
 			this.X += offsetX;
 			this.Y += offsetY;
-			this.RESTORE_POINTS();
+			this.EndChange();
 
 			this.OnMarkMoved(offsetX,offsetY);
 		}
@@ -332,19 +331,19 @@ namespace ImageGear.ART
 
 		public override void Rotate(ImGearPoint center, ImGearRotationValues rotationAngle) 
 		{
-			// The new rectangle is worked out before SAVE_POINTS, and all four fields are then
-			// written between save and restore.
+			// The new rectangle is worked out first, and all four fields are then written inside one
+			// grouped history entry.
 			ImGearRectangle rcMark = A.F.CreateRect(this.theOwner.Bounds);			
 			rcMark = ImGearARTMark.RotateRectangleCounterClockwise(center,rcMark,rotationAngle);
 
-			this.SAVE_POINTS();			
+			this.BeginChange();			
 
 			this.X = rcMark.Left;
 			this.Y = rcMark.Top;
 			this.Width = rcMark.Width;
 			this.Height = rcMark.Height;
 
-			this.RESTORE_POINTS();
+			this.EndChange();
 
 			this.OnMarkRotated(center,rotationAngle);
 		}
@@ -362,14 +361,14 @@ namespace ImageGear.ART
 			ImGearRectangle rcAudio = A.F.CreateRect(this.theOwner.Bounds);
 			rcAudio = ImGearARTMark.FlipRectangle(center,rcAudio,flipMode);
 
-			this.SAVE_POINTS();		
+			this.BeginChange();		
 
 			this.X = rcAudio.Left;
 			this.Y = rcAudio.Top;
 			this.Width = rcAudio.Width;
 			this.Height = rcAudio.Height;
 
-			this.RESTORE_POINTS();
+			this.EndChange();
 
 			this.OnMarkFlipped(center,flipMode);
 		}
@@ -384,8 +383,8 @@ namespace ImageGear.ART
 
 		public override void Scale(double scaleX, double scaleY) 
 		{  
-			// The scale points are restored only when saving them succeeded.
-			bool fSavePoints = this.SAVE_SCALE_POINTS();
+			// The grouped history entry is closed only when this call opened it.
+			bool fSavePoints = this.BeginChange();
 
 			ImGearRectangle rcAudio = A.F.CreateRect(this.theOwner.Bounds);
 			rcAudio = ImGearARTMark.ScaleRectangle(rcAudio,scaleX,scaleY);
@@ -396,7 +395,7 @@ namespace ImageGear.ART
 			this.Height = rcAudio.Height;
 			if (fSavePoints)
 			{
-				this.RESTORE_SCALE_POINTS();
+				this.EndChange();
 			}
 				this.OnMarkScaled(scaleX,scaleY);
 		}
@@ -409,17 +408,17 @@ namespace ImageGear.ART
 
 		public override ImGearRectangle GetRenderBounds(IImGearPageDisplay pageDisplay)
 		{
-			ImGearARTMarkBounds mb = new ImGearARTMarkBounds(pageDisplay);
-			mb.AddPoint(new ImGearPoint(this.X, this.Y));
-			mb.AddPoint(new ImGearPoint(this.X+this.Width,this.Y+this.Height));
+			A.N mb = new A.N(pageDisplay);
+			mb.I(new ImGearPoint(this.X, this.Y));
+			mb.I(new ImGearPoint(this.X+this.Width,this.Y+this.Height));
 			// The two 4s are passed as margins, so the selection handles are included in the
 			// repaint area.
-			mb.AddSelectionType(this.SelectionType,
+			mb.H(this.SelectionType,
 								this.SelectionPoints,
 								4, 
 								this.Bounds, 
 								4);
-			return mb.GetBounds();
+			return mb.C();
 		}
 
 		internal override void ResetState()
@@ -430,16 +429,16 @@ namespace ImageGear.ART
 			{
 				if (this.theOwner.Mark != null)
 				{
-					theOwner.Mark.UserData = SERIALIZE_USERDATA();
-					SERIALIZE_ATTRIBUTES(theOwner.Mark);
+					theOwner.Mark.UserData = GetUserData();
+					WriteUserDataAttributes(theOwner.Mark);
 				}
 			}
 		}
 
 		internal override void ApplyState(A.NB context)
 		{
-			//set the host to null
-			this.parent = null;
+			//clear the user data before it is read back
+			this.m_UserData = null;
 			// Attributes are restored only when the saved user data is non-empty, so a mark saved
 			// without user data keeps its default attributes.
 			if (this.theOwner != null)
@@ -450,8 +449,8 @@ namespace ImageGear.ART
 					{
 						if (this.theOwner.Mark.UserData.Length > 0)
 						{
-							this.DESERIALIZE_USERDATA(this.theOwner.Mark.UserData);
-							this.DESERIALIZE_ATTRIBUTES(this.theOwner.Mark);
+							this.SetUserData(this.theOwner.Mark.UserData);
+							this.SetUserDataAttributes(this.theOwner.Mark);
 						}
 					}
 				}

@@ -590,7 +590,7 @@ namespace ImageGear.ART
 					.Text.TextRenderingHint.AntiAlias;                    
 				tempgraphics.DrawString
 					(this.Text,font,sb,rect,sf);	  
-				RotateFlipType rot = ImGearPageDisplay.GET_ROTATEFLIPTYPE(args.PageDisplay.Orientation);    
+				RotateFlipType rot = ImGearPageDisplay.mappingRotateFlipType(args.PageDisplay.Orientation);    
 				bitmap.RotateFlip(rot);              
 				ImageAttributes imageAttributes = new ImageAttributes();    
 				ColorMatrix clrMatrix = new ColorMatrix();
@@ -638,11 +638,11 @@ namespace ImageGear.ART
 		{ 
 			this.DemandAccess(ImGearARTAccessRights.Move);
 
-			this.SAVE_POINTS();
+			this.BeginChange();
 
 			this.X += offsetX;
 			this.Y += offsetY; 
-			this.RESTORE_POINTS();           
+			this.EndChange();           
 			
 
 			this.OnMarkMoved(offsetX,offsetY);
@@ -661,14 +661,14 @@ namespace ImageGear.ART
 			ImGearRectangle rc = A.F.CreateRect(this.theOwner.Bounds);
 			rc = ImGearARTMark.RotateRectangleCounterClockwise(center,rc,rotationAngle);
 			
-			this.SAVE_POINTS();			
+			this.BeginChange();			
 
 			this.X = rc.Left;
 			this.Y = rc.Top;
 			this.Width = rc.Width;
 			this.Height = rc.Height;
 
-			this.RESTORE_POINTS();
+			this.EndChange();
 
 			this.OnMarkRotated(center,rotationAngle);
 		}
@@ -686,14 +686,14 @@ namespace ImageGear.ART
 			ImGearRectangle rc = A.F.CreateRect(this.theOwner.Bounds);
 			rc = ImGearARTMark.FlipRectangle(center,rc,flipMode);
 			
-			this.SAVE_POINTS();		
+			this.BeginChange();		
 
 			this.X = rc.Left;
 			this.Y = rc.Top;
 			this.Width = rc.Width;
 			this.Height = rc.Height;
 
-			this.RESTORE_POINTS();
+			this.EndChange();
 
 			this.OnMarkFlipped(center,flipMode);
 		}
@@ -708,7 +708,7 @@ namespace ImageGear.ART
 
 		public override void Scale(double scaleX, double scaleY) 
 		{  
-			bool fSavePoints = this.SAVE_SCALE_POINTS();
+			bool fSavePoints = this.BeginChange();
 
 			ImGearRectangle rc = A.F.CreateRect(this.theOwner.Bounds);
 			rc = ImGearARTMark.ScaleRectangle(rc,scaleX,scaleY);
@@ -721,7 +721,7 @@ namespace ImageGear.ART
 			this.FontSize = ImGearARTMark.EnlargeLineExactValue(this.theOwner.Font.Size,scaleX,scaleY);	
 			if (fSavePoints)
 			{
-				this.RESTORE_SCALE_POINTS();    
+				this.EndChange();    
 			}
 			
 			this.OnMarkScaled(scaleX,scaleY);
@@ -735,17 +735,17 @@ namespace ImageGear.ART
 
 		public override ImGearRectangle GetRenderBounds(IImGearPageDisplay pageDisplay)
 		{
-			ImGearARTMarkBounds mb = new ImGearARTMarkBounds(pageDisplay);
-			mb.AddPoint(new ImGearPoint(this.X, this.Y));
+			A.N mb = new A.N(pageDisplay);
+			mb.I(new ImGearPoint(this.X, this.Y));
 			// The extra 4 pixels on the far corner cover the shading lines, so the repaint area
 			// includes them.
-			mb.AddPoint(new ImGearPoint(this.X+this.Width+4,this.Y+this.Height+4));	
-			mb.AddSelectionType(this.SelectionType,
+			mb.I(new ImGearPoint(this.X+this.Width+4,this.Y+this.Height+4));	
+			mb.H(this.SelectionType,
 								this.SelectionPoints,
 								4, 
 								this.Bounds, 
 								4);
-			return mb.GetBounds();
+			return mb.C();
 		}
 
 		internal override void ResetState()
@@ -754,8 +754,8 @@ namespace ImageGear.ART
 			{
 				if (this.theOwner.Mark != null)
 				{
-					theOwner.Mark.UserData = SERIALIZE_USERDATA();
-					SERIALIZE_ATTRIBUTES(theOwner.Mark);
+					theOwner.Mark.UserData = GetUserData();
+					WriteUserDataAttributes(theOwner.Mark);
 				}
 			}
 		}
@@ -766,8 +766,8 @@ namespace ImageGear.ART
 		/// </summary>
 		internal override void ApplyState(A.NB context)
 		{
-			//set the host to null
-			this.parent = null;
+			//clear the user data before it is read back
+			this.m_UserData = null;
 			if (this.theOwner!=null)
 			{
 				if (this.theOwner.Mark != null)
@@ -776,8 +776,8 @@ namespace ImageGear.ART
 					{
 						if (this.theOwner.Mark.UserData.Length > 0)
 						{
-							this.DESERIALIZE_USERDATA(this.theOwner.Mark.UserData);
-							this.DESERIALIZE_ATTRIBUTES(this.theOwner.Mark);
+							this.SetUserData(this.theOwner.Mark.UserData);
+							this.SetUserDataAttributes(this.theOwner.Mark);
 						}
 					}			
 				}

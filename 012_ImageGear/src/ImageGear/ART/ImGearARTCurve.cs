@@ -264,7 +264,7 @@ namespace ImageGear.ART
 
 			_artCurveXML.Points = newPoints;
 
-			OnPointsRemoved(new ImGearARTMarkPointsEventArgs(index, removedPoints, this));
+			OnPointsRemoved(new ImGearARTPointsRemovedEventArgs(index, removedPoints, this));
 		}
 
 		/// <include file='property_summary.xml' path='Properties/Property[@name="NumberOfPoints"]/PropertySummary/para[@id="main"]'/>
@@ -453,7 +453,7 @@ namespace ImageGear.ART
 		internal ImGearARTCurve(ImGearARTMarkInfo args) : base(ImGearARTMarkType.CURVE)
 		{
 			// Mark
-			_artCurveXML.Bounds = A.F.CreateXMLpoint(args.Bounds);
+			_artCurveXML.Bounds = A.F.CreateXMLRect(args.Bounds);
 
 			// Two default points are placed first, so the mark is drawable and has valid bounds
 			// even when args carries no point tag. A points tag replaces this array entirely.
@@ -469,22 +469,21 @@ namespace ImageGear.ART
 			// value. This matches _ToArgs, which writes only a 0/1 flag.
 			if (args.Opacity != 0)
 			{
-				Opacity = ImGearARTMarkArgs.DEFAULT_OPACITY;
+				Opacity = A.MC.FB;
 			}
 
 			// Tags
 			ImGearRectangle boundsPage = args.Bounds;
-			foreach (object argsCol in args.ArgsCol)
+			foreach (A.WB argsC in args.DB)
 			{
-				ImGearARTTagArgs argsC = (ImGearARTTagArgs)argsCol;
-				if (argsC._dataObject is ImGearARTPointsData)
+				if (argsC.B is A.CC)
 				{
-					ImGearARTPointsData argsData = (ImGearARTPointsData)argsC._dataObject;
-					_artCurveXML.Points = new ImGearARTXMLpoint[argsData.Length];
+					A.CC argsData = (A.CC)argsC.B;
+					_artCurveXML.Points = new ImGearARTXMLpoint[argsData.E];
 
-					for (int i = 0; i < argsData.Length; i++)
+					for (int i = 0; i < argsData.E; i++)
 					{
-						ImGearPoint point = argsData.Points[i];
+						ImGearPoint point = argsData.F[i];
 						// Tag points are stored relative to the top-left of the page bounds.
 						// Adding the offset turns them back into page coordinates; _ToArgs
 						// subtracts the same offset.
@@ -575,17 +574,17 @@ namespace ImageGear.ART
 				args.Opacity = 1;
 			}
 
-			ImGearARTPointsData pointsData = new ImGearARTPointsData(_artCurveXML.Points.Length);
+			A.CC pointsData = new A.CC(_artCurveXML.Points.Length);
 			// Bounds is computed from the points, so the offsets match the origin the args
 			// constructor adds back.
 			ImGearRectangle boundsPage = Bounds;
 			for (int i = 0; i < NumberOfPoints; i++)
 			{
-				pointsData.Points[i] = GetPoint(i);
-				pointsData.Points[i].Offset(-boundsPage.Left, -boundsPage.Top);
+				pointsData.F[i] = GetPoint(i);
+				pointsData.F[i].Offset(-boundsPage.Left, -boundsPage.Top);
 			}
 
-			args.AddTag(TagNames.CurvePoints, pointsData);
+			args.GB(A.DE.B(4031), pointsData);
 		}
 		
 		internal ImGearARTCurveXML _ToXML()
@@ -606,7 +605,7 @@ namespace ImageGear.ART
 			{
 				// Width is kept in device units, while the pen is used on a design-space context,
 				// so it is converted first.
-				float designWidth = args.Context.DeviceToDesign(Width);
+				float designWidth = args.Context.V(Width);
 				// The pen is not disposed here, so each draw leaves its release to the finalizer.
 				System.Drawing.Pen pen = new System.Drawing.Pen(args.CreateColor(Opacity, (int)Color.Red, (int)Color.Green, (int)Color.Blue), designWidth);
                 ImGearARTBorder.DASHSTYLE(pen, Style);
@@ -615,7 +614,7 @@ namespace ImageGear.ART
 				for (int i = 0; i < _artCurveXML.Points.Length; i++)
 				{
 					ImGearPoint point = A.F.CreatePoint(_artCurveXML.Points[i].X, _artCurveXML.Points[i].Y);
-					points[i] = args.Context.DesignToScreenPoint(point);
+					points[i] = args.Context.T(point);
 				}
                 // Cap styles other than Flat and Round leave the pen's caps as SetPenStyle left
                 // them.
@@ -728,13 +727,12 @@ namespace ImageGear.ART
 		/// </remarks>
 		public override void Scale(double scaleX, double scaleY)
 		{
-			// Handlers are suspended so the per-point SetPoint calls and the width change do not
-			// each fire events. They are resumed only if this call was the one that suspended
-			// them.
-			bool isHandlersProceed = _ProceedHandlers();
+			// The per-point SetPoint calls and the width change go into one grouped history entry,
+			// closed only if this call was the one that opened it.
+			bool isHandlersProceed = BeginChange();
 			for (int index = 0; index < _artCurveXML.Points.Length; index++)
 			{
-				ImGearPoint newPoint = _GetScaledPoint(
+				ImGearPoint newPoint = ScalePoint(
 					A.F.CreatePoint(_artCurveXML.Points[index]),
 					scaleX,
 					scaleY);
@@ -746,7 +744,7 @@ namespace ImageGear.ART
 				Width = ImGearARTMark.EnlargeLine(_artCurveXML.Line.Width, scaleX, scaleY);
 
 			if (isHandlersProceed)
-				_ResumeHandlers();
+				EndChange();
 
 			OnMarkScaled(scaleX, scaleY);
 		}
@@ -756,7 +754,7 @@ namespace ImageGear.ART
 		[SuppressMessage("Microsoft.Globalization", "CA1303")]
         public override ImGearRectangle GetRenderBounds(IImGearPageDisplay pageDisplay)
         {
-            ImGearARTRenderBounds coordsDraw = new ImGearARTRenderBounds(pageDisplay);
+            A.N coordsDraw = new A.N(pageDisplay);
 
             // This needs at least two points, because Points[1] and Points[maxIndex - 1] are read
             // below. A single-point curve makes maxIndex 0 and Points[1] throws. Points builds a
@@ -765,7 +763,7 @@ namespace ImageGear.ART
             ImGearPoint firstPoint = Points[0];
             ImGearPoint lastPoint = Points[maxIndex];
             
-            int deviceWidth = coordsDraw.DeviceLineWidth(Width);
+            int deviceWidth = coordsDraw.J(Width);
             // Widths of 0 or 1 are not padded. Wider pens grow by half again, truncated, so a
             // width of 5 becomes 5 + 2 = 7.
             if (deviceWidth > 1)
@@ -777,8 +775,8 @@ namespace ImageGear.ART
             // The end segments are extended using the cap style, because a flat or round cap can
             // reach past the end point along the segment direction. The spline samples below only
             // cover the path's centre line.
-            coordsDraw.ExtendBoundsForSegment(Points[0], Points[1], deviceWidth, CapStyle);
-            coordsDraw.ExtendBoundsForSegment(Points[maxIndex], Points[maxIndex - 1], deviceWidth, CapStyle);
+            coordsDraw.F(Points[0], Points[1], deviceWidth, CapStyle);
+            coordsDraw.F(Points[maxIndex], Points[maxIndex - 1], deviceWidth, CapStyle);
 
             /*This is a quick and dirty way of determining the actual render bounds of the curve
              * This works by taking the 4 points requried to calculate the next point on the cardinal spline.
@@ -847,12 +845,12 @@ namespace ImageGear.ART
 
                 // the calculated points are center points of the path of the curve, deviceWidth is subtracted/added to each
                 // to account for the actual dimensions of the curve (which is width deviceWidth)
-                coordsDraw.ExtendBoundsForPoint(
+                coordsDraw.I(
                     new ImGearPoint(
                         minDeviceX - (deviceWidth / 2),
                         minDeviceY - (deviceWidth / 2)));
 
-                coordsDraw.ExtendBoundsForPoint(
+                coordsDraw.I(
                     new ImGearPoint(
                         maxDeviceX + (deviceWidth / 2),
                         maxDeviceY + (deviceWidth / 2)));
@@ -860,10 +858,10 @@ namespace ImageGear.ART
             
             // Selection handles are drawn around the points, so the bounds are widened by 4 to
             // keep the handles inside the redraw area.
-            coordsDraw.ExtendBoundsForSelectionPoints(this.SelectionType, this.SelectionPoints,
+            coordsDraw.H(this.SelectionType, this.SelectionPoints,
                 4, this.Bounds, 4);
 
-            return coordsDraw._GetExtendedBounds();
+            return coordsDraw.C();
         }		
 		#endregion
 
@@ -877,16 +875,16 @@ namespace ImageGear.ART
 
 			if (_artCurveXML!= null && _artCurveXML.Mark != null)
 			{
-                _artCurveXML.Mark.UserData = _UserDataToBytes();
-				_CopyTagsToMarkXML(_artCurveXML.Mark);
+                _artCurveXML.Mark.UserData = GetUserData();
+				WriteUserDataAttributes(_artCurveXML.Mark);
 			}
 		}
 
         ///<summary>Called just after the mark is retrieved from the server (or from disk) so that it can assign data from the XML to its temporary.</summary>
         internal override void ApplyState(A.NB infoCtx)
 		{
-			// The cached model object is dropped so it is rebuilt from the freshly loaded XML.
-			_modelObject = null;
+			// The user data is dropped and then read back from the freshly loaded XML.
+			m_UserData = null;
 
 			if (_artCurveXML != null)
 			{
@@ -894,8 +892,8 @@ namespace ImageGear.ART
                 // block leaves both as they are.
                 if (_artCurveXML.Mark != null && _artCurveXML.Mark.UserData != null && _artCurveXML.Mark.UserData.Length > 0)
                 {
-                    _BytesToUserData(_artCurveXML.Mark.UserData);
-                    _CopyMarkXMLToTags(_artCurveXML.Mark);
+                    SetUserData(_artCurveXML.Mark.UserData);
+                    SetUserDataAttributes(_artCurveXML.Mark);
                 }
 			}
 		}

@@ -145,24 +145,24 @@ namespace ImageGear.ART
         if (m_customMark.Mark != null)
         {
           // The user data attributes are stored as Base64 text in the mark's UserData.
-          m_customMark.Mark.UserData = GetBase64UserDataAttributes();
+          m_customMark.Mark.UserData = GetUserData();
 
           this.SavePropertiesToUserData();
           // The user type is stored so that the drawing controller can be found again by that name
           // after loading.
           m_customMark.UserType = this.UserType;
 
-          WriteMarkProperties(m_customMark.Mark);
+          WriteUserDataAttributes(m_customMark.Mark);
         }
       }
     }
 
     /// <summary>
-    /// The page link is always cleared after loading, whatever the XML content is.
+    /// The user data is always cleared after loading, whatever the XML content is.
     /// </summary>
     internal override void ApplyState(A.NB context)
     {
-      m_relatedPage = null;
+      m_UserData = null;
       if (m_customMark != null)
       {
         if (m_customMark.Mark != null)
@@ -173,9 +173,9 @@ namespace ImageGear.ART
             // non-empty. Otherwise the values already in place are kept.
             if (m_customMark.Mark.UserData.Length > 0)
             {
-              SetUserDataAttributesFromBase64(m_customMark.Mark.UserData);
+              SetUserData(m_customMark.Mark.UserData);
 
-              ReadMarkProperties(m_customMark.Mark);
+              SetUserDataAttributes(m_customMark.Mark);
             }
           }
         }

@@ -533,7 +533,7 @@ namespace ImageGear.ART
             {
                 if (Border.Color != null)
                 {
-                    outlineOuterMargin = handler.Context.ConvertToPixels(Border.Width);
+                    outlineOuterMargin = handler.Context.V(Border.Width);
                 }
             }
             // While a highlight area is active, marks whose padded rectangle misses it are skipped
@@ -579,12 +579,12 @@ namespace ImageGear.ART
                     {
                         DrawEllipse(objectRect, handler, highlightGraphics);
                         System.Drawing.Bitmap highlightedBitmap = null;
-                        using (ImageGear.Display.ImGearBackground background = new ImageGear.Display.ImGearBackground(handler.Background,
+                        using (A.HighlighterBlender background = new A.HighlighterBlender(handler.Host,
                             highlightRect, handler.DisplayBackground))
                         {
                             // Highlight returns a new bitmap owned here, which is disposed after
                             // drawing.
-                            highlightedBitmap = background.Highlight(highlightBitmap);
+                            highlightedBitmap = background.Blend(highlightBitmap);
                         }
                         using (highlightedBitmap)
                         {
@@ -727,9 +727,9 @@ namespace ImageGear.ART
         /// </summary>
         public override void Scale(double scaleX, double scaleY)
         {
-            // Border presence is read before the size changes so that it can be reapplied
-            // afterwards.
-            bool hasBorder = HasBorder();
+            // History logging is held off while the size changes, and resumed afterwards only if
+            // this call held it off.
+            bool hasBorder = AD();
             ImGearRectangle bounds = A.F.CreateRect(m_EllipseXML.Bounds);
             bounds = ScaleRectangle(bounds, scaleX, scaleY);
             X = bounds.Left;
@@ -744,22 +744,22 @@ namespace ImageGear.ART
             }
             if (hasBorder)
             {
-                SetBorder();
+                BD();
             }
             OnMarkScaled(scaleX, scaleY);
         }
 
         public override ImGearRectangle GetRenderBounds(ImageGear.Display.IImGearPageDisplay pageDisplay)
         {
-            ImGearRenderBoundsCalculator p =
-                new ImGearRenderBoundsCalculator(pageDisplay);
+            A.N p =
+                new A.N(pageDisplay);
 
             if (this.FillColor != null || this.Border != null)
             {
                 // Half the border line in pixels plus one; no overhang when there is no visible
                 // border.
                 int lineOverhang = (this.Border == null || this.Border.Color == null) ? 0 :
-                    (p.GetLineWidth(this.Border.Width) / 2 + 1);
+                    (p.J(this.Border.Width) / 2 + 1);
                 int overhang = lineOverhang;
                 if (overhang > 1)
                 {
@@ -767,38 +767,38 @@ namespace ImageGear.ART
                     // and 3 becomes 4.
                     overhang = overhang + (int)(overhang * .5);
                 }
-                p.AddToBounds(new ImGearPoint(X - overhang, Y - overhang));
-                p.AddToBounds(new ImGearPoint(X + Width + overhang,
+                p.I(new ImGearPoint(X - overhang, Y - overhang));
+                p.I(new ImGearPoint(X + Width + overhang,
                     Y + Height + overhang));
             }
             // The selection handles, with 4-unit padding, are always included, even for a mark
             // with no fill and no border.
-            p.IncludeSelectionPoints(this.SelectionType, this.SelectionPoints,
+            p.H(this.SelectionType, this.SelectionPoints,
                 4, this.Bounds,
                 4);
-            return p.GetBounds();
+            return p.C();
         }
 
         internal override void ResetState()
         {
             if (m_EllipseXML != null && m_EllipseXML.Mark != null)
             {
-                // Event handlers are stored in the mark's UserData so they survive serialization.
-                m_EllipseXML.Mark.UserData = SerializeEventHandlers();
-                SaveMarkUserData(m_EllipseXML.Mark);
+                // The user data is stored in the mark's UserData so it survives serialization.
+                m_EllipseXML.Mark.UserData = GetUserData();
+                WriteUserDataAttributes(m_EllipseXML.Mark);
             }
         }
 
         internal override void ApplyState(A.NB annotatorWrapper)
         {
-            // Clears the cached annotator; handlers are restored only when saved data exists.
-            m_annotator = null;
+            // Clears the user data; it is restored only when saved data exists.
+            m_UserData = null;
             if (m_EllipseXML != null && m_EllipseXML.Mark != null)
             {
                 if (m_EllipseXML.Mark.UserData != null && m_EllipseXML.Mark.UserData.Length > 0)
                 {
-                    DeserializeEventHandlers(m_EllipseXML.Mark.UserData);
-                    RestoreMarkUserData(m_EllipseXML.Mark);
+                    SetUserData(m_EllipseXML.Mark.UserData);
+                    SetUserDataAttributes(m_EllipseXML.Mark);
                 }
             }
         }

@@ -325,7 +325,7 @@ namespace ImageGear.ART
             // Going through SetPoint means Resize rights are checked and PointChanged fires once
             // per vertex. For example, a 4-point polygon raises four events.
             for (Int32 i = 0; i < mPolygon.SelectionPoints.Count; ++i)
-                SetPoint(i, ApplyScaling(mPolygon.GetPoint(i), scaleX, scaleY));
+                SetPoint(i, ScalePoint(mPolygon.GetPoint(i), scaleX, scaleY));
 
             if (oldAutoUpdate)
                 ResumeShortcutAutoSave();

@@ -256,7 +256,7 @@ namespace ImageGear.ART
             _implementation.SetPoint(index, point);
 
             // send a PointChanged event
-            OnPointChanged(new ImGearARTPointChangedEventArgs(index, oldPoint, point, this));
+            OnPointChanged(new ImGearARTPointEventArgs(index, oldPoint, point, this));
         }
 
         /// <summary>
@@ -579,28 +579,28 @@ namespace ImageGear.ART
         /// <id>356E5FCB-EE5C-4E29-9E10-8D248F511C6C</id>
         public override void Scale(double scaleX, double scaleY)
         {
-            // The check is taken before any point changes, because the loop below alters the state
-            // it might depend on.
-            bool canSendScalingEvents = CanSendScalingEvents();
+            // The grouped history entry is opened before any point changes, so the scale undoes as
+            // one step.
+            bool canSendScalingEvents = BeginChange();
 
             // Each point goes through SetPoint, so every scaled point raises its own PointChanged
             // event and needs Resize rights. An empty freeline skips the loop.
             for (int i = 0; i < _implementation.SelectionPoints.Count; i++)
             {
-                SetPoint(i, ScalePointForVectorMark(_implementation.GetPoint(i), scaleX, scaleY));
+                SetPoint(i, ScalePoint(_implementation.GetPoint(i), scaleX, scaleY));
             }
             
             // The line width is scaled too, through the Width setter, which raises
             // LineWidthPropertyReference if the width changes.
-            Width = ScaleRectangleSizeValueForVectorMark(_implementation.Width, scaleX, scaleY);
+            Width = EnlargeLine(_implementation.Width, scaleX, scaleY);
 
-            // send the scaling events
+            // close the grouped history entry if this call opened it
             if (canSendScalingEvents)
             {
-                SendScalingEvents();
+                EndChange();
             }
 
-            // OnMarkScaled is always raised, even when the check above blocked the scaling events.
+            // OnMarkScaled is always raised.
             OnMarkScaled(scaleX, scaleY);
         }
 

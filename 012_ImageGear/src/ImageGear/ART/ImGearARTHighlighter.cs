@@ -361,8 +361,8 @@ namespace ImageGear.ART
         /// <id>B794EF53-3DEE-469A-BAA1-66A005602C71</id>
         public override void Scale(double scaleX, double scaleY)
         {
-            // The check is taken before the setters below change the mark.
-            bool canSendScalingEvents = CanSendScalingEvents();
+            // The grouped history entry is opened before the setters below change the mark.
+            bool canSendScalingEvents = BeginChange();
 
             ImGearRectangle bounds = _implementation.Bounds;
             // The whole rectangle is scaled at once, and the new values are then applied field by
@@ -376,14 +376,14 @@ namespace ImageGear.ART
             Width = bounds.Width;
             Height = bounds.Height;
 
-            // send the scaling events
+            // close the grouped history entry
             if (canSendScalingEvents)
             {
-                // Scaling events are sent only if the check made before any change allowed it.
-                SendScalingEvents();
+                // Closed only if this call was the one that opened it.
+                EndChange();
             }
 
-            // OnMarkScaled is always raised at the end, after any scaling events.
+            // OnMarkScaled is always raised at the end.
             OnMarkScaled(scaleX, scaleY);
         }
 

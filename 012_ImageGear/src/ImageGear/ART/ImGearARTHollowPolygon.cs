@@ -448,7 +448,7 @@ namespace ImageGear.ART
 		{
 			// Each SetPoint below checks Resize rights and raises PointChanged once per point, so
 			// scaling a polygon with n points raises n events before the final OnMarkScaled.
-			bool needCheckin = this.MarkNeedsCheckinCheckout();
+			bool needCheckin = this.BeginChange();
 			int i = 0;
 			// The count is read on every pass, so the loop tracks any change to the point count
 			// while it runs.
@@ -464,9 +464,9 @@ namespace ImageGear.ART
 			{
 				this.BorderWidth = EnlargeLine(this.m_polygon.Border.Width, scaleX, scaleY);
 			}
-			// Checkin happens only after every point and the border have been written, so the
-			// implementation receives the finished shape.
-			if (needCheckin) CheckinToMarkImplementation();
+			// The grouped history entry is closed only after every point and the border have been
+			// written, and only if this call opened it.
+			if (needCheckin) EndChange();
 			OnMarkScaled(scaleX, scaleY);
 		}
 		/// <inheritdoc />

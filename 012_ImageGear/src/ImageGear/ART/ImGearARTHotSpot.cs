@@ -301,14 +301,14 @@ namespace ImageGear.ART
 			// while drawing.
 			ImGearRectangle r = new ImGearRectangle(this.Bounds);
 
-			System.Drawing.Rectangle nativeRect = renderingCtx.Context.ConvertImGearRectToNativeRect(r);
+			System.Drawing.Rectangle nativeRect = renderingCtx.Context.R(r);
 
 			// Without a fill color nothing is drawn at all. Otherwise a 20 percent hatch in the
 			// fill color at the stored opacity is used over a transparent background, so the image
 			// still shows through the gaps.
 			if (this.FillColor != null)
 			{
-				System.Drawing.Color c = ImGearARTMarkRenderContext.ConvertIgsColorARGB(m_hotSpotXML.Opacity, FillColor.Red, FillColor.Green, FillColor.Blue);
+				System.Drawing.Color c = renderingCtx.CreateColor(m_hotSpotXML.Opacity, FillColor.Red, FillColor.Green, FillColor.Blue);
 				System.Drawing.Drawing2D.HatchBrush brush = new System.Drawing.Drawing2D.HatchBrush(System.Drawing.Drawing2D.HatchStyle.Percent20, c, System.Drawing.Color.Transparent);
 				
 				graphics.FillRectangle(brush, nativeRect);
@@ -330,12 +330,12 @@ namespace ImageGear.ART
 
 			// Move adds the offsets through the X and Y setters between begin and end edit, so
 			// each nonzero offset raises its own event.
-			bool needCheckin = BeginMarkImplementationEdit();
+			bool needCheckin = BeginChange();
 
 			this.X += offsetX;
 			this.Y += offsetY;
 
-			bool needCheckout = EndMarkImplementationEdit();
+			bool needCheckout = EndChange();
 
 			OnMarkMoved(offsetX, offsetY);
 		}
@@ -349,14 +349,14 @@ namespace ImageGear.ART
 			rect = RotateRectangleCounterClockwise(center, rect, rotationAngle);
 
 			// side effect: we can rotate even if we dont have mark impl, the following properties are dependant on mark impl being around
-			bool needCheckin = BeginMarkImplementationEdit();
+			bool needCheckin = BeginChange();
 
 			this.X = rect.Left;
 			this.Y = rect.Top;
 			this.Width = rect.Width;
 			this.Height = rect.Height;
 
-			bool needCheckout = EndMarkImplementationEdit();
+			bool needCheckout = EndChange();
 
 			OnMarkRotated(center, rotationAngle);
 		}
@@ -369,14 +369,14 @@ namespace ImageGear.ART
 			// be mirrored.
 			rect = FlipRectangle(center, rect, flipMode);
 
-			bool needCheckin = BeginMarkImplementationEdit();
+			bool needCheckin = BeginChange();
 
 			X = rect.Left;
 			Y = rect.Top;
 			Width = rect.Width;
 			Height = rect.Height;
 
-			bool needCheckout = EndMarkImplementationEdit();
+			bool needCheckout = EndChange();
 
 			OnMarkFlipped(center, flipMode);
 		}
@@ -385,7 +385,7 @@ namespace ImageGear.ART
 		{
 			// Unlike the outline marks, a hot spot has no border, so only the bounds are scaled
 			// here.
-			bool needCheckin = this.MarkNeedsCheckinCheckout();
+			bool needCheckin = this.BeginChange();
 
 			ImGearRectangle rect = A.F.CreateRect(m_hotSpotXML.Bounds);
 			rect = ScaleRectangle(rect, scaleX, scaleY);
@@ -394,7 +394,7 @@ namespace ImageGear.ART
 			this.Width = rect.Width;
 			this.Height = rect.Height;
 
-			if (needCheckin) CheckinToMarkImplementation();
+			if (needCheckin) EndChange();
 			OnMarkScaled(scaleX, scaleY);
 		}
 		/// <inheritdoc />
@@ -403,11 +403,11 @@ namespace ImageGear.ART
 			// The area is padded by 4 around the selection points so that handles drawn at the
 			// edges are included in the area to redraw.
 			const int padding = 4;
-			GetRenderBoundsHelper helper = new GetRenderBoundsHelper(pageDisplay);
-			helper.AddRenderPoint(new ImGearPoint(this.X, this.Y));
-			helper.AddRenderPoint(new ImGearPoint(this.X + this.Width, this.Y + this.Height));
-			helper.AddSelectionPoints(this.SelectionType, this.SelectionPoints, padding, this.Bounds, padding);
-			return helper.GetRenderBounds();
+			A.N helper = new A.N(pageDisplay);
+			helper.I(new ImGearPoint(this.X, this.Y));
+			helper.I(new ImGearPoint(this.X + this.Width, this.Y + this.Height));
+			helper.H(this.SelectionType, this.SelectionPoints, padding, this.Bounds, padding);
+			return helper.C();
 		}
     #endregion
 
@@ -418,22 +418,22 @@ namespace ImageGear.ART
 			if (this.m_hotSpotXML != null &&
 				this.m_hotSpotXML.Mark != null)
 			{
-				this.m_hotSpotXML.Mark.UserData = GetUserDataAsXMLByteArray();
-				SaveXMLMarkData(this.m_hotSpotXML.Mark);
+				this.m_hotSpotXML.Mark.UserData = GetUserData();
+				WriteUserDataAttributes(this.m_hotSpotXML.Mark);
 			}
 		}
 		internal override void ApplyState(A.NB marks)
 		{
 			// Existing user data is cleared first, so a mark loaded with empty or missing data
 			// ends up with no user data instead of a stale value.
-			m_userData = null;
+			m_UserData = null;
 			if (this.m_hotSpotXML != null &&
 				this.m_hotSpotXML.Mark != null &&
 				this.m_hotSpotXML.Mark.UserData != null &&
 				this.m_hotSpotXML.Mark.UserData.Length > 0)
 			{
-				UserDataFromXMLByteArray(this.m_hotSpotXML.Mark.UserData);
-				LoadXMLMarkData(this.m_hotSpotXML.Mark);
+				SetUserData(this.m_hotSpotXML.Mark.UserData);
+				SetUserDataAttributes(this.m_hotSpotXML.Mark);
 			}
 		}
 	}

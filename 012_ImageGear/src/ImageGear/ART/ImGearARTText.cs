@@ -1054,11 +1054,11 @@ namespace ImageGear.ART
 
 		private static bool KeepsTextAxes(ImGearOrientationModes mode)
 		{
-            if (mode != ImGearOrientationModes.L90)
+            if (mode != ImGearOrientationModes.TOP_LEFT)
             {
-                if (mode != ImGearOrientationModes.L180 && mode != ImGearOrientationModes.L270)
+                if (mode != ImGearOrientationModes.TOP_RIGHT && mode != ImGearOrientationModes.BOTTOM_RIGHT)
                 {
-                    return mode == ImGearOrientationModes.R270;
+                    return mode == ImGearOrientationModes.BOTTOM_LEFT;
                 }
             }
             return true;
