@@ -579,7 +579,7 @@ namespace ImageGear.ART
                     {
                         DrawEllipse(objectRect, handler, highlightGraphics);
                         System.Drawing.Bitmap highlightedBitmap = null;
-                        using (A.HighlighterBlender background = new A.HighlighterBlender(handler.Host,
+                        using (HighlighterBlender background = new HighlighterBlender(handler.Host,
                             highlightRect, handler.DisplayBackground))
                         {
                             // Highlight returns a new bitmap owned here, which is disposed after

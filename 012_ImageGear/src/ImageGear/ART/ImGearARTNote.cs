@@ -683,9 +683,9 @@ namespace ImageGear.ART
 		/// <span class="code-HTMLCallout"></pre></span>
 		public override void Scale(double scaleX, double scaleY)
 		{
-			// Whether a selection outline exists is recorded before anything changes. It is
-			// rebuilt only if it existed, so scaling never creates one.
-			bool selBoundsExists = SelectionBoundsExists();
+			// The grouped history entry is opened before anything changes, so the scale undoes as
+			// one step.
+			bool selBoundsExists = BeginChange();
 			ImGearRectangle r = textMark.Bounds;
 			// The scaled rectangle is computed once from the current bounds, then applied field by
 			// field.
@@ -700,9 +700,9 @@ namespace ImageGear.ART
 			// The font scales with the box, so text keeps roughly the same fit. The FontSize
 			// setter also checks Edit.
 			FontSize = ImGearARTMark.PD(textMark.FontSize, scaleX, scaleY);
-			// The outline is rebuilt only after position, size and font are final, so it matches
-			// the new bounds.
-			if (selBoundsExists) BuildSelectionBounds();
+			// The entry is closed only after position, size and font are final, and only if this
+			// call opened it.
+			if (selBoundsExists) EndChange();
 			OnMarkScaled(scaleX, scaleY);
 		} // ImGearARTNote / Scale
 

@@ -631,8 +631,8 @@ namespace ImageGear.ART
         /// <span class="code-HTMLCallout"></pre></span>
         public override void Scale(double scaleX, double scaleY)
         {
-            // The selection outline is rebuilt at the end only if one existed beforehand.
-            bool selBoundsExists = SelectionBoundsExists();
+            // The grouped history entry is closed at the end only if this call opened it.
+            bool selBoundsExists = BeginChange();
             ImGearRectangle r = textMark.Bounds;
             r = ImGearARTMark.ND(r, scaleX, scaleY);
             // These setters check Move and Resize and raise their own events, so scaling needs
@@ -644,7 +644,7 @@ namespace ImageGear.ART
             // The font is scaled with the box so the text keeps its fit, and the FontSize setter
             // checks Edit.
             FontSize = ImGearARTMark.PD(textMark.FontSize, scaleX, scaleY);
-            if (selBoundsExists) BuildSelectionBounds();
+            if (selBoundsExists) EndChange();
             OnMarkScaled(scaleX, scaleY);
 
         } // ImGearARTPinUpText / Scale

@@ -636,10 +636,10 @@ namespace ImageGear.ART
 				this.HD(ImGearARTAccessRights.Edit);
 				if (value != null)
 				{
-					if (this.markXml.Pin != value.A)
+					if (this.markXml.Pin != value.pin)
 					{
 						ImGearARTPin pin = this.Pin;
-						this.markXml.Pin = value.A;
+						this.markXml.Pin = value.pin;
 						A.ITextMarkChangeTracker inernalData = this.markXml.Mark.InternalData as A.ITextMarkChangeTracker;
 						if (inernalData != null)
 						{
@@ -664,7 +664,7 @@ namespace ImageGear.ART
 
         private void Pin_PropertyChanged(object sender, System.ComponentModel.PropertyChangedEventArgs e)
 		{
-			if (((ImGearARTPin)sender).A == this.markXml.Pin)
+			if (((ImGearARTPin)sender).pin == this.markXml.Pin)
 			{
 				A.ITextMarkChangeTracker inernalData = this.markXml.Mark.InternalData as A.ITextMarkChangeTracker;
 				if (inernalData != null)
@@ -677,7 +677,7 @@ namespace ImageGear.ART
 
         private void Pin_ARTPropertyChanged(object sender, ImGearARTPropertyChangedEventArgs e)
 		{
-			if (((ImGearARTPin)sender).A == this.markXml.Pin)
+			if (((ImGearARTPin)sender).pin == this.markXml.Pin)
 			{
 				A.ITextMarkChangeTracker inernalData = this.markXml.Mark.InternalData as A.ITextMarkChangeTracker;
 				if (inernalData != null)
@@ -705,10 +705,10 @@ namespace ImageGear.ART
 				this.HD(ImGearARTAccessRights.Edit);
 				if (value != null)
 				{
-					if (this.markXml.Callout != value.A)
+					if (this.markXml.Callout != value.callout)
 					{
 						ImGearARTCallout callout = this.Callout;
-						this.markXml.Callout = value.A;
+						this.markXml.Callout = value.callout;
 						A.ITextMarkChangeTracker inernalData = this.markXml.Mark.InternalData as A.ITextMarkChangeTracker;
 						if (inernalData != null)
 						{
@@ -733,7 +733,7 @@ namespace ImageGear.ART
 
         private void Callout_PropertyChanged(object sender, System.ComponentModel.PropertyChangedEventArgs e)
 		{
-			if (((ImGearARTCallout)sender).A == this.markXml.Callout)
+			if (((ImGearARTCallout)sender).callout == this.markXml.Callout)
 			{
 				A.ITextMarkChangeTracker inernalData = this.markXml.Mark.InternalData as A.ITextMarkChangeTracker;
 				if (inernalData != null)
@@ -746,7 +746,7 @@ namespace ImageGear.ART
 
         private void Callout_ARTPropertyChanged(object sender, ImGearARTPropertyChangedEventArgs e)
 		{
-			if (((ImGearARTCallout)sender).A == this.markXml.Callout)
+			if (((ImGearARTCallout)sender).callout == this.markXml.Callout)
 			{
 				A.ITextMarkChangeTracker inernalData = this.markXml.Mark.InternalData as A.ITextMarkChangeTracker;
 				if (inernalData != null)
@@ -1317,7 +1317,7 @@ namespace ImageGear.ART
 					pen = border;
 				}
 				System.Drawing.Point calloutPoint = modifiedStructure.Context.T(A.F.CreatePoint(this.X + this.Callout.X, this.Y + this.Callout.Y));
-				obj = this.Callout.F(graphics, pen, solidBrush, drawingNegativeRectangle, calloutPoint);
+				obj = this.Callout.drawCallout(graphics, pen, solidBrush, drawingNegativeRectangle, calloutPoint);
 			}
 			if (border == null)
 			{
@@ -1381,7 +1381,7 @@ namespace ImageGear.ART
 
         internal override void ApplyState(A.NB context)
         {
-            base.X = null;
+            base.m_UserData = null;
             if (this.markXml != null && this.markXml.Mark != null && this.markXml.Mark.UserData != null && this.markXml.Mark.UserData.Length > 0)
             {
                 this.TC(this.markXml.Mark.UserData);

@@ -408,11 +408,11 @@ namespace ImageGear.ART
 
         private void OnCalloutPropertyChanged(object sender, System.ComponentModel.PropertyChangedEventArgs e)
         {
-            // The sender's DB is compared with the current callout's DB, so events from a callout
-            // that has been replaced are ignored. Wrappers that share the same DB still count as
-            // the current callout.
-            ImGearARTCallout_I a = ((ImGearARTCallout)sender).DB;
-            if (DB.Callout != null && a == DB.Callout.DB)
+            // The sender's stored callout is compared with the current callout's, so events from a
+            // callout that has been replaced are ignored. Wrappers that share the same stored
+            // callout still count as the current callout.
+            ImageGear.ART.XML.ImGearARTXMLcallout a = ((ImGearARTCallout)sender).callout;
+            if (DB.Callout != null && a == DB.Callout.callout)
                 OnPropertyChanged("Callout");
         }
 
@@ -421,8 +421,8 @@ namespace ImageGear.ART
             // The callout's own property name is forwarded with a "Callout." prefix, for example
             // "Callout.X", and keeps the old and new values, so listeners can tell callout changes
             // from text-mark changes.
-            ImGearARTCallout_I a = ((ImGearARTCallout)sender).DB;
-            if (DB.Callout != null && a == DB.Callout.DB)
+            ImageGear.ART.XML.ImGearARTXMLcallout a = ((ImGearARTCallout)sender).callout;
+            if (DB.Callout != null && a == DB.Callout.callout)
                 OnPropertyChanged("Callout." + e.PropertyName, e.OldPropertyValue, e.NewPropertyValue);
         }
 
@@ -518,10 +518,10 @@ namespace ImageGear.ART
         ///<param name="scaleY">The vertical scale value.</param>
         public override void Scale(double scaleX, double scaleY)
         {
-            // The auto-fit state is read before any bounds change, because the X, Y, Width, Height
-            // and FontSize setters below alter the mark, and the fit has to be reapplied
-            // afterwards to the scaled bounds.
-            bool autoFit = IsAutoFitToBounds();
+            // History logging is held off before any bounds change, because the X, Y, Width,
+            // Height and FontSize setters below alter the mark; it is resumed afterwards only if
+            // this call held it off, as the other text marks do.
+            bool autoFit = AD();
 
             //
             // Text & Font
@@ -530,14 +530,14 @@ namespace ImageGear.ART
             // Scaling goes through the public setters rather than DB directly, so each changed
             // coordinate, size and font size raises its own property change and passes the Move,
             // Resize or Edit access check.
-            newBounds = ResizeMetrics(newBounds, scaleX, scaleY);
+            newBounds = ND(newBounds, scaleX, scaleY);
             X = newBounds.Left;
             Y = newBounds.Top;
             Width = newBounds.Width;
             Height = newBounds.Height;
             // The new font size is derived from the current DB.FontSize, so it is read only after
             // the bounds setters have run; those setters do not touch the font size.
-            FontSize = ResizeFontSize(DB.FontSize, scaleX, scaleY);
+            FontSize = PD(DB.FontSize, scaleX, scaleY);
 
             //
             // Callout
@@ -558,7 +558,7 @@ namespace ImageGear.ART
                     // The endpoint is scaled on its own because it lies outside the text
                     // rectangle. Scaling only the bounds would leave the callout line pointing at
                     // the old spot.
-                    newCallout0 = ResizeMetrics(newCallout0, scaleX, scaleY);
+                    newCallout0 = MD(newCallout0, scaleX, scaleY);
                     Callout.X = newCallout0.X;
                     Callout.Y = newCallout0.Y;
 
@@ -570,17 +570,16 @@ namespace ImageGear.ART
                         // Both checks are needed: Callout.Line gives the target to write to, and
                         // DB.Callout.Line gives the width the new value is derived from.
                         if (DB.Callout.Line != null)
-                            Callout.Line.Width = ResizeContourWidth(DB.Callout.Line.Width, scaleX, scaleY);
+                            Callout.Line.Width = OD(DB.Callout.Line.Width, scaleX, scaleY);
                     }
                 }
             }
 
             //
-            // If auto fit to bounds is enabled we need to apply it again,
-            // since the bounds have changed.
+            // Resume history logging if it was held off above.
             //
             if (autoFit)
-                FitToBounds();
+                BD();
 
             // MarkScaled is raised last, after the per-property notifications, so its handlers see
             // the fully scaled mark.

@@ -386,9 +386,9 @@ namespace ImageGear.ART
         /// </summary>
         public override void Scale(double scaleX, double scaleY)
         {
-            // The recording flag is captured before the setters run, so BeginUndoRedo is called
-            // only if recording was active when Scale started.
-            bool b = IsUndoRedoRecording;
+            // History logging is held off before the setters run, and resumed at the end only if
+            // this call held it off.
+            bool b = AD();
             ImGearRectangle rect = DB.Bounds;
             rect = ScaleRectangle(rect, scaleX, scaleY);
             // X and Y are set before Width and Height. Each setter compares against the value the
@@ -398,9 +398,9 @@ namespace ImageGear.ART
             Width = rect.Width;
             Height = rect.Height;
             // The font size is read from the wrapped text after the bounds setters have run.
-            FontSize = ScaleMarkFontSize(DB.FontSize, scaleX, scaleY);
+            FontSize = PD(DB.FontSize, scaleX, scaleY);
             if (b)
-                BeginUndoRedo();
+                BD();
             OnMarkScaled(scaleX, scaleY);
         }
 

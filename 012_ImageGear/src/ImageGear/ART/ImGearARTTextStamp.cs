@@ -356,11 +356,11 @@ namespace ImageGear.ART
 
         /// <summary>
         /// The sequence matches the other text marks. Each public setter raises its own event, and
-        /// BeginUndoRedo runs only if recording was on at entry.
+        /// history logging, held off while the mark scales, is resumed only if this call held it off.
         /// </summary>
         public override void Scale(double scaleX, double scaleY)
         {
-            bool b = IsUndoRedoRecording;
+            bool b = AD();
             ImGearRectangle rect = DB.Bounds;
             rect = ScaleRectangle(rect, scaleX, scaleY);
             X = rect.Left;
@@ -368,9 +368,9 @@ namespace ImageGear.ART
             Width = rect.Width;
             Height = rect.Height;
             // The font is scaled from the stored size after the bounds have been written.
-            FontSize = ScaleMarkFontSize(DB.FontSize, scaleX, scaleY);
+            FontSize = PD(DB.FontSize, scaleX, scaleY);
             if (b)
-                BeginUndoRedo();
+                BD();
             OnMarkScaled(scaleX, scaleY);
         }
 

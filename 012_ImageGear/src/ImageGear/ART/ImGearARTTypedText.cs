@@ -355,21 +355,21 @@ namespace ImageGear.ART
         }
 
         /// <summary>
-        /// The bounds are written through the checked setters, and then the font is scaled. Undo
-        /// recording is restarted only if it was active on entry.
+        /// The bounds are written through the checked setters, and then the font is scaled. History
+        /// logging, held off meanwhile, is resumed only if this call held it off.
         /// </summary>
         public override void Scale(double scaleX, double scaleY)
         {
-            bool b = IsUndoRedoRecording;
+            bool b = AD();
             ImGearRectangle rect = DB.Bounds;
             rect = ScaleRectangle(rect, scaleX, scaleY);
             X = rect.Left;
             Y = rect.Top;
             Width = rect.Width;
             Height = rect.Height;
-            FontSize = ScaleMarkFontSize(DB.FontSize, scaleX, scaleY);
+            FontSize = PD(DB.FontSize, scaleX, scaleY);
             if (b)
-                BeginUndoRedo();
+                BD();
             OnMarkScaled(scaleX, scaleY);
         }
 
