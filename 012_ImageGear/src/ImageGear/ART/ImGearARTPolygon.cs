@@ -66,23 +66,23 @@ namespace ImageGear.ART
             {
                 if (polygonMarkData.Highlight != 0)
                 {
-                    this.Opacity = LegacyPolygonData.HighlightOpacity;
+                    this.Opacity = A.MC.FB;
                 }
             }
 
             // Set the points list.
-            foreach (PathSegment pathSegment in polygonMarkData.PathSegments)
+            foreach (A.WB pathSegment in polygonMarkData.DB)
             {
-                if (pathSegment.Data is PointList)
+                if (pathSegment.B is A.CC)
                 {
-                    PointList t = (PointList)pathSegment.Data;
-                    // Each PointList segment replaces the array, so the last PointList segment is
-                    // the one that wins.
-                    m_polygon.Points = new XML.ImGearARTXMLpoint[t.Count];
+                    A.CC t = (A.CC)pathSegment.B;
+                    // Each points block replaces the array, so the last points block is the one
+                    // that wins.
+                    m_polygon.Points = new XML.ImGearARTXMLpoint[t.E];
                     ImGearRectangle offset = polygonMarkData.Bounds;
-                    for (int index = 0; index < t.Count; ++index)
+                    for (int index = 0; index < t.E; ++index)
                     {
-                        ImGearPoint pt = t.Points[index];
+                        ImGearPoint pt = t.F[index];
                         // Legacy points are stored relative to the bounds' top-left corner. Here
                         // they are made absolute, the reverse of FillMarkData.
                         pt.Offset(offset.Left, offset.Top);
@@ -587,14 +587,14 @@ namespace ImageGear.ART
 
             // Points are written relative to the top-left of the live bounds, so the legacy
             // constructor can offset them back.
-            PointList polygon = new PointList(m_polygon.Points.Length);
+            A.CC polygon = new A.CC(m_polygon.Points.Length);
             ImGearRectangle imgRect = this.Bounds;
             for (int pointIndex = 0; pointIndex < this.NumberOfPoints; ++pointIndex)
             {
-                polygon.Points[pointIndex] = this.GetPoint(pointIndex);
-                polygon.Points[pointIndex].Offset(-imgRect.Left, -imgRect.Top);
+                polygon.F[pointIndex] = this.GetPoint(pointIndex);
+                polygon.F[pointIndex].Offset(-imgRect.Left, -imgRect.Top);
             }
-            aOutBO.AddPathSegment(LocalizablePhrases.Get(4031), polygon);
+            aOutBO.GB(LocalizablePhrases.Get(4031), polygon);
         }
 
         //**************************************************************
@@ -627,7 +627,7 @@ namespace ImageGear.ART
                 // bitmap. Print mode passes (0, 0) and draws straight onto the target graphics.
                 Point topLeftPoint = new Point(imgRect.Left, imgRect.Top);
                 // Adjust the render rectangle with the invalidate rectangle.
-                if ((aPC.InvalidateMode != -1) && (aPC.DestinationRectangle != null))
+                if ((aPC.Position != -1) && (aPC.DestinationRectangle != null))
                 {
                     // Check whether intersects with the invalidate rectangle.
                     Rectangle invalidateRect = new Rectangle(aPC.DestinationRectangle.Left, aPC.DestinationRectangle.Top,
@@ -649,7 +649,7 @@ namespace ImageGear.ART
                     {
                         ColorMatrix matrix = new ColorMatrix();
                         // A highlighter draws fully opaque here, because its see-through look
-                        // comes from HighlightBlender mixing it with the underlying image.
+                        // comes from HighlighterBlender mixing it with the underlying image.
                         // Otherwise Opacity, in the range 0..255, scales alpha; for example, 128
                         // gives about 0.50.
                         if (this.IsHighlighter)
@@ -677,8 +677,8 @@ namespace ImageGear.ART
                             // The blender's result is a new bitmap that this method owns, so it is
                             // disposed after drawing.
                             Bitmap blendedPolygonBitmap = null;
-                            using (HighlightBlender blender = new HighlightBlender(
-                                aPC.DisplayImage,  new System.Drawing.Rectangle(imgRect.Left, imgRect.Top, imgRect.Width, imgRect.Height), 
+                            using (HighlighterBlender blender = new HighlighterBlender(
+                                aPC.Host,  new System.Drawing.Rectangle(imgRect.Left, imgRect.Top, imgRect.Width, imgRect.Height), 
                                 aPC.DisplayBackground))
                             {
                                 blendedPolygonBitmap = blender.Blend(polygonBitmap);
@@ -775,7 +775,7 @@ namespace ImageGear.ART
                 // one-pixel line.
                 if (this.Border.Width != 0)
                 {
-                    float borderWidthPx = aPC.PageRenderer.ToDeviceLength(this.Border.Width);
+                    float borderWidthPx = aPC.Context.V(this.Border.Width);
                     Pen borderPen = new Pen(aPC.CreateColor(255,
                                                     (int)this.Border.Color.Red,
                                                     (int)this.Border.Color.Green,
@@ -814,7 +814,7 @@ namespace ImageGear.ART
             Point[] points = new Point[this.SelectionPoints.Count];
             for (int index = 0; index < this.SelectionPoints.Count; ++index)
             {
-                points[index] = aInPC.PageRenderer.ToDevicePoint(this.SelectionPoints[index]);
+                points[index] = aInPC.Context.T(this.SelectionPoints[index]);
             }
             // This needs at least one selection point, or points[0] throws.
             int left = points[0].X, top = points[0].Y, right = left, bottom = top;
@@ -832,7 +832,7 @@ namespace ImageGear.ART
             {
                 if (this.Border.Width > 0)
                 {
-                    borderSize = aInPC.PageRenderer.ToDeviceLength(this.Border.Width);
+                    borderSize = aInPC.Context.V(this.Border.Width);
                 }
             }
             // The box is padded by three border widths on every side so that joins and caps are
@@ -888,28 +888,28 @@ namespace ImageGear.ART
             }
             if (m_polygon != null && m_polygon.Mark != null)
             {
-                m_polygon.Mark.UserData = GetPageLinkData();
-                SaveMarkCustomData(m_polygon.Mark);
+                m_polygon.Mark.UserData = GetUserData();
+                WriteUserDataAttributes(m_polygon.Mark);
             }
         }
 
         //**************************************************************
         internal override void ApplyState(A.NB aInMP)
         {
-            // The cached page element is cleared so it is worked out again after a restore.
-            m_pageElement = null;
+            // The user data is cleared, and read back below when the restored mark carries some.
+            m_UserData = null;
 
-            // Restore custom data.
+            // Restore user data.
             if (m_polygon != null)
             {
                 if (m_polygon.Mark != null && m_polygon.Mark.UserData != null)
                 {
-                    // Page-link and custom data are restored only when user data is present and
+                    // User data and its attributes are restored only when user data is present and
                     // not empty.
                     if (m_polygon.Mark.UserData.Length > 0)
                     {
-                        SetPageLinkData(m_polygon.Mark.UserData);
-                        RestoreMarkCustomData(m_polygon.Mark);
+                        SetUserData(m_polygon.Mark.UserData);
+                        SetUserDataAttributes(m_polygon.Mark);
                     }
                 }
             }
@@ -1000,9 +1000,9 @@ namespace ImageGear.ART
         //**************************************************************
         public override void Scale(double scaleX, double scaleY)
         {
-            // Notifications are resumed only if this call was the one that suspended them, so
-            // nested suspensions stay in place.
-            bool suspendProp = this.SuspendPropertyNotifications();
+            // The grouped history entry is closed only if this call was the one that opened it, so
+            // an outer grouping stays in place.
+            bool suspendProp = this.BeginChange();
             for (int i = 0; i < m_polygon.Points.Length; ++i)
             {
                 // SetPoint checks Resize rights and raises PointChanged for each point.
@@ -1016,7 +1016,7 @@ namespace ImageGear.ART
             }
             if (suspendProp)
             {
-                this.ResumePropertyNotifications();
+                this.EndChange();
             }
 
             // Make all notifications
@@ -1026,7 +1026,7 @@ namespace ImageGear.ART
         //**************************************************************
         public override ImGearRectangle GetRenderBounds(IImGearPageDisplay pageDisplay)
         {
-            RenderBoundsCalculator display = new RenderBoundsCalculator(pageDisplay);
+            A.N display = new A.N(pageDisplay);
 
             // A border with no colour is never drawn by RenderMarkPolygon, so it adds no width to
             // the render bounds.
@@ -1048,30 +1048,30 @@ namespace ImageGear.ART
                         // The first edge, point 0 to point 1, is added with the cap style and no
                         // join. Flat caps go with the Miter join, and round caps go with the Round
                         // join.
-                        display.AddSegment(this.Points[0], this.Points[1], borderWidth, cap);
+                        display.F(this.Points[0], this.Points[1], borderWidth, cap);
                     }
                     else if (i == this.Points.Length)
                     {
                         // This is the closing edge from the last point back to point 0, also added
                         // with the cap style.
-                        display.AddSegment(this.Points[0], this.Points[i - 1], borderWidth, cap);
+                        display.F(this.Points[0], this.Points[i - 1], borderWidth, cap);
                     }
                     else if (i == this.Points.Length - 1)
                     {
                         // The last point joins to point 0 rather than to i + 1, which would be
                         // past the end of the array.
-                        display.AddSegment(this.Points[i], this.Points[i - 1], this.Points[0], borderWidth, this.JoinStyle);
+                        display.G(this.Points[i], this.Points[i - 1], this.Points[0], borderWidth, this.JoinStyle);
                     }
                     else
                     {
-                        display.AddSegment(this.Points[i], this.Points[i - 1], this.Points[i + 1], borderWidth, this.JoinStyle);
+                        display.G(this.Points[i], this.Points[i - 1], this.Points[i + 1], borderWidth, this.JoinStyle);
                     }
                 }
             }
 
-            display.AddSelection(this.SelectionType, this.SelectionPoints, 4, this.Bounds, 4);
+            display.H(this.SelectionType, this.SelectionPoints, 4, this.Bounds, 4);
 
-            return display.GetBounds();
+            return display.C();
         }
         #endregion
     }

@@ -181,15 +181,15 @@ namespace ImageGear.ART {
                 this.IsHighlighter = userData.IsHighlighter != 0;
             }
             else if (userData.IsHighlighter != 0) {
-                this.Opacity = ImGearARTPolylineUserData.HIGHLIGHTER_OPACITY;
+                this.Opacity = A.MC.FB;
             }
 
-            foreach (ImGearARTShape shape in userData.Contours) {
-                if (shape.shape is ImGearARTPointF) {
-                    ImGearARTPointF polyPoints = (ImGearARTPointF)shape.shape;
-                    _polyline.Points = new ImGearARTXMLpoint[polyPoints.NPoints];
-                    for (int i = 0; i < polyPoints.NPoints; i++) {
-                        ImGearPoint pt = polyPoints.Pts[i];
+            foreach (A.WB shape in userData.DB) {
+                if (shape.B is A.CC) {
+                    A.CC polyPoints = (A.CC)shape.B;
+                    _polyline.Points = new ImGearARTXMLpoint[polyPoints.E];
+                    for (int i = 0; i < polyPoints.E; i++) {
+                        ImGearPoint pt = polyPoints.F[i];
                         pt.Offset(userDataBounds.Left, userDataBounds.Top);
                         SetPoint(i, pt);
                     }
@@ -411,7 +411,7 @@ namespace ImageGear.ART {
                 if (_polyline.IsHighlighter != value) {
                     bool oldValue = this.IsHighlighter;
                     _polyline.IsHighlighter = value;
-                    OnPropertyChanged(ImGearARTImpl.ISHIGHLIGHTER_PROP, oldValue, value);
+                    OnPropertyChanged(ImGearARTMarkImpl.ISHIGHLIGHTER_PROP, oldValue, value);
                 }
             }
         }
@@ -626,7 +626,7 @@ namespace ImageGear.ART {
                     if (ud != null) {
                         ud.IsStyleChanged = true;
                     }
-                    OnPropertyChanged(STYLE_PROP, oldValue, value);
+                    OnPropertyChanged(ImGearARTMarkImpl.STYLE_PROP, oldValue, value);
                 }
             }
         }
@@ -941,13 +941,13 @@ namespace ImageGear.ART {
                 widget.IsHighlighter = this.IsHighlighter ? 1 : 0;
             }
 
-            ImGearARTPointF polypoints = new ImGearARTPointF((int)_polyline.Points.Length);
+            A.CC polypoints = new A.CC((int)_polyline.Points.Length);
             ImGearRectangle rect = this.Bounds;
             for (int i = 0; i < this.NumberOfPoints; i++) {
-                polypoints.Pts[i] = this.GetPoint(i);
-                polypoints.Pts[i].Offset(-rect.Left, -rect.Top);
+                polypoints.F[i] = this.GetPoint(i);
+                polypoints.F[i].Offset(-rect.Left, -rect.Top);
             }
-            widget.SetContourData(ImGearARTShapeTypes.POLYLINE, polypoints);
+            widget.GB(A.DE.B(4031), polypoints);
         }
 
 
@@ -976,7 +976,7 @@ namespace ImageGear.ART {
             System.Drawing.Rectangle renderBounds = GetRenderSize(rp);
             System.Drawing.Point renderingOffset = new System.Drawing.Point(renderBounds.Left, renderBounds.Top);
 
-            if (rp.Bitdepth != -1 && rp.DestinationRectangle != null) {
+            if (rp.Position != -1 && rp.DestinationRectangle != null) {
                 System.Drawing.Rectangle clippedBounds = new System.Drawing.Rectangle(rp.DestinationRectangle.Left, rp.DestinationRectangle.Top, rp.DestinationRectangle.Width, rp.DestinationRectangle.Height);
                 if (!renderBounds.IntersectsWith(clippedBounds))
                     return;
@@ -998,8 +998,8 @@ namespace ImageGear.ART {
                     DrawPolyline(rp, renderGraphics, renderingOffset);
                     if (Polyline.IsHighlighter) {
                         System.Drawing.Bitmap displayBackgroundImage = null;
-                        using (ImGearARTDisplayContext drawContext = new ImGearARTDisplayContext(rp.Page, new System.Drawing.Rectangle(renderBounds.Left, renderBounds.Top, renderBounds.Width, renderBounds.Height), rp.DisplayBackground)) {
-                            displayBackgroundImage = drawContext.HighlightImage(renderMap);
+                        using (HighlighterBlender drawContext = new HighlighterBlender(rp.Host, new System.Drawing.Rectangle(renderBounds.Left, renderBounds.Top, renderBounds.Width, renderBounds.Height), rp.DisplayBackground)) {
+                            displayBackgroundImage = drawContext.Blend(renderMap);
                         }
                         using (displayBackgroundImage) {
                             g.DrawImage(displayBackgroundImage, renderBounds, 0, 0, renderBounds.Width, renderBounds.Height, System.Drawing.GraphicsUnit.Pixel, renderMapAttr);
@@ -1024,7 +1024,7 @@ namespace ImageGear.ART {
                 // only draw if the line width is greater than 0
                 if (Width != 0) {
                     float lineWidth = rp.Context.V(this.Width);
-                    drawPenColor = rp.Combine(255, (int)this.Color.Red, (int)this.Color.Green, (int)this.Color.Blue);
+                    drawPenColor = rp.CreateColor(255, (int)this.Color.Red, (int)this.Color.Green, (int)this.Color.Blue);
                     drawPen = new System.Drawing.Pen(drawPenColor, lineWidth);
                     switch (CapStyle) {
                         case ImGearARTCapStyle.Flat: {
@@ -1055,7 +1055,7 @@ namespace ImageGear.ART {
             }
             if (this.HeadFillColor != null) {
                 // Select the color to use for filling based on the HeadFillColor
-                fillPenColor = rp.Combine(255, (int)this.HeadFillColor.Red, (int)this.HeadFillColor.Green, (int)this.HeadFillColor.Blue);
+                fillPenColor = rp.CreateColor(255, (int)this.HeadFillColor.Red, (int)this.HeadFillColor.Green, (int)this.HeadFillColor.Blue);
                 headFillBrush = new System.Drawing.SolidBrush(fillPenColor);
             }
             
@@ -1102,8 +1102,8 @@ namespace ImageGear.ART {
             ImGearPoint polylineBeforeEndPoint = this.SelectionPoints[this.SelectionPoints.Count - 2];
             // Calculate a rectangle that represents the upper left and bottom right corner of the polyline.
             System.Drawing.Point[] boundingPts = new System.Drawing.Point[6 + this.SelectionPoints.Count - 2];
-            System.Drawing.Point[] polylineHeadBoundingPts = ImGearARTLine.GetHeadPoints(rp.DPI, polylinePointOne, polylinePointTwo, this.StartHeadAngle, this.StartHeadLength, this.StartHeadType);
-            System.Drawing.Point[] polylineEndBoundingPts = ImGearARTLine.GetHeadPoints(rp.DPI, polylineEndPoint, polylineBeforeEndPoint, this.EndHeadAngle, this.EndHeadLength, this.EndHeadType);
+            System.Drawing.Point[] polylineHeadBoundingPts = ImGearARTLine.GetHeadPoints(rp.PageDisplay, polylinePointOne, polylinePointTwo, this.StartHeadAngle, this.StartHeadLength, this.StartHeadType);
+            System.Drawing.Point[] polylineEndBoundingPts = ImGearARTLine.GetHeadPoints(rp.PageDisplay, polylineEndPoint, polylineBeforeEndPoint, this.EndHeadAngle, this.EndHeadLength, this.EndHeadType);
             boundingPts[0] = polylineHeadBoundingPts[0];
             boundingPts[1] = polylineHeadBoundingPts[1];
             boundingPts[2] = polylineHeadBoundingPts[2];
@@ -1190,7 +1190,7 @@ namespace ImageGear.ART {
             if (ud != null) {
                 ud.IsPointChanged = true;
             }
-            OnPropertyChanged(BOUNDS_PROP);
+            OnPropertyChanged(ImGearARTMarkImpl.BOUNDS_PROP);
             this.OnMarkMoved(offsetX, offsetY);
         }
 
@@ -1211,7 +1211,7 @@ namespace ImageGear.ART {
             if (ud != null) {
                 ud.IsPointChanged = true;
             }
-            OnPropertyChanged(BOUNDS_PROP);
+            OnPropertyChanged(ImGearARTMarkImpl.BOUNDS_PROP);
             OnMarkRotated(center, rotationAngle);
         }
 
@@ -1231,7 +1231,7 @@ namespace ImageGear.ART {
             if (ud != null) {
                 ud.IsPointChanged = true;
             }
-            OnPropertyChanged(BOUNDS_PROP);
+            OnPropertyChanged(ImGearARTMarkImpl.BOUNDS_PROP);
             OnMarkFlipped(center, flipMode);
         }
 
@@ -1243,7 +1243,7 @@ namespace ImageGear.ART {
         /// <param name="scaleY">The vertical scaling factor.</param>
         /// <seealso cref="ImGearARTMark.OnMarkScaled">ImGearARTMark.OnMarkScaled</seealso>
         public override void Scale(double scaleX, double scaleY) {
-            bool resize = this.ScalingOnResize;
+            bool resize = this.BeginChange();
             for (int i = 0; i < Polyline.Points.Length; i++) {
                 ImGearPoint point = A.F.CreatePoint(Polyline.Points[i]);
                 this.SetPoint(i, ImGearARTMark.ScalePoint(point, scaleX, scaleY));
@@ -1258,7 +1258,7 @@ namespace ImageGear.ART {
                 this.Width = ImGearARTMark.EnlargeLine(Polyline.Line.Width, scaleX, scaleY);
             }
             if (resize == true) {
-                bool result = this.SyncronizePageRelativeX();
+                bool result = this.EndChange();
             }
             this.OnMarkScaled(scaleX, scaleY);
         }
@@ -1275,28 +1275,28 @@ namespace ImageGear.ART {
         /// </returns>
         /// <seealso cref="ImGearART.GetRenderBounds"/>
         public override ImGearRectangle GetRenderBounds(IImGearPageDisplay pageDisplay) {
-            ImGearBoundsGenerator bounds = new ImGearBoundsGenerator(pageDisplay);
+            A.N bounds = new A.N(pageDisplay);
             int lastIndex = this.Points.Length - 1;
             for (int i = 0; i <= lastIndex; ++i) {
                 if (i == 0) {
-                    bounds.AddPolylineEndPoint(this.Points[i], this.Points[i + 1], this.Width, this.CapStyle);
+                    bounds.F(this.Points[i], this.Points[i + 1], this.Width, this.CapStyle);
                 }
                 else if (i == lastIndex) {
-                    bounds.AddPolylineEndPoint(this.Points[i], this.Points[i - 1], this.Width, this.CapStyle);
+                    bounds.F(this.Points[i], this.Points[i - 1], this.Width, this.CapStyle);
                 }
                 else {
-                    bounds.AddPolylineVertex(this.Points[i], this.Points[i - 1], this.Points[i + 1], this.Width, this.JoinStyle);
+                    bounds.G(this.Points[i], this.Points[i - 1], this.Points[i + 1], this.Width, this.JoinStyle);
                 }
             }
             if (Polyline.StartHead != null) {
-                bounds.AddPolylineHead(this.Points[0], this.Points[1], this.StartHeadType, this.StartHeadLength, this.StartHeadAngle, this.Width, this.CapStyle, this.JoinStyle);
+                bounds.E(this.Points[0], this.Points[1], this.StartHeadType, this.StartHeadLength, this.StartHeadAngle, this.Width, this.CapStyle, this.JoinStyle);
             }
             if (Polyline.EndHead != null) {
-                bounds.AddPolylineHead(this.Points[lastIndex], this.Points[lastIndex - 1], this.EndHeadType, this.EndHeadLength, this.EndHeadAngle, this.Width, this.CapStyle, this.JoinStyle);
+                bounds.E(this.Points[lastIndex], this.Points[lastIndex - 1], this.EndHeadType, this.EndHeadLength, this.EndHeadAngle, this.Width, this.CapStyle, this.JoinStyle);
             }
             
-            bounds.Cache(SelectionType, SelectionPoints, 4, Bounds, 4);
-            return bounds.GetBoundingRectangle();
+            bounds.H(SelectionType, SelectionPoints, 4, Bounds, 4);
+            return bounds.C();
         }
 
 
@@ -1306,21 +1306,21 @@ namespace ImageGear.ART {
             }
             if (_polyline != null) {
                 if (_polyline.Mark != null) {
-                    _polyline.Mark.UserData = GetBitmapSerializedUserData();
-                    StribnUpgradeBitmap(_polyline.Mark);
+                    _polyline.Mark.UserData = GetUserData();
+                    WriteUserDataAttributes(_polyline.Mark);
                 }
             }
         }
 
 
         internal override void ApplyState(A.NB context) {
-            m_boundsInPixels = null;
+            m_UserData = null;
             if (_polyline != null) {
                 if (_polyline.Mark != null) {
                     if (_polyline.Mark.UserData != null) {
                         if (_polyline.Mark.UserData.Length > 0) {
-                            SetSerializedUserData(_polyline.Mark.UserData);
-                            StribnDowngradeBitmap(_polyline.Mark);
+                            SetUserData(_polyline.Mark.UserData);
+                            SetUserDataAttributes(_polyline.Mark);
                         }
                     }
                 }

@@ -623,19 +623,19 @@ namespace ImageGear.ART
 		internal override void WriteToXml(ImGearARTMarkInfo context)
 		{
 			context.Rectangle = A.F.CreateRect(m_xmlObject.Bounds);
-			context.BorderColor = new ImGearRGBQuad(TextColor);
+			context.NB = new ImGearRGBQuad(TextColor);
 			if (Border != null)
 			{
 				context.BorderWidth = Border.Width;
-				context.BorderTextType = (int)Border.Style;
+				context.BorderStyle = (int)Border.Style;
 			}
 			if (Opacity < 255)
-				context.OpacityEnable = 1;
+				context.Opacity = 1;
 			A.F.ConvertXMLFontToExFontLOGFONT(m_xmlObject.Font, context);
 
-			ImGearARTPageProps pageProps = new ImGearARTPageProps();
-			pageProps.Text = this.Text;
-			context.SetProperty("PageProps", pageProps);
+			A.KC pageProps = new A.KC();
+			pageProps.LB = this.Text;
+			context.GB(A.DE.B(2378), pageProps);
 		}
 
 		internal ImGearARTPopupTextXML GetPopupTextXmlObject()
@@ -697,21 +697,21 @@ namespace ImageGear.ART
 		{
 			//draws the popup icon if it is not null
 			ImGearRectangle scRect = new ImGearRectangle( this.Bounds );
-			context.Context.ConvertRect( scRect );
+			context.Context.R( scRect );
 
 			//first thing to do is to create popup icon that will be displayed on the page
 			//we'll use ImGearPageDisplay to do that
 			if (context.Page != null)
 			{
 				if (m_pageDisplay == null)
-					m_pageDisplay = new ImGearPageDisplay((ImGearPage)context.Page, ImGearPageDisplay.GetDefaultOptions());
+					m_pageDisplay = new ImGearPageDisplay((ImGearPage)context.Page);
 				else if (m_pageDisplay.Page != (ImGearPage)context.Page)
 					m_pageDisplay.Page = (ImGearPage)context.Page;
 			}
 			else
 				m_pageDisplay = null;
 
-			Point deviceAnchor = context.Context.ConvertPoint(new ImGearPoint(Bounds.Left + AnchorX, Bounds.Top + AnchorY));
+			Point deviceAnchor = context.Context.T(new ImGearPoint(Bounds.Left + AnchorX, Bounds.Top + AnchorY));
 
 			if (m_pageDisplay != null)
 			{
@@ -732,7 +732,7 @@ namespace ImageGear.ART
 				m_pageDisplay.Layout.FitMode = ImGearFitModes.ACTUAL_SIZE;
 
 				if (m_pageDisplay.InternalUseOnly() is ImGearPageDisplay)
-					((ImGearPageDisplay)m_pageDisplay.InternalUseOnly()).Draw(context.Graphics, graphics, context.CreateColor, false, context.InkColor);
+					((ImGearPageDisplay)m_pageDisplay.InternalUseOnly()).Draw(context.View, graphics);
 			}
 			else
 			{
@@ -772,7 +772,7 @@ namespace ImageGear.ART
 
 		internal override ImGearARTMarkHitTest HitTest(ImGearDoublePoint hitPoint, A.K context, A.G info, bool includeInvisible)
 		{
-			ImGearARTPageEditContext ctx = ImGearARTPage.EditContext;
+			A.IMarkRenderer ctx = ImGearARTPage.MarkRenderer;
 			if (ctx != null)
 			{
 				return ctx.HitTest(this, hitPoint, context, info, includeInvisible);
@@ -783,11 +783,11 @@ namespace ImageGear.ART
 
 		internal override ImGearARTMarkHitTest HitTest(ImGearPoint pt, A.MB context, bool includeInvisible)
 		{
-			Point anchor = context.Context.ConvertPoint(new ImGearPoint(this.X + this.AnchorX, this.Y + this.AnchorY));
+			Point anchor = context.Context.T(new ImGearPoint(this.X + this.AnchorX, this.Y + this.AnchorY));
 			IImGearSize sc = GetPopupIconImageSize();
 			ImGearRectangle rect = new ImGearRectangle(anchor.X - sc.cX / 2, anchor.Y - sc.cY / 2, sc.cX, sc.cY);
 
-			Rectangle drawingRect = context.Context.ConvertRect(Bounds);
+			Rectangle drawingRect = context.Context.R(Bounds);
 			Point drawingPt = new System.Drawing.Point(pt.X, pt.Y);
 
 			if (rect.Contains(pt))
@@ -813,22 +813,22 @@ namespace ImageGear.ART
 			{
 				if (m_xmlObject.Mark != null)
 				{
-					m_xmlObject.Mark.UserData = SerializeMoreData();
-					SetXMLVariants(m_xmlObject.Mark);
+					m_xmlObject.Mark.UserData = GetUserData();
+					WriteUserDataAttributes(m_xmlObject.Mark);
 				}
 			}
 		}
 
 		internal override void ApplyState(A.NB pages)
 		{
-			this.Pages = null;
+			this.m_UserData = null;
 
 			if (m_xmlObject != null)
 			{
 				if (m_xmlObject.Mark != null && m_xmlObject.Mark.UserData != null && m_xmlObject.Mark.UserData.Length > 0)
 				{
-					DeserializeMoreData(m_xmlObject.Mark.UserData);
-					RevertXMLVariants(m_xmlObject.Mark);
+					SetUserData(m_xmlObject.Mark.UserData);
+					SetUserDataAttributes(m_xmlObject.Mark);
 				}
 			}
 		}
@@ -932,7 +932,7 @@ namespace ImageGear.ART
 			bounds = ImGearARTMark.RotateRectangleCounterClockwise(center, bounds, rotationAngle);
 			anchor = ImGearARTMark.RotatePointCounterClockwise(center, anchor, rotationAngle);
 
-			HidePopupTextDialog();
+			BeginChange();
 
 			this.X		= bounds.Left;
 			this.Y		= bounds.Top;
@@ -944,7 +944,7 @@ namespace ImageGear.ART
 
 			this.Orientation = ImGearARTMark.NextOrientationClockwise((ImGearOrientationModes)m_xmlObject.Orientation, rotationAngle);
 
-			bool customRepaint = RestorePopupTextDialog();
+			bool customRepaint = EndChange();
 
 			OnMarkRotated(center, rotationAngle);
 		}
@@ -957,7 +957,7 @@ namespace ImageGear.ART
 			bounds = ImGearARTMark.FlipRectangle(center, bounds, flipMode);
 			anchor = ImGearARTMark.FlipPoint(center, anchor, flipMode);
 
-			bool customRepaint = HidePopupTextDialog();
+			bool customRepaint = BeginChange();
 
 			this.X		= bounds.Left;
 			this.Y		= bounds.Top;
@@ -969,14 +969,14 @@ namespace ImageGear.ART
 
 			this.Orientation = ImGearARTMark.NextOrientationClockwise((ImGearOrientationModes)m_xmlObject.Orientation, flipMode);
 
-			RestorePopupTextDialog();
+			EndChange();
 
 			OnMarkFlipped(center, flipMode);
 		}
 
 		public override void Scale(double scaleX, double scaleY)
 		{
-			bool textDialogVisible = IsTextDialogVisible();
+			bool textDialogVisible = BeginChange();
 
 			ImGearRectangle bounds = A.F.CreateRect(m_xmlObject.Bounds);
 
@@ -1000,14 +1000,14 @@ namespace ImageGear.ART
 				Border.Width = ImGearARTMark.EnlargeLine(m_xmlObject.Border.Width, scaleX, scaleY);
 
 			if (textDialogVisible)
-				CreateTextDialogAfterScale();
+				EndChange();
 
 			OnMarkScaled(scaleX, scaleY);
 		}
 
 		public override ImGearRectangle GetRenderBounds(IImGearPageDisplay pageDisplay)
 		{
-			ImGearPageTransform trns = new ImGearPageTransform(pageDisplay);
+			A.N trns = new A.N(pageDisplay);
 			int width = 31;
 			int height = 26;
 
@@ -1029,18 +1029,18 @@ namespace ImageGear.ART
 			int x = this.X + this.AnchorX;
 			int y = this.Y + this.AnchorY;
 
-			trns.ExtendSourceRectangle(new ImGearPoint(x - width/2 - 1, y - height/2 - 1));
-			trns.ExtendSourceRectangle(new ImGearPoint(x + width / 2 + 1, y + height / 2 + 1));
+			trns.I(new ImGearPoint(x - width/2 - 1, y - height/2 - 1));
+			trns.I(new ImGearPoint(x + width / 2 + 1, y + height / 2 + 1));
 
             if (this.IsOpen)
             {
                 int bm = (this.Border != null && this.Border.Color != null && this.Border.Width > 0) ? this.Border.Width / 2 + 1 : 0;
-                trns.ExtendSourceRectangle(new ImGearPoint(this.X - bm, this.Y - bm));
-                trns.ExtendSourceRectangle(new ImGearPoint(this.X + this.Width + bm, this.Y + this.Height + bm));
-                trns.ExtendSourceSelectionPoints(this.SelectionType, this.SelectionPoints, 4, this.Bounds, 4);
+                trns.I(new ImGearPoint(this.X - bm, this.Y - bm));
+                trns.I(new ImGearPoint(this.X + this.Width + bm, this.Y + this.Height + bm));
+                trns.H(this.SelectionType, this.SelectionPoints, 4, this.Bounds, 4);
             }
 
-			return trns.GetRenderBounds();
+			return trns.C();
 		}
 
 		#endregion
