@@ -8,6 +8,8 @@ namespace ImageGear.Display
 		/// must not be cast into each other.
 		/// </summary>
 		CENTER = 16,
-		RIGHT = 32
+		RIGHT = 32,
+		/// <summary>The bits of the horizontal alignment (CENTER and RIGHT), for masking it out of a combined value.</summary>
+		MASK = 48
 	}
 }

@@ -4,6 +4,8 @@ namespace ImageGear.Display
 	{
 		TOP,
 		CENTER,
-		BOTTOM
+		BOTTOM,
+		/// <summary>The bits of the vertical alignment, for masking it out of a combined value.</summary>
+		MASK = 15
 	}
 }

@@ -57,6 +57,8 @@ namespace ImageGear.Display
 		private ImGearRGBLUT colorCtrlsLUT = null;
 
 		internal bool m_DoPrint = false;
+		/// <summary>Set by the annotations' burn-in (012 ImGearART.BurnIn) on the display it draws the page through.</summary>
+		internal bool UseLegacyAnnoSettings = false;
 		private const int MAX_ZOOM_VALUE = 10000;
 
 		internal ImGearMultichannelLUT m_raster_lut = null;
