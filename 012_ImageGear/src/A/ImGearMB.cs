@@ -30,11 +30,24 @@ namespace A
         {
             Normal = 0,
 
-            White = 1,
+            White = 1
+        };
 
-            /// <summary>Drawn for burning in: highlighters go straight onto the target, unblended.</summary>
+        /// <summary>What the marks are drawn for.</summary>
+        public enum DrawMode
+        {
+            Screen = 0,
+
+            Print = 1,
+
             Burn = 2
         };
+
+        /// <summary>What the marks are drawn for: the screen unless set otherwise.</summary>
+        public MB.DrawMode Target = MB.DrawMode.Screen;
+
+        /// <summary>How the marks draw their contents: through their own offscreen bitmap unless set otherwise.</summary>
+        public DrawContentsMode DrawContentsMode = DrawContentsMode.Normal;
 
         public MB.ColorModes Mode;
 

@@ -35,6 +35,28 @@ namespace A
             this.mPageDisplay = pageDisplay;
         }
 
+        /// <summary>
+        /// Page units per display pixel, as ScaleU / ScaleD: the inverse of the page display's zoom
+        /// (1000 over 1000 times the horizontal zoom; 1000 over 1000 without a display).
+        /// </summary>
+        public int ScaleU
+        {
+            get { return 1000; }
+        }
+
+        public int ScaleD
+        {
+            get
+            {
+                if (this.mPageDisplay == null)
+                {
+                    return 1000;
+                }
+                double zoom = this.mPageDisplay.GetZoomInfo(null).Horizontal.Value;
+                return Math.Max(1, (int)Math.Round(1000 * zoom));
+            }
+        }
+
         /// <summary>A pen width as drawn: never less than one pixel.</summary>
         public int J(int width)
         {

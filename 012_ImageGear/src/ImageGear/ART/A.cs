@@ -692,7 +692,7 @@ namespace ImageGear.ART
 			// Highlighter marks are drawn to an offscreen bitmap and blended with the page
 			// underneath. In Burn mode this step is skipped and the mark is drawn straight onto
 			// the target.
-			if(IsHighlighter && context.Mode!=A.MB.ColorModes.Burn)
+			if(IsHighlighter && context.Target!=A.MB.DrawMode.Burn)
 			{
 				Rectangle area = GetScreenBounds(context);
 				// When clipped, the bitmap covers only the part of the padded bounds inside the

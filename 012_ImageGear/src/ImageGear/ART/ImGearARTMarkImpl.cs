@@ -22,5 +22,8 @@ namespace ImageGear.ART
 		internal const string ENDHEADLENGTH_PROP = "EndHeadLength";
 		internal const string CAPSTYLE_PROP = "CapStyle";
 		internal const string JOINSTYLE_PROP = "JoinStyle";
+		internal const string ISHIGHLIGHTER_PROP = "IsHighlighter";
+		internal const string STYLE_PROP = "Style";
+		internal const string BOUNDS_PROP = "Bounds";
 	}
 }
