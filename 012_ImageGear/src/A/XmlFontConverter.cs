@@ -39,7 +39,7 @@ namespace A
             // positive values are returned unchanged.
             if (fontHeight < 0)
             {
-                return ImGearART.I(GetText(FontSettings), fontHeight, G.A, G.B);
+                return ImGearART.ScaleFontSize(GetText(FontSettings), fontHeight, G.A, G.B);
             }
             return fontHeight;
         }

@@ -164,6 +164,18 @@ namespace ImageGear.ART
             ImGearLicense.CheckFeature(ImGearLicenseFeature.ART, ImGearResources.GetImGearString(2726));
         }
 
+        /// <summary>The licence feature check a new mark runs (LicenseRead).</summary>
+        static internal void GlobalInitialize()
+        {
+            LicenseRead();
+        }
+
+        /// <summary>The licence feature check a page runs before it takes a mark (LicenseRead).</summary>
+        static internal void CheckEval()
+        {
+            LicenseRead();
+        }
+
         #endregion internal
 
         #region public

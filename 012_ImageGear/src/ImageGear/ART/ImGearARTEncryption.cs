@@ -52,11 +52,11 @@ namespace ImageGear.ART
             : base(ImGearARTMarkType.ENCRYPTION)
         {
             m_encryptionXML.Bounds = A.F.CreateXMLRect(ann.Bounds);
-            foreach (ImDataKeyValuePair pair in ann.Data)
+            foreach (WSXML.ImGearWSXMLdataholder pair in ann.dataHolders)
             {
-                if (pair.Value is ImResEncryptionData)
+                if (pair.data is ImResEncryptionData)
                 {
-                    ImResEncryptionData data = (ImResEncryptionData)pair.Value;
+                    ImResEncryptionData data = (ImResEncryptionData)pair.data;
                     m_encryptionXML.Data.Password = data.Password;
                     m_encryptionXML.Data.Method = data.EncryptionMethod;
                     if (ann.EB != null)
@@ -300,7 +300,7 @@ namespace ImageGear.ART
             resImData.EncryptionMethod = m_encryptionXML.Data.Method;
             // The key string is the name under which the encryption data is attached to the page
             // info.
-            pageInfo.AddData("PNG-ImGterm", resImData);
+            pageInfo.Add("PNG-ImGterm", resImData);
         }
         internal ImGearARTEncryptionXML GetImGearARTEncryptionXML()
         {
@@ -369,7 +369,7 @@ namespace ImageGear.ART
         {
             // Converts the display point to image coordinates before testing it against the
             // bounds.
-            ImGearPoint realPoint = handler.Context.ConvertToImageCoordinates(point);
+            ImGearPoint realPoint = handler.Context.ViewToImage(point);
             if (this.Bounds.Contains(realPoint))
             {
                 return ImGearARTMarkHitTest.ONMARK;
@@ -421,7 +421,7 @@ namespace ImageGear.ART
 
         public override void Scale(double scaleX, double scaleY)
         {
-            bool hasBorder = HasBorder();
+            bool hasBorder = BeginChange();
             ImGearRectangle bounds = A.F.CreateRect(m_encryptionXML.Bounds);
             bounds = ScaleRectangle(bounds, scaleX, scaleY);
             X = bounds.Left;
@@ -430,44 +430,44 @@ namespace ImageGear.ART
             Height = bounds.Height;
             if (hasBorder)
             {
-                SetBorder();
+                EndChange();
             }
             OnMarkScaled(scaleX, scaleY);
         }
         public override ImGearRectangle GetRenderBounds(ImageGear.Display.IImGearPageDisplay pageDisplay)
         {
-            ImGearRenderBoundsCalculator p =
-                new ImGearRenderBoundsCalculator(pageDisplay);
+            A.N p =
+                new A.N(pageDisplay);
 
-            p.AddToBounds(new ImGearPoint(X, Y));
-            p.AddToBounds(new ImGearPoint(X + Width,
+            p.I(new ImGearPoint(X, Y));
+            p.I(new ImGearPoint(X + Width,
                 Y + Height));
-            p.IncludeSelectionPoints(this.SelectionType, this.SelectionPoints,
+            p.H(this.SelectionType, this.SelectionPoints,
                 4, this.Bounds,
                 4);
-            return p.GetBounds();
+            return p.C();
         }
 
         internal override void ResetState()
         {
             if (m_encryptionXML != null && m_encryptionXML.Mark != null)
             {
-                m_encryptionXML.Mark.UserData = SerializeEventHandlers();
-                SaveMarkUserData(m_encryptionXML.Mark);
+                m_encryptionXML.Mark.UserData = RC();
+                XC(m_encryptionXML.Mark);
             }
         }
 
         internal override void ApplyState(A.NB annotatorWrapper)
         {
-            m_annotator = null;
+            m_UserData = null;
             if (m_encryptionXML != null)
             {
                 if (m_encryptionXML.Mark != null && m_encryptionXML.Mark.UserData != null)
                 {
                     if (m_encryptionXML.Mark.UserData.Length > 0)
                     {
-                        DeserializeEventHandlers(m_encryptionXML.Mark.UserData);
-                        RestoreMarkUserData(m_encryptionXML.Mark);
+                        TC(m_encryptionXML.Mark.UserData);
+                        VC(m_encryptionXML.Mark);
                     }
                 }
             }

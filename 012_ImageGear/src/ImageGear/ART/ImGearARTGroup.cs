@@ -342,7 +342,7 @@ namespace ImageGear.ART
                 foreach (ImGearARTGroupMember mark in members)
                 {
                     int j = parentPage.markList.Add(mark);
-                    parentPage.LinkMark(mark.list_item);
+                    parentPage.OnMarkZOrderChanged(mark.list_item);
                 }
             }
             else // send to back
@@ -353,7 +353,7 @@ namespace ImageGear.ART
                 foreach (ImGearARTGroupMember mark in members)
                 {
                     parentPage.markList.Insert(j++, mark);
-                    parentPage.LinkMark(mark.list_item);
+                    parentPage.OnMarkZOrderChanged(mark.list_item);
                 }
             }
             
@@ -381,16 +381,16 @@ namespace ImageGear.ART
             CheckAccessAllowed(ImGearARTAccessRights.View, this);
 
             // The second argument tells the page whether to make a cut (true) or a copy (false).
-            ImGearARTPage clipboard = ImGearARTPage.NewClipboardPage(this, false);
-            ImGearARTPage.CopyClipboard(clipboard);
+            ImGearARTPage clipboard = ImGearARTPage.NP_CopyGroupToNewPage(this, false);
+            ImGearARTPage.NP_CopyMarksToClipboard(clipboard);
         }
         public void Cut()
         {
             CheckAccessAllowed(ImGearARTAccessRights.Edit);
             CheckAccessAllowed(ImGearARTAccessRights.Edit, this);
 
-            ImGearARTPage clipboard = ImGearARTPage.NewClipboardPage(this, true);
-            ImGearARTPage.CopyClipboard(clipboard);
+            ImGearARTPage clipboard = ImGearARTPage.NP_CopyGroupToNewPage(this, true);
+            ImGearARTPage.NP_CopyMarksToClipboard(clipboard);
         }
         public void Select(bool state)
         {
@@ -414,7 +414,7 @@ namespace ImageGear.ART
 
                     if (parentPage.History.IsEnabled && parentPage.History.IsSelectionRecorded)
                         parentPage.History.AddSelect(member);
-                    parentPage.NotifyMarkModified(member.list_item);
+                    parentPage.OnMarkSelectionChanged(member.list_item);
                 }
             }
             if (parentPage.History.IsEnabled && parentPage.History.IsSelectionRecorded && !isGroupingHistory)

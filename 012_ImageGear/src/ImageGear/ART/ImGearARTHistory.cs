@@ -621,6 +621,45 @@ namespace ImageGear.ART
 		}
 
 		/// <summary>
+		/// Logs a point added to a mark's point list, as a change of its Points from the list without
+		/// the point (its last occurrence) to the list with it.
+		/// </summary>
+		internal void RecordAddPoint(ImGearARTMark m, ImGearPoint pt)
+		{
+			ImGearPoint[] current = MarkPoints(m);
+			if (!LoggingIsOn || current == null)
+				return;
+
+			List<ImGearPoint> previous = new List<ImGearPoint>(current);
+			int at = previous.FindLastIndex(p => p.X == pt.X && p.Y == pt.Y);
+			if (at >= 0)
+				previous.RemoveAt(at);
+			AddPropChange(m, "Points", previous.ToArray(), current);
+		}
+
+		/// <summary>
+		/// Logs points removed from a mark's point list at index, as a change of its Points from the
+		/// list with them back in place to the list without them.
+		/// </summary>
+		internal void RecordRemovePoints(ImGearARTMark m, int index, ImGearPoint[] removed)
+		{
+			ImGearPoint[] current = MarkPoints(m);
+			if (!LoggingIsOn || current == null || removed == null)
+				return;
+
+			List<ImGearPoint> previous = new List<ImGearPoint>(current);
+			previous.InsertRange(Math.Max(0, Math.Min(index, previous.Count)), removed);
+			AddPropChange(m, "Points", previous.ToArray(), current);
+		}
+
+		/// <summary>The mark's Points, for the marks that have a point list; null for the others.</summary>
+		private static ImGearPoint[] MarkPoints(ImGearARTMark m)
+		{
+			System.Reflection.PropertyInfo pi = m == null ? null : m.GetType().GetProperty("Points");
+			return pi == null ? null : pi.GetValue(m, null) as ImGearPoint[];
+		}
+
+		/// <summary>
 		/// Put the action on the list.
 		/// </summary>
 		/// <param name="o">The action to put on the list.</param>

@@ -37,7 +37,12 @@ namespace ImageGear.ART {
 		internal bool SuspendShortcutAutoSave() { return BeginMarkGroupedHistoryTransaction(); }
 		internal bool ResumeShortcutAutoSave() { return EndMarkGroupedHistoryTransaction(); }
 
+		// legacy marks: the mark of the current version this one stands for (FromLegacyMark)
+		internal ImGearARTMark ConvertedMark { get { return FromLegacyMark(Type, this); } }
+
 		// user data
+		internal const string SERIALIZING_USER_DATA_FAILED_TEXT = "ImGearARTMark.SERIALIZING_USER_DATA_FAILED_TEXT";
+		internal const string DESERIALIZING_USER_DATA_FAILED_TEXT = "ImGearARTMark.DESERIALIZING_USER_DATA_FAILED_TEXT";
 		internal String RC() { return GetUserData(); }
 		internal void TC(String p_UserData) { SetUserData(p_UserData); }
 		internal void VC(ImGearARTMarkXML p_xml) { SetUserDataAttributes(p_xml); }

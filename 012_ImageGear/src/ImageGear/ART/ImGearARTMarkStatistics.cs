@@ -123,7 +123,7 @@ namespace ImageGear.ART
                     _resolution.Units = ImGearResolutionUnits.INCHES;
                 }
 
-                if (_resolution.Units == ImGearResolutionUnits.Meters)
+                if (_resolution.Units == ImGearResolutionUnits.METERS)
                 {
                     // The X numerator becomes 300 scaled by the X/Y ratio over a denominator of
                     // one million, and Y becomes exactly 300. For example 2000/1 by 1000/1 per
@@ -136,9 +136,9 @@ namespace ImageGear.ART
                     _resolution.Units = ImGearResolutionUnits.INCHES;
                 }
 
-                // Both axes end up in points before ConvertAspect, which combines them with the
+                // Both axes end up per meter (the measurement units are given per meter) before ConvertAspect, which combines them with the
                 // unit's AspectNumerator and AspectDenominator.
-                _resolution.ConvertUnits(ImGearResolutionUnits.Points);
+                _resolution.ConvertUnits(ImGearResolutionUnits.METERS);
                 ConvertAspect();
                 OnPropertyChanged(string.Empty);
             }
@@ -630,7 +630,7 @@ namespace ImageGear.ART
             if (points.Length < 2)
                 return 0.0;
             if (points.Length == 2)
-                return new ImGearPoint(points[0], points[1]).C;
+                return new ImGearPoint(points[0], points[1]).Magnitude;
 
             int count = points.Length;
             for (int i = 0; i < count - 1; i++)
@@ -667,7 +667,7 @@ namespace ImageGear.ART
                     double y = CatmullRomSmoothing(t, P0.Y, P1.Y, P2.Y, P3.Y, tension);
 
                     ImGearDoublePoint sp = new ImGearDoublePoint(AspectConversionX(x), AspectConversionY(y));
-                    length += new ImGearDoublePoint(previous, sp).C;
+                    length += new ImGearDoublePoint(previous, sp).Magnitude;
                     previous = sp;
                 }
             }

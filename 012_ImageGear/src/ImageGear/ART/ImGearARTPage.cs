@@ -803,7 +803,7 @@ namespace ImageGear.ART
             OnMarkChanged(e);
             ImGearARTPointsRemovedEventArgs prE = e as ImGearARTPointsRemovedEventArgs;
             if (prE != null && History.IsEnabled)
-                History.RecordRemovePoints(prE.Mark, prE.OriginalPoints, prE.RemovedPoints);
+                History.RecordRemovePoints(prE.Mark, prE.Index, prE.RemovedPoints);
         }
         private void MarkOn_ARTPropertyChanged(object sender, ImGearARTPropertyChangedEventArgs e)
         {
@@ -935,6 +935,51 @@ namespace ImageGear.ART
                     ((ImGearARTPolyline)markEnvelop.Mark).PointsRemoved -= new ImGearARTMarkEventHandler(MarkOn_PointsRemoved);
                     break;
             }
+		}
+
+		/// <summary>
+		/// Takes a member off the group it stands in before a group adds it (a mark stands in one group
+		/// only); a new member stands nowhere yet.
+		/// </summary>
+		internal void DetachMember(ImGearARTGroupMember member)
+		{
+			ImGearARTGroup previous = member.Mark == null ? null : member.Mark.ParentGroup;
+			if (previous != null && previous.list.Contains(member))
+				previous.list.Remove(member);
+		}
+
+		/// <summary>
+		/// Puts a mark a group has just taken under the page: the page's access controller governs it,
+		/// the page follows its events (AddMarkToPageWithoutZorderRecord) and raises MarkAdded.
+		/// </summary>
+		internal void AddMarkToAccessController(ImGearARTMark mark)
+		{
+			mark.AccessController = accessController;
+			foreach (ImGearARTGroupMember member in mark.ParentGroup.list)
+			{
+				if (member.Mark == mark)
+				{
+					AddMarkToPageWithoutZorderRecord(member);
+					break;
+				}
+			}
+			OnMarkAdded(mark);
+		}
+
+		/// <summary>
+		/// Takes a member a group is removing off the page: the page stops following its events
+		/// (RemoveMarkFromPage) and raises MarkRemoved.
+		/// </summary>
+		internal void UnlinkMark(ImGearARTGroupMember member)
+		{
+			RemoveMarkFromPage(member);
+			OnMarkRemove(member.Mark);
+		}
+
+		/// <summary>The page's access controller no longer governs the removed mark.</summary>
+		internal void RemoveMarkFromAccessController(ImGearARTMark mark)
+		{
+			mark.AccessController = null;
 		}
 
 		/// <summary>
@@ -1115,8 +1160,8 @@ namespace ImageGear.ART
             if (pageDisplay.InternalUseOnly() is ImGearPageDisplay)
                 pageDisplay_ = (ImGearPageDisplay)pageDisplay.InternalUseOnly();
             else return;
-            ImGearCoordConvAbstract imageTraits = new ImGearCoordsConvertingDummy(
-                pageView, pageDisplay_, this, null, 0, 0, 1d);
+            PageCoordinateConverter imageTraits = new PageCoordinateConverter(
+                pageView, pageDisplay_, this, null, 0, 0);
             switch (mode)
             {
                 case ImGearCoordConvModes.DEVICE_TO_IMAGE:
@@ -1529,14 +1574,14 @@ namespace ImageGear.ART
         {
             if (markPage == null) return;
             MemoryStream ms = new MemoryStream();
-            NPX_Serialization.SaveARTtoStream(markPage, ms);
-            NPX_MemoryHandler mh = NPX_MemoryHandler.GetMHFromStream(ms);
+            ImGearART.SavePage(markPage, ms, 0, ImGearSavingModes.OVERWRITE, ImGearARTSaveType.LEGACY);
+            A.VDB mh = A.VDB.VB(ms);
             // Seeking to the end makes Count report the full serialized length. The stream is then
             // rewound so ReadBytes takes everything from the start.
-            long resPosition = mh.MoveTo(0, StreamingMedia.SeekForwardFromEnd);
-            int len = (int)mh.Count;
-            mh.MoveTo(0, StreamingMedia.SeekFromBegin);
-            byte[] markBuf = mh.ReadBytes(len);
+            long resPosition = mh.OB(0, A.RDB.End);
+            int len = (int)mh.GB;
+            mh.OB(0, A.RDB.Begin);
+            byte[] markBuf = mh.LC(len);
             DataFormats.Format frmt = DataFormats.GetFormat(ImGearARTScenario.S_ImageGearClipboardARTMarkStorageType);
             DataFormats.Format countFormat = DataFormats.GetFormat(ImGearARTScenario.S_ImageGearClipboardARTMarkStorageMarkCountType);
             DataObject dO = new DataObject(frmt.Name, markBuf);
@@ -1570,7 +1615,7 @@ namespace ImageGear.ART
             // PasteMarks does nothing.
             byte[] markSerializationBuf = (byte[])clpbrdData.GetData(markFormat.Name);
             if (markSerializationBuf != null)
-                retVal = NPX_Serialization.LoadARTFromStream(
+                retVal = ImGearART.LoadPage(
                     new MemoryStream(markSerializationBuf, false), 0);
             return retVal;
         }

@@ -555,7 +555,7 @@ namespace ImageGear.ART
 		/// <span class="code-HTMLCallout"></pre></span>
 		public override void Scale(double scaleX, double scaleY)
 		{
-			bool selBoundsExists = SelectionBoundsExists();
+			bool selBoundsExists = BeginChange();
 			ImGearPoint nowPlace = new ImGearPoint(X, Y);
 			nowPlace = ImGearARTMark.MD(nowPlace, scaleX, scaleY);
 			X = nowPlace.X;
@@ -563,7 +563,7 @@ namespace ImageGear.ART
 			// The width scales along with the position, so the dot keeps its relative size. The
 			// Width setter checks Edit.
 			Width = ImGearARTMark.OD(pointXml.Width, scaleX, scaleY);
-			if (selBoundsExists) BuildSelectionBounds();
+			if (selBoundsExists) EndChange();
 			OnMarkScaled(scaleX, scaleY);
 		} // ImGearARTPoint / Scale
 
@@ -629,7 +629,7 @@ namespace ImageGear.ART
 		{
 			// The base value is cleared first, so an absent or empty stored value leaves it null
 			// instead of stale.
-			base.X = null;
+			m_UserData = null;
 			if (pointXml != null)
 			{
 				if (pointXml.Mark != null)

@@ -57,7 +57,7 @@ namespace ImageGear.ART.Internal
 			// If there is no page display, no page, or a DIB resolution of zero or less, the
 			// result falls back to 96 dpi.
 			if(_pageDisplay != null && _pageDisplay.Page != null){
-				int pageResolution = _pageDisplay.Page.DIB.GetXResolution();
+				int pageResolution = (int)_pageDisplay.Page.DIB.GetXResolution();
 				if (pageResolution > 0) {
 					return pageResolution;
 				}
@@ -176,6 +176,18 @@ namespace ImageGear.ART.Internal
                             _coordConvModeFromPage, coords);
 
 			_pageDisplay.ConvertCoordinates(_displayToConvert, _graphicsToConvert, _coordConvModeFromPage, coords);
+		}
+
+		/// <summary>ConvertCoordinatesToPage under the name the page's ConvertCoordinates calls.</summary>
+		public void ConvertPointsFromDeviceToLogical(System.Array coords)
+		{
+			ConvertCoordinatesToPage(coords);
+		}
+
+		/// <summary>ConvertCoordinatesFromPage under the name the page's ConvertCoordinates calls.</summary>
+		public void ConvertPointsFromLogicalToDevice(System.Array coords)
+		{
+			ConvertCoordinatesFromPage(coords);
 		}
 
 		public void ConvertCoordinatesToPage(System.Array coords)
@@ -425,7 +437,7 @@ namespace ImageGear.ART.Internal
 			ImGearOrientationModes artPageOrientation = _pageToConvert.Orientation.Value;
 
 			ImGearRectangle orient;
-			orient = _pageToConvert.GetRectangle(imagePage, view);
+			orient = _pageToConvert.GetPageBounds(imagePage, view);
 			int pageWidth = orient.Width;
 			int pageHeight = orient.Height;
 
@@ -488,7 +500,7 @@ namespace ImageGear.ART.Internal
 			ImGearOrientationModes artPageOrientation = _pageToConvert.Orientation.Value;
 
 			ImGearRectangle orient;
-			orient = _pageToConvert.GetRectangle(imagePage, view);
+			orient = _pageToConvert.GetPageBounds(imagePage, view);
 			double theta = 0;
 			bool flip = false;
 			bool doX = false;
@@ -572,7 +584,7 @@ namespace ImageGear.ART.Internal
 			ImGearOrientationModes artPageOrientation = _pageToConvert.Orientation.Value;
 
 			ImGearRectangle orient;
-			orient = _pageToConvert.GetRectangle(imagePage, view);
+			orient = _pageToConvert.GetPageBounds(imagePage, view);
 			int pageWidth = orient.Width;
 			int pageHeight = orient.Height;
 
@@ -634,7 +646,7 @@ namespace ImageGear.ART.Internal
 			ImGearOrientationModes artPageOrientation = _pageToConvert.Orientation.Value;
 
 			ImGearRectangle orient;
-			orient = _pageToConvert.GetRectangle(imagePage, view);
+			orient = _pageToConvert.GetPageBounds(imagePage, view);
 			double theta = 0;
 			bool flip = false;
 
