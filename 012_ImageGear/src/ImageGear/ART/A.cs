@@ -925,6 +925,9 @@ namespace ImageGear.ART
     {
         internal ImGearARTRectangle rectangle;
 
+        /// <summary>The current-version mark this legacy redaction stands for (FromLegacyMark): its rectangle.</summary>
+        internal ImGearARTRectangle ConvertedMark { get { return rectangle; } }
+
         internal ImGearARTRedaction(ImGearARTMarkInfo markData)
         {
             rectangle = new ImGearARTRectangle(markData);

@@ -657,6 +657,9 @@ namespace ImageGear.ART
 
 		internal ImGearARTLine m_oLine;
 
+		/// <summary>The current-version mark this legacy arrow stands for (FromLegacyMark): its line.</summary>
+		internal ImGearARTLine ConvertedMark { get { return m_oLine; } }
+
         #endregion
     }
 }

@@ -37,9 +37,6 @@ namespace ImageGear.ART {
 		internal bool SuspendShortcutAutoSave() { return BeginMarkGroupedHistoryTransaction(); }
 		internal bool ResumeShortcutAutoSave() { return EndMarkGroupedHistoryTransaction(); }
 
-		// legacy marks: the mark of the current version this one stands for (FromLegacyMark)
-		internal ImGearARTMark ConvertedMark { get { return FromLegacyMark(Type, this); } }
-
 		// user data
 		internal const string SERIALIZING_USER_DATA_FAILED_TEXT = "ImGearARTMark.SERIALIZING_USER_DATA_FAILED_TEXT";
 		internal const string DESERIALIZING_USER_DATA_FAILED_TEXT = "ImGearARTMark.DESERIALIZING_USER_DATA_FAILED_TEXT";
