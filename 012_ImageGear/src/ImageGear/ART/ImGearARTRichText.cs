@@ -59,14 +59,14 @@ namespace ImageGear.ART
 		: base(ImGearARTMarkType.RICH_TEXT)
 		{
 			Info().Bounds = A.F.CreateXMLRect((IImGearRectangle)data.Bounds);
-			foreach (MarkProperty property in data.Properties)
+			foreach (A.WB property in data.DB)
 			{
-				if (property.Value is RichTextMarkData)
+				if (property.B is A.KC || property.B is A.IC)
 				{
-					RichTextMarkData richTextData = (RichTextMarkData)property.Value;
+					string richTextData = property.B is A.KC ? ((A.KC)property.B).LB : ((A.IC)property.B).LB;
 					try
 					{
-						m_richTextBox.Rtf = richTextData.RTF;
+						m_richTextBox.Rtf = richTextData;
 					}
 					catch (System.ArgumentException)
 					{
@@ -538,9 +538,9 @@ namespace ImageGear.ART
         {
 			internalData.Bounds = A.F.CreateRect(Info().Bounds);
 
-			RichTextMarkData data = new RichTextMarkData();
-			data.RTF = m_richTextBox.Rtf;
-			internalData.AddProperty(ImGearDynamicString.GetString(ImGearARTDString.DIText), data);
+			A.KC data = new A.KC();
+			data.LB = m_richTextBox.Rtf;
+			internalData.GB(A.DE.B(2378), data);
         }
 
 		internal ImageGear.ART.XML.ImGearARTRichTextXML Info()
@@ -561,7 +561,7 @@ namespace ImageGear.ART
 		{
 			ImGearRectangle ll_V_RectL = new ImGearRectangle(this.Bounds);
 
-			Rectangle rect = state.Context.Convert(ll_V_RectL);
+			Rectangle rect = state.Context.R(ll_V_RectL);
 			Point ll_V_Start;
 			if (state.DestinationRectangle != null)
 			{
@@ -589,13 +589,13 @@ namespace ImageGear.ART
 			}
 			rect.Offset(-ll_V_Start.X, -ll_V_Start.Y);
 
-			ImGearOrientation orientation = ImGearOrientation.Combine(state.Context.OrientationValue, Orientation);
+			ImGearOrientation orientation = ImGearOrientation.Combine(new ImGearOrientation(state.Context.AB), new ImGearOrientation(Orientation));
 
 			int w, h;
 			// For quarter-turn orientations, width and height are swapped so the bitmap has the
 			// right shape after RotateFlip. For example, a 200×50 mark at 90° is rendered as
 			// 50×200 and then rotated.
-			if (ImageGear.Display.ImGearPageDisplay.IsOrientationAtLeastRot90(orientation.Value))
+			if (ImageGear.Display.ImGearPageDisplay.IsTransposed(orientation.Value))
 			{
 				w = ll_V_RectL.Height;
 				h = ll_V_RectL.Width;
@@ -612,13 +612,13 @@ namespace ImageGear.ART
 				// The bitmap is kept at screen density. For example, at a display scale of 192 DPI
 				// on a 96 DPI screen, myScale = 2, so the destination size is halved before the
 				// converter scales it.
-				float myScale =  state.m_PageDisplay.CalculateScaleFactor().DpiX / ConfigurationUtility.ScreenDPI;
-				ll_V_dstRect.Width = state.Context.Scale((int)(ll_V_dstRect.Width / myScale));
-				ll_V_dstRect.Height = state.Context.Scale((int)(ll_V_dstRect.Height / myScale));
+				float myScale =  gr.DpiX / A.G.A;
+				ll_V_dstRect.Width = state.Context.V((int)(ll_V_dstRect.Width / myScale));
+				ll_V_dstRect.Height = state.Context.V((int)(ll_V_dstRect.Height / myScale));
 			}
 			else
 			{
-				float myScale = state.Context.PixelsPerMillimeter() / MARTConverter.ScreenPPM;
+				float myScale = PixelsPerMillimeter(state.ImageResolution) / (A.G.A / 25.4f);
 				// Clamping to 1 keeps the Bitmap constructor from getting a zero size when the
 				// mark is tiny at low zoom.
 				ll_V_dstRect.Width = System.Math.Max(1, (int)(ll_V_dstRect.Width / myScale));
@@ -629,7 +629,7 @@ namespace ImageGear.ART
 			Graphics g = System.Drawing.Graphics.FromImage(bitmap);
 			int lastCharIndex = m_richTextBox.Draw(g, ll_V_dstRect);
 
-			RotateFlipType rotate = ImGearPageDisplay.GetRotateFlip(orientation.Value);
+			RotateFlipType rotate = ImGearPageDisplay.mappingRotateFlipType(orientation.Value);
 			bitmap.RotateFlip(rotate);
 
 			System.Drawing.Imaging.ImageAttributes imageAtt = new System.Drawing.Imaging.ImageAttributes();
@@ -655,17 +655,17 @@ namespace ImageGear.ART
 			}
 			else if (!m_inEditing)
 			{
-				if (state.m_DisplayType != A.MB._DisplayType.Print)
+				if (state.Target != A.MB.DrawMode.Print)
 				{
 					// In legacy screen mode, the bitmap is resized to the target rectangle and run
 					// through the transparency pass against the page background. Source
 					// coordinates then follow the new bitmap size.
 					using (Bitmap bitmap2 = new Bitmap(bitmap, rect.Width, rect.Height))
 					{
-						using (MARTTransparent transp = new MARTTransparent(state.m_PageDisplay, rect, state.DisplayBackground))
+						using (HighlighterBlender transp = new HighlighterBlender(state.Host, rect, state.DisplayBackground))
 						{
 							bitmap.Dispose();
-							bitmap = transp.DoTransparency(bitmap2);
+							bitmap = transp.Blend(bitmap2);
 							ll_V_dstRect = new Rectangle(0, 0, bitmap2.Width, bitmap2.Height);
 						}
 					}
@@ -682,7 +682,7 @@ namespace ImageGear.ART
 					{
 						System.Drawing.Color printColor = state.CreateColor(Info().Opacity, (int)Border.Color.Red, (int)Border.Color.Green, (int)Border.Color.Blue);
 
-						float ll_V_w = state.Context.Scale(Border.Width);
+						float ll_V_w = state.Context.V(Border.Width);
 						System.Drawing.Pen myBorder = new Pen(printColor, ll_V_w);
 
 						ImGearARTBorder.DASHSTYLE(myBorder, Border.Style);
@@ -698,20 +698,32 @@ namespace ImageGear.ART
 			m_richTextBox.Bounds = new Rectangle(rect.X, rect.Y, rect.Width, rect.Height);
 		}
 
+		/// <summary>
+		/// Pixels per millimeter of a resolution; a missing or unit-less one counts as the screen's.
+		/// </summary>
+		private static float PixelsPerMillimeter(IImGearResolution resolution)
+		{
+			if (resolution == null || resolution.Units == ImGearResolutionUnits.NO_ABS || resolution.XDenominator == 0)
+				return A.G.A / 25.4f;
+			ImGearResolution metric = new ImGearResolution(resolution);
+			metric.ConvertUnits(ImGearResolutionUnits.METERS);
+			return (float)metric.XNumerator / metric.XDenominator / 1000f;
+		}
+
 		private Rectangle GetBorderBounds(A.MB state)
 		{
-			Rectangle rect = state.m_Converter.Convert(this.Bounds);
+			Rectangle rect = state.Context.R(this.Bounds);
 
 			// A missing border still widens the culling box by one scaled unit on each side.
 			int borderWidth = (Border == null) ? 1 : Border.Width;
-			borderWidth = state.m_Converter.Scale(borderWidth);
+			borderWidth = state.Context.V(borderWidth);
 
 			return new Rectangle(rect.Left - borderWidth, rect.Top - borderWidth, rect.Width + 2 * borderWidth, rect.Height + 2 * borderWidth);
 		}
 
 		internal override ImGearARTMarkHitTest HitTest(ImageGear.Core.ImGearPoint pt, A.MB state, bool isSelected)
 		{
-			ImageGear.Core.ImGearPoint point = state.Context.Convert(pt);
+			ImageGear.Core.ImGearPoint point = state.Context.ViewToImage(pt);
 
 			if (Bounds.Contains(point))
 			{
@@ -766,7 +778,7 @@ namespace ImageGear.ART
 			// Rotate and Flip both call DoRotate before assigning bounds and UndoDoFlip after
 			// setting orientation. Bounds go through the property setters, so each changed value
 			// raises its own event and sets its own flag.
-			DoRotate();
+			BeginChange();
 
 			this.X = ll_V_rect.Left;
 			this.Y = ll_V_rect.Top;
@@ -775,7 +787,7 @@ namespace ImageGear.ART
 
 			this.Orientation = ImGearARTMark.NextOrientationClockwise((ImageGear.Core.ImGearOrientationModes)Info().Orientation, rotationAngle);
 
-			bool ll_V_nVertFlipChanged = UndoDoFlip();
+			bool ll_V_nVertFlipChanged = EndChange();
 
 			OnMarkRotated(center, rotationAngle);
 		}
@@ -786,7 +798,7 @@ namespace ImageGear.ART
 			ImGearRectangle ll_V_rect = A.F.CreateRect(Info().Bounds);
 			ll_V_rect = ImGearARTMark.FlipRectangle(center, ll_V_rect, flipMode);
 
-			DoRotate();
+			BeginChange();
 
 			this.X = ll_V_rect.Left;
 			this.Y = ll_V_rect.Top;
@@ -795,7 +807,7 @@ namespace ImageGear.ART
 
 			this.Orientation = ImGearARTMark.NextOrientationClockwise((ImageGear.Core.ImGearOrientationModes)Info().Orientation, flipMode);
 
-			UndoDoFlip();
+			EndChange();
 
 			OnMarkFlipped(center, flipMode);
 		}
@@ -805,7 +817,7 @@ namespace ImageGear.ART
 		{
 			// Any vertical flip is undone while scaling and restored afterwards, so the scale
 			// applies to the unflipped geometry.
-			bool ll_V_nVertFlipChanged = UndoFlip();
+			bool ll_V_nVertFlipChanged = BeginChange();
 
 			ImGearRectangle ll_V_rect = A.F.CreateRect(Info().Bounds);
 			ll_V_rect = ImGearARTMark.ScaleRectangle(ll_V_rect, scaleX, scaleY);
@@ -823,7 +835,7 @@ namespace ImageGear.ART
 			}
 			if (ll_V_nVertFlipChanged)
 			{
-				DoFlip();
+				EndChange();
 			}
 
 			OnMarkScaled(scaleX, scaleY);
@@ -832,7 +844,7 @@ namespace ImageGear.ART
 		/// <include file="ImGear.Doc.xml" path="ImGear/ImGearARTRichText/method[@name='GetRenderBounds']/*" />
 		public override ImGearRectangle GetRenderBounds(IImGearPageDisplay pageDisplay)
 		{
-			MARTRenderBounds state = new MARTRenderBounds(pageDisplay);
+			A.N state = new A.N(pageDisplay);
 
 			int lineWidth = 0;
 			if (Border != null)
@@ -848,13 +860,13 @@ namespace ImageGear.ART
 				}
 			}
 
-			state.AddPoint(new ImGearPoint(X - lineWidth, Y - lineWidth));
-			state.AddPoint(new ImGearPoint(X + Width + lineWidth, Y + Height + lineWidth));
+			state.I(new ImGearPoint(X - lineWidth, Y - lineWidth));
+			state.I(new ImGearPoint(X + Width + lineWidth, Y + Height + lineWidth));
 
 			// Take in to account rotation state
-			state.Merge(SelectionType, SelectionPoints, 4, Bounds, 4);
+			state.H(SelectionType, SelectionPoints, 4, Bounds, 4);
 
-			return state.GetBounds();
+			return state.C();
 		}
 
 		/// <include file="ImGear.Doc.xml" path="ImGear/ImGearARTRichText/method[@name='SetUserDataInternal']/*" />
@@ -867,19 +879,19 @@ namespace ImageGear.ART
 				return;
 
 			Info().Mark.UserData = GetUserData();
-			InvokeMarkSetUserDataMethod(Info().Mark);
+			XC(Info().Mark);
 		}
 
 		/// <include file="ImGear.Doc.xml" path="ImGear/ImGearARTRichText/method[@name='SetUserDataInternal2']/*" />
 		internal override void ApplyState(A.NB page)
 		{
-			// The page reference is cleared first, even when there is no user data to apply.
-			base.Page = null;
+			// The user data is cleared first, even when there is no user data to apply.
+			m_UserData = null;
 			if (Info() == null || Info().Mark == null || Info().Mark.UserData == null || Info().Mark.UserData.Length <= 0)
 				return;
 
 			SetUserData(Info().Mark.UserData);
-			InvokeMarkUserDataMethod(Info().Mark);
+			VC(Info().Mark);
 		}
 
 		/// <include file="ImGear.Doc.xml" path="ImGear/ImGearARTRichText/method[@name='BeginEdit']/*" />
@@ -890,8 +902,8 @@ namespace ImageGear.ART
 			m_inEditing = true;
 			try
 			{
-				Rectangle rect = ((MARTUtil)new MARTConverter(pageView, pageDisplay, (ImGearARTPage)(object)pageDisplay.ARTPage, 
-					((UserControl)(object)pageView).CreateGraphics(), 0, 0)).Convert(Bounds);
+				Rectangle rect = ((A.Q)new ImageGear.ART.Internal.PageCoordinateConverter(pageView, pageDisplay, (ImGearARTPage)(object)pageDisplay.ARTPage, 
+					((UserControl)(object)pageView).CreateGraphics(), 0, 0)).R(Bounds);
 			
 				m_richTextBox.Bounds = rect;
 				// The zoom is the ratio of device width to mark width. For example, a 300 px box
