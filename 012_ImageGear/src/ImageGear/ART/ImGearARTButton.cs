@@ -560,7 +560,7 @@ namespace ImageGear.ART
 				// With horizontal page orientations the text is drawn into a bitmap whose width
 				// and height are swapped, because the bitmap is turned afterwards to match the
 				// page.
-				if (ImGearPageDisplay.IS_HORIZONTAL(args.PageDisplay.Orientation)) 
+				if (ImGearPageDisplay.IsTransposed(args.PageDisplay.Orientation)) 
 				{
 					rectW= rectButton.Height;
 					rectH= rectButton.Width;

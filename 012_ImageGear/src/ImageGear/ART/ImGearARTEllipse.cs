@@ -550,7 +550,7 @@ namespace ImageGear.ART
 
             // Highlighters are drawn into an off-screen bitmap that covers the padded rectangle,
             // then blended with the background and copied back.
-            if (IsHighlighter && handler.m_highlighters != A.MB.HighlightMode.HighlightAllOpacities)
+            if (IsHighlighter && handler.Mode != A.MB.ColorModes.Burn)
             {
                 System.Drawing.Rectangle highlightRect = GetObjectRectWithMargins(handler);
                 if (handler.Position != -1 && handler.DestinationRectangle != null)

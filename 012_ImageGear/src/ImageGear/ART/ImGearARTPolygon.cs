@@ -615,7 +615,7 @@ namespace ImageGear.ART
         //**************************************************************
         internal override void Draw(A.MB aPC, Graphics displayGraphics)
         {
-            if (aPC.Mode == A.MB.RenderMode.Print)
+            if (aPC.DrawContentsMode == A.DrawContentsMode.DrawBoundToBitmap)
             {
                 this.RenderMarkPolygon(aPC, displayGraphics, new Point(0, 0));
             }
@@ -623,8 +623,8 @@ namespace ImageGear.ART
             {
                 // Get render rectangle.
                 Rectangle imgRect = this.GetMarkBoundsRectangle(aPC);
-                // In screen mode, points are drawn relative to this corner of the temporary
-                // bitmap. Print mode passes (0, 0) and draws straight onto the target graphics.
+                // In normal mode, points are drawn relative to this corner of the temporary
+                // bitmap. Bound-to-bitmap mode passes (0, 0) and draws straight onto the target graphics.
                 Point topLeftPoint = new Point(imgRect.Left, imgRect.Top);
                 // Adjust the render rectangle with the invalidate rectangle.
                 if ((aPC.Position != -1) && (aPC.DestinationRectangle != null))

@@ -968,7 +968,7 @@ namespace ImageGear.ART {
 
 
         internal override void Draw(A.MB rp, System.Drawing.Graphics g) {
-            if (rp.RenderMode == A.MB.ImGearARTRenderMode.NOANNOTATIONS) {
+            if (rp.DrawContentsMode == A.DrawContentsMode.DrawBoundToBitmap) {
                 DrawPolyline(rp, g, new System.Drawing.Point(0, 0));
                 return;
             }
