@@ -15,6 +15,8 @@ namespace ImageGear.ART
 	public class ImGearARTFilledPolygon : ImGearARTMark
 	{
         internal ImGearARTPolygon mPolygon = null;
+        /// <summary>The mark of the current version this legacy mark stands for (ImGearARTMark.FromLegacyMark).</summary>
+        internal ImGearARTPolygon ConvertedMark { get { return mPolygon; } }
 
 		//====================================================================
 		internal ImGearARTFilledPolygon(ImGearARTMarkInfo appearance)

@@ -85,6 +85,8 @@ namespace ImageGear.ART
 
         // Private members
         internal ImGearARTPolyline _implementation;
+        /// <summary>The mark of the current version this legacy mark stands for (ImGearARTMark.FromLegacyMark).</summary>
+        internal ImGearARTPolyline ConvertedMark { get { return _implementation; } }
 
         /// <id>041E20C3-E3A5-4350-AA25-3676F8959B33</id>
         internal ImGearARTFreeLine(ImGearARTMarkInfo cookie)

@@ -14,6 +14,8 @@ namespace ImageGear.ART
         // Private members
 
         internal ImGearARTRectangle _implementation;
+        /// <summary>The mark of the current version this legacy mark stands for (ImGearARTMark.FromLegacyMark).</summary>
+        internal ImGearARTRectangle ConvertedMark { get { return _implementation; } }
 
         /// <id>98BA1DC8-29C6-4483-803E-BA9F36B15536</id>
         internal ImGearARTHighlighter(ImGearARTMarkInfo cookie)

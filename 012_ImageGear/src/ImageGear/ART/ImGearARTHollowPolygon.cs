@@ -35,6 +35,8 @@ namespace ImageGear.ART
 		}
 
 		internal ImGearARTPolygon m_polygon;
+		/// <summary>The mark of the current version this legacy mark stands for (ImGearARTMark.FromLegacyMark).</summary>
+		internal ImGearARTPolygon ConvertedMark { get { return m_polygon; } }
 
 		/// <summary>
 		/// Constructs a mark hollow polygon mark.

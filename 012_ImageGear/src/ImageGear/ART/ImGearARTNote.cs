@@ -21,6 +21,8 @@ namespace ImageGear.ART
 		/// only access checks and change events on top of it.
 		/// </summary>
 		internal ImGearARTText textMark;
+		/// <summary>The mark of the current version this legacy mark stands for (ImGearARTMark.FromLegacyMark).</summary>
+		internal ImGearARTText ConvertedMark { get { return textMark; } }
 
 		#region Constructors
 

@@ -22,6 +22,8 @@ namespace ImageGear.ART
         /// access checks and change events.
         /// </summary>
         internal ImGearARTText textMark;
+        /// <summary>The mark of the current version this legacy mark stands for (ImGearARTMark.FromLegacyMark).</summary>
+        internal ImGearARTText ConvertedMark { get { return textMark; } }
         #region Constructors
 
         /// <span class="code-SummaryComment"><summary></span>

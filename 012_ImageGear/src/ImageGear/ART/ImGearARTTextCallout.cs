@@ -16,6 +16,8 @@ namespace ImageGear.ART
     public class ImGearARTTextCallout : ImGearARTMark
     {
         internal ImGearARTText DB;
+        /// <summary>The mark of the current version this legacy mark stands for (ImGearARTMark.FromLegacyMark).</summary>
+        internal ImGearARTText ConvertedMark { get { return DB; } }
 
         /// <summary>
         /// The internal constructor leaves the callout unset; it is attached later through DB or

@@ -12,6 +12,8 @@ namespace ImageGear.ART
     public class ImGearARTTextFromFile : ImGearARTMark
     {
         internal ImGearARTText DB;
+        /// <summary>The mark of the current version this legacy mark stands for (ImGearARTMark.FromLegacyMark).</summary>
+        internal ImGearARTText ConvertedMark { get { return DB; } }
 
         /// <summary>
         /// Internal constructor that builds the mark from an ART_B instance. The text type is

@@ -12,6 +12,8 @@ namespace ImageGear.ART
     public class ImGearARTTextStamp : ImGearARTMark
     {
         internal ImGearARTText DB;
+        /// <summary>The mark of the current version this legacy mark stands for (ImGearARTMark.FromLegacyMark).</summary>
+        internal ImGearARTText ConvertedMark { get { return DB; } }
 
         /// <summary>
         /// The text type is left as the wrapped object sets it. Only the FILE_NAME variant forces a

@@ -12,6 +12,8 @@ namespace ImageGear.ART
     public class ImGearARTTypedText : ImGearARTMark
     {
         internal ImGearARTText DB;
+        /// <summary>The mark of the current version this legacy mark stands for (ImGearARTMark.FromLegacyMark).</summary>
+        internal ImGearARTText ConvertedMark { get { return DB; } }
 
         /// <summary>
         /// The text type is not forced here. The full constructor passes DIRECT_TEXT.
