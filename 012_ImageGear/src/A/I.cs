@@ -380,7 +380,7 @@ namespace A
 			if ( _artpage == null ) return;
 			ImGearOrientationModes m = this.O;
 
-			ImGearRectangle rextents = _artpage.PC(in_page, in_pageView);
+			ImGearRectangle rextents = _artpage.GetPageBounds(in_page, in_pageView);
 			int width = rextents.Width;
 			int height = rextents.Height;
 
@@ -450,7 +450,7 @@ namespace A
 			if ( _artpage == null ) return;
 			ImGearOrientationModes m = this.O;
 
-			ImGearRectangle rextents = _artpage.PC(page, pageView);
+			ImGearRectangle rextents = _artpage.GetPageBounds(page, pageView);
 			double width = rextents.Width;
 			double height = rextents.Height;
 
@@ -520,7 +520,7 @@ namespace A
 			if ( _artpage == null ) return;
 			ImGearOrientationModes m = this.O;
 
-			ImGearRectangle rextents = _artpage.PC(page, pageView);
+			ImGearRectangle rextents = _artpage.GetPageBounds(page, pageView);
 			int width = rextents.Width;
 			int height = rextents.Height;
 
@@ -587,7 +587,7 @@ namespace A
 			if ( _artpage == null ) return;
 			ImGearOrientationModes m = this.O;
 
-			ImGearRectangle rextents = _artpage.PC(page, pageView);
+			ImGearRectangle rextents = _artpage.GetPageBounds(page, pageView);
 			double width = rextents.Width;
 			double height = rextents.Height;
 

@@ -358,7 +358,7 @@ namespace A
             ImageGear.ART.ImGearARTPopupText note = new ImageGear.ART.ImGearARTPopupText(bounds, annotation.TextString, textColor);
             // The border colour is a default-constructed RGB quad rather than the stored pen
             // colour.
-            note.Border = new ImageGear.ART.ImGearARTBorder(new ImageGear.Core.ImGearRGBQuad());
+            note.Border = new ImageGear.ART.ImGearARTBorder(new ImageGear.Core.ImGearRGBQuad(), 1);
             note.FillColor = XmlAnnotationConverter.GetColorFromHex(annotation.BackColor);
             note.AlignmentH = XmlAnnotationConverter.GetHorzAlignmentFromType(annotation.TextJustification);
             note.FontName = XmlFontConverter.GetText(annotation.Font);

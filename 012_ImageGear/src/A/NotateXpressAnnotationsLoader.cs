@@ -143,7 +143,7 @@ namespace A
             // A single mapping object is reused for every layer and item. Its ImageDecodePassword
             // is reset per layer before that layer's items are mapped, and MappedMark and
             // IsSelected are read right after each TryMap.
-            NotateXpressMarkMapping mappings = new NotateXpressMarkMapping();
+            MD mappings = new MD();
             mappings.ResolutionX = resolutionX;
             mappings.ResolutionY = resolutionY;
 
@@ -233,18 +233,18 @@ namespace A
                             {
                                 bool unlockItem = false;
                                 
-                                MarkEntry mark = null;
+                                ImageGear.ART.Internal.ImGearARTGroupMember mark = null;
                                 
                                 // The next mark id is taken before mapping and handed to TryMap.
                                 // An item that fails to map still uses up this call, but nothing
                                 // is registered for it.
-                                int markIndex = page.GetNextMarkId();
+                                int markIndex = page.NextFreeId();
                                 
                                 // Unsupported or unmappable items are skipped silently here. Only
                                 // unknown element names are reported, through DroppedMark.
-                                if (mappings.TryMap(item, markIndex))
+                                if (mappings.Load(item, markIndex))
                                 {
-                                    mark = mappings.MappedMark;
+                                    mark = mappings.Mark;
                                     // This reads the mapper's selected flag for the item just
                                     // mapped. It is only valid right after a successful TryMap.
                                     unlockItem = mappings.IsSelected;
@@ -256,8 +256,8 @@ namespace A
                                     // is what MarkSelect uses below. It is then registered with
                                     // the page's MarkEntries. Keep both steps: a mark in only one
                                     // of them would be invisible to either group or page lookups.
-                                    int addedIndex = group.AddMarkEntry(mark);
-                                    int markID = page.MarkEntries.Register(mark);
+                                    int addedIndex = group.InternalAdd(mark);
+                                    int markID = page.markList.Add(mark);
 
                                     // User data and dropped-attribute events come after the mark
                                     // is in place. A DroppedAttribute handler therefore receives a

@@ -340,13 +340,13 @@ namespace ImageGear.ART
                         {
                             ImGearARTRuler ruler = (ImGearARTRuler)markWrapper.Mark;
                             ImGearARTMeasurementUnit mu = ruler.MeasurementUnit;
-                            ruler.SetRulerMeasurementUnitAndAspectKind(mu, value);
+                            ruler.JC(mu, value);
                         }
                         else if (markWrapper.Mark is ImGearARTPolyRuler)
                         {
                             ImGearARTPolyRuler ruler = (ImGearARTPolyRuler)markWrapper.Mark;
                             ImGearARTMeasurementUnit mu = ruler.MeasurementUnit;
-                            ruler.SetRulerMeasurementUnitAndAspectKind(mu, value);
+                            ruler.SetMeasurementUnit(mu, value);
                         }
                     }
                 }

@@ -103,9 +103,9 @@ namespace ImageGear.Demos
             Graphics graphics = Graphics.FromImage(bmpTemp);
 
             // convert font size to points from pixels using device units
-            float fASize = (float)((strFont.Size * DrawingExtent.FactorToPointSize)
+            float fASize = (float)((strFont.Size * global::A.G.B)
                 / Math.Min(Math.Min(bmpTemp.HorizontalResolution, bmpTemp.VerticalResolution),
-                DrawingExtent.DefaultDPI));
+                global::A.G.A));
 
             // convert the pt size of the font to pixels
             System.Drawing.Font font = new System.Drawing.Font(strFont.Name, fASize,
@@ -370,8 +370,8 @@ namespace ImageGear.Demos
                 // get the resolution of the document thats in the viewer
                 if (m_display.Page.DIB != null)
                 {
-                    nXRes = m_display.Page.DIB.PixelsPerColumn;
-                    nYRes = m_display.Page.DIB.PixelsPerRow;
+                    nXRes = (int)m_display.Page.DIB.PixelsPerColumn;
+                    nYRes = (int)m_display.Page.DIB.PixelsPerRow;
 
                     // Zero or negative resolution stored in the image counts as unknown, and the
                     // 96 default is used instead.
