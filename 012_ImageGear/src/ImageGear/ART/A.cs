@@ -729,7 +729,7 @@ namespace ImageGear.ART
 				DrawMark(markRect,context,graphics);
 		}
 
-		private void DrawMark(Rectangle rect, A.MB context, Graphics graphics)
+		internal void DrawMark(Rectangle rect, A.MB context, Graphics graphics)
 		{
 			Rectangle drawRect=rect;
 			// Highlighters always draw fully opaque, because transparency comes from the blend
