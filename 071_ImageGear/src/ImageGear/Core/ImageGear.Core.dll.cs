@@ -1440,6 +1440,8 @@ namespace ImageGear.Formats
 		// The camera RAW formats (069): in the free slots.
 		DNG = 61,
 		RAW_IIQ_FILE_FORMAT = 62,
+		// the annotations' (012) vector annotation pages: the value the core's own annotation twin uses
+		VECTOR_ANNOTATIONS = 66,
 		// The spellings the callers use for the same values.
 		NONE = UNKNOWN,
 		None = UNKNOWN,

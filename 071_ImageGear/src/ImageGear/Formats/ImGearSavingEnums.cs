@@ -69,6 +69,8 @@ namespace ImageGear.Formats
 		SVG = (int)ImGearFormats.SVG,
 		ImGearFormatJP2 = (int)ImGearFormats.JP2,
 		ImGearFormatJPX = (int)ImGearFormats.JPX,
+		// the annotations' (012) XML annotation pages: the value the core's own annotation twin uses
+		VECTOR_ANNOTATIONS = (int)ImGearFormats.VECTOR_ANNOTATIONS | (1 << 16),
 
 		Undefined = UNKNOWN,
 		BMP = BMP_UNCOMP,
