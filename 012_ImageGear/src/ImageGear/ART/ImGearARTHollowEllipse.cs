@@ -406,7 +406,7 @@ namespace ImageGear.ART
         {
             // Taken before any setter changes the mark, so the decision reflects the state before
             // scaling.
-            bool canSendScalingEvents = CanSendScalingEvents();
+            bool canSendScalingEvents = BeginChange();
 
             // scale the ellipse's rectangle
             ImGearRectangle bounds = _implementation.Bounds;
@@ -427,14 +427,14 @@ namespace ImageGear.ART
             {
                 // The stroke width is scaled with the same helper the freeline uses, so outlines
                 // grow along with the shape.
-                BorderWidth = ScaleRectangleSizeValueForVectorMark(_implementation.Border.Width, scaleX, scaleY);
+                BorderWidth = EnlargeLine(_implementation.Border.Width, scaleX, scaleY);
             }
 
             // send the scaling events
             if (canSendScalingEvents)
             {
                 // Scaling events are sent only when the earlier check allowed it.
-                SendScalingEvents();
+                EndChange();
             }
 
             // OnMarkScaled is always raised last, after any scaling events.

@@ -335,7 +335,7 @@ namespace ImageGear.ART
 		}
 		internal override void Draw(A.MB renderingCtx, System.Drawing.Graphics graphics)
 		{	
-    	m_rectangle.DrawMark(renderingCtx, graphics);
+    	m_rectangle.Draw(renderingCtx, graphics);
 		}
 
 		internal override void VersionInitialize(ImGearARTMarkType type)
@@ -379,7 +379,7 @@ namespace ImageGear.ART
 		/// <inheritdoc />
 		public override void Scale(double scaleX, double scaleY)
 		{
-			bool needCheckin = this.MarkNeedsCheckinCheckout();
+			bool needCheckin = this.BeginChange();
 
 			// The bounds are scaled as a whole, then written through the public setters, which
 			// need Move rights for X and Y and Resize rights for Width and Height and raise one
@@ -398,7 +398,7 @@ namespace ImageGear.ART
 				this.BorderWidth = EnlargeLine(this.m_rectangle.Border.Width, scaleX, scaleY);
 			}
 			// Checkin happens only after position, size and border have all been updated.
-			if (needCheckin) CheckinToMarkImplementation();
+			if (needCheckin) EndChange();
 			OnMarkScaled(scaleX, scaleY);
 		}
 		/// <inheritdoc />

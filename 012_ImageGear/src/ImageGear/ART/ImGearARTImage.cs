@@ -52,8 +52,8 @@ namespace ImageGear.ART
                     {
                         if (ImGearFileFormats.Filters.Contains(ImGearFormats.VECTOR_ANNOTATIONS))
                         {
-                            ImGearFileFormatFilter filter = (ImGearFileFormatFilter)ImGearFileFormats.Filters.Get(ImGearFormats.VECTOR_ANNOTATIONS);
-                            ImGearControlParameter parameter = filter.Controls.GetByName("AspectRatio");
+                            IImGearFormat filter = ImGearFileFormats.Filters.Get(ImGearFormats.VECTOR_ANNOTATIONS);
+                            ImGearControlParameter parameter = filter.Parameters.GetByName("AspectRatio");
                             float vectorAspectRatio = (float)m_artXML.AspectRatio;
                             parameter.Value = vectorAspectRatio;
                             // set keepAspectRatio 
@@ -61,7 +61,7 @@ namespace ImageGear.ART
                             if (Page is ImGearVectorPage)
                             {
                                 ImGearVectorData vector = (Page as ImGearVectPage).VectorData;
-                                vector.GraphicsType = ImGearVectGraphics.VECTORIZED;
+                                vector.GraphicsType = ImGearVectGraphics.WINAPI;
 
                                 //find user-data
                                 if (m_artXML.Mark.UserData != null)
@@ -138,7 +138,7 @@ namespace ImageGear.ART
             // Parse data
             ImGearOrientationModes orientation = ImGearOrientationModes.TOP_LEFT;
             double aspectRatio = 1; 
-            ImGearFitModes fitMode = ImGearFitModes.ASPECT;
+            ImGearFitModes fitMode = ImGearFitModes.FIT_TO_DEVICE;
             ImGearAlignmentHModes alignH = ImGearAlignmentHModes.CENTER;
             ImGearAlignmentVModes alignV = ImGearAlignmentVModes.CENTER;
 
@@ -435,7 +435,7 @@ namespace ImageGear.ART
 
                 if (m_pageDisplay == null)
                 {
-                    m_pageDisplay = new ImGearPageDisplay(value, ImGearPageDisplay.PredefinedProfiles.COMMON);
+                    m_pageDisplay = new ImGearPageDisplay(value);
                     SetPageDisplayProperties();
                     this.OnPropertyChanged("Page");
                     return;
@@ -968,7 +968,7 @@ namespace ImageGear.ART
                     }
                     else
                     {
-                        ImGearFileFormats.SavePage(Page, stream, 0, ImGearSavingModes.AS_IS, ImGearSavingFormats.GENERAL_BIG);
+                        ImGearFileFormats.SavePage(Page, stream, 0, ImGearSavingModes.AS_IS, ImGearSavingFormats.TIF_PACKED);
                     }
 
                     // Store the transparency
@@ -1035,15 +1035,15 @@ namespace ImageGear.ART
         // Implement the OnPaint method.
         internal override void Draw(A.MB artRenderParam, Graphics graph)
         {
-            Rectangle artImageRectangle = artRenderParam.Context.GetArtBmpRectOnDevice(Bounds);
+            Rectangle artImageRectangle = artRenderParam.Context.R(Bounds);
 
             // Paint the associated image
             if (Page != null)
             {
                 // Calculate the "clip rect"
-                int artBmpScaleFlag = artRenderParam.bmpScaleFlag;
+                int artBmpScaleFlag = artRenderParam.ComputedRegion;
                 Rectangle clipRect = artImageRectangle;
-                if (artRenderParam.bmpScaleFlag != -1)
+                if (artRenderParam.ComputedRegion != -1)
                 {
                     if (artRenderParam.DestinationRectangle != null)
                     {
@@ -1081,18 +1081,18 @@ namespace ImageGear.ART
                 m_pageDisplay.Background.Mode = ImGearBackgroundModes.NONE;
 
                 ImGearOrientationModes oldOrientation = m_pageDisplay.Orientation.Value;
-                m_pageDisplay.Orientation.Value = (ImGearOrientation.Combine(new ImGearOrientation(artRenderParam.Context.Orientation), new ImGearOrientation(oldOrientation)).Value);
+                m_pageDisplay.Orientation.Value = (ImGearOrientation.Combine(new ImGearOrientation(artRenderParam.Context.AB), new ImGearOrientation(oldOrientation)).Value);
 
                 // Fit mode
                 ART_FIT_PARAM fitParam = new ART_FIT_PARAM();
-                fitParam.Set(artRenderParam.Context.Orientation, (ImGearFitModes)m_artXML.FitMode, (ImGearAlignmentHModes)m_artXML.AlignmentH, (ImGearAlignmentVModes)m_artXML.AlignmentV);
+                fitParam.Set(artRenderParam.Context.AB, (ImGearFitModes)m_artXML.FitMode, (ImGearAlignmentHModes)m_artXML.AlignmentH, (ImGearAlignmentVModes)m_artXML.AlignmentV);
                 m_pageDisplay.Layout.Alignment.Horizontal = fitParam.HorizontalAlignment;
                 m_pageDisplay.Layout.Alignment.Vertical = fitParam.VerticalAlignment;
                 m_pageDisplay.Layout.FitMode = fitParam.FitMode;
 
                 // Render
                 if (m_pageDisplay.InternalUseOnly() is ImGearPageDisplay)
-                    ((ImGearPageDisplay)m_pageDisplay.InternalUseOnly()).ESPaint(artRenderParam.PaintFlags, graph, artRenderParam.Host, false, artBmpScaleFlag);
+                    ((ImGearPageDisplay)m_pageDisplay.InternalUseOnly())._DrawBxs(null, graph, false, false, -1);
 
                 // Restore orientation
                 m_pageDisplay.Orientation.Value = oldOrientation;
@@ -1104,13 +1104,13 @@ namespace ImageGear.ART
                 graph.FillRectangle(brush, artImageRectangle);
 
                 // Draw the picture with text "Not Found"
-                ImGearOrientation graphOrietation = ImGearOrientation.Difference(artRenderParam.Context.Orientation, Orientation);
+                ImGearOrientation graphOrietation = OrientationDifference(artRenderParam.Context.AB, Orientation);
                 StringFormat drawFormat = new StringFormat();
                 drawFormat.Alignment = StringAlignment.Center;
                 drawFormat.LineAlignment = StringAlignment.Center;
                 float nWidth = 0;
                 float nHeight = 0;
-                if (ImGearPageDisplay.IsDim(graphOrietation.Value))
+                if (ImGearPageDisplay.IsTransposed(graphOrietation.Value))
                 {
                     nWidth = artImageRectangle.Height;
                     nHeight = artImageRectangle.Width;
@@ -1136,7 +1136,7 @@ namespace ImageGear.ART
                 RectangleF rcText = new RectangleF(0, 0, nWidth, nHeight);
                 notFoundgraph.DrawString(ARTRes.strIMGEAR_IS_NOT_FOUND, new Font(ARTRes.strIMGEAR_IS_NOT_FOUND_FONT, 16), new SolidBrush(Color.White), rcText, drawFormat);
 
-                RotateFlipType RotateType = ImGearPageDisplay.GetRotateType(graphOrietation.Value);
+                RotateFlipType RotateType = ImGearPageDisplay.mappingRotateFlipType(graphOrietation.Value);
                 imgNotFound.RotateFlip(RotateType);
                 imgNotFound.MakeTransparent(colorText);
                 graph.DrawImage(imgNotFound, artImageRectangle.Left, artImageRectangle.Top);
@@ -1148,7 +1148,7 @@ namespace ImageGear.ART
             // Paint the border
             if ((Border != null) && Border.Color != null && Border.Width != 0)
             {
-                float nPenWidth = artRenderParam.Context.GetViewerObjects(Border.Width);
+                float nPenWidth = artRenderParam.Context.V(Border.Width);
 
                 Pen borderPen = new Pen(artRenderParam.CreateColor(255, Border.Color.Red, Border.Color.Green, Border.Color.Blue), nPenWidth);
                 ImGearARTBorder.DASHSTYLE(borderPen, Border.Style);
@@ -1164,12 +1164,25 @@ namespace ImageGear.ART
             }
         }
 
+        // The orientation that, combined with second, gives first (first = Combine(result, second)).
+        private static ImGearOrientation OrientationDifference(ImGearOrientationModes first, ImGearOrientationModes second)
+        {
+            foreach (ImGearOrientationModes mode in new ImGearOrientationModes[] {
+                ImGearOrientationModes.TOP_LEFT, ImGearOrientationModes.TOP_RIGHT, ImGearOrientationModes.BOTTOM_RIGHT, ImGearOrientationModes.BOTTOM_LEFT,
+                ImGearOrientationModes.LEFT_TOP, ImGearOrientationModes.RIGHT_TOP, ImGearOrientationModes.RIGHT_BOTTOM, ImGearOrientationModes.LEFT_BOTTOM })
+            {
+                if (ImGearOrientation.Combine(new ImGearOrientation(mode), new ImGearOrientation(second)).Value == first)
+                    return new ImGearOrientation(mode);
+            }
+            return new ImGearOrientation(first);
+        }
+
         // Implement the HitTest method
         // This function calculates if a point is in the image mark based on current rectangle.
         internal override ImGearARTMarkHitTest HitTest(ImGearPoint viewerPoint, A.MB artRenderParam, bool bFast)
         {
             // Convert the coordinates
-            ImGearPoint pointOnBmp = artRenderParam.Context.GetArtBmpPointOnDevice(viewerPoint);
+            ImGearPoint pointOnBmp = artRenderParam.Context.ViewToImage(viewerPoint);
 
             if (Bounds.Contains(pointOnBmp))
             {
@@ -1193,10 +1206,10 @@ namespace ImageGear.ART
         public override void Move(int offsetX, int offsetY)
         {
             CheckAccess(ImGearARTAccessRights.Move);
-            PrepareInvalidate();
+            BeginChange();
             X += offsetX;
             Y += offsetY;
-            Invalidate();
+            EndChange();
             OnMarkMoved(offsetX, offsetY);
         }
 
@@ -1209,13 +1222,13 @@ namespace ImageGear.ART
             ImGearRectangle boundingRect = A.F.CreateRect(m_artXML.Bounds);
             boundingRect = RotateRectangleCounterClockwise(center, boundingRect, rotationAngle);
 
-            PrepareInvalidate();
+            BeginChange();
             X = boundingRect.Left;
             Y = boundingRect.Top;
             Width = boundingRect.Width;
             Height = boundingRect.Height;
-            Orientation = ESCalcOrientation((ImGearOrientationModes)m_artXML.Orientation, rotationAngle);
-            Invalidate();
+            Orientation = NextOrientationClockwise((ImGearOrientationModes)m_artXML.Orientation, rotationAngle);
+            EndChange();
             OnMarkRotated(center, rotationAngle);
         }
 
@@ -1229,13 +1242,13 @@ namespace ImageGear.ART
             ImGearRectangle boundingRect = A.F.CreateRect(m_artXML.Bounds);
             boundingRect = FlipRectangle(center, boundingRect, flipMode);
 
-            PrepareInvalidate();
+            BeginChange();
             X = boundingRect.Left;
             Y = boundingRect.Top;
             Width = boundingRect.Width;
             Height = boundingRect.Height;
-            Orientation = ESCalcOrientation((ImGearOrientationModes)m_artXML.Orientation, flipMode);
-            Invalidate();
+            Orientation = NextOrientationClockwise((ImGearOrientationModes)m_artXML.Orientation, flipMode);
+            EndChange();
             OnMarkFlipped(center, flipMode);
         }
 
@@ -1244,7 +1257,7 @@ namespace ImageGear.ART
         /// <param name="scaleY"> Vertical scaling coefficient. Multiplier.  </param>
         public override void Scale(double scaleX, double scaleY)
         {
-            bool needUpdateDisplayRes = IsDisplayResolutionsUpdateNeeded();
+            bool needUpdateDisplayRes = BeginChange();
             ImGearRectangle boundingRect = A.F.CreateRect(m_artXML.Bounds);
             boundingRect = ScaleRectangle(boundingRect, scaleX, scaleY);
 
@@ -1260,7 +1273,7 @@ namespace ImageGear.ART
 
             if (needUpdateDisplayRes)
             {
-                bool afterUpdate = UpdateDisplayResolutions();
+                bool afterUpdate = EndChange();
             }
             OnMarkScaled(scaleX, scaleY);
         }
@@ -1275,18 +1288,18 @@ namespace ImageGear.ART
         /// <returns>Returns the bounding rectangle the object.</returns>
         public override ImGearRectangle GetRenderBounds(IImGearPageDisplay pageDisplay)
         {
-            ImGearDisplayResolutions displayResolutions = new ImGearDisplayResolutions(pageDisplay);
+            A.N displayResolutions = new A.N(pageDisplay);
             int borderWidth;
             if ((Border == null) || (Border.Color == null))
                 borderWidth = 0;
             else
-                borderWidth = displayResolutions.GetDeviceObjects(Border.Width) / 2 + 1;
+                borderWidth = displayResolutions.J(Border.Width) / 2 + 1;
 
-            displayResolutions.CombinePixel(new ImGearPoint(X - borderWidth, Y - borderWidth));
-            displayResolutions.CombinePixel(new ImGearPoint(X + Width + borderWidth, Y + Height + borderWidth));
-            displayResolutions.combineSelectionHandle(SelectionType, SelectionPoints, 4, Bounds, 4);
+            displayResolutions.I(new ImGearPoint(X - borderWidth, Y - borderWidth));
+            displayResolutions.I(new ImGearPoint(X + Width + borderWidth, Y + Height + borderWidth));
+            displayResolutions.H(SelectionType, SelectionPoints, 4, Bounds, 4);
 
-            return displayResolutions.GetOptimumRectangle();
+            return displayResolutions.C();
         }
 
 
@@ -1307,24 +1320,24 @@ namespace ImageGear.ART
                 // Update the changed objects
                 if (m_artXML.Mark != null)
                 {
-                    m_artXML.Mark.UserData = UpdateChangedObjects();
+                    m_artXML.Mark.UserData = RC();
                     //for specify attributes
-                    UpdateAttributesToMark(m_artXML.Mark);
+                    XC(m_artXML.Mark);
                 }
             }
         }
 
         internal override void ApplyState(A.NB loadContext)
         {
-            this.Tag = null;
+            m_UserData = null;
 
             if (m_artXML != null)
             {
                 // Deserialize specific attributes
                 if (m_artXML.Mark != null && m_artXML.Mark.UserData != null && m_artXML.Mark.UserData.Length > 0)
                 {
-                    DeserializeAttributes(m_artXML.Mark.UserData);
-                    FetchAttributesFromMark(m_artXML.Mark);
+                    TC(m_artXML.Mark.UserData);
+                    VC(m_artXML.Mark);
                 }
             }
         }

@@ -25,7 +25,7 @@ namespace ImageGear.ART
 			baseImage = new ImGearARTImage(info, false);
 			// The stored file name is reapplied through the FileName setter. This needs Edit
 			// rights and raises a FileName change event if the value differs.
-			this.FileName = baseImage.GetInfo().FileName;
+			this.FileName = baseImage.GetImageXML().FileName;
 		}
 
         /// <summary>
