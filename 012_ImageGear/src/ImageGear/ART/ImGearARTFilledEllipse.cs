@@ -16,6 +16,8 @@ namespace ImageGear.ART
 	public class ImGearARTFilledEllipse: ImGearARTMark
 	{
 		internal ImGearARTEllipse mEllipse = null;
+		/// <summary>The mark of the current version this legacy mark stands for (ImGearARTMark.FromLegacyMark).</summary>
+		internal ImGearARTEllipse ConvertedMark { get { return mEllipse; } }
 
 		//====================================================================
 		internal ImGearARTFilledEllipse(ImGearARTMarkInfo appearance)

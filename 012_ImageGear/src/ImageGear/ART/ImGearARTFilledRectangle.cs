@@ -14,6 +14,8 @@ namespace ImageGear.ART
 	public class ImGearARTFilledRectangle: ImGearARTMark
 	{
         internal ImGearARTRectangle mRect = null;
+        /// <summary>The mark of the current version this legacy mark stands for (ImGearARTMark.FromLegacyMark).</summary>
+        internal ImGearARTRectangle ConvertedMark { get { return mRect; } }
 
 		//====================================================================
 		internal ImGearARTFilledRectangle(ImGearARTMarkInfo appearance)

@@ -14,6 +14,8 @@ namespace ImageGear.ART
         // Private members
 
         internal ImGearARTEllipse _implementation;
+        /// <summary>The mark of the current version this legacy mark stands for (ImGearARTMark.FromLegacyMark).</summary>
+        internal ImGearARTEllipse ConvertedMark { get { return _implementation; } }
         #region Constructors
 
         /// <id>1e5f5cdc-684b-4243-aeb0-d11cf147ca38</id>

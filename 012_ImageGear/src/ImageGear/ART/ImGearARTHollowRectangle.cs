@@ -31,6 +31,8 @@ namespace ImageGear.ART
 		}
 
 		internal ImGearARTRectangle m_rectangle;
+		/// <summary>The mark of the current version this legacy mark stands for (ImGearARTMark.FromLegacyMark).</summary>
+		internal ImGearARTRectangle ConvertedMark { get { return m_rectangle; } }
 
 		/// <summary>
 		/// Constructs a hollow rectangle mark.

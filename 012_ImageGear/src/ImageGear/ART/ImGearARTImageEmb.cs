@@ -18,6 +18,8 @@ namespace ImageGear.ART
 		/// ImGearARTImage. The wrapper adds access-right checks and change notifications.
 		/// </summary>
 		internal ImGearARTImage baseImage = null;
+		/// <summary>The mark of the current version this legacy mark stands for (ImGearARTMark.FromLegacyMark).</summary>
+		internal ImGearARTImage ConvertedMark { get { return baseImage; } }
 		/// <summary>
 		/// Used when loading from MC. The second argument, true, marks the image as embedded rather
 		/// than file-referenced.

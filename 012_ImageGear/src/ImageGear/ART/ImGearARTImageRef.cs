@@ -18,6 +18,8 @@ namespace ImageGear.ART
 		/// events around the shared ImGearARTImage.
 		/// </summary>
 		internal  ImGearARTImage baseImage = null;
+		/// <summary>The mark of the current version this legacy mark stands for (ImGearARTMark.FromLegacyMark).</summary>
+		internal ImGearARTImage ConvertedMark { get { return baseImage; } }
 		internal ImGearARTImageRef(ImGearARTMarkInfo info): base()
 		{
 			// The second argument, false, loads the image as a file reference rather than as
