@@ -85,6 +85,8 @@ namespace ImageGear.ART
 
         // Private members
         internal ImGearARTPolyline _implementation;
+        /// <summary>The mark of the current version this legacy mark stands for (ImGearARTMark.FromLegacyMark).</summary>
+        internal ImGearARTPolyline ConvertedMark { get { return _implementation; } }
 
         /// <id>041E20C3-E3A5-4350-AA25-3676F8959B33</id>
         internal ImGearARTFreeLine(ImGearARTMarkInfo cookie)
@@ -256,7 +258,7 @@ namespace ImageGear.ART
             _implementation.SetPoint(index, point);
 
             // send a PointChanged event
-            OnPointChanged(new ImGearARTPointChangedEventArgs(index, oldPoint, point, this));
+            OnPointChanged(new ImGearARTPointEventArgs(index, oldPoint, point, this));
         }
 
         /// <summary>
@@ -579,28 +581,28 @@ namespace ImageGear.ART
         /// <id>356E5FCB-EE5C-4E29-9E10-8D248F511C6C</id>
         public override void Scale(double scaleX, double scaleY)
         {
-            // The check is taken before any point changes, because the loop below alters the state
-            // it might depend on.
-            bool canSendScalingEvents = CanSendScalingEvents();
+            // The grouped history entry is opened before any point changes, so the scale undoes as
+            // one step.
+            bool canSendScalingEvents = BeginChange();
 
             // Each point goes through SetPoint, so every scaled point raises its own PointChanged
             // event and needs Resize rights. An empty freeline skips the loop.
             for (int i = 0; i < _implementation.SelectionPoints.Count; i++)
             {
-                SetPoint(i, ScalePointForVectorMark(_implementation.GetPoint(i), scaleX, scaleY));
+                SetPoint(i, ScalePoint(_implementation.GetPoint(i), scaleX, scaleY));
             }
             
             // The line width is scaled too, through the Width setter, which raises
             // LineWidthPropertyReference if the width changes.
-            Width = ScaleRectangleSizeValueForVectorMark(_implementation.Width, scaleX, scaleY);
+            Width = EnlargeLine(_implementation.Width, scaleX, scaleY);
 
-            // send the scaling events
+            // close the grouped history entry if this call opened it
             if (canSendScalingEvents)
             {
-                SendScalingEvents();
+                EndChange();
             }
 
-            // OnMarkScaled is always raised, even when the check above blocked the scaling events.
+            // OnMarkScaled is always raised.
             OnMarkScaled(scaleX, scaleY);
         }
 
