@@ -550,7 +550,7 @@ namespace ImageGear.ART
 
             // Highlighters are drawn into an off-screen bitmap that covers the padded rectangle,
             // then blended with the background and copied back.
-            if (IsHighlighter && handler.Mode != A.MB.ColorModes.Burn)
+            if (IsHighlighter && handler.Target != A.MB.DrawMode.Burn)
             {
                 System.Drawing.Rectangle highlightRect = GetObjectRectWithMargins(handler);
                 if (handler.Position != -1 && handler.DestinationRectangle != null)
