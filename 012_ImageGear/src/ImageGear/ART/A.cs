@@ -626,8 +626,9 @@ namespace ImageGear.ART
 		{
 			markData.Bounds = A.F.CreateRect(xmlRectangle.Bounds);
 			// Border is read several times here, and each read builds a new ImGearARTBorder and
-			// subscribes this mark to it.
-			if (Border != null)
+			// subscribes this mark to it. A border line without a colour (the XML record's default
+			// line) is no border.
+			if (Border != null && Border.Color != null)
 			{
 				markData.Color = new ImGearRGBQuad(Border.Color);
 				markData.LineWidth = Border.Width;
