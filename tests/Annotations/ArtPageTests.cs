@@ -51,7 +51,8 @@ public class ArtPageTests
         stream.Position = 0;
         ImGearARTPage back = ImGearART.LoadPage(stream, 0);
 
-        Assert.Equal(page.MarkCount, back.MarkCount);
+        Assert.NotNull(back);
         Assert.Equal(Describe(page), Describe(back));
+        Assert.Equal(page.MarkCount, back.MarkCount);
     }
 }

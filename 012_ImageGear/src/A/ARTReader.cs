@@ -165,7 +165,7 @@ namespace A
 					case UB.A:
 					case UB.C:
 						rgbytName = Input.LC(8);
-						stBlock.A = IBB.E(8, rgbytName, 0);
+						stBlock.A = IBB.E(rgbytName);
 						// One block name is treated as an alias and handled exactly like the other
 						// name it is mapped to.
 						if (stBlock.A == DE.B(3997))

@@ -493,7 +493,7 @@ namespace A
         {
             ImageGear.ART.XML.ImGearARTXMLfont lfont = new ImageGear.ART.XML.ImGearARTXMLfont();
             // The cached Font is used when present; otherwise one is built from the LOGFONT.
-            Font lCurrentFont = lf.U != null ? lf.U : Font.FromLogFont(lf.T);
+            Font lCurrentFont = lf.U != null ? lf.U : ImageGear.ART.ART30.WindowsAPI.LogFonts.FromLogFont(lf.T);
             lfont.Name = lCurrentFont.Name;
             lfont.Size = lCurrentFont.SizeInPoints;
             lfont.Style = (int)lCurrentFont.Style;

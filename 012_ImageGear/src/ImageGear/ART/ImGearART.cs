@@ -146,14 +146,14 @@ namespace ImageGear.ART
             Font font = null;
             try
             {
-                font = Font.FromLogFont(lf);
+                font = ART30.WindowsAPI.LogFonts.FromLogFont(lf);
             }
             catch (Exception)
             {
                 // If the requested face cannot be turned into a font, it retries once with a face
                 // name taken from resources. A failure on that retry propagates to the caller.
                 lf.lfFaceName = ImGearResources.GetImGearString(2448);
-                font = Font.FromLogFont(lf);
+                font = ART30.WindowsAPI.LogFonts.FromLogFont(lf);
             }
 
             return imgWidth * font.Size / horzRes;
