@@ -1,4 +1,5 @@
 using System.IO;
+using System.Text;
 using ImageGear.ART;
 using ImageGear.Core;
 using ImageGear.Formats;
@@ -8,51 +9,80 @@ namespace Tests.Annotations;
 
 public class ArtPageTests
 {
-    private static ImGearARTPage PageOfMarks()
+    private static readonly ImGearRGBQuad Red = new ImGearRGBQuad(255, 0, 0);
+    private static readonly ImGearRGBQuad Black = new ImGearRGBQuad(0, 0, 0);
+    private static readonly ImGearRGBQuad Yellow = new ImGearRGBQuad(255, 255, 0);
+
+    // The XML form holds the current marks.
+    private static ImGearARTPage PageOfCurrentMarks()
     {
-        ImGearRGBQuad red = new ImGearRGBQuad(255, 0, 0);
-        ImGearRGBQuad black = new ImGearRGBQuad(0, 0, 0);
         ImGearARTPage page = new ImGearARTPage();
-        page.AddMark(new ImGearARTRectangle(new ImGearRectangle(10, 10, 40, 30), red, black, ImGearARTPenStyle.SOLID, 2, 255), ImGearARTCoordinatesType.IMAGE_COORD);
-        page.AddMark(new ImGearARTText(new ImGearRectangle(60, 10, 80, 20), "text", black), ImGearARTCoordinatesType.IMAGE_COORD);
-        page.AddMark(new ImGearARTLine(new ImGearPoint(5, 60), new ImGearPoint(90, 70), red), ImGearARTCoordinatesType.IMAGE_COORD);
-        page.AddMark(new ImGearARTPolygon(new[] { new ImGearPoint(100, 50), new ImGearPoint(140, 55), new ImGearPoint(120, 90) }, red), ImGearARTCoordinatesType.IMAGE_COORD);
-        page.AddMark(new ImGearARTRuler(new ImGearPoint(10, 100), new ImGearPoint(110, 100), black), ImGearARTCoordinatesType.IMAGE_COORD);
-        page.AddMark(new ImGearARTHighlighter(new ImGearRectangle(10, 120, 60, 15), new ImGearRGBQuad(255, 255, 0)), ImGearARTCoordinatesType.IMAGE_COORD);
-        page.AddMark(new ImGearARTTextStamp(new ImGearRectangle(80, 120, 60, 15), "stamp", black), ImGearARTCoordinatesType.IMAGE_COORD);
+        page.AddMark(new ImGearARTRectangle(new ImGearRectangle(10, 10, 40, 30), Red, Black, ImGearARTPenStyle.SOLID, 2, 255), ImGearARTCoordinatesType.IMAGE_COORD);
+        page.AddMark(new ImGearARTText(new ImGearRectangle(60, 10, 80, 20), "text", Black), ImGearARTCoordinatesType.IMAGE_COORD);
+        page.AddMark(new ImGearARTLine(new ImGearPoint(5, 60), new ImGearPoint(90, 70), Red), ImGearARTCoordinatesType.IMAGE_COORD);
+        page.AddMark(new ImGearARTPolygon(new[] { new ImGearPoint(100, 50), new ImGearPoint(140, 55), new ImGearPoint(120, 90) }, Red), ImGearARTCoordinatesType.IMAGE_COORD);
+        page.AddMark(new ImGearARTRuler(new ImGearPoint(10, 100), new ImGearPoint(110, 100), Black), ImGearARTCoordinatesType.IMAGE_COORD);
+        return page;
+    }
+
+    // The legacy binary form holds the legacy marks; the Wang form the classic ones among them (types up to 13).
+    private static ImGearARTPage PageOfLegacyMarks(bool wangTypesOnly)
+    {
+        ImGearARTPage page = new ImGearARTPage();
+        page.AddMark(new ImGearARTHollowRectangle(new ImGearRectangle(10, 10, 40, 30), Red), ImGearARTCoordinatesType.IMAGE_COORD);
+        page.AddMark(new ImGearARTTypedText(new ImGearRectangle(60, 10, 80, 20), "text", Black), ImGearARTCoordinatesType.IMAGE_COORD);
+        page.AddMark(new ImGearARTLine(new ImGearPoint(5, 60), new ImGearPoint(90, 70), Red), ImGearARTCoordinatesType.IMAGE_COORD);
+        page.AddMark(new ImGearARTNote(new ImGearRectangle(10, 140, 50, 30), "note", Black, Yellow), ImGearARTCoordinatesType.IMAGE_COORD);
+        page.AddMark(new ImGearARTTextStamp(new ImGearRectangle(80, 120, 60, 15), "stamp", Black), ImGearARTCoordinatesType.IMAGE_COORD);
+        if (!wangTypesOnly)
+        {
+            page.AddMark(new ImGearARTFilledPolygon(new[] { new ImGearPoint(100, 50), new ImGearPoint(140, 55), new ImGearPoint(120, 90) }, Red), ImGearARTCoordinatesType.IMAGE_COORD);
+            page.AddMark(new ImGearARTRuler(new ImGearPoint(10, 100), new ImGearPoint(110, 100), Black), ImGearARTCoordinatesType.IMAGE_COORD);
+            page.AddMark(new ImGearARTHighlighter(new ImGearRectangle(10, 120, 60, 15), Yellow), ImGearARTCoordinatesType.IMAGE_COORD);
+        }
         return page;
     }
 
     private static string Describe(ImGearARTPage page)
     {
-        System.Text.StringBuilder text = new System.Text.StringBuilder();
+        StringBuilder text = new StringBuilder();
         foreach (ImGearARTGroup group in page.Groups)
         {
             for (int i = 0; i < group.Count; i++)
             {
                 ImGearARTMark mark = group[i];
-                text.Append(mark.Type).Append(' ').Append(mark.Bounds.Left).Append(',').Append(mark.Bounds.Top)
+                text.Append((int)mark.Type).Append(' ').Append(mark.Bounds.Left).Append(',').Append(mark.Bounds.Top)
                     .Append(',').Append(mark.Bounds.Width).Append(',').Append(mark.Bounds.Height).Append(';');
             }
         }
         return text.ToString();
     }
 
-    [Theory]
-    [InlineData(ImGearARTSaveType.XML)]
-    [InlineData(ImGearARTSaveType.LEGACY)]
-    [InlineData(ImGearARTSaveType.WANG)]
-    public void PageOfMarksSavedAndLoadedBackIsEqual(ImGearARTSaveType form)
+    private static ImGearARTPage SaveAndLoad(ImGearARTPage page, ImGearARTSaveType form)
     {
-        ImGearARTPage page = PageOfMarks();
         MemoryStream stream = new MemoryStream();
         ImGearART.SavePage(page, stream, 0, ImGearSavingModes.OVERWRITE, form);
-
         stream.Position = 0;
-        ImGearARTPage back = ImGearART.LoadPage(stream, 0);
+        return ImGearART.LoadPage(stream, 0);
+    }
 
+    [Fact]
+    public void PageOfMarksSavedAsXmlLoadsBackEqual()
+    {
+        ImGearARTPage page = PageOfCurrentMarks();
+        ImGearARTPage back = SaveAndLoad(page, ImGearARTSaveType.XML);
         Assert.NotNull(back);
         Assert.Equal(Describe(page), Describe(back));
-        Assert.Equal(page.MarkCount, back.MarkCount);
+    }
+
+    [Theory]
+    [InlineData(ImGearARTSaveType.LEGACY)]
+    [InlineData(ImGearARTSaveType.WANG)]
+    public void PageOfMarksSavedInBinaryFormLoadsBackEqual(ImGearARTSaveType form)
+    {
+        ImGearARTPage page = PageOfLegacyMarks(form == ImGearARTSaveType.WANG);
+        ImGearARTPage back = SaveAndLoad(page, form);
+        Assert.NotNull(back);
+        Assert.Equal(Describe(page), Describe(back));
     }
 }

@@ -60,7 +60,7 @@ namespace A
         public const string DocumentStartTag = "<ARTDocument xmlns:xsd=\"http://www.w3.org/2001/XMLSchema\" xmlns:xsi=\"http://www.w3.org/2001/XMLSchema-instance\" xmlns=\"http://tempuri.org/ARTXMLStorage.xsd\">\n";
         public const string DocumentEndTag = "</ARTDocument>";
 
-        private ImGearARTLoadEvents loadEvents;
+        private ImGearARTLoadEvents loadEvents = new ImGearARTLoadEvents();
         public ArtXmlStorage()
         {
 

@@ -74,7 +74,7 @@ namespace A
 
 		internal ImGearRectangle OB
 		{
-			get { return new ImGearRectangle(C, D, E - C, F - D); }
+			get { return new ImGearRectangle(C, D, E - C + 1, F - D + 1); }
 			set
 			{
 				C = value.Left;
