@@ -369,21 +369,21 @@ namespace A
             private void WriteJpegFrame()
             {
                 ImageGear.Formats.ImGearSaveOptions saveOptions = new ImageGear.Formats.ImGearSaveOptions();
-                MBC.YZB jpegParameters;
+                App.Core.JpegCodec.JpegEncodeOptions jpegParameters;
                 // Lossy and baseline/extended syntaxes use codec mode 0; the lossless JPEG
                 // syntaxes use mode 1.
                 if (this.options.ZC == ImageGear.Formats.DICOM.ImGearDICOMTransferSyntaxes.JPEG_LOSSY
                     || this.options.ZC == ImageGear.Formats.DICOM.ImGearDICOMTransferSyntaxes.JPEG_BASELINE_PR_1
                     || this.options.ZC == ImageGear.Formats.DICOM.ImGearDICOMTransferSyntaxes.JPEG_EXTENDED_PR_2_4)
                 {
-                    jpegParameters = CGC.CR((MBC.ZZB)0);
+                    jpegParameters = CGC.CR(0);
                 }
                 else
                 {
-                    jpegParameters = CGC.CR((MBC.ZZB)1);
+                    jpegParameters = CGC.CR(1);
                 }
 
-                MBC.JD(this.page, this.writer, saveOptions, jpegParameters, this.rowReader);
+                App.Core.JpegCodec.SavePage(this.page, new VDBStream(this.writer), saveOptions, jpegParameters);
             }
 
             private void WriteRleFrame()

@@ -914,7 +914,7 @@ internal partial class CGC : LY
         public UFC.TFC VD;
         public VDB EH;
         public IY BK;
-        public WZB.TZB CK;
+        public PngCodec.JpegFormat.JpegFrameReader CK;
         public KFC.JFC DK;
     }
 }

@@ -35,7 +35,7 @@ namespace A
         private static BY OOB(ImGearDICOMTransferSyntaxes TS) { return GetPn(TS); }
         internal static int POB(VDB R) { return CombineAsUINT(R); }
         private static bool QOB(TransferSyntaxEncoding options) { return UseNormalizedPixels(options); }
-        private static MBC.YZB CR(MBC.ZZB Status) { return ComponentUpImageLicense(Status); }
+        private static App.Core.JpegCodec.JpegEncodeOptions CR(int Status) { return ComponentUpImageLicense(Status); }
         private static int AW(int[] array) { return BinaryLen(array); }
 
         /// <summary>
@@ -84,16 +84,16 @@ namespace A
             return ((HY)pn).QP(jp);
         }
 
-        static private MBC.YZB ComponentUpImageLicense(MBC.ZZB Status)
+        static private App.Core.JpegCodec.JpegEncodeOptions ComponentUpImageLicense(int Status)
         {
-            WZB.UZB info = ImGearCommonFormats.C();
+            PngCodec.JpegFormat.JpegOptions info = ImGearCommonFormats.C();
 
-            MBC.YZB ic = new MBC.YZB();
-            ic.B = (int)Status;
-            ic.A = info.KB;
-            ic.D = info.LB;
-            ic.E = false;
-            ic.C = info.PB;
+            // The core's JPEG encoder writes baseline only: Status (0 lossy, 1 lossless) has no setting there.
+            App.Core.JpegCodec.JpegEncodeOptions ic = new App.Core.JpegCodec.JpegEncodeOptions();
+            ic.Quality = info.Quality;
+            ic.DecimationType = info.DecimationType;
+            ic.OptimizeHuffman = false;
+            ic.Smoothing = info.Smoothing;
 
             return ic;
         }
@@ -477,15 +477,15 @@ namespace A
                     {
                         ABB byteOrder = dicomLoader.EH.BC;
                         VDB stream = dicomLoader.TQ();
-                        WZB jpegFilter = ImGearCommonFormats.B();
-                        WZB.UZB jpegInfo = ImGearCommonFormats.C();
+                        PngCodec.JpegFormat jpegFilter = ImGearCommonFormats.B();
+                        PngCodec.JpegFormat.JpegOptions jpegInfo = ImGearCommonFormats.C();
 
                         if (jpegFilter != null)
                         {
-                            dicomLoader.CK = (WZB.TZB)((LY)jpegFilter).RP(stream, dicomLoader.CR.S, false, (BY)jpegInfo);
+                            dicomLoader.CK = (PngCodec.JpegFormat.JpegFrameReader)jpegFilter.ReadHeader(new VDBStream(stream), dicomLoader.CR.S, false, jpegInfo);
                             dicomLoader.EH.BC = byteOrder;
 
-                            Page = ((LY)jpegFilter).UP(dicomLoader.CK);
+                            Page = jpegFilter.CreatePage(dicomLoader.CK);
 
                             if (dicomLoader.CR.B == ImGearDICOMPhotoInterpretations.
                                 PALETTE_COLOR)

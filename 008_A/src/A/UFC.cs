@@ -727,7 +727,7 @@ namespace A
             SQ(stream);
             if (this.CK != null)
             {
-               MBC.AB((LBB)page.DIB, stream, this.CK.YI);
+               App.Core.JpegCodec.ReadImage((Annotations.Model.AlignedDib)page.DIB, new VDBStream(stream), this.CK.Header);
             }
             else
             {
