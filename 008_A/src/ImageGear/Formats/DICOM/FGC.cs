@@ -6,9 +6,9 @@ using ImageGear.Formats;
 using ImageGear.Formats.Common;
 using ImageGear.Formats.DICOM;
 
-namespace ImageGear.Formats.DICOM {
+namespace A {
 /// Class declaration.
-internal partial class FGC: LY {
+internal partial class CGC: LY {
 
     public override BY PP() 
     {
@@ -16,14 +16,14 @@ internal partial class FGC: LY {
         return null;
     }
 
-    public override int WO(YDB file, BY options) 
+    public override int WO(VDB file, BY options) 
     {
         // Assume successful read.
 
         int result = 0;
 
-        XFC reader = new XFC(file);
-        reader.DK = options as NFC.MFC;
+        UFC reader = new UFC(file);
+        reader.DK = options as KFC.JFC;
         reader.EL();
         result = (int)reader.CR.L;
 
@@ -47,7 +47,7 @@ internal partial class FGC: LY {
     /// </summary>
     /// <param name="page"></param>
     /// <param name="file"></param>
-    private void UQ(ImGearRasterPage page, YDB file) {
+    private void UQ(ImGearRasterPage page, VDB file) {
         ImGearMetadataNode child = page.Metadata.Child;
     }
 
@@ -100,11 +100,11 @@ internal partial class FGC: LY {
         }
         return vr;
     }    
-    private void VOB(EGC writer, ImGearMetadataTree tree, bool wasMetadataWritten) 
+    private void VOB(BGC writer, ImGearMetadataTree tree, bool wasMetadataWritten) 
     {
         writer.Q(tree.Tag, UOB(tree), 0, wasMetadataWritten);
     }
-    private void WOB(EGC writer, ImGearMetadataTree tree, Boolean wasMetadataWritten) 
+    private void WOB(BGC writer, ImGearMetadataTree tree, Boolean wasMetadataWritten) 
     {
         ImGearMetadataDictionary.LookUp(ImGearMetadataFormats.ImGearMetaDataFormatDICOM, tree.Tag); 
         ImGearDICOMValueRepresentations vr = UOB(tree);
@@ -120,7 +120,7 @@ internal partial class FGC: LY {
             writer.Q(-73507, ImGearDICOMValueRepresentations.Unknown, 0, wasMetadataWritten);
         }
     }
-    private void XOB(EGC writer, ImGearMetadataTree tree, Boolean wasMetadataWritten) 
+    private void XOB(BGC writer, ImGearMetadataTree tree, Boolean wasMetadataWritten) 
     {
         Int32 previousTag = 0;
         Boolean first = true;
@@ -135,9 +135,9 @@ internal partial class FGC: LY {
                     if ( leaf.Tag == previousTag && first == false ) 
                     {
                         // Duplicate tags.
-                        ImGearWarning.D(ImGearErrorCodes.NotImplemented, THC.B(0x2FF44));
+                        ImGearWarning.D(ImGearErrorCodes.NotImplemented, QHC.B(0x2FF44));
                         if (EO) {
-                            MOB(THC.B(0x2FF6F) + Convert.ToString(previousTag, 16));
+                            MOB(QHC.B(0x2FF6F) + Convert.ToString(previousTag, 16));
                         }
                     }
                     else {
@@ -211,7 +211,7 @@ internal partial class FGC: LY {
     /// <param name="writer">INPUT : writer used to write metadata</param>
     /// <param name="wasMetadataWritten">INPUT : veriable used to preserve  "metadata was written" flag</param>
     /// <param name="value">INPUT : value of new data element</param>
-    private void ZOB(ImGearMetadataTree tree, ImGearDICOMTagsIDs tag, EGC writer, bool wasMetadataWritten, Object value) 
+    private void ZOB(ImGearMetadataTree tree, ImGearDICOMTagsIDs tag, BGC writer, bool wasMetadataWritten, Object value) 
     {
         ImGearMetadataLeaf leaf = YOB(tree, (ImGearDICOMTagsIDs)tag, true);
         // TransferSyntaxUID is always rewritten from the save options, even when the tree already
@@ -228,7 +228,7 @@ internal partial class FGC: LY {
             APB(tree, tag, writer, wasMetadataWritten);
         }
     }
-    private void APB(ImGearMetadataTree tree, ImGearDICOMTagsIDs tag, EGC writer, bool wasMetadataWritten) 
+    private void APB(ImGearMetadataTree tree, ImGearDICOMTagsIDs tag, BGC writer, bool wasMetadataWritten) 
     {
         ImGearMetadataLeaf leaf = YOB(tree, (ImGearDICOMTagsIDs)tag, true);
         if( leaf != null )
@@ -253,12 +253,12 @@ internal partial class FGC: LY {
     /// <param name="file">INPUT : file loader</param>
     /// <param name="pageTree">INPUT : metadata tree of the page</param>
     /// <param name="options">INPUT : saving options</param>
-    private void BPB(YDB file, ImGearMetadataTree pageTree, NFC.MFC options) 
+    private void BPB(VDB file, ImGearMetadataTree pageTree, KFC.JFC options) 
     {
         // Writing the meta header can change the AD flag, so it is saved here and restored once
         // the header is done.
         Boolean saved = options.AD;
-        EGC writer = new EGC(file, options);
+        BGC writer = new BGC(file, options);
         ImGearMetadataTree metaTree;
 
         // Child 6 is treated as the file meta group; if the page has none, a new empty tree is
@@ -286,7 +286,7 @@ internal partial class FGC: LY {
         // Check for media storage SOP instance UID.
         ZOB(metaTree, ImGearDICOMTagsIDs.MediaStorageSOPInstanceUID, writer, true, emptyUid);
 
-        ZOB(metaTree, ImGearDICOMTagsIDs.TransferSyntaxUID, writer, true, SGC.B(options.ZC));
+        ZOB(metaTree, ImGearDICOMTagsIDs.TransferSyntaxUID, writer, true, TransferSyntaxTable.GetUid(options.ZC));
 
         // Check for implementation class UID.
         ZOB(metaTree, ImGearDICOMTagsIDs.ImplementationClassUID, writer, true, emptyUid);
@@ -308,11 +308,11 @@ internal partial class FGC: LY {
     /// </summary>
     /// <param name="file">INPUT : file loader</param>
     /// <param name="tree">INPUT : metadata tree of the page</param>
-    private void CPB(YDB file, ImGearMetadataTree tree) 
+    private void CPB(VDB file, ImGearMetadataTree tree) 
     {
         //Create 128 zero-bytes
         Byte[] preamble = new Byte[VN];
-        UAB.O(preamble, (Byte)0);
+        RAB.O(preamble, (Byte)0);
 
         //Write extant preamble if exists
         ImGearMetadataLeaf leaf = YOB(tree, ImGearDICOMTagsIDs.Preamble, true);
@@ -331,7 +331,7 @@ internal partial class FGC: LY {
 
         // The four-byte prefix has to follow the 128-byte preamble straight away, so this must
         // come right after it.
-        file.IB(LBB.A(THC.B(0x2FED7))); //DICM
+        file.IB(IBB.A(QHC.B(0x2FED7))); //DICM
     }
 
     /// <summary>
@@ -340,11 +340,11 @@ internal partial class FGC: LY {
     /// <param name="file">INPUT : loader pointer</param>
     /// <param name="tree">INPUT : metadata tree of the page</param>
     /// <param name="options">INPUT : saving options</param>
-    private void DPB(YDB file, ImGearMetadataTree tree, NFC.MFC options) 
+    private void DPB(VDB file, ImGearMetadataTree tree, KFC.JFC options) 
     {
         // The preamble and meta header are always little-endian, whatever transfer syntax the
         // dataset uses.
-        file.BC = DBB.LittleEndian;
+        file.BC = ABB.LittleEndian;
 
         CPB(file, tree); //128 byte Preamble Section
         BPB(file, tree, options); //Preamble & Meta info
@@ -392,11 +392,11 @@ internal partial class FGC: LY {
         GPB(tree, tag, vr, value);
     }
 
-    private void JPB(ImGearMetadataTree tree, VFC info, Boolean saveMinMax) 
+    private void JPB(ImGearMetadataTree tree, SFC info, Boolean saveMinMax) 
     {
         //Create new image pixel module
         HPB(tree, ImGearDICOMTagsIDs.SamplesPerPixel, info.A);
-        HPB(tree, ImGearDICOMTagsIDs.PhotometricInterpretation, PGC.B(info.B));
+        HPB(tree, ImGearDICOMTagsIDs.PhotometricInterpretation, PhotoInterpretationTable.GetName(info.B));
 
         // Planar configuration is only meaningful with more than one sample, so for single-sample
         // images any old value is removed.
@@ -427,7 +427,7 @@ internal partial class FGC: LY {
         Boolean removeSpacing = false;
         // Unitless resolution is written as an aspect ratio and real units as a spacing; the two
         // are never both kept, and if either would be written with zero values, both are removed.
-        if (info.Q == ImGearResolutionUnits.Unitless)
+        if (info.Q == ImGearResolutionUnits.NO_ABS)
         {
             if (info.P != 0 && info.O != 0)
             {
@@ -507,16 +507,16 @@ internal partial class FGC: LY {
         }
 
     }
-    private void KPB(YDB file, Int64 position)
+    private void KPB(VDB file, Int64 position)
     {
-        file.OB(position, UDB.Begin);
+        file.OB(position, RDB.Begin);
         // Seeking past the end leaves the position short of the target, so the gap is filled with
         // zero bytes up to the requested offset.
         if (file.GB != position)
         {
             // Insert pad byte.
             Byte[] padding = new Byte[position - file.GB];
-            UAB.O(padding, (Byte)0);
+            RAB.O(padding, (Byte)0);
             file.IB(padding);
         }
     }
@@ -536,9 +536,9 @@ internal partial class FGC: LY {
     /// <param name="saveMode">INPUT : save mode </param>
     /// <param name="saveOptions">INPUT : save options</param>
     /// <param name="formatOptions">INPUT : DICOM save format parameters</param>
-    public override void EQ(ImGearRasterPage page, YDB file, Int32 pageNumber, ImGearCompressions compression, ImGearSavingModes saveMode, ImGearSaveOptions saveOptions, BY formatOptions) 
+    public override void EQ(ImGearRasterPage page, VDB file, Int32 pageNumber, ImGearCompressions compression, ImGearSavingModes saveMode, ImGearSaveOptions saveOptions, BY formatOptions) 
     {
-        NFC.MFC options = (NFC.MFC)formatOptions;
+        KFC.JFC options = (KFC.JFC)formatOptions;
 
         #region Compression checking
         using ( XY bitmapInfo = GQ(page, formatOptions, compression, saveOptions))
@@ -561,13 +561,13 @@ internal partial class FGC: LY {
 // Save image module:
 //     PixelDataGroup
 
-        XFC reader = new XFC(file);
+        UFC reader = new UFC(file);
         reader.DK = options;
 
-        YGC syntax = VGC.B(options.ZC);
+        TransferSyntaxEncoding syntax = TransferSyntaxEncodingTable.GetEncoding(options.ZC);
 
-        VFC info = page.DIB.IsEmpty() ? null : new VFC(bitmapInfo, options, page);
-        EGC writer = new EGC(file, options, page, bitmapInfo, info);
+        SFC info = page.DIB.IsEmpty() ? null : new SFC(bitmapInfo, options, page);
+        BGC writer = new BGC(file, options, page, bitmapInfo, info);
 
         #endregion
         #region SaveSingle
@@ -580,9 +580,9 @@ internal partial class FGC: LY {
                 // This inner check cannot succeed inside the enclosing non-empty test.
                 if( page.DIB.IsEmpty() )
                 {
-                    ImGearException.ThrowError(ImGearErrorCodes.NullPointer, THC.B(0x2FF9E));
+                    ImGearException.ThrowError(ImGearErrorCodes.NullPointer, QHC.B(0x2FF9E));
                 }
-                Int64 position = file.OB(0, UDB.Begin);
+                Int64 position = file.OB(0, RDB.Begin);
 
                 // First step - find total nr of frames
                 reader.EL();
@@ -590,9 +590,9 @@ internal partial class FGC: LY {
 
                 // The three accepted pairs are listed in the comment below; each pair compares the
                 // requested syntax with the one read from the file.
-                if (syntax.A == reader.XJ.C ||
-                    syntax.A == ImGearDICOMTransferSyntaxes.JPEG_LOSSY && reader.XJ.C == ImGearDICOMTransferSyntaxes.JPEG_BASELINE_PR_1 ||
-                    syntax.A == ImGearDICOMTransferSyntaxes.JPEG_LS_LOSSLESS && reader.XJ.C == ImGearDICOMTransferSyntaxes.JPEG_LOSSLESS_NONH_PR_14)
+                if (syntax.Syntax == reader.XJ.C ||
+                    syntax.Syntax == ImGearDICOMTransferSyntaxes.JPEG_LOSSY && reader.XJ.C == ImGearDICOMTransferSyntaxes.JPEG_BASELINE_PR_1 ||
+                    syntax.Syntax == ImGearDICOMTransferSyntaxes.JPEG_LS_LOSSLESS && reader.XJ.C == ImGearDICOMTransferSyntaxes.JPEG_LOSSLESS_NONH_PR_14)
                 {
                     // (1) Transfer synthax match:
                     //     no stream manipulation needed
@@ -610,7 +610,7 @@ internal partial class FGC: LY {
                         if (reader.CR.M == 0)
                         {
                             // Encapsulated.
-                            ImGearException.ThrowError(ImGearErrorCodes.NotImplemented, THC.B(0x2FFD1));
+                            ImGearException.ThrowError(ImGearErrorCodes.NotImplemented, QHC.B(0x2FFD1));
                             // Encapsulated data has no fixed-size frame offset to extend, so
                             // appending is refused before anything is written.
                             return;
@@ -621,22 +621,21 @@ internal partial class FGC: LY {
                             // Write extra frame if not finalized.
 
                             // Move writer & fix DICOM to include number of frames.
-                            file.BC = syntax.B;
+                            file.BC = syntax.Order;
                             // The number-of-frames value is rewritten in place at its recorded
                             // offset, which has to happen before the pixel data is touched,
                             // because the later writes depend on the new count.
-                            file.OB(reader.CR.M, UDB.Begin);
+                            file.OB(reader.CR.M, RDB.Begin);
                             reader.YJ.I((UInt32)frameCount);
                             reader.CR.S = frameCount - 1;
-                            if (syntax.D == ImGearCompressions.JPEGLossy8 ||
-                                syntax.D == ImGearCompressions.JPEGLossy12 ||
-                                syntax.D == ImGearCompressions.JPEGLossLess )
+                            // The lossy 8/12-bit and lossless JPEG syntaxes all carry the JPEG compression.
+                            if (syntax.Compression == ImGearCompressions.JPEG)
                             {
                                 // Allow full partial rewrite of JPEG.
-                                RFC rewriter = new RFC(file, page, bitmapInfo, syntax, info, options);
+                                OFC rewriter = new OFC(file, page, bitmapInfo, syntax, info, options);
 
                                 // Write all frames + add immediately after load into file so previous data isn't lost.
-                                file.OB(reader.CR.J, UDB.Begin);
+                                file.OB(reader.CR.J, RDB.Begin);
 
                                 reader.AR();
                                 rewriter.H(true);
@@ -644,7 +643,7 @@ internal partial class FGC: LY {
                             else
                             {
                                 // Move 4 bytes back to get around pixel data insert count.
-                                file.OB(reader.CR.J - 4u, UDB.Begin);
+                                file.OB(reader.CR.J - 4u, RDB.Begin);
 
                                 // Write number of bytes in frame. NOTE: assumes fixed length compression.
                                 file.IB((UInt32)reader.CR.AB * frameCount);
@@ -653,17 +652,17 @@ internal partial class FGC: LY {
                                 KPB(file, reader.CR.J + reader.CR.AB * (frameCount - 1));
 
                                 // Write all processed frames.
-                                new RFC(file, page, bitmapInfo, syntax, info, options).H(false);
+                                new OFC(file, page, bitmapInfo, syntax, info, options).H(false);
                             }
                             return;
                         }
                         else {
-                            ImGearException.ThrowError(ImGearErrorCodes.NullPointer, THC.B(0x3004C));
+                            ImGearException.ThrowError(ImGearErrorCodes.NullPointer, QHC.B(0x3004C));
                             return;
                         }
                     }
                     else {
-                        ImGearException.ThrowError(ImGearErrorCodes.DLLModuleNotFound, THC.B(0x300A9));
+                        ImGearException.ThrowError(ImGearErrorCodes.DLLModuleNotFound, QHC.B(0x300A9));
                         return;
                     }
                 }
@@ -671,7 +670,7 @@ internal partial class FGC: LY {
                     // Any transfer syntax other than an exact match, lossy JPEG over a baseline
                     // JPEG file, or JPEG-LS lossless over a lossless JPEG file is rejected here,
                     // so appending never re-encodes existing frames into another syntax.
-                    ImGearException.ThrowError((ImGearErrorCodes)FO, THC.B(0x300FC));
+                    ImGearException.ThrowError((ImGearErrorCodes)FO, QHC.B(0x300FC));
                     return;
                 }
             }
@@ -699,7 +698,7 @@ internal partial class FGC: LY {
             DPB(file, pageTree, options);
         }
 
-        file.BC = syntax.B;
+        file.BC = syntax.Order;
 
         // Update parameters that could have changed during this run.
         ImGearMetadataTree dataset;
@@ -724,7 +723,7 @@ internal partial class FGC: LY {
             {
                 if (page.DICOMDisplaySettings != null && bitmapInfo.D )
                 {
-                     (page.DICOMDisplaySettings as ImGearDICOMDisplaySettings).AB(dataset);
+                     (page.DICOMDisplaySettings as ImGearDICOMDisplaySettings).UpdateObjectsMetadataTreeFromThis(dataset);
                 }
                 else
                 {
@@ -751,7 +750,7 @@ internal partial class FGC: LY {
                         displaySettings.Inverted = false;
                     }
                     
-                    displaySettings.AB(dataset);
+                    displaySettings.UpdateObjectsMetadataTreeFromThis(dataset);
                 }
             }
 
@@ -759,7 +758,7 @@ internal partial class FGC: LY {
             // each other.
             dataset.Children.Sort();
         }
-        XOB(writer, dataset, syntax.C);
+        XOB(writer, dataset, syntax.ExplicitVR);
         #endregion
             }
     }
@@ -768,9 +767,9 @@ internal partial class FGC: LY {
     }
     private void IQ() {
         A = ImGearFormats.ImGearFormatDICOM;
-        B = THC.B(0x1171);
-        C = THC.B(0x30175);
-        D = THC.B(0x2FD59);
+        B = QHC.B(0x1171);
+        C = QHC.B(0x30175);
+        D = QHC.B(0x2FD59);
     }
 
     #endregion IODs 
@@ -844,9 +843,9 @@ internal partial class FGC: LY {
         return new String(chars);
     }
 
-    public override void TP(ImGearRasterPage page, YDB file, IY loader) 
+    public override void TP(ImGearRasterPage page, VDB file, IY loader) 
     {
-        XFC reader = (XFC)loader;
+        UFC reader = (UFC)loader;
 
         ImGearDIB dib = page.DIB;
 
@@ -857,7 +856,7 @@ internal partial class FGC: LY {
         }
         else
         {
-            ImGearException.ThrowError(ImGearErrorCodes.IsNull, THC.B(0x301DE));
+            ImGearException.ThrowError(ImGearErrorCodes.IsNull, QHC.B(0x301DE));
         }
 
         ImGearDICOMDisplaySettings settings = page.DICOMDisplaySettings as ImGearDICOMDisplaySettings;
@@ -872,19 +871,19 @@ internal partial class FGC: LY {
             settings.UpdateDisplaySummaryLUT(page.DIB); // update summary LUT by VOI and Modality transformation
         }
      }
-    internal class OFC { // internal class for reading pallete
+    internal partial class LFC { // internal class for reading pallete
         public int A; //clut size
         public int B; // index of the first element
         public int C; // bits per element
         public UInt16[] D = null; // data
-        public OFC( int size )
+        public LFC( int size )
         {
             this.A = size;
             B = 0;
             C = 16;
             D = new UInt16[size];
         }
-        public OFC(ImGearMetadataTree tree, ImGearDICOMTagsIDs descriptorTag, ImGearDICOMTagsIDs dataTag, Boolean flag) {
+        public LFC(ImGearMetadataTree tree, ImGearDICOMTagsIDs descriptorTag, ImGearDICOMTagsIDs dataTag, Boolean flag) {
             ImGearMetadataNode node = tree.Children.LookUp((int)descriptorTag); //pallete descriptor
             ImGearMetadataLeaf leaf;
 
@@ -922,7 +921,8 @@ internal partial class FGC: LY {
                 }
             }
         }
-        public OFC(ImGearMetadataTree tree, ImGearDICOMTagsIDs descriptorTag, ImGearDICOMTagsIDs dataTag, DBB byteOrder) {
+#if FGC_TWINS // twin of LFC's byte-order constructor in CGC.2.cs, which is built
+        public LFC(ImGearMetadataTree tree, ImGearDICOMTagsIDs descriptorTag, ImGearDICOMTagsIDs dataTag, ABB byteOrder) {
             ImGearMetadataNode node = tree.Children.LookUp((int)descriptorTag); //pallete descriptor
             ImGearMetadataLeaf leaf;
 
@@ -975,10 +975,10 @@ internal partial class FGC: LY {
                             if( byteCount == data.Length << 1 )
                             {  
                                 if( words != null ) {
-                                    data = UAB.A(byteCount, words, 0, byteOrder);
+                                    data = RAB.A(byteCount, words, 0, byteOrder);
                                 }
                                 else {
-                                    data = UAB.A(byteCount, (Int16[])data, 0, byteOrder);
+                                    data = RAB.A(byteCount, (Int16[])data, 0, byteOrder);
                                 }
                             }
                         }
@@ -1008,7 +1008,9 @@ internal partial class FGC: LY {
                 }
             }
         }
+#endif
     }
+#if FGC_TWINS // twin of OFC, the pixel-data writer in CGC.2.cs, which is built
     internal partial class RFC {
         private YDB A;
         private VFC B;
@@ -1057,5 +1059,6 @@ internal partial class FGC: LY {
 
         public QFC H; // delegate bound in the constructor
     }
+#endif
 }
 }
