@@ -127,6 +127,12 @@ namespace ImageGear.Formats
 		Xdp = PS,
 		Xmp = XMP,
 		NOT_RECOGNIZED = UNKNOWN,
+		// DICOM, numbered as ImGearFormats; the other names are the spellings the DICOM codec (008) uses
+		DICOM = 39,
+		ImGearFormatDICOM = DICOM,
+		ImGearMetaDataFormatDICOM = DICOM,
+		ImGearMetadataDICOM = DICOM,
+		ImGeareMFDicom3 = DICOM,
 
 	};
 	[Serializable]
