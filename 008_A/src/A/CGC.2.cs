@@ -292,7 +292,8 @@ namespace A
 
             private void WriteRleSegment(int channel)
             {
-                WZ encoder = new SZ();
+                App.ByteConversion.ScanlineEncoder encoder = new Annotations.Model.PackBitsEncoder();
+                VDBStream output = new VDBStream(this.writer);
                 byte[] line = new byte[this.Page.DIB.Width];
 
                 int row = 0;
@@ -308,18 +309,18 @@ namespace A
                         // channel is copied into line first.
                         if (this.rowReader.C.Length == 1)
                         {
-                            encoder.P(this.writer, bytes, data.Offset, line.Length);
+                            encoder.Encode(output, bytes, data.Offset, line.Length);
                         }
                         else
                         {
                             this.ExtractChannel(bytes, data.Offset, line, channel);
-                            encoder.P(this.writer, line, 0, line.Length);
+                            encoder.Encode(output, line, 0, line.Length);
                         }
                     }
                     else if (data.Content is short[])
                     {
                         this.ExtractChannel(data.Content as short[], data.Offset, line, channel);
-                        encoder.P(this.writer, line, 0, line.Length);
+                        encoder.Encode(output, line, 0, line.Length);
                     }
 
                     row++;
@@ -363,7 +364,7 @@ namespace A
                 ImageGear.Formats.ImGearSaveOptions saveOptions = new ImageGear.Formats.ImGearSaveOptions();
                 LY filter = (LY)ImageGear.Formats.ImGearFileFormats.Filters.Get((ImageGear.Formats.ImGearFormats)45);
                 BY codecParameters = CGC.OOB(this.options.ZC);
-                filter.EQ(this.page, this.writer, 0, ImageGear.Formats.ImGearCompressions.JPEG2K, 0, saveOptions, codecParameters, this.rowReader);
+                filter.EQ(this.page, this.writer, 0, ImageGear.Formats.ImGearCompressions.JPEG2K, 0, saveOptions, codecParameters);
             }
 
             private void WriteJpegFrame()
@@ -699,7 +700,7 @@ namespace A
 
                 this.P = options.GD;
                 this.O = new CGC.OFC(this.C, source, imageInfo);
-                if (leaf.Format == ImageGear.Formats.ImGearMetadataFormats.Native)
+                if (leaf.Format == ImageGear.Formats.ImGearMetadataFormats.DICOM)
                 {
                     // if value contains Native Type, we should use this type
                     // native type is stored inside of value representation
@@ -756,7 +757,7 @@ namespace A
                     }
                 }
 
-                if (leaf.Format == ImageGear.Formats.ImGearMetadataFormats.Native)
+                if (leaf.Format == ImageGear.Formats.ImGearMetadataFormats.DICOM)
                 {
                     // if value contains Native Type, we should use this type
                     // native type is stored inside of value representation

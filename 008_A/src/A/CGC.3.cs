@@ -346,7 +346,7 @@ internal partial class CGC : LY
         private ImGearDICOMValueRepresentations OB(int tag)
         {
             ImGearDICOMValueRepresentations result = ImGearDICOMValueRepresentations.None;
-            IImGearMetadataDictRecord IImgRecord = ImGearMetadataDictionary.LookUp(ImGearMetadataFormats.DICOM, tag);
+            IImGearMetadataDictRecord IImgRecord = ImageGear.Core.ImGearMetadataDictionary.LookUp(ImGearMetadataFormats.DICOM, tag);
             // A tag of 0 marks a lookup that found nothing; in that case, and when the dictionary
             // gives Unknown, the method returns None.
             if (IImgRecord.Tag != 0)
@@ -749,7 +749,7 @@ internal partial class CGC : LY
             }
 
 
-            if (_palette.E)
+            if (_palette.IsFinalized)
                 H = ImGearDICOMPixelRepresenations.COMPLEMENT_2S;
             else
                 H = ImGearDICOMPixelRepresenations.UNSIGNED;

@@ -1268,7 +1268,7 @@ namespace A
 						A = ( ImGearDICOMTagsIDs )( ( uint )C << 16 | ( uint )D );
 
 						IImGearMetadataDictRecord record = 
-							ImGearMetadataDictionary.LookUp( ImGearMetadataFormats.DICOM, ( int )A );
+							ImageGear.Core.ImGearMetadataDictionary.LookUp( ImGearMetadataFormats.DICOM, ( int )A );
 
 						if( record is ImGearDICOMMetadataDictRecord )
 						{

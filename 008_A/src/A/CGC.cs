@@ -77,11 +77,9 @@ namespace A
         private static BY GetPn(ImGearDICOMTransferSyntaxes TS)
         {
             LY pn = (LY)ImGearFileFormats.Filters.Get((ImGearFormats)45);
-            HY.GY jp = new HY.GY();
-            jp.A = true;
-            jp.B = (TS == ImGearDICOMTransferSyntaxes.JPEG_2K_LOSSLESS_ONLY);
-
-            return ((HY)pn).QP(jp);
+            // The core's format base has no compress-settings call (QP with the settings GY: A set, B lossless
+            // only): the filter's own parameters are used.
+            return pn.PP();
         }
 
         static private App.Core.JpegCodec.JpegEncodeOptions ComponentUpImageLicense(int Status)
@@ -230,21 +228,21 @@ namespace A
             switch (TS)
             {
                 case ImGearDICOMTransferSyntaxes.JPEG_BASELINE_PR_1:
-                    rules.Add(new EZ((ImGearColorSpaceIDs)1, 8, 0, null));
-                    rules.Add(new EZ((ImGearColorSpaceIDs)2, 8, 0, null));
+                    rules.Add(new App.Core.ChannelSpec((ImGearColorSpaceIDs)1, 8, 0, null));
+                    rules.Add(new App.Core.ChannelSpec((ImGearColorSpaceIDs)2, 8, 0, null));
                     break;
 
                 case ImGearDICOMTransferSyntaxes.JPEG_EXTENDED_PR_2_4:
                 case ImGearDICOMTransferSyntaxes.JPEG_LOSSY:
                     {	//lossy 8 - 12
-                        rules.Add(new EZ((ImGearColorSpaceIDs)1, 8, 0, null));
-                        rules.Add(new EZ((ImGearColorSpaceIDs)2, 8, 0, null));
+                        rules.Add(new App.Core.ChannelSpec((ImGearColorSpaceIDs)1, 8, 0, null));
+                        rules.Add(new App.Core.ChannelSpec((ImGearColorSpaceIDs)2, 8, 0, null));
                         // Lossy JPEG allows single-channel depths from 8 up to
                         // DICOM_BINARY_FLAG_LEN, that is 8 to 12 bits; the constant is reused here
                         // only as the upper limit.
                         for (int i = 9; i <= DICOM_BINARY_FLAG_LEN; i++)
                         {
-                            rules.Add(new EZ((ImGearColorSpaceIDs)2, i, 0, null));
+                            rules.Add(new App.Core.ChannelSpec((ImGearColorSpaceIDs)2, i, 0, null));
                         }
 
                         // Signed input clears signFlag and leaves the switch at once, so the
@@ -276,14 +274,14 @@ namespace A
                 case ImGearDICOMTransferSyntaxes.JPEG_LOSSLESS_NONH_FIRSTORDER_PR_14:
                 case ImGearDICOMTransferSyntaxes.JPEG_LOSSLESS:
                     {
-                        rules.Add(new EZ((ImGearColorSpaceIDs)1, 8, 0, null));
-                        rules.Add(new EZ((ImGearColorSpaceIDs)2, 8, 0, null));
-                        rules.Add(new EZ((ImGearColorSpaceIDs)3, 8, 0, null));
+                        rules.Add(new App.Core.ChannelSpec((ImGearColorSpaceIDs)1, 8, 0, null));
+                        rules.Add(new App.Core.ChannelSpec((ImGearColorSpaceIDs)2, 8, 0, null));
+                        rules.Add(new App.Core.ChannelSpec((ImGearColorSpaceIDs)3, 8, 0, null));
                         // Lossless JPEG, JPEG 2000 and RLE allow single-channel depths from 9 to
                         // 16 bits.
                         for (int i = 9; i <= 16; i++)
                         {
-                            rules.Add(new EZ((ImGearColorSpaceIDs)2, i, 0, null));
+                            rules.Add(new App.Core.ChannelSpec((ImGearColorSpaceIDs)2, i, 0, null));
                         }
                         break;
                     }
@@ -296,12 +294,12 @@ namespace A
                         if (!IsJpeg2000FilterAvailable() || GetPn(dsz.ZC) == null)
                             break;
 
-                        rules.Add(new EZ((ImGearColorSpaceIDs)2, 8, 0, null));
-                        rules.Add(new EZ((ImGearColorSpaceIDs)1, 8, 0, null));
+                        rules.Add(new App.Core.ChannelSpec((ImGearColorSpaceIDs)2, 8, 0, null));
+                        rules.Add(new App.Core.ChannelSpec((ImGearColorSpaceIDs)1, 8, 0, null));
 
                         for (int i = 9; i <= 16; i++)
                         {
-                            rules.Add(new EZ((ImGearColorSpaceIDs)2, i, 0, null));
+                            rules.Add(new App.Core.ChannelSpec((ImGearColorSpaceIDs)2, i, 0, null));
                         }
                     }
                     break;
@@ -309,8 +307,8 @@ namespace A
                     {
                         ImGearColorSpaceIDs rleColorSpace = (ImGearColorSpaceIDs)1;
 
-                        rules.Add(new EZ((ImGearColorSpaceIDs)2, 8, 0, null));
-                        rules.Add(new EZ((ImGearColorSpaceIDs)3, 8, 0, null));
+                        rules.Add(new App.Core.ChannelSpec((ImGearColorSpaceIDs)2, 8, 0, null));
+                        rules.Add(new App.Core.ChannelSpec((ImGearColorSpaceIDs)3, 8, 0, null));
                         // For plane-by-plane RLE the page's own color space is allowed at 8 bits;
                         // in any other case the extra rule uses color space id 1.
                         if (dsz.CD == ImGearDICOMPlanarConfigurations.PLANE_BY_PLANE && Data.DIB != null)
@@ -319,41 +317,42 @@ namespace A
                             colorSpace = Page.DIB.ColorSpace;
                             rleColorSpace = colorSpace.Value;
                         }
-                        rules.Add(new EZ(rleColorSpace, 8, 0, null));
+                        rules.Add(new App.Core.ChannelSpec(rleColorSpace, 8, 0, null));
                         for (int i = 9; i <= 16; i++)
                         {
-                            rules.Add(new EZ((ImGearColorSpaceIDs)2, i, 0, null));
+                            rules.Add(new App.Core.ChannelSpec((ImGearColorSpaceIDs)2, i, 0, null));
                         }
                         break;
                     }
                 default: //others
-                    rules.Add(new EZ((ImGearColorSpaceIDs)2, 8, 0, null));
+                    rules.Add(new App.Core.ChannelSpec((ImGearColorSpaceIDs)2, 8, 0, null));
                     // Uncompressed and other transfer syntaxes allow single-channel depths up to
                     // 32 bits.
                     for (int i = 9; i <= 32; i++)
                     {
-                        rules.Add(new EZ((ImGearColorSpaceIDs)2, i, 0, null));
+                        rules.Add(new App.Core.ChannelSpec((ImGearColorSpaceIDs)2, i, 0, null));
                     }
-                    rules.Add(new EZ((ImGearColorSpaceIDs)3, 8, 0, null));
-                    rules.Add(new EZ((ImGearColorSpaceIDs)1, 8, 0, null));
+                    rules.Add(new App.Core.ChannelSpec((ImGearColorSpaceIDs)3, 8, 0, null));
+                    rules.Add(new App.Core.ChannelSpec((ImGearColorSpaceIDs)1, 8, 0, null));
                     break;
 
             }
             // set the flags for possible signedness info and photo iterpretation, that's all
-            BZ flags = new BZ();
-            flags.A = signFlag;
-            flags.B = photoFlag;
+            // The core's conversion flag holds one bit: it carries the photometric flag (read back from the
+            // writer's Transparency); the signedness reaches the writer as its IsFinalized (the page's Signed).
+            App.Core.ConversionFlag flags = new App.Core.ConversionFlag();
+            flags.Enabled = photoFlag;
 
-            foreach (EZ Rule in rules)
+            foreach (App.Core.ChannelSpec Rule in rules)
             {
                 // The signedness and photometric flags apply only to rules whose color space id is
                 // 2, the single-channel rules; other rules keep their own settings.
-                if (Rule.B.Value == (ImGearColorSpaceIDs)2)
-                    Rule.F = flags;
+                if (Rule.Space.Value == (ImGearColorSpaceIDs)2)
+                    Rule.Transform = flags;
             }
 
             // create generic writer
-            writer = GZ.U(Data, rules, SaveOpts, Unique);
+            writer = (XY)App.Core.ConversionMatcher.PrepareSave(Data, rules, SaveOpts, Unique);
 
 
             // Now we found the conversion complited and writer initialized
@@ -407,7 +406,7 @@ namespace A
                             LY jp2kFilter = (LY)ImGearFileFormats.Filters.Get((ImGearFormats)45);
                             if (jp2kFilter != null)
                             {
-                                BY compressFilter = ((HY)jp2kFilter).PP();
+                                BY compressFilter = jp2kFilter.PP();
 
                                 dicomLoader.BK = jp2kFilter.RP(stream, dicomLoader.CR.S, false, compressFilter);
 

@@ -89,11 +89,11 @@ namespace A
         {
             // Only the metadata of page 0 is read here, which is enough to find a waveform
             // sequence in the data set.
-            ImGearMetadataNode metadataRoot = ((HY)m_directoryDecoder).KP(stream, 0, MY.IGIMG_RD_META_DATA_ONLY, parameters).Metadata.Child;
+            ImGearMetadataNode metadataRoot = m_directoryDecoder.LoadPage(new VDBStream(stream), 0, MY.LoadMetadata, parameters).Metadata.Child;
             ImGearMetadataNode metadataNode = (metadataRoot as ImGearMetadataTree).Children.LookUp(new Enum[] { ImageGear.Formats.DICOM.ImGearDICOMTagsIDs.DataSet, ImageGear.Formats.DICOM.ImGearDICOMTagsIDs.WaveformSequence });
             if (metadataNode == null)
             {
-                return ((HY)m_directoryDecoder).WO(stream, parameters);
+                return m_directoryDecoder.WO(stream, parameters);
             }
             else
             {
@@ -103,7 +103,7 @@ namespace A
 
         public override ImGearPage KP(VDB stream, int pageIndex, MY flags, BY parameters)
         {
-            ImGearPage page = ((HY)m_directoryDecoder).KP(stream, pageIndex, flags, parameters);
+            ImGearPage page = m_directoryDecoder.LoadPage(new VDBStream(stream), pageIndex, flags, parameters);
 
             // A nonzero bit depth means the page carries raster data, so it is returned as decoded
             // and the waveform check is skipped.
@@ -124,7 +124,7 @@ namespace A
             (m_loadingSequence as DHC).NPB(page);
             try
             {
-                return m_loadingSequence.XO(stream, pageIndex, flags, new CY(), null);
+                return m_loadingSequence.LoadPage(new VDBStream(stream), pageIndex, flags, new CY(), null);
             }
             catch (FileNotFoundException e)
             {
@@ -141,7 +141,7 @@ namespace A
 
         public override ImGearRasterPage LP(VDB stream, int pageIndex, MY flags, BY parameters)
         {            
-            JY header = ZP(stream, pageIndex, ((int)(flags) & (int)(MY.IGIMG_RD_META_DATA_ONLY)) != 0, parameters);
+            JY header = ZP(stream, pageIndex, ((int)(flags) & (int)(MY.LoadMetadata)) != 0, parameters);
             if ( header == null)
             {
                 ImageGear.Core.ImGearException.ThrowError(ImGearErrorCodes.INCORRECT_ATTRIBUTE);
@@ -150,7 +150,7 @@ namespace A
             // The palette must be set and the image allocated before AQ runs, since AQ fills the
             // already allocated DIB. Without the raster-data flag the page keeps its header
             // geometry but gets no pixel buffer.
-            if (((int)(flags) & (int)(MY.IGIMG_RD_RASTER_DATA)) != 0)
+            if (((int)(flags) & (int)(MY.LoadImage)) != 0)
             {
                 page.DIB.Palette = ((IY)header).CL;
                 page.DIB.AllocateImage();
@@ -162,7 +162,7 @@ namespace A
         
         public override ImGearDocument MP(VDB stream, int firstPage, int pageCount, MY flags, BY parameters)
         {
-            return ((HY)m_directoryDecoder).MP(stream, firstPage, pageCount, flags, parameters);
+            return m_directoryDecoder.LoadDocument(new VDBStream(stream), firstPage, pageCount, flags, parameters);
         }
 
         /// <summary>
@@ -232,7 +232,7 @@ namespace A
                 CheckJpegBaselineBitDepth(page, parameters);
             }
 
-            ((HY)m_directoryDecoder).NP(page, stream, pageIndex, compression, savingMode, options, parameters);
+            m_directoryDecoder.SavePage(page, new VDBStream(stream), pageIndex, compression, savingMode, options, parameters);
         }
 
         /// <summary>
@@ -252,7 +252,7 @@ namespace A
                 }
             }
 
-            ((HY)m_directoryDecoder).OP(document, stream, pageIndex, compression, savingMode, options, parameters);
+            m_directoryDecoder.SaveDocument(document, new VDBStream(stream), pageIndex, compression, savingMode, options, parameters);
         }
 
         private void InitializeFormatInfo()

@@ -82,7 +82,7 @@ internal partial class CGC: LY {
         }
         else
         {
-            IImGearMetadataDictRecord record = ImGearMetadataDictionary.LookUp(ImGearMetadataFormats.ImGearMetaDataFormatDICOM, node.Tag);
+            IImGearMetadataDictRecord record = ImageGear.Core.ImGearMetadataDictionary.LookUp(ImGearMetadataFormats.ImGearMetaDataFormatDICOM, node.Tag);
             // A tag of zero in the returned record means the dictionary does not know the tag, so
             // the VR stored on the leaf is used, and Unknown is used if there is none.
             if (record.Tag != 0)
@@ -106,7 +106,7 @@ internal partial class CGC: LY {
     }
     private void WOB(BGC writer, ImGearMetadataTree tree, Boolean wasMetadataWritten) 
     {
-        ImGearMetadataDictionary.LookUp(ImGearMetadataFormats.ImGearMetaDataFormatDICOM, tree.Tag); 
+        ImageGear.Core.ImGearMetadataDictionary.LookUp(ImGearMetadataFormats.ImGearMetaDataFormatDICOM, tree.Tag); 
         ImGearDICOMValueRepresentations vr = UOB(tree);
 
         if( tree.Tag == -73728 ) // item
@@ -378,7 +378,7 @@ internal partial class CGC: LY {
 
     internal static void HPB(ImGearMetadataTree tree, ImGearDICOMTagsIDs tag, Object value) 
     {
-        ImGearDICOMValueRepresentations vr = ((ImGearDICOMMetadataDictRecord)ImGearMetadataDictionary.LookUp(ImGearMetadataFormats.ImGearMetaDataFormatDICOM, (Int32)tag)).ValueRepresentation;
+        ImGearDICOMValueRepresentations vr = ((ImGearDICOMMetadataDictRecord)ImageGear.Core.ImGearMetadataDictionary.LookUp(ImGearMetadataFormats.ImGearMetaDataFormatDICOM, (Int32)tag)).ValueRepresentation;
 
         // Add data element.
         FPB(tree, tag, vr, value);
@@ -386,7 +386,7 @@ internal partial class CGC: LY {
 
     internal static void IPB(ImGearMetadataTree tree, ImGearDICOMTagsIDs tag, Object value) 
     {
-        ImGearDICOMValueRepresentations vr = ((ImGearDICOMMetadataDictRecord)ImGearMetadataDictionary.LookUp(ImGearMetadataFormats.ImGearMetaDataFormatDICOM, (Int32)tag)).ValueRepresentation;
+        ImGearDICOMValueRepresentations vr = ((ImGearDICOMMetadataDictRecord)ImageGear.Core.ImGearMetadataDictionary.LookUp(ImGearMetadataFormats.ImGearMetaDataFormatDICOM, (Int32)tag)).ValueRepresentation;
 
         // Add data element.
         GPB(tree, tag, vr, value);
@@ -721,7 +721,7 @@ internal partial class CGC: LY {
             // Create a default window if no window is found in the DICOM display settings.
             if (bitmapInfo.A.Value == ImGearColorSpaceIDs.BlackIsZero) 
             {
-                if (page.DICOMDisplaySettings != null && bitmapInfo.D )
+                if (page.DICOMDisplaySettings != null && bitmapInfo.IsDisposed )
                 {
                      (page.DICOMDisplaySettings as ImGearDICOMDisplaySettings).UpdateObjectsMetadataTreeFromThis(dataset);
                 }
@@ -741,7 +741,7 @@ internal partial class CGC: LY {
                     
                     // Inversion is kept from the page only in the default-window path, and only
                     // when H.B is set.
-                    if (page.DICOMDisplaySettings != null && !bitmapInfo.D && bitmapInfo.H.B )
+                    if (page.DICOMDisplaySettings != null && !bitmapInfo.IsDisposed && bitmapInfo.Transparency.Enabled )
                     {
                         displaySettings.Inverted = page.DICOMDisplaySettings.Inverted;
                     }
@@ -766,7 +766,7 @@ internal partial class CGC: LY {
     private void XQ() {
     }
     private void IQ() {
-        A = ImGearFormats.ImGearFormatDICOM;
+        A = ImGearFormats.DICOM;
         B = QHC.B(0x1171);
         C = QHC.B(0x30175);
         D = QHC.B(0x2FD59);
