@@ -659,7 +659,6 @@ internal partial class CGC : LY
             switch (_palette.A.Value)
             {
             case ImGearColorSpaceIDs.GrayScale:
-            case ImGearColorSpaceIDs.Bitonal:
                 B = ImGearDICOMPhotoInterpretations.MONOCHROME2;
                 // CB may change B from MONOCHROME2 to PALETTE_COLOR when the page has a palette,
                 // so the single-sample check below keeps it.

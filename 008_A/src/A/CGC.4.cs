@@ -750,7 +750,7 @@ namespace A
 
             public void Q()
             {
-                N = new ImageGear.Core.ImGearMetadataTree(
+                pageMetadata = new ImageGear.Core.ImGearMetadataTree(
                     ImageGear.Formats.ImGearMetadataFormats.ImGearMetadataDICOM, 48);
             }
 
@@ -784,7 +784,7 @@ namespace A
                     dDTOpenClass.CR.A * dDTOpenClass.CR.I / 8;
                 }
 
-                B = array;
+                pageOffsets = array;
             }
         }
 

@@ -535,7 +535,7 @@ namespace A
 							{
 								// The new size is based on twice the requested length, so a run of
 								// slowly growing lengths does not reallocate each time.
-								this.buffer = new byte[HCB.G(this.length << 1, 8)];
+								this.buffer = new byte[ImGearMath.RoundUpToMultiple(this.length << 1, 8)];
 							}
 						}
 					}
@@ -690,7 +690,7 @@ namespace A
 				if (!FB(b, stream.GB - ldStart))
 					break;
 				int length;
-				if ((b & 0x80) == C)
+				if ((b & 0x80) == runFlag)
 				{
 					//byte group
 					length = GB(b);
@@ -753,7 +753,7 @@ namespace A
 				if (!FB(b, stream.GB - ldStart))
 					break;
 				int length;
-				if ((b & 0x80) == C)
+				if ((b & 0x80) == runFlag)
 				{
 					//byte group
 					length = GB(b);
@@ -834,7 +834,7 @@ namespace A
 				if (!FB(b, stream.GB - ldStart))
 					break;
 				int length;
-				if ((b & 0x80) == C)
+				if ((b & 0x80) == runFlag)
 				{
 					//byte group
 					length = GB(b);

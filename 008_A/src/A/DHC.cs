@@ -67,7 +67,7 @@ namespace A
                 // The source metadata tree is attached to the rendered page, so the vector page
                 // keeps the original tags.
                 ImGearMetadataTree child = (ImGearMetadataTree) this.sourcePage.Metadata.Child;
-                child.M();
+                child.ClearParent();
                 this.renderedPage.Metadata.Child = child;
                 return this.renderedPage;
             }
@@ -107,7 +107,7 @@ namespace A
 
         private ImGearVectorEntityEasyline AddLine(ImGearVectPage page, ImGearVectorEntityCont container, double x1, double y1, double x2, double y2, ImGearVectorColorEx color)
         {
-            ImGearVectorEntityEasyline line = (ImGearVectorEntityEasyline) page.VectorData.CreateEntity(ImGearVectEntities.igVectLine);
+            ImGearVectorEntityEasyline line = (ImGearVectorEntityEasyline) page.VectorData.CreateEntity(ImGearVectEntities.EASYLINE);
             ImGearVectorPoint3D point = new ImGearVectorPoint3D();
             point.m_x = (float) x1;
             point.m_y = (float) y1;
@@ -125,7 +125,7 @@ namespace A
 
         private void AddText(ImGearVectPage page, ImGearVectorEntityCont container, float x, float y, string value, ImGearVectorColorEx color, int fontWidth, int fontHeight)
         {
-            ImGearVectorEntityText text = (ImGearVectorEntityText) page.VectorData.CreateEntity(ImGearVectEntities.igVectText);
+            ImGearVectorEntityText text = (ImGearVectorEntityText) page.VectorData.CreateEntity(ImGearVectEntities.TEXT);
             ImGearVectorTextObject textObject = text.GetTextObject(0);
             textObject.SetTextColor(color);
             textObject.Text = value;
@@ -214,7 +214,7 @@ namespace A
             page.VectorData.Init();
             ImGearVectorView view = page.VectorData.CreateView();
             page.VectorData.ActiveViewIndex = 0;
-            view.Content = page.VectorData.CreateEntity(ImGearVectEntities.igVectBlock);
+            view.Content = page.VectorData.CreateEntity(ImGearVectEntities.BLOCK);
             ImGearVectorColor background = new ImGearVectorColor {
                 m_a = 0xff,
                 m_r = 0xff,
@@ -229,7 +229,7 @@ namespace A
             drawColor.m_color.m_a = 0xff;
             drawColor.m_flags = -1;
             page.VectorData.GetLinetypeIndex(0, 0f);
-            page.VectorData.GetFilltypeIndex(ImGearVectFillPattern.igVectNoFill);
+            page.VectorData.GetFilltypeIndex((ImGearVectFillPattern)5); // no fill: the one value below HATCH_MASK the enum leaves out
             minMax.m_xmin = 0f;
             minMax.m_xmax = sampleCount + 100;
             // Channels stack downward from y = 0. The view spans from +40, which holds the name
@@ -261,7 +261,7 @@ namespace A
             ChannelRange[] ranges = this.CreateChannelRanges();
             for (int channel = 0; channel < channelCount; channel++)
             {
-                ImGearVectorEntityPolyline polyline = (ImGearVectorEntityPolyline) page.VectorData.CreateEntity(ImGearVectEntities.igVectPolyline);
+                ImGearVectorEntityPolyline polyline = (ImGearVectorEntityPolyline) page.VectorData.CreateEntity(ImGearVectEntities.POLYLINE);
                 ImGearVectorVertexCont vertexCont = polyline.GetVertexCont();
                 string sourceCode = (string) ((ImGearMetadataLeaf) OPB(((ImGearMetadataTree) ((ImGearMetadataTree) channelDefinitions).Children[channel]).Children, new Enum[] { ImGearDICOMTagsIDs.ChannelSourceSequence, ImGearDICOMTagsIDs.Item, ImGearDICOMTagsIDs.CodeValue })).Data;
                 string unitsCode = (string) ((ImGearMetadataLeaf) OPB(((ImGearMetadataTree) ((ImGearMetadataTree) channelDefinitions).Children[channel]).Children, new Enum[] { ImGearDICOMTagsIDs.ChannelSensitivityUnitsSequence, ImGearDICOMTagsIDs.Item, ImGearDICOMTagsIDs.CodeValue })).Data;

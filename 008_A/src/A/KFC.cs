@@ -152,7 +152,7 @@ namespace A
             // geometry but gets no pixel buffer.
             if (((int)(flags) & (int)(MY.LoadImage)) != 0)
             {
-                page.DIB.Palette = ((IY)header).CL;
+                page.DIB.Palette = header.GetPalette();
                 page.DIB.AllocateImage();
                 AQ(page, stream, header);
                 

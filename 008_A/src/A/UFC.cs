@@ -962,7 +962,7 @@ namespace A
                {
                   ImGearArrayRef raster = page.DIB.GetRaster(i);
                   byte[] content = (byte[])raster.Content;
-                  ((TZ)decoder).DB(stream, rowBuffer, 0, rowBuffer.Length);
+                  decoder.DB(stream, rowBuffer, 0, rowBuffer.Length);
                   this.VQ(content, raster.Offset, rowBuffer, channel);
                }
             }
@@ -999,7 +999,7 @@ namespace A
                {
                   ImGearArrayRef raster = page.DIB.GetRaster(i);
                   short[] content = (short[])raster.Content;
-                  ((TZ)decoder).DB(stream, rowBuffer, 0, rowBuffer.Length);
+                  decoder.DB(stream, rowBuffer, 0, rowBuffer.Length);
                   this.VQ(content, raster.Offset, rowBuffer, 1 - channel);
                }
             }

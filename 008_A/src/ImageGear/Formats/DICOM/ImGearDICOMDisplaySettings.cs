@@ -1051,10 +1051,10 @@ namespace ImageGear.Formats.DICOM
          }
 
          // Check if exists
-         ImGearMetadataTree lutTree = meta.Children.LookUpTree( ( int )tagName );
+         ImGearMetadataTree lutTree = meta.Children.LookUpTreeByTag( ( int )tagName );
          if (lutTree != null)
          {
-            lutTree = lutTree.Children.LookUpTree(SequenceItemTag);
+            lutTree = lutTree.Children.LookUpTreeByTag(SequenceItemTag);
             if (lutTree != null)
             {
                ImGearMetadataLeaf lutLeafDescriptor = null;
