@@ -81,6 +81,9 @@ namespace A
 
         static SpecificCharacterSet()
         {
+            // The code pages the runtime itself lacks (Mono has no 20949, the Korean one) come from the
+            // System.Text.Encoding.CodePages package.
+            Encoding.RegisterProvider(CodePagesEncodingProvider.Instance);
             // Each key is the same string as the entry's repertoire, so a lookup gives back the
             // term it was found by. Several terms share one code page, so they decode the same
             // way. A code page that the runtime lacks makes this initializer throw.

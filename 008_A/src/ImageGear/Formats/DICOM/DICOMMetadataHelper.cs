@@ -21,6 +21,12 @@ namespace ImageGear.Formats.DICOM
         /// </summary>
         internal static void SetTagValue(ImGearMetadataTree tree, ImGearDICOMTagsIDs tag, object value)
         {
+            // The whole numbers set here (the window's center and width) are decimal strings (DS) in DICOM,
+            // which the reader and the display settings take as double.
+            if (value is long || value is int)
+            {
+                value = Convert.ToDouble(value);
+            }
             ImGearMetadataLeaf leaf = tree.Children.LookUp((int)tag) as ImGearMetadataLeaf;
             if (leaf != null)
             {

@@ -866,7 +866,7 @@ namespace ImageGear.Formats.DICOM
             {
                if (doubArrTag.Length > 0)
                {
-                  window.Center64 = ( Int64 )( doubArrTag[0] + 0.5 );
+                  window.Center64 = ( Int64 )Math.Floor( doubArrTag[0] + 0.5 );
                   loadWindow = true;
                }
             }
@@ -874,7 +874,7 @@ namespace ImageGear.Formats.DICOM
             {
                if (tag.Data is Double)
                {
-                  window.Center64 = ( Int64 )( ( Double )( tag.Data ) + 0.5 );
+                  window.Center64 = ( Int64 )Math.Floor( ( Double )( tag.Data ) + 0.5 );
                   loadWindow = true;
                }
             }
