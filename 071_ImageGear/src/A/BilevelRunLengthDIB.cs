@@ -27,6 +27,12 @@ namespace A
     /// </summary>
     public int[][] Rows;
 
+    /// <summary>The rows under the short name the format filters use.</summary>
+    public int[][] D
+    {
+      get { return this.Rows; }
+    }
+
     public BilevelRunLengthDIB(int width, int height, ImGearColorSpace colorSpace, bool allocate)
       : base(width, height, colorSpace, BilevelRunLengthDIB.BilevelChannelDepths)
     {

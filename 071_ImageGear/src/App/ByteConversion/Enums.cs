@@ -13,6 +13,16 @@ namespace App.ByteConversion
 		LeftAlignmentAlt = 3,
 		CenterAlignment = 4,
 		CenterAlignmentAlt = 5,
+		// the short names (ZZ) the fax coders' callers use: _N_D is N; the advanced formats' (020)
+		// writers ask for the plain layout
+		_0_D = DefaultAlignment,
+		_1_D = AlternateAlignment,
+		_2_D = LeftAlignment,
+		_3_D = LeftAlignmentAlt,
+		_5_D = CenterAlignmentAlt,
+		NCB = DefaultAlignment,
+		ImGC24Bits = DefaultAlignment,
+		ImGC32Bits = DefaultAlignment,
 	}
 
 	internal enum ScrollDirection

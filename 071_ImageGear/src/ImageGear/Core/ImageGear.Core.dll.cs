@@ -1477,6 +1477,26 @@ namespace ImageGear.Formats
 		MsWordxFile = DOCX,
 		Excel = XLSX,
 		MsPowerPoint = PPTX,
+		// The advanced formats (020) no other part numbers: from 100 on (XWD X window dump, SGI image,
+		// SGIF, Sun raster and the two Sun fax rasters, Scitex CT, MAT, CGP, Interpress, Mac PICT, raster
+		// line bitmap, Photoshop large document).
+		XWD = 100,
+		SGI = 101,
+		SGIF = 102,
+		ImGearSunRAS = 103,
+		IG_IMG_SUN = 104,
+		IG_IMG_SUN3C = 105,
+		SCI_CT = 106,
+		MAT = 107,
+		Cgp = 108,
+		IG_IMG_INTERPRESS = 109,
+		MAC_PICT = 110,
+		RLB = 111,
+		IMG_FF_PSB = 112,
+		// the advanced formats' (020) names for the formats above
+		Targa = TGA,
+		IMG_FF_PSD = PSD,
+		XGiffIFF = IFF,
 	}
 	public enum ImGearGEMTagIDs : System.Int32
 	{
