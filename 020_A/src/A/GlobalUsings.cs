@@ -2,3 +2,4 @@
 global using EZ = App.Core.ChannelSpec;
 global using KBB = A.BilevelRunLengthDIB;
 global using LBB = A.InterleavedDIB;
+global using ZZ = App.ByteConversion.ViewAlignment;
