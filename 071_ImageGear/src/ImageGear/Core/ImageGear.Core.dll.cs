@@ -500,7 +500,17 @@ namespace ImageGear.Core
 		RIGHT_BOTTOM = 7,
 		LEFT_BOTTOM = 8,
 		// the spelling the camera RAW formats (069) use
-		TopLeft = TOP_LEFT
+		TopLeft = TOP_LEFT,
+		// the spellings the advanced formats (020) use; the flipped ones are the mirrored modes
+		TopRight = TOP_RIGHT,
+		BottomRight = BOTTOM_RIGHT,
+		BottomLeft = BOTTOM_LEFT,
+		RightTop = RIGHT_TOP,
+		LeftBottom = LEFT_BOTTOM,
+		TopRightFlipped = TOP_RIGHT,
+		BottomLeftFlipped = BOTTOM_LEFT,
+		LeftTopFlipped = LEFT_TOP,
+		RigthBottomFlipped = RIGHT_BOTTOM
 	}
 	/// <summary>
 	/// PERCEPTUAL is 0 and is therefore the default value.
@@ -680,7 +690,22 @@ namespace ImageGear.Formats
 		SRCGPH,
 		DOCCLS,
 		FOSIPUBID,
-		NOTES
+		NOTES,
+		// the names the CALS filter (020) gives the header records, in file order; the last three
+		// name the records it writes after the notes
+		DataSourceName = SRCDOCID,
+		DataDestinationName = DSTDOCID,
+		DataContent = TXTFILID,
+		Copyright = FIGID,
+		SourceFormat = SRCGPH,
+		DestinationFormat = DOCCLS,
+		Compression = RTYPE,
+		Orientation = RORIENT,
+		TotalSize = RPELCNT,
+		DPI = RDENSITY,
+		TiffOffsetBytes = NOTES,
+		TiffOffsetBits = FOSIPUBID,
+		TotalPages = SPECVERSION
 	}
 	/// <summary>
 	/// FORMAT is set to 1305, outside the tag range. The numbering then restarts at 0 with
