@@ -6,7 +6,7 @@ namespace A
 	/// Byte strings of the licence certificate: one byte per character (ISO 8859-1), a zero byte ends a string.
 	/// A makes the bytes of a string, E reads a string back, G and H read a number written in decimal digits.
 	/// </summary>
-	internal static class IBB
+	internal static partial class IBB
 	{
 		private static readonly Encoding Latin1 = Encoding.GetEncoding(28591);
 

@@ -9,7 +9,7 @@ namespace A
     /// Base reader and writer. Multi-byte values are converted in the current byte order, using a
     /// shared 10-byte scratch buffer that is not thread safe.
     /// </summary>
-    abstract class VDB : IDisposable
+    abstract partial class VDB : IDisposable
     {
         protected static readonly ABB J;
         static readonly int TempBufferSize;
