@@ -100,7 +100,7 @@ namespace A
 						if (chunkSize % 2 == 1)
 						{
 							chunkSize += 1u;
-							stream.OB(1L, RDB.XF);
+							stream.OB(1L, RDB.Current);
 						}
 						break;
 					}
@@ -113,18 +113,18 @@ namespace A
 							Body.DataOffset = (uint)stream.GB;
 						}
 						pageIndex--;
-						stream.OB(Body.Size, RDB.XF);
+						stream.OB(Body.Size, RDB.Current);
 						if (Body.Size % 2 == 1)
 						{
-							stream.OB(1L, RDB.XF);
+							stream.OB(1L, RDB.Current);
 						}
 						break;
 					default:
 						chunkSize = (uint)stream.FC();
-						stream.OB(chunkSize, RDB.XF);
+						stream.OB(chunkSize, RDB.Current);
 						if (chunkSize % 2 == 1)
 						{
-							stream.OB(1L, RDB.XF);
+							stream.OB(1L, RDB.Current);
 						}
 						break;
 					}
@@ -141,7 +141,7 @@ namespace A
 					ReadChunks(stream, ref pageIndex);
 					return;
 				}
-				stream.OB(FormSize - 4u, RDB.XF);
+				stream.OB(FormSize - 4u, RDB.Current);
 			}
 
 			public void ReadList(VDB stream, ref int pageIndex)
@@ -168,7 +168,7 @@ namespace A
 						else
 						{
 							position += FormSize - 4u;
-							stream.OB(FormSize - 4u, RDB.XF);
+							stream.OB(FormSize - 4u, RDB.Current);
 						}
 						continue;
 					case FormChunkId:
@@ -178,7 +178,7 @@ namespace A
 						FormSize = (uint)stream.FC();
 						position += 4u;
 						position += FormSize;
-						stream.OB(FormSize, RDB.XF);
+						stream.OB(FormSize, RDB.Current);
 						continue;
 					}
 				}
@@ -204,21 +204,21 @@ namespace A
 							}
 							switch ((ImGearIFFTagIDs)leaf.Tag)
 							{
-							case ImGearIFFTagIDs.XGTAGIFFIHdrType:
+							case ImGearIFFTagIDs.COMPRESSION:
 								continue;
-							case ImGearIFFTagIDs.XGTAGIFFIHdrXDPI:
+							case ImGearIFFTagIDs.XORG:
 								if (leaf.Data is ushort)
 								{
 									Bmhd.X = (ushort)leaf.Data;
 								}
 								continue;
-							case ImGearIFFTagIDs.XGTAGIFFIHdrYDPI:
+							case ImGearIFFTagIDs.YORG:
 								if (leaf.Data is ushort)
 								{
 									Bmhd.Y = (ushort)leaf.Data;
 								}
 								continue;
-							case ImGearIFFTagIDs.XGTAGIFFIHdrCmpFlag:
+							case ImGearIFFTagIDs.MASK:
 								if (leaf.Data is char)
 								{
 									Bmhd.Masking = (byte)(char)leaf.Data;
@@ -228,13 +228,13 @@ namespace A
 									Bmhd.Masking = (byte)leaf.Data;
 								}
 								continue;
-							case ImGearIFFTagIDs.XGTAGIFFIHdrGamma:
+							case ImGearIFFTagIDs.TRANSP_COLOR:
 								if (leaf.Data is ushort)
 								{
 									Bmhd.TransparentColor = (ushort)leaf.Data;
 								}
 								continue;
-							case ImGearIFFTagIDs.XGTAGIFFIHdrCImgColors:
+							case ImGearIFFTagIDs.VIEW_MODE:
 								if (leaf.Data is uint)
 								{
 									Camg.Mode = (uint)leaf.Data;
@@ -253,7 +253,7 @@ namespace A
 				long bodySize = (long)(formSizeOffset = 0L);
 				bodySizeOffset = 0L;
 				ImGearResolution resolution = (ImGearResolution)((ImGearPage)page).DIB.ImageResolution;
-				resolution.ConvertUnits(ImGearResolutionUnits.ImGearResolutionInch);
+				resolution.ConvertUnits(ImGearResolutionUnits.INCHES);
 				if (resolution.XDenominator != 0)
 				{
 					xAspect = resolution.XNumerator / resolution.XDenominator;
@@ -304,7 +304,7 @@ namespace A
 					FormSize = 52u;
 				}
 				Bmhd.Compression = 0;
-				if (compression == ImGearCompressions.ImGearCompressionCCITTRLE)
+				if (compression == ImGearCompressions.RLE)
 				{
 					Bmhd.Compression = 1;
 				}
@@ -354,9 +354,9 @@ namespace A
 				{
 					if (Bmhd.Compression > 0)
 					{
-						return ImGearCompressions.ImGearCompressionCCITTRLE;
+						return ImGearCompressions.RLE;
 					}
-					return ImGearCompressions.ImGearCompressionNone;
+					return ImGearCompressions.NONE;
 				}
 			}
 		}
@@ -544,7 +544,7 @@ namespace A
 			{
 				return result;
 			}
-			stream.BC = ABB.XC;
+			stream.BC = ABB.B;
 			int chunkId = stream.FC();
 			if (chunkId == FormChunkId || chunkId == ListChunkId)
 			{
@@ -563,7 +563,7 @@ namespace A
 		public override IY RP(VDB stream, int pageIndex, bool loadMetadata, BY options)
 		{
 			int remaining = pageIndex;
-			stream.BC = ABB.XC;
+			stream.BC = ABB.B;
 			IlbmHeader header = new IlbmHeader();
 			switch (stream.FC())
 			{
@@ -584,21 +584,21 @@ namespace A
 			if (loadMetadata)
 			{
 				header.AL = new ImGearMetadataTree(ImGearMetadataFormats.XGdataformatIFF, 37);
-				header.AL.Children.Add(new ImGearMetadataLeaf(ImGearMetadataFormats.XGdataformatIFF, 0, header.Bmhd.Width, ImGearNativeDataTypes.IDreal4, usable: true));
-				header.AL.Children.Add(new ImGearMetadataLeaf(ImGearMetadataFormats.XGdataformatIFF, 1, header.Bmhd.Height, ImGearNativeDataTypes.IDreal4, usable: true));
-				header.AL.Children.Add(new ImGearMetadataLeaf(ImGearMetadataFormats.XGdataformatIFF, 2, header.Bmhd.X, ImGearNativeDataTypes.IDreal4, usable: true));
-				header.AL.Children.Add(new ImGearMetadataLeaf(ImGearMetadataFormats.XGdataformatIFF, 3, header.Bmhd.Y, ImGearNativeDataTypes.IDreal4, usable: true));
-				header.AL.Children.Add(new ImGearMetadataLeaf(ImGearMetadataFormats.XGdataformatIFF, 4, header.Bmhd.Planes, ImGearNativeDataTypes.XGdatatypeCharacter, usable: true));
-				header.AL.Children.Add(new ImGearMetadataLeaf(ImGearMetadataFormats.XGdataformatIFF, 5, header.Bmhd.Masking, ImGearNativeDataTypes.XGdatatypeCharacter, usable: true));
-				header.AL.Children.Add(new ImGearMetadataLeaf(ImGearMetadataFormats.XGdataformatIFF, 6, header.Bmhd.Compression, ImGearNativeDataTypes.XGdatatypeCharacter, usable: false));
-				header.AL.Children.Add(new ImGearMetadataLeaf(ImGearMetadataFormats.XGdataformatIFF, 11, header.Bmhd.TransparentColor, ImGearNativeDataTypes.IDreal4, usable: true));
-				header.AL.Children.Add(new ImGearMetadataLeaf(ImGearMetadataFormats.XGdataformatIFF, 12, header.Bmhd.XAspect, ImGearNativeDataTypes.XGdatatypeCharacter, usable: true));
-				header.AL.Children.Add(new ImGearMetadataLeaf(ImGearMetadataFormats.XGdataformatIFF, 13, header.Bmhd.YAspect, ImGearNativeDataTypes.XGdatatypeCharacter, usable: true));
-				header.AL.Children.Add(new ImGearMetadataLeaf(ImGearMetadataFormats.XGdataformatIFF, 8, header.Bmhd.PageWidth, ImGearNativeDataTypes.IDreal4, usable: true));
-				header.AL.Children.Add(new ImGearMetadataLeaf(ImGearMetadataFormats.XGdataformatIFF, 9, header.Bmhd.PageHeight, ImGearNativeDataTypes.IDreal4, usable: true));
-				header.AL.Children.Add(new ImGearMetadataLeaf(ImGearMetadataFormats.XGdataformatIFF, 10, header.Camg.Mode, ImGearNativeDataTypes.XGdatatypeRGB, usable: true));
+				header.AL.Children.Add(new ImGearMetadataLeaf(ImGearMetadataFormats.XGdataformatIFF, 0, header.Bmhd.Width, ImGearNativeDataTypes.IDreal4, true));
+				header.AL.Children.Add(new ImGearMetadataLeaf(ImGearMetadataFormats.XGdataformatIFF, 1, header.Bmhd.Height, ImGearNativeDataTypes.IDreal4, true));
+				header.AL.Children.Add(new ImGearMetadataLeaf(ImGearMetadataFormats.XGdataformatIFF, 2, header.Bmhd.X, ImGearNativeDataTypes.IDreal4, true));
+				header.AL.Children.Add(new ImGearMetadataLeaf(ImGearMetadataFormats.XGdataformatIFF, 3, header.Bmhd.Y, ImGearNativeDataTypes.IDreal4, true));
+				header.AL.Children.Add(new ImGearMetadataLeaf(ImGearMetadataFormats.XGdataformatIFF, 4, header.Bmhd.Planes, ImGearNativeDataTypes.XGdatatypeCharacter, true));
+				header.AL.Children.Add(new ImGearMetadataLeaf(ImGearMetadataFormats.XGdataformatIFF, 5, header.Bmhd.Masking, ImGearNativeDataTypes.XGdatatypeCharacter, true));
+				header.AL.Children.Add(new ImGearMetadataLeaf(ImGearMetadataFormats.XGdataformatIFF, 6, header.Bmhd.Compression, ImGearNativeDataTypes.XGdatatypeCharacter, false));
+				header.AL.Children.Add(new ImGearMetadataLeaf(ImGearMetadataFormats.XGdataformatIFF, 11, header.Bmhd.TransparentColor, ImGearNativeDataTypes.IDreal4, true));
+				header.AL.Children.Add(new ImGearMetadataLeaf(ImGearMetadataFormats.XGdataformatIFF, 12, header.Bmhd.XAspect, ImGearNativeDataTypes.XGdatatypeCharacter, true));
+				header.AL.Children.Add(new ImGearMetadataLeaf(ImGearMetadataFormats.XGdataformatIFF, 13, header.Bmhd.YAspect, ImGearNativeDataTypes.XGdatatypeCharacter, true));
+				header.AL.Children.Add(new ImGearMetadataLeaf(ImGearMetadataFormats.XGdataformatIFF, 8, header.Bmhd.PageWidth, ImGearNativeDataTypes.IDreal4, true));
+				header.AL.Children.Add(new ImGearMetadataLeaf(ImGearMetadataFormats.XGdataformatIFF, 9, header.Bmhd.PageHeight, ImGearNativeDataTypes.IDreal4, true));
+				header.AL.Children.Add(new ImGearMetadataLeaf(ImGearMetadataFormats.XGdataformatIFF, 10, header.Camg.Mode, ImGearNativeDataTypes.XGdatatypeRGB, true));
 			}
-			header.Resolution.Units = ImGearResolutionUnits.ImGearResolutionUnknown;
+			header.Resolution.Units = ImGearResolutionUnits.NO_ABS;
 			header.Resolution.XNumerator = (int)header.Bmhd.XAspect;
 			header.Resolution.YNumerator = (int)header.Bmhd.YAspect;
 			header.Resolution.YDenominator = 1;
@@ -613,7 +613,7 @@ namespace A
 
 		public override int WO(VDB stream, BY options)
 		{
-			stream.BC = ABB.XC;
+			stream.BC = ABB.B;
 			IlbmHeader header = new IlbmHeader();
 			int remaining = 32767;
 			switch (stream.FC())
@@ -662,7 +662,7 @@ namespace A
 				{
 					ImGearException.ThrowError(ImGearErrorCodes.XGerrorBrowserParamMismatch, "QIB.cs", 37, (int)compression);
 				}
-				stream.BC = ABB.XC;
+				stream.BC = ABB.B;
 				long formSizeOffset = 0L;
 				long bodySizeOffset = 0L;
 				int bodySize = 0;
@@ -671,9 +671,9 @@ namespace A
 				WriteBody(header, page, stream, saveInfo, compression);
 				bodySize = (int)(stream.GB - bodySizeOffset - 4);
 				header.FormSize += (uint)bodySize;
-				stream.OB(formSizeOffset, RDB.YF);
+				stream.OB(formSizeOffset, RDB.Begin);
 				stream.IB(header.FormSize);
-				stream.OB(bodySizeOffset, RDB.YF);
+				stream.OB(bodySizeOffset, RDB.Begin);
 				stream.IB(bodySize);
 			}
 		}
@@ -1209,13 +1209,13 @@ namespace A
 		public override void TP(ImGearRasterPage page, VDB stream, IY header)
 		{
 			IlbmHeader ilbmHeader = (IlbmHeader)header;
-			stream.OB(ilbmHeader.Body.DataOffset, RDB.YF);
+			stream.OB(ilbmHeader.Body.DataOffset, RDB.Begin);
 			ilbmHeader.ReadRows(page, stream, ilbmHeader);
 		}
 
 		private void WritePlaneData(VDB stream, byte[] data, int length, int rows, int rowLength, ImGearCompressions compression)
 		{
-			if (compression == ImGearCompressions.ImGearCompressionCCITTRLE)
+			if (compression == ImGearCompressions.RLE)
 			{
 				TIB encoder = new TIB();
 				for (int i = 0; i < rows; i++)

@@ -344,12 +344,12 @@ namespace A
 
         private void InitThis()
         {
-            this.m_Format = ImGearFormats.XPM;
+            this.A = ImGearFormats.XPM;
 
-            m_Name = MOB.GetString(8364);
-            m_Description = MOB.GetString(8371);
-            m_Extensions = MOB.GetString(8388);
-            m_MimeType = MOB.GetString(8399);
+            B = MOB.GetString(8364);
+            F = MOB.GetString(8371);
+            C = MOB.GetString(8388);
+            D = MOB.GetString(8399);
         }
 
         // Reads lines until one holds a digit after its first character.
@@ -528,7 +528,7 @@ namespace A
             XY info = GZ.U(page, supported, saveOptions, throwException);
             if (throwException && info != null)
             {
-                if (info.Destination.Palette == null)
+                if (info.B.Palette == null)
                     ImGearException.ThrowError(ImGearErrorCodes.INVALID_PARAMETER, MOB.GetString(3987));
             }
             return info;
@@ -557,7 +557,7 @@ namespace A
 
             byte[] first = IBB.GetBytesFromAsciiString(QUOTE);
             byte[] second = IBB.GetBytesFromAsciiString(MOB.GetString(8446));
-            ImGearRGBQuad[] colorMap = inf.Destination.Palette;
+            ImGearRGBQuad[] colorMap = inf.B.Palette;
 
             byte[] word;
             word = IBB.GetBytesFromAsciiString(PPM_HEADER);
@@ -608,7 +608,7 @@ namespace A
                 // are up to convert it to transparent color.
                 if (src.Transparency != null)
                     if (src.Transparency.DisplayColor != null)
-                        if (inf.BackgroundTransparent == true)
+                        if (inf.Transparency.Enabled == true)
                             if (src.Transparency.DisplayColor.Red == colorMap[idx].Red)
                                 if (src.Transparency.DisplayColor.Green == colorMap[idx].Green)
                                     if (src.Transparency.DisplayColor.Blue == colorMap[idx].Blue)
@@ -701,11 +701,11 @@ namespace A
 
             for (int i = 0; i < src.DIB.Height; i++)
             {
-                source = inf.GetColormapOneRaster(src.DIB, i, inf);
+                source = inf.K(src.DIB, i, inf);
                 switch (inf.C.Length * inf.C[0])
                 {
                     case 1:
-                        GDB.Convert1To8((int[])source.Content,
+                        GDB.S((int[])source.Content,
                                            dest,
                                            source.Offset,
                                            RowSize);
@@ -728,7 +728,7 @@ namespace A
                 for (int j = 0; j < width; j++)
                 {
                     byte val = 0;
-                    switch (inf.ChannelDepths.Length * inf.ChannelDepths[0])
+                    switch (inf.C.Length * inf.C[0])
                     {
                         case 1:
                             val = ColorMap[source.Offset + (j / 8)];
@@ -847,7 +847,7 @@ namespace A
             bool bRes = false;
             byte[] headBuf = new byte[str.Length];
             bool mode = (toRead == 0 ? false : true);
-            fsrc.GetBytes(headBuf, 1, headBuf.Length - 1);
+            fsrc.MB(headBuf, 1, headBuf.Length - 1);
             if (mode == true)
                 toRead -= (headBuf.Length - 1);
             do
@@ -882,7 +882,7 @@ namespace A
 
             byte[] copiedBuf = new byte[toRead];
 
-            RAB.FillArrayOfBytes(copiedBuf, (byte)0);
+            RAB.O(copiedBuf, (byte)0);
 
             if (src.Length > toRead)
             {
@@ -967,11 +967,11 @@ namespace A
         {
             KBB DIB = (KBB)raster.DIB;
 
-            int[] OneLine = GDB.GetRasterBuffer(DIB.Width);
+            int[] OneLine = GDB.O(DIB.Width);
 
-            GDB.ConvertTrueColorTo32(buffer, 0, OneLine, DIB.Width);
+            GDB.R(buffer, 0, OneLine, DIB.Width);
 
-            DIB.Scanline[rastNum] = GDB.ConvertFromInt32Array(OneLine);
+            DIB.D[rastNum] = GDB.P(OneLine);
         }
 
         private void SetGray8Raster(ImGearRasterPage raster, int rastNum, byte[] buffer)
@@ -995,7 +995,7 @@ namespace A
             for (int i = 0; i < buffer.Length; ++i)
                 dest[destRef.Offset + i] = buffer[i];
 
-            GDB.Invert(dest, destRef.Offset, DIB.Width);
+            Palettes.BitPacker.A(dest, destRef.Offset, DIB.Width);
         }
 
         public NameMapEntry GetModeColor(byte[] theBuf, XpmHeaderInfo inf)
@@ -1032,7 +1032,7 @@ namespace A
             int pixelSpaces = iSymbolByteSize;
             byte[] pixel = new byte[pixelSpaces];
             byte[] lastBuf = new byte[pixelSpaces];
-            RAB.FillArrayOfBytes(lastBuf, (byte)0);
+            RAB.O(lastBuf, (byte)0);
 
             modeInf.Count = 0;
             modeInf.ColormapEntry = default(ImGearRGBQuad);
@@ -1078,7 +1078,7 @@ namespace A
                     ImGearException.ThrowError(ImGearErrorCodes.INVALID_FILE_FORMAT, MOB.GetString(13175));
 
                 // clear the raster
-                RAB.FillArrayOfBytes(buffer, (byte)0);
+                RAB.O(buffer, (byte)0);
 
                 // loop around the whole width of the image
                 for (int x = 0; x < page.DIB.Width; ++x)

@@ -21,7 +21,7 @@ namespace A
 		{
 			public SGB D;
 
-			public override ImGearCompressions ZK => ImGearCompressions.G4;
+			public override ImGearCompressions ZK => ImGearCompressions.CCITT_G4;
 		}
 
 		public class VGB : BY
@@ -478,7 +478,7 @@ namespace A
 				return false;
 			}
 
-			A.BC = ABB.Startof;
+			A.BC = ABB.A;
 			byte[] fileHeader = A.LC(256);
 		
 			//See if this is a CAL file, by checking for the magic cookies in the header.

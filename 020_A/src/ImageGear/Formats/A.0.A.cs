@@ -18,7 +18,7 @@ namespace ImageGear.Formats
   public static void Initialize()
   {
 
-   ImGearLicense.J(ImGearLicenseFeature.AdvancedFormats,
+   ImGearLicense.J(ImGearLicenseFeature.FORMATS_ADV,
     A.MOB.B (3715));
 
    // add to the supported file formats
@@ -105,7 +105,7 @@ internal class GemFormat : LY {
    }
    ImGearRasterPage page = new ImGearRasterPage(gemHeader.LineWidth, gemHeader.LineCount, colorspace, panels, false);
    ImGearResolution resolution = default(ImGearResolution);
-   resolution.Units = ImGearResolutionUnits.IMG_RES_NONE;
+   resolution.Units = ImGearResolutionUnits.NO_ABS;
    resolution.XNumerator = resolution.YNumerator = 0;
    resolution.XDenominator = resolution.YDenominator = 1;
    page.DIB.ImageResolution = resolution;
@@ -126,7 +126,7 @@ internal class GemFormat : LY {
    return flag;
   }
   public override IY RP(VDB stream, int pageIndex, bool loadMetadata, BY options) {
-   stream.BC = ABB.ZY;
+   stream.BC = ABB.B;
    GemFormat.GemHeader header = new GemFormat.GemHeader();
    header.Read(stream);
    if (loadMetadata) {
@@ -301,7 +301,7 @@ internal class GemFormat : LY {
    }
    public override ImGearCompressions ZK {
     get {
-     return ImGearCompressions.IMG_COMP_BI_RLE4;
+     return ImGearCompressions.RLE;
     }
    }
   }
@@ -454,10 +454,10 @@ internal abstract class GemRleDecoder : TZ {
          ImGearException.ThrowError(ImGearErrorCodes.IMG_ERR_INVALIDFILEFORMAT, MOB.B (3910));
         }
         stream.MB(buffer, offset + position, this.PatternLength);
-        stream.OB((long) -this.PatternLength, RDB.CURRENT);
+        stream.OB((long) -this.PatternLength, RDB.Current);
         position += this.PatternLength;
        }
-       stream.OB((long) this.PatternLength, RDB.CURRENT);
+       stream.OB((long) this.PatternLength, RDB.Current);
       }
       else {
        code = stream.LB();

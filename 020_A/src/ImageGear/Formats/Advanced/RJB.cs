@@ -45,7 +45,7 @@ namespace A
         {
 
             int num = 0;
-            stream.BC = ABB.PPB;
+            stream.BC = ABB.B;
 
 
             try
@@ -66,11 +66,11 @@ namespace A
                     if (opcode == StructuredFieldId.BeginImage)
                     {
                         num++;
-                        stream.OB((long)(opcodeLen - 8), VDB.SDB);
+                        stream.OB((long)(opcodeLen - 8), RDB.Current);
                     }
                     else
                     {
-                        long position = stream.OB((long)(opcodeLen - 8), VDB.SDB);
+                        long position = stream.OB((long)(opcodeLen - 8), RDB.Current);
                     }
                 }
             }
@@ -99,7 +99,7 @@ namespace A
                 case 128:
                     {
                         GWB decoder = new GWB(pageInfo.D.Polarity == 1, false);
-                        long position = stream.OB(-4L, VDB.SDB);
+                        long position = stream.OB(-4L, RDB.Current);
 
                         HJB source = new HJB(stream.FB, stream.BC, false, 65535, pageInfo.D.DataLength);
                         decoder.L(source, 0, page.DIB, pageInfo.D.Height, 0, false, false, false);
@@ -109,7 +109,7 @@ namespace A
                 case 129:
                     {
                         GWB decoder2 = new GWB(pageInfo.D.Polarity == 1, false);
-                        long position2 = stream.OB(-4L, VDB.SDB);
+                        long position2 = stream.OB(-4L, RDB.Current);
 
                         HJB source2 = new HJB(stream.FB, stream.BC, false, 65535, pageInfo.D.DataLength);
                         decoder2.P(source2, 0, page.DIB, pageInfo.D.Height, 0);
@@ -121,7 +121,7 @@ namespace A
                         // ImageHeader.Polarity. A value of 1 gives false, anything else gives
                         // true.
                         GWB decoder3 = new GWB((pageInfo.VB.D.K == 1) ? false : true, false);
-                        stream.OB(-4L, VDB.SDB);
+                        stream.OB(-4L, RDB.Current);
 
                         HJB source3 = new HJB(stream.FB, stream.BC, false, 65535, pageInfo.D.DataLength);
                         decoder3.M(source3, 0, page.DIB, pageInfo.D.Height, 0);
@@ -133,7 +133,7 @@ namespace A
                 case 1:
                     {
                         GWB decoder4 = new GWB(pageInfo.D.Polarity == 1, false);
-                        long position3 = stream.OB(-4L, VDB.SDB);
+                        long position3 = stream.OB(-4L, RDB.Current);
 
                         HJB source4 = new HJB(stream.FB, stream.BC, false, 65535, pageInfo.D.DataLength);
                         decoder4.O(source4, 0, page.DIB, pageInfo.D.Height, 0);
@@ -169,10 +169,10 @@ namespace A
         /// </summary>
         internal bool ContainsImage(VDB stream)
         {
-            stream.OB(0L, VDB.BDB);
+            stream.OB(0L, RDB.Begin);
 
 
-            stream.BC = ABB.PPB;
+            stream.BC = ABB.B;
             try
             {
                 for (; ; )
@@ -192,7 +192,7 @@ namespace A
                         case StructuredFieldId.ImagePictureData:
                             return true;
                     }
-                    long position = stream.OB((long)(opcodeLen - 8), VDB.SDB);
+                    long position = stream.OB((long)(opcodeLen - 8), RDB.Current);
                 }
             }
             catch (System.Exception)
@@ -220,18 +220,18 @@ namespace A
         /// </summary>
         private ImGearResolutionUnits ToResolutionUnits(byte unitBase)
         {
-            ImGearResolutionUnits newUnits = ImGearResolutionUnits.IMG_RES_NO_ABS;
+            ImGearResolutionUnits newUnits = ImGearResolutionUnits.NO_ABS;
 
             switch (unitBase)
             {
                 case 0:
-                    newUnits = ImGearResolutionUnits.IMG_RES_TINCH;
+                    newUnits = ImGearResolutionUnits.TEN_INCHES;
                     break;
                 case 1:
-                    newUnits = ImGearResolutionUnits.IMG_RES_TCENTIMETER;
+                    newUnits = ImGearResolutionUnits.TEN_CENTIMETERS;
                     break;
                 default:
-                    newUnits = ImGearResolutionUnits.IMG_RES_NO_ABS;
+                    newUnits = ImGearResolutionUnits.NO_ABS;
                     break;
             }
             return newUnits;
@@ -247,10 +247,10 @@ namespace A
         {
             int opNum = -1;
 
-            stream.BC = ABB.PPB;
+            stream.BC = ABB.B;
             OJB retVal = new OJB();
 
-            stream.OB(0L, VDB.BDB);
+            stream.OB(0L, RDB.Begin);
             bool flag = true;
             do
             {
@@ -279,7 +279,7 @@ namespace A
                             }
                             else if (opNum < pageIndex)
                             {
-                                stream.OB((long)(opcodeLen - 8), VDB.SDB);
+                                stream.OB((long)(opcodeLen - 8), RDB.Current);
                             }
 
                             continue;
@@ -288,10 +288,10 @@ namespace A
                     else
                     {
                         opNum++;
-                        stream.OB((long)(opcodeLen - 8), VDB.SDB);
+                        stream.OB((long)(opcodeLen - 8), RDB.Current);
                         continue;
                     }
-                    stream.OB((long)(opcodeLen - 8), VDB.SDB);
+                    stream.OB((long)(opcodeLen - 8), RDB.Current);
                     continue;
                 }
 
@@ -314,7 +314,7 @@ namespace A
 
                 retVal.D.Resolution.Units = this.ToResolutionUnits(retVal.D.UnitBase);
                 long position;
-                position = stream.OB((long)(opcodeLen - 17), VDB.SDB);
+                position = stream.OB((long)(opcodeLen - 17), RDB.Current);
             }
             while (flag);
             // LJB.NT parses the start of the picture data. Its width and height replace the ones
@@ -426,12 +426,12 @@ namespace A
         /// </summary>
         private bool PrepareAppend(VDB stream)
         {
-            long endPosition = stream.OB(0L, VDB.CDB);
+            long endPosition = stream.OB(0L, RDB.End);
             if (stream.GB == 0L)
             {
                 return false;
             }
-            long startPosition = stream.OB(0L, VDB.BDB);
+            long startPosition = stream.OB(0L, RDB.Begin);
             uint num = 0u;
             while (stream.KB(stream.GB + 8L) && num != 3551111168u)
             {
@@ -443,11 +443,11 @@ namespace A
                 {
                     // Steps back over the header just read, so the new page is written over the
                     // old EndDocument field. WriteEndFields then writes a fresh end.
-                    stream.OB(-8L, VDB.SDB);
+                    stream.OB(-8L, RDB.Current);
                 }
                 else
                 {
-                    long position = stream.OB((long)(opcodeLen - 8), VDB.SDB);
+                    long position = stream.OB((long)(opcodeLen - 8), RDB.Current);
                 }
             }
             if (num != 3551111168u)
@@ -462,9 +462,9 @@ namespace A
                 blankName[i] = byte.MaxValue;
             }
             long currentPosition = stream.GB;
-            long namePosition = stream.OB(8L, VDB.BDB);
+            long namePosition = stream.OB(8L, RDB.Begin);
             stream.IB(blankName);
-            stream.OB(currentPosition, VDB.BDB);
+            stream.OB(currentPosition, RDB.Begin);
             return true;
         }
 
@@ -476,7 +476,7 @@ namespace A
         /// </summary>
         public override void EQ(ImGearRasterPage page, VDB stream, int pageIndex, ImGearCompressions compression, ImGearSavingModes mode, ImGearSaveOptions saveOptions, BY options)
         {
-            stream.BC = ABB.PPB;
+            stream.BC = ABB.B;
             QJB fileOptions = (QJB)options;
             using (XY converter = base.GQ(page, options, compression, saveOptions))
             {
@@ -488,13 +488,13 @@ namespace A
                 // its own way to the end.
                 if (mode != ImGearSavingModes.IMG_SAVEMODE_CREATE && JP(stream) && !PrepareAppend(stream))
                 {
-                    long position = stream.OB(0L, VDB.BDB);
+                    long position = stream.OB(0L, RDB.Begin);
                 }
                 WriteBeginFields(page, stream, fileOptions, converter, compression);
                 switch (compression)
                 {
-                    case ImGearCompressions.IMG_COMPRESS_NONE:
-                    case ImGearCompressions.IMG_COMPRESS_PREDEFINED:
+                    case ImGearCompressions.NONE:
+                    case ImGearCompressions.AUTO:
                         {
                             HJB output = new HJB(stream.FB, stream.BC, false, 8153, page, stream, compression);
                             IWB encoder = new MWB(output, false, false, page.DIB.Width, ZZ.NCB, false, false);
@@ -518,7 +518,7 @@ namespace A
                             output.NC(true);
                             break;
                         }
-                    case ImGearCompressions.IMG_COMPRESS_FAX3:
+                    case ImGearCompressions.CCITT_G3:
                         {
                             HJB output = new HJB(stream.FB, stream.BC, false, 8153, page, stream, compression);
                             IWB encoder = new JWB(output, false, false, page.DIB.Width);
@@ -537,7 +537,7 @@ namespace A
                             output.NC(true);
                             break;
                         }
-                    case ImGearCompressions.IMG_COMPRESS_FLATE:
+                    case ImGearCompressions.DEFLATE:
                         {
                             HJB output = new HJB(stream.FB, stream.BC, false, LJB.MT(), page, stream, compression);
                             IWB encoder = new KWB(output, false, false, page.DIB.Width);
@@ -631,15 +631,15 @@ namespace A
             // inch, and the matching unit byte is recorded. Other units keep their numbers
             // unconverted and get unit byte 2. The conversion changes the page's own resolution
             // object.
-            if (resolution.Units == ImGearResolutionUnits.IMG_RES_CENTIMETER || resolution.Units == ImGearResolutionUnits.IMG_RES_TCENTIMETER || resolution.Units == ImGearResolutionUnits.IMG_RES_METER)
+            if (resolution.Units == ImGearResolutionUnits.CENTIMETERS || resolution.Units == ImGearResolutionUnits.TEN_CENTIMETERS || resolution.Units == ImGearResolutionUnits.METERS)
             {
                 unitBase = 1;
-                resolution.ConvertUnits(ImGearResolutionUnits.IMG_RES_TCENTIMETER);
+                resolution.ConvertUnits(ImGearResolutionUnits.TEN_CENTIMETERS);
             }
-            else if (resolution.Units == ImGearResolutionUnits.IMG_RES_INCH || resolution.Units == ImGearResolutionUnits.IMG_RES_TINCH)
+            else if (resolution.Units == ImGearResolutionUnits.INCHES || resolution.Units == ImGearResolutionUnits.TEN_INCHES)
             {
                 unitBase = 0;
-                resolution.ConvertUnits(ImGearResolutionUnits.IMG_RES_TINCH);
+                resolution.ConvertUnits(ImGearResolutionUnits.TEN_INCHES);
             }
             else
             {
@@ -655,13 +655,13 @@ namespace A
             // an int, so widths above 149130 pixels overflow it.
             long width = unitsPerBase * page.DIB.Width / ((resolution.XNumerator == 0) ? 1 : resolution.XNumerator);
             xExtent = new byte[4];
-            CBB.O((uint)width, xExtent, 0, ABB.PPB);
+            CBB.O((uint)width, xExtent, 0, ABB.B);
             // Only the low 3 bytes of the big-endian value are written, so extents of 2^24 or more
             // lose their top byte.
             stream.IB(xExtent, 1, 3);
             long height = unitsPerBase * page.DIB.Height / ((resolution.YNumerator == 0) ? 1 : resolution.YNumerator);
             yExtent = new byte[4];
-            CBB.O((uint)height, yExtent, 0, ABB.PPB);
+            CBB.O((uint)height, yExtent, 0, ABB.B);
             stream.IB(yExtent, 1, 3);
             zeroes = new byte[3];
             stream.IB(zeroes);
@@ -764,8 +764,8 @@ namespace A
 			{
                 ArrayList arrayList = new ArrayList();
                 long position;
-                position = stream.OB(0L, VDB.BDB);
-                stream.BC = ABB.PPB;
+                position = stream.OB(0L, RDB.Begin);
+                stream.BC = ABB.B;
                 try
                 {
                     for (; ; )
@@ -781,11 +781,11 @@ namespace A
                         if (opcode == StructuredFieldId.BeginImage)
                         {
                             int index = arrayList.Add((int)stream.GB);
-                            position = stream.OB((long)(opcodeLen - 8), VDB.SDB);
+                            position = stream.OB((long)(opcodeLen - 8), RDB.Current);
                         }
                         else
                         {
-                            position = stream.OB((long)(opcodeLen - 8), VDB.SDB);
+                            position = stream.OB((long)(opcodeLen - 8), RDB.Current);
                         }
                     }
                 }
@@ -796,17 +796,17 @@ namespace A
 
                 // The positions are cast to int, so offsets beyond int range do not survive this
                 // copy.
-                B = new int[arrayList.Count];
+                pageOffsets = new int[arrayList.Count];
                 for (int i = 0; i < arrayList.Count; i++)
                 {
-                    B[i] = (int)arrayList[i];
+                    pageOffsets[i] = (int)arrayList[i];
                 }
-                position = stream.OB(0L, VDB.BDB);
+                position = stream.OB(0L, RDB.Begin);
 			}
 
             public void Q()
 			{
-                base.N = new ImGearMetadataTree(ImGearMetadataFormats.IMG_META_PICT, 6);
+                base.pageMetadata = new ImGearMetadataTree(ImGearMetadataFormats.IMG_META_PICT, 6);
 			}
 		}
 
