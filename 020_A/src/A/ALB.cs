@@ -1,10 +1,12 @@
 namespace A
 {
     /// <summary>
-    /// Holds QKB, the per-channel read position that the SGI filter (FMB) keeps for each channel of
-    /// an uncompressed, channel-planar image.
+    /// A filter ImGearAdvancedFormats registers. Beside that registration only its nested QKB is used
+    /// (the per-channel read position that the SGI filter (FMB) keeps for each channel of an
+    /// uncompressed, channel-planar image); nothing tells which format it reads or how, so it
+    /// recognizes no file and reads and writes nothing (the format stays UNKNOWN).
     /// </summary>
-    internal class ALB
+    internal class ALB : LY
     {
         /// <summary>
         /// A remembered read position in a stream: E saves the current position, D goes back to the
