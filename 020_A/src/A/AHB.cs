@@ -47,7 +47,7 @@ namespace A
 			bool isCGP = false;
 			if (A.KB(6)) 
 			{
-				A.BC = ABB.Startof;
+				A.BC = ABB.LittleEndian;
 				AHB.CgpHeader cgpData = new AHB.CgpHeader();
 				cgpData.Read(A);
 				if (cgpData.Height > 0 && cgpData.Height <= 32767 
@@ -98,7 +98,7 @@ namespace A
 		private void WriteRows(ImGearRasterPage page, VDB stream, XY conversion) 
 		{
 			ImGearArrayRef temp;
-			SZ output = new SZ(SZ.OZ.B);
+			Annotations.Model.PackBitsEncoder output = new Annotations.Model.PackBitsEncoder(Annotations.Model.PackBitsEncoder.RunLimitMode.Alternate);
 			ushort offset = 0;
 			long position, finalPosition;
 			byte[] oldRow = null;
@@ -109,7 +109,7 @@ namespace A
 				oldRow = (byte[])temp.Content;
 				position = (long) stream.GB;
 				stream.IB(offset);
-				((WZ)output).P(stream, oldRow, temp.Offset, page.DIB.Width);
+				output.Encode(Palettes.BinaryStream.OpenStream(stream.FB), oldRow, temp.Offset, page.DIB.Width);
 				stream.IB((byte) 0);
 				finalPosition = (long) stream.GB;
 				// the row length is only written back when it fits into the length field
@@ -157,7 +157,7 @@ namespace A
 			B = MOB.B(845);
 			C = MOB.B(852);
 			D = MOB.B(893);
-			E = false;
+			detectionOn = false;
 		}
 
 		public override void TP(ImGearRasterPage A, VDB B, IY C) 

@@ -43,7 +43,7 @@ namespace A {
 
 			public XwdHeader() {
 				Resolution = new ImGearResolution();
-				Resolution.Units = ImGearResolutionUnits.RES_NONE;
+				Resolution.Units = ImGearResolutionUnits.NO_ABS;
 				Resolution.XNumerator = Resolution.YNumerator = 0;
 				Resolution.XDenominator = Resolution.YDenominator = 1;
 			}
@@ -115,7 +115,7 @@ namespace A {
 			}
 
 			public void Read(VDB stream) {
-				stream.BC = ABB.VT;
+				stream.BC = ABB.BigEndian;
 
 				this.HeaderLength = (uint)stream.FC();
 				this.Version = (uint)stream.FC();
@@ -153,7 +153,7 @@ namespace A {
 						);
 					}
 
-					stream.OB(this.HeaderLength - AOB.HeaderSize, RDB.SOC);
+					stream.OB(this.HeaderLength - AOB.HeaderSize, RDB.Current);
 
 					CL = new ImGearRGBQuad[Fields.ColorCount];
 
@@ -179,7 +179,7 @@ namespace A {
 
 			public override ImGearCompressions ZK {
 				get {
-					return ImGearCompressions.RLE_UNCOMPRESSED;
+					return ImGearCompressions.NONE;
 				}
 			}
 		}

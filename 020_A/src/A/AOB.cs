@@ -71,7 +71,7 @@ namespace A {
 			} catch (EndOfStreamException) {
 				ImGearWarning.D(ImGearErrorCodes.ERR_ZERO_BITS, MOB.B(12607));
 			} finally {
-				stream.OB(0, RDB.SOF);
+				stream.OB(0, RDB.Begin);
 			}
 		}
 
@@ -104,7 +104,7 @@ namespace A {
 			try {
 				for (int row = 0; row < dib.Height; ++row) {
 					for (int i = 0; i < planes; ++i) {
-						stream.OB(dataStart + row * bytesPerLine + i * bytesPerLine * dib.Height, RDB.SOF);
+						stream.OB(dataStart + row * bytesPerLine + i * bytesPerLine * dib.Height, RDB.Begin);
 						stream.MB(lines, i * stride, bytesPerLine);
 					}
 
@@ -141,7 +141,7 @@ namespace A {
 			} catch (EndOfStreamException) {
 				ImGearWarning.D(ImGearErrorCodes.ERR_ZERO_BITS, MOB.B(12607));
 			} finally {
-				stream.OB(0, RDB.SOF);
+				stream.OB(0, RDB.Begin);
 			}
 		}
 
@@ -179,7 +179,7 @@ namespace A {
 			try {
 				for (int row = 0; row < dib.Height; ++row) {
 					for (int i = 0; i < planes; ++i) {
-						stream.OB(dataStart + row * bytesPerLine + i * bytesPerLine * dib.Height, RDB.SOF);
+						stream.OB(dataStart + row * bytesPerLine + i * bytesPerLine * dib.Height, RDB.Begin);
 						stream.MB(lines, i * stride, bytesPerLine);
 					}
 
@@ -220,7 +220,7 @@ namespace A {
 			} catch (EndOfStreamException) {
 				ImGearWarning.D(ImGearErrorCodes.ERR_ZERO_BITS, MOB.B(12607));
 			} finally {
-				stream.OB(0, RDB.SOF);
+				stream.OB(0, RDB.Begin);
 			}
 		}
 
@@ -355,7 +355,7 @@ namespace A {
 			} catch (EndOfStreamException) {
 				ImGearWarning.D(ImGearErrorCodes.ERR_ZERO_BITS, MOB.B(12607));
 			} finally {
-				stream.OB(0, RDB.SOF);
+				stream.OB(0, RDB.Begin);
 			}
 		}
 
@@ -435,7 +435,7 @@ namespace A {
 			if (stream.KB(8)) {
 				XwdHeader header = new XwdHeader();
 
-				stream.BC = ABB.VT;
+				stream.BC = ABB.BigEndian;
 				header.HeaderLength = (uint)stream.FC();
 				header.Version = (uint)stream.FC();
 
@@ -539,7 +539,7 @@ namespace A {
 		}
 
 		private void PrepareHeader(XwdHeader header, ImGearRasterPage page, VDB stream, XY conversion) {
-			stream.BC = ABB.VT;
+			stream.BC = ABB.BigEndian;
 			header.HeaderLength = HeaderSize;
 			header.Version = 7;
 

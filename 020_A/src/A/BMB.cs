@@ -70,7 +70,7 @@ namespace A
       if(!Stream.KB(80)) {
         return(false);
       }
-      Stream.BC=ABB.Begin;
+      Stream.BC=ABB.LittleEndian;
 
       byte[] Bytes=Stream.LC(80);
 
@@ -148,7 +148,7 @@ namespace A
       Package.Parameters.Width=Page.DIB.Width;
       Package.Parameters.Flags=0;
 
-      Stream.BC=ABB.Begin;
+      Stream.BC=ABB.LittleEndian;
       Stream.IB(Package.Name);                     //  ANSI text string
 
       long StartPos=Stream.OB(80, RDB.Begin);

@@ -119,7 +119,7 @@ namespace A
       short[]		mods = new short[3];
       Ifd		ifd = new Ifd ();
       // The header is always read from offset 0, whatever position JP left the stream at.
-      dis.OB (0, RDB.BEGIN);
+      dis.OB (0, RDB.Begin);
       ifd.Header.Key1	= dis.DC ();
       // Every header word, the checksum included, is folded into the XOR. With a stored checksum
       // equal to the XOR of the first twelve words, checker ends at zero.

@@ -127,7 +127,7 @@ namespace A
 
             public void Read(VDB stream)
             {
-                stream.BC = ABB.CDC;
+                stream.BC = ABB.LittleEndian;
                 this.Prefix.Signature = stream.LC(this.Prefix.Signature.Length);
                 this.Prefix.DataOffset = (uint)stream.FC();
                 this.Prefix.ProductType = stream.LB();
@@ -178,7 +178,7 @@ namespace A
                             length = ((record.Length2 & 127u) << 24) + ((uint)record.Length1 << 16) + ((uint)record.Length4 << 8) + record.Length3;
                             break;
                     }
-                    stream.OB((long)position, RDB.ECC);
+                    stream.OB((long)position, RDB.Begin);
                     switch (record.Type)
                     {
                         case DNB.StartRecordType:
@@ -220,7 +220,7 @@ namespace A
                         break;
                     }
                     position += length;
-                    stream.OB((long)position, RDB.ECC);
+                    stream.OB((long)position, RDB.Begin);
                 }
                 if (this.BitmapType == 0 || this.Depth == 0 || this.Width == 0 || this.Height == 0)
                 {
@@ -485,7 +485,7 @@ namespace A
         public override void TP(ImGearRasterPage page, VDB stream, IY header)
         {
             DNB.WpgHeader wpgHeader = (DNB.WpgHeader)header;
-            stream.OB((long)((ulong)wpgHeader.BitmapOffset), RDB.ECC);
+            stream.OB((long)((ulong)wpgHeader.BitmapOffset), RDB.Begin);
             if (wpgHeader.BitmapType == 1)
             {
                 wpgHeader.ReadBitmap1Header(stream);

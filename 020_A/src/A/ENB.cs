@@ -47,7 +47,7 @@ namespace A
                     stream.MB(buffer, position + offset, copyLength);
                     if (runLength > copyLength)
                     {
-                        stream.OB(stream.GB + (runLength - copyLength), RDB.ECC);
+                        stream.OB(stream.GB + (runLength - copyLength), RDB.Begin);
                     }
                     position += runLength;
                     decoded += runLength;

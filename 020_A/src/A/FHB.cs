@@ -274,16 +274,16 @@ namespace A
                     }
                     this.Count += 1u;
                 }
-                base.B = new int[this.Count];
-                for (int i = 0; i < base.L; i += 1)
+                base.pageOffsets = new int[this.Count];
+                for (int i = 0; i < base.GetPageCount(); i += 1)
                 {
-                    base.B[i] = array[i];
+                    base.pageOffsets[i] = array[i];
                 }
-                base.N = new ImGearMetadataTree((ImGearMetadataFormats)4, 4);
-                base.N.Children.Add(new ImGearMetadataLeaf((ImGearMetadataFormats)4, 500, this.Signature, (ImGearNativeDataTypes)6, true));
+                base.pageMetadata = new ImGearMetadataTree((ImGearMetadataFormats)4, 4);
+                base.pageMetadata.Children.Add(new ImGearMetadataLeaf((ImGearMetadataFormats)4, 500, this.Signature, (ImGearNativeDataTypes)6, true));
                 // The full 1024-slot array is exposed, including the zero terminator and the
                 // unused slots.
-                base.N.Children.Add(new ImGearMetadataLeaf((ImGearMetadataFormats)4, 501, array, (ImGearNativeDataTypes)6, true));
+                base.pageMetadata.Children.Add(new ImGearMetadataLeaf((ImGearMetadataFormats)4, 501, array, (ImGearNativeDataTypes)6, true));
             }
         }
     }

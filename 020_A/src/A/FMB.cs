@@ -71,7 +71,7 @@ namespace A
 				get
 				{
 					if (Storage == 1)
-						return ImGearCompressions.RunLength;
+						return ImGearCompressions.RLE;
 					else
 						return ImGearCompressions.None;
 				}
@@ -97,7 +97,7 @@ namespace A
 			switch (compression)
 			{
 				case ImGearCompressions.None:
-				case ImGearCompressions.RunLength:
+				case ImGearCompressions.RLE:
 					SgiSaveOptions sgiOptions = (SgiSaveOptions)saveParams;
 					sgiOptions.UseRle = (compression == ImGearCompressions.None) ? false : true;
 					ArrayList layouts = new ArrayList();
@@ -144,7 +144,7 @@ namespace A
 			ImGearRasterPage page = null;
 			int[] depths;
 			ImGearColorSpace colorSpace = new ImGearColorSpace(ImGearColorSpaceIDs.Undefined);
-			resolution.Units = ImGearResolutionUnits.Unknown;
+			resolution.Units = ImGearResolutionUnits.NO_ABS;
 			resolution.XNumerator = 0;
 			resolution.XDenominator = 1;
 			resolution.YNumerator = 0;
@@ -504,7 +504,7 @@ namespace A
 				if (info == null)
 					ImGearException.ThrowError(ImGearErrorCodes.COMPRESSION_NOT_SUPPORTED, MOB.B(31), (int)ImGearFormats.SGI, (int)compression);
 				SgiSaveOptions sgiOptions = (SgiSaveOptions)saveParams;
-				if (compression == ImGearCompressions.RunLength)
+				if (compression == ImGearCompressions.RLE)
 					sgiOptions.UseRle = true;
 				else
 					sgiOptions.UseRle = false;

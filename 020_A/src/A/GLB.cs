@@ -415,7 +415,7 @@ namespace A
             {
                 palette = new ImGearRGBQuad[256];
                 long position = stream.GB;
-                stream.OB(-PCX_MAPPING_TABLE_SIZE, RDB.EndOfData);
+                stream.OB(-PCX_MAPPING_TABLE_SIZE, RDB.End);
 
                 if (stream.GB < 128)
                 {
@@ -434,7 +434,7 @@ namespace A
                     }
                 }
 
-                stream.OB(position, RDB.BeginOfData);
+                stream.OB(position, RDB.Begin);
             }
 
             return palette;
@@ -497,8 +497,8 @@ namespace A
             // ---------------------------------------------------------------
             // Headers of PCX file
             // ---------------------------------------------------------------
-            info.FileEnd = stream.OB(0, RDB.EndOfData);
-            long position = stream.OB(start, RDB.BeginOfData);
+            info.FileEnd = stream.OB(0, RDB.End);
+            long position = stream.OB(start, RDB.Begin);
             // Metadata tags
             info.Header.Manufacturer = stream.LB();          // PcdMajorVersionTag
             info.Header.Version = stream.LB();          // PcdMinorVersionTag
@@ -789,7 +789,7 @@ namespace A
             byte manufacturer = stream.LB();
             byte version = stream.LB();
             byte encoding = stream.LB();
-            long position = stream.OB(0, RDB.BeginOfData);
+            long position = stream.OB(0, RDB.Begin);
 
             if (manufacturer == PCX_CODE1 && version < 6 && (encoding == 1 || encoding == 0))
             {

@@ -164,15 +164,15 @@ namespace A {
             switch (holder.Header.Orientation) {
                 case 2:
                 case 6:
-                    page.Orientation = new ImGearOrientation(ImGearOrientationModes.BottomLeft);
+                    page.Orientation = new ImGearOrientation(ImGearOrientationModes.BOTTOM_LEFT);
                     break;
                 case 3:
                 case 7:
-                    page.Orientation = new ImGearOrientation(ImGearOrientationModes.BottomRight);
+                    page.Orientation = new ImGearOrientation(ImGearOrientationModes.BOTTOM_RIGHT);
                     break;
                 case 4:
                 case 8:
-                    page.Orientation = new ImGearOrientation(ImGearOrientationModes.TopRight);
+                    page.Orientation = new ImGearOrientation(ImGearOrientationModes.TOP_RIGHT);
                     break;
             }
         }
@@ -187,11 +187,11 @@ namespace A {
             // Reserved8 sits at header byte 76, after Photometric, but is fetched first and then
             // the stream backs up; the field order below must match the struct layout byte for
             // byte.
-            stream.OB(76L, VDB.CDB);
+            stream.OB(76L, RDB.Current);
             holder.Header.Reserved8 = stream.DC();
             // Going back 58 from byte 78 returns to byte 20; changing either jump without the
             // other shifts every later field.
-            stream.OB(-58L, VDB.CDB);
+            stream.OB(-58L, RDB.Current);
             holder.Header.Compression = (ushort)stream.DC();
             holder.Header.Reserved1 = stream.DC();
             holder.Header.Reserved2 = stream.DC();
@@ -212,7 +212,7 @@ namespace A {
             holder.Header.Photometric = stream.DC();
             // This skips the Reserved8 slot at byte 76, already read above, so that BitOrder is
             // read from byte 78.
-            stream.OB(2L, VDB.CDB);
+            stream.OB(2L, RDB.Current);
             holder.Header.BitOrder = stream.DC();
             holder.Header.Reserved9 = stream.DC();
             holder.Header.Reserved10 = (ushort)stream.DC();
@@ -345,13 +345,13 @@ namespace A {
             // 1.
             switch (page.Orientation.Value)
             {
-                case ImGearOrientationModes.BottomLeft:
+                case ImGearOrientationModes.BOTTOM_LEFT:
                     header.Orientation = 2;
                     break;
-                case ImGearOrientationModes.BottomRight:
+                case ImGearOrientationModes.BOTTOM_RIGHT:
                     header.Orientation = 3;
                     break;
-                case ImGearOrientationModes.TopRight:
+                case ImGearOrientationModes.TOP_RIGHT:
                     header.Orientation = 4;
                     break;
                 default:
@@ -383,7 +383,7 @@ namespace A {
             stream.IB(header.Reserved6);
             // This skips the four-byte Reserved7 slot so Channels lands at byte 60, the offset RP
             // expects.
-            stream.OB(4L, VDB.CDB);
+            stream.OB(4L, RDB.Current);
             // put header
             stream.IB(header.Channels);
             stream.IB(header.BitsPerSample);
@@ -447,25 +447,25 @@ namespace A {
                             retVal = ImGearCompressions.None;
                             break;
                         case 2:
-                            retVal = ImGearCompressions.CcittHuffman;
+                            retVal = ImGearCompressions.HUFFMAN;
                             break;
                         case 3:
-                            retVal = ImGearCompressions.CcittG3;
+                            retVal = ImGearCompressions.CCITT_G3;
                             break;
                         case 4:
                             retVal = ImGearCompressions.CcittG4;
                             break;
                         case 5:
-                            retVal = ImGearCompressions.Lzw;
+                            retVal = ImGearCompressions.LZW;
                             break;
                         case 32773:
                             retVal = ImGearCompressions.PackBits;
                             break;
                         case 32999:
-                            retVal = ImGearCompressions.RLE24;
+                            retVal = ImGearCompressions.RLE;
                             break;
                         case 33000:
-                            retVal = ImGearCompressions.RLE32;
+                            retVal = ImGearCompressions.RLE;
                             break;
                         default:
                             retVal = ImGearCompressions.None;

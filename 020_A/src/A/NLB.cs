@@ -848,7 +848,7 @@ namespace A
     // End of data reached, keep what was drawn.
    }
 
-   ImGearRasterPage   labelPage = RY.A(tempdib);
+   ImGearRasterPage   labelPage = ImGearRasterPage.CreateFromImage(tempdib);
    {
     LBB               destDib    = (LBB)page.DIB;
 

@@ -32,9 +32,9 @@ namespace A
 				{
 					if (Header.MagicNumber == '1' || Header.MagicNumber == '2' || Header.MagicNumber == '3')
 					{
-						return ImGearCompressions.ASCIIPartial;
+						return ImGearCompressions.ASCII;
 					}
-					return ImGearCompressions.ASCIIFull;
+					return ImGearCompressions.RAW;
 				}
 			}
 		}
@@ -60,7 +60,7 @@ namespace A
 			public AsciiValueReader(VDB stream)
 			{
 				long position = stream.GB;
-				stream.OB(0L, RDB.SEEK_END);
+				stream.OB(0L, RDB.End);
 				length = stream.GB;
 				stream.OB(position, RDB.SEEK_SET);
 				this.stream = stream;
@@ -261,7 +261,7 @@ namespace A
 		public override IY RP(VDB stream, int pageIndex, bool loadMetadata, BY options)
 		{
 			PnmImageInfo info = new PnmImageInfo();
-			stream.OB(0, RDB.SEEK_END);
+			stream.OB(0, RDB.End);
 			info.StreamLength = stream.GB;
 			stream.OB(1, RDB.SEEK_SET);
 			info.Header.MagicNumber = (char)stream.LB();
@@ -283,14 +283,14 @@ namespace A
 				info.Header.BitsPerSample = 8;
 			if (loadMetadata)
 			{
-				info.AL = new ImGearMetadataTree(ImGearMetadataFormats.PBM, (int)ImGearPBMTagIDs.PBMData);
-				info.AL.Children.Add(new ImGearMetadataLeaf(ImGearMetadataFormats.PBM, (int)ImGearPBMTagIDs.PBMMagicNumber, info.Header.MagicNumber, ImGearNativeDataTypes.BYTE, true));
-				info.AL.Children.Add(new ImGearMetadataLeaf(ImGearMetadataFormats.PBM, (int)ImGearPBMTagIDs.PBMWidth, info.Header.Width, ImGearNativeDataTypes.INT, true));
-				info.AL.Children.Add(new ImGearMetadataLeaf(ImGearMetadataFormats.PBM, (int)ImGearPBMTagIDs.PBMHeight, info.Header.Height, ImGearNativeDataTypes.INT, true));
-				info.AL.Children.Add(new ImGearMetadataLeaf(ImGearMetadataFormats.PBM, (int)ImGearPBMTagIDs.PBMSamplesPerPixel, info.Header.MaxValue, ImGearNativeDataTypes.INT, true));
-				info.AL.Children.Add(new ImGearMetadataLeaf(ImGearMetadataFormats.PBM, (int)ImGearPBMTagIDs.PBMBitsPerSample, info.Header.BitsPerSample, ImGearNativeDataTypes.INT, true));
+				info.AL = new ImGearMetadataTree(ImGearMetadataFormats.PBM, (int)ImGearPBMTagIDs.FORMAT);
+				info.AL.Children.Add(new ImGearMetadataLeaf(ImGearMetadataFormats.PBM, (int)ImGearPBMTagIDs.TYPE, info.Header.MagicNumber, ImGearNativeDataTypes.BYTE, true));
+				info.AL.Children.Add(new ImGearMetadataLeaf(ImGearMetadataFormats.PBM, (int)ImGearPBMTagIDs.WIDTH, info.Header.Width, ImGearNativeDataTypes.INT, true));
+				info.AL.Children.Add(new ImGearMetadataLeaf(ImGearMetadataFormats.PBM, (int)ImGearPBMTagIDs.HEIGHT, info.Header.Height, ImGearNativeDataTypes.INT, true));
+				info.AL.Children.Add(new ImGearMetadataLeaf(ImGearMetadataFormats.PBM, (int)ImGearPBMTagIDs.MAXCOLOR, info.Header.MaxValue, ImGearNativeDataTypes.INT, true));
+				info.AL.Children.Add(new ImGearMetadataLeaf(ImGearMetadataFormats.PBM, (int)ImGearPBMTagIDs.BITCOUNT, info.Header.BitsPerSample, ImGearNativeDataTypes.INT, true));
 				if (info.Header.MagicNumber == '1' || info.Header.MagicNumber == '2' || info.Header.MagicNumber == '3')
-					info.AL.Children.Add(new ImGearMetadataLeaf(ImGearMetadataFormats.PBM, (int)ImGearPBMTagIDs.PBMComment, info.Header.Comment, ImGearNativeDataTypes.ASCII, false));
+					info.AL.Children.Add(new ImGearMetadataLeaf(ImGearMetadataFormats.PBM, (int)ImGearPBMTagIDs.COMMENTS, info.Header.Comment, ImGearNativeDataTypes.ASCII, false));
 			}
 			return info;
 		}
@@ -312,7 +312,7 @@ namespace A
 			if (metadata != null && metadata is ImGearMetadataTree)
 			{
 				ImGearMetadataTree tree = (ImGearMetadataTree)metadata;
-				if (tree.Format == ImGearMetadataFormats.PBM && tree.Tag == (int)ImGearPBMTagIDs.PBMData)
+				if (tree.Format == ImGearMetadataFormats.PBM && tree.Tag == (int)ImGearPBMTagIDs.FORMAT)
 				{
 					IEnumerator children = tree.Children.GetEnumerator();
 					while (children.MoveNext())
@@ -324,7 +324,7 @@ namespace A
 							if (leaf.Format != ImGearMetadataFormats.PBM)
 								break;
 							ImGearPBMTagIDs tag = (ImGearPBMTagIDs)leaf.Tag;
-							if (tag == ImGearPBMTagIDs.PBMComment && leaf.Data is String)
+							if (tag == ImGearPBMTagIDs.COMMENTS && leaf.Data is String)
 							{
 								info.Header.Comment = IBB.A((String)leaf.Data);
 								continue;
@@ -364,9 +364,9 @@ namespace A
 				stream.IB((byte)CarriageReturn);
 				stream.IB((byte)LineFeed);
 			}
-			stream.IB(IBB.D(info.Header.Width));
+			stream.IB(IBB.A(info.Header.Width.ToString()));
 			stream.IB((byte)Space);
-			stream.IB(IBB.D(info.Header.Height));
+			stream.IB(IBB.A(info.Header.Height.ToString()));
 			if (info.Header.MagicNumber == AsciiBitmap || info.Header.MagicNumber == AsciiGraymap || info.Header.MagicNumber == AsciiPixmap)
 				stream.IB((byte)CarriageReturn);
 			stream.IB((byte)LineFeed);
@@ -374,11 +374,11 @@ namespace A
 			{
 				if (page.DIB.BitsPerChannel == 8)
 				{
-					stream.IB(IBB.D(255));
+					stream.IB(IBB.A("255"));
 				}
 				else
 				{
-					stream.IB(IBB.D(65535));
+					stream.IB(IBB.A("65535"));
 				}
 				if (info.Header.MagicNumber == AsciiBitmap || info.Header.MagicNumber == AsciiGraymap || info.Header.MagicNumber == AsciiPixmap)
 					stream.IB((byte)CarriageReturn);
@@ -400,11 +400,11 @@ namespace A
 					{
 						if (converter.C[0] == 16)
 						{
-							digits = IBB.D(((short[])row.Content)[row.Offset + i] & 0xFFFF);
+							digits = IBB.A((((short[])row.Content)[row.Offset + i] & 0xFFFF).ToString());
 						}
 						else
 						{
-							digits = IBB.D(((byte[])row.Content)[row.Offset + i]);
+							digits = IBB.A(((byte[])row.Content)[row.Offset + i].ToString());
 						}
 
 						stream.IB(digits);
@@ -518,7 +518,7 @@ namespace A
 			{
 				case ImGearCompressions.None:
 				case ImGearCompressions.Unknown:
-				case ImGearCompressions.ASCIIFull:
+				case ImGearCompressions.RAW:
 					encoding = LKB.B;
 					break;
 				default:

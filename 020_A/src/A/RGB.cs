@@ -28,8 +28,8 @@ namespace A {
 				{
 					// Any encoding other than 2, including unknown values, is reported as LZW.
 					if (Header.Encoding == 2)
-						return ImGearCompressions.ImGCompressionRLE8;
-					return ImGearCompressions.ImGCompressionLzw;
+						return ImGearCompressions.RLE;
+					return ImGearCompressions.LZW;
 				}
 			}
 
@@ -124,7 +124,7 @@ namespace A {
 			int power = info.Header.XResolution;
 
 			int numerator = power;
-			info.Header.Resolution = new ImGearResolution(numerator, 1, (int) info.Header.YResolution, 1, ImGearResolutionUnits.ImGResInches);
+			info.Header.Resolution = new ImGearResolution(numerator, 1, (int) info.Header.YResolution, 1, ImGearResolutionUnits.INCHES);
 			info.Header.Resolution.XDenominator = info.Header.Resolution.YDenominator = 1;
 
 			// This is a fixed two-entry palette where index 0 is black and index 1 is white.
@@ -179,7 +179,7 @@ namespace A {
 		public override XY GQ(ImGearRasterPage page, BY options, ImGearCompressions compression, ImGearSaveOptions saveOptions, bool force)
 		{
 			ArrayList formats = new ArrayList ();
-			formats.Add (new EZ (ImGearColorSpaceIDs.ImGC3bargb, 1, 0, null));
+			formats.Add (new EZ (ImGearColorSpaceIDs.BITONAL, 1, 0, null));
 			return GZ.U (page, formats, saveOptions, force);
 		}
 
@@ -241,7 +241,7 @@ namespace A {
 				// The header must be written before the rows so the rows follow the 137-byte fixed
 				// header.
 				WriteHeader(page, stream, rasterOptions, converter, compression);
-				if (compression == ImGearCompressions.ImGCompressionRLE8) {
+				if (compression == ImGearCompressions.RLE) {
 					WriteRle(stream, page, converter);
 				} else {
 					WriteUncompressed(stream, page, converter);
@@ -290,7 +290,7 @@ namespace A {
 			info.Header.Flags = 1;
 			info.Header.DictionaryLength = 0;
 			ImGearResolution resolution = (ImGearResolution) page.DIB.ImageResolution;
-			resolution.ConvertUnits(ImGearResolutionUnits.ImGResInches);
+			resolution.ConvertUnits(ImGearResolutionUnits.INCHES);
 			// Integer division truncates, so a resolution of 399/2 becomes 199 and is rejected by
 			// the check below.
 			info.Header.XResolution = (ushort) (resolution.XNumerator / resolution.XDenominator);
@@ -313,13 +313,13 @@ namespace A {
 			// LZW and no compression both write encoding 1 (uncompressed). Only RLE8 writes 2. Any
 			// other compression leaves Encoding at 0.
 			switch (compression) {
-				case ImGearCompressions.ImGCompressionLzw:
+				case ImGearCompressions.LZW:
 					info.Header.Encoding = 1;
 					break;
-				case ImGearCompressions.ImGCompressionNone:
+				case ImGearCompressions.NONE:
 					info.Header.Encoding = 1;
 					break;
-				case ImGearCompressions.ImGCompressionRLE8:
+				case ImGearCompressions.RLE:
 					info.Header.Encoding = 2;
 					break;
 			}

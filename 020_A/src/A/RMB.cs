@@ -225,8 +225,8 @@ namespace A
 			ArrayList formats = new ArrayList();
 			formats.Add(new EZ((ImGearColorSpaceIDs)3, 8, 0, null));
 			formats.Add(new EZ((ImGearColorSpaceIDs)1, 5, 0, null));
-			formats.Add(new EZ((ImGearColorSpaceIDs)257, new int[4] { 5, 5, 5, 1 }, null, EZ.A));
-			formats.Add(new EZ((ImGearColorSpaceIDs)1025, new int[4] { 5, 5, 5, 1 }, null, EZ.A));
+			formats.Add(new EZ((ImGearColorSpaceIDs)257, new int[4] { 5, 5, 5, 1 }, null, EZ.Identity));
+			formats.Add(new EZ((ImGearColorSpaceIDs)1025, new int[4] { 5, 5, 5, 1 }, null, EZ.Identity));
 			formats.Add(new EZ((ImGearColorSpaceIDs)1, 8, 0, null));
 			formats.Add(new EZ((ImGearColorSpaceIDs)257, 8, 0, null));
 			formats.Add(new EZ((ImGearColorSpaceIDs)1025, 8, 0, null));
@@ -372,7 +372,7 @@ namespace A
 			int packedSize = 0;
 			byte[] packed;
 			byte[] row = new byte[1];
-			SZ encoder = new SZ();
+			Annotations.Model.PackBitsEncoder encoder = new Annotations.Model.PackBitsEncoder();
 			byte swap;
 			int wordRowSize = 0;
 			int wordOffset = 0;
@@ -486,7 +486,7 @@ namespace A
 				}
 				if (parameters.UseRle)
 				{
-					((WZ)encoder).P(stream, data, offset, dib.Width, bytesPerPixel);
+					encoder.EncodeRows(Palettes.BinaryStream.OpenStream(stream.FB), data, offset, dib.Width, bytesPerPixel);
 				}
 				else
 				{
@@ -1077,7 +1077,7 @@ namespace A
 			int bytesPerPixel = pageInfo.Tga.Header.PixelDepth + 7 >> 3;
 			int rowSize = ((pageInfo.Tga.Header.PixelDepth == 1) ? (dib.Width + 7 >> 3) : (dib.Width * bytesPerPixel));
 			byte[] row = new byte[rowSize];
-			TZ decoder = new NZ((ImGearFormats)19, bytesPerPixel);
+			App.ByteConversion.ScanlineDecoder decoder = new Annotations.Model.PackBitsDecoder((ImGearFormats)19, bytesPerPixel);
 			for (int y = 0; y < dib.Height; y++)
 			{
 				int rasterRow = bottomUp ? (dib.Height - 1 - y) : y;
@@ -1096,7 +1096,7 @@ namespace A
 				{
 					if (compressed)
 					{
-						decoder.DB(stream, row, 0, rowSize);
+						decoder.Decode(Palettes.BinaryStream.OpenStream(stream.FB), row, 0, rowSize);
 					}
 					else
 					{
@@ -1242,7 +1242,7 @@ namespace A
 					thumbnail.Page.Tga.Header.ImageType -= 8;
 				}
 				thumbnail.Page.AL = new ImGearMetadataTree((ImGearMetadataFormats)19, 19);
-				((IY)thumbnail).CL = thumbnail.Page.CL;
+				thumbnail.SetPalette(thumbnail.Page.CL);
 			}
 			else
 			{

@@ -70,7 +70,7 @@ namespace A
             A.OB(4, RDB.B);
             byte[] units = A.LC(4);
 	        if (units[0] == 'i' && units[1] == 'n')
-		        ds.D.E.Units = ImGearResolutionUnits.IMPERIAL;
+		        ds.D.E.Units = ImGearResolutionUnits.INCHES;
             else
                 ds.D.E.Units = ImGearResolutionUnits.NONE;
 	        ds.D.E.XNumerator = A.FC();  ds.D.E.XDenominator = 1;
@@ -256,7 +256,7 @@ namespace A
             ImGearRasterPage img = new ImGearRasterPage(cjb.D.F, cjb.D.E, 
                 new ImGearColorSpace(ImGearColorSpaceIDs.GRAY), new int[] {1}, false);
              
-            ImGearResolution a = new ImGearResolution(ImGearResolutionUnits.IMPERIAL);
+            ImGearResolution a = new ImGearResolution(ImGearResolutionUnits.INCHES);
             int xy = cjb.D.G;
             a.YNumerator = a.XNumerator = xy;
             a.XDenominator = a.YDenominator = 1;

@@ -72,7 +72,7 @@ namespace A
 			if (pFmtOpts.Header.DATA_OFFSET != 0)
 			{
 				// position the stream to ImageDataOffset
-				Stream.OB(pFmtOpts.Header.DATA_OFFSET, RDB.SDB);
+				Stream.OB(pFmtOpts.Header.DATA_OFFSET, RDB.Begin);
 			}
 
 			// read the image data
@@ -100,7 +100,7 @@ namespace A
 					GDB.S((int [])rasterData.Content, bData, 0, col);
 
 					for(int j = 0; j < col; j++)
-						bData[j] = IZ.A[(int)bData[j]];
+						bData[j] = App.ByteConversion.BitReversal.Table[(int)bData[j]];
 
 					GDB.R(bData, 0, data, pImg.Width);
 
@@ -113,7 +113,7 @@ namespace A
 		public override IY RP(VDB stream, int pageIndex, bool readMetadata, BY options)
 		{
 			// position to the beginning of the input stream
-			stream.BC = ABB.H;
+			stream.BC = ABB.BigEndian;
 
 			VJB.TJB pFmtOpts = new VJB.TJB();
 

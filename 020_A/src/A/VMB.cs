@@ -63,7 +63,7 @@ namespace A
 
             public void Read(VDB stream)
             {
-                stream.BC = ABB.ECC;
+                stream.BC = ABB.LittleEndian;
                 TypeField = stream.LB();
                 FixHeader = stream.LB();
                 Width = VMB.ReadMultiByteInteger(stream);
@@ -141,8 +141,8 @@ namespace A
             bool result = false;
             if (stream.JB > 2L)
             {
-                stream.BC = ABB.ECC;
-                stream.OB(2L, RDB.ECC);
+                stream.BC = ABB.LittleEndian;
+                stream.OB(2L, RDB.Begin);
                 uint width = VMB.ReadMultiByteInteger(stream);
                 uint height = VMB.ReadMultiByteInteger(stream);
                 long remaining = stream.JB - stream.GB;
@@ -251,7 +251,7 @@ namespace A
             }
             finally
             {
-                stream.OB(0L, RDB.ECC);
+                stream.OB(0L, RDB.Begin);
             }
         }
     }

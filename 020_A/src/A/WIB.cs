@@ -21,27 +21,27 @@ namespace A
 
             public ImageInfo()
             {
-                Resolution = new ImGearResolution(ImGearResolutionUnits.IMPERIAL);
+                Resolution = new ImGearResolution(ImGearResolutionUnits.INCHES);
                 Resolution.XNumerator = Resolution.YNumerator = 0; Resolution.XDenominator = Resolution.YDenominator = 1;
             }
 
             public void Read(VDB A)
             {
-                A.BC = ABB.B; A.OB(WIB.VB, RDB.UB); Height = A.DC();
-                A.OB(WIB.WB, RDB.UB); Width = A.DC();
+                A.BC = ABB.B; A.OB(WIB.VB, RDB.Begin); Height = A.DC();
+                A.OB(WIB.WB, RDB.Begin); Width = A.DC();
 
-                A.OB(WIB.XB, RDB.UB);
+                A.OB(WIB.XB, RDB.Begin);
                 Resolution.XNumerator = Resolution.YNumerator = A.EC();
                 Resolution.XDenominator = Resolution.YDenominator = A.EC();
 
-                A.OB(WIB.YB, RDB.UB);
+                A.OB(WIB.YB, RDB.Begin);
 
                 CL = new ImGearRGBQuad[2];
                 byte zero = 255; CL[0].Red = CL[0].Green = CL[0].Blue = zero;
                 zero = 0; CL[1].Red = CL[1].Green = CL[1].Blue = zero;
             }
 
-            public override ImGearCompressions ZK { get { return ImGearCompressions.IGGG4_1D; } }
+            public override ImGearCompressions ZK { get { return ImGearCompressions.CCITT_G4; } }
         }
 
         private class VIB : BY

@@ -87,7 +87,7 @@ namespace A
 		public override IY RP(VDB stream, int pageIndex, bool readMetadata, BY options)
 		{
 			// position to the beginning of the input stream
-			stream.BC = ABB.H;
+			stream.BC = ABB.BigEndian;
 
 			ZJB.XJB pFmtOpts = new ZJB.XJB();
 
@@ -246,7 +246,7 @@ namespace A
 					// Id type 2 is reported as run-length compressed, matching the decode path
 					// chosen in the load step; everything else reports no compression.
 					if (Header.BITMAP_ID_TYPE == 2) 
-						return (ImageGear.Formats.ImGearCompressions.T6RLE); 
+						return (ImageGear.Formats.ImGearCompressions.HUFFMAN); 
 					else 
 						return (ImageGear.Formats.ImGearCompressions.NONE); 
 				}
