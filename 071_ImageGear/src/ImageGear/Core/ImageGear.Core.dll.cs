@@ -1518,8 +1518,9 @@ namespace ImageGear.Formats
 		MAC_PICT = 110,
 		RLB = 111,
 		IMG_FF_PSB = 112,
-		// the advanced formats' (020) names for the formats above
-		Targa = TGA,
+		// the advanced formats' (020) names for the formats above; its NCR filter (IKB, magic "nn\n\0",
+		// NCR tag ids 2001...) names NCR Targa
+		Targa = NCR,
 		IMG_FF_PSD = PSD,
 		XGiffIFF = IFF,
 	}
