@@ -205,7 +205,7 @@ namespace A
 			{
 				get 
 				{
-					return ImGearCompressions.JBigDrarivan;
+					return ImGearCompressions.RLE;
 				}
 			}
 		}

@@ -339,7 +339,7 @@ namespace A
 
             if(bCreateMetadata)
             {
-                hdr.AL = new ImGearMetadataTree(ImGearMetadataFormats.RASTER_LINE, (uint)ImGearMetadataFormats.RASTER_LINE);
+                hdr.AL = new ImGearMetadataTree(ImGearMetadataFormats.RASTER_LINE, (int)ImGearMetadataFormats.RASTER_LINE);
                 hdr.AL.Children.Add(new ImGearMetadataLeaf(ImGearMetadataFormats.RASTER_LINE, 0, hdr.Magic, ImGearNativeDataTypes.UINT, true));
                 hdr.AL.Children.Add(new ImGearMetadataLeaf(ImGearMetadataFormats.RASTER_LINE, 1, hdr.Width, ImGearNativeDataTypes.UINT, true));
                 hdr.AL.Children.Add(new ImGearMetadataLeaf(ImGearMetadataFormats.RASTER_LINE, 2, hdr.Height, ImGearNativeDataTypes.UINT, true));
