@@ -127,8 +127,13 @@ namespace A
     {
         // The detailed detection (JP with the metadata holder: LoadDetailed) and the header read with state (RP with
         // six arguments: ReadHeaderWithState) under their short names; the other short names are in FormatBases.Raster.cs.
-        public virtual bool JP(VDB A, ref CY B, BY C, ImageGear.Formats.ImGearLoadOptions D) { detectNotOverridden = true; return false; }
+        // JP with the metadata holder only (DetectFormat) is the same detection without the load state and options.
+        public virtual bool JP(VDB A, ref CY B, BY C, ImageGear.Formats.ImGearLoadOptions D) { return JP(A, ref B); }
+        public virtual bool JP(VDB A, ref CY B) { detectNotOverridden = true; return false; }
         public virtual IY RP(VDB A, int B, bool C, BY D, CY E, ImageGear.Formats.ImGearLoadOptions F) { return RP(A, B, C, D); }
+        // WP: SupportsTiling.
+        public virtual bool WP(IY A) { return false; }
+        public override bool SupportsTiling(App.Core.ImageDataBase info) { return WP(info as IY); }
 
         // Set by the default JP(VDB, ref CY, ...): the format does not override it, so the core's detection runs.
         bool detectNotOverridden;
