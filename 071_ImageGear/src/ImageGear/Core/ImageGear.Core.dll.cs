@@ -920,6 +920,15 @@ namespace ImageGear.Formats
 		JBig2 = JBIG2,
 		CCITTG4 = CCITT_G4,
 		RLE_TIFF = HUFFMAN,
+		// the TIFF codec names the image conversion dialog (005) offers; size-based: the codec chooses (AUTO)
+		Codec_CCITTMH_1D = HUFFMAN,
+		Codec_SizeBasedCompression = AUTO,
+		Codec_LZW = LZW,
+		Codec_PackBits = PACKED_BITS,
+		Codec_CCITTG31DEOL = CCITT_G3,
+		Codec_CCITTG32DEOLFA = CCITT_G32D,
+		Codec_CCITTG4MMR = CCITT_G4,
+		Codec_ZLib = DEFLATE,
 	}
 	public enum ImGearDCRAWTagIDs : System.Int32
 	{
