@@ -177,6 +177,8 @@ namespace A
     /// <summary>The metadata heads found while detecting a format: App.Core.MetadataHeadHolder.</summary>
     internal class CY : App.Core.MetadataHeadHolder
     {
+        /// <summary>The primary head, under the short name the format parts use.</summary>
+        internal ImageGear.Core.ImGearMetadataHead A { get { return PrimaryHead; } set { PrimaryHead = value; } }
     }
 
     /// <summary>The conversion a page needs before it is saved: App.Core.ConversionContext.</summary>

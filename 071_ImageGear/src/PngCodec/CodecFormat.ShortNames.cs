@@ -30,3 +30,80 @@ namespace PngCodec
 		}
 	}
 }
+
+namespace PngCodec
+{
+	// The TIFF codec under the short names the camera RAW formats (069) call it by, on the short-named stream
+	// VDB: JP DetectFormat, KMB ReadDirectory (an embedded TIFF at an offset), PP CreateLoadState,
+	// RP ReadHeaderWithState, UP CreatePage, TP ApplyHeader; FCC the header reader, JCC one directory.
+	internal partial class CodecFormat
+	{
+		public bool JP(A.VDB stream, ref A.CY detection)
+		{
+			App.Core.MetadataHeadHolder holder = detection;
+			return DetectFormat(A.VDBStreams.Readable(stream), ref holder);
+		}
+
+		public ImageGear.Core.ImGearMetadataTree KMB(A.VDB stream, long offset)
+		{
+			Palettes.BinaryStream readable = A.VDBStreams.Readable(stream);
+			ImageGear.Core.ImGearMetadataTree tree = ReadDirectory(readable, offset);
+			A.VDBStreams.TakeByteOrder(stream, readable);
+			return tree;
+		}
+
+		public App.Core.LoadParameters PP() { return CreateLoadState(); }
+
+		public App.Core.ImageDataBase RP(A.VDB stream, int pageIndex, bool headerOnly, App.Core.LoadParameters settings, App.Core.MetadataHeadHolder holder, ImageGear.Formats.ImGearLoadOptions loadOptions)
+		{
+			Palettes.BinaryStream readable = A.VDBStreams.Readable(stream);
+			App.Core.ImageDataBase page = ReadHeaderWithState(readable, pageIndex, headerOnly, settings, holder, loadOptions);
+			A.VDBStreams.TakeByteOrder(stream, readable);
+			return page;
+		}
+
+		public ImageGear.Core.ImGearRasterPage UP(App.Core.ImageDataBase data) { return CreatePage(data); }
+
+		public void TP(ImageGear.Core.ImGearRasterPage page, A.VDB stream, App.Core.ImageDataBase data) { ApplyHeader(page, A.VDBStreams.Readable(stream), data); }
+
+		public partial class FormatOptions
+		{
+			// whether reduced-resolution pages are read too
+			internal bool QC { get { return UseBigEndian; } set { UseBigEndian = value; } }
+		}
+
+		public partial class TagWriter
+		{
+			internal void DP(FormatOptions options, A.VDB stream) { ParseCompressionAndLayout(options, A.VDBStreams.Readable(stream)); }
+		}
+
+		public class FCC : TiffDirectoryReader
+		{
+			public FCC(int baseOffset) : base(baseOffset) { }
+
+			public void O(A.VDB stream)
+			{
+				Palettes.BinaryStream readable = A.VDBStreams.Readable(stream);
+				ReadHeader(readable);
+				A.VDBStreams.TakeByteOrder(stream, readable);
+				stream.GB = readable.Position();
+			}
+		}
+
+		public class JCC : Ifd
+		{
+			public JCC(int offset, ImageGear.Formats.ImGearMetadataFormats format) : base(offset, format) { }
+
+			public uint I { get { return NextIfdOffset; } }
+
+			public void M(A.VDB stream)
+			{
+				Palettes.BinaryStream readable = A.VDBStreams.Readable(stream);
+				Read(readable);
+				stream.GB = readable.Position();
+			}
+
+			public ImageGear.Core.ImGearMetadataTree S(A.VDB stream) { return ToMetadataTree(A.VDBStreams.Readable(stream)); }
+		}
+	}
+}

@@ -8,7 +8,7 @@ using Palettes;
 using Resources;
 
 namespace PngCodec {
-	internal class JpegFormat : RasterCodecBase {
+	internal partial class JpegFormat : RasterCodecBase {
 		/// <summary>
 		/// Builds the writer from the codec options; options must be a JpegOptions, or the cast
 		/// throws. Unlike SavePage, this path also forwards QuadColorSpace.

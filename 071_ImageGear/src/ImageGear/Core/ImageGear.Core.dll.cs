@@ -929,6 +929,8 @@ namespace ImageGear.Formats
 		Codec_CCITTG32DEOLFA = CCITT_G32D,
 		Codec_CCITTG4MMR = CCITT_G4,
 		Codec_ZLib = DEFLATE,
+		// the camera RAW formats' (069) name for a Leica camera's raw sensor data
+		LEICA_RAW = RAW,
 	}
 	public enum ImGearDCRAWTagIDs : System.Int32
 	{

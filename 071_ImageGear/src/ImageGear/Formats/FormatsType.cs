@@ -127,6 +127,8 @@ namespace ImageGear.Formats
 		Xdp = PS,
 		Xmp = XMP,
 		NOT_RECOGNIZED = UNKNOWN,
+		// the camera RAW formats' (069) name for the RAW image metadata (ImGearDCRAWTagIDs.FORMAT)
+		VPG = 1300,
 
 	};
 	[Serializable]

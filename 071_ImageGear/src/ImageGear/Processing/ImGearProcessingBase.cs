@@ -342,7 +342,9 @@ namespace ImageGear.Processing
 		/// <summary>
 		/// Bicubic 
 		/// </summary>
-		BICUBIC
+		BICUBIC,
+		// the camera RAW formats' (069) name for the cubic (B-spline) resampling
+		ImGearBSplineInterpolation = BICUBIC,
 	}
 
 	#endregion	// enum ImGearInterpolations
@@ -616,6 +618,8 @@ namespace ImageGear.Processing
 		Fluorescent,
 		// White balance when using a Flash
 		Flash,
+		// the camera RAW formats' (069) name for the white a camera is balanced to when its file gives none
+		ImageGearCameraWB = Daylight,
 	}
 
 	#endregion // ImGearWhiteBalancePreset
