@@ -625,16 +625,16 @@ namespace A
 
 		internal class EmbeddedTiffInfo : JY
 		{
-			public IY PageInfo;
-			public LY TiffFilter;
+			public SCC.TagWriter PageInfo;
+			public SCC TiffFilter;
 
 			public EmbeddedTiffInfo( VDB stream )
 			{
 				stream.OB( (long) 0, RDB.B );
 
-				TiffFilter = ( LY ) ImGearFileFormats.Filters.Get( ImGearFormats.TIFF_FILE_FORMAT );
+				TiffFilter = ( SCC ) ImGearFileFormats.Filters.Get( ImGearFormats.TIFF_FILE_FORMAT );
 				
-				PageInfo = TiffFilter.RP( stream, 0, true, TiffFilter.PP(), new CY(), new ImGearLoadOptions() );
+				PageInfo = ( SCC.TagWriter ) TiffFilter.RP( stream, 0, true, TiffFilter.PP(), new CY(), new ImGearLoadOptions() );
 			}
 
 			public override ImGearCompressions ZK

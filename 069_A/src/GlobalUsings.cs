@@ -3,3 +3,5 @@ global using LBB = A.InterleavedDIB;
 // 014's TIFF filter SCC and JPEG filter WZB are left out there as twins of the core's readable codecs
 global using SCC = PngCodec.CodecFormat;
 global using WZB = PngCodec.JpegFormat;
+// the resize edge mode the interpolation options take (Imaging.ResizeMode)
+global using KX = Imaging.ResizeMode;

@@ -68,7 +68,7 @@ namespace A {
             }
             SCC.FormatOptions tiffOptions = ((SCC.FormatOptions)(new SCC().PP()));
             tiffOptions.QC = true;
-            raw.NF = ((SCC.TagWriter)(((LY)(raw.OF)).RP(stream, pageIndex, loadMetadata, tiffOptions, detection, loadOptions)));
+            raw.NF = ((SCC.TagWriter)(raw.OF.RP(stream, pageIndex, loadMetadata, tiffOptions, detection, loadOptions)));
             raw.LM(metadata, options);
             HRB.CRB rawOptions = ((HRB.CRB)(options));
             raw.PF = new HRB.CRB();
@@ -104,7 +104,7 @@ namespace A {
                 }
             }
             else {
-                page = ((LY)(raw.OF)).UP(raw.NF);
+                page = raw.OF.UP(raw.NF);
             }
             page.Metadata.Child = raw.AL;
             page.DIB.ImageResolution = raw.NF.OD;
@@ -207,7 +207,7 @@ namespace A {
             if ((raw.NF.XG.Length > 1)) {
                 ImGearException.ThrowError(ImGearErrorCodes.ImageGearDataError, BUB.B(2600));
             }
-            int stride = image.X();
+            int stride = image.GetRowStride();
             int rowSize = ((raw.NF.E * raw.NF.AJ) 
                         * 2);
             byte[] rowBuffer = new byte[rowSize];
@@ -269,7 +269,7 @@ namespace A {
                 }
             }
             else {
-                LY tileFilter = ImGearCommonFormats.B();
+                WZB tileFilter = ImGearCommonFormats.B();
                 for (int tile = 0; (tile < raw.NF.XG.GetLength(0)); tile++) {
                     stream.OB(raw.NF.XG[tile], default(RDB));
                     byte[] tileData;
@@ -281,7 +281,7 @@ namespace A {
                         tileData = stream.LC((((int)(stream.JB)) - raw.NF.XG[tile]));
                     }
                     VDB tileStream = VDB.YB(tileData);
-                    ImGearRasterPage tilePage = ((ImGearRasterPage)(tileFilter.KP(tileStream, 0, global::A.MY.ImGearTIFF, new WZB.JpegOptions())));
+                    ImGearRasterPage tilePage = ((ImGearRasterPage)(tileFilter.KP(tileStream, 0, App.Core.PageMode.None, new WZB.JpegOptions())));
                     if ((raw.NF.XG.GetLength(0) > 1)) {
                         int bitsPerChannel = tilePage.DIB.BitsPerChannel;
                         if (((bitsPerChannel == 16) 
@@ -573,7 +573,7 @@ namespace A {
         public override void EQ(ImGearRasterPage page, VDB stream, int pageIndex, ImGearCompressions compression, ImGearSavingModes savingMode, ImGearSaveOptions saveOptions, BY options) {
         }
         
-        public class CRB: SCC.FormatOptions {
+        public class CRB: BY {
             
             public bool J;
             
@@ -1083,14 +1083,14 @@ namespace A {
         
         internal class GRB: JY {
             
-            public IY FF;
+            public SCC.TagWriter FF;
             
-            public LY GF;
+            public SCC GF;
             
             public GRB(VDB stream) : base() {
                 stream.OB(0, default(RDB));
-                this.GF = ((LY)(ImGearFileFormats.Filters.Get(ImGearFormats.TIF)));
-                this.FF = this.GF.RP(stream, 0, true, ((HY)(this.GF)).PP(), new CY(), new ImGearLoadOptions());
+                this.GF = ((SCC)(ImGearFileFormats.Filters.Get(ImGearFormats.TIF)));
+                this.FF = (SCC.TagWriter)this.GF.RP(stream, 0, true, this.GF.PP(), new CY(), new ImGearLoadOptions());
             }
             
             public override ImGearCompressions ZK {

@@ -190,12 +190,12 @@ namespace A
 			{
 				stream.OB(0L, (RDB)0);
 				SCC tiffFilter = (SCC)(object)ImGearFileFormats.Filters.Get((ImGearFormats)20);
-				SCC.TagWriter tiffInfo = (SCC.TagWriter)(object)((LY)tiffFilter).RP(stream, 0, true, ((HY)tiffFilter).PP(), new CY(), loadOptions);
-				if (((IY)tiffInfo).AL != null)
+				SCC.TagWriter tiffInfo = (SCC.TagWriter)(object)tiffFilter.RP(stream, 0, true, tiffFilter.PP(), new CY(), loadOptions);
+				if (tiffInfo.AL != null)
 				{
-					if (((IY)tiffInfo).AL.Children.Count > 0)
+					if (tiffInfo.AL.Children.Count > 0)
 					{
-						metadata = (ImGearMetadataTree)(object)((ImGearMetadataNode)((IY)tiffInfo).AL).Clone();
+						metadata = (ImGearMetadataTree)(object)((ImGearMetadataNode)tiffInfo.AL).Clone();
 					}
 				}
 
@@ -252,18 +252,18 @@ namespace A
 				}
 			}
 			SCC tiffFilter = (SCC)(object)ImGearFileFormats.Filters.Get((ImGearFormats)20);
-			if (((HY)tiffFilter).JP(stream, ref detection))
+			if (tiffFilter.JP(stream, ref detection))
 			{
-				SCC.TagWriter tiffInfo = (SCC.TagWriter)(object)((LY)tiffFilter).RP(stream, 0, true, ((HY)tiffFilter).PP(), new CY(), new ImGearLoadOptions());
-				if (((IY)tiffInfo).AL != null)
+				SCC.TagWriter tiffInfo = (SCC.TagWriter)(object)tiffFilter.RP(stream, 0, true, tiffFilter.PP(), new CY(), new ImGearLoadOptions());
+				if (tiffInfo.AL != null)
 				{
-					if (((IY)tiffInfo).AL.Children.Count > 0)
+					if (tiffInfo.AL.Children.Count > 0)
 					{
 						ImGearMetadataHead imGearMetadataHead = new ImGearMetadataHead((ImGearMetadataFormats)20);
-						imGearMetadataHead.Child = ((ImGearMetadataNode)((IY)tiffInfo).AL).Clone();
+						imGearMetadataHead.Child = ((ImGearMetadataNode)tiffInfo.AL).Clone();
 						detection.A = imGearMetadataHead;
                         EPB.LY(stream, detection, 0L);
-						return IsSupportedModel(((IY)tiffInfo).AL);
+						return IsSupportedModel(tiffInfo.AL);
 					}
 				}
 			}
@@ -294,7 +294,7 @@ namespace A
 				return;
 			}
 			stream.OB(hPB.KF, (RDB)0);
-			MBC.AB((LBB)(object)((ImGearPage)page).DIB, stream, ((WZB.JpegFrameReader)(object)hPB.JF).YI);
+			MBC.AB((LBB)(object)((ImGearPage)page).DIB, stream, ((WZB.JpegFrameReader)(object)hPB.JF).Header);
 		}
 
 		internal class FPB
@@ -581,15 +581,15 @@ namespace A
 
 		internal class HPB : JY
 		{
-			public IY FF;
+			public SCC.TagWriter FF;
 
-			public LY GF;
+			public SCC GF;
 
 			public QOB HF;
 
-			public LY IF;
+			public WZB IF;
 
-			public IY JF;
+			public WZB.JpegFrameReader JF;
 
 			public long KF;
 
@@ -597,13 +597,13 @@ namespace A
 			{
 				IPB rawFormat = new IPB();
 				stream.OB(0L, (RDB)0);
-				GPB info = (GPB)(object)((LY)rawFormat).RP(stream, 0, true, ((HY)rawFormat).PP(), new CY(), new ImGearLoadOptions());
+				GPB info = (GPB)(object)((LY)rawFormat).RP(stream, 0, true, rawFormat.PP(), new CY(), new ImGearLoadOptions());
 				HF = info.TE.C;
 				if (HF == QOB.B || HF == QOB.C || HF == QOB.YI)
 				{
 					stream.OB(0L, (RDB)0);
 					GF = (SCC)(object)ImGearFileFormats.Filters.Get((ImGearFormats)20);
-					FF = GF.RP(stream, 0, true, ((HY)GF).PP(), new CY(), new ImGearLoadOptions());
+					FF = (SCC.TagWriter)GF.RP(stream, 0, true, GF.PP(), new CY(), new ImGearLoadOptions());
 					return;
 				}
 				ReadEmbeddedImage(stream);
@@ -622,7 +622,7 @@ namespace A
 						KF = SCC.WEB(leaf.Data);
 						IF = ImGearCommonFormats.B();
 						stream.OB(KF, (RDB)0);
-						JF = IF.RP(stream, 0, false, (BY)ImGearCommonFormats.C());
+						JF = (WZB.JpegFrameReader)IF.RP(stream, 0, false, ImGearCommonFormats.C());
 					}
 				}
 			}

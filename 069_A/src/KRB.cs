@@ -338,14 +338,14 @@ namespace A
     }
     internal class TiffPageInfo : JY
     {
-      public IY TiffInfo;
-      public LY TiffFilter;
+      public SCC.TagWriter TiffInfo;
+      public SCC TiffFilter;
       public TiffPageInfo(VDB stream)
       {
         // The stream is rewound so the TIFF filter reads from offset 0.
         stream.OB(0L, (RDB)0);
-        this.TiffFilter = (LY) (object) ImageGear.Formats.ImGearFileFormats.Filters. Get((ImageGear.Formats. ImGearFormats)20);
-        this.TiffInfo = this.TiffFilter.RP(stream, 0, true, this.TiffFilter.PP(), new CY(), new ImageGear.Formats.ImGearLoadOptions());
+        this.TiffFilter = (SCC) (object) ImageGear.Formats.ImGearFileFormats.Filters. Get((ImageGear.Formats. ImGearFormats)20);
+        this.TiffInfo = (SCC.TagWriter) this.TiffFilter.RP(stream, 0, true, this.TiffFilter.PP(), new CY(), new ImageGear.Formats.ImGearLoadOptions());
       }
       public override ImageGear.Formats.ImGearCompressions ZK
       {

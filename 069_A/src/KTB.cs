@@ -327,9 +327,9 @@ namespace A
 
 		internal class ITB : JY
 		{
-			public IY FF;
+			public SCC.TagWriter FF;
 
-			public LY GF;
+			public SCC GF;
 
 			public override ImGearCompressions ZK
 			{
@@ -341,8 +341,8 @@ namespace A
 
 			public ITB(VDB stream)
 			{
-				this.GF = (LY)ImGearFileFormats.Filters.Get(KTB.TiffFormat);
-				this.FF = this.GF.RP(stream, 0, false, ((HY)this.GF).PP(), new CY(), new ImGearLoadOptions());
+				this.GF = (SCC)ImGearFileFormats.Filters.Get(KTB.TiffFormat);
+				this.FF = (SCC.TagWriter)this.GF.RP(stream, 0, false, this.GF.PP(), new CY(), new ImGearLoadOptions());
 			}
 		}
 

@@ -462,7 +462,7 @@ namespace A
             if (pDec.Offset > 0)
             {
                 stm.OB(pDec.Offset, SeekBegin);
-                MBC.AB((LBB)page.DIB, stm, pDec.Thumb.YI);
+                MBC.AB((LBB)page.DIB, stm, pDec.Thumb.Header);
             }
         }
 
@@ -1455,7 +1455,7 @@ namespace A
         {
             public int Offset;
             public WZB.JpegFrameReader Thumb;
-            public LY ThumbFormat;
+            public WZB ThumbFormat;
 
             public ThumbnailReader(VDB stm)
             {
@@ -1464,7 +1464,7 @@ namespace A
                 {
                     stm.OB(Offset, SeekBegin);
                     ThumbFormat = ImGearCommonFormats.B();
-                    Thumb = (WZB.JpegFrameReader)ThumbFormat.RP(stm, 0, true, (BY)ImGearCommonFormats.C(), new CY(), new ImGearLoadOptions());
+                    Thumb = (WZB.JpegFrameReader)ThumbFormat.RP(stm, 0, true, ImGearCommonFormats.C(), new CY(), new ImGearLoadOptions());
                 }
             }
 
