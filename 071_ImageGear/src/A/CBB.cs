@@ -43,6 +43,9 @@ namespace A
         public static float M(byte[] buffer, int offset) {
             return EndianConverter.ReadSingle(buffer, offset);
         }
+        public static float M(byte[] buffer, int offset, ABB byteOrder) {
+            return System.BitConverter.ToSingle(System.BitConverter.GetBytes(G(buffer, offset, byteOrder)), 0);
+        }
         public static double N(byte[] buffer, int offset) {
             return EndianConverter.ReadDouble(buffer, offset);
         }

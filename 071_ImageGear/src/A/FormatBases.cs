@@ -159,6 +159,9 @@ namespace A
         /// <summary>The page's metadata tree, under the short name the format parts use.</summary>
         internal ImageGear.Core.ImGearMetadataTree AL { get { return metadata; } set { metadata = value; } }
 
+        /// <summary>The same metadata tree, under the second short name the camera RAW formats (069) set it by.</summary>
+        internal ImageGear.Core.ImGearMetadataTree B { get { return metadata; } set { metadata = value; } }
+
         /// <summary>The page's palette, under the short name the format parts use.</summary>
         internal ImageGear.Core.ImGearRGBQuad[] CL { get { return palette; } set { palette = value; } }
 
