@@ -17,6 +17,9 @@ namespace A
 		private static readonly string ColorConversionParameterName = BUB.B(200);
 		private static readonly string ToneCurveParameterName = BUB.B(251);
 
+		/// <summary>Set by the Leaf filter (RRB) with its format names; nothing here reads it.</summary>
+		protected bool E;
+
 		protected EPB()
 		{
 			this.G.B(new ImGearControlParameter(EPB.RawProcessingParameterName, true));
@@ -378,7 +381,7 @@ namespace A
 		/// height; IE/HE the left and top margins; EE/DE the visible width and height; JE bits per
 		/// sample; KE samples per pixel; LE the data offset; SE the white level; QE the black levels;
 		/// PE the colour gains; RE the masked (black) area; ME/NE/OE make, model and full name;
-		/// UE/VE/WE raw processing, colour conversion and tone curve; B the page's metadata.
+		/// UE/VE/WE raw processing, colour conversion and tone curve; B (IY) the page's metadata.
 		/// </summary>
 		internal abstract class ZOB : IY
 		{
@@ -421,8 +424,6 @@ namespace A
 			public bool VE;
 
 			public bool WE;
-
-			public ImGearMetadataTree B;
 
 			protected ZOB()
 			{
