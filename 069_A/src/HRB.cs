@@ -472,7 +472,10 @@ namespace A {
                     cropRect.Right = (cropRect.Left + width);
                     cropRect.Bottom = (cropRect.Top + height);
                 }
+#if FILTERS_WITHOUT_CODE
+                // a step between demosaic and crop that the repository has no code for (README)
                 EPB.QY(page);
+#endif
                 ImGearProcessing.Crop(page, cropRect.Left, cropRect.Top, cropRect.Width, cropRect.Height);
                 if (((raw.GN == false) 
                             && (raw.XF != null) 

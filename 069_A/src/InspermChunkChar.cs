@@ -26,22 +26,44 @@ namespace ImageGear.Formats
 
 		private static void RegisterFilters(ImGearFileFilters filters)
 		{
+			// FILTERS_WITHOUT_CODE: ten of the registered filters have no code in the repository (LSB stands only as
+			// the holder of ISB) and nothing to write them from: their lines stay, not compiled (README).
 			filters.Add(new UPB());
+#if FILTERS_WITHOUT_CODE
 			filters.Add(new TSB());
+#endif
+#if FILTERS_WITHOUT_CODE
 			filters.Add(new XSB());
+#endif
+#if FILTERS_WITHOUT_CODE
 			filters.Add(new PSB());
+#endif
 			filters.Add(new HRB());
+#if FILTERS_WITHOUT_CODE
 			filters.Add(new YRB());
+#endif
 			filters.Add(new KTB());
+#if FILTERS_WITHOUT_CODE
 			filters.Add(new ASB());
+#endif
+#if FILTERS_WITHOUT_CODE
 			filters.Add(new GSB());
+#endif
+#if FILTERS_WITHOUT_CODE
 			filters.Add(new DSB());
+#endif
 			filters.Add(new ATB());
 			filters.Add(new IPB());
 			filters.Add(new KRB());
+#if FILTERS_WITHOUT_CODE
 			filters.Add(new VRB());
+#endif
+#if FILTERS_WITHOUT_CODE
 			filters.Add(new LSB());
+#endif
+#if FILTERS_WITHOUT_CODE
 			filters.Add(new ETB());
+#endif
 			filters.Add(new RRB());
 		}
 	}
