@@ -265,7 +265,7 @@ namespace A
         EPB.NY(this, metadata);
         // Tag 330 is the TIFF SubIFDs tag; the size, bit depth, samples per pixel and strip offset
         // below come from that sub-directory, while orientation comes from the main directory.
-        ImageGear.Core.ImGearMetadataTree subDirectory = metadata. Children.M((System.Enum) (ImageGear.Formats.ImGearTIFTagIDs) 330);
+        ImageGear.Core.ImGearMetadataTree subDirectory = metadata. Children.M((System.Enum) (ImageGear.Formats.ImGearTIFTagIDs) 330) as ImageGear.Core.ImGearMetadataTree;
         ImageGear.Core.ImGearMetadataLeaf leaf = EPB.JY(subDirectory, 256);
         if (leaf != null)
         {
@@ -338,14 +338,14 @@ namespace A
     }
     internal class TiffPageInfo : JY
     {
-      public IY TiffInfo;
-      public LY TiffFilter;
+      public SCC.TagWriter TiffInfo;
+      public SCC TiffFilter;
       public TiffPageInfo(VDB stream)
       {
         // The stream is rewound so the TIFF filter reads from offset 0.
         stream.OB(0L, (RDB)0);
-        this.TiffFilter = (LY) (object) ImageGear.Formats.ImGearFileFormats.Filters. Get((ImageGear.Formats. ImGearFormats)20);
-        this.TiffInfo = this.TiffFilter.RP(stream, 0, true, this.TiffFilter.PP(), new CY(), new ImageGear.Formats.ImGearLoadOptions());
+        this.TiffFilter = (SCC) (object) ImageGear.Formats.ImGearFileFormats.Filters. Get((ImageGear.Formats. ImGearFormats)20);
+        this.TiffInfo = (SCC.TagWriter) this.TiffFilter.RP(stream, 0, true, this.TiffFilter.PP(), new CY(), new ImageGear.Formats.ImGearLoadOptions());
       }
       public override ImageGear.Formats.ImGearCompressions ZK
       {

@@ -153,6 +153,8 @@ namespace ImageGear.Formats
 		RASTER_LINE = 111,
 		Generic = 2001,
 		IGCore = Generic,
+		// the camera RAW formats' (069) name for the RAW image metadata (ImGearDCRAWTagIDs.FORMAT)
+		VPG = 1300,
 
 	};
 	[Serializable]
