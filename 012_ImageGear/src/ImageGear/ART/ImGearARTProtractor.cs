@@ -93,9 +93,10 @@ namespace ImageGear.ART
             // If more than one protractor block is present, the last one wins.
             foreach (A.WB vaRecord in arcMark.DB)
             {
-                if (vaRecord.B is A.GC)
+                if (vaRecord.B is ProtractorDataBlock || vaRecord.B is A.GC)
                 {
-                    ProtractorDataBlock protractorDataBlock = ProtractorDataBlock.FromBytes(((A.GC)vaRecord.B).A);
+                    // A record read from a stream holds the block as its bytes (A.GC).
+                    ProtractorDataBlock protractorDataBlock = vaRecord.B as ProtractorDataBlock ?? ProtractorDataBlock.FromBytes(((A.GC)vaRecord.B).A);
 
                     ImGearPoint point = protractorDataBlock.Point[0];
                     point.Offset(m_xmlProtractor.Bounds.X, m_xmlProtractor.Bounds.Y);
