@@ -217,7 +217,7 @@ namespace A {
 				1
 			};
 			return new ImGearRasterPage (info.Header.Width, info.Header.Height, new ImGearColorSpace (
-				ImGearColorSpaceIDs.ImGCBargb),
+				ImGearColorSpaceIDs.BITONAL),
 										bitsPerChannel, false)
 			{ DIB = { ImageResolution = info.Header.Resolution }, Metadata = { Child = pageInfo.AL } };
 		}
@@ -254,7 +254,7 @@ namespace A {
 
 		private void WriteUncompressed(VDB stream, ImGearRasterPage page, XY converter)
 		{
-			MWB writer = new MWB(stream, false, false, page.DIB.Width, ZZ.ImGC24Bits, false, false);
+			MWB writer = new MWB(stream, false, false, page.DIB.Width, ZZ._1_D, false, false);
 			((IWB)writer).Q();
 			int i = 0;
 			// The final-row flag lets the writer finish its last output on the last row.
