@@ -124,7 +124,7 @@ namespace A
                 stream.OB(0, RDB.C);
                 header.Offsets[i] = (uint)stream.GB;
             }
-            stream.OB(0, RDB.B);
+            stream.OB(0, RDB.Begin);
             stream.IB((int)header.Signature);
             i = 0;
             while (i < 1024)
@@ -152,7 +152,7 @@ namespace A
         public override IY RP(VDB stream, int pageIndex, bool flag, BY formatOptions)
         {
             FHB.PageInfo header = new FHB.PageInfo();
-            stream.OB(0, RDB.B);
+            stream.OB(0, RDB.Begin);
             header.Signature = (uint)stream.FC();
             header.PageCount = 0;
             int i;
@@ -183,14 +183,14 @@ namespace A
             // An index outside the table leaves the page format and data unset.
             if (pageIndex < header.PageCount)
             {
-                stream.OB(header.Offsets[pageIndex], RDB.B);
+                stream.OB(header.Offsets[pageIndex], RDB.Begin);
                 // For the last page, the end of the stream is sought and the position is then
                 // restored.
                 if (pageIndex >= header.PageCount - 1)
                 {
                     long position = stream.GB;
                     stream.OB(0, RDB.C);
-                    stream.OB(position, RDB.B);
+                    stream.OB(position, RDB.Begin);
                 }
                 GLB format = new GLB();
                 header.PageFormat = format;
@@ -202,7 +202,7 @@ namespace A
         public override bool JP(VDB stream)
         {
             stream.BC = default(ABB);
-            stream.OB(0, RDB.B);
+            stream.OB(0, RDB.Begin);
             // Streams shorter than the 4-byte signature are rejected before it is read.
             if (!stream.KB(4))
             {
@@ -259,7 +259,7 @@ namespace A
             public void Load(VDB stream)
             {
                 stream.BC = default(ABB);
-                stream.OB(0, RDB.B);
+                stream.OB(0, RDB.Begin);
                 this.Signature = (uint)stream.FC();
                 int[] array = new int[1024];
                 this.Count = 0u;
