@@ -257,10 +257,10 @@ namespace A {
         }
         // get compression
         public override XY GQ(ImGearRasterPage page, BY state, ImGearCompressions compression, ImGearSaveOptions options, bool detect) {
-            // Only a one-bit BGR range is offered, so pages of other depths need conversion to be
+            // Only a one-bit indexed range is offered, so pages of other depths need conversion to be
             // saved.
             System.Collections.ArrayList ranges = new System.Collections.ArrayList();
-            ranges.Add(new EZ(ImGearColorSpaceIDs.BGR, 1, 0, null));
+            ranges.Add(new EZ(ImGearColorSpaceIDs.I, 1, 0, null));
             XY retVal = GZ.U(page, ranges, options, detect);
             // In detect mode a result with no chosen compressor means detection failed, and that
             // raises an error instead of returning.
