@@ -31,18 +31,21 @@ namespace A
         protected ImageGear.Formats.ImGearFormatParameters G { get { return parameters; } }
         protected ImageGear.Formats.ImGearFormatParameters H { get { return saveParameters; } }
 
-        // The short-named reader over the same stream, at the same position.
+        // The short-named reader over the same stream, at the same position and in the same byte order
+        // (ABB has DrawMode's numbers), so an order a handler sets in one call (RP) holds in the next (TP).
         static VDB V(Palettes.BinaryStream stream)
         {
             VDB v = VDB.WB(stream.BaseStream());
             v.GB = stream.Position();
+            v.BC = (ABB)stream.ByteOrder();
             return v;
         }
 
-        // Moves the stream to where the short-named reader stands.
+        // Moves the stream to where the short-named reader stands and takes over its byte order.
         static void R(Palettes.BinaryStream stream, VDB v)
         {
             stream.Position(v.GB);
+            stream.ByteOrder((App.ByteConversion.DrawMode)v.BC);
         }
 
         // Writes what the short-named writer holds and moves the stream to its end.
@@ -156,6 +159,7 @@ namespace A
         {
             VDB v = VDB.WB(input.BaseStream());
             v.GB = input.Position();
+            v.BC = (ABB)input.ByteOrder();
             DB(v, output, offset, count);
             input.Position(v.GB);
         }

@@ -145,7 +145,13 @@ namespace A
             return result;
         }
 
-        public override App.Core.ImageDataBase ReadHeaderWithState(Palettes.BinaryStream stream, int pageIndex, bool headerOnly, App.Core.LoadParameters paletteInfo, App.Core.MetadataHeadHolder tiledImageInfo, ImageGear.Formats.ImGearLoadOptions options) { return RP(V(stream), pageIndex, headerOnly, (BY)paletteInfo, tiledImageInfo as CY, options); }
+        public override App.Core.ImageDataBase ReadHeaderWithState(Palettes.BinaryStream stream, int pageIndex, bool headerOnly, App.Core.LoadParameters paletteInfo, App.Core.MetadataHeadHolder tiledImageInfo, ImageGear.Formats.ImGearLoadOptions options)
+        {
+            VDB v = V(stream);
+            IY info = RP(v, pageIndex, headerOnly, (BY)paletteInfo, tiledImageInfo as CY, options);
+            R(stream, v);
+            return info;
+        }
     }
 
     /// <summary>A page's header data: App.Core.ImageDataBase.</summary>
