@@ -680,7 +680,7 @@ namespace A
 				ImGearArrayRef raster = page.DIB.GetRaster(height - y - 1);
 				for (channel = 0; channel < header.Channels; channel++)
 				{
-					rows[channel].CopyTo(raster.Content, raster.Offset);
+					Array.Copy(rows[channel], 0, raster.Content, raster.Offset, width);
 					raster.Offset += width;
 				}
 			}
