@@ -171,6 +171,9 @@ namespace Teigha.Core
         internal OdGsModule(string name) : base(name)
         {
         }
+
+        public OdGsDevice createDevice() { return new OdGsDevice(); }
+        public OdGsDevice createBitmapDevice() { return new OdGsDevice(); }
     }
 
     /// <summary>A dictionary of named engine objects (the service dictionary, a device's properties).</summary>

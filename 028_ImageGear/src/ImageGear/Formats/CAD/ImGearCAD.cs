@@ -23,9 +23,9 @@ namespace ImageGear.Formats.CAD
         {
             // The license restriction check runs on every call, before the handler object is
             // created.
-            ImGearLicense.CheckRestrictions(ImGearLicenseFeature.PDF_READ, DefaultFormatsResources.FEATURE_IS_UNAVAILABLE);
+            ImGearLicense.CheckFeature(ImGearLicenseFeature.PDF_READ, DefaultFormatsResources.FEATURE_IS_UNAVAILABLE);
             // Each call returns a new handler instance.
-            return new ImGearDWGFormat();
+            return new global::A.DWGFormatFilter();
         }
 
         /// <summary>
@@ -34,8 +34,8 @@ namespace ImageGear.Formats.CAD
         /// <returns>An instance of the DXF format handler interface. </returns>
         public static IImGearFormat CreateDXFFormat()
         {
-            ImGearLicense.CheckRestrictions(ImGearLicenseFeature.PDF_READ, DefaultFormatsResources.FEATURE_IS_UNAVAILABLE);
-            return new ImGearDXFFormat();
+            ImGearLicense.CheckFeature(ImGearLicenseFeature.PDF_READ, DefaultFormatsResources.FEATURE_IS_UNAVAILABLE);
+            return new global::A.DXFFormatFilter();
         }
 
         /// <summary>
@@ -44,8 +44,8 @@ namespace ImageGear.Formats.CAD
         /// <returns>An instance of the DGN format handler interface. </returns>
         public static IImGearFormat CreateDGNFormat()
         {
-            ImGearLicense.CheckRestrictions(ImGearLicenseFeature.PDF_READ, DefaultFormatsResources.FEATURE_IS_UNAVAILABLE);
-            return new ImGearDGNFormat();
+            ImGearLicense.CheckFeature(ImGearLicenseFeature.PDF_READ, DefaultFormatsResources.FEATURE_IS_UNAVAILABLE);
+            return new global::A.DGNFormatFilter();
         }
     }
 }

@@ -7,6 +7,7 @@ using System.Collections.Generic;
 using System.Security.Permissions;
 using System.Drawing.Printing;
 using Teigha.Core;
+using CADManager = A.CQD;
 
 namespace ImageGear.Formats.CAD
 {
@@ -241,7 +242,7 @@ namespace ImageGear.Formats.CAD
             }
         }
 
-        internal override void DrawInternal(VectorDrawRequest res)
+        internal void DrawInternal(VectorDrawRequest res)
         {
             if (odaDevice == null) return;
             camera.ViewRect = (ImGearRectangle)res.Bounds;
@@ -283,7 +284,7 @@ namespace ImageGear.Formats.CAD
 
         private void _DrawText(VectorDrawRequest res)
         {
-            if (Core.ImGearLicense.IsRestricted && renderer == CADRenderer.OPENGL)
+            if (!Core.ImGearLicense.I && renderer == CADRenderer.OPENGL)
             {
                 using (Bitmap bitmap = _GetBitmap())
                 {
@@ -477,7 +478,7 @@ namespace ImageGear.Formats.CAD
                     {
                         using (var dev = SetupDevice(preDevice, false, false))
                         {
-                            camera._Update(dev);
+                            camera.UpdateDeviceViewProperties(dev);
                             dev.properties().putAt(StringResources.Get(33632), new OdRxVariantValue(bitDepth));
                             updateDevice(dev);
                             image = dev.properties().getAt(StringResources.Get(33655)) as OdGiRasterImage;
@@ -534,12 +535,12 @@ namespace ImageGear.Formats.CAD
             baseBitmap.RotateFlip(RotateFlipType.Rotate180FlipX);
         }
 
-        internal override bool SaveInternal(CADSaveContext file, int pageIndex, int options, int formatId)
+        internal override bool HandlesRegion(Palettes.BinaryStream file, int pageIndex, int options, int formatId)
         {
             // SVG
             if (formatId == 49)
             {
-                ExportSVG(file.OutputStream);
+                ExportSVG(file.BaseStream());
                 return true;
             }
             return false;
@@ -569,7 +570,7 @@ namespace ImageGear.Formats.CAD
                                 OdRxObject output = properties.putAt(StringResources.Get(33763), tStream);
                                 properties.putAt(StringResources.Get(33776), new OdRxVariantValue(1.0));
                                 properties.putAt(StringResources.Get(33807), new OdRxVariantValue(StringResources.Get(33824)));
-                                camera._Update(dev);
+                                camera.UpdateDeviceViewProperties(dev);
                                 updateDevice(dev);
                                 CopyStream(tStream, outStream);
                             }
@@ -626,7 +627,7 @@ namespace ImageGear.Formats.CAD
         {
             Bitmap bitmap = _GetBitmap();
             var page = ImGearRasterPage.CreateFromImage(bitmap);
-            page.DIB.ImageResolution = new ImGearResolution(this.Camera.ViewRect.Width, 1, this.Camera.ViewRect.Height, 1, ImGearResolutionUnits.METER);
+            page.DIB.ImageResolution = new ImGearResolution(this.Camera.ViewRect.Width, 1, this.Camera.ViewRect.Height, 1, ImGearResolutionUnits.METERS);
             return page;
         }
 
@@ -642,17 +643,17 @@ namespace ImageGear.Formats.CAD
             Bitmap bitmap = _GetBitmap(bitDepth);
 
             var page = ImGearRasterPage.CreateFromImage(bitmap);
-            page.DIB.ImageResolution = new ImGearResolution(resolutionX, 1, resolutionY, 1, ImGearResolutionUnits.METER);
+            page.DIB.ImageResolution = new ImGearResolution(resolutionX, 1, resolutionY, 1, ImGearResolutionUnits.METERS);
             this.Camera.ViewRect = originalRectangle;
             return page;
         }
 
-        internal override void SetRect(int width, int height)
+        internal override void SetSize(int width, int height)
         {
             this.Camera.ViewRect = new ImGearRectangle(width, height);
         }
 
-        internal void SavePDF(CADSaveContext file, OdRxObject OdaDatabase, string[] layouts)
+        internal void SavePDF(Palettes.BinaryStream file, OdRxObject OdaDatabase, string[] layouts)
         {
             lock(CADManager.SyncRoot)
             {
@@ -681,7 +682,7 @@ namespace ImageGear.Formats.CAD
                         ImGearException.ThrowError(ImGearErrorCodes.IG_ERR_OBJECTEXPORTFAILED, 
                             string.Format(StringResources.Get(34123),pdfCreator.exportPdfErrorCode(errorCode)));
                     }
-                    CopyStream(mstream, file.OutputStream);
+                    CopyStream(mstream, file.BaseStream());
                 }
                 finally
                 {
@@ -690,18 +691,18 @@ namespace ImageGear.Formats.CAD
             }
         }
 
-        internal override ImGearRasterPage CreateRasterFromVectorInternal(int bitDepth, double resX, double resY)
+        internal override ImGearRasterPage RasterizeAt(int bitDepth, double resX, double resY)
         {
             return ImGearRasterPage.CreateFromImage(_GetBitmap(bitDepth));
         }
 
-        internal override bool CanDraw()
+        internal bool CanDraw()
         {
-            return device.enableBitmap() || (Core.ImGearLicense.IsRestricted && renderer == CADRenderer.OPENGL);
+            return device.enableBitmap() || (!Core.ImGearLicense.I && renderer == CADRenderer.OPENGL);
 
         }
 
-        internal override bool ImplementsVisible()
+        internal bool ImplementsVisible()
         {
             return device.enableBitmap();
         }
@@ -741,22 +742,70 @@ namespace ImageGear.Formats.CAD
             }
         }
 
-        internal override void SetAspect(ImGearVector vec)
+        internal void SetAspect(ImGearVector vec)
         {
             ImGearException.ThrowError(ImGearErrorCodes.IG_ERR_NOTSUPPORTED, StringResources.Get(34180));
         }
 
 
-        internal override void SetCenter(ImGearVectorPoint point)
+        internal void SetCenter(ImGearVectorPoint point)
         {
             ImGearException.ThrowError(ImGearErrorCodes.IG_ERR_NOTSUPPORTED, StringResources.Get(34255));
         }
 
-        internal override ImGearVectorPlane VectorPlane
+        internal ImGearVectorPlane VectorPlane
         {
             get
             {
                 return ImGearVectorPlane.NONE;
+            }
+        }
+
+        // The display draws the page through the request it makes of its device.
+        internal override void DrawVector(ImageGear.Display.VectorParams parameters)
+        {
+            DrawInternal(new VectorDrawRequest(parameters));
+        }
+
+        // A CAD page is neither cropped, redacted nor rotated: its camera frames the drawing.
+        internal override Palettes.Permissions Capabilities()
+        {
+            return Palettes.Permissions.None;
+        }
+
+        internal override void SetBounds(Palettes.IRectangleSource bounds)
+        {
+            ImGearException.ThrowError(ImGearErrorCodes.IG_ERR_NOTSUPPORTED);
+        }
+
+        internal override void ApplyOptions(Palettes.IRectangleProperties options)
+        {
+            ImGearException.ThrowError(ImGearErrorCodes.IG_ERR_NOTSUPPORTED);
+        }
+
+        internal override void SetResolution(Palettes.IFloatProperties resolution)
+        {
+            ImGearException.ThrowError(ImGearErrorCodes.IG_ERR_NOTSUPPORTED);
+        }
+
+        // Whether the graphics-system model of the page's device can be invalidated: once a device is set up.
+        protected internal CADGsModelState gsModelState
+        {
+            get { return new CADGsModelState(odaDevice != null); }
+        }
+
+        protected internal struct CADGsModelState
+        {
+            private readonly bool valid;
+
+            internal CADGsModelState(bool valid)
+            {
+                this.valid = valid;
+            }
+
+            internal bool IsValid()
+            {
+                return valid;
             }
         }
     }

@@ -592,21 +592,21 @@ namespace ImageGear.Formats.CAD
         /// <summary>
         /// Page-info type 13 returns the model names; every other type goes to the base class.
         /// </summary>
-        internal override bool AC(global::A.VDB imgInfo, int x, int y, int pageInfoType)
+        internal override bool HandlesRegion(Palettes.BinaryStream imgInfo, int x, int y, int pageInfoType)
         {
             if (pageInfoType == 13)
             {
-                BF(imgInfo, _pDatabase, GetModelLayouts());
+                SavePDF(imgInfo, _pDatabase, GetModelLayouts());
                 return true;
             }
-            return base.AC(imgInfo, x, y, pageInfoType);
+            return base.HandlesRegion(imgInfo, x, y, pageInfoType);
         }
 
         public override ImGearPage Clone()
         {
             // The clone shares this page's lock object. It gets its own database through the
             // in-memory constructor's temp-file copy.
-            return new ImGearDGNPage(_pDatabase, JB);
+            return new ImGearDGNPage(_pDatabase, manager);
         }
     }
 }

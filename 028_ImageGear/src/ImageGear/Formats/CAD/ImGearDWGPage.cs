@@ -9,6 +9,7 @@ using ImageGear.Formats.Common;
 
 using Teigha.TD;
 using Teigha.Core;
+using ImGearPageProperties = A.CQD;
 
 namespace ImageGear.Formats.CAD
 {
@@ -26,11 +27,11 @@ namespace ImageGear.Formats.CAD
         /// <summary>
         /// Creates an empty, unnamed ImGearDWGPage.
         /// </summary>
-        public ImGearDWGPage() : base(((ImGearDWGFormatFilter)ImGearFileFormats.Filters.Get(ImGearFormats.DWG)).CreationOptions)
+        public ImGearDWGPage() : base(((global::A.DWGFormatFilter)ImGearFileFormats.Filters.Get(ImGearFormats.DWG)).LO)
         {
             // A new page starts from a database that the host services build with their defaults,
             // so it already has model space and the standard tables.
-            m_pDb = ((OdDbHostAppServices)imGearPageProperties.HostAppServices).createDatabase(true);
+            m_pDb = ((OdDbHostAppServices)manager.HostAppServices).createDatabase(true);
             SetRenderer(this.renderer);
             Camera.ZoomExtents(true);
         }
@@ -40,11 +41,11 @@ namespace ImageGear.Formats.CAD
         /// </summary>
         /// <param name="data">The DWG data.</param>
         /// <param name="options">The page properties (from loading options).</param>
-        internal ImGearDWGPage(ImGearDataStream data, ImGearPageProperties options) : base(options)
+        internal ImGearDWGPage(global::A.VDB data, ImGearPageProperties options) : base(options)
         {
             // The loaded page owns the database read from the stream. The renderer and camera are
             // set up only after m_pDb exists, because both draw from it.
-            m_pDb = OpenDatabase(data.BaseStream, options.HostAppServices);
+            m_pDb = OpenDatabase(data.FB, options.HostAppServices);
             SetRenderer(this.renderer);
             Camera.ZoomExtents(true);
         }
@@ -426,38 +427,38 @@ namespace ImageGear.Formats.CAD
         public override ImGearPage Clone()
         {
             // The copy shares this page's properties object but gets its own database.
-            return new ImGearDWGPage(this.m_pDb, this.imGearPageProperties);
+            return new ImGearDWGPage(this.m_pDb, this.manager);
         }
 
-        internal override bool Save(ImGearDataStream stream, int index, int flags, int format)
+        internal override bool HandlesRegion(Palettes.BinaryStream stream, int index, int flags, int format)
         {
             // EMF exports every layout, and DWG and DXF are written as vAC32. SVG is handled here
             // only in vector mode. Raster SVG and all other formats fall through to the base
             // class.
             if (format == (int)ImGearFormats.EMF)
             {
-                ExportLayouts(stream, m_pDb, GetLayouts());
+                SavePDF(stream, m_pDb, GetLayouts());
                 return true;
             }
             else if (format == (int)ImGearFormats.SVG)
             {
                 if (GetSaveAsVectorSvg())
                 {
-                    ExportLayeredSVG(stream.BaseStream);
+                    ExportLayeredSVG(stream.BaseStream());
                     return true;
                 }
             }
             else if (format == (int)ImGearFormats.DWG)
             {
-                WriteDatabase(stream.BaseStream, SaveType.kDwg, DwgVersion.vAC32);
+                WriteDatabase(stream.BaseStream(), SaveType.kDwg, DwgVersion.vAC32);
                 return true;
             }
             else if (format == (int)ImGearFormats.DXF)
             {
-                WriteDatabase(stream.BaseStream, SaveType.kDxf, DwgVersion.vAC32);
+                WriteDatabase(stream.BaseStream(), SaveType.kDxf, DwgVersion.vAC32);
                 return true;
             }
-            return base.Save(stream, index, flags, format);
+            return base.HandlesRegion(stream, index, flags, format);
         }
 
         /// <summary>
