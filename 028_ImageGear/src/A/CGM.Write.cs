@@ -1,4 +1,5 @@
 using ImageGear.Vector;
+using ImageGear.Formats.Vector.Internal;
 
 using System;
 

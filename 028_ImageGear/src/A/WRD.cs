@@ -1,6 +1,7 @@
 using System;
 using System.Collections;
 using ImageGear.Core;
+using ImageGear.Formats.Vector.Internal;
 
 namespace A 
 {

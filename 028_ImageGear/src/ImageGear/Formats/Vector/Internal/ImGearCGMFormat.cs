@@ -8,15 +8,16 @@ using System.Runtime.InteropServices;
 using ImageGear.Core;
 using ImageGear.Formats;
 using ImageGear.Vector;
+using A;
 
 namespace ImageGear.Formats.Vector.Internal
 {
 	#region CGMFormatParameters
-	internal class CGMFormatParameters : FormatParameters
+	internal class WQD : BY
 	{
-        public int PageSize;
+        public int RC;
 
-        public CGMFormatParameters()
+        public WQD()
             : base()
         {
         }
@@ -24,7 +25,7 @@ namespace ImageGear.Formats.Vector.Internal
 	#endregion CGMFormatParameters
 
     #region ImGearCGMFormat
-    internal class ImGearCGMFormat : VectorFormat
+    internal class ImGearCGMFormat : HY
 	{
         #region ImGearCGMFormat object construction
         internal ImGearCGMFormat()
@@ -35,54 +36,54 @@ namespace ImageGear.Formats.Vector.Internal
 
 		private void InitializeFormat()
 		{
-			this.Format = ImageGear.Formats.ImGearFormats.CGM;
-            Extensions = "CGM";
-            Descriptions = "CGM";
-            Masks = ImageGearResources.GetString(38693);
-            MimeType = ImageGearResources.GetString(38704);
+			A = ImageGear.Formats.ImGearFormats.CGM;
+            C = "CGM";
+            B = "CGM";
+            F = KSD.B(38693);
+            D = KSD.B(38704);
         }
 
         private void InitializeParameters()
         {
             // Registered once per format instance; CreateParameters reads it back by the same
             // resource name.
-            _Parameters.Add(new ImGearControlParameter(ImageGearResources.GetString(32226), 512));
+            G.Add(new ImGearControlParameter(KSD.B(32226), 512));
 		}
         #endregion(ImGearCGMFormat object construction)
 
         #region ImGearCGMFormat overridden public methods
-        public override FormatParameters CreateParameters()
+        public override BY PP()
         {
-            CGMFormatParameters parametersToPass = new CGMFormatParameters();
+            WQD parametersToPass = new WQD();
             // The page size comes from the control parameter registered with a default of 512 in
             // InitializeParameters.
-            parametersToPass.PageSize = (int)_Parameters.GetByName(ImageGearResources.GetString(32226)).Value;
+            parametersToPass.RC = (int)G.GetByName(KSD.B(32226)).Value;
             return parametersToPass;
         }
 
         [PermissionSetAttribute(SecurityAction.Assert, Name = "FullTrust")]
-        public override int GetPageCount(FormatStream stream, FormatParameters parameters)
+        public override int WO(VDB stream, BY parameters)
         {
             // Counting pages needs no native vector buffer, so a zero handle and zero size are
             // passed.
-            CGMReader parsingData = new CGMReader(IntPtr.Zero, 0);
-            parsingData.Initialize();
-            return parsingData.GetPageCount(stream);
+            WRD parsingData = new WRD(IntPtr.Zero, 0);
+            parsingData.IC();
+            return parsingData.UC(stream);
         }
 
         [PermissionSetAttribute(SecurityAction.Assert, Name = "FullTrust")]
-        public override bool Detect(FormatStream stream)
+        public override bool JP(VDB stream)
         {
-            return CGMReader.Detect(stream);
+            return WRD.TC(stream);
         }
 
         [PermissionSetAttribute(SecurityAction.Assert, Name = "FullTrust")]
-        public override ImGearPage LoadPage(FormatStream stream, int pageNumber, PageLoadOptions options, FormatParameters parameters)
+        public override ImGearPage KP(VDB stream, int pageNumber, App.Core.PageMode options, BY parameters)
 		{
             return ReadPage(stream, pageNumber, options, parameters);
         }
 
-        public override ImGearRasterPage LoadRasterPage(FormatStream stream, int pageNumber, PageLoadOptions options, FormatParameters parameters)
+        public override ImGearRasterPage LP(VDB stream, int pageNumber, App.Core.PageMode options, BY parameters)
         {
             // Raster loading is not offered by this format and always throws.
             ImGearException.ThrowError(ImGearErrorCodes.customError);
@@ -90,23 +91,23 @@ namespace ImageGear.Formats.Vector.Internal
         }
 
         [PermissionSetAttribute(SecurityAction.Assert, Name = "FullTrust")]
-        public override ImGearDocument LoadDocument(FormatStream stream, int firstPage, int pageEnd, PageLoadOptions options, FormatParameters parameters)
+        public override ImGearDocument MP(VDB stream, int firstPage, int pageEnd, App.Core.PageMode options, BY parameters)
         {
             return ReadDocument(stream, firstPage, pageEnd, options, parameters);
         }
 
-        public override bool CanSave(ImGearPage page, ImGearCompressions compression, ImGearSaveOptions options)
+        public override bool CP(ImGearPage page, ImGearCompressions compression, ImGearSaveOptions options)
         { 
             return true;
         }
 
         [PermissionSetAttribute(SecurityAction.Assert, Name = "FullTrust")]
-        public override void SavePage(ImGearPage page, FormatStream stream, int pageNumber, ImGearCompressions compression, ImGearSavingModes savingMode, ImGearSaveOptions options, FormatParameters parameters)
+        public override void NP(ImGearPage page, VDB stream, int pageNumber, ImGearCompressions compression, ImGearSavingModes savingMode, ImGearSaveOptions options, BY parameters)
         {
             WritePage(page, stream, pageNumber, compression, savingMode, options, parameters);
         }
 
-        public override void SaveDocument(ImGearDocument document, FormatStream stream, int pageNumber, ImGearCompressions compression, ImGearSavingModes savingMode, ImGearSaveOptions options, FormatParameters parameters)
+        public override void OP(ImGearDocument document, VDB stream, int pageNumber, ImGearCompressions compression, ImGearSavingModes savingMode, ImGearSaveOptions options, BY parameters)
         {
             // Saving a whole document always throws; only single pages can be written.
             ImGearException.ThrowError(ImGearErrorCodes.customError);
@@ -115,43 +116,43 @@ namespace ImageGear.Formats.Vector.Internal
         #endregion(ImGearCGMFormat overridden public methods)
 
         #region ImGearCGMFormat private methods
-        private ImGearPage ReadPage(FormatStream stream, int pageNumber, PageLoadOptions options, FormatParameters parameters)
+        private ImGearPage ReadPage(VDB stream, int pageNumber, App.Core.PageMode options, BY parameters)
         {
             int i;
             ImGearVectPage page = null; 
             IntPtr vectorData = IntPtr.Zero;
             
-            ImGearRegister.CreateVectorData(ref vectorData);
+            LPD.D(ref vectorData);
             // If the native buffer could not be created, no page is built and null is returned
             // without an error.
             if (vectorData != IntPtr.Zero)
             {
                 // The cast throws if the caller passes parameters not made by CreateParameters.
-                CGMFormatParameters cgmParameters = (CGMFormatParameters)parameters;
-                CGMReader parsingData = new CGMReader(vectorData, cgmParameters.PageSize);
+                WQD cgmParameters = (WQD)parameters;
+                WRD parsingData = new WRD(vectorData, cgmParameters.RC);
                 int[] aBitPerSample;
 
                 try
                 {
-                    parsingData.Initialize();
-                    parsingData.Parse(stream, pageNumber, cgmParameters);
+                    parsingData.IC();
+                    parsingData.VC(stream, pageNumber, cgmParameters);
                 }
                 catch (Exception e)
                 {
                     // The native vector buffer is released here because no page has taken
                     // ownership of it yet; once the page is built it owns the handle.
-                    ImGearRegister.FreeVectorData(vectorData);
+                    LPD.F(vectorData);
                     // Toolkit exceptions pass through as they are; any other failure is reported
                     // as an invalid option with a fixed message.
                     if(e is ImGearException)
                         throw e;
                     else
-                        ImGearException.ThrowError(ImGearErrorCodes.invalidOption, ImageGearResources.GetString(32260));
+                        ImGearException.ThrowError(ImGearErrorCodes.invalidOption, KSD.B(32260));
                 }
 
                 // RGB pages get three 8-bit samples; every other colour space, including indexed,
                 // gets a single 8-bit sample.
-                if (parsingData.ColorSpace == ImGearColorSpaceIDs.RGB)
+                if (parsingData.E == ImGearColorSpaceIDs.RGB)
                     aBitPerSample = new int[3];
                 else
                     aBitPerSample = new int[1];
@@ -159,43 +160,43 @@ namespace ImageGear.Formats.Vector.Internal
                 for (i = 0; i < aBitPerSample.Length; i++)
                     aBitPerSample[i] = 8;
 
-                page = new ImGearVectPage(parsingData.Width, parsingData.Height, 
-                    new ImGearColorSpace(parsingData.ColorSpace), aBitPerSample);
+                page = new ImGearVectPage(parsingData.C, parsingData.D, 
+                    new ImGearColorSpace(parsingData.E), aBitPerSample);
 
                 // The page takes over the native handle here, so ReadPage must not free it on the
                 // success path.
-                page._VectorData.Handle = vectorData;
+                page.HB.A = vectorData;
                 // Only indexed pages carry a palette, copied from the reader's 256-entry table
                 // into a fresh 256-entry array.
-                if (parsingData.ColorSpace == ImGearColorSpaceIDs.I)
+                if (parsingData.E == ImGearColorSpaceIDs.I)
                 {
                     page.DIB.Palette = new ImGearRGBQuad[256];
 
                     Array.Copy(
-                        parsingData.Palette,
-                        page.DIB.Palette, parsingData.Palette.Length);
+                        parsingData.BB,
+                        page.DIB.Palette, parsingData.BB.Length);
                 }
             }
 
             return page;
         }
 
-        private ImGearDocument ReadDocument(FormatStream stream, int firstPage, int pageEnd, PageLoadOptions options, FormatParameters parameters)
+        private ImGearDocument ReadDocument(VDB stream, int firstPage, int pageEnd, App.Core.PageMode options, BY parameters)
 		{
 			ImGearDocument document = new ImGearDocument();
 			// A negative end page means read to the last page, counted from the stream.
 			if (pageEnd < 0)
-				pageEnd = base.GetPageCount(stream);
+				pageEnd = WO(stream, parameters);
 
 			// Every page read starts from the position the stream had on entry, so each ReadPage
 			// sees the whole input and picks its page by number.
-			long nextPosition = stream.Position;
+			long nextPosition = stream.GB;
 			// pageEnd is exclusive: firstPage 0 and pageEnd 3 read pages 0, 1 and 2.
 			for (int i = firstPage; i < pageEnd; i++)
 			{
 				try
 				{
-					stream.Seek(nextPosition, StreamSeekOrigin.Begin);
+					stream.OB(nextPosition, RDB.Begin);
 					ImGearPage page = ReadPage(stream, i, options, parameters);
 					if (page != null)
 						document.Pages.Add(page);
@@ -210,7 +211,7 @@ namespace ImageGear.Formats.Vector.Internal
 			return document;
         }
 
-        private void WritePage(ImGearPage page, FormatStream stream, int pageNumber, ImGearCompressions compression, ImGearSavingModes savingMode, ImGearSaveOptions options, FormatParameters parameters)
+        private void WritePage(ImGearPage page, VDB stream, int pageNumber, ImGearCompressions compression, ImGearSavingModes savingMode, ImGearSaveOptions options, BY parameters)
 		{
             ImGearLicense.ValidateLicense(true);
 
@@ -218,20 +219,20 @@ namespace ImageGear.Formats.Vector.Internal
             // error.
             if (page is ImGearVectPage)
 			{
-                IntPtr vectorData = ((ImGearVectPage)page).VectorData.Handle;
+                IntPtr vectorData = ((ImGearVectPage)page).VectorData.A;
                 if (vectorData != IntPtr.Zero)
 				{
-                    CGMFormatParameters saveParameters = (CGMFormatParameters)parameters;
+                    WQD saveParameters = (WQD)parameters;
 
                     // The page DIB width is passed as the writer's size.
-                    CGMWriter cgmData = new CGMWriter(vectorData, page.DIB.Width);
-                    cgmData.Initialize();
-                    cgmData.Save(stream, pageNumber, saveParameters);
+                    ZRD cgmData = new ZRD(vectorData, page.DIB.Width);
+                    cgmData.IC();
+                    cgmData.ZG(stream, pageNumber, saveParameters);
 				}
 			}
 			else
 			{
-                ImGearException.ThrowError(ImGearErrorCodes.notSupportedFormat, ImageGearResources.GetString(38723));
+                ImGearException.ThrowError(ImGearErrorCodes.notSupportedFormat, KSD.B(38723));
 			}
 		}
         #endregion(ImGearCGMFormat private methods)
@@ -239,55 +240,55 @@ namespace ImageGear.Formats.Vector.Internal
     #endregion ImGearCGMFormat
 
 	#region CGMData
-    internal class CGMData
+    internal class VRD
     {
-        internal IntPtr ptrPage;
-        public ImGearVectorColor ColorForUndefinedMapping;
+        internal IntPtr A;
+        public ImGearVectorColor B;
 
-        public int Width;                       //Page width
-        public int Height;                      //Page height
-        public ImGearColorSpaceIDs ColorSpace;  //Color space
+        public int C;                       //Page width
+        public int D;                      //Page height
+        public ImGearColorSpaceIDs E;  //Color space
 
-        internal CGMData.AttributeState CurrentState;
-        internal CGMData.AttributeState SavedState;
+        internal VRD.LRD F;
+        internal VRD.LRD G;
 
-        internal int Version;
-        internal bool UseDefaultColor;
-        internal bool ClipIndicator;
-        internal bool IsPictureOpen;
+        internal int I;
+        internal bool J;
+        internal bool K;
+        internal bool L;
 
-        internal int VdcType;
-        internal int IntegerPrecision;
-        internal int RealPrecision;
-        internal int IndexPrecision;
-        internal int ColorPrecision;
-        internal int ColorSelectionMode;
-        internal int ColorIndexPrecision;
-        internal int ColorModel;
-        internal int MaximumColorIndex;
-        internal int LineWidthMode;
-        internal int MarkerSizeMode;
-        internal int EdgeWidthMode;
+        internal int M;
+        internal int N;
+        internal int O;
+        internal int P;
+        internal int Q;
+        internal int R;
+        internal int S;
+        internal int T;
+        internal int U;
+        internal int V;
+        internal int W;
+        internal int X;
 
-        internal bool IsTextOpen;
-        internal bool IsFigureOpen;
-        internal bool IsSegmentOpen;
+        internal bool Y;
+        internal bool Z;
+        internal bool AB;
 
-        internal int FontIndex;
-        internal int CharacterSetIndex;
-        internal int AlternateCharacterSetIndex;
-        internal int TextPrecision;
+        internal int CB;
+        internal int DB;
+        internal int EB;
+        internal int FB;
 
-        internal ImGearVectorColorEx CurrentColor;
-        internal int TextSegmentCount;
-        internal CGMData.TextSegment[] TextSegments;
-        internal string[] FontNames;
-        internal int FontNameCount;
-        internal int FontEntryCount;
-        internal CGMData.FontEntry[] FontEntries;
-        internal int CharacterSetCount;
-        private static string PrintableCharacters;
-        internal CGMData.RenderContext Context;
+        internal ImGearVectorColorEx GB;
+        internal int HB;
+        internal VRD.IRD[] IB;
+        internal string[] JB;
+        internal int KB;
+        internal int RB;
+        internal VRD.CRD[] QB;
+        internal int MB;
+        private static string SB;
+        internal VRD.JRD TB;
 
         internal const int BufferSize = 12;
         internal const int HeaderSize = 12;
@@ -297,22 +298,22 @@ namespace ImageGear.Formats.Vector.Internal
         internal const ushort DashDotPattern = 0xFF88;
         internal const ushort DashDotDotPattern = 0xFF24;
 
-        internal byte[] Buffer = new byte[12];
-        public ImGearRGBQuad[] Palette = new ImGearRGBQuad[256];
-        internal CGMData.BundleTables Bundles = new CGMData.BundleTables();
-        internal IntPtr NativeBuffer = IntPtr.Zero;
-        internal ushort[] DashPatterns = new ushort[18];
-        internal IntPtr NativeHandle = IntPtr.Zero;
+        internal byte[] H = new byte[12];
+        public ImGearRGBQuad[] BB = new ImGearRGBQuad[256];
+        internal VRD.BRD LB = new VRD.BRD();
+        internal IntPtr NB = IntPtr.Zero;
+        internal ushort[] OB = new ushort[18];
+        internal IntPtr PB = IntPtr.Zero;
 
         /// <summary>
         /// size sets both width and height, so the page starts square until parsing changes it.
         /// </summary>
-        public CGMData(IntPtr ptrPage, int size)
+        public VRD(IntPtr ptrPage, int size)
         {
-            this.ptrPage = ptrPage;
-            this.Width = size;
-            this.Height = size;
-            this.ColorSpace = ImGearColorSpaceIDs.I;
+            this.A = ptrPage;
+            this.C = size;
+            this.D = size;
+            this.E = ImGearColorSpaceIDs.I;
 
             // Builds the 96 characters from 32 up to 127.
             char[] charData;
@@ -322,10 +323,10 @@ namespace ImageGear.Formats.Vector.Internal
             for (int i = 0; i < 96; i++)
                 charData[i] = (char) (symbol + i);
 
-            PrintableCharacters = new string(charData);
+            SB = new string(charData);
         }
 
-        internal static byte[] DefaultPalette = new byte[]
+        internal static byte[] UB = new byte[]
         {
             255, 255, 255, 0, 0, 0, 0, 0, 255, 0, 255, 0,
             0, 255, 255, 0, 255, 0, 255, 0, 255, 255, 255, 0,
@@ -394,35 +395,35 @@ namespace ImageGear.Formats.Vector.Internal
         };
 
         #region Members initialization for default pernament values                    
-        public virtual void Initialize()
+        public virtual void IC()
 		{
 			IntPtr parsedData = IntPtr.Zero;
-			ImGearRegister.GetPageData(this.ptrPage, ref parsedData);
-			ImGearRegister.GetDefaultColor(parsedData, ref this.ColorForUndefinedMapping);
+			LPD.FN(this.A, ref parsedData);
+			LPD.FM(parsedData, ref this.B);
 
 			int j;
-			this.CurrentColor.m_color.m_b = 0;
-			this.CurrentColor.m_color.m_r = this.CurrentColor.m_color.m_g = 0;
-			this.CurrentColor.m_color.m_a = 255;
+			this.GB.m_color.m_b = 0;
+			this.GB.m_color.m_r = this.GB.m_color.m_g = 0;
+			this.GB.m_color.m_a = 255;
 			// A flags value of -1 marks the current colour as not yet set by the file.
-			this.CurrentColor.m_flags = -1;
+			this.GB.m_flags = -1;
 
 			j = 0;
-			// DefaultPalette is read three bytes per entry in blue, green, red order; 256 entries
+			// UB is read three bytes per entry in blue, green, red order; 256 entries
 			// use 768 bytes.
 			for (int i = 0;i < 256;i++)                       
 			{
-				this.Palette[i].Blue = DefaultPalette[j++];
-				this.Palette[i].Green = DefaultPalette[j++];
-				this.Palette[i].Red = DefaultPalette[j++];
-				this.Palette[i].Reserved = (byte)0;
+				this.BB[i].Blue = UB[j++];
+				this.BB[i].Green = UB[j++];
+				this.BB[i].Red = UB[j++];
+				this.BB[i].Reserved = (byte)0;
 			}			
 		}
 		#endregion(Members initialization for default pernament values)
 		
 		#region Font measurement
 
-		internal float GetAverageCharWidth(string fontName, int weight)
+		internal float JC(string fontName, int weight)
 		{
             System.Drawing.Font font;
             try
@@ -433,14 +434,14 @@ namespace ImageGear.Formats.Vector.Internal
             }
             catch
             {
-                font = new System.Drawing.Font(ImageGearResources.GetString(20435), 48f,
+                font = new System.Drawing.Font(KSD.B(20435), 48f,
                     (weight > 400) ? System.Drawing.FontStyle.Bold : System.Drawing.FontStyle.Regular, System.Drawing.GraphicsUnit.Pixel, (byte)1);
             }
 
 			// A null window handle gives a screen graphics context, disposed after measuring.
 			using (System.Drawing.Graphics graph = System.Drawing.Graphics.FromHwnd(IntPtr.Zero))
 			{
-				System.Drawing.SizeF avgGlyphSize = graph.MeasureString(ImageGearResources.GetString(38802), font);
+				System.Drawing.SizeF avgGlyphSize = graph.MeasureString(KSD.B(38802), font);
 
 				// The width is divided by height and then by 40; for a 400 by 50 measurement this
 				// gives 400 / 50 / 40 = 0.2.
@@ -451,19 +452,19 @@ namespace ImageGear.Formats.Vector.Internal
 
 		#region Color size
 
-		internal int GetColorSize()
+		internal int KC()
 		{
-			// In indexed mode the size is the index precision in bytes: a precision of 16 gives 16
-			// >> 3 = 2.
-			if (this.ColorSelectionMode == 0) 
+			// The size of a VDC value. Integer VDCs: the VDC integer precision in bytes, a precision
+			// of 16 gives 16 >> 3 = 2.
+			if (this.R == 0) 
 			{
-				return this.ColorIndexPrecision >> 3;
+				return this.S >> 3;
 			} 
 			else 
 			{
-				// Direct colour: models 0 and 2 give 4, models 1 and 3 give 8, and any other model
-				// gives 0.
-				switch (this.ColorModel) 
+				// Real VDCs: precisions 0 and 2 (32-bit float, 16.16 fixed) give 4, 1 and 3 (64-bit
+				// float, 32.32 fixed) give 8, and any other gives 0.
+				switch (this.T) 
 				{
 					case 0: 
 					case 2: 
@@ -479,33 +480,33 @@ namespace ImageGear.Formats.Vector.Internal
         #endregion Color size
 
         #region Text segments
-		internal void PushTextSegment(int type, float length, ushort characterSet)
+		internal void LC(int type, float length, ushort characterSet)
 		{            
             // The array grows by 16 each time the count reaches a multiple of 16, including when
             // it is zero and the array is still null.
-            if ((this.TextSegmentCount & 0xF) == 0)
+            if ((this.HB & 0xF) == 0)
 			{
-                CGMData.TextSegment[] newElements = new CGMData.TextSegment[this.TextSegmentCount + 16];
-                if (this.TextSegments != null)
-                    Array.Copy(this.TextSegments, 0, newElements, 0, this.TextSegmentCount);
-                this.TextSegments = newElements;
+                VRD.IRD[] newElements = new VRD.IRD[this.HB + 16];
+                if (this.IB != null)
+                    Array.Copy(this.IB, 0, newElements, 0, this.HB);
+                this.IB = newElements;
 			}
 
-			this.TextSegments[this.TextSegmentCount].Type = type;
-			this.TextSegments[this.TextSegmentCount].Length = length;
-			this.TextSegments[this.TextSegmentCount].CharacterSet = characterSet;
-			this.TextSegmentCount++;
+			this.IB[this.HB].A = type;
+			this.IB[this.HB].B = length;
+			this.IB[this.HB].C = characterSet;
+			this.HB++;
 		}
         #endregion Text segments
 
         #region Floating point numbers verification	
-		internal bool IsZero(float Value)
+		internal bool MC(float Value)
 		{
 			// Squaring avoids a sign test: values with magnitude below 1e-6 count as zero.
 			return (Value * Value) < 1.0E-12;
 		}
 
-		internal bool AreEqual(float aValueA, float aValueB)
+		internal bool NC(float aValueA, float aValueB)
 		{
 			// Two values count as equal when they differ by less than 1e-6.
 			return ((aValueA-aValueB) * (aValueA-aValueB)) < 1.0E-12;
@@ -516,7 +517,7 @@ namespace ImageGear.Formats.Vector.Internal
 		/// <summary>
 		/// The length stops at the first zero byte, or at the array end when there is none.
 		/// </summary>
-		internal int GetStringLength(byte[] array)
+		internal int OC(byte[] array)
 		{
 			int index = 0;
 			while (index < array.Length && array[index] != 0)
@@ -524,7 +525,7 @@ namespace ImageGear.Formats.Vector.Internal
 			return index;
         }
 
-        internal static double GetAngle(double aValueA, double aValueB)
+        internal static double PC(double aValueA, double aValueB)
 		{
 			// Atan2 gives a value in (-pi, pi]; adding 2 pi to negatives maps the result into [0,
 			// 2 pi).
@@ -537,7 +538,7 @@ namespace ImageGear.Formats.Vector.Internal
         /// <summary>
         /// Each byte becomes one char by value, up to the first zero byte.
         /// </summary>
-        internal static char[] ToCharArray(byte[] array)
+        internal static char[] QC(byte[] array)
         {
             int length = 0;
             while (length < array.Length && array[length] != 0)
@@ -550,273 +551,273 @@ namespace ImageGear.Formats.Vector.Internal
         }
 		#endregion(Strings manipulation)
 
-        internal class BundleTables
+        internal class BRD
         {
-          public CGMData.LineBundle[] LineBundles;
-          public int LineBundleCount;
+          public VRD.DRD[] A;
+          public int B;
 
-          public CGMData.MarkerBundle[] MarkerBundles;
-          public int MarkerBundleCount;
+          public VRD.ERD[] C;
+          public int D;
 
-          public CGMData.TextBundle[] TextBundles;
-          public int TextBundleCount;
+          public VRD.FRD[] E;
+          public int F;
 
-          public CGMData.EdgeBundle[] EdgeBundles;
-          public int EdgeBundleCount;
+          public VRD.GRD[] G;
+          public int H;
 
-          public CGMData.FillBundle[] FillBundles;
-          public int FillBundleCount;
+          public VRD.HRD[] I;
+          public int J;
 
-          public BundleTables()
+          public BRD()
           {
           }
         }
 
-        internal enum ElementCode : int
+        internal enum ARD : int
         {
-            NoOp = 0,
-            BeginMetafile = 32,
-            MetafileVersion = 4128,
-            MetafileElementList = 4448,
-            MetafileDescription = 4160,
-            FontList = 4512,
-            VdcType = 4192,
-            IntegerPrecision = 4224,
-            RealPrecision = 4256,
-            IndexPrecision = 4288,
-            ColorPrecision = 4320,
-            ColorIndexPrecision = 4352,
-            MaximumColorIndex = 4384,
-            MetafileDefaultsReplacement = 4480,
-            ColorModel = 4704,
-            VdcIntegerPrecision = 12320,
-            VdcRealPrecision = 12352,
-            TransparentCellColor = 12928,
-            BeginPicture = 96,
-            ScalingMode = 8224,
-            BeginFigure = 256,
-            EndFigure = 288,
-            ColorSelectionMode = 8256,
-            BackgroundColor = 8416,
-            InteriorStyleSpecificationMode = 8704,
-            LineAndEdgeTypeDefinition = 8736,
-            EdgeWidthSpecificationMode = 8352,
-            LineWidthSpecificationMode = 8288,
-            MarkerSizeSpecificationMode = 8320,
-            LineRepresentation = 8544,
-            MarkerRepresentation = 8576,
-            TextRepresentation = 8608,
-            FillRepresentation = 8640,
-            EdgeRepresentation = 8672,
-            VdcExtent = 8384,
-            BeginPictureBody = 128,
-            ClipRectangle = 12448,
-            NewRegion = 12608,
-            TextBundleIndex = 20768,
-            TextColor = 20928,
-            CharacterHeight = 20960,
-            TextFontIndex = 20800,
-            CharacterExpansionFactor = 20864,
-            CharacterSpacing = 20896,
-            CharacterOrientation = 20992,
-            TextPath = 21024,
-            TextAlignment = 21056,
-            RestrictedTextType = 21824,
-            Text = 16512,
-            RestrictedText = 16544,
-            AppendText = 16576,
-            FillBundleIndex = 21152,
-            InteriorStyle = 21184,
-            FillColor = 21216,
-            HatchIndex = 21248,
-            EdgeBundleIndex = 21312,
-            EdgeType = 21344,
-            EdgeWidth = 21376,
-            EdgeColor = 21408,
-            EdgeVisibility = 21440,
-            PatternTable = 21504,
-            MarkerBundleIndex = 20640,
-            MarkerType = 20672,
-            MarkerSize = 20704,
-            MarkerColor = 20736,
-            Polymarker = 16480,
-            Polygon = 16608,
-            PolygonSet = 16640,
-            GeneralizedDrawingPrimitive = 16704,
-            Rectangle = 16736,
-            Circle = 16768,
-            CircularArc3Point = 16800,
-            CircularArc3PointClose = 16832,
-            CircularArcCenter = 16864,
-            CircularArcCenterClose = 16896,
-            Ellipse = 16928,
-            EllipticalArc = 16960,
-            EllipticalArcClose = 16992,
-            CircularArcCenterReversed = 17024,
-            ConnectingEdge = 17056,
-            LineBundleIndex = 20512,
-            LineType = 20544,
-            LineWidth = 20576,
-            LineColor = 20608,
-            Polyline = 16416,
-            DisjointPolyline = 16448,
-            ColorTable = 21568,
-            AspectSourceFlags = 21600,
-            CellArray = 16672,
-            BitonalTile = 17280,
-            Tile = 17312,
-            BeginTileArray = 608,
-            EndTileArray = 640,
-            BeginSegment = 192,
-            SegmentDisplayPriority = 32960,
-            SegmentPickPriority = 32992,
-            CopySegment = 32800,
-            EndSegment = 224,
-            NonUniformBSpline = 17152,
-            NonUniformRationalBSpline = 17184,
-            Polybezier = 17216,
-            EndPicture = 160,
-            EndMetafile = 64,
+            A = 0,
+            B = 32,
+            C = 4128,
+            D = 4448,
+            E = 4160,
+            F = 4512,
+            G = 4192,
+            H = 4224,
+            I = 4256,
+            J = 4288,
+            K = 4320,
+            L = 4352,
+            M = 4384,
+            N = 4480,
+            O = 4704,
+            P = 12320,
+            Q = 12352,
+            R = 12928,
+            S = 96,
+            T = 8224,
+            U = 256,
+            V = 288,
+            W = 8256,
+            X = 8416,
+            Y = 8704,
+            Z = 8736,
+            AB = 8352,
+            BB = 8288,
+            CB = 8320,
+            DB = 8544,
+            EB = 8576,
+            FB = 8608,
+            GB = 8640,
+            HB = 8672,
+            IB = 8384,
+            JB = 128,
+            KB = 12448,
+            LB = 12608,
+            MB = 20768,
+            NB = 20928,
+            OB = 20960,
+            PB = 20800,
+            QB = 20864,
+            RB = 20896,
+            SB = 20992,
+            TB = 21024,
+            UB = 21056,
+            VB = 21824,
+            WB = 16512,
+            XB = 16544,
+            YB = 16576,
+            ZB = 21152,
+            AC = 21184,
+            BC = 21216,
+            CC = 21248,
+            DC = 21312,
+            EC = 21344,
+            FC = 21376,
+            GC = 21408,
+            HC = 21440,
+            IC = 21504,
+            JC = 20640,
+            KC = 20672,
+            LC = 20704,
+            MC = 20736,
+            NC = 16480,
+            OC = 16608,
+            PC = 16640,
+            QC = 16704,
+            RC = 16736,
+            SC = 16768,
+            TC = 16800,
+            UC = 16832,
+            VC = 16864,
+            WC = 16896,
+            XC = 16928,
+            YC = 16960,
+            ZC = 16992,
+            AD = 17024,
+            BD = 17056,
+            CD = 20512,
+            DD = 20544,
+            ED = 20576,
+            FD = 20608,
+            GD = 16416,
+            HD = 16448,
+            ID = 21568,
+            JD = 21600,
+            KD = 16672,
+            LD = 17280,
+            MD = 17312,
+            ND = 608,
+            OD = 640,
+            PD = 192,
+            QD = 32960,
+            RD = 32992,
+            SD = 32800,
+            TD = 224,
+            UD = 17152,
+            VD = 17184,
+            WD = 17216,
+            XD = 160,
+            YD = 64,
         }
 
-        internal struct RenderContext
+        internal struct JRD
         {
-            public IntPtr Handle;
-            public ushort Flags;
-            public int X;
-            public int Y;
-            public int Width;
-            public int Height;
-            public float ScaleX;
-            public float ScaleY;
-            public int OffsetX;
-            public int OffsetY;
-            public int Mode;
-            public int Count;
-            public int State;
+            public IntPtr A;
+            public ushort B;
+            public int C;
+            public int D;
+            public int E;
+            public int F;
+            public float G;
+            public float H;
+            public int I;
+            public int J;
+            public int K;
+            public int L;
+            public int M;
         }
 
-        internal struct FontEntry
+        internal struct CRD
         {
-            public string Name;
-            public string Path;
-            public int Size;
+            public string A;
+            public string B;
+            public int C;
         }
 
-		internal struct LineBundle
+		internal struct DRD
 		{
-            public float Width;
-            public int Type;
-            public CGMData.ColorValue Color;
+            public float A;
+            public int B;
+            public VRD.KRD C;
 		}
 
-		internal struct MarkerBundle
+		internal struct ERD
 		{
-            public float Size;
-            public int Type;
-            public CGMData.ColorValue Color;
+            public float A;
+            public int B;
+            public VRD.KRD C;
 		}
 
-		internal struct TextBundle
+		internal struct FRD
 		{
-            public short FontIndex;
-            public CGMData.ColorValue Color;
-            public int Precision;
-            public int CharacterSetIndex;
+            public short A;
+            public VRD.KRD B;
+            public int C;
+            public int D;
 		}
 
-		internal struct EdgeBundle
+		internal struct GRD
 		{
-            public float Width;
-            public int Type;
-            public CGMData.ColorValue Color;
+            public float A;
+            public int B;
+            public VRD.KRD C;
 		}
 
-        internal struct FillBundle
+        internal struct HRD
         {
-            public int InteriorStyle;
-            public short HatchIndex;
-            public float PatternWidth;
-            public float PatternHeight;
-            public CGMData.ColorValue Color;
+            public int A;
+            public short B;
+            public float C;
+            public float D;
+            public VRD.KRD E;
 		}
 
-        internal struct TextSegment
+        internal struct IRD
         {
-            public int Type;
-            public float Length;
-            public ushort CharacterSet;
+            public int A;
+            public float B;
+            public ushort C;
         }
 
-        internal struct ColorValue
+        internal struct KRD
         {
-            public ImGearVectorColor Color;
-            public int Index;
+            public ImGearVectorColor A;
+            public int B;
         }
 
-        internal struct AttributeState
+        internal struct LRD
         {
-            public CGMData.AttributeState.ClipRectangle Clip;
-            public CGMData.AttributeState.LineAttributes Line;
-            public CGMData.AttributeState.FillAttributes Fill;
-            public CGMData.AttributeState.TextAttributes Text;
-            public CGMData.AttributeState.MarkerAttributes Marker;
+            public VRD.LRD.MRD A;
+            public VRD.LRD.NRD B;
+            public VRD.LRD.ORD C;
+            public VRD.LRD.PRD D;
+            public VRD.LRD.QRD E;
 
-            public struct ClipRectangle
+            public struct MRD
             {
-                public float Left;
-                public float Top;
-                public float Right;
-                public float Bottom;
+                public float A;
+                public float B;
+                public float C;
+                public float D;
             }
 
-            public struct LineAttributes
+            public struct NRD
             {
-                public int Type;
-                public float Width;
-                public int WidthMode;
-                public CGMData.ColorValue Color;
+                public int A;
+                public float B;
+                public int C;
+                public VRD.KRD D;
             }
 
-            public struct FillAttributes
+            public struct ORD
             {
-                public int InteriorStyle;
-                public int HatchIndex;
-                public CGMData.ColorValue Color;
-                public int PatternIndex;
-                public ushort EdgeType;
-                public ushort EdgeVisibility;
-                public float EdgeWidth;
-                public int EdgeWidthMode;
-                public CGMData.ColorValue EdgeColor;
+                public int A;
+                public int B;
+                public VRD.KRD C;
+                public int D;
+                public ushort E;
+                public ushort F;
+                public float G;
+                public int H;
+                public VRD.KRD I;
             }
 
-            public struct TextAttributes
+            public struct PRD
             {
-                public float CharacterHeight;
-                public int FontIndex;
-                public CGMData.ColorValue Color;
-                public float ExpansionFactor;
-                public int Precision;
-                public float OrientationUpX;
-                public float OrientationUpY;
-                public float OrientationBaseX;
-                public float OrientationBaseY;
-                public ushort HorizontalAlignment;
-                public ushort VerticalAlignment;
-                public float ContinuousHorizontalAlignment;
-                public float ContinuousVerticalAlignment;
-                public short Path;
-                public float CharacterSpacing;
-                public ushort CharacterSetIndex;
+                public float A;
+                public int B;
+                public VRD.KRD C;
+                public float D;
+                public int E;
+                public float F;
+                public float G;
+                public float H;
+                public float I;
+                public ushort J;
+                public ushort K;
+                public float L;
+                public float M;
+                public short N;
+                public float O;
+                public ushort P;
             }
 
-            public struct MarkerAttributes
+            public struct QRD
             {
-                public int Type;
-                public int SizeMode;
-                public float Size;
-                public CGMData.ColorValue Color;
+                public int A;
+                public int B;
+                public float C;
+                public VRD.KRD D;
             }
         }
 
@@ -825,36 +826,36 @@ namespace ImageGear.Formats.Vector.Internal
         /// </summary>
         [StructLayout(LayoutKind.Explicit)]
         [PermissionSetAttribute(SecurityAction.Assert, Name = "FullTrust")]
-        internal struct WordBytes
+        internal struct RRD
         {
             [FieldOffset(0)]
-            public byte Low;
+            public byte A;
 
             [FieldOffset(1)]
-            public byte High;
+            public byte B;
 
             [FieldOffset(0)]
-            public ushort Value;
+            public ushort C;
         }
 
         [StructLayout(LayoutKind.Explicit)]
         [PermissionSetAttribute(SecurityAction.Assert, Name = "FullTrust")]
-        internal struct DWordBytes
+        internal struct SRD
         {
             [FieldOffset(0)]
-            public byte Byte0;
+            public byte A;
 
             [FieldOffset(1)]
-            public byte Byte1;
+            public byte B;
 
             [FieldOffset(2)]
-            public byte Byte2;
+            public byte C;
 
             [FieldOffset(3)]
-            public byte Byte3;
+            public byte D;
 
             [FieldOffset(0)]
-            public uint Value;
+            public uint E;
 		}
 
         /// <summary>
@@ -863,13 +864,13 @@ namespace ImageGear.Formats.Vector.Internal
         /// </summary>
         [StructLayout(LayoutKind.Explicit)]
         [PermissionSetAttribute(SecurityAction.Assert, Name = "FullTrust")]
-        internal struct FloatBits
+        internal struct TRD
         {
             [FieldOffset(0)]
-            public uint Bits;
+            public uint A;
 
             [FieldOffset(0)]
-            public float Value;
+            public float B;
         }
 
         /// <summary>
@@ -878,16 +879,16 @@ namespace ImageGear.Formats.Vector.Internal
         /// </summary>
         [StructLayout(LayoutKind.Explicit)]
         [PermissionSetAttribute(SecurityAction.Assert, Name = "FullTrust")]
-        internal struct DoubleBits
+        internal struct URD
         {
             [FieldOffset(0)]
-            public uint Low;
+            public uint A;
 
             [FieldOffset(4)]
-            public uint High;
+            public uint B;
 
             [FieldOffset(0)]
-            public double Value;
+            public double C;
 		}
 
         internal enum DataType : int
