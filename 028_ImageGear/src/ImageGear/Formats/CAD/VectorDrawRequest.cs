@@ -5,8 +5,9 @@ using ImageGear.Core;
 namespace ImageGear.Formats.CAD
 {
     /// <summary>
-    /// What a CAD page draws for the display: the rectangle to draw in, the Graphics and device context of the
-    /// display's device, and image data to draw into instead (none from the display).
+    /// What a CAD page draws for the display: the rectangle to draw in, the Graphics of the display's device, the
+    /// handle of the view's window (for a window device), and image data to draw into instead (none from the
+    /// display).
     /// </summary>
     internal class VectorDrawRequest
     {
