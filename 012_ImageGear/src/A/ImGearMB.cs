@@ -33,6 +33,22 @@ namespace A
             White = 1
         };
 
+        /// <summary>What the marks are drawn for.</summary>
+        public enum DrawMode
+        {
+            Screen = 0,
+
+            Print = 1,
+
+            Burn = 2
+        };
+
+        /// <summary>What the marks are drawn for: the screen unless set otherwise.</summary>
+        public MB.DrawMode Target = MB.DrawMode.Screen;
+
+        /// <summary>How the marks draw their contents: through their own offscreen bitmap unless set otherwise.</summary>
+        public DrawContentsMode DrawContentsMode = DrawContentsMode.Normal;
+
         public MB.ColorModes Mode;
 
         public bool IsActive = false;
@@ -104,6 +120,21 @@ namespace A
 
         /// <summary>Resolution of the image the marks are drawn over.</summary>
         public IImGearResolution ImageResolution { get; set; }
+
+        /// <summary>The page display as the marks see it, over Context.</summary>
+        public MBPageDisplay PageDisplay
+        {
+            get { return new MBPageDisplay(this); }
+        }
+
+        /// <summary>The control drawn into, when the view is one.</summary>
+        public System.Windows.Forms.Control DestinationControl
+        {
+            get { return this.View as System.Windows.Forms.Control; }
+        }
+
+        /// <summary>-1 while no clip region was computed for the drawing.</summary>
+        public int ComputedRegion = -1;
 
         /// <summary>
         /// Every mode except White uses the given channels, so an unlisted enum value also draws in

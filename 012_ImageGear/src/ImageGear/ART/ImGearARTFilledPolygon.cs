@@ -15,6 +15,8 @@ namespace ImageGear.ART
 	public class ImGearARTFilledPolygon : ImGearARTMark
 	{
         internal ImGearARTPolygon mPolygon = null;
+        /// <summary>The mark of the current version this legacy mark stands for (ImGearARTMark.FromLegacyMark).</summary>
+        internal ImGearARTPolygon ConvertedMark { get { return mPolygon; } }
 
 		//====================================================================
 		internal ImGearARTFilledPolygon(ImGearARTMarkInfo appearance)
@@ -325,7 +327,7 @@ namespace ImageGear.ART
             // Going through SetPoint means Resize rights are checked and PointChanged fires once
             // per vertex. For example, a 4-point polygon raises four events.
             for (Int32 i = 0; i < mPolygon.SelectionPoints.Count; ++i)
-                SetPoint(i, ApplyScaling(mPolygon.GetPoint(i), scaleX, scaleY));
+                SetPoint(i, ScalePoint(mPolygon.GetPoint(i), scaleX, scaleY));
 
             if (oldAutoUpdate)
                 ResumeShortcutAutoSave();

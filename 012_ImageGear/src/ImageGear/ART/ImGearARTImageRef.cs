@@ -18,6 +18,8 @@ namespace ImageGear.ART
 		/// events around the shared ImGearARTImage.
 		/// </summary>
 		internal  ImGearARTImage baseImage = null;
+		/// <summary>The mark of the current version this legacy mark stands for (ImGearARTMark.FromLegacyMark).</summary>
+		internal ImGearARTImage ConvertedMark { get { return baseImage; } }
 		internal ImGearARTImageRef(ImGearARTMarkInfo info): base()
 		{
 			// The second argument, false, loads the image as a file reference rather than as
@@ -25,7 +27,7 @@ namespace ImageGear.ART
 			baseImage = new ImGearARTImage(info, false);
 			// The stored file name is reapplied through the FileName setter. This needs Edit
 			// rights and raises a FileName change event if the value differs.
-			this.FileName = baseImage.GetInfo().FileName;
+			this.FileName = baseImage.GetImageXML().FileName;
 		}
 
         /// <summary>

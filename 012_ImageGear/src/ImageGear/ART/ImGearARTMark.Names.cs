@@ -38,6 +38,8 @@ namespace ImageGear.ART {
 		internal bool ResumeShortcutAutoSave() { return EndMarkGroupedHistoryTransaction(); }
 
 		// user data
+		internal const string SERIALIZING_USER_DATA_FAILED_TEXT = "ImGearARTMark.SERIALIZING_USER_DATA_FAILED_TEXT";
+		internal const string DESERIALIZING_USER_DATA_FAILED_TEXT = "ImGearARTMark.DESERIALIZING_USER_DATA_FAILED_TEXT";
 		internal String RC() { return GetUserData(); }
 		internal void TC(String p_UserData) { SetUserData(p_UserData); }
 		internal void VC(ImGearARTMarkXML p_xml) { SetUserDataAttributes(p_xml); }
