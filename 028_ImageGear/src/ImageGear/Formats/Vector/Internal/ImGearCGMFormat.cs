@@ -190,13 +190,13 @@ namespace ImageGear.Formats.Vector.Internal
 
 			// Every page read starts from the position the stream had on entry, so each ReadPage
 			// sees the whole input and picks its page by number.
-			long nextPosition = stream.GB;
+			long nextPosition = stream.Position;
 			// pageEnd is exclusive: firstPage 0 and pageEnd 3 read pages 0, 1 and 2.
 			for (int i = firstPage; i < pageEnd; i++)
 			{
 				try
 				{
-					stream.OB(nextPosition, RDB.Begin);
+					stream.Seek(nextPosition, RDB.Begin);
 					ImGearPage page = ReadPage(stream, i, options, parameters);
 					if (page != null)
 						document.Pages.Add(page);
