@@ -292,7 +292,8 @@ namespace A
 
             private void WriteRleSegment(int channel)
             {
-                WZ encoder = new SZ();
+                App.ByteConversion.ScanlineEncoder encoder = new Annotations.Model.PackBitsEncoder();
+                VDBStream output = new VDBStream(this.writer);
                 byte[] line = new byte[this.Page.DIB.Width];
 
                 int row = 0;
@@ -308,18 +309,18 @@ namespace A
                         // channel is copied into line first.
                         if (this.rowReader.C.Length == 1)
                         {
-                            encoder.P(this.writer, bytes, data.Offset, line.Length);
+                            encoder.Encode(output, bytes, data.Offset, line.Length);
                         }
                         else
                         {
                             this.ExtractChannel(bytes, data.Offset, line, channel);
-                            encoder.P(this.writer, line, 0, line.Length);
+                            encoder.Encode(output, line, 0, line.Length);
                         }
                     }
                     else if (data.Content is short[])
                     {
                         this.ExtractChannel(data.Content as short[], data.Offset, line, channel);
-                        encoder.P(this.writer, line, 0, line.Length);
+                        encoder.Encode(output, line, 0, line.Length);
                     }
 
                     row++;
@@ -363,27 +364,27 @@ namespace A
                 ImageGear.Formats.ImGearSaveOptions saveOptions = new ImageGear.Formats.ImGearSaveOptions();
                 LY filter = (LY)ImageGear.Formats.ImGearFileFormats.Filters.Get((ImageGear.Formats.ImGearFormats)45);
                 BY codecParameters = CGC.OOB(this.options.ZC);
-                filter.EQ(this.page, this.writer, 0, ImageGear.Formats.ImGearCompressions.JPEG2K, 0, saveOptions, codecParameters, this.rowReader);
+                filter.EQ(this.page, this.writer, 0, ImageGear.Formats.ImGearCompressions.JPEG2K, 0, saveOptions, codecParameters);
             }
 
             private void WriteJpegFrame()
             {
                 ImageGear.Formats.ImGearSaveOptions saveOptions = new ImageGear.Formats.ImGearSaveOptions();
-                MBC.YZB jpegParameters;
+                App.Core.JpegCodec.JpegEncodeOptions jpegParameters;
                 // Lossy and baseline/extended syntaxes use codec mode 0; the lossless JPEG
                 // syntaxes use mode 1.
                 if (this.options.ZC == ImageGear.Formats.DICOM.ImGearDICOMTransferSyntaxes.JPEG_LOSSY
                     || this.options.ZC == ImageGear.Formats.DICOM.ImGearDICOMTransferSyntaxes.JPEG_BASELINE_PR_1
                     || this.options.ZC == ImageGear.Formats.DICOM.ImGearDICOMTransferSyntaxes.JPEG_EXTENDED_PR_2_4)
                 {
-                    jpegParameters = CGC.CR((MBC.ZZB)0);
+                    jpegParameters = CGC.CR(0);
                 }
                 else
                 {
-                    jpegParameters = CGC.CR((MBC.ZZB)1);
+                    jpegParameters = CGC.CR(1);
                 }
 
-                MBC.JD(this.page, this.writer, saveOptions, jpegParameters, this.rowReader);
+                App.Core.JpegCodec.SavePage(this.page, new VDBStream(this.writer), saveOptions, jpegParameters);
             }
 
             private void WriteRleFrame()
@@ -699,7 +700,7 @@ namespace A
 
                 this.P = options.GD;
                 this.O = new CGC.OFC(this.C, source, imageInfo);
-                if (leaf.Format == ImageGear.Formats.ImGearMetadataFormats.Native)
+                if (leaf.Format == ImageGear.Formats.ImGearMetadataFormats.DICOM)
                 {
                     // if value contains Native Type, we should use this type
                     // native type is stored inside of value representation
@@ -756,7 +757,7 @@ namespace A
                     }
                 }
 
-                if (leaf.Format == ImageGear.Formats.ImGearMetadataFormats.Native)
+                if (leaf.Format == ImageGear.Formats.ImGearMetadataFormats.DICOM)
                 {
                     // if value contains Native Type, we should use this type
                     // native type is stored inside of value representation

@@ -346,7 +346,7 @@ internal partial class CGC : LY
         private ImGearDICOMValueRepresentations OB(int tag)
         {
             ImGearDICOMValueRepresentations result = ImGearDICOMValueRepresentations.None;
-            IImGearMetadataDictRecord IImgRecord = ImGearMetadataDictionary.LookUp(ImGearMetadataFormats.DICOM, tag);
+            IImGearMetadataDictRecord IImgRecord = ImageGear.Core.ImGearMetadataDictionary.LookUp(ImGearMetadataFormats.DICOM, tag);
             // A tag of 0 marks a lookup that found nothing; in that case, and when the dictionary
             // gives Unknown, the method returns None.
             if (IImgRecord.Tag != 0)
@@ -659,7 +659,6 @@ internal partial class CGC : LY
             switch (_palette.A.Value)
             {
             case ImGearColorSpaceIDs.GrayScale:
-            case ImGearColorSpaceIDs.Bitonal:
                 B = ImGearDICOMPhotoInterpretations.MONOCHROME2;
                 // CB may change B from MONOCHROME2 to PALETTE_COLOR when the page has a palette,
                 // so the single-sample check below keeps it.
@@ -749,7 +748,7 @@ internal partial class CGC : LY
             }
 
 
-            if (_palette.E)
+            if (_palette.IsFinalized)
                 H = ImGearDICOMPixelRepresenations.COMPLEMENT_2S;
             else
                 H = ImGearDICOMPixelRepresenations.UNSIGNED;
@@ -914,7 +913,7 @@ internal partial class CGC : LY
         public UFC.TFC VD;
         public VDB EH;
         public IY BK;
-        public WZB.TZB CK;
+        public PngCodec.JpegFormat.JpegFrameReader CK;
         public KFC.JFC DK;
     }
 }

@@ -727,7 +727,7 @@ namespace A
             SQ(stream);
             if (this.CK != null)
             {
-               MBC.AB((LBB)page.DIB, stream, this.CK.YI);
+               App.Core.JpegCodec.ReadImage((Annotations.Model.AlignedDib)page.DIB, new VDBStream(stream), this.CK.Header);
             }
             else
             {
@@ -962,7 +962,7 @@ namespace A
                {
                   ImGearArrayRef raster = page.DIB.GetRaster(i);
                   byte[] content = (byte[])raster.Content;
-                  ((TZ)decoder).DB(stream, rowBuffer, 0, rowBuffer.Length);
+                  decoder.DB(stream, rowBuffer, 0, rowBuffer.Length);
                   this.VQ(content, raster.Offset, rowBuffer, channel);
                }
             }
@@ -999,7 +999,7 @@ namespace A
                {
                   ImGearArrayRef raster = page.DIB.GetRaster(i);
                   short[] content = (short[])raster.Content;
-                  ((TZ)decoder).DB(stream, rowBuffer, 0, rowBuffer.Length);
+                  decoder.DB(stream, rowBuffer, 0, rowBuffer.Length);
                   this.VQ(content, raster.Offset, rowBuffer, 1 - channel);
                }
             }

@@ -127,8 +127,13 @@ namespace A
     {
         // The detailed detection (JP with the metadata holder: LoadDetailed) and the header read with state (RP with
         // six arguments: ReadHeaderWithState) under their short names; the other short names are in FormatBases.Raster.cs.
-        public virtual bool JP(VDB A, ref CY B, BY C, ImageGear.Formats.ImGearLoadOptions D) { detectNotOverridden = true; return false; }
+        // JP with the metadata holder only (DetectFormat) is the same detection without the load state and options.
+        public virtual bool JP(VDB A, ref CY B, BY C, ImageGear.Formats.ImGearLoadOptions D) { return JP(A, ref B); }
+        public virtual bool JP(VDB A, ref CY B) { detectNotOverridden = true; return false; }
         public virtual IY RP(VDB A, int B, bool C, BY D, CY E, ImageGear.Formats.ImGearLoadOptions F) { return RP(A, B, C, D); }
+        // WP: SupportsTiling.
+        public virtual bool WP(IY A) { return false; }
+        public override bool SupportsTiling(App.Core.ImageDataBase info) { return WP(info as IY); }
 
         // Set by the default JP(VDB, ref CY, ...): the format does not override it, so the core's detection runs.
         bool detectNotOverridden;
@@ -145,7 +150,13 @@ namespace A
             return result;
         }
 
-        public override App.Core.ImageDataBase ReadHeaderWithState(Palettes.BinaryStream stream, int pageIndex, bool headerOnly, App.Core.LoadParameters paletteInfo, App.Core.MetadataHeadHolder tiledImageInfo, ImageGear.Formats.ImGearLoadOptions options) { return RP(V(stream), pageIndex, headerOnly, (BY)paletteInfo, tiledImageInfo as CY, options); }
+        public override App.Core.ImageDataBase ReadHeaderWithState(Palettes.BinaryStream stream, int pageIndex, bool headerOnly, App.Core.LoadParameters paletteInfo, App.Core.MetadataHeadHolder tiledImageInfo, ImageGear.Formats.ImGearLoadOptions options)
+        {
+            VDB v = V(stream);
+            IY info = RP(v, pageIndex, headerOnly, (BY)paletteInfo, tiledImageInfo as CY, options);
+            R(stream, v);
+            return info;
+        }
     }
 
     /// <summary>A page's header data: App.Core.ImageDataBase.</summary>
@@ -153,6 +164,9 @@ namespace A
     {
         /// <summary>The page's metadata tree, under the short name the format parts use.</summary>
         internal ImageGear.Core.ImGearMetadataTree AL { get { return metadata; } set { metadata = value; } }
+
+        /// <summary>The same metadata tree, under the second short name the camera RAW formats (069) set it by.</summary>
+        internal ImageGear.Core.ImGearMetadataTree B { get { return metadata; } set { metadata = value; } }
 
         /// <summary>The page's palette, under the short name the format parts use.</summary>
         internal ImageGear.Core.ImGearRGBQuad[] CL { get { return palette; } set { palette = value; } }
@@ -172,6 +186,8 @@ namespace A
     /// <summary>The metadata heads found while detecting a format: App.Core.MetadataHeadHolder.</summary>
     internal class CY : App.Core.MetadataHeadHolder
     {
+        /// <summary>The primary head, under the short name the format parts use.</summary>
+        internal ImageGear.Core.ImGearMetadataHead A { get { return PrimaryHead; } set { PrimaryHead = value; } }
     }
 
     /// <summary>The conversion a page needs before it is saved: App.Core.ConversionContext.</summary>

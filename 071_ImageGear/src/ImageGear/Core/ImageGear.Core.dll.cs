@@ -500,7 +500,17 @@ namespace ImageGear.Core
 		RIGHT_BOTTOM = 7,
 		LEFT_BOTTOM = 8,
 		// the spelling the camera RAW formats (069) use
-		TopLeft = TOP_LEFT
+		TopLeft = TOP_LEFT,
+		// the spellings the advanced formats (020) use; the flipped ones are the mirrored modes
+		TopRight = TOP_RIGHT,
+		BottomRight = BOTTOM_RIGHT,
+		BottomLeft = BOTTOM_LEFT,
+		RightTop = RIGHT_TOP,
+		LeftBottom = LEFT_BOTTOM,
+		TopRightFlipped = TOP_RIGHT,
+		BottomLeftFlipped = BOTTOM_LEFT,
+		LeftTopFlipped = LEFT_TOP,
+		RigthBottomFlipped = RIGHT_BOTTOM
 	}
 	/// <summary>
 	/// PERCEPTUAL is 0 and is therefore the default value.
@@ -680,7 +690,22 @@ namespace ImageGear.Formats
 		SRCGPH,
 		DOCCLS,
 		FOSIPUBID,
-		NOTES
+		NOTES,
+		// the names the CALS filter (020) gives the header records, in file order; the last three
+		// name the records it writes after the notes
+		DataSourceName = SRCDOCID,
+		DataDestinationName = DSTDOCID,
+		DataContent = TXTFILID,
+		Copyright = FIGID,
+		SourceFormat = SRCGPH,
+		DestinationFormat = DOCCLS,
+		Compression = RTYPE,
+		Orientation = RORIENT,
+		TotalSize = RPELCNT,
+		DPI = RDENSITY,
+		TiffOffsetBytes = NOTES,
+		TiffOffsetBits = FOSIPUBID,
+		TotalPages = SPECVERSION
 	}
 	/// <summary>
 	/// FORMAT is set to 1305, outside the tag range. The numbering then restarts at 0 with
@@ -920,6 +945,17 @@ namespace ImageGear.Formats
 		JBig2 = JBIG2,
 		CCITTG4 = CCITT_G4,
 		RLE_TIFF = HUFFMAN,
+		// the TIFF codec names the image conversion dialog (005) offers; size-based: the codec chooses (AUTO)
+		Codec_CCITTMH_1D = HUFFMAN,
+		Codec_SizeBasedCompression = AUTO,
+		Codec_LZW = LZW,
+		Codec_PackBits = PACKED_BITS,
+		Codec_CCITTG31DEOL = CCITT_G3,
+		Codec_CCITTG32DEOLFA = CCITT_G32D,
+		Codec_CCITTG4MMR = CCITT_G4,
+		Codec_ZLib = DEFLATE,
+		// the camera RAW formats' (069) name for a Leica camera's raw sensor data
+		LEICA_RAW = RAW,
 	}
 	public enum ImGearDCRAWTagIDs : System.Int32
 	{
@@ -1479,6 +1515,27 @@ namespace ImageGear.Formats
 		MsWordxFile = DOCX,
 		Excel = XLSX,
 		MsPowerPoint = PPTX,
+		// The advanced formats (020) no other part numbers: from 100 on (XWD X window dump, SGI image,
+		// SGIF, Sun raster and the two Sun fax rasters, Scitex CT, MAT, CGP, Interpress, Mac PICT, raster
+		// line bitmap, Photoshop large document).
+		XWD = 100,
+		SGI = 101,
+		SGIF = 102,
+		ImGearSunRAS = 103,
+		IG_IMG_SUN = 104,
+		IG_IMG_SUN3C = 105,
+		SCI_CT = 106,
+		MAT = 107,
+		Cgp = 108,
+		IG_IMG_INTERPRESS = 109,
+		MAC_PICT = 110,
+		RLB = 111,
+		IMG_FF_PSB = 112,
+		// the advanced formats' (020) names for the formats above; its NCR filter (IKB, magic "nn\n\0",
+		// NCR tag ids 2001...) names NCR Targa
+		Targa = NCR,
+		IMG_FF_PSD = PSD,
+		XGiffIFF = IFF,
 	}
 	public enum ImGearGEMTagIDs : System.Int32
 	{
