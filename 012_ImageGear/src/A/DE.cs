@@ -27,9 +27,7 @@ namespace A
 				// stream.
 				Stream stream =
 					System.Reflection.Assembly.GetExecutingAssembly().GetManifestResourceStream( in_data );
-				// The encrypted table is not in the repository: without it A stays null and B answers tokens.
-				if( null != stream )
-					A = CE.DecompressStream( stream );
+				A = CE.DecompressStream( stream );
 			}
 		}
 		/// <summary>
@@ -38,8 +36,6 @@ namespace A
 		/// </summary>
 		internal static string B( int in_Index )
 		{
-			if( null == DE.A )
-				return "#" + in_Index;
 			int length = 0;
 			if( 0 == ( DE.A[ in_Index ] & 128 ) )
 			{
