@@ -38,6 +38,12 @@ namespace A
         private static App.Core.JpegCodec.JpegEncodeOptions CR(int Status) { return ComponentUpImageLicense(Status); }
         private static int AW(int[] array) { return BinaryLen(array); }
 
+        // The codec reads and writes each element by the type the DICOM data dictionary gives its tag.
+        static CGC()
+        {
+            DICOMDataDictionary.Register();
+        }
+
         /// <summary>
         /// Creates the filter.
         /// </summary>
