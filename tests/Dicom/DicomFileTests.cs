@@ -12,9 +12,11 @@ namespace Tests.Dicom;
 // DICOM filter registered; the codec reads each element by the type the DICOM data dictionary gives its tag.
 public class DicomFileTests
 {
+    private static readonly IImGearFormat Dicom = ImGearDICOM.CreateDICOMFormat();
+
     static DicomFileTests()
     {
-        ImGearFileFormats.Filters.Add(ImGearDICOM.CreateDICOMFormat());
+        ImGearFileFormats.Filters.Add(Dicom);
     }
 
     // A bare data set of an 8-bit MONOCHROME2 image, implicit or explicit VR little endian.
@@ -79,5 +81,60 @@ public class DicomFileTests
         ImGearRasterPage page = (ImGearRasterPage)ImGearFileFormats.LoadPage(new MemoryStream(DataSet(16, 12, pixels, false)), 0);
 
         AssertPixels(page, 16, 12, pixels);
+    }
+
+    // Explicit VR is told from implicit by each element's VR matching the one the dictionary gives its tag.
+    [Fact]
+    public void ExplicitVRDataSetIsDetectedAndLoads()
+    {
+        byte[] pixels = Ramp(16, 12);
+        ImGearRasterPage page = (ImGearRasterPage)ImGearFileFormats.LoadPage(new MemoryStream(DataSet(16, 12, pixels, true)), 0);
+
+        AssertPixels(page, 16, 12, pixels);
+    }
+
+    // A page saved as DICOM reads back with the image tags the writer puts in and its pixels, but for the
+    // evaluation cross (run unlicensed, a saved page is the evaluation copy: crossed corner to corner in black).
+    // Saved as a bare data set: the Part 10 file the default parameters write starts with the signature, a hidden
+    // string the reader can't match (so it reads no Part 10 file); the codec's sixth parameter (write the meta
+    // information header) is off.
+    [Fact]
+    public void SavedPageLoadsBackWithItsTags()
+    {
+        byte[] pixels = Ramp(16, 12);
+        ImGearRasterPage page = (ImGearRasterPage)ImGearFileFormats.LoadPage(new MemoryStream(DataSet(16, 12, pixels, false)), 0);
+        MemoryStream saved = new MemoryStream();
+        Dicom.Parameters[5].Value = false;
+        try
+        {
+            ImGearFileFormats.SavePage(page, saved, 0, ImGearSavingModes.OVERWRITE, (ImGearSavingFormats)ImGearFormats.DICOM);
+        }
+        finally
+        {
+            Dicom.Parameters[5].Value = true;
+        }
+
+        saved.Position = 0;
+        ImGearRasterPage back = (ImGearRasterPage)ImGearFileFormats.LoadPage(saved, 0);
+
+        Assert.Equal(16, back.DIB.Width);
+        Assert.Equal(12, back.DIB.Height);
+        Assert.Equal(0, back.DIB.GetPixelCopy(15, 0)[0]);
+        Assert.Equal(0, back.DIB.GetPixelCopy(0, 11)[0]);
+        int kept = 0;
+        for (int y = 0; y < 12; y++)
+            for (int x = 0; x < 16; x++)
+            {
+                int value = back.DIB.GetPixelCopy(x, y)[0];
+                if (value != 0)
+                {
+                    Assert.Equal(pixels[y * 16 + x], value);
+                    kept++;
+                }
+            }
+        Assert.True(kept > 150);
+        ImGearMetadataNodeList tags = ((ImGearMetadataTree)back.Metadata.Child).Children;
+        Assert.Equal((ushort)8, ((ImGearMetadataLeaf)tags.LookUp(new Enum[] { ImGearDICOMTagsIDs.DataSet, ImGearDICOMTagsIDs.BitsAllocated })).Data);
+        Assert.Equal("OT", ((ImGearMetadataLeaf)tags.LookUp(new Enum[] { ImGearDICOMTagsIDs.DataSet, ImGearDICOMTagsIDs.Modality })).Data);
     }
 }

@@ -6,11 +6,8 @@ using Xunit;
 
 namespace Tests.Dicom;
 
-// Issue 11's DICOM jobs (008). Loading and saving DICOM files have no test: the Part 10 signature "DICM" is a
-// hidden string (the codec compares the file's magic word with QHC.B(196311)), and the DICOM data dictionary
-// (the tag -> value representation table ImGearDICOMMetadataDictionary is built from) is absent, so bare data
-// sets load without their values decoded and the writer finds no VR for the tags it writes.
-// What stands is the window/level and rescale model the viewer (013) uses: ImGearDICOMDisplaySettings.
+// Issue 11's DICOM jobs (008): the window/level and rescale model the viewer (013) uses, ImGearDICOMDisplaySettings.
+// Loading and saving data sets: DicomFileTests.
 public class DicomTests
 {
     private static ImGearRasterPage Gray12Page()
