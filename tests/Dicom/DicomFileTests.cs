@@ -22,6 +22,13 @@ public class DicomFileTests
     // A bare data set of an 8-bit MONOCHROME2 image, implicit or explicit VR little endian.
     private static byte[] DataSet(int columns, int rows, byte[] pixels, bool explicitVR)
     {
+        return DataSet(columns, rows, 8, 8, pixels, explicitVR, null);
+    }
+
+    // A bare data set of a MONOCHROME2 image of the given bits allocated and stored, with a CT window and rescale
+    // (center\width, intercept) when given.
+    private static byte[] DataSet(int columns, int rows, int allocated, int stored, byte[] pixels, bool explicitVR, string[] window)
+    {
         MemoryStream stream = new MemoryStream();
         BinaryWriter w = new BinaryWriter(stream);
         void Element(ushort group, ushort element, string vr, byte[] value)
@@ -49,11 +56,18 @@ public class DicomFileTests
         Element(0x0028, 0x0004, "CS", Encoding.ASCII.GetBytes("MONOCHROME2 "));
         US(0x0010, rows);
         US(0x0011, columns);
-        US(0x0100, 8);
-        US(0x0101, 8);
-        US(0x0102, 7);
+        US(0x0100, allocated);
+        US(0x0101, stored);
+        US(0x0102, stored - 1);
         US(0x0103, 0);
-        Element(0x7FE0, 0x0010, "OB", pixels);
+        if (window != null)
+        {
+            Element(0x0028, 0x1050, "DS", Encoding.ASCII.GetBytes(window[0]));
+            Element(0x0028, 0x1051, "DS", Encoding.ASCII.GetBytes(window[1]));
+            Element(0x0028, 0x1052, "DS", Encoding.ASCII.GetBytes(window[2]));
+            Element(0x0028, 0x1053, "DS", Encoding.ASCII.GetBytes("1 "));
+        }
+        Element(0x7FE0, 0x0010, allocated > 8 ? "OW" : "OB", pixels);
         return stream.ToArray();
     }
 
@@ -81,6 +95,27 @@ public class DicomFileTests
         ImGearRasterPage page = (ImGearRasterPage)ImGearFileFormats.LoadPage(new MemoryStream(DataSet(16, 12, pixels, false)), 0);
 
         AssertPixels(page, 16, 12, pixels);
+    }
+
+    // A 12-bit CT image in 16-bit words loads as a 12-bit grey page, its window and rescale as the page's display
+    // settings.
+    [Fact]
+    public void SixteenBitDataSetLoadsWithItsWindow()
+    {
+        byte[] pixels = new byte[16 * 12 * 2];
+        for (int i = 0; i < 16 * 12; i++)
+            BitConverter.GetBytes((ushort)(i * 21)).CopyTo(pixels, 2 * i);
+        byte[] data = DataSet(16, 12, 16, 12, pixels, false, new[] { "40", "400 ", "-1024 " });
+
+        ImGearRasterPage page = (ImGearRasterPage)ImGearFileFormats.LoadPage(new MemoryStream(data), 0);
+
+        Assert.Equal(new[] { 12 }, page.DIB.ChannelDepths);
+        Assert.Equal(5 * 21, page.DIB.GetPixelCopy(5, 0)[0]);
+        Assert.Equal(191 * 21, page.DIB.GetPixelCopy(15, 11)[0]);
+        ImGearDICOMDisplaySettings settings = (ImGearDICOMDisplaySettings)page.DICOMDisplaySettings;
+        Assert.Equal(40, settings.VOI.Window.Center);
+        Assert.Equal(400, settings.VOI.Window.Width);
+        Assert.Equal(-1024.0, settings.Modality.Rescale.Intercept);
     }
 
     // Explicit VR is told from implicit by each element's VR matching the one the dictionary gives its tag.
