@@ -14,6 +14,8 @@ namespace ImageGear.ART
         // Private members
 
         internal ImGearARTRectangle _implementation;
+        /// <summary>The mark of the current version this legacy mark stands for (ImGearARTMark.FromLegacyMark).</summary>
+        internal ImGearARTRectangle ConvertedMark { get { return _implementation; } }
 
         /// <id>98BA1DC8-29C6-4483-803E-BA9F36B15536</id>
         internal ImGearARTHighlighter(ImGearARTMarkInfo cookie)
@@ -361,8 +363,8 @@ namespace ImageGear.ART
         /// <id>B794EF53-3DEE-469A-BAA1-66A005602C71</id>
         public override void Scale(double scaleX, double scaleY)
         {
-            // The check is taken before the setters below change the mark.
-            bool canSendScalingEvents = CanSendScalingEvents();
+            // The grouped history entry is opened before the setters below change the mark.
+            bool canSendScalingEvents = BeginChange();
 
             ImGearRectangle bounds = _implementation.Bounds;
             // The whole rectangle is scaled at once, and the new values are then applied field by
@@ -376,14 +378,14 @@ namespace ImageGear.ART
             Width = bounds.Width;
             Height = bounds.Height;
 
-            // send the scaling events
+            // close the grouped history entry
             if (canSendScalingEvents)
             {
-                // Scaling events are sent only if the check made before any change allowed it.
-                SendScalingEvents();
+                // Closed only if this call was the one that opened it.
+                EndChange();
             }
 
-            // OnMarkScaled is always raised at the end, after any scaling events.
+            // OnMarkScaled is always raised at the end.
             OnMarkScaled(scaleX, scaleY);
         }
 

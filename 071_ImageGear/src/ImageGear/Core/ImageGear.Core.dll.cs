@@ -945,6 +945,17 @@ namespace ImageGear.Formats
 		JBig2 = JBIG2,
 		CCITTG4 = CCITT_G4,
 		RLE_TIFF = HUFFMAN,
+		// the TIFF codec names the image conversion dialog (005) offers; size-based: the codec chooses (AUTO)
+		Codec_CCITTMH_1D = HUFFMAN,
+		Codec_SizeBasedCompression = AUTO,
+		Codec_LZW = LZW,
+		Codec_PackBits = PACKED_BITS,
+		Codec_CCITTG31DEOL = CCITT_G3,
+		Codec_CCITTG32DEOLFA = CCITT_G32D,
+		Codec_CCITTG4MMR = CCITT_G4,
+		Codec_ZLib = DEFLATE,
+		// the camera RAW formats' (069) name for a Leica camera's raw sensor data
+		LEICA_RAW = RAW,
 	}
 	public enum ImGearDCRAWTagIDs : System.Int32
 	{
@@ -1465,6 +1476,8 @@ namespace ImageGear.Formats
 		// The camera RAW formats (069): in the free slots.
 		DNG = 61,
 		RAW_IIQ_FILE_FORMAT = 62,
+		// the annotations' (012) vector annotation pages: the value the core's own annotation twin uses
+		VECTOR_ANNOTATIONS = 66,
 		// The spellings the callers use for the same values.
 		NONE = UNKNOWN,
 		None = UNKNOWN,
