@@ -22,7 +22,7 @@ namespace A
         /// <summary>
         /// Callbacks raised while a page is built from XML; every callback check reads this object.
         /// </summary>
-        private ImageGear.ART.ImGearARTLoadEvents _loadEvents = null;
+        private ImageGear.ART.ImGearARTLoadEvents _loadEvents = new ImageGear.ART.ImGearARTLoadEvents();
 
         public F()
         {
