@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using ImageGear.ART;
 using ImageGear.Core;
 using ImageGear.Formats;
 using ImageGear.Formats.PDF;
@@ -76,6 +77,32 @@ public class PdfLibraryTests
                 TextField field = document.Form.CreateTextField("name", page, Rect(72, 700, 200, 20));
                 Assert.NotNull(field);
                 Assert.Single(document.Form.Fields);
+            }
+        }
+        finally
+        {
+            ImGearPDF.Terminate();
+        }
+    }
+
+    // The annotation to ART-XML conversion starts, as the programs call it, with ImGearART.LoadPage(pdfPage): 012
+    // asks the vector page for its marks (054's ToArtPageXml) and builds an ART page from them. (Committing marks to
+    // a PDF page and writing ART XML both go through 012's string table DE, whose resource is not in the
+    // repository: the rest of that job stops there and is not tested.)
+    [Fact]
+    public void A_PDF_page_without_annotations_loads_as_an_ART_page_with_one_empty_layer()
+    {
+        ImGearPDF.Initialize();
+        try
+        {
+            using (ImGearPDFDocument document = new ImGearPDFDocument())
+            {
+                document.CreateNewPage(-1, Rect(0, 792, 612, 792));
+                // the page's XML comes without load events: building the ART page must not need them
+                ImGearARTPage marks = ImGearART.LoadPage((ImGearPDFPage)document.Pages[0]);
+                Assert.NotNull(marks);
+                Assert.Equal(1, marks.Groups.Count);
+                Assert.Equal(0, marks.MarkCount);
             }
         }
         finally
