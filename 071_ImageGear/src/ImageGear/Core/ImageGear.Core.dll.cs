@@ -542,7 +542,11 @@ namespace ImageGear.Core
 		Inches = INCHES,
 		// the office formats' (052) spellings
 		Inch = INCHES,
-		INCH = INCHES
+		INCH = INCHES,
+		// the spellings the annotations (004), CAD pages (028) and WinForms dialogs (060) use
+		DPI = INCHES,
+		METER = METERS,
+		CENTIMETER = CENTIMETERS
 	}
 	/// <summary>
 	/// These values are indexes 0 to 3, not degrees. For example, VALUE_270 is 3, so use a mapping
@@ -1478,6 +1482,8 @@ namespace ImageGear.Formats
 		RAW_IIQ_FILE_FORMAT = 62,
 		// the annotations' (012) vector annotation pages: the value the core's own annotation twin uses
 		VECTOR_ANNOTATIONS = 66,
+		// the XPS documents (003; the WinForms saving dialogs of 060 look for its filter): in a free slot
+		XPS = 63,
 		// The spellings the callers use for the same values.
 		NONE = UNKNOWN,
 		None = UNKNOWN,

@@ -71,6 +71,8 @@ namespace ImageGear.Formats
 		ImGearFormatJPX = (int)ImGearFormats.JPX,
 		// the annotations' (012) XML annotation pages: the value the core's own annotation twin uses
 		VECTOR_ANNOTATIONS = (int)ImGearFormats.VECTOR_ANNOTATIONS | (1 << 16),
+		// XPS documents (003), which the WinForms saving dialogs (060) offer
+		XPS = (int)ImGearFormats.XPS,
 
 		Undefined = UNKNOWN,
 		BMP = BMP_UNCOMP,

@@ -2541,5 +2541,24 @@ namespace ImageGear.Processing {
 		/// Created once when the class is first used and shared by all calls.
 		/// </summary>
 		private static ImGearRasterProcessingVerifier verifier = new ImGearRasterProcessingVerifier();
+
+		/// <summary>
+		/// The image rectangle of the page drawn into the draw rectangle, as a 24-bit bitmap of the clip rectangle
+		/// (the thumbnails of the WinForms controls, 060): the page display's renderer with the page's display LUT;
+		/// bilinear interpolation blends, the others take the nearest pixel; device pixels outside the draw rectangle
+		/// take the background colour. The resolution is in pixels per metre. Null when the rectangles are empty.
+		/// </summary>
+		internal static System.Drawing.Bitmap ExportUntracked(ImGearRasterPage page, ImGearRectangle imageRect, ImGearRectangle drawRect,
+			ImGearRectangle clipRect, ImGearInterpolationOptions interpolation, ImGearRGBQuad background, int resolutionX, int resolutionY) {
+			ImageGear.Display.ImageRenderer.RenderState state = ImageGear.Display.ImageRenderer.CreateState();
+			ImageGear.Display.ImageScaleMode scaleMode = interpolation != null && interpolation.interpolationType == ImGearInterpolations.BILINEAR
+				? ImageGear.Display.ImageScaleMode.Bilinear : ImageGear.Display.ImageScaleMode.NearestNeighbor;
+			state.BuildImage(page.DIB, imageRect, drawRect, clipRect, interpolation, scaleMode, resolutionX, resolutionY);
+			System.Drawing.Bitmap bitmap = ImageGear.Display.ImageRenderer.CreateBitmap(state, page.DisplaySummaryLUT, null, background, null, null);
+			if (bitmap != null && resolutionX > 0 && resolutionY > 0) {
+				bitmap.SetResolution((float)(resolutionX * 0.0254), (float)(resolutionY * 0.0254));
+			}
+			return bitmap;
+		}
 	}
 }
