@@ -444,15 +444,15 @@ namespace ImageGear.Windows.Forms
 			{
 				case ImGearResolutionUnits.NONE:
 					return "None";
-				case ImGearResolutionUnits.PPM:
+				case ImGearResolutionUnits.METERS:
 					return "PPM";
 				case ImGearResolutionUnits.DPI:
 					return "DPI";
-				case ImGearResolutionUnits.PPCM:
+				case ImGearResolutionUnits.CENTIMETERS:
 					return "PPCm";
-				case ImGearResolutionUnits.DP10I:
+				case ImGearResolutionUnits.TEN_INCHES:
 					return "DP10I";
-				case ImGearResolutionUnits.PP10CM:
+				case ImGearResolutionUnits.TEN_CENTIMETERS:
 					return "PP10Cm";
 			}
 			return "Unknown";
@@ -471,13 +471,13 @@ namespace ImageGear.Windows.Forms
 					pageBox.Enabled = true;
 					using (FileStream fs = new FileStream(path, FileMode.Open, FileAccess.Read, FileShare.Read))
 					{
-						ImGearPage page =  ImGearFileFormats.LoadPageUntracked(fs, pageNumber);
+						ImGearPage page =  ImGearFileFormats.LoadPageFromStream(fs, pageNumber);
 						ImGearDIB dib = page.DIB;
 						this.pageSize.Text = dib.Width + "x" + dib.Height + " pixels";
 						this.pageBitDepth.Text = dib.BitDepth.ToString();
-						// Masking with ID_MASK leaves the base colour space, and flags are then
+						// Masking with ColorMask leaves the base colour space, and flags are then
 						// added as suffixes, as in "RGB+Alpha".
-						this.pageColorSpace.Text = ((dib.ColorSpace.Value & ImGearColorSpaceIDs.ID_MASK)).ToString();
+						this.pageColorSpace.Text = ((dib.ColorSpace.Value & ImGearColorSpaceIDs.ColorMask)).ToString();
 						if (dib.ColorSpace.ContainsAlpha)
 							this.pageColorSpace.Text += "+Alpha";
 						if (dib.ColorSpace.ContainsExtra)

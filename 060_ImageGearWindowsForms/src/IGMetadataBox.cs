@@ -383,7 +383,7 @@ namespace ImageGear.Windows.Forms
 						// e.g. "72/1".
 						if (leaf.Data is ImGearRationalInt &&
 							leaf.NativeType is ImGearNativeDataTypes &&
-							(ImGearNativeDataTypes)leaf.NativeType == ImGearNativeDataTypes.DataTypeRationalInt)
+							(ImGearNativeDataTypes)leaf.NativeType == ImGearNativeDataTypes.RATIONAL_INT32)
 						{
 							ImGearRationalInt rationalInt
 								= (ImGearRationalInt)leaf.Data;
@@ -420,7 +420,7 @@ namespace ImageGear.Windows.Forms
 				string nameSpace		= typeof(ImGearNativeDataTypes).Namespace.ToString();
 				string assembly			= typeof(ImGearNativeDataTypes).Assembly.ToString();
 				// Both enums are looked up in the namespace and assembly of ImGearNativeDataTypes;
-				// a name not found there gives null and falls back to DataTypeUInt1.
+				// a name not found there gives null and falls back to VARIABLE_UINT.
 				Type enumType           = Type.GetType(nameSpace + "." + typeName + "," + assembly);
 				if(enumType != null)
 				{
@@ -429,7 +429,7 @@ namespace ImageGear.Windows.Forms
 				}
 				else
 				{
-					leaf.NativeType		= ImGearNativeDataTypes.DataTypeUInt1;
+					leaf.NativeType		= ImGearNativeDataTypes.VARIABLE_UINT;
 				}
 				try
 				{

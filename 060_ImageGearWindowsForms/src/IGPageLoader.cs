@@ -51,7 +51,7 @@ namespace ImageGear.Windows.Forms
 			// Without an adjuster the page loads with no dialogs.
 			if (adjuster_ == null)
 				// If no page adjusters were created then run simple page loder.
-				return ImGearFileFormats.LoadPageUntracked(
+				return ImGearFileFormats.LoadPageFromStream(
 					pageStore_, pageNumber_, loadingOptions_);
 		
 			// Any result other than OK from either dialog makes Run return null; after the second
@@ -59,7 +59,7 @@ namespace ImageGear.Windows.Forms
 			DialogResult result = adjuster_.PreLoadRun(owner);
 			if (result == DialogResult.OK)
 			{
-				ImGearPage page = ImGearFileFormats.LoadPageUntracked(
+				ImGearPage page = ImGearFileFormats.LoadPageFromStream(
 					pageStore_, pageNumber_, loadingOptions_);
 			
 				result = adjuster_.PostLoadRun(owner, page);

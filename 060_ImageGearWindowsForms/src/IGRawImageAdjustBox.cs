@@ -688,7 +688,7 @@ namespace ImageGear.Windows.Forms
 
       public static Transformation FromPage(ImGearPage page)
       {
-        ImGearMetadataTree dcrawTree = FindMetaSubTree(page, ImGearDCRAWTagIDs.EGEAR_TAG_MAKERNOTE_MODULE);
+        ImGearMetadataTree dcrawTree = FindMetaSubTree(page, ImGearDCRAWTagIDs.COMMON);
         if (dcrawTree == null)
           ImGearException.ThrowError(ImGearErrorCodes.ERR_UNSUPPORTED_FORMAT);
 
@@ -702,7 +702,7 @@ namespace ImageGear.Windows.Forms
         transformation.SecondIlluminant.FromMetadata(FindMetaNode(dcrawTree, ImGearDCRAWTagIDs.CALIBRATIONILLUMINANT2),
                                                      FindMetaNode(dcrawTree, ImGearDCRAWTagIDs.COLORMATRIX2));
 
-        transformation.WhiteBalanceFromMetadata(FindMetaNode(dcrawTree, ImGearDCRAWTagIDs.EGEAR_TAG_WHITE_BALANCE));
+        transformation.WhiteBalanceFromMetadata(FindMetaNode(dcrawTree, ImGearDCRAWTagIDs.ASSHOTNEUTRAL));
 
         transformation.ToneFromMetadata(FindMetaNode(dcrawTree, ImGearDCRAWTagIDs.BASELINEEXPOSURE));
 

@@ -253,7 +253,7 @@ namespace ImageGear.Windows.Forms
 				using( FileStream inStream = ((ImGearLocalFile)selection.File).OpenToRead() )
 				{
 					// Loads only the first page of the chosen file.
-					ImGearPage page = ImGearFileFormats.LoadPageUntracked( inStream, 0 );
+					ImGearPage page = ImGearFileFormats.LoadPageFromStream( inStream, 0 );
 					int index = _Page.Layers.Add( new ImGearImageLayer( page ) );
 					// The label is numbered from the layer's index rather than its name.
 					checkedListBoxLayers.Items.Add("New Layer " + (index+1), CheckState.Checked);

@@ -359,7 +359,7 @@ namespace ImageGear.Windows.Forms
 			
 			// Converts to image coordinates so the same image point can be located in the popup
 			// view.
-			sourceView.Display.ConvertCoordinates(sourceView, sourceGraphics, ImGearCoordConvModes.FromScrollableViewToTopLeft, sourcePoint);
+			sourceView.Display.ConvertCoordinates(sourceView, sourceGraphics, ImGearCoordConvModes.DEVICE_TO_IMAGE, sourcePoint);
 			
 			Bitmap popupBitmap = null;
 			// An empty image draws nothing and the popup keeps its previous bitmap.
@@ -389,7 +389,7 @@ namespace ImageGear.Windows.Forms
 				// Scrolling to the origin first makes the converted point an absolute scroll
 				// position.
 				popupPageView.Display.ScrollTo(popupPageView, 0, 0);
-				popupPageView.Display.ConvertCoordinates(popupPageView, sourceGraphics, ImGearCoordConvModes.FromTopLeftToScrollableView, sourcePoint);
+				popupPageView.Display.ConvertCoordinates(popupPageView, sourceGraphics, ImGearCoordConvModes.IMAGE_TO_DEVICE, sourcePoint);
 				popupPageView.Display.ScrollTo(popupPageView, sourcePoint[0].X, sourcePoint[0].Y);
 				
 				popupBitmap = new Bitmap(PopupWidth, PopupHeight, sourceGraphics);
@@ -426,8 +426,8 @@ namespace ImageGear.Windows.Forms
 				var sourcePoint = new ImGearPoint[] { new ImGearPoint(x - realSourceSize.Width/2 - 1, y - realSourceSize.Height/2 - 1) };
 				var sourceGraphics = sourceView.CreateGraphics();
 				
-				sourceView.Display.ConvertCoordinates(sourceView, sourceGraphics, ImGearCoordConvModes.FromScrollableViewToTopLeft, sourcePoint);				DestinationView.Display.ScrollTo(DestinationView, 0, 0);
-				DestinationView.Display.ConvertCoordinates(DestinationView, sourceGraphics, ImGearCoordConvModes.FromTopLeftToScrollableView, sourcePoint);
+				sourceView.Display.ConvertCoordinates(sourceView, sourceGraphics, ImGearCoordConvModes.DEVICE_TO_IMAGE, sourcePoint);				DestinationView.Display.ScrollTo(DestinationView, 0, 0);
+				DestinationView.Display.ConvertCoordinates(DestinationView, sourceGraphics, ImGearCoordConvModes.IMAGE_TO_DEVICE, sourcePoint);
 				DestinationView.Display.ScrollTo(DestinationView, sourcePoint[0].X, sourcePoint[0].Y);
 
 				sourceGraphics.Dispose();

@@ -121,9 +121,9 @@ namespace ImageGear.Windows.Forms
           {
             list.Add(new IGSavingFormat(Formats.ImGearSavingFormats.PDF));
           }
-          if (format.FormatId == Formats.ImGearFormats.PDFEPS)
+          if (format.FormatId == Formats.ImGearFormats.PS)
           {
-            list.Add(new IGSavingFormat(Formats.ImGearSavingFormats.EPS));
+            list.Add(new IGSavingFormat(Formats.ImGearSavingFormats.PS));
           }
         }
       }
@@ -259,37 +259,37 @@ namespace ImageGear.Windows.Forms
       {
         switch ((ImGearNativeDataTypes)dataType)
         {
-        case ImGearNativeDataTypes.char8:
+        case ImGearNativeDataTypes.STRING:
           return text;
-        case ImGearNativeDataTypes.int8:
+        case ImGearNativeDataTypes.INT8:
           // Convert.ToChar needs a string of exactly one character and returns that character, so
           // "5" gives '5'.
           return Convert.ToChar(text);
-        case ImGearNativeDataTypes.uint8:
+        case ImGearNativeDataTypes.UINT8:
           return Convert.ToByte(text);
-        case ImGearNativeDataTypes.int16:
+        case ImGearNativeDataTypes.INT16:
           return Convert.ToInt16(text);
-        case ImGearNativeDataTypes.uint16:
+        case ImGearNativeDataTypes.UINT16:
           return Convert.ToUInt16(text);
-        case ImGearNativeDataTypes.int32:
+        case ImGearNativeDataTypes.INT32:
           return Convert.ToInt32(text);
-        case ImGearNativeDataTypes.uint32:
+        case ImGearNativeDataTypes.UINT32:
           return Convert.ToUInt32(text);
-        case ImGearNativeDataTypes.@bool:
+        case ImGearNativeDataTypes.BOOL:
           return Convert.ToBoolean(text);
-        case ImGearNativeDataTypes.pointer:
+        case ImGearNativeDataTypes.RAW_DATA:
           return text;
-        case ImGearNativeDataTypes.rational:
+        case ImGearNativeDataTypes.RATIONAL_INT32:
           return ImGearRationalInt.FromString(text);
-        case ImGearNativeDataTypes.float32:
+        case ImGearNativeDataTypes.FLOAT:
           return Convert.ToSingle(text);
-        case ImGearNativeDataTypes.float64:
+        case ImGearNativeDataTypes.DOUBLE:
           return Convert.ToDouble(text);
-        case ImGearNativeDataTypes.uint1:
+        case ImGearNativeDataTypes.VARIABLE_UINT:
           return Convert.ToByte(text);
-        case ImGearNativeDataTypes.int64:
+        case ImGearNativeDataTypes.INT64:
           return Convert.ToInt64(text);
-        case ImGearNativeDataTypes.uint64:
+        case ImGearNativeDataTypes.UINT64:
           return Convert.ToUInt64(text);
         default:
           return text;

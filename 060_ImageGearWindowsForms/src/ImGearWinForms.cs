@@ -450,7 +450,7 @@ namespace ImageGear.Windows.Forms
                     using (MemoryStream stream = new MemoryStream())
                     {
                         // Unlike the local branch, this call passes no saveOptions.
-                        ImGearFileFormats.SavePageUntracked(page, stream, dlg.PageNumber, dlg.SavingMode, dlg.SavingFormat);
+                        ImGearFileFormats.SavePageToStream(page, stream, dlg.PageNumber, dlg.SavingMode, dlg.SavingFormat);
                         stream.Position = 0;
                         ((ImGearRemoteFile)file).Upload(stream);
                     }
@@ -459,7 +459,7 @@ namespace ImageGear.Windows.Forms
                 {
                     using (FileStream stream = ((ImGearLocalFile)file).OpenToWrite())
                     {
-                        ImGearFileFormats.SavePageUntracked(page, stream, dlg.PageNumber, dlg.SavingMode, dlg.SavingFormat, dlg.saveOptions);
+                        ImGearFileFormats.SavePageToStream(page, stream, dlg.PageNumber, dlg.SavingMode, dlg.SavingFormat, dlg.saveOptions);
                     }
                 }
                 return true;

@@ -307,7 +307,7 @@ namespace ImageGear.Windows.Forms.Thumbnails
 				{
 					using (System.IO.FileStream fileStream = (source.File as ImGearLocalFile).OpenToRead())
 					{
-						pageToReturn = ImGearFileFormats.LoadPageUntracked(fileStream, this.pageNumber);
+						pageToReturn = ImGearFileFormats.LoadPageFromStream(fileStream, this.pageNumber);
 					}
 				}
 				else
@@ -496,7 +496,7 @@ namespace ImageGear.Windows.Forms.Thumbnails
 					{
 						using (System.IO.FileStream fileStream = (Source.File as ImGearLocalFile).OpenToRead())
 						{
-							page = ImGearFileFormats.LoadPageUntracked(fileStream, 0);
+							page = ImGearFileFormats.LoadPageFromStream(fileStream, 0);
 						}
 					}
 
