@@ -2546,7 +2546,8 @@ namespace ImageGear.Processing {
 		/// The image rectangle of the page drawn into the draw rectangle, as a 24-bit bitmap of the clip rectangle
 		/// (the thumbnails of the WinForms controls, 060): the page display's renderer with the page's display LUT;
 		/// bilinear interpolation blends, the others take the nearest pixel; device pixels outside the draw rectangle
-		/// take the background colour. The resolution is in pixels per metre. Null when the rectangles are empty.
+		/// take the background colour. The resolution is the device's (its callers pass Graphics.DpiX and DpiY), in dots per
+		/// inch. Null when the rectangles are empty.
 		/// </summary>
 		internal static System.Drawing.Bitmap ExportUntracked(ImGearRasterPage page, ImGearRectangle imageRect, ImGearRectangle drawRect,
 			ImGearRectangle clipRect, ImGearInterpolationOptions interpolation, ImGearRGBQuad background, int resolutionX, int resolutionY) {
@@ -2556,7 +2557,7 @@ namespace ImageGear.Processing {
 			state.BuildImage(page.DIB, imageRect, drawRect, clipRect, interpolation, scaleMode, resolutionX, resolutionY);
 			System.Drawing.Bitmap bitmap = ImageGear.Display.ImageRenderer.CreateBitmap(state, page.DisplaySummaryLUT, null, background, null, null);
 			if (bitmap != null && resolutionX > 0 && resolutionY > 0) {
-				bitmap.SetResolution((float)(resolutionX * 0.0254), (float)(resolutionY * 0.0254));
+				bitmap.SetResolution(resolutionX, resolutionY);
 			}
 			return bitmap;
 		}
