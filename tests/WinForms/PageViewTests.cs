@@ -62,6 +62,13 @@ public class PageViewTests
             view.Size = new Size(100, 50);
             view.Page = WinFormsSamples.RgbPage(400, 200, 255, 0, 0);
             Assert.Equal(0.25, view.Display.GetZoomInfo(view).Horizontal.Value, 3);
+            using (Bitmap shown = new Bitmap(100, 50))
+            {
+                view.DrawToBitmap(shown, new Rectangle(0, 0, 100, 50));
+                // the fitted page fills the view; run unlicensed, it shows under the evaluation cross
+                Assert.Equal(Color.FromArgb(255, 0, 0).ToArgb(), shown.GetPixel(50, 10).ToArgb());
+                Assert.Equal(Color.FromArgb(0, 0, 0).ToArgb(), shown.GetPixel(50, 25).ToArgb());
+            }
             view.Display.UpdateZoomFrom(new ImGearZoomInfo(1, 1, true, true));
             view.Update();
             IImGearScrollableView scrollable = view;
