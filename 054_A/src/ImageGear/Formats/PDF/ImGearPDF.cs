@@ -118,7 +118,7 @@ namespace ImageGear.Formats.PDF
                     psEngine = new PostScriptEngine(resourcePath, Path.GetTempPath());
                 }
             }
-            return global::Core.PdfFormatHandler.Create();
+            return global::Core.PdfFormatHandler.CreatePostScript();
         }
 
         public static double FixedToDouble(int value)

@@ -434,7 +434,7 @@ namespace Core {
 		/// True only when the stream is detected as a PDF, so other formats are not claimed.
 		/// </summary>
 		public override bool IsFormat(global::Palettes.BinaryStream aa) {
-			if(ImGearPDF.A(aa) == ImGearMetadataFormats.Pdf) {
+			if(ImGearPDF.A(aa) == DetectedFormat) {
 			 	return true;
 			}
 			return false;
@@ -443,7 +443,7 @@ namespace Core {
 			PdfSaveSettings settings = (PdfSaveSettings) ab;
 			int num = 0;
 			// The document is opened only to count its pages and is released straight away.
-			PdfDocument document = PdfDocument.OpenWithPassword(aa, settings.Password);
+			PdfDocument document = Open(aa, settings);
 			num = document.PageCount;
 			document.Dispose();
 			return num;
@@ -460,7 +460,7 @@ namespace Core {
 			PdfSaveSettings settings = (PdfSaveSettings) ad;
 			
 			ImGearPDFPage result  = null;
-			native = PdfDocument.OpenWithPassword(aa, settings.Password);
+			native = Open(aa, settings);
 			result = new ImGearPDFPage(native.GetPage(ab), ImGearMetadataFormats.Pdf);
 			// Null placeholders fill indexes 0 to ab-1, so the loaded page lands at index ab and
 			// gets PageNumber ab.
@@ -623,7 +623,7 @@ namespace Core {
 			PdfSaveSettings settings = (PdfSaveSettings) ae;
 			
 			ImGearPDFDocument result = null;
-			PdfDocument native = PdfDocument.OpenWithPassword(aa, settings.Password);
+			PdfDocument native = Open(aa, settings);
 			result = new ImGearPDFDocument(native, ad);
 			int index = 0;
 			// The start index is clamped to the valid page range. For example, with 10 pages and
