@@ -375,6 +375,9 @@ IGAPI void CPDDoc_InsertPages(void *doc, int32_t afterPage, void *sourceDoc, int
 		ig_index_error(d, "CPDDoc_InsertPages", startPage + pageCount - 1);
 		return;
 	}
+	/* -2: after the last page (the library's LAST_PAGE) */
+	if (afterPage == -2)
+		afterPage = (int32_t)d->nitems - 1;
 	if (afterPage < -1 || afterPage >= d->nitems) {
 		ig_index_error(d, "CPDDoc_InsertPages", afterPage);
 		return;
