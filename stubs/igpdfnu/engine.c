@@ -1237,6 +1237,53 @@ IGAPI int32_t CPDFWidgetAnnotation_RemoveFromPageAndDetach(void *widget)
 	return 1;
 }
 
+/* a widget's colours: the colour record the library passes (its kind and four components) is kept as it is;
+   null clears it. Border style and width answer PDF's defaults (solid, 1) until they are set. */
+#define IG_COLOR_SIZE (5 * sizeof(int32_t))
+
+static void set_widget_color(void *annot, const char *key, const char *flag, const void *color)
+{
+	if (color != NULL)
+		ig_set_bytes(annot, key, color, IG_COLOR_SIZE);
+	ig_set_int(annot, flag, color != NULL);
+}
+
+IGAPI void CPDFWidgetAnnotation_SetFillColor(void *annot, void *color)
+{
+	ig_trace("CPDFWidgetAnnotation_SetFillColor");
+	set_widget_color(annot, "FillColor", "HasFillColor", color);
+}
+
+IGAPI void CPDFWidgetAnnotation_SetBorderColor(void *annot, void *color)
+{
+	ig_trace("CPDFWidgetAnnotation_SetBorderColor");
+	set_widget_color(annot, "BorderColor", "HasBorderColor", color);
+}
+
+IGAPI int32_t CPDFWidgetAnnotation_GetFillColor(void *annot, void *rgbQuad)
+{
+	ig_trace("CPDFWidgetAnnotation_GetFillColor");
+	return ig_prop_int(annot, "HasFillColor") && ig_prop_bytes_out(annot, "FillColor", rgbQuad, IG_COLOR_SIZE);
+}
+
+IGAPI int32_t CPDFWidgetAnnotation_GetBorderColor(void *annot, void *rgbQuad)
+{
+	ig_trace("CPDFWidgetAnnotation_GetBorderColor");
+	return ig_prop_int(annot, "HasBorderColor") && ig_prop_bytes_out(annot, "BorderColor", rgbQuad, IG_COLOR_SIZE);
+}
+
+IGAPI int32_t CPDFWidgetAnnotation_GetBorderStyle(void *annot)
+{
+	ig_trace("CPDFWidgetAnnotation_GetBorderStyle");
+	return ig_has_prop(annot, "BorderStyle") ? (int32_t)ig_prop_int(annot, "BorderStyle") : 1;
+}
+
+IGAPI int32_t CPDFWidgetAnnotation_GetBorderWidth(void *annot)
+{
+	ig_trace("CPDFWidgetAnnotation_GetBorderWidth");
+	return ig_has_prop(annot, "BorderWidth") ? (int32_t)ig_prop_int(annot, "BorderWidth") : 1;
+}
+
 /* choice options: the items of the field's part "Options" */
 
 static ig_obj *options_of(void *field)

@@ -3254,44 +3254,10 @@ IGAPI void CPDFWidgetAnnotation_Dispose(void *annot)
 	return;
 }
 
-IGAPI int32_t CPDFWidgetAnnotation_GetBorderColor(void *annot, void *rgbQuad)
-{
-	ig_trace("CPDFWidgetAnnotation_GetBorderColor");
-	(void)rgbQuad;
-	return (int32_t)ig_prop_int(annot, "BorderColor");
-}
-
-IGAPI int32_t CPDFWidgetAnnotation_GetBorderStyle(void *annot)
-{
-	ig_trace("CPDFWidgetAnnotation_GetBorderStyle");
-	return (int32_t)ig_prop_int(annot, "BorderStyle");
-}
-
-IGAPI int32_t CPDFWidgetAnnotation_GetBorderWidth(void *annot)
-{
-	ig_trace("CPDFWidgetAnnotation_GetBorderWidth");
-	return (int32_t)ig_prop_int(annot, "BorderWidth");
-}
-
 IGAPI int32_t CPDFWidgetAnnotation_GetButtonNormalCaption(void *annot, void *caption_buffer, int32_t buffer_size)
 {
 	ig_trace("CPDFWidgetAnnotation_GetButtonNormalCaption");
 	return (int32_t)ig_prop_str_out(annot, "ButtonNormalCaption", caption_buffer, buffer_size, 4);
-}
-
-IGAPI int32_t CPDFWidgetAnnotation_GetFillColor(void *annot, void *rgbQuad)
-{
-	ig_trace("CPDFWidgetAnnotation_GetFillColor");
-	(void)rgbQuad;
-	return (int32_t)ig_prop_int(annot, "FillColor");
-}
-
-IGAPI void CPDFWidgetAnnotation_SetBorderColor(void *annot, void *color)
-{
-	ig_trace("CPDFWidgetAnnotation_SetBorderColor");
-	(void)color;
-	(void)annot;
-	return;
 }
 
 IGAPI void CPDFWidgetAnnotation_SetBorderStyle(void *annot, int32_t border_style)
@@ -3313,14 +3279,6 @@ IGAPI uint32_t CPDFWidgetAnnotation_SetButtonNormalCaption(void *annot, const wc
 	ig_trace("CPDFWidgetAnnotation_SetButtonNormalCaption");
 	ig_set_str(annot, "ButtonNormalCaption", caption, 4);
 	return 0;
-}
-
-IGAPI void CPDFWidgetAnnotation_SetFillColor(void *annot, void *color)
-{
-	ig_trace("CPDFWidgetAnnotation_SetFillColor");
-	(void)color;
-	(void)annot;
-	return;
 }
 
 IGAPI void CPDF_HandleCatch(void)

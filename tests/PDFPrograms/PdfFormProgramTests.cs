@@ -13,7 +13,8 @@ namespace Tests.PDFPrograms;
 // holds documents and pages but parses, renders and writes no PDF. Each test makes the program's main form, as its
 // Main does, in an application domain of its own (each program registers the PDF filters once), and runs a job
 // through the handler or worker method its menu calls. Documents are made with the engine (the programs' own Open
-// goes through a file dialog and a PDF the stand-in does not parse). Message boxes a handler shows are closed.
+// goes through a file dialog and a PDF the stand-in does not parse). A program's own dialog a handler opens is filled
+// in and confirmed by the test; message boxes are closed.
 public class PdfFormProgramTests
 {
     public sealed class FormRunner : MarshalByRefObject
@@ -22,6 +23,15 @@ public class PdfFormProgramTests
 
         public void Create(string assembly, string type, bool show)
         {
+            if (assembly == "001_AcroForms")
+            {
+                // what its Main does before it makes the form
+                ImageGear.Evaluation.ImGearEvaluationManager.Initialize();
+                ImageGear.Evaluation.ImGearEvaluationManager.Mode = ImageGear.Evaluation.ImGearEvaluationMode.Watermark;
+                ImageGear.Formats.ImGearCommonFormats.Initialize();
+                ImageGear.Formats.ImGearFileFormats.Filters.Insert(0, ImGearPDF.CreatePDFFormat());
+                ImGearPDF.Initialize();
+            }
             form = (Form)Activator.CreateInstance(Assembly.Load(assembly).GetType(type, true), true);
             if (show)
             {
@@ -30,24 +40,42 @@ public class PdfFormProgramTests
             }
         }
 
-        private object Field(string name) => form.GetType().GetField(name, BindingFlags.Instance | BindingFlags.NonPublic).GetValue(form);
+        private static object Field(object owner, string name) =>
+            owner.GetType().GetField(name, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public).GetValue(owner);
+
+        private object Field(string name) => Field(form, name);
 
         private void SetField(string name, object value) => form.GetType().GetField(name, BindingFlags.Instance | BindingFlags.NonPublic).SetValue(form, value);
 
-        private object Call(string method, params object[] args)
+        private static object Invoke(object owner, string method, params object[] args) =>
+            owner.GetType().GetMethod(method, BindingFlags.Instance | BindingFlags.NonPublic).Invoke(owner, args);
+
+        private object Call(string method, params object[] args) => Call(null, form, method, args);
+
+        // runs a handler; a dialog it shows is handed to onDialog once, a message box is closed at once
+        private object Call(Action<Form> onDialog, object owner, string method, params object[] args)
         {
-            // a message box the handler shows is closed at once
             Timer closer = new Timer { Interval = 100 };
             closer.Tick += (s, e) =>
             {
                 foreach (Form open in Application.OpenForms)
-                    if (open != form && open.Modal)
-                        open.Close();
+                    if (open != form && open.Modal && open.Visible)
+                    {
+                        if (onDialog != null && !(open.GetType().Namespace ?? "").StartsWith("System.Windows.Forms"))
+                        {
+                            Action<Form> once = onDialog;
+                            onDialog = null;
+                            once(open);
+                        }
+                        else
+                            open.Close();
+                        break;
+                    }
             };
             closer.Start();
             try
             {
-                return form.GetType().GetMethod(method, BindingFlags.Instance | BindingFlags.NonPublic).Invoke(form, args);
+                return Invoke(owner, method, args);
             }
             catch (TargetInvocationException e)
             {
@@ -90,6 +118,111 @@ public class PdfFormProgramTests
             }
         }
 
+        // 062: File > Settings: the dialog's choices become the settings of the next save
+        public string ChooseJpegSettings()
+        {
+            string inDialog = null;
+            Call(dialog =>
+            {
+                ((TextBox)Field(dialog, "textBoxLuminance")).Text = "40";
+                ((TextBox)Field(dialog, "textBoxChrominance")).Text = "50";
+                ((ComboBox)Field(dialog, "comboBoxImageSize")).SelectedIndex = 1;
+                ((CheckBox)Field(dialog, "checkBoxPreview")).Checked = true;
+                ComboBox resolution = (ComboBox)Field(dialog, "comboBoxResolution");
+                inDialog = resolution.SelectedIndex + "," + resolution.Enabled;
+                ((Button)Field(dialog, "buttonOK")).PerformClick();
+            }, form, "menuItemSaveToJpegSettings_Click", null, EventArgs.Empty);
+            return inDialog + "|" + Field("luminance") + "," + Field("chrominance") + "," + Field("isThumbnail") + ","
+                + Field("isHighResolution") + "," + Field("showPreview");
+        }
+
+        // 062: File > Save Current Page: the current page rasterized and saved as a JPEG file
+        public string SavePageAsJpeg(string path)
+        {
+            SetField("igDocument", Document(612, 300));
+            SetField("currentPageIndex", 1);
+            try
+            {
+                Call("SavePdfPageAsJpegImage", path);
+                return "saved";
+            }
+            catch (ApplicationException e)
+            {
+                return e.Message;
+            }
+        }
+
+        // 018: Watermark > Apply Image to all pages of the open document: an image element on top of each page
+        public string ApplyImageWatermark(string image)
+        {
+            ImGearPDFDocument document = Document(612, 612);
+            SetField("igDocument", document);
+            SetField("watermarkImagePath", image);
+            Call("addImageWatermarkToAllPagesToolStripMenuItem_Click", null, EventArgs.Empty);
+            string elements = "";
+            foreach (ImGearPDFPage page in document.Pages)
+            {
+                using (ImGearPDEContent content = page.GetContent())
+                    elements += content.ElementCount + (content.ElementCount > 0 ? content.GetElement(content.ElementCount - 1).GetType().Name : "") + ",";
+                page.ReleaseContent();
+            }
+            return ((ToolStripStatusLabel)Field("statusLabel")).Text + "|" + elements;
+        }
+
+        // 001: a widget of the open document chosen in the list: the panel shows its rectangle
+        private object SelectWidget(out WidgetAnnotation widget, out string shown)
+        {
+            ImGearPDFDocument document = Document(612);
+            document.CreateForm();
+            ImGearPDFFixedRect rect = new ImGearPDFFixedRect();
+            rect.Left = ImGearPDF.IntToFixed(72);
+            rect.Top = ImGearPDF.IntToFixed(700);
+            rect.Right = ImGearPDF.IntToFixed(272);
+            rect.Bottom = ImGearPDF.IntToFixed(680);
+            ImageGear.Formats.PDF.Forms.TextField field = document.Form.CreateTextField("name", (ImGearPDFPage)document.Pages[0], rect);
+            SetField("igDocument", document);
+            // what OpenDocument puts in the list for each widget of each field
+            ListBox list = (ListBox)Field("listBoxWidgets");
+            list.Items.Add(Activator.CreateInstance(form.GetType().GetNestedType("WidgetItem", BindingFlags.NonPublic), "name", field.Widgets[0]));
+            list.SelectedIndex = 0;
+            object panel = Field("widgetProperties");
+            widget = (WidgetAnnotation)panel.GetType().GetProperty("Widget").GetValue(panel);
+            shown = ((TextBox)Field(panel, "textBoxLeft")).Text + "," + ((TextBox)Field(panel, "textBoxTop")).Text + ","
+                + ((TextBox)Field(panel, "textBoxWidth")).Text + "," + ((TextBox)Field(panel, "textBoxHeight")).Text;
+            return panel;
+        }
+
+        private string Status => ((ToolStripStatusLabel)Field("toolStripStatusLabel")).Text;
+
+        // 001: Location tab: left and height typed, Apply
+        public string MoveWidget()
+        {
+            object panel = SelectWidget(out WidgetAnnotation widget, out string shown);
+            ((TextBox)Field(panel, "textBoxLeft")).Text = "100";
+            ((TextBox)Field(panel, "textBoxHeight")).Text = "30";
+            bool apply = ((Button)Field(panel, "buttonLocation")).Enabled;
+            Call(null, panel, "buttonLocation_Click", null, EventArgs.Empty);
+            ImGearPDFFixedRect moved = widget.Rect;
+            return shown + "|" + apply + "|" + Status + "|" + ImGearPDF.FixedToDouble(moved.Left) + "," + ImGearPDF.FixedToDouble(moved.Top) + ","
+                + ImGearPDF.FixedToDouble(moved.Right) + "," + ImGearPDF.FixedToDouble(moved.Bottom) + "|" + ((Button)Field(panel, "buttonLocation")).Enabled;
+        }
+
+        // 001: Appearance tab: fill colour (what the colour dialog hands back) and border thickness, Apply
+        public string RecolourWidget()
+        {
+            object panel = SelectWidget(out WidgetAnnotation widget, out string shown);
+            ComboBox style = (ComboBox)Field(panel, "comboBoxStyle");
+            string before = style.SelectedItem + "," + ((NumericUpDown)Field(panel, "numericUpDownThickness")).Value;
+            ((Button)Field(panel, "buttonFill")).BackColor = System.Drawing.Color.FromArgb(255, 0, 128, 255);
+            ((NumericUpDown)Field(panel, "numericUpDownThickness")).Value = 3;
+            Invoke(panel, "someControl_SomethingChanged", null, EventArgs.Empty);
+            bool apply = ((Button)Field(panel, "buttonAppearance")).Enabled;
+            Call(null, panel, "buttonAppearance_Click", null, EventArgs.Empty);
+            ImGearRGBQuad fill = widget.FillColor;
+            return before + "|" + apply + "|" + Status + "|" + fill.Red + "," + fill.Green + "," + fill.Blue + "," + widget.BorderWidth + ","
+                + widget.BorderStyle + "|" + ((Button)Field(panel, "buttonAppearance")).Enabled;
+        }
+
         public void Close()
         {
             form.Close();
@@ -125,5 +258,64 @@ public class PdfFormProgramTests
         string result = InProgram("051_PDFMerge", "PDFMerge.MainForm", true, runner => runner.Merge());
 
         Assert.Equal("100,200,300,400,500|2,3", result);
+    }
+
+    [DisplayFact]
+    public void SavePDFtoImageGUI_settings_chosen_in_the_dialog_become_the_save_settings_and_a_thumbnail_has_no_resolution()
+    {
+        string result = InProgram("062_SavePDFtoImageGUI", "SavePDFtoImageGUI.MainForm", false, runner => runner.ChooseJpegSettings());
+
+        // in the dialog: the thumbnail size clears and disables the resolution; then luminance, chrominance,
+        // thumbnail, high resolution, preview as the form keeps them
+        Assert.Equal("-1,False|40,50,True,False,True", result);
+    }
+
+    [DisplayFact]
+    public void SavePDFtoImageGUI_saving_a_page_as_JPEG_stops_at_the_refused_rasterization_and_writes_no_file()
+    {
+        string jpeg = Path.Combine(Path.GetTempPath(), "SavePDFtoImageGUI." + Guid.NewGuid().ToString("N") + ".jpg");
+
+        string result = InProgram("062_SavePDFtoImageGUI", "SavePDFtoImageGUI.MainForm", false, runner => runner.SavePageAsJpeg(jpeg));
+
+        Assert.Equal("ImGearException: CPDPage_DrawToMem: the igpdfnu stand-in renders, parses and writes no PDF", result);
+        Assert.False(File.Exists(jpeg));
+    }
+
+    // The program's own watermark, Images/SampleWatermark.png, does not load (the core's PNG reader stops at hidden
+    // strings): the test hands the handler a BMP of its own in its place.
+    [DisplayFact]
+    public void AddWatermarkToPDFPage_applies_the_watermark_image_on_top_of_every_page()
+    {
+        string bmp = Path.Combine(Path.GetTempPath(), "AddWatermarkToPDFPage." + Guid.NewGuid().ToString("N") + ".bmp");
+        using (System.Drawing.Bitmap bitmap = new System.Drawing.Bitmap(16, 8, System.Drawing.Imaging.PixelFormat.Format24bppRgb))
+            bitmap.Save(bmp, System.Drawing.Imaging.ImageFormat.Bmp);
+        try
+        {
+            string result = InProgram("018_AddWatermarkToPDFPage", "AddWatermarkToPDFPage.MainForm", false, runner => runner.ApplyImageWatermark(bmp));
+
+            Assert.Equal("Applied image watermark to 2 pages.|1ImGearPDEImage,1ImGearPDEImage,", result);
+        }
+        finally
+        {
+            File.Delete(bmp);
+        }
+    }
+
+    [DisplayFact]
+    public void AcroForms_moves_and_resizes_the_selected_widget_from_the_location_panel()
+    {
+        string result = InProgram("001_AcroForms", "AcroForms.MainForm", true, runner => runner.MoveWidget());
+
+        // shown as left, top, width, height; stored with the same top, bottom = top - height; Apply is off again
+        Assert.Equal("72,700,200,20|True|Widget location is successfully changed|100,700,300,670|False", result);
+    }
+
+    [DisplayFact]
+    public void AcroForms_gives_the_selected_widget_the_fill_colour_and_border_width_chosen_in_the_appearance_panel()
+    {
+        string result = InProgram("001_AcroForms", "AcroForms.MainForm", true, runner => runner.RecolourWidget());
+
+        // a new widget shows PDF's default border (solid, 1 wide)
+        Assert.Equal("SOLID,1|True|Widget appearance is successfully changed|0,128,255,3,SOLID|False", result);
     }
 }
