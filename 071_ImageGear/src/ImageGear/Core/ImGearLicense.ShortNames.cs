@@ -33,6 +33,32 @@ namespace ImageGear.Core
 			return RequirePageLicense(page);
 		}
 
+		/// <summary>
+		/// Marks the WPF display's (061) content the way CheckRestrictions marks what the GDI display draws; the WPF
+		/// display sets it, as only it can draw on its content.
+		/// </summary>
+		internal static System.Func<object, IImGearRectangle, object> ContentRestrictions;
+
+		/// <summary>The WPF display's content (a bitmap, a rasterizer or an element) as it may be shown.</summary>
+		internal static object H(object content)
+		{
+			return H(content, null, ImGearOrientationModes.TOP_LEFT);
+		}
+
+		/// <summary>
+		/// The WPF display's content as it may be shown: without a licence profile and outside evaluation mode it is
+		/// marked over the rectangle (the whole content when none is given).
+		/// </summary>
+		internal static object H(object content, IImGearRectangle rect, ImGearOrientationModes orientation)
+		{
+			Palettes.LicenseValidator license;
+			if (profileHolder.TryGetProfile(out license) || profileHolder.Enabled || content == null || ContentRestrictions == null)
+			{
+				return content;
+			}
+			return ContentRestrictions(content, rect);
+		}
+
 		/// <summary>IsLicensed.</summary>
 		internal static bool I
 		{

@@ -11,6 +11,12 @@ namespace ImageGear.Core
 		private static Palettes.IVectorRenderer pageFactory;
 
 
+		/// <summary>The renderer the WPF display (061) installs for vector pages (its display engine), held untyped here.</summary>
+		internal static object WpfRenderer { get; set; }
+
+		/// <summary>The WPF element a vector page is drawn as, when it has one; the WPF display engine (061) reads and resets it.</summary>
+		internal object RenderContent { get; set; }
+
 		/// <include file='ImGearOnline.xml' path='doc/members/member[@name="M_ImageGear_Core_ImGearVectorPage_Clone"]/*' />
 		public abstract override ImGearPage Clone();
 
