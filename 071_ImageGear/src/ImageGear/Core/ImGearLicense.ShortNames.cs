@@ -47,7 +47,7 @@ namespace ImageGear.Core
 
 		/// <summary>
 		/// The WPF display's content as it may be shown: without a licence profile and outside evaluation mode it is
-		/// marked over the rectangle (the whole content when none is given).
+		/// marked (crossed from corner to corner).
 		/// </summary>
 		internal static object H(object content, IImGearRectangle rect, ImGearOrientationModes orientation)
 		{
