@@ -25,6 +25,8 @@ namespace ImageGear.Display
             // again keeps any renderer already assigned.
             if (ImageGear.Core.ImGearVectorPage.WpfRenderer == null)
                 ImageGear.Core.ImGearVectorPage.WpfRenderer = new ImGearNetDisplayEngine();
+            // what the display shows unlicensed is marked (ImGearLicense.H)
+            ImageGear.Core.ImGearLicense.ContentRestrictions = global::A.ContentRestrictions.Mark;
         }
     }
 }

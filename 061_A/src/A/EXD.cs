@@ -50,8 +50,23 @@ namespace A
             return dispatcher.Invoke(priority, method);
         }
     }
-    internal class GVD : YDB
+    internal class GVD : YDB, Palettes.IRectangleProperties
     {
+        // the drawing parameters as a vector page takes them (ImGearVectorPage.ApplyOptions), over the bitmap descriptor's own
+        private int width;
+        private int height;
+        IImGearRectangle Palettes.IRectangleProperties.ClipRectangle { get { return Q; } }
+        IImGearRectangle Palettes.IRectangleProperties.SourceRectangle { get { return S; } }
+        IImGearRectangle Palettes.IRectangleProperties.DestinationRectangle { get { return R; } }
+        ImGearOrientationModes Palettes.IRectangleProperties.OrientationMode { get { return T; } set { T = value; } }
+        System.IntPtr Palettes.IRectangleProperties.DeviceContext { get { return U; } set { U = value; } }
+        byte Palettes.IRectangleProperties.Red { get { return V; } set { V = value; } }
+        byte Palettes.IRectangleProperties.Green { get { return W; } set { W = value; } }
+        byte Palettes.IRectangleProperties.Blue { get { return X; } set { X = value; } }
+        bool Palettes.IRectangleProperties.UseBackground { get { return Y; } set { Y = value; } }
+        byte[] Palettes.IRectangleProperties.Data { get { return Z; } set { Z = value; } }
+        int Palettes.IRectangleProperties.Width { get { return width; } set { width = value; } }
+        int Palettes.IRectangleProperties.Height { get { return height; } set { height = value; } }
         private UIElement wpfContent;
         private ImGearDisplayScaleSettings scaleSettings;
         public GVD(MBB device, ImGearRectangle rectangle, ImGearOrientationModes orientation) : base(device, rectangle, orientation)
@@ -164,7 +179,7 @@ namespace A
             double num2 = destinationRectangle.Height;
             // For quarter-turn orientations the page is laid out sideways, so the destination
             // width and height swap before the scale factors are computed.
-            if (orientation == ImGearOrientationModes.RotatedCW90DegreesLL || orientation == ImGearOrientationModes.RotatedCCW90DegreesLL || orientation == ImGearOrientationModes.RotatedCW90DegreesUL || orientation == ImGearOrientationModes.RotatedCCW90DegreesUL)
+            if (orientation == ImGearOrientationModes.LEFT_TOP || orientation == ImGearOrientationModes.RIGHT_TOP || orientation == ImGearOrientationModes.RIGHT_BOTTOM || orientation == ImGearOrientationModes.LEFT_BOTTOM)
             {
                 num = destinationRectangle.Height;
                 num2 = destinationRectangle.Width;
@@ -192,28 +207,28 @@ namespace A
             transformGroup.Children.Add(translateTransform);
             switch (orientation)
             {
-                case ImGearOrientationModes.UpAndLeft:
+                case ImGearOrientationModes.TOP_RIGHT:
                     scaleTransform2.ScaleX = -scaleTransform2.ScaleX;
                     break;
-                case ImGearOrientationModes.UpAndRight:
+                case ImGearOrientationModes.BOTTOM_RIGHT:
                     rotateTransform.Angle = 180.0;
                     break;
-                case ImGearOrientationModes.LowerAndLeft:
+                case ImGearOrientationModes.BOTTOM_LEFT:
                     scaleTransform2.ScaleY = -scaleTransform2.ScaleY;
                     break;
-                case ImGearOrientationModes.RotatedCW90DegreesLL:
+                case ImGearOrientationModes.LEFT_TOP:
                     scaleTransform2.ScaleX = -scaleTransform2.ScaleX;
                     rotateTransform.Angle = -90.0;
                     break;
-                case ImGearOrientationModes.RotatedCCW90DegreesLL:
+                case ImGearOrientationModes.RIGHT_TOP:
                     rotateTransform.Angle = 90.0;
                     break;
-                case ImGearOrientationModes.RotatedCW90DegreesUL:
+                case ImGearOrientationModes.RIGHT_BOTTOM:
                     scaleTransform2 = new ScaleTransform();
                     scaleTransform2.ScaleX = -scaleTransform2.ScaleX;
                     rotateTransform.Angle = 90.0;
                     break;
-                case ImGearOrientationModes.RotatedCCW90DegreesUL:
+                case ImGearOrientationModes.LEFT_BOTTOM:
                     rotateTransform.Angle = -90.0;
                     break;
             }

@@ -89,8 +89,8 @@ namespace A
 			this.pageDisplay.Layout.ClipRect.Top = imGearPoint.Y - height / 2;
 			this.pageDisplay.Layout.ClipRect.Right = imGearPoint.X + width / 2;
 			this.pageDisplay.Layout.ClipRect.Bottom = imGearPoint.Y + height / 2;
-			this.pageDisplay.Layout.FitMode = ImGearFitModes.FloatClip;
-			this.pageDisplay.Background.Mode = ImGearBackgroundModes.Solid;
+			this.pageDisplay.Layout.FitMode = ImGearFitModes.ACTUAL_SIZE;
+			this.pageDisplay.Background.Mode = ImGearBackgroundModes.UNDER_IMAGE | ImGearBackgroundModes.BEYOND_IMAGE;
 			ImGearRenderSettings imGearRenderSettings = new ImGearRenderSettings();
 			// Raster pages use the view's scale settings, while other pages use native display
 			// scaling.

@@ -26,7 +26,7 @@ namespace A
             var bounds = Converter.K(((ImGearARTMark)Mark).Bounds);
 
             // Calculate rotated bounds
-            var orientation = ImGearOrientation.L(Converter.P, Mark.Orientation);
+            var orientation = ImGearOrientation.CombineModes(Converter.P, Mark.Orientation);
 
             // Auto size when required
             if (Mark.AutoSize)
@@ -394,9 +394,9 @@ namespace A
 
             // Replace color
             var transparentColor = Colors.Red;
-            var backColor = new ImGearRGBQuad(0xFF);
+            var backColor = new ImGearRGBQuad(0xFF, 0, 0);
             // The pin colour wins over the fill colour, which wins over the default quad built
-            // from 0xFF; the later assignment overrides the earlier one.
+            // from 0xFF (red, the colour replaced: no change); the later assignment overrides the earlier one.
             if (Mark.FillColor != null) backColor = new ImGearRGBQuad(Mark.FillColor);
             if (Mark.Pin != null && Mark.Pin.Color != null) backColor = new ImGearRGBQuad(Mark.Pin.Color);
 
@@ -504,14 +504,14 @@ namespace A
             // Horizontal alignment.
             switch (mark.AlignmentH)
             {
-                case ImGearAlignmentHModes.AlignCenter:
+                case ImGearAlignmentHModes.CENTER:
                     textBlock.TextAlignment = TextAlignment.Center;
                     // For example, box width 100 and text width 41 give a 29-unit offset; the
                     // integer division rounds down.
                     delta = new CVD<int, int>((rc.Width - width) / 2, delta.Y);
                     break;
 
-                case ImGearAlignmentHModes.AlignRight:
+                case ImGearAlignmentHModes.RIGHT:
                     textBlock.TextAlignment = TextAlignment.Right;
                     delta = new CVD<int, int>(rc.Width - width, delta.Y);
                     break;
@@ -520,11 +520,11 @@ namespace A
             // Vertical alignment.
             switch (mark.AlignmentV)
             {
-                case ImGearAlignmentVModes.AlignCenter:
+                case ImGearAlignmentVModes.CENTER:
                     delta = new CVD<int, int>(delta.X, (rc.Height - height) / 2);
                     break;
 
-                case ImGearAlignmentVModes.AlignBottom:
+                case ImGearAlignmentVModes.BOTTOM:
                     delta = new CVD<int, int>(delta.X, rc.Height - height);
                     break;
             }
@@ -681,7 +681,7 @@ namespace A
         public static void SB(FrameworkElement fe, TextBlock textBlock, ImGearARTText mark, G cv)
         {
             // Calculate orientation for text object.
-            var newOrientation = ImGearOrientation.L(cv.P, mark.Orientation);
+            var newOrientation = ImGearOrientation.CombineModes(cv.P, mark.Orientation);
 
             // If these two are equal then width and height transposition is not done
             var noTranspose = RB(cv.P) == RB(mark.Orientation);

@@ -46,7 +46,7 @@ namespace A
                 this.textBlock.Width = double.NaN;
                 this.textBlock.Height = double.NaN;
                 SWD.SB(this.textBlock, this.textBlock, this.textMark, this.display);
-                ImGearOrientation imGearOrientation = ImGearOrientation.L(this.display.P, this.textMark.Orientation);
+                ImGearOrientation imGearOrientation = ImGearOrientation.CombineModes(this.display.P, this.textMark.Orientation);
                 IImGearRectangle textRectangle = null;
                 // The measured size is widened by one pixel, so a layout 120.6 wide gives a box
                 // 121 wide that still contains its right edge.

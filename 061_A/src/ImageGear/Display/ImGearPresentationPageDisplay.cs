@@ -133,7 +133,7 @@ namespace ImageGear.Display
             m_PageDisplay = new ImGearPageDisplay(page, filePath);
             // The wrapper turns off the inner display's own background. Background painting is
             // driven from DrawToDevice through DrawBackground and ApplyBackground instead.
-            m_PageDisplay.Background.Mode = ImGearBackgroundModes.Never;
+            m_PageDisplay.Background.Mode = ImGearBackgroundModes.NONE;
             SetDisplayBindings();
         }
 
@@ -141,7 +141,7 @@ namespace ImageGear.Display
             : base()
         {
             m_PageDisplay = new ImGearPageDisplay(page, artPage);
-            m_PageDisplay.Background.Mode = ImGearBackgroundModes.Never;
+            m_PageDisplay.Background.Mode = ImGearBackgroundModes.NONE;
             SetDisplayBindings();
         }
 
@@ -149,14 +149,14 @@ namespace ImageGear.Display
             : base()
         {
             m_PageDisplay = new ImGearPageDisplay(page);
-            m_PageDisplay.Background.Mode = ImGearBackgroundModes.Never;
+            m_PageDisplay.Background.Mode = ImGearBackgroundModes.NONE;
             SetDisplayBindings();
         }
 
         public ImGearPresentationPageDisplay() : base()
         {
             m_PageDisplay = new ImGearPageDisplay();
-            m_PageDisplay.Background.Mode = ImGearBackgroundModes.Never;
+            m_PageDisplay.Background.Mode = ImGearBackgroundModes.NONE;
             SetDisplayBindings();
         }
 
@@ -170,26 +170,26 @@ namespace ImageGear.Display
                 m_PageDisplay = imgDisplay;
             else
                 m_PageDisplay = new ImGearPageDisplay();
-            m_PageDisplay.Background.Mode = ImGearBackgroundModes.Never;
+            m_PageDisplay.Background.Mode = ImGearBackgroundModes.NONE;
             SetDisplayBindings();
 
             // This only runs when an existing display was passed in. It must come after
             // SetDisplayBindings, so that the binding setup does not overwrite the copied state.
             if (imgDisplay != null)
             {
-                m_PageDisplay.W = imgDisplay.W;
-                m_PageDisplay.O = imgDisplay.O;
-                m_PageDisplay.S = imgDisplay.S;
-                m_PageDisplay.K = imgDisplay.K;
-                m_PageDisplay.Q = imgDisplay.Q;
-                m_PageDisplay.M = imgDisplay.M;
-                m_PageDisplay.L = imgDisplay.L;
-                m_PageDisplay.V = imgDisplay.V;
-                m_PageDisplay.P = imgDisplay.P;
-                m_PageDisplay.J = imgDisplay.J;
-                m_PageDisplay.A = imgDisplay.A;
-                m_PageDisplay.R = imgDisplay.R;
-                m_PageDisplay.U = imgDisplay.U;
+                m_PageDisplay.m_DoPrint = imgDisplay.m_DoPrint;
+                m_PageDisplay.renderState = imgDisplay.renderState;
+                m_PageDisplay.channels = imgDisplay.channels;
+                m_PageDisplay.m_dicomDisplaySettings = imgDisplay.m_dicomDisplaySettings;
+                m_PageDisplay.m_defaultLayout = imgDisplay.m_defaultLayout;
+                m_PageDisplay.artpage = imgDisplay.artpage;
+                m_PageDisplay.page = imgDisplay.page;
+                m_PageDisplay.savedGraphicsPageUnit = imgDisplay.savedGraphicsPageUnit;
+                m_PageDisplay.interpolationSelector = imgDisplay.interpolationSelector;
+                m_PageDisplay.m_raster_lut = imgDisplay.m_raster_lut;
+                m_PageDisplay.m_displaySettingsUniqueString = imgDisplay.m_displaySettingsUniqueString;
+                m_PageDisplay.m_scrollInfo = imgDisplay.m_scrollInfo;
+                m_PageDisplay.drawnImageBounds = imgDisplay.drawnImageBounds;
             }
         }
         #endregion
@@ -295,7 +295,7 @@ namespace ImageGear.Display
         public ImGearPresentationPageDisplay Clone()
         {
             ImGearPresentationPageDisplay pageDisplay = new ImGearPresentationPageDisplay();
-            pageDisplay.m_PageDisplay.RC(m_PageDisplay);
+            pageDisplay.m_PageDisplay.CopyFrom(m_PageDisplay);
             return pageDisplay;
         }
 
@@ -387,11 +387,11 @@ namespace ImageGear.Display
         /// Chooses how many rows fit in one strip under the memory budget. The result is clamped to
         /// at least 1 and at most the rectangle height. Integer division truncates at each step.
         /// </summary>
-        private int GetStripHeight(ref ImGearRectangle rect, ref LAB layoutInfo)
+        private int GetStripHeight(ref ImGearRectangle rect, ref DisplayLayout layoutInfo)
         {
             int stripHeight;
-            int lineSize = BK.DB(m_PageDisplay.L.DIB.ColorSpace, m_PageDisplay.L.DIB.ChannelDepths,
-                m_PageDisplay.P.H(m_PageDisplay.L.DIB, layoutInfo.M, layoutInfo.N), m_PageDisplay.P.F(layoutInfo.O));
+            int lineSize = BK.DB(m_PageDisplay.page.DIB.ColorSpace, m_PageDisplay.page.DIB.ChannelDepths,
+                m_PageDisplay.interpolationSelector.GetInterpolationOptions(m_PageDisplay.page.DIB, layoutInfo.AntiAlias, layoutInfo.ColorAntiAlias), m_PageDisplay.interpolationSelector.GetScaleMode(layoutInfo.Resample));
 
             // Very wide rectangles or large lines can push this below 1. The clamp below keeps at
             // least one row per strip.
@@ -409,7 +409,7 @@ namespace ImageGear.Display
         /// Renders the raster in horizontal strips into one BitmapRasterizer buffer that covers the whole
         /// target, then hands that buffer to the device once at the end. It always returns null.
         /// </summary>
-        private ImGearRasterPage DrawRasterStrips(MBB device, ImGearRenderSettings renderSettings, ref LAB layoutInfo, ref ImGearRectangle imageRect, ref ImGearRectangle fullImageRect, ref ImGearRectangle adjustedRect, ref ImGearRectangle clientBounds, System.Windows.Media.Transform transform, bool skipOutput)
+        private ImGearRasterPage DrawRasterStrips(MBB device, ImGearRenderSettings renderSettings, ref DisplayLayout layoutInfo, ref ImGearRectangle imageRect, ref ImGearRectangle fullImageRect, ref ImGearRectangle adjustedRect, ref ImGearRectangle clientBounds, System.Windows.Media.Transform transform, bool skipOutput)
         {
             ImGearRasterPage pageDrawn = null;
             HVD clientDevice = (device as HVD);
@@ -421,7 +421,7 @@ namespace ImageGear.Display
                 isWpfScale = true;
 
             ImGearRectangle sourceRect = new ImGearRectangle();
-            sourceRect.CopyFrom(layoutInfo.R);
+            sourceRect.CopyFrom(layoutInfo.ImageRectangle);
             ImGearRectangle stripRect = new ImGearRectangle(isWpfScale ? sourceRect : adjustedRect);
 
             int bottom = stripRect.Bottom;
@@ -445,15 +445,15 @@ namespace ImageGear.Display
             ImGearRectangle intersectRect = new ImGearRectangle(imageRect);
             // The strip state object is created fresh for each call. It records the strip height
             // in C, and B grows by one strip height per pass.
-            m_PageDisplay.O.K = new IS.ES();
-            m_PageDisplay.O.K.A.A = new ImGearRectangle(adjustedRect);
-            m_PageDisplay.O.K.A.A.Offset(intersectRect.Left, intersectRect.Top);
+            m_PageDisplay.renderState.Request = new ImageRenderer.RenderRequest();
+            m_PageDisplay.renderState.Request.Band.Rectangle = new ImGearRectangle(adjustedRect);
+            m_PageDisplay.renderState.Request.Band.Rectangle.Offset(intersectRect.Left, intersectRect.Top);
 
             intersectRect.Offset(intersectRect.Left, intersectRect.Top);
 
-            bool needToDraw = m_PageDisplay.O.K.A.A.Intersect(intersectRect);
+            bool needToDraw = m_PageDisplay.renderState.Request.Band.Rectangle.Intersect(intersectRect);
 
-            m_PageDisplay.O.K.A.C = stripHeight;
+            m_PageDisplay.renderState.Request.Band.Height = stripHeight;
             stripRect.Top -= stripHeight;
             stripRect.Bottom = stripRect.Top + stripHeight - 1;
 
@@ -465,37 +465,37 @@ namespace ImageGear.Display
                 // rectangle. The stored strip height shrinks by the same amount.
                 if (stripRect.Bottom > bottom)
                 {
-                    m_PageDisplay.O.K.A.C -= stripRect.Bottom - bottom;
-                    stripRect.Bottom = stripRect.Top + m_PageDisplay.O.K.A.C - 1;
+                    m_PageDisplay.renderState.Request.Band.Height -= stripRect.Bottom - bottom;
+                    stripRect.Bottom = stripRect.Top + m_PageDisplay.renderState.Request.Band.Height - 1;
                 }
 
-                m_PageDisplay.O.I(m_PageDisplay.L.DIB, sourceRect, isWpfScale ? sourceRect : imageRect,
-                    stripRect, m_PageDisplay.P.H(m_PageDisplay.L.DIB, layoutInfo.M, layoutInfo.N),
-                    m_PageDisplay.P.F(layoutInfo.O), (int)device.L, (int)device.M);
+                m_PageDisplay.renderState.BuildImage(m_PageDisplay.page.DIB, sourceRect, isWpfScale ? sourceRect : imageRect,
+                    stripRect, m_PageDisplay.interpolationSelector.GetInterpolationOptions(m_PageDisplay.page.DIB, layoutInfo.AntiAlias, layoutInfo.ColorAntiAlias),
+                    m_PageDisplay.interpolationSelector.GetScaleMode(layoutInfo.Resample), (int)device.L, (int)device.M);
                 ImGearLUT imGearLUT = null;
-                if (m_PageDisplay.L is ImGearRasterPage)
-                    imGearLUT = ((ImGearRasterPage)m_PageDisplay.L).WC;
+                if (m_PageDisplay.page is ImGearRasterPage)
+                    imGearLUT = ((ImGearRasterPage)m_PageDisplay.page).DisplaySummaryLUT;
 
                 BK imD = null;
                 // For 32-bit pages where KB() holds, a Lab D50 path is tried first. If it yields
                 // nothing, the general path below is used.
-                if (m_PageDisplay.KB())
-                    if (m_PageDisplay.L.DIB.BitDepth == 32)
+                if (m_PageDisplay.IsThisPageArt())
+                    if (m_PageDisplay.page.DIB.BitDepth == 32)
                     {
-                        imD = IS.F(m_PageDisplay.O, imGearLUT, m_PageDisplay.J, m_PageDisplay.S);
+                        imD = IS.F(m_PageDisplay.renderState, imGearLUT, m_PageDisplay.m_raster_lut, m_PageDisplay.channels);
                         if (imD != null)
                             DIB_nvd.Draw(imD.M, imD.V, imD.W, new ImGearColorSpace(ImGearColorSpaceIDs.CieLabD50), (int)offset.Y);
                     }
                 if (imD == null)
                 {
-                    ImGearColorProfile imProfile = (m_PageDisplay.L is ImGearRasterPage) ? ((ImGearRasterPage)m_PageDisplay.L).ColorProfile : null;
-                    imD = IS.E(m_PageDisplay.O, imGearLUT, m_PageDisplay.J, layoutInfo.P.Color, m_PageDisplay.S, imProfile);
+                    ImGearColorProfile imProfile = (m_PageDisplay.page is ImGearRasterPage) ? ((ImGearRasterPage)m_PageDisplay.page).ColorProfile : null;
+                    imD = IS.E(m_PageDisplay.renderState, imGearLUT, m_PageDisplay.m_raster_lut, layoutInfo.Background.Color, m_PageDisplay.channels, imProfile);
 
                     if (!imD.T())
-                        DIB_nvd.Draw(imD.M, (int)offset.Y, m_PageDisplay.L.Transparency);
+                        DIB_nvd.Draw(imD.M, (int)offset.Y, m_PageDisplay.page.Transparency);
                 }
 
-                m_PageDisplay.O.K.A.B += stripHeight;
+                m_PageDisplay.renderState.Request.Band.Position += stripHeight;
                 // offset.Y is the destination row in the shared buffer where the next strip lands.
                 offset.Y += stripHeight;
             }
@@ -510,7 +510,7 @@ namespace ImageGear.Display
                 }
                 clientDevice.R(DIB_nvd.Bitmap, transform,
                     renderSettings.ImageScaleSettings,
-                    m_blnClientRendering,
+                    clientBounds,
                     m_PageDisplay.Name);
             }
 
@@ -523,9 +523,9 @@ namespace ImageGear.Display
         /// </summary>
         private void ApplyBackground(HVD device)
         {
-            if ((m_PageDisplay.Q.P.Mode & ImGearBackgroundModes.Optimized) != 0)
+            if ((m_PageDisplay.m_defaultLayout.Background.Mode & ImGearBackgroundModes.BEYOND_IMAGE) != 0)
             {
-                if (m_PageDisplay.L.YB())
+                if (m_PageDisplay.page.NeedsBackground())
                     device.T(m_PageDisplay.Background);
             }
         }
@@ -535,16 +535,16 @@ namespace ImageGear.Display
         /// AlwaysOpaque fills the transformed rectangle. When both flags are set, both draws run,
         /// in this order.
         /// </summary>
-        private void DrawBackground(MBB device, ref LAB layoutInfo, ref ImGearRectangle backgroundRect, ref ImGearRectangle backgroundTRect)
+        private void DrawBackground(MBB device, ref DisplayLayout layoutInfo, ref ImGearRectangle backgroundRect, ref ImGearRectangle backgroundTRect)
         {
             //Drawing the background rect.
-            if ((m_PageDisplay.Q.P.Mode & ImGearBackgroundModes.Optimized) != 0)
-                if (m_PageDisplay.L.YB())
-                    m_PageDisplay.DC(device, layoutInfo, layoutInfo.P.Color, backgroundRect, backgroundTRect);
+            if ((m_PageDisplay.m_defaultLayout.Background.Mode & ImGearBackgroundModes.BEYOND_IMAGE) != 0)
+                if (m_PageDisplay.page.NeedsBackground())
+                    m_PageDisplay._Draw_DrawPageBackground(device, layoutInfo, layoutInfo.Background.Color, backgroundRect, backgroundTRect);
             //Drawing the opaque background.
-            if ((m_PageDisplay.Q.P.Mode & ImGearBackgroundModes.AlwaysOpaque) != 0)
-                if (m_PageDisplay.L.YB())
-                    m_PageDisplay.DC(device, layoutInfo.P.Color, backgroundTRect);
+            if ((m_PageDisplay.m_defaultLayout.Background.Mode & ImGearBackgroundModes.UNDER_IMAGE) != 0)
+                if (m_PageDisplay.page.NeedsBackground())
+                    m_PageDisplay._Draw_DrawWindowBackground(device, layoutInfo.Background.Color, backgroundTRect);
         }
 
         /// <summary>
@@ -552,7 +552,7 @@ namespace ImageGear.Display
         /// device with a transform. Otherwise the page is rendered into a DIB that is converted to
         /// a bitmap.
         /// </summary>
-        private void DrawVectorPage(IImGearScrollableView pageView, MBB device, ImGearRenderSettings renderSettings, ref LAB layoutInfo, ref System.Windows.Point imageScale, ref ImGearRectangle clipRect, ref ImGearRectangle backgroundRect, ref ImGearRectangle backgroundTRect)
+        private void DrawVectorPage(IImGearScrollableView pageView, MBB device, ImGearRenderSettings renderSettings, ref DisplayLayout layoutInfo, ref System.Windows.Point imageScale, ref ImGearRectangle clipRect, ref ImGearRectangle backgroundRect, ref ImGearRectangle backgroundTRect)
         {
             if (renderSettings.DrawImage)
             {
@@ -560,16 +560,16 @@ namespace ImageGear.Display
 
                 // The display orientation is combined with the page's own orientation before the
                 // page is drawn.
-                ImGearOrientation orientation = ImGearOrientation.Combine(m_PageDisplay.Q.Q, m_PageDisplay.L.Orientation);
+                ImGearOrientation orientation = ImGearOrientation.Combine(m_PageDisplay.m_defaultLayout.Orientation, m_PageDisplay.page.Orientation);
                 ImGearOrientationModes orientationMode = orientation.Value;
                 GVD vectorDevice = new GVD(device, clipRect, orientationMode);
                 
                 //Added for image scaling to the canvas visual layer.
                 vectorDevice.ScaleSettings = renderSettings.ImageScaleSettings;
 
-                ImGearVectorPage vectorPage = (ImGearVectorPage)m_PageDisplay.L;
+                ImGearVectorPage vectorPage = (ImGearVectorPage)m_PageDisplay.page;
                 System.Windows.Media.TransformGroup transformGroup = new System.Windows.Media.TransformGroup();
-                vectorDevice.BB = vectorPage.KC;
+                vectorDevice.BB = vectorPage.ClearDocument();
 
                 if (pageView != null)
                 {
@@ -579,10 +579,10 @@ namespace ImageGear.Display
                     vectorDevice.R.Bottom = backgroundRect.Bottom;
                     // With a view, the background colour comes from the layout. The flag is set
                     // unless the background mode is Never.
-                    vectorDevice.V = layoutInfo.P.Color.Red;
-                    vectorDevice.W = layoutInfo.P.Color.Green;
-                    vectorDevice.X = layoutInfo.P.Color.Blue;
-                    vectorDevice.Y = (layoutInfo.P.Mode != ImGearBackgroundModes.Never);
+                    vectorDevice.V = layoutInfo.Background.Color.Red;
+                    vectorDevice.W = layoutInfo.Background.Color.Green;
+                    vectorDevice.X = layoutInfo.Background.Color.Blue;
+                    vectorDevice.Y = (layoutInfo.Background.Mode != ImGearBackgroundModes.NONE);
                     if (pageView is System.Windows.Forms.Control)
                     {
                         System.Windows.Forms.Control control = (System.Windows.Forms.Control)pageView;
@@ -590,7 +590,7 @@ namespace ImageGear.Display
                         // handle if it does not have one yet.
                         vectorDevice.U = control.Handle;
                     }
-                    if (m_PageDisplay.L.YB())
+                    if (m_PageDisplay.page.NeedsBackground())
                         transformGroup.Children.Add(new System.Windows.Media.TranslateTransform(backgroundTRect.Left, backgroundTRect.Top));
                 }
                 else
@@ -601,7 +601,7 @@ namespace ImageGear.Display
                     vectorDevice.V = 255;
                     vectorDevice.W = 255;
                     vectorDevice.X = 255;
-                    if (m_PageDisplay.L.YB())
+                    if (m_PageDisplay.page.NeedsBackground())
                         transformGroup.Children.Add(new System.Windows.Media.TranslateTransform(clipRect.Left, clipRect.Top));
                 }
 
@@ -614,7 +614,7 @@ namespace ImageGear.Display
                 int width;
                 int height;
 
-                if (m_PageDisplay.L.YB())
+                if (m_PageDisplay.page.NeedsBackground())
                 {
                     width = backgroundTRect.Width;
                     height = backgroundTRect.Height;
@@ -627,12 +627,12 @@ namespace ImageGear.Display
                     vectorDevice.S.CopyFrom(vectorDevice.R);
                 }
 
-                BK dib = new BK(width, height, vectorDevice.BB, m_PageDisplay.L.DIB.Palette, (int)device.L, (int)device.M);
+                BK dib = new BK(width, height, vectorDevice.BB, m_PageDisplay.page.DIB.Palette, (int)device.L, (int)device.M);
 
                 //Caching properties
                 vectorDevice.Z = dib.M;
                 vectorDevice.AB = dib.N;
-                vectorPage.CC(vectorDevice);
+                vectorPage.ApplyOptions(vectorDevice);
 
                 //Apply the orientation to the WPF element if needed.
                 //Remember that scale is now taken evrolia of in the visual layer.
@@ -652,12 +652,12 @@ namespace ImageGear.Display
                         wpfElement = ImGearLicense.H(wpfElement) as System.Windows.UIElement;
                     }
 
-                    clientDevice.S(wpfElement, wpfTransform, pScaleSettings, m_blnClientRendering, m_PageDisplay.Name);
+                    clientDevice.S(wpfElement, wpfTransform, pScaleSettings, clipRect, m_PageDisplay.Name);
                 }
                 else
                 {
 
-                    System.Windows.Media.Imaging.BitmapImage bitmap = clientDevice.V(dib.M, m_PageDisplay.L.Transparency);
+                    System.Windows.Media.Imaging.BitmapImage bitmap = clientDevice.V(dib.M, m_PageDisplay.page.Transparency);
                     // The bitmap is rendered at the export scale, so it is shrunk back by the
                     // inverse factor. For example, at 300 dpi the scale is 3.125 and the shrink
                     // factor is 0.32.
@@ -669,7 +669,7 @@ namespace ImageGear.Display
                         ImGearLicense.G(false);
                         bitmapSource = ImGearLicense.H(bitmap, backgroundTRect, orientationMode) as System.Windows.Media.Imaging.BitmapSource;
                     }
-                    clientDevice.R(bitmapSource, transformGroup, new ImGearNativeDisplayScaleSettings(), m_blnClientRendering, m_PageDisplay.Name);
+                    clientDevice.R(bitmapSource, transformGroup, new ImGearNativeDisplayScaleSettings(), clipRect, m_PageDisplay.Name);
                 }
             }
         }
@@ -678,32 +678,32 @@ namespace ImageGear.Display
         /// Renders the whole raster page in one pass and draws it on the device with the given
         /// transform. It always returns null.
         /// </summary>
-        private ImGearRasterPage DrawRasterPage(MBB device, ImGearRenderSettings renderSettings, ref LAB layoutInfo, ref ImGearRectangle imageRect, ref ImGearRectangle fullImageRect, ref ImGearRectangle adjustedRect, ref ImGearRectangle clientBounds, System.Windows.Media.Transform transform, bool skipOutput)
+        private ImGearRasterPage DrawRasterPage(MBB device, ImGearRenderSettings renderSettings, ref DisplayLayout layoutInfo, ref ImGearRectangle imageRect, ref ImGearRectangle fullImageRect, ref ImGearRectangle adjustedRect, ref ImGearRectangle clientBounds, System.Windows.Media.Transform transform, bool skipOutput)
         {
             HVD clientDevice = (device as HVD);
 
             ImGearRectangle sourceRect = new ImGearRectangle();
-            sourceRect.CopyFrom(layoutInfo.R);
+            sourceRect.CopyFrom(layoutInfo.ImageRectangle);
             // Clearing the strip state makes O.I treat this as a single full-size render rather
             // than a strip render.
-            m_PageDisplay.O.K = null;
-            m_PageDisplay.O.I(m_PageDisplay.L.DIB, sourceRect,
+            m_PageDisplay.renderState.Request = null;
+            m_PageDisplay.renderState.BuildImage(m_PageDisplay.page.DIB, sourceRect,
                 (renderSettings.ImageScaleSettings is ImGearNativeDisplayScaleSettings) ? imageRect : adjustedRect,
                 renderSettings.ImageScaleSettings is ImGearNativeDisplayScaleSettings ? fullImageRect : adjustedRect,
-               m_PageDisplay.P.H(m_PageDisplay.L.DIB, layoutInfo.M, layoutInfo.N),
-                m_PageDisplay.P.F(layoutInfo.O), (int)device.L, (int)device.M);
+               m_PageDisplay.interpolationSelector.GetInterpolationOptions(m_PageDisplay.page.DIB, layoutInfo.AntiAlias, layoutInfo.ColorAntiAlias),
+                m_PageDisplay.interpolationSelector.GetScaleMode(layoutInfo.Resample), (int)device.L, (int)device.M);
             ImGearLUT imGearLUT = null;
-            if (m_PageDisplay.L is ImGearRasterPage)
-                imGearLUT = ((ImGearRasterPage)m_PageDisplay.L).WC;
+            if (m_PageDisplay.page is ImGearRasterPage)
+                imGearLUT = ((ImGearRasterPage)m_PageDisplay.page).DisplaySummaryLUT;
             // When K is set, its summary LUT replaces the page's own LUT.
-            if (m_PageDisplay.K != null)
-                imGearLUT = m_PageDisplay.K.DisplaySummaryLUT;
+            if (m_PageDisplay.m_dicomDisplaySettings != null)
+                imGearLUT = m_PageDisplay.m_dicomDisplaySettings.DisplaySummaryLUT;
             System.Windows.Media.Imaging.BitmapSource pageBitmap = null;
-            if (m_PageDisplay.KB())
-                if (m_PageDisplay.L.DIB.BitDepth == 32)
+            if (m_PageDisplay.IsThisPageArt())
+                if (m_PageDisplay.page.DIB.BitDepth == 32)
                 {
-                    BK imD = IS.F(m_PageDisplay.O, imGearLUT,
-                        m_PageDisplay.J, m_PageDisplay.S);
+                    BK imD = IS.F(m_PageDisplay.renderState, imGearLUT,
+                        m_PageDisplay.m_raster_lut, m_PageDisplay.channels);
                     if (imD != null)
                     {
                         BitmapRasterizer DIB_nvd;
@@ -718,14 +718,14 @@ namespace ImageGear.Display
                 }
             if (pageBitmap == null)
             {
-                ImGearColorProfile imProfile = (m_PageDisplay.L is ImGearRasterPage) ? ((ImGearRasterPage)m_PageDisplay.L).ColorProfile : null;
-                BK imD = IS.E(m_PageDisplay.O, imGearLUT,
-                                m_PageDisplay.J, layoutInfo.P.Color,
-                                m_PageDisplay.S, imProfile);
+                ImGearColorProfile imProfile = (m_PageDisplay.page is ImGearRasterPage) ? ((ImGearRasterPage)m_PageDisplay.page).ColorProfile : null;
+                BK imD = IS.E(m_PageDisplay.renderState, imGearLUT,
+                                m_PageDisplay.m_raster_lut, layoutInfo.Background.Color,
+                                m_PageDisplay.channels, imProfile);
                 // If the image step produced nothing, pageBitmap stays null and is still passed on
                 // to the device.
                 if (!imD.T())
-                    pageBitmap = clientDevice.V(imD.M, m_PageDisplay.L.Transparency);
+                    pageBitmap = clientDevice.V(imD.M, m_PageDisplay.page.Transparency);
             }
 
             if (!m_blnClientRendering)
@@ -736,7 +736,7 @@ namespace ImageGear.Display
 
             clientDevice.R(pageBitmap, transform,
                 renderSettings.ImageScaleSettings,
-                m_blnClientRendering,
+                clientBounds,
                 m_PageDisplay.Name);
 
             return null;
@@ -755,8 +755,8 @@ namespace ImageGear.Display
                 m_blnIsRenderSettingsTransparencyColorSet = renderSettings.ForceRasterize;
 
             //Ask it to calculate the clip rect, bitmap and transform.
-            LAB lab = new LAB();
-            lab.Z();
+            DisplayLayout lab = new DisplayLayout();
+            lab.Init();
 
             ImGearRasterPage pageDrawn = null;
             HVD clientDevice = (device as HVD);
@@ -768,18 +768,18 @@ namespace ImageGear.Display
             if (renderSettings == null)
                 renderSettings = new ImGearRenderSettings();
             bool shouldBeOpaque = false;
-            if (m_PageDisplay.L is ImGearRasterPage)
-                shouldBeOpaque = m_PageDisplay.L.DIB.IsEmpty();
+            if (m_PageDisplay.page is ImGearRasterPage)
+                shouldBeOpaque = m_PageDisplay.page.DIB.IsEmpty();
 
             //If the page is not null and not empty.
-            if (m_PageDisplay.L != null && !shouldBeOpaque)
+            if (m_PageDisplay.page != null && !shouldBeOpaque)
             {
-                bool doNotDraw = m_PageDisplay.ZB(m_PageDisplay.L, pageView, null, device, ref lab, false, 0L);
+                bool doNotDraw = m_PageDisplay._Draw_GetCurrentDisplayInformation(m_PageDisplay.page, pageView, null, device, ref lab, false, 0L);
                 // An empty layout rectangle from ZB means nothing is drawn at all, not even the
                 // background.
-                if (!lab.T.IsEmpty())
+                if (!lab.ClientRectangle.IsEmpty())
                 {
-                    m_PageDisplay.QB(m_PageDisplay.L, pageView, device, ref lab, ref maxImageRect, ref clipRect,
+                    m_PageDisplay._Draw_UpdateRectangles(m_PageDisplay.page, pageView, device, ref lab, ref maxImageRect, ref clipRect,
                                         ref backgroundRect, ref backgroundTRect, ref immutableMaxImageRect);
                     System.Windows.Point imageScale = new System.Windows.Point(1.0d, 1.0d);
                     if (renderSettings.ImageScaleSettings != null)
@@ -791,8 +791,8 @@ namespace ImageGear.Display
                             // The resolution is converted to pixels per inch before dividing by
                             // 96. For example, 300/1 dpi gives a scale of 300 / 96 = 3.125. This
                             // call mutates the Resolution object held by the caller's settings.
-                            if (Settings.Resolution.Units != ImGearResolutionUnits.Pixels)
-                                Settings.Resolution.ConvertUnits(ImGearResolutionUnits.Pixels);
+                            if (Settings.Resolution.Units != ImGearResolutionUnits.INCHES)
+                                Settings.Resolution.ConvertUnits(ImGearResolutionUnits.INCHES);
                             imageScale.X = (double)Settings.Resolution.XNumerator / (double)Settings.Resolution.XDenominator / 96d;
                             imageScale.Y = (double)Settings.Resolution.YNumerator / (double)Settings.Resolution.YDenominator / 96d;
 
@@ -803,7 +803,7 @@ namespace ImageGear.Display
                             ApplyExportFitToRectangleTransform(ref immutableMaxImageRect, imageScale);
                         }
                     }
-                    ImGearRectangle max_c_rect = new ImGearRectangle(lab.R);
+                    ImGearRectangle max_c_rect = new ImGearRectangle(lab.ImageRectangle);
                     ImGearDoubleRectangle maxDstRect = (renderSettings.ImageScaleSettings is ImGearNativeDisplayScaleSettings) ? new ImGearDoubleRectangle(backgroundTRect.Left, backgroundTRect.Top, backgroundTRect.Width, backgroundTRect.Height) : new ImGearDoubleRectangle(clipRect.Left, clipRect.Top, clipRect.Width, clipRect.Height);
                     ImGearRectangle clientBounds = new ImGearRectangle();
                     // The client bounds come from the first available source: the layout's clip
@@ -822,13 +822,13 @@ namespace ImageGear.Display
 
                         // Matches pages whose direct base type is ImGearVectorPage, or any type
                         // that can be assigned to it.
-                        if (m_PageDisplay.L.GetType().BaseType == typeof(ImGearVectorPage) || typeof(ImGearVectorPage).IsAssignableFrom(m_PageDisplay.L.GetType()))
+                        if (m_PageDisplay.page.GetType().BaseType == typeof(ImGearVectorPage) || typeof(ImGearVectorPage).IsAssignableFrom(m_PageDisplay.page.GetType()))
                             DrawVectorPage(pageView, device, renderSettings, ref lab, ref imageScale, ref clipRect, ref backgroundRect, ref backgroundTRect);
                         else
                             if (renderSettings.DrawImage)
                             {
-                                ImGearRectangle adjustedMaxRect = GetAdjustedRectangle(renderSettings.ImageScaleSettings, max_c_rect, m_PageDisplay.L.DIB.ColorSpace);
-                                System.Windows.Media.Transform transform = global::A.HVD.DB(lab.Q.Value, adjustedMaxRect, maxDstRect, renderSettings.ImageScaleSettings, new System.Windows.Point(1.0d / imageScale.X, 1.0d / imageScale.Y));
+                                ImGearRectangle adjustedMaxRect = GetAdjustedRectangle(renderSettings.ImageScaleSettings, max_c_rect, m_PageDisplay.page.DIB.ColorSpace);
+                                System.Windows.Media.Transform transform = global::A.HVD.DB(lab.Orientation.Value, adjustedMaxRect, maxDstRect, renderSettings.ImageScaleSettings, new System.Windows.Point(1.0d / imageScale.X, 1.0d / imageScale.Y));
                                 if (renderSettings.ImageScaleSettings is ImGearNativeDisplayScaleSettings)
                                 {
                                     if (clientDevice != null)
@@ -845,13 +845,13 @@ namespace ImageGear.Display
                                     clientDevice.U(transform, clientBounds, m_PageDisplay.Name);
                             }
                         if (renderSettings.DrawAnnotations)
-                            if (!m_PageDisplay.KB())
+                            if (!m_PageDisplay.IsThisPageArt())
                             {
                                 // Annotations are offset to the transformed background origin, and
                                 // their scale is multiplied by the ResizeFactor here. When no page
                                 // is drawn, the offset is 0,0 and the scale is used without the
                                 // factor.
-                                if (m_PageDisplay.M != null || m_PageDisplay.N != null)
+                                if (m_PageDisplay.artpage != null || m_PageDisplay.internalARTPage != null)
                                     DrawAnnotations(pageView, device, backgroundTRect.Left, backgroundTRect.Top, false, renderSettings.AnnotationScaleSettings, renderSettings.RenderThreshold * m_dblTempDPI, renderSettings.ForceRasterize);
                                 else
                                     clientDevice.Y();
@@ -865,12 +865,12 @@ namespace ImageGear.Display
                 {
                     clientDevice.T(m_PageDisplay.Background);
                     clientDevice.X();
-                    m_PageDisplay.FC(pageView);
+                    m_PageDisplay.raiseScrollBarNotification(pageView);
                 }
                 if (renderSettings.DrawAnnotations)
-                    if (!m_PageDisplay.KB())
+                    if (!m_PageDisplay.IsThisPageArt())
                     {
-                        if (m_PageDisplay.M != null)
+                        if (m_PageDisplay.artpage != null)
                             DrawAnnotations(pageView, device, 0, 0, false, renderSettings.AnnotationScaleSettings, renderSettings.RenderThreshold, renderSettings.ForceRasterize);
                         else
                             clientDevice.Y();
@@ -917,7 +917,7 @@ namespace ImageGear.Display
             pageDisplay.Page = Page;
             pageDisplay.ARTPage = ARTPage;
             //We are rendering straight from WPF to WPF... no orientation or resolution adjustments needed.
-            pageDisplay.Layout.FitMode = ImGearFitModes.ZoomToActualSize;
+            pageDisplay.Layout.FitMode = ImGearFitModes.ACTUAL_SIZE;
             pageDisplay.Layout.UseImageResolution = false;
             pageDisplay.m_blnClientRendering = true;
             pageDisplay.DrawToCanvas(null, canvas, null);
@@ -985,17 +985,17 @@ namespace ImageGear.Display
             // values, swap them. For example, 800x600 becomes 600x800.
             switch (inOrientation)
             {
-                case ImGearOrientationModes.TopBottomLeftRight:
-                case ImGearOrientationModes.TopBottomRightLeft:
-                case ImGearOrientationModes.BottomTopLeftRight:
-                case ImGearOrientationModes.BottomTopRightLeft:
+                case ImGearOrientationModes.TOP_LEFT:
+                case ImGearOrientationModes.TOP_RIGHT:
+                case ImGearOrientationModes.BOTTOM_LEFT:
+                case ImGearOrientationModes.BOTTOM_RIGHT:
                     W = inW;
                     H_out = inH;
                     break;
-                case ImGearOrientationModes.LeftRightBottomTop:
-                case ImGearOrientationModes.LeftRightTopBottom:
-                case ImGearOrientationModes.RightLeftBottomTop:
-                case ImGearOrientationModes.RightLeftTopBottom:
+                case ImGearOrientationModes.LEFT_BOTTOM:
+                case ImGearOrientationModes.LEFT_TOP:
+                case ImGearOrientationModes.RIGHT_BOTTOM:
+                case ImGearOrientationModes.RIGHT_TOP:
                 default:
                     W = inH;
                     H_out = inW;
@@ -1017,10 +1017,10 @@ namespace ImageGear.Display
             if (array is ImGearPoint[] || array is ImGearDoublePoint[])
             {
                 IVD clientDevice = new IVD(null, canvas);
-                if (mode == ImGearCoordConvModes.DevicePageOrientToPagePageData)
-                    m_PageDisplay.ED(null, clientDevice, array);
-                else if (mode == ImGearCoordConvModes.PagePageDataToDevicePageOrient)
-                    m_PageDisplay.DD(null, clientDevice, array);
+                if (mode == ImGearCoordConvModes.DEVICE_TO_IMAGE)
+                    m_PageDisplay._Draw_ConvertDeviceToImage(null, clientDevice, array);
+                else if (mode == ImGearCoordConvModes.IMAGE_TO_DEVICE)
+                    m_PageDisplay._Draw_ConvertImageToDevice(null, clientDevice, array);
             }
         }
         #endregion

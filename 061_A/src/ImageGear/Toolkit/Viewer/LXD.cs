@@ -204,7 +204,7 @@ namespace ImageGear.Toolkit.Viewer
 		private Int32Rect GetModelBounds(Canvas container, FrameworkElement elem)
 		{
 			Rect modelBounds = VisualTreeHelper.GetDescendantBounds(elem);
-			Vector modelPosition = VisualTreeHelper.GetOffset(elem);
+			System.Windows.Vector modelPosition = VisualTreeHelper.GetOffset(elem);
 
 			// Empty bounds mean the element has not been laid out yet; arranging the container at
 			// its own size gives it real bounds and an offset.
