@@ -513,7 +513,16 @@ namespace ImageGear.Core
 		RigthBottomFlipped = RIGHT_BOTTOM,
 		// the spellings the WPF display (061) and the annotation controllers (004) use
 		LeftTop = LEFT_TOP,
-		RightBottom = RIGHT_BOTTOM
+		RightBottom = RIGHT_BOTTOM,
+		// the spellings the WPF annotator's rectangle controller (042) uses: row order, then column order
+		topBot_leftRight = TOP_LEFT,
+		topBot_rightLeft = TOP_RIGHT,
+		botTop_rightLeft = BOTTOM_RIGHT,
+		botTop_leftRight = BOTTOM_LEFT,
+		leftRight_topBot = LEFT_TOP,
+		rightLeft_topBot = RIGHT_TOP,
+		rightLeft_botTop = RIGHT_BOTTOM,
+		leftRight_botTop = LEFT_BOTTOM
 	}
 	/// <summary>
 	/// PERCEPTUAL is 0 and is therefore the default value.
