@@ -2,7 +2,6 @@ using ImageGear.ART;
 using ImageGear.Core;
 using ImageGear.Display;
 using ImageGear.Windows.Controls;
-using ImageGear.Windows.Controls.Shape;
 using Microsoft.Win32;
 using System.Windows;
 

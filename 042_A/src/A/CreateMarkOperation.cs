@@ -3,7 +3,6 @@ using ImageGear.Core;
 using ImageGear.Display;
 using ImageGear.Formats;
 using ImageGear.Windows.Controls;
-using ImageGear.Windows.Controls.Shape;
 using Microsoft.Win32;
 using System;
 using System.IO;
@@ -352,7 +351,7 @@ namespace A
                                                     {
                                                         // Reads page 0 of the chosen file. A failed load
                                                         // leaves the mark without a page.
-                                                        ImGearPage imagePage = ImGearFileFormats.D(stream, 0);
+                                                        ImGearPage imagePage = ImGearFileFormats.LoadPage(stream, 0);
                                                         if (imagePage != null)
                                                         {
                                                             imageMark.Page = imagePage;

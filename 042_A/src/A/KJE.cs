@@ -124,7 +124,7 @@ namespace A
             // Unlike R, an access exception from LD is not caught here.
             if (Q.ImageView != null) {
                 for (int i = 0; i < points.Length; i++) {
-                    nHit = Q.ImageView.LD(points[i], Q, Q.UF, 0, 0);
+                    nHit = Q.ImageView.AnnotationHitTestCanvas(points[i], Q, Q.UF, 0, 0);
                     if (nHit >= 0) {
                         break;
                     }
@@ -148,7 +148,7 @@ namespace A
             bool bClose = false;
             if (this.H != null) {
                 // Without View rights, no popup is touched and false is returned.
-                if (!Utils.CheckARTDocument(H, ImGearARTAccessRights.View)) {
+                if (!WJE.A(H, ImGearARTAccessRights.View)) {
                     return bClose;
                 }
 
@@ -159,7 +159,7 @@ namespace A
                     if (popupText != null) {
                         // Only popups the page allows editing are closed. Others stay open and do
                         // not affect the result.
-                        if (Utils.CheckARTDocument(H, ImGearARTAccessRights.Edit, tempMark)) {
+                        if (WJE.A(H, ImGearARTAccessRights.Edit, tempMark)) {
                             if (popupText.IsOpen) {
                                 bClose = true;
                             }

@@ -15,10 +15,10 @@ namespace A
   internal sealed class LJE : KJE
   {
     // Current mark editor
-    private QHE markEditor = null;
+    private AnnotationOperation markEditor = null;
 
     // Current Popup Text Edit Box
-    private VJE textEditor = null;
+    private TextEditPopup textEditor = null;
 
     // Resize type selected during Cursor Manage
     private ImGearResizeType selectedResizeType = ImGearResizeType.Point;
@@ -62,7 +62,7 @@ namespace A
     // Create New Editor
     private void CreateMarkEditor(ImGearARTPage artPage, ImGearARTMark mark)
     {
-      markEditor = new WHE(O, artPage, mark);
+      markEditor = new MoveMarksOperation(O, artPage, mark);
     }
 
     // Set the cursor resizer for the custom controller
@@ -111,25 +111,25 @@ namespace A
       ImGearAnnotatorMarkController controller = ImGearAnnotatorMarkController.GetCustomController(Q.EH);
       if (controller != null)
       {
-        controller.F = Q;
-        controller.G = Q.NF;
-        markEditor = new VHE(O, H, markType, mousePressArgs, controller);
-        ((VHE)markEditor).O += new VHE.UHE(OnMarkPropertyChanged);
+        controller.Annotator = Q;
+        controller.PageDisplay = Q.NF;
+        markEditor = new CreateMarkOperation(O, H, markType, mousePressArgs, controller);
+        ((CreateMarkOperation)markEditor).MarkCreated += new CreateMarkOperation.MarkCreatedEventHandler(OnMarkPropertyChanged);
       }
     }
 
     // Handler for text property window event
-    void OnMarkPropertyChanged(object sender, THE args)
+    void OnMarkPropertyChanged(object sender, MarkCreatedEventArgs args)
     {
       if (args.Mark is ImGearARTText)
       {
         // Create an editor
-        textEditor = new VJE(O, (ImGearARTText)args.Mark, Q, H);
+        textEditor = new TextEditPopup(O, (ImGearARTText)args.Mark, Q, H);
       }
       else if (args.Mark is ImGearARTPopupText)
       {
         // Create an editor
-        textEditor = new VJE(O, (ImGearARTPopupText)args.Mark, Q, H);
+        textEditor = new TextEditPopup(O, (ImGearARTPopupText)args.Mark, Q, H);
       }
     }
 
@@ -139,7 +139,7 @@ namespace A
       if (markEditor != null)
       {
         // The editor receives the collected points before it is dropped.
-        markEditor.T(B.G, B.H);
+        markEditor.Finish(B.G, B.H);
         markEditor = null;
       }
       // Points are cleared even when no editor was open.
@@ -210,13 +210,13 @@ namespace A
               return;
             }
 
-            controller.F = Q;
-            controller.G = Q.NF;
+            controller.Annotator = Q;
+            controller.PageDisplay = Q.NF;
 
-            // ManageCursor works through controller.G.ARTPage, so it is pointed at the page that
+            // ManageCursor works through controller.PageDisplay.ARTPage, so it is pointed at the page that
             // owns the mark and restored afterwards.
-            ImGearAnnotationPage storedAnnotationPage = controller.G.ARTPage;
-            controller.G.ARTPage = (ImGearAnnotationPage)markPage;
+            ImGearAnnotationPage storedAnnotationPage = controller.PageDisplay.ARTPage;
+            controller.PageDisplay.ARTPage = (ImGearAnnotationPage)markPage;
 
             ImGearAnnotatorMarkControllerData data = new ImGearAnnotatorMarkControllerData(controller);
             // The hit tolerance is half of EG() plus 3. For example, EG() of 4 gives 5.
@@ -226,7 +226,7 @@ namespace A
             selectedPointId = data.PointId;
             selectedResizeType = data.ResizeType;
 
-            controller.G.ARTPage = storedAnnotationPage;
+            controller.PageDisplay.ARTPage = storedAnnotationPage;
             return;
           }
 
@@ -253,9 +253,9 @@ namespace A
       // Check if Edit is in the Popup Text mode - deactivate it
       if (textEditor != null)
       {
-        if (textEditor.I == true)
+        if (textEditor.IsOpen == true)
         {
-          textEditor.R();
+          textEditor.CommitAndClose();
           textEditor = null;
           CloseEditor(true);
           this.B.J(x, y);
@@ -263,7 +263,7 @@ namespace A
       }
 
       // Check if a mark is being drawn point by point
-      if (markEditor is VHE)
+      if (markEditor is CreateMarkOperation)
       {
         // Multi-point marks add a point per click. A click accepted as the magnetic last point
         // ends the point list and passes it to the editor.
@@ -275,7 +275,7 @@ namespace A
           {
             this.B.Q();
             this.B.P(x, y, true);
-            markEditor.S(this.B.G, this.B.H);
+            markEditor.Track(this.B.G, this.B.H);
           }
         }
         else
@@ -310,13 +310,13 @@ namespace A
             {
               CloseEditor(true);
               // Create an editor
-              textEditor = new VJE(O, textMark, Q, H);
+              textEditor = new TextEditPopup(O, textMark, Q, H);
               return;
             }
             else if (popupMark != null)
             {
               CloseEditor(true);
-              textEditor = new VJE(O, popupMark, Q, H);
+              textEditor = new TextEditPopup(O, popupMark, Q, H);
               return;
             }
           }
@@ -441,26 +441,26 @@ namespace A
 
       // Finish moving/resizing a selection
       bool Annotate = true;
-      if (markEditor is VHE)
+      if (markEditor is CreateMarkOperation)
       {
-        VHE EditorControl = markEditor as VHE;
+        CreateMarkOperation EditorControl = markEditor as CreateMarkOperation;
         // False means the editor still expects more points, so the session stays open.
-        if (EditorControl.BB(this.B.G, this.B.H) == false)
+        if (EditorControl.CanCreateMark(this.B.G, this.B.H) == false)
           return;
 
-        if (EditorControl.X == true)
+        if (EditorControl.IsMultiPoint == true)
         {
           // A drawn mark with at least three points is finished on release.
           if (this.B.H == true && this.B.G.Length >= 3)
             this.B.Q();
         }
 
-        if (EditorControl.Y == true)
+        if (EditorControl.IsFreehand == true)
         {
           this.B.Q();
         }
 
-        if (EditorControl.AB == true)
+        if (EditorControl.IsImage == true)
           Annotate = false;
 
         if (Q.DG() == false ||
@@ -477,7 +477,7 @@ namespace A
       // Perform the MouseMove logic again to enter the right state
       I(x, y);
 
-      if ((Q.DG() && Q.DH != CustomMarkType) || !(markEditor is VHE))
+      if ((Q.DG() && Q.DH != CustomMarkType) || !(markEditor is CreateMarkOperation))
         Q.KF(Annotate);
     }
 
@@ -520,19 +520,19 @@ namespace A
           // A custom editor gets O.M and O.L before each update.
           xhe.HB(O.M, O.L);
         }
-        markEditor.S(this.B.G, false);
-        if (markEditor is VHE)
+        markEditor.Track(this.B.G, false);
+        if (markEditor is CreateMarkOperation)
         {
           // For magnet actions, each move adds a point unless the point is accepted as the
           // magnetic last point.
-          if (((VHE)markEditor).W == MagnetActionType)
+          if (((CreateMarkOperation)markEditor).MarkType == MagnetActionType)
           {
             if (AcceptDoubleLeftButtonDownEvent(doubleX, doubleY) == false)
               this.B.P(doubleX, doubleY, false);
           }
         }
 
-        if (markEditor is WHE)
+        if (markEditor is MoveMarksOperation)
         {
           this.B.J(doubleX, doubleY);
         }
@@ -575,10 +575,10 @@ namespace A
     // Cancels creation of the current custom mark
     public void CB()
     {
-      VHE editor = markEditor as VHE;
+      CreateMarkOperation editor = markEditor as CreateMarkOperation;
       if (editor != null)
       {
-        editor.FB();
+        editor.Abort();
         markEditor = null;
         B.I();
         if (O.J.MG())
@@ -605,11 +605,11 @@ namespace A
     // Check if Editing points are about to change
     private void ChangeOfPointSettings()
     {
-      VHE editor = markEditor as VHE;
+      CreateMarkOperation editor = markEditor as CreateMarkOperation;
       if (editor != null)
       {
         // When X or Z is set, the points are finished and saved, then the view is redrawn.
-        if (editor.X || editor.Z)
+        if (editor.IsMultiPoint || editor.IsProtractor)
         {
           B.Q();
           CloseEditor(true);

@@ -291,7 +291,7 @@ namespace A {
             }
 
             // Convert for aspect ratio support
-            if (dImageResolution.Units == ImGearResolutionUnits.AspectRatio) {
+            if (dImageResolution.Units == ImGearResolutionUnits.NO_ABS) {
                 // An aspect ratio becomes inches: Y is fixed at 300 and X is scaled by the X/Y
                 // ratio, both with denominator 1000000. For example, X 2/1 and Y 1/1 give
                 // XNumerator 600000000 over 1000000, which is 600 per inch. The scaled value must
@@ -459,7 +459,7 @@ namespace A {
             if (markControllerData.PointId == -1) {
                 // Only PointId -1 resizes here. Other ids leave the mark unchanged.
                 ImGearRectangle origRect = mark.Bounds;
-                ImGearRectangle newRect = ResizeMarkRightBottom(point, origRect, markControllerData);
+                ImGearRectangle newRect = ResizeRectangle(point, origRect, markControllerData);
 
                 UpdateBounds(mark, newRect);
             }
@@ -519,17 +519,17 @@ namespace A {
             ImGearPoint[] ppts = CopyPoints(points);
 
             // Convert points to proper range
-            if (G != null) {
-                if (G.Page != null) {
-                    if (G.Page.DIB != null) {
+            if (PageDisplay != null) {
+                if (PageDisplay.Page != null) {
+                    if (PageDisplay.Page.DIB != null) {
                         ImGearPoint[] nppts = new ImGearPoint[2];
                         nppts[0] = new ImGearPoint(0, 0);
                         nppts[1] = new ImGearPoint(150, 100);  // Size of PopupText
 
                         // The size comes from the distance between the two converted corners, so
                         // it follows the current zoom.
-                        G.ConvertCoordinates(
-                            F, ImGearCoordConvModes.ImageToDevice, nppts);
+                        PageDisplay.ConvertCoordinates(
+                            F, ImGearCoordConvModes.IMAGE_TO_DEVICE, nppts);
 
                         ImGearARTPopupText popupText = mark as ImGearARTPopupText;
                         if (popupText != null) {

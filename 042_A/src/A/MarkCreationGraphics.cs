@@ -1,7 +1,6 @@
 using ImageGear.ART;
 using ImageGear.Core;
 using ImageGear.Windows.Controls;
-using ImageGear.Windows.Controls.Shape;
 using System.Windows.Controls;
 using System.Windows.Media;
 using System.Windows.Shapes;
@@ -298,7 +297,7 @@ namespace A
             // Fewer than three points fall back to a line, which needs exactly two.
             if (points.Length > 2)
             {
-                Path path = DIE.E(points, 0.6, this.color);
+                Path path = ImageGear.Windows.Controls.CubicSpline.CreateSplinePath(points, 0.6, this.color);
                 path.IsHitTestVisible = false;
 
                 this.canvas.Children.Add(path);

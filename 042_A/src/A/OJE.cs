@@ -59,7 +59,7 @@ namespace A
 
     public override ImGearARTMark DrawInProgressMark(ImGearARTMark mark, IEnumerable<ImGearPoint> points, ImGearARTPresentationState presentationState, ImGearAnnotatorCreateMarkData createMarkData)
     {
-      ImGearPoint[] pointsArray = ImGearAnnotatorMarkController.H(points);
+      ImGearPoint[] pointsArray = ImGearAnnotatorMarkController.CopyPoints(points);
       // Two points draw the starting line.
       if (pointsArray.Length == 2)
       {
@@ -96,7 +96,7 @@ namespace A
     public override bool CanCreateMark(IEnumerable<ImGearPoint> points, ImGearAnnotatorCreateMarkData createMarkData)
     {
       // A mark is created only with more than three points. Three points are not enough.
-      return ImGearAnnotatorMarkController.H(points).Length > 3;
+      return ImGearAnnotatorMarkController.CopyPoints(points).Length > 3;
     }
   }
 }

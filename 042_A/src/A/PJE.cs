@@ -74,7 +74,7 @@ namespace A
     public override ImGearARTMark DrawInProgressMark(ImGearARTMark mark, IEnumerable<ImGearPoint> points, ImGearARTPresentationState presentationState, ImGearAnnotatorCreateMarkData createMarkData)
     {
       // At least two points are required. Only the first two are used.
-      ImGearPoint[] pointsArray = ImGearAnnotatorMarkController.H(points);
+      ImGearPoint[] pointsArray = ImGearAnnotatorMarkController.CopyPoints(points);
       ((ImGearARTRectangle)mark).X = Math.Min(pointsArray[0].X, pointsArray[1].X);
       ((ImGearARTRectangle)mark).Y = Math.Min(pointsArray[0].Y, pointsArray[1].Y);
       ((ImGearARTRectangle)mark).Width = Math.Abs(pointsArray[1].X - pointsArray[0].X) + 1;

@@ -17,6 +17,14 @@ namespace A
 			return page.AccessController == null || page.AccessController.IsAccessAllowed(rights);
 		}
 
+		/// <summary>
+		/// True when the page grants the rights on the mark: a page without an access controller allows all.
+		/// </summary>
+		internal static bool A(ImGearARTPage page, ImGearARTAccessRights rights, ImGearARTMark mark)
+		{
+			return page.AccessController == null || page.AccessController.IsAccessAllowed(rights, mark);
+		}
+
 		internal static string B(int id)
 		{
 			return "#" + id;

@@ -119,14 +119,14 @@ namespace A
             {
                 ImGearDoublePoint[] aPoint = { new ImGearDoublePoint(point.X, point.Y) };
 
-                oPage.ConvertCoordinates(annotator.J, annotator.J.NF, ImGearCoordConvModes.WINDOW_TO_IMAGE, aPoint);
+                oPage.ConvertCoordinates(annotator.J, annotator.J.NF, ImGearCoordConvModes.DEVICE_TO_IMAGE, aPoint);
 
                 // Rounded to whole image pixels, so the point returned can move by up to half a
                 // pixel even when it lay inside.
                 ImGearPoint[] newPoints = { new ImGearPoint((int)Math.Round(aPoint[0].X), (int)Math.Round(aPoint[0].Y)) };
                 newPoints[0] = (ImGearPoint)Clip((IImGearPoint)newPoints[0]);
 
-                oPage.ConvertCoordinates(annotator.J, annotator.J.NF, ImGearCoordConvModes.IMAGE_TO_WINDOW, newPoints);
+                oPage.ConvertCoordinates(annotator.J, annotator.J.NF, ImGearCoordConvModes.IMAGE_TO_DEVICE, newPoints);
                 return (new System.Windows.Point(newPoints[0].X, newPoints[0].Y));
             }
             return point;
@@ -140,15 +140,27 @@ namespace A
                 // Cloned so the caller's window points are left unchanged; without clipping the
                 // original array itself is returned.
                 ImGearPoint[] tempPoints = (ImGearPoint[])points.Clone();
-                oPage.ConvertCoordinates(annotator.J, annotator.J.NF, ImGearCoordConvModes.WINDOW_TO_IMAGE, tempPoints);
+                oPage.ConvertCoordinates(annotator.J, annotator.J.NF, ImGearCoordConvModes.DEVICE_TO_IMAGE, tempPoints);
 
                 Clip(tempPoints);
 
-                oPage.ConvertCoordinates(annotator.J, annotator.J.NF, ImGearCoordConvModes.IMAGE_TO_WINDOW, tempPoints);
+                oPage.ConvertCoordinates(annotator.J, annotator.J.NF, ImGearCoordConvModes.IMAGE_TO_DEVICE, tempPoints);
 
                 return tempPoints;
             }
             return points;
+        }
+
+        /// <summary>IsOutsideImage, as the annotator base's states call it: whether a selection may not start at the point.</summary>
+        public bool OnSelect(IImGearPoint point)
+        {
+            return IsOutsideImage(point);
+        }
+
+        /// <summary>Clip, as the annotator base's states call it: keeps the points inside the image.</summary>
+        public void OnMove(ImGearPoint[] points)
+        {
+            Clip(points);
         }
 
         public bool IsOutsideImage(IImGearPoint point)

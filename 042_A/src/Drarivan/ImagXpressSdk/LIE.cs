@@ -45,7 +45,7 @@ namespace A
         /// <summary>
         /// Gets the mark this context menu works on.
         /// </summary>
-        public virtual ImGearARTMark GetSelectedMark()
+        public virtual ImGearARTMark D()
         {
             // Cut checks this for null before acting; copy, delete and the reorder commands pass
             // it straight to the page.
@@ -78,6 +78,14 @@ namespace A
             annotator.QF(ref menuItem);
         }
 
+        /// <summary>
+        /// Prepares a toggle entry: the item checks and unchecks itself when clicked.
+        /// </summary>
+        protected void Y(ref MenuItem menuItem)
+        {
+            menuItem.IsCheckable = true;
+        }
+
         // Try our best to clone the menu using the design mode menu as template
         public object CloneMenu(object element)
         {
@@ -89,7 +97,7 @@ namespace A
                 MenuItem newMenu = (MenuItem)CloneElement(element);
                 // Transform runs on the new item before its children are added, so each level is
                 // adjusted by the overridable Transform as it is built.
-                Transform(ref newMenu);
+                K(ref newMenu);
                 // Items that are neither menu items nor separators are dropped from the copy.
                 foreach (object subElement in ((MenuItem)element).Items)
                 {
@@ -129,7 +137,7 @@ namespace A
         {
             // Without a selected mark there is nothing to cut, so the undo stack is not touched
             // either.
-            if (GetSelectedMark() == null)
+            if (D() == null)
             {
                 return;
             }
@@ -142,7 +150,7 @@ namespace A
             annotator.PF();
 
             // Cut
-            Page.MarkCut(GetSelectedMark());
+            Page.MarkCut(D());
             // Cut, paste and delete pass false to KF, while the reorder and restyle commands pass
             // true.
             annotator.KF(false);
@@ -160,7 +168,7 @@ namespace A
             annotator.PF();
 
             // Copy
-            Page.MarkCopy(GetSelectedMark());
+            Page.MarkCopy(D());
         }
 
         /// <summary>
@@ -182,7 +190,7 @@ namespace A
         {
             ImGearARTPage Page = (ImGearARTPage)annotator.NF.ARTPage;
             // Removal is not preceded by the undo call that cut and copy make.
-            Page.MarkRemove(GetSelectedMark());
+            Page.MarkRemove(D());
 
             annotator.KF(false);
         }
@@ -193,7 +201,7 @@ namespace A
         public virtual void BringToFrontCommand()
         {
             ImGearARTPage Page = (ImGearARTPage)annotator.NF.ARTPage;
-            Page.MarkBringToFront(GetSelectedMark());
+            Page.MarkBringToFront(D());
 
             // Reordering only changes drawing order, and KF is called with true as for restyling.
             annotator.KF(true);
@@ -205,7 +213,7 @@ namespace A
         public virtual void SendToBackCommand()
         {
             ImGearARTPage Page = (ImGearARTPage)annotator.NF.ARTPage;
-            Page.MarkSendToBack(GetSelectedMark());
+            Page.MarkSendToBack(D());
 
             annotator.KF(true);
         }
@@ -219,7 +227,7 @@ namespace A
         /// and enabling/disabling the correct menus for each type of mark.
         /// </summary>
         /// <param name="menu">The menu item to update.</param>
-        protected virtual void Transform(ref MenuItem menu)
+        protected virtual void K(ref MenuItem menu)
         {
             // Subclasses override this to tick the entries matching their mark and fall back to it
             // for everything else.
@@ -232,7 +240,7 @@ namespace A
         /// classes whose marks have a width.
         /// </summary>
         /// <param name="width">The width that was chosen from the width menu.</param>
-        public virtual void WidthCommand(int width)
+        public virtual void L(int width)
         {
         }
 
@@ -240,7 +248,7 @@ namespace A
         /// Virtual method that is called when start head command is called.
         /// </summary>
         /// <param name="style">The style that was chosen from the start head command.</param>
-        public virtual void StartHeadCommand(ImGearARTLineHeadType style)
+        public virtual void M(ImGearARTLineHeadType style)
         {
         }
 
@@ -248,7 +256,7 @@ namespace A
         /// Virtual method that is called when end head command is called.
         /// </summary>
         /// <param name="style">The style that was chosen from the end head command.</param>
-        public virtual void EndHeadCommand(ImGearARTLineHeadType style)
+        public virtual void N(ImGearARTLineHeadType style)
         {
         }
 
@@ -257,7 +265,7 @@ namespace A
         /// classes whose marks have a pen style.
         /// </summary>
         /// <param name="style">The style that was chosen from the style command.</param>
-        public virtual void StyleCommand(ImGearARTPenStyle style)
+        public virtual void O(ImGearARTPenStyle style)
         {
         }
         #endregion
@@ -268,7 +276,7 @@ namespace A
         /// Virtual method that is called when the Text/Stamp text command is executed.
         /// </summary>
         /// <param name="width">The value that was chosen from the text menu.</param>
-        public virtual void TextCommand(int width)
+        public virtual void P(int width)
         {
         }
 
@@ -276,7 +284,7 @@ namespace A
         /// Virtual method that is called when the Text/Stamp orientation command is executed.
         /// </summary>
         /// <param name="orientation">The orientation that was chosen from the orientation menu.</param>
-        public virtual void OrientationCommand(ImGearOrientationModes orientation)
+        public virtual void Q(ImGearOrientationModes orientation)
         {
         }
 
@@ -284,7 +292,7 @@ namespace A
         /// Virtual method that is called when the Text/Stamp fit command is executed.
         /// </summary>
         /// <param name="fit">The fit mode that was chosen from the fit menu.</param>
-        public virtual void FitCommand(ImGearFitModes fit)
+        public virtual void R(ImGearFitModes fit)
         {
         }
 
@@ -292,7 +300,7 @@ namespace A
         /// Virtual method that is called when the Text/Stamp wrap command is executed.
         /// </summary>
         /// <param name="wrap">Whether the text wraps.</param>
-        public virtual void WrapCommand(bool wrap)
+        public virtual void S(bool wrap)
         {
         }
         #endregion
@@ -303,7 +311,7 @@ namespace A
         /// Virtual method that is called when the Button/Counter height command is executed.
         /// </summary>
         /// <param name="height">The height that was chosen from the menu.</param>
-        public virtual void HeightCommand(int height)
+        public virtual void T(int height)
         {
         }
 
@@ -311,7 +319,7 @@ namespace A
         /// Virtual method that is called when the Button/Counter width command is executed.
         /// </summary>
         /// <param name="width">The width that was chosen from the menu.</param>
-        public virtual void ButtonWidthCommand(int width)
+        public virtual void U(int width)
         {
         }
 
@@ -323,7 +331,7 @@ namespace A
         /// Virtual method that is called when the Protractor clockwise command is executed.
         /// </summary>
         /// <param name="clockwise">If the Protractor will open clockwise or counterclockwise.</param>
-        public virtual void ClockwiseCommand(bool clockwise)
+        public virtual void V(bool clockwise)
         {
         }
 
@@ -334,7 +342,7 @@ namespace A
         /// Virtual method that is called when the pin alignment change command is executed.
         /// </summary>
         /// <param name="alignment">The new pin alignment.</param>
-        public virtual void PinAlignmentCommand(ImGearARTPinAlignment alignment)
+        public virtual void W(ImGearARTPinAlignment alignment)
         {
         }
         #endregion

@@ -37,7 +37,7 @@ namespace A
 
         #region Transform
 
-        protected override void Transform(ref MenuItem menu)
+        protected override void K(ref MenuItem menu)
         {
             // If the Width option is clicked, check the width of the Line.
             if (menu.Command == annotator.SH)
@@ -74,7 +74,7 @@ namespace A
             // Otherwise, default to the base Transform method.
             else
             {
-                base.Transform(ref menu);
+                base.K(ref menu);
             }
         }
         #endregion
@@ -82,7 +82,7 @@ namespace A
 
         #region Overriden Commands
 
-        public override void WidthCommand(int width)
+        public override void L(int width)
         {
             // Negative widths are ignored and the annotator is not refreshed.
             if (width >= 0)
@@ -92,7 +92,7 @@ namespace A
             }
         }
 
-        public override void StyleCommand(ImGearARTPenStyle style)
+        public override void O(ImGearARTPenStyle style)
         {
             curve.Style = style;
             annotator.KF(true);
@@ -103,7 +103,7 @@ namespace A
         /// <summary>
         /// Overridden so the base cut, copy, delete and reorder commands act on this curve.
         /// </summary>
-        public override ImGearARTMark GetSelectedMark()
+        public override ImGearARTMark D()
         {
             return curve;
         }

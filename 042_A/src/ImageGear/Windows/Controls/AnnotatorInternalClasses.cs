@@ -16,6 +16,8 @@ using ImageGear.ART;
 using ImageGear.Core;
 using ImageGear.Display;
 using A;
+// the annotator of this generation's states is the annotator view BIE
+using ImGearAnnotator = A.BIE;
 
 namespace ImageGear.Windows.Controls
 {    
@@ -1067,8 +1069,8 @@ namespace ImageGear.Windows.Controls
             ImGearAnnotatorMarkController markController = ImGearAnnotatorMarkController.GetCustomController(markEditor.GetType().Name);
             if (markController != null)
             {
-                markController.ImGearAnnotator = ImGearAnnotator;
-                markController.ImGearDisplayManager = ImGearAnnotator.DisplayManager;
+                markController.Annotator = ImGearAnnotator;
+                markController.PageDisplay = ImGearAnnotator.DisplayManager;
                 return markController.GetPropertiesWindow();
             }                        
             return null;

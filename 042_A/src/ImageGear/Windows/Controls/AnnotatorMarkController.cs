@@ -6,6 +6,7 @@ using System.Windows.Controls;
 
 using ImageGear.ART;
 using ImageGear.Core;
+using A;
 
 namespace ImageGear.Windows.Controls
 {
@@ -24,7 +25,7 @@ namespace ImageGear.Windows.Controls
 
         public override IImGearMarkEditorWindow GetPropertiesWindow()
         {
-            return new MarkEditorWindow();
+            return new YIE();
         }
 
         public override ImGearARTMark CreateInProgressMark(ImGearAnnotatorCreateMarkData createMarkData)
@@ -35,7 +36,7 @@ namespace ImageGear.Windows.Controls
         public override ImGearARTMark DrawInProgressMark(ImGearARTMark mark, IEnumerable<ImGearPoint> points, ImGearARTPresentationState presentationState, ImGearAnnotatorCreateMarkData createMarkData)
         {
             //Scale Points
-            ImGearPoint[] scaledPoints = ImGearAnnotatorMarkController.GetScaledPoints(points);
+            ImGearPoint[] scaledPoints = ImGearAnnotatorMarkController.CopyPoints(points);
 
 
             if (((ImGearARTCurve)mark).SelectionPoints.Count < scaledPoints.Length)
@@ -56,7 +57,7 @@ namespace ImageGear.Windows.Controls
         public override bool CanCreateMark(IEnumerable<ImGearPoint> points, ImGearAnnotatorCreateMarkData createMarkData)
         {
             //Scale Points
-            ImGearPoint[] scaledPoints = ImGearAnnotatorMarkController.GetScaledPoints(points);
+            ImGearPoint[] scaledPoints = ImGearAnnotatorMarkController.CopyPoints(points);
 
             // A curve needs a double click and at least three points before it is finished.
             if (createMarkData.IsDoubleClick && scaledPoints.Length >= 3)
@@ -116,7 +117,7 @@ namespace ImageGear.Windows.Controls
 
         public override IImGearMarkEditorWindow GetPropertiesWindow()
         {
-            return new MarkEditorWindow();
+            return new YIE();
         }
 
         public override ImGearARTMark CreateInProgressMark(ImGearAnnotatorCreateMarkData createMarkData)
@@ -130,7 +131,7 @@ namespace ImageGear.Windows.Controls
         public override ImGearARTMark DrawInProgressMark(ImGearARTMark mark, IEnumerable<ImGearPoint> points, ImGearARTPresentationState presentationState, ImGearAnnotatorCreateMarkData createMarkData)
         {
             //Scale Points
-            ImGearPoint[] scaledPoints = ImGearAnnotatorMarkController.GetScaledPoints(points);
+            ImGearPoint[] scaledPoints = ImGearAnnotatorMarkController.CopyPoints(points);
 
             ((ImGearARTEllipse)mark).X = Math.Min(scaledPoints[0].X, scaledPoints[1].X);
             ((ImGearARTEllipse)mark).Y = Math.Min(scaledPoints[0].Y, scaledPoints[1].Y);

@@ -101,7 +101,7 @@ namespace ImageGear.Windows.Controls
             handlePoint[0].Y = point.Y;
             // The handle is converted to window space so the hit margin stays the same size on
             // screen at any zoom.
-            page.ConvertCoordinates(markControllerData.View, markControllerData.Display, ImGearCoordConvModes.IMAGE_TO_WINDOW, handlePoint);
+            page.ConvertCoordinates(markControllerData.View, markControllerData.Display, ImGearCoordConvModes.IMAGE_TO_DEVICE, handlePoint);
 
             ImGearDoublePoint[] corners = new ImGearDoublePoint[4];
             corners[0].X = handlePoint[0].X - markControllerData.ClickPrecision;
@@ -151,6 +151,21 @@ namespace ImageGear.Windows.Controls
         public virtual bool CanCreateMark(IEnumerable<ImGearPoint> points, ImGearAnnotatorCreateMarkData createMarkData)
         {
             return false;
+        }
+
+        // The points without the repeats: a point equal to the one before it is left out.
+        internal static ImGearPoint[] GetUniqPoints(IEnumerable<ImGearPoint> points)
+        {
+            List<ImGearPoint> result = new List<ImGearPoint>();
+            foreach (ImGearPoint point in points)
+            {
+                if (result.Count > 0 && result[result.Count - 1].X == point.X && result[result.Count - 1].Y == point.Y)
+                {
+                    continue;
+                }
+                result.Add(new ImGearPoint(point));
+            }
+            return result.ToArray();
         }
 
         // Copies the points into a new array.

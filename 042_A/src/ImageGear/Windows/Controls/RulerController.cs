@@ -1,6 +1,7 @@
 using System.Collections.Generic;
 using ImageGear.ART;
 using ImageGear.Core;
+using A;
 
 namespace ImageGear.Windows.Controls
 {
@@ -58,7 +59,7 @@ namespace ImageGear.Windows.Controls
 
             // For unknown units, Y is fixed at 300 dpi and X is scaled by the image's X/Y ratio so
             // that non-square pixels are still measured correctly.
-            if (resolution.Units == ImGearResolutionUnits.Unknown)
+            if (resolution.Units == ImGearResolutionUnits.NO_ABS)
             {
                 const int Core_ImGear24BitPixel = 3;
 

@@ -1,6 +1,7 @@
 using System.Collections.Generic;
 using ImageGear.ART;
 using ImageGear.Core;
+using A;
 
 namespace ImageGear.Windows.Controls
 {

@@ -5,13 +5,14 @@ using System.Windows.Media;
 using ImageGear.ART;
 using ImageGear.Core;
 using ImageGear.Display;
+using A;
 
 namespace ImageGear.Windows.Controls
 {
     internal class TextEditPopup
     {
         private Popup popup; // popup
-        private CIE textBox; // textbox
+        private ExtendedTextBox textBox; // textbox
         private AIE editedMark;
         private System.Action<string> applyText;
         private bool refocusPending;
@@ -19,6 +20,55 @@ namespace ImageGear.Windows.Controls
 
         private static float DisplayPpi = 96; // Display PPI
         private static float PrintPpi = 72; // Print PPI
+
+        /// <summary>Opens the editor over a text mark; what is typed becomes the mark's text.</summary>
+        public TextEditPopup(AIE manager, ImGearARTText mark, BIE view, ImGearARTPage page)
+            : this(manager, view, mark, mark.Text, mark.TextColor, mark.FillColor, delegate(string text) { mark.Text = text; })
+        {
+        }
+
+        /// <summary>Opens the editor over a popup text mark; what is typed becomes the mark's text.</summary>
+        public TextEditPopup(AIE manager, ImGearARTPopupText mark, BIE view, ImGearARTPage page)
+            : this(manager, view, mark, mark.Text, mark.TextColor, mark.FillColor, delegate(string text) { mark.Text = text; })
+        {
+        }
+
+        // Places a text box over the mark's bounds (converted to the view) in a popup, and focuses it.
+        private TextEditPopup(AIE manager, BIE view, ImGearARTMark mark, string text, IImGearRGBQuad textColor, IImGearRGBQuad fillColor, System.Action<string> applyText)
+        {
+            this.editedMark = manager;
+            this.view = view;
+            this.applyText = applyText;
+
+            ImGearRectangle bounds = mark.Bounds;
+            ImGearPoint[] corners = new ImGearPoint[] { new ImGearPoint(bounds.Left, bounds.Top), new ImGearPoint(bounds.Right, bounds.Bottom) };
+            if (view.NF != null)
+            {
+                view.NF.ConvertCoordinates((IImGearScrollableView)view, ImGearCoordConvModes.IMAGE_TO_DEVICE, corners);
+            }
+
+            this.textBox = new ExtendedTextBox(true);
+            this.textBox.Text = text ?? string.Empty;
+            this.textBox.AcceptsReturn = true;
+            this.textBox.TextWrapping = TextWrapping.Wrap;
+            this.textBox.Foreground = ToBrush(textColor);
+            this.textBox.Background = ToBrush(fillColor);
+            this.textBox.Width = System.Math.Max(System.Math.Abs(corners[1].X - corners[0].X), 1);
+            this.textBox.Height = System.Math.Max(System.Math.Abs(corners[1].Y - corners[0].Y), 1);
+
+            this.popup = new Popup();
+            this.popup.Child = this.textBox;
+            this.popup.PlacementTarget = view;
+            this.popup.Placement = PlacementMode.Custom;
+            this.popup.CustomPopupPlacementCallback = new CustomPopupPlacementCallback(PlacePopup);
+            this.popup.HorizontalOffset = System.Math.Min(corners[0].X, corners[1].X);
+            this.popup.VerticalOffset = System.Math.Min(corners[0].Y, corners[1].Y);
+            this.popup.StaysOpen = true;
+            this.popup.Closed += new System.EventHandler(OnPopupClosed);
+            this.textBox.LostFocus += new RoutedEventHandler(OnTextBoxLostFocus);
+            this.popup.IsOpen = true;
+            this.textBox.Focus();
+        }
 
         public bool IsOpen
         {
@@ -75,7 +125,7 @@ namespace ImageGear.Windows.Controls
 
         private void DisplayToImage(ImGearDoublePoint[] points)
         {
-           view.NF.ConvertCoordinates(view, ImGearCoordConvModes.DisplayToImage, points);
+           view.NF.ConvertCoordinates((IImGearScrollableView)view, ImGearCoordConvModes.DEVICE_TO_IMAGE, points);
         }
 
         public float ScaleFontSize(float fontSize, float resolution)

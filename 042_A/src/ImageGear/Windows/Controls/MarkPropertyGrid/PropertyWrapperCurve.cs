@@ -128,9 +128,7 @@ namespace ImageGear.Windows.Controls.MarkPropertyGrid
             this.resolution = res;
             this.untypedMark = mark;
             this.mark = (ImGearARTCurve)mark;
-            // Unlike the point wrapper, which uses a literal, the curve takes its display name
-            // from the shared markNames table at index 10.
-            this.MarkTypeName = markNames[10];
+            this.MarkTypeName = "Curve";
         }
     }
 }

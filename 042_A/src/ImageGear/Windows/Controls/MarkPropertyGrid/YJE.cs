@@ -295,7 +295,7 @@ namespace ImageGear.Windows.Controls.MarkPropertyGrid
                             try
                             {
                                 // Index 0 loads only the first page of a multi-page file.
-                                ImageGear.Core.ImGearPage loadedPage = ImageGear.Formats.ImGearFileFormats.LoadFileEx(file, 0);
+                                ImageGear.Core.ImGearPage loadedPage = ImageGear.Formats.ImGearFileFormats.LoadPage(file, 0);
                                 // The page is assigned only after a successful load. If the load
                                 // throws, the mark stays with no page and an empty file name.
                                 mark.Page = loadedPage;
