@@ -3,6 +3,9 @@ namespace ImageGear.Display
 	public enum ImGearScrollBarType
 	{
 		HORIZONTAL = 1,
-		VERTICAL
+		VERTICAL,
+		// the spellings the WPF and WinForms viewer controls (055, 060) use
+		Horizontal = HORIZONTAL,
+		Vertical = VERTICAL
 	}
 }
