@@ -193,6 +193,12 @@ namespace ImageGear.Display
             }
         }
 
+        /// <summary>Whether the selection handles of the marks are to be drawn (the viewer control sets it).</summary>
+        public bool HandlesEnabled { get; set; }
+
+        /// <summary>The size of a selection handle in pixels (the viewer control sets it from its annotation tool).</summary>
+        public double AnnotationHandleSize { get; set; }
+
         internal double RenderThreshold
         {
             get
