@@ -2297,7 +2297,7 @@ namespace ImageGear.Windows.Controls
     {
       var format = ImGearFileFormats.Detect(strm);
 
-      return format.ID == ImGearFormats.TIFF;
+      return format.FormatId == ImGearFormats.TIFF;
     }
 
     /// <summary>
@@ -2309,9 +2309,9 @@ namespace ImageGear.Windows.Controls
     {
       ImGearPDF.Initialize();
 
-      ImGearPage tiffPage = ImGearFileFormats.D(strm, pageNumber);
+      ImGearPage tiffPage = ImGearFileFormats.LoadPage(strm, pageNumber);
       MemoryStream memoryStream = new MemoryStream();
-      ImGearFileFormats.I(tiffPage, memoryStream, 0, ImGearSavingModes.OVERWRITE, ImGearSavingFormats.PDF);
+      ImGearFileFormats.SavePage(tiffPage, memoryStream, 0, ImGearSavingModes.OVERWRITE, ImGearSavingFormats.PDF);
       memoryStream.Position = 0;
 
       if (tiffPage is ImGearPDFPage)
@@ -2320,7 +2320,7 @@ namespace ImageGear.Windows.Controls
       }
 
       ImGearPDF.Terminate();
-      return ImGearFileFormats.D(memoryStream, 0);
+      return ImGearFileFormats.LoadPage(memoryStream, 0);
     }
 
     private bool requirementsMetValue = false;
@@ -2377,7 +2377,7 @@ namespace ImageGear.Windows.Controls
             return ProcessTiff((Stream)thumbnailImage, pageNumber);
           }
         }
-        return ImGearFileFormats.D((Stream)thumbnailImage, pageNumber);
+        return ImGearFileFormats.LoadPage((Stream)thumbnailImage, pageNumber);
 
       }
       else if (thumbnailImage is string)
@@ -2404,7 +2404,7 @@ namespace ImageGear.Windows.Controls
             }
           }
 
-          return ImGearFileFormats.D(strm, pageNumber);
+          return ImGearFileFormats.LoadPage(strm, pageNumber);
         }
       }
       else

@@ -107,7 +107,7 @@ namespace ImageGear.Windows.Controls
           {
             // A stream or a file path yields one entry per page, all sharing the same source and
             // differing only in page number. For example, a 3-page file gives pages 0, 1 and 2.
-            int iCount = ImGearFileFormats.GetPageCount(source as Stream);
+            int iCount = ImGearFileFormats.GetPageCount(source as Stream, ImGearFormats.UNKNOWN);
             for (int i = 0; i < iCount; i++)
             {
               ImGearThumbnailPage newItem = new ImGearThumbnailPage(source, i, caption);
@@ -125,7 +125,7 @@ namespace ImageGear.Windows.Controls
               // be read while another process holds the file open.
               using (FileStream fs = new FileStream(new string(source.ToString().ToCharArray()), FileMode.Open, FileAccess.Read, FileShare.ReadWrite))
               {
-                iCount = ImGearFileFormats.GetPageCount(fs);
+                iCount = ImGearFileFormats.GetPageCount(fs, ImGearFormats.UNKNOWN);
                 fs.Close();
               }
               for (int i = 0; i < iCount; i++)

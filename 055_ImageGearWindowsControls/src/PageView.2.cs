@@ -136,10 +136,10 @@ namespace ImageGear.Windows.Controls
                 }
                 switch (e.ScrollChangeType)
                 {
-                    case ImageGear.Display.ImGearScrollChangeType.Enabled:
+                    case ImageGear.Display.ImGearScrollChangeType.ScrollBarEnabledChanged:
                         switch (e.ScrollBarType)
                         {
-                            case ImageGear.Display.ImGearScrollBarType.HorizontalScrollBar:
+                            case ImageGear.Display.ImGearScrollBarType.HORIZONTAL:
                                 if (F)
                                 {
                                     // Enabled changes are applied only when F (or G for the
@@ -148,7 +148,7 @@ namespace ImageGear.Windows.Controls
                                     ElementHorizontalScrollBar.IsEnabled = e.IsEnabled;
                                 }
                                 break;
-                            case ImageGear.Display.ImGearScrollBarType.VerticalScrollBar:
+                            case ImageGear.Display.ImGearScrollBarType.VERTICAL:
                                 if (G)
                                 {
                                     ElementVerticalScrollBar.IsEnabled = e.IsEnabled;
@@ -156,10 +156,10 @@ namespace ImageGear.Windows.Controls
                                 break;
                         }
                         break;
-                    case ImageGear.Display.ImGearScrollChangeType.Visibility:
+                    case ImageGear.Display.ImGearScrollChangeType.ScrollBarVisibleChanged:
                         switch (e.ScrollBarType)
                         {
-                            case ImageGear.Display.ImGearScrollBarType.HorizontalScrollBar:
+                            case ImageGear.Display.ImGearScrollBarType.HORIZONTAL:
                                 if (ElementHorizontalScrollBar != null)
                                 {
                                     if (e.IsVisible)
@@ -186,7 +186,7 @@ namespace ImageGear.Windows.Controls
                                     }
                                 }
                                 break;
-                            case ImageGear.Display.ImGearScrollBarType.VerticalScrollBar:
+                            case ImageGear.Display.ImGearScrollBarType.VERTICAL:
                                 if (ElementVerticalScrollBar != null)
                                 {
                                     if (e.IsVisible)
@@ -227,7 +227,7 @@ namespace ImageGear.Windows.Controls
                             Update(true);
                         }
                         break;
-                    case ImageGear.Display.ImGearScrollChangeType.ScrollBar:
+                    case ImageGear.Display.ImGearScrollChangeType.PageScrolled:
                         SetScrollParams(e.ScrollBarType, e.ScrollInformation, e.Redraw);
                         // A redraw with annotations present also needs ManualUpdate to reposition
                         // the mark controls.
@@ -608,8 +608,8 @@ namespace ImageGear.Windows.Controls
                         {
                             try
                             {
-                                ImGearFileInformation fileInformation = ImGearFileFormats.Detect(imageOrPdfFileStream);
-                                if (fileInformation.ID != ImGearFormats.UNKNOWN || fileOpeningEventArgs.OpenImages)
+                                IImGearFormat fileInformation = ImGearFileFormats.Detect(imageOrPdfFileStream);
+                                if (fileInformation.FormatId != ImGearFormats.UNKNOWN || fileOpeningEventArgs.OpenImages)
                                 {
                                     if (fileOpeningEventArgs.OpenDocument)
                                     {

@@ -58,7 +58,7 @@ namespace ImageGear.Windows.Controls
 			// Math.Abs keeps width and height non-negative even when the converted corners swap
 			// order.
 			ImGearDoublePoint[] pS = new ImGearDoublePoint[2] { new ImGearDoublePoint(left, top), new ImGearDoublePoint(right, bottom) };
-			Display.ConvertCoordinates(this, ImGearCoordConvModes.DeviceToImage, pS);
+			Display.ConvertCoordinates(this, ImGearCoordConvModes.DEVICE_TO_IMAGE, pS);
 			int x = (int)Math.Round(pS[0].X);
 			int y = (int)Math.Round(pS[0].Y);
 			int width = Math.Abs(x - (int)Math.Round(pS[1].X));
@@ -531,11 +531,11 @@ namespace ImageGear.Windows.Controls
 			// so pts ends up as the point's offset inside W's unscrolled content.
 			pts[0].X = Convert.ToInt32(V.X);
 			pts[0].Y = Convert.ToInt32(V.Y);
-			Display.ConvertCoordinates(this, ImGearCoordConvModes.DeviceToImage, pts);
+			Display.ConvertCoordinates(this, ImGearCoordConvModes.DEVICE_TO_IMAGE, pts);
 			// Scrolling W to 0,0 first makes the following ImageToDevice conversion independent of
 			// W's previous scroll position.
 			ImGearScrollInfo scrollInfo = m_MagnifierWindow.Display.ScrollTo(m_MagnifierWindow, 0, 0);
-			m_MagnifierWindow.Display.ConvertCoordinates(m_MagnifierWindow, ImGearCoordConvModes.ImageToDevice, pts);
+			m_MagnifierWindow.Display.ConvertCoordinates(m_MagnifierWindow, ImGearCoordConvModes.IMAGE_TO_DEVICE, pts);
 
 			// Subtracting half the magnifier size centres the magnified point in W. For example, a
 			// point at 900,600 in W's content with a 200x150 magnifier scrolls W to 800,525.
@@ -640,12 +640,12 @@ namespace ImageGear.Windows.Controls
             // The destination is laid out top-left, and its scroll bars are hidden, so that
             // MoveMagnifier's scroll offsets map directly to the visible area. Scroll settings are
             // applied against W, so W must already be assigned before this call.
-            destinationDisplay.Layout.FitMode = ImGearFitModes.FitToDisplayArea;
-            destinationDisplay.Layout.Alignment.Horizontal = ImGearAlignmentHModes.AlignLeft;
-            destinationDisplay.Layout.Alignment.Vertical = ImGearAlignmentVModes.AlignTop;
+            destinationDisplay.Layout.FitMode = ImGearFitModes.FIT_TO_DEVICE;
+            destinationDisplay.Layout.Alignment.Horizontal = ImGearAlignmentHModes.LEFT;
+            destinationDisplay.Layout.Alignment.Vertical = ImGearAlignmentVModes.TOP;
             ImGearScrollInfo scrollInfo = new ImGearScrollInfo();
-            scrollInfo.Horizontal.Mode = ImGearScrollBarModes.NotVisible;
-            scrollInfo.Vertical.Mode = ImGearScrollBarModes.NotVisible;
+            scrollInfo.Horizontal.Mode = ImGearScrollBarModes.SCROLLBAR_DISABLE;
+            scrollInfo.Vertical.Mode = ImGearScrollBarModes.SCROLLBAR_DISABLE;
             destinationDisplay.UpdateScrollFrom(m_MagnifierWindow, scrollInfo);
 
             destinationDisplay.AntiAliasing.Method = sourceDisplay.AntiAliasing.Method;

@@ -463,7 +463,7 @@ namespace ImageGear.Windows.Controls
 					if (Display != null)
 					{
 						Display.ImGearScrollInfo scrollInfo = Display.GetScrollInfo(this);
-						scrollInfo.Horizontal.Mode = state ? IG.ImGearScrollBarModes.Display : IG.ImGearScrollBarModes.Hide;
+						scrollInfo.Horizontal.Mode = state ? IG.ImGearScrollBarModes.SCROLLBAR_ENABLE : IG.ImGearScrollBarModes.SCROLLBAR_DISABLE;
 
 						Display.UpdateScrollFrom(this, scrollInfo);
 					}
@@ -490,7 +490,7 @@ namespace ImageGear.Windows.Controls
 					if (Display != null)
 					{
 						Display.ImGearScrollInfo scrollInfo = Display.GetScrollInfo(this);
-						scrollInfo.Vertical.Mode = state ? IG.ImGearScrollBarModes.Display : IG.ImGearScrollBarModes.Hide;
+						scrollInfo.Vertical.Mode = state ? IG.ImGearScrollBarModes.SCROLLBAR_ENABLE : IG.ImGearScrollBarModes.SCROLLBAR_DISABLE;
 
 						Display.UpdateScrollFrom(this, scrollInfo);
 					}    
@@ -529,12 +529,12 @@ namespace ImageGear.Windows.Controls
 				case IG.ImGearScrollBarType.Horizontal:
 					switch (scrollMode)
 					{
-						case IG.ImGearScrollBarModes.Hide:
+						case IG.ImGearScrollBarModes.SCROLLBAR_DISABLE:
 							ElementHorizontalScrollBar.Visibility = Visibility.Collapsed;
 							ElementVerticalScrollBar.SetValue(FrameworkElement.MarginProperty, new Thickness(0, 0, 0, 0));
 							break;
 
-						case IG.ImGearScrollBarModes.Display:
+						case IG.ImGearScrollBarModes.SCROLLBAR_ENABLE:
 							break;
 						
 						default:
@@ -559,12 +559,12 @@ namespace ImageGear.Windows.Controls
 				case IG.ImGearScrollBarType.Vertical:
 					switch (scrollMode)
 					{
-						case IG.ImGearScrollBarModes.Hide:
+						case IG.ImGearScrollBarModes.SCROLLBAR_DISABLE:
 							ElementVerticalScrollBar.Visibility = Visibility.Collapsed;                                                
 							ElementHorizontalScrollBar.SetValue(FrameworkElement.MarginProperty, new Thickness(0, 0, 0, 0));                               						
 							break;
 
-						case IG.ImGearScrollBarModes.Display:
+						case IG.ImGearScrollBarModes.SCROLLBAR_ENABLE:
 							break;
 						
 						default:
@@ -685,20 +685,20 @@ namespace ImageGear.Windows.Controls
 
 				switch (FitMode)
 				{
-					case IG.ImGearFitModes.FitToWindow:
-						Display.Layout.FitMode = IG.ImGearFitModes.FitToWindow;
+					case IG.ImGearFitModes.FIT_TO_DEVICE:
+						Display.Layout.FitMode = IG.ImGearFitModes.FIT_TO_DEVICE;
 						break;
 
-					case IG.ImGearFitModes.FitToWidth:
-						Display.Layout.FitMode = IG.ImGearFitModes.FitToWidth;
+					case IG.ImGearFitModes.FIT_TO_WIDTH:
+						Display.Layout.FitMode = IG.ImGearFitModes.FIT_TO_WIDTH;
 						break;
 
-					case IG.ImGearFitModes.FitToHeight:
-						Display.Layout.FitMode = IG.ImGearFitModes.FitToHeight;
+					case IG.ImGearFitModes.FIT_TO_HEIGHT:
+						Display.Layout.FitMode = IG.ImGearFitModes.FIT_TO_HEIGHT;
 						break;
 
-					case IG.ImGearFitModes.FitToNone:
-						Display.Layout.FitMode = IG.ImGearFitModes.FitToNone;
+					case IG.ImGearFitModes.ACTUAL_SIZE:
+						Display.Layout.FitMode = IG.ImGearFitModes.ACTUAL_SIZE;
 						break;
 				}
                 
@@ -734,13 +734,13 @@ namespace ImageGear.Windows.Controls
 			// Boolean are ignored.
 			if ((Boolean)A)
 			{
-				Display.AntiAliasing.Method = IG.ImGearAliasModes.Normal;
-				Display.ColorAntiAliasing.Method = IG.ImGearColorAliasModes.Normal;
+				Display.AntiAliasing.Method = IG.ImGearAliasModes.SCALE_TO_GRAY;
+				Display.ColorAntiAliasing.Method = IG.ImGearColorAliasModes.INTERPOLATE;
 			}
 			else
 			{
-				Display.AntiAliasing.Method = IG.ImGearAliasModes.None;
-				Display.ColorAntiAliasing.Method = IG.ImGearColorAliasModes.None;
+				Display.AntiAliasing.Method = IG.ImGearAliasModes.NONE;
+				Display.ColorAntiAliasing.Method = IG.ImGearColorAliasModes.NONE;
 			}
 
 			Update();
@@ -771,9 +771,9 @@ namespace ImageGear.Windows.Controls
 				return;
 
 			if ((Boolean)A)
-				Display.Resampling.Method = IG.ImGearResampleModes.Normal;
+				Display.Resampling.Method = IG.ImGearResampleModes.BILINEAR;
 			else
-				Display.Resampling.Method = IG.ImGearResampleModes.None;
+				Display.Resampling.Method = IG.ImGearResampleModes.NONE;
 
 			Update();
 		}
@@ -897,8 +897,8 @@ namespace ImageGear.Windows.Controls
 			if (window == null)
 				return;
 
-			if (window is ImageGear.Presentation.Markers.Mark.MarkEditorWindow)
-				((ImageGear.Presentation.Markers.Mark.MarkEditorWindow)window).PageResolution = this.Display.Page.DIB.ImageResolution;
+			if (window is global::A.YIE)
+				((global::A.YIE)window).PageResolution = this.Display.Page.DIB.ImageResolution;
 
 			if (window != null)
 			{
@@ -1078,7 +1078,7 @@ namespace ImageGear.Windows.Controls
 				return false;
 			// Reordering needs at least two marks on the page. With one or none the command is
 			// disabled.
-			if (Display.ARTPage.MarkCount <= 1)
+			if (((ImageGear.ART.ImGearARTPage)Display.ARTPage).MarkCount <= 1)
 				return false;
 
 			return true;
@@ -1112,7 +1112,7 @@ namespace ImageGear.Windows.Controls
 		{
 			if (Display == null || Display.ARTPage == null)
 				return false;
-			if (Display.ARTPage.MarkCount <= 1)
+			if (((ImageGear.ART.ImGearARTPage)Display.ARTPage).MarkCount <= 1)
 				return false;
 
 			return true;

@@ -1181,7 +1181,7 @@ namespace ImageGear.Windows.Controls
                 SetBindingContextMenuCheckedItem(ref menuItem);
                 // Anti-aliasing counts as on when either text anti-aliasing or 8-bit colour
                 // anti-aliasing is active.
-                if (Display.AntiAliasing.Method == ImGearAliasModes.Text || Display.ColorAntiAliasing.Method == ImGearColorAliasModes.AAColor_8_BIT)
+                if (Display.AntiAliasing.Method == ImGearAliasModes.SCALE_TO_GRAY || Display.ColorAntiAliasing.Method == ImGearColorAliasModes.INTERPOLATE)
                 {
                     menuItem.IsChecked = true;
                 }
@@ -1189,7 +1189,7 @@ namespace ImageGear.Windows.Controls
             else if (menuItem.Command == SetResampleCommand)
             {
                 SetBindingContextMenuCheckedItem(ref menuItem);
-                if (Display.Resampling.Method == ImGearResampleModes.Bicubic)
+                if (Display.Resampling.Method == ImGearResampleModes.BILINEAR)
                 {
                     menuItem.IsChecked = true;
                 }
