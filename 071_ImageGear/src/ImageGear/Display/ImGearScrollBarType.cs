@@ -4,7 +4,7 @@ namespace ImageGear.Display
 	{
 		HORIZONTAL = 1,
 		VERTICAL,
-		// the spellings the WPF and WinForms viewer controls (055, 060) use
+		// the spellings the WinForms and WPF controls (055, 060) use
 		Horizontal = HORIZONTAL,
 		Vertical = VERTICAL
 	}

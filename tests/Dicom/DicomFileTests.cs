@@ -1,0 +1,175 @@
+using System;
+using System.IO;
+using System.Text;
+using ImageGear.Core;
+using ImageGear.Formats;
+using ImageGear.Formats.DICOM;
+using Xunit;
+
+namespace Tests.Dicom;
+
+// Issue 11's file jobs: DICOM data sets made here (no preamble, little endian) loaded through ImGearFileFormats with the
+// DICOM filter registered; the codec reads each element by the type the DICOM data dictionary gives its tag.
+public class DicomFileTests
+{
+    private static readonly IImGearFormat Dicom = ImGearDICOM.CreateDICOMFormat();
+
+    static DicomFileTests()
+    {
+        ImGearFileFormats.Filters.Add(Dicom);
+    }
+
+    // A bare data set of an 8-bit MONOCHROME2 image, implicit or explicit VR little endian.
+    private static byte[] DataSet(int columns, int rows, byte[] pixels, bool explicitVR)
+    {
+        return DataSet(columns, rows, 8, 8, pixels, explicitVR, null);
+    }
+
+    // A bare data set of a MONOCHROME2 image of the given bits allocated and stored, with a CT window and rescale
+    // (center\width, intercept) when given.
+    private static byte[] DataSet(int columns, int rows, int allocated, int stored, byte[] pixels, bool explicitVR, string[] window)
+    {
+        MemoryStream stream = new MemoryStream();
+        BinaryWriter w = new BinaryWriter(stream);
+        void Element(ushort group, ushort element, string vr, byte[] value)
+        {
+            w.Write(group);
+            w.Write(element);
+            if (explicitVR)
+            {
+                w.Write(Encoding.ASCII.GetBytes(vr));
+                if (vr == "OB" || vr == "OW")
+                {
+                    w.Write((ushort)0);
+                    w.Write(value.Length);
+                }
+                else
+                    w.Write((ushort)value.Length);
+            }
+            else
+                w.Write(value.Length);
+            w.Write(value);
+        }
+        void US(ushort element, int value) => Element(0x0028, element, "US", BitConverter.GetBytes((ushort)value));
+        Element(0x0008, 0x0060, "CS", Encoding.ASCII.GetBytes("OT"));
+        US(0x0002, 1);
+        Element(0x0028, 0x0004, "CS", Encoding.ASCII.GetBytes("MONOCHROME2 "));
+        US(0x0010, rows);
+        US(0x0011, columns);
+        US(0x0100, allocated);
+        US(0x0101, stored);
+        US(0x0102, stored - 1);
+        US(0x0103, 0);
+        if (window != null)
+        {
+            Element(0x0028, 0x1050, "DS", Encoding.ASCII.GetBytes(window[0]));
+            Element(0x0028, 0x1051, "DS", Encoding.ASCII.GetBytes(window[1]));
+            Element(0x0028, 0x1052, "DS", Encoding.ASCII.GetBytes(window[2]));
+            Element(0x0028, 0x1053, "DS", Encoding.ASCII.GetBytes("1 "));
+        }
+        Element(0x7FE0, 0x0010, allocated > 8 ? "OW" : "OB", pixels);
+        return stream.ToArray();
+    }
+
+    private static byte[] Ramp(int columns, int rows)
+    {
+        byte[] pixels = new byte[columns * rows];
+        for (int i = 0; i < pixels.Length; i++)
+            pixels[i] = (byte)(i * 7);
+        return pixels;
+    }
+
+    private static void AssertPixels(ImGearRasterPage page, int columns, int rows, byte[] pixels)
+    {
+        Assert.Equal(columns, page.DIB.Width);
+        Assert.Equal(rows, page.DIB.Height);
+        for (int y = 0; y < rows; y++)
+            for (int x = 0; x < columns; x++)
+                Assert.Equal(pixels[y * columns + x], page.DIB.GetPixelCopy(x, y)[0]);
+    }
+
+    [Fact]
+    public void ImplicitVRDataSetLoadsWithItsPixels()
+    {
+        byte[] pixels = Ramp(16, 12);
+        ImGearRasterPage page = (ImGearRasterPage)ImGearFileFormats.LoadPage(new MemoryStream(DataSet(16, 12, pixels, false)), 0);
+
+        AssertPixels(page, 16, 12, pixels);
+    }
+
+    // A 12-bit CT image in 16-bit words loads as a 12-bit grey page, its window and rescale as the page's display
+    // settings.
+    [Fact]
+    public void SixteenBitDataSetLoadsWithItsWindow()
+    {
+        byte[] pixels = new byte[16 * 12 * 2];
+        for (int i = 0; i < 16 * 12; i++)
+            BitConverter.GetBytes((ushort)(i * 21)).CopyTo(pixels, 2 * i);
+        byte[] data = DataSet(16, 12, 16, 12, pixels, false, new[] { "40", "400 ", "-1024 " });
+
+        ImGearRasterPage page = (ImGearRasterPage)ImGearFileFormats.LoadPage(new MemoryStream(data), 0);
+
+        Assert.Equal(new[] { 12 }, page.DIB.ChannelDepths);
+        Assert.Equal(5 * 21, page.DIB.GetPixelCopy(5, 0)[0]);
+        Assert.Equal(191 * 21, page.DIB.GetPixelCopy(15, 11)[0]);
+        ImGearDICOMDisplaySettings settings = (ImGearDICOMDisplaySettings)page.DICOMDisplaySettings;
+        Assert.Equal(40, settings.VOI.Window.Center);
+        Assert.Equal(400, settings.VOI.Window.Width);
+        Assert.Equal(-1024.0, settings.Modality.Rescale.Intercept);
+    }
+
+    // Explicit VR is told from implicit by each element's VR matching the one the dictionary gives its tag.
+    [Fact]
+    public void ExplicitVRDataSetIsDetectedAndLoads()
+    {
+        byte[] pixels = Ramp(16, 12);
+        ImGearRasterPage page = (ImGearRasterPage)ImGearFileFormats.LoadPage(new MemoryStream(DataSet(16, 12, pixels, true)), 0);
+
+        AssertPixels(page, 16, 12, pixels);
+    }
+
+    // A page saved as DICOM reads back with the image tags the writer puts in and its pixels, but for the
+    // evaluation cross (run unlicensed, a saved page is the evaluation copy: crossed corner to corner in black).
+    // Saved as a bare data set: the Part 10 file the default parameters write starts with the signature, a hidden
+    // string the reader can't match (so it reads no Part 10 file); the codec's sixth parameter (write the meta
+    // information header) is off.
+    [Fact]
+    public void SavedPageLoadsBackWithItsTags()
+    {
+        byte[] pixels = Ramp(16, 12);
+        ImGearRasterPage page = (ImGearRasterPage)ImGearFileFormats.LoadPage(new MemoryStream(DataSet(16, 12, pixels, false)), 0);
+        MemoryStream saved = new MemoryStream();
+        Dicom.Parameters[5].Value = false;
+        try
+        {
+            ImGearFileFormats.SavePage(page, saved, 0, ImGearSavingModes.OVERWRITE, (ImGearSavingFormats)ImGearFormats.DICOM);
+        }
+        finally
+        {
+            Dicom.Parameters[5].Value = true;
+        }
+
+        saved.Position = 0;
+        ImGearRasterPage back = (ImGearRasterPage)ImGearFileFormats.LoadPage(saved, 0);
+
+        Assert.Equal(16, back.DIB.Width);
+        Assert.Equal(12, back.DIB.Height);
+        Assert.Equal(0, back.DIB.GetPixelCopy(15, 0)[0]);
+        Assert.Equal(0, back.DIB.GetPixelCopy(0, 11)[0]);
+        int kept = 0;
+        for (int y = 0; y < 12; y++)
+            for (int x = 0; x < 16; x++)
+            {
+                int value = back.DIB.GetPixelCopy(x, y)[0];
+                if (value != 0)
+                {
+                    Assert.Equal(pixels[y * 16 + x], value);
+                    kept++;
+                }
+            }
+        Assert.True(kept > 150);
+        ImGearMetadataNodeList tags = ((ImGearMetadataTree)back.Metadata.Child).Children;
+        Assert.Equal((ushort)8, ((ImGearMetadataLeaf)tags.LookUp(new Enum[] { ImGearDICOMTagsIDs.DataSet, ImGearDICOMTagsIDs.BitsAllocated })).Data);
+        Assert.Equal("OT", ((ImGearMetadataLeaf)tags.LookUp(new Enum[] { ImGearDICOMTagsIDs.DataSet, ImGearDICOMTagsIDs.Modality })).Data);
+    }
+}
