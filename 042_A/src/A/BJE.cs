@@ -29,7 +29,7 @@ namespace A
             rows.ColumnDefinitions.Add(new ColumnDefinition { Width = new GridLength(1, GridUnitType.Star) });
 
             Button closeButton = new Button();
-            closeButton.Content = WJE.B(1);
+            closeButton.Content = "Close";
             closeButton.HorizontalAlignment = HorizontalAlignment.Right;
             closeButton.Click += delegate { OnRequestClose(); };
 
