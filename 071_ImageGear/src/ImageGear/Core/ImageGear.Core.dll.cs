@@ -510,7 +510,10 @@ namespace ImageGear.Core
 		TopRightFlipped = TOP_RIGHT,
 		BottomLeftFlipped = BOTTOM_LEFT,
 		LeftTopFlipped = LEFT_TOP,
-		RigthBottomFlipped = RIGHT_BOTTOM
+		RigthBottomFlipped = RIGHT_BOTTOM,
+		// the spellings the WinForms annotation controllers (004) use
+		LeftTop = LEFT_TOP,
+		RightBottom = RIGHT_BOTTOM
 	}
 	/// <summary>
 	/// PERCEPTUAL is 0 and is therefore the default value.
