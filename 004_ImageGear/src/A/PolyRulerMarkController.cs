@@ -57,7 +57,7 @@ namespace A
 			// Unspecified units are rewritten as DPI, with Y fixed at 300 and X scaled by the X/Y
 			// ratio. Example: X 2/1 and Y 1/1 give 600000000/1000000, so 600 DPI beside 300 DPI,
 			// and the aspect is kept. The int cast holds only for ratios below about 7.
-			if (resolution.Units == ImGearResolutionUnits.Unspecified)
+			if (resolution.Units == ImGearResolutionUnits.NO_ABS)
 			{
 				resolution.XNumerator = (int)(3E+08 * ((double)resolution.XNumerator / (double)resolution.XDenominator) / ((double)resolution.YNumerator / (double)resolution.YDenominator));
 				resolution.XDenominator = 1000000;

@@ -77,7 +77,7 @@ namespace A
 						new ImGearPoint(0, 0),
 						new ImGearPoint(150, 100)
 					};
-					display.ConvertCoordinates(createData.Annotator.PageView, ImGearCoordConvModes.DIBToScreen, sizePoints);
+					display.ConvertCoordinates(createData.Annotator.PageView, ImGearCoordConvModes.IMAGE_TO_DEVICE, sizePoints);
 					ImGearARTPopupText popupText = mark as ImGearARTPopupText;
 					if (popupText != null)
 					{

@@ -49,7 +49,7 @@ namespace A
 			}
 			// Unspecified units become DPI, with Y at 300 and X scaled to keep the X/Y ratio.
 			// Example: X 1/1 and Y 2/1 give X 150 DPI.
-			if (resolution.Units == ImGearResolutionUnits.Unspecified)
+			if (resolution.Units == ImGearResolutionUnits.NO_ABS)
 			{
 				resolution.XNumerator = (int)(3E+08 * ((double)resolution.XNumerator / (double)resolution.XDenominator) / ((double)resolution.YNumerator / (double)resolution.YDenominator));
 				resolution.XDenominator = 1000000;

@@ -43,7 +43,7 @@ namespace ImageGear.ART.Forms {
                         new ImGearPoint(_mm.PageView.Width, _mm.PageView.Height)
                     };
                     _mm.ARTPage.ConvertCoordinates((IImGearScrollableView)(_mm.PageView), _mm.PageView.Display, _mm.DisplayRectangle,
-                        ImGearCoordConvModes.eIDAP_VIEW_TO_IMAGE, ptsDst);
+                        ImGearCoordConvModes.DEVICE_TO_IMAGE, ptsDst);
                     int xMin = Math.Min(ptsDst[0].X, ptsDst[1].X);
                     int xMax = Math.Max(ptsDst[0].X, ptsDst[1].X);
                     int yMin = Math.Min(ptsDst[0].Y, ptsDst[1].Y);
@@ -96,10 +96,10 @@ namespace ImageGear.ART.Forms {
                 || _mm.InteractionArea == ImGearARTInteractionArea.View) {
                 ImGearPoint[] pts ={ new ImGearPoint(p.X, p.Y) };
                 _mm.ARTPage.ConvertCoordinates((IImGearScrollableView)(_mm.PageView), _mm.PageView.Display, _mm.DisplayRectangle,
-                        ImGearCoordConvModes.eIDAP_VIEW_TO_IMAGE, pts);
+                        ImGearCoordConvModes.DEVICE_TO_IMAGE, pts);
                 pts[0] = (ImGearPoint)ConvertBounds((IImGearPoint)pts[0]);
                 _mm.ARTPage.ConvertCoordinates((IImGearScrollableView)(_mm.PageView), _mm.PageView.Display, _mm.DisplayRectangle,
-                     ImGearCoordConvModes.eIDAP_IMAGE_TO_VIEW, pts);
+                     ImGearCoordConvModes.IMAGE_TO_DEVICE, pts);
 
                 return new Point(pts[0].X, pts[0].Y);
             }
@@ -115,7 +115,7 @@ namespace ImageGear.ART.Forms {
                 int h = _mm.PageView.Display.Page.DIB.Height;
                 ImGearPoint[] ptsSrc ={ new ImGearPoint(p.X, p.Y) };
                 _mm.ARTPage.ConvertCoordinates((IImGearScrollableView)(_mm.PageView), _mm.PageView.Display, _mm.DisplayRectangle,
-                    ImGearCoordConvModes.eIDAP_VIEW_TO_IMAGE, ptsSrc);
+                    ImGearCoordConvModes.DEVICE_TO_IMAGE, ptsSrc);
                 if (ptsSrc[0].X < 0 || ptsSrc[0].Y < 0 || ptsSrc[0].X > w || ptsSrc[0].Y > h)
                     return true;
                 else

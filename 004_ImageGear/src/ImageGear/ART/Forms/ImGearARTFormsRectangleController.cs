@@ -250,7 +250,7 @@ namespace ImageGear.ART.Forms
 				markControllerData.Annotator.PageView,
 				markControllerData.Annotator.PageView.Display,
 				markControllerData.Annotator.PageView.CreateGraphics(),
-				ImGearCoordConvModes.DeviceToImage,
+				ImGearCoordConvModes.DEVICE_TO_IMAGE,
 				points);
 
 			// After conversion a rotated or flipped page can put the points in a different order;

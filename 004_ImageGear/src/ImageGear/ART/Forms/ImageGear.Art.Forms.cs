@@ -156,7 +156,7 @@ namespace ImageGear.ART.Forms
             // result is unchanged.
             ImGearOrientation combinedOrientation = ImGearOrientation.Combine(markControllerData.Annotator.Page.Orientation,
                 markControllerData.Annotator.PageView.Display.Orientation);
-            IImGearOrientation pageOrientation = new ImGearOrientation(ImGearOrientationModes.Normal);
+            IImGearOrientation pageOrientation = new ImGearOrientation(ImGearOrientationModes.TOP_LEFT);
 
             if (markControllerData.Annotator.PageView.Page != null)
             {
@@ -184,7 +184,7 @@ namespace ImageGear.ART.Forms
 
             Graphics graphics = markControllerData.Annotator.PageView.CreateGraphics();
             markControllerData.Annotator.Page.ConvertCoordinates((IImGearScrollableView)markControllerData.Annotator.PageView,
-                markControllerData.Annotator.PageView.Display, graphics, ImGearCoordConvModes.RealToScreen, points);
+                markControllerData.Annotator.PageView.Display, graphics, ImGearCoordConvModes.IMAGE_TO_DEVICE, points);
             IComparer comparer = new NameComparer();
             Array.Sort(points, comparer);
 
@@ -383,7 +383,7 @@ namespace ImageGear.ART.Forms
                 resultPoints[i] = new ImGearPoint(points[i].X, points[i].Y);
             }
 
-            forms.Page.ConvertCoordinates(forms.PageView, forms.PageView.Display, null, ImGearCoordConvModes.RealToScreen, resultPoints);
+            forms.Page.ConvertCoordinates(forms.PageView, forms.PageView.Display, null, ImGearCoordConvModes.IMAGE_TO_DEVICE, resultPoints);
             return resultPoints;
         }
 

@@ -46,25 +46,25 @@ namespace ImageGear.ART.Forms
                     this.resolution.XNumerator = 300;
                     this.resolution.YNumerator = 300;
                     this.resolution.XDenominator = this.resolution.YDenominator = 1;
-                    this.resolution.Units = ImGearResolutionUnits.DotsPerInch;
+                    this.resolution.Units = ImGearResolutionUnits.INCHES;
                 }
 
                 // An aspect ratio carries no physical size. It is mapped to 300 dpi vertically,
                 // with the horizontal value scaled by the ratio. For example, X = 2/1 and Y = 1/1
                 // give 600000000/1000000 = 600 dpi horizontally and 300 dpi vertically.
-                if (this.resolution.Units == ImGearResolutionUnits.AspectRatio)
+                if (this.resolution.Units == ImGearResolutionUnits.NO_ABS)
                 {
                     this.resolution.XNumerator = (int)((double)300000000 * ((double)this.resolution.XNumerator / (double)this.resolution.XDenominator) /
                                         ((double)this.resolution.YNumerator / (double)this.resolution.YDenominator));
                     this.resolution.XDenominator = 1000000;
                     this.resolution.YNumerator = 300000000;
                     this.resolution.YDenominator = 1000000;
-                    this.resolution.Units = ImGearResolutionUnits.DotsPerInch;
+                    this.resolution.Units = ImGearResolutionUnits.INCHES;
                 }
 
                 // Calculate assumes dots per meter. For example, 300 dpi becomes about 11811 dots
                 // per meter.
-                this.resolution.ConvertUnits(ImGearResolutionUnits.DotsPerMeter);
+                this.resolution.ConvertUnits(ImGearResolutionUnits.METERS);
             }
         }
 

@@ -150,7 +150,7 @@ namespace ImageGear.ART.Forms {
                 if (mark != activeMark || image3DToolBar == null) {
                     if (IsImageToolBar(mark)) {
                         ImGearPoint[] loc ={ new ImGearPoint(mark.Bounds.Left, mark.Bounds.Top) };
-                        artPage.ConvertCoordinates((IImGearScrollableView)pageView, pageView.Display, DisplayRectangle, ImGearCoordConvModes.eIDAP_IMAGE_TO_VIEW, loc);
+                        artPage.ConvertCoordinates((IImGearScrollableView)pageView, pageView.Display, DisplayRectangle, ImGearCoordConvModes.IMAGE_TO_DEVICE, loc);
                         Point pt = new Point(loc[0].X, loc[0].Y);
                         pt = pageView.PointToScreen(pt);
                         // Places the toolbar 64 pixels above the mark's top-left corner, held at
