@@ -625,6 +625,16 @@ namespace ImageGear.Core
 		public int Height { get { return m_Bottom - m_Top + 1; } }
 
 		/// <summary>
+		/// The corner the rectangle starts at (Left, Top); the MPR visualizer (038) reads its areas by their two corners.
+		/// </summary>
+		public ImGearPoint StartPoint { get { return new ImGearPoint(m_Left, m_Top); } }
+
+		/// <summary>
+		/// The corner the rectangle ends at (Right, Bottom).
+		/// </summary>
+		public ImGearPoint EndPoint { get { return new ImGearPoint(m_Right, m_Bottom); } }
+
+		/// <summary>
         /// Determines if this rectangle is well formed. *
 		/// </summary>
 		/// <returns>
