@@ -574,7 +574,7 @@ namespace A
 
         public override ImGearARTSelectionType SelectionType
         {
-            get { return ImGearARTSelectionType.TwoPoints; }
+            get { return ImGearARTSelectionType.PointList; }
         }
 
         public override System.Collections.ObjectModel.ReadOnlyCollection<ImGearPoint> SelectionPoints
