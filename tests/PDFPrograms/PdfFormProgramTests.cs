@@ -61,7 +61,7 @@ public class PdfFormProgramTests
                 foreach (Form open in Application.OpenForms)
                     if (open != form && open.Modal && open.Visible)
                     {
-                        if (onDialog != null && !(open.GetType().Namespace ?? "").StartsWith("System.Windows.Forms"))
+                        if (onDialog != null)
                         {
                             Action<Form> once = onDialog;
                             onDialog = null;
@@ -223,6 +223,53 @@ public class PdfFormProgramTests
                 + widget.BorderStyle + "|" + ((Button)Field(panel, "buttonAppearance")).Enabled;
         }
 
+        private static void AddControls(Control parent, System.Collections.Generic.List<Control> all)
+        {
+            foreach (Control child in parent.Controls)
+            {
+                all.Add(child);
+                AddControls(child, all);
+            }
+        }
+
+        // a file dialog: the file name typed into its name box, then its Open or Save button
+        private static Action<Form> ChooseFile(string path) => dialog =>
+        {
+            System.Collections.Generic.List<Control> all = new System.Collections.Generic.List<Control>();
+            AddControls(dialog, all);
+            ComboBox name = (ComboBox)all.Find(c => c is ComboBox && ((ComboBox)c).DropDownStyle == ComboBoxStyle.DropDown);
+            Button confirm = (Button)all.Find(c => c is Button && (c.Text.Contains("Open") || c.Text.Contains("Save")));
+            if (name == null || confirm == null)
+            {
+                Dump = string.Join(";", all.ConvertAll(c => c.GetType().Name + ":" + c.Name + ":" + c.Text).ToArray());
+                dialog.Close();
+                return;
+            }
+            name.Text = path;
+            confirm.PerformClick();
+        };
+
+        public static string Dump = "";
+
+        // 051: File > Open First PDF, Open Second PDF, each with a file chosen in the dialog
+        public string OpenBoth(string first, string second)
+        {
+            Call(ChooseFile(first), form, "menuItemFileOpenFirst_Click", null, EventArgs.Empty);
+            string status = ((ToolStripStatusLabel)Field("toolStripStatusLabel")).Text;
+            Call(ChooseFile(second), form, "menuItemFileOpenSecond_Click", null, EventArgs.Empty);
+            return status + "|" + ((ToolStripStatusLabel)Field("toolStripStatusLabel")).Text + "|"
+                + ((ToolStripMenuItem)Field("menuItemFileMerge")).Enabled + Dump;
+        }
+
+        // 018: File > Save PDF As, the file named in the dialog, after a document was opened from path
+        public string SaveAs(string path, string saveTo)
+        {
+            SetField("igDocument", Document(612));
+            SetField("currentFilePath", path);
+            Call(ChooseFile(saveTo), form, "saveDocumentAsToolStripMenuItem_Click", null, EventArgs.Empty);
+            return ((ToolStripStatusLabel)Field("statusLabel")).Text + Dump;
+        }
+
         public void Close()
         {
             form.Close();
@@ -258,6 +305,31 @@ public class PdfFormProgramTests
         string result = InProgram("051_PDFMerge", "PDFMerge.MainForm", true, runner => runner.Merge());
 
         Assert.Equal("100,200,300,400,500|2,3", result);
+    }
+
+    [DisplayFact]
+    public void PDFMerge_reports_the_refused_PDF_and_the_refused_PostScript_conversion_and_keeps_Merge_disabled()
+    {
+        string folder = Path.Combine(Path.GetTempPath(), "PDFMerge." + Guid.NewGuid().ToString("N"));
+        Directory.CreateDirectory(folder);
+        try
+        {
+            string pdf = Path.Combine(folder, "first.pdf");
+            File.WriteAllText(pdf, "%PDF-1.4\n%%EOF\n");
+            string ps = Path.Combine(folder, "second.ps");
+            File.WriteAllText(ps, "%!PS-Adobe-3.0\nshowpage\n");
+
+            string result = InProgram("051_PDFMerge", "PDFMerge.MainForm", true, runner => runner.OpenBoth(pdf, ps));
+
+            // the PDF goes to the PDF filter, the PostScript file to the PostScript filter (registered ahead of it),
+            // which hands it to the PostScript engine's conversion
+            Assert.Equal("CPDFDocument_OpenBuffer: the igpdfnu stand-in parses no PDF"
+                + "|CPSEngine_ConvertPStoPDF_buf: the igpdfnu stand-in renders, parses and writes no PDF|False", result);
+        }
+        finally
+        {
+            Directory.Delete(folder, true);
+        }
     }
 
     [DisplayFact]
@@ -298,6 +370,26 @@ public class PdfFormProgramTests
         finally
         {
             File.Delete(bmp);
+        }
+    }
+
+    [DisplayFact]
+    public void AddWatermarkToPDFPage_save_as_is_refused_by_the_engine_and_reported()
+    {
+        string folder = Path.Combine(Path.GetTempPath(), "AddWatermarkToPDFPage." + Guid.NewGuid().ToString("N"));
+        Directory.CreateDirectory(folder);
+        try
+        {
+            string result = InProgram("018_AddWatermarkToPDFPage", "AddWatermarkToPDFPage.MainForm", false,
+                runner => runner.SaveAs(Path.Combine(folder, "opened.pdf"), Path.Combine(folder, "saved.pdf")));
+
+            // run unlicensed, each page saved passes the licence layer (RequirePageLicense), which draws it: the stand-in
+            // refuses the drawing
+            Assert.Equal("CPDPage_DrawToMem: the igpdfnu stand-in renders, parses and writes no PDF", result);
+        }
+        finally
+        {
+            Directory.Delete(folder, true);
         }
     }
 
