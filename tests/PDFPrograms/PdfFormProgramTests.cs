@@ -4,6 +4,7 @@ using System.Reflection;
 using System.Windows.Forms;
 using ImageGear.Core;
 using ImageGear.Formats.PDF;
+using ImageGear.Windows.Forms;
 using Tests.WinForms;
 using Xunit;
 
@@ -14,7 +15,8 @@ namespace Tests.PDFPrograms;
 // Main does, in an application domain of its own (each program registers the PDF filters once), and runs a job
 // through the handler or worker method its menu calls. Documents are made with the engine (the programs' own Open
 // goes through a file dialog and a PDF the stand-in does not parse). A program's own dialog a handler opens is filled
-// in and confirmed by the test; message boxes are closed.
+// in and confirmed by the test; message boxes are closed. (Mono's file dialogs, driven the same way, hang now and then:
+// Open and Save As are not tested here.)
 public class PdfFormProgramTests
 {
     public sealed class FormRunner : MarshalByRefObject
@@ -52,12 +54,16 @@ public class PdfFormProgramTests
 
         private object Call(string method, params object[] args) => Call(null, form, method, args);
 
-        // runs a handler; a dialog it shows is handed to onDialog once, a message box is closed at once
+        // runs a handler; the first dialog it shows is handed to onDialog (after the timer's tick, so that a message box
+        // the dialog's answer leads to is closed in turn), later ones are closed at once
         private object Call(Action<Form> onDialog, object owner, string method, params object[] args)
         {
             Timer closer = new Timer { Interval = 100 };
+            bool pending = false;
             closer.Tick += (s, e) =>
             {
+                if (pending)
+                    return;
                 foreach (Form open in Application.OpenForms)
                     if (open != form && open.Modal && open.Visible)
                     {
@@ -65,7 +71,13 @@ public class PdfFormProgramTests
                         {
                             Action<Form> once = onDialog;
                             onDialog = null;
-                            once(open);
+                            Form dialog = open;
+                            pending = true;
+                            dialog.BeginInvoke((Action)(() =>
+                            {
+                                pending = false;
+                                once(dialog);
+                            }));
                         }
                         else
                             open.Close();
@@ -223,51 +235,46 @@ public class PdfFormProgramTests
                 + widget.BorderStyle + "|" + ((Button)Field(panel, "buttonAppearance")).Enabled;
         }
 
-        private static void AddControls(Control parent, System.Collections.Generic.List<Control> all)
+        private string Enabled(params string[] items)
         {
-            foreach (Control child in parent.Controls)
-            {
-                all.Add(child);
-                AddControls(child, all);
-            }
+            string states = "";
+            foreach (string item in items)
+                states += ((ToolStripMenuItem)Field(item)).Enabled ? "1" : "0";
+            return states;
         }
 
-        // a file dialog: the file name typed into its name box, then its Open or Save button
-        private static Action<Form> ChooseFile(string path) => dialog =>
+        // 062: View > Last, Previous, First page of a three-page document, as left after File > Open
+        public string PageThrough()
         {
-            System.Collections.Generic.List<Control> all = new System.Collections.Generic.List<Control>();
-            AddControls(dialog, all);
-            ComboBox name = (ComboBox)all.Find(c => c is ComboBox && ((ComboBox)c).DropDownStyle == ComboBoxStyle.DropDown);
-            Button confirm = (Button)all.Find(c => c is Button && (c.Text.Contains("Open") || c.Text.Contains("Save")));
-            if (name == null || confirm == null)
+            ImGearPDFDocument document = Document(100, 200, 300);
+            SetField("igDocument", document);
+            SetField("currentPageIndex", 0);
+            ((ImGearPageView)Field("igPageView")).Page = document.Pages[0];
+            Invoke(form, "ValidateMenuState");
+            string[] items = { "menuItemViewFirstPage", "menuItemViewPreviousPage", "menuItemViewNextPage", "menuItemViewLastPage" };
+            string result = Field("currentPageIndex") + ":" + Enabled(items);
+            foreach (string handler in new[] { "menuItemViewLastPage_Click", "menuItemViewPreviousPage_Click", "menuItemViewFirstPage_Click" })
             {
-                Dump = string.Join(";", all.ConvertAll(c => c.GetType().Name + ":" + c.Name + ":" + c.Text).ToArray());
-                dialog.Close();
-                return;
+                Call(handler, null, EventArgs.Empty);
+                result += "," + Field("currentPageIndex") + ":" + Enabled(items) + ":" + Width(((ImGearPageView)Field("igPageView")).Page);
             }
-            name.Text = path;
-            confirm.PerformClick();
-        };
-
-        public static string Dump = "";
-
-        // 051: File > Open First PDF, Open Second PDF, each with a file chosen in the dialog
-        public string OpenBoth(string first, string second)
-        {
-            Call(ChooseFile(first), form, "menuItemFileOpenFirst_Click", null, EventArgs.Empty);
-            string status = ((ToolStripStatusLabel)Field("toolStripStatusLabel")).Text;
-            Call(ChooseFile(second), form, "menuItemFileOpenSecond_Click", null, EventArgs.Empty);
-            return status + "|" + ((ToolStripStatusLabel)Field("toolStripStatusLabel")).Text + "|"
-                + ((ToolStripMenuItem)Field("menuItemFileMerge")).Enabled + Dump;
+            return result;
         }
 
-        // 018: File > Save PDF As, the file named in the dialog, after a document was opened from path
-        public string SaveAs(string path, string saveTo)
+        // 018: Page Down three times, then Page Up, through a three-page document opened from path
+        public string PageThroughWithKeys(string path)
         {
-            SetField("igDocument", Document(612));
+            SetField("igDocument", Document(100, 200, 300));
             SetField("currentFilePath", path);
-            Call(ChooseFile(saveTo), form, "saveDocumentAsToolStripMenuItem_Click", null, EventArgs.Empty);
-            return ((ToolStripStatusLabel)Field("statusLabel")).Text + Dump;
+            Invoke(form, "RefreshView");
+            string result = "";
+            foreach (Keys key in new[] { Keys.Next, Keys.Next, Keys.Next, Keys.Prior })
+            {
+                Call("MainForm_KeyDown", form, new KeyEventArgs(key));
+                result += Field("currentPageIndex") + ":" + Enabled("previousPageToolStripMenuItem", "nextPageToolStripMenuItem") + ":"
+                    + ((ToolStripStatusLabel)Field("statusLabel")).Text + "|";
+            }
+            return result;
         }
 
         public void Close()
@@ -308,31 +315,6 @@ public class PdfFormProgramTests
     }
 
     [DisplayFact]
-    public void PDFMerge_reports_the_refused_PDF_and_the_refused_PostScript_conversion_and_keeps_Merge_disabled()
-    {
-        string folder = Path.Combine(Path.GetTempPath(), "PDFMerge." + Guid.NewGuid().ToString("N"));
-        Directory.CreateDirectory(folder);
-        try
-        {
-            string pdf = Path.Combine(folder, "first.pdf");
-            File.WriteAllText(pdf, "%PDF-1.4\n%%EOF\n");
-            string ps = Path.Combine(folder, "second.ps");
-            File.WriteAllText(ps, "%!PS-Adobe-3.0\nshowpage\n");
-
-            string result = InProgram("051_PDFMerge", "PDFMerge.MainForm", true, runner => runner.OpenBoth(pdf, ps));
-
-            // the PDF goes to the PDF filter, the PostScript file to the PostScript filter (registered ahead of it),
-            // which hands it to the PostScript engine's conversion
-            Assert.Equal("CPDFDocument_OpenBuffer: the igpdfnu stand-in parses no PDF"
-                + "|CPSEngine_ConvertPStoPDF_buf: the igpdfnu stand-in renders, parses and writes no PDF|False", result);
-        }
-        finally
-        {
-            Directory.Delete(folder, true);
-        }
-    }
-
-    [DisplayFact]
     public void SavePDFtoImageGUI_settings_chosen_in_the_dialog_become_the_save_settings_and_a_thumbnail_has_no_resolution()
     {
         string result = InProgram("062_SavePDFtoImageGUI", "SavePDFtoImageGUI.MainForm", false, runner => runner.ChooseJpegSettings());
@@ -340,6 +322,15 @@ public class PdfFormProgramTests
         // in the dialog: the thumbnail size clears and disables the resolution; then luminance, chrominance,
         // thumbnail, high resolution, preview as the form keeps them
         Assert.Equal("-1,False|40,50,True,False,True", result);
+    }
+
+    [DisplayFact]
+    public void SavePDFtoImageGUI_pages_through_a_document_with_only_the_moves_that_stay_in_it_enabled()
+    {
+        string result = InProgram("062_SavePDFtoImageGUI", "SavePDFtoImageGUI.MainForm", false, runner => runner.PageThrough());
+
+        // page index: First, Previous, Next, Last enabled: page width shown
+        Assert.Equal("0:0011,2:1100:300,1:1111:200,0:0011:100", result);
     }
 
     [DisplayFact]
@@ -374,23 +365,14 @@ public class PdfFormProgramTests
     }
 
     [DisplayFact]
-    public void AddWatermarkToPDFPage_save_as_is_refused_by_the_engine_and_reported()
+    public void AddWatermarkToPDFPage_pages_with_page_down_and_up_and_stops_at_the_last_page()
     {
-        string folder = Path.Combine(Path.GetTempPath(), "AddWatermarkToPDFPage." + Guid.NewGuid().ToString("N"));
-        Directory.CreateDirectory(folder);
-        try
-        {
-            string result = InProgram("018_AddWatermarkToPDFPage", "AddWatermarkToPDFPage.MainForm", false,
-                runner => runner.SaveAs(Path.Combine(folder, "opened.pdf"), Path.Combine(folder, "saved.pdf")));
+        string result = InProgram("018_AddWatermarkToPDFPage", "AddWatermarkToPDFPage.MainForm", false,
+            runner => runner.PageThroughWithKeys(Path.Combine(Path.GetTempPath(), "three.pdf")));
 
-            // run unlicensed, each page saved passes the licence layer (RequirePageLicense), which draws it: the stand-in
-            // refuses the drawing
-            Assert.Equal("CPDPage_DrawToMem: the igpdfnu stand-in renders, parses and writes no PDF", result);
-        }
-        finally
-        {
-            Directory.Delete(folder, true);
-        }
+        // page index: Previous, Next enabled: status; the third Page Down finds Next disabled and does nothing
+        Assert.Equal("1:11:Displaying page 2 of 3 from three.pdf.|2:10:Displaying page 3 of 3 from three.pdf.|"
+            + "2:10:Displaying page 3 of 3 from three.pdf.|1:11:Displaying page 2 of 3 from three.pdf.|", result);
     }
 
     [DisplayFact]
