@@ -866,6 +866,9 @@ namespace ImageGear.ART
     public enum ImGearARTBurnInOptions
     {
         ALL = 0x000001,
+        // the burnt-in page is left uncompressed: BurnIn always makes a new uncompressed raster page, and this
+        // flag filters no mark (053 burns in with it alone)
+        NoArtCompression = 0x000002,
         VISIBLE = 0x000008,
         SELECTED = 0x000010,
         DELETE_MARKS = 0x010000
