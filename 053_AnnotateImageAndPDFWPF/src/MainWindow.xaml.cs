@@ -922,7 +922,7 @@ namespace AnnotateImageAndPDF_WPF
 				// BurnIn returns a new page. The old PDF or vector page is released only after
 				// that, because BurnIn reads from it.
 				ImGearPage burntinPage = ImGearART.BurnIn(newPage, artPage,
-					ImGearARTBurnInOptions.NoArtCompression);
+					ImGearARTBurnInOptions.NoArtCompression, null);
 
 				if (igPageView1.Page is ImGearVectPage)
 					(igPageView1.Page as ImGearVectPage).VectorData.Dispose();
