@@ -108,7 +108,7 @@ namespace AddWatermarkToImage
 			int startY = mainPage.DIB.Height / 2 - (newY / 2);
 
 			// Resize the watermark page
-			ImGearProcessing.Resize(watermarkPage, newX, newY, ImGearInterpolationOptions.GetDefault(ImGearInterpolations.AREA_AVERAGING));
+			ImGearProcessing.Resize(watermarkPage, newX, newY, ImGearInterpolationOptions.GetDefault(ImGearInterpolations.AVERAGE));
 
 			// Sets watermark channel depths to be same with mainPage.
 			if (watermarkPage.DIB.ChannelDepths[0] != mainPage.DIB.ChannelDepths[0])
