@@ -445,7 +445,7 @@ namespace ProcessingAndCleanup
                     dilateToolStripMenuItem.Enabled = ImGearRasterProcessing.Verifier.CanApplyDilate((ImGearRasterPage)igPage);
                     openToolStripMenuItem.Enabled = ImGearRasterProcessing.Verifier.CanApplyOpen((ImGearRasterPage)igPage);
                     closeToolStripMenuItem.Enabled = ImGearRasterProcessing.Verifier.CanApplyClose((ImGearRasterPage)igPage);
-                    blackAndWhiteToolStripMenuItem.Enabled = ImGearRasterProcessing.Verifier.CanApplyReduce((ImGearRasterPage)igPage, ImGearReductionMethods.Bitonal);
+                    blackAndWhiteToolStripMenuItem.Enabled = ImGearRasterProcessing.Verifier.CanApplyReduce((ImGearRasterPage)igPage, ImGearReductionMethods.BITONAL);
                     invertBlackAndWhiteToolStripMenuItem.Enabled = ImGearRasterProcessing.Verifier.CanApplyInvertContrast((ImGearRasterPage)igPage);
                     contrastAdjustToolStripMenuItem.Enabled = ImGearRasterProcessing.Verifier.CanApplyAdjustContrast((ImGearRasterPage)igPage);
                     brightnessAdjustToolStripMenuItem.Enabled = ImGearRasterProcessing.Verifier.CanApplyAdjustContrast((ImGearRasterPage)igPage);
@@ -556,9 +556,9 @@ namespace ProcessingAndCleanup
             int[] destinationBitPerPixel = new int[1];
 
             ImGearReductionOptions options = new ImGearReductionOptions();
-            // Ordered dither approximates grey levels with patterns of black and white pixels.
-            options.Bitonal.Mode = ImGearBitonalReductionModes.OrderedDither;
-            ImGearRasterProcessing.Reduce(igPageDestination, new ImGearColorSpace(ImGearColorSpaceIDs.Rgb), destinationBitPerPixel, ImGearReductionMethods.Bitonal, options);
+            // The core has no ordered dither: its bitonal reduction thresholds the grey level.
+            options.Bitonal.Mode = ImGearBitonalReductionModes.GRAYSCALE;
+            ImGearRasterProcessing.Reduce(igPageDestination, new ImGearColorSpace(ImGearColorSpaceIDs.Rgb), destinationBitPerPixel, ImGearReductionMethods.BITONAL, options);
 
             // Must update an existing ImGearDisplayPort instance, because it might contain non-default display properties
             PopulateImageGearPageDisplay(igPageDestination, igPageViewDestination, igPageViewSource.Display.GetZoomInfo(igPageViewSource));
@@ -598,11 +598,11 @@ namespace ProcessingAndCleanup
         private void leftToolStripMenuItem_Click(object sender, EventArgs e)
         {   
             igPageUndo = igPageDestination.Clone();
-            ImGearProcessing.Rotate(igPageDestination, ImGearRotationValues.Rotation270);
+            ImGearProcessing.Rotate(igPageDestination, ImGearRotationValues.VALUE_270);
             // The page rotation and the orientation update are made as a pair. The orientation is
             // read only by GetImageCoordinatesOrientedAsDestination, so changing one of them
             // without the other puts the mirrored ROI in the wrong place.
-            currentDestinationOrientationRelativeToSource.Rotate(ImGearRotationValues.Rotation90);
+            currentDestinationOrientationRelativeToSource.Rotate(ImGearRotationValues.VALUE_90);
 
             // Must update an existing ImGearDisplayPort instance, because it might contain non-default display properties
             PopulateImageGearPageDisplay(igPageDestination, igPageViewDestination, igPageViewSource.Display.GetZoomInfo(igPageViewSource));
@@ -611,10 +611,10 @@ namespace ProcessingAndCleanup
         private void horizontalToolStripMenuItem_Click(object sender, EventArgs e)
         {
             igPageUndo = igPageDestination.Clone();
-            ImGearProcessing.Flip(igPageDestination, ImGearFlipModes.Horizontal);
+            ImGearProcessing.Flip(igPageDestination, ImGearFlipModes.HORIZONTAL);
             // Records the flip so that later ROI selections are mirrored onto the flipped working
             // copy.
-            currentDestinationOrientationRelativeToSource.Flip(ImGearFlipModes.Horizontal);
+            currentDestinationOrientationRelativeToSource.Flip(ImGearFlipModes.HORIZONTAL);
             // Must update an existing ImGearDisplayPort instance, because it might contain non-default display properties
             PopulateImageGearPageDisplay(igPageDestination, igPageViewDestination, igPageViewSource.Display.GetZoomInfo(igPageViewSource));
         }
@@ -622,10 +622,10 @@ namespace ProcessingAndCleanup
         private void verticalToolStripMenuItem_Click(object sender, EventArgs e)
         {
             igPageUndo = igPageDestination.Clone();
-            ImGearProcessing.Flip(igPageDestination, ImGearFlipModes.Vertical);
+            ImGearProcessing.Flip(igPageDestination, ImGearFlipModes.VERTICAL);
             // Records the flip so that later ROI selections are mirrored onto the flipped working
             // copy.
-            currentDestinationOrientationRelativeToSource.Flip(ImGearFlipModes.Vertical);
+            currentDestinationOrientationRelativeToSource.Flip(ImGearFlipModes.VERTICAL);
             // Must update an existing ImGearDisplayPort instance, because it might contain non-default display properties
             PopulateImageGearPageDisplay(igPageDestination, igPageViewDestination, igPageViewSource.Display.GetZoomInfo(igPageViewSource));
         }
@@ -787,9 +787,9 @@ namespace ProcessingAndCleanup
         private void DeskewStripMenuItem_Click(object sender, EventArgs e)
         {
             igPageUndo = igPageDestination.Clone();
-            // ResizeSize lets the page grow so that corners turned by the deskew rotation stay on
+            // EXPAND lets the page grow so that corners turned by the deskew rotation stay on
             // the page.
-            ImGearRasterProcessing.Deskew(igPageDestination, 0.1, ImGearRotationModes.ResizeSize);
+            ImGearRasterProcessing.Deskew(igPageDestination, 0.1, ImGearRotationModes.EXPAND, null);
 
             // Must update an existing ImGearDisplayPort instance, because it might contain non-default display properties
             PopulateImageGearPageDisplay(igPageDestination, igPageViewDestination, igPageViewSource.Display.GetZoomInfo(igPageViewSource));
@@ -850,7 +850,7 @@ namespace ProcessingAndCleanup
                 // Converts the two mouse positions from control (display) coordinates to image
                 // pixel coordinates in place, so everything after this works in pixels of the
                 // source page whatever the zoom or scroll.
-                igPageViewSource.Display.ConvertCoordinates(igPageViewSource, igPageViewSource.CreateGraphics(), ImGearCoordConvModes.DisplayToImage, points);
+                igPageViewSource.Display.ConvertCoordinates(igPageViewSource, igPageViewSource.CreateGraphics(), ImGearCoordConvModes.DEVICE_TO_IMAGE, points);
                 // Clamps both corners into the image and orders them as top-left and bottom-right.
                 // For example, on a 100 x 50 page a drag from (120, -5) to (40, 30) becomes (40,
                 // 0) and (100, 30).
@@ -940,13 +940,13 @@ namespace ProcessingAndCleanup
                 int y = points[i].Y;
                 switch (currentDestinationOrientationRelativeToSource.Value)
                 {
-                    case ImGearOrientationModes.Horizontal:
+                    case ImGearOrientationModes.TOP_RIGHT:
                         {
                             int tmpX = sourceImageWidth - x;
                             x = tmpX;
                             break;
                         }
-                    case ImGearOrientationModes.HorizontalVertical:
+                    case ImGearOrientationModes.BOTTOM_RIGHT:
                         {
                             int tmpX = -x + sourceImageWidth;
                             int tmpY = -(y) + sourceImageHeight;
@@ -954,13 +954,13 @@ namespace ProcessingAndCleanup
                             y = tmpY;                            
                             break;
                         }
-                    case ImGearOrientationModes.Vertical:
+                    case ImGearOrientationModes.BOTTOM_LEFT:
                         {
                             int tmpY = sourceImageHeight - y;
                             y = tmpY;
                             break;
                         }
-                    case ImGearOrientationModes.VerticalRotation90Clockwise:
+                    case ImGearOrientationModes.LEFT_TOP:
                         {
                             int tmpY = (sourceImageHeight - y);
                             int tmpX = (sourceImageWidth - x);
@@ -968,7 +968,7 @@ namespace ProcessingAndCleanup
                             y = tmpX;                            
                             break;
                         }
-                    case ImGearOrientationModes.VerticalRotation90CounterClockwise:
+                    case ImGearOrientationModes.RIGHT_BOTTOM:
                         {
                             int tmpY = y;
                             int tmpX = -x + sourceImageWidth;
@@ -976,7 +976,7 @@ namespace ProcessingAndCleanup
                             y = tmpX;                            
                             break;
                         }
-                    case ImGearOrientationModes.Rotation90CounterClockwise:
+                    case ImGearOrientationModes.LEFT_BOTTOM:
                         {
                             int tmpY = y;
                             int tmpX = x;
@@ -984,7 +984,7 @@ namespace ProcessingAndCleanup
                             y = tmpX;
                             break;
                         }
-                    case ImGearOrientationModes.Rotation90Clockwise:
+                    case ImGearOrientationModes.RIGHT_TOP:
                         {
                             int tmpY = -y + sourceImageHeight;
                             int tmpX = x;
@@ -1029,7 +1029,7 @@ namespace ProcessingAndCleanup
         private Rectangle ImageRectangleToDeviceRectangle(ImGearPageView pageView, Rectangle rectangle)
         {
             ImGearPoint[] points = RectangleToIgPoints(rectangle);
-            pageView.Display.ConvertCoordinates(pageView, pageView.CreateGraphics(), ImGearCoordConvModes.ImageToDisplay, points);
+            pageView.Display.ConvertCoordinates(pageView, pageView.CreateGraphics(), ImGearCoordConvModes.IMAGE_TO_DEVICE, points);
             return IgPointsToRectangle(points);
         }
 
@@ -1059,10 +1059,10 @@ namespace ProcessingAndCleanup
         private void rightToolStripMenuItem_Click(object sender, EventArgs e)
         {
             igPageUndo = igPageDestination.Clone();
-            ImGearProcessing.Rotate(igPageDestination, ImGearRotationValues.Rotation90);
+            ImGearProcessing.Rotate(igPageDestination, ImGearRotationValues.VALUE_90);
             // Paired with the page rotation in the same way as in the left-rotate handler. The two
             // values must change together.
-            currentDestinationOrientationRelativeToSource.Rotate(ImGearRotationValues.Rotation270);
+            currentDestinationOrientationRelativeToSource.Rotate(ImGearRotationValues.VALUE_270);
             // Must update an existing ImGearDisplayPort instance, because it might contain non-default display properties
             PopulateImageGearPageDisplay(igPageDestination, igPageViewDestination, igPageViewSource.Display.GetZoomInfo(igPageViewSource));
         }
