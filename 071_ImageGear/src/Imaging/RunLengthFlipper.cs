@@ -42,7 +42,8 @@ namespace Imaging {
 				// where the run boundaries start.
 				int startPos = RLERow[1] > 0 ? 1 : 2;
 				int n = 1;
-				if (DibBitmap.OddParity == DibBitmap.GetParity(RLERow[0] - 3)) {
+				// An odd number of transitions (RLERow[0] - 4) ends the row black: the mirrored row starts black.
+				if (DibBitmap.OddParity == DibBitmap.GetParity(RLERow[0] - 4)) {
 					rowtemp[n++] = 0;
 				}
 				// Run boundaries are read backwards and reflected as Width minus position, so the
