@@ -924,7 +924,7 @@ namespace ProcessingAndCleanup
         /// Maps ROI points from source page coordinates into the frame of the flipped or rotated
         /// working copy, using the orientation built up by the rotate and flip handlers. Each mode
         /// mirrors against the source width or height, or swaps X and Y. For example, with a 100 x
-        /// 50 source under Horizontal, X = 30 becomes 70. Under Rotation90Clockwise, (30, 10)
+        /// 50 source under TOP_RIGHT (flipped), X = 30 becomes 70. Under LEFT_BOTTOM (turned right), (30, 10)
         /// becomes (50 - 10, 30) = (40, 30). Any mode not listed leaves the point unchanged.
         /// </summary>
         private ImGearPoint[] GetImageCoordinatesOrientedAsDestination(ImGearPoint[] points, int sourceImageWidth, int sourceImageHeight)
@@ -938,6 +938,7 @@ namespace ProcessingAndCleanup
 
                 int x = points[i].X;
                 int y = points[i].Y;
+                // Each case is the core orientation value the rotate and flip handlers record for the move its body makes.
                 switch (currentDestinationOrientationRelativeToSource.Value)
                 {
                     case ImGearOrientationModes.TOP_RIGHT:
@@ -968,7 +969,7 @@ namespace ProcessingAndCleanup
                             y = tmpX;                            
                             break;
                         }
-                    case ImGearOrientationModes.RIGHT_BOTTOM:
+                    case ImGearOrientationModes.RIGHT_TOP:
                         {
                             int tmpY = y;
                             int tmpX = -x + sourceImageWidth;
@@ -976,7 +977,7 @@ namespace ProcessingAndCleanup
                             y = tmpX;                            
                             break;
                         }
-                    case ImGearOrientationModes.LEFT_BOTTOM:
+                    case ImGearOrientationModes.RIGHT_BOTTOM:
                         {
                             int tmpY = y;
                             int tmpX = x;
@@ -984,7 +985,7 @@ namespace ProcessingAndCleanup
                             y = tmpX;
                             break;
                         }
-                    case ImGearOrientationModes.RIGHT_TOP:
+                    case ImGearOrientationModes.LEFT_BOTTOM:
                         {
                             int tmpY = -y + sourceImageHeight;
                             int tmpX = x;

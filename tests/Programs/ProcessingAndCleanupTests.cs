@@ -1,0 +1,160 @@
+using System;
+using System.IO;
+using System.Reflection;
+using ImageGear.Core;
+using ProcessingAndCleanup;
+using Tests.WinForms;
+using Xunit;
+
+namespace Tests.Programs;
+
+// 046_ProcessingAndCleanup: its main form under Xvfb, its menu handlers called as the menu calls them. The program's
+// own start stops at its default image: the sample TIFF does not load (the core's TIFF reader takes a default from a
+// hidden string), so here the form opens empty (no ..\..\Images beside the tests) and the test opens a bitonal BMP it
+// makes through the form's own LoadDocument.
+public class ProcessingAndCleanupTests
+{
+    /// <summary>A 1-bit BMP, white with the given black pixels.</summary>
+    private static string BitonalBmp(int width, int height, params int[] blackXY)
+    {
+        int stride = (width + 31) / 32 * 4;
+        byte[] bmp = new byte[62 + stride * height];
+        bmp[0] = (byte)'B'; bmp[1] = (byte)'M';
+        BitConverter.GetBytes(bmp.Length).CopyTo(bmp, 2);
+        BitConverter.GetBytes(62).CopyTo(bmp, 10);
+        BitConverter.GetBytes(40).CopyTo(bmp, 14);
+        BitConverter.GetBytes(width).CopyTo(bmp, 18);
+        BitConverter.GetBytes(height).CopyTo(bmp, 22);
+        BitConverter.GetBytes((short)1).CopyTo(bmp, 26);
+        BitConverter.GetBytes((short)1).CopyTo(bmp, 28);
+        BitConverter.GetBytes(2).CopyTo(bmp, 46);
+        bmp[58] = bmp[59] = bmp[60] = 255; // palette: 0 black, 1 white
+        for (int i = 62; i < bmp.Length; i++)
+            bmp[i] = 0xFF;
+        for (int i = 0; i < blackXY.Length; i += 2)
+        {
+            int x = blackXY[i], y = blackXY[i + 1];
+            bmp[62 + (height - 1 - y) * stride + x / 8] &= (byte)~(0x80 >> (x % 8));
+        }
+        string path = Path.Combine(Path.GetTempPath(), "cleanup-" + Guid.NewGuid().ToString("N") + ".bmp");
+        File.WriteAllBytes(path, bmp);
+        return path;
+    }
+
+    private static object Call(MainForm form, string method, params object[] args)
+    {
+        return typeof(MainForm).GetMethod(method, BindingFlags.Instance | BindingFlags.NonPublic).Invoke(form, args);
+    }
+
+    private static void Click(object target, string handler)
+    {
+        (target is MainForm ? typeof(MainForm) : typeof(ProcessingDialog)).GetMethod(handler, BindingFlags.Instance | BindingFlags.NonPublic)
+            .Invoke(target, new object[] { null, EventArgs.Empty });
+    }
+
+    private static bool IsBlack(ImGearRasterPage page, int x, int y)
+    {
+        return page.DIB.GetPixelCopy(x, y)[0] == 0;
+    }
+
+    private static MainForm OpenForm(string bmp)
+    {
+        MainForm form = new MainForm();
+        Call(form, "LoadDocument", bmp);
+        Assert.NotNull(form.igPageDestination);
+        return form;
+    }
+
+    [DisplayFact]
+    public void Erode_grows_a_black_pixel_to_a_cross_and_Undo_gives_the_loaded_page_back()
+    {
+        string bmp = BitonalBmp(20, 20, 10, 10);
+        try
+        {
+            using (MainForm form = OpenForm(bmp))
+            {
+                // the core's morphology works on the white (1) pixels: eroding them grows the black
+                Click(form, "erodeToolStripMenuItem_Click");
+                ImGearRasterPage page = form.igPageDestination;
+                Assert.True(IsBlack(page, 10, 10) && IsBlack(page, 9, 10) && IsBlack(page, 11, 10) && IsBlack(page, 10, 9) && IsBlack(page, 10, 11));
+                Assert.False(IsBlack(page, 9, 9) || IsBlack(page, 11, 11));
+
+                Click(form, "undoLastOperationToolStripMenuItem_Click");
+                Assert.True(IsBlack(form.igPageDestination, 10, 10));
+                Assert.False(IsBlack(form.igPageDestination, 9, 10));
+            }
+        }
+        finally
+        {
+            File.Delete(bmp);
+        }
+    }
+
+    [DisplayFact]
+    public void Despeckle_dialog_OK_clears_a_lone_speck_from_the_working_copy_only()
+    {
+        string bmp = BitonalBmp(32, 32, 16, 16);
+        try
+        {
+            using (MainForm form = OpenForm(bmp))
+            using (Despeckle dialog = new Despeckle(form))
+            {
+                Click(dialog, "buttonOK_Click");
+                Assert.False(IsBlack(form.igPageDestination, 16, 16));
+                ImGearRasterPage source = form.igPage;
+                Assert.True(IsBlack(source, 16, 16));
+            }
+        }
+        finally
+        {
+            File.Delete(bmp);
+        }
+    }
+
+    // A region chosen on the source is placed on the turned or flipped working copy through the orientation the
+    // rotate and flip handlers record: the mapped point must be where the handler moved the pixel.
+    [DisplayTheory]
+    [InlineData("horizontalToolStripMenuItem_Click")]
+    [InlineData("verticalToolStripMenuItem_Click")]
+    [InlineData("leftToolStripMenuItem_Click")]
+    [InlineData("rightToolStripMenuItem_Click")]
+    public void Source_points_map_onto_the_turned_or_flipped_working_copy(string handler)
+    {
+        string bmp = BitonalBmp(40, 20, 30, 5);
+        try
+        {
+            using (MainForm form = OpenForm(bmp))
+            {
+                Click(form, handler);
+                ImGearPoint[] mapped = (ImGearPoint[])Call(form, "GetImageCoordinatesOrientedAsDestination",
+                    new[] { new ImGearPoint(30, 5) }, 40, 20);
+                ImGearRasterPage page = form.igPageDestination;
+                int foundX = -1, foundY = -1;
+                for (int y = 0; y < page.DIB.Height; y++)
+                    for (int x = 0; x < page.DIB.Width; x++)
+                        if (IsBlack(page, x, y))
+                        {
+                            foundX = x;
+                            foundY = y;
+                        }
+                // the mapping counts in pixel edges (width - x), the pixel's index is one less on a mirrored axis
+                Assert.InRange(mapped[0].X - foundX, 0, 1);
+                Assert.InRange(mapped[0].Y - foundY, 0, 1);
+            }
+        }
+        finally
+        {
+            File.Delete(bmp);
+        }
+    }
+}
+
+/// <summary>A theory that needs an X display, skipped without one (as DisplayFact).</summary>
+public sealed class DisplayTheoryAttribute : TheoryAttribute
+{
+    public DisplayTheoryAttribute()
+    {
+        if (string.IsNullOrEmpty(Environment.GetEnvironmentVariable("DISPLAY")))
+            Skip = "needs an X display (run under xvfb-run)";
+    }
+}
