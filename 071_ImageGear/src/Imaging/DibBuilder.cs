@@ -51,7 +51,9 @@ namespace Imaging {
 				++nextrow;
 			}
 
-			bool rpFlag = (DibBitmap.a == DibBitmap.A(rowIndex));
+			// A(rowIndex) is the colour at x (the parity of the transitions before it); a window that starts
+			// black (0) begins with a transition at 0. (DibBitmap.a is white, 1.)
+			bool rpFlag = (DibBitmap.ZeroColor == DibBitmap.A(rowIndex));
 			int numOrigrows = ArrayHelpers.cyx + (nextrow - rowIndex) + (rpFlag ? 1 : 0);
 
 			int[] newrows = new int[numOrigrows];
