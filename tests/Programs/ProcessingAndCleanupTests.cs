@@ -111,6 +111,58 @@ public class ProcessingAndCleanupTests
         }
     }
 
+    [DisplayFact]
+    public void AutoCrop_cuts_the_white_margins_and_keeps_every_black_pixel()
+    {
+        string bmp = BitonalBmp(200, 150, 10, 10, 50, 60, 51, 60, 52, 60);
+        try
+        {
+            using (MainForm form = OpenForm(bmp))
+            {
+                Click(form, "autoCropToolStripMenuItem_Click");
+                ImGearRasterPage page = form.igPageDestination;
+                Assert.InRange(page.DIB.Width, 43, 60);
+                Assert.InRange(page.DIB.Height, 51, 70);
+                int black = 0;
+                for (int y = 0; y < page.DIB.Height; y++)
+                    for (int x = 0; x < page.DIB.Width; x++)
+                        if (IsBlack(page, x, y))
+                            black++;
+                Assert.Equal(4, black);
+            }
+        }
+        finally
+        {
+            File.Delete(bmp);
+        }
+    }
+
+    [DisplayFact]
+    public void Grayscale_then_Brightness_dialog_lifts_black_to_the_chosen_level()
+    {
+        string bmp = BitonalBmp(16, 16, 3, 3);
+        try
+        {
+            using (MainForm form = OpenForm(bmp))
+            {
+                Click(form, "grayscaleToolStripMenuItem1_Click");
+                Assert.Equal(8, form.igPageDestination.DIB.BitDepth);
+                using (Brightness dialog = new Brightness(form))
+                {
+                    ((System.Windows.Forms.NumericUpDown)typeof(Brightness).GetField("brightness", BindingFlags.Instance | BindingFlags.NonPublic)
+                        .GetValue(dialog)).Value = 50;
+                    Click(dialog, "buttonOK_Click");
+                }
+                Assert.Equal(50, form.igPageDestination.DIB.GetPixelCopy(3, 3)[0]);
+                Assert.Equal(255, form.igPageDestination.DIB.GetPixelCopy(4, 3)[0]);
+            }
+        }
+        finally
+        {
+            File.Delete(bmp);
+        }
+    }
+
     // A region chosen on the source is placed on the turned or flipped working copy through the orientation the
     // rotate and flip handlers record: the mapped point must be where the handler moved the pixel.
     [DisplayTheory]
