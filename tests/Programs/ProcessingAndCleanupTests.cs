@@ -163,6 +163,36 @@ public class ProcessingAndCleanupTests
         }
     }
 
+    [DisplayFact]
+    public void BorderRemoval_dialog_OK_whitens_a_dark_left_edge_and_keeps_the_page_content()
+    {
+        // a black band 6 pixels wide down the left edge, a 3 x 3 mark in the middle
+        System.Collections.Generic.List<int> black = new System.Collections.Generic.List<int>();
+        for (int y = 0; y < 240; y++)
+            for (int x = 0; x < 6; x++)
+                black.AddRange(new[] { x, y });
+        for (int y = 119; y < 122; y++)
+            for (int x = 149; x < 152; x++)
+                black.AddRange(new[] { x, y });
+        // the dialog's default reach is 100 pixels from each edge: the mark lies beyond it
+        string bmp = BitonalBmp(300, 240, black.ToArray());
+        try
+        {
+            using (MainForm form = OpenForm(bmp))
+            using (BorderRemoval dialog = new BorderRemoval(form))
+            {
+                Click(dialog, "buttonOK_Click");
+                ImGearRasterPage page = form.igPageDestination;
+                Assert.False(IsBlack(page, 0, 120) || IsBlack(page, 3, 10) || IsBlack(page, 5, 230));
+                Assert.True(IsBlack(page, 150, 120));
+            }
+        }
+        finally
+        {
+            File.Delete(bmp);
+        }
+    }
+
     // A region chosen on the source is placed on the turned or flipped working copy through the orientation the
     // rotate and flip handlers record: the mapped point must be where the handler moved the pixel.
     [DisplayTheory]
