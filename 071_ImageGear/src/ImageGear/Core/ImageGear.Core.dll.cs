@@ -1515,6 +1515,12 @@ namespace ImageGear.Formats
 		MsWordxFile = DOCX,
 		Excel = XLSX,
 		MsPowerPoint = PPTX,
+		// the web renderer's (011) names for the office and Autodesk formats
+		ExcelSheet = XLSX,
+		PowerPoint = PPTX,
+		AutodeskDWF = DWF,
+		AutodeskDWG = DWG,
+		AutodeskDXF = DXF,
 		// The advanced formats (020) no other part numbers: from 100 on (XWD X window dump, SGI image,
 		// SGIF, Sun raster and the two Sun fax rasters, Scitex CT, MAT, CGP, Interpress, Mac PICT, raster
 		// line bitmap, Photoshop large document).

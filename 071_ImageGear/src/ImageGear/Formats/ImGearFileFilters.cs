@@ -190,9 +190,9 @@ namespace ImageGear.Formats
       }
 
       /// <summary>
-      /// Only the first matching entry is removed; an unknown id does nothing.
+      /// Only the first matching entry is removed; an unknown id does nothing. Answers whether an entry was removed.
       /// </summary>
-      public void Remove(ImGearFormats formatId)
+      public bool Remove(ImGearFormats formatId)
       {
          lock (this)
          {
@@ -201,10 +201,11 @@ namespace ImageGear.Formats
                if (((IFormatHandler)(formats[i])).FormatId == formatId)
                {
                   formats.RemoveAt(i);
-                  break;
+                  return true;
                }
             }
          }
+         return false;
       }
 
       public void RemoveAt(int index)

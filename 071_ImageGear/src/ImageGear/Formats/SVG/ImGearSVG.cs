@@ -9,6 +9,9 @@ namespace ImageGear.Formats.SVG
     /// </summary>
     public static class ImGearSVG
     {
+        /// <summary>The name of the SVG format's low-level rendering parameter, as the web renderer (011) sets it.</summary>
+        public const string USE_LOW_LEVEL_RENDERING = "UseLowLevelRendering";
+
         /// <summary>
         /// Creates instance of ImageGear format to work with SVG.
         /// </summary>
