@@ -21,6 +21,10 @@ namespace ImageGear.Formats.PDF.ToSVG
         /// </summary>
         Link = 1 << 1,
         /// <summary>
+        /// Link, under the name the web renderer (011) sets it by.
+        /// </summary>
+        PDF_ANNOT_TO_SVG_LINK = Link,
+        /// <summary>
         /// Load Free Text annotations.
         /// </summary>
         FreeText = 1 << 2,
