@@ -18,6 +18,9 @@ namespace ImageGear.Formats.JPEG2K
     // Since this class contains only static methods it should have a private constructor
     // to prevent an implicit constructor.
     private ImGearJPEG2K() {}
+
+    /// <summary>The name of the pixel-based tolerance parameter, as the web renderer (011) sets it.</summary>
+    public static readonly string PIXEL_BASED_TOLERANCE = "PixelBasedTolerance";
     
     /// <summary>
     /// Option block filled by ReadParameters. Padding, Tiled and Reserved are never taken from the
