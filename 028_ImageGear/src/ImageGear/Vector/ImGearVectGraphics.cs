@@ -9,4 +9,6 @@ public enum ImGearVectGraphics
 	OPENGL,
 	WINAPI,
 	DIRECT3D,
+	// the Windows graphics (GDI) under the name the web renderer (011) sets
+	GDI = WINAPI,
 }
