@@ -92,6 +92,10 @@ namespace ImageGear.Core
 		// the names the OCR library (050) checks its licences by
 		OcrEnabled = REC_OCR,
 		FormattedOutputEnabled = REC_PDF_XPS,
-		AsianOcrEnabled = REC_OCR_ASIAN
+		AsianOcrEnabled = REC_OCR_ASIAN,
+		// the names the web service (034) checks its licences by: PDF loading, annotations, vector annotations
+		IMG_FEATURE_ADVANCED_LOAD_PDF = PDF,
+		IMG_FEATURE_ANN_ANNO = ART,
+		IMG_FEATURE_ANN_ANNVECT = ART
 	}
 }

@@ -14,6 +14,8 @@ public enum ImGearARTXMLheadType {
     HEAD_DIAMOND = 6,
     HEAD_CLOUD = 7,
     HEAD_REDLINE_ELLIPSE = 8,
+    // the web service's (034) name for the closed arrow head
+    ArtFileMarkupHeadArrow = HEAD_ARROW,
 }
 
 /// <summary>The value ImGearARTXMLcallout.Type holds for a callout drawn as a line (its default, 0).</summary>

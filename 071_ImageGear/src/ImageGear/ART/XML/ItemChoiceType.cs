@@ -46,4 +46,9 @@ public enum ItemChoiceType {
     POLYGON,
 
     ELLIPSE,
+
+    // The web service's (034) placeholder kinds, for marks no element stands for: as RESERVED.
+    Freehand = RESERVED,
+
+    Export = RESERVED,
 }
