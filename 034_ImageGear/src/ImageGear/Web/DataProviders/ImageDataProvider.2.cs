@@ -368,7 +368,7 @@ namespace ImageGear.Web.DataProviders
     public void Dispose()
     {
       Dispose(true);
-      GC.SuppressFinalize(this);
+      System.GC.SuppressFinalize(this);
     }
 
     /// <summary>

@@ -234,7 +234,7 @@ namespace ImageGear.Web.MarkupLayers
             if (lineXmlMark.EndHead != null)
             {
                 // Any head type other than the arrow head is shown as "openArrow".
-                endHeadType = lineXmlMark.EndHead.Type == ART.XML.ImGearARTXMLheadType.ArtFileMarkupHeadArrow
+                endHeadType = lineXmlMark.EndHead.Type == (int)ART.XML.ImGearARTXMLheadType.ArtFileMarkupHeadArrow
                     ? "closedArrow"
                     : "openArrow";
             }
@@ -369,7 +369,7 @@ namespace ImageGear.Web.MarkupLayers
             {
                 lineXmlMark.EndHead = new ART.XML.ImGearARTXMLhead();
 
-                lineXmlMark.EndHead.Type = ART.XML.ImGearARTXMLheadType.ArtFileMarkupHeadArrow;
+                lineXmlMark.EndHead.Type = (int)ART.XML.ImGearARTXMLheadType.ArtFileMarkupHeadArrow;
             }
 
             return mark;

@@ -202,7 +202,7 @@ namespace ImageGear.Web.UI
     public void Dispose()
     {
       Dispose(true);
-      GC.SuppressFinalize(this);
+      System.GC.SuppressFinalize(this);
     }
 
     /// <summary>
