@@ -1426,7 +1426,7 @@ namespace ImageGear.Web
             {
                 jpegPageRequested = true;
                 savingFormat = ImGearSavingFormats.JPG;
-                ImGearFileFormats.Filters.Get(ImGearFormats.JPG).Parameters.GetByName(@"QUALITY").Value = this.componentData.ImageQuality;
+                ImGearFileFormats.Filters.Get(ImGearFormats.JPG).Parameters.GetByName(global::Resources.ResourceStrings.QualityParameter()).Value = this.componentData.ImageQuality;
             }
             else if (svgPageRequested)
             {
