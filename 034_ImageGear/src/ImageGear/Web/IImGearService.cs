@@ -49,9 +49,12 @@ namespace ImageGear.Web
                 ResponseFormat = WebMessageFormat.Xml)]
         ImageAttributes GetDocumentPageAttributes(string encodedDocumentIdentifier, string pageNumber);
 
-        /// <summary>The route is on <see cref="ImGearService.GetDocumentInformation"/> itself
-        /// (GET /Document/{encodedDocumentIdentifier}/Attributes, JSON).</summary>
+        /// <summary>The route <see cref="ImGearService.GetDocumentInformation"/> was written with.</summary>
         [OperationContract]
+        [WebGet(RequestFormat = WebMessageFormat.Xml,
+                   BodyStyle = WebMessageBodyStyle.Bare,
+                   UriTemplate = "/Document/{encodedDocumentIdentifier}/Attributes",
+                   ResponseFormat = WebMessageFormat.Json)]
         ResponseDocumentInformation GetDocumentInformation(string encodedDocumentIdentifier);
 
         [OperationContract]

@@ -1835,10 +1835,8 @@ namespace ImageGear.Web {
         /// <remarks>Note that ResponseDocumentInformation will not "bubble up the error codes that are found in ImageGear... This should be improved.</remarks>
         /// <seealso cref="http://msdn.microsoft.com/en-us/library/ms730929.aspx"/>
         /// <seealso cref="http://msdn.microsoft.com/en-us/library/system.net.httpstatuscode.aspx"/>
-        [WebGet(RequestFormat = WebMessageFormat.Xml,
-                   BodyStyle = WebMessageBodyStyle.Bare,
-                   UriTemplate = "/Document/{encodedDocumentIdentifier}/Attributes",
-                   ResponseFormat = WebMessageFormat.Json)]
+        // Its route (WebGet: GET /Document/{encodedDocumentIdentifier}/Attributes, JSON) stands on the contract,
+        // IImGearService: Mono's WCF takes a route from the contract only, and refuses it in both places.
         public ResponseDocumentInformation GetDocumentInformation(string encodedDocumentIdentifier)
         {
             ImGearComponent picgear = null;
