@@ -1,0 +1,58 @@
+using System.Collections.Specialized;
+using System.Drawing;
+using System.Drawing.Imaging;
+using System.IO;
+using ImageGear.Core;
+using ImageGear.Web;
+using Xunit;
+
+namespace Tests.Web;
+
+// 011's renderer (AccImageComponent.PerformTask), run the way the web service's pool runs it: a new component,
+// licensed as the core answers, one request (ImageComponentData) at a time.
+public class ImageComponentTests
+{
+    private static ImageComponentData Run(ImageAction action, Stream source, NameValueCollection options = null)
+    {
+        var component = new AccImageComponent();
+        component.IsControlLicensed = ImGearLicense.IsLicensed();
+        var request = new ImageComponentData
+        {
+            Action = action,
+            PageIndex = 0,
+            ImageQuality = 80,
+            ImageSourceStream = source,
+            ImageDestinationStream = new MemoryStream(),
+            QueryOptions = options ?? new NameValueCollection(),
+        };
+        component.ImageDataRequest = request;
+        Assert.Equal(0, component.PerformTask());
+        return request;
+    }
+
+    private static MemoryStream Bmp(int width, int height)
+    {
+        var stream = new MemoryStream();
+        using (var bitmap = new Bitmap(width, height))
+        {
+            using (Graphics g = Graphics.FromImage(bitmap))
+                g.Clear(Color.SteelBlue);
+            bitmap.Save(stream, ImageFormat.Bmp);
+        }
+        stream.Position = 0;
+        return stream;
+    }
+
+    [Fact]
+    public void FullRendersThePageImage()
+    {
+        ImageComponentData request = Run(ImageAction.Full, Bmp(40, 30));
+
+        request.ImageDestinationStream.Position = 0;
+        using (var image = Image.FromStream(request.ImageDestinationStream))
+        {
+            Assert.Equal(40, image.Width);
+            Assert.Equal(30, image.Height);
+        }
+    }
+}
