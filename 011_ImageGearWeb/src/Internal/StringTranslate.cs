@@ -26,9 +26,7 @@ namespace ImageGear.Web.Internal
 				resourceName = Encoding.UTF8.GetString(resourceBytes, 0, resourceBytes.Length);
 
 				System.IO.Stream stream = System.Reflection.Assembly.GetExecutingAssembly().GetManifestResourceStream(resourceName);
-				// The string data resource is not in the repository: without it Decode answers tokens.
-				if (stream != null)
-					rawStringData = StreamIOHelper.ReadCompressedIfNecessary(stream);
+				rawStringData = StreamIOHelper.ReadCompressedIfNecessary(stream);
 			}
 		}
 
@@ -49,9 +47,6 @@ namespace ImageGear.Web.Internal
 			// We read the length of the string from specific
 			// sequences of bits to make thievery as difficult as possible.
 			int length = 0;
-			// Without the string data each string is a stable token made of its offset.
-			if (rawStringData == null)
-				return "StringTranslate." + stringOffset.ToString(System.Globalization.CultureInfo.InvariantCulture);
 			// The top bits of the first byte pick the width of the length prefix. 0xxxxxxx is one
 			// byte (0–127), 10xxxxxx is two bytes (14 bits), and 11xxxxxx is four bytes (30 bits).
 			if ((rawStringData[stringOffset] & 128) == 0)
