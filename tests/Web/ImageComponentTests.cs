@@ -1,15 +1,20 @@
+using System.Collections.Generic;
 using System.Collections.Specialized;
 using System.Drawing;
 using System.Drawing.Imaging;
 using System.IO;
+using System.Xml.Serialization;
 using ImageGear.Core;
+using ImageGear.Formats;
 using ImageGear.Web;
 using Xunit;
 
 namespace Tests.Web;
 
 // 011's renderer (AccImageComponent.PerformTask), run the way the web service's pool runs it: a new component,
-// licensed as the core answers, one request (ImageComponentData) at a time.
+// licensed as the core answers, one request (ImageComponentData) at a time. The page text jobs (PageText,
+// TextFieldPresentation.GetFileTextFieldPresentation) read PDFs only, which the PDF engine stand-in does not parse:
+// no test.
 public class ImageComponentTests
 {
     private static ImageComponentData Run(ImageAction action, Stream source, NameValueCollection options = null)
@@ -54,5 +59,27 @@ public class ImageComponentTests
             Assert.Equal(40, image.Width);
             Assert.Equal(30, image.Height);
         }
+    }
+
+    [Fact]
+    public void QueryDocumentInformationAnswersFormatAndPageCount()
+    {
+        ImageComponentData request = Run(ImageAction.QueryDocumentInformation, Bmp(40, 30));
+
+        request.ImageDestinationStream.Position = 0;
+        var info = new IntermediateDocumentInformation(request.ImageDestinationStream);
+        Assert.Equal(1, info.pageCount);
+        Assert.Equal((int)ImGearFormats.BMP, info.formatId);
+        Assert.True(info.isRaster);
+    }
+
+    [Fact]
+    public void GetArtMarksOfAnImageWithoutMarksIsAnEmptyList()
+    {
+        ImageComponentData request = Run(ImageAction.GetArtMarks, Bmp(40, 30));
+
+        request.ImageDestinationStream.Position = 0;
+        var marks = (List<string>)new XmlSerializer(typeof(List<string>)).Deserialize(request.ImageDestinationStream);
+        Assert.Empty(marks);
     }
 }

@@ -1,0 +1,197 @@
+using System;
+using System.Diagnostics;
+using System.Drawing;
+using System.IO;
+using System.Net;
+using System.Net.Sockets;
+using System.Text;
+using System.Threading;
+using Xunit;
+
+namespace Tests.Web;
+
+// The web service (034, ImGearService with 011's renderer) run as its README says: its site folder (034_ImageGear/site,
+// whose bin the build fills) served by stubs/WebHost (xsp4's stand-in) on 127.0.0.1, on a port the test picks, from a
+// copy of the site in a temporary folder with a small BMP in its image store.
+public sealed class ImageServiceHost : IDisposable
+{
+    public readonly string Site;
+    public readonly string BaseUrl;
+    private readonly Process process;
+
+    public ImageServiceHost()
+    {
+        string root = RepoRoot();
+        Site = Path.Combine(Path.GetTempPath(), "imageservice-" + Guid.NewGuid());
+        Copy(Path.Combine(root, "034_ImageGear", "site"), Site);
+        File.WriteAllBytes(Path.Combine(Site, "App_Data", "Images", "blue.bmp"), Bmp(40, 30));
+
+        var listener = new TcpListener(IPAddress.Loopback, 0);
+        listener.Start();
+        int port = ((IPEndPoint)listener.LocalEndpoint).Port;
+        listener.Stop();
+        BaseUrl = "http://127.0.0.1:" + port + "/ImageGearService.svc";
+
+        string webHost = Path.Combine(root, "stubs", "WebHost", "bin", "Debug", "net48", "WebHost.exe");
+        var start = new ProcessStartInfo("mono", "\"" + webHost + "\" . " + port)
+        {
+            WorkingDirectory = Site,
+            UseShellExecute = false,
+            RedirectStandardOutput = true,
+            RedirectStandardError = true,
+        };
+        start.EnvironmentVariables["MONO_IOMAP"] = "all";
+        process = Process.Start(start);
+        process.OutputDataReceived += (s, e) => { };
+        process.ErrorDataReceived += (s, e) => { };
+        process.BeginOutputReadLine();
+        process.BeginErrorReadLine();
+
+        for (int i = 0; i < 120; i++)
+        {
+            try
+            {
+                if (Get("/Service", out _) == HttpStatusCode.OK)
+                    return;
+            }
+            catch (WebException) { }
+            Thread.Sleep(500);
+        }
+        throw new InvalidOperationException("the service did not answer on " + BaseUrl);
+    }
+
+    public HttpStatusCode Get(string path, out byte[] body)
+    {
+        return Send("GET", path, null, null, out body);
+    }
+
+    public HttpStatusCode Send(string method, string path, string contentType, byte[] content, out byte[] body)
+    {
+        var request = (HttpWebRequest)WebRequest.Create(BaseUrl + path);
+        request.Method = method;
+        request.Timeout = 120000;
+        if (content != null)
+        {
+            request.ContentType = contentType;
+            using (Stream s = request.GetRequestStream())
+                s.Write(content, 0, content.Length);
+        }
+        HttpWebResponse response;
+        try
+        {
+            response = (HttpWebResponse)request.GetResponse();
+        }
+        catch (WebException e) when (e.Response != null)
+        {
+            response = (HttpWebResponse)e.Response;
+        }
+        using (response)
+        using (var buffer = new MemoryStream())
+        {
+            response.GetResponseStream().CopyTo(buffer);
+            body = buffer.ToArray();
+            return response.StatusCode;
+        }
+    }
+
+    public static byte[] Bmp(int width, int height)
+    {
+        using (var bitmap = new Bitmap(width, height))
+        using (var stream = new MemoryStream())
+        {
+            using (Graphics g = Graphics.FromImage(bitmap))
+                g.Clear(Color.SteelBlue);
+            bitmap.Save(stream, System.Drawing.Imaging.ImageFormat.Bmp);
+            return stream.ToArray();
+        }
+    }
+
+    private static void Copy(string from, string to)
+    {
+        Directory.CreateDirectory(to);
+        foreach (string file in Directory.GetFiles(from))
+            File.Copy(file, Path.Combine(to, Path.GetFileName(file)));
+        foreach (string dir in Directory.GetDirectories(from))
+            Copy(dir, Path.Combine(to, Path.GetFileName(dir)));
+    }
+
+    private static string RepoRoot()
+    {
+        string dir = Path.GetDirectoryName(new Uri(typeof(ImageServiceHost).Assembly.CodeBase).LocalPath);
+        while (!File.Exists(Path.Combine(dir, "GraphicsMedia.sln")))
+            dir = Path.GetDirectoryName(dir);
+        return dir;
+    }
+
+    public void Dispose()
+    {
+        try { process.Kill(); } catch (InvalidOperationException) { }
+        process.WaitForExit(10000);
+        process.Dispose();
+        try { Directory.Delete(Site, true); } catch (IOException) { }
+    }
+}
+
+public class ImageServiceTests : IClassFixture<ImageServiceHost>
+{
+    private readonly ImageServiceHost host;
+
+    public ImageServiceTests(ImageServiceHost host)
+    {
+        this.host = host;
+    }
+
+    private static string Text(byte[] body)
+    {
+        return Encoding.UTF8.GetString(body);
+    }
+
+    [Fact]
+    public void DocumentAttributesGiveThePageCount()
+    {
+        Assert.Equal(HttpStatusCode.OK, host.Get("/Document/blue.bmp/Attributes", out byte[] body));
+        Assert.Contains("\"pageCount\":1", Text(body));
+        Assert.Contains("\"formatId\":1,", Text(body));
+    }
+
+    [Fact]
+    public void PageImageIsTheRenderedPage()
+    {
+        Assert.Equal(HttpStatusCode.OK, host.Get("/Document/blue.bmp/Page/0/Full/80", out byte[] body));
+        using (var image = Image.FromStream(new MemoryStream(body)))
+        {
+            Assert.Equal(40, image.Width);
+            Assert.Equal(30, image.Height);
+        }
+    }
+
+    [Fact]
+    public void UploadedFileIsStoredUnderTheNameAnswered()
+    {
+        // The service takes the upload as base64 text, as its browser script sends it.
+        byte[] upload = Encoding.ASCII.GetBytes(Convert.ToBase64String(ImageServiceHost.Bmp(24, 16)));
+        Assert.Equal(HttpStatusCode.OK, host.Send("POST", "/Upload", "application/octet-stream", upload, out byte[] body));
+        string name = Text(body);
+
+        Assert.True(File.Exists(Path.Combine(host.Site, "App_Data", "Images", name)), name);
+        Assert.Equal(HttpStatusCode.OK, host.Get("/Document/" + name + "/Attributes", out body));
+        Assert.Contains("\"pageCount\":1", Text(body));
+    }
+
+    [Fact]
+    public void MarkupLayerIsSavedAndReadBack()
+    {
+        // The markup provider is named in the document id (provider!document), passed in the query string.
+        const string doc = "?docid=/MarkupFileProvider!blue.bmp";
+        byte[] layer = Encoding.UTF8.GetBytes("{\"name\":\"Review\",\"comments\":[],\"marks\":[]}");
+        Assert.Equal(HttpStatusCode.OK, host.Send("POST", "/Document/not_set/MarkupLayers" + doc, "application/json", layer, out byte[] body));
+        string created = Text(body);
+        Assert.StartsWith("{\"responseObject\":\"", created);
+        string id = created.Substring(19, created.Length - 21);
+
+        Assert.Equal(HttpStatusCode.OK, host.Get("/Document/not_set/MarkupLayers" + doc, out body));
+        Assert.Contains("\"layerRecordId\":\"" + id + "\"", Text(body));
+        Assert.Equal(HttpStatusCode.OK, host.Get("/Document/not_set/MarkupLayers/" + id + doc, out body));
+        Assert.Contains("\"marks\":[]", Text(body));
+    }
+}
