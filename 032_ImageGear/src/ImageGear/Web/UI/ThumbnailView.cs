@@ -9,6 +9,8 @@ namespace ImageGear.Web.UI {
 	using System.Web.Script.Serialization;
 	using System.Web.UI;
 	using A;
+	// GetString is ImageGear.Web.StringTable's; A.StringTable (imported above) has Get
+	using StringTable = ImageGear.Web.StringTable;
 
 	[ToolboxData("<{0}:ThumbnailView runat=server Width=\"140px\" Height=\"110px\" ></{0}:ThumbnailView>")]
 	[ToolboxBitmap(typeof(ThumbnailView), "ThumbnailView.ico")]
