@@ -16,6 +16,12 @@ namespace ImageGear.Formats.CAD
         }
 
         /// <summary>
+        /// The name of the DWG format's flag parameter (false by default) that renders the drawing's layout, as the
+        /// web renderer (011) sets it.
+        /// </summary>
+        public static readonly string RENDER_LAYOUT = global::A.KSD.B(35243);
+
+        /// <summary>
         /// Create a new DWG format handler.
         /// </summary>
         /// <returns>An instance of the DWG format handler interface. </returns>
