@@ -2298,11 +2298,7 @@ namespace ImageGear.Web
             {
                 try
                 {
-                    // CAD_PAGE_LAYER: ImGearCAD stands in 028 but is left out of 028's build with the CAD page layer it
-                    // rests on (not yet joined); this registration stays, not compiled, until it is built.
-#if CAD_PAGE_LAYER
                     ImGearFileFormats.Filters.Insert(0, ImGearCAD.CreateDGNFormat());
-#endif
                 }
                 catch (Exception except)
                 {
@@ -2336,16 +2332,12 @@ namespace ImageGear.Web
             {
                 try
                 {
-                    // CAD_PAGE_LAYER: ImGearCAD stands in 028 but is left out of 028's build with the CAD page layer it
-                    // rests on (not yet joined); this registration stays, not compiled, until it is built.
-#if CAD_PAGE_LAYER
                     IImGearFormat dwgFormat = ImGearCAD.CreateDWGFormat();
                     if (dwgFormat != null)
                     {
                         dwgFormat.Parameters.GetByName(ImGearCAD.RENDER_LAYOUT).Value = true;
                         ImGearFileFormats.Filters.Insert(0, dwgFormat);
                     }
-#endif
                 }
                 catch (Exception except)
                 {
@@ -2362,16 +2354,12 @@ namespace ImageGear.Web
             {
                 try
                 {
-                    // CAD_PAGE_LAYER: ImGearCAD stands in 028 but is left out of 028's build with the CAD page layer it
-                    // rests on (not yet joined); this registration stays, not compiled, until it is built.
-#if CAD_PAGE_LAYER
                     IImGearFormat dxfFormat = ImGearCAD.CreateDXFFormat();
                     if (dxfFormat != null)
                     {
                         dxfFormat.Parameters.GetByName(ImGearCAD.RENDER_LAYOUT).Value = true;
                         ImGearFileFormats.Filters.Insert(0, dxfFormat);
                     }
-#endif
                 }
                 catch (Exception except)
                 {
