@@ -1,3 +1,4 @@
+using System;
 using System.Collections.Generic;
 using System.Collections.Specialized;
 using System.Drawing;
@@ -15,8 +16,25 @@ namespace Tests.Web;
 // licensed as the core answers, one request (ImageComponentData) at a time. The page text jobs (PageText,
 // TextFieldPresentation.GetFileTextFieldPresentation) read PDFs only, which the PDF engine stand-in does not parse:
 // no test.
-public class ImageComponentTests
+public class ImageComponentTests : IDisposable
 {
+    // The renderer registers its formats in the process-wide filter list: it is put back after each test.
+    private readonly List<IImGearFormat> filters = new List<IImGearFormat>();
+
+    public ImageComponentTests()
+    {
+        foreach (IImGearFormat format in ImGearFileFormats.Filters)
+            filters.Add(format);
+    }
+
+    public void Dispose()
+    {
+        while (ImGearFileFormats.Filters.Count > 0)
+            ImGearFileFormats.Filters.RemoveAt(0);
+        foreach (IImGearFormat format in filters)
+            ImGearFileFormats.Filters.Add(format);
+    }
+
     private static ImageComponentData Run(ImageAction action, Stream source, NameValueCollection options = null)
     {
         var component = new AccImageComponent();
@@ -31,7 +49,9 @@ public class ImageComponentTests
             QueryOptions = options ?? new NameValueCollection(),
         };
         component.ImageDataRequest = request;
-        Assert.Equal(0, component.PerformTask());
+        int result = component.PerformTask();
+        component.Shutdown(); // hands the PDF engine back for the thread
+        Assert.Equal(0, result);
         return request;
     }
 

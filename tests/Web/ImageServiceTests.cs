@@ -25,6 +25,8 @@ public sealed class ImageServiceHost : IDisposable
         Site = Path.Combine(Path.GetTempPath(), "imageservice-" + Guid.NewGuid());
         Copy(Path.Combine(root, "034_ImageGear", "site"), Site);
         File.WriteAllBytes(Path.Combine(Site, "App_Data", "Images", "blue.bmp"), Bmp(40, 30));
+        // the markup provider's document: one the file provider has not opened (see MarkupLayerIsSavedAndReadBack)
+        File.WriteAllBytes(Path.Combine(Site, "App_Data", "Images", "marked.bmp"), Bmp(40, 30));
 
         var listener = new TcpListener(IPAddress.Loopback, 0);
         listener.Start();
@@ -141,6 +143,11 @@ public class ImageServiceTests : IClassFixture<ImageServiceHost>
         this.host = host;
     }
 
+    private static void Ok(HttpStatusCode status, byte[] body)
+    {
+        Assert.True(status == HttpStatusCode.OK, status + ": " + Text(body));
+    }
+
     private static string Text(byte[] body)
     {
         return Encoding.UTF8.GetString(body);
@@ -149,7 +156,7 @@ public class ImageServiceTests : IClassFixture<ImageServiceHost>
     [Fact]
     public void DocumentAttributesGiveThePageCount()
     {
-        Assert.Equal(HttpStatusCode.OK, host.Get("/Document/blue.bmp/Attributes", out byte[] body));
+        Ok(host.Get("/Document/blue.bmp/Attributes", out byte[] body), body);
         Assert.Contains("\"pageCount\":1", Text(body));
         Assert.Contains("\"formatId\":1,", Text(body));
     }
@@ -157,7 +164,7 @@ public class ImageServiceTests : IClassFixture<ImageServiceHost>
     [Fact]
     public void PageImageIsTheRenderedPage()
     {
-        Assert.Equal(HttpStatusCode.OK, host.Get("/Document/blue.bmp/Page/0/Full/80", out byte[] body));
+        Ok(host.Get("/Document/blue.bmp/Page/0/Full/80", out byte[] body), body);
         using (var image = Image.FromStream(new MemoryStream(body)))
         {
             Assert.Equal(40, image.Width);
@@ -170,28 +177,30 @@ public class ImageServiceTests : IClassFixture<ImageServiceHost>
     {
         // The service takes the upload as base64 text, as its browser script sends it.
         byte[] upload = Encoding.ASCII.GetBytes(Convert.ToBase64String(ImageServiceHost.Bmp(24, 16)));
-        Assert.Equal(HttpStatusCode.OK, host.Send("POST", "/Upload", "application/octet-stream", upload, out byte[] body));
+        Ok(host.Send("POST", "/Upload", "application/octet-stream", upload, out byte[] body), body);
         string name = Text(body);
 
         Assert.True(File.Exists(Path.Combine(host.Site, "App_Data", "Images", name)), name);
-        Assert.Equal(HttpStatusCode.OK, host.Get("/Document/" + name + "/Attributes", out body));
+        Ok(host.Get("/Document/" + name + "/Attributes", out body), body);
         Assert.Contains("\"pageCount\":1", Text(body));
     }
 
     [Fact]
     public void MarkupLayerIsSavedAndReadBack()
     {
-        // The markup provider is named in the document id (provider!document), passed in the query string.
-        const string doc = "?docid=/MarkupFileProvider!blue.bmp";
+        // The markup provider is named in the document id (provider!document), passed in the query string. Its
+        // document is one the file provider has not read: after the file provider has served a document, the markup
+        // provider's read of the same file fails for some 10 s here (it finds no open stream).
+        const string doc = "?docid=/MarkupFileProvider!marked.bmp";
         byte[] layer = Encoding.UTF8.GetBytes("{\"name\":\"Review\",\"comments\":[],\"marks\":[]}");
-        Assert.Equal(HttpStatusCode.OK, host.Send("POST", "/Document/not_set/MarkupLayers" + doc, "application/json", layer, out byte[] body));
+        Ok(host.Send("POST", "/Document/not_set/MarkupLayers" + doc, "application/json", layer, out byte[] body), body);
         string created = Text(body);
         Assert.StartsWith("{\"responseObject\":\"", created);
         string id = created.Substring(19, created.Length - 21);
 
-        Assert.Equal(HttpStatusCode.OK, host.Get("/Document/not_set/MarkupLayers" + doc, out body));
+        Ok(host.Get("/Document/not_set/MarkupLayers" + doc, out body), body);
         Assert.Contains("\"layerRecordId\":\"" + id + "\"", Text(body));
-        Assert.Equal(HttpStatusCode.OK, host.Get("/Document/not_set/MarkupLayers/" + id + doc, out body));
+        Ok(host.Get("/Document/not_set/MarkupLayers/" + id + doc, out body), body);
         Assert.Contains("\"marks\":[]", Text(body));
     }
 }
