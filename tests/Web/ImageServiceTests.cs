@@ -13,10 +13,11 @@ namespace Tests.Web;
 // The web service (034, ImGearService with 011's renderer) run as its README says: its site folder (034_ImageGear/site,
 // whose bin the build fills) served by stubs/WebHost (xsp4's stand-in) on 127.0.0.1, on a port the test picks, from a
 // copy of the site in a temporary folder with a small BMP in its image store.
-public sealed class ImageServiceHost : IDisposable
+public class ImageServiceHost : IDisposable
 {
     public readonly string Site;
     public readonly string BaseUrl;
+    public readonly string SiteUrl;
     private readonly Process process;
 
     public ImageServiceHost()
@@ -27,12 +28,14 @@ public sealed class ImageServiceHost : IDisposable
         File.WriteAllBytes(Path.Combine(Site, "App_Data", "Images", "blue.bmp"), Bmp(40, 30));
         // the markup provider's document: one the file provider has not opened (see MarkupLayerIsSavedAndReadBack)
         File.WriteAllBytes(Path.Combine(Site, "App_Data", "Images", "marked.bmp"), Bmp(40, 30));
+        Prepare(Site);
 
         var listener = new TcpListener(IPAddress.Loopback, 0);
         listener.Start();
         int port = ((IPEndPoint)listener.LocalEndpoint).Port;
         listener.Stop();
-        BaseUrl = "http://127.0.0.1:" + port + "/ImageGearService.svc";
+        SiteUrl = "http://127.0.0.1:" + port + "/";
+        BaseUrl = SiteUrl + "ImageGearService.svc";
 
         string webHost = Path.Combine(root, "stubs", "WebHost", "bin", "Debug", "net48", "WebHost.exe");
         var start = new ProcessStartInfo("mono", "\"" + webHost + "\" . " + port)
@@ -62,6 +65,11 @@ public sealed class ImageServiceHost : IDisposable
         throw new InvalidOperationException("the service did not answer on " + BaseUrl);
     }
 
+    /// <summary>Adds to the site copy before it is served.</summary>
+    protected virtual void Prepare(string site)
+    {
+    }
+
     public HttpStatusCode Get(string path, out byte[] body)
     {
         return Send("GET", path, null, null, out body);
@@ -69,7 +77,12 @@ public sealed class ImageServiceHost : IDisposable
 
     public HttpStatusCode Send(string method, string path, string contentType, byte[] content, out byte[] body)
     {
-        var request = (HttpWebRequest)WebRequest.Create(BaseUrl + path);
+        return SendTo(BaseUrl + path, method, contentType, content, out body);
+    }
+
+    public HttpStatusCode SendTo(string url, string method, string contentType, byte[] content, out byte[] body)
+    {
+        var request = (HttpWebRequest)WebRequest.Create(url);
         request.Method = method;
         request.Timeout = 120000;
         if (content != null)
@@ -176,13 +189,12 @@ public class ImageServiceTests : IClassFixture<ImageServiceHost>
     public void UploadedFileIsStoredUnderTheNameAnswered()
     {
         // The service takes the upload as base64 text, as its browser script sends it.
-        byte[] upload = Encoding.ASCII.GetBytes(Convert.ToBase64String(ImageServiceHost.Bmp(24, 16)));
+        byte[] image = ImageServiceHost.Bmp(24, 16);
+        byte[] upload = Encoding.ASCII.GetBytes(Convert.ToBase64String(image));
         Ok(host.Send("POST", "/Upload", "application/octet-stream", upload, out byte[] body), body);
         string name = Text(body);
 
-        Assert.True(File.Exists(Path.Combine(host.Site, "App_Data", "Images", name)), name);
-        Ok(host.Get("/Document/" + name + "/Attributes", out body), body);
-        Assert.Contains("\"pageCount\":1", Text(body));
+        Assert.Equal(image, File.ReadAllBytes(Path.Combine(host.Site, "App_Data", "Images", name)));
     }
 
     [Fact]
