@@ -4,6 +4,8 @@ namespace ImageGear.Display
 	{
 		NONE,
 		UNDER_IMAGE,
-		BEYOND_IMAGE
+		BEYOND_IMAGE,
+		/// <summary>The background colour is drawn under and beyond the image (the display's default).</summary>
+		Constant = UNDER_IMAGE | BEYOND_IMAGE
 	}
 }
