@@ -86,7 +86,7 @@ namespace A
                 if (Math.Abs(ptY - firstPtY) < tolerance &&
                     ptX >= Math.Min(firstPtX, secondPtX) && ptX <= Math.Max(firstPtX, secondPtX))
                 {
-                    return ImGearARTMarkHitTest.Contained;
+                    return ImGearARTMarkHitTest.Mark;
                 }
                 else
                 {
@@ -101,7 +101,7 @@ namespace A
                 if (Math.Abs(ptX - firstPtX) < tolerance &&
                     ptY >= Math.Min(firstPtY, secondPtY) && ptY <= Math.Max(firstPtY, secondPtY))
                 {
-                    return ImGearARTMarkHitTest.Contained;
+                    return ImGearARTMarkHitTest.Mark;
                 }
                 else
                 {
@@ -119,7 +119,7 @@ namespace A
             // Accepts only points within the span and less than 3 pixels above or below the line.
             if (k >= 0 && k <= 1 && Math.Abs(ptY - ptXproject) < tolerance)
             {
-                return ImGearARTMarkHitTest.Contained;
+                return ImGearARTMarkHitTest.Mark;
             }
             else
             {
