@@ -73,6 +73,9 @@ namespace ImageGear.Formats
 		VECTOR_ANNOTATIONS = (int)ImGearFormats.VECTOR_ANNOTATIONS | (1 << 16),
 		// XPS documents (003), which the WinForms saving dialogs (060) offer
 		XPS = (int)ImGearFormats.XPS,
+		// DICOM (008), as the DICOM viewer (013) names it: the codec's choice of compression, and uncompressed
+		ImGearFormatDICOM = (int)ImGearFormats.DICOM,
+		ImGearFormatDICOMUncompressed = (int)ImGearFormats.DICOM | ((int)ImGearCompressions.NONE << 16),
 
 		Undefined = UNKNOWN,
 		BMP = BMP_UNCOMP,
