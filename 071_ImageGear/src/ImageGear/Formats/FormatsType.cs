@@ -937,6 +937,14 @@ namespace ImageGear.Formats
 		ASCII = STRING,
 		DString = STRING,
 		XGdatatypeRGB = RAW_DATA,
+		// the DICOM viewer's (013) metadata editor's spellings; it tells a signed byte (INT8) and a
+		// character apart, so the character is a new type at the end
+		SByte = INT8,
+		UShort = UINT16,
+		ULong = UINT32,
+		Boolean = BOOL,
+		Float = FLOAT,
+		Char = 19,
 	}
 	[Serializable]
 	public enum ImGearIMTTagIDs
