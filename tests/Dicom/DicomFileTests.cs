@@ -172,4 +172,32 @@ public class DicomFileTests
         Assert.Equal((ushort)8, ((ImGearMetadataLeaf)tags.LookUp(new Enum[] { ImGearDICOMTagsIDs.DataSet, ImGearDICOMTagsIDs.BitsAllocated })).Data);
         Assert.Equal("OT", ((ImGearMetadataLeaf)tags.LookUp(new Enum[] { ImGearDICOMTagsIDs.DataSet, ImGearDICOMTagsIDs.Modality })).Data);
     }
+
+    // The DICOM viewer's (013) Save, the way it calls it for a .dcm page: ImGearFormatDICOMUncompressed, page -1,
+    // ImGearSaveFirst. Uncompressed is the implicit VR little endian transfer syntax: each element's tag is followed by
+    // a 4-byte length, no VR letters, even for a page read in explicit VR; the file loads back. The meta information
+    // header is off, as in SavedPageLoadsBackWithItsTags (the viewer's own Part 10 output can't be read back here).
+    [Fact]
+    public void ViewerSaveWritesImplicitVR()
+    {
+        byte[] pixels = Ramp(16, 12);
+        ImGearRasterPage page = (ImGearRasterPage)ImGearFileFormats.LoadPage(new MemoryStream(DataSet(16, 12, pixels, true)), 0);
+        MemoryStream saved = new MemoryStream();
+        Dicom.Parameters[5].Value = false;
+        try
+        {
+            ImGearFileFormats.SavePage(page, saved, -1, ImGearSavingModes.ImGearSaveFirst, ImGearSavingFormats.ImGearFormatDICOMUncompressed, new ImGearSaveOptions());
+        }
+        finally
+        {
+            Dicom.Parameters[5].Value = true;
+        }
+
+        byte[] data = saved.ToArray();
+        Assert.Equal((ushort)0x0008, BitConverter.ToUInt16(data, 0));
+        Assert.True(BitConverter.ToUInt32(data, 4) < 0x100, "a 4-byte length, not VR letters");
+        ImGearRasterPage back = (ImGearRasterPage)ImGearFileFormats.LoadPage(new MemoryStream(data), 0);
+        Assert.Equal(16, back.DIB.Width);
+        Assert.Equal(12, back.DIB.Height);
+    }
 }
