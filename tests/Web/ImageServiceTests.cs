@@ -21,10 +21,16 @@ public class ImageServiceHost : IDisposable
     private readonly Process process;
 
     public ImageServiceHost()
+        : this("034_ImageGear")
+    {
+    }
+
+    /// <summary>Serves the site folder of another part that hosts the service (PART/site).</summary>
+    protected ImageServiceHost(string part)
     {
         string root = RepoRoot();
         Site = Path.Combine(Path.GetTempPath(), "imageservice-" + Guid.NewGuid());
-        Copy(Path.Combine(root, "034_ImageGear", "site"), Site);
+        Copy(Path.Combine(root, part, "site"), Site);
         File.WriteAllBytes(Path.Combine(Site, "App_Data", "Images", "blue.bmp"), Bmp(40, 30));
         // the markup provider's document: one the file provider has not opened (see MarkupLayerIsSavedAndReadBack)
         File.WriteAllBytes(Path.Combine(Site, "App_Data", "Images", "marked.bmp"), Bmp(40, 30));
