@@ -155,6 +155,10 @@ namespace ImageGear.Formats
 		IGCore = Generic,
 		// the camera RAW formats' (069) name for the RAW image metadata (ImGearDCRAWTagIDs.FORMAT)
 		VPG = 1300,
+		// the HD Photo (JPEG XR) format's metadata (003), numbered as its file format (ImGearFormats.WMP)
+		WMP = 50,
+		// the Dublin Core document properties of XPS packages (003), in a free slot
+		Dublin = 3001,
 
 	};
 	[Serializable]
