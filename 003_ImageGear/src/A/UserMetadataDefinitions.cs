@@ -171,14 +171,14 @@ namespace A {
                 group = (ImGearMetadataTree)groups.Children.LookUp(record);
                 if (group == null)
                 {
-                    group = new ImGearMetadataTree(ImGearMetadataFormats.IPTC_TAG_FORMAT, (int)record);
+                    group = new ImGearMetadataTree(ImGearMetadataFormats.IPTC_Record, (int)record);
                     groups.Children.Add(group);
                 }
 
                 // Store the two bytes of the record 2 tag 0 value as one 16-bit number
                 if (node.Tag == 0)
                 {
-                    if (node.Format == ImGearMetadataFormats.IPTC_RECORD2_TAG_FORMAT)
+                    if (node.Format == ImGearMetadataFormats.IPTC_AppDataset)
                     {
                         short[] shortValue = new short[1];
                         byte[] byteValue = (byte[])((ImGearMetadataLeaf)node).Data;
@@ -186,7 +186,7 @@ namespace A {
                         // The byte array must have at least two bytes.
                         shortValue[0] = (short)(byteValue[1] + (byteValue[0] * 256));
                         ((ImGearMetadataLeaf)node).Data = shortValue;
-                        ((ImGearMetadataLeaf)node).NativeType = ImGearNativeDataTypes.INT16U;
+                        ((ImGearMetadataLeaf)node).NativeType = ImGearNativeDataTypes.UINT16;
                     }
                 }
                 // Clones are stored in the group, so the original nodes can be cleared from the
@@ -212,20 +212,20 @@ namespace A {
         {
             switch (aFormat)
             {
-                case ImGearMetadataFormats.IPTC_RECORD2_TAG_FORMAT:
-                    return ImGearIPTCRecordTags.RECORD2;
-                case ImGearMetadataFormats.IPTC_RECORD0_TAG_FORMAT:
-                    return ImGearIPTCRecordTags.RECORD0;
-                case ImGearMetadataFormats.IPTC_RECORD3_TAG_FORMAT:
-                    return ImGearIPTCRecordTags.RECORD3;
-                case ImGearMetadataFormats.IPTC_RECORD7_TAG_FORMAT:
-                    return ImGearIPTCRecordTags.RECORD7;
-                case ImGearMetadataFormats.IPTC_RECORD8_TAG_FORMAT:
-                    return ImGearIPTCRecordTags.RECORD8;
-                case ImGearMetadataFormats.IPTC_RECORD9_TAG_FORMAT:
-                    return ImGearIPTCRecordTags.RECORD9;
+                case ImGearMetadataFormats.IPTC_AppDataset:
+                    return ImGearIPTCRecordTags.APPLICATION_RECORD;
+                case ImGearMetadataFormats.IPTC_EnvDataset:
+                    return ImGearIPTCRecordTags.ENVELOPE_RECORD;
+                case ImGearMetadataFormats.IPTC_PhotoDataset:
+                    return ImGearIPTCRecordTags.DIG_NEWS_PHOTO_PAR_RECORD;
+                case ImGearMetadataFormats.IPTC_PreObjDataset:
+                    return ImGearIPTCRecordTags.PREOBJ_DESC_RECORD;
+                case ImGearMetadataFormats.IPTC_ObjDataset:
+                    return ImGearIPTCRecordTags.OBJECT_RECORD;
+                case ImGearMetadataFormats.IPTC_PostObjDataset:
+                    return ImGearIPTCRecordTags.POSTOBJ_DESC_RECORD;
                 default:
-                    return ImGearIPTCRecordTags.UNKNOWN;
+                    return ImGearIPTCRecordTags.UNDEFINED;
             }
         }
  
@@ -239,11 +239,11 @@ namespace A {
             {
                 // Only IPTC record groups are flattened, and every other top-level node is dropped
                 // when the tree is cleared below.
-                if ((node is ImGearMetadataTree) && (node.Format == ImGearMetadataFormats.IPTC_TAG_FORMAT))
+                if ((node is ImGearMetadataTree) && (node.Format == ImGearMetadataFormats.IPTC_Record))
                 {                    
                     foreach (ImGearMetadataNode child in ((ImGearMetadataTree)node).Children)
                     {
-                        if ((child.Tag == 0) && (child.Format == ImGearMetadataFormats.IPTC_RECORD2_TAG_FORMAT))
+                        if ((child.Tag == 0) && (child.Format == ImGearMetadataFormats.IPTC_AppDataset))
                         {
                             short[] shortValue = (short[])((ImGearMetadataLeaf)child).Data;
                             byte[] byteValue = new byte[2];
@@ -373,35 +373,35 @@ namespace A {
 
             if (aData is String)
             {
-                return ImGearNativeDataTypes.OCSTR;
+                return ImGearNativeDataTypes.STRING;
             }
             if (aData is ushort)
             {
-                return ImGearNativeDataTypes.INT16U;
+                return ImGearNativeDataTypes.UINT16;
             }
             if (aData is uint)
             {
-                return ImGearNativeDataTypes.INT32U;
+                return ImGearNativeDataTypes.UINT32;
             }
             if (aData is short)
             {
-                return ImGearNativeDataTypes.INT16S;
+                return ImGearNativeDataTypes.INT16;
             }
             if (aData is int)
             {
-                return ImGearNativeDataTypes.INT32S;
+                return ImGearNativeDataTypes.INT32;
             }
             if (aData is byte[])
             {
-                return ImGearNativeDataTypes.OCTET;
+                return ImGearNativeDataTypes.RAW_DATA;
             }
             if (aData is float)
             {
-                return ImGearNativeDataTypes.FP32;
+                return ImGearNativeDataTypes.FLOAT;
             }
             if (aData is BitmapMetadataBlob)
             {
-                return ImGearNativeDataTypes.OCTET;
+                return ImGearNativeDataTypes.RAW_DATA;
             }
             return ImGearNativeDataTypes.UNKNOWN;
         }

@@ -65,14 +65,14 @@ namespace A
             G.B(new ImageGear.Formats.ImGearControlParameter(KLE.B(0x1B35), Encoder.IgnoreOverlap));
         }
 
-        public override BY GetDefaultParameters()
+        public override BY PP()
         {
             // Rebuilds typed parameters from the registered list. Every name added in
             // InitializeParameters must exist there, or the lookup fails.
             return WmpFormatParameters.FromParameters(G);
         }
 
-        public override bool HasImageSignature(ImGearFormatFile file)
+        public override bool JP(VDB file)
         {
             // Any read or parse failure reports false instead of throwing, so detection can move
             // on to other formats.
@@ -81,7 +81,7 @@ namespace A
             {
                 Byte[] buffer = new Byte[4];
                 // A file shorter than four bytes is never recognised.
-                if (file.Read(buffer, 0, 4) == 4)
+                if (file.NB(buffer, 0, 4) == 4)
                 {
                     // The first four bytes are read big-endian and compared only against
                     // WmpSignature.
@@ -98,17 +98,17 @@ namespace A
             return result;
         }
 
-        public override int GetPageCount(ImGearFormatFile file, BY parameters)
+        public override int WO(VDB file, BY parameters)
         {
             // Decodes the whole container only to count frames. An unreadable stream throws from
             // here.
-            WmpBitmapDecoder decoder = new WmpBitmapDecoder(file.Stream, 
+            WmpBitmapDecoder decoder = new WmpBitmapDecoder(file.FB, 
                                                       BitmapCreateOptions.PreservePixelFormat, 
                                                       BitmapCacheOption.Default);
             return decoder.Frames.Count;
         }
 
-        public override IY LoadPageHeader(ImGearFormatFile file, int pageIndex, bool loadMetadata, BY parameters)
+        public override IY RP(VDB file, int pageIndex, bool loadMetadata, BY parameters)
         {
             WmpFormatParameters formatParameters = (WmpFormatParameters)parameters;
             WmpPageInfo pageInfo = new WmpPageInfo();
@@ -116,7 +116,7 @@ namespace A
             {
                 // The colour profile is ignored at decode time. UpdatePage restores it afterwards
                 // from the ICC entry in the metadata tree.
-                WmpBitmapDecoder decoder = new WmpBitmapDecoder(file.Stream, 
+                WmpBitmapDecoder decoder = new WmpBitmapDecoder(file.FB, 
                                                           BitmapCreateOptions.PreservePixelFormat |  BitmapCreateOptions.IgnoreColorProfile, 
                                                           BitmapCacheOption.Default);
                 // An out-of-range pageIndex throws from the Frames indexer. That exception is not
@@ -172,7 +172,7 @@ namespace A
             return new WmpBitmapSourceConverter();
         }
 
-        public override ImageGear.Core.ImGearRasterPage GeneratePage(IY header)
+        public override ImageGear.Core.ImGearRasterPage UP(IY header)
         {
             WmpPageInfo info = (WmpPageInfo)header;
             ImageGear.Core.ImGearRasterPage Page;
@@ -186,13 +186,13 @@ namespace A
             return (Page);
         }
 
-        public override void FillPageData(ImageGear.Core.ImGearRasterPage page, ImGearFormatFile file, IY header)
+        public override void TP(ImageGear.Core.ImGearRasterPage page, VDB file, IY header)
         {
             BitmapSource source = GetFrame(header);
             CreateConverter().FillPage(source, page);
         }
 
-        public override void UpdatePage(ImageGear.Core.ImGearRasterPage page, IY header)
+        public override void OnPageLoaded(ImageGear.Core.ImGearRasterPage page, App.Core.ImageDataBase header)
         {
             if (((ImageGear.Core.ImGearPage)page).Metadata != null && ((ImageGear.Core.ImGearPage)page).Metadata.Child != null)
             {
@@ -219,7 +219,7 @@ namespace A
             return RetVal;
         }
 
-        public override XY GetPageSaveOptions(ImageGear.Core.ImGearRasterPage page, BY parameters, ImageGear.Formats.ImGearCompressions compression, ImageGear.Formats.ImGearSaveOptions options, bool strict)
+        public override XY GQ(ImageGear.Core.ImGearRasterPage page, BY parameters, ImageGear.Formats.ImGearCompressions compression, ImageGear.Formats.ImGearSaveOptions options, bool strict)
         {
             XY RetVal;
 
@@ -227,19 +227,19 @@ namespace A
             // conversion for the page.
             WmpPixelFormats pixelFormats = new WmpPixelFormats();
             ArrayList Formats = pixelFormats.GetSupportedFormats();
-            RetVal = GZ.U(page, Formats, options, strict);
+            RetVal = (XY)App.Core.ConversionMatcher.PrepareSave(page, Formats, options, strict);
 
             return (RetVal);
         }
 
-        public override void SavePage(ImageGear.Core.ImGearRasterPage page, ImGearFormatFile file, int pageIndex, ImageGear.Formats.ImGearCompressions compression, ImageGear.Formats.ImGearSavingModes mode, ImageGear.Formats.ImGearSaveOptions options, BY parameters)
+        public override void EQ(ImageGear.Core.ImGearRasterPage page, VDB file, int pageIndex, ImageGear.Formats.ImGearCompressions compression, ImageGear.Formats.ImGearSavingModes mode, ImageGear.Formats.ImGearSaveOptions options, BY parameters)
         {
             XY saveOptions;
-            saveOptions = base.GetPageSaveOptions(page, parameters, compression, options);
+            saveOptions = base.GQ(page, parameters, compression, options);
             SavePage(page, file, pageIndex, compression, mode, options, parameters, saveOptions);
         }
 
-        public override void SavePage(ImageGear.Core.ImGearRasterPage page, ImGearFormatFile file, int pageIndex, ImageGear.Formats.ImGearCompressions compression, ImageGear.Formats.ImGearSavingModes mode, ImageGear.Formats.ImGearSaveOptions options, BY parameters, XY saveOptions)
+        public void SavePage(ImageGear.Core.ImGearRasterPage page, VDB file, int pageIndex, ImageGear.Formats.ImGearCompressions compression, ImageGear.Formats.ImGearSavingModes mode, ImageGear.Formats.ImGearSaveOptions options, BY parameters, XY saveOptions)
         {
             // A null saveOptions means the page cannot be mapped to any supported WMP pixel
             // format, so the save is rejected before any encoding happens.
@@ -275,7 +275,7 @@ namespace A
             // metadata rather than the save failing.
             BitmapFrame NewBmp = BitmapFrame.Create(source, null, CreateMetadata(page), Profiles);
 
-            long Length = file.GetPosition(0, ImGearStreamOrigin.Begin);
+            long Length = file.OB(0, RDB.Begin);
             int PageCount = 0;
 
             // Every mode except OVERWRITE first copies all existing frames into the encoder,
@@ -284,7 +284,7 @@ namespace A
             {
                 try
                 {
-                    WmpBitmapDecoder OldImage = new WmpBitmapDecoder(file.Stream, BitmapCreateOptions.PreservePixelFormat, BitmapCacheOption.Default);
+                    WmpBitmapDecoder OldImage = new WmpBitmapDecoder(file.FB, BitmapCreateOptions.PreservePixelFormat, BitmapCacheOption.Default);
                     PageCount = OldImage.Frames.Count;
 
                     for (int i = 0; i < PageCount; i++)
@@ -326,11 +326,11 @@ namespace A
 					Page = encoder.Frames.Count;
                 encoder.Frames.Insert(Page, NewBmp);
             }                        
-            long NewLength = file.GetPosition(0, ImGearStreamOrigin.Begin);
+            long NewLength = file.OB(0, RDB.Begin);
 
             // Every frame, old and new, is re-encoded through this one encoder, so the encoder
             // options apply to all pages written.
-            encoder.Save(file.Stream);
+            encoder.Save(file.FB);
         }
 
         System.Windows.Media.ColorContext CreateColorContext(Byte[] profileData)
@@ -512,16 +512,16 @@ namespace A
                 set {Index = value;}
             }
 
-            public void Prepare(ImageGear.Core.ImGearRasterPage page, WmpFormatParameters parameters, ImGearFormatFile file, XY options)
+            public void Prepare(ImageGear.Core.ImGearRasterPage page, WmpFormatParameters parameters, VDB file, XY options)
             {
             }
 
             /// <summary>
-            /// Reports LosslessPng as the compression of WMP pages.
+            /// Reports DEFLATE (the lossless PNG compression) as the compression of WMP pages.
             /// </summary>
             public override ImageGear.Formats.ImGearCompressions ZK
             {
-                get {return ImGearCompressions.LosslessPng;}
+                get {return ImGearCompressions.DEFLATE;}
             }
 
             WmpBitmapDecoder decoder;

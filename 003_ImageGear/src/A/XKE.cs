@@ -280,7 +280,7 @@ namespace A {
                 PKE t = this.formatPairs[i].ImageFormat;
                 // The second argument is the total bits per pixel, the bit depth times the channel
                 // count. For example, Rgb24 gives 8 * 3 = 24.
-                ret.Add( new EZ(t.A, (t.C*t.B), 0, null));
+                ret.Add( new App.Core.ChannelSpec(t.A, (t.C*t.B), 0, null));
             }
 
             return ret;

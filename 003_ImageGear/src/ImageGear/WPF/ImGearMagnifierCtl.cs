@@ -391,13 +391,13 @@ private void CopyDisplaySettings(ImGearPageView source, ImGearPageView target)
     //default value of layout alignment is center(i.e 1)
     //shold be 0 in that case zooming was not prorper.
     //set alignment to upper left instead of center
-    target.Display.Layout.Alignment.Horizontal = ImGearAlignmentHModes.Left;
-    target.Display.Layout.Alignment.Vertical = ImGearAlignmentVModes.Top;
+    target.Display.Layout.Alignment.Horizontal = ImGearAlignmentHModes.LEFT;
+    target.Display.Layout.Alignment.Vertical = ImGearAlignmentVModes.TOP;
 
     //always want to display scroll bars if needed
     ImGearScrollInfo scrollInfo = target.Display.GetScrollInfo(target);
-    scrollInfo.Horizontal.Mode = ImGearScrollBarModes.Auto;
-    scrollInfo.Vertical.Mode = ImGearScrollBarModes.Auto;
+    scrollInfo.Horizontal.Mode = ImGearScrollBarModes.SCROLLBAR_AUTO;
+    scrollInfo.Vertical.Mode = ImGearScrollBarModes.SCROLLBAR_AUTO;
     // The changed scroll modes take effect only once they are written back.
     target.Display.UpdateScrollFrom(target, scrollInfo);
 
@@ -471,7 +471,7 @@ private void UpdatePopupImage(int x, int y) {
     System.Drawing.Graphics g = SourceView.CreateGraphics();
     SourceView.Display.ConvertCoordinates(SourceView,
                                g,
-                               ImGearCoordConvModes.ToScreen,
+                               ImGearCoordConvModes.DEVICE_TO_IMAGE,
                                mPoint);
     System.Drawing.Bitmap pageBitmap = null;
     
@@ -502,7 +502,7 @@ private void UpdatePopupImage(int x, int y) {
             offscreenView.Display.ScrollTo(offscreenView, 0, 0);            
             offscreenView.Display.ConvertCoordinates(offscreenView, 
                                          g,
-                                         ImGearCoordConvModes.FromScreen,
+                                         ImGearCoordConvModes.IMAGE_TO_DEVICE,
                                          mPoint);                                  
             ImGearScrollInfo mScrollInfo = offscreenView.Display.ScrollTo(offscreenView, mPoint[0].X,
                                                  mPoint[0].Y);
@@ -555,12 +555,12 @@ private void ScrollDestinationView(int x, int y)
         mPoint[0].X = x - (int)mSize.Width / 2 - 1;
         mPoint[0].Y = y - (int)mSize.Height / 2 - 1;
         System.Drawing.Graphics g = SourceView.CreateGraphics();
-        SourceView.Display.ConvertCoordinates(SourceView, g, ImGearCoordConvModes.ToScreen, mPoint);
+        SourceView.Display.ConvertCoordinates(SourceView, g, ImGearCoordConvModes.DEVICE_TO_IMAGE, mPoint);
 
         // A scroll to the origin makes the following conversion from screen relative to the page
         // start.
         ImGearScrollInfo t_mScrollInfo = DestinationView.Display.ScrollTo(DestinationView, 0, 0);
-        DestinationView.Display.ConvertCoordinates(DestinationView, g, ImGearCoordConvModes.FromScreen, mPoint);
+        DestinationView.Display.ConvertCoordinates(DestinationView, g, ImGearCoordConvModes.IMAGE_TO_DEVICE, mPoint);
         ImGearScrollInfo mScrollInfo = DestinationView.Display.ScrollTo(DestinationView, mPoint[0].X, mPoint[0].Y);
         g.Dispose();
         DestinationView.Refresh();          

@@ -204,11 +204,11 @@ namespace ImageGear.WPF
 		private void D(ImageGear.Windows.Forms.ImGearPageView A, ImageGear.Windows.Forms.ImGearPageView B)
 		{
 			B.Display.Orientation.Value = A.Display.Orientation.Value;
-			B.Display.Layout.Alignment.Horizontal = ImageGear.Display.ImGearAlignmentHModes.Left;
-			B.Display.Layout.Alignment.Vertical = ImageGear.Display.ImGearAlignmentVModes.Top;
+			B.Display.Layout.Alignment.Horizontal = ImageGear.Display.ImGearAlignmentHModes.LEFT;
+			B.Display.Layout.Alignment.Vertical = ImageGear.Display.ImGearAlignmentVModes.TOP;
 			ImageGear.Display.ImGearScrollInfo scrollInfo = B.Display.GetScrollInfo(B);
-			scrollInfo.Horizontal.Mode = ImageGear.Display.ImGearScrollBarModes.Never;
-			scrollInfo.Vertical.Mode = ImageGear.Display.ImGearScrollBarModes.Never;
+			scrollInfo.Horizontal.Mode = ImageGear.Display.ImGearScrollBarModes.SCROLLBAR_DISABLE;
+			scrollInfo.Vertical.Mode = ImageGear.Display.ImGearScrollBarModes.SCROLLBAR_DISABLE;
 			B.Display.UpdateScrollFrom(B, scrollInfo);
 			B.Display.AntiAliasing.Method = A.Display.AntiAliasing.Method;
 			B.Display.AntiAliasing.Threshold = A.Display.AntiAliasing.Threshold;
@@ -246,7 +246,7 @@ namespace ImageGear.WPF
 			array[0].X = A;
 			array[0].Y = B;
 			System.Drawing.Graphics graphics = DestinationView.CreateGraphics();
-			DestinationView.Display.ConvertCoordinates(DestinationView, graphics, ImageGear.Display.ImGearCoordConvModes.ToDIB, array);
+			DestinationView.Display.ConvertCoordinates(DestinationView, graphics, ImageGear.Display.ImGearCoordConvModes.DEVICE_TO_IMAGE, array);
 			graphics.Dispose();
 			System.Drawing.Rectangle displayRectangle = SourceView.DisplayRectangle;
 			ImageGear.Core.ImGearPoint[] array2 = new ImageGear.Core.ImGearPoint[2];
@@ -255,7 +255,7 @@ namespace ImageGear.WPF
 			array2[1].X = displayRectangle.Right;
 			array2[1].Y = displayRectangle.Bottom;
 			graphics = SourceView.CreateGraphics();
-			SourceView.Display.ConvertCoordinates(SourceView, graphics, ImageGear.Display.ImGearCoordConvModes.ToDIB, array2);
+			SourceView.Display.ConvertCoordinates(SourceView, graphics, ImageGear.Display.ImGearCoordConvModes.DEVICE_TO_IMAGE, array2);
 			graphics.Dispose();
 			// Gives the size of the source's visible area in image (DIB) units; half of it is
 			// subtracted so the clicked point lands in the centre rather than at the top-left
@@ -270,7 +270,7 @@ namespace ImageGear.WPF
 			ImageGear.Display.ImGearScrollInfo scrollInfo = SourceView.Display.GetScrollInfo(SourceView);
 			// ConvertCoordinates gives a window position relative to the current scroll, so the
 			// scroll offset is added back to get an absolute scroll target for ScrollTo.
-			SourceView.Display.ConvertCoordinates(SourceView, graphics, ImageGear.Display.ImGearCoordConvModes.ToWindow, array3);
+			SourceView.Display.ConvertCoordinates(SourceView, graphics, ImageGear.Display.ImGearCoordConvModes.IMAGE_TO_DEVICE, array3);
 			array3[0].X += scrollInfo.Horizontal.Pos;
 			array3[0].Y += scrollInfo.Vertical.Pos;
 			graphics.Dispose();
@@ -319,7 +319,7 @@ namespace ImageGear.WPF
 							if (DestinationView.Page == null)
 							{
 								DestinationView.Page = SourceView.Page;
-								DestinationView.Display.Layout.FitMode = ImageGear.Display.ImGearFitModes.None;
+								DestinationView.Display.Layout.FitMode = ImageGear.Display.ImGearFitModes.ACTUAL_SIZE;
 							}
 							ImageGear.Core.ImGearRectangle clientRectangle = ((ImageGear.Display.IImGearScrollableView)SourceView).ClientRectangle;
 							ImageGear.Core.ImGearPoint[] array = new ImageGear.Core.ImGearPoint[2];
@@ -331,10 +331,10 @@ namespace ImageGear.WPF
 							// Source window to image coordinates, then image to overview window
 							// coordinates; the order matters because both views share only image
 							// space.
-							SourceView.Display.ConvertCoordinates(SourceView, graphics, ImageGear.Display.ImGearCoordConvModes.ToDIB, array);
+							SourceView.Display.ConvertCoordinates(SourceView, graphics, ImageGear.Display.ImGearCoordConvModes.DEVICE_TO_IMAGE, array);
 							graphics.Dispose();
 							graphics = DestinationView.CreateGraphics();
-							DestinationView.Display.ConvertCoordinates(DestinationView, graphics, ImageGear.Display.ImGearCoordConvModes.ToWindow, array);
+							DestinationView.Display.ConvertCoordinates(DestinationView, graphics, ImageGear.Display.ImGearCoordConvModes.IMAGE_TO_DEVICE, array);
 							graphics.Dispose();
 							System.Drawing.Point point = new System.Drawing.Point(array[0].X, array[0].Y);
 							System.Drawing.Point point2 = new System.Drawing.Point(array[1].X, array[1].Y);

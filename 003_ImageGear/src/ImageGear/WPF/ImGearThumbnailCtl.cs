@@ -1507,8 +1507,8 @@ ImGearThumbnailCtl));
                 if (format != null)
                 {
                     // An ID of None means the format was not recognised, so null is returned.
-                    if (format.ID != ImageGear.Formats.ImGearFormats.None)
-                        return new ImGearWindowsFormsThumbnailsImGearLoadingSelection(new ImGearWindowsFormsThumbnailsImGearLocalFile(fileName), format.ID);
+                    if (format.FormatId != ImageGear.Formats.ImGearFormats.None)
+                        return new ImGearWindowsFormsThumbnailsImGearLoadingSelection(new ImGearWindowsFormsThumbnailsImGearLocalFile(fileName), format.FormatId);
                 }
             }
             finally

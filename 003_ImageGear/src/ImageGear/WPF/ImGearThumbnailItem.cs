@@ -163,8 +163,8 @@ namespace ImageGear.WPF
                 int nWidth = (int)ParentCtl.ImageSize.Width;
                 int nHeight = (int)ParentCtl.ImageSize.Height;
 
-                // 1-bit images use Triangle interpolation, and all others use MitchellFilter.
-                ImageGear.Processing.ImGearInterpolations nInterpolation = localPage.DIB.BitDepth == 1 ? ImGearInterpolations.Triangle : ImGearInterpolations.MitchellFilter;
+                // 1-bit images use bilinear interpolation, and all others use bicubic.
+                ImageGear.Processing.ImGearInterpolations nInterpolation = localPage.DIB.BitDepth == 1 ? ImGearInterpolations.BILINEAR : ImGearInterpolations.BICUBIC;
 
 				// ART annotations are loaded only once and then reused on later reloads.
 				if (this.artPage == null)
@@ -255,7 +255,7 @@ namespace ImageGear.WPF
 				{
 					using (FileStream fs = ((ImGearLocalFile)source.File).OpenToRead())
 					{
-						loadedPage = ImGearFileFormats.D(fs, pageNumber);
+						loadedPage = ImGearFileFormats.LoadPage(fs, pageNumber);
 					}
 				}
 				else

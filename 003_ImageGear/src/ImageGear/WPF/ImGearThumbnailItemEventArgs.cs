@@ -539,7 +539,7 @@ public class ImGearXPSDocument : ImGearDocument, ICloneable
                     if (thumbnail != null)
                     {
                         Stream thumbstream = (Package.Open(xpsFile)).GetPart(thumbnail.Uri).GetStream(FileMode.Open, FileAccess.Read);
-                        rasterPage = (ImGearRasterPage)ImGearFileFormats.D(thumbstream, 0);
+                        rasterPage = (ImGearRasterPage)ImGearFileFormats.LoadPage(thumbstream, 0);
                         thumbstream.Close();
                         break;
                     }
@@ -976,6 +976,7 @@ using System.Globalization;
 using System.Windows.Xps.Packaging;
 using System.IO.Packaging;
 using System.Reflection;
+using MY = App.Core.PageMode;
 
 internal class XpsFormat : HY
 {
@@ -1026,7 +1027,7 @@ internal class XpsFormat : HY
         {
             if (C2 == 'K')
             {
-                stream.OB(0, RDB.SeekSet);
+                stream.OB(0, RDB.Begin);
                 try
                 {
                     ret = true;
@@ -1045,7 +1046,7 @@ internal class XpsFormat : HY
         {
             ret = false;
         } // else
-        stream.OB(0, RDB.SeekSet);
+        stream.OB(0, RDB.Begin);
         return ret;
     }
 
@@ -1135,7 +1136,7 @@ internal class XpsFormat : HY
     {
         if (compression == ImGearCompressions.None)
         {
-            compression = ImGearCompressions.TIFF_PackBits;
+            compression = ImGearCompressions.PackBits;
         }
 
         XpsFormatParameters formatParameters = (XpsFormatParameters)parameters;
@@ -1196,7 +1197,7 @@ internal class XpsFormat : HY
                 }
                 break;
         }
-        stream.OB(0, RDB.SeekSet);
+        stream.OB(0, RDB.Begin);
         sadoc.Save(stream);
     }
 

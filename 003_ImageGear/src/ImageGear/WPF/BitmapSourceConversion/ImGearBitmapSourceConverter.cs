@@ -44,7 +44,7 @@ namespace ImageGear.WPF.BitmapSourceConversion
             if (dest != null)
             {
                 this.FillPage(bitmapSource, dest);
-                ImGearLicense.M(ImGearLicenseFeature.LICENSE_FEATURE_IG_ART, 1);
+                ImGearLicense.M(ImGearLicenseFeature.ART, 1);
             }
             return dest;
         }
@@ -110,7 +110,7 @@ namespace ImageGear.WPF.BitmapSourceConversion
             {
                 dpiY = (int)bitmapSource.DpiY;
             }
-            ImGearResolution imGearResolution = new ImGearResolution(dpiX, 1, dpiY, 1, ImGearResolutionUnits.IRU_INCH);
+            ImGearResolution imGearResolution = new ImGearResolution(dpiX, 1, dpiY, 1, ImGearResolutionUnits.INCHES);
             page.DIB.ImageResolution = imGearResolution;
             ImGearExtraChannelInfo[] extraChannelInfo = GetExtraChannelInfo(bitmapSource.Format);
             page.DIB.ExtraChannelInfo = extraChannelInfo;
@@ -297,7 +297,7 @@ namespace ImageGear.WPF.BitmapSourceConversion
             {
                 fillColor = new ImGearRGBQuad(0, 0, 0);
             }
-            return ImGearRasterProcessing.H((ImGearRasterPage)page, rectangle, rectangle2, rectangle2, interpolation, fillColor, ppmX, ppmY);
+            return ImGearRasterProcessing.ExportUntracked((ImGearRasterPage)page, rectangle, rectangle2, rectangle2, interpolation, fillColor, ppmX, ppmY);
         }
     }
 }

@@ -175,11 +175,11 @@ namespace ImageGear.WPF.XPS
 		/// The crop is done in vector form: the visual is shifted so the crop origin sits at (0,0),
 		/// and the page size is reduced to the crop size, which clips everything outside it.
 		/// </summary>
-		internal override void BC(A.AEB parameters)
+		internal override void SetBounds(Palettes.IRectangleSource parameters)
 		{
 			// crop the content of the visual according to the crop rectangle
 			// by changing the RenderTransform and the Size
-			System.Windows.Rect cropRect = ImGearRectangleToRect(parameters.B, 1.0, 1.0);
+			System.Windows.Rect cropRect = ImGearRectangleToRect(parameters.Bounds(), 1.0, 1.0);
 			// TranslatePage changes the shared FixedPage's RenderTransform in place, so the shift
 			// also affects every clone that shares this visual.
 			TranslatePage(cropRect);
@@ -206,7 +206,7 @@ namespace ImageGear.WPF.XPS
 			// The DIB is 8 bits for each of the three RGB channels, and its size matches the page
 			// size. Its resolution is set to 96 dpi so that pixel count and page units agree.
 			base.VC = ImageGear.Core.ImGearDIB.M(width, height, new ImageGear.Core.ImGearColorSpace(ImageGear.Core.ImGearColorSpaceIDs.IGC_RGB), bitsPerChannel, false);
-			base.DIB.ImageResolution.Units = (ImageGear.Core.ImGearResolutionUnits.IRU_INCH);
+			base.DIB.ImageResolution.Units = (ImageGear.Core.ImGearResolutionUnits.INCHES);
 			base.DIB.ImageResolution.XNumerator = 96;
 			base.DIB.ImageResolution.XDenominator = 1;
 			base.DIB.ImageResolution.YNumerator = 96;
@@ -352,8 +352,9 @@ namespace ImageGear.WPF.XPS
 
 		// Renders the page with the given orientation over a filled background
 		// and passes the result to the destination
-		internal override void CC(A.XDB parameters)
+		internal override void ApplyOptions(Palettes.IRectangleProperties options)
 		{
+			A.XDB parameters = (A.XDB)options;
 			// When a destination byte buffer is given, rendering goes through the buffer path
 			// instead of the bitmap path below.
 			if (parameters.Z != null)
@@ -430,12 +431,12 @@ namespace ImageGear.WPF.XPS
 			((FixedPage)visual).RenderTransform = savedTransform;
 		}
 
-		internal override void DC(A.CEB parameters)
+		internal override void SetResolution(Palettes.IFloatProperties parameters)
 		{
 			Size newSize = m_FixedPage.Size;
 			// Any angle that is not a multiple of 180 is treated as a quarter turn, so the sides
 			// swap.
-			if (parameters.C % 180.0 != 0.0)
+			if (parameters.Resolution() % 180.0 != 0.0)
 			{
 				double d = newSize.Width;
 				newSize.Width = newSize.Height;
@@ -443,11 +444,18 @@ namespace ImageGear.WPF.XPS
 			}
 			// This runs before the wrapper is rebuilt because TranslateFlipTurn uses the old size
 			// for its shifts. For 90 degrees it shifts by the old height.
-			TranslateFlipTurn(false, false, parameters.C);
+			TranslateFlipTurn(false, false, parameters.Resolution());
 			m_FixedPage = new XPSDocumentPage((System.Windows.Documents.FixedPage)m_FixedPage.Visual, newSize);
 			InitializeDIB();
 		}
 		
+		// What the page does itself: crop (SetBounds), rotate (SetResolution), flip (its orientation, honoured when
+		// drawn) and thumbnails (through Rasterize); it is not resized.
+		internal override Palettes.Permissions Capabilities()
+		{
+			return Palettes.Permissions.Crop | Palettes.Permissions.Rotate | Palettes.Permissions.Flip | Palettes.Permissions.Thumbnail;
+		}
+
 		internal override A.EEB LC
 		{
 			get
@@ -499,7 +507,7 @@ namespace ImageGear.WPF.XPS
 		}
 
 		// Rasterize the XPS Page to ImGearRasterPageObject
-		internal override ImGearRasterPage EC(int bitDepth, double ratioX, double ratioY)
+		internal override ImGearRasterPage RasterizeAt(int bitDepth, double ratioX, double ratioY)
 		{
 			// The dpi is recovered from the ratio and truncated. A ratio of 3.125 gives 300 dpi.
 			return Rasterize(ratioX, ratioY, (int)(ratioX * 96), (int)(ratioY * 96));
