@@ -2561,5 +2561,14 @@ namespace ImageGear.Processing {
 			}
 			return bitmap;
 		}
+
+		/// <summary>
+		/// The whole page as a 24-bit bitmap of its own size, pixel for pixel, with the given resolution (the page
+		/// thumbnails of the OCR documents list, 017).
+		/// </summary>
+		public static System.Drawing.Bitmap Export(ImGearRasterPage page, int resolutionX, int resolutionY) {
+			ImGearRectangle rect = new ImGearRectangle(page.DIB.Width, page.DIB.Height);
+			return ExportUntracked(page, rect, rect, rect, null, new ImGearRGBQuad(0, 0, 0), resolutionX, resolutionY);
+		}
 	}
 }
