@@ -46,13 +46,16 @@ internal sealed class OcrProgramDriver
     public void Click(string handler, Func<Form, bool> answer)
     {
         Timer timer = new Timer { Interval = 200 };
+        Form answered = null;
         timer.Tick += (sender, e) =>
         {
             foreach (Form open in new List<Form>(Application.OpenForms.Cast()))
             {
-                if (open == form || !open.Visible)
+                if (open == form || open == answered || !open.Visible)
                     continue;
-                if (!answer(open))
+                if (answered == null && answer(open))
+                    answered = open;
+                else
                 {
                     UnexpectedWindows.Add(open.GetType().Name + ": " + open.Text);
                     open.Close();
@@ -100,10 +103,15 @@ internal sealed class OcrProgramDriver
         return null;
     }
 
-    /// <summary>A white page with black bars where lines of text would be, saved as a BMP (PNG does not load here).</summary>
+    /// <summary>
+    /// A white page with black bars where lines of text would be, saved as a BMP (PNG does not load here) in the
+    /// folder both programs start their open dialog in, ..\..\Images beside their start folder.
+    /// </summary>
     public static string TextLikePage()
     {
-        string path = Path.Combine(Path.GetTempPath(), "ocr-program-" + Guid.NewGuid().ToString("N") + ".bmp");
+        string images = Path.GetFullPath(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "..", "..", "Images"));
+        Directory.CreateDirectory(images);
+        string path = Path.Combine(images, "ocr-program-" + Guid.NewGuid().ToString("N") + ".bmp");
         using (Bitmap bitmap = new Bitmap(300, 120, PixelFormat.Format24bppRgb))
         {
             using (Graphics g = Graphics.FromImage(bitmap))
