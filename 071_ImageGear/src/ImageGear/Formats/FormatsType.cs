@@ -155,6 +155,10 @@ namespace ImageGear.Formats
 		IGCore = Generic,
 		// the camera RAW formats' (069) name for the RAW image metadata (ImGearDCRAWTagIDs.FORMAT)
 		VPG = 1300,
+		// the HD Photo (JPEG XR) format's metadata (003), numbered as its file format (ImGearFormats.WMP)
+		WMP = 50,
+		// the Dublin Core document properties of XPS packages (003), in a free slot
+		Dublin = 3001,
 
 	};
 	[Serializable]
@@ -937,6 +941,14 @@ namespace ImageGear.Formats
 		ASCII = STRING,
 		DString = STRING,
 		XGdatatypeRGB = RAW_DATA,
+		// the DICOM viewer's (013) metadata editor's spellings; it tells a signed byte (INT8) and a
+		// character apart, so the character is a new type at the end
+		SByte = INT8,
+		UShort = UINT16,
+		ULong = UINT32,
+		Boolean = BOOL,
+		Float = FLOAT,
+		Char = 19,
 	}
 	[Serializable]
 	public enum ImGearIMTTagIDs
