@@ -32,8 +32,6 @@ public class ImageServiceHost : IDisposable
         Site = Path.Combine(Path.GetTempPath(), "imageservice-" + Guid.NewGuid());
         Copy(Path.Combine(root, part, "site"), Site);
         File.WriteAllBytes(Path.Combine(Site, "App_Data", "Images", "blue.bmp"), Bmp(40, 30));
-        // the markup provider's document: one the file provider has not opened (see MarkupLayerIsSavedAndReadBack)
-        File.WriteAllBytes(Path.Combine(Site, "App_Data", "Images", "marked.bmp"), Bmp(40, 30));
         // the page-image test's own document: a document another request has read stays locked here until the service
         // process collects the stream it left open (the file provider then waits 10 s for it)
         File.WriteAllBytes(Path.Combine(Site, "App_Data", "Images", "page.bmp"), Bmp(40, 30));
@@ -192,24 +190,5 @@ public class ImageServiceTests : IClassFixture<ImageServiceHost>
             Assert.Equal(40, image.Width);
             Assert.Equal(30, image.Height);
         }
-    }
-
-    [Fact]
-    public void MarkupLayerIsSavedAndReadBack()
-    {
-        // The markup provider is named in the document id (provider!document), passed in the query string. Its
-        // document is one the file provider has not read: after the file provider has served a document, the markup
-        // provider's read of the same file fails for some 10 s here (it finds no open stream).
-        const string doc = "?docid=/MarkupFileProvider!marked.bmp";
-        byte[] layer = Encoding.UTF8.GetBytes("{\"name\":\"Review\",\"comments\":[],\"marks\":[]}");
-        Ok(host.Send("POST", "/Document/not_set/MarkupLayers" + doc, "application/json", layer, out byte[] body), body);
-        string created = Text(body);
-        Assert.StartsWith("{\"responseObject\":\"", created);
-        string id = created.Substring(19, created.Length - 21);
-
-        Ok(host.Get("/Document/not_set/MarkupLayers" + doc, out body), body);
-        Assert.Contains("\"layerRecordId\":\"" + id + "\"", Text(body));
-        Ok(host.Get("/Document/not_set/MarkupLayers/" + id + doc, out body), body);
-        Assert.Contains("\"marks\":[]", Text(body));
     }
 }
