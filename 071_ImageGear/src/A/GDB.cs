@@ -45,42 +45,32 @@ namespace A
     }
 
     /// <summary>
-    /// Array helpers of the advanced formats (020): O fills an array or part of it with one value, C reads
-    /// 16-bit values in a byte order (ABB.A little-endian, ABB.B big-endian).
+    /// The array helpers under the short names the format parts (008, 020, 069) call: the core's
+    /// App.ByteConversion.ArrayCodec (A packs values into bytes in a byte order, C/E read 16-/32-bit values, L/M/N
+    /// unpack a row of samples, K resizes an array, O fills). ABB.B is big-endian, as the codec's DrawAlt.
     /// </summary>
     internal static class RAB
     {
-        public static void O(byte[] array, byte value)
-        {
-            O(array, 0, array.Length, value);
-        }
+        public static byte[] A(int length, ushort[] values, int start, ABB order) { return App.ByteConversion.ArrayCodec.PackUShorts(length, values, start, (App.ByteConversion.DrawMode)order); }
+        public static byte[] A(int length, short[] values, int start, ABB order) { return App.ByteConversion.ArrayCodec.PackShorts(length, values, start, (App.ByteConversion.DrawMode)order); }
+        public static byte[] A(int length, uint[] values, int start, ABB order) { return App.ByteConversion.ArrayCodec.PackUInts(length, values, start, (App.ByteConversion.DrawMode)order); }
+        public static byte[] A(int length, int[] values, int start, ABB order) { return App.ByteConversion.ArrayCodec.PackInts(length, values, start, (App.ByteConversion.DrawMode)order); }
+        public static byte[] A(int length, float[] values, int start, ABB order) { return App.ByteConversion.ArrayCodec.PackFloats(length, values, start, (App.ByteConversion.DrawMode)order); }
+        public static byte[] A(int length, double[] values, int start, ABB order) { return App.ByteConversion.ArrayCodec.PackDoubles(length, values, start, (App.ByteConversion.DrawMode)order); }
 
-        public static void O(byte[] array, int offset, int count, byte value)
-        {
-            for (int i = offset; i < offset + count; i++)
-            {
-                array[i] = value;
-            }
-        }
+        public static short[] C(int count, byte[] data, int offset, ABB order) { return App.ByteConversion.ArrayCodec.UnpackShorts(count, data, offset, (App.ByteConversion.DrawMode)order); }
+        public static int[] E(int count, byte[] data, int offset, ABB order) { return App.ByteConversion.ArrayCodec.UnpackInts(count, data, offset, (App.ByteConversion.DrawMode)order); }
+        public static System.Array K(System.Array array, int length) { return App.ByteConversion.ArrayCodec.ResizeArray(array, length); }
 
-        public static void O(int[] array, int value)
-        {
-            for (int i = 0; i < array.Length; i++)
-            {
-                array[i] = value;
-            }
-        }
+        public static void L(byte[] destination, int offset, int count, byte[] source, ushort? mask, ushort? bits, ABB order) { App.ByteConversion.ArrayCodec.UnpackBytesMasked(destination, offset, count, source, mask, bits, (App.ByteConversion.DrawMode)order); }
+        public static void M(short[] destination, int offset, int count, byte[] source, ushort? mask, ushort? bits, ABB order) { App.ByteConversion.ArrayCodec.UnpackShortsMasked(destination, offset, count, source, mask, bits, (App.ByteConversion.DrawMode)order); }
+        public static void N(int[] destination, int offset, int count, byte[] source, ABB order) { App.ByteConversion.ArrayCodec.UnpackIntsByOrder(destination, offset, count, source, (App.ByteConversion.DrawMode)order); }
 
-        public static short[] C(int count, byte[] data, int offset, ABB byteOrder)
-        {
-            short[] values = new short[count];
-            for (int i = 0; i < count; i++)
-            {
-                int first = data[offset + 2 * i];
-                int second = data[offset + 2 * i + 1];
-                values[i] = byteOrder == ABB.B ? (short)(first << 8 | second) : (short)(second << 8 | first);
-            }
-            return values;
-        }
+        public static void O(byte[] array, byte value) { App.ByteConversion.ArrayCodec.FillBytes(array, value); }
+        public static void O(byte[] array, int start, int count, byte value) { App.ByteConversion.ArrayCodec.FillByteRange(array, start, count, value); }
+        public static void O(short[] array, short value) { App.ByteConversion.ArrayCodec.FillShorts(array, value); }
+        public static void O(int[] array, int value) { App.ByteConversion.ArrayCodec.FillInts(array, value); }
+        public static void O(uint[] array, uint value) { App.ByteConversion.ArrayCodec.FillUInts(array, value); }
+        public static void O(double[] array, double value) { App.ByteConversion.ArrayCodec.FillDoubles(array, value); }
     }
 }
