@@ -37,7 +37,7 @@ namespace EvroLia.Graph
         // Extend every path in the open list by all its successors and sort them into the open list
         foreach (Path_IndexBased<TNodeData, TNodeCosts, TPathInformation> path in openPaths_Old)
         {
-          // The successor list may be null for a node that never got an outgoing edge.
+          // A node that never got an outgoing edge answers an empty successor list.
           foreach (int successorIndex in this._Graph.GetSuccessors(path.Extension))
           {
             Path_IndexBased<TNodeData, TNodeCosts, TPathInformation> newPath = path.Extend(successorIndex);

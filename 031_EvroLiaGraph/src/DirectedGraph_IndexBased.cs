@@ -441,7 +441,7 @@ namespace EvroLia.Graph
 
     public ICollection<int> GetSuccessors(int index)
     {
-      return this._nodes[index].Successors;
+      return this._nodes[index].Successors ?? new List<int>();
     }
 
     /// <summary>

@@ -131,4 +131,19 @@ public class PathSearchTests
         Assert.Equal("rn", Recognition.Codes(best.GetPathAsDataSequence()));
         Assert.Equal(145, best.Infos.GetTotalQuality());
     }
+
+    [Fact]
+    public void IndexBasedSearchesEndWhenStartHasNoExit()
+    {
+        var graph = new DirectedGraph_IndexBased<CharacterProposal, int>();
+        graph.AddNode(new CharacterProposal('r', Source.Dictionary, new CodeConfidence(150)), 0);
+
+        var beam = new BeamSearch_IndexBased<CharacterProposal, int, AverageConfidence<CharacterProposal>>(2, graph);
+        beam.FindPaths();
+        Assert.Equal(0, beam.GetNumberOfResultPaths());
+
+        var viterbi = new ViterbiBreadthFirstSearch_IndexBased<CharacterProposal, int, AverageConfidence<CharacterProposal>>(graph);
+        viterbi.FindPaths();
+        Assert.Null(viterbi.GetResultPaths().Single());
+    }
 }
