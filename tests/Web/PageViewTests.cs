@@ -1,7 +1,10 @@
 using System;
+using System.Drawing;
 using System.IO;
+using System.Linq;
 using System.Net;
 using System.Text;
+using System.Text.RegularExpressions;
 using ImageGear.Web.UI;
 using Xunit;
 
@@ -43,11 +46,25 @@ public class PageViewTests : IClassFixture<PageViewSite>
         Assert.True(status == HttpStatusCode.OK, status + ": " + page);
 
         Assert.Contains("<div id=\"view\" style=\"height:300px;width:400px;\">", page);
-        // without script: the page image from the service, with the encoded document id and page number
-        Assert.Contains("<img src=\"" + site.BaseUrl + "?imgid=", page);
-        Assert.Contains("/0&amp;fullformrequest=true", page);
         // with script: the client control is created against the service
         Assert.Contains("$create(ImageGear.Web.UI.PageView, {", page);
         Assert.Contains("\"imageHandlerUrl\":\"" + site.BaseUrl + "\"", page);
+    }
+
+    // without script: the page image from the service
+    [Fact]
+    public void PageImageWithoutScriptIsServed()
+    {
+        HttpStatusCode status = site.SendTo(site.SiteUrl + "Default.aspx", "GET", null, null, out byte[] body);
+        string page = Encoding.UTF8.GetString(body);
+        Assert.True(status == HttpStatusCode.OK, status + ": " + page);
+        Match img = Regex.Match(page, "<noscript>\\s*<img src=\"([^\"]+)\"");
+        Assert.True(img.Success, page);
+
+        status = site.SendTo(WebUtility.HtmlDecode(img.Groups[1].Value), "GET", null, null, out body);
+        Assert.True(status == HttpStatusCode.OK, status + ": " + Encoding.UTF8.GetString(body));
+        Assert.Equal(new byte[] { 0xFF, 0xD8 }, body.Take(2));
+        using (var image = Image.FromStream(new MemoryStream(body)))
+            Assert.Equal(new Size(40, 30), image.Size);
     }
 }

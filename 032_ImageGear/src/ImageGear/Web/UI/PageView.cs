@@ -1288,7 +1288,7 @@ namespace ImageGear.Web.UI
                             uri = BuildAbsoluteUrl(ImageHandlerUrl);
                         }
                     }
-                    writer.AddAttribute(HtmlTextWriterAttribute.Src, uri + "?imgid=" + this.EncodedDocumentIdentifier + "/" + this.PageNumber.ToString(CultureInfo.InvariantCulture) + "&fullformrequest=true");
+                    writer.AddAttribute(HtmlTextWriterAttribute.Src, uri + "/Document/" + Uri.EscapeDataString(this.DocumentIdentifier) + "/Page/" + this.PageNumber.ToString(CultureInfo.InvariantCulture) + "/Full/" + this.PresentationQuality.ToString(CultureInfo.InvariantCulture));
                     writer.RenderBeginTag(HtmlTextWriterTag.Img);
                     writer.RenderEndTag();
                     writer.RenderEndTag();
