@@ -123,4 +123,24 @@ public class FormatTests
         using (MemoryStream gif = new MemoryStream(MakeFile(ImageFormat.Gif)))
             Assert.Equal(1, ImGearFileFormats.GetPageCount(gif, ImGearFormats.UNKNOWN));
     }
+
+    // Saving two pages as TIFF, whole or one appended to another, gives a file that counts two pages.
+    [Fact]
+    public void TiffOfTwoPagesCountsTwo()
+    {
+        ImGearDocument document = new ImGearDocument();
+        document.Pages.Add(MakeRgbPage());
+        document.Pages.Add(MakeRgbPage());
+        using (MemoryStream whole = new MemoryStream())
+        using (MemoryStream appended = new MemoryStream())
+        {
+            ImGearFileFormats.SaveDocument(document, whole, 0, ImGearSavingModes.OVERWRITE, ImGearSavingFormats.TIF_UNCOMPRESSED, null);
+            ImGearFileFormats.SavePage(MakeRgbPage(), appended, 0, ImGearSavingModes.OVERWRITE, ImGearSavingFormats.TIF_UNCOMPRESSED);
+            ImGearFileFormats.SavePage(MakeRgbPage(), appended, 1, ImGearSavingModes.APPEND, ImGearSavingFormats.TIF_UNCOMPRESSED);
+            whole.Position = 0;
+            Assert.Equal(2, ImGearFileFormats.GetPageCount(whole, ImGearFormats.TIF));
+            appended.Position = 0;
+            Assert.Equal(2, ImGearFileFormats.GetPageCount(appended, ImGearFormats.TIF));
+        }
+    }
 }

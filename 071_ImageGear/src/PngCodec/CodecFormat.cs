@@ -760,7 +760,7 @@ namespace PngCodec
 			stream.Seek(0, Compression.Begin);
 			reader.Read(stream, true, useBigEndian);
 			reader.CreateHeaderMetadata();
-			return reader.GetPageCount();
+			return ((PageIndex)reader).GetPageCount();
 		}
 
 		private void InitializeInfo()
@@ -988,9 +988,9 @@ namespace PngCodec
 				TiffDirectoryReader reader = new TiffDirectoryReader();
 				stream.Seek(0, Compression.Begin);
 				reader.Read(stream, true, pageIndex + 1, options.UseBigEndian);
-				if (pageIndex >= reader.GetPageCount())
+				if (pageIndex >= ((PageIndex)reader).GetPageCount())
 				{
-					ImGearException.ThrowError(ImGearErrorCodes.PAGE_NOT_PRESENT, ResourceStrings.aj(), pageIndex, reader.GetPageCount());
+					ImGearException.ThrowError(ImGearErrorCodes.PAGE_NOT_PRESENT, ResourceStrings.aj(), pageIndex, ((PageIndex)reader).GetPageCount());
 				}
 
 				stream.Seek(reader.GetPageOffset(pageIndex), Compression.Begin);
