@@ -11,7 +11,7 @@ namespace ImageConversion
     {
         /// <summary>
         /// Shows the TIFF settings dialog for the image given as the first argument (or for a
-        /// 512 x 512 image when none is given) and prints the chosen settings.
+        /// 512 x 512 image when none is given or it does not load) and prints the chosen settings.
         /// </summary>
         [STAThread]
         static void Main(string[] args)
@@ -26,11 +26,18 @@ namespace ImageConversion
                 ImGearEvaluationManager.Initialize();
                 ImGearEvaluationManager.Mode = ImGearEvaluationMode.Watermark;
                 ImGearCommonFormats.Initialize();
-                using (Stream stream = new FileStream(args[0], FileMode.Open, FileAccess.Read))
+                try
                 {
-                    ImGearPage page = ImGearFileFormats.LoadPage(stream, 0);
-                    sourceWidth = page.DIB.Width;
-                    sourceHeight = page.DIB.Height;
+                    using (Stream stream = new FileStream(args[0], FileMode.Open, FileAccess.Read))
+                    {
+                        ImGearPage page = ImGearFileFormats.LoadPage(stream, 0);
+                        sourceWidth = page.DIB.Width;
+                        sourceHeight = page.DIB.Height;
+                    }
+                }
+                catch (ImGearException e)
+                {
+                    Console.WriteLine("Could not load {0} ({1}); using {2} x {3}.", args[0], e.Message, sourceWidth, sourceHeight);
                 }
             }
 
