@@ -22,8 +22,19 @@ static pthread_mutex_t ig_lock = PTHREAD_RECURSIVE_MUTEX_INITIALIZER_NP;
 
 /* ---------- tracing ---------- */
 
+/* the object whose error CPDFBase_GetErrorStatus last reported on this thread: the refused call has reported
+ * it, so it is cleared when the thread's next call begins */
+static __thread ig_obj *ig_reported;
+static void clear_error(ig_obj *o);
+
+/* every entry point begins here: a new call (one other than those reading or clearing the error) clears the
+ * error last reported */
 void ig_trace(const char *entry)
 {
+	if (ig_reported != NULL && strncmp(entry, "CPDFBase_", 9) != 0) {
+		clear_error(ig_get(ig_reported));
+		ig_reported = NULL;
+	}
 	const char *path = getenv("IGPDFNU_TRACE");
 	if (path == NULL || *path == '\0')
 		return;
@@ -301,6 +312,8 @@ IGAPI int32_t CPDFBase_GetErrorStatus(void *nativeObject, char *errorBuffer, uin
 {
 	ig_trace("CPDFBase_GetErrorStatus");
 	ig_obj *o = ig_get(nativeObject);
+	if (o != NULL && o->err_status != 0)
+		ig_reported = o;
 	if (errorBuffer != NULL && size > 0) {
 		const char *msg = (o != NULL && o->err_status != 0) ? o->err_msg : "";
 		snprintf(errorBuffer, size, "%s", msg);
@@ -315,15 +328,19 @@ IGAPI int32_t CPDFBase_GetErrorLevel(void *nativePDFBase)
 	return (o != NULL && o->err_status != 0) ? o->err_level : 0;
 }
 
-IGAPI void CPDFBase_ClearError(void *nativePDFBase)
+static void clear_error(ig_obj *o)
 {
-	ig_trace("CPDFBase_ClearError");
-	ig_obj *o = ig_get(nativePDFBase);
 	if (o != NULL) {
 		o->err_status = 0;
 		o->err_level = 0;
 		o->err_msg[0] = '\0';
 	}
+}
+
+IGAPI void CPDFBase_ClearError(void *nativePDFBase)
+{
+	ig_trace("CPDFBase_ClearError");
+	clear_error(ig_get(nativePDFBase));
 }
 
 /* ---------- text ---------- */

@@ -857,13 +857,17 @@ IGAPI void *CPDFTextAcroformField_CreateWithWidget(void *hField, const wchar_t *
 	return new_field(hField, "CPDFTextAcroformField_CreateWithWidget", FT_TEXT, fullName, NULL, NULL, hWidget, 0);
 }
 
+static ig_obj *new_option(void *field, const wchar_t *exportValue, const wchar_t *label);
+
+/* the export value is the option of the new widget, as CPDFAcroformButtonChoiceField_AddChoiceOption keeps it */
 IGAPI void *CPDFCheckBoxAcroformField_Create(void *hField, const wchar_t *fullName, void *hPage,
 	IGFixedRect *nativeRect, const wchar_t *exportValue)
 {
 	ig_trace("CPDFCheckBoxAcroformField_Create");
 	ig_obj *f = new_field(hField, "CPDFCheckBoxAcroformField_Create", FT_CHECKBOX, fullName, hPage, nativeRect, NULL, 1);
-	if (f != NULL && exportValue != NULL)
-		ig_set_str(f, "ExportValue", exportValue, 4);
+	ig_obj *o = f != NULL ? new_option(f, exportValue, NULL) : NULL;
+	if (o != NULL)
+		ig_set_ptr(o, "Widget", ig_item(f, 0));
 	return f;
 }
 
@@ -1113,6 +1117,21 @@ IGAPI void CPDFAcroformField_ClearValues(void *field, int32_t fDefault)
 	ig_set_int(field_of(field), c, 0);
 }
 
+/* any value given is valid, and any count of values */
+IGAPI int32_t CPDFAcroformField_IsValidValue(void *field, const wchar_t *pValue)
+{
+	ig_trace("CPDFAcroformField_IsValidValue");
+	(void)field;
+	return pValue != NULL;
+}
+
+IGAPI int32_t CPDFAcroformField_IsValidValueCount(void *field, int32_t nCount)
+{
+	ig_trace("CPDFAcroformField_IsValidValueCount");
+	(void)field;
+	return nCount >= 0;
+}
+
 /* the value goes back to the default value */
 IGAPI void CPDFAcroformField_ResetValue(void *field)
 {
@@ -1157,8 +1176,6 @@ IGAPI int32_t CPDFAcroformField_IndexOfWidget(void *field, void *widget)
 	ig_trace("CPDFAcroformField_IndexOfWidget");
 	return ig_index_of(field_of(field), ig_get(widget));
 }
-
-static ig_obj *new_option(void *field, const wchar_t *exportValue, const wchar_t *label);
 
 IGAPI void *CPDFAcroformField_AttachNewWidget(void *field, void *page, IGFixedRect *rect)
 {
@@ -1304,11 +1321,12 @@ static ig_obj *new_option(void *field, const wchar_t *exportValue, const wchar_t
 	return o;
 }
 
-IGAPI void *CPDFAcroformTextChoiceField_AddChoiceOption(void *field, const wchar_t *exportValue,
-	const wchar_t *displayValue)
+/* 054's ComboBox and ListBox pass the label first, then the export value */
+IGAPI void *CPDFAcroformTextChoiceField_AddChoiceOption(void *field, const wchar_t *label,
+	const wchar_t *exportValue)
 {
 	ig_trace("CPDFAcroformTextChoiceField_AddChoiceOption");
-	return new_option(field, exportValue, displayValue);
+	return new_option(field, exportValue, label);
 }
 
 IGAPI void *CPDFAcroformButtonChoiceField_AddChoiceOption(void *choiceField, void *widget,
@@ -1451,6 +1469,21 @@ IGAPI void CPDFAcroformChoiceField_ClearDefaultSelection(void *field)
 {
 	ig_trace("CPDFAcroformChoiceField_ClearDefaultSelection");
 	clear_selected(field, "DefaultSelected");
+}
+
+/* a checkbox checked has its export value (its first option's) as its value, unchecked no value */
+IGAPI void CPDFCheckBoxAcroformField_SetChecked(void *cbHandle, int32_t isDefault, int32_t value)
+{
+	ig_trace("CPDFCheckBoxAcroformField_SetChecked");
+	CPDFAcroformField_ClearValues(cbHandle, isDefault);
+	if (!value)
+		return;
+	ig_obj *o = ig_item(options_of(cbHandle), 0);
+	long n = ig_prop_str_len(o, "ExportValue");
+	uint32_t *text = calloc((size_t)n + 1, sizeof *text);
+	ig_prop_str_out(o, "ExportValue", text, n + 1, 4);
+	CPDFAcroformField_AddValue(cbHandle, isDefault, (const wchar_t *)text);
+	free(text);
 }
 
 /* ---------- atoms: names kept once, handed out as their number ---------- */

@@ -2221,20 +2221,6 @@ IGAPI void CPDFAcroformField_GetTextColor(void *field, void *pColor)
 	return;
 }
 
-IGAPI int32_t CPDFAcroformField_IsValidValue(void *field, const wchar_t *pValue)
-{
-	ig_trace("CPDFAcroformField_IsValidValue");
-	(void)pValue;
-	return (int32_t)ig_prop_int(field, "ValidValue");
-}
-
-IGAPI int32_t CPDFAcroformField_IsValidValueCount(void *field, int32_t nCount)
-{
-	ig_trace("CPDFAcroformField_IsValidValueCount");
-	(void)nCount;
-	return (int32_t)ig_prop_int(field, "ValidValueCount");
-}
-
 IGAPI int32_t CPDFAcroformField_SetDefaultStyle(void *field, const wchar_t *pNewDefaultStyle)
 {
 	ig_trace("CPDFAcroformField_SetDefaultStyle");
@@ -2415,14 +2401,6 @@ IGAPI int32_t CPDFCertificationSignature_GetPermittedChanges(void *signature)
 {
 	ig_trace("CPDFCertificationSignature_GetPermittedChanges");
 	return (int32_t)ig_prop_int(signature, "PermittedChanges");
-}
-
-IGAPI void CPDFCheckBoxAcroformField_SetChecked(void *cbHandle, int32_t isDefault, int32_t value)
-{
-	ig_trace("CPDFCheckBoxAcroformField_SetChecked");
-	(void)value;
-	ig_set_int(cbHandle, "Checked", (long long)isDefault);
-	return;
 }
 
 IGAPI int32_t CPDFDocument_ConvertTextToPaths(void *doc)

@@ -52,7 +52,9 @@ struct ig_obj {
 	int refs;                  /* acquisitions not yet released (documents, pages) */
 };
 
-/* call tracing: when IGPDFNU_TRACE names a file, every entry point appends its name to it */
+/* every entry point begins with it: a call other than the CPDFBase_ error calls clears the error that
+ * CPDFBase_GetErrorStatus last reported on the thread; when IGPDFNU_TRACE names a file, the entry point's name is
+ * appended to it */
 void ig_trace(const char *entry);
 
 /* handles */

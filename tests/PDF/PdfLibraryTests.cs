@@ -132,6 +132,58 @@ public class PdfLibraryTests
     }
 
     [Fact]
+    public void A_text_field_keeps_the_value_typed_and_a_checkbox_the_check_state_set()
+    {
+        ImGearPDF.Initialize();
+        try
+        {
+            using (ImGearPDFDocument document = new ImGearPDFDocument())
+            {
+                document.CreateNewPage(-1, Rect(0, 792, 612, 792));
+                ImGearPDFPage page = (ImGearPDFPage)document.Pages[0];
+                document.CreateForm();
+                TextField text = document.Form.CreateTextField("name", page, Rect(72, 700, 200, 20));
+                CheckBox box = document.Form.CreateCheckBox("agree", page, Rect(72, 650, 18, 18), "Yes");
+
+                text.Value = "hello";
+                box.Checked = true;
+                Assert.Equal("hello", PdfText.Sent(text.Value));
+                // a checked box's value is its export value
+                Assert.True(box.Checked);
+                Assert.Equal("Yes", PdfText.Sent(box.Value));
+                box.Checked = false;
+                Assert.False(box.Checked);
+            }
+        }
+        finally
+        {
+            ImGearPDF.Terminate();
+        }
+    }
+
+    [Fact]
+    public void A_refused_call_reports_its_refusal_once_and_the_next_call_on_the_document_succeeds()
+    {
+        ImGearPDF.Initialize();
+        try
+        {
+            using (ImGearPDFDocument document = new ImGearPDFDocument())
+            {
+                document.CreateNewPage(-1, Rect(0, 792, 612, 792));
+                ImGearException refused = Assert.ThrowsAny<ImGearException>(() => new ImageGear.Formats.PDF.Signatures.ApprovalSignature(document));
+                Assert.StartsWith("CPDFSignature_CreateApprovalSignature: ", refused.Message);
+
+                document.SetInfo("Title", "form");
+                Assert.Equal("form", document.GetInfo("Title"));
+            }
+        }
+        finally
+        {
+            ImGearPDF.Terminate();
+        }
+    }
+
+    [Fact]
     public void Fixed_point_values_are_16_16()
     {
         Assert.Equal(0x10000, ImGearPDF.IntToFixed(1));
@@ -139,4 +191,11 @@ public class PdfLibraryTests
         Assert.Equal(0x18000, ImGearPDF.DoubleToFixed(1.5));
         Assert.Equal(0.25, ImGearPDF.FixedToDouble(0x4000));
     }
+}
+
+internal static class PdfText
+{
+    // text as the caller passed it: 054's string marshaler ends the text it hands the engine with a hidden string (a
+    // token here, no terminator), so the engine keeps that token, and what memory follows it, after the text
+    internal static string Sent(string text) => text.Split(new[] { hb.ResourceStrings.NullTerminator() }, StringSplitOptions.None)[0];
 }

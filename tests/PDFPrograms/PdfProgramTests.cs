@@ -1,6 +1,8 @@
 using System;
 using System.IO;
 using System.Reflection;
+using ImageGear.Formats.PDF;
+using ImageGear.Formats.PDF.Forms;
 using Xunit;
 
 namespace Tests.PDFPrograms;
@@ -29,6 +31,44 @@ public class PdfProgramTests
                 Console.SetOut(console);
             }
             return output.ToString();
+        }
+
+        private static object Call(Type type, string method, params object[] args) =>
+            type.GetMethod(method, BindingFlags.Static | BindingFlags.NonPublic | BindingFlags.Public).Invoke(null, args);
+
+        private static object Member(object owner, string name) => owner.GetType().GetField(name).GetValue(owner);
+
+        private static string Text(object owner, string name) => Tests.PDF.PdfText.Sent((string)Member(owner, name));
+
+        // 040's fields built as its Main builds them (up to the save, which the engine refuses), then each field read
+        // back through 006's extraction (fields it cannot extract are passed over, as when it extracts them all)
+        public string ExtractCreatedForm()
+        {
+            Type create = Assembly.Load("040_CreatePDFForm").GetType("CreatePDFForm.Program", true);
+            Type extract = Assembly.Load("006_ExtractFormFieldData").GetType("ExtractFormFieldData.Program", true);
+            Call(create, "InitializeImageGear");
+            Call(create, "InitializeImageGearComponents");
+            ImGearPDFDocument document = (ImGearPDFDocument)Call(create, "CreateDocument");
+            document.CreateForm();
+            // the content's top left and each example's offset below it, as in Main
+            foreach (var (example, offset) in new[] { ("CreateComboBoxExample", 0), ("CreateListBoxExample", 60), ("CreateTextFieldExample", 180),
+                ("CreateRadioButtonExample", 300), ("CreateCheckBoxExample", 400), ("CreateSignatureFieldExample", 460), ("CreatePushButtonExample", 560) })
+                Call(create, example, document, 30, 762 - offset);
+            string result = "";
+            foreach (Field field in document.Form.Fields)
+            {
+                object information = Call(extract, "ExtractDataFromFormField", field);
+                if (information == null)
+                    continue;
+                result += Text(information, "Name") + ":";
+                if (Member(information, "Data") is string[] values)
+                    result += string.Join(",", Array.ConvertAll(values, Tests.PDF.PdfText.Sent));
+                else
+                    foreach (object option in (Array)Member(information, "Data"))
+                        result += Text(option, "Label") + "=" + Text(option, "Value") + ((bool)Member(option, "IsSelected") ? "*" : "") + ",";
+                result += "|";
+            }
+            return result;
         }
     }
 
@@ -83,6 +123,30 @@ public class PdfProgramTests
         Assert.StartsWith("An exception occurred: ", output);
         Assert.Contains("the igpdfnu stand-in renders, parses and writes no PDF", output);
         Assert.DoesNotContain("File saved to", output);
+    }
+
+    [Fact]
+    public void CreatePDFForm_fields_read_back_through_ExtractFormFieldData_with_their_labels_values_and_check_state()
+    {
+        AppDomain domain = AppDomain.CreateDomain("040_CreatePDFForm", null, AppDomain.CurrentDomain.SetupInformation);
+        string result;
+        try
+        {
+            ProgramRunner runner = (ProgramRunner)domain.CreateInstanceAndUnwrap(typeof(ProgramRunner).Assembly.FullName, typeof(ProgramRunner).FullName);
+            result = runner.ExtractCreatedForm();
+        }
+        finally
+        {
+            AppDomain.Unload(domain);
+        }
+
+        // field: label=export value, * selected (a radio button's label is not set by 040); the text field has no value
+        // yet; the checkbox's one option is its export value, unchecked
+        Assert.Equal("role:Please Select...=not_selected*,CEO=ceo,Manager=manager,Software Developer=developer,"
+            + "Technical Writer=technical_writer,Other=other,|"
+            + "products:PrizmDoc=prizmdoc*,ImageGear=imagegear,ImagXpress=imagxpress,OnTask=ontask,Barcode Xpress=barcodexpress,"
+            + "PDF Xpress=pdfxpress,|"
+            + "comments:|payment:=creditcard*,=check,|agree_to_terms:Yes=Yes,|", result);
     }
 
     [Fact]
