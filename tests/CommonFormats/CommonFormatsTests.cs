@@ -141,4 +141,17 @@ public class CommonFormatsTests
             Assert.Equal(140, page.DIB.GetPixelCopy(4, 2)[0]);
         }
     }
+
+    [Fact]
+    public void LeafCameraDumpLoadsToAPageOfItsSize()
+    {
+        // a headerless 8-bit camera back dump: the file size alone (768 x 1024 bytes) names the model
+        ImGearCameraRawFormats.Initialize();
+        using (MemoryStream stream = new MemoryStream(new byte[768 * 1024]))
+        {
+            ImGearRasterPage page = (ImGearRasterPage)ImGearFileFormats.LoadPage(stream, 0);
+            Assert.Equal(1024, page.DIB.Width);
+            Assert.Equal(768, page.DIB.Height);
+        }
+    }
 }

@@ -140,20 +140,19 @@ namespace A
 
         public override bool LoadDetailed(Palettes.BinaryStream stream, ref App.Core.MetadataHeadHolder info, App.Core.LoadParameters readParams, ImageGear.Formats.ImGearLoadOptions loadOptions)
         {
-            CY c = info as CY ?? new CY();
+            CY c = CY.Of(info);
             detectNotOverridden = false;
             bool result = JP(V(stream), ref c, (BY)readParams, loadOptions);
             if (detectNotOverridden)
                 return base.LoadDetailed(stream, ref info, readParams, loadOptions);
-            if (info == null || info is CY)
-                info = c;
+            info = c;
             return result;
         }
 
         public override App.Core.ImageDataBase ReadHeaderWithState(Palettes.BinaryStream stream, int pageIndex, bool headerOnly, App.Core.LoadParameters paletteInfo, App.Core.MetadataHeadHolder tiledImageInfo, ImageGear.Formats.ImGearLoadOptions options)
         {
             VDB v = V(stream);
-            IY info = RP(v, pageIndex, headerOnly, (BY)paletteInfo, tiledImageInfo as CY, options);
+            IY info = RP(v, pageIndex, headerOnly, (BY)paletteInfo, CY.Of(tiledImageInfo), options);
             R(stream, v);
             return info;
         }
@@ -188,6 +187,22 @@ namespace A
     {
         /// <summary>The primary head, under the short name the format parts use.</summary>
         internal ImageGear.Core.ImGearMetadataHead A { get { return PrimaryHead; } set { PrimaryHead = value; } }
+
+        /// <summary>The holder the core hands in, as the one the format parts fill and read: itself, or a CY with its heads.</summary>
+        internal static CY Of(App.Core.MetadataHeadHolder holder)
+        {
+            CY c = holder as CY;
+            if (c == null)
+            {
+                c = new CY();
+                if (holder != null)
+                {
+                    c.PrimaryHead = holder.PrimaryHead;
+                    c.SecondaryHead = holder.SecondaryHead;
+                }
+            }
+            return c;
+        }
     }
 
     /// <summary>The conversion a page needs before it is saved: App.Core.ConversionContext.</summary>
