@@ -1,8 +1,12 @@
 using System;
+using System.Drawing;
 using System.IO;
 using System.Linq;
 using System.Text;
+using Accessors;
 using C;
+using ImageGear.Core;
+using ImageGear.Formats;
 using ImageGear.Formats.Email;
 using Xunit;
 
@@ -10,8 +14,14 @@ namespace Tests.Mail;
 
 // The EML format (072) loads a message made here: its header fields and its attachment, which is then saved.
 // The format is called directly: detection by signature compares against hidden strings, which answer tokens.
+// Registered in the core's format list, it is found there by its format id.
 public class EmlFormatTests
 {
+    static EmlFormatTests()
+    {
+        ImGearCommonFormats.Initialize();
+    }
+
     private const string Eml =
         "From: Ann Sender <ann@example.com>\r\n" +
         "To: Bob <bob@example.com>, carl@example.com\r\n" +
@@ -62,6 +72,37 @@ public class EmlFormatTests
         finally
         {
             Directory.Delete(folder, true);
+        }
+    }
+
+    [Fact]
+    public void EmlRegistered_BmpStillLoads_AndTheMessageLoadsThroughTheFormatList()
+    {
+        ImGearFileFormats.Filters.Insert(0, ImGearEmail.CreateEMLFormat());
+        try
+        {
+            using (var bmp = new MemoryStream())
+            {
+                using (var bitmap = new Bitmap(16, 8))
+                    bitmap.Save(bmp, System.Drawing.Imaging.ImageFormat.Bmp);
+                bmp.Position = 0;
+                Assert.Equal(ImGearFormats.BMP, ImGearFileFormats.Detect(bmp).FormatId);
+                bmp.Position = 0;
+                Assert.Equal(16, ((ImGearRasterPage)ImGearFileFormats.LoadPage(bmp, 0)).DIB.Width);
+            }
+            using (var stream = new MemoryStream(Encoding.ASCII.GetBytes(Eml)))
+            {
+                // what ImGearFileFormats.LoadDocument hands a detected stream to: the list's handler
+                var handler = (IFormatHandler)ImGearFileFormats.Filters.Get(ImGearFormats.EML);
+                var document = (ImGearEmailDocument)handler.LoadDocument(Palettes.BinaryStream.OpenStream(stream), 0, -1,
+                    App.Core.PageMode.None, new App.Core.MetadataHeadHolder());
+                Assert.Equal("ann@example.com", document.Sender.Address);
+                Assert.Equal("Quarterly figures", document.Subject);
+            }
+        }
+        finally
+        {
+            ImGearFileFormats.Filters.Remove(ImGearFormats.EML);
         }
     }
 }

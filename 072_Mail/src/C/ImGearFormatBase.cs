@@ -41,15 +41,44 @@ namespace C
         }
     }
 
-    internal abstract class ImGearFormatBase : IImGearFormat
+    /// <summary>
+    /// The e-mail formats' base, joined to the core's format base (HY) as the other parts' formats are: the core's
+    /// detection and loading hand on to the members below; a message is one page and is not saved.
+    /// </summary>
+    internal abstract class ImGearFormatBase : A.HY
     {
-        public virtual ImGearFormats FormatId { get { return ImGearFormats.UNKNOWN; } }
-        public virtual string Name { get { return GetType().Name; } }
-        public virtual string FullName { get { return GetType().FullName; } }
-        public virtual string DefaultExtension { get { return string.Empty; } }
-        public virtual string MIMEType { get { return string.Empty; } }
-        public bool DetectionEnabled { get; set; }
-        public ImGearFormatParameters Parameters { get { return null; } }
+        protected ImGearFormatBase()
+        {
+            B = GetType().Name;
+            F = GetType().FullName;
+            C = string.Empty;
+            D = string.Empty;
+        }
+
+        static ImGearInputSource Input(A.VDB stream) { return new ImGearInputSource(stream.FB); }
+
+        public override bool JP(A.VDB stream) { return TestSignature(Input(stream)); }
+        public override int WO(A.VDB stream, A.BY options) { return 1; }
+        public override ImGearPage KP(A.VDB stream, int pageNumber, App.Core.PageMode mode, A.BY options) { return LoadPage(Input(stream), pageNumber, null, CreateFormatInfo()); }
+        public override ImGearDocument MP(A.VDB stream, int firstPage, int lastPage, App.Core.PageMode mode, A.BY options) { return LoadDocument(Input(stream), firstPage, lastPage, null, CreateFormatInfo()); }
+        public override A.BY PP() { return new A.BY(); }
+        public override bool CP(ImGearPage page, ImGearCompressions compression, ImGearSaveOptions options) { return CanSavePage(page, compression, options); }
+
+        public override ImGearRasterPage LP(A.VDB stream, int pageNumber, App.Core.PageMode mode, A.BY options)
+        {
+            ImGearException.ThrowError(ImGearErrorCodes.NotSupportedMethodError);
+            return null;
+        }
+
+        public override void NP(ImGearPage page, A.VDB stream, int pageNumber, ImGearCompressions compression, ImGearSavingModes mode, ImGearSaveOptions options, A.BY parameters)
+        {
+            ImGearException.ThrowError(ImGearErrorCodes.NotSupportedMethodError);
+        }
+
+        public override void OP(ImGearDocument document, A.VDB stream, int pageNumber, ImGearCompressions compression, ImGearSavingModes mode, ImGearSaveOptions options, A.BY parameters)
+        {
+            ImGearException.ThrowError(ImGearErrorCodes.NotSupportedMethodError);
+        }
 
         public abstract bool TestSignature(ImGearInputSource context);
         public abstract B.ImGearFormatInfo CreateFormatInfo();

@@ -13,6 +13,7 @@ namespace Mail
         {
             // need to have this functionality
             InitReader();
+            A = ImageGear.Formats.ImGearFormats.EML;
         }
 
         public override bool TestSignature(ImGearInputSource context)

@@ -13,6 +13,7 @@ namespace Mail
         {
             // need to have this functionality
             InitReader();
+            A = ImageGear.Formats.ImGearFormats.MSG;
             // This registers code page encodings that .NET Standard lacks by default, so text in
             // legacy code pages can be decoded.
             Encoding.RegisterProvider(CodePagesEncodingProvider.Instance);
