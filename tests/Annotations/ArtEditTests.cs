@@ -28,6 +28,24 @@ public class ArtEditTests
     }
 
     [Fact]
+    public void BurnInOfChosenGroupsBurnsOnlyTheirMarks()
+    {
+        ImGearRasterPage image = new ImGearRasterPage(100, 80, new ImGearColorSpace(ImGearColorSpaceIDs.RGB), new[] { 8, 8, 8 }, true);
+        ImGearARTPage page = new ImGearARTPage();
+        page.Groups.Add(new ImGearARTGroup("first", null));
+        page.Groups.Add(new ImGearARTGroup("second", null));
+        ImGearRGBQuad red = new ImGearRGBQuad(255, 0, 0);
+        page.AddMark(new ImGearARTRectangle(new ImGearRectangle(10, 10, 20, 20), red), ImGearARTCoordinatesType.IMAGE_COORD, "first");
+        page.AddMark(new ImGearARTRectangle(new ImGearRectangle(60, 10, 20, 20), red), ImGearARTCoordinatesType.IMAGE_COORD, "second");
+
+        ImGearPage burned = ImGearART.BurnIn(image, page, ImGearARTBurnInOptions.ALL, new[] { 1 });
+
+        ImGearPixel inFirst = burned.DIB.GetPixelCopy(20, 20), inSecond = burned.DIB.GetPixelCopy(70, 20);
+        Assert.Equal(new[] { 0, 0, 0 }, new[] { inFirst[0], inFirst[1], inFirst[2] });
+        Assert.NotEqual(new[] { 0, 0, 0 }, new[] { inSecond[0], inSecond[1], inSecond[2] });
+    }
+
+    [Fact]
     public void MarksGroupedSelectedAndMoveUndone()
     {
         ImGearARTPage page = new ImGearARTPage();

@@ -543,6 +543,8 @@ namespace ImageGear.ART
                         if (!aMw.Mark.Visible) continue;
                     if ((ImGearARTBurnInOptions.SELECTED & mode) != 0)
                         if (!aMw.IsSelected) continue;
+                    // Only marks of the chosen groups are burned.
+                    if (Array.IndexOf(groupIndices, groups.list.IndexOf(aMw.Mark.ParentGroup)) < 0) continue;
                     // Only marks in image coordinates are burned, and only when an image is given.
                     // Only those are collected for deletion.
                     if (aMw.CoordinatesType == ImGearARTCoordinatesType.IMAGE_COORD)
