@@ -55,4 +55,16 @@ public class TWAINAcquireTests
             twain.CloseSource();
         }
     }
+
+    [Fact]
+    public void OpenSource_OfAMissingSourceReportsTheTwainFailure()
+    {
+        using (ImGearTWAIN twain = new ImGearTWAIN())
+        {
+            twain.DataSourceManagerVersion = ImGearTWAIN.DSMVersion.DSM_2_0;
+            twain.OpenSourceManager();
+            ImGearException e = Assert.Throws<ImGearException>(() => twain.OpenSource("no such scanner"));
+            Assert.Equal("TWAIN_FAILURE", e.ErrorCode.ToString());
+        }
+    }
 }

@@ -329,6 +329,8 @@ namespace ImageGear.Core
 		notSupportedFormat,
 		PNG_BAD_pHYs_CHUNK,
 		PNG_ERROR_READING_ICC_PROFILE,
+		// the TWAIN capabilities' (057) failure to get memory for a container
+		TwainOutOfMemory,
 		// Names the callers use for codes above, added beside them with the same value.
 		ARGUMENT_OUT_OF_RANGE = PARAMETER_HAS_INVALID_VALUE,
 		ART_CANNOT_ADD_ADDED_MARK = ART_FAILURE,
@@ -446,7 +448,6 @@ namespace ImageGear.Core
 		SAVE_METADATA_NOT_CONVERTED = WRONG_METADATA_FORMAT,
 		THROW_INVALIDPARAM = PARAMETER_HAS_INVALID_VALUE,
 		TIFUnsupportedCompression = INVALID_COMPRESSION,
-		TwainOutOfMemory = TWAIN_FAILURE,
 		TypeNotImplemented = NOT_IMPLEMENTED_YET,
 		UNSUPPORTED_BITMAP_COMPRESSION = INVALID_COMPRESSION,
 		UNSUPPORTED_FT_COMPRESSION = INVALID_COMPRESSION,
