@@ -21,7 +21,7 @@ namespace AddWatermarkToImage
 			ImGearRGBQuad barBackgroundColor = new ImGearRGBQuad(255, 255, 255);
 
 			// Create black bold "DRAFT" text on white background with Arial font of 180 point size in an 820x300 area.
-			ImGearARTText textArt = new ImGearARTText(new ImGearRectangle(820, 300), "DRAFT", barTextForeColor, ImGearARTTextType.DIRECT_TEXT, 255, barBackgroundColor, null, true, 255, "Arial", 180, ImGearARTFontStyles.Bold, null, null);
+			ImGearARTText textArt = new ImGearARTText(new ImGearRectangle(820, 300), "DRAFT", barTextForeColor, ImGearARTTextType.FILLED, 255, barBackgroundColor, null, true, 255, "Arial", 180, ImGearARTFontStyles.Bold, null, null);
 
 			ImGearARTPage artTemplate = new ImGearARTPage();
 			artTemplate.AddMark(textArt, ImGearARTCoordinatesType.IMAGE_COORD);
@@ -47,7 +47,7 @@ namespace AddWatermarkToImage
 			ImGearRasterPage watermarkPage = new ImGearRasterPage(820, 300, new ImGearColorSpace(colorSpace), channelDepths, true);
 
 			// Draw Art to Page
-			watermarkPage = (ImGearRasterPage)ImGearART.BurnIn(watermarkPage, artTemplate, ImGearARTBurnInOptions.ALL, null);
+			watermarkPage = (ImGearRasterPage)ImGearART.BurnIn(watermarkPage, artTemplate, ImGearARTBurnInOptions.BLACK_DRAFT, null);
 
 			// Convert colorspace to colorspace with alpha channel.
 			ImGearRasterProcessing.ConvertColorSpace(watermarkPage, new ImGearColorSpace(alphaColorSpace));

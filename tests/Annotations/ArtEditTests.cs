@@ -46,6 +46,25 @@ public class ArtEditTests
     }
 
     [Fact]
+    public void BlackDraftBurnsTheMarksOntoBlackWithoutThePage()
+    {
+        ImGearRasterPage image = new ImGearRasterPage(100, 80, new ImGearColorSpace(ImGearColorSpaceIDs.RGB), new[] { 8, 8, 8 }, true);
+        ImGearPixel white = new ImGearPixel(3, 8);
+        white[0] = 255; white[1] = 255; white[2] = 255;
+        for (int y = 0; y < 80; y++)
+            for (int x = 0; x < 100; x++)
+                image.DIB.UpdatePixelFrom(x, y, white);
+        ImGearARTPage page = new ImGearARTPage();
+        page.AddMark(new ImGearARTRectangle(new ImGearRectangle(20, 20, 30, 20), new ImGearRGBQuad(255, 0, 0)), ImGearARTCoordinatesType.IMAGE_COORD);
+
+        ImGearPage burned = ImGearART.BurnIn(image, page, ImGearARTBurnInOptions.BLACK_DRAFT, null);
+
+        ImGearPixel inside = burned.DIB.GetPixelCopy(35, 30), outside = burned.DIB.GetPixelCopy(5, 5);
+        Assert.NotEqual(new[] { 0, 0, 0 }, new[] { inside[0], inside[1], inside[2] });
+        Assert.Equal(new[] { 0, 0, 0 }, new[] { outside[0], outside[1], outside[2] });
+    }
+
+    [Fact]
     public void MarksGroupedSelectedAndMoveUndone()
     {
         ImGearARTPage page = new ImGearARTPage();

@@ -591,7 +591,8 @@ namespace ImageGear.ART
             IImGearScrollableView view = new ScrollableView(imgWidth, imgHeight);
             try
             {
-                display.Draw(view, graphics);
+                if ((ImGearARTBurnInOptions.BLACK_DRAFT & burnOptions) == 0)
+                    display.Draw(view, graphics);
             }
             catch (OutOfMemoryException _e)
             {

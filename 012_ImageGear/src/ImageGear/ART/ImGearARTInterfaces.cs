@@ -869,6 +869,8 @@ namespace ImageGear.ART
         // the burnt-in page is left uncompressed: BurnIn always makes a new uncompressed raster page, and this
         // flag filters no mark (053 burns in with it alone)
         NoArtCompression = 0x000002,
+        // a draft of the marks alone: they are burned onto the black ground, the page's image is not drawn under them
+        BLACK_DRAFT = 0x000004,
         VISIBLE = 0x000008,
         SELECTED = 0x000010,
         DELETE_MARKS = 0x010000
@@ -885,6 +887,8 @@ namespace ImageGear.ART
     {
         DIRECT_TEXT = 0, 
         FILE_NAME = 1,
+        // text given directly, as DIRECT_TEXT, in a box filled with the mark's fill colour
+        FILLED = 2,
         Fixed = DIRECT_TEXT,
         imGearARTTextTypeUnicode = DIRECT_TEXT
     }
