@@ -121,9 +121,9 @@ namespace ImageGear.Windows.Forms
           {
             list.Add(new IGSavingFormat(Formats.ImGearSavingFormats.PDF));
           }
-          if (format.FormatId == Formats.ImGearFormats.PS)
+          if (format.FormatId == Formats.ImGearFormats.PDFEPS)
           {
-            list.Add(new IGSavingFormat(Formats.ImGearSavingFormats.PS));
+            list.Add(new IGSavingFormat(Formats.ImGearSavingFormats.EPS));
           }
         }
       }

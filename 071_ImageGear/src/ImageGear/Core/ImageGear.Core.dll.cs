@@ -1529,6 +1529,9 @@ namespace ImageGear.Formats
 		ImgFPS = PS,
 		XFA = PS,
 		Xdp = PS,
+		// the WinForms saving dialogs' (060) name for that PostScript filter: it reads Encapsulated PostScript too
+		// (its "%!PS" header test takes "%!PS-Adobe-3.0 EPSF-3.0"), and offers saving as EPS
+		PDFEPS = PS,
 		// the office formats' (052) names for their handlers' ids
 		Word = DOCX,
 		MsWordxFile = DOCX,

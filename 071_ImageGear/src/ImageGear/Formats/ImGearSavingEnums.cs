@@ -61,6 +61,9 @@ namespace ImageGear.Formats
 		PDF = (int)ImGearFormats.PDF,
 		PNG = (int)ImGearFormats.PNG,
 		PS = (int)ImGearFormats.PS,
+		// Encapsulated PostScript (one page, with a bounding box), written by the PDF library (054): the PostScript
+		// filter in the low bits, told from PS by its high bits (054 takes PS and PS with NONE, 65551, as PS)
+		EPS = (int)ImGearFormats.PDFEPS | ((int)ImGearCompressions.ASCII << 16),
 		TIFF = (int)ImGearFormats.TIF,
 		TIF_UNCOMPRESSED = (int)ImGearFormats.TIF | ((int)ImGearCompressions.NONE << 16),
 		TIF_PACKED = (int)ImGearFormats.TIF | ((int)ImGearCompressions.PACKED_BITS << 16),

@@ -604,6 +604,14 @@ namespace ImageGear.Formats.PDF
                         psFormat.Parameters.GetByName(ResourceStrings.UseBinary()).Value;
                 }
 
+                // Encapsulated PostScript is one page, printed as EPS (the EPS types give it its bounding box)
+                if (format == ImGearSavingFormats.EPS)
+                {
+                    pageCount = 1;
+                    if (psPrinterType == ImGearPSType.POSTSCRIPT)
+                        psPrinterType = ImGearPSType.EPS_NO_PREVIEW;
+                }
+
                 // define save-pages variables
                 PdfDocument savedDocument = null;
                 PdfDocument supportDocument = null;
@@ -753,7 +761,7 @@ namespace ImageGear.Formats.PDF
                     {
                         savedDocument.SaveToStream(saveOptions, saveImageQuality, saveMaxComponents, outputStream);
                     }
-                    else if (format == ImGearSavingFormats.PS ||
+                    else if (format == ImGearSavingFormats.PS || format == ImGearSavingFormats.EPS ||
                         (int)format == 65551)
                     {
                         savedDocument.ExportPostScript(psPrinterType, psPrinterLevel, psEncoding, outputStream);
@@ -776,7 +784,7 @@ namespace ImageGear.Formats.PDF
                     {
                         savedDocument.SaveToFile(savedPagesSide, saveOptions, saveImageQuality, saveMaxComponents, fileName);
                     }
-                    else if (format == ImGearSavingFormats.PS ||
+                    else if (format == ImGearSavingFormats.PS || format == ImGearSavingFormats.EPS ||
                         (int)format == 65551)
                     {
                         savedDocument.ExportPostScript(psPrinterType, psPrinterLevel, psEncoding, fileName);
