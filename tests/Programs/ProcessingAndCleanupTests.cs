@@ -41,6 +41,28 @@ public class ProcessingAndCleanupTests
         return path;
     }
 
+    /// <summary>A 24-bit BMP whose grey level at (x, y) the function gives.</summary>
+    private static string GreyBmp(int width, int height, Func<int, int, int> grey)
+    {
+        int stride = (width * 3 + 3) / 4 * 4;
+        byte[] bmp = new byte[54 + stride * height];
+        bmp[0] = (byte)'B'; bmp[1] = (byte)'M';
+        BitConverter.GetBytes(bmp.Length).CopyTo(bmp, 2);
+        BitConverter.GetBytes(54).CopyTo(bmp, 10);
+        BitConverter.GetBytes(40).CopyTo(bmp, 14);
+        BitConverter.GetBytes(width).CopyTo(bmp, 18);
+        BitConverter.GetBytes(height).CopyTo(bmp, 22);
+        BitConverter.GetBytes((short)1).CopyTo(bmp, 26);
+        BitConverter.GetBytes((short)24).CopyTo(bmp, 28);
+        for (int y = 0; y < height; y++)
+            for (int x = 0; x < width; x++)
+                for (int c = 0; c < 3; c++)
+                    bmp[54 + (height - 1 - y) * stride + x * 3 + c] = (byte)grey(x, y);
+        string path = Path.Combine(Path.GetTempPath(), "cleanup-" + Guid.NewGuid().ToString("N") + ".bmp");
+        File.WriteAllBytes(path, bmp);
+        return path;
+    }
+
     private static object Call(MainForm form, string method, params object[] args)
     {
         return typeof(MainForm).GetMethod(method, BindingFlags.Instance | BindingFlags.NonPublic).Invoke(form, args);
@@ -227,6 +249,40 @@ public class ProcessingAndCleanupTests
         finally
         {
             File.Delete(bmp);
+        }
+    }
+
+    [DisplayFact]
+    public void BlackAndWhite_and_the_OCR_set_threshold_reduction_give_one_bit_pages()
+    {
+        // 046 asks for RGB with a zero depth, 050's set threshold for grey 1 bit: both get the reducer's 1-bit page
+        string bmp = GreyBmp(16, 8, (x, y) => x * 16);
+        try
+        {
+            using (MainForm form = OpenForm(bmp))
+            {
+                Click(form, "blackAndWhiteToolStripMenuItem_Click");
+                Assert.Equal(1, form.igPageDestination.DIB.BitDepth);
+            }
+        }
+        finally
+        {
+            File.Delete(bmp);
+        }
+        string resources = Path.Combine(Path.GetTempPath(), "ocr-" + Guid.NewGuid().ToString("N"));
+        Directory.CreateDirectory(resources);
+        try
+        {
+            using (ImageGear.OCR.ImGearOCR engine = ImageGear.OCR.ImGearOCR.Create(resources))
+            using (ImageGear.OCR.ImGearOCRPage page = engine.ImportPage(new ImGearRasterPage(16, 8, new ImGearColorSpace(ImGearColorSpaceIDs.RGB), new[] { 8, 8, 8 }, true)))
+            {
+                page.Image.ReduceToBitonal(ImageGear.OCR.ImGearOCRReductionMode.SET, 0, 128);
+                Assert.Equal(1, page.Image.BitsPerPixel);
+            }
+        }
+        finally
+        {
+            Directory.Delete(resources, true);
         }
     }
 }

@@ -110,10 +110,11 @@ namespace Imaging
     }
 
     /// <summary>
-    /// Checks that the destination is indexed and that the source is indexed (only when
-    /// allowIndexed is set), 8-bit gray, or 8-8-8 RGB. Each failed check overwrites the error
-    /// fields, so only the last failure is reported. With throwIfError false the method only
-    /// returns the result.
+    /// Checks that the source is indexed (only when allowIndexed is set), 8-bit gray, or 8-8-8
+    /// RGB. The destination colour space is not checked: every reducer makes its own indexed
+    /// destination, and callers name the colour space of their data there (RGB, grey). Each
+    /// failed check overwrites the error fields, so only the last failure is reported. With
+    /// throwIfError false the method only returns the result.
     /// </summary>
     public static bool ValidateSource(ImGearDIB source, ImGearColorSpace destinationColorSpace, bool allowIndexed, bool throwIfError)
     {
@@ -121,14 +122,6 @@ namespace Imaging
       ImGearErrorCodes errorCode = ImGearErrorCodes.SUCCESS;
       string message = ResourceStrings.j();
       int errorArgument = 0;
-
-      if (destinationColorSpace.Value != ImGearColorSpaceIDs.I)
-      {
-        isValid = false;
-        errorCode = ImGearErrorCodes.PARAMETER_HAS_INVALID_VALUE;
-        message = ResourceStrings.K();
-        errorArgument = (int)destinationColorSpace.Value;
-      }
 
       // Only the colour-model bits are compared, so flag bits outside ColorMask do not affect
       // which case matches.
@@ -692,8 +685,7 @@ namespace Imaging
     {
 
       /// <summary>
-      /// Only the source and destination colour spaces are checked. Threshold and weights are used
-      /// as given.
+      /// Only the source colour space is checked. Threshold and weights are used as given.
       /// </summary>
       public static void ValidateOptions(ImGearDIB source, ImGearColorSpace destinationColorSpace, int[] channelDepths, ImGearBitonalReductionOptions options)
       {
