@@ -556,8 +556,8 @@ namespace ProcessingAndCleanup
             int[] destinationBitPerPixel = new int[1];
 
             ImGearReductionOptions options = new ImGearReductionOptions();
-            // The core has no ordered dither: its bitonal reduction thresholds the grey level.
-            options.Bitonal.Mode = ImGearBitonalReductionModes.GRAYSCALE;
+            // Ordered dither approximates grey levels with patterns of black and white pixels.
+            options.Bitonal.Mode = ImGearBitonalReductionModes.OrderedDither;
             ImGearRasterProcessing.Reduce(igPageDestination, new ImGearColorSpace(ImGearColorSpaceIDs.Rgb), destinationBitPerPixel, ImGearReductionMethods.BITONAL, options);
 
             // Must update an existing ImGearDisplayPort instance, because it might contain non-default display properties

@@ -285,6 +285,34 @@ public class ProcessingAndCleanupTests
             Directory.Delete(resources, true);
         }
     }
+
+    [DisplayFact]
+    public void BlackAndWhite_dithers_a_grey_ramp_into_mixed_black_and_white()
+    {
+        // grey rises by 4 a column: the mid-grey columns get both black and white, black stays black, white white
+        string bmp = GreyBmp(64, 16, (x, y) => x * 4 + 3);
+        try
+        {
+            using (MainForm form = OpenForm(bmp))
+            {
+                Click(form, "blackAndWhiteToolStripMenuItem_Click");
+                ImGearRasterPage page = form.igPageDestination;
+                for (int x = 24; x < 40; x++)
+                {
+                    int black = 0;
+                    for (int y = 0; y < 16; y++)
+                        if (IsBlack(page, x, y))
+                            black++;
+                    Assert.InRange(black, 1, 15);
+                }
+                Assert.True(IsBlack(page, 0, 5) && !IsBlack(page, 63, 5));
+            }
+        }
+        finally
+        {
+            File.Delete(bmp);
+        }
+    }
 }
 
 /// <summary>A theory that needs an X display, skipped without one (as DisplayFact).</summary>

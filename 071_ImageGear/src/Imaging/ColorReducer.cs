@@ -692,7 +692,7 @@ namespace Imaging
         ColorReducer.ValidateSource(source, destinationColorSpace, true, true);
       }
 
-      // Converts to a 1-bit bitonal image using a threshold
+      // Converts to a 1-bit bitonal image using a threshold or an ordered dither
       public static ImGearDIB ReduceToBitonal(ImGearDIB source, ImGearBitonalReductionOptions options)
       {
         // Threshold and weights are read once, before the pixel loops.
@@ -744,6 +744,7 @@ namespace Imaging
                 break;
             }
 
+            int pixelThreshold = threshold;
             switch (mode)
             {
               case ImGearBitonalReductionModes.GRAYSCALE:
@@ -756,10 +757,16 @@ namespace Imaging
                 // The divisor is the sum of the three weights, so a zero sum throws
                 // DivideByZeroException. For weights 1, 1, 1 this matches AVERAGE.
                 gray = ((byte)((color.Red * weight1 + color.Green * weight2 + color.Blue * weight3) / (weight1 + weight2 + weight3))); break;
+              case ImGearBitonalReductionModes.OrderedDither:
+                // The GRAYSCALE level, rescaled to 0..256 as in BayerReducer, meets the entry of the
+                // 16 x 16 threshold matrix at the pixel's place instead of the one threshold. The
+                // matrix tiles the page, so a grey level becomes a pattern of black and white.
+                gray = (((color.Red * 77 + color.Green * 151 + color.Blue * 28) / 256) * 256) / 255;
+                pixelThreshold = ColorReducer.Bayer16Thresholds[(row % 16) * 16 + column % 16]; break;
             }
 
             // 1 is the white palette entry, so pixels at or above the threshold become white.
-            if (gray >= threshold)
+            if (gray >= pixelThreshold)
               writer.Stream.ajc[0] = 1;
             else
               writer.Stream.ajc[0] = 0;

@@ -22,7 +22,7 @@ namespace ImageGear.Processing
 	#region ImGearBitonalReductionModes
 
 	/// <summary>
-	/// Implicit values 0..2; GRAYSCALE is the zero default.
+	/// Implicit values 0..3; GRAYSCALE is the zero default.
 	/// </summary>
 	public enum ImGearBitonalReductionModes
 	{
@@ -32,6 +32,8 @@ namespace ImageGear.Processing
 		AVERAGE,
 		// Bisselly Weighted
 		WEIGHTED,
+		// Ordered dither
+		OrderedDither,
 	}
 
 	#endregion	// enum ImGearBitonalReductionModes
