@@ -313,6 +313,25 @@ public class ProcessingAndCleanupTests
             File.Delete(bmp);
         }
     }
+
+    [DisplayFact]
+    public void AutoCrop_leaves_a_page_with_no_ink_whole()
+    {
+        string bmp = BitonalBmp(240, 160);
+        try
+        {
+            using (MainForm form = OpenForm(bmp))
+            {
+                Click(form, "autoCropToolStripMenuItem_Click");
+                Assert.Equal(240, form.igPageDestination.DIB.Width);
+                Assert.Equal(160, form.igPageDestination.DIB.Height);
+            }
+        }
+        finally
+        {
+            File.Delete(bmp);
+        }
+    }
 }
 
 /// <summary>A theory that needs an X display, skipped without one (as DisplayFact).</summary>

@@ -906,8 +906,8 @@ namespace App.Core {
 					}
 				}
 				// Left starts at the width and right at -1, so any run found narrows them. When no
-				// row has ink, Left later clamps to 0 and the window is built from these values as
-				// they stand.
+				// row has ink, Right stays -1: Left then clamps to 0 and Right to the last column,
+				// so the window keeps the whole width, as the rows keep the whole height.
 				bounds.Left = width;
 				bounds.Right = -1;
 				for (row = bounds.Top; (row <= bounds.Bottom); row++) {
@@ -926,13 +926,13 @@ namespace App.Core {
 						}
 					}
 				}
-				if (((bounds.Left - 2) > 0)) {
+				if ((((bounds.Left - 2) > 0) && (bounds.Right >= 0))) {
 					bounds.Left -= 2;
 				}
 				else {
 					bounds.Left = 0;
 				}
-				if (((bounds.Right + 2) < (width - 1))) {
+				if ((((bounds.Right + 2) < (width - 1)) && (bounds.Right >= 0))) {
 					bounds.Right += 2;
 				}
 				else {
