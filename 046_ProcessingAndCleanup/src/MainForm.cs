@@ -1117,6 +1117,7 @@ namespace ProcessingAndCleanup
                 return;
             }
             string outputFileName = "";
+            ImGearSavingFormats saveFormat;
             using (SaveFileDialog dlg = new SaveFileDialog())
             {
                 dlg.Title = "Save Document";
@@ -1131,6 +1132,9 @@ namespace ProcessingAndCleanup
                 }
                 // Get the entered file name
                 outputFileName = dlg.FileName;
+                // The dialog lists All Files, then the formats in the order the constructor appends
+                // them. Under All Files, UNKNOWN lets the core take the format from the extension.
+                saveFormat = new[] { ImGearSavingFormats.UNKNOWN, ImGearSavingFormats.Tiff, ImGearSavingFormats.Jpeg, ImGearSavingFormats.Bmp, ImGearSavingFormats.Png, ImGearSavingFormats.Gif }[dlg.FilterIndex - 1];
             }
 
             // FileMode.Create truncates an existing file. OverwritePrompt has already asked the
@@ -1141,7 +1145,7 @@ namespace ProcessingAndCleanup
                 {
                     // Only the working copy is saved. The source page and the file it came from
                     // are left as they are.
-                    ImGearFileFormats.SavePage(igPageDestination, outputFile, firstPage);
+                    ImGearFileFormats.SavePage(igPageDestination, outputFile, firstPage, ImGearSavingModes.OVERWRITE, saveFormat, null);
 
                     // Show info in form
                     toolStripStatusLabel.Text = string.Format("File converted to {0}.", outputFileName);

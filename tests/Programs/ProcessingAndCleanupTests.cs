@@ -1,6 +1,7 @@
 using System;
 using System.IO;
 using System.Reflection;
+using System.Windows.Forms;
 using ImageGear.Core;
 using ProcessingAndCleanup;
 using Tests.WinForms;
@@ -330,6 +331,79 @@ public class ProcessingAndCleanupTests
         finally
         {
             File.Delete(bmp);
+        }
+    }
+
+    private static void AddControls(Control parent, System.Collections.Generic.List<Control> all)
+    {
+        foreach (Control child in parent.Controls)
+        {
+            all.Add(child);
+            AddControls(child, all);
+        }
+    }
+
+    // File > Save As with the save dialog answered: the type chosen in its list (1 is All Files), the name typed, Save;
+    // a message box after it is closed; the status line's text is returned
+    private static string SaveAs(MainForm form, string path, int filterIndex)
+    {
+        using (Timer timer = new Timer { Interval = 200 })
+        {
+            timer.Tick += delegate
+            {
+                foreach (Form dialog in Application.OpenForms)
+                {
+                    if (dialog == form || !dialog.Visible || !dialog.Modal)
+                        continue;
+                    System.Collections.Generic.List<Control> all = new System.Collections.Generic.List<Control>();
+                    AddControls(dialog, all);
+                    ComboBox name = (ComboBox)all.Find(c => c is ComboBox && ((ComboBox)c).DropDownStyle == ComboBoxStyle.DropDown);
+                    ComboBox type = (ComboBox)all.Find(c => c is ComboBox && ((ComboBox)c).DropDownStyle == ComboBoxStyle.DropDownList);
+                    Button save = (Button)all.Find(c => c is Button && c.Text.Contains("Save"));
+                    if (name != null && type != null && save != null)
+                    {
+                        type.SelectedIndex = filterIndex - 1;
+                        name.Text = path;
+                        save.PerformClick();
+                    }
+                    else
+                        dialog.Close();
+                    return;
+                }
+            };
+            timer.Start();
+            Click(form, "saveAsToolStripMenuItem_Click");
+        }
+        return ((ToolStripStatusLabel)typeof(MainForm).GetField("toolStripStatusLabel", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(form)).Text;
+    }
+
+    [DisplayFact]
+    public void SaveAs_writes_the_file_type_chosen_in_the_dialog()
+    {
+        string folder = Path.Combine(Path.GetTempPath(), "cleanup-" + Guid.NewGuid().ToString("N"));
+        Directory.CreateDirectory(folder);
+        string bmp = BitonalBmp(20, 10, 3, 3);
+        try
+        {
+            using (MainForm form = OpenForm(bmp))
+            {
+                // the form's filter list is made of the core's hidden filter strings, which Mono's dialog refuses: the
+                // test gives the dialog six plain entries in their place (All Files, TIFF, JPEG, BMP, PNG, GIF)
+                typeof(MainForm).GetField("fileOpenDialogInitialDirectory", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(form, folder);
+                typeof(MainForm).GetField("filters", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(form,
+                    new System.Text.StringBuilder("1|*|2|*|3|*|4|*|5|*|6|*"));
+                Assert.StartsWith("File converted", SaveAs(form, Path.Combine(folder, "saved.one"), 4));
+                Assert.StartsWith("File converted", SaveAs(form, Path.Combine(folder, "saved.two"), 3));
+                byte[] bmpFile = File.ReadAllBytes(Path.Combine(folder, "saved.one"));
+                byte[] jpegFile = File.ReadAllBytes(Path.Combine(folder, "saved.two"));
+                Assert.Equal(new byte[] { (byte)'B', (byte)'M' }, new[] { bmpFile[0], bmpFile[1] });
+                Assert.Equal(new byte[] { 0xFF, 0xD8 }, new[] { jpegFile[0], jpegFile[1] });
+            }
+        }
+        finally
+        {
+            File.Delete(bmp);
+            Directory.Delete(folder, true);
         }
     }
 }
