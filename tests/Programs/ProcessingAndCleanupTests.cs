@@ -1,6 +1,7 @@
 using System;
 using System.IO;
 using System.Reflection;
+using System.Windows.Forms;
 using ImageGear.Core;
 using ProcessingAndCleanup;
 using Tests.WinForms;
@@ -36,6 +37,28 @@ public class ProcessingAndCleanupTests
             int x = blackXY[i], y = blackXY[i + 1];
             bmp[62 + (height - 1 - y) * stride + x / 8] &= (byte)~(0x80 >> (x % 8));
         }
+        string path = Path.Combine(Path.GetTempPath(), "cleanup-" + Guid.NewGuid().ToString("N") + ".bmp");
+        File.WriteAllBytes(path, bmp);
+        return path;
+    }
+
+    /// <summary>A 24-bit BMP whose grey level at (x, y) the function gives.</summary>
+    private static string GreyBmp(int width, int height, Func<int, int, int> grey)
+    {
+        int stride = (width * 3 + 3) / 4 * 4;
+        byte[] bmp = new byte[54 + stride * height];
+        bmp[0] = (byte)'B'; bmp[1] = (byte)'M';
+        BitConverter.GetBytes(bmp.Length).CopyTo(bmp, 2);
+        BitConverter.GetBytes(54).CopyTo(bmp, 10);
+        BitConverter.GetBytes(40).CopyTo(bmp, 14);
+        BitConverter.GetBytes(width).CopyTo(bmp, 18);
+        BitConverter.GetBytes(height).CopyTo(bmp, 22);
+        BitConverter.GetBytes((short)1).CopyTo(bmp, 26);
+        BitConverter.GetBytes((short)24).CopyTo(bmp, 28);
+        for (int y = 0; y < height; y++)
+            for (int x = 0; x < width; x++)
+                for (int c = 0; c < 3; c++)
+                    bmp[54 + (height - 1 - y) * stride + x * 3 + c] = (byte)grey(x, y);
         string path = Path.Combine(Path.GetTempPath(), "cleanup-" + Guid.NewGuid().ToString("N") + ".bmp");
         File.WriteAllBytes(path, bmp);
         return path;
@@ -227,6 +250,160 @@ public class ProcessingAndCleanupTests
         finally
         {
             File.Delete(bmp);
+        }
+    }
+
+    [DisplayFact]
+    public void BlackAndWhite_and_the_OCR_set_threshold_reduction_give_one_bit_pages()
+    {
+        // 046 asks for RGB with a zero depth, 050's set threshold for grey 1 bit: both get the reducer's 1-bit page
+        string bmp = GreyBmp(16, 8, (x, y) => x * 16);
+        try
+        {
+            using (MainForm form = OpenForm(bmp))
+            {
+                Click(form, "blackAndWhiteToolStripMenuItem_Click");
+                Assert.Equal(1, form.igPageDestination.DIB.BitDepth);
+            }
+        }
+        finally
+        {
+            File.Delete(bmp);
+        }
+        string resources = Path.Combine(Path.GetTempPath(), "ocr-" + Guid.NewGuid().ToString("N"));
+        Directory.CreateDirectory(resources);
+        try
+        {
+            using (ImageGear.OCR.ImGearOCR engine = ImageGear.OCR.ImGearOCR.Create(resources))
+            using (ImageGear.OCR.ImGearOCRPage page = engine.ImportPage(new ImGearRasterPage(16, 8, new ImGearColorSpace(ImGearColorSpaceIDs.RGB), new[] { 8, 8, 8 }, true)))
+            {
+                page.Image.ReduceToBitonal(ImageGear.OCR.ImGearOCRReductionMode.SET, 0, 128);
+                Assert.Equal(1, page.Image.BitsPerPixel);
+            }
+        }
+        finally
+        {
+            Directory.Delete(resources, true);
+        }
+    }
+
+    [DisplayFact]
+    public void BlackAndWhite_dithers_a_grey_ramp_into_mixed_black_and_white()
+    {
+        // grey rises by 4 a column: the mid-grey columns get both black and white, black stays black, white white
+        string bmp = GreyBmp(64, 16, (x, y) => x * 4 + 3);
+        try
+        {
+            using (MainForm form = OpenForm(bmp))
+            {
+                Click(form, "blackAndWhiteToolStripMenuItem_Click");
+                ImGearRasterPage page = form.igPageDestination;
+                for (int x = 24; x < 40; x++)
+                {
+                    int black = 0;
+                    for (int y = 0; y < 16; y++)
+                        if (IsBlack(page, x, y))
+                            black++;
+                    Assert.InRange(black, 1, 15);
+                }
+                Assert.True(IsBlack(page, 0, 5) && !IsBlack(page, 63, 5));
+            }
+        }
+        finally
+        {
+            File.Delete(bmp);
+        }
+    }
+
+    [DisplayFact]
+    public void AutoCrop_leaves_a_page_with_no_ink_whole()
+    {
+        string bmp = BitonalBmp(240, 160);
+        try
+        {
+            using (MainForm form = OpenForm(bmp))
+            {
+                Click(form, "autoCropToolStripMenuItem_Click");
+                Assert.Equal(240, form.igPageDestination.DIB.Width);
+                Assert.Equal(160, form.igPageDestination.DIB.Height);
+            }
+        }
+        finally
+        {
+            File.Delete(bmp);
+        }
+    }
+
+    private static void AddControls(Control parent, System.Collections.Generic.List<Control> all)
+    {
+        foreach (Control child in parent.Controls)
+        {
+            all.Add(child);
+            AddControls(child, all);
+        }
+    }
+
+    // File > Save As with the save dialog answered: the type chosen in its list (1 is All Files), the name typed, Save;
+    // a message box after it is closed; the status line's text is returned
+    private static string SaveAs(MainForm form, string path, int filterIndex)
+    {
+        using (Timer timer = new Timer { Interval = 200 })
+        {
+            timer.Tick += delegate
+            {
+                foreach (Form dialog in Application.OpenForms)
+                {
+                    if (dialog == form || !dialog.Visible || !dialog.Modal)
+                        continue;
+                    System.Collections.Generic.List<Control> all = new System.Collections.Generic.List<Control>();
+                    AddControls(dialog, all);
+                    ComboBox name = (ComboBox)all.Find(c => c is ComboBox && ((ComboBox)c).DropDownStyle == ComboBoxStyle.DropDown);
+                    ComboBox type = (ComboBox)all.Find(c => c is ComboBox && ((ComboBox)c).DropDownStyle == ComboBoxStyle.DropDownList);
+                    Button save = (Button)all.Find(c => c is Button && c.Text.Contains("Save"));
+                    if (name != null && type != null && save != null)
+                    {
+                        type.SelectedIndex = filterIndex - 1;
+                        name.Text = path;
+                        save.PerformClick();
+                    }
+                    else
+                        dialog.Close();
+                    return;
+                }
+            };
+            timer.Start();
+            Click(form, "saveAsToolStripMenuItem_Click");
+        }
+        return ((ToolStripStatusLabel)typeof(MainForm).GetField("toolStripStatusLabel", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(form)).Text;
+    }
+
+    [DisplayFact]
+    public void SaveAs_writes_the_file_type_chosen_in_the_dialog()
+    {
+        string folder = Path.Combine(Path.GetTempPath(), "cleanup-" + Guid.NewGuid().ToString("N"));
+        Directory.CreateDirectory(folder);
+        string bmp = BitonalBmp(20, 10, 3, 3);
+        try
+        {
+            using (MainForm form = OpenForm(bmp))
+            {
+                // the form's filter list is made of the core's hidden filter strings, which Mono's dialog refuses: the
+                // test gives the dialog six plain entries in their place (All Files, TIFF, JPEG, BMP, PNG, GIF)
+                typeof(MainForm).GetField("fileOpenDialogInitialDirectory", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(form, folder);
+                typeof(MainForm).GetField("filters", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(form,
+                    new System.Text.StringBuilder("1|*|2|*|3|*|4|*|5|*|6|*"));
+                Assert.StartsWith("File converted", SaveAs(form, Path.Combine(folder, "saved.one"), 4));
+                Assert.StartsWith("File converted", SaveAs(form, Path.Combine(folder, "saved.two"), 3));
+                byte[] bmpFile = File.ReadAllBytes(Path.Combine(folder, "saved.one"));
+                byte[] jpegFile = File.ReadAllBytes(Path.Combine(folder, "saved.two"));
+                Assert.Equal(new byte[] { (byte)'B', (byte)'M' }, new[] { bmpFile[0], bmpFile[1] });
+                Assert.Equal(new byte[] { 0xFF, 0xD8 }, new[] { jpegFile[0], jpegFile[1] });
+            }
+        }
+        finally
+        {
+            File.Delete(bmp);
+            Directory.Delete(folder, true);
         }
     }
 }

@@ -110,10 +110,11 @@ namespace Imaging
     }
 
     /// <summary>
-    /// Checks that the destination is indexed and that the source is indexed (only when
-    /// allowIndexed is set), 8-bit gray, or 8-8-8 RGB. Each failed check overwrites the error
-    /// fields, so only the last failure is reported. With throwIfError false the method only
-    /// returns the result.
+    /// Checks that the source is indexed (only when allowIndexed is set), 8-bit gray, or 8-8-8
+    /// RGB. The destination colour space is not checked: every reducer makes its own indexed
+    /// destination, and callers name the colour space of their data there (RGB, grey). Each
+    /// failed check overwrites the error fields, so only the last failure is reported. With
+    /// throwIfError false the method only returns the result.
     /// </summary>
     public static bool ValidateSource(ImGearDIB source, ImGearColorSpace destinationColorSpace, bool allowIndexed, bool throwIfError)
     {
@@ -121,14 +122,6 @@ namespace Imaging
       ImGearErrorCodes errorCode = ImGearErrorCodes.SUCCESS;
       string message = ResourceStrings.j();
       int errorArgument = 0;
-
-      if (destinationColorSpace.Value != ImGearColorSpaceIDs.I)
-      {
-        isValid = false;
-        errorCode = ImGearErrorCodes.PARAMETER_HAS_INVALID_VALUE;
-        message = ResourceStrings.K();
-        errorArgument = (int)destinationColorSpace.Value;
-      }
 
       // Only the colour-model bits are compared, so flag bits outside ColorMask do not affect
       // which case matches.
@@ -692,15 +685,14 @@ namespace Imaging
     {
 
       /// <summary>
-      /// Only the source and destination colour spaces are checked. Threshold and weights are used
-      /// as given.
+      /// Only the source colour space is checked. Threshold and weights are used as given.
       /// </summary>
       public static void ValidateOptions(ImGearDIB source, ImGearColorSpace destinationColorSpace, int[] channelDepths, ImGearBitonalReductionOptions options)
       {
         ColorReducer.ValidateSource(source, destinationColorSpace, true, true);
       }
 
-      // Converts to a 1-bit bitonal image using a threshold
+      // Converts to a 1-bit bitonal image using a threshold or an ordered dither
       public static ImGearDIB ReduceToBitonal(ImGearDIB source, ImGearBitonalReductionOptions options)
       {
         // Threshold and weights are read once, before the pixel loops.
@@ -752,6 +744,7 @@ namespace Imaging
                 break;
             }
 
+            int pixelThreshold = threshold;
             switch (mode)
             {
               case ImGearBitonalReductionModes.GRAYSCALE:
@@ -764,10 +757,16 @@ namespace Imaging
                 // The divisor is the sum of the three weights, so a zero sum throws
                 // DivideByZeroException. For weights 1, 1, 1 this matches AVERAGE.
                 gray = ((byte)((color.Red * weight1 + color.Green * weight2 + color.Blue * weight3) / (weight1 + weight2 + weight3))); break;
+              case ImGearBitonalReductionModes.OrderedDither:
+                // The GRAYSCALE level, rescaled to 0..256 as in BayerReducer, meets the entry of the
+                // 16 x 16 threshold matrix at the pixel's place instead of the one threshold. The
+                // matrix tiles the page, so a grey level becomes a pattern of black and white.
+                gray = (((color.Red * 77 + color.Green * 151 + color.Blue * 28) / 256) * 256) / 255;
+                pixelThreshold = ColorReducer.Bayer16Thresholds[(row % 16) * 16 + column % 16]; break;
             }
 
             // 1 is the white palette entry, so pixels at or above the threshold become white.
-            if (gray >= threshold)
+            if (gray >= pixelThreshold)
               writer.Stream.ajc[0] = 1;
             else
               writer.Stream.ajc[0] = 0;
