@@ -6,8 +6,7 @@ namespace Tests.Annotations;
 
 public class ArtEditTests
 {
-    [Fact]
-    public void MarksBurnedIntoRasterPageChangeItsPixels()
+    private static ImGearRasterPage WhitePage()
     {
         ImGearRasterPage image = new ImGearRasterPage(100, 80, new ImGearColorSpace(ImGearColorSpaceIDs.RGB), new[] { 8, 8, 8 }, true);
         ImGearPixel white = new ImGearPixel(3, 8);
@@ -15,6 +14,13 @@ public class ArtEditTests
         for (int y = 0; y < 80; y++)
             for (int x = 0; x < 100; x++)
                 image.DIB.UpdatePixelFrom(x, y, white);
+        return image;
+    }
+
+    [Fact]
+    public void MarksBurnedIntoRasterPageChangeItsPixels()
+    {
+        ImGearRasterPage image = WhitePage();
 
         ImGearARTPage page = new ImGearARTPage();
         page.AddMark(new ImGearARTRectangle(new ImGearRectangle(20, 20, 30, 20), new ImGearRGBQuad(255, 0, 0)), ImGearARTCoordinatesType.IMAGE_COORD);
@@ -48,12 +54,7 @@ public class ArtEditTests
     [Fact]
     public void BlackDraftBurnsTheMarksOntoBlackWithoutThePage()
     {
-        ImGearRasterPage image = new ImGearRasterPage(100, 80, new ImGearColorSpace(ImGearColorSpaceIDs.RGB), new[] { 8, 8, 8 }, true);
-        ImGearPixel white = new ImGearPixel(3, 8);
-        white[0] = 255; white[1] = 255; white[2] = 255;
-        for (int y = 0; y < 80; y++)
-            for (int x = 0; x < 100; x++)
-                image.DIB.UpdatePixelFrom(x, y, white);
+        ImGearRasterPage image = WhitePage();
         ImGearARTPage page = new ImGearARTPage();
         page.AddMark(new ImGearARTRectangle(new ImGearRectangle(20, 20, 30, 20), new ImGearRGBQuad(255, 0, 0)), ImGearARTCoordinatesType.IMAGE_COORD);
 

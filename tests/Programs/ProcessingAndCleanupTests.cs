@@ -15,19 +15,33 @@ namespace Tests.Programs;
 // makes through the form's own LoadDocument.
 public class ProcessingAndCleanupTests
 {
-    /// <summary>A 1-bit BMP, white with the given black pixels.</summary>
-    private static string BitonalBmp(int width, int height, params int[] blackXY)
+    /// <summary>A BMP file's bytes with its file and info headers written, the pixels (from dataOffset) left zero.</summary>
+    private static byte[] BmpHeader(int width, int height, short bitCount, int dataOffset, int stride)
     {
-        int stride = (width + 31) / 32 * 4;
-        byte[] bmp = new byte[62 + stride * height];
+        byte[] bmp = new byte[dataOffset + stride * height];
         bmp[0] = (byte)'B'; bmp[1] = (byte)'M';
         BitConverter.GetBytes(bmp.Length).CopyTo(bmp, 2);
-        BitConverter.GetBytes(62).CopyTo(bmp, 10);
+        BitConverter.GetBytes(dataOffset).CopyTo(bmp, 10);
         BitConverter.GetBytes(40).CopyTo(bmp, 14);
         BitConverter.GetBytes(width).CopyTo(bmp, 18);
         BitConverter.GetBytes(height).CopyTo(bmp, 22);
         BitConverter.GetBytes((short)1).CopyTo(bmp, 26);
-        BitConverter.GetBytes((short)1).CopyTo(bmp, 28);
+        BitConverter.GetBytes(bitCount).CopyTo(bmp, 28);
+        return bmp;
+    }
+
+    private static string Save(byte[] bmp)
+    {
+        string path = Path.Combine(Path.GetTempPath(), "cleanup-" + Guid.NewGuid().ToString("N") + ".bmp");
+        File.WriteAllBytes(path, bmp);
+        return path;
+    }
+
+    /// <summary>A 1-bit BMP, white with the given black pixels.</summary>
+    private static string BitonalBmp(int width, int height, params int[] blackXY)
+    {
+        int stride = (width + 31) / 32 * 4;
+        byte[] bmp = BmpHeader(width, height, 1, 62, stride);
         BitConverter.GetBytes(2).CopyTo(bmp, 46);
         bmp[58] = bmp[59] = bmp[60] = 255; // palette: 0 black, 1 white
         for (int i = 62; i < bmp.Length; i++)
@@ -37,31 +51,19 @@ public class ProcessingAndCleanupTests
             int x = blackXY[i], y = blackXY[i + 1];
             bmp[62 + (height - 1 - y) * stride + x / 8] &= (byte)~(0x80 >> (x % 8));
         }
-        string path = Path.Combine(Path.GetTempPath(), "cleanup-" + Guid.NewGuid().ToString("N") + ".bmp");
-        File.WriteAllBytes(path, bmp);
-        return path;
+        return Save(bmp);
     }
 
     /// <summary>A 24-bit BMP whose grey level at (x, y) the function gives.</summary>
     private static string GreyBmp(int width, int height, Func<int, int, int> grey)
     {
         int stride = (width * 3 + 3) / 4 * 4;
-        byte[] bmp = new byte[54 + stride * height];
-        bmp[0] = (byte)'B'; bmp[1] = (byte)'M';
-        BitConverter.GetBytes(bmp.Length).CopyTo(bmp, 2);
-        BitConverter.GetBytes(54).CopyTo(bmp, 10);
-        BitConverter.GetBytes(40).CopyTo(bmp, 14);
-        BitConverter.GetBytes(width).CopyTo(bmp, 18);
-        BitConverter.GetBytes(height).CopyTo(bmp, 22);
-        BitConverter.GetBytes((short)1).CopyTo(bmp, 26);
-        BitConverter.GetBytes((short)24).CopyTo(bmp, 28);
+        byte[] bmp = BmpHeader(width, height, 24, 54, stride);
         for (int y = 0; y < height; y++)
             for (int x = 0; x < width; x++)
                 for (int c = 0; c < 3; c++)
                     bmp[54 + (height - 1 - y) * stride + x * 3 + c] = (byte)grey(x, y);
-        string path = Path.Combine(Path.GetTempPath(), "cleanup-" + Guid.NewGuid().ToString("N") + ".bmp");
-        File.WriteAllBytes(path, bmp);
-        return path;
+        return Save(bmp);
     }
 
     private static object Call(MainForm form, string method, params object[] args)
