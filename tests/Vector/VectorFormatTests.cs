@@ -32,6 +32,8 @@ public class VectorFormatTests
     [Fact]
     public void CgmMadeHereIsDetectedAndItsPicturesCountedAsPages()
     {
+        // the camera RAW formats registered too (as a program may): their ids are not the vector formats'
+        ImGearCameraRawFormats.Initialize();
         ImGearFileFormats.Filters.Insert(0, ImGearCGM.CreateCGMFormat());
         try
         {

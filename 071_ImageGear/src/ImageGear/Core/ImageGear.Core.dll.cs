@@ -1480,14 +1480,15 @@ namespace ImageGear.Formats
 		SVGZ = 44,
 		PSD = 48,
 		WEBP = 51,
-		// The vector and CAD formats (028) and the TIFF variants a DWF page embeds: in the free slots.
-		CGM = 52,
+		// The vector and CAD formats (028) and the TIFF variants a DWF page embeds: in the free slots (52 and 58
+		// are ids 069's camera RAW filters take).
+		CGM = 64,
 		HPGL = 53,
 		DWF = 54,
 		U3D = 55,
 		DWG = 56,
 		DXF = 57,
-		DGN = 58,
+		DGN = 65,
 		TIFF_G4 = 59,
 		TIFF_J = 60,
 		// The camera RAW formats (069): in the free slots.
