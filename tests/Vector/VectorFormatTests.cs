@@ -32,7 +32,9 @@ public class VectorFormatTests
     [Fact]
     public void CgmMadeHereIsDetectedAndItsPicturesCountedAsPages()
     {
-        // the camera RAW formats registered too (as a program may): their ids are not the vector formats'
+        // the camera RAW formats registered too, beside the common formats (as 033 does): their ids are not the
+        // vector formats', and their DNG detection reads the TIFF filter from the common formats
+        ImGearCommonFormats.Initialize();
         ImGearCameraRawFormats.Initialize();
         ImGearFileFormats.Filters.Insert(0, ImGearCGM.CreateCGMFormat());
         try
