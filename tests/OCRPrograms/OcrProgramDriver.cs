@@ -49,18 +49,27 @@ internal sealed class OcrProgramDriver
         Form answered = null;
         timer.Tick += (sender, e) =>
         {
-            foreach (Form open in new List<Form>(Application.OpenForms.Cast()))
+            // stopped while a window is answered: the answer may pump the dialog's messages (PressOpen)
+            timer.Stop();
+            try
             {
-                if (open == form || open == answered || !open.Visible)
-                    continue;
-                if (answered == null && answer(open))
-                    answered = open;
-                else
+                foreach (Form open in new List<Form>(Application.OpenForms.Cast()))
                 {
-                    UnexpectedWindows.Add(open.GetType().Name + ": " + open.Text);
-                    open.Close();
+                    if (open == form || open == answered || !open.Visible)
+                        continue;
+                    if (answered == null && answer(open))
+                        answered = open;
+                    else
+                    {
+                        UnexpectedWindows.Add(open.GetType().Name + ": " + open.Text);
+                        open.Close();
+                    }
+                    return;
                 }
-                return;
+            }
+            finally
+            {
+                timer.Start();
             }
         };
         timer.Start();
@@ -83,9 +92,37 @@ internal sealed class OcrProgramDriver
         if (fileName == null || open == null)
             return false;
         fileName.Text = path;
-        Press(open);
+        PressOpen(dialog, open);
         return true;
     };
+
+    /// <summary>
+    /// Presses Open in Mono's file dialog. The dialog makes thumbnails of the image files it lists on a thread of its
+    /// own, which calls into the dialog while it holds a lock that Open takes too: pressed at that moment, both wait
+    /// for ever. The lock is taken here first, the dialog's messages pumped until it is free, and held over Open.
+    /// </summary>
+    private static void PressOpen(Form dialog, Button open)
+    {
+        const BindingFlags inside = BindingFlags.Instance | BindingFlags.NonPublic;
+        Control view = Find<Control>(dialog, c => c.GetType().Name == "MWFFileView");
+        object creator = view?.GetType().GetField("thumbCreator", inside)?.GetValue(view);
+        object thumbnails = creator?.GetType().GetField("lockobject", inside)?.GetValue(creator);
+        if (thumbnails == null)
+        {
+            Press(open);
+            return;
+        }
+        while (!System.Threading.Monitor.TryEnter(thumbnails, 10))
+            Application.DoEvents();
+        try
+        {
+            Press(open);
+        }
+        finally
+        {
+            System.Threading.Monitor.Exit(thumbnails);
+        }
+    }
 
     public static void Press(Button button) =>
         typeof(Button).GetMethod("OnClick", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(button, new object[] { EventArgs.Empty });
