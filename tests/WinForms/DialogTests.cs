@@ -11,7 +11,8 @@ namespace Tests.WinForms;
 
 /// <summary>
 /// The load-page dialog (ImGearWinForms.LoadPage: IGLoadPageBox, then IGPageLoader on the chosen file) and the
-/// page-info dialog (ImGearWinForms.ShowPageInfo: IGPageInfoBox). The dialogs are built, not shown.
+/// page-info dialog (ImGearWinForms.ShowPageInfo: IGPageInfoBox), the About box (ImGearWinForms.ShowAboutBox:
+/// IGAboutBox). The dialogs are built, not shown.
 /// </summary>
 public class DialogTests
 {
@@ -78,5 +79,12 @@ public class DialogTests
             Assert.InRange(preview.Image.Width - 2 * preview.Image.Height, -2, 2);
             Assert.Equal(Color.FromArgb(255, 0, 0).ToArgb(), ((Bitmap)preview.Image).GetPixel(preview.Image.Width / 2, preview.Image.Height / 2).ToArgb());
         }
+    }
+
+    [DisplayFact]
+    public void AboutBoxShowsTheCoreAssemblysCopyright()
+    {
+        using (IGAboutBox dialog = new IGAboutBox("sample"))
+            Assert.Equal(typeof(ImGearVersion).Assembly.GetCustomAttribute<AssemblyCopyrightAttribute>().Copyright, Find<Control>(dialog, "copyrightInfo").Text);
     }
 }
