@@ -237,6 +237,7 @@ namespace TWAINScanning
 			{
 				this.toolStripStatusLabel.Text = "Operation Canceled.";
 				this.Cursor = Cursors.Default;
+				UpdateGoToViewMenu();
 				return;
 			}
 			this.igPageView1.Invalidate();

@@ -179,4 +179,19 @@ public class TWAINScanningTests
             Assert.True(Field<ToolStripMenuItem>(form, "previousPageToolStripMenuItem").Enabled);
         });
     }
+
+    [DisplayFact]
+    public void AFailedAcquireWithScannerGUIDisablesGoTo()
+    {
+        WithMainForm(form =>
+        {
+            ScanWithScannerGUI(form);
+            // what File, TWAIN does after its OK: the source is closed, so the next acquire fails
+            form.imGearTWAIN.CloseSource();
+            Click(form, "withScannerGUIToolStripMenuItem_Click");
+
+            Assert.Equal("Operation Canceled.", Status(form));
+            Assert.False(Field<ToolStripMenuItem>(form, "goToToolStripMenuItem").Enabled);
+        });
+    }
 }
