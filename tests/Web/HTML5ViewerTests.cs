@@ -1,6 +1,7 @@
 using System;
 using System.Drawing;
 using System.IO;
+using System.Linq;
 using System.Net;
 using System.Text;
 using System.Text.RegularExpressions;
@@ -84,6 +85,31 @@ public class HTML5ViewerTests : IClassFixture<HTML5ViewerSite>
             Color c = image.GetPixel(20, 15);
             Assert.InRange(c.B, c.R + 40, 255); // steel blue, through JPEG
         }
+    }
+
+    // site/PageView.aspx with script on: its state script hands $create an object literal alone, and the address the
+    // client builds from that state's id answers the page. The client's steps (ImageGear-ps.js: decodeUrlToken, then
+    // pageImageUrl with the descriptor's imageHandlerUrl) are mirrored here step for step.
+    [Fact]
+    public void PageViewPageWithScriptAsksForTheSessionsPage()
+    {
+        string session = site.SessionId("page.bmp");
+        HttpStatusCode status = site.SendTo(site.SiteUrl + "PageView.aspx?doc=" + session, "GET", null, null,
+                                            out byte[] body);
+        string page = Encoding.UTF8.GetString(body);
+        Assert.True(status == HttpStatusCode.OK, status + ": " + page);
+        string props = Regex.Match(page, "props = (.*?);\\s*\\$create\\(", RegexOptions.Singleline).Groups[1].Value;
+        Match id = Regex.Match(props, "^\\{ id: '([\\w-]+)'(,\\w+: [\\w.]+)*\\}$");
+        Assert.True(id.Success, props);
+
+        string token = id.Groups[1].Value;
+        string document = Encoding.Unicode.GetString(Convert.FromBase64String(token.Substring(0, token.Length - 1)
+            .Replace('-', '+').Replace('_', '/') + new string('=', token[token.Length - 1] - '0')));
+        string service = Regex.Match(page, "\"imageHandlerUrl\":\"([^\"]+)\"").Groups[1].Value;
+        status = site.SendTo(service + "/Document/" + Uri.EscapeDataString(document) + "/Page/0/Image/Full", "GET", null,
+                             null, out body);
+        Assert.True(status == HttpStatusCode.OK, status + ": " + Encoding.UTF8.GetString(body));
+        Assert.Equal(new byte[] { 0xFF, 0xD8 }, body.Take(2));
     }
 
     [Fact]

@@ -1,6 +1,6 @@
-// The PageView control on the client: shows the page the server names (state id, pageNumberActual) from the
-// image service (imageHandlerUrl) and, before the page posts back, writes its state as JSON into the hidden field
-// named by clientSideState, which the server reads back (LoadClientViewerState).
+// The PageView control on the client: shows the page the server names (state id, the document identifier as a URL
+// token, and pageNumberActual) from the image service (imageHandlerUrl) and, before the page posts back, writes its
+// state as JSON into the hidden field named by clientSideState, which the server reads back (LoadClientViewerState).
 // The server creates the control twice on its element: once from its script descriptor (settings:
 // imageHandlerUrl, clientSideState, ...) and once from its state script (id, pageNumberActual, ...). The second
 // creation gets the first control back, so both sets of properties land on one control.
@@ -43,7 +43,8 @@ ImageGear.Web.UI.PageView.prototype = {
             image.onerror = function () { ImageGear.Web.UI.raise(self, 'pageOpenFailed'); };
             element.appendChild(image);
         }
-        image.src = ImageGear.Web.UI.pageImageUrl(this._imageHandlerUrl, this._id, this._pageNumberActual);
+        image.src = ImageGear.Web.UI.pageImageUrl(this._imageHandlerUrl, ImageGear.Web.UI.decodeUrlToken(this._id),
+                                                  this._pageNumberActual);
     },
 
     saveState: function () {

@@ -2,7 +2,7 @@
 // each ThumbnailPage the server creates ($create(ImGear.Web.UI.ThumbnailPage, {id, documents: setDocuments([...])}))
 // shows one thumbnail per bound document from the image service
 // (imageServicePath/Document/{id}/Page/{n}/Image/Thumbnail/{width}/{height}) and tells the list's PageView
-// (pageViewClientId) which page was chosen.
+// (pageViewClientId) which page was chosen, its id a URL token as in the PageView's state.
 ImGear.Web.UI.ThumbnailList = function (element) {
     ImGear.Web.UI.ThumbnailList.initializeBase(this, [element]);
 };
@@ -66,7 +66,7 @@ ImGear.Web.UI.ThumbnailPage.prototype = {
         image.onclick = function () {
             var view = list && list.get_pageViewClientId() ? $find(list.get_pageViewClientId()) : null;
             if (view) {
-                view.set_id(doc.documentIdentifier);
+                view.set_id(ImageGear.Web.UI.encodeUrlToken(doc.documentIdentifier));
                 view.set_pageNumberActual(pageNumber);
                 view.openPage();
             }
