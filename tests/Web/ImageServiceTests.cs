@@ -35,6 +35,9 @@ public class ImageServiceHost : IDisposable
         // the page-image test's own document: a document another request has read stays locked here until the service
         // process collects the stream it left open (the file provider then waits 10 s for it)
         File.WriteAllBytes(Path.Combine(Site, "App_Data", "Images", "page.bmp"), Bmp(40, 30));
+        // the other page tests' own documents, and junk.bmp, no image (the service answers its page image empty)
+        File.WriteAllBytes(Path.Combine(Site, "App_Data", "Images", "next.bmp"), Bmp(40, 30));
+        File.WriteAllText(Path.Combine(Site, "App_Data", "Images", "junk.bmp"), "no image\n");
         Prepare(Site);
 
         var listener = new TcpListener(IPAddress.Loopback, 0);
@@ -190,5 +193,16 @@ public class ImageServiceTests : IClassFixture<ImageServiceHost>
             Assert.Equal(40, image.Width);
             Assert.Equal(30, image.Height);
         }
+    }
+
+    [Fact]
+    public void HostGoesOnServingAfterAnEmptyPageImage()
+    {
+        Ok(host.Get("/Document/junk.bmp/Page/0/Full/80", out byte[] empty), empty);
+        Assert.Empty(empty);
+
+        Ok(host.Get("/Document/next.bmp/Page/0/Full/80", out byte[] body), body);
+        using (var image = Image.FromStream(new MemoryStream(body)))
+            Assert.Equal(System.Drawing.Imaging.ImageFormat.Jpeg.Guid, image.RawFormat.Guid);
     }
 }
