@@ -249,6 +249,14 @@ namespace ImageGear.Web
         }
     }
     /// <summary>
+    /// Splits the page information that AccImageComponent.LoadPageInfo writes
+    /// (&lt;Page&gt;name=value&amp;name=value...&lt;/Page&gt;) into its names and values, in order; an empty value stays.
+    /// </summary>
+    internal static List<string> _attributesParse(string pageInfo)
+    {
+        return new List<string>(pageInfo.Replace("<Page>", string.Empty).Replace("</Page>", string.Empty).Split('&', '='));
+    }
+    /// <summary>
     /// Returns the Image file path at the destination URL
     /// </summary>
     /// <returns>a filepath</returns>

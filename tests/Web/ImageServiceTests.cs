@@ -37,6 +37,7 @@ public class ImageServiceHost : IDisposable
         File.WriteAllBytes(Path.Combine(Site, "App_Data", "Images", "page.bmp"), Bmp(40, 30));
         // the other page tests' own documents, and junk.bmp, no image (the service answers its page image empty)
         File.WriteAllBytes(Path.Combine(Site, "App_Data", "Images", "next.bmp"), Bmp(40, 30));
+        File.WriteAllBytes(Path.Combine(Site, "App_Data", "Images", "sized.bmp"), Bmp(40, 30));
         File.WriteAllText(Path.Combine(Site, "App_Data", "Images", "junk.bmp"), "no image\n");
         Prepare(Site);
 
@@ -204,5 +205,15 @@ public class ImageServiceTests : IClassFixture<ImageServiceHost>
         Ok(host.Get("/Document/next.bmp/Page/0/Full/80", out byte[] body), body);
         using (var image = Image.FromStream(new MemoryStream(body)))
             Assert.Equal(System.Drawing.Imaging.ImageFormat.Jpeg.Guid, image.RawFormat.Guid);
+    }
+
+    [Fact]
+    public void PageAttributesGiveThePageSize()
+    {
+        Ok(host.Get("/Document/sized.bmp/Page/0/Attributes", out byte[] body), body);
+        Assert.Contains("<imageWidth>40</imageWidth>", Text(body));
+        Assert.Contains("<imageHeight>30</imageHeight>", Text(body));
+        Assert.Contains("<imageBitDepth>24</imageBitDepth>", Text(body));
+        Assert.Contains("<pageCount>1</pageCount>", Text(body));
     }
 }

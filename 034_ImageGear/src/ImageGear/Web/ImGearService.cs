@@ -2242,7 +2242,7 @@ namespace ImageGear.Web {
                 long npos = sourceStream.Seek(0, SeekOrigin.Begin);
                 sourceStream.Read(content, 0, (int)sourceStream.Length);
                 sourceStream.Close();
-                Response = ImageComponentData.TokenizeInput(System.Text.Encoding.ASCII.GetString(content));
+                Response = ImageComponentData._attributesParse(System.Text.Encoding.ASCII.GetString(content));
                 // The parsed list alternates names and values. Drop the names so that
                 // only the values remain, in order.
                 {
