@@ -249,12 +249,20 @@ namespace ImageGear.Web
         }
     }
     /// <summary>
-    /// Splits the page information that AccImageComponent.LoadPageInfo writes
-    /// (&lt;Page&gt;name=value&amp;name=value...&lt;/Page&gt;) into its names and values, in order; an empty value stays.
+    /// Reads the page information that AccImageComponent.LoadPageInfo writes (&lt;Page&gt;name=value&amp;...&lt;/Page&gt;)
+    /// into names and values, alternating, in the order ImageAttributes takes them: width, height, resolutions, bit
+    /// depth, paginated page count, content type (the page information gives none), raster (no vector data), page count.
     /// </summary>
     internal static List<string> _attributesParse(string pageInfo)
     {
-        return new List<string>(pageInfo.Replace("<Page>", string.Empty).Replace("</Page>", string.Empty).Split('&', '='));
+        var page = new Dictionary<string, string>();
+        foreach (string pair in pageInfo.Replace("<Page>", string.Empty).Replace("</Page>", string.Empty).Split('&'))
+            page[pair.Split('=')[0]] = pair.Substring(pair.IndexOf('=') + 1);
+        string Value(string name) => page.TryGetValue(name, out string value) ? value : string.Empty;
+        return new List<string> { "width", Value("width"), "height", Value("height"),
+            "horizontalResolution", Value("horizontalResolution"), "verticalResolution", Value("verticalResolution"),
+            "bitDepth", Value("bitDepth"), "paginatedPageCount", Value("paginatedPageCount"), "contentType", string.Empty,
+            "isRaster", (Value("vectorData") != "true").ToString(), "pageCount", Value("pageCount") };
     }
     /// <summary>
     /// Returns the Image file path at the destination URL

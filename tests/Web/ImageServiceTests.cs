@@ -215,5 +215,6 @@ public class ImageServiceTests : IClassFixture<ImageServiceHost>
         Assert.Contains("<imageHeight>30</imageHeight>", Text(body));
         Assert.Contains("<imageBitDepth>24</imageBitDepth>", Text(body));
         Assert.Contains("<pageCount>1</pageCount>", Text(body));
+        Assert.Contains("<isRaster>true</isRaster>", Text(body));
     }
 }
