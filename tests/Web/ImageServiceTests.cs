@@ -32,9 +32,6 @@ public class ImageServiceHost : IDisposable
         Site = Path.Combine(Path.GetTempPath(), "imageservice-" + Guid.NewGuid());
         Copy(Path.Combine(root, part, "site"), Site);
         File.WriteAllBytes(Path.Combine(Site, "App_Data", "Images", "blue.bmp"), Bmp(40, 30));
-        // the page-image test's own document: a document another request has read stays locked here until the service
-        // process collects the stream it left open (the file provider then waits 10 s for it)
-        File.WriteAllBytes(Path.Combine(Site, "App_Data", "Images", "page.bmp"), Bmp(40, 30));
         Prepare(Site);
 
         var listener = new TcpListener(IPAddress.Loopback, 0);
@@ -184,11 +181,23 @@ public class ImageServiceTests : IClassFixture<ImageServiceHost>
     [Fact]
     public void PageImageIsTheRenderedPage()
     {
-        Ok(host.Get("/Document/page.bmp/Page/0/Full/80", out byte[] body), body);
+        Ok(host.Get("/Document/blue.bmp/Page/0/Full/80", out byte[] body), body);
         using (var image = Image.FromStream(new MemoryStream(body)))
         {
             Assert.Equal(40, image.Width);
             Assert.Equal(30, image.Height);
+        }
+    }
+
+    [Fact]
+    public void ADocumentAnswersEveryRequestAtOnce()
+    {
+        string[] paths = { "/Page/0/Image/Full", "/Attributes", "/Page/0/Image/Thumbnail/20/15" };
+        for (int i = 0; i < 21; i++)
+        {
+            var watch = Stopwatch.StartNew();
+            Ok(host.Get("/Document/blue.bmp" + paths[i % 3], out byte[] body), body);
+            Assert.True(watch.Elapsed < TimeSpan.FromSeconds(5), paths[i % 3] + ": " + watch.Elapsed);
         }
     }
 }
