@@ -93,7 +93,7 @@ public class HTML5ViewerTests : IClassFixture<HTML5ViewerSite>
     [Fact]
     public void PageViewPageWithScriptAsksForTheSessionsPage()
     {
-        string session = site.SessionId("page.bmp");
+        string session = site.SessionId("blue.bmp");
         HttpStatusCode status = site.SendTo(site.SiteUrl + "PageView.aspx?doc=" + session, "GET", null, null,
                                             out byte[] body);
         string page = Encoding.UTF8.GetString(body);

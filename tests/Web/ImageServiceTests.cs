@@ -32,12 +32,7 @@ public class ImageServiceHost : IDisposable
         Site = Path.Combine(Path.GetTempPath(), "imageservice-" + Guid.NewGuid());
         Copy(Path.Combine(root, part, "site"), Site);
         File.WriteAllBytes(Path.Combine(Site, "App_Data", "Images", "blue.bmp"), Bmp(40, 30));
-        // the page-image test's own document: a document another request has read stays locked here until the service
-        // process collects the stream it left open (the file provider then waits 10 s for it)
-        File.WriteAllBytes(Path.Combine(Site, "App_Data", "Images", "page.bmp"), Bmp(40, 30));
-        // the other page tests' own documents, and junk.bmp, no image (the service answers its page image empty)
-        File.WriteAllBytes(Path.Combine(Site, "App_Data", "Images", "next.bmp"), Bmp(40, 30));
-        File.WriteAllBytes(Path.Combine(Site, "App_Data", "Images", "sized.bmp"), Bmp(40, 30));
+        // junk.bmp is no image: the service answers its page image empty
         File.WriteAllText(Path.Combine(Site, "App_Data", "Images", "junk.bmp"), "no image\n");
         Prepare(Site);
 
@@ -188,11 +183,23 @@ public class ImageServiceTests : IClassFixture<ImageServiceHost>
     [Fact]
     public void PageImageIsTheRenderedPage()
     {
-        Ok(host.Get("/Document/page.bmp/Page/0/Full/80", out byte[] body), body);
+        Ok(host.Get("/Document/blue.bmp/Page/0/Full/80", out byte[] body), body);
         using (var image = Image.FromStream(new MemoryStream(body)))
         {
             Assert.Equal(40, image.Width);
             Assert.Equal(30, image.Height);
+        }
+    }
+
+    [Fact]
+    public void ADocumentAnswersEveryRequestAtOnce()
+    {
+        string[] paths = { "/Page/0/Image/Full", "/Attributes", "/Page/0/Image/Thumbnail/20/15" };
+        for (int i = 0; i < 21; i++)
+        {
+            var watch = Stopwatch.StartNew();
+            Ok(host.Get("/Document/blue.bmp" + paths[i % 3], out byte[] body), body);
+            Assert.True(watch.Elapsed < TimeSpan.FromSeconds(5), paths[i % 3] + ": " + watch.Elapsed);
         }
     }
 
@@ -202,7 +209,7 @@ public class ImageServiceTests : IClassFixture<ImageServiceHost>
         Ok(host.Get("/Document/junk.bmp/Page/0/Full/80", out byte[] empty), empty);
         Assert.Empty(empty);
 
-        Ok(host.Get("/Document/next.bmp/Page/0/Full/80", out byte[] body), body);
+        Ok(host.Get("/Document/blue.bmp/Page/0/Full/80", out byte[] body), body);
         using (var image = Image.FromStream(new MemoryStream(body)))
             Assert.Equal(System.Drawing.Imaging.ImageFormat.Jpeg.Guid, image.RawFormat.Guid);
     }
@@ -210,7 +217,7 @@ public class ImageServiceTests : IClassFixture<ImageServiceHost>
     [Fact]
     public void PageAttributesGiveThePageSize()
     {
-        Ok(host.Get("/Document/sized.bmp/Page/0/Attributes", out byte[] body), body);
+        Ok(host.Get("/Document/blue.bmp/Page/0/Attributes", out byte[] body), body);
         Assert.Contains("<imageWidth>40</imageWidth>", Text(body));
         Assert.Contains("<imageHeight>30</imageHeight>", Text(body));
         Assert.Contains("<imageBitDepth>24</imageBitDepth>", Text(body));
