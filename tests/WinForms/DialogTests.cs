@@ -1,3 +1,4 @@
+using System;
 using System.Drawing;
 using System.IO;
 using System.Reflection;
@@ -81,8 +82,25 @@ public class DialogTests
         }
     }
 
+    /// <summary>
+    /// Built in an application domain of its own, as in a program's process: the box reads the Location of every
+    /// loaded assembly, which a dynamic one (as other tests in this process make) refuses.
+    /// </summary>
     [DisplayFact]
     public void AboutBoxShowsTheCoreAssemblysCopyright()
+    {
+        AppDomain domain = AppDomain.CreateDomain("AboutBox", null, AppDomain.CurrentDomain.SetupInformation);
+        try
+        {
+            domain.DoCallBack(BuildAboutBox);
+        }
+        finally
+        {
+            AppDomain.Unload(domain);
+        }
+    }
+
+    private static void BuildAboutBox()
     {
         using (IGAboutBox dialog = new IGAboutBox("sample"))
             Assert.Equal(typeof(ImGearVersion).Assembly.GetCustomAttribute<AssemblyCopyrightAttribute>().Copyright, Find<Control>(dialog, "copyrightInfo").Text);
