@@ -224,4 +224,28 @@ public class ImageServiceTests : IClassFixture<ImageServiceHost>
         Assert.Contains("<pageCount>1</pageCount>", Text(body));
         Assert.Contains("<isRaster>true</isRaster>", Text(body));
     }
+
+    [Fact]
+    public void UploadStoresThePostedBytesAsADocument()
+    {
+        byte[] bmp = ImageServiceHost.Bmp(52, 36);
+        Ok(host.Send("POST", "/Upload", "text/plain", Encoding.ASCII.GetBytes(Convert.ToBase64String(bmp)), out byte[] name), name);
+        Assert.Equal(bmp, File.ReadAllBytes(Path.Combine(host.Site, "App_Data", "Images", Text(name))));
+
+        Ok(host.Get("/Document/" + Text(name) + "/Attributes", out byte[] body), body);
+        Assert.Contains("\"pageCount\":1", Text(body));
+    }
+
+    [Fact]
+    public void ANewMarkupLayerIsListed()
+    {
+        string path = "/Document/not_set/MarkupLayers?docid=" + Uri.EscapeDataString("/MarkupFileProvider!blue.bmp");
+        byte[] layer = Encoding.UTF8.GetBytes("{\"name\":\"layer1\",\"marks\":[]}");
+        Ok(host.Send("POST", path, "application/json", layer, out byte[] created), created);
+        string id = Text(created).Split(':')[1].TrimEnd('}').Trim('"');
+        Assert.True(File.Exists(Path.Combine(host.Site, "App_Data", "Art", "blue.bmp!" + id + ".xml")), Text(created));
+
+        Ok(host.Get(path, out byte[] list), list);
+        Assert.Contains(id, Text(list));
+    }
 }
