@@ -625,6 +625,7 @@ namespace AcroForms
       // 
       this.numericUpDownThickness.Anchor = ((AnchorStyles)(((AnchorStyles.Top | AnchorStyles.Left) 
             | AnchorStyles.Right)));
+      this.numericUpDownThickness.Enabled = false;
       this.numericUpDownThickness.Location = new System.Drawing.Point(107, 64);
       this.numericUpDownThickness.Name = "numericUpDownThickness";
       this.numericUpDownThickness.Size = new System.Drawing.Size(114, 20);
