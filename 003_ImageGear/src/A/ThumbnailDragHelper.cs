@@ -78,8 +78,8 @@ namespace A
 				if (e.LeftButton == MouseButtonState.Pressed)
 				{
 					dragPending = false;
-					dragging = true;
 					IDataObject data = CreateDataObject(false, items);
+					dragging = data != null;
 					if (data != null)
 					{
 						// DoDragDrop blocks until the drop is complete, which is why dragging is
