@@ -319,8 +319,8 @@ namespace A {
                         catch (Exception)
                         {
                             // When the value is rejected, the query is set to null. If that call
-                            // also throws, the exception escapes.
-                            metadata.SetQuery(query, null);
+                            // also throws, the leaf is left out.
+                            try { metadata.SetQuery(query, null); } catch (Exception) { }
                         }
                     }
 
