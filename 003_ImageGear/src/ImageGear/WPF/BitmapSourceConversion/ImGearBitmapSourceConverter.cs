@@ -5,6 +5,7 @@ namespace ImageGear.WPF.BitmapSourceConversion
     using ImageGear.Processing;
     using System;
     using System.Collections.Generic;
+    using System.Runtime.InteropServices;
     using System.Windows.Interop;
     using System.Windows.Media;
     using System.Windows.Media.Imaging;
@@ -257,10 +258,22 @@ namespace ImageGear.WPF.BitmapSourceConversion
             return BitmapSource.Create(width, height, dpiX, dpiY, mediaFormat, palette, buffer, stride);
         }
 
+        [DllImport("gdi32.dll")]
+        [return: MarshalAs(UnmanagedType.Bool)]
+        private static extern bool DeleteObject(IntPtr hObject);
+
         public BitmapSource BitmapSourceFromBitmap(System.Drawing.Bitmap bitmap)
         {
             // GetHbitmap creates a GDI bitmap, and the WPF source is built from a copy of it.
-            return System.Windows.Interop.Imaging.CreateBitmapSourceFromHBitmap(bitmap.GetHbitmap(), IntPtr.Zero, System.Windows.Int32Rect.Empty, BitmapSizeOptions.FromEmptyOptions());
+            IntPtr hBitmap = bitmap.GetHbitmap();
+            try
+            {
+                return System.Windows.Interop.Imaging.CreateBitmapSourceFromHBitmap(hBitmap, IntPtr.Zero, System.Windows.Int32Rect.Empty, BitmapSizeOptions.FromEmptyOptions());
+            }
+            finally
+            {
+                DeleteObject(hBitmap);
+            }
         }
 
         private static System.Drawing.Bitmap Thumbnail(ImGearPage page, int thumbnailWidth, int thumbnailHeight, System.Drawing.Color color, int ppmX, int ppmY, ImGearInterpolationOptions interpolation)
