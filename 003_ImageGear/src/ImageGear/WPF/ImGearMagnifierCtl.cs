@@ -478,11 +478,13 @@ private void UpdatePopupImage(int x, int y) {
      // Both dimensions are checked so that a zero-size page never creates a bitmap.
      if (SourceView.Page.DIB.Width != 0) {
          if (SourceView.Page.DIB.Height != 0) { 
-            if (offscreenView == null) 
+            if (offscreenView == null || offscreenView.Page != SourceView.Page ||
+                offscreenView.Width != PopupWidth || offscreenView.Height != PopupHeight) 
             {
-                // Created only once and reused for every move; it keeps the first page and pop-up
-                // size.
-                offscreenView = new ImGearPageView();
+                // Created once and reused for every move; it takes the current page and pop-up
+                // size whenever either changes.
+                if (offscreenView == null)
+                    offscreenView = new ImGearPageView();
                 offscreenView.Page = SourceView.Page;
                 offscreenView.Width = PopupWidth;
                 offscreenView.Height = PopupHeight;
@@ -515,7 +517,10 @@ private void UpdatePopupImage(int x, int y) {
      }
     g.Dispose();          
     if(pageBitmap != null)
+    {
         MagnifiedImage = bitmapConverter.BitmapSourceFromBitmap(pageBitmap);
+        pageBitmap.Dispose();
+    }
 }
 
     private void UpdateDestinationView() {
