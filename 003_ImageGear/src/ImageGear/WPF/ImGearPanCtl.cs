@@ -259,8 +259,9 @@ namespace ImageGear.WPF
 			graphics.Dispose();
 			// Gives the size of the source's visible area in image (DIB) units; half of it is
 			// subtracted so the clicked point lands in the centre rather than at the top-left
-			// corner.
-			Size size = new Size(array2[1].X - array2[0].X, array2[1].Y - array2[0].Y);
+			// corner. A rotated or flipped view gives the corners in reverse order: the size is then
+			// negative, which still centres the point (a System.Windows.Size would refuse it).
+			System.Drawing.Size size = new System.Drawing.Size(array2[1].X - array2[0].X, array2[1].Y - array2[0].Y);
 			int x = (int)((double)array[0].X - size.Width / 2.0);
 			int y = (int)((double)array[0].Y - size.Height / 2.0);
 			ImageGear.Core.ImGearPoint[] array3 = new ImageGear.Core.ImGearPoint[1];
