@@ -1046,7 +1046,9 @@ ImGearThumbnailCtl));
                 return;
             }
 
-            foreach(var fileName in (string[])e.Data.GetData(WindowsDataFormats.FileDrop))
+            string[] droppedFiles = e.Data.GetData(WindowsDataFormats.FileDrop) as string[];
+            if (droppedFiles != null)
+            foreach(var fileName in droppedFiles)
             {
                 // Files whose format cannot be detected return null and are skipped. The remaining
                 // files are still processed.
@@ -1445,7 +1447,7 @@ ImGearThumbnailCtl));
                         {
                             continue;
                         }
-                        if (!AllPages)
+                        if (!AllPages && page > 0)
                             break;
 
                         // Only multi-page files get an index suffix. A three-page file titled
