@@ -577,7 +577,7 @@ public class ImGearXPSDocument : ImGearDocument, ICloneable
 
             m_Pages.Clear();
             FixedDocumentSequence rootFixedDoc = m_xpsDocument.GetFixedDocumentSequence();
-            for (int pageNumber = pageFrom; pageNumber < pageFrom + count; pageNumber++)
+            for (int pageNumber = pageFrom; pageNumber - pageFrom < count; pageNumber++)
             {
                 ImGearXPSPage page = ImGearXPSPage.GetImGearXPSPage(rootFixedDoc, pageNumber);
 
@@ -1144,6 +1144,10 @@ internal class XpsFormat : HY
         if (savingMode != ImGearSavingModes.Overwrite && this.JP(stream))
         {
             sadoc = new ImGearXPSDocument(stream.FB);
+        }
+        else
+        {
+            sadoc = ImGearXPSDocument.Create();
         }
 
         ImGearXPSDocument xpsDocument = null;
