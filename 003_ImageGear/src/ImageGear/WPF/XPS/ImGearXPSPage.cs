@@ -364,8 +364,8 @@ namespace ImageGear.WPF.XPS
 			}
 
 			// resolution in dpi from pixels per meter
-			int resolutionX = (int)((parameters.P.L - 0.5) / 39.37);
-			int resolutionY = (int)((parameters.P.M - 0.5) / 39.37);
+			int resolutionX = (int)(parameters.P.L / 39.37 + 0.5);
+			int resolutionY = (int)(parameters.P.M / 39.37 + 0.5);
 			RenderTargetBitmap target = new RenderTargetBitmap(parameters.R.Width, parameters.R.Height, resolutionX, resolutionY, PixelFormats.Default);
 
 			// make a rectangle and fill it with the background color
