@@ -736,8 +736,8 @@ namespace A
             int reductionValue = 1;
             foreach (ImGearPoint currentPoint in points)
             {
-                if (Math.Abs(testPoint.X - currentPoint.X) <= reductionValue &&
-                    Math.Abs(testPoint.Y - currentPoint.Y) <= reductionValue)
+                if (Math.Abs((long)testPoint.X - currentPoint.X) <= reductionValue &&
+                    Math.Abs((long)testPoint.Y - currentPoint.Y) <= reductionValue)
                 {
                     continue;
                 }
@@ -1488,10 +1488,10 @@ namespace A
             artPage.ConvertCoordinates(View, View.Display, ImGearCoordConvModes.IMAGE_TO_DEVICE, corners);
             IImGearRectangle boundsRect = new ImGearRectangle(corners[0], corners[1]);
 
-            // bounds already holds the selection after mark.Move(dx, dy) in these coordinates. The
-            // extra -2*dx/-2*dy shifts the copy to the opposite side of that position. The union
-            // of the two rectangles then covers the old place as well as the new one, and more.
-            bounds.Offset(-2 * dx, -2 * dy);
+            // bounds holds the selection before mark.Move(dx, dy) in these coordinates. The
+            // dx/dy offset shifts the copy to the new position. The union of the two rectangles
+            // then covers the old place as well as the new one.
+            bounds.Offset(dx, dy);
 
             corners[0].X = bounds.Left;
             corners[0].Y = bounds.Top;
