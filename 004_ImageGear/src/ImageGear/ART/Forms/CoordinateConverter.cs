@@ -63,8 +63,8 @@ namespace ImageGear.ART.Forms {
             return res;
         }
         /// <summary>
-        /// Shrinks a move so the bounds stay inside the area. This assumes bounds already show the
-        /// result of moving by dx,dy, and it offsets bounds in place. For example, right 90, dx 20
+        /// Shrinks a move so the bounds stay inside the area. This assumes bounds are taken before
+        /// moving by dx,dy, and leaves them there. For example, right 90, dx 20
         /// and limit 100 give dx 10.
         /// </summary>
         internal void ConstrictDelta(IImGearRectangle bounds, ref int dx, ref int dy) {
@@ -77,8 +77,9 @@ namespace ImageGear.ART.Forms {
             int top = bounds.Top;
             int right = bounds.Right;
             int bottom = bounds.Bottom;
-            bounds.Offset(-dx, -dy);
-            IImGearRectangle newBounds = ConvertBounds(bounds);
+            ImGearRectangle moved = new ImGearRectangle(bounds);
+            moved.Offset(dx, dy);
+            IImGearRectangle newBounds = ConvertBounds(moved);
             dx = dx > 0 ? (newBounds.Right - right) : (newBounds.Left - left);
             dy = dy > 0 ? (newBounds.Bottom - bottom) : (newBounds.Top - top);
         }
