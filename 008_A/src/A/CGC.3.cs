@@ -854,10 +854,10 @@ internal partial class CGC : LY
                 }
                 else
                 {
-                    resolution.XNumerator = 1000;
-                    resolution.XDenominator = (int)O;
-                    resolution.YNumerator = 1000;
-                    resolution.YDenominator = (int)P;
+                    resolution.XNumerator = 100000000;
+                    resolution.XDenominator = (int)(100000.0 * O);
+                    resolution.YNumerator = 100000000;
+                    resolution.YDenominator = (int)(100000.0 * P);
                 }
                 // A spacing that truncates to 0 is stored as 1, so the result never has a zero
                 // denominator.
