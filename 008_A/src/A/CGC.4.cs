@@ -780,8 +780,8 @@ namespace A
                 array = new int[dDTOpenClass.CR.L];
                 for (int i = 0; i < array.Length; i++)
                 {
-                    array[i] = (int)dDTOpenClass.CR.J + i * dDTOpenClass.CR.C * dDTOpenClass.CR.D *
-                    dDTOpenClass.CR.A * dDTOpenClass.CR.I / 8;
+                    array[i] = (int)((long)dDTOpenClass.CR.J + (long)i * dDTOpenClass.CR.C * dDTOpenClass.CR.D *
+                    dDTOpenClass.CR.A * dDTOpenClass.CR.I / 8);
                 }
 
                 pageOffsets = array;
