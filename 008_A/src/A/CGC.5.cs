@@ -875,7 +875,7 @@ namespace A
 					I = ( int )( G / 8 ); // DOUBLE_8_SIZE
 					if( I == 1 )
 					{
-						float v = ( float )B.KC(); // ReadDouble
+						double v = ( double )B.KC(); // ReadDouble
 						H = v;
 					}
 					else
