@@ -454,9 +454,9 @@ namespace A
                                     Page = Temp;
                                 }
                             }
-                            // pageDone is set even when the JPEG 2000 filter is missing, so Page
-                            // may still be null here, and the resolution line below then fails.
-                            pageDone = true;
+                            // pageDone is set only when a page was produced; otherwise the page
+                            // is built from the header values below.
+                            pageDone = Page != null;
                             break;
                         }
                     case ImGearDICOMTransferSyntaxes.JPEG_BASELINE_PR_1:
@@ -512,7 +512,7 @@ namespace A
                             }
 
                         }
-                        pageDone = true;
+                        pageDone = Page != null;
                         break;
                     }
                 }
