@@ -318,14 +318,14 @@ namespace A
         }
 
         /// <summary>
-        /// Finds the row for a UID read from a file. Only trailing NUL characters are stripped, so
-        /// a UID padded with a space would not match. The comparison is ordinal.
+        /// Finds the row for a UID read from a file. Trailing NUL and space padding is stripped.
+        /// The comparison is ordinal.
         /// </summary>
         public static TransferSyntaxEntry FindByUid(string uid)
         {
-            // A UID value with an odd length carries a trailing '\0' pad byte, which must go
-            // before the exact comparison.
-            uid = uid.TrimEnd(new char[1]);
+            // A UID value with an odd length carries a trailing '\0' (or space) pad byte, which
+            // must go before the exact comparison.
+            uid = uid.TrimEnd('\0', ' ');
             foreach (TransferSyntaxEntry item in TransferSyntaxTable.Entries)
             {
                 // For a UID shared by two enum values, the first row in the table is returned. For
@@ -336,7 +336,10 @@ namespace A
                 }
             }
 
-            return TransferSyntaxTable.Entries[TransferSyntaxTable.Entries.Length - 1];
+            return new TransferSyntaxEntry(
+                ImageGear.Formats.DICOM.ImGearDICOMTransferSyntaxes.UNKNOWN,
+                "",
+                "");
         }
     }
 
