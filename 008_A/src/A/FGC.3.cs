@@ -896,10 +896,10 @@ namespace A
 							for (int channel = 0; channel < 3; channel++)
 							{
 								// Each column fills three consecutive destination bytes, and each
-								// byte takes its own consecutive bit from the packed row. The
+								// byte takes the column's bit from the packed row. The
 								// raster row therefore needs at least D*3 bytes.
 								int index = column * 3 + channel;
-								content[raster.Offset + index] = this.BQ(buffer, index);
+								content[raster.Offset + index] = this.BQ(buffer, column);
 							}
 						}
 					}
