@@ -596,7 +596,7 @@ namespace A
                 frameOffsets = new int[a_XFC.CR.L];
                 for (int i = 0; i < frameOffsets.Length; i++)
     	        {
-                    frameOffsets[i] = (int)a_XFC.CR.J + (i * a_XFC.CR.C * a_XFC.CR.D * a_XFC.CR.A * a_XFC.CR.I / 8);
+                    frameOffsets[i] = (int)a_XFC.CR.J + (int)((long)i * a_XFC.CR.C * a_XFC.CR.D * a_XFC.CR.A * a_XFC.CR.I / 8);
     	        }
 
                 B = frameOffsets;
