@@ -351,15 +351,18 @@ namespace A
 					DBB byteOrder = dicomReader.EH.BC;
 					YDB pixelStream = dicomReader.TQ();
 					LY jpeg2000Format = (LY)ImGearFileFormats.Filters.Get(ImGearFormats.JP2);
-					BY jpeg2000Options = ((HY)jpeg2000Format).PP();
 					if (jpeg2000Format != null)
 					{
+						BY jpeg2000Options = ((HY)jpeg2000Format).PP();
 						dicomReader.BK = jpeg2000Format.RP(pixelStream, dicomReader.CR.S, false, jpeg2000Options);
 						dicomReader.EH.BC = byteOrder;
 						imGearRasterPage = jpeg2000Format.UP(dicomReader.BK);
 					}
-					// Marked decoded even if the filter is absent, so the blank page fallback
-					// below is skipped and the page stays null.
+					else
+					{
+						ImGearException.ThrowError(ImGearErrorCodes.CANT_LOAD_EMBEDDED_JPEG2000, THC.B(245667));
+					}
+					// Without the filter an error is raised, so the page is never left null.
 					decoded = true;
 					break;
 				}
