@@ -58,9 +58,9 @@ namespace A
                mask = (byte)(mask >> 1);
             }
 
-            // The masked bit is returned where it sits, not moved to bit 0, so the value is either
-            // 0 or the mask.
-            return (byte)(value & mask);
+            // The masked bit is moved to bit 0, so the value is either
+            // 0 or 1.
+            return (byte)((value & mask) != 0 ? 1 : 0);
          }
 
          /*
