@@ -99,9 +99,9 @@ namespace DicomInternals
             {"ISO 2022 IR 148", new RepertoireInfo("ISO 2022 IR 148", 28599, "Latin alphabet No. 5 G1 (from ISO 2022 IR 100 up to ISO 2022 IR 144)")},
             {"ISO 2022 IR 13", new RepertoireInfo("ISO 2022 IR 13", 50222, "Japanese G0/G1")},
             {"ISO 2022 IR 166", new RepertoireInfo("ISO 2022 IR 166", 874, "Thai G0 (from ISO 2022 IR 166 up to ISO 2022 IR 202)")},
-            {"ISO 2022 IR 149", new RepertoireInfo("ISO 2022 IR 149", 50222, "Korean G0/G1")},
+            {"ISO 2022 IR 149", new RepertoireInfo("ISO 2022 IR 149", 20949, "Korean G0/G1")},
             {"ISO 2022 IR 159", new RepertoireInfo("ISO 2022 IR 159", 50222, "G0 Japanese with additional characters and G1 JIS X 0212-1990")},
-            {"ISO 2022 IR 87", new RepertoireInfo("ISO 2022 IR 87", 20949, "G0 Japanese Kanji")}
+            {"ISO 2022 IR 87", new RepertoireInfo("ISO 2022 IR 87", 50222, "G0 Japanese Kanji")}
         };
         private static readonly HashSet<ImGearDICOMValueRepresentations> _allowedMultiValueVRs;
         private static readonly DicomCharacterSet _instance;
