@@ -484,11 +484,13 @@ internal partial class CGC: LY {
             descriptor[2] = (UInt16)info.T.C;
             HPB(tree, ImGearDICOMTagsIDs.RedPaletteColorLookupTableDescriptor, descriptor);
 
+            descriptor = new UInt16[3];
             descriptor[0] = (UInt16)info.U.A;
             descriptor[1] = (UInt16)info.U.B;
             descriptor[2] = (UInt16)info.U.C;
             HPB(tree, ImGearDICOMTagsIDs.GreenPaletteColorLookupTableDescriptor, descriptor);
 
+            descriptor = new UInt16[3];
             descriptor[0] = (UInt16)info.V.A;
             descriptor[1] = (UInt16)info.V.B;
             descriptor[2] = (UInt16)info.V.C;
@@ -821,9 +823,8 @@ internal partial class CGC: LY {
         {
         	if( text[j] == token )
         	{
-                // The end is set one before the token, so the character just before the separator
-                // is left out of the copy.
-                end = j - 1;
+                // The end is set at the token, so the copy stops just before the separator.
+                end = j;
                 break;
         	}
             j ++;
@@ -988,9 +989,9 @@ internal partial class CGC: LY {
                         }
                         break;
                     case 16:
-                        // A size of zero with 65536 entries is kept as zero; any other size larger
+                        // A size of zero is taken from the data length; any other size larger
                         // than the data is cut down to the data length.
-                        if (this.A > data.Length || (0 == this.A && 65536 != data.Length))
+                        if (this.A > data.Length || 0 == this.A)
                         {
                             this.A = data.Length;
                         }
