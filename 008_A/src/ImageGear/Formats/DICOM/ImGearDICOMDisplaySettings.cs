@@ -228,6 +228,14 @@ namespace ImageGear.Formats.DICOM
          {
             settings.VOI = this.VOI.Clone();
          }
+         if ( this.PresentationLUT != null )
+         {
+            settings.PresentationLUT = ( ImGearFullLUT )this.PresentationLUT.Clone();
+         }
+         if ( this.StandardDisplayLUT != null )
+         {
+            settings.StandardDisplayLUT = ( ImGearFullLUT )this.StandardDisplayLUT.Clone();
+         }
          settings.Inverted = this.Inverted;
          return settings;
       }
@@ -965,6 +973,7 @@ namespace ImageGear.Formats.DICOM
 
       private void ExtractInverted(ImGearMetadataTree meta)
       {
+         this.Inverted = false;
          ImGearMetadataLeaf tag = meta.Children.LookUpLeaf((int)ImGearDICOMTagsIDs.PhotometricInterpretation);
          if (tag != null)
          {
