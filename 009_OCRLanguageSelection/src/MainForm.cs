@@ -126,6 +126,7 @@ namespace OCRLanguageSelection
                     // stays null and numPages is 0.
                     if (igDoc != null)
                     {
+                        igPageView1.Page = null;
                         igDoc.Dispose();
                         igDoc = null;
                     }
