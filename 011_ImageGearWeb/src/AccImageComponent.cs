@@ -1278,7 +1278,7 @@ namespace ImageGear.Web
             {
                 if (this.Repaginate(this.componentData.QueryOptions))
                 {
-                    using (ImGearDocument newdoc = this.RequestRepaginatedDocument(page, basePageWidth, basePageHeight, this.excelPageOrder))
+                    using (ImGearDocument newdoc = this.RequestRepaginatedDocument(page, this.reflowPageSize.Width, this.reflowPageSize.Height, this.excelPageOrder))
                     {
                         this.AddToPegColl(@"paginatedPageCount=" + newdoc.Pages.Count.ToString() + @"&");
                     }
@@ -1398,6 +1398,7 @@ namespace ImageGear.Web
                 if (nvc[@"meta-data"] != null)
                 {
                     asJsonRequested = metadataRequested = true;
+                    svgPageRequested = false;
                 }
                 else
                 {
@@ -1849,7 +1850,7 @@ namespace ImageGear.Web
 
                         try // Guard newer common format dependencing fatal.
                         {
-                            if ((this.featureFlags & 6) != 0)
+                            if ((this.featureFlags & FEATURE_CAMERARAW) != 0)
                             {
                                 this.GetModuleCommonFormatsAndCameraRAWModules();
                             }
@@ -2798,10 +2799,12 @@ namespace ImageGear.Web
                 ImGearExcelBookPage dest = (ImGearExcelBookPage)page;
                 if (this.Repaginate(queryValues))
                 {
-                    ImGearExcelSheetPage destpage = (ImGearExcelSheetPage)
-                        (this.RequestRepaginatedDocument(page, (int)this.reflowPageSize.Width,
-                        (int)this.reflowPageSize.Height, this.excelPageOrder).Pages[this.excelSheetIndex]);
-                    page = destpage.Rasterize(scale, scale1);
+                    using (ImGearDocument repaginatedDocument = this.RequestRepaginatedDocument(page, (int)this.reflowPageSize.Width,
+                        (int)this.reflowPageSize.Height, this.excelPageOrder))
+                    {
+                        ImGearExcelSheetPage destpage = (ImGearExcelSheetPage)repaginatedDocument.Pages[this.excelSheetIndex];
+                        page = destpage.Rasterize(scale, scale1);
+                    }
                 }
                 else
                 {
@@ -2994,7 +2997,12 @@ namespace ImageGear.Web
                     disp.UpdateDisplaySummaryLUT(rasterPage.DIB);
                 }
             }
-            ImGearRasterProcessing.ChangeChannelDepths(rasterPage, new int[] { 8 });
+            int[] channelDepths = (int[])rasterPage.DIB.ChannelDepths.Clone();
+            for (int ii = 0; ii < rasterPage.DIB.ColorSpace.ColorChannelCount; ii++)
+            {
+                channelDepths[ii] = 8;
+            }
+            ImGearRasterProcessing.ChangeChannelDepths(rasterPage, channelDepths);
         }
 
         //============================================================================
