@@ -79,7 +79,7 @@ namespace ImageGear.Web
                         case TraceEventType.Transfer:
                             break;
                         case TraceEventType.Verbose:
-                            ts.TraceInformation(msg);
+                            ts.TraceEvent(type, ID, msg);
                             ts.Flush();
                             break;
                         case TraceEventType.Warning:
@@ -146,13 +146,13 @@ namespace ImageGear.Web
         }
 
         /// <summary>
-        /// Returns true when the configured switch level compares at or above the given level, i.e.
+        /// Returns true when the configured switch level contains every flag of the given level, i.e.
         /// the switch admits it.
         /// </summary>
         internal bool ShouldTrace(SourceLevels level)
         {
             //check if the configuration source level would trace debug information
-            if (ts.Switch.Level.CompareTo(level) >= 0)
+            if ((ts.Switch.Level & level) == level)
                 return true;
 
             return false;
