@@ -138,7 +138,7 @@ namespace ImageGear.Web.Internal
 		/// </summary>
 		internal bool InformationEnabled(SourceLevels level)
 		{
-			if (ts.Switch.Level >= level)
+			if (ts.Switch.Level == SourceLevels.All || ts.Switch.Level >= level)
 				return true;
 			else
 				return false;
