@@ -254,7 +254,10 @@ namespace A
 										rgPoints[i].Y -= oMark.D;
 										rgPoints[i].X -= oMark.C;
 									}
-									SetInfoBlocktoArray(iMarkIndex, oMark);
+									if (iMarkIndex >= 0)
+									{
+										SetInfoBlocktoArray(iMarkIndex, oMark);
+									}
 									break;
 								case ImGearARTMarkType.ARROW:
 									oData = DC.PB(Input, stBlock.B);
