@@ -140,8 +140,8 @@ namespace A
                     //header
                     xml_document = "<?xml version=\"1.0\"?>\n<ARTDocument xmlns:xsd=\"http://www.w3.org/2001/XMLSchema\" xmlns:xsi=\"http://www.w3.org/2001/XMLSchema-instance\" xmlns=\"http://tempuri.org/ARTXMLStorage.xsd\">\n" + xml_document + "</ARTDocument>";
 
-                    // ASCII encoding turns any character outside ASCII into '?' before parsing.
-                    byte[] byte_document = System.Text.Encoding.ASCII.GetBytes(xml_document);
+                    // UTF-8 encoding matches the encoding the parser assumes for this declaration.
+                    byte[] byte_document = System.Text.Encoding.UTF8.GetBytes(xml_document);
                     if (byte_document != null)
                     {
                         System.IO.MemoryStream mem_stream_document = new System.IO.MemoryStream(byte_document, false);
@@ -346,7 +346,7 @@ namespace A
                                 xml_document += sData + "\n";
                             }
 
-                            byte[] byte_document = System.Text.Encoding.ASCII.GetBytes(xml_document);
+                            byte[] byte_document = System.Text.Encoding.UTF8.GetBytes(xml_document);
                             if (byte_document != null)
                             {
                                 // Rewrite from the original start and truncate afterwards, so a
@@ -359,6 +359,7 @@ namespace A
                         }
                         catch (Exception e)
                         {
+                            throw;
                         }
                     }
                     else
