@@ -66,6 +66,11 @@ namespace A
         {
             get
             {
+                if (_totalFeeds == 0)
+                {
+                    return new byte[0][];
+                }
+
                 byte[][] retVal = new byte[_totalFeeds][];
                 // Copies the references of all feeds but the last. The last feed is handled below,
                 // so it can be trimmed.
@@ -191,9 +196,14 @@ namespace A
             // return marks the end of the data.
             while ((bytersRemainingToRead > 0) &&  (_currentFeedIndex < _totalFeeds))
             {
-                // The amount is bounded by the space left in the current feed array, so a single
+                // The amount is bounded by the data left in the current feed, so a single
                 // request can span several feeds.
-                uint bytesToRead = (uint)Math.Min(bytersRemainingToRead , ( _feeds[_currentFeedIndex].Length - _currentFeedPosition ) );
+                uint feedLength = (_currentFeedIndex == _totalFeeds - 1) ? _lastFeedLength : (uint)_feeds[_currentFeedIndex].Length;
+                if (_currentFeedPosition >= feedLength)
+                {
+                    break;
+                }
+                uint bytesToRead = (uint)Math.Min(bytersRemainingToRead , ( feedLength - _currentFeedPosition ) );
                 System.Array.Copy(_feeds[_currentFeedIndex], _currentFeedPosition, buffer, offset, bytesToRead);
                 
                 offset = offset + (int)bytesToRead;
@@ -256,15 +266,46 @@ namespace A
                 newSize++;
             }
 
-            // Only the feed table is enlarged, by doubling once. No feed arrays are allocated
-            // here.
+            // The feed table is enlarged by doubling, or further if the new size needs it.
             if (newSize > _feeds.Length)
             {
-                byte[][] newFeeds = new byte[_feeds.Length * 2][];
+                byte[][] newFeeds = new byte[Math.Max(_feeds.Length * 2, (int)newSize)][];
                 System.Array.Copy(_feeds, newFeeds, _totalFeeds);
                 _feeds = newFeeds;
             }
 
+            uint newLastLength = (newSize > 0) ? (uint)(value - (long)(newSize - 1) * feedSize) : 0;
+
+            // Feeds past the new end are dropped and the rest of the new last feed is cleared, so a
+            // later extension reads zeros.
+            if (value < curLength)
+            {
+                for (uint i = newSize; i < _totalFeeds; i++)
+                {
+                    _feeds[i] = null;
+                }
+                if (newSize > 0)
+                {
+                    System.Array.Clear(_feeds[newSize - 1], (int)newLastLength, _feeds[newSize - 1].Length - (int)newLastLength);
+                }
+            }
+
+            // Every feed up to the new end gets a full-size array. A shorter one keeps its bytes.
+            for (uint i = 0; i < newSize; i++)
+            {
+                if ((_feeds[i] == null) || (_feeds[i].Length < feedSize))
+                {
+                    byte[] grown = new byte[feedSize];
+                    if (_feeds[i] != null)
+                    {
+                        System.Array.Copy(_feeds[i], grown, _feeds[i].Length);
+                    }
+                    _feeds[i] = grown;
+                }
+            }
+
+            _totalFeeds = newSize;
+            _lastFeedLength = newLastLength;
         }
 
         /// <summary>
@@ -291,6 +332,12 @@ namespace A
                 {
                     _feeds[_currentFeedIndex] = new byte[feedSize];
                 }
+                else if (_feeds[_currentFeedIndex].Length < feedSize)
+                {
+                    byte[] grown = new byte[feedSize];
+                    System.Array.Copy(_feeds[_currentFeedIndex], grown, _feeds[_currentFeedIndex].Length);
+                    _feeds[_currentFeedIndex] = grown;
+                }
 
                 // Writes no more than the room left in the current feed. The loop carries any rest
                 // into the following feeds.
@@ -307,12 +354,17 @@ namespace A
 
                 // update last feed length
                 _currentFeedPosition += (uint)countToWrite;
-                _lastFeedLength += (uint)countToWrite;
 
-                // The first bytes written into an empty stream make feed 0 count as used.
-                if ((_currentFeedPosition > 0) && (_currentFeedIndex == 0) && (_totalFeeds == 0))
+                // The first bytes written into the feed after the used ones make it count as used.
+                if ((_currentFeedPosition > 0) && (_currentFeedIndex == _totalFeeds))
                 {
-                    _totalFeeds = 1;
+                    _totalFeeds = _currentFeedIndex + 1;
+                    _lastFeedLength = 0;
+                }
+
+                if ((_currentFeedIndex + 1 == _totalFeeds) && (_currentFeedPosition > _lastFeedLength))
+                {
+                    _lastFeedLength = _currentFeedPosition;
                 }
 
                 // is feed full?
@@ -320,12 +372,6 @@ namespace A
                 {
                     _currentFeedPosition = 0;
                     _currentFeedIndex += 1;
-
-                    if (_currentFeedIndex >= _totalFeeds)
-                    {
-                        _totalFeeds = _currentFeedIndex + 1;
-                        _lastFeedLength = 0;
-                    }
 
 
                 }
