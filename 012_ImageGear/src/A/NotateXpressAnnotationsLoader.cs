@@ -336,13 +336,13 @@ namespace A
             if (groupName == null)
             {
                 groupName = "LAYER";
-                countedNameFormat = "{0}{1}";
+                countedNameFormat = groupName + "{0}";
             }
             else
             {
-                // The group name becomes part of a composite format string, so it is used as
-                // format text, not as an argument.
-                countedNameFormat = groupName + "({0})";
+                // The group name becomes part of a composite format string, so its braces are
+                // escaped to keep them as literal text.
+                countedNameFormat = groupName.Replace("{", "{{").Replace("}", "}}") + "({0})";
             }
 
             // Formatting with an empty string gives the unnumbered candidate: "LAYER" for a null
