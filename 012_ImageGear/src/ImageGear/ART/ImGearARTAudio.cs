@@ -267,16 +267,21 @@ namespace ImageGear.ART
 		{
 			ImGearRectangle rcAudio = new ImGearRectangle(this.Bounds);			
 			Rectangle drawRect = args.PageDisplay.ConvertFromImage(rcAudio);
-			Image img = Image.FromStream(Assembly.GetExecutingAssembly().GetManifestResourceStream(@"ImageGear.ART.Images.speaker.bmp"));
+			using (System.IO.Stream imgStream = Assembly.GetExecutingAssembly().GetManifestResourceStream(@"ImageGear.ART.Images.speaker.bmp"))
+			using (Image img = Image.FromStream(imgStream))
+			{
 			// Key and value are the same colour, so only that exact pure green becomes
 			// transparent.
 			Color transKey = Color.FromArgb(0,255,0);
 			Color transValue = Color.FromArgb(0,255,0);
 
-			ImageAttributes imgAttr = new ImageAttributes();
+			using (ImageAttributes imgAttr = new ImageAttributes())
+			{
 			imgAttr.SetColorKey(transKey,transValue,ColorAdjustType.Default);
 			//the background color of the image is green, make it transparent
 			graphics.DrawImage(img,drawRect,0,0,img.Width,img.Height,GraphicsUnit.Pixel,imgAttr);
+			}
+			}
 		}
 		/// <summary>
 		/// Hit-testing is done in image coordinates, so the display point is converted first; any
