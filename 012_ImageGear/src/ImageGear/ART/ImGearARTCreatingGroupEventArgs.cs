@@ -58,9 +58,9 @@ namespace ImageGear.ART
             }
             set
             {
-                // The setter ignores its value and always sets true, so once set, the group stays
-                // ignored for the life of this args object.
-                _ignoreGroup = true;
+                // The setter stores the given value, so a later handler may set it back to false
+                // to keep the group.
+                _ignoreGroup = value;
             }
         }
     }
