@@ -72,9 +72,9 @@ namespace ImageGear.ART
             }
             set
             {
-                // The assigned value is discarded, so any assignment, including false, marks the
-                // mark as ignored and cannot be undone.
-                _ignoreMark = true;
+                // The assigned value is stored, so setting true marks the
+                // mark as ignored and setting false creates it again.
+                _ignoreMark = value;
             }
         }
     }
