@@ -43,9 +43,8 @@ namespace ImageGear.ART
             }
             set
             {
-                // Any assignment, whatever its value, sets the page to ignored, and nothing in
-                // this class clears it.
-                _ignorePage = true;
+                // Stores the value assigned by the event handler.
+                _ignorePage = value;
             }
         }
     }
