@@ -347,9 +347,9 @@ namespace ImageGear.ART
                 // Leaves the page's ROI set to the encrypted area; the earlier ROI is not restored
                 // here.
                 m_EncryptionInfo.RasterPage.ROI = m_EncryptionInfo.ROI;
-                string sPassword = Password;
-                // The empty-password check uses the current password, while decryption uses the
-                // one stored at encryption time.
+                string sPassword = m_EncryptionInfo.Password;
+                // The empty-password check and decryption both use the password stored at
+                // encryption time.
                 if (sPassword != null && sPassword.Length > 0)
                 {
                     ImGearRasterProcessing.Decrypt(m_EncryptionInfo.RasterPage, m_EncryptionInfo.Password);
