@@ -398,14 +398,17 @@ namespace ImageGear.ART
             // so its changes join the outer undo step.
             bool isGroupingHistory = parentPage.History.IsGroupingHistoryOn;
 
+            // Access is checked for every mark before any change, so a denial leaves nothing
+            // changed and no grouping opened.
+            foreach (object o in list)
+                CheckAccessAllowed(ImGearARTAccessRights.Edit, ((ImGearARTGroupMember)o).list_item);
+
             if (parentPage.History.IsEnabled && parentPage.History.IsSelectionRecorded && !isGroupingHistory)
                 parentPage.History.BeginGroupingHistory();
             foreach (object o in list)
             {
                 ImGearARTGroupMember member = (ImGearARTGroupMember)o;
 
-                // Access is checked per mark. A denial partway through leaves the earlier marks
-                // changed and, when this method opened the grouping, leaves it unclosed.
                 CheckAccessAllowed(ImGearARTAccessRights.Edit, member.list_item);
 
                 if (member.SELECTED != state)
@@ -448,6 +451,9 @@ namespace ImageGear.ART
         {
             ImGearARTGroup clone = new ImGearARTGroup(name, description);
             clone.access = access;
+            clone.visible = visible;
+            foreach (KeyValuePair<string, string> pair in userDataAttributes)
+                clone.userDataAttributes[pair.Key] = pair.Value;
 
             for (int i = 0; i < list.Count; i++)
             {
