@@ -88,8 +88,10 @@ namespace ImageGear.ART
         {
             if (list != null && parentPage != null)
             {
-                // A missing name gives null here, and Remove then throws on the null group.
+                // A missing name gives null here, and nothing is removed.
                 ImGearARTGroup g = parentPage.groups[name];
+                if (g == null)
+                    return;
                 Rights(ImGearARTAccessRights.Delete, g);
 
                 Remove(g);
@@ -130,6 +132,12 @@ namespace ImageGear.ART
                 // entries.
                 if (index >= 0 && index < list.Count)
                 {
+                    if (value != null && value.InternalName != null)
+                    {
+                        int k = IndexOf(value.InternalName);
+                        if (k >= 0 && k != index)
+                            return;
+                    }
                     ImGearARTGroup group = list[index] as ImGearARTGroup;
                     Rights(ImGearARTAccessRights.Delete, group);
                     if (group != null)
@@ -142,6 +150,11 @@ namespace ImageGear.ART
                         if (value.ParentPage != null)
                             ImGearException.ThrowError(ImGearErrorCodes.OBJECT_ALREADY_HAS_PARENT, StringTable.Get(3232));
                         value.ParentPage = this.parentPage;
+                        value.AccessController = accessController;
+                        foreach (ImGearARTGroupMember member in value.list)
+                        {
+                            parentPage.markList.Add(member);
+                        }
                     }
                     list[index] = value;
                 }
