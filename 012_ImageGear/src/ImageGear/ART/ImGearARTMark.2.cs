@@ -931,8 +931,9 @@ namespace ImageGear.ART {
                 int width = viewBounds.Width;
                 int height = viewBounds.Height;
 
-                Bitmap bmp = new Bitmap(width, height, System.Drawing.Imaging.PixelFormat.Format24bppRgb);
-                Graphics g = System.Drawing.Graphics.FromImage(bmp);
+                using (Bitmap bmp = new Bitmap(width, height, System.Drawing.Imaging.PixelFormat.Format24bppRgb))
+                using (Graphics g = System.Drawing.Graphics.FromImage(bmp))
+                {
                 g.Clear(System.Drawing.Color.Black);
 
                 Point testPoint = new Point(position.X, position.Y);
@@ -964,6 +965,7 @@ namespace ImageGear.ART {
                     Color c = bmp.GetPixel(testPoint.X, testPoint.Y);
                     if (c.R != Color.Black.R)
                         return ImGearARTMarkHitTest.ONMARK;
+                }
                 }
             }
 
