@@ -911,12 +911,12 @@ namespace ImageGear.ART
 						string.Empty, Math.Max(AspectNumeratorX, AspectNumeratorY), Math.Max(AspectDenominatorX, AspectDenominatorY));
 				}
 
-				// On Absolute pages the stored denominator still includes the image's
+				// On non-Absolute pages the stored denominator still includes the image's
 				// pixels-per-unit factor. That factor is divided out so the remaining ratio can be
 				// matched against known units.
 				int aspectDenominator = AspectDenominatorX;
 
-				if (ParentGroup.ParentPage.AspectKind == ImGearARTAspectKind.Absolute)
+				if (ParentGroup.ParentPage.AspectKind != ImGearARTAspectKind.Absolute)
 				{
 					IImGearResolution sourceResolution = ParentGroup.ParentPage.Resolution;
 					if (sourceResolution == null)
