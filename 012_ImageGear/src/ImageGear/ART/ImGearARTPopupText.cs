@@ -736,13 +736,15 @@ namespace ImageGear.ART
 			}
 			else
 			{
-				Stream stream = System.Reflection.Assembly.GetExecutingAssembly().GetManifestResourceStream("ImageGear.ART.DialogPopupIcon.bmp");
-				Image imageSrc = System.Drawing.Image.FromStream(stream);
+				using (Stream stream = System.Reflection.Assembly.GetExecutingAssembly().GetManifestResourceStream("ImageGear.ART.DialogPopupIcon.bmp"))
+				using (Image imageSrc = System.Drawing.Image.FromStream(stream))
+				{
 				IImGearSize sc = GetPopupIconImageSize();
 
 				System.Drawing.Rectangle srcRect = new System.Drawing.Rectangle(0, 0, imageSrc.Width, imageSrc.Height);
 				System.Drawing.Rectangle dstRect = new System.Drawing.Rectangle(deviceAnchor.X - sc.cX / 2, deviceAnchor.Y - sc.cY / 2, sc.cX, sc.cY);
 				graphics.DrawImage(imageSrc, dstRect, srcRect, GraphicsUnit.Pixel);
+				}
 			}
 
 			//draw the dialog only when user opens it
