@@ -67,7 +67,7 @@ namespace ImageGear.ART.Internal
         
         // Only positions from i onward are searched, so a member already placed at an earlier
         // position is never moved again.
-        for (j = i; j < len; j++) 
+        for (j = i; j < this.items.Count; j++) 
         { val = -1; 
         
           try 
