@@ -226,17 +226,17 @@ namespace ImageGear.ART.NotateXpress.Internal
         /// </summary>
         public static bool IsNotateXpressStream(Stream stream)
         {
+            // The position is saved so the caller can read the same stream again after the
+            // probe. This needs a seekable stream.
+            long position = stream.Position;
             try
             {
-                // The position is saved so the caller can read the same stream again after the
-                // probe. This needs a seekable stream.
-                long position = stream.Position;
                 XmlDocument xmlDocument = new XmlDocument();
                 // A null resolver stops the load from fetching external DTDs or entities.
                 xmlDocument.XmlResolver = null;
                 xmlDocument.Load(stream);
-                // The position is restored only after a successful load. If Load throws, the
-                // stream is left wherever the parser stopped.
+                // The position is restored after a successful load here, and in the catch below
+                // if Load throws.
                 stream.Position = position;
                 // The XPath matches only a document element with exactly this name and no
                 // namespace.
@@ -247,6 +247,7 @@ namespace ImageGear.ART.NotateXpress.Internal
             }
             catch (XmlException)
             {
+                stream.Position = position;
             }
             return false;
         }
