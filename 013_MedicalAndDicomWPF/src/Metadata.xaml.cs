@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Text;
 using System.Data;
 using System.Windows;
@@ -19,6 +20,8 @@ namespace MedicalAndDicom_WPF
         /// the order FillDataTable added them.
         /// </summary>
         DataTable metadataTable;
+        // Holds the leaf behind each row, in the same order as the rows of metadataTable.
+        List<ImGearMetadataLeaf> metadataLeaves = new List<ImGearMetadataLeaf>();
         ImGearMetadataTree metadataTree;
         MainWindow parentWindow;
 
@@ -105,14 +108,14 @@ namespace MedicalAndDicom_WPF
                         // still count in a scalar's Length.
                         value = CleanInput(value);
                     }
-                    // Every displayed text goes through CleanInput, including the description that
-                    // Update_Executed later matches against node names.
+                    // Every displayed text goes through CleanInput, including the description.
                     tagID = CleanInput(tagID);
                     vr = CleanInput(vr);
                     vm = CleanInput(vm);
                     description = CleanInput(description);
 
                     //Adds the value into the Metadata's DataTable
+                    metadataLeaves.Add(metadataLeaf);
                     metadataTable.Rows.Add(new object[] { tagID, vr, vm, length, description, value });
                 }
 
@@ -155,11 +158,9 @@ namespace MedicalAndDicom_WPF
         #region Update_Executed
         void Update_Executed(object sender, RoutedEventArgs e)
         {
-            // The lookup is by the cleaned description, not by row. When two leaves share a Name,
-            // the first in tree order is edited. A name that CleanInput changed finds nothing and
-            // shows the warning.
+            // The lookup is by row, so the leaf edited is the one shown in the selected row.
             string description = metadataTable.Rows[metadataAttributes.SelectedIndex][4].ToString();
-            ImGearMetadataNode findtagtomodify = FindNodeInMetadataTree(metadataTree, description);
+            ImGearMetadataNode findtagtomodify = metadataLeaves[metadataAttributes.SelectedIndex];
 
             if (findtagtomodify != null)
             {
@@ -173,11 +174,10 @@ namespace MedicalAndDicom_WPF
                 //Updates the index value of the item selected in the metadata window to the updated value of the complete leaf (Data Type and Data)
                 if (modifyWindow.Modified)
                 {
-                    // Only the VR and Value cells are rewritten. The Value is plain
-                    // Data.ToString(), without rational formatting or cleaning, and Length keeps
-                    // its old number.
+                    // Only the VR and Value cells are rewritten. The Value is formatted as in
+                    // FillDataTable, and Length keeps its old number.
                     metadataTable.Rows[metadataAttributes.SelectedIndex][1] = ((ImGearMetadataLeaf)modifyWindow.MetadataNode).NativeType.ToString();
-                    metadataTable.Rows[metadataAttributes.SelectedIndex][5] = ((ImGearMetadataLeaf)modifyWindow.MetadataNode).Data.ToString();
+                    metadataTable.Rows[metadataAttributes.SelectedIndex][5] = LeafValueToString((ImGearMetadataLeaf)modifyWindow.MetadataNode);
 
                     int index = metadataAttributes.SelectedIndex;   ///Stores index before changing ItemsSource.  Changing ItemsSource to DataTable.DefaultView changes SelectedIndex to -1.
                     metadataAttributes.ItemsSource = metadataTable.DefaultView; ///Updates the DataTable's Index display values.
@@ -190,6 +190,23 @@ namespace MedicalAndDicom_WPF
             }
             else
                 MessageBox.Show("Unable to load.", string.Empty, MessageBoxButton.OK, MessageBoxImage.Warning);
+        }
+
+        /// <summary>
+        /// Formats a leaf's data for the Value cell: arrays joined, rationals as
+        /// 'Numerator/Denominator', other values cleaned.
+        /// </summary>
+        private string LeafValueToString(ImGearMetadataLeaf leaf)
+        {
+            int length;
+            if (leaf.Data is Array)
+                return ArrayToString((Array)leaf.Data, out length);
+            if (leaf.Data is ImGearRationalInt && leaf.NativeType is ImGearNativeDataTypes && (ImGearNativeDataTypes)leaf.NativeType == ImGearNativeDataTypes.RATIONAL_INT32)
+            {
+                ImGearRationalInt rational = (ImGearRationalInt)leaf.Data;
+                return ((uint)rational.Numerator).ToString() + "/" + ((uint)rational.Denominator).ToString();
+            }
+            return CleanInput(leaf.Data.ToString());
         }
 
         /// <summary>
