@@ -134,8 +134,9 @@ namespace MedicalAndDicom_WPF
             // Store the slope value and try to calculate this value.
             try
             {
-                // Only the text is stored here; it is parsed in UpdatePage, so a value such as
-                // "2," shows up there and not in this block.
+                // The text is parsed first, so a value that is not a number goes to the catch
+                // block before it is stored.
+                Convert.ToDouble(textBoxRescaleSlope.Text);
                 rescaleSlopeValue = textBoxRescaleSlope.Text;
                 slopeValueIsOK = true;
                 // Apply and OK stay disabled while any of the three flags is false.
@@ -173,6 +174,7 @@ namespace MedicalAndDicom_WPF
             // Store the slope value and try to calculate this value.
             try
             {
+                Convert.ToDouble(textBoxRescaleIntercept.Text);
                 rescaleSlopeIntercept = textBoxRescaleIntercept.Text;
                 interceptValueIsOK = true;
                 buttonApply.IsEnabled = (slopeValueIsOK && interceptValueIsOK && gammaValueIsOK);
@@ -349,7 +351,7 @@ namespace MedicalAndDicom_WPF
             try
             {
                 // Parsed with the current culture. Text that fails to parse gives the fallback
-                // below, though typing it never disabled Apply.
+                // below.
                 currentDisplaySettings.Modality.Rescale.Slope = Convert.ToDouble(textBoxRescaleSlope.Text);
             }
             catch (FormatException)
