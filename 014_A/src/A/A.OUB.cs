@@ -1464,7 +1464,7 @@ internal class OUB : LY
         header.OH.B = 0;
         header.OH.C = 0;
         header.OH.D = 0;
-        int paletteSize = (palette == null) ? 0 : (palette.Length << 2);
+        int paletteSize = (palette == null) ? 0 : (palette.Length * ((options.O == 0) ? 3 : 4));
         header.OH.E = 14 + paletteSize;
         switch (options.O)
         {
