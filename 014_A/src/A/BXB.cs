@@ -171,7 +171,7 @@ namespace A
             // copied out of the markers inside the loop.
             using (OYB.NYB markers = new OYB.NYB())
             {
-                if (((BXB.ZWB)parameters).AB) { state.FileState.L = 1; }
+                if (parameters != null && ((BXB.ZWB)parameters).AB) { state.FileState.L = 1; }
                 OYB.I(stream, markers, ref state.FileState);
 
                 // On any failure, OYB.M is given the file state before the exception is rethrown,
@@ -200,7 +200,7 @@ namespace A
                             {
                                 app1Tree = new ImageGear.Core.ImGearMetadataTree(ImGearMetadataFormats.JPEG, 0xFFE1);
                                 app1Tree.Children.Add(new ImGearMetadataLeaf(ImGearMetadataFormats.JPEG, 0x17C, METADATA_NOTE_JFIF, ImGearNativeDataTypes.STRING, true));
-                                state.AL.Children.Add(app1Tree);
+                                if (state.AL != null) { state.AL.Children.Add(app1Tree); }
                             }
 
                             switch (entry.D)
@@ -286,7 +286,7 @@ namespace A
                                 OYB.NYB.JYB.IYB header = jfifMarker.A as OYB.NYB.JYB.IYB;
                                 if (header != null)
                                 {
-                                    if (METADATA_NOTE_JFIF.Equals(header.A))
+                                    if ("JFIF".Equals(header.A))
                                     {
                                         switch (header.C)
                                         {
@@ -311,7 +311,7 @@ namespace A
                                         jfifTree.Children.Add(new ImGearMetadataLeaf(ImGearMetadataFormats.JPEG, 0x16C, header.E, ImGearNativeDataTypes.UWORD, true));
                                         jfifTree.Children.Add(new ImGearMetadataLeaf(ImGearMetadataFormats.JPEG, 0x16D, header.F, ImGearNativeDataTypes.UBYTE, true));
                                         jfifTree.Children.Add(new ImGearMetadataLeaf(ImGearMetadataFormats.JPEG, 0x16E, header.G, ImGearNativeDataTypes.UBYTE, true));
-                                        state.AL.Children.Add(jfifTree);
+                                        if (state.AL != null) { state.AL.Children.Add(jfifTree); }
                                     }
                                 }
                             }
@@ -325,7 +325,7 @@ namespace A
                                     // therefore give several sibling trees.
                                     ImageGear.Core.ImGearMetadataTree commentTree = new ImageGear.Core.ImGearMetadataTree(ImGearMetadataFormats.JPEG, 0xFFFE);
                                     commentTree.Children.Add(new ImGearMetadataLeaf(ImGearMetadataFormats.JPEG, 0x15E, commentMarker.I, ImGearNativeDataTypes.STRING, true));
-                                    state.AL.Children.Add(commentTree);
+                                    if (state.AL != null) { state.AL.Children.Add(commentTree); }
                                 }
                             }
                         }
