@@ -484,7 +484,10 @@ namespace A
 				if (compressionFlag > 0)
 				{
 					VDB uncompressFrom = VDB.YB(data, offset, data.Length - offset, TDB.Read);
-					KHB(uncompressFrom, 0, data.Length - offset, ref rBuffer, ref rCount);
+					if (KHB(uncompressFrom, 0, data.Length - offset, ref rBuffer, ref rCount) != 0 || rBuffer == null)
+					{
+						return;
+					}
 					// Inflated text sits in a new buffer, so reading restarts at its start.
 					offset = 0;
 				}
