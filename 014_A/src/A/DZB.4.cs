@@ -518,9 +518,9 @@ internal partial class DZB : LY
         while (i < length)
         {
             alphaValue = source[i + 3];
-            destination[target++] = (byte)(source[i] * alphaValue / 255 + background.C * (255 - alphaValue) / 255);
+            destination[target++] = (byte)(source[i + 2] * alphaValue / 255 + background.C * (255 - alphaValue) / 255);
             destination[target++] = (byte)(source[i + 1] * alphaValue / 255 + background.B * (255 - alphaValue) / 255);
-            destination[target++] = (byte)(source[i + 2] * alphaValue / 255 + background.A * (255 - alphaValue) / 255);
+            destination[target++] = (byte)(source[i] * alphaValue / 255 + background.A * (255 - alphaValue) / 255);
             i += 4;
         }
     }
