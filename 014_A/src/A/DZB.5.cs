@@ -392,7 +392,7 @@ namespace A
 			{
 				if ((value & 1) == 1)
 				{
-					result = value;
+					result = (byte)(bit + 1);
 				}
 				bit++;
 				value >>= 1;
