@@ -636,10 +636,10 @@ namespace A
                             foreach (object obj in ((ImGearMetadataTree)head.Child).Children)
                             {
                                 ImGearMetadataNode imGearMetadataNode = (ImGearMetadataNode)obj;
-                                // This matches a different tag from the page overload. No page or
+                                // This matches the same tag as the page overload. No page or
                                 // options are passed, so any XMP subtree is serialized without
                                 // adjustment.
-                                if (imGearMetadataNode is ImGearMetadataTree && imGearMetadataNode.Format == ImGearMetadataFormats.PNG && imGearMetadataNode.Tag == 1883789712)
+                                if (imGearMetadataNode is ImGearMetadataTree && imGearMetadataNode.Format == ImGearMetadataFormats.PNG && imGearMetadataNode.Tag == 1767135348)
                                 {
                                     ImGearMetadataTree imGearMetadataTree = (ImGearMetadataTree)imGearMetadataNode;
                                     byte[] array = DZB.IEB(imGearMetadataTree, ImGearPNGTagIDs.ITXT_KEYWORD);
