@@ -828,10 +828,10 @@ namespace A
             B.B = CBB.G(D, 4, ABB.MSBFirst);
             B.C = D[8];
             C.XNumerator = B.A;
-            C.XDenominator = 1;
+            C.XDenominator = ((B.C != 1) ? 1 : 100);
             C.YNumerator = B.B;
-            C.YDenominator = 1;
-            C.Units = ((B.C != 1) ? ImGearResolutionUnits.Pixels : ImGearResolutionUnits.Inches);
+            C.YDenominator = ((B.C != 1) ? 1 : 100);
+            C.Units = ((B.C != 1) ? ImGearResolutionUnits.Pixels : ImGearResolutionUnits.Centimeters);
             ImGearMetadataTree MYTree = new ImGearMetadataTree(ImGearMetadataFormats.Png, (int)PNGMetadataTreeTags.pHYs_TREE);
             int w = MYTree.Children.Add(new ImGearMetadataLeaf(ImGearMetadataFormats.Png, (int)PhysChunk.X_AXIS, (uint)B.A, ImGearNativeDataTypes.INT32, false));
             int h = MYTree.Children.Add(new ImGearMetadataLeaf(ImGearMetadataFormats.Png, (int)PhysChunk.Y_AXIS, (uint)B.B, ImGearNativeDataTypes.INT32, false));
