@@ -935,8 +935,10 @@ namespace A
 
             if (root.Format == ImGearMetadataFormats.JPG)
             {
-                foreach (ImGearMetadataNode node in root.Children)
+                int index = 0;
+                while (index < root.Children.Count)
                 {
+                    ImGearMetadataNode node = root.Children[index];
                     // Only APP1 segments that contain a TIFF tree are taken out; other APP1
                     // segments are kept.
                     if (node.Tag == JpegApp1Marker && node is ImGearMetadataTree)
@@ -945,8 +947,10 @@ namespace A
                         if (segment.Children.M(ImGearMetadataFormats.TIF) != null)
                         {
                             root.Children.Remove(segment);
+                            continue;
                         }
                     }
+                    index++;
                 }
             }
         }
