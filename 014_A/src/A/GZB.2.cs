@@ -188,8 +188,9 @@ private static int RIB(ref VVB.TVB _state)
 /// </summary>
 private static byte[] SIB(byte[] _source, EZB _options)
 {
-// The scratch buffer is at least 8192 bytes and never smaller than the input.
-byte[] data = new byte[Math.Max(_source.Length, 8192)];
+// The scratch buffer is at least 8192 bytes and leaves room for incompressible input to grow,
+// plus the header and trailer.
+byte[] data = new byte[Math.Max(_source.Length + (_source.Length >> 3) + 64, 8192)];
                     
 
 UAB.O(data, (byte)0);
