@@ -2,6 +2,7 @@ using ImageGear.Core;
 using ImageGear.Formats;
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 namespace A
 {
     internal partial class GZB : LY
@@ -81,9 +82,9 @@ namespace A
             {
                 if (leaf.NativeType is ImGearNativeDataTypes && (ImGearNativeDataTypes)leaf.NativeType == ImGearNativeDataTypes.DOUBLE && leaf.Data != null && leaf.Data is double)
                 {
-                    // The double is formatted with the current culture's default ToString, so the
-                    // decimal separator depends on the thread culture.
-                    value = LBB.A(((double)leaf.Data).ToString());
+                    // The double is formatted with the invariant culture, so the decimal
+                    // separator is always a period.
+                    value = LBB.A(((double)leaf.Data).ToString(CultureInfo.InvariantCulture));
                 }
                 else
                 {
