@@ -796,8 +796,8 @@ namespace A
 
 		private static bool TryParseDouble(string text, out double value)
 		{
-			// The plain overload parses with the current culture's number format.
-			return double.TryParse(text, out value);
+			// The values are ASCII with a period decimal point, so the invariant culture is used.
+			return double.TryParse(text, System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out value);
 		}
 
 		private static byte ReadChunkByte(byte[] data, int dataLength, ref int offset, string fieldName)
