@@ -345,6 +345,7 @@ namespace A
 			else
 			{
 				base.W(B, this.G, C);
+				base.Y(2, 13);
 			}
 			Array.Copy(B, 0, this.G, 0, B[0]);
 		}
