@@ -285,9 +285,9 @@ namespace A {
 							physTree.Children.Add(new ImGearMetadataLeaf(ImGearMetadataFormats.MDFMT_PNG, (int)ImGearPNGTagIDs.PNG_TAG_PHYSY, (uint)readInfo.F, ImGearNativeDataTypes.NTDT_UINT32, false));
 							physTree.Children.Add(new ImGearMetadataLeaf(ImGearMetadataFormats.MDFMT_PNG, (int)ImGearPNGTagIDs.PNG_TAG_PHYSU, readInfo.D, ImGearNativeDataTypes.NTDT_UINT8, false));
 							state.AL.Children.Add(physTree);
-							// A unit value of 1 means per metre in PNG terms, yet it is mapped
-							// here to centimetre units.
-							state.DibInfo.G = new ImGearResolution(readInfo.E, 1, readInfo.F, 1, readInfo.D == 1 ? ImGearResolutionUnits.RESUNIT_CENTIMETER : ImGearResolutionUnits.RESUNIT_NONE);
+							// A unit value of 1 means per metre in PNG terms, so the values are
+							// divided by 100 to give centimetre units.
+							state.DibInfo.G = new ImGearResolution(readInfo.E, readInfo.D == 1 ? 100 : 1, readInfo.F, readInfo.D == 1 ? 100 : 1, readInfo.D == 1 ? ImGearResolutionUnits.RESUNIT_CENTIMETER : ImGearResolutionUnits.RESUNIT_NONE);
 						}
 						if ((readInfo.A & FlagTransparency) != 0) {
 							if ((readInfo.A & FlagPalette) != 0) {
