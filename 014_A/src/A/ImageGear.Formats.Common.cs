@@ -1057,7 +1057,7 @@ namespace A
             leaf = header.SO(ImGearTIFTagIDs.JPEGRestartInterval);
             if (leaf != null)
             {
-                int interval = SCC.WEB(leaf);
+                int interval = SCC.WEB(leaf.Data);
                 decoder.D = new MBC.MAC(XZB.S, 0, (ushort)interval);
             }
 
