@@ -65,7 +65,7 @@ namespace A
                 if (initialCodeSize == 3)
                 {
                     slot = ((int)(current & 1048320u) >> 7 | (int)(current & 1u));
-                    if (table[slot] != 0u)
+                    if (table[slot] != 0u && ((table[slot] ^ current) & 1048575u) == 0u)
                     {
                         current = ((table[slot] & 4293918720u) >> 12);
                         continue;
