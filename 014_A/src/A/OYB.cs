@@ -601,7 +601,10 @@ namespace A
       public void Dispose()
       {
         if (this.handle != IntPtr.Zero)
+        {
+          OYB.PicListFree(this.handle);
           this.handle = IntPtr.Zero;
+        }
       }
 
       internal class GYB : OYB.NYB.LYB
