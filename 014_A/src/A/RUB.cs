@@ -87,7 +87,11 @@ namespace A
 					else
 					{
 						LB(B, ref j, Z.A[1], D-i);
+						// Keeps the unwritten remainder of the run so the next row can continue
+						// it.
+						Z.A[0] -= (byte) (D-i);
 						i = D;
+						return;
 					}
 					continue;
 				}
