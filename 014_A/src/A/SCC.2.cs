@@ -427,7 +427,10 @@ namespace A
                 {
                     CBB.O((short)buffer[j], pair, 0, order);
                     destination[position + i] = pair[0];
-                    destination[position + i + step] = pair[1];
+                    if (i + step < rowLength)
+                    {
+                        destination[position + i + step] = pair[1];
+                    }
                 }
             }
             else if (header.JE[0] == 1)
