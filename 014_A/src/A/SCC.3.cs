@@ -444,7 +444,7 @@ namespace A
             result.D = entry.D;
             result.E = (int)(target.GB - targetBase);
             long gb = source.GB;
-            source.GB = (long)entry.E;
+            source.GB = (long)entry.E + sourceBase;
             var jcc = new JCC((int)sourceBase);
             jcc.M(source);
             UNB(targetBase, jcc, source, target, true);
