@@ -867,12 +867,14 @@ namespace A
 			{
 				uint offset = (uint)stream.FC();
 				System.Collections.ArrayList offsets = new System.Collections.ArrayList();
+				System.Collections.Generic.HashSet<uint> visited = new System.Collections.Generic.HashSet<uint>();
 				SCC.JCC entry = new SCC.JCC(this.baseOffset);
 				// Walks the directory chain. It stops on a zero link, an out-of-range offset,
 				// maxCount reached, or an offset already visited, which prevents infinite loops on
 				// cyclic chains.
-				while (offset != 0u && stream.KB(offset + this.baseOffset) && offsets.Count < maxCount && !offsets.Contains(offset))
+				while (offset != 0u && stream.KB(offset + this.baseOffset) && offsets.Count < maxCount && !visited.Contains(offset))
 				{
+					visited.Add(offset);
 					stream.OB(offset + this.baseOffset, RDB.Begin);
 					try
 					{
