@@ -697,8 +697,8 @@ namespace A
 								// they start at 0, 256 and 512.
 								int n = 0;
 								int redIndex = 0;
-								int greenIndex = entryCount;
-								int blueIndex = entryCount * 2;
+								int greenIndex = colorMap.GetLength(0) / 3;
+								int blueIndex = colorMap.GetLength(0) / 3 * 2;
 								if (wideValues)
 								{
 									for (n = 0; n < entryCount; n++)
