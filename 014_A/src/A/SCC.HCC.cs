@@ -241,18 +241,18 @@ namespace A {
                   break;
                case ImageGear.Formats.TIF.ImGearTIFFCompression.GROUP_3:
                   {
-                     // The two CCC codes in each branch differ by whether MJ is set; G3_2D picks
+                     // The two CCC codes in each branch differ by whether C.FC is set; G3_2D picks
                      // the 2D pair, which SP later turns into Group3Options bit 0.
                      if (B!=ImageGear.Formats.ImGearCompressions.G3_2D) {
-                        // MJ still holds the previous page's fax flag here, because it is reloaded
-                        // from C.FC only at the end of this method.
-                        if (!MJ) {
+                        // The current page's fax flag is read from C.FC, because MJ is reloaded
+                        // from it only at the end of this method.
+                        if (!C.FC) {
                            NJ = SCC.CCC.B;
                         } else {
                            NJ = SCC.CCC.C;
                         }
                      } else {
-                        if (!MJ) {
+                        if (!C.FC) {
                            NJ = SCC.CCC.D;
                         } else {
                            NJ = SCC.CCC.E;
