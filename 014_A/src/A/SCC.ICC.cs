@@ -94,7 +94,7 @@ namespace A
                                     b = (UInt32)((this.E & 0xFFFFFF) >> 16);
                                     break;
                                 case 4:
-                                    b = (UInt32)(this.E >> 24);
+                                    b = (UInt32)this.E >> 24;
                                     break;
                                 default:
                                     throw new ArgumentOutOfRangeException(GFC.B(35884),
@@ -116,7 +116,7 @@ namespace A
                                     b = (UInt32)(this.E & 0x0FFFF);
                                     break;
                                 case 2:
-                                    b = (UInt32)(this.E >> 16);
+                                    b = (UInt32)this.E >> 16;
                                     break;
                                 default:
                                     throw new ArgumentOutOfRangeException(GFC.B(35884),
@@ -472,9 +472,9 @@ namespace A
                     return null;
                 }
 
-                Int64 d = A.OB(C, RDB.ImGSeekSet);
+                Int64 d = A.OB(C + this.F, RDB.ImGSeekSet);
                 ImGearMetadataFormats e = Q(B);
-                JCC f = new JCC(0, e);
+                JCC f = new JCC(this.F, e);
                 // The shared set lets loop detection reach across nested sub-IFDs.
                 f.readOffsets = this.readOffsets;
                 f.M(A);
