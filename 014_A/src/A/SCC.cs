@@ -959,7 +959,7 @@ namespace A
 				SCC.FCC fcc = new SCC.FCC();
 				long position = stream.OB(0L, RDB.A);
 				// Scans only pageIndex + 1 pages, which is enough to reach the requested one.
-				fcc.P(stream, true, pageIndex + 1, kcc.QC);
+				fcc.P(stream, true, pageIndex + 1, kcc != null && kcc.QC);
 				if (pageIndex >= fcc.L)
 				{
 					ImGearException.ThrowError(ImGearErrorCodes.FileIndexOutOfRange, GFC.B(29544), new object[]
