@@ -107,8 +107,12 @@ namespace A
 						// delta with offset
 						if (i+Z.A[0] <= D)
 						{
-							// Skips whole bytes only, so an odd offset drops its last nibble.
-							RAB.O(B, j, Z.A[0]/2, 0);
+							// Zeroes the skipped pixels, finishing a half-filled byte first.
+							if (i%2 > 0 && Z.A[0] > 0)
+							{
+								B[j++] &= 0xf0; i++; Z.A[0]--;
+							}
+							RAB.O(B, j, (Z.A[0]+1)/2, 0);
 							i += Z.A[0];
 							j += Z.A[0]/2;
 						}
