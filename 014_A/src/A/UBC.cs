@@ -171,8 +171,8 @@ namespace A {
 			reader.OB(-4, UDB.Current);
 			int length = reader.FC();
 			ImGearMetadataTree metadata = null;
-			// A negative length, or one that runs past the reader's bound, gives null, and that
-			// null is still added as a child by the caller.
+			// A negative length, or one that runs past the reader's bound, gives null, and the
+			// caller then adds no child for it.
 			if (length >= 0 && reader.KB(reader.GB + length)) {
 				using (Stream stream = new MemoryStream(reader.LC(length), false)) {
 					metadata = YCC.O(stream);
@@ -256,7 +256,14 @@ namespace A {
 								// example, size 7 moves 8 bytes past the length field.
 								reader.OB((size%2 == 0 ? 0 : 1), UDB.Current);
 							}else if(resourceId == 1060) {
-								resource.Children.Add (ReadJpeg2000Metadata(reader));
+								long start = reader.GB;
+								ImGearMetadataTree xmp = ReadJpeg2000Metadata(reader);
+								if (xmp != null) {
+									resource.Children.Add (xmp);
+								}
+								reader.OB(start - reader.GB, UDB.Current);
+								data = reader.LC(size);
+								resource.Children.Add (new ImGearMetadataLeaf (ImGearMetadataFormats.Photoshop, 4, (object)data, (object)ImGearNativeDataTypes.Byte, false));
 								reader.OB((size%2 == 0 ? 0 : 1), UDB.Current);
 							}else {
 								data = reader.LC(size);
