@@ -669,10 +669,12 @@ namespace A
 
                 for (int i = 0; i < info.ImageCount; i++)
                 {   
-                    long offset = i * (long)IconEntrySize;
+                    long offset = IconDirectory.Size + i * (long)IconEntrySize;
 
-                    stream.OB(offset, RDB.Current);
+                    stream.OB(offset, RDB.Begin);
                     info.ReadEntry(  stream );
+                    info.Entry.BytesInResource = (UInt32)stream.FC();
+                    info.Entry.ImageOffset = (UInt32)stream.FC();
 
                     B[ i ] = (int)info.Entry.ImageOffset;
                 } 
@@ -1178,7 +1180,7 @@ namespace A
                                 destination[inputRaster.Offset + j * samples + 0] = source[j * sourceSkip + 2];
                                 destination[inputRaster.Offset + j * samples + 1] = source[j * sourceSkip + 1];
                                 destination[inputRaster.Offset + j * samples + 2] = source[j * sourceSkip + 0];
-                                destination[inputRaster.Offset + j * samples + 3] = (byte) ((transparency[j_color] & pixelMaskP) >> pixelShiftP);    //alpha - transparency
+                                destination[inputRaster.Offset + j * samples + 3] = (byte) (1 - ((transparency[j_color] & pixelMaskP) >> pixelShiftP));    //alpha - transparency
                             }
                             else
                             {
