@@ -149,10 +149,9 @@ namespace A
         {
             LBB ldib = (LBB)target;
             ImageGear.Core.ImGearArrayRef ar = ldib.GetRaster(row);
-            // Sixteen-bit rows are rebuilt as shorts using the byte order given by the constant
-            // passed here, not the stream's byte order, so the sample count is half the byte
-            // count.
-            short[] raster = RAB.C(data.Length / 2, data, 0, ABB.A);
+            // Sixteen-bit rows are rebuilt as shorts using the stream's byte order, so the sample
+            // count is half the byte count.
+            short[] raster = RAB.C(data.Length / 2, data, 0, this.stream.BC);
 
             // Set the values
             if (this.isPlanar)
@@ -426,10 +425,7 @@ namespace A
                 }
                 else
                 {
-                    if (row != this.rowsPerStrip - 1)
-                    {
-                        this.currentRow++;
-                    }
+                    this.currentRow++;
                 }
             }
         }
@@ -448,11 +444,11 @@ namespace A
             // for them and the counter is left as it was.
             if (dibRow < this.dib.Height)
             {
-                ImageGear.Core.ImGearArrayRef ar = this.info.RJ.L(this.dib, row, this.xStart, this.xCount, this.info.RJ);
+                ImageGear.Core.ImGearArrayRef ar = this.info.RJ.L(this.dib, dibRow, this.xStart, this.xCount, this.info.RJ);
 
                 int[] pixels = (int[])ar.Content;
                 GDB.S(pixels, this.rowBuffer, 0, this.rowBuffer.Length);
-                SCC.ANB(this.info, this.dib, this.rowBuffer, row, this.byteOrder);
+                SCC.ANB(this.info, this.dib, this.rowBuffer, dibRow, this.byteOrder);
 
                 Array.Copy(this.rowBuffer, 0, output, offset, this.rowBuffer.Length);
 
@@ -472,7 +468,7 @@ namespace A
 
             if (dibRow < this.dib.Height)
             {
-                ImageGear.Core.ImGearArrayRef _ar = this.info.RJ.L(this.dib, row, this.xStart, this.xCount, this.info.RJ);
+                ImageGear.Core.ImGearArrayRef _ar = this.info.RJ.L(this.dib, dibRow, this.xStart, this.xCount, this.info.RJ);
 
                 byte[] r = (byte[])_ar.Content;
                 int r_pos = _ar.Offset;
@@ -496,7 +492,7 @@ namespace A
 
             if (dibRow < this.dib.Height)
             {
-                ImageGear.Core.ImGearArrayRef _ar = this.info.RJ.L(this.dib, row, this.xStart, this.xCount, this.info.RJ);
+                ImageGear.Core.ImGearArrayRef _ar = this.info.RJ.L(this.dib, dibRow, this.xStart, this.xCount, this.info.RJ);
                 short[] r = (short[])_ar.Content;
                 int r_pos = _ar.Offset;
 
@@ -524,17 +520,17 @@ namespace A
 
             if (dibRow < this.dib.Height)
             {
-                ImageGear.Core.ImGearArrayRef ar = this.info.RJ.L(this.dib, row, this.xStart, this.xCount, this.info.RJ);
+                ImageGear.Core.ImGearArrayRef ar = this.info.RJ.L(this.dib, dibRow, this.xStart, this.xCount, this.info.RJ);
                 short[] r = (short[])ar.Content;
                 int r_pos = ar.Offset;
                 int counter2 = 0;
 
                 for (int i = 0; i < this.xCount * this.info.RJ.C.Length && counter2 < this.rowBuffer.Length; i++)
                 {
-                    // Sixteen-bit samples are always written low byte first, whatever byte order
-                    // the stream uses.
-                    output[offset + counter2++] = (byte)(r[r_pos + i] & 0xFF);
-                    output[offset + counter2++] = (byte)((r[r_pos + i] >> 8) & 0xFF);
+                    // Sixteen-bit samples are written in the byte order the stream uses.
+                    byte[] sample = RAB.A(2, new short[] { r[r_pos + i] }, 0, this.byteOrder);
+                    output[offset + counter2++] = sample[0];
+                    output[offset + counter2++] = sample[1];
                 }
 
                 this.CheckRowBoundary(dibRow, row);
