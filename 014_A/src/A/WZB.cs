@@ -182,7 +182,7 @@ namespace A
                 }
             }
 
-            byte[] profile = ReadColorProfile(dudObj.AL);
+            byte[] profile = (dudObj.AL != null) ? ReadColorProfile(dudObj.AL) : null;
             if (profile != null)
             {
                 // A bad profile only raises a warning, so the page still loads without it.
@@ -426,6 +426,7 @@ namespace A
             encoderOptions.G = jpegOptions.QB;
             encoderOptions.H = jpegOptions.RB;
             encoderOptions.I = jpegOptions.SB;
+            encoderOptions.J = jpegOptions.TB;
 
             MBC.JD(page, stream, saveOptions, encoderOptions);
         }
