@@ -618,7 +618,7 @@ namespace A
 								Dest[ArrayRef.Offset + x * channelCount + 0] = DataBuffer[x * sourceChannels + 2];
 								Dest[ArrayRef.Offset + x * channelCount + 1] = DataBuffer[x * sourceChannels + 1];
 								Dest[ArrayRef.Offset + x * channelCount + 2] = DataBuffer[x * sourceChannels + 0];
-								Dest[ArrayRef.Offset + x * channelCount + 3] = (byte)((MaskBuffer[maskIndex] & maskBit) >> maskShift);
+								Dest[ArrayRef.Offset + x * channelCount + 3] = (byte)(1 - ((MaskBuffer[maskIndex] & maskBit) >> maskShift));
 							}
 							else
 							{
@@ -834,9 +834,11 @@ namespace A
 
 				for (int i=0; i<this.header.ImageCount; i++)
 				{
-					long entryOffset = i * XWB.EntrySize;
-					A.OB(entryOffset, UDB.Current);
+					long entryOffset = GlobalHeader.Size + i * XWB.EntrySize;
+					A.OB(entryOffset, UDB.Begin);
 					this.header.ReadEntry(A);
+					this.header.Entry.BytesInRes = (uint)A.FC();
+					this.header.Entry.ImageOffset = (uint)A.FC();
 					this.B[i] = (int)this.header.Entry.ImageOffset;
 				}
 			}//Read()
