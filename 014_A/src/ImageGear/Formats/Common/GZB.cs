@@ -564,7 +564,7 @@ namespace ImageGear.Formats.Common
             {
                 ImGearMetadataLeaf iccProfileProfileMD;
                 iccProfileProfileMD =
-                    iccProfileMT.Children.L(ImGearPNGTagIDs.iCCPProfileName);
+                    iccProfileMT.Children.L(ImGearPNGTagIDs.iCCPProfile);
                 if (iccProfileProfileMD != null)
                 {
                     if (iccProfileProfileMD.Data is
