@@ -735,6 +735,11 @@ namespace ImageGear.Formats
 							{
 								this.CopyExtension( source, target );
 							}
+							else
+							{
+								SkipExtension( source, source.ReadByte() );
+								target.Seek( -1L, StreamSeekOrigin.Current );
+							}
 							break;
 						case ImageSeparator:
 							++frameIndex;
