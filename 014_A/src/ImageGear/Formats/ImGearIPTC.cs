@@ -182,10 +182,10 @@ namespace ImageGear.Formats {
       /// <summary>GetTagRecDecode given the retrieved record # and tag, get the reconciled record # and tag.  The values may be modified if the tag
       /// is a bucket.</summary>
       private static void GetTagRecDecode(IPTCTag tag, out int record, out int tagModified, out ImGearNativeDataTypes nativeType) {
-         // When no table entry matches, record is left at 999, nativeType stays Unknown and
-         // tagModified is the data length. When an entry matches, the out parameter named record
-         // receives the tag id, not the record number.
-         record = 999;
+         // When no table entry matches, record is the dataset's own tag id, nativeType stays
+         // Unknown and tagModified is the data length. When an entry matches, the out parameter
+         // named record receives the tag id, not the record number.
+         record = tag.TagId;
          nativeType = ImGearNativeDataTypes.Unknown;
          tagModified = tag.Data.Length;
          for (int i = 0; i < _tagMap.Length; ++i) {
@@ -517,15 +517,15 @@ namespace ImageGear.Formats {
                break;
          }
 
-         // Lengths below 0x80FF fit the two-byte length field as they are. Larger data gets the
-         // extended form: the length field is set to 1024 and a 4-byte big-endian length is put
-         // ahead of the data, so a 40000-byte value is written as a length field of 0x0400, then
+         // Lengths below 0x8000 fit the two-byte length field as they are. Larger data gets the
+         // extended form: the length field is set to 0x8004 and a 4-byte big-endian length is put
+         // ahead of the data, so a 40000-byte value is written as a length field of 0x8004, then
          // 00 00 9C 40, then the data.
-         if (bArray.Length < 0x80FF) {
+         if (bArray.Length < 0x8000) {
             iptc.DataLen = (short)(bArray.Length);
          } else {
             int[] st = new int[1] { (int)(bArray.Length) };
-            iptc.DataLen = 1024;
+            iptc.DataLen = unchecked((short)0x8004);
             iptc.Data = (byte[])Util.SetSizeOfArray(iptc.Data, 4);
             byte[] temp = Util.ToByteArray(4, st, 0, Endian.BigEndian);
             Array.Copy(temp, 0, iptc.Data, 0, temp.Length);
