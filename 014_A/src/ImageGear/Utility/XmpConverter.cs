@@ -1248,6 +1248,9 @@ namespace ImageGear.Utility
 				}
 			}
 
+			if (node == null)
+				return;
+
 			chunk = new ImGearMetadataTree(ImGearMetadataFormats.PNG, (int)ImGearPNGTagIDs.ITXT);
 			((ImGearMetadataTree)head.Child).Children.Add(chunk);
 
@@ -1281,6 +1284,9 @@ namespace ImageGear.Utility
 				}
 			}
 
+			if (node == null)
+				return;
+
 			extension = new ImGearMetadataTree(ImGearMetadataFormats.GIF, (int)ImGearGIFTagIDs.APPLICATION_EXTENSION);
 			((ImGearMetadataTree)head.Child).Children.Add(extension);
 
@@ -1306,6 +1312,9 @@ namespace ImageGear.Utility
 			{
 				((ImGearMetadataTree)box.Parent.Parent).Children.Remove(box.Parent);
 			}
+
+			if (node == null)
+				return;
 
 			box = new ImGearMetadataTree(type, boxTag);
 			((ImGearMetadataTree)head.Child).Children.Add(box);
