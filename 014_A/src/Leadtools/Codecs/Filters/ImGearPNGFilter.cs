@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Text;
 using ImageGear.Core;
 using ImageGear.Formats;
@@ -88,8 +89,8 @@ namespace Leadtools.Codecs.Filters
 		}
 
 		/// <summary>
-		/// Numbers are written as text using the current culture's ToString, so the decimal
-		/// separator follows the thread culture.
+		/// Numbers are written as text using the invariant culture, so the decimal
+		/// separator does not follow the thread culture.
 		/// </summary>
 		private static byte[] ConvertToGenericBuffer(ImGearMetadataTree tempCgBITree, ImGearPNGTagIDs requestedTag, string tagname)
 		{
@@ -101,7 +102,7 @@ namespace Leadtools.Codecs.Filters
 				if ((offsetLeaf.NativeType is ImGearNativeDataTypes) && ((ImGearNativeDataTypes)offsetLeaf.NativeType == ImGearNativeDataTypes.DOUBLE) &&
 					(offsetLeaf.Data != null) && (offsetLeaf.Data is double))
 				{
-					buffer = EncodeUtils.GetBytes(((double)offsetLeaf.Data).ToString());
+					buffer = EncodeUtils.GetBytes(((double)offsetLeaf.Data).ToString(CultureInfo.InvariantCulture));
 				}
 				else
 				{
