@@ -344,13 +344,13 @@ namespace EvroLia.LogicalLayout
                                 var last1 = sortedLevelList[j].SymbolList[symbolListCount - 1];
                                 if (EnumerationSymbols.GetOrder(enumeratorType, last1) == EnumerationSymbols.EnumerationTypeOrder.Precedes)
                                 {
-                                    // Inserts at an index taken from the sequence length, not at
-                                    // j.
-                                    sortedLevelList.Insert(symbolListCount - 1, levelInfo);
+                                    // Inserts directly before the existing entry of equal
+                                    // length.
+                                    sortedLevelList.Insert(j, levelInfo);
                                 }
                                 else
                                 {
-                                    sortedLevelList.Add(levelInfo);
+                                    continue;
                                 }
                                 found = true;
                                 break;
