@@ -637,7 +637,7 @@ namespace EvroLia.LogicalLayout
                 + SmallRomanNumberWithTwoRoundBrackets + "|"
                 + SmallRomanNumberWithRoundBracket + "|"
 
-                + LowerCaseAlphaWithDot + " | "
+                + LowerCaseAlphaWithDot + "|"
                 + LowerCaseAlphaWithTwoRoundBrackets + "|"
                 + LowerCaseAlphaWithRoundBracket
                 + @")(?<End>.*)";
