@@ -209,8 +209,7 @@ namespace EvroLia.LogicalLayout
          ulong count = 0;
          foreach (uint fontFamilyStyle in _fontFamilyStyleStatistics.Keys)
          {
-            // Same test as GetHandwritingCount, so both counts are always equal.
-            if (FontFamilyStyleHelper.IsHandwriting(fontFamilyStyle))
+            if (FontFamilyStyleHelper.IsMachine(fontFamilyStyle))
             {
                count++;
             }
@@ -486,9 +485,9 @@ namespace EvroLia.LogicalLayout
          
          ulong allFontFamilyStyleContributions = GetNumberOfFontFamilyStyleContributions();
          ulong unspecificFontFamilyStyleCount = 
-            GetUnspecificFontFamilyStyleCount();
-         // Both counts are sums over distinct keys: the first of weighted votes, the second of
-         // unspecific keys, so the difference mixes votes with key counts.
+            GetUnspecificFontFamilyStyleWeight();
+         // Both counts are sums of weighted votes over distinct keys: the first over all keys,
+         // the second over unspecific keys, so the difference is the specific vote weight.
          ulong specificFontFamilyStyleCount 
             = allFontFamilyStyleContributions - unspecificFontFamilyStyleCount;
 
@@ -526,6 +525,25 @@ namespace EvroLia.LogicalLayout
          return mostFrequent;
       }
               
+      /// <summary>
+      /// Sums the weighted votes of unspecific font families/styles in table
+      /// </summary>
+      /// <returns>ulong weighted votes of unspecific families/styles</returns>
+      private ulong GetUnspecificFontFamilyStyleWeight()
+      {
+         ulong weight = 0;
+         foreach (KeyValuePair<uint, ulong> entry in _fontFamilyStyleStatistics)
+         {
+            if (FontFamilyStyleHelper.IsCompletelyUnspecific(entry.Key) ||
+                FontFamilyStyleHelper.IsUnknownMachineprint(entry.Key) ||
+                FontFamilyStyleHelper.IsUnknownHandwriting(entry.Key))
+            {
+               weight += entry.Value;
+            }
+         }
+         return weight;
+      }
+
       /// <summary>
       /// Counts contributors in fontFamilyStyleStatistics
       /// </summary>
@@ -596,9 +614,8 @@ namespace EvroLia.LogicalLayout
       /// <returns>Weight factor.</returns>
       private ulong AlternativeWeight(int i, int total)
       {
-         // Positions beyond total make total - i negative; cast to ulong it wraps to a huge
-         // weight, and the check below cannot catch it because a ulong is never below zero.
-         ulong weight = (ulong)(total - i);
+         // Positions at or beyond total get weight 0.
+         ulong weight = (ulong)System.Math.Max(total - i, 0);
          if (weight < 0)
          {
             weight = 0;
