@@ -234,6 +234,11 @@ namespace EvroLia.LogicalLayout
                     {
                         clusterOpen = true;
                         this.UpdateClusterStatistics(ref result, entry);
+
+                        if (entry.Key == cluster.Max)
+                        {
+                            break;
+                        }
                     }
                 }
                 else if (clusterOpen)
@@ -263,7 +268,7 @@ namespace EvroLia.LogicalLayout
             // Average and Variance hold the running sums of count×size and count×size² until
             // AnalyzeCluster divides them.
             resultStatistics.Average += entry.Value.Count * entry.Key;
-            resultStatistics.Variance += entry.Value.Count * entry.Key * entry.Key;
+            resultStatistics.Variance += (double)entry.Value.Count * entry.Key * entry.Key;
             resultStatistics.TotalObjectCount += entry.Value.Count;
 
             // Update max and min, if necessary:
