@@ -223,6 +223,8 @@ namespace ImageGear.OCR.Forms
 
 			// ImageList and ListView are UI objects, so the bitmaps are handed to the UI thread;
 			// Invoke blocks this worker until that delegate has run.
+			try
+			{
 			listView.Invoke(new MethodInvoker(() =>
 			{
 				if (listView.SmallImageList == null)
@@ -243,6 +245,19 @@ namespace ImageGear.OCR.Forms
 				// matches both lists only while every add reaches both lists in the same order.
 				item.ImageIndex = listView.SmallImageList.Images.Count - 1;
 			}));
+			}
+			catch (ObjectDisposedException)
+			{
+				// The control was closed while the thumbnail was being made.
+				bitmap32.Dispose();
+				bitmap64.Dispose();
+			}
+			catch (InvalidOperationException)
+			{
+				// The control's handle is gone, so the thumbnail has nowhere to go.
+				bitmap32.Dispose();
+				bitmap64.Dispose();
+			}
 		}
 		#endregion
 
