@@ -130,8 +130,10 @@ namespace ImageGear.OCR.Forms
         public ImGearOcrPreprocessingSettingsControl()
         {
             // Creates the controls and attaches the handlers. No page is set yet, so OcrPage is
-            // null until a caller assigns one.
+            // null until a caller assigns one, and the controls stay disabled until then.
             InitializeComponent();
+            foreach (System.Windows.Forms.Control control in Controls)
+                control.Enabled = false;
         }
 
 
