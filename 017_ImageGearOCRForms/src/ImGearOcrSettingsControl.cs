@@ -218,6 +218,10 @@ namespace ImageGear.OCR.Forms
 
         private void buttonAddUsingLanguage_Click(object sender, EventArgs e)
         {
+            if (null == this.listBoxExistingLanguages.SelectedItem)
+            {
+                return;
+            }
             ImageGear.OCR.ImGearOCRLanguage language =
                 (ImageGear.OCR.ImGearOCRLanguage)this.listBoxExistingLanguages.SelectedItem;
             this.listBoxExistingLanguages.Items.RemoveAt(this.listBoxExistingLanguages.SelectedIndex);
@@ -227,6 +231,10 @@ namespace ImageGear.OCR.Forms
 
         private void buttonRemoveUsingLanguage_Click(object sender, EventArgs e)
         {
+            if (null == this.listBoxUsingLanguages.SelectedItem)
+            {
+                return;
+            }
             ImageGear.OCR.ImGearOCRLanguage language =
                 (ImageGear.OCR.ImGearOCRLanguage)this.listBoxUsingLanguages.SelectedItem;
             this.listBoxUsingLanguages.Items.RemoveAt(this.listBoxUsingLanguages.SelectedIndex);
@@ -288,7 +296,7 @@ namespace ImageGear.OCR.Forms
         private void textBoxLeft_TextChanged(object sender, EventArgs e)
         {
             int newValue;
-            if (!this.isUpdating && Int32.TryParse(this.textBoxLeft.Text, out newValue))
+            if (!this.isUpdating && this.listBoxZones.SelectedIndex >= 0 && Int32.TryParse(this.textBoxLeft.Text, out newValue))
             {
                 this.ocrPage.Zones[this.listBoxZones.SelectedIndex].Rect.Left = newValue;
                 this.textBoxWidth.Text = this.ocrPage.Zones[this.listBoxZones.SelectedIndex].Rect.Width.ToString();
@@ -299,7 +307,7 @@ namespace ImageGear.OCR.Forms
         private void textBoxTop_TextChanged(object sender, EventArgs e)
         {
             int newValue;
-            if (!this.isUpdating && Int32.TryParse(this.textBoxTop.Text, out newValue))
+            if (!this.isUpdating && this.listBoxZones.SelectedIndex >= 0 && Int32.TryParse(this.textBoxTop.Text, out newValue))
             {
                 this.ocrPage.Zones[this.listBoxZones.SelectedIndex].Rect.Top = newValue;
                 this.textBoxHeight.Text = this.ocrPage.Zones[this.listBoxZones.SelectedIndex].Rect.Height.ToString();
@@ -310,7 +318,7 @@ namespace ImageGear.OCR.Forms
         private void textBoxRight_TextChanged(object sender, EventArgs e)
         {
             int newValue;
-            if (!this.isUpdating && Int32.TryParse(this.textBoxRight.Text, out newValue))
+            if (!this.isUpdating && this.listBoxZones.SelectedIndex >= 0 && Int32.TryParse(this.textBoxRight.Text, out newValue))
             {
                 this.ocrPage.Zones[this.listBoxZones.SelectedIndex].Rect.Right = newValue;
                 this.textBoxWidth.Text = this.ocrPage.Zones[this.listBoxZones.SelectedIndex].Rect.Width.ToString();
@@ -321,7 +329,7 @@ namespace ImageGear.OCR.Forms
         private void textBoxBottom_TextChanged(object sender, EventArgs e)
         {
             int newValue;
-            if (!this.isUpdating && Int32.TryParse(this.textBoxBottom.Text, out newValue))
+            if (!this.isUpdating && this.listBoxZones.SelectedIndex >= 0 && Int32.TryParse(this.textBoxBottom.Text, out newValue))
             {
                 this.ocrPage.Zones[this.listBoxZones.SelectedIndex].Rect.Bottom = newValue;
                 this.textBoxHeight.Text = this.ocrPage.Zones[this.listBoxZones.SelectedIndex].Rect.Height.ToString();
@@ -331,6 +339,10 @@ namespace ImageGear.OCR.Forms
 
         private void buttonZonesAdd_Click(object sender, EventArgs e)
         {
+            if (null == this.ocrPage)
+            {
+                return;
+            }
             this.ocrPage.Zones.Add(new ImageGear.OCR.ImGearOCRZone());
             this.listBoxZones.Items.Add("Zone #" + (this.ocrPage.Zones.Count - 1));
             if (null != this.ZoneAdded)
@@ -343,6 +355,10 @@ namespace ImageGear.OCR.Forms
         private void buttonZonesRemove_Click(object sender, EventArgs e)
         {
             int lastSelectedIndex = this.listBoxZones.SelectedIndex;
+            if (lastSelectedIndex < 0)
+            {
+                return;
+            }
             this.ocrPage.Zones.RemoveAt(lastSelectedIndex);
 
             this.listBoxZones.Items.RemoveAt(lastSelectedIndex);
