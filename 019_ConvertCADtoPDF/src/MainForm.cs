@@ -154,14 +154,14 @@ namespace ConvertCADtoPDF
             String validationErrorMessage = "";
 
             //Invalid input file
-            if (!File.Exists(inputFile) || (!inputFile.EndsWith(".dwg") && !inputFile.EndsWith(".dxf") && !inputFile.EndsWith(".dgn")))
+            if (!File.Exists(inputFile) || (!inputFile.EndsWith(".dwg", StringComparison.OrdinalIgnoreCase) && !inputFile.EndsWith(".dxf", StringComparison.OrdinalIgnoreCase) && !inputFile.EndsWith(".dgn", StringComparison.OrdinalIgnoreCase)))
             {
                 validationErrorMessage = "Invalid input CAD file specified.\n";
                 pass = false;
             }
 
             //Invalid output file
-            if (outputFile.Length == 0 || !Directory.Exists(Path.GetDirectoryName(outputFile)) || !outputFile.EndsWith(".pdf"))
+            if (outputFile.Length == 0 || !OutputDirectoryExists(outputFile) || !outputFile.EndsWith(".pdf", StringComparison.OrdinalIgnoreCase))
             {
                 validationErrorMessage += "Invalid output PDF file specified.";
                 pass = false;
@@ -188,6 +188,18 @@ namespace ConvertCADtoPDF
             }
 
             return (pass);
+        }
+
+        private static bool OutputDirectoryExists(String path)
+        {
+            try
+            {
+                return Directory.Exists(Path.GetDirectoryName(path));
+            }
+            catch (ArgumentException)
+            {
+                return false;
+            }
         }
 
         private CADPDFSaveOptions BuildPDFOptions()
