@@ -114,6 +114,12 @@ namespace A {
 						}
 					}
 
+					if (header.Fields.BitOrder != 1) {
+						for (int j = 0; j < planes; ++j) {
+							ReverseBits(lines, j * stride, bytesPerLine);
+						}
+					}
+
 					ImGearArrayRef raster = dib.GetRaster(row);
 					byte[] target = (byte[]) raster.Content;
 					int index = raster.Offset;
