@@ -17,11 +17,14 @@ namespace A
         {
             if (rl_ptr == rl_length || rl_ptr == 0)
 		        {
+			        do
+			        {
 			        int s1 = FB.ReadByte();
 			        int s2 = FB.ReadByte();
 			        byte byte1 = (byte)FB.ReadByte();
 			        byte byte2 = (byte)FB.ReadByte();
 			        rl_length = (byte1 << 8) | byte2;
+			        } while (rl_length == 0);
 			        rl_ptr = 0;
 		        }
 	        if (rl_ptr > max_run)
@@ -61,6 +64,8 @@ namespace A
         
         public override void IB(byte[] A, int B, int C)
         {
+	        while (C > 0)
+	        {
 	        if (rl_ptr == max_run)
 		        {
 			        FB.WriteByte(0xFE);
@@ -71,8 +76,12 @@ namespace A
 			        rl_ptr = 0;
 		        }
 		
-	        System.Array.Copy(A, B, rl_data, rl_ptr, C);
-	        rl_ptr += C;
+	        int n = System.Math.Min(C, max_run - rl_ptr);
+	        System.Array.Copy(A, B, rl_data, rl_ptr, n);
+	        rl_ptr += n;
+	        B += n;
+	        C -= n;
+	        }
         }
 
         private int rl_length;
