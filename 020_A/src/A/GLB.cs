@@ -632,7 +632,10 @@ namespace A
             for (int row = 0; row < dib.Height; row++)
             {
                 ImGearArrayRef raster = (dib).GetRaster(row);
-                this.UncompressRLE(stream, line, line.Length, ref run, info.FileEnd);
+                if (1 == info.Header.Encoding)
+                    this.UncompressRLE(stream, line, line.Length, ref run, info.FileEnd);
+                else
+                    line = stream.LC(info.Header.BytesPerLine);
 
                 for (int x = 0; x < dib.Width; x++)
                 {
