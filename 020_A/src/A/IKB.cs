@@ -79,7 +79,7 @@ namespace A {
                 // invert if needed
                 if (holder.Header.Photometric == 0)
                     for (int x = 0; x < num; ++x)
-                        ((byte[])line.Content)[line.Offset + x] ^= 255;
+                        array[x] ^= 255;
                 // convert it
                 GDB.EB(array, 0, (byte[])line.Content, line.Offset, page.DIB.Width);
             }
