@@ -146,7 +146,7 @@ namespace A
 
 			public void ReadList(VDB stream, ref int pageIndex)
 			{
-				stream.FC();
+				FormSize = (uint)stream.FC();
 				uint chunkId = (uint)stream.FC();
 				uint position = 4u;
 				while (position < FormSize)
@@ -881,9 +881,13 @@ namespace A
 					}
 					else
 					{
-						control = (byte)(MoveBit(planeBytes[4], bit, 1) | MoveBit(planeBytes[5], bit, 0));
+						control = (planes == 8) ? (byte)(MoveBit(planeBytes[6], bit, 1) | MoveBit(planeBytes[7], bit, 0)) : (byte)(MoveBit(planeBytes[4], bit, 1) | MoveBit(planeBytes[5], bit, 0));
 					}
 					byte color = (byte)(MoveBit(planeBytes[0], bit, 0) | MoveBit(planeBytes[1], bit, 1) | MoveBit(planeBytes[2], bit, 2) | MoveBit(planeBytes[3], bit, 3));
+					if (planes == 8)
+					{
+						color |= (byte)(MoveBit(planeBytes[4], bit, 4) | MoveBit(planeBytes[5], bit, 5));
+					}
 					switch (control)
 					{
 					case 1:
@@ -891,11 +895,11 @@ namespace A
 						position++;
 						target[position] = target[position - 3];
 						position++;
-						target[position] = (byte)((color << 4) | color);
+						target[position] = (byte)((planes == 8) ? ((color << 2) | (color >> 4)) : ((color << 4) | color));
 						position++;
 						break;
 					case 2:
-						target[position] = (byte)((color << 4) | color);
+						target[position] = (byte)((planes == 8) ? ((color << 2) | (color >> 4)) : ((color << 4) | color));
 						position++;
 						target[position] = target[position - 3];
 						position++;
@@ -905,7 +909,7 @@ namespace A
 					case 3:
 						target[position] = target[position - 3];
 						position++;
-						target[position] = (byte)((color << 4) | color);
+						target[position] = (byte)((planes == 8) ? ((color << 2) | (color >> 4)) : ((color << 4) | color));
 						position++;
 						target[position] = target[position - 3];
 						position++;
@@ -976,7 +980,7 @@ namespace A
 				ImGearArrayRef raster = dib.GetRaster(y);
 				byte[] content = (byte[])raster.Content;
 				j = 0;
-				while (j < rowBytes - 3)
+				while (j < width * 3)
 				{
 					content[raster.Offset + j] = pixels[j + 2];
 					content[raster.Offset + j + 1] = pixels[j + 1];
@@ -1589,7 +1593,7 @@ namespace A
 				ImGearArrayRef raster = saveInfo.K(page.DIB, y, saveInfo);
 				byte[] source = (byte[])raster.Content;
 				int j = 0;
-				for (; j < rowBytes - 3; j += 3)
+				for (; j < width * 3; j += 3)
 				{
 					pixels[j] = source[raster.Offset + j + 2];
 					pixels[j + 1] = source[raster.Offset + j + 1];
