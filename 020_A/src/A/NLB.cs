@@ -192,7 +192,7 @@ namespace A
        if (type-4 > 0
         && infile.KB(infile.GB + type-4))
        {
-        page.Data.G     = infile.LC(type-4);
+        Array.Copy(infile.LC(type-4), page.Data.G, type-4);
         page.Data.E     = (uint)(type - 4);
        }
        else
@@ -218,9 +218,9 @@ namespace A
         is_single     = false;
 
        ushort fcount = (ushort)infile.DC();
-       if (fcount <= 32767)
+       if (fcount <= 32767 && type >= 6)
        {
-        page.Data.G   = infile.LC(type-6);
+        Array.Copy(infile.LC(type-6), page.Data.G, type-6);
         page.Data.E   = (uint)(type - 6);
         if(page.Data.E > 0)
          for(int i     = 0;
@@ -522,7 +522,7 @@ namespace A
   {
    LoadOptions loadOptions = (LoadOptions)pOptions;
    LabelPage   outpage     = new LabelPage();
-   int   _pageIdx    = -1;
+   int   _pageIdx    = 0;
 
    outpage.Data.B    = loadOptions.VerticalDpi;
    outpage.Data.G    = new byte[256];
@@ -681,6 +681,8 @@ namespace A
   // Draws the pending text at the current position.
   internal void DrawText(LabelPage page)
   {
+   if (graphics == null)
+    return;
    string       family = "Courier";
    FontStyle    fonts  = FontStyle.Regular;
 
@@ -811,7 +813,7 @@ namespace A
      }
      else if(rectype == RJB.MJB.T)
      {
-      for(ushort idx = 0; idx < fsize;)
+      for(ushort idx = 0; idx < fsize - 8;)
       {
        bool is_compr           = IsControlSequence(infile);
        if(labelpage.Data.E >= 256 || (is_compr && labelpage.Data.E > 0))
@@ -823,7 +825,7 @@ namespace A
         }
        }
        if(is_compr)
-        idx                   += (ushort)ParseControlSequences(infile, labelpage, fsize-idx);
+        idx                   += (ushort)ParseControlSequences(infile, labelpage, fsize-8-idx);
        else
        {
         byte pos              = infile.LB();
