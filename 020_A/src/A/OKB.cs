@@ -261,6 +261,7 @@ namespace A
 		public override IY RP(VDB stream, int pageIndex, bool loadMetadata, BY options)
 		{
 			PnmImageInfo info = new PnmImageInfo();
+			stream.BC = ABB.BigEndian;
 			stream.OB(0, RDB.End);
 			info.StreamLength = stream.GB;
 			stream.OB(1, RDB.SEEK_SET);
@@ -350,7 +351,7 @@ namespace A
 			magic = info.Header.MagicNumber;
 			info.Header.Width = page.DIB.Width;
 			info.Header.Height = page.DIB.Height;
-			stream.BC = ABB.LittleEndian;
+			stream.BC = ABB.BigEndian;
 			stream.IB((byte)MagicPrefix);
 			stream.IB((byte)info.Header.MagicNumber);
 			if (info.Header.MagicNumber == AsciiBitmap || info.Header.MagicNumber == AsciiGraymap || info.Header.MagicNumber == AsciiPixmap)
