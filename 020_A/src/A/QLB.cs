@@ -1295,6 +1295,7 @@ internal class QLB : LY
     byte.MaxValue,
     byte.MaxValue,
     byte.MaxValue,
+    byte.MaxValue,
     byte.MaxValue
   };
 
@@ -1533,6 +1534,10 @@ internal class QLB : LY
       }
       long start = stream.GB;
       length = stream.LB();
+      if (length == 0)
+      {
+        break;
+      }
       byte code = stream.LB();
       chained = true;
       switch (code)
@@ -1880,7 +1885,7 @@ internal class QLB : LY
     pageInfo.D.F = QLB.EbcdicToAscii;
     pageInfo.D.O = System.Drawing.Color.FromArgb(0, 0, 0);
     pageInfo.D.N = false;
-    int pageCounter = -1;
+    int pageCounter = 0;
     stream.BC = (DBB)1;
     bool reading = true;
     UJB.PJB fieldType;
@@ -1890,6 +1895,10 @@ internal class QLB : LY
       fieldType = (UJB.PJB)stream.FC();
       short reserved = stream.DC();
       long start = stream.GB;
+      if (fieldLength < 8)
+      {
+        break;
+      }
       if (fieldType == UJB.PJB.M)
       {
         this.ReadTextDescriptor(stream, pageInfo);
