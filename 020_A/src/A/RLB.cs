@@ -548,9 +548,9 @@ namespace A
                 for (int j = 0; j < width; j += 4)
                 {
                     int pixel = j / 4 * 3;
-                    data[raster.Offset + pixel + 0] = buffer[j + 1];
+                    data[raster.Offset + pixel + 0] = buffer[j + 3];
                     data[raster.Offset + pixel + 1] = buffer[j + 2];
-                    data[raster.Offset + pixel + 2] = buffer[j + 3];
+                    data[raster.Offset + pixel + 2] = buffer[j + 1];
                 }
             }
         }
