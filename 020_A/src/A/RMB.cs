@@ -303,7 +303,7 @@ namespace A
 			{
 				for (int i = 0; i < info.Tga.Header.IdLength; i++)
 				{
-					stream.IB(parameters.ImageId[i]);
+					stream.IB(i < parameters.ImageId.Length ? parameters.ImageId[i] : (byte)0);
 				}
 			}
 			ImGearRGBQuad[] palette = format.B.B;
@@ -544,7 +544,7 @@ namespace A
 			{
 				saveParameters.UseRle = false;
 			}
-			if (compression != (ImGearCompressions)1)
+			if (compression != (ImGearCompressions)1 && compression != (ImGearCompressions)8)
 			{
 				ImGearException.ThrowError((ImGearErrorCodes)2, MOB.B(7503));
 			}
@@ -941,7 +941,7 @@ namespace A
 				switch (info.Tga.Header.ColorMapEntrySize)
 				{
 				case 8:
-					palette = new ImGearRGBQuad[2];
+					palette = new ImGearRGBQuad[count];
 					for (int k = info.Tga.Header.ColorMapStart; k < count; k++)
 					{
 						palette[k].Red = palette[k].Green = palette[k].Blue = data[position];
@@ -953,7 +953,7 @@ namespace A
 					for (int j = info.Tga.Header.ColorMapStart; j < count; j++)
 					{
 						palette[j].Blue = (byte)((data[position + 1] & 0x3E) << 2);
-						palette[j].Green = (byte)(((data[position] & 7) << 5) | ((data[position + 1] & 0xA0) >> 3));
+						palette[j].Green = (byte)(((data[position] & 7) << 5) | ((data[position + 1] & 0xC0) >> 3));
 						palette[j].Red = (byte)(data[position] & 0xF8u);
 						position += 2;
 					}
@@ -1136,7 +1136,7 @@ namespace A
 					short[] values = RAB.C(row.Length / 2, row, 0, (ABB)0);
 					if (rightToLeft)
 					{
-						for (int x = 0; x < pageInfo.Tga.Header.Width; x++)
+						for (int x = 0; x < pageInfo.Tga.Header.Width / 2; x++)
 						{
 							short swap = values[pageInfo.Tga.Header.Width - x - 1];
 							values[pageInfo.Tga.Header.Width - x - 1] = values[x];
