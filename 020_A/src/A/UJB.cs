@@ -579,6 +579,11 @@ namespace A
                 ushort length = (ushort)stream.DC();
                 fieldId = (UJB.PJB)stream.FC();
                 stream.DC();
+                // A field must cover its own header, and a descriptor must also cover its 9-byte body.
+                if (length < 8 || (fieldId == UJB.PJB.E && length < 17))
+                {
+                    throw new System.IO.InvalidDataException();
+                }
                 if (fieldId != UJB.PJB.E)
                 {
                     if (fieldId != UJB.PJB.C)
