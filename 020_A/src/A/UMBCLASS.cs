@@ -924,7 +924,7 @@ namespace A
                 dic.I = false;
             }
 
-            if (compression != ImGearCompressions.Uncompressed)
+            if (compression != ImGearCompressions.Uncompressed && compression != ImGearCompressions.Rle)
             {
                 ImGearException.ThrowError(ImGearErrorCodes.WrongCompressionType,
                     POB.B(7503));
@@ -1482,7 +1482,7 @@ namespace A
                 switch (fileInfo.D.A.F)
                 {
                     case 8:
-                        palette = new ImGearRGBQuad[2];
+                        palette = new ImGearRGBQuad[count];
                         for (int i = fileInfo.D.A.D; i < count; i++)
                         {
                             palette[i].Red = palette[i].Green = palette[i].Blue = cd[hd];
@@ -1740,17 +1740,17 @@ namespace A
                         }
                     case 32:
                         {
-                            int source = fileInfo.D.A.I - 1;
+                            int source = fileInfo.D.A.I * 4 - 1;
                             int target = 0;
                             int forward = 0;
                             for (int x = 0; x < fileInfo.D.A.I; x++)
                             {
                                 if (rightToLeft)
                                 {
-                                    bytes[raster.Offset + target] = buffer[source];
-                                    bytes[raster.Offset + target + 1] = buffer[source - 1];
-                                    bytes[raster.Offset + target + 2] = buffer[source - 2];
-                                    bytes[raster.Offset + target + 3] = buffer[source - 3];
+                                    bytes[raster.Offset + target] = buffer[source - 1];
+                                    bytes[raster.Offset + target + 1] = buffer[source - 2];
+                                    bytes[raster.Offset + target + 2] = buffer[source - 3];
+                                    bytes[raster.Offset + target + 3] = buffer[source];
                                     source -= 4;
                                 }
                                 else
