@@ -174,9 +174,9 @@ namespace A
 			// whatever the data offset says.
 			pFmtOpts.Header.UNUSED2 = stream.LC(32);	/* unused 32 bytes                        */
 
-			// Only files whose run-length data carries an 8-bit magnitude are accepted; the
-			// one-bit variant is refused with a bad-value error.
-			if (pFmtOpts.Header.IS_MAG_PRESENT_IN_RLD == 0)
+			// Only one-bit files are accepted; run-length data carrying an 8-bit magnitude is
+			// refused with a bad-value error.
+			if (pFmtOpts.Header.IS_MAG_PRESENT_IN_RLD != 0)
 			{
 				ImageGear.Core.ImGearException.ThrowError(ImageGear.Core.ImGearErrorCodes.GE_BAD_VALUE, MOB.B(6025), 32, pFmtOpts.Header.IS_MAG_PRESENT_IN_RLD);
 			}
