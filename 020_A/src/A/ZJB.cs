@@ -213,9 +213,10 @@ namespace A
 
 			// set the DPI
 			ImageGear.Core.ImGearResolution resolution = new ImageGear.Core.ImGearResolution(ImageGear.Core.ImGearResolutionUnits.INCH);
-			// The header's resolution fields are not used here, so the page always gets a
-			// resolution of zero over one in both directions.
-			resolution.XNumerator = resolution.YNumerator = 0;
+			// The header's resolution fields give the page resolution in pixels per inch,
+			// over a denominator of one in both directions.
+			resolution.XNumerator = pFmtOpts.Header.X_RESOLUTION;
+			resolution.YNumerator = pFmtOpts.Header.Y_RESOLUTION;
 			resolution.XDenominator = resolution.YDenominator = 1;
 			matPage.DIB.ImageResolution = resolution;
 
