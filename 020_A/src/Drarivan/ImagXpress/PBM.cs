@@ -88,6 +88,21 @@ namespace Drarivan.ImagXpress
                 }
                 return result;
             }
+
+            public int ReadDigit()
+            {
+                int result = 0;
+                while (mCurrent < '0' || (mCurrent > '9' && mFile.StreamPosition < mEnd))
+                {
+                    mCurrent = mFile.ReadByte();
+                }
+                if (mCurrent >= '0' && mCurrent <= '9')
+                {
+                    result = mCurrent - '0';
+                    mCurrent = mFile.StreamPosition < mEnd ? mFile.ReadByte() : (byte)0;
+                }
+                return result;
+            }
 		}
 
 		private struct HeaderInfo
@@ -726,7 +741,7 @@ namespace Drarivan.ImagXpress
                     byte bits = 0;
                     while (x < dib.Width)
                     {
-                        int c = bsr.ReadDecimal();
+                        int c = bsr.ReadDigit();
                         bits <<= 1;
                         if (c == 0)
                         {
