@@ -154,12 +154,12 @@ internal class GemFormat : LY {
      case 4:
       header.ReadRaster = new GemFormat.RasterReader(this.ReadPlanar4);
       header.CL[0].Red = 255; header.CL[1].Red = 255; header.CL[2].Red = 000;
-       header.CL[4].Red = 000; header.CL[5].Red = 255; header.CL[6].Red = 000;
+       header.CL[3].Red = 255; header.CL[4].Red = 000; header.CL[5].Red = 255; header.CL[6].Red = 000;
        header.CL[7].Red = 218; header.CL[8].Red = 109; header.CL[9].Red = 182;
        header.CL[10].Red = 000; header.CL[11].Red = 182; header.CL[12].Red = 000;
        header.CL[13].Red = 182; header.CL[14].Red = 000; header.CL[15].Red = 000;
       header.CL[0].Green = 255; header.CL[1].Green = 000; header.CL[2].Green = 255;
-       header.CL[4].Green = 000; header.CL[5].Green = 000; header.CL[6].Green = 255;
+       header.CL[3].Green = 255; header.CL[4].Green = 000; header.CL[5].Green = 000; header.CL[6].Green = 255;
        header.CL[7].Green = 218; header.CL[8].Green = 109; header.CL[9].Green = 000;
        header.CL[10].Green = 182; header.CL[11].Green = 182; header.CL[12].Green = 000;
        header.CL[13].Green = 000; header.CL[14].Green = 182; header.CL[15].Green = 000;
@@ -217,13 +217,13 @@ internal class GemFormat : LY {
    while (row<((ImGearPage)page).DIB.Height)
    {
     decoder.DB(stream, data, 0, ((ImGearPage)page).DIB.Width);
-    for (int repeat=0;repeat<decoder.LineRepeat;repeat++)
+    for (int repeat=0;repeat<decoder.LineRepeat && row<((ImGearPage)page).DIB.Height;repeat++)
     {
      int[] lengths = GDB.O(dib.Width);
      GDB.R(data, 0, lengths, dib.Width);
      dib.D[row] = GDB.P(lengths);
+     row++;
     }
-    row++;
    }
   }
   private void ReadPlanar4(ImGearRasterPage page, VDB stream, GemFormat.GemHeader header) {
@@ -464,7 +464,7 @@ internal abstract class GemRleDecoder : TZ {
        if (code == 0) {
         code = stream.LB();
         if (code == 255) {
-         this.LineRepeat = (byte) (code + 1);
+         this.LineRepeat = stream.LB();
         }
         else {
          ImGearException.ThrowError(ImGearErrorCodes.IMG_ERR_INVALIDFILEFORMAT, MOB.B (3910));
