@@ -62,7 +62,7 @@ namespace ImageGear.Formats.Advanced
             // capitals. Any change to the constant or the casing has to keep this comparison
             // consistent.
             String s = EmbHelper.GetString(hdr).ToLower();
-            if (s.IndexOf(szIMBOptData) >= 0)
+            if (s.IndexOf(szIMBOptData.ToLower()) >= 0)
             {
                 stream.Seek(HEADER_SIZE, SeekOrigin.Begin);
                 hdr = stream.ReadByte(2);
