@@ -626,7 +626,7 @@ namespace ImageGear.Formats.Advanced
             {
                 ImGearArrayRef quad = bitonal_dib.GetRaster(i);
                 stream.MB( line, 0, stride );
-                if ( hdr.Fields.BitmapBitOrder != DOB_MSB_FIRST )
+                if ( hdr.Fields.BitmapBitOrder != DOB_MSB_FIRST && hdr.Fields.BitsPerPixel < 8 )
                 {
                     ReverseBits( line, 0, stride );
                 }
@@ -723,7 +723,7 @@ namespace ImageGear.Formats.Advanced
                         SwapBytes( hdr.Fields.BitsPerPixel, line, 0, stride );
                     }
 
-                    if ( hdr.Fields.BitmapBitOrder != DOB_MSB_FIRST )
+                    if ( hdr.Fields.BitmapBitOrder != DOB_MSB_FIRST && hdr.Fields.BitsPerPixel < 8 )
                     {
                         ReverseBits( line, 0, stride );
                     }
@@ -812,6 +812,10 @@ namespace ImageGear.Formats.Advanced
                 case DOB_XY_PIXMAP:
                 case DOB_Z_PIXMAP:
                     hdr.LoadRaster = SelectLoadRaster( hdr.Fields.PixmapFormat, hdr.Fields.PixmapDepth );
+                    if ( hdr.LoadRaster == null )
+                    {
+                        ImGearException.ThrowError( ERROR_BAD_PARAMETER, POB.B(12672), XWD_FORMAT_ID, (Int32)hdr.Fields.PixmapDepth );
+                    }
                     if ( hdr.Fields.PixmapDepth == 1 )
                     {
                         colorSpace = new ImGearColorSpace( COLOR_SPACE_I );
