@@ -484,9 +484,9 @@ namespace A
                 {
                     ImGearException.ThrowError(ImGearErrorCodes.IMG_ERR_COMPRESSION_NOT_SUPPORTED, string.Empty, 6, (int)compression);
                 }
-                // JP moves the position to 0 before PrepareAppend runs, and PrepareAppend finds
-                // its own way to the end.
-                if (mode != ImGearSavingModes.IMG_SAVEMODE_CREATE && JP(stream) && !PrepareAppend(stream))
+                // JP leaves the position where its reads stopped, so a stream that is no
+                // recognised document is written from 0; PrepareAppend finds its own way to the end.
+                if (mode != ImGearSavingModes.IMG_SAVEMODE_CREATE && !(JP(stream) && PrepareAppend(stream)))
                 {
                     long position = stream.OB(0L, RDB.Begin);
                 }
