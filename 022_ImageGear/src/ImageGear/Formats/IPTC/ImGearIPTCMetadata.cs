@@ -2387,12 +2387,12 @@ namespace ImageGear.Formats.IPTC
         }
 
         /// <summary>
-        /// Accepts only a single character from goodChars. "p" gives Evening, and every other
-        /// accepted character keeps the Morning default.
+        /// Accepts only a single character from goodChars. "p" gives Evening, "b" gives Both, and
+        /// "a" keeps the Morning default.
         /// </summary>
         internal ImGearIPTCObjectCycle? ToObjectCycle(string s)
         {
-            string goodChars = "ap";
+            string goodChars = "apb";
             if (s == null)
                 return null;
             if (s.Length > 1)
@@ -2467,7 +2467,7 @@ namespace ImageGear.Formats.IPTC
         internal ImGearIPTCImageType? ToImageType(string s)
         {
             string goodComps = "01";
-            string goodColr = "0001236789:;?@ABC";
+            string goodColr = "000123456789:;?@ABC";
             if (s == null)
                 return null;
             if (s.Length < 2)
@@ -2645,7 +2645,7 @@ namespace ImageGear.Formats.IPTC
         /// </summary>
         internal ImGearIPTCAudioType? ToAudioType(string s)
         {
-            string goodConts = "012345:?";
+            string goodConts = "012345:?W";
             if (s == null)
                 return null;
             if (s.Length < 2)
@@ -2739,7 +2739,7 @@ namespace ImageGear.Formats.IPTC
         }
 
         /// <summary>
-        /// Needs at least 16 bytes. The bytes are turned into a hex string, and only its first 16
+        /// Needs at least 8 bytes. The bytes are turned into a hex string, and only its first 16
         /// characters are parsed: 6 for the device, 8 for the date and 2 for the number. That uses
         /// the hex of the first 8 bytes.
         /// </summary>
@@ -2747,7 +2747,7 @@ namespace ImageGear.Formats.IPTC
         {
             if (b == null)
                 return null;
-            if (b.Length < 16)
+            if (b.Length < 8)
                 return null;
             string s = ImGearCTools.Utils.HexStringFromArray(b);
             ImGearIPTCPictureNumber pn = new ImGearIPTCPictureNumber();
