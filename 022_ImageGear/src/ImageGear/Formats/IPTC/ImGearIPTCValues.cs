@@ -138,7 +138,7 @@ namespace ImageGear.Formats.IPTC
 
     public override String ToString()
     {
-      return string.Format("{00:000}{01}", Convert.ToInt32(Number).ToString("000"), Name); //NOT TRANSLATABLE
+      return string.Format("{0}:{1}", Convert.ToInt32(Number).ToString("000"), Name); //NOT TRANSLATABLE
     }
   }
   //====================================================
