@@ -72,10 +72,9 @@ namespace ImageGear.Formats.XMP
 		{
 			ImGearXMPReal real;
             double doubleValue;
-            // The current culture is tried first, then the invariant culture, so "1.5" parses even
-            // where ',' is the decimal separator. With a culture that uses '.' for grouping, the
-            // first attempt can succeed with a different value. Null gives null.
-            if (Double.TryParse(value, out doubleValue) || Double.TryParse(value, NumberStyles.Float, CultureInfo.InvariantCulture, out doubleValue))
+            // The invariant culture is tried first, then the current culture, so "1.5" parses even
+            // where ',' is the decimal separator or '.' is the group separator. Null gives null.
+            if (Double.TryParse(value, NumberStyles.Float, CultureInfo.InvariantCulture, out doubleValue) || Double.TryParse(value, out doubleValue))
 			{
 				real = new ImGearXMPReal(doubleValue);
 			}
