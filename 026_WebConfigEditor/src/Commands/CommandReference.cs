@@ -12,9 +12,20 @@ namespace WebConfigEditor.Commands
     public class CommandReference : Freezable, ICommand
     {
         private EventHandler _canExecuteChangedHandler;
+        private readonly EventHandler _commandCanExecuteChangedHandler;
         public CommandReference()
             : base()
         {
+            _commandCanExecuteChangedHandler = OnCommandCanExecuteChanged;
+        }
+
+        private void OnCommandCanExecuteChanged(object sender, EventArgs e)
+        {
+            EventHandler handler = _canExecuteChangedHandler;
+            if (handler != null)
+            {
+                handler(sender, e);
+            }
         }
 
         public static readonly DependencyProperty CommandProperty =
@@ -84,15 +95,15 @@ namespace WebConfigEditor.Commands
             var oldCommand = eventArgs.OldValue as ICommand;
             var newCommand = eventArgs.NewValue as ICommand;
 
-            // Moves the handlers held at this moment from the old command to the new one.
+            // Moves the forwarding handler from the old command to the new one.
             if (oldCommand != null)
             {
-                oldCommand.CanExecuteChanged -= commandReference._canExecuteChangedHandler;
+                oldCommand.CanExecuteChanged -= commandReference._commandCanExecuteChangedHandler;
             }
 
             if (newCommand != null)
             {
-                newCommand.CanExecuteChanged += commandReference._canExecuteChangedHandler;
+                newCommand.CanExecuteChanged += commandReference._commandCanExecuteChangedHandler;
             }
         }
     }
