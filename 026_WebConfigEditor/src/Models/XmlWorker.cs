@@ -160,7 +160,7 @@ namespace WebConfigEditor.Models
 
         /// <summary>
         /// Returns the first match, or null if there is none. Any element that has attributes but
-        /// lacks attributeName throws a NullReferenceException.
+        /// lacks attributeName is skipped.
         /// </summary>
         protected IXPathNavigable GetElement(string path, string attributeName, string attributeValue)
         {
@@ -170,7 +170,7 @@ namespace WebConfigEditor.Models
                 {
                     if (element.Attributes.Count > 0)
                     {
-                        if (element.Attributes[attributeName].Value == attributeValue)
+                        if (element.Attributes[attributeName] != null && element.Attributes[attributeName].Value == attributeValue)
                         {
                             return element;
                         }
