@@ -547,10 +547,11 @@ namespace A {
 			int				length = this.OC(text);
 			int				count;
 			int				size = 0;
+			int				lengthBytes = (length < 255) ? 1 : 3;
 			switch(command) {
 			case	16512:					// text
 				WriteCommand(output,16512,31);
-				count = 2 * this.KC() + 2 + 1 + length;
+				count = 2 * this.KC() + 2 + lengthBytes + length;
 				count += count % 2;
 				WriteWord(output,(ushort)count);
 				size += WriteVdc(output,x);
@@ -559,7 +560,7 @@ namespace A {
 			case	16544:					// restricted text
 			{
 				WriteCommand(output,16544,31);
-				count = 2 * this.KC() + 2 * this.KC() + 2 + 1 + length;
+				count = 2 * this.KC() + 2 * this.KC() + 2 + lengthBytes + length;
 				count += count % 2;
 				WriteWord(output,(ushort)count);
 
@@ -583,7 +584,7 @@ namespace A {
 			}
 			case	16576:					// append text
 				WriteCommand(output,16576,31);
-				count = 2 + length + 1;
+				count = 2 + length + lengthBytes;
 				count += count % 2;
 				WriteWord(output,(ushort)count);
 				break;
@@ -591,9 +592,14 @@ namespace A {
 
 			WriteWord(output,(ushort)((isFinal) ? 1 : 0));
 
-			// The count is a single byte, so text must be shorter than 255 bytes to stay within
-			// the short string form.
-			size += WriteByte(output,(byte)length);
+			// The count is a single byte for text shorter than 255 bytes; longer text uses the
+			// long string form, a 255 count byte followed by a 16-bit length word.
+			if (length < 255) {
+				size += WriteByte(output,(byte)length);
+			} else {
+				size += WriteByte(output,255);
+				size += WriteWord(output,(ushort)length);
+			}
 			output.IB(text,0,length);
 			size += length;
 
@@ -746,6 +752,7 @@ namespace A {
 										// Get SPD
 										LPD.VC(symbol,ref flags);
 										if ((flags & AttrLinePattern) == 0) {
+											entity = stack.Get(o);
 											continue;
 										}
 
@@ -813,6 +820,7 @@ namespace A {
 										// Get SPD
 										LPD.VC(symbol,ref flags);
 										if ((flags & AttrFillPattern) == 0) {
+											entity = stack.Get(o);
 											continue;
 										}
 
@@ -918,6 +926,7 @@ namespace A {
 						// Only a symbol color flagged ColorEmpty ends the context search; any
 						// other value keeps looking outwards.
 						if ((!hasColor) || (found.m_flags != ColorEmpty)) {
+							entity = stack.Get(o);
 							continue;
 						}
 
@@ -1146,7 +1155,7 @@ namespace A {
 					// Undoes the ++ below so the font that did not fit is counted again for the
 					// new partition.
 					index--;
-					pending = 0;
+					pending = -1;
 					total = 0;
 				} else {
 					total += length;
@@ -1764,9 +1773,9 @@ namespace A {
 					}
 
 					if (shift != this.F.D.N) {
-						this.F.D.N = (short)n;
+						this.F.D.N = (short)shift;
 						WriteCommand(output,21824,2);
-						WriteWord(output,(ushort)n);
+						WriteWord(output,(ushort)shift);
 					}
 					LPD.TQ(entity,ref alignPoint);
 					deltaWidth = cosA * alignPoint.m_x - sinA * alignPoint.m_y;
@@ -2310,7 +2319,7 @@ namespace A {
 					start = (int)output.GB;
 					output.OB(2,RDB.SEEK_CUR);
 					for(v = 0;v < vCount;v++) {
-						LPD.HJ(entity,uCount,vCount,ref point);
+						LPD.HJ(entity,u,v,ref point);
 						this.FlushPartition(output,pointSize,ref start,ref size);
 						float			x = point.m_x;
 						float			y = point.m_y;
@@ -2330,7 +2339,7 @@ namespace A {
 					output.OB(2,RDB.SEEK_CUR);
 					for(u = 0;u < uCount;u++) {
 						this.FlushPartition(output,pointSize,ref start,ref size);
-						LPD.HJ(entity,uCount,vCount,ref point);
+						LPD.HJ(entity,u,v,ref point);
 						float			x = point.m_x;
 						float			y = point.m_y;
 						float			z = point.m_z;
