@@ -104,8 +104,8 @@ namespace A
 		}
 
 		/// <summary>
-		/// Only the first page is written, and only when it carries an SVG item. Otherwise nothing
-		/// is saved and no error is raised.
+		/// Only the first page is written. An attached SVG item is written directly; otherwise the
+		/// page saves itself as SVG.
 		/// </summary>
 		public override void OP(ImGearDocument document, VDB B, int index, ImGearCompressions C, ImGearSavingModes D, ImGearSaveOptions E, BY cZ)
 		{
@@ -122,6 +122,10 @@ namespace A
 			if (null != item)
 			{
 				item.NF(B);
+			}
+			else
+			{
+				page.AC(B, index, (int)D, (int)ImGearFormats.RT_SVG);
 			}
 		}
         #endregion Virtual Methods
