@@ -266,6 +266,14 @@ namespace A
                     int nBufSize = 0;
                     // The Width option is passed as the output format argument.
                     int result = U3DNativeMethods.U3D_write_dotnet(ptrVectorDocument, tmpCZ.Width, ref ptrOutBuf, ref nBufSize);
+                    if (result != 0)
+                    {
+                        int nErrCode = 0;
+                        byte[] lpDescription = new byte[1024];
+                        U3DNativeMethods.U3D_get_error((U3DNativeMethods.U3D_get_error_count() - 1), ref nErrCode, lpDescription, lpDescription.Length);
+                        ImGearException.ThrowError(ImGearErrorCodes.RT_SHARPVECT_FAILED, EPD.B(lpDescription));
+                        return;
+                    }
                     byte[] buf = new byte[nBufSize];
                     // The native buffer is copied into managed memory before being destroyed, so
                     // it must not be used after U3DBUF_destroy.
