@@ -394,7 +394,7 @@ internal class SQD {
 		if (buffer[position] == (byte)EscapeChar) {
 			if (buffer[position + 1] == (byte)'%') {
 				for(int signature = 0; signature < pclSignatures.Length; signature++) {
-					if (MatchesAt(buffer, position, pclSignatures[signature])) {
+					if (MatchesAt(buffer, position + 2, pclSignatures[signature])) {
 						if (signature == 0) {
 							char[] line = new char[length - position];
 							int offset, end;
@@ -567,7 +567,7 @@ internal class SQD {
 			// and Rotate swaps it.
 			this.B = this.C;
 			// For a specific page, drawing stays off until NextPage reaches it.
-			if (H != 0)
+			if (H != 0 && H != 0xffff)
 				IB = true;
 		}
 
@@ -1419,7 +1419,7 @@ internal class SQD {
 						// The current position is added as a start vertex when the pen was up
 						// before or a new polyline was made. A polygon already holding the last
 						// point does not get it twice.
-						if (NB == true || PB == 0) {
+						if (NB == false || PB == 0) {
 							code = JPD.CQ(vertices, ref index);
 							vertex.m_point.m_x = TB;
 							vertex.m_point.m_y = UB;
@@ -1746,8 +1746,11 @@ internal class SQD {
 
 				code = JPD.CQ(vertices, ref index);
 
-				ArcEndOffset(centerX, centerY, startAngle, endAngle, ref vertex.m_point.m_x,
+				ArcEndOffset(radius, radius, startAngle, endAngle, ref vertex.m_point.m_x,
 					ref vertex.m_point.m_y, ref vertex.m_point.m_z);
+				vertex.m_point.m_x += TB;
+				vertex.m_point.m_y += UB;
+				code = JPD.BQ(vertices, index, ref vertex);
 			} else {
 				code = JPD.HN(this.A, ImGearVectEntities.ARC, "", ref arc);
 				code = JPD.CF(block, arc);
@@ -2853,7 +2856,7 @@ internal class SQD {
 			code = JPD.HN(this.A, ImGearVectEntities.ARC, "", ref arc);
 			code = JPD.CF(block, arc);
 
-			code = JPD.BP(arc, CreateLineStyle());
+			code = JPD.BP(arc, CreateFillPattern());
 			color = CurrentPenColor();
 			code = JPD.ZO(arc, ref color);
 
@@ -2922,7 +2925,7 @@ internal class SQD {
 			height = -height;
 		}
 
-		L.F = (float)Math.Atan2(width * rise, height * run);
+		L.F = (float)Math.Atan2(height * rise, width * run);
 	}
 
 	/// <summary>
