@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using ImageGear.Core;
 using ImageGear.Vector;
 
@@ -1014,8 +1015,8 @@ namespace A
             // 100 is the solid-line value. CreateLineStyle turns it into pattern 0.
             this.Z = 100;
             this.AB = 100;
-            this.BB = 0.04f;
-            this.CB = 0.04f;
+            this.BB = 0.04f * (float)Math.Sqrt((double)DefaultPlotWidth * DefaultPlotWidth + (double)DefaultPlotHeight * DefaultPlotHeight);
+            this.CB = this.BB;
             this.DB = true;
             this.EB = DefaultPenWidth;
         }
@@ -1115,15 +1116,15 @@ namespace A
             int command;
             int commandCount = 0;
             int position = 0;
-            // A stream shorter than 256 bytes gives a shorter buffer. The look-ahead reads below
-            // (position + 1 up to position + 3) can then run past its end and throw.
+            // A stream shorter than 256 bytes fills only part of the buffer. The buffer is padded
+            // with zeros past the bytes read, so the look-ahead reads below stay inside it.
             int length = (reader.JB < 256L) ? ((int)reader.JB) : 256;
-            byte[] buffer = new byte[length];
+            byte[] buffer = new byte[length + 256];
             reader.MB(buffer, 0, length);
             reader.OB(0L, RDB.Begin);
             byte labelTerminator = 0;
 
-            // Leading spaces are ignored. A buffer made only of spaces runs the index off the end.
+            // Leading spaces are ignored. The zero padding ends the scan on a buffer of spaces.
             while (buffer[position] == 32)
             {
                 position++;
@@ -1856,7 +1857,7 @@ namespace A
                 this.tokenBuffer[i] = '\0';
                 try
                 {
-                    value = (float)Convert.ToDouble(UQD.TerminatedString(this.tokenBuffer));
+                    value = (float)Convert.ToDouble(UQD.TerminatedString(this.tokenBuffer), CultureInfo.InvariantCulture);
                     if (c == ',' || c == ' ')
                     {
                         result = UQD.NumberStatus.Separated;
@@ -2127,6 +2128,11 @@ namespace A
                     }
                 }
 
+                if (length == 1)
+                {
+                    length = 0;
+                    continue;
+                }
                 this.tokenBuffer[length - 1] = '\0';
                 length = 0;
                 if (readingKey)
@@ -3623,8 +3629,8 @@ namespace A
                 LPD.GF(this.B, ref parent);
                 LPD.HN(this.A, ImGearVectEntities.ARC, "", ref wedge);
                 LPD.CF(parent, wedge);
-                // The fill is set from CreateLineStyle, not CreateFillStyle.
-                LPD.BP(wedge, this.CreateLineStyle());
+                // The fill is set from CreateFillStyle.
+                LPD.BP(wedge, this.CreateFillStyle());
                 color = this.CurrentPenColor();
                 LPD.ZO(wedge, ref color);
                 center.m_x = this.TB;
@@ -3676,8 +3682,8 @@ namespace A
         }
 
         /// <summary>
-        /// Direction relative to the scaled area. Run and rise are weighted by the area's height
-        /// and width before atan2.
+        /// Direction relative to the scaled area. Run and rise are weighted by the area's width
+        /// and height before atan2.
         /// </summary>
         private void SetRelativeDirection(VDB reader)
         {
@@ -3695,7 +3701,7 @@ namespace A
             {
                 height = -height;
             }
-            this.L.F = (float)Math.Atan2((double)(width * rise), (double)(height * run));
+            this.L.F = (float)Math.Atan2((double)(height * rise), (double)(width * run));
         }
 
         /// <summary>
