@@ -641,6 +641,7 @@ namespace A
             {
                 width = height;
             }
+            height = width;
             int mode = this.U;
             switch (mode)
             {
@@ -726,9 +727,9 @@ namespace A
                             value.E = 0U;
                             this.ReadBits(reader, bits, buffer);
                             value.C = buffer[0];
-                            value.D = buffer[1];
+                            value.B = buffer[1];
                             value.A = buffer[2];
-                            value.B = buffer[3];
+                            value.D = buffer[3];
                             result = (int)value.E;
                             if (result >= 8388608)
                             {
@@ -1909,9 +1910,10 @@ namespace A
             while (reader.GB - start < (long)length)
             {
                 ushort flag = (ushort)this.ReadInt16(reader);
+                ushort flagValue = (ushort)this.ReadInt16(reader);
                 if (flag < 18)
                 {
-                    this.OB[(int)flag] = (ushort)this.ReadInt16(reader);
+                    this.OB[(int)flag] = flagValue;
                 }
             }
         }
@@ -3079,7 +3081,10 @@ namespace A
                 this.ApplyEdgeAttributes(arc);
                 return;
             }
-            this.ApplyFillAttributes(arc);
+            if (element == 16896)
+            {
+                this.ApplyFillAttributes(arc);
+            }
             this.ApplyLineStyle(arc, this.ScaleWidth(this.U, this.F.B.B), this.F.B.C);
             ImGearVectorColorEx color = this.ToColorEx(ref this.F.B.D);
             JPD.YO(arc, ref color);
@@ -3831,7 +3836,7 @@ namespace A
                     transform[10] = (transform[15] = 1f);
                     JPD.VE(segment, current);
                     SC(transform, current, transform);
-                    JPD.UE(segment, current);
+                    JPD.UE(segment, transform);
                     JPD.WE(segment, point.m_x, point.m_y, point.m_z, 0);
                     JPD.GF(block, ref entityList);
                     JPD.CF(entityList, segment);
@@ -4036,12 +4041,19 @@ namespace A
                 {
                     break;
                 }
-                segment = IntPtr.Zero;
-                JPD.IN(this.A, this.QB[selected].A, 0, ref segmentId);
-                JPD.JN(this.A, segmentId, ref segment);
-                if (segment != IntPtr.Zero)
+                for (selected = 0; selected < this.RB; selected++)
                 {
-                    JPD.CF(entityList, segment);
+                    if (this.QB[selected].C != priority)
+                    {
+                        continue;
+                    }
+                    segment = IntPtr.Zero;
+                    JPD.IN(this.A, this.QB[selected].A, 0, ref segmentId);
+                    JPD.JN(this.A, segmentId, ref segment);
+                    if (segment != IntPtr.Zero)
+                    {
+                        JPD.CF(entityList, segment);
+                    }
                 }
                 upperPriority = priority;
             }
