@@ -1053,7 +1053,7 @@ namespace A
 			if(len>=31) len=(ushort)ReadShort(ACDBF);
 			int i=ReadInt(ACDBF,Q);
 			if(i<0 || i==int.MaxValue) return;
-			if(LB.B<i) {
+			if(LB.B<=i) {
 				VRD.DRD[] newarray=new VRD.DRD[i+1];
 				if (LB.A!=null) {
 					Array.Copy(LB.A,0,newarray,0,LB.B);
@@ -1070,7 +1070,7 @@ namespace A
 			if(len>=31) len=(ushort)ReadShort(ACDBF);
 			int i=ReadInt(ACDBF,Q);
 			if(i<0 || i==int.MaxValue) return;
-			if(LB.D<i) {
+			if(LB.D<=i) {
 				VRD.ERD[] newarray= new VRD.ERD[i+1];
 				if (LB.C!=null) {
 					Array.Copy(LB.C,0,newarray,0,LB.D);
@@ -1087,7 +1087,7 @@ namespace A
 			if(len>=31) len=(ushort)ReadShort(ACDBF);
 			int i=ReadInt(ACDBF,Q);
 			if(i<0 || i==int.MaxValue) return;
-			if(LB.J<i) {
+			if(LB.J<=i) {
 				VRD.HRD[] newarray= new VRD.HRD[i+1];
 				if (LB.I!=null) {
 					Array.Copy(LB.I,0,newarray,0,LB.J);
@@ -1106,7 +1106,7 @@ namespace A
 			if(len>=31) len=(ushort)ReadShort(ACDBF);
 			int i=ReadInt(ACDBF,Q);
 			if(i<0 || i==int.MaxValue) return;
-			if(LB.F<i) {
+			if(LB.F<=i) {
 				VRD.FRD[] newarray=new VRD.FRD[i+1];
 				if (LB.E!=null) {
 					Array.Copy(LB.E,0,newarray,0,LB.F);
@@ -1124,7 +1124,7 @@ namespace A
 			if(len>=31) len=(ushort)ReadShort(ACDBF);
 			int i=ReadInt(ACDBF,Q);
 			if(i<0 || i==int.MaxValue) return;
-			if(LB.H<i) {
+			if(LB.H<=i) {
 				VRD.GRD[] newarray=new VRD.GRD[i+1];
 				if (LB.G!=null) {
 					Array.Copy(LB.G,0,newarray,0,LB.H);
@@ -2825,7 +2825,7 @@ namespace A
 					interim[10]=interim[15]=(float)1.0;
 					LPD.VE(subblock,inprogram);
 					SC(interim, inprogram, interim);
-					LPD.UE(subblock,inprogram);
+					LPD.UE(subblock,interim);
 					LPD.WE(subblock,temp_point.m_x, temp_point.m_y, temp_point.m_z, 0);
 					LPD.GF(tmp,ref block_ptr);
 					LPD.CF(block_ptr, subblock);
