@@ -80,7 +80,7 @@ namespace A
 				fNewRotation[ 5 ] = fY[ 4 ];
 				fNewRotation[ 9 ] = fY[ 5 ];
 				fNewRotation[ 2 ] = fY[ 6 ];
-				fNewRotation[ 7 ] = fY[ 7 ];
+				fNewRotation[ 6 ] = fY[ 7 ];
 				fNewRotation[ 10 ] = fY[ 8 ];
 				fNewRotation[ 15 ] = 1f;
 				URD.SC( m_fTransformMatrix, fNewRotation, m_fTransformMatrix );
@@ -1372,9 +1372,17 @@ namespace A
 				s[ index++ ] = c;
 			}
 			// The length is the index (Q bits), one VDC for the unit length, and one N-bit integer
-			// per run. If the sum is 31 or more, it would be read as the long-form marker.
+			// per run. If the sum is 31 or more, the long form with a separate length word is used.
 			UInt16 size = (UInt16)( ( Q >> 3 ) + KC() + ( N >> 3 ) * index );
-			WriteHeader( fCGM, 8736, size );
+			if( size >= 31 )
+			{
+				WriteHeader( fCGM, 8736, 31 );
+				WriteUInt16( fCGM, size );
+			}
+			else
+			{
+				WriteHeader( fCGM, 8736, size );
+			}
 			j = WriteInt( fCGM, Q, i );
 			j += WriteVdc( fCGM, unitCharHeight );
 			for( k = 0; k < index; ++k )
@@ -2516,7 +2524,7 @@ namespace A
 				fCGM.OB( 2, RDB.CUR );
 				for( int j = 0; j < numColumns; ++j )
 				{
-					JPD.HJ( ptrToSurface, numRows, numColumns, ref point );
+					JPD.HJ( ptrToSurface, i, j, ref point );
 					CheckPartition( fCGM, offsetVertexPrec, ref oldPos, ref oldLength );
 					float x = point.m_x;
 					float y = point.m_y;
@@ -2536,7 +2544,7 @@ namespace A
 				for( int j = 0; j < numRows; ++j )
 				{
 					CheckPartition( fCGM, offsetVertexPrec, ref oldPos, ref oldLength );
-					JPD.HJ( ptrToSurface, numRows, numColumns, ref point );
+					JPD.HJ( ptrToSurface, j, i, ref point );
 					float x = point.m_x;
 					float y = point.m_y;
 					float z = point.m_z;
