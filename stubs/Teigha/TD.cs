@@ -241,6 +241,7 @@ namespace Teigha.TD
         public double falloffAngle() { return m_falloff; }
         public void setHotspotAndFalloff(double hotspot, double falloff) { m_hotspot = hotspot; m_falloff = falloff; }
         public OdGiShadowParameters shadowParameters() { return m_shadow; }
+        public void setShadowParameters(OdGiShadowParameters parameters) { m_shadow = parameters; }
         public OdCmColor lightColor() { return m_color; }
         public void setLightColor(OdCmColor color) { m_color = color; }
         public OdGePoint3d position() { return new OdGePoint3d(m_position); }

@@ -142,6 +142,7 @@ namespace ImageGear.Formats.CAD
             light.setOn(this.EnableLight);
             light.setLightAttenuation(attenuation);
             light.setLightColor(color);
+            light.setShadowParameters(shadowParams);
             light.setPosition(new Teigha.Core.OdGePoint3d(this.Position[0], this.Position[1], this.Position[2]));
             light.setLightDirection(new Teigha.Core.OdGeVector3d(this.Direction[0], this.Direction[1], this.Direction[2]));
             light.setIntensity(this.Intensity);
