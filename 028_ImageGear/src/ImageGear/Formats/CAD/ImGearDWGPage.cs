@@ -661,12 +661,12 @@ namespace ImageGear.Formats.CAD
                     OdDbObjectIterator it = GetWorkingSpaceRecord(CADWorkingSpace.MODELSPACE, OpenMode.kForRead).newIterator();
                     while (!it.done())
                     {
-                        // Entities are opened for write here, and light wrappers are built from
-                        // them.
-                        OdDbObject entity = it.objectId().safeOpenObject(OpenMode.kForWrite);
+                        // Entities are opened for read here; a light is opened for write, since
+                        // its wrapper writes edits back to it (UpdateLights).
+                        OdDbObject entity = it.objectId().safeOpenObject(OpenMode.kForRead);
                         if (entity is OdDbLight)
                         {
-                            CADLight light = new CADLight((OdDbLight)entity);
+                            CADLight light = new CADLight((OdDbLight)it.objectId().safeOpenObject(OpenMode.kForWrite));
                             retVal.Add(light);
                         }
                         it.step();
