@@ -203,9 +203,9 @@ namespace ImageGear.Formats.Vector.Internal
 				}
 				catch (Exception)
 				{
-					// The first page that fails ends the loop; pages already read are kept and
-					// returned rather than the error.
-					break;
+					// The first page that fails ends the loop and its error is passed to the
+					// caller.
+					throw;
 				}
 			}
 			return document;
