@@ -511,7 +511,7 @@ namespace ImageGear.Vector
                     pLines2D[i, 1] = 0;
                 }
 
-                for (i = (nResult - 1) * nDecimZ; i < nResult * nDecimZ; i++)
+                for (i = (nResult - 2) * nDecimZ; i < (nResult - 1) * nDecimZ; i++)
                 {
                     for (j = 0; j < imageHeight; j++)
                     {
