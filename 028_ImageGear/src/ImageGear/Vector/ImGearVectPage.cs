@@ -373,12 +373,12 @@ ImGearVectorPage, System.ICloneable {
 
                 IntPtr DefaultPaletteRefL = m_vectorData.F();
 
-                // With no palette from the drawing, the page's own palette is used. It must hold
-                // at least 256 entries, since all 256 are read.
+                // With no palette from the drawing, the page's own palette is used. Entries it
+                // lacks up to 256 stay zero.
                 if (DefaultPaletteRefL == System.IntPtr.Zero) {
                     resultPage.DIB.Palette = (ImGearRGBQuad[])(DIB.Palette.Clone());
 
-                    for (i = 0; i < 256; i++) {                    
+                    for (i = 0; i < Math.Min(256, resultPage.DIB.Palette.Length); i++) {                    
                         DrawParamL.E[i * 4 + 0] = resultPage.DIB.Palette[i].Blue;
                         DrawParamL.E[i * 4 + 1] = resultPage.DIB.Palette[i].Green;
                         DrawParamL.E[i * 4 + 2] = resultPage.DIB.Palette[i].Red;
