@@ -69,8 +69,8 @@ namespace ImageGear.Vector
         /// <exception cref = "ImGearException">Thrown when there is an ImgGear error while performing the operation.</exception>
         public int GetEntityIndex(ImGearVectorEntity entity)
         {
-            int index = 0;
-            // A failed lookup leaves 0, which is also a valid index.
+            int index = -1;
+            // A failed lookup leaves -1, which is not a valid index.
             global::A.LPD.FF(A, entity.A, ref index);
             return (index);
         }
