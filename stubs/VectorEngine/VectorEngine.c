@@ -153,6 +153,7 @@ int32_t ImGearVectorEntityNURBSsurfaceSetFlags(void) { return 0; }
 int32_t ImGearVectorEntityNURBSsurfaceSetMStep(void) { return 0; }
 int32_t ImGearVectorEntityNURBSsurfaceSetNStep(void) { return 0; }
 int32_t ImGearVectorEntityRasterGetData(void) { return 0; }
+int32_t ImGearVectorEntityRasterGetHeight(void) { return 0; }
 int32_t ImGearVectorEntityRasterGetLeftBottom(void) { return 0; }
 int32_t ImGearVectorEntityRasterGetLeftTop(void) { return 0; }
 int32_t ImGearVectorEntityRasterGetRightBottom(void) { return 0; }

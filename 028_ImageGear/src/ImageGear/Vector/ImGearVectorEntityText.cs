@@ -1179,7 +1179,7 @@ namespace ImageGear.Vector
             get
             {
                 int height = 0;
-                int r = ImGearVectorMethod.ImGearVectorEntityRasterGetWidth(m_pObj, ref height);
+                int r = ImGearVectorMethod.ImGearVectorEntityRasterGetHeight(m_pObj, ref height);
                 return height;
             }
         }

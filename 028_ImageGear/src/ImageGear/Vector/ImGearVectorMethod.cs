@@ -149,6 +149,8 @@ namespace ImageGear.Vector
 		[DllImport(ImVct.VectorLibrary)]
 		internal static extern int ImGearVectorEntityRasterGetData(IntPtr a, ImGearVectorColor[] b);
 		[DllImport(ImVct.VectorLibrary)]
+		internal static extern int ImGearVectorEntityRasterGetHeight(IntPtr a, ref int b);
+		[DllImport(ImVct.VectorLibrary)]
 		internal static extern int ImGearVectorEntityRasterGetLeftBottom(IntPtr a, ref ImGearVectorPoint3D b);
 		[DllImport(ImVct.VectorLibrary)]
 		internal static extern int ImGearVectorEntityRasterGetLeftTop(IntPtr a, ref ImGearVectorPoint3D b);
