@@ -57,6 +57,7 @@ namespace EvroLia.TextSync.Find
                 if ( (_syncCharactersA[indA].SourceCharacter != null) &&
                      (_syncCharactersA[indA] != syncCharB) && 
                      (syncCharB.SourceCharacter.Geometry.GetDirection() == _syncCharactersA[indA].SourceCharacter.Geometry.GetDirection()) &&
+                     (_syncCharactersA[indA].SourceTextBlock != null) &&
                      (IsGeoInside(syncCharB.SourceCharacter.Geometry, _syncCharactersA[indA].SourceTextBlock.Geometry)) &&
                      (IsGeoRightOrUnder(_syncCharactersA[indA].SourceCharacter.Geometry, syncCharB.SourceCharacter.Geometry))
                    )
@@ -339,23 +340,24 @@ namespace EvroLia.TextSync.Find
             IntParallelogram prevGeom = null;
 
             // The fallback to a twin in A allows a B character without its own source character to
-            // take part. FindSyncSourceCharacter may return null, and .Geometry is then read
-            // without a check.
-            IntParallelogram geo = (FindSyncSourceCharacter(ref _syncCharactersB, syncCharNoB, ref _syncCharactersA)).Geometry;
+            // take part. When FindSyncSourceCharacter returns null, no neighbour can be placed.
+            Character geoChar = FindSyncSourceCharacter(ref _syncCharactersB, syncCharNoB, ref _syncCharactersA);
+            if (geoChar == null) return prevNo;
+            IntParallelogram geo = geoChar.Geometry;
 
             for (int sNo = 0; sNo < _syncCharactersB.Count; sNo++)
             {
                 if ((sNo != syncCharNoB) && (_syncCharactersB[sNo].Twins.Count > 0) && (_syncCharactersB[sNo].BlockNo == _syncCharactersB[syncCharNoB].BlockNo)) // seems to be another Sync character
                 {
-                    // Same null caveat as for geo above. When a character is found, g is set and
-                    // the twin loop below does not run.
-                    IntParallelogram g = FindSyncSourceCharacter(ref _syncCharactersB, sNo, ref _syncCharactersA).Geometry;
+                    // When a character is found, g is set and the twin loop below does not run.
+                    Character gChar = FindSyncSourceCharacter(ref _syncCharactersB, sNo, ref _syncCharactersA);
+                    IntParallelogram g = gChar != null ? gChar.Geometry : null;
 
                     for (int twNo = 0; g == null && twNo < _syncCharactersB[sNo].Twins.Count; twNo++)
                     {
                         int indA = _syncCharactersB[sNo].Twins[twNo];
                         // Reached only when g is null. Twins index into A.
-                        g = _syncCharactersA[indA].SourceCharacter.Geometry;
+                        g = _syncCharactersA[indA].SourceCharacter != null ? _syncCharactersA[indA].SourceCharacter.Geometry : null;
                     }
 
                     if (g != null && IsGeoLeftOrAbove(g, geo))
@@ -671,12 +673,11 @@ namespace EvroLia.TextSync.Find
 
         private static bool IsGeoRightOrUnder(IntParallelogram geom1, IntParallelogram geom2)
         {
-            // Unlike IsGeoLeftOrAbove, the first North test passes whenever geom1's bottom is at
-            // or below geom2's top. Any North box that reaches down to geom2's top row or lower
-            // counts as right or under here, even one entirely to its left on the same line.
+            // Mirrors IsGeoLeftOrAbove: the first North test passes when geom1's top is at or
+            // below geom2's bottom, so geom1 lies entirely under geom2.
             if (geom1.GetDirection() == Compass.North && geom2.GetDirection() == Compass.North)
             {
-                if (geom1.GetSurroundingRectangle().Bottom >= geom2.GetSurroundingRectangle().Top
+                if (geom1.GetSurroundingRectangle().Top >= geom2.GetSurroundingRectangle().Bottom
                    )
                 {
                     return true;
