@@ -11,6 +11,9 @@ namespace EvroLia.TextSync
 {
     public partial class TextSynchronizer
     {
+        // Index of the A character whose neighbours are being walked by RemoveUnsaveCharA.
+        private int _unsaveRefCharNoA = -1;
+
         /// <summary>
         /// For each case 9 character of A, this drops the doubled B segments first, then cleans out
         /// emptied segments, and only then reconciles the remaining A and B segments.
@@ -251,6 +254,7 @@ namespace EvroLia.TextSync
                 // an earlier collected one, so it is skipped.
                 if (_syncCharactersA[charNoA].SourceCharacter != null)
                 {
+                    _unsaveRefCharNoA = charNoA;
                     // Run backward ...
                     int noA = charNoA - 1;
                     // Removal spreads outward only through a contiguous run and stops at the first
@@ -282,7 +286,8 @@ namespace EvroLia.TextSync
             if ((noA >= 0) && (noA < _syncCharactersA.Count) &&
                 (_syncCharactersA[noA].IsNotUsed) &&
                 (_syncCharactersA[noA].SourceCharacter != null) &&
-                _syncCharactersA[noA].SourceTextLineSegment == _syncCharactersA[noA].SourceTextLineSegment)
+                (_unsaveRefCharNoA >= 0) && (_unsaveRefCharNoA < _syncCharactersA.Count) &&
+                _syncCharactersA[noA].SourceTextLineSegment == _syncCharactersA[_unsaveRefCharNoA].SourceTextLineSegment)
             {
 
                 Boolean delChar = (_syncCharactersA[noA].Twins.Count == 0);
