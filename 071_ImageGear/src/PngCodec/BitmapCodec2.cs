@@ -2208,7 +2208,7 @@ private void WriteHeaders( ImGearRasterPage page, BinaryStream stream,
     header.FileHeader.Reserved1 = 0;
     header.FileHeader.Reserved2 = 0;
     Int32
-        paletteSize = palette == null ? 0 : palette.Length << 2;
+        paletteSize = palette == null ? 0 : palette.Length * (options.HeaderVersion == 0 ? 3 : 4);
     header.FileHeader.OffBits = FileHeaderSize + paletteSize;
     switch (options.HeaderVersion)
         {
