@@ -97,6 +97,46 @@ public class FormatTests
         }
     }
 
+    // The BMP header version 0 is the 12-byte core header, whose palette entries are 3 bytes: the pixel-data
+    // offset must count them so. Run unlicensed, the saved page carries the evaluation cross (index 0).
+    [Fact]
+    public void BmpWithTheCoreHeaderLoadsBackItsPalettedPixels()
+    {
+        ImGearRasterPage page = new ImGearRasterPage(16, 8, new ImGearColorSpace(ImGearColorSpaceIDs.I), new[] { 8 }, true);
+        for (int y = 0; y < 8; y++)
+            for (int x = 0; x < 16; x++)
+            {
+                ImGearPixel p = new ImGearPixel(1, 8);
+                p[0] = 1 + x + 16 * y;
+                page.DIB.UpdatePixelFrom(x, y, p);
+            }
+        ImGearControlParameter headerVersion = ImGearFileFormats.Filters.Get(ImGearFormats.BMP).Parameters[1];
+        using (MemoryStream stream = new MemoryStream())
+        {
+            headerVersion.Value = 0;
+            try
+            {
+                ImGearFileFormats.SavePage(page, stream, 0, ImGearSavingModes.OVERWRITE, ImGearSavingFormats.BMP_UNCOMP);
+            }
+            finally
+            {
+                headerVersion.Value = 1;
+            }
+            stream.Position = 0;
+            ImGearRasterPage back = (ImGearRasterPage)ImGearFileFormats.LoadPage(stream, 0);
+            Assert.Equal(16, back.DIB.Width);
+            Assert.Equal(8, back.DIB.Height);
+            for (int y = 0; y < 8; y++)
+                for (int x = 0; x < 16; x++)
+                {
+                    int b = back.DIB.GetPixelCopy(x, y)[0];
+                    if (b != 0)
+                        Assert.Equal(1 + x + 16 * y, b);
+                }
+            Assert.Equal(1 + 5 + 16 * 1, back.DIB.GetPixelCopy(5, 1)[0]);
+        }
+    }
+
     [Fact]
     public void JpegSaveLoadsBackClose()
     {
