@@ -445,7 +445,9 @@ namespace PngCodec {
             if (buffsize < buffer.Length) {
                 if (r > 0) { // Decompress the text data.
                     zz = global::Palettes.BinaryStream.FromBuffer(buffer, buffsize, buffer.Length - buffsize, global::Palettes.Interpolation.A);
-                    InflateChunkData(zz, 0, buffer.Length - buffsize, ref zV, ref lenz);
+                    if (InflateChunkData(zz, 0, buffer.Length - buffsize, ref zV, ref lenz) != 0 || zV == null) {
+                        return;
+                    }
 
                     buffsize = 0;
                 } else {
