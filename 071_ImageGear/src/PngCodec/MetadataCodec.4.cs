@@ -560,9 +560,9 @@ namespace PngCodec
                 int alpha = row[index + 3];
                 // Blends each channel with a background color stored in the physical-size fields,
                 // in integer math. Alpha 255 keeps the pixel and alpha 0 gives the background.
-                output[target++] = (byte) (((row[index] * alpha) / 0xff) + ((background.UnitSpecifier * (0xff - alpha)) / 0xff));
+                output[target++] = (byte) (((row[index + 2] * alpha) / 0xff) + ((background.UnitSpecifier * (0xff - alpha)) / 0xff));
                 output[target++] = (byte) (((row[index + 1] * alpha) / 0xff) + ((background.PixelsPerUnitY * (0xff - alpha)) / 0xff));
-                output[target++] = (byte) (((row[index + 2] * alpha) / 0xff) + ((background.PixelsPerUnitX * (0xff - alpha)) / 0xff));
+                output[target++] = (byte) (((row[index] * alpha) / 0xff) + ((background.PixelsPerUnitX * (0xff - alpha)) / 0xff));
                 index += 4;
             }
         }
