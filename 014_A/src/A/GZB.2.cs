@@ -383,7 +383,7 @@ private static byte VIB(byte _pasIn)
     while (i < 8)
     {
         if ((_pasIn & 0x01) == 0x01)
-            byteANDRes = _pasIn;
+            byteANDRes = (byte)(i + 1);
         i++;
         _pasIn = (byte)(_pasIn >> 1);
     }

@@ -347,7 +347,7 @@ namespace PngCodec
             {
                 if ((p & 1) == 1)
                 {
-                    num = p;
+                    num = (byte) (num2 + 1);
                 }
                 num2 = (byte) (num2 + 1);
                 p = (byte) (p >> 1);
