@@ -176,8 +176,9 @@ namespace A
 		/// </summary>
 		private static byte[] SIB(byte[] data, BZB options)
 		{
-			// The work buffer holds at least 8 KiB, or the input length if that is larger.
-			byte[] array = new byte[Math.Max(data.Length, 8 * 1024)];
+			// The work buffer holds at least 8 KiB and leaves room for incompressible input to
+			// grow, plus the header and trailer.
+			byte[] array = new byte[Math.Max(data.Length + (data.Length >> 3) + 64, 8 * 1024)];
 			RAB.O(array, (Byte)0);
 			int index = 0;
 			short num = 0;

@@ -166,9 +166,9 @@ namespace PngCodec
 
         private static byte[] CompressPngPayload(byte[] p, PngLoadOptions q)
         {
-            // The output buffer is at least 8 KB, or the input size if that is larger. It is
-            // trimmed to the written length at the end.
-            byte[] buffer = new byte[Math.Max(p.Length, 0x2000)];
+            // The output buffer is at least 8 KB and leaves room for incompressible input to
+            // grow, plus the header and trailer. It is trimmed to the written length at the end.
+            byte[] buffer = new byte[Math.Max(p.Length + (p.Length >> 3) + 64, 0x2000)];
             ArrayCodec.FillBytes(buffer, 0);
             int num = 0;
             int num2 = 0;
