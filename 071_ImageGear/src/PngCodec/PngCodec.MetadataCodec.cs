@@ -694,8 +694,8 @@ namespace PngCodec
         }
 
         /// <summary>
-        /// Head-based counterpart of WriteInternationalTextChunks. It selects children by a
-        /// different tag and passes no page or context for XMP.
+        /// Head-based counterpart of WriteInternationalTextChunks. It selects children by the
+        /// same tag and passes no page or context for XMP.
         /// </summary>
         private static void WriteInternationalTextFromHead(MetadataCodec.ChunkList p, ImageGear.Core.ImGearMetadataHead q, MetadataCodec.PngLoadOptions r)
         {
@@ -704,7 +704,7 @@ namespace PngCodec
             {
                 foreach (ImageGear.Core.ImGearMetadataNode imGearMetadataNode in ((ImageGear.Core.ImGearMetadataTree)q.Child).Children)
                 {
-                    bool flag2 = imGearMetadataNode is ImageGear.Core.ImGearMetadataTree && imGearMetadataNode.Format == ImageGear.Formats.ImGearMetadataFormats.PNG && imGearMetadataNode.Tag == 1883789712;
+                    bool flag2 = imGearMetadataNode is ImageGear.Core.ImGearMetadataTree && imGearMetadataNode.Format == ImageGear.Formats.ImGearMetadataFormats.PNG && imGearMetadataNode.Tag == 1767135348;
                     if (flag2)
                     {
                         ImageGear.Core.ImGearMetadataTree imGearMetadataTree = (ImageGear.Core.ImGearMetadataTree)imGearMetadataNode;
