@@ -657,18 +657,20 @@ namespace App.Core
 			}
 			else if (imt.Format==ImGearMetadataFormats.JPG)
 			{
-				// Removing from imt.Children while enumerating it may throw if the collection
-				// rejects changes during enumeration.
-				foreach (ImGearMetadataNode node in imt.Children)
+				int index = 0;
+				while (index < imt.Children.Count)
 				{
+					ImGearMetadataNode node = imt.Children[index];
 					if (node.Tag==65505 && node is ImGearMetadataTree)
 					{
 						ImGearMetadataTree child = node as ImGearMetadataTree;
 						if (child.Children.LookUpTree(ImGearMetadataFormats.TIF)!=null)
 						{
 							imt.Children.Remove(child);
+							continue;
 						}
 					}
+					index++;
 				}
 			}
 		}
