@@ -148,7 +148,7 @@ namespace JpegEncoding
             leaf = tags.FindTag(ImGearTIFTagIDs.JPEG_RESTART_INTERVAL);
             if (leaf != null)
             {
-                int interval = CodecFormat.ReadInt(leaf);
+                int interval = CodecFormat.ReadInt(leaf.Data);
                 state.RestartInterval = new JpegRestartInterval(KeyCode.DefineRestartInterval, 0, (ushort)interval);
             }
 
