@@ -67,7 +67,7 @@ namespace App.Core
 				if (this.initialCodeBits == 3)
 				{
 					slot = (int)((current & 1048320u) >> 7 | (current & 1u));
-					if (this.table[slot] != 0u)
+					if (this.table[slot] != 0u && ((this.table[slot] ^ current) & 1048575u) == 0u)
 					{
 						current = (this.table[slot] & 4293918720u) >> 12;
 						index++;
