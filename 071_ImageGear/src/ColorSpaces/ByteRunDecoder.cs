@@ -71,7 +71,9 @@ namespace ColorSpaces
 					else
 					{
 						this.FillRun(buffer, ref position, this.State.Table[1], length - count);
+						this.State.Table[0] -= (byte)(length - count);
 						count = length;
+						return;
 					}
 				}
 				else
