@@ -461,7 +461,10 @@ namespace PngCodec
                 {
                     EndianConverter.WriteInt16((short)data[index], pair, 0, byteOrder);
                     target[targetOffset + position] = pair[0];
-                    target[targetOffset + position + step] = pair[1];
+                    if (position + step < stride)
+                    {
+                        target[targetOffset + position + step] = pair[1];
+                    }
 
                     position += step * 2;
                     index++;
