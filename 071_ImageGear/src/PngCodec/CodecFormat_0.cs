@@ -435,7 +435,7 @@ internal partial class CodecFormat : RasterCodecBase
     result.Count = entry.Count;
     result.ValueOrOffset = (int) (target.Position() - targetBase);
     long position = source.Position();
-    source.Position((long) entry.ValueOrOffset);
+    source.Position((long) entry.ValueOrOffset + sourceBase);
     CodecFormat.Ifd tagList = new CodecFormat.Ifd((int) sourceBase);
     tagList.Read(source);
     this.WriteIfd(targetBase, tagList, source, target, true);
