@@ -163,11 +163,12 @@ namespace PngCodec
             {
                 uint num = (uint)stream.ReadInt32();
                 ArrayList arrayList = new ArrayList();
+                System.Collections.Generic.HashSet<uint> visited = new System.Collections.Generic.HashSet<uint>();
                 Ifd ifd = new Ifd(this.baseOffset);
                 // Walks the IFD chain from the first offset; stops at a zero offset, at an offset
                 // past the end of the stream, at maxPages, or at an offset already seen, so a
                 // looping chain cannot run forever.
-                while (num != 0u && stream.HasAtLeast(num + this.baseOffset) && arrayList.Count < maxPages && !arrayList.Contains(num))
+                while (num != 0u && stream.HasAtLeast(num + this.baseOffset) && arrayList.Count < maxPages && visited.Add(num))
                 {
                     stream.Seek(num + this.baseOffset, Palettes.Compression.Begin);
                     // A directory that fails to read is replaced by an empty one, so its null
@@ -185,7 +186,7 @@ namespace PngCodec
                         arrayList.Add(num);
                     }
                     // A directory whose next offset points back at itself ends the walk here; the
-                    // Contains check would only catch this on the next pass.
+                    // visited check would only catch this on the next pass.
                     if (num == ifd.NextIfdOffset)
                     {
                         num = 0u;
