@@ -432,8 +432,8 @@ namespace PngCodec
 								if (isSixteenBit)
 								{
 									int redIndex = 0;
-									int greenIndex = entryCount;
-									int blueIndex = entryCount * 2;
+									int greenIndex = colorMap.GetLength(0) / 3;
+									int blueIndex = colorMap.GetLength(0) / 3 * 2;
 									int entry = 0;
 									while (entry < entryCount)
 									{
@@ -446,8 +446,8 @@ namespace PngCodec
 								else
 								{
 									int redIndex = 0;
-									int greenIndex = entryCount;
-									int blueIndex = entryCount * 2;
+									int greenIndex = colorMap.GetLength(0) / 3;
+									int blueIndex = colorMap.GetLength(0) / 3 * 2;
 									int entry = 0;
 									while (entry < entryCount)
 									{
