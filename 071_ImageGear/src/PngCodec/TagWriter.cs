@@ -58,14 +58,14 @@ namespace PngCodec {
 					case ImGearTIFFCompression.GROUP_3:
 						if (srcCompression == ImGearCompressions.CCITT_G32D)
 						{
-							if (!UseEolPadding)
+							if (!tifHeaderInfo.Strict)
 								CompressionGroup = TileMode.Tile128;
 							else
 								CompressionGroup = TileMode.Tile256;
 						}
 						else
 						{
-							if (!UseEolPadding)
+							if (!tifHeaderInfo.Strict)
 								CompressionGroup = TileMode.Tile32;
 							else
 								CompressionGroup = TileMode.Tile64;
@@ -180,7 +180,7 @@ namespace PngCodec {
 				CodecFormat.NormalizeResolutionUnits(ref this.Resolution);
 				Orientation = rasterPage.Orientation.Value;
 				// UseEolPadding is assigned only at the end, so the compression-group choice above
-				// reads the value left from earlier.
+				// reads tifHeaderInfo.Strict itself.
 				UseEolPadding = tifHeaderInfo.Strict;
 				if (UseEolPadding)
 					ValidateDimensions(dib, this);
