@@ -542,7 +542,7 @@ namespace PngCodec
 								case 1: value = (UInt32)( ValueOrOffset & 0x0FF ); break;
 								case 2: value = (UInt32)( ( ValueOrOffset & 0x0FFFF ) >> 8 ); break;
 								case 3: value = (UInt32)( ( ValueOrOffset & 0x0FFFFFF ) >> 16 ); break;
-								case 4: value = (UInt32)( ValueOrOffset >> 24 ); break;
+								case 4: value = (UInt32)ValueOrOffset >> 24; break;
 								default: throw new ArgumentOutOfRangeException( ResourceStrings.IndexParameterName(), ResourceStrings.IndexOutOfRange() );
 							}
 						}
@@ -560,7 +560,7 @@ namespace PngCodec
 							switch ( index )
 							{
 								case 1: value = (UInt32)( ValueOrOffset & 0x0FFFF ); break;
-								case 2: value = (UInt32)( ValueOrOffset >> 16 ); break;
+								case 2: value = (UInt32)ValueOrOffset >> 16; break;
 								default: throw new ArgumentOutOfRangeException( ResourceStrings.IndexParameterName(), ResourceStrings.IndexOutOfRange() );
 							}
 						}
@@ -1284,9 +1284,9 @@ namespace PngCodec
 				{
 					return null;
 				}
-				strm.Seek( offset, StreamOrigin.Begin );
+				strm.Seek( offset + baseOffset, StreamOrigin.Begin );
 				ImGearMetadataFormats nestedFormat = GetFormat( tag );
-				Ifd ifd = new Ifd( 0, nestedFormat );
+				Ifd ifd = new Ifd( baseOffset, nestedFormat );
 				ifd.nestedOffsets = nestedOffsets;
 				ifd.Read( strm );
 				tree = ifd.ToMetadataTree( strm );
