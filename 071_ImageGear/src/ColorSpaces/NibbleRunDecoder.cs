@@ -95,7 +95,15 @@ namespace ColorSpaces
 						{
 							if (count + (int)this.State.Table[0] <= length)
 							{
-								App.ByteConversion.ArrayCodec.FillByteRange(buffer, position, (int)this.State.Table[0] / 2, 0);
+								// A half-filled byte is finished first, so the skipped pixels are zeroed from
+								// a byte boundary.
+								if (count % 2 > 0 && this.State.Table[0] > 0)
+								{
+									buffer[position++] &= 240;
+									count++;
+									this.State.Table[0] -= 1;
+								}
+								App.ByteConversion.ArrayCodec.FillByteRange(buffer, position, ((int)this.State.Table[0] + 1) / 2, 0);
 								count += (int)this.State.Table[0];
 								position += (int)this.State.Table[0] / 2;
 								break;
