@@ -336,8 +336,17 @@ namespace App.Core
 
               case 1060:
                 {
-                  // ReadXmpResource may return null. That null is added as a child as-is.
-                  resMetadata.Children.Add(ReadXmpResource(klsStream));
+                  // ReadXmpResource may return null, and then no child is added. The raw bytes are
+                  // kept too, so the block is written back with its data.
+                  long start = klsStream.Position();
+                  ImGearMetadataTree xmp = ReadXmpResource(klsStream);
+                  if (xmp != null)
+                  {
+                    resMetadata.Children.Add(xmp);
+                  }
+                  klsStream.Seek(start, Compression.Begin);
+                  rawData = klsStream.ReadBytes(dataSize);
+                  resMetadata.Children.Add(new ImGearMetadataLeaf(ImGearMetadataFormats.PhotoshopResources, 4, rawData, ImGearNativeDataTypes.RAW_DATA, false));
 
                   // Seek to the (desired position) if we did not read all data
                   klsStream.Seek((dataSize % 2) == 0 ? 0 : 1, Compression.Current);
