@@ -596,7 +596,7 @@ namespace PngCodec
                                 aa[z.Offset + s * t] = ac[s * x + 2];
                                 aa[z.Offset + s * t + 1] = ac[s * x + 1];
                                 aa[z.Offset + s * t + 2] = ac[s * x];
-                                aa[z.Offset + s * t + 3] = (byte)((ab[ah] & ag) >> af);
+                                aa[z.Offset + s * t + 3] = (byte)(1 - ((ab[ah] & ag) >> af));
                             }
                             else
                             {
@@ -871,9 +871,11 @@ namespace PngCodec
                 pageOffsets = new int[Math.Max(0, (int)state.ImageCount)];
                 for (int l = 0; l < state.ImageCount; l++)
                 {
-                    long m = l * 16;
-                    k.Seek(m, Compression.Current);
+                    long m = IcoFileHeader.GetFileHeaderSize() + l * 16;
+                    k.Seek(m, Compression.Begin);
                     state.ReadDirectoryEntry(k);
+                    state.DirectoryEntry.DataSize = (uint)k.ReadInt32();
+                    state.DirectoryEntry.DataOffset = (uint)k.ReadInt32();
                     pageOffsets[l] = (int)state.DirectoryEntry.DataOffset;
                 }
             }
