@@ -80,11 +80,11 @@ namespace TifCodecs
             short[] words;
             if (isContiguous)
             {
-                words = App.ByteConversion.ArrayCodec.UnpackShorts(data.Length / 2, data, 0, App.ByteConversion.DrawMode.DrawNone);
+                words = App.ByteConversion.ArrayCodec.UnpackShorts(data.Length / 2, data, 0, stream.ByteOrder());
                 PngCodec.CodecFormat.WriteShortRows(imageInfo, alignedDib, words, 0, data.Length / 2, row, stream.ByteOrder(), y);
                 return;
             }
-            short[] values = App.ByteConversion.ArrayCodec.UnpackShorts(data.Length / 2, data, 0, App.ByteConversion.DrawMode.DrawNone);
+            short[] values = App.ByteConversion.ArrayCodec.UnpackShorts(data.Length / 2, data, 0, stream.ByteOrder());
             PngCodec.CodecFormat.UnpredictShorts(imageInfo, alignedDib, values, 0, data.Length / 2, row, stream.ByteOrder());
         }
         public TifDeflateReader(ImageGear.Core.ImGearDIB imGearDib, PngCodec.CodecFormat.TagWriter imageInfo, Palettes.BinaryStream stream)
@@ -278,10 +278,7 @@ namespace TifCodecs
                 }
                 else
                 {
-                    if (index != rowsPerStrip - 1)
-                    {
-                        currentRow++;
-                    }
+                    currentRow++;
                 }
             }
         }
@@ -294,8 +291,8 @@ namespace TifCodecs
             }
             if (row < dib.Height)
             {
-                Palettes.BitPacker.PackBits((int[])imageInfo.SourceData.Mapper(dib, index, startColumn, width, imageInfo.SourceData).Content, rowBuffer, 0, rowBuffer.Length);
-                PngCodec.CodecFormat.PostProcessBytes(imageInfo, dib, rowBuffer, index, byteOrder);
+                Palettes.BitPacker.PackBits((int[])imageInfo.SourceData.Mapper(dib, row, startColumn, width, imageInfo.SourceData).Content, rowBuffer, 0, rowBuffer.Length);
+                PngCodec.CodecFormat.PostProcessBytes(imageInfo, dib, rowBuffer, row, byteOrder);
                 System.Array.Copy(rowBuffer, (long)0, output, (long)offset, (long)rowBuffer.Length);
                 AdvanceRow(row, index);
             }
@@ -312,7 +309,7 @@ namespace TifCodecs
             }
             if (row < dib.Height)
             {
-                source = imageInfo.SourceData.Mapper(dib, index, startColumn, width, imageInfo.SourceData);
+                source = imageInfo.SourceData.Mapper(dib, row, startColumn, width, imageInfo.SourceData);
                 Palettes.BitPacker.CopyPixels((byte[])source.Content, source.Offset, rowBuffer, rowBuffer.Length, width);
                 PngCodec.CodecFormat.ReadRasterSamples(imageInfo, dib, rowBuffer, row, byteOrder, startColumn, width);
                 System.Array.Copy(rowBuffer, (long)0, output, (long)offset, (long)rowBuffer.Length);
@@ -333,7 +330,7 @@ namespace TifCodecs
             }
             if (row < dib.Height)
             {
-                source = imageInfo.SourceData.Mapper(dib, index, startColumn, width, imageInfo.SourceData);
+                source = imageInfo.SourceData.Mapper(dib, row, startColumn, width, imageInfo.SourceData);
                 words = (short[])source.Content;
                 packed = (byte[])PngCodec.CodecFormat.CreateSampleBuffer(imageInfo.SourceData, dib, imageInfo.TileWidth, imageInfo.BitsPerSample[0], imageInfo.SamplesPerPixel, isContiguous);
                 Palettes.BitPacker.PackWords(words, source.Offset, packed, packed.Length, width * imageInfo.SamplesPerPixel);
@@ -354,12 +351,12 @@ namespace TifCodecs
             }
             if (row < dib.Height)
             {
-                source = imageInfo.SourceData.Mapper(dib, index, startColumn, width, imageInfo.SourceData);
+                source = imageInfo.SourceData.Mapper(dib, row, startColumn, width, imageInfo.SourceData);
                 words = (short[])source.Content;
                 for (int idx = 0, outIdx = 0; idx < width * imageInfo.SourceData.Depths.Length && outIdx < rowBuffer.Length; idx++)
                 {
-                    output[offset + outIdx++] = (byte)(words[source.Offset + idx] & 255);
-                    output[offset + outIdx++] = (byte)(words[source.Offset + idx] >> 8 & 255);
+                    App.ByteConversion.EndianConverter.WriteInt16(words[source.Offset + idx], output, offset + outIdx, byteOrder);
+                    outIdx += 2;
                 }
                 AdvanceRow(row, index);
             }
