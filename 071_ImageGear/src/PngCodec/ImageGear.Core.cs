@@ -11,7 +11,7 @@ namespace PngCodec {
 	internal partial class JpegFormat : RasterCodecBase {
 		/// <summary>
 		/// Builds the writer from the codec options; options must be a JpegOptions, or the cast
-		/// throws. Unlike SavePage, this path also forwards QuadColorSpace.
+		/// throws. Like SavePage, this path forwards QuadColorSpace.
 		/// </summary>
 		public override ConversionContext CreateWriter(ImageGear.Core.ImGearRasterPage page, LoadParameters options, ImageGear.Formats.ImGearCompressions compression, ImageGear.Formats.ImGearSaveOptions saveOptions, bool flag) {
 			JpegOptions jpegOptions = (JpegOptions)(object)options;
@@ -325,6 +325,7 @@ namespace PngCodec {
 			encodeOptions.ColorTransform = jpegOptions.ColorTransform;
 			encodeOptions.UseQuantTables = jpegOptions.UseQuantTables;
 			encodeOptions.WriteJfif = jpegOptions.WriteJfif;
+			encodeOptions.QuadColorSpace = jpegOptions.QuadColorSpace;
 			JpegCodec.SavePage(page, stream, saveOptions, encodeOptions);
 		}
 		
