@@ -428,6 +428,13 @@ namespace PngCodec
 					{
 						copy_extension(inStream, outStream);
 					}
+					else
+					{
+						// The target page's own extensions are replaced: skipped in the input, and
+						// the 0x21 already echoed is taken back.
+						skip_extension(inStream, inStream.ReadByte());
+						outStream.Seek(-1, Compression.Current);
+					}
 					bBlockType = inStream.ReadByte();
 					outStream.WriteByte(bBlockType);
 				}
