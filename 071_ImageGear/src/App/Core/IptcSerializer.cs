@@ -259,16 +259,17 @@ namespace App.Core
 					// top bit makes it the count of following bytes that hold a big-endian length.
 					// Because Size is a signed short, a set top bit reads as negative, so the
 					// length-of-length branch checks the bit rather than the sign.
+					int lengthCount = dataSet.Size & 0x7FFF;
 					if((dataSet.Size & 0x8000) == 0)
 						dataSetLength = dataSet.Size;
-					else if(reader.Position() + dataSet.Size < reader.Length())
+					else if(reader.Position() + lengthCount < reader.Length())
 					{
 						dataSet.Data = null;
-						byte[] lengthBytes = reader.ReadBytes(dataSet.Size);
+						byte[] lengthBytes = reader.ReadBytes(lengthCount);
 						dataSetLength = 0;
 						// Bytes are folded most significant first; for example two bytes 0x01 0x00
 						// give a length of 256.
-						for(int i = 0; i < dataSet.Size; i++)
+						for(int i = 0; i < lengthCount; i++)
 							dataSetLength = (dataSetLength << 8) + lengthBytes[i];
 					}
 					// A length that overflows past int.MaxValue while folding turns negative; that
@@ -278,15 +279,12 @@ namespace App.Core
 					recordParent = GetIPTCRecordTreeNode(iptcRecord, dataSet.Record);
 					// A dataset whose size runs past the end of the stream is cut to the bytes
 					// that remain, so a truncated file still yields its last dataset.
-					if(reader.Position() + dataSet.Size > reader.Length())
+					if(reader.Position() + dataSetLength > reader.Length())
 					{
-						dataSet.Size = (short)(reader.Length() - reader.Position());
+						dataSetLength = (int)(reader.Length() - reader.Position());
 					}
-					// The read uses dataSet.Size, not dataSetLength, so for the length-of-length
-					// form the read amount comes from the header field as it stands.
-					dataSet.Data = reader.ReadBytes(dataSet.Size);
-					// Unknown record/tag pairs come back as tag 999 with RAW_DATA, so they keep
-					// their bytes but lose their own tag number in the tree.
+					dataSet.Data = reader.ReadBytes(dataSetLength);
+					// Unknown record/tag pairs come back with their own tag number and RAW_DATA.
 					PopulateIPTCTypeInfo(dataSet, out dataSetTag, out definedLength, out dataSetType);
 					if(dataSetType == ImGearNativeDataTypes.VARIABLE_UINT) 
 					{
@@ -402,11 +400,12 @@ namespace App.Core
 		}
 
 		/// <summary>
-		/// Defaults when no definition matches: tag 999, RAW_DATA and the actual data length.
+		/// Defaults when no definition matches: the dataset's own tag, RAW_DATA and the actual data
+		/// length.
 		/// </summary>
 		private static void PopulateIPTCTypeInfo(DatasetField ids, out int tagID, out int length, out ImGearNativeDataTypes dataType)
 		{
-			tagID = 999;
+			tagID = ids.Tag;
 			dataType = ImGearNativeDataTypes.RAW_DATA;
 			length = ids.Data.Length;
 			//look up the appropriate tagID, length and type
@@ -579,16 +578,17 @@ namespace App.Core
 				}
 			}
 
-			// Values below 33023 bytes take the short size directly. Larger ones set Size to 1024
-			// and store a four-byte big-endian length in front of the data.
-			if (byteBuff.Length < 33023)
+			// Values below 0x8000 bytes take the short size directly. Larger ones set Size to 0x8004
+			// (top bit: the low bits count the length bytes) and store a four-byte big-endian
+			// length in front of the data.
+			if (byteBuff.Length < 0x8000)
 			{
 				ids.Size = (short)byteBuff.Length;
 			}
 			else
 			{
 				int[] lengthInt = new int[]{byteBuff.Length};
-				ids.Size = 1024;
+				ids.Size = unchecked((short)0x8004);
 				ids.Data = (byte[])ArrayCodec.ResizeArray(ids.Data, 4);
 				ArrayCodec.PackInts(4, lengthInt, 0, DrawMode.DrawAlt).CopyTo(ids.Data, 0);
 			}
