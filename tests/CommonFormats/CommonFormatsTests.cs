@@ -154,4 +154,85 @@ public class CommonFormatsTests
             Assert.Equal(768, page.DIB.Height);
         }
     }
+
+    // A 2x2 24-bit icon whose AND mask marks the left column transparent (mask bit 1) and the right opaque.
+    private static byte[] MakeMaskedIcon()
+    {
+        MemoryStream s = new MemoryStream();
+        BinaryWriter w = new BinaryWriter(s);
+        w.Write((short)0); w.Write((short)1); w.Write((short)1);            // directory: icon, one image
+        w.Write((byte)2); w.Write((byte)2); w.Write((byte)0); w.Write((byte)0);
+        w.Write((short)1); w.Write((short)24);
+        w.Write(40 + 16 + 8); w.Write(6 + 16);                                // bytes in resource, offset
+        w.Write(40); w.Write(2); w.Write(4); w.Write((short)1); w.Write((short)24);
+        w.Write(0); w.Write(0); w.Write(0); w.Write(0); w.Write(0); w.Write(0);
+        for (int row = 0; row < 2; row++)                                     // colour rows, 8 bytes each
+            w.Write(new byte[] { 10, 20, 30, 40, 50, 60, 0, 0 });
+        for (int row = 0; row < 2; row++)                                     // mask rows: left pixel set
+            w.Write(new byte[] { 0x80, 0, 0, 0 });
+        return s.ToArray();
+    }
+
+    [Fact]
+    public void IcoMaskedPixelsLoadTransparent()
+    {
+        using (MemoryStream stream = new MemoryStream(MakeMaskedIcon()))
+        {
+            ImGearRasterPage page = (ImGearRasterPage)ImGearFileFormats.LoadPage(stream, 0);
+            Assert.Equal(new[] { 0, 1 }, new[] { page.DIB.GetPixelCopy(0, 0)[3], page.DIB.GetPixelCopy(1, 0)[3] });
+            Assert.Equal(new[] { 30, 20, 10 }, new[] { page.DIB.GetPixelCopy(0, 1)[0], page.DIB.GetPixelCopy(0, 1)[1], page.DIB.GetPixelCopy(0, 1)[2] });
+        }
+    }
+
+    // A 4x1 4-bit run-length BMP: a run of one pixel 1, a delta of one pixel to the right, a run of two pixels 3.
+    [Fact]
+    public void Rle4BmpDeltaAtAnOddPixelSkipsOnePixel()
+    {
+        byte[] data = { 1, 0x10, 0, 2, 1, 0, 2, 0x33, 0, 0, 0, 1 };
+        MemoryStream s = new MemoryStream();
+        BinaryWriter w = new BinaryWriter(s);
+        int offset = 14 + 40 + 16 * 4;
+        w.Write((byte)'B'); w.Write((byte)'M'); w.Write(offset + data.Length); w.Write(0); w.Write(offset);
+        w.Write(40); w.Write(4); w.Write(1); w.Write((short)1); w.Write((short)4);
+        w.Write(2); w.Write(data.Length); w.Write(0); w.Write(0); w.Write(16); w.Write(0);
+        for (int i = 0; i < 16; i++)
+            w.Write(new byte[] { (byte)(i * 16), (byte)(i * 16), (byte)(i * 16), 0 });
+        w.Write(data);
+        s.Position = 0;
+        ImGearRasterPage page = (ImGearRasterPage)ImGearFileFormats.LoadPage(s, 0);
+        int[] pixels = new int[4];
+        for (int x = 0; x < 4; x++)
+            pixels[x] = page.DIB.GetPixelCopy(x, 0)[0];
+        Assert.Equal(new[] { 1, 0, 3, 3 }, pixels);
+    }
+
+    // A 1x1 GIF whose image is preceded by a comment holding a comma (the image separator's byte value).
+    private static byte[] MakeCommentedGif()
+    {
+        MemoryStream s = new MemoryStream();
+        s.Write(Encoding.ASCII.GetBytes("GIF89a"), 0, 6);
+        s.Write(new byte[] { 1, 0, 1, 0, 0x80, 0, 0 }, 0, 7);                  // 1x1, global table of 2
+        s.Write(new byte[] { 0, 0, 0, 255, 255, 255 }, 0, 6);
+        byte[] comment = Encoding.ASCII.GetBytes("red, green");
+        s.WriteByte(0x21); s.WriteByte(0xFE); s.WriteByte((byte)comment.Length);
+        s.Write(comment, 0, comment.Length); s.WriteByte(0);
+        s.Write(new byte[] { 0x2C, 0, 0, 0, 0, 1, 0, 1, 0, 0 }, 0, 10);       // image descriptor
+        s.Write(new byte[] { 2, 2, 0x4C, 0x01, 0, 0x3B }, 0, 6);             // one pixel of index 1, trailer
+        return s.ToArray();
+    }
+
+    [Fact]
+    public void GifPageMetadataUpdatedOverACommentKeepsTheImage()
+    {
+        byte[] gif = MakeCommentedGif();
+        ImGearMetadataHead metadata = ImGearFileFormats.LoadPageMetadata(new MemoryStream(gif), 0);
+        using (MemoryStream output = new MemoryStream())
+        {
+            ImGearFileFormats.UpdatePageMetadata(new MemoryStream(gif), output, metadata, 0);
+            output.Position = 0;
+            ImGearRasterPage page = (ImGearRasterPage)ImGearFileFormats.LoadPage(output, 0);
+            Assert.Equal(1, page.DIB.Width);
+            Assert.Equal(255, page.DIB.Palette[page.DIB.GetPixelCopy(0, 0)[0]].Red);
+        }
+    }
 }
