@@ -183,4 +183,116 @@ public class FormatTests
             Assert.Equal(2, ImGearFileFormats.GetPageCount(appended, ImGearFormats.TIF));
         }
     }
+
+    // The values of one tag of the first directory of a little-endian TIFF (SHORT or LONG).
+    private static int[] TiffTag(byte[] tiff, int tag)
+    {
+        int ifd = System.BitConverter.ToInt32(tiff, 4);
+        int count = System.BitConverter.ToUInt16(tiff, ifd);
+        for (int i = 0; i < count; i++)
+        {
+            int e = ifd + 2 + i * 12;
+            if (System.BitConverter.ToUInt16(tiff, e) != tag)
+                continue;
+            int type = System.BitConverter.ToUInt16(tiff, e + 2), n = System.BitConverter.ToInt32(tiff, e + 4);
+            int size = type == 3 ? 2 : 4;
+            int at = n * size <= 4 ? e + 8 : System.BitConverter.ToInt32(tiff, e + 8);
+            int[] values = new int[n];
+            for (int k = 0; k < n; k++)
+                values[k] = size == 2 ? System.BitConverter.ToUInt16(tiff, at + k * 2) : System.BitConverter.ToInt32(tiff, at + k * 4);
+            return values;
+        }
+        return null;
+    }
+
+    // A deflate TIFF of several strips (a 32768-byte budget: 512 rows of this width) holds every row once, in
+    // order: each strip starts with the row after the previous strip's last one. Rows differ in value (1 to 250)
+    // and are never 0, the evaluation cross's value.
+    [Fact]
+    public void DeflateTiffStripsHoldConsecutiveRows()
+    {
+        const int width = 64, height = 1200;
+        ImGearRasterPage page = new ImGearRasterPage(width, height, new ImGearColorSpace(ImGearColorSpaceIDs.Gy), new[] { 8 }, true);
+        for (int y = 0; y < height; y++)
+        {
+            ImGearArrayRef raster = page.DIB.GetRaster(y);
+            for (int x = 0; x < width; x++)
+                ((byte[])raster.Content)[raster.Offset + x] = (byte)(y % 250 + 1);
+        }
+        byte[] tiff;
+        // strips by byte budget (the strip mode a TIFF options dialog offers as FIXED_BUFFER), not one strip
+        ImGearControlParameter stripMode = null;
+        foreach (ImGearControlParameter parameter in ImGearFileFormats.Filters.Get(ImGearFormats.TIF).Parameters)
+            if (parameter.Value is ImageGear.Formats.TIF.ImGearStripModes)
+                stripMode = parameter;
+        object mode = stripMode.Value;
+        stripMode.Value = ImageGear.Formats.TIF.ImGearStripModes.FIXED_BUFFER;
+        try
+        {
+            using (MemoryStream stream = new MemoryStream())
+            {
+                ImGearFileFormats.SavePage(page, stream, 0, ImGearSavingModes.OVERWRITE, (ImGearSavingFormats)((int)ImGearFormats.TIF | ((int)ImGearCompressions.DEFLATE << 16)));
+                tiff = stream.ToArray();
+            }
+        }
+        finally
+        {
+            stripMode.Value = mode;
+        }
+        int[] offsets = TiffTag(tiff, 273), counts = TiffTag(tiff, 279);
+        Assert.Equal(3, offsets.Length);
+        int row = 0;
+        for (int strip = 0; strip < offsets.Length; strip++)
+            using (MemoryStream deflated = new MemoryStream(tiff, offsets[strip] + 2, counts[strip] - 2))
+            using (System.IO.Compression.DeflateStream inflate = new System.IO.Compression.DeflateStream(deflated, System.IO.Compression.CompressionMode.Decompress))
+            {
+                byte[] line = new byte[width];
+                while (row < height && ReadFully(inflate, line))
+                {
+                    foreach (byte b in line)
+                        if (b != 0)
+                            Assert.Equal(row % 250 + 1, b);
+                    row++;
+                }
+            }
+        Assert.Equal(height, row);
+    }
+
+    private static bool ReadFully(Stream stream, byte[] buffer)
+    {
+        int done = 0, n;
+        while (done < buffer.Length && (n = stream.Read(buffer, done, buffer.Length - done)) > 0)
+            done += n;
+        return done == buffer.Length;
+    }
+
+    // Directory 0 holds an image; its next link goes to two directories without one that link to each other.
+    // Counting the pages ends, with one page.
+    [Fact]
+    public void TiffWithALoopOfDirectoriesWithoutImagesCountsItsPage()
+    {
+        MemoryStream s = new MemoryStream();
+        BinaryWriter w = new BinaryWriter(s);
+        w.Write(new byte[] { (byte)'I', (byte)'I', 42, 0 });
+        w.Write(8);
+        int[] next = { 26, 44, 26 };
+        int[] tags = { 273, 256, 256 };
+        for (int i = 0; i < 3; i++)                                  // directories at 8, 26 and 44
+        {
+            w.Write((short)1);
+            w.Write((short)tags[i]); w.Write((short)4); w.Write(1); w.Write(i == 0 ? 62 : 1);
+            w.Write(next[i]);
+        }
+        w.Write(new byte[4]);
+        int pages = -1;
+        System.Threading.Thread counter = new System.Threading.Thread(() =>
+        {
+            s.Position = 0;
+            pages = ImGearFileFormats.GetPageCount(s, ImGearFormats.TIF);
+        });
+        counter.IsBackground = true;
+        counter.Start();
+        Assert.True(counter.Join(20000), "counting the pages did not end");
+        Assert.Equal(1, pages);
+    }
 }
