@@ -280,7 +280,7 @@ namespace A {
 				ImGearArrayRef raster = dib.GetRaster(row);
 				stream.MB(line, 0, bytesPerLine);
 
-				if (header.Fields.BitOrder != 1) {
+				if (header.Fields.BitOrder != 1 && header.Fields.BitsPerPixel < 8) {
 					ReverseBits(line, 0, bytesPerLine);
 				}
 
@@ -348,7 +348,7 @@ namespace A {
 						SwapBytes(header.Fields.BitsPerPixel, line, 0, bytesPerLine);
 					}
 
-					if (header.Fields.BitOrder != 1) {
+					if (header.Fields.BitOrder != 1 && header.Fields.BitsPerPixel < 8) {
 						ReverseBits(line, 0, bytesPerLine);
 					}
 
@@ -412,6 +412,10 @@ namespace A {
 				case 1:
 				case 2:
 					header.Reader = GetReader(header.Fields.PixmapFormat, header.Fields.PixmapDepth);
+					if (header.Reader == null) {
+						ImGearException.ThrowError(ImGearErrorCodes.ERR_COLORSPACE_UNSUPPORTED, MOB.B(12672), (int)ImGearFormats.XWD,
+							(int)header.Fields.PixmapDepth);
+					}
 					if (header.Fields.PixmapDepth == 1) {
 						colorSpace = new ImGearColorSpace(ImGearColorSpaceIDs.CS_MONO);
 						depths[0] = 1;
