@@ -430,6 +430,13 @@ namespace ImageGear.Formats.Advanced
                             SwapBytes( hdr.Fields.BitsPerPixel, tempData, j*planeStride, stride );
                         }
                     }
+                    if ( hdr.Fields.BitmapBitOrder != DOB_MSB_FIRST )
+                    {
+                        for( int j = 0; j < bitsPerComp; j++ )
+                        {
+                            ReverseBits( tempData, j*planeStride, stride );
+                        }
+                    }
 
                     ImGearArrayRef quad = grayscale_dib.GetRaster(i);
                     byte[] lineDst = (Byte[])quad.Content;
