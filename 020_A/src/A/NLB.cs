@@ -540,6 +540,8 @@ namespace A
     rectype           = (RJB.MJB)infile.FC();                  // record type
     infile.DC();                                               // reserved
     long whereat      = infile.GB;    // record data should start here
+    if (reclen < 8)
+     break;
 
     switch(rectype)
     {
@@ -806,6 +808,8 @@ namespace A
      fsize                     = (ushort)infile.DC();
      rectype                   = (RJB.MJB)infile.FC();                      // record type
      infile.DC();                               // reserved
+     if(fsize < 8)
+      break;
 
      if(rectype == RJB.MJB.S)
      {
