@@ -1349,6 +1349,10 @@ internal class QLB : LY
 
   internal void DrawTextRun(QLB.PLB info)
   {
+    if (this.graphics == null)
+    {
+      return;
+    }
     string name = POB.B(6687);
     System.Drawing.FontStyle fontStyle = System.Drawing.FontStyle.Regular;
     if (info.D.N)
@@ -1439,6 +1443,10 @@ internal class QLB : LY
         ushort fieldLength = (ushort)stream.DC();
         UJB.PJB fieldType = (UJB.PJB)stream.FC();
         short reserved = stream.DC();
+        if (fieldLength < 8)
+        {
+          break;
+        }
         if (fieldType == UJB.PJB.S)
         {
           stream.OB((long)(fieldLength - 8), (UDB)1);
@@ -1446,7 +1454,7 @@ internal class QLB : LY
         else if (fieldType == UJB.PJB.T)
         {
           ushort offset = 0;
-          while (offset < fieldLength)
+          while (offset < fieldLength - 8)
           {
             bool isControl = this.IsControlSequence(stream);
             if (pageInfo.D.E >= 256U || (isControl && pageInfo.D.E > 0U))
@@ -1457,7 +1465,7 @@ internal class QLB : LY
             }
             if (isControl)
             {
-              offset += (ushort)this.ReadControlSequences(stream, pageInfo, (int)(fieldLength - offset));
+              offset += (ushort)this.ReadControlSequences(stream, pageInfo, (int)(fieldLength - 8 - offset));
             }
             else
             {
@@ -1720,7 +1728,7 @@ internal class QLB : LY
         }
         {
           ushort repeatLength = (ushort)stream.DC();
-          if (repeatLength <= 32767)
+          if (repeatLength <= 32767 && length >= 6)
           {
             info.D.G = stream.LC(length - 6);
             info.D.E = (uint)(length - 6);
