@@ -257,6 +257,11 @@ namespace A
                 ushort opcodeLen = (ushort)stream.DC(); // 2 bytes
                 StructuredFieldId opcode = (StructuredFieldId)stream.FC();          // 4 bytes
                 short datalen = stream.DC(); // 2 bytes
+                // A field must cover its own header, and a descriptor must also cover its 9-byte body.
+                if (opcodeLen < 8 || (opcode == StructuredFieldId.ImageDataDescriptor && opcodeLen < 17))
+                {
+                    throw new System.IO.InvalidDataException();
+                }
                 // Every ImageDataDescriptor met before the target picture data overwrites the
                 // header, so the one read last before that data wins.
                 if (opcode != StructuredFieldId.ImageDataDescriptor)
