@@ -442,12 +442,9 @@ namespace A
                 }
                 if (savingMode != (ImageGear.Formats.ImGearSavingModes)0)
                 {
-                    if (this.JP(stream))
+                    if (!this.JP(stream) || !this.PrepareAppend(stream))
                     {
-                        if (!this.PrepareAppend(stream))
-                        {
-                            long position = stream.OB(0, (UDB)0);
-                        }
+                        long position = stream.OB(0, (UDB)0);
                     }
                 }
                 this.WritePageHeader(page, stream, writeOptions, converter, compression);
