@@ -1494,7 +1494,7 @@ namespace A
                         for (int i = fileInfo.D.A.D; i < count; i++)
                         {
                             palette[i].Blue = (byte)((cd[hd + 1] & 62) << 2);
-                            palette[i].Green = (byte)(((cd[hd] & 7) << 5) | ((cd[hd + 1] & 160) >> 3));
+                            palette[i].Green = (byte)(((cd[hd] & 7) << 5) | ((cd[hd + 1] & 192) >> 3));
                             palette[i].Red = (byte)(cd[hd] & 248);
                             hd += 2;
                         }
