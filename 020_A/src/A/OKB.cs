@@ -67,7 +67,7 @@ namespace A
 				current = stream.LB();
 			}
 
-			public int ReadValue()
+			public int ReadValue(bool singleDigit = false)
 			{
 				int value = 0;
 				while (current < '0' || (current > '9' && this.stream.GB < length))
@@ -78,6 +78,8 @@ namespace A
 				{
 					value = value * 10 + (current - '0');
 					current = this.stream.LB();
+					if (singleDigit)
+						break;
 				}
 				return value;
 			}
@@ -695,7 +697,7 @@ namespace A
 					x = 0;
 					for (; x < dib.Width; x++)
 					{
-						int value = reader.ReadValue();
+						int value = reader.ReadValue(true);
 						bits = (byte)(bits << 1);
 						if (value == 0)
 						{
