@@ -580,11 +580,11 @@ namespace ImageGear.ART
 					string label = string.Empty;
 					return new ImGearARTMeasurementUnit(A.DE.B(1612), label, System.Math.Max(AspectNumeratorX, AspectNumeratorY), System.Math.Max(AspectDenominatorX, AspectDenominatorY));
 				}
-				// For absolute pages, the stored denominator includes pixels per meter as a
-				// factor, so dividing by it restores the bare unit denominator that Find matches
-				// on.
+				// For pages that are not absolute, the stored denominator includes pixels per meter
+				// as a factor, so dividing by it restores the bare unit denominator that Find
+				// matches on.
 				int newAspectDenominator = AspectDenominatorX;
-				if (ParentGroup.ParentPage.AspectKind == ImGearARTAspectKind.Absolute)
+				if (ParentGroup.ParentPage.AspectKind != ImGearARTAspectKind.Absolute)
 				{
 					IImGearResolution r = ParentGroup.ParentPage.Resolution;
 					if (r == null)
