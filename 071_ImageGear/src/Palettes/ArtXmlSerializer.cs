@@ -281,6 +281,7 @@ namespace Palettes
             }
             catch (Exception)
             {
+                throw;
             }
         }
 
