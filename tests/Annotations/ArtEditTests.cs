@@ -1,3 +1,5 @@
+using System.IO;
+using System.Text;
 using ImageGear.ART;
 using ImageGear.Core;
 using Xunit;
@@ -84,5 +86,74 @@ public class ArtEditTests
         page.History.Undo();
         Assert.Equal(10, mark.Bounds.Left);
         Assert.Equal(10, mark.Bounds.Top);
+    }
+
+    private static MemoryStream XmlDocumentWithGroup(string groupName)
+    {
+        string xml = "<?xml version=\"1.0\"?>\n<ARTDocument xmlns=\"http://tempuri.org/ARTXMLStorage.xsd\">\n<ARTPage>\n<ARTGroup>\n<Name>"
+            + groupName + "</Name>\n</ARTGroup>\n</ARTPage>\n</ARTDocument>\n";
+        return new MemoryStream(Encoding.UTF8.GetBytes(xml));
+    }
+
+    [Fact]
+    public void XmlPageLoadKeepsGroupNameOutsideAscii()
+    {
+        ImGearARTPage page = ImGearART.LoadPage(XmlDocumentWithGroup("Gr\u00fc\u00dfe"), 0);
+
+        Assert.NotNull(page.Groups["Gr\u00fc\u00dfe"]);
+    }
+
+    [Fact]
+    public void LoadEventHandlersThatDecideToKeepPageAndGroupKeepThem()
+    {
+        ImGearARTLoadEvents events = new ImGearARTLoadEvents();
+        events.CreatingGroup = (sender, e) => { e.IgnoreGroup = e.Group.Name.Length == 0; };
+        events.CreatingPage = (sender, e) => { e.IgnorePage = e.Page.Groups.Count == 0; };
+
+        ImGearARTPage page = ImGearART.LoadPage(XmlDocumentWithGroup("notes"), 0, events);
+
+        Assert.NotNull(page);
+        Assert.NotNull(page.Groups["notes"]);
+    }
+
+    [Fact]
+    public void RemovingGroupByUnknownNameLeavesTheGroups()
+    {
+        ImGearARTPage page = new ImGearARTPage();
+        page.Groups.Add(new ImGearARTGroup("notes", null));
+
+        page.Groups.Remove("other");
+
+        Assert.NotNull(page.Groups["notes"]);
+    }
+
+    [Fact]
+    public void PolyRulerGivesBackTheUnitSetOnAbsolutePage()
+    {
+        ImGearARTPage page = new ImGearARTPage();
+        page.Resolution = new ImGearResolution(300, 1, 300, 1, ImGearResolutionUnits.INCHES);
+        ImGearARTPolyRuler ruler = new ImGearARTPolyRuler(new[] { new ImGearPoint(0, 0), new ImGearPoint(300, 0) }, new ImGearRGBQuad(255, 0, 0));
+        page.AddMark(ruler, ImGearARTCoordinatesType.IMAGE_COORD);
+
+        ruler.MeasurementUnit = ImGearARTMeasurementUnit.Inch;
+
+        Assert.Equal(ImGearARTAspectKind.Absolute, page.AspectKind);
+        Assert.Equal(ImGearARTMeasurementUnit.Inch, ruler.MeasurementUnit);
+    }
+
+    [Fact]
+    public void DecryptAfterPasswordIsClearedRestoresThePixels()
+    {
+        ImGearRasterPage image = WhitePage();
+        ImGearARTEncryption encryption = new ImGearARTEncryption(new ImGearRectangle(20, 20, 30, 20), "secret");
+        encryption.Encrypt(image);
+        ImGearPixel encrypted = image.DIB.GetPixelCopy(30, 30);
+        Assert.NotEqual(new[] { 255, 255, 255 }, new[] { encrypted[0], encrypted[1], encrypted[2] });
+
+        encryption.Password = "";
+        encryption.Decrypt();
+
+        ImGearPixel restored = image.DIB.GetPixelCopy(30, 30);
+        Assert.Equal(new[] { 255, 255, 255 }, new[] { restored[0], restored[1], restored[2] });
     }
 }
