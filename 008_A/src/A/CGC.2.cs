@@ -79,10 +79,10 @@ namespace A
                                 break;
 
                             case 16:
-                                // For 16-bit tables a zero count is kept only with exactly 65536
-                                // entries; otherwise it becomes the data length.
+                                // For 16-bit tables a zero count, as one larger than the data,
+                                // becomes the data length.
                                 if (this.A > data.Length
-                                    || (this.A == 0 && data.Length != 65536))
+                                    || this.A == 0)
                                 {
                                     this.A = data.Length;
                                 }
