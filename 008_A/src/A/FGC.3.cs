@@ -743,10 +743,10 @@ namespace A
 					}
 					else
 					{
-						result.XNumerator = 1000;
-						result.XDenominator = (int)this.O;
-						result.YNumerator = 1000;
-						result.YDenominator = (int)this.P;
+						result.XNumerator = 100000000;
+						result.XDenominator = (int)(100000.0 * this.O);
+						result.YNumerator = 100000000;
+						result.YDenominator = (int)(100000.0 * this.P);
 					}
 					// Spacings that truncate to 0 are clamped to 1 so the denominators are never
 					// zero.
