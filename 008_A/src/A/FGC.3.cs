@@ -864,14 +864,14 @@ namespace A
 				// Bit position inside the byte, 0 to 7. Example: index 13 reads byte 1 at shift 5.
 				int shift = index - index / 8 * 8;
 				// The mask starts at VN and moves right once per step of the shift, so bit 0 of a
-				// row is the highest-order bit the mask allows. The result is the masked bit left
-				// in place, not reduced to 0 or 1.
+				// row is the highest-order bit the mask allows. The result is the masked bit
+				// reduced to 0 or 1.
 				byte mask = FGC.VN;
 				for (int i = 0; i < shift; i++)
 				{
 					mask = (byte)(mask >> 1);
 				}
-				return (byte)(value & mask);
+				return (byte)((value & mask) != 0 ? 1 : 0);
 			}
 
 			private void CQ(ImGearRasterPage page, NFC.MFC options)
