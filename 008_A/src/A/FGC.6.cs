@@ -695,7 +695,7 @@ namespace A
                     }
                 }
                 /// <summary>
-                /// A single value is read with KC and stored as Single, while two or more are
+                /// A single value is read with KC and stored as Double, as two or more are
                 /// stored as a Double array.
                 /// </summary>
                 private void TB()
@@ -704,7 +704,7 @@ namespace A
 
                     if (I == 1)
                     {
-                        H = (Single)B.KC();
+                        H = (Double)B.KC();
                     }
                     else
                     {
