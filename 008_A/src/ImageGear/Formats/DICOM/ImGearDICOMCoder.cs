@@ -405,10 +405,12 @@ namespace ImageGear.Formats.DICOM {
 				lDescriptor[1] = (ushort)aDataSet.RedTable.Index;
 				lDescriptor[2] = (ushort)aDataSet.RedTable.Agg;
 				SetDefValue(aTree, ImGearDICOMTagsIDs.RedPaletteColorLookupTableDescriptor, lDescriptor);
+				lDescriptor = new ushort[3];
 				lDescriptor[0] = (ushort)aDataSet.GreenTable.Size;
 				lDescriptor[1] = (ushort)aDataSet.GreenTable.Index;
 				lDescriptor[2] = (ushort)aDataSet.GreenTable.Agg;
 				SetDefValue(aTree, ImGearDICOMTagsIDs.GreenPaletteColorLookupTableDescriptor, lDescriptor);
+				lDescriptor = new ushort[3];
 				lDescriptor[0] = (ushort)aDataSet.BlueTable.Size;
 				lDescriptor[1] = (ushort)aDataSet.BlueTable.Index;
 				lDescriptor[2] = (ushort)aDataSet.BlueTable.Agg;
