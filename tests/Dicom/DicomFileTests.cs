@@ -128,6 +128,26 @@ public class DicomFileTests
         AssertPixels(page, 16, 12, pixels);
     }
 
+    // A single FD value (Exposure Time in ms) reads as the double it is, not rounded to a float.
+    [Fact]
+    public void SingleDoubleValueKeepsItsPrecision()
+    {
+        byte[] image = DataSet(16, 12, Ramp(16, 12), false);
+        MemoryStream data = new MemoryStream();
+        data.Write(image, 0, 10);                                   // (0008,0060) Modality OT
+        BinaryWriter w = new BinaryWriter(data);
+        w.Write((ushort)0x0018);
+        w.Write((ushort)0x9328);
+        w.Write(8);
+        w.Write(0.1);
+        data.Write(image, 10, image.Length - 10);
+
+        ImGearRasterPage page = (ImGearRasterPage)ImGearFileFormats.LoadPage(new MemoryStream(data.ToArray()), 0);
+
+        ImGearMetadataNodeList tags = ((ImGearMetadataTree)page.Metadata.Child).Children;
+        Assert.Equal<object>(0.1, ((ImGearMetadataLeaf)tags.LookUp(new Enum[] { ImGearDICOMTagsIDs.DataSet, ImGearDICOMTagsIDs.ExposureTimeinms })).Data);
+    }
+
     // A page saved as DICOM reads back with the image tags the writer puts in and its pixels, but for the
     // evaluation cross (run unlicensed, a saved page is the evaluation copy: crossed corner to corner in black).
     // Saved as a bare data set: the Part 10 file the default parameters write starts with the signature, a hidden

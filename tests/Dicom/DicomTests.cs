@@ -75,4 +75,23 @@ public class DicomTests
         Assert.Equal(-1000.0, read.Modality.Rescale.Intercept);
         Assert.True(read.Inverted);
     }
+
+    // Settings read again from a MONOCHROME2 data set (the viewer's Reset) show the image upright, also where they
+    // were inverted before.
+    [Fact]
+    public void MonochromeTwoDataSetClearsAnEarlierInversion()
+    {
+        ImGearMetadataTree dataSet = new ImGearMetadataTree(ImGearMetadataFormats.DICOM, (int)ImGearDICOMTagsIDs.DataSet);
+        CtWindow(40, 400).UpdateObjectsMetadataTreeFromThis(dataSet);
+        ImGearMetadataTree root = new ImGearMetadataTree(ImGearMetadataFormats.DICOM, (int)ImGearDICOMTagsIDs.FORMAT);
+        root.Children.Add(dataSet);
+        ImGearMetadataHead head = new ImGearMetadataHead(ImGearMetadataFormats.DICOM);
+        head.Child = root;
+        ImGearDICOMDisplaySettings read = new ImGearDICOMDisplaySettings();
+        read.Inverted = true;
+
+        read.UpdateFromMetadata(head);
+
+        Assert.False(read.Inverted);
+    }
 }
