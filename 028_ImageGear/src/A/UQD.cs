@@ -2278,9 +2278,9 @@ namespace A
                                 LPD.PF(polyline, ref points);
                             }
 
-                            // The current point starts the line. When appending to a polygon right
-                            // after a pen-up, it is only added if the pen was already down.
-                            if (this.NB || this.PB == 0)
+                            // The current point starts the line. When appending to a polygon, it is
+                            // only added after a pen-up; with the pen already down the polygon holds it.
+                            if (!this.NB || this.PB == 0)
                             {
                                 LPD.CQ(points, ref count);
                                 vertex.m_point.m_x = this.TB;
