@@ -2609,9 +2609,10 @@ namespace A
                             tolerance = 5f;
                         }
                         LPD.CQ(points, ref count);
-                        // Passes the centre coordinates in place of radii. The computed vertex is
-                        // not appended to the points.
-                        this.ArcEndOffset(centerX, centerY, startAngle, endAngle, ref vertex.m_point.m_x, ref vertex.m_point.m_y, ref vertex.m_point.m_z);
+                        this.ArcEndOffset(radius, radius, startAngle, endAngle, ref vertex.m_point.m_x, ref vertex.m_point.m_y, ref vertex.m_point.m_z);
+                        vertex.m_point.m_x += this.TB;
+                        vertex.m_point.m_y += this.UB;
+                        LPD.BQ(points, count, ref vertex);
                     }
                     else
                     {
