@@ -585,7 +585,7 @@ namespace A
 				width=F.A.C-F.A.A;
 				height=F.A.D-F.A.B;
 			}
-			if (width < height) width = height;
+			if (width > height) height = width;
 			switch (U) {
 				case 0 :
 				case 1 :
