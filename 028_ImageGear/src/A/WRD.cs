@@ -645,12 +645,12 @@ namespace A
 					short_format.E=0;
 					ReadBits(ACDBF,type,value);
 					short_format.C=value[0];
-					short_format.D=value[1];
+					short_format.B=value[1];
 					short_format.A=value[2];
-					short_format.B=value[3];
+					short_format.D=value[3];
 					result=(int)short_format.E;
-					if (result>0x800000)
-						result=-(0xFFFFFF-result); } break;
+					if (result>=0x800000)
+						result-=0x1000000; } break;
 				case 32: result=ReadLong(ACDBF);break;
 				default: break;
 			}
