@@ -1352,8 +1352,9 @@ namespace A
 			long file_pos=ACDBF.GB;
 			while((ACDBF.GB-file_pos)<len) {
 				ushort context_type=(ushort)ReadShort(ACDBF);
+				ushort context_value=(ushort)ReadShort(ACDBF);
 				if(context_type<18){
-					OB[context_type]=(ushort)ReadShort(ACDBF);
+					OB[context_type]=context_value;
 				}
 			}
 		}
