@@ -2232,7 +2232,7 @@ namespace A
 				SetEdgeProperties(wblock);
 				return;
 			}
-			SetFillProperties(wblock);
+			if(opertype==16896) SetFillProperties(wblock);
 			SetLines(wblock, GetLineWidth(U, F.B.B), F.B.C);
 			ImageGear.Vector.ImGearVectorColorEx get_color=ConvertColor(ref F.B.D);
 			LPD.YO(wblock, ref get_color);
