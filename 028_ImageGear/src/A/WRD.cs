@@ -2994,11 +2994,14 @@ namespace A
 					}
 				}
 				if(!changed) break;
-				pages=IntPtr.Zero;
-				LPD.IN(this.A,QB[j].A,0, ref block_id);
-				LPD.JN(this.A, block_id, ref pages);
-				if(pages!=IntPtr.Zero)
-					LPD.CF(wheader,pages);
+				for(j=0;j<RB;j++) {
+					if (QB[j].C!=newindex) continue;
+					pages=IntPtr.Zero;
+					LPD.IN(this.A,QB[j].A,0, ref block_id);
+					LPD.JN(this.A, block_id, ref pages);
+					if(pages!=IntPtr.Zero)
+						LPD.CF(wheader,pages);
+				}
 				oldindex=newindex;
 			}
 			Y=false;
