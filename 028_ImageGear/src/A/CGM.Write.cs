@@ -1215,7 +1215,12 @@ namespace A {
 			// Byte length is the index, the scale and one integer per run. Example with Q = N = 16
 			// and 4 runs: 2 + KC() + 8.
 			ushort			length = (ushort)((this.Q >> 3) + this.KC() + (this.N >> 3) * count);
-			WriteCommand(output,8736,length);		// line and edge type definition
+			if (length >= 31) {						// long form: the length follows in its own word
+				WriteCommand(output,8736,31);		// line and edge type definition
+				WriteWord(output,length);
+			} else {
+				WriteCommand(output,8736,length);	// line and edge type definition
+			}
 			size = WriteInteger(output,this.Q,index);
 			size += WriteVdc(output,scale);
 			for(n = 0;n < count;n++) {
