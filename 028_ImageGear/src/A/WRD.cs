@@ -1619,7 +1619,6 @@ namespace A
 		}
 
 		void ReadText(VDB ACDBF,int len,IntPtr block,ushort opertype) {
-			byte pchDataLen;
 			byte[] str=new byte[256];
 			if(len>=31) len=(ushort)ReadShort(ACDBF);
 			float rotate_cos,rotate_sin;
@@ -1715,8 +1714,13 @@ namespace A
 				pos_y=ReadCoord(ACDBF);
 			}
 			final_flag=ReadShort(ACDBF);
-			pchDataLen=ACDBF.LB(); ACDBF.MB(str,0,pchDataLen);
-			str[pchDataLen]=0;
+			int textLen=ACDBF.LB();
+			if(textLen==255) {		// long form: the length follows in a word
+				textLen=ReadShort(ACDBF)&32767;
+				str=new byte[textLen+1];
+			}
+			ACDBF.MB(str,0,textLen);
+			str[textLen]=0;
 			temp=IntPtr.Zero;
 			fonttemp=IntPtr.Zero;
 			header=IntPtr.Zero;
