@@ -58,8 +58,7 @@ namespace ImageGear.Web {
                             ts.TraceEvent( tet, id, message );
                             ts.Flush();
                             break;
-                        // Information and Verbose are both written with TraceInformation, so both
-                        // are recorded at Information level.
+                        // Information is written with TraceInformation, at Information level.
                         case TraceEventType.Information:
                             ts.TraceInformation( message );
                             ts.Flush();
@@ -69,7 +68,7 @@ namespace ImageGear.Web {
                             ts.Flush();
                             break;
                         case TraceEventType.Verbose:
-                            ts.TraceInformation( message );
+                            ts.TraceEvent( tet, id, message );
                             ts.Flush();
                             break;
                         default:
@@ -156,8 +155,8 @@ namespace ImageGear.Web {
         /// <para>Determines whether the trace switch level is at or above the given level.</para>
         /// </summary>
         internal bool IsEnabled( System.Diagnostics.SourceLevels level ) {
-            // Returns true when the switch level compares at or above the given level.
-            if (ts.Switch.Level.CompareTo( level ) >= 0)
+            // Returns true when the switch level contains every flag of the given level.
+            if ((ts.Switch.Level & level) == level)
                 return true;
             return false;
         }
