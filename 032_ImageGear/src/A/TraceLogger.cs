@@ -156,10 +156,9 @@ namespace A
 
         internal bool IsEnabled(SourceLevels level)
         {
-            // Compares the underlying SourceLevels values; the level counts as enabled when the
-            // switch value is at least the requested one, e.g. switch Warning (7) enables Error
-            // (3) but not Information (15).
-            if (TraceLogger.traceSource.Switch.Level.CompareTo(level) < 0)
+            // The level counts as enabled when the switch value holds all its flags, e.g. switch
+            // Warning (7) enables Error (3) but not Information (15), and All enables every level.
+            if ((TraceLogger.traceSource.Switch.Level & level) != level)
             {
                 return false;
             }
