@@ -94,7 +94,7 @@ namespace ImageGear.Vector
 
         public int FindEntityIndex(string entityId, int startIndex)
         {
-            int index = 0;
+            int index = -1;
             ImVct.IMGEAR_VCT_FindEntityIndex(m_ptr, entityId, startIndex, ref index);
             return index;
         }
