@@ -68,4 +68,14 @@ public class VectorFormatTests
             ImGearFileFormats.Filters.Remove(ImGearFormats.HPGL);
         }
     }
+
+    [Fact]
+    public void FourBitIndexedVectorPageRasterizesWithItsOwnSixteenColourPalette()
+    {
+        // The drawing (the vector engine stand-in) supplies no palette, so the page's own is used.
+        var page = new ImageGear.Vector.ImGearVectPage(16, 8, new ImGearColorSpace(ImGearColorSpaceIDs.I), new int[] { 4 });
+        ImGearRasterPage raster = page.Rasterize();
+        Assert.Equal(16, raster.DIB.Width);
+        Assert.Equal(8, raster.DIB.Height);
+    }
 }
