@@ -771,7 +771,7 @@ namespace ImageGear.Windows.Forms.Thumbnails
 					for (int page = 0; page < pageCount; page++)
 					{
 						ImGearThumbnailItem item = new ImGearThumbnailItem(this, loadSelection, loadSelection.File.Path, page);
-						if (!AllPages)
+						if (!AllPages && page > 0)
 							break;
 
 						// Page numbers in titles are zero-based, for example "scan.tif, page 0".
