@@ -400,7 +400,11 @@ namespace ImageGear.Windows.Forms
 			sourceGraphics.Dispose();
 			if (popupBitmap != null)
 			{
+				// The bitmap of the previous move is shown no more: release it.
+				Image shownBitmap = popupForm.pictureBox.Image;
 				popupForm.pictureBox.Image = popupBitmap;
+				if (shownBitmap != null)
+					shownBitmap.Dispose();
 				popupForm.Update();
 			}
 		}
