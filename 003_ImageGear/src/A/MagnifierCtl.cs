@@ -105,10 +105,10 @@ namespace A
                 // Clear the pending flag before DoDragDrop, which blocks until the drop ends, so
                 // later mouse moves cannot start a second drag.
                 this.dragPending = false;
-                this.dragging = true;
 
                 IDataObject dataObject;
                 dataObject = this.CreateDataObject(false, items);
+                this.dragging = dataObject != null;
                 if (dataObject != null)
                 {
 
