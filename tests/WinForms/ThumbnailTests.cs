@@ -57,4 +57,24 @@ public class ThumbnailTests
             File.Delete(path);
         }
     }
+
+    [DisplayFact]
+    public void ThumbnailControlShowsOnlyTheFirstPageWithoutAllPages()
+    {
+        string path = WinFormsSamples.TempFile(".gif", WinFormsSamples.MultiPageGif(0, 1));
+        try
+        {
+            using (ImGearThumbnailCtl thumbnails = new ImGearThumbnailCtl())
+            {
+                thumbnails.AllPages = false;
+                thumbnails.FileAppend(new ImGearLoadingSelection(new ImGearLocalFile(path), ImGearFormats.UNKNOWN));
+                Assert.Equal(1, thumbnails.Count);
+                Assert.Equal(0, thumbnails.Item(0).PageNumber);
+            }
+        }
+        finally
+        {
+            File.Delete(path);
+        }
+    }
 }
