@@ -235,6 +235,16 @@ public class PdfFormProgramTests
                 + widget.BorderStyle + "|" + ((Button)Field(panel, "buttonAppearance")).Enabled;
         }
 
+        // 001: the appearance tab's inputs that take a change as the program starts, before any widget is chosen
+        public string AppearanceBeforeAWidget()
+        {
+            string open = "";
+            foreach (Control control in ((TabPage)Field(Field("widgetProperties"), "tabPageAppearance")).Controls)
+                if (control.Enabled && !(control is Label))
+                    open += control.Name + ",";
+            return open;
+        }
+
         private string Enabled(params string[] items)
         {
             string states = "";
@@ -382,6 +392,13 @@ public class PdfFormProgramTests
 
         // shown as left, top, width, height; stored with the same top, bottom = top - height; Apply is off again
         Assert.Equal("72,700,200,20|True|Widget location is successfully changed|100,700,300,670|False", result);
+    }
+
+    [DisplayFact]
+    public void AcroForms_offers_no_appearance_change_before_a_widget_is_chosen()
+    {
+        // the border thickness too: raising it would check the change against a widget there is not
+        Assert.Equal("", InProgram("001_AcroForms", "AcroForms.MainForm", true, runner => runner.AppearanceBeforeAWidget()));
     }
 
     [DisplayFact]
