@@ -45,4 +45,24 @@ public class DocumentsListTests
             }
         }
     }
+
+    [DisplayFact]
+    public void A_thumbnail_made_after_the_list_is_closed_is_dropped()
+    {
+        Form form = new Form();
+        ImGearDocumentsListControl list = new ImGearDocumentsListControl();
+        form.Controls.Add(list);
+        form.Show();
+        ListView view = (ListView)typeof(ImGearDocumentsListControl)
+            .GetField("listView", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(list);
+        ListViewItem item = view.Items.Add("Page #0 of scan");
+        item.Tag = WinFormsSamples.RgbPage(128, 64, 0, 0, 255);
+        form.Close();
+        form.Dispose();
+
+        // the worker AddPage starts for the page, finishing once its list is gone: an exception here would end the
+        // program, the worker's thread catching nothing
+        typeof(ImGearDocumentsListControl).GetMethod("ThreadMethod", BindingFlags.Instance | BindingFlags.NonPublic)
+            .Invoke(list, new object[] { item });
+    }
 }

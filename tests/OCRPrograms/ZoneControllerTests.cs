@@ -1,4 +1,5 @@
 using System.IO;
+using System.Reflection;
 using System.Windows.Forms;
 using ImageGear.ART;
 using ImageGear.Core;
@@ -45,6 +46,37 @@ public class ZoneControllerTests
             Assert.Equal(10, second.Bounds.Left);
             Assert.Equal(40, second.Bounds.Top);
             Assert.Equal(60, second.Bounds.Width);
+        }
+    }
+
+    private static void Click(ImGearOcrSettingsControl settings, string handler) =>
+        typeof(ImGearOcrSettingsControl).GetMethod(handler, BindingFlags.Instance | BindingFlags.NonPublic)
+            .Invoke(settings, new object[] { settings, System.EventArgs.Empty });
+
+    // 017's settings control beside it: the page's languages and zones, edited by its buttons and boxes
+    [DisplayFact]
+    public void The_settings_buttons_and_zone_boxes_do_nothing_without_a_page_language_or_zone_to_act_on()
+    {
+        string resources = Path.Combine(Path.GetTempPath(), "ocr-settings-" + System.Guid.NewGuid().ToString("N"));
+        Directory.CreateDirectory(resources);
+        using (ImGearOcrSettingsControl settings = new ImGearOcrSettingsControl())
+        using (ImGearOCR engine = ImGearOCR.Create(resources))
+        using (ImGearOCRPage ocrPage = engine.ImportPage(WinFormsSamples.RgbPage(120, 80, 255, 255, 255)))
+        {
+            // Add Zone before a page is set
+            Click(settings, "buttonZonesAdd_Click");
+
+            // a page without zones: Add and Remove language with no language chosen, Remove Zone, a left edge typed
+            settings.OcrPage = ocrPage;
+            ListBox existing = (ListBox)typeof(ImGearOcrSettingsControl).GetField("listBoxExistingLanguages", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(settings);
+            int languages = existing.Items.Count;
+            Click(settings, "buttonAddUsingLanguage_Click");
+            Click(settings, "buttonRemoveUsingLanguage_Click");
+            Click(settings, "buttonZonesRemove_Click");
+            ((TextBox)typeof(ImGearOcrSettingsControl).GetField("textBoxLeft", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(settings)).Text = "5";
+
+            Assert.Equal(languages, existing.Items.Count);
+            Assert.Equal(0, ocrPage.Zones.Count);
         }
     }
 }
