@@ -171,6 +171,17 @@ public class CadProgramTests
                     }
                     Assert.Equal("Conversion failed: Failed to validate parameters.", status.Text);
 
+                    // a drawing and a PDF named in capitals pass: the conversion goes on to the drawing (which the
+                    // engine refuses)
+                    input.Text = Path.Combine(folder, "LINE.DXF");
+                    File.WriteAllText(input.Text, Dxf);
+                    output.Text = Path.Combine(folder, "LINE.PDF");
+                    using (MessageBoxCloser closer = new MessageBoxCloser(form, DialogResult.OK))
+                    {
+                        Invoke(form, "ButtonConvert_Click");
+                        Assert.Equal("Error During Conversion", closer.Caption);
+                    }
+
                     // an existing output: declining the overwrite cancels, and the file stays as it was
                     input.Text = drawing;
                     output.Text = existing;
