@@ -2460,13 +2460,13 @@ namespace ImageGear.Formats.IPTC
         }
 
         /// <summary>
-        /// Reads a two-character code. The first character gives the component mode and must be '0'
-        /// or '1'. The second gives the colour and must appear in goodColr. Any characters after
+        /// Reads a two-character code. The first character gives the component mode and must be one of
+        /// '0' to '4' or '9'. The second gives the colour and must appear in goodColr. Any characters after
         /// the second are ignored.
         /// </summary>
         internal ImGearIPTCImageType? ToImageType(string s)
         {
-            string goodComps = "01";
+            string goodComps = "012349";
             string goodColr = "000123456789:;?@ABC";
             if (s == null)
                 return null;
@@ -2640,8 +2640,8 @@ namespace ImageGear.Formats.IPTC
         }
 
         /// <summary>
-        /// Reads a two-character code. The first character is the channel mode and must be '0' or
-        /// '1'. The second is the content type and must appear in goodConts.
+        /// Reads a two-character code. The first character is the channel mode and must be '0', '1'
+        /// or '2'. The second is the content type and must appear in goodConts.
         /// </summary>
         internal ImGearIPTCAudioType? ToAudioType(string s)
         {
@@ -2651,7 +2651,7 @@ namespace ImageGear.Formats.IPTC
             if (s.Length < 2)
                 return null;
             string typ = s.Substring(0, 1);
-            if (typ != "0" && typ != "1")
+            if (typ != "0" && typ != "1" && typ != "2")
                 return null;
             if (goodConts.IndexOf(s.Substring(1, 1)) < 0)
                 return null;
