@@ -83,6 +83,7 @@ namespace EvroLia.TextSync.Find
             for (int indA = 0; indA < _syncCharactersA.Count; indA++)
             {
                 if ( (_syncCharactersA[indA].SourceCharacter != null) && 
+                     (_syncCharactersA[indA].SourceTextBlock != null) &&
                      (geom.GetDirection() == _syncCharactersA[indA].SourceCharacter.Geometry.GetDirection() )
                    )
                 {
@@ -125,6 +126,7 @@ namespace EvroLia.TextSync.Find
             for (int indA = 0; indA < _syncCharactersA.Count; indA++)
             {
                 if ((_syncCharactersA[indA].SourceCharacter != null) && 
+                   (_syncCharactersA[indA].SourceTextBlock != null) &&
                    ( geom.GetDirection() == _syncCharactersA[indA].SourceCharacter.Geometry.GetDirection() ) 
                    )
                 {
