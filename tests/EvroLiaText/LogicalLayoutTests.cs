@@ -48,6 +48,20 @@ public class LogicalLayoutTests
     }
 
     [Fact]
+    public void ALowercaseMarkerInBracketsOrWithADotIsFoundAsAnInnerLevel()
+    {
+        Page page = TextDocuments.Page(TextDocuments.Pdf(FontFamily.Arial, 20, "1.(a) First", "2.b. Second"));
+        var block = (TextBlock)page.Blocks[0];
+        GenerateWords(block, Language.English);
+        var blockInfo = new BlockInfo(block);
+
+        new LocalBlockFeatureGenerator(blockInfo).ComputeBlockFeatures();
+
+        Assert.Equal(new[] { "1.", "(a)" }, blockInfo.LineNumber_ItemSymbol[0].Select(m => m.Groups["Left"].Value).ToArray());
+        Assert.Equal(new[] { "2.", "b." }, blockInfo.LineNumber_ItemSymbol[1].Select(m => m.Groups["Left"].Value).ToArray());
+    }
+
+    [Fact]
     public void ApostropheJoinsAWordOnlyAfterOOrGInEnglish()
     {
         Page page = TextDocuments.Page(TextDocuments.Pdf(FontFamily.Arial, 20, "O'Neil it's", "O'Neil"));
