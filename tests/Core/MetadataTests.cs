@@ -45,4 +45,25 @@ public class MetadataTests
         Assert.Equal("Bay", ((ImGearIPTCMetadata)head.IPTC).ObjectName);
         Assert.Equal("Etcher", ((ImGearEXIFMetadata)head.EXIF).Artist);
     }
+
+    [Fact]
+    public void IptcValuesReadBackAsTheyWereWritten()
+    {
+        ImGearIPTCMetadata iptc = new ImGearIPTCMetadata();
+        iptc.ObjectCycle = ImGearIPTCObjectCycle.Both;
+        iptc.ImageType = new ImGearIPTCImageType { Component = ImGearIPTCImageComponentMode.MultiComponent4, Colour = ImGearIPTCImageColourMode.BlackComponent };
+        iptc.AudioType = new ImGearIPTCAudioType { ChannelMode = ImGearIPTCAudioChannelMode.Stereo, ContentType = ImGearIPTCAudioContentType.Wrap };
+        iptc.PictureNumber = new ImGearIPTCPictureNumber { DeviceIdentifier = 42, DateIdentifier = "20240115", NumericIdentifier = 7 };
+        iptc.ObjectAttributeReference = new[] { new ImGearIPTCObjectAttributeReference { Number = ImGearIPTCObjectAttributeNumber.Current, Name = "Current" } };
+
+        Assert.Equal(ImGearIPTCObjectCycle.Both, iptc.ObjectCycle);
+        Assert.Equal(ImGearIPTCImageComponentMode.MultiComponent4, iptc.ImageType.Value.Component);
+        Assert.Equal(ImGearIPTCImageColourMode.BlackComponent, iptc.ImageType.Value.Colour);
+        Assert.Equal(ImGearIPTCAudioChannelMode.Stereo, iptc.AudioType.Value.ChannelMode);
+        Assert.Equal(ImGearIPTCAudioContentType.Wrap, iptc.AudioType.Value.ContentType);
+        Assert.Equal(42, iptc.PictureNumber.Value.DeviceIdentifier);
+        Assert.Equal("20240115", iptc.PictureNumber.Value.DateIdentifier);
+        Assert.Equal(7, iptc.PictureNumber.Value.NumericIdentifier);
+        Assert.Equal("Current", Assert.Single(iptc.ObjectAttributeReference).Name);
+    }
 }
