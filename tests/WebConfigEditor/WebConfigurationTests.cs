@@ -227,6 +227,17 @@ public class WebConfigurationTests : IDisposable
         Assert.Null(exported.SelectSingleNode("configuration/own.section"));
     }
 
+    [Fact]
+    public void AnUnnamedDefaultBindingDoesNotStopOpening()
+    {
+        const string binding = "<system.serviceModel><bindings><webHttpBinding><binding maxReceivedMessageSize=\"1000\" /></webHttpBinding></bindings></system.serviceModel>";
+
+        WebConfiguration configuration = FromText(Config(FileProvider, binding));
+
+        Assert.IsType<FileDataProvider>(configuration.DataProviders["Files"]);
+        Assert.NotNull(configuration.Services);
+    }
+
     sealed class XmlDocumentOf
     {
         readonly XmlDocument _document = new XmlDocument();
