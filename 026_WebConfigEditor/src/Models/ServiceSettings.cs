@@ -289,11 +289,10 @@ namespace WebConfigEditor.Models
                 {
                     if (endpoint.Attributes.Count > 0)
                     {
-                        // Assumes every endpoint with attributes has a contract attribute; an
-                        // endpoint without one throws here.
-                        if (endpoint.Attributes["contract"].Value ==
+                        // An endpoint without a contract attribute is skipped.
+                        if (GetAttributeValue(endpoint, "contract") ==
                             WebServiceInterface
-                                || endpoint.Attributes["contract"].Value ==
+                                || GetAttributeValue(endpoint, "contract") ==
                             WebServiceClass)
                         {
                             SmartCreateAttribute(SchemaDoc, endpoint, "transferMode", "Buffered");
