@@ -743,10 +743,10 @@ namespace A
 					}
 					else
 					{
-						result.XNumerator = 1000;
-						result.XDenominator = (int)this.O;
-						result.YNumerator = 1000;
-						result.YDenominator = (int)this.P;
+						result.XNumerator = 100000000;
+						result.XDenominator = (int)(100000.0 * this.O);
+						result.YNumerator = 100000000;
+						result.YDenominator = (int)(100000.0 * this.P);
 					}
 					// Spacings that truncate to 0 are clamped to 1 so the denominators are never
 					// zero.
@@ -864,14 +864,14 @@ namespace A
 				// Bit position inside the byte, 0 to 7. Example: index 13 reads byte 1 at shift 5.
 				int shift = index - index / 8 * 8;
 				// The mask starts at VN and moves right once per step of the shift, so bit 0 of a
-				// row is the highest-order bit the mask allows. The result is the masked bit left
-				// in place, not reduced to 0 or 1.
+				// row is the highest-order bit the mask allows. The result is the masked bit
+				// reduced to 0 or 1.
 				byte mask = FGC.VN;
 				for (int i = 0; i < shift; i++)
 				{
 					mask = (byte)(mask >> 1);
 				}
-				return (byte)(value & mask);
+				return (byte)((value & mask) != 0 ? 1 : 0);
 			}
 
 			private void CQ(ImGearRasterPage page, NFC.MFC options)
@@ -896,10 +896,10 @@ namespace A
 							for (int channel = 0; channel < 3; channel++)
 							{
 								// Each column fills three consecutive destination bytes, and each
-								// byte takes its own consecutive bit from the packed row. The
+								// byte takes the column's bit from the packed row. The
 								// raster row therefore needs at least D*3 bytes.
 								int index = column * 3 + channel;
-								content[raster.Offset + index] = this.BQ(buffer, index);
+								content[raster.Offset + index] = this.BQ(buffer, column);
 							}
 						}
 					}

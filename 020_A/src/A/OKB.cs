@@ -67,7 +67,7 @@ namespace A
 				current = stream.LB();
 			}
 
-			public int ReadValue()
+			public int ReadValue(bool singleDigit = false)
 			{
 				int value = 0;
 				while (current < '0' || (current > '9' && this.stream.GB < length))
@@ -78,6 +78,8 @@ namespace A
 				{
 					value = value * 10 + (current - '0');
 					current = this.stream.LB();
+					if (singleDigit)
+						break;
 				}
 				return value;
 			}
@@ -261,6 +263,7 @@ namespace A
 		public override IY RP(VDB stream, int pageIndex, bool loadMetadata, BY options)
 		{
 			PnmImageInfo info = new PnmImageInfo();
+			stream.BC = ABB.BigEndian;
 			stream.OB(0, RDB.End);
 			info.StreamLength = stream.GB;
 			stream.OB(1, RDB.SEEK_SET);
@@ -350,7 +353,7 @@ namespace A
 			magic = info.Header.MagicNumber;
 			info.Header.Width = page.DIB.Width;
 			info.Header.Height = page.DIB.Height;
-			stream.BC = ABB.LittleEndian;
+			stream.BC = ABB.BigEndian;
 			stream.IB((byte)MagicPrefix);
 			stream.IB((byte)info.Header.MagicNumber);
 			if (info.Header.MagicNumber == AsciiBitmap || info.Header.MagicNumber == AsciiGraymap || info.Header.MagicNumber == AsciiPixmap)
@@ -694,7 +697,7 @@ namespace A
 					x = 0;
 					for (; x < dib.Width; x++)
 					{
-						int value = reader.ReadValue();
+						int value = reader.ReadValue(true);
 						bits = (byte)(bits << 1);
 						if (value == 0)
 						{

@@ -442,12 +442,9 @@ namespace A
                 }
                 if (savingMode != (ImageGear.Formats.ImGearSavingModes)0)
                 {
-                    if (this.JP(stream))
+                    if (!this.JP(stream) || !this.PrepareAppend(stream))
                     {
-                        if (!this.PrepareAppend(stream))
-                        {
-                            long position = stream.OB(0, (UDB)0);
-                        }
+                        long position = stream.OB(0, (UDB)0);
                     }
                 }
                 this.WritePageHeader(page, stream, writeOptions, converter, compression);
@@ -579,6 +576,11 @@ namespace A
                 ushort length = (ushort)stream.DC();
                 fieldId = (UJB.PJB)stream.FC();
                 stream.DC();
+                // A field must cover its own header, and a descriptor must also cover its 9-byte body.
+                if (length < 8 || (fieldId == UJB.PJB.E && length < 17))
+                {
+                    throw new System.IO.InvalidDataException();
+                }
                 if (fieldId != UJB.PJB.E)
                 {
                     if (fieldId != UJB.PJB.C)

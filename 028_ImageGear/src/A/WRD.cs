@@ -585,7 +585,7 @@ namespace A
 				width=F.A.C-F.A.A;
 				height=F.A.D-F.A.B;
 			}
-			if (width < height) width = height;
+			if (width > height) height = width;
 			switch (U) {
 				case 0 :
 				case 1 :
@@ -645,12 +645,12 @@ namespace A
 					short_format.E=0;
 					ReadBits(ACDBF,type,value);
 					short_format.C=value[0];
-					short_format.D=value[1];
+					short_format.B=value[1];
 					short_format.A=value[2];
-					short_format.B=value[3];
+					short_format.D=value[3];
 					result=(int)short_format.E;
-					if (result>0x800000)
-						result=-(0xFFFFFF-result); } break;
+					if (result>=0x800000)
+						result-=0x1000000; } break;
 				case 32: result=ReadLong(ACDBF);break;
 				default: break;
 			}
@@ -1053,7 +1053,7 @@ namespace A
 			if(len>=31) len=(ushort)ReadShort(ACDBF);
 			int i=ReadInt(ACDBF,Q);
 			if(i<0 || i==int.MaxValue) return;
-			if(LB.B<i) {
+			if(LB.B<=i) {
 				VRD.DRD[] newarray=new VRD.DRD[i+1];
 				if (LB.A!=null) {
 					Array.Copy(LB.A,0,newarray,0,LB.B);
@@ -1070,7 +1070,7 @@ namespace A
 			if(len>=31) len=(ushort)ReadShort(ACDBF);
 			int i=ReadInt(ACDBF,Q);
 			if(i<0 || i==int.MaxValue) return;
-			if(LB.D<i) {
+			if(LB.D<=i) {
 				VRD.ERD[] newarray= new VRD.ERD[i+1];
 				if (LB.C!=null) {
 					Array.Copy(LB.C,0,newarray,0,LB.D);
@@ -1087,7 +1087,7 @@ namespace A
 			if(len>=31) len=(ushort)ReadShort(ACDBF);
 			int i=ReadInt(ACDBF,Q);
 			if(i<0 || i==int.MaxValue) return;
-			if(LB.J<i) {
+			if(LB.J<=i) {
 				VRD.HRD[] newarray= new VRD.HRD[i+1];
 				if (LB.I!=null) {
 					Array.Copy(LB.I,0,newarray,0,LB.J);
@@ -1106,7 +1106,7 @@ namespace A
 			if(len>=31) len=(ushort)ReadShort(ACDBF);
 			int i=ReadInt(ACDBF,Q);
 			if(i<0 || i==int.MaxValue) return;
-			if(LB.F<i) {
+			if(LB.F<=i) {
 				VRD.FRD[] newarray=new VRD.FRD[i+1];
 				if (LB.E!=null) {
 					Array.Copy(LB.E,0,newarray,0,LB.F);
@@ -1124,7 +1124,7 @@ namespace A
 			if(len>=31) len=(ushort)ReadShort(ACDBF);
 			int i=ReadInt(ACDBF,Q);
 			if(i<0 || i==int.MaxValue) return;
-			if(LB.H<i) {
+			if(LB.H<=i) {
 				VRD.GRD[] newarray=new VRD.GRD[i+1];
 				if (LB.G!=null) {
 					Array.Copy(LB.G,0,newarray,0,LB.H);
@@ -1352,8 +1352,9 @@ namespace A
 			long file_pos=ACDBF.GB;
 			while((ACDBF.GB-file_pos)<len) {
 				ushort context_type=(ushort)ReadShort(ACDBF);
+				ushort context_value=(ushort)ReadShort(ACDBF);
 				if(context_type<18){
-					OB[context_type]=(ushort)ReadShort(ACDBF);
+					OB[context_type]=context_value;
 				}
 			}
 		}
@@ -1618,7 +1619,6 @@ namespace A
 		}
 
 		void ReadText(VDB ACDBF,int len,IntPtr block,ushort opertype) {
-			byte pchDataLen;
 			byte[] str=new byte[256];
 			if(len>=31) len=(ushort)ReadShort(ACDBF);
 			float rotate_cos,rotate_sin;
@@ -1714,8 +1714,13 @@ namespace A
 				pos_y=ReadCoord(ACDBF);
 			}
 			final_flag=ReadShort(ACDBF);
-			pchDataLen=ACDBF.LB(); ACDBF.MB(str,0,pchDataLen);
-			str[pchDataLen]=0;
+			int textLen=ACDBF.LB();
+			if(textLen==255) {		// long form: the length follows in a word
+				textLen=ReadShort(ACDBF)&32767;
+				str=new byte[textLen+1];
+			}
+			ACDBF.MB(str,0,textLen);
+			str[textLen]=0;
 			temp=IntPtr.Zero;
 			fonttemp=IntPtr.Zero;
 			header=IntPtr.Zero;
@@ -2231,7 +2236,7 @@ namespace A
 				SetEdgeProperties(wblock);
 				return;
 			}
-			SetFillProperties(wblock);
+			if(opertype==16896) SetFillProperties(wblock);
 			SetLines(wblock, GetLineWidth(U, F.B.B), F.B.C);
 			ImageGear.Vector.ImGearVectorColorEx get_color=ConvertColor(ref F.B.D);
 			LPD.YO(wblock, ref get_color);
@@ -2825,7 +2830,7 @@ namespace A
 					interim[10]=interim[15]=(float)1.0;
 					LPD.VE(subblock,inprogram);
 					SC(interim, inprogram, interim);
-					LPD.UE(subblock,inprogram);
+					LPD.UE(subblock,interim);
 					LPD.WE(subblock,temp_point.m_x, temp_point.m_y, temp_point.m_z, 0);
 					LPD.GF(tmp,ref block_ptr);
 					LPD.CF(block_ptr, subblock);
@@ -2993,11 +2998,14 @@ namespace A
 					}
 				}
 				if(!changed) break;
-				pages=IntPtr.Zero;
-				LPD.IN(this.A,QB[j].A,0, ref block_id);
-				LPD.JN(this.A, block_id, ref pages);
-				if(pages!=IntPtr.Zero)
-					LPD.CF(wheader,pages);
+				for(j=0;j<RB;j++) {
+					if (QB[j].C!=newindex) continue;
+					pages=IntPtr.Zero;
+					LPD.IN(this.A,QB[j].A,0, ref block_id);
+					LPD.JN(this.A, block_id, ref pages);
+					if(pages!=IntPtr.Zero)
+						LPD.CF(wheader,pages);
+				}
 				oldindex=newindex;
 			}
 			Y=false;

@@ -430,6 +430,13 @@ namespace ImageGear.Formats.Advanced
                             SwapBytes( hdr.Fields.BitsPerPixel, tempData, j*planeStride, stride );
                         }
                     }
+                    if ( hdr.Fields.BitmapBitOrder != DOB_MSB_FIRST )
+                    {
+                        for( int j = 0; j < bitsPerComp; j++ )
+                        {
+                            ReverseBits( tempData, j*planeStride, stride );
+                        }
+                    }
 
                     ImGearArrayRef quad = grayscale_dib.GetRaster(i);
                     byte[] lineDst = (Byte[])quad.Content;
@@ -626,7 +633,7 @@ namespace ImageGear.Formats.Advanced
             {
                 ImGearArrayRef quad = bitonal_dib.GetRaster(i);
                 stream.MB( line, 0, stride );
-                if ( hdr.Fields.BitmapBitOrder != DOB_MSB_FIRST )
+                if ( hdr.Fields.BitmapBitOrder != DOB_MSB_FIRST && hdr.Fields.BitsPerPixel < 8 )
                 {
                     ReverseBits( line, 0, stride );
                 }
@@ -723,7 +730,7 @@ namespace ImageGear.Formats.Advanced
                         SwapBytes( hdr.Fields.BitsPerPixel, line, 0, stride );
                     }
 
-                    if ( hdr.Fields.BitmapBitOrder != DOB_MSB_FIRST )
+                    if ( hdr.Fields.BitmapBitOrder != DOB_MSB_FIRST && hdr.Fields.BitsPerPixel < 8 )
                     {
                         ReverseBits( line, 0, stride );
                     }
@@ -812,6 +819,10 @@ namespace ImageGear.Formats.Advanced
                 case DOB_XY_PIXMAP:
                 case DOB_Z_PIXMAP:
                     hdr.LoadRaster = SelectLoadRaster( hdr.Fields.PixmapFormat, hdr.Fields.PixmapDepth );
+                    if ( hdr.LoadRaster == null )
+                    {
+                        ImGearException.ThrowError( ERROR_BAD_PARAMETER, POB.B(12672), XWD_FORMAT_ID, (Int32)hdr.Fields.PixmapDepth );
+                    }
                     if ( hdr.Fields.PixmapDepth == 1 )
                     {
                         colorSpace = new ImGearColorSpace( COLOR_SPACE_I );

@@ -257,6 +257,11 @@ namespace A
                 ushort opcodeLen = (ushort)stream.DC(); // 2 bytes
                 StructuredFieldId opcode = (StructuredFieldId)stream.FC();          // 4 bytes
                 short datalen = stream.DC(); // 2 bytes
+                // A field must cover its own header, and a descriptor must also cover its 9-byte body.
+                if (opcodeLen < 8 || (opcode == StructuredFieldId.ImageDataDescriptor && opcodeLen < 17))
+                {
+                    throw new System.IO.InvalidDataException();
+                }
                 // Every ImageDataDescriptor met before the target picture data overwrites the
                 // header, so the one read last before that data wins.
                 if (opcode != StructuredFieldId.ImageDataDescriptor)
@@ -484,9 +489,9 @@ namespace A
                 {
                     ImGearException.ThrowError(ImGearErrorCodes.IMG_ERR_COMPRESSION_NOT_SUPPORTED, string.Empty, 6, (int)compression);
                 }
-                // JP moves the position to 0 before PrepareAppend runs, and PrepareAppend finds
-                // its own way to the end.
-                if (mode != ImGearSavingModes.IMG_SAVEMODE_CREATE && JP(stream) && !PrepareAppend(stream))
+                // JP leaves the position where its reads stopped, so a stream that is no
+                // recognised document is written from 0; PrepareAppend finds its own way to the end.
+                if (mode != ImGearSavingModes.IMG_SAVEMODE_CREATE && !(JP(stream) && PrepareAppend(stream)))
                 {
                     long position = stream.OB(0L, RDB.Begin);
                 }

@@ -2387,12 +2387,12 @@ namespace ImageGear.Formats.IPTC
         }
 
         /// <summary>
-        /// Accepts only a single character from goodChars. "p" gives Evening, and every other
-        /// accepted character keeps the Morning default.
+        /// Accepts only a single character from goodChars. "p" gives Evening, "b" gives Both, and
+        /// "a" keeps the Morning default.
         /// </summary>
         internal ImGearIPTCObjectCycle? ToObjectCycle(string s)
         {
-            string goodChars = "ap";
+            string goodChars = "apb";
             if (s == null)
                 return null;
             if (s.Length > 1)
@@ -2460,14 +2460,14 @@ namespace ImageGear.Formats.IPTC
         }
 
         /// <summary>
-        /// Reads a two-character code. The first character gives the component mode and must be '0'
-        /// or '1'. The second gives the colour and must appear in goodColr. Any characters after
+        /// Reads a two-character code. The first character gives the component mode and must be one of
+        /// '0' to '4' or '9'. The second gives the colour and must appear in goodColr. Any characters after
         /// the second are ignored.
         /// </summary>
         internal ImGearIPTCImageType? ToImageType(string s)
         {
-            string goodComps = "01";
-            string goodColr = "0001236789:;?@ABC";
+            string goodComps = "012349";
+            string goodColr = "000123456789:;?@ABC";
             if (s == null)
                 return null;
             if (s.Length < 2)
@@ -2640,18 +2640,18 @@ namespace ImageGear.Formats.IPTC
         }
 
         /// <summary>
-        /// Reads a two-character code. The first character is the channel mode and must be '0' or
-        /// '1'. The second is the content type and must appear in goodConts.
+        /// Reads a two-character code. The first character is the channel mode and must be '0', '1'
+        /// or '2'. The second is the content type and must appear in goodConts.
         /// </summary>
         internal ImGearIPTCAudioType? ToAudioType(string s)
         {
-            string goodConts = "012345:?";
+            string goodConts = "012345:?W";
             if (s == null)
                 return null;
             if (s.Length < 2)
                 return null;
             string typ = s.Substring(0, 1);
-            if (typ != "0" && typ != "1")
+            if (typ != "0" && typ != "1" && typ != "2")
                 return null;
             if (goodConts.IndexOf(s.Substring(1, 1)) < 0)
                 return null;
@@ -2739,7 +2739,7 @@ namespace ImageGear.Formats.IPTC
         }
 
         /// <summary>
-        /// Needs at least 16 bytes. The bytes are turned into a hex string, and only its first 16
+        /// Needs at least 8 bytes. The bytes are turned into a hex string, and only its first 16
         /// characters are parsed: 6 for the device, 8 for the date and 2 for the number. That uses
         /// the hex of the first 8 bytes.
         /// </summary>
@@ -2747,7 +2747,7 @@ namespace ImageGear.Formats.IPTC
         {
             if (b == null)
                 return null;
-            if (b.Length < 16)
+            if (b.Length < 8)
                 return null;
             string s = ImGearCTools.Utils.HexStringFromArray(b);
             ImGearIPTCPictureNumber pn = new ImGearIPTCPictureNumber();
