@@ -656,16 +656,14 @@ namespace EvroLia.TextSync
                       TextLine newLine = new TextLine();
                       newLine.AddChild(newSegment);
 
-                      // If both an anchor before and an anchor after exist, the same new line is
-                      // inserted twice: once after the previous line and once before the next
-                      // line.
+                      // The new line is inserted after the previous line if there is an anchor
+                      // before, otherwise before the next line.
                       if (prevNoB >= 0)
                       {
                         int prevNoA = _syncCharactersB[prevNoB].Twins[0];
                         _syncCharactersA[prevNoA].SourceTextBlock.InsertLineAfter(_syncCharactersA[prevNoA].SourceTextLine, newLine);
                       }
-
-                      if (succNoB >= 0)
+                      else if (succNoB >= 0)
                       {
                         int succNoA = _syncCharactersB[succNoB].Twins[0];
                         _syncCharactersA[succNoA].SourceTextBlock.InsertLineBefore(_syncCharactersA[succNoA].SourceTextLine, newLine);
