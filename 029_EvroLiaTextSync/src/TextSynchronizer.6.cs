@@ -58,7 +58,7 @@ namespace EvroLia.TextSync
                         else
                         {
                             TextLine lineA = _syncCharactersA[nextTwinNoA].SourceTextLine, lineB = _syncCharactersB[nextTwinNoB].SourceTextLine;
-                            if (lineA != null && lineB != null && !TextSyncWorker.IsOrgLineUsed(ref _syncCharactersA, nextTwinNoA) && TextSyncCheck.IsSamePosition(lineA.Geometry, lineB.Geometry))
+                            if (blkA != null && lineA != null && lineB != null && !TextSyncWorker.IsOrgLineUsed(ref _syncCharactersA, nextTwinNoA) && TextSyncCheck.IsSamePosition(lineA.Geometry, lineB.Geometry))
                             {
                                 // The index is read before the removal, so the B line takes the
                                 // slot the A line had; if that slot is now past the end, the line
@@ -347,7 +347,8 @@ namespace EvroLia.TextSync
                             tempTwinPosA--;
                             if (tempTwinPosA >= 0)
                             {
-                                if (!(_syncCharactersA[tempTwinPosA].SourceCharacter.Geometry.Center.Y > tl.Geometry.Bottom
+                                if (_syncCharactersA[tempTwinPosA].SourceCharacter != null
+                                    && !(_syncCharactersA[tempTwinPosA].SourceCharacter.Geometry.Center.Y > tl.Geometry.Bottom
                                     || _syncCharactersA[tempTwinPosA].SourceCharacter.Geometry.Center.Y < tl.Geometry.Top
                                     || _syncCharactersA[tempTwinPosA].SourceCharacter.Geometry.Center.X > tl.Geometry.Right
                                     || _syncCharactersA[tempTwinPosA].SourceCharacter.Geometry.Center.X < tl.Geometry.Left))
@@ -361,6 +362,7 @@ namespace EvroLia.TextSync
                                 // character.
                                 tempTwinPosA = twinPosA + 1;
                                 if (tempTwinPosA < _syncCharactersA.Count
+                                    && _syncCharactersA[tempTwinPosA].SourceCharacter != null
                                     && !(_syncCharactersA[tempTwinPosA].SourceCharacter.Geometry.Center.Y > tl.Geometry.Bottom
                                     || _syncCharactersA[tempTwinPosA].SourceCharacter.Geometry.Center.Y < tl.Geometry.Top
                                     || _syncCharactersA[tempTwinPosA].SourceCharacter.Geometry.Center.X > tl.Geometry.Right
