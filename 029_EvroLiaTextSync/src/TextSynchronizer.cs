@@ -216,7 +216,7 @@ namespace EvroLia.TextSync
 				} 
 				foundCharNoA = charNoA;
 			}
-			else if (_syncCharactersA[_lastUsedCharNoA].SourceCharacter != null)
+			else
 			{
 				int charNoA = _lastUsedCharNoA;
 
