@@ -122,7 +122,7 @@ namespace EvroLia.TextSync
                                         // Places the new line after the last A line of blockA that
                                         // comes before. Only if none is found does it go before
                                         // the first following line of the block.
-                                        int tempSucCharNoA = GetPreCharAInBlockA(charNoB, blockA);
+                                        int tempSucCharNoA = GetPreCharAInBlockA(tempCharNoA, blockA);
                                         if (tempSucCharNoA >= 0)
                                         {
                                             TextSync.Auxiliary.TextSyncAuxiliary.InsertNewLineAfter(_syncCharactersA[tempSucCharNoA].SourceTextLine, clone);
@@ -141,10 +141,10 @@ namespace EvroLia.TextSync
                                         tempCharNoA = GetSucCharAInSameBlock(charNoB);
                                         if (tempCharNoA >= 0)
                                         {
+                                            TextLineSegment clone = TextSync.Auxiliary.TextSyncAuxiliary.CloneSyncSegm(ref _syncCharactersA, ref _syncCharactersB, _syncCharactersB[charNoB].SourceTextLineSegment, true, ref _segmNoA, _lineNoA++, _syncCharactersA[tempCharNoA].BlockNo);
                                             TextSync.Auxiliary.TextSyncAuxiliary.SetCharsAndTwinsOfSegmUsed(ref _syncCharactersA, ref _syncCharactersB, _syncCharactersB[charNoB].SourceTextLineSegment);
-                                            TextSync.Auxiliary.TextSyncAuxiliary.CloneSyncSegm(ref _syncCharactersA, ref _syncCharactersB, _syncCharactersB[charNoB].SourceTextLineSegment, true, ref _segmNoA, _lineNoA++, _syncCharactersA[tempCharNoA].BlockNo);
                                             TextSync.Auxiliary.TextSyncAuxiliary.CleanParent(_syncCharactersB[charNoB].SourceTextLine);
-                                            TextSync.Auxiliary.TextSyncAuxiliary.InsertNewLineBefore(_syncCharactersA[tempCharNoA].SourceTextLine, _syncCharactersB[charNoB].SourceTextLineSegment);
+                                            TextSync.Auxiliary.TextSyncAuxiliary.InsertNewLineBefore(_syncCharactersA[tempCharNoA].SourceTextLine, clone);
                                         }
                                         else
                                         {
