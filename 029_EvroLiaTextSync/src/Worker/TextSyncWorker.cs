@@ -263,8 +263,9 @@ namespace EvroLia.TextSync.Worker
                         newSegm.AddChild(sourceCharacterList[nextCharNo].SourceCharacter);
                         newSegm.SetLinearTopology();
 
-                        if (!AddNextSegmCharsToSegm(lastChar, ref nextCharNo, lastSegmNo, ref sourceCharacterList, ref destCharacterList, ref newSegm))
+                        if (!AddNextSegmCharsToSegm(sourceCharacterList[nextCharNo], ref nextCharNo, sourceCharacterList[nextCharNo].SegmNo, ref sourceCharacterList, ref destCharacterList, ref newSegm))
                             return nextCharNo;
+                        lastCharNo = nextCharNo;
                         if (lastCharNo >= 0 && lastCharNo < sourceCharacterList.Count)
                         {
                             lastSegmNo = sourceCharacterList[lastCharNo].SegmNo;
@@ -340,6 +341,7 @@ namespace EvroLia.TextSync.Worker
                                                             sourceCharacterList, destCharacterList, newSegm, newLine);
                         if (rc == lastCharNo)
                             return lastCharNo;
+                        rc = nextCharNo;
                         if (lastCharNo >= 0 && lastCharNo < sourceCharacterList.Count)
                         {
                             lastSegmNo = sourceCharacterList[lastCharNo].SegmNo;
@@ -350,9 +352,9 @@ namespace EvroLia.TextSync.Worker
                     nextCharNo++;
                 }
                 else
-                    return lastCharNo;
+                    return rc;
             }
-            return lastCharNo;
+            return rc;
         }
         public static void CopyBlockToBlock(TextBlock destTextBlock, TextBlock sourceTextBlock)
         {
