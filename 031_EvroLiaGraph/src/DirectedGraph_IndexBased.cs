@@ -268,12 +268,12 @@ namespace EvroLia.Graph
 
     public bool HasSuccessor(int index1, int index2)
     {
-      return this._nodes[index1].Successors.Contains(index2);
+      return this._nodes[index1].Successors != null && this._nodes[index1].Successors.Contains(index2);
     }
 
     public bool HasPredecessor(int index1, int index2)
     {
-      return this._nodes[index1].Predecessors.Contains(index2);
+      return this._nodes[index1].Predecessors != null && this._nodes[index1].Predecessors.Contains(index2);
     }
 
     /// <summary>
@@ -426,12 +426,12 @@ namespace EvroLia.Graph
 
     public int GetNumberOfPredecessors(int index)
     {
-      return this._nodes[index].Predecessors.Count;
+      return this._nodes[index].Predecessors?.Count ?? 0;
     }
 
     public int GetNumberOfSuccessors(int index)
     {
-      return this._nodes[index].Successors.Count;
+      return this._nodes[index].Successors?.Count ?? 0;
     }
 
     public ICollection<int> GetPredecessors(int index)
@@ -561,14 +561,14 @@ namespace EvroLia.Graph
           writer.WriteLine();
           writer.WriteLine("Node {0}:", i);
           int j = 0;
-          foreach (int successorIndex in this._nodes[i].Successors)
+          foreach (int successorIndex in this._nodes[i].Successors ?? new List<int>())
           {
             Console.WriteLine("Successor {0}: {1}", j, successorIndex);
             writer.WriteLine("Successor {0}: {1}", j, successorIndex);
             j++;
           }
           j = 0; 
-          foreach (int predecessorIndex in this._nodes[i].Predecessors)
+          foreach (int predecessorIndex in this._nodes[i].Predecessors ?? new List<int>())
           {
             Console.WriteLine("Predecessor {0}: {1}", j, predecessorIndex);
             writer.WriteLine("Predecessor {0}: {1}", j, predecessorIndex);
