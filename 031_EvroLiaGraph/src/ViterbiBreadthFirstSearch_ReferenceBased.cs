@@ -89,9 +89,9 @@ namespace EvroLia.Graph
 				}
 				newlyCreatedPaths.Clear(); // completed all updates of the graph
 			}
-			// The dictionary indexer throws KeyNotFoundException when the end node was never
-			// reached, because no entry exists for it.
-			_closedPaths.Add(highestQualityPaths[_Graph.End]);          // the quicker, leaner & meaner !
+			// When the end node was never reached, no entry exists for it, so null is
+			// recorded.
+			_closedPaths.Add(highestQualityPaths.ContainsKey(_Graph.End) ? highestQualityPaths[_Graph.End] : null);          // the quicker, leaner & meaner !
 		}
 	}
 }
