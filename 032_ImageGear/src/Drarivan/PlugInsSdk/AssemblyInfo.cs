@@ -131,7 +131,7 @@ namespace Drarivan.PlugInsSdk
 		}
 		internal bool IsLevelSupported(SourceLevels Level)
 		{
-			if (_Source.Switch.Level.CompareTo(Level) >= 0)
+			if (_Source.Switch.Level == SourceLevels.All || _Source.Switch.Level.CompareTo(Level) >= 0)
 			{
 				return true;
 			}
