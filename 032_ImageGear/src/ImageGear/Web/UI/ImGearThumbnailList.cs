@@ -871,7 +871,7 @@ namespace ImageGear.Web.UI
                         // DataBinder.GetPropertyValue throws when the named field does not exist.
                         // Unlike the caption and page fields, this lookup is not wrapped in
                         // try/catch.
-                        if (!String.IsNullOrEmpty(DataBinder.GetPropertyValue(item, docIdField, null)))
+                        if (!String.IsNullOrEmpty(docIdField) && !String.IsNullOrEmpty(DataBinder.GetPropertyValue(item, docIdField, null)))
                         {
                             doc.DocumentIdentifier = DataBinder.GetPropertyValue(item, docIdField, null);
                         }
@@ -1319,8 +1319,7 @@ namespace ImageGear.Web.UI
             string documentData = "";
             if (documentList.Count > 0)
             {
-                // Page mode builds entries without the "setDocuments([" prefix that Document mode
-                // uses.
+                // Both modes start the entries with the "setDocuments([" prefix.
                 if (this.DataBindingType == ImGearDataBindingType.Document)
                 {
                     documentData += "setDocuments([";
@@ -1353,6 +1352,7 @@ namespace ImageGear.Web.UI
                 }
                 else if (this.DataBindingType == ImGearDataBindingType.Page)
                 {
+                    documentData += "setDocuments([";
 
                     string pageNumberstring = "";
                     int pageNumber = 0;
@@ -1444,6 +1444,7 @@ namespace ImageGear.Web.UI
                             {
                                 documentData = documentData + ", documentCaption: '" + HttpUtility.JavaScriptStringEncode(doc.DocumentCaption) + "'";
                             }
+                            documentData = documentData + ", thumbnailListId: '" + this.ClientID + "'},";
                         }
                         else
                         {
@@ -1457,8 +1458,6 @@ namespace ImageGear.Web.UI
                             }
 
                         }
-
-                        documentData = documentData + ", thumbnailListId: '" + this.ClientID + "'},";
                     }
                 }
             }
