@@ -114,11 +114,11 @@ namespace ImageGear.Web.UI
         public override void OnComponentChanged(object sender, ComponentChangedEventArgs ce)
         {
             // Store changes if Width or Height change.
-            if (ce.Member.Name.ToLower(System.Globalization.CultureInfo.InvariantCulture) == "width")
+            if (ce.Member != null && ce.Member.Name.ToLower(System.Globalization.CultureInfo.InvariantCulture) == "width")
             {
                 ImageWidth = ce.NewValue.ToString();
             }
-            else if (ce.Member.Name.ToLower(System.Globalization.CultureInfo.InvariantCulture) == "height")
+            else if (ce.Member != null && ce.Member.Name.ToLower(System.Globalization.CultureInfo.InvariantCulture) == "height")
             {
                 ImageHeight = ce.NewValue.ToString();
             }
@@ -354,7 +354,7 @@ namespace ImageGear.Web.UI
                         if (nodeSystemWeb == null)
                         {
                             XmlNode nodeConfiguration = doc.SelectSingleNode("configuration");
-                            XmlNode nodeConfigurationChild = doc.CreateNode(XmlNodeType.Element, "system.web", null);
+                            XmlNode nodeConfigurationChild = doc.CreateNode(XmlNodeType.Element, "appSettings", null);
                             nodeConfiguration.AppendChild(nodeConfigurationChild);
                         }
 
@@ -671,12 +671,9 @@ namespace ImageGear.Web.UI
 
                         if (!isFileTypeSet)
                         {
-                            XmlNode nodeConfiguration = doc.SelectSingleNode("configuration");
-                            XmlNode nodeImagXpressWebChild = doc.CreateNode(XmlNodeType.Element, "ImagXpress", null);
-                            XmlAttribute imagXpressName = doc.CreateAttribute("name");
+                            XmlAttribute imagXpressName = doc.CreateAttribute("fileType");
                             imagXpressName.Value = fileType;
-                            nodeImagXpressWebChild.Attributes.Append(imagXpressName);
-                            nodeConfiguration.AppendChild(nodeImagXpressWebChild);
+                            nodeImagXpressWeb.Attributes.Append(imagXpressName);
                             doc.Save(projItem.PhysicalPath);
                         }
                     }
@@ -1184,7 +1181,7 @@ namespace ImageGear.Web.UI
                                 {
                                     XmlNode nodeAppSettingChild = doc.CreateNode(XmlNodeType.Element, "add", null);
                                     XmlAttribute key = doc.CreateAttribute("key");
-                                    key.Value = "AppSetting.IgWeb";
+                                    key.Value = "ImageGearImageTempFolder";
                                     XmlAttribute key1 = nodeAppSettingChild.Attributes.Append(key);
                                     XmlAttribute value1 = doc.CreateAttribute("value");
                                     value1.Value = "*://ImageGear.axd/*";
@@ -1795,7 +1792,10 @@ namespace ImageGear.Web.UI
                     {
                         nodeSystemWeb = doc.SelectSingleNode("configuration/system.web/ImagXpress/Arch");
                         XmlNode nodeStorage = doc.CreateNode(XmlNodeType.Element, "Storage", null);
-                        nodeSystemWeb.AppendChild(nodeStorage);
+                        if (doc.SelectSingleNode("configuration/system.web/ImagXpress/Arch/Storage") == null)
+                        {
+                            nodeSystemWeb.AppendChild(nodeStorage);
+                        }
                         nodeSystemWeb = doc.SelectSingleNode("configuration/system.web/ImagXpress/Arch/Storage");
                         nodeStorage = doc.CreateNode(XmlNodeType.Element, "add", null);
                         XmlAttribute storagePath = doc.CreateAttribute("path");
