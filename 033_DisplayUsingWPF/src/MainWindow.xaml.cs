@@ -156,6 +156,7 @@ namespace DisplayUsingWPF
 						// The page reference is cleared before disposal so nothing keeps using a
 						// page of a disposed document.
 						igPage = null;
+						PopulateImageGearPageDisplay();
 						igDocument.Dispose();
 						igDocument = null;
 					}
@@ -184,6 +185,7 @@ namespace DisplayUsingWPF
                                 IGWinForms.MessageBoxButtons.OK, IGWinForms.MessageBoxIcon.Exclamation);
                             // After a failed load igDocument stays null, so the earlier document
                             // is gone and navigation does nothing.
+                            UpdateUI();
                             return;
                         }
                     }
