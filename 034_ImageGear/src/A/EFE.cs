@@ -267,15 +267,15 @@ namespace A
         /// <param name="pageIndex">The specified pageNum, it is 0-based.</param>
         internal static void I(ref ImGearARTDocumentXML document, int pageIndex)
         {
-            // A null document, or one with no page array, gets a one-slot array before any growth.
+            // A null document, or one with no page array, gets an empty array before any growth.
             if (document == null)
             {
                 document = new ImGearARTDocumentXML();
-                document.ARTPage = new ImGearARTPageXML[1];
+                document.ARTPage = new ImGearARTPageXML[0];
             }
             else if (document.ARTPage == null)
             {
-                document.ARTPage = new ImGearARTPageXML[1];
+                document.ARTPage = new ImGearARTPageXML[0];
             }
 
             // The array never shrinks. When its length already exceeds pageIndex, it is left
@@ -463,17 +463,18 @@ namespace A
         /// <param name="marks">A list of <see cref="ImGearARTMarkObjectXML"/> instance.</param>
         internal static int M(List<ImGearARTMarkObjectXML> marks)
         {
-            // Starting at 0 means an empty list returns 0 and any negative ID returns -1. IDs must
-            // rise through the list: 2,5 gives 5, but 5,2 gives -1.
+            // Starting at 0 means an empty list returns 0 and any negative ID returns -1. IDs
+            // may come in any order: 2,5 and 5,2 both give 5, but a repeated ID gives -1.
             int maxId = 0;
             bool zeroIdFound = false;
+            HashSet<int> seenIds = new HashSet<int>();
             foreach (ImGearARTMarkObjectXML mark in marks)
             {
-                if (maxId < mark.ID)
+                if (mark.ID > 0 && seenIds.Add(mark.ID))
                 {
-                    maxId = mark.ID;
+                    maxId = Math.Max(maxId, mark.ID);
                 }
-                // An ID not greater than the largest one is only allowed once, as 0.
+                // A repeated or non-positive ID is only allowed once, as 0.
                 else if (mark.ID != 0 || zeroIdFound)
                 {
                     return -1;
@@ -882,7 +883,7 @@ namespace A
                         System.Array.Copy(value.ToCharArray(), index, hexDigits, 0, 4);
 
                         uint unicode = uint.Parse(new string(hexDigits), NumberStyles.HexNumber, CultureInfo.InvariantCulture);
-                        result += char.ConvertFromUtf32((int)unicode);
+                        result += ((char)unicode).ToString();
 
                         index += 4;
                     }
