@@ -184,7 +184,7 @@ namespace A
                 {
                     if (instance == null)
                     {
-                        instance = new ImGearWebSvrContext();
+                        ImGearWebSvrContext created = new ImGearWebSvrContext();
                         //products version
                         productVersion = PegasusComponent.ProductVersion();
                         //Make sure the context is being destroyed
@@ -201,6 +201,7 @@ namespace A
                         imageGearAvailable = FFE.I();
                         if (imageGearAvailable)
                             LoadImageGear();
+                        instance = created;
                     }
                 }
             }
@@ -372,6 +373,7 @@ namespace A
             if (properties.I==0)
             {
                 AutoResetEvent signal=new AutoResetEvent(false);
+                if (threadCount>=threadSignals.Length) Array.Resize(ref threadSignals, threadCount+1);
                 // The new thread's slot is threadCount, which only matches the list position
                 // because operators and threads are appended in the same order; threadCount must
                 // stay equal to threads.Count or indexing breaks.
@@ -450,9 +452,9 @@ namespace A
                     try 
                     {
                         op=TryCreateOperator(functionType);
-                        // log is used here without a null check, unlike the other uses in this
+                        // log is checked for null here, as in the other uses in this
                         // method.
-                        if (log.P(SourceLevels.Verbose)) 
+                        if (log!=null && log.P(SourceLevels.Verbose)) 
                         {
                             log.J(string.Format(CultureInfo.InvariantCulture, "WaitForOperator {0} seconds: operator {1} created now",
                                 waitSeconds, activeOperators), new object[] { });
@@ -580,7 +582,7 @@ namespace A
             } // end if
             // Clearing K lets AcquireProperties hand this entry out again.
             properties.K=false;properties.M=false;
-            if (log.P(System.Diagnostics.SourceLevels.Information)) 
+            if (log!=null && log.P(System.Diagnostics.SourceLevels.Information)) 
             {
                 // Shows the count the decrement below will leave, without going below zero.
                 int remaining=(activeOperators>0) ? activeOperators-1 : activeOperators;
@@ -593,7 +595,7 @@ namespace A
             if (activeOperators>= maxOperators)
             {
                 System.Threading.Interlocked.Decrement(ref activeOperators);
-                if (log.P(System.Diagnostics.SourceLevels.Information)) 
+                if (log!=null && log.P(System.Diagnostics.SourceLevels.Information)) 
                 {
                     int remaining=activeOperators;
                     string message=string.Format(CultureInfo.InvariantCulture, "ImGearWebSvrContext-{0} (max) - reset the ABE ops {1} - the wait thread T:{2}", properties.I, remaining, properties.N);log.I(message, new object[] { });
