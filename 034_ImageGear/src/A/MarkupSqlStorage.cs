@@ -267,6 +267,8 @@ namespace A
         try
         {
           SqlCommand command = new XFE(SqlConnection, Provider.SqlCommand, Provider.SqlCommandType).C(Provider.SqlParameter, DocumentIdentifier, Provider.ParamKeyLength, Provider.ParamKeySqlDbType).Command;
+          // The dependency must be made before the command runs so that its notification is registered.
+          SqlCacheDependency dependency = (Provider.SqlImageDataFieldBlob && Provider.CachingEnable && Provider.SqlCacheDependencyNeeded && HttpContext.Current != null) ? new SqlCacheDependency(command) : null;
 
           using (SqlDataReader reader = command.ExecuteReader())
           {
@@ -297,8 +299,7 @@ namespace A
                   {
                     if (data.Length <= Provider.MaxImageSizeToCache)
                     {
-                      // Make a dependency and put the image into cache
-                      SqlCacheDependency dependency = new SqlCacheDependency(command);
+                      // Put the image into cache with the dependency
 
                       // The cache key is the bare document identifier, so it is shared by every
                       // entry cached under that identifier.
