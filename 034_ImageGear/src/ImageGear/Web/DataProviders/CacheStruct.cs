@@ -28,9 +28,14 @@ namespace ImageGear.Web.DataProviders
 			_folder = folder;
 			_filepath = Path.Combine(_folder, _filename);
 
-			// The check is an ordinal string prefix test, so a sibling folder whose name extends
-			// the folder name would also pass.
-			if (!Path.GetFullPath(_filepath).StartsWith(Path.GetFullPath(_folder)))
+			// The check is a string prefix test against the folder path ending with a separator,
+			// so a sibling folder whose name extends the folder name does not pass.
+			var fullFolder = Path.GetFullPath(_folder);
+			if (!fullFolder.EndsWith(Path.DirectorySeparatorChar.ToString(), StringComparison.Ordinal))
+			{
+				fullFolder += Path.DirectorySeparatorChar;
+			}
+			if (!Path.GetFullPath(_filepath).StartsWith(fullFolder, StringComparison.Ordinal))
 			{
 				Logger.Error("CombinedPathError", filename);
 				throw new UnauthorizedAccessException(Logger.Messages.GetString("CombinedFilePathError"));
