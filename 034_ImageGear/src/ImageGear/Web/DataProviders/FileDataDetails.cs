@@ -163,11 +163,11 @@ namespace ImageGear.Web.DataProviders
 			char second = root[1];
 			string path;
 			// A root that begins with two separators, such as a UNC share, has the file name
-			// appended directly, without the name format or Path.Combine.
+			// joined to it without the name format.
 			if ((first == Path.DirectorySeparatorChar || first == Path.AltDirectorySeparatorChar)
 				&& first != Path.VolumeSeparatorChar && second == Path.DirectorySeparatorChar)
 			{
-				path = root + fileName;
+				path = Path.Combine(root, fileName);
 			}
 			else if (!string.IsNullOrEmpty(fileNameFormat))
 			{
@@ -229,8 +229,12 @@ namespace ImageGear.Web.DataProviders
 					{
 						throw;
 					}
+					elapsed = DateTime.Now - start;
+					if (elapsed.Seconds >= 10)
+					{
+						throw;
+					}
 				}
-				elapsed = DateTime.Now - start;
 			}
 		}
 
