@@ -156,6 +156,8 @@ namespace ImageGear.Web.DataProviders
               }
               if (provider_settings_type_parts.Length < 2)
                 provider_settings_type_parts[0] += ", " + (default_namespace ?? Path.GetFileNameWithoutExtension(Assembly.GetExecutingAssembly().CodeBase));
+              else
+                provider_settings_type_parts[0] += "," + string.Join(",", provider_settings_type_parts, 1, provider_settings_type_parts.Length - 1);
               if((provider_type = Type.GetType(provider_settings_type_parts[0], false)) != null)
               {
                 // A new settings object carries the resolved type name, with every parameter
