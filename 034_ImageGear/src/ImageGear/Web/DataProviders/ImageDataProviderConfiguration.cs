@@ -46,9 +46,10 @@ namespace ImageGear.Web.DataProviders
 		/// <summary>
 		/// Name of the assembly that needs to be loaded for configuration instantiation.
 		/// </summary>
+		[ConfigurationProperty("assembly")]
 		public string Assembly
 		{
-			// These two entries carry no ConfigurationProperty attribute, so they are not declared
+			// These two entries carry a ConfigurationProperty attribute, so they are declared
 			// as section properties.
 			get { return (string)base["assembly"]; }
 			set { base["assembly"] = value; }
@@ -56,6 +57,7 @@ namespace ImageGear.Web.DataProviders
 		/// <summary>
 		/// Base Class of the Image Data Provider.
 		/// </summary>
+		[ConfigurationProperty("providerBaseClass")]
 		public string ProviderBaseClass
 		{
 			get { return (string)base["providerBaseClass"]; }
