@@ -125,6 +125,7 @@ namespace ImageGear.Web.DataProviders.Internals
                             documentStream.Write(new byte[0], 0, 0);
                             documentStream.Flush();
                             documentStream.Seek(0, SeekOrigin.Begin);
+                            r.Close();
                             return documentStream;
                         }
                     }
@@ -133,6 +134,7 @@ namespace ImageGear.Web.DataProviders.Internals
                         documentStream.Write(new byte[0], 0, 0);
                         documentStream.Flush();
                         long seekPos = documentStream.Seek(0, SeekOrigin.Begin);
+                        r.Close();
                         return documentStream;
                     }
                 }
@@ -218,6 +220,7 @@ namespace ImageGear.Web.DataProviders.Internals
                 return null;
 
             MemoryStream documentStream = null;
+            SqlDataReader r = null;
             if (this.connection != null)
             {
                 try
@@ -251,7 +254,15 @@ namespace ImageGear.Web.DataProviders.Internals
                     {
                         throw new InvalidDataException(string.Format(CultureInfo.InvariantCulture, "Invariant parameter converted error:  " + this.dataProvider.KeyParameterName + " , exception: " + ex.Message));
                     }
-                    SqlDataReader r = command.ExecuteReader();
+                    // The dependency is made before the command runs, and only once the provider has
+                    // started SqlDependency, which a command with a dependency needs to execute.
+                    SqlCacheDependency signal = null;
+                    if (HttpContext.Current != null && this.dataProvider.StoreImageInDatabase && this.dataProvider.UseCache && this.dataProvider.UseSqlCacheDependency
+                        && this.dataProvider.SqlImageDataProvider_IsSqlDependencyStarted)
+                    {
+                        signal = new SqlCacheDependency(command);
+                    }
+                    r = command.ExecuteReader();
                     string descField = string.Empty;
 
                     if (r.HasRows)
@@ -278,7 +289,6 @@ namespace ImageGear.Web.DataProviders.Internals
                                          if ((HttpContext.Current != null) && documentToCache.ImageBytes.Length <=
                                         this.dataProvider.MaxCacheSize)
                                     {
-                                        var signal = new SqlCacheDependency(command);
                                         // DateTime.MaxValue disables absolute expiry, so only the
                                         // sliding CacheMinutes window applies.
                                         HttpContext.Current.Cache.Insert(
@@ -366,6 +376,13 @@ namespace ImageGear.Web.DataProviders.Internals
                     string message = string.Format(CultureInfo.InvariantCulture,
                                                    "Sql Image DataProvider Read operation failed!  ERROR:" + m);
                     DataProviderTrace.Default.Write(level, message, new object[0]);
+                }
+                finally
+                {
+                    if (r != null)
+                    {
+                        r.Close();
+                    }
                 }
             }
             return documentStream;
