@@ -158,7 +158,7 @@ namespace ImageGear.Web.DataProviders
             {
                 // The existing layers are listed once; each page then becomes an Update if its
                 // layer id is already present, and a Create otherwise.
-                List<MarkupLayerInfo> mLayers = this.List(documentIdentifier, null);
+                List<MarkupLayerInfo> mLayers = this.List(documentIdentifier, contextData);
                 for (int page = 0; page < xmlArtPages.Count; page++)
                 {
                     string layerId = string.Format("{0}-{1}", this.layerIdPrefix, page);
@@ -188,9 +188,9 @@ namespace ImageGear.Web.DataProviders
             }
             catch (Exception ex)
             {
-                // Every failure is traced and swallowed, so pages before the failure stay written
-                // and the rest are skipped without the caller knowing.
+                // Every failure is traced and then passed on to the caller.
                 DataProviderTrace.Default.Write(-1, "Error class: MarkupArtDataConnection. Message: {0}", this.Provider.ProviderName, documentIdentifier, ex.Message);
+                throw;
             }
         }
         #endregion
