@@ -122,8 +122,8 @@ namespace ImageGear.Web.DataProviders
 			try
 			{
 				// The config value is in kilobytes, so 512 becomes 524288 bytes. When the key is
-				// missing, Convert returns 0, so a missing key yields 0 rather than the default.
-				MaxImageSizeToCache = Convert.ToInt64(config[ConfigKeys.MaxImageSizeToCache], System.Globalization.CultureInfo.InvariantCulture) * 1024L; // convert from Kilobytes to Bytes
+				// missing, the default is kept.
+				MaxImageSizeToCache = config[ConfigKeys.MaxImageSizeToCache] == null ? Constants.DefaultMaxImageSizeToCache : Convert.ToInt64(config[ConfigKeys.MaxImageSizeToCache], System.Globalization.CultureInfo.InvariantCulture) * 1024L; // convert from Kilobytes to Bytes
 			}
 			catch
 			{
@@ -133,7 +133,7 @@ namespace ImageGear.Web.DataProviders
 
 			try
 			{
-				CachingTimeLimit = Convert.ToInt32(config[ConfigKeys.CachingTimeLimit], System.Globalization.CultureInfo.InvariantCulture);
+				CachingTimeLimit = config[ConfigKeys.CachingTimeLimit] == null ? Constants.DefaultCachingTimeLimit : Convert.ToInt32(config[ConfigKeys.CachingTimeLimit], System.Globalization.CultureInfo.InvariantCulture);
 			}
 			catch
 			{
@@ -565,9 +565,8 @@ namespace ImageGear.Web.DataProviders
 		internal bool IsMatchIndexFileNameFormat(string format)
 		{
 			string documentId;
-			// The arguments to FormatIndexFileName are passed in the order (PlaceholderDocId,
-			// format), which is the reverse of its (format, documentId) signature.
-			return ParseFromIndexFileName(format, FormatIndexFileName(PlaceholderDocId, format), out documentId)
+			// A sample name is built from the format and then parsed back with the same format.
+			return ParseFromIndexFileName(format, FormatIndexFileName(format, PlaceholderDocId), out documentId)
 				&& documentId == PlaceholderDocId;
 		}
 
