@@ -97,6 +97,8 @@ namespace ImageGear.Web.DataProviders
                     {
                         { IronForgeImageContextDataHelper.TemplatesPath, templatesPath }
                     };
+                    else
+                        image.ImageContextData.Add(IronForgeImageContextDataHelper.TemplatesPath, templatesPath);
 
                 }
             }
