@@ -77,6 +77,7 @@ namespace ImageGear.Web.DataProviders
 		/// <exclude />
 		public override void Initialize(string name, NameValueCollection config)
 		{
+			base.Initialize(name, config);
 			ProviderName = name;
 			ProviderSettings = config;
 
@@ -121,8 +122,8 @@ namespace ImageGear.Web.DataProviders
 						art = null;
 						Logger.Warn("ArtDataProviderError", this.GetType().ToString(), ProviderName, e.Message);
 						// The outer catch logs and swallows this rethrow, so callers never see
-						// middleware exceptions. The stream may have been partly consumed at that
-						// point.
+						// middleware exceptions. The stream is then discarded and the caller
+						// receives null.
 						throw (e);
 					}
 
@@ -144,6 +145,8 @@ namespace ImageGear.Web.DataProviders
 				catch (System.Exception e)
 				{
 					Logger.Fatal("ArtProviderError", this.GetType().ToString(), ProviderName, e.Message);
+					if (stream != null) stream.Dispose();
+					stream = null;
 				}
 			}
 		}
@@ -189,6 +192,8 @@ namespace ImageGear.Web.DataProviders
 				catch (System.Exception e)
 				{
 					Logger.Fatal("ArtProviderError", this.GetType().ToString(), ProviderName, e.Message);
+					if (stream != null) stream.Dispose();
+					stream = null;
 				}
 			}
 		}
@@ -235,6 +240,8 @@ namespace ImageGear.Web.DataProviders
 				catch (System.Exception e)
 				{
 					Logger.Fatal("ArtProviderError", this.GetType().ToString(), ProviderName, e.Message);
+					if (stream != null) stream.Dispose();
+					stream = null;
 				}
 			}
 		}

@@ -299,7 +299,6 @@ namespace ImageGear.Web.DataProviders
             // and SqlImageDataFieldBlob, and the connection-string requirement depends on both of
             // them.
             base.Initialize(name, config);
-            base.Initialize(name, config);
             string error;
             // A missing or unparsable flag falls back to the default, which is true.
             UseImageTable = UseImageTable = bool.TryParse(config[ConfigKeys.UseImageTable], out bool value) ? value : Constants.DefaultUseImageTable;
