@@ -662,9 +662,8 @@ namespace ImageGear.Web.DataProviders
             throw new ConfigurationErrorsException(logMessage);
           }
 
-          // File.Exists is false for a directory, so this check passes only when the configured
-          // path names an existing file.
-          if (!File.Exists(filePath))
+          // This check passes only when the configured path names an existing folder.
+          if (!Directory.Exists(filePath))
           {
             int eventType = (int)KnownEvents.ConfigurationError;
             string logMessage = string.Format(CultureInfo.InvariantCulture, SR.GetString(SR.SQLIDP_Constructor_FilePathNotExist));
@@ -1002,7 +1001,7 @@ namespace ImageGear.Web.DataProviders
             reader.Read();
             // A NULL image column leaves the stored name null, and it is still passed to the
             // format string.
-            string storedName = reader.IsDBNull(reader.GetOrdinal(imageDataField)) ? null : reader[0].ToString();
+            string storedName = reader.IsDBNull(reader.GetOrdinal(imageDataField)) ? null : reader[reader.GetOrdinal(imageDataField)].ToString();
             fileName = string.Format(CultureInfo.InvariantCulture, SR.GetString(SR.SQLIDP_GetImage_FileNameFormat), storedName);
           }
           else
