@@ -141,8 +141,8 @@ namespace ImageGear.Web
         {  
             if (stream != null)
             {
-                // Writing requires the stream to be readable as well as writable.
-                if (stream.CanRead)
+                // Writing requires the stream to be writable.
+                if (stream.CanWrite)
                 {
                    
                     // Numbers and booleans are written with ToString, and bool.TryParse accepts
