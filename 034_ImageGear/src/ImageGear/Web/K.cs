@@ -11,6 +11,7 @@ using System.Collections.Specialized;
 using System.Globalization;
 using System.Threading;
 using System.Linq;
+using System.Runtime.CompilerServices;
 
 
 namespace ImageGear.Web
@@ -740,6 +741,7 @@ namespace ImageGear.Web
         /// until Run signals done. Returns false without starting anything when the worker is shut
         /// down, before or while waiting.
         /// </summary>
+        [MethodImpl(MethodImplOptions.Synchronized)]
         internal virtual bool ExecuteTask()
         {
             while (pendingCount > 0)
@@ -748,7 +750,7 @@ namespace ImageGear.Web
                 {
                     return false;
                 }
-                if (ComponentService.Trace.ShouldTrace(SourceLevels.Verbose))
+                if (ComponentService.Trace != null && ComponentService.Trace.ShouldTrace(SourceLevels.Verbose))
                 {
                     string busyMessage = string.Format(CultureInfo.InvariantCulture, ResourceStrings.Get(8623), threadIdentity);
                     ComponentService.Trace.TraceWarning(busyMessage);
