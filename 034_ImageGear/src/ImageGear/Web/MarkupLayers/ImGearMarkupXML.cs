@@ -137,10 +137,10 @@ namespace ImageGear.Web.MarkupLayers
             // written back unchanged even if the points have moved.
             if (rectangle == null)
             {
-                // Both corners start at (0,0), so the origin is always inside the box: points
-                // (10,20) and (30,40) give x=0, y=0, width=30, height=40.
-                MarkupPoint p1 = new MarkupPoint();
-                MarkupPoint p2 = new MarkupPoint();
+                // Both corners start at the first point: points (10,20) and (30,40) give x=10,
+                // y=20, width=20, height=20.
+                MarkupPoint p1 = points.Count > 0 ? new MarkupPoint { x = points[0].x, y = points[0].y } : new MarkupPoint();
+                MarkupPoint p2 = points.Count > 0 ? new MarkupPoint { x = points[0].x, y = points[0].y } : new MarkupPoint();
                 foreach (MarkupPoint p in points)
                 {
                     p1.x = Math.Min(p1.x, p.x);
@@ -281,9 +281,9 @@ namespace ImageGear.Web.MarkupLayers
             s_mark.Opacity = opacity;
 
             // Unlike the polygon, bounds are always recomputed from the points, starting at the
-            // origin, so (10,20) and (30,40) give width 30 and height 40.
-            MarkupPoint p1 = new MarkupPoint();
-            MarkupPoint p2 = new MarkupPoint();
+            // first point, so (10,20) and (30,40) give width 20 and height 20.
+            MarkupPoint p1 = points.Count > 0 ? new MarkupPoint { x = points[0].x, y = points[0].y } : new MarkupPoint();
+            MarkupPoint p2 = points.Count > 0 ? new MarkupPoint { x = points[0].x, y = points[0].y } : new MarkupPoint();
             foreach (MarkupPoint p in points)
             {
                 p1.x = Math.Min(p1.x, p.x);
@@ -596,21 +596,37 @@ namespace ImageGear.Web.MarkupLayers
                 s_mark.Font.Size = (float)fontSize;
                 if (fontStyle.Contains(StringTable.Get(23850)))
                 {
-                    // Clearing the bit and then setting it again only ever sets it; style names
-                    // missing from fontStyle do not clear bits already in Font.Style.
+                    // Each listed style sets its bit; style names missing from fontStyle clear
+                    // their bits in Font.Style.
                     s_mark.Font.Style = s_mark.Font.Style & ~FontStyleBold | FontStyleBold;
+                }
+                else
+                {
+                    s_mark.Font.Style = s_mark.Font.Style & ~FontStyleBold;
                 }
                 if (fontStyle.Contains(StringTable.Get(23859)))
                 {
                     s_mark.Font.Style = s_mark.Font.Style & ~FontStyleItalic | FontStyleItalic;
                 }
+                else
+                {
+                    s_mark.Font.Style = s_mark.Font.Style & ~FontStyleItalic;
+                }
                 if (fontStyle.Contains(StringTable.Get(23872)))
                 {
                     s_mark.Font.Style = s_mark.Font.Style & ~FontStyleStrikeout | FontStyleStrikeout;
                 }
+                else
+                {
+                    s_mark.Font.Style = s_mark.Font.Style & ~FontStyleStrikeout;
+                }
                 if (fontStyle.Contains(StringTable.Get(23891)))
                 {
                     s_mark.Font.Style = s_mark.Font.Style & ~FontStyleUnderline | FontStyleUnderline;
+                }
+                else
+                {
+                    s_mark.Font.Style = s_mark.Font.Style & ~FontStyleUnderline;
                 }
             }
 
