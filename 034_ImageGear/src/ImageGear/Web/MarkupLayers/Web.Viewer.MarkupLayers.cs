@@ -557,7 +557,11 @@ namespace ImageGear.Web.MarkupLayers
 
                 // Marks keep their list order within a page, and that order becomes their z-order
                 // below.
-                pageMark.Add(mark.GetServerMarkXml());
+                ART.XML.ImGearARTMarkObjectXML serverMark = mark.GetServerMarkXml();
+
+                serverMark.ID = pageMark.Count;
+
+                pageMark.Add(serverMark);
             }
 
             ART.XML.ImGearARTDocumentXML imGearDoc = new ART.XML.ImGearARTDocumentXML();
