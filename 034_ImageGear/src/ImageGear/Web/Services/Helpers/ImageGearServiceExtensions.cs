@@ -127,16 +127,20 @@ namespace ImageGear.Web.Services.Helpers
                 {
                     foreach (var term in item.SearchTerms)
                     {
-                        // Every search starts again from the beginning of the string, so a
-                        // replacement that still contains the term never stops, as with "a"
-                        // replaced by "aa".
+                        // Each search continues after the text just inserted, so a replacement
+                        // that still contains the term is not searched again, as with "a"
+                        // replaced by "aa". An empty term matches nothing.
+                        if (term.Length == 0)
+                        {
+                            continue;
+                        }
                         var index = input.IndexOf(term, item.StringComparison);
                         while (index != -1)
                         {
                             // term.Length is used as the match length; with culture-aware
                             // comparisons the matched text can have a different length.
                             input = input.Substring(0, index) + item.Replacement + input.Substring(index + term.Length);
-                            index = input.IndexOf(term, item.StringComparison);
+                            index = input.IndexOf(term, index + item.Replacement.Length, item.StringComparison);
                         }
                     }
                 }
