@@ -1029,9 +1029,8 @@ namespace ImageGear.Web
             markResult.AlignmentV = _markertextverticalalignment;
             markResult.TextType = ImGearARTTextType.DIRECT_TEXT;
 
-            // Fill is applied only when the border is also visible; a mark with a fill but a
-            // hidden border is built without fill.
-            if (_fillvisibility && _fillcolor != null && _showlinecolor)
+            // Fill is applied whenever it is visible, independently of the border.
+            if (_fillvisibility && _fillcolor != null)
             {
                 byte[] clred = EUtility.HexStringToRGB(_fillcolor);
                 ImGearRGBQuad fillColor = new ImGearRGBQuad(clred[0], clred[1], clred[2]);
