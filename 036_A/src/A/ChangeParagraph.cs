@@ -111,6 +111,24 @@ namespace A
             }
         }
 
+        private BlockLayout BuildSideLayout(bool oldSide)
+        {
+            BlockLayout layout = new BlockLayout();
+            foreach (MH current in this.words)
+            {
+                float num;
+                if (oldSide && (current.Type == MH.LH.A || current.Type == MH.LH.C))
+                {
+                    layout.TryAdd(current.Element.BBox, out num);
+                }
+                else if (!oldSide && (current.Type == MH.LH.B || current.Type == MH.LH.C))
+                {
+                    layout.TryAdd(current.NewBBox, out num);
+                }
+            }
+            return layout;
+        }
+
         private void RebuildLayout()
         {
             this.Layout = new BlockLayout();
@@ -201,6 +219,11 @@ namespace A
                     spaceBefore = newSpace;
                 }
                 // A word present in both documents is accepted only when it fits both layouts.
+                if (!(fitsNew && fitsOld))
+                {
+                    this.oldLayout = this.BuildSideLayout(true);
+                    this.newLayout = this.BuildSideLayout(false);
+                }
                 return (fitsNew && fitsOld);
             }
             return false;
