@@ -308,11 +308,11 @@ namespace ImageGear.Dicom.Forms
                 // where the other case reads Top/Bottom and Y.
                 if (this.currentMprType == ImGearMprViewType.Coronal)
                 {
-                    newPageValue = this.sagittalController.Left + sagittalAxialPage.StartPoint.Y;
+                    newPageValue = this.sagittalController.Left + sagittalAxialPage.StartPoint.X;
                     this.axialController.Left = this.sagittalController.Z1;
                     this.axialController.Right = this.sagittalController.Z2;
-                    this.axialController.Top = this.sagittalController.Top + sagittalAxialPage.StartPoint.X;
-                    this.axialController.Bottom = this.sagittalController.Top + sagittalAxialPage.EndPoint.X;
+                    this.axialController.Top = this.sagittalController.Top + sagittalAxialPage.StartPoint.Y;
+                    this.axialController.Bottom = this.sagittalController.Top + sagittalAxialPage.EndPoint.Y;
                     this.axialController.Z1 = this.sagittalController.Left;
                     this.axialController.Z2 = this.sagittalController.Right;
                 }
