@@ -179,8 +179,8 @@ namespace CreatePDFForm
       // Option indices follow the order in which the widgets were added, so options[0] belongs to
       // r1 and options[1] to r2.
       rg.SelectedIndex = 0;
-      rg.Options[1].ExportValue = "check";
-      rg.Options[0].ExportValue = "creditcard";
+      rg.Options[0].ExportValue = "check";
+      rg.Options[1].ExportValue = "creditcard";
 
       //Create the column of adjacent text labels 
       AddText(page, left + myRadioButtonSize.Width + myPadding.Width, top - myLineHeight, "Check");
