@@ -100,16 +100,16 @@ namespace A {
         }
 
         /// <summary>
-        /// This is the shoelace sum over points nStart to last, fanned from point 0. It gives the
-        /// area of the polygon point 0, nStart, ..., last.
+        /// This is the shoelace sum over points nStart to last, fanned from point nStart. It gives
+        /// the area of the polygon nStart, ..., last.
         /// </summary>
         double CalculateArea(int nStart) {
             double dSum = 0d;
             for (int i = nStart; i + 1 < m_aPoints.Length; i++) {
-                double dX1 = m_aPoints[i].X - m_aPoints[0].X;
-                double dY1 = m_aPoints[i].Y - m_aPoints[0].Y;
-                double dX2 = m_aPoints[i + 1].X - m_aPoints[0].X;
-                double dY2 = m_aPoints[i + 1].Y - m_aPoints[0].Y;
+                double dX1 = m_aPoints[i].X - m_aPoints[nStart].X;
+                double dY1 = m_aPoints[i].Y - m_aPoints[nStart].Y;
+                double dX2 = m_aPoints[i + 1].X - m_aPoints[nStart].X;
+                double dY2 = m_aPoints[i + 1].Y - m_aPoints[nStart].Y;
                 dSum += dX1 * dY2 - dX2 * dY1;
             }
             return Math.Abs(dSum / 2d);
