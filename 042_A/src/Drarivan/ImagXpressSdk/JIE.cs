@@ -49,8 +49,10 @@ namespace A
             // back by id so the caller gets the instance held by the page.
             if (tPoints.Length > 2)
             {
+                ImGearARTProtractor oProtractor = mark as ImGearARTProtractor;
                 mark = new ImGearARTProtractor(new ImGearPoint(tPoints[0].X, tPoints[0].Y), new ImGearPoint(tPoints[1].X, tPoints[1].Y),
-                    new ImGearPoint(tPoints[1].X, tPoints[1].Y), (mark as ImGearARTLine).Color);
+                    oProtractor == null ? new ImGearPoint(tPoints[1].X, tPoints[1].Y) : new ImGearPoint(tPoints[tPoints.Length - 1].X, tPoints[tPoints.Length - 1].Y),
+                    oProtractor == null ? (mark as ImGearARTLine).Color : oProtractor.Color);
                 this.Annotator.FH().RemoveMarks();
                 int MarkId = this.Annotator.FH().AddMark(mark, ImGearARTCoordinatesType.IMAGE_COORD);
                 mark = this.Annotator.FH().MarkGet(MarkId);
