@@ -35,9 +35,9 @@ namespace ImageGear.Windows.Controls
 
         public override bool CanCreateMark(IEnumerable<ImGearPoint> points, ImGearAnnotatorCreateMarkData createMarkData)
         {
-            // A poly mark keeps taking points until a double click, except that it may finish
-            // while fewer than two points are given.
-            return ImGearAnnotatorMarkController.CopyPoints(points).Length < 2 || createMarkData.IsDoubleClick;
+            // A poly mark keeps taking points until a double click, and it may only finish
+            // once at least two points are given.
+            return ImGearAnnotatorMarkController.CopyPoints(points).Length >= 2 && createMarkData.IsDoubleClick;
         }
     }
 }
