@@ -290,7 +290,7 @@ namespace ImageGear.Windows.Controls.MarkPropertyGrid
                     {
                         // The stream is disposed when the block ends, so the loaded page must not
                         // depend on the stream staying open.
-                        using (System.IO.Stream file = System.IO.File.Open(value, System.IO.FileMode.Open))
+                        using (System.IO.Stream file = System.IO.File.Open(value, System.IO.FileMode.Open, System.IO.FileAccess.Read, System.IO.FileShare.ReadWrite))
                         {
                             try
                             {
