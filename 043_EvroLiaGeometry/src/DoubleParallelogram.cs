@@ -336,7 +336,7 @@ namespace EvroLia.Geometry
             else
             {
                 // new second vector
-                double l2_prime = (Math.Sqrt(1 - sinA * sinA)) * l1;
+                double l2_prime = sinA * l1;
                 double p2x1 = P1.X - ((l2_prime / l2) * E2.X);
                 double p2y1 = P1.Y - ((l2_prime / l2) * E2.Y);
                 DoubleVector2D p2 = new DoubleVector2D(p2x1, p2y1);
@@ -478,10 +478,11 @@ namespace EvroLia.Geometry
          */ 
         public DoubleParaxialRectangle GetSurroundingRectangleInLocalReferenceSystem(DoubleParallelogram inputParallelogram)
         {
-            // Only P0, P1 and P2 are transformed; P3 is not taken into the bounds.
+            // All four corners, including the derived P3, are transformed and taken into the bounds.
             DoubleVector2D c0 = this.GetCoordinatesInLocalReferenceSystem(inputParallelogram.P0);
             DoubleVector2D c1 = this.GetCoordinatesInLocalReferenceSystem(inputParallelogram.P1);
             DoubleVector2D c2 = this.GetCoordinatesInLocalReferenceSystem(inputParallelogram.P2);
+            DoubleVector2D c3 = this.GetCoordinatesInLocalReferenceSystem(inputParallelogram.P3);
 
             // Compute the surrounding rectangle
             double min_x = c0.X;
@@ -499,6 +500,11 @@ namespace EvroLia.Geometry
             max_x = c2.X > max_x ? c2.X : max_x;
             min_y = c2.Y < min_y ? c2.Y : min_y;
             max_y = c2.Y > max_y ? c2.Y : max_y;
+
+            min_x = c3.X < min_x ? c3.X : min_x;
+            max_x = c3.X > max_x ? c3.X : max_x;
+            min_y = c3.Y < min_y ? c3.Y : min_y;
+            max_y = c3.Y > max_y ? c3.Y : max_y;
 
             return new DoubleParaxialRectangle(min_x, max_x, min_y, max_y);
         }
@@ -656,7 +662,8 @@ namespace EvroLia.Geometry
         private void EvaluatePositionInfo(DoubleParallelogram other, PositionInformation info, ref RelativePosition relPos)
         {
             // The order of the checks matters: full containment first, then all corners on the
-            // boundary, then any overlap, then touching, else disjoint.
+            // boundary, then all corners inside or on the boundary, then any overlap, then
+            // touching, else disjoint.
             if (info.OtherEnclosesThisCorner[(int)Corners.TopLeft]
                 && info.OtherEnclosesThisCorner[(int)Corners.TopRight]
                 && info.OtherEnclosesThisCorner[(int)Corners.BottomLeft]
@@ -689,6 +696,13 @@ namespace EvroLia.Geometry
                 && info.OtherCornerOnBoundaryOfThis[(int)Corners.BottomRight]
                 )
                 relPos = RelativePosition.OtherInThis;
+            else if (
+                (info.OtherEnclosesThisCorner[(int)Corners.TopLeft] || info.ThisCornerOnBoundaryOfOther[(int)Corners.TopLeft])
+                && (info.OtherEnclosesThisCorner[(int)Corners.TopRight] || info.ThisCornerOnBoundaryOfOther[(int)Corners.TopRight])
+                && (info.OtherEnclosesThisCorner[(int)Corners.BottomLeft] || info.ThisCornerOnBoundaryOfOther[(int)Corners.BottomLeft])
+                && (info.OtherEnclosesThisCorner[(int)Corners.BottomRight] || info.ThisCornerOnBoundaryOfOther[(int)Corners.BottomRight])
+                )
+                relPos = RelativePosition.ThisInOther;
             else if (
                 info.OtherEnclosesThisCorner[(int)Corners.TopLeft]
                 || info.OtherEnclosesThisCorner[(int)Corners.TopRight]
