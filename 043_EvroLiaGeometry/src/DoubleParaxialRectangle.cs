@@ -39,12 +39,12 @@ namespace EvroLia.Geometry
             Orientation temp;
             if (!other.IsParaxial(out temp))
                 throw new Hint(HintType.RectangleDimensionInconsistent);
-            // Reads the edges as if the orientation were 0; other paraxial orientations are not
-            // turned around here, so Left may exceed Right without this constructor throwing.
-            _left = other.P0.X;
-            _right = other.P1.X;
-            _top = other.P1.Y;
-            _bottom = other.P2.Y;
+            // Takes the extremes of the corners, so every paraxial orientation gives Left not above
+            // Right and Top not above Bottom.
+            _left = Math.Min(Math.Min(other.P0.X, other.P1.X), Math.Min(other.P2.X, other.P3.X));
+            _right = Math.Max(Math.Max(other.P0.X, other.P1.X), Math.Max(other.P2.X, other.P3.X));
+            _top = Math.Min(Math.Min(other.P0.Y, other.P1.Y), Math.Min(other.P2.Y, other.P3.Y));
+            _bottom = Math.Max(Math.Max(other.P0.Y, other.P1.Y), Math.Max(other.P2.Y, other.P3.Y));
         }
 
         public DoubleParaxialRectangle(DoubleVector2D p0, DoubleVector2D p1, DoubleVector2D p2)
@@ -53,10 +53,10 @@ namespace EvroLia.Geometry
             Orientation temp;
             if (!paralellogram.IsParaxial(out temp))
                 throw new Hint(HintType.RectangleDimensionInconsistent);
-            _left = paralellogram.P0.X;
-            _right = paralellogram.P1.X;
-            _top = paralellogram.P1.Y;
-            _bottom = paralellogram.P2.Y;
+            _left = Math.Min(Math.Min(paralellogram.P0.X, paralellogram.P1.X), Math.Min(paralellogram.P2.X, paralellogram.P3.X));
+            _right = Math.Max(Math.Max(paralellogram.P0.X, paralellogram.P1.X), Math.Max(paralellogram.P2.X, paralellogram.P3.X));
+            _top = Math.Min(Math.Min(paralellogram.P0.Y, paralellogram.P1.Y), Math.Min(paralellogram.P2.Y, paralellogram.P3.Y));
+            _bottom = Math.Max(Math.Max(paralellogram.P0.Y, paralellogram.P1.Y), Math.Max(paralellogram.P2.Y, paralellogram.P3.Y));
         }
 
         public void FromString(string xmlValue)
