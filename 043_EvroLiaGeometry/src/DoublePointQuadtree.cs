@@ -104,10 +104,21 @@ namespace EvroLia.Geometry
             _points = points;
 
             //check if subdivision is needed
-            if (_points.Count > _capacity)
+            if (_points.Count > _capacity && HasDistinctPoints())
             {
                 Subdivide();
             }
+        }
+
+        private bool HasDistinctPoints()
+        {
+            //returns true if at least two stored points differ in position
+            for (int i = 1; i < _points.Count; i++)
+            {
+                if (_points[i].X != _points[0].X || _points[i].Y != _points[0].Y) return true;
+            }
+
+            return false;
         }
 
         private bool IsLeaf()
