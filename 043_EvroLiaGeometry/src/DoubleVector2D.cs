@@ -392,7 +392,8 @@ namespace EvroLia.Geometry
 
     public override int GetHashCode()
     {
-      return base.GetHashCode();
+      // Equality is decided within tolerance, so only a constant hash agrees with Equals.
+      return 0;
     }
 
     /// <summary>
