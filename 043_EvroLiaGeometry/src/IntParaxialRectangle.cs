@@ -429,7 +429,7 @@ namespace EvroLia.Geometry
 			{
 				relPos = RelativePosition.OtherInThis;
 			}
-			else if (info.OtherEnclosesThisCorner[0] || info.OtherEnclosesThisCorner[3] || info.ThisEnclosesOtherCorner[0] || info.ThisEnclosesOtherCorner[1] || info.ThisEnclosesOtherCorner[2] || info.ThisEnclosesOtherCorner[3])
+			else if (info.OtherEnclosesThisCorner[0] || info.OtherEnclosesThisCorner[1] || info.OtherEnclosesThisCorner[2] || info.OtherEnclosesThisCorner[3] || info.ThisEnclosesOtherCorner[0] || info.ThisEnclosesOtherCorner[1] || info.ThisEnclosesOtherCorner[2] || info.ThisEnclosesOtherCorner[3])
 			{
 				relPos = RelativePosition.PartialOverlap;
 			}
