@@ -111,7 +111,7 @@ namespace EvroLia.Geometry
 				IntVector2D edge1 = this.E1;
 				// From (P2 - P0) · E1 = 0: Y = P0.Y - E1.X * (x - P0.X) / E1.Y, using integer
 				// division. P0 (0,0), P1 (2,2) and stored -3 give (-3,3).
-				if (edge1.Y > 0)
+				if (edge1.Y != 0)
 				{
 					int x = 0;
 
