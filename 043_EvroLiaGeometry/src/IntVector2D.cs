@@ -1007,7 +1007,7 @@ namespace EvroLia.Geometry
 						foreach (IntVector2D point in points)
 						{
 							sumsqX += point.X * point.X;
-							sumX0 += point.Y - startX;
+							sumX0 += Math.Abs(point.Y - startX);
 						}
 
 						// Spread of X. With (0,1), (1,3), (2,5), crossXY is 4 and sqrX is 2,
@@ -1027,7 +1027,7 @@ namespace EvroLia.Geometry
 						foreach (IntVector2D point in points)
 						{
 							sumsqY += point.Y * point.Y;
-							sumY0 += point.X - startY;
+							sumY0 += Math.Abs(point.X - startY);
 						}
 
 						double sqrY = sumsqY - n * avgY * avgY;
