@@ -74,7 +74,7 @@ namespace EvroLia.Serialization {
 				// Let custom class do the formatting
 				xmlValue = m_Stringizer.FormatXmlValue(value);
 			}
-			else {
+			else if(value != null) {
 				xmlValue = value.ToString();
 			}
 			// A stringizer may return null to omit the attribute.
