@@ -32,6 +32,9 @@ namespace EvroLia.Serialization {
             writer.Writer.WriteStartElement(MemberName);
 			int n = 0;
             foreach(object listItem in list) {
+				if(listItem == null) {
+					continue;
+				}
 				XmlSerializableAttribute xmlValue = XmlStore.GetXmlSerializer(listItem.GetType());
 				xmlValue.SetNumber(n++);
                 xmlValue.WriteTo(writer, listItem);
