@@ -46,6 +46,8 @@ namespace EvroLia.CharacterSetTools
             GlyphTypeface originalFont = new GlyphTypeface(fontUri, StyleSimulations.None);     // Glypfontface
             foreach (int character in originalFont.CharacterToGlyphMap.Keys)                    // Extrahiert aus GlyphTypeFace die Charactermap und Hinzufügen in das CharacterSet
             {
+                if (character > char.MaxValue)
+                    continue;
                 currentCharacterSet.Add((char)character);
             }
             return currentCharacterSet;
