@@ -42,17 +42,17 @@ namespace EvroLia.CharacterSetTools
         public CharacterSet(char min, char max)
         {
             this._characterHashSet = new HashSet<char>();
-            for (char c = min; c <= max; c = (char)(c + '\u0001'))
+            for (int c = min; c <= max; c++)
             {
-                this._characterHashSet.Add(c);
+                this._characterHashSet.Add((char)c);
             }
         }
         public CharacterSet(CodeInterval interval)
         {
             this._characterHashSet = new HashSet<char>();
-            for (char c = interval.Min; c <= interval.Max; c = (char)(c + '\u0001'))
+            for (int c = interval.Min; c <= interval.Max; c++)
             {
-                this._characterHashSet.Add(c);
+                this._characterHashSet.Add((char)c);
             }
         }
         /// <summary>
@@ -64,9 +64,9 @@ namespace EvroLia.CharacterSetTools
             this._characterHashSet = new HashSet<char>();
             foreach (CodeInterval interval in intervals)
             {
-                for (char c = interval.Min; c <= interval.Max; c = (char)(c + '\u0001'))
+                for (int c = interval.Min; c <= interval.Max; c++)
                 {
-                    this._characterHashSet.Add(c);
+                    this._characterHashSet.Add((char)c);
                 }
             }
         }
