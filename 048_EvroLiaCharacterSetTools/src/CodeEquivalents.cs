@@ -160,8 +160,8 @@ namespace EvroLia.CharacterSetTools
             { '\u2015', new char[][]           { new char[] { '-' }}},               // HORIZONTAL BAR
             { '\u2018', new char[][]           { new char[] { '\'' }}},              // LEFT SINGLE QUOTATION MARK --> '
             { '\u2019', new char[][]           { new char[] { '\'' }}},              // RIGHT SINGLE QUOTATION MARK --> '
-            { '\u201a', new char[][]           { new char[] { '\u0018' }, new char[] { '\'' }}}, // SINGLE LOW-9 QUOTATION MARK
-            { '\u201b', new char[][]           { new char[] { '\u0018' }, new char[] { '\'' }}}, // SINGLE HIGH-REVERSED-9 QUOTATION MARK
+            { '\u201a', new char[][]           { new char[] { '\u2018' }, new char[] { '\'' }}}, // SINGLE LOW-9 QUOTATION MARK
+            { '\u201b', new char[][]           { new char[] { '\u2018' }, new char[] { '\'' }}}, // SINGLE HIGH-REVERSED-9 QUOTATION MARK
             { '\u201c', new char[][]           { new char[] { '"' }}},               // LEFT DOUBLE QUOTATION MARK --> "
             { '\u201d', new char[][]           { new char[] { '"' }}},               // RIGHT DOUBLE QUOTATION MARK --> "
             { '\u201e', new char[][]           { new char[] { '“' }, new char[] { '"' }}},
