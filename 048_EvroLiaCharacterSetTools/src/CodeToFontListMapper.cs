@@ -63,7 +63,12 @@ namespace EvroLia.CharacterSetTools
                 // Times New Roman is compared as TimesNewRoman whatever the current culture.
                 var gt= new GlyphTypeface(uri, StyleSimulations.None);
                 //text font 
-                string fontName = gt.FamilyNames[cultureInfo].Replace(" ", "");
+                string familyName;
+                if (!gt.FamilyNames.TryGetValue(cultureInfo, out familyName))
+                {
+                    continue;
+                }
+                string fontName = familyName.Replace(" ", "");
                 // The break below stops at the first family whose pattern matches, so each file
                 // joins at most one family. When one family name is a prefix of another,
                 // enumeration order decides the winner.
