@@ -219,6 +219,7 @@ namespace EvroLia.CharacterSetTools
       _ThaiBaseLinerReference.Add('ไ');
       _ThaiBaseLinerReference.Add('๏');
       _ThaiBaseLinerReference.Add('๐');
+      _ThaiBaseLinerReference.Add('๑');
       _ThaiBaseLinerReference.Add('๒');
       _ThaiBaseLinerReference.Add('๓');
       _ThaiBaseLinerReference.Add('๔');
