@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.IO;
+using System.Runtime.Serialization;
 using System.Runtime.Serialization.Formatters.Binary;
 using System.Reflection;
 
@@ -48,6 +49,7 @@ namespace EvroLia.CharacterSetTools
                     // most once per AppDomain, the flag never changes whether loading happens.
                     _referenceFileLoaded = true;
                     BinaryFormatter deserializer = new BinaryFormatter();
+                    deserializer.Binder = new FontCharSetBinder();
                     binFile.Position = 0;
                     // The file must hold a binary-serialized Dictionary<uint, CharacterSet>. The
                     // key is the combined family-and-style value produced by
@@ -1193,6 +1195,35 @@ namespace EvroLia.CharacterSetTools
         #endregion
 
         #region Utility methods
+
+        /// <summary>
+        /// Limits the types read from the reference file to collections, primitives and types
+        /// from the assembly that defines CharacterSet.
+        /// </summary>
+        private sealed class FontCharSetBinder : SerializationBinder
+        {
+            public override Type BindToType(string assemblyName, string typeName)
+            {
+                Type type = Type.GetType(typeName + ", " + assemblyName, false);
+                if (type == null || !IsAllowed(type))
+                    throw new SerializationException("Unexpected type in FontCharSet file: " + typeName);
+                return type;
+            }
+
+            private static bool IsAllowed(Type type)
+            {
+                while (type.IsArray)
+                    type = type.GetElementType();
+                if (typeof(Delegate).IsAssignableFrom(type))
+                    return false;
+                if (type.IsGenericType && !type.GetGenericArguments().All(IsAllowed))
+                    return false;
+                return type.IsPrimitive || type == typeof(string)
+                    || type.Assembly == typeof(CharacterSet).Assembly
+                    || type.Namespace == "System.Collections"
+                    || type.Namespace == "System.Collections.Generic";
+            }
+        }
 
         /// <summary>
         /// Locates the FontCharSet file checking for it in different possible locations.
