@@ -267,7 +267,7 @@ namespace EvroLia.CharacterSetTools
              && actChar.Width > 5 && nextChar.Width <= 2 )
             {
                 int nextCharRightEdge = nextChar.X + nextChar.Width;
-                if( nextCharRightEdge == nextChar.X || nextCharRightEdge == nextChar.X + nextChar.Width )
+                if( nextChar.X == actChar.X || nextCharRightEdge == actChar.X + actChar.Width )
                     return true;
             }
             return false;
