@@ -291,8 +291,10 @@ namespace EvroLia.CharacterSetTools
                             {
                                 foreach (var character in tLineSegment.Characters)
                                 {
-                                    // This path reads the first proposal without a count check, so
-                                    // a character with no proposals throws here.
+                                    // A character with no proposals has no code to check and is
+                                    // left as it is.
+                                    if (character.Proposals.Count < 1)
+                                        continue;
                                     var firstCharacterProposal = character.Proposals[0];
                                     var firstElementShouldBeRejected = false;
                                     if (Rules.UnicodeBlockTools.IsCodeWhichShouldBetterBeRejected(firstCharacterProposal.Code))
