@@ -1036,7 +1036,7 @@ namespace EvroLia.CharacterSetTools
 			{
 				isCompatible = false;
 			}
-			else if (IsThai(block2) && !IsThai(block1))
+			else if (IsThai(block1) != IsThai(block2))
 			{
 				isCompatible = false;
 			}
