@@ -127,14 +127,12 @@ namespace EvroLia.ControlCenter
 				currentInputPage = _resultCenter.Document.Pages[0];
 			}
 
-			// The backup is taken only in VoteOcrAndEText mode; in every other mode it stays null
-			// and the fallback inserts a null page.
+			// The backup is taken in every mode, so the fallback always has a page to insert.
 			Page backupOfCurrentPage = null;
 			// The clone is taken after the plugin step and before synchronisation, so a failed
 			// merge restarts from the plugin-processed page, not from the raw input.
-			if (_resultCenter.UserParams.ProcessingMode == ProcessingMode.VoteOcrAndEText)
 			{
-				// copy is for recovery purposes (just for synchronizer)
+				// copy is for recovery purposes
 				backupOfCurrentPage = currentInputPage.CloneData() as Page;
 			}
 
@@ -358,15 +356,18 @@ namespace EvroLia.ControlCenter
 		}
 
 		/// <summary>
-		/// Writes a copy of the current page that holds only cloned blocks; every block must be a
-		/// TextBlock, otherwise the cast gives null.
+		/// Writes a copy of the current page that holds only cloned blocks; blocks that are not
+		/// TextBlock are skipped.
 		/// </summary>
 		private void SerializeCurrentPage(string extension)
 		{
 			Page indexedPage = new Page();
 			foreach (IBlock block in _resultCenter.Document.Pages[0].Blocks)
 			{
-				TextBlock newBlock = (block as TextBlock).CloneData() as TextBlock;
+				TextBlock textBlock = block as TextBlock;
+				if (textBlock == null)
+					continue;
+				TextBlock newBlock = textBlock.CloneData() as TextBlock;
 				indexedPage.AddChild(newBlock);
 			}
 			XmlStore.ToFile(_serializeFile + "." + extension, indexedPage);
