@@ -100,6 +100,8 @@ namespace A
                 {
                     this.InvertTile(page, tile);
                     this.Reverse(histogram);
+                    for (int entry = 0; entry < histogram.Length; ++entry)
+                        histogram[entry].Level = 255 - histogram[entry].Level;
                 }
 
                 this.ApplyThreshold(page, tile, histogram[1].Level);
@@ -455,11 +457,11 @@ namespace A
             if (bounds.Bottom < bounds.Top)
                 bounds.Bottom = bounds.Top;
 
-            bounds.Intersect(new ImGearRectangle(0, 0, page.DIB.Width - 1, page.DIB.Height - 1));
+            bounds.Intersect(new ImGearRectangle(0, 0, page.DIB.Width, page.DIB.Height));
 
-            // The clamped bounds are computed but never used; the row copy and the fill loop below
-            // read the caller's area. The fill value is 255 on 1-bit pages and 0 otherwise.
-            ImGearPixelArray data = page.DIB.GetRowCopy(area.Left, area.Top, area.Width);
+            // The row copy and the fill loop below use the clamped bounds. The fill value is 255
+            // on 1-bit pages and 0 otherwise.
+            ImGearPixelArray data = page.DIB.GetRowCopy(bounds.Left, bounds.Top, bounds.Width);
             int emptyColor = page.DIB.BitDepth == 1 ? 255 : 0;
             for (int index = 0; index < data.PixelCount; index++)
             {
@@ -468,9 +470,9 @@ namespace A
                     data[index, channelIndex] = emptyColor;
                 }
             }
-            for (int row = area.Top; row <= area.Bottom; row++)
+            for (int row = bounds.Top; row <= bounds.Bottom; row++)
             {
-                page.DIB.UpdateRowFrom(area.Left, row, data);
+                page.DIB.UpdateRowFrom(bounds.Left, row, data);
             }
         }
 
