@@ -174,7 +174,7 @@ namespace A {
                             break;
 
                         case '-':
-                            builder.Append("&#x2D;");
+                            builder.Append("&amp;#x2D;");
                             break;
 
                         case '\\':
@@ -391,6 +391,7 @@ namespace A {
         {
             if (!string.IsNullOrEmpty(text))
             {
+                writer.Write('"');
                 for (int start = 0; ;)
                 {
                     int index = text.IndexOf("\"", start);
@@ -399,15 +400,14 @@ namespace A {
                         if (start < text.Length)
                         {
                             writer.Write(text.Substring(start));
-                            writer.Write('"');
                         }
+                        writer.Write('"');
                         break;
                     }
-                    writer.Write('"');
                     writer.Write(text.Substring(start, index - start));
                     start = index;
                     writer.Write("\"\"");
-                    start += 2;
+                    start += 1;
                 }
             }
         }
