@@ -397,13 +397,14 @@ namespace A
                                 }
 
                         // One zone is produced per paragraph, grown by one pixel on each side. If
-                        // no word in the paragraph passed the checks, the union still holds the
-                        // value left over from the previous paragraph, or an empty rectangle for
-                        // the first one.
-                        union.Inflate(1, 1);
-                        ImGearOCRZone newZone;
-                        newZone = new ImGearOCRZone(union);
-                        zones.Add(newZone);
+                        // no word in the paragraph passed the checks, no zone is added for it.
+                        if (!start)
+                        {
+                            union.Inflate(1, 1);
+                            ImGearOCRZone newZone;
+                            newZone = new ImGearOCRZone(union);
+                            zones.Add(newZone);
+                        }
 
                         // Resetting start makes the next paragraph begin its own union instead of
                         // adding to this one.
