@@ -59,6 +59,14 @@ namespace A
       {
         return false;
       }
+      catch (FormatException)
+      {
+        return false;
+      }
+      catch (InvalidOperationException)
+      {
+        return false;
+      }
     }
   }
 }
