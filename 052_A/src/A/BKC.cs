@@ -93,20 +93,37 @@ namespace A
     private static int FindPropertyStreamOffset(Stream stream, byte[] buffer, int sectorSize)
     {
       int directoryOffset = ReadDirectoryOffset(stream, buffer, sectorSize);
-      long position = stream.Seek(directoryOffset, SeekOrigin.Begin);
+      long position = stream.Seek(32L, SeekOrigin.Begin);
+      int read = stream.Read(buffer, 0, 2);
+      int miniSectorSize = 1 << BitConverter.ToUInt16(buffer, 0);
+      position = stream.Seek(56L, SeekOrigin.Begin);
+      read = stream.Read(buffer, 0, 4);
+      long miniStreamCutoff = BitConverter.ToUInt32(buffer, 0);
+      position = stream.Seek(directoryOffset, SeekOrigin.Begin);
+      int rootStartSector = 0;
+      bool isRootEntry = true;
       // Directory entries are 128 bytes each. The scan stops at the first short read, so a stream
       // without the named entry throws instead of looping.
       while (stream.Read(buffer, 0, 128) == 128)
       {
+        if (isRootEntry)
+        {
+          rootStartSector = BitConverter.ToInt32(buffer, 116);
+          isRootEntry = false;
+        }
         // The entry name is UTF-16 from byte 2, and 36 bytes give 18 characters. The whole slice,
         // trailing zeros included, must equal the expected name.
         string entryName = Encoding.Unicode.GetString(buffer, 2, 36);
         if (entryName.Equals(LOC.B(64)))
         {
-          // The start sector is at byte 116 of the entry. The size at byte 120 is read but not
-          // used for the offset.
+          // The start sector is at byte 116 of the entry. The size at byte 120 decides whether
+          // that sector lies in the mini stream held by the root entry.
           int startSector = BitConverter.ToInt32(buffer, 116);
           long streamSize = BitConverter.ToInt64(buffer, 120);
+          if (streamSize < miniStreamCutoff)
+          {
+            return ToFileOffset(rootStartSector, sectorSize) + startSector * miniSectorSize;
+          }
           return ToFileOffset(startSector, sectorSize);
         }
       }
