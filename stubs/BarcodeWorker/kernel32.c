@@ -488,6 +488,15 @@ EXPORT int WritePrivateProfileStringW(const uint16_t *section, const uint16_t *k
     return ok;
 }
 
+/* 052's worker loader passes the extracted library's path as a wide string. */
+EXPORT void *LoadLibraryW(const uint16_t *fileName)
+{
+    char *f = from_wide(fileName);
+    void *handle = LoadLibrary(f);
+    free(f);
+    return handle;
+}
+
 typedef struct {
     uint16_t processorArchitecture;
     uint16_t reserved;

@@ -952,7 +952,7 @@ namespace A
                 /// <summary>
                 /// This function loads library module into memory binding it to the process and returns a handle.
                 /// </summary>
-                [DllImport("kernel32.dll", EntryPoint = "LoadLibrary")]
+                [DllImport("kernel32.dll", EntryPoint = "LoadLibrary", CharSet = CharSet.Unicode)]
                 public static extern IntPtr LoadLibrary(string fileName);
 
                 /// <summary>
@@ -1371,6 +1371,14 @@ namespace A
             {
                 // An IOException while opening or reading the package means the stream is not
                 // recognized and returns false rather than an error.
+                return false;
+            }
+            catch (FormatException)
+            {
+                return false;
+            }
+            catch (InvalidOperationException)
+            {
                 return false;
             }
         }
