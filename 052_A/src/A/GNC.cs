@@ -63,6 +63,14 @@ namespace A
       {
         return false;
       }
+      catch (FormatException)
+      {
+        return false;
+      }
+      catch (InvalidOperationException)
+      {
+        return false;
+      }
       return false;
     }
   }
