@@ -62,6 +62,10 @@ namespace A
       {
         return false;
       }
+      catch (FormatException)
+      {
+        return false;
+      }
     }
   }
 }
