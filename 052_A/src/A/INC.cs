@@ -67,8 +67,12 @@ namespace A
 			}
 			catch ( IOException )
 			{
-				// Only IOException, such as a stream that is not a valid package, counts as "not
-				// Excel". Other exceptions reach the caller.
+				// Only IOException and FileFormatException, such as a stream that is not a valid
+				// package, count as "not Excel". Other exceptions reach the caller.
+				return false;
+			}
+			catch ( FileFormatException )
+			{
 				return false;
 			}
 			return false;
