@@ -69,6 +69,26 @@ namespace A
 				// In this case we cannot load the package; report failure
 				return false;
 			}
+			catch (FileFormatException)
+			{
+				return false;
+			}
+			catch (UriFormatException)
+			{
+				return false;
+			}
+			catch (System.Xml.XmlException)
+			{
+				return false;
+			}
+			catch (InvalidOperationException)
+			{
+				return false;
+			}
+			catch (ArgumentException)
+			{
+				return false;
+			}
 		}
 
 		protected override bool AB()
