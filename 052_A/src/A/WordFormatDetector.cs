@@ -80,8 +80,12 @@ namespace A
             }
             catch (IOException)
             {
-                // Non-zip or damaged input shows up as IOException and means not Word; other
-                // exceptions propagate.
+                // Non-zip or damaged input shows up as IOException or FileFormatException and
+                // means not Word; other exceptions propagate.
+                return false;
+            }
+            catch (FileFormatException)
+            {
                 return false;
             }
             return false;
