@@ -502,8 +502,8 @@ namespace ImageGear.Formats.Office
           startPage = 0;
         }
 
-        // A count of zero asks only for the page size; the result has no PDF document, no worker,
-        // and so no pages.
+        // A count of zero asks only for the page size; the result has no PDF document and so no
+        // pages.
         if (count == 0)
         {
           double width = 0.0;
@@ -517,9 +517,8 @@ namespace ImageGear.Formats.Office
           }
           else
           {
-            // A worker is not passed to this result, so it will not close the worker when
-            // disposed.
-            return new ImGearPowerPointDocument(env, null, IntPtr.Zero, startPage, loadFlags, null) { PageWidth = width, PageHeight = height };
+            // The worker is passed to this result, so it closes the worker when disposed.
+            return new ImGearPowerPointDocument(env, null, worker, startPage, loadFlags, null) { PageWidth = width, PageHeight = height };
           }
         }
 
@@ -546,7 +545,7 @@ namespace ImageGear.Formats.Office
           }
           else
           {
-            return new ImGearPowerPointDocument(env, null, IntPtr.Zero, 0, loadFlags, null) { PageWidth = width, PageHeight = height };
+            return new ImGearPowerPointDocument(env, null, worker, 0, loadFlags, null) { PageWidth = width, PageHeight = height };
           }
         }
 
