@@ -102,7 +102,10 @@ namespace ImageGear.Formats.Office
                 {
                     // The value is read from a fresh PDF copy, so each access does a full save and
                     // reload.
-                    return ((ImGearVectorPage)((TRC)this).TC).LC;
+                    using (ImGearPDFPage pdfCopy = ((TRC)this).TC)
+                    {
+                        return ((ImGearVectorPage)pdfCopy).LC;
+                    }
                 }
                 else
                 {
