@@ -672,7 +672,7 @@ namespace ImageGear.Formats.Office
                 WNC officeWorker = WNC.G();
 
                 // A pdfPageCount of 0 means only the page size is wanted. The returned document
-                // has no PDF, no native handle and no pages.
+                // has no PDF and no pages, and it keeps the native handle so it can close it.
                 if (pdfPageCount == 0)
                 {
                     double pageWidth = 0;
@@ -684,7 +684,7 @@ namespace ImageGear.Formats.Office
                     }
                     else
                     {
-                        ImGearWordDocument doc = new ImGearWordDocument(officeWorker, null, IntPtr.Zero, pageCount, fileSize, null);
+                        ImGearWordDocument doc = new ImGearWordDocument(officeWorker, null, wordHandle, pageCount, fileSize, null);
                         doc.PageWidth = pageWidth;
                         doc.PageHeight = pageHeight;
                         return (doc);
