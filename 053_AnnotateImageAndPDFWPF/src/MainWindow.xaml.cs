@@ -422,13 +422,7 @@ namespace AnnotateImageAndPDF_WPF
 				{
 					try
 					{
-						if (igDocument != null)
-						{
-							// The previous document is released before the new one is loaded, so
-							// only one document is held at a time.
-							igDocument.Dispose();
-						}
-						igDocument = ImGearFileFormats.LoadDocument(stream);
+						ImGearDocument newDocument = ImGearFileFormats.LoadDocument(stream);
 
 						// Release memory which might be allocated by previously used page
 						if (igPageView1.Page is ImGearVectPage)
@@ -439,6 +433,13 @@ namespace AnnotateImageAndPDF_WPF
 						{
 							(igPage as ImGearPDFPage).Dispose();
 						}
+						if (igDocument != null)
+						{
+							// The previous document is released once the new one has loaded, so
+							// only one document is kept after a load.
+							igDocument.Dispose();
+						}
+						igDocument = newDocument;
 						// Only the first page is ever shown and annotated.
 						igPage = igDocument.Pages[firstPage];
 
