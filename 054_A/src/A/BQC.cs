@@ -20,6 +20,7 @@ namespace A
     internal sealed class CQC : BQC
     {
         ImGearPDFFixedMatrix imageMatrix = null;
+        private bool processingAllPages = false;
         
         public CQC()
         {
@@ -60,8 +61,16 @@ namespace A
             if (options.OutputIntentColorProfile == null) return;
             if (pageIndex < 0)
             {
-                for (int i = 0; i < document.Pages.Count; i++)
-                    this.C(report, document, options, i);
+                processingAllPages = true;
+                try
+                {
+                    for (int i = 0; i < document.Pages.Count; i++)
+                        this.C(report, document, options, i);
+                }
+                finally
+                {
+                    processingAllPages = false;
+                }
             }
             else
             {
@@ -107,10 +116,16 @@ namespace A
 
                                     image.GetDictionary().PutInt(new ImGearPDFAtom(CVC.B(1211)), false, page_rasterImage.DIB.BitsPerChannel);
                                     byte[] image_binary_compressed_raster = Compress(image_binary_raster);
-                                    byte[] final_deflated_raster = new byte[image_binary_compressed_raster.Length + 2];
+                                    byte[] final_deflated_raster = new byte[image_binary_compressed_raster.Length + 6];
                                     final_deflated_raster[0] = 0x78;
                                     final_deflated_raster[1] = 0x9C;
                                     image_binary_compressed_raster.CopyTo(final_deflated_raster, 2);
+                                    uint adler = Adler32(image_binary_raster);
+                                    int trailer = final_deflated_raster.Length - 4;
+                                    final_deflated_raster[trailer] = (byte)(adler >> 24);
+                                    final_deflated_raster[trailer + 1] = (byte)(adler >> 16);
+                                    final_deflated_raster[trailer + 2] = (byte)(adler >> 8);
+                                    final_deflated_raster[trailer + 3] = (byte)adler;
 
                                     // setting of image object's binary data
                                     image.SetData(ImGearPDEImageDataFlags.ENCODED, final_deflated_raster);
@@ -151,6 +166,7 @@ namespace A
                 bool set_content_result = page.SetContent();
                 page.ReleaseContent();
             }
+            if (processingAllPages) return;
             // Output Intent Setting
             using (ImGearPDFBasDict document_catalog = document.GetRoot())
             {
@@ -205,6 +221,16 @@ namespace A
                 return memoryStream.ToArray();
             }
         }
+        private static uint Adler32(byte[] data)
+        {
+            uint a = 1, b = 0;
+            foreach (byte d in data)
+            {
+                a = (a + d) % 65521;
+                b = (b + a) % 65521;
+            }
+            return (b << 16) | a;
+        }
         public static byte[] H(byte[] data)
         {
             byte[] result;
@@ -213,7 +239,10 @@ namespace A
             {
                 using (DeflateStream ds = new DeflateStream(ms, CompressionMode.Decompress))
                 {
-                    ds.Read(outputArray, 0, 25000000);
+                    int total = 0, read;
+                    while (total < 25000000 && (read = ds.Read(outputArray, total, 25000000 - total)) > 0)
+                        total += read;
+                    System.Array.Resize(ref outputArray, total);
                 }
             }
             result = outputArray;
