@@ -281,8 +281,8 @@ namespace A
             var colorComponents = colorSpace != null ? colorSpace.ColorComponents : 1;
             var channels = colorComponents;
             var attributesBitsPerComponent = attributes.BitsPerComponent;
-            // Gray data under 8 bits is expanded to one byte per pixel before building the page.
-            if (attributesBitsPerComponent < 8 && colorComponents == 1) {
+            // 1-bit gray data is expanded to one byte per pixel before building the page.
+            if (attributesBitsPerComponent == 1 && colorComponents == 1) {
                 buffer = ExpandOneBitData(buffer, attributes, decode);
                 attributesBitsPerComponent = 8;
             }
