@@ -480,7 +480,7 @@ namespace A
             {
                 // Each table entry spans BaseColorComponents bytes. With three base components,
                 // index 2 reads bytes 6 to 8.
-                baseValues[ index ] = table[ space.BaseColorComponents * values[ 0 ] + index ];
+                baseValues[ index ] = ImGearPDF.DoubleToFixed( table[ space.BaseColorComponents * values[ 0 ] + index ] / 255.0 );
             }
 
             string baseName = space.BaseName.String;
