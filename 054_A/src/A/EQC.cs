@@ -137,13 +137,18 @@ namespace A
                   image.GetDictionary().PutInt(new ImGearPDFAtom(DVC.B(1104)), false, imagePage.DIB.BitsPerChannel);
 
                   byte[] compressed = Compress(pixels);
-                  byte[] encoded = new byte[compressed.Length + 2];
+                  byte[] encoded = new byte[compressed.Length + 6];
                   // The 0x78 0x9C zlib header is prepended because DeflateStream writes raw
                   // deflate data only; the stream is then marked with the filter name set below.
-                  // No Adler-32 trailer is appended.
+                  // The Adler-32 trailer of the uncompressed data is appended big-endian.
                   encoded[0] = 0x78;
                   encoded[1] = 0x9c;
                   compressed.CopyTo(encoded, 2);
+                  uint checksum = Adler32(pixels);
+                  encoded[encoded.Length - 4] = (byte)(checksum >> 24);
+                  encoded[encoded.Length - 3] = (byte)(checksum >> 16);
+                  encoded[encoded.Length - 2] = (byte)(checksum >> 8);
+                  encoded[encoded.Length - 1] = (byte)checksum;
 
                   image.SetData(ImGearPDEImageDataFlags.ENCODED, encoded);
 
@@ -164,8 +169,8 @@ namespace A
               {
                 if (graphicState.FillColorSpec.Space.Name.String != targetName.String)
                 {
-                  // Only CMYK-to-RGB and RGB-to-CMYK values are actually converted; other pairs
-                  // keep their original component values under the new space name.
+                  // CMYK and RGB values are converted to the target device space; other source
+                  // spaces keep their original component values under the new space name.
                   graphicState.FillColorSpec = this.CreateColorSpec(targetName, graphicState.FillColorSpec.Value.Color, graphicState.FillColorSpec.Space.Name.String);
                 }
               }
@@ -232,12 +237,20 @@ namespace A
         {
           colorValue.A = this.ConvertColor(color, ImGearColorSpaceIDs.SPACE_CMYK, ImGearColorSpaceIDs.SPACE_RGB);
         }
+        else if (spaceName.String == DVC.B(758))
+        {
+          colorValue.A = this.ConvertColor(color, ImGearColorSpaceIDs.SPACE_CMYK, ImGearColorSpaceIDs.SPACE_GRAY);
+        }
       }
       else if (sourceSpaceName == DVC.B(779))
       {
         if (spaceName.String == DVC.B(29))
         {
           colorValue.A = this.ConvertColor(color, ImGearColorSpaceIDs.SPACE_RGB, ImGearColorSpaceIDs.SPACE_CMYK);
+        }
+        else if (spaceName.String == DVC.B(758))
+        {
+          colorValue.A = this.ConvertColor(color, ImGearColorSpaceIDs.SPACE_RGB, ImGearColorSpaceIDs.SPACE_GRAY);
         }
       }
 
@@ -262,6 +275,19 @@ namespace A
       }
     }
 
+    private static uint Adler32(byte[] data)
+    {
+      uint a = 1;
+      uint b = 0;
+      foreach (byte value in data)
+      {
+        a = (a + value) % 65521;
+        b = (b + a) % 65521;
+      }
+
+      return (b << 16) | a;
+    }
+
     /// <summary>
     /// Decompress ZLIB data.
     /// </summary>
@@ -269,6 +295,7 @@ namespace A
     {
       // Arbitrary limit on expansion, to prevent memory errors
       byte[] buffer = new byte[25000000];
+      int total = 0;
 
       using (MemoryStream instrm = new MemoryStream(data))
       using (DeflateStream dstrm = new DeflateStream(instrm, CompressionMode.Decompress))
@@ -276,8 +303,13 @@ namespace A
         int size;
 
         // Decompress all
-        size = dstrm.Read(buffer, 0, buffer.Length);
+        while (total < buffer.Length && (size = dstrm.Read(buffer, total, buffer.Length - total)) > 0)
+        {
+          total += size;
+        }
       }
+
+      Array.Resize(ref buffer, total);
 
       // Return decompressed data array
       return buffer;
