@@ -651,7 +651,7 @@ namespace A
             private string GetFontNameWithFallbacks()
             {
                 string text = this.S;
-                string str = "'" + text + "'";
+                string str = "'" + text;
                 string text2 = this.GetStandardFontFallbacks(text);
                 string result;
                 if (text2 != string.Empty)
