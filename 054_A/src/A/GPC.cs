@@ -2589,8 +2589,8 @@ namespace A
 
 		public void CZ(ImGearPSType A, ImGearPSLevel B, ImGearPDFTextEncoding C, string D)
 		{
-			// OpenOrCreate does not truncate, so a longer existing file keeps its trailing bytes.
-			FileStream fileStream = new FileStream(D, FileMode.OpenOrCreate, FileAccess.Write, FileShare.None);
+			// Create truncates an existing file, so no earlier bytes remain after the output.
+			FileStream fileStream = new FileStream(D, FileMode.Create, FileAccess.Write, FileShare.None);
 			try
 			{
 				CZ(A, B, C, YDB.VB(fileStream));
