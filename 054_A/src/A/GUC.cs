@@ -247,10 +247,14 @@ namespace A
             fuc.Checksum = ReadUInt32();
             fuc.Offset = ReadUInt32();
             fuc.OriginalLength = ReadUInt32();
-            // An empty table gets no Data. WriteTables would fail on its null Data when copying.
+            // An empty table gets an empty Data array, so WriteTables copies nothing for it.
             if (fuc.OriginalLength > 0U)
             {
                 CompressTable(fuc);
+            }
+            else
+            {
+                fuc.Data = new byte[0];
             }
             tables.Add(fuc);
         }
@@ -259,10 +263,17 @@ namespace A
         {
             using (MemoryStream memoryStream = new MemoryStream())
             {
-                using (GZipStream gZipStream = new GZipStream(memoryStream, CompressionMode.Compress))
+                memoryStream.WriteByte(0x78);
+                memoryStream.WriteByte(0x9C);
+                using (DeflateStream deflateStream = new DeflateStream(memoryStream, CompressionMode.Compress, true))
                 {
-                    gZipStream.Write(this.source, (int)table.Offset, (int)table.OriginalLength);
+                    deflateStream.Write(this.source, (int)table.Offset, (int)table.OriginalLength);
                 }
+                uint adler = Adler32(this.source, (int)table.Offset, (int)table.OriginalLength);
+                memoryStream.WriteByte((byte)(adler >> 24));
+                memoryStream.WriteByte((byte)(adler >> 16));
+                memoryStream.WriteByte((byte)(adler >> 8));
+                memoryStream.WriteByte((byte)adler);
                 table.Data = memoryStream.ToArray();
                 table.CompressedLength = (uint)table.Data.Length;
             }
@@ -277,6 +288,18 @@ namespace A
                     table.Data[i] = this.source[(long)(ulong)table.Offset + (long)i];
                 }
             }
+        }
+
+        private static uint Adler32(byte[] data, int offset, int count)
+        {
+            uint a = 1U;
+            uint b = 0U;
+            for (int i = offset; i < offset + count; i++)
+            {
+                a = (a + data[i]) % 65521U;
+                b = (b + a) % 65521U;
+            }
+            return b << 16 | a;
         }
 
         private uint ReadUInt32()
