@@ -130,7 +130,7 @@ namespace A
                 // The stream length is cast to int, so this path only handles inputs whose length
                 // fits in an int.
                 int length = (int) A.GB;
-                A.OB(gB, RDB.Begin);
+                A.OB(0L, RDB.Begin);
                 byte[] aRgB = A.LC(length);
                 // First call passes a null output buffer with length 0 to learn the required
                 // output size; the second call fills a buffer of exactly that size.
