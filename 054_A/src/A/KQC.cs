@@ -66,6 +66,10 @@ namespace A
 
         private void MakeReadOnly(ImGearMetadataTree tree, string[] segments, int level)
         {
+            if (tree == null)
+            {
+                return;
+            }
             string name = segments[level];
             ImGearMetadataNode node = FindChild(tree, name);
             // Missing branches are left alone here. Locking never creates nodes.
@@ -110,8 +114,8 @@ namespace A
         internal void E(string key, string value)
         {
             // The root is created before the loop so that SetValue always gets a tree to walk. A
-            // document with no matching root is given the metadata of a freshly constructed empty
-            // document.
+            // document with no matching root is given the matching root of a freshly constructed
+            // empty document.
             if (FindMetadataRoot() == null)
             {
                 CreateDefaultMetadata();
@@ -149,7 +153,16 @@ namespace A
             {
                 // The disposable empty document only supplies a cloned tree and is released right
                 // away.
-                _document.Metadata.Child = emptyDocument.Metadata.Child.Clone();
+                ImGearMetadataTree emptyChild = (ImGearMetadataTree)emptyDocument.Metadata.Child;
+                for (int i = 0; i < emptyChild.Children.Count; i++)
+                {
+                    ImGearMetadataNode node = emptyChild.Children[i];
+                    if (node is ImGearMetadataTree && node.Name == CVC.B(17487))
+                    {
+                        ((ImGearMetadataTree)_document.Metadata.Child).Children.Add(node.Clone());
+                        break;
+                    }
+                }
             }
         }
 
