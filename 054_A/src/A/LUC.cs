@@ -327,11 +327,11 @@ namespace A
 						group.SetAttribute("style", "isolation: isolate; mix-blend-mode: " + blendMode + ")");
 					}
 				}
-				// An isolated transparency group writes zero opacity on the group.
+				// An isolated transparency group keeps the element's own opacity on the group.
 				if (isolated)
 				{
-					fillOpacity = 0.0;
-					opacity = 0.0;
+					fillOpacity = element.OG;
+					opacity = element.KG;
 				}
 				else
 				{
@@ -466,7 +466,7 @@ namespace A
 					path.SetAttribute("StrokeThickness", thickness.ToString("0.000", CultureInfo.InvariantCulture));
 					if (strokeOpacity != 1.0)
 					{
-						path.SetAttribute("fill-opacity", strokeOpacity.ToString("0.000", CultureInfo.InvariantCulture));
+						path.SetAttribute("stroke-opacity", strokeOpacity.ToString("0.000", CultureInfo.InvariantCulture));
 					}
 				}
 				else
@@ -474,7 +474,7 @@ namespace A
 					path.SetAttribute("Stroke", "#00000000");
 					if (strokeOpacity != 1.0)
 					{
-						path.SetAttribute("fill-opacity", strokeOpacity.ToString("0.000", CultureInfo.InvariantCulture));
+						path.SetAttribute("stroke-opacity", strokeOpacity.ToString("0.000", CultureInfo.InvariantCulture));
 					}
 				}
 			}
@@ -1135,10 +1135,10 @@ namespace A
 						double u = inverse[0, 0] * (double)deviceX + inverse[1, 0] * (double)deviceY + inverse[2, 0];
 						double v = inverse[0, 1] * (double)deviceX + inverse[1, 1] * (double)deviceY + inverse[2, 1];
 						// Projects the device pixel onto the unit axis and divides by the axis
-						// length, so t runs from 0 at the start point to the domain span at the
-						// end point. For example, with an axis from (0,0) to (200,0), domain 0..1
+						// length, so t runs from the domain start at the start point to the domain
+						// end at the end point. For example, with an axis from (0,0) to (200,0), domain 0..1
 						// and a pixel at u=50, t = 50 / 200 = 0.25.
-						double t = (new ShadingVector(u, v) - start) * direction / axisLength * (domainEnd - domainStart);
+						double t = domainStart + (new ShadingVector(u, v) - start) * direction / axisLength * (domainEnd - domainStart);
 						maskRow[column] = byte.MaxValue;
 						if (t < domainStart)
 						{
@@ -1166,10 +1166,10 @@ namespace A
 							}
 							t = domainEnd;
 						}
-						// This index math treats t as measured from 0, with 100 samples covering
-						// the domain. For example, t=0.253 gives position 25.3, so the colour is
+						// This index math measures t from the domain start, with 100 intervals
+						// covering the domain. For example, for domain 0..1, t=0.253 gives position 25.3, so the colour is
 						// 70% of sample 25 and 30% of sample 26.
-						double position = t * (double)steps;
+						double position = (t - domainStart) / (domainEnd - domainStart) * (double)steps;
 						int index = (int)position;
 						double fraction = position - (double)index;
 						// An exact hit copies the sample, so no read past the end happens when t
@@ -1339,11 +1339,13 @@ namespace A
 						double c = dx * dx + dy * dy - r0 * r0;
 						// When the radius changes exactly as fast as the centre moves, the
 						// equation is linear. A zero b then has no solution, and the pixel is
-						// skipped with its mask byte left from the earlier row.
+						// masked out.
 						if (a == 0.0)
 						{
 							if (b == 0.0)
 							{
+								maskRow[column] = 0;
+								clipped = true;
 								continue;
 							}
 							t = -c / b;
@@ -1352,10 +1354,11 @@ namespace A
 						{
 							double discriminant = b * b - 4.0 * a * c;
 							// No real root means no circle passes through this pixel. The pixel is
-							// skipped, so its colour and mask byte keep whatever the earlier row
-							// left in them.
+							// masked out.
 							if (discriminant < 0.0)
 							{
+								maskRow[column] = 0;
+								clipped = true;
 								continue;
 							}
 							discriminant = Math.Sqrt(discriminant);
@@ -1383,7 +1386,7 @@ namespace A
 							}
 							value = domainEnd;
 						}
-						double position = value * (double)steps;
+						double position = (value - domainStart) / (domainEnd - domainStart) * (double)steps;
 						int index = (int)position;
 						double fraction = position - (double)index;
 						if (fraction == 0.0)
