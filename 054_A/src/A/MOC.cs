@@ -170,8 +170,12 @@ namespace A
                 {
                     this.DR(exception);
                 }
-                // If a read fails and DR does not throw, length stays 0. The loop then makes no
-                // progress, so callers rely on DR or a native error to stop it.
+                // If a read fails and DR does not throw, length stays 0. The loop then stops, since
+                // no further progress can be made.
+                if (length <= 0)
+                {
+                    break;
+                }
                 stream.IB(destinationArray, 0, length);
                 count -= length;
             }
@@ -212,9 +216,10 @@ namespace A
                     stream.MB(buffer, 0, num4);
                     try
                     {
-                        num3 += WriteFile(this.S, buffer, num4);
+                        int written = WriteFile(this.S, buffer, num4);
+                        num3 += written;
                         this.ER(false);
-                        num2 -= num4;
+                        num2 = (written > 0) ? (num2 - written) : 0;
                     }
                     catch (Exception exception)
                     {
