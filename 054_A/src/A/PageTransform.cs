@@ -28,7 +28,7 @@ namespace A
             {
                 this.BuildPageMatrix();
             }
-            // PageMatrix is null when page is null; ApplyMatrices then passes null into Multiply.
+            // PageMatrix is null when page is null; ApplyMatrices then starts from identity.
             this.ApplyMatrices(matrices);
         }
 
@@ -64,7 +64,7 @@ namespace A
             for (int i = matrices.Length - 1; i >= 0; i--)
             {
                 double[,] b = ToMatrix(matrices[i]);
-                this.PageMatrix = this.Multiply(b, this.PageMatrix);
+                this.PageMatrix = this.Multiply(b, this.PageMatrix ?? this.Identity());
             }
         }
 
