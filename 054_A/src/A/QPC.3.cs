@@ -1,3 +1,4 @@
+using System.Globalization;
 using System.Text;
 using ImageGear.Formats.PDF;
 namespace A
@@ -273,9 +274,9 @@ namespace A
             public QPC.PPC B(double x, double y)
             {
                 // Writes x then y into the format from AVC.B(33054). The numbers are formatted
-                // with the current culture, so the decimal separator follows the thread's
-                // settings.
-                this.builder.AppendFormat(AVC.B(33054), x, y);
+                // with the invariant culture, so the decimal separator does not follow the
+                // thread's settings.
+                this.builder.AppendFormat(CultureInfo.InvariantCulture, AVC.B(33054), x, y);
                 return this;
             }
 
@@ -283,7 +284,7 @@ namespace A
             {
                 // Same as B except for the format string, and the same culture rule applies to x
                 // and y.
-                this.builder.AppendFormat(AVC.B(33077), x, y);
+                this.builder.AppendFormat(CultureInfo.InvariantCulture, AVC.B(33077), x, y);
                 return this;
             }
 
