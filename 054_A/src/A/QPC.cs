@@ -170,7 +170,7 @@ internal partial class QPC : ImGearPDFObject
                                         stream.Write(image.PagedData.DataPart[i], 0, image.PagedData.DataPart[i].Length);
                                     stream.Position = 0;
                                     page = ImGearFileFormats.D(stream, 0);
-                                    data = stream.GetBuffer();
+                                    data = stream.ToArray();
                                 }
                             }
                             else if (image.FileName != null)
