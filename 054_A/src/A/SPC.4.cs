@@ -549,7 +549,7 @@ namespace A
 						else if (name == CVC.B(4151))
 						{
 							HPC hPC4 = ((HPC)arrayList2[arrayList2.Count - 1]).O();
-							hPC4.B.Style++;
+							hPC4.B.Style += 2;
 							arrayList2.Add(hPC4);
 							hPC = hPC4;
 						}
