@@ -37,12 +37,12 @@ public ImGearPDFBasDict MGB(){ImGearPDFBasDict dictionary=null;try{IntPtr handle
 /// returns, even if saving throws. Without the finally, a failed save would leave this page
 /// detached.
 /// </summary>
-public void EZ(ImGearPDFSaveFlags flags,int start,int count,VDB callback){try{if(((int)flags&4)>0){OY();}ImGearRectangle pageRect=new ImGearRectangle(612,792);EPC document=EPC.TE();document.SX(-1,pageRect).Dispose();document.KY(0,LAB,KAB,1,true);document.EZ(flags,start,count,callback);}finally{if(((int)flags&4)>0){OGB(LAB.QY(KAB));}}}
+public void EZ(ImGearPDFSaveFlags flags,int start,int count,VDB callback){try{if(((int)flags&4)>0){OY();}ImGearRectangle pageRect=new ImGearRectangle(612,792);using(EPC document=EPC.TE()){document.SX(-1,pageRect).Dispose();document.KY(0,LAB,KAB,1,true);document.EZ(flags,start,count,callback);}}finally{if(((int)flags&4)>0){OGB(LAB.QY(KAB));}}}
 public void OGB(IntPtr pageHandle){try{PGB(S,pageHandle);ER(false);}catch(Exception ex){DR(ex);}}
 /// <summary>
 /// Prints through a temporary one-page document (612 by 792 points) that holds a copy of this page.
 /// </summary>
-public void LZ(ImGearPSType type,ImGearPSLevel level,ImGearPDFTextEncoding encoding,VDB callback){ImGearRectangle pageRect=new ImGearRectangle(612,792);EPC document=EPC.TE();document.SX(-1,pageRect).Dispose();document.KY(0,LAB,KAB,1,true);document.LZ(type,level,encoding,callback);}
+public void LZ(ImGearPSType type,ImGearPSLevel level,ImGearPDFTextEncoding encoding,VDB callback){ImGearRectangle pageRect=new ImGearRectangle(612,792);using(EPC document=EPC.TE()){document.SX(-1,pageRect).Dispose();document.KY(0,LAB,KAB,1,true);document.LZ(type,level,encoding,callback);}}
 public void QGB(){try{RGB(S);ER(false);}catch(Exception ex){DR(ex);}}
 /// <summary>
 /// Gives the clockwise difference first minus second in degrees, wrapped into 0..359. For example,
