@@ -1,3 +1,4 @@
+using System.Globalization;
 using System.Text;
 
 using ImageGear.Formats.PDF;
@@ -21,12 +22,12 @@ namespace A
 			{
 				// The 0.#### format keeps at most four decimals and drops trailing zeros. For
 				// example, 1.23456 gives 1.2346 and 2.0 gives 2.
-				sb.AppendFormat("{0:0.####}{1:0.####}m", p_x, p_y);
+				sb.AppendFormat(CultureInfo.InvariantCulture, "{0:0.####} {1:0.####} m ", p_x, p_y);
 				return this;
 			}
 			public RPC LineTo(double p_x, double p_y)
 			{
-				StringBuilder tmp = sb.AppendFormat("{0:0.####}{1:0.####}l", p_x, p_y);
+				StringBuilder tmp = sb.AppendFormat(CultureInfo.InvariantCulture, "{0:0.####} {1:0.####} l ", p_x, p_y);
 				return this;
 			}
 			public RPC ClosePath()
