@@ -63,7 +63,7 @@ namespace A
                 using (ImGearPDFBasArray tempArr = new ImGearPDFBasArray(pdfctlr, false, 1u))
                 {
                     tempArr.PutInt(0, false, 2);
-                    ImGearPDFAtom key = new ImGearPDFAtom("Functions");
+                    ImGearPDFAtom key = new ImGearPDFAtom("Size");
                     dict.Put(key, tempArr);
                 }
 
