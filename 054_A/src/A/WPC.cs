@@ -134,12 +134,12 @@ namespace A
             // id.
             XmlElement innerClipPath = SvgConverter.SvgDocument.CreateElement("rect", SvgConverter.SvgDocument.DocumentElement.NamespaceURI);
             XmlElement clipPath = SvgConverter.SvgDocument.CreateElement("clipPath", SvgConverter.SvgDocument.DocumentElement.NamespaceURI);
-            clipPath.SetAttribute("x", clipRect.Left.ToString(CultureInfo.InvariantCulture));
-            clipPath.SetAttribute("y", clipRect.Top.ToString(CultureInfo.InvariantCulture));
-            clipPath.SetAttribute("width", clipRect.Width.ToString(CultureInfo.InvariantCulture));
-            clipPath.SetAttribute("height", clipRect.Height.ToString(CultureInfo.InvariantCulture));
-            XmlNode node = innerClipPath.AppendChild(clipPath);
-            return GetElementId(innerClipPath);
+            innerClipPath.SetAttribute("x", clipRect.Left.ToString(CultureInfo.InvariantCulture));
+            innerClipPath.SetAttribute("y", clipRect.Top.ToString(CultureInfo.InvariantCulture));
+            innerClipPath.SetAttribute("width", clipRect.Width.ToString(CultureInfo.InvariantCulture));
+            innerClipPath.SetAttribute("height", clipRect.Height.ToString(CultureInfo.InvariantCulture));
+            XmlNode node = clipPath.AppendChild(innerClipPath);
+            return GetElementId(clipPath);
         }
 
         private string ToSvg(ImageGear.Formats.PDF.ImGearPDEForm form, VTC matrixHandler)
@@ -543,7 +543,7 @@ namespace A
             ImageGear.Formats.PDF.ImGearPDFFixedRect maxRect = null;
             using (ImageGear.Formats.PDF.ImGearPDEClip elementClip = element.GetClip())
             {
-                int count = elementClip.HH;
+                int count = elementClip != null ? elementClip.HH : 0;
                 if (count > 0)
                 {
                     for (int i = 0; i < count; ++i)
