@@ -11,7 +11,7 @@ namespace A
             if (obj is ImageGear.Formats.PDF.ImGearPDFBasFixed)
             {
                 ImageGear.Formats.PDF.ImGearPDFBasFixed val = obj as ImageGear.Formats.PDF.ImGearPDFBasFixed;
-                return val.Value;
+                return (int)ImageGear.Formats.PDF.ImGearPDF.FixedToDouble(val.Value);
             }
             else if (obj is ImageGear.Formats.PDF.ImGearPDFBasInt)
             {
