@@ -56,12 +56,12 @@ internal partial class AnnotationFlags : ImGearPDFObject {
     return m[0] * minor0 - m[4] * minor1 + m[8] * minor2; 
   } 
   /// <summary>
-  /// Each entry of the 3x3 part is a signed 2x2 minor of the input scaled by det, so the result
+  /// Each entry of the 3x3 part is a signed 2x2 minor of the input divided by the determinant, so the result
   /// changes whenever the determinant does. Input and output are both 16-element arrays in the
   /// layout built by BuildTransformString.
   /// </summary>
   private float[] InvertMatrix4(float[] m) { 
-    float det = Determinant4(m); 
+    float det = 1 / Determinant4(m); 
     float[] result = new float[16]; 
     result[0] = det * (m[5] * m[10] - m[6] * m[9]); 
     result[1] = -det * (m[1] * m[10] - m[2] * m[9]); 
