@@ -708,10 +708,9 @@ namespace App.Pdf
 					}
 					else if (x.HasValue && z.Count > 0)
 					{
-						StyledTextRun ah = (StyledTextRun)z[z.Count - 1];
-						// Sets the text on the stack's run object itself, so the same instance can
-						// be added to the output while still being the base that later children
-						// clone.
+						StyledTextRun ah = ((StyledTextRun)z[z.Count - 1]).Clone();
+						// Sets the text on a copy of the stack's run, so the output run stays
+						// separate from the base that later children clone.
 						ah.Text = x.Value;
 						if (t.Count > 0)
 						{
