@@ -1,5 +1,6 @@
 namespace App.Pdf
 {
+    using System.Globalization;
     using System.Text;
     using ImGearPDF = ImageGear.Formats.PDF;
     
@@ -187,15 +188,15 @@ namespace App.Pdf
             
             /// <summary>
             /// Coordinates are written through a format string from resources, so the separator and
-            /// number layout come from that string and from the current culture used by
+            /// number layout come from that string and from the invariant culture passed to
             /// AppendFormat.
             /// </summary>
-            public TextBuilder AppendCoordinates(double s, double t) { content.AppendFormat(hb.ResourceStrings.HW(), s, t); return this; }
+            public TextBuilder AppendCoordinates(double s, double t) { content.AppendFormat(CultureInfo.InvariantCulture, hb.ResourceStrings.HW(), s, t); return this; }
             /// <summary>
             /// Same as AppendCoordinates but with a different resource format string; the two must
             /// not be swapped.
             /// </summary>
-            public TextBuilder AppendCoordinatesAlt(double s, double t) { content.AppendFormat(hb.ResourceStrings.Hw(), s, t); return this; }
+            public TextBuilder AppendCoordinatesAlt(double s, double t) { content.AppendFormat(CultureInfo.InvariantCulture, hb.ResourceStrings.Hw(), s, t); return this; }
             /// <summary>
             /// Appends the resource text followed by Environment.NewLine, so the line ending
             /// depends on the platform.
