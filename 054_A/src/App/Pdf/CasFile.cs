@@ -194,7 +194,8 @@ namespace App.Pdf
 						var written = CASFile_Write(NativeHandle, z, x);
 						v += written;
 						CheckNativeError(false);
-						u -= x;
+						// A write of no bytes ends the loop, which would otherwise never end.
+						u = written > 0 ? u - written : 0;
 					}
 					catch (Exception aa)
 					{
