@@ -15,7 +15,7 @@ namespace App.Pdf
         private string GetColorSpaceName(ColorConversionOptions2 opts)
         {
             string result = ResourceStrings.BI();
-            if (opts.ColorProfile.ColorSpace == ImGearColorSpaceIDs.SRGB)
+            if (opts.ColorProfile.ColorSpace == ImGearColorSpaceIDs.CMYK)
                 result = ResourceStrings.BJ();
             else if (opts.ColorProfile.ColorSpace == ImGearColorSpaceIDs.GRAY)
                 result = ResourceStrings.Bo();
@@ -27,7 +27,7 @@ namespace App.Pdf
             // Must agree with GetColorSpaceName, since the output intent profile's component count
             // is written from this value.
             int result = 3;
-            if (opts.ColorProfile.ColorSpace == ImGearColorSpaceIDs.SRGB)
+            if (opts.ColorProfile.ColorSpace == ImGearColorSpaceIDs.CMYK)
                 result = 4;
             else if (opts.ColorProfile.ColorSpace == ImGearColorSpaceIDs.GRAY)
                 result = 1;
@@ -106,13 +106,19 @@ namespace App.Pdf
                                     image.GetDictionary().PutInt(new ImGearPDFAtom(ResourceStrings.fb()), false, pdfaImage.DIB.BitsPerChannel);
 
                                     byte[] compressedData = Compress(imageData);
-                                    byte[] finalData = new byte[compressedData.Length + 2];
+                                    byte[] finalData = new byte[compressedData.Length + 6];
                                     // DeflateStream writes raw deflate data; these two bytes add
-                                    // the zlib header that a Flate filter expects. No Adler-32
-                                    // trailer is appended.
+                                    // the zlib header that a Flate filter expects. The Adler-32
+                                    // trailer is appended after the data.
                                     finalData[0] = 0x78;
                                     finalData[1] = 0x9C;
                                     compressedData.CopyTo(finalData, 2);
+                                    uint adler = Adler32(imageData);
+                                    int tail = compressedData.Length + 2;
+                                    finalData[tail] = (byte)(adler >> 24);
+                                    finalData[tail + 1] = (byte)(adler >> 16);
+                                    finalData[tail + 2] = (byte)(adler >> 8);
+                                    finalData[tail + 3] = (byte)adler;
                                     image.SetData(ImGearPDEImageDataFlags.ENCODED, finalData);
                                     // The filter entry is written after the data is set, so the
                                     // dictionary matches the newly compressed bytes.
@@ -187,12 +193,23 @@ namespace App.Pdf
             // Colour values are converted only between the two RGB names; for any other pair the
             // values are copied unchanged.
             if (comparer == ResourceStrings.BJ() && destSpaceName.String == ResourceStrings.BI())
-                colorStrip.A = this.ConvertColorValues(source, ImGearColorSpaceIDs.SRGB, ImGearColorSpaceIDs.RGB);
+                colorStrip.A = this.ConvertColorValues(source, ImGearColorSpaceIDs.CMYK, ImGearColorSpaceIDs.RGB);
             else if (comparer == ResourceStrings.BI() && destSpaceName.String == ResourceStrings.BJ())
-                colorStrip.A = this.ConvertColorValues(source, ImGearColorSpaceIDs.RGB, ImGearColorSpaceIDs.SRGB);
+                colorStrip.A = this.ConvertColorValues(source, ImGearColorSpaceIDs.RGB, ImGearColorSpaceIDs.CMYK);
             destColorSpec.Value = new ImGearPDEColorValue(colorStrip);
 
             return destColorSpec;
+        }
+
+        private static uint Adler32(byte[] data)
+        {
+            uint a = 1, b = 0;
+            foreach (byte d in data)
+            {
+                a = (a + d) % 65521;
+                b = (b + a) % 65521;
+            }
+            return (b << 16) | a;
         }
 
         private static byte[] Compress(byte[] ar)
