@@ -14,7 +14,7 @@ namespace App.Pdf {
 					(char) '>'
 				};
 				data = data.TrimEnd( chars );
-			} else if( data[data.Length - 1] == (char)EHexDBreakByte ) {
+			} else if( data.Length > 0 && data[data.Length - 1] == (char)EHexDBreakByte ) {
 				data = data.Replace( (char)EHexDBreakByte, (char)'0' );
 			}
 			return DoDecode( data );
