@@ -459,11 +459,11 @@ namespace App.Pdf {
 			// Number of palette entries; zero when there is no table or no base components, which
 			// skips the lookup.
 			int entryCount = (colorTable == null || t.BaseColorComponents <= 0) ? 0 : colorTable.Length / t.BaseColorComponents;
-			for (int i = 0; i < t.BaseColorComponents && i < s.Length && entryCount > 0; ++i) {
+			for (int i = 0; i < t.BaseColorComponents && s.Length > 0 && entryCount > 0; ++i) {
 				// The index is clamped to the palette, so out-of-range or negative values pick the
 				// last or first entry.
 				int entry = Math.Min(Math.Max(s[0], 0), entryCount - 1);
-				s[i] = colorTable[t.BaseColorComponents * entry + i];
+				vals[i] = ImGearPDF.DoubleToFixed(colorTable[t.BaseColorComponents * entry + i] / 255.0);
 			}
 			string baseColorSpace = t.BaseName.String;
 			if (baseColorSpace == hb.ResourceStrings.Bo()) {
