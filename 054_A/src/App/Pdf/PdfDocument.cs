@@ -424,9 +424,9 @@ namespace App.Pdf
                     //reset to current position
                     source.Seek(curPos, WriteFlags.Begin);
                     byte[] buffer = new byte[length];
-                    // The offset argument is curPos, not 0. When curPos is nonzero and the buffer
-                    // is exactly length long, this can exceed the buffer.
-                    source.Read(buffer, (int)curPos, length);
+                    // The offset argument is 0, because the buffer holds only the bytes from
+                    // curPos to the end.
+                    source.Read(buffer, 0, length);
 
                     pdDoc = new PdfDocument(ImGearFormats.PDF, buffer, password);
 
@@ -666,9 +666,8 @@ namespace App.Pdf
             // nine comparisons below must change together.
             int zeroFrame_length = PasswordMarkerLength;
             String userPW = security.UserPW;
-            // UserPW is dereferenced without a null check, so a structure with a null user
-            // password throws here, while the owner password below is checked for null first.
-            if (userPW.Length >= zeroFrame_length)
+            // A null user password is skipped, as is the owner password below.
+            if (userPW != null && userPW.Length >= zeroFrame_length)
             {
                 // Scans every start position from 0 to Length-9 so a 9-character marker anywhere
                 // in the user password is found; only the first match is removed. Example: a
@@ -1972,9 +1971,8 @@ namespace App.Pdf
 
         public void ExportPostScript(ImGearPSType psType, ImGearPSLevel psLevel, ImGearPDFTextEncoding encoding, String path)
         {
-            // OpenOrCreate does not truncate, so old bytes past the new end of a longer existing
-            // file remain.
-            using (FileStream fs = new FileStream(path, FileMode.OpenOrCreate, FileAccess.Write, FileShare.None))
+            // Create truncates an existing file, so no old bytes remain past the new end.
+            using (FileStream fs = new FileStream(path, FileMode.Create, FileAccess.Write, FileShare.None))
             {
                 ExportPostScript(psType, psLevel, encoding, SaveContext.OpenStream(fs));
             }
