@@ -368,12 +368,12 @@ namespace App.Pdf
 				}
 				double num;
 				double num2;
-				// An isolated transparency group gets opacity 0 for both stroke and fill. Only
+				// An isolated transparency group keeps the element's own opacity. Only
 				// values other than 1 are written.
 				if (flag)
 				{
-					num = 0.0;
-					num2 = 0.0;
+					num = s.GetStrokeOpacity();
+					num2 = s.GetFillOpacity();
 				}
 				else
 				{
@@ -1135,7 +1135,7 @@ namespace App.Pdf
 							// point and scales the result to the domain width. For example, with
 							// start (0,0), end (100,0), domain [0,1] and a pixel at x=25, the
 							// value is 0.25.
-							double num19 = (iR3 - iR) * i3 / num14 * (num2 - num);
+							double num19 = (iR3 - iR) * i3 / num14 * (num2 - num) + num;
 							array4[l] = byte.MaxValue;
 							if (num19 < num)
 							{
@@ -1167,9 +1167,9 @@ namespace App.Pdf
 								}
 							}
 							// The domain value is turned into a fractional sample index. With 100
-							// steps, 0.253 gives sample 25 and fraction 0.3 toward sample 26. This
-							// assumes the domain starts at 0.
-							double num20 = num19 * (double)num7;
+							// steps, 0.253 gives sample 25 and fraction 0.3 toward sample 26. The
+							// value is taken relative to the domain start and width.
+							double num20 = (num19 - num) / (num2 - num) * (double)num7;
 							int num21 = (int)num20;
 							double num22 = num20 - (double)num21;
 							// A fraction of zero copies the sample exactly. At the last sample
@@ -1326,8 +1326,8 @@ namespace App.Pdf
 							double num17 = t2[0, 1] * (double)num15 + t2[1, 1] * (double)num14 + t2[2, 1];
 							double num18 = num16 - num3;
 							double num19 = num17 - num4;
-							double num20 = num7 - num3;
-							double num21 = num8 - num4;
+							double num20 = num6 - num3;
+							double num21 = num7 - num4;
 							double num22 = num8 - num5;
 							// Radial shading solves a quadratic in s for each pixel: a*s^2 + b*s +
 							// c = 0, where a is the squared distance between the two centres minus
@@ -1338,11 +1338,13 @@ namespace App.Pdf
 							double num24 = num18 * num18 + num19 * num19 - num5 * num5;
 							double num25;
 							// When a is zero the equation is linear, so s is -c/b. When b is also
-							// zero the pixel is left unchanged and its mask byte is not set.
+							// zero the pixel is made transparent in the mask.
 							if (num23 == 0.0)
 							{
 								if (s2 == 0.0)
 								{
+									array4[l] = 0;
+									flag = true;
 									continue;
 								}
 								num25 = 0.0 - num24 / s2;
@@ -1351,10 +1353,11 @@ namespace App.Pdf
 							{
 								double num26 = s2 * s2 - 4.0 * num23 * num24;
 								// A negative discriminant means no circle passes through this
-								// pixel. The pixel is skipped and its mask byte is not written for
-								// this row.
+								// pixel. The pixel is skipped and made transparent in the mask.
 								if (num26 < 0.0)
 								{
+									array4[l] = 0;
+									flag = true;
 									continue;
 								}
 								num26 = Math.Sqrt(num26);
@@ -1386,7 +1389,7 @@ namespace App.Pdf
 									continue;
 								}
 							}
-							double num30 = num29 * (double)num9;
+							double num30 = (num29 - num) / (num2 - num) * (double)num9;
 							int num31 = (int)num30;
 							double num32 = num30 - (double)num31;
 							if (num32 == 0.0)
