@@ -60,7 +60,7 @@ namespace Core
                     }
                     string[] levels = path.Split(new char[] { '\\' });
 
-                    // FindXmpTree can return null here, and RefreshNode does not check for it.
+                    // FindXmpTree can return null here, and RefreshNode then does nothing.
                     RefreshNode(FindXmpTree(), levels, 0);
                 }
             }
@@ -68,6 +68,11 @@ namespace Core
 
         private void RefreshNode(ImGearMetadataTree tree, string[] levels, int level)
         {
+            if (tree == null)
+            {
+                return;
+            }
+
             string tag = levels[level];
             ImGearMetadataNode node = FindChild(tree, tag);
             if (node == null)
