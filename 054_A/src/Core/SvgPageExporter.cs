@@ -104,8 +104,8 @@ namespace Core
                 this.writer.Save(stream);
                 result = true;
 
-                // Flush clears templateDocument, so it is still set here only when
-                // CreateElementDocument left one behind.
+                // Flush and CreateElementDocument clear templateDocument, so it is normally
+                // null here.
                 if (this.templateDocument != null)
                     this.templateDocument.Dispose();
 
@@ -571,7 +571,7 @@ namespace Core
             ImageGear.Formats.PDF.ImGearPDFFixedRect bounds = null;
             using (ImageGear.Formats.PDF.ImGearPDEClip clip = element.GetClip())
             {
-                int count = clip.GetElementCount();
+                int count = clip != null ? clip.GetElementCount() : 0;
                 if (count > 0)
                 {
                     for (int index = 0; index < count; index++)
@@ -810,6 +810,8 @@ namespace Core
                 stream.Position = 0;
                 document = (ImageGear.Formats.PDF.ImGearPDFDocument)ImageGear.Formats.ImGearFileFormats.LoadDocument(stream, 0, 1);
             }
+            this.templateDocument.Dispose();
+            this.templateDocument = null;
             return document;
         }
 
