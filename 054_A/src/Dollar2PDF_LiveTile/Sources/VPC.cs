@@ -191,7 +191,7 @@ namespace Dollar2PDF_LiveTile.Sources
                 // The total length is read by seeking to the end; the cast to int limits input to
                 // int.MaxValue bytes.
                 int nTotalSize = (int)inBuf.GB;
-                inBuf.OB(nPos, UDB.Begin);
+                inBuf.OB(0, UDB.Begin);
                 byte[] buff = inBuf.LC(nTotalSize);
                 // The first call only measures the output; the second fills the buffer of that
                 // size.
