@@ -136,11 +136,14 @@ namespace DrariVan.InnerImageGear.Formats.PDF {
 							// Is dashed, get dash array.
 							ImGearPDFBasObj darray = dict.Get(new ImGearPDFAtom(PDFConstants.PDFKEY_D));
 							
-							ImGearPDFBasArray array = (ImGearPDFBasArray)darray;
+							ImGearPDFBasArray array = darray as ImGearPDFBasArray;
 							// Lengths 2, 4 and 6 mirror CreateDashArray. Entries are truncated to
 							// int (3.7 becomes 3), must be fixed values, and any unmatched pattern
 							// leaves Style as it was.
-							if (array.Length == 2) {
+							if (array == null) {
+								// No dash array: the default dash applies and Style stays as it was.
+							}
+							else if (array.Length == 2) {
 								int segment = (int)ImGearPDF.FixedToDouble(((ImGearPDFBasFixed)array.Get(0)).Value);
 								int gap = (int)ImGearPDF.FixedToDouble(((ImGearPDFBasFixed)array.Get(1)).Value);
 								
@@ -192,7 +195,9 @@ namespace DrariVan.InnerImageGear.Formats.PDF {
 								}
 							}
 
-							darray.Dispose();
+							if (darray != null) {
+								darray.Dispose();
+							}
 						}
 
 						borderObj.Dispose();
