@@ -274,8 +274,8 @@ namespace ImageGear.Formats.PDF
 						case "b": 
 						{
 							CaptionInfo newInfo = ((CaptionInfo)temp[temp.Count - 1]).Duplicate();
-							// Style is increased by one for both "b" and "i". Combined with the
-							// cast to System.Drawing.FontStyle in RichEditInfo, 1 reads as Bold
+							// Style is increased by one for "b" and by two for "i". Combined with
+							// the cast to System.Drawing.FontStyle in RichEditInfo, 1 reads as Bold
 							// and 2 as Italic.
 							newInfo.Font.Style++;
 							int index = temp.Add(newInfo);
@@ -285,7 +285,7 @@ namespace ImageGear.Formats.PDF
 						case "i":
 						{
 							CaptionInfo newInfo = ((CaptionInfo)temp[temp.Count - 1]).Duplicate();
-							newInfo.Font.Style++;
+							newInfo.Font.Style += 2;
 							temp.Add(newInfo);
 							prevOne = newInfo;
 							break;
@@ -400,7 +400,7 @@ namespace ImageGear.Formats.PDF
 					rc += "</p><p>";
 				}
 			}
-			rc += "</body></p>";
+			rc += "</p>";
 			rc += "</body>";
 
 			ImGearPDFBasString bsRC = new ImGearPDFBasString(DocPointer, false, rc);
