@@ -542,6 +542,10 @@ namespace ImageGear.Formats.PDF.Forms
 				IntPtr native = CPDFPushButtonAcroformField_CreateWithWidget(NativeHandle, fullName, widget.NativeHandle);
 				CheckNativeError(false);
 				val = _fields.CacheItem(native) as PushButton;
+				if ( val != null && caption != null )
+				{
+					widget.Caption = caption;
+				}
 #if !ALTERNATIVE_IMGDLL_EXCEPTIONS_MECHANISM
 			}
 			catch ( Exception exception )
