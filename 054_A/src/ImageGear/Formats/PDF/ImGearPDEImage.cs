@@ -506,7 +506,7 @@ namespace ImageGear.Formats.PDF
 				int dataLen = CPDEImage_GetDataLen( NativeHandle );
 				CheckNativeError( false );
 				data = new byte[dataLen];
-				CPDEImage_GetData( NativeHandle , 0 , data );
+				CPDEImage_GetData( NativeHandle , dataLen , data );
 				CheckNativeError( false );
 			}
 			catch ( Exception exp )
@@ -1070,17 +1070,17 @@ namespace ImageGear.Formats.PDF
 						case 2:
 							int[] bitMaskArray = new int[4];
 							int[] sBitArray = new int[4];
-							int bitMask = 3;
-							int sBits = 0;
+							int bitMask = 0xC0;
+							int sBits = 6;
 
-							// Builds masks 3, 12, 48, 192 with shifts 0, 2, 4, 6, so pixel 0 of
-							// each byte is read from the low bits.
+							// Builds masks 192, 48, 12, 3 with shifts 6, 4, 2, 0, so pixel 0 of
+							// each byte is read from the high bits.
 							for ( int ii = 0; ii < 4; ii++ )
 							{
 								bitMaskArray[ii] = bitMask;
 								sBitArray[ii] = sBits;
-								bitMask = bitMask << 2;
-								sBits += 2;
+								bitMask = bitMask >> 2;
+								sBits -= 2;
 							}
 
 							for ( int ii = 0; ii < imgearPage.DIB.Width; ii++ )
@@ -1117,11 +1117,11 @@ namespace ImageGear.Formats.PDF
 							{
 								dstRaster = imgearPage.DIB.GetRaster( i );
 
-								// Each 16-bit sample is assembled with the first byte as the low
-								// byte: bytes 0x34 and 0x12 give 0x1234.
+								// Each 16-bit sample is assembled with the first byte as the high
+								// byte: bytes 0x12 and 0x34 give 0x1234.
 								for ( int ii = 0; ii < imgearPage.DIB.Width; ii++ )
 								{
-									( ( short[] ) dstRaster.Content )[dstRaster.Offset + ii] = ( short ) ( data[currRowOffset + ii * 2] + ( data[currRowOffset + ii * 2 + 1] << 8 ) );
+									( ( short[] ) dstRaster.Content )[dstRaster.Offset + ii] = ( short ) ( ( data[currRowOffset + ii * 2] << 8 ) + data[currRowOffset + ii * 2 + 1] );
 								}
 							}
 							else
