@@ -132,8 +132,8 @@ namespace ImageGear.Formats.PDF
 			ImGearPDEForm retval = null;
 			try
 			{
-				// The matrix is marshalled in only, so the caller's matrix is not updated by this
-				// call.
+				// The matrix is marshalled in and out, so the caller's matrix receives the
+				// form-to-page transform.
 				IntPtr p = CPDESoftMask_AcquireForm( NativeHandle, matrix );
 				CheckNativeError(false);
 				retval = new ImGearPDEForm( p );
@@ -222,7 +222,7 @@ namespace ImageGear.Formats.PDF
 		[DllImport("igpdfnu", EntryPoint="CPDESoftMask_CreateFromName")]
 		private static extern IntPtr CPDESoftMask_CreateFromName(IntPtr pName);
 		[DllImport("igpdfnu", EntryPoint="CPDESoftMask_AcquireForm")]
-		private static extern IntPtr CPDESoftMask_AcquireForm(IntPtr pSoftMask, [In]ImGearPDFFixedMatrix matrix);
+		private static extern IntPtr CPDESoftMask_AcquireForm(IntPtr pSoftMask, [In, Out]ImGearPDFFixedMatrix matrix);
 		[DllImport("igpdfnu", EntryPoint="CPDESoftMask_SetXGroup")]
 		private static extern void CPDESoftMask_SetXGroup(IntPtr pSoftMask, IntPtr pForm);
 		[DllImport("igpdfnu", EntryPoint="CPDESoftMask_GetBackdropColor")]
