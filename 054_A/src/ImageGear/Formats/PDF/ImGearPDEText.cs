@@ -373,9 +373,9 @@ namespace ImageGear.Formats.PDF
 				// array holds only the characters.
 				UnicodeEncoding encoding = new UnicodeEncoding( false, true );
 				int length = encoding.GetByteCount( text );
-				// Two bytes per UTF-16 code unit plus one trailing zero byte. "Hi" gives 4 bytes
-				// plus 1, an array of 5.
-				byte[] data = new byte[length + 1];
+				// Two bytes per UTF-16 code unit plus two trailing zero bytes. "Hi" gives 4 bytes
+				// plus 2, an array of 6.
+				byte[] data = new byte[length + 2];
 
 				encoding.GetBytes(
 					text,
