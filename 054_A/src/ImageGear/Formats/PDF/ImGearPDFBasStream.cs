@@ -54,10 +54,11 @@ namespace ImageGear.Formats.PDF
                     // in the case when stream length is unknown passing 0 as argument, return value is set to 200 * stream type size
                     // trying to workaround it by simply multiplying number of read elements, and then shrinking read string to returned number of read elements after read
                     bool bUnknownLength = false;
-                    // When the reported length equals 200 times the dictionary length, it is taken
-                    // as unknown and the buffer is made 20 times larger. A dictionary length of 5
-                    // with a report of 1000 gives a 20000-byte buffer.
-                    if (nLength == 200 * GetGeneration())
+                    // When the reported length equals 200 times the dictionary length, or the dictionary
+                    // has no length, it is taken as unknown and the buffer is made 20 times larger.
+                    // A dictionary length of 5 with a report of 1000 gives a 20000-byte buffer.
+                    int nDictLength = GetGeneration();
+                    if (nDictLength < 0 || nLength == 200 * nDictLength)
                     {
                         nLength *= 20;
                         bUnknownLength = true;
