@@ -68,8 +68,8 @@ namespace ImageGear.Formats.PDF
         {
             try
             {
-                // The length passed is the count of UTF-16 characters in the managed string.
-                NativeHandle = CCosString_Create(param0.NativeHandle, ImGearPDF.GetCONSTBOOL(param1), param2, param2.Length);
+                // The length passed is the count of bytes in the marshalled ANSI string.
+                NativeHandle = CCosString_Create(param0.NativeHandle, ImGearPDF.GetCONSTBOOL(param1), param2, System.Text.Encoding.Default.GetByteCount(param2));
                 CheckNativeError(false);
             }
             catch (Exception e)
@@ -88,7 +88,7 @@ namespace ImageGear.Formats.PDF
         {
             try
             {
-                NativeHandle = CCosString_Create(document.GetNativeDocument().NativeHandle, ImGearPDF.GetCONSTBOOL(isIndirect), value, value.Length);
+                NativeHandle = CCosString_Create(document.GetNativeDocument().NativeHandle, ImGearPDF.GetCONSTBOOL(isIndirect), value, System.Text.Encoding.Default.GetByteCount(value));
                 CheckNativeError(false);
             }
             catch (Exception e)
