@@ -359,7 +359,7 @@ namespace Core
 
         internal Priority vo { get { return Kind; } set { Kind = value; } }
         internal int[] vp { get { return Components; } set { Components = value; } }
-        internal Priority colorspace { get { return Kind; } }
+        internal Priority colorspace { get { return Kind; } set { Kind = value; } }
         internal int[] color { get { return Components; } }
 
         /// <summary>

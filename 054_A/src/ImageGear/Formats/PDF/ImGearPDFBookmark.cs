@@ -436,7 +436,7 @@ namespace ImageGear.Formats.PDF
         }
         /// <summary>
         /// Only 1, 3 or 4 channels are copied; other counts send a zeroed color, and the colorspace
-        /// field is never set here.
+        /// field is set to match the channel count as GetColor reads it.
         /// </summary>
         public void SetColor( ImGearPixel color )
         {
@@ -446,14 +446,17 @@ namespace ImageGear.Formats.PDF
                 switch( color.ChannelCount )
                 {
                     case 1:
+                        tColor.colorspace = global::Core.Priority.Low;
                         tColor.color[0] = color[0];
                         break;
                     case 3:
+                        tColor.colorspace = global::Core.Priority.Normal;
                         tColor.color[0] = color[0];
                         tColor.color[1] = color[1];
                         tColor.color[2] = color[2];
                         break;
                     case 4:
+                        tColor.colorspace = global::Core.Priority.High;
                         tColor.color[0] = color[0];
                         tColor.color[1] = color[1];
                         tColor.color[2] = color[2];
