@@ -261,13 +261,17 @@ namespace ImageGear.Formats.PDF
         /// <returns>Array of bytes read from the stream.</returns>
         public byte[] Read(int itemCount, int itemSize)
         {
-            // The buffer is itemCount * itemSize bytes. A large product can overflow int, and the
-            // bytes actually read are not reported.
+            // The buffer is itemCount * itemSize bytes. A large product can overflow int. The
+            // buffer is trimmed to the items actually read.
             byte[] buffer = new byte[itemCount * itemSize];
             try
             {
-                CASStream_Read(NativeHandle, buffer, itemCount, itemSize);
+                int itemsRead = CASStream_Read(NativeHandle, buffer, itemCount, itemSize);
                 base.CheckNativeError(false);
+                if (itemsRead >= 0 && itemsRead * itemSize < buffer.Length)
+                {
+                    Array.Resize(ref buffer, itemsRead * itemSize);
+                }
             }
             catch (Exception e)
             {
