@@ -500,7 +500,7 @@ namespace ImageGear.Formats.PDF
 				{
 					stream.Seek(position, VirtualSeekOrigin.Begin);
 					byte[] buffer = new byte[length];
-					stream.Read(buffer, (int)position, length);
+					stream.Read(buffer, 0, length);
 					doc = new PDDoc(ImGearFormats.PDF, buffer, password);
 				}
 			}
@@ -2514,7 +2514,7 @@ namespace ImageGear.Formats.PDF
 
 		public void SaveAsPostScript(ImGearPSType type, ImGearPSLevel level, ImGearPDFTextEncoding encoding, string fileName)
 		{
-			using (FileStream file = new FileStream(fileName, FileMode.OpenOrCreate, FileAccess.Write, FileShare.None))
+			using (FileStream file = new FileStream(fileName, FileMode.Create, FileAccess.Write, FileShare.None))
 			{
 				SaveAsPostScript(type, level, encoding, _VirtualStream.FromStream(file));
 			}
