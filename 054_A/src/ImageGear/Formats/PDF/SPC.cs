@@ -444,7 +444,7 @@ namespace ImageGear.Formats.PDF
         private float[] ReverseMatrix(float[] A)
         {
             // Each 3x3 cofactor below is scaled by nD, and the fourth column is set to 0, 0, 0, 1.
-            float nD = CalculateDeterminant(A);
+            float nD = 1.0f / CalculateDeterminant(A);
             float[] f = new float[16];
             f[0] = nD * (A[5] * A[10] - A[6] * A[9]);
             f[1] = -nD * (A[1] * A[10] - A[2] * A[9]);
