@@ -249,8 +249,10 @@ private void RenderAnnotationsToSvg(ImGearSavePDFToSVGOptions saveOptions)
 
             if (annot.Type.String == "3D")
                 annotType = ImGearPDFToSVGAnnotationFeatures.Annot3D;
-            else
+            else if (Enum.IsDefined(typeof(ImGearPDFToSVGAnnotationFeatures), annot.Type.String))
                 annotType = (ImGearPDFToSVGAnnotationFeatures)Enum.Parse(typeof(ImGearPDFToSVGAnnotationFeatures), annot.Type.String);
+            else
+                continue;
 
             if ((saveOptions.AnnotationFeatures & annotType) == annotType)
             {
