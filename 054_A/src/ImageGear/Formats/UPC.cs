@@ -330,7 +330,9 @@ namespace ImageGear.Formats
 			// A group whose Subtype is not Transparency leaves orientColor unchanged.
 			if( maskStream.Known( new ImGearPDFAtom( "Subtype" ) ) )
 			{
-				if( ( (ImGearPDFBasString)maskStream.Get( new ImGearPDFAtom( "Subtype" ) ) ).Value != "Transparency" )
+				ImGearPDFBasObj subtype = maskStream.Get( new ImGearPDFAtom( "Subtype" ) );
+				string subtypeValue = ( subtype is ImGearPDFBasName ) ? ( (ImGearPDFBasName)subtype ).Value.String : ( (ImGearPDFBasString)subtype ).Value;
+				if( subtypeValue != "Transparency" )
 					return;
 			}
 
