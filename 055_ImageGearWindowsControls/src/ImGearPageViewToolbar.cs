@@ -73,11 +73,19 @@ namespace ImageGear.Windows.Controls
                 // throws here.
                 ImGearPageViewToolbar owner = d as ImGearPageViewToolbar;
 
+                // A selected entry that already matches the new value is kept as it is.
+                ImGearPageViewTool current = owner.SelectedItem as ImGearPageViewTool;
+                if (current != null && current.MouseTool == (ImGearPageViewToolbarMouseTool)((int)e.NewValue + 1))
+                {
+                    owner.SelectedCustomMarkController = current.CustomMarkController;
+                    return;
+                }
+
                 foreach (ImGearPageViewTool tool in owner.Items)
                 {
                     int enumValue = (int)e.NewValue;
-                    // This is the reverse of the selection mapping (value + 1). Every matching
-                    // item is visited, so when duplicates match, the last one stays selected.
+                    // This is the reverse of the selection mapping (value + 1). The loop stops at
+                    // the first matching item, so when duplicates match, the first one is selected.
                     // Setting SelectedItem raises OnSelectionChanged, which sets the same
                     // MouseTool again, so the change does not repeat.
                     if (tool.MouseTool == (ImGearPageViewToolbarMouseTool)(enumValue + 1))
@@ -86,6 +94,7 @@ namespace ImageGear.Windows.Controls
                         // Publishes the chosen entry's controller string for bindings; it is left
                         // unchanged when no entry matches.
                         owner.SelectedCustomMarkController = tool.CustomMarkController;
+                        break;
                     }
                 }
             
