@@ -664,8 +664,8 @@ namespace ImageGear.Windows.Controls
           _page = new ImGearThumbnailPage(_obj);
         }
 
-        // Unlike other cache access, this locks on the wrapper object, not on its Source.
-        lock (_page)
+        // Like other cache access, this locks on the page source, not on the wrapper object.
+        lock (_page.Source)
         {
           aRTPageCache.SetItem(_page, SelectedPageDisplay.ARTPage as ImGearARTPage);
 
