@@ -23,7 +23,7 @@ namespace ImageGear.Windows.Controls
             typeof(double), typeof(ImGearZoomOutSettings), new System.Windows.PropertyMetadata(0.8));
 
         /// <summary>
-        /// Loads ZoomOut.cur from this assembly through a pack URI built from the assembly's full
+        /// Loads ZoomOut.cur from this assembly through a pack URI built from the assembly's short
         /// name. Construction throws when no Application is running or the resource is absent.
         /// </summary>
         public ImGearZoomOutSettings()
@@ -32,7 +32,7 @@ namespace ImageGear.Windows.Controls
 			// CursorProperty registers no default, so without this assignment the cursor stays
 			// null.
 			System.Windows.Input.Cursor cursor = new 
-            System.Windows.Input.Cursor(System.Windows.Application.GetResourceStream(new System.Uri("pack://application:,,,/" + assembly + ";component/Cursors/ZoomOut.cur")).Stream); 
+            System.Windows.Input.Cursor(System.Windows.Application.GetResourceStream(new System.Uri("pack://application:,,,/" + assembly.GetName().Name + ";component/Cursors/ZoomOut.cur")).Stream); 
             Cursor = cursor;
         }
 
