@@ -124,9 +124,9 @@ namespace ImageGear.Core
         /// <seealso cref="ContainsKey"/>
         public TValue this[TKey key]
         {
-            // The indexer read takes no lock, unlike ContainsKey and TryGetValue. A missing key
+            // The indexer read takes the same lock as ContainsKey and TryGetValue. A missing key
             // throws the backing dictionary's KeyNotFoundException.
-            get { return this.backingDict[key]; }
+            get { lock (this.backingDict) { return this.backingDict[key]; } }
             // Writes through the public indexer always throw. Internal callers use SetItem to
             // change a value.
             set { throw new InvalidOperationException(); }
