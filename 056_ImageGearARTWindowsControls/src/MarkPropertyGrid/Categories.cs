@@ -432,7 +432,7 @@ namespace ImageGear.ART.Windows.Controls.MarkPropertyGrid
 				}
 				else
 				{
-					mark.FontStyleART ^= ImGearARTFontStyles.ImGearARTFontStyleBold;
+					mark.FontStyleART &= ~ImGearARTFontStyles.ImGearARTFontStyleBold;
 				}
 				OnPropertyChanged();
 			}
@@ -454,7 +454,7 @@ namespace ImageGear.ART.Windows.Controls.MarkPropertyGrid
 				}
 				else
 				{
-					mark.FontStyleART ^= ImGearARTFontStyles.ImGearARTFontStyleItalic;
+					mark.FontStyleART &= ~ImGearARTFontStyles.ImGearARTFontStyleItalic;
 				}
 				OnPropertyChanged();
 			}
@@ -476,7 +476,7 @@ namespace ImageGear.ART.Windows.Controls.MarkPropertyGrid
 				}
 				else
 				{
-					mark.FontStyleART ^= ImGearARTFontStyles.ImGearARTFontStyleUnderline;
+					mark.FontStyleART &= ~ImGearARTFontStyles.ImGearARTFontStyleUnderline;
 				}
 				OnPropertyChanged();
 			}
@@ -721,7 +721,7 @@ namespace ImageGear.ART.Windows.Controls.MarkPropertyGrid
 				}
 				else
 				{
-					mark.FontStyleART ^= ImGearARTFontStyles.ImGearARTFontStyleBold;
+					mark.FontStyleART &= ~ImGearARTFontStyles.ImGearARTFontStyleBold;
 				}
 				OnPropertyChanged();
 			}
@@ -743,7 +743,7 @@ namespace ImageGear.ART.Windows.Controls.MarkPropertyGrid
 				}
 				else
 				{
-					mark.FontStyleART ^= ImGearARTFontStyles.ImGearARTFontStyleItalic;
+					mark.FontStyleART &= ~ImGearARTFontStyles.ImGearARTFontStyleItalic;
 				}
 				OnPropertyChanged();
 			}
@@ -765,7 +765,7 @@ namespace ImageGear.ART.Windows.Controls.MarkPropertyGrid
 				}
 				else
 				{
-					mark.FontStyleART ^= ImGearARTFontStyles.ImGearARTFontStyleUnderline;
+					mark.FontStyleART &= ~ImGearARTFontStyles.ImGearARTFontStyleUnderline;
 				}
 				OnPropertyChanged();
 			}
@@ -1019,7 +1019,7 @@ namespace ImageGear.ART.Windows.Controls.MarkPropertyGrid
 				}
 				else
 				{
-					mark.FontStyleART ^= ImGearARTFontStyles.ImGearARTFontStyleBold;
+					mark.FontStyleART &= ~ImGearARTFontStyles.ImGearARTFontStyleBold;
 				}
 				OnPropertyChanged();
 			}
@@ -1041,7 +1041,7 @@ namespace ImageGear.ART.Windows.Controls.MarkPropertyGrid
 				}
 				else
 				{
-					mark.FontStyleART ^= ImGearARTFontStyles.ImGearARTFontStyleItalic;
+					mark.FontStyleART &= ~ImGearARTFontStyles.ImGearARTFontStyleItalic;
 				}
 				OnPropertyChanged();
 			}
@@ -1063,7 +1063,7 @@ namespace ImageGear.ART.Windows.Controls.MarkPropertyGrid
 				}
 				else
 				{
-					mark.FontStyleART ^= ImGearARTFontStyles.ImGearARTFontStyleUnderline;
+					mark.FontStyleART &= ~ImGearARTFontStyles.ImGearARTFontStyleUnderline;
 				}
 				OnPropertyChanged();
 			}
