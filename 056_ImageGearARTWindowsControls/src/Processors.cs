@@ -157,6 +157,7 @@ namespace ImageGear.ART.Windows.Controls
         // ............................................
         void ResetAction()
         {
+            bool hadAction = _action != null;
             if (_action != null)
             {
                 // Completes the pending action with the tracked points before the tracker is
@@ -170,7 +171,7 @@ namespace ImageGear.ART.Windows.Controls
 
             // With reset enabled, every finished or cancelled action sends the tool back to
             // selection.
-            if (Annotator.Settings.IsResetToolEnabled)
+            if (hadAction && Annotator.Settings.IsResetToolEnabled)
                 Tool = ImGearARTMarkType.ART_MARK_NONE;
         }
 
@@ -197,8 +198,8 @@ namespace ImageGear.ART.Windows.Controls
                         _cursor.SetDefault();
                         break;
                     }
-                    // Only a selected mark shows move and resize cursors; an unselected hit keeps
-                    // whatever cursor was set before.
+                    // Only a selected mark shows move and resize cursors; an unselected hit shows
+                    // the default cursor.
                     if (Page.MarkIsSelected(pickId))
                     {
                         _cursor.SetSizeAll();
@@ -284,6 +285,8 @@ namespace ImageGear.ART.Windows.Controls
                                 break;
                         }
                     }
+                    else
+                        _cursor.SetDefault();
                     break;
 
                 default:                                                                            // there is an active annotation tool (stand-alone tool or tool from the annot. toolbar)
