@@ -311,12 +311,11 @@ namespace ImageGear.TWAIN
                     Marshal.WriteByte(mem, Convert.ToByte(val));
                     break;
                 case TwDefValType.Uint16:
-                    Marshal.WriteInt16(mem, Convert.ToInt16(val));
+                    Marshal.WriteInt16(mem, unchecked((short)Convert.ToUInt16(val)));
                     break;
                 case TwDefValType.Uint32:
-                    // Uint32 goes through Convert.ToInt32, so values above Int32.MaxValue fail to
-                    // convert.
-                    Marshal.WriteInt32(mem, Convert.ToInt32(val));
+                    // Uint32 goes through Convert.ToUInt32, so the full unsigned range is kept.
+                    Marshal.WriteInt32(mem, unchecked((int)Convert.ToUInt32(val)));
                     break;
                 case TwDefValType.Bool:
                     Marshal.WriteInt16(mem, Convert.ToInt16(val));
