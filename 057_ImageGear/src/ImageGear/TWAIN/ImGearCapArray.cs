@@ -142,7 +142,7 @@ namespace ImageGear.TWAIN
 
         private IntPtr GetItemMemberPtr(int index)
         {
-            if (index >= Count_)
+            if (index < 0 || index >= Count_)
             {
                 ImGearException.ThrowError(ImGearErrorCodes.InvalidIndex);
             }
