@@ -93,7 +93,7 @@ namespace ImageGear.TWAIN
         /// </summary>
         private int GetOneValueSize(TwDefValType type)
         {
-            return (Marshal.SizeOf(typeof(TW_ONEVALUE)) + GetValSize(type)-Marshal.SizeOf(typeof(UInt32)));        
+            return (Marshal.SizeOf(typeof(TW_ONEVALUE)) + Math.Max(GetValSize(type)-Marshal.SizeOf(typeof(UInt32)), 0));        
         }
     }
 }
