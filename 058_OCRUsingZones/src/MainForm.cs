@@ -135,6 +135,7 @@ namespace OCRUsingZones
           if (igDocument != null)
           {
             igPage = null;
+            igPageView1.Display.Page = igPageView1.Page = null;
             igDocument.Dispose();
             igDocument = null;
           }
@@ -400,6 +401,12 @@ namespace OCRUsingZones
       if (igRecZone.Rect.Top < 0 || igRecZone.Rect.Left < 0 || Math.Abs(igRecZone.Rect.Bottom - igRecZone.Rect.Top) < 10 || Math.Abs(igRecZone.Rect.Right - igRecZone.Rect.Left) < 10)
       {
         toolStripStatusLabel.Text = "Invalid zone selection. Zone must be at least 10px wide by 10px high.";
+        return;
+      }
+
+      if (recognitionEngine == null)
+      {
+        toolStripStatusLabel.Text = "The OCR engine is not available.";
         return;
       }
 
