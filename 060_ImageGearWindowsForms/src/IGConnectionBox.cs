@@ -53,6 +53,9 @@ namespace ImageGear.Windows.Forms
 			password.Text = remoteFile.Password;
 			domain.Text   = remoteFile.Domain;
 
+			useImGearWebStream.Checked   = remoteFile.UseImGearWebStream;
+			useWebResponseStream.Checked = !remoteFile.UseImGearWebStream;
+
 			useProxy.Checked     = remoteFile.UseProxy;
 			// The proxy fields are editable only while the proxy is in use. UpdateProxyUse keeps
 			// this in step when the check box changes.
