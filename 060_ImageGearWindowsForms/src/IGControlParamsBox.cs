@@ -348,16 +348,21 @@ namespace ImageGear.Windows.Forms
 				if (type.ToString() == "System.Double[]")
 				{
 					string[] values = paramValue.Text.Split(" ".ToCharArray(), StringSplitOptions.RemoveEmptyEntries);
-					parameter.Value = new double[values.Length];
+					double[] parsed = new double[values.Length];
 					try
 					{
 						for (int i = 0; i < values.Length; i++)
 						{
 							double val = Convert.ToDouble(values[i]);
-							((Double[])parameter.Value)[i] = val;
+							parsed[i] = val;
 						}
+						parameter.Value = parsed;
 					}
 					catch(InvalidCastException)
+					{
+						ImGearException.ThrowError(ImGearErrorCodes.MESSAGE_INVALID_DATA, "Invalid parameter value.");
+					}
+					catch(FormatException)
 					{
 						ImGearException.ThrowError(ImGearErrorCodes.MESSAGE_INVALID_DATA, "Invalid parameter value.");
 					}			
