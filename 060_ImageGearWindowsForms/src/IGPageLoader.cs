@@ -15,8 +15,8 @@ namespace ImageGear.Windows.Forms
 	{
 		#region IGPageLoader implementation
 		/// <summary>
-		/// Checked in insertion order; the first adjuster that accepts a stream wins, and one
-		/// instance serves every loader.
+		/// Checked in insertion order; the first adjuster that accepts a stream wins, and each
+		/// loader gets its own instance of that adjuster's type.
 		/// </summary>
 		private static ArrayList adjusters_;
 
@@ -99,7 +99,7 @@ namespace ImageGear.Windows.Forms
 		{
 			foreach (IIGLoadingAdjuster adjuster in adjusters_)
 				if (adjuster.IsSuitable(pageStore, options))
-					return adjuster;
+					return (IIGLoadingAdjuster)Activator.CreateInstance(adjuster.GetType());
 
 			return null;
 		}
