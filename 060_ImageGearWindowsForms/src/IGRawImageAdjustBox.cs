@@ -470,8 +470,8 @@ namespace ImageGear.Windows.Forms
         temperatureBar.Enabled = tintBar.Enabled = custom;
         // Adjust controls to WB temperature and tint values
         trackWhiteBalanceChanges = false;
-        temperatureBar.Value = (int)currTransformation.WhiteBalance.Temperature;
-        tintBar.Value = (int)currTransformation.WhiteBalance.Tint;
+        temperatureBar.Value = (int)Math.Max(temperatureBar.Minimum, Math.Min(temperatureBar.Maximum, currTransformation.WhiteBalance.Temperature));
+        tintBar.Value = (int)Math.Max(tintBar.Minimum, Math.Min(tintBar.Maximum, currTransformation.WhiteBalance.Tint));
 
 
         // The text boxes show the integer held by the bars, not the unrounded white balance value.
