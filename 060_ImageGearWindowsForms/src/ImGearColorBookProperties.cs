@@ -195,6 +195,8 @@ namespace ImageGear.Windows.Forms
 			e.DrawBackground();
 
 			int index = e.Index;
+			if (index < 0)
+				return;
 			ImGearPixel imPixel = m_ColorBook.Colors[index].GetColorValueCopy();
 			ImGearColorSpace colorSpace = m_ColorBook.Colors[index].ColorSpace;
 			Color color = GetRGBColor(imPixel, colorSpace);
