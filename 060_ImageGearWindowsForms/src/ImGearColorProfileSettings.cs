@@ -526,7 +526,7 @@ namespace ImageGear.Windows.Forms {
 		/// </summary>
 		private void ApplySettings()
 		{
-			ImGearColorProfileManager.EnableProfiles = chkEnableProfiles.Checked;
+			ImGearColorProfileManager.EnableProfiles = m_Enable;
 
             SetRgbProfile( m_RGBProfilePath );
 			SetCmykProfile( m_CMYKProfilePath );
