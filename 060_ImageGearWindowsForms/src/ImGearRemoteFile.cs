@@ -97,6 +97,10 @@ namespace ImageGear.Windows.Forms
 					requestStream.Write( transferBlock, 0, bytesRead );
 				}
 			}
+
+			using( WebResponse response = request.GetResponse() )
+			{
+			}
 		}
 
 		/// <summary>
