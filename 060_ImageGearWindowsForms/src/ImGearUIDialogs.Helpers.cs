@@ -20,13 +20,15 @@ namespace ImageGear.Windows.Forms
     public readonly string Filter;
 
     /// <summary>
-    /// The UNKNOWN entry reports itself as smaller than anything, so Sort places it first; other
+    /// The UNKNOWN entry reports itself as smaller than any other entry, so Sort places it first; other
     /// entries order by Filter, which begins with FullName.
     /// </summary>
     public int CompareTo(Object obj)
     {
       if (this.ID == Formats.ImGearFormats.UNKNOWN)
-        return -1;
+        return (((IGLoadingFormat)obj).ID == Formats.ImGearFormats.UNKNOWN) ? 0 : -1;
+      if (((IGLoadingFormat)obj).ID == Formats.ImGearFormats.UNKNOWN)
+        return 1;
       return this.Filter.CompareTo(((IGLoadingFormat)obj).Filter);
     }
 
@@ -78,7 +80,9 @@ namespace ImageGear.Windows.Forms
     public int CompareTo(Object obj)
     {
       if (this.ID == Formats.ImGearSavingFormats.UNKNOWN)
-        return -1;
+        return (((IGSavingFormat)obj).ID == Formats.ImGearSavingFormats.UNKNOWN) ? 0 : -1;
+      if (((IGSavingFormat)obj).ID == Formats.ImGearSavingFormats.UNKNOWN)
+        return 1;
       return this.Filter.CompareTo(((IGSavingFormat)obj).Filter);
     }
 
@@ -423,6 +427,8 @@ namespace ImageGear.Windows.Forms
           currentKey = retKey;
           retKey = null;
         }
+        if( bNeedCreate )
+          ret = currentKey;
       }
       catch(Exception exp)
       {
