@@ -288,10 +288,17 @@ namespace ImageGear.Windows.Forms
 				// Left
 				if (textLeft.Text != "")
 				{				
-					// int.Parse throws on non-numeric text. The location is assigned only after
+					// Non-numeric text keeps the dialog open. The location is assigned only after
 					// both values parse, so a bad entry leaves the layer unchanged. Empty text
 					// means 0.
-					imageLocation.X = int.Parse(textLeft.Text);
+					int x;
+					if (!int.TryParse(textLeft.Text, out x))
+					{
+						MessageBox.Show(this, "X must be a whole number.", this.Text);
+						this.DialogResult = DialogResult.None;
+						return;
+					}
+					imageLocation.X = x;
 				}
 				else
 				{
@@ -300,7 +307,14 @@ namespace ImageGear.Windows.Forms
 				// Top
 				if (textTop.Text != "")
 				{				
-					imageLocation.Y = int.Parse(textTop.Text);
+					int y;
+					if (!int.TryParse(textTop.Text, out y))
+					{
+						MessageBox.Show(this, "Y must be a whole number.", this.Text);
+						this.DialogResult = DialogResult.None;
+						return;
+					}
+					imageLocation.Y = y;
 				}
 				else
 				{
