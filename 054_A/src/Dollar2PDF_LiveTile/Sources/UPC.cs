@@ -603,7 +603,7 @@ namespace Dollar2PDF_LiveTile.Sources
             {
                 // Appends x then y through the format string from DVC.B(32201); the two values
                 // fill the format's first and second placeholders.
-                this.m_sbStringBuilder.AppendFormat(DVC.B(32201), fpX, fpY);
+                this.m_sbStringBuilder.AppendFormat(System.Globalization.CultureInfo.InvariantCulture, DVC.B(32201), fpX, fpY);
                 // Returns this so that calls can be chained, for example B(..).C(..).D().E().
                 return this;
             }
@@ -617,7 +617,7 @@ namespace Dollar2PDF_LiveTile.Sources
             {
                 // Same as B but with the format from DVC.B(32224); the two differ only in that
                 // format.
-                this.m_sbStringBuilder.AppendFormat(DVC.B(32224), fpX, fpY);
+                this.m_sbStringBuilder.AppendFormat(System.Globalization.CultureInfo.InvariantCulture, DVC.B(32224), fpX, fpY);
                 return this;
             }
             /// <summary>
