@@ -216,13 +216,12 @@ namespace ImageGear.Formats
 		}
 
 		/// <summary>
-		/// Uses the cofactors times the determinant instead of divided by it, so the upper 3x3 is
-		/// inverted only when the determinant is 1 or -1, as with a pure rotation. The translation
-		/// row becomes -(t × inverse), giving a full rigid-transform inverse.
+		/// Uses the cofactors divided by the determinant, so the upper 3x3 is inverted. The translation
+		/// row becomes -(t × inverse), giving a full affine inverse.
 		/// </summary>
 		private float[] FDB( float[] m )
 		{
-			float det = EDB( m );
+			float det = 1 / EDB( m );
 
 			float[] i = new float[ 16 ];
 			i[ 0]  = det *  (m[5] * m[10] - m[6] * m[9]);
