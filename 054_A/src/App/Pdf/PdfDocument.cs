@@ -489,7 +489,7 @@ namespace App.Pdf
                     //reset to current position
                     stm.Seek(curPos, WriteFlags.Begin);
                     byte[] buffer = new byte[length];
-                    stm.Read(buffer, (int)curPos, length);
+                    stm.Read(buffer, 0, length);
 
                     pdDoc = new PdfDocument(ImGearFormats.XFA, buffer, hb.ResourceStrings.K());
                 }
