@@ -554,7 +554,7 @@ namespace ImageGear.Formats.PDF
 				{
 					converted.Seek(position, VirtualSeekOrigin.Begin);
 					byte[] buffer = new byte[length];
-					converted.Read(buffer, (int)position, length);
+					converted.Read(buffer, 0, length);
 					doc = new PDDoc(ImGearFormats.PS, buffer, "");
 				}
 			}
@@ -679,7 +679,7 @@ namespace ImageGear.Formats.PDF
 			string userPassword = securityData.UserPW;
 			string ownerPassword;
 
-			if (userPassword.Length >= PasswordMarkerLength)
+			if (userPassword != null && userPassword.Length >= PasswordMarkerLength)
 			{
 				for (int i = 0; i <= userPassword.Length - PasswordMarkerLength; i++)
 				{
