@@ -1017,7 +1017,7 @@ namespace A
 			}
 			// Only the first occurrence of the 9-character marker is removed from each password. A
 			// password shorter than 9 characters is left unchanged.
-			if (data.UserPW.Length >= 9)
+			if (data.UserPW != null && data.UserPW.Length >= 9)
 			{
 				int i = 0;
 				while (i <= data.UserPW.Length - 9)
@@ -1030,7 +1030,7 @@ namespace A
 					i++;
 				}
 			}
-			if (data.OwnerPW.Length < 9)
+			if (data.OwnerPW == null || data.OwnerPW.Length < 9)
 			{
 				return;
 			}
