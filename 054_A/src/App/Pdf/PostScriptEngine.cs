@@ -146,10 +146,9 @@ namespace App.Pdf
                 // Seeking to the end and reading the position gives the stream length; the cast to
                 // int limits input to int.MaxValue bytes.
                 int count = (int) inputStream.Position();
-                // Reading starts from the saved position, not from zero, so count covers the whole
-                // stream only when the caller's position was 0; otherwise the read asks for more
-                // bytes than remain.
-                inputStream.Seek(position, WriteFlags.Begin);
+                // Reading starts from zero, so count covers the whole stream whatever the caller's
+                // position was.
+                inputStream.Seek(0L, WriteFlags.Begin);
                 byte[] buffer = inputStream.ReadBytes(count);
                 byte[] pByteBuf = buffer;
                 // First pass with a null result buffer and length 0 only asks the native side for
