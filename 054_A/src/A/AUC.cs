@@ -11,7 +11,7 @@ namespace A {
                 var trimChars = new[] { '>' };
                 hex = hex.TrimEnd(trimChars);
             }
-            else if (hex[hex.Length - 1] == '>') {
+            else if (hex.Length > 0 && hex[hex.Length - 1] == '>') {
                 hex = hex.Replace('>', '0');
             }
 
