@@ -38,6 +38,8 @@ internal sealed partial class ImGearPDFToSVG
             stream.Position = 0;
             oNewInitPDFDoc = (ImGearPDFDocument)ImGearFileFormats.LoadDocument(stream, 0, 1);
         }
+        m_oPdfDoc.Dispose();
+        m_oPdfDoc = null;
 
         return oNewInitPDFDoc;
     }
