@@ -191,6 +191,13 @@ public class PdfLibraryTests
         Assert.Equal(0x18000, ImGearPDF.DoubleToFixed(1.5));
         Assert.Equal(0.25, ImGearPDF.FixedToDouble(0x4000));
     }
+
+    [Fact]
+    public void Hex_data_decodes_to_its_bytes_and_empty_hex_data_to_none()
+    {
+        Assert.Equal(new byte[] { 0xA1, 0xF0 }, global::App.Pdf.HexDecoder.Decode("A1F>"));
+        Assert.Empty(global::App.Pdf.HexDecoder.Decode(""));
+    }
 }
 
 internal static class PdfText
