@@ -424,8 +424,10 @@ internal partial class AnnotationFlags : ImGearPDFObject {
           // with GetDashPattern, or a style will not survive a write and read.
           if (((ImGearPDFBasName)styleName).Value.String == ResourceStrings.dd()) { 
             ImGearPDFBasObj dashObj = styleDict.Get(new ImGearPDFAtom(ResourceStrings.dd())); 
-            ImGearPDFBasArray dash = (ImGearPDFBasArray)dashObj; 
-            if (2 == dash.Length) { 
+            ImGearPDFBasArray dash = dashObj as ImGearPDFBasArray; 
+            if (null == dash) { 
+              // No dash array: the default dash applies and Style stays as it was. 
+            } else if (2 == dash.Length) { 
               int dash0 = (int)ImGearPDF.FixedToDouble( 
                   ((ImGearPDFBasFixed)dash.Get(0)).Value); 
               int dash1 = (int)ImGearPDF.FixedToDouble( 
