@@ -376,8 +376,9 @@ namespace ImageGear.Formats.PDF
 						if ((styleObj as ImGearPDFBasName).Value.String == "D")
 						{
 							ImGearPDFBasObj dashObj = bdict.Get(new ImGearPDFAtom("D"));
-							ImGearPDFBasArray dashArray = (ImGearPDFBasArray)dashObj;
-							int[] dash = new int[dashArray.Length];
+							ImGearPDFBasArray dashArray = dashObj as ImGearPDFBasArray;
+							// No dash array (the default dash) matches no style.
+							int[] dash = new int[dashArray != null ? dashArray.Length : 0];
 							for (int index = 0; index < dash.Length; index++)
 							{
 								// Dash lengths are truncated to int before comparison, so 3.7
