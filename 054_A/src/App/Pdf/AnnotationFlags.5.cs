@@ -694,7 +694,7 @@ namespace App.Pdf
 						else if (ag == ResourceStrings.Gz())
 						{
 							ae = ((StyledTextRun)z[z.Count - 1]).Clone();
-							ae.Font.Style++;
+							ae.Font.Style += 2;
 							z.Add(ae);
 							aa = ae;
 						}
