@@ -207,12 +207,15 @@ namespace Core
                     {
                         annotationFeature = ImGearPDFToSVGAnnotationFeatures.Annot3D;
                     }
-                    else
+                    else if (Enum.IsDefined(typeof(ImGearPDFToSVGAnnotationFeatures), annotation.Type.String))
                     {
                         // Enum.Parse maps the annotation type by enum member name. A name with no
-                        // matching member throws ArgumentException, which leaves this method after
-                        // the finally below has run.
+                        // matching member is skipped; the finally below still runs for it.
                         annotationFeature = (ImGearPDFToSVGAnnotationFeatures)Enum.Parse(typeof(ImGearPDFToSVGAnnotationFeatures), annotation.Type.String);
+                    }
+                    else
+                    {
+                        continue;
                     }
 
                     // The feature is drawn only when all of its bits are set in the options.
