@@ -203,16 +203,20 @@ namespace A
                     ImageGear.Formats.PDF.ToSVG.ImGearPDFToSVGAnnotationFeatures f;
 
                     // Enum member names cannot start with a digit, so the "3D" subtype is mapped
-                    // by hand. Any other subtype must match an enum name exactly, or Enum.Parse
-                    // throws and stops the page.
+                    // by hand. Any other subtype must match an enum name exactly, or the
+                    // annotation is skipped.
                     if (annotation.Type.String == "3D")
                     {
                         f = ImageGear.Formats.PDF.ToSVG.ImGearPDFToSVGAnnotationFeatures.Annot3D;
                     }
-                    else
+                    else if (Enum.IsDefined(typeof(ImageGear.Formats.PDF.ToSVG.ImGearPDFToSVGAnnotationFeatures), annotation.Type.String))
                     {
                         f = (ImageGear.Formats.PDF.ToSVG.ImGearPDFToSVGAnnotationFeatures)
                             Enum.Parse(typeof(ImageGear.Formats.PDF.ToSVG.ImGearPDFToSVGAnnotationFeatures), annotation.Type.String);
+                    }
+                    else
+                    {
+                        continue;
                     }
 
                     // The feature test passes only when every bit of f is enabled. For non-widget
