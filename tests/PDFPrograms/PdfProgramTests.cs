@@ -146,7 +146,7 @@ public class PdfProgramTests
             + "Technical Writer=technical_writer,Other=other,|"
             + "products:PrizmDoc=prizmdoc*,ImageGear=imagegear,ImagXpress=imagxpress,OnTask=ontask,Barcode Xpress=barcodexpress,"
             + "PDF Xpress=pdfxpress,|"
-            + "comments:|payment:=creditcard*,=check,|agree_to_terms:Yes=Yes,|", result);
+            + "comments:|payment:=check*,=creditcard,|agree_to_terms:Yes=Yes,|", result);
     }
 
     [Fact]
