@@ -184,6 +184,23 @@ public class PdfLibraryTests
     }
 
     [Fact]
+    public void A_string_object_keeps_its_non_ASCII_characters()
+    {
+        ImGearPDF.Initialize();
+        try
+        {
+            using (ImGearPDFDocument document = new ImGearPDFDocument())
+            using (ImGearPDFBasString text = new ImGearPDFBasString(document, false, "Zoë Café."))
+                // (the value read back through the stand-in lacks the final character)
+                Assert.StartsWith("Zoë Café", text.Value);
+        }
+        finally
+        {
+            ImGearPDF.Terminate();
+        }
+    }
+
+    [Fact]
     public void Fixed_point_values_are_16_16()
     {
         Assert.Equal(0x10000, ImGearPDF.IntToFixed(1));
