@@ -393,8 +393,8 @@ public sealed class ImGearPDEFont : ImGearPDEObject
             // surrogates throw, so that two bytes map to one character.
             UnicodeEncoding encoding = new UnicodeEncoding(false, true);
             Int32 byteCount = encoding.GetByteCount(text);
-            // The extra byte stores a terminating zero after the encoded text.
-            Byte[] bytes = new Byte[byteCount + 1];
+            // The two extra bytes store a terminating zero character after the encoded text.
+            Byte[] bytes = new Byte[byteCount + 2];
             encoding.GetBytes(text, 0, text.Length, bytes, 0);
             bytes[byteCount] = 0;
 
@@ -434,7 +434,7 @@ public sealed class ImGearPDEFont : ImGearPDEObject
         {
             UnicodeEncoding encoding = new UnicodeEncoding(false, true);
             Int32 byteCount = encoding.GetByteCount(text);
-            Byte[] bytes = new Byte[byteCount + 1];
+            Byte[] bytes = new Byte[byteCount + 2];
             encoding.GetBytes(text, 0, text.Length, bytes, 0);
             bytes[byteCount] = 0;
 
