@@ -938,6 +938,9 @@ namespace ImageGear.Web.DataProviders
         {
           try
           {
+            // The dependency is made before the command runs, so that its notification registers;
+            // only a started SqlDependency lets the command run with it.
+            SqlCacheDependency dependency = (HttpContext.Current != null && saveRetrievedNames && enableCaching && enableSqlCacheDependency) ? new SqlCacheDependency(command) : null;
             SqlDataReader reader = command.ExecuteReader();
             // A missing row is logged and returns null, and the using block closes the connection.
             if (!reader.HasRows)
@@ -961,9 +964,8 @@ namespace ImageGear.Web.DataProviders
                 // 524288 bytes.
                 if (cachedItem.ImageBytes.Length <= cacheableImageItemSizeLimitKB)
                 {
-                  // The dependency is built from the command that was just run, so a change to the
-                  // rows that query returned evicts the entry.
-                  SqlCacheDependency dependency = new SqlCacheDependency(command);
+                  // The dependency was made from the command before it ran, so a change to the rows
+                  // that query returned evicts the entry.
                   // DateTime.MaxValue disables absolute expiry, so only the sliding window of
                   // cacheExpirationMinutes applies. The default window is 5 minutes.
                   HttpContext.Current.Cache.Insert(documentIdentifier, cachedItem, dependency, DateTime.MaxValue, TimeSpan.FromMinutes(cacheExpirationMinutes));
