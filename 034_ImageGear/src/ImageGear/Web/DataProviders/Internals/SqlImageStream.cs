@@ -317,11 +317,11 @@ namespace ImageGear.Web.DataProviders.Internals
                             Stream blobStream = null;
                             var filepath = string.Empty;
 
-                            // In file mode the first column holds a path relative to
+                            // In file mode the image column holds a path relative to
                             // LocalStoragePath, which is read through LocalStorage.
                             descField = r.IsDBNull(r.GetOrdinal(this.dataProvider.ImageColumnName))
                                             ? null
-                                            : r[0].ToString();
+                                            : r[r.GetOrdinal(this.dataProvider.ImageColumnName)].ToString();
                             filepath = string.Format(
                                 CultureInfo.InvariantCulture, @"{0}", descField);
                             if (!string.IsNullOrEmpty(filepath))
