@@ -86,7 +86,7 @@ namespace ImageGear.Web.DataProviders
 			
 			try
 			{
-				maxImageSizeToCache = Convert.ToInt64(config[MaximumCachedImageSizeConfig], System.Globalization.CultureInfo.InvariantCulture) * 1024;
+				maxImageSizeToCache = config[MaximumCachedImageSizeConfig] == null ? MaxImageSizeToCacheDefault : Convert.ToInt64(config[MaximumCachedImageSizeConfig], System.Globalization.CultureInfo.InvariantCulture) * 1024;
 			}
 			catch
 			{
@@ -95,7 +95,7 @@ namespace ImageGear.Web.DataProviders
 
 			try
 			{
-				timeToCache = Convert.ToInt32(config[TimeToCacheConfig], System.Globalization.CultureInfo.InvariantCulture);
+				timeToCache = config[TimeToCacheConfig] == null ? TimeToCacheDefault : Convert.ToInt32(config[TimeToCacheConfig], System.Globalization.CultureInfo.InvariantCulture);
 			}
 			catch
 			{
