@@ -109,7 +109,7 @@ namespace ImageGear.Web
         {
             if (stream != null)
             {
-                if (stream.CanRead)
+                if (stream.CanWrite)
                 {
                     // Keys must stay in step with the names read back by the stream constructor.
                     Dictionary<string, string> outputKeys
