@@ -249,3 +249,40 @@ public class ImageServiceTests : IClassFixture<ImageServiceHost>
         Assert.Contains(id, Text(list));
     }
 }
+
+// The service's annotation and SQL text helpers, called as its providers call them.
+public class ImageServiceHelperTests
+{
+    // IDs unique but not rising through the list, as after a z-order change: the largest is 5.
+    [Fact]
+    public void LargestMarkIdIsFoundInAnyOrder()
+    {
+        var marks = new System.Collections.Generic.List<ImageGear.ART.XML.ImGearARTMarkObjectXML>
+        {
+            new ImageGear.ART.XML.ImGearARTMarkObjectXML { ID = 5 },
+            new ImageGear.ART.XML.ImGearARTMarkObjectXML { ID = 2 },
+        };
+        Assert.Equal(5, A.EFE.M(marks));
+    }
+
+    // A new document grown to page 2 keeps pages 0 and 1, so the page saved stays the third.
+    [Fact]
+    public void ANewDocumentGrownToAPageHasEveryPageBeforeIt()
+    {
+        ImageGear.ART.XML.ImGearARTDocumentXML document = null;
+        A.EFE.I(ref document, 2);
+        Assert.Equal(3, document.ARTPage.Length);
+        Assert.NotNull(document.ARTPage[0]);
+        Assert.NotNull(document.ARTPage[1]);
+    }
+
+    // A SQL text rule whose replacement holds its term is applied once and ends.
+    [Fact]
+    public void ALiteralRuleWhoseReplacementHoldsItsTermEnds()
+    {
+        var rule = new ImageGear.Web.Services.Helpers.SearchReplace().Add("Images", "dbo.Images");
+        var apply = System.Threading.Tasks.Task.Run(() => rule.Apply("SELECT Data FROM Images WHERE Id = @id"));
+        Assert.True(apply.Wait(TimeSpan.FromSeconds(10)), "Apply did not end");
+        Assert.Equal("SELECT Data FROM dbo.Images WHERE Id = @id", apply.Result);
+    }
+}
