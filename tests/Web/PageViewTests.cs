@@ -26,6 +26,21 @@ public sealed class PageViewSite : ImageServiceHost
             "<asp:ScriptManager ID=\"scripts\" runat=\"server\" />\n" +
             "<ig:PageView ID=\"view\" runat=\"server\" DocumentIdentifier=\"blue.bmp\" Width=\"400px\" Height=\"300px\" />\n" +
             "</form></body></html>\n");
+        // an ImGearThumbnailList bound page by page to one page of blue.bmp
+        File.WriteAllText(Path.Combine(site, "Thumbnails.aspx"),
+            "<%@ Page Language=\"C#\" %>\n" +
+            "<%@ Register Assembly=\"ImageGear.Web\" Namespace=\"ImageGear.Web.UI\" TagPrefix=\"ig\" %>\n" +
+            "<script runat=\"server\">\n" +
+            "protected void Page_Load(object sender, EventArgs e) {\n" +
+            "  list.DataSource = new[] { new { Doc = \"blue.bmp\", Page = \"0\" } };\n" +
+            "  list.DataBind();\n" +
+            "}\n" +
+            "</script>\n" +
+            "<html><head runat=\"server\"><title>Thumbnails</title></head><body>\n" +
+            "<form id=\"form1\" runat=\"server\">\n" +
+            "<asp:ScriptManager ID=\"scripts\" runat=\"server\" />\n" +
+            "<ig:ImGearThumbnailList ID=\"list\" runat=\"server\" DataBindingType=\"Page\" DocumentIdentifierField=\"Doc\" PageNumberField=\"Page\" />\n" +
+            "</form></body></html>\n");
     }
 }
 
@@ -66,5 +81,17 @@ public class PageViewTests : IClassFixture<PageViewSite>
         Assert.Equal(new byte[] { 0xFF, 0xD8 }, body.Take(2));
         using (var image = Image.FromStream(new MemoryStream(body)))
             Assert.Equal(new Size(40, 30), image.Size);
+    }
+
+    // bound page by page: the list's script hands the client the page in one setDocuments([...]) call
+    [Fact]
+    public void ThumbnailListBoundByPageStartsItsDocuments()
+    {
+        HttpStatusCode status = site.SendTo(site.SiteUrl + "Thumbnails.aspx", "GET", null, null, out byte[] body);
+        string page = Encoding.UTF8.GetString(body);
+        Assert.True(status == HttpStatusCode.OK, status + ": " + page);
+
+        Assert.Contains("documents : setDocuments([{documentIdentifier: 'blue.bmp'", page);
+        Assert.Contains(", pageNumber: 0 ", page);
     }
 }
