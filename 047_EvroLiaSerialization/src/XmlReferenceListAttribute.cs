@@ -42,7 +42,7 @@ namespace EvroLia.Serialization {
                 else {
                     identifierString.Append(' ');
                 }
-                int index = writer.GetIdentifier(listItem);
+                int index = listItem == null ? -1 : writer.GetIdentifier(listItem);
                 identifierString.Append(index);
             }
 			writer.Writer.WriteString(identifierString.ToString());
