@@ -75,6 +75,25 @@ public class SerializationTests
     }
 
     [Fact]
+    public void NullAttributeAndNullListItemsAreLeftOut()
+    {
+        var s0 = new TestShelf { Label = null, Mark = 'x' };
+        var library = new TestLibrary
+        {
+            Name = null,
+            Shelves = new List<TestShelf> { s0, null },
+            Picks = new List<TestShelf> { null, s0 },
+        };
+
+        var read = (TestLibrary)XmlStore.FromString(XmlStore.ToString(library), typeof(TestLibrary));
+
+        Assert.Null(read.Name);
+        Assert.Null(Assert.Single(read.Shelves).Label);
+        Assert.Null(read.Picks[0]);
+        Assert.Same(read.Shelves[0], read.Picks[1]);
+    }
+
+    [Fact]
     public void UnknownMemberElementIsRefused()
     {
         XmlStore.RegisterType(typeof(TestLibrary));
