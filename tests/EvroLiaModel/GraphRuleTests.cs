@@ -83,12 +83,12 @@ public class GraphRuleTests
         var beamBack = new BeamSearch_ReferenceBased<CharacterProposal, int, AverageConfidence<CharacterProposal>>(5, back);
         Assert.Equal(HintType.StartNodeNotFoundOrNotExisting, Assert.Throws<Hint>(() => beamBack.FindPaths()).TypeOfHint);
 
-        // The end node is never reached: the reference based Viterbi finds no entry for it, the
-        // index based one hands out a null path.
+        // The end node is never reached: both Viterbi searches hand out a null path.
         var deadEnd = new DirectedGraph_ReferenceBased_WithNodeList<CharacterProposal, int>();
         deadEnd.InsertNodeAfter(P('z', 10), deadEnd.Start);
         var viterbi = new ViterbiBreadthFirstSearch_ReferenceBased<CharacterProposal, int, AverageConfidence<CharacterProposal>>(deadEnd);
-        Assert.Throws<KeyNotFoundException>(() => viterbi.FindPaths());
+        viterbi.FindPaths();
+        Assert.Null(viterbi.GetResultPaths().Single());
 
         var indexed = new DirectedGraph_IndexBased<CharacterProposal, int>();
         indexed.AddEdge(0, indexed.AddNode(P('z', 10), 0));
