@@ -120,6 +120,27 @@ public class ControlCenterTests
     }
 
     [Fact]
+    public void Serialization_of_the_input_page_passes_over_a_photo_block()
+    {
+        string dir = Path.Combine(Path.GetTempPath(), "EvroLiaPipelineTests-" + System.Guid.NewGuid().ToString("N"));
+        Directory.CreateDirectory(dir);
+        try
+        {
+            string file = Path.Combine(dir, "run");
+            ResultCenter resultCenter = Host.Create("Hel1o", "Hello", ProcessingMode.OcrFromImage, 1, file);
+            new PhotoBlock(new IntParallelogram(1000, 1000, 1500, 1000, 1000, 1500), resultCenter.Document.Pages[0]);
+
+            new DocumentProcessingStrategy1(resultCenter).ProcessWholeDocument();
+
+            Assert.Contains("Character", File.ReadAllText(file + ".IcrPage.xml"));
+        }
+        finally
+        {
+            Directory.Delete(dir, true);
+        }
+    }
+
+    [Fact]
     public void Serialization_mode_all_writes_input_page_and_output()
     {
         string dir = Path.Combine(Path.GetTempPath(), "EvroLiaPipelineTests-" + System.Guid.NewGuid().ToString("N"));
