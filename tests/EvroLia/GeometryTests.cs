@@ -141,4 +141,77 @@ public class GeometryTests
         Assert.Equal(-3, Constants.DoubleToInt(-2.5));
         Assert.Equal(3, Constants.DoubleToInt(2.5));
     }
+
+    [Fact]
+    public void RectifyOfAnAcuteParallelogramGivesARectangle()
+    {
+        var rectified = new DoubleParallelogram(0, 0, 10, 0, 3, 4).Rectify();
+        Assert.Equal(0.0, DoubleVector2D.ScalarMultiply(rectified.E1, rectified.E2), 9);
+    }
+
+    [Fact]
+    public void SurroundingRectangleInLocalSystemTakesTheFourthCorner()
+    {
+        var frame = new DoubleParallelogram(0, 0, 10, 0, 0, 10);
+        var diamond = new DoubleParallelogram(5, 0, 10, 5, 0, 5);
+        Assert.Equal(10.0, frame.GetSurroundingRectangleInLocalReferenceSystem(diamond).Bottom, 9);
+    }
+
+    [Fact]
+    public void ShapeInsideAnotherSharingAnEdgeIsThisInOther()
+    {
+        var inner = new DoubleParallelogram(0, 2, 5, 2, 0, 8);
+        Assert.Equal(RelativePosition.ThisInOther, inner.GetRelativePosition(new DoubleParaxialRectangle(0, 10, 0, 10), out PositionInformation info));
+    }
+
+    [Fact]
+    public void ParaxialRectangleFromATurnedParallelogramKeepsItsExtents()
+    {
+        // orientation 90: E1 points down, E2 to the left
+        var r = new DoubleParaxialRectangle(new DoubleParallelogram(10, 0, 10, 10, 0, 0));
+        Assert.Equal("0 10 0 10", $"{r.Left} {r.Right} {r.Top} {r.Bottom}");
+    }
+
+    [Fact]
+    public void QuadtreeTakesMoreCoincidentPointsThanItsCapacity()
+    {
+        var points = new List<DoubleVector2D>();
+        for (int i = 0; i < 8; i++)
+            points.Add(new DoubleVector2D(1, 1));
+        var tree = new DoublePointQuadtree(new DoubleVector2D(5, 5), 5, 5, points);
+        var found = new List<DoubleVector2D>();
+        tree.FindAllPointsInsideWindow(new DoubleParaxialRectangle(0, 2, 0, 2), false, ref found);
+        Assert.Equal(8, found.Count);
+    }
+
+    [Fact]
+    public void VectorsEqualWithinToleranceFindEachOtherInAHashSet()
+    {
+        var set = new HashSet<DoubleVector2D> { new DoubleVector2D(0.1 + 0.2, 1) };
+        Assert.Contains(new DoubleVector2D(0.3, 1), set);
+    }
+
+    [Fact]
+    public void IntParaxialRectanglesOverlapWhenOnlyTheTopRightCornerIsInside()
+    {
+        var r = new IntParaxialRectangle(0, 10, 0, 10);
+        Assert.Equal(RelativePosition.PartialOverlap, r.GetRelativePosition(new IntParaxialRectangle(5, 15, -5, 10), out PositionInformation info));
+    }
+
+    [Fact]
+    public void IntRectangleWithItsFirstEdgeGoingUpRebuildsTheThirdCorner()
+    {
+        var r = new IntRectangle(new IntVector2D(0, 0), new IntVector2D(2, -2), new IntVector2D(2, 2));
+        Assert.Equal(new IntVector2D(2, 2), r.P2);
+    }
+
+    [Fact]
+    public void RegressionKeepsItsSlopeWhenTheFirstPointLiesOnTheMean()
+    {
+        var points = new List<IntVector2D> { new IntVector2D(0, 1), new IntVector2D(1, 0), new IntVector2D(2, 2) };
+        IntVector2D.LinearRegression(0, points, out double start, out double slope, true);
+        Assert.Equal(0.5, slope, 9);
+        IntVector2D.LinearRegression(0, points.ConvertAll(p => new IntVector2D(p.Y, p.X)), out start, out slope, false);
+        Assert.Equal(0.5, slope, 9);
+    }
 }
