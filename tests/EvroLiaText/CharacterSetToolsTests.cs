@@ -3,6 +3,7 @@ using System.Linq;
 using EvroLia.CharacterSetTools;
 using EvroLia.DocumentObjects;
 using EvroLia.Geometry;
+using EvroLia.PdfText;
 using Xunit;
 
 namespace Tests.EvroLiaText;
@@ -85,5 +86,48 @@ public class CharacterSetToolsTests
         Assert.True(InstallationIndependentFontFamilyCharSetChecker.SupportsCharacter('o', first.Proposals[0].FontProperties[0].FontFamily));
         Assert.Equal(new[] { 'o' }, second.Proposals.Select(p => p.Code).ToArray());
         Assert.True(third.IsTotalReject());
+    }
+
+    [Fact]
+    public void SetsReachingTheLastCodeUnitAreBuilt()
+    {
+        Assert.Equal(16, new CharacterSet('\ufff0', '\uffff').Count);
+        Assert.Equal(16, new CharacterSet(new CodeInterval('\ufff0', '\uffff')).Count);
+        Assert.Equal(16, new CharacterSet(new List<CodeInterval> { new CodeInterval('\ufff0', '\uffff') }).Count);
+    }
+
+    [Fact]
+    public void LowSingleQuoteIsSpelledAsAnApostropheInAscii()
+    {
+        Assert.Equal(new[] { '\'' }, CodeEquivalents.GetBestEquivalentFromCharSet('\u201a', new CharacterSet('\u0000', '\u007f')));
+    }
+
+    [Fact]
+    public void ThaiIsIncompatibleWithLatinInBothOrders()
+    {
+        Assert.False(UnicodeBlockTools.CompatibleBlock(UnicodeBlock.Thai, UnicodeBlock.BasicLatin));
+        Assert.False(UnicodeBlockTools.CompatibleBlock(UnicodeBlock.BasicLatin, UnicodeBlock.Thai));
+    }
+
+    [Fact]
+    public void ACharacterWithoutProposalsIsLeftAsItIs()
+    {
+        var segment = new TextLineSegment();
+        segment.AddChild(OcrCharacter(50, ('\uE012', 200)));
+        segment.AddChild(new Character(new IntParallelogram(62, 100, 12, 16, 0.0)));
+        new SuspiciousCodeReplacer(TextDocuments.English()).ProcessSuspiciousCodes(TextDocuments.DocumentOf(segment), false);
+        Assert.True(segment.Characters[0].IsTotalReject());
+        Assert.Empty(segment.Characters[1].Proposals);
+    }
+
+    [Fact]
+    public void ANarrowCharacterAfterAWideOneIsNoLigature()
+    {
+        var pdf = new PdfText();
+        pdf.AddCharacter('A', 50, 100, 12, 20, 0.0, FontFamily.Arial, FontStyle.Regular);
+        pdf.AddCharacter('i', 62, 100, 2, 20, 0.0, FontFamily.Arial, FontStyle.Regular);
+        pdf.AddCharacter('\n', 64, 100, 0, 20, 0.0, FontFamily.Arial, FontStyle.Regular);
+        var characters = TextDocuments.FirstSegment(TextDocuments.Page(pdf)).Characters;
+        Assert.Equal(new[] { 62, 64 }, characters.Select(c => c.Geometry.P1.X).ToArray());
     }
 }
