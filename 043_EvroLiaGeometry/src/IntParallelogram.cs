@@ -505,14 +505,15 @@ namespace EvroLia.Geometry
         }
 
         /// <summary>
-        /// Only the three stored corners of the input are transformed, not P3. For an input not
-        /// aligned with this box's axes, the result can miss the fourth corner.
+        /// All four corners of the input, including the derived P3, are transformed and taken into
+        /// the bounds.
         /// </summary>
         public DoubleParaxialRectangle GetSurroundingRectangleInLocalReferenceSystem(IntParallelogram inputParallelogram)
         {
             DoubleVector2D P0coordInLocalSystem = this.GetCoordinatesInLocalReferenceSystem(inputParallelogram.P0);
             DoubleVector2D P1coordInLocalSystem = this.GetCoordinatesInLocalReferenceSystem(inputParallelogram.P1);
             DoubleVector2D P2coordInLocalSystem = this.GetCoordinatesInLocalReferenceSystem(inputParallelogram.P2);
+            DoubleVector2D P3coordInLocalSystem = this.GetCoordinatesInLocalReferenceSystem(inputParallelogram.P3);
 
             double left, right, bottom, top;
             left = right = P0coordInLocalSystem.X;
@@ -527,6 +528,11 @@ namespace EvroLia.Geometry
             right = Constants.IsGreaterWithTolerance(P2coordInLocalSystem.X, right) ? P2coordInLocalSystem.X : right;
             bottom = Constants.IsLessWithTolerance(P2coordInLocalSystem.Y, bottom) ? P2coordInLocalSystem.Y : bottom;
             top = Constants.IsGreaterWithTolerance(P2coordInLocalSystem.Y, top) ? P2coordInLocalSystem.Y : top;
+
+            left = Constants.IsLessWithTolerance(P3coordInLocalSystem.X, left) ? P3coordInLocalSystem.X : left;
+            right = Constants.IsGreaterWithTolerance(P3coordInLocalSystem.X, right) ? P3coordInLocalSystem.X : right;
+            bottom = Constants.IsLessWithTolerance(P3coordInLocalSystem.Y, bottom) ? P3coordInLocalSystem.Y : bottom;
+            top = Constants.IsGreaterWithTolerance(P3coordInLocalSystem.Y, top) ? P3coordInLocalSystem.Y : top;
 
             return new DoubleParaxialRectangle(left, right, bottom, top);
         }
