@@ -50,9 +50,9 @@ namespace EvroLia.Geometry
 		}
 
 		/// <summary>
-		/// Takes Left from P0, Right and Top from P1 and Bottom from P2, so P0 and P1 must lie on
-		/// the top edge and P2 on the bottom edge. Only parallelograms for which IsParaxial returns
-		/// true are accepted; any other throws a Hint.
+		/// Takes the extremes of the corners, so every paraxial orientation gives Left below Right
+		/// and Top below Bottom. Only parallelograms for which IsParaxial returns true are
+		/// accepted; any other throws a Hint.
 		/// </summary>
 		public IntParaxialRectangle(IntParallelogram other)
 		{
@@ -60,10 +60,10 @@ namespace EvroLia.Geometry
 			{
 				throw new Hint(HintType.PARALLELOGRAM_NOT_ORDERED_COUNTERCLOCKWISE);
 			}
-			_left = other.P0.X;
-			_right = other.P1.X;
-			_top = other.P1.Y;
-			_bottom = other.P2.Y;
+			_left = other.Left;
+			_right = other.Right;
+			_top = other.Top;
+			_bottom = other.Bottom;
 		}
 
 		/// <summary>
@@ -78,10 +78,10 @@ namespace EvroLia.Geometry
 				throw new Hint(HintType.PARALLELOGRAM_NOT_ORDERED_COUNTERCLOCKWISE);
 			}
 
-			_left = parallelogram.P0.X;
-			_right = parallelogram.P1.X;
-			_top = parallelogram.P1.Y;
-			_bottom = parallelogram.P2.Y;
+			_left = parallelogram.Left;
+			_right = parallelogram.Right;
+			_top = parallelogram.Top;
+			_bottom = parallelogram.Bottom;
 		}
 
 		public override string ToString()
