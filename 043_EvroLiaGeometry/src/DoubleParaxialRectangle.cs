@@ -391,6 +391,13 @@ namespace EvroLia.Geometry
                 relPos = RelativePosition.OtherInThis;
             }
             else if (
+                (info.OtherEnclosesThisCorner[(int)Corners.TopLeft] || info.ThisCornerOnBoundaryOfOther[(int)Corners.TopLeft])
+                && (info.OtherEnclosesThisCorner[(int)Corners.TopRight] || info.ThisCornerOnBoundaryOfOther[(int)Corners.TopRight])
+                && (info.OtherEnclosesThisCorner[(int)Corners.BottomLeft] || info.ThisCornerOnBoundaryOfOther[(int)Corners.BottomLeft])
+                && (info.OtherEnclosesThisCorner[(int)Corners.BottomRight] || info.ThisCornerOnBoundaryOfOther[(int)Corners.BottomRight])
+                )
+                relPos = RelativePosition.ThisInOther;
+            else if (
                 info.OtherEnclosesThisCorner[(int)Corners.TopLeft]
                 || info.OtherEnclosesThisCorner[(int)Corners.TopRight]
                 || info.OtherEnclosesThisCorner[(int)Corners.BottomLeft]
