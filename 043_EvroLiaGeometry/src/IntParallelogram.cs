@@ -1090,6 +1090,11 @@ namespace EvroLia.Geometry
             {
                 relPos = RelativePosition.OtherInThis;
             }
+            else if ((info.OtherEnclosesThisCorner[0] || info.ThisCornerOnBoundaryOfOther[0]) && (info.OtherEnclosesThisCorner[1] || info.ThisCornerOnBoundaryOfOther[1]) &&
+                     (info.OtherEnclosesThisCorner[2] || info.ThisCornerOnBoundaryOfOther[2]) && (info.OtherEnclosesThisCorner[3] || info.ThisCornerOnBoundaryOfOther[3]))
+            {
+                relPos = RelativePosition.ThisInOther;
+            }
             else if (info.OtherEnclosesThisCorner[0] || info.OtherEnclosesThisCorner[1] || info.OtherEnclosesThisCorner[2] || info.OtherEnclosesThisCorner[3] ||
                      info.ThisEnclosesOtherCorner[0] || info.ThisEnclosesOtherCorner[1] || info.ThisEnclosesOtherCorner[2] || info.ThisEnclosesOtherCorner[3])
             {
