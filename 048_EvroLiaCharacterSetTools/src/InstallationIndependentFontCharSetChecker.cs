@@ -1197,10 +1197,10 @@ namespace EvroLia.CharacterSetTools
         #region Utility methods
 
         /// <summary>
-        /// Limits the types read from the reference file to collections, primitives and types
-        /// from the assembly that defines CharacterSet.
+        /// Limits the types read from the reference files to collections, primitives and types
+        /// from the assemblies that define CharacterSet and FontFamily.
         /// </summary>
-        private sealed class FontCharSetBinder : SerializationBinder
+        internal sealed class FontCharSetBinder : SerializationBinder
         {
             public override Type BindToType(string assemblyName, string typeName)
             {
@@ -1220,6 +1220,7 @@ namespace EvroLia.CharacterSetTools
                     return false;
                 return type.IsPrimitive || type == typeof(string)
                     || type.Assembly == typeof(CharacterSet).Assembly
+                    || type.Assembly == typeof(FontFamily).Assembly
                     || type.Namespace == "System.Collections"
                     || type.Namespace == "System.Collections.Generic";
             }

@@ -17,6 +17,7 @@ namespace EvroLia.CharacterSetTools
               { FileStream fs = new FileStream(_charSetFile, FileMode.Open, FileAccess.Read);
                 _referenceFileLoaded = true;
                 BinaryFormatter binFormatter = new BinaryFormatter();
+                binFormatter.Binder = new InstallationIndependentFontCharSetChecker.FontCharSetBinder();
                 fs.Position = 0;
                 // The file holds one serialized Dictionary keyed by font family; a file written
                 // with different FontFamily or CharacterSet types will not cast here.
