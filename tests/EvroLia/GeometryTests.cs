@@ -214,4 +214,19 @@ public class GeometryTests
         IntVector2D.LinearRegression(0, points.ConvertAll(p => new IntVector2D(p.Y, p.X)), out start, out slope, false);
         Assert.Equal(0.5, slope, 9);
     }
+
+    [Fact]
+    public void TwinShapesInsideAnotherSharingAnEdgeAreThisInOther()
+    {
+        Assert.Equal(RelativePosition.ThisInOther, new DoubleParaxialRectangle(0, 5, 2, 8).GetRelativePosition(new DoubleParaxialRectangle(0, 10, 0, 10), out PositionInformation info));
+        Assert.Equal(RelativePosition.ThisInOther, new IntParaxialRectangle(0, 5, 2, 8).GetRelativePosition(new IntParaxialRectangle(0, 10, 0, 10), out info));
+        Assert.Equal(RelativePosition.ThisInOther, new IntParallelogram(0, 2, 5, 2, 0, 8).GetRelativePosition(new IntParallelogram(0, 0, 10, 0, 0, 10), out info));
+    }
+
+    [Fact]
+    public void IntParaxialRectangleFromATurnedParallelogramKeepsItsExtents()
+    {
+        var r = new IntParaxialRectangle(new IntVector2D(10, 0), new IntVector2D(10, 10), new IntVector2D(0, 0));
+        Assert.Equal("0 10 0 10", $"{r.Left} {r.Right} {r.Top} {r.Bottom}");
+    }
 }
