@@ -232,7 +232,7 @@ namespace A
 
       private static class NativeMethods
       {
-        [DllImport("kernel32.dll", EntryPoint = "LoadLibrary")]
+        [DllImport("kernel32.dll", EntryPoint = "LoadLibrary", CharSet = CharSet.Unicode)]
         public static extern IntPtr LoadLibrary(string fileName);
 
         [DllImport("kernel32.dll", EntryPoint = "FreeLibrary", SetLastError = true)]
