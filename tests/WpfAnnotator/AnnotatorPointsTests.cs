@@ -36,4 +36,15 @@ public class AnnotatorPointsTests
         A.EJE far = Collect(0, 0, 10, 0, 10, 10, 0, 10, 5, 5);
         Assert.False(far.L(5, 5, 2, 10, ref mark, ImGearARTMarkType.Polyline));
     }
+
+    // a square loop of side 10 drawn far along the mark from its first point: its own area (100, perimeter^2/area
+    // about 15) decides, not the fan back to point 0
+    [Fact]
+    public void ALoopDrawnFarFromTheFirstPointClosesOnItsOwnArea()
+    {
+        ImGearARTMark mark = null;
+        A.EJE points = Collect(-1000, 0, 100, 0, 110, 0, 110, 10, 100, 10, 100, 1);
+        Assert.True(points.L(100, 1, 2, 12, ref mark, ImGearARTMarkType.Polyline));
+        Assert.Equal(new[] { new ImGearPoint(-1000, 0), new ImGearPoint(100, 0) }, points.G);
+    }
 }
