@@ -69,4 +69,75 @@ public class OcrTests
             Assert.Equal(0, stream.Length);
         }
     }
+
+    private static ImGearRasterPage GreyPage(int width, int height, int grey)
+    {
+        ImGearRasterPage page = new ImGearRasterPage(width, height, new ImGearColorSpace(ImGearColorSpaceIDs.I), new[] { 8 }, true);
+        ImGearPixel pixel = new ImGearPixel(1, 8);
+        pixel[0] = grey;
+        for (int y = 0; y < height; y++)
+            for (int x = 0; x < width; x++)
+                page.DIB.UpdatePixelFrom(x, y, pixel);
+        return page;
+    }
+
+    // a page (one tile) of two greys, the darker one the majority: the dark background turns white, the light
+    // dots black
+    [Fact]
+    public void Binarizing_a_two_grey_tile_with_a_dark_majority_keeps_the_minority_as_black()
+    {
+        ImGearRasterPage page = GreyPage(16, 16, 50);
+        ImGearPixel light = new ImGearPixel(1, 8);
+        light[0] = 200;
+        for (int y = 0; y < 16; y++)
+            for (int x = 0; x < 16; x++)
+                if ((x + y) % 4 == 0)
+                    page.DIB.UpdatePixelFrom(x, y, light);
+
+        new A.ATD().A(page);
+
+        Assert.Equal(1, page.DIB.BitDepth);
+        Assert.Equal(0, page.DIB.GetPixelCopy(0, 0)[0]);
+        Assert.Equal(0, page.DIB.GetPixelCopy(7, 9)[0]);
+        Assert.Equal(1, page.DIB.GetPixelCopy(1, 0)[0]);
+    }
+
+    // clearing an area that runs past the page clears the part on the page, up to its last row and column
+    [Fact]
+    public void Clearing_an_area_past_the_page_edges_clears_the_part_on_the_page()
+    {
+        ImGearRasterPage page = GreyPage(10, 6, 100);
+
+        new A.ATD().P(page, new ImGearRectangle(5, 2, 20, 20));
+
+        Assert.Equal(0, page.DIB.GetPixelCopy(5, 2)[0]);
+        Assert.Equal(0, page.DIB.GetPixelCopy(9, 5)[0]);
+        Assert.Equal(100, page.DIB.GetPixelCopy(4, 5)[0]);
+        Assert.Equal(100, page.DIB.GetPixelCopy(9, 1)[0]);
+    }
+
+    // the whole-page inversion reaches the last row and column
+    [Fact]
+    public void Inverting_the_whole_page_inverts_its_last_row_and_column()
+    {
+        ImGearRasterPage page = GreyPage(10, 6, 100);
+
+        new A.ATD().T(page);
+
+        Assert.Equal(155, page.DIB.GetPixelCopy(0, 0)[0]);
+        Assert.Equal(155, page.DIB.GetPixelCopy(9, 5)[0]);
+    }
+
+    // comma-separated text output: each field is quoted once, an inner quote doubled and nothing lost
+    [Fact]
+    public void Comma_separated_text_is_quoted_and_inner_quotes_are_doubled()
+    {
+        System.Reflection.MethodInfo write = typeof(A.KUD).GetMethod("WriteCommaSeparated", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static);
+        foreach (string[] pair in new[] { new[] { "plain text", "\"plain text\"" }, new[] { "say \"hi\"", "\"say \"\"hi\"\"\"" } })
+        {
+            StringWriter writer = new StringWriter();
+            write.Invoke(null, new object[] { writer, pair[0] });
+            Assert.Equal(pair[1], writer.ToString());
+        }
+    }
 }
