@@ -23,7 +23,7 @@ namespace ImageGear.Windows.Controls
 
         /// <summary>
         /// Loads ZoomIn.cur from this assembly's resources through a pack URI built from the
-        /// assembly's full name. Construction throws if the resource is absent or no Application is
+        /// assembly's short name. Construction throws if the resource is absent or no Application is
         /// running.
         /// </summary>
         public ImGearZoomInSettings() 
@@ -32,7 +32,7 @@ namespace ImageGear.Windows.Controls
 			// The stream is handed straight to the Cursor. The registered default for Cursor is
 			// null, so this line is what gives the tool its shape.
 			System.Windows.Input.Cursor cursor = new 
-            System.Windows.Input.Cursor(System.Windows.Application.GetResourceStream(new System.Uri("pack://application:,,,/" + assembly + ";component/Cursors/ZoomIn.cur")).Stream); 
+            System.Windows.Input.Cursor(System.Windows.Application.GetResourceStream(new System.Uri("pack://application:,,,/" + assembly.GetName().Name + ";component/Cursors/ZoomIn.cur")).Stream); 
             Cursor = cursor; 
         }
 
