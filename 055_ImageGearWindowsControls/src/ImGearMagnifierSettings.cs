@@ -7,7 +7,7 @@ namespace ImageGear.Windows.Controls
     public class ImGearMagnifierSettings : System.Windows.DependencyObject 
     {
         /// <summary>
-        /// Loads Magnifier.cur through a pack URI built from the executing assembly's full name. It
+        /// Loads Magnifier.cur through a pack URI built from the executing assembly's short name. It
         /// needs a running Application and the embedded resource, and throws otherwise.
         /// </summary>
         public ImGearMagnifierSettings() 
@@ -16,7 +16,7 @@ namespace ImageGear.Windows.Controls
 			// Assigning here is the only source of a cursor, because CursorProperty is registered
 			// with no default.
 			System.Windows.Input.Cursor cursor = new 
-            System.Windows.Input.Cursor(System.Windows.Application.GetResourceStream(new System.Uri("pack://application:,,,/" + assembly + ";component/Cursors/Magnifier.cur")).Stream); 
+            System.Windows.Input.Cursor(System.Windows.Application.GetResourceStream(new System.Uri("pack://application:,,,/" + assembly.GetName().Name + ";component/Cursors/Magnifier.cur")).Stream); 
             Cursor = cursor; 
         }
 
