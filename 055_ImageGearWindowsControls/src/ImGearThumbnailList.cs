@@ -1144,7 +1144,7 @@ namespace ImageGear.Windows.Controls
             }
             else
             {
-              lock (page)
+              lock (page.Source)
               {
                 if (list.ARTPageCache.ContainsKey(page))
                 {
