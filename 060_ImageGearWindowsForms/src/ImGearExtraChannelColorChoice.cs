@@ -544,6 +544,8 @@ namespace ImageGear.Windows.Forms
 		{
 			e.DrawBackground(); 
 			int VisibleItem = e.Index;
+			if (VisibleItem < 0)
+				return;
 			ImGearPixel pixel = ImGearColorBooks.GetByIndex(comboBoxColorbook.SelectedIndex).Colors[VisibleItem].GetColorValueCopy();
 			ImGearColorSpace colorSpace = ImGearColorBooks.GetByIndex(comboBoxColorbook.SelectedIndex).Colors[VisibleItem].ColorSpace;
 			// convert color to RGB
