@@ -471,9 +471,10 @@ namespace ImageGear.Windows.Forms
 						// Before Vista, repaints the area under the frame widened by 4 pixels per
 						// side; AfterDrawEvent then redraws the popup.
 						int padding = 8;
+						Rectangle clientRect = sourceView.RectangleToClient(rect);
 						sourceView.Update(new ImGearRectangle(
-							rect.Left - padding / 2,
-							rect.Top - padding / 2,
+							clientRect.Left - padding / 2,
+							clientRect.Top - padding / 2,
 							rect.Width + padding, rect.Height + padding));
 					}
 				}
