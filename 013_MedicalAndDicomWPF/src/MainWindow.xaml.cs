@@ -424,13 +424,14 @@ namespace MedicalAndDicom_WPF
             {
                 try
                 {
-                    // Dispose the IGDocument if it not NULL.
+                    ImGearDocument newDocument = ImGearFileFormats.LoadDocument(inputFileStream);
+                    // Dispose the IGDocument if it not NULL, once the new one has loaded.
                     if (igDocument != null)
                     {
                         igDocument.Dispose();
                     }
 
-                    igDocument = ImGearFileFormats.LoadDocument(inputFileStream);
+                    igDocument = newDocument;
                     igPage = igDocument.Pages[firstPage];
 
                     // If the loaded formats had any annotations on them, a non-null ART Page would be returned
