@@ -67,4 +67,15 @@ public class TWAINAcquireTests
             Assert.Equal("TWAIN_FAILURE", e.ErrorCode.ToString());
         }
     }
+
+    // a source's own (custom) values of a capability start at 0x8000, past Int16
+    [Fact]
+    public void OneValue_KeepsASourcesCustomPixelType()
+    {
+        using (ImGearCapOneValue cap = new ImGearCapOneValue(ImGearCapabilities.ICAP_PIXELTYPE))
+        {
+            cap.Value = 0x8000;
+            Assert.Equal((object)0x8000L, cap.Value);
+        }
+    }
 }
