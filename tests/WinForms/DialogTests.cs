@@ -63,6 +63,17 @@ public class DialogTests
     }
 
     [DisplayFact]
+    public void ConnectionDialogKeepsADirectDownloadOnOk()
+    {
+        ImGearRemoteFile file = new ImGearRemoteFile("http://localhost/page.tif") { UseImGearWebStream = false };
+        using (IGConnectionBox dialog = new IGConnectionBox(file))
+        {
+            typeof(Button).GetMethod("OnClick", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(Find<Button>(dialog, "okay"), new object[] { System.EventArgs.Empty });
+            Assert.False(file.UseImGearWebStream);
+        }
+    }
+
+    [DisplayFact]
     public void PageInfoDialogShowsSizeColourResolutionAndAPreview()
     {
         ImGearRasterPage page = WinFormsSamples.RgbPage(400, 200, 255, 0, 0);
