@@ -10,6 +10,7 @@ namespace A
   internal sealed class EQC : DQC
   {
     private ImGearPDFFixedMatrix imageMatrix;
+    private bool processingAllPages;
 
     #region Constructors
     public EQC()
@@ -74,13 +75,21 @@ namespace A
         return;
       }
 
-      // A negative page index means every page; each recursive call also rewrites the output
-      // intent and appends its own report entry.
+      // A negative page index means every page; the output intent and the report entry are
+      // then written once, after the last page, not by each page's call.
       if (pageIndex < 0)
       {
-        for (int index = 0; index < document.Pages.Count; index++)
+        processingAllPages = true;
+        try
         {
-          this.C(report, document, options, index);
+          for (int index = 0; index < document.Pages.Count; index++)
+          {
+            this.C(report, document, options, index);
+          }
+        }
+        finally
+        {
+          processingAllPages = false;
         }
       }
       else
@@ -193,6 +202,11 @@ namespace A
         page.SetContent();
 
         page.ReleaseContent();
+      }
+
+      if (processingAllPages)
+      {
+        return;
       }
 
       // ...finally add the output intent to the pdf
