@@ -11,6 +11,7 @@ namespace App.Pdf
     internal sealed partial class ColorSpaceConversionRule : ConversionRule
     {
         private ImGearPDFFixedMatrix imageMatrix;
+        private bool processingAllPages;
 
         private string GetColorSpaceName(ColorConversionOptions2 opts)
         {
@@ -44,11 +45,19 @@ namespace App.Pdf
             // Do all pages if a specific one wasn't given
             if (pageIndex < 0)
             {
-                // Each recursive call also rewrites the output intent and appends a child record,
-                // so a call with -1 adds one record per page.
-                for (int i = 0; i < document.Pages.Count; i++)
+                // The output intent and the child record are then written once, after the last
+                // page, not by each page's call.
+                processingAllPages = true;
+                try
                 {
-                    Apply(node, document, opts, i);
+                    for (int i = 0; i < document.Pages.Count; i++)
+                    {
+                        Apply(node, document, opts, i);
+                    }
+                }
+                finally
+                {
+                    processingAllPages = false;
                 }
             }
             else
@@ -154,10 +163,13 @@ namespace App.Pdf
                 page.ReleaseContent();
             }
 
+            if (processingAllPages)
+                return;
+
             // Add DestOutputProfile to the document
             PreflightReport report;
-            // Runs for every page call as well as the all-pages call; any existing output intent
-            // entry is removed first, so the catalog only ever holds the latest one.
+            // Any existing output intent entry is removed first, so the catalog only ever holds
+            // the latest one.
             using (ImGearPDFBasDict catalog = document.GetRoot())
             {
                 ImGearPDFAtom destOutputProfile = new ImGearPDFAtom(ResourceStrings.gs());
@@ -190,12 +202,16 @@ namespace App.Pdf
             // Set the value
             ImGearPDEImageCreateInfo colorStrip = new ImGearPDEImageCreateInfo();
             colorStrip.A = source;
-            // Colour values are converted only between the two RGB names; for any other pair the
-            // values are copied unchanged.
+            // Colour values are converted between the two names above and from either to gray;
+            // for any other pair the values are copied unchanged.
             if (comparer == ResourceStrings.BJ() && destSpaceName.String == ResourceStrings.BI())
                 colorStrip.A = this.ConvertColorValues(source, ImGearColorSpaceIDs.CMYK, ImGearColorSpaceIDs.RGB);
             else if (comparer == ResourceStrings.BI() && destSpaceName.String == ResourceStrings.BJ())
                 colorStrip.A = this.ConvertColorValues(source, ImGearColorSpaceIDs.RGB, ImGearColorSpaceIDs.CMYK);
+            else if (comparer == ResourceStrings.BJ() && destSpaceName.String == ResourceStrings.Bo())
+                colorStrip.A = this.ConvertColorValues(source, ImGearColorSpaceIDs.CMYK, ImGearColorSpaceIDs.GRAY);
+            else if (comparer == ResourceStrings.BI() && destSpaceName.String == ResourceStrings.Bo())
+                colorStrip.A = this.ConvertColorValues(source, ImGearColorSpaceIDs.RGB, ImGearColorSpaceIDs.GRAY);
             destColorSpec.Value = new ImGearPDEColorValue(colorStrip);
 
             return destColorSpec;
@@ -226,14 +242,17 @@ namespace App.Pdf
 
         public static byte[] Decompress(byte[] ar)
         {
-            // The output is a fixed 25,000,000-byte buffer filled by a single Read; the result
-            // length is always that size, whatever the real data length.
+            // The output is read into a 25,000,000-byte buffer until the data ends, and cut to the
+            // length read.
             byte[] decompressedData = new byte[25000000];
             using (MemoryStream input = new MemoryStream(ar))
             {
                 using (DeflateStream dstream = new DeflateStream(input, CompressionMode.Decompress))
                 {
-                    dstream.Read(decompressedData, 0, 25000000);
+                    int total = 0, read;
+                    while (total < 25000000 && (read = dstream.Read(decompressedData, total, 25000000 - total)) > 0)
+                        total += read;
+                    Array.Resize(ref decompressedData, total);
                 }
             }
             return decompressedData;
