@@ -350,10 +350,9 @@ namespace App.Pdf
 			int num = (iMGearPDEColorSpace != null) ? iMGearPDEColorSpace.ColorComponents : 1;
 			int num2 = num;
 			int num3 = attributes.BitsPerComponent;
-			// Single-component data below 8 bits is widened to one byte per pixel. Only 1-bit data
-			// is actually expanded; other depths pass through unchanged even though num3 becomes
-			// 8.
-			if (num3 < 8 && num == 1)
+			// Single-component 1-bit data is widened to one byte per pixel; 2- and 4-bit data keep
+			// their depth.
+			if (num3 == 1 && num == 1)
 			{
 				data = ExpandBitonalData(data, attributes, DecodeArray);
 				num3 = 8;
