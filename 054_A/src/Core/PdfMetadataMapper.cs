@@ -160,7 +160,14 @@ namespace Core
         {
             using (ImGearPDFDocument createPDFDotXMPDoc = new ImGearPDFDocument())
             {
-                pdfDocument.Metadata.Child = createPDFDotXMPDoc.Metadata.Child.Clone();
+                foreach (ImGearMetadataNode child in (createPDFDotXMPDoc.Metadata.Child as ImGearMetadataTree).Children)
+                {
+                    if (child is ImGearMetadataTree && child.Name == ResourceStrings.bf())
+                    {
+                        (pdfDocument.Metadata.Child as ImGearMetadataTree).Children.Add(child.Clone());
+                        break;
+                    }
+                }
             }
         }
 
