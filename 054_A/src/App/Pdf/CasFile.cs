@@ -157,7 +157,9 @@ namespace App.Pdf
 					ThrowNativeError(z);
 				}
 				// Only the bytes actually read are written, and s falls by that amount. A read
-				// that keeps returning 0 leaves s above zero and the loop never ends.
+				// that returns 0 ends the loop, as no further progress can be made.
+				if (x <= 0)
+					break;
 				t.Write(v, 0, x);
 				s -= x;
 			}
