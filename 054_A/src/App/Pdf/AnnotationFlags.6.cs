@@ -395,7 +395,7 @@ namespace App.Pdf
                 // The single-page output starts with a 612 x 792 page. The source page is then
                 // copied in at index 0, ahead of that page.
                 ImGearRectangle pageSize = new ImGearRectangle(612, 792);
-                PdfDocument output = PdfDocument.Create();
+                using PdfDocument output = PdfDocument.Create();
                 output.CreatePage(-1, (IImGearRectangle)pageSize).Dispose();
                 // The arguments copy exactly one page, this page's PageNumber, from the owning
                 // document.
@@ -431,7 +431,7 @@ namespace App.Pdf
         public void ExportPostScript(ImGearPSType type, ImGearPSLevel level, ImGearPDFTextEncoding encoding, global::Palettes.BinaryStream context)
         {
             ImGearRectangle pageSize = new ImGearRectangle(612, 792);
-            PdfDocument output = PdfDocument.Create();
+            using PdfDocument output = PdfDocument.Create();
             output.CreatePage(-1, (IImGearRectangle)pageSize).Dispose();
             output.InsertPages(0, Document, PageNumber, 1, ImGearPDF.ToUINT16(true));
             output.ExportPostScript(type, level, encoding, context);
