@@ -348,7 +348,7 @@ namespace A
                 // disposed at once, so it only serves to set up the temporary document.
                 ImGearRectangle nrc = new ImGearRectangle(612, 792);
 
-                CPC pdf = CPC.TE();
+                using CPC pdf = CPC.TE();
                 pdf.SX(-1, nrc).Dispose();
 
                 // Copies this page into the new document at index 0, then saves through the
@@ -385,7 +385,7 @@ namespace A
         {
             ImGearRectangle nrc = new ImGearRectangle(612, 792);
 
-            CPC pdf = CPC.TE();
+            using CPC pdf = CPC.TE();
             pdf.SX(-1, nrc).Dispose();
 
             pdf.KY(0, LAB, KAB, 1, true);
