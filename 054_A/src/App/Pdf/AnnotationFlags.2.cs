@@ -148,7 +148,7 @@ namespace App.Pdf
 
 									stream.Position = 0;
 									ImGearFileFormats.Detect(stream);
-									pData = stream.GetBuffer();
+									pData = stream.ToArray();
 								}
 							}
 							else if ( imageXML.FileName != null )
