@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Linq;
 using ImageGear.ART;
 using ImageGear.Core;
 using ImageGear.Formats;
@@ -175,6 +176,30 @@ public class PdfLibraryTests
 
                 document.SetInfo("Title", "form");
                 Assert.Equal("form", document.GetInfo("Title"));
+            }
+        }
+        finally
+        {
+            ImGearPDF.Terminate();
+        }
+    }
+
+    // a document's metadata without the PDF tree (the engine stand-in keeps none) gets it from a new document on
+    // the first property set, and keeps what else it holds
+    [Fact]
+    public void Setting_a_property_keeps_the_metadata_beside_the_PDF_tree()
+    {
+        ImGearPDF.Initialize();
+        try
+        {
+            using (ImGearPDFDocument document = new ImGearPDFDocument())
+            {
+                ImGearMetadataTree other = new ImGearMetadataTree(ImGearMetadataFormats.ImgTPDF, 13);
+                other.Name = "other";
+                ((ImGearMetadataTree)document.Metadata.Child).Children.Add(other);
+
+                document.SetInfo("Title", "form");
+                Assert.Contains(((ImGearMetadataTree)document.Metadata.Child).Children.Cast<ImGearMetadataNode>(), n => n.Name == "other");
             }
         }
         finally
