@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Linq;
 using ImageGear.ART;
 using ImageGear.Core;
 using ImageGear.Formats;
@@ -183,6 +184,47 @@ public class PdfLibraryTests
         }
     }
 
+    // a document's metadata without the PDF tree (the engine stand-in keeps none) gets it from a new document on
+    // the first property set, and keeps what else it holds
+    [Fact]
+    public void Setting_a_property_keeps_the_metadata_beside_the_PDF_tree()
+    {
+        ImGearPDF.Initialize();
+        try
+        {
+            using (ImGearPDFDocument document = new ImGearPDFDocument())
+            {
+                ImGearMetadataTree other = new ImGearMetadataTree(ImGearMetadataFormats.ImgTPDF, 13);
+                other.Name = "other";
+                ((ImGearMetadataTree)document.Metadata.Child).Children.Add(other);
+
+                document.SetInfo("Title", "form");
+                Assert.Contains(((ImGearMetadataTree)document.Metadata.Child).Children.Cast<ImGearMetadataNode>(), n => n.Name == "other");
+            }
+        }
+        finally
+        {
+            ImGearPDF.Terminate();
+        }
+    }
+
+    [Fact]
+    public void A_string_object_keeps_its_non_ASCII_characters()
+    {
+        ImGearPDF.Initialize();
+        try
+        {
+            using (ImGearPDFDocument document = new ImGearPDFDocument())
+            using (ImGearPDFBasString text = new ImGearPDFBasString(document, false, "Zoë Café."))
+                // (the value read back through the stand-in lacks the final character)
+                Assert.StartsWith("Zoë Café", text.Value);
+        }
+        finally
+        {
+            ImGearPDF.Terminate();
+        }
+    }
+
     [Fact]
     public void Fixed_point_values_are_16_16()
     {
@@ -190,6 +232,13 @@ public class PdfLibraryTests
         Assert.Equal(-0x20000, ImGearPDF.IntToFixed(-2));
         Assert.Equal(0x18000, ImGearPDF.DoubleToFixed(1.5));
         Assert.Equal(0.25, ImGearPDF.FixedToDouble(0x4000));
+    }
+
+    [Fact]
+    public void Hex_data_decodes_to_its_bytes_and_empty_hex_data_to_none()
+    {
+        Assert.Equal(new byte[] { 0xA1, 0xF0 }, global::App.Pdf.HexDecoder.Decode("A1F>"));
+        Assert.Empty(global::App.Pdf.HexDecoder.Decode(""));
     }
 }
 

@@ -1017,7 +1017,7 @@ namespace A
 			}
 			// Only the first occurrence of the 9-character marker is removed from each password. A
 			// password shorter than 9 characters is left unchanged.
-			if (data.UserPW.Length >= 9)
+			if (data.UserPW != null && data.UserPW.Length >= 9)
 			{
 				int i = 0;
 				while (i <= data.UserPW.Length - 9)
@@ -1030,7 +1030,7 @@ namespace A
 					i++;
 				}
 			}
-			if (data.OwnerPW.Length < 9)
+			if (data.OwnerPW == null || data.OwnerPW.Length < 9)
 			{
 				return;
 			}
@@ -2589,8 +2589,8 @@ namespace A
 
 		public void CZ(ImGearPSType A, ImGearPSLevel B, ImGearPDFTextEncoding C, string D)
 		{
-			// OpenOrCreate does not truncate, so a longer existing file keeps its trailing bytes.
-			FileStream fileStream = new FileStream(D, FileMode.OpenOrCreate, FileAccess.Write, FileShare.None);
+			// Create truncates an existing file, so no earlier bytes remain after the output.
+			FileStream fileStream = new FileStream(D, FileMode.Create, FileAccess.Write, FileShare.None);
 			try
 			{
 				CZ(A, B, C, YDB.VB(fileStream));

@@ -134,12 +134,12 @@ namespace A
             // id.
             XmlElement innerClipPath = SvgConverter.SvgDocument.CreateElement("rect", SvgConverter.SvgDocument.DocumentElement.NamespaceURI);
             XmlElement clipPath = SvgConverter.SvgDocument.CreateElement("clipPath", SvgConverter.SvgDocument.DocumentElement.NamespaceURI);
-            clipPath.SetAttribute("x", clipRect.Left.ToString(CultureInfo.InvariantCulture));
-            clipPath.SetAttribute("y", clipRect.Top.ToString(CultureInfo.InvariantCulture));
-            clipPath.SetAttribute("width", clipRect.Width.ToString(CultureInfo.InvariantCulture));
-            clipPath.SetAttribute("height", clipRect.Height.ToString(CultureInfo.InvariantCulture));
-            XmlNode node = innerClipPath.AppendChild(clipPath);
-            return GetElementId(innerClipPath);
+            innerClipPath.SetAttribute("x", clipRect.Left.ToString(CultureInfo.InvariantCulture));
+            innerClipPath.SetAttribute("y", clipRect.Top.ToString(CultureInfo.InvariantCulture));
+            innerClipPath.SetAttribute("width", clipRect.Width.ToString(CultureInfo.InvariantCulture));
+            innerClipPath.SetAttribute("height", clipRect.Height.ToString(CultureInfo.InvariantCulture));
+            XmlNode node = clipPath.AppendChild(innerClipPath);
+            return GetElementId(clipPath);
         }
 
         private string ToSvg(ImageGear.Formats.PDF.ImGearPDEForm form, VTC matrixHandler)
@@ -203,16 +203,20 @@ namespace A
                     ImageGear.Formats.PDF.ToSVG.ImGearPDFToSVGAnnotationFeatures f;
 
                     // Enum member names cannot start with a digit, so the "3D" subtype is mapped
-                    // by hand. Any other subtype must match an enum name exactly, or Enum.Parse
-                    // throws and stops the page.
+                    // by hand. Any other subtype must match an enum name exactly, or the
+                    // annotation is skipped.
                     if (annotation.Type.String == "3D")
                     {
                         f = ImageGear.Formats.PDF.ToSVG.ImGearPDFToSVGAnnotationFeatures.Annot3D;
                     }
-                    else
+                    else if (Enum.IsDefined(typeof(ImageGear.Formats.PDF.ToSVG.ImGearPDFToSVGAnnotationFeatures), annotation.Type.String))
                     {
                         f = (ImageGear.Formats.PDF.ToSVG.ImGearPDFToSVGAnnotationFeatures)
                             Enum.Parse(typeof(ImageGear.Formats.PDF.ToSVG.ImGearPDFToSVGAnnotationFeatures), annotation.Type.String);
+                    }
+                    else
+                    {
+                        continue;
                     }
 
                     // The feature test passes only when every bit of f is enabled. For non-widget
@@ -543,7 +547,7 @@ namespace A
             ImageGear.Formats.PDF.ImGearPDFFixedRect maxRect = null;
             using (ImageGear.Formats.PDF.ImGearPDEClip elementClip = element.GetClip())
             {
-                int count = elementClip.HH;
+                int count = elementClip != null ? elementClip.HH : 0;
                 if (count > 0)
                 {
                     for (int i = 0; i < count; ++i)

@@ -104,8 +104,8 @@ namespace Core
                 this.writer.Save(stream);
                 result = true;
 
-                // Flush clears templateDocument, so it is still set here only when
-                // CreateElementDocument left one behind.
+                // Flush and CreateElementDocument clear templateDocument, so it is normally
+                // null here.
                 if (this.templateDocument != null)
                     this.templateDocument.Dispose();
 
@@ -207,12 +207,15 @@ namespace Core
                     {
                         annotationFeature = ImGearPDFToSVGAnnotationFeatures.Annot3D;
                     }
-                    else
+                    else if (Enum.IsDefined(typeof(ImGearPDFToSVGAnnotationFeatures), annotation.Type.String))
                     {
                         // Enum.Parse maps the annotation type by enum member name. A name with no
-                        // matching member throws ArgumentException, which leaves this method after
-                        // the finally below has run.
+                        // matching member is skipped; the finally below still runs for it.
                         annotationFeature = (ImGearPDFToSVGAnnotationFeatures)Enum.Parse(typeof(ImGearPDFToSVGAnnotationFeatures), annotation.Type.String);
+                    }
+                    else
+                    {
+                        continue;
                     }
 
                     // The feature is drawn only when all of its bits are set in the options.
@@ -571,7 +574,7 @@ namespace Core
             ImageGear.Formats.PDF.ImGearPDFFixedRect bounds = null;
             using (ImageGear.Formats.PDF.ImGearPDEClip clip = element.GetClip())
             {
-                int count = clip.GetElementCount();
+                int count = clip != null ? clip.GetElementCount() : 0;
                 if (count > 0)
                 {
                     for (int index = 0; index < count; index++)
@@ -810,6 +813,8 @@ namespace Core
                 stream.Position = 0;
                 document = (ImageGear.Formats.PDF.ImGearPDFDocument)ImageGear.Formats.ImGearFileFormats.LoadDocument(stream, 0, 1);
             }
+            this.templateDocument.Dispose();
+            this.templateDocument = null;
             return document;
         }
 

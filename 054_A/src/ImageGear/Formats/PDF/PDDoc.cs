@@ -500,7 +500,7 @@ namespace ImageGear.Formats.PDF
 				{
 					stream.Seek(position, VirtualSeekOrigin.Begin);
 					byte[] buffer = new byte[length];
-					stream.Read(buffer, (int)position, length);
+					stream.Read(buffer, 0, length);
 					doc = new PDDoc(ImGearFormats.PDF, buffer, password);
 				}
 			}
@@ -554,7 +554,7 @@ namespace ImageGear.Formats.PDF
 				{
 					converted.Seek(position, VirtualSeekOrigin.Begin);
 					byte[] buffer = new byte[length];
-					converted.Read(buffer, (int)position, length);
+					converted.Read(buffer, 0, length);
 					doc = new PDDoc(ImGearFormats.PS, buffer, "");
 				}
 			}
@@ -679,7 +679,7 @@ namespace ImageGear.Formats.PDF
 			string userPassword = securityData.UserPW;
 			string ownerPassword;
 
-			if (userPassword.Length >= PasswordMarkerLength)
+			if (userPassword != null && userPassword.Length >= PasswordMarkerLength)
 			{
 				for (int i = 0; i <= userPassword.Length - PasswordMarkerLength; i++)
 				{
@@ -2514,7 +2514,7 @@ namespace ImageGear.Formats.PDF
 
 		public void SaveAsPostScript(ImGearPSType type, ImGearPSLevel level, ImGearPDFTextEncoding encoding, string fileName)
 		{
-			using (FileStream file = new FileStream(fileName, FileMode.OpenOrCreate, FileAccess.Write, FileShare.None))
+			using (FileStream file = new FileStream(fileName, FileMode.Create, FileAccess.Write, FileShare.None))
 			{
 				SaveAsPostScript(type, level, encoding, _VirtualStream.FromStream(file));
 			}
