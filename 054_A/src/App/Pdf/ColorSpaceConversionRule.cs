@@ -122,7 +122,7 @@ namespace App.Pdf
                                     finalData[0] = 0x78;
                                     finalData[1] = 0x9C;
                                     compressedData.CopyTo(finalData, 2);
-                                    uint adler = Adler32(imageData);
+                                    uint adler = global::App.Core.ZlibEngine.UpdateAdler(1, imageData, 0, imageData.Length);
                                     int tail = compressedData.Length + 2;
                                     finalData[tail] = (byte)(adler >> 24);
                                     finalData[tail + 1] = (byte)(adler >> 16);
@@ -215,17 +215,6 @@ namespace App.Pdf
             destColorSpec.Value = new ImGearPDEColorValue(colorStrip);
 
             return destColorSpec;
-        }
-
-        private static uint Adler32(byte[] data)
-        {
-            uint a = 1, b = 0;
-            foreach (byte d in data)
-            {
-                a = (a + d) % 65521;
-                b = (b + a) % 65521;
-            }
-            return (b << 16) | a;
         }
 
         private static byte[] Compress(byte[] ar)
