@@ -461,9 +461,9 @@ namespace ImageGear.Windows.Forms.Thumbnails
 						  (int)g.DpiX, (int)g.DpiY, ImGearInterpolationOptions.GetDefault(interpolation));
 					}
 					bitDepth = loadPage.DIB.BitDepth;
-					// Bit depth times pixel count. Example: a 1-bit 2550x3300 page gives
-					// 8,415,000.
-					imageSize = loadPage.DIB.BitDepth * loadPage.DIB.Width * loadPage.DIB.Height;
+					// Bit depth times pixel count, in bytes. Example: a 1-bit 2550x3300 page gives
+					// 1,051,875.
+					imageSize = (int)(((long)loadPage.DIB.BitDepth * loadPage.DIB.Width * loadPage.DIB.Height + 7) / 8);
 
 					g.Dispose();
 				}
