@@ -178,9 +178,9 @@ namespace A {
         headPoints[0] = openLeft[0];
         headPoints[1] = tip;
         headPoints[2] = openRight[0];
-        // The line is shortened to the open arrow's base so its end does not poke through the
-        // arrow tip.
-        tip = openBase[0];
+        // The line runs all the way to the open arrow's tip, so the unfilled head leaves no gap
+        // between the line end and the apex.
+        tip = headPoints[1];
         style = LineHead.LineHeadStyle.Open;
         break;
       case ImGearARTLineHeadType.OPEN:
