@@ -102,7 +102,7 @@ namespace A {
           byte red = buffer[j * 4];
           byte green = buffer[j * 4 + 1];
           byte blue = buffer[j * 4 + 2];
-          if (red == transparentColor.R && green == transparentColor.G && blue == transparentColor.B) {
+          if (blue == transparentColor.R && green == transparentColor.G && red == transparentColor.B) {
             buffer[j * 4] = 0;
             buffer[j * 4 + 1] = 0;
             buffer[j * 4 + 2] = 0;
@@ -128,6 +128,7 @@ namespace A {
       int bpp = source.Format.BitsPerPixel;
 
       int cb = bpp / 8;
+      bool rgbOrder = source.Format == PixelFormats.Rgb24;
 
       // For 24-bit sources the stride is padded to 4 bytes; for width 3 at 24 bits it is 12 bytes,
       // not 9.
@@ -145,20 +146,20 @@ namespace A {
         for (int j = 0; j < w; j++) {
           int js = j * cb;
           int jd = j * 4;
-          // Bytes are taken in memory order and written back in the same order. Bgr sources
-          // therefore keep their channels, and the comparison uses the first byte as R.
-          byte red = pixels[js];
+          // Channels are read according to the source byte order and written back in B,G,R,A
+          // order.
+          byte red = rgbOrder ? pixels[js] : pixels[js + 2];
           byte green = pixels[js + 1];
-          byte blue = pixels[js + 2];
+          byte blue = rgbOrder ? pixels[js + 2] : pixels[js];
           if (red == transparentColor.R && green == transparentColor.G && blue == transparentColor.B) {
             buffer[jd] = 0;
             buffer[jd + 1] = 0;
             buffer[jd + 2] = 0;
             buffer[jd + 3] = 0;
           } else {
-            buffer[jd] = red;
+            buffer[jd] = blue;
             buffer[jd + 1] = green;
-            buffer[jd + 2] = blue;
+            buffer[jd + 2] = red;
             buffer[jd + 3] = 255;
           }
         }
