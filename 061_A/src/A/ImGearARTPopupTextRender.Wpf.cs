@@ -55,6 +55,7 @@ namespace A
 				{
 					BitmapImage bitmapImage = new BitmapImage();
 					bitmapImage.BeginInit();
+					bitmapImage.CacheOption = BitmapCacheOption.OnLoad;
 					bitmapImage.StreamSource = stream;
 					bitmapImage.EndInit();
 					System.Windows.Controls.Image image = new System.Windows.Controls.Image();
