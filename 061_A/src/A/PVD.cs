@@ -708,7 +708,7 @@ namespace A
             }
             else
             {
-                if (view.IsMarkSelected && res != ImGearARTMarkHitTest.Handle)
+                if (view.IsMarkSelected && res == ImGearARTMarkHitTest.Mark)
                 {
                     return HitTestSelectionRectangle(text.Bounds, point, transaction);
                 }
