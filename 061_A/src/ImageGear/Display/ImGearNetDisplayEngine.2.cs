@@ -574,6 +574,11 @@ namespace ImageGear.Display
                 {
                     break;
                 }
+                // Stop before the scaled value or the multiplier would leave the int range.
+                if (Math.Max(value, 1.0) * multiplier * 10.0 > int.MaxValue)
+                {
+                    break;
+                }
             }
             // Throws after twenty powers of ten rather than returning a multiplier that would
             // overflow an int.
@@ -683,7 +688,7 @@ namespace ImageGear.Display
                     List<Color> colorTable = new List<Color>();
                     for (int i = 0; i < 256; i++)
                     {
-                        colorTable.Add(Color.FromRgb(dib[palOffset + i * 4], dib[palOffset + i * 4 + 1], dib[palOffset + i * 4 + 2]));
+                        colorTable.Add(Color.FromRgb(dib[palOffset + i * 4 + 2], dib[palOffset + i * 4 + 1], dib[palOffset + i * 4]));
                     }
                     palette = new BitmapPalette(colorTable);
                     format = PixelFormats.Indexed8;
