@@ -459,7 +459,7 @@ namespace ImageGear.Display
 
             while (stripRect.Bottom < bottom)
             {
-                stripRect.Offset(0, -stripHeight);
+                stripRect.Offset(0, stripHeight);
 
                 // The last strip is trimmed so that it does not run past the bottom of the
                 // rectangle. The stored strip height shrinks by the same amount.
