@@ -81,7 +81,7 @@ namespace ImageGear.Presentation
 
         public ART.ImGearARTMarkHitTest OnHitTest() 
         {
-            Point point = Routine.TightLoop.ToPoint(_drawContext.LogicalToDoublePhysical(this._point));
+            Point point = Routine.TightLoop.ToPoint(this._point);
             int left = this._mark.X;
             int top = this._mark.Y;
             int right = this._mark.X + this._mark.Width;
