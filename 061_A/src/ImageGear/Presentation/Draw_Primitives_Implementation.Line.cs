@@ -302,10 +302,9 @@ namespace ImageGear.Presentation
 
         public ART.ImGearARTMarkHitTest OnHitTest()
         {
-            Point testPoint = Routine.TightLoop.ToPoint(_drawContext.LogicalToDoublePhysical(this._point));
+            Point testPoint = Routine.TightLoop.ToPoint(this._point);
 
-            // Endpoints and width are taken in logical units while the test point is converted.
-            // This matches only when both use the same space.
+            // Endpoints and width are taken in logical units, the same space as the test point.
             Point p1 = Routine.TightLoop.ToPoint(_mark.StartPoint);
             Point p2 = Routine.TightLoop.ToPoint(_mark.EndPoint);
 
