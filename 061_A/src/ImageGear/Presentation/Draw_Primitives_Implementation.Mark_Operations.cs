@@ -317,7 +317,7 @@ namespace ImageGear.Presentation
     )
     {
       DrawGearContext PreScaleGearContext =
-        new PreScaledGearContext(control, PageDisplay, (ImGearARTPage)PageDisplay.ARTPage, drawContext, scale, marginsScale, capRadiusScale);
+        new PreScaledGearContext(control, PageDisplay, (ImGearARTPage)PageDisplay.InternalARTPage, drawContext, scale, marginsScale, capRadiusScale);
       DrawGearContext DirectGearContext = new DirectDrawGearContext(drawContext);
       DrawARTContext DirectDrawARTContext = new DisplayDrawARTContext(drawContext);
 
