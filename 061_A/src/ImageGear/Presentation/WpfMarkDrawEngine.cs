@@ -430,9 +430,9 @@ namespace ImageGear.Presentation
             }
             else
             {
-                // With IsmarkOnly any result other than a handle hit, including a miss, is
-                // replaced by the eight-handle test, so a miss can come back as Filled.
-                if (canvas.IsMarkSelected && result != ImGearARTMarkHitTest.HitMarkUnit)
+                // With IsmarkOnly a body hit on a selected text mark is refined by the
+                // eight-handle test; a miss stays a miss.
+                if (canvas.IsMarkSelected && result == ImGearARTMarkHitTest.Filled)
                 {
                     return HitTestARTMark((IImGearRectangle)((ImGearARTMark)markl).Bounds, pt, presentController);
                 }
