@@ -823,6 +823,12 @@ namespace EvroLia.DocumentObjects
 			FontStyle.Bold
 																						}
 																					},
+			{FontFamily.Meiryo, new List<FontStyle>
+																						{
+																						FontStyle.Regular,
+			FontStyle.Bold
+																						}
+																					},
 			{FontFamily.MicrosoftSansSerif, new List<FontStyle>
 																						{
 																						FontStyle.Regular
