@@ -290,11 +290,11 @@ namespace EvroLia.DocumentObjects
                     if (matchingFontStyle.Success)
                     {
                         FontStyle actualStyle = FontStyle.Unset;
-                        if (matchingFontStyle.Value == "ItWeb")
+                        if (string.Equals(matchingFontStyle.Value, "ItWeb", StringComparison.OrdinalIgnoreCase))
                         {
                             actualStyle = FontStyle.Italic;
                         }
-                        else if (matchingFontStyle.Value == "BdWeb")
+                        else if (string.Equals(matchingFontStyle.Value, "BdWeb", StringComparison.OrdinalIgnoreCase))
                         {
                             actualStyle = FontStyle.Bold;
                         }
