@@ -100,7 +100,7 @@ namespace EvroLia.DocumentObjects.Generic
             IDocumentObjectWithParent current = this as IDocumentObjectWithParent;
             while (current != null)
             {
-                if (current == otherDocObj)
+                if (current == otherDocObj || (current.Parent != null && current.Parent == otherDocObj))
                 {
                     hasAncestor = true;
                     break;
