@@ -266,7 +266,7 @@ namespace EvroLia.DocumentObjects
 				}
                 
 				// Leaving the scan with no split means the rest goes into the final segment.
-				if ( p == end_i + 1 )
+				if ( p > end_i )
                 {
 					break;
 				}
