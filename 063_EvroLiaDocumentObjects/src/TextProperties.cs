@@ -35,13 +35,13 @@ namespace EvroLia.DocumentObjects
         [XmlAddChildMethod]
         public void Add(ITextProperty textProperty)
         {
-            // This key leaves the style field (bits 32 to 47) empty, unlike GetOrAddTextProperty,
-            // so the two methods can build different keys for the same property.
+            // This key uses the same layout as GetOrAddTextProperty, so both methods build the same
+            // key for the same property.
             TextPropertyKey key = new TextPropertyKey();
             // Adding 360 shifts direction to a non-negative value before the cast truncates it.
             // For example, -90.0 becomes 270 and 45.7 becomes 405.
             short direction = (short)(textProperty.Direction + 360.0);
-            key.SizeDirFont = (((ulong)textProperty.FontFamilyStyle) << 48) | (((ulong)textProperty.FontSize) << 16) | (ulong)direction;
+            key.SizeDirFont = (((ulong)FontFamilyStyleHelper.ExtractFamily(textProperty.FontFamilyStyle)) << 48) | (((ulong)FontFamilyStyleHelper.ExtractStyle(textProperty.FontFamilyStyle)) << 32) | (((ulong)textProperty.FontSize) << 16) | (ulong)direction;
             // A duplicate key keeps the first registered instance, and the later one is dropped
             // without an error.
             if (!_Registry.ContainsKey(key))
