@@ -293,7 +293,7 @@ namespace EvroLia.DocumentObjects
                     points1.Add(p3);
                     points01.Add(p0);
                     points01.Add(p2);
-                    points2.Add(p2);
+                    points2.Add(p1);
                     points2.Add(p3);
                 }
 
