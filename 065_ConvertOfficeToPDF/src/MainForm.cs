@@ -103,15 +103,27 @@ namespace ConvertOfficeToPDF
 		}
 
 		/// <summary>
-		/// Runs only once both paths are set, since the button stays disabled until then. The input
-		/// stream is opened outside any try, so a missing or locked input file throws here instead
-		/// of reaching the message box.
+		/// Runs only once both paths are set, since the button stays disabled until then. A missing
+		/// or locked input file is reported in a message box.
 		/// </summary>
 		private void ConvertFileButtonClick(object sender, EventArgs e)
 		{
 
-            using (FileStream stream = new FileStream(InputFilePath.Text, FileMode.Open,
-						FileAccess.Read, FileShare.Read))
+            FileStream inputStream;
+            try
+            {
+                inputStream = new FileStream(InputFilePath.Text, FileMode.Open,
+						FileAccess.Read, FileShare.Read);
+            }
+            catch (IOException ex)
+            {
+                MessageBox.Show(String.Format(
+                    "Could not load file {0}. {1}", InputFilePath.Text, ex.Message),
+                    "", MessageBoxButtons.OK, MessageBoxIcon.Error);
+                return;
+            }
+
+            using (FileStream stream = inputStream)
 			{
 				try
 				{
