@@ -406,7 +406,7 @@ namespace A
 									break;
 
 								case 0x2:
-									Orientation = ImGearOrientationModes.LEFT_TOP;
+									Orientation = ImGearOrientationModes.LEFT_BOTTOM;
 									break;
 
 								case 0x3:
