@@ -752,7 +752,10 @@ namespace A {
                 ImGearMetadataNode levelNode = tree.Children.L(ImGearTIFTagIDs.BlackLevel);
                 if (((repeatNode != null) 
                             || (levelNode != null))) {
-                    short[] repeat = ((short[])(((ImGearMetadataLeaf)(repeatNode)).Data));
+                    short[] repeat = ((repeatNode != null) 
+                                ? ((short[])(((ImGearMetadataLeaf)(repeatNode)).Data)) : new short[] {
+                                1,
+                                1});
                     if ((repeat.Length < 2)) {
                         ImGearException.ThrowError(ImGearErrorCodes.XFTIFTagFrmameNotFound);
                     }
@@ -995,7 +998,7 @@ namespace A {
                 if ((rawTree == null)) {
                     rawTree = metadata;
                     this.KG = null;
-                    this.LG = null;
+                    this.LG = new HRB.ERB();
                 }
                 else {
                     this.KG = this.ReadColorCalibration(metadata);
