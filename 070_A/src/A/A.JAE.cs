@@ -129,7 +129,7 @@ namespace A
 				rowLookup[index]=(int)((y-offsetY)*zoom+0.5)%mapHeight;
 				y++;
 			}
-			scale/=(1<<map.BitsPerChannel);
+			scale/=(float)(1L<<map.BitsPerChannel);
 		}
 
 		public override ImGearDIB ProcessPixels()
@@ -221,7 +221,7 @@ namespace A
 					{
 						// Widened to long so that subtracting the unsigned midpoint cannot
 						// overflow.
-						level=(int)(((long)unsignedDwords[rowStart+mapChannels*column]-mapOffset)*scale);
+						level=((long)unsignedDwords[rowStart+mapChannels*column]-mapOffset)*scale;
 						// Unsigned differences wrap, and the unchecked cast turns them back into
 						// signed deltas.
 						dx=unchecked((int)(unsignedDwords[rowStart+mapChannels*right]-unsignedDwords[rowStart+mapChannels*left]));
