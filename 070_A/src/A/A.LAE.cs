@@ -158,7 +158,7 @@ namespace A
 
 		public static ImGearDIB NJ(ImGearDIB image, float amplitude, float[] xWave, float[] yWave, int xLength, int xPhase, int yLength, int yPhase, float factor, float angle, IImGearRectangle rect)
 		{
-			LAE lAE=new LAE(image,null,factor,null);
+			LAE lAE=new LAE(image,null,factor,rect);
 			lAE.MJ(amplitude,xWave,yWave,xLength,xPhase,yLength,yPhase,angle);
 			if (image is Annotations.Model.AlignedDib)
 			{
