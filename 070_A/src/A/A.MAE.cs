@@ -26,7 +26,7 @@ namespace A
 						{
 							if (ImGearRipplePattern.HorizontalShear.Equals(pattern) || ImGearRipplePattern.Radial.Equals(pattern))
 							{
-								LAE lAE=new LAE(image,null,factor,null);
+								LAE lAE=new LAE(image,null,factor,rect);
 								// Shear uses axis-aligned ramps, and Radial reuses the same ramps
 								// rotated by 45 degrees.
 								lAE.MJ(amplitude,CreateRamp(width,invert),CreateRamp(height,invert),width,0,height,0,(ImGearRipplePattern.HorizontalShear.Equals(pattern)?0:45));
