@@ -216,7 +216,7 @@ namespace A
 				int offset=(length-shift)*channels;
 				for (int i=0;i<shift;i++)
 				{
-					Array.Copy(source,0,target,offset,channels);
+					Array.Copy(source,(length-1)*channels,target,offset,channels);
 					offset+=channels;
 				}
 				break;
