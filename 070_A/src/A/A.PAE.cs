@@ -55,7 +55,7 @@ namespace A
 			WF.F(this.C,XF+2*YF,ZF,type,channels);
 			VF.F(this.C,XF,0,type,channels);
 			// The first row is loaded verticalBorder extra times to pad above the top edge.
-			for (i=1;i<=YF;i++)
+			for (i=0;i<YF;i++)
 			{
 				WF.H(FB,this.A,this.B);
 			}
