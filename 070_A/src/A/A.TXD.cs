@@ -56,7 +56,7 @@ namespace A
 
          // For an unsigned 8-bit channel this is 255. A signed channel is halved to 127, and the
          // range becomes -127..127.
-         _MaxPixelValueLong = (1 << _dibPage.ChannelDepths[0]) - 1;
+         _MaxPixelValueLong = (1L << _dibPage.ChannelDepths[0]) - 1;
          if (_dibPage.Signed == true)
          {
             _MaxPixelValueLong /= 2;
@@ -93,7 +93,7 @@ namespace A
          }
 
          _rnd = new Random();
-         _defects = new bool[this.C];
+         _defects = new bool[E + 1];
 
          // brightnessProtection is read at indexes 0..2, so it needs at least three entries. Each
          // value is a fraction of the maximum pixel value.
