@@ -16,14 +16,11 @@ namespace A
          // The curve has one entry per possible channel value, for example 256 at 8 bits.
          curve = this.GetColorizationCurve(gamma, 1 << page1.DIB.BitsPerChannel);
 
-         // page2 is a grayscale copy that supplies the values. page1 is converted to HLS, written,
-         // and then converted back to its original colour space.
-         ImGearRasterPage page2 = (ImGearRasterPage)page1.Clone();
+         // page1 is converted to HLS; each pixel's lightness is weighted by the curve at its hue,
+         // its saturation cleared, and the page converted back to its original colour space.
          ImGearColorSpace ctSrc = page1.DIB.ColorSpace;
 
          ImGearColorSpaceIDs id = ctSrc.Value;
-         // Convert to gray scale
-         ImGearRasterProcessing.ConvertColorSpace(page2, new ImGearColorSpace(ImGearColorSpaceIDs.Gy));
          ImGearRasterProcessing.ConvertColorSpace(page1, new ImGearColorSpace(ImGearColorSpaceIDs.HLS), false);
 
          int w = page1.DIB.Width;
@@ -31,20 +28,28 @@ namespace A
          for (int i = 0; i < page1.DIB.Height; i++)
          {
             Array dest = page1.DIB.GetRaster(i).Content;
-            Array source = page2.DIB.GetRaster(i).Content;
 
             int destOffset = page1.DIB.GetRaster(i).Offset;
-            int sourceOffset = page2.DIB.GetRaster(i).Offset;
 
             if (dest is byte[])
             {
                for (int j = 0; j < w; j++)
-                  ((byte[])dest)[destOffset + j] = ColorizePixel((byte[])source, sourceOffset + (j * 3));
+               {
+                  byte[] d = (byte[])dest;
+                  int p = destOffset + (j * 3);
+                  d[p + 1] = ColorizePixel(d, p);
+                  d[p + 2] = 0;
+               }
             }
             else
             {
                for (int j = 0; j < w; j++)
-                  ((ushort[])dest)[destOffset + j] = ColorizePixel((ushort[])source, sourceOffset + (j * 3));
+               {
+                  ushort[] d = (ushort[])dest;
+                  int p = destOffset + (j * 3);
+                  d[p + 1] = ColorizePixel(d, p);
+                  d[p + 2] = 0;
+               }
             }
          }
          ImGearRasterProcessing.ConvertColorSpace(page1, new ImGearColorSpace(id));
