@@ -368,16 +368,12 @@ namespace A
 						{
 							int number = (int)NBE.G(t.C, m);
 							VBE block = (VBE)NBE.G(lines.A, number);
-							if ((options.Direction & ImGearICDirection.HORIZONTAL) != 0)
-							{
-								if ((block.B.Width < minLength) || (block.B.Height > maxWidth))
-									continue;
-							}
-							if ((options.Direction & ImGearICDirection.VERTICAL) != 0)
-							{
-								if ((block.B.Height < minLength) || (block.B.Width > maxWidth))
-									continue;
-							}
+							bool isHorz = ((options.Direction & ImGearICDirection.HORIZONTAL) != 0) &&
+								!((block.B.Width < minLength) || (block.B.Height > maxWidth));
+							bool isVert = ((options.Direction & ImGearICDirection.VERTICAL) != 0) &&
+								!((block.B.Height < minLength) || (block.B.Width > maxWidth));
+							if (!isHorz && !isVert)
+								continue;
 
 							int tmp_y2 = 0;
 							{
@@ -1207,6 +1203,12 @@ namespace A
 							d.Right = x;
 						}
 					}
+				}
+
+				if (d.Right < d.Left)
+				{
+					d.Left = 0;
+					d.Right = width - 1;
 				}
 
 				// A 2-pixel margin is added on each side, clamped to 0 and width − 1.
