@@ -47,11 +47,8 @@ internal class EBE : YAE
 		
 		blurredPage = (ImGearRasterPage)raster.Clone();
 		
-		// The content array is read before smoothing. This relies on Smooth changing that same
-		// buffer in place.
-		blurredBytes = (byte[])blurredPage.DIB.GetRaster(0).Content;
-		
 		ImGearRasterProcessing.Smooth(blurredPage, this.blurAmount);
+		blurredBytes = (byte[])blurredPage.DIB.GetRaster(0).Content;
 	}
 
 	//////////////////////////////////////////////////
