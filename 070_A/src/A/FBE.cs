@@ -45,9 +45,9 @@ internal class FBE : YAE
 		random = new System.Random();
 		
 		blurredPage = (ImGearRasterPage)raster.Clone();
-		blurredBytes = (byte[])blurredPage.DIB.GetRaster(0).Content;
 		// The blur strength is fixed at 8 for this effect.
 		ImGearRasterProcessing.Smooth(blurredPage, 8);
+		blurredBytes = (byte[])blurredPage.DIB.GetRaster(0).Content;
 	}
 	//////////////////////////////////////////////////
 	/// Applyes shade to the specified line.
@@ -105,15 +105,15 @@ internal class FBE : YAE
 
 			index = offset + x*3;
 
-			// Intensity is a weighted 0..255 sum. Multiplying it by a channel value can exceed 255
-			// before the byte cast, which wraps.
+			// Intensity is a weighted 0..255 sum. It is scaled to 0..1 when multiplied by a channel
+			// value, so the result stays within 0..255.
 			double intensity = bytes[index] * weights[0] + bytes[index+1] * weights[1] + bytes[index+2]*weights[2];
 
 			intensity*=shade;
 
-			bytes[offset + x*3] = (byte)(this.red * intensity);
-			bytes[offset + x*3 + 1] = (byte)(this.green * intensity);
-			bytes[offset + x*3 + 2] = (byte)(this.blue * intensity);
+			bytes[offset + x*3] = (byte)(this.red * intensity / 255.0);
+			bytes[offset + x*3 + 1] = (byte)(this.green * intensity / 255.0);
+			bytes[offset + x*3 + 2] = (byte)(this.blue * intensity / 255.0);
 		}
 	}
 	
