@@ -23,11 +23,17 @@ namespace A
         public void Execute(FftwComplexBuffer input, FftwComplexBuffer output)
         {
             Fftw2Native.ExecuteOne(this.handle, input.Pointer, output.Pointer);
+            GC.KeepAlive(this);
+            GC.KeepAlive(input);
+            GC.KeepAlive(output);
         }
 
         ~FftwPlan()
         {
-            Fftw2Native.DestroyPlan(handle);
+            lock (planLock)
+            {
+                Fftw2Native.DestroyPlan(handle);
+            }
         }
 
         // Factory.
