@@ -1038,7 +1038,7 @@ namespace A
                                     {
                                         for (channel = 0; channel < channels; channel++)
                                         {
-                                            dstS32[target + channel] = (int)(((long)dstS32[target + channel] * (long)(4096 - weight) + srcS32[sourceOffset + channel] * weight) >> 12);
+                                            dstS32[target + channel] = (int)(((long)dstS32[target + channel] * (long)(4096 - weight) + (long)srcS32[sourceOffset + channel] * weight) >> 12);
                                         }
                                     }
                                     else
