@@ -18,7 +18,7 @@ namespace A
 
 		/// <summary>
 		/// Spectrum entries where |H| is below the threshold are set to zero; the rest are divided
-		/// by H. A threshold of 0 zeroes nothing.
+		/// by H. A threshold of 0 zeroes only entries where H is zero.
 		/// </summary>
 		protected override void Restore(double[] imageReal, double[] imageImaginary, double[] spreadReal, double[] spreadImaginary, int count)
 		{
@@ -26,7 +26,7 @@ namespace A
 			for (int i = 0; i < count; i++)
 			{
 				magnitude = Math.Sqrt(spreadReal[i] * spreadReal[i] + spreadImaginary[i] * spreadImaginary[i]);
-				if (magnitude < threshold)
+				if (magnitude < threshold || magnitude == 0)
 				{
 					imageReal[i] = 0;
 					imageImaginary[i] = 0;
