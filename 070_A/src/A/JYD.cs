@@ -102,7 +102,7 @@ namespace A {
                         while (targetIndex < end) {
                             // The target is widened to long so that t * 8192 cannot overflow
                             // before the shift.
-                            targetPixels[targetIndex] = (int)(((((long)targetPixels[targetIndex]) * 8192) + (sourcePixels[sourceIndex] * 2048)) >> 13);
+                            targetPixels[targetIndex] = (int)(((((long)targetPixels[targetIndex]) * 8192) + ((long)sourcePixels[sourceIndex] * 2048)) >> 13);
 
                             targetIndex++;
                             sourceIndex++;
@@ -114,7 +114,7 @@ namespace A {
                         while (targetIndex < end) {
                             // The uint target is widened to long before scaling, but the cast back
                             // to uint truncates any result above the uint range.
-                            targetPixels[targetIndex] = (uint)((((long)targetPixels[targetIndex] * 8192) + (sourcePixels[sourceIndex] * 2048)) >> 13);
+                            targetPixels[targetIndex] = (uint)((((long)targetPixels[targetIndex] * 8192) + ((long)sourcePixels[sourceIndex] * 2048)) >> 13);
 
                             targetIndex++;
                             sourceIndex++;
