@@ -65,7 +65,7 @@ namespace A
                         {
                             b1 = 2.0 * ((ushort)end[endIndex, ch] - (ushort)start[startIndex, ch]);
                             b2 = -3.0 * ((ushort)end[endIndex, ch] - (ushort)start[startIndex, ch]);
-                            destination[destIndex, ch] = (short)(b1 * cube + b2 * square + (ushort)end[endIndex, ch]);
+                            destination[destIndex, ch] = (ushort)(b1 * cube + b2 * square + (ushort)end[endIndex, ch]);
                         }
                     }
                     break;
