@@ -391,7 +391,7 @@ namespace A {
       for (int Temp2 = 0; Temp2 < 3; Temp2 ++) {
         // The signed value is built in a range shifted by the maximum, so that colour 0 at full
         // strength maps to roughly the minimum.
-        int Temp3 = (int)(sbyteData[offset] * ( 1 - Temp1) - maxValues[Temp2] + (maxValues[Temp2] - minValues[Temp2]) * color[Temp2] * strength + 0.5);
+        int Temp3 = (int)(sbyteData[offset] * ( 1 - Temp1) - maxValues[Temp2] * Temp1 + (maxValues[Temp2] - minValues[Temp2]) * color[Temp2] * strength + 0.5);
         // A channel is only ever brightened. If the blended value is not above the current one,
         // the pixel keeps its value. This keeps overlapping flare parts from darkening each other.
         if (Temp3 > sbyteData[offset]) {
@@ -427,7 +427,7 @@ namespace A {
     private void BlendInt16(int offset, double strength, double[] color) {
       double Temp1 = strength > 1 ? 1 : strength;
       for (int Temp2 = 0; Temp2 < 3; Temp2 ++) {
-        int Temp3 = (int)(shortData[offset] * ( 1 - Temp1) - maxValues[Temp2] + (maxValues[Temp2] - minValues[Temp2]) * color[Temp2] * strength + 0.5);
+        int Temp3 = (int)(shortData[offset] * ( 1 - Temp1) - maxValues[Temp2] * Temp1 + (maxValues[Temp2] - minValues[Temp2]) * color[Temp2] * strength + 0.5);
         if (Temp3 > shortData[offset]) {
           if (Temp3 > maxValues[Temp2]) {
             Temp3 = maxValues[Temp2];
@@ -460,7 +460,7 @@ namespace A {
       double Temp1 = strength > 1 ? 1 : strength;
       for (int Temp2 = 0; Temp2 < 3; Temp2 ++) {
         // Uses long because for 32-bit channels the range times colour overflows int.
-        long Temp3 = (long)(intData[offset] * ( 1 - Temp1) - maxLongValues[Temp2] + (maxLongValues[Temp2] - minLongValues[Temp2]) * color[Temp2] * strength + 0.5);
+        long Temp3 = (long)(intData[offset] * ( 1 - Temp1) - maxLongValues[Temp2] * Temp1 + (maxLongValues[Temp2] - minLongValues[Temp2]) * color[Temp2] * strength + 0.5);
         if (Temp3 > intData[offset]) {
           if (Temp3 > maxLongValues[Temp2]) {
             Temp3 = maxLongValues[Temp2];
