@@ -284,8 +284,8 @@ internal class MosaicProcessor: BZD
         int right = this.A+C-1;
         int bottom = this.B+D-1;
 
-        int centerX = OD.Height/2;
-        int centerY = OD.Height/2;
+        int centerX = (int) ND.PolarCenterX;
+        int centerY = (int) ND.PolarCenterY;
 
         int distance1 = (int) System.Math.Sqrt((double)(centerX*centerX+centerY*centerY));
         int distance2 = (int) System.Math.Sqrt((double)(centerX*centerX+(bottom-centerY)*(bottom-centerY)));
@@ -598,11 +598,19 @@ internal class MosaicProcessor8: MosaicProcessor
     {
         int offset = FB.GetRowOffset ( row ) + this.A*I;
         int maskIndex = row*C;
+        bool signed = FB.Signed;
         for ( int x=0; x<C; x++, offset+=I )
         {
             for ( int channel=J; channel<=K; channel++ )
             {
-                if ( smartMask[maskIndex+x] )
+                if ( signed )
+                {
+                    if ( smartMask[maskIndex+x] )
+                        pixels[offset+channel] = (byte)(sbyte)((sbyte) pixels[offset+channel]*borderKeep + borderColor[channel]);
+                    else
+                        pixels[offset+channel] = (byte)(sbyte)((sbyte) pixels[offset+channel]*fillKeep + fillColor[channel]);
+                }
+                else if ( smartMask[maskIndex+x] )
                     pixels[offset+channel] = (byte)(pixels[offset+channel]*borderKeep + borderColor[channel]);
                 else
                     pixels[offset+channel] = (byte)(pixels[offset+channel]*fillKeep + fillColor[channel]);
