@@ -189,9 +189,8 @@ namespace ImageGear.FreqIP {
       }
 
       // This maps minV..maxV onto 0..destRangeMax; for example, data from -2 to 6 into 8 bits
-      // gives mult = 255 / 8 = 31.875. When every value is equal the divisor is zero and mult is
-      // infinity.
-      double mult = destRangeMax / (maxV - minV);
+      // gives mult = 255 / 8 = 31.875. When every value is equal mult is 1 and every pixel is 0.
+      double mult = (maxV > minV) ? destRangeMax / (maxV - minV) : 1.0;
 
       ImGearRasterPage resPage = new ImGearRasterPage(width, height, new ImGearColorSpace(ImGearColorSpaceIDs.Gy), new int[] { destBitDepth }, true);
 
