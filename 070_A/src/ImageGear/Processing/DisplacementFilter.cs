@@ -27,7 +27,7 @@ namespace ImageGear.Processing
 			// Channels beyond those the background pixel holds are not processed, so the
 			// background can always fill every channel that is written.
 			if( (object)background != null && background.ChannelCount <= K )
-				K = background.ChannelCount;
+				K = background.ChannelCount - 1;
 			m_Background = background;
 		}
 
