@@ -1275,8 +1275,8 @@ namespace ImageGear.Processing
                 }
             }
 
-            // The light is computed on the page's DIB and limited to rect.
-            page.RunningCommand = QYD.A(page.DIB, center, amplitude, frequency, phase, attenuation, rect);
+            // The light is computed on the source page's DIB and limited to rect.
+            srcPage.RunningCommand = QYD.A(srcPage.DIB, center, amplitude, frequency, phase, attenuation, rect);
 
             if (srcPage != page)
             {
@@ -1310,7 +1310,7 @@ namespace ImageGear.Processing
                 }
             }
 
-            page.RunningCommand = QYD.B(page.DIB, direction, amplitude, frequency, phase, attenuation, rect);
+            srcPage.RunningCommand = QYD.B(srcPage.DIB, direction, amplitude, frequency, phase, attenuation, rect);
 
             if (srcPage != page)
             {
@@ -1344,7 +1344,7 @@ namespace ImageGear.Processing
                 }
             }
 
-            page.RunningCommand = QYD.C(page.DIB, center, points, amplitude, frequency, phase, attenuation, rect);
+            srcPage.RunningCommand = QYD.C(srcPage.DIB, center, points, amplitude, frequency, phase, attenuation, rect);
 
             if (srcPage != page)
             {
@@ -1378,7 +1378,7 @@ namespace ImageGear.Processing
                 }
             }
 
-            page.RunningCommand = QYD.D(page.DIB, direction, points, amplitude, frequency, phase, attenuation, rect);
+            srcPage.RunningCommand = QYD.D(srcPage.DIB, direction, points, amplitude, frequency, phase, attenuation, rect);
 
             if (srcPage != page)
             {
@@ -1413,8 +1413,8 @@ namespace ImageGear.Processing
                 }
             }
 
-            // The spatter is applied to the page's DIB and limited to rect.
-            page.RunningCommand = QAE.PJ(page.DIB, horizontalDiffusion, verticalDiffusion, smoothness, rect);
+            // The spatter is applied to the source page's DIB and limited to rect.
+            srcPage.RunningCommand = QAE.PJ(srcPage.DIB, horizontalDiffusion, verticalDiffusion, smoothness, rect);
 
             if (srcPage != page)
             {
@@ -1448,8 +1448,8 @@ namespace ImageGear.Processing
                 }
             }
 
-            // The fragment is applied to the page's DIB and limited to rect.
-            page.RunningCommand = JYD.AI(page.DIB, displacement, rect);
+            // The fragment is applied to the source page's DIB and limited to rect.
+            srcPage.RunningCommand = JYD.AI(srcPage.DIB, displacement, rect);
 
             if (srcPage != page)
             {
@@ -1496,7 +1496,7 @@ namespace ImageGear.Processing
                     rect = page.ROI.BoundRectangle;
                 }
             }
-            page.RunningCommand = NZD.GJ(page.DIB, brushSize, rect);
+            srcPage.RunningCommand = NZD.GJ(srcPage.DIB, brushSize, rect);
             if (srcPage != page)
             {
                 page.RestoreROI(srcPage);
@@ -1544,8 +1544,8 @@ namespace ImageGear.Processing
                     }
                 }
             }
-            // The point fill works on the page's DIB with no rectangle argument.
-            page.RunningCommand = BrushPainter.Apply(page.DIB, pointSize, pointType, smoothness, color);
+            // The point fill works on the source page's DIB with no rectangle argument.
+            srcPage.RunningCommand = BrushPainter.Apply(srcPage.DIB, pointSize, pointType, smoothness, color);
             if (srcPage != page)
             {
                 page.RestoreROI(srcPage);
@@ -1614,7 +1614,7 @@ namespace ImageGear.Processing
             // used.
             setup.A = primaryBrightness;
             setup.B = secondaryBrightness;
-            page.RunningCommand = VYD.WI(page.DIB, flareCenter, setup, rect);
+            srcPage.RunningCommand = VYD.WI(srcPage.DIB, flareCenter, setup, rect);
             if (srcPage != page)
             {
                 page.RestoreROI(srcPage);
@@ -1670,9 +1670,9 @@ namespace ImageGear.Processing
                     rect = page.ROI.BoundRectangle;
                 }
             }
-            // The aging effect is applied to the page's DIB and limited to rect. backgroundColor
+            // The aging effect is applied to the source page's DIB and limited to rect. backgroundColor
             // is passed through unchanged.
-            page.RunningCommand = TXD.YH(page.DIB, saturation, deviation, imageContrast, lineContrast, lineDensity, backgroundColor, rect);
+            srcPage.RunningCommand = TXD.YH(srcPage.DIB, saturation, deviation, imageContrast, lineContrast, lineDensity, backgroundColor, rect);
             if (srcPage != page)
             {
                 page.RestoreROI(srcPage);
@@ -1704,8 +1704,8 @@ namespace ImageGear.Processing
                     rect = page.ROI.BoundRectangle;
                 }
             }
-            // The ripple pattern is applied to the page's DIB and limited to rect.
-            page.RunningCommand = MAE.A(page.DIB, depth, periodX, periodY, pattern, smoothness, invert, rect);
+            // The ripple pattern is applied to the source page's DIB and limited to rect.
+            srcPage.RunningCommand = MAE.A(srcPage.DIB, depth, periodX, periodY, pattern, smoothness, invert, rect);
             if (srcPage != page)
             {
                 page.RestoreROI(srcPage);
@@ -1745,7 +1745,7 @@ namespace ImageGear.Processing
                 }
             }
             // The texture's DIB is read directly. The texture page itself is not modified here.
-            page.RunningCommand = JAE.LJ(page.DIB, texture.DIB, depth, scale, offsetX, offsetY, smoothness, invert, rect);
+            srcPage.RunningCommand = JAE.LJ(srcPage.DIB, texture.DIB, depth, scale, offsetX, offsetY, smoothness, invert, rect);
             if (srcPage != page)
             {
                 page.RestoreROI(srcPage);
@@ -1784,7 +1784,7 @@ namespace ImageGear.Processing
                     rect = page.ROI.BoundRectangle;
                 }
             }
-            page.RunningCommand = LAE.NJ(page.DIB, depth, distributionX, distributionY, periodX, phaseX, periodY, phaseY, smoothness, angle, rect);
+            srcPage.RunningCommand = LAE.NJ(srcPage.DIB, depth, distributionX, distributionY, periodX, phaseX, periodY, phaseY, smoothness, angle, rect);
             if (srcPage != page)
             {
                 page.RestoreROI(srcPage);
