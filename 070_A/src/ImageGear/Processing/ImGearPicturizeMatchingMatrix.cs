@@ -130,7 +130,7 @@ namespace ImageGear.Processing
 
 						for( int x = 0; x < width*channelCount; ++x)
 						{
-							pixelDiff += System.Math.Abs(CurCellRowData[CurOffset+x] - ResultData[ResultOffset+x])*ColorMatchingFactor[x%3];
+							pixelDiff += System.Math.Abs(CurCellRowData[CurOffset+x] - ResultData[ResultOffset+x])*ColorMatchingFactor[System.Math.Min(x%channelCount, 2)];
 						}
 					}
 					
