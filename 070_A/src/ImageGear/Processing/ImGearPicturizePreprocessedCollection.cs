@@ -99,7 +99,8 @@ namespace ImageGear.Processing
 				bool openSuccessfull = true;
 				try
 				{
-					TheImage =  ImGearFileFormats.LoadPage(File.OpenRead(cellFileNames[i]), 0);
+					using( Stream cellStream = File.OpenRead(cellFileNames[i]) )
+						TheImage =  ImGearFileFormats.LoadPage(cellStream, 0);
 				}
 				catch
 				{
@@ -233,6 +234,7 @@ namespace ImageGear.Processing
 				// Cell images are put in the main image's colour space so their byte order matches
 				// the target rows read in the matching step.
 				m_CellImages[i].ConvertColorSpace(new ImGearColorSpace(m_MainImage.DIB.ColorSpace.Value) );
+				m_CellImages[i].ChangeChannelDepths(channelCount == 1 ? new int[]{8} : new int[]{8,8,8});
 
 				for(int y = 0; y < cellHeight; y++ )
 				{
