@@ -14,7 +14,7 @@ namespace ImageGear.Processing.Internal {
     /// <summary>
     /// The kernel is in row-major order, kernelWidth * kernelHeight entries. Results are multiplied
     /// by factor, can optionally be added to the source pixels, and are then clamped to the
-    /// unsigned range of the channel.
+    /// signed or unsigned range of the channel.
     /// </summary>
     internal static void Apply(ImGearRasterPage page, int[] kernel, int kernelWidth, int kernelHeight, double factor, bool addSource) {
       Annotations.Model.AlignedDib image = page.DIB as Annotations.Model.AlignedDib;
@@ -38,10 +38,10 @@ namespace ImageGear.Processing.Internal {
       }
       double[] channelData = new double[width * height];
       double value;
-      // The clamp is always 0..2^bits-1, even for signed images. For 32 bits the shift overflows
-      // and gives maxValue 0, so every pixel ends up 0.
-      int maxValue = (1 << bitsPerChannel) - 1;
-      int minValue = 0;
+      // The clamp is 0..2^bits-1 for unsigned images and -2^(bits-1)..2^(bits-1)-1 for signed
+      // images.
+      double maxValue = image.Signed ? Math.Pow(2, bitsPerChannel - 1) - 1 : Math.Pow(2, bitsPerChannel) - 1;
+      double minValue = image.Signed ? -Math.Pow(2, bitsPerChannel - 1) : 0;
       int index = 0;
       int rowLength = width * channelCount;
       ImGearArrayRef raster;
