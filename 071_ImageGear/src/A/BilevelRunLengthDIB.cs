@@ -464,7 +464,7 @@ namespace A
         numArray1[num1++] = row[index1++];
       // The number of transitions passed so far decides the value at x. A boundary transition at x
       // is added only when the first new pixel differs from it.
-      int num2 = pixels[0, 0] & 1;
+      int num2 = pixels[offset, 0] & 1;
       int num3 = index1 & 1;
       if (num2 != num3)
         numArray1[num1++] = x;
@@ -478,7 +478,7 @@ namespace A
       // the right edge.
       if (x + count < row[row[0] - 3])
       {
-        int num5 = count - 1;
+        int num5 = offset + count - 1;
         int num6 = index1 & 1;
         int num7 = pixels[num5, 0] & 1;
         if (num6 != num7)
@@ -507,7 +507,7 @@ namespace A
     {
       // Emits the x of each change between adjacent source pixels. The first pixel is compared
       // against itself, so it never emits.
-      int num1 = pixels[0, 0] & 1;
+      int num1 = pixels[start, 0] & 1;
       int num2 = start + count;
       int index = start;
       while (index < num2)
