@@ -134,8 +134,9 @@ internal static class FAB
                 throw new Exception("Malformed OLE2 structured storage file");
             }
 
-            // The entry name is read as 36 bytes of UTF-16 starting at byte 2 of the entry.
-            if (Encoding.Unicode.GetString(buffer, 2, 36).Equals("Root Entry"))
+            // The entry name is read as 64 bytes of UTF-16 from the start of the entry, up to the
+            // first null character.
+            if (Encoding.Unicode.GetString(buffer, 0, 64).Split('\0')[0].Equals("Root Entry"))
             {
                 break;
             }
