@@ -129,7 +129,7 @@ namespace A
         // each channel is cast to the image element type, which truncates wider values.
         if (raster.Content.GetType() == PixArray.A.GetType())
         {
-          Array.Copy((Array) PixArray.A, 0, raster.Content, num3, PixArray.A.Length);
+          Array.Copy((Array) PixArray.A, 0, raster.Content, num3, num2 * length);
         }
         else
         {
@@ -332,7 +332,7 @@ namespace A
           num8 += num10;
           offset += num6 * num9;
           num1 += num3;
-          if (num1 > num7)
+          if (num1 >= num7)
           {
             num1 -= num7;
             x1 += num5;
@@ -388,7 +388,7 @@ namespace A
           num9 += num11;
           offset += num7 * num10;
           num2 += num4;
-          if (num2 > num8)
+          if (num2 >= num8)
           {
             num2 -= num8;
             x1 += num6;
@@ -399,16 +399,8 @@ namespace A
 
     public override ImGearPixelArray GetAreaCopy(int x1, int y1, int x2, int y2)
     {
-      // The corners are clamped to the image before being ordered, so a rectangle partly outside
+      // The corners are ordered and then clamped to the image, so a rectangle partly outside
       // is cut to the overlap.
-      if (x1 < 0)
-        x1 = 0;
-      if (y1 < 0)
-        y1 = 0;
-      if (x2 >= this.Width)
-        x2 = this.Width - 1;
-      if (y2 >= this.Height)
-        y2 = this.Height - 1;
       int num1;
       int length = this.ChannelDepths.Length;
       if (x2 < x1)
@@ -423,6 +415,14 @@ namespace A
         y2 = y1;
         y1 = num1;
       }
+      if (x1 < 0)
+        x1 = 0;
+      if (y1 < 0)
+        y1 = 0;
+      if (x2 >= this.Width)
+        x2 = this.Width - 1;
+      if (y2 >= this.Height)
+        y2 = this.Height - 1;
       int num3 = x2 - x1 + 1;
       int num4 = num3 * length;
       ImGearPixelArray imGearPixelArray = new ImGearPixelArray(num3 * (y2 - y1 + 1), length, this.BitsPerChannel);
