@@ -122,9 +122,11 @@ namespace A
         public override byte LB() {
             if (disposed) { throw new ObjectDisposedException(GetType().ToString()); }
             // Fast path: while nothing has spilled, buffer index equals stream position, so the
-            // byte is read without locking.
-            if (!data.HasSpilled && position + 1 <= data.Length) {
-                return data.Buffer[position++];
+            // byte is read directly while the buffer lock is held.
+            lock (data) {
+                if (!data.HasSpilled && position + 1 <= data.Length) {
+                    return data.Buffer[position++];
+                }
             }
             MB(singleByte, 0, 1);
             return singleByte[0];
@@ -145,12 +147,14 @@ namespace A
                 ImGearException.ThrowError(ImGearErrorCodes.PARAMETER_HAS_INVALID_VALUE);
             }
             long end = position + count;
-            // Unlocked copy is valid only before any spill, because a spill shifts the array and
-            // breaks the index-to-position mapping.
-            if (!data.HasSpilled && end <= data.Length) {
-                Array.Copy(data.Buffer, (int)position, buffer, offset, count);
-                position += count;
-                return count;
+            // Direct copy is valid only before any spill, because a spill shifts the array and
+            // breaks the index-to-position mapping, so the check and copy hold the buffer lock.
+            lock (data) {
+                if (!data.HasSpilled && end <= data.Length) {
+                    Array.Copy(data.Buffer, (int)position, buffer, offset, count);
+                    position += count;
+                    return count;
+                }
             }
             long available = WaitFor(end);
             SharedBuffer sync = data;
@@ -182,12 +186,19 @@ namespace A
             if (!disposed) {
                 try {
                     if (disposing) {
+                        if (data != null) {
+                            lock (data) {
+                                data.IsComplete = true;
+                            }
+                        }
                         if (ownsStream && stream != null) {
                             stream.Close();
                         }
                         stream = null;
                         if (data != null) {
-                            data.Dispose();
+                            lock (data) {
+                                data.Dispose();
+                            }
                         }
                     }
                     disposed = true;
@@ -257,6 +268,7 @@ namespace A
                 set {
                     finished = value;
                     endReached.Set();
+                    dataArrived.Set();
                 }
             }
             /// <summary>
@@ -463,6 +475,9 @@ namespace A
                     SharedBuffer sync = data;
                     System.Threading.Monitor.Enter(sync);
                     try {
+                        if (data.IsComplete) {
+                            break;
+                        }
                         offset = data.Reserve(chunkSize);
                     } finally {
                         System.Threading.Monitor.Exit(sync);
@@ -472,12 +487,17 @@ namespace A
                         // stalls.
                         read = source.Read(buffer, offset, chunkSize);
                     } catch (System.Net.WebException ex) {
-                        // A closed connection is treated as end of data rather than an error.
+                        // A closed connection, or any other failure of the source, is treated as
+                        // end of data so waiting readers are released.
                         if (ex.Status == System.Net.WebExceptionStatus.ConnectionClosed) {
                             read = 0;
                         } else {
-                            throw;
+                            read = 0;
                         }
+                    } catch (IOException) {
+                        read = 0;
+                    } catch (ObjectDisposedException) {
+                        read = 0;
                     }
                     sync = data;
                     System.Threading.Monitor.Enter(sync);
