@@ -54,13 +54,17 @@ namespace A
 					SBB.SetDllDirectory(pDirectory);
 			}
 			
+			try
+			{
 			CheckVersion();
 			// Loading by full path in the (possibly switched) current folder comes first; the
 			// bare-name load falls back to the normal DLL search order.
 			mHandle = SBB.LoadLibrary( Path.Combine( Environment.CurrentDirectory, mLibraryName ) );
 			if (IntPtr.Zero == mHandle)
 				mHandle = SBB.LoadLibrary(mLibraryName);
-
+			}
+			finally
+			{
 			// The previous current folder and DLL search folder are restored before any error is
 			// thrown, so a failed load leaves process state as it was.
 			if(pDirectory != "")
@@ -68,6 +72,7 @@ namespace A
 				Environment.CurrentDirectory = wPath;
 				if(Environment.OSVersion.Version.Major >= 6)
 					SBB.SetDllDirectory(null);
+			}
 			}
 			
 
