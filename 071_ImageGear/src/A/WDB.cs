@@ -28,6 +28,8 @@ namespace A
                     if (disposing) {
                         if (ownsStream && stream != null) {
                             stream.Close();
+                        } else if (stream != null) {
+                            stream.Flush();
                         }
                         stream = null;
                     }
