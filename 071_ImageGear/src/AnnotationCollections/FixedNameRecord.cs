@@ -1,3 +1,4 @@
+using System;
 using System.Runtime.InteropServices;
 using App.ByteConversion;
 using Palettes;
@@ -30,6 +31,9 @@ internal class FixedNameRecord {
 		output.WriteByte(record.SeventhByte);
 		output.WriteByte(record.EighthByte);
 		byte[] bytes = ByteStringCodec.GetBytes(record.Name);
+		if (bytes.Length > NameLength) {
+			Array.Resize(ref bytes, NameLength);
+		}
 		int count = bytes.Length;
 		output.WriteBytes(bytes);
 		while (count < NameLength) {
