@@ -260,7 +260,10 @@ namespace AnnotationCollections
 									}
 									// Stores the changed header back at its group slot; only used
 									// once a group index exists.
-									this.ReplaceRecord(groupIndex, header);
+									if (groupIndex >= 0)
+									{
+										this.ReplaceRecord(groupIndex, header);
+									}
 									break;
 
 								case ConversionCode.o:
