@@ -317,8 +317,7 @@ namespace AnnotationCollections
 
 
 		/// <summary>
-		/// Returns the closed outline length. An open freehand gives 0, and polyline has no case
-		/// here, so it falls to 0 as well.
+		/// Returns the closed outline length. An open freehand or polyline gives 0.
 		/// </summary>
 		public virtual double GetClosedLength()
 
@@ -357,6 +356,14 @@ namespace AnnotationCollections
 					if ((GetItem() as PolygonData).IsClosed())
 
 						return ValueInformation( (GetItem() as PolygonData).Points(), true );
+
+					return 0;
+
+				case ConversionCode.Polyline:
+
+					if ((GetItem() as PolygonAnnotation).TryUndo())
+
+						return ValueInformation( (GetItem() as PolygonAnnotation).Points(), true );
 
 					return 0;
 
@@ -550,9 +557,11 @@ namespace AnnotationCollections
 
 
 
-				for (double t = 0; t <= 1.0; t += 0.01)
+				for (int step = 0; step <= 100; step++)
 
 				{
+
+					double t = step / 100.0;
 
 					double x = HermiteValue(t, p0.X, p1.X, p2.X, p3.X, tension);
 
