@@ -191,10 +191,10 @@ namespace AnnotationModels
                 // after decryption.
                 this.decryptionState.page.ROI = this.decryptionState.roi;
 
-                string password = this.TryUndo();
+                string password = this.decryptionState.password;
 
-                // The empty check reads the current password, but Decrypt uses the password
-                // captured when the mark was applied.
+                // The empty check and Decrypt both use the password captured when the mark was
+                // applied.
                 if ((password != null) && (password.Length > 0))
                     ImageGear.Processing.ImGearRasterProcessing.Decrypt(this.decryptionState.page,
                         this.decryptionState.password);
