@@ -199,7 +199,7 @@ namespace AnnotationModels
         /// <param name="visible">Mark bounds visibility status: true for visible, false for hidden.</param>
         public override void SetVisible(bool visible)
         {
-            this.Validate(Annotations.Attributes.AccessFlags.ReadAccess());
+            this.Validate(Annotations.Attributes.AccessFlags.EditAccess());
 
             // An unchanged visibility raises no event.
             if (this.inner.IsVisible() != visible)
