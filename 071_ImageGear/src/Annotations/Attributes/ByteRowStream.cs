@@ -34,9 +34,9 @@ namespace Annotations.Attributes
 
         public override void Bind(ImGearArrayRef array, int count)
         {
-            // The buffer only grows. A smaller count keeps the longer buffer, and Commit and Fetch
-            // then process its full length.
-            if (this.buffer == null || this.channelCount * count > this.buffer.Length)
+            // The buffer is reallocated whenever the sample count changes, so Commit and Fetch
+            // process exactly count pixels.
+            if (this.buffer == null || this.channelCount * count != this.buffer.Length)
             {
                 this.buffer = new byte[this.channelCount * count];
             }
