@@ -15,6 +15,7 @@ namespace Annotations.Attributes
 		private short[] m_npPixelBuffer;
 		private int m_iPixelDataSize;
 		private ChannelMapper m_npConvToInt;
+		private int m_iWidth;
 
 		public ShortAdapter( int pixelDataSize )
 		{
@@ -44,19 +45,20 @@ namespace Annotations.Attributes
 				this.m_npPixelBuffer = new short[ this.m_iPixelDataSize * width ];
 
 			this.arrayRef = buffer;
+			this.m_iWidth = width;
 		}
 
 		public override void Commit()
 		{
 			if( this.m_npConvToInt == null )
 			{
-				// The copy length is the working buffer length, not the bound width, so the target
+				// The copy length is the bound width times the sample size, so the target
 				// must hold that many shorts past Offset.
-				Array.Copy( this.m_npPixelBuffer, 0, arrayRef.Content, arrayRef.Offset, this.m_npPixelBuffer.Length );
+				Array.Copy( this.m_npPixelBuffer, 0, arrayRef.Content, arrayRef.Offset, this.m_iPixelDataSize * this.m_iWidth );
 			}
 			else
 			{
-				this.m_npConvToInt.MapShortsToShorts( this.m_npPixelBuffer, 0, (short[]) arrayRef.Content, arrayRef.Offset, this.m_npPixelBuffer.Length / this.m_iPixelDataSize );
+				this.m_npConvToInt.MapShortsToShorts( this.m_npPixelBuffer, 0, (short[]) arrayRef.Content, arrayRef.Offset, this.m_iWidth );
 			}
 		}
 
@@ -64,11 +66,11 @@ namespace Annotations.Attributes
 		{
 			if( this.m_npConvToInt == null )
 			{
-				Array.Copy( arrayRef.Content, arrayRef.Offset, this.m_npPixelBuffer, 0, this.m_npPixelBuffer.Length );
+				Array.Copy( arrayRef.Content, arrayRef.Offset, this.m_npPixelBuffer, 0, this.m_iPixelDataSize * this.m_iWidth );
 			}
 			else
 			{
-				this.m_npConvToInt.InverseMapShortsToShorts( this.m_npPixelBuffer, 0, (short[]) arrayRef.Content, arrayRef.Offset, this.m_npPixelBuffer.Length / this.m_iPixelDataSize );
+				this.m_npConvToInt.InverseMapShortsToShorts( this.m_npPixelBuffer, 0, (short[]) arrayRef.Content, arrayRef.Offset, this.m_iWidth );
 			}
 		}
 
