@@ -14,6 +14,7 @@ namespace Annotations.Attributes
 		private int[] m_npPixelBuffer;
 		private int m_iPixelDataSize;
 		private ChannelMapper m_npConvToInt;
+		private int m_iWidth;
 
 		public IntByteAdapter( int pixelDataSize )
 		{
@@ -38,9 +39,11 @@ namespace Annotations.Attributes
 		public override void Bind( ImGearArrayRef buffer, int width )
 		{
 			// The buffer only grows, so after a narrower row its length still reflects the widest
-			// width bound so far. Commit and Fetch move that whole length.
+			// width bound so far. Commit and Fetch move only the last bound width.
 			if( ( this.m_npPixelBuffer == null ) || ( ( this.m_iPixelDataSize * width ) > ( this.m_npPixelBuffer.Length ) ) )
 				this.m_npPixelBuffer = new int[ this.m_iPixelDataSize * width ];
+
+			this.m_iWidth = width;
 
 			this.arrayRef = buffer;
 		}
@@ -53,7 +56,7 @@ namespace Annotations.Attributes
 
 			if( this.m_npConvToInt == null )
 			{
-				int length = this.m_npPixelBuffer.Length;
+				int length = this.m_iPixelDataSize * this.m_iWidth;
 				while( length-- != 0 )
 				{
 					// Each int is narrowed to its low 8 bits, so values above 255 wrap.
@@ -62,9 +65,9 @@ namespace Annotations.Attributes
 			}
 			else
 			{
-				// Pixel count is buffer length divided by channels, e.g. 30 ints with 3 channels
-				// gives 10 pixels.
-				this.m_npConvToInt.MapIntsToBytes( this.m_npPixelBuffer, pixel, array, index, this.m_npPixelBuffer.Length / this.m_iPixelDataSize );
+				// Pixel count is the bound width, e.g. 10 pixels with 3 channels
+				// moves 30 ints.
+				this.m_npConvToInt.MapIntsToBytes( this.m_npPixelBuffer, pixel, array, index, this.m_iWidth );
 			}
 		}
 
@@ -73,11 +76,11 @@ namespace Annotations.Attributes
 			byte[] array = (byte[]) arrayRef.Content;
 			int index = arrayRef.Offset;
 			int pixel = 0;
-			int length = this.m_npPixelBuffer.Length;
+			int length = this.m_iPixelDataSize * this.m_iWidth;
 
 			if( this.m_npConvToInt != null )
 			{
-				int width = this.m_npPixelBuffer.Length / this.m_iPixelDataSize;
+				int width = this.m_iWidth;
 				this.m_npConvToInt.InverseMapIntsToBytes( this.m_npPixelBuffer, pixel, array, index, width );
 			}
 			else
