@@ -14,6 +14,7 @@ namespace Annotations.Attributes
 		private byte[] m_npPixelBuffer;
 		private int m_iPixelDataSize;
 		private ChannelMapper m_npConvToInt;
+		private int m_iWidth;
 
 		public ShortByteAdapter( int pixelDataSize )
 		{
@@ -43,6 +44,7 @@ namespace Annotations.Attributes
 				this.m_npPixelBuffer = new byte[ this.m_iPixelDataSize * width ];
 
 			this.arrayRef = buffer;
+			this.m_iWidth = width;
 		}
 
 		public override void Commit()
@@ -53,7 +55,7 @@ namespace Annotations.Attributes
 
 			if( this.m_npConvToInt == null )
 			{
-				int length = this.m_npPixelBuffer.Length;
+				int length = this.m_iPixelDataSize * this.m_iWidth;
 				while( length-- != 0 )
 				{
 					array[ index++ ] = this.m_npPixelBuffer[ pixel++ ];
@@ -61,7 +63,7 @@ namespace Annotations.Attributes
 			}
 			else
 			{
-				this.m_npConvToInt.MapBytesToShorts( this.m_npPixelBuffer, pixel, array, index, this.m_npPixelBuffer.Length / this.m_iPixelDataSize );
+				this.m_npConvToInt.MapBytesToShorts( this.m_npPixelBuffer, pixel, array, index, this.m_iWidth );
 			}
 		}
 
@@ -70,7 +72,7 @@ namespace Annotations.Attributes
 			short[] array = (short[]) arrayRef.Content;
 			int index = arrayRef.Offset;
 			int pixel = 0;
-			int length = this.m_npPixelBuffer.Length;
+			int length = this.m_iPixelDataSize * this.m_iWidth;
 
 			if( this.m_npConvToInt == null )
 			{
@@ -83,7 +85,7 @@ namespace Annotations.Attributes
 			}
 			else
 			{
-				this.m_npConvToInt.InverseMapBytesToShorts( this.m_npPixelBuffer, pixel, array, index, this.m_npPixelBuffer.Length / this.m_iPixelDataSize );
+				this.m_npConvToInt.InverseMapBytesToShorts( this.m_npPixelBuffer, pixel, array, index, this.m_iWidth );
 			}
 		}
 
