@@ -15,6 +15,8 @@ namespace Annotations.Attributes
 
 		private int channelCount;
 
+		private int sampleCount;
+
 		private ChannelMapper mapper;
 
 		public ShortRowStream(int channelCount)
@@ -38,12 +40,13 @@ namespace Annotations.Attributes
 		public override void Bind(ImGearArrayRef array, int count)
 		{
 			// The buffer only grows. A smaller count keeps the longer buffer, and Commit and Fetch
-			// then process its full length.
+			// then process only the last bound count.
 			if (this.buffer == null || this.channelCount * count > this.buffer.Length)
 			{
 				this.buffer = new short[this.channelCount * count];
 			}
 			this.target = array;
+			this.sampleCount = this.channelCount * count;
 		}
 
 		public override void Commit()
@@ -53,11 +56,11 @@ namespace Annotations.Attributes
 			int sampleIndex = 0;
 			if (this.mapper != null)
 			{
-				this.mapper.MapShortsToBytes(this.buffer, sampleIndex, bytes, byteIndex, this.buffer.Length / this.channelCount);
+				this.mapper.MapShortsToBytes(this.buffer, sampleIndex, bytes, byteIndex, this.sampleCount / this.channelCount);
 			}
 			else
 			{
-				int remaining = this.buffer.Length;
+				int remaining = this.sampleCount;
 				while (remaining-- != 0)
 				{
 					// Only the low byte of each short is written.
@@ -71,10 +74,10 @@ namespace Annotations.Attributes
 			byte[] bytes = (byte[])this.target.Content;
 			int byteIndex = this.target.Offset;
 			int sampleIndex = 0;
-			int remaining = this.buffer.Length;
+			int remaining = this.sampleCount;
 			if (this.mapper != null)
 			{
-				this.mapper.InverseMapShortsToBytes(this.buffer, sampleIndex, bytes, byteIndex, this.buffer.Length / this.channelCount);
+				this.mapper.InverseMapShortsToBytes(this.buffer, sampleIndex, bytes, byteIndex, this.sampleCount / this.channelCount);
 			}
 			else
 			{
