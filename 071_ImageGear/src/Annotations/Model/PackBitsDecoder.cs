@@ -71,9 +71,9 @@ namespace Annotations.Model
 			int num2 = 0;
 			while (num2 < count)
 			{
-				sbyte b = (sbyte)input.ReadByte();
+				sbyte b = (sbyte)(input.ReadByte() ^ this.literalFlag);
 				int num;
-				if ((b & 128) == this.literalFlag)
+				if ((b & 128) == 0)
 				{
 					num = (int)(b + 1);
 					num *= this.bytesPerPixel;
@@ -89,8 +89,8 @@ namespace Annotations.Model
 				{
 					if (this.format == ExtendedRepeatFormat)
 					{
-						// For this format a repeat header covers 257 to 384 pixels: 0x80 gives 257
-						// and 0xFF gives 384.
+						// For this format a repeat header covers 1 to 128 pixels: the sign-extended
+						// header gives 0x80 as 1 and 0xFF as 128.
 						num = 256 + ((int)(b ^ 128) + 1);
 					}
 					else
