@@ -621,6 +621,7 @@ namespace Annotations2
 			SetTextOpacity(textOpacity);
 			SetFillColor(fillColor);
 			SetBorder(border);
+			SetAutoSize(autoSize);
 			SetOpacity(opacity);
 			SetFontName(fontName);
 			SetFontSize(fontSize);
