@@ -374,7 +374,8 @@ namespace App.ByteConversion
 
         /// <summary>
         /// Same return rule as ParseDescription: false ends the caller's loop. An element whose
-        /// prefix is not declared is skipped as a whole, because the next Read moves past it.
+        /// prefix is not declared is skipped as a whole, because the reader skips past it; the
+        /// description element itself (depth 0) is stepped into, so its children are read.
         /// </summary>
         private static bool ParseProperty(XmlReader reader, ImGearMetadataTree tree, NamespaceEntryList namespaces)
         {
@@ -392,6 +393,11 @@ namespace App.ByteConversion
                     {
                         ParseValue(subtree, property, namespaces);
                     }
+                }
+                else if (reader.Depth > 0)
+                {
+                    reader.Skip();
+                    return !reader.EOF;
                 }
             }
             return reader.Read();
@@ -608,7 +614,7 @@ namespace App.ByteConversion
                         {
                             using (XmlReader subtree = reader.ReadSubtree())
                             {
-                                ParseArray(subtree, property, namespaces);
+                                ParseArray(subtree, property, localNamespaces);
                             }
                             done = true;
                             break;
