@@ -504,6 +504,10 @@ namespace App.Core
 			{
 				return true;
 			}
+			if (score > best.Width)
+			{
+				return false;
+			}
 			if (score == best.Width)
 			{
 				// Both losses are non-negative, so the alpha bits dropped are added before
@@ -579,6 +583,7 @@ namespace App.Core
 					return result;
 				}
 			}
+			result = new global::A.XY();
 			ConversionState best = new ConversionState();
 			for (int i = 0; i < candidates.Count; i++)
 			{
