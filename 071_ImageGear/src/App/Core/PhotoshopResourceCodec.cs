@@ -740,7 +740,7 @@ namespace App.Core
 
           // Skip items without an id or without data; there is nothing to save for them.
 
-          if (wID > 0 && dataSize > 0)
+          if (wID > 0 && dataSize > 0 && data.Length > 0)
           {
             int[] sizeValues = new int[] { dataSize };
             short[] idValues = new short[] { wID };
