@@ -424,7 +424,7 @@ namespace App.Core {
                     if (useBorder) {
                         if (options == null) {
                             if (row == firstRow) {
-                                current.Count = 1;
+                                current.Count = Math.Min(current.Count, 1);
                             }
                         } else {
                             // Runs starting past the border are dropped and the rest are cut at
