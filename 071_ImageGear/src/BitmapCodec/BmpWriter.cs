@@ -119,12 +119,11 @@ namespace BitmapCodec{
             if (PaletteBitDepthLimit > bitDepth){
                 int index;
                 if (palette == null){
-                    // With no palette given, a 256-level grey ramp is used. At depths below 8 this
-                    // writes past the slots counted in paletteSize.
-                    palette = new ImageGear.Core.ImGearRGBQuad[256];
+                    // With no palette given, a grey ramp filling the paletteSize slots is used.
+                    palette = new ImageGear.Core.ImGearRGBQuad[paletteSize];
                     for (int j = 0; j < palette.Length; j++)
                     {
-                        palette[j].Red = palette[j].Green = palette[j].Blue = (byte)j;
+                        palette[j].Red = palette[j].Green = palette[j].Blue = (byte)(j * 255 / Math.Max(paletteSize - 1, 1));
                     }
                 }
                 for (index = 0; index < palette.Length; index++)
@@ -176,11 +175,12 @@ namespace BitmapCodec{
                     var arrayRef = page.DIB.GetRaster(index);
                     var content = (byte[])arrayRef.Content;
                     for (int index2 = 0; index2 < page.DIB.Width; index2++){
-                        // The channel order is reversed so each file pixel is B, G, R. This
-                        // assumes 3 bytes per source pixel.
-                        Buffer[WritePosition++] = content[arrayRef.Offset + 2];
+                        // RGB pixels are reversed and BGR pixels kept so each file pixel is B, G, R.
+                        // This assumes 3 bytes per source pixel.
+                        var isBgr = page.DIB.ColorSpace.Value == ImageGear.Core.ImGearColorSpaceIDs.BGR;
+                        Buffer[WritePosition++] = content[arrayRef.Offset + (isBgr ? 0 : 2)];
                         Buffer[WritePosition++] = content[arrayRef.Offset + 1];
-                        Buffer[WritePosition++] = content[arrayRef.Offset];
+                        Buffer[WritePosition++] = content[arrayRef.Offset + (isBgr ? 2 : 0)];
                         arrayRef.Offset += 3;
                     }
                 }
