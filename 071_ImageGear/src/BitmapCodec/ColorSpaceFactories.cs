@@ -74,9 +74,9 @@ namespace BitmapCodec
             double x = -0.4082482904639 * input.Channel0 - 0.4082482904639 * input.Channel1 + 0.8164965809277 * input.Channel2;
             double y = 0.4082482904639 * input.Channel0 - 0.4082482904639 * input.Channel1;
             output.Channel0 = (input.Channel0 + input.Channel1 + input.Channel2) / 3d;
-            // When x is 0 the hue is set to 0 instead of using atan2, so even pure +y or -y chroma
-            // gets hue 0.
-            output.Channel1 = 0d != x ? MathUtil.ToDegrees(Math.Atan2(y, x)) / 360d : 0d;
+            // Atan2 gives the hue for every x, including 0, and gives hue 0 when both x and y are
+            // 0.
+            output.Channel1 = MathUtil.ToDegrees(Math.Atan2(y, x)) / 360d;
             output.Channel2 = Math.Sqrt(x * x + y * y);
             output.MultiplyAll(maxValue);
             // Intensity cannot be negative for 0 to 1 input, so this only changes out-of-range
