@@ -33,7 +33,7 @@ namespace BitmapCodec{
 
             // An empty or fully clipped region means nothing to merge, so the target is returned
             // as is.
-            if (region == null || region.Left >= region.Right || region.Top >= region.Bottom){
+            if (region == null || region.Left > region.Right || region.Top > region.Bottom){
                 return target;
             }
 
@@ -98,7 +98,7 @@ namespace BitmapCodec{
                     Bottom = target.Height - OriginY + Top - 1;
                 }
                 // Width and Height are recomputed from the inclusive bounds after clipping. They
-                // can be 0 or negative when the window misses the target; Merge tests Left >=
+                // can be 0 or negative when the window misses the target; Merge tests Left >
                 // Right first.
                 Width = Right - Left + 1;
                 Height = Bottom - Top + 1;
@@ -235,9 +235,9 @@ namespace BitmapCodec{
                     int value;
                     switch (MergeMode){
                         case ImageGear.Processing.ImGearMergeModes.ADD:
-                            // Values above 32767 read back as negative from short, so the sums and
-                            // products here use signed values.
-                            value = target[targetOffset + channel] + source[sourceOffset + channel];
+                            // Values above 32767 read back as negative from short, so ADD and SUB
+                            // read them through UInt16; the other modes use signed values.
+                            value = (UInt16)target[targetOffset + channel] + (UInt16)source[sourceOffset + channel];
                             target[targetOffset + channel] = (value > PositiveMax[channel]) ? (short)PositiveMax[channel] : (short)value;
                             break;
                         case ImageGear.Processing.ImGearMergeModes.ADD_SIGN_CENTERED:
@@ -288,7 +288,7 @@ namespace BitmapCodec{
                             target[targetOffset + channel] = source[sourceOffset + channel];
                             break;
                         case ImageGear.Processing.ImGearMergeModes.SUB:
-                            value = target[targetOffset + channel] - source[sourceOffset + channel];
+                            value = (UInt16)target[targetOffset + channel] - (UInt16)source[sourceOffset + channel];
                             if (value < 0){
                                 target[targetOffset + channel] = 0;
                             }else{
