@@ -176,7 +176,8 @@ namespace BitmapCodec
                     Enh = new Invert32(_dib, StartChannel, EndChannel, rect, applyToPalette);
                     break;
             }
-            Enh.ProcessRows();
+            if (Enh != null)
+                Enh.ProcessRows();
             return _dib;
         }
 
@@ -307,8 +308,11 @@ namespace BitmapCodec
                     break;
             }
 
-            Enh.ProcessRows();
-            ((ContrastStageBase)Enh).ProcessRows();
+            if (Enh != null)
+            {
+                Enh.ProcessRows();
+                ((ContrastStageBase)Enh).ProcessRows();
+            }
             return _dib;
         }
 
@@ -377,13 +381,13 @@ namespace BitmapCodec
             switch (_dib.BitsPerChannel)
             {
                 case 8:
-                    Pi = new PixelProcessor8(_dib, PixelProcessor, Rect, true);
+                    Pi = new PixelProcessor8(_dib, PixelProcessor, Rect, false);
                     break;
                 case 16:
-                    Pi = new PixelProcessor16(_dib, PixelProcessor, Rect, true);
+                    Pi = new PixelProcessor16(_dib, PixelProcessor, Rect, false);
                     break;
                 case 32:
-                    Pi = new PixelProcessor32(_dib, PixelProcessor, Rect, true);
+                    Pi = new PixelProcessor32(_dib, PixelProcessor, Rect, false);
                     break;
             }
 
