@@ -246,6 +246,7 @@ namespace BitmapCodec
 			{
 				operations = new MergeOperation[ Enum.GetValues( typeof( ImGearMergeModes ) ).Length ];
 				// Several mode values share one operation instance, and unlisted modes stay null.
+				operations[ 8 ] = new KeepLeftOperation();
 				operations[ 9 ] = new KeepRightOperation();
 				operations[ 6 ] = new XorOperation();
 				operations[ 7 ] = operations[ 0 ] = operations[ 5 ] = new OrOperation();
@@ -316,9 +317,8 @@ namespace BitmapCodec
 
 			public override int Apply( int left, int right )
 			{
-				// With ~right, a zero right value gives a negative result, so the test depends on
-				// the sign as well as on bits.
-				if( 0 >= ( left | ~right ) )
+				// The result is background only when left is background and right is foreground.
+				if( 0 >= left && 0 < right )
 					return DibBitmap.BackgroundValue;
 
 				return DibBitmap.ForegroundValue;
