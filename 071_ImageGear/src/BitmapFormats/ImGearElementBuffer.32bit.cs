@@ -14,6 +14,7 @@ namespace BitmapFormats
 		private ImGearArrayRef arrayRef;
 		private int[] m_npPixelBuffer;
 		private int m_iPixelDataSize;
+		private int m_iWidth;
 		private ChannelMapper m_npConvToInt;
 
 		public IntAdapter( int pixelDataSize )
@@ -44,19 +45,19 @@ namespace BitmapFormats
 				this.m_npPixelBuffer = new int[ this.m_iPixelDataSize * width ];
 
 			this.arrayRef = buffer;
+			this.m_iWidth = width;
 		}
 
 		public override void Commit()
 		{
 			if( this.m_npConvToInt == null )
 			{
-				Array.Copy( this.m_npPixelBuffer, 0, arrayRef.Content, arrayRef.Offset, this.m_npPixelBuffer.Length );
+				Array.Copy( this.m_npPixelBuffer, 0, arrayRef.Content, arrayRef.Offset, this.m_iPixelDataSize * this.m_iWidth );
 			}
 			else
 			{
-				// Pixel count is derived from buffer length, e.g. 16 ints with 4 channels gives 4
-				// pixels.
-				this.m_npConvToInt.MapIntsToInts( this.m_npPixelBuffer, 0, ( int[] ) arrayRef.Content, arrayRef.Offset, this.m_npPixelBuffer.Length / this.m_iPixelDataSize );
+				// Pixel count is the width given to the last Bind.
+				this.m_npConvToInt.MapIntsToInts( this.m_npPixelBuffer, 0, ( int[] ) arrayRef.Content, arrayRef.Offset, this.m_iWidth );
 			}
 		}
 
@@ -64,11 +65,11 @@ namespace BitmapFormats
 		{
 			if( this.m_npConvToInt == null )
 			{
-				Array.Copy( arrayRef.Content, arrayRef.Offset, this.m_npPixelBuffer, 0, this.m_npPixelBuffer.Length );
+				Array.Copy( arrayRef.Content, arrayRef.Offset, this.m_npPixelBuffer, 0, this.m_iPixelDataSize * this.m_iWidth );
 			}
 			else
 			{
-				this.m_npConvToInt.InverseMapIntsToInts( this.m_npPixelBuffer, 0, ( int[] ) arrayRef.Content, arrayRef.Offset, this.m_npPixelBuffer.Length / this.m_iPixelDataSize );
+				this.m_npConvToInt.InverseMapIntsToInts( this.m_npPixelBuffer, 0, ( int[] ) arrayRef.Content, arrayRef.Offset, this.m_iWidth );
 			}
 		}
 
