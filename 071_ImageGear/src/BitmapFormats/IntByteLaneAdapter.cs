@@ -14,6 +14,7 @@ namespace BitmapFormats
 		private byte[] m_npPixelBuffer;
 		private int m_iPixelDataSize;
 		private ChannelMapper m_npConvToInt;
+		private int m_iWidth;
 
 		public IntByteLaneAdapter( int pixelDataSize )
 		{
@@ -37,11 +38,11 @@ namespace BitmapFormats
 
 		public override void Bind( ImGearArrayRef buffer, int width )
 		{
-			// The buffer only grows, so Commit and Fetch may touch more entries than the current
-			// width needs.
+			// The buffer only grows; Commit and Fetch touch only the entries the current width needs.
 			if( ( this.m_npPixelBuffer == null ) || ( ( this.m_iPixelDataSize * width ) > ( this.m_npPixelBuffer.Length ) ) )
 				this.m_npPixelBuffer = new byte[ this.m_iPixelDataSize * width ];
 
+			this.m_iWidth = width;
 			this.arrayRef = buffer;
 		}
 
@@ -53,7 +54,7 @@ namespace BitmapFormats
 
 			if( this.m_npConvToInt == null )
 			{
-				int length = this.m_npPixelBuffer.Length;
+				int length = this.m_iPixelDataSize * this.m_iWidth;
 				while( length-- != 0 )
 				{
 					array[ index++ ] = this.m_npPixelBuffer[ pixel++ ];
@@ -61,7 +62,7 @@ namespace BitmapFormats
 			}
 			else
 			{
-				this.m_npConvToInt.MapBytesToInts( this.m_npPixelBuffer, pixel, array, index, this.m_npPixelBuffer.Length / this.m_iPixelDataSize );
+				this.m_npConvToInt.MapBytesToInts( this.m_npPixelBuffer, pixel, array, index, this.m_iWidth );
 			}
 		}
 
@@ -70,7 +71,7 @@ namespace BitmapFormats
 			int[] array = (int[]) arrayRef.Content;
 			int index = arrayRef.Offset;
 			int pixel = 0;
-			int length = this.m_npPixelBuffer.Length;
+			int length = this.m_iPixelDataSize * this.m_iWidth;
 
 			if( this.m_npConvToInt == null )
 			{
@@ -82,7 +83,7 @@ namespace BitmapFormats
 			}
 			else
 			{
-				this.m_npConvToInt.InverseMapBytesToInts( this.m_npPixelBuffer, pixel, array, index, this.m_npPixelBuffer.Length / this.m_iPixelDataSize );
+				this.m_npConvToInt.InverseMapBytesToInts( this.m_npPixelBuffer, pixel, array, index, this.m_iWidth );
 			}
 		}
 
