@@ -37,8 +37,8 @@ namespace BitmapFormats
 
 		public override void Bind( ImGearArrayRef buffer, int width )
 		{
-			// Reallocates only when more room is needed, and Commit writes the full buffer length.
-			if( ( this.m_npPixelBuffer == null ) || ( ( this.m_iPixelDataSize * width ) > ( this.m_npPixelBuffer.Length ) ) )
+			// Reallocates whenever the row size changes, and Commit writes the full buffer length.
+			if( ( this.m_npPixelBuffer == null ) || ( ( this.m_iPixelDataSize * width ) != ( this.m_npPixelBuffer.Length ) ) )
 				this.m_npPixelBuffer = new int[ this.m_iPixelDataSize * width ];
 
 			this.arrayRef = buffer;
