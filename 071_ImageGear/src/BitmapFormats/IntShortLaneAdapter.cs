@@ -14,6 +14,7 @@ namespace BitmapFormats
 		private short[] m_npPixelBuffer;
 		private int m_iPixelDataSize;
 		private ChannelMapper m_npConvToInt;
+		private int m_iWidth;
 
 		public IntShortLaneAdapter( int pixelDataSize )
 		{
@@ -41,6 +42,7 @@ namespace BitmapFormats
 			if( ( this.m_npPixelBuffer == null ) || ( ( this.m_iPixelDataSize * width ) > ( this.m_npPixelBuffer.Length ) ) )
 				this.m_npPixelBuffer = new short[ this.m_iPixelDataSize * width ];
 
+			this.m_iWidth = width;
 			this.arrayRef = buffer;
 		}
 
@@ -52,7 +54,7 @@ namespace BitmapFormats
 
 			if( this.m_npConvToInt == null )
 			{
-				int length = this.m_npPixelBuffer.Length;
+				int length = this.m_iPixelDataSize * this.m_iWidth;
 				while( length-- != 0 )
 				{
 					// Commit widens through ushort, so a short of -1 is stored as 65535.
@@ -61,7 +63,7 @@ namespace BitmapFormats
 			}
 			else
 			{
-				this.m_npConvToInt.MapShortsToInts( this.m_npPixelBuffer, pixel, array, index, this.m_npPixelBuffer.Length / this.m_iPixelDataSize );
+				this.m_npConvToInt.MapShortsToInts( this.m_npPixelBuffer, pixel, array, index, this.m_iWidth );
 			}
 		}
 
@@ -70,7 +72,7 @@ namespace BitmapFormats
 			int[] array = (int[]) arrayRef.Content;
 			int index = arrayRef.Offset;
 			int pixel = 0;
-			int length = this.m_npPixelBuffer.Length;
+			int length = this.m_iPixelDataSize * this.m_iWidth;
 
 			if( this.m_npConvToInt == null )
 			{
@@ -82,7 +84,7 @@ namespace BitmapFormats
 			}
 			else
 			{
-				this.m_npConvToInt.InverseMapShortsToInts( this.m_npPixelBuffer, pixel, array, index, this.m_npPixelBuffer.Length / this.m_iPixelDataSize );
+				this.m_npConvToInt.InverseMapShortsToInts( this.m_npPixelBuffer, pixel, array, index, this.m_iWidth );
 			}
 		}
 
