@@ -75,9 +75,9 @@ namespace BitmapFormats
          while (count-- != 0)
          {
             // Weights in double, so 32-bit unsigned channels cannot overflow. Weights add up to
-            // 1.002, so values near the top of the range can go past uint.MaxValue before the
+            // 1.002, so the sum is capped at uint.MaxValue before the
             // cast.
-            dst[destinationIndex] = (int)(uint)((uint)src[sourceIndex] * 0.301 + (uint)src[sourceIndex + 1] * 0.592 + (uint)src[sourceIndex + 2] * 0.109);
+            dst[destinationIndex] = (int)(uint)System.Math.Min((uint)src[sourceIndex] * 0.301 + (uint)src[sourceIndex + 1] * 0.592 + (uint)src[sourceIndex + 2] * 0.109, uint.MaxValue);
             sourceIndex += sourceStride;
             destinationIndex += destinationStride;
          }
