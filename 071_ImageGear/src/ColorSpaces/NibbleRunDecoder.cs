@@ -53,7 +53,11 @@ namespace ColorSpaces
 				{
 					if (count + (int)this.State.Table[0] > length)
 					{
-						break;
+						this.State.Table[0] = (byte)(length - count);
+						if (this.State.Table[0] == 0)
+						{
+							continue;
+						}
 					}
 					if (count % 2 != 0)
 					{
