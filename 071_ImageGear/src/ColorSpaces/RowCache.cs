@@ -75,8 +75,8 @@ namespace ColorSpaces
                 int src_row;
 				if (row < 0)
 				{
-					// Rows above the image mirror around Top; Top 0 with row -2 reads row 2.
-					src_row = Top + (Top - row);
+					// Rows above the image mirror around row 0; row -2 reads row 2.
+					src_row = -row;
 				}
 				else
 				{
@@ -164,7 +164,7 @@ namespace ColorSpaces
 			    int src_row;
 			    if (row < 0)
 				{
-					src_row = Top + (Top - row);
+					src_row = -row;
 				}
 				else
 				{
