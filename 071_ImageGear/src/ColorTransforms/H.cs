@@ -1051,6 +1051,7 @@ namespace Conversion
             this.Writer.Convert(this.Buffer2, 0, target, offset);
             if (this.ExtraChannelProcessor != null)
             {
+                this.ReadRow(row * this.BytesPerPixel + column * this.ChannelCount);
                 this.ExtraChannelProcessor.Composite(this.Buffer2, 0, target, offset);
             }
 
