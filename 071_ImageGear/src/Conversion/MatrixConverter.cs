@@ -26,7 +26,7 @@ namespace Conversion
         /// </summary>
         protected uint ClampToMax(double value)
         {
-            return Math.Min((uint)Math.Max(0, (int)value), maxValue);
+            return (uint)Math.Min(Math.Max(0.0, value), (double)maxValue);
         }
 
         /// <summary>

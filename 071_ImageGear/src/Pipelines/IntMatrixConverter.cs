@@ -32,8 +32,7 @@ namespace Pipelines
                         // Source values are read as unsigned 32-bit before multiplying.
                         sum += matrix[row, column] * (uint)sourceData[sourceIndex + column];
                     }
-                    // Rounds with 0.5 and clamps through ClampToMax; its int conversion of the sum
-                    // bounds the range before the unsigned cast.
+                    // Rounds with 0.5 and clamps through ClampToMax to 0..maxValue.
                     targetData[targetIndex + row] = (int)ClampToMax(sum + 0.5);
                 }
                 targetIndex += targetStride;
