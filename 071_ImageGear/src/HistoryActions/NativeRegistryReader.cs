@@ -10,10 +10,13 @@ namespace HistoryActions
     internal class NativeRegistryReader : Palettes.IObjectFactory
     {        
         [DllImport("Advapi32.dll",EntryPoint="RegOpenKeyEx")]
-        static extern int RegOpenKeyEx(nuint hive, string subKey, uint options, int access, out int handle);
+        static extern int RegOpenKeyEx(nuint hive, string subKey, uint options, int access, out nint handle);
 
         [DllImport("Advapi32.dll", EntryPoint = "RegCloseKey")]
-        static extern int RegCloseKey(int handle);
+        static extern int RegCloseKey(nint handle);
+
+        [DllImport("advapi32.dll", EntryPoint = "RegQueryValueEx")]
+        static extern int RegQueryValueEx(nint handle, string valueName, int reserved, ref uint type, StringBuilder data, ref uint size);
 
         [DllImport("advapi32.dll", EntryPoint = "RegQueryValueEx")]
         public static extern int RegQueryValueEx(int handle, string valueName, int reserved, ref uint type, StringBuilder data, ref uint size);
@@ -58,7 +61,7 @@ namespace HistoryActions
         /// </summary>
         public object GetValue(nuint hive, string subKey, string valueName, int viewFlags)
         {
-            int handle = 0;
+            nint handle = 0;
                         
             try
             {
