@@ -220,8 +220,15 @@ namespace HistoryActions
             {   // reading from memory
                 // This fast path holds only while nothing has been spilled, so the chunk's start
                 // offset is 0 and the stream position equals the array index.
-                byte[] dst = buffer.GetChunkBuffer();
-                return dst[position++];
+                lock (buffer)
+                {
+                    if (buffer.HasBufferedData() == false)
+                    {
+                        byte[] dst = buffer.GetChunkBuffer();
+                        return dst[position++];
+                    }
+                }
+                ReadFully(singleByte, 0, 1);
             }
 
             return singleByte[0];
@@ -257,12 +264,15 @@ namespace HistoryActions
             // This direct array copy is valid only while the memory chunk still starts at offset 0
             // and already holds every requested byte. After any spill, positions no longer match
             // array indexes.
-            if (buffer.HasBufferedData() == false && endPos <= buffer.GetTotalWritten())
+            lock (buffer)
             {
-                Array.Copy(buffer.GetChunkBuffer(), position, data, start, len);
-                position += len;
+                if (buffer.HasBufferedData() == false && endPos <= buffer.GetTotalWritten())
+                {
+                    Array.Copy(buffer.GetChunkBuffer(), position, data, start, len);
+                    position += len;
 
-                return len;
+                    return len;
+                }
             }
 
             // The count is clipped to what exists. For example, at position 90 with len 20 and the
@@ -407,7 +417,7 @@ namespace HistoryActions
 
             internal void WaitForData()
             {
-                dataEvent.WaitOne();
+                WaitHandle.WaitAny(new WaitHandle[] { dataEvent, finishedEvent });
             }
 
             internal void WaitForFinish()
@@ -771,28 +781,32 @@ namespace HistoryActions
 
                 while (readCompleted != true)
                 {
-                    // read
-                    lock (output)
-                    {
-                        offset = output.ReserveSpace(chunkSize);
-                    }
-
                     try
                     {
+                        // read
+                        lock (output)
+                        {
+                            offset = output.ReserveSpace(chunkSize);
+                        }
+
                         byteReaded = input.Read(readBuffer, offset, chunkSize);
                     }
                     catch (System.Net.WebException ex)
                     {
                         // A closed connection counts the same as a normal end of stream. Every
-                        // other web error is rethrown and ends this thread.
+                        // other web error also ends the data.
                         if (ex.Status == System.Net.WebExceptionStatus.ConnectionClosed)
                         {
                             byteReaded = 0;
                         }
                         else
                         {
-                            throw;
+                            byteReaded = 0;
                         }
+                    }
+                    catch (Exception)
+                    {
+                        byteReaded = 0;
                     }
 
                     lock (output)
