@@ -61,6 +61,10 @@ namespace HistoryActions
 						{
 							stream.Close();
 						}
+						else if (stream != null)
+						{
+							stream.Flush();
+						}
 						stream = null;
 					}
 					
