@@ -353,8 +353,8 @@ namespace ImageGear.Core
 				ImGearException.ThrowError(ImGearErrorCodes.PARAMETER_HAS_INVALID_VALUE);
 			}
 
-			ImGearFullLUT result = new ImGearFullLUT(InputDepth, InputIsSigned, OutputDepth, OutputIsSigned);
-			// The result keeps this table's output depth and sign, not the second table's.
+			ImGearFullLUT result = new ImGearFullLUT(InputDepth, InputIsSigned, lookupTable.OutputDepth, lookupTable.OutputIsSigned);
+			// The result takes the second table's output depth and sign.
 			int limit = 1 << InputDepth;
 			for (int indexProcessed = 0; indexProcessed < limit; indexProcessed++)
 			{
@@ -416,18 +416,18 @@ namespace ImageGear.Core
             int maxIndex = length - 1;
 
             int minValue = int.MaxValue;
-            int maxValue = this.InputIsSigned ? int.MinValue : 0;
+            int maxValue = this.OutputIsSigned ? int.MinValue : 0;
 
             int value;
             for (int index = startIndex; index < length; index++)
             {
-                if (this.InputIsSigned)
+                if (this.OutputIsSigned)
                 {
                     value = this[index];
                 }
                 else
                 {
-                    // For unsigned input, the reinterpretation as ushort undoes the sign extension
+                    // For unsigned output, the reinterpretation as ushort undoes the sign extension
                     // of 16-bit storage.
                     value = (ushort)this[index];
                 }
