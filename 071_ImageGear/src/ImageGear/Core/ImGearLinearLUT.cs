@@ -29,8 +29,8 @@ namespace ImageGear.Core
 
 			this.m_slope = 1.0;
 			this.m_intercept = 0.0;
-			// The clamp bounds come from the output depth and sign at construction; CopyFrom does
-			// not recompute them.
+			// The clamp bounds come from the output depth and sign at construction; CopyFrom
+			// recomputes them from the copied sign.
 			if (m_outputIsSigned)
 			{
 				m_minimum = LutDepthChecks.GetMinForDepth(m_outputDepth);
@@ -160,9 +160,9 @@ namespace ImageGear.Core
 
 			ImGearLinearLUT result = (ImGearLinearLUT)this.Clone();
 			ImGearLinearLUT target = (ImGearLinearLUT)lookupTable;
-			// The slopes and intercepts are added rather than composed.
-			result.Slope = result.Slope + target.Slope;
-			result.Intercept = result.Intercept + target.Intercept;
+			// The target transformation is applied to the output of this one.
+			result.Slope = result.Slope * target.Slope;
+			result.Intercept = result.Intercept * target.Slope + target.Intercept;
 
 			return result;
 		}
@@ -192,10 +192,20 @@ namespace ImageGear.Core
 					Resources.ResourceStrings.IDS_ErrorNotCompatibleOutputDepth());
 			}
 
-			// The sign flags are copied, but the clamp minimum and maximum keep the values chosen
-			// for the old flags.
+			// The sign flags are copied, and the clamp minimum and maximum are chosen for the new
+			// flags.
 			m_inputIsSigned = source.InputIsSigned;
 			m_outputIsSigned = source.OutputIsSigned;
+			if (m_outputIsSigned)
+			{
+				m_minimum = LutDepthChecks.GetMinForDepth(m_outputDepth);
+				m_maximum = LutDepthChecks.GetMaxForDepth(m_outputDepth);
+			}
+			else
+			{
+				m_minimum = LutDepthChecks.GetUnsignedMinForDepth(m_outputDepth);
+				m_maximum = LutDepthChecks.GetUnsignedMaxForDepth(m_outputDepth);
+			}
 			m_slope = source.Slope;
 			m_intercept = source.Intercept;
 		}
@@ -216,8 +226,8 @@ namespace ImageGear.Core
 			long maximum = (long)(signed ? LutDepthChecks.GetMaxForDepth(this.InputDepth) : LutDepthChecks.GetUnsignedMaxForDepth(this.InputDepth));
 
 			long minIndex = minimum;
-			// The loop's upper bound is exclusive, so the input maximum itself is never examined.
-			long maxIndex = maximum - 1;
+			// The loop's upper bound is inclusive, so the input maximum itself is examined.
+			long maxIndex = maximum;
 
 			long minValue = long.MaxValue;
 			long maxValue = signed ? long.MinValue : 0;
@@ -228,7 +238,7 @@ namespace ImageGear.Core
 			// that value.
 			bool decrement = this[minIndex] > this[maxIndex];
 			{
-				for (long index = minimum; index < maximum; index++)
+				for (long index = minimum; index <= maximum; index++)
 				{
 					value = this[index];
 
