@@ -79,8 +79,8 @@ namespace ImageGear.Core
         ///<includesource file="CoreIncludes\ImGearMetadataLeaf.xml" path="docs/method[@name='ImGearMetadataLeaf']/Clone()/*" />
         public override ImGearMetadataNode Clone()
         {
-            // The copy starts with its own new common tree from the constructor, so a head with no
-            // child keeps that empty common tree rather than a copy of this one.
+            // The copy starts with its own new common tree from the constructor, which is then
+            // replaced by a copy of this head's common tree whether or not there is a child.
             ImGearMetadataHead head = new ImGearMetadataHead(Format);
             head.Tag = Tag;
 
@@ -90,9 +90,12 @@ namespace ImageGear.Core
                 // has no parent yet and needs no ownership checks.
                 head.m_Child = m_Child.Clone();
                 head.m_Child.SetParent(head);
+            }
 
-                if (commonTree != null)
-                    head.commonTree = (ImGearMetadataTree)commonTree.Clone();
+            if (commonTree != null)
+            {
+                head.commonTree = (ImGearMetadataTree)commonTree.Clone();
+                head.commonTree.SetParent(head);
             }
 
             return head;
