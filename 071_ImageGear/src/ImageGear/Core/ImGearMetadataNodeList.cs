@@ -300,7 +300,7 @@ namespace ImageGear.Core
             }
 
             // copy data back to list
-            m_NodeList = ArrayList.Adapter(data);
+            m_NodeList = new ArrayList(data);
         }
 
         internal void StableSortRecursive()
