@@ -336,8 +336,14 @@ namespace ImageGear.Core
 		{
 			ImGearMetadataLeaf node = this.children.LookUpLeafByEnum(tag);
 			if (node != null) {
-				// Goes through the 32-bit conversion, so stored Int64 or UInt64 data is not read
-				// here and yields 0.
+				// Int64 and UInt64 data are read directly; other types go through the 32-bit
+				// conversion.
+				if (node.Data is UInt64) {
+					return (UInt64) node.Data;
+				}
+				if (node.Data is Int64) {
+					return (UInt64)(Int64) node.Data;
+				}
 				return (UInt64) toU32(node.Data);
 			}
 			return null;
@@ -590,7 +596,7 @@ namespace ImageGear.Core
 		{
 			ImGearMetadataLeaf node = this.children.LookUpLeafByEnum(tag);
 			if (node != null) {
-				// Int16 and byte data, single or array, are converted; other types give null.
+				// Int16 and byte data, single or array, and UInt16 arrays are converted; other types give null.
 				return Int16toU16(node.Data);
 			}
 			return null;
@@ -857,6 +863,9 @@ namespace ImageGear.Core
 		/// <returns>UInt16 array or null for unsupported types</returns>
 		private static UInt16[] Int16toU16(Object data)
 		{
+			if (data is UInt16[]) {
+				return (data as UInt16[]).Clone() as UInt16[];
+			}
 			if (data is Int16[]) {
 				return ArrayCodec.ToUShortArray(data as Int16[]);
 			}
@@ -876,6 +885,9 @@ namespace ImageGear.Core
 		/// <returns>UInt32 array or null for unsupported types</returns>
 		private static UInt32[] toU32Array(Object data)
 		{
+			if (data is UInt32[]) {
+				return (data as UInt32[]).Clone() as UInt32[];
+			}
 			if (data is Int32[]) {
 				return ArrayCodec.ToUIntArray(data as Int32[]);
 			}
@@ -886,7 +898,7 @@ namespace ImageGear.Core
 				return ArrayCodec.ToUIntArray(data as Byte[]);
 			}
 			// A single stored value is returned as a one-element array.
-			if (data is Int32 || data is Int16 || data is Byte) {
+			if (data is UInt32 || data is Int32 || data is Int16 || data is Byte) {
 				return new UInt32[] { toU32(data) };
 			}
 			return null;
