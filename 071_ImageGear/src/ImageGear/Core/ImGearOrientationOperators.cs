@@ -184,7 +184,7 @@ namespace ImageGear.Core
 					rotation = ImGearRotationValues.VALUE_0;
 					break;
 				case ImGearOrientationModes.BOTTOM_LEFT:
-					rotation = ImGearRotationValues.VALUE_0;
+					rotation = ImGearRotationValues.VALUE_180;
 					break;
 				default:
 					break;
