@@ -93,7 +93,7 @@ namespace ImageGear.Core
                         case 8:
                             return ((byte[])Samples)[index];
                         case 16:
-                            return ((short[])Samples)[index];
+                            return (ushort)((short[])Samples)[index];
                         case 32:
                             return ((int[])Samples)[index];
                         default:
