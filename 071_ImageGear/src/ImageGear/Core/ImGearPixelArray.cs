@@ -120,7 +120,7 @@ namespace ImageGear.Core
                         case 8:
                             return ((byte[])Data)[index];
                         case 16:
-                            return ((short[])Data)[index];
+                            return (ushort)((short[])Data)[index];
                         case 32:
                             return ((int[])Data)[index];
                         default:
