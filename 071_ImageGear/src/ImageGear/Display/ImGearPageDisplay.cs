@@ -2684,7 +2684,9 @@ namespace ImageGear.Display
 				// and the client area is filled with the background colour.
 				raiseScrollBarNotification(pageView);
 				layout.Background.CopyFrom(m_defaultLayout.Background);
-				_Draw_DrawWindowBackground(device, layout.Background.Color, pageView.ClientRectangle);
+				ImGearRectangle backgroundRect = new ImGearRectangle();
+				_Draw_GetClientRectangle(pageView, device, false, 0L, ref backgroundRect);
+				_Draw_DrawWindowBackground(device, layout.Background.Color, backgroundRect);
 			}
 		}
 
@@ -2733,8 +2735,9 @@ namespace ImageGear.Display
 			// GetHbitmap creates a new GDI bitmap that must be freed with DeleteObject. Both HDCs
 			// must be released, or GDI+ calls on those Graphics objects fail.
 			hBitmap = bufferBitmap.GetHbitmap();
-			Memory_Graphics.SelectObject(bufferHdc, hBitmap);
+			IntPtr oldBitmap = Memory_Graphics.SelectObject(bufferHdc, hBitmap);
 			Memory_Graphics.BitBlt(windowHdc, xPos, yPos, xSize, ySize, bufferHdc, 0, 0, Memory_Graphics.SRCCOPY);
+			Memory_Graphics.SelectObject(bufferHdc, oldBitmap);
 			Memory_Graphics.DeleteObject(hBitmap);
 			localGraphics.ReleaseHdc(windowHdc);
 			bufferGraphics.ReleaseHdc(bufferHdc);
