@@ -784,9 +784,9 @@ public class ImGearZoomInfoConverter : TypeConverter
             // fourth are ignored.
             string[] parts = ((string)value).Split(Separator);
             int index = 0;
-            // The numbers are parsed with the current thread culture, not the culture argument.
-            double horizontalZoomValue = Convert.ToDouble(parts[index++]);
-            double verticalZoomValue = Convert.ToDouble(parts[index++]);
+            // The numbers are parsed with the culture argument, or the current thread culture when it is null.
+            double horizontalZoomValue = Convert.ToDouble(parts[index++], culture);
+            double verticalZoomValue = Convert.ToDouble(parts[index++], culture);
             bool isHorizontalZoomFixed = Convert.ToBoolean(parts[index++]);
             bool isVerticalZoomFixed = Convert.ToBoolean(parts[index++]);
             return new ImGearZoomInfo(horizontalZoomValue, verticalZoomValue, isHorizontalZoomFixed, isVerticalZoomFixed);
@@ -800,9 +800,8 @@ public class ImGearZoomInfoConverter : TypeConverter
         if (destinationType == typeof(string))
         {
             ImGearZoomInfo zoomInfo = (ImGearZoomInfo)value;
-            // The numbers are formatted with the current thread culture, so they match what
-            // ConvertFrom parses only on the same culture.
-            return zoomInfo.Horizontal.Value.ToString() + ";" + zoomInfo.Vertical.Value.ToString() + ";" + zoomInfo.Horizontal.Fixed.ToString() + ";" + zoomInfo.Vertical.Fixed.ToString();
+            // The numbers are formatted with the culture argument, as ConvertFrom parses them.
+            return zoomInfo.Horizontal.Value.ToString(culture) + ";" + zoomInfo.Vertical.Value.ToString(culture) + ";" + zoomInfo.Horizontal.Fixed.ToString() + ";" + zoomInfo.Vertical.Fixed.ToString();
         }
 
         return base.ConvertTo(context, culture, value, destinationType);
