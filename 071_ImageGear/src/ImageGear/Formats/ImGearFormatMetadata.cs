@@ -51,9 +51,8 @@ namespace ImageGear.Formats
 		protected internal static string[] StringToStringArray(string value, char separator)
 		{
 			string[] result = null;
-			// Strings of length 0 or 1 give null, not an array, so a single-character value is
-			// dropped.
-			if (value != null && value.Length > 1)
+			// An empty string gives null, not an array.
+			if (value != null && value.Length > 0)
 			{
 				result = value.Split(new char[]
 				{
