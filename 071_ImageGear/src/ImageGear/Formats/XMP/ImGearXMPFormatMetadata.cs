@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using App.ByteConversion;
 using ImageGear.Core;
 using Palettes;
@@ -18,10 +19,10 @@ namespace ImageGear.Formats.XMP
 
         /// <summary>
         /// Looks up the prefix that the document declares for the given URI. If there is none and
-        /// the argument equals this schema's own prefix, it returns this schema's URI. Any other
-        /// unknown argument yields null.
+        /// the argument equals this schema's own prefix, it returns the prefix declared for this
+        /// schema's URI, or the argument itself. Any other unknown argument yields null.
         /// </summary>
-        internal string ResolveNamespace(string ns) => XmpCodec.FindPrefixForUri(GetRootTree(), ns) ?? (ns != NamespacePrefix() ? null : NamespaceUri());
+        internal string ResolveNamespace(string ns) => XmpCodec.FindPrefixForUri(GetRootTree(), ns) ?? (ns != NamespacePrefix() ? null : XmpCodec.FindPrefixForUri(GetRootTree(), NamespaceUri()) ?? ns);
 
         internal ImGearXMPFormatMetadata(ImGearMetadataTree tree) : base(tree)
         {
@@ -254,7 +255,7 @@ namespace ImageGear.Formats.XMP
 
         internal void SetRealProperty(string name, ImGearXMPReal value)
         {
-            var valueString = value == null ? null : value.Value.ToString();
+            var valueString = value == null ? null : Convert.ToString(value.Value, CultureInfo.InvariantCulture);
             SetPropertyValueByPrefix(NamespacePrefix(), name, valueString);
         }
 
