@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Globalization;
 using ImageGear.Core;
 using App.ByteConversion;
 using Resources;
@@ -132,14 +133,13 @@ namespace ImageGear.Formats.XMP
 
 			if (m_width != null)
 			{
-				// Written with the current culture's ToString, so the text must parse back through
-				// the culture-sensitive Create; a value such as 2.5 may be written as "2,5" under
-				// some cultures.
-				l.Add(new StructField(ResourceStrings.Width(), m_width.Value.ToString()));
+				// Written with the invariant culture, so the text must parse back through the
+				// invariant Create; a value such as 2.5 is always written as "2.5".
+				l.Add(new StructField(ResourceStrings.Width(), m_width.Value.ToString(CultureInfo.InvariantCulture)));
 			}
 			if (m_height != null)
 			{
-				l.Add(new StructField(ResourceStrings.Height(), m_height.Value.ToString()));
+				l.Add(new StructField(ResourceStrings.Height(), m_height.Value.ToString(CultureInfo.InvariantCulture)));
 			}
 			if(m_unit != null)
 			{
@@ -495,9 +495,9 @@ namespace ImageGear.Formats.XMP
 			ImGearXMPReal r = null; 
 			try
 			{
-				// double.Parse uses the current culture, so "1,5" and "1.5" can parse differently
-				// depending on the machine's settings.
-				r = new ImGearXMPReal(double.Parse(value));
+				// double.Parse uses the invariant culture, so "1.5" parses the same way
+				// regardless of the machine's settings.
+				r = new ImGearXMPReal(double.Parse(value, CultureInfo.InvariantCulture));
 			}
 			catch (FormatException)
 			{
