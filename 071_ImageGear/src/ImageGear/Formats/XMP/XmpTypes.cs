@@ -364,7 +364,7 @@ namespace ImageGear.Formats.XMP
             {
                 TimeSpan ts = TimeZoneInfo.Local.GetUtcOffset(dateTime);
                 this.ZoneOffsetHour = new ImGearXMPInteger(ts.Hours);
-                this.ZoneOffsetMinute = new ImGearXMPInteger(ts.Minutes);
+                this.ZoneOffsetMinute = new ImGearXMPInteger(Math.Abs(ts.Minutes));
             }
             else
             {
@@ -414,7 +414,7 @@ namespace ImageGear.Formats.XMP
                                     {
                                         String sign = this.ZoneOffsetHour.Value < 0 ? ResourceStrings.Minus() : ResourceStrings.Plus();
                                         value += sign + 
-                                            String.Format(ResourceStrings.XmpTwoDigitFormat(), this.ZoneOffsetHour.Value);
+                                            String.Format(ResourceStrings.XmpTwoDigitFormat(), Math.Abs(this.ZoneOffsetHour.Value));
                                         if (this.ZoneOffsetMinute != null)
                                         {
                                             value += ResourceStrings.Colon() +
@@ -526,7 +526,7 @@ namespace ImageGear.Formats.XMP
 
                 if (current.Length > 0)
                 {
-                    res.ZoneOffsetMinute = ImGearXMPInteger.FromString(sign + current.Substring(0, 2));
+                    res.ZoneOffsetMinute = ImGearXMPInteger.FromString(current.Substring(0, 2));
                     current = current.Substring(Math.Min(2, current.Length));
                 }
             }
