@@ -256,9 +256,9 @@ namespace ImageGear.Processing
                 double sum = 0.0;
                 for (int j = 0; j < this.columnCount; j++)
                 {
-                    // A short below 0 counts as negative here. Results are clamped to 0..65535 and
+                    // A short is read as its raw unsigned 16-bit pattern. Results are clamped to 0..65535 and
                     // then stored as the raw 16-bit pattern.
-                    sum += this.GetElem(i, j) * vectorContent[vectorOffset + j];
+                    sum += this.GetElem(i, j) * (ushort) vectorContent[vectorOffset + j];
                 }
                 result[i] = (uint) Math.Max(0.0, sum + 0.5);
             }
