@@ -580,7 +580,7 @@ namespace ImageGear.Processing {
 				// At least 16 colors are allowed even when the target palette is smaller.
 				options.Octree.MaxColors = Math.Max(16, destinationPalette.Length);
 				page1.SetDIB(ColorReducer.Reduce(page1.DIB, new ImGearColorSpace(ImGearColorSpaceIDs.I),
-						destinationChannelOffsets, ImGearReductionMethods.OCTREE, options));
+						destinationChannelDepths, ImGearReductionMethods.OCTREE, options));
 			}
 			else {
 				// Color space is converted first and depth second. ChangeChannelDepths checks the
@@ -2002,6 +2002,7 @@ namespace ImageGear.Processing {
 			int v;
 			long l, max, min;
 			double mean;
+			long count;
 			ImGearChannelStatistics[] result = new ImGearChannelStatistics[bandCount];
 			for(int bnd = 0; bnd < bandCount; bnd++) {
 				// If no pixel is counted, Min64 stays at the largest long and Max64 at its
@@ -2011,6 +2012,7 @@ namespace ImageGear.Processing {
 				// it starts at the lowest long so negative samples register.
 				max = signed ? Int64.MinValue : 0;
 				mean = 0;
+				count = 0;
 				for(int y = 0; y < height; y++) {
 					value = page.DIB.GetRaster(y);
 					// Samples are interleaved, so channel bnd of pixel x sits at Offset +
@@ -2026,6 +2028,7 @@ namespace ImageGear.Processing {
 								if(max < v) max = v;
 								if(min > v) min = v;
 								mean += v;
+								count++;
 							}
 							idx += bandCount;
 							x++;
@@ -2041,6 +2044,7 @@ namespace ImageGear.Processing {
 								if(max < v) max = v;
 								if(min > v) min = v;
 								mean += v;
+								count++;
 							}
 							idx += bandCount;
 							x++;
@@ -2056,6 +2060,7 @@ namespace ImageGear.Processing {
 								if(max < l) max = l;
 								if(min > l) min = l;
 								mean += l;
+								count++;
 							}
 							idx += bandCount;
 							x++;
@@ -2064,8 +2069,8 @@ namespace ImageGear.Processing {
 				}
 				result[bnd].Max64 = max;
 				result[bnd].Min64 = min;
-				// The sum is divided by width*height.
-				result[bnd].Average = mean / (width * height);
+				// The sum is divided by the number of pixels counted.
+				result[bnd].Average = mean / count;
 			}
 			return result;
 		}
