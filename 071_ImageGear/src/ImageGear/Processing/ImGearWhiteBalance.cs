@@ -336,7 +336,7 @@ namespace ImageGear.Processing
 			new ChromaticityPoint(250, 0.22511, 0.33439, -1.4512),
 			new ChromaticityPoint(275, 0.23247, 0.33904, -1.7298),
 			new ChromaticityPoint(300, 0.24010, 0.34308, -2.0637),
-			new ChromaticityPoint(325, 0.24702, 0.34655, -2.4681),
+			new ChromaticityPoint(325, 0.24792, 0.34655, -2.4681),
 			new ChromaticityPoint(350, 0.25591, 0.34951, -2.9641),
 			new ChromaticityPoint(375, 0.26400, 0.35200, -3.5814),
 			new ChromaticityPoint(400, 0.27218, 0.35407, -4.3633),
