@@ -295,13 +295,13 @@ namespace ImageGear.Processing.Layers
                                 int[] alphaDepths = null;
                                 ImGearChannelRange alphaRange;
 
-                                // The depths are padded when the composition has fewer channels
-                                // than this layer, so the layer keeps every colour and alpha
-                                // channel after conversion. Each added channel takes the first
+                                // The depths are padded with an alpha depth when the composition
+                                // has no alpha, so they match the composition colour space plus
+                                // alpha after conversion. The added channel takes the first
                                 // channel's depth.
-                                if (depths.Length != tmpSrc.DIB.ChannelCount)
+                                if (depths.Length != compositionSpace.ColorChannelCount + 1)
                                 {
-                                    alphaDepths = new int[tmpSrc.DIB.ColorSpace.ColorChannelCount + tmpSrc.DIB.ColorSpace.AlphaChannelCount];
+                                    alphaDepths = new int[compositionSpace.ColorChannelCount + 1];
                                     Array.Copy(depths, alphaDepths, depths.Length);
                                     for (int i = depths.Length; i < alphaDepths.Length; i++)
                                         alphaDepths[i] = alphaDepths[0];
