@@ -37,8 +37,8 @@ namespace Imaging
                 ImageGear.Core.ImGearException.ThrowError(ImageGear.Core.ImGearErrorCodes.PARAMETER_HAS_INVALID_VALUE, errorParameter);
             }
 
-            // Zero passes this check; a zero lower limit with a flat window makes both gain
-            // formulas divide by zero.
+            // Zero passes this check; with a zero lower limit a flat window keeps a gain of zero,
+            // which leaves its pixel at the local mean.
             if (parameterSigmaS < 0.0)
             {
                 String errorParameter = Resources.ResourceStrings.o() + parameterSigmaS.ToString(Resources.ResourceStrings.n()) + Resources.ResourceStrings.P();
@@ -159,7 +159,7 @@ namespace Imaging
                 }
                 else
                 {
-                    scaling_factor = (float)parameterSigmaC * total_average1 / computed_deviation;
+                    scaling_factor = computed_deviation > 0 ? (float)parameterSigmaC * total_average1 / computed_deviation : 0f;
                 }
                 // count walks the center pixel along the row; it is reset to 0 at the end of each
                 // row.
@@ -201,7 +201,7 @@ namespace Imaging
                     }
                     else
                     {
-                        scaling_factor = (float)parameterSigmaC * total_average1 / computed_deviation;
+                        scaling_factor = computed_deviation > 0 ? (float)parameterSigmaC * total_average1 / computed_deviation : 0f;
                     }
                     temp1 = scaling_factor * ((src.Data as byte[])[dstWidth * (y + y_center) + x_center + count++] - average_local) + average_local;
                     dst_image[dstWidth * (y + y_center) + x_center + savecount] = temp1;
