@@ -122,7 +122,7 @@ namespace Imaging {
             }
             // Fill the skipped first row and first pixel of each row by copying their inner
             // neighbours.
-            if (ab.Left == 0 && ab.Top == 0) {
+            if (ab.Left == 0 && ab.Top == 0 && !(ab.Width == af.Width && af.Height == ab.Height)) {
                 ar = ap;
                 for (int bn = 0; bn < ar; bn++) {
                     an[bn] = an[bn + ar];
