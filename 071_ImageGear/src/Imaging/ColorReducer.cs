@@ -101,12 +101,12 @@ namespace Imaging
 
     /// <summary>
     /// The weights 28 + 151 + 77 sum to 256, so the shift by 8 divides by the weight total and
-    /// keeps the result in 0..255. Element 0 gets the smallest weight. For white (255, 255, 255):
+    /// keeps the result in 0..255. Element 2 (blue) gets the smallest weight. For white (255, 255, 255):
     /// 255 * 256 &gt;&gt; 8 = 255.
     /// </summary>
     private static byte ToGrayscale(uint[] rgb)
     {
-      return (byte)(((int)(28 * rgb[0] + 151 * rgb[1] + 77 * rgb[2])) >> 8);
+      return (byte)(((int)(77 * rgb[0] + 151 * rgb[1] + 28 * rgb[2])) >> 8);
     }
 
     /// <summary>
@@ -501,7 +501,7 @@ namespace Imaging
                 break;
 
               case ImGearColorSpaceIDs.Gy:
-                gray = (int)reader.Stream.ajc[0];
+                gray = ((int)reader.Stream.ajc[0] * 256) / 255;
                 break;
 
               default:
@@ -985,9 +985,9 @@ namespace Imaging
               case ImGearColorSpaceIDs.Gy:
                 {
                   uint level = pixel[0];
-                  blue = (int)level;
-                  green = (int)level;
-                  red = (int)level;
+                  red = (int)level + readLine[readPos++];
+                  green = (int)level + readLine[readPos++];
+                  blue = (int)level + readLine[readPos++];
                   break;
                 }
               default:
@@ -1736,9 +1736,9 @@ namespace Imaging
           ImGearRGBQuad[] octreeColors = builder.PaletteColors; int octreeColorCount = builder.PaletteCount;
           for (index = 0; index < octreeColorCount; index++)
           {
-            // Each octree colour is mapped to its nearest entry among the first maxColors entries
-            // of the caller's palette.
-            int closest = FindClosestColor(octreeColors[index], palette, maxColors);
+            // Each octree colour is mapped to its nearest entry among at most the first maxColors
+            // entries of the caller's palette.
+            int closest = FindClosestColor(octreeColors[index], palette, System.Math.Min(maxColors, palette.Length));
             if (closest >= 0)
             {
               indexMap[index] = (byte)(closest);
