@@ -42,7 +42,7 @@ namespace Imaging
 						return 1 + maxValue - half;
 
 					if ( value < 0 )
-						return 1 + maxValue - value;
+						return 1 + maxValue + value;
 
 					if ( value > maxValue )
 						return maxValue;
@@ -1007,7 +1007,7 @@ namespace Imaging
             public override void WriteRow(int row)
             {
                 RowOffset = row * window.RowStride;
-                int position = RowOffset;
+                int position = RowOffset + window.Left * window.ChannelTotal;
                 int column;
                 int channels = window.ChannelTotal;
                 switch (bytesPerSample)
@@ -1165,7 +1165,7 @@ namespace Imaging
             public override void WriteRow(int row)
             {
                 RowOffset = row * window.RowStride;
-                int position = RowOffset;
+                int position = RowOffset + window.Left * window.ChannelTotal;
                 int column;
                 int channels = window.ChannelTotal;
                 switch (bytesPerSample)
