@@ -31,11 +31,11 @@ namespace Imaging
 				ImageGear.Core.ImGearException.ThrowError(ImageGear.Core.ImGearErrorCodes.INVALID_IMAGE_DIMENSIONS);
 
 			int bitDepth = dib.BitsPerChannel;
-			// 8 bits gives 255, 16 gives 65535 and 32 gives 4294967295. The shift is done in long
-			// so that 1 << 32 does not wrap in int.
-			long maxValue = (1L << bitDepth) - 1;
-			// The lower bound is 0 in both the unsigned and the signed branches.
-			int minValue = 0;
+			// Unsigned, 8 bits gives 255, 16 gives 65535 and 32 gives 4294967295; signed, the top
+			// bit is the sign. The shift is done in long so that 1 << 32 does not wrap in int.
+			long maxValue = dib.Signed ? (1L << (bitDepth - 1)) - 1 : (1L << bitDepth) - 1;
+			// The lower bound is 0 for unsigned images and the signed minimum for signed images.
+			int minValue = dib.Signed ? (int) -(1L << (bitDepth - 1)) : 0;
 
 			// Work is done on a copy. The image changes only when UpdateAreaFrom runs at the end.
 			ImageGear.Core.ImGearPixelArray pixels = dib.GetAreaCopy(rect.Left, rect.Top, rect.Right, rect.Bottom);
@@ -180,8 +180,8 @@ namespace Imaging
 			int centerY,centerX;
 			int index = 0;
 			double value;
-			long maxValue = (1L << bitDepth) - 1;
-			int minValue = 0;
+			long maxValue = dib.Signed ? (1L << (bitDepth - 1)) - 1 : (1L << bitDepth) - 1;
+			int minValue = dib.Signed ? (int) -(1L << (bitDepth - 1)) : 0;
 			int width = rect.Width;
 			int height = rect.Height;
 			// Same as dividing by 2 for non-negative sizes, and matches the centering used in
