@@ -134,8 +134,8 @@ namespace Imaging
       int offsetY = destRect.Top;
       // The destination and the clip are shifted by the same amount, so the intersection below is
       // taken in one coordinate frame.
-      destRect.Offset(offsetX, offsetY);
-      clipRect.Offset(offsetX, offsetY);
+      destRect.Offset(-offsetX, -offsetY);
+      clipRect.Offset(-offsetX, -offsetY);
       clipRect.Intersect(destRect);
       // Only a bilevel image being shrunk on both axes keeps its halftoning options. Any other
       // image, or a bilevel image enlarged on either axis, falls back to nearest-neighbour options
@@ -764,8 +764,8 @@ namespace Imaging
       for (int row = 0; row < rowCount; row++)
       {
         output.SeekToRow(row);
-        // Row indices start at 0 for each call. This path ignores StartRow.
-        rowResampler.Resample(raster, line.GetStride(), row);
+        // Row indices are absolute target rows, StartRow plus the index.
+        rowResampler.Resample(raster, line.GetStride(), ((resampler.State != null) ? resampler.State.Bounds.StartRow : 0) + row);
         for (int x = area.Left; x <= area.Right; x++)
         {
           processor.Process(output.Buffer, output.WritePosition, 0, x - area.Left);
