@@ -215,10 +215,9 @@ namespace Imaging
 			int srcHeight = srcT.Height;
 			if (x < 0) x = 0;
 			if (y < 0) y = 0;
-			// The width and height are clamped to the source size but not to the space left after
-			// x and y. Example: x = 10 with a full width reads past the row.
-			if (width > srcWidth) width = srcWidth;
-			if (height > srcHeight) height = srcHeight;
+			// The width and height are clamped to the space left after x and y.
+			if (width > srcWidth - x) width = srcWidth - x;
+			if (height > srcHeight - y) height = srcHeight - y;
 
 			AlignedDib dstT = new AlignedDib(width, height, srcT.ColorSpace, srcT.ChannelDepths, true);
 			ImageGear.Core.ImGearDIB.CopyAttributes(dstT, srcT);
@@ -662,9 +661,14 @@ namespace Imaging
 			case 32:
 				int[] origIntArray = (int[]) org.Pixels;
 				int[] dstIntArray = (int[]) src;
-				for (int i = 0; i < src.Length; ++i)
-					dstIntArray[i] = (int) (origIntArray[offset + offs1[i]] +
-					                        values[i] * (origIntArray[offset + offs2[i]] - origIntArray[offset + offs1[i]]));
+				if (org.Signed)
+					for (int i = 0; i < src.Length; ++i)
+						dstIntArray[i] = (int) (origIntArray[offset + offs1[i]] +
+						                        values[i] * (origIntArray[offset + offs2[i]] - origIntArray[offset + offs1[i]]));
+				else
+					for (int i = 0; i < src.Length; ++i)
+						dstIntArray[i] = (int) (uint) ((uint) origIntArray[offset + offs1[i]] +
+						                        values[i] * ((long) (uint) origIntArray[offset + offs2[i]] - (uint) origIntArray[offset + offs1[i]]));
 				break;
 			}
 		}
@@ -779,8 +783,12 @@ namespace Imaging
 					int[] i_lines2 = (int[]) lines1;
 					int[] i_lines3 = (int[]) lines;
 					
-					for (count = 0; count < rowLength; ++count, ++value)
-						i_content[value] = (int) (i_lines3[count] + v1 * (i_lines2[count] - i_lines3[count]));
+					if (org.Signed)
+						for (count = 0; count < rowLength; ++count, ++value)
+							i_content[value] = (int) (i_lines3[count] + v1 * (i_lines2[count] - i_lines3[count]));
+					else
+						for (count = 0; count < rowLength; ++count, ++value)
+							i_content[value] = (int) (uint) ((uint) i_lines3[count] + v1 * ((long) (uint) i_lines2[count] - (uint) i_lines3[count]));
 					break;
 				}
 				
@@ -900,12 +908,20 @@ namespace Imaging
 				case 32:
 					int[] origIntArray = (int[]) org.Pixels;
 					int[] dstIntArray = (int[]) src;
-					for (int i = 0; i < channels; ++i)
-					{
-						w2 = -2 * (origIntArray[offs1 + i] - origIntArray[offs + i]);
-						w3 = w2 * (-3) / 2;
-						dstIntArray[count++] = (int) (origIntArray[offs + i] + w2 * u2 + w3 * u1);
-					}
+					if (isSigned)
+						for (int i = 0; i < channels; ++i)
+						{
+							w2 = -2 * (origIntArray[offs1 + i] - origIntArray[offs + i]);
+							w3 = w2 * (-3) / 2;
+							dstIntArray[count++] = (int) (origIntArray[offs + i] + w2 * u2 + w3 * u1);
+						}
+					else
+						for (int i = 0; i < channels; ++i)
+						{
+							w2 = -2 * ((long) (uint) origIntArray[offs1 + i] - (uint) origIntArray[offs + i]);
+							w3 = w2 * (-3) / 2;
+							dstIntArray[count++] = (int) (uint) ((uint) origIntArray[offs + i] + w2 * u2 + w3 * u1);
+						}
 					break;
 				}
 			}
@@ -1017,12 +1033,20 @@ namespace Imaging
 					int[] intLines = (int[]) lines;
 					int[] intLines1 = (int[]) lines1;
 					int[] intContent = (int[]) dst.Pixels;
-					for (count = 0; count < rowLength; ++count, ++value)
-					{
-						w2 = -2 * (intLines1[count] - intLines[count]);
-						w3 = w2 * (-3) / 2;
-						intContent[value] = (int) (intLines[count] + w2 * u2 + w3 * u1);
-					}
+					if (org.Signed)
+						for (count = 0; count < rowLength; ++count, ++value)
+						{
+							w2 = -2 * ((long) intLines1[count] - intLines[count]);
+							w3 = w2 * (-3) / 2;
+							intContent[value] = (int) (intLines[count] + w2 * u2 + w3 * u1);
+						}
+					else
+						for (count = 0; count < rowLength; ++count, ++value)
+						{
+							w2 = -2 * ((long) (uint) intLines1[count] - (uint) intLines[count]);
+							w3 = w2 * (-3) / 2;
+							intContent[value] = (int) (uint) ((uint) intLines[count] + w2 * u2 + w3 * u1);
+						}
 					break;
 				}
 				
@@ -1155,9 +1179,9 @@ namespace Imaging
 								int nextPos1 = srcIndex + offset;
 								for (chanel = 0; chanel < cs; ++chanel)
 								{
-									destt[dstOffset++] = (int)(((int)(src[start + chanel]) +
-										(int)(src[pos1 + chanel]) +
-										(int)(src[nextStart + chanel]) + (int)(src[nextPos1 + chanel])) / 4);
+									destt[dstOffset++] = (int)(((long)(src[start + chanel]) +
+										(long)(src[pos1 + chanel]) +
+										(long)(src[nextStart + chanel]) + (long)(src[nextPos1 + chanel])) / 4);
 								}
 								start = pos1;
 								nextStart = nextPos1;
@@ -1170,9 +1194,9 @@ namespace Imaging
 								int nextPos1 = srcIndex + offset;
 								for (chanel = 0; chanel < cs; ++chanel)
 								{
-									// The uint sum can wrap when large unsigned samples add up
-									// past 2^32.
-									destt[dstOffset++] = (int)(((uint)(src[start + chanel]) +
+									// The sum is built in ulong, so large unsigned samples cannot
+									// wrap past 2^32.
+									destt[dstOffset++] = (int)(((ulong)(uint)(src[start + chanel]) +
 										(uint)(src[pos1 + chanel]) +
 										(uint)(src[nextStart + chanel]) + (uint)(src[nextPos1 + chanel])) / 4);
 								}
