@@ -110,7 +110,7 @@ namespace Imaging
                 }
             }
 
-            return rowBytes * bits / bytesPerPixel;
+            return bytesPerPixel == 0 ? rowBytes : rowBytes * bits / bytesPerPixel;
         }
 
         public ScanlineSource GetPipeline()
@@ -225,7 +225,6 @@ namespace Imaging
                         }
                         else
                             count = 3;
-                        count = 3;
                         break;
                     default:
                         depth = 8;
