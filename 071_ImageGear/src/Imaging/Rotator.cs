@@ -110,11 +110,11 @@ namespace Imaging
     public static void TransformNearest(AlignedDib aa, AlignedDib ab, Array ac, int ad, int ae)
     {
       int num = aa.Width, nHeight = aa.Height, nWidth = ab.Width, num2 = ab.Height;
-      // Source centre in 13-bit fixed point (8192 = 1.0), with 8191 added so the later right shift
-      // rounds to the nearest pixel instead of truncating. Example: width 5 gives 4*8192/2+8191 =
-      // 24575, and 24575>>13 = 2, the middle column.
-      int num3 = (num-1) * 8192 / 2 + 8191;
-      int num4 = (nHeight-1) * 8192 / 2 + 8191;
+      // Source centre in 13-bit fixed point (8192 = 1.0), with 4096 added so the later right shift
+      // rounds to the nearest pixel instead of truncating. Example: width 5 gives 4*8192/2+4096 =
+      // 20480, and 20480>>13 = 2, the middle column.
+      int num3 = (num-1) * 8192 / 2 + 4096;
+      int num4 = (nHeight-1) * 8192 / 2 + 4096;
       int channelCount = aa.ChannelCount;
       int num5 = nWidth / 2;
       int num6 = num2 - 1 - num2 / 2;
@@ -268,7 +268,7 @@ namespace Imaging
     public static void TransformBilinear(AlignedDib aa, AlignedDib ab, Array ac, int ad, int ae)
     {
       int num = aa.Width, nHeight = aa.Height, nWidth = ab.Width, num2 = ab.Height;
-      // Unlike the nearest-neighbour variant, no 8191 rounding term: the fractional part is kept
+      // Unlike the nearest-neighbour variant, no 4096 rounding term: the fractional part is kept
       // as the interpolation weight.
       int num3 = (num-1) * 8192 / 2;
       int num4 = (nHeight-1) * 8192 / 2;
@@ -618,7 +618,7 @@ namespace Imaging
       double num11 = (double)(-num5) * ae + (double)num4;
       if ((num & 1) != 1)
       {
-        // The extra 0.5 plays the part of the 8191 rounding term in the nearest-neighbour variant
+        // The extra 0.5 plays the part of the 4096 rounding term in the nearest-neighbour variant
         // for even sizes.
         num10 += 0.5 + ad / 2.0 - ae / 2.0;
       }
