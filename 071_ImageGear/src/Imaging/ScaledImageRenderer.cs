@@ -268,7 +268,7 @@ namespace Imaging {
             // written. When scaling down vertically, its values seed the column accumulators.
             this.rowRefs[0] = ArrayAccessor.CreateView(this.rowBuffer, ((this.sourceRowCount - 1) + this.rowAbove + this.rowBelow) * this.rowStride);
             if (this.scaleY > 1.0D) {
-                for (offset = 0; offset < this.targetRowBytes; offset++) {
+                for (offset = 0; offset < this.clipRowBytes; offset++) {
                     if ((this.scaleX > 1.0D) && (this.scaleX <= 255.0D)) {
                         this.columnSums[offset] = ((ArrayAccessor) this.rowRefs[0]).PeekShort(offset, (short)0);
                     } else {
