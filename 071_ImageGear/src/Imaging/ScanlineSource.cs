@@ -232,7 +232,7 @@ namespace Imaging
                         int channelCount = source.ChannelCount;
                         for (int x = 0; x < source.Width; x++)
                         {
-                            int index = accessor.GetByte(x * channelCount);
+                            int index = source.BitDepth < 8 ? (accessor.GetByte(x * source.BitDepth / 8) >> (8 - source.BitDepth - (x * source.BitDepth) % 8)) & ((1 << source.BitDepth) - 1) : accessor.GetByte(x * channelCount);
                             rgb[3 * x + 2] = palette[index].Blue;
                             rgb[3 * x + 1] = palette[index].Green;
                             rgb[3 * x] = palette[index].Red;
@@ -296,7 +296,7 @@ namespace Imaging
 
             // bitmap is BGR, we want RGB, so swap the first and last byte in each triplet
             if (bitDepth == 24)
-                for (int i = 0; i < length; i += 3)
+                for (int i = 0; i + 2 < length && i < GetWidth() * 3; i += 3)
                 {
                     byte swap = buffer[i];
                     buffer[i] = buffer[i + 2];
