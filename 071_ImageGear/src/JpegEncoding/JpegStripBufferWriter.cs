@@ -177,8 +177,9 @@ namespace JpegEncoding
                     {
                         for (int channels = tags.SourceData.Depths.Length, c = 0; c < channels; c++)
                         {
-                            rowBuffer[k++] = (byte)(words[source.Offset + i * channels + c] & 0xFF);
-                            rowBuffer[k++] = (byte)(words[source.Offset + i * channels + c] >> 8 & 0xFF);
+                            byte[] pair = ArrayCodec.PackShorts(2, new short[] { words[source.Offset + i * channels + c] }, 0, byteOrder);
+                            rowBuffer[k++] = pair[0];
+                            rowBuffer[k++] = pair[1];
                         }
                     }
                     if (tags.PredictorMode == Alignment.Center)
@@ -209,8 +210,9 @@ namespace JpegEncoding
                             {
                                 value = (short)((ushort)value + 0x8000);
                             }
-                            rowBuffer[k++] = (byte)(value & 0xFF);
-                            rowBuffer[k++] = (byte)(value >> 8 & 0xFF);
+                            byte[] pair = ArrayCodec.PackShorts(2, new short[] { value }, 0, byteOrder);
+                            rowBuffer[k++] = pair[0];
+                            rowBuffer[k++] = pair[1];
                         }
                     }
                     if (tags.PredictorMode == Alignment.Center)
