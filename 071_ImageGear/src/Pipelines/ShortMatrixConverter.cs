@@ -51,9 +51,10 @@ namespace Pipelines
                 targetData[targetIndex++] = (short)(ushort)(value > maxValue ? maxValue : value < 0d ? 0d : value);
                 value = m20 * c0 + m21 * c1 + m22 * c2 + m23 * c3;
                 targetData[targetIndex++] = (short)(ushort)(value > maxValue ? maxValue : value < 0d ? 0d : value);
-                // Only the source moves by its stride here; the target index advances by the three
-                // values written.
+                // Both indices move by their strides; the target index has already advanced by the
+                // three values written.
                 sourceIndex += sourceStride;
+                targetIndex += targetStride - 3;
             }
         }
 
@@ -91,6 +92,7 @@ namespace Pipelines
                 // The target index has already moved by three per pixel through the
                 // post-increments.
                 sourceIndex += sourceStride;
+                targetIndex += targetStride - 3;
             }
         }
 
