@@ -28,7 +28,7 @@ namespace PngCodec
 
         internal static int GetRowBytesChecked(int bitsPerChannel, int sampleCount, int bitsPerSample, int channels, bool planar)
         {
-            if (bitsPerChannel == 12)
+            if (bitsPerSample == 12)
             {
                 ImGearException.ThrowError(ImGearErrorCodes.NOT_IMPLEMENTED_YET, ResourceStrings.TwelveBitNotSupported());
             }
