@@ -252,7 +252,7 @@ namespace PngCodec
 						ImGearWarning.Raise(ImGearErrorCodes.PARAMETER_HAS_INVALID_VALUE, ResourceStrings.Ym());
 						break;
 					case EntryTypeCode.Quarter:
-						result = (float)value;
+						result = System.BitConverter.ToSingle(System.BitConverter.GetBytes(value), 0);
 						break;
 					default:
 						if (order == DrawMode.DrawNone)
@@ -447,7 +447,7 @@ namespace PngCodec
 			}
 			else if (value is float)
 			{
-				result = (int)(float)value;
+				result = System.BitConverter.ToInt32(System.BitConverter.GetBytes((float)value), 0);
 			}
 			else if (value is double)
 			{
