@@ -135,7 +135,7 @@ namespace PngCodec {
 					imGearRasterPage.DIB.ImageResolution = new ImageGear.Core.ImGearResolution((int)frame.JfifSegment.XDensity, 1, (int)frame.JfifSegment.YDensity, 1, imGearResolutionUnits);
 				}
 			}
-			byte[] data = ReadIccProfile(reader.GetMetadata());
+			byte[] data = (reader.GetMetadata() != null) ? ReadIccProfile(reader.GetMetadata()) : null;
 			if (data != null) {
 				// A profile that fails to parse only raises a warning, so the page still loads
 				// without a colour profile.
