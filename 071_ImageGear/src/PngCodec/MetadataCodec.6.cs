@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using App.ByteConversion;
 using ColorTransforms;
 using ImageGear.Core;
@@ -44,8 +45,7 @@ namespace PngCodec
 
         /// <summary>
         /// Returns the value as the bytes of its decimal string. The string form comes from
-        /// double.ToString() under the current culture, so the decimal separator follows that
-        /// culture.
+        /// double.ToString() under the invariant culture, so the decimal separator is always a dot.
         /// </summary>
         static byte[] EncodeScaleValue(ImGearMetadataTree psParentTree, ImGearPNGTagIDs nwTagScalWidth, string msWidthOffsetInfo)
         {
@@ -56,7 +56,7 @@ namespace PngCodec
                 if (loSubLeaf.NativeType is ImGearNativeDataTypes && (ImGearNativeDataTypes)loSubLeaf.NativeType == ImGearNativeDataTypes.DOUBLE &&
                     null != loSubLeaf.Data && loSubLeaf.Data is double)
                 {
-                    fbBytes = ByteStringCodec.A(((double)(loSubLeaf.Data)).ToString());
+                    fbBytes = ByteStringCodec.A(((double)(loSubLeaf.Data)).ToString(CultureInfo.InvariantCulture));
                 }
                 else
                 {
@@ -406,8 +406,8 @@ namespace PngCodec
         }
 
         /// <summary>
-        /// Writes a 32-bit signed field in the byte order selected by DrawAlt, which differs from
-        /// the order used by the text and delay fields in this file. A zero value is written when
+        /// Writes a 32-bit signed field most significant byte first (DrawAlt), as PNG stores
+        /// integers and as ReadPhysicalDimensions reads oFFs back. A zero value is written when
         /// the leaf is missing or malformed.
         /// </summary>
         static byte[] ReadInt32Field(ImGearMetadataTree psParentTree, ImGearPNGTagIDs nwTagOffsetPosition, string msGifg)
