@@ -175,7 +175,7 @@ namespace PngCodec
         static byte ScaleToByte(short value, int bits)
         {
             uint maximum = ((uint)(1 << bits) - 1);
-            return (byte)(value * 0xFF / maximum);
+            return (byte)((ushort)value * 0xFF / maximum);
         }
         static short ScaleToShort(byte value, int bits)
         {
