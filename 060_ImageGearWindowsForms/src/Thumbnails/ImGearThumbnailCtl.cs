@@ -846,8 +846,11 @@ namespace ImageGear.Windows.Forms.Thumbnails
 							}
 						}
 					}
-					// Sorted once after all masks rather than after every file.
-					SortItems(sort);
+					// Sorted once after all masks rather than after every file, on the UI thread.
+					if (this.InvokeRequired)
+						this.Invoke(new MethodInvoker(delegate { SortItems(sort); }));
+					else
+						SortItems(sort);
 				}
 			}
 			catch
@@ -897,6 +900,7 @@ namespace ImageGear.Windows.Forms.Thumbnails
 				// Raised for each item before it is detached from the panel.
 				OnItemBeforeDelete(this, new ImGearThumbnailItemEventArgs(items[i]));
 				items[i].Parent = null;
+				items[i].Dispose();
 			}
 			items.Clear();
 			SetItemLocation();
@@ -912,6 +916,7 @@ namespace ImageGear.Windows.Forms.Thumbnails
 			OnItemBeforeDelete(this, new ImGearThumbnailItemEventArgs(item));
 			item.Parent = null;
 			items.Remove(item);
+			item.Dispose();
 			SetItemLocation();
 		}
 
