@@ -77,4 +77,25 @@ public class ThumbnailTests
             File.Delete(path);
         }
     }
+
+    [DisplayFact]
+    public void ThumbnailItemGivesThePageSizeInBytes()
+    {
+        string path = WinFormsSamples.TempFile(".gif", WinFormsSamples.MultiPageGif(0));
+        try
+        {
+            using (ImGearThumbnailCtl thumbnails = new ImGearThumbnailCtl())
+            {
+                thumbnails.FileAppend(new ImGearLoadingSelection(new ImGearLocalFile(path), ImGearFormats.UNKNOWN));
+                ImGearThumbnailItem item = thumbnails.Item(0);
+                // a 4x2 page: bit depth times its 8 pixels, in bytes, not bits
+                Assert.NotEqual(0, item.BitDepth);
+                Assert.Equal((item.BitDepth * 8 + 7) / 8, item.ImageSize);
+            }
+        }
+        finally
+        {
+            File.Delete(path);
+        }
+    }
 }
