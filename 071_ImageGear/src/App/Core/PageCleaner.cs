@@ -259,11 +259,11 @@ namespace App.Core {
 							// This second pass uses inclusive bounds, so a layer exactly at
 							// minLength or maxWidth is erased here even though it could not mark
 							// the component as a line in the first pass.
-							if (((((options.Direction & ImageGear.Processing.ImageClean.ImGearICDirection.HORIZONTAL) == 0) 
-											|| ((layer.Area.Width >= minLength) 
+							if (((((options.Direction & ImageGear.Processing.ImageClean.ImGearICDirection.HORIZONTAL) != 0) 
+											&& ((layer.Area.Width >= minLength) 
 												&& (layer.Area.Height <= maxWidth))) 
-										&& (((options.Direction & ImageGear.Processing.ImageClean.ImGearICDirection.VERTICAL) == 0) 
-											|| ((layer.Area.Height >= minLength) 
+										|| (((options.Direction & ImageGear.Processing.ImageClean.ImGearICDirection.VERTICAL) != 0) 
+											&& ((layer.Area.Height >= minLength) 
 												&& (layer.Area.Width <= maxWidth))))) {
 								int itemIndex;
 								int blocked = 0;
