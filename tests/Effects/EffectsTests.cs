@@ -89,4 +89,31 @@ public class EffectsTests
                     Assert.Equal(0, Diff(page, before, x, y));
         Assert.True(Changed(page, before) > 0);
     }
+
+    [Fact]
+    public void MonochromeFilmTurnsAColourPageGray()
+    {
+        ImGearRasterPage page = Gradient(24, 6);
+        ImGearEffects.MonochromeFilm(page, ImGearMonochromeFilmPreset.KodakTriX);
+        for (int y = 0; y < 6; y++)
+            for (int x = 0; x < 24; x++)
+            {
+                ImGearPixel p = page.DIB.GetPixelCopy(x, y);
+                Assert.True(Math.Abs(p[0] - p[1]) <= 1 && Math.Abs(p[1] - p[2]) <= 1);
+            }
+    }
+
+    [Fact]
+    public void SpatterWithAMaskRegionKeepsThePixelsOutsideIt()
+    {
+        ImGearRasterPage page = Gradient(30, 30);
+        ImGearRasterPage before = (ImGearRasterPage)page.Clone();
+        page.ROI = new ImGearROIMask(0, 0, new ImGearEllipse(new ImGearPoint(5, 5), new ImGearPoint(24, 24)));
+        ImGearEffects.Spatter(page, 6, 6, 0);
+        for (int y = 0; y < 30; y++)
+            for (int x = 0; x < 30; x++)
+                if (x < 5 || y < 5 || x > 24 || y > 24)
+                    Assert.Equal(0, Diff(page, before, x, y));
+        Assert.True(Changed(page, before) > 0);
+    }
 }
