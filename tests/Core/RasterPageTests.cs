@@ -38,4 +38,37 @@ public class RasterPageTests
         Assert.Equal(1, page.DIB.GetPixelCopy(14, 1)[0]);
         Assert.Equal(1, page.DIB.GetPixelCopy(13, 0)[0]);
     }
+
+    [Fact]
+    public void BilevelAreaOfTwoRowsWritesEachRowFromItsOwnPixels()
+    {
+        ImGearRasterPage page = new ImGearRasterPage(20, 3, new ImGearColorSpace(ImGearColorSpaceIDs.I), new[] { 1 }, true);
+        int[] values = { 0, 1, 1, 0, 1, 0, 0, 1 };
+        ImGearPixelArray pixels = new ImGearPixelArray(8, 1, 1);
+        for (int i = 0; i < 8; i++)
+            pixels[i, 0] = values[i];
+        page.DIB.UpdateAreaFrom(2, 0, 5, 1, pixels);
+        for (int y = 0; y < 2; y++)
+        {
+            int[] row = new int[6];
+            for (int x = 1; x <= 6; x++)
+                row[x - 1] = page.DIB.GetPixelCopy(x, y)[0];
+            Assert.Equal(new[] { 1, values[y * 4], values[y * 4 + 1], values[y * 4 + 2], values[y * 4 + 3], 1 }, row);
+        }
+    }
+
+    [Fact]
+    public void DiagonalLineCopyReadsThePixelsOnTheDiagonal()
+    {
+        ImGearRasterPage page = new ImGearRasterPage(4, 4, new ImGearColorSpace(ImGearColorSpaceIDs.Gy), new[] { 8 }, true);
+        for (int y = 0; y < 4; y++)
+            for (int x = 0; x < 4; x++)
+            {
+                ImGearPixel p = new ImGearPixel(1, 8);
+                p[0] = y * 10 + x;
+                page.DIB.UpdatePixelFrom(x, y, p);
+            }
+        ImGearPixelArray line = page.DIB.GetLineCopy(0, 0, 3, 3);
+        Assert.Equal(new[] { 0, 11, 22 }, new[] { line[0, 0], line[1, 0], line[2, 0] });
+    }
 }
