@@ -295,4 +295,15 @@ public class FormatTests
         Assert.True(counter.Join(20000), "counting the pages did not end");
         Assert.Equal(1, pages);
     }
+
+    // The TGA reader's run-length decoder (format 19): a repeat header 0x83 gives 4 pixels, a raw header 1 gives 2.
+    [Fact]
+    public void TgaRunLengthRepeatHeaderGivesItsLowBitsPlusOnePixels()
+    {
+        global::Annotations.Model.PackBitsDecoder decoder = new global::Annotations.Model.PackBitsDecoder(ImGearFormats.TGA, 1);
+        byte[] output = new byte[6];
+        using (Palettes.BinaryStream input = Palettes.BinaryStream.FromBytes(new byte[] { 0x83, 100, 1, 10, 11 }))
+            decoder.Decode(input, output, 0, output.Length);
+        Assert.Equal(new byte[] { 100, 100, 100, 100, 10, 11 }, output);
+    }
 }
