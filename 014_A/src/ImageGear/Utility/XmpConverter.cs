@@ -583,7 +583,7 @@ namespace ImageGear.Utility
 					{		
 						using (XmlReader subXmr = rdr.ReadSubtree())
 						{
-							ConvertArrayProperty(subXmr, tree, prefixList);
+							ConvertArrayProperty(subXmr, tree, newPrefixes);
 						}
 					}
 					foundTextChild = true;
