@@ -545,7 +545,7 @@ namespace A {
 					}
 					// A block needs a positive ID and a positive length, so empty blocks are left
 					// out of the output.
-					if (resourceId > 0 && dataLength > 0) {
+					if (resourceId > 0 && dataLength > 0 && data.Length > 0) {
 						int[] lengths = new int[1];
 						lengths [0] = dataLength;
 						short[] ids = new short[1];
