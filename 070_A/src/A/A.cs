@@ -665,7 +665,7 @@ namespace A
                         {
                             // With no options, only the first segment of the start line is kept.
                             if ( nStepCount == start )
-                                o_tempLine.B = 1;
+                                o_tempLine.B = Math.Min( o_tempLine.B, 1 );
                         }
                         else
                         {
