@@ -94,4 +94,57 @@ public class ProcessingTests
         ImGearIC.RemovePunchHoles(page, new ImGearICPunchHoleOptions());
         Assert.Equal(1, page.DIB.GetPixelCopy(40, 60)[0]);
     }
+
+    private static ImGearRasterPage GrayPage(int width, int depth, int value)
+    {
+        ImGearRasterPage page = new ImGearRasterPage(width, 1, new ImGearColorSpace(ImGearColorSpaceIDs.Gy), new[] { depth }, true);
+        ImGearPixel p = new ImGearPixel(1, depth);
+        p[0] = value;
+        for (int x = 0; x < width; x++)
+            page.DIB.UpdatePixelFrom(x, 0, p);
+        return page;
+    }
+
+    [Fact]
+    public void MergeAddCoversOneColumnPagesAndSaturatesSixteenBit()
+    {
+        ImGearRasterPage narrow = GrayPage(1, 8, 100);
+        ImGearRasterProcessing.Merge(narrow, GrayPage(1, 8, 20), 0, 0, ImGearMergeModes.ADD);
+        Assert.Equal(120, narrow.DIB.GetPixelCopy(0, 0)[0]);
+
+        ImGearRasterPage wide = GrayPage(2, 16, 40000);
+        ImGearRasterProcessing.Merge(wide, GrayPage(2, 16, 30000), 0, 0, ImGearMergeModes.ADD);
+        Assert.Equal(65535, wide.DIB.GetPixelCopy(1, 0)[0]);
+    }
+
+    private static ImGearRasterPage Bilevel(params int[] values)
+    {
+        ImGearRasterPage page = new ImGearRasterPage(values.Length, 1, new ImGearColorSpace(ImGearColorSpaceIDs.I), new[] { 1 }, true);
+        for (int x = 0; x < values.Length; x++)
+            if (values[x] == 0)
+                page.DIB.UpdatePixelFrom(x, 0, new ImGearPixel(1, 1));
+        return page;
+    }
+
+    private static string Row(ImGearRasterPage page)
+    {
+        string row = "";
+        for (int x = 0; x < page.DIB.Width; x++)
+            row += page.DIB.GetPixelCopy(x, 0)[0];
+        return row;
+    }
+
+    [Fact]
+    public void BilevelMergeKeepsLeftOnNotAndDivideIsOrWithTheRightInverted()
+    {
+        ImGearRasterPage kept = Bilevel(0, 0, 1, 1);
+        ImGearRasterProcessing.Merge(kept, Bilevel(0, 1, 0, 1), 0, 0, ImGearMergeModes.NOT);
+        Assert.Equal("0011", Row(kept));
+
+        ImGearRasterPage divided = Bilevel(0, 0, 1, 1);
+        ImGearRasterProcessing.Merge(divided, Bilevel(0, 1, 0, 1), 0, 0, ImGearMergeModes.DIVIDE);
+        ImGearRasterPage ored = Bilevel(0, 0, 1, 1);
+        ImGearRasterProcessing.Merge(ored, Bilevel(1, 0, 1, 0), 0, 0, ImGearMergeModes.OR);
+        Assert.Equal(Row(ored), Row(divided));
+    }
 }
