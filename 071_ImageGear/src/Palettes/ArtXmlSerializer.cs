@@ -374,8 +374,10 @@ namespace Palettes
                 // scanning.
                 xmlReader.XmlResolver = null;
                 IXmlLineInfo xmlLineInfo = xmlReader;
-                while (xmlReader.Read())
+                bool skipped = false;
+                while (skipped || xmlReader.Read())
                 {
+                    skipped = false;
                     if (xmlReader.NodeType == XmlNodeType.Element)
                     {
                         if (xmlReader.Name == ResourceStrings.qD())
@@ -397,6 +399,7 @@ namespace Palettes
                             // Skip() jumps over the whole page element, so nested elements are
                             // never counted as pages.
                             xmlReader.Skip();
+                            skipped = true;
                             num++;
                         }
                     }
@@ -438,8 +441,10 @@ namespace Palettes
                 xmlTextReader.XmlResolver = null;
                 IXmlLineInfo xmlLineInfo = xmlTextReader;
                 PixelRegion p2 = new PixelRegion();
-                while (xmlTextReader.Read())
+                bool skipped = false;
+                while (skipped || xmlTextReader.Read())
                 {
+                    skipped = false;
                     if (xmlTextReader.NodeType == XmlNodeType.Element)
                     {
                         if (xmlTextReader.Name == ResourceStrings.qD())
@@ -469,6 +474,7 @@ namespace Palettes
                             p2.Left = xmlLineInfo.LineNumber;
                             p2.Right = xmlLineInfo.LinePosition;
                             xmlTextReader.Skip();
+                            skipped = true;
                             num++;
                         }
                     }
