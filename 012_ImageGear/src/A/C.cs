@@ -468,8 +468,10 @@ namespace A
                 // scans.
                 XmlReader r = new XmlTextReader(f) { XmlResolver = null };
                 IXmlLineInfo i = (IXmlLineInfo)r;
-                while (r.Read())
+                bool skipped = false;
+                while (skipped || r.Read())
                 {
+                    skipped = false;
                     if (r.NodeType == XmlNodeType.Element)
                     {
                         if (r.Name == "ARTPage")
@@ -492,6 +494,7 @@ namespace A
                             // Skip moves past the page's content so that nested elements are not
                             // counted as pages.
                             r.Skip();
+                            skipped = true;
                             pageCount++;
                         }
                     }
@@ -547,8 +550,10 @@ namespace A
 
                 PageIndexer lastPage = new PageIndexer();
 
-                while (r.Read())
+                bool skipped = false;
+                while (skipped || r.Read())
                 {
+                    skipped = false;
                     if (r.NodeType == XmlNodeType.Element)
                     {
                         if (r.Name == "ARTPage")
@@ -590,6 +595,7 @@ namespace A
                             lastPage.StartColumn = (int)(i.LinePosition);
 
                             r.Skip();
+                            skipped = true;
                             pageCount++;
                         }
                     }
