@@ -26,8 +26,8 @@ namespace A
 
         internal static int OMB(int storedBits, int count, int sampleBits, int samplesPerPixel, bool planar)
         {
-            // 12-bit storage units cannot be sized here and are rejected.
-            if (storedBits == 12)
+            // 12-bit samples cannot be sized here and are rejected.
+            if (sampleBits == 12)
             {
                 ImGearException.ThrowError(ImGearErrorCodes.NotSupported, GFC.B(29676));
             }
