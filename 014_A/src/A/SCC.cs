@@ -253,7 +253,7 @@ namespace A
 					ImGearWarning.D(ImGearErrorCodes.RationalUnavailable, GFC.B(28455));
 					break;
 				case SCC.XBC.K:
-					obj = (float)value;
+					obj = System.BitConverter.ToSingle(System.BitConverter.GetBytes(value), 0);
 					break;
 				// Leaves obj null, so the check below throws.
 				case SCC.XBC.L:
@@ -438,7 +438,7 @@ namespace A
 			}
 			else if (value is float)
 			{
-				result = (int)((float)value);
+				result = System.BitConverter.ToInt32(System.BitConverter.GetBytes((float)value), 0);
 			}
 			else if (value is double)
 			{
