@@ -257,8 +257,8 @@ namespace PngCodec
 
 				leaf = FindTag( tagId );
 
-				// The arrays are copied only into existing Int32[] tags of at least the same
-				// length. Otherwise nothing is updated.
+				// The arrays are copied into existing Int32[] tags; CopyTo needs each tag array to be
+				// at least as long as the array copied into it, or it throws.
 				if ( leaf != null && leaf.Data is Int32[] )
 				{
 					Int32[] val = (Int32[])leaf.Data;
