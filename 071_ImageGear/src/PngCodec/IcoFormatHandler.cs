@@ -357,7 +357,7 @@ namespace PngCodec
             k.ByteOrder(DrawMode.DrawNone);
             IcoImageState o = new IcoImageState();
             o.ReadHeader(k);
-            if (l <= o.ImageCount)
+            if (l < o.ImageCount)
             {
                 _ = k.Position();
                 long p = l * 16;
@@ -409,7 +409,9 @@ namespace PngCodec
                         }
                         if (o.BitmapInfo.BitCount == 1)
                         {
-                            o.SetPalette(new ImGearRGBQuad[2]);
+                            ImGearRGBQuad[] r = o.GetPalette();
+                            Array.Resize(ref r, 2);
+                            o.SetPalette(r);
                             if (o.GetPalette()[0].Red == o.GetPalette()[1].Red &&
                                  o.GetPalette()[0].Green == o.GetPalette()[1].Green &&
                                    o.GetPalette()[0].Blue == o.GetPalette()[1].Blue)
