@@ -729,8 +729,8 @@ namespace PngCodec {
                                     continue;
                                 }
 
-                                for (y = 0; y < populationcount; y++) {
-                                    wz[y] = 0;
+                                for (int k = 0; k < populationcount; k++) {
+                                    wz[k] = 0;
                                 }
 
                                 bqThreshold = passInfo[bI].Red;
