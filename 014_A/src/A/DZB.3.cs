@@ -759,9 +759,9 @@ namespace A
 					}
 					// Each pass is a separate reduced image whose first row is unfiltered against
 					// zeros, so the previous row must be cleared here.
-					for (index = 0; index < clearLength; index++)
+					for (int i = 0; i < clearLength; i++)
 					{
-						previousRow[index] = 0;
+						previousRow[i] = 0;
 					}
 					rowLength = passes[pass].A;
 					rowsLeft = passes[pass].B;
