@@ -44,8 +44,8 @@ namespace PngCodec
                     Palettes.D.b(samples, 0, buffer, 0, aligned.Width);
                     for (int i = 0; i < aligned.Width; i++)
                     {
-                        ((byte[]) raster.Content)[raster.Offset + i] = buffer[i];
-                        ((byte[]) raster.Content)[(raster.Offset + i) + 1] = (byte) (0xff - alpha[i]);
+                        ((byte[]) raster.Content)[raster.Offset + (i * 2)] = buffer[i];
+                        ((byte[]) raster.Content)[(raster.Offset + (i * 2)) + 1] = (byte) (0xff - alpha[i]);
                     }
                     return;
                 }
@@ -1069,6 +1069,7 @@ namespace PngCodec
             }
             catch (EndOfStreamException)
             {
+                throw;
             }
         }
 
