@@ -36,8 +36,8 @@ internal partial class DZB : LY
                     GDB.EB(samples, 0, unpacked, 0, rasterDib.Width);
                     for (int i = 0; i < rasterDib.Width; i++)
                     {
-                        ((byte[])pixelReference.Content)[pixelReference.Offset + i] = unpacked[i];
-                        ((byte[])pixelReference.Content)[pixelReference.Offset + i + 1] = (byte)(255 - alpha[i]);
+                        ((byte[])pixelReference.Content)[pixelReference.Offset + i * 2] = unpacked[i];
+                        ((byte[])pixelReference.Content)[pixelReference.Offset + i * 2 + 1] = (byte)(255 - alpha[i]);
                     }
                     break;
                 }
@@ -975,6 +975,7 @@ internal partial class DZB : LY
         }
         catch (EndOfStreamException)
         {
+            throw;
         }
     }
 
