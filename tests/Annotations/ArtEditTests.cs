@@ -104,6 +104,18 @@ public class ArtEditTests
     }
 
     [Fact]
+    public void XmlPageLoadFindsPageThatFollowsThePreviousWithoutWhitespace()
+    {
+        string xml = "<?xml version=\"1.0\"?>\n<ARTDocument xmlns=\"http://tempuri.org/ARTXMLStorage.xsd\">\n"
+            + "<ARTPage><ARTGroup><Name>a</Name></ARTGroup></ARTPage><ARTPage>\n<ARTGroup><Name>b</Name></ARTGroup>\n"
+            + "</ARTPage><ARTPage>\n<ARTGroup><Name>c</Name></ARTGroup>\n</ARTPage>\n</ARTDocument>\n";
+
+        ImGearARTPage page = ImGearART.LoadPage(new MemoryStream(Encoding.UTF8.GetBytes(xml)), 1);
+
+        Assert.NotNull(page.Groups["b"]);
+    }
+
+    [Fact]
     public void LoadEventHandlersThatDecideToKeepPageAndGroupKeepThem()
     {
         ImGearARTLoadEvents events = new ImGearARTLoadEvents();
