@@ -158,8 +158,9 @@ namespace ImageGear.Core
 				ImGearException.ThrowError(ImGearErrorCodes.PARAMETER_HAS_INVALID_VALUE);
 			}
 
-			ImGearLinearLUT result = (ImGearLinearLUT)this.Clone();
 			ImGearLinearLUT target = (ImGearLinearLUT)lookupTable;
+			// The result takes the second table's output depth and sign.
+			ImGearLinearLUT result = new ImGearLinearLUT(InputDepth, InputIsSigned, target.OutputDepth, target.OutputIsSigned) { Slope = m_slope, Intercept = m_intercept };
 			// The target transformation is applied to the output of this one.
 			result.Slope = result.Slope * target.Slope;
 			result.Intercept = result.Intercept * target.Slope + target.Intercept;
