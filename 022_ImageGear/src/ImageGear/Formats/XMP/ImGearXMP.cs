@@ -335,10 +335,10 @@ namespace ImageGear.Formats.XMP
 			if (dateTime.Kind == DateTimeKind.Local)
 			{
 				// Only the offset's Hours and Minutes parts are kept. A -03:30 offset gives -3 and
-				// -30, and the ZoneOffsetMinute setter rejects the negative minutes and throws.
+				// 30; the minutes carry no sign.
 				TimeSpan timeSpan = TimeZone.CurrentTimeZone.GetUtcOffset(dateTime);
 				ZoneOffsetHour = new ImGearXMPInteger(timeSpan.Hours);
-				ZoneOffsetMinute = new ImGearXMPInteger(timeSpan.Minutes);
+				ZoneOffsetMinute = new ImGearXMPInteger(Math.Abs(timeSpan.Minutes));
 			}
 			else
 			{
@@ -422,10 +422,8 @@ namespace ImageGear.Formats.XMP
 
                                     if (zoneHour != null)
                                     {
-                                        // The sign comes from the table, and the hour still
-                                        // carries its own minus sign when formatted. Check the
-                                        // format before relying on a single sign for negative
-                                        // offsets.
+                                        // The sign comes from the table, and the hour is
+                                        // formatted without its own sign.
                                         string strZone = zoneHour.Value < 0 ?
                                             StringTable.Get(77)
                                           : StringTable.Get(109);
@@ -433,7 +431,7 @@ namespace ImageGear.Formats.XMP
                                         //to the result string.
 
                                         str += strZone
-                                            + String.Format(StringTable.Get(80), zoneHour.Value);
+                                            + String.Format(StringTable.Get(80), Math.Abs(zoneHour.Value));
 
                                         //If hours of zone is available then appends UTC with other hour value
                                         if (zoneMinute != null)
@@ -547,16 +545,14 @@ namespace ImageGear.Formats.XMP
 				if (strCalendar.Length > 0)
 				{
 					// The sign is prefixed so that Int32.Parse returns a signed hour. The minutes
-					// get the same sign, so a '-' zone with nonzero minutes fails the 0..59 check
-					// in ZoneOffsetMinute.
+					// carry no sign.
 					calendar.ZoneOffsetHour = ImGearXMPInteger.Create(zoneSign
 						+ strCalendar.Substring(0, 2));
 					strCalendar = strCalendar.Substring(Math.Min(3, strCalendar.Length));
 				}
 				if (strCalendar.Length > 0)
 				{
-					calendar.ZoneOffsetMinute = ImGearXMPInteger.Create(zoneSign
-						+ strCalendar.Substring(0, 2));
+					calendar.ZoneOffsetMinute = ImGearXMPInteger.Create(strCalendar.Substring(0, 2));
 					strCalendar = strCalendar.Substring(Math.Min(2, strCalendar.Length));
 				}
 			}
@@ -1319,15 +1315,14 @@ namespace ImageGear.Formats.XMP
 		{
 			List<StructureField> list = new List<StructureField>();
 
-			// Width is written with the current culture's decimal separator. Create accepts that
-			// format and also the invariant culture.
+			// Width is written with the invariant culture. Create reads that format first.
 			if (width != null) //Name space dependent
 			{
-                list.Add(new StructureField(StringTable.Get(235), width.Value.ToString()));
+                list.Add(new StructureField(StringTable.Get(235), width.Value.ToString(System.Globalization.CultureInfo.InvariantCulture)));
             }
 			if (height != null)
 			{
-                list.Add(new StructureField(StringTable.Get(238), height.Value.ToString()));
+                list.Add(new StructureField(StringTable.Get(238), height.Value.ToString(System.Globalization.CultureInfo.InvariantCulture)));
             }
 			if (unit != null)
 			{
