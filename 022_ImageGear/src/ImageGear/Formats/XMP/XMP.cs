@@ -779,7 +779,7 @@ namespace ImageGear.Formats.XMP
 		
 		internal void WriteReal(string propertyName, ImGearXMPReal propertyValue)
 		{
-			String value = (propertyValue == null)? null: propertyValue.Value.ToString();
+			String value = (propertyValue == null)? null: propertyValue.Value.ToString(System.Globalization.CultureInfo.InvariantCulture);
 
 			WritePrefixedString(Prefix, propertyName, value);
 		}
