@@ -147,4 +147,27 @@ public class ProcessingTests
         ImGearRasterProcessing.Merge(ored, Bilevel(1, 0, 1, 0), 0, 0, ImGearMergeModes.OR);
         Assert.Equal(Row(ored), Row(divided));
     }
+
+    [Fact]
+    public void ConcatenatedLookupTablesApplyTheFirstThenTheSecond()
+    {
+        // 8-bit output into a table with 16-bit output: the result keeps the wider output
+        ImGearFullLUT first = new ImGearFullLUT(8, false, 8, false);
+        ImGearFullLUT second = new ImGearFullLUT(8, false, 16, false);
+        for (int i = 0; i < 256; i++)
+        {
+            first[i] = i;
+            second[i] = i * 4;
+        }
+        ImGearLUT full = first.Concatenate(second);
+        Assert.Equal(16, full.OutputDepth);
+        Assert.Equal(400, full[100]);
+
+        ImGearLinearLUT scale = new ImGearLinearLUT(8, false, 8, false) { Slope = 2 };
+        ImGearLinearLUT shift = new ImGearLinearLUT(8, false, 8, false) { Slope = 3, Intercept = 5 };
+        Assert.Equal(65, scale.Concatenate(shift)[10]);
+
+        ImGearLinearLUT widen = new ImGearLinearLUT(8, false, 16, false) { Slope = 4 };
+        Assert.Equal(400, new ImGearLinearLUT(8, false, 8, false).Concatenate(widen)[100]);
+    }
 }
