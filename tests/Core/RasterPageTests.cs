@@ -1,4 +1,5 @@
 using ImageGear.Core;
+using ImageGear.Formats;
 using Xunit;
 
 namespace Tests.Core;
@@ -70,5 +71,15 @@ public class RasterPageTests
             }
         ImGearPixelArray line = page.DIB.GetLineCopy(0, 0, 3, 3);
         Assert.Equal(new[] { 0, 11, 22 }, new[] { line[0, 0], line[1, 0], line[2, 0] });
+    }
+
+    [Fact]
+    public void ClonedPageKeepsItsCommonMetadata()
+    {
+        ImGearRasterPage page = new ImGearRasterPage(4, 4, new ImGearColorSpace(ImGearColorSpaceIDs.RGB), new[] { 8, 8, 8 }, true);
+        page.Metadata.Common.Compression = ImGearCompressions.LZW;
+
+        ImGearRasterPage copy = (ImGearRasterPage)page.Clone();
+        Assert.Equal(ImGearCompressions.LZW, copy.Metadata.Common.Compression);
     }
 }
