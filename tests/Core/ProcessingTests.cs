@@ -68,6 +68,31 @@ public class ProcessingTests
     }
 
     [Fact]
+    public void ReductionToOneBitWeighsRedAboveBlueAndKeepsWhiteWhite()
+    {
+        // Orange (255, 128, 0) is light grey (152) with red weighted 77 and blue 28; with the
+        // weights swapped it was 103, below the diffusion threshold 128, and came out black.
+        ImGearRasterPage page = new ImGearRasterPage(1, 1, new ImGearColorSpace(ImGearColorSpaceIDs.RGB), new[] { 8, 8, 8 }, true);
+        ImGearPixel orange = new ImGearPixel(3, 8);
+        orange[0] = 255; orange[1] = 128; orange[2] = 0;
+        page.DIB.UpdatePixelFrom(0, 0, orange);
+        ImGearRasterProcessing.Reduce(page, new ImGearColorSpace(ImGearColorSpaceIDs.I), new[] { 1 }, ImGearReductionMethods.DIFFUSE, new ImGearReductionOptions());
+        Assert.Equal(1, page.DIB.GetPixelCopy(0, 0)[0]);
+
+        // An ordered dither of white grey leaves no black dot in the 16 x 16 tile.
+        page = new ImGearRasterPage(16, 16, new ImGearColorSpace(ImGearColorSpaceIDs.Gy), new[] { 8 }, true);
+        ImGearPixel white = new ImGearPixel(1, 8);
+        white[0] = 255;
+        for (int y = 0; y < 16; y++)
+            for (int x = 0; x < 16; x++)
+                page.DIB.UpdatePixelFrom(x, y, white);
+        ImGearRasterProcessing.Reduce(page, new ImGearColorSpace(ImGearColorSpaceIDs.I), new[] { 1 }, ImGearReductionMethods.BAYER, new ImGearReductionOptions());
+        for (int y = 0; y < 16; y++)
+            for (int x = 0; x < 16; x++)
+                Assert.Equal(1, page.DIB.GetPixelCopy(x, y)[0]);
+    }
+
+    [Fact]
     public void ImageCleanRemovesLinesAndPunchHoles()
     {
         // a white 200 dpi page with a long black horizontal line and a round black hole, made bilevel
