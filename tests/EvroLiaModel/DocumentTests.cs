@@ -46,4 +46,17 @@ public class DocumentTests
             File.Delete(file);
         }
     }
+
+    [Fact]
+    public void DocumentHasTheObjectsOnItsPagesAsDescendants()
+    {
+        // The document has no parent itself, so the walk up from a page has to compare the
+        // page's parent with it.
+        var doc = new Document(DocumentType.Unknown);
+        var page = new Page(300, 300, doc);
+        var block = new TextBlock(new IntParallelogram(0, 0, 100, 0, 0, 20), page);
+        Assert.True(doc.HasDescendant(page));
+        Assert.True(doc.HasDescendant(block));
+        Assert.False(new Document(DocumentType.Unknown).HasDescendant(block));
+    }
 }
