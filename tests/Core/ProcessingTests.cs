@@ -68,6 +68,31 @@ public class ProcessingTests
     }
 
     [Fact]
+    public void ReductionToOneBitWeighsRedAboveBlueAndKeepsWhiteWhite()
+    {
+        // Orange (255, 128, 0) is light grey (152) with red weighted 77 and blue 28; with the
+        // weights swapped it was 103, below the diffusion threshold 128, and came out black.
+        ImGearRasterPage page = new ImGearRasterPage(1, 1, new ImGearColorSpace(ImGearColorSpaceIDs.RGB), new[] { 8, 8, 8 }, true);
+        ImGearPixel orange = new ImGearPixel(3, 8);
+        orange[0] = 255; orange[1] = 128; orange[2] = 0;
+        page.DIB.UpdatePixelFrom(0, 0, orange);
+        ImGearRasterProcessing.Reduce(page, new ImGearColorSpace(ImGearColorSpaceIDs.I), new[] { 1 }, ImGearReductionMethods.DIFFUSE, new ImGearReductionOptions());
+        Assert.Equal(1, page.DIB.GetPixelCopy(0, 0)[0]);
+
+        // An ordered dither of white grey leaves no black dot in the 16 x 16 tile.
+        page = new ImGearRasterPage(16, 16, new ImGearColorSpace(ImGearColorSpaceIDs.Gy), new[] { 8 }, true);
+        ImGearPixel white = new ImGearPixel(1, 8);
+        white[0] = 255;
+        for (int y = 0; y < 16; y++)
+            for (int x = 0; x < 16; x++)
+                page.DIB.UpdatePixelFrom(x, y, white);
+        ImGearRasterProcessing.Reduce(page, new ImGearColorSpace(ImGearColorSpaceIDs.I), new[] { 1 }, ImGearReductionMethods.BAYER, new ImGearReductionOptions());
+        for (int y = 0; y < 16; y++)
+            for (int x = 0; x < 16; x++)
+                Assert.Equal(1, page.DIB.GetPixelCopy(x, y)[0]);
+    }
+
+    [Fact]
     public void ImageCleanRemovesLinesAndPunchHoles()
     {
         // a white 200 dpi page with a long black horizontal line and a round black hole, made bilevel
@@ -93,5 +118,81 @@ public class ProcessingTests
 
         ImGearIC.RemovePunchHoles(page, new ImGearICPunchHoleOptions());
         Assert.Equal(1, page.DIB.GetPixelCopy(40, 60)[0]);
+    }
+
+    private static ImGearRasterPage GrayPage(int width, int depth, int value)
+    {
+        ImGearRasterPage page = new ImGearRasterPage(width, 1, new ImGearColorSpace(ImGearColorSpaceIDs.Gy), new[] { depth }, true);
+        ImGearPixel p = new ImGearPixel(1, depth);
+        p[0] = value;
+        for (int x = 0; x < width; x++)
+            page.DIB.UpdatePixelFrom(x, 0, p);
+        return page;
+    }
+
+    [Fact]
+    public void MergeAddCoversOneColumnPagesAndSaturatesSixteenBit()
+    {
+        ImGearRasterPage narrow = GrayPage(1, 8, 100);
+        ImGearRasterProcessing.Merge(narrow, GrayPage(1, 8, 20), 0, 0, ImGearMergeModes.ADD);
+        Assert.Equal(120, narrow.DIB.GetPixelCopy(0, 0)[0]);
+
+        ImGearRasterPage wide = GrayPage(2, 16, 40000);
+        ImGearRasterProcessing.Merge(wide, GrayPage(2, 16, 30000), 0, 0, ImGearMergeModes.ADD);
+        Assert.Equal(65535, wide.DIB.GetPixelCopy(1, 0)[0]);
+    }
+
+    private static ImGearRasterPage Bilevel(params int[] values)
+    {
+        ImGearRasterPage page = new ImGearRasterPage(values.Length, 1, new ImGearColorSpace(ImGearColorSpaceIDs.I), new[] { 1 }, true);
+        for (int x = 0; x < values.Length; x++)
+            if (values[x] == 0)
+                page.DIB.UpdatePixelFrom(x, 0, new ImGearPixel(1, 1));
+        return page;
+    }
+
+    private static string Row(ImGearRasterPage page)
+    {
+        string row = "";
+        for (int x = 0; x < page.DIB.Width; x++)
+            row += page.DIB.GetPixelCopy(x, 0)[0];
+        return row;
+    }
+
+    [Fact]
+    public void BilevelMergeKeepsLeftOnNotAndDivideIsOrWithTheRightInverted()
+    {
+        ImGearRasterPage kept = Bilevel(0, 0, 1, 1);
+        ImGearRasterProcessing.Merge(kept, Bilevel(0, 1, 0, 1), 0, 0, ImGearMergeModes.NOT);
+        Assert.Equal("0011", Row(kept));
+
+        ImGearRasterPage divided = Bilevel(0, 0, 1, 1);
+        ImGearRasterProcessing.Merge(divided, Bilevel(0, 1, 0, 1), 0, 0, ImGearMergeModes.DIVIDE);
+        ImGearRasterPage ored = Bilevel(0, 0, 1, 1);
+        ImGearRasterProcessing.Merge(ored, Bilevel(1, 0, 1, 0), 0, 0, ImGearMergeModes.OR);
+        Assert.Equal(Row(ored), Row(divided));
+    }
+
+    [Fact]
+    public void ConcatenatedLookupTablesApplyTheFirstThenTheSecond()
+    {
+        // 8-bit output into a table with 16-bit output: the result keeps the wider output
+        ImGearFullLUT first = new ImGearFullLUT(8, false, 8, false);
+        ImGearFullLUT second = new ImGearFullLUT(8, false, 16, false);
+        for (int i = 0; i < 256; i++)
+        {
+            first[i] = i;
+            second[i] = i * 4;
+        }
+        ImGearLUT full = first.Concatenate(second);
+        Assert.Equal(16, full.OutputDepth);
+        Assert.Equal(400, full[100]);
+
+        ImGearLinearLUT scale = new ImGearLinearLUT(8, false, 8, false) { Slope = 2 };
+        ImGearLinearLUT shift = new ImGearLinearLUT(8, false, 8, false) { Slope = 3, Intercept = 5 };
+        Assert.Equal(65, scale.Concatenate(shift)[10]);
+
+        ImGearLinearLUT widen = new ImGearLinearLUT(8, false, 16, false) { Slope = 4 };
+        Assert.Equal(400, new ImGearLinearLUT(8, false, 8, false).Concatenate(widen)[100]);
     }
 }
