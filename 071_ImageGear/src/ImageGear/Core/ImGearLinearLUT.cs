@@ -31,6 +31,12 @@ namespace ImageGear.Core
 			this.m_intercept = 0.0;
 			// The clamp bounds come from the output depth and sign at construction; CopyFrom
 			// recomputes them from the copied sign.
+			SetClampBounds();
+		}
+
+		// The clamp bounds for the output depth and sign.
+		private void SetClampBounds()
+		{
 			if (m_outputIsSigned)
 			{
 				m_minimum = LutDepthChecks.GetMinForDepth(m_outputDepth);
@@ -197,16 +203,7 @@ namespace ImageGear.Core
 			// flags.
 			m_inputIsSigned = source.InputIsSigned;
 			m_outputIsSigned = source.OutputIsSigned;
-			if (m_outputIsSigned)
-			{
-				m_minimum = LutDepthChecks.GetMinForDepth(m_outputDepth);
-				m_maximum = LutDepthChecks.GetMaxForDepth(m_outputDepth);
-			}
-			else
-			{
-				m_minimum = LutDepthChecks.GetUnsignedMinForDepth(m_outputDepth);
-				m_maximum = LutDepthChecks.GetUnsignedMaxForDepth(m_outputDepth);
-			}
+			SetClampBounds();
 			m_slope = source.Slope;
 			m_intercept = source.Intercept;
 		}
