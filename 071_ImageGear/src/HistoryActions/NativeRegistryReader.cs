@@ -16,10 +16,7 @@ namespace HistoryActions
         static extern int RegCloseKey(nint handle);
 
         [DllImport("advapi32.dll", EntryPoint = "RegQueryValueEx")]
-        static extern int RegQueryValueEx(nint handle, string valueName, int reserved, ref uint type, StringBuilder data, ref uint size);
-
-        [DllImport("advapi32.dll", EntryPoint = "RegQueryValueEx")]
-        public static extern int RegQueryValueEx(int handle, string valueName, int reserved, ref uint type, StringBuilder data, ref uint size);
+        public static extern int RegQueryValueEx(nint handle, string valueName, int reserved, ref uint type, StringBuilder data, ref uint size);
 
         // constants for registry operations
         enum RegistryAccess
