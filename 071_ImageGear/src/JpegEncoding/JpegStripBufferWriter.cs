@@ -177,9 +177,8 @@ namespace JpegEncoding
                     {
                         for (int channels = tags.SourceData.Depths.Length, c = 0; c < channels; c++)
                         {
-                            byte[] pair = ArrayCodec.PackShorts(2, new short[] { words[source.Offset + i * channels + c] }, 0, byteOrder);
-                            rowBuffer[k++] = pair[0];
-                            rowBuffer[k++] = pair[1];
+                            EndianConverter.WriteInt16(words[source.Offset + i * channels + c], rowBuffer, k, byteOrder);
+                            k += 2;
                         }
                     }
                     if (tags.PredictorMode == Alignment.Center)
@@ -210,9 +209,8 @@ namespace JpegEncoding
                             {
                                 value = (short)((ushort)value + 0x8000);
                             }
-                            byte[] pair = ArrayCodec.PackShorts(2, new short[] { value }, 0, byteOrder);
-                            rowBuffer[k++] = pair[0];
-                            rowBuffer[k++] = pair[1];
+                            EndianConverter.WriteInt16(value, rowBuffer, k, byteOrder);
+                            k += 2;
                         }
                     }
                     if (tags.PredictorMode == Alignment.Center)
