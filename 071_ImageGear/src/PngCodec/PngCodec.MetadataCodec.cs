@@ -841,7 +841,7 @@ namespace PngCodec
         }
 
         /// <summary>
-        /// The parameter is written as the double's text. double.ToString uses the current
+        /// The parameter is written as the double's text. double.ToString uses the invariant
         /// culture's number format.
         /// </summary>
         private static byte[] ReadCalibrationParameter(ImageGear.Core.ImGearMetadataTree p)
@@ -854,7 +854,7 @@ namespace PngCodec
                 bool flag2 = imGearMetadataLeaf.NativeType is ImageGear.Formats.ImGearNativeDataTypes && (ImageGear.Formats.ImGearNativeDataTypes)imGearMetadataLeaf.NativeType == ImageGear.Formats.ImGearNativeDataTypes.DOUBLE && imGearMetadataLeaf.Data != null && imGearMetadataLeaf.Data is double;
                 if (flag2)
                 {
-                    array = App.ByteConversion.ByteStringCodec.GetBytes(((double)imGearMetadataLeaf.Data).ToString());
+                    array = App.ByteConversion.ByteStringCodec.GetBytes(((double)imGearMetadataLeaf.Data).ToString(System.Globalization.CultureInfo.InvariantCulture));
                 }
                 else
                 {
@@ -892,15 +892,21 @@ namespace PngCodec
                     // The count byte is written as stored. It is not derived from how many
                     // parameter subtrees follow.
                     list.Add(ReadByteValue(Children, ImageGear.Formats.ImGearPNGTagIDs.PCAL_PAR_COUNT, Resources.ResourceStrings.CalibrationParameterCountName()));
+                    int start = list.Count;
                     foreach (ImageGear.Core.ImGearMetadataNode imGearMetadataNode in Children.Children)
                     {
                         bool flag3 = imGearMetadataNode is ImageGear.Core.ImGearMetadataTree && imGearMetadataNode.Tag == 1883789736;
                         if (flag3)
                         {
                             ImageGear.Core.ImGearMetadataTree imGearMetadataTree = (ImageGear.Core.ImGearMetadataTree)imGearMetadataNode;
-                            // Unit and parameter bytes are appended with no separator between
-                            // them.
+                            // Unit and parameter bytes are appended with a zero separator between
+                            // consecutive strings.
+                            if (list.Count > start)
+                            {
+                                list.Add(0);
+                            }
                             list.AddRange(MetadataCodec.ReadCalibrationUnit(imGearMetadataTree));
+                            list.Add(0);
                             list.AddRange(MetadataCodec.ReadCalibrationParameter(imGearMetadataTree));
                         }
                     }
