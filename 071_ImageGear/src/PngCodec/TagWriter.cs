@@ -343,7 +343,7 @@ namespace PngCodec {
 				var height = dib.b();
 				// The checks run in order and the first failure throws, with its index passed as
 				// the argument.
-				if (dib.Width != 1728 && dib.Width != 2048 && dib.Width != 2482)
+				if (dib.Width != 1728 && dib.Width != 2048 && dib.Width != 2432)
 					ImGearException.ThrowError(ImGearErrorCodes.INVALID_IMAGE_DIMENSIONS,
 						ResourceStrings.yj(), 0, 0);
 
