@@ -164,7 +164,7 @@ namespace TifCodecs
             {
                 if (chunks > 1 && chunk == chunks - 1)
                 {
-                    length = rowBuffer.Length % inflateBuffer.Length;
+                    length = rowBuffer.Length - chunk * inflateBuffer.Length;
                 }
                 App.Core.ZlibEngine.Process(ref inflateState, length, ref available);
                 if (available < length)
@@ -189,7 +189,7 @@ namespace TifCodecs
                 if (chunks > 1)
                 {
                     int destination = chunk * inflateBuffer.Length;
-                    int count = chunk == chunks - 1 ? rowBuffer.Length % inflateBuffer.Length : inflateBuffer.Length;
+                    int count = chunk == chunks - 1 ? rowBuffer.Length - destination : inflateBuffer.Length;
                     System.Array.Copy(inflateBuffer, (long)0, rowBuffer, (long)destination, (long)count);
                 }
             }
