@@ -362,7 +362,12 @@ namespace Mail
                     process.Start();
                     process.BeginErrorReadLine();
                     var ms = new MemoryStream();
-                    process.StandardOutput.BaseStream.CopyTo(ms);
+                    var copy = process.StandardOutput.BaseStream.CopyToAsync(ms);
+                    if (!copy.Wait(60000))
+                    {
+                        process.Kill();
+                        return null;
+                    }
                     ms.Seek(0, SeekOrigin.Begin);
                     // If the process hasn't exited after 60 seconds, reading ExitCode throws and
                     // the catch returns null.
