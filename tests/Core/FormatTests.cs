@@ -258,6 +258,52 @@ public class FormatTests
         Assert.Equal(height, row);
     }
 
+    // A deflate TIFF whose row is twice the inflater's 16384-byte output loads back whole: the row's second
+    // half is the row's own. Values are never 0: only the evaluation cross's few pixels are. The
+    // reader's one text parameter, the sub-IFD to read, is set empty (none), as its default is a hidden string.
+    [Fact]
+    public void DeflateTiffRowOfTwoInflaterOutputsLoadsBackWhole()
+    {
+        const int width = 32768, height = 2;
+        ImGearRasterPage page = new ImGearRasterPage(width, height, new ImGearColorSpace(ImGearColorSpaceIDs.Gy), new[] { 8 }, true);
+        for (int y = 0; y < height; y++)
+        {
+            ImGearArrayRef raster = page.DIB.GetRaster(y);
+            for (int x = 0; x < width; x++)
+                ((byte[])raster.Content)[raster.Offset + x] = (byte)((x + y * 7) % 250 + 1);
+        }
+        ImGearControlParameter subIfd = null;
+        foreach (ImGearControlParameter parameter in ImGearFileFormats.Filters.Get(ImGearFormats.TIF).Parameters)
+            if (parameter.Value is string)
+                subIfd = parameter;
+        object value = subIfd.Value;
+        subIfd.Value = string.Empty;
+        try
+        {
+            using (MemoryStream stream = new MemoryStream())
+            {
+                ImGearFileFormats.SavePage(page, stream, 0, ImGearSavingModes.OVERWRITE, (ImGearSavingFormats)((int)ImGearFormats.TIF | ((int)ImGearCompressions.DEFLATE << 16)));
+                stream.Position = 0;
+                ImGearRasterPage back = (ImGearRasterPage)ImGearFileFormats.LoadPage(stream, 0);
+                ImGearArrayRef raster = back.DIB.GetRaster(1);
+                int crossed = 0;
+                for (int x = 0; x < width; x++)
+                {
+                    byte b = ((byte[])raster.Content)[raster.Offset + x];
+                    if (b == 0)
+                        crossed++;
+                    else
+                        Assert.Equal((x + 7) % 250 + 1, b);
+                }
+                Assert.True(crossed < 8);
+            }
+        }
+        finally
+        {
+            subIfd.Value = value;
+        }
+    }
+
     private static bool ReadFully(Stream stream, byte[] buffer)
     {
         int done = 0, n;
