@@ -522,7 +522,7 @@ namespace A {
 
             // Only the three widths listed here are accepted for fax output, and the first check
             // that fails decides the error.
-            if (A.Width!=1728 && A.Width!=2048 && A.Width!=2482) {
+            if (A.Width!=1728 && A.Width!=2048 && A.Width!=2432) {
                ImageGear.Core.ImGearException.ThrowError(ImageGear.Core.ImGearErrorCodes.E418,
                   GFC.B(34915), 0, 0);
             } else if (B.BJ!=ImageGear.Formats.TIF.ImGearPhotoInterpretations.WhiteIsZero && B.BJ!=ImageGear.Formats.TIF.ImGearPhotoInterpretations.BlackIsZero) {
