@@ -26,6 +26,7 @@ namespace A
                         data.Add(IKB(calibration, ImGearPNGTagIDs.PCAL_EQUATIONTYPE, JFC.B(8674)));
                         data.Add(IKB(calibration, ImGearPNGTagIDs.PCAL_PARAMCOUNT, JFC.B(8701)));
                         byte[] chunkType;
+                        int start = data.Count;
                         foreach (ImGearMetadataNode node in calibration.Children)
                         {
                             // Only subtrees with this tag contribute parameter data; other
@@ -33,7 +34,13 @@ namespace A
                             if (node is ImGearMetadataTree && node.Tag == 1883789736)
                             {
                                 ImGearMetadataTree parameters = (ImGearMetadataTree)node;
+                                // A zero byte separates each string from the one before it.
+                                if (data.Count > start)
+                                {
+                                    data.Add(0);
+                                }
                                 data.AddRange(JKB(parameters));
+                                data.Add(0);
                                 data.AddRange(KKB(parameters));
                             }
                         }
