@@ -304,6 +304,43 @@ public class FormatTests
         }
     }
 
+    // A PNG page's calibration (pCAL) is written as its unit, a zero byte, then the parameter's text with a
+    // dot, whatever the culture: a reader parses "m", 0, "1.5", not "m1,5".
+    [Fact]
+    public void PngCalibrationChunkSeparatesTheUnitAndWritesTheParameterWithADot()
+    {
+        ImGearRasterPage page = MakeRgbPage();
+        ImGearMetadataTree png = new ImGearMetadataTree(ImGearMetadataFormats.PNG, 0);
+        ImGearMetadataTree calibration = new ImGearMetadataTree(ImGearMetadataFormats.PNG, (int)ImGearPNGTagIDs.CALIBRATION);
+        calibration.Children.Add(new ImGearMetadataLeaf(ImGearMetadataFormats.PNG, (int)ImGearPNGTagIDs.PCAL_NAME, "depth", ImGearNativeDataTypes.STRING, false));
+        calibration.Children.Add(new ImGearMetadataLeaf(ImGearMetadataFormats.PNG, (int)ImGearPNGTagIDs.PCAL_X0, 0, ImGearNativeDataTypes.INT32, false));
+        calibration.Children.Add(new ImGearMetadataLeaf(ImGearMetadataFormats.PNG, (int)ImGearPNGTagIDs.PCAL_X1, 255, ImGearNativeDataTypes.INT32, false));
+        calibration.Children.Add(new ImGearMetadataLeaf(ImGearMetadataFormats.PNG, (int)ImGearPNGTagIDs.PCAL_EQUATION, (byte)0, ImGearNativeDataTypes.UINT8, false));
+        calibration.Children.Add(new ImGearMetadataLeaf(ImGearMetadataFormats.PNG, (int)ImGearPNGTagIDs.PCAL_PAR_COUNT, (byte)1, ImGearNativeDataTypes.UINT8, false));
+        ImGearMetadataTree parameter = new ImGearMetadataTree(ImGearMetadataFormats.PNG, 1883789736);
+        parameter.Children.Add(new ImGearMetadataLeaf(ImGearMetadataFormats.PNG, (int)ImGearPNGTagIDs.PCAL_UNIT_NAME, "m", ImGearNativeDataTypes.STRING, false));
+        parameter.Children.Add(new ImGearMetadataLeaf(ImGearMetadataFormats.PNG, (int)ImGearPNGTagIDs.PCAL_PARAMETER, 1.5, ImGearNativeDataTypes.DOUBLE, false));
+        calibration.Children.Add(parameter);
+        png.Children.Add(calibration);
+        page.Metadata.Child = png;
+        System.Globalization.CultureInfo culture = System.Threading.Thread.CurrentThread.CurrentCulture;
+        System.Threading.Thread.CurrentThread.CurrentCulture = new System.Globalization.CultureInfo("de-DE");
+        try
+        {
+            using (MemoryStream stream = new MemoryStream())
+            {
+                ImGearFileFormats.SavePage(page, stream, 0, ImGearSavingModes.OVERWRITE, ImGearSavingFormats.PNG);
+                string text = System.Text.Encoding.ASCII.GetString(stream.ToArray());
+                Assert.Contains("depth\0", text);
+                Assert.Contains("m\01.5", text);
+            }
+        }
+        finally
+        {
+            System.Threading.Thread.CurrentThread.CurrentCulture = culture;
+        }
+    }
+
     private static bool ReadFully(Stream stream, byte[] buffer)
     {
         int done = 0, n;
