@@ -258,6 +258,89 @@ public class FormatTests
         Assert.Equal(height, row);
     }
 
+    // A deflate TIFF whose row is twice the inflater's 16384-byte output loads back whole: the row's second
+    // half is the row's own. Values are never 0: only the evaluation cross's few pixels are. The
+    // reader's one text parameter, the sub-IFD to read, is set empty (none), as its default is a hidden string.
+    [Fact]
+    public void DeflateTiffRowOfTwoInflaterOutputsLoadsBackWhole()
+    {
+        const int width = 32768, height = 2;
+        ImGearRasterPage page = new ImGearRasterPage(width, height, new ImGearColorSpace(ImGearColorSpaceIDs.Gy), new[] { 8 }, true);
+        for (int y = 0; y < height; y++)
+        {
+            ImGearArrayRef raster = page.DIB.GetRaster(y);
+            for (int x = 0; x < width; x++)
+                ((byte[])raster.Content)[raster.Offset + x] = (byte)((x + y * 7) % 250 + 1);
+        }
+        ImGearControlParameter subIfd = null;
+        foreach (ImGearControlParameter parameter in ImGearFileFormats.Filters.Get(ImGearFormats.TIF).Parameters)
+            if (parameter.Value is string)
+                subIfd = parameter;
+        object value = subIfd.Value;
+        subIfd.Value = string.Empty;
+        try
+        {
+            using (MemoryStream stream = new MemoryStream())
+            {
+                ImGearFileFormats.SavePage(page, stream, 0, ImGearSavingModes.OVERWRITE, (ImGearSavingFormats)((int)ImGearFormats.TIF | ((int)ImGearCompressions.DEFLATE << 16)));
+                stream.Position = 0;
+                ImGearRasterPage back = (ImGearRasterPage)ImGearFileFormats.LoadPage(stream, 0);
+                ImGearArrayRef raster = back.DIB.GetRaster(1);
+                int crossed = 0;
+                for (int x = 0; x < width; x++)
+                {
+                    byte b = ((byte[])raster.Content)[raster.Offset + x];
+                    if (b == 0)
+                        crossed++;
+                    else
+                        Assert.Equal((x + 7) % 250 + 1, b);
+                }
+                Assert.True(crossed < 8);
+            }
+        }
+        finally
+        {
+            subIfd.Value = value;
+        }
+    }
+
+    // A PNG page's calibration (pCAL) is written as its unit, a zero byte, then the parameter's text with a
+    // dot, whatever the culture: a reader parses "m", 0, "1.5", not "m1,5".
+    [Fact]
+    public void PngCalibrationChunkSeparatesTheUnitAndWritesTheParameterWithADot()
+    {
+        ImGearRasterPage page = MakeRgbPage();
+        ImGearMetadataTree png = new ImGearMetadataTree(ImGearMetadataFormats.PNG, 0);
+        ImGearMetadataTree calibration = new ImGearMetadataTree(ImGearMetadataFormats.PNG, (int)ImGearPNGTagIDs.CALIBRATION);
+        calibration.Children.Add(new ImGearMetadataLeaf(ImGearMetadataFormats.PNG, (int)ImGearPNGTagIDs.PCAL_NAME, "depth", ImGearNativeDataTypes.STRING, false));
+        calibration.Children.Add(new ImGearMetadataLeaf(ImGearMetadataFormats.PNG, (int)ImGearPNGTagIDs.PCAL_X0, 0, ImGearNativeDataTypes.INT32, false));
+        calibration.Children.Add(new ImGearMetadataLeaf(ImGearMetadataFormats.PNG, (int)ImGearPNGTagIDs.PCAL_X1, 255, ImGearNativeDataTypes.INT32, false));
+        calibration.Children.Add(new ImGearMetadataLeaf(ImGearMetadataFormats.PNG, (int)ImGearPNGTagIDs.PCAL_EQUATION, (byte)0, ImGearNativeDataTypes.UINT8, false));
+        calibration.Children.Add(new ImGearMetadataLeaf(ImGearMetadataFormats.PNG, (int)ImGearPNGTagIDs.PCAL_PAR_COUNT, (byte)1, ImGearNativeDataTypes.UINT8, false));
+        ImGearMetadataTree parameter = new ImGearMetadataTree(ImGearMetadataFormats.PNG, 1883789736);
+        parameter.Children.Add(new ImGearMetadataLeaf(ImGearMetadataFormats.PNG, (int)ImGearPNGTagIDs.PCAL_UNIT_NAME, "m", ImGearNativeDataTypes.STRING, false));
+        parameter.Children.Add(new ImGearMetadataLeaf(ImGearMetadataFormats.PNG, (int)ImGearPNGTagIDs.PCAL_PARAMETER, 1.5, ImGearNativeDataTypes.DOUBLE, false));
+        calibration.Children.Add(parameter);
+        png.Children.Add(calibration);
+        page.Metadata.Child = png;
+        System.Globalization.CultureInfo culture = System.Threading.Thread.CurrentThread.CurrentCulture;
+        System.Threading.Thread.CurrentThread.CurrentCulture = new System.Globalization.CultureInfo("de-DE");
+        try
+        {
+            using (MemoryStream stream = new MemoryStream())
+            {
+                ImGearFileFormats.SavePage(page, stream, 0, ImGearSavingModes.OVERWRITE, ImGearSavingFormats.PNG);
+                string text = System.Text.Encoding.ASCII.GetString(stream.ToArray());
+                Assert.Contains("depth\0", text);
+                Assert.Contains("m\01.5", text);
+            }
+        }
+        finally
+        {
+            System.Threading.Thread.CurrentThread.CurrentCulture = culture;
+        }
+    }
+
     private static bool ReadFully(Stream stream, byte[] buffer)
     {
         int done = 0, n;
