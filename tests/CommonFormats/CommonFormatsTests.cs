@@ -9,7 +9,7 @@ using Xunit;
 
 namespace Tests.CommonFormats;
 
-// Issue 9's jobs not already covered by Tests.Core.FormatTests (BMP and JPEG), each after
+// The common formats' jobs not already covered by Tests.Core.FormatTests (BMP and JPEG), each after
 // ImGearCommonFormats.Initialize(), the way the programs start. The TIFF and PNG jobs have no test yet: their
 // readers fail on the hidden-string stand-ins (TIFF: the sub-IFD parameter's default; PNG: the chunk names).
 public class CommonFormatsTests

@@ -8,7 +8,7 @@ using Xunit;
 
 namespace Tests.Dicom;
 
-// Issue 11's file jobs: DICOM data sets made here (no preamble, little endian) loaded through ImGearFileFormats with the
+// The DICOM file jobs: DICOM data sets made here (no preamble, little endian) loaded through ImGearFileFormats with the
 // DICOM filter registered; the codec reads each element by the type the DICOM data dictionary gives its tag.
 public class DicomFileTests
 {

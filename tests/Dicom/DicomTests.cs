@@ -6,7 +6,7 @@ using Xunit;
 
 namespace Tests.Dicom;
 
-// Issue 11's DICOM jobs (008): the window/level and rescale model the viewer (013) uses, ImGearDICOMDisplaySettings.
+// The DICOM jobs (008): the window/level and rescale model the viewer (013) uses, ImGearDICOMDisplaySettings.
 // Loading and saving data sets: DicomFileTests.
 public class DicomTests
 {
