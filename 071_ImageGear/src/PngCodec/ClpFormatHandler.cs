@@ -13,7 +13,7 @@ namespace PngCodec
 		private class ClpSaveState : ImageDataBase
 		{
 			public ClpResolution Resolution;
-			public BitmapCodec2 Bitmap;
+			public BmpFormat Bitmap;
 			public ImageDataBase Payload;
 			public override ImGearCompressions Compression
 			{
@@ -101,8 +101,8 @@ namespace PngCodec
 		}
 		public override ConversionContext CreateWriter(ImGearRasterPage page, LoadParameters state, ImGearCompressions compression, ImGearSaveOptions options, bool flag)
 		{
-			BitmapCodec2 bitmap = new BitmapCodec2();
-			BitmapCodec2.BitmapOptions bitmapOptions = new BitmapCodec2.BitmapOptions
+			BmpFormat bitmap = new BmpFormat();
+			BmpFormat.BitmapOptions bitmapOptions = new BmpFormat.BitmapOptions
 			{
 				IsTopDown = false,
 				HeaderVersion = 1
@@ -144,13 +144,13 @@ namespace PngCodec
 					ImGearException.ThrowError(ImGearErrorCodes.CANT_SAVE_FORMAT, Resources.ResourceStrings.CannotSaveFormat(), 19, (int)compression);
 				}
 				ClpFormatHandler.ClpSaveState saveState = new ClpFormatHandler.ClpSaveState();
-				saveState.Bitmap = new BitmapCodec2();
-				BitmapCodec2.BitmapOptions bitmapOptions = new BitmapCodec2.BitmapOptions
+				saveState.Bitmap = new BmpFormat();
+				BmpFormat.BitmapOptions bitmapOptions = new BmpFormat.BitmapOptions
 				{
 					IsTopDown = false,
 					HeaderVersion = 1
 				};
-				_ = (BitmapCodec2.SaveContext)context.Tag;
+				_ = (BmpFormat.SaveContext)context.Tag;
 				long headerEnd;
 				this.WriteClpHeader(page, stream, context, saveState, bitmapOptions, out headerEnd);
 				saveState.Bitmap.WriteRasterData(page, stream, bitmapOptions, context);
@@ -200,7 +200,7 @@ namespace PngCodec
 			}
 			return result;
 		}
-		private void WriteClpHeader(ImGearRasterPage page, BinaryStream stream, ConversionContext context, ClpFormatHandler.ClpSaveState saveState, BitmapCodec2.BitmapOptions bitmapOptions, out long headerEnd)
+		private void WriteClpHeader(ImGearRasterPage page, BinaryStream stream, ConversionContext context, ClpFormatHandler.ClpSaveState saveState, BmpFormat.BitmapOptions bitmapOptions, out long headerEnd)
 		{
 			headerEnd = 0L;
 			saveState.Resolution.Horizontal = 50000;
@@ -239,10 +239,10 @@ namespace PngCodec
 			stream.WriteInt32((int)entry.Length);
 			stream.WriteBytes(entry.Bytes);
 			ImGearRGBQuad[] palette = context.Profile.Palette;
-			BitmapCodec2.BitmapPage bitmapPage = new BitmapCodec2.BitmapPage();
+			BmpFormat.BitmapPage bitmapPage = new BmpFormat.BitmapPage();
 			saveState.Payload = bitmapPage;
-			BitmapCodec2.MetadataFields fields = saveState.Bitmap.GetMetadataFields(page, ImGearMetadataFormats.CLP, 3);
-			BitmapCodec2.SaveContext saveContext = (BitmapCodec2.SaveContext)context.Tag;
+			BmpFormat.MetadataFields fields = saveState.Bitmap.GetMetadataFields(page, ImGearMetadataFormats.CLP, 3);
+			BmpFormat.SaveContext saveContext = (BmpFormat.SaveContext)context.Tag;
 			saveState.Bitmap.WriteInfoHeader(stream, bitmapOptions, fields, bitmapPage, saveContext, page, context, palette, out headerEnd);
 		}
 		private bool IsBitfields32(ImGearMetadataNode node)
@@ -311,7 +311,7 @@ namespace PngCodec
 				target.Seek((long)entry.Offset, Palettes.Compression.Begin);
 				if ((int)entry.Type == 8)
 				{
-					BitmapCodec2.WriteMetadata(source, target, head);
+					BmpFormat.WriteMetadata(source, target, head);
 				}
 				else
 				{
@@ -344,11 +344,11 @@ namespace PngCodec
 			}
 			if (entry.HeaderSize == 8)
 			{
-				BitmapCodec2 bitmap = new BitmapCodec2();
+				BmpFormat bitmap = new BmpFormat();
 				stream.Seek(entry.Length, Palettes.Compression.Begin);
-				BitmapCodec2.BitmapOptions bitmapOptions = (BitmapCodec2.BitmapOptions)state;
+				BmpFormat.BitmapOptions bitmapOptions = (BmpFormat.BitmapOptions)state;
 				result.Bitmap = bitmap;
-				result.Payload = (BitmapCodec2.BitmapPage)bitmap.ReadHeader(stream, pageIndex, true, bitmapOptions);
+				result.Payload = (BmpFormat.BitmapPage)bitmap.ReadHeader(stream, pageIndex, true, bitmapOptions);
 				ImGearMetadataNode node = result.Payload.GetMetadata();
 				if (this.IsBitfields32(node))
 				{

@@ -301,15 +301,15 @@ namespace PngCodec
                     var v = u.Children.GetChildTreeByTag(ImGearICOTagIDs.PAGE_METADATA);
                     if (v != null)
                     {
-                        BitmapCodec2.BitmapInfoHeader w;
+                        BmpFormat.BitmapInfoHeader w;
                         using (BinaryStream x = BinaryStream.FromBytes(t))
                         {
-                            w = BitmapCodec2.ReadDibHeader(x);
+                            w = BmpFormat.ReadDibHeader(x);
                         }
-                        w = BitmapCodec2.ApplyImportantColors(w, v);
+                        w = BmpFormat.ApplyImportantColors(w, v);
                         using (BinaryStream y = BinaryStream.FromBytes(t))
                         {
-                            BitmapCodec2.WriteDibHeader(y, w);
+                            BmpFormat.WriteDibHeader(y, w);
                         }
                     }
                 }
@@ -685,7 +685,7 @@ namespace PngCodec
 
             public IcoEntryRecord DirectoryEntry;
 
-            public BitmapCodec2.BitmapInfoHeader BitmapInfo;
+            public BmpFormat.BitmapInfoHeader BitmapInfo;
 
             public uint RedMask;
 

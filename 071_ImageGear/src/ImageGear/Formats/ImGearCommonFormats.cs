@@ -116,7 +116,7 @@ namespace ImageGear.Formats
 			filters.Add(new JpegFormat());
 			filters.Add(new MetadataCodec());
 			filters.Add(new GifFormat());
-			filters.Add(new BitmapCodec2());
+			filters.Add(new BmpFormat());
 			filters.Add(new ClpFormatHandler());
 			filters.Add(new IcoFormatHandler());
 			filters.Add(new CurFormatHandler());

@@ -16,7 +16,7 @@ namespace PngCodec
 
 //*****************************************************************************
 // Reader and writer of the BMP file format.
-internal partial class BitmapCodec2 : global::ColorTransforms.RasterCodecBase
+internal partial class BmpFormat : global::ColorTransforms.RasterCodecBase
 {
 
 // signature word of BM file defined as first value of file header
@@ -91,7 +91,7 @@ private const short
 
 
 // constructor for class attributes of file BMP
-public BitmapCodec2()
+public BmpFormat()
     {
     InitializeFormatInfo();
     InitializeParameters();
