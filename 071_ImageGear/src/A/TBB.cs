@@ -9,7 +9,7 @@ namespace A
 {
 	internal class TBB
 	{
-		// the hidden message the library loader fails with (a stable token, see PLAN.md)
+		// the hidden message the library loader fails with (its words are not in the repository: a stable token stands in)
 		internal static readonly string A = "TBB.A";
 
 		public TBB( string pLibraryName, string pVersion )
