@@ -1,6 +1,6 @@
 namespace D
 {
-    // The change-flag sets of the annotation handlers (AnnotationFlags.7.cs) declare these; nothing calls through them.
+    // The change-flag sets of the annotation handlers (AnnotationFlags.FlagSets.cs) declare these; nothing calls through them.
     internal interface K { }
     internal interface c { }
     internal interface e { }
