@@ -13,7 +13,7 @@ namespace App.Pdf
         private ImGearPDFFixedMatrix imageMatrix;
         private bool processingAllPages;
 
-        private string GetColorSpaceName(ColorConversionOptions2 opts)
+        private string GetColorSpaceName(PdfPreflightConversionOptions opts)
         {
             string result = ResourceStrings.BI();
             if (opts.ColorProfile.ColorSpace == ImGearColorSpaceIDs.CMYK)
@@ -23,7 +23,7 @@ namespace App.Pdf
             return result;
         }
 
-        private int GetColorComponentCount(ColorConversionOptions2 opts)
+        private int GetColorComponentCount(PdfPreflightConversionOptions opts)
         {
             // Must agree with GetColorSpaceName, since the output intent profile's component count
             // is written from this value.
@@ -35,7 +35,7 @@ namespace App.Pdf
             return result;
         }
 
-        public override void Apply(PreflightReport node, ImGearPDFDocument document, ColorConversionOptions2 opts, int pageIndex)
+        public override void Apply(PreflightReport node, ImGearPDFDocument document, PdfPreflightConversionOptions opts, int pageIndex)
         {
             // With no target profile there is nothing to convert to, so neither page content nor
             // the catalog is changed.
@@ -247,7 +247,7 @@ namespace App.Pdf
             return decompressedData;
         }
 
-        private ImGearPDFBasArray CreateOutputIntents(ImGearPDFDocument newDocument, ColorConversionOptions2 opts)
+        private ImGearPDFBasArray CreateOutputIntents(ImGearPDFDocument newDocument, PdfPreflightConversionOptions opts)
         {
             // Set up profile data steps
             ImGearPDFStream profile = new ImGearPDFStream(opts.ColorProfile.ProfileData);
@@ -283,7 +283,7 @@ namespace App.Pdf
             return result;
         }
 
-        private bool IsColorSpaceCompatible(ImGearPDEColorSpace csObj, ColorConversionOptions2 opts)
+        private bool IsColorSpaceCompatible(ImGearPDEColorSpace csObj, PdfPreflightConversionOptions opts)
         {
             // Check to see if this color space will work for the output intent
             if (csObj.ColorComponents == 1 && csObj.Name.String != ResourceStrings.Bi())

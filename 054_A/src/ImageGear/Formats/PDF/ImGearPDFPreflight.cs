@@ -96,7 +96,7 @@ namespace ImageGear.Formats.PDF
 
         // Performs specific checks based on the ImGearPDFPreflightProfile parameter 
         //  and returns a tree of PDFPreflightReport instances as a result.
-        internal PreflightReport VerifyAndFix(ColorConversionOptions2 options)
+        internal PreflightReport VerifyAndFix(PdfPreflightConversionOptions options)
         {
             PreflightReport report = null;
 
@@ -273,7 +273,7 @@ namespace ImageGear.Formats.PDF
             conversionRules.Add(CharacterCode.Code49, new ColorSpaceConversionRule());
         }
 
-        private void ApplyConversionRules(PreflightReport child, ImGearPDFDocument document, ColorConversionOptions2 opts)
+        private void ApplyConversionRules(PreflightReport child, ImGearPDFDocument document, PdfPreflightConversionOptions opts)
         {
             InitializeConversionRules();
 
@@ -392,7 +392,7 @@ namespace ImageGear.Formats.PDF
             return new ImGearPDFPreflightConversionResult(success, description.ToString());
         }
 
-        private void ApplyConversionRule(PreflightReport report, ImGearPDFDocument document, ColorConversionOptions2 opts)
+        private void ApplyConversionRule(PreflightReport report, ImGearPDFDocument document, PdfPreflightConversionOptions opts)
         {
             if (conversionRules.ContainsKey(report.Code))
             {
@@ -522,7 +522,7 @@ namespace Core
         /// By default nothing is done; a subclass both changes the document and records the result
         /// on the node.
         /// </summary>
-        public virtual void Apply(PreflightReport node, ImGearPDFDocument document, ColorConversionOptions2 opts, int pageIndex)
+        public virtual void Apply(PreflightReport node, ImGearPDFDocument document, PdfPreflightConversionOptions opts, int pageIndex)
         {
         }
     }
@@ -530,7 +530,7 @@ namespace Core
 
 namespace App.Pdf
 {
-    internal sealed class ColorConversionOptions2 : ImGearPDFObject
+    internal sealed class PdfPreflightConversionOptions : ImGearPDFObject
     {
         [DllImport("igpdfnu", EntryPoint = "CPDFPreflight_CreateConversionOptions")]
         private static extern IntPtr CPDFPreflightCreateConversionOptions(ImGearPDFPreflightProfile jarg1, int jarg2, int jarg3);
@@ -548,7 +548,7 @@ namespace App.Pdf
         private ImGearPDFPreflightProfile profile;
 
 
-        public ColorConversionOptions2(ImGearPDFPreflightProfile profile, int dpi, int flags)
+        public PdfPreflightConversionOptions(ImGearPDFPreflightProfile profile, int dpi, int flags)
         {
             try
             {

@@ -16,7 +16,7 @@ namespace ImageGear.Formats.PDF
         /// Stays null until set, so PDF saving must cope with options that carry no color
         /// conversion settings.
         /// </summary>
-        private ColorConversionOptions2 settings;
+        private PdfPreflightConversionOptions settings;
 
         /// <summary>
         /// Creates a new instance of the <see cref="ImGearPDFSaveOptions"/> class.
@@ -28,7 +28,7 @@ namespace ImageGear.Formats.PDF
         /// Gets and sets the PDF-specific settings used when saving files in PDF format.
         /// </summary>
         [ExcludeFromCodeCoverage]
-        internal ColorConversionOptions2 Settings
+        internal PdfPreflightConversionOptions Settings
         {
             get { return settings; }
             set { settings = value; }

@@ -826,7 +826,7 @@ namespace Core {
 			return false;
 		}
 		
-		private ColorConversionOptions2 GetPreflightOptions(ImGearSaveOptions aa) {
+		private PdfPreflightConversionOptions GetPreflightOptions(ImGearSaveOptions aa) {
 			if(HasPreflightOptions(aa)) {
 				return ((ImGearPDFSaveOptions)aa).Settings;
 			}
@@ -838,7 +838,7 @@ namespace Core {
 		/// returns false, and callers do not check it.
 		/// </summary>
 		private bool RunPreflight(ImGearPDFDocument aa, ImGearSaveOptions ab) {
-			ColorConversionOptions2 options = this.GetPreflightOptions(ab);
+			PdfPreflightConversionOptions options = this.GetPreflightOptions(ab);
 			if(options != null) {
 				ImGearPDFPreflight preflight = new ImGearPDFPreflight(aa);
 				if(preflight.VerifyAndFix(options).Status == 0) {
