@@ -17,21 +17,21 @@ namespace ImageGear.Web.DataProviders
 		{
 			var fidc = ImageDataConnection as MarkupFileImageDataConnection;
 
-			return (fidc as MarkupFileImageDataConnection).Read(DocumentIdentifier);
+			return fidc.Read(DocumentIdentifier);
 		}
 
 		public override void Write(Stream stream)
 		{
 			var fidc = ImageDataConnection as MarkupFileImageDataConnection;
 
-			(fidc as MarkupFileImageDataConnection).Write(DocumentIdentifier, stream);
+			fidc.Write(DocumentIdentifier, stream);
 		}
 
 		public override void Create(Stream stream)
 		{
 			var fidc = ImageDataConnection as MarkupFileImageDataConnection;
 
-			(fidc as MarkupFileImageDataConnection).Write(DocumentIdentifier, stream);
+			fidc.Write(DocumentIdentifier, stream);
 		}
 
 		protected override void Closed()
