@@ -396,8 +396,8 @@ namespace A
             if (stream.KB(0x84L))
             {
                 ABB position = stream.BC;
-                CGC.QFC header = new CGC.QFC();
-                result = CGC.SOB(stream, header, options as KFC.JFC);
+                DicomCodec.QFC header = new DicomCodec.QFC();
+                result = DicomCodec.SOB(stream, header, options as KFC.JFC);
                 stream.BC = position;
             }
             return result;

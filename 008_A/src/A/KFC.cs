@@ -18,7 +18,7 @@ namespace A
             InitializeControlParameters();
             InitializeFormatInfo();
             m_loadingSequence = new DHC();
-            m_directoryDecoder = new CGC();
+            m_directoryDecoder = new DicomCodec();
         }
 
         internal static ImageGear.Formats.IImGearFormat KOB()
@@ -282,7 +282,7 @@ namespace A
             if (stream.KB(132L))
             {
                 ABB savedByteOrder = stream.BC;
-                result = CGC.SOB(stream, new CGC.QFC(), parameters as JFC);
+                result = DicomCodec.SOB(stream, new DicomCodec.QFC(), parameters as JFC);
                 stream.BC = savedByteOrder;
             }
 
@@ -297,14 +297,14 @@ namespace A
         {
             source.OB(0, RDB.RDB_BEGIN);
             JFC parameters = (JFC)PP();
-            CGC.UFC info = (CGC.UFC)m_directoryDecoder.RP(source, 0, false, parameters);
+            DicomCodec.UFC info = (DicomCodec.UFC)m_directoryDecoder.RP(source, 0, false, parameters);
 
             {
                 if (info.CR.J != 0)
                 {
                     if (info.CR.K != 0)
                     {
-                        ((CGC)m_directoryDecoder).TOB(source, destination, metadata, info);
+                        ((DicomCodec)m_directoryDecoder).TOB(source, destination, metadata, info);
                         return;
                     }
                 }
@@ -326,7 +326,7 @@ namespace A
         {
             source.OB(0, RDB.RDB_BEGIN);
             JFC parameters = (JFC)PP();
-            CGC.UFC info = (CGC.UFC)m_directoryDecoder.RP(source, 0, false, parameters);
+            DicomCodec.UFC info = (DicomCodec.UFC)m_directoryDecoder.RP(source, 0, false, parameters);
 
             {
                 if (info.CR.J != 0)
@@ -335,7 +335,7 @@ namespace A
                     {
                         try
                         {
-                            ((CGC)m_directoryDecoder).TOB(source, destination, metadata, info);
+                            ((DicomCodec)m_directoryDecoder).TOB(source, destination, metadata, info);
                         }
                         catch (Exception)
                         {

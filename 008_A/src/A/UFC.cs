@@ -10,7 +10,7 @@ using System.IO;
 
 namespace A
 {
-   internal partial class CGC : LY
+   internal partial class DicomCodec : LY
    {
       #region Inner
       #region ImageDataParser
@@ -23,7 +23,7 @@ namespace A
          {
             ER();
             this.EH = stream;
-            this.XJ = new CGC.QFC();
+            this.XJ = new DicomCodec.QFC();
          }
 
          public UFC(VDB stream, int frameIndex)
@@ -49,10 +49,10 @@ namespace A
          {
             byte value = data[bitOffset / 8];
 
-            // This is bitOffset mod 8. Pixel 0 takes the mask CGC.VN as it stands, and each later
+            // This is bitOffset mod 8. Pixel 0 takes the mask DicomCodec.VN as it stands, and each later
             // pixel in the byte moves it one bit lower.
             int shift = bitOffset - bitOffset / 8 * 8;
-            byte mask = CGC.VN;
+            byte mask = DicomCodec.VN;
             for (int i = 0; i < shift; i++)
             {
                mask = (byte)(mask >> 1);
@@ -98,9 +98,9 @@ namespace A
             catch (EndOfStreamException ex)
             {
                ImGearWarning.D((ImGearErrorCodes)WJ, QHC.B(245424));
-               if (CGC.EO)
+               if (DicomCodec.EO)
                {
-                  CGC.MOB(ex.Message, QHC.B(245511));
+                  DicomCodec.MOB(ex.Message, QHC.B(245511));
                }
             }
             finally
@@ -133,7 +133,7 @@ namespace A
             catch (EndOfStreamException ex)
             {
                ImGearWarning.D((ImGearErrorCodes)WJ, QHC.B(245424));
-               if (CGC.EO) CGC.MOB(ex.Message, QHC.B(245511));
+               if (DicomCodec.EO) DicomCodec.MOB(ex.Message, QHC.B(245511));
             }
             finally
             {
@@ -292,9 +292,9 @@ namespace A
             catch (EndOfStreamException ex)
             {
                ImGearWarning.D((ImGearErrorCodes)WJ, QHC.B(245424));
-               if (CGC.EO)
+               if (DicomCodec.EO)
                {
-                  CGC.MOB(ex.Message, QHC.B(245511));
+                  DicomCodec.MOB(ex.Message, QHC.B(245511));
                }
             }
             finally
@@ -397,9 +397,9 @@ namespace A
                catch (EndOfStreamException ex)
                {
                   ImGearWarning.D((ImGearErrorCodes)WJ, QHC.B(245424));
-                  if (CGC.EO)
+                  if (DicomCodec.EO)
                   {
-                     CGC.MOB(ex.Message, QHC.B(245511));
+                     DicomCodec.MOB(ex.Message, QHC.B(245511));
                   }
                }
                finally
@@ -438,9 +438,9 @@ namespace A
             catch (EndOfStreamException ex)
             {
                ImGearWarning.D((ImGearErrorCodes)WJ, QHC.B(245424));
-               if (CGC.EO)
+               if (DicomCodec.EO)
                {
-                  CGC.MOB(ex.Message, QHC.B(245511));
+                  DicomCodec.MOB(ex.Message, QHC.B(245511));
                }
             }
             finally
@@ -557,9 +557,9 @@ namespace A
             catch (EndOfStreamException ex)
             {
                ImGearWarning.D((ImGearErrorCodes)WJ, QHC.B(245424));
-               if (CGC.EO)
+               if (DicomCodec.EO)
                {
-                  CGC.MOB(ex.Message, QHC.B(245511));
+                  DicomCodec.MOB(ex.Message, QHC.B(245511));
                }
             }
             finally
@@ -616,9 +616,9 @@ namespace A
             catch (EndOfStreamException ex)
             {
                ImGearWarning.D((ImGearErrorCodes)WJ, QHC.B(245424));
-               if (CGC.EO)
+               if (DicomCodec.EO)
                {
-                  CGC.MOB(ex.Message, QHC.B(245511));
+                  DicomCodec.MOB(ex.Message, QHC.B(245511));
                }
             }
             finally
@@ -677,9 +677,9 @@ namespace A
             catch (EndOfStreamException ex)
             {
                ImGearWarning.D((ImGearErrorCodes)WJ, QHC.B(245424));
-               if (CGC.EO)
+               if (DicomCodec.EO)
                {
-                  CGC.MOB(ex.Message, QHC.B(245511));
+                  DicomCodec.MOB(ex.Message, QHC.B(245511));
                }
             }
             finally
@@ -789,7 +789,7 @@ namespace A
             {
                this.AR();
             }
-            if (CGC.POB(this.EH) != -73728)
+            if (DicomCodec.POB(this.EH) != -73728)
             {
                ImGearException.ThrowError((ImGearErrorCodes)10, QHC.B(245582));
             }
@@ -807,7 +807,7 @@ namespace A
                   bool readNext = true;
                   while (readNext && this.EH.GB < this.EH.JB)
                   {
-                     ImGearDICOMTagsIDs tag = (ImGearDICOMTagsIDs)CGC.POB(this.EH);
+                     ImGearDICOMTagsIDs tag = (ImGearDICOMTagsIDs)DicomCodec.POB(this.EH);
                      if (tag != ImGearDICOMTagsIDs.Item)
                      {
                         if (tag == ImGearDICOMTagsIDs.SequenceDelimitationItem)
@@ -969,9 +969,9 @@ namespace A
             catch (EndOfStreamException ex)
             {
                ImGearWarning.D((ImGearErrorCodes)WJ, QHC.B(245424));
-               if (CGC.EO)
+               if (DicomCodec.EO)
                {
-                  CGC.MOB(ex.Message, QHC.B(245511));
+                  DicomCodec.MOB(ex.Message, QHC.B(245511));
                }
             }
             finally
@@ -1006,9 +1006,9 @@ namespace A
             catch (EndOfStreamException ex)
             {
                ImGearWarning.D((ImGearErrorCodes)WJ, QHC.B(245424));
-               if (CGC.EO)
+               if (DicomCodec.EO)
                {
-                  CGC.MOB(ex.Message, QHC.B(245511));
+                  DicomCodec.MOB(ex.Message, QHC.B(245511));
                }
             }
             finally
@@ -1036,9 +1036,9 @@ namespace A
                      ImGearMetadataNode node = YJ.H.Children.LookUp(7);
                      if (node is ImGearMetadataTree)
                      {
-                        this.CR.T = new CGC.LFC((ImGearMetadataTree)node, ImGearDICOMTagsIDs.RedPaletteColorLookupTableDescriptor, ImGearDICOMTagsIDs.RedPaletteColorLookupTableData, this.EH.BC);
-                        this.CR.U = new CGC.LFC((ImGearMetadataTree)node, ImGearDICOMTagsIDs.GreenPaletteColorLookupTableDescriptor, ImGearDICOMTagsIDs.GreenPaletteColorLookupTableData, this.EH.BC);
-                        this.CR.V = new CGC.LFC((ImGearMetadataTree)node, ImGearDICOMTagsIDs.BluePaletteColorLookupTableDescriptor, ImGearDICOMTagsIDs.BluePaletteColorLookupTableData, this.EH.BC);
+                        this.CR.T = new DicomCodec.LFC((ImGearMetadataTree)node, ImGearDICOMTagsIDs.RedPaletteColorLookupTableDescriptor, ImGearDICOMTagsIDs.RedPaletteColorLookupTableData, this.EH.BC);
+                        this.CR.U = new DicomCodec.LFC((ImGearMetadataTree)node, ImGearDICOMTagsIDs.GreenPaletteColorLookupTableDescriptor, ImGearDICOMTagsIDs.GreenPaletteColorLookupTableData, this.EH.BC);
+                        this.CR.V = new DicomCodec.LFC((ImGearMetadataTree)node, ImGearDICOMTagsIDs.BluePaletteColorLookupTableDescriptor, ImGearDICOMTagsIDs.BluePaletteColorLookupTableData, this.EH.BC);
                      }
                      // With no table data, each channel becomes a 65536-entry identity table, so
                      // an index maps to itself and the three channels end up equal.
@@ -1110,5 +1110,5 @@ namespace A
       } // class ImageDataParser
       #endregion
       #endregion
-   } // class CGC
+   } // class DicomCodec
 }

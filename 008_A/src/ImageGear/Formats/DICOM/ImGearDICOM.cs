@@ -13,7 +13,7 @@ namespace ImageGear.Formats.DICOM
         }
 
         /// <summary>
-        /// Returns a new DICOM format (the filter KFC over the codec CGC).
+        /// Returns a new DICOM format (the filter KFC over DicomCodec).
         /// </summary>
         public static IImGearFormat CreateDICOMFormat()
         {

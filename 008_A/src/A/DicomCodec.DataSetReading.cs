@@ -6,7 +6,7 @@ using ImageGear.Formats.DICOM;
 
 namespace A
 {
-	internal partial class CGC : LY
+	internal partial class DicomCodec : LY
 	{
 		internal partial class ZFC
 		{
@@ -507,7 +507,7 @@ namespace A
 				}
 				else
 				{
-					headerRead = CGC.SOB( B, C, options );
+					headerRead = DicomCodec.SOB( B, C, options );
 				}
 
 				if( syntaxGiven | headerRead )
@@ -521,10 +521,10 @@ namespace A
 					{
 						if( C.D == ImGearDICOMTransferSyntaxes.PART_10 )
 						{
-							Array array = Array.CreateInstance( typeof( byte ), CGC.VN );
+							Array array = Array.CreateInstance( typeof( byte ), DicomCodec.VN );
 							A.Children.Add( new ImGearMetadataLeaf( ImGearMetadataFormats.DICOM,
 													 5,
-													 array, CGC.VN, true ) );
+													 array, DicomCodec.VN, true ) );
 							// Part 10 layout: the header is read after skipping a 128-byte
 							// preamble plus 4 more bytes. The meta information is always
 							// little-endian, whatever the dataset's transfer syntax is.
@@ -1257,10 +1257,10 @@ namespace A
 					// stop.
 					if( B.KB( B.GB + 4L ) )
 					{
-						if( CGC.EO )
+						if( DicomCodec.EO )
 						{
-							CGC.NOB( Convert.ToString( B.GB ) );
-							CGC.NOB( QHC.B( 244927 ) );
+							DicomCodec.NOB( Convert.ToString( B.GB ) );
+							DicomCodec.NOB( QHC.B( 244927 ) );
 						}
 						B.MB( J.D, 0, 4 );
 						C = ( ushort )CBB.C( J.D, 0, B.BC );
@@ -1287,13 +1287,13 @@ namespace A
 
 							F = ValueRepresentationTable.Default;
 						}
-						if( CGC.EO )
+						if( DicomCodec.EO )
 						{
-							CGC.NOB( QHC.B( 244930 ) );
-							CGC.NOB( Convert.ToString( ( int )A, 16 ) );
-							CGC.NOB( QHC.B( 244927 ) );
-							CGC.NOB( A.ToString() );
-							CGC.NOB( QHC.B( 244927 ) );
+							DicomCodec.NOB( QHC.B( 244930 ) );
+							DicomCodec.NOB( Convert.ToString( ( int )A, 16 ) );
+							DicomCodec.NOB( QHC.B( 244927 ) );
+							DicomCodec.NOB( A.ToString() );
+							DicomCodec.NOB( QHC.B( 244927 ) );
 						}
 					}
 					else
@@ -1324,13 +1324,13 @@ namespace A
 									}
 								}
 
-								if( CGC.EO )
+								if( DicomCodec.EO )
 								{
-									CGC.NOB( QHC.B( 244927 ) );
-									CGC.NOB( F.ValueRepresentation.ToString() );
-									CGC.NOB( QHC.B( 244927 ) );
-									CGC.NOB( PC.ToString() );
-									CGC.NOB( QHC.B( 244927 ) );
+									DicomCodec.NOB( QHC.B( 244927 ) );
+									DicomCodec.NOB( F.ValueRepresentation.ToString() );
+									DicomCodec.NOB( QHC.B( 244927 ) );
+									DicomCodec.NOB( PC.ToString() );
+									DicomCodec.NOB( QHC.B( 244927 ) );
 								}
 							}
 							else
@@ -1418,10 +1418,10 @@ namespace A
 							}
 						}
 
-						if( CGC.EO )
+						if( DicomCodec.EO )
 						{
-							CGC.NOB( QHC.B( 244950 ) );
-							CGC.NOB( Convert.ToString( ( int )RC ) );
+							DicomCodec.NOB( QHC.B( 244950 ) );
+							DicomCodec.NOB( Convert.ToString( ( int )RC ) );
 						}
 					}
 					else

@@ -2,7 +2,7 @@ using System;
 
 namespace A
 {
-    internal partial class CGC : LY
+    internal partial class DicomCodec : LY
     {
         public partial class UFC : IY
         {
@@ -15,7 +15,7 @@ namespace A
                     if (dDTDecompressorClass.MB)
                     {
                         ImageGear.Core.ImGearWarning.AddWarning(new ImageGear.Core.ImGearWarning(
-                            (ImageGear.Core.ImGearErrorCodes)CGC.FO, QHC.B(245780)));
+                            (ImageGear.Core.ImGearErrorCodes)DicomCodec.FO, QHC.B(245780)));
 
 						ImageGear.Core.ImGearArrayRef rasterData = A.DIB.GetRaster(0);
 						byte[] data = (byte[])rasterData.Content;
@@ -38,9 +38,9 @@ namespace A
                     ImageGear.Core.ImGearWarning.D(
                         (ImageGear.Core.ImGearErrorCodes)WJ, QHC.B(245424));
 
-                    if (CGC.EO)
+                    if (DicomCodec.EO)
                     {
-                        CGC.MOB(ex1.Message, QHC.B(245511));
+                        DicomCodec.MOB(ex1.Message, QHC.B(245511));
                     }
                 }
                 finally
@@ -51,7 +51,7 @@ namespace A
 
             public void AR()
             {
-                int H = CGC.POB(EH);
+                int H = DicomCodec.POB(EH);
 
                 int frameIndex;
 
@@ -106,7 +106,7 @@ namespace A
                 {
                     for (item = 0; item < frameIndex; item++)
                     {
-                        if (CGC.POB(EH) != -73728)
+                        if (DicomCodec.POB(EH) != -73728)
                         {
                             ImageGear.Core.ImGearException.ThrowError(ImageGear.Core.ImGearErrorCodes.NoValidData, QHC.B(245928));
 
@@ -134,7 +134,7 @@ namespace A
                 {
                     AR();
 
-                    if (CGC.POB(eH) != -73728)
+                    if (DicomCodec.POB(eH) != -73728)
                     {
                         ImageGear.Core.ImGearException.ThrowError(ImageGear.Core.ImGearErrorCodes.NoValidData, QHC.B(245582));
                     }
@@ -144,7 +144,7 @@ namespace A
                     headerStart = eH.GB;
                     segmentCount = (uint)eH.FC();
 
-                    for (int i = 0; i < CGC.FO; i++)
+                    for (int i = 0; i < DicomCodec.FO; i++)
                     {
                         segmentOffsets[i] = (uint)eH.FC();
                     }
@@ -153,9 +153,9 @@ namespace A
                 {
                     ImageGear.Core.ImGearWarning.D((ImageGear.Core.ImGearErrorCodes)WJ, QHC.B(245424));
 
-                    if (CGC.EO)
+                    if (DicomCodec.EO)
                     {
-                        CGC.MOB(ex6.Message, QHC.B(245511));
+                        DicomCodec.MOB(ex6.Message, QHC.B(245511));
                     }
 
                     long Xa = eH.OB(0, (RDB)0);
@@ -219,10 +219,10 @@ namespace A
 
             private void ER()
             {
-                XJ = new CGC.QFC();
-                ZJ = new CGC.RFC();
+                XJ = new DicomCodec.QFC();
+                ZJ = new DicomCodec.RFC();
 
-                AK = new CGC.SFC();
+                AK = new DicomCodec.SFC();
             }
 
             private void FR()
@@ -330,7 +330,7 @@ namespace A
                                             {
                                                 string errMsg = string.Format(System.Globalization.CultureInfo.InvariantCulture,
                                                     QHC.B(246033), CR.B.ToString());
-                                                ImageGear.Core.ImGearException.ThrowError((ImageGear.Core.ImGearErrorCodes)CGC.FO, errMsg);
+                                                ImageGear.Core.ImGearException.ThrowError((ImageGear.Core.ImGearErrorCodes)DicomCodec.FO, errMsg);
                                                 break;
                                             }
 
@@ -903,9 +903,9 @@ namespace A
 
                     if (!C && (element.VC < 1))
                     {
-                        if (CGC.EO)
+                        if (DicomCodec.EO)
                         {
-                            CGC.MOB(QHC.B(246545), System.Convert.ToString(element.VC, 10));
+                            DicomCodec.MOB(QHC.B(246545), System.Convert.ToString(element.VC, 10));
                         }
                         result = false;
                         break;
@@ -913,9 +913,9 @@ namespace A
 
                     if (lastGroup > element.VC)
                     {
-                        if (CGC.EO)
+                        if (DicomCodec.EO)
                         {
-                            CGC.MOB(QHC.B(246650));
+                            DicomCodec.MOB(QHC.B(246650));
                         }
                         result = false;
                         break;
@@ -927,9 +927,9 @@ namespace A
                     {
                         if ((element.VC > 0x7FFF) || (element.RC & 1) > 0)
                         {
-                            if (CGC.EO)
+                            if (DicomCodec.EO)
                             {
-                                CGC.MOB(QHC.B(246743));
+                                DicomCodec.MOB(QHC.B(246743));
                             }
 
                             result = false;
@@ -944,9 +944,9 @@ namespace A
                             }
                             else
                             {
-                                if (CGC.EO)
+                                if (DicomCodec.EO)
                                 {
-                                    CGC.MOB(QHC.B(246810));
+                                    DicomCodec.MOB(QHC.B(246810));
                                 }
 
                                 result = false;
@@ -973,18 +973,18 @@ namespace A
                     {
                         ImageGear.Core.ImGearWarning.D((ImageGear.Core.ImGearErrorCodes)EndOfStreamWarning, QHC.B(246897));
 
-                        if (CGC.EO)
+                        if (DicomCodec.EO)
                         {
-                            CGC.MOB(ex.Message, QHC.B(246990));
+                            DicomCodec.MOB(ex.Message, QHC.B(246990));
                         }
                     }//catch
                 }
 
                 if ((result && duplicate))
                 {
-                    if (CGC.EO)
+                    if (DicomCodec.EO)
                     {
-                        CGC.MOB(QHC.B(247067));
+                        DicomCodec.MOB(QHC.B(247067));
                     }
 
                     result = false;
@@ -992,9 +992,9 @@ namespace A
 
                 if (result && zeroLength)
                 {
-                    if (CGC.EO)
+                    if (DicomCodec.EO)
                     {
-                        CGC.MOB(QHC.B(247164));
+                        DicomCodec.MOB(QHC.B(247164));
                     }
                     result = false;
                 }

@@ -7,7 +7,7 @@ using ImageGear.Formats;
 using ImageGear.Formats.DICOM;
 namespace A
 {
-    internal partial class CGC : LY
+    internal partial class DicomCodec : LY
     {
         protected const int DICOM_PREAMBLE_SIZE = 128;
         protected const int DICOM_MAGIC_WORD_SIZE = 4;
@@ -39,7 +39,7 @@ namespace A
         private static int AW(int[] array) { return BinaryLen(array); }
 
         // The codec reads and writes each element by the type the DICOM data dictionary gives its tag.
-        static CGC()
+        static DicomCodec()
         {
             DICOMDataDictionary.Register();
         }
@@ -47,7 +47,7 @@ namespace A
         /// <summary>
         /// Creates the filter.
         /// </summary>
-        public CGC()
+        public DicomCodec()
             : base()
         {
             IQ();

@@ -3,7 +3,7 @@ using System.IO;
 using System.Collections.Generic;
 namespace A
 {
-	internal partial class CGC:LY
+	internal partial class DicomCodec:LY
 	{
 		/// <summary>
 		/// Writes DICOM elements and their group lengths to a stream.
@@ -97,7 +97,7 @@ namespace A
 				// The group length element is element 0 of the group, so the tag is the group
 				// number in the high 16 bits.
 				int tag = (group << 16);
-				PFC temp = new PFC(A, tag, ImageGear.Formats.DICOM.ImGearDICOMValueRepresentations.UnsignedLong, CGC.CO, flag);
+				PFC temp = new PFC(A, tag, ImageGear.Formats.DICOM.ImGearDICOMValueRepresentations.UnsignedLong, DicomCodec.CO, flag);
 				// Writes a placeholder group length and remembers where it is so O() can fill it
 				// in later.
 				G.Push(temp.AB());
@@ -205,9 +205,9 @@ namespace A
 					}
 					if (PC == ImageGear.Formats.DICOM.ImGearDICOMValueRepresentations.Unknown && this.A != ImageGear.Formats.DICOM.ImGearDICOMTagsIDs.Item &&
 						this.A != ImageGear.Formats.DICOM.ImGearDICOMTagsIDs.ItemDelimitationItem && this.A != ImageGear.Formats.DICOM.ImGearDICOMTagsIDs.SequenceDelimitationItem &&
-						G > BO && G != CO && CGC.EO)
+						G > BO && G != CO && DicomCodec.EO)
 					{
-						CGC.MOB(QHC.B(247503));
+						DicomCodec.MOB(QHC.B(247503));
 					}
 					if (this.A == ImageGear.Formats.DICOM.ImGearDICOMTagsIDs.PixelData)
 					{
@@ -223,7 +223,7 @@ namespace A
 								// until the next tag that is not an item.
 
 								long ctmp = B.GB;
-								int ijk = CGC.POB(B);
+								int ijk = DicomCodec.POB(B);
 								while (ijk == unchecked((int)0xFFFEE000))
 								{
 									int szofitem = B.FC();
@@ -232,7 +232,7 @@ namespace A
 									if (szofitem < 0 || !B.KB(B.GB + szofitem))
 										break;
 									B.OB(szofitem, RDB.Current);
-									ijk = CGC.POB(B);
+									ijk = DicomCodec.POB(B);
 								}
 								// The loop ends after reading one tag that is not an item, so
 								// those 4 bytes are not counted. For example, starting at 1000
@@ -386,10 +386,10 @@ namespace A
 								K = StatusKind.Third;
 							}
 
-							if (CGC.EO)
+							if (DicomCodec.EO)
 							{
-								CGC.NOB(QHC.B(247552));
-								CGC.MOB(Convert.ToString(I));
+								DicomCodec.NOB(QHC.B(247552));
+								DicomCodec.MOB(Convert.ToString(I));
 							}
 						}
 					}
@@ -494,16 +494,16 @@ namespace A
 
 								if (TmpCompareFlag)
 								{
-									if (CGC.EO)
+									if (DicomCodec.EO)
 									{
-										CGC.MOB(QHC.B(247571));
+										DicomCodec.MOB(QHC.B(247571));
 									}
 								}
 								else
 								{
-									if (CGC.EO)
+									if (DicomCodec.EO)
 									{
-										CGC.MOB(QHC.B(247743));
+										DicomCodec.MOB(QHC.B(247743));
 									}
 								}
 							}

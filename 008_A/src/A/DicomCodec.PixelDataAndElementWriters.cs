@@ -1,6 +1,6 @@
 namespace A
 {
-    internal partial class CGC : LY
+    internal partial class DicomCodec : LY
     {
         /// <summary>
         /// Lookup table read from its descriptor and data elements.
@@ -121,7 +121,7 @@ namespace A
             // destination
             private VDB writer;
 
-            private CGC.SFC imageInfo;
+            private DicomCodec.SFC imageInfo;
 
             // source
             private XY rowReader;
@@ -132,14 +132,14 @@ namespace A
 
             private KFC.JFC options;
 
-            private CGC.AGC source;
+            private DicomCodec.AGC source;
 
             /// <summary>
             /// Writes the value of the element.
             /// </summary>
-            public CGC.OFC.NFC H;
+            public DicomCodec.OFC.NFC H;
 
-            public OFC(VDB writer, CGC.AGC source, CGC.SFC imageInfo)
+            public OFC(VDB writer, DicomCodec.AGC source, DicomCodec.SFC imageInfo)
             {
                 this.writer = writer;
                 this.page = null;
@@ -150,7 +150,7 @@ namespace A
                 this.source = source;
             }
 
-            public OFC(VDB writer, ImageGear.Core.ImGearRasterPage page, XY rowReader, TransferSyntaxEncoding parameters, CGC.SFC imageInfo, KFC.JFC options)
+            public OFC(VDB writer, ImageGear.Core.ImGearRasterPage page, XY rowReader, TransferSyntaxEncoding parameters, DicomCodec.SFC imageInfo, KFC.JFC options)
             {
                 this.writer = writer;
                 this.page = page;
@@ -172,7 +172,7 @@ namespace A
                 {
                     if (this.source == null)
                     {
-                        if (!CGC.QOB(this.Parameters))
+                        if (!DicomCodec.QOB(this.Parameters))
                         {
                             return (uint)this.imageInfo.AB;
                         }
@@ -194,7 +194,7 @@ namespace A
                 get { return this.writer; }
             }
 
-            public CGC.SFC K
+            public DicomCodec.SFC K
             {
                 get { return this.imageInfo; }
             }
@@ -363,7 +363,7 @@ namespace A
             {
                 ImageGear.Formats.ImGearSaveOptions saveOptions = new ImageGear.Formats.ImGearSaveOptions();
                 LY filter = (LY)ImageGear.Formats.ImGearFileFormats.Filters.Get((ImageGear.Formats.ImGearFormats)45);
-                BY codecParameters = CGC.OOB(this.options.ZC);
+                BY codecParameters = DicomCodec.OOB(this.options.ZC);
                 filter.EQ(this.page, this.writer, 0, ImageGear.Formats.ImGearCompressions.JPEG2K, 0, saveOptions, codecParameters);
             }
 
@@ -377,11 +377,11 @@ namespace A
                     || this.options.ZC == ImageGear.Formats.DICOM.ImGearDICOMTransferSyntaxes.JPEG_BASELINE_PR_1
                     || this.options.ZC == ImageGear.Formats.DICOM.ImGearDICOMTransferSyntaxes.JPEG_EXTENDED_PR_2_4)
                 {
-                    jpegParameters = CGC.CR(0);
+                    jpegParameters = DicomCodec.CR(0);
                 }
                 else
                 {
-                    jpegParameters = CGC.CR(1);
+                    jpegParameters = DicomCodec.CR(1);
                 }
 
                 App.Core.JpegCodec.SavePage(this.page, new VDBStream(this.writer), saveOptions, jpegParameters);
@@ -593,7 +593,7 @@ namespace A
                 switch (this.Parameters.Compression)
                 {
                     case ImageGear.Formats.ImGearCompressions.None:
-                        switch (CGC.AW(this.RowReader.C))
+                        switch (DicomCodec.AW(this.RowReader.C))
                         {
                             case 8:
                                 write = this.WriteByteRows;
@@ -673,8 +673,8 @@ namespace A
             private bool K;
             private bool L;
             private int M;
-            private CGC.AGC N;
-            private CGC.OFC O;
+            private DicomCodec.AGC N;
+            private DicomCodec.OFC O;
             private bool P;
             private readonly SpecificCharacterSet B = SpecificCharacterSet.Default;
             private ImageGear.Formats.DICOM.ImGearDICOMValueRepresentations F = ImageGear.Formats.DICOM.ImGearDICOMValueRepresentations.None;
@@ -686,7 +686,7 @@ namespace A
                 this.CB(tag, valueRepresentation, value);
             }
 
-            public PFC(VDB writer, ImageGear.Core.ImGearMetadataLeaf leaf, bool explicitVr, TransferSyntaxEncoding parameters, CGC.AGC source, CGC.SFC imageInfo, KFC.JFC options, int pageIndex, SpecificCharacterSet encoder)
+            public PFC(VDB writer, ImageGear.Core.ImGearMetadataLeaf leaf, bool explicitVr, TransferSyntaxEncoding parameters, DicomCodec.AGC source, DicomCodec.SFC imageInfo, KFC.JFC options, int pageIndex, SpecificCharacterSet encoder)
             {
                 this.B = encoder;
                 // Writing from a raw source requires one; a null source raises an internal error.
@@ -699,7 +699,7 @@ namespace A
                 this.UB(writer, leaf.Tag, explicitVr, pageIndex);
 
                 this.P = options.GD;
-                this.O = new CGC.OFC(this.C, source, imageInfo);
+                this.O = new DicomCodec.OFC(this.C, source, imageInfo);
                 if (leaf.Format == ImageGear.Formats.ImGearMetadataFormats.DICOM)
                 {
                     // if value contains Native Type, we should use this type
@@ -728,7 +728,7 @@ namespace A
                     }
                     else if (this.P && pageIndex == 0)
                     {
-                        if (CGC.QOB(parameters))
+                        if (DicomCodec.QOB(parameters))
                         {
                             length = -1;
                         }
@@ -738,7 +738,7 @@ namespace A
                 }
             }
 
-            public PFC(VDB writer, ImageGear.Core.ImGearMetadataLeaf leaf, bool explicitVr, ImageGear.Core.ImGearRasterPage page, XY rowReader, TransferSyntaxEncoding parameters, CGC.SFC imageInfo, KFC.JFC options, int pageIndex, SpecificCharacterSet encoder)
+            public PFC(VDB writer, ImageGear.Core.ImGearMetadataLeaf leaf, bool explicitVr, ImageGear.Core.ImGearRasterPage page, XY rowReader, TransferSyntaxEncoding parameters, DicomCodec.SFC imageInfo, KFC.JFC options, int pageIndex, SpecificCharacterSet encoder)
             {
                 this.B = encoder;
                 this.UB(writer, leaf.Tag, explicitVr, pageIndex);
@@ -753,7 +753,7 @@ namespace A
                     isPixelData = true;
                     if (!this.P)
                     {
-                        this.O = new CGC.OFC(this.C, page, rowReader, parameters, imageInfo, options);
+                        this.O = new DicomCodec.OFC(this.C, page, rowReader, parameters, imageInfo, options);
                     }
                 }
 
@@ -781,7 +781,7 @@ namespace A
 
                     // Encapsulated pixel data under P gets undefined length -1, overriding the
                     // converted length.
-                    if (this.P && isPixelData && CGC.QOB(parameters))
+                    if (this.P && isPixelData && DicomCodec.QOB(parameters))
                     {
                         length = -1;
                     }
@@ -883,11 +883,11 @@ namespace A
             {
                 ValueRepresentationInfo vrInfo = ValueRepresentationTable.Find(this.F);
 
-                if (CGC.EO)
+                if (DicomCodec.EO)
                 {
-                    CGC.NOB(QHC.B(244927));
-                    CGC.NOB(vrInfo.Code);
-                    CGC.NOB(QHC.B(244927));
+                    DicomCodec.NOB(QHC.B(244927));
+                    DicomCodec.NOB(vrInfo.Code);
+                    DicomCodec.NOB(QHC.B(244927));
                 }
 
                 this.C.IB(IBB.A(vrInfo.Code));
@@ -1013,11 +1013,11 @@ namespace A
 
             public void Z()
             {
-                if (CGC.EO)
+                if (DicomCodec.EO)
                 {
-                    CGC.NOB(QHC.B(244930));
-                    CGC.NOB(System.Convert.ToString(this.RB, 16));
-                    CGC.NOB(System.Convert.ToString(this.C.GB), QHC.B(244939));
+                    DicomCodec.NOB(QHC.B(244930));
+                    DicomCodec.NOB(System.Convert.ToString(this.RB, 16));
+                    DicomCodec.NOB(System.Convert.ToString(this.C.GB), QHC.B(244939));
                 }
 
                 int tag = this.RB;
@@ -1034,9 +1034,9 @@ namespace A
                     }
                 }
 
-                if (CGC.EO)
+                if (DicomCodec.EO)
                 {
-                    CGC.MOB(System.Convert.ToString(this.G), QHC.B(244950));
+                    DicomCodec.MOB(System.Convert.ToString(this.G), QHC.B(244950));
                 }
 
                 // write value length field
@@ -1062,12 +1062,12 @@ namespace A
 
             public long AB()
             {
-                if (CGC.EO)
+                if (DicomCodec.EO)
                 {
-                    CGC.NOB(QHC.B(244959));
-                    CGC.NOB(System.Convert.ToString(this.RB, 16));
-                    CGC.NOB(QHC.B(244980) + this.C.GB.ToString());
-                    CGC.MOB(QHC.B(244995) + this.G.ToString());
+                    DicomCodec.NOB(QHC.B(244959));
+                    DicomCodec.NOB(System.Convert.ToString(this.RB, 16));
+                    DicomCodec.NOB(QHC.B(244980) + this.C.GB.ToString());
+                    DicomCodec.MOB(QHC.B(244995) + this.G.ToString());
                 }
 
                 // write tag

@@ -8,9 +8,9 @@ namespace A
 // TOB (the metadata writer the filter's metadata save calls) and RP (the header read) stand only in the
 // second-scheme A/FGC.cs, which is left out; they are built here under the first-scheme names of the
 // classes they use.
-internal partial class CGC : LY {
+internal partial class DicomCodec : LY {
 
-    public void TOB(VDB input, VDB output, ImGearMetadataHead metadata, CGC.UFC reader)
+    public void TOB(VDB input, VDB output, ImGearMetadataHead metadata, DicomCodec.UFC reader)
     {
         if (reader.DK == null)
         {
@@ -45,13 +45,13 @@ internal partial class CGC : LY {
             ImGearException.ThrowError(ImGearErrorCodes.NOT_IMPLEMENTED, QHC.B(196367));
             return;
         }
-        CGC.BGC egc = new CGC.BGC(output, input, reader.CR, options);
+        DicomCodec.BGC egc = new DicomCodec.BGC(output, input, reader.CR, options);
         this.XOB(egc, (ImGearMetadataTree)imGearMetadataNode, syntaxInfo.ExplicitVR);
     }
 
     public override IY RP(VDB stream, int pageIndex, bool loadMetadata, BY options)
     {
-        CGC.UFC reader = new CGC.UFC(stream, pageIndex);
+        DicomCodec.UFC reader = new DicomCodec.UFC(stream, pageIndex);
         // Options must be set on the reader before EL runs; metadata is taken from the parsed
         // header only when asked for.
         reader.DK = (options as KFC.JFC);

@@ -7,7 +7,7 @@ using System;
 
 namespace A
 {
-internal partial class CGC : LY
+internal partial class DicomCodec : LY
 {
     internal partial class PFC
     {
@@ -422,12 +422,12 @@ internal partial class CGC : LY
 
         private void TB(int length)
         {
-            // With no value and PB false, nothing is marked; a message is logged when CGC.EO is
+            // With no value and PB false, nothing is marked; a message is logged when DicomCodec.EO is
             // set, and the method returns.
             if (I == null && PB() == false)
             {
-                if (CGC.EO)
-                    CGC.MOB(Convert.ToString(RB, 16), QHC.B(245083));
+                if (DicomCodec.EO)
+                    DicomCodec.MOB(Convert.ToString(RB, 16), QHC.B(245083));
                 return;
             }
             // K must be set before QB runs, and QB then works out the padded length.
@@ -806,7 +806,7 @@ internal partial class CGC : LY
             }
         }
 
-        public bool Y(CGC.SFC other)
+        public bool Y(DicomCodec.SFC other)
         {
             bool same = false;
             // The two layouts must agree on samples, bits, height, width, high bit, colour

@@ -8,7 +8,7 @@ using ImageGear.Formats.DICOM;
 
 namespace A {
 /// Class declaration.
-internal partial class CGC: LY {
+internal partial class DicomCodec: LY {
 
     public override BY PP() 
     {
@@ -922,7 +922,7 @@ internal partial class CGC: LY {
                 }
             }
         }
-#if FGC_TWINS // twin of LFC's byte-order constructor in CGC.PixelDataAndElementWriters.cs, which is built
+#if FGC_TWINS // twin of LFC's byte-order constructor in DicomCodec.PixelDataAndElementWriters.cs, which is built
         public LFC(ImGearMetadataTree tree, ImGearDICOMTagsIDs descriptorTag, ImGearDICOMTagsIDs dataTag, ABB byteOrder) {
             ImGearMetadataNode node = tree.Children.LookUp((int)descriptorTag); //pallete descriptor
             ImGearMetadataLeaf leaf;
@@ -1011,7 +1011,7 @@ internal partial class CGC: LY {
         }
 #endif
     }
-#if FGC_TWINS // twin of OFC, the pixel-data writer in CGC.PixelDataAndElementWriters.cs, which is built
+#if FGC_TWINS // twin of OFC, the pixel-data writer in DicomCodec.PixelDataAndElementWriters.cs, which is built
     internal partial class RFC {
         private YDB A;
         private VFC B;
