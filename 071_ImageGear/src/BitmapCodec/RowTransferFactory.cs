@@ -14,7 +14,7 @@ namespace BitmapCodec
 		/// </summary>
 		public static BufferTransfer Create(PixelFormats.ColorModelKind kind, int depth)
 		{
-			return new RunLengthRowStream(Accessors2.CreateArray(kind), depth);
+			return new RunLengthRowStream(SampleArray.CreateArray(kind), depth);
 		}
 	}
 }

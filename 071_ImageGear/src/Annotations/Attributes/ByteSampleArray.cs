@@ -4,7 +4,7 @@ using ImageGear.Core;
 
 namespace Annotations.Attributes
 {
-	internal sealed class ByteSampleArray : Accessors2
+	internal sealed class ByteSampleArray : SampleArray
 	{
 		private byte[] values = new byte[0];
 

@@ -8,7 +8,7 @@ namespace Annotations.Attributes
 	/// Int-backed array. Values round-trip through uint by bit pattern, so values above
 	/// int.MaxValue are stored as negative ints.
 	/// </summary>
-	internal sealed class IntSampleArray : Accessors2
+	internal sealed class IntSampleArray : SampleArray
 	{
 		private int[] values = new int[0];
 

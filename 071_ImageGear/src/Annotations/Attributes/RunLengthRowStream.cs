@@ -12,7 +12,7 @@ namespace Annotations.Attributes
 	/// </summary>
 	internal sealed class RunLengthRowStream : BufferTransfer
 	{
-		public RunLengthRowStream(Accessors2 values, int depth)
+		public RunLengthRowStream(SampleArray values, int depth)
 		{
 			this.values = values;
 			this.roundingOffset = MathUtil.roundingOffsets[depth];
@@ -91,7 +91,7 @@ namespace Annotations.Attributes
 			return (value + this.roundingOffset) / this.maxValue;
 		}
 
-		private Accessors2 values;
+		private SampleArray values;
 
 		private int[] runs;
 

@@ -4,7 +4,7 @@ using ImageGear.Core;
 
 namespace Annotations.Attributes
 {
-	internal sealed class UShortSampleArray : Accessors2
+	internal sealed class UShortSampleArray : SampleArray
 	{
 		private short[] values = new short[0];
 

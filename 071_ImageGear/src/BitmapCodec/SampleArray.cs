@@ -8,7 +8,7 @@ namespace BitmapCodec
 	/// <summary>
 	/// Sample array whose element width depends on the kind. Values are exposed as uint.
 	/// </summary>
-	internal abstract class Accessors2
+	internal abstract class SampleArray
 	{
 		public abstract ImGearArrayRef Buffer { get; }
 
@@ -21,7 +21,7 @@ namespace BitmapCodec
 		/// <summary>
 		/// Unknown kinds raise an invalid-parameter error and return null.
 		/// </summary>
-		public static Accessors2 CreateArray(PixelFormats.ColorModelKind kind)
+		public static SampleArray CreateArray(PixelFormats.ColorModelKind kind)
 		{
 			switch (kind)
 			{
