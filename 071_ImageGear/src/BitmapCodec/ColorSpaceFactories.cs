@@ -345,23 +345,23 @@ namespace BitmapCodec
    }
    ////////////////////////////////////////////////////////////////////////////////
    // Creates converters from YUV into RGB.
-   internal sealed class YiqToRgbFactory
+   internal sealed class YuvToRgbFactory
    {
-      private YiqToRgbFactory()
+      private YuvToRgbFactory()
       {
       }
 
       public static ChannelConverter Create(ColorTransform.TransformLayout layout)
       {
-         return VectorTransformFactory.Create(new YiqToRgbConverter(layout.Bits), layout);
+         return VectorTransformFactory.Create(new YuvToRgbConverter(layout.Bits), layout);
       }
 
-      private class YiqToRgbConverter : IPairHandler
+      private class YuvToRgbConverter : IPairHandler
       {
          private double maxValue;
          private double offset;
 
-         public YiqToRgbConverter(int bits)
+         public YuvToRgbConverter(int bits)
          {
             maxValue = MathUtil.maxValues[bits];
             offset = MathUtil.roundingOffsets[bits];
@@ -383,23 +383,23 @@ namespace BitmapCodec
    }
    ////////////////////////////////////////////////////////////////////////////////
    // Creates converters from RGB into YUV.
-   internal sealed class RgbToYiqFactory
+   internal sealed class RgbToYuvFactory
    {
-      private RgbToYiqFactory()
+      private RgbToYuvFactory()
       {
       }
 
       public static ChannelConverter Create(ColorTransform.TransformLayout layout)
       {
-         return VectorTransformFactory.Create(new RgbToYiqConverter(layout.Bits), layout);
+         return VectorTransformFactory.Create(new RgbToYuvConverter(layout.Bits), layout);
       }
 
-      private class RgbToYiqConverter : IPairHandler
+      private class RgbToYuvConverter : IPairHandler
       {
          private double maxValue;
          private double offset;
 
-         public RgbToYiqConverter(int bits)
+         public RgbToYuvConverter(int bits)
          {
             maxValue = MathUtil.maxValues[bits];
             offset = MathUtil.roundingOffsets[bits];

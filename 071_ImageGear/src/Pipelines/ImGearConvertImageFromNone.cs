@@ -53,9 +53,9 @@ namespace Pipelines
             case ImGearColorSpaceIDs.CMYK:
                return RgbToCmykFactory.Create(layout);
             case ImGearColorSpaceIDs.YCbCr:
-               return YuvToRgbFactory.Create(layout);
+               return RgbToYCbCrFactory.Create(layout);
             case ImGearColorSpaceIDs.YUV:
-               return RgbToYiqFactory.Create(layout);
+               return RgbToYuvFactory.Create(layout);
          }
          // Any target not listed above ends here. ThrowError is expected to throw, so the null
          // return only satisfies the compiler.
@@ -106,7 +106,7 @@ namespace Pipelines
             case ImGearColorSpaceIDs.YCbCr:
                return YCbCrToRgbFactory.Create(layout);
             case ImGearColorSpaceIDs.YUV:
-               return YiqToRgbFactory.Create(layout);
+               return YuvToRgbFactory.Create(layout);
          }
          // The argument name reported here is "destCS", although the failing value is srcCS.Color.
          ImGearException.ThrowError(ImGearErrorCodes.PARAMETER_HAS_INVALID_VALUE, "destCS");

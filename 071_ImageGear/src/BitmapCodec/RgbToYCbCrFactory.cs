@@ -7,9 +7,9 @@ namespace BitmapCodec
     /// Builds a converter that maps each three-channel vector through a fixed luma/chroma matrix,
     /// with both chroma outputs shifted by the rounding offset for the bit depth.
     /// </summary>
-    internal sealed class YuvToRgbFactory
+    internal sealed class RgbToYCbCrFactory
     {
-        private YuvToRgbFactory()
+        private RgbToYCbCrFactory()
         {
         }
 
@@ -17,15 +17,15 @@ namespace BitmapCodec
         {
             // The handler is created per converter because its maximum and offset depend on
             // layout.Bits.
-            return VectorTransformFactory.Create(new YuvToRgbTransform(layout.Bits), layout);
+            return VectorTransformFactory.Create(new RgbToYCbCrTransform(layout.Bits), layout);
         }
 
-        private class YuvToRgbTransform : IPairHandler
+        private class RgbToYCbCrTransform : IPairHandler
         {
             private double maxValue;
             private double offset;
 
-            public YuvToRgbTransform(int bits)
+            public RgbToYCbCrTransform(int bits)
             {
                 maxValue = MathUtil.maxValues[bits];
                 offset = MathUtil.roundingOffsets[bits];
