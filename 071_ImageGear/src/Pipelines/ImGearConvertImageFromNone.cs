@@ -49,7 +49,7 @@ namespace Pipelines
             case ImGearColorSpaceIDs.LAB:
                return RgbToLabFactory.Create(layout);
             case ImGearColorSpaceIDs.YIQ:
-               return RgbToYiqFactory2.Create(layout);
+               return RgbToYiqFactory.Create(layout);
             case ImGearColorSpaceIDs.CMYK:
                return RgbToCmykFactory.Create(layout);
             case ImGearColorSpaceIDs.YCbCr:
@@ -98,7 +98,7 @@ namespace Pipelines
             case ImGearColorSpaceIDs.LAB:
                return LabToRgbFactory.Create(layout);
             case ImGearColorSpaceIDs.YIQ:
-               return YiqToRgbFactory2.Create(layout);
+               return YiqToRgbFactory.Create(layout);
             case ImGearColorSpaceIDs.CMY:
                return InvertFactory.Create(layout);
             case ImGearColorSpaceIDs.CMYK:

@@ -7,9 +7,9 @@ namespace BitmapCodec
     /// Builds a converter that turns three-channel YIQ vectors back into RGB at the layout's bit
     /// depth.
     /// </summary>
-    internal sealed class YiqToRgbFactory2
+    internal sealed class YiqToRgbFactory
     {
-        private YiqToRgbFactory2()
+        private YiqToRgbFactory()
         {
         }
 

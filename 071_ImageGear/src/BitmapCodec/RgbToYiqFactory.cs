@@ -6,9 +6,9 @@ namespace BitmapCodec
     /// <summary>
     /// Builds a converter that turns three-channel RGB vectors into YIQ at the layout's bit depth.
     /// </summary>
-    internal sealed class RgbToYiqFactory2
+    internal sealed class RgbToYiqFactory
     {
-        private RgbToYiqFactory2()
+        private RgbToYiqFactory()
         {
         }
 
