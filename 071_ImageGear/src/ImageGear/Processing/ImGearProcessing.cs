@@ -201,7 +201,7 @@ namespace ImageGear.Processing
 			}
 
 			{ 
-				page.SetDIB(Resampler2.Crop(page.DIB, left, top, width, height));
+				page.SetDIB(ImageResizer.Crop(page.DIB, left, top, width, height));
 			}
 		}
 
@@ -515,7 +515,7 @@ namespace ImageGear.Processing
 			}
 			else
 			{
-				page.SetDIB(Resampler2.Translate(page.DIB, width, height,
+				page.SetDIB(ImageResizer.Translate(page.DIB, width, height,
 					offsetX, offsetY, background));
 			}
 		}
@@ -568,7 +568,7 @@ namespace ImageGear.Processing
 			}
 			else
 			{
-				page.SetDIB(Resampler2.Resize(page.DIB, width, height,
+				page.SetDIB(ImageResizer.Resize(page.DIB, width, height,
 					options));
 			}
 		}

@@ -6,7 +6,7 @@ namespace Imaging
 {
 	/// <summary> Resizes, crops and shifts DIB images.
 	/// </summary>
-	internal class Resampler2
+	internal class ImageResizer
 	{
 
 		/// <summary> Places the image into a new frame and fills the padding area with background.
