@@ -166,7 +166,7 @@ namespace Imaging
     /// </summary>
     internal class ResampleState
     {
-      public Resampler3 CachedResampler;
+      public AreaAverageResampler CachedResampler;
       public ScaledImageRenderer CachedPipeline;
       public Resampler.ResampleState.RegionBounds Bounds = new Resampler.ResampleState.RegionBounds();
       public List<ColorConverter> Tiles = new List<ColorConverter>();
@@ -560,7 +560,7 @@ namespace Imaging
     }
     /// <summary>
     /// Two-pass scale used when the width grows and the height does not. The first pass runs
-    /// Resampler3 over the source at full source width and produces the band's target rows. The
+    /// AreaAverageResampler over the source at full source width and produces the band's target rows. The
     /// second pass scales only horizontally with the renderer.
     /// </summary>
     private static void ResampleWiden(BmpWriter output, OffsetResampler resampler, ImGearLUT lut, ImGearMultichannelLUT channelLut, IImGearRGBQuad background, ImGearDisplayChannels channels, ImGearColorProfile profile)
@@ -595,10 +595,10 @@ namespace Imaging
       targetRect.Right = targetRect.Left + outputRect.Width - 1;
       targetRect.Top = area.Top;
       targetRect.Bottom = area.Bottom;
-      Resampler3 rowResampler = null;
+      AreaAverageResampler rowResampler = null;
       if (resampler.State == null || resampler.State.CachedResampler == null)
       {
-        rowResampler = new Resampler3(resampler.Image, sourceRect, outputRect, targetRect, (int) resampler.Offset, lut, null);
+        rowResampler = new AreaAverageResampler(resampler.Image, sourceRect, outputRect, targetRect, (int) resampler.Offset, lut, null);
         if (resampler.State != null)
         {
           resampler.State.CachedResampler = rowResampler;
@@ -616,7 +616,7 @@ namespace Imaging
       {
         ImGearArrayRef rowRaster = intermediate.GetRaster(row);
         // Row numbers are absolute target rows, startRow plus the index, because the cached
-        // Resampler3 spans the whole area.
+        // AreaAverageResampler spans the whole area.
         rowResampler.Resample(rowRaster, intermediate.GetStride(), startRow + row);
       }
       sourceRect.Left = resampler.ClipRect.Left;
@@ -679,7 +679,7 @@ namespace Imaging
     }
     /// <summary>
     /// Two-pass scale used when the width shrinks and the height does not. The renderer first
-    /// reduces the width over the full target height. Resampler3 then scales the narrower
+    /// reduces the width over the full target height. AreaAverageResampler then scales the narrower
     /// intermediate vertically to the final size.
     /// </summary>
     private static void ResampleNarrow(BmpWriter output, OffsetResampler resampler, ImGearLUT lut, ImGearMultichannelLUT channelLut, IImGearRGBQuad background, ImGearDisplayChannels channels, ImGearColorProfile profile)
@@ -737,7 +737,7 @@ namespace Imaging
         raster = intermediate.GetRaster(row);
         renderer.RenderRow(raster, intermediate.GetStride(), row);
       }
-      Resampler3 rowResampler = null;
+      AreaAverageResampler rowResampler = null;
       sourceRect.Left = 0;
       sourceRect.Top = 0;
       sourceRect.Right = intermediate.Width - 1;
@@ -749,7 +749,7 @@ namespace Imaging
       targetRect.CopyFrom(outputRect);
       // This second-pass resampler is rebuilt on every call and is not cached, and it receives no
       // LUT because the renderer already applied it.
-      rowResampler = new Resampler3(intermediate, sourceRect, outputRect, targetRect, (int) resampler.Offset, null, null);
+      rowResampler = new AreaAverageResampler(intermediate, sourceRect, outputRect, targetRect, (int) resampler.Offset, null, null);
       AlignedDib line = (AlignedDib) ImGearDIB.CreateAligned(outputRect.Width, 1, rowResampler.GetPipeline().GetColorSpace(), rowResampler.GetPipeline().GetChannelDepths(), true);
       PixelProcessor processor;
       if (output is Gray8Bitmap)
@@ -774,7 +774,7 @@ namespace Imaging
       }
     }
     /// <summary>
-    /// One pass through Resampler3 when neither Widen nor Narrow applies: both axes shrink, both
+    /// One pass through AreaAverageResampler when neither Widen nor Narrow applies: both axes shrink, both
     /// grow, or the sizes are equal.
     /// </summary>
     private static void ResampleBoth(BmpWriter output, OffsetResampler resampler, ImGearLUT lut, ImGearMultichannelLUT channelLut, IImGearRGBQuad background, ImGearDisplayChannels channels, ImGearColorProfile profile)
@@ -796,10 +796,10 @@ namespace Imaging
         startRow = 0;
         rowCount = resampler.TargetRect.Height;
       }
-      Resampler3 rowResampler = null;
+      AreaAverageResampler rowResampler = null;
       if (resampler.State == null || resampler.State.CachedResampler == null)
       {
-        rowResampler = new Resampler3(resampler.Image, sourceRect, outputRect, area, (int) resampler.Offset, lut, null);
+        rowResampler = new AreaAverageResampler(resampler.Image, sourceRect, outputRect, area, (int) resampler.Offset, lut, null);
         if (resampler.State != null)
         {
           resampler.State.CachedResampler = rowResampler;
@@ -821,7 +821,7 @@ namespace Imaging
       else
       {
         // The tone LUT is dropped when the row format is gray, so gray output is not mapped twice.
-        processor = PixelProcessor.CreateProcessor(line, profile, (Resampler3.GetTargetColorSpace(line).Value == ImGearColorSpaceIDs.Gy) ? null : lut, channelLut, background, channels, resampler.State);
+        processor = PixelProcessor.CreateProcessor(line, profile, (AreaAverageResampler.GetTargetColorSpace(line).Value == ImGearColorSpaceIDs.Gy) ? null : lut, channelLut, background, channels, resampler.State);
       }
       for (int row = 0; row < rowCount; row++)
       {

@@ -11,7 +11,7 @@ namespace Imaging
     /// weighted average of the source pixels its area covers. Weights use 256 as 1.0, and a quality
     /// percent limits how many fully covered source rows are actually read.
     /// </summary>
-    internal class Resampler3
+    internal class AreaAverageResampler
     {
         public const int DefaultQuality = 50;
         /// <summary>
@@ -246,7 +246,7 @@ namespace Imaging
         /// Precomputes the scale factors, the normaliser and the per-column tap weights and spans.
         /// Each Resample call then only has to work out the weights for its own row.
         /// </summary>
-        public Resampler3(ImGearDIB image, ImGearRectangle sourceRectangle, ImGearRectangle outputRectangle, ImGearRectangle targetRectangle, int qualityPercent, ImGearLUT lut, ImGearColorProfile colorProfile)
+        public AreaAverageResampler(ImGearDIB image, ImGearRectangle sourceRectangle, ImGearRectangle outputRectangle, ImGearRectangle targetRectangle, int qualityPercent, ImGearLUT lut, ImGearColorProfile colorProfile)
         {
             weightScale = 256;
             dib = (AlignedDib)image;
