@@ -1,6 +1,5 @@
 using System;
 using ImageGear.Core;
-using Annotations2;
 using Pipelines;
 
 namespace ColorTransforms

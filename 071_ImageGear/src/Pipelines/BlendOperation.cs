@@ -2,7 +2,6 @@ using ImageGear.Core;
 using BitmapCodec;
 using BitmapFormats;
 using Imaging;
-using Annotations2;
 using ColorTransforms;
 using ColorModelKind = Palettes.PixelFormats.ColorModelKind;
 using TransformLayout = Conversion.ColorTransform.TransformLayout;

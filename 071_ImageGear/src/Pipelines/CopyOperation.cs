@@ -1,6 +1,5 @@
 using BitmapFormats;
 using Imaging;
-using Annotations2;
 using ColorModelKind = Palettes.PixelFormats.ColorModelKind;
 using TransformLayout = Conversion.ColorTransform.TransformLayout;
 

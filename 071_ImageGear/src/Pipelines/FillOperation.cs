@@ -1,7 +1,6 @@
 using BitmapCodec;
 using BitmapFormats;
 using Imaging;
-using Annotations2;
 using ColorModelKind = Palettes.PixelFormats.ColorModelKind;
 using TransformLayout = Conversion.ColorTransform.TransformLayout;
 

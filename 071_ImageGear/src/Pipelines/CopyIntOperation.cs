@@ -1,8 +1,7 @@
 using System;
 using ImageGear.Core;
-using Pipelines;
 
-namespace Annotations2
+namespace Pipelines
 {
 	/// <summary>
 	/// Copies the alpha sample from the assigned 32-bit row to the destination.

@@ -1,7 +1,6 @@
 using ImageGear.Core;
-using Pipelines;
 
-namespace Annotations2
+namespace Pipelines
 {
 	/// <summary>
 	/// Blends 16-bit straight-alpha pixels onto the background colour.

@@ -1,15 +1,14 @@
 using System;
 using ImageGear.Core;
-using Pipelines;
 
-namespace Annotations2
+namespace Pipelines
 {
 	/// <summary>
-	/// Copies the alpha byte from the assigned row to the destination channel.
+	/// Copies the alpha sample from the assigned 16-bit row to the destination.
 	/// </summary>
-	internal class CopyByteOperation : CopyOperation
+	internal class CopyShortOperation : CopyOperation
 	{
-		public CopyByteOperation(int stride, int channelCount, int step, int startOffset)
+		public CopyShortOperation(int stride, int channelCount, int step, int startOffset)
 			: base(stride, channelCount, step, startOffset)
 		{
 		}
@@ -17,17 +16,17 @@ namespace Annotations2
 		public override void Process(ImGearArrayRef pixels, int count)
 		{
 			// Stops at the shorter of the stored and requested counts.
-			CopyBytes(buffer, Stride, ChannelCount, pixels, Step, StartOffset, Math.Min(bufferCount, count));
+			CopyShorts(buffer, Stride, ChannelCount, pixels, Step, StartOffset, Math.Min(bufferCount, count));
 		}
 
 		/// <summary>
-		/// Strided single-channel copy; a count of zero copies nothing.
+		/// Strided single-channel copy of 16-bit samples.
 		/// </summary>
-		public static void CopyBytes(ImGearArrayRef source, int sourceStep, int sourceStart,
+		public static void CopyShorts(ImGearArrayRef source, int sourceStep, int sourceStart,
 			ImGearArrayRef destination, int destinationStep, int destinationStart, int count)
 		{
-			byte[] input = (byte[])source.Content;
-			byte[] output = (byte[])destination.Content;
+			short[] input = (short[])source.Content;
+			short[] output = (short[])destination.Content;
 			int inIndex = source.Offset + sourceStart;
 			int outIndex = destination.Offset + destinationStart;
 			while (count-- != 0)

@@ -1,7 +1,6 @@
 using ImageGear.Core;
-using Pipelines;
 
-namespace Annotations2
+namespace Pipelines
 {
 	/// <summary>
 	/// Writes the fill value into one 16-bit sample per pixel.
