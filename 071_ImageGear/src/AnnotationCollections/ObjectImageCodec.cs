@@ -5,7 +5,7 @@ using ImageGear.Core;
 using ImageGear.Formats;
 using App.ByteConversion;
 using Annotations;
-using Annotations2;
+using AnnotationMarks;
 using AnnotationModels;
 using HistoryActions;
 using Palettes;
@@ -687,10 +687,10 @@ namespace AnnotationCollections
 			switch ((ConversionCode)header.Kind)
 			{
 				case ConversionCode.a:
-					mark = new Annotations2.e(header);
+					mark = new AnnotationMarks.e(header);
 					break;
 				case ConversionCode.B:
-					mark = new Annotations2.F(header);
+					mark = new AnnotationMarks.F(header);
 					break;
 				case ConversionCode.b:
 					mark = new LineMark(header);
@@ -699,7 +699,7 @@ namespace AnnotationCollections
 					mark = new PolygonAnnotation(header);
 					break;
 				case ConversionCode.c:
-					mark = new Annotations2.D(header);
+					mark = new AnnotationMarks.D(header);
 					break;
 				case ConversionCode.D:
 					mark = new RectangleAnnotation(header);
@@ -720,7 +720,7 @@ namespace AnnotationCollections
 					mark = new PolygonAnnotation2(header);
 					break;
 				case ConversionCode.G:
-					mark = new Annotations2.c(header);
+					mark = new AnnotationMarks.c(header);
 					break;
 				case ConversionCode.g:
 					mark = new PolygonData(header);

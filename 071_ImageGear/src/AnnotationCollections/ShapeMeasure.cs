@@ -12,7 +12,7 @@ using AnnotationModels;
 
 using Annotations;
 
-using Annotations2;
+using AnnotationMarks;
 
 using Resources;
 

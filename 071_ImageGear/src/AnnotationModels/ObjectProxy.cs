@@ -3,7 +3,7 @@ using System.Collections.ObjectModel;
 using ImageGear.Core;
 using Annotations;
 using Annotations.Attributes;
-using Annotations2;
+using AnnotationMarks;
 using HistoryActions;
 using Palettes;
 using Resources;

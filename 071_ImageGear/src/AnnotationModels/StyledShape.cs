@@ -2,7 +2,7 @@ using System.ComponentModel;
 using System.Text;
 using AnnotationCollections;
 using Annotations.Attributes;
-using Annotations2;
+using AnnotationMarks;
 using HistoryActions;
 using ImageGear.Core;
 using Palettes;

@@ -1,6 +1,6 @@
 using AnnotationCollections;
 using Annotations.Attributes;
-using Annotations2;
+using AnnotationMarks;
 using AnnotationModels;
 using App.ByteConversion;
 using HistoryActions;

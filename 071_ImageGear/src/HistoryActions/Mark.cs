@@ -2,7 +2,7 @@ using AnnotationCollections;
 using AnnotationModels;
 using Annotations;
 using Annotations.Attributes;
-using Annotations2;
+using AnnotationMarks;
 using ImageGear.ART.XML;
 using ImageGear.Core;
 using Palettes;

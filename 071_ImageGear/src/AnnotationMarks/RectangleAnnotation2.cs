@@ -1,4 +1,4 @@
-namespace Annotations2;
+namespace AnnotationMarks;
 
 using ImageGear.Core;
 using AnnotationCollections;

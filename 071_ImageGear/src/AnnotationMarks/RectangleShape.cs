@@ -1,6 +1,6 @@
 using System.ComponentModel;
 
-namespace Annotations2
+namespace AnnotationMarks
 {
     using HistoryActions;
     using Annotations.Attributes;

@@ -13,7 +13,7 @@ using Palettes;
 using Resources;
 using AccessFlags = Annotations.Attributes.AccessFlags;
 
-namespace Annotations2
+namespace AnnotationMarks
 {
     internal class TextShape : Mark, IStyleProperties
     {

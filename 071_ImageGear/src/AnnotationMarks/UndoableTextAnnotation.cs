@@ -1,4 +1,4 @@
-namespace Annotations2 {
+namespace AnnotationMarks {
     using AnnotationCollections;
     using Annotations.Attributes;
     using HistoryActions;
@@ -7,10 +7,11 @@ namespace Annotations2 {
     using AccessFlags = Annotations.Attributes.AccessFlags;
 
     /// <summary>
-    /// Same wrapper pattern again. The stamp uses a larger left and top padding and no right or
-    /// bottom padding.
+    /// Wraps a TextShape and forwards every read and change to it. Each accessor first calls
+    /// Validate with the right it needs, and each setter raises OnAttributeChanged with the old and
+    /// new value so the change can be undone.
     /// </summary>
-    internal class UndoableStampAnnotation : Mark {
+    internal class UndoableTextAnnotation : Mark {
         internal TextShape wrapped;
 
         public override DataFormat State() {
@@ -25,7 +26,11 @@ namespace Annotations2 {
 
         public override void SetValue(object value) {
             this.Validate(AccessFlags.EditAccess());
+            // The value is only written and reported when it differs, so setting the same value
+            // again records no change. For object values this is a reference comparison.
             if (this.wrapped.GetValue() != value) {
+                // The old value is read before the write, because the change report needs both the
+                // old and the new value.
                 object u = this.GetValue();
                 ((Mark) this.wrapped).SetValue(value);
                 this.OnAttributeChanged(Resources.ResourceStrings.PropValue(), u, value);
@@ -48,8 +53,7 @@ namespace Annotations2 {
 
         public override ConversionCode GetKind() {
             this.Validate(AccessFlags.ReadAccess());
-            // Always reports Stamp.
-            return ConversionCode.Stamp;
+            return ConversionCode.Text2;
         }
 
         public string GetZOrder() {
@@ -86,10 +90,14 @@ namespace Annotations2 {
         }
 
         public void SetZOrder(int value) {
+            // Left and Top need StyleAccess, Width and Height need LayoutAccess, and the other
+            // properties need EditAccess. Changing which right a setter checks changes who may
+            // make that edit.
             this.Validate(AccessFlags.StyleAccess());
             if (this.wrapped.GetUserData() != value) {
                 int u = this.wrapped.GetUserData();
                 this.wrapped.SetZOrder(value);
+                // This setter reports its change under the PropLeft name.
                 this.OnAttributeChanged(Resources.ResourceStrings.PropLeft(), u, value);
             }
         }
@@ -188,7 +196,7 @@ namespace Annotations2 {
             return this.wrapped.FontDisablePpm;
         }
 
-        public void SetVisible3(bool value) {
+        public void SetVisible2(bool value) {
             this.Validate(AccessFlags.EditAccess());
             if (this.wrapped.FontDisablePpm != value) {
                 bool u = this.wrapped.FontDisablePpm;
@@ -198,13 +206,15 @@ namespace Annotations2 {
         }
 
         /// <summary>
-        /// The padding is LayoutKey(3, 3, 0, 0) when base.IsLicensed() is true, and LayoutKey(0)
-        /// otherwise.
+        /// Every constructor sets horizontal text and then picks the padding. When
+        /// base.IsLicensed() is true the padding is LayoutKey(2, 2, 0, 0); otherwise it is
+        /// LayoutKey(0).
         /// </summary>
-        internal UndoableStampAnnotation(FileHeader header) {
+        internal UndoableTextAnnotation(FileHeader header) {
             this.wrapped = new TextShape(header);
+            this.wrapped.TextType = Direction.Horizontal;
             if (base.IsLicensed()) {
-                this.wrapped.Padding(new LayoutKey(3, 3, 0, 0));
+                this.wrapped.Padding(new LayoutKey(2, 2, 0, 0));
                 return;
             }
             this.wrapped.Padding(new LayoutKey(0));
@@ -214,19 +224,21 @@ namespace Annotations2 {
             this.wrapped.FillData(header);
         }
 
-        public UndoableStampAnnotation(IImGearRectangle imageRegion, string name, IImGearRGBQuad calibrationColor) {
+        public UndoableTextAnnotation(IImGearRectangle imageRegion, string name, IImGearRGBQuad calibrationColor) {
             this.wrapped = new TextShape(imageRegion, name, calibrationColor);
+            this.wrapped.TextType = Direction.Horizontal;
             if (base.IsLicensed()) {
-                this.wrapped.Padding(new LayoutKey(3, 3, 0, 0));
+                this.wrapped.Padding(new LayoutKey(2, 2, 0, 0));
                 return;
             }
             this.wrapped.Padding(new LayoutKey(0));
         }
 
-        public UndoableStampAnnotation(IImGearRectangle imageRegion, string name, IImGearRGBQuad calibrationColor, string text, float fontHeight, Capabilities textColor) {
-            this.wrapped = new TextShape(imageRegion, name, calibrationColor, Direction.Default, -1, (IImGearRGBQuad) null, (LineAnnotation) null, false, 255, text, fontHeight, textColor, (PinViewModel) null, (CalloutViewModel) null);
+        public UndoableTextAnnotation(IImGearRectangle imageRegion, string name, IImGearRGBQuad calibrationColor, string text, float fontHeight, Capabilities textColor) {
+            this.wrapped = new TextShape(imageRegion, name, calibrationColor, Direction.Horizontal, -1, (IImGearRGBQuad) null, (LineAnnotation) null, false, 255, text, fontHeight, textColor, (PinViewModel) null, (CalloutViewModel) null);
+            this.wrapped.TextType = Direction.Horizontal;
             if (base.IsLicensed()) {
-                this.wrapped.Padding(new LayoutKey(3, 3, 0, 0));
+                this.wrapped.Padding(new LayoutKey(2, 2, 0, 0));
                 return;
             }
             this.wrapped.Padding(new LayoutKey(0));
@@ -237,18 +249,16 @@ namespace Annotations2 {
         }
 
         /// <summary>
-        /// Left empty, so the kind stays Stamp.
+        /// Left empty, so the kind cannot be changed; GetKind always returns Text2.
         /// </summary>
         internal override void SetKind(ConversionCode w) {
         }
 
-        /// <summary>
-        /// A call with x and y both zero raises no property change, but OnPositionChanged still
-        /// fires.
-        /// </summary>
         public override void MoveTo(int x, int y) {
             this.Validate(AccessFlags.StyleAccess());
             this.wrapped.MoveTo(x, y);
+            // A property change is raised only for an axis with a nonzero argument, so MoveTo(5,
+            // 0) reports Left only.
             if (x != 0) {
                 base.RaisePropertyChanged(Resources.ResourceStrings.PropLeft());
             }
@@ -258,6 +268,10 @@ namespace Annotations2 {
             this.OnPositionChanged(x, y);
         }
 
+        /// <summary>
+        /// Rotate and Flip call no Validate; they forward to the shape and raise the matching
+        /// event.
+        /// </summary>
         public override void Rotate(ImGearPoint c, ImGearRotationValues rotation) {
             this.wrapped.Rotate(c, rotation);
             this.OnRotated(c, rotation);
@@ -268,12 +282,13 @@ namespace Annotations2 {
             this.OnFlipped(c, flipDirection);
         }
 
-        /// <summary>
-        /// Each property setter below reports its own change before OnScaled fires at the end.
-        /// </summary>
         public override void Scale(double scale, double minSize) {
+            // The result of base.TryUndo() is read before the bounds are rewritten, and
+            // base.TryRedo() runs afterwards only if that result was true.
             bool isAutoText = base.TryUndo();
             ImGearRectangle rectangle = this.wrapped.GetBounds();
+            // Each edge then goes through its own setter, so each one is checked and reported
+            // separately. The font size is scaled with the same scale and minSize.
             rectangle = Mark.ScaleRectangle(rectangle, scale, minSize);
             this.SetZOrder(rectangle.Left);
             this.SetTop(rectangle.Top);

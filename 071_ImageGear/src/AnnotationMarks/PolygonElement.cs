@@ -11,7 +11,7 @@ using Palettes;
 using Resources;
 using AccessFlags = Annotations.Attributes.AccessFlags;
 
-namespace Annotations2
+namespace AnnotationMarks
 {
 	/// <summary>
 	/// Polygon annotation whose whole state lives in polygonXml. Getters check read access and

@@ -1,4 +1,4 @@
-namespace Annotations2 {
+namespace AnnotationMarks {
     using AnnotationCollections;
     using Annotations.Attributes;
     using HistoryActions;
@@ -7,10 +7,10 @@ namespace Annotations2 {
     using AccessFlags = Annotations.Attributes.AccessFlags;
 
     /// <summary>
-    /// Same wrapper pattern as the text annotation, but it sets no text direction and pads all four
-    /// sides.
+    /// Same wrapper pattern again. The stamp uses a larger left and top padding and no right or
+    /// bottom padding.
     /// </summary>
-    internal class UndoableFreeformAnnotation : Mark {
+    internal class UndoableStampAnnotation : Mark {
         internal TextShape wrapped;
 
         public override DataFormat State() {
@@ -48,8 +48,8 @@ namespace Annotations2 {
 
         public override ConversionCode GetKind() {
             this.Validate(AccessFlags.ReadAccess());
-            // Always reports Freeform, whatever text the shape holds.
-            return ConversionCode.Freeform;
+            // Always reports Stamp.
+            return ConversionCode.Stamp;
         }
 
         public string GetZOrder() {
@@ -188,7 +188,7 @@ namespace Annotations2 {
             return this.wrapped.FontDisablePpm;
         }
 
-        public void SetVisible4(bool value) {
+        public void SetVisible3(bool value) {
             this.Validate(AccessFlags.EditAccess());
             if (this.wrapped.FontDisablePpm != value) {
                 bool u = this.wrapped.FontDisablePpm;
@@ -198,13 +198,13 @@ namespace Annotations2 {
         }
 
         /// <summary>
-        /// The padding is LayoutKey(2, 2, 2, 2) when base.IsLicensed() is true, and LayoutKey(0)
+        /// The padding is LayoutKey(3, 3, 0, 0) when base.IsLicensed() is true, and LayoutKey(0)
         /// otherwise.
         /// </summary>
-        internal UndoableFreeformAnnotation(FileHeader header) {
+        internal UndoableStampAnnotation(FileHeader header) {
             this.wrapped = new TextShape(header);
             if (base.IsLicensed()) {
-                this.wrapped.Padding(new LayoutKey(2, 2, 2, 2));
+                this.wrapped.Padding(new LayoutKey(3, 3, 0, 0));
                 return;
             }
             this.wrapped.Padding(new LayoutKey(0));
@@ -214,20 +214,19 @@ namespace Annotations2 {
             this.wrapped.FillData(header);
         }
 
-        public UndoableFreeformAnnotation(IImGearRectangle imageRegion, string name, IImGearRGBQuad calibrationColor) {
+        public UndoableStampAnnotation(IImGearRectangle imageRegion, string name, IImGearRGBQuad calibrationColor) {
             this.wrapped = new TextShape(imageRegion, name, calibrationColor);
             if (base.IsLicensed()) {
-                this.wrapped.Padding(new LayoutKey(2, 2, 2, 2));
+                this.wrapped.Padding(new LayoutKey(3, 3, 0, 0));
                 return;
             }
             this.wrapped.Padding(new LayoutKey(0));
         }
 
-        public UndoableFreeformAnnotation(IImGearRectangle imageRegion, string name, IImGearRGBQuad calibrationColor, string text, float fontHeight, Capabilities textColor) {
-            // Built with Direction.Default, where the text annotation uses Horizontal.
+        public UndoableStampAnnotation(IImGearRectangle imageRegion, string name, IImGearRGBQuad calibrationColor, string text, float fontHeight, Capabilities textColor) {
             this.wrapped = new TextShape(imageRegion, name, calibrationColor, Direction.Default, -1, (IImGearRGBQuad) null, (LineAnnotation) null, false, 255, text, fontHeight, textColor, (PinViewModel) null, (CalloutViewModel) null);
             if (base.IsLicensed()) {
-                this.wrapped.Padding(new LayoutKey(2, 2, 2, 2));
+                this.wrapped.Padding(new LayoutKey(3, 3, 0, 0));
                 return;
             }
             this.wrapped.Padding(new LayoutKey(0));
@@ -238,13 +237,14 @@ namespace Annotations2 {
         }
 
         /// <summary>
-        /// Left empty, so the kind stays Freeform.
+        /// Left empty, so the kind stays Stamp.
         /// </summary>
         internal override void SetKind(ConversionCode w) {
         }
 
         /// <summary>
-        /// MoveTo needs StyleAccess, the same right as the Left and Top setters.
+        /// A call with x and y both zero raises no property change, but OnPositionChanged still
+        /// fires.
         /// </summary>
         public override void MoveTo(int x, int y) {
             this.Validate(AccessFlags.StyleAccess());
@@ -268,9 +268,10 @@ namespace Annotations2 {
             this.OnFlipped(c, flipDirection);
         }
 
+        /// <summary>
+        /// Each property setter below reports its own change before OnScaled fires at the end.
+        /// </summary>
         public override void Scale(double scale, double minSize) {
-            // The order is the same as in the text annotation: read the base result, apply the
-            // scaled bounds and font size, and call TryRedo only if that result was true.
             bool isAutoText = base.TryUndo();
             ImGearRectangle rectangle = this.wrapped.GetBounds();
             rectangle = Mark.ScaleRectangle(rectangle, scale, minSize);

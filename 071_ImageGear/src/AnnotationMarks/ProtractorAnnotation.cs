@@ -11,7 +11,7 @@ using AnnotationCollections;
 using HistoryActions;
 using AccessFlags = Annotations.Attributes.AccessFlags;
 
-namespace Annotations2
+namespace AnnotationMarks
 {
     internal class ProtractorAnnotation : Mark, ITextAttributes
     {

@@ -1,4 +1,4 @@
-namespace Annotations2
+namespace AnnotationMarks
 {
     #region RectangleAnnotation
 

@@ -6,7 +6,7 @@ using HistoryActions;
 using Resources;
 using AccessFlags = Annotations.Attributes.AccessFlags;
 
-namespace Annotations2
+namespace AnnotationMarks
 {
 	/// <summary>
 	/// Text annotation that keeps its state in a TextShape model. Each getter checks read access

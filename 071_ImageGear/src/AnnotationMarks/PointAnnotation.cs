@@ -10,7 +10,7 @@ using HistoryActions;
 using Resources;
 using AccessFlags = Annotations.Attributes.AccessFlags;
 
-namespace Annotations2
+namespace AnnotationMarks
 {
 	/// <summary>
 	/// Single-point mark backed by an ART XML point. Every attribute is read from and written to

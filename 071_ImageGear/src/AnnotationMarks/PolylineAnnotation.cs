@@ -1,4 +1,4 @@
-namespace Annotations2;
+namespace AnnotationMarks;
 using System.Collections.ObjectModel;
 using ImageGear.Core;
 using Annotations;

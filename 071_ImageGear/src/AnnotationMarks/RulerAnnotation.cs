@@ -11,7 +11,7 @@ using Palettes;
 using Resources;
 using AccessFlags = Annotations.Attributes.AccessFlags;
 
-namespace Annotations2
+namespace AnnotationMarks
 {
 	/// <summary>
 	/// Ruler mark whose state lives in one ruler XML object, which also serves as its value object.

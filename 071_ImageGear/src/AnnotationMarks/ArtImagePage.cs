@@ -15,7 +15,7 @@ using System.ComponentModel;
 using System.Runtime.CompilerServices;
 using AccessFlags = Annotations.Attributes.AccessFlags;
 
-namespace Annotations2
+namespace AnnotationMarks
 {
 	internal class ArtImagePage : Mark
 	{

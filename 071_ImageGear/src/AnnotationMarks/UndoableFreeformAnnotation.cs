@@ -1,4 +1,4 @@
-namespace Annotations2 {
+namespace AnnotationMarks {
     using AnnotationCollections;
     using Annotations.Attributes;
     using HistoryActions;
@@ -7,11 +7,10 @@ namespace Annotations2 {
     using AccessFlags = Annotations.Attributes.AccessFlags;
 
     /// <summary>
-    /// Wraps a TextShape and forwards every read and change to it. Each accessor first calls
-    /// Validate with the right it needs, and each setter raises OnAttributeChanged with the old and
-    /// new value so the change can be undone.
+    /// Same wrapper pattern as the text annotation, but it sets no text direction and pads all four
+    /// sides.
     /// </summary>
-    internal class UndoableTextAnnotation : Mark {
+    internal class UndoableFreeformAnnotation : Mark {
         internal TextShape wrapped;
 
         public override DataFormat State() {
@@ -26,11 +25,7 @@ namespace Annotations2 {
 
         public override void SetValue(object value) {
             this.Validate(AccessFlags.EditAccess());
-            // The value is only written and reported when it differs, so setting the same value
-            // again records no change. For object values this is a reference comparison.
             if (this.wrapped.GetValue() != value) {
-                // The old value is read before the write, because the change report needs both the
-                // old and the new value.
                 object u = this.GetValue();
                 ((Mark) this.wrapped).SetValue(value);
                 this.OnAttributeChanged(Resources.ResourceStrings.PropValue(), u, value);
@@ -53,7 +48,8 @@ namespace Annotations2 {
 
         public override ConversionCode GetKind() {
             this.Validate(AccessFlags.ReadAccess());
-            return ConversionCode.Text2;
+            // Always reports Freeform, whatever text the shape holds.
+            return ConversionCode.Freeform;
         }
 
         public string GetZOrder() {
@@ -90,14 +86,10 @@ namespace Annotations2 {
         }
 
         public void SetZOrder(int value) {
-            // Left and Top need StyleAccess, Width and Height need LayoutAccess, and the other
-            // properties need EditAccess. Changing which right a setter checks changes who may
-            // make that edit.
             this.Validate(AccessFlags.StyleAccess());
             if (this.wrapped.GetUserData() != value) {
                 int u = this.wrapped.GetUserData();
                 this.wrapped.SetZOrder(value);
-                // This setter reports its change under the PropLeft name.
                 this.OnAttributeChanged(Resources.ResourceStrings.PropLeft(), u, value);
             }
         }
@@ -196,7 +188,7 @@ namespace Annotations2 {
             return this.wrapped.FontDisablePpm;
         }
 
-        public void SetVisible2(bool value) {
+        public void SetVisible4(bool value) {
             this.Validate(AccessFlags.EditAccess());
             if (this.wrapped.FontDisablePpm != value) {
                 bool u = this.wrapped.FontDisablePpm;
@@ -206,15 +198,13 @@ namespace Annotations2 {
         }
 
         /// <summary>
-        /// Every constructor sets horizontal text and then picks the padding. When
-        /// base.IsLicensed() is true the padding is LayoutKey(2, 2, 0, 0); otherwise it is
-        /// LayoutKey(0).
+        /// The padding is LayoutKey(2, 2, 2, 2) when base.IsLicensed() is true, and LayoutKey(0)
+        /// otherwise.
         /// </summary>
-        internal UndoableTextAnnotation(FileHeader header) {
+        internal UndoableFreeformAnnotation(FileHeader header) {
             this.wrapped = new TextShape(header);
-            this.wrapped.TextType = Direction.Horizontal;
             if (base.IsLicensed()) {
-                this.wrapped.Padding(new LayoutKey(2, 2, 0, 0));
+                this.wrapped.Padding(new LayoutKey(2, 2, 2, 2));
                 return;
             }
             this.wrapped.Padding(new LayoutKey(0));
@@ -224,21 +214,20 @@ namespace Annotations2 {
             this.wrapped.FillData(header);
         }
 
-        public UndoableTextAnnotation(IImGearRectangle imageRegion, string name, IImGearRGBQuad calibrationColor) {
+        public UndoableFreeformAnnotation(IImGearRectangle imageRegion, string name, IImGearRGBQuad calibrationColor) {
             this.wrapped = new TextShape(imageRegion, name, calibrationColor);
-            this.wrapped.TextType = Direction.Horizontal;
             if (base.IsLicensed()) {
-                this.wrapped.Padding(new LayoutKey(2, 2, 0, 0));
+                this.wrapped.Padding(new LayoutKey(2, 2, 2, 2));
                 return;
             }
             this.wrapped.Padding(new LayoutKey(0));
         }
 
-        public UndoableTextAnnotation(IImGearRectangle imageRegion, string name, IImGearRGBQuad calibrationColor, string text, float fontHeight, Capabilities textColor) {
-            this.wrapped = new TextShape(imageRegion, name, calibrationColor, Direction.Horizontal, -1, (IImGearRGBQuad) null, (LineAnnotation) null, false, 255, text, fontHeight, textColor, (PinViewModel) null, (CalloutViewModel) null);
-            this.wrapped.TextType = Direction.Horizontal;
+        public UndoableFreeformAnnotation(IImGearRectangle imageRegion, string name, IImGearRGBQuad calibrationColor, string text, float fontHeight, Capabilities textColor) {
+            // Built with Direction.Default, where the text annotation uses Horizontal.
+            this.wrapped = new TextShape(imageRegion, name, calibrationColor, Direction.Default, -1, (IImGearRGBQuad) null, (LineAnnotation) null, false, 255, text, fontHeight, textColor, (PinViewModel) null, (CalloutViewModel) null);
             if (base.IsLicensed()) {
-                this.wrapped.Padding(new LayoutKey(2, 2, 0, 0));
+                this.wrapped.Padding(new LayoutKey(2, 2, 2, 2));
                 return;
             }
             this.wrapped.Padding(new LayoutKey(0));
@@ -249,16 +238,17 @@ namespace Annotations2 {
         }
 
         /// <summary>
-        /// Left empty, so the kind cannot be changed; GetKind always returns Text2.
+        /// Left empty, so the kind stays Freeform.
         /// </summary>
         internal override void SetKind(ConversionCode w) {
         }
 
+        /// <summary>
+        /// MoveTo needs StyleAccess, the same right as the Left and Top setters.
+        /// </summary>
         public override void MoveTo(int x, int y) {
             this.Validate(AccessFlags.StyleAccess());
             this.wrapped.MoveTo(x, y);
-            // A property change is raised only for an axis with a nonzero argument, so MoveTo(5,
-            // 0) reports Left only.
             if (x != 0) {
                 base.RaisePropertyChanged(Resources.ResourceStrings.PropLeft());
             }
@@ -268,10 +258,6 @@ namespace Annotations2 {
             this.OnPositionChanged(x, y);
         }
 
-        /// <summary>
-        /// Rotate and Flip call no Validate; they forward to the shape and raise the matching
-        /// event.
-        /// </summary>
         public override void Rotate(ImGearPoint c, ImGearRotationValues rotation) {
             this.wrapped.Rotate(c, rotation);
             this.OnRotated(c, rotation);
@@ -283,12 +269,10 @@ namespace Annotations2 {
         }
 
         public override void Scale(double scale, double minSize) {
-            // The result of base.TryUndo() is read before the bounds are rewritten, and
-            // base.TryRedo() runs afterwards only if that result was true.
+            // The order is the same as in the text annotation: read the base result, apply the
+            // scaled bounds and font size, and call TryRedo only if that result was true.
             bool isAutoText = base.TryUndo();
             ImGearRectangle rectangle = this.wrapped.GetBounds();
-            // Each edge then goes through its own setter, so each one is checked and reported
-            // separately. The font size is scaled with the same scale and minSize.
             rectangle = Mark.ScaleRectangle(rectangle, scale, minSize);
             this.SetZOrder(rectangle.Left);
             this.SetTop(rectangle.Top);

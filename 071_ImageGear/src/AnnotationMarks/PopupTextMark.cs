@@ -13,7 +13,7 @@ using System.IO;
 using System.Text;
 using AccessFlags = Annotations.Attributes.AccessFlags;
 
-namespace Annotations2
+namespace AnnotationMarks
 {
 	internal class PopupTextMark : Mark, IDocumentProperties
 	{

@@ -1,6 +1,6 @@
 using System.Collections.ObjectModel;
 
-namespace Annotations2
+namespace AnnotationMarks
 {
     #region PolygonAnnotation2
 
