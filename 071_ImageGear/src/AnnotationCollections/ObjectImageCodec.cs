@@ -717,7 +717,7 @@ namespace AnnotationCollections
 					mark = new UndoableElement(header);
 					break;
 				case ConversionCode.f:
-					mark = new PolygonAnnotation2(header);
+					mark = new FilledPolygonAnnotation(header);
 					break;
 				case ConversionCode.G:
 					mark = new AnnotationMarks.c(header);
@@ -759,7 +759,7 @@ namespace AnnotationCollections
 					mark = new TextAnnotation(header);
 					break;
 				case ConversionCode.m:
-					mark = new RectangleAnnotation2(header);
+					mark = new HighlighterAnnotation(header);
 					break;
 				case ConversionCode.n:
 					mark = new PointAnnotation(header);

@@ -240,7 +240,7 @@ namespace AnnotationCollections
 
 				case ConversionCode.HollowPolygon:
 
-					return Area( (GetItem() as PolygonAnnotation2).Points() );
+					return Area( (GetItem() as FilledPolygonAnnotation).Points() );
 
 				case ConversionCode.TranslucentPolygon:
 
@@ -345,7 +345,7 @@ namespace AnnotationCollections
 
 				case ConversionCode.HollowPolygon:
 
-					return ValueInformation( (GetItem() as PolygonAnnotation2).Points(), true );
+					return ValueInformation( (GetItem() as FilledPolygonAnnotation).Points(), true );
 
 				case ConversionCode.TranslucentPolygon:
 
@@ -1090,7 +1090,7 @@ namespace AnnotationCollections
 
 				case ConversionCode.HollowPolygon:
 
-					PolygonAnnotation2 hollowPolygon = (PolygonAnnotation2)GetItem();
+					FilledPolygonAnnotation hollowPolygon = (FilledPolygonAnnotation)GetItem();
 
 					hollowPolygon.AddChanged(new CallbackHandler(ItemChangedHandler));
 

@@ -172,9 +172,9 @@ namespace Annotations
                     // Kinds not listed here get only the shared handlers.
                     return;
                 case ConversionCode.Polyline:
-                    ((PolygonAnnotation2)entry.item).AddChanged(new CallbackHandler(OnMarkChanged));
-                    ((PolygonAnnotation2)entry.item).AddMoved(new CallbackHandler(OnPointChanged));
-                    ((PolygonAnnotation2)entry.item).AddPointsChanged(new ReferenceChangedHandler(OnPointsReplaced));
+                    ((FilledPolygonAnnotation)entry.item).AddChanged(new CallbackHandler(OnMarkChanged));
+                    ((FilledPolygonAnnotation)entry.item).AddMoved(new CallbackHandler(OnPointChanged));
+                    ((FilledPolygonAnnotation)entry.item).AddPointsChanged(new ReferenceChangedHandler(OnPointsReplaced));
                     return;
                 case ConversionCode.Polygon:
                     ((PolygonAnnotation)entry.item).AddChanged(new CallbackHandler(OnMarkChanged));
@@ -222,9 +222,9 @@ namespace Annotations
                     ((CurveMark)entry.item).RemovePointsChanged(new ReferenceChangedHandler(OnPointsReplaced));
                     return;
                 case ConversionCode.Polyline:
-                    ((PolygonAnnotation2)entry.item).RemoveChanged(new CallbackHandler(OnMarkChanged));
-                    ((PolygonAnnotation2)entry.item).RemoveMoved(new CallbackHandler(OnPointChanged));
-                    ((PolygonAnnotation2)entry.item).RemovePointsChanged(new ReferenceChangedHandler(OnPointsReplaced));
+                    ((FilledPolygonAnnotation)entry.item).RemoveChanged(new CallbackHandler(OnMarkChanged));
+                    ((FilledPolygonAnnotation)entry.item).RemoveMoved(new CallbackHandler(OnPointChanged));
+                    ((FilledPolygonAnnotation)entry.item).RemovePointsChanged(new ReferenceChangedHandler(OnPointsReplaced));
                     return;
                 case ConversionCode.Polygon:
                     ((PolygonAnnotation)entry.item).RemoveChanged(new CallbackHandler(OnMarkChanged));

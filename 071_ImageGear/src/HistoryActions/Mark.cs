@@ -502,9 +502,9 @@ namespace HistoryActions
           delegatingData.Kind = (int) kind;
           return (Mark) new DelegatingAnnotation(delegatingData);
         case ConversionCode.f:
-          FileHeader polygon2Data = mark.GetData();
-          polygon2Data.Kind = (int) kind;
-          return (Mark) new PolygonAnnotation2(polygon2Data);
+          FileHeader filledPolygonData = mark.GetData();
+          filledPolygonData.Kind = (int) kind;
+          return (Mark) new FilledPolygonAnnotation(filledPolygonData);
         case ConversionCode.D:
           FileHeader rectangleData = mark.GetData();
           rectangleData.Kind = (int) kind;
@@ -514,9 +514,9 @@ namespace HistoryActions
           polygonData.Kind = (int) kind;
           return (Mark) new PolygonAnnotation(polygonData);
         case ConversionCode.m:
-          FileHeader rectangle2Data = mark.GetData();
-          rectangle2Data.Kind = (int) kind;
-          return (Mark) new RectangleAnnotation2(rectangle2Data);
+          FileHeader highlighterData = mark.GetData();
+          highlighterData.Kind = (int) kind;
+          return (Mark) new HighlighterAnnotation(highlighterData);
         case ConversionCode.I:
           FileHeader rectangleShapeData = mark.GetData();
           rectangleShapeData.Kind = (int) kind;
@@ -526,9 +526,9 @@ namespace HistoryActions
           polylineData.Kind = (int) kind;
           return (Mark) new PolylineAnnotation(polylineData);
         case ConversionCode.c:
-          FileHeader rectangle3Data = mark.GetData();
-          rectangle3Data.Kind = (int) kind;
-          return (Mark) new RectangleAnnotation3(rectangle3Data);
+          FileHeader hollowRectangleData = mark.GetData();
+          hollowRectangleData.Kind = (int) kind;
+          return (Mark) new HollowRectangleAnnotation(hollowRectangleData);
         case ConversionCode.a:
           FileHeader freehandData = mark.GetData();
           freehandData.Kind = (int) kind;
@@ -820,19 +820,19 @@ namespace HistoryActions
         case ConversionCode.h:
           return ((DelegatingAnnotation) mark).inner;
         case ConversionCode.f:
-          return ((PolygonAnnotation2) mark).polygon;
+          return ((FilledPolygonAnnotation) mark).polygon;
         case ConversionCode.D:
           return ((RectangleAnnotation) mark).rectangle;
         case ConversionCode.C:
           return ((PolygonAnnotation) mark).polygon;
         case ConversionCode.m:
-          return ((RectangleAnnotation2) mark).rectangle;
+          return ((HighlighterAnnotation) mark).rectangle;
         case ConversionCode.I:
           return ((RectangleShapeAnnotation) mark).bounded;
         case ConversionCode.G:
           return ((PolylineAnnotation) mark).core;
         case ConversionCode.c:
-          return ((RectangleAnnotation3) mark).core;
+          return ((HollowRectangleAnnotation) mark).core;
         case ConversionCode.a:
           return ((FreehandMark) mark).drf;
         case ConversionCode.B:

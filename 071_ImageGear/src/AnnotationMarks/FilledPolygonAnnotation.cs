@@ -2,12 +2,12 @@ using System.Collections.ObjectModel;
 
 namespace AnnotationMarks
 {
-    #region PolygonAnnotation2
+    #region FilledPolygonAnnotation
 
     /// <summary>
     /// Represents a mark with an arbitrarily shaped polygon.
     /// </summary>
-    internal class PolygonAnnotation2 : HistoryActions.Mark
+    internal class FilledPolygonAnnotation : HistoryActions.Mark
     {
         #region Data Declarations
         //---------------------------------------------------------
@@ -64,7 +64,7 @@ namespace AnnotationMarks
 
         #region Constructors
 
-        internal PolygonAnnotation2(AnnotationCollections.FileHeader header) :
+        internal FilledPolygonAnnotation(AnnotationCollections.FileHeader header) :
             base()
         {
             // All geometry and colour live in the polygon element. This class adds access checks
@@ -78,7 +78,7 @@ namespace AnnotationMarks
         /// <param name="points">An array of points that contain the coordinates
         /// for the polygon.</param>
         /// <param name="color">The color of the polygon.</param>
-        public PolygonAnnotation2(ImageGear.Core.ImGearPoint[] points, ImageGear.Core.IImGearRGBQuad color) :
+        public FilledPolygonAnnotation(ImageGear.Core.ImGearPoint[] points, ImageGear.Core.IImGearRGBQuad color) :
             base()
         {
             this.polygon = new PolygonElement(points, color);
@@ -91,7 +91,7 @@ namespace AnnotationMarks
         /// for the polygon.</param>
         /// <param name="color">The color of the polygon.</param>
         /// <param name="translucent">The translucency status of the polygon.</param>
-        public PolygonAnnotation2(ImageGear.Core.ImGearPoint[] points, ImageGear.Core.IImGearRGBQuad color, bool translucent) :
+        public FilledPolygonAnnotation(ImageGear.Core.ImGearPoint[] points, ImageGear.Core.IImGearRGBQuad color, bool translucent) :
             base()
         {
             this.polygon = new PolygonElement(points, color);

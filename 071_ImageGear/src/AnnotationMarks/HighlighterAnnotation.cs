@@ -12,7 +12,7 @@ using AccessFlags = Annotations.Attributes.AccessFlags;
 /// Highlight rectangle over a RectangleShape; licensed builds mark the shape as a highlighter,
 /// unlicensed ones rely on reduced opacity.
 /// </summary>
-internal class RectangleAnnotation2 : Mark
+internal class HighlighterAnnotation : Mark
 {
   internal RectangleShape rectangle;
 
@@ -176,7 +176,7 @@ internal class RectangleAnnotation2 : Mark
     }
   }
 
-  internal RectangleAnnotation2(FileHeader header)
+  internal HighlighterAnnotation(FileHeader header)
   {
     this.rectangle = new RectangleShape(header);
     // Licensed builds flag the shape as a highlighter on every load path; FillData repeats this
@@ -196,7 +196,7 @@ internal class RectangleAnnotation2 : Mark
     }
   }
 
-  public RectangleAnnotation2(IImGearRectangle bounds, IImGearRGBQuad color)
+  public HighlighterAnnotation(IImGearRectangle bounds, IImGearRGBQuad color)
   {
     this.rectangle = new RectangleShape(bounds, color);
     // Opacity is lowered for every new instance, licensed or not.

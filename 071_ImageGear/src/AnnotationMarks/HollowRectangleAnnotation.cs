@@ -10,7 +10,7 @@ using AccessFlags = Annotations.Attributes.AccessFlags;
 /// Rectangle mark whose data lives in a RectangleShape, following the same
 /// Validate-then-change-then-notify pattern as the polyline.
 /// </summary>
-internal class RectangleAnnotation3 : Mark
+internal class HollowRectangleAnnotation : Mark
 {
 		internal RectangleShape core;
 		#region Mark Members
@@ -216,7 +216,7 @@ internal class RectangleAnnotation3 : Mark
 
 		#region Constructors
 
-		internal RectangleAnnotation3(FileHeader header)
+		internal HollowRectangleAnnotation(FileHeader header)
 		{
 			core = new RectangleShape(header);
 		}
@@ -226,12 +226,12 @@ internal class RectangleAnnotation3 : Mark
 			core.FillData(header);
 		}
 
-		public RectangleAnnotation3(IImGearRectangle sRect1, ImGearRGBQuad LineColor)
+		public HollowRectangleAnnotation(IImGearRectangle sRect1, ImGearRGBQuad LineColor)
 		{
 			core = new RectangleShape(sRect1, LineColor, PaperSize.A, 1);
 		}
 
-		public RectangleAnnotation3(IImGearRectangle sRect1, ImGearRGBQuad LineColor, int Opacity, bool Antialiased)
+		public HollowRectangleAnnotation(IImGearRectangle sRect1, ImGearRGBQuad LineColor, int Opacity, bool Antialiased)
 		{
 			core = new RectangleShape(sRect1, LineColor, PaperSize.A, Opacity);
 			// Antialiasing only lowers opacity when unlicensed. A licensed mark gets 255 and the
