@@ -7,7 +7,7 @@ namespace ImageGear.ART {
 
 	/// <summary>
 	/// The mark classes call the base members below under names of their own: each name here hands on to the
-	/// base member it stands for (see ImGearARTMark.2.cs).
+	/// base member it stands for (see ImGearARTMark.Members.cs).
 	/// </summary>
 	public abstract partial class ImGearARTMark {
 
