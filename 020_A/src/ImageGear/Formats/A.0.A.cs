@@ -50,7 +50,7 @@ namespace ImageGear.Formats
    filters.Add(new A.IKB());
    filters.Add(new A.GemFormat());
    filters.Add(new A.VMB());
-   filters.Add(new A.AOB());
+   filters.Add(new A.XwdFormat());
    filters.Add(new A.WIB());
    filters.Add(new A.INB());
    filters.Add(new A.RNB());

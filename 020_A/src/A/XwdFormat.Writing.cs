@@ -3,7 +3,7 @@ namespace A {
 	using ImageGear.Formats;
 	using ImageGear.Formats.Common;
 
-	internal partial class AOB : LY {
+	internal partial class XwdFormat : LY {
 		private void InitializeFormatInfo() {
 			A = ImGearFormats.XWD;
 			B = MOB.B(12769);

@@ -5,7 +5,7 @@ namespace A {
 	using ImageGear.Core;
 	using ImageGear.Formats;
 
-	internal partial class AOB {
+	internal partial class XwdFormat {
 
 		public struct XwdFields {
 			public UInt32 PixmapFormat;
@@ -153,7 +153,7 @@ namespace A {
 						);
 					}
 
-					stream.OB(this.HeaderLength - AOB.HeaderSize, RDB.Current);
+					stream.OB(this.HeaderLength - XwdFormat.HeaderSize, RDB.Current);
 
 					CL = new ImGearRGBQuad[Fields.ColorCount];
 

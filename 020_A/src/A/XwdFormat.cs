@@ -7,10 +7,10 @@ namespace A {
 	using ImageGear.Core;
 	using ImageGear.Formats;
 
-	internal partial class AOB : LY {
+	internal partial class XwdFormat : LY {
 		private const uint HeaderSize = 100;
 
-		public AOB() {
+		public XwdFormat() {
 			InitializeFormatInfo();
 			InitializeOptions();
 		}
