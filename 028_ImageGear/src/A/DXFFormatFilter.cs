@@ -7,7 +7,7 @@ namespace A
     /// Recognises drawing exchange (DXF) files by their first group: code 0 starting a SECTION. The drawing
     /// opens as a DWG page, whose engine reads both.
     /// </summary>
-    internal class DXFFormatFilter : RPD
+    internal class DXFFormatFilter : CADFormatFilter
     {
         internal DXFFormatFilter()
         {

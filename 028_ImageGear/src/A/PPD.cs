@@ -3,7 +3,7 @@ using ImageGear.Core;
 namespace A
 {
     /// <summary>
-    /// RPD.MP creates one of these per call to hold the single opened page.
+    /// CADFormatFilter.MP creates one of these per call to hold the single opened page.
     /// </summary>
     internal class PPD : ImageGear.Core.ImGearDocument
     {

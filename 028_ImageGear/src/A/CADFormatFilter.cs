@@ -7,13 +7,13 @@ namespace A
     /// <summary>
     /// This is the base for formats that open as exactly one page and cannot be saved.
     /// </summary>
-    internal abstract class RPD : HY
+    internal abstract class CADFormatFilter : HY
     {
         protected abstract ImageGear.Core.ImGearPage KP(VDB A, CQD B);
 
         protected abstract void IQ();
 
-        public RPD()
+        public CADFormatFilter()
         {
             // LO is set once here and passed to every page read.
             LO = CQD.P();

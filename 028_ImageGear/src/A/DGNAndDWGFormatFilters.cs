@@ -7,7 +7,7 @@ namespace A
     /// Recognises design drawings by a named check on the source or by one of the fixed header
     /// signatures.
     /// </summary>
-    internal class DGNFormatFilter : RPD
+    internal class DGNFormatFilter : CADFormatFilter
     {
         internal DGNFormatFilter()
         {
@@ -75,7 +75,7 @@ namespace A
     /// Recognises AutoCAD drawings by their header bytes and registers two control parameters, a
     /// string defaulting to empty and a flag defaulting to false.
     /// </summary>
-    internal class DWGFormatFilter : RPD
+    internal class DWGFormatFilter : CADFormatFilter
     {
         internal DWGFormatFilter()
         {
