@@ -71,7 +71,7 @@ namespace A
             PointInsertionTime = 250;
             ClosesToolAfterMark = true;
             manager = new AIE(this);
-            manager.State = new LJE(manager, false);
+            manager.State = new MarkEditingTool(manager, false);
         }
 
         /// <summary>The manager of the annotation tools (the current tool and the modifier keys).</summary>

@@ -160,7 +160,7 @@ namespace ImageGear.Windows.Controls
         }
     }
 
-    /// <summary>The default state: the annotator's mark tool (LJE) creates marks of the chosen type and edits marks.</summary>
+    /// <summary>The default state: the annotator's mark tool (MarkEditingTool) creates marks of the chosen type and edits marks.</summary>
     internal class AnnotatorDefaultState : AnnotatorToolState
     {
         internal AnnotatorDefaultState(AnnotatorBase annotator, bool cancelEditing)
@@ -168,14 +168,14 @@ namespace ImageGear.Windows.Controls
         {
             if (Annotator != null)
             {
-                m_Tool = new LJE(Annotator.Manager, cancelEditing);
+                m_Tool = new MarkEditingTool(Annotator.Manager, cancelEditing);
             }
         }
 
         /// <summary>Drops the mark being drawn.</summary>
         internal void cancelDrawing()
         {
-            LJE tool = m_Tool as LJE;
+            MarkEditingTool tool = m_Tool as MarkEditingTool;
             if (tool != null)
             {
                 tool.CB();
@@ -192,7 +192,7 @@ namespace ImageGear.Windows.Controls
             if (Annotator != null)
             {
                 Annotator.DH = (ImGearARTMarkType)0;
-                m_Tool = new LJE(Annotator.Manager, false);
+                m_Tool = new MarkEditingTool(Annotator.Manager, false);
             }
         }
     }

@@ -12,7 +12,7 @@ using ImageGear.Windows.Controls;
 namespace A
 {
   // AnnotationTool for editing existing marks and creating new marks
-  internal sealed class LJE : KJE
+  internal sealed class MarkEditingTool : KJE
   {
     // Current mark editor
     private AnnotationOperation markEditor = null;
@@ -43,7 +43,7 @@ namespace A
     };
 
     // Initialize Edit Tool, optionally closing the current editor without saving
-    public LJE(AIE pnl, bool cancelEditing) : base(pnl)
+    public MarkEditingTool(AIE pnl, bool cancelEditing) : base(pnl)
     {
       if (cancelEditing == true)
       {
