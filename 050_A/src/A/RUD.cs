@@ -95,7 +95,7 @@ namespace A
         /// </summary>
         public void U()
         {
-            this.fontProvider = new AUD(new PUD(FontCreateFlags, UnicodeText));
+            this.fontProvider = new AUD(new OcrPdfFontFactory(FontCreateFlags, UnicodeText));
             // Resolution is needed to convert pixels to points
             this.scaleX = (((Double)72) / ResolutionX);
             this.scaleY = (((Double)72) / ResolutionY);

@@ -7,12 +7,12 @@ namespace A
     /// Builds PDF fonts whose names depend on the OCR font style flags and on the encoding chosen
     /// at construction.
     /// </summary>
-    internal class PUD : GTD
+    internal class OcrPdfFontFactory : GTD
     {
         private readonly ImGearPDEFontCreateFlags createFlags;
         private readonly bool simpleEncoding;
 
-        public PUD(ImGearPDEFontCreateFlags flags, bool simpleEncoding)
+        public OcrPdfFontFactory(ImGearPDEFontCreateFlags flags, bool simpleEncoding)
         {
             this.createFlags = flags;
             this.simpleEncoding = simpleEncoding;
