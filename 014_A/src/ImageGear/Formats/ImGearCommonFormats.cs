@@ -63,7 +63,7 @@ namespace ImageGear.Formats
         public static IImGearFormat CreatePngFormat()
         {
             // HXB (over the native igpict1 library) is left out: the core's PNG filter stands in.
-            return new PngCodec.MetadataCodec();
+            return new PngCodec.PngFormat();
         }
         
 
@@ -108,7 +108,7 @@ namespace ImageGear.Formats
             filters.Add(new SCC());
             filters.Add(Common);
             // PNG: the core's PNG filter (DZB in the first commit, whose copy here lacks its chunk writers)
-            filters.Add(new PngCodec.MetadataCodec());
+            filters.Add(new PngCodec.PngFormat());
             // GIF: the core's GIF filter, registered here under the name EWB in the first commit
             filters.Add(new PngCodec.GifFormat());
             filters.Add(new OUB());

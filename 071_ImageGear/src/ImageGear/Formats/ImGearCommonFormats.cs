@@ -68,7 +68,7 @@ namespace ImageGear.Formats
 		/// </summary>
 		public static IImGearFormat CreatePngFormat()
 		{
-			return new MetadataCodec();
+			return new PngFormat();
 		}
 
 		/// <summary>
@@ -114,7 +114,7 @@ namespace ImageGear.Formats
 			filters.Add(new RawFormatHandler());
 			filters.Add(new CodecFormat());
 			filters.Add(new JpegFormat());
-			filters.Add(new MetadataCodec());
+			filters.Add(new PngFormat());
 			filters.Add(new GifFormat());
 			filters.Add(new BmpFormat());
 			filters.Add(new ClpFormatHandler());

@@ -10,7 +10,7 @@ using System.Collections;
 
 namespace PngCodec
 {
-    internal partial class MetadataCodec : RasterCodecBase
+    internal partial class PngFormat : RasterCodecBase
     {
         /// <summary>
         /// Writes the page's ancillary chunks into info.Chunks in a fixed call order, which becomes
@@ -131,7 +131,7 @@ namespace PngCodec
 
             public int Write(BinaryStream stream)
             {
-                return MetadataCodec.WriteChunk(stream, Type, Data, 0, Length, Crc);
+                return PngFormat.WriteChunk(stream, Type, Data, 0, Length, Crc);
             }
         }
 

@@ -22,7 +22,7 @@ namespace PngCodec
     /// Class keeps PNG codec functionality.
     ///</summary>
     ///http://www.w3.org/TR/PNG/
-    internal partial class MetadataCodec
+    internal partial class PngFormat
         : RasterCodecBase
     {
         #region Constants
@@ -105,7 +105,7 @@ namespace PngCodec
         /// <summary>
         /// Constructor for PNG codec type
         /// </summary>
-        public MetadataCodec()
+        public PngFormat()
         {
             this.InitializeDefaults();
             this.AddControlParameters();

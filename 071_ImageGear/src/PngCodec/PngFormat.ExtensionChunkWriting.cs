@@ -9,7 +9,7 @@ using Resources;
 
 namespace PngCodec
 {
-    partial class MetadataCodec : RasterCodecBase
+    partial class PngFormat : RasterCodecBase
     {
         /// <summary>
         /// Reads the unit byte for the physical-scale chunk. It defaults to 1 when missing or

@@ -1,5 +1,5 @@
 namespace PngCodec {
-    internal partial class MetadataCodec : global::ColorTransforms.RasterCodecBase {
+    internal partial class PngFormat : global::ColorTransforms.RasterCodecBase {
 
 
         /// <summary>

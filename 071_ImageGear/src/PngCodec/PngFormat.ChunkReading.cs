@@ -2,9 +2,9 @@ using System;
 
 namespace PngCodec {
 
-	internal partial class MetadataCodec : ColorTransforms.RasterCodecBase {
+	internal partial class PngFormat : ColorTransforms.RasterCodecBase {
 
-		private void ReadTransparencyChunk(MetadataCodec.FilterState state, byte[] data, int length) {
+		private void ReadTransparencyChunk(PngFormat.FilterState state, byte[] data, int length) {
 			byte[] chunk;
 			if (data.Length > length) {
 				chunk = new byte[length];
@@ -14,13 +14,13 @@ namespace PngCodec {
 			}
 			short[] rgb = new short[3];
 			switch (state.Header.ColorType) {
-				case MetadataCodec.ColorType.Grayscale:
+				case PngFormat.ColorType.Grayscale:
 					{
 						short gray = App.ByteConversion.EndianConverter.ReadInt16(chunk, 0, App.ByteConversion.DrawMode.DrawAlt);
 						if (state.HasResolution) { state.Metadata.Children.Add(new ImageGear.Core.ImGearMetadataLeaf(ImageGear.Formats.ImGearMetadataFormats.PNG, 0x74524E53, gray, ImageGear.Formats.ImGearNativeDataTypes.UINT16, true)); }
 						break;
 					}
-				case MetadataCodec.ColorType.Truecolor:
+				case PngFormat.ColorType.Truecolor:
 					rgb = App.ByteConversion.ArrayCodec.UnpackShorts(3, chunk, 0, App.ByteConversion.DrawMode.DrawAlt);
 					if (state.HasResolution) { state.Metadata.Children.Add(new ImageGear.Core.ImGearMetadataLeaf(ImageGear.Formats.ImGearMetadataFormats.PNG, 0x74524E53, rgb, ImageGear.Formats.ImGearNativeDataTypes.RAW_DATA, true)); }
 					break;
@@ -30,7 +30,7 @@ namespace PngCodec {
 			}
 		}
 
-		private void ReadGammaChunk(Palettes.BinaryStream stream, ref MetadataCodec.FilterState state, byte[] data, int length) {
+		private void ReadGammaChunk(Palettes.BinaryStream stream, ref PngFormat.FilterState state, byte[] data, int length) {
 			int gamma = 0;
 			gamma = App.ByteConversion.EndianConverter.ReadInt32(data, 0, App.ByteConversion.DrawMode.DrawAlt);
 			if (state.HasResolution) { state.Metadata.Children.Add(new ImageGear.Core.ImGearMetadataLeaf(ImageGear.Formats.ImGearMetadataFormats.PNG, 0x67414D41, gamma, ImageGear.Formats.ImGearNativeDataTypes.UINT32, false)); }
@@ -46,7 +46,7 @@ namespace PngCodec {
 			offset += 4;
 		}
 
-		private void ReadChromaticityChunk(MetadataCodec.FilterState state, byte[] data, int length) {
+		private void ReadChromaticityChunk(PngFormat.FilterState state, byte[] data, int length) {
 			ImageGear.Core.ImGearMetadataTree chunkTree = null;
 			if (data != null) {
 				chunkTree = new ImageGear.Core.ImGearMetadataTree(ImageGear.Formats.ImGearMetadataFormats.PNG, 0x6348524D);
@@ -76,11 +76,11 @@ namespace PngCodec {
 			}
 		}
 
-		private void ReadSrgbChunk(MetadataCodec.FilterState state, byte[] data, int length) {
+		private void ReadSrgbChunk(PngFormat.FilterState state, byte[] data, int length) {
 			if (state.HasResolution) { state.Metadata.Children.Add(new ImageGear.Core.ImGearMetadataLeaf(ImageGear.Formats.ImGearMetadataFormats.PNG, 0x73524742, data[0], ImageGear.Formats.ImGearNativeDataTypes.INT8, false)); }
 		}
 
-		private void ReadIccpChunk(Palettes.BinaryStream stream, int position, ref MetadataCodec.FilterState state, byte[] data, int length) {
+		private void ReadIccpChunk(Palettes.BinaryStream stream, int position, ref PngFormat.FilterState state, byte[] data, int length) {
 			ImageGear.Core.ImGearMetadataTree profileTree = null;
 			if (length > 0) {
 				int nameLength = 0;
@@ -105,18 +105,18 @@ namespace PngCodec {
 			if (state.HasResolution) { state.Metadata.Children.Add(profileTree); }
 		}
 
-		private void ReadBackgroundChunk(MetadataCodec.FilterState state, byte[] data, int length) {
+		private void ReadBackgroundChunk(PngFormat.FilterState state, byte[] data, int length) {
 			switch (state.Header.ColorType) {
-				case (MetadataCodec.ColorType.Grayscale):
-				case (MetadataCodec.ColorType.GrayscaleAlpha):
+				case (PngFormat.ColorType.Grayscale):
+				case (PngFormat.ColorType.GrayscaleAlpha):
 					{
 						ushort gray = (ushort)App.ByteConversion.EndianConverter.ReadInt16(data, 0, App.ByteConversion.DrawMode.DrawAlt);
 						state.PhysicalDimensions.PixelsPerUnitX = gray;
 						if (state.HasResolution) { state.Metadata.Children.Add(new ImageGear.Core.ImGearMetadataLeaf(ImageGear.Formats.ImGearMetadataFormats.PNG, 0x624B4744, gray, ImageGear.Formats.ImGearNativeDataTypes.UINT16, false)); }
 						break;
 					}
-				case (MetadataCodec.ColorType.Truecolor):
-				case (MetadataCodec.ColorType.TruecolorAlpha):
+				case (PngFormat.ColorType.Truecolor):
+				case (PngFormat.ColorType.TruecolorAlpha):
 					{
 						short[] rgb = App.ByteConversion.ArrayCodec.UnpackShorts(3, data, 0, App.ByteConversion.DrawMode.DrawAlt);
 						state.PhysicalDimensions.PixelsPerUnitX = rgb[0];
@@ -149,11 +149,11 @@ namespace PngCodec {
 			return result;
 		}
 
-		private void ReadSignificantBitsChunk(MetadataCodec.FilterState state, byte[] data, int length) {
+		private void ReadSignificantBitsChunk(PngFormat.FilterState state, byte[] data, int length) {
 			if (state.HasResolution) {
 				int offset = 0;
 				switch (state.Header.ColorType) {
-					case (MetadataCodec.ColorType.Grayscale):
+					case (PngFormat.ColorType.Grayscale):
 						{
 							byte bits = ReadUInt8At(data, length, ref offset, Resources.ResourceStrings.wo());
 							if (offset > 0) {
@@ -161,8 +161,8 @@ namespace PngCodec {
 							}
 							break;
 						}
-					case (MetadataCodec.ColorType.Truecolor):
-					case (MetadataCodec.ColorType.IndexedColor):
+					case (PngFormat.ColorType.Truecolor):
+					case (PngFormat.ColorType.IndexedColor):
 						{
 							byte[] bits = this.ReadFixedBytes(data, length, ref offset, 3, Resources.ResourceStrings.wo());
 							if (offset > 0 && bits != null) {
@@ -170,7 +170,7 @@ namespace PngCodec {
 							}
 							break;
 						}
-					case (MetadataCodec.ColorType.GrayscaleAlpha):
+					case (PngFormat.ColorType.GrayscaleAlpha):
 						{
 							byte[] bits = this.ReadFixedBytes(data, length, ref offset, 2, Resources.ResourceStrings.wo());
 							if (offset > 0 && bits != null) {
@@ -178,7 +178,7 @@ namespace PngCodec {
 							}
 							break;
 						}
-					case (MetadataCodec.ColorType.TruecolorAlpha):
+					case (PngFormat.ColorType.TruecolorAlpha):
 						{
 							byte[] bits = this.ReadFixedBytes(data, length, ref offset, 4, Resources.ResourceStrings.wo());
 							if (offset > 0 && bits != null) {
@@ -301,7 +301,7 @@ namespace PngCodec {
 			}
 		}
 
-		private void ReadSuggestedPaletteChunk(MetadataCodec.FilterState state, byte[] data, int length) {
+		private void ReadSuggestedPaletteChunk(PngFormat.FilterState state, byte[] data, int length) {
 			int offset = 0;
 			/**
 				parse keyword
@@ -322,9 +322,9 @@ namespace PngCodec {
 			}
 		}
 
-		private void ReadHistogramChunk(MetadataCodec.FilterState state, byte[] data, int length) {
+		private void ReadHistogramChunk(PngFormat.FilterState state, byte[] data, int length) {
 			if (state.HasResolution) {
-				if (state.Header.ColorType != MetadataCodec.ColorType.IndexedColor) {
+				if (state.Header.ColorType != PngFormat.ColorType.IndexedColor) {
 					ImageGear.Core.ImGearWarning.Raise(ImageGear.Core.ImGearErrorCodes.INVALID_HEADER_FOR_FORMAT, Resources.ResourceStrings.wr());
 				}
 				int entryCount = 1 << (int)state.Header.BitDepth;
@@ -341,7 +341,7 @@ namespace PngCodec {
 			}
 		}
 
-		private void ReadTimeChunk(MetadataCodec.FilterState state, byte[] data, int length) {
+		private void ReadTimeChunk(PngFormat.FilterState state, byte[] data, int length) {
 			ImageGear.Core.ImGearMetadataTree timeTree = null;
 			if (length >= 7) {
 				timeTree = new ImageGear.Core.ImGearMetadataTree(ImageGear.Formats.ImGearMetadataFormats.PNG, 0x74494D45);
@@ -356,7 +356,7 @@ namespace PngCodec {
 			}
 		}
 
-		private void ReadPlainTextChunk(MetadataCodec.FilterState state, byte[] data, int length) {
+		private void ReadPlainTextChunk(PngFormat.FilterState state, byte[] data, int length) {
 			byte[] keyword = new byte[80];
 			int index = 0;
 			/**
@@ -451,7 +451,7 @@ namespace PngCodec {
 			return value;
 		}
 
-		private void ReadPhysicalCalibrationChunk(MetadataCodec.FilterState state, byte[] data, int length) {
+		private void ReadPhysicalCalibrationChunk(PngFormat.FilterState state, byte[] data, int length) {
 			if (state.HasResolution) {
 				int offset = 0;
 				string text = ReadLimitedKeyword(data, length, ref offset);
@@ -505,7 +505,7 @@ namespace PngCodec {
 			}
 		}
 
-		private void ReadPhysicalScaleChunk(MetadataCodec.FilterState state, byte[] data, int length) {
+		private void ReadPhysicalScaleChunk(PngFormat.FilterState state, byte[] data, int length) {
 			if (state.HasResolution) {
 				ImageGear.Core.ImGearMetadataTree scaleTree = new ImageGear.Core.ImGearMetadataTree(ImageGear.Formats.ImGearMetadataFormats.PNG, 0x7343414C);
 				state.Metadata.Children.Add(scaleTree);

@@ -4,7 +4,7 @@ using System.Text;
 
 namespace PngCodec
 {
-    internal partial class MetadataCodec : ColorTransforms.RasterCodecBase
+    internal partial class PngFormat : ColorTransforms.RasterCodecBase
     {
         private static void WriteSuggestedPalette(ChunkList p, ImageGear.Core.ImGearMetadataHead q)
         {
@@ -24,7 +24,7 @@ namespace PngCodec
                         ImageGear.Core.ImGearMetadataTree imGearMetadataTree = (ImageGear.Core.ImGearMetadataTree)node;
                         // A palette with no readable name writes no chunk at all, because the name
                         // is what opens the chunk payload.
-                        string text = MetadataCodec.ReadStringValue(imGearMetadataTree.Children.FindLeaf(ImageGear.Formats.ImGearPNGTagIDs.SPLT_NAME));
+                        string text = PngFormat.ReadStringValue(imGearMetadataTree.Children.FindLeaf(ImageGear.Formats.ImGearPNGTagIDs.SPLT_NAME));
                         bool flag3 = text != null;
                         if (flag3)
                         {
@@ -41,7 +41,7 @@ namespace PngCodec
                             list.Add(0);
                             // A depth of 0 skips both the depth byte and the entries. The chunk is
                             // then written with only the name and its terminator.
-                            byte b = MetadataCodec.ReadBitDepthValue(imGearMetadataTree.Children.FindLeaf(ImageGear.Formats.ImGearPNGTagIDs.SPLT_DEPTH));
+                            byte b = PngFormat.ReadBitDepthValue(imGearMetadataTree.Children.FindLeaf(ImageGear.Formats.ImGearPNGTagIDs.SPLT_DEPTH));
                             bool flag5 = b > 0;
                             if (flag5)
                             {
@@ -59,7 +59,7 @@ namespace PngCodec
                                         bool flag7 = node2 is ImageGear.Core.ImGearMetadataTree && node2.Tag == 1883789716;
                                         if (flag7)
                                         {
-                                            list.AddRange(MetadataCodec.EncodeSuggestedPalette8((ImageGear.Core.ImGearMetadataTree)node2));
+                                            list.AddRange(PngFormat.EncodeSuggestedPalette8((ImageGear.Core.ImGearMetadataTree)node2));
                                         }
                                     }
                                 }
@@ -70,7 +70,7 @@ namespace PngCodec
                                         bool flag8 = node3 is ImageGear.Core.ImGearMetadataTree && node3.Tag == 1883789716;
                                         if (flag8)
                                         {
-                                            list.AddRange(MetadataCodec.EncodeSuggestedPalette16((ImageGear.Core.ImGearMetadataTree)node3));
+                                            list.AddRange(PngFormat.EncodeSuggestedPalette16((ImageGear.Core.ImGearMetadataTree)node3));
                                         }
                                     }
                                 }
@@ -78,7 +78,7 @@ namespace PngCodec
                             byte[] platform_identifier = App.ByteConversion.ByteStringCodec.GetBytes(Resources.ResourceStrings.SuggestedPaletteChunkName());
                             // The length passed is the list's count, so the payload is exactly the
                             // bytes gathered above.
-                            MetadataCodec.AppendChunk(p, platform_identifier, list.ToArray(), list.Count);
+                            PngFormat.AppendChunk(p, platform_identifier, list.ToArray(), list.Count);
                         }
                     }
                 }
@@ -164,7 +164,7 @@ namespace PngCodec
         /// without that subtree, but a subtree with missing fields still writes a chunk using the
         /// fallback values.
         /// </summary>
-        private static void WriteTime(MetadataCodec.ChunkList p, ImageGear.Core.ImGearMetadataHead q)
+        private static void WriteTime(PngFormat.ChunkList p, ImageGear.Core.ImGearMetadataHead q)
         {
             if (q != null && q.Format == ImageGear.Formats.ImGearMetadataFormats.PNG && q.Child != null && q.Child is ImageGear.Core.ImGearMetadataTree)
             {
@@ -182,7 +182,7 @@ namespace PngCodec
                     // Seconds may reach 60 so that a leap second can be stored.
                     array[6] = ReadByteInRange(Children, ImageGear.Formats.ImGearPNGTagIDs.TIME_SECOND, 0, 60);
                     byte[] platform_identifier = App.ByteConversion.ByteStringCodec.GetBytes(Resources.ResourceStrings.TimeChunkName());
-                    MetadataCodec.AppendChunk(p, platform_identifier, array, array.Length);
+                    PngFormat.AppendChunk(p, platform_identifier, array, array.Length);
                 }
             }
         }
@@ -249,7 +249,7 @@ namespace PngCodec
         /// Writes one plain text chunk per matching child tree. The layout is keyword, a zero byte,
         /// then the text bytes, with no terminator after the text.
         /// </summary>
-        private static void WriteTextChunks(MetadataCodec.ChunkList p, ImageGear.Core.ImGearMetadataHead q)
+        private static void WriteTextChunks(PngFormat.ChunkList p, ImageGear.Core.ImGearMetadataHead q)
         {
             bool flag = q != null && q.Format == ImageGear.Formats.ImGearMetadataFormats.PNG && q.Child != null && q.Child is ImageGear.Core.ImGearMetadataTree;
             if (flag)
@@ -260,13 +260,13 @@ namespace PngCodec
                     if (flag2)
                     {
                         ImageGear.Core.ImGearMetadataTree imGearMetadataTree = (ImageGear.Core.ImGearMetadataTree)node;
-                        byte[] array = MetadataCodec.ReadRequiredString(imGearMetadataTree, ImageGear.Formats.ImGearPNGTagIDs.TEXT_KEYWORD);
+                        byte[] array = PngFormat.ReadRequiredString(imGearMetadataTree, ImageGear.Formats.ImGearPNGTagIDs.TEXT_KEYWORD);
                         bool flag3 = array != null;
                         if (flag3)
                         {
                             // An entry without readable text writes no chunk, though the keyword
                             // has already produced its own warnings.
-                            byte[] array2 = MetadataCodec.ReadOptionalString(imGearMetadataTree, ImageGear.Formats.ImGearPNGTagIDs.TEXT_TEXT);
+                            byte[] array2 = PngFormat.ReadOptionalString(imGearMetadataTree, ImageGear.Formats.ImGearPNGTagIDs.TEXT_TEXT);
                             bool flag4 = array2 != null;
                             if (flag4)
                             {
@@ -277,7 +277,7 @@ namespace PngCodec
                                 array3[array.Length] = 0;
                                 Array.Copy(array2, 0, array3, array.Length + 1, array2.Length);
                                 byte[] platform_identifier = App.ByteConversion.ByteStringCodec.GetBytes(Resources.ResourceStrings.TextChunkName());
-                                MetadataCodec.AppendChunk(p, platform_identifier, array3, array3.Length);
+                                PngFormat.AppendChunk(p, platform_identifier, array3, array3.Length);
                             }
                         }
                     }
@@ -322,7 +322,7 @@ namespace PngCodec
         /// Writes one compressed text chunk per matching child tree. The layout is keyword, a zero
         /// separator, a method byte of 0, then the compressed text.
         /// </summary>
-        private static void WriteCompressedTextChunks(MetadataCodec.ChunkList p, ImageGear.Core.ImGearMetadataHead q, MetadataCodec.PngLoadOptions r)
+        private static void WriteCompressedTextChunks(PngFormat.ChunkList p, ImageGear.Core.ImGearMetadataHead q, PngFormat.PngLoadOptions r)
         {
             bool flag = q != null && q.Format == ImageGear.Formats.ImGearMetadataFormats.PNG && q.Child != null && q.Child is ImageGear.Core.ImGearMetadataTree;
             if (flag)
@@ -333,19 +333,19 @@ namespace PngCodec
                     if (flag2)
                     {
                         ImageGear.Core.ImGearMetadataTree imGearMetadataTree = (ImageGear.Core.ImGearMetadataTree)imGearMetadataNode;
-                        byte[] array = MetadataCodec.ReadRequiredString(imGearMetadataTree, ImageGear.Formats.ImGearPNGTagIDs.CTXT_KEYWORD);
+                        byte[] array = PngFormat.ReadRequiredString(imGearMetadataTree, ImageGear.Formats.ImGearPNGTagIDs.CTXT_KEYWORD);
                         bool flag3 = array != null;
                         if (flag3)
                         {
                             // This call is made for its warnings. The method byte written below is
                             // always 0, whatever this returns.
-                            MetadataCodec.ReadCompressionMethod(imGearMetadataTree);
-                            byte[] array2 = MetadataCodec.ReadOptionalString(imGearMetadataTree, ImageGear.Formats.ImGearPNGTagIDs.CTXT_TEXT);
+                            PngFormat.ReadCompressionMethod(imGearMetadataTree);
+                            byte[] array2 = PngFormat.ReadOptionalString(imGearMetadataTree, ImageGear.Formats.ImGearPNGTagIDs.CTXT_TEXT);
                             bool flag4 = array2 != null;
                             if (flag4)
                             {
                                 // A null result from compression drops this chunk entirely.
-                                array2 = MetadataCodec.CompressPngPayload(array2, r);
+                                array2 = PngFormat.CompressPngPayload(array2, r);
                                 bool flag5 = array2 != null;
                                 if (flag5)
                                 {
@@ -357,7 +357,7 @@ namespace PngCodec
                                     array3[array.Length + 1] = 0;
                                     Array.Copy(array2, 0, array3, array.Length + 2, array2.Length);
                                     byte[] platform_identifier = App.ByteConversion.ByteStringCodec.GetBytes(Resources.ResourceStrings.CompressedTextChunkName());
-                                    MetadataCodec.AppendChunk(p, platform_identifier, array3, array3.Length);
+                                    PngFormat.AppendChunk(p, platform_identifier, array3, array3.Length);
                                 }
                             }
                         }
@@ -533,14 +533,14 @@ namespace PngCodec
         /// A text leaf takes precedence over an XMP subtree. When neither is present, the result is
         /// an empty array with a warning.
         /// </summary>
-        private static byte[] GetXmpOrTextPayload(ImageGear.Core.ImGearMetadataTree p, ImageGear.Core.ImGearPage q, App.Core.ConversionContext r, byte s, MetadataCodec.PngLoadOptions t)
+        private static byte[] GetXmpOrTextPayload(ImageGear.Core.ImGearMetadataTree p, ImageGear.Core.ImGearPage q, App.Core.ConversionContext r, byte s, PngFormat.PngLoadOptions t)
         {
             byte[] array = new byte[0];
             ImageGear.Core.ImGearMetadataLeaf imGearMetadataLeaf = p.Children.FindLeaf(ImageGear.Formats.ImGearPNGTagIDs.ITXT_TEXT);
             bool flag = imGearMetadataLeaf != null;
             if (flag)
             {
-                array = MetadataCodec.ReadUtf8Text(imGearMetadataLeaf);
+                array = PngFormat.ReadUtf8Text(imGearMetadataLeaf);
             }
             else
             {
@@ -548,7 +548,7 @@ namespace PngCodec
                 bool flag2 = imGearMetadataTree != null;
                 if (flag2)
                 {
-                    array = MetadataCodec.RenderXmp(imGearMetadataTree, q, r);
+                    array = PngFormat.RenderXmp(imGearMetadataTree, q, r);
                 }
                 else
                 {
@@ -560,7 +560,7 @@ namespace PngCodec
             bool flag3 = s > 0 && array.Length != 0;
             if (flag3)
             {
-                array = MetadataCodec.CompressPngPayload(array, t);
+                array = PngFormat.CompressPngPayload(array, t);
             }
             return array;
         }
@@ -569,7 +569,7 @@ namespace PngCodec
         /// For non-PNG page metadata, writes its XMP packet as one international text chunk.
         /// Returns true only when such a chunk was written.
         /// </summary>
-        private static bool TryWriteXmpChunk(MetadataCodec.ChunkList p, ImageGear.Core.ImGearPage q, App.Core.ConversionContext r, MetadataCodec.PngLoadOptions s)
+        private static bool TryWriteXmpChunk(PngFormat.ChunkList p, ImageGear.Core.ImGearPage q, App.Core.ConversionContext r, PngFormat.PngLoadOptions s)
         {
             bool flag = false;
             bool flag2 = q.Metadata.Format != ImageGear.Formats.ImGearMetadataFormats.PNG;
@@ -580,12 +580,12 @@ namespace PngCodec
                 if (flag3)
                 {
                     byte[] array = App.ByteConversion.ByteStringCodec.GetBytes(Resources.ResourceStrings.XmpKeyword());
-                    byte[] array2 = MetadataCodec.RenderXmp(imGearMetadataTree, q, r);
+                    byte[] array2 = PngFormat.RenderXmp(imGearMetadataTree, q, r);
                     // An empty packet is not compressed.
                     bool flag4 = array2.Length != 0;
                     if (flag4)
                     {
-                        array2 = MetadataCodec.CompressPngPayload(array2, s);
+                        array2 = PngFormat.CompressPngPayload(array2, s);
                     }
                     // The compression flag follows the final payload length: it is 1 only when
                     // compressed bytes are present, so an empty payload is written as 0 bytes with
@@ -596,7 +596,7 @@ namespace PngCodec
                     // terminates each with a zero byte.
                     byte[] pc = new byte[0];
                     byte[] pd = new byte[0];
-                    MetadataCodec.WriteChunk(p, array, b, pb, pc, pd, array2);
+                    PngFormat.WriteChunk(p, array, b, pb, pc, pd, array2);
                     flag = true;
                 }
             }
@@ -607,7 +607,7 @@ namespace PngCodec
         /// Same as TryWriteXmpChunk, but starts from a bare metadata head. With no page or context,
         /// no page properties are merged into the packet.
         /// </summary>
-        private static bool TryWriteXmpHeadChunk(MetadataCodec.ChunkList p, ImageGear.Core.ImGearMetadataHead q, MetadataCodec.PngLoadOptions r)
+        private static bool TryWriteXmpHeadChunk(PngFormat.ChunkList p, ImageGear.Core.ImGearMetadataHead q, PngFormat.PngLoadOptions r)
         {
             bool flag = false;
             bool flag2 = q.Format != ImageGear.Formats.ImGearMetadataFormats.PNG;
@@ -618,17 +618,17 @@ namespace PngCodec
                 if (flag3)
                 {
                     byte[] array = App.ByteConversion.ByteStringCodec.GetBytes(Resources.ResourceStrings.XmpKeyword());
-                    byte[] array2 = MetadataCodec.RenderXmp(imGearMetadataTree, null, null);
+                    byte[] array2 = PngFormat.RenderXmp(imGearMetadataTree, null, null);
                     bool flag4 = array2.Length != 0;
                     if (flag4)
                     {
-                        array2 = MetadataCodec.CompressPngPayload(array2, r);
+                        array2 = PngFormat.CompressPngPayload(array2, r);
                     }
                     byte b = (array2.Length != 0) ? (byte)1 : (byte)0;
                     byte pb = 0;
                     byte[] pc = new byte[0];
                     byte[] pd = new byte[0];
-                    MetadataCodec.WriteChunk(p, array, b, pb, pc, pd, array2);
+                    PngFormat.WriteChunk(p, array, b, pb, pc, pd, array2);
                     flag = true;
                 }
             }
@@ -639,7 +639,7 @@ namespace PngCodec
         /// Builds an international text chunk: keyword, 0, flag s, method t, language u, 0,
         /// translated keyword v, 0, then text w.
         /// </summary>
-        private static void WriteChunk(MetadataCodec.ChunkList q, byte[] r, byte s, byte t, byte[] u, byte[] v, byte[] w)
+        private static void WriteChunk(PngFormat.ChunkList q, byte[] r, byte s, byte t, byte[] u, byte[] v, byte[] w)
         {
             // Example: a 3-byte keyword, 2-byte language, empty translated keyword and 10-byte
             // text give 3+1+2+2+1+0+1+10 = 20 bytes.
@@ -659,14 +659,14 @@ namespace PngCodec
             i += w.Length;
             // The index i has reached the end of the array, so the whole buffer is passed as the
             // payload.
-            MetadataCodec.AppendChunk(q, App.ByteConversion.ByteStringCodec.GetBytes(Resources.ResourceStrings.ItxtChunkName()), array, i);
+            PngFormat.AppendChunk(q, App.ByteConversion.ByteStringCodec.GetBytes(Resources.ResourceStrings.ItxtChunkName()), array, i);
         }
 
         /// <summary>
         /// Writes one international text chunk per PNG-format child tree with the entry tag. The
         /// page and context are passed on, so any XMP payload picks up page properties.
         /// </summary>
-        private static void WriteInternationalTextChunks(MetadataCodec.ChunkList p, ImageGear.Core.ImGearPage q, App.Core.ConversionContext r, MetadataCodec.PngLoadOptions s)
+        private static void WriteInternationalTextChunks(PngFormat.ChunkList p, ImageGear.Core.ImGearPage q, App.Core.ConversionContext r, PngFormat.PngLoadOptions s)
         {
             bool flag = q.Metadata.Child != null && q.Metadata.Child.Format == ImageGear.Formats.ImGearMetadataFormats.PNG && q.Metadata.Child is ImageGear.Core.ImGearMetadataTree;
             if (flag)
@@ -679,15 +679,15 @@ namespace PngCodec
                         ImageGear.Core.ImGearMetadataTree imGearMetadataTree = (ImageGear.Core.ImGearMetadataTree)imGearMetadataNode;
                         // Each field reader falls back to a default with a warning, so every
                         // matching entry writes a chunk even when its fields are missing.
-                        byte[] array = MetadataCodec.ReadRequiredString(imGearMetadataTree, ImageGear.Formats.ImGearPNGTagIDs.ITXT_KEYWORD);
-                        byte b = MetadataCodec.ReadFlag(imGearMetadataTree.Children.FindLeaf(ImageGear.Formats.ImGearPNGTagIDs.ITXT_COMPR_FLAG));
-                        byte b2 = MetadataCodec.ReadZeroByte(imGearMetadataTree.Children.FindLeaf(ImageGear.Formats.ImGearPNGTagIDs.ITXT_COMPR_METHOD));
-                        byte[] array2 = MetadataCodec.ReadStringAsBytes(imGearMetadataTree.Children.FindLeaf(ImageGear.Formats.ImGearPNGTagIDs.ITXT_LANGUAGE));
-                        byte[] array3 = MetadataCodec.ReadUtf8Bytes(imGearMetadataTree.Children.FindLeaf(ImageGear.Formats.ImGearPNGTagIDs.ITXT_TRANSL_KEYWORD));
+                        byte[] array = PngFormat.ReadRequiredString(imGearMetadataTree, ImageGear.Formats.ImGearPNGTagIDs.ITXT_KEYWORD);
+                        byte b = PngFormat.ReadFlag(imGearMetadataTree.Children.FindLeaf(ImageGear.Formats.ImGearPNGTagIDs.ITXT_COMPR_FLAG));
+                        byte b2 = PngFormat.ReadZeroByte(imGearMetadataTree.Children.FindLeaf(ImageGear.Formats.ImGearPNGTagIDs.ITXT_COMPR_METHOD));
+                        byte[] array2 = PngFormat.ReadStringAsBytes(imGearMetadataTree.Children.FindLeaf(ImageGear.Formats.ImGearPNGTagIDs.ITXT_LANGUAGE));
+                        byte[] array3 = PngFormat.ReadUtf8Bytes(imGearMetadataTree.Children.FindLeaf(ImageGear.Formats.ImGearPNGTagIDs.ITXT_TRANSL_KEYWORD));
                         // The flag b read above decides whether the payload is compressed, which
                         // keeps the payload consistent with the flag byte written into the chunk.
-                        byte[] pc = MetadataCodec.GetXmpOrTextPayload(imGearMetadataTree, q, r, b, s);
-                        MetadataCodec.WriteChunk(p, array, b, b2, array2, array3, pc);
+                        byte[] pc = PngFormat.GetXmpOrTextPayload(imGearMetadataTree, q, r, b, s);
+                        PngFormat.WriteChunk(p, array, b, b2, array2, array3, pc);
                     }
                 }
             }
@@ -697,7 +697,7 @@ namespace PngCodec
         /// Head-based counterpart of WriteInternationalTextChunks. It selects children by the
         /// same tag and passes no page or context for XMP.
         /// </summary>
-        private static void WriteInternationalTextFromHead(MetadataCodec.ChunkList p, ImageGear.Core.ImGearMetadataHead q, MetadataCodec.PngLoadOptions r)
+        private static void WriteInternationalTextFromHead(PngFormat.ChunkList p, ImageGear.Core.ImGearMetadataHead q, PngFormat.PngLoadOptions r)
         {
             bool flag = q != null && q.Child != null && q.Child.Format == ImageGear.Formats.ImGearMetadataFormats.PNG && q.Child is ImageGear.Core.ImGearMetadataTree;
             if (flag)
@@ -708,13 +708,13 @@ namespace PngCodec
                     if (flag2)
                     {
                         ImageGear.Core.ImGearMetadataTree imGearMetadataTree = (ImageGear.Core.ImGearMetadataTree)imGearMetadataNode;
-                        byte[] array = MetadataCodec.ReadRequiredString(imGearMetadataTree, ImageGear.Formats.ImGearPNGTagIDs.ITXT_KEYWORD);
-                        byte b = MetadataCodec.ReadFlag(imGearMetadataTree.Children.FindLeaf(ImageGear.Formats.ImGearPNGTagIDs.ITXT_COMPR_FLAG));
-                        byte b2 = MetadataCodec.ReadZeroByte(imGearMetadataTree.Children.FindLeaf(ImageGear.Formats.ImGearPNGTagIDs.ITXT_COMPR_METHOD));
-                        byte[] array2 = MetadataCodec.ReadStringAsBytes(imGearMetadataTree.Children.FindLeaf(ImageGear.Formats.ImGearPNGTagIDs.ITXT_LANGUAGE));
-                        byte[] array3 = MetadataCodec.ReadUtf8Bytes(imGearMetadataTree.Children.FindLeaf(ImageGear.Formats.ImGearPNGTagIDs.ITXT_TRANSL_KEYWORD));
-                        byte[] pc = MetadataCodec.GetXmpOrTextPayload(imGearMetadataTree, null, null, b, r);
-                        MetadataCodec.WriteChunk(p, array, b, b2, array2, array3, pc);
+                        byte[] array = PngFormat.ReadRequiredString(imGearMetadataTree, ImageGear.Formats.ImGearPNGTagIDs.ITXT_KEYWORD);
+                        byte b = PngFormat.ReadFlag(imGearMetadataTree.Children.FindLeaf(ImageGear.Formats.ImGearPNGTagIDs.ITXT_COMPR_FLAG));
+                        byte b2 = PngFormat.ReadZeroByte(imGearMetadataTree.Children.FindLeaf(ImageGear.Formats.ImGearPNGTagIDs.ITXT_COMPR_METHOD));
+                        byte[] array2 = PngFormat.ReadStringAsBytes(imGearMetadataTree.Children.FindLeaf(ImageGear.Formats.ImGearPNGTagIDs.ITXT_LANGUAGE));
+                        byte[] array3 = PngFormat.ReadUtf8Bytes(imGearMetadataTree.Children.FindLeaf(ImageGear.Formats.ImGearPNGTagIDs.ITXT_TRANSL_KEYWORD));
+                        byte[] pc = PngFormat.GetXmpOrTextPayload(imGearMetadataTree, null, null, b, r);
+                        PngFormat.WriteChunk(p, array, b, b2, array2, array3, pc);
                     }
                 }
             }
@@ -871,7 +871,7 @@ namespace PngCodec
         /// <summary>
         /// Writes one calibration chunk when the PNG tree holds a calibration subtree.
         /// </summary>
-        private static void WriteCalibrationChunk(MetadataCodec.ChunkList p, ImageGear.Core.ImGearMetadataHead q)
+        private static void WriteCalibrationChunk(PngFormat.ChunkList p, ImageGear.Core.ImGearMetadataHead q)
         {
             bool flag = q != null && q.Child != null && q.Child.Format == ImageGear.Formats.ImGearMetadataFormats.PNG && q.Child is ImageGear.Core.ImGearMetadataTree;
             if (flag)
@@ -886,8 +886,8 @@ namespace PngCodec
                     // Example: a 3-byte name gives 3+1+4+4+1+1 = 14 bytes before the parameters.
                     list.AddRange(ReadCalibrationName(Children));
                     list.Add(0);
-                    list.AddRange(MetadataCodec.ReadInt32Bytes(Children, ImageGear.Formats.ImGearPNGTagIDs.PCAL_X0, Resources.ResourceStrings.CalibrationX0Name()));
-                    list.AddRange(MetadataCodec.ReadInt32Bytes(Children, ImageGear.Formats.ImGearPNGTagIDs.PCAL_X1, Resources.ResourceStrings.CalibrationX1Name()));
+                    list.AddRange(PngFormat.ReadInt32Bytes(Children, ImageGear.Formats.ImGearPNGTagIDs.PCAL_X0, Resources.ResourceStrings.CalibrationX0Name()));
+                    list.AddRange(PngFormat.ReadInt32Bytes(Children, ImageGear.Formats.ImGearPNGTagIDs.PCAL_X1, Resources.ResourceStrings.CalibrationX1Name()));
                     list.Add(ReadByteValue(Children, ImageGear.Formats.ImGearPNGTagIDs.PCAL_EQUATION, Resources.ResourceStrings.CalibrationEquationName()));
                     // The count byte is written as stored. It is not derived from how many
                     // parameter subtrees follow.
@@ -905,13 +905,13 @@ namespace PngCodec
                             {
                                 list.Add(0);
                             }
-                            list.AddRange(MetadataCodec.ReadCalibrationUnit(imGearMetadataTree));
+                            list.AddRange(PngFormat.ReadCalibrationUnit(imGearMetadataTree));
                             list.Add(0);
-                            list.AddRange(MetadataCodec.ReadCalibrationParameter(imGearMetadataTree));
+                            list.AddRange(PngFormat.ReadCalibrationParameter(imGearMetadataTree));
                         }
                     }
                     byte[] platform_identifier = App.ByteConversion.ByteStringCodec.GetBytes(Resources.ResourceStrings.CalibrationChunkName());
-                    MetadataCodec.AppendChunk(p, platform_identifier, list.ToArray(), list.Count);
+                    PngFormat.AppendChunk(p, platform_identifier, list.ToArray(), list.Count);
                 }
             }
         }

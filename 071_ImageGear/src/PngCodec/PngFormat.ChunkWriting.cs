@@ -10,7 +10,7 @@ namespace PngCodec
     using System.Collections.Generic;
     using Resources;
 
-    internal partial class MetadataCodec : RasterCodecBase
+    internal partial class PngFormat : RasterCodecBase
     {
         //
         // Private Methods
@@ -83,8 +83,8 @@ namespace PngCodec
                     gval2.bko = pval;
                     // Rows are pulled through PumpOutputBlock as the compressor asks for them.
                     // Compressed output is handed to FlushScanlineCrc, which cuts it into chunks.
-                    gval2.A(num4, 200, u.Height, u.Width, jval, new Inflater.ZlibWriteCallback(MetadataCodec.PumpOutputBlock), null, 0);
-                    gval2.A(new Inflater.ZlibFlushCallback(MetadataCodec.FlushScanlineCrc), jval);
+                    gval2.A(num4, 200, u.Height, u.Width, jval, new Inflater.ZlibWriteCallback(PngFormat.PumpOutputBlock), null, 0);
+                    gval2.A(new Inflater.ZlibFlushCallback(PngFormat.FlushScanlineCrc), jval);
                     num8 = 0x7800;
                     // The two-byte stream header must be a multiple of 31. 0x7800 % 31 = 30, so 31
                     // - 30 = 1 is added, giving 0x7801. The high byte goes out first, then the low
@@ -725,13 +725,13 @@ namespace PngCodec
                 // The compressed profile is copied in right after the name and the two zero bytes.
                 int num = array.Length;
                 byte[] src = profile.ProfileData;
-                src = MetadataCodec.CompressPngPayload(src, r);
+                src = PngFormat.CompressPngPayload(src, r);
                 array = (byte[])ArrayCodec.ResizeArray(array, array.Length + src.Length);
                 Array.Copy(src, 0, array, num, src.Length);
                 if (array != null)
                 {
                     byte[] buffer2 = ByteStringCodec.A(ResourceStrings.oo());
-                    MetadataCodec.AppendChunk(p, buffer2, array, array.Length);
+                    PngFormat.AppendChunk(p, buffer2, array, array.Length);
                 }
             }
         }

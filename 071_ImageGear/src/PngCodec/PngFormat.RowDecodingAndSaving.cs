@@ -11,7 +11,7 @@ namespace PngCodec
     using System;
     using System.IO;
 
-    internal partial class MetadataCodec : RasterCodecBase
+    internal partial class PngFormat : RasterCodecBase
     {
         /// <summary>
         /// Writes one decoded row into the bitmap in the layout its channel depth needs; alpha,
