@@ -3,8 +3,8 @@ using App.ByteConversion;
 using Palettes;
 using Annotations.Model;
 using PngCodec;
-using TagWriter = PngCodec.CodecFormat.TagWriter;
-using RowProcessor = PngCodec.CodecFormat.RowProcessor;
+using TagWriter = PngCodec.TiffFormat.TagWriter;
+using RowProcessor = PngCodec.TiffFormat.RowProcessor;
 
 namespace JpegEncoding
 {
@@ -24,7 +24,7 @@ namespace JpegEncoding
             this.decoder = decoder;
             rowsPerStrip = tags.RowsPerStrip;
             rowValues = PixelRowUtil.CreateRow(dib.Width);
-            rowBuffer = (byte[])CodecFormat.CreateDibBuffer(bitmap, this.tags.TileWidth, this.tags.BitsPerSample[0], this.tags.SamplesPerPixel, false);
+            rowBuffer = (byte[])TiffFormat.CreateDibBuffer(bitmap, this.tags.TileWidth, this.tags.BitsPerSample[0], this.tags.SamplesPerPixel, false);
         }
 
         public override int ProcessRow(BinaryStream stream, int row, int plane)
@@ -34,7 +34,7 @@ namespace JpegEncoding
             for (int line = 0; line < rowsPerStrip && current < bitmap.Height; line++, current++)
             {
                 decoder.Decode(stream, rowBuffer, 0, length);
-                CodecFormat.PostProcessStrip(tags, rowBuffer, 0, length);
+                TiffFormat.PostProcessStrip(tags, rowBuffer, 0, length);
                 PixelRowUtil.UnpackRow(rowBuffer, 0, rowValues, bitmap.Width);
                 bitmap.Rows[current] = PixelRowUtil.PackRow(rowValues);
             }

@@ -4,8 +4,8 @@ using App.Core;
 using Palettes;
 using Annotations.Model;
 using PngCodec;
-using TagWriter = PngCodec.CodecFormat.TagWriter;
-using RowProcessor = PngCodec.CodecFormat.RowProcessor;
+using TagWriter = PngCodec.TiffFormat.TagWriter;
+using RowProcessor = PngCodec.TiffFormat.RowProcessor;
 
 namespace JpegEncoding
 {
@@ -34,7 +34,7 @@ namespace JpegEncoding
             decoder = new LzwDecoder(codeSize, oldStyle);
             rowsPerStrip = tags.RowsPerStrip;
             rowValues = PixelRowUtil.CreateRow(dib.Width);
-            rowBytes = CodecFormat.GetRowBytes(bitmap.BitsPerChannel, bitmap.Width, this.tags.BitsPerSample[0], this.tags.SamplesPerPixel, false);
+            rowBytes = TiffFormat.GetRowBytes(bitmap.BitsPerChannel, bitmap.Width, this.tags.BitsPerSample[0], this.tags.SamplesPerPixel, false);
         }
 
         public override int ProcessRow(BinaryStream stream, int row, int plane)
@@ -46,7 +46,7 @@ namespace JpegEncoding
             int target = row;
             for (int line = 0; line < rows && offset + rowBytes <= length; line++, target++)
             {
-                CodecFormat.PostProcessStrip(tags, data, offset, rowBytes);
+                TiffFormat.PostProcessStrip(tags, data, offset, rowBytes);
                 PixelRowUtil.UnpackRow(data, offset, rowValues, bitmap.Width);
                 bitmap.Rows[target] = PixelRowUtil.PackRow(rowValues);
                 offset += rowBytes;

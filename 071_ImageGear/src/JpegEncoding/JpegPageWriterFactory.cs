@@ -3,10 +3,10 @@ using ImageGear.Formats;
 using App.Core;
 using App.ByteConversion;
 using Palettes;
-using TagWriter = PngCodec.CodecFormat.TagWriter;
-using ITiffExtension = PngCodec.CodecFormat.ITiffExtension;
-using WriteContext = PngCodec.CodecFormat.WriteContext;
-using DecoderKind = PngCodec.CodecFormat.DecoderKind;
+using TagWriter = PngCodec.TiffFormat.TagWriter;
+using ITiffExtension = PngCodec.TiffFormat.ITiffExtension;
+using WriteContext = PngCodec.TiffFormat.WriteContext;
+using DecoderKind = PngCodec.TiffFormat.DecoderKind;
 
 namespace JpegEncoding
 {

@@ -2,8 +2,8 @@ using ImageGear.Core;
 using App.ByteConversion;
 using Palettes;
 using PngCodec;
-using TagWriter = PngCodec.CodecFormat.TagWriter;
-using WriteContext = PngCodec.CodecFormat.WriteContext;
+using TagWriter = PngCodec.TiffFormat.TagWriter;
+using WriteContext = PngCodec.TiffFormat.WriteContext;
 
 namespace JpegEncoding
 {
@@ -42,7 +42,7 @@ namespace JpegEncoding
                 if (current < dib.Height)
                 {
                     PixelRowUtil.PackToBytes((int[])tags.SourceData.Mapper(dib, current, x, width, tags.SourceData).Content, rowBuffer, 0, length);
-                    CodecFormat.PostProcessBytes(tags, dib, rowBuffer, current, stream.ByteOrder());
+                    TiffFormat.PostProcessBytes(tags, dib, rowBuffer, current, stream.ByteOrder());
                 }
                 encoder.Encode(stream, rowBuffer, 0, length);
             }

@@ -2,10 +2,10 @@ using ImageGear.Core;
 using App.ByteConversion;
 using Palettes;
 using Annotations.Model;
-using TagWriter = PngCodec.CodecFormat.TagWriter;
-using ITiffDecoder = PngCodec.CodecFormat.ITiffDecoder;
-using RowProcessor = PngCodec.CodecFormat.RowProcessor;
-using DecoderKind = PngCodec.CodecFormat.DecoderKind;
+using TagWriter = PngCodec.TiffFormat.TagWriter;
+using ITiffDecoder = PngCodec.TiffFormat.ITiffDecoder;
+using RowProcessor = PngCodec.TiffFormat.RowProcessor;
+using DecoderKind = PngCodec.TiffFormat.DecoderKind;
 
 namespace JpegEncoding
 {

@@ -2,9 +2,9 @@ using ImageGear.Core;
 using App.ByteConversion;
 using Palettes;
 using PngCodec;
-using TagWriter = PngCodec.CodecFormat.TagWriter;
-using RowProcessor = PngCodec.CodecFormat.RowProcessor;
-using PlanarConfigMode = PngCodec.CodecFormat.PlanarConfigMode;
+using TagWriter = PngCodec.TiffFormat.TagWriter;
+using RowProcessor = PngCodec.TiffFormat.RowProcessor;
+using PlanarConfigMode = PngCodec.TiffFormat.PlanarConfigMode;
 
 namespace JpegEncoding
 {
@@ -24,7 +24,7 @@ namespace JpegEncoding
             this.decoder = decoder;
             rowsPerStrip = tags.RowsPerStrip;
             planar = this.tags.PlanarConfig == PlanarConfigMode.Forward;
-            rowBuffer = (short[])CodecFormat.CreateDibBuffer(this.dib, this.tags.TileWidth, this.tags.BitsPerSample[0], this.tags.SamplesPerPixel, planar);
+            rowBuffer = (short[])TiffFormat.CreateDibBuffer(this.dib, this.tags.TileWidth, this.tags.BitsPerSample[0], this.tags.SamplesPerPixel, planar);
         }
 
         public override int ProcessRow(BinaryStream stream, int row, int plane)
@@ -37,11 +37,11 @@ namespace JpegEncoding
                 decoder.DecodeWords(stream, rowBuffer, 0, length);
                 if (planarLayout)
                 {
-                    CodecFormat.WriteShortRows(tags, dib, rowBuffer, 0, length, current, stream.ByteOrder(), plane);
+                    TiffFormat.WriteShortRows(tags, dib, rowBuffer, 0, length, current, stream.ByteOrder(), plane);
                 }
                 else
                 {
-                    CodecFormat.UnpredictShorts(tags, dib, rowBuffer, 0, length, current, stream.ByteOrder());
+                    TiffFormat.UnpredictShorts(tags, dib, rowBuffer, 0, length, current, stream.ByteOrder());
                 }
             }
             return current;

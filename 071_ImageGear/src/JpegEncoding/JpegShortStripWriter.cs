@@ -2,9 +2,9 @@ using ImageGear.Core;
 using App.ByteConversion;
 using Palettes;
 using PngCodec;
-using TagWriter = PngCodec.CodecFormat.TagWriter;
-using WriteContext = PngCodec.CodecFormat.WriteContext;
-using PlanarConfigMode = PngCodec.CodecFormat.PlanarConfigMode;
+using TagWriter = PngCodec.TiffFormat.TagWriter;
+using WriteContext = PngCodec.TiffFormat.WriteContext;
+using PlanarConfigMode = PngCodec.TiffFormat.PlanarConfigMode;
 
 namespace JpegEncoding
 {
@@ -24,7 +24,7 @@ namespace JpegEncoding
             this.encoder = encoder;
             rowsPerStrip = tags.RowsPerStrip;
             planar = this.tags.PlanarConfig == PlanarConfigMode.Forward;
-            rowBuffer = (short[])CodecFormat.CreateSampleBuffer(this.tags.SourceData, this.dib, this.tags.TileWidth, this.tags.BitsPerSample[0], this.tags.SamplesPerPixel, planar);
+            rowBuffer = (short[])TiffFormat.CreateSampleBuffer(this.tags.SourceData, this.dib, this.tags.TileWidth, this.tags.BitsPerSample[0], this.tags.SamplesPerPixel, planar);
         }
 
         public override int Encode(BinaryStream stream, int row, int x, int width, int plane)
@@ -37,11 +37,11 @@ namespace JpegEncoding
                 {
                     if (planar)
                     {
-                        CodecFormat.CopyChannelSamples(tags, dib, rowBuffer, current, stream.ByteOrder(), x, width, plane);
+                        TiffFormat.CopyChannelSamples(tags, dib, rowBuffer, current, stream.ByteOrder(), x, width, plane);
                     }
                     else
                     {
-                        CodecFormat.ReadRasterSamples(tags, dib, rowBuffer, current, stream.ByteOrder(), x, width);
+                        TiffFormat.ReadRasterSamples(tags, dib, rowBuffer, current, stream.ByteOrder(), x, width);
                     }
                 }
                 encoder.EncodeWords(stream, rowBuffer, 0, length);

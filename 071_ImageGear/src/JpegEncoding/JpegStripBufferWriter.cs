@@ -5,10 +5,10 @@ using App.Core;
 using App.ByteConversion;
 using Palettes;
 using PngCodec;
-using TagWriter = PngCodec.CodecFormat.TagWriter;
-using WriteContext = PngCodec.CodecFormat.WriteContext;
-using PlanarConfigMode = PngCodec.CodecFormat.PlanarConfigMode;
-using Alignment = PngCodec.CodecFormat.Alignment;
+using TagWriter = PngCodec.TiffFormat.TagWriter;
+using WriteContext = PngCodec.TiffFormat.WriteContext;
+using PlanarConfigMode = PngCodec.TiffFormat.PlanarConfigMode;
+using Alignment = PngCodec.TiffFormat.Alignment;
 
 namespace JpegEncoding
 {
@@ -35,7 +35,7 @@ namespace JpegEncoding
             this.tags = tags;
             rowsPerStrip = tags.RowsPerStrip;
             planar = this.tags.PlanarConfig == PlanarConfigMode.Forward;
-            Array samples = CodecFormat.CreateSampleBuffer(this.tags.SourceData, this.dib, this.tags.TileWidth, this.tags.BitsPerSample[0], this.tags.SamplesPerPixel, planar);
+            Array samples = TiffFormat.CreateSampleBuffer(this.tags.SourceData, this.dib, this.tags.TileWidth, this.tags.BitsPerSample[0], this.tags.SamplesPerPixel, planar);
             if (samples is byte[])
             {
                 rowBuffer = (byte[])samples;
@@ -111,7 +111,7 @@ namespace JpegEncoding
                 if (current < dib.Height)
                 {
                     PixelRowUtil.PackToBytes((int[])tags.SourceData.Mapper(dib, current, x, width, tags.SourceData).Content, rowBuffer, 0, rowBuffer.Length);
-                    CodecFormat.PostProcessBytes(tags, dib, rowBuffer, current, byteOrder);
+                    TiffFormat.PostProcessBytes(tags, dib, rowBuffer, current, byteOrder);
                     Array.Copy(rowBuffer, 0, stripBuffer, line * rowBuffer.Length, rowBuffer.Length);
                 }
             }
@@ -127,11 +127,11 @@ namespace JpegEncoding
                 {
                     if (planar)
                     {
-                        CodecFormat.CopyChannelSamples(tags, dib, rowBuffer, current, byteOrder, x, width, plane);
+                        TiffFormat.CopyChannelSamples(tags, dib, rowBuffer, current, byteOrder, x, width, plane);
                     }
                     else
                     {
-                        CodecFormat.ReadRasterSamples(tags, dib, rowBuffer, current, byteOrder, x, width);
+                        TiffFormat.ReadRasterSamples(tags, dib, rowBuffer, current, byteOrder, x, width);
                     }
                     Array.Copy(rowBuffer, 0, stripBuffer, line * rowBuffer.Length, rowBuffer.Length);
                 }
@@ -148,11 +148,11 @@ namespace JpegEncoding
                 {
                     if (planar)
                     {
-                        CodecFormat.CopyChannelSamples(tags, dib, rowBuffer, current, byteOrder, x, width, plane);
+                        TiffFormat.CopyChannelSamples(tags, dib, rowBuffer, current, byteOrder, x, width, plane);
                     }
                     else
                     {
-                        CodecFormat.ReadRasterSamples(tags, dib, rowBuffer, current, byteOrder, x, width);
+                        TiffFormat.ReadRasterSamples(tags, dib, rowBuffer, current, byteOrder, x, width);
                     }
                     if (tags.PredictorMode == Alignment.Center)
                     {

@@ -5,7 +5,7 @@ using App.Core;
 using Palettes;
 using Annotations.Model;
 using PngCodec;
-using TagWriter = PngCodec.CodecFormat.TagWriter;
+using TagWriter = PngCodec.TiffFormat.TagWriter;
 using JpegDecoderState = App.Core.JpegScanDecoder.JpegDecoderState;
 using JpegFrameHeader = App.Core.JpegScanDecoder.JpegFrameHeader;
 using JpegHuffmanTables = App.Core.JpegScanDecoder.JpegHuffmanTables;
@@ -78,7 +78,7 @@ namespace JpegEncoding
             ImGearMetadataLeaf leaf = tags.FindTag(ImGearTIFTagIDs.YCBCR_SUBSAMPLING);
             if (leaf != null)
             {
-                int[] sampling = CodecFormat.ToIntArray(leaf.Data, null);
+                int[] sampling = TiffFormat.ToIntArray(leaf.Data, null);
                 if (sampling != null && sampling.Length >= 2)
                 {
                     horizontalSampling = sampling[0];
@@ -104,7 +104,7 @@ namespace JpegEncoding
             leaf = tags.FindTag(ImGearTIFTagIDs.JPEG_Q_TABLES);
             if (leaf != null)
             {
-                int[] offsets = CodecFormat.ToIntArray(leaf.Data, null);
+                int[] offsets = TiffFormat.ToIntArray(leaf.Data, null);
                 if (offsets != null)
                 {
                     int[][] tables = new int[offsets.Length][];
@@ -127,7 +127,7 @@ namespace JpegEncoding
             leaf = tags.FindTag(ImGearTIFTagIDs.JPEG_DC_TABLES);
             if (leaf != null)
             {
-                int[] dcOffsets = CodecFormat.ToIntArray(leaf.Data, null);
+                int[] dcOffsets = TiffFormat.ToIntArray(leaf.Data, null);
                 if (dcOffsets != null)
                 {
                     dcTables = ReadHuffmanTables(stream, dcOffsets, 0);
@@ -137,7 +137,7 @@ namespace JpegEncoding
             leaf = tags.FindTag(ImGearTIFTagIDs.JPEG_AC_TABLES);
             if (leaf != null)
             {
-                int[] acOffsets = CodecFormat.ToIntArray(leaf.Data, null);
+                int[] acOffsets = TiffFormat.ToIntArray(leaf.Data, null);
                 if (acOffsets != null)
                 {
                     acTables = ReadHuffmanTables(stream, acOffsets, 1);
@@ -148,7 +148,7 @@ namespace JpegEncoding
             leaf = tags.FindTag(ImGearTIFTagIDs.JPEG_RESTART_INTERVAL);
             if (leaf != null)
             {
-                int interval = CodecFormat.ReadInt(leaf.Data);
+                int interval = TiffFormat.ReadInt(leaf.Data);
                 state.RestartInterval = new JpegRestartInterval(KeyCode.DefineRestartInterval, 0, (ushort)interval);
             }
 

@@ -4,9 +4,9 @@ using App.Core;
 using App.ByteConversion;
 using Palettes;
 using PngCodec;
-using TagWriter = PngCodec.CodecFormat.TagWriter;
-using RowProcessor = PngCodec.CodecFormat.RowProcessor;
-using PlanarConfigMode = PngCodec.CodecFormat.PlanarConfigMode;
+using TagWriter = PngCodec.TiffFormat.TagWriter;
+using RowProcessor = PngCodec.TiffFormat.RowProcessor;
+using PlanarConfigMode = PngCodec.TiffFormat.PlanarConfigMode;
 
 namespace JpegEncoding
 {
@@ -30,7 +30,7 @@ namespace JpegEncoding
                 rowBytes = (12 * this.dib.Width + 7) / 8;
                 return;
             }
-            rowBytes = CodecFormat.GetRowBytes(this.dib.BitsPerChannel, this.dib.Width, this.tags.BitsPerSample[0], this.tags.SamplesPerPixel, planar);
+            rowBytes = TiffFormat.GetRowBytes(this.dib.BitsPerChannel, this.dib.Width, this.tags.BitsPerSample[0], this.tags.SamplesPerPixel, planar);
         }
 
         private void CreateDecoder(BinaryStream stream)
@@ -62,11 +62,11 @@ namespace JpegEncoding
                     short[] samples = ArrayCodec.UnpackShorts(rowBytes, data, offset, stream.ByteOrder());
                     if (planar)
                     {
-                        CodecFormat.WriteShortRows(tags, dib, samples, 0, rowBytes, target, stream.ByteOrder(), plane);
+                        TiffFormat.WriteShortRows(tags, dib, samples, 0, rowBytes, target, stream.ByteOrder(), plane);
                     }
                     else
                     {
-                        CodecFormat.UnpredictShorts(tags, dib, samples, 0, rowBytes, target, stream.ByteOrder());
+                        TiffFormat.UnpredictShorts(tags, dib, samples, 0, rowBytes, target, stream.ByteOrder());
                     }
                     offset += rowBytes * 2;
                 }
@@ -77,11 +77,11 @@ namespace JpegEncoding
                 {
                     if (planar)
                     {
-                        CodecFormat.WriteByteRows(tags, dib, data, offset, rowBytes, target, stream.ByteOrder(), plane);
+                        TiffFormat.WriteByteRows(tags, dib, data, offset, rowBytes, target, stream.ByteOrder(), plane);
                     }
                     else
                     {
-                        CodecFormat.UnpredictBytes(tags, dib, data, offset, rowBytes, target, stream.ByteOrder());
+                        TiffFormat.UnpredictBytes(tags, dib, data, offset, rowBytes, target, stream.ByteOrder());
                     }
                     offset += rowBytes;
                 }

@@ -1,10 +1,10 @@
 namespace JpegEncoding
 {
-    internal abstract class TifJpegReaderBase : PngCodec.CodecFormat.RowProcessor
+    internal abstract class TifJpegReaderBase : PngCodec.TiffFormat.RowProcessor
     {
-        public static TifJpegReaderBase CreateDecoder(ImageGear.Core.ImGearDIB imGearDib, PngCodec.CodecFormat.TagWriter imageInfo, global::Palettes.BinaryStream stream)
+        public static TifJpegReaderBase CreateDecoder(ImageGear.Core.ImGearDIB imGearDib, PngCodec.TiffFormat.TagWriter imageInfo, global::Palettes.BinaryStream stream)
         {
-            if (imageInfo.FindTag(ImageGear.Formats.ImGearTIFTagIDs.JPEG_INTERCHANGE) != null || PngCodec.CodecFormat.IsJpegStream(stream, imageInfo.StripOffsets[0]))
+            if (imageInfo.FindTag(ImageGear.Formats.ImGearTIFTagIDs.JPEG_INTERCHANGE) != null || PngCodec.TiffFormat.IsJpegStream(stream, imageInfo.StripOffsets[0]))
             {
                 if (imageInfo.StripOffsets.Length == 1)
                 {
@@ -31,10 +31,10 @@ namespace JpegEncoding
     internal class TifJpegStripReader : TifJpegReaderBase
     {
         private global::Annotations.Model.AlignedDib dib;
-        private PngCodec.CodecFormat.TagWriter imageInfo;
+        private PngCodec.TiffFormat.TagWriter imageInfo;
         private global::Annotations.Model.AlignedDib stripDib;
         private global::App.Core.JpegScanDecoder.JpegDecoderState decoderState;
-        public TifJpegStripReader(ImageGear.Core.ImGearDIB imGearDib, PngCodec.CodecFormat.TagWriter imageInfo, global::Palettes.BinaryStream stream)
+        public TifJpegStripReader(ImageGear.Core.ImGearDIB imGearDib, PngCodec.TiffFormat.TagWriter imageInfo, global::Palettes.BinaryStream stream)
         {
             dib = (global::Annotations.Model.AlignedDib)imGearDib;
             this.imageInfo = imageInfo;
@@ -58,7 +58,7 @@ namespace JpegEncoding
                 ImageGear.Core.ImGearMetadataLeaf leaf = this.imageInfo.FindTag(ImageGear.Formats.ImGearTIFTagIDs.ROWS_PER_STRIP);
                 if (leaf != null)
                 {
-                    this.imageInfo.RowsPerStrip = PngCodec.CodecFormat.ReadInt(leaf.Data);
+                    this.imageInfo.RowsPerStrip = PngCodec.TiffFormat.ReadInt(leaf.Data);
                 }
                 this.stripDib = new global::Annotations.Model.AlignedDib(imageInfo.ImageWidth, imageInfo.RowsPerStrip, imGearDib.ColorSpace, imGearDib.ChannelDepths, true);
             }
@@ -72,9 +72,9 @@ namespace JpegEncoding
             }
             while (marker.Code != global::App.Core.KeyCode.StartOfScan && marker.Code != global::App.Core.KeyCode.EndOfImage);
         }
-        private void ReadTables(global::Palettes.BinaryStream stream, PngCodec.CodecFormat.TagWriter imageInfo, global::App.Core.JpegScanDecoder.JpegDecoderState state)
+        private void ReadTables(global::Palettes.BinaryStream stream, PngCodec.TiffFormat.TagWriter imageInfo, global::App.Core.JpegScanDecoder.JpegDecoderState state)
         {
-            ImageGear.Core.ImGearMetadataLeaf leaf = PngCodec.CodecFormat.FindTagLeaf(((global::App.Core.ImageDataBase)this.imageInfo).GetMetadata(), ImageGear.Formats.ImGearTIFTagIDs.JPEG_TABLES);
+            ImageGear.Core.ImGearMetadataLeaf leaf = PngCodec.TiffFormat.FindTagLeaf(((global::App.Core.ImageDataBase)this.imageInfo).GetMetadata(), ImageGear.Formats.ImGearTIFTagIDs.JPEG_TABLES);
             if (leaf != null && leaf.Data is System.Array)
             {
                 byte[] array = leaf.Data as byte[];
@@ -85,7 +85,7 @@ namespace JpegEncoding
             stream.ByteOrder(global::App.ByteConversion.DrawMode.DrawAlt);
             SkipToScan(stream, state);
         }
-        public global::App.Core.JpegScanDecoder.JpegDecoderState ReadHeader(global::Palettes.BinaryStream stream, PngCodec.CodecFormat.TagWriter imageInfo)
+        public global::App.Core.JpegScanDecoder.JpegDecoderState ReadHeader(global::Palettes.BinaryStream stream, PngCodec.TiffFormat.TagWriter imageInfo)
         {
             global::App.Core.JpegScanDecoder.JpegDecoderState state = new global::App.Core.JpegScanDecoder.JpegDecoderState();
             state.Metadata = new ImageGear.Core.ImGearMetadataTree(ImageGear.Formats.ImGearMetadataFormats.JPG, 46);
@@ -172,10 +172,10 @@ namespace JpegEncoding
     internal class TifJpegInterchangeReader : TifJpegReaderBase
     {
         private global::Annotations.Model.AlignedDib dib;
-        private PngCodec.CodecFormat.TagWriter imageInfo;
+        private PngCodec.TiffFormat.TagWriter imageInfo;
         private global::Annotations.Model.AlignedDib stripDib;
         private global::App.Core.JpegScanDecoder.JpegDecoderState decoderState;
-        public TifJpegInterchangeReader(ImageGear.Core.ImGearDIB imGearDib, PngCodec.CodecFormat.TagWriter imageInfo, global::Palettes.BinaryStream stream)
+        public TifJpegInterchangeReader(ImageGear.Core.ImGearDIB imGearDib, PngCodec.TiffFormat.TagWriter imageInfo, global::Palettes.BinaryStream stream)
         {
             dib = (global::Annotations.Model.AlignedDib)imGearDib;
             this.imageInfo = imageInfo;
@@ -195,7 +195,7 @@ namespace JpegEncoding
             ImageGear.Core.ImGearMetadataLeaf leaf = this.imageInfo.FindTag(ImageGear.Formats.ImGearTIFTagIDs.ROWS_PER_STRIP);
             if (leaf != null)
             {
-                this.imageInfo.RowsPerStrip = PngCodec.CodecFormat.ReadInt(leaf.Data);
+                this.imageInfo.RowsPerStrip = PngCodec.TiffFormat.ReadInt(leaf.Data);
             }
             stripDib = new global::Annotations.Model.AlignedDib(imageInfo.ImageWidth, imageInfo.RowsPerStrip, imGearDib.ColorSpace, imGearDib.ChannelDepths, true);
         }
@@ -258,7 +258,7 @@ namespace JpegEncoding
             }
             return state;
         }
-        public global::App.Core.JpegScanDecoder.JpegDecoderState ReadHeader(global::Palettes.BinaryStream stream, PngCodec.CodecFormat.TagWriter imageInfo)
+        public global::App.Core.JpegScanDecoder.JpegDecoderState ReadHeader(global::Palettes.BinaryStream stream, PngCodec.TiffFormat.TagWriter imageInfo)
         {
             stream.Seek((long)imageInfo.JpegInterchangeOffset, global::Palettes.Compression.Begin);
             new global::App.Core.JpegScanDecoder();

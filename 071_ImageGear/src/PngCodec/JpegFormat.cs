@@ -119,7 +119,7 @@ namespace PngCodec {
 			// nor JFIF gives one.
 			imGearRasterPage.DIB.ImageResolution = new ImageGear.Core.ImGearResolution(0, 1, 0, 1, ImageGear.Core.ImGearResolutionUnits.NO_ABS);
 			if (frame.ExifSegment != null) {
-				imGearRasterPage.DIB.ImageResolution = CodecFormat.BuildResolution(frame.ExifSegment.TiffWriter.ExifTree, ImageGear.Core.ImGearResolutionUnits.NO_ABS);
+				imGearRasterPage.DIB.ImageResolution = TiffFormat.BuildResolution(frame.ExifSegment.TiffWriter.ExifTree, ImageGear.Core.ImGearResolutionUnits.NO_ABS);
 			}
 			// JFIF density is used only when EXIF left the resolution all zero with units 0, so
 			// EXIF wins whenever it gives a value.

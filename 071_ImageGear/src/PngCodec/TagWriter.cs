@@ -12,7 +12,7 @@ using Annotations.Model;
 using Resources;
 
 namespace PngCodec {
-	internal partial class CodecFormat : RasterCodecBase {
+	internal partial class TiffFormat : RasterCodecBase {
 		public partial class TagWriter : ImageDataBase {
 			/// <summary>
 			/// Prepares parameters for a given raster page.
@@ -177,7 +177,7 @@ namespace PngCodec {
 				StripOffsets = new int[lastStripRowCount];
 				StripByteCounts = new int[lastStripRowCount];
 				Resolution = (ImGearResolution)(dib.ImageResolution);
-				CodecFormat.NormalizeResolutionUnits(ref this.Resolution);
+				TiffFormat.NormalizeResolutionUnits(ref this.Resolution);
 				Orientation = rasterPage.Orientation.Value;
 				// UseEolPadding is assigned only at the end, so the compression-group choice above
 				// reads tifHeaderInfo.Strict itself.
@@ -456,7 +456,7 @@ namespace PngCodec {
 
 				SetTag(ImGearTIFTagIDs.ORIENTATION, (short)Orientation, ImGearNativeDataTypes.UINT16);
 
-				ImGearTIFFResolutionUnit unit = CodecFormat.ToTiffResolutionUnit(Resolution.Units);
+				ImGearTIFFResolutionUnit unit = TiffFormat.ToTiffResolutionUnit(Resolution.Units);
 				ImGearRationalInt xResolution = new ImGearRationalInt(Resolution.XNumerator, Resolution.XDenominator);
 				ImGearRationalInt yResolution = new ImGearRationalInt(Resolution.YNumerator, Resolution.YDenominator);
 				SetTag(ImGearTIFTagIDs.RES_UNIT, (short)unit, ImGearNativeDataTypes.UINT16);

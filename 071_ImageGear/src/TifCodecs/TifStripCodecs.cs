@@ -1,39 +1,39 @@
 namespace TifCodecs
 {
-    internal class TifDeflateReaderFactory : PngCodec.CodecFormat.ITiffDecoder
+    internal class TifDeflateReaderFactory : PngCodec.TiffFormat.ITiffDecoder
     {
-        public override PngCodec.CodecFormat.RowProcessor Read(ImageGear.Core.ImGearDIB imGearDib, PngCodec.CodecFormat.TagWriter imageInfo, Palettes.BinaryStream stream, App.ByteConversion.ScanlineDecoder stripData)
+        public override PngCodec.TiffFormat.RowProcessor Read(ImageGear.Core.ImGearDIB imGearDib, PngCodec.TiffFormat.TagWriter imageInfo, Palettes.BinaryStream stream, App.ByteConversion.ScanlineDecoder stripData)
         {
             return new TifDeflateReader(imGearDib, imageInfo, stream);
         }
-        public override PngCodec.CodecFormat.DecoderKind Output
+        public override PngCodec.TiffFormat.DecoderKind Output
         {
             get
             {
-                return PngCodec.CodecFormat.DecoderKind.Random;
+                return PngCodec.TiffFormat.DecoderKind.Random;
             }
         }
     }
-    internal class TifDeflateWriterFactory : PngCodec.CodecFormat.ITiffExtension
+    internal class TifDeflateWriterFactory : PngCodec.TiffFormat.ITiffExtension
     {
-        public override PngCodec.CodecFormat.WriteContext Write(ImageGear.Core.ImGearDIB imGearDib, PngCodec.CodecFormat.TagWriter imageInfo, Palettes.BinaryStream stream, App.Core.ConversionContext stripLimits, App.ByteConversion.ScanlineEncoder stripData, ImageGear.Formats.ImGearSaveOptions saveOptions)
+        public override PngCodec.TiffFormat.WriteContext Write(ImageGear.Core.ImGearDIB imGearDib, PngCodec.TiffFormat.TagWriter imageInfo, Palettes.BinaryStream stream, App.Core.ConversionContext stripLimits, App.ByteConversion.ScanlineEncoder stripData, ImageGear.Formats.ImGearSaveOptions saveOptions)
         {
-            return new TifDeflateWriter(imGearDib, imageInfo, new PngCodec.CodecFormat.BufferWriter(), stripLimits);
+            return new TifDeflateWriter(imGearDib, imageInfo, new PngCodec.TiffFormat.BufferWriter(), stripLimits);
         }
-        public override PngCodec.CodecFormat.DecoderKind Output
+        public override PngCodec.TiffFormat.DecoderKind Output
         {
             get
             {
-                return PngCodec.CodecFormat.DecoderKind.Random;
+                return PngCodec.TiffFormat.DecoderKind.Random;
             }
         }
     }
-    internal class TifDeflateReader : PngCodec.CodecFormat.RowProcessor
+    internal class TifDeflateReader : PngCodec.TiffFormat.RowProcessor
     {
         private App.Core.ZlibEngine.ZStream inflateState;
         private byte[] rowBuffer;
         private byte[] inflateBuffer;
-        private PngCodec.CodecFormat.TagWriter imageInfo;
+        private PngCodec.TiffFormat.TagWriter imageInfo;
         private ImageGear.Core.ImGearDIB dib;
         private int rowsPerStrip;
         private long stripOffset;
@@ -42,7 +42,7 @@ namespace TifCodecs
         private int rowBytes;
         private bool isContiguous;
         private TifDeflateReader.RowWriteCallback writeRow;
-        private PngCodec.CodecFormat.Alignment alignment;
+        private PngCodec.TiffFormat.Alignment alignment;
         private App.Core.ZlibEngine zlib;
         private void WriteBilevelRow(ImageGear.Core.ImGearDIB imGearDib, int row, byte[] data, int y)
         {
@@ -57,10 +57,10 @@ namespace TifCodecs
             _ = (byte[])alignedDib.GetRaster(row).Content;
             if (isContiguous)
             {
-                PngCodec.CodecFormat.WriteByteRowsFull(imageInfo, alignedDib, data, row, stream.ByteOrder(), y);
+                PngCodec.TiffFormat.WriteByteRowsFull(imageInfo, alignedDib, data, row, stream.ByteOrder(), y);
                 return;
             }
-            PngCodec.CodecFormat.UnpredictBytes(imageInfo, alignedDib, data, 0, data.Length, row, stream.ByteOrder());
+            PngCodec.TiffFormat.UnpredictBytes(imageInfo, alignedDib, data, 0, data.Length, row, stream.ByteOrder());
         }
         private void WriteTwelveBitRow(ImageGear.Core.ImGearDIB imGearDib, int row, byte[] data, int y)
         {
@@ -68,10 +68,10 @@ namespace TifCodecs
             _ = (short[])alignedDib.GetRaster(row).Content;
             if (isContiguous)
             {
-                PngCodec.CodecFormat.WriteByteRowsFull(imageInfo, alignedDib, data, row, stream.ByteOrder(), y);
+                PngCodec.TiffFormat.WriteByteRowsFull(imageInfo, alignedDib, data, row, stream.ByteOrder(), y);
                 return;
             }
-            PngCodec.CodecFormat.UnpredictBytes(imageInfo, alignedDib, data, 0, data.Length, row, stream.ByteOrder());
+            PngCodec.TiffFormat.UnpredictBytes(imageInfo, alignedDib, data, 0, data.Length, row, stream.ByteOrder());
         }
         private void WriteWordRow(ImageGear.Core.ImGearDIB imGearDib, int row, byte[] data, int y)
         {
@@ -81,18 +81,18 @@ namespace TifCodecs
             if (isContiguous)
             {
                 words = App.ByteConversion.ArrayCodec.UnpackShorts(data.Length / 2, data, 0, stream.ByteOrder());
-                PngCodec.CodecFormat.WriteShortRows(imageInfo, alignedDib, words, 0, data.Length / 2, row, stream.ByteOrder(), y);
+                PngCodec.TiffFormat.WriteShortRows(imageInfo, alignedDib, words, 0, data.Length / 2, row, stream.ByteOrder(), y);
                 return;
             }
             short[] values = App.ByteConversion.ArrayCodec.UnpackShorts(data.Length / 2, data, 0, stream.ByteOrder());
-            PngCodec.CodecFormat.UnpredictShorts(imageInfo, alignedDib, values, 0, data.Length / 2, row, stream.ByteOrder());
+            PngCodec.TiffFormat.UnpredictShorts(imageInfo, alignedDib, values, 0, data.Length / 2, row, stream.ByteOrder());
         }
-        public TifDeflateReader(ImageGear.Core.ImGearDIB imGearDib, PngCodec.CodecFormat.TagWriter imageInfo, Palettes.BinaryStream stream)
+        public TifDeflateReader(ImageGear.Core.ImGearDIB imGearDib, PngCodec.TiffFormat.TagWriter imageInfo, Palettes.BinaryStream stream)
         {
-            this.alignment = PngCodec.CodecFormat.Alignment.Start;
+            this.alignment = PngCodec.TiffFormat.Alignment.Start;
             this.zlib = new App.Core.ZlibEngine();
             this.imageInfo = imageInfo;
-            isContiguous = this.imageInfo.PlanarConfig == PngCodec.CodecFormat.PlanarConfigMode.Forward;
+            isContiguous = this.imageInfo.PlanarConfig == PngCodec.TiffFormat.PlanarConfigMode.Forward;
             dib = imGearDib;
             switch (dib.ChannelDepths[0])
             {
@@ -117,7 +117,7 @@ namespace TifCodecs
             this.stream = stream;
             alignment = imageInfo.PredictorMode;
             rowBytes = App.ByteConversion.MathUtil.DivideRoundUp(imGearDib.Width * imageInfo.SamplesPerPixel * imageInfo.BitsPerSample[0], 8);
-            rowBuffer = new byte[this.imageInfo.ImageWidth * dib.BitDepth / (imageInfo.PlanarConfig == PngCodec.CodecFormat.PlanarConfigMode.Forward ? dib.ChannelCount : 1) + 7 >> 3];
+            rowBuffer = new byte[this.imageInfo.ImageWidth * dib.BitDepth / (imageInfo.PlanarConfig == PngCodec.TiffFormat.PlanarConfigMode.Forward ? dib.ChannelCount : 1) + 7 >> 3];
         }
         private void BeginStrip(Palettes.BinaryStream stream, long offset)
         {
@@ -202,7 +202,7 @@ namespace TifCodecs
             for (int line = 0; line < rowsPerStrip && row < dib.Height; line++, row++)
             {
                 InflateRow();
-                PngCodec.CodecFormat.PostProcessStrip(imageInfo, rowBuffer, 0, rowBuffer.Length);
+                PngCodec.TiffFormat.PostProcessStrip(imageInfo, rowBuffer, 0, rowBuffer.Length);
                 writeRow(dib, row, rowBuffer, y);
             }
             App.Core.ZlibEngine.End(ref inflateState);
@@ -210,10 +210,10 @@ namespace TifCodecs
         }
         private delegate void RowWriteCallback(ImageGear.Core.ImGearDIB dib, int row, byte[] data, int y);
     }
-    internal class TifDeflateWriter : PngCodec.CodecFormat.WriteContext
+    internal class TifDeflateWriter : PngCodec.TiffFormat.WriteContext
     {
         private ImageGear.Core.ImGearDIB dib;
-        private PngCodec.CodecFormat.TagWriter imageInfo;
+        private PngCodec.TiffFormat.TagWriter imageInfo;
         private int rowsPerStrip;
         private bool isContiguous;
         private int rowLength;
@@ -226,12 +226,12 @@ namespace TifCodecs
         private int width;
         private int channel;
         private int currentRow;
-        public TifDeflateWriter(ImageGear.Core.ImGearDIB imGearDib, PngCodec.CodecFormat.TagWriter imageInfo, App.ByteConversion.ScanlineEncoder stripData, App.Core.ConversionContext stripLimits)
+        public TifDeflateWriter(ImageGear.Core.ImGearDIB imGearDib, PngCodec.TiffFormat.TagWriter imageInfo, App.ByteConversion.ScanlineEncoder stripData, App.Core.ConversionContext stripLimits)
         {
             dib = imGearDib;
             this.imageInfo = imageInfo;
             rowsPerStrip = imageInfo.RowsPerStrip;
-            isContiguous = this.imageInfo.PlanarConfig == PngCodec.CodecFormat.PlanarConfigMode.Forward;
+            isContiguous = this.imageInfo.PlanarConfig == PngCodec.TiffFormat.PlanarConfigMode.Forward;
             switch (stripLimits.Depths[0])
             {
                 case 1:
@@ -253,7 +253,7 @@ namespace TifCodecs
                     ImageGear.Core.ImGearException.ThrowError(ImageGear.Core.ImGearErrorCodes.NOT_IMPLEMENTED_YET);
                     break;
             }
-            System.Array samples = PngCodec.CodecFormat.CreateSampleBuffer(this.imageInfo.SourceData, dib, this.imageInfo.TileWidth, this.imageInfo.BitsPerSample[0], this.imageInfo.SamplesPerPixel, isContiguous);
+            System.Array samples = PngCodec.TiffFormat.CreateSampleBuffer(this.imageInfo.SourceData, dib, this.imageInfo.TileWidth, this.imageInfo.BitsPerSample[0], this.imageInfo.SamplesPerPixel, isContiguous);
             if (samples is byte[])
             {
                 rowBuffer = (byte[])samples;
@@ -292,7 +292,7 @@ namespace TifCodecs
             if (row < dib.Height)
             {
                 Palettes.BitPacker.PackBits((int[])imageInfo.SourceData.Mapper(dib, row, startColumn, width, imageInfo.SourceData).Content, rowBuffer, 0, rowBuffer.Length);
-                PngCodec.CodecFormat.PostProcessBytes(imageInfo, dib, rowBuffer, row, byteOrder);
+                PngCodec.TiffFormat.PostProcessBytes(imageInfo, dib, rowBuffer, row, byteOrder);
                 System.Array.Copy(rowBuffer, (long)0, output, (long)offset, (long)rowBuffer.Length);
                 AdvanceRow(row, index);
             }
@@ -311,7 +311,7 @@ namespace TifCodecs
             {
                 source = imageInfo.SourceData.Mapper(dib, row, startColumn, width, imageInfo.SourceData);
                 Palettes.BitPacker.CopyPixels((byte[])source.Content, source.Offset, rowBuffer, rowBuffer.Length, width);
-                PngCodec.CodecFormat.ReadRasterSamples(imageInfo, dib, rowBuffer, row, byteOrder, startColumn, width);
+                PngCodec.TiffFormat.ReadRasterSamples(imageInfo, dib, rowBuffer, row, byteOrder, startColumn, width);
                 System.Array.Copy(rowBuffer, (long)0, output, (long)offset, (long)rowBuffer.Length);
                 AdvanceRow(row, index);
             }
@@ -332,7 +332,7 @@ namespace TifCodecs
             {
                 source = imageInfo.SourceData.Mapper(dib, row, startColumn, width, imageInfo.SourceData);
                 words = (short[])source.Content;
-                packed = (byte[])PngCodec.CodecFormat.CreateSampleBuffer(imageInfo.SourceData, dib, imageInfo.TileWidth, imageInfo.BitsPerSample[0], imageInfo.SamplesPerPixel, isContiguous);
+                packed = (byte[])PngCodec.TiffFormat.CreateSampleBuffer(imageInfo.SourceData, dib, imageInfo.TileWidth, imageInfo.BitsPerSample[0], imageInfo.SamplesPerPixel, isContiguous);
                 Palettes.BitPacker.PackWords(words, source.Offset, packed, packed.Length, width * imageInfo.SamplesPerPixel);
                 System.Array.Copy(packed, (long)0, output, (long)offset, (long)rowBuffer.Length);
                 AdvanceRow(row, index);
@@ -373,11 +373,11 @@ namespace TifCodecs
             {
                 if (isContiguous)
                 {
-                    PngCodec.CodecFormat.CopyChannelSamples(imageInfo, dib, rowBuffer, row, byteOrder, startColumn, width, channel);
+                    PngCodec.TiffFormat.CopyChannelSamples(imageInfo, dib, rowBuffer, row, byteOrder, startColumn, width, channel);
                 }
                 else
                 {
-                    PngCodec.CodecFormat.ReadRasterSamples(imageInfo, dib, rowBuffer, row, byteOrder, startColumn, width);
+                    PngCodec.TiffFormat.ReadRasterSamples(imageInfo, dib, rowBuffer, row, byteOrder, startColumn, width);
                 }
                 System.Array.Copy(rowBuffer, (long)0, output, (long)offset, (long)rowBuffer.Length);
                 AdvanceRow(row, index);
@@ -453,50 +453,50 @@ namespace TifCodecs
         }
         private delegate int RowEncodeCallback(byte[] output, int offset, int count, int index);
     }
-    internal class TifUncompressedReaderFactory : PngCodec.CodecFormat.ITiffDecoder
+    internal class TifUncompressedReaderFactory : PngCodec.TiffFormat.ITiffDecoder
     {
-        public override PngCodec.CodecFormat.RowProcessor Read(ImageGear.Core.ImGearDIB imGearDib, PngCodec.CodecFormat.TagWriter imageInfo, Palettes.BinaryStream stream, App.ByteConversion.ScanlineDecoder stripData)
+        public override PngCodec.TiffFormat.RowProcessor Read(ImageGear.Core.ImGearDIB imGearDib, PngCodec.TiffFormat.TagWriter imageInfo, Palettes.BinaryStream stream, App.ByteConversion.ScanlineDecoder stripData)
         {
             return new TifUncompressedReader(imGearDib, imageInfo);
         }
-        public override PngCodec.CodecFormat.DecoderKind Output
+        public override PngCodec.TiffFormat.DecoderKind Output
         {
             get
             {
-                return PngCodec.CodecFormat.DecoderKind.Sequential;
+                return PngCodec.TiffFormat.DecoderKind.Sequential;
             }
         }
     }
-    internal class TifUncompressedWriterFactory : PngCodec.CodecFormat.ITiffExtension
+    internal class TifUncompressedWriterFactory : PngCodec.TiffFormat.ITiffExtension
     {
-        public override PngCodec.CodecFormat.WriteContext Write(ImageGear.Core.ImGearDIB imGearDib, PngCodec.CodecFormat.TagWriter imageInfo, Palettes.BinaryStream stream, App.Core.ConversionContext stripLimits, App.ByteConversion.ScanlineEncoder stripData, ImageGear.Formats.ImGearSaveOptions saveOptions)
+        public override PngCodec.TiffFormat.WriteContext Write(ImageGear.Core.ImGearDIB imGearDib, PngCodec.TiffFormat.TagWriter imageInfo, Palettes.BinaryStream stream, App.Core.ConversionContext stripLimits, App.ByteConversion.ScanlineEncoder stripData, ImageGear.Formats.ImGearSaveOptions saveOptions)
         {
             return new TifUncompressedWriter(imGearDib, imageInfo, stream);
         }
-        public override PngCodec.CodecFormat.DecoderKind Output
+        public override PngCodec.TiffFormat.DecoderKind Output
         {
             get
             {
-                return PngCodec.CodecFormat.DecoderKind.Sequential;
+                return PngCodec.TiffFormat.DecoderKind.Sequential;
             }
         }
     }
-    internal class TifUncompressedReader : PngCodec.CodecFormat.RowProcessor
+    internal class TifUncompressedReader : PngCodec.TiffFormat.RowProcessor
     {
         private ImageGear.Core.ImGearDIB dib;
-        private PngCodec.CodecFormat.TileMode mode;
+        private PngCodec.TiffFormat.TileMode mode;
         private App.ByteConversion.IPageRenderer renderer;
         private int rowsPerStrip;
         private bool reverseBits;
         private bool invertPixels;
-        public TifUncompressedReader(ImageGear.Core.ImGearDIB imGearDib, PngCodec.CodecFormat.TagWriter imageInfo)
+        public TifUncompressedReader(ImageGear.Core.ImGearDIB imGearDib, PngCodec.TiffFormat.TagWriter imageInfo)
         {
             dib = imGearDib;
             mode = imageInfo.CompressionGroup;
             rowsPerStrip = imageInfo.RowsPerStrip;
             reverseBits = false;
             invertPixels = false;
-            bool supportsAlphaChannel = (imageInfo.FillOrder == PngCodec.CodecFormat.ChannelLayout.Interleaved ? 0 : 1) != 0;
+            bool supportsAlphaChannel = (imageInfo.FillOrder == PngCodec.TiffFormat.ChannelLayout.Interleaved ? 0 : 1) != 0;
             bool photoInterpretGray = (imageInfo.PhotoInterpretation == 0 ? 0 : 1) != 0;
             renderer = CreateFaxDecoder(supportsAlphaChannel, photoInterpretGray);
         }
@@ -505,20 +505,20 @@ namespace TifCodecs
             int rows = System.Math.Min(rowsPerStrip, dib.Height - offset);
             switch (mode)
             {
-                case PngCodec.CodecFormat.TileMode.Tile16:
+                case PngCodec.TiffFormat.TileMode.Tile16:
                     renderer.Render(outputStream, 0, dib, rows, offset, true, reverseBits, invertPixels);
                     break;
-                case PngCodec.CodecFormat.TileMode.Tile32:
+                case PngCodec.TiffFormat.TileMode.Tile32:
                     renderer.Render(outputStream, 0, dib, rows, offset, false, reverseBits, invertPixels);
                     break;
-                case PngCodec.CodecFormat.TileMode.Tile64:
+                case PngCodec.TiffFormat.TileMode.Tile64:
                     renderer.Render(outputStream, 0, dib, rows, offset, false, reverseBits, invertPixels);
                     break;
-                case PngCodec.CodecFormat.TileMode.Tile128:
-                case PngCodec.CodecFormat.TileMode.Tile256:
+                case PngCodec.TiffFormat.TileMode.Tile128:
+                case PngCodec.TiffFormat.TileMode.Tile256:
                     renderer.Redraw(outputStream, 0, dib, rows, offset);
                     break;
-                case PngCodec.CodecFormat.TileMode.Tile512:
+                case PngCodec.TiffFormat.TileMode.Tile512:
                     renderer.RenderRegion(outputStream, 0, dib, rows, offset);
                     break;
             }
@@ -529,16 +529,16 @@ namespace TifCodecs
             return new Accessors.FaxDecoder(supportsAlphaChannel, photoInterpretGray);
         }
     }
-    internal class TifUncompressedWriter : PngCodec.CodecFormat.WriteContext
+    internal class TifUncompressedWriter : PngCodec.TiffFormat.WriteContext
     {
-        private PngCodec.CodecFormat.TagWriter imageInfo;
+        private PngCodec.TiffFormat.TagWriter imageInfo;
         private ImageGear.Core.ImGearDIB dib;
         private App.ByteConversion.IPageState encoder;
         private int rows;
         private int tileWidth;
         private bool isTiled;
         private Palettes.BinaryStream stream;
-        public TifUncompressedWriter(ImageGear.Core.ImGearDIB imGearDib, PngCodec.CodecFormat.TagWriter imageInfo, Palettes.BinaryStream stream)
+        public TifUncompressedWriter(ImageGear.Core.ImGearDIB imGearDib, PngCodec.TiffFormat.TagWriter imageInfo, Palettes.BinaryStream stream)
         {
             this.imageInfo = imageInfo;
             this.stream = stream;
@@ -546,8 +546,8 @@ namespace TifCodecs
             bool flag2;
             switch (imageInfo.CompressionGroup)
             {
-                case PngCodec.CodecFormat.TileMode.Tile32:
-                case PngCodec.CodecFormat.TileMode.Tile64:
+                case PngCodec.TiffFormat.TileMode.Tile32:
+                case PngCodec.TiffFormat.TileMode.Tile64:
                     flag1 = true;
                     if (imageInfo.UseEolPadding)
                     {
@@ -558,34 +558,34 @@ namespace TifCodecs
                         flag2 = true;
                     }
                     break;
-                case PngCodec.CodecFormat.TileMode.Tile16:
-                case PngCodec.CodecFormat.TileMode.Tile128:
-                case PngCodec.CodecFormat.TileMode.Tile256:
-                case PngCodec.CodecFormat.TileMode.Tile512:
+                case PngCodec.TiffFormat.TileMode.Tile16:
+                case PngCodec.TiffFormat.TileMode.Tile128:
+                case PngCodec.TiffFormat.TileMode.Tile256:
+                case PngCodec.TiffFormat.TileMode.Tile512:
                 default:
                     flag1 = false;
                     flag2 = false;
                     break;
             }
-            bool supportsAlphaChannel = (imageInfo.FillOrder == PngCodec.CodecFormat.ChannelLayout.Interleaved ? 0 : 1) != 0;
+            bool supportsAlphaChannel = (imageInfo.FillOrder == PngCodec.TiffFormat.ChannelLayout.Interleaved ? 0 : 1) != 0;
             bool photoInterpretGray = !imageInfo.PhotoInterpChanged;
             switch (imageInfo.CompressionGroup)
             {
-                case PngCodec.CodecFormat.TileMode.Tile16:
+                case PngCodec.TiffFormat.TileMode.Tile16:
                     encoder = CreateT6Encoder(this.stream, supportsAlphaChannel, photoInterpretGray, imGearDib.Width, App.ByteConversion.ViewAlignment.DefaultAlignment, flag1, flag2);
                     break;
-                case PngCodec.CodecFormat.TileMode.Tile32:
+                case PngCodec.TiffFormat.TileMode.Tile32:
                     encoder = CreateT6Encoder(this.stream, supportsAlphaChannel, photoInterpretGray, imGearDib.Width, App.ByteConversion.ViewAlignment.AlternateAlignment, flag1, flag2);
                     break;
-                case PngCodec.CodecFormat.TileMode.Tile64:
+                case PngCodec.TiffFormat.TileMode.Tile64:
                     encoder = CreateT6Encoder(this.stream, supportsAlphaChannel, photoInterpretGray, imGearDib.Width, App.ByteConversion.ViewAlignment.LeftAlignment, flag1, flag2);
                     break;
-                case PngCodec.CodecFormat.TileMode.Tile512:
+                case PngCodec.TiffFormat.TileMode.Tile512:
                     int lineWidth = imageInfo.IsTiled ? imageInfo.TileWidth : imGearDib.Width;
                     encoder = CreateGroup4Encoder(this.stream, supportsAlphaChannel, photoInterpretGray, lineWidth);
                     break;
-                case PngCodec.CodecFormat.TileMode.Tile128:
-                case PngCodec.CodecFormat.TileMode.Tile256:
+                case PngCodec.TiffFormat.TileMode.Tile128:
+                case PngCodec.TiffFormat.TileMode.Tile256:
                     int dataLength;
                     dataLength = -1;
                     if (!this.imageInfo.Options.IgnoreStrips)
@@ -646,18 +646,18 @@ namespace TifCodecs
             }
             switch (imageInfo.CompressionGroup)
             {
-                case PngCodec.CodecFormat.TileMode.Tile16:
+                case PngCodec.TiffFormat.TileMode.Tile16:
                     encoder.Close(false);
                     break;
-                case PngCodec.CodecFormat.TileMode.Tile32:
-                case PngCodec.CodecFormat.TileMode.Tile64:
+                case PngCodec.TiffFormat.TileMode.Tile32:
+                case PngCodec.TiffFormat.TileMode.Tile64:
                     encoder.Close(flag1);
                     break;
-                case PngCodec.CodecFormat.TileMode.Tile128:
-                case PngCodec.CodecFormat.TileMode.Tile256:
+                case PngCodec.TiffFormat.TileMode.Tile128:
+                case PngCodec.TiffFormat.TileMode.Tile256:
                     encoder.Flush();
                     break;
-                case PngCodec.CodecFormat.TileMode.Tile512:
+                case PngCodec.TiffFormat.TileMode.Tile512:
                     encoder.Flush();
                     break;
             }
@@ -677,11 +677,11 @@ namespace TifCodecs
             return new AnnotationModels.T6Encoder(outputStream, supportsAlphaChannel, photoInterpretGray, width, stripType, dontSetQuickFlag, is8Bit);
         }
     }
-    internal class TifJpegReaderFactory : PngCodec.CodecFormat.ITiffDecoder
+    internal class TifJpegReaderFactory : PngCodec.TiffFormat.ITiffDecoder
     {
-        public override PngCodec.CodecFormat.RowProcessor Read(ImageGear.Core.ImGearDIB imGearDib, PngCodec.CodecFormat.TagWriter imageInfo, Palettes.BinaryStream stream, App.ByteConversion.ScanlineDecoder stripData)
+        public override PngCodec.TiffFormat.RowProcessor Read(ImageGear.Core.ImGearDIB imGearDib, PngCodec.TiffFormat.TagWriter imageInfo, Palettes.BinaryStream stream, App.ByteConversion.ScanlineDecoder stripData)
         {
-            PngCodec.CodecFormat.RowProcessor processor = null;
+            PngCodec.TiffFormat.RowProcessor processor = null;
             stream.ByteOrder(App.ByteConversion.DrawMode.DrawAlt);
             switch (imageInfo.Compression3)
             {
@@ -697,25 +697,25 @@ namespace TifCodecs
             }
             return processor;
         }
-        public override PngCodec.CodecFormat.DecoderKind Output
+        public override PngCodec.TiffFormat.DecoderKind Output
         {
             get
             {
-                return PngCodec.CodecFormat.DecoderKind.Indexed;
+                return PngCodec.TiffFormat.DecoderKind.Indexed;
             }
         }
     }
-    internal class TifJpegWriterFactory : PngCodec.CodecFormat.ITiffExtension
+    internal class TifJpegWriterFactory : PngCodec.TiffFormat.ITiffExtension
     {
-        public override PngCodec.CodecFormat.WriteContext Write(ImageGear.Core.ImGearDIB imGearDib, PngCodec.CodecFormat.TagWriter imageInfo, Palettes.BinaryStream stream, App.Core.ConversionContext stripLimits, App.ByteConversion.ScanlineEncoder stripData, ImageGear.Formats.ImGearSaveOptions saveOptions)
+        public override PngCodec.TiffFormat.WriteContext Write(ImageGear.Core.ImGearDIB imGearDib, PngCodec.TiffFormat.TagWriter imageInfo, Palettes.BinaryStream stream, App.Core.ConversionContext stripLimits, App.ByteConversion.ScanlineEncoder stripData, ImageGear.Formats.ImGearSaveOptions saveOptions)
         {
             return new JpegEncoding.JpegPageEncoder(imGearDib, imageInfo, stripLimits, saveOptions);
         }
-        public override PngCodec.CodecFormat.DecoderKind Output
+        public override PngCodec.TiffFormat.DecoderKind Output
         {
             get
             {
-                return PngCodec.CodecFormat.DecoderKind.Indexed;
+                return PngCodec.TiffFormat.DecoderKind.Indexed;
             }
         }
     }

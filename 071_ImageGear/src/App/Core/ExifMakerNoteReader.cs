@@ -100,7 +100,7 @@ namespace App.Core
         private global::Palettes.BinaryStream m_MarshalInput;
         private global::App.ByteConversion.DrawMode m_OriginalByteOrder;
 
-        private global::PngCodec.CodecFormat.Ifd m_TIFFDirectory;
+        private global::PngCodec.TiffFormat.Ifd m_TIFFDirectory;
         private byte[] m_MakerNote;
 
         /// <summary>
@@ -272,7 +272,7 @@ namespace App.Core
         private void read_ifd_type(global::Palettes.BinaryStream a_tiff_data_input)
         {
             ImageGear.Formats.ImGearMetadataFormats format = get_tiff_directory_type();
-            m_TIFFDirectory = new global::PngCodec.CodecFormat.Ifd(BaseOffset, format);
+            m_TIFFDirectory = new global::PngCodec.TiffFormat.Ifd(BaseOffset, format);
 
             try
             {

@@ -48,10 +48,10 @@ namespace App.Core
 
 		public byte[] Decode(BinaryStream stream, uint length)
 		{
-			return this.Decode(stream, length, CodecFormat.ChannelLayout.Interleaved);
+			return this.Decode(stream, length, TiffFormat.ChannelLayout.Interleaved);
 		}
 
-		public byte[] Decode(BinaryStream stream, uint length, CodecFormat.ChannelLayout layout)
+		public byte[] Decode(BinaryStream stream, uint length, TiffFormat.ChannelLayout layout)
 		{
 			System.IO.MemoryStream memory = null;
 			System.IO.MemoryStream memoryStream = new System.IO.MemoryStream();
@@ -80,7 +80,7 @@ namespace App.Core
 					while (bitCount < this.codeBits && position < end)
 					{
 						byte value = stream.ReadByte();
-						if (layout == CodecFormat.ChannelLayout.Separated)
+						if (layout == TiffFormat.ChannelLayout.Separated)
 						{
 							value = BitReversal.Table[(int)value];
 						}

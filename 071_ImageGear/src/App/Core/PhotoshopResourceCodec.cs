@@ -514,7 +514,7 @@ namespace App.Core
       {
         // Reads the entire stream from its current position, so the stream must hold only this
         // resource's data.
-        string[] names = CodecFormat.TagWriter.ReadLengthPrefixedStrings(klsStream.ReadBytes((int)klsStream.Length()));
+        string[] names = TiffFormat.TagWriter.ReadLengthPrefixedStrings(klsStream.ReadBytes((int)klsStream.Length()));
         metadata = new ImGearMetadataLeaf(ImGearMetadataFormats.PhotoshopResources, 1045, names, ImGearNativeDataTypes.STRING, false, ResourceStrings.Bo());
       }
 
@@ -530,7 +530,7 @@ namespace App.Core
 
       if (klsStream.Length() > 0)
       {
-        string[] names = CodecFormat.TagWriter.ReadPascalStrings(klsStream.ReadBytes((int)klsStream.Length()));
+        string[] names = TiffFormat.TagWriter.ReadPascalStrings(klsStream.ReadBytes((int)klsStream.Length()));
         metadata = new ImGearMetadataLeaf(ImGearMetadataFormats.PhotoshopResources, 1006, names, ImGearNativeDataTypes.STRING, false, ResourceStrings.BP());
       }
 
@@ -610,7 +610,7 @@ namespace App.Core
 
       if (klsStream.Length() > 0)
       {
-        string[] captionDigest = CodecFormat.TagWriter.ReadPascalStrings(klsStream.ReadBytes((int)klsStream.Length()));
+        string[] captionDigest = TiffFormat.TagWriter.ReadPascalStrings(klsStream.ReadBytes((int)klsStream.Length()));
 
         // Only the first Pascal string is kept. Any further strings in the block are dropped.
         if( captionDigest != null && captionDigest.Length > 0 )

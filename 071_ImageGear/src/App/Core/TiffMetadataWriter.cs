@@ -80,7 +80,7 @@ namespace App.Core
 		public DrawMode SaveTiffPages(BinaryStream Stream)
 		{
 			baseOffset = (int)Stream.Position();
-			CodecFormat.TiffDirectoryReader reader = new CodecFormat.TiffDirectoryReader(baseOffset);
+			TiffFormat.TiffDirectoryReader reader = new TiffFormat.TiffDirectoryReader(baseOffset);
 			reader.Read(Stream, false, true);
 			if (((PageIndex)reader).GetPageCount() > 0)
 			{
@@ -106,7 +106,7 @@ namespace App.Core
 		public void WriteFileWithOffsets(BinaryStream Stream, DrawMode mode)
 		{
 			baseOffset = (int)Stream.Position();
-			CodecFormat.TiffDirectoryReader tiff = new CodecFormat.TiffDirectoryReader(baseOffset);
+			TiffFormat.TiffDirectoryReader tiff = new TiffFormat.TiffDirectoryReader(baseOffset);
 			tiff.WriteHeader(Stream, mode);
 
 			// Length of everything written so far, measured from the block start; it is patched
@@ -154,7 +154,7 @@ namespace App.Core
 			// Returns early so the thumbnail tree is never written as well.
 			if (RasterPage != null)
 			{
-				CodecFormat format = (CodecFormat)ImGearFileFormats.Filters.Get(ImGearFormats.TIF);
+				TiffFormat format = (TiffFormat)ImGearFileFormats.Filters.Get(ImGearFormats.TIF);
 				var state = format.CreateLoadState();
 				format.WritePage(RasterPage, Stream, 0, 0, Compression, state, baseOffset, false, ImGearSaveOptions.defaultOptions);
 				return;
@@ -175,21 +175,21 @@ namespace App.Core
 			int addlen = 0;
 			if (tiffTree != null)
 			{
-				addlen = CodecFormat.Ifd.GetSize(tiffTree);
+				addlen = TiffFormat.Ifd.GetSize(tiffTree);
 				if (exifTree != null)
 				{
 				   	SetOffsetValue(tiffTree,34665,offset+addlen);
-				   	addlen +=CodecFormat.Ifd.GetSize(exifTree);
+				   	addlen +=TiffFormat.Ifd.GetSize(exifTree);
 					if (interopTree != null)
 					{
 						SetOffsetValue(exifTree,40965,offset+addlen);
-						addlen +=CodecFormat.Ifd.GetSize(interopTree);
+						addlen +=TiffFormat.Ifd.GetSize(interopTree);
 					}
 				}
 				if (gpsTree!= null)
 				{
 				   	SetOffsetValue(tiffTree,34853,offset+addlen);
-				   	addlen +=CodecFormat.Ifd.GetSize(gpsTree);
+				   	addlen +=TiffFormat.Ifd.GetSize(gpsTree);
 				}
 			}
 			return addlen;
@@ -226,7 +226,7 @@ namespace App.Core
 			// Strips remaining nested trees so that GetSize counts only this directory's own
 			// entries.
 			UpdateTiffExifTag(tiffTree);
-			addlen = CodecFormat.Ifd.GetSize(tiffTree);
+			addlen = TiffFormat.Ifd.GetSize(tiffTree);
 			offset = offset + addlen;
 			if (exifTree!= null)
 			{
@@ -235,13 +235,13 @@ namespace App.Core
 				SetMySingleValue(tiffTree,34665,offset);
 				interopTree = ReplaceSubTree(exifTree, 1102, ImGearMetadataFormats.EXIF, 40965);
 				UpdateTiffExifTag(exifTree);
-				addlen = CodecFormat.Ifd.GetSize(exifTree);
+				addlen = TiffFormat.Ifd.GetSize(exifTree);
 				offset = offset + addlen;
 				if (interopTree!= null)
 				{
 					SetMySingleValue(exifTree,40965,offset);
 					UpdateTiffExifTag(interopTree);
-					addlen = CodecFormat.Ifd.GetSize(interopTree);
+					addlen = TiffFormat.Ifd.GetSize(interopTree);
 					offset = offset + addlen;
 				}
 			}
@@ -249,7 +249,7 @@ namespace App.Core
 			{
 				SetMySingleValue(tiffTree,34853,offset);
 				UpdateTiffExifTag(gpsTree);
-				addlen = CodecFormat.Ifd.GetSize(gpsTree);
+				addlen = TiffFormat.Ifd.GetSize(gpsTree);
 				offset = offset + addlen;
 			}
 		}
@@ -324,13 +324,13 @@ namespace App.Core
 			int position = offset + baseOffset;
 			if (Stream.Seek(position, Palettes.Compression.Begin) == position)
 			{
-				CodecFormat.Ifd ifd = new CodecFormat.Ifd(baseOffset, format);
+				TiffFormat.Ifd ifd = new TiffFormat.Ifd(baseOffset, format);
 				ifd.Read(Stream);
 				// Only the first directory read with a maker note entry sets makerNoteOffset. It
 				// is kept for decoding the maker note later.
 				if (makerNoteOffset == 0)
 				{
-					CodecFormat.IfdEntry entry = ifd.GetEntry((ushort)37500);
+					TiffFormat.IfdEntry entry = ifd.GetEntry((ushort)37500);
 					makerNoteOffset = entry.ValueOrOffset;
 				}
 				tree = ifd.ToMetadataTree(Stream);
@@ -358,7 +358,7 @@ namespace App.Core
 
 		private static void SaveFixUpTree(ImGearMetadataTree tree, BinaryStream Stream, int offset, int width)
 		{
-			CodecFormat.Ifd.Serialize(tree, Stream, offset, width);
+			TiffFormat.Ifd.Serialize(tree, Stream, offset, width);
 		}
 
 		private static void SetMySingleValue(ImGearMetadataTree tree, int tag, int offset)
@@ -412,10 +412,10 @@ namespace App.Core
 		public static void WriteTiffTags(ImGearMetadataTree hmeta, ImGearPage page, ImGearCompressions cmp, ConversionContext context)
 		{
 			ImGearResolution rs = (ImGearResolution)page.DIB.ImageResolution;
-			CodecFormat.UpdateResolution(ref rs);
+			TiffFormat.UpdateResolution(ref rs);
 			// Maps resolution units onto the TIFF unit code stored in tag 296. Any unit other than
 			// centimetres or inches maps to Raw.
-			CodecFormat.SampleKind unitKind = (rs.Units==ImGearResolutionUnits.CENTIMETERS)?CodecFormat.SampleKind.Planar:((rs.Units==ImGearResolutionUnits.INCHES)?CodecFormat.SampleKind.Packed:CodecFormat.SampleKind.Raw);
+			TiffFormat.SampleKind unitKind = (rs.Units==ImGearResolutionUnits.CENTIMETERS)?TiffFormat.SampleKind.Planar:((rs.Units==ImGearResolutionUnits.INCHES)?TiffFormat.SampleKind.Packed:TiffFormat.SampleKind.Raw);
 			ImGearRationalInt xResolution = new ImGearRationalInt(rs.XNumerator,rs.XDenominator);
 			ImGearRationalInt yResolution = new ImGearRationalInt(rs.YNumerator,rs.YDenominator);
 
@@ -684,26 +684,26 @@ namespace App.Core
 
 			public void OpenFromTree(BinaryStream Stream, ImGearMetadataTree tree, int ofs)
 			{
-				CodecFormat filter = (CodecFormat)ImGearFileFormats.Filters.Get(ImGearFormats.TIF);
+				TiffFormat filter = (TiffFormat)ImGearFileFormats.Filters.Get(ImGearFormats.TIF);
 				this.data = filter.CreatePageFromMetadata(Stream, tree, ofs);
 			}
 
 			public void OpenFromStream(BinaryStream Stream)
 			{
-				CodecFormat filter = (CodecFormat)ImGearFileFormats.Filters.Get(ImGearFormats.TIF);
+				TiffFormat filter = (TiffFormat)ImGearFileFormats.Filters.Get(ImGearFormats.TIF);
 
 				this.data = filter.CreatePageFromOptions(Stream, filter.CreateLoadState(), new ImGearLoadOptions());
 			}
 
 			public ImGearRasterPage GetMetadata()
 			{
-				CodecFormat filter = (CodecFormat)ImGearFileFormats.Filters.Get(ImGearFormats.TIF);
+				TiffFormat filter = (TiffFormat)ImGearFileFormats.Filters.Get(ImGearFormats.TIF);
 				return ((RasterCodecBase)filter).CreatePage(this.data);
 			}
 
 			public void WritePage(ImGearRasterPage raspag, BinaryStream Stream)
 			{
-				CodecFormat filter = (CodecFormat)ImGearFileFormats.Filters.Get(ImGearFormats.TIF);
+				TiffFormat filter = (TiffFormat)ImGearFileFormats.Filters.Get(ImGearFormats.TIF);
 				filter.ApplyHeader(raspag, Stream, this.data);
 			}
 

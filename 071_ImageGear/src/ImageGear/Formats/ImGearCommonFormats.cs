@@ -112,7 +112,7 @@ namespace ImageGear.Formats
 			// Add order is detection order; reordering changes which handler claims an ambiguous
 			// stream.
 			filters.Add(new RawFormatHandler());
-			filters.Add(new CodecFormat());
+			filters.Add(new TiffFormat());
 			filters.Add(new JpegFormat());
 			filters.Add(new PngFormat());
 			filters.Add(new GifFormat());

@@ -8,7 +8,7 @@ using ImageGear.Formats;
 using App.ByteConversion;
 namespace PngCodec
 {
-	internal partial class CodecFormat : RasterCodecBase
+	internal partial class TiffFormat : RasterCodecBase
 	{
 		public partial class FormatOptions : LoadParameters
 		{

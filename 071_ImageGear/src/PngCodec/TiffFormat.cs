@@ -16,7 +16,7 @@ using Resources;
 
 namespace PngCodec
 {
-	internal partial class CodecFormat : RasterCodecBase
+	internal partial class TiffFormat : RasterCodecBase
 	{
 		/// <summary>
 		/// Byte-order mark for little-endian files. ReadDirectory maps it to DrawMode.DrawNone.
@@ -37,7 +37,7 @@ namespace PngCodec
 		/// Builds the entry-type table and two sorted copies of it, so lookups by kind and by data
 		/// type can use binary search.
 		/// </summary>
-		static CodecFormat()
+		static TiffFormat()
 		{
 			TagTable = new DataTypeInfo[] {
 				new DataTypeInfo(EntryTypeCode.Small, ImGearNativeDataTypes.UINT8, 1),
@@ -690,7 +690,7 @@ namespace PngCodec
 		/// The constructor runs InitializeControlParameters before CreateLoadState can be called.
 		/// CreateLoadState looks up every one of those parameters by name.
 		/// </summary>
-		public CodecFormat() : base()
+		public TiffFormat() : base()
 		{
 			this.InitializeInfo();
 			this.InitializeControlParameters();

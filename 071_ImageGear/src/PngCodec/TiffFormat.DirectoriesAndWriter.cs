@@ -16,7 +16,7 @@ using Resources;
 
 namespace PngCodec
 {
-    internal partial class CodecFormat : RasterCodecBase
+    internal partial class TiffFormat : RasterCodecBase
     {
         private const ImGearColorSpaceIDs GrayExtendedSpace = (ImGearColorSpaceIDs)1026;
 
@@ -822,13 +822,13 @@ namespace PngCodec
                                 int[] array3;
                                 if (imGearMetadataLeaf.Data is Array)
                                 {
-                                    array3 = CodecFormat.ToIntArray(imGearMetadataLeaf.Data, null);
+                                    array3 = TiffFormat.ToIntArray(imGearMetadataLeaf.Data, null);
                                 }
                                 else
                                 {
                                     array3 = new int[]
                                     {
-                                        CodecFormat.ReadInt(imGearMetadataLeaf.Data)
+                                        TiffFormat.ReadInt(imGearMetadataLeaf.Data)
                                     };
                                 }
                                 // flag records whether any sub-IFD parsed with entries; only then
@@ -908,14 +908,14 @@ namespace PngCodec
                 ImGearMetadataLeaf imGearMetadataLeaf = this.GetTagLeaf(ImGearTIFTagIDs.COMPRESSION);
                 if (imGearMetadataLeaf != null)
                 {
-                    this.Compression3 = (ImGearTIFFCompression)((int)CodecFormat.ReadUInt(imGearMetadataLeaf.Data));
+                    this.Compression3 = (ImGearTIFFCompression)((int)TiffFormat.ReadUInt(imGearMetadataLeaf.Data));
                 }
                 imGearMetadataLeaf = this.GetTagLeaf(ImGearTIFTagIDs.JPEG_INTERCHANGE);
                 // An interchange offset is used for JPEG only when it is non-zero; for JPEG_2 it
                 // is taken even when zero.
-                if (imGearMetadataLeaf != null && ((CodecFormat.ReadUInt(imGearMetadataLeaf.Data) > 0u && this.Compression3 == ImGearTIFFCompression.JPEG) || this.Compression3 == ImGearTIFFCompression.JPEG_2))
+                if (imGearMetadataLeaf != null && ((TiffFormat.ReadUInt(imGearMetadataLeaf.Data) > 0u && this.Compression3 == ImGearTIFFCompression.JPEG) || this.Compression3 == ImGearTIFFCompression.JPEG_2))
                 {
-                    this.JpegInterchangeOffset = (int)CodecFormat.ReadUInt(imGearMetadataLeaf.Data);
+                    this.JpegInterchangeOffset = (int)TiffFormat.ReadUInt(imGearMetadataLeaf.Data);
                     result = true;
                 }
                 return result;
@@ -996,7 +996,7 @@ namespace PngCodec
                 ImGearMetadataLeaf imGearMetadataLeaf = this.GetTagLeaf(ImGearTIFTagIDs.STRIP_OFFSETS);
                 if (imGearMetadataLeaf != null && imGearMetadataLeaf.Data is Array)
                 {
-                    array = CodecFormat.ToIntArray(imGearMetadataLeaf.Data, null);
+                    array = TiffFormat.ToIntArray(imGearMetadataLeaf.Data, null);
                 }
                 // Without a STRIP_OFFSETS array, one strip at defaultOffset is assumed.
                 if (array == null)

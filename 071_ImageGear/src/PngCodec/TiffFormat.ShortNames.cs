@@ -1,7 +1,7 @@
 namespace PngCodec
 {
 	// The short names under which the camera RAW formats (069) call the TIFF codec's tag value helpers.
-	internal partial class CodecFormat
+	internal partial class TiffFormat
 	{
 		public static int WEB(object value) { return ReadInt(value); }
 		public static uint EMB(object value) { return ReadUInt(value); }
@@ -9,7 +9,7 @@ namespace PngCodec
 		public static short[] GMB(object value) { return ToShortArray(value); }
 	}
 
-	internal partial class CodecFormat
+	internal partial class TiffFormat
 	{
 		// A TIFF page's header fields under the short names the camera RAW formats (069) read.
 		public partial class TagWriter
@@ -36,7 +36,7 @@ namespace PngCodec
 	// The TIFF codec under the short names the camera RAW formats (069) call it by, on the short-named stream
 	// VDB: JP DetectFormat, KMB ReadDirectory (an embedded TIFF at an offset), PP CreateLoadState,
 	// RP ReadHeaderWithState, UP CreatePage, TP ApplyHeader; FCC the header reader, JCC one directory.
-	internal partial class CodecFormat
+	internal partial class TiffFormat
 	{
 		public bool JP(A.VDB stream, ref A.CY detection)
 		{

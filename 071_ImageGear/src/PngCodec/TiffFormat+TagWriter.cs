@@ -2,7 +2,7 @@ using System;
 
 namespace PngCodec
 {
-	internal partial class CodecFormat : ColorTransforms.RasterCodecBase
+	internal partial class TiffFormat : ColorTransforms.RasterCodecBase
 	{
 		public partial class TagWriter : App.Core.ImageDataBase
 		{
@@ -16,9 +16,9 @@ namespace PngCodec
 						ImageGear.Core.ImGearMetadataLeaf leaf = this.FindTag(ImageGear.Formats.ImGearTIFTagIDs.STRIP_OFFSETS);
 						if (leaf != null)
 						{
-							int[] offsets = CodecFormat.ToIntArray(leaf.Data, null);
+							int[] offsets = TiffFormat.ToIntArray(leaf.Data, null);
 							stream.ByteOrder(App.ByteConversion.DrawMode.DrawAlt);
-							if (this.FindTag(ImageGear.Formats.ImGearTIFTagIDs.JPEG_Q_TABLES) == null && this.FindTag(ImageGear.Formats.ImGearTIFTagIDs.JPEG_AC_TABLES) == null && this.FindTag(ImageGear.Formats.ImGearTIFTagIDs.JPEG_DC_TABLES) == null && CodecFormat.IsJpegStream(stream, offsets[0]))
+							if (this.FindTag(ImageGear.Formats.ImGearTIFTagIDs.JPEG_Q_TABLES) == null && this.FindTag(ImageGear.Formats.ImGearTIFTagIDs.JPEG_AC_TABLES) == null && this.FindTag(ImageGear.Formats.ImGearTIFTagIDs.JPEG_DC_TABLES) == null && TiffFormat.IsJpegStream(stream, offsets[0]))
 							{
 								this.Compression3 = ImageGear.Formats.TIF.ImGearTIFFCompression.JPEG_2;
 							}
@@ -28,13 +28,13 @@ namespace PngCodec
 				}
 			}
 
-			public void LoadTags(Palettes.BinaryStream stream, CodecFormat.FormatOptions options)
+			public void LoadTags(Palettes.BinaryStream stream, TiffFormat.FormatOptions options)
 			{
 				if (this.ReadJpegInterchange())
 				{
 					this.ReadJpegHeader(stream, 0);
 					this.StripOffsets = this.GetStripOffsets(this.JpegInterchangeOffset);
-					this.Resolution = CodecFormat.GetResolution(base.GetMetadata());
+					this.Resolution = TiffFormat.GetResolution(base.GetMetadata());
 				}
 				else
 				{
@@ -49,7 +49,7 @@ namespace PngCodec
 				}
 			}
 
-			public void LoadPage(Palettes.BinaryStream stream, CodecFormat.FormatOptions options, ImageGear.Formats.ImGearLoadOptions loadOptions)
+			public void LoadPage(Palettes.BinaryStream stream, TiffFormat.FormatOptions options, ImageGear.Formats.ImGearLoadOptions loadOptions)
 			{
 				this.ReadDirectory(stream, options, loadOptions);
 				this.LoadTags(stream, options);
@@ -68,7 +68,7 @@ namespace PngCodec
 				}
 			}
 
-			public void ParseCompressionAndLayout(CodecFormat.FormatOptions options, Palettes.BinaryStream stream)
+			public void ParseCompressionAndLayout(TiffFormat.FormatOptions options, Palettes.BinaryStream stream)
 			{
 				ImageGear.Core.ImGearMetadataLeaf leaf = this.FindTag(ImageGear.Formats.ImGearTIFTagIDs.COMPRESSION);
 				if (leaf == null)
@@ -114,7 +114,7 @@ namespace PngCodec
 				}
 				else
 				{
-					this.Compression3 = (ImageGear.Formats.TIF.ImGearTIFFCompression)CodecFormat.ReadUInt(leaf.Data);
+					this.Compression3 = (ImageGear.Formats.TIF.ImGearTIFFCompression)TiffFormat.ReadUInt(leaf.Data);
 				}
 				if (this.Compression3 == ImageGear.Formats.TIF.ImGearTIFFCompression.JPEG)
 				{
@@ -124,35 +124,35 @@ namespace PngCodec
 				leaf = this.FindTag(ImageGear.Formats.ImGearTIFTagIDs.T4_OPTIONS);
 				if (leaf != null)
 				{
-					t4Options = CodecFormat.ReadInt(leaf.Data);
+					t4Options = TiffFormat.ReadInt(leaf.Data);
 				}
 				switch (this.Compression3)
 				{
 				case ImageGear.Formats.TIF.ImGearTIFFCompression.CCITT_1D:
-					this.CompressionGroup = CodecFormat.TileMode.Tile16;
+					this.CompressionGroup = TiffFormat.TileMode.Tile16;
 					break;
 				case ImageGear.Formats.TIF.ImGearTIFFCompression.GROUP_3:
 					switch (t4Options)
 					{
 					case 0:
-						this.CompressionGroup = CodecFormat.TileMode.Tile32;
+						this.CompressionGroup = TiffFormat.TileMode.Tile32;
 						break;
 					case 1:
-						this.CompressionGroup = CodecFormat.TileMode.Tile128;
+						this.CompressionGroup = TiffFormat.TileMode.Tile128;
 						break;
 					case 4:
-						this.CompressionGroup = CodecFormat.TileMode.Tile64;
+						this.CompressionGroup = TiffFormat.TileMode.Tile64;
 						break;
 					case 5:
-						this.CompressionGroup = CodecFormat.TileMode.Tile256;
+						this.CompressionGroup = TiffFormat.TileMode.Tile256;
 						break;
 					default:
-						this.CompressionGroup = CodecFormat.TileMode.Tile32;
+						this.CompressionGroup = TiffFormat.TileMode.Tile32;
 						break;
 					}
 					break;
 				case ImageGear.Formats.TIF.ImGearTIFFCompression.GROUP_4:
-					this.CompressionGroup = CodecFormat.TileMode.Tile512;
+					this.CompressionGroup = TiffFormat.TileMode.Tile512;
 					break;
 				}
 				this.ImageWidth = 0;
@@ -160,12 +160,12 @@ namespace PngCodec
 				leaf = this.FindTag(ImageGear.Formats.ImGearTIFTagIDs.IMAGE_WIDTH);
 				if (leaf != null)
 				{
-					this.ImageWidth = (int)CodecFormat.ReadUInt(leaf.Data);
+					this.ImageWidth = (int)TiffFormat.ReadUInt(leaf.Data);
 				}
 				leaf = this.FindTag(ImageGear.Formats.ImGearTIFTagIDs.IMAGE_HEIGHT);
 				if (leaf != null)
 				{
-					this.ImageHeight = (int)CodecFormat.ReadUInt(leaf.Data);
+					this.ImageHeight = (int)TiffFormat.ReadUInt(leaf.Data);
 				}
 				if (this.ImageWidth == 0 || this.ImageHeight == 0)
 				{
@@ -181,9 +181,9 @@ namespace PngCodec
 				{
 					this.IsTiled = true;
 					leaf = this.FindTag(ImageGear.Formats.ImGearTIFTagIDs.TILE_WIDTH);
-					this.TileWidth = (int)CodecFormat.ReadUInt(leaf.Data);
+					this.TileWidth = (int)TiffFormat.ReadUInt(leaf.Data);
 					leaf = this.FindTag(ImageGear.Formats.ImGearTIFTagIDs.TILE_HEIGHT);
-					this.TileHeight = (int)CodecFormat.ReadUInt(leaf.Data);
+					this.TileHeight = (int)TiffFormat.ReadUInt(leaf.Data);
 					if (this.TileWidth == 0 || this.TileHeight == 0)
 					{
 						ImageGear.Core.ImGearException.ThrowError(ImageGear.Core.ImGearErrorCodes.INVALID_IMAGE_TILE_DIMENSIONS, Resources.ResourceStrings.InvalidImageDimensions(), this.ImageWidth, this.ImageHeight);
@@ -192,7 +192,7 @@ namespace PngCodec
 				leaf = this.FindTag(ImageGear.Formats.ImGearTIFTagIDs.SAMPLES_PER_PIXEL);
 				if (leaf != null)
 				{
-					this.SamplesPerPixel = CodecFormat.ReadInt(leaf.Data);
+					this.SamplesPerPixel = TiffFormat.ReadInt(leaf.Data);
 				}
 				if (this.SamplesPerPixel == 0)
 				{
@@ -205,7 +205,7 @@ namespace PngCodec
 				leaf = this.FindTag(ImageGear.Formats.ImGearTIFTagIDs.BITS_PER_SAMPLE);
 				if (leaf != null)
 				{
-					this.BitsPerSample = CodecFormat.ToIntArray(leaf.Data, null);
+					this.BitsPerSample = TiffFormat.ToIntArray(leaf.Data, null);
 				}
 				if (this.BitsPerSample == null)
 				{
@@ -249,20 +249,20 @@ namespace PngCodec
 					leaf = this.FindTag(ImageGear.Formats.ImGearTIFTagIDs.PREDICTOR);
 					if (leaf != null)
 					{
-						if (CodecFormat.ReadInt(leaf.Data) == 2)
+						if (TiffFormat.ReadInt(leaf.Data) == 2)
 						{
-							this.PredictorMode = CodecFormat.Alignment.Center;
+							this.PredictorMode = TiffFormat.Alignment.Center;
 						}
 						else
 						{
-							this.PredictorMode = CodecFormat.Alignment.Start;
+							this.PredictorMode = TiffFormat.Alignment.Start;
 						}
 					}
 				}
 				leaf = this.FindTag(ImageGear.Formats.ImGearTIFTagIDs.PHOTO_INTERP);
 				if (leaf != null)
 				{
-					this.PhotoInterpretation = (ImageGear.Formats.TIF.ImGearPhotoInterpretations)(short)CodecFormat.ReadInt(leaf.Data);
+					this.PhotoInterpretation = (ImageGear.Formats.TIF.ImGearPhotoInterpretations)(short)TiffFormat.ReadInt(leaf.Data);
 				}
 				if (!Enum.IsDefined(typeof(ImageGear.Formats.TIF.ImGearPhotoInterpretations), this.PhotoInterpretation))
 				{
@@ -336,7 +336,7 @@ namespace PngCodec
 					leaf = this.FindTag(ImageGear.Formats.ImGearTIFTagIDs.EXTRA_SAMPLES);
 					if (leaf != null)
 					{
-						short[] extraSamples = CodecFormat.ToShortArray(leaf.Data);
+						short[] extraSamples = TiffFormat.ToShortArray(leaf.Data);
 						Array.Copy(extraSamples, 0, this.ExtraSamples, 0, Math.Min(extraSampleCount, extraSamples.Length));
 					}
 				}
@@ -363,38 +363,38 @@ namespace PngCodec
 						}
 					}
 				}
-				this.FillOrder = CodecFormat.ChannelLayout.Interleaved;
+				this.FillOrder = TiffFormat.ChannelLayout.Interleaved;
 				leaf = this.FindTag(ImageGear.Formats.ImGearTIFTagIDs.FILL_ORDER);
 				if (leaf != null && leaf.Data != null)
 				{
 					if (leaf.Data is ushort)
 					{
-						this.FillOrder = (CodecFormat.ChannelLayout)((ushort)leaf.Data);
+						this.FillOrder = (TiffFormat.ChannelLayout)((ushort)leaf.Data);
 					}
 					else
 					{
 						if (leaf.Data is short)
 						{
-							this.FillOrder = (CodecFormat.ChannelLayout)((ushort)((short)leaf.Data));
+							this.FillOrder = (TiffFormat.ChannelLayout)((ushort)((short)leaf.Data));
 						}
 					}
 				}
-				if (this.FillOrder != CodecFormat.ChannelLayout.Interleaved && this.FillOrder != CodecFormat.ChannelLayout.Separated)
+				if (this.FillOrder != TiffFormat.ChannelLayout.Interleaved && this.FillOrder != TiffFormat.ChannelLayout.Separated)
 				{
 					if (this.Compression3 == ImageGear.Formats.TIF.ImGearTIFFCompression.GROUP_3)
 					{
-						this.FillOrder = CodecFormat.ChannelLayout.Separated;
+						this.FillOrder = TiffFormat.ChannelLayout.Separated;
 					}
 					else
 					{
-						this.FillOrder = CodecFormat.ChannelLayout.Interleaved;
+						this.FillOrder = TiffFormat.ChannelLayout.Interleaved;
 					}
 				}
-				this.PlanarConfig = CodecFormat.PlanarConfigMode.Reverse;
+				this.PlanarConfig = TiffFormat.PlanarConfigMode.Reverse;
 				leaf = this.FindTag(ImageGear.Formats.ImGearTIFTagIDs.PLANAR_CONFIG);
 				if (this.SamplesPerPixel > 1 && leaf != null)
 				{
-					this.PlanarConfig = (CodecFormat.PlanarConfigMode)((ushort)CodecFormat.ReadInt(leaf.Data));
+					this.PlanarConfig = (TiffFormat.PlanarConfigMode)((ushort)TiffFormat.ReadInt(leaf.Data));
 				}
 				if (this.BitsPerSample[0] <= 8)
 				{
@@ -502,11 +502,11 @@ namespace PngCodec
 						break;
 					}
 				}
-				this.Resolution = CodecFormat.GetResolution(base.GetMetadata());
+				this.Resolution = TiffFormat.GetResolution(base.GetMetadata());
 				leaf = this.FindTag(ImageGear.Formats.ImGearTIFTagIDs.JPEG_INTERCHANGE);
 				if (leaf != null)
 				{
-					this.JpegInterchangeOffset = CodecFormat.ReadInt(leaf.Data);
+					this.JpegInterchangeOffset = TiffFormat.ReadInt(leaf.Data);
 				}
 				leaf = this.FindTag(ImageGear.Formats.ImGearTIFTagIDs.TILE_OFFSETS);
 				if (leaf == null)
@@ -515,7 +515,7 @@ namespace PngCodec
 				}
 				if (leaf != null)
 				{
-					this.StripOffsets = CodecFormat.ToIntArray(leaf.Data, leaf.NativeType);
+					this.StripOffsets = TiffFormat.ToIntArray(leaf.Data, leaf.NativeType);
 				}
 				else
 				{
@@ -533,7 +533,7 @@ namespace PngCodec
 				if (this.StripOffsets.Length == 1 && leaf != null)
 				{
 					this.StripByteCounts = new int[1];
-					this.StripByteCounts[0] = CodecFormat.ReadInt(leaf.Data);
+					this.StripByteCounts[0] = TiffFormat.ReadInt(leaf.Data);
 				}
 				else
 				{
@@ -544,7 +544,7 @@ namespace PngCodec
 					}
 					if (leaf != null)
 					{
-						this.StripByteCounts = CodecFormat.ToIntArray(leaf.Data, null);
+						this.StripByteCounts = TiffFormat.ToIntArray(leaf.Data, null);
 						if (this.StripByteCounts.GetLength(0) != this.StripOffsets.GetLength(0))
 						{
 							this.StripByteCounts = null;
@@ -556,7 +556,7 @@ namespace PngCodec
 					leaf = this.FindTag(ImageGear.Formats.ImGearTIFTagIDs.ROWS_PER_STRIP);
 					if (leaf != null)
 					{
-						this.RowsPerStrip = CodecFormat.ReadInt(leaf.Data);
+						this.RowsPerStrip = TiffFormat.ReadInt(leaf.Data);
 						if (this.RowsPerStrip == 0)
 						{
 							this.RowsPerStrip = 1;
@@ -576,7 +576,7 @@ namespace PngCodec
 				leaf = this.FindTag(ImageGear.Formats.ImGearTIFTagIDs.ORIENTATION);
 				if (leaf != null)
 				{
-					this.Orientation = (ImageGear.Core.ImGearOrientationModes)((int)CodecFormat.ReadUInt(leaf.Data));
+					this.Orientation = (ImageGear.Core.ImGearOrientationModes)((int)TiffFormat.ReadUInt(leaf.Data));
 				}
 				leaf = this.FindTag(ImageGear.Formats.ImGearTIFTagIDs.SOFTWARE);
 				if (leaf != null && leaf.Data is string)
@@ -587,9 +587,9 @@ namespace PngCodec
 						this.IsKnownSoftware = true;
 					}
 				}
-				if (this.PlanarConfig == CodecFormat.PlanarConfigMode.Forward && this.SamplesPerPixel > 1 && this.StripOffsets.GetLength(0) == 1)
+				if (this.PlanarConfig == TiffFormat.PlanarConfigMode.Forward && this.SamplesPerPixel > 1 && this.StripOffsets.GetLength(0) == 1)
 				{
-					this.PlanarConfig = CodecFormat.PlanarConfigMode.Reverse;
+					this.PlanarConfig = TiffFormat.PlanarConfigMode.Reverse;
 				}
 			}
 
@@ -665,11 +665,11 @@ namespace PngCodec
 						{
 							if (leaf.Data is Array)
 							{
-								stripOffset = CodecFormat.ToIntArray(leaf.Data, null)[0];
+								stripOffset = TiffFormat.ToIntArray(leaf.Data, null)[0];
 							}
 							else
 							{
-								stripOffset = CodecFormat.ReadInt(leaf.Data);
+								stripOffset = TiffFormat.ReadInt(leaf.Data);
 							}
 							stream.Seek((long)stripOffset, Palettes.Compression.Begin);
 							frame = codec.ReadFrame(stream, jpegOptions);
@@ -722,7 +722,7 @@ namespace PngCodec
 				}
 			}
 
-			public ImageGear.Formats.TIF.ImGearTIFFCompression MapCompression(ImageGear.Formats.ImGearCompressions compression, CodecFormat.FormatOptions options)
+			public ImageGear.Formats.TIF.ImGearTIFFCompression MapCompression(ImageGear.Formats.ImGearCompressions compression, TiffFormat.FormatOptions options)
 			{
 				ImageGear.Formats.TIF.ImGearTIFFCompression result = ImageGear.Formats.TIF.ImGearTIFFCompression.Uncompressed;
 				switch (compression)
@@ -767,7 +767,7 @@ namespace PngCodec
 				return result;
 			}
 
-			public static ImageGear.Formats.TIF.ImGearPhotoInterpretations GetPhotoInterpretation(App.Core.ConversionContext context, CodecFormat.FormatOptions options, ImageGear.Formats.ImGearCompressions compression, ref bool invert)
+			public static ImageGear.Formats.TIF.ImGearPhotoInterpretations GetPhotoInterpretation(App.Core.ConversionContext context, TiffFormat.FormatOptions options, ImageGear.Formats.ImGearCompressions compression, ref bool invert)
 			{
 				ImageGear.Formats.TIF.ImGearPhotoInterpretations result = ImageGear.Formats.TIF.ImGearPhotoInterpretations.WHITEZERO;
 				ImageGear.Core.ImGearRGBQuad[] palette = context.Profile.Palette;
@@ -825,12 +825,12 @@ namespace PngCodec
 				return result;
 			}
 
-			public static CodecFormat.PlanarConfigMode GetPlanarConfig(int samplesPerPixel, ImageGear.Formats.TIF.ImGearTIFFCompression compression, CodecFormat.FormatOptions options)
+			public static TiffFormat.PlanarConfigMode GetPlanarConfig(int samplesPerPixel, ImageGear.Formats.TIF.ImGearTIFFCompression compression, TiffFormat.FormatOptions options)
 			{
-				CodecFormat.PlanarConfigMode result = CodecFormat.PlanarConfigMode.Reverse;
+				TiffFormat.PlanarConfigMode result = TiffFormat.PlanarConfigMode.Reverse;
 				if (samplesPerPixel > 1 && compression != ImageGear.Formats.TIF.ImGearTIFFCompression.JPEG && options.IncludeIcc)
 				{
-					result = CodecFormat.PlanarConfigMode.Forward;
+					result = TiffFormat.PlanarConfigMode.Forward;
 				}
 				return result;
 			}

@@ -11,7 +11,7 @@ using Resources;
 
 namespace PngCodec
 {
-    internal partial class CodecFormat : RasterCodecBase
+    internal partial class TiffFormat : RasterCodecBase
     {
         internal static bool IsJpegStream(BinaryStream stream, int offset)
         {

@@ -15,7 +15,7 @@ namespace PngCodec
 
 #nullable enable
 
-internal partial class CodecFormat : RasterCodecBase
+internal partial class TiffFormat : RasterCodecBase
 {
   /// <summary>
   /// Reads the unit and the X and Y resolution tags. An unrecognised unit value falls back to
@@ -24,20 +24,20 @@ internal partial class CodecFormat : RasterCodecBase
   public static ImGearResolution BuildResolution(ImGearMetadataTree tree, ImGearResolutionUnits defaultUnits)
   {
     ImGearResolution imGearResolution = new ImGearResolution(ImGearResolutionUnits.NO_ABS);
-    CodecFormat.SampleKind unitKind = default(CodecFormat.SampleKind);
+    TiffFormat.SampleKind unitKind = default(TiffFormat.SampleKind);
     ImGearMetadataLeaf imGearMetadataLeaf = FindTagLeaf(tree, ImGearTIFTagIDs.RES_UNIT);
     if (imGearMetadataLeaf != null)
     {
       if (imGearMetadataLeaf.Data is short)
       {
-        unitKind = (CodecFormat.SampleKind) (ushort) (short) imGearMetadataLeaf.Data;
+        unitKind = (TiffFormat.SampleKind) (ushort) (short) imGearMetadataLeaf.Data;
       }
       else
       {
         int[] numArray;
         if (imGearMetadataLeaf.Data is int)
         {
-          unitKind = (CodecFormat.SampleKind) (ushort) (short) (int) imGearMetadataLeaf.Data;
+          unitKind = (TiffFormat.SampleKind) (ushort) (short) (int) imGearMetadataLeaf.Data;
         }
         else
         {
@@ -45,12 +45,12 @@ internal partial class CodecFormat : RasterCodecBase
           if (imGearMetadataLeaf.Data is Array && (numArray = ToIntArray(imGearMetadataLeaf.Data, (object) null)) != null)
           {
             if (numArray.Length != 0)
-              unitKind = (CodecFormat.SampleKind) (ushort) (short) numArray[0];
+              unitKind = (TiffFormat.SampleKind) (ushort) (short) numArray[0];
           }
         }
       }
     }
-    imGearResolution.Units = unitKind != CodecFormat.SampleKind.Planar ? (unitKind != CodecFormat.SampleKind.Packed ? (unitKind != CodecFormat.SampleKind.Raw ? defaultUnits : ImGearResolutionUnits.NO_ABS) : ImGearResolutionUnits.INCHES) : ImGearResolutionUnits.CENTIMETERS;
+    imGearResolution.Units = unitKind != TiffFormat.SampleKind.Planar ? (unitKind != TiffFormat.SampleKind.Packed ? (unitKind != TiffFormat.SampleKind.Raw ? defaultUnits : ImGearResolutionUnits.NO_ABS) : ImGearResolutionUnits.INCHES) : ImGearResolutionUnits.CENTIMETERS;
     imGearResolution.XNumerator = imGearResolution.YNumerator = 0;
     imGearResolution.XDenominator = imGearResolution.YDenominator = 1;
     imGearMetadataLeaf = FindTagLeaf(tree, ImGearTIFTagIDs.X_RES);
@@ -117,12 +117,12 @@ internal partial class CodecFormat : RasterCodecBase
 
   private static bool IsPointerTag(ImGearTIFTagIDs tagId)
   {
-    return Array.BinarySearch<ImGearTIFTagIDs>(CodecFormat.KnownTags, tagId) >= 0;
+    return Array.BinarySearch<ImGearTIFTagIDs>(TiffFormat.KnownTags, tagId) >= 0;
   }
 
   private static bool IsMetadataTag(ImGearTIFTagIDs tagId)
   {
-    return Array.BinarySearch<ImGearTIFTagIDs>(CodecFormat.ExcludedTags, tagId) >= 0;
+    return Array.BinarySearch<ImGearTIFTagIDs>(TiffFormat.ExcludedTags, tagId) >= 0;
   }
 
   /// <summary>
@@ -142,14 +142,14 @@ internal partial class CodecFormat : RasterCodecBase
   /// are held inline in the entry, so they carry over as they are. Larger values are copied out of
   /// line and the entry is rebased to point at the new copy.
   /// </summary>
-  private CodecFormat.IfdEntry WriteOffsetEntry(
+  private TiffFormat.IfdEntry WriteOffsetEntry(
     long sourceBase,
     long targetBase,
-    CodecFormat.IfdEntry entry,
+    TiffFormat.IfdEntry entry,
     BinaryStream source,
     BinaryStream target)
   {
-    CodecFormat.IfdEntry result = new CodecFormat.IfdEntry();
+    TiffFormat.IfdEntry result = new TiffFormat.IfdEntry();
     result.Tag2 = entry.Tag2;
     result.Type = entry.Type;
     result.Count = entry.Count;
@@ -164,7 +164,7 @@ internal partial class CodecFormat : RasterCodecBase
       // Rejects a negative size or start, and any value that would run past the end of the source,
       // before anything is read. For example, a start of 900 with a size of 200 in a 1000-byte
       // source fails.
-      if (valueSize < 0 || valueStart < 0L || valueStart + (long) valueSize > CodecFormat.GetStreamLength(source))
+      if (valueSize < 0 || valueStart < 0L || valueStart + (long) valueSize > TiffFormat.GetStreamLength(source))
         ImGearException.ThrowError(ImGearErrorCodes.INVALID_HEADER_FOR_FORMAT, Resources.ResourceStrings.InconsistentTagCounts());
       // The offset is stored relative to the target header base, not as an absolute stream
       // position, and it is taken before the bytes are written.
@@ -187,13 +187,13 @@ internal partial class CodecFormat : RasterCodecBase
   /// the terminator is counted in Count. Strings of four bytes or fewer are zero-padded and stored
   /// inline, in the stream's byte order.
   /// </summary>
-  private CodecFormat.IfdEntry BuildAsciiEntry(
+  private TiffFormat.IfdEntry BuildAsciiEntry(
     ImGearTIFTagIDs tagId,
     long baseOffset,
     ImGearMetadataNode node,
     BinaryStream stream)
   {
-    CodecFormat.IfdEntry result = new CodecFormat.IfdEntry();
+    TiffFormat.IfdEntry result = new TiffFormat.IfdEntry();
     result.Tag2 = (ushort) tagId;
     result.Count = 1;
     result.Type = 2;
@@ -232,9 +232,9 @@ internal partial class CodecFormat : RasterCodecBase
   /// Serialises the XMP tree as bytes of type 1. Values of four bytes or fewer go inline. No
   /// padding byte follows the out-of-line data.
   /// </summary>
-  private CodecFormat.IfdEntry BuildXmpEntry(long baseOffset, ImGearMetadataNode node, BinaryStream stream)
+  private TiffFormat.IfdEntry BuildXmpEntry(long baseOffset, ImGearMetadataNode node, BinaryStream stream)
   {
-    CodecFormat.IfdEntry result = new CodecFormat.IfdEntry();
+    TiffFormat.IfdEntry result = new TiffFormat.IfdEntry();
     result.Tag2 = (ushort) 700;
     result.Count = 1;
     result.Type = 1;
@@ -266,9 +266,9 @@ internal partial class CodecFormat : RasterCodecBase
   /// <summary>
   /// Does the same as the XMP entry, but uses the IPTC serialiser under its own tag.
   /// </summary>
-  private CodecFormat.IfdEntry BuildIptcEntry(long baseOffset, ImGearMetadataNode node, BinaryStream stream)
+  private TiffFormat.IfdEntry BuildIptcEntry(long baseOffset, ImGearMetadataNode node, BinaryStream stream)
   {
-    CodecFormat.IfdEntry result = new CodecFormat.IfdEntry();
+    TiffFormat.IfdEntry result = new TiffFormat.IfdEntry();
     result.Tag2 = (ushort) 33723;
     result.Count = 1;
     result.Type = 1;
@@ -301,9 +301,9 @@ internal partial class CodecFormat : RasterCodecBase
   /// Writes the pointer entry, which points at the current position. The cloned header directory
   /// and its EXIF, MPF and interop sub-directories are then serialised there in sequence.
   /// </summary>
-  private CodecFormat.IfdEntry BuildExifPointerEntry(long baseOffset, ImGearMetadataNode node, BinaryStream stream)
+  private TiffFormat.IfdEntry BuildExifPointerEntry(long baseOffset, ImGearMetadataNode node, BinaryStream stream)
   {
-    CodecFormat.IfdEntry result = new CodecFormat.IfdEntry();
+    TiffFormat.IfdEntry result = new TiffFormat.IfdEntry();
     result.Tag2 = (ushort) 34665;
     result.Type = 4;
     result.Count = 1;
@@ -318,27 +318,27 @@ internal partial class CodecFormat : RasterCodecBase
       ImGearMetadataTree headerToSave = TiffMetadataWriter.CloneTree(imGearMetadataTree, ImGearMetadataFormats.EXIF, 20);
       TiffMetadataWriter.AssignSubIfdOffsets(headerToSave, ref num, ref exifIfd, ref mpfIfd, ref interopIfd);
       if (exifIfd != null || interopIfd != null)
-        num = (int) ((long) CodecFormat.Ifd.GetSize(exifIfd) - baseOffset + stream.Position());
+        num = (int) ((long) TiffFormat.Ifd.GetSize(exifIfd) - baseOffset + stream.Position());
       else
         num = 0;
-      CodecFormat.Ifd.Serialize(headerToSave, stream, (int) baseOffset, num);
+      TiffFormat.Ifd.Serialize(headerToSave, stream, (int) baseOffset, num);
       if (exifIfd != null)
       {
         if (mpfIfd != null || interopIfd != null)
-          num += CodecFormat.Ifd.GetSize(exifIfd);
+          num += TiffFormat.Ifd.GetSize(exifIfd);
         else
           num = 0;
-        CodecFormat.Ifd.Serialize(exifIfd, stream, (int) baseOffset, num);
+        TiffFormat.Ifd.Serialize(exifIfd, stream, (int) baseOffset, num);
         if (mpfIfd != null)
         {
           if (interopIfd != null)
-            num += CodecFormat.Ifd.GetSize(mpfIfd);
+            num += TiffFormat.Ifd.GetSize(mpfIfd);
           else
             num = 0;
-          CodecFormat.Ifd.Serialize(mpfIfd, stream, (int) baseOffset, num);
+          TiffFormat.Ifd.Serialize(mpfIfd, stream, (int) baseOffset, num);
         }
         if (interopIfd != null)
-          CodecFormat.Ifd.Serialize(interopIfd, stream, (int) baseOffset, num);
+          TiffFormat.Ifd.Serialize(interopIfd, stream, (int) baseOffset, num);
       }
     }
     return result;
@@ -347,9 +347,9 @@ internal partial class CodecFormat : RasterCodecBase
   /// <summary>
   /// An empty or null resource block leaves Count at 1 and the value at 0.
   /// </summary>
-  private CodecFormat.IfdEntry BuildPhotoshopEntry(long baseOffset, ImGearMetadataNode node, BinaryStream stream)
+  private TiffFormat.IfdEntry BuildPhotoshopEntry(long baseOffset, ImGearMetadataNode node, BinaryStream stream)
   {
-    CodecFormat.IfdEntry result = new CodecFormat.IfdEntry();
+    TiffFormat.IfdEntry result = new TiffFormat.IfdEntry();
     result.Tag2 = (ushort) 34377;
     result.Count = 1;
     result.Type = 1;
@@ -382,17 +382,17 @@ internal partial class CodecFormat : RasterCodecBase
     return result;
   }
 
-  private CodecFormat.IfdEntry WriteTreeEntry(
+  private TiffFormat.IfdEntry WriteTreeEntry(
     long sourceBase,
     long targetBase,
-    CodecFormat.MetadataPair pair,
+    TiffFormat.MetadataPair pair,
     BinaryStream source,
     BinaryStream target)
   {
-    CodecFormat.IfdEntry result;
+    TiffFormat.IfdEntry result;
     // Pointer-type tags are rebuilt from the metadata tree. All other entries are copied from the
     // source.
-    if (CodecFormat.IsPointerTag(pair.Second.Tag))
+    if (TiffFormat.IsPointerTag(pair.Second.Tag))
     {
       switch (pair.Second.Tag)
       {
@@ -422,21 +422,21 @@ internal partial class CodecFormat : RasterCodecBase
   /// <summary>
   /// Copies the directory that an EXIF pointer refers to and points the new entry at the copy.
   /// </summary>
-  private CodecFormat.IfdEntry WriteSubIfdEntry(
+  private TiffFormat.IfdEntry WriteSubIfdEntry(
     long sourceBase,
     long targetBase,
-    CodecFormat.IfdEntry entry,
+    TiffFormat.IfdEntry entry,
     BinaryStream source,
     BinaryStream target)
   {
-    CodecFormat.IfdEntry result = new CodecFormat.IfdEntry();
+    TiffFormat.IfdEntry result = new TiffFormat.IfdEntry();
     result.Tag2 = entry.Tag2;
     result.Type = entry.Type;
     result.Count = entry.Count;
     result.ValueOrOffset = (int) (target.Position() - targetBase);
     long position = source.Position();
     source.Position((long) entry.ValueOrOffset + sourceBase);
-    CodecFormat.Ifd tagList = new CodecFormat.Ifd((int) sourceBase);
+    TiffFormat.Ifd tagList = new TiffFormat.Ifd((int) sourceBase);
     tagList.Read(source);
     this.WriteIfd(targetBase, tagList, source, target, true);
     source.Position(position);
@@ -448,14 +448,14 @@ internal partial class CodecFormat : RasterCodecBase
   /// sits out of line and has room for the rebased offsets. WriteStripOffsets fills the slots in
   /// later.
   /// </summary>
-  private CodecFormat.IfdEntry WritePlaceholderEntry(
+  private TiffFormat.IfdEntry WritePlaceholderEntry(
     long sourceBase,
     long targetBase,
-    CodecFormat.IfdEntry entry,
+    TiffFormat.IfdEntry entry,
     BinaryStream source,
     BinaryStream target)
   {
-    CodecFormat.IfdEntry result = new CodecFormat.IfdEntry();
+    TiffFormat.IfdEntry result = new TiffFormat.IfdEntry();
     result.Tag2 = entry.Tag2;
     result.Type = 4;
     result.Count = entry.Count;
@@ -470,12 +470,12 @@ internal partial class CodecFormat : RasterCodecBase
   /// earlier. This must run after all other entries have been written so the image data follows
   /// their values.
   /// </summary>
-  private CodecFormat.IfdEntry WriteStripOffsets(
+  private TiffFormat.IfdEntry WriteStripOffsets(
     long sourceBase,
     long targetBase,
-    CodecFormat.IfdEntry byteCounts,
-    CodecFormat.IfdEntry offsets,
-    CodecFormat.IfdEntry result,
+    TiffFormat.IfdEntry byteCounts,
+    TiffFormat.IfdEntry offsets,
+    TiffFormat.IfdEntry result,
     BinaryStream source,
     BinaryStream target)
   {
@@ -483,7 +483,7 @@ internal partial class CodecFormat : RasterCodecBase
     if (byteCounts.Count != offsets.Count)
       ImGearException.ThrowError(ImGearErrorCodes.INVALID_HEADER_FOR_FORMAT, Resources.ResourceStrings.InconsistentTagCounts());
     long position = source.Position();
-    long sourceLength = CodecFormat.GetStreamLength(source);
+    long sourceLength = TiffFormat.GetStreamLength(source);
     for (int index = 0; index < offsets.Count; ++index)
     {
       uint byteCount = byteCounts.ReadValue(source, sourceBase, index);
@@ -513,8 +513,8 @@ internal partial class CodecFormat : RasterCodecBase
   /// </summary>
   private void WriteEntries(
     long targetBase,
-    CodecFormat.Ifd ifd,
-    CodecFormat.IfdEntry[] entries,
+    TiffFormat.Ifd ifd,
+    TiffFormat.IfdEntry[] entries,
     BinaryStream source,
     BinaryStream target)
   {
@@ -560,7 +560,7 @@ internal partial class CodecFormat : RasterCodecBase
   /// out-of-line values follow, and then the code seeks back to write the real entries. This order
   /// is needed because the value offsets are only known once the values have been written.
   /// </summary>
-  private void WriteIfd(long targetBase, CodecFormat.Ifd ifd, BinaryStream source, BinaryStream target, bool isLast)
+  private void WriteIfd(long targetBase, TiffFormat.Ifd ifd, BinaryStream source, BinaryStream target, bool isLast)
   {
     target.WriteUInt16((ushort) ifd.Entries.Length);
     long position = target.Position();
@@ -568,11 +568,11 @@ internal partial class CodecFormat : RasterCodecBase
     for (int index = 0; index < ifd.Entries.Length; ++index)
       target.WriteBytes(buffer);
     target.WriteUInt32(0U);
-    CodecFormat.IfdEntry[] entries = new CodecFormat.IfdEntry[ifd.Entries.Length];
+    TiffFormat.IfdEntry[] entries = new TiffFormat.IfdEntry[ifd.Entries.Length];
     this.WriteEntries(targetBase, ifd, entries, source, target);
     long endPosition = target.Position();
     target.Seek(position, Compression.Begin);
-    foreach (CodecFormat.IfdEntry entry in entries)
+    foreach (TiffFormat.IfdEntry entry in entries)
     {
       target.WriteUInt16(entry.Tag2);
       target.WriteInt16(entry.Type);
@@ -591,17 +591,17 @@ internal partial class CodecFormat : RasterCodecBase
   /// output. Known tags that the tree has but the directory lacks are added at the end, with no
   /// source entry.
   /// </summary>
-  private CodecFormat.MetadataPair[] BuildTreeEntries(CodecFormat.Ifd ifd, ImGearMetadataTree tree)
+  private TiffFormat.MetadataPair[] BuildTreeEntries(TiffFormat.Ifd ifd, ImGearMetadataTree tree)
   {
-    List<CodecFormat.MetadataPair> pairList = new List<CodecFormat.MetadataPair>();
+    List<TiffFormat.MetadataPair> pairList = new List<TiffFormat.MetadataPair>();
     for (int index1 = 0; index1 < ifd.Entries.Length; ++index1)
     {
-      if (CodecFormat.IsPointerTag(ifd.Entries[index1].Tag))
+      if (TiffFormat.IsPointerTag(ifd.Entries[index1].Tag))
       {
         ImGearMetadataNode imGearMetadataNode = tree.Children.LookUp((Enum) ifd.Entries[index1].Tag);
         if (imGearMetadataNode != null)
         {
-          CodecFormat.MetadataPair pair = default(CodecFormat.MetadataPair);
+          TiffFormat.MetadataPair pair = default(TiffFormat.MetadataPair);
           pair.First = ifd.Entries[index1];
           pair.Second = ifd.Entries[index1];
           pair.Metadata = imGearMetadataNode;
@@ -610,21 +610,21 @@ internal partial class CodecFormat : RasterCodecBase
       }
       else
       {
-        CodecFormat.MetadataPair pair = default(CodecFormat.MetadataPair);
+        TiffFormat.MetadataPair pair = default(TiffFormat.MetadataPair);
         pair.First = ifd.Entries[index1];
         pair.Second = ifd.Entries[index1];
         pairList.Add(pair);
       }
     }
-    for (int index2 = 0; index2 < CodecFormat.KnownTags.Length; ++index2)
+    for (int index2 = 0; index2 < TiffFormat.KnownTags.Length; ++index2)
     {
-      ImGearMetadataNode imGearMetadataNode = tree.Children.LookUp((Enum) CodecFormat.KnownTags[index2]);
+      ImGearMetadataNode imGearMetadataNode = tree.Children.LookUp((Enum) TiffFormat.KnownTags[index2]);
       if (imGearMetadataNode != null)
       {
         bool flag = false;
         for (int index3 = 0; index3 < ifd.Entries.Length; ++index3)
         {
-          if (ifd.Entries[index3].Tag == CodecFormat.KnownTags[index2])
+          if (ifd.Entries[index3].Tag == TiffFormat.KnownTags[index2])
           {
             flag = true;
             break;
@@ -632,9 +632,9 @@ internal partial class CodecFormat : RasterCodecBase
         }
         if (!flag)
         {
-          CodecFormat.MetadataPair pair = default(CodecFormat.MetadataPair);
-          pair.Second = new CodecFormat.IfdEntry();
-          pair.Second.Tag2 = (ushort) CodecFormat.KnownTags[index2];
+          TiffFormat.MetadataPair pair = default(TiffFormat.MetadataPair);
+          pair.Second = new TiffFormat.IfdEntry();
+          pair.Second.Tag2 = (ushort) TiffFormat.KnownTags[index2];
           pair.Metadata = imGearMetadataNode;
           pairList.Add(pair);
         }
@@ -649,13 +649,13 @@ internal partial class CodecFormat : RasterCodecBase
   /// </summary>
   private void WriteTreeIfd(
     long targetBase,
-    CodecFormat.Ifd ifd,
+    TiffFormat.Ifd ifd,
     BinaryStream source,
     BinaryStream target,
     ImGearMetadataTree tree,
     bool isLast)
   {
-    CodecFormat.MetadataPair[] pairs = this.BuildTreeEntries(ifd, tree);
+    TiffFormat.MetadataPair[] pairs = this.BuildTreeEntries(ifd, tree);
     target.WriteUInt16((ushort) pairs.Length);
     long position = target.Position();
     byte[] buffer = new byte[12];
@@ -693,9 +693,9 @@ internal partial class CodecFormat : RasterCodecBase
       pairs[offsetIndex].Second = this.WriteStripOffsets(ifd.StartOffset, targetBase, pairs[byteCountIndex].First, pairs[offsetIndex].First, pairs[offsetIndex].Second, source, target);
     long endPosition = target.Position();
     target.Seek(position, Compression.Begin);
-    foreach (CodecFormat.MetadataPair pair in pairs)
+    foreach (TiffFormat.MetadataPair pair in pairs)
     {
-      CodecFormat.IfdEntry entry = pair.Second;
+      TiffFormat.IfdEntry entry = pair.Second;
       target.WriteUInt16(entry.Tag2);
       target.WriteInt16(entry.Type);
       target.WriteUInt32((uint) entry.Count);
@@ -715,20 +715,20 @@ internal partial class CodecFormat : RasterCodecBase
     ImGearMetadataTree tree,
     int pageIndex)
   {
-    CodecFormat.TiffDirectoryReader reader = new CodecFormat.TiffDirectoryReader((int) source.Position());
+    TiffFormat.TiffDirectoryReader reader = new TiffFormat.TiffDirectoryReader((int) source.Position());
     reader.ReadHeader(source);
     // The header must carry the identification value 42, or the source is rejected.
     if (reader.GetPageCount() != 42)
       ImGearException.ThrowError(ImGearErrorCodes.INVALID_HEADER_FOR_FORMAT, Resources.ResourceStrings.TifIdentificationFailed());
     uint nextOffset = (uint) source.ReadInt32();
     List<uint> uintList = new List<uint>();
-    List<CodecFormat.Ifd> ifdList = new List<CodecFormat.Ifd>();
-    CodecFormat.Ifd ifd = (CodecFormat.Ifd) null;
+    List<TiffFormat.Ifd> ifdList = new List<TiffFormat.Ifd>();
+    TiffFormat.Ifd ifd = (TiffFormat.Ifd) null;
     uintList.Add(nextOffset);
     do
     {
       source.Seek((long) nextOffset + (long) reader.GetBaseOffset(), Compression.Begin);
-      ifd = new CodecFormat.Ifd(reader.GetBaseOffset());
+      ifd = new TiffFormat.Ifd(reader.GetBaseOffset());
       ifd.Read(source);
       ifdList.Add(ifd);
       // Offsets already visited are kept sorted. A next-directory link that points back to one of
@@ -758,7 +758,7 @@ internal partial class CodecFormat : RasterCodecBase
     {
       // Only directories that hold an image count as pages. The loop stops on the target page and
       // leaves it to be written below with the tree.
-      if (CodecFormat.Ifd.CanEmitImage(ifdList[index1], false, false) && ++pageCounter == pageIndex)
+      if (TiffFormat.Ifd.CanEmitImage(ifdList[index1], false, false) && ++pageCounter == pageIndex)
         break;
       this.WriteIfd(position, ifdList[index1], source, target, index1 == ifdList.Count - 1);
     }
@@ -800,7 +800,7 @@ internal partial class CodecFormat : RasterCodecBase
     ImGearSaveOptions saveOptions,
     LoadParameters options)
   {
-    CodecFormat.FormatOptions formatOptions = (CodecFormat.FormatOptions) options;
+    TiffFormat.FormatOptions formatOptions = (TiffFormat.FormatOptions) options;
     int pageCount = 0;
     int newPageCount = 0;
     int savedPageCount = -1;
@@ -820,7 +820,7 @@ internal partial class CodecFormat : RasterCodecBase
     }
     else
     {
-      new CodecFormat.TiffDirectoryReader(formatOptions.IncludeThumbnail ? DrawMode.DrawAlt : DrawMode.DrawNone).WriteHeader(stream);
+      new TiffFormat.TiffDirectoryReader(formatOptions.IncludeThumbnail ? DrawMode.DrawAlt : DrawMode.DrawNone).WriteHeader(stream);
     }
     if (mode == ImGearSavingModes.APPEND)
       pageIndex = pageCount;
@@ -905,7 +905,7 @@ internal partial class CodecFormat : RasterCodecBase
     ImGearSaveOptions saveOptions)
   {
     ImGearDIB dib = page.DIB;
-    CodecFormat.FormatOptions formatOptions = (CodecFormat.FormatOptions) options;
+    TiffFormat.FormatOptions formatOptions = (TiffFormat.FormatOptions) options;
     ConversionContext context;
     if (compression == ImGearCompressions.JPEG)
     {
@@ -930,7 +930,7 @@ internal partial class CodecFormat : RasterCodecBase
       });
     using (context)
     {
-      CodecFormat.TagWriter tagWriter = new CodecFormat.TagWriter();
+      TiffFormat.TagWriter tagWriter = new TiffFormat.TagWriter();
       tagWriter.Options = formatOptions;
       tagWriter.Configure(page, compression, formatOptions, context);
       tagWriter.GetExtraMetadata();
@@ -1049,7 +1049,7 @@ internal partial class CodecFormat : RasterCodecBase
   /// Metadata is written when the EXIF option is set, or when caching is enabled and the page
   /// already carries EXIF or GPS data.
   /// </summary>
-  private bool ShouldWriteMetadata(CodecFormat.FormatOptions options, ImGearMetadataHead head)
+  private bool ShouldWriteMetadata(TiffFormat.FormatOptions options, ImGearMetadataHead head)
   {
     return options.WriteExifIfd || options.EnableCache && TiffMetadataWriter.HasExifOrGps(head);
   }
@@ -1068,16 +1068,16 @@ internal partial class CodecFormat : RasterCodecBase
   {
     if (tree == null)
       return;
-    CodecFormat.Ifd.Serialize(tree, stream, baseOffset, 0);
+    TiffFormat.Ifd.Serialize(tree, stream, baseOffset, 0);
     if (exifIfd != null)
     {
-      CodecFormat.Ifd.Serialize(exifIfd, stream, baseOffset, 0);
+      TiffFormat.Ifd.Serialize(exifIfd, stream, baseOffset, 0);
       if (mpfIfd != null)
-        CodecFormat.Ifd.Serialize(mpfIfd, stream, baseOffset, 0);
+        TiffFormat.Ifd.Serialize(mpfIfd, stream, baseOffset, 0);
     }
     if (interopIfd == null)
       return;
-    CodecFormat.Ifd.Serialize(interopIfd, stream, baseOffset, 0);
+    TiffFormat.Ifd.Serialize(interopIfd, stream, baseOffset, 0);
   }
 }
 }

@@ -13,7 +13,7 @@ using StreamOrigin = Palettes.Compression;
 
 namespace PngCodec
 {
-	internal partial class CodecFormat : RasterCodecBase
+	internal partial class TiffFormat : RasterCodecBase
 	{
 		#region Metadata
 
@@ -469,7 +469,7 @@ namespace PngCodec
 			/// </summary>
 			public ImGearNativeDataTypes NativeType
 			{
-				get { return CodecFormat.GetDataTypeOfKind( (EntryTypeCode)(UInt16)Type ); }
+				get { return TiffFormat.GetDataTypeOfKind( (EntryTypeCode)(UInt16)Type ); }
 			}
 			/// <summary>
 			/// Returns format code of the entry.
@@ -493,7 +493,7 @@ namespace PngCodec
 				get
 				{
 					ImGearNativeDataTypes type_ = ImGearNativeDataTypes.UNKNOWN;
-					DataTypeInfo typ = CodecFormat.FindTagByKind( TypeCode );
+					DataTypeInfo typ = TiffFormat.FindTagByKind( TypeCode );
 					if ( typ != null ) type_ = typ.DataType;
 					return type_;
 				}
@@ -888,7 +888,7 @@ namespace PngCodec
 					Entry.Count = strm.ReadInt32(); // tagLN
 					if ( Entry.Tag2 == (UInt16)tagID && Entry.Type == (Int16)(UInt16)tagDT && Entry.Count == tagLN )
 					{
-						Int32 pos = CodecFormat.ToPackedInt( tagDT, tagLN, strm.ByteOrder(), val ); // tagData
+						Int32 pos = TiffFormat.ToPackedInt( tagDT, tagLN, strm.ByteOrder(), val ); // tagData
 						strm.WriteInt32( pos );
 						findEntry = true;
 					}
@@ -930,7 +930,7 @@ namespace PngCodec
 						value = ReadValue( strm, i );
 						if ( value != null )
 						{
-							Boolean isMetadata = CodecFormat.IsMetadataTag( (ImGearTIFTagIDs)Entries[i].Tag2 );
+							Boolean isMetadata = TiffFormat.IsMetadataTag( (ImGearTIFTagIDs)Entries[i].Tag2 );
 							tree.Children.Add( new ImGearMetadataLeaf( format, Entries[i].Tag2, value, Entries[i].NativeType, isMetadata ) );
 						}
 					}
@@ -965,7 +965,7 @@ namespace PngCodec
 					{
 						strm.Seek( Entries[index].ValueOrOffset + baseOffset, StreamOrigin.Begin );
 						readData = strm.ReadBytes( fieldLength );
-						content = CodecFormat.ToArrayValue( (EntryTypeCode)(UInt16)Entries[index].Type, Entries[index].Count, strm.ByteOrder(), readData );
+						content = TiffFormat.ToArrayValue( (EntryTypeCode)(UInt16)Entries[index].Type, Entries[index].Count, strm.ByteOrder(), readData );
 					}
 					else if ( strm.HasAtLeast( (UInt32)( Entries[index].ValueOrOffset + baseOffset + 1 ) ) )
 					{
@@ -984,14 +984,14 @@ namespace PngCodec
 							ArrayCodec.FillByteRange( readData, fillOut, oldfieldLength - fillOut, (Byte)0 );
 						}
 
-						content = CodecFormat.ToArrayValue( (EntryTypeCode)(UInt16)Entries[index].Type, Entries[index].Count, strm.ByteOrder(), readData );
+						content = TiffFormat.ToArrayValue( (EntryTypeCode)(UInt16)Entries[index].Type, Entries[index].Count, strm.ByteOrder(), readData );
 					}
 					else
 						content = null;
 				}
 				else
 				{
-					content = CodecFormat.ToScalarValue(
+					content = TiffFormat.ToScalarValue(
 						(EntryTypeCode)(UInt16)Entries[index].Type,
 						Entries[index].Count,
 						strm.ByteOrder(),
@@ -1136,12 +1136,12 @@ namespace PngCodec
 				for ( Int32 i = 0; i < tree.Children.Count; i++ )
 				{
 					leaf = tree.Children[i] as ImGearMetadataLeaf;
-					if ( leaf == null || (ImGearNativeDataTypes)leaf.NativeType == 0 || CodecFormat.IsMetadataTag( (ImGearTIFTagIDs)leaf.Tag ) )
+					if ( leaf == null || (ImGearNativeDataTypes)leaf.NativeType == 0 || TiffFormat.IsMetadataTag( (ImGearTIFTagIDs)leaf.Tag ) )
 					{
 						continue;
 					}
 					entry.Tag2 = (UInt16)leaf.Tag;
-					info = CodecFormat.FindTagOfDataType( (ImGearNativeDataTypes)leaf.NativeType );
+					info = TiffFormat.FindTagOfDataType( (ImGearNativeDataTypes)leaf.NativeType );
 					entry.Type = (Int16)(UInt16)info.Kind;
 					entry.Count = GetValueCount( leaf.Data );
 					valueSize = entry.Count * info.Size;
@@ -1157,7 +1157,7 @@ namespace PngCodec
 					}
 					else
 					{
-						entry.ValueOrOffset = CodecFormat.ToPackedInt( info.Kind, entry.Count, order, leaf.Data );
+						entry.ValueOrOffset = TiffFormat.ToPackedInt( info.Kind, entry.Count, order, leaf.Data );
 					}
 					if ( strm != null )
 					{
@@ -1188,11 +1188,11 @@ namespace PngCodec
 					for ( Int32 i = 0; i < tree.Children.Count; i++ )
 					{
 						leaf = tree.Children[i] as ImGearMetadataLeaf;
-						if ( leaf == null || (ImGearNativeDataTypes)leaf.NativeType == 0 || CodecFormat.IsMetadataTag( (ImGearTIFTagIDs)leaf.Tag ) )
+						if ( leaf == null || (ImGearNativeDataTypes)leaf.NativeType == 0 || TiffFormat.IsMetadataTag( (ImGearTIFTagIDs)leaf.Tag ) )
 						{
 							continue;
 						}
-						info = CodecFormat.FindTagOfDataType( (ImGearNativeDataTypes)leaf.NativeType );
+						info = TiffFormat.FindTagOfDataType( (ImGearNativeDataTypes)leaf.NativeType );
 						Int32 valueCount = GetValueCount( leaf.Data );
 						valueSize = valueCount * info.Size;
 						if ( valueSize > 4 )
@@ -1204,7 +1204,7 @@ namespace PngCodec
 								dataPos++;
 								strm.WriteByte( (Byte)0 );
 							}
-							strm.WriteBytes( CodecFormat.ToPackedBytes( info.Kind, valueCount, order, leaf.Data ) );
+							strm.WriteBytes( TiffFormat.ToPackedBytes( info.Kind, valueCount, order, leaf.Data ) );
 							dataPos += valueSize;
 						}
 					}
@@ -1229,7 +1229,7 @@ namespace PngCodec
 			private Int32 RealignValue( BinaryStream strm, IfdEntry entry, ref Int32 fieldLength )
 			{
 				Int32 requested = fieldLength;
-				Int32 valueSize = ImGearNativeDataTypeHelper.GetValueSize( CodecFormat.GetDataTypeOfKind( (EntryTypeCode)(UInt16)entry.Type ) );
+				Int32 valueSize = ImGearNativeDataTypeHelper.GetValueSize( TiffFormat.GetDataTypeOfKind( (EntryTypeCode)(UInt16)entry.Type ) );
 				Int32 missing = 0;
 				Int32 padded = 0;
 				Int64 pos = strm.Position();
@@ -1343,7 +1343,7 @@ namespace PngCodec
 					if ( node is ImGearMetadataLeaf )
 					{
 						leaf = (ImGearMetadataLeaf)node;
-						if ( (ImGearNativeDataTypes)leaf.NativeType != 0 && !CodecFormat.IsMetadataTag( (ImGearTIFTagIDs)leaf.Tag ) )
+						if ( (ImGearNativeDataTypes)leaf.NativeType != 0 && !TiffFormat.IsMetadataTag( (ImGearTIFTagIDs)leaf.Tag ) )
 						{
 							count++;
 						}
