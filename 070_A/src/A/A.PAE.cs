@@ -7,7 +7,7 @@ namespace A
 	/// Keeps a window of rowCount+2*verticalBorder padded source rows for neighbourhood filters,
 	/// plus an unpadded output window of rowCount rows.
 	/// </summary>
-	internal class PAE:QK
+	internal class PAE:RectangleFilterBase
 	{
 		protected OAE VF;
 

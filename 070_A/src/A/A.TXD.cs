@@ -6,7 +6,7 @@ namespace A
    /// <summary>
    /// Summary description for NoiseFilter.
    /// </summary>
-   internal class NoiseFilter : QK
+   internal class NoiseFilter : RectangleFilterBase
    {
       /// <summary>
       /// Noise offsets in pixel units. The table is built as in GaussianNoise, with sigma rescaled

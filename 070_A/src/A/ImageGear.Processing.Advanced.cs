@@ -1123,7 +1123,7 @@ namespace A
         }
     }
 
-    internal class DisplacementEffect : QK
+    internal class DisplacementEffect : RectangleFilterBase
     {
         public ImGearDIB Source;
 

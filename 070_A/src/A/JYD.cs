@@ -6,7 +6,7 @@ namespace A {
     /// Line-based smoothing filter applied in place to the rows of the chosen region. A size below
     /// 1 leaves the image unchanged.
     /// </summary>
-    internal class JYD : QK {
+    internal class JYD : RectangleFilterBase {
 
         // private data
         private ImGearDIB image;

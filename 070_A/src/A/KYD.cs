@@ -7,7 +7,7 @@ namespace A {
     /// each pixel to a table position in UG. RH then scales every pixel by 1 + wave *
     /// channelFactor.
     /// </summary>
-    internal class KYD : QK {
+    internal class KYD : RectangleFilterBase {
         // private data	
         protected Annotations.Model.AlignedDib image;
         protected float[] table;

@@ -8,7 +8,7 @@ namespace A
     /// Mode filter: each output sample is the most frequent value in a radius-by-radius window of
     /// the same channel.
     /// </summary>
-    internal class NZD:QK
+    internal class NZD:RectangleFilterBase
     {
         private Annotations.Model.AlignedDib dib;
         private FrequencyList histogram;

@@ -3,11 +3,11 @@ using ImageGear.Core;
 namespace A
 {
     /// <summary>
-    /// A rectangle filter (<see cref="QK"/>) over a range of channels: I is the image's channel
+    /// A rectangle filter (<see cref="RectangleFilterBase"/>) over a range of channels: I is the image's channel
     /// count, J the first channel and K the last one processed. A last channel below 0 or past the
     /// image's channels means up to the last channel of the image.
     /// </summary>
-    internal class RK : QK
+    internal class RK : RectangleFilterBase
     {
         internal int I;
         internal int J;

@@ -3,7 +3,7 @@ using System;
 namespace A {
   using ImageGear.Core;
 
-  internal class VYD : QK{
+  internal class VYD : RectangleFilterBase{
     public static UYD RC = null;
     public static UYD SC = null;
     public static UYD TC = null;

@@ -59,10 +59,10 @@ namespace ImageGear.Processing
 		{
 			GetBounds( out left, out right, out top, out bottom );
 
-			int areaLeft = ((QK)this).A;
-			int areaTop = ((QK)this).B;
-			int areaWidth = ((QK)this).C;
-			int areaHeight = ((QK)this).D;
+			int areaLeft = ((RectangleFilterBase)this).A;
+			int areaTop = ((RectangleFilterBase)this).B;
+			int areaWidth = ((RectangleFilterBase)this).C;
+			int areaHeight = ((RectangleFilterBase)this).D;
 
 			// Bounds are kept relative to the center but limited to the processed area. If nothing
 			// remains, Apply does nothing.

@@ -11,10 +11,10 @@ namespace ImageGear.Processing
 			bool interpolate, ImGearPixel background, int firstChannel, int lastChannel, IImGearRectangle area )
 			: base( image, center, 0, interpolate, background, firstChannel, lastChannel, area )
 		{
-			int areaLeft = ((QK)this).A;
-			int areaTop = ((QK)this).B;
-			int areaWidth = ((QK)this).C;
-			int areaHeight = ((QK)this).D;
+			int areaLeft = ((RectangleFilterBase)this).A;
+			int areaTop = ((RectangleFilterBase)this).B;
+			int areaWidth = ((RectangleFilterBase)this).C;
+			int areaHeight = ((RectangleFilterBase)this).D;
 
 			// The radius reaches the farthest corner of the area
 			int leftDx = m_Center.X - areaLeft;

@@ -18,8 +18,8 @@ namespace ImageGear.Processing
 			bool interpolate, ImGearPixel background, int firstChannel, int lastChannel, IImGearRectangle area )
 			: base( image, new ImGearPoint( 0, 0 ), 0, interpolate, background, firstChannel, lastChannel, area )
 		{
-			int areaWidth = ((QK)this).C;
-			int areaHeight = ((QK)this).D;
+			int areaWidth = ((RectangleFilterBase)this).C;
+			int areaHeight = ((RectangleFilterBase)this).D;
 			// The table spans the diagonal of the area, the longest distance from a line through
 			// the origin that can fall inside it.
 			m_Radius = (int)Math.Sqrt( areaWidth * areaWidth + areaHeight * areaHeight + 0.5 );

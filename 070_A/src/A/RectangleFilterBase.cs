@@ -7,7 +7,7 @@ namespace A
     /// image when none or an empty one is given, limited to the image. A and B are its left and top, C and D its
     /// width and height, E and F its last column and last row.
     /// </summary>
-    internal class QK
+    internal class RectangleFilterBase
     {
         internal int A;
         internal int B;
@@ -16,7 +16,7 @@ namespace A
         internal int E;
         internal int F;
 
-        public QK(ImGearDIB image, IImGearRectangle rect)
+        public RectangleFilterBase(ImGearDIB image, IImGearRectangle rect)
         {
             int left = 0;
             int top = 0;
