@@ -4,12 +4,12 @@ using ImageGear.Processing;
 namespace A
 {
     /// <summary>
-    /// Base of the mosaic processors: the rectangle and channel range (<see cref="RK"/>), the image
+    /// Base of the mosaic processors: the rectangle and channel range (<see cref="ChannelRangeFilterBase"/>), the image
     /// (FB), the fill (MD), cell (ND), border (OD) and shadow (YD) parameters, and the random source
     /// of the irregular borders (PD). Parameters not given take their defaults: no fill, 10 by 10
     /// cells, black one-pixel borders, no shadow; a colour not given is black.
     /// </summary>
-    internal class BZD : RK
+    internal class BZD : ChannelRangeFilterBase
     {
         protected Annotations.Model.AlignedDib FB;
         protected ImGearMosaicFillParams MD;

@@ -4,7 +4,7 @@ using System;
 
 namespace A
 {
-    internal class QuadWarpEffect : RK
+    internal class QuadWarpEffect : ChannelRangeFilterBase
     {
         protected Annotations.Model.AlignedDib source;
 

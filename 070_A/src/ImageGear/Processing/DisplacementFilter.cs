@@ -6,7 +6,7 @@ namespace ImageGear.Processing
 {
 	// Base of the effects that move the pixels around a center by a displacement
 	// taken from a table indexed by the distance to the center.
-	internal class DisplacementFilter : RK
+	internal class DisplacementFilter : ChannelRangeFilterBase
 	{
 		protected ImGearPoint m_Center;
 		protected int m_Radius;

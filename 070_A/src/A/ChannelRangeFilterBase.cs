@@ -7,13 +7,13 @@ namespace A
     /// count, J the first channel and K the last one processed. A last channel below 0 or past the
     /// image's channels means up to the last channel of the image.
     /// </summary>
-    internal class RK : RectangleFilterBase
+    internal class ChannelRangeFilterBase : RectangleFilterBase
     {
         internal int I;
         internal int J;
         internal int K;
 
-        public RK(ImGearDIB image, int firstChannel, int lastChannel, IImGearRectangle rect)
+        public ChannelRangeFilterBase(ImGearDIB image, int firstChannel, int lastChannel, IImGearRectangle rect)
             : base(image, rect)
         {
             I = image.ChannelCount;
