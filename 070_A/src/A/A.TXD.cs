@@ -158,11 +158,11 @@ namespace A
 
             if (pbPix != null)
             {
-               OK.A((byte[])_dibPage.ImageData, pixBase, pbPix, _dibPage.ChannelCount, C);
+               BgrRgbSwap8.A((byte[])_dibPage.ImageData, pixBase, pbPix, _dibPage.ChannelCount, C);
                // The buffer starts at the first pixel of the region, so the offset is 0 and not
                // pixBase.
                NoiseRGB(pbPix, 0, channelCount, channelCount);
-               OK.B(pbPix, (byte[])_dibPage.ImageData, pixBase, _dibPage.ChannelCount, C);
+               BgrRgbSwap8.B(pbPix, (byte[])_dibPage.ImageData, pixBase, _dibPage.ChannelCount, C);
             }
             else if (pwPix != null)
             {

@@ -495,7 +495,7 @@ namespace A {
     /// </summary>
     private void BlendConvertedByte(int offset, double strength, double[] color) {
       byte[] Temp1 = new byte[3];
-      OK.A(byteData, offset, Temp1);
+      BgrRgbSwap8.A(byteData, offset, Temp1);
       int Temp2;
       double Temp3 = strength > 1 ? 1 : strength;
       for (Temp2 = 0; Temp2 < 3; Temp2 ++) {
@@ -509,7 +509,7 @@ namespace A {
           Temp1[Temp2] = (byte)Temp4;
         }
       }
-      OK.B(Temp1, byteData, offset);
+      BgrRgbSwap8.B(Temp1, byteData, offset);
     }
 
     /// <summary>
