@@ -166,9 +166,9 @@ namespace A
             }
             else if (pwPix != null)
             {
-               PK.A((ushort[])_dibPage.ImageData, pixBase, pwPix, _dibPage.ChannelCount, C);
+               BgrRgbSwap16.A((ushort[])_dibPage.ImageData, pixBase, pwPix, _dibPage.ChannelCount, C);
                NoiseRGB(pwPix, 0, channelCount, channelCount);
-               PK.B(pwPix, (ushort[])_dibPage.ImageData, pixBase, _dibPage.ChannelCount, C);
+               BgrRgbSwap16.B(pwPix, (ushort[])_dibPage.ImageData, pixBase, _dibPage.ChannelCount, C);
             }
             else
             {

@@ -518,7 +518,7 @@ namespace A {
     /// </summary>
     private void BlendConvertedUInt16(int offset, double strength, double[] color) {
       ushort[] Temp1 = new ushort[3];
-      PK.A(ushortData, offset, Temp1);
+      BgrRgbSwap16.A(ushortData, offset, Temp1);
       int Temp2;
       double Temp3 = strength > 1 ? 1 : strength;
       for (Temp2 = 0; Temp2 < 3; Temp2 ++) {
@@ -532,7 +532,7 @@ namespace A {
           Temp1[Temp2] = (ushort)Temp4;
         }
       }
-      PK.B(Temp1, ushortData, offset);
+      BgrRgbSwap16.B(Temp1, ushortData, offset);
     }
 
     private void BlendPixel( int offset, double strength, double[] color) {

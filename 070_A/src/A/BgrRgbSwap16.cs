@@ -5,9 +5,9 @@ namespace A
     /// or a run of pixels that are a given number of samples apart in the image and three apart in
     /// the RGB buffer.
     /// </summary>
-    internal sealed class PK
+    internal sealed class BgrRgbSwap16
     {
-        private PK()
+        private BgrRgbSwap16()
         {
         }
 
