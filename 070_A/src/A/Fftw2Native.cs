@@ -29,6 +29,6 @@ namespace A
         /// A stride of 1 means the elements are packed contiguously.
         /// </summary>
         [System.Runtime.InteropServices.DllImport(_fftw2dll, EntryPoint = "fftw2d_create_plan_specific", ExactSpelling = true)]
-        public static extern IntPtr CreatePlanSpecific(int rows, int columns, JCE direction, TransformFlags flags, IntPtr input, int inputStride, IntPtr output, int outputStride);
+        public static extern IntPtr CreatePlanSpecific(int rows, int columns, FftwSign direction, TransformFlags flags, IntPtr input, int inputStride, IntPtr output, int outputStride);
     }
 }

@@ -29,6 +29,6 @@ namespace A
         /// The plan is bound to the given input and output buffers.
         /// </summary>
         [System.Runtime.InteropServices.DllImport(_fftw3dll, EntryPoint = "fftw_plan_dft_2d", ExactSpelling = true)]
-        public extern static IntPtr PlanDft2D(int rows, int columns, IntPtr input, IntPtr output, JCE sign, TransformFlags flags);
+        public extern static IntPtr PlanDft2D(int rows, int columns, IntPtr input, IntPtr output, FftwSign sign, TransformFlags flags);
     }
 }

@@ -37,7 +37,7 @@ namespace A
         }
 
         // Factory.
-        public static FftwPlan Create(int rows, int columns, FftwComplexBuffer input, FftwComplexBuffer output, JCE direction, TransformFlags flags)
+        public static FftwPlan Create(int rows, int columns, FftwComplexBuffer input, FftwComplexBuffer output, FftwSign direction, TransformFlags flags)
         {
             FftwPlan plan = new FftwPlan();
 

@@ -198,7 +198,7 @@ namespace A
             FftwComplexBuffer input = new FftwComplexBuffer(interleaved);
             FftwComplexBuffer output = new FftwComplexBuffer(input.Count);
             // A forward transform uses exponent sign -1 and an inverse uses +1.
-            JCE sign = (JCE)((direction == TransformDirection.Forward) ? -1 : +1);
+            FftwSign sign = (FftwSign)((direction == TransformDirection.Forward) ? -1 : +1);
 
             // Height is passed as rows and width as columns, matching the row-major layout.
             FftwPlan plan = FftwPlan.Create(height, width, input, output, sign, TransformFlags.Bit6);
