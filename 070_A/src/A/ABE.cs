@@ -20,7 +20,7 @@ internal class ABE : ZAE
 	/// pixel - Target color. An ImGearPixel object.
 	/// inverse - True if inverse mode.
 	//////////////////////////////////////////////////
-	public ABE(RAE shade, ImGearPixel pixel, bool inverse): base(shade, pixel, inverse)
+	public ABE(RegionShading shade, ImGearPixel pixel, bool inverse): base(shade, pixel, inverse)
 	{
 		// Each channel is cast to byte, so values above 255 wrap.
 		this.red = (byte)pixel[0];

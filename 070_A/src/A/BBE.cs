@@ -5,7 +5,7 @@ using ImageGear.Processing;
 namespace A {
 internal class BBE : ZAE
 {
-	public BBE(RAE shade, ImGearPixel pixel, bool inverse): base(shade, pixel, inverse)
+	public BBE(RegionShading shade, ImGearPixel pixel, bool inverse): base(shade, pixel, inverse)
 	{
 		this.red = (ushort)pixel[0];
 		this.green = (ushort)pixel[1];

@@ -20,7 +20,7 @@ internal class CBE : ZAE
 	/// pixel - Target color. An ImGearPixel object.
 	/// inverse - True if inverse mode.
 	//////////////////////////////////////////////////
-	public CBE(RAE shade, ImGearPixel pixel, bool inverse): base(shade, pixel, inverse)
+	public CBE(RegionShading shade, ImGearPixel pixel, bool inverse): base(shade, pixel, inverse)
 	{
 		// Only channel 3 (alpha) is kept. The colour channels are left untouched.
 		alpha = (byte)pixel[3];

@@ -15,7 +15,7 @@ internal class DBE : ZAE
 	/// pixel - Target desired color. An ImGearPixel object.
 	/// inverse - True if inverse mode.
 	//////////////////////////////////////////////////
-	public DBE(RAE shading, ImGearPixel pixel, bool inverse): base(shading, pixel, inverse)
+	public DBE(RegionShading shading, ImGearPixel pixel, bool inverse): base(shading, pixel, inverse)
 	{
 	}
 

@@ -24,7 +24,7 @@ internal class EBE : YAE
 	/// noise - Amount of noise to be added in some areas.
 	/// rate - Portion of the original color to keep.
 	//////////////////////////////////////////////////
-	public EBE(ImGearRasterPage raster, RAE shading, double boldness, int blurAmount, double noise, double rate)
+	public EBE(ImGearRasterPage raster, RegionShading shading, double boldness, int blurAmount, double noise, double rate)
 	{
 		this.A = shading;
 		this.boldness = boldness;

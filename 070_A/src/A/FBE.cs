@@ -26,7 +26,7 @@ internal class FBE : YAE
 	/// halftoneSize - Size of half-tone line.
 	/// halftoneFactor - Factor of half-tone line
 	//////////////////////////////////////////////////
-	public FBE(ImGearRasterPage raster, RAE shading, ImGearPixel pixel, ImGearPixel channelWeights, double noise, double rate, int halftoneSize, double halftoneFactor)
+	public FBE(ImGearRasterPage raster, RegionShading shading, ImGearPixel pixel, ImGearPixel channelWeights, double noise, double rate, int halftoneSize, double halftoneFactor)
 	{		
 		this.A = shading;		
 		this.red = (byte)pixel[0];

@@ -20,7 +20,7 @@ internal class GBE : ZAE
 	/// pixel - Target color. ImGearPixel.
 	/// inverse - true if inverse mode.
 	//////////////////////////////////////////////////
-	public GBE(RAE shade, ImGearPixel pixel, bool inverse): base(shade, pixel, inverse)
+	public GBE(RegionShading shade, ImGearPixel pixel, bool inverse): base(shade, pixel, inverse)
 	{
 		// This random generator is never read in S.
 		random = new System.Random();

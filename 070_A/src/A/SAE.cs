@@ -13,7 +13,7 @@ using ImageGear.Processing;
 /// This shape is used in the shading algorithm.
 /// This is the base class, it contains the common methods and properties for all shapes.
 //////////////////////////////////////////////////////////////////////////////////////////
-internal class SAE : RAE
+internal class SAE : RegionShading
 {
 	public SAE()
 	{

@@ -28,7 +28,7 @@ internal class YAE
 	/// <summary>
 	/// This is the shade source that S samples. Derived classes set it.
 	/// </summary>
-	protected RAE A = null;
+	protected RegionShading A = null;
 	/// <summary>
 	/// This is the inverse flag. When it is false, the subclasses flip the shade so the target
 	/// colour fills the inside.

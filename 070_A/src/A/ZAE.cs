@@ -16,7 +16,7 @@ internal class ZAE : YAE
 	/// param:pixel - Target color. An ImGearPixel object.
 	/// param:inverse - True if inverse mode.
 	//////////////////////////////////////////////////
-    public ZAE(RAE shading, ImGearPixel pixel, bool inverse) : base()
+    public ZAE(RegionShading shading, ImGearPixel pixel, bool inverse) : base()
 	{
 		// The pixel argument is ignored here. Each subclass reads the channels it needs.
 		this.A = shading;		
