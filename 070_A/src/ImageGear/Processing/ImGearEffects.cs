@@ -176,7 +176,7 @@ namespace ImageGear.Processing
 					}
 					// The frame is inset 95 pixels from the top-left and 96 from the bottom-right,
 					// and the mask blends over 95 pixels.
-					RegionShading mask = SAE.FB(standardParams, 95, 1);
+					RegionShading mask = ShadingShape.FB(standardParams, 95, 1);
 					ImGearPixel color1 = new ImGearPixel(3, 8);
 					ImGearPixel color2 = new ImGearPixel(3, 8);
 					color1[0] = 0; color1[1] = 255; color1[2] = 85;
@@ -193,7 +193,7 @@ namespace ImageGear.Processing
 					homeParams.LeftTop = new ImGearPoint(length, length);
 					homeParams.RightBottom = new ImGearPoint(width - length, height - length); ;
 					homeParams.Radius = 5;
-					RegionShading homemask = SAE.FB(homeParams, width / 10, 1);
+					RegionShading homemask = ShadingShape.FB(homeParams, width / 10, 1);
 					// In this preset, the first colour is white and the second is the triple 77,
 					// 151, 28.
 					ImGearPixel homeColor1 = new ImGearPixel(3, 8);
@@ -210,7 +210,7 @@ namespace ImageGear.Processing
 					height = page.DIB.Width;
 					camParams.LeftTop = new ImGearPoint(35, 35);
 					camParams.RightBottom = new ImGearPoint(height - 36, width - 36);
-					RegionShading cammask = SAE.FB(camParams, 35, 1);
+					RegionShading cammask = ShadingShape.FB(camParams, 35, 1);
 					ImGearPixel camColor1 = new ImGearPixel(3, 8);
 					ImGearPixel camColor2 = new ImGearPixel(3, 8);
 					camColor1[0] = 245; camColor1[1] = 134; camColor1[2] = 55;
@@ -242,7 +242,7 @@ namespace ImageGear.Processing
 						binParams.Distance = length / 2;
 					}
 					// The blend width is one twentieth of length, computed with integer division.
-					RegionShading binmask = SAE.FB(binParams, length / 20, 1);
+					RegionShading binmask = ShadingShape.FB(binParams, length / 20, 1);
 					ImGearPixel binColor1 = new ImGearPixel(3, 8);
 					ImGearPixel binColor2 = new ImGearPixel(3, 8);
 					binColor1[0] = 0; binColor1[1] = 255; binColor1[2] = 85;
@@ -267,7 +267,7 @@ namespace ImageGear.Processing
 						No1Params.Radius = height / 20;
 					}
 
-					RegionShading No1mask = SAE.FB(No1Params, 25, 1);
+					RegionShading No1mask = ShadingShape.FB(No1Params, 25, 1);
 					ImGearPixel no1Color1 = new ImGearPixel(3, 8);
 					ImGearPixel no1Color2 = new ImGearPixel(3, 8);
 					no1Color1[0] = 255; no1Color1[1] = 255; no1Color1[2] = 255;
@@ -292,7 +292,7 @@ namespace ImageGear.Processing
 					}
 					No2Params.LeftTop = new ImGearPoint((height - length) / 2, (width - length) / 2);
 					No2Params.RightBottom = new ImGearPoint(height - (height - length) / 2, width - (width - length) / 2);
-					RegionShading No2mask = SAE.FB(No2Params, length / 20, 1);
+					RegionShading No2mask = ShadingShape.FB(No2Params, length / 20, 1);
 					ImGearPixel no2Color1 = new ImGearPixel(3, 8);
 					ImGearPixel no2Color2 = new ImGearPixel(3, 8);
 					no2Color1[0] = 0; no2Color1[1] = 255; no2Color1[2] = 0;
@@ -310,7 +310,7 @@ namespace ImageGear.Processing
 					No3Params.Top = length;
 					No3Params.Right = width - length;
 					No3Params.Bottom = height - length;
-					RegionShading No3mask = SAE.FB(No3Params, length, 1);
+					RegionShading No3mask = ShadingShape.FB(No3Params, length, 1);
 					ImGearPixel no3Color1 = new ImGearPixel(3, 8);
 					ImGearPixel no3Color2 = new ImGearPixel(3, 8);
 					no3Color1[0] = 124; no3Color1[1] = 158; no3Color1[2] = 222;
@@ -432,7 +432,7 @@ namespace ImageGear.Processing
             // and a factor of 1 gives 4.
             double smoothAccent = 4 * smoothFactor * smoothFactor;
 
-            RegionShading mask = SAE.FB(shape, smoothWidth, smoothAccent);
+            RegionShading mask = ShadingShape.FB(shape, smoothWidth, smoothAccent);
 
             ApplyMask(page, mask, fillColor, fillInside);
         }
@@ -534,7 +534,7 @@ namespace ImageGear.Processing
             // the pinch but applied after it.
             ellipse.LeftTop = new ImGearPoint(width / 2 - vignetteRadius, height / 2 - vignetteRadius);
             ellipse.RightBottom = new ImGearPoint(width / 2 + vignetteRadius, height / 2 + vignetteRadius);
-            RegionShading mask = SAE.FB(ellipse, vignetteWidth, 1);
+            RegionShading mask = ShadingShape.FB(ellipse, vignetteWidth, 1);
 
             // The fisheye is a pinch with negated strength, run on the whole page with
             // interpolation and no fill colour.
@@ -665,7 +665,7 @@ namespace ImageGear.Processing
             // blend width of 1 keeps the edge hard.
             corners.RightBottom = new ImGearPoint(page.DIB.Width-1, page.DIB.Height - 1);
             corners.Radius = radius;
-            RegionShading mask = SAE.FB(corners, 1, 2);
+            RegionShading mask = ShadingShape.FB(corners, 1, 2);
 
             // fillInside is false, so only the area outside the rounded corners receives the fill
             // colour.

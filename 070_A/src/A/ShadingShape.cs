@@ -13,9 +13,9 @@ using ImageGear.Processing;
 /// This shape is used in the shading algorithm.
 /// This is the base class, it contains the common methods and properties for all shapes.
 //////////////////////////////////////////////////////////////////////////////////////////
-internal class SAE : RegionShading
+internal class ShadingShape : RegionShading
 {
-	public SAE()
+	public ShadingShape()
 	{
 	}
 
@@ -190,9 +190,9 @@ internal class SAE : RegionShading
 	/// Returns:
 	/// The shading shape object.
 	//////////////////////////////////////////////////
-	public static SAE FB(IImGearShape shape, int steps, double power)
+	public static ShadingShape FB(IImGearShape shape, int steps, double power)
 	{
-		SAE result = null;
+		ShadingShape result = null;
 		
 		// These checks are separate ifs, not else-ifs, so the last matching type wins if a shape
 		// implements more than one.
