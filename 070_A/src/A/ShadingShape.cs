@@ -203,7 +203,7 @@ internal class ShadingShape : RegionShading
 
 		if (shape is ImGearRectangle)
 		{
-			result = new TAE(shape);
+			result = new RectangleShadingShape(shape);
 		}
 
 		if (shape is IImGearRoundedRectangle)

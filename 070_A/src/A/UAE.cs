@@ -145,7 +145,7 @@ internal class UAE : ShadingShape
 			return System.Math.Sqrt(dx*dx + dy*dy) - radius;
 		}
 
-		// Along straight edges the distance is measured per axis, the same way as in TAE.
+		// Along straight edges the distance is measured per axis, the same way as in RectangleShadingShape.
 		if (x <= left)
 		{
 			double distance = left-x;

@@ -8,14 +8,14 @@ using ImageGear.Processing;
 /// This is a derived class from ShadingShape.
 /// It implements the rectangular shading shape.
 //////////////////////////////////////////////////////////////////////////////////////////
-internal class TAE : ShadingShape
+internal class RectangleShadingShape : ShadingShape
 {
 	//////////////////////////////////////////////////
 	/// The constructor. Initializes the shading shape.
 	/// Params:
 	/// shape - The rectangle shape to be used.
 	//////////////////////////////////////////////////
-	public TAE(IImGearShape shape):base()
+	public RectangleShadingShape(IImGearShape shape):base()
 	{		
 		// The cast throws if shape is not an ImGearRectangle. The factory only passes rectangles.
 		ImGearRectangle rectangle = (ImGearRectangle)shape;
