@@ -216,7 +216,7 @@ internal class ShadingShape : RegionShading
 			}
 			else
 			{
-				result = new UAE(shape);
+				result = new RoundedRectangleShadingShape(shape);
 			}
 		}
 

@@ -9,14 +9,14 @@ using ImageGear.Processing;
 /// This is a derived class from ShadingShape.
 /// It implements the rounded rectangular shading shape.
 //////////////////////////////////////////////////////////////////////////////////////////
-internal class UAE : ShadingShape
+internal class RoundedRectangleShadingShape : ShadingShape
 {
 	//////////////////////////////////////////////////
 	/// The constructor. Initializes the shade.
 	/// Params:
 	/// shape - The rounded rectangle shape to be used.
 	//////////////////////////////////////////////////
-	public UAE(IImGearShape shape) : base()
+	public RoundedRectangleShadingShape(IImGearShape shape) : base()
 	{		
 		IImGearRoundedRectangle rectangle = (IImGearRoundedRectangle)shape;
 
