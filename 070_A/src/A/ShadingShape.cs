@@ -212,7 +212,7 @@ internal class ShadingShape : RegionShading
 			// Otherwise it uses the distance table.
 			if (steps < 2)
 			{
-				result = new VAE(shape);
+				result = new AntialiasedRoundedRectangleShadingShape(shape);
 			}
 			else
 			{

@@ -9,13 +9,13 @@ using ImageGear.Processing;
 /// This is a derived class from ShadingShape.
 /// It implements the rounded rectangular shading shape.
 //////////////////////////////////////////////////////////////////////////////////////////
-internal class VAE : ShadingShape
+internal class AntialiasedRoundedRectangleShadingShape : ShadingShape
 {
 	//////////////////////////////////////////////////
 	/// The constructor. Initializes the shade.
 	/// shape - The rounded rectangle shape to be used.
 	//////////////////////////////////////////////////
-	public VAE(IImGearShape shape) : base()
+	public AntialiasedRoundedRectangleShadingShape(IImGearShape shape) : base()
 	{			
 		IImGearRoundedRectangle rectangle = (IImGearRoundedRectangle)shape;
 
