@@ -198,7 +198,7 @@ internal class ShadingShape : RegionShading
 		// implements more than one.
 		if (shape is ImGearEllipse)
 		{
-			result = new WAE(shape);
+			result = new EllipseShadingShape(shape);
 		} 
 
 		if (shape is ImGearRectangle)

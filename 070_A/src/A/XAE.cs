@@ -33,8 +33,8 @@ internal class XAE : ShadingShape
 		// ellipse, even where the two overlap.
 		centerX = (binocular.LeftTop.X + binocular.RightBottom.X)/2;
 
-		leftEllipse = new WAE(leftShape);
-		rightEllipse = new WAE(rightShape);
+		leftEllipse = new EllipseShadingShape(leftShape);
+		rightEllipse = new EllipseShadingShape(rightShape);
 	}
 	
 	//////////////////////////////////////////////////
@@ -102,7 +102,7 @@ internal class XAE : ShadingShape
 	}
 	
 	private double centerX;
-	private WAE leftEllipse, rightEllipse;
+	private EllipseShadingShape leftEllipse, rightEllipse;
 
 }
 }

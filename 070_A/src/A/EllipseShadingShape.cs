@@ -9,14 +9,14 @@ using ImageGear.Processing;
 /// This is a derived class from ShadingShape.
 /// It implements the elliptic shading shape.
 //////////////////////////////////////////////////////////////////////////////////////////
-internal class WAE : ShadingShape
+internal class EllipseShadingShape : ShadingShape
 {
 	//////////////////////////////////////////////////
 	/// The constructor. Initializes the shading shape.
 	/// Params:
 	/// shape - The ellipse shape to be used.
 	//////////////////////////////////////////////////
-	public WAE(IImGearShape shape) : base()
+	public EllipseShadingShape(IImGearShape shape) : base()
 	{			
 		ImGearEllipse ellipse = (ImGearEllipse)shape;
 
