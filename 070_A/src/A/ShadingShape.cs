@@ -222,13 +222,13 @@ internal class ShadingShape : RegionShading
 
 		if (shape is IImGearBinocular)
 		{
-			result = new XAE(shape);
+			result = new BinocularShadingShape(shape);
 		}
 
 		// An unrecognised shape type returns null, and the caller must handle that.
 		if (result != null)
 		{		
-			// BB runs before the fields are assigned, because XAE overrides it to fill its two
+			// BB runs before the fields are assigned, because BinocularShadingShape overrides it to fill its two
 			// ellipses. The fields are set directly here so the property setters do not build the
 			// table a second time.
 			result.BB(steps, power);

@@ -8,13 +8,13 @@ using ImageGear.Processing;
 /// This is a derived class from ShadingShape.
 /// It implements the binocular shading shape.
 //////////////////////////////////////////////////////////////////////////////////////////
-internal class XAE : ShadingShape
+internal class BinocularShadingShape : ShadingShape
 {
 	//////////////////////////////////////////////////
 	/// The constructor. Initializes the shading shape.
 	/// shape - The Binocular shape to be used.
 	//////////////////////////////////////////////////
-	public XAE(IImGearShape shape):base()
+	public BinocularShadingShape(IImGearShape shape):base()
 	{		
 		ImGearBinocular binocular = (ImGearBinocular)shape;
 				
