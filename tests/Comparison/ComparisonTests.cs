@@ -148,11 +148,11 @@ public class ComparisonTests
     }
 
     // a word in both documents, its box given as the text accessor gives it (Y at the top, negative height)
-    private static MH Word(float oldLeft, float oldTop, float newLeft, float newTop, float newHeight)
+    private static MatchingElement Word(float oldLeft, float oldTop, float newLeft, float newTop, float newHeight)
     {
         TextItem item = new TextItem("w", 0, null, null, 0);
         item.BBox = new System.Drawing.RectangleF(oldLeft, oldTop, 48, -12);
-        return new MH(item, MH.LH.C, new System.Drawing.RectangleF(newLeft, newTop, 48, -newHeight));
+        return new MatchingElement(item, MatchingElement.LH.C, new System.Drawing.RectangleF(newLeft, newTop, 48, -newHeight));
     }
 
     // the second word continues the first one's line in the new document but not in the old: it is left for the
@@ -161,7 +161,7 @@ public class ComparisonTests
     public void A_word_that_fits_only_one_layout_leaves_the_paragraph_layout_as_it_was()
     {
         ChangeParagraph paragraph = new ChangeParagraph();
-        MH first = Word(72, 720, 72, 720, 12);
+        MatchingElement first = Word(72, 720, 72, 720, 12);
         Assert.True(paragraph.TryAdd(first));
         Assert.False(paragraph.TryAdd(Word(0, 720, 132, 724, 18)));
 

@@ -16,7 +16,7 @@ namespace A
     {
         private int wordsAdded;
         internal string Markup = "";
-        private List<MH> words = new List<MH>();
+        private List<MatchingElement> words = new List<MatchingElement>();
         internal BlockLayout Layout;
         private BlockLayout newLayout = new BlockLayout();
         private BlockLayout oldLayout = new BlockLayout();
@@ -40,7 +40,7 @@ namespace A
         internal string GetText()
         {
             StringBuilder builder = new StringBuilder(0x3e8);
-            foreach (MH current in this.words)
+            foreach (MatchingElement current in this.words)
             {
                 builder.Append(StringTerms.Get(468) + (current.Element as TextItem).Text + StringTerms.Get(471));
             }
@@ -66,7 +66,7 @@ namespace A
 
         internal void Offset(float offsetX, float offsetY)
         {
-            foreach (MH current in this.words)
+            foreach (MatchingElement current in this.words)
             {
                 RectangleF bBox = current.Element.BBox;
                 bBox.Offset(offsetX, offsetY);
@@ -79,7 +79,7 @@ namespace A
         /// A word is added only when Accepts places it in the paragraph's layouts; a rejected word
         /// is left for the next paragraph.
         /// </summary>
-        internal bool TryAdd(MH word)
+        internal bool TryAdd(MatchingElement word)
         {
             float num;
             bool flag = this.Accepts(word, out num);
@@ -100,7 +100,7 @@ namespace A
         {
             if (this.WordsAdded > 0 && (this.words[0].SpaceBefore == float.NegativeInfinity))
             {
-                if ((this.words[0].Type == MH.LH.A) && (this.oldLayout.LinesCount > 1))
+                if ((this.words[0].Type == MatchingElement.LH.A) && (this.oldLayout.LinesCount > 1))
                 {
                     this.words[0].SpaceBefore = this.words[0].Element.BBox.Left - this.oldLayout.Left;
                 }
@@ -114,14 +114,14 @@ namespace A
         private BlockLayout BuildSideLayout(bool oldSide)
         {
             BlockLayout layout = new BlockLayout();
-            foreach (MH current in this.words)
+            foreach (MatchingElement current in this.words)
             {
                 float num;
-                if (oldSide && (current.Type == MH.LH.A || current.Type == MH.LH.C))
+                if (oldSide && (current.Type == MatchingElement.LH.A || current.Type == MatchingElement.LH.C))
                 {
                     layout.TryAdd(current.Element.BBox, out num);
                 }
-                else if (!oldSide && (current.Type == MH.LH.B || current.Type == MH.LH.C))
+                else if (!oldSide && (current.Type == MatchingElement.LH.B || current.Type == MatchingElement.LH.C))
                 {
                     layout.TryAdd(current.NewBBox, out num);
                 }
@@ -132,7 +132,7 @@ namespace A
         private void RebuildLayout()
         {
             this.Layout = new BlockLayout();
-            foreach (MH current in this.words)
+            foreach (MatchingElement current in this.words)
             {
                 float num;
                 this.Layout.TryAdd(current.Element.BBox, out num);
@@ -147,7 +147,7 @@ namespace A
         {
             int num = 0;
             float n = layout.Left;
-            foreach (MH current in this.words)
+            foreach (MatchingElement current in this.words)
             {
                 float width = current.Element.BBox.Width;
                 float height = current.Element.BBox.Height;
@@ -183,20 +183,20 @@ namespace A
         /// Words of type A are checked against the old layout, type B against the new, type C
         /// against both.
         /// </summary>
-        private bool Accepts(MH word, out float spaceBefore)
+        private bool Accepts(MatchingElement word, out float spaceBefore)
         {
             spaceBefore = float.NegativeInfinity;
-            if (word.Type == MH.LH.A)
+            if (word.Type == MatchingElement.LH.A)
             {
                 RectangleF bBox = word.Element.BBox;
                 return this.oldLayout.TryAdd(bBox, out spaceBefore);
             }
-            if (word.Type == MH.LH.B)
+            if (word.Type == MatchingElement.LH.B)
             {
                 RectangleF newBBox = word.NewBBox;
                 return this.newLayout.TryAdd(newBBox, out spaceBefore);
             }
-            if (word.Type == MH.LH.C)
+            if (word.Type == MatchingElement.LH.C)
             {
                 float oldSpace;
                 RectangleF rectangleF = word.Element.BBox;

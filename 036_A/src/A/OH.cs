@@ -34,7 +34,7 @@ namespace A
 
             using (GH albmh = new GH())
             {
-                foreach (MH matchingElement in matchingElements)
+                foreach (MatchingElement matchingElement in matchingElements)
                 {
                     TextItem element = matchingElement.Element as TextItem;
                     if (element != null)
@@ -68,11 +68,11 @@ namespace A
                         // elements, the text is drawn but not marked.
                         TextItem newElement = new TextItem(element.Text, lastPageNumber, quads, "", 0);
 
-                        if (matchingElement.Type == MH.LH.B)
+                        if (matchingElement.Type == MatchingElement.LH.B)
                         {
                             albmh.MarkInsertedWord(A, newElement, insertColor);
                         }
-                        else if (matchingElement.Type == MH.LH.A)
+                        else if (matchingElement.Type == MatchingElement.LH.A)
                         {
                             albmh.MarkDeletedWord(A, newElement, deleteColor);
                         }
@@ -157,7 +157,7 @@ namespace A
             return result;
         }
 
-        static private ImGearPDEGraphicState CreateGraphicState(MH changeEntry)
+        static private ImGearPDEGraphicState CreateGraphicState(MatchingElement changeEntry)
         {
             ImGearPDEColorSpace colorspace = new ImGearPDEColorSpace(new ImGearPDFAtom("DeviceRGB"));
 
@@ -165,14 +165,14 @@ namespace A
             graphicState.StrokeColorSpec.Space = colorspace;
             graphicState.FillColorSpec.Space = colorspace;
 
-            if (changeEntry.Type == MH.LH.A)
+            if (changeEntry.Type == MatchingElement.LH.A)
             {
                 graphicState.FillColorSpec.Value.Color[0] = 51000;
                 graphicState.FillColorSpec.Value.Color[1] = 7650;
                 graphicState.FillColorSpec.Value.Color[2] = 7650;
             }
 
-            if (changeEntry.Type == MH.LH.B)
+            if (changeEntry.Type == MatchingElement.LH.B)
             {
                 graphicState.FillColorSpec.Value.Color[0] = 7650;
                 graphicState.FillColorSpec.Value.Color[1] = 51000;
@@ -189,7 +189,7 @@ namespace A
                 Color insertColor = F == null ? OutputOptions.DefaultInsertColor : F.InsertColor;
                 Color deleteColor = F == null ? OutputOptions.DefaultDeleteColor : F.DeleteColor;
 
-                foreach (MH matchingImage in matchingImages)
+                foreach (MatchingElement matchingImage in matchingImages)
                 {
                     ImageItem image = matchingImage.Element as ImageItem;
                     if (image != null)
@@ -205,11 +205,11 @@ namespace A
                         ImGearDoubleRectangle imageBBox = new ImGearDoubleRectangle((image.BBox.Left / 72D), ((currentPageRect.Top - image.BBox.Top) / 72D), image.BBox.Width / 72D, -image.BBox.Height / 72D);
                         currentPage.AddImage(image.Image, imageBBox);
                         
-                        if (matchingImage.Type == MH.LH.B)
+                        if (matchingImage.Type == MatchingElement.LH.B)
                         {
                             imagesPlacer.MarkInsertedBlock(A, image, insertColor);
                         }
-                        else if(matchingImage.Type == MH.LH.A)
+                        else if(matchingImage.Type == MatchingElement.LH.A)
                         {
                             imagesPlacer.MarkDeletedBlock(A, image, deleteColor);
                         }

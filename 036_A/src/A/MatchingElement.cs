@@ -11,7 +11,7 @@ namespace A
     /// One step of the merged walk over both element lists. It holds the element, the kind of
     /// change and the bounding box to draw. For unchanged pairs, that box is the new element's box.
     /// </summary>
-    class MH
+    class MatchingElement
     {
         #region Change types
         internal enum LH
@@ -53,7 +53,7 @@ namespace A
         }
         #endregion
 
-        internal MH(ComparisonItem element, LH type, RectangleF newBBox)
+        internal MatchingElement(ComparisonItem element, LH type, RectangleF newBBox)
         {
             this.Element = element;
             this.Type = type;
@@ -64,13 +64,13 @@ namespace A
     }
 
     /// <summary>
-    /// Walks the original and new element lists together and yields one MH per step. Change entries
+    /// Walks the original and new element lists together and yields one MatchingElement per step. Change entries
     /// of type DELETE consume original elements as deletions. Entries of type INSERT consume new
     /// elements as insertions. Everything else is yielded as a matched pair. The object is its own
     /// enumerator, so GetEnumerator resets the shared state and two loops cannot run over it at
     /// once.
     /// </summary>
-    class NH : IEnumerator<MH>, IEnumerable<MH>
+    class NH : IEnumerator<MatchingElement>, IEnumerable<MatchingElement>
     {
         #region Construcrution
         // Constructor
@@ -95,7 +95,7 @@ namespace A
 
         private int m_totalChangedEntriesCount = -1;
 
-        private MH m_current;
+        private MatchingElement m_current;
 
         private int m_moveNextCount;
         #endregion
@@ -149,14 +149,14 @@ namespace A
         }
 
         // Moves an enumerator one position forward
-        private MH MoveEnumerator()
+        private MatchingElement MoveEnumerator()
         {
             // The walk stops after exactly TotalEntriesCount steps, even if neither list has been
             // fully used up.
             if (this.m_moveNextCount == this.TotalEntriesCount)
                 return null;
 
-            MH element = null;
+            MatchingElement element = null;
             if (this.m_currentChangeLength == 0)
             {
                 if (this.CurrentChangeOld != null)
@@ -190,8 +190,8 @@ namespace A
                         this.m_nPositionInNew >= this.m_newElements.Count)
                         element = null;
                     else
-                        element = new MH(this.m_originalElements[this.m_nPositionInOriginal],
-                            MH.LH.C, this.m_newElements[this.m_nPositionInNew].BBox);
+                        element = new MatchingElement(this.m_originalElements[this.m_nPositionInOriginal],
+                            MatchingElement.LH.C, this.m_newElements[this.m_nPositionInNew].BBox);
 
                     // Both positions advance together, because a matched pair uses one element
                     // from each list.
@@ -218,20 +218,20 @@ namespace A
         }
 
         // Moves forward for one element
-        private MH NextMHForChangeEntry()
+        private MatchingElement NextMHForChangeEntry()
         {
-            MH element = null;
+            MatchingElement element = null;
             switch (this.m_currentChangeType)
             {
                 case CListOp.DELETE:
                     // The position is read once for the element and then incremented in the BBox
                     // argument. Both reads see the same index because arguments are evaluated left
                     // to right.
-                    element = new MH(this.m_originalElements[this.m_nPositionInOriginal], MH.LH.A,
+                    element = new MatchingElement(this.m_originalElements[this.m_nPositionInOriginal], MatchingElement.LH.A,
                         this.m_originalElements[this.m_nPositionInOriginal++].BBox);
                     break;
                 case CListOp.INSERT:
-                    element = new MH(this.m_newElements[this.m_nPositionInNew], MH.LH.B,
+                    element = new MatchingElement(this.m_newElements[this.m_nPositionInNew], MatchingElement.LH.B,
                         this.m_newElements[this.m_nPositionInNew++].BBox);
                     break;
             }
@@ -275,7 +275,7 @@ namespace A
 
         #region IEnumerator<Matchelement> Members
 
-        public MH Current
+        public MatchingElement Current
         {
             get { return this.m_current; }
         }
@@ -301,7 +301,7 @@ namespace A
         }
 
         // Returns enumerator for a collection
-        public IEnumerator<MH> GetEnumerator()
+        public IEnumerator<MatchingElement> GetEnumerator()
         {
             this.Reset();
             return this;
