@@ -152,7 +152,7 @@ public class ComparisonTests
     {
         TextItem item = new TextItem("w", 0, null, null, 0);
         item.BBox = new System.Drawing.RectangleF(oldLeft, oldTop, 48, -12);
-        return new MatchingElement(item, MatchingElement.LH.C, new System.Drawing.RectangleF(newLeft, newTop, 48, -newHeight));
+        return new MatchingElement(item, MatchingElement.ChangeType.C, new System.Drawing.RectangleF(newLeft, newTop, 48, -newHeight));
     }
 
     // the second word continues the first one's line in the new document but not in the old: it is left for the

@@ -100,7 +100,7 @@ namespace A
         {
             if (this.WordsAdded > 0 && (this.words[0].SpaceBefore == float.NegativeInfinity))
             {
-                if ((this.words[0].Type == MatchingElement.LH.A) && (this.oldLayout.LinesCount > 1))
+                if ((this.words[0].Type == MatchingElement.ChangeType.A) && (this.oldLayout.LinesCount > 1))
                 {
                     this.words[0].SpaceBefore = this.words[0].Element.BBox.Left - this.oldLayout.Left;
                 }
@@ -117,11 +117,11 @@ namespace A
             foreach (MatchingElement current in this.words)
             {
                 float num;
-                if (oldSide && (current.Type == MatchingElement.LH.A || current.Type == MatchingElement.LH.C))
+                if (oldSide && (current.Type == MatchingElement.ChangeType.A || current.Type == MatchingElement.ChangeType.C))
                 {
                     layout.TryAdd(current.Element.BBox, out num);
                 }
-                else if (!oldSide && (current.Type == MatchingElement.LH.B || current.Type == MatchingElement.LH.C))
+                else if (!oldSide && (current.Type == MatchingElement.ChangeType.B || current.Type == MatchingElement.ChangeType.C))
                 {
                     layout.TryAdd(current.NewBBox, out num);
                 }
@@ -186,17 +186,17 @@ namespace A
         private bool Accepts(MatchingElement word, out float spaceBefore)
         {
             spaceBefore = float.NegativeInfinity;
-            if (word.Type == MatchingElement.LH.A)
+            if (word.Type == MatchingElement.ChangeType.A)
             {
                 RectangleF bBox = word.Element.BBox;
                 return this.oldLayout.TryAdd(bBox, out spaceBefore);
             }
-            if (word.Type == MatchingElement.LH.B)
+            if (word.Type == MatchingElement.ChangeType.B)
             {
                 RectangleF newBBox = word.NewBBox;
                 return this.newLayout.TryAdd(newBBox, out spaceBefore);
             }
-            if (word.Type == MatchingElement.LH.C)
+            if (word.Type == MatchingElement.ChangeType.C)
             {
                 float oldSpace;
                 RectangleF rectangleF = word.Element.BBox;

@@ -14,7 +14,7 @@ namespace A
     class MatchingElement
     {
         #region Change types
-        internal enum LH
+        internal enum ChangeType
         {
             A,
             B,
@@ -45,15 +45,15 @@ namespace A
             set { m_spaceBefore = value; }
         }
 
-        LH m_changeType;
-        internal LH Type
+        ChangeType m_changeType;
+        internal ChangeType Type
         {
             get { return m_changeType; }
             set { m_changeType = value; }
         }
         #endregion
 
-        internal MatchingElement(ComparisonItem element, LH type, RectangleF newBBox)
+        internal MatchingElement(ComparisonItem element, ChangeType type, RectangleF newBBox)
         {
             this.Element = element;
             this.Type = type;
@@ -191,7 +191,7 @@ namespace A
                         element = null;
                     else
                         element = new MatchingElement(this.m_originalElements[this.m_nPositionInOriginal],
-                            MatchingElement.LH.C, this.m_newElements[this.m_nPositionInNew].BBox);
+                            MatchingElement.ChangeType.C, this.m_newElements[this.m_nPositionInNew].BBox);
 
                     // Both positions advance together, because a matched pair uses one element
                     // from each list.
@@ -227,11 +227,11 @@ namespace A
                     // The position is read once for the element and then incremented in the BBox
                     // argument. Both reads see the same index because arguments are evaluated left
                     // to right.
-                    element = new MatchingElement(this.m_originalElements[this.m_nPositionInOriginal], MatchingElement.LH.A,
+                    element = new MatchingElement(this.m_originalElements[this.m_nPositionInOriginal], MatchingElement.ChangeType.A,
                         this.m_originalElements[this.m_nPositionInOriginal++].BBox);
                     break;
                 case CListOp.INSERT:
-                    element = new MatchingElement(this.m_newElements[this.m_nPositionInNew], MatchingElement.LH.B,
+                    element = new MatchingElement(this.m_newElements[this.m_nPositionInNew], MatchingElement.ChangeType.B,
                         this.m_newElements[this.m_nPositionInNew++].BBox);
                     break;
             }

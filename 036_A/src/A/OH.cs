@@ -68,11 +68,11 @@ namespace A
                         // elements, the text is drawn but not marked.
                         TextItem newElement = new TextItem(element.Text, lastPageNumber, quads, "", 0);
 
-                        if (matchingElement.Type == MatchingElement.LH.B)
+                        if (matchingElement.Type == MatchingElement.ChangeType.B)
                         {
                             albmh.MarkInsertedWord(A, newElement, insertColor);
                         }
-                        else if (matchingElement.Type == MatchingElement.LH.A)
+                        else if (matchingElement.Type == MatchingElement.ChangeType.A)
                         {
                             albmh.MarkDeletedWord(A, newElement, deleteColor);
                         }
@@ -165,14 +165,14 @@ namespace A
             graphicState.StrokeColorSpec.Space = colorspace;
             graphicState.FillColorSpec.Space = colorspace;
 
-            if (changeEntry.Type == MatchingElement.LH.A)
+            if (changeEntry.Type == MatchingElement.ChangeType.A)
             {
                 graphicState.FillColorSpec.Value.Color[0] = 51000;
                 graphicState.FillColorSpec.Value.Color[1] = 7650;
                 graphicState.FillColorSpec.Value.Color[2] = 7650;
             }
 
-            if (changeEntry.Type == MatchingElement.LH.B)
+            if (changeEntry.Type == MatchingElement.ChangeType.B)
             {
                 graphicState.FillColorSpec.Value.Color[0] = 7650;
                 graphicState.FillColorSpec.Value.Color[1] = 51000;
@@ -205,11 +205,11 @@ namespace A
                         ImGearDoubleRectangle imageBBox = new ImGearDoubleRectangle((image.BBox.Left / 72D), ((currentPageRect.Top - image.BBox.Top) / 72D), image.BBox.Width / 72D, -image.BBox.Height / 72D);
                         currentPage.AddImage(image.Image, imageBBox);
                         
-                        if (matchingImage.Type == MatchingElement.LH.B)
+                        if (matchingImage.Type == MatchingElement.ChangeType.B)
                         {
                             imagesPlacer.MarkInsertedBlock(A, image, insertColor);
                         }
-                        else if(matchingImage.Type == MatchingElement.LH.A)
+                        else if(matchingImage.Type == MatchingElement.ChangeType.A)
                         {
                             imagesPlacer.MarkDeletedBlock(A, image, deleteColor);
                         }
