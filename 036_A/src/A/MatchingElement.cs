@@ -70,11 +70,11 @@ namespace A
     /// enumerator, so GetEnumerator resets the shared state and two loops cannot run over it at
     /// once.
     /// </summary>
-    class NH : IEnumerator<MatchingElement>, IEnumerable<MatchingElement>
+    class MatchingElementEnumerator : IEnumerator<MatchingElement>, IEnumerable<MatchingElement>
     {
         #region Construcrution
         // Constructor
-        internal NH(IList<ComparisonItem> originalElements, IList<ComparisonItem> newElements, IList<ChangeList> changes)
+        internal MatchingElementEnumerator(IList<ComparisonItem> originalElements, IList<ComparisonItem> newElements, IList<ChangeList> changes)
         {
             this.m_changes = changes;
             this.m_originalElements = originalElements;

@@ -16,7 +16,7 @@ namespace A
     {
         static internal void A(ImGearPDFDocument A, List<ImGearRectangle> B, IList<ChangeList> C, IList<ComparisonItem> D, IList<ComparisonItem> E, OutputOptions F)
         {
-            NH matchingElements = new NH(D, E, C);
+            MatchingElementEnumerator matchingElements = new MatchingElementEnumerator(D, E, C);
 
             ParagraphArranger pageComparer = new ParagraphArranger(B, matchingElements);
 
@@ -183,7 +183,7 @@ namespace A
 
         static internal void G(ImGearPDFDocument A, List<ImGearRectangle> B, IList<ChangeList> C, IList<ComparisonItem> D, IList<ComparisonItem> E, OutputOptions F)
         {
-            NH matchingImages = new NH(D, E, C);
+            MatchingElementEnumerator matchingImages = new MatchingElementEnumerator(D, E, C);
             using (GH imagesPlacer = new GH())
             {
                 Color insertColor = F == null ? OutputOptions.DefaultInsertColor : F.InsertColor;

@@ -13,11 +13,11 @@ namespace A
     internal class ParagraphArranger
     {
         private List<ImGearRectangle> pageBoxes;
-        private NH changes;
+        private MatchingElementEnumerator changes;
         private List<int> wordCounts = new List<int>();
         private List<BlockLayout> layouts = new List<BlockLayout>();
 
-        internal ParagraphArranger(List<ImGearRectangle> boxes, NH changeEnumerator)
+        internal ParagraphArranger(List<ImGearRectangle> boxes, MatchingElementEnumerator changeEnumerator)
         {
             this.PageBoxes = boxes;
             this.changes = changeEnumerator;
