@@ -32,7 +32,7 @@ namespace A
             Color insertColor = F == null ? OutputOptions.DefaultInsertColor : F.InsertColor;
             Color deleteColor = F == null ? OutputOptions.DefaultDeleteColor : F.DeleteColor;
 
-            using (GH albmh = new GH())
+            using (MarkupPlacer albmh = new MarkupPlacer())
             {
                 foreach (MatchingElement matchingElement in matchingElements)
                 {
@@ -184,7 +184,7 @@ namespace A
         static internal void G(ImGearPDFDocument A, List<ImGearRectangle> B, IList<ChangeList> C, IList<ComparisonItem> D, IList<ComparisonItem> E, OutputOptions F)
         {
             MatchingElementEnumerator matchingImages = new MatchingElementEnumerator(D, E, C);
-            using (GH imagesPlacer = new GH())
+            using (MarkupPlacer imagesPlacer = new MarkupPlacer())
             {
                 Color insertColor = F == null ? OutputOptions.DefaultInsertColor : F.InsertColor;
                 Color deleteColor = F == null ? OutputOptions.DefaultDeleteColor : F.DeleteColor;

@@ -13,7 +13,7 @@ namespace A
     /// content streams of pages. NativeHandle holds the native handle. It is created in the
     /// constructor and freed in ReleaseNative.
     /// </summary>
-    class GH : ImGearPDFObject, IChangeMarker
+    class MarkupPlacer : ImGearPDFObject, IChangeMarker
     {
         [DllImport("igPDFnu.dll", EntryPoint = "CPDFMarkupPlacer_Create")]
         private static extern IntPtr CreateMarkupPlacer();
@@ -53,7 +53,7 @@ namespace A
                                                    IntPtr contentStream,
                                                     CRC value);
 
-        public GH()
+        public MarkupPlacer()
         {
             NativeHandle = CreateMarkupPlacer();
         }
@@ -62,7 +62,7 @@ namespace A
         /// The finalizer calls Dispose so the native placer is freed even when the caller does not
         /// use a using block.
         /// </summary>
-        ~GH()
+        ~MarkupPlacer()
         {
             Dispose();
         }
