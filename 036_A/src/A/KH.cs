@@ -9,7 +9,7 @@ namespace A
     class KParray<T>
     {
         /// <summary>
-        /// This is the same sub-range view as JH, but over an IList. Changes to the source list's
+        /// This is the same sub-range view as ArraySlice, but over an IList. Changes to the source list's
         /// length after construction are not tracked, so Count can become stale.
         /// </summary>
         private readonly IList<T> _array;

@@ -6,7 +6,7 @@ using ImageGear.Comparison;
 namespace A
 {
     // Helper class to chop list in halves
-    class JH<T>
+    class ArraySlice<T>
     {
         /// <summary>
         /// A bounds-checked view of part of an array. It shares the array and does not copy it, so
@@ -16,14 +16,14 @@ namespace A
         private readonly int _start;
         public readonly int C;
 
-        public JH()
+        public ArraySlice()
         {
             this._array = null;
             this._start = 0;
             this.C = 0;
         }
 
-        public JH(T[] array, int start)
+        public ArraySlice(T[] array, int start)
         {
             // Start may equal the array length, which gives an empty view with C = 0.
             if (start < 0 || start > array.Length)
@@ -36,7 +36,7 @@ namespace A
             this.C = array.Length - start;
         }
 
-        public JH(T[] array, int start, int count)
+        public ArraySlice(T[] array, int start, int count)
         {
             if (count < 0 || start < 0 || start + count > array.Length)
             {
@@ -52,7 +52,7 @@ namespace A
         /// Offsets add up across nested views. A view at 2 taken from a view starting at 3 reads
         /// the base array from index 5.
         /// </summary>
-        public JH(JH<T> other, int start)
+        public ArraySlice(ArraySlice<T> other, int start)
         {
             if (start < 0 || start > other.C)
             {
@@ -64,7 +64,7 @@ namespace A
             this.C = other.C - start;
         }
 
-        public JH(JH<T> other, int start, int count)
+        public ArraySlice(ArraySlice<T> other, int start, int count)
         {
             if (count < 0 || start < 0 || start + count > other.C)
             {
