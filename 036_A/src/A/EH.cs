@@ -114,8 +114,8 @@ namespace A
             // Text is drawn first and images second. Both passes add pages through the same
             // page-growing helper, so the page count ends up at the highest page that either pass
             // used.
-            OH.A(pdfResult, Boxes, TextChangeList, OldText, NewText, outputOptions);
-            OH.G(pdfResult, Boxes, ImageChangeList, OldImages, NewImages, outputOptions);
+            ResultDocumentWriter.A(pdfResult, Boxes, TextChangeList, OldText, NewText, outputOptions);
+            ResultDocumentWriter.G(pdfResult, Boxes, ImageChangeList, OldImages, NewImages, outputOptions);
             // A comparison with no elements still returns a document with one blank page, not an
             // empty one.
             if (((ImGearDocument)pdfResult).Pages.Count == 0)

@@ -12,7 +12,7 @@ namespace A
     /// Redraws the compared elements onto pages of the output document and places the change
     /// markup.
     /// </summary>
-    static internal class OH
+    static internal class ResultDocumentWriter
     {
         static internal void A(ImGearPDFDocument A, List<ImGearRectangle> B, IList<ChangeList> C, IList<ComparisonItem> D, IList<ComparisonItem> E, OutputOptions F)
         {
