@@ -29,19 +29,19 @@ namespace A
                                                    IntPairSet[] quads,
                                                    int quadsCount,
                                                    IntPtr contentStream,
-                                                   CRC value);
+                                                   MarkupColor value);
 
         [DllImport("igPDFnu.dll", EntryPoint = "CPDFMarkupPlacer_MarkImageInserted")]
         private static extern void MarkImageInserted(IntPtr pMarkupPlacer,
                                    ImGearPDFFixedRect bbox,
                                    IntPtr contentStream,
-                                    CRC value);
+                                    MarkupColor value);
 
         [DllImport("igPDFnu.dll", EntryPoint = "CPDFMarkupPlacer_MarkImageDeleted")]
         private static extern void MarkImageDeleted(IntPtr pMarkupPlacer,
                                    ImGearPDFFixedRect bbox,
                                    IntPtr contentStream,
-                                    CRC value);
+                                    MarkupColor value);
 
         [DllImport("igPDFnu.dll", EntryPoint = "CPDFMarkupPlacer_MarkWordInserted")]
         private static extern void MarkWordInserted(IntPtr pMarkupPlacer,
@@ -51,7 +51,7 @@ namespace A
                                                    IntPairSet[] quads,
                                                    int quadsCount,
                                                    IntPtr contentStream,
-                                                    CRC value);
+                                                    MarkupColor value);
 
         public MarkupPlacer()
         {
@@ -80,7 +80,7 @@ namespace A
             // B.PageNumber must already exist in A. The callers make sure of this by creating the
             // page before marking it.
             ImGearPDFPage pageOriginal = ((ImGearDocument)DocumentToPdfDocument(A)).Pages[B.PageNumber] as ImGearPDFPage;
-            CRC crc = CRC.H(color);
+            MarkupColor crc = MarkupColor.H(color);
             // The bounding box is converted to fixed-point values. The native call then receives
             // the raw handle of the page's content object.
             MarkImageDeleted(NativeHandle, ConvertToFixedRect(B.BBox), ((ImGearPDFObject)pageOriginal.GetNativePage()).NativeHandle, crc);
@@ -90,7 +90,7 @@ namespace A
         public void MarkInsertedBlock(ImGearDocument A, ImageItem B, Color color)
         {
             ImGearPDFPage page2 = ((ImGearDocument)DocumentToPdfDocument(A)).Pages[B.PageNumber] as ImGearPDFPage;
-            CRC crc = CRC.H(color);
+            MarkupColor crc = MarkupColor.H(color);
             MarkImageInserted(NativeHandle, ConvertToFixedRect(B.BBox), ((ImGearPDFObject)page2.GetNativePage()).NativeHandle, crc);
         }
 
@@ -98,7 +98,7 @@ namespace A
         public void MarkDeletedWord(ImGearDocument A, TextItem B, Color color)
         {
             ImGearPDFPage pageOriginal = ((ImGearDocument)DocumentToPdfDocument(A)).Pages[B.PageNumber] as ImGearPDFPage;
-            CRC crc = CRC.H(color);
+            MarkupColor crc = MarkupColor.H(color);
 
             // Each quad is copied into the blittable IntPairSet layout, because the native call expects an
             // array with the count passed separately.
@@ -117,7 +117,7 @@ namespace A
         public void MarkInsertedWord(ImGearDocument A, TextItem B, Color color)
         {
             ImGearPDFPage page2 = ((ImGearDocument)DocumentToPdfDocument(A)).Pages[B.PageNumber] as ImGearPDFPage;
-            CRC crc = CRC.H(color);
+            MarkupColor crc = MarkupColor.H(color);
 
             IntPairSet[] quads = new IntPairSet[B.Quads.Count];
             for (int i = 0; i < B.Quads.Count; i++)

@@ -11,15 +11,15 @@ namespace A
     /// engine's fixed-point form, 0 to 1.0.
     /// </summary>
     [StructLayout(LayoutKind.Sequential)]
-    internal struct CRC
+    internal struct MarkupColor
     {
         internal int Red;
         internal int Green;
         internal int Blue;
 
-        internal static CRC H(Color color)
+        internal static MarkupColor H(Color color)
         {
-            CRC value = new CRC();
+            MarkupColor value = new MarkupColor();
             value.Red = ImGearPDF.DoubleToFixed(color.R / 255.0);
             value.Green = ImGearPDF.DoubleToFixed(color.G / 255.0);
             value.Blue = ImGearPDF.DoubleToFixed(color.B / 255.0);
