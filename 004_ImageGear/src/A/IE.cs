@@ -9,7 +9,7 @@ using ImageGear.Windows.Forms;
 namespace A
 {
     /// <summary>
-    /// Base of the interaction managers ImGearARTForms switches between by mode: JE (edit),
+    /// Base of the interaction managers ImGearARTForms switches between by mode: EditMode (edit),
     /// SelectMode (run) and NullMode (view). It holds the page view and annotation page, the
     /// toolbar settings, the interaction area and the mouse points of the gesture in progress, and
     /// passes the page view's mouse input on to the mode.

@@ -38,7 +38,7 @@ namespace ImageGear.ART.Forms
         /// <param name="pageView">PageView</param>
         public ImGearARTForms(ImGearPageView pageView)
         { 
-            Manager = new JE(pageView, new ImGearARTPage(), this);
+            Manager = new EditMode(pageView, new ImGearARTPage(), this);
             // Manager is still null while this line is evaluated, so the InteractionArea getter
             // returns Device, which becomes the starting interaction area.
             Manager.V = InteractionArea;
@@ -61,7 +61,7 @@ namespace ImageGear.ART.Forms
             {
                 ToolBar.Owner = (Form)pageView.Parent;
             }
-            Manager = new JE(pageView, new ImGearARTPage(), this);
+            Manager = new EditMode(pageView, new ImGearARTPage(), this);
             Manager.K = ToolBar;
             Manager.V = InteractionArea;
             SetDefaultValuesForPolymarkAndPolyline();
@@ -82,7 +82,7 @@ namespace ImageGear.ART.Forms
             {
                 ToolBar.Owner = (Form)pageView.Parent;
             }
-            Manager = new JE(pageView, page, this);
+            Manager = new EditMode(pageView, page, this);
             Manager.K = ToolBar;
             Manager.V = InteractionArea;
 
@@ -115,7 +115,7 @@ namespace ImageGear.ART.Forms
                             Manager.AB();
                         // The new manager is built from the old manager's page view and page, so
                         // switching modes keeps the same view and the same annotation page.
-                        Manager = new JE(Manager.CB, Manager.U, this);
+                        Manager = new EditMode(Manager.CB, Manager.U, this);
                         // Settings are copied right after the replacement is built and before the
                         // view is updated, so the refresh already runs with the carried-over
                         // interaction area.

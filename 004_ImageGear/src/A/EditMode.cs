@@ -18,7 +18,7 @@ namespace A
     /// <summary>
     /// The ART support presents in the <see cref="ImGearPageView"/> using the ART Mode.
     /// </summary>
-    internal sealed class JE : IE
+    internal sealed class EditMode : IE
     {
         #region Fields 
 
@@ -35,7 +35,7 @@ namespace A
 
         #region Constructor 
 
-        public JE(ImGearPageView view, ImGearARTPage page, ImGearARTForms artForms)
+        public EditMode(ImGearPageView view, ImGearARTPage page, ImGearARTForms artForms)
             : base(view, page) 
         { 
             this.artForms = artForms;
