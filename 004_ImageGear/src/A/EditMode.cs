@@ -18,7 +18,7 @@ namespace A
     /// <summary>
     /// The ART support presents in the <see cref="ImGearPageView"/> using the ART Mode.
     /// </summary>
-    internal sealed class EditMode : IE
+    internal sealed class EditMode : InteractionManager
     {
         #region Fields 
 

@@ -12,8 +12,8 @@ namespace ImageGear.ART.Forms {
     /// or the visible view. Any other area passes values through unchanged.
     /// </summary>
     internal class CoordinateConverter {
-        private A.IE _mm;
-        internal CoordinateConverter(A.IE mm) {
+        private A.InteractionManager _mm;
+        internal CoordinateConverter(A.InteractionManager mm) {
             _mm = mm;
         }
         /// <summary>

@@ -12,7 +12,7 @@ namespace ImageGear.ART.Forms
     public sealed  class ImGearARTForms
     {
 
-        private IE Manager = null;
+        private InteractionManager Manager = null;
 
         private ImGearARTModes m_Mode;
 
@@ -107,7 +107,7 @@ namespace ImageGear.ART.Forms
                 // The outgoing manager is captured before the switch so that its toolbar, hotspot
                 // and button actions and interaction area can be carried over to the replacement
                 // by CopyManagerSettings.
-                IE originalManager = Manager;
+                InteractionManager originalManager = Manager;
                 switch (m_Mode)
                 {
                     case ImGearARTModes.EDIT:
@@ -458,7 +458,7 @@ namespace ImageGear.ART.Forms
         /// private utils for mode setter
         /// </summary>
         /// <param name="originalManager">original manager</param>
-        private void CopyManagerSettings(IE originalManager)
+        private void CopyManagerSettings(InteractionManager originalManager)
         {
             // The toolbar comes from this object, not from the outgoing manager, so the current
             // ToolBar property always wins.

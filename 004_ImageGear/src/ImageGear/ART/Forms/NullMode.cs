@@ -11,7 +11,7 @@ namespace ImageGear.ART.Forms {
     /// Mouse mode that ignores clicks but still keeps the arrow cursor and records the pointer
     /// position.
     /// </summary>
-    internal sealed class NullMode : A.IE {
+    internal sealed class NullMode : A.InteractionManager {
         public NullMode(ImGearPageView pageView, ImGearARTPage artPage)
             : base(pageView, artPage) {
             FormBypass();

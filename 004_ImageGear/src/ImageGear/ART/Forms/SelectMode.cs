@@ -13,7 +13,7 @@ namespace ImageGear.ART.Forms {
     /// Mouse mode for interacting with existing marks: hovering over a hot spot shows a hand
     /// cursor, and a left click acts on the mark type under the pointer.
     /// </summary>
-    internal sealed class SelectMode : A.IE {
+    internal sealed class SelectMode : A.InteractionManager {
         #region Constructors
         public SelectMode(ImGearPageView pageView, ImGearARTPage artPage)
             : base(pageView, artPage) {

@@ -14,7 +14,7 @@ namespace A
     /// toolbar settings, the interaction area and the mouse points of the gesture in progress, and
     /// passes the page view's mouse input on to the mode.
     /// </summary>
-    internal abstract class IE
+    internal abstract class InteractionManager
     {
         protected ImGearPageView pageView;
 
@@ -38,7 +38,7 @@ namespace A
 
         private Graphics viewGraphics;
 
-        protected IE(ImGearPageView view, ImGearARTPage page)
+        protected InteractionManager(ImGearPageView view, ImGearARTPage page)
         {
             pageView = view;
             viewGraphics = view.CreateGraphics();
