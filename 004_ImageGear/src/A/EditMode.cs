@@ -22,7 +22,7 @@ namespace A
     {
         #region Fields 
 
-        private EE localMode = EE.START;
+        private EditModeState localMode = EditModeState.START;
         private ImGearARTRTFToolBar rtfbar;
         private ImGearARTForms artForms;
         private ImGearARTFormsMarkController markController;
@@ -43,7 +43,7 @@ namespace A
 
             view.AfterDrawEvent += new EventHandler<ImGearAfterDrawEventArgs>(RenderWorkArea);
 
-            SetMode(EE.START, ImGearARTMarkType.NONE);
+            SetMode(EditModeState.START, ImGearARTMarkType.NONE);
 
             ClearActiveMark();
         }
@@ -161,7 +161,7 @@ namespace A
             // mark that will be made.
             if (markController != null)
             {
-                if (localMode == EE.CREATE)
+                if (localMode == EditModeState.CREATE)
                 {
                     ImGearARTFormsPreviewData previewData = new ImGearARTFormsPreviewData(e.graphics, artForms, customData);
                     ImGearPoint[] points = SlimCurrentMousePoints(currentMousePoints.GetPoints());
@@ -176,7 +176,7 @@ namespace A
                 }
             }
 
-            if (localMode == EE.RUBBERBAND)
+            if (localMode == EditModeState.RUBBERBAND)
             {
                 RenderRubberBand(e.graphics);
             }
@@ -616,13 +616,13 @@ namespace A
 
         #region SetMode() 
         private void SetMode(
-            EE mode, ImGearARTMarkType button)
+            EditModeState mode, ImGearARTMarkType button)
         {
             SetMode(mode, button, string.Empty);
         }
 
         private void SetMode(
-            EE mode, ImGearARTMarkType button, string userType)
+            EditModeState mode, ImGearARTMarkType button, string userType)
         {
             // customData belongs to one mode's gesture, so it is dropped on every mode change.
             if (localMode != mode)
@@ -632,10 +632,10 @@ namespace A
 
             switch (mode)
             {
-                case EE.START:
+                case EditModeState.START:
                     // Leaving RESIZE lets the controller release its per-mark data before the
                     // controller reference is dropped.
-                    if (localMode == EE.RESIZE)
+                    if (localMode == EditModeState.RESIZE)
                     {
                         if (markController != null)
                         {
@@ -665,17 +665,17 @@ namespace A
 
                     break;
 
-                case EE.DRAG: // transition only
+                case EditModeState.DRAG: // transition only
                     markController = null;
 
                     break;
 
-                case EE.MOVE: // transition only
+                case EditModeState.MOVE: // transition only
                     markController = null;
 
                     break;
 
-                case EE.CREATE:
+                case EditModeState.CREATE:
                     LockToPoly(button, userType);
                     break;
 
@@ -828,7 +828,7 @@ namespace A
                 {
                     // For these tools a click near an earlier vertex may close a loop; that point
                     // is rolled back and not added.
-                    if (localMode == EE.CREATE &&
+                    if (localMode == EditModeState.CREATE &&
                         (artViewSettings.Button == ImGearARTMarkType.POLYGON ||
                          artViewSettings.Button == ImGearARTMarkType.CURVE ||
                          artViewSettings.Button == ImGearARTMarkType.FILLED_POLYGON ||
@@ -855,7 +855,7 @@ namespace A
 
                 switch (localMode)
                 {
-                    case EE.START:
+                    case EditModeState.START:
                         if (artViewSettings.Button == ImGearARTMarkType.NONE)
                         {
                             markIndex = GetMarkIndexAt(e.X, e.Y);
@@ -920,14 +920,14 @@ namespace A
                                 else if (View.Cursor == Cursors.SizeAll || View.Cursor == Cursors.Arrow)
                                 {
                                     View.Cursor = Cursors.SizeAll;
-                                    SetMode(EE.DRAG, ImGearARTMarkType.NONE);
+                                    SetMode(EditModeState.DRAG, ImGearARTMarkType.NONE);
                                     // Resets the anchor to the press point so the first drag delta
                                     // is measured from here.
                                     currentMousePoints[0] = new Point(e.X, e.Y);
                                 }
                                 else
                                 {
-                                    SetMode(EE.RESIZE, ImGearARTMarkType.NONE);
+                                    SetMode(EditModeState.RESIZE, ImGearARTMarkType.NONE);
                                 }
                             }
                             else if (!workArea.OuterPoint(new Point(e.X, e.Y)))
@@ -937,16 +937,16 @@ namespace A
                                 // selection. The click only clears the selection.
                                 if (View.Display != null && View.Display.InternalARTPage is ImGearARTPage)
                                 {
-                                    SetMode(EE.START, ImGearARTMarkType.NONE);
+                                    SetMode(EditModeState.START, ImGearARTMarkType.NONE);
                                 }
                                 else
                                 {
-                                    SetMode(EE.RUBBERBAND, ImGearARTMarkType.NONE);
+                                    SetMode(EditModeState.RUBBERBAND, ImGearARTMarkType.NONE);
                                 }
                             }
                             else
                             {
-                                SetMode(EE.START, ImGearARTMarkType.NONE);
+                                SetMode(EditModeState.START, ImGearARTMarkType.NONE);
                             }
 
                             View.Update();
@@ -957,17 +957,17 @@ namespace A
                         // selection and edit are dropped first.
                         artPage.SelectMarks(false);
                         ClearActiveMark();
-                        SetMode(EE.CREATE, artViewSettings.Button, artViewSettings.UserType);
+                        SetMode(EditModeState.CREATE, artViewSettings.Button, artViewSettings.UserType);
                         return;
 
-                    case EE.CREATE:
+                    case EditModeState.CREATE:
                         CreateMarkOnClick(e);
                         return;
                 }
             }
             else if (e.Button == MouseButtons.Right)
             {
-                if (localMode == EE.START)
+                if (localMode == EditModeState.START)
                 {
                     markIndex = GetMarkIndexAt(e.X, e.Y);
                     if (markIndex != -1)
@@ -1000,10 +1000,10 @@ namespace A
                         contextMenu.Show(View, new Point(e.X, e.Y));
                     }
                 }
-                else if (localMode == EE.CREATE)
+                else if (localMode == EditModeState.CREATE)
                 {
                     // A right click cancels the mark creation in progress and discards its points.
-                    SetMode(EE.START, ImGearARTMarkType.NONE);
+                    SetMode(EditModeState.START, ImGearARTMarkType.NONE);
                     View.Update();
                 }
             }
@@ -1038,7 +1038,7 @@ namespace A
                         // Thinning reduced the path below what the controller accepts. The gesture
                         // ends instead of waiting for more clicks.
                         newMark = null;
-                        SetMode(EE.START, ImGearARTMarkType.NONE);
+                        SetMode(EditModeState.START, ImGearARTMarkType.NONE);
                         View.Update();
                     }
                 }
@@ -1057,7 +1057,7 @@ namespace A
 
                 if (creatingArgs.Cancel)
                 {
-                    SetMode(EE.START, ImGearARTMarkType.NONE);
+                    SetMode(EditModeState.START, ImGearARTMarkType.NONE);
                     View.Update();
                 }
                 else
@@ -1070,7 +1070,7 @@ namespace A
                     }
                     catch (ImGearARTAccessDeniedException)
                     {
-                        SetMode(EE.START, ImGearARTMarkType.NONE);
+                        SetMode(EditModeState.START, ImGearARTMarkType.NONE);
                         View.Update();
                         return;
                     }
@@ -1082,7 +1082,7 @@ namespace A
                         artPage.MarkSelect(newMark, true);
                     }
 
-                    SetMode(EE.START, ImGearARTMarkType.NONE);
+                    SetMode(EditModeState.START, ImGearARTMarkType.NONE);
                     View.Update();
 
                     if (artViewSettings.NotifyCreateMark != null)
@@ -1105,12 +1105,12 @@ namespace A
 
             switch (localMode)
             {
-                case EE.DRAG:
-                    SetMode(EE.START, ImGearARTMarkType.NONE);
+                case EditModeState.DRAG:
+                    SetMode(EditModeState.START, ImGearARTMarkType.NONE);
                     View.Update();
                     return;
 
-                case EE.MOVE:
+                case EditModeState.MOVE:
                     // All selected encryption marks are decrypted before any is re-applied. Doing
                     // both in a single pass could encrypt a region while an overlapping one is
                     // still showing its old state.
@@ -1135,11 +1135,11 @@ namespace A
                         artViewSettings.NotifyModifyMark(artPage, ActiveMark, ImGearARTModifyReason.MOVE);
                     }
 
-                    SetMode(EE.START, ImGearARTMarkType.NONE);
+                    SetMode(EditModeState.START, ImGearARTMarkType.NONE);
                     View.Update();
                     return;
 
-                case EE.RESIZE:
+                case EditModeState.RESIZE:
                     ShowEncryption(ActiveMark, PageView.Page);
 
                     if (artViewSettings.NotifyModifyMark != null)
@@ -1147,15 +1147,15 @@ namespace A
                         artViewSettings.NotifyModifyMark(artPage, ActiveMark, ImGearARTModifyReason.RESIZE);
                     }
 
-                    SetMode(EE.START, ImGearARTMarkType.NONE);
+                    SetMode(EditModeState.START, ImGearARTMarkType.NONE);
                     View.Update();
                     return;
 
-                case EE.CREATE:
+                case EditModeState.CREATE:
                     CreateMarkOnRelease(e);
                     break;
 
-                case EE.RUBBERBAND:
+                case EditModeState.RUBBERBAND:
                     // If the release left fewer than two points after thinning, nothing is
                     // selected.
                     points = SlimCurrentMousePoints();
@@ -1175,7 +1175,7 @@ namespace A
                         }
                     }
 
-                    SetMode(EE.START, ImGearARTMarkType.NONE);
+                    SetMode(EditModeState.START, ImGearARTMarkType.NONE);
                     View.Update();
                     break;
             }
@@ -1225,7 +1225,7 @@ namespace A
                     else
                     {
                         newMark = null;
-                        SetMode(EE.START, ImGearARTMarkType.NONE);
+                        SetMode(EditModeState.START, ImGearARTMarkType.NONE);
                         View.Update();
                     }
                 }
@@ -1247,7 +1247,7 @@ namespace A
 
             if (creatingArgs.Cancel)
             {
-                SetMode(EE.START, ImGearARTMarkType.NONE);
+                SetMode(EditModeState.START, ImGearARTMarkType.NONE);
                 View.Update();
                 return;
             }
@@ -1260,7 +1260,7 @@ namespace A
             }
             catch (ImGearARTAccessDeniedException)
             {
-                SetMode(EE.START, ImGearARTMarkType.NONE);
+                SetMode(EditModeState.START, ImGearARTMarkType.NONE);
                 View.Update();
                 return;
             }
@@ -1274,7 +1274,7 @@ namespace A
             {
                 case ImGearARTMarkType.ENCRYPTION:
                     ((ImGearARTEncryption)newMark).Encrypt(PageView.Page);
-                    SetMode(EE.START, ImGearARTMarkType.NONE);
+                    SetMode(EditModeState.START, ImGearARTMarkType.NONE);
                     break;
                 case ImGearARTMarkType.RICH_TEXT:
                     // Text marks are unselected before the inline editor opens, so selection
@@ -1283,7 +1283,7 @@ namespace A
                     // SetMode(START) clears ActiveMark, so it must run before BeginEdit.
                     // ActiveMark is assigned after BeginEdit, so the next deactivation calls
                     // EndEdit.
-                    SetMode(EE.START, ImGearARTMarkType.NONE);
+                    SetMode(EditModeState.START, ImGearARTMarkType.NONE);
                     rtfbar = new ImGearARTRTFToolBar(PageView, (ImGearARTRichText)newMark);
                     rtfbar.Show();
                     ((ImGearARTRichText)newMark).BeginEdit(View, View.Display);
@@ -1291,36 +1291,36 @@ namespace A
                     break;
                 case ImGearARTMarkType.TEXT:
                     artPage.MarkSelect(newMark, false);
-                    SetMode(EE.START, ImGearARTMarkType.NONE);
+                    SetMode(EditModeState.START, ImGearARTMarkType.NONE);
                     ((ImGearARTText)newMark).BeginEdit(View, View.Display);
                     ActiveMark = newMark;
                     break;
                 case ImGearARTMarkType.CALLOUT:
                     artPage.MarkSelect(newMark, false);
-                    SetMode(EE.START, ImGearARTMarkType.NONE);
+                    SetMode(EditModeState.START, ImGearARTMarkType.NONE);
                     ((ImGearARTTextCallout)newMark).BeginEdit(View, View.Display);
                     ActiveMark = newMark;
                     break;
                 case ImGearARTMarkType.ATTACH_A_NOTE:
                     artPage.MarkSelect(newMark, false);
-                    SetMode(EE.START, ImGearARTMarkType.NONE);
+                    SetMode(EditModeState.START, ImGearARTMarkType.NONE);
                     ((ImGearARTNote)newMark).BeginEdit(View, View.Display);
                     ActiveMark = newMark;
                     break;
                 case ImGearARTMarkType.TYPED_TEXT:
                     artPage.MarkSelect(newMark, false);
-                    SetMode(EE.START, ImGearARTMarkType.NONE);
+                    SetMode(EditModeState.START, ImGearARTMarkType.NONE);
                     ((ImGearARTTypedText)newMark).BeginEdit(View, View.Display);
                     ActiveMark = newMark;
                     break;
                 case ImGearARTMarkType.POPUPTEXT:
                     artPage.MarkSelect(newMark, false);
-                    SetMode(EE.START, ImGearARTMarkType.NONE);
+                    SetMode(EditModeState.START, ImGearARTMarkType.NONE);
                     ((ImGearARTPopupText)newMark).BeginEdit(View, View.Display);
                     ActiveMark = newMark;
                     break;
                 default:
-                    SetMode(EE.START, ImGearARTMarkType.NONE);
+                    SetMode(EditModeState.START, ImGearARTMarkType.NONE);
                     break;
             }
 
@@ -1353,15 +1353,15 @@ namespace A
 
             switch (localMode)
             {
-                case EE.START:
+                case EditModeState.START:
                     return;
 
-                case EE.DRAG:
-                case EE.MOVE:
+                case EditModeState.DRAG:
+                case EditModeState.MOVE:
                     // The first movement after a DRAG press turns it into MOVE. A
                     // press-and-release with no motion ends in DRAG, which OnMouseUp finishes
                     // without move notifications or encryption refresh.
-                    localMode = EE.MOVE;
+                    localMode = EditModeState.MOVE;
 
                     ImGearPoint[] points = SlimCurrentMousePoints();
                     int dx = 0;
@@ -1441,7 +1441,7 @@ namespace A
                     currentMousePoints[0] = new Point(e.X, e.Y);
                     break;
 
-                case EE.RESIZE:
+                case EditModeState.RESIZE:
                     // Auto-size text marks keep their size driven by content, so handle drags on
                     // them are ignored.
                     if (markController != null && !IsAutoSizeMark(ActiveMark))
@@ -1453,7 +1453,7 @@ namespace A
                     }
                     break;
 
-                case EE.CREATE:
+                case EditModeState.CREATE:
                     // Freehand collects points on every move. Other tools only update the trailing
                     // point, which OnMouseDown extends on each click.
                     if (artViewSettings.Button == ImGearARTMarkType.FREEHAND_LINE)
@@ -1668,7 +1668,7 @@ namespace A
             }
 
             isResetting = true;
-            SetMode(EE.START, ImGearARTMarkType.NONE);
+            SetMode(EditModeState.START, ImGearARTMarkType.NONE);
             isResetting = false;
         }
 

@@ -5,7 +5,7 @@ namespace A
     /// (DRAG, which becomes MOVE on the first movement), resizing a mark by a handle, or dragging
     /// a rubber band to select marks.
     /// </summary>
-    internal enum EE
+    internal enum EditModeState
     {
         START,
         CREATE,
