@@ -14,81 +14,81 @@ namespace A {
         /// Each entry gives the color space, the channel count and the bits per channel. The
         /// indexed formats use the bilevel color space and differ only in their bit depth.
         /// </summary>
-        internal static PKE Indexed1 = new PKE(ImageGear.Core.ImGearColorSpaceIDs.Bilevel, 1, 1);
+        internal static ImagePixelFormat Indexed1 = new ImagePixelFormat(ImageGear.Core.ImGearColorSpaceIDs.Bilevel, 1, 1);
 
-        internal static PKE Indexed2 = new PKE(ImageGear.Core.ImGearColorSpaceIDs.Bilevel, 1, 2);
+        internal static ImagePixelFormat Indexed2 = new ImagePixelFormat(ImageGear.Core.ImGearColorSpaceIDs.Bilevel, 1, 2);
 
-        internal static PKE Indexed4 = new PKE(ImageGear.Core.ImGearColorSpaceIDs.Bilevel, 1, 4);
+        internal static ImagePixelFormat Indexed4 = new ImagePixelFormat(ImageGear.Core.ImGearColorSpaceIDs.Bilevel, 1, 4);
 
-        internal static PKE Indexed8 = new PKE(ImageGear.Core.ImGearColorSpaceIDs.Bilevel, 1, 8);
+        internal static ImagePixelFormat Indexed8 = new ImagePixelFormat(ImageGear.Core.ImGearColorSpaceIDs.Bilevel, 1, 8);
 
-        internal static PKE Gray1 = new PKE(ImageGear.Core.ImGearColorSpaceIDs.Gray, 1, 1);
+        internal static ImagePixelFormat Gray1 = new ImagePixelFormat(ImageGear.Core.ImGearColorSpaceIDs.Gray, 1, 1);
 
-        internal static PKE Gray2 = new PKE(ImageGear.Core.ImGearColorSpaceIDs.Gray, 1, 2);
+        internal static ImagePixelFormat Gray2 = new ImagePixelFormat(ImageGear.Core.ImGearColorSpaceIDs.Gray, 1, 2);
 
-        internal static PKE Gray4 = new PKE(ImageGear.Core.ImGearColorSpaceIDs.Gray, 1, 4);
+        internal static ImagePixelFormat Gray4 = new ImagePixelFormat(ImageGear.Core.ImGearColorSpaceIDs.Gray, 1, 4);
 
-        internal static PKE Gray8 = new PKE(ImageGear.Core.ImGearColorSpaceIDs.Gray, 1, 8);
+        internal static ImagePixelFormat Gray8 = new ImagePixelFormat(ImageGear.Core.ImGearColorSpaceIDs.Gray, 1, 8);
 
-        internal static PKE Gray16 = new PKE(ImageGear.Core.ImGearColorSpaceIDs.Gray, 1, 16);
+        internal static ImagePixelFormat Gray16 = new ImagePixelFormat(ImageGear.Core.ImGearColorSpaceIDs.Gray, 1, 16);
 
-        internal static PKE Rgb24 = new PKE(ImageGear.Core.ImGearColorSpaceIDs.RGB, 3, 8);
+        internal static ImagePixelFormat Rgb24 = new ImagePixelFormat(ImageGear.Core.ImGearColorSpaceIDs.RGB, 3, 8);
 
-        internal static PKE Rgb48 = new PKE(ImageGear.Core.ImGearColorSpaceIDs.RGB, 3, 16);
+        internal static ImagePixelFormat Rgb48 = new ImagePixelFormat(ImageGear.Core.ImGearColorSpaceIDs.RGB, 3, 16);
 
-        internal static PKE Rgba32 = new PKE(ImageGear.Core.ImGearColorSpaceIDs.RGBA, 4, 8);
+        internal static ImagePixelFormat Rgba32 = new ImagePixelFormat(ImageGear.Core.ImGearColorSpaceIDs.RGBA, 4, 8);
 
-        internal static PKE Rgba64 = new PKE(ImageGear.Core.ImGearColorSpaceIDs.RGBA, 4, 16);
+        internal static ImagePixelFormat Rgba64 = new ImagePixelFormat(ImageGear.Core.ImGearColorSpaceIDs.RGBA, 4, 16);
 
-        internal static PKE PremultipliedRgba32 = new PKE(ImageGear.Core.ImGearColorSpaceIDs.RGBPA, 4, 8);
+        internal static ImagePixelFormat PremultipliedRgba32 = new ImagePixelFormat(ImageGear.Core.ImGearColorSpaceIDs.RGBPA, 4, 8);
 
-        internal static PKE PremultipliedRgba64 = new PKE(ImageGear.Core.ImGearColorSpaceIDs.RGBPA, 4, 16);
+        internal static ImagePixelFormat PremultipliedRgba64 = new ImagePixelFormat(ImageGear.Core.ImGearColorSpaceIDs.RGBPA, 4, 16);
 
-        internal static PKE Cmyk32 = new PKE(ImageGear.Core.ImGearColorSpaceIDs.CMYK, 4, 8);
+        internal static ImagePixelFormat Cmyk32 = new ImagePixelFormat(ImageGear.Core.ImGearColorSpaceIDs.CMYK, 4, 8);
 
-        internal static PKE Cmyk64 = new PKE(ImageGear.Core.ImGearColorSpaceIDs.CMYK, 4, 16);
+        internal static ImagePixelFormat Cmyk64 = new ImagePixelFormat(ImageGear.Core.ImGearColorSpaceIDs.CMYK, 4, 16);
 
         /// <summary>
         /// This uses the paletted RGB space with five channels of 8 bits, 40 bits in all.
         /// FindImageFormat returns it for any media format of 40 bits per pixel that has no pair in
         /// the table.
         /// </summary>
-        internal static PKE Paletted40 = new PKE(ImageGear.Core.ImGearColorSpaceIDs.PalettedRGB, 5, 8);
+        internal static ImagePixelFormat Paletted40 = new ImagePixelFormat(ImageGear.Core.ImGearColorSpaceIDs.PalettedRGB, 5, 8);
 
-        internal static PKE Paletted80 = new PKE(ImageGear.Core.ImGearColorSpaceIDs.PalettedRGB, 5, 16);
+        internal static ImagePixelFormat Paletted80 = new ImagePixelFormat(ImageGear.Core.ImGearColorSpaceIDs.PalettedRGB, 5, 16);
 
         /// <summary>
         /// The raw data entries take channel counts from 3 to 9. None of them is listed in
         /// formatPairs, so ResolvePixels finds no raw data entry there and caps the channel count
         /// at 0.
         /// </summary>
-        internal static PKE RawData3x8 = new PKE(ImageGear.Core.ImGearColorSpaceIDs.RAWDATA, 3, 8);
+        internal static ImagePixelFormat RawData3x8 = new ImagePixelFormat(ImageGear.Core.ImGearColorSpaceIDs.RAWDATA, 3, 8);
 
-        internal static PKE RawData4x8 = new PKE(ImageGear.Core.ImGearColorSpaceIDs.RAWDATA, 4, 8);
+        internal static ImagePixelFormat RawData4x8 = new ImagePixelFormat(ImageGear.Core.ImGearColorSpaceIDs.RAWDATA, 4, 8);
 
-        internal static PKE RawData5x8 = new PKE(ImageGear.Core.ImGearColorSpaceIDs.RAWDATA, 5, 8);
+        internal static ImagePixelFormat RawData5x8 = new ImagePixelFormat(ImageGear.Core.ImGearColorSpaceIDs.RAWDATA, 5, 8);
 
-        internal static PKE RawData6x8 = new PKE(ImageGear.Core.ImGearColorSpaceIDs.RAWDATA, 6, 8);
+        internal static ImagePixelFormat RawData6x8 = new ImagePixelFormat(ImageGear.Core.ImGearColorSpaceIDs.RAWDATA, 6, 8);
 
-        internal static PKE RawData7x8 = new PKE(ImageGear.Core.ImGearColorSpaceIDs.RAWDATA, 7, 8);
+        internal static ImagePixelFormat RawData7x8 = new ImagePixelFormat(ImageGear.Core.ImGearColorSpaceIDs.RAWDATA, 7, 8);
 
-        internal static PKE RawData8x8 = new PKE(ImageGear.Core.ImGearColorSpaceIDs.RAWDATA, 8, 8);
+        internal static ImagePixelFormat RawData8x8 = new ImagePixelFormat(ImageGear.Core.ImGearColorSpaceIDs.RAWDATA, 8, 8);
 
-        internal static PKE RawData9x8 = new PKE(ImageGear.Core.ImGearColorSpaceIDs.RAWDATA, 9, 8);
+        internal static ImagePixelFormat RawData9x8 = new ImagePixelFormat(ImageGear.Core.ImGearColorSpaceIDs.RAWDATA, 9, 8);
 
-        internal static PKE RawData3x16 = new PKE(ImageGear.Core.ImGearColorSpaceIDs.RAWDATA, 3, 16);
+        internal static ImagePixelFormat RawData3x16 = new ImagePixelFormat(ImageGear.Core.ImGearColorSpaceIDs.RAWDATA, 3, 16);
 
-        internal static PKE RawData4x16 = new PKE(ImageGear.Core.ImGearColorSpaceIDs.RAWDATA, 4, 16);
+        internal static ImagePixelFormat RawData4x16 = new ImagePixelFormat(ImageGear.Core.ImGearColorSpaceIDs.RAWDATA, 4, 16);
 
-        internal static PKE RawData5x16 = new PKE(ImageGear.Core.ImGearColorSpaceIDs.RAWDATA, 5, 16);
+        internal static ImagePixelFormat RawData5x16 = new ImagePixelFormat(ImageGear.Core.ImGearColorSpaceIDs.RAWDATA, 5, 16);
 
-        internal static PKE RawData6x16 = new PKE(ImageGear.Core.ImGearColorSpaceIDs.RAWDATA, 6, 16);
+        internal static ImagePixelFormat RawData6x16 = new ImagePixelFormat(ImageGear.Core.ImGearColorSpaceIDs.RAWDATA, 6, 16);
 
-        internal static PKE RawData7x16 = new PKE(ImageGear.Core.ImGearColorSpaceIDs.RAWDATA, 7, 16);
+        internal static ImagePixelFormat RawData7x16 = new ImagePixelFormat(ImageGear.Core.ImGearColorSpaceIDs.RAWDATA, 7, 16);
 
-        internal static PKE RawData8x16 = new PKE(ImageGear.Core.ImGearColorSpaceIDs.RAWDATA, 8, 16);
+        internal static ImagePixelFormat RawData8x16 = new ImagePixelFormat(ImageGear.Core.ImGearColorSpaceIDs.RAWDATA, 8, 16);
 
-        internal static PKE RawData9x16 = new PKE(ImageGear.Core.ImGearColorSpaceIDs.RAWDATA, 9, 16);
+        internal static ImagePixelFormat RawData9x16 = new ImagePixelFormat(ImageGear.Core.ImGearColorSpaceIDs.RAWDATA, 9, 16);
     }
     
     /// <summary>Implements a table of supported pixel formats.</summary>
@@ -188,14 +188,14 @@ namespace A {
         /// </summary>
         /// <param name="pixels">Image pixels; their channel count may be updated.</param>
         /// <returns>The resolved image pixels.</returns>
-        internal PKE ResolvePixels(PKE pixels)
+        internal ImagePixelFormat ResolvePixels(ImagePixelFormat pixels)
         {
-            PKE ret = pixels;
+            ImagePixelFormat ret = pixels;
 
             // resolve RawData value for the bit depth
             if ((((int)ret.A) & 0x400) != 0)
             {
-                PKE rawDataPixels = StandardPixelFormats.Paletted40;
+                ImagePixelFormat rawDataPixels = StandardPixelFormats.Paletted40;
                 if (rawDataPixels.A == ret.A)
                 {
                     ret.B = rawDataPixels.B;
@@ -238,9 +238,9 @@ namespace A {
         /// <summary>Returns an image pixel format for the <see cref="System.Windows.Media.PixelFormat" /> value.</summary>
         /// <param name="format">Requested pixel format.</param>
         /// <returns>A supported pixel format.</returns>
-        public PKE GetImageFormat(System.Windows.Media.PixelFormat format)
+        public ImagePixelFormat GetImageFormat(System.Windows.Media.PixelFormat format)
         {
-            PKE ret = this.FindImageFormat(format);
+            ImagePixelFormat ret = this.FindImageFormat(format);
 
             // A null result means the media format is in neither the pair table nor the bit-depth
             // fallbacks.
@@ -255,9 +255,9 @@ namespace A {
         /// <summary>
         /// Return <see cref="System.Windows.Media.PixelFormat"/> value for the requested pixel format.
         /// </summary>
-        /// <param name="pixels"><see cref="PKE"/> Requested pixel format.</param>
+        /// <param name="pixels"><see cref="ImagePixelFormat"/> Requested pixel format.</param>
         /// <returns>A supported <see cref="System.Windows.Media.PixelFormat"/>. </returns>
-        public System.Windows.Media.PixelFormat GetMediaFormat(PKE pixels)
+        public System.Windows.Media.PixelFormat GetMediaFormat(ImagePixelFormat pixels)
         {
             System.Windows.Media.PixelFormat ret = this.FindMediaFormat(pixels);
 
@@ -277,7 +277,7 @@ namespace A {
             System.Collections.ArrayList ret = new System.Collections.ArrayList();
             for (int i = iSize; i-- > 0; )
             {
-                PKE t = this.formatPairs[i].ImageFormat;
+                ImagePixelFormat t = this.formatPairs[i].ImageFormat;
                 // The second argument is the total bits per pixel, the bit depth times the channel
                 // count. For example, Rgb24 gives 8 * 3 = 24.
                 ret.Add( new App.Core.ChannelSpec(t.A, (t.C*t.B), 0, null));
@@ -290,8 +290,8 @@ namespace A {
         /// Returns the image pixel format that matches a media pixel format, or null if there is none.
         /// </summary>
         /// <param name="format">Media pixel format.</param>
-        /// <returns><see cref="PKE"/></returns>
-        private PKE FindImageFormat(System.Windows.Media.PixelFormat format)
+        /// <returns><see cref="ImagePixelFormat"/></returns>
+        private ImagePixelFormat FindImageFormat(System.Windows.Media.PixelFormat format)
         {
             for (int i = this.formatPairs.Length; i-- > 0; )
             {
@@ -322,9 +322,9 @@ namespace A {
         /// Return the media pixel format for the requested image pixel format. Return PixelFormats.Default if 
         ///	the ImageGear pixel format isn't supported by WPF.
         /// </summary>
-        /// <param name="pixels"><see cref="PKE"/></param>
+        /// <param name="pixels"><see cref="ImagePixelFormat"/></param>
         /// <returns>Media pixel format.</returns>
-        private System.Windows.Media.PixelFormat FindMediaFormat(PKE pixels)
+        private System.Windows.Media.PixelFormat FindMediaFormat(ImagePixelFormat pixels)
         {
             for (int i = this.formatPairs.Length; i-- > 0; )
             {
@@ -345,12 +345,12 @@ namespace A {
             internal System.Windows.Media.PixelFormat MediaFormat;
 
             /// <summary>Image pixels.</summary>
-            internal PKE ImageFormat;
+            internal ImagePixelFormat ImageFormat;
 
             /// <summary>Constructor.</summary>
             /// <param name="mediaFormat">Media pixel format.</param>
             /// <param name="imageFormat">Image pixels.</param>
-            internal FormatPair(System.Windows.Media.PixelFormat mediaFormat, PKE imageFormat)
+            internal FormatPair(System.Windows.Media.PixelFormat mediaFormat, ImagePixelFormat imageFormat)
             {
                 this.MediaFormat = mediaFormat;
                 this.ImageFormat = imageFormat;

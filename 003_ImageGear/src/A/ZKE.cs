@@ -23,7 +23,7 @@ namespace A {
         {
             // This throws for an unsupported media format, so a converter is created only for
             // formats that have a table entry or a bit-depth fallback.
-            PKE f = table.GetImageFormat(format);
+            ImagePixelFormat f = table.GetImageFormat(format);
 
             if (ConverterKind.ChannelSwap == GetConverterKind(format))
             {
@@ -44,11 +44,11 @@ namespace A {
         /// <param name="pixels">Image pixels.</param>
         /// <param name="table">Pixel format table.</param>
         /// <returns>Converter.</returns>
-        public static ScanlineConverter FromImageFormat(PKE pixels, PixelFormatTable table)
+        public static ScanlineConverter FromImageFormat(ImagePixelFormat pixels, PixelFormatTable table)
         {
             // The converter kind is chosen from the unresolved pixels, while the channel counts
             // come from the resolved ones. The two can differ only in channel count.
-            PKE a = table.ResolvePixels(pixels);
+            ImagePixelFormat a = table.ResolvePixels(pixels);
             ConverterKind af = GetConverterKind(table.GetMediaFormat(pixels));
 
             if (ConverterKind.ChannelSwap == af)

@@ -19,7 +19,7 @@ namespace ImageGear.WPF.BitmapSourceConversion
             m_FormatMap = new PixelFormatTable();
         }
 
-        private static int[] GetBitsPerChannel(PKE format)
+        private static int[] GetBitsPerChannel(ImagePixelFormat format)
         {
             int[] numArray = new int[format.ChannelCount];
             for (int num = 0; num < format.ChannelCount; num++)
@@ -33,7 +33,7 @@ namespace ImageGear.WPF.BitmapSourceConversion
         {
             // The WPF pixel format is mapped to colour space, channel count and bits per channel.
             // Every channel gets the same depth.
-            PKE format = m_FormatMap.GetImageFormat(bitmapSource.Format);
+            ImagePixelFormat format = m_FormatMap.GetImageFormat(bitmapSource.Format);
             int[] bitsPerChannel = GetBitsPerChannel(format);
             ImGearColorSpace space = new ImGearColorSpace(format.ColorSpace);
             return new ImGearRasterPage(bitmapSource.PixelWidth, bitmapSource.PixelHeight, space, bitsPerChannel, true);
@@ -170,7 +170,7 @@ namespace ImageGear.WPF.BitmapSourceConversion
             return source;
         }
 
-        private static PKE GetPixelFormatInfo(ImGearPage page)
+        private static ImagePixelFormat GetPixelFormatInfo(ImGearPage page)
         {
             // Binary and gray pages of 1, 2 or 4 bits use fixed descriptors. All other pages are
             // described by colour space, channel count and bits per channel.
@@ -204,7 +204,7 @@ namespace ImageGear.WPF.BitmapSourceConversion
                     return StandardPixelFormats.Indexed4;
                 }
             }
-            return new PKE(page.DIB.ColorSpace.Value, page.DIB.ChannelCount, page.DIB.BitsPerChannel);
+            return new ImagePixelFormat(page.DIB.ColorSpace.Value, page.DIB.ChannelCount, page.DIB.BitsPerChannel);
         }
 
         public BitmapSource ThumbnailFromImGearPage(ImGearPage page, int thumbnailWidth, int thumbnailHeight, System.Windows.Media.Color color,
@@ -226,7 +226,7 @@ namespace ImageGear.WPF.BitmapSourceConversion
         /// </summary>
         public BitmapSource BitmapSourceFromImGearPage(ImGearPage page)
         {
-            PKE pixels = GetPixelFormatInfo(page);
+            ImagePixelFormat pixels = GetPixelFormatInfo(page);
             PixelFormat mediaFormat = m_FormatMap.GetMediaFormat(pixels);
             ScanlineConverter converter = ScanlineConverter.FromImageFormat(pixels, m_FormatMap);
 

@@ -2,7 +2,7 @@ namespace A
 {
     using ImageGear.Core;
 
-    internal class PKE
+    internal class ImagePixelFormat
     {
         internal ImGearColorSpaceIDs ColorSpace;
         internal int ChannelCount;
@@ -28,14 +28,14 @@ namespace A
             set { BitsPerChannel = value; }
         }
 
-        internal PKE(ImGearColorSpaceIDs colorSpace, int channelCount, int bitsPerChannel)
+        internal ImagePixelFormat(ImGearColorSpaceIDs colorSpace, int channelCount, int bitsPerChannel)
         {
             this.ColorSpace = colorSpace;
             this.ChannelCount = channelCount;
             this.BitsPerChannel = bitsPerChannel;
         }
 
-        public static bool operator ==(PKE left, PKE right)
+        public static bool operator ==(ImagePixelFormat left, ImagePixelFormat right)
         {
             // Two nulls are equal, and null never equals an instance.
             if (((object)left == null) || ((object)right == null))
@@ -46,7 +46,7 @@ namespace A
             return ((left.ColorSpace == right.ColorSpace) && ((left.ChannelCount == right.ChannelCount) && (left.BitsPerChannel == right.BitsPerChannel)));
         }
 
-        public static bool operator !=(PKE left, PKE right)
+        public static bool operator !=(ImagePixelFormat left, ImagePixelFormat right)
         {
             return !(left == right);
         }
@@ -58,7 +58,7 @@ namespace A
 
         public override bool Equals(object o)
         {
-            return this == (o as PKE);
+            return this == (o as ImagePixelFormat);
         }
     }
 }
