@@ -6,7 +6,7 @@ namespace A
    /// <summary>
    /// Summary description for NoiseFilter.
    /// </summary>
-   internal class NoiseFilter : QK
+   internal class NoiseFilter : RectangleFilterBase
    {
       /// <summary>
       /// Noise offsets in pixel units. The table is built as in GaussianNoise, with sigma rescaled
@@ -158,17 +158,17 @@ namespace A
 
             if (pbPix != null)
             {
-               OK.A((byte[])_dibPage.ImageData, pixBase, pbPix, _dibPage.ChannelCount, C);
+               BgrRgbSwap8.A((byte[])_dibPage.ImageData, pixBase, pbPix, _dibPage.ChannelCount, C);
                // The buffer starts at the first pixel of the region, so the offset is 0 and not
                // pixBase.
                NoiseRGB(pbPix, 0, channelCount, channelCount);
-               OK.B(pbPix, (byte[])_dibPage.ImageData, pixBase, _dibPage.ChannelCount, C);
+               BgrRgbSwap8.B(pbPix, (byte[])_dibPage.ImageData, pixBase, _dibPage.ChannelCount, C);
             }
             else if (pwPix != null)
             {
-               PK.A((ushort[])_dibPage.ImageData, pixBase, pwPix, _dibPage.ChannelCount, C);
+               BgrRgbSwap16.A((ushort[])_dibPage.ImageData, pixBase, pwPix, _dibPage.ChannelCount, C);
                NoiseRGB(pwPix, 0, channelCount, channelCount);
-               PK.B(pwPix, (ushort[])_dibPage.ImageData, pixBase, _dibPage.ChannelCount, C);
+               BgrRgbSwap16.B(pwPix, (ushort[])_dibPage.ImageData, pixBase, _dibPage.ChannelCount, C);
             }
             else
             {

@@ -4,7 +4,7 @@ using System;
 
 namespace A
 {
-    internal class QuadWarpEffect : RK
+    internal class QuadWarpEffect : ChannelRangeFilterBase
     {
         protected Annotations.Model.AlignedDib source;
 
@@ -1123,7 +1123,7 @@ namespace A
         }
     }
 
-    internal class DisplacementEffect : QK
+    internal class DisplacementEffect : RectangleFilterBase
     {
         public ImGearDIB Source;
 

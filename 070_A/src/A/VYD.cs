@@ -3,7 +3,7 @@ using System;
 namespace A {
   using ImageGear.Core;
 
-  internal class VYD : QK{
+  internal class VYD : RectangleFilterBase{
     public static UYD RC = null;
     public static UYD SC = null;
     public static UYD TC = null;
@@ -495,7 +495,7 @@ namespace A {
     /// </summary>
     private void BlendConvertedByte(int offset, double strength, double[] color) {
       byte[] Temp1 = new byte[3];
-      OK.A(byteData, offset, Temp1);
+      BgrRgbSwap8.A(byteData, offset, Temp1);
       int Temp2;
       double Temp3 = strength > 1 ? 1 : strength;
       for (Temp2 = 0; Temp2 < 3; Temp2 ++) {
@@ -509,7 +509,7 @@ namespace A {
           Temp1[Temp2] = (byte)Temp4;
         }
       }
-      OK.B(Temp1, byteData, offset);
+      BgrRgbSwap8.B(Temp1, byteData, offset);
     }
 
     /// <summary>
@@ -518,7 +518,7 @@ namespace A {
     /// </summary>
     private void BlendConvertedUInt16(int offset, double strength, double[] color) {
       ushort[] Temp1 = new ushort[3];
-      PK.A(ushortData, offset, Temp1);
+      BgrRgbSwap16.A(ushortData, offset, Temp1);
       int Temp2;
       double Temp3 = strength > 1 ? 1 : strength;
       for (Temp2 = 0; Temp2 < 3; Temp2 ++) {
@@ -532,7 +532,7 @@ namespace A {
           Temp1[Temp2] = (ushort)Temp4;
         }
       }
-      PK.B(Temp1, ushortData, offset);
+      BgrRgbSwap16.B(Temp1, ushortData, offset);
     }
 
     private void BlendPixel( int offset, double strength, double[] color) {

@@ -49,13 +49,13 @@ namespace Pipelines
             case ImGearColorSpaceIDs.LAB:
                return RgbToLabFactory.Create(layout);
             case ImGearColorSpaceIDs.YIQ:
-               return RgbToYiqFactory2.Create(layout);
+               return RgbToYiqFactory.Create(layout);
             case ImGearColorSpaceIDs.CMYK:
                return RgbToCmykFactory.Create(layout);
             case ImGearColorSpaceIDs.YCbCr:
-               return YuvToRgbFactory.Create(layout);
+               return RgbToYCbCrFactory.Create(layout);
             case ImGearColorSpaceIDs.YUV:
-               return RgbToYiqFactory.Create(layout);
+               return RgbToYuvFactory.Create(layout);
          }
          // Any target not listed above ends here. ThrowError is expected to throw, so the null
          // return only satisfies the compiler.
@@ -98,7 +98,7 @@ namespace Pipelines
             case ImGearColorSpaceIDs.LAB:
                return LabToRgbFactory.Create(layout);
             case ImGearColorSpaceIDs.YIQ:
-               return YiqToRgbFactory2.Create(layout);
+               return YiqToRgbFactory.Create(layout);
             case ImGearColorSpaceIDs.CMY:
                return InvertFactory.Create(layout);
             case ImGearColorSpaceIDs.CMYK:
@@ -106,7 +106,7 @@ namespace Pipelines
             case ImGearColorSpaceIDs.YCbCr:
                return YCbCrToRgbFactory.Create(layout);
             case ImGearColorSpaceIDs.YUV:
-               return YiqToRgbFactory.Create(layout);
+               return YuvToRgbFactory.Create(layout);
          }
          // The argument name reported here is "destCS", although the failing value is srcCS.Color.
          ImGearException.ThrowError(ImGearErrorCodes.PARAMETER_HAS_INVALID_VALUE, "destCS");

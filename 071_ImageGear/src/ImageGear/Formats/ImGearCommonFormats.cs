@@ -68,7 +68,7 @@ namespace ImageGear.Formats
 		/// </summary>
 		public static IImGearFormat CreatePngFormat()
 		{
-			return new MetadataCodec();
+			return new PngFormat();
 		}
 
 		/// <summary>
@@ -112,11 +112,11 @@ namespace ImageGear.Formats
 			// Add order is detection order; reordering changes which handler claims an ambiguous
 			// stream.
 			filters.Add(new RawFormatHandler());
-			filters.Add(new CodecFormat());
+			filters.Add(new TiffFormat());
 			filters.Add(new JpegFormat());
-			filters.Add(new MetadataCodec());
+			filters.Add(new PngFormat());
 			filters.Add(new GifFormat());
-			filters.Add(new BitmapCodec2());
+			filters.Add(new BmpFormat());
 			filters.Add(new ClpFormatHandler());
 			filters.Add(new IcoFormatHandler());
 			filters.Add(new CurFormatHandler());

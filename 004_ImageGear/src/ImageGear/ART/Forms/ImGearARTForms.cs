@@ -12,7 +12,7 @@ namespace ImageGear.ART.Forms
     public sealed  class ImGearARTForms
     {
 
-        private IE Manager = null;
+        private InteractionManager Manager = null;
 
         private ImGearARTModes m_Mode;
 
@@ -38,7 +38,7 @@ namespace ImageGear.ART.Forms
         /// <param name="pageView">PageView</param>
         public ImGearARTForms(ImGearPageView pageView)
         { 
-            Manager = new JE(pageView, new ImGearARTPage(), this);
+            Manager = new EditMode(pageView, new ImGearARTPage(), this);
             // Manager is still null while this line is evaluated, so the InteractionArea getter
             // returns Device, which becomes the starting interaction area.
             Manager.V = InteractionArea;
@@ -61,7 +61,7 @@ namespace ImageGear.ART.Forms
             {
                 ToolBar.Owner = (Form)pageView.Parent;
             }
-            Manager = new JE(pageView, new ImGearARTPage(), this);
+            Manager = new EditMode(pageView, new ImGearARTPage(), this);
             Manager.K = ToolBar;
             Manager.V = InteractionArea;
             SetDefaultValuesForPolymarkAndPolyline();
@@ -82,7 +82,7 @@ namespace ImageGear.ART.Forms
             {
                 ToolBar.Owner = (Form)pageView.Parent;
             }
-            Manager = new JE(pageView, page, this);
+            Manager = new EditMode(pageView, page, this);
             Manager.K = ToolBar;
             Manager.V = InteractionArea;
 
@@ -107,7 +107,7 @@ namespace ImageGear.ART.Forms
                 // The outgoing manager is captured before the switch so that its toolbar, hotspot
                 // and button actions and interaction area can be carried over to the replacement
                 // by CopyManagerSettings.
-                IE originalManager = Manager;
+                InteractionManager originalManager = Manager;
                 switch (m_Mode)
                 {
                     case ImGearARTModes.EDIT:
@@ -115,7 +115,7 @@ namespace ImageGear.ART.Forms
                             Manager.AB();
                         // The new manager is built from the old manager's page view and page, so
                         // switching modes keeps the same view and the same annotation page.
-                        Manager = new JE(Manager.CB, Manager.U, this);
+                        Manager = new EditMode(Manager.CB, Manager.U, this);
                         // Settings are copied right after the replacement is built and before the
                         // view is updated, so the refresh already runs with the carried-over
                         // interaction area.
@@ -458,7 +458,7 @@ namespace ImageGear.ART.Forms
         /// private utils for mode setter
         /// </summary>
         /// <param name="originalManager">original manager</param>
-        private void CopyManagerSettings(IE originalManager)
+        private void CopyManagerSettings(InteractionManager originalManager)
         {
             // The toolbar comes from this object, not from the outgoing manager, so the current
             // ToolBar property always wins.
