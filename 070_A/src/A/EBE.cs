@@ -12,7 +12,7 @@ using ImageGear.Processing;
 /// It provides the implementation of abstract methods declared 
 /// in our internal RegionProcessing class.
 //////////////////////////////////////////////////////////////////////////////////////////
-internal class EBE : YAE
+internal class EBE : RegionProcessing
 {
 	//////////////////////////////////////////////////
 	/// Contructor.

@@ -12,7 +12,7 @@ using ImageGear.Processing;
 /// Used to create spotlights. Has defined main image, the region where to put spotlight,
 /// pixel to which to conver original pixels, parameters for better tune
 //////////////////////////////////////////////////////////////////////////////////////////
-internal class FBE : YAE
+internal class FBE : RegionProcessing
 {
 	//////////////////////////////////////////////////
 	/// Contructor.

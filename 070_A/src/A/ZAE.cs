@@ -8,7 +8,7 @@ using ImageGear.Processing;
 /// Base class used to ROI applying with a shading and an inverse mode. 
 /// Provides base implementation.
 //////////////////////////////////////////////////////////////////////////////////////////
-internal class ZAE : YAE
+internal class ZAE : RegionProcessing
 {
 	//////////////////////////////////////////////////
 	/// Contructor.

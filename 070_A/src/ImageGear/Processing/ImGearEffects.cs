@@ -327,7 +327,7 @@ namespace ImageGear.Processing
         internal static void ApplyNightVision(ImGearRasterPage page, RegionShading mask, ImGearPixel color1, ImGearPixel color2, double noise, double amount, int type, double strength)
         {
             IYD auxSource = new IYD(page, Res.Effects);
-            YAE mapper = null;
+            RegionProcessing mapper = null;
             ImGearColorSpace colorSpace = page.DIB.ColorSpace;
             if (colorSpace.Value == ImGearColorSpaceIDs.igcsRGB && page.DIB.ChannelDepths[0] == 8)
             {
@@ -449,7 +449,7 @@ namespace ImageGear.Processing
 
             IYD auxSource = new IYD(page, EDE.B(109));
 
-            YAE mapper = null;
+            RegionProcessing mapper = null;
 
             ImGearPixel fill = fillColor.Clone();
             ImGearRasterProcessing.ConvertPixelFormat(fill, col, depths, null, page);
@@ -521,7 +521,7 @@ namespace ImageGear.Processing
             }
 
             IYD auxSource = new IYD(page, Res.Effects);
-            YAE mapper = null;
+            RegionProcessing mapper = null;
 
             ImGearEllipse ellipse = new ImGearEllipse();
             int width = page.DIB.Width;
