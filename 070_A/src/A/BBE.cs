@@ -3,7 +3,7 @@ using ImageGear.Core;
 using ImageGear.Processing;
 
 namespace A {
-internal class BBE : ZAE
+internal class BBE : RegionFillProcessing
 {
 	public BBE(RegionShading shade, ImGearPixel pixel, bool inverse): base(shade, pixel, inverse)
 	{

@@ -11,7 +11,7 @@ using ImageGear.Processing;
 /// It provides the implementation of abstract methods declared 
 /// in our internal RegionProcessing class.
 //////////////////////////////////////////////////////////////////////////////////////////
-internal class CBE : ZAE
+internal class CBE : RegionFillProcessing
 {
 	//////////////////////////////////////////////////
 	/// Contructor.

@@ -6,7 +6,7 @@ using ImageGear.Core;
 using ImageGear.Processing;
 
 namespace A {
-internal class DBE : ZAE
+internal class DBE : RegionFillProcessing
 {
 	//////////////////////////////////////////////////
 	/// Contructor.

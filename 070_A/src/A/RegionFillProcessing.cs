@@ -8,7 +8,7 @@ using ImageGear.Processing;
 /// Base class used to ROI applying with a shading and an inverse mode. 
 /// Provides base implementation.
 //////////////////////////////////////////////////////////////////////////////////////////
-internal class ZAE : RegionProcessing
+internal class RegionFillProcessing : RegionProcessing
 {
 	//////////////////////////////////////////////////
 	/// Contructor.
@@ -16,7 +16,7 @@ internal class ZAE : RegionProcessing
 	/// param:pixel - Target color. An ImGearPixel object.
 	/// param:inverse - True if inverse mode.
 	//////////////////////////////////////////////////
-    public ZAE(RegionShading shading, ImGearPixel pixel, bool inverse) : base()
+    public RegionFillProcessing(RegionShading shading, ImGearPixel pixel, bool inverse) : base()
 	{
 		// The pixel argument is ignored here. Each subclass reads the channels it needs.
 		this.A = shading;		
