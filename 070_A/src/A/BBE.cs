@@ -34,7 +34,7 @@ internal class BBE : RegionFillProcessing
 
 			inverseShade = 1-shade;
 			
-			// This is the 16-bit counterpart of ABE, with three ushort samples per pixel.
+			// This is the 16-bit counterpart of Rgb8RegionFill, with three ushort samples per pixel.
 			values[offset + x*3] = (ushort)(values[offset + x*3] * shade + this.red * inverseShade);
 			values[offset + x*3 + 1] = (ushort)(values[offset + x*3 + 1] * shade + this.green * inverseShade);
 			values[offset + x*3 + 2] = (ushort)(values[offset + x*3 + 2] * shade + this.blue * inverseShade);

@@ -458,7 +458,7 @@ namespace ImageGear.Processing
             {
                 if (page.DIB.ChannelDepths[0] == 8)
                 {
-                    mapper = new ABE(mask, fill, fillInside);
+                    mapper = new Rgb8RegionFill(mask, fill, fillInside);
                 }
             }
 

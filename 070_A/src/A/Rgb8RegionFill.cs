@@ -11,7 +11,7 @@ using ImageGear.Processing;
 /// It provides the implementation of abstract methods declared 
 /// in our internal RegionProcessing class.
 //////////////////////////////////////////////////////////////////////////////////////////
-internal class ABE : RegionFillProcessing
+internal class Rgb8RegionFill : RegionFillProcessing
 {
 	//////////////////////////////////////////////////
 	/// Contructor.
@@ -20,7 +20,7 @@ internal class ABE : RegionFillProcessing
 	/// pixel - Target color. An ImGearPixel object.
 	/// inverse - True if inverse mode.
 	//////////////////////////////////////////////////
-	public ABE(RegionShading shade, ImGearPixel pixel, bool inverse): base(shade, pixel, inverse)
+	public Rgb8RegionFill(RegionShading shade, ImGearPixel pixel, bool inverse): base(shade, pixel, inverse)
 	{
 		// Each channel is cast to byte, so values above 255 wrap.
 		this.red = (byte)pixel[0];
