@@ -469,7 +469,7 @@ namespace ImageGear.Processing
             {
                 if (page.DIB.ChannelDepths[0] == 16)
                 {
-                    mapper = new BBE(mask, fill, fillInside);
+                    mapper = new Rgb16RegionFill(mask, fill, fillInside);
                 }
             }
 

@@ -3,9 +3,9 @@ using ImageGear.Core;
 using ImageGear.Processing;
 
 namespace A {
-internal class BBE : RegionFillProcessing
+internal class Rgb16RegionFill : RegionFillProcessing
 {
-	public BBE(RegionShading shade, ImGearPixel pixel, bool inverse): base(shade, pixel, inverse)
+	public Rgb16RegionFill(RegionShading shade, ImGearPixel pixel, bool inverse): base(shade, pixel, inverse)
 	{
 		this.red = (ushort)pixel[0];
 		this.green = (ushort)pixel[1];
