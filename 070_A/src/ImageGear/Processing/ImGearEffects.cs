@@ -478,7 +478,7 @@ namespace ImageGear.Processing
             {
                 if (page.DIB.ChannelDepths[0] == 8)
                 {
-                    mapper = new CBE(mask, fill, fillInside);
+                    mapper = new Alpha8RegionFill(mask, fill, fillInside);
                 }
             }
 

@@ -11,7 +11,7 @@ using ImageGear.Processing;
 /// It provides the implementation of abstract methods declared 
 /// in our internal RegionProcessing class.
 //////////////////////////////////////////////////////////////////////////////////////////
-internal class CBE : RegionFillProcessing
+internal class Alpha8RegionFill : RegionFillProcessing
 {
 	//////////////////////////////////////////////////
 	/// Contructor.
@@ -20,7 +20,7 @@ internal class CBE : RegionFillProcessing
 	/// pixel - Target color. An ImGearPixel object.
 	/// inverse - True if inverse mode.
 	//////////////////////////////////////////////////
-	public CBE(RegionShading shade, ImGearPixel pixel, bool inverse): base(shade, pixel, inverse)
+	public Alpha8RegionFill(RegionShading shade, ImGearPixel pixel, bool inverse): base(shade, pixel, inverse)
 	{
 		// Only channel 3 (alpha) is kept. The colour channels are left untouched.
 		alpha = (byte)pixel[3];
