@@ -487,7 +487,7 @@ namespace ImageGear.Processing
             {
                 if (page.DIB.ChannelDepths[0] == 16)
                 {
-                    mapper = new DBE(mask, fill, fillInside);
+                    mapper = new Alpha16RegionFill(mask, fill, fillInside);
                 }
             }
 

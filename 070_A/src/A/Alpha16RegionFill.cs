@@ -6,7 +6,7 @@ using ImageGear.Core;
 using ImageGear.Processing;
 
 namespace A {
-internal class DBE : RegionFillProcessing
+internal class Alpha16RegionFill : RegionFillProcessing
 {
 	//////////////////////////////////////////////////
 	/// Contructor.
@@ -15,7 +15,7 @@ internal class DBE : RegionFillProcessing
 	/// pixel - Target desired color. An ImGearPixel object.
 	/// inverse - True if inverse mode.
 	//////////////////////////////////////////////////
-	public DBE(RegionShading shading, ImGearPixel pixel, bool inverse): base(shading, pixel, inverse)
+	public Alpha16RegionFill(RegionShading shading, ImGearPixel pixel, bool inverse): base(shading, pixel, inverse)
 	{
 	}
 
