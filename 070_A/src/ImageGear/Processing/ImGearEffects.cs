@@ -544,7 +544,7 @@ namespace ImageGear.Processing
             {
                 if (page.DIB.ChannelDepths[0] == 8)
                 {
-                    mapper = new EBE(page, mask, vignetteDarkness, vignetteBlur, noiseAmount, saturationAmount);
+                    mapper = new ToyCameraRegionProcessing(page, mask, vignetteDarkness, vignetteBlur, noiseAmount, saturationAmount);
                 }
             }
 

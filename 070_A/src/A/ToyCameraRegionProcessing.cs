@@ -12,7 +12,7 @@ using ImageGear.Processing;
 /// It provides the implementation of abstract methods declared 
 /// in our internal RegionProcessing class.
 //////////////////////////////////////////////////////////////////////////////////////////
-internal class EBE : RegionProcessing
+internal class ToyCameraRegionProcessing : RegionProcessing
 {
 	//////////////////////////////////////////////////
 	/// Contructor.
@@ -24,7 +24,7 @@ internal class EBE : RegionProcessing
 	/// noise - Amount of noise to be added in some areas.
 	/// rate - Portion of the original color to keep.
 	//////////////////////////////////////////////////
-	public EBE(ImGearRasterPage raster, RegionShading shading, double boldness, int blurAmount, double noise, double rate)
+	public ToyCameraRegionProcessing(ImGearRasterPage raster, RegionShading shading, double boldness, int blurAmount, double noise, double rate)
 	{
 		this.A = shading;
 		this.boldness = boldness;
