@@ -331,7 +331,7 @@ namespace ImageGear.Processing
             ImGearColorSpace colorSpace = page.DIB.ColorSpace;
             if (colorSpace.Value == ImGearColorSpaceIDs.igcsRGB && page.DIB.ChannelDepths[0] == 8)
             {
-                mapper = new FBE(page, mask, color1, color2, noise, amount, type, strength);
+                mapper = new NightVisionRegionProcessing(page, mask, color1, color2, noise, amount, type, strength);
             }
 
             for (int i = 0; i < page.DIB.Height; i++)

@@ -12,7 +12,7 @@ using ImageGear.Processing;
 /// Used to create spotlights. Has defined main image, the region where to put spotlight,
 /// pixel to which to conver original pixels, parameters for better tune
 //////////////////////////////////////////////////////////////////////////////////////////
-internal class FBE : RegionProcessing
+internal class NightVisionRegionProcessing : RegionProcessing
 {
 	//////////////////////////////////////////////////
 	/// Contructor.
@@ -26,7 +26,7 @@ internal class FBE : RegionProcessing
 	/// halftoneSize - Size of half-tone line.
 	/// halftoneFactor - Factor of half-tone line
 	//////////////////////////////////////////////////
-	public FBE(ImGearRasterPage raster, RegionShading shading, ImGearPixel pixel, ImGearPixel channelWeights, double noise, double rate, int halftoneSize, double halftoneFactor)
+	public NightVisionRegionProcessing(ImGearRasterPage raster, RegionShading shading, ImGearPixel pixel, ImGearPixel channelWeights, double noise, double rate, int halftoneSize, double halftoneFactor)
 	{		
 		this.A = shading;		
 		this.red = (byte)pixel[0];
