@@ -11,7 +11,7 @@ using ImageGear.Processing;
 /// It provides the implementation of abstract methods declared 
 /// in our internal RegionProcessing class.
 //////////////////////////////////////////////////////////////////////////////////////////
-internal class GBE : RegionFillProcessing
+internal class SmearRegionProcessing : RegionFillProcessing
 {
 	//////////////////////////////////////////////////
 	/// Contructor.
@@ -20,7 +20,7 @@ internal class GBE : RegionFillProcessing
 	/// pixel - Target color. ImGearPixel.
 	/// inverse - true if inverse mode.
 	//////////////////////////////////////////////////
-	public GBE(RegionShading shade, ImGearPixel pixel, bool inverse): base(shade, pixel, inverse)
+	public SmearRegionProcessing(RegionShading shade, ImGearPixel pixel, bool inverse): base(shade, pixel, inverse)
 	{
 		// This random generator is never read in S.
 		random = new System.Random();
