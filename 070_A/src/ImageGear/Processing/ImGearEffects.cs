@@ -96,7 +96,7 @@ namespace ImageGear.Processing
 
             // The channel range is passed as a start and a count, so a range starting at 1 with
             // count 2 touches only channels 1 and 2.
-            srcPage.RunningCommand = SL.E(srcPage.DIB, threshold, channels.Start, channels.Count, rect, true);
+            srcPage.RunningCommand = PixelEffects.E(srcPage.DIB, threshold, channels.Start, channels.Count, rect, true);
 
             // The duplicate exists only for a mask ROI. RestoreROI copies the processed pixels
             // back into the page through that mask.
@@ -784,7 +784,7 @@ namespace ImageGear.Processing
 
             // The processor runs on the duplicate for a mask ROI, otherwise on the page limited to
             // rect.
-            SL.J(srcPage.DIB, processor, rect);
+            PixelEffects.J(srcPage.DIB, processor, rect);
 
             if (srcPage != page)
             {

@@ -3,7 +3,7 @@ namespace A {
   using ImageGear.Processing;
 
   /// <summary>Per-pixel effects over a DIB, limited to a rectangle (an empty one means the whole DIB).</summary>
-  internal static class SL {
+  internal static class PixelEffects {
     /// <summary>
     /// Solarize: in the channels from <paramref name="start"/> (<paramref name="count"/> of them,
     /// a negative count meaning to the last channel) each sample above the threshold is inverted.
