@@ -5,8 +5,8 @@ namespace A {
     internal class UYD {
         public double A;
         public double B;
-        public SYD C;
-        public SYD[] D;
+        public LensFlareElement C;
+        public LensFlareElement[] D;
         public TYD[] E;
         public bool F;
     }

@@ -170,7 +170,7 @@ namespace A {
         RC.C.D = 0.2;
         RC.C.E = 0.1;
         RC.C.F = 0.2;
-        RC.D = new SYD[13];
+        RC.D = new LensFlareElement[13];
         RC.D[0].A = new double[] {
           1, 1, 0
         };
@@ -312,7 +312,7 @@ namespace A {
         TC.C.D = 0.2;
         TC.C.E = 0.1;
         TC.C.F = 0.3;
-        TC.D = new SYD[1];
+        TC.D = new LensFlareElement[1];
         TC.D[0].A = new double[] {
           1, 1, 1
         };
@@ -335,7 +335,7 @@ namespace A {
         UC.C.D = 0.2;
         UC.C.E = 0.1;
         UC.C.F = 3;
-        UC.D = new SYD[5];
+        UC.D = new LensFlareElement[5];
         UC.D[0].A = new double[] {
           0, 0, 1
         };
@@ -615,7 +615,7 @@ namespace A {
     /// <summary>
     /// Fills the profile with one strength per integer pixel distance from the element centre.
     /// </summary>
-    private void BuildProfile(ref SYD element, bool isGlow) {
+    private void BuildProfile(ref LensFlareElement element, bool isGlow) {
       int Temp1;
       double Temp2, Temp3;
       int Temp4;
@@ -668,7 +668,7 @@ namespace A {
     /// way from the light towards the centre, and passes through it when C is over 1. Example: C =
     /// 0.5 puts the element at the midpoint.
     /// </summary>
-    private void DrawDisc(ref SYD element) {
+    private void DrawDisc(ref LensFlareElement element) {
       int Temp1 = lightX - centerX;
       int Temp2 = lightY - centerY;
       int Temp3 = (int)(centerX + Temp1 * ( 1 - element.C));
@@ -748,7 +748,7 @@ namespace A {
       }
     }
 
-    private void DrawHexagon(ref SYD element) {
+    private void DrawHexagon(ref LensFlareElement element) {
       int Temp1 = lightX - centerX;
       int Temp2 = lightY - centerY;
       int Temp3 = (int)(centerX + Temp1 * ( 1 - element.C));

@@ -4,7 +4,7 @@ namespace A {
     /// relative to the image diagonal, C the position along the line through the centre, D the base
     /// strength, E and F the strength and exponent of the falloff. Plain data, no behaviour.
     /// </summary>
-    internal struct SYD {
+    internal struct LensFlareElement {
         public double[] A;
         public double B;
         public double C;
