@@ -7,7 +7,7 @@ namespace A {
         public double B;
         public LensFlareElement C;
         public LensFlareElement[] D;
-        public TYD[] E;
+        public LensFlareRing[] E;
         public bool F;
     }
 }

@@ -275,7 +275,7 @@ namespace A {
         RC.D[12].D = 2.0E-3;
         RC.D[12].E = 1.0E-5;
         RC.D[12].F = 4;
-        RC.E = new TYD[3];
+        RC.E = new LensFlareRing[3];
         RC.E[0].A = 5.0E-4;
         RC.E[0].B = 0;
         RC.E[0].C = 5.0E-4;
@@ -321,7 +321,7 @@ namespace A {
         TC.D[0].D = 0;
         TC.D[0].E = 4.0E-3;
         TC.D[0].F = 3;
-        TC.E = new TYD[1];
+        TC.E = new LensFlareRing[1];
         TC.E[0].A = 0.011;
         TC.E[0].B = 0;
         TC.E[0].C = 3.0E-3;
@@ -376,7 +376,7 @@ namespace A {
         UC.D[4].D = 0.2;
         UC.D[4].E = -8.0E-3;
         UC.D[4].F = 1;
-        UC.E = new TYD[1];
+        UC.E = new LensFlareRing[1];
         UC.E[0].A = 2.0E-3;
         UC.E[0].B = 1.9;
         UC.E[0].C = 6.0E-4;
@@ -828,7 +828,7 @@ namespace A {
       }
     }
 
-    private void BuildRingColors(ref TYD ring) {
+    private void BuildRingColors(ref LensFlareRing ring) {
       // The ring's band width in pixels. It also gives the number of colour samples across the
       // band.
       int Temp1 = (int)(diagonal * ring.C + 0.5);
@@ -951,7 +951,7 @@ namespace A {
       }
     }
 
-    private void DrawRing(ref TYD ring) {
+    private void DrawRing(ref LensFlareRing ring) {
       int Temp1 = lightX - centerX;
       int Temp2 = lightY - centerY;
       int Temp3 = (int)(centerX + Temp1 * ( 1 - ring.B));

@@ -4,7 +4,7 @@ namespace A {
     /// the line through the centre, C its width relative to the diagonal, D its strength. Plain data,
     /// no behaviour.
     /// </summary>
-    internal struct TYD {
+    internal struct LensFlareRing {
         public double A;
         public double B;
         public double C;
