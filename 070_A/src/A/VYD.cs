@@ -4,12 +4,12 @@ namespace A {
   using ImageGear.Core;
 
   internal class VYD : RectangleFilterBase{
-    public static UYD RC = null;
-    public static UYD SC = null;
-    public static UYD TC = null;
-    public static UYD UC = null;
+    public static LensFlareSettings RC = null;
+    public static LensFlareSettings SC = null;
+    public static LensFlareSettings TC = null;
+    public static LensFlareSettings UC = null;
 
-    private UYD flare;
+    private LensFlareSettings flare;
     private int lightX;
     private int lightY;
     private int centerX;
@@ -34,7 +34,7 @@ namespace A {
     private long[] maxLongValues;
     private long[] minLongValues;
 
-    private VYD(ImGearDIB source, ImGearPoint lightPoint, UYD settings, IImGearRectangle region) : base(source, region) {
+    private VYD(ImGearDIB source, ImGearPoint lightPoint, LensFlareSettings settings, IImGearRectangle region) : base(source, region) {
       flare = settings;
       lightX = lightPoint.X;
       lightY = lightPoint.Y;
@@ -161,7 +161,7 @@ namespace A {
     /// </summary>
     public static void BI() {
       if (RC == null) {
-        RC = new UYD();
+        RC = new LensFlareSettings();
         RC.C.A = new double[] {
           1, 1, 1
         };
@@ -291,7 +291,7 @@ namespace A {
         // With F false, elements are drawn as discs and the glow as random radial streaks. With F
         // true, elements are hexagons and the glow is three-direction streaks.
         RC.F = false;
-        SC = new UYD();
+        SC = new LensFlareSettings();
         SC.C.A = new double[] {
           0.6, 1, 0.9
         };
@@ -303,7 +303,7 @@ namespace A {
         SC.D = RC.D;
         SC.E = RC.E;
         SC.F = true;
-        TC = new UYD();
+        TC = new LensFlareSettings();
         TC.C.A = new double[] {
           1, 1, 1
         };
@@ -326,7 +326,7 @@ namespace A {
         TC.E[0].B = 0;
         TC.E[0].C = 3.0E-3;
         TC.E[0].D = 0.2;
-        UC = new UYD();
+        UC = new LensFlareSettings();
         UC.C.A = new double[] {
           1, 0.9, 0.9
         };
@@ -1017,7 +1017,7 @@ namespace A {
     /// <summary>
     /// Paints into the source image in place and returns the same object.
     /// </summary>
-    public static ImGearDIB WI(ImGearDIB source, ImGearPoint lightPoint, UYD settings, IImGearRectangle region) {
+    public static ImGearDIB WI(ImGearDIB source, ImGearPoint lightPoint, LensFlareSettings settings, IImGearRectangle region) {
       VYD Temp1 = new VYD(source, lightPoint, settings, region);
       Temp1.Render();
       return source;

@@ -1591,7 +1591,7 @@ namespace ImageGear.Processing
  
             // VYD.BI() is called before any of the setups is read.
             VYD.BI();
-            UYD setup;            
+            LensFlareSettings setup;            
             // Any flare type other than the three named ones falls back to the fourth setup.
             if (flareType == ImGearLensFlareType.OMagnificentSeven)
             {

@@ -2,7 +2,7 @@ namespace A {
     /// <summary>
     /// Plain data holder with public fields and no behaviour.
     /// </summary>
-    internal class UYD {
+    internal class LensFlareSettings {
         public double A;
         public double B;
         public LensFlareElement C;
