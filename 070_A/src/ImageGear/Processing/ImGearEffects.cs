@@ -1589,32 +1589,32 @@ namespace ImageGear.Processing
                 secondaryBrightness = 0;
             }
  
-            // VYD.BI() is called before any of the setups is read.
-            VYD.BI();
+            // LensFlareFilter.BI() is called before any of the setups is read.
+            LensFlareFilter.BI();
             LensFlareSettings setup;            
             // Any flare type other than the three named ones falls back to the fourth setup.
             if (flareType == ImGearLensFlareType.OMagnificentSeven)
             {
-                setup = VYD.RC;
+                setup = LensFlareFilter.RC;
             }
             else if (flareType == ImGearLensFlareType.TwoFiveMMPrime)
             {
-                setup = VYD.SC;
+                setup = LensFlareFilter.SC;
             }
             else if (flareType == ImGearLensFlareType.FiftyThreeMM)
             {
-                setup = VYD.TC;
+                setup = LensFlareFilter.TC;
             }
             else
             {
-                setup = VYD.UC;
+                setup = LensFlareFilter.UC;
             }
 
             // The brightness values are written into the chosen setup object just before it is
             // used.
             setup.A = primaryBrightness;
             setup.B = secondaryBrightness;
-            srcPage.RunningCommand = VYD.WI(srcPage.DIB, flareCenter, setup, rect);
+            srcPage.RunningCommand = LensFlareFilter.WI(srcPage.DIB, flareCenter, setup, rect);
             if (srcPage != page)
             {
                 page.RestoreROI(srcPage);

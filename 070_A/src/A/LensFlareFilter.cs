@@ -3,7 +3,7 @@ using System;
 namespace A {
   using ImageGear.Core;
 
-  internal class VYD : RectangleFilterBase{
+  internal class LensFlareFilter : RectangleFilterBase{
     public static LensFlareSettings RC = null;
     public static LensFlareSettings SC = null;
     public static LensFlareSettings TC = null;
@@ -34,7 +34,7 @@ namespace A {
     private long[] maxLongValues;
     private long[] minLongValues;
 
-    private VYD(ImGearDIB source, ImGearPoint lightPoint, LensFlareSettings settings, IImGearRectangle region) : base(source, region) {
+    private LensFlareFilter(ImGearDIB source, ImGearPoint lightPoint, LensFlareSettings settings, IImGearRectangle region) : base(source, region) {
       flare = settings;
       lightX = lightPoint.X;
       lightY = lightPoint.Y;
@@ -1018,7 +1018,7 @@ namespace A {
     /// Paints into the source image in place and returns the same object.
     /// </summary>
     public static ImGearDIB WI(ImGearDIB source, ImGearPoint lightPoint, LensFlareSettings settings, IImGearRectangle region) {
-      VYD Temp1 = new VYD(source, lightPoint, settings, region);
+      LensFlareFilter Temp1 = new LensFlareFilter(source, lightPoint, settings, region);
       Temp1.Render();
       return source;
     }
