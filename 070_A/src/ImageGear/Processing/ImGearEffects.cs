@@ -371,7 +371,7 @@ namespace ImageGear.Processing
             }
 
             // The glow receives 1 - darkenBy, so darkenBy 0.3 passes 0.7 and darkenBy 0 passes 1.
-            WYD glow = new WYD(page, lights, 1 - darkenBy);
+            SpotlightLighting glow = new SpotlightLighting(page, lights, 1 - darkenBy);
             glow.D();
 
             for (int i = 0; i < lights.Length; i++)
@@ -407,7 +407,7 @@ namespace ImageGear.Processing
                 lights[i].ClearY();
             }
 
-            WYD glow = new WYD(page, lights, 1 - darkenBy);
+            SpotlightLighting glow = new SpotlightLighting(page, lights, 1 - darkenBy);
             // The glow is computed from the source page but rendered only into previewPage.
             glow.E(previewPage);
 

@@ -2,11 +2,11 @@ namespace A {
   using ImageGear.Core;
   using ImageGear.Processing;
 
-  internal class WYD {
+  internal class SpotlightLighting {
     private ImGearRasterPage sourcePage;
     private ImGearSpotlight[] spotlights;
     private double ambientLevel;
-    public WYD(ImGearRasterPage page, ImGearSpotlight[] lights, double level) {
+    public SpotlightLighting(ImGearRasterPage page, ImGearSpotlight[] lights, double level) {
       this.sourcePage = page;
       this.spotlights = lights;
       this.ambientLevel = level;
