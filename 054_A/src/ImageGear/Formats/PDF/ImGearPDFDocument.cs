@@ -165,7 +165,7 @@ namespace ImageGear.Formats.PDF
             {
                 Form = new Form(this, false);
             }
-            ItemList = new A.ATC(this);
+            ItemList = new A.DocumentSignatureList(this);
         }
 
         /// <summary>
@@ -204,7 +204,7 @@ namespace ImageGear.Formats.PDF
             {
                 Form = new Form(this, false);
             }
-            ItemList = new A.ATC(this);
+            ItemList = new A.DocumentSignatureList(this);
         }
 
         private ImGearPDFDocument(PdfDocument pdfDoc, ImGearMetadataHead metadata, ImGearPDFDocumentPageArray pages)

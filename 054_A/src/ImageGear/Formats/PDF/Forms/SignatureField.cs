@@ -35,7 +35,7 @@ namespace ImageGear.Formats.PDF.Forms
                     IntPtr pSig = CPDFSignatureAcroformField_GetSignature(NativeHandle);
                     CheckNativeError(false);
 
-                    return ((A.ATC)Document.ItemList).GJB(pSig);
+                    return ((A.DocumentSignatureList)Document.ItemList).GJB(pSig);
                 }
                 catch (Exception ex)
                 {
@@ -48,7 +48,7 @@ namespace ImageGear.Formats.PDF.Forms
             {
                 try
                 {
-                    A.ATC nativeFactory = (A.ATC)Document.ItemList;
+                    A.DocumentSignatureList nativeFactory = (A.DocumentSignatureList)Document.ItemList;
 
                     // The current handle is read first so that reassigning the same signature, or
                     // null over null, returns without touching native state.

@@ -11,13 +11,13 @@ namespace A
     /// A read-only list view over the native signature array of a document. Each native handle is
     /// mapped to a single Signature object so repeated reads return the same instance.
     /// </summary>
-    internal class ATC : ImGearPDFObject, IList<Signature>, ICollection<Signature>, IEnumerable<Signature>, IEnumerable
+    internal class DocumentSignatureList : ImGearPDFObject, IList<Signature>, ICollection<Signature>, IEnumerable<Signature>, IEnumerable
     {
         private readonly Dictionary<IntPtr, Signature> signatureCache = new Dictionary<IntPtr, Signature>();
         private readonly ImGearPDFDocument document;
         private int version;
 
-        public ATC(ImGearPDFDocument document)
+        public DocumentSignatureList(ImGearPDFDocument document)
         {
             this.document = document;
             // The native array handle is taken once, when the list is built, and every later count
@@ -204,11 +204,11 @@ namespace A
 
         private class SignatureEnumerator : IEnumerator<Signature>, IEnumerator, IDisposable
         {
-            private ATC owner;
+            private DocumentSignatureList owner;
             private readonly int expectedVersion;
             private int position = -1;
 
-            public SignatureEnumerator(ATC owner)
+            public SignatureEnumerator(DocumentSignatureList owner)
             {
                 this.owner = owner;
                 this.expectedVersion = owner.version;
