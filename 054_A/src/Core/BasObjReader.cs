@@ -34,7 +34,7 @@ namespace Core
     /// Reads one number of a Cos array: as a 16.16 fixed value (uint index) or as a double (int index); or a single
     /// number as an integer.
     /// </summary>
-    internal static class C
+    internal static class BasNumberReader
     {
         internal static int A(ImGearPDFBasArray array, uint index)
         {

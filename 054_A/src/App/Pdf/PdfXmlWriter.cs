@@ -526,12 +526,12 @@ namespace App.Pdf
 					if (imGearPDFBasObj.Type == ImGearPDFBasicType.ARRAY)
 					{
 						ImGearPDFBasArray s2 = imGearPDFBasObj as ImGearPDFBasArray;
-						imGearPDFFixedMatrix.A = global::Core.C.A(s2, 0u);
-						imGearPDFFixedMatrix.B = global::Core.C.A(s2, 1u);
-						imGearPDFFixedMatrix.C = global::Core.C.A(s2, 2u);
-						imGearPDFFixedMatrix.D = global::Core.C.A(s2, 3u);
-						imGearPDFFixedMatrix.H = global::Core.C.A(s2, 4u);
-						imGearPDFFixedMatrix.V = global::Core.C.A(s2, 5u);
+						imGearPDFFixedMatrix.A = global::Core.BasNumberReader.A(s2, 0u);
+						imGearPDFFixedMatrix.B = global::Core.BasNumberReader.A(s2, 1u);
+						imGearPDFFixedMatrix.C = global::Core.BasNumberReader.A(s2, 2u);
+						imGearPDFFixedMatrix.D = global::Core.BasNumberReader.A(s2, 3u);
+						imGearPDFFixedMatrix.H = global::Core.BasNumberReader.A(s2, 4u);
+						imGearPDFFixedMatrix.V = global::Core.BasNumberReader.A(s2, 5u);
 					}
 				}
 			}
@@ -697,7 +697,7 @@ namespace App.Pdf
 				imGearPDFBasObj = imGearPDFBasDict.GetOrNull(new ImGearPDFAtom(hb.ResourceStrings.Fd()));
 				// Only shading types 1, 2 and 3 are rasterized. Any other type returns and leaves
 				// both pages untouched.
-				int num = global::Core.C.A(imGearPDFBasObj);
+				int num = global::Core.BasNumberReader.A(imGearPDFBasObj);
 				if (num != 1 && num != 2 && num != 3)
 				{
 					return;
@@ -837,10 +837,10 @@ namespace App.Pdf
 				if (imGearPDFBasObj is ImGearPDFBasArray)
 				{
 					ImGearPDFBasArray imGearPDFBasArray = imGearPDFBasObj as ImGearPDFBasArray;
-					num = ImGearPDF.FixedToDouble(global::Core.C.A(imGearPDFBasArray, 0u));
-					num2 = ImGearPDF.FixedToDouble(global::Core.C.A(imGearPDFBasArray, 1u));
-					num3 = ImGearPDF.FixedToDouble(global::Core.C.A(imGearPDFBasArray, 2u));
-					num4 = ImGearPDF.FixedToDouble(global::Core.C.A(imGearPDFBasArray, 3u));
+					num = ImGearPDF.FixedToDouble(global::Core.BasNumberReader.A(imGearPDFBasArray, 0u));
+					num2 = ImGearPDF.FixedToDouble(global::Core.BasNumberReader.A(imGearPDFBasArray, 1u));
+					num3 = ImGearPDF.FixedToDouble(global::Core.BasNumberReader.A(imGearPDFBasArray, 2u));
+					num4 = ImGearPDF.FixedToDouble(global::Core.BasNumberReader.A(imGearPDFBasArray, 3u));
 				}
 				// The function is sampled on a grid with 100 steps per axis, giving 101x101
 				// points. Pixels are then interpolated from these samples rather than evaluating
@@ -1069,16 +1069,16 @@ namespace App.Pdf
 				double num2 = 1.0;
 				if (imGearPDFBasObj2 is ImGearPDFBasArray)
 				{
-					num = ImGearPDF.FixedToDouble(global::Core.C.A(imGearPDFBasObj2 as ImGearPDFBasArray, 0u));
-					num2 = ImGearPDF.FixedToDouble(global::Core.C.A(imGearPDFBasObj2 as ImGearPDFBasArray, 1u));
+					num = ImGearPDF.FixedToDouble(global::Core.BasNumberReader.A(imGearPDFBasObj2 as ImGearPDFBasArray, 0u));
+					num2 = ImGearPDF.FixedToDouble(global::Core.BasNumberReader.A(imGearPDFBasObj2 as ImGearPDFBasArray, 1u));
 				}
 				if (imGearPDFBasObj is ImGearPDFBasArray)
 				{
 					ImGearPDFBasArray imGearPDFBasArray = imGearPDFBasObj as ImGearPDFBasArray;
-					double num3 = global::Core.C.A(imGearPDFBasArray, 0);
-					double num4 = global::Core.C.A(imGearPDFBasArray, 1);
-					double num5 = global::Core.C.A(imGearPDFBasArray, 2);
-					double num6 = global::Core.C.A(imGearPDFBasArray, 3);
+					double num3 = global::Core.BasNumberReader.A(imGearPDFBasArray, 0);
+					double num4 = global::Core.BasNumberReader.A(imGearPDFBasArray, 1);
+					double num5 = global::Core.BasNumberReader.A(imGearPDFBasArray, 2);
+					double num6 = global::Core.BasNumberReader.A(imGearPDFBasArray, 3);
 					List<float[]> list = new List<float[]>();
 					int num7 = 100;
 					double num8 = (num2 - num) / (double)num7;
@@ -1251,8 +1251,8 @@ namespace App.Pdf
 				double num2 = 1.0;
 				if (imGearPDFBasObj2 is ImGearPDFBasArray)
 				{
-					num = ImGearPDF.FixedToDouble(global::Core.C.A(imGearPDFBasObj2 as ImGearPDFBasArray, 0u));
-					num2 = ImGearPDF.FixedToDouble(global::Core.C.A(imGearPDFBasObj2 as ImGearPDFBasArray, 1u));
+					num = ImGearPDF.FixedToDouble(global::Core.BasNumberReader.A(imGearPDFBasObj2 as ImGearPDFBasArray, 0u));
+					num2 = ImGearPDF.FixedToDouble(global::Core.BasNumberReader.A(imGearPDFBasObj2 as ImGearPDFBasArray, 1u));
 				}
 				imGearPDFBasObj4 = s.GetOrNull(new ImGearPDFAtom(hb.ResourceStrings.Fg()));
 				bool[] array = new bool[2];
@@ -1276,12 +1276,12 @@ namespace App.Pdf
 				if (imGearPDFBasObj is ImGearPDFBasArray)
 				{
 					ImGearPDFBasArray imGearPDFBasArray = imGearPDFBasObj as ImGearPDFBasArray;
-					double num3 = global::Core.C.A(imGearPDFBasArray, 0);
-					double num4 = global::Core.C.A(imGearPDFBasArray, 1);
-					double num5 = global::Core.C.A(imGearPDFBasArray, 2);
-					double num6 = global::Core.C.A(imGearPDFBasArray, 3);
-					double num7 = global::Core.C.A(imGearPDFBasArray, 4);
-					double num8 = global::Core.C.A(imGearPDFBasArray, 5);
+					double num3 = global::Core.BasNumberReader.A(imGearPDFBasArray, 0);
+					double num4 = global::Core.BasNumberReader.A(imGearPDFBasArray, 1);
+					double num5 = global::Core.BasNumberReader.A(imGearPDFBasArray, 2);
+					double num6 = global::Core.BasNumberReader.A(imGearPDFBasArray, 3);
+					double num7 = global::Core.BasNumberReader.A(imGearPDFBasArray, 4);
+					double num8 = global::Core.BasNumberReader.A(imGearPDFBasArray, 5);
 					List<float[]> list = new List<float[]>();
 					int num9 = 100;
 					double num10 = (num2 - num) / (double)num9;
