@@ -45,7 +45,7 @@ namespace A {
 
         [PermissionSet(SecurityAction.Assert, Name="FullTrust")]
         public override bool JP(VDB stream) {
-            return UQD.XC(stream);
+            return HPGLReader.XC(stream);
         }
 
         [PermissionSet(SecurityAction.Assert, Name="FullTrust")]
@@ -109,14 +109,14 @@ namespace A {
             IntPtr handle;
             int result;
             PQD parameters;
-            UQD reader;
+            HPGLReader reader;
             int[] bitsPerChannel;
             page = null;
             handle = IntPtr.Zero;
             result = LPD.D(ref handle);
             if (handle != IntPtr.Zero) {
                 parameters = (PQD)options;
-                reader = new UQD(handle, parameters.RC);
+                reader = new HPGLReader(handle, parameters.RC);
                 try {
                     reader.YC(stream, pageIndex, parameters);
                 } catch (Exception exception) {
@@ -151,11 +151,11 @@ namespace A {
 
         private int CountPages(VDB stream, BY options) {
             PQD parameters;
-            UQD reader;
+            HPGLReader reader;
             parameters = (PQD)options;
             // Counts pages by reading without a handle and asking for index 65535; the reader's
             // last index plus one gives the count.
-            reader = new UQD(IntPtr.Zero, parameters.RC);
+            reader = new HPGLReader(IntPtr.Zero, parameters.RC);
             reader.YC(stream, 65535, parameters);
             return reader.I + 1;
         }

@@ -10,7 +10,7 @@ namespace A
     /// like this format, and YC parses it and builds one chosen page. All parsing state is kept in
     /// fields and is reset by Initialize, so one instance can be reused for another call to YC.
     /// </summary>
-    internal class UQD
+    internal class HPGLReader
     {
         public nint A;
         public nint B;
@@ -989,7 +989,7 @@ namespace A
         /// Only stores the handles and the requested output width. Parsing state is not set up
         /// until YC calls Initialize.
         /// </summary>
-        public UQD(nint drawing, int width)
+        public HPGLReader(nint drawing, int width)
         {
             this.A = drawing;
             this.E = width;
@@ -1092,9 +1092,9 @@ namespace A
             // layout of DefaultPalette.
             while (index < 256)
             {
-                this.N[index].Blue = UQD.DefaultPalette[paletteOffset++];
-                this.N[index].Green = UQD.DefaultPalette[paletteOffset++];
-                this.N[index].Red = UQD.DefaultPalette[paletteOffset++];
+                this.N[index].Blue = HPGLReader.DefaultPalette[paletteOffset++];
+                this.N[index].Green = HPGLReader.DefaultPalette[paletteOffset++];
+                this.N[index].Red = HPGLReader.DefaultPalette[paletteOffset++];
                 this.N[index].Reserved = 0;
                 index++;
             }
@@ -1130,7 +1130,7 @@ namespace A
                 position++;
             }
 
-            if (UQD.MatchesAt(buffer, position, UQD.HeaderPrefix))
+            if (HPGLReader.MatchesAt(buffer, position, HPGLReader.HeaderPrefix))
             {
                 return true;
             }
@@ -1141,9 +1141,9 @@ namespace A
             {
                 if (buffer[position + 1] == 37)
                 {
-                    for (int i = 0; i < UQD.EscapeSignatures.Length; i++)
+                    for (int i = 0; i < HPGLReader.EscapeSignatures.Length; i++)
                     {
-                        if (UQD.MatchesAt(buffer, position, UQD.EscapeSignatures[i]))
+                        if (HPGLReader.MatchesAt(buffer, position, HPGLReader.EscapeSignatures[i]))
                         {
                             if (i == 0)
                             {
@@ -1194,7 +1194,7 @@ namespace A
 
             while (position < length)
             {
-                command = UQD.LookupCommand(new byte[] { buffer[position], buffer[position + 1] });
+                command = HPGLReader.LookupCommand(new byte[] { buffer[position], buffer[position + 1] });
                 if (command == -1)
                 {
                     break;
@@ -1334,7 +1334,7 @@ namespace A
             long start = reader.GB;
             reader.MB(header, 0, 5);
             header[5] = 0;
-            if (UQD.MatchesAt(header, 0, UQD.HeaderPrefix))
+            if (HPGLReader.MatchesAt(header, 0, HPGLReader.HeaderPrefix))
             {
                 int i;
                 // Searches forward for the five keyword characters in sequence. A mismatch
@@ -1346,7 +1346,7 @@ namespace A
                     i = 0;
                     while (i < 5)
                     {
-                        if (reader.LB() != UQD.VersionKeyword[i])
+                        if (reader.LB() != HPGLReader.VersionKeyword[i])
                         {
                             break;
                         }
@@ -1436,7 +1436,7 @@ namespace A
                             mnemonic[1] = reader.LB();
                         }
                     }
-                    int command = UQD.LookupCommand(mnemonic);
+                    int command = HPGLReader.LookupCommand(mnemonic);
                     commandCount++;
                     switch (command)
                     {
@@ -1692,7 +1692,7 @@ namespace A
             byte second = (byte)char.ToUpper((char)mnemonic[1]);
             for (i = 0; i < 72; i++)
             {
-                if (first == (byte)UQD.CommandNames[i][0] && second == (byte)UQD.CommandNames[i][1])
+                if (first == (byte)HPGLReader.CommandNames[i][0] && second == (byte)HPGLReader.CommandNames[i][1])
                 {
                     return i;
                 }
@@ -1732,15 +1732,15 @@ namespace A
 
             switch (lineType)
             {
-                case 0: pattern = UQD.LinePatternType1; break;
-                case 1: pattern = UQD.LinePatternType1; break;
-                case 2: pattern = UQD.LinePatternType2; break;
-                case 3: pattern = UQD.LinePatternType3; break;
-                case 4: pattern = UQD.LinePatternType4; break;
-                case 5: pattern = UQD.LinePatternType5; break;
-                case 6: pattern = UQD.LinePatternType6; break;
-                case 7: pattern = UQD.LinePatternType7; break;
-                case 8: pattern = UQD.LinePatternType8; break;
+                case 0: pattern = HPGLReader.LinePatternType1; break;
+                case 1: pattern = HPGLReader.LinePatternType1; break;
+                case 2: pattern = HPGLReader.LinePatternType2; break;
+                case 3: pattern = HPGLReader.LinePatternType3; break;
+                case 4: pattern = HPGLReader.LinePatternType4; break;
+                case 5: pattern = HPGLReader.LinePatternType5; break;
+                case 6: pattern = HPGLReader.LinePatternType6; break;
+                case 7: pattern = HPGLReader.LinePatternType7; break;
+                case 8: pattern = HPGLReader.LinePatternType8; break;
                 default:
                     if (lineType == 100)
                     {
@@ -1812,10 +1812,10 @@ namespace A
         /// and Missing means no digits or a conversion failure. On Missing, value is left
         /// unchanged, so callers pre-set their defaults.
         /// </summary>
-        private UQD.NumberStatus ReadNumber(VDB reader, ref float value)
+        private HPGLReader.NumberStatus ReadNumber(VDB reader, ref float value)
         {
             char c;
-            UQD.NumberStatus result = UQD.NumberStatus.Missing;
+            HPGLReader.NumberStatus result = HPGLReader.NumberStatus.Missing;
             do
             {
                 c = (char)reader.LB();
@@ -1857,14 +1857,14 @@ namespace A
                 this.tokenBuffer[i] = '\0';
                 try
                 {
-                    value = (float)Convert.ToDouble(UQD.TerminatedString(this.tokenBuffer), CultureInfo.InvariantCulture);
+                    value = (float)Convert.ToDouble(HPGLReader.TerminatedString(this.tokenBuffer), CultureInfo.InvariantCulture);
                     if (c == ',' || c == ' ')
                     {
-                        result = UQD.NumberStatus.Separated;
+                        result = HPGLReader.NumberStatus.Separated;
                     }
                     else
                     {
-                        result = UQD.NumberStatus.Terminated;
+                        result = HPGLReader.NumberStatus.Terminated;
                     }
                 }
                 catch
@@ -2137,11 +2137,11 @@ namespace A
                 length = 0;
                 if (readingKey)
                 {
-                    key = Convert.ToInt32(UQD.TerminatedString(this.tokenBuffer));
+                    key = Convert.ToInt32(HPGLReader.TerminatedString(this.tokenBuffer));
                     readingKey = false;
                     continue;
                 }
-                int value = Convert.ToInt32(UQD.TerminatedString(this.tokenBuffer));
+                int value = Convert.ToInt32(HPGLReader.TerminatedString(this.tokenBuffer));
                 readingKey = true;
                 switch (key)
                 {
@@ -2241,11 +2241,11 @@ namespace A
             ImGearVectorVertex vertex = default(ImGearVectorVertex);
             vertex.m_point.m_z = 0f;
             vertex.m_flags = 0u;
-            UQD.NumberStatus status;
+            HPGLReader.NumberStatus status;
             do
             {
                 status = this.ReadNumber(reader, ref x);
-                if (status == UQD.NumberStatus.Separated)
+                if (status == HPGLReader.NumberStatus.Separated)
                 {
                     status = this.ReadNumber(reader, ref y);
                     if (!this.DB)
@@ -2296,7 +2296,7 @@ namespace A
                     this.MoveTo(x, y);
                 }
             }
-            while (status == UQD.NumberStatus.Separated);
+            while (status == HPGLReader.NumberStatus.Separated);
             this.NB = true;
         }
 
@@ -2322,11 +2322,11 @@ namespace A
                 }
             }
 
-            UQD.NumberStatus status;
+            HPGLReader.NumberStatus status;
             do
             {
                 status = this.ReadNumber(reader, ref x);
-                if (status == UQD.NumberStatus.Separated)
+                if (status == HPGLReader.NumberStatus.Separated)
                 {
                     status = this.ReadNumber(reader, ref y);
                     if (!this.DB)
@@ -2338,7 +2338,7 @@ namespace A
                     this.MoveTo(x, y);
                 }
             }
-            while (status == UQD.NumberStatus.Separated);
+            while (status == HPGLReader.NumberStatus.Separated);
         }
 
         /// <summary>
@@ -2445,14 +2445,14 @@ namespace A
             vertex.m_point.m_z = 0f;
             vertex.m_flags = 0u;
             this.DB = true;
-            UQD.NumberStatus status;
+            HPGLReader.NumberStatus status;
             do
             {
                 status = this.ReadNumber(reader, ref x);
-                if (status == UQD.NumberStatus.Separated)
+                if (status == HPGLReader.NumberStatus.Separated)
                 {
                     status = this.ReadNumber(reader, ref y);
-                    if (status != UQD.NumberStatus.Missing)
+                    if (status != HPGLReader.NumberStatus.Missing)
                     {
                         if (this.NB && !this.IB)
                         {
@@ -2488,7 +2488,7 @@ namespace A
                     }
                 }
             }
-            while (status == UQD.NumberStatus.Separated);
+            while (status == HPGLReader.NumberStatus.Separated);
         }
 
         /// <summary>
@@ -2508,14 +2508,14 @@ namespace A
             this.DB = false;
             vertex.m_point.m_z = 0f;
             vertex.m_flags = 0u;
-            UQD.NumberStatus status;
+            HPGLReader.NumberStatus status;
             do
             {
                 status = this.ReadNumber(reader, ref dx);
-                if (status == UQD.NumberStatus.Separated)
+                if (status == HPGLReader.NumberStatus.Separated)
                 {
                     status = this.ReadNumber(reader, ref dy);
-                    if (status != UQD.NumberStatus.Missing)
+                    if (status != HPGLReader.NumberStatus.Missing)
                     {
                         if (this.NB && !this.IB)
                         {
@@ -2551,7 +2551,7 @@ namespace A
                     }
                 }
             }
-            while (status == UQD.NumberStatus.Separated);
+            while (status == HPGLReader.NumberStatus.Separated);
         }
 
         /// <summary>
@@ -2570,7 +2570,7 @@ namespace A
             int count = 0;
             this.ReadNumber(reader, ref centerX);
             this.ReadNumber(reader, ref centerY);
-            UQD.NumberStatus sweepStatus = this.ReadNumber(reader, ref sweep);
+            HPGLReader.NumberStatus sweepStatus = this.ReadNumber(reader, ref sweep);
             float dx = this.TB - centerX;
             float dy = this.UB - centerY;
             float radius = (float)Math.Sqrt((double)(dx * dx + dy * dy));
@@ -2599,7 +2599,7 @@ namespace A
                         LPD.QF(arc, ref points);
                         // An optional fourth number is read and converted to radians, or 5 is used
                         // if there is none. The result is not used afterwards.
-                        if (sweepStatus == UQD.NumberStatus.Separated)
+                        if (sweepStatus == HPGLReader.NumberStatus.Separated)
                         {
                             this.ReadNumber(reader, ref tolerance);
                             tolerance = (float)((double)tolerance * 3.141592653589793 / 180.0);
@@ -2662,7 +2662,7 @@ namespace A
             ImGearVectorPoint3D center = default(ImGearVectorPoint3D);
             this.ReadNumber(reader, ref centerOffsetX);
             this.ReadNumber(reader, ref centerOffsetY);
-            UQD.NumberStatus sweepStatus = this.ReadNumber(reader, ref sweep);
+            HPGLReader.NumberStatus sweepStatus = this.ReadNumber(reader, ref sweep);
             float radius = (float)Math.Sqrt((double)(centerOffsetX * centerOffsetX + centerOffsetY * centerOffsetY));
             if (this.IsZero(radius) || this.IsZero(sweep))
             {
@@ -2678,7 +2678,7 @@ namespace A
                 {
                     float tolerance = 0f;
                     arc = this.OB;
-                    if (sweepStatus == UQD.NumberStatus.Separated)
+                    if (sweepStatus == HPGLReader.NumberStatus.Separated)
                     {
                         this.ReadNumber(reader, ref tolerance);
                         tolerance = (float)((double)tolerance * 3.141592653589793 / 180.0);
@@ -2762,7 +2762,7 @@ namespace A
             vertex.m_point.m_z = 0f;
             vertex.m_flags = 0u;
             int count = 0;
-            UQD.EncodedNumberReader decoder = new UQD.EncodedNumberReader();
+            HPGLReader.EncodedNumberReader decoder = new HPGLReader.EncodedNumberReader();
             if (this.PB != 0 && this.OB != IntPtr.Zero)
             {
                 polyline = this.OB;
@@ -3106,7 +3106,7 @@ namespace A
             IntPtr circle = IntPtr.Zero;
             ImGearVectorColorEx color = default(ImGearVectorColorEx);
             ImGearVectorPoint3D center = default(ImGearVectorPoint3D);
-            UQD.NumberStatus status = this.ReadNumber(reader, ref radius);
+            HPGLReader.NumberStatus status = this.ReadNumber(reader, ref radius);
             if (radius < 0f)
             {
                 radius = -radius;
@@ -3121,7 +3121,7 @@ namespace A
                 {
                     float tolerance = 0f;
                     circle = this.OB;
-                    if (status == UQD.NumberStatus.Separated)
+                    if (status == HPGLReader.NumberStatus.Separated)
                     {
                         this.ReadNumber(reader, ref tolerance);
                         tolerance = (float)((double)tolerance * 3.141592653589793 / 180.0);
@@ -3156,8 +3156,8 @@ namespace A
         private void SetLineType(VDB reader)
         {
             float value = 0f;
-            UQD.NumberStatus status = this.ReadNumber(reader, ref value);
-            if (status == UQD.NumberStatus.Missing)
+            HPGLReader.NumberStatus status = this.ReadNumber(reader, ref value);
+            if (status == HPGLReader.NumberStatus.Missing)
             {
                 this.Z = 100;
                 return;
@@ -3173,7 +3173,7 @@ namespace A
             this.AB = this.Z;
             this.CB = this.BB;
             this.Z = lineType;
-            if (status == UQD.NumberStatus.Separated)
+            if (status == HPGLReader.NumberStatus.Separated)
             {
                 // The pattern length is a fraction of the scaled area's diagonal. Example: 8128 ×
                 // 10160 has a diagonal of about 13011, so 0.04 gives about 520.
@@ -3195,19 +3195,19 @@ namespace A
             float[] values = new float[20];
             float value = 0f;
             int i = 0;
-            UQD.NumberStatus status = this.ReadNumber(reader, ref value);
-            if (status != UQD.NumberStatus.Missing)
+            HPGLReader.NumberStatus status = this.ReadNumber(reader, ref value);
+            if (status != HPGLReader.NumberStatus.Missing)
             {
-                if (status != UQD.NumberStatus.Terminated)
+                if (status != HPGLReader.NumberStatus.Terminated)
                 {
                     for (i = 0; i < 20; i++)
                     {
                         status = this.ReadNumber(reader, ref values[i]);
-                        if (status == UQD.NumberStatus.Missing)
+                        if (status == HPGLReader.NumberStatus.Missing)
                         {
                             break;
                         }
-                        if (status == UQD.NumberStatus.Terminated)
+                        if (status == HPGLReader.NumberStatus.Terminated)
                         {
                             i++;
                             break;
@@ -3220,7 +3220,7 @@ namespace A
                     {
                         status = this.ReadNumber(reader, ref value);
                     }
-                    while (status == UQD.NumberStatus.Separated);
+                    while (status == HPGLReader.NumberStatus.Separated);
                 }
             }
         }
@@ -3258,11 +3258,11 @@ namespace A
             }
             // Runs even when no curve was created above, with a zero handle.
             LPD.GI(curve, ref points);
-            UQD.NumberStatus status;
+            HPGLReader.NumberStatus status;
             do
             {
                 status = this.ReadNumber(reader, ref dx);
-                if (status == UQD.NumberStatus.Separated)
+                if (status == HPGLReader.NumberStatus.Separated)
                 {
                     status = this.ReadNumber(reader, ref dy);
                     this.MoveTo(this.TB + dx, this.UB + dy);
@@ -3275,7 +3275,7 @@ namespace A
                     }
                 }
             }
-            while (status == UQD.NumberStatus.Separated);
+            while (status == HPGLReader.NumberStatus.Separated);
         }
 
         /// <summary>
@@ -3305,11 +3305,11 @@ namespace A
                 point.m_y = this.UB;
                 LPD.WH(curve, ref point);
             }
-            UQD.NumberStatus status;
+            HPGLReader.NumberStatus status;
             do
             {
                 status = this.ReadNumber(reader, ref x);
-                if (status == UQD.NumberStatus.Separated)
+                if (status == HPGLReader.NumberStatus.Separated)
                 {
                     status = this.ReadNumber(reader, ref y);
                     this.MoveTo(x, y);
@@ -3321,7 +3321,7 @@ namespace A
                     }
                 }
             }
-            while (status == UQD.NumberStatus.Separated);
+            while (status == HPGLReader.NumberStatus.Separated);
             LPD.VH(curve, ref count);
             LPD.FI(curve, count - 1);
             LPD.BI(curve, 20);
@@ -3551,14 +3551,14 @@ namespace A
         private void RotateCoordinates(VDB reader)
         {
             float angle = 0f;
-            UQD.NumberStatus status = this.ReadNumber(reader, ref angle);
+            HPGLReader.NumberStatus status = this.ReadNumber(reader, ref angle);
             IntPtr block = IntPtr.Zero;
             IntPtr parent = IntPtr.Zero;
             if (!this.IB)
             {
                 this.B = this.C;
                 LPD.GF(this.B, ref parent);
-                if (status != UQD.NumberStatus.Missing && angle != 0f)
+                if (status != HPGLReader.NumberStatus.Missing && angle != 0f)
                 {
                     LPD.HN(this.A, ImGearVectEntities.BLOCK, "", ref block);
                     LPD.CF(parent, block);
@@ -3584,7 +3584,7 @@ namespace A
             ImGearVectorPoint3D center = default(ImGearVectorPoint3D);
             this.ReadNumber(reader, ref radius);
             this.ReadNumber(reader, ref startAngle);
-            if (this.ReadNumber(reader, ref sweep) == UQD.NumberStatus.Separated)
+            if (this.ReadNumber(reader, ref sweep) == HPGLReader.NumberStatus.Separated)
             {
                 this.ReadNumber(reader, ref chordAngle);
             }
@@ -3621,7 +3621,7 @@ namespace A
             ImGearVectorPoint3D center = default(ImGearVectorPoint3D);
             this.ReadNumber(reader, ref radius);
             this.ReadNumber(reader, ref startAngle);
-            if (this.ReadNumber(reader, ref sweep) == UQD.NumberStatus.Separated)
+            if (this.ReadNumber(reader, ref sweep) == HPGLReader.NumberStatus.Separated)
             {
                 this.ReadNumber(reader, ref chordAngle);
             }
@@ -3654,11 +3654,11 @@ namespace A
         {
             float positive = 0f;
             float negative = 0f;
-            UQD.NumberStatus status = this.ReadNumber(reader, ref positive);
-            if (status != UQD.NumberStatus.Missing)
+            HPGLReader.NumberStatus status = this.ReadNumber(reader, ref positive);
+            if (status != HPGLReader.NumberStatus.Missing)
             {
                 this.X = positive;
-                if (status == UQD.NumberStatus.Separated)
+                if (status == HPGLReader.NumberStatus.Separated)
                 {
                     this.ReadNumber(reader, ref negative);
                     this.Y = negative;
@@ -3760,20 +3760,20 @@ namespace A
         private void SetFillType(VDB reader)
         {
             float type = 0f;
-            UQD.NumberStatus status = this.ReadNumber(reader, ref type);
+            HPGLReader.NumberStatus status = this.ReadNumber(reader, ref type);
             this.FB = (int)type;
             switch (this.FB)
             {
                 case 3:
                 case 4:
-                    if (status == UQD.NumberStatus.Separated)
+                    if (status == HPGLReader.NumberStatus.Separated)
                     {
                         this.ReadNumber(reader, ref this.HB);
                         this.ReadNumber(reader, ref this.GB);
                     }
                     return;
                 case 10:
-                    if (status == UQD.NumberStatus.Separated)
+                    if (status == HPGLReader.NumberStatus.Separated)
                     {
                         this.ReadNumber(reader, ref this.HB);
                     }
@@ -3803,7 +3803,7 @@ namespace A
         {
             float columns = 0f;
             float lines = 0f;
-            if (this.ReadNumber(reader, ref columns) != UQD.NumberStatus.Missing)
+            if (this.ReadNumber(reader, ref columns) != HPGLReader.NumberStatus.Missing)
             {
                 float characterWidth = (float)(1.5 * (double)this.L.C);
                 this.ReadNumber(reader, ref lines);
@@ -3845,7 +3845,7 @@ namespace A
 
         private void SetPenThickness(VDB reader)
         {
-            if (this.ReadNumber(reader, ref this.EB) == UQD.NumberStatus.Missing)
+            if (this.ReadNumber(reader, ref this.EB) == HPGLReader.NumberStatus.Missing)
             {
                 this.EB = DefaultPenWidth;
             }
@@ -3865,7 +3865,7 @@ namespace A
             if (!this.IB)
             {
                 this.ReadNumber(reader, ref x1);
-                if (this.ReadNumber(reader, ref y1) == UQD.NumberStatus.Missing)
+                if (this.ReadNumber(reader, ref y1) == HPGLReader.NumberStatus.Missing)
                 {
                     this.P = 0f;
                     this.Q = 0f;
@@ -3877,7 +3877,7 @@ namespace A
                     this.P = x1;
                     this.Q = y1;
                     this.ReadNumber(reader, ref x2);
-                    if (this.ReadNumber(reader, ref y2) != UQD.NumberStatus.Missing)
+                    if (this.ReadNumber(reader, ref y2) != HPGLReader.NumberStatus.Missing)
                     {
                         this.R = x2;
                         this.S = y2;
@@ -3905,12 +3905,12 @@ namespace A
             if (!this.IB)
             {
                 this.ReadNumber(reader, ref xMin);
-                if (this.ReadNumber(reader, ref xMax) != UQD.NumberStatus.Missing)
+                if (this.ReadNumber(reader, ref xMax) != HPGLReader.NumberStatus.Missing)
                 {
                     this.T = xMin;
                     this.V = xMax;
                     this.ReadNumber(reader, ref yMin);
-                    if (this.ReadNumber(reader, ref yMax) != UQD.NumberStatus.Missing)
+                    if (this.ReadNumber(reader, ref yMax) != HPGLReader.NumberStatus.Missing)
                     {
                         this.U = yMin;
                         this.W = yMax;
@@ -4044,7 +4044,7 @@ namespace A
         {
             float x = 0f;
             float y = 0f;
-            if (this.ReadNumber(reader, ref x) == UQD.NumberStatus.Separated)
+            if (this.ReadNumber(reader, ref x) == HPGLReader.NumberStatus.Separated)
             {
                 this.ReadNumber(reader, ref y);
             }
@@ -4061,7 +4061,7 @@ namespace A
             float red = 0f;
             float green = 0f;
             float blue = 0f;
-            if (this.ReadNumber(reader, ref pen) != UQD.NumberStatus.Missing)
+            if (this.ReadNumber(reader, ref pen) != HPGLReader.NumberStatus.Missing)
             {
                 int index = (int)pen;
                 if (index < 0 || index >= this.N.Length)
@@ -4077,13 +4077,13 @@ namespace A
                     this.N[index].Blue = shade;
                     return;
                 }
-                if (this.ReadNumber(reader, ref red) != UQD.NumberStatus.Missing)
+                if (this.ReadNumber(reader, ref red) != HPGLReader.NumberStatus.Missing)
                 {
                     this.N[index].Red = (byte)red;
-                    if (this.ReadNumber(reader, ref green) != UQD.NumberStatus.Missing)
+                    if (this.ReadNumber(reader, ref green) != HPGLReader.NumberStatus.Missing)
                     {
                         this.N[index].Green = (byte)green;
-                        if (this.ReadNumber(reader, ref blue) != UQD.NumberStatus.Missing)
+                        if (this.ReadNumber(reader, ref blue) != HPGLReader.NumberStatus.Missing)
                         {
                             this.N[index].Blue = (byte)blue;
                         }
@@ -4109,7 +4109,7 @@ namespace A
         {
             float width = 0f;
             float penNumber = 0f;
-            UQD.NumberStatus status = this.ReadNumber(reader, ref width);
+            HPGLReader.NumberStatus status = this.ReadNumber(reader, ref width);
             int pen = this.O;
             float plotWidth = this.R - this.P;
             float plotHeight = this.S - this.Q;
@@ -4119,9 +4119,9 @@ namespace A
             // default windows both ratios are 1, so scale is 1/√2 ≈ 0.707, and width 0.35 in mode
             // 0 gives 0.35 × 0.707 / 0.025 ≈ 9.9.
             float scale = (float)(1.0 / Math.Sqrt((double)(unitsX * unitsX + unitsY * unitsY)));
-            if (status != UQD.NumberStatus.Missing)
+            if (status != HPGLReader.NumberStatus.Missing)
             {
-                if (status == UQD.NumberStatus.Separated)
+                if (status == HPGLReader.NumberStatus.Separated)
                 {
                     this.ReadNumber(reader, ref penNumber);
                     // The optional pen number is rounded to the nearest integer.
@@ -4157,7 +4157,7 @@ namespace A
         {
             float width = 0f;
             float height = 0f;
-            if (this.ReadNumber(reader, ref width) == UQD.NumberStatus.Separated)
+            if (this.ReadNumber(reader, ref width) == HPGLReader.NumberStatus.Separated)
             {
                 this.ReadNumber(reader, ref height);
                 // Converts the absolute size through the user-to-plotter ratio, × 10 / 0.025.
@@ -4172,7 +4172,7 @@ namespace A
         {
             float width = 0f;
             float height = 0f;
-            if (this.ReadNumber(reader, ref width) == UQD.NumberStatus.Separated)
+            if (this.ReadNumber(reader, ref width) == HPGLReader.NumberStatus.Separated)
             {
                 this.ReadNumber(reader, ref height);
                 // Sizes are percentages of the user window. Example: a 10% height of a 10160-high
@@ -4185,7 +4185,7 @@ namespace A
         private void SetCharSlant(VDB reader)
         {
             float slant = 0f;
-            if (this.ReadNumber(reader, ref slant) == UQD.NumberStatus.Missing)
+            if (this.ReadNumber(reader, ref slant) == HPGLReader.NumberStatus.Missing)
             {
                 this.L.G = 0f;
             }
@@ -4201,7 +4201,7 @@ namespace A
             float unit = 0f;
             // Values of 0.5 or more select relative widths (VB = 1). A missing value or anything
             // smaller selects metric widths.
-            if (this.ReadNumber(reader, ref unit) == UQD.NumberStatus.Missing || (double)unit < 0.5)
+            if (this.ReadNumber(reader, ref unit) == HPGLReader.NumberStatus.Missing || (double)unit < 0.5)
             {
                 this.VB = 0;
                 return;
