@@ -1046,7 +1046,7 @@ namespace A
             return false;
         }
 
-        private void Initialize(PQD options)
+        private void Initialize(HPGLFormatParameters options)
         {
             this.K = true;
             this.D = options.TC;
@@ -1243,7 +1243,7 @@ namespace A
         /// Page 65535 means every page is drawn into one drawing. For any other page number,
         /// failing to reach that page raises an error.
         /// </summary>
-        public void YC(VDB reader, int page, PQD options)
+        public void YC(VDB reader, int page, HPGLFormatParameters options)
         {
             this.H = page;
             this.I = 0;

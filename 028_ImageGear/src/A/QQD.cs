@@ -32,7 +32,7 @@ namespace A {
         /// Copies the current control parameter values into a fresh options object for each load.
         /// </summary>
         public override BY PP() {
-            return new PQD() {
+            return new HPGLFormatParameters() {
                 RC = (int)G.GetByName(KSD.B(32226)).Value,
                 TC = (int)G.GetByName(KSD.B(36792)).Value,
             };
@@ -108,14 +108,14 @@ namespace A {
             ImGearVectPage page;
             IntPtr handle;
             int result;
-            PQD parameters;
+            HPGLFormatParameters parameters;
             HPGLReader reader;
             int[] bitsPerChannel;
             page = null;
             handle = IntPtr.Zero;
             result = LPD.D(ref handle);
             if (handle != IntPtr.Zero) {
-                parameters = (PQD)options;
+                parameters = (HPGLFormatParameters)options;
                 reader = new HPGLReader(handle, parameters.RC);
                 try {
                     reader.YC(stream, pageIndex, parameters);
@@ -150,9 +150,9 @@ namespace A {
         }
 
         private int CountPages(VDB stream, BY options) {
-            PQD parameters;
+            HPGLFormatParameters parameters;
             HPGLReader reader;
-            parameters = (PQD)options;
+            parameters = (HPGLFormatParameters)options;
             // Counts pages by reading without a handle and asking for index 65535; the reader's
             // last index plus one gives the count.
             reader = new HPGLReader(IntPtr.Zero, parameters.RC);

@@ -5,7 +5,7 @@ namespace A {
     /// Load options for HPGL; both fields are copied from the control parameters when the options
     /// are created.
     /// </summary>
-    internal class PQD : BY {
+    internal class HPGLFormatParameters : BY {
         public int RC;
         public int TC;
     }
