@@ -2798,7 +2798,7 @@ namespace A {
 			public void Concatenate(IntPtr entity) {
 				float[]			matrix = new float[16];
 				LPD.VE(entity,matrix);
-				WRD.SC(this.Matrix,matrix,this.Matrix);
+				CGMReader.SC(this.Matrix,matrix,this.Matrix);
 			}
 
 			public void CopyTo(ref Transform target) {
@@ -2825,11 +2825,11 @@ namespace A {
 				matrix[1] = rotation[3]; matrix[5] = rotation[4]; matrix[9] = rotation[5];
 				matrix[2] = rotation[6]; matrix[6] = rotation[7]; matrix[10] = rotation[8];
 				matrix[15] = 1;
-				WRD.SC(this.Matrix,matrix,this.Matrix);
+				CGMReader.SC(this.Matrix,matrix,this.Matrix);
 			}
 
 			public void Multiply(float[] matrix) {
-				WRD.SC(this.Matrix,matrix,this.Matrix);
+				CGMReader.SC(this.Matrix,matrix,this.Matrix);
 			}
 
 			public void Scale(float x,float y,float z) {
@@ -2839,7 +2839,7 @@ namespace A {
 				matrix[5] = y;
 				matrix[10] = z;
 				matrix[15] = 1;
-				WRD.SC(this.Matrix,matrix,this.Matrix);
+				CGMReader.SC(this.Matrix,matrix,this.Matrix);
 			}
 
 			public void Translate(float x,float y,float z) {
@@ -2849,7 +2849,7 @@ namespace A {
 				matrix[12] = x;
 				matrix[13] = y;
 				matrix[14] = z;
-				WRD.SC(this.Matrix,matrix,this.Matrix);
+				CGMReader.SC(this.Matrix,matrix,this.Matrix);
 			}
 		}
 

@@ -66,7 +66,7 @@ namespace ImageGear.Formats.Vector.Internal
         {
             // Counting pages needs no native vector buffer, so a zero handle and zero size are
             // passed.
-            WRD parsingData = new WRD(IntPtr.Zero, 0);
+            CGMReader parsingData = new CGMReader(IntPtr.Zero, 0);
             parsingData.IC();
             return parsingData.UC(stream);
         }
@@ -74,7 +74,7 @@ namespace ImageGear.Formats.Vector.Internal
         [PermissionSetAttribute(SecurityAction.Assert, Name = "FullTrust")]
         public override bool JP(VDB stream)
         {
-            return WRD.TC(stream);
+            return CGMReader.TC(stream);
         }
 
         [PermissionSetAttribute(SecurityAction.Assert, Name = "FullTrust")]
@@ -129,7 +129,7 @@ namespace ImageGear.Formats.Vector.Internal
             {
                 // The cast throws if the caller passes parameters not made by CreateParameters.
                 WQD cgmParameters = (WQD)parameters;
-                WRD parsingData = new WRD(vectorData, cgmParameters.RC);
+                CGMReader parsingData = new CGMReader(vectorData, cgmParameters.RC);
                 int[] aBitPerSample;
 
                 try

@@ -5,11 +5,11 @@ using ImageGear.Formats.Vector.Internal;
 
 namespace A 
 {
-	class WRD : VRD
+	class CGMReader : VRD
 	{
 		public ArrayList CC = new System.Collections.ArrayList();
 
-		public	 WRD(IntPtr gear_vect_page, int file_size) : base(gear_vect_page, file_size){}
+		public	 CGMReader(IntPtr gear_vect_page, int file_size) : base(gear_vect_page, file_size){}
 
 		public int RC(int aIndex, ref VRD.KRD color) {
 			int i=0;
