@@ -4,7 +4,7 @@ using ImageGear.Formats.Vector.Internal;
 using System;
 
 namespace A {
-	class ZRD : VRD {
+	class CGMWriter : VRD {
 		internal const string EC = "_CGM_Description";
 		internal const string FC = "_CGM_MFName";
 		internal const string GC = "_CGM_PictureName";
@@ -28,7 +28,7 @@ namespace A {
 
 		private int patternPass;		// 1 while collecting dash patterns, 0 while writing entities
 
-		public ZRD( IntPtr srcImage,int which ) : base(srcImage,which) {
+		public CGMWriter( IntPtr srcImage,int which ) : base(srcImage,which) {
 		}
 
 		public override void IC() {
@@ -2889,5 +2889,5 @@ namespace A {
 				return(this.items[index]);
 			}
 		}		// class AttributeStack
-	}		// class ZRD
+	}		// class CGMWriter
 } 		// namespace A

@@ -225,7 +225,7 @@ namespace ImageGear.Formats.Vector.Internal
                     WQD saveParameters = (WQD)parameters;
 
                     // The page DIB width is passed as the writer's size.
-                    ZRD cgmData = new ZRD(vectorData, page.DIB.Width);
+                    CGMWriter cgmData = new CGMWriter(vectorData, page.DIB.Width);
                     cgmData.IC();
                     cgmData.ZG(stream, pageNumber, saveParameters);
 				}
