@@ -9,14 +9,14 @@ namespace A
     /// </summary>
     internal abstract class CADFormatFilter : HY
     {
-        protected abstract ImageGear.Core.ImGearPage KP(VDB A, CQD B);
+        protected abstract ImageGear.Core.ImGearPage KP(VDB A, CADSettings B);
 
         protected abstract void IQ();
 
         public CADFormatFilter()
         {
             // LO is set once here and passed to every page read.
-            LO = CQD.P();
+            LO = CADSettings.P();
         }
 
         public override ImageGear.Core.ImGearDocument MP(VDB A, int B, int C, MY D, BY E)
@@ -81,6 +81,6 @@ namespace A
             {
             }
         }
-        internal CQD LO;
+        internal CADSettings LO;
     }
 }

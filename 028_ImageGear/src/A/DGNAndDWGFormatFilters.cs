@@ -44,7 +44,7 @@ namespace A
             return false;
         }
 
-        protected override ImGearPage KP(VDB vdb, CQD cqd)
+        protected override ImGearPage KP(VDB vdb, CADSettings cqd)
         {
             return new ImageGear.Formats.CAD.ImGearDGNPage(vdb, cqd);
         }
@@ -95,7 +95,7 @@ namespace A
                 vdb.LB() == (int)'0';
         }
 
-        protected override ImGearPage KP(VDB vdb, CQD cqd)
+        protected override ImGearPage KP(VDB vdb, CADSettings cqd)
         {
             return new ImageGear.Formats.CAD.ImGearDWGPage(vdb, cqd);
         }

@@ -22,7 +22,7 @@ namespace A
             return lines.Length > 2 && lines[0].Trim() == "0" && lines[1].Trim() == "SECTION";
         }
 
-        protected override ImGearPage KP(VDB vdb, CQD cqd)
+        protected override ImGearPage KP(VDB vdb, CADSettings cqd)
         {
             return new ImageGear.Formats.CAD.ImGearDWGPage(vdb, cqd);
         }

@@ -31,7 +31,7 @@ namespace ImageGear.Formats.CAD
         /// </summary>
         private static object SynchronizationObject
         {
-            get { return global::A.CQD.A; }
+            get { return global::A.CADSettings.A; }
         }
 
         /// <summary>

@@ -52,7 +52,7 @@ namespace ImageGear.Formats.CAD
         /// <summary>Writes the entity's properties to its database entity.</summary>
         internal void Save(Teigha.TD.OdDbDatabase database)
         {
-            lock (global::A.CQD.A)
+            lock (global::A.CADSettings.A)
             {
                 MemoryTransaction mt = MemoryManager.GetMemoryManager().StartTransaction();
                 try
@@ -74,7 +74,7 @@ namespace ImageGear.Formats.CAD
         /// <summary>Removes the entity from its database.</summary>
         internal void Erase(Teigha.TD.OdDbDatabase database)
         {
-            lock (global::A.CQD.A)
+            lock (global::A.CADSettings.A)
             {
                 m_entity.erase();
             }

@@ -7,7 +7,7 @@ using System.Collections.Generic;
 using System.Security.Permissions;
 using System.Drawing.Printing;
 using Teigha.Core;
-using CADManager = A.CQD;
+using CADManager = A.CADSettings;
 
 namespace ImageGear.Formats.CAD
 {

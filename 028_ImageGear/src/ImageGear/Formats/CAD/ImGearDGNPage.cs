@@ -36,7 +36,7 @@ namespace ImageGear.Formats.CAD
         /// <summary>
         /// Constructs from file
         /// </summary>
-        internal ImGearDGNPage(global::A.VDB source, global::A.CQD lockObject)
+        internal ImGearDGNPage(global::A.VDB source, global::A.CADSettings lockObject)
             : base(lockObject)
         {
             palette = new uint[256];
@@ -51,7 +51,7 @@ namespace ImageGear.Formats.CAD
         /// <summary>
         /// Constructs from memory
         /// </summary>
-        internal ImGearDGNPage(OdDgDatabase pdatabase, global::A.CQD lockObject)
+        internal ImGearDGNPage(OdDgDatabase pdatabase, global::A.CADSettings lockObject)
             : base(lockObject)
         {
             // The in-memory database is round-tripped through a temp file so this page owns its
@@ -124,7 +124,7 @@ namespace ImageGear.Formats.CAD
         /// </summary>
         public string[] GetViews()
         {
-            lock (global::A.CQD.A)
+            lock (global::A.CADSettings.A)
             {
                 MemoryTransaction mt = MemoryManager.GetMemoryManager().StartTransaction();
                 try
@@ -151,7 +151,7 @@ namespace ImageGear.Formats.CAD
         GetActiveViewName()
         {
             string viewName;
-            lock (global::A.CQD.A)
+            lock (global::A.CADSettings.A)
             {
                 MemoryTransaction mt = MemoryManager.GetMemoryManager().StartTransaction();
                 try
@@ -172,7 +172,7 @@ namespace ImageGear.Formats.CAD
         GetActiveViewIndex()
         {
             int index;
-            lock (global::A.CQD.A)
+            lock (global::A.CADSettings.A)
             {
                 MemoryTransaction mt = MemoryManager.GetMemoryManager().StartTransaction();
                 try
@@ -201,7 +201,7 @@ namespace ImageGear.Formats.CAD
                 ImGearException.ThrowError(ImGearErrorCodes.IMG_ERR_BAD_VIEW_NAME, global::A.KSD.B(34504));
             }
 
-            lock (global::A.CQD.A)
+            lock (global::A.CADSettings.A)
             {
                 MemoryTransaction mt = MemoryManager.GetMemoryManager().StartTransaction();
                 try
@@ -252,7 +252,7 @@ namespace ImageGear.Formats.CAD
             if (index < 0 || index > 7)
                 ImGearException.ThrowError(ImGearErrorCodes.IMG_ERR_BAD_VIEW_NAME, global::A.KSD.B(34618));
 
-            lock (global::A.CQD.A)
+            lock (global::A.CADSettings.A)
             {
                 MemoryTransaction mt = MemoryManager.GetMemoryManager().StartTransaction();
                 try
@@ -285,7 +285,7 @@ namespace ImageGear.Formats.CAD
         public string[]
         GetViewGroups()
         {
-            lock (global::A.CQD.A)
+            lock (global::A.CADSettings.A)
             {
                 MemoryTransaction mt = MemoryManager.GetMemoryManager().StartTransaction();
                 try
@@ -312,7 +312,7 @@ namespace ImageGear.Formats.CAD
         GetActiveViewGroup()
         {
             string viewName;
-            lock (global::A.CQD.A)
+            lock (global::A.CADSettings.A)
             {
                 MemoryTransaction mt = MemoryManager.GetMemoryManager().StartTransaction();
                 try
@@ -339,7 +339,7 @@ namespace ImageGear.Formats.CAD
             if (viewGroupName == null)
                 ImGearException.ThrowError(ImGearErrorCodes.IMG_ERR_BAD_VIEW_GROUP_NAME, global::A.KSD.B(34739));
 
-            lock (global::A.CQD.A)
+            lock (global::A.CADSettings.A)
             {
                 MemoryTransaction mt = MemoryManager.GetMemoryManager().StartTransaction();
                 try
@@ -374,7 +374,7 @@ namespace ImageGear.Formats.CAD
         public string[]
         GetModels()
         {
-            lock (global::A.CQD.A)
+            lock (global::A.CADSettings.A)
             {
                 MemoryTransaction mt = MemoryManager.GetMemoryManager().StartTransaction();
                 try
@@ -401,7 +401,7 @@ namespace ImageGear.Formats.CAD
         GetActiveModel()
         {
             string modelName;
-            lock (global::A.CQD.A)
+            lock (global::A.CADSettings.A)
             {
                 MemoryTransaction mt = MemoryManager.GetMemoryManager().StartTransaction();
                 try
@@ -434,7 +434,7 @@ namespace ImageGear.Formats.CAD
             if (modelName == null)
                 ImGearException.ThrowError(ImGearErrorCodes.IMG_ERR_BAD_MODEL_NAME, global::A.KSD.B(34879));
 
-            lock (global::A.CQD.A)
+            lock (global::A.CADSettings.A)
             {
                 MemoryTransaction mt = MemoryManager.GetMemoryManager().StartTransaction();
                 try
@@ -472,7 +472,7 @@ namespace ImageGear.Formats.CAD
         /// </summary>
         void DgSetupContext()
         {
-            lock (global::A.CQD.A)
+            lock (global::A.CADSettings.A)
             {
                 using (OdDgView pView = (OdDgView)_pViewId.safeOpenObject())
                 {
@@ -495,7 +495,7 @@ namespace ImageGear.Formats.CAD
             if (reset)
                 DgSetupContext();
 
-            lock (global::A.CQD.A)
+            lock (global::A.CADSettings.A)
             {
                 using (OdDgModel model = (OdDgModel)_pModelId.safeOpenObject())
                 {
@@ -535,7 +535,7 @@ namespace ImageGear.Formats.CAD
         void
         SetDefaultModelView(bool reset)
         {
-            lock (global::A.CQD.A)
+            lock (global::A.CADSettings.A)
             {
                 // The previous ids are overwritten here without being disposed.
                 _pModelId = _pDatabase.getDefaultModelId();
@@ -557,7 +557,7 @@ namespace ImageGear.Formats.CAD
         GetModelLayouts()
         {
             string[] result = null;
-            lock (global::A.CQD.A)
+            lock (global::A.CADSettings.A)
             {
                 MemoryTransaction mt = MemoryManager.GetMemoryManager().StartTransaction();
                 try

@@ -9,7 +9,7 @@ using ImageGear.Formats.Common;
 
 using Teigha.TD;
 using Teigha.Core;
-using ImGearPageProperties = A.CQD;
+using ImGearPageProperties = A.CADSettings;
 
 namespace ImageGear.Formats.CAD
 {

@@ -11,7 +11,7 @@ namespace A
     /// with, the render device modules and the export modules. The engine is started on first use, through
     /// TeighaServices (which activates it).
     /// </summary>
-    internal class CQD
+    internal class CADSettings
     {
         /// <summary>The engine's lock (the services' own).</summary>
         internal static object A { get { return TeighaServices.mSync; } }
@@ -20,9 +20,9 @@ namespace A
 
         internal static object CadLock { get { return A; } }
 
-        internal static CQD P()
+        internal static CADSettings P()
         {
-            return new CQD();
+            return new CADSettings();
         }
 
         private static TeighaServices Services { get { return TeighaServices.Instance(); } }
