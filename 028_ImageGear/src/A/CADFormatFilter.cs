@@ -21,7 +21,7 @@ namespace A
 
         public override ImageGear.Core.ImGearDocument MP(VDB A, int B, int C, MY D, BY E)
         {
-            ImageGear.Core.ImGearDocument ImGearDocument = new PPD();
+            ImageGear.Core.ImGearDocument ImGearDocument = new CADDocument();
             // The page index is fixed at 0, and B and C are not used. A null page leaves the
             // returned document with no pages.
             ImageGear.Core.ImGearPage ImGearPage = KP(A, 0, D, E);

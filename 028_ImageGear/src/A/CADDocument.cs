@@ -5,9 +5,9 @@ namespace A
     /// <summary>
     /// CADFormatFilter.MP creates one of these per call to hold the single opened page.
     /// </summary>
-    internal class PPD : ImageGear.Core.ImGearDocument
+    internal class CADDocument : ImageGear.Core.ImGearDocument
     {
-        public PPD()
+        public CADDocument()
             : base()
         {
         }
