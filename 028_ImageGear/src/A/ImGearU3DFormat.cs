@@ -271,7 +271,7 @@ namespace A
                         int nErrCode = 0;
                         byte[] lpDescription = new byte[1024];
                         U3DNativeMethods.U3D_get_error((U3DNativeMethods.U3D_get_error_count() - 1), ref nErrCode, lpDescription, lpDescription.Length);
-                        ImGearException.ThrowError(ImGearErrorCodes.RT_SHARPVECT_FAILED, EPD.B(lpDescription));
+                        ImGearException.ThrowError(ImGearErrorCodes.RT_SHARPVECT_FAILED, NativeResultConverter.B(lpDescription));
                         return;
                     }
                     byte[] buf = new byte[nBufSize];
@@ -314,7 +314,7 @@ namespace A
                 // Only the most recent error is reported. Its description is limited to the
                 // 1024-byte buffer.
                 U3DNativeMethods.U3D_get_error((U3DNativeMethods.U3D_get_error_count() - 1), ref nErrCode, lpDescription, lpDescription.Length);
-                ImGearException.ThrowError(ImGearErrorCodes.RT_SHARPVECT_FAILED, EPD.B(lpDescription));
+                ImGearException.ThrowError(ImGearErrorCodes.RT_SHARPVECT_FAILED, NativeResultConverter.B(lpDescription));
             }
 
             // create output page

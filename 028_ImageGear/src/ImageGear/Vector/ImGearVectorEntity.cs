@@ -36,9 +36,9 @@ namespace ImageGear.Vector
             get
             {
                 byte[] buffer = new byte[1024];
-                // The id is read through a fixed 1024-byte buffer and decoded by EPD.B.
+                // The id is read through a fixed 1024-byte buffer and decoded by NativeResultConverter.B.
                 int status = global::A.LPD.BE(A, buffer, 1024);
-                return global::A.EPD.B(buffer);
+                return global::A.NativeResultConverter.B(buffer);
             }
 
             set

@@ -29,10 +29,10 @@ namespace ImageGear.Vector
             get
             {
                 byte[] buffer = new byte[1024];
-                // The status is ignored; an empty buffer decodes as whatever EPD.B makes of
+                // The status is ignored; an empty buffer decodes as whatever NativeResultConverter.B makes of
                 // all-zero bytes.
                 global::A.LPD.HF(A, buffer, (int)buffer.Length);
-                return global::A.EPD.B(buffer);
+                return global::A.NativeResultConverter.B(buffer);
             }
 
             set

@@ -60,8 +60,8 @@ namespace ImageGear.Vector
         {
             IntPtr entityHandle = System.IntPtr.Zero;
             int status = global::A.LPD.EF(A, index, ref entityHandle);
-            // EPD.A does the wrapping and may pick a subtype from the handle.
-            return global::A.EPD.A(entityHandle);
+            // NativeResultConverter.A does the wrapping and may pick a subtype from the handle.
+            return global::A.NativeResultConverter.A(entityHandle);
         }
 
         /// <summary>Gets the index of entity in the container.</summary>

@@ -29,7 +29,7 @@ namespace ImageGear.Vector
                 byte[] buffer = new byte[1024];
                 // The typeface is read through a fixed 1024-byte buffer.
                 int status = global::A.LPD.N(A, buffer, (int)buffer.Length);
-                return global::A.EPD.B(buffer);
+                return global::A.NativeResultConverter.B(buffer);
             }
         }
 

@@ -21,10 +21,10 @@ namespace ImageGear.Vector
         {
             get
             {
-                // The name is read through a fixed 1024-byte buffer and decoded by EPD.B.
+                // The name is read through a fixed 1024-byte buffer and decoded by NativeResultConverter.B.
                 byte[] buffer = new byte[1024];
                 int status = global::A.LPD.RC(A, buffer, 1024);
-                return global::A.EPD.B(buffer);
+                return global::A.NativeResultConverter.B(buffer);
             }
 
             set

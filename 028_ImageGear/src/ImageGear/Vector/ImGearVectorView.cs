@@ -244,9 +244,9 @@ namespace ImageGear.Vector
             {
                 IntPtr entityHandle = System.IntPtr.Zero;
                 global::A.LPD.VL(A, ref entityHandle);
-                // Wrapping the handle is left to EPD.A, which may choose a derived entity type
+                // Wrapping the handle is left to NativeResultConverter.A, which may choose a derived entity type
                 // from it.
-                return global::A.EPD.A(entityHandle);
+                return global::A.NativeResultConverter.A(entityHandle);
             }
 
             set

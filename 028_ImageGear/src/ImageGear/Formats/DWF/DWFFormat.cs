@@ -140,7 +140,7 @@ namespace ImageGear.Formats.DWF {
 
                 ImGearException.ThrowError(
                     ImGearErrorCodes.FRW_ERR_LIB_LAYER,
-                    EPD.B(sMessageL));
+                    NativeResultConverter.B(sMessageL));
             }
         }/* DoCheckErrorCondition */
 

@@ -6,7 +6,7 @@ using ImageGear.Vector.Internal;
 namespace A
 {
 	/// <summary>Strings the native engines write into byte buffers, and entity handles they give back.</summary>
-	internal static class EPD
+	internal static class NativeResultConverter
 	{
 		/// <summary>The text up to the first zero byte (or the whole buffer), in the system's ANSI code page.</summary>
 		internal static string B(byte[] buffer)
