@@ -293,7 +293,7 @@ namespace A
         private ImGearPage LoadU3D(VDB B, int index, MY attributes, BY cZ)
         {
             ImGearVectPage page = null;
-            DPD u3DLoadResult = new DPD();
+            VectorDrawParameters u3DLoadResult = new VectorDrawParameters();
 
             U3DOptions tmpCZ = (U3DOptions)cZ;
             u3DLoadResult.F = IntPtr.Zero;

@@ -79,7 +79,7 @@ namespace A
         /// Loads a 3D file into memory for further processing.
         /// </summary>
         [DllImport(U3DNET_DLL_PATH, EntryPoint = "U3D_read_memory_dotnet")]
-        internal static extern int U3D_read_memory_dotnet([MarshalAs(UnmanagedType.LPArray)] byte[] buf, int size, int nWidth, int nPages, float scale, ref DPD pResult);
+        internal static extern int U3D_read_memory_dotnet([MarshalAs(UnmanagedType.LPArray)] byte[] buf, int size, int nWidth, int nPages, float scale, ref VectorDrawParameters pResult);
         /// <summary>
         /// Writes the 3D file to a given format
         /// </summary>

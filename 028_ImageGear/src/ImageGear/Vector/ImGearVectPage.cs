@@ -360,7 +360,7 @@ ImGearVectorPage, System.ICloneable {
 
         if (m_vectorData != null) {
             int i = 0;
-            DPD DrawParamL = new DPD();
+            VectorDrawParameters DrawParamL = new VectorDrawParameters();
             DrawParamL.A = Width;
             DrawParamL.B = Height; 
             DrawParamL.C = (int)DIB.ColorSpace.Value;        

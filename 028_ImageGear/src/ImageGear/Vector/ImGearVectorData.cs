@@ -560,7 +560,7 @@ namespace ImageGear.Vector
         }
 
         /// <summary>Draws the document (parameters.F) into parameters.G at the size, colour space and depth given.</summary>
-        internal void G(ref global::A.DPD parameters)
+        internal void G(ref global::A.VectorDrawParameters parameters)
         {
             int ret = ImVct.IMGEAR_VCT_DrawToBuffer(ref parameters);
         }

@@ -161,7 +161,7 @@ namespace ImageGear.Vector
 		[DllImport(VectorLibrary)]
 		internal static extern IntPtr IMGEAR_VCT_GetDefaultPalette(IntPtr a);
 		[DllImport(VectorLibrary)]
-		internal static extern int IMGEAR_VCT_DrawToBuffer(ref global::A.DPD a);
+		internal static extern int IMGEAR_VCT_DrawToBuffer(ref global::A.VectorDrawParameters a);
 	}
 
 	/// <summary>The engine's DIB rectangle (a vector document's drawing bounds).</summary>

@@ -10,7 +10,7 @@ namespace A
 	/// takes over.
 	/// </summary>
 	[StructLayout(LayoutKind.Sequential)]
-	internal struct DPD
+	internal struct VectorDrawParameters
 	{
 		public int A;
 		public int B;
