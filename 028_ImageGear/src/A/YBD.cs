@@ -1,7 +1,7 @@
 namespace A;
 
 /// <summary>
-/// E maps this value through an XBD and returns a YBD.
+/// E maps this value through an ISvgMatrix and returns a YBD.
 /// </summary>
 internal interface YBD
 {
@@ -9,5 +9,5 @@ internal interface YBD
 
 	double D { get; set; }
 
-	YBD E(XBD A);
+	YBD E(ISvgMatrix A);
 }

@@ -85,9 +85,9 @@ namespace ImageGear.Formats.Vector.Svg
     internal interface ISvgTransform
     {
         short Type { get; }
-        XBD Matrix { get; }
+        ISvgMatrix Matrix { get; }
         double Angle { get; }
-        void SetMatrix(XBD matrix);
+        void SetMatrix(ISvgMatrix matrix);
         void SetTranslate(double tx, double ty);
         void SetScale(double sx, double sy);
         /// <summary>
@@ -222,10 +222,10 @@ namespace ImageGear.Formats.Vector.Svg
         ISvgTransform RemoveItem(uint index);
         ISvgTransform AppendItem(ISvgTransform newItem);
         /// <summary>
-        /// Takes an XBD matrix and returns an ISvgTransform; whether the result is also added to
+        /// Takes an ISvgMatrix matrix and returns an ISvgTransform; whether the result is also added to
         /// the list is not part of this contract.
         /// </summary>
-        ISvgTransform CreateSvgTransformFromMatrix(XBD matrix);
+        ISvgTransform CreateSvgTransformFromMatrix(ISvgMatrix matrix);
         ISvgTransform Consolidate();
     }
     internal interface ISvgFeDiffuseLightingElement : ISvgElement, OYC, UYC, QYC, VYC, WDD, SAD
@@ -1019,10 +1019,10 @@ namespace ImageGear.Formats.Vector.Svg
         ISvgLength CreateSvgLength();
         RZC CreateSvgAngle();
         YBD CreateSvgPoint();
-        XBD CreateSvgMatrix();
+        ISvgMatrix CreateSvgMatrix();
         ISvgRect CreateSvgRect();
         ISvgTransform CreateSvgTransform();
-        ISvgTransform CreateSvgTransformFromMatrix(XBD matrix);
+        ISvgTransform CreateSvgTransformFromMatrix(ISvgMatrix matrix);
         System.Xml.XmlElement GetElementById(string elementId);
     }
     /// <summary>
@@ -1057,9 +1057,9 @@ namespace ImageGear.Formats.Vector.Svg
         ISvgElement NearestViewportElement { get; }
         ISvgElement FarthestViewportElement { get; }
         ISvgRect GetBBox();
-        XBD GetCtm();
-        XBD GetScreenCtm();
-        XBD GetTransformToElement(ISvgElement element);
+        ISvgMatrix GetCtm();
+        ISvgMatrix GetScreenCtm();
+        ISvgMatrix GetTransformToElement(ISvgElement element);
     }
     /// <summary>
     /// None is 0, so a default-initialised hint is None.
