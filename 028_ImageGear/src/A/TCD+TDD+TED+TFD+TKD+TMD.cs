@@ -57,15 +57,15 @@ internal interface TFD : EAD, OYC, UYC, QYC, VYC, TAD, JAD, GAD, SAD, BLD
 
 	float OO(long A, long B);
 
-	YBD PO(long A);
+	ISvgPoint PO(long A);
 
-	YBD QO(long A);
+	ISvgPoint QO(long A);
 
 	QAD RO(long A);
 
 	float SO(long A);
 
-	long TO(YBD A);
+	long TO(ISvgPoint A);
 
 	void UO(long A, long B);
 }

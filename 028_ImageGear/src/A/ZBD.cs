@@ -9,17 +9,17 @@ internal interface ZBD
 
 	void I();
 
-	YBD J(YBD A);
+	ISvgPoint J(ISvgPoint A);
 
-	YBD K(uint A);
+	ISvgPoint K(uint A);
 
-	YBD L(YBD A, uint B);
+	ISvgPoint L(ISvgPoint A, uint B);
 
-	YBD M(YBD A, uint B);
+	ISvgPoint M(ISvgPoint A, uint B);
 
-	YBD N(uint A);
+	ISvgPoint N(uint A);
 
-	YBD O(YBD A);
+	ISvgPoint O(ISvgPoint A);
 
 	void P(string A);
 }

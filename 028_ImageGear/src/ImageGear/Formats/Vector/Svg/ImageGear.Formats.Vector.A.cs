@@ -759,7 +759,7 @@ namespace ImageGear.Formats.Vector.Svg
     {
         YZC PathLength { get; }
         double GetTotalLength();
-        YBD GetPointAtLength(double distance);
+        ISvgPoint GetPointAtLength(double distance);
         /// <summary>
         /// The result indexes PathSegList, which also takes int indexes.
         /// </summary>
@@ -997,7 +997,7 @@ namespace ImageGear.Formats.Vector.Svg
         bool UseCurrentView { get; set; }
         XAD CurrentView { get; }
         float CurrentScale { get; set; }
-        YBD CurrentTranslate { get; }
+        ISvgPoint CurrentTranslate { get; }
         /// <summary>
         /// Returns a handle id. Pass that id to UnsuspendRedraw, or call UnsuspendRedrawAll to
         /// release every suspension.
@@ -1018,7 +1018,7 @@ namespace ImageGear.Formats.Vector.Svg
         ISvgNumber CreateSvgNumber();
         ISvgLength CreateSvgLength();
         RZC CreateSvgAngle();
-        YBD CreateSvgPoint();
+        ISvgPoint CreateSvgPoint();
         ISvgMatrix CreateSvgMatrix();
         ISvgRect CreateSvgRect();
         ISvgTransform CreateSvgTransform();
