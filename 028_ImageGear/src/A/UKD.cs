@@ -1,6 +1,6 @@
 namespace A;
 
 /// <summary>
-/// The handler receives the ZKD object itself.
+/// The handler receives the IEvent object itself.
 /// </summary>
-internal delegate void UKD(ZKD e);
+internal delegate void UKD(IEvent e);

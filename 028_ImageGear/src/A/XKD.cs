@@ -1,6 +1,6 @@
 namespace A;
 
-internal interface XKD : ZKD
+internal interface XKD : IEvent
 {
 	bool HB { get; }
 

@@ -1,11 +1,11 @@
 namespace A;
 
 /// <summary>
-/// LG returns a ZKD for a string key, while MG tests a pair of strings.
+/// LG returns an IEvent for a string key, while MG tests a pair of strings.
 /// </summary>
 internal interface YKD
 {
-	ZKD LG(string A);
+	IEvent LG(string A);
 
 	bool MG(string A, string B);
 }

@@ -147,7 +147,7 @@ namespace ImageGear.Formats.Vector.Svg
     {
         void AddEventListener(string type, UKD listener, bool useCapture);
         void RemoveEventListener(string type, UKD listener, bool useCapture);
-        bool DispatchEvent(ZKD evt);
+        bool DispatchEvent(IEvent evt);
         /// <summary>
         /// The namespaced form also takes an event group, and the namespaced remove does not, so a
         /// group cannot be used to pick which registration to remove.
@@ -252,7 +252,7 @@ namespace ImageGear.Formats.Vector.Svg
         ISvgPathSeg RemoveItem(int index);
         ISvgPathSeg AppendItem(ISvgPathSeg newItem);
     }
-    internal interface IKeyboardEvent : IUiEvent, ZKD
+    internal interface IKeyboardEvent : IUiEvent, IEvent
     {
         string KeyIdentifier { get; }
         KeyLocation KeyLocation { get; }
@@ -322,7 +322,7 @@ namespace ImageGear.Formats.Vector.Svg
         UserSpaceOnUse = 1,
         ObjectBoundingBox = 2,
     }
-    internal interface IMouseEvent : IUiEvent, ZKD
+    internal interface IMouseEvent : IUiEvent, IEvent
     {
         long ScreenX { get; }
         long ScreenY { get; }
@@ -434,7 +434,7 @@ namespace ImageGear.Formats.Vector.Svg
         UserSpaceOnUse = 1,
         StrokeWidth = 2,
     }
-    internal interface IMutationEvent : ZKD
+    internal interface IMutationEvent : IEvent
     {
         QYC RelatedNode { get; }
         string PrevValue { get; }
@@ -553,7 +553,7 @@ namespace ImageGear.Formats.Vector.Svg
     {
         string Type { get; set; }
     }
-    internal interface ITextEvent : IUiEvent, ZKD
+    internal interface ITextEvent : IUiEvent, IEvent
     {
         string Data { get; }
         void InitTextEvent(string typeArg, bool canBubbleArg, bool cancelableArg, IAbstractView viewArg, string dataArg);
@@ -620,7 +620,7 @@ namespace ImageGear.Formats.Vector.Svg
         ZBD Points { get; }
         ZBD AnimatedPoints { get; }
     }
-    internal interface IUiEvent : ZKD
+    internal interface IUiEvent : IEvent
     {
         IAbstractView View { get; }
         long Detail { get; }
@@ -1203,7 +1203,7 @@ namespace ImageGear.Formats.Vector.Svg
     }
     internal interface IEventTargetSupport : IEventTarget
     {
-        void FireEvent(ZKD evt);
+        void FireEvent(IEvent evt);
     }
     internal interface ICssValueList : ICssValue
     {

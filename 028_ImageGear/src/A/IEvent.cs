@@ -3,7 +3,7 @@ namespace A;
 /// <summary>
 /// QB is a DateTime, and its kind is not fixed by this interface.
 /// </summary>
-internal interface ZKD
+internal interface IEvent
 {
 	string KB { get; }
 
