@@ -145,15 +145,15 @@ namespace ImageGear.Formats.Vector.Svg
     /// </summary>
     internal interface IEventTarget
     {
-        void AddEventListener(string type, UKD listener, bool useCapture);
-        void RemoveEventListener(string type, UKD listener, bool useCapture);
+        void AddEventListener(string type, EventListener listener, bool useCapture);
+        void RemoveEventListener(string type, EventListener listener, bool useCapture);
         bool DispatchEvent(IEvent evt);
         /// <summary>
         /// The namespaced form also takes an event group, and the namespaced remove does not, so a
         /// group cannot be used to pick which registration to remove.
         /// </summary>
-        void AddEventListenerNs(string namespaceUri, string type, UKD listener, bool useCapture, object eventGroup);
-        void RemoveEventListenerNs(string namespaceUri, string type, UKD listener, bool useCapture);
+        void AddEventListenerNs(string namespaceUri, string type, EventListener listener, bool useCapture, object eventGroup);
+        void RemoveEventListenerNs(string namespaceUri, string type, EventListener listener, bool useCapture);
         bool WillTriggerNs(string namespaceUri, string type);
         bool HasEventListenerNs(string namespaceUri, string type);
     }

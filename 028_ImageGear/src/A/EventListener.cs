@@ -3,4 +3,4 @@ namespace A;
 /// <summary>
 /// The handler receives the IEvent object itself.
 /// </summary>
-internal delegate void UKD(IEvent e);
+internal delegate void EventListener(IEvent e);
