@@ -1,11 +1,11 @@
 namespace A;
 
 /// <summary>
-/// Both members are the same RZC type, so nothing but the name tells C and D apart.
+/// Both members are the same ISvgAngle type, so nothing but the name tells C and D apart.
 /// </summary>
 internal interface SZC
 {
-	RZC C { get; }
+	ISvgAngle C { get; }
 
-	RZC D { get; }
+	ISvgAngle D { get; }
 }

@@ -306,7 +306,7 @@ namespace ImageGear.Formats.Vector.Svg
         UZC OrientType { get; }
         SZC OrientAngle { get; }
         void SetOrientToAuto();
-        void SetOrientToAngle(RZC angle);
+        void SetOrientToAngle(ISvgAngle angle);
     }
     internal interface ISvgPathSegMovetoAbs : ISvgPathSeg
     {
@@ -1017,7 +1017,7 @@ namespace ImageGear.Formats.Vector.Svg
         void DeselectAll();
         ISvgNumber CreateSvgNumber();
         ISvgLength CreateSvgLength();
-        RZC CreateSvgAngle();
+        ISvgAngle CreateSvgAngle();
         ISvgPoint CreateSvgPoint();
         ISvgMatrix CreateSvgMatrix();
         ISvgRect CreateSvgRect();

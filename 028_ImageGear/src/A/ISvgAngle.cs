@@ -3,7 +3,7 @@ namespace A;
 /// <summary>
 /// C has no setter here, while both G and H take a ZAD argument.
 /// </summary>
-internal interface RZC
+internal interface ISvgAngle
 {
 	ZAD C { get; }
 
