@@ -528,7 +528,7 @@ namespace ImageGear.Formats.Vector.Svg
     }
     internal interface ISvgExternalResourcesRequired
     {
-        TZC ExternalResourcesRequired { get; }
+        ISvgAnimatedBoolean ExternalResourcesRequired { get; }
     }
     /// <summary>
     /// Unknown is 0, so an unset value is not Pad.

@@ -3,7 +3,7 @@ namespace A;
 /// <summary>
 /// C can be set but D only read.
 /// </summary>
-internal interface TZC
+internal interface ISvgAnimatedBoolean
 {
 	bool C { get; set; }
 
