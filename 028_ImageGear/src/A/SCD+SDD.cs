@@ -16,24 +16,24 @@ internal interface SCD : RCD, EAD, OYC, UYC, QYC, VYC, VAD, GAD, SAD
 }
 
 /// <summary>
-/// This shares the first five bases with SCD but adds only YZC getters, so one type can be used for
+/// This shares the first five bases with SCD but adds only ISvgAnimatedNumber getters, so one type can be used for
 /// both.
 /// </summary>
 internal interface SDD : EAD, OYC, UYC, QYC, VYC
 {
-	YZC OG { get; }
+	ISvgAnimatedNumber OG { get; }
 
-	YZC PG { get; }
+	ISvgAnimatedNumber PG { get; }
 
-	YZC EM { get; }
+	ISvgAnimatedNumber EM { get; }
 
-	YZC HM { get; }
+	ISvgAnimatedNumber HM { get; }
 
-	YZC IM { get; }
+	ISvgAnimatedNumber IM { get; }
 
-	YZC JM { get; }
+	ISvgAnimatedNumber JM { get; }
 
-	YZC GM { get; }
+	ISvgAnimatedNumber GM { get; }
 
-	YZC KM { get; }
+	ISvgAnimatedNumber KM { get; }
 }

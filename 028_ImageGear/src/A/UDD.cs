@@ -5,13 +5,13 @@ namespace A;
 /// </summary>
 internal interface UDD : EAD, OYC, UYC, QYC, VYC, WDD, SAD
 {
-	YZC LM { get; }
+	ISvgAnimatedNumber LM { get; }
 
-	YZC MM { get; }
+	ISvgAnimatedNumber MM { get; }
 
 	VZC NM { get; }
 
-	YZC OM { get; }
+	ISvgAnimatedNumber OM { get; }
 
 	UZC PM { get; }
 

@@ -20,7 +20,7 @@ internal interface VBD
 /// </summary>
 internal interface VCD : EAD, OYC, UYC, QYC, VYC, SAD
 {
-	YZC PK { get; }
+	ISvgAnimatedNumber PK { get; }
 }
 
 /// <summary>

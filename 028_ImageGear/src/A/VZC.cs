@@ -1,7 +1,7 @@
 namespace A;
 
 /// <summary>
-/// This is the long counterpart of YZC: A is writable, B is read-only.
+/// This is the long counterpart of ISvgAnimatedNumber: A is writable, B is read-only.
 /// </summary>
 internal interface VZC
 {

@@ -27,15 +27,15 @@ internal interface WCD : EAD, OYC, UYC, QYC, VYC
 
 	ZZC RK { get; }
 
-	YZC SK { get; }
+	ISvgAnimatedNumber SK { get; }
 
-	YZC TK { get; }
+	ISvgAnimatedNumber TK { get; }
 
-	YZC UK { get; }
+	ISvgAnimatedNumber UK { get; }
 
-	YZC VK { get; }
+	ISvgAnimatedNumber VK { get; }
 
-	YZC PK { get; }
+	ISvgAnimatedNumber PK { get; }
 }
 
 /// <summary>

@@ -31,10 +31,10 @@ namespace ImageGear.Formats.Vector.Svg
         ISvgAnimatedString In1 { get; }
         ISvgAnimatedString In2 { get; }
         UZC Operator { get; }
-        YZC K1 { get; }
-        YZC K2 { get; }
-        YZC K3 { get; }
-        YZC K4 { get; }
+        ISvgAnimatedNumber K1 { get; }
+        ISvgAnimatedNumber K2 { get; }
+        ISvgAnimatedNumber K3 { get; }
+        ISvgAnimatedNumber K4 { get; }
     }
     /// <summary>
     /// Only Y is given. The x coordinate stays at the current point's x.
@@ -103,13 +103,13 @@ namespace ImageGear.Formats.Vector.Svg
         VZC OrderX { get; }
         VZC OrderY { get; }
         ZZC KernelMatrix { get; }
-        YZC Divisor { get; }
-        YZC Bias { get; }
+        ISvgAnimatedNumber Divisor { get; }
+        ISvgAnimatedNumber Bias { get; }
         VZC TargetX { get; }
         VZC TargetY { get; }
         UZC EdgeMode { get; }
-        YZC KernelUnitLengthX { get; }
-        YZC KernelUnitLengthY { get; }
+        ISvgAnimatedNumber KernelUnitLengthX { get; }
+        ISvgAnimatedNumber KernelUnitLengthY { get; }
         bool PreserveAlpha { get; }
     }
     /// <summary>
@@ -231,10 +231,10 @@ namespace ImageGear.Formats.Vector.Svg
     internal interface ISvgFeDiffuseLightingElement : ISvgElement, OYC, UYC, QYC, VYC, WDD, SAD
     {
         ISvgAnimatedString In1 { get; }
-        YZC SurfaceScale { get; }
-        YZC DiffuseConstant { get; }
-        YZC KernelUnitLengthX { get; }
-        YZC KernelUnitLengthY { get; }
+        ISvgAnimatedNumber SurfaceScale { get; }
+        ISvgAnimatedNumber DiffuseConstant { get; }
+        ISvgAnimatedNumber KernelUnitLengthX { get; }
+        ISvgAnimatedNumber KernelUnitLengthY { get; }
     }
     /// <summary>
     /// Indexes here are int. The transform, length, number and string lists use uint, and ISvgList
@@ -292,7 +292,7 @@ namespace ImageGear.Formats.Vector.Svg
     {
         ISvgAnimatedString In1 { get; }
         ISvgAnimatedString In2 { get; }
-        YZC Scale { get; }
+        ISvgAnimatedNumber Scale { get; }
         UZC XChannelSelector { get; }
         UZC YChannelSelector { get; }
     }
@@ -402,8 +402,8 @@ namespace ImageGear.Formats.Vector.Svg
     }
     internal interface ISvgFeDistantLightElement : ISvgElement, OYC, UYC, QYC, VYC
     {
-        YZC Azimuth { get; }
-        YZC Elevation { get; }
+        ISvgAnimatedNumber Azimuth { get; }
+        ISvgAnimatedNumber Elevation { get; }
     }
     /// <summary>
     /// A paint is also a colour. ColorType and RgbColor still apply when PaintType names an RGB or
@@ -757,7 +757,7 @@ namespace ImageGear.Formats.Vector.Svg
     /// </summary>
     internal interface ISvgPathElement : ISvgElement, OYC, UYC, QYC, VYC, TAD, ISvgLangSpace, ISvgExternalResourcesRequired, SAD, UAD, ISvgLocatable, ISvgAnimatedPathData, IEventTarget
     {
-        YZC PathLength { get; }
+        ISvgAnimatedNumber PathLength { get; }
         double GetTotalLength();
         ISvgPoint GetPointAtLength(double distance);
         /// <summary>
@@ -856,8 +856,8 @@ namespace ImageGear.Formats.Vector.Svg
     internal interface ISvgFeGaussianBlurElement : ISvgElement, OYC, UYC, QYC, VYC, WDD, SAD
     {
         ISvgAnimatedString In1 { get; }
-        YZC StdDeviationX { get; }
-        YZC StdDeviationY { get; }
+        ISvgAnimatedNumber StdDeviationX { get; }
+        ISvgAnimatedNumber StdDeviationY { get; }
         void SetStdDeviation(float stdDeviationX, float stdDeviationY);
     }
     internal interface ISvgPathSeg
@@ -1112,8 +1112,8 @@ namespace ImageGear.Formats.Vector.Svg
     {
         ISvgAnimatedString In1 { get; }
         UZC Operator { get; }
-        YZC RadiusX { get; }
-        YZC RadiusY { get; }
+        ISvgAnimatedNumber RadiusX { get; }
+        ISvgAnimatedNumber RadiusY { get; }
     }
     /// <summary>
     /// X1 and Y1 are the first control point, X2 and Y2 the second, and X and Y the end point.
@@ -1172,8 +1172,8 @@ namespace ImageGear.Formats.Vector.Svg
     internal interface ISvgFeOffsetElement : ISvgElement, OYC, UYC, QYC, VYC, WDD, SAD
     {
         ISvgAnimatedString In1 { get; }
-        YZC Dx { get; }
-        YZC Dy { get; }
+        ISvgAnimatedNumber Dx { get; }
+        ISvgAnimatedNumber Dy { get; }
     }
     /// <summary>
     /// Every coordinate, including the control points, is relative to the current point.
@@ -1251,9 +1251,9 @@ namespace ImageGear.Formats.Vector.Svg
     }
     internal interface ISvgFePointLightElement : ISvgElement, OYC, UYC, QYC, VYC
     {
-        YZC X { get; }
-        YZC Y { get; }
-        YZC Z { get; }
+        ISvgAnimatedNumber X { get; }
+        ISvgAnimatedNumber Y { get; }
+        ISvgAnimatedNumber Z { get; }
     }
     /// <summary>
     /// The first control point is not stored, only the second (X2, Y2) and the end point.
@@ -1315,9 +1315,9 @@ namespace ImageGear.Formats.Vector.Svg
     internal interface ISvgFeSpecularLightingElement : ISvgElement, OYC, UYC, QYC, VYC, WDD, SAD
     {
         ISvgAnimatedString In1 { get; }
-        YZC SurfaceScale { get; }
-        YZC SpecularConstant { get; }
-        YZC SpecularExponent { get; }
+        ISvgAnimatedNumber SurfaceScale { get; }
+        ISvgAnimatedNumber SpecularConstant { get; }
+        ISvgAnimatedNumber SpecularExponent { get; }
     }
     /// <summary>
     /// X2 and Y2 are the second control point. The first one is not stored; it follows from the

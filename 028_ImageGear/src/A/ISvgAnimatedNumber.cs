@@ -3,7 +3,7 @@ namespace A;
 /// <summary>
 /// C is writable and D read-only.
 /// </summary>
-internal interface YZC
+internal interface ISvgAnimatedNumber
 {
 	double C { get; set; }
 
