@@ -29,7 +29,7 @@ namespace ImageGear.Formats
   // add to the file format filters
   private static void AddToFilters(ImGearFileFilters filters)
   {
-   filters.Add(new A.ZHB());
+   filters.Add(new A.PsdFormat());
    filters.Add(new A.PsbFormat());
    filters.Add(new A.GLB());
    filters.Add(new A.FHB());
@@ -65,7 +65,7 @@ namespace ImageGear.Formats
 namespace A {
 using ImageGear.Core;
 using ImageGear.Formats;
-internal class PsbFormat : ZHB {
+internal class PsbFormat : PsdFormat {
   public PsbFormat() {
   }
   internal override void IQ() {

@@ -13,7 +13,7 @@ namespace A
     /// derives from it: its lengths of the layer section and its row byte counts are twice as
     /// wide.
     /// </summary>
-    internal class ZHB : LY
+    internal class PsdFormat : LY
     {
         private const int BitmapMode = 0;
         private const int GrayscaleMode = 1;
@@ -21,7 +21,7 @@ namespace A
         private const int RgbMode = 3;
         private const int CmykMode = 4;
 
-        public ZHB()
+        public PsdFormat()
         {
             this.IQ();
         }
@@ -55,12 +55,12 @@ namespace A
 
         public override BY PP()
         {
-            return new ZHB.PsdOptions();
+            return new PsdFormat.PsdOptions();
         }
 
         public override IY RP(VDB stream, int pageIndex, bool loadMetadata, BY options)
         {
-            ZHB.PsdHeader header = new ZHB.PsdHeader();
+            PsdFormat.PsdHeader header = new PsdFormat.PsdHeader();
             stream.BC = ABB.BigEndian;
             stream.OB(4L, RDB.Current);
             header.Version = stream.DC();
@@ -74,13 +74,13 @@ namespace A
             {
                 ImGearException.ThrowError(ImGearErrorCodes.IMG_ERR_INVALIDFILEFORMAT, string.Empty);
             }
-            int usedChannels = ZHB.ChannelsOf(header.ColorMode);
+            int usedChannels = PsdFormat.ChannelsOf(header.ColorMode);
             if (usedChannels == 0 || header.Channels < usedChannels)
             {
                 ImGearException.ThrowError(ImGearErrorCodes.IMG_ERR_NOTSUPPORTED, string.Empty);
             }
             int colorDataLength = stream.FC();
-            if (header.ColorMode == ZHB.IndexedMode && colorDataLength >= 768)
+            if (header.ColorMode == PsdFormat.IndexedMode && colorDataLength >= 768)
             {
                 byte[] table = stream.LC(768);
                 header.CL = new ImGearRGBQuad[256];
@@ -96,7 +96,7 @@ namespace A
             {
                 stream.OB((long)colorDataLength, RDB.Current);
             }
-            if (header.ColorMode == ZHB.BitmapMode)
+            if (header.ColorMode == PsdFormat.BitmapMode)
             {
                 header.CL = new ImGearRGBQuad[2];
                 header.CL[0].Red = header.CL[0].Green = header.CL[0].Blue = 255;
@@ -126,25 +126,25 @@ namespace A
 
         public override ImGearRasterPage UP(IY info)
         {
-            ZHB.PsdHeader header = (ZHB.PsdHeader)info;
+            PsdFormat.PsdHeader header = (PsdFormat.PsdHeader)info;
             ImGearColorSpaceIDs space;
             switch (header.ColorMode)
             {
-                case ZHB.BitmapMode:
-                case ZHB.IndexedMode:
+                case PsdFormat.BitmapMode:
+                case PsdFormat.IndexedMode:
                     space = ImGearColorSpaceIDs.I;
                     break;
-                case ZHB.GrayscaleMode:
+                case PsdFormat.GrayscaleMode:
                     space = ImGearColorSpaceIDs.Gy;
                     break;
-                case ZHB.CmykMode:
+                case PsdFormat.CmykMode:
                     space = ImGearColorSpaceIDs.CMYK;
                     break;
                 default:
                     space = ImGearColorSpaceIDs.RGB;
                     break;
             }
-            int count = ZHB.ChannelsOf(header.ColorMode);
+            int count = PsdFormat.ChannelsOf(header.ColorMode);
             int[] depths = new int[count];
             for (int i = 0; i < count; i++)
             {
@@ -155,10 +155,10 @@ namespace A
 
         public override void TP(ImGearRasterPage page, VDB stream, IY info)
         {
-            ZHB.PsdHeader header = (ZHB.PsdHeader)info;
-            int count = ZHB.ChannelsOf(header.ColorMode);
+            PsdFormat.PsdHeader header = (PsdFormat.PsdHeader)info;
+            int count = PsdFormat.ChannelsOf(header.ColorMode);
             int rowBytes = header.Depth == 1 ? (header.Width + 7) >> 3 : header.Width * (header.Depth >> 3);
-            bool invert = header.ColorMode == ZHB.CmykMode;
+            bool invert = header.ColorMode == PsdFormat.CmykMode;
             stream.OB(header.DataOffset, RDB.Begin);
             byte[] row = new byte[rowBytes];
             for (int channel = 0; channel < count; channel++)
@@ -168,7 +168,7 @@ namespace A
                     if (header.Compression == 1)
                     {
                         byte[] packed = stream.LC(header.RowLengths[channel * header.Height + y]);
-                        ZHB.UnpackBits(packed, row);
+                        PsdFormat.UnpackBits(packed, row);
                     }
                     else
                     {
@@ -242,19 +242,19 @@ namespace A
                 switch (converter.A.Value)
                 {
                     case ImGearColorSpaceIDs.I:
-                        mode = ZHB.IndexedMode;
+                        mode = PsdFormat.IndexedMode;
                         break;
                     case ImGearColorSpaceIDs.Gy:
-                        mode = ZHB.GrayscaleMode;
+                        mode = PsdFormat.GrayscaleMode;
                         break;
                     case ImGearColorSpaceIDs.CMYK:
-                        mode = ZHB.CmykMode;
+                        mode = PsdFormat.CmykMode;
                         break;
                     default:
-                        mode = ZHB.RgbMode;
+                        mode = PsdFormat.RgbMode;
                         break;
                 }
-                int count = ZHB.ChannelsOf(mode);
+                int count = PsdFormat.ChannelsOf(mode);
                 int width = page.DIB.Width;
                 int height = page.DIB.Height;
                 bool packBits = compression == ImGearCompressions.RLE || compression == ImGearCompressions.PACKED_BITS;
@@ -267,7 +267,7 @@ namespace A
                 stream.IB(width);
                 stream.IB((short)8);
                 stream.IB((short)mode);
-                if (mode == ZHB.IndexedMode)
+                if (mode == PsdFormat.IndexedMode)
                 {
                     ImGearRGBQuad[] palette = page.DIB.Palette;
                     byte[] table = new byte[768];
@@ -301,7 +301,7 @@ namespace A
                     lengths = new int[count * height];
                     stream.IB(new byte[lengths.Length * (version == 2 ? 4 : 2)]);
                 }
-                bool invert = mode == ZHB.CmykMode;
+                bool invert = mode == PsdFormat.CmykMode;
                 byte[] row = new byte[width];
                 for (int channel = 0; channel < count; channel++)
                 {
@@ -316,7 +316,7 @@ namespace A
                         }
                         if (packBits)
                         {
-                            byte[] packed = ZHB.PackBits(row);
+                            byte[] packed = PsdFormat.PackBits(row);
                             lengths[channel * height + y] = packed.Length;
                             stream.IB(packed);
                         }
@@ -354,13 +354,13 @@ namespace A
         {
             switch (mode)
             {
-                case ZHB.BitmapMode:
-                case ZHB.GrayscaleMode:
-                case ZHB.IndexedMode:
+                case PsdFormat.BitmapMode:
+                case PsdFormat.GrayscaleMode:
+                case PsdFormat.IndexedMode:
                     return 1;
-                case ZHB.RgbMode:
+                case PsdFormat.RgbMode:
                     return 3;
-                case ZHB.CmykMode:
+                case PsdFormat.CmykMode:
                     return 4;
                 default:
                     return 0;
