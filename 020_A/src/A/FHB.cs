@@ -27,7 +27,7 @@ namespace A
 
         public override XY GQ(ImGearRasterPage page, BY formatOptions, ImGearCompressions compression, ImGearSaveOptions saveOptions, bool flag)
         {
-            return new GLB().GQ(page, formatOptions, compression, saveOptions, flag);
+            return new PcxFormat().GQ(page, formatOptions, compression, saveOptions, flag);
         }
 
         private void Initialize()
@@ -146,7 +146,7 @@ namespace A
             stream.BC = default(ABB);
             this.WriteHeader(page, stream, savingMode);
             // The page data itself is written by the single-page codec, after the header.
-            new GLB().EQ(page, stream, pageIndex, compression, savingMode, saveOptions, null);
+            new PcxFormat().EQ(page, stream, pageIndex, compression, savingMode, saveOptions, null);
         }
 
         public override IY RP(VDB stream, int pageIndex, bool flag, BY formatOptions)
@@ -192,7 +192,7 @@ namespace A
                     stream.OB(0, RDB.C);
                     stream.OB(position, RDB.Begin);
                 }
-                GLB format = new GLB();
+                PcxFormat format = new PcxFormat();
                 header.PageFormat = format;
                 header.PageData = format.RP(stream, pageIndex, flag, formatOptions);
             }
@@ -235,7 +235,7 @@ namespace A
 
             public int PageCount;
 
-            public GLB PageFormat;
+            public PcxFormat PageFormat;
 
             public IY PageData;
 

@@ -3,7 +3,7 @@ using ImageGear.Formats;
 namespace A
 {
     /// <summary>
-    /// The tags under which the PCX filter (GLB) puts the header fields into its metadata tree (tag
+    /// The tags under which the PCX filter (PcxFormat) puts the header fields into its metadata tree (tag
     /// 12, the PCX format): the PCX tag ids, in header order.
     /// </summary>
     internal enum PcdTags

@@ -31,7 +31,7 @@ namespace ImageGear.Formats
   {
    filters.Add(new A.PsdFormat());
    filters.Add(new A.PsbFormat());
-   filters.Add(new A.GLB());
+   filters.Add(new A.PcxFormat());
    filters.Add(new A.FHB());
    filters.Add(new A.ALB());
    filters.Add(new A.OKB());

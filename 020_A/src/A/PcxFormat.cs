@@ -6,7 +6,7 @@ using ImageGear.Formats;
 namespace A
 {
     // This class implements saving and loading PCX images.
-    internal class GLB : LY
+    internal class PcxFormat : LY
     {
 
         private const int PCX_CODE1 = 10;                           // Code for PCX
@@ -25,27 +25,27 @@ namespace A
 
         private const int PCX_MAPPING_TABLE_SIZE = 768;
 
-        public GLB()
+        public PcxFormat()
             : base() 						// Calling constructor of LY
         {
             Init();
         }
 
-        //GLB::GetLoadOptionsObject
+        //PcxFormat::GetLoadOptionsObject
         // Return new options object for PCX format.
         public override BY PP()
         {
             return new ELB();
         }
 
-        //GLB::DefaultCompression
+        //PcxFormat::DefaultCompression
         // Method returns default compression for PCX format
         public override int WO(VDB stream, BY options)
         {
             return 1;
         }
 
-        //GLB::WriteInternal
+        //PcxFormat::WriteInternal
         public override XY GQ(ImGearRasterPage page, BY options, ImGearCompressions compression, ImGearSaveOptions saveOptions, bool flag)
         {
             ArrayList bppList = new ArrayList();
@@ -106,13 +106,13 @@ namespace A
 
 
 
-        //GLB::DumpHead
+        //PcxFormat::DumpHead
         private void DumpHead(ImGearRasterPage page, VDB stream, ELB options, XY saveData, ref ImGearRGBQuad[] palette)
         {
             PcxSaveInfo saveInfo = ReadSaveInfo(page);
             int bitCount = SumBits(saveData.C);
             stream.BC = 0;
-            GLB.PcxInfo info = new GLB.PcxInfo();
+            PcxFormat.PcxInfo info = new PcxFormat.PcxInfo();
             int width = page.DIB.Width;
 
             // ---------------------------------------------------------------
@@ -207,7 +207,7 @@ namespace A
             stream.IB(filler);
         }
 
-        //GLB::CompressRLE
+        //PcxFormat::CompressRLE
         private void CompressRLE(VDB stream, byte[] data, int offset, int count)
         {
             byte[] pair = new byte[2];
@@ -244,7 +244,7 @@ namespace A
             }
         }
 
-        //GLB::WriteRGB
+        //PcxFormat::WriteRGB
         private void WriteRgb(ImGearRasterPage page, VDB stream, XY saveData)
         {
             int planeSize = page.DIB.Width + page.DIB.Width % 2;
@@ -268,7 +268,7 @@ namespace A
         }
 
         
-        //GLB::Write8
+        //PcxFormat::Write8
         private void Write8Bit(ImGearRasterPage page, VDB stream, XY saveData)
         {
             int lineSize = page.DIB.Width + page.DIB.Width % 2;
@@ -280,7 +280,7 @@ namespace A
             }
         }
 
-        //GLB::Write16
+        //PcxFormat::Write16
         private void Write4Bit(ImGearRasterPage page, VDB stream, XY saveData)
         {
             int lineSize = (page.DIB.Width + 1) / 2 + ((page.DIB.Width + 1) / 2) % 2;
@@ -296,7 +296,7 @@ namespace A
             }
         }
 
-        //GLB::Write4
+        //PcxFormat::Write4
         private void Write1Bit(ImGearRasterPage page, VDB stream, XY saveData)
         {
             int lineSize = (page.DIB.Width + 7) / 8 + ((page.DIB.Width + 7) / 8) % 2;
@@ -313,7 +313,7 @@ namespace A
             }
         }
 
-        //GLB::DumpRasterLineE
+        //PcxFormat::DumpRasterLineE
         private void DumpRasterLines(ImGearRasterPage page, VDB stream, ELB options, XY saveData)
         {
             int bitCount = SumBits(saveData.C);
@@ -336,7 +336,7 @@ namespace A
             }
         }
 
-        //GLB::SavingPass
+        //PcxFormat::SavingPass
         public override void EQ(ImGearRasterPage page, VDB stream, int pageIndex, ImGearCompressions compression, ImGearSavingModes savingMode, ImGearSaveOptions saveOptions, BY options)
         {
             ELB pcxOptions = (ELB)options;
@@ -488,10 +488,10 @@ namespace A
             info.AL.Children.Add(leaf);
         }
 
-        // GLB::LoadHead
+        // PcxFormat::LoadHead
         public override IY RP(VDB stream, int pageIndex, bool loadMetadata, BY options)
         {
-            GLB.PcxInfo info = new PcxInfo();
+            PcxFormat.PcxInfo info = new PcxInfo();
             // Store start offset from module start 
             long start = stream.GB;
             // ---------------------------------------------------------------
@@ -543,7 +543,7 @@ namespace A
             return info;
         }
 
-        //GLB::UncompressRLE
+        //PcxFormat::UncompressRLE
         private void UncompressRLE(VDB stream, byte[] buffer, int count, ref RunState run, long end)
         {
             int filled = 0;
@@ -587,7 +587,7 @@ namespace A
             }
         }
 
-        //GLB::ReadRGB
+        //PcxFormat::ReadRGB
         private void ReadRgb(ImGearRasterPage page, VDB stream, PcxInfo info)
         {
             LBB dib = (LBB)page.DIB;
@@ -620,7 +620,7 @@ namespace A
             }
         }
 
-        //GLB::Read8
+        //PcxFormat::Read8
         private void Read8(ImGearRasterPage page, VDB stream, PcxInfo info)
         {
             LBB dib = (LBB)page.DIB;
@@ -655,13 +655,13 @@ namespace A
             return (byte)(((value & masks[sourceBit]) >> (7 - sourceBit)) << (7 - targetBit));
         }
 
-        //GLB::Read4_1In8
+        //PcxFormat::Read4_1In8
         private byte PackPlaneBits(byte[] planes, int bit)
         {
             return (byte)(ExtractBit(planes[ 0], bit, 7) | ExtractBit(planes[ 1], bit, 6) | ExtractBit(planes[ 2], bit, 5) | ExtractBit(planes[ 3], bit, 4));
         }
 
-        //GLB::Read4_1
+        //PcxFormat::Read4_1
         private void Read4(ImGearRasterPage page, VDB stream, PcxInfo info)
         {
             LBB dib = (LBB)page.DIB;
@@ -726,7 +726,7 @@ namespace A
             return (width * bitsPerPixel + 31 & -32) >> 3;
         }
 
-        //GLB::Read1
+        //PcxFormat::Read1
         private void Read1(ImGearRasterPage page, VDB stream, PcxInfo info)
         {
             KBB dib = ((KBB)page.DIB);
@@ -745,7 +745,7 @@ namespace A
             }
         }
 
-        //GLB::DecompressAndPutRasterLinesF
+        //PcxFormat::DecompressAndPutRasterLinesF
         public override void TP(ImGearRasterPage page, VDB stream, IY loadInfo)
         {
             ImGearDIB dib = page.DIB;
@@ -779,7 +779,7 @@ namespace A
             this.D = MOB.B(6654);
         }
 
-        //GLB::HeadVerify
+        //PcxFormat::HeadVerify
         // Head verify true if the data starts with a PCX header
         public override bool JP(VDB stream)
         {
@@ -802,10 +802,10 @@ namespace A
             return false;
         }
 
-        //GLB::AllocPage
+        //PcxFormat::AllocPage
         public override ImGearRasterPage UP(IY loadInfo)
         {
-            GLB.PcxInfo info = (PcxInfo)loadInfo;
+            PcxFormat.PcxInfo info = (PcxInfo)loadInfo;
             ImGearRasterPage page = null;
 
             int[] depths;
