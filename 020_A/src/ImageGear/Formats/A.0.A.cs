@@ -32,7 +32,7 @@ namespace ImageGear.Formats
    filters.Add(new A.PsdFormat());
    filters.Add(new A.PsbFormat());
    filters.Add(new A.PcxFormat());
-   filters.Add(new A.FHB());
+   filters.Add(new A.DcxFormat());
    filters.Add(new A.ALB());
    filters.Add(new A.OKB());
    filters.Add(new A.RLB());

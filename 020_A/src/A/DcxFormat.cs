@@ -5,7 +5,7 @@ namespace A
     using ImageGear.Core;
     using ImageGear.Formats;
 
-    internal class FHB : LY
+    internal class DcxFormat : LY
     {
         private const uint DcxSignature = 987654321u;
 
@@ -20,7 +20,7 @@ namespace A
         /// </summary>
         private const int FirstPageOffset = 4100;
 
-        public FHB()
+        public DcxFormat()
         {
             this.Initialize();
         }
@@ -40,14 +40,14 @@ namespace A
 
         public override KY CQ(VDB stream, bool flag, BY formatOptions)
         {
-            FHB.HeaderInfo info = new FHB.HeaderInfo();
+            DcxFormat.HeaderInfo info = new DcxFormat.HeaderInfo();
             info.Load(stream);
             return info;
         }
 
         public override BY PP()
         {
-            return new FHB.EHB();
+            return new DcxFormat.EHB();
         }
 
         public override int WO(VDB stream, BY formatOptions)
@@ -74,7 +74,7 @@ namespace A
 
         private void WriteHeader(ImGearRasterPage page, VDB stream, ImGearSavingModes savingMode)
         {
-            FHB.PageInfo header = new FHB.PageInfo();
+            DcxFormat.PageInfo header = new DcxFormat.PageInfo();
             int i;
             // Unused slots must be zero, because readers stop at the first zero offset.
             for (i = 0; i < 1024; i++)
@@ -151,7 +151,7 @@ namespace A
 
         public override IY RP(VDB stream, int pageIndex, bool flag, BY formatOptions)
         {
-            FHB.PageInfo header = new FHB.PageInfo();
+            DcxFormat.PageInfo header = new DcxFormat.PageInfo();
             stream.OB(0, RDB.Begin);
             header.Signature = (uint)stream.FC();
             header.PageCount = 0;
@@ -213,13 +213,13 @@ namespace A
 
         public override void TP(ImGearRasterPage page, VDB stream, IY pageInfo)
         {
-            FHB.PageInfo info = (FHB.PageInfo)pageInfo;
+            DcxFormat.PageInfo info = (DcxFormat.PageInfo)pageInfo;
             info.PageFormat.TP(page, stream, info.PageData);
         }
 
         public override ImGearRasterPage UP(IY pageInfo)
         {
-            FHB.PageInfo info = (FHB.PageInfo)pageInfo;
+            DcxFormat.PageInfo info = (DcxFormat.PageInfo)pageInfo;
             ImGearRasterPage result = info.PageFormat.UP(info.PageData);
             info.CL = info.PageData.CL;
             return result;
