@@ -57,7 +57,7 @@ namespace ImageGear.Formats
    filters.Add(new A.LJB());
    filters.Add(new A.RJB());
    filters.Add(new A.NLB());
-   filters.Add(new A.RMB());
+   filters.Add(new A.TgaFormat());
    filters.Add(new A.AHB());
   }
  }

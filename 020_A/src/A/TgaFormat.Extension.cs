@@ -2,7 +2,7 @@ using ImageGear.Core;
 
 namespace A
 {
-	internal partial class RMB
+	internal partial class TgaFormat
 	{
 		/// <summary>
 		/// Fills the extension area that the save writes after the pixels (WriteExtension): its size

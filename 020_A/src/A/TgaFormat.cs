@@ -7,7 +7,7 @@ using ImageGear.Formats;
 
 namespace A
 {
-	internal partial class RMB : LY
+	internal partial class TgaFormat : LY
 	{
 		public struct TgaHeader
 		{
@@ -56,7 +56,7 @@ namespace A
 		{
 			public int Count;
 
-			public RMB.TgaTag[] Tags;
+			public TgaFormat.TgaTag[] Tags;
 		}
 
 		public struct TgaExtension
@@ -129,15 +129,15 @@ namespace A
 
 		public struct TgaFileData
 		{
-			public RMB.TgaHeader Header;
+			public TgaFormat.TgaHeader Header;
 
-			public RMB.TgaImageId ImageId;
+			public TgaFormat.TgaImageId ImageId;
 
-			public RMB.TgaDeveloperDirectory DeveloperDirectory;
+			public TgaFormat.TgaDeveloperDirectory DeveloperDirectory;
 
-			public RMB.TgaExtension Extension;
+			public TgaFormat.TgaExtension Extension;
 
-			public RMB.TgaFooter Footer;
+			public TgaFormat.TgaFooter Footer;
 		}
 
 		public class TgaPageInfo : IY
@@ -180,7 +180,7 @@ namespace A
 
 		public class TgaThumbnailInfo : JY
 		{
-			public RMB.TgaPageInfo Page;
+			public TgaFormat.TgaPageInfo Page;
 
 			public override ImGearCompressions ZK => Page.ZK;
 		}
@@ -191,7 +191,7 @@ namespace A
 
 		private int headerSize = 18;
 
-		public RMB()
+		public TgaFormat()
 		{
 			InitializeFormatInfo();
 			RegisterControlParameters();
