@@ -36,7 +36,7 @@ namespace ImageGear.Formats
    filters.Add(new A.ALB());
    filters.Add(new A.OKB());
    filters.Add(new A.RLB());
-   filters.Add(new A.DKB());
+   filters.Add(new A.MspFormat());
    filters.Add(new A.BMB());
    filters.Add(new A.FMB());
    filters.Add(new A.IlbmFormat());

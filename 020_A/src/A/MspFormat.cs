@@ -9,7 +9,7 @@ namespace A
   /// <summary>
   /// Microsoft Paint (MSP) bitmaps class. Read only, no save!
   /// </summary>
-  internal class DKB : LY
+  internal class MspFormat : LY
   {
     #region Private Constants
     private const int COMPRESSION_NONE = 1;
@@ -27,10 +27,10 @@ namespace A
     /// <summary>
     /// Class constructor.
     /// </summary>
-    public DKB ()
+    public MspFormat ()
     {
       SetLocals ();
-    }	// DKB
+    }	// MspFormat
 
     #endregion
 
@@ -461,5 +461,5 @@ namespace A
       public int Compression;       //compression type
     }	// struct MspHeader
     #endregion
-  }	// DKB
+  }	// MspFormat
 }	// namespace A
