@@ -3,7 +3,7 @@ using System;
 namespace A
 {
   /// <summary>
-  /// Contains the constants and helpers used by the BMB codec.
+  /// Contains the constants and helpers used by the ScitexCtFormat codec.
   /// </summary>
   internal class CMB
   {

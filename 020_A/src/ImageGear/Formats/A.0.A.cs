@@ -37,7 +37,7 @@ namespace ImageGear.Formats
    filters.Add(new A.OKB());
    filters.Add(new A.RLB());
    filters.Add(new A.MspFormat());
-   filters.Add(new A.BMB());
+   filters.Add(new A.ScitexCtFormat());
    filters.Add(new A.FMB());
    filters.Add(new A.IlbmFormat());
    filters.Add(new A.DNB());

@@ -12,7 +12,7 @@ namespace A
   /// <para>Codec for a four-plane CMYK raster file format.</para>
   /// <para>Detects, reads and writes single-page files of this format.</para>
   /// </summary>
-  internal class BMB : LY
+  internal class ScitexCtFormat : LY
   {
     private const int TagZoneType=4100;
     private const int TagZoneCount=4101;
@@ -28,7 +28,7 @@ namespace A
     /// <summary>
     ///	Default Constructor
     /// </summary>
-    public BMB()
+    public ScitexCtFormat()
     {
       Initialize();
     }
@@ -62,7 +62,7 @@ namespace A
       C=MOB.B(7035);
       D=MOB.B(7082);
     }
-    /// <summary>Test if given stream has proper BMB file structure.</summary>
+    /// <summary>Test if given stream has proper ScitexCtFormat file structure.</summary>
     ///	<param name="Stream">Stream to test.</param>
     ///	<returns>True or false.</returns>
     public override bool JP(VDB Stream)
@@ -77,7 +77,7 @@ namespace A
       // Convert the bytes to a string and look for the header text
       string s=XLB.J(Bytes).ToLower();
       if(s.IndexOf(MOB.B(7093))>=0) {
-        // If we find a match, verify that the BMB file format signature
+        // If we find a match, verify that the ScitexCtFormat file format signature
         // checks out.
         long Pos=Stream.OB(80, RDB.Begin);  // Skip past the name block
         Bytes=Stream.LC(2);  // Read two bytes
@@ -89,7 +89,7 @@ namespace A
     }
 
     /// <summary>
-    /// Creates a new BMB page.
+    /// Creates a new ScitexCtFormat page.
     /// </summary>
     /// <param name="Info">Info for the image
     /// </param>
@@ -107,7 +107,7 @@ namespace A
         Space, SPP, false));
     }
     /// <summary>
-    /// Returns the number of pages in the stream. BMB only has a max
+    /// Returns the number of pages in the stream. ScitexCtFormat only has a max
     /// of one page.
     /// </summary>
     /// <param name="Stream">Stream
@@ -169,7 +169,7 @@ namespace A
       Info.Header=Package;
     }
 
-    // This routine writes the image data to the BMB file
+    // This routine writes the image data to the ScitexCtFormat file
     private void PutBMBData(ImGearRasterPage Page, VDB Stream, SaveInfo Info,
       XY SavingOptions)
     {
@@ -345,7 +345,7 @@ namespace A
       if(MyInfo.Parameters.PlaneCount>4) {
         ImGearException.ThrowError(ImGearErrorCodes.InvalidSpaceSamplesCount);
       }
-      // Jump over the header in the BMB file
+      // Jump over the header in the ScitexCtFormat file
       if(2048!=Stream.OB(2048, RDB.Begin)) {
         ImGearException.ThrowError(ImGearErrorCodes.EOF);
       }
