@@ -2,7 +2,7 @@ namespace A
 {
     /// <summary>
     /// A filter ImGearAdvancedFormats registers. Beside that registration only its nested QKB is used
-    /// (the per-channel read position that the SGI filter (FMB) keeps for each channel of an
+    /// (the per-channel read position that the SGI filter (SgiFormat) keeps for each channel of an
     /// uncompressed, channel-planar image); nothing tells which format it reads or how, so it
     /// recognizes no file and reads and writes nothing (the format stays UNKNOWN).
     /// </summary>

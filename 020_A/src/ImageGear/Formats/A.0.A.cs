@@ -38,7 +38,7 @@ namespace ImageGear.Formats
    filters.Add(new A.RLB());
    filters.Add(new A.MspFormat());
    filters.Add(new A.ScitexCtFormat());
-   filters.Add(new A.FMB());
+   filters.Add(new A.SgiFormat());
    filters.Add(new A.IlbmFormat());
    filters.Add(new A.DNB());
    filters.Add(new A.XGB());

@@ -1,7 +1,7 @@
 namespace ImageGear.Formats
 {
     /// <summary>
-    /// Tags of the SGI header fields in the metadata tree the SGI filter (FMB) builds, in header order.
+    /// Tags of the SGI header fields in the metadata tree the SGI filter (SgiFormat) builds, in header order.
     /// </summary>
     public enum ImGearSGITagIDs
     {

@@ -7,7 +7,7 @@ using ImageGear.Formats;
 
 namespace A
 {
-	internal class FMB : LY
+	internal class SgiFormat : LY
 	{
 		/// <summary> SGI format magic number</summary>
 		private const ushort SgiMagic = 474;
@@ -25,7 +25,7 @@ namespace A
 		private const int LiteralFlag = 128;
 		private const int RunCountMask = 127;
 
-		public FMB() : base()
+		public SgiFormat() : base()
 		{
 			SetFormatInfo();
 			InitializeDefaults();
@@ -80,7 +80,7 @@ namespace A
 
 		private class SgiSaveOptions : BY
 		{
-			public FMB.SgiHeader Header = null;
+			public SgiFormat.SgiHeader Header = null;
 			public bool UseRle = false;
 
 			public SgiSaveOptions()
