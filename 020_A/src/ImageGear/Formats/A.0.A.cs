@@ -41,7 +41,7 @@ namespace ImageGear.Formats
    filters.Add(new A.SgiFormat());
    filters.Add(new A.IlbmFormat());
    filters.Add(new A.DNB());
-   filters.Add(new A.XGB());
+   filters.Add(new A.CalFormat());
    filters.Add(new A.RGB());
    filters.Add(new A.AJB());
    filters.Add(new A.EJB());

@@ -15,7 +15,7 @@ namespace A
 	/// The header is made of 128 byte text records, one per tag, padded to 16 records.
 	/// Image data in Simple CAL files is CCITT G4 compressed.
 	/// </p></remarks>
-	internal class XGB : LY
+	internal class CalFormat : LY
 	{
 		public class UGB : IY //CALData
 		{
@@ -72,7 +72,7 @@ namespace A
 		private const string LabelSeparator = ": ";
 		private const string DefaultCopyrightText = "The image is produced using ImageGear, Example Imaging Inc., www.imaging.example";
 
-		public XGB()
+		public CalFormat()
 		{
 			Initialize();
 		}
@@ -125,7 +125,7 @@ namespace A
 
 		public override void TP(ImGearRasterPage A, VDB B, IY C)
 		{
-			XGB.UGB calData = (XGB.UGB)C;
+			CalFormat.UGB calData = (CalFormat.UGB)C;
 			ImGearDIB dib = A.DIB;
 			GWB createImageROP = new GWB(false, false);
 			createImageROP.M(B, 0, A.DIB, calData.D.B, 0);
@@ -162,7 +162,7 @@ namespace A
 
 		public override IY RP(VDB A, int B, bool C, BY D)
 		{
-			XGB.UGB calData = new XGB.UGB();
+			CalFormat.UGB calData = new CalFormat.UGB();
 			ImGearRGBQuad[] colors = new ImGearRGBQuad[2];
 
 			colors[0].Red = colors[0].Green = colors[0].Blue = 0;
@@ -179,7 +179,7 @@ namespace A
 			calData.D.E.Units = ImGearResolutionUnits.Inch;
 		
 			// Read in the 16 headers of the CAL file
-			XGB.TGB tempHeader;
+			CalFormat.TGB tempHeader;
 			tempHeader.J = tempHeader.B = tempHeader.F = tempHeader.D = tempHeader.M = tempHeader.K = tempHeader.H = tempHeader.L = tempHeader.I = tempHeader.G = tempHeader.A = tempHeader.E = tempHeader.N = tempHeader.C = null;
 			
 			//Read in the headers.
@@ -506,13 +506,13 @@ namespace A
 
 		public override BY PP()
 		{
-			return new XGB.VGB();
+			return new CalFormat.VGB();
 		}
 
 
 		public override ImGearRasterPage UP(IY A)
 		{
-			XGB.UGB calData = (XGB.UGB)A;
+			CalFormat.UGB calData = (CalFormat.UGB)A;
 			int[] pageBPS = new int[1]{1};
 			ImGearRasterPage page = new ImGearRasterPage(calData.D.A, calData.D.B, new ImGearColorSpace(ImGearColorSpaceIDs.Palette), pageBPS, false);
 			page.DIB.ImageResolution = calData.D.E;
@@ -523,7 +523,7 @@ namespace A
 
 		public override void EQ(ImGearRasterPage A, VDB B, int C, ImGearCompressions D, ImGearSavingModes E, ImGearSaveOptions F, BY G)
 		{
-			XGB.VGB calData = (XGB.VGB)G;
+			CalFormat.VGB calData = (CalFormat.VGB)G;
 			using (XY metadata = base.GQ(A, G, D, F))
 			{
 				if (metadata == null) 
@@ -552,7 +552,7 @@ namespace A
 		}
 
 
-		private void WriteHeader(ImGearRasterPage page, VDB stream, XGB.VGB options, XY conversion, ImGearCompressions compression)
+		private void WriteHeader(ImGearRasterPage page, VDB stream, CalFormat.VGB options, XY conversion, ImGearCompressions compression)
 		{
 			bool flag = false;
 			ImGearMetadataNode tempNode = page.Metadata.Child;
