@@ -1,7 +1,7 @@
 namespace A
 {
     /// <summary>
-    /// The tags of the header fields in the metadata tree of the CGP filter (AHB).
+    /// The tags of the header fields in the metadata tree of the CGP filter (CgpFormat).
     /// </summary>
     internal enum CgpTagIDs
     {

@@ -58,7 +58,7 @@ namespace ImageGear.Formats
    filters.Add(new A.RJB());
    filters.Add(new A.NLB());
    filters.Add(new A.TgaFormat());
-   filters.Add(new A.AHB());
+   filters.Add(new A.CgpFormat());
   }
  }
 }

@@ -7,13 +7,13 @@ using ImageGear.Formats;
 namespace A 
 {
 
-	internal class AHB : LY 
+	internal class CgpFormat : LY 
 	{
 
 		public const byte BB = 0;
 	
 		//Constructor
-		public AHB() 
+		public CgpFormat() 
 		{
 			this.Initialize();
 			this.InitializeOptions();
@@ -28,7 +28,7 @@ namespace A
 
 		public override ImGearRasterPage UP(IY A) 
 		{
-			AHB.CgpHeader cgpData = (AHB.CgpHeader) A;
+			CgpFormat.CgpHeader cgpData = (CgpFormat.CgpHeader) A;
 			int[] pageBPS = new int[1];
 			pageBPS[0] = 8;
 			ImGearRasterPage page = new ImGearRasterPage((int) cgpData.Width, (int) cgpData.Height, new ImGearColorSpace(ImGearColorSpaceIDs.Palette), pageBPS, false);
@@ -48,7 +48,7 @@ namespace A
 			if (A.KB(6)) 
 			{
 				A.BC = ABB.LittleEndian;
-				AHB.CgpHeader cgpData = new AHB.CgpHeader();
+				CgpFormat.CgpHeader cgpData = new CgpFormat.CgpHeader();
 				cgpData.Read(A);
 				if (cgpData.Height > 0 && cgpData.Height <= 32767 
 					&& cgpData.Width > 0 && cgpData.Width <= 32767 
@@ -63,7 +63,7 @@ namespace A
     
 		public override IY RP(VDB A, int B, bool C, BY D) 
 		{	
-			AHB.CgpHeader cgpData = new AHB.CgpHeader();
+			CgpFormat.CgpHeader cgpData = new CgpFormat.CgpHeader();
 			cgpData.Read(A);
 			if (C) 
 			{ 
@@ -88,8 +88,8 @@ namespace A
 
 		private void WriteHeader(ImGearRasterPage page, VDB stream) 
 		{
-			AHB.CgpHeader cgpData;
-			cgpData = new AHB.CgpHeader();
+			CgpFormat.CgpHeader cgpData;
+			cgpData = new CgpFormat.CgpHeader();
 			cgpData.Height = (short) page.DIB.Height;
 			cgpData.Width = (short) page.DIB.Width;
 			cgpData.Write(stream);
@@ -162,7 +162,7 @@ namespace A
 
 		public override void TP(ImGearRasterPage A, VDB B, IY C) 
 		{
-			AHB.CgpHeader cgpData = (AHB.CgpHeader) C;
+			CgpFormat.CgpHeader cgpData = (CgpFormat.CgpHeader) C;
 			ImGearArrayRef temp;
 			byte[] template = new byte[A.DIB.Width];
 			for (int i = 0; i < A.DIB.Height; i++) 
