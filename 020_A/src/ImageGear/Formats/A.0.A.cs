@@ -51,7 +51,7 @@ namespace ImageGear.Formats
    filters.Add(new A.GemFormat());
    filters.Add(new A.VMB());
    filters.Add(new A.XwdFormat());
-   filters.Add(new A.WIB());
+   filters.Add(new A.InterpressFormat());
    filters.Add(new A.INB());
    filters.Add(new A.RNB());
    filters.Add(new A.LJB());

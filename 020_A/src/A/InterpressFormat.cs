@@ -5,7 +5,7 @@ using ImageGear.Formats;
 
 namespace A
 {
-    class WIB : LY
+    class InterpressFormat : LY
     {
         public const string LC = "Interpress/Xerox/1.0/ImgFormat/1.00 ";
         public const string MC = "Interpress/Xerox/2.0/ImgFormat/2.00 ";
@@ -27,14 +27,14 @@ namespace A
 
             public void Read(VDB A)
             {
-                A.BC = ABB.B; A.OB(WIB.VB, RDB.Begin); Height = A.DC();
-                A.OB(WIB.WB, RDB.Begin); Width = A.DC();
+                A.BC = ABB.B; A.OB(InterpressFormat.VB, RDB.Begin); Height = A.DC();
+                A.OB(InterpressFormat.WB, RDB.Begin); Width = A.DC();
 
-                A.OB(WIB.XB, RDB.Begin);
+                A.OB(InterpressFormat.XB, RDB.Begin);
                 Resolution.XNumerator = Resolution.YNumerator = A.EC();
                 Resolution.XDenominator = Resolution.YDenominator = A.EC();
 
-                A.OB(WIB.YB, RDB.Begin);
+                A.OB(InterpressFormat.YB, RDB.Begin);
 
                 CL = new ImGearRGBQuad[2];
                 byte zero = 255; CL[0].Red = CL[0].Green = CL[0].Blue = zero;
@@ -49,7 +49,7 @@ namespace A
             public VIB() {}
         }
 
-        public WIB() { Init(); InitFormatHandlers(); } 
+        public InterpressFormat() { Init(); InitFormatHandlers(); } 
 
         public override XY GQ(ImGearRasterPage A, BY B, ImGearCompressions C, 
             ImGearSaveOptions D, bool E)
