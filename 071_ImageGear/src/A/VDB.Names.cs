@@ -1,6 +1,6 @@
 namespace A
 {
-    // The readable names the XPM filter (020's RNB) reads and writes the stream by, each forwarding
+    // The readable names the XPM filter (020's XpmFormat) reads and writes the stream by, each forwarding
     // the short-named member it stands for.
     abstract partial class VDB
     {

@@ -53,7 +53,7 @@ namespace ImageGear.Formats
    filters.Add(new A.XwdFormat());
    filters.Add(new A.InterpressFormat());
    filters.Add(new A.INB());
-   filters.Add(new A.RNB());
+   filters.Add(new A.XpmFormat());
    filters.Add(new A.LJB());
    filters.Add(new A.RJB());
    filters.Add(new A.NLB());

@@ -5,7 +5,7 @@ using System.Collections;
 
 namespace A
 {
-    class RNB : LY
+    class XpmFormat : LY
     {
         #region  Constant strings for Xpm format.
 
@@ -85,7 +85,7 @@ namespace A
 
         #endregion
 
-        public RNB()
+        public XpmFormat()
             : base()
         {
             InitThis();
