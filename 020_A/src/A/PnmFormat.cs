@@ -6,7 +6,7 @@ using ImageGear.Formats;
 
 namespace A
 {
-	internal class OKB: LY
+	internal class PnmFormat: LY
 	{
 		public enum LKB { A = 1, B = 2 }
 
@@ -99,7 +99,7 @@ namespace A
 		private const char CarriageReturn = (char)0x0D;
 		private const char CommentMarker = '#';
 
-		public OKB() {
+		public PnmFormat() {
 			this.InitFormatInfo();
 			this.InitControlParameters();
 		}
@@ -516,7 +516,7 @@ namespace A
 		{
 			char magic = (char)Space;
 			PnmSaveOptions pnmOptions = (PnmSaveOptions)saveOptions;
-			LKB encoding = OKB.LKB.A;
+			LKB encoding = PnmFormat.LKB.A;
 			switch (compression)
 			{
 				case ImGearCompressions.None:
