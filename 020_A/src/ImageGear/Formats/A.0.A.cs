@@ -46,7 +46,7 @@ namespace ImageGear.Formats
    filters.Add(new A.AJB());
    filters.Add(new A.EJB());
    filters.Add(new A.VJB());
-   filters.Add(new A.ZJB());
+   filters.Add(new A.MatFormat());
    filters.Add(new A.IKB());
    filters.Add(new A.GemFormat());
    filters.Add(new A.VMB());

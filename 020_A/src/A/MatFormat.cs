@@ -5,7 +5,7 @@ namespace A
 {
 	// -----------------------------------------------------------
 	// Implementation for the MAT format
-	internal class ZJB : LY
+	internal class MatFormat : LY
 	{
 		// Metadata tags of the MAT header entries
 		private const int TagDeviceIndependentYDim = 1100;
@@ -25,7 +25,7 @@ namespace A
 
 		// Public methods --------------------------------------------------------
 		/// <summary> Create a MAT format object </summary>
-		public ZJB() { IQ(); }
+		public MatFormat() { IQ(); }
 		private void IQ()
 		{
 			this.A = ImageGear.Formats.ImGearFormats.MAT;
@@ -47,7 +47,7 @@ namespace A
 		public override void TP(ImageGear.Core.ImGearRasterPage matPage, VDB Stream, IY FmtOpts)
 		{
 			// declare the data members used to store the file header
-			ZJB.XJB pFmtOpts = (ZJB.XJB)FmtOpts;
+			MatFormat.XJB pFmtOpts = (MatFormat.XJB)FmtOpts;
 
 			// pImg is the address of the image to load
 			ImageGear.Core.ImGearDIB pImg = matPage.DIB;
@@ -89,7 +89,7 @@ namespace A
 			// position to the beginning of the input stream
 			stream.BC = ABB.BigEndian;
 
-			ZJB.XJB pFmtOpts = new ZJB.XJB();
+			MatFormat.XJB pFmtOpts = new MatFormat.XJB();
 
 			// Every header field is read in file order with no seeking, so these reads must follow
 			// the on-disk layout exactly.
@@ -199,13 +199,13 @@ namespace A
 		/// <summary> Please see comments for IIMGSpi.ReadFormatOptions </summary>
 		public override BY PP()
 		{
-			return (new ZJB.YJB());
+			return (new MatFormat.YJB());
 		}
 
 		/// <summary>Please see comments for IIMGSpi.CreatePage.</summary>
 		public override ImageGear.Core.ImGearRasterPage UP(IY formatOptions)
 		{
-			ZJB.XJB pFmtOpts = (ZJB.XJB)formatOptions;
+			MatFormat.XJB pFmtOpts = (MatFormat.XJB)formatOptions;
 			int[] bitsPerSample=new[] {1};
 
 			// create a page
@@ -234,7 +234,7 @@ namespace A
 		// This class is hold the file header info
 		public class XJB : IY
 		{
-			public ZJB.MAT Header;
+			public MatFormat.MAT Header;
 
 			/// <summary> Create a MAT format options object </summary>
 			public XJB() { }
