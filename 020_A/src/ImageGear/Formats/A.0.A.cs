@@ -45,7 +45,7 @@ namespace ImageGear.Formats
    filters.Add(new A.RGB());
    filters.Add(new A.AJB());
    filters.Add(new A.EJB());
-   filters.Add(new A.VJB());
+   filters.Add(new A.SgifFormat());
    filters.Add(new A.MatFormat());
    filters.Add(new A.IKB());
    filters.Add(new A.GemFormat());

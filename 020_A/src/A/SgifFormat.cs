@@ -5,7 +5,7 @@ namespace A
 {
 	// -----------------------------------------------------------
 	// Implementation for the SGIF format
-	internal class VJB : LY
+	internal class SgifFormat : LY
 	{
 		// Metadata tags of the SGIF header entries
 		private const int TagMagicNumber = 1901;
@@ -36,7 +36,7 @@ namespace A
 
 		// Public methods --------------------------------------------------------
 		/// <summary> Create an SGIF format object </summary>
-		public VJB() { IQ(); }
+		public SgifFormat() { IQ(); }
 		private void IQ()
 		{
 			this.A = ImageGear.Formats.ImGearFormats.SGIF;
@@ -62,7 +62,7 @@ namespace A
 			int fMirror = 2;
 
 			// declare the data members used to store the file header
-			VJB.TJB pFmtOpts = (VJB.TJB)FmtOpts;
+			SgifFormat.TJB pFmtOpts = (SgifFormat.TJB)FmtOpts;
 
 			// pImg is the address of the image to load
 			ImageGear.Core.ImGearDIB pImg = sgiPage.DIB;
@@ -115,7 +115,7 @@ namespace A
 			// position to the beginning of the input stream
 			stream.BC = ABB.BigEndian;
 
-			VJB.TJB pFmtOpts = new VJB.TJB();
+			SgifFormat.TJB pFmtOpts = new SgifFormat.TJB();
 
 			// The header fields are read in file order with no seeking, so the order of these
 			// reads must match the on-disk layout exactly.
@@ -308,12 +308,12 @@ namespace A
 		/// <summary> Please see comments for IIMGSpi.ReadFormatOptions </summary>
 		public override BY PP()
 		{
-			return (new VJB.UJB());
+			return (new SgifFormat.UJB());
 		}
 		/// <summary>Please see comments for IIMGSpi.CreatePage.</summary>
 		public override ImageGear.Core.ImGearRasterPage UP(IY formatOptions)
 		{
-			VJB.TJB pFmtOpts = (VJB.TJB)formatOptions;
+			SgifFormat.TJB pFmtOpts = (SgifFormat.TJB)formatOptions;
 			int[] bitsPerSample=new[] {1};
 
 			// create a page
@@ -342,7 +342,7 @@ namespace A
 		// This class is hold the file header info
 		public class TJB : IY
 		{
-			public VJB.SGIF Header;
+			public SgifFormat.SGIF Header;
 
 			/// <summary> Create an SGIF format options object </summary>
 			public TJB() { }
