@@ -54,7 +54,7 @@ namespace ImageGear.Formats
    filters.Add(new A.InterpressFormat());
    filters.Add(new A.INB());
    filters.Add(new A.XpmFormat());
-   filters.Add(new A.LJB());
+   filters.Add(new A.IocaFormat());
    filters.Add(new A.RJB());
    filters.Add(new A.NLB());
    filters.Add(new A.TgaFormat());

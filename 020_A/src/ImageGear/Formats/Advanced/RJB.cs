@@ -322,15 +322,15 @@ namespace A
                 position = stream.OB((long)(opcodeLen - 17), RDB.Current);
             }
             while (flag);
-            // LJB.NT parses the start of the picture data. Its width and height replace the ones
+            // IocaFormat.NT parses the start of the picture data. Its width and height replace the ones
             // from the descriptor.
             long startPosition = stream.GB;
-            retVal.VB = LJB.NT(stream);
+            retVal.VB = IocaFormat.NT(stream);
             retVal.D.Width = retVal.VB.D.D;
             retVal.D.Height = retVal.VB.D.E;
             long endPosition = stream.GB;
-            // Removes the bytes LJB.NT consumed from the remaining data length. For example, 1000
-            // bytes with 20 consumed leaves 980. If nothing would remain, the length that LJB.NT
+            // Removes the bytes IocaFormat.NT consumed from the remaining data length. For example, 1000
+            // bytes with 20 consumed leaves 980. If nothing would remain, the length that IocaFormat.NT
             // reported is used instead.
             if (retVal.D.DataLength - (endPosition - startPosition) > 0L)
             {
@@ -544,7 +544,7 @@ namespace A
                         }
                     case ImGearCompressions.DEFLATE:
                         {
-                            HJB output = new HJB(stream.FB, stream.BC, false, LJB.MT(), page, stream, compression);
+                            HJB output = new HJB(stream.FB, stream.BC, false, IocaFormat.MT(), page, stream, compression);
                             IWB encoder = new KWB(output, false, false, page.DIB.Width);
                             encoder.Q();
                             for (int i = 0; i < page.DIB.Height; i++)
@@ -732,7 +732,7 @@ namespace A
         public class OJB : IY
         {
 		    public ImageHeader D;
-            public LJB.JJB VB;
+            public IocaFormat.JJB VB;
             
             public OJB()
 		    {

@@ -11,9 +11,9 @@ namespace A
     /// structured-field filter (RJB) reads the images it holds with it too. Bilevel images, fax coded
     /// (0x80, 0x81, 0x82, 0x01) as RJB decodes them, or uncompressed (0x03, 1 = black).
     /// </summary>
-    internal class LJB : LY
+    internal class IocaFormat : LY
     {
-        public LJB()
+        public IocaFormat()
         {
             A = ImGearFormats.ICA;
         }
@@ -42,7 +42,7 @@ namespace A
         public override IY RP(VDB stream, int pageIndex, bool readMetadata, BY options)
         {
             stream.BC = ABB.B;
-            LJB.JJB info = LJB.NT(stream);
+            IocaFormat.JJB info = IocaFormat.NT(stream);
             // index 0 black, index 1 white: the run-length rows start white
             info.CL = new ImGearRGBQuad[2];
             info.CL[1].Red = info.CL[1].Green = info.CL[1].Blue = byte.MaxValue;
@@ -51,7 +51,7 @@ namespace A
 
         public override ImGearRasterPage UP(IY header)
         {
-            LJB.JJB info = (LJB.JJB)header;
+            IocaFormat.JJB info = (IocaFormat.JJB)header;
             ImGearRasterPage page = new ImGearRasterPage(info.D.D, info.D.E, new ImGearColorSpace(ImGearColorSpaceIDs.I), new int[] { 1 }, false);
             ImGearResolution resolution = default(ImGearResolution);
             // unit base 0: per ten inches, 1: per ten centimetres
@@ -70,7 +70,7 @@ namespace A
         /// </summary>
         public override void TP(ImGearRasterPage page, VDB stream, IY header)
         {
-            LJB.JJB info = (LJB.JJB)header;
+            IocaFormat.JJB info = (IocaFormat.JJB)header;
             bool reversed = info.D.K == 1;
             stream.OB(-4L, RDB.Current);
             HJB source = new HJB(stream.FB, stream.BC, false, 65535, (long)info.D.J);
@@ -123,9 +123,9 @@ namespace A
         /// Parses the parameters before the first image data segment. Leaves the stream just after
         /// that segment's 4-byte header.
         /// </summary>
-        internal static LJB.JJB NT(VDB stream)
+        internal static IocaFormat.JJB NT(VDB stream)
         {
-            LJB.JJB result = new LJB.JJB();
+            IocaFormat.JJB result = new IocaFormat.JJB();
             result.D.H = 1;
             for (;;)
             {
@@ -186,7 +186,7 @@ namespace A
         /// </summary>
         public class JJB : IY
         {
-            public LJB.KJB D;
+            public IocaFormat.KJB D;
 
             public JJB()
             {
