@@ -31,7 +31,7 @@ namespace A
         private ImGearPDFBasDict pdfaDictionary;
         private ImGearPDFBasDict pdfaSubDictionary;
         private ImGearPDFBasDict pdfaLeafDictionary;
-        private AUD fontProvider;
+        private OcrPdfFontProvider fontProvider;
         private double scaleX;
         private double scaleY;
         private int pageWidthPoints;
@@ -95,7 +95,7 @@ namespace A
         /// </summary>
         public void U()
         {
-            this.fontProvider = new AUD(new OcrPdfFontFactory(FontCreateFlags, UnicodeText));
+            this.fontProvider = new OcrPdfFontProvider(new OcrPdfFontFactory(FontCreateFlags, UnicodeText));
             // Resolution is needed to convert pixels to points
             this.scaleX = (((Double)72) / ResolutionX);
             this.scaleY = (((Double)72) / ResolutionY);

@@ -3,12 +3,12 @@ namespace A {
 	/// Picks PDF fonts for recognized text by style flags, preferring caller overrides and
 	/// otherwise building each font once per distinct flag combination through the factory.
 	/// </summary>
-	internal class AUD : System.IDisposable, FTD {
+	internal class OcrPdfFontProvider : System.IDisposable, FTD {
 		private ImageGear.Formats.PDF.ImGearPDEFont MonospaceFont;
 		private ImageGear.Formats.PDF.ImGearPDEFont ProportionalFont;
 		private GTD _FontFactory;
 		private System.Collections.Generic.Dictionary<ImageGear.OCR.ImGearOCRFontFlags, ImageGear.Formats.PDF.ImGearPDEFont> _CachedFonts;
-		public AUD(GTD fontFactory) {
+		public OcrPdfFontProvider(GTD fontFactory) {
 			FontFactory = fontFactory;
 			CachedFonts = new System.Collections.Generic.Dictionary<ImageGear.OCR.ImGearOCRFontFlags, ImageGear.Formats.PDF.ImGearPDEFont>();
 		}
