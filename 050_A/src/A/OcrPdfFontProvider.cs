@@ -3,7 +3,7 @@ namespace A {
 	/// Picks PDF fonts for recognized text by style flags, preferring caller overrides and
 	/// otherwise building each font once per distinct flag combination through the factory.
 	/// </summary>
-	internal class OcrPdfFontProvider : System.IDisposable, FTD {
+	internal class OcrPdfFontProvider : System.IDisposable, IOcrPdfFontProvider {
 		private ImageGear.Formats.PDF.ImGearPDEFont MonospaceFont;
 		private ImageGear.Formats.PDF.ImGearPDEFont ProportionalFont;
 		private GTD _FontFactory;
