@@ -7,7 +7,7 @@ namespace A
     /// Builds PDF fonts whose names depend on the OCR font style flags and on the encoding chosen
     /// at construction.
     /// </summary>
-    internal class OcrPdfFontFactory : GTD
+    internal class OcrPdfFontFactory : IOcrPdfFontFactory
     {
         private readonly ImGearPDEFontCreateFlags createFlags;
         private readonly bool simpleEncoding;

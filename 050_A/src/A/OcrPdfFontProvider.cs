@@ -6,9 +6,9 @@ namespace A {
 	internal class OcrPdfFontProvider : System.IDisposable, IOcrPdfFontProvider {
 		private ImageGear.Formats.PDF.ImGearPDEFont MonospaceFont;
 		private ImageGear.Formats.PDF.ImGearPDEFont ProportionalFont;
-		private GTD _FontFactory;
+		private IOcrPdfFontFactory _FontFactory;
 		private System.Collections.Generic.Dictionary<ImageGear.OCR.ImGearOCRFontFlags, ImageGear.Formats.PDF.ImGearPDEFont> _CachedFonts;
-		public OcrPdfFontProvider(GTD fontFactory) {
+		public OcrPdfFontProvider(IOcrPdfFontFactory fontFactory) {
 			FontFactory = fontFactory;
 			CachedFonts = new System.Collections.Generic.Dictionary<ImageGear.OCR.ImGearOCRFontFlags, ImageGear.Formats.PDF.ImGearPDEFont>();
 		}
@@ -28,7 +28,7 @@ namespace A {
 				ProportionalFont = value;
 			}
 		}
-		private GTD FontFactory {
+		private IOcrPdfFontFactory FontFactory {
 			get {
 				return _FontFactory;
 			}

@@ -6,7 +6,7 @@ namespace A
     /// <summary>
     /// Returns a PDF font matching the OCR font flags.
     /// </summary>
-    internal interface GTD
+    internal interface IOcrPdfFontFactory
     {
         ImGearPDEFont C(ImGearOCRFontFlags flags);
     }
