@@ -197,7 +197,7 @@ namespace A
 
         protected override void CreatePDFPage(ImGearPDFDocument outputDocument, ImGearPDFPage pdfPage, ImGearOCRPDFOutputOptions options)
         {
-            HTD renderer = new RUD(outputDocument, pdfPage);
+            HTD renderer = new OcrPdfPageWriter(outputDocument, pdfPage);
             this.M(this.outputPages, renderer, options);
         }
         internal void M(List<WUD> pages, HTD textRenderer, ImGearOCRPDFOutputOptions options)

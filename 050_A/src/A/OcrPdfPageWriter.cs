@@ -11,7 +11,7 @@ namespace A
     /// Places the scanned image and its recognised text on a PDF page. Call U before W or V, and X
     /// last; U creates the page and content that the others write to.
     /// </summary>
-    internal class RUD : HTD
+    internal class OcrPdfPageWriter : HTD
     {
         /// <summary>
         /// Marks "append after the last element" for content insertion; kept one below
@@ -56,7 +56,7 @@ namespace A
         /// A null page means one is created in U and disposed in X. A given page must belong to the
         /// same document, or an ArgumentException is thrown.
         /// </summary>
-        public RUD(ImGearPDFDocument document, ImGearPDFPage page)
+        public OcrPdfPageWriter(ImGearPDFDocument document, ImGearPDFPage page)
         {
             if (document == null) throw new ArgumentNullException(BVD.B(21648), BVD.B(21677));
             this.document = document;
