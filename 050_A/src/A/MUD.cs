@@ -197,10 +197,10 @@ namespace A
 
         protected override void CreatePDFPage(ImGearPDFDocument outputDocument, ImGearPDFPage pdfPage, ImGearOCRPDFOutputOptions options)
         {
-            HTD renderer = new OcrPdfPageWriter(outputDocument, pdfPage);
+            IOcrPdfPageWriter renderer = new OcrPdfPageWriter(outputDocument, pdfPage);
             this.M(this.outputPages, renderer, options);
         }
-        internal void M(List<WUD> pages, HTD textRenderer, ImGearOCRPDFOutputOptions options)
+        internal void M(List<WUD> pages, IOcrPdfPageWriter textRenderer, ImGearOCRPDFOutputOptions options)
         {
             if (textRenderer==null) throw new ArgumentNullException("textRenderer");
             if (options == null)

@@ -11,7 +11,7 @@ namespace A
     /// Places the scanned image and its recognised text on a PDF page. Call U before W or V, and X
     /// last; U creates the page and content that the others write to.
     /// </summary>
-    internal class OcrPdfPageWriter : HTD
+    internal class OcrPdfPageWriter : IOcrPdfPageWriter
     {
         /// <summary>
         /// Marks "append after the last element" for content insertion; kept one below

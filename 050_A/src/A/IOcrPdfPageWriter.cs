@@ -10,7 +10,7 @@ namespace A
     /// The setters are meant to be assigned before U. The calls run in the order U, then W and V in
     /// any mix, then X.
     /// </summary>
-    internal interface HTD
+    internal interface IOcrPdfPageWriter
     {
         Boolean UnicodeText { set; }
         Int32 PageHeight { set; }
