@@ -3,7 +3,7 @@ namespace A {
 	/// Owns one native engine instance opened in the constructor; every call is checked and a
 	/// nonzero result becomes an exception.
 	/// </summary>
-	internal class EUD : System.IDisposable, ZTD {
+	internal class EUD : System.IDisposable, IRecognitionEngine {
 		private System.IntPtr _Instance = System.IntPtr.Zero;
 		/// <summary>
 		/// Failure here throws from the constructor with no instance to query, so the message

@@ -18,7 +18,7 @@ namespace A {
     /// </summary>
     internal class KUD : ImGearOCR
     {
-        private ZTD engine;
+        private IRecognitionEngine engine;
 
         private ImGearOCRSettings settings;
 
@@ -28,7 +28,7 @@ namespace A {
 
         private readonly Object syncRoot = new Object();
 
-        internal KUD(ZTD engine)
+        internal KUD(IRecognitionEngine engine)
         {
             IsDisposed = false;
             this.engine = engine;
