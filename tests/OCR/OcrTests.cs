@@ -94,7 +94,7 @@ public class OcrTests
                 if ((x + y) % 4 == 0)
                     page.DIB.UpdatePixelFrom(x, y, light);
 
-        new A.ATD().A(page);
+        new A.PageCleanupProcessor().A(page);
 
         Assert.Equal(1, page.DIB.BitDepth);
         Assert.Equal(0, page.DIB.GetPixelCopy(0, 0)[0]);
@@ -108,7 +108,7 @@ public class OcrTests
     {
         ImGearRasterPage page = GreyPage(10, 6, 100);
 
-        new A.ATD().P(page, new ImGearRectangle(5, 2, 20, 20));
+        new A.PageCleanupProcessor().P(page, new ImGearRectangle(5, 2, 20, 20));
 
         Assert.Equal(0, page.DIB.GetPixelCopy(5, 2)[0]);
         Assert.Equal(0, page.DIB.GetPixelCopy(9, 5)[0]);
@@ -122,7 +122,7 @@ public class OcrTests
     {
         ImGearRasterPage page = GreyPage(10, 6, 100);
 
-        new A.ATD().T(page);
+        new A.PageCleanupProcessor().T(page);
 
         Assert.Equal(155, page.DIB.GetPixelCopy(0, 0)[0]);
         Assert.Equal(155, page.DIB.GetPixelCopy(9, 5)[0]);

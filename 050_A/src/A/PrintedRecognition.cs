@@ -8,9 +8,9 @@ namespace A
     class CTD
     {
         private readonly KUD engine;
-        private readonly ATD cleanupProcessor;
+        private readonly PageCleanupProcessor cleanupProcessor;
 
-        public CTD(ATD cleanupProcessor, KUD engine)
+        public CTD(PageCleanupProcessor cleanupProcessor, KUD engine)
         {
             this.engine = engine;
             this.cleanupProcessor = cleanupProcessor;
@@ -21,7 +21,7 @@ namespace A
             get { return this.engine; }
         }
 
-        private ATD CleanupProcessor
+        private PageCleanupProcessor CleanupProcessor
         {
             get { return this.cleanupProcessor; }
         }

@@ -14,7 +14,7 @@ namespace A
     class YTD : ImGearOCRImage
     {
         ImGearOCRPreprocessingSettings _preprocess;
-        ATD m_aCleanupProcessor;
+        PageCleanupProcessor m_aCleanupProcessor;
         CTD m_aOrientationDetector;
         ImGearRasterPage _originalImage;
         ImGearRasterPage _processed;
@@ -30,7 +30,7 @@ namespace A
             // Work is done on a clone so the original stays untouched, which lets
             // ExportTransformedOriginal replay the recorded transforms on it.
             ProcessedImage = (ImGearRasterPage)(iGImage.Clone());
-            CleanupProcessor = new ATD();
+            CleanupProcessor = new PageCleanupProcessor();
             // The orientation detector shares this cleanup processor instead of creating its own.
             OrientationDetector = new CTD(CleanupProcessor, iGTrace);
             // The recorded rotation and flip start at identity, and each transform applied later
@@ -46,7 +46,7 @@ namespace A
             set            { _preprocess = value; }
         }
 
-        public ATD CleanupProcessor
+        public PageCleanupProcessor CleanupProcessor
         {
             get            { return (m_aCleanupProcessor); }
             private set            { m_aCleanupProcessor = value; }

@@ -6,9 +6,9 @@ using ImageGear.Processing;
 
 namespace A
 {
-    class ATD
+    class PageCleanupProcessor
     {
-        public ATD()
+        public PageCleanupProcessor()
         {
         }
         /// <summary>
