@@ -5,12 +5,12 @@ using ImageGear.Processing;
 
 namespace A
 {
-    class CTD
+    class PageOrientationDetector
     {
         private readonly KUD engine;
         private readonly PageCleanupProcessor cleanupProcessor;
 
-        public CTD(PageCleanupProcessor cleanupProcessor, KUD engine)
+        public PageOrientationDetector(PageCleanupProcessor cleanupProcessor, KUD engine)
         {
             this.engine = engine;
             this.cleanupProcessor = cleanupProcessor;

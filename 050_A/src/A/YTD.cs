@@ -15,7 +15,7 @@ namespace A
     {
         ImGearOCRPreprocessingSettings _preprocess;
         PageCleanupProcessor m_aCleanupProcessor;
-        CTD m_aOrientationDetector;
+        PageOrientationDetector m_aOrientationDetector;
         ImGearRasterPage _originalImage;
         ImGearRasterPage _processed;
         Double _angle;
@@ -32,7 +32,7 @@ namespace A
             ProcessedImage = (ImGearRasterPage)(iGImage.Clone());
             CleanupProcessor = new PageCleanupProcessor();
             // The orientation detector shares this cleanup processor instead of creating its own.
-            OrientationDetector = new CTD(CleanupProcessor, iGTrace);
+            OrientationDetector = new PageOrientationDetector(CleanupProcessor, iGTrace);
             // The recorded rotation and flip start at identity, and each transform applied later
             // adds to them.
             RecordedRotationAngle = 0;
@@ -52,7 +52,7 @@ namespace A
             private set            { m_aCleanupProcessor = value; }
         }
 
-        public CTD OrientationDetector
+        public PageOrientationDetector OrientationDetector
         {
             get            { return (m_aOrientationDetector); }
             private set            { m_aOrientationDetector = value; }
