@@ -107,7 +107,7 @@ namespace A {
         internal TSD H(ImGearRasterPage page, bool autoOrient)
         {
            ImGearOCRZone zone = new ImGearOCRZone(new ImGearRectangle(page.DIB.Width, page.DIB.Height));
-           DTD options = new DTD();
+           RecognitionOptions options = new RecognitionOptions();
            options.Zone = zone;
            options.AutoOrient = autoOrient;
            L(page, options);
@@ -201,7 +201,7 @@ namespace A {
             return result;
         }
 
-        private byte[] BuildSettingsXml(DTD options)
+        private byte[] BuildSettingsXml(RecognitionOptions options)
         {
             // A malformed zone rectangle is rejected before any settings are read or changed.
             if (!options.Zone.Rect.IsWellFormed())
@@ -334,7 +334,7 @@ namespace A {
         /// images. Anything else is converted in place, so the caller's page is changed: first the
         /// colour space becomes RGB, then the channel depths become 8,8,8, which gives 24 bits.
         /// </summary>
-        internal void L(ImGearRasterPage page, DTD options)
+        internal void L(ImGearRasterPage page, RecognitionOptions options)
         {
             if (page.DIB.BitDepth != 1 && (page.DIB.ColorSpace.Value != ImGearColorSpaceIDs.RGB || page.DIB.BitDepth != 24))
             {

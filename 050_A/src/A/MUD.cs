@@ -450,7 +450,7 @@ namespace A
             {
                 ImageGear.OCR.ImGearOCRFilter filter = zone.Filter;
                 string filterPlus = zone.FilterPlus;
-                DTD op = new DTD();                
+                RecognitionOptions op = new RecognitionOptions();                
                 op.Zone = zone;
                 op.AutoOrient = Parent.Preprocessing.OrientationMode == ImageGear.OCR.ImGearOCROrientationMode.AUTO;
                 op.UseIcr = Parent.Settings.UseOCRAFont; 

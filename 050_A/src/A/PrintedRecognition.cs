@@ -108,7 +108,7 @@ namespace A
         }
     }
 
-    class DTD
+    class RecognitionOptions
     {
         public ImGearOCRZone Zone
         {
@@ -131,7 +131,7 @@ namespace A
         }
         private bool useIcr;
 
-        public DTD()
+        public RecognitionOptions()
         {
         }
     }
