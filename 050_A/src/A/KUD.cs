@@ -91,7 +91,7 @@ namespace A {
         private MUD CreatePage(ImGearRasterPage page)
         {
             IImGearResolution resolution = page.DIB.ImageResolution;
-            YTD image = new YTD(page, Preprocessing, this);
+            PreparedOcrImage image = new PreparedOcrImage(page, Preprocessing, this);
             return new MUD(this, image, new ImGearOCRZoneCollection(resolution));
         }
 
@@ -461,7 +461,7 @@ namespace A {
         private static void WritePageXml(XmlWriter writer, ImGearOCRPage page)
         {
             MUD ocrPage = (MUD)page;
-            YTD image = (YTD)page.Image;
+            PreparedOcrImage image = (PreparedOcrImage)page.Image;
             KUD ocr = (KUD)page.Parent;
             ImGearRasterPage rasterPage = image.ExportTransformedOriginal();
             ImGearResolution resolution = (ImGearResolution)rasterPage.DIB.ImageResolution;

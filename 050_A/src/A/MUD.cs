@@ -17,11 +17,11 @@ namespace A
         internal readonly KUD Engine;
         private readonly ImGearOCRZoneCollection zones;
         private bool disposed;
-        YTD image;
+        PreparedOcrImage image;
         private readonly List<WUD> outputPages = new List<WUD>();
         private string zoneSep = @"\n";
         internal ImGearOCRLanguage[] H=null;
-        internal MUD(KUD engine, YTD image, ImGearOCRZoneCollection zones)
+        internal MUD(KUD engine, PreparedOcrImage image, ImGearOCRZoneCollection zones)
         {
             this.disposed = false;
             if (image == null) throw new ArgumentNullException("image");

@@ -11,7 +11,7 @@ namespace A
     /// ImGearOCRImage implementation that prepares a raster page for recognition
     /// and records the transformations applied to it.
     ///</summary>
-    class YTD : ImGearOCRImage
+    class PreparedOcrImage : ImGearOCRImage
     {
         ImGearOCRPreprocessingSettings _preprocess;
         PageCleanupProcessor m_aCleanupProcessor;
@@ -21,7 +21,7 @@ namespace A
         Double _angle;
         Boolean _flip;
 
-        public YTD(ImGearRasterPage iGImage, 
+        public PreparedOcrImage(ImGearRasterPage iGImage, 
                      ImGearOCRPreprocessingSettings iGOCRPreprocess3,
                      KUD iGTrace)
         {
