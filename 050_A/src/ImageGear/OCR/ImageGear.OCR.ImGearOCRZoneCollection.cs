@@ -5,13 +5,13 @@ namespace ImageGear.OCR {
 	/// </summary>
 	public class ImGearOCRZoneCollection : System.Collections.Generic.IEnumerable<ImGearOCRZone>, System.Collections.IEnumerable {
 		private System.Collections.Generic.List<ImGearOCRZone> _list;
-		private A.ETD _IO;
+		private A.ZoneCollectionXml _IO;
 		/// <summary>
 		/// The resolution is handed to the file reader and writer so they can convert zone
 		/// coordinates.
 		/// </summary>
 		internal ImGearOCRZoneCollection(ImageGear.Core.IImGearResolution resolution) {
-			_IO = new A.ETD (resolution);
+			_IO = new A.ZoneCollectionXml (resolution);
 			_list = new System.Collections.Generic.List<ImGearOCRZone> ();
 		}
 		public System.Collections.Generic.IEnumerator<ImGearOCRZone> GetEnumerator() {

@@ -6,11 +6,11 @@ namespace A
     using System.Collections.Generic;
     using System.Xml;
 
-    internal class ETD
+    internal class ZoneCollectionXml
     {
         private IImGearResolution resolution;
 
-        internal ETD(IImGearResolution imageResolution)
+        internal ZoneCollectionXml(IImGearResolution imageResolution)
         {
             this.ImageResolution = imageResolution;
         }
