@@ -475,7 +475,7 @@ namespace A
                 // loop.
                 if (result.T != 0)
                 {
-                    ImageGear.OCR.ImGearOCROrientationMode or_mode = OUD.A(result.T);
+                    ImageGear.OCR.ImGearOCROrientationMode or_mode = OcrOrientationHelper.A(result.T);
                     image.Orient(or_mode);
                 }
 

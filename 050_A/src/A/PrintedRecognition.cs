@@ -72,7 +72,7 @@ namespace A
 
             // A T of 0 leaves the mode at NO.
             if (result.T != 0)
-                orientation = OUD.A(result.T);
+                orientation = OcrOrientationHelper.A(result.T);
 
             return orientation;
         }

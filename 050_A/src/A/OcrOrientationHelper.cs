@@ -5,7 +5,7 @@ namespace A
     /// <summary>
     /// Class of misc. functions that assists in describing the orientation of OCR letters
     /// </summary>
-    internal static class OUD
+    internal static class OcrOrientationHelper
     {
         private const ImageGear.Core.ImGearErrorCodes OrientationWarningCode = (ImageGear.Core.ImGearErrorCodes)68;
 
