@@ -462,7 +462,7 @@ namespace A
                 // post-filtering replaces the stored page.
                 if (Engine.Settings.PostFilteringEnabled)
                 {
-                    rPage = KTD.Filter(filter, filterPlus, new List<string>(), result);
+                    rPage = RecognizedTokenFilter.Filter(filter, filterPlus, new List<string>(), result);
                 }
                 else
                 {

@@ -46,7 +46,7 @@ namespace ImageGear.OCR
             // Assigns through the property setter, but SimpleText skips the license check there,
             // so Reset cannot throw.
             this.DirectTextFormat = ImGearOCRDirectTextFormat.SimpleText;
-            // DEFAULT with an empty plus string lets KTD.Filter return tokens unchanged when the
+            // DEFAULT with an empty plus string lets RecognizedTokenFilter.Filter return tokens unchanged when the
             // dictionary list is also empty.
             this.Filter = ImGearOCRFilter.DEFAULT;
             this.PlusFilter = String.Empty;

@@ -8,7 +8,7 @@ namespace A
     /// <summary>
     /// Methods for filtering recognized tokens.
     /// </summary>
-    static class KTD
+    static class RecognizedTokenFilter
     {
         ///////////////////////////////////////////////////////////////
         //    Character Filtering and Dictionary Filtering methods
@@ -42,7 +42,7 @@ namespace A
             // Instead of using a group of Filters, Matchers are used. Each Matcher
             // has the same method to be used anywhere in the following Supertoken
             // structures.
-            MTD<PTD> theMatcher = KTD.CreateMatcher(iGFilter, iGPlusFilter, iGDictionary);
+            MTD<PTD> theMatcher = RecognizedTokenFilter.CreateMatcher(iGFilter, iGPlusFilter, iGDictionary);
             // The clone keeps the top-level token data, and only its major-group list is rebuilt
             // below.
             TSD cloneToken = iTokens.Clone();
