@@ -39,8 +39,8 @@ namespace A
         public string E(ImGearOCRFontFlags flags)
         {
             string fontName;
-            bool serif = XSD.C(flags);
-            bool fixedSpace = XSD.F(flags);
+            bool serif = OcrFontFlagsExtensions.C(flags);
+            bool fixedSpace = OcrFontFlagsExtensions.F(flags);
 
             // Serif takes precedence over fixed-space when both flags are set.
             if (serif || fixedSpace)

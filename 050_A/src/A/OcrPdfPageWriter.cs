@@ -192,7 +192,7 @@ namespace A
             Double width = bounds.Width * scaleX;
             ImGearPDEFont font = fontProvider.E(fontFlags);
 
-            String fontKind = XSD.C(fontFlags) ? BVD.B(20028) : BVD.B(21480);
+            String fontKind = OcrFontFlagsExtensions.C(fontFlags) ? BVD.B(20028) : BVD.B(21480);
 
             // Characters the font cannot show only raise a warning; the text is still added.
             if (UnicodeText && !font.IsTextRepresentable(text))

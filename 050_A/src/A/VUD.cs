@@ -99,7 +99,7 @@ namespace A
         /// </summary>
         public static ImageGear.OCR.ImGearOCRFontFlags H(this PSD part)
         {
-            ImageGear.OCR.ImGearOCRFontFlags flags = XSD.B(part.Z);
+            ImageGear.OCR.ImGearOCRFontFlags flags = OcrFontFlagsExtensions.B(part.Z);
             GUD fontType = (GUD)part.CB;
             if (HUD.A(fontType)) flags |= ImageGear.OCR.ImGearOCRFontFlags.MONOSPACED;
             else if (!HUD.B(fontType)) flags |= ImageGear.OCR.ImGearOCRFontFlags.PROPORTIONAL;

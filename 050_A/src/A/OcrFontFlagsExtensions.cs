@@ -2,7 +2,7 @@ namespace A {
 /// <summary>
 /// Mask of the flag bits that B keeps. Any other bits in a raw value are dropped.
 /// </summary>
-internal static class XSD {
+internal static class OcrFontFlagsExtensions {
         internal static ImageGear.OCR.ImGearOCRFontFlags A = ImageGear.OCR.ImGearOCRFontFlags.SPACED | ImageGear.OCR.ImGearOCRFontFlags.ITALIC | ImageGear.OCR.ImGearOCRFontFlags.BOLD;
 
         /// <summary>
@@ -10,7 +10,7 @@ internal static class XSD {
         /// cleared unless they share a bit with those three.
         /// </summary>
         internal static ImageGear.OCR.ImGearOCRFontFlags B(int value) {
-            return (ImageGear.OCR.ImGearOCRFontFlags)(value & (int)XSD.A);
+            return (ImageGear.OCR.ImGearOCRFontFlags)(value & (int)OcrFontFlagsExtensions.A);
         }
 
         /// <summary>
