@@ -23,13 +23,13 @@ namespace A {
 		/// True only for the five listed values; every other value, including ones added later,
 		/// returns false.
 		/// </summary>
-		public static bool A(this GUD value) {
+		public static bool A(this EngineFontType value) {
 			switch (value) {
-			case GUD.C:
-			case GUD.V:
-			case GUD.Y:
-			case GUD.NB:
-			case GUD.WB:
+			case EngineFontType.C:
+			case EngineFontType.V:
+			case EngineFontType.Y:
+			case EngineFontType.NB:
+			case EngineFontType.WB:
 				return true;
 			}
 			return false;
@@ -37,12 +37,12 @@ namespace A {
 		/// <summary>
 		/// True only for A, B, D and E; anything else returns false.
 		/// </summary>
-		public static bool B(this GUD value) {
+		public static bool B(this EngineFontType value) {
 			switch (value) {
-			case GUD.A:
-			case GUD.B:
-			case GUD.D:
-			case GUD.E:
+			case EngineFontType.A:
+			case EngineFontType.B:
+			case EngineFontType.D:
+			case EngineFontType.E:
 				return true;
 			default:
 				return false;
@@ -52,11 +52,11 @@ namespace A {
 		/// True only for A, B and C. C is also in the first set while A and B are also in the
 		/// second, so the sets overlap.
 		/// </summary>
-		public static bool C(this GUD value) {
+		public static bool C(this EngineFontType value) {
 			switch (value) {
-			case GUD.A:
-			case GUD.B:
-			case GUD.C:
+			case EngineFontType.A:
+			case EngineFontType.B:
+			case EngineFontType.C:
 				return true;
 			default:
 				return false;
@@ -65,34 +65,34 @@ namespace A {
 		/// <summary>
 		/// Membership list for this check; a new value is excluded unless added to the cases here.
 		/// </summary>
-		public static bool D(this GUD value) {
+		public static bool D(this EngineFontType value) {
 			switch (value) {
-			case GUD.D:
-			case GUD.H:
-			case GUD.I:
-			case GUD.J:
-			case GUD.K:
-			case GUD.L:
-			case GUD.M:
-			case GUD.O:
-			case GUD.Q:
-			case GUD.S:
-			case GUD.W:
-			case GUD.Y:
-			case GUD.CB:
-			case GUD.EB:
-			case GUD.GB:
-			case GUD.HB:
-			case GUD.SB:
-			case GUD.UB:
-			case GUD.XB:
-			case GUD.YB:
-			case GUD.BC:
-			case GUD.CC:
-			case GUD.EC:
-			case GUD.IC:
-			case GUD.LC:
-			case GUD.MC:
+			case EngineFontType.D:
+			case EngineFontType.H:
+			case EngineFontType.I:
+			case EngineFontType.J:
+			case EngineFontType.K:
+			case EngineFontType.L:
+			case EngineFontType.M:
+			case EngineFontType.O:
+			case EngineFontType.Q:
+			case EngineFontType.S:
+			case EngineFontType.W:
+			case EngineFontType.Y:
+			case EngineFontType.CB:
+			case EngineFontType.EB:
+			case EngineFontType.GB:
+			case EngineFontType.HB:
+			case EngineFontType.SB:
+			case EngineFontType.UB:
+			case EngineFontType.XB:
+			case EngineFontType.YB:
+			case EngineFontType.BC:
+			case EngineFontType.CC:
+			case EngineFontType.EC:
+			case EngineFontType.IC:
+			case EngineFontType.LC:
+			case EngineFontType.MC:
 				return true;
 			}
 			return false;

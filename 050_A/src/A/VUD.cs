@@ -100,7 +100,7 @@ namespace A
         public static ImageGear.OCR.ImGearOCRFontFlags H(this PSD part)
         {
             ImageGear.OCR.ImGearOCRFontFlags flags = OcrFontFlagsExtensions.B(part.Z);
-            GUD fontType = (GUD)part.CB;
+            EngineFontType fontType = (EngineFontType)part.CB;
             if (HUD.A(fontType)) flags |= ImageGear.OCR.ImGearOCRFontFlags.MONOSPACED;
             else if (!HUD.B(fontType)) flags |= ImageGear.OCR.ImGearOCRFontFlags.PROPORTIONAL;
             if (HUD.D(fontType)) flags |= ImageGear.OCR.ImGearOCRFontFlags.SERIF;
