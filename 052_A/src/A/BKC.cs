@@ -24,7 +24,7 @@ namespace A
     /// step using the offset found by the one before. Any read or parse failure yields false, never
     /// an exception.
     /// </summary>
-    public static bool D(HKC.FKC format, Stream stream)
+    public static bool D(OfficeFormatHandler.FKC format, Stream stream)
     {
       try
       {
@@ -44,20 +44,20 @@ namespace A
         return false;
       }
     }
-    private static string GetExpectedApplicationName(HKC.FKC format)
+    private static string GetExpectedApplicationName(OfficeFormatHandler.FKC format)
     {
       // Unknown formats fall back to the Word name, so the comparison always has a string to look
       // for.
       string name = WordApplicationName;
       switch (format)
       {
-        case HKC.FKC.A:
+        case OfficeFormatHandler.FKC.A:
           name = WordApplicationName;
           break;
-        case HKC.FKC.B:
+        case OfficeFormatHandler.FKC.B:
           name = PowerPointApplicationName;
           break;
-        case HKC.FKC.C:
+        case OfficeFormatHandler.FKC.C:
           name = ExcelApplicationName;
           break;
       }
@@ -175,7 +175,7 @@ namespace A
       }
       return false;
     }
-    private static bool ApplicationNameMatches(HKC.FKC format, Stream stream, byte[] buffer, int offset)
+    private static bool ApplicationNameMatches(OfficeFormatHandler.FKC format, Stream stream, byte[] buffer, int offset)
     {
       // Skips the 4-byte type field to reach the string length. The comparison is a lowercase
       // substring test, so the stored name may carry extra text.

@@ -14,14 +14,14 @@ namespace A
 	/// <summary>
 	/// Excel format handler implementation
 	/// </summary>
-	internal class HNC : HKC
+	internal class HNC : OfficeFormatHandler
 	{
 		#region Constructor
 		/// <summary>
-		/// Each Excel document this handler creates comes from the HKC.GKC factory passed to the
+		/// Each Excel document this handler creates comes from the OfficeFormatHandler.GKC factory passed to the
 		/// base.
 		/// </summary>
-		internal HNC() : base( new HKC.GKC() )
+		internal HNC() : base( new OfficeFormatHandler.GKC() )
 		{
 		}// ImGearExcelFormatHandler()
 		#endregion Constructor

@@ -1,7 +1,7 @@
 using System;
 using System.IO;
 using System.IO.Packaging;
-using HKC;
+using OfficeFormatHandler;
 using ImageGear.Formats.Office;
 
 namespace A

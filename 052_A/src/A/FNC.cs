@@ -6,12 +6,12 @@ using System;
 namespace A
 {
   /// <summary>
-  /// Format handler for Excel workbooks, built on HKC.GKC instead of a concrete document.
+  /// Format handler for Excel workbooks, built on OfficeFormatHandler.GKC instead of a concrete document.
   /// </summary>
-  internal class FNC : HKC
+  internal class FNC : OfficeFormatHandler
   {
     internal FNC()
-      : base((IKC) new HKC.GKC())
+      : base((IKC) new OfficeFormatHandler.GKC())
     {
     }
 

@@ -101,17 +101,17 @@ namespace A
                                     new SchemaNode[0],
                                     YNC.B | YNC.C,
                                     LOC.B(10705),
-                                    HKC.FKC.A),
+                                    OfficeFormatHandler.FKC.A),
                                 new StreamNode(
                                     new SchemaNode[0],
                                     YNC.B | YNC.D,
                                     LOC.B(10705),
-                                    HKC.FKC.C),
+                                    OfficeFormatHandler.FKC.C),
                                 new StreamNode(
                                     new SchemaNode[0],
                                     YNC.B | YNC.E,
                                     LOC.B(10705),
-                                    HKC.FKC.B),
+                                    OfficeFormatHandler.FKC.B),
                             },
                             YNC.B,
                             LOC.B(10746),
@@ -122,17 +122,17 @@ namespace A
                             new SchemaNode[0],
                             YNC.B | YNC.C,
                             LOC.B(10705),
-                            HKC.FKC.A),
+                            OfficeFormatHandler.FKC.A),
                         new StreamNode(
                             new SchemaNode[0],
                             YNC.B | YNC.D,
                             LOC.B(10705),
-                            HKC.FKC.C),
+                            OfficeFormatHandler.FKC.C),
                         new StreamNode(
                             new SchemaNode[0],
                             YNC.B | YNC.E,
                             LOC.B(10705),
-                            HKC.FKC.B),
+                            OfficeFormatHandler.FKC.B),
                     },
                     YNC.B,
                     LOC.B(10850),
@@ -362,9 +362,9 @@ namespace A
         /// </summary>
         private class StreamNode : SchemaNode
         {
-            private readonly HKC.FKC streamId;
+            private readonly OfficeFormatHandler.FKC streamId;
 
-            public StreamNode(SchemaNode[] children, YNC res, string description, HKC.FKC streamId)
+            public StreamNode(SchemaNode[] children, YNC res, string description, OfficeFormatHandler.FKC streamId)
                 : base(children, res, description)
             {
                 this.streamId = streamId;

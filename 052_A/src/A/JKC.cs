@@ -22,8 +22,8 @@ namespace A
         innerStream = value;
       }
     }
-    private HKC.FKC expectedFormat;
-    protected HKC.FKC ExpectedFormat
+    private OfficeFormatHandler.FKC expectedFormat;
+    protected OfficeFormatHandler.FKC ExpectedFormat
     {
       get
       {
@@ -36,7 +36,7 @@ namespace A
     }
     protected abstract bool Z();
     protected abstract bool AB();
-    public JKC(HKC.FKC A, System.IO.Stream B)
+    public JKC(OfficeFormatHandler.FKC A, System.IO.Stream B)
     {
       ExpectedFormat = A;
       Stream = B;
@@ -45,7 +45,7 @@ namespace A
       Stream.Seek(0L, System.IO.SeekOrigin.Begin);
     }
     private static readonly byte[] ZipSignature = new byte[] { 80, 75, 3, 4 };
-    public bool BB(HKC A)
+    public bool BB(OfficeFormatHandler A)
     {
       try
       {

@@ -8,7 +8,7 @@ namespace A
   /// <summary>
   /// Format handler for Word documents, backed by ImGearWordDocument.
   /// </summary>
-  internal class UMC : HKC
+  internal class UMC : OfficeFormatHandler
   {
     internal UMC()
       : base((IKC) new ImGearWordDocument())

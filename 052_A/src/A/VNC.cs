@@ -2,7 +2,7 @@ using System;
 using System.IO;
 using System.IO.Packaging;
 using System.Linq;
-using static A.HKC;
+using static A.OfficeFormatHandler;
 using ImageGear.Formats.Office;
 
 namespace A

@@ -14,7 +14,7 @@ namespace A
     /// Format handler for PowerPoint files. Pages are produced by converting one slide to a
     /// temporary PDF and wrapping the loaded PDF page; raster loading is not offered.
     /// </summary>
-    internal class WKC : HKC
+    internal class WKC : OfficeFormatHandler
     {
         internal WKC()
             : base(new GKC())

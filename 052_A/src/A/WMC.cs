@@ -15,7 +15,7 @@ namespace A
 	/// <summary>
 	/// Word format handler implementation
 	/// </summary>
-	internal class WMC : HKC
+	internal class WMC : OfficeFormatHandler
 	{
 		#region Constructor
 		/// <summary>

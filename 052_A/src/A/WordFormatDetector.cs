@@ -26,7 +26,7 @@ namespace A
         private const string documentContentTypeTemplateEnabled = "application/vnd.ms-word.template.macroEnabledTemplate.main+xml";
 
         public WordFormatDetector(System.IO.Stream streamInIsText)
-            : base(HKC.market.doc, streamInIsText)
+            : base(OfficeFormatHandler.market.doc, streamInIsText)
         {
         }
 

@@ -13,7 +13,7 @@ namespace A
   /// Base for document formats that load through native helpers. Saving is refused and counting
   /// pages is supported.
   /// </summary>
-  internal abstract class HKC : HY
+  internal abstract class OfficeFormatHandler : HY
   {
     private readonly IKC implementation;
     public IKC WPB
@@ -29,7 +29,7 @@ namespace A
       B = 1,
       C = 2
     }
-    internal HKC(IKC A)
+    internal OfficeFormatHandler(IKC A)
     {
       implementation = A;
     }
