@@ -24,7 +24,7 @@ namespace A
     /// step using the offset found by the one before. Any read or parse failure yields false, never
     /// an exception.
     /// </summary>
-    public static bool D(OfficeFormatHandler.FKC format, Stream stream)
+    public static bool D(OfficeFormatHandler.OfficeDocumentKind format, Stream stream)
     {
       try
       {
@@ -44,20 +44,20 @@ namespace A
         return false;
       }
     }
-    private static string GetExpectedApplicationName(OfficeFormatHandler.FKC format)
+    private static string GetExpectedApplicationName(OfficeFormatHandler.OfficeDocumentKind format)
     {
       // Unknown formats fall back to the Word name, so the comparison always has a string to look
       // for.
       string name = WordApplicationName;
       switch (format)
       {
-        case OfficeFormatHandler.FKC.A:
+        case OfficeFormatHandler.OfficeDocumentKind.A:
           name = WordApplicationName;
           break;
-        case OfficeFormatHandler.FKC.B:
+        case OfficeFormatHandler.OfficeDocumentKind.B:
           name = PowerPointApplicationName;
           break;
-        case OfficeFormatHandler.FKC.C:
+        case OfficeFormatHandler.OfficeDocumentKind.C:
           name = ExcelApplicationName;
           break;
       }
@@ -175,7 +175,7 @@ namespace A
       }
       return false;
     }
-    private static bool ApplicationNameMatches(OfficeFormatHandler.FKC format, Stream stream, byte[] buffer, int offset)
+    private static bool ApplicationNameMatches(OfficeFormatHandler.OfficeDocumentKind format, Stream stream, byte[] buffer, int offset)
     {
       // Skips the 4-byte type field to reach the string length. The comparison is a lowercase
       // substring test, so the stored name may carry extra text.

@@ -125,7 +125,7 @@ namespace A
     /// Tests the compound file signature first, then the cheapest checks, then the property-set
     /// walk. Any exception counts as no match.
     /// </summary>
-    public static bool L(OfficeFormatHandler.FKC format, Stream stream)
+    public static bool L(OfficeFormatHandler.OfficeDocumentKind format, Stream stream)
     {
       try
       {
@@ -155,25 +155,25 @@ namespace A
       int read = stream.Read(header, 0, 8);
       return MatchesPattern(CompoundFileSignature, header);
     }
-    private static int[][] GetSignatures(OfficeFormatHandler.FKC format)
+    private static int[][] GetSignatures(OfficeFormatHandler.OfficeDocumentKind format)
     {
       // Unknown formats fall back to the Word signatures.
       int[][] signatures = WordSignatures;
       switch (format)
       {
-        case OfficeFormatHandler.FKC.A:
+        case OfficeFormatHandler.OfficeDocumentKind.A:
           signatures = WordSignatures;
           break;
-        case OfficeFormatHandler.FKC.B:
+        case OfficeFormatHandler.OfficeDocumentKind.B:
           signatures = PowerPointSignatures;
           break;
-        case OfficeFormatHandler.FKC.C:
+        case OfficeFormatHandler.OfficeDocumentKind.C:
           signatures = ExcelSignatures;
           break;
       }
       return signatures;
     }
-    private static bool MatchesRootClassId(OfficeFormatHandler.FKC format, Stream stream)
+    private static bool MatchesRootClassId(OfficeFormatHandler.OfficeDocumentKind format, Stream stream)
     {
       // The position is restored in finally, so the later checks in L start from a known state.
       long originalPosition = stream.Position;
@@ -208,7 +208,7 @@ namespace A
         classId.Data5 = reader.ReadBytes(8);
         switch (format)
         {
-          case OfficeFormatHandler.FKC.A:
+          case OfficeFormatHandler.OfficeDocumentKind.A:
             if (classId.E(Word8ClassId))
             {
               return true;
@@ -218,7 +218,7 @@ namespace A
               return true;
             }
             break;
-          case OfficeFormatHandler.FKC.C:
+          case OfficeFormatHandler.OfficeDocumentKind.C:
             if (classId.E(Excel8ClassId))
             {
               return true;
@@ -228,7 +228,7 @@ namespace A
               return true;
             }
             break;
-          case OfficeFormatHandler.FKC.B:
+          case OfficeFormatHandler.OfficeDocumentKind.B:
             if (classId.E(PowerPointClassId1))
             {
               return true;
@@ -250,7 +250,7 @@ namespace A
         long restoredPosition = stream.Seek(originalPosition, SeekOrigin.Begin);
       }
     }
-    private static bool MatchesSignatures(OfficeFormatHandler.FKC format, Stream stream)
+    private static bool MatchesSignatures(OfficeFormatHandler.OfficeDocumentKind format, Stream stream)
     {
       int[][] signatures = GetSignatures(format);
       for (int index = 0; index < signatures.Length; index++)

@@ -89,13 +89,13 @@ namespace A
 					{
 						new DOC.SignatureSearchNode(new DOC.FormatNode[0], DOC.WNC.B | DOC.WNC.E | DOC.WNC.F, JOC.B(10495), System.Text.Encoding.Unicode.GetBytes(JOC.B(10322)), 0)
 					}, DOC.WNC.B | DOC.WNC.E, JOC.B(10542), System.Text.Encoding.Unicode.GetBytes(JOC.B(10567)), 550),
-					new DOC.FormatReaderNode(new DOC.FormatNode[0], DOC.WNC.B | DOC.WNC.C, JOC.B(10606), FKC.A),
-					new DOC.FormatReaderNode(new DOC.FormatNode[0], DOC.WNC.B | DOC.WNC.D, JOC.B(10606), FKC.C),
-					new DOC.FormatReaderNode(new DOC.FormatNode[0], DOC.WNC.B | DOC.WNC.E, JOC.B(10606), FKC.B)
+					new DOC.FormatReaderNode(new DOC.FormatNode[0], DOC.WNC.B | DOC.WNC.C, JOC.B(10606), OfficeDocumentKind.A),
+					new DOC.FormatReaderNode(new DOC.FormatNode[0], DOC.WNC.B | DOC.WNC.D, JOC.B(10606), OfficeDocumentKind.C),
+					new DOC.FormatReaderNode(new DOC.FormatNode[0], DOC.WNC.B | DOC.WNC.E, JOC.B(10606), OfficeDocumentKind.B)
 				}, DOC.WNC.B, JOC.B(10647), System.Text.Encoding.Unicode.GetBytes(JOC.B(10730)), 512),
-				new DOC.FormatReaderNode(new DOC.FormatNode[0], DOC.WNC.B | DOC.WNC.C, JOC.B(10606), FKC.A),
-				new DOC.FormatReaderNode(new DOC.FormatNode[0], DOC.WNC.B | DOC.WNC.D, JOC.B(10606), FKC.C),
-				new DOC.FormatReaderNode(new DOC.FormatNode[0], DOC.WNC.B | DOC.WNC.E, JOC.B(10606), FKC.B)
+				new DOC.FormatReaderNode(new DOC.FormatNode[0], DOC.WNC.B | DOC.WNC.C, JOC.B(10606), OfficeDocumentKind.A),
+				new DOC.FormatReaderNode(new DOC.FormatNode[0], DOC.WNC.B | DOC.WNC.D, JOC.B(10606), OfficeDocumentKind.C),
+				new DOC.FormatReaderNode(new DOC.FormatNode[0], DOC.WNC.B | DOC.WNC.E, JOC.B(10606), OfficeDocumentKind.B)
 			}, DOC.WNC.B, JOC.B(10751), new byte[]
 			{
 				208,
@@ -172,7 +172,7 @@ namespace A
 
 		private class FormatReaderNode : DOC.FormatNode
 		{
-			public FormatReaderNode(DOC.FormatNode[] children, DOC.WNC flags, string name, FKC format) : base(children, flags, name)
+			public FormatReaderNode(DOC.FormatNode[] children, DOC.WNC flags, string name, OfficeDocumentKind format) : base(children, flags, name)
 			{
 				this.Format = format;
 			}
@@ -192,7 +192,7 @@ namespace A
 				return result;
 			}
 
-			private readonly FKC Format;
+			private readonly OfficeDocumentKind Format;
 		}
 
 		private class SignatureNode : DOC.FormatNode

@@ -25,7 +25,7 @@ namespace A
     private const string MacroTemplateContentType = "application/vnd.ms-word.template.macroEnabledTemplate.main+xml";
 
     public FMC(Stream stream)
-      : base(OfficeFormatHandler.FKC.A, stream)
+      : base(OfficeFormatHandler.OfficeDocumentKind.A, stream)
     {
     }
 

@@ -101,17 +101,17 @@ namespace A
                                     new SchemaNode[0],
                                     YNC.B | YNC.C,
                                     LOC.B(10705),
-                                    OfficeFormatHandler.FKC.A),
+                                    OfficeFormatHandler.OfficeDocumentKind.A),
                                 new StreamNode(
                                     new SchemaNode[0],
                                     YNC.B | YNC.D,
                                     LOC.B(10705),
-                                    OfficeFormatHandler.FKC.C),
+                                    OfficeFormatHandler.OfficeDocumentKind.C),
                                 new StreamNode(
                                     new SchemaNode[0],
                                     YNC.B | YNC.E,
                                     LOC.B(10705),
-                                    OfficeFormatHandler.FKC.B),
+                                    OfficeFormatHandler.OfficeDocumentKind.B),
                             },
                             YNC.B,
                             LOC.B(10746),
@@ -122,17 +122,17 @@ namespace A
                             new SchemaNode[0],
                             YNC.B | YNC.C,
                             LOC.B(10705),
-                            OfficeFormatHandler.FKC.A),
+                            OfficeFormatHandler.OfficeDocumentKind.A),
                         new StreamNode(
                             new SchemaNode[0],
                             YNC.B | YNC.D,
                             LOC.B(10705),
-                            OfficeFormatHandler.FKC.C),
+                            OfficeFormatHandler.OfficeDocumentKind.C),
                         new StreamNode(
                             new SchemaNode[0],
                             YNC.B | YNC.E,
                             LOC.B(10705),
-                            OfficeFormatHandler.FKC.B),
+                            OfficeFormatHandler.OfficeDocumentKind.B),
                     },
                     YNC.B,
                     LOC.B(10850),
@@ -362,9 +362,9 @@ namespace A
         /// </summary>
         private class StreamNode : SchemaNode
         {
-            private readonly OfficeFormatHandler.FKC streamId;
+            private readonly OfficeFormatHandler.OfficeDocumentKind streamId;
 
-            public StreamNode(SchemaNode[] children, YNC res, string description, OfficeFormatHandler.FKC streamId)
+            public StreamNode(SchemaNode[] children, YNC res, string description, OfficeFormatHandler.OfficeDocumentKind streamId)
                 : base(children, res, description)
             {
                 this.streamId = streamId;

@@ -1313,7 +1313,7 @@ namespace A
         /// Initializes the OOXML FileFormatFilterProperties class with the stream to examine.
         /// </summary>
         /// <param name="stream">The source stream containing the file to examine.</param>
-        public XNC(Stream stream) : base(OfficeFormatHandler.FKC.B, stream)
+        public XNC(Stream stream) : base(OfficeFormatHandler.OfficeDocumentKind.B, stream)
         {
         }
 

@@ -25,7 +25,7 @@ namespace A
     private static readonly string MacroTemplateContentType = JOC.B(9205);
 
     public GNC(Stream stream)
-      : base(OfficeFormatHandler.FKC.C, stream)
+      : base(OfficeFormatHandler.OfficeDocumentKind.C, stream)
     {
     }
 

@@ -21,7 +21,7 @@ namespace A
 		private static readonly string s_contentType3 = LOC.B( 9148 );
 		private static readonly string s_contentType4 = LOC.B( 9304 );
 
-		public INC( Stream stream ) : base( OfficeFormatHandler.FKC.C, stream )
+		public INC( Stream stream ) : base( OfficeFormatHandler.OfficeDocumentKind.C, stream )
 		{
 		} // Constructor
 

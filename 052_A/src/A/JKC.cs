@@ -22,8 +22,8 @@ namespace A
         innerStream = value;
       }
     }
-    private OfficeFormatHandler.FKC expectedFormat;
-    protected OfficeFormatHandler.FKC ExpectedFormat
+    private OfficeFormatHandler.OfficeDocumentKind expectedFormat;
+    protected OfficeFormatHandler.OfficeDocumentKind ExpectedFormat
     {
       get
       {
@@ -36,7 +36,7 @@ namespace A
     }
     protected abstract bool Z();
     protected abstract bool AB();
-    public JKC(OfficeFormatHandler.FKC A, System.IO.Stream B)
+    public JKC(OfficeFormatHandler.OfficeDocumentKind A, System.IO.Stream B)
     {
       ExpectedFormat = A;
       Stream = B;

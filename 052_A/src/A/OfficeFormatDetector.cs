@@ -88,9 +88,9 @@ namespace A
 				{
 					new OfficeFormatDetector.SearchSignatureNode(noChildren, powerPoint | encrypted, KOC.B(10495), Encoding.Unicode.GetBytes(KOC.B(10322)), 0)
 				}, powerPoint, KOC.B(10542), Encoding.Unicode.GetBytes(KOC.B(10567)), 550),
-				new OfficeFormatDetector.DocumentCheckNode(noChildren, word, KOC.B(10606), OfficeFormatHandler.FKC.A),
-				new OfficeFormatDetector.DocumentCheckNode(noChildren, excel, KOC.B(10606), OfficeFormatHandler.FKC.C),
-				new OfficeFormatDetector.DocumentCheckNode(noChildren, powerPoint, KOC.B(10606), OfficeFormatHandler.FKC.B)
+				new OfficeFormatDetector.DocumentCheckNode(noChildren, word, KOC.B(10606), OfficeFormatHandler.OfficeDocumentKind.A),
+				new OfficeFormatDetector.DocumentCheckNode(noChildren, excel, KOC.B(10606), OfficeFormatHandler.OfficeDocumentKind.C),
+				new OfficeFormatDetector.DocumentCheckNode(noChildren, powerPoint, KOC.B(10606), OfficeFormatHandler.OfficeDocumentKind.B)
 			}, office, KOC.B(10647), Encoding.Unicode.GetBytes(KOC.B(10730)), 512);
 
 			// The eight bytes are compared at offset 0; children run in order, and if none matches
@@ -98,9 +98,9 @@ namespace A
 			OfficeFormatDetector.FormatNode compoundFile = new OfficeFormatDetector.SignatureNode(new OfficeFormatDetector.FormatNode[]
 			{
 				compoundStreams,
-				new OfficeFormatDetector.DocumentCheckNode(noChildren, word, KOC.B(10606), OfficeFormatHandler.FKC.A),
-				new OfficeFormatDetector.DocumentCheckNode(noChildren, excel, KOC.B(10606), OfficeFormatHandler.FKC.C),
-				new OfficeFormatDetector.DocumentCheckNode(noChildren, powerPoint, KOC.B(10606), OfficeFormatHandler.FKC.B)
+				new OfficeFormatDetector.DocumentCheckNode(noChildren, word, KOC.B(10606), OfficeFormatHandler.OfficeDocumentKind.A),
+				new OfficeFormatDetector.DocumentCheckNode(noChildren, excel, KOC.B(10606), OfficeFormatHandler.OfficeDocumentKind.C),
+				new OfficeFormatDetector.DocumentCheckNode(noChildren, powerPoint, KOC.B(10606), OfficeFormatHandler.OfficeDocumentKind.B)
 			}, office, KOC.B(10751), new byte[] { 0xD0, 0xCF, 0x11, 0xE0, 0xA1, 0xB1, 0x1A, 0xE1 }, 0);
 
 			// Four-byte signature at offset 0; a package whose parts match no prefix still reports
@@ -179,7 +179,7 @@ namespace A
 
 		private class DocumentCheckNode : OfficeFormatDetector.FormatNode
 		{
-			public DocumentCheckNode(OfficeFormatDetector.FormatNode[] children, OfficeFormatDetector.OfficeFormat format, string name, OfficeFormatHandler.FKC documentType) : base(children, format, name)
+			public DocumentCheckNode(OfficeFormatDetector.FormatNode[] children, OfficeFormatDetector.OfficeFormat format, string name, OfficeFormatHandler.OfficeDocumentKind documentType) : base(children, format, name)
 			{
 				this.DocumentType = documentType;
 			}
@@ -197,7 +197,7 @@ namespace A
 				return result;
 			}
 
-			private readonly OfficeFormatHandler.FKC DocumentType;
+			private readonly OfficeFormatHandler.OfficeDocumentKind DocumentType;
 		}
 
 		private class SignatureNode : OfficeFormatDetector.FormatNode

@@ -23,7 +23,7 @@ namespace A
         return implementation;
       }
     }
-    internal enum FKC
+    internal enum OfficeDocumentKind
     {
       A = 0,
       B = 1,

@@ -9,7 +9,7 @@ namespace A
 {
 	internal class VNC : JKC
 	{
-		public VNC(Stream stream) : base(FKC.B, stream)
+		public VNC(Stream stream) : base(OfficeDocumentKind.B, stream)
 		{
 		}
 
