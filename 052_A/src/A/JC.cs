@@ -7,7 +7,7 @@ using ImageGear.Processing;
 
 namespace A
 {
-    internal class HLC : WMC
+    internal class HLC : WordFormatHandler
     {
         internal HLC()
             : base(new ImageGear.Formats.Office.ImGearWordDocument())

@@ -267,7 +267,7 @@ namespace ImageGear.Formats.Office
     public static IImGearFormat CreateWordFormat()
     {
       Initialize();
-      global::A.WMC format = new global::A.WMC(new ImGearWordDocument());
+      global::A.WordFormatHandler format = new global::A.WordFormatHandler(new ImGearWordDocument());
       format.IQ(true);
       return format;
     }

@@ -15,17 +15,17 @@ namespace A
 	/// <summary>
 	/// Word format handler implementation
 	/// </summary>
-	internal class WMC : OfficeFormatHandler
+	internal class WordFormatHandler : OfficeFormatHandler
 	{
 		#region Constructor
 		/// <summary>
 		/// With no factory given, a new ImGearWordDocument serves as the factory.
 		/// </summary>
-		internal WMC() : base( new ImGearWordDocument() )
+		internal WordFormatHandler() : base( new ImGearWordDocument() )
 		{
 		}// ImGearWordFormatHandler()
 
-		internal WMC( IKC documentFactory ) : base( documentFactory )
+		internal WordFormatHandler( IKC documentFactory ) : base( documentFactory )
 		{
 		} // Constructor
 		#endregion Constructor
@@ -38,7 +38,7 @@ namespace A
 		/// <returns>An instance of BY class</returns>
 		public override BY PP()
 		{			
-			return new WMC.WordPageOverrides();
+			return new WordFormatHandler.WordPageOverrides();
 		}// CreatePageOverrides()
 
 
@@ -172,6 +172,6 @@ namespace A
 			{
 			}
 		} // class WordPageOverrides
-	} // class WMC
+	} // class WordFormatHandler
 
 } // namespace A
