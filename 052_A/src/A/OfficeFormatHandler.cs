@@ -288,7 +288,7 @@ namespace ImageGear.Formats.Office
     public static IImGearFormat CreatePowerPointFormat()
     {
       Initialize();
-      global::A.WKC format = new global::A.WKC();
+      global::A.PowerPointFormatHandler format = new global::A.PowerPointFormatHandler();
       format.IQ(true);
       return format;
     }

@@ -74,7 +74,7 @@ namespace ImageGear.Formats.Office
 
         OC_LIM_IS_FULL,
         /// <summary>
-        /// The name the Word document gives code 13 (same value): the PowerPoint document and WKC
+        /// The name the Word document gives code 13 (same value): the PowerPoint document and PowerPointFormatHandler
         /// handle a native 13 at the same places, with the same message.
         /// </summary>
         OC_INVALID_KEY = OC_LIM_IS_FULL,

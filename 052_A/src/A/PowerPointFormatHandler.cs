@@ -14,9 +14,9 @@ namespace A
     /// Format handler for PowerPoint files. Pages are produced by converting one slide to a
     /// temporary PDF and wrapping the loaded PDF page; raster loading is not offered.
     /// </summary>
-    internal class WKC : OfficeFormatHandler
+    internal class PowerPointFormatHandler : OfficeFormatHandler
     {
-        internal WKC()
+        internal PowerPointFormatHandler()
             : base(new GKC())
         {
         }
