@@ -274,7 +274,7 @@ namespace ImageGear.Formats.Office
     public static IImGearFormat CreateRTFFormat()
     {
       Initialize();
-      global::A.HLC format = new global::A.HLC();
+      global::A.RtfFormatHandler format = new global::A.RtfFormatHandler();
       format.IQ(true);
       return format;
     }

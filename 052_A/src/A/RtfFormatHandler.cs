@@ -7,9 +7,9 @@ using ImageGear.Processing;
 
 namespace A
 {
-    internal class HLC : WordFormatHandler
+    internal class RtfFormatHandler : WordFormatHandler
     {
-        internal HLC()
+        internal RtfFormatHandler()
             : base(new ImageGear.Formats.Office.ImGearWordDocument())
         {
         }
