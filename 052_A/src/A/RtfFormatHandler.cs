@@ -15,7 +15,7 @@ namespace A
         }
 
         /// <summary>
-        /// Reports a stream as Word input when it starts with an RTF signature, using ILC's check.
+        /// Reports a stream as Word input when it starts with an RTF signature, using RtfSignatureDetector's check.
         /// A null stream returns false.
         /// </summary>
         public override bool JP(VDB A)
@@ -24,7 +24,7 @@ namespace A
             {
                 return false;
             }
-            ILC ex = new ILC();
+            RtfSignatureDetector ex = new RtfSignatureDetector();
             return ex.C(A);
         }
 
@@ -38,7 +38,7 @@ namespace A
         }
     }
 
-    internal class ILC
+    internal class RtfSignatureDetector
     {
 
         /// <summary>
@@ -48,7 +48,7 @@ namespace A
 
         private byte[] header = new byte[8];
 
-        public ILC()
+        public RtfSignatureDetector()
         {
         }
 
