@@ -11,7 +11,7 @@ namespace A
   /// <summary>
   /// Recognises Word documents: XML-based ones through AB, and OPC packages through Z.
   /// </summary>
-  internal class FMC : JKC
+  internal class FMC : OfficeStreamDetector
   {
     private const string ProgId = "progid=\"Word.Document\"";
     private const string RootElement = "w:wordDocument";

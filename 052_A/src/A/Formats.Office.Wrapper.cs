@@ -1287,7 +1287,7 @@ namespace A
     /// This class is like a topological mirror class, that can be used to determine if the IGear file is actually OOXML file.
     /// This class is just like intrinsic OOXMLFormatFilterProperties, but we need it here since we don't have access to intrinsic one.
     /// </summary>
-    internal class XNC : JKC
+    internal class XNC : OfficeStreamDetector
     {
         private static readonly string OfficeDocumentRelationshipType;
         private static readonly string OfficeContentType1;

@@ -11,7 +11,7 @@ namespace A
   /// <summary>
   /// Recognises Excel workbooks; it has the same shape as FMC but with spreadsheet content types.
   /// </summary>
-  internal class GNC : JKC
+  internal class GNC : OfficeStreamDetector
   {
     private const string ProgId = "progid=\"Excel.Sheet\"";
     private const string RootElement = "Workbook";

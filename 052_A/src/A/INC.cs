@@ -9,7 +9,7 @@ namespace A
 	/// <summary>
 	/// Detects Excel documents in a stream
 	/// </summary>
-	internal class INC : JKC
+	internal class INC : OfficeStreamDetector
 	{
 		/// <summary>
 		/// Relationship type used to find the package's main part; only the first matching

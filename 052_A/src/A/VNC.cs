@@ -7,7 +7,7 @@ using ImageGear.Formats.Office;
 
 namespace A
 {
-	internal class VNC : JKC
+	internal class VNC : OfficeStreamDetector
 	{
 		public VNC(Stream stream) : base(OfficeDocumentKind.B, stream)
 		{

@@ -9,7 +9,7 @@ namespace A
     /// Detects Word documents either as Word 2003 XML or as zipped Word packages whose main part
     /// has a Word content type.
     /// </summary>
-    internal class WordFormatDetector : JKC
+    internal class WordFormatDetector : OfficeStreamDetector
     {
 
         private const string progid = "progid=\"Word.Document\"";

@@ -8,7 +8,7 @@ namespace A
   /// <summary>
   /// Sniffs a stream as zipped, XML or legacy binary for an expected format.
   /// </summary>
-  internal abstract class JKC
+  internal abstract class OfficeStreamDetector
   {
     private System.IO.Stream innerStream;
     protected System.IO.Stream Stream
@@ -36,7 +36,7 @@ namespace A
     }
     protected abstract bool Z();
     protected abstract bool AB();
-    public JKC(OfficeFormatHandler.OfficeDocumentKind A, System.IO.Stream B)
+    public OfficeStreamDetector(OfficeFormatHandler.OfficeDocumentKind A, System.IO.Stream B)
     {
       ExpectedFormat = A;
       Stream = B;
