@@ -178,14 +178,14 @@ namespace A
 			}
 
 			/// <summary>
-			/// Ignores its children and the buffers; it rewinds the stream because DKC.L is handed
+			/// Ignores its children and the buffers; it rewinds the stream because CompoundFileDetector.L is handed
 			/// the whole stream.
 			/// </summary>
 			public override DOC.WNC Detect(byte[] head, byte[] tail, Stream stream)
 			{
 				DOC.WNC result = DOC.WNC.A;
 				stream.Position = 0L;
-				if (DKC.L(this.Format, stream))
+				if (CompoundFileDetector.L(this.Format, stream))
 				{
 					result = this.Flags;
 				}

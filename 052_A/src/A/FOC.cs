@@ -357,7 +357,7 @@ namespace A
         }
 
         /// <summary>
-        /// Leaf node that ignores both byte buffers and asks DKC.L about the whole stream. Its
+        /// Leaf node that ignores both byte buffers and asks CompoundFileDetector.L about the whole stream. Its
         /// children are never consulted.
         /// </summary>
         private class StreamNode : SchemaNode
@@ -375,7 +375,7 @@ namespace A
                 YNC identified = YNC.A;
                 // Rewinds first, because earlier nodes may have read or seeked the stream.
                 stream.Position = 0L;
-                if (DKC.L(streamId, stream))
+                if (CompoundFileDetector.L(streamId, stream))
                 {
                     identified = result;
                 }

@@ -190,7 +190,7 @@ namespace A
 				// it anywhere.
 				OfficeFormatDetector.OfficeFormat result = OfficeFormatDetector.OfficeFormat.None;
 				stream.Position = 0L;
-				if (DKC.L(this.DocumentType, stream))
+				if (CompoundFileDetector.L(this.DocumentType, stream))
 				{
 					result = this.Format;
 				}

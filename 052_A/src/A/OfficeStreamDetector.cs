@@ -65,7 +65,7 @@ namespace A
         }
         else
         {
-          result = DKC.L(ExpectedFormat, Stream);
+          result = CompoundFileDetector.L(ExpectedFormat, Stream);
         }
         return result;
       }

@@ -8,9 +8,9 @@ namespace A
   /// Detects legacy binary documents by container signature, root class identifier, format
   /// signatures, and finally the application name.
   /// </summary>
-  internal class DKC
+  internal class CompoundFileDetector
   {
-    public DKC()
+    public CompoundFileDetector()
     {
     }
 
@@ -72,7 +72,7 @@ namespace A
       /// Compares Data5 only up to this instance's length, so it must not be longer than the
       /// other's.
       /// </summary>
-      public bool E(DKC.CKC other)
+      public bool E(CompoundFileDetector.CKC other)
       {
         if ((this.Data1 == other.Data1) && (this.Data2 == other.Data2) && (this.Data3 == other.Data3))
         {
@@ -201,7 +201,7 @@ namespace A
           return false;
         }
         position = stream.Seek(13L, SeekOrigin.Current);
-        DKC.CKC classId = default(DKC.CKC);
+        CompoundFileDetector.CKC classId = default(CompoundFileDetector.CKC);
         classId.Data1 = reader.ReadUInt32();
         classId.Data2 = reader.ReadUInt16();
         classId.Data3 = reader.ReadUInt16();
