@@ -17,7 +17,7 @@ namespace A
     /// <summary>
     /// Holds a class identifier as its four parts. Data5 is the trailing 8 bytes.
     /// </summary>
-    internal struct CKC
+    internal struct ClassId
     {
       private uint data1;
       public uint Data1
@@ -72,7 +72,7 @@ namespace A
       /// Compares Data5 only up to this instance's length, so it must not be longer than the
       /// other's.
       /// </summary>
-      public bool E(CompoundFileDetector.CKC other)
+      public bool E(CompoundFileDetector.ClassId other)
       {
         if ((this.Data1 == other.Data1) && (this.Data2 == other.Data2) && (this.Data3 == other.Data3))
         {
@@ -92,13 +92,13 @@ namespace A
         return false;
       }
     }
-    private static readonly CKC WordClassId = new CKC { Data1 = 0x20900, Data2 = 0x0, Data3 = 0x0, Data5 = new byte[] { 0xc0, 0x0, 0x0, 0x0, 0x0, 0x0, 0x0, 0x46 } };
-    private static readonly CKC Word8ClassId = new CKC { Data1 = 0x20906, Data2 = 0x0, Data3 = 0x0, Data5 = new byte[] { 0xc0, 0x0, 0x0, 0x0, 0x0, 0x0, 0x0, 0x46 } };
-    private static readonly CKC ExcelClassId = new CKC { Data1 = 0x20810, Data2 = 0x0, Data3 = 0x0, Data5 = new byte[] { 0xc0, 0x0, 0x0, 0x0, 0x0, 0x0, 0x0, 0x46 } };
-    private static readonly CKC Excel8ClassId = new CKC { Data1 = 0x20820, Data2 = 0x0, Data3 = 0x0, Data5 = new byte[] { 0xc0, 0x0, 0x0, 0x0, 0x0, 0x0, 0x0, 0x46 } };
-    private static readonly CKC PowerPointClassId3 = new CKC { Data1 = 0xea7bae70, Data2 = 0xfb3b, Data3 = 0x11cd, Data5 = new byte[] { 0xa9, 0x3, 0x0, 0xaa, 0x0, 0x51, 0xe, 0xa3 } };
-    private static readonly CKC PowerPointClassId2 = new CKC { Data1 = 0x64818d10, Data2 = 0x4f9b, Data3 = 0x11cf, Data5 = new byte[] { 0x86, 0xea, 0x0, 0xaa, 0x0, 0xb9, 0x29, 0xe8 } };
-    private static readonly CKC PowerPointClassId1 = new CKC { Data1 = 0x44851, Data2 = 0x0, Data3 = 0x0, Data5 = new byte[] { 0xc0, 0x0, 0x0, 0x0, 0x0, 0x0, 0x0, 0x46 } };
+    private static readonly ClassId WordClassId = new ClassId { Data1 = 0x20900, Data2 = 0x0, Data3 = 0x0, Data5 = new byte[] { 0xc0, 0x0, 0x0, 0x0, 0x0, 0x0, 0x0, 0x46 } };
+    private static readonly ClassId Word8ClassId = new ClassId { Data1 = 0x20906, Data2 = 0x0, Data3 = 0x0, Data5 = new byte[] { 0xc0, 0x0, 0x0, 0x0, 0x0, 0x0, 0x0, 0x46 } };
+    private static readonly ClassId ExcelClassId = new ClassId { Data1 = 0x20810, Data2 = 0x0, Data3 = 0x0, Data5 = new byte[] { 0xc0, 0x0, 0x0, 0x0, 0x0, 0x0, 0x0, 0x46 } };
+    private static readonly ClassId Excel8ClassId = new ClassId { Data1 = 0x20820, Data2 = 0x0, Data3 = 0x0, Data5 = new byte[] { 0xc0, 0x0, 0x0, 0x0, 0x0, 0x0, 0x0, 0x46 } };
+    private static readonly ClassId PowerPointClassId3 = new ClassId { Data1 = 0xea7bae70, Data2 = 0xfb3b, Data3 = 0x11cd, Data5 = new byte[] { 0xa9, 0x3, 0x0, 0xaa, 0x0, 0x51, 0xe, 0xa3 } };
+    private static readonly ClassId PowerPointClassId2 = new ClassId { Data1 = 0x64818d10, Data2 = 0x4f9b, Data3 = 0x11cf, Data5 = new byte[] { 0x86, 0xea, 0x0, 0xaa, 0x0, 0xb9, 0x29, 0xe8 } };
+    private static readonly ClassId PowerPointClassId1 = new ClassId { Data1 = 0x44851, Data2 = 0x0, Data3 = 0x0, Data5 = new byte[] { 0xc0, 0x0, 0x0, 0x0, 0x0, 0x0, 0x0, 0x46 } };
     private static readonly int[] CompoundFileSignature = new int[] { 0xd0, 0xcf, 0x11, 0xe0, 0xa1, 0xb1, 0x1a, 0xe1 };
     private static readonly int[][] WordSignatures = new int[][]
     {
@@ -201,7 +201,7 @@ namespace A
           return false;
         }
         position = stream.Seek(13L, SeekOrigin.Current);
-        CompoundFileDetector.CKC classId = default(CompoundFileDetector.CKC);
+        CompoundFileDetector.ClassId classId = default(CompoundFileDetector.ClassId);
         classId.Data1 = reader.ReadUInt32();
         classId.Data2 = reader.ReadUInt16();
         classId.Data3 = reader.ReadUInt16();
