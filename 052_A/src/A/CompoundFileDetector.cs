@@ -141,7 +141,7 @@ namespace A
         {
           return true;
         }
-        return BKC.D(format, stream);
+        return ApplicationNameDetector.D(format, stream);
       }
       catch (Exception)
       {

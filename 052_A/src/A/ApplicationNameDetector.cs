@@ -10,9 +10,9 @@ namespace A
   /// Recognises a legacy binary document by the application name stored in its property set stream,
   /// used when class identifiers and signatures give no answer.
   /// </summary>
-  internal class BKC
+  internal class ApplicationNameDetector
   {
-    public BKC()
+    public ApplicationNameDetector()
     {
     }
 
