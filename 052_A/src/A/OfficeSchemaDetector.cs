@@ -6,7 +6,7 @@ using ImageGear.Core;
 
 namespace A
 {
-    internal static class FOC
+    internal static class OfficeSchemaDetector
     {
         /// <summary>
         /// Smallest stream length, and smallest first read, that D will try to classify. Anything
