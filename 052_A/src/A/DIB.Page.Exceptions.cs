@@ -47,7 +47,7 @@ namespace A
 		public override bool JP( VDB source )
 		{
 			// A null source is reported as "not Excel" instead of being passed to the detector.
-			return ( source != null ) ? OfficeSchemaDetector.E( source, OfficeSchemaDetector.YNC.D ) : false;
+			return ( source != null ) ? OfficeSchemaDetector.E( source, OfficeSchemaDetector.DetectedFormats.D ) : false;
 		} // CanLoadFormat()
 
 

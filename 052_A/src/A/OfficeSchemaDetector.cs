@@ -50,7 +50,7 @@ namespace A
                             {
                                 new SignatureSearchNode(
                                     new SchemaNode[0],
-                                    YNC.B | YNC.F,
+                                    DetectedFormats.B | DetectedFormats.F,
                                     LOC.B(10310),
                                     System.Text.Encoding.Unicode.GetBytes(LOC.B(10353)),
                                     OffsetLimit),
@@ -59,12 +59,12 @@ namespace A
                                     {
                                         new SignatureSearchNode(
                                             new SchemaNode[0],
-                                            YNC.B | YNC.C | YNC.F,
+                                            DetectedFormats.B | DetectedFormats.C | DetectedFormats.F,
                                             LOC.B(10386),
                                             System.Text.Encoding.Unicode.GetBytes(LOC.B(10421)),
                                             0),
                                     },
-                                    YNC.B | YNC.C,
+                                    DetectedFormats.B | DetectedFormats.C,
                                     LOC.B(10504),
                                     System.Text.Encoding.Unicode.GetBytes(LOC.B(10517)),
                                     OffsetLimit),
@@ -73,12 +73,12 @@ namespace A
                                     {
                                         new SignatureSearchNode(
                                             new SchemaNode[0],
-                                            YNC.B | YNC.D | YNC.F,
+                                            DetectedFormats.B | DetectedFormats.D | DetectedFormats.F,
                                             LOC.B(10542),
                                             System.Text.Encoding.Unicode.GetBytes(LOC.B(10421)),
                                             0),
                                     },
-                                    YNC.B | YNC.D,
+                                    DetectedFormats.B | DetectedFormats.D,
                                     LOC.B(10579),
                                     System.Text.Encoding.Unicode.GetBytes(LOC.B(8757)),
                                     OffsetLimit),
@@ -87,54 +87,54 @@ namespace A
                                     {
                                         new SignatureSearchNode(
                                             new SchemaNode[0],
-                                            YNC.B | YNC.E | YNC.F,
+                                            DetectedFormats.B | DetectedFormats.E | DetectedFormats.F,
                                             LOC.B(10594),
                                             System.Text.Encoding.Unicode.GetBytes(LOC.B(10421)),
                                             0),
                                     },
-                                    YNC.B | YNC.E,
+                                    DetectedFormats.B | DetectedFormats.E,
                                     LOC.B(10641),
                                     System.Text.Encoding.Unicode.GetBytes(LOC.B(10666)),
                                     OffsetLimit),
                                 // Streams identifiers.
                                 new StreamNode(
                                     new SchemaNode[0],
-                                    YNC.B | YNC.C,
+                                    DetectedFormats.B | DetectedFormats.C,
                                     LOC.B(10705),
                                     OfficeFormatHandler.OfficeDocumentKind.A),
                                 new StreamNode(
                                     new SchemaNode[0],
-                                    YNC.B | YNC.D,
+                                    DetectedFormats.B | DetectedFormats.D,
                                     LOC.B(10705),
                                     OfficeFormatHandler.OfficeDocumentKind.C),
                                 new StreamNode(
                                     new SchemaNode[0],
-                                    YNC.B | YNC.E,
+                                    DetectedFormats.B | DetectedFormats.E,
                                     LOC.B(10705),
                                     OfficeFormatHandler.OfficeDocumentKind.B),
                             },
-                            YNC.B,
+                            DetectedFormats.B,
                             LOC.B(10746),
                             System.Text.Encoding.Unicode.GetBytes(LOC.B(10829)),
                             512),
                         // Streams identifiers.
                         new StreamNode(
                             new SchemaNode[0],
-                            YNC.B | YNC.C,
+                            DetectedFormats.B | DetectedFormats.C,
                             LOC.B(10705),
                             OfficeFormatHandler.OfficeDocumentKind.A),
                         new StreamNode(
                             new SchemaNode[0],
-                            YNC.B | YNC.D,
+                            DetectedFormats.B | DetectedFormats.D,
                             LOC.B(10705),
                             OfficeFormatHandler.OfficeDocumentKind.C),
                         new StreamNode(
                             new SchemaNode[0],
-                            YNC.B | YNC.E,
+                            DetectedFormats.B | DetectedFormats.E,
                             LOC.B(10705),
                             OfficeFormatHandler.OfficeDocumentKind.B),
                     },
-                    YNC.B,
+                    DetectedFormats.B,
                     LOC.B(10850),
                     new byte[]
                     {
@@ -149,38 +149,38 @@ namespace A
                         // Word
                         new ContentTypeNode(
                             new SchemaNode[0],
-                            YNC.B | YNC.C,
+                            DetectedFormats.B | DetectedFormats.C,
                             LOC.B(10935),
                             LOC.B(10952)),
                         // Excel
                         new ContentTypeNode(
                             new SchemaNode[0],
-                            YNC.B | YNC.D,
+                            DetectedFormats.B | DetectedFormats.D,
                             LOC.B(11106),
                             LOC.B(11125)),
                         // PowerPoint
                         new ContentTypeNode(
                             new SchemaNode[0],
-                            YNC.B | YNC.E,
+                            DetectedFormats.B | DetectedFormats.E,
                             LOC.B(11267),
                             LOC.B(11296)),
                         new RelationshipNode(
                             new SchemaNode[0],
-                            YNC.B | YNC.C,
+                            DetectedFormats.B | DetectedFormats.C,
                             LOC.B(10935),
                             LOC.B(11454)),
                         new RelationshipNode(
                             new SchemaNode[0],
-                            YNC.B | YNC.D,
+                            DetectedFormats.B | DetectedFormats.D,
                             LOC.B(11106),
                             LOC.B(11479)),
                         new RelationshipNode(
                             new SchemaNode[0],
-                            YNC.B | YNC.E,
+                            DetectedFormats.B | DetectedFormats.E,
                             LOC.B(11267),
                             LOC.B(11504)),
                     },
-                    YNC.B,
+                    DetectedFormats.B,
                     LOC.B(11537),
                     new byte[]
                     {
@@ -195,31 +195,31 @@ namespace A
                         // OpenText
                         new SignatureSearchNode(
                             new SchemaNode[0],
-                            YNC.B | YNC.C,
+                            DetectedFormats.B | DetectedFormats.C,
                             LOC.B(11572),
                             System.Text.Encoding.UTF8.GetBytes(LOC.B(11589)),
                             OdSchemaLimit),
                         // OpenSpreadsheet
                         new SignatureSearchNode(
                             new SchemaNode[0],
-                            YNC.B | YNC.D,
+                            DetectedFormats.B | DetectedFormats.D,
                             LOC.B(11614),
                             System.Text.Encoding.UTF8.GetBytes(LOC.B(8757)),
                             OdSchemaLimit),
                         // OpenPresentation
                         new SignatureSearchNode(
                             new SchemaNode[0],
-                            YNC.B | YNC.E,
+                            DetectedFormats.B | DetectedFormats.E,
                             LOC.B(11633),
                             System.Text.Encoding.UTF8.GetBytes(LOC.B(11662)),
                             OdSchemaLimit),
                     },
-                    YNC.A,
+                    DetectedFormats.A,
                     LOC.B(11677),
                     System.Text.Encoding.UTF8.GetBytes(LOC.B(787)),
                     0),
             },
-            YNC.A,
+            DetectedFormats.A,
             LOC.B(11684));
 
         /// <summary>
@@ -228,7 +228,7 @@ namespace A
         /// changes its outcome.
         /// </summary>
         [Flags]
-        internal enum YNC
+        internal enum DetectedFormats
         {
             A = 0,
             B = 1,
@@ -244,9 +244,9 @@ namespace A
         /// 3000 bytes, so start and end checks see the same data. The stream is left at an
         /// arbitrary position afterwards, because nodes seek and read it.
         /// </summary>
-        internal static YNC D(Stream stream)
+        internal static DetectedFormats D(Stream stream)
         {
-            YNC result = YNC.A;
+            DetectedFormats result = DetectedFormats.A;
 
             long dataLength = stream.Length;
             stream.Position = 0;
@@ -284,22 +284,22 @@ namespace A
         /// document's option dictionary. It returns false when F was detected with no document
         /// kind, and marks the entry as well in that case.
         /// </summary>
-        internal static bool E(VDB document, YNC expected)
+        internal static bool E(VDB document, DetectedFormats expected)
         {
             bool result = false;
-            YNC detected = D(document.FB);
+            DetectedFormats detected = D(document.FB);
 
             // Exactly B|F means only the F child of the outer legacy search matched and no kind is
             // known. The entry is recorded, but the check still fails.
-            if (detected == (YNC.B | YNC.F))
+            if (detected == (DetectedFormats.B | DetectedFormats.F))
             {
                 ((Dictionary<string, object>)document.O)[LOC.B(454)] = true;
                 result = false;
             }
-            else if ((detected & YNC.B) == YNC.B && (detected & expected) == expected)
+            else if ((detected & DetectedFormats.B) == DetectedFormats.B && (detected & expected) == expected)
             {
                 // F may come with a matching kind. The entry is still set and the check passes.
-                if ((detected & YNC.F) == YNC.F)
+                if ((detected & DetectedFormats.F) == DetectedFormats.F)
                 {
                     ((Dictionary<string, object>)document.O)[LOC.B(454)] = true;
                 }
@@ -318,10 +318,10 @@ namespace A
         {
             [System.Diagnostics.CodeAnalysis.SuppressMessage("Microsoft.Performance", "CA1819:PropertiesShouldNotReturnArrays")]
             protected readonly SchemaNode[] children;
-            protected readonly YNC result;
+            protected readonly DetectedFormats result;
             private readonly string description;
 
-            public SchemaNode(SchemaNode[] children, YNC res, string description)
+            public SchemaNode(SchemaNode[] children, DetectedFormats res, string description)
             {
                 this.children = children;
                 result = res;
@@ -331,16 +331,16 @@ namespace A
             /// <summary>
             /// With an empty child array this returns the node's own result unchanged.
             /// </summary>
-            public virtual YNC Identify(byte[] startData, byte[] endData, Stream stream)
+            public virtual DetectedFormats Identify(byte[] startData, byte[] endData, Stream stream)
             {
-                YNC identified = result;
+                DetectedFormats identified = result;
                 foreach (SchemaNode handler in children)
                 {
-                    YNC res = handler.Identify(startData, endData, stream);
+                    DetectedFormats res = handler.Identify(startData, endData, stream);
 
                     // The first non-A child result is final. Later children are not evaluated,
                     // even when they could add more flags.
-                    if (res != YNC.A)
+                    if (res != DetectedFormats.A)
                     {
                         identified = res;
                         break;
@@ -364,15 +364,15 @@ namespace A
         {
             private readonly OfficeFormatHandler.OfficeDocumentKind streamId;
 
-            public StreamNode(SchemaNode[] children, YNC res, string description, OfficeFormatHandler.OfficeDocumentKind streamId)
+            public StreamNode(SchemaNode[] children, DetectedFormats res, string description, OfficeFormatHandler.OfficeDocumentKind streamId)
                 : base(children, res, description)
             {
                 this.streamId = streamId;
             }
 
-            public override YNC Identify(byte[] startData, byte[] endData, Stream stream)
+            public override DetectedFormats Identify(byte[] startData, byte[] endData, Stream stream)
             {
-                YNC identified = YNC.A;
+                DetectedFormats identified = DetectedFormats.A;
                 // Rewinds first, because earlier nodes may have read or seeked the stream.
                 stream.Position = 0L;
                 if (CompoundFileDetector.L(streamId, stream))
@@ -393,16 +393,16 @@ namespace A
             protected readonly byte[] signature;
             protected readonly int offset;
 
-            public SignatureNode(SchemaNode[] children, YNC res, string description, byte[] signature, int offset)
+            public SignatureNode(SchemaNode[] children, DetectedFormats res, string description, byte[] signature, int offset)
                 : base(children, res, description)
             {
                 this.signature = signature;
                 this.offset = offset;
             }
 
-            public override YNC Identify(byte[] startData, byte[] endData, Stream stream)
+            public override DetectedFormats Identify(byte[] startData, byte[] endData, Stream stream)
             {
-                YNC identified = YNC.A;
+                DetectedFormats identified = DetectedFormats.A;
 
                 // The end buffer is always searched from index 0, whatever the offset is.
                 if (MatchesStart(startData) || MatchesEnd(endData))
@@ -481,7 +481,7 @@ namespace A
         /// </summary>
         private class SignatureSearchNode : SignatureNode
         {
-            public SignatureSearchNode(SchemaNode[] children, YNC res, string description, byte[] signature, int offset)
+            public SignatureSearchNode(SchemaNode[] children, DetectedFormats res, string description, byte[] signature, int offset)
                 : base(children, res, description, signature, offset)
             {
             }
@@ -504,15 +504,15 @@ namespace A
         {
             private readonly string contentType;
 
-            public ContentTypeNode(SchemaNode[] children, YNC res, string description, string contentType)
+            public ContentTypeNode(SchemaNode[] children, DetectedFormats res, string description, string contentType)
                 : base(children, res, description)
             {
                 this.contentType = contentType;
             }
 
-            public override YNC Identify(byte[] startData, byte[] endData, Stream stream)
+            public override DetectedFormats Identify(byte[] startData, byte[] endData, Stream stream)
             {
-                return HasContentType(stream) ? result : YNC.A;
+                return HasContentType(stream) ? result : DetectedFormats.A;
             }
 
             /// <summary>
@@ -566,15 +566,15 @@ namespace A
         {
             private readonly string targetSuffix;
 
-            public RelationshipNode(SchemaNode[] children, YNC res, string description, string targetSuffix)
+            public RelationshipNode(SchemaNode[] children, DetectedFormats res, string description, string targetSuffix)
                 : base(children, res, description)
             {
                 this.targetSuffix = targetSuffix;
             }
 
-            public override YNC Identify(byte[] startData, byte[] endData, Stream stream)
+            public override DetectedFormats Identify(byte[] startData, byte[] endData, Stream stream)
             {
-                return HasMainDocument(stream) ? result : YNC.A;
+                return HasMainDocument(stream) ? result : DetectedFormats.A;
             }
 
             /// <summary>

@@ -38,7 +38,7 @@ namespace A
         public override bool JP(VDB stream)
         {
             // A null stream is reported as not recognized rather than raising an error.
-            return stream != null && OfficeSchemaDetector.E(stream, OfficeSchemaDetector.YNC.E);
+            return stream != null && OfficeSchemaDetector.E(stream, OfficeSchemaDetector.DetectedFormats.E);
         }
 
         /// <summary>

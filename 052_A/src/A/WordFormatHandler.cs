@@ -50,7 +50,7 @@ namespace A
 		public override bool JP( VDB source )
 		{
 			// A null source is reported as "not Word".
-			return ( source != null ) ? OfficeSchemaDetector.E( source, OfficeSchemaDetector.YNC.C ) : false;
+			return ( source != null ) ? OfficeSchemaDetector.E( source, OfficeSchemaDetector.DetectedFormats.C ) : false;
 		} // CanLoadFormat()
 
 
