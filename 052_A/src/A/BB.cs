@@ -35,7 +35,7 @@ namespace A
         int Y(nint handle, string path, ImageGear.Formats.Office.WorkerDocumentType documentType);
     }
 
-    internal interface IKC
+    internal interface IOfficeDocumentFactory
     {
         ImageGear.Core.ImGearDocument IB(byte[] str, long size, int left, int top, long height);
     }

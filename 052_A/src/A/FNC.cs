@@ -11,7 +11,7 @@ namespace A
   internal class FNC : OfficeFormatHandler
   {
     internal FNC()
-      : base((IKC) new OfficeFormatHandler.GKC())
+      : base((IOfficeDocumentFactory) new OfficeFormatHandler.GKC())
     {
     }
 

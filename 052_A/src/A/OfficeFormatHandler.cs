@@ -15,8 +15,8 @@ namespace A
   /// </summary>
   internal abstract class OfficeFormatHandler : HY
   {
-    private readonly IKC implementation;
-    public IKC WPB
+    private readonly IOfficeDocumentFactory implementation;
+    public IOfficeDocumentFactory WPB
     {
       get
       {
@@ -29,7 +29,7 @@ namespace A
       B = 1,
       C = 2
     }
-    internal OfficeFormatHandler(IKC A)
+    internal OfficeFormatHandler(IOfficeDocumentFactory A)
     {
       implementation = A;
     }
@@ -212,7 +212,7 @@ namespace A
       long position = result.Seek(0L, SeekOrigin.Begin);
       return result;
     }
-    internal class GKC : IKC
+    internal class GKC : IOfficeDocumentFactory
     {
       public GKC()
       {

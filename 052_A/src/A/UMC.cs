@@ -11,11 +11,11 @@ namespace A
   internal class UMC : OfficeFormatHandler
   {
     internal UMC()
-      : base((IKC) new ImGearWordDocument())
+      : base((IOfficeDocumentFactory) new ImGearWordDocument())
     {
     }
 
-    internal UMC(IKC handler)
+    internal UMC(IOfficeDocumentFactory handler)
       : base(handler)
     {
     }

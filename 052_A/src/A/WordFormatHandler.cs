@@ -25,7 +25,7 @@ namespace A
 		{
 		}// ImGearWordFormatHandler()
 
-		internal WordFormatHandler( IKC documentFactory ) : base( documentFactory )
+		internal WordFormatHandler( IOfficeDocumentFactory documentFactory ) : base( documentFactory )
 		{
 		} // Constructor
 		#endregion Constructor

@@ -10,7 +10,7 @@ using ImageGear.Formats.PDF;
 
 namespace ImageGear.Formats.Office
 {
-    public class ImGearWordDocument : ImGearDocument, IKC
+    public class ImGearWordDocument : ImGearDocument, IOfficeDocumentFactory
     {
         #region Private properties
         private IntPtr mdocumentHandle;
@@ -580,7 +580,7 @@ namespace ImageGear.Formats.Office
 
         #region IImGearOfficeConvertable Members
 
-        ImGearDocument IKC.IB(byte[] filePathAsBytes, long offset, int pageNumber, int pageCount, long fileSize)
+        ImGearDocument IOfficeDocumentFactory.IB(byte[] filePathAsBytes, long offset, int pageNumber, int pageCount, long fileSize)
         {
             // Local variable...
             ImGearWordDocument worker = new ImGearWordDocument();
