@@ -18,10 +18,10 @@ namespace A
 	{
 		#region Constructor
 		/// <summary>
-		/// Each Excel document this handler creates comes from the OfficeFormatHandler.GKC factory passed to the
+		/// Each Excel document this handler creates comes from the OfficeFormatHandler.EmptyDocumentFactory factory passed to the
 		/// base.
 		/// </summary>
-		internal HNC() : base( new OfficeFormatHandler.GKC() )
+		internal HNC() : base( new OfficeFormatHandler.EmptyDocumentFactory() )
 		{
 		}// ImGearExcelFormatHandler()
 		#endregion Constructor

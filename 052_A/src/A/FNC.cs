@@ -6,12 +6,12 @@ using System;
 namespace A
 {
   /// <summary>
-  /// Format handler for Excel workbooks, built on OfficeFormatHandler.GKC instead of a concrete document.
+  /// Format handler for Excel workbooks, built on OfficeFormatHandler.EmptyDocumentFactory instead of a concrete document.
   /// </summary>
   internal class FNC : OfficeFormatHandler
   {
     internal FNC()
-      : base((IOfficeDocumentFactory) new OfficeFormatHandler.GKC())
+      : base((IOfficeDocumentFactory) new OfficeFormatHandler.EmptyDocumentFactory())
     {
     }
 

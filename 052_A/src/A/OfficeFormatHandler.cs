@@ -212,9 +212,9 @@ namespace A
       long position = result.Seek(0L, SeekOrigin.Begin);
       return result;
     }
-    internal class GKC : IOfficeDocumentFactory
+    internal class EmptyDocumentFactory : IOfficeDocumentFactory
     {
-      public GKC()
+      public EmptyDocumentFactory()
       {
       }
       public ImGearDocument IB(byte[] Data, long DataSize, int PageNo, int PageSize, long Options)

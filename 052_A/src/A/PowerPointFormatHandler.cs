@@ -17,7 +17,7 @@ namespace A
     internal class PowerPointFormatHandler : OfficeFormatHandler
     {
         internal PowerPointFormatHandler()
-            : base(new GKC())
+            : base(new EmptyDocumentFactory())
         {
         }
 
