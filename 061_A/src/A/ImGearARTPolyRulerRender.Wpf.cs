@@ -15,7 +15,7 @@ namespace A
 	/// Renders a poly ruler as one canvas holding the measured polyline and two end ticks, plus an
 	/// optional length label.
 	/// </summary>
-	internal class PolyRulerRenderer : QWD<ImGearARTPolyRuler, object>
+	internal class PolyRulerRenderer : MarkShapeRenderer<ImGearARTPolyRuler, object>
 	{
 		public PolyRulerRenderer(ImGearARTPolyRuler mark, OVD host, G converter) : base(mark, host, converter)
 		{
@@ -242,7 +242,7 @@ namespace A
 					int strokeWidth = base.Converter.K(base.Mark.Width);
 					polyline.StrokeThickness = (double)strokeWidth;
 					polyline.Stroke = new SolidColorBrush(GeometryHelper.ToColor(255, base.Mark.Color));
-					QWD<ImGearARTPolyRuler, object>.SetDashPattern(polyline.StrokeDashArray, base.Mark.Style);
+					MarkShapeRenderer<ImGearARTPolyRuler, object>.SetDashPattern(polyline.StrokeDashArray, base.Mark.Style);
 					// Cap and join styles not listed keep the WPF defaults.
 					switch (base.Mark.CapStyle)
 					{
@@ -273,7 +273,7 @@ namespace A
 					// Ticks are drawn as straight lines with the same dash, cap and join settings
 					// as the polyline.
 					Line line = XVD.K(array[i][0], array[i][1], lineWidth, 255, base.Mark.Color);
-					QWD<ImGearARTPolyRuler, object>.SetDashPattern(line.StrokeDashArray, base.Mark.Style);
+					MarkShapeRenderer<ImGearARTPolyRuler, object>.SetDashPattern(line.StrokeDashArray, base.Mark.Style);
 					switch (base.Mark.CapStyle)
 					{
 					case ImGearARTCapStyle.Bevel:

@@ -14,7 +14,7 @@ namespace A
 	/// Renders a pop-up note as an embedded page display when one is given, otherwise as an icon,
 	/// and adds the note text while it is open and visible.
 	/// </summary>
-	internal class PopupTextRenderer : QWD<ImGearARTPopupText, object>
+	internal class PopupTextRenderer : MarkShapeRenderer<ImGearARTPopupText, object>
 	{
 		public PopupTextRenderer(ImGearARTPopupText mark, OVD host, G converter, ImGearPresentationPageDisplay pageDisplay) : base(mark, host, converter)
 		{

@@ -13,7 +13,7 @@ namespace A
   /// <summary>
   /// ImGearARTDisplayRenderer for ImGearARTRuler mark.
   /// </summary>
-  internal class OWD : QWD<ImGearARTRuler, object>
+  internal class OWD : MarkShapeRenderer<ImGearARTRuler, object>
   {
 
     /// <summary>

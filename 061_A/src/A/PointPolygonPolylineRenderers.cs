@@ -8,7 +8,7 @@ namespace A
     /// <summary>
     /// Implements drawing of an <see cref="ImGearARTPoint"/> instance.
     /// </summary>
-    internal class ZVD : QWD<ImGearARTPoint, object>
+    internal class ZVD : MarkShapeRenderer<ImGearARTPoint, object>
     {
         public ZVD(ImGearARTPoint mark, OVD owner, G converter) : base(mark, owner, converter)
         {
@@ -107,7 +107,7 @@ namespace A
     /// <summary>
     /// Implements drawing of an <see cref="ImGearARTPolygon"/> instance.
     /// </summary>
-    internal class BWD : QWD<ImGearARTPolygon, object>
+    internal class BWD : MarkShapeRenderer<ImGearARTPolygon, object>
     {
         public BWD(ImGearARTPolygon mark, OVD owner, G converter) : base(mark, owner, converter)
         {
@@ -238,7 +238,7 @@ namespace A
     /// <summary>
     /// Implements drawing of an <see cref="ImGearARTPolyline"/> instance.
     /// </summary>
-    internal class DWD : QWD<ImGearARTPolyline, object>
+    internal class DWD : MarkShapeRenderer<ImGearARTPolyline, object>
     {
         public DWD(ImGearARTPolyline mark, OVD owner, G converter) : base(mark, owner, converter)
         {

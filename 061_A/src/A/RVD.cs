@@ -11,7 +11,7 @@ namespace A
 {
     /// <summary>
     /// The WPF mark renderer the page display installs as ImGearARTPage.MarkRenderer: each mark
-    /// hands itself to the overload of its type, which builds that type's QWD renderer on the
+    /// hands itself to the overload of its type, which builds that type's MarkShapeRenderer on the
     /// context's layer canvas, or its hit tester. Mark types with no WPF renderer (line, ellipse,
     /// image, curve) draw nothing and are never hit.
     /// </summary>

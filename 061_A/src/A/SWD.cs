@@ -14,7 +14,7 @@ using ImageGear.Display;
 
 namespace A
 {
-    internal class SWD : QWD<ImGearARTText, object>
+    internal class SWD : MarkShapeRenderer<ImGearARTText, object>
     {
         public SWD(ImGearARTText m, OVD f, G cv)
             : base(m, f, cv) { }

@@ -13,7 +13,7 @@ namespace A {
     // -------------------------------------------------------------------
     // methods for relating ImGearARTProtractor to SIL rendering 
 
-    class JWD : QWD<ImGearARTProtractor, object> {
+    class JWD : MarkShapeRenderer<ImGearARTProtractor, object> {
         public JWD(ImGearARTProtractor mark, OVD parameters,
             G converter) : base(mark, parameters, converter) {
         }
@@ -416,7 +416,7 @@ namespace A {
     }
     // -------------------------------------------------------------------
 
-    internal class MWD : QWD<ImGearARTRectangle, object> {
+    internal class MWD : MarkShapeRenderer<ImGearARTRectangle, object> {
         public MWD(ImGearARTRectangle mark, OVD parameters,
             G converter) : base(mark, parameters, converter) {
         }

@@ -13,7 +13,7 @@ namespace ImageGear.Presentation
     /// Renders an ellipse mark as a WPF Ellipse filling its device bounds.
     /// </summary>
     internal class ImGearARTEllipsePresentationImpl :
-        QWD<ART.ImGearARTEllipse, object>
+        MarkShapeRenderer<ART.ImGearARTEllipse, object>
     {
         public ImGearARTEllipsePresentationImpl(ART.ImGearARTEllipse mark, DisplayDrawARTContext context, DrawGearContext paint)
             : base(mark, context, paint) { }

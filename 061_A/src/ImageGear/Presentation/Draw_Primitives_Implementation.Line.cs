@@ -14,7 +14,7 @@ namespace ImageGear.Presentation
     /// apply to all parts.
     /// </summary>
     internal class ImGearARTLinePresentationImpl :
-        QWD<ART.ImGearARTLine, object>
+        MarkShapeRenderer<ART.ImGearARTLine, object>
     {
         public ImGearARTLinePresentationImpl(ART.ImGearARTLine mark, DisplayDrawARTContext context, DrawGearContext paint)
             : base(mark, context, paint) { }

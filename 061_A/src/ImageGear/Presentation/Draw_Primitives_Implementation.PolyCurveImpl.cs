@@ -15,7 +15,7 @@ namespace ImageGear.Presentation
   /// points.
   /// </summary>
   internal class ImGearARTPolyCurvePresentationImpl :
-      QWD<ART.ImGearARTCurve, object>
+      MarkShapeRenderer<ART.ImGearARTCurve, object>
   {
     public ImGearARTPolyCurvePresentationImpl(ART.ImGearARTCurve mark, DisplayDrawARTContext context, DrawGearContext drawContext)
         : base(mark, context, drawContext) { }

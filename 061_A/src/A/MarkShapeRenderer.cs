@@ -22,7 +22,7 @@ namespace A
   /// <typeparam name="T1">
   /// The type returned when the display list is created.
   /// </typeparam>
-  internal abstract class QWD<TMark, T1> where TMark : ImGearARTMark
+  internal abstract class MarkShapeRenderer<TMark, T1> where TMark : ImGearARTMark
   {
     private TMark m_Mark;
     private OVD m_Parameters;
@@ -34,7 +34,7 @@ namespace A
     /// Constructor. 
     /// Initializes all data members.
     /// </summary>
-    public QWD(TMark mark, OVD parameters, G converter)
+    public MarkShapeRenderer(TMark mark, OVD parameters, G converter)
     {
       Mark = mark;
       Parameters = parameters;
