@@ -49,7 +49,7 @@ namespace A
 		private void DrawIcon(IList<UIElement> A)
 		{
 			// Without the icon stream nothing is drawn.
-			using (Stream stream = RVD.J(RXD.B(811)))
+			using (Stream stream = WpfMarkRenderer.J(RXD.B(811)))
 			{
 				if (stream != null)
 				{
@@ -118,7 +118,7 @@ namespace A
 				base.Parameters.K.Height = parentCanvas.Height;
 			}
 			this.pageDisplay.DrawToCanvas(base.Parameters.K, imGearRenderSettings);
-			System.Windows.Controls.Canvas displayCanvas = RVD.O(base.Parameters.K, ((ImGearPageDisplay)this.pageDisplay.InternalUseOnly()).Name);
+			System.Windows.Controls.Canvas displayCanvas = WpfMarkRenderer.O(base.Parameters.K, ((ImGearPageDisplay)this.pageDisplay.InternalUseOnly()).Name);
 			if (displayCanvas != null)
 			{
 				ImGearWpfDisplayScaleSettings imGearWpfDisplayScaleSettings = imGearRenderSettings.ImageScaleSettings as ImGearWpfDisplayScaleSettings;

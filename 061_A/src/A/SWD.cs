@@ -370,7 +370,7 @@ namespace A
             if (Mark.Width < 7 || Mark.Height < 7) return;
 
             // Create PinArrow.
-            var pin = RVD.J(RXD.B(940));
+            var pin = WpfMarkRenderer.J(RXD.B(940));
             if (pin == null) return;
             var bitmapimage = new BitmapImage();
             bitmapimage.BeginInit();

@@ -122,7 +122,7 @@ namespace ImageGear.Display
         /// </summary>
         static ImGearPresentationPageDisplay()
         {
-            ImageGear.ART.ImGearARTPage.MarkRenderer = new RVD();
+            ImageGear.ART.ImGearARTPage.MarkRenderer = new WpfMarkRenderer();
             m_AnnotationController = new SVD();
             ImGearPresentation.Initialize();
         }

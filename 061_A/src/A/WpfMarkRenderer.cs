@@ -15,7 +15,7 @@ namespace A
     /// context's layer canvas, or its hit tester. Mark types with no WPF renderer (line, ellipse,
     /// image, curve) draw nothing and are never hit.
     /// </summary>
-    internal class RVD : IMarkRenderer
+    internal class WpfMarkRenderer : IMarkRenderer
     {
         /// <summary>
         /// Opens an embedded resource of this assembly by the end of its name (manifest names
