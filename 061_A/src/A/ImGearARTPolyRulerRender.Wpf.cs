@@ -17,7 +17,7 @@ namespace A
 	/// </summary>
 	internal class PolyRulerRenderer : MarkShapeRenderer<ImGearARTPolyRuler, object>
 	{
-		public PolyRulerRenderer(ImGearARTPolyRuler mark, OVD host, G converter) : base(mark, host, converter)
+		public PolyRulerRenderer(ImGearARTPolyRuler mark, ReferenceLayerContext host, G converter) : base(mark, host, converter)
 		{
 		}
 

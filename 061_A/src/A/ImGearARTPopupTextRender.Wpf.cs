@@ -16,7 +16,7 @@ namespace A
 	/// </summary>
 	internal class PopupTextRenderer : MarkShapeRenderer<ImGearARTPopupText, object>
 	{
-		public PopupTextRenderer(ImGearARTPopupText mark, OVD host, G converter, ImGearPresentationPageDisplay pageDisplay) : base(mark, host, converter)
+		public PopupTextRenderer(ImGearARTPopupText mark, ReferenceLayerContext host, G converter, ImGearPresentationPageDisplay pageDisplay) : base(mark, host, converter)
 		{
 			this.pageDisplay = pageDisplay;
 		}

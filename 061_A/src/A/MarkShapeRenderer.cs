@@ -25,7 +25,7 @@ namespace A
   internal abstract class MarkShapeRenderer<TMark, T1> where TMark : ImGearARTMark
   {
     private TMark m_Mark;
-    private OVD m_Parameters;
+    private ReferenceLayerContext m_Parameters;
     private G m_Converter;
 
     #region - Ctor -
@@ -34,7 +34,7 @@ namespace A
     /// Constructor. 
     /// Initializes all data members.
     /// </summary>
-    public MarkShapeRenderer(TMark mark, OVD parameters, G converter)
+    public MarkShapeRenderer(TMark mark, ReferenceLayerContext parameters, G converter)
     {
       Mark = mark;
       Parameters = parameters;
@@ -55,7 +55,7 @@ namespace A
       private set { m_Mark = value; }
     }
 
-    protected OVD Parameters
+    protected ReferenceLayerContext Parameters
     {
       get { return m_Parameters; }
       private set { m_Parameters = value; }

@@ -22,7 +22,7 @@ namespace A
     /// <param name="mark">Mark</param>
     /// <param name="parameters">Parameters</param>
     /// <param name="converter">Converter</param>
-    public OWD(ImGearARTRuler mark, OVD parameters, G converter)
+    public OWD(ImGearARTRuler mark, ReferenceLayerContext parameters, G converter)
       : base(mark, parameters, converter)
     {
     }

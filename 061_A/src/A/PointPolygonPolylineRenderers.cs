@@ -10,7 +10,7 @@ namespace A
     /// </summary>
     internal class ZVD : MarkShapeRenderer<ImGearARTPoint, object>
     {
-        public ZVD(ImGearARTPoint mark, OVD owner, G converter) : base(mark, owner, converter)
+        public ZVD(ImGearARTPoint mark, ReferenceLayerContext owner, G converter) : base(mark, owner, converter)
         {
         }
 
@@ -109,7 +109,7 @@ namespace A
     /// </summary>
     internal class BWD : MarkShapeRenderer<ImGearARTPolygon, object>
     {
-        public BWD(ImGearARTPolygon mark, OVD owner, G converter) : base(mark, owner, converter)
+        public BWD(ImGearARTPolygon mark, ReferenceLayerContext owner, G converter) : base(mark, owner, converter)
         {
         }
 
@@ -240,7 +240,7 @@ namespace A
     /// </summary>
     internal class DWD : MarkShapeRenderer<ImGearARTPolyline, object>
     {
-        public DWD(ImGearARTPolyline mark, OVD owner, G converter) : base(mark, owner, converter)
+        public DWD(ImGearARTPolyline mark, ReferenceLayerContext owner, G converter) : base(mark, owner, converter)
         {
         }
 

@@ -7,7 +7,7 @@ namespace A
 {
     /// <summary>
     /// The page display's annotation controller: walks the marks of the display's ART page in
-    /// drawing order and hands each one, with a canvas context (OVD) and a converter, to the mark
+    /// drawing order and hands each one, with a canvas context (ReferenceLayerContext) and a converter, to the mark
     /// renderer installed in ImGearARTPage.MarkRenderer. Marks in image coordinates convert
     /// through the view and display, all others are drawn in device coordinates.
     /// </summary>
@@ -19,7 +19,7 @@ namespace A
             ImGearARTPage artPage = display.ARTPage as ImGearARTPage;
             if (artPage == null || ImGearARTPage.MarkRenderer == null)
                 return;
-            OVD context = NewContext(artPage, display, device, pageView, scaleSettings);
+            ReferenceLayerContext context = NewContext(artPage, display, device, pageView, scaleSettings);
             ImGearARTPage.MarkRenderer.BeginDraw(context);
             foreach (ImGearARTGroupMember member in artPage.markList)
             {
@@ -38,7 +38,7 @@ namespace A
             ImGearARTPage artPage = display.ARTPage as ImGearARTPage;
             if (artPage == null || ImGearARTPage.MarkRenderer == null)
                 return;
-            OVD context = NewContext(artPage, display, device, pageView, scaleSettings);
+            ReferenceLayerContext context = NewContext(artPage, display, device, pageView, scaleSettings);
             foreach (ImGearARTGroupMember member in artPage.markList)
             {
                 if (!member.IsSelected || !IsShown(artPage, member))
@@ -72,7 +72,7 @@ namespace A
             ImGearARTPage artPage = display.ARTPage as ImGearARTPage;
             if (artPage == null)
                 return -1;
-            OVD context = NewContext(artPage, display, device, pageView, null);
+            ReferenceLayerContext context = NewContext(artPage, display, device, pageView, null);
             ImGearDoublePoint point = new ImGearDoublePoint(devicePoint.X - offsetLeft, devicePoint.Y - offsetTop);
             for (int i = artPage.markList.Count - 1; i >= 0; i--)
             {
@@ -97,10 +97,10 @@ namespace A
             return member.Mark.Visible;
         }
 
-        private static OVD NewContext(ImGearARTPage artPage, ImGearPageDisplay display, MBB device,
+        private static ReferenceLayerContext NewContext(ImGearARTPage artPage, ImGearPageDisplay display, MBB device,
             IImGearScrollableView pageView, ImGearDisplayScaleSettings scaleSettings)
         {
-            OVD context = new OVD(device, pageView, scaleSettings);
+            ReferenceLayerContext context = new ReferenceLayerContext(device, pageView, scaleSettings);
             context.AspectKind = artPage.AspectKind;
             if (display.Page != null && display.Page.DIB != null)
                 context.ImageResolution = new ImGearResolution(display.Page.DIB.ImageResolution);

@@ -16,7 +16,7 @@ namespace A
 {
     internal class SWD : MarkShapeRenderer<ImGearARTText, object>
     {
-        public SWD(ImGearARTText m, OVD f, G cv)
+        public SWD(ImGearARTText m, ReferenceLayerContext f, G cv)
             : base(m, f, cv) { }
 
         protected override object E(IList<UIElement> items)

@@ -9,7 +9,7 @@ namespace A
         private ImGearDoublePoint point;
         private ImGearARTText textMark;
         private TextBlock textBlock;
-        private OVD context;
+        private ReferenceLayerContext context;
         private G display;
 
         public TWD(
@@ -22,7 +22,7 @@ namespace A
             this.point = point;
             this.textMark = textMark;
             this.textBlock = textBlock;
-            this.context = (OVD)context;
+            this.context = (ReferenceLayerContext)context;
             this.display = display;
         }
 

@@ -14,7 +14,7 @@ namespace A {
     // methods for relating ImGearARTProtractor to SIL rendering 
 
     class JWD : MarkShapeRenderer<ImGearARTProtractor, object> {
-        public JWD(ImGearARTProtractor mark, OVD parameters,
+        public JWD(ImGearARTProtractor mark, ReferenceLayerContext parameters,
             G converter) : base(mark, parameters, converter) {
         }
         protected override object E(
@@ -417,7 +417,7 @@ namespace A {
     // -------------------------------------------------------------------
 
     internal class MWD : MarkShapeRenderer<ImGearARTRectangle, object> {
-        public MWD(ImGearARTRectangle mark, OVD parameters,
+        public MWD(ImGearARTRectangle mark, ReferenceLayerContext parameters,
             G converter) : base(mark, parameters, converter) {
         }
         protected override object E(

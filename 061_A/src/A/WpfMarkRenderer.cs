@@ -58,7 +58,7 @@ namespace A
         public void BeginDraw(K context)
         {
             // Each pass draws the marks again, so the layer starts empty.
-            OVD parameters = context as OVD;
+            ReferenceLayerContext parameters = context as ReferenceLayerContext;
             if (parameters != null && parameters.K != null)
                 parameters.K.Children.Clear();
         }
@@ -69,7 +69,7 @@ namespace A
 
         public void DrawSelection(ImGearARTMark mark, K context, G converter, double scale, bool isSelected)
         {
-            OVD parameters = context as OVD;
+            ReferenceLayerContext parameters = context as ReferenceLayerContext;
             if (!isSelected || parameters == null || parameters.K == null)
                 return;
             IImGearRectangle bounds = converter.K(mark.Bounds);
@@ -87,12 +87,12 @@ namespace A
 
         public void Draw(ImGearARTRectangle mark, K context, G converter)
         {
-            new MWD(mark, (OVD)context, converter).E();
+            new MWD(mark, (ReferenceLayerContext)context, converter).E();
         }
 
         public void Draw(ImGearARTText mark, K context, G converter)
         {
-            new SWD(mark, (OVD)context, converter).E();
+            new SWD(mark, (ReferenceLayerContext)context, converter).E();
         }
 
         public void Draw(ImGearARTImage mark, K context, G converter, ref IImGearPageDisplay pageDisplay)
@@ -101,12 +101,12 @@ namespace A
 
         public void Draw(ImGearARTPolygon mark, K context, G converter)
         {
-            new BWD(mark, (OVD)context, converter).E();
+            new BWD(mark, (ReferenceLayerContext)context, converter).E();
         }
 
         public void Draw(ImGearARTPolyline mark, K context, G converter)
         {
-            new DWD(mark, (OVD)context, converter).E();
+            new DWD(mark, (ReferenceLayerContext)context, converter).E();
         }
 
         public void Draw(ImGearARTLine mark, K context, G converter)
@@ -119,22 +119,22 @@ namespace A
 
         public void Draw(ImGearARTRuler mark, K context, G converter)
         {
-            new OWD(mark, (OVD)context, converter).E();
+            new OWD(mark, (ReferenceLayerContext)context, converter).E();
         }
 
         public void Draw(ImGearARTPolyRuler mark, K context, G converter)
         {
-            new PolyRulerRenderer(mark, (OVD)context, converter).E();
+            new PolyRulerRenderer(mark, (ReferenceLayerContext)context, converter).E();
         }
 
         public void Draw(ImGearARTProtractor mark, K context, G converter)
         {
-            new JWD(mark, (OVD)context, converter).E();
+            new JWD(mark, (ReferenceLayerContext)context, converter).E();
         }
 
         public void Draw(ImGearARTPoint mark, K context, G converter)
         {
-            new ZVD(mark, (OVD)context, converter).E();
+            new ZVD(mark, (ReferenceLayerContext)context, converter).E();
         }
 
         public void Draw(ImGearARTCurve mark, K context, G converter)
@@ -151,7 +151,7 @@ namespace A
 
         public void Draw(ImGearARTPopupText mark, K context, G converter, ref IImGearPageDisplay pageDisplay)
         {
-            new PopupTextRenderer(mark, (OVD)context, converter, pageDisplay as ImGearPresentationPageDisplay).E();
+            new PopupTextRenderer(mark, (ReferenceLayerContext)context, converter, pageDisplay as ImGearPresentationPageDisplay).E();
         }
 
         public ImGearARTMarkHitTest HitTest(ImGearARTLine mark, ImGearDoublePoint point, K context, G converter, bool isSelected)

@@ -26,9 +26,9 @@ namespace ImageGear.ART {
     /// </summary>
     public System.Windows.Controls.Canvas Canvas {
       get {
-        // The cast assumes the parameters object is an OVD; any other K yields a null reference
+        // The cast assumes the parameters object is a ReferenceLayerContext; any other K yields a null reference
         // exception here.
-        return ( Parameters as A.OVD ).K;
+        return ( Parameters as A.ReferenceLayerContext ).K;
       }
     }
 

@@ -8,7 +8,7 @@ namespace A
   /// <summary>
   /// Provides the Canvas used as a reference layer for a display.
   /// </summary>
-  internal class OVD : K
+  internal class ReferenceLayerContext : K
   {
     private Canvas layerCanvas;
     private readonly string namePrefix = "_ImageGearReferenceLayerDisplay_";
@@ -19,7 +19,7 @@ namespace A
     /// Initializes a new instance of the reference layer class using the specified display.
     /// </summary>
     /// <param name="display">The display that owns this helper object.</param>
-    public OVD(MBB display)
+    public ReferenceLayerContext(MBB display)
       : base(display)
     {
       // A display that is not an IVD gets a detached canvas. An IVD whose FB is null leaves the
@@ -68,7 +68,7 @@ namespace A
     /// <param name="display">The display that owns this helper object.</param>
     /// <param name="scrollableView">The object to keep track of.</param>
     /// <param name="scaleSettings">The scale settings to use when calculating scaled image coordinates.</param>
-    public OVD(MBB display, IImGearScrollableView scrollableView, ImGearDisplayScaleSettings scaleSettings)
+    public ReferenceLayerContext(MBB display, IImGearScrollableView scrollableView, ImGearDisplayScaleSettings scaleSettings)
       : this(display)
     {
       // Both are set after the layer canvas is resolved, so the lookup never depends on them.
