@@ -1,7 +1,7 @@
 namespace A
 {
     /// <summary>
-    /// An X, Y pair of values (the text offset in SWD).
+    /// An X, Y pair of values (the text offset in TextMarkRenderer).
     /// </summary>
     internal class CVD<TX, TY>
     {

@@ -58,7 +58,7 @@ namespace A
 		{
 			string text = FormatLabel(mark, parameters);
 			ImGearARTText imGearARTText = new ImGearARTText(default(ImGearRectangle), text, mark.Color, ImGearARTTextType.DIRECT_TEXT, mark.Opacity, null, null, false, 0, mark.FontName, mark.FontSize, mark.FontStyleART, null, null);
-			System.Windows.Size size = SWD.TB(imGearARTText, converter);
+			System.Windows.Size size = TextMarkRenderer.TB(imGearARTText, converter);
 			double width = converter.L(size.Width);
 			double height = converter.L(size.Height);
 			IImGearPoint imGearPoint = GetLabelPosition(mark);
@@ -304,7 +304,7 @@ namespace A
 
 		private void DrawLabel(IList<UIElement> A)
 		{
-			new SWD(PolyRulerRenderer.CreateLabel(base.Mark, base.Converter, base.Parameters), base.Parameters, base.Converter).FB(A);
+			new TextMarkRenderer(PolyRulerRenderer.CreateLabel(base.Mark, base.Converter, base.Parameters), base.Parameters, base.Converter).FB(A);
 		}
 	}
 }

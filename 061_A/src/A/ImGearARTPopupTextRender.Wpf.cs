@@ -38,7 +38,7 @@ namespace A
 				ImGearARTText imGearARTText = base.Mark.CreateTextDialog();
 				if (imGearARTText != null)
 				{
-					new SWD(imGearARTText, base.Parameters, base.Converter).FB(A);
+					new TextMarkRenderer(imGearARTText, base.Parameters, base.Converter).FB(A);
 					// Stores the laid-out text box on the mark.
 					base.Mark.SetXYWH(imGearARTText.X, imGearARTText.Y, imGearARTText.Width, imGearARTText.Height);
 				}

@@ -99,7 +99,7 @@ namespace A
         mark.FontName, mark.FontSize, mark.FontStyleART, null, null);
 
       // The text is measured before it has a position, so only its size is taken from the measure.
-      Size textSize = SWD.TB(markText, pc);
+      Size textSize = TextMarkRenderer.TB(markText, pc);
 
       double width = pc.L(textSize.Width);
       double height = pc.L(textSize.Height);
@@ -204,7 +204,7 @@ namespace A
       // create the text mark for the text label
       // get XAML wrapper for it
       ImGearARTText textmark = N(Mark, Converter, Parameters);
-      new SWD(textmark, Parameters, Converter).FB(list);
+      new TextMarkRenderer(textmark, Parameters, Converter).FB(list);
     }
 
     private static IImGearPoint GetLabelPosition(ImGearARTRuler mark, G pc)

@@ -45,7 +45,7 @@ namespace A
                 // measured and placed.
                 this.textBlock.Width = double.NaN;
                 this.textBlock.Height = double.NaN;
-                SWD.SB(this.textBlock, this.textBlock, this.textMark, this.display);
+                TextMarkRenderer.SB(this.textBlock, this.textBlock, this.textMark, this.display);
                 ImGearOrientation imGearOrientation = ImGearOrientation.CombineModes(this.display.P, this.textMark.Orientation);
                 IImGearRectangle textRectangle = null;
                 // The measured size is widened by one pixel, so a layout 120.6 wide gives a box
@@ -62,7 +62,7 @@ namespace A
                 // The width and height swap only when exactly one of the display and the mark is
                 // rotated a quarter turn; if both are, the two turns cancel and the box keeps its
                 // shape.
-                if (SWD.RB(this.display.P) && SWD.RB(this.textMark.Orientation) ? false : (SWD.RB(this.display.P) || SWD.RB(this.textMark.Orientation)))
+                if (TextMarkRenderer.RB(this.display.P) && TextMarkRenderer.RB(this.textMark.Orientation) ? false : (TextMarkRenderer.RB(this.display.P) || TextMarkRenderer.RB(this.textMark.Orientation)))
                 {
                     int swap = height;
                     height = width;

@@ -63,7 +63,7 @@ namespace A {
             // calculate size of SIL text in device space -
             // for hit testing purposes later
             System.Windows.Size textSize =
-                SWD.TB(uiText, converter);
+                TextMarkRenderer.TB(uiText, converter);
             // The measured text size is converted back with L so that the stored width and height
             // match the mark's own coordinate space.
             double textWidth = converter.L(textSize.Width);
@@ -249,7 +249,7 @@ namespace A {
         void DrawLabel(IList<UIElement> uiElements) {
             if (Mark.IsLabelVisible) {
 
-                SWD label = new SWD(JWD.ProtractorArtText(Mark, this.Converter), Parameters, Converter);
+                TextMarkRenderer label = new TextMarkRenderer(JWD.ProtractorArtText(Mark, this.Converter), Parameters, Converter);
 
                 label.FB(uiElements);
             }

@@ -92,7 +92,7 @@ namespace A
 
         public void Draw(ImGearARTText mark, K context, G converter)
         {
-            new SWD(mark, (ReferenceLayerContext)context, converter).E();
+            new TextMarkRenderer(mark, (ReferenceLayerContext)context, converter).E();
         }
 
         public void Draw(ImGearARTImage mark, K context, G converter, ref IImGearPageDisplay pageDisplay)

@@ -14,9 +14,9 @@ using ImageGear.Display;
 
 namespace A
 {
-    internal class SWD : MarkShapeRenderer<ImGearARTText, object>
+    internal class TextMarkRenderer : MarkShapeRenderer<ImGearARTText, object>
     {
-        public SWD(ImGearARTText m, ReferenceLayerContext f, G cv)
+        public TextMarkRenderer(ImGearARTText m, ReferenceLayerContext f, G cv)
             : base(m, f, cv) { }
 
         protected override object E(IList<UIElement> items)
