@@ -41,7 +41,7 @@ namespace A
 
 
       // Hit test the ruler lines
-      ImGearPoint[][] points = OWD.M(m_mark, m_pc);
+      ImGearPoint[][] points = RulerRenderer.M(m_mark, m_pc);
 
       // Each of the three ruler lines is tested using the mark's width, and the first hit returns
       // at once.
@@ -57,7 +57,7 @@ namespace A
       }
 
       // Hit test text mark
-      ImGearARTText mark = OWD.N(m_mark, m_pc, m_parameters);
+      ImGearARTText mark = RulerRenderer.N(m_mark, m_pc, m_parameters);
       // The four corners are listed in order around the rectangle, starting top-left.
       GeometryHelper.PolygonHitTester argstext = new GeometryHelper.PolygonHitTester(hitPoint, new Point[] {
         new Point(mark.X, mark.Y),

@@ -119,7 +119,7 @@ namespace A
 
         public void Draw(ImGearARTRuler mark, K context, G converter)
         {
-            new OWD(mark, (ReferenceLayerContext)context, converter).E();
+            new RulerRenderer(mark, (ReferenceLayerContext)context, converter).E();
         }
 
         public void Draw(ImGearARTPolyRuler mark, K context, G converter)

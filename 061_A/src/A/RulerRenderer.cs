@@ -13,7 +13,7 @@ namespace A
   /// <summary>
   /// ImGearARTDisplayRenderer for ImGearARTRuler mark.
   /// </summary>
-  internal class OWD : MarkShapeRenderer<ImGearARTRuler, object>
+  internal class RulerRenderer : MarkShapeRenderer<ImGearARTRuler, object>
   {
 
     /// <summary>
@@ -22,7 +22,7 @@ namespace A
     /// <param name="mark">Mark</param>
     /// <param name="parameters">Parameters</param>
     /// <param name="converter">Converter</param>
-    public OWD(ImGearARTRuler mark, ReferenceLayerContext parameters, G converter)
+    public RulerRenderer(ImGearARTRuler mark, ReferenceLayerContext parameters, G converter)
       : base(mark, parameters, converter)
     {
     }
