@@ -13,8 +13,8 @@ namespace A {
     // -------------------------------------------------------------------
     // methods for relating ImGearARTProtractor to SIL rendering 
 
-    class JWD : MarkShapeRenderer<ImGearARTProtractor, object> {
-        public JWD(ImGearARTProtractor mark, ReferenceLayerContext parameters,
+    class ProtractorRenderer : MarkShapeRenderer<ImGearARTProtractor, object> {
+        public ProtractorRenderer(ImGearARTProtractor mark, ReferenceLayerContext parameters,
             G converter) : base(mark, parameters, converter) {
         }
         protected override object E(
@@ -249,7 +249,7 @@ namespace A {
         void DrawLabel(IList<UIElement> uiElements) {
             if (Mark.IsLabelVisible) {
 
-                TextMarkRenderer label = new TextMarkRenderer(JWD.ProtractorArtText(Mark, this.Converter), Parameters, Converter);
+                TextMarkRenderer label = new TextMarkRenderer(ProtractorRenderer.ProtractorArtText(Mark, this.Converter), Parameters, Converter);
 
                 label.FB(uiElements);
             }
@@ -520,7 +520,7 @@ namespace A {
             // The label box is rebuilt the same way it was for drawing, so the clickable area
             // matches what was drawn, even when the label itself is hidden.
             ImGearARTText uiText =
-                    JWD.ProtractorArtText(mark, converter);
+                    ProtractorRenderer.ProtractorArtText(mark, converter);
 
             // use polygon hit testing on the label rectangle
             GeometryHelper.PolygonHitTester t = new GeometryHelper.PolygonHitTester(location,
@@ -548,7 +548,7 @@ namespace A {
                     this.converter.K(this.mark.Width);
                 double radiusForHitTest =
                     this.converter.K(
-                    JWD.GetCurveRadius(this.mark));
+                    ProtractorRenderer.GetCurveRadius(this.mark));
 
 
                 IImGearPoint headPoint =

@@ -129,7 +129,7 @@ namespace A
 
         public void Draw(ImGearARTProtractor mark, K context, G converter)
         {
-            new JWD(mark, (ReferenceLayerContext)context, converter).E();
+            new ProtractorRenderer(mark, (ReferenceLayerContext)context, converter).E();
         }
 
         public void Draw(ImGearARTPoint mark, K context, G converter)
