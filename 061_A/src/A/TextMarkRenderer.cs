@@ -175,7 +175,7 @@ namespace A
             if (addRectangle)
             {
                 // Create rectangle.
-                var rect = MWD.GetUIRectangle(bounds, this.Mark.Opacity, this.Mark.FillColor);
+                var rect = RectangleRenderer.GetUIRectangle(bounds, this.Mark.Opacity, this.Mark.FillColor);
                 items.Add(rect);
                 helperObject = rect;
             }

@@ -416,8 +416,8 @@ namespace A {
     }
     // -------------------------------------------------------------------
 
-    internal class MWD : MarkShapeRenderer<ImGearARTRectangle, object> {
-        public MWD(ImGearARTRectangle mark, ReferenceLayerContext parameters,
+    internal class RectangleRenderer : MarkShapeRenderer<ImGearARTRectangle, object> {
+        public RectangleRenderer(ImGearARTRectangle mark, ReferenceLayerContext parameters,
             G converter) : base(mark, parameters, converter) {
         }
         protected override object E(

@@ -87,7 +87,7 @@ namespace A
 
         public void Draw(ImGearARTRectangle mark, K context, G converter)
         {
-            new MWD(mark, (ReferenceLayerContext)context, converter).E();
+            new RectangleRenderer(mark, (ReferenceLayerContext)context, converter).E();
         }
 
         public void Draw(ImGearARTText mark, K context, G converter)
