@@ -8,9 +8,9 @@ namespace A
     /// <summary>
     /// Implements drawing of an <see cref="ImGearARTPoint"/> instance.
     /// </summary>
-    internal class ZVD : MarkShapeRenderer<ImGearARTPoint, object>
+    internal class PointRenderer : MarkShapeRenderer<ImGearARTPoint, object>
     {
-        public ZVD(ImGearARTPoint mark, ReferenceLayerContext owner, G converter) : base(mark, owner, converter)
+        public PointRenderer(ImGearARTPoint mark, ReferenceLayerContext owner, G converter) : base(mark, owner, converter)
         {
         }
 
@@ -76,7 +76,7 @@ namespace A
 
             // Radius for the inscribed circle.
             double pointSizeMinus1 = (2 * pointSize) - 1;
-            // This mirrors the drawing in ZVD: the radius is half of 2*pointSize-1, with a floor
+            // This mirrors the drawing in PointRenderer: the radius is half of 2*pointSize-1, with a floor
             // of 1 that matches the minimum diameter of 2 used there. Example: pointSize 4 gives a
             // diameter of 7 and a radius of 3.5.
             double points1Radius = pointSizeMinus1 <= 1 ? 1 : pointSizeMinus1 / 2;

@@ -134,7 +134,7 @@ namespace A
 
         public void Draw(ImGearARTPoint mark, K context, G converter)
         {
-            new ZVD(mark, (ReferenceLayerContext)context, converter).E();
+            new PointRenderer(mark, (ReferenceLayerContext)context, converter).E();
         }
 
         public void Draw(ImGearARTCurve mark, K context, G converter)
