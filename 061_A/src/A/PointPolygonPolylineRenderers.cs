@@ -107,9 +107,9 @@ namespace A
     /// <summary>
     /// Implements drawing of an <see cref="ImGearARTPolygon"/> instance.
     /// </summary>
-    internal class BWD : MarkShapeRenderer<ImGearARTPolygon, object>
+    internal class PolygonRenderer : MarkShapeRenderer<ImGearARTPolygon, object>
     {
-        public BWD(ImGearARTPolygon mark, ReferenceLayerContext owner, G converter) : base(mark, owner, converter)
+        public PolygonRenderer(ImGearARTPolygon mark, ReferenceLayerContext owner, G converter) : base(mark, owner, converter)
         {
         }
 

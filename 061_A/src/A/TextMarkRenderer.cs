@@ -137,7 +137,7 @@ namespace A
                     // callout end is added last. AddBorders depends on the tip being the final
                     // point.
                     var trianglePoints = GeometryHelper.GetOutlinePoints(startingPoints[1], startingPoints[2], bounds);
-                    var triangle = BWD.K(Mark.Opacity, Mark.FillColor, null, null, trianglePoints);
+                    var triangle = PolygonRenderer.K(Mark.Opacity, Mark.FillColor, null, null, trianglePoints);
                     triangle.Points.Add(endingPoint);
                     items.Add(triangle);
                     helperObject = triangle;
@@ -452,7 +452,7 @@ namespace A
                                       new Point(rc.Right, rc.Bottom),
                                       new Point(rc.Left + 2 * borderWidth, rc.Bottom),
                                      };
-            var shadow = BWD.K(Mark.Opacity, Mark.Border.Color, null, null, points);
+            var shadow = PolygonRenderer.K(Mark.Opacity, Mark.Border.Color, null, null, points);
             items.Add(shadow);
         }
 

@@ -101,7 +101,7 @@ namespace A
 
         public void Draw(ImGearARTPolygon mark, K context, G converter)
         {
-            new BWD(mark, (ReferenceLayerContext)context, converter).E();
+            new PolygonRenderer(mark, (ReferenceLayerContext)context, converter).E();
         }
 
         public void Draw(ImGearARTPolyline mark, K context, G converter)
