@@ -238,9 +238,9 @@ namespace A
     /// <summary>
     /// Implements drawing of an <see cref="ImGearARTPolyline"/> instance.
     /// </summary>
-    internal class DWD : MarkShapeRenderer<ImGearARTPolyline, object>
+    internal class PolylineRenderer : MarkShapeRenderer<ImGearARTPolyline, object>
     {
-        public DWD(ImGearARTPolyline mark, ReferenceLayerContext owner, G converter) : base(mark, owner, converter)
+        public PolylineRenderer(ImGearARTPolyline mark, ReferenceLayerContext owner, G converter) : base(mark, owner, converter)
         {
         }
 

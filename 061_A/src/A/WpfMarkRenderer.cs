@@ -106,7 +106,7 @@ namespace A
 
         public void Draw(ImGearARTPolyline mark, K context, G converter)
         {
-            new DWD(mark, (ReferenceLayerContext)context, converter).E();
+            new PolylineRenderer(mark, (ReferenceLayerContext)context, converter).E();
         }
 
         public void Draw(ImGearARTLine mark, K context, G converter)
