@@ -5,27 +5,27 @@ using ImageGear.ART;
 namespace A
 {
     /// <summary>
-    /// The manager of the annotation tools of an annotator (BIE): it holds the current tool (a KJE state), the
+    /// The manager of the annotation tools of an annotator (AnnotatorView): it holds the current tool (a KJE state), the
     /// modifier keys the tools read, and selects marks on a page.
     /// </summary>
     internal class AIE
     {
-        private readonly BIE annotator;
+        private readonly AnnotatorView annotator;
         private KJE state;
 
-        public AIE(BIE annotator)
+        public AIE(AnnotatorView annotator)
         {
             this.annotator = annotator;
         }
 
         /// <summary>The annotator view.</summary>
-        internal BIE J
+        internal AnnotatorView J
         {
             get { return annotator; }
         }
 
         /// <summary>The annotator whose settings the tools read.</summary>
-        internal BIE AnnotatorManager
+        internal AnnotatorView AnnotatorManager
         {
             get { return annotator; }
         }

@@ -17,12 +17,12 @@ namespace A
     /// </summary>
     internal class BJE : UserControl
     {
-        private readonly BIE owner;
+        private readonly AnnotatorView owner;
         private readonly Grid rows = new Grid();
         private ImGearARTMark mark;
         private IImGearResolution pageResolution;
 
-        public BJE(BIE owner)
+        public BJE(AnnotatorView owner)
         {
             this.owner = owner;
             rows.ColumnDefinitions.Add(new ColumnDefinition { Width = GridLength.Auto });

@@ -39,7 +39,7 @@ namespace A
         /// <summary>
         /// Returns the control Manager manages, if any.
         /// </summary>
-        public BIE Q {
+        public AnnotatorView Q {
             get {
                 return this.m_manager.AnnotatorManager;
             }

@@ -106,7 +106,7 @@ namespace A
 
         #region Methods
 
-        public void Draw(BIE view, ImGearPoint[] points)
+        public void Draw(AnnotatorView view, ImGearPoint[] points)
         {
             if ((null == view) || (null == view.UF))
             {
@@ -129,7 +129,7 @@ namespace A
         }
 
 
-        public void Clear(BIE view)
+        public void Clear(AnnotatorView view)
         {
             if ((null == view) || (null == view.UF))
             {

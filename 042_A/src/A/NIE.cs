@@ -13,7 +13,7 @@ namespace A
 	{
 		private ImGearARTEllipse ellipse;
 
-		public NIE(BIE owner, ImGearARTEllipse ellipse)
+		public NIE(AnnotatorView owner, ImGearARTEllipse ellipse)
 			: base(owner)
 		{
 			this.ellipse = ellipse;

@@ -12,7 +12,7 @@ namespace A
 	{
 		private ImGearARTImage image;
 
-		public OIE(BIE owner, ImGearARTImage image)
+		public OIE(AnnotatorView owner, ImGearARTImage image)
 			: base(owner)
 		{
 			this.image = image;

@@ -11,7 +11,7 @@ namespace A
 	{
 		private ImGearARTLine line;
 
-		public PIE(BIE owner, ImGearARTLine line)
+		public PIE(AnnotatorView owner, ImGearARTLine line)
 			: base(owner)
 		{
 			this.line = line;

@@ -11,7 +11,7 @@ namespace A
 	{
 		private ImGearARTPolygon polygon;
 
-		public QIE(BIE owner, ImGearARTPolygon polygon)
+		public QIE(AnnotatorView owner, ImGearARTPolygon polygon)
 			: base(owner)
 		{
 			this.polygon = polygon;

@@ -11,7 +11,7 @@ namespace A
 	{
 		private ImGearARTPolyline polyline;
 
-		public RIE(BIE owner, ImGearARTPolyline polyline)
+		public RIE(AnnotatorView owner, ImGearARTPolyline polyline)
 			: base(owner)
 		{
 			this.polyline = polyline;

@@ -11,7 +11,7 @@ namespace A
 	{
 		private ImGearARTPolyRuler polyRuler;
 
-		public SIE(BIE owner, ImGearARTPolyRuler polyRuler)
+		public SIE(AnnotatorView owner, ImGearARTPolyRuler polyRuler)
 			: base(owner)
 		{
 			this.polyRuler = polyRuler;

@@ -10,7 +10,7 @@ namespace A
 	{
 		private ImGearARTProtractor protractor;
 
-		public TIE(BIE owner, ImGearARTProtractor protractor)
+		public TIE(AnnotatorView owner, ImGearARTProtractor protractor)
 			: base(owner)
 		{
 			this.protractor = protractor;

@@ -11,7 +11,7 @@ namespace A
 	{
 		private ImGearARTRectangle rectangle;
 
-		public UIE(BIE owner, ImGearARTRectangle rectangle)
+		public UIE(AnnotatorView owner, ImGearARTRectangle rectangle)
 			: base(owner)
 		{
 			this.rectangle = rectangle;

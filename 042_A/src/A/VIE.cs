@@ -11,7 +11,7 @@ namespace A
 	{
 		private ImGearARTRuler ruler;
 
-		public VIE(BIE owner, ImGearARTRuler ruler)
+		public VIE(AnnotatorView owner, ImGearARTRuler ruler)
 			: base(owner)
 		{
 			this.ruler = ruler;

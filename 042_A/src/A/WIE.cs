@@ -12,7 +12,7 @@ namespace A
 	{
 		private ImGearARTText text;
 
-		public WIE(BIE owner, ImGearARTText text)
+		public WIE(AnnotatorView owner, ImGearARTText text)
 			: base(owner)
 		{
 			this.text = text;

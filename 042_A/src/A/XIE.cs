@@ -11,7 +11,7 @@ namespace A
 	{
 		private ImGearARTPopupText popupText;
 
-		public XIE(BIE owner, ImGearARTPopupText popupText)
+		public XIE(AnnotatorView owner, ImGearARTPopupText popupText)
 			: base(owner)
 		{
 			this.popupText = popupText;

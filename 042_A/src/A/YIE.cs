@@ -45,7 +45,7 @@ namespace A
 			propertyGrid = new BJE(null);
 		}
 
-		public YIE(BIE owner)
+		public YIE(AnnotatorView owner)
 		{
 			InitializeComponent();
 			propertyGrid = new BJE(owner);

@@ -18,7 +18,7 @@ namespace A
         /// Constructor for the context menu specific to the annotator.
         /// </summary>
         /// <param name="oAnnotator">A reference to the Annotator using this context menu.</param>
-        public LIE(BIE oAnnotator)
+        public LIE(AnnotatorView oAnnotator)
         {
             //Assign the Annotator object so other methods can get access to it.
             annotator = oAnnotator;
@@ -32,7 +32,7 @@ namespace A
         /// Used when the menu acts on one given mark rather than one supplied by an override of
         /// GetSelectedMark.
         /// </summary>
-        public LIE(BIE annotator, ImGearARTMark selectedMark)
+        public LIE(AnnotatorView annotator, ImGearARTMark selectedMark)
         {
             this.annotator = annotator;
             this.selectedMark = selectedMark;
@@ -54,10 +54,10 @@ namespace A
 
         #endregion
 
-        protected BIE annotator;
+        protected AnnotatorView annotator;
 
         // The menus of the single marks reach the annotator by this name.
-        protected BIE A
+        protected AnnotatorView A
         {
             get { return annotator; }
         }

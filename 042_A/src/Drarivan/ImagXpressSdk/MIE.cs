@@ -27,7 +27,7 @@ namespace A
         /// </summary>
         /// <param name="annotator">A reference to the annotator object.</param>
         /// <param name="newShape">reference to the new shape.</param>
-        public MIE(BIE annotator, ImGearARTCurve newShape)
+        public MIE(AnnotatorView annotator, ImGearARTCurve newShape)
             : base(annotator)
         {
             curve = newShape;

@@ -16,8 +16,8 @@ using ImageGear.ART;
 using ImageGear.Core;
 using ImageGear.Display;
 using A;
-// the annotator of this generation's states is the annotator view BIE
-using ImGearAnnotator = A.BIE;
+// the annotator of this generation's states is the annotator view, AnnotatorView
+using ImGearAnnotator = A.AnnotatorView;
 
 namespace ImageGear.Windows.Controls
 {    

@@ -20,7 +20,7 @@ namespace ImageGear.Windows.Controls
             m_Annotator = annotator;
         }
 
-        internal BIE Annotator
+        internal AnnotatorView Annotator
         {
             get { return m_Annotator != null ? m_Annotator.ImGearAnnotator : null; }
         }
@@ -103,7 +103,7 @@ namespace ImageGear.Windows.Controls
 
         private bool IsOverCanvas(double x, double y)
         {
-            BIE view = Annotator;
+            AnnotatorView view = Annotator;
             return view != null && x >= 0 && y >= 0 && x < view.ActualWidth && y < view.ActualHeight;
         }
 
@@ -115,7 +115,7 @@ namespace ImageGear.Windows.Controls
             {
                 imagePoints[i] = new ImGearPoint(points[i].X, points[i].Y);
             }
-            BIE view = Annotator;
+            AnnotatorView view = Annotator;
             if (view != null && view.NF != null)
             {
                 view.NF.ConvertCoordinates((IImGearScrollableView)view, ImGearCoordConvModes.DEVICE_TO_IMAGE, imagePoints);

@@ -13,7 +13,7 @@ namespace ImageGear.Windows.Controls
     // Base class for the controllers that create and edit each type of mark.
     public abstract class ImGearAnnotatorMarkController
     {
-        private BIE annotator;
+        private AnnotatorView annotator;
         private IImGearPageDisplay pageDisplay;
 
         protected ImGearAnnotatorMarkController()
@@ -63,14 +63,14 @@ namespace ImageGear.Windows.Controls
             return null;
         }
 
-        internal BIE Annotator
+        internal AnnotatorView Annotator
         {
             get { return annotator; }
             set { annotator = value; }
         }
 
         // The controllers of the marks reach the annotator by this name.
-        internal BIE F
+        internal AnnotatorView F
         {
             get { return annotator; }
         }

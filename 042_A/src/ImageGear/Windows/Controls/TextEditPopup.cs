@@ -16,25 +16,25 @@ namespace ImageGear.Windows.Controls
         private AIE editedMark;
         private System.Action<string> applyText;
         private bool refocusPending;
-        private BIE view;
+        private AnnotatorView view;
 
         private static float DisplayPpi = 96; // Display PPI
         private static float PrintPpi = 72; // Print PPI
 
         /// <summary>Opens the editor over a text mark; what is typed becomes the mark's text.</summary>
-        public TextEditPopup(AIE manager, ImGearARTText mark, BIE view, ImGearARTPage page)
+        public TextEditPopup(AIE manager, ImGearARTText mark, AnnotatorView view, ImGearARTPage page)
             : this(manager, view, mark, mark.Text, mark.TextColor, mark.FillColor, delegate(string text) { mark.Text = text; })
         {
         }
 
         /// <summary>Opens the editor over a popup text mark; what is typed becomes the mark's text.</summary>
-        public TextEditPopup(AIE manager, ImGearARTPopupText mark, BIE view, ImGearARTPage page)
+        public TextEditPopup(AIE manager, ImGearARTPopupText mark, AnnotatorView view, ImGearARTPage page)
             : this(manager, view, mark, mark.Text, mark.TextColor, mark.FillColor, delegate(string text) { mark.Text = text; })
         {
         }
 
         // Places a text box over the mark's bounds (converted to the view) in a popup, and focuses it.
-        private TextEditPopup(AIE manager, BIE view, ImGearARTMark mark, string text, IImGearRGBQuad textColor, IImGearRGBQuad fillColor, System.Action<string> applyText)
+        private TextEditPopup(AIE manager, AnnotatorView view, ImGearARTMark mark, string text, IImGearRGBQuad textColor, IImGearRGBQuad fillColor, System.Action<string> applyText)
         {
             this.editedMark = manager;
             this.view = view;

@@ -18,21 +18,21 @@ namespace A
     /// EH), the mark templates new marks start from, the page of marks in progress (FH), the menu commands of the
     /// mark context menus and the magnet and closing distances.
     /// </summary>
-    internal class BIE : Grid, IImGearScrollableView
+    internal class AnnotatorView : Grid, IImGearScrollableView
     {
         // the menu commands of the mark context menus, in the order of the menus' handlers (LIE.L .. LIE.W)
-        private static readonly RoutedUICommand widthCommand = new RoutedUICommand("Width", "Width", typeof(BIE));
-        private static readonly RoutedUICommand startHeadCommand = new RoutedUICommand("StartHead", "StartHead", typeof(BIE));
-        private static readonly RoutedUICommand endHeadCommand = new RoutedUICommand("EndHead", "EndHead", typeof(BIE));
-        private static readonly RoutedUICommand styleCommand = new RoutedUICommand("Style", "Style", typeof(BIE));
-        private static readonly RoutedUICommand textCommand = new RoutedUICommand("Text", "Text", typeof(BIE));
-        private static readonly RoutedUICommand orientationCommand = new RoutedUICommand("Orientation", "Orientation", typeof(BIE));
-        private static readonly RoutedUICommand fitCommand = new RoutedUICommand("Fit", "Fit", typeof(BIE));
-        private static readonly RoutedUICommand closedCommand = new RoutedUICommand("Closed", "Closed", typeof(BIE));
-        private static readonly RoutedUICommand startLengthCommand = new RoutedUICommand("StartLength", "StartLength", typeof(BIE));
-        private static readonly RoutedUICommand endLengthCommand = new RoutedUICommand("EndLength", "EndLength", typeof(BIE));
-        private static readonly RoutedUICommand shadingCommand = new RoutedUICommand("Shading", "Shading", typeof(BIE));
-        private static readonly RoutedUICommand pinCommand = new RoutedUICommand("Pin", "Pin", typeof(BIE));
+        private static readonly RoutedUICommand widthCommand = new RoutedUICommand("Width", "Width", typeof(AnnotatorView));
+        private static readonly RoutedUICommand startHeadCommand = new RoutedUICommand("StartHead", "StartHead", typeof(AnnotatorView));
+        private static readonly RoutedUICommand endHeadCommand = new RoutedUICommand("EndHead", "EndHead", typeof(AnnotatorView));
+        private static readonly RoutedUICommand styleCommand = new RoutedUICommand("Style", "Style", typeof(AnnotatorView));
+        private static readonly RoutedUICommand textCommand = new RoutedUICommand("Text", "Text", typeof(AnnotatorView));
+        private static readonly RoutedUICommand orientationCommand = new RoutedUICommand("Orientation", "Orientation", typeof(AnnotatorView));
+        private static readonly RoutedUICommand fitCommand = new RoutedUICommand("Fit", "Fit", typeof(AnnotatorView));
+        private static readonly RoutedUICommand closedCommand = new RoutedUICommand("Closed", "Closed", typeof(AnnotatorView));
+        private static readonly RoutedUICommand startLengthCommand = new RoutedUICommand("StartLength", "StartLength", typeof(AnnotatorView));
+        private static readonly RoutedUICommand endLengthCommand = new RoutedUICommand("EndLength", "EndLength", typeof(AnnotatorView));
+        private static readonly RoutedUICommand shadingCommand = new RoutedUICommand("Shading", "Shading", typeof(AnnotatorView));
+        private static readonly RoutedUICommand pinCommand = new RoutedUICommand("Pin", "Pin", typeof(AnnotatorView));
 
         private readonly Canvas annotationCanvas = new Canvas();
         private readonly AIE manager;
@@ -42,7 +42,7 @@ namespace A
         private string customMarkName = string.Empty;
         private bool drawInProgressMarks = true;
 
-        static BIE()
+        static AnnotatorView()
         {
             // the built-in controllers, by the short name of their mark class (as the annotator base registers them)
             ImGearAnnotatorMarkController.RegisterControllerIfMissing(typeof(ImGearARTRectangle).Name, new PJE());
@@ -60,7 +60,7 @@ namespace A
             ImGearAnnotatorMarkController.RegisterControllerIfMissing(typeof(ImGearARTPopupText).Name, new JJE());
         }
 
-        public BIE()
+        public AnnotatorView()
         {
             Children.Add(annotationCanvas);
             Focusable = true;
