@@ -20,7 +20,7 @@ namespace A
         /// <summary>
         /// Viewer - control that implements image viewing.
         /// </summary>
-        protected AIE viewer;
+        protected AnnotationToolManager viewer;
 
         /// <summary>
         /// Limiter of annotation in range of the image.
@@ -51,7 +51,7 @@ namespace A
         /// </summary>
         /// <param name="viewer">Viewer.</param>
         /// <param name="page">Annotation page, to which annotation tools will be bound.</param>
-        protected AnnotationOperation(AIE viewer, ImGearARTPage page)
+        protected AnnotationOperation(AnnotationToolManager viewer, ImGearARTPage page)
         {
             // Both fields are set before the limiter is built, because the limiter is given this
             // viewer and page.

@@ -35,7 +35,7 @@ namespace A
         private static readonly RoutedUICommand pinCommand = new RoutedUICommand("Pin", "Pin", typeof(AnnotatorView));
 
         private readonly Canvas annotationCanvas = new Canvas();
-        private readonly AIE manager;
+        private readonly AnnotationToolManager manager;
         private ImGearPresentationPageDisplay display;
         private ImGearARTPage inProgressPage;
         private ImGearARTMarkType markType = (ImGearARTMarkType)0;
@@ -70,12 +70,12 @@ namespace A
             HandleSize = 8;
             PointInsertionTime = 250;
             ClosesToolAfterMark = true;
-            manager = new AIE(this);
+            manager = new AnnotationToolManager(this);
             manager.State = new MarkEditingTool(manager, false);
         }
 
         /// <summary>The manager of the annotation tools (the current tool and the modifier keys).</summary>
-        internal AIE Manager
+        internal AnnotationToolManager Manager
         {
             get { return manager; }
         }

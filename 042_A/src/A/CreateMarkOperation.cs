@@ -78,7 +78,7 @@ namespace A
 
         #region Constructor
 
-        public CreateMarkOperation(AIE viewer, ImGearARTPage page, ImGearARTMarkType markType, ImGearPoint startPoint, ImGearAnnotatorMarkController markController)
+        public CreateMarkOperation(AnnotationToolManager viewer, ImGearARTPage page, ImGearARTMarkType markType, ImGearPoint startPoint, ImGearAnnotatorMarkController markController)
             : base(viewer, page)
         {
             this.markController = markController;

@@ -16,18 +16,18 @@ namespace A
     /// </remarks>
     internal abstract class KJE {
         // The annotator that will be managed
-        private AIE m_manager;
+        private AnnotationToolManager m_manager;
 
         /// <summary>
         /// m_annCtrlData comes from its field initializer before this body runs, so it can be set
         /// here. obj must not be null.
         /// </summary>
-        public KJE(AIE obj) {
+        public KJE(AnnotationToolManager obj) {
             m_manager = obj;
             B.PointInsertionTime = m_manager.AnnotatorManager.LG();
         }
 
-        protected AIE O {
+        protected AnnotationToolManager O {
             get { return this.m_manager; }
         }
 

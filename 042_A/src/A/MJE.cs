@@ -11,7 +11,7 @@ namespace A
   internal sealed class MJE : KJE
   {
     // Initialize Popup Tool
-    public MJE(AIE pnl) : base(pnl)
+    public MJE(AnnotationToolManager pnl) : base(pnl)
     {
       T();
     }

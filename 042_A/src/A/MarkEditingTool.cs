@@ -43,7 +43,7 @@ namespace A
     };
 
     // Initialize Edit Tool, optionally closing the current editor without saving
-    public MarkEditingTool(AIE pnl, bool cancelEditing) : base(pnl)
+    public MarkEditingTool(AnnotationToolManager pnl, bool cancelEditing) : base(pnl)
     {
       if (cancelEditing == true)
       {

@@ -19,7 +19,7 @@ namespace A
 
         #region Constructor
 
-        public MoveMarksOperation(AIE viewer, ImGearARTPage page, ImGearARTMark mark)
+        public MoveMarksOperation(AnnotationToolManager viewer, ImGearARTPage page, ImGearARTMark mark)
             : base(viewer, page)
         {
             this.mark = mark;

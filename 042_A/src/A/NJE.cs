@@ -13,7 +13,7 @@ namespace A
 
   internal sealed class NJE : KJE
   {
-    public NJE(AIE pnl) : base(pnl)
+    public NJE(AnnotationToolManager pnl) : base(pnl)
     {
       // T() is run for its effect; its result is not used.
       bool redraw = T();

@@ -14,7 +14,7 @@ namespace A
         private readonly ImGearAnnotatorMarkController controller;
         private readonly ImGearAnnotatorMarkControllerData data;
 
-        public XHE(AIE viewer, ImGearARTPage page, ImGearARTMark mark, ImGearAnnotatorMarkController controller, ImGearAnnotatorMarkControllerData data)
+        public XHE(AnnotationToolManager viewer, ImGearARTPage page, ImGearARTMark mark, ImGearAnnotatorMarkController controller, ImGearAnnotatorMarkControllerData data)
             : base(viewer, page)
         {
             this.mark = mark;

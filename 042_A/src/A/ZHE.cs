@@ -11,7 +11,7 @@ namespace A
         private ImGearPoint start;
         private bool started;
 
-        public ZHE(AIE viewer, ImGearARTPage page)
+        public ZHE(AnnotationToolManager viewer, ImGearARTPage page)
             : base(viewer, page)
         {
         }

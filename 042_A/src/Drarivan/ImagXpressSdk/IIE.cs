@@ -11,10 +11,10 @@ namespace A
     //Class used once a mouse click happens on the image.
     internal class IIE
     {
-        AIE annotator;
+        AnnotationToolManager annotator;
         ImGearARTPage oPage;
 
-        public IIE(AIE oAnnotator, ImGearARTPage oPage)
+        public IIE(AnnotationToolManager oAnnotator, ImGearARTPage oPage)
         {
             // We need the annotator and the current page number to get to the correct mark.
             this.annotator = oAnnotator;

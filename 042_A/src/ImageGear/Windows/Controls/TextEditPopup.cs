@@ -13,7 +13,7 @@ namespace ImageGear.Windows.Controls
     {
         private Popup popup; // popup
         private ExtendedTextBox textBox; // textbox
-        private AIE editedMark;
+        private AnnotationToolManager editedMark;
         private System.Action<string> applyText;
         private bool refocusPending;
         private AnnotatorView view;
@@ -22,19 +22,19 @@ namespace ImageGear.Windows.Controls
         private static float PrintPpi = 72; // Print PPI
 
         /// <summary>Opens the editor over a text mark; what is typed becomes the mark's text.</summary>
-        public TextEditPopup(AIE manager, ImGearARTText mark, AnnotatorView view, ImGearARTPage page)
+        public TextEditPopup(AnnotationToolManager manager, ImGearARTText mark, AnnotatorView view, ImGearARTPage page)
             : this(manager, view, mark, mark.Text, mark.TextColor, mark.FillColor, delegate(string text) { mark.Text = text; })
         {
         }
 
         /// <summary>Opens the editor over a popup text mark; what is typed becomes the mark's text.</summary>
-        public TextEditPopup(AIE manager, ImGearARTPopupText mark, AnnotatorView view, ImGearARTPage page)
+        public TextEditPopup(AnnotationToolManager manager, ImGearARTPopupText mark, AnnotatorView view, ImGearARTPage page)
             : this(manager, view, mark, mark.Text, mark.TextColor, mark.FillColor, delegate(string text) { mark.Text = text; })
         {
         }
 
         // Places a text box over the mark's bounds (converted to the view) in a popup, and focuses it.
-        private TextEditPopup(AIE manager, AnnotatorView view, ImGearARTMark mark, string text, IImGearRGBQuad textColor, IImGearRGBQuad fillColor, System.Action<string> applyText)
+        private TextEditPopup(AnnotationToolManager manager, AnnotatorView view, ImGearARTMark mark, string text, IImGearRGBQuad textColor, IImGearRGBQuad fillColor, System.Action<string> applyText)
         {
             this.editedMark = manager;
             this.view = view;

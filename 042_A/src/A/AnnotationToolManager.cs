@@ -8,12 +8,12 @@ namespace A
     /// The manager of the annotation tools of an annotator (AnnotatorView): it holds the current tool (a KJE state), the
     /// modifier keys the tools read, and selects marks on a page.
     /// </summary>
-    internal class AIE
+    internal class AnnotationToolManager
     {
         private readonly AnnotatorView annotator;
         private KJE state;
 
-        public AIE(AnnotatorView annotator)
+        public AnnotationToolManager(AnnotatorView annotator)
         {
             this.annotator = annotator;
         }
