@@ -5,13 +5,13 @@ using ImageGear.ART;
 namespace A
 {
     /// <summary>
-    /// The manager of the annotation tools of an annotator (AnnotatorView): it holds the current tool (a KJE state), the
+    /// The manager of the annotation tools of an annotator (AnnotatorView): it holds the current tool (an AnnotationTool state), the
     /// modifier keys the tools read, and selects marks on a page.
     /// </summary>
     internal class AnnotationToolManager
     {
         private readonly AnnotatorView annotator;
-        private KJE state;
+        private AnnotationTool state;
 
         public AnnotationToolManager(AnnotatorView annotator)
         {
@@ -31,7 +31,7 @@ namespace A
         }
 
         /// <summary>The current tool.</summary>
-        internal KJE State
+        internal AnnotationTool State
         {
             get { return state; }
             set { state = value; }

@@ -13,7 +13,7 @@ namespace A
 {
     /// <summary>
     /// The annotator: the WPF view that shows a page display (NF) with its marks on an annotation canvas (UF) and
-    /// hands mouse input to the current annotation tool (the KJE states, through its manager). It holds the tool
+    /// hands mouse input to the current annotation tool (the AnnotationTool states, through its manager). It holds the tool
     /// settings the tools and the mark controllers read: the mark type being drawn (DH, or a custom mark by name,
     /// EH), the mark templates new marks start from, the page of marks in progress (FH), the menu commands of the
     /// mark context menus and the magnet and closing distances.

@@ -8,7 +8,7 @@ using ImageGear.Windows.Controls;
 
 namespace A
 {
-  internal sealed class MJE : KJE
+  internal sealed class MJE : AnnotationTool
   {
     // Initialize Popup Tool
     public MJE(AnnotationToolManager pnl) : base(pnl)

@@ -12,7 +12,7 @@ using ImageGear.Windows.Controls;
 namespace A
 {
   // AnnotationTool for editing existing marks and creating new marks
-  internal sealed class MarkEditingTool : KJE
+  internal sealed class MarkEditingTool : AnnotationTool
   {
     // Current mark editor
     private AnnotationOperation markEditor = null;

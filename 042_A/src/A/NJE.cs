@@ -11,7 +11,7 @@ namespace A
 {
   #region ViewTool
 
-  internal sealed class NJE : KJE
+  internal sealed class NJE : AnnotationTool
   {
     public NJE(AnnotationToolManager pnl) : base(pnl)
     {

@@ -125,12 +125,12 @@ namespace ImageGear.Windows.Controls
     }
 
     /// <summary>
-    /// A state of the annotator base that hands the mouse to one of the annotator's tools (a KJE state): a press to J,
+    /// A state of the annotator base that hands the mouse to one of the annotator's tools (an AnnotationTool state): a press to J,
     /// a move to L while the left button is held and to I otherwise, a release to K.
     /// </summary>
     internal abstract class AnnotatorToolState : AnnotatorState
     {
-        protected KJE m_Tool;
+        protected AnnotationTool m_Tool;
 
         protected AnnotatorToolState(AnnotatorBase annotator)
             : base(annotator)

@@ -14,7 +14,7 @@ namespace A
     /// <remarks> 
     /// It gives hit tests on the annotator and closes open popup texts.
     /// </remarks>
-    internal abstract class KJE {
+    internal abstract class AnnotationTool {
         // The annotator that will be managed
         private AnnotationToolManager m_manager;
 
@@ -22,7 +22,7 @@ namespace A
         /// m_annCtrlData comes from its field initializer before this body runs, so it can be set
         /// here. obj must not be null.
         /// </summary>
-        public KJE(AnnotationToolManager obj) {
+        public AnnotationTool(AnnotationToolManager obj) {
             m_manager = obj;
             B.PointInsertionTime = m_manager.AnnotatorManager.LG();
         }
