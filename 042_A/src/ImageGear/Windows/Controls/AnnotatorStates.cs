@@ -197,7 +197,7 @@ namespace ImageGear.Windows.Controls
         }
     }
 
-    /// <summary>The view state: marks are not edited; a click opens or closes a popup text (MJE).</summary>
+    /// <summary>The view state: marks are not edited; a click opens or closes a popup text (PopupTextTool).</summary>
     internal class AnnotatorScrollSelectState : AnnotatorToolState
     {
         internal AnnotatorScrollSelectState(AnnotatorBase annotator)
@@ -205,7 +205,7 @@ namespace ImageGear.Windows.Controls
         {
             if (Annotator != null)
             {
-                m_Tool = new MJE(Annotator.Manager);
+                m_Tool = new PopupTextTool(Annotator.Manager);
             }
         }
     }

@@ -8,10 +8,10 @@ using ImageGear.Windows.Controls;
 
 namespace A
 {
-  internal sealed class MJE : AnnotationTool
+  internal sealed class PopupTextTool : AnnotationTool
   {
     // Initialize Popup Tool
-    public MJE(AnnotationToolManager pnl) : base(pnl)
+    public PopupTextTool(AnnotationToolManager pnl) : base(pnl)
     {
       T();
     }
