@@ -186,7 +186,7 @@ namespace A
 
         public ImGearARTMarkHitTest HitTest(ImGearARTRuler mark, ImGearDoublePoint point, K context, G converter, bool isSelected)
         {
-            return new PWD(point, mark, context, converter).E();
+            return new RulerHitTester(point, mark, context, converter).E();
         }
 
         public ImGearARTMarkHitTest HitTest(ImGearARTPolyRuler mark, ImGearDoublePoint point, K context, G converter, bool isSelected)

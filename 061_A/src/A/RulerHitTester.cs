@@ -8,7 +8,7 @@ namespace A
   /// ImGearRulerHitTester class is a helper class that is used to perform hit-test 
   /// on vector annotation ruler mark.
   /// </summary>
-  internal class PWD
+  internal class RulerHitTester
   {
     private ImGearDoublePoint m_point;
     private ImGearARTRuler m_mark;
@@ -22,7 +22,7 @@ namespace A
     /// <param name="mark">ImGearARTRuler mark.</param>
     /// <param name="parameters">The display parameters.</param>
     /// <param name="pc">ImGearARTLayerPointConverter.</param>
-    public PWD(ImGearDoublePoint point, ImGearARTRuler mark, K parameters, G pc)
+    public RulerHitTester(ImGearDoublePoint point, ImGearARTRuler mark, K parameters, G pc)
     {
       m_point = point;
       m_mark = mark;
