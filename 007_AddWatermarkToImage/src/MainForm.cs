@@ -139,7 +139,7 @@ namespace AddWatermarkToImage
 					}
 
 					// Gets a DIB colorspace of the loaded page.
-					ImGearColorSpaceIDs colorSpace = page.DIB.ColorSpace.Value & (ImGearColorSpaceIDs)0xFF;
+					ImGearColorSpaceIDs colorSpace = page.DIB.ColorSpace.Value & ImGearColorSpaceIDs.ColorMask;
 
 					// check gray and color image colorspace.
 					if (colorSpace == ImGearColorSpaceIDs.COLORSPACE_RGB || colorSpace == ImGearColorSpaceIDs.COLORSPACE_GRAY)

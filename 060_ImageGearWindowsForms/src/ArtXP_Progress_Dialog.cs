@@ -330,7 +330,7 @@ namespace ImageGear.Windows.Forms
 					pageBitDepth.Text = dibOfPage.BitDepth.ToString();
 					// Only the low byte of the ID is named; alpha and extra channels are appended
 					// from the flags below.
-					pageColorSpace.Text = (dibOfPage.ColorSpace.Value & (ImGearColorSpaceIDs)0xFF).ToString();
+					pageColorSpace.Text = (dibOfPage.ColorSpace.Value & ImGearColorSpaceIDs.ColorMask).ToString();
 					if (dibOfPage.ColorSpace.ContainsAlpha)
 					{
 						pageColorSpace.Text += "+Alpha";

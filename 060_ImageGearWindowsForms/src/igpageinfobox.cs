@@ -31,7 +31,7 @@ namespace ImageGear.Windows.Forms
 
 			// The mask keeps the low eight bits of the ID for the name; alpha and extra presence
 			// are shown as the suffixes below.
-			imageColorSpace.Text = (pageDIB.ColorSpace.Value & (ImGearColorSpaceIDs) 0xFF).ToString();
+			imageColorSpace.Text = (pageDIB.ColorSpace.Value & ImGearColorSpaceIDs.ColorMask).ToString();
 			if (pageDIB.ColorSpace.ContainsAlpha)
 				imageColorSpace.Text += "+Alpha";
 			if (pageDIB.ColorSpace.ContainsExtra)

@@ -392,7 +392,7 @@ namespace A
                 // Each RLE segment holds one byte plane of one channel, so 3 channels at 16 bits
                 // per channel give 3 * 16 / 8 = 6 segments.
                 int segmentCount = this.rowReader.C.Length * this.page.DIB.BitsPerChannel / 8;
-                if (this.rowReader.A.Color == (ImageGear.Core.ImGearColorSpaceIDs)1)
+                if (this.rowReader.A.Color == ImageGear.Core.ImGearColorSpaceIDs.RGB)
                 {
                     // For colour space 1 with 16 bits per channel but 8-bit rows from the reader,
                     // only one segment per channel is written: 6 / (16 / 8) = 3.

@@ -227,28 +227,28 @@ namespace A
             // photoFlag is taken from the input page before any color-space change done by the RLE
             // case below.
             ImGearColorSpace colorSpace = Data.DIB.ColorSpace;
-            bool photoFlag = (colorSpace.Value == (ImGearColorSpaceIDs)2);
+            bool photoFlag = (colorSpace.Value == ImGearColorSpaceIDs.Gy);
                 
             // handle jp2k but delay the decision of storage options until later on
             ImGearDICOMTransferSyntaxes TS = dsz.ZC;
             switch (TS)
             {
                 case ImGearDICOMTransferSyntaxes.JPEG_BASELINE_PR_1:
-                    rules.Add(new App.Core.ChannelSpec((ImGearColorSpaceIDs)1, 8, 0, null));
-                    rules.Add(new App.Core.ChannelSpec((ImGearColorSpaceIDs)2, 8, 0, null));
+                    rules.Add(new App.Core.ChannelSpec(ImGearColorSpaceIDs.RGB, 8, 0, null));
+                    rules.Add(new App.Core.ChannelSpec(ImGearColorSpaceIDs.Gy, 8, 0, null));
                     break;
 
                 case ImGearDICOMTransferSyntaxes.JPEG_EXTENDED_PR_2_4:
                 case ImGearDICOMTransferSyntaxes.JPEG_LOSSY:
                     {	//lossy 8 - 12
-                        rules.Add(new App.Core.ChannelSpec((ImGearColorSpaceIDs)1, 8, 0, null));
-                        rules.Add(new App.Core.ChannelSpec((ImGearColorSpaceIDs)2, 8, 0, null));
+                        rules.Add(new App.Core.ChannelSpec(ImGearColorSpaceIDs.RGB, 8, 0, null));
+                        rules.Add(new App.Core.ChannelSpec(ImGearColorSpaceIDs.Gy, 8, 0, null));
                         // Lossy JPEG allows single-channel depths from 8 up to
                         // DICOM_BINARY_FLAG_LEN, that is 8 to 12 bits; the constant is reused here
                         // only as the upper limit.
                         for (int i = 9; i <= DICOM_BINARY_FLAG_LEN; i++)
                         {
-                            rules.Add(new App.Core.ChannelSpec((ImGearColorSpaceIDs)2, i, 0, null));
+                            rules.Add(new App.Core.ChannelSpec(ImGearColorSpaceIDs.Gy, i, 0, null));
                         }
 
                         // Signed input clears signFlag and leaves the switch at once, so the
@@ -280,14 +280,14 @@ namespace A
                 case ImGearDICOMTransferSyntaxes.JPEG_LOSSLESS_NONH_FIRSTORDER_PR_14:
                 case ImGearDICOMTransferSyntaxes.JPEG_LOSSLESS:
                     {
-                        rules.Add(new App.Core.ChannelSpec((ImGearColorSpaceIDs)1, 8, 0, null));
-                        rules.Add(new App.Core.ChannelSpec((ImGearColorSpaceIDs)2, 8, 0, null));
-                        rules.Add(new App.Core.ChannelSpec((ImGearColorSpaceIDs)3, 8, 0, null));
+                        rules.Add(new App.Core.ChannelSpec(ImGearColorSpaceIDs.RGB, 8, 0, null));
+                        rules.Add(new App.Core.ChannelSpec(ImGearColorSpaceIDs.Gy, 8, 0, null));
+                        rules.Add(new App.Core.ChannelSpec(ImGearColorSpaceIDs.I, 8, 0, null));
                         // Lossless JPEG, JPEG 2000 and RLE allow single-channel depths from 9 to
                         // 16 bits.
                         for (int i = 9; i <= 16; i++)
                         {
-                            rules.Add(new App.Core.ChannelSpec((ImGearColorSpaceIDs)2, i, 0, null));
+                            rules.Add(new App.Core.ChannelSpec(ImGearColorSpaceIDs.Gy, i, 0, null));
                         }
                         break;
                     }
@@ -300,21 +300,21 @@ namespace A
                         if (!IsJpeg2000FilterAvailable() || GetPn(dsz.ZC) == null)
                             break;
 
-                        rules.Add(new App.Core.ChannelSpec((ImGearColorSpaceIDs)2, 8, 0, null));
-                        rules.Add(new App.Core.ChannelSpec((ImGearColorSpaceIDs)1, 8, 0, null));
+                        rules.Add(new App.Core.ChannelSpec(ImGearColorSpaceIDs.Gy, 8, 0, null));
+                        rules.Add(new App.Core.ChannelSpec(ImGearColorSpaceIDs.RGB, 8, 0, null));
 
                         for (int i = 9; i <= 16; i++)
                         {
-                            rules.Add(new App.Core.ChannelSpec((ImGearColorSpaceIDs)2, i, 0, null));
+                            rules.Add(new App.Core.ChannelSpec(ImGearColorSpaceIDs.Gy, i, 0, null));
                         }
                     }
                     break;
                 case ImGearDICOMTransferSyntaxes.RLE:
                     {
-                        ImGearColorSpaceIDs rleColorSpace = (ImGearColorSpaceIDs)1;
+                        ImGearColorSpaceIDs rleColorSpace = ImGearColorSpaceIDs.RGB;
 
-                        rules.Add(new App.Core.ChannelSpec((ImGearColorSpaceIDs)2, 8, 0, null));
-                        rules.Add(new App.Core.ChannelSpec((ImGearColorSpaceIDs)3, 8, 0, null));
+                        rules.Add(new App.Core.ChannelSpec(ImGearColorSpaceIDs.Gy, 8, 0, null));
+                        rules.Add(new App.Core.ChannelSpec(ImGearColorSpaceIDs.I, 8, 0, null));
                         // For plane-by-plane RLE the page's own color space is allowed at 8 bits;
                         // in any other case the extra rule uses color space id 1.
                         if (dsz.CD == ImGearDICOMPlanarConfigurations.PLANE_BY_PLANE && Data.DIB != null)
@@ -326,20 +326,20 @@ namespace A
                         rules.Add(new App.Core.ChannelSpec(rleColorSpace, 8, 0, null));
                         for (int i = 9; i <= 16; i++)
                         {
-                            rules.Add(new App.Core.ChannelSpec((ImGearColorSpaceIDs)2, i, 0, null));
+                            rules.Add(new App.Core.ChannelSpec(ImGearColorSpaceIDs.Gy, i, 0, null));
                         }
                         break;
                     }
                 default: //others
-                    rules.Add(new App.Core.ChannelSpec((ImGearColorSpaceIDs)2, 8, 0, null));
+                    rules.Add(new App.Core.ChannelSpec(ImGearColorSpaceIDs.Gy, 8, 0, null));
                     // Uncompressed and other transfer syntaxes allow single-channel depths up to
                     // 32 bits.
                     for (int i = 9; i <= 32; i++)
                     {
-                        rules.Add(new App.Core.ChannelSpec((ImGearColorSpaceIDs)2, i, 0, null));
+                        rules.Add(new App.Core.ChannelSpec(ImGearColorSpaceIDs.Gy, i, 0, null));
                     }
-                    rules.Add(new App.Core.ChannelSpec((ImGearColorSpaceIDs)3, 8, 0, null));
-                    rules.Add(new App.Core.ChannelSpec((ImGearColorSpaceIDs)1, 8, 0, null));
+                    rules.Add(new App.Core.ChannelSpec(ImGearColorSpaceIDs.I, 8, 0, null));
+                    rules.Add(new App.Core.ChannelSpec(ImGearColorSpaceIDs.RGB, 8, 0, null));
                     break;
 
             }
@@ -353,7 +353,7 @@ namespace A
             {
                 // The signedness and photometric flags apply only to rules whose color space id is
                 // 2, the single-channel rules; other rules keep their own settings.
-                if (Rule.Space.Value == (ImGearColorSpaceIDs)2)
+                if (Rule.Space.Value == ImGearColorSpaceIDs.Gy)
                     Rule.Transform = flags;
             }
 
@@ -435,10 +435,10 @@ namespace A
                                     if (dicomLoader.CR.B == ImGearDICOMPhotoInterpretations.YBR_FULL)
                                     {
                                         Temp = new ImGearRasterPage(Page. DIB.Width, Page.DIB.Height,
-                                            new ImGearColorSpace((ImGearColorSpaceIDs)10), Page.DIB.ChannelDepths, true);
+                                            new ImGearColorSpace(ImGearColorSpaceIDs.YCbCr), Page.DIB.ChannelDepths, true);
                                     } else
                                     {
-                                        Temp = new ImGearRasterPage(Page.DIB.Width, Page.DIB.Height, new ImGearColorSpace((ImGearColorSpaceIDs)3), Page.DIB.ChannelDepths, false);
+                                        Temp = new ImGearRasterPage(Page.DIB.Width, Page.DIB.Height, new ImGearColorSpace(ImGearColorSpaceIDs.I), Page.DIB.ChannelDepths, false);
                                     }
                                     
 
@@ -497,10 +497,10 @@ namespace A
                             {
                                 // For a JPEG-coded palette image, only a single-channel decode (id
                                 // 2) is replaced with a page of color space id 3.
-                                if (Page.DIB.ColorSpace.Value == (ImGearColorSpaceIDs)2)
+                                if (Page.DIB.ColorSpace.Value == ImGearColorSpaceIDs.Gy)
                                 {
                                     ImGearRasterPage Temp = new ImGearRasterPage(Page.
-                                        DIB.Width, Page.DIB.Height, new ImGearColorSpace((ImGearColorSpaceIDs)3), Page.DIB.ChannelDepths, false);
+                                        DIB.Width, Page.DIB.Height, new ImGearColorSpace(ImGearColorSpaceIDs.I), Page.DIB.ChannelDepths, false);
                                     Temp.ColorProfile = Page.ColorProfile;
                                     if (Page.Metadata != null)
                                     {
@@ -528,12 +528,12 @@ namespace A
                         // present.
                         if (dicomLoader.CR.F == 32)
                         {
-                            pageColorSpace = new ImGearColorSpace((ImGearColorSpaceIDs)2);
+                            pageColorSpace = new ImGearColorSpace(ImGearColorSpaceIDs.Gy);
                             bits[0] = 32;
                         }
                         else if (dicomLoader.CR.F == 1)
                         {
-                            pageColorSpace = new ImGearColorSpace((ImGearColorSpaceIDs)1);
+                            pageColorSpace = new ImGearColorSpace(ImGearColorSpaceIDs.RGB);
                             bits = new int[] {1};
                         }
                         else if (dicomLoader.CR.F > 8)
@@ -544,11 +544,11 @@ namespace A
                                 // A palette image deeper than 8 bits gets three channels, filled
                                 // by RAB.O from the stored bit count.
                                 RAB.O(bits, dicomLoader.CR.F);
-                                pageColorSpace = new ImGearColorSpace((ImGearColorSpaceIDs)1);
+                                pageColorSpace = new ImGearColorSpace(ImGearColorSpaceIDs.RGB);
                             }
                             else
                             {
-                                pageColorSpace = new ImGearColorSpace((ImGearColorSpaceIDs)2);
+                                pageColorSpace = new ImGearColorSpace(ImGearColorSpaceIDs.Gy);
                                 bits[0] = dicomLoader.CR.F;
                             }
                         }
@@ -558,18 +558,18 @@ namespace A
                             if (dicomLoader.CR.B == ImGearDICOMPhotoInterpretations.PALETTE_COLOR
                                 && dicomLoader.CR.T != null &&
                                 dicomLoader.CR.U != null && dicomLoader.CR.V != null)
-                                pageColorSpace = new ImGearColorSpace((ImGearColorSpaceIDs)3);
+                                pageColorSpace = new ImGearColorSpace(ImGearColorSpaceIDs.I);
                             else
-                                pageColorSpace = new ImGearColorSpace((ImGearColorSpaceIDs)2);
+                                pageColorSpace = new ImGearColorSpace(ImGearColorSpaceIDs.Gy);
 
                             bits = new int[1] { 8 };
                         }
                         break;
                     case 3:	// truecolor
                         if (dicomLoader.CR.B == ImGearDICOMPhotoInterpretations.RGB)
-                            pageColorSpace = new ImGearColorSpace((ImGearColorSpaceIDs)1);
+                            pageColorSpace = new ImGearColorSpace(ImGearColorSpaceIDs.RGB);
                         else
-                            pageColorSpace = new ImGearColorSpace((ImGearColorSpaceIDs)10);
+                            pageColorSpace = new ImGearColorSpace(ImGearColorSpaceIDs.YCbCr);
                         bits = new int[3] { 8, 8, 8 };
                         break;
                 }
@@ -591,7 +591,7 @@ namespace A
 
             // Display settings are built from metadata only for single-channel pages (id 2); other
             // pages keep none.
-            if (Page.DIB.ColorSpace.Value == (ImGearColorSpaceIDs)2)
+            if (Page.DIB.ColorSpace.Value == ImGearColorSpaceIDs.Gy)
             {
                 ImGearDICOMDisplaySettings ds = new ImGearDICOMDisplaySettings();
                 ds.UpdateFromMetadata(Page.Metadata);

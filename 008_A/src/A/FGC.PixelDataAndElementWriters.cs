@@ -191,7 +191,7 @@ namespace A
                 // There is one segment per byte of each channel. Three 16-bit channels give 3*16/8
                 // = 6 segments.
                 int segmentCount = C.C.Length * E.DIB.BitsPerChannel / 8;
-                if (C.A.Color == (ImGearColorSpaceIDs)1)
+                if (C.A.Color == ImGearColorSpaceIDs.RGB)
                 {
                     // For color space 1 with three channels whose first entry is 8, the count is
                     // divided by the bytes per channel, so the 16-bit case above becomes 3

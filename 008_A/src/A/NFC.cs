@@ -245,7 +245,7 @@ namespace A
 				if (page.DIB != null)
 				{
 					ImGearDIB dib = page.DIB;
-					if (dib.ColorSpace.Value == (ImGearColorSpaceIDs)1)
+					if (dib.ColorSpace.Value == ImGearColorSpaceIDs.RGB)
 					{
 						// For colour space 1 the limit is 24 bits per pixel; for colour space 2 it
 						// is 8. Other colour spaces are never flagged.
@@ -255,7 +255,7 @@ namespace A
 							result = true;
 						}
 					}
-					else if (dib.ColorSpace.Value == (ImGearColorSpaceIDs)2 && dib.BitDepth > 8)
+					else if (dib.ColorSpace.Value == ImGearColorSpaceIDs.Gy && dib.BitDepth > 8)
 					{
 						ImGearWarning.D((ImGearErrorCodes)9, THC.B(195775) + dib.BitDepth + THC.B(195852));
 						result = true;

@@ -733,7 +733,7 @@ namespace A
             {
                ImGearException.ThrowError((ImGearErrorCodes)18);
             }
-            if (page.DIB.ColorSpace.Value == (ImGearColorSpaceIDs)2)
+            if (page.DIB.ColorSpace.Value == ImGearColorSpaceIDs.Gy)
             {
                // For this colour space, a decoded depth greater than the value in AK.F is reduced
                // to it.
@@ -893,7 +893,7 @@ namespace A
             {
                ImGearException.ThrowError((ImGearErrorCodes)19, QHC.B(245667));
             }
-            if (page.DIB.ColorSpace.Value == (ImGearColorSpaceIDs)2)
+            if (page.DIB.ColorSpace.Value == ImGearColorSpaceIDs.Gy)
             {
                if (page.DIB.ChannelDepths[0] > this.AK.F)
                {

@@ -10,7 +10,7 @@ namespace A
 
         private const ImGearMetadataFormats MetadataFormatId = (ImGearMetadataFormats)39;
 
-        private const ImGearColorSpaceIDs PageColorSpace = (ImGearColorSpaceIDs)3;
+        private const ImGearColorSpaceIDs PageColorSpace = ImGearColorSpaceIDs.I;
 
         private const ImGearResolutionUnits ResolutionUnits = (ImGearResolutionUnits)1;
 

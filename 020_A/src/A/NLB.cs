@@ -617,7 +617,7 @@ namespace A
                         bool verify)
   {
    ArrayList formats = new ArrayList();
-   formats.Add(new EZ((ImGearColorSpaceIDs)3, 1, 0, null));
+   formats.Add(new EZ(ImGearColorSpaceIDs.I, 1, 0, null));
    return GZ.U(page, formats, saveOptions, verify);
   }
 
@@ -881,7 +881,7 @@ namespace A
 
    return new ImGearRasterPage((short)(dpiY * labelpage.Data.P / 1440f + 0.5),
                                (short)(dpiX * labelpage.Data.Q / 1440f + 0.5),
-                               new ImGearColorSpace((ImGearColorSpaceIDs)1),
+                               new ImGearColorSpace(ImGearColorSpaceIDs.RGB),
                                depths,
                                false)
    {

@@ -223,13 +223,13 @@ namespace A
 		public override XY GQ(ImGearRasterPage page, BY parameters, ImGearCompressions compression, ImGearSaveOptions options, bool convert)
 		{
 			ArrayList formats = new ArrayList();
-			formats.Add(new EZ((ImGearColorSpaceIDs)3, 8, 0, null));
-			formats.Add(new EZ((ImGearColorSpaceIDs)1, 5, 0, null));
-			formats.Add(new EZ((ImGearColorSpaceIDs)257, new int[4] { 5, 5, 5, 1 }, null, EZ.Identity));
-			formats.Add(new EZ((ImGearColorSpaceIDs)1025, new int[4] { 5, 5, 5, 1 }, null, EZ.Identity));
-			formats.Add(new EZ((ImGearColorSpaceIDs)1, 8, 0, null));
-			formats.Add(new EZ((ImGearColorSpaceIDs)257, 8, 0, null));
-			formats.Add(new EZ((ImGearColorSpaceIDs)1025, 8, 0, null));
+			formats.Add(new EZ(ImGearColorSpaceIDs.I, 8, 0, null));
+			formats.Add(new EZ(ImGearColorSpaceIDs.RGB, 5, 0, null));
+			formats.Add(new EZ(ImGearColorSpaceIDs.RGBA, new int[4] { 5, 5, 5, 1 }, null, EZ.Identity));
+			formats.Add(new EZ(ImGearColorSpaceIDs.RGBEx, new int[4] { 5, 5, 5, 1 }, null, EZ.Identity));
+			formats.Add(new EZ(ImGearColorSpaceIDs.RGB, 8, 0, null));
+			formats.Add(new EZ(ImGearColorSpaceIDs.RGBA, 8, 0, null));
+			formats.Add(new EZ(ImGearColorSpaceIDs.RGBEx, 8, 0, null));
 			return GZ.U((ImGearPage)page, formats, options, convert);
 		}
 
@@ -637,7 +637,7 @@ namespace A
 			ImGearResolution resolution = default(ImGearResolution);
 			resolution.YDenominator = (resolution.XDenominator = 1);
 			int[] depths = new int[1] { 8 };
-			ImGearColorSpaceIDs colorSpace = (ImGearColorSpaceIDs)0;
+			ImGearColorSpaceIDs colorSpace = ImGearColorSpaceIDs.NONE;
 			resolution.Units = (ImGearResolutionUnits)0;
 			resolution.XNumerator = (resolution.YNumerator = 0);
 			if (pageInfo.HasFooter && pageInfo.Tga.Footer.ExtensionOffset > 0 && pageInfo.Tga.Extension.AspectNumerator > 0)
@@ -648,17 +648,17 @@ namespace A
 			if (pageInfo.Tga.Header.PixelDepth == 1)
 			{
 				depths = new int[1] { 1 };
-				colorSpace = (ImGearColorSpaceIDs)2;
+				colorSpace = ImGearColorSpaceIDs.Gy;
 			}
 			else if (pageInfo.Tga.Header.PixelDepth <= 8)
 			{
 				depths = new int[1] { pageInfo.Tga.Header.PixelDepth };
-				colorSpace = (ImGearColorSpaceIDs)3;
+				colorSpace = ImGearColorSpaceIDs.I;
 			}
 			else if (pageInfo.Tga.Header.PixelDepth < 15 || (pageInfo.Tga.Header.PixelDepth == 16 && 3 == pageInfo.Tga.Header.ImageType) || (pageInfo.Tga.Header.PixelDepth == 15 && 3 == pageInfo.Tga.Header.ImageType))
 			{
 				depths = new int[1] { pageInfo.Tga.Header.PixelDepth };
-				colorSpace = (ImGearColorSpaceIDs)2;
+				colorSpace = ImGearColorSpaceIDs.Gy;
 			}
 			else if (16 == pageInfo.Tga.Header.PixelDepth || 15 == pageInfo.Tga.Header.PixelDepth)
 			{
@@ -669,31 +669,31 @@ namespace A
 					{
 					case 1:
 					case 2:
-						colorSpace = (ImGearColorSpaceIDs)1025;
+						colorSpace = ImGearColorSpaceIDs.RGBEx;
 						break;
 					case 4:
-						colorSpace = (ImGearColorSpaceIDs)513;
+						colorSpace = ImGearColorSpaceIDs.RGBPA;
 						break;
 					default:
-						colorSpace = (ImGearColorSpaceIDs)257;
+						colorSpace = ImGearColorSpaceIDs.RGBA;
 						break;
 					}
 				}
 				else
 				{
 					depths = new int[3] { 5, 5, 5 };
-					colorSpace = (ImGearColorSpaceIDs)1;
+					colorSpace = ImGearColorSpaceIDs.RGB;
 				}
 			}
 			else if (pageInfo.Tga.Header.PixelDepth < 32)
 			{
 				depths = new int[3] { 8, 8, 8 };
-				colorSpace = (ImGearColorSpaceIDs)1;
+				colorSpace = ImGearColorSpaceIDs.RGB;
 			}
 			else if (32 == pageInfo.Tga.Header.PixelDepth)
 			{
 				depths = new int[4] { 8, 8, 8, 8 };
-				colorSpace = (ImGearColorSpaceIDs)257;
+				colorSpace = ImGearColorSpaceIDs.RGBA;
 			}
 			ImGearRasterPage rasterPage = new ImGearRasterPage(pageInfo.Tga.Header.Width, pageInfo.Tga.Header.Height, new ImGearColorSpace(colorSpace), depths, false);
 			rasterPage.DIB.ImageResolution = (IImGearResolution)resolution;
@@ -1143,7 +1143,7 @@ namespace A
 							values[x] = swap;
 						}
 					}
-					if (dib.ColorSpace.Value == (ImGearColorSpaceIDs)2)
+					if (dib.ColorSpace.Value == ImGearColorSpaceIDs.Gy)
 					{
 						Array.Copy(values, 0, words, raster.Offset, pageInfo.Tga.Header.Width);
 					}

@@ -12,7 +12,7 @@ namespace A
 
         private const ImGearMetadataFormats MetadataFormatId = (ImGearMetadataFormats)40;
 
-        private const ImGearColorSpaceIDs BilevelColorSpace = (ImGearColorSpaceIDs)3;
+        private const ImGearColorSpaceIDs BilevelColorSpace = ImGearColorSpaceIDs.I;
 
         private const ImGearResolutionUnits ResolutionUnits = (ImGearResolutionUnits)1;
 

@@ -182,10 +182,10 @@ namespace A
 					D=1;
 				}
 				if (AB && EB<256) {
-					E=(ImageGear.Core.ImGearColorSpaceIDs)3;
+					E=ImageGear.Core.ImGearColorSpaceIDs.I;
 				}
 				else {
-					E=(ImageGear.Core.ImGearColorSpaceIDs)1;
+					E=ImageGear.Core.ImGearColorSpaceIDs.RGB;
 				}
 			}
 			else {
@@ -2676,7 +2676,7 @@ namespace A
 					ACDBF.LB();
 					global::Accessors.FaxDecoder decoder=new global::Accessors.FaxDecoder(false,false);
 					int[] depths=new int[]{1};
-					page=new ImageGear.Core.ImGearRasterPage(tile_w,tile_h,new ImageGear.Core.ImGearColorSpace((ImageGear.Core.ImGearColorSpaceIDs)3),depths,true);
+					page=new ImageGear.Core.ImGearRasterPage(tile_w,tile_h,new ImageGear.Core.ImGearColorSpace(ImageGear.Core.ImGearColorSpaceIDs.I),depths,true);
 					page.DIB.Palette=new ImageGear.Core.ImGearRGBQuad[2];
 					page.DIB.Palette[0].Red=0;
 					page.DIB.Palette[0].Green=0;

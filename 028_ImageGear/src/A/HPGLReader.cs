@@ -996,7 +996,7 @@ namespace A
             // F starts equal to the width and is recomputed from the drawing's aspect ratio once a
             // page has been built.
             this.F = width;
-            this.G = (ImGearColorSpaceIDs)3;
+            this.G = ImGearColorSpaceIDs.I;
             this.B = IntPtr.Zero;
             this.C = IntPtr.Zero;
             // No page has received drawing commands yet.

@@ -156,7 +156,7 @@ internal class SQD {
 		this.A = document;
 		E = width;
 		F = width;
-		G = (ImGearColorSpaceIDs)3;
+		G = ImGearColorSpaceIDs.I;
 		B = IntPtr.Zero;
 		C = IntPtr.Zero;
 		pageEmpty = true;

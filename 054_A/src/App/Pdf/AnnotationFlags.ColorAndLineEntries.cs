@@ -215,7 +215,7 @@ internal partial class AnnotationFlags : ImGearPDFObject {
       ImGearPDFFixedRect rect) { 
     ImGearDIB dib = page.DIB; 
     if (dib.ColorSpace.Value != 
-        (ImGearColorSpaceIDs)1) { 
+        ImGearColorSpaceIDs.RGB) { 
       return null; 
     } 
     byte[] data = GetPageRgbBytes(page); 

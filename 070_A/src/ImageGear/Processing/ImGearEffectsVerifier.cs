@@ -905,7 +905,7 @@ namespace ImageGear.Processing
 
             // Only the low byte of the ID is compared, so Color variants that differ in the higher
             // bits are still accepted.
-            if ((page.DIB.ColorSpace.Value & (ImGearColorSpaceIDs)0xff) != ImGearColorSpaceIDs.Color)
+            if ((page.DIB.ColorSpace.Value & ImGearColorSpaceIDs.ColorMask) != ImGearColorSpaceIDs.Color)
                 return false;
 
             return true;
@@ -952,7 +952,7 @@ namespace ImageGear.Processing
             }
 
             // The low byte is compared in the same way as in the lens flare check.
-            ImGearColorSpaceIDs imColorSpace = page.DIB.ColorSpace.Value & (ImGearColorSpaceIDs)0xFF;
+            ImGearColorSpaceIDs imColorSpace = page.DIB.ColorSpace.Value & ImGearColorSpaceIDs.ColorMask;
             if (imColorSpace != ImGearColorSpaceIDs.Grayscale &&
                 imColorSpace != ImGearColorSpaceIDs.BiLevel &&
                 imColorSpace != ImGearColorSpaceIDs.Color)

@@ -60,8 +60,8 @@ namespace ImageGear.Formats.Advanced
         private const ImGearNativeDataTypes XWD_METADATA_TYPE = (ImGearNativeDataTypes)6;
         private const ImGearCompressions XWD_COMPRESSION = (ImGearCompressions)1;
 
-        private const ImGearColorSpaceIDs COLOR_SPACE_RGB     = (ImGearColorSpaceIDs)1;
-        private const ImGearColorSpaceIDs COLOR_SPACE_I       = (ImGearColorSpaceIDs)3;
+        private const ImGearColorSpaceIDs COLOR_SPACE_RGB     = ImGearColorSpaceIDs.RGB;
+        private const ImGearColorSpaceIDs COLOR_SPACE_I       = ImGearColorSpaceIDs.I;
         private const ImGearColorSpaceIDs COLOR_SPACE_UNKNOWN = (ImGearColorSpaceIDs)1024;
 
         private const ImGearErrorCodes ERROR_BAD_SIGNATURE    = (ImGearErrorCodes)2;
