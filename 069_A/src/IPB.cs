@@ -202,7 +202,7 @@ namespace A
 			}
 			if (metadata == null)
 			{
-				ImGearException.ThrowError((ImGearErrorCodes)10, BUB.B(1553));
+				ImGearException.ThrowError(ImGearErrorCodes.INVALID_HEADER_FOR_FORMAT, BUB.B(1553));
 			}
 			GPB info = new GPB();
 			info.TE = FindCameraModel(metadata);

@@ -43,7 +43,7 @@ namespace A
       }
       if (metadata == null)
       {
-        ImageGear.Core.ImGearException.ThrowError((ImageGear.Core. ImGearErrorCodes)10, BUB.B(2317));
+        ImageGear.Core.ImGearException.ThrowError(ImageGear.Core. ImGearErrorCodes.INVALID_HEADER_FOR_FORMAT, BUB.B(2317));
       }
       // The constructor takes the stream but keeps nothing from it; every field is filled in by
       // the steps that follow.

@@ -15,7 +15,7 @@ namespace A
 
 		private const ImGearMetadataFormats IfdMetadataFormat = (ImGearMetadataFormats)1300;
 
-		private const ImGearErrorCodes InvalidFormatError = (ImGearErrorCodes)10;
+		private const ImGearErrorCodes InvalidFormatError = ImGearErrorCodes.INVALID_HEADER_FOR_FORMAT;
 
 		private const ImGearCompressions UncompressedCompression = (ImGearCompressions)1;
 

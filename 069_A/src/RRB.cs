@@ -32,7 +32,7 @@ namespace A
       // refuses the file.
       if (context. A != null)
       {
-        ImageGear.Core.ImGearException.ThrowError((ImageGear.Core. ImGearErrorCodes)10, BUB.B(2317));
+        ImageGear.Core.ImGearException.ThrowError(ImageGear.Core. ImGearErrorCodes.INVALID_HEADER_FOR_FORMAT, BUB.B(2317));
       }
       RRB.LeafImageInfo info = new RRB.LeafImageInfo();
       // The model is identified from the file size alone; these files carry no metadata that is

@@ -12,7 +12,7 @@ namespace A
 
         #region Constants
         private const ImGearFormats FormatCode = (ImGearFormats)52;
-        private const ImGearErrorCodes LoadErrorCode = (ImGearErrorCodes)10;
+        private const ImGearErrorCodes LoadErrorCode = ImGearErrorCodes.INVALID_HEADER_FOR_FORMAT;
         private const ImGearCompressions DecoderCompression = (ImGearCompressions)21;
         private const ImGearCompressions ThumbnailCompression = (ImGearCompressions)7;
 

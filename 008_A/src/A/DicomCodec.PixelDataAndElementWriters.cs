@@ -569,7 +569,7 @@ namespace A
 
             private void WriteUnsupported()
             {
-                ImageGear.Core.ImGearException.ThrowError((ImageGear.Core.ImGearErrorCodes)2, QHC.B(244739));
+                ImageGear.Core.ImGearException.ThrowError(ImageGear.Core.ImGearErrorCodes.NOT_IMPLEMENTED_YET, QHC.B(244739));
             }
 
             public void FB(bool AppendingInMultipage)

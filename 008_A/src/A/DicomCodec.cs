@@ -189,7 +189,7 @@ namespace A
                             //do nothing here 
                             break;
                         default:
-                            ImGearException.ThrowError((ImGearErrorCodes)2,
+                            ImGearException.ThrowError(ImGearErrorCodes.NOT_IMPLEMENTED_YET,
                                 String.Format(CultureInfo.InvariantCulture,
                                 QHC.B(196224),
                                 new object[] { dsz.ZC.ToString(CultureInfo.InvariantCulture) }));
@@ -730,7 +730,7 @@ namespace A
         {
             // Loading through this overload is refused with an error; the return after ThrowError
             // only satisfies the compiler.
-            ImGearException.ThrowError((ImGearErrorCodes)35);
+            ImGearException.ThrowError(ImGearErrorCodes.INTERNAL_FAILURE);
             return false;
         }
         //implemented in order to get DICOM version if the file

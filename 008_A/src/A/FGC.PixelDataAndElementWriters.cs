@@ -357,7 +357,7 @@ namespace A
             /// </summary>
             private void EB()
             {
-                ImGearException.ThrowError((ImGearErrorCodes)2, THC.B(244739));
+                ImGearException.ThrowError(ImGearErrorCodes.NOT_IMPLEMENTED_YET, THC.B(244739));
             }
 
             /// <summary>
@@ -416,7 +416,7 @@ namespace A
                                 }
                                 break;
                             default:
-                                ImGearException.ThrowError((ImGearErrorCodes)9, THC.B(244856));
+                                ImGearException.ThrowError(ImGearErrorCodes.INVALID_BITCOUNT_FOR_FORMAT, THC.B(244856));
                                 break;
                         }
                         break;
@@ -477,7 +477,7 @@ namespace A
                 // set.
                 if (pixelSource == null)
                 {
-                    ImGearException.ThrowError((ImGearErrorCodes)35, THC.B(245118));
+                    ImGearException.ThrowError(ImGearErrorCodes.INTERNAL_FAILURE, THC.B(245118));
                 }
                 N = pixelSource;
                 UB(writer, leaf.Tag, explicitVr, index);
@@ -876,7 +876,7 @@ namespace A
                     {
                         if (padding == UGC.B)
                         {
-                            ImGearWarning.D((ImGearErrorCodes)3, THC.B(244930) + Convert.ToString(RB) + THC.B(245008));
+                            ImGearWarning.D(ImGearErrorCodes.PARAMETER_HAS_INVALID_VALUE, THC.B(244930) + Convert.ToString(RB) + THC.B(245008));
                         }
                     }
                     else if (RB == 2621448)

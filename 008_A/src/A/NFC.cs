@@ -180,12 +180,12 @@ namespace A
 					}
 					catch (FileNotFoundException fileException)
 					{
-						ImGearWarning.D((ImGearErrorCodes)39, THC.B(195419) + fileException.FileName + THC.B(195534));
+						ImGearWarning.D(ImGearErrorCodes.CANT_LOAD_LIBRARY, THC.B(195419) + fileException.FileName + THC.B(195534));
 						return page;
 					}
 					catch (DllNotFoundException dllException)
 					{
-						ImGearException.ThrowError((ImGearErrorCodes)39, dllException.Message);
+						ImGearException.ThrowError(ImGearErrorCodes.CANT_LOAD_LIBRARY, dllException.Message);
 						return page;
 					}
 				}
@@ -201,7 +201,7 @@ namespace A
 			// A null header raises error 25 instead of returning an empty page.
 			if (header == null)
 			{
-				ImGearException.ThrowError((ImGearErrorCodes)25);
+				ImGearException.ThrowError(ImGearErrorCodes.THUMBNAIL_NOT_PRESENT);
 			}
 			ImGearRasterPage rasterPage = BQ(header);
 			if (((int)loadFlags & 2) != 0)
@@ -251,13 +251,13 @@ namespace A
 						// is 8. Other colour spaces are never flagged.
 						if (dib.BitDepth > 24)
 						{
-							ImGearWarning.D((ImGearErrorCodes)9, THC.B(195615) + dib.BitDepth + THC.B(195694));
+							ImGearWarning.D(ImGearErrorCodes.INVALID_BITCOUNT_FOR_FORMAT, THC.B(195615) + dib.BitDepth + THC.B(195694));
 							result = true;
 						}
 					}
 					else if (dib.ColorSpace.Value == ImGearColorSpaceIDs.Gy && dib.BitDepth > 8)
 					{
-						ImGearWarning.D((ImGearErrorCodes)9, THC.B(195775) + dib.BitDepth + THC.B(195852));
+						ImGearWarning.D(ImGearErrorCodes.INVALID_BITCOUNT_FOR_FORMAT, THC.B(195775) + dib.BitDepth + THC.B(195852));
 						result = true;
 					}
 				}
@@ -302,7 +302,7 @@ namespace A
 		public override bool JP(YDB stream)
 		{
 			// Detection without parameters is unsupported and always raises error 35.
-			ImGearException.ThrowError((ImGearErrorCodes)35);
+			ImGearException.ThrowError(ImGearErrorCodes.INTERNAL_FAILURE);
 			return false;
 		}
 
@@ -337,7 +337,7 @@ namespace A
 				((FGC)dicomFormat).TOB(source, destination, metadata, header);
 				return;
 			}
-			ImGearException.ThrowError((ImGearErrorCodes)16, THC.B(195970));
+			ImGearException.ThrowError(ImGearErrorCodes.PAGE_NOT_PRESENT, THC.B(195970));
 		}
 
 		public override void HP(YDB source, YDB destination, ImGearMetadataHead metadata)
@@ -359,12 +359,12 @@ namespace A
 				}
 				catch (Exception)
 				{
-					ImGearException.ThrowError((ImGearErrorCodes)21, THC.B(196055));
+					ImGearException.ThrowError(ImGearErrorCodes.CANT_SAVE_FORMAT, THC.B(196055));
 				}
 			}
 			else
 			{
-				ImGearException.ThrowError((ImGearErrorCodes)16, THC.B(195970));
+				ImGearException.ThrowError(ImGearErrorCodes.PAGE_NOT_PRESENT, THC.B(195970));
 			}
 		}
 
@@ -389,12 +389,12 @@ namespace A
 				}
 				else
 				{
-					ImGearWarning.D((ImGearErrorCodes)10, THC.B(196100));
+					ImGearWarning.D(ImGearErrorCodes.INVALID_HEADER_FOR_FORMAT, THC.B(196100));
 				}
 			}
 			else
 			{
-				ImGearWarning.D((ImGearErrorCodes)10, THC.B(196165));
+				ImGearWarning.D(ImGearErrorCodes.INVALID_HEADER_FOR_FORMAT, THC.B(196165));
 			}
 			return result;
 		}

@@ -708,7 +708,7 @@ namespace A
             }
             else
             {
-               ImGearException.ThrowError((ImGearErrorCodes)10, QHC.B(245582));
+               ImGearException.ThrowError(ImGearErrorCodes.INVALID_HEADER_FOR_FORMAT, QHC.B(245582));
             }
             // The bytes 0xFF 0xD8 are the JPEG start-of-image marker.
             return first == 255 && second == 216;
@@ -731,7 +731,7 @@ namespace A
             }
             else
             {
-               ImGearException.ThrowError((ImGearErrorCodes)18);
+               ImGearException.ThrowError(ImGearErrorCodes.CANT_READ_PIXELS);
             }
             if (page.DIB.ColorSpace.Value == ImGearColorSpaceIDs.Gy)
             {
@@ -791,7 +791,7 @@ namespace A
             }
             if (DicomCodec.POB(this.EH) != -73728)
             {
-               ImGearException.ThrowError((ImGearErrorCodes)10, QHC.B(245582));
+               ImGearException.ThrowError(ImGearErrorCodes.INVALID_HEADER_FOR_FORMAT, QHC.B(245582));
             }
             // Fragments are collected only for frame 0. Any other frame skips just the 4-byte
             // length and reads from the stream as it stands.
@@ -886,12 +886,12 @@ namespace A
                }
                else
                {
-                  ImGearException.ThrowError((ImGearErrorCodes)19, QHC.B(245667));
+                  ImGearException.ThrowError(ImGearErrorCodes.INVALID_IMAGE_DIMENSIONS, QHC.B(245667));
                }
             }
             else
             {
-               ImGearException.ThrowError((ImGearErrorCodes)19, QHC.B(245667));
+               ImGearException.ThrowError(ImGearErrorCodes.INVALID_IMAGE_DIMENSIONS, QHC.B(245667));
             }
             if (page.DIB.ColorSpace.Value == ImGearColorSpaceIDs.Gy)
             {

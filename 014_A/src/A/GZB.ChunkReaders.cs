@@ -9,7 +9,7 @@ namespace A
 	{
 		#region Constants
 		private const ImGearMetadataFormats PngMetadataFormat = (ImGearMetadataFormats)14;
-		private const ImGearErrorCodes FormatWarningCode = (ImGearErrorCodes)10;
+		private const ImGearErrorCodes FormatWarningCode = ImGearErrorCodes.INVALID_HEADER_FOR_FORMAT;
 
 		private const ImGearNativeDataTypes Int8DataType   = (ImGearNativeDataTypes)1;
 		private const ImGearNativeDataTypes UInt8DataType  = (ImGearNativeDataTypes)2;

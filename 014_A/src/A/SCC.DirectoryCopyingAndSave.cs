@@ -471,7 +471,7 @@ namespace A
             bool flag = byteCounts.D != offsets.D;
             if (flag)
             {
-                ImGearException.ThrowError((ImGearErrorCodes)10, "StripOffsets and StripByteCounts.");
+                ImGearException.ThrowError(ImGearErrorCodes.INVALID_HEADER_FOR_FORMAT, "StripOffsets and StripByteCounts.");
             }
             long gb = source.GB;
             for (int i = 0; i < offsets.D; i++)
@@ -494,7 +494,7 @@ namespace A
             source.OB(gb, 0);
             if (position < 0L || count < 0L || count > int.MaxValue || position > length - count)
             {
-                ImGearException.ThrowError((ImGearErrorCodes)10, name);
+                ImGearException.ThrowError(ImGearErrorCodes.INVALID_HEADER_FOR_FORMAT, name);
             }
         }
 
@@ -514,7 +514,7 @@ namespace A
                         }
                         else
                         {
-                            ImGearWarning.D((ImGearErrorCodes)10, "TileOffsets");
+                            ImGearWarning.D(ImGearErrorCodes.INVALID_HEADER_FOR_FORMAT, "TileOffsets");
                         }
                         entries[i] = JNB(directory.H, targetBase, directory.B[i], source, target);
                         continue;
@@ -526,7 +526,7 @@ namespace A
                         }
                         else
                         {
-                            ImGearWarning.D((ImGearErrorCodes)10, "StripByteCounts");
+                            ImGearWarning.D(ImGearErrorCodes.INVALID_HEADER_FOR_FORMAT, "StripByteCounts");
                         }
                         entries[i] = RNB(directory.H, targetBase, directory.B[i], source, target);
                         continue;
@@ -651,7 +651,7 @@ namespace A
                         }
                         else
                         {
-                            ImGearWarning.D((ImGearErrorCodes)10, "TileOffsets");
+                            ImGearWarning.D(ImGearErrorCodes.INVALID_HEADER_FOR_FORMAT, "TileOffsets");
                         }
                         array[j].B = JNB(directory.H, targetBase, array[j].A, source, target);
                         continue;
@@ -663,7 +663,7 @@ namespace A
                         }
                         else
                         {
-                            ImGearWarning.D((ImGearErrorCodes)10, "StripByteCounts");
+                            ImGearWarning.D(ImGearErrorCodes.INVALID_HEADER_FOR_FORMAT, "StripByteCounts");
                         }
                         array[j].B = RNB(directory.H, targetBase, array[j].A, source, target);
                         continue;
@@ -696,7 +696,7 @@ namespace A
             bool flag = fcc.T != 42;
             if (flag)
             {
-                ImGearException.ThrowError((ImGearErrorCodes)10, "TIFF file");
+                ImGearException.ThrowError(ImGearErrorCodes.INVALID_HEADER_FOR_FORMAT, "TIFF file");
             }
             var num = (uint)source.FC();
             var list = new List<uint>();
@@ -746,7 +746,7 @@ namespace A
             bool flag5 = j == list2.Count && metadata != null;
             if (flag5)
             {
-                ImGearException.ThrowError((ImGearErrorCodes)16, "HeaderMetadata");
+                ImGearException.ThrowError(ImGearErrorCodes.PAGE_NOT_PRESENT, "HeaderMetadata");
             }
             bool flag7 = metadata == null;
             if (flag7)
@@ -770,7 +770,7 @@ namespace A
             bool flag = ((ImGearMetadataNode)metadataHead).Format != (ImGearMetadataFormats)20 || metadataHead.Child == null || !(metadataHead.Child is ImGearMetadataTree);
             if (flag)
             {
-                ImGearException.ThrowError((ImGearErrorCodes)38, "white_byte");
+                ImGearException.ThrowError(ImGearErrorCodes.WRONG_METADATA_FORMAT, "white_byte");
             }
             this.XNB(source, target, (ImGearMetadataTree)metadataHead.Child, imageIndex);
         }

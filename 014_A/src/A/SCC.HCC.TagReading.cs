@@ -436,7 +436,7 @@ namespace A
 				// with a size error.
 				if ((E == 0 || F == 0) && RG != ImGearTIFFCompression.JPEG && RG != ImGearTIFFCompression.JPEG_2)
 				{
-					ImGearException.ThrowError((ImGearErrorCodes)19, "", E, F);
+					ImGearException.ThrowError(ImGearErrorCodes.INVALID_IMAGE_DIMENSIONS, "", E, F);
 				}
 				if (SO((ImGearTIFTagIDs)322) != null && SO((ImGearTIFTagIDs)323) != null)
 				{
@@ -448,7 +448,7 @@ namespace A
 					// Tile width and tile length must both be non-zero once both tags are present.
 					if (JJ == 0 || KJ == 0)
 					{
-						ImGearException.ThrowError((ImGearErrorCodes)20, "", E, F);
+						ImGearException.ThrowError(ImGearErrorCodes.INVALID_IMAGE_TILE_DIMENSIONS, "", E, F);
 					}
 				}
 				leaf = SO((ImGearTIFTagIDs)277);
@@ -577,7 +577,7 @@ namespace A
 				// Fewer samples than the colour model needs is an error.
 				if (extraCount < 0)
 				{
-					ImGearException.ThrowError((ImGearErrorCodes)10, GFC.B(34570), AJ, (int)BJ);
+					ImGearException.ThrowError(ImGearErrorCodes.INVALID_HEADER_FOR_FORMAT, GFC.B(34570), AJ, (int)BJ);
 				}
 				if (extraCount > 0)
 				{
@@ -675,7 +675,7 @@ namespace A
 								// palette size, and a warning is raised instead of an error.
 								if (entryCount > paletteSize)
 								{
-									ImGearWarning.D((ImGearErrorCodes)10, GFC.B(34685));
+									ImGearWarning.D(ImGearErrorCodes.INVALID_HEADER_FOR_FORMAT, GFC.B(34685));
 									entryCount = paletteSize;
 									valueCount = entryCount * 3;
 								}

@@ -16,9 +16,9 @@ namespace A
 
         private const ImGearCompressions ImageCompression = (ImGearCompressions)8;
 
-        private const ImGearErrorCodes CompressionError = (ImGearErrorCodes)21;
+        private const ImGearErrorCodes CompressionError = ImGearErrorCodes.CANT_SAVE_FORMAT;
 
-        private const ImGearErrorCodes FormatError = (ImGearErrorCodes)19;
+        private const ImGearErrorCodes FormatError = ImGearErrorCodes.INVALID_IMAGE_DIMENSIONS;
 
         private class WpgHeader : IY
         {

@@ -103,7 +103,7 @@ namespace A
                     {
                         // A truncated offset table is only warned about; the offsets read so far
                         // are kept and the save continues.
-                        ImGearWarning.D((ImGearErrorCodes)23, MOB.B(963));
+                        ImGearWarning.D(ImGearErrorCodes.DATA_STREAM_INCOMPLETE, MOB.B(963));
                     }
                 }
             }

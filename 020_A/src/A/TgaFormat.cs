@@ -311,11 +311,11 @@ namespace A
 			{
 				if (palette == null)
 				{
-					ImGearException.ThrowError((ImGearErrorCodes)21, MOB.B(7397));
+					ImGearException.ThrowError(ImGearErrorCodes.CANT_SAVE_FORMAT, MOB.B(7397));
 				}
 				if (info.Tga.Header.ColorMapLength - info.Tga.Header.ColorMapStart != palette.Length)
 				{
-					ImGearWarning.D((ImGearErrorCodes)18, MOB.B(7446));
+					ImGearWarning.D(ImGearErrorCodes.CANT_READ_PIXELS, MOB.B(7446));
 				}
 				for (int j = 0; j < palette.Length; j++)
 				{
@@ -546,13 +546,13 @@ namespace A
 			}
 			if (compression != (ImGearCompressions)1 && compression != (ImGearCompressions)8)
 			{
-				ImGearException.ThrowError((ImGearErrorCodes)2, MOB.B(7503));
+				ImGearException.ThrowError(ImGearErrorCodes.NOT_IMPLEMENTED_YET, MOB.B(7503));
 			}
 			using (XY format = base.GQ(page, parameters, compression, options))
 			{
 				if (format == null)
 				{
-					ImGearException.ThrowError((ImGearErrorCodes)21, MOB.B(31), 19, (int)compression);
+					ImGearException.ThrowError(ImGearErrorCodes.CANT_SAVE_FORMAT, MOB.B(31), 19, (int)compression);
 				}
 				TgaPageInfo info = new TgaPageInfo();
 				KW(page, saveParameters, info);
@@ -1105,7 +1105,7 @@ namespace A
 				}
 				catch (EndOfStreamException)
 				{
-					ImGearWarning.D((ImGearErrorCodes)18, MOB.B(7624));
+					ImGearWarning.D(ImGearErrorCodes.CANT_READ_PIXELS, MOB.B(7624));
 				}
 				switch (pageInfo.Tga.Header.PixelDepth)
 				{

@@ -18,9 +18,9 @@ namespace A
 
         private const ImGearCompressions ImageCompression = (ImGearCompressions)1;
 
-        private const ImGearErrorCodes CompressionError = (ImGearErrorCodes)21;
+        private const ImGearErrorCodes CompressionError = ImGearErrorCodes.CANT_SAVE_FORMAT;
 
-        private const ImGearErrorCodes ReadError = (ImGearErrorCodes)18;
+        private const ImGearErrorCodes ReadError = ImGearErrorCodes.CANT_READ_PIXELS;
 
         private class WbmpHeader : IY
         {

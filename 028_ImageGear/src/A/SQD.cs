@@ -513,7 +513,7 @@ internal class SQD {
 				throw new System.Exception();
 			}
 		} else if (page != 0xffff) {
-			ImGearException.ThrowError((ImGearErrorCodes)16, "SaveCfgError");
+			ImGearException.ThrowError(ImGearErrorCodes.PAGE_NOT_PRESENT, "SaveCfgError");
 		}
 	}
 

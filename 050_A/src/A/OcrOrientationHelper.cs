@@ -7,7 +7,7 @@ namespace A
     /// </summary>
     internal static class OcrOrientationHelper
     {
-        private const ImageGear.Core.ImGearErrorCodes OrientationWarningCode = (ImageGear.Core.ImGearErrorCodes)68;
+        private const ImageGear.Core.ImGearErrorCodes OrientationWarningCode = ImageGear.Core.ImGearErrorCodes.REC_ZONE_ZERO_AREA;
 
         /// <summary>
         /// Only the exact values 0, 90, 180 and 270 are mapped; any other angle raises a warning

@@ -87,7 +87,7 @@ namespace A
       {
         return 4096;
       }
-      ImageGear.Core.ImGearException.ThrowError((ImageGear.Core.ImGearErrorCodes)35, LOC.B(1));
+      ImageGear.Core.ImGearException.ThrowError(ImageGear.Core.ImGearErrorCodes.INTERNAL_FAILURE, LOC.B(1));
       return -1;
     }
     private static int FindPropertyStreamOffset(Stream stream, byte[] buffer, int sectorSize)
@@ -127,7 +127,7 @@ namespace A
           return ToFileOffset(startSector, sectorSize);
         }
       }
-      ImageGear.Core.ImGearException.ThrowError((ImageGear.Core.ImGearErrorCodes)35, LOC.B(1));
+      ImageGear.Core.ImGearException.ThrowError(ImageGear.Core.ImGearErrorCodes.INTERNAL_FAILURE, LOC.B(1));
       return -1;
     }
     private static int ReadDirectoryOffset(Stream stream, byte[] buffer, int sectorSize)

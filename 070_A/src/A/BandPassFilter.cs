@@ -23,7 +23,7 @@ namespace A
             if (!(this.LowerCutoff < this.HigherCutoff))
             {
                 String message = "The cut-off frequency of the high pass filter must be greater than " + this.LowerCutoff.ToString("F5") + " but less than " + this.HigherCutoff.ToString("F5") + ".";
-                ImGearException.ThrowError((ImGearErrorCodes)3, message);
+                ImGearException.ThrowError(ImGearErrorCodes.PARAMETER_HAS_INVALID_VALUE, message);
             }
         }
 

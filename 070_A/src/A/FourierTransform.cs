@@ -60,11 +60,11 @@ namespace A
         {
             if (!FourierTransform.IsInitialized)
             {
-                ImGearException.ThrowError((ImGearErrorCodes)43);
+                ImGearException.ThrowError(ImGearErrorCodes.FFTW_NOT_INITIALIZED);
             }
             if (!source.IsValid())
             {
-                ImGearException.ThrowError((ImGearErrorCodes)3);
+                ImGearException.ThrowError(ImGearErrorCodes.PARAMETER_HAS_INVALID_VALUE);
             }
 
             int row;
@@ -108,7 +108,7 @@ namespace A
         {
             if (!FourierTransform.IsInitialized)
             {
-                ImGearException.ThrowError((ImGearErrorCodes)43);
+                ImGearException.ThrowError(ImGearErrorCodes.FFTW_NOT_INITIALIZED);
             }
 
             int index, position;

@@ -21,7 +21,7 @@ namespace A
             // An invalid source is rejected before its width and height are read.
             if (!source.IsValid())
             {
-                ImageGear.Core.ImGearException.ThrowError((ImageGear.Core.ImGearErrorCodes)42);
+                ImageGear.Core.ImGearException.ThrowError(ImageGear.Core.ImGearErrorCodes.INVALID_COMPLEX_OBJECT);
             }
 
             ImageGear.FreqIP.ImGearComplexObject result;
@@ -164,7 +164,7 @@ namespace A
         {
             if (!source.IsValid())
             {
-                ImageGear.Core.ImGearException.ThrowError((ImageGear.Core.ImGearErrorCodes)42);
+                ImageGear.Core.ImGearException.ThrowError(ImageGear.Core.ImGearErrorCodes.INVALID_COMPLEX_OBJECT);
             }
 
             ImageGear.FreqIP.ImGearComplexObject result;

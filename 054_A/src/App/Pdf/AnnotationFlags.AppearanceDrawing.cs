@@ -293,7 +293,7 @@ namespace App.Pdf {
                 // Content that cannot be obtained is reported as error code 27 rather than
                 // dereferenced.
                 if (ao == null) {
-                    ImGearException.ThrowError((ImGearErrorCodes) 27,
+                    ImGearException.ThrowError(ImGearErrorCodes.PDF_FAILURE,
                         ResourceStrings.StrPDFErrGetContent());
                 }
 

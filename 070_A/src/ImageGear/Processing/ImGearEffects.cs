@@ -16,9 +16,9 @@ namespace ImageGear.Processing
         /// These are the error codes passed to ImGearException.ThrowError by the checks in this
         /// class.
         /// </summary>
-        private const ImGearErrorCodes ErrorInvalidParameter = (ImGearErrorCodes)3;
-        private const ImGearErrorCodes ErrorCannotApplyEffect = (ImGearErrorCodes)26;
-        private const ImGearErrorCodes ErrorCannotApplyEdgeDetection = (ImGearErrorCodes)40;
+        private const ImGearErrorCodes ErrorInvalidParameter = ImGearErrorCodes.PARAMETER_HAS_INVALID_VALUE;
+        private const ImGearErrorCodes ErrorCannotApplyEffect = ImGearErrorCodes.IP_FUNCTION_NOT_APPLICABLE_TO_DIB;
+        private const ImGearErrorCodes ErrorCannotApplyEdgeDetection = ImGearErrorCodes.REQUIRE_8BIT_GRAYSCALE_1CHANNEL;
 
         private static ImGearEffectsVerifier verifier = new ImGearEffectsVerifier();
 

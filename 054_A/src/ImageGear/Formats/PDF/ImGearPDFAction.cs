@@ -224,7 +224,7 @@ namespace ImageGear.Formats.PDF
 				{
 					// If the length query fails, the error becomes a warning instead of an
 					// exception. Length stays zero, so the method returns null.
-					ImGearWarning.Raise((ImGearErrorCodes)27, ResourceStrings.Fx());
+					ImGearWarning.Raise(ImGearErrorCodes.PDF_FAILURE, ResourceStrings.Fx());
 				}
 				// A length of zero or less means there is no file spec, and the method returns
 				// null.

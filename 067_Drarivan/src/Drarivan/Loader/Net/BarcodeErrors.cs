@@ -13,7 +13,7 @@ namespace Drarivan.Loader.Net
         /// <summary>
         /// The error code reported for most barcode failures.
         /// </summary>
-        private const ImGearErrorCodes DefaultErrorCode = (ImGearErrorCodes)48;
+        private const ImGearErrorCodes DefaultErrorCode = ImGearErrorCodes.BARCODE_FAILURE;
 
         /// <summary>
         /// The error code reported for status 9011.

@@ -62,7 +62,7 @@ namespace ImageGear.Formats.XMP.IPTC
 		{
 			if (metadata != null && metadata.I.Name != ImGearIPTC4XMPCoreMetadata.nodeName)
 			{
-				ImGearException.ThrowError((ImGearErrorCodes)3, "Unable to add node to the tree. Node has incorrect name.");
+				ImGearException.ThrowError(ImGearErrorCodes.PARAMETER_HAS_INVALID_VALUE, "Unable to add node to the tree. Node has incorrect name.");
 			}
 			ImGearMetadataNodeList children = tree.Children;
 			string name = ImGearIPTC4XMPCoreMetadata.nodeName;

@@ -59,7 +59,7 @@ namespace ImageGear.Formats.XMP.MediaManagement
 		{
 			if (metadata != null && metadata.I.Name != MVC.B(4150))
 			{
-				ImGearException.ThrowError((ImGearErrorCodes)3, "Unable to add node to the tree. Node has incorrect name.");
+				ImGearException.ThrowError(ImGearErrorCodes.PARAMETER_HAS_INVALID_VALUE, "Unable to add node to the tree. Node has incorrect name.");
 			}
 			ImGearMetadataNodeList children = tree.Children;
 			string name = MVC.B(4150);
