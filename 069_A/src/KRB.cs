@@ -265,7 +265,7 @@ namespace A
         EPB.NY(this, metadata);
         // Tag 330 is the TIFF SubIFDs tag; the size, bit depth, samples per pixel and strip offset
         // below come from that sub-directory, while orientation comes from the main directory.
-        ImageGear.Core.ImGearMetadataTree subDirectory = metadata. Children.M((System.Enum) (ImageGear.Formats.ImGearTIFTagIDs) 330) as ImageGear.Core.ImGearMetadataTree;
+        ImageGear.Core.ImGearMetadataTree subDirectory = metadata. Children.M((System.Enum) ImageGear.Formats.ImGearTIFTagIDs.SUB_IFDS) as ImageGear.Core.ImGearMetadataTree;
         ImageGear.Core.ImGearMetadataLeaf leaf = EPB.JY(subDirectory, 256);
         if (leaf != null)
         {

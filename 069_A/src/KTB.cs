@@ -21,9 +21,9 @@ namespace A
 
 		private const ImGearOrientationModes DefaultOrientation = (ImGearOrientationModes)1;
 
-		private const ImGearTIFTagIDs OrientationTag = (ImGearTIFTagIDs)274;
+		private const ImGearTIFTagIDs OrientationTag = ImGearTIFTagIDs.ORIENTATION;
 
-		private const ImGearTIFTagIDs SubIfdsTag = (ImGearTIFTagIDs)330;
+		private const ImGearTIFTagIDs SubIfdsTag = ImGearTIFTagIDs.SUB_IFDS;
 
 		internal enum GTB
 		{

@@ -71,12 +71,12 @@ namespace A
         private const int ShotInfoWhiteBalanceIndex = 7;
         private const int CameraSettingsFlashIndex = 28;
 
-        private const ImGearTIFTagIDs TiffImageWidth = (ImGearTIFTagIDs)256;
-        private const ImGearTIFTagIDs TiffImageLength = (ImGearTIFTagIDs)257;
-        private const ImGearTIFTagIDs TiffMake = (ImGearTIFTagIDs)271;
-        private const ImGearTIFTagIDs TiffModel = (ImGearTIFTagIDs)272;
-        private const ImGearTIFTagIDs TiffOrientation = (ImGearTIFTagIDs)274;
-        private const ImGearTIFTagIDs TiffDateTime = (ImGearTIFTagIDs)306;
+        private const ImGearTIFTagIDs TiffImageWidth = ImGearTIFTagIDs.IMAGE_WIDTH;
+        private const ImGearTIFTagIDs TiffImageLength = ImGearTIFTagIDs.IMAGE_LENGTH;
+        private const ImGearTIFTagIDs TiffMake = ImGearTIFTagIDs.MAKE;
+        private const ImGearTIFTagIDs TiffModel = ImGearTIFTagIDs.MODEL;
+        private const ImGearTIFTagIDs TiffOrientation = ImGearTIFTagIDs.ORIENTATION;
+        private const ImGearTIFTagIDs TiffDateTime = ImGearTIFTagIDs.DATE_TIME;
 
         private const ImGearEXIFTagIDs ExifExposureTime = (ImGearEXIFTagIDs)33434;
         private const ImGearEXIFTagIDs ExifFNumber = (ImGearEXIFTagIDs)33437;

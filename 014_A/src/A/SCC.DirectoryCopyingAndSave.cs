@@ -11,7 +11,7 @@ namespace A
         {
             var result = new ImGearResolution(0);
             var resolutionUnit = default(WBC);
-            var imGearMetadataLeaf = JY(tree, (ImGearTIFTagIDs)296);
+            var imGearMetadataLeaf = JY(tree, ImGearTIFTagIDs.RES_UNIT);
             if (imGearMetadataLeaf != null)
             {
                 if (imGearMetadataLeaf.Data is short)
@@ -65,7 +65,7 @@ namespace A
             result.XNumerator = 0;
             result.YDenominator = 1;
             result.XDenominator = 1;
-            ImGearMetadataLeaf imGearMetadataLeaf2 = JY(tree, (ImGearTIFTagIDs)282);
+            ImGearMetadataLeaf imGearMetadataLeaf2 = JY(tree, ImGearTIFTagIDs.X_RES);
             if (imGearMetadataLeaf2 != null)
             {
                 if (imGearMetadataLeaf2.Data is ImGearRationalInt)
@@ -93,7 +93,7 @@ namespace A
                     }
                 }
             }
-            imGearMetadataLeaf2 = JY(tree, (ImGearTIFTagIDs)283);
+            imGearMetadataLeaf2 = JY(tree, ImGearTIFTagIDs.Y_RES);
             if (imGearMetadataLeaf2 != null)
             {
                 if (imGearMetadataLeaf2.Data is ImGearRationalInt)
@@ -411,17 +411,17 @@ namespace A
             {
                 switch (entry.B.H)
                 {
-                    case (ImGearTIFTagIDs)700:
+                    case ImGearTIFTagIDs.XMP:
                         result = LNB(targetBase, entry.C, target);
                         break;
-                    case (ImGearTIFTagIDs)33723:
+                    case ImGearTIFTagIDs.IPTC_NAA:
                         result = MNB(targetBase, entry.C, target);
                         break;
                     case (ImGearTIFTagIDs)1100:
-                    case (ImGearTIFTagIDs)34665:
+                    case ImGearTIFTagIDs.EXIF_IFDPOINTER:
                         result = NNB(targetBase, entry.C, target);
                         break;
-                    case (ImGearTIFTagIDs)34377:
+                    case ImGearTIFTagIDs.PHOTOSHOP_RESOURCES:
                         result = ONB(targetBase, entry.C, target);
                         break;
                     default:
@@ -506,8 +506,8 @@ namespace A
             {
                 switch ((ImGearTIFTagIDs)directory.B[i].B)
                 {
-                    case (ImGearTIFTagIDs)279:
-                    case (ImGearTIFTagIDs)325:
+                    case ImGearTIFTagIDs.STRIP_BYTE_COUNT:
+                    case ImGearTIFTagIDs.TILE_BYTE_COUNT:
                         if (byteCountsIndex < 0)
                         {
                             byteCountsIndex = i;
@@ -518,8 +518,8 @@ namespace A
                         }
                         entries[i] = JNB(directory.H, targetBase, directory.B[i], source, target);
                         continue;
-                    case (ImGearTIFTagIDs)273:
-                    case (ImGearTIFTagIDs)324:
+                    case ImGearTIFTagIDs.STRIP_OFFSETS:
+                    case ImGearTIFTagIDs.TILE_OFFSETS:
                         if (offsetsIndex < 0)
                         {
                             offsetsIndex = i;
@@ -530,7 +530,7 @@ namespace A
                         }
                         entries[i] = RNB(directory.H, targetBase, directory.B[i], source, target);
                         continue;
-                    case (ImGearTIFTagIDs)34665:
+                    case ImGearTIFTagIDs.EXIF_IFDPOINTER:
                         entries[i] = QNB(directory.H, targetBase, directory.B[i], source, target);
                         continue;
                 }
@@ -643,8 +643,8 @@ namespace A
             {
                 switch (array[j].B.H)
                 {
-                    case (ImGearTIFTagIDs)279:
-                    case (ImGearTIFTagIDs)325:
+                    case ImGearTIFTagIDs.STRIP_BYTE_COUNT:
+                    case ImGearTIFTagIDs.TILE_BYTE_COUNT:
                         if (byteCountsIndex < 0)
                         {
                             byteCountsIndex = j;
@@ -655,8 +655,8 @@ namespace A
                         }
                         array[j].B = JNB(directory.H, targetBase, array[j].A, source, target);
                         continue;
-                    case (ImGearTIFTagIDs)273:
-                    case (ImGearTIFTagIDs)324:
+                    case ImGearTIFTagIDs.STRIP_OFFSETS:
+                    case ImGearTIFTagIDs.TILE_OFFSETS:
                         if (offsetsIndex < 0)
                         {
                             offsetsIndex = j;

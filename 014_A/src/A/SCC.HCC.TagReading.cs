@@ -24,7 +24,7 @@ namespace A
 				ABB savedByteOrder = stream.BC;
 				switch (tagId)
 				{
-					case (ImGearTIFTagIDs)34377:
+					case ImGearTIFTagIDs.PHOTOSHOP_RESOURCES:
 					{
 						if (!(leaf.Data is Array))
 						{
@@ -40,7 +40,7 @@ namespace A
 						base.AL.Children.Add(photoshopTree);
 						break;
 					}
-					case (ImGearTIFTagIDs)33723:
+					case ImGearTIFTagIDs.IPTC_NAA:
 					{
 						if (!(leaf.Data is byte[]))
 						{
@@ -56,7 +56,7 @@ namespace A
 						base.AL.Children.Add(iptcTree);
 						break;
 					}
-					case (ImGearTIFTagIDs)330:
+					case ImGearTIFTagIDs.SUB_IFDS:
 					{
 						int[] offsets;
 						if (leaf.Data is Array)
@@ -106,7 +106,7 @@ namespace A
 						}
 						break;
 					}
-					case (ImGearTIFTagIDs)700:
+					case ImGearTIFTagIDs.XMP:
 					{
 						if (!(leaf.Data is byte[]))
 						{
@@ -136,12 +136,12 @@ namespace A
 			private bool WO()
 			{
 				bool result = false;
-				ImGearMetadataLeaf leaf = SO((ImGearTIFTagIDs)259);
+				ImGearMetadataLeaf leaf = SO(ImGearTIFTagIDs.COMPRESSION);
 				if (leaf != null)
 				{
 					RG = (ImGearTIFFCompression)(int)SCC.EMB(leaf.Data);
 				}
-				leaf = SO((ImGearTIFTagIDs)513);
+				leaf = SO(ImGearTIFTagIDs.JPEG_INTERCHANGE);
 				// Tag 513 is the start of an old-style JPEG interchange stream. A positive value
 				// counts only with JPEG compression, but JPEG_2 passes here even when the value is
 				// zero.
@@ -167,20 +167,20 @@ namespace A
 				base.AL = reader.S(stream);
 				// Sub-directories are expanded first, and the current page is then processed,
 				// before the Photoshop, IPTC and XMP blobs are unpacked into trees.
-				VO(stream, (ImGearTIFTagIDs)330);
+				VO(stream, ImGearTIFTagIDs.SUB_IFDS);
 				UO(stream, (int)reader.H);
-				VO(stream, (ImGearTIFTagIDs)34377);
-				VO(stream, (ImGearTIFTagIDs)33723);
+				VO(stream, ImGearTIFTagIDs.PHOTOSHOP_RESOURCES);
+				VO(stream, ImGearTIFTagIDs.IPTC_NAA);
 				if (loadOptions.ParseXMP)
 				{
-					VO(stream, (ImGearTIFTagIDs)700);
+					VO(stream, ImGearTIFTagIDs.XMP);
 				}
 				// If there is no standalone IPTC tag, any IPTC block found inside the Photoshop
 				// resources is copied out as a top-level IPTC tree. This lets later lookups by tag
 				// 33723 find it either way.
-				if (base.AL.Children.M((Enum)(ImGearTIFTagIDs)33723) == null)
+				if (base.AL.Children.M((Enum)ImGearTIFTagIDs.IPTC_NAA) == null)
 				{
-					ImGearMetadataTree iptcTree = base.AL.Children.M(new Enum[] { (Enum)(ImGearTIFTagIDs)34377, (Enum)(ImGearPHOTOSHOPTagIDs)1028, (Enum)(ImGearPHOTOSHOPTagIDs)1028 });
+					ImGearMetadataTree iptcTree = base.AL.Children.M(new Enum[] { (Enum)ImGearTIFTagIDs.PHOTOSHOP_RESOURCES, (Enum)(ImGearPHOTOSHOPTagIDs)1028, (Enum)(ImGearPHOTOSHOPTagIDs)1028 });
 					if (iptcTree != null)
 					{
 						ImGearMetadataTree iptcCopy = iptcTree.Clone() as ImGearMetadataTree;
@@ -254,7 +254,7 @@ namespace A
 			private int[] AP(int defaultOffset)
 			{
 				int[] result = null;
-				ImGearMetadataLeaf leaf = SO((ImGearTIFTagIDs)273);
+				ImGearMetadataLeaf leaf = SO(ImGearTIFTagIDs.STRIP_OFFSETS);
 				if (leaf != null && leaf.Data is Array)
 				{
 					result = SCC.FMB(leaf.Data, null);
@@ -276,7 +276,7 @@ namespace A
 					return;
 				}
 				ABB savedByteOrder = stream.BC;
-				ImGearMetadataLeaf leaf = SO((ImGearTIFTagIDs)273);
+				ImGearMetadataLeaf leaf = SO(ImGearTIFTagIDs.STRIP_OFFSETS);
 				if (leaf == null)
 				{
 					return;
@@ -286,7 +286,7 @@ namespace A
 				// A JPEG file with none of the table tags (519, 520, 521), whose first strip looks
 				// like a full JPEG stream, is handled as JPEG_2. The byte order is forced for this
 				// probe and then restored.
-				if (SO((ImGearTIFTagIDs)519) == null && SO((ImGearTIFTagIDs)521) == null && SO((ImGearTIFTagIDs)520) == null && SCC.NMB(stream, offsets[0]))
+				if (SO(ImGearTIFTagIDs.JPEG_Q_TABLES) == null && SO(ImGearTIFTagIDs.JPEG_AC_TABLES) == null && SO(ImGearTIFTagIDs.JPEG_DC_TABLES) == null && SCC.NMB(stream, offsets[0]))
 				{
 					RG = ImGearTIFFCompression.JPEG_2;
 				}
@@ -337,7 +337,7 @@ namespace A
 
 			public void DP(KCC options, VDB stream)
 			{
-				ImGearMetadataLeaf leaf = SO((ImGearTIFTagIDs)259);
+				ImGearMetadataLeaf leaf = SO(ImGearTIFTagIDs.COMPRESSION);
 				if (leaf == null)
 				{
 					int compression;
@@ -384,7 +384,7 @@ namespace A
 					BP(stream);
 				}
 				int t4Options = 0;
-				leaf = SO((ImGearTIFTagIDs)292);
+				leaf = SO(ImGearTIFTagIDs.T4_OPTIONS);
 				if (leaf != null)
 				{
 					t4Options = SCC.WEB(leaf.Data);
@@ -422,12 +422,12 @@ namespace A
 				}
 				E = 0;
 				F = 0;
-				leaf = SO((ImGearTIFTagIDs)256);
+				leaf = SO(ImGearTIFTagIDs.IMAGE_WIDTH);
 				if (leaf != null)
 				{
 					E = (int)SCC.EMB(leaf.Data);
 				}
-				leaf = SO((ImGearTIFTagIDs)257);
+				leaf = SO(ImGearTIFTagIDs.IMAGE_LENGTH);
 				if (leaf != null)
 				{
 					F = (int)SCC.EMB(leaf.Data);
@@ -438,12 +438,12 @@ namespace A
 				{
 					ImGearException.ThrowError(ImGearErrorCodes.INVALID_IMAGE_DIMENSIONS, "", E, F);
 				}
-				if (SO((ImGearTIFTagIDs)322) != null && SO((ImGearTIFTagIDs)323) != null)
+				if (SO(ImGearTIFTagIDs.TILE_WIDTH) != null && SO(ImGearTIFTagIDs.TILE_HEIGHT) != null)
 				{
 					HJ = true;
-					leaf = SO((ImGearTIFTagIDs)322);
+					leaf = SO(ImGearTIFTagIDs.TILE_WIDTH);
 					JJ = (int)SCC.EMB(leaf.Data);
-					leaf = SO((ImGearTIFTagIDs)323);
+					leaf = SO(ImGearTIFTagIDs.TILE_HEIGHT);
 					KJ = (int)SCC.EMB(leaf.Data);
 					// Tile width and tile length must both be non-zero once both tags are present.
 					if (JJ == 0 || KJ == 0)
@@ -451,7 +451,7 @@ namespace A
 						ImGearException.ThrowError(ImGearErrorCodes.INVALID_IMAGE_TILE_DIMENSIONS, "", E, F);
 					}
 				}
-				leaf = SO((ImGearTIFTagIDs)277);
+				leaf = SO(ImGearTIFTagIDs.SAMPLES_PER_PIXEL);
 				if (leaf != null)
 				{
 					AJ = SCC.WEB(leaf.Data);
@@ -460,7 +460,7 @@ namespace A
 				{
 					AJ = 1;
 				}
-				leaf = SO((ImGearTIFTagIDs)258);
+				leaf = SO(ImGearTIFTagIDs.BITS_PER_SAMPLE);
 				if (leaf != null)
 				{
 					JE = SCC.FMB(leaf.Data, null);
@@ -510,13 +510,13 @@ namespace A
 				}
 				if (RG == ImGearTIFFCompression.Deflate || RG == ImGearTIFFCompression.DeflateObsolete || RG == ImGearTIFFCompression.LZW)
 				{
-					leaf = SO((ImGearTIFTagIDs)317);
+					leaf = SO(ImGearTIFTagIDs.PREDICTOR);
 					if (leaf != null)
 					{
 						OJ = ((SCC.WEB(leaf.Data) == 2) ? BCC.B : BCC.A);
 					}
 				}
-				leaf = SO((ImGearTIFTagIDs)262);
+				leaf = SO(ImGearTIFTagIDs.PHOTO_INTERP);
 				if (leaf != null)
 				{
 					BJ = (ImGearPhotoInterpretations)(short)SCC.WEB(leaf.Data);
@@ -590,14 +590,14 @@ namespace A
 					{
 						IJ[l] = 0;
 					}
-					leaf = SO((ImGearTIFTagIDs)338);
+					leaf = SO(ImGearTIFTagIDs.EXTRA_SAMPLES);
 					if (leaf != null)
 					{
 						short[] extraSamples = SCC.GMB(leaf.Data);
 						Array.Copy(extraSamples, 0, IJ, 0, Math.Min(extraCount, extraSamples.Length));
 					}
 				}
-				ImGearMetadataNode photoshopNode = TO((ImGearTIFTagIDs)34377);
+				ImGearMetadataNode photoshopNode = TO(ImGearTIFTagIDs.PHOTOSHOP_RESOURCES);
 				ImGearMetadataTree photoshopTree = photoshopNode as ImGearMetadataTree;
 				if (photoshopTree != null)
 				{
@@ -621,7 +621,7 @@ namespace A
 					}
 				}
 				VI = YBC.A;
-				leaf = SO((ImGearTIFTagIDs)266);
+				leaf = SO(ImGearTIFTagIDs.FILL_ORDER);
 				if (leaf != null && leaf.Data != null)
 				{
 					if (leaf.Data is ushort)
@@ -647,7 +647,7 @@ namespace A
 					}
 				}
 				FJ = VBC.B;
-				leaf = SO((ImGearTIFTagIDs)284);
+				leaf = SO(ImGearTIFTagIDs.PLANAR_CONFIG);
 				// The planar setting is read only for multi-sample images.
 				if (AJ > 1 && leaf != null)
 				{
@@ -661,7 +661,7 @@ namespace A
 					}
 					else
 					{
-						leaf = SO((ImGearTIFTagIDs)320);
+						leaf = SO(ImGearTIFTagIDs.COLOR_MAP);
 						if (leaf != null)
 						{
 							int paletteSize = DDB.C(JE[0]);
@@ -763,15 +763,15 @@ namespace A
 					}
 				}
 				OD = SCC.GNB(base.AL);
-				leaf = SO((ImGearTIFTagIDs)513);
+				leaf = SO(ImGearTIFTagIDs.JPEG_INTERCHANGE);
 				if (leaf != null)
 				{
 					EJ = SCC.WEB(leaf.Data);
 				}
-				leaf = SO((ImGearTIFTagIDs)324);
+				leaf = SO(ImGearTIFTagIDs.TILE_OFFSETS);
 				if (leaf == null)
 				{
-					leaf = SO((ImGearTIFTagIDs)273);
+					leaf = SO(ImGearTIFTagIDs.STRIP_OFFSETS);
 				}
 				if (leaf != null)
 				{
@@ -791,7 +791,7 @@ namespace A
 						XG[0] = LJ;
 					}
 				}
-				leaf = SO((ImGearTIFTagIDs)514);
+				leaf = SO(ImGearTIFTagIDs.JPEG_INTERCHANGE_LEN);
 				// A single strip that has a JPEG interchange length takes its byte count from tag
 				// 514. Otherwise strip or tile counts are used, and they are dropped when their
 				// count differs from the offsets count.
@@ -802,10 +802,10 @@ namespace A
 				}
 				else
 				{
-					leaf = SO((ImGearTIFTagIDs)279);
+					leaf = SO(ImGearTIFTagIDs.STRIP_BYTE_COUNT);
 					if (leaf == null)
 					{
-						leaf = SO((ImGearTIFTagIDs)325);
+						leaf = SO(ImGearTIFTagIDs.TILE_BYTE_COUNT);
 					}
 					if (leaf != null)
 					{
@@ -818,7 +818,7 @@ namespace A
 				}
 				if (!HJ)
 				{
-					leaf = SO((ImGearTIFTagIDs)278);
+					leaf = SO(ImGearTIFTagIDs.ROWS_PER_STRIP);
 					if (leaf != null)
 					{
 						CJ = SCC.WEB(leaf.Data);
@@ -841,12 +841,12 @@ namespace A
 				{
 					CJ = KJ;
 				}
-				leaf = SO((ImGearTIFTagIDs)274);
+				leaf = SO(ImGearTIFTagIDs.ORIENTATION);
 				if (leaf != null)
 				{
 					XE = (ImGearOrientationModes)(int)SCC.EMB(leaf.Data);
 				}
-				leaf = SO((ImGearTIFTagIDs)305);
+				leaf = SO(ImGearTIFTagIDs.SOFTWARE);
 				if (leaf != null && leaf.Data is string)
 				{
 					string text = leaf.Data as string;

@@ -57,7 +57,7 @@ namespace PngCodec
 			TagsByKind = null;
 			TagsByDataType = null;
 			KnownTags = new ImGearTIFTagIDs[] { ImGearTIFTagIDs.DOC_NAME, ImGearTIFTagIDs.DESCRIPTION, ImGearTIFTagIDs.MAKE, ImGearTIFTagIDs.MODEL, ImGearTIFTagIDs.PAGE_NAME, ImGearTIFTagIDs.SOFTWARE, ImGearTIFTagIDs.DATE_TIME, ImGearTIFTagIDs.ARTIST, ImGearTIFTagIDs.HOST_COMPUTER, ImGearTIFTagIDs.TARGET_PRINTER, ImGearTIFTagIDs.COPYRIGHT, ImGearTIFTagIDs.XMP, ImGearTIFTagIDs.IPTC_NAA, ImGearTIFTagIDs.PHOTOSHOP_RESOURCES, ImGearTIFTagIDs.EXIF_IFDPOINTER, (ImGearTIFTagIDs)1100 };
-			ExcludedTags = new ImGearTIFTagIDs[] { (ImGearTIFTagIDs)59932 };
+			ExcludedTags = new ImGearTIFTagIDs[] { ImGearTIFTagIDs.Padding };
 			// KnownTags is listed in no particular order, so it must be sorted before any binary
 			// search on it.
 			System.Array.Sort<ImGearTIFTagIDs>(KnownTags);
