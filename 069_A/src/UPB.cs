@@ -35,14 +35,14 @@ namespace A
         private const ImGearMetadataFormats ImageInfoFormat = (ImGearMetadataFormats)1306;
         private const int DcrawTreeTag = 4200;
 
-        private const ImGearNativeDataTypes NativeUnknown = (ImGearNativeDataTypes)0;
-        private const ImGearNativeDataTypes NativeByte = (ImGearNativeDataTypes)2;
-        private const ImGearNativeDataTypes NativeUShort = (ImGearNativeDataTypes)3;
-        private const ImGearNativeDataTypes NativeShort = (ImGearNativeDataTypes)4;
-        private const ImGearNativeDataTypes NativeLong = (ImGearNativeDataTypes)6;
-        private const ImGearNativeDataTypes NativeAscii = (ImGearNativeDataTypes)8;
-        private const ImGearNativeDataTypes NativeSRational = (ImGearNativeDataTypes)9;
-        private const ImGearNativeDataTypes NativeRational = (ImGearNativeDataTypes)10;
+        private const ImGearNativeDataTypes NativeUnknown = ImGearNativeDataTypes.UNKNOWN;
+        private const ImGearNativeDataTypes NativeByte = ImGearNativeDataTypes.UINT8;
+        private const ImGearNativeDataTypes NativeUShort = ImGearNativeDataTypes.INT16;
+        private const ImGearNativeDataTypes NativeShort = ImGearNativeDataTypes.UINT16;
+        private const ImGearNativeDataTypes NativeLong = ImGearNativeDataTypes.UINT32;
+        private const ImGearNativeDataTypes NativeAscii = ImGearNativeDataTypes.STRING;
+        private const ImGearNativeDataTypes NativeSRational = ImGearNativeDataTypes.RATIONAL_INT32;
+        private const ImGearNativeDataTypes NativeRational = ImGearNativeDataTypes.RATIONAL_UINT32;
 
         private const ImGearOrientationModes OrientationTopLeft = (ImGearOrientationModes)1;
         private const ImGearOrientationModes OrientationBottomRight = (ImGearOrientationModes)3;

@@ -11,13 +11,13 @@ namespace A
 		private const ImGearMetadataFormats PngMetadataFormat = (ImGearMetadataFormats)14;
 		private const ImGearErrorCodes FormatWarningCode = ImGearErrorCodes.INVALID_HEADER_FOR_FORMAT;
 
-		private const ImGearNativeDataTypes Int8DataType   = (ImGearNativeDataTypes)1;
-		private const ImGearNativeDataTypes UInt8DataType  = (ImGearNativeDataTypes)2;
-		private const ImGearNativeDataTypes UInt16DataType = (ImGearNativeDataTypes)4;
-		private const ImGearNativeDataTypes Int32DataType  = (ImGearNativeDataTypes)5;
-		private const ImGearNativeDataTypes UInt32DataType = (ImGearNativeDataTypes)6;
-		private const ImGearNativeDataTypes StringDataType = (ImGearNativeDataTypes)8;
-		private const ImGearNativeDataTypes DoubleDataType = (ImGearNativeDataTypes)12;
+		private const ImGearNativeDataTypes Int8DataType   = ImGearNativeDataTypes.INT8;
+		private const ImGearNativeDataTypes UInt8DataType  = ImGearNativeDataTypes.UINT8;
+		private const ImGearNativeDataTypes UInt16DataType = ImGearNativeDataTypes.UINT16;
+		private const ImGearNativeDataTypes Int32DataType  = ImGearNativeDataTypes.INT32;
+		private const ImGearNativeDataTypes UInt32DataType = ImGearNativeDataTypes.UINT32;
+		private const ImGearNativeDataTypes StringDataType = ImGearNativeDataTypes.STRING;
+		private const ImGearNativeDataTypes DoubleDataType = ImGearNativeDataTypes.DOUBLE;
 		private const ImGearNativeDataTypes RawArrayDataType = (ImGearNativeDataTypes)UM;
 
 		/// <summary>

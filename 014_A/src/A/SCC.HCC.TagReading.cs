@@ -100,9 +100,9 @@ namespace A
 						{
 							base.AL.Children.Remove(leaf);
 						}
-						else if ((ImGearNativeDataTypes)leaf.NativeType == (ImGearNativeDataTypes)0)
+						else if ((ImGearNativeDataTypes)leaf.NativeType == ImGearNativeDataTypes.UNKNOWN)
 						{
-							leaf.NativeType = (ImGearNativeDataTypes)2;
+							leaf.NativeType = ImGearNativeDataTypes.UINT8;
 						}
 						break;
 					}

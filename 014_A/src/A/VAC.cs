@@ -52,7 +52,7 @@ namespace A
 				// and FC.A and FC.B are added only when present, so the child count can be 1, 2 or
 				// 3.
 				ImGearMetadataTree segment = new ImGearMetadataTree((ImGearMetadataFormats)46, (int)(ushort)this.A);
-				segment.Children.Add(new ImGearMetadataLeaf((ImGearMetadataFormats)46, 380, HB, (ImGearNativeDataTypes)8, true));
+				segment.Children.Add(new ImGearMetadataLeaf((ImGearMetadataFormats)46, 380, HB, ImGearNativeDataTypes.STRING, true));
 				if (FC.A != null)
 				{
 					segment.Children.Add(FC.A);
@@ -142,7 +142,7 @@ namespace A
 			public static ImGearMetadataTree XD()
 			{
 				ImGearMetadataTree segment = new ImGearMetadataTree((ImGearMetadataFormats)46, 65505);
-				segment.Children.Add(new ImGearMetadataLeaf((ImGearMetadataFormats)46, 380, JFC.B(4485), (ImGearNativeDataTypes)8, true));
+				segment.Children.Add(new ImGearMetadataLeaf((ImGearMetadataFormats)46, 380, JFC.B(4485), ImGearNativeDataTypes.STRING, true));
 				ImGearMetadataTree data = QZB.W();
 				segment.Children.Add(data);
 				return segment;

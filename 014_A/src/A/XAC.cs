@@ -80,7 +80,7 @@ namespace A
 			public override ImGearMetadataNode PC()
 			{
 				ImGearMetadataTree segment = new ImGearMetadataTree((ImGearMetadataFormats)46, (int)(ushort)this.A);
-				segment.Children.Add(new ImGearMetadataLeaf((ImGearMetadataFormats)46, 370, C, (ImGearNativeDataTypes)2, false));
+				segment.Children.Add(new ImGearMetadataLeaf((ImGearMetadataFormats)46, 370, C, ImGearNativeDataTypes.UINT8, false));
 				return segment;
 			}
 

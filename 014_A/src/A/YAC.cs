@@ -120,7 +120,7 @@ namespace A
 			public override ImGearMetadataNode PC()
 			{
 				ImGearMetadataTree segment = new ImGearMetadataTree((ImGearMetadataFormats)46, (int)(ushort)this.A);
-				segment.Children.Add(new ImGearMetadataLeaf((ImGearMetadataFormats)46, 390, HB, (ImGearNativeDataTypes)8, true));
+				segment.Children.Add(new ImGearMetadataLeaf((ImGearMetadataFormats)46, 390, HB, ImGearNativeDataTypes.STRING, true));
 				segment.Children.Add(resources.Clone());
 				return segment;
 			}

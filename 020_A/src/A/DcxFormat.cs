@@ -280,10 +280,10 @@ namespace A
                     base.pageOffsets[i] = array[i];
                 }
                 base.pageMetadata = new ImGearMetadataTree((ImGearMetadataFormats)4, 4);
-                base.pageMetadata.Children.Add(new ImGearMetadataLeaf((ImGearMetadataFormats)4, 500, this.Signature, (ImGearNativeDataTypes)6, true));
+                base.pageMetadata.Children.Add(new ImGearMetadataLeaf((ImGearMetadataFormats)4, 500, this.Signature, ImGearNativeDataTypes.UINT32, true));
                 // The full 1024-slot array is exposed, including the zero terminator and the
                 // unused slots.
-                base.pageMetadata.Children.Add(new ImGearMetadataLeaf((ImGearMetadataFormats)4, 501, array, (ImGearNativeDataTypes)6, true));
+                base.pageMetadata.Children.Add(new ImGearMetadataLeaf((ImGearMetadataFormats)4, 501, array, ImGearNativeDataTypes.UINT32, true));
             }
         }
     }

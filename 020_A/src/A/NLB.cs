@@ -597,12 +597,12 @@ namespace A
     outpage.AL.Children.Add(new ImGearMetadataLeaf((ImGearMetadataFormats)8,
                                                     1001,
                                                     outpage.Data.P,
-                                                    (ImGearNativeDataTypes)4,
+                                                    ImGearNativeDataTypes.UINT16,
                                                     false));
     outpage.AL.Children.Add(new ImGearMetadataLeaf((ImGearMetadataFormats)8,
                                                     1002,
                                                     outpage.Data.Q,
-                                                    (ImGearNativeDataTypes)4,
+                                                    ImGearNativeDataTypes.UINT16,
                                                     false));
    }
 

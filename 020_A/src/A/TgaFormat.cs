@@ -749,58 +749,58 @@ namespace A
 		private ImGearMetadataTree CreateMetadata(TgaHeader header)
 		{
 			ImGearMetadataTree tree = new ImGearMetadataTree((ImGearMetadataFormats)19, 1);
-			AddLeaf(tree, 2, header.IdLength, (ImGearNativeDataTypes)2, true);
-			AddLeaf(tree, 3, header.ColorMapType, (ImGearNativeDataTypes)2, true);
-			AddLeaf(tree, 4, header.ImageType, (ImGearNativeDataTypes)2, true);
-			AddLeaf(tree, 5, (ushort)header.ColorMapStart, (ImGearNativeDataTypes)4, true);
-			AddLeaf(tree, 6, (ushort)header.ColorMapLength, (ImGearNativeDataTypes)4, true);
-			AddLeaf(tree, 7, header.ColorMapEntrySize, (ImGearNativeDataTypes)2, true);
-			AddLeaf(tree, 8, header.XOrigin, (ImGearNativeDataTypes)4, true);
-			AddLeaf(tree, 9, header.YOrigin, (ImGearNativeDataTypes)4, true);
-			AddLeaf(tree, 10, header.Width, (ImGearNativeDataTypes)4, true);
-			AddLeaf(tree, 11, header.Height, (ImGearNativeDataTypes)4, true);
-			AddLeaf(tree, 12, header.PixelDepth, (ImGearNativeDataTypes)2, true);
-			AddLeaf(tree, 13, header.Descriptor, (ImGearNativeDataTypes)2, false);
+			AddLeaf(tree, 2, header.IdLength, ImGearNativeDataTypes.UINT8, true);
+			AddLeaf(tree, 3, header.ColorMapType, ImGearNativeDataTypes.UINT8, true);
+			AddLeaf(tree, 4, header.ImageType, ImGearNativeDataTypes.UINT8, true);
+			AddLeaf(tree, 5, (ushort)header.ColorMapStart, ImGearNativeDataTypes.UINT16, true);
+			AddLeaf(tree, 6, (ushort)header.ColorMapLength, ImGearNativeDataTypes.UINT16, true);
+			AddLeaf(tree, 7, header.ColorMapEntrySize, ImGearNativeDataTypes.UINT8, true);
+			AddLeaf(tree, 8, header.XOrigin, ImGearNativeDataTypes.UINT16, true);
+			AddLeaf(tree, 9, header.YOrigin, ImGearNativeDataTypes.UINT16, true);
+			AddLeaf(tree, 10, header.Width, ImGearNativeDataTypes.UINT16, true);
+			AddLeaf(tree, 11, header.Height, ImGearNativeDataTypes.UINT16, true);
+			AddLeaf(tree, 12, header.PixelDepth, ImGearNativeDataTypes.UINT8, true);
+			AddLeaf(tree, 13, header.Descriptor, ImGearNativeDataTypes.UINT8, false);
 			return tree;
 		}
 
 		private ImGearMetadataTree CreateMetadata(TgaFooter footer)
 		{
 			ImGearMetadataTree tree = new ImGearMetadataTree((ImGearMetadataFormats)19, 14);
-			AddLeaf(tree, 15, footer.ExtensionOffset, (ImGearNativeDataTypes)6, true);
-			AddLeaf(tree, 16, footer.DeveloperDirectoryOffset, (ImGearNativeDataTypes)6, true);
-			AddLeaf(tree, 17, footer.Signature, (ImGearNativeDataTypes)8, true);
+			AddLeaf(tree, 15, footer.ExtensionOffset, ImGearNativeDataTypes.UINT32, true);
+			AddLeaf(tree, 16, footer.DeveloperDirectoryOffset, ImGearNativeDataTypes.UINT32, true);
+			AddLeaf(tree, 17, footer.Signature, ImGearNativeDataTypes.STRING, true);
 			return tree;
 		}
 
 		private ImGearMetadataTree CreateMetadata(TgaExtension extension)
 		{
 			ImGearMetadataTree tree = new ImGearMetadataTree((ImGearMetadataFormats)19, 18);
-			AddLeaf(tree, 119, extension.Size, (ImGearNativeDataTypes)4, true);
-			AddLeaf(tree, 20, extension.AuthorName, (ImGearNativeDataTypes)8, true);
-			AddLeaf(tree, 21, extension.AuthorComment, (ImGearNativeDataTypes)8, true);
-			AddLeaf(tree, 22, extension.StampMonth, (ImGearNativeDataTypes)4, true);
-			AddLeaf(tree, 23, extension.StampDay, (ImGearNativeDataTypes)4, true);
-			AddLeaf(tree, 24, extension.StampYear, (ImGearNativeDataTypes)4, true);
-			AddLeaf(tree, 25, extension.StampHour, (ImGearNativeDataTypes)4, true);
-			AddLeaf(tree, 26, extension.StampMinute, (ImGearNativeDataTypes)4, true);
-			AddLeaf(tree, 27, extension.StampSecond, (ImGearNativeDataTypes)4, true);
-			AddLeaf(tree, 28, extension.JobName, (ImGearNativeDataTypes)8, true);
-			AddLeaf(tree, 29, extension.JobHour, (ImGearNativeDataTypes)4, true);
-			AddLeaf(tree, 30, extension.JobMinute, (ImGearNativeDataTypes)4, true);
-			AddLeaf(tree, 31, extension.JobSecond, (ImGearNativeDataTypes)4, true);
-			AddLeaf(tree, 32, extension.SoftwareId, (ImGearNativeDataTypes)8, true);
-			AddLeaf(tree, 33, extension.SoftwareVersion, (ImGearNativeDataTypes)4, true);
-			AddLeaf(tree, 34, extension.SoftwareVersionLetter, (ImGearNativeDataTypes)2, true);
-			AddLeaf(tree, 35, extension.KeyColor, (ImGearNativeDataTypes)6, true);
-			AddLeaf(tree, 36, extension.AspectNumerator, (ImGearNativeDataTypes)4, true);
-			AddLeaf(tree, 37, extension.AspectDenominator, (ImGearNativeDataTypes)4, true);
-			AddLeaf(tree, 38, extension.GammaNumerator, (ImGearNativeDataTypes)4, true);
-			AddLeaf(tree, 39, extension.GammaDenominator, (ImGearNativeDataTypes)4, true);
-			AddLeaf(tree, 40, extension.ColorCorrectionOffset, (ImGearNativeDataTypes)6, true);
-			AddLeaf(tree, 41, extension.PostageStampOffset, (ImGearNativeDataTypes)6, true);
-			AddLeaf(tree, 42, extension.ScanLineOffset, (ImGearNativeDataTypes)6, true);
-			AddLeaf(tree, 43, extension.AttributesType, (ImGearNativeDataTypes)2, true);
+			AddLeaf(tree, 119, extension.Size, ImGearNativeDataTypes.UINT16, true);
+			AddLeaf(tree, 20, extension.AuthorName, ImGearNativeDataTypes.STRING, true);
+			AddLeaf(tree, 21, extension.AuthorComment, ImGearNativeDataTypes.STRING, true);
+			AddLeaf(tree, 22, extension.StampMonth, ImGearNativeDataTypes.UINT16, true);
+			AddLeaf(tree, 23, extension.StampDay, ImGearNativeDataTypes.UINT16, true);
+			AddLeaf(tree, 24, extension.StampYear, ImGearNativeDataTypes.UINT16, true);
+			AddLeaf(tree, 25, extension.StampHour, ImGearNativeDataTypes.UINT16, true);
+			AddLeaf(tree, 26, extension.StampMinute, ImGearNativeDataTypes.UINT16, true);
+			AddLeaf(tree, 27, extension.StampSecond, ImGearNativeDataTypes.UINT16, true);
+			AddLeaf(tree, 28, extension.JobName, ImGearNativeDataTypes.STRING, true);
+			AddLeaf(tree, 29, extension.JobHour, ImGearNativeDataTypes.UINT16, true);
+			AddLeaf(tree, 30, extension.JobMinute, ImGearNativeDataTypes.UINT16, true);
+			AddLeaf(tree, 31, extension.JobSecond, ImGearNativeDataTypes.UINT16, true);
+			AddLeaf(tree, 32, extension.SoftwareId, ImGearNativeDataTypes.STRING, true);
+			AddLeaf(tree, 33, extension.SoftwareVersion, ImGearNativeDataTypes.UINT16, true);
+			AddLeaf(tree, 34, extension.SoftwareVersionLetter, ImGearNativeDataTypes.UINT8, true);
+			AddLeaf(tree, 35, extension.KeyColor, ImGearNativeDataTypes.UINT32, true);
+			AddLeaf(tree, 36, extension.AspectNumerator, ImGearNativeDataTypes.UINT16, true);
+			AddLeaf(tree, 37, extension.AspectDenominator, ImGearNativeDataTypes.UINT16, true);
+			AddLeaf(tree, 38, extension.GammaNumerator, ImGearNativeDataTypes.UINT16, true);
+			AddLeaf(tree, 39, extension.GammaDenominator, ImGearNativeDataTypes.UINT16, true);
+			AddLeaf(tree, 40, extension.ColorCorrectionOffset, ImGearNativeDataTypes.UINT32, true);
+			AddLeaf(tree, 41, extension.PostageStampOffset, ImGearNativeDataTypes.UINT32, true);
+			AddLeaf(tree, 42, extension.ScanLineOffset, ImGearNativeDataTypes.UINT32, true);
+			AddLeaf(tree, 43, extension.AttributesType, ImGearNativeDataTypes.UINT8, true);
 			return tree;
 		}
 

@@ -57,7 +57,7 @@ namespace ImageGear.Formats.Advanced
         private const Int32 XWD_FORMAT_ID = 41;
         private const ImGearFormats XWD_FORMAT = (ImGearFormats)XWD_FORMAT_ID;
         private const ImGearMetadataFormats XWD_METADATA_FORMAT = (ImGearMetadataFormats)XWD_FORMAT_ID;
-        private const ImGearNativeDataTypes XWD_METADATA_TYPE = (ImGearNativeDataTypes)6;
+        private const ImGearNativeDataTypes XWD_METADATA_TYPE = ImGearNativeDataTypes.UINT32;
         private const ImGearCompressions XWD_COMPRESSION = (ImGearCompressions)1;
 
         private const ImGearColorSpaceIDs COLOR_SPACE_RGB     = ImGearColorSpaceIDs.RGB;
