@@ -168,7 +168,7 @@ namespace A
 			new SCC.FCC(0).O(stream);
 			long firstIfdOffset = stream.FC();
 			stream.OB(firstIfdOffset, (RDB)0);
-			SCC.JCC ifd = new SCC.JCC(0, (ImGearMetadataFormats)20);
+			SCC.JCC ifd = new SCC.JCC(0, ImGearMetadataFormats.TIF);
 			ifd.M(stream);
 			while (ifd.I > 0U)
 			{
@@ -246,7 +246,7 @@ namespace A
 		{
 			if (detection.A != null)
 			{
-				if (((ImGearMetadataNode)detection.A).Format == (ImGearMetadataFormats)20)
+				if (((ImGearMetadataNode)detection.A).Format == ImGearMetadataFormats.TIF)
 				{
 					return IsSupportedModel((ImGearMetadataTree)(object)detection.A.Child);
 				}
@@ -259,7 +259,7 @@ namespace A
 				{
 					if (tiffInfo.AL.Children.Count > 0)
 					{
-						ImGearMetadataHead imGearMetadataHead = new ImGearMetadataHead((ImGearMetadataFormats)20);
+						ImGearMetadataHead imGearMetadataHead = new ImGearMetadataHead(ImGearMetadataFormats.TIF);
 						imGearMetadataHead.Child = ((ImGearMetadataNode)tiffInfo.AL).Clone();
 						detection.A = imGearMetadataHead;
                         EPB.LY(stream, detection, 0L);
@@ -526,7 +526,7 @@ namespace A
 
 			public void MM(ImGearMetadataTree tiffTree)
 			{
-				B = new ImGearMetadataTree((ImGearMetadataFormats)1300, 1300);
+				B = new ImGearMetadataTree(ImGearMetadataFormats.VPG, 1300);
 				B.Children.Add((ImGearMetadataNode)FM(false));
 				B.Children.Add(tiffTree);
 				ImGearMetadataTree extraTree = ZL(ref QE);
@@ -611,7 +611,7 @@ namespace A
 
 			private void ReadEmbeddedImage(VDB stream)
 			{
-				ImGearMetadataTree tree = new ImGearMetadataTree((ImGearMetadataFormats)20, 1100);
+				ImGearMetadataTree tree = new ImGearMetadataTree(ImGearMetadataFormats.TIF, 1100);
 				AZ(stream, ref tree);
 				ImGearMetadataNode subIfd = GPB.IM(tree, 20, 0);
 				if (subIfd != null)

@@ -91,7 +91,7 @@ namespace A
       if (context. A != null)
       {
         // recursive calls use the preserved TIFF as the parent node
-        if (context. A.Format == (ImageGear.Formats. ImGearMetadataFormats)20)
+        if (context. A.Format == ImageGear.Formats. ImGearMetadataFormats.TIF)
         {
           return this.IsHasselblad((ImageGear.Core.ImGearMetadataTree) context. A.Child);
         }
@@ -105,7 +105,7 @@ namespace A
         {
           if (tiffInfo. AL.Children.Count > 0)
           {
-            ImageGear.Core.ImGearMetadataHead head = new ImageGear.Core.ImGearMetadataHead((ImageGear.Formats. ImGearMetadataFormats)20);
+            ImageGear.Core.ImGearMetadataHead head = new ImageGear.Core.ImGearMetadataHead(ImageGear.Formats. ImGearMetadataFormats.TIF);
             // The tree is cloned so the head stored in the context has its own copy.
             head.Child = ((ImageGear.Core.ImGearMetadataNode) tiffInfo. AL).Clone();
             context. A = head;
@@ -324,7 +324,7 @@ namespace A
       /// </summary>
       public void CreateExportMetadata(ImageGear.Core.ImGearMetadataTree metadata)
       {
-        this. B = new ImageGear.Core.ImGearMetadataTree((ImageGear.Formats.ImGearMetadataFormats) 1300, 1300);
+        this. B = new ImageGear.Core.ImGearMetadataTree(ImageGear.Formats.ImGearMetadataFormats.VPG, 1300);
         this.B.Children.Add((ImageGear.Core.ImGearMetadataNode)this.FM(false));
         // The cloned source metadata is added after the header node, so the header always comes
         // first.

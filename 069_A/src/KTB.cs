@@ -11,9 +11,9 @@ namespace A
 
 		private const ImGearFormats TiffFormat = (ImGearFormats)20;
 
-		private const ImGearMetadataFormats TiffMetadataFormat = (ImGearMetadataFormats)20;
+		private const ImGearMetadataFormats TiffMetadataFormat = ImGearMetadataFormats.TIF;
 
-		private const ImGearMetadataFormats IfdMetadataFormat = (ImGearMetadataFormats)1300;
+		private const ImGearMetadataFormats IfdMetadataFormat = ImGearMetadataFormats.VPG;
 
 		private const ImGearErrorCodes InvalidFormatError = ImGearErrorCodes.INVALID_HEADER_FOR_FORMAT;
 

@@ -233,7 +233,7 @@ namespace A
       /// </summary>
       public void CreateExportMetadata()
       {
-        this. B = new ImageGear.Core.ImGearMetadataTree((ImageGear.Formats.ImGearMetadataFormats) 1300, 1300);
+        this. B = new ImageGear.Core.ImGearMetadataTree(ImageGear.Formats.ImGearMetadataFormats.VPG, 1300);
         int headerIndex = this.B.Children.Add((ImageGear.Core.ImGearMetadataNode)this.FM(false));
         ImageGear.Core.ImGearMetadataTree extraTree = this.ZL(ref this. QE);
         if (extraTree != null)

@@ -23,16 +23,16 @@ namespace A
         private const ABB ByteOrderLittleEndian = (ABB)0;
         private const ABB ByteOrderBigEndian = (ABB)1;
 
-        private const ImGearMetadataFormats UnknownFormat = (ImGearMetadataFormats)0;
-        private const ImGearMetadataFormats TiffFormat = (ImGearMetadataFormats)20;
-        private const ImGearMetadataFormats ExifFormat = (ImGearMetadataFormats)1100;
-        private const ImGearMetadataFormats CiffFormat = (ImGearMetadataFormats)1300;
-        private const ImGearMetadataFormats CiffEntryFormat = (ImGearMetadataFormats)1301;
-        private const ImGearMetadataFormats CameraSettingsFormat = (ImGearMetadataFormats)1302;
-        private const ImGearMetadataFormats FocalLengthFormat = (ImGearMetadataFormats)1303;
-        private const ImGearMetadataFormats ShotInfoFormat = (ImGearMetadataFormats)1304;
-        private const ImGearMetadataFormats AFInfoFormat = (ImGearMetadataFormats)1305;
-        private const ImGearMetadataFormats ImageInfoFormat = (ImGearMetadataFormats)1306;
+        private const ImGearMetadataFormats UnknownFormat = ImGearMetadataFormats.UNKNOWN;
+        private const ImGearMetadataFormats TiffFormat = ImGearMetadataFormats.TIF;
+        private const ImGearMetadataFormats ExifFormat = ImGearMetadataFormats.EXIF;
+        private const ImGearMetadataFormats CiffFormat = ImGearMetadataFormats.VPG;
+        private const ImGearMetadataFormats CiffEntryFormat = ImGearMetadataFormats.CIFF;
+        private const ImGearMetadataFormats CameraSettingsFormat = ImGearMetadataFormats.CIFFCanonCameraSettings;
+        private const ImGearMetadataFormats FocalLengthFormat = ImGearMetadataFormats.CIFFFocalLength;
+        private const ImGearMetadataFormats ShotInfoFormat = ImGearMetadataFormats.CIFFShotInfo;
+        private const ImGearMetadataFormats AFInfoFormat = ImGearMetadataFormats.CIFFAFInfo;
+        private const ImGearMetadataFormats ImageInfoFormat = ImGearMetadataFormats.CIFFImageInfo;
         private const int DcrawTreeTag = 4200;
 
         private const ImGearNativeDataTypes NativeUnknown = ImGearNativeDataTypes.UNKNOWN;

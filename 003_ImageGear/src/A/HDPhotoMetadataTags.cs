@@ -18,29 +18,29 @@ namespace A
         /// must match the value the format handler expects, so renumbering changes which format an
         /// entry belongs to.
         /// </summary>
-        private const ImGearMetadataFormats TiffFormat = (ImGearMetadataFormats)20;
+        private const ImGearMetadataFormats TiffFormat = ImGearMetadataFormats.TIF;
 
-        private const ImGearMetadataFormats HDPhotoFormat = (ImGearMetadataFormats)50;
+        private const ImGearMetadataFormats HDPhotoFormat = ImGearMetadataFormats.WMP;
 
         private const ImGearMetadataFormats SupplementalFormat = (ImGearMetadataFormats)63;
 
-        private const ImGearMetadataFormats ExifFormat = (ImGearMetadataFormats)1100;
+        private const ImGearMetadataFormats ExifFormat = ImGearMetadataFormats.EXIF;
 
-        private const ImGearMetadataFormats GpsFormat = (ImGearMetadataFormats)1101;
+        private const ImGearMetadataFormats GpsFormat = ImGearMetadataFormats.EXIF_GPS;
 
-        private const ImGearMetadataFormats InteropFormat = (ImGearMetadataFormats)1102;
+        private const ImGearMetadataFormats InteropFormat = ImGearMetadataFormats.EXIF_InterOp;
 
-        private const ImGearMetadataFormats IptcEnvelopeFormat = (ImGearMetadataFormats)1108;
+        private const ImGearMetadataFormats IptcEnvelopeFormat = ImGearMetadataFormats.IPTC_EnvDataset;
 
-        private const ImGearMetadataFormats IptcApplicationFormat = (ImGearMetadataFormats)1109;
+        private const ImGearMetadataFormats IptcApplicationFormat = ImGearMetadataFormats.IPTC_AppDataset;
 
-        private const ImGearMetadataFormats IptcPreObjectFormat = (ImGearMetadataFormats)1111;
+        private const ImGearMetadataFormats IptcPreObjectFormat = ImGearMetadataFormats.IPTC_PreObjDataset;
 
-        private const ImGearMetadataFormats IptcObjectFormat = (ImGearMetadataFormats)1112;
+        private const ImGearMetadataFormats IptcObjectFormat = ImGearMetadataFormats.IPTC_ObjDataset;
 
-        private const ImGearMetadataFormats IptcPostObjectFormat = (ImGearMetadataFormats)1113;
+        private const ImGearMetadataFormats IptcPostObjectFormat = ImGearMetadataFormats.IPTC_PostObjDataset;
 
-        private const ImGearMetadataFormats PhotoshopFormat = (ImGearMetadataFormats)1121;
+        private const ImGearMetadataFormats PhotoshopFormat = ImGearMetadataFormats.PhotoshopResources;
 
         /// <summary>
         /// Base table for the top-level directory. Each entry pairs a metadata format with a

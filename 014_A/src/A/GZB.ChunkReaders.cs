@@ -8,7 +8,7 @@ namespace A
 	internal partial class GZB : LY
 	{
 		#region Constants
-		private const ImGearMetadataFormats PngMetadataFormat = (ImGearMetadataFormats)14;
+		private const ImGearMetadataFormats PngMetadataFormat = ImGearMetadataFormats.PNG;
 		private const ImGearErrorCodes FormatWarningCode = ImGearErrorCodes.INVALID_HEADER_FOR_FORMAT;
 
 		private const ImGearNativeDataTypes Int8DataType   = ImGearNativeDataTypes.INT8;

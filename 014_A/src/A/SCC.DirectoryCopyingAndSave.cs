@@ -314,7 +314,7 @@ namespace A
                 ImGearMetadataTree imGearMetadataTree2 = null;
                 ImGearMetadataTree imGearMetadataTree3 = null;
                 ImGearMetadataTree imGearMetadataTree4 = null;
-                ImGearMetadataTree imGearMetadataTree5 = ExifReaderWriter.CopyTree(imGearMetadataTree, (ImGearMetadataFormats)1100, 20);
+                ImGearMetadataTree imGearMetadataTree5 = ExifReaderWriter.CopyTree(imGearMetadataTree, ImGearMetadataFormats.EXIF, 20);
                 ExifReaderWriter.SplitSubDirectories(imGearMetadataTree5, ref num, ref imGearMetadataTree2, ref imGearMetadataTree3, ref imGearMetadataTree4);
                 bool flag2 = imGearMetadataTree2 != null || imGearMetadataTree4 != null;
                 if (flag2)
@@ -767,7 +767,7 @@ namespace A
 
         public override void IP(VDB source, VDB target, ImGearMetadataHead metadataHead, int imageIndex)
         {
-            bool flag = ((ImGearMetadataNode)metadataHead).Format != (ImGearMetadataFormats)20 || metadataHead.Child == null || !(metadataHead.Child is ImGearMetadataTree);
+            bool flag = ((ImGearMetadataNode)metadataHead).Format != ImGearMetadataFormats.TIF || metadataHead.Child == null || !(metadataHead.Child is ImGearMetadataTree);
             if (flag)
             {
                 ImGearException.ThrowError(ImGearErrorCodes.WRONG_METADATA_FORMAT, "white_byte");

@@ -31,7 +31,7 @@ namespace A
 							break;
 						}
 						data = (byte[])leaf.Data;
-						ImGearMetadataTree photoshopTree = App.Core.PhotoshopResourceCodec.ReadImageResourceBlocks(Palettes.BinaryStream.FromBuffer(data, 0, data.Length, (Palettes.Interpolation)1), (ImGearMetadataFormats)20, 34377, data.Length);
+						ImGearMetadataTree photoshopTree = App.Core.PhotoshopResourceCodec.ReadImageResourceBlocks(Palettes.BinaryStream.FromBuffer(data, 0, data.Length, (Palettes.Interpolation)1), ImGearMetadataFormats.TIF, 34377, data.Length);
 						if (photoshopTree == null)
 						{
 							break;
@@ -47,7 +47,7 @@ namespace A
 							break;
 						}
 						data = (byte[])leaf.Data;
-						ImGearMetadataTree iptcTree = App.Core.IptcSerializer.ReadIptc(Palettes.BinaryStream.FromBuffer(data, 0, data.Length, (Palettes.Interpolation)1), (ImGearMetadataFormats)20, 33723);
+						ImGearMetadataTree iptcTree = App.Core.IptcSerializer.ReadIptc(Palettes.BinaryStream.FromBuffer(data, 0, data.Length, (Palettes.Interpolation)1), ImGearMetadataFormats.TIF, 33723);
 						if (iptcTree == null)
 						{
 							break;
@@ -118,7 +118,7 @@ namespace A
 							ImGearMetadataTree xmpTree = App.ByteConversion.XmpCodec.ReadMetadata(xmpStream);
 							if (xmpTree != null)
 							{
-								xmpTree.Format = (ImGearMetadataFormats)20;
+								xmpTree.Format = ImGearMetadataFormats.TIF;
 								xmpTree.Tag = 700;
 								base.AL.Children.Remove(leaf);
 								base.AL.Children.AddOrdered(xmpTree);
@@ -184,7 +184,7 @@ namespace A
 					if (iptcTree != null)
 					{
 						ImGearMetadataTree iptcCopy = iptcTree.Clone() as ImGearMetadataTree;
-						iptcCopy.Format = (ImGearMetadataFormats)20;
+						iptcCopy.Format = ImGearMetadataFormats.TIF;
 						iptcCopy.Tag = 33723;
 						base.AL.Children.Add(iptcCopy);
 					}

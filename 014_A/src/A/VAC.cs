@@ -51,8 +51,8 @@ namespace A
 				// The tree's tag is this segment's marker value. The identifier leaf uses tag 380,
 				// and FC.A and FC.B are added only when present, so the child count can be 1, 2 or
 				// 3.
-				ImGearMetadataTree segment = new ImGearMetadataTree((ImGearMetadataFormats)46, (int)(ushort)this.A);
-				segment.Children.Add(new ImGearMetadataLeaf((ImGearMetadataFormats)46, 380, HB, ImGearNativeDataTypes.STRING, true));
+				ImGearMetadataTree segment = new ImGearMetadataTree(ImGearMetadataFormats.JPG, (int)(ushort)this.A);
+				segment.Children.Add(new ImGearMetadataLeaf(ImGearMetadataFormats.JPG, 380, HB, ImGearNativeDataTypes.STRING, true));
 				if (FC.A != null)
 				{
 					segment.Children.Add(FC.A);
@@ -141,8 +141,8 @@ namespace A
 			/// </summary>
 			public static ImGearMetadataTree XD()
 			{
-				ImGearMetadataTree segment = new ImGearMetadataTree((ImGearMetadataFormats)46, 65505);
-				segment.Children.Add(new ImGearMetadataLeaf((ImGearMetadataFormats)46, 380, JFC.B(4485), ImGearNativeDataTypes.STRING, true));
+				ImGearMetadataTree segment = new ImGearMetadataTree(ImGearMetadataFormats.JPG, 65505);
+				segment.Children.Add(new ImGearMetadataLeaf(ImGearMetadataFormats.JPG, 380, JFC.B(4485), ImGearNativeDataTypes.STRING, true));
 				ImGearMetadataTree data = QZB.W();
 				segment.Children.Add(data);
 				return segment;

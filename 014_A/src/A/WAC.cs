@@ -55,14 +55,14 @@ namespace A
 				// A segment with no bytes beyond the header yields null rather than an empty tree.
 				if (data.Length > 14)
 				{
-					result = new ImGearMetadataTree((ImGearMetadataFormats)46, 65506);
+					result = new ImGearMetadataTree(ImGearMetadataFormats.JPG, 65506);
 					string identifier = LBB.E(12, data, 0);
-					result.Children.Add(new ImGearMetadataLeaf((ImGearMetadataFormats)46, 392, identifier, ImGearNativeDataTypes.STRING, false));
+					result.Children.Add(new ImGearMetadataLeaf(ImGearMetadataFormats.JPG, 392, identifier, ImGearNativeDataTypes.STRING, false));
 					byte sequenceNumber = data[12];
-					result.Children.Add(new ImGearMetadataLeaf((ImGearMetadataFormats)46, 394, sequenceNumber, ImGearNativeDataTypes.UINT8, false));
+					result.Children.Add(new ImGearMetadataLeaf(ImGearMetadataFormats.JPG, 394, sequenceNumber, ImGearNativeDataTypes.UINT8, false));
 					byte[] profile = new byte[data.Length - 14];
 					Array.Copy(data, 14, profile, 0, data.Length - 14);
-					result.Children.Add(new ImGearMetadataLeaf((ImGearMetadataFormats)46, 393, profile, ImGearNativeDataTypes.UINT8, false));
+					result.Children.Add(new ImGearMetadataLeaf(ImGearMetadataFormats.JPG, 393, profile, ImGearNativeDataTypes.UINT8, false));
 				}
 				return result;
 			}

@@ -79,8 +79,8 @@ namespace A
 
 			public override ImGearMetadataNode PC()
 			{
-				ImGearMetadataTree segment = new ImGearMetadataTree((ImGearMetadataFormats)46, (int)(ushort)this.A);
-				segment.Children.Add(new ImGearMetadataLeaf((ImGearMetadataFormats)46, 370, C, ImGearNativeDataTypes.UINT8, false));
+				ImGearMetadataTree segment = new ImGearMetadataTree(ImGearMetadataFormats.JPG, (int)(ushort)this.A);
+				segment.Children.Add(new ImGearMetadataLeaf(ImGearMetadataFormats.JPG, 370, C, ImGearNativeDataTypes.UINT8, false));
 				return segment;
 			}
 

@@ -53,7 +53,7 @@ namespace A
 				HB = LBB.E(identifier.Length, identifier, 0);
 				// UBC.F is given the segment length B to bound its parsing. The seek that follows
 				// places the stream at the segment end regardless of what UBC.F consumed.
-				resources = UBC.F(stream, (ImGearMetadataFormats)46, 391, B);
+				resources = UBC.F(stream, ImGearMetadataFormats.JPG, 391, B);
 				stream.OB(start + B - 2L, UDB.Begin);
 			}
 
@@ -119,8 +119,8 @@ namespace A
 
 			public override ImGearMetadataNode PC()
 			{
-				ImGearMetadataTree segment = new ImGearMetadataTree((ImGearMetadataFormats)46, (int)(ushort)this.A);
-				segment.Children.Add(new ImGearMetadataLeaf((ImGearMetadataFormats)46, 390, HB, ImGearNativeDataTypes.STRING, true));
+				ImGearMetadataTree segment = new ImGearMetadataTree(ImGearMetadataFormats.JPG, (int)(ushort)this.A);
+				segment.Children.Add(new ImGearMetadataLeaf(ImGearMetadataFormats.JPG, 390, HB, ImGearNativeDataTypes.STRING, true));
 				segment.Children.Add(resources.Clone());
 				return segment;
 			}

@@ -884,7 +884,7 @@ namespace Palettes
                     new ImGearCommonMetadataDictRecord(61227, ResourceStrings.Km()),
                     new ImGearCommonMetadataDictRecord(61228, ResourceStrings.KN())
                 }),
-                new ArrayMetadataDict((ImGearMetadataFormats)1300, ResourceStrings.Kn(), new[]
+                new ArrayMetadataDict(ImGearMetadataFormats.VPG, ResourceStrings.Kn(), new[]
                 {
                     new ImGearCommonMetadataDictRecord(1300, ResourceStrings.Kn()),
                     new ImGearCommonMetadataDictRecord(4200, ResourceStrings.KO()),
@@ -1325,7 +1325,7 @@ namespace Palettes
                     new ImGearCommonMetadataDictRecord(6, ResourceStrings.MX()),
                     new ImGearCommonMetadataDictRecord(7, ResourceStrings.Mx())
                 }),
-                new ArrayMetadataDict((ImGearMetadataFormats)36, ResourceStrings.MY(), new[]
+                new ArrayMetadataDict(ImGearMetadataFormats.GEM, ResourceStrings.MY(), new[]
                 {
                     new ImGearCommonMetadataDictRecord(36, ResourceStrings.MY()),
                     new ImGearCommonMetadataDictRecord(0, ResourceStrings.fr()),
@@ -1335,7 +1335,7 @@ namespace Palettes
                     new ImGearCommonMetadataDictRecord(4, ResourceStrings.Ep()),
                     new ImGearCommonMetadataDictRecord(5, ResourceStrings.EQ())
                 }),
-                new ArrayMetadataDict((ImGearMetadataFormats)10, ResourceStrings.MZ(), new[]
+                new ArrayMetadataDict(ImGearMetadataFormats.PBM, ResourceStrings.MZ(), new[]
                 {
                     new ImGearCommonMetadataDictRecord(10, ResourceStrings.MZ()),
                     new ImGearCommonMetadataDictRecord(0, ResourceStrings.EX()),
@@ -1351,7 +1351,7 @@ namespace Palettes
                     new ImGearCommonMetadataDictRecord(1701, ResourceStrings.mB()),
                     new ImGearCommonMetadataDictRecord(1702, ResourceStrings.mb())
                 }),
-                new ArrayMetadataDict((ImGearMetadataFormats)37, ResourceStrings.mC(), new[]
+                new ArrayMetadataDict(ImGearMetadataFormats.XGdataformatIFF, ResourceStrings.mC(), new[]
                 {
                     new ImGearCommonMetadataDictRecord(37, ResourceStrings.mC()),
                     new ImGearCommonMetadataDictRecord(0, ResourceStrings.mc()),
@@ -1369,7 +1369,7 @@ namespace Palettes
                     new ImGearCommonMetadataDictRecord(12, ResourceStrings.mh()),
                     new ImGearCommonMetadataDictRecord(13, ResourceStrings.mI())
                 }),
-                new ArrayMetadataDict((ImGearMetadataFormats)2, ResourceStrings.mi(), new[]
+                new ArrayMetadataDict(ImGearMetadataFormats.Cal, ResourceStrings.mi(), new[]
                 {
                     new ImGearCommonMetadataDictRecord(2, ResourceStrings.mi()),
                     new ImGearCommonMetadataDictRecord(300, ResourceStrings.mJ()),
@@ -1504,7 +1504,7 @@ namespace Palettes
                     new ImGearCommonMetadataDictRecord(1115, ResourceStrings.nB()),
                     new ImGearCommonMetadataDictRecord(33, ResourceStrings.NU())
                 }),
-                new ArrayMetadataDict((ImGearMetadataFormats)12, ResourceStrings.nb(), new[]
+                new ArrayMetadataDict(ImGearMetadataFormats.PCX, ResourceStrings.nb(), new[]
                 {
                     new ImGearCommonMetadataDictRecord(12, ResourceStrings.nb()),
                     new ImGearCommonMetadataDictRecord(400, ResourceStrings.mQ()),
@@ -1580,7 +1580,7 @@ namespace Palettes
                     new ImGearCommonMetadataDictRecord(43, ResourceStrings.OC()),
                     new ImGearCommonMetadataDictRecord(44, ResourceStrings.my())
                 }),
-                new ArrayMetadataDict((ImGearMetadataFormats)9, ResourceStrings.Oc(), new[]
+                new ArrayMetadataDict(ImGearMetadataFormats.MSP, ResourceStrings.Oc(), new[]
                 {
                     new ImGearCommonMetadataDictRecord(9, ResourceStrings.Oc()),
                     new ImGearCommonMetadataDictRecord(1800, ResourceStrings.OD()),
@@ -1606,7 +1606,7 @@ namespace Palettes
                 {
                     new ImGearCommonMetadataDictRecord(5000, ResourceStrings.Oi())
                 }),
-                new ArrayMetadataDict((ImGearMetadataFormats)45, ResourceStrings.OJ(), new[]
+                new ArrayMetadataDict(ImGearMetadataFormats.JP2, ResourceStrings.OJ(), new[]
                 {
                     new ImGearCommonMetadataDictRecord(45, ResourceStrings.OJ()),
                     new ImGearCommonMetadataDictRecord(4, ResourceStrings.Oj()),
@@ -1628,7 +1628,7 @@ namespace Palettes
                     new ImGearCommonMetadataDictRecord(29, ResourceStrings.Op()),
                     new ImGearCommonMetadataDictRecord(31, ResourceStrings.bP())
                 }),
-                new ArrayMetadataDict((ImGearMetadataFormats)47, ResourceStrings.OQ(), new[]
+                new ArrayMetadataDict(ImGearMetadataFormats.JPX, ResourceStrings.OQ(), new[]
                 {
                     new ImGearCommonMetadataDictRecord(47, ResourceStrings.OQ()),
                     new ImGearCommonMetadataDictRecord(4, ResourceStrings.Oj()),
@@ -1802,7 +1802,7 @@ namespace Palettes
                     new ImGearCommonMetadataDictRecord(1883789755, ResourceStrings.Pu()),
                     new ImGearCommonMetadataDictRecord(1883789756, ResourceStrings.PV())
                 }),
-                new ArrayMetadataDict((ImGearMetadataFormats)50, ResourceStrings.Pv(), new[]
+                new ArrayMetadataDict(ImGearMetadataFormats.WMP, ResourceStrings.Pv(), new[]
                 {
                     new ImGearCommonMetadataDictRecord(50, ResourceStrings.PW()),
                     new ImGearCommonMetadataDictRecord(18249, ResourceStrings.gF()),

@@ -27,7 +27,7 @@ namespace PngCodec
 			/// <summary>
 			/// Metadata format of a tree that holds a TIFF tree as its child.
 			/// </summary>
-			private const ImGearMetadataFormats NestedTiffFormat = (ImGearMetadataFormats)1300;
+			private const ImGearMetadataFormats NestedTiffFormat = ImGearMetadataFormats.VPG;
 
 			/// <summary>
 			/// General compression code used for JBIG data.

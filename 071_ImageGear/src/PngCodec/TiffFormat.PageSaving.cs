@@ -970,7 +970,7 @@ internal partial class TiffFormat : RasterCodecBase
           ImGearMetadataTree imGearMetadataTree3 = (ImGearMetadataTree) null;
           if (imGearMetadataTree1.Format == ImGearMetadataFormats.TIF)
             imGearMetadataTree3 = imGearMetadataTree1;
-          else if (imGearMetadataTree1.Format == (ImGearMetadataFormats) 1300)
+          else if (imGearMetadataTree1.Format == ImGearMetadataFormats.VPG)
             imGearMetadataTree3 = imGearMetadataTree1.Children.LookUpTree((Enum) ImGearTIFTagIDs.FORMAT);
           else if (imGearMetadataTree1.Format == ImGearMetadataFormats.JPG)
             imGearMetadataTree3 = imGearMetadataTree1.Children.LookUpTree(new Enum[] { (Enum) ImGearJPEGTagIDs.APP1, (Enum) ImGearTIFTagIDs.FORMAT });
