@@ -574,7 +574,7 @@ namespace A
 			{
 				get
 				{
-					return (ImGearCompressions)7;
+					return ImGearCompressions.JPEG;
 				}
 			}
 		}
@@ -631,7 +631,7 @@ namespace A
 			{
 				get
 				{
-					return (ImGearCompressions)7;
+					return ImGearCompressions.JPEG;
 				}
 			}
 		}

@@ -254,7 +254,7 @@ namespace A
       {
         get
         {
-          return (ImageGear.Formats.ImGearCompressions) 7;
+          return ImageGear.Formats.ImGearCompressions.JPEG;
         }
       }
       /// <summary>

@@ -17,7 +17,7 @@ namespace A
 
 		private const ImGearErrorCodes InvalidFormatError = ImGearErrorCodes.INVALID_HEADER_FOR_FORMAT;
 
-		private const ImGearCompressions UncompressedCompression = (ImGearCompressions)1;
+		private const ImGearCompressions UncompressedCompression = ImGearCompressions.NONE;
 
 		private const ImGearOrientationModes DefaultOrientation = (ImGearOrientationModes)1;
 

@@ -245,7 +245,7 @@ namespace A
       {
         get
         {
-          return (ImageGear.Formats.ImGearCompressions) 1;
+          return ImageGear.Formats.ImGearCompressions.NONE;
         }
       }
     }

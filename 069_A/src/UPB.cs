@@ -14,7 +14,7 @@ namespace A
         private const ImGearFormats FormatCode = (ImGearFormats)52;
         private const ImGearErrorCodes LoadErrorCode = ImGearErrorCodes.INVALID_HEADER_FOR_FORMAT;
         private const ImGearCompressions DecoderCompression = (ImGearCompressions)21;
-        private const ImGearCompressions ThumbnailCompression = (ImGearCompressions)7;
+        private const ImGearCompressions ThumbnailCompression = ImGearCompressions.JPEG;
 
         private const RDB SeekBegin = (RDB)0;
         private const RDB SeekCurrent = (RDB)1;

@@ -118,9 +118,9 @@ namespace A
         private static bool UseNormalizedPixels(TransferSyntaxEncoding options) {
             switch (options.Compression)
             {
-                case (ImGearCompressions)7:
-                case (ImGearCompressions)8:
-                case (ImGearCompressions)11:
+                case ImGearCompressions.JPEG:
+                case ImGearCompressions.RLE:
+                case ImGearCompressions.JPEG2000:
                     return true;
             }
             return false;
@@ -152,7 +152,7 @@ namespace A
 
             // Compression 0 keeps the transfer syntax already in the filter, and GD set skips the
             // check; any syntax not in this list is rejected with an error.
-            if (Compression == (ImGearCompressions)0)
+            if (Compression == ImGearCompressions.AUTO)
             {
                 //use what comes from image
                 if (!dsz.GD)
@@ -204,19 +204,19 @@ namespace A
                 // also leave it unchanged.
                 switch (Compression)
                 {
-                    case (ImGearCompressions)9:
-                    case (ImGearCompressions)10:
+                    case ImGearCompressions.LZW:
+                    case ImGearCompressions.DEFLATE:
                         break;
-                    case (ImGearCompressions)8:
+                    case ImGearCompressions.RLE:
                         dsz.ZC = ImGearDICOMTransferSyntaxes.RLE;
                         break;
-                    case (ImGearCompressions)1:
+                    case ImGearCompressions.NONE:
                         dsz.ZC = ImGearDICOMTransferSyntaxes.IMPLICIT_VR_LE;
                         break;
-                    case (ImGearCompressions)7:
+                    case ImGearCompressions.JPEG:
                         dsz.ZC = ImGearDICOMTransferSyntaxes.JPEG_LOSSY;
                         break;
-                    case (ImGearCompressions)11:
+                    case ImGearCompressions.JPEG2000:
                         dsz.ZC = ImGearDICOMTransferSyntaxes.JPEG_2K;
                         break;
 

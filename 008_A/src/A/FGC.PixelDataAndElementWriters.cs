@@ -161,7 +161,7 @@ namespace A
                 ImGearSaveOptions options = new ImGearSaveOptions();
                 LY filter = (LY)ImGearFileFormats.Filters.Get((ImGearFormats)45);
                 BY settings = FGC.OOB(F.ZC);
-                filter.EQ(E, A, 0, (ImGearCompressions)11, (ImGearSavingModes)0, options, settings, C);
+                filter.EQ(E, A, 0, ImGearCompressions.JPEG2000, (ImGearSavingModes)0, options, settings, C);
             }
 
             private void V()
@@ -386,7 +386,7 @@ namespace A
                     // Uncompressed data is written according to the sample bit depth: 8 bits as
                     // bytes, 9 to 16 bits as shorts, 32 bits as ints, and 24 bits interleaved or
                     // planar depending on F.CD.
-                    case (ImGearCompressions)1:
+                    case ImGearCompressions.NONE:
                         switch (FGC.AW(L.C))
                         {
                             case 8:
@@ -420,9 +420,9 @@ namespace A
                                 break;
                         }
                         break;
-                    case (ImGearCompressions)7:
-                    case (ImGearCompressions)8:
-                    case (ImGearCompressions)11:
+                    case ImGearCompressions.JPEG:
+                    case ImGearCompressions.RLE:
+                    case ImGearCompressions.JPEG2000:
                         // The leading empty item is written only for the first frame. Frames
                         // appended later in a multipage file go straight to their own fragment.
                         if (!appendingInMultipage)

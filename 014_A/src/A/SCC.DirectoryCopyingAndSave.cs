@@ -786,7 +786,7 @@ namespace A
             bool hasIndexState = false;
             if (compression == 0)
             {
-                compression = (ImGearCompressions)1;
+                compression = ImGearCompressions.NONE;
             }
             var cy = new CY();
             hasIndexState = YNB(stream, out indexValue, out writeMode, out indexCount);
@@ -834,7 +834,7 @@ namespace A
                     pageIndex++;
                     pageCount++;
                     newPageCount++;
-                    directoryResult = this.AOB(thumbnailPage, stream, pageIndex, newPageCount, (ImGearCompressions)1, kcc, 0, false, ImGearSaveOptions.H);
+                    directoryResult = this.AOB(thumbnailPage, stream, pageIndex, newPageCount, ImGearCompressions.NONE, kcc, 0, false, ImGearSaveOptions.H);
                     this.DOB(stream, pageIndex, pageCount, directoryResult, (ImGearSavingModes)1, -1);
                 }
             }

@@ -345,28 +345,28 @@ namespace A
 					// options, mapped onto TIFF compression codes.
 					switch (options.BC)
 					{
-						case (ImGearCompressions)1:
+						case ImGearCompressions.NONE:
 							compression = 1;
 							break;
-						case (ImGearCompressions)2:
+						case ImGearCompressions.HUFFMAN:
 							compression = 2;
 							break;
-						case (ImGearCompressions)3:
+						case ImGearCompressions.CCITT_G3:
 							compression = 3;
 							break;
-						case (ImGearCompressions)4:
+						case ImGearCompressions.CCITT_G4:
 							compression = 4;
 							break;
-						case (ImGearCompressions)9:
+						case ImGearCompressions.LZW:
 							compression = 5;
 							break;
-						case (ImGearCompressions)7:
+						case ImGearCompressions.JPEG:
 							compression = 6;
 							break;
-						case (ImGearCompressions)6:
+						case ImGearCompressions.PACKED_BITS:
 							compression = 32773;
 							break;
-						case (ImGearCompressions)10:
+						case ImGearCompressions.DEFLATE:
 							compression = 8;
 							break;
 						default:

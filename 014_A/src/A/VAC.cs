@@ -150,7 +150,7 @@ namespace A
 
 			public void YD(ImGearPage page, XY options)
 			{
-				QZB.Y(FC.A, page, (ImGearCompressions)7, options);
+				QZB.Y(FC.A, page, ImGearCompressions.JPEG, options);
 			}
 		}
 	}

@@ -14,7 +14,7 @@ namespace A
 
         private const ImGearResolutionUnits ResolutionUnits = (ImGearResolutionUnits)1;
 
-        private const ImGearCompressions ImageCompression = (ImGearCompressions)8;
+        private const ImGearCompressions ImageCompression = ImGearCompressions.RLE;
 
         private const ImGearErrorCodes CompressionError = ImGearErrorCodes.CANT_SAVE_FORMAT;
 

@@ -925,7 +925,7 @@ namespace A
    public KLB Data;
    public override ImGearCompressions ZK
    {
-    get { return (ImGearCompressions)1; }
+    get { return ImGearCompressions.NONE; }
    }
    public LabelPage()
    {

@@ -154,16 +154,16 @@ namespace A
 			{
 				get
 				{
-					ImGearCompressions result = (ImGearCompressions)0;
+					ImGearCompressions result = ImGearCompressions.AUTO;
 					switch (Tga.Header.ImageType)
 					{
 					case 9:
 					case 10:
 					case 11:
-						result = (ImGearCompressions)8;
+						result = ImGearCompressions.RLE;
 						break;
 					default:
-						result = (ImGearCompressions)1;
+						result = ImGearCompressions.NONE;
 						break;
 					}
 					return result;
@@ -536,7 +536,7 @@ namespace A
 		public override void EQ(ImGearRasterPage page, VDB stream, int pageIndex, ImGearCompressions compression, ImGearSavingModes mode, ImGearSaveOptions options, BY parameters)
 		{
 			TgaSaveParameters saveParameters = (TgaSaveParameters)parameters;
-			if (compression == (ImGearCompressions)8)
+			if (compression == ImGearCompressions.RLE)
 			{
 				saveParameters.UseRle = true;
 			}
@@ -544,7 +544,7 @@ namespace A
 			{
 				saveParameters.UseRle = false;
 			}
-			if (compression != (ImGearCompressions)1 && compression != (ImGearCompressions)8)
+			if (compression != ImGearCompressions.NONE && compression != ImGearCompressions.RLE)
 			{
 				ImGearException.ThrowError(ImGearErrorCodes.NOT_IMPLEMENTED_YET, MOB.B(7503));
 			}

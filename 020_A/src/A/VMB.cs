@@ -16,7 +16,7 @@ namespace A
 
         private const ImGearResolutionUnits ResolutionUnits = (ImGearResolutionUnits)1;
 
-        private const ImGearCompressions ImageCompression = (ImGearCompressions)1;
+        private const ImGearCompressions ImageCompression = ImGearCompressions.NONE;
 
         private const ImGearErrorCodes CompressionError = ImGearErrorCodes.CANT_SAVE_FORMAT;
 

@@ -32,7 +32,7 @@ namespace PngCodec
 			/// <summary>
 			/// General compression code used for JBIG data.
 			/// </summary>
-			private const ImGearCompressions JbigCompression = (ImGearCompressions)18;
+			private const ImGearCompressions JbigCompression = ImGearCompressions.JBIG2;
 
 			#endregion
 

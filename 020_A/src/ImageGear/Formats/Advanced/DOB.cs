@@ -58,7 +58,7 @@ namespace ImageGear.Formats.Advanced
         private const ImGearFormats XWD_FORMAT = (ImGearFormats)XWD_FORMAT_ID;
         private const ImGearMetadataFormats XWD_METADATA_FORMAT = (ImGearMetadataFormats)XWD_FORMAT_ID;
         private const ImGearNativeDataTypes XWD_METADATA_TYPE = ImGearNativeDataTypes.UINT32;
-        private const ImGearCompressions XWD_COMPRESSION = (ImGearCompressions)1;
+        private const ImGearCompressions XWD_COMPRESSION = ImGearCompressions.NONE;
 
         private const ImGearColorSpaceIDs COLOR_SPACE_RGB     = ImGearColorSpaceIDs.RGB;
         private const ImGearColorSpaceIDs COLOR_SPACE_I       = ImGearColorSpaceIDs.I;
