@@ -128,8 +128,8 @@ namespace AddWatermarkToImage
 						loadOptions.Format = formatType.FormatId;
 
 						// Check the file format is supported by this sample.
-						if (formatType.FormatId != (ImGearFormats)14 &&
-							formatType.FormatId != (ImGearFormats)1 && formatType.FormatId != (ImGearFormats)46 && formatType.FormatId != (ImGearFormats)20)
+						if (formatType.FormatId != ImGearFormats.PNG &&
+							formatType.FormatId != ImGearFormats.BMP && formatType.FormatId != ImGearFormats.JPG && formatType.FormatId != ImGearFormats.TIF)
 						{
 							throw new Exception("Sample cannot work with given file format.");
 						}

@@ -164,7 +164,7 @@ namespace A
 		internal static void AZ(VDB stream, ref ImGearMetadataTree tree)
 		{
 			stream.OB(0L, (RDB)0);
-			SCC tiffFilter = (SCC)(object)ImGearFileFormats.Filters.Get((ImGearFormats)20);
+			SCC tiffFilter = (SCC)(object)ImGearFileFormats.Filters.Get(ImGearFormats.TIF);
 			new SCC.FCC(0).O(stream);
 			long firstIfdOffset = stream.FC();
 			stream.OB(firstIfdOffset, (RDB)0);
@@ -189,7 +189,7 @@ namespace A
 			if (metadata == null)
 			{
 				stream.OB(0L, (RDB)0);
-				SCC tiffFilter = (SCC)(object)ImGearFileFormats.Filters.Get((ImGearFormats)20);
+				SCC tiffFilter = (SCC)(object)ImGearFileFormats.Filters.Get(ImGearFormats.TIF);
 				SCC.TagWriter tiffInfo = (SCC.TagWriter)(object)tiffFilter.RP(stream, 0, true, tiffFilter.PP(), new CY(), loadOptions);
 				if (tiffInfo.AL != null)
 				{
@@ -251,7 +251,7 @@ namespace A
 					return IsSupportedModel((ImGearMetadataTree)(object)detection.A.Child);
 				}
 			}
-			SCC tiffFilter = (SCC)(object)ImGearFileFormats.Filters.Get((ImGearFormats)20);
+			SCC tiffFilter = (SCC)(object)ImGearFileFormats.Filters.Get(ImGearFormats.TIF);
 			if (tiffFilter.JP(stream, ref detection))
 			{
 				SCC.TagWriter tiffInfo = (SCC.TagWriter)(object)tiffFilter.RP(stream, 0, true, tiffFilter.PP(), new CY(), new ImGearLoadOptions());
@@ -602,7 +602,7 @@ namespace A
 				if (HF == QOB.B || HF == QOB.C || HF == QOB.YI)
 				{
 					stream.OB(0L, (RDB)0);
-					GF = (SCC)(object)ImGearFileFormats.Filters.Get((ImGearFormats)20);
+					GF = (SCC)(object)ImGearFileFormats.Filters.Get(ImGearFormats.TIF);
 					FF = (SCC.TagWriter)GF.RP(stream, 0, true, GF.PP(), new CY(), new ImGearLoadOptions());
 					return;
 				}

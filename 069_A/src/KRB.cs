@@ -39,7 +39,7 @@ namespace A
       }
       if (metadata == null)
       {
-        metadata = ((SCC) (object) ImageGear.Formats.ImGearFileFormats.Filters. Get((ImageGear.Formats. ImGearFormats)20)). KMB(stream, 0L);
+        metadata = ((SCC) (object) ImageGear.Formats.ImGearFileFormats.Filters. Get(ImageGear.Formats. ImGearFormats.TIF)). KMB(stream, 0L);
       }
       if (metadata == null)
       {
@@ -96,7 +96,7 @@ namespace A
           return this.IsHasselblad((ImageGear.Core.ImGearMetadataTree) context. A.Child);
         }
       }
-      SCC tiffFilter = (SCC) (object) ImageGear.Formats.ImGearFileFormats.Filters. Get((ImageGear.Formats. ImGearFormats)20);
+      SCC tiffFilter = (SCC) (object) ImageGear.Formats.ImGearFileFormats.Filters. Get(ImageGear.Formats. ImGearFormats.TIF);
       if (tiffFilter. JP(stream, ref context))
       {
         // The whole TIFF is parsed here only to get its metadata tree; pixel data is not read.
@@ -152,7 +152,7 @@ namespace A
       // find any native preview image and use it to override the main tree
       if (leaf != null && leaf. Data is byte[])
       {
-        SCC tiffFilter = (SCC) (object) ImageGear.Formats.ImGearFileFormats.Filters. Get((ImageGear.Formats. ImGearFormats)20);
+        SCC tiffFilter = (SCC) (object) ImageGear.Formats.ImGearFileFormats.Filters. Get(ImageGear.Formats. ImGearFormats.TIF);
         using (VDB previewStream = VDB.YB(leaf. Data as byte[]))
         {
           SCC.TagWriter previewInfo = (SCC.TagWriter) tiffFilter. RP(previewStream, 0, true, tiffFilter. PP(), new CY(), new ImageGear.Formats.ImGearLoadOptions());
@@ -344,7 +344,7 @@ namespace A
       {
         // The stream is rewound so the TIFF filter reads from offset 0.
         stream.OB(0L, (RDB)0);
-        this.TiffFilter = (SCC) (object) ImageGear.Formats.ImGearFileFormats.Filters. Get((ImageGear.Formats. ImGearFormats)20);
+        this.TiffFilter = (SCC) (object) ImageGear.Formats.ImGearFileFormats.Filters. Get(ImageGear.Formats. ImGearFormats.TIF);
         this.TiffInfo = (SCC.TagWriter) this.TiffFilter.RP(stream, 0, true, this.TiffFilter.PP(), new CY(), new ImageGear.Formats.ImGearLoadOptions());
       }
       public override ImageGear.Formats.ImGearCompressions ZK

@@ -9,7 +9,7 @@ namespace A
 	{
 		private const ImGearFormats RawFormat = (ImGearFormats)58;
 
-		private const ImGearFormats TiffFormat = (ImGearFormats)20;
+		private const ImGearFormats TiffFormat = ImGearFormats.TIF;
 
 		private const ImGearMetadataFormats TiffMetadataFormat = ImGearMetadataFormats.TIF;
 

@@ -362,7 +362,7 @@ namespace A
             private void WriteJpeg2000Frame()
             {
                 ImageGear.Formats.ImGearSaveOptions saveOptions = new ImageGear.Formats.ImGearSaveOptions();
-                LY filter = (LY)ImageGear.Formats.ImGearFileFormats.Filters.Get((ImageGear.Formats.ImGearFormats)45);
+                LY filter = (LY)ImageGear.Formats.ImGearFileFormats.Filters.Get(ImageGear.Formats.ImGearFormats.JP2);
                 BY codecParameters = DicomCodec.OOB(this.options.ZC);
                 filter.EQ(this.page, this.writer, 0, ImageGear.Formats.ImGearCompressions.JPEG2K, 0, saveOptions, codecParameters);
             }

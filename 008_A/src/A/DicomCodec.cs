@@ -82,7 +82,7 @@ namespace A
         /// </summary>
         private static BY GetPn(ImGearDICOMTransferSyntaxes TS)
         {
-            LY pn = (LY)ImGearFileFormats.Filters.Get((ImGearFormats)45);
+            LY pn = (LY)ImGearFileFormats.Filters.Get(ImGearFormats.JP2);
             // The core's format base has no compress-settings call (QP with the settings GY: A set, B lossless
             // only): the filter's own parameters are used.
             return pn.PP();
@@ -131,7 +131,7 @@ namespace A
         /// </summary>
         /// <returns></returns>
         private bool IsJpeg2000FilterAvailable() {
-            return ImGearFileFormats.Filters.Contains((ImGearFormats)45);
+            return ImGearFileFormats.Filters.Contains(ImGearFormats.JP2);
         }
 
         /// <summary>
@@ -409,7 +409,7 @@ namespace A
                         {
                             ABB byteOrder = dicomLoader.EH.BC;
                             VDB stream = dicomLoader.TQ();
-                            LY jp2kFilter = (LY)ImGearFileFormats.Filters.Get((ImGearFormats)45);
+                            LY jp2kFilter = (LY)ImGearFileFormats.Filters.Get(ImGearFormats.JP2);
                             if (jp2kFilter != null)
                             {
                                 BY compressFilter = jp2kFilter.PP();

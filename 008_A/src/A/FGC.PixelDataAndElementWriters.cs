@@ -159,7 +159,7 @@ namespace A
             private void U()
             {
                 ImGearSaveOptions options = new ImGearSaveOptions();
-                LY filter = (LY)ImGearFileFormats.Filters.Get((ImGearFormats)45);
+                LY filter = (LY)ImGearFileFormats.Filters.Get(ImGearFormats.JP2);
                 BY settings = FGC.OOB(F.ZC);
                 filter.EQ(E, A, 0, ImGearCompressions.JPEG2000, (ImGearSavingModes)0, options, settings, C);
             }

@@ -877,7 +877,7 @@ namespace A
             VDB stream = this.TQ();
             // Decoding is passed to the format filter with id 45. If that filter is missing, or BK
             // is null, an error is thrown.
-            LY filter = (LY)ImGearFileFormats.Filters.Get((ImGearFormats)45);
+            LY filter = (LY)ImGearFileFormats.Filters.Get(ImGearFormats.JP2);
             if (filter != null)
             {
                if (this.BK != null)

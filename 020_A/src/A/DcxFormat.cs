@@ -32,7 +32,7 @@ namespace A
 
         private void Initialize()
         {
-            this.A = (ImGearFormats)4;
+            this.A = ImGearFormats.DCX;
             B = MOB.B(904);
             C = MOB.B(911);
             D = MOB.B(952);

@@ -204,7 +204,7 @@ namespace A
 
 		private void InitializeFormatInfo()
 		{
-			this.A = (ImGearFormats)19;
+			this.A = ImGearFormats.TGA;
 			B = MOB.B(7332);
 			C = MOB.B(7339);
 			D = MOB.B(7372);
@@ -1077,7 +1077,7 @@ namespace A
 			int bytesPerPixel = pageInfo.Tga.Header.PixelDepth + 7 >> 3;
 			int rowSize = ((pageInfo.Tga.Header.PixelDepth == 1) ? (dib.Width + 7 >> 3) : (dib.Width * bytesPerPixel));
 			byte[] row = new byte[rowSize];
-			App.ByteConversion.ScanlineDecoder decoder = new Annotations.Model.PackBitsDecoder((ImGearFormats)19, bytesPerPixel);
+			App.ByteConversion.ScanlineDecoder decoder = new Annotations.Model.PackBitsDecoder(ImGearFormats.TGA, bytesPerPixel);
 			for (int y = 0; y < dib.Height; y++)
 			{
 				int rasterRow = bottomUp ? (dib.Height - 1 - y) : y;

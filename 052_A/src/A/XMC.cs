@@ -90,7 +90,7 @@ namespace A
       if (primary)
       {
         // Both registrations share format value 72 and differ only in their strings.
-        this.A = (ImGearFormats) 72;
+        this.A = ImGearFormats.DOCX;
         this.B = NOC.B(7211);
         this.C = NOC.B(7220);
         this.D = NOC.B(7281);
@@ -98,7 +98,7 @@ namespace A
       }
       else
       {
-        this.A = (ImGearFormats) 72;
+        this.A = ImGearFormats.DOCX;
         this.B = NOC.B(7438);
         this.C = NOC.B(7445);
         this.D = NOC.B(7504);

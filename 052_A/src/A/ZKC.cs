@@ -211,7 +211,7 @@ namespace A
     {
       if (primary)
       {
-        this.A = (ImGearFormats) 75;
+        this.A = ImGearFormats.PPTX;
         this.B = NOC.B(2362);
         this.C = NOC.B(2371);
         this.D = NOC.B(2444);
@@ -219,7 +219,7 @@ namespace A
       }
       else
       {
-        this.A = (ImGearFormats) 75;
+        this.A = ImGearFormats.PPTX;
         this.B = NOC.B(2605);
         this.C = NOC.B(2612);
         this.D = NOC.B(2685);

@@ -19,7 +19,7 @@ namespace AnnotationMarks
 {
 	internal class ArtImagePage : Mark
 	{
-		private const ImGearFormats ArtFormat = (ImGearFormats)66;
+		private const ImGearFormats ArtFormat = ImGearFormats.VECTOR_ANNOTATIONS;
 		private const ImGearSavingFormats ArtXmlSavingFormat = (ImGearSavingFormats)65602;
 
 		private ImageGear.ART.XML.ImGearARTImageXML imageXml = ArtPageConverter.CreateImageXml();

@@ -11,7 +11,7 @@ namespace Annotations.Model
 	{
 		private const ImGearFormats InvertedFlagFormat = (ImGearFormats)18;
 
-		private const ImGearFormats ExtendedRepeatFormat = (ImGearFormats)19;
+		private const ImGearFormats ExtendedRepeatFormat = ImGearFormats.TGA;
 
 		private void ResetPending()
 		{
