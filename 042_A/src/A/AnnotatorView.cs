@@ -38,7 +38,7 @@ namespace A
         private readonly AnnotationToolManager manager;
         private ImGearPresentationPageDisplay display;
         private ImGearARTPage inProgressPage;
-        private ImGearARTMarkType markType = (ImGearARTMarkType)0;
+        private ImGearARTMarkType markType = ImGearARTMarkType.SELECT;
         private string customMarkName = string.Empty;
         private bool drawInProgressMarks = true;
 

@@ -30,16 +30,16 @@ namespace A
     static bool isHandlingFocus = false;
 
     // Mark types handled by this tool
-    private const ImGearARTMarkType NoMarkType = (ImGearARTMarkType)0;
+    private const ImGearARTMarkType NoMarkType = ImGearARTMarkType.SELECT;
     private const ImGearARTMarkType MagnetActionType = (ImGearARTMarkType)4;
     private const ImGearARTMarkType SelectionPointsMarkType = (ImGearARTMarkType)606;
-    private const ImGearARTMarkType CustomMarkType = (ImGearARTMarkType)800;
+    private const ImGearARTMarkType CustomMarkType = ImGearARTMarkType.CUSTOM;
 
     // Mark types that are drawn point by point
     private static readonly ImGearARTMarkType[] MultiPointMarkTypes = new ImGearARTMarkType[]
     {
-      (ImGearARTMarkType)604, (ImGearARTMarkType)502, (ImGearARTMarkType)607,
-      (ImGearARTMarkType)500, (ImGearARTMarkType)501, (ImGearARTMarkType)517
+      ImGearARTMarkType.POLYGON, ImGearARTMarkType.POLYLINE, ImGearARTMarkType.POLYRULER,
+      ImGearARTMarkType.FILLED_POLYGON, ImGearARTMarkType.HOLLOW_POLYGON, ImGearARTMarkType.CURVE
     };
 
     // Initialize Edit Tool, optionally closing the current editor without saving

@@ -12,8 +12,8 @@ namespace A
   class OJE : ImGearAnnotatorPolyController
   {
     // Mark types handled by this controller
-    private const ImGearARTMarkType LineMarkType = (ImGearARTMarkType)3;
-    private const ImGearARTMarkType ProtractorMarkType = (ImGearARTMarkType)511;
+    private const ImGearARTMarkType LineMarkType = ImGearARTMarkType.LINE;
+    private const ImGearARTMarkType ProtractorMarkType = ImGearARTMarkType.PROTRACTOR;
     private const ImGearARTCoordinatesType AddMarkCoordinatesType = (ImGearARTCoordinatesType)1;
 
     public OJE()

@@ -191,7 +191,7 @@ namespace ImageGear.Windows.Controls
         {
             if (Annotator != null)
             {
-                Annotator.DH = (ImGearARTMarkType)0;
+                Annotator.DH = ImGearARTMarkType.SELECT;
                 m_Tool = new MarkEditingTool(Annotator.Manager, false);
             }
         }
