@@ -161,7 +161,7 @@ namespace A
                 ImGearSaveOptions options = new ImGearSaveOptions();
                 LY filter = (LY)ImGearFileFormats.Filters.Get(ImGearFormats.JP2);
                 BY settings = FGC.OOB(F.ZC);
-                filter.EQ(E, A, 0, ImGearCompressions.JPEG2000, (ImGearSavingModes)0, options, settings, C);
+                filter.EQ(E, A, 0, ImGearCompressions.JPEG2000, ImGearSavingModes.OVERWRITE, options, settings, C);
             }
 
             private void V()

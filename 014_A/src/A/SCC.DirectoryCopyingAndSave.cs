@@ -800,11 +800,11 @@ namespace A
                 var fcc = new FCC(kcc.UB ? (ABB)1 : (ABB)0);
                 fcc.S(stream);
             }
-            if (savingMode == (ImGearSavingModes)1)
+            if (savingMode == ImGearSavingModes.APPEND)
             {
                 pageIndex = pageCount;
             }
-            if (savingMode == (ImGearSavingModes)3)
+            if (savingMode == ImGearSavingModes.REPLACE)
             {
                 newPageCount = pageCount;
             }
@@ -835,7 +835,7 @@ namespace A
                     pageCount++;
                     newPageCount++;
                     directoryResult = this.AOB(thumbnailPage, stream, pageIndex, newPageCount, ImGearCompressions.NONE, kcc, 0, false, ImGearSaveOptions.H);
-                    this.DOB(stream, pageIndex, pageCount, directoryResult, (ImGearSavingModes)1, -1);
+                    this.DOB(stream, pageIndex, pageCount, directoryResult, ImGearSavingModes.APPEND, -1);
                 }
             }
             if (hasIndexState)

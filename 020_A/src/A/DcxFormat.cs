@@ -82,7 +82,7 @@ namespace A
                 header.Offsets[i] = 0;
             }
             i = 0;
-            if (savingMode == (ImGearSavingModes)1)
+            if (savingMode == ImGearSavingModes.APPEND)
             {
                 if (this.JP(stream))
                 {
@@ -115,7 +115,7 @@ namespace A
                 header.PageCount = 1;
                 header.Offsets[0] = 4100;
             }
-            else if (savingMode == (ImGearSavingModes)1)
+            else if (savingMode == ImGearSavingModes.APPEND)
             {
                 // Appending adds one page, so the count is the existing offsets plus the new one.
                 header.PageCount = i + 1;
@@ -132,7 +132,7 @@ namespace A
                 stream.IB(header.Offsets[i]);
                 i++;
             }
-            if (savingMode == (ImGearSavingModes)1)
+            if (savingMode == ImGearSavingModes.APPEND)
             {
                 // The header is rewritten in place at the start of the file, so the stream goes
                 // back to the end before the page data is appended.
