@@ -35,10 +35,10 @@ namespace AddWatermarkToImage
 
 			// The format IDs are cast from raw numbers; the filter strings they return are split
 			// on '|' below, so each must keep the "description|pattern" shape.
-			string openSaveManager = ImGearFileFormats.GetSavingFilter((ImGearSavingFormats)65537);
-			string saveJPEG = ImGearFileFormats.GetSavingFilter((ImGearSavingFormats)46);
-			string savePost = ImGearFileFormats.GetSavingFilter((ImGearSavingFormats)14);
-			string saveTIFF = ImGearFileFormats.GetSavingFilter((ImGearSavingFormats)65556);
+			string openSaveManager = ImGearFileFormats.GetSavingFilter(ImGearSavingFormats.BMP_UNCOMP);
+			string saveJPEG = ImGearFileFormats.GetSavingFilter(ImGearSavingFormats.JPG);
+			string savePost = ImGearFileFormats.GetSavingFilter(ImGearSavingFormats.PNG);
+			string saveTIFF = ImGearFileFormats.GetSavingFilter(ImGearSavingFormats.TIF_UNCOMPRESSED);
 
 			// Save As... dialog filter.
 			StringBuilder openFilter = new StringBuilder();

@@ -17,7 +17,7 @@ namespace A
         /// loader used in CreatePopupTextIcon.
         /// </summary>
         private const ImageGear.Formats.ImGearSavingModes PopupIconSavingMode = 0;
-        private const ImageGear.Formats.ImGearSavingFormats PopupIconSavingFormat = (ImageGear.Formats.ImGearSavingFormats)14;
+        private const ImageGear.Formats.ImGearSavingFormats PopupIconSavingFormat = ImageGear.Formats.ImGearSavingFormats.PNG;
 
         /// <summary>
         /// Callbacks raised while a page is built from XML; every callback check reads this object.

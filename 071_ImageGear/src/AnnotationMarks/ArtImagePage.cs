@@ -20,7 +20,7 @@ namespace AnnotationMarks
 	internal class ArtImagePage : Mark
 	{
 		private const ImGearFormats ArtFormat = ImGearFormats.VECTOR_ANNOTATIONS;
-		private const ImGearSavingFormats ArtXmlSavingFormat = (ImGearSavingFormats)65602;
+		private const ImGearSavingFormats ArtXmlSavingFormat = ImGearSavingFormats.VECTOR_ANNOTATIONS;
 
 		private ImageGear.ART.XML.ImGearARTImageXML imageXml = ArtPageConverter.CreateImageXml();
 		private ImGearPage page = null;

@@ -85,7 +85,7 @@ namespace ImageGear.Formats.Office
                           {
                               using (Palettes.BinaryStream imGearIOStream = Palettes.BinaryStream.OpenStream(stream))
                               {
-                                  ImGearFileFormats.SavePageCore(m_PdfPage, imGearIOStream, 0, ImGearSavingModes.OVERWRITE, (ImGearSavingFormats)13);
+                                  ImGearFileFormats.SavePageCore(m_PdfPage, imGearIOStream, 0, ImGearSavingModes.OVERWRITE, ImGearSavingFormats.PDF);
                               }
                           }
                       }

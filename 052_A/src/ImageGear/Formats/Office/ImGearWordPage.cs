@@ -103,7 +103,7 @@ namespace ImageGear.Formats.Office
 					{
 						using (var tempFileStream = new FileStream(tempFile, FileMode.OpenOrCreate, FileAccess.Write))
 						using (var outSource = Palettes.BinaryStream.OpenStream(tempFileStream))
-							ImGearFileFormats.SavePageCore(m_PDFPageStub, outSource, 0, ImGearSavingModes.OVERWRITE, (ImGearSavingFormats)13);
+							ImGearFileFormats.SavePageCore(m_PDFPageStub, outSource, 0, ImGearSavingModes.OVERWRITE, ImGearSavingFormats.PDF);
 					});
 
 					// Creates and loads PDF page from PDF temp file stream 
