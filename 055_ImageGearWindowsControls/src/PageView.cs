@@ -320,9 +320,9 @@ namespace ImageGear.Windows.Controls
             ARTPageBoundsLeftProperty = DependencyProperty.Register("ARTPageBoundsLeft", typeof(int), typeof(PageView), new PropertyMetadata(0));
             ARTPageBoundsRightProperty = DependencyProperty.Register("ARTPageBoundsRight", typeof(int), typeof(PageView), new PropertyMetadata(-1));
             ARTPageOrientationProperty = DependencyProperty.Register("ARTPageOrientation", typeof(IImGearOrientation), typeof(PageView), new PropertyMetadata(null));
-            ARTPageOrientationValueProperty = DependencyProperty.Register("ARTPageOrientationValue", typeof(ImGearOrientationModes), typeof(PageView), new PropertyMetadata((ImGearOrientationModes)1));
+            ARTPageOrientationValueProperty = DependencyProperty.Register("ARTPageOrientationValue", typeof(ImGearOrientationModes), typeof(PageView), new PropertyMetadata(ImGearOrientationModes.TOP_LEFT));
             ARTPageStartIndexProperty = DependencyProperty.Register("ARTPageStartIndex", typeof(int), typeof(PageView), new PropertyMetadata(0));
-            OrientationValueProperty = DependencyProperty.Register("OrientationValue", typeof(ImGearOrientationModes), typeof(PageView), new PropertyMetadata((ImGearOrientationModes)1));
+            OrientationValueProperty = DependencyProperty.Register("OrientationValue", typeof(ImGearOrientationModes), typeof(PageView), new PropertyMetadata(ImGearOrientationModes.TOP_LEFT));
             DisplayProperty = DependencyProperty.Register("Display", typeof(ImGearPresentationPageDisplay), typeof(PageView), new PropertyMetadata(null, OnDisplayChanged));
             CustomMarkControllerProperty = DependencyProperty.Register("CustomMarkController", typeof(string), typeof(PageView), new PropertyMetadata(""));
             MouseToolProperty = DependencyProperty.Register("MouseTool", typeof(ImGearMouseTool), typeof(PageView), new PropertyMetadata(ImGearMouseTool.None, OnMouseToolChanged));

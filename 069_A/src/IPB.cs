@@ -310,7 +310,7 @@ namespace A
 
 		internal class GPB : ZOB
 		{
-			public ImGearOrientationModes XE = (ImGearOrientationModes)1;
+			public ImGearOrientationModes XE = ImGearOrientationModes.TOP_LEFT;
 
 			public FPB YE = null;
 

@@ -19,7 +19,7 @@ namespace A
 
 		private const ImGearCompressions UncompressedCompression = ImGearCompressions.NONE;
 
-		private const ImGearOrientationModes DefaultOrientation = (ImGearOrientationModes)1;
+		private const ImGearOrientationModes DefaultOrientation = ImGearOrientationModes.TOP_LEFT;
 
 		private const ImGearTIFTagIDs OrientationTag = ImGearTIFTagIDs.ORIENTATION;
 

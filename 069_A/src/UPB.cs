@@ -44,10 +44,10 @@ namespace A
         private const ImGearNativeDataTypes NativeSRational = ImGearNativeDataTypes.RATIONAL_INT32;
         private const ImGearNativeDataTypes NativeRational = ImGearNativeDataTypes.RATIONAL_UINT32;
 
-        private const ImGearOrientationModes OrientationTopLeft = (ImGearOrientationModes)1;
-        private const ImGearOrientationModes OrientationBottomRight = (ImGearOrientationModes)3;
-        private const ImGearOrientationModes OrientationRightTop = (ImGearOrientationModes)6;
-        private const ImGearOrientationModes OrientationLeftBottom = (ImGearOrientationModes)8;
+        private const ImGearOrientationModes OrientationTopLeft = ImGearOrientationModes.TOP_LEFT;
+        private const ImGearOrientationModes OrientationBottomRight = ImGearOrientationModes.BOTTOM_RIGHT;
+        private const ImGearOrientationModes OrientationRightTop = ImGearOrientationModes.RIGHT_TOP;
+        private const ImGearOrientationModes OrientationLeftBottom = ImGearOrientationModes.LEFT_BOTTOM;
 
         private const ImGearCIFFTagIDs ImagePropsTag = (ImGearCIFFTagIDs)0x300A;
         private const ImGearCIFFTagIDs ExifInfoTag = (ImGearCIFFTagIDs)0x300B;
