@@ -12,7 +12,7 @@ namespace A
 
         private const ImGearColorSpaceIDs PageColorSpace = ImGearColorSpaceIDs.I;
 
-        private const ImGearResolutionUnits ResolutionUnits = (ImGearResolutionUnits)1;
+        private const ImGearResolutionUnits ResolutionUnits = ImGearResolutionUnits.METERS;
 
         private const ImGearCompressions ImageCompression = ImGearCompressions.RLE;
 

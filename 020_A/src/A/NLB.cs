@@ -589,7 +589,7 @@ namespace A
     outpage.CL[c].Green = Palette[index+1];
     outpage.CL[c].Blue  = Palette[index+2];
    }
-   outpage.Data.R  = new ImGearResolution((ImGearResolutionUnits)0);
+   outpage.Data.R  = new ImGearResolution(ImGearResolutionUnits.NO_ABS);
 
    if(loadMetadata)
    {

@@ -12,7 +12,7 @@ namespace A
 		private void KW(ImGearRasterPage page, TgaSaveParameters parameters, TgaPageInfo info)
 		{
 			ImGearResolution resolution = (ImGearResolution)(object)((ImGearPage)page).DIB.ImageResolution;
-			resolution.ConvertUnits((ImGearResolutionUnits)2);
+			resolution.ConvertUnits(ImGearResolutionUnits.INCHES);
 			byte[] software = IBB.A(softwareId);
 			info.Tga.Extension.Size = 495;
 			info.Tga.Extension.AuthorName = new byte[41];

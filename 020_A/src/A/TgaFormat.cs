@@ -569,7 +569,7 @@ namespace A
 				byte keyAlpha = 0;
 				byte[] zeros = new byte[424];
 				ImGearResolution resolution = (ImGearResolution)(object)((ImGearPage)page).DIB.ImageResolution;
-				resolution.ConvertUnits((ImGearResolutionUnits)2);
+				resolution.ConvertUnits(ImGearResolutionUnits.INCHES);
 				ushort aspectX = (ushort)resolution.XNumerator;
 				ushort aspectY = (ushort)resolution.YNumerator;
 				softwareVersion = 0;
@@ -638,11 +638,11 @@ namespace A
 			resolution.YDenominator = (resolution.XDenominator = 1);
 			int[] depths = new int[1] { 8 };
 			ImGearColorSpaceIDs colorSpace = ImGearColorSpaceIDs.NONE;
-			resolution.Units = (ImGearResolutionUnits)0;
+			resolution.Units = ImGearResolutionUnits.NO_ABS;
 			resolution.XNumerator = (resolution.YNumerator = 0);
 			if (pageInfo.HasFooter && pageInfo.Tga.Footer.ExtensionOffset > 0 && pageInfo.Tga.Extension.AspectNumerator > 0)
 			{
-				resolution.Units = (ImGearResolutionUnits)2;
+				resolution.Units = ImGearResolutionUnits.INCHES;
 				resolution.YNumerator = (resolution.XNumerator = pageInfo.Tga.Extension.AspectNumerator);
 			}
 			if (pageInfo.Tga.Header.PixelDepth == 1)

@@ -14,7 +14,7 @@ namespace A
 
         private const ImGearColorSpaceIDs BilevelColorSpace = ImGearColorSpaceIDs.I;
 
-        private const ImGearResolutionUnits ResolutionUnits = (ImGearResolutionUnits)1;
+        private const ImGearResolutionUnits ResolutionUnits = ImGearResolutionUnits.METERS;
 
         private const ImGearCompressions ImageCompression = ImGearCompressions.NONE;
 
