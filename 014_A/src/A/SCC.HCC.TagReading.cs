@@ -180,7 +180,7 @@ namespace A
 				// 33723 find it either way.
 				if (base.AL.Children.M((Enum)ImGearTIFTagIDs.IPTC_NAA) == null)
 				{
-					ImGearMetadataTree iptcTree = base.AL.Children.M(new Enum[] { (Enum)ImGearTIFTagIDs.PHOTOSHOP_RESOURCES, (Enum)(ImGearPHOTOSHOPTagIDs)1028, (Enum)(ImGearPHOTOSHOPTagIDs)1028 });
+					ImGearMetadataTree iptcTree = base.AL.Children.M(new Enum[] { (Enum)ImGearTIFTagIDs.PHOTOSHOP_RESOURCES, (Enum)ImGearPHOTOSHOPTagIDs.IPTC, (Enum)ImGearPHOTOSHOPTagIDs.IPTC });
 					if (iptcTree != null)
 					{
 						ImGearMetadataTree iptcCopy = iptcTree.Clone() as ImGearMetadataTree;
@@ -601,19 +601,19 @@ namespace A
 				ImGearMetadataTree photoshopTree = photoshopNode as ImGearMetadataTree;
 				if (photoshopTree != null)
 				{
-					ImGearMetadataTree resourceTree = (ImGearMetadataTree)photoshopTree.Children.LookUp((Enum)(ImGearPHOTOSHOPTagIDs)1007);
+					ImGearMetadataTree resourceTree = (ImGearMetadataTree)photoshopTree.Children.LookUp((Enum)ImGearPHOTOSHOPTagIDs.DisplayInfo);
 					if (resourceTree != null)
 					{
-						leaf = resourceTree.Children.L((Enum)(ImGearPHOTOSHOPTagIDs)4);
+						leaf = resourceTree.Children.L((Enum)ImGearPHOTOSHOPTagIDs.SEGMENTDATA);
 						if (leaf != null)
 						{
 							PJ = (byte[])leaf.Data;
 						}
 					}
-					resourceTree = (ImGearMetadataTree)photoshopTree.Children.LookUp((Enum)(ImGearPHOTOSHOPTagIDs)1006);
+					resourceTree = (ImGearMetadataTree)photoshopTree.Children.LookUp((Enum)ImGearPHOTOSHOPTagIDs.AlphaNames);
 					if (resourceTree != null)
 					{
-						leaf = resourceTree.Children.L((Enum)(ImGearPHOTOSHOPTagIDs)4);
+						leaf = resourceTree.Children.L((Enum)ImGearPHOTOSHOPTagIDs.SEGMENTDATA);
 						if (leaf != null)
 						{
 							QJ = EP((byte[])leaf.Data);
