@@ -98,11 +98,11 @@ namespace A
         private const ImGearEXIFTagIDs ExifWhiteBalance = ImGearEXIFTagIDs.WHITEBALANCE;
         private const ImGearEXIFTagIDs ExifSceneCaptureType = ImGearEXIFTagIDs.SCENECAPTURETYPE;
 
-        private const ImGearDCRAWTagIDs DcrawImageWidth = (ImGearDCRAWTagIDs)4202;
-        private const ImGearDCRAWTagIDs DcrawImageHeight = (ImGearDCRAWTagIDs)4203;
-        private const ImGearDCRAWTagIDs DcrawMake = (ImGearDCRAWTagIDs)4208;
-        private const ImGearDCRAWTagIDs DcrawModel = (ImGearDCRAWTagIDs)4209;
-        private const ImGearDCRAWTagIDs DcrawDateTime = (ImGearDCRAWTagIDs)4210;
+        private const ImGearDCRAWTagIDs DcrawImageWidth = ImGearDCRAWTagIDs.IMAGEWIDTH;
+        private const ImGearDCRAWTagIDs DcrawImageHeight = ImGearDCRAWTagIDs.IMAGEHEIGHT;
+        private const ImGearDCRAWTagIDs DcrawMake = ImGearDCRAWTagIDs.MAKE;
+        private const ImGearDCRAWTagIDs DcrawModel = ImGearDCRAWTagIDs.MODEL;
+        private const ImGearDCRAWTagIDs DcrawDateTime = ImGearDCRAWTagIDs.TIMESTAMP;
 
         private const ImGearCIFFImageInfoTagIDs ImageInfoRotation = (ImGearCIFFImageInfoTagIDs)3;
         private const ImGearCIFFCanonCameraSettingsTagIDs SettingsFlashMode = (ImGearCIFFCanonCameraSettingsTagIDs)4;
