@@ -108,11 +108,11 @@ namespace A
         private const ImGearCIFFCanonCameraSettingsTagIDs SettingsFlashMode = (ImGearCIFFCanonCameraSettingsTagIDs)4;
         private const ImGearCIFFCanonCameraSettingsTagIDs SettingsMeteringMode = (ImGearCIFFCanonCameraSettingsTagIDs)17;
         private const ImGearCIFFCanonCameraSettingsTagIDs SettingsExposureMode = (ImGearCIFFCanonCameraSettingsTagIDs)20;
-        private const ImGearCIFFShotInfoTagIDs ShotInfoAperture = (ImGearCIFFShotInfoTagIDs)4;
-        private const ImGearCIFFShotInfoTagIDs ShotInfoExposureTime = (ImGearCIFFShotInfoTagIDs)5;
-        private const ImGearCIFFShotInfoTagIDs ShotInfoExposureBias = (ImGearCIFFShotInfoTagIDs)6;
-        private const ImGearCIFFShotInfoTagIDs ShotInfoWhiteBalance = (ImGearCIFFShotInfoTagIDs)7;
-        private const ImGearCIFFShotInfoTagIDs ShotInfoFNumber = (ImGearCIFFShotInfoTagIDs)21;
+        private const ImGearCIFFShotInfoTagIDs ShotInfoAperture = ImGearCIFFShotInfoTagIDs.TARGET_APERTURE;
+        private const ImGearCIFFShotInfoTagIDs ShotInfoExposureTime = ImGearCIFFShotInfoTagIDs.TARGET_EXPOSURETIME;
+        private const ImGearCIFFShotInfoTagIDs ShotInfoExposureBias = ImGearCIFFShotInfoTagIDs.EXPOSURE_COMPENSATION;
+        private const ImGearCIFFShotInfoTagIDs ShotInfoWhiteBalance = ImGearCIFFShotInfoTagIDs.WHITE_BALANCE;
+        private const ImGearCIFFShotInfoTagIDs ShotInfoFNumber = ImGearCIFFShotInfoTagIDs.FNUMBER;
         private const ImGearCIFFFocalLengthTagIDs FocalLengthValue = (ImGearCIFFFocalLengthTagIDs)1;
         #endregion
 
