@@ -49,10 +49,10 @@ namespace A
         private const ImGearOrientationModes OrientationRightTop = ImGearOrientationModes.RIGHT_TOP;
         private const ImGearOrientationModes OrientationLeftBottom = ImGearOrientationModes.LEFT_BOTTOM;
 
-        private const ImGearCIFFTagIDs ImagePropsTag = (ImGearCIFFTagIDs)0x300A;
-        private const ImGearCIFFTagIDs ExifInfoTag = (ImGearCIFFTagIDs)0x300B;
-        private const ImGearCIFFTagIDs MakeModelDirTag = (ImGearCIFFTagIDs)0x2807;
-        private const ImGearCIFFTagIDs CiffColorSpace = (ImGearCIFFTagIDs)0x10B4;
+        private const ImGearCIFFTagIDs ImagePropsTag = ImGearCIFFTagIDs.IMAGE_PROPS;
+        private const ImGearCIFFTagIDs ExifInfoTag = ImGearCIFFTagIDs.EXIF_INFORMATION;
+        private const ImGearCIFFTagIDs MakeModelDirTag = ImGearCIFFTagIDs.CAMERA_OBJECT;
+        private const ImGearCIFFTagIDs CiffColorSpace = ImGearCIFFTagIDs.COLOR_SPACE;
 
         private const int MakeModelTag = 0x080A;
         private const int ColorDataTag = 0x0032;
