@@ -78,7 +78,7 @@ namespace A
 					if (node.Tag == (ushort)this.A && node is ImGearMetadataTree)
 					{
 						ImGearMetadataTree segment = (ImGearMetadataTree)node;
-						ImGearMetadataLeaf identifier = segment.Children.L((ImGearJPEGTagIDs)380);
+						ImGearMetadataLeaf identifier = segment.Children.L(ImGearJPEGTagIDs.EXIF_ID);
 						if (identifier != null)
 						{
 							if (identifier.Data != null)

@@ -96,7 +96,7 @@ namespace A
 				ImGearMetadataTree segment = ((ImGearMetadataTree)head.Child).Children.M(65518);
 				if (segment != null)
 				{
-					ImGearMetadataLeaf leaf = segment.Children.L((ImGearJPEGTagIDs)370);
+					ImGearMetadataLeaf leaf = segment.Children.L(ImGearJPEGTagIDs.BINARY_DATA);
 					if (leaf != null && leaf.Data != null)
 					{
 						if (leaf.Data is byte[])

@@ -163,12 +163,12 @@ namespace A
 				ImGearMetadataTree segment = ((ImGearMetadataTree)head.Child).Children.M(65517);
 				if (segment != null)
 				{
-					ImGearMetadataLeaf leaf = segment.Children.L((ImGearJPEGTagIDs)390);
+					ImGearMetadataLeaf leaf = segment.Children.L(ImGearJPEGTagIDs.PHOTOSHOP_ID);
 					if (leaf != null)
 					{
 						if (leaf.Data != null && leaf.Data is string && (string)leaf.Data == JFC.B(27173))
 						{
-							ImGearMetadataTree tree = segment.Children.M((ImGearJPEGTagIDs)391);
+							ImGearMetadataTree tree = segment.Children.M(ImGearJPEGTagIDs.PHOTOSHOP_RESOURCES);
 							if (tree != null)
 							{
 								HB = JFC.B(27173);
