@@ -105,9 +105,9 @@ namespace A
         private const ImGearDCRAWTagIDs DcrawDateTime = ImGearDCRAWTagIDs.TIMESTAMP;
 
         private const ImGearCIFFImageInfoTagIDs ImageInfoRotation = (ImGearCIFFImageInfoTagIDs)3;
-        private const ImGearCIFFCanonCameraSettingsTagIDs SettingsFlashMode = (ImGearCIFFCanonCameraSettingsTagIDs)4;
-        private const ImGearCIFFCanonCameraSettingsTagIDs SettingsMeteringMode = (ImGearCIFFCanonCameraSettingsTagIDs)17;
-        private const ImGearCIFFCanonCameraSettingsTagIDs SettingsExposureMode = (ImGearCIFFCanonCameraSettingsTagIDs)20;
+        private const ImGearCIFFCanonCameraSettingsTagIDs SettingsFlashMode = ImGearCIFFCanonCameraSettingsTagIDs.CANON_FLASH_MODE;
+        private const ImGearCIFFCanonCameraSettingsTagIDs SettingsMeteringMode = ImGearCIFFCanonCameraSettingsTagIDs.METERING_MODE;
+        private const ImGearCIFFCanonCameraSettingsTagIDs SettingsExposureMode = ImGearCIFFCanonCameraSettingsTagIDs.CANON_EXPOSURE_MODE;
         private const ImGearCIFFShotInfoTagIDs ShotInfoAperture = ImGearCIFFShotInfoTagIDs.TARGET_APERTURE;
         private const ImGearCIFFShotInfoTagIDs ShotInfoExposureTime = ImGearCIFFShotInfoTagIDs.TARGET_EXPOSURETIME;
         private const ImGearCIFFShotInfoTagIDs ShotInfoExposureBias = ImGearCIFFShotInfoTagIDs.EXPOSURE_COMPENSATION;
