@@ -9,8 +9,8 @@ namespace A
     {
         private const ImGearColorSpaceIDs ColorPageSpace = (ImGearColorSpaceIDs)3;
         private const ImGearColorSpaceIDs MonochromePageSpace = (ImGearColorSpaceIDs)1;
-        private const ImGearVectArcCloseType ArcClosePie = (ImGearVectArcCloseType)1;
-        private const ImGearVectArcCloseType ArcCloseChord = (ImGearVectArcCloseType)2;
+        private const ImGearVectArcCloseType ArcClosePie = ImGearVectArcCloseType.SECTOR;
+        private const ImGearVectArcCloseType ArcCloseChord = ImGearVectArcCloseType.SEGMENT;
 
         public ArrayList CC = new ArrayList();
 
