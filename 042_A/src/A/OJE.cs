@@ -14,7 +14,7 @@ namespace A
     // Mark types handled by this controller
     private const ImGearARTMarkType LineMarkType = ImGearARTMarkType.LINE;
     private const ImGearARTMarkType ProtractorMarkType = ImGearARTMarkType.PROTRACTOR;
-    private const ImGearARTCoordinatesType AddMarkCoordinatesType = (ImGearARTCoordinatesType)1;
+    private const ImGearARTCoordinatesType AddMarkCoordinatesType = ImGearARTCoordinatesType.IMAGE_COORD;
 
     public OJE()
     {
