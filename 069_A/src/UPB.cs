@@ -104,7 +104,7 @@ namespace A
         private const ImGearDCRAWTagIDs DcrawModel = ImGearDCRAWTagIDs.MODEL;
         private const ImGearDCRAWTagIDs DcrawDateTime = ImGearDCRAWTagIDs.TIMESTAMP;
 
-        private const ImGearCIFFImageInfoTagIDs ImageInfoRotation = (ImGearCIFFImageInfoTagIDs)3;
+        private const ImGearCIFFImageInfoTagIDs ImageInfoRotation = ImGearCIFFImageInfoTagIDs.ROTATION;
         private const ImGearCIFFCanonCameraSettingsTagIDs SettingsFlashMode = ImGearCIFFCanonCameraSettingsTagIDs.CANON_FLASH_MODE;
         private const ImGearCIFFCanonCameraSettingsTagIDs SettingsMeteringMode = ImGearCIFFCanonCameraSettingsTagIDs.METERING_MODE;
         private const ImGearCIFFCanonCameraSettingsTagIDs SettingsExposureMode = ImGearCIFFCanonCameraSettingsTagIDs.CANON_EXPOSURE_MODE;
