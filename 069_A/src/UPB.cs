@@ -113,7 +113,7 @@ namespace A
         private const ImGearCIFFShotInfoTagIDs ShotInfoExposureBias = ImGearCIFFShotInfoTagIDs.EXPOSURE_COMPENSATION;
         private const ImGearCIFFShotInfoTagIDs ShotInfoWhiteBalance = ImGearCIFFShotInfoTagIDs.WHITE_BALANCE;
         private const ImGearCIFFShotInfoTagIDs ShotInfoFNumber = ImGearCIFFShotInfoTagIDs.FNUMBER;
-        private const ImGearCIFFFocalLengthTagIDs FocalLengthValue = (ImGearCIFFFocalLengthTagIDs)1;
+        private const ImGearCIFFFocalLengthTagIDs FocalLengthValue = ImGearCIFFFocalLengthTagIDs.LENGTH;
         #endregion
 
         public UPB()
