@@ -289,7 +289,7 @@ namespace ImageGear.Windows.Controls
         /// </summary>
         static PageView()
         {
-            AntiAliasingMethodProperty = DependencyProperty.Register("AntiAliasingMethod", typeof(ImGearAliasModes), typeof(PageView), new PropertyMetadata((ImGearAliasModes)1));
+            AntiAliasingMethodProperty = DependencyProperty.Register("AntiAliasingMethod", typeof(ImGearAliasModes), typeof(PageView), new PropertyMetadata(ImGearAliasModes.SCALE_TO_GRAY));
             AntiAliasingThresholdProperty = DependencyProperty.Register("AntiAliasingThreshold", typeof(int), typeof(PageView), new PropertyMetadata(50));
             ColorAntiAliasingMethodProperty = DependencyProperty.Register("ColorAntiAliasingMethod", typeof(ImGearColorAliasModes), typeof(PageView), new PropertyMetadata(default(ImGearColorAliasModes)));
             DICOMDisplaySummaryLUTProperty = DependencyProperty.Register("DICOMDisplaySummaryLUT", typeof(ImGearLUT), typeof(PageView), new PropertyMetadata(null));
