@@ -295,7 +295,7 @@ namespace ImageGear.Windows.Controls
             DICOMDisplaySummaryLUTProperty = DependencyProperty.Register("DICOMDisplaySummaryLUT", typeof(ImGearLUT), typeof(PageView), new PropertyMetadata(null));
             LayoutFitModeProperty = DependencyProperty.Register("LayoutFitMode", typeof(ImGearFitModes), typeof(PageView), new PropertyMetadata(default(ImGearFitModes)));
             LayoutUseImageResolutionProperty = DependencyProperty.Register("LayoutUseImageResolution", typeof(bool), typeof(PageView), new PropertyMetadata(true));
-            LayoutAlignmentHorizontalProperty = DependencyProperty.Register("LayoutAlignmentHorizontal", typeof(ImGearAlignmentHModes), typeof(PageView), new PropertyMetadata((ImGearAlignmentHModes)16));
+            LayoutAlignmentHorizontalProperty = DependencyProperty.Register("LayoutAlignmentHorizontal", typeof(ImGearAlignmentHModes), typeof(PageView), new PropertyMetadata(ImGearAlignmentHModes.CENTER));
             LayoutAlignmentVerticalProperty = DependencyProperty.Register("LayoutAlignmentVertical", typeof(ImGearAlignmentVModes), typeof(PageView), new PropertyMetadata((ImGearAlignmentVModes)1));
             LayoutAspectRatioFixedProperty = DependencyProperty.Register("LayoutAspectRatioFixed", typeof(bool), typeof(PageView), new PropertyMetadata(true));
             LayoutAspectRatioValueProperty = DependencyProperty.Register("LayoutAspectRatioValue", typeof(double), typeof(PageView), new PropertyMetadata(1.0));
