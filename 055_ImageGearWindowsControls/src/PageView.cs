@@ -296,7 +296,7 @@ namespace ImageGear.Windows.Controls
             LayoutFitModeProperty = DependencyProperty.Register("LayoutFitMode", typeof(ImGearFitModes), typeof(PageView), new PropertyMetadata(default(ImGearFitModes)));
             LayoutUseImageResolutionProperty = DependencyProperty.Register("LayoutUseImageResolution", typeof(bool), typeof(PageView), new PropertyMetadata(true));
             LayoutAlignmentHorizontalProperty = DependencyProperty.Register("LayoutAlignmentHorizontal", typeof(ImGearAlignmentHModes), typeof(PageView), new PropertyMetadata(ImGearAlignmentHModes.CENTER));
-            LayoutAlignmentVerticalProperty = DependencyProperty.Register("LayoutAlignmentVertical", typeof(ImGearAlignmentVModes), typeof(PageView), new PropertyMetadata((ImGearAlignmentVModes)1));
+            LayoutAlignmentVerticalProperty = DependencyProperty.Register("LayoutAlignmentVertical", typeof(ImGearAlignmentVModes), typeof(PageView), new PropertyMetadata(ImGearAlignmentVModes.CENTER));
             LayoutAspectRatioFixedProperty = DependencyProperty.Register("LayoutAspectRatioFixed", typeof(bool), typeof(PageView), new PropertyMetadata(true));
             LayoutAspectRatioValueProperty = DependencyProperty.Register("LayoutAspectRatioValue", typeof(double), typeof(PageView), new PropertyMetadata(1.0));
             // A default of -1 for right and bottom edges, with 0 for left and top, recurs in the
