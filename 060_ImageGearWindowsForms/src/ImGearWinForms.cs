@@ -237,7 +237,7 @@ namespace ImageGear.Windows.Forms
 		{
 			// Casting zero passes the conversion mode whose value is 0, so the overloads without a
 			// mode all behave the same.
-			return SelectFileToSave(owner, title, page, selectRemote, (ImGearRasterConversionModes)0);
+			return SelectFileToSave(owner, title, page, selectRemote, ImGearRasterConversionModes.DEFAULT);
 		}
 
         /// <summary>
