@@ -35,10 +35,10 @@ namespace AddWatermarkToImage
 
 			// The format IDs are cast from raw numbers; the filter strings they return are split
 			// on '|' below, so each must keep the "description|pattern" shape.
-			string openSaveManager = ImGearFileFormats.GetSavingFilter((ImGearSavingFormats)65537);
-			string saveJPEG = ImGearFileFormats.GetSavingFilter((ImGearSavingFormats)46);
-			string savePost = ImGearFileFormats.GetSavingFilter((ImGearSavingFormats)14);
-			string saveTIFF = ImGearFileFormats.GetSavingFilter((ImGearSavingFormats)65556);
+			string openSaveManager = ImGearFileFormats.GetSavingFilter(ImGearSavingFormats.BMP_UNCOMP);
+			string saveJPEG = ImGearFileFormats.GetSavingFilter(ImGearSavingFormats.JPG);
+			string savePost = ImGearFileFormats.GetSavingFilter(ImGearSavingFormats.PNG);
+			string saveTIFF = ImGearFileFormats.GetSavingFilter(ImGearSavingFormats.TIF_UNCOMPRESSED);
 
 			// Save As... dialog filter.
 			StringBuilder openFilter = new StringBuilder();
@@ -128,8 +128,8 @@ namespace AddWatermarkToImage
 						loadOptions.Format = formatType.FormatId;
 
 						// Check the file format is supported by this sample.
-						if (formatType.FormatId != (ImGearFormats)14 &&
-							formatType.FormatId != (ImGearFormats)1 && formatType.FormatId != (ImGearFormats)46 && formatType.FormatId != (ImGearFormats)20)
+						if (formatType.FormatId != ImGearFormats.PNG &&
+							formatType.FormatId != ImGearFormats.BMP && formatType.FormatId != ImGearFormats.JPG && formatType.FormatId != ImGearFormats.TIF)
 						{
 							throw new Exception("Sample cannot work with given file format.");
 						}
@@ -139,7 +139,7 @@ namespace AddWatermarkToImage
 					}
 
 					// Gets a DIB colorspace of the loaded page.
-					ImGearColorSpaceIDs colorSpace = page.DIB.ColorSpace.Value & (ImGearColorSpaceIDs)0xFF;
+					ImGearColorSpaceIDs colorSpace = page.DIB.ColorSpace.Value & ImGearColorSpaceIDs.ColorMask;
 
 					// check gray and color image colorspace.
 					if (colorSpace == ImGearColorSpaceIDs.COLORSPACE_RGB || colorSpace == ImGearColorSpaceIDs.COLORSPACE_GRAY)

@@ -289,14 +289,14 @@ namespace ImageGear.Windows.Controls
         /// </summary>
         static PageView()
         {
-            AntiAliasingMethodProperty = DependencyProperty.Register("AntiAliasingMethod", typeof(ImGearAliasModes), typeof(PageView), new PropertyMetadata((ImGearAliasModes)1));
+            AntiAliasingMethodProperty = DependencyProperty.Register("AntiAliasingMethod", typeof(ImGearAliasModes), typeof(PageView), new PropertyMetadata(ImGearAliasModes.SCALE_TO_GRAY));
             AntiAliasingThresholdProperty = DependencyProperty.Register("AntiAliasingThreshold", typeof(int), typeof(PageView), new PropertyMetadata(50));
             ColorAntiAliasingMethodProperty = DependencyProperty.Register("ColorAntiAliasingMethod", typeof(ImGearColorAliasModes), typeof(PageView), new PropertyMetadata(default(ImGearColorAliasModes)));
             DICOMDisplaySummaryLUTProperty = DependencyProperty.Register("DICOMDisplaySummaryLUT", typeof(ImGearLUT), typeof(PageView), new PropertyMetadata(null));
             LayoutFitModeProperty = DependencyProperty.Register("LayoutFitMode", typeof(ImGearFitModes), typeof(PageView), new PropertyMetadata(default(ImGearFitModes)));
             LayoutUseImageResolutionProperty = DependencyProperty.Register("LayoutUseImageResolution", typeof(bool), typeof(PageView), new PropertyMetadata(true));
-            LayoutAlignmentHorizontalProperty = DependencyProperty.Register("LayoutAlignmentHorizontal", typeof(ImGearAlignmentHModes), typeof(PageView), new PropertyMetadata((ImGearAlignmentHModes)16));
-            LayoutAlignmentVerticalProperty = DependencyProperty.Register("LayoutAlignmentVertical", typeof(ImGearAlignmentVModes), typeof(PageView), new PropertyMetadata((ImGearAlignmentVModes)1));
+            LayoutAlignmentHorizontalProperty = DependencyProperty.Register("LayoutAlignmentHorizontal", typeof(ImGearAlignmentHModes), typeof(PageView), new PropertyMetadata(ImGearAlignmentHModes.CENTER));
+            LayoutAlignmentVerticalProperty = DependencyProperty.Register("LayoutAlignmentVertical", typeof(ImGearAlignmentVModes), typeof(PageView), new PropertyMetadata(ImGearAlignmentVModes.CENTER));
             LayoutAspectRatioFixedProperty = DependencyProperty.Register("LayoutAspectRatioFixed", typeof(bool), typeof(PageView), new PropertyMetadata(true));
             LayoutAspectRatioValueProperty = DependencyProperty.Register("LayoutAspectRatioValue", typeof(double), typeof(PageView), new PropertyMetadata(1.0));
             // A default of -1 for right and bottom edges, with 0 for left and top, recurs in the
@@ -320,9 +320,9 @@ namespace ImageGear.Windows.Controls
             ARTPageBoundsLeftProperty = DependencyProperty.Register("ARTPageBoundsLeft", typeof(int), typeof(PageView), new PropertyMetadata(0));
             ARTPageBoundsRightProperty = DependencyProperty.Register("ARTPageBoundsRight", typeof(int), typeof(PageView), new PropertyMetadata(-1));
             ARTPageOrientationProperty = DependencyProperty.Register("ARTPageOrientation", typeof(IImGearOrientation), typeof(PageView), new PropertyMetadata(null));
-            ARTPageOrientationValueProperty = DependencyProperty.Register("ARTPageOrientationValue", typeof(ImGearOrientationModes), typeof(PageView), new PropertyMetadata((ImGearOrientationModes)1));
+            ARTPageOrientationValueProperty = DependencyProperty.Register("ARTPageOrientationValue", typeof(ImGearOrientationModes), typeof(PageView), new PropertyMetadata(ImGearOrientationModes.TOP_LEFT));
             ARTPageStartIndexProperty = DependencyProperty.Register("ARTPageStartIndex", typeof(int), typeof(PageView), new PropertyMetadata(0));
-            OrientationValueProperty = DependencyProperty.Register("OrientationValue", typeof(ImGearOrientationModes), typeof(PageView), new PropertyMetadata((ImGearOrientationModes)1));
+            OrientationValueProperty = DependencyProperty.Register("OrientationValue", typeof(ImGearOrientationModes), typeof(PageView), new PropertyMetadata(ImGearOrientationModes.TOP_LEFT));
             DisplayProperty = DependencyProperty.Register("Display", typeof(ImGearPresentationPageDisplay), typeof(PageView), new PropertyMetadata(null, OnDisplayChanged));
             CustomMarkControllerProperty = DependencyProperty.Register("CustomMarkController", typeof(string), typeof(PageView), new PropertyMetadata(""));
             MouseToolProperty = DependencyProperty.Register("MouseTool", typeof(ImGearMouseTool), typeof(PageView), new PropertyMetadata(ImGearMouseTool.None, OnMouseToolChanged));

@@ -164,11 +164,11 @@ namespace A
 		internal static void AZ(VDB stream, ref ImGearMetadataTree tree)
 		{
 			stream.OB(0L, (RDB)0);
-			SCC tiffFilter = (SCC)(object)ImGearFileFormats.Filters.Get((ImGearFormats)20);
+			SCC tiffFilter = (SCC)(object)ImGearFileFormats.Filters.Get(ImGearFormats.TIF);
 			new SCC.FCC(0).O(stream);
 			long firstIfdOffset = stream.FC();
 			stream.OB(firstIfdOffset, (RDB)0);
-			SCC.JCC ifd = new SCC.JCC(0, (ImGearMetadataFormats)20);
+			SCC.JCC ifd = new SCC.JCC(0, ImGearMetadataFormats.TIF);
 			ifd.M(stream);
 			while (ifd.I > 0U)
 			{
@@ -189,7 +189,7 @@ namespace A
 			if (metadata == null)
 			{
 				stream.OB(0L, (RDB)0);
-				SCC tiffFilter = (SCC)(object)ImGearFileFormats.Filters.Get((ImGearFormats)20);
+				SCC tiffFilter = (SCC)(object)ImGearFileFormats.Filters.Get(ImGearFormats.TIF);
 				SCC.TagWriter tiffInfo = (SCC.TagWriter)(object)tiffFilter.RP(stream, 0, true, tiffFilter.PP(), new CY(), loadOptions);
 				if (tiffInfo.AL != null)
 				{
@@ -202,7 +202,7 @@ namespace A
 			}
 			if (metadata == null)
 			{
-				ImGearException.ThrowError((ImGearErrorCodes)10, BUB.B(1553));
+				ImGearException.ThrowError(ImGearErrorCodes.INVALID_HEADER_FOR_FORMAT, BUB.B(1553));
 			}
 			GPB info = new GPB();
 			info.TE = FindCameraModel(metadata);
@@ -246,12 +246,12 @@ namespace A
 		{
 			if (detection.A != null)
 			{
-				if (((ImGearMetadataNode)detection.A).Format == (ImGearMetadataFormats)20)
+				if (((ImGearMetadataNode)detection.A).Format == ImGearMetadataFormats.TIF)
 				{
 					return IsSupportedModel((ImGearMetadataTree)(object)detection.A.Child);
 				}
 			}
-			SCC tiffFilter = (SCC)(object)ImGearFileFormats.Filters.Get((ImGearFormats)20);
+			SCC tiffFilter = (SCC)(object)ImGearFileFormats.Filters.Get(ImGearFormats.TIF);
 			if (tiffFilter.JP(stream, ref detection))
 			{
 				SCC.TagWriter tiffInfo = (SCC.TagWriter)(object)tiffFilter.RP(stream, 0, true, tiffFilter.PP(), new CY(), new ImGearLoadOptions());
@@ -259,7 +259,7 @@ namespace A
 				{
 					if (tiffInfo.AL.Children.Count > 0)
 					{
-						ImGearMetadataHead imGearMetadataHead = new ImGearMetadataHead((ImGearMetadataFormats)20);
+						ImGearMetadataHead imGearMetadataHead = new ImGearMetadataHead(ImGearMetadataFormats.TIF);
 						imGearMetadataHead.Child = ((ImGearMetadataNode)tiffInfo.AL).Clone();
 						detection.A = imGearMetadataHead;
                         EPB.LY(stream, detection, 0L);
@@ -310,7 +310,7 @@ namespace A
 
 		internal class GPB : ZOB
 		{
-			public ImGearOrientationModes XE = (ImGearOrientationModes)1;
+			public ImGearOrientationModes XE = ImGearOrientationModes.TOP_LEFT;
 
 			public FPB YE = null;
 
@@ -526,7 +526,7 @@ namespace A
 
 			public void MM(ImGearMetadataTree tiffTree)
 			{
-				B = new ImGearMetadataTree((ImGearMetadataFormats)1300, 1300);
+				B = new ImGearMetadataTree(ImGearMetadataFormats.VPG, 1300);
 				B.Children.Add((ImGearMetadataNode)FM(false));
 				B.Children.Add(tiffTree);
 				ImGearMetadataTree extraTree = ZL(ref QE);
@@ -574,7 +574,7 @@ namespace A
 			{
 				get
 				{
-					return (ImGearCompressions)7;
+					return ImGearCompressions.JPEG;
 				}
 			}
 		}
@@ -602,7 +602,7 @@ namespace A
 				if (HF == QOB.B || HF == QOB.C || HF == QOB.YI)
 				{
 					stream.OB(0L, (RDB)0);
-					GF = (SCC)(object)ImGearFileFormats.Filters.Get((ImGearFormats)20);
+					GF = (SCC)(object)ImGearFileFormats.Filters.Get(ImGearFormats.TIF);
 					FF = (SCC.TagWriter)GF.RP(stream, 0, true, GF.PP(), new CY(), new ImGearLoadOptions());
 					return;
 				}
@@ -611,7 +611,7 @@ namespace A
 
 			private void ReadEmbeddedImage(VDB stream)
 			{
-				ImGearMetadataTree tree = new ImGearMetadataTree((ImGearMetadataFormats)20, 1100);
+				ImGearMetadataTree tree = new ImGearMetadataTree(ImGearMetadataFormats.TIF, 1100);
 				AZ(stream, ref tree);
 				ImGearMetadataNode subIfd = GPB.IM(tree, 20, 0);
 				if (subIfd != null)
@@ -631,7 +631,7 @@ namespace A
 			{
 				get
 				{
-					return (ImGearCompressions)7;
+					return ImGearCompressions.JPEG;
 				}
 			}
 		}

@@ -39,11 +39,11 @@ namespace A
       }
       if (metadata == null)
       {
-        metadata = ((SCC) (object) ImageGear.Formats.ImGearFileFormats.Filters. Get((ImageGear.Formats. ImGearFormats)20)). KMB(stream, 0L);
+        metadata = ((SCC) (object) ImageGear.Formats.ImGearFileFormats.Filters. Get(ImageGear.Formats. ImGearFormats.TIF)). KMB(stream, 0L);
       }
       if (metadata == null)
       {
-        ImageGear.Core.ImGearException.ThrowError((ImageGear.Core. ImGearErrorCodes)10, BUB.B(2317));
+        ImageGear.Core.ImGearException.ThrowError(ImageGear.Core. ImGearErrorCodes.INVALID_HEADER_FOR_FORMAT, BUB.B(2317));
       }
       // The constructor takes the stream but keeps nothing from it; every field is filled in by
       // the steps that follow.
@@ -91,12 +91,12 @@ namespace A
       if (context. A != null)
       {
         // recursive calls use the preserved TIFF as the parent node
-        if (context. A.Format == (ImageGear.Formats. ImGearMetadataFormats)20)
+        if (context. A.Format == ImageGear.Formats. ImGearMetadataFormats.TIF)
         {
           return this.IsHasselblad((ImageGear.Core.ImGearMetadataTree) context. A.Child);
         }
       }
-      SCC tiffFilter = (SCC) (object) ImageGear.Formats.ImGearFileFormats.Filters. Get((ImageGear.Formats. ImGearFormats)20);
+      SCC tiffFilter = (SCC) (object) ImageGear.Formats.ImGearFileFormats.Filters. Get(ImageGear.Formats. ImGearFormats.TIF);
       if (tiffFilter. JP(stream, ref context))
       {
         // The whole TIFF is parsed here only to get its metadata tree; pixel data is not read.
@@ -105,7 +105,7 @@ namespace A
         {
           if (tiffInfo. AL.Children.Count > 0)
           {
-            ImageGear.Core.ImGearMetadataHead head = new ImageGear.Core.ImGearMetadataHead((ImageGear.Formats. ImGearMetadataFormats)20);
+            ImageGear.Core.ImGearMetadataHead head = new ImageGear.Core.ImGearMetadataHead(ImageGear.Formats. ImGearMetadataFormats.TIF);
             // The tree is cloned so the head stored in the context has its own copy.
             head.Child = ((ImageGear.Core.ImGearMetadataNode) tiffInfo. AL).Clone();
             context. A = head;
@@ -152,7 +152,7 @@ namespace A
       // find any native preview image and use it to override the main tree
       if (leaf != null && leaf. Data is byte[])
       {
-        SCC tiffFilter = (SCC) (object) ImageGear.Formats.ImGearFileFormats.Filters. Get((ImageGear.Formats. ImGearFormats)20);
+        SCC tiffFilter = (SCC) (object) ImageGear.Formats.ImGearFileFormats.Filters. Get(ImageGear.Formats. ImGearFormats.TIF);
         using (VDB previewStream = VDB.YB(leaf. Data as byte[]))
         {
           SCC.TagWriter previewInfo = (SCC.TagWriter) tiffFilter. RP(previewStream, 0, true, tiffFilter. PP(), new CY(), new ImageGear.Formats.ImGearLoadOptions());
@@ -254,7 +254,7 @@ namespace A
       {
         get
         {
-          return (ImageGear.Formats.ImGearCompressions) 7;
+          return ImageGear.Formats.ImGearCompressions.JPEG;
         }
       }
       /// <summary>
@@ -265,7 +265,7 @@ namespace A
         EPB.NY(this, metadata);
         // Tag 330 is the TIFF SubIFDs tag; the size, bit depth, samples per pixel and strip offset
         // below come from that sub-directory, while orientation comes from the main directory.
-        ImageGear.Core.ImGearMetadataTree subDirectory = metadata. Children.M((System.Enum) (ImageGear.Formats.ImGearTIFTagIDs) 330) as ImageGear.Core.ImGearMetadataTree;
+        ImageGear.Core.ImGearMetadataTree subDirectory = metadata. Children.M((System.Enum) ImageGear.Formats.ImGearTIFTagIDs.SUB_IFDS) as ImageGear.Core.ImGearMetadataTree;
         ImageGear.Core.ImGearMetadataLeaf leaf = EPB.JY(subDirectory, 256);
         if (leaf != null)
         {
@@ -324,7 +324,7 @@ namespace A
       /// </summary>
       public void CreateExportMetadata(ImageGear.Core.ImGearMetadataTree metadata)
       {
-        this. B = new ImageGear.Core.ImGearMetadataTree((ImageGear.Formats.ImGearMetadataFormats) 1300, 1300);
+        this. B = new ImageGear.Core.ImGearMetadataTree(ImageGear.Formats.ImGearMetadataFormats.VPG, 1300);
         this.B.Children.Add((ImageGear.Core.ImGearMetadataNode)this.FM(false));
         // The cloned source metadata is added after the header node, so the header always comes
         // first.
@@ -344,7 +344,7 @@ namespace A
       {
         // The stream is rewound so the TIFF filter reads from offset 0.
         stream.OB(0L, (RDB)0);
-        this.TiffFilter = (SCC) (object) ImageGear.Formats.ImGearFileFormats.Filters. Get((ImageGear.Formats. ImGearFormats)20);
+        this.TiffFilter = (SCC) (object) ImageGear.Formats.ImGearFileFormats.Filters. Get(ImageGear.Formats. ImGearFormats.TIF);
         this.TiffInfo = (SCC.TagWriter) this.TiffFilter.RP(stream, 0, true, this.TiffFilter.PP(), new CY(), new ImageGear.Formats.ImGearLoadOptions());
       }
       public override ImageGear.Formats.ImGearCompressions ZK

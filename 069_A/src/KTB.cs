@@ -9,21 +9,21 @@ namespace A
 	{
 		private const ImGearFormats RawFormat = (ImGearFormats)58;
 
-		private const ImGearFormats TiffFormat = (ImGearFormats)20;
+		private const ImGearFormats TiffFormat = ImGearFormats.TIF;
 
-		private const ImGearMetadataFormats TiffMetadataFormat = (ImGearMetadataFormats)20;
+		private const ImGearMetadataFormats TiffMetadataFormat = ImGearMetadataFormats.TIF;
 
-		private const ImGearMetadataFormats IfdMetadataFormat = (ImGearMetadataFormats)1300;
+		private const ImGearMetadataFormats IfdMetadataFormat = ImGearMetadataFormats.VPG;
 
-		private const ImGearErrorCodes InvalidFormatError = (ImGearErrorCodes)10;
+		private const ImGearErrorCodes InvalidFormatError = ImGearErrorCodes.INVALID_HEADER_FOR_FORMAT;
 
-		private const ImGearCompressions UncompressedCompression = (ImGearCompressions)1;
+		private const ImGearCompressions UncompressedCompression = ImGearCompressions.NONE;
 
-		private const ImGearOrientationModes DefaultOrientation = (ImGearOrientationModes)1;
+		private const ImGearOrientationModes DefaultOrientation = ImGearOrientationModes.TOP_LEFT;
 
-		private const ImGearTIFTagIDs OrientationTag = (ImGearTIFTagIDs)274;
+		private const ImGearTIFTagIDs OrientationTag = ImGearTIFTagIDs.ORIENTATION;
 
-		private const ImGearTIFTagIDs SubIfdsTag = (ImGearTIFTagIDs)330;
+		private const ImGearTIFTagIDs SubIfdsTag = ImGearTIFTagIDs.SUB_IFDS;
 
 		internal enum GTB
 		{

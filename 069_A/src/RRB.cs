@@ -32,7 +32,7 @@ namespace A
       // refuses the file.
       if (context. A != null)
       {
-        ImageGear.Core.ImGearException.ThrowError((ImageGear.Core. ImGearErrorCodes)10, BUB.B(2317));
+        ImageGear.Core.ImGearException.ThrowError(ImageGear.Core. ImGearErrorCodes.INVALID_HEADER_FOR_FORMAT, BUB.B(2317));
       }
       RRB.LeafImageInfo info = new RRB.LeafImageInfo();
       // The model is identified from the file size alone; these files carry no metadata that is
@@ -233,7 +233,7 @@ namespace A
       /// </summary>
       public void CreateExportMetadata()
       {
-        this. B = new ImageGear.Core.ImGearMetadataTree((ImageGear.Formats.ImGearMetadataFormats) 1300, 1300);
+        this. B = new ImageGear.Core.ImGearMetadataTree(ImageGear.Formats.ImGearMetadataFormats.VPG, 1300);
         int headerIndex = this.B.Children.Add((ImageGear.Core.ImGearMetadataNode)this.FM(false));
         ImageGear.Core.ImGearMetadataTree extraTree = this.ZL(ref this. QE);
         if (extraTree != null)
@@ -245,7 +245,7 @@ namespace A
       {
         get
         {
-          return (ImageGear.Formats.ImGearCompressions) 1;
+          return ImageGear.Formats.ImGearCompressions.NONE;
         }
       }
     }

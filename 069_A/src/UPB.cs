@@ -12,9 +12,9 @@ namespace A
 
         #region Constants
         private const ImGearFormats FormatCode = (ImGearFormats)52;
-        private const ImGearErrorCodes LoadErrorCode = (ImGearErrorCodes)10;
+        private const ImGearErrorCodes LoadErrorCode = ImGearErrorCodes.INVALID_HEADER_FOR_FORMAT;
         private const ImGearCompressions DecoderCompression = (ImGearCompressions)21;
-        private const ImGearCompressions ThumbnailCompression = (ImGearCompressions)7;
+        private const ImGearCompressions ThumbnailCompression = ImGearCompressions.JPEG;
 
         private const RDB SeekBegin = (RDB)0;
         private const RDB SeekCurrent = (RDB)1;
@@ -23,36 +23,36 @@ namespace A
         private const ABB ByteOrderLittleEndian = (ABB)0;
         private const ABB ByteOrderBigEndian = (ABB)1;
 
-        private const ImGearMetadataFormats UnknownFormat = (ImGearMetadataFormats)0;
-        private const ImGearMetadataFormats TiffFormat = (ImGearMetadataFormats)20;
-        private const ImGearMetadataFormats ExifFormat = (ImGearMetadataFormats)1100;
-        private const ImGearMetadataFormats CiffFormat = (ImGearMetadataFormats)1300;
-        private const ImGearMetadataFormats CiffEntryFormat = (ImGearMetadataFormats)1301;
-        private const ImGearMetadataFormats CameraSettingsFormat = (ImGearMetadataFormats)1302;
-        private const ImGearMetadataFormats FocalLengthFormat = (ImGearMetadataFormats)1303;
-        private const ImGearMetadataFormats ShotInfoFormat = (ImGearMetadataFormats)1304;
-        private const ImGearMetadataFormats AFInfoFormat = (ImGearMetadataFormats)1305;
-        private const ImGearMetadataFormats ImageInfoFormat = (ImGearMetadataFormats)1306;
+        private const ImGearMetadataFormats UnknownFormat = ImGearMetadataFormats.UNKNOWN;
+        private const ImGearMetadataFormats TiffFormat = ImGearMetadataFormats.TIF;
+        private const ImGearMetadataFormats ExifFormat = ImGearMetadataFormats.EXIF;
+        private const ImGearMetadataFormats CiffFormat = ImGearMetadataFormats.VPG;
+        private const ImGearMetadataFormats CiffEntryFormat = ImGearMetadataFormats.CIFF;
+        private const ImGearMetadataFormats CameraSettingsFormat = ImGearMetadataFormats.CIFFCanonCameraSettings;
+        private const ImGearMetadataFormats FocalLengthFormat = ImGearMetadataFormats.CIFFFocalLength;
+        private const ImGearMetadataFormats ShotInfoFormat = ImGearMetadataFormats.CIFFShotInfo;
+        private const ImGearMetadataFormats AFInfoFormat = ImGearMetadataFormats.CIFFAFInfo;
+        private const ImGearMetadataFormats ImageInfoFormat = ImGearMetadataFormats.CIFFImageInfo;
         private const int DcrawTreeTag = 4200;
 
-        private const ImGearNativeDataTypes NativeUnknown = (ImGearNativeDataTypes)0;
-        private const ImGearNativeDataTypes NativeByte = (ImGearNativeDataTypes)2;
-        private const ImGearNativeDataTypes NativeUShort = (ImGearNativeDataTypes)3;
-        private const ImGearNativeDataTypes NativeShort = (ImGearNativeDataTypes)4;
-        private const ImGearNativeDataTypes NativeLong = (ImGearNativeDataTypes)6;
-        private const ImGearNativeDataTypes NativeAscii = (ImGearNativeDataTypes)8;
-        private const ImGearNativeDataTypes NativeSRational = (ImGearNativeDataTypes)9;
-        private const ImGearNativeDataTypes NativeRational = (ImGearNativeDataTypes)10;
+        private const ImGearNativeDataTypes NativeUnknown = ImGearNativeDataTypes.UNKNOWN;
+        private const ImGearNativeDataTypes NativeByte = ImGearNativeDataTypes.UINT8;
+        private const ImGearNativeDataTypes NativeUShort = ImGearNativeDataTypes.INT16;
+        private const ImGearNativeDataTypes NativeShort = ImGearNativeDataTypes.UINT16;
+        private const ImGearNativeDataTypes NativeLong = ImGearNativeDataTypes.UINT32;
+        private const ImGearNativeDataTypes NativeAscii = ImGearNativeDataTypes.STRING;
+        private const ImGearNativeDataTypes NativeSRational = ImGearNativeDataTypes.RATIONAL_INT32;
+        private const ImGearNativeDataTypes NativeRational = ImGearNativeDataTypes.RATIONAL_UINT32;
 
-        private const ImGearOrientationModes OrientationTopLeft = (ImGearOrientationModes)1;
-        private const ImGearOrientationModes OrientationBottomRight = (ImGearOrientationModes)3;
-        private const ImGearOrientationModes OrientationRightTop = (ImGearOrientationModes)6;
-        private const ImGearOrientationModes OrientationLeftBottom = (ImGearOrientationModes)8;
+        private const ImGearOrientationModes OrientationTopLeft = ImGearOrientationModes.TOP_LEFT;
+        private const ImGearOrientationModes OrientationBottomRight = ImGearOrientationModes.BOTTOM_RIGHT;
+        private const ImGearOrientationModes OrientationRightTop = ImGearOrientationModes.RIGHT_TOP;
+        private const ImGearOrientationModes OrientationLeftBottom = ImGearOrientationModes.LEFT_BOTTOM;
 
-        private const ImGearCIFFTagIDs ImagePropsTag = (ImGearCIFFTagIDs)0x300A;
-        private const ImGearCIFFTagIDs ExifInfoTag = (ImGearCIFFTagIDs)0x300B;
-        private const ImGearCIFFTagIDs MakeModelDirTag = (ImGearCIFFTagIDs)0x2807;
-        private const ImGearCIFFTagIDs CiffColorSpace = (ImGearCIFFTagIDs)0x10B4;
+        private const ImGearCIFFTagIDs ImagePropsTag = ImGearCIFFTagIDs.IMAGE_PROPS;
+        private const ImGearCIFFTagIDs ExifInfoTag = ImGearCIFFTagIDs.EXIF_INFORMATION;
+        private const ImGearCIFFTagIDs MakeModelDirTag = ImGearCIFFTagIDs.CAMERA_OBJECT;
+        private const ImGearCIFFTagIDs CiffColorSpace = ImGearCIFFTagIDs.COLOR_SPACE;
 
         private const int MakeModelTag = 0x080A;
         private const int ColorDataTag = 0x0032;
@@ -71,49 +71,49 @@ namespace A
         private const int ShotInfoWhiteBalanceIndex = 7;
         private const int CameraSettingsFlashIndex = 28;
 
-        private const ImGearTIFTagIDs TiffImageWidth = (ImGearTIFTagIDs)256;
-        private const ImGearTIFTagIDs TiffImageLength = (ImGearTIFTagIDs)257;
-        private const ImGearTIFTagIDs TiffMake = (ImGearTIFTagIDs)271;
-        private const ImGearTIFTagIDs TiffModel = (ImGearTIFTagIDs)272;
-        private const ImGearTIFTagIDs TiffOrientation = (ImGearTIFTagIDs)274;
-        private const ImGearTIFTagIDs TiffDateTime = (ImGearTIFTagIDs)306;
+        private const ImGearTIFTagIDs TiffImageWidth = ImGearTIFTagIDs.IMAGE_WIDTH;
+        private const ImGearTIFTagIDs TiffImageLength = ImGearTIFTagIDs.IMAGE_LENGTH;
+        private const ImGearTIFTagIDs TiffMake = ImGearTIFTagIDs.MAKE;
+        private const ImGearTIFTagIDs TiffModel = ImGearTIFTagIDs.MODEL;
+        private const ImGearTIFTagIDs TiffOrientation = ImGearTIFTagIDs.ORIENTATION;
+        private const ImGearTIFTagIDs TiffDateTime = ImGearTIFTagIDs.DATE_TIME;
 
-        private const ImGearEXIFTagIDs ExifExposureTime = (ImGearEXIFTagIDs)33434;
-        private const ImGearEXIFTagIDs ExifFNumber = (ImGearEXIFTagIDs)33437;
-        private const ImGearEXIFTagIDs ExifVersion = (ImGearEXIFTagIDs)36864;
-        private const ImGearEXIFTagIDs ExifDateTimeOriginal = (ImGearEXIFTagIDs)36867;
-        private const ImGearEXIFTagIDs ExifDateTimeDigitized = (ImGearEXIFTagIDs)36868;
-        private const ImGearEXIFTagIDs ExifShutterSpeed = (ImGearEXIFTagIDs)37377;
-        private const ImGearEXIFTagIDs ExifAperture = (ImGearEXIFTagIDs)37378;
-        private const ImGearEXIFTagIDs ExifBrightness = (ImGearEXIFTagIDs)37379;
-        private const ImGearEXIFTagIDs ExifExposureBias = (ImGearEXIFTagIDs)37380;
-        private const ImGearEXIFTagIDs ExifMaxAperture = (ImGearEXIFTagIDs)37381;
-        private const ImGearEXIFTagIDs ExifSubjectDistance = (ImGearEXIFTagIDs)37382;
-        private const ImGearEXIFTagIDs ExifMeteringMode = (ImGearEXIFTagIDs)37383;
-        private const ImGearEXIFTagIDs ExifLightSource = (ImGearEXIFTagIDs)37384;
-        private const ImGearEXIFTagIDs ExifFlash = (ImGearEXIFTagIDs)37385;
-        private const ImGearEXIFTagIDs ExifFocalLength = (ImGearEXIFTagIDs)37386;
-        private const ImGearEXIFTagIDs ExifColorSpace = (ImGearEXIFTagIDs)40961;
-        private const ImGearEXIFTagIDs ExifExposureMode = (ImGearEXIFTagIDs)41986;
-        private const ImGearEXIFTagIDs ExifWhiteBalance = (ImGearEXIFTagIDs)41987;
-        private const ImGearEXIFTagIDs ExifSceneCaptureType = (ImGearEXIFTagIDs)41990;
+        private const ImGearEXIFTagIDs ExifExposureTime = ImGearEXIFTagIDs.EXPOSURETIME;
+        private const ImGearEXIFTagIDs ExifFNumber = ImGearEXIFTagIDs.FNUMBER;
+        private const ImGearEXIFTagIDs ExifVersion = ImGearEXIFTagIDs.VERSION;
+        private const ImGearEXIFTagIDs ExifDateTimeOriginal = ImGearEXIFTagIDs.DATETIMEORIGINAL;
+        private const ImGearEXIFTagIDs ExifDateTimeDigitized = ImGearEXIFTagIDs.DATETIMEDIGITIZED;
+        private const ImGearEXIFTagIDs ExifShutterSpeed = ImGearEXIFTagIDs.SHUTTERSPEEDVALUE;
+        private const ImGearEXIFTagIDs ExifAperture = ImGearEXIFTagIDs.APERTUREVALUE;
+        private const ImGearEXIFTagIDs ExifBrightness = ImGearEXIFTagIDs.BRIGHTNESSVALUE;
+        private const ImGearEXIFTagIDs ExifExposureBias = ImGearEXIFTagIDs.EXPOSUREBIASVALUE;
+        private const ImGearEXIFTagIDs ExifMaxAperture = ImGearEXIFTagIDs.MAXAPERTUREVALUE;
+        private const ImGearEXIFTagIDs ExifSubjectDistance = ImGearEXIFTagIDs.SUBJECTDISTANCE;
+        private const ImGearEXIFTagIDs ExifMeteringMode = ImGearEXIFTagIDs.METERINGMODE;
+        private const ImGearEXIFTagIDs ExifLightSource = ImGearEXIFTagIDs.LIGHTSOURCE;
+        private const ImGearEXIFTagIDs ExifFlash = ImGearEXIFTagIDs.FLASH;
+        private const ImGearEXIFTagIDs ExifFocalLength = ImGearEXIFTagIDs.FOCALLENGTH;
+        private const ImGearEXIFTagIDs ExifColorSpace = ImGearEXIFTagIDs.COLORSPACE;
+        private const ImGearEXIFTagIDs ExifExposureMode = ImGearEXIFTagIDs.EXPOSUREMODE;
+        private const ImGearEXIFTagIDs ExifWhiteBalance = ImGearEXIFTagIDs.WHITEBALANCE;
+        private const ImGearEXIFTagIDs ExifSceneCaptureType = ImGearEXIFTagIDs.SCENECAPTURETYPE;
 
-        private const ImGearDCRAWTagIDs DcrawImageWidth = (ImGearDCRAWTagIDs)4202;
-        private const ImGearDCRAWTagIDs DcrawImageHeight = (ImGearDCRAWTagIDs)4203;
-        private const ImGearDCRAWTagIDs DcrawMake = (ImGearDCRAWTagIDs)4208;
-        private const ImGearDCRAWTagIDs DcrawModel = (ImGearDCRAWTagIDs)4209;
-        private const ImGearDCRAWTagIDs DcrawDateTime = (ImGearDCRAWTagIDs)4210;
+        private const ImGearDCRAWTagIDs DcrawImageWidth = ImGearDCRAWTagIDs.IMAGEWIDTH;
+        private const ImGearDCRAWTagIDs DcrawImageHeight = ImGearDCRAWTagIDs.IMAGEHEIGHT;
+        private const ImGearDCRAWTagIDs DcrawMake = ImGearDCRAWTagIDs.MAKE;
+        private const ImGearDCRAWTagIDs DcrawModel = ImGearDCRAWTagIDs.MODEL;
+        private const ImGearDCRAWTagIDs DcrawDateTime = ImGearDCRAWTagIDs.TIMESTAMP;
 
-        private const ImGearCIFFImageInfoTagIDs ImageInfoRotation = (ImGearCIFFImageInfoTagIDs)3;
-        private const ImGearCIFFCanonCameraSettingsTagIDs SettingsFlashMode = (ImGearCIFFCanonCameraSettingsTagIDs)4;
-        private const ImGearCIFFCanonCameraSettingsTagIDs SettingsMeteringMode = (ImGearCIFFCanonCameraSettingsTagIDs)17;
-        private const ImGearCIFFCanonCameraSettingsTagIDs SettingsExposureMode = (ImGearCIFFCanonCameraSettingsTagIDs)20;
-        private const ImGearCIFFShotInfoTagIDs ShotInfoAperture = (ImGearCIFFShotInfoTagIDs)4;
-        private const ImGearCIFFShotInfoTagIDs ShotInfoExposureTime = (ImGearCIFFShotInfoTagIDs)5;
-        private const ImGearCIFFShotInfoTagIDs ShotInfoExposureBias = (ImGearCIFFShotInfoTagIDs)6;
-        private const ImGearCIFFShotInfoTagIDs ShotInfoWhiteBalance = (ImGearCIFFShotInfoTagIDs)7;
-        private const ImGearCIFFShotInfoTagIDs ShotInfoFNumber = (ImGearCIFFShotInfoTagIDs)21;
-        private const ImGearCIFFFocalLengthTagIDs FocalLengthValue = (ImGearCIFFFocalLengthTagIDs)1;
+        private const ImGearCIFFImageInfoTagIDs ImageInfoRotation = ImGearCIFFImageInfoTagIDs.ROTATION;
+        private const ImGearCIFFCanonCameraSettingsTagIDs SettingsFlashMode = ImGearCIFFCanonCameraSettingsTagIDs.CANON_FLASH_MODE;
+        private const ImGearCIFFCanonCameraSettingsTagIDs SettingsMeteringMode = ImGearCIFFCanonCameraSettingsTagIDs.METERING_MODE;
+        private const ImGearCIFFCanonCameraSettingsTagIDs SettingsExposureMode = ImGearCIFFCanonCameraSettingsTagIDs.CANON_EXPOSURE_MODE;
+        private const ImGearCIFFShotInfoTagIDs ShotInfoAperture = ImGearCIFFShotInfoTagIDs.TARGET_APERTURE;
+        private const ImGearCIFFShotInfoTagIDs ShotInfoExposureTime = ImGearCIFFShotInfoTagIDs.TARGET_EXPOSURETIME;
+        private const ImGearCIFFShotInfoTagIDs ShotInfoExposureBias = ImGearCIFFShotInfoTagIDs.EXPOSURE_COMPENSATION;
+        private const ImGearCIFFShotInfoTagIDs ShotInfoWhiteBalance = ImGearCIFFShotInfoTagIDs.WHITE_BALANCE;
+        private const ImGearCIFFShotInfoTagIDs ShotInfoFNumber = ImGearCIFFShotInfoTagIDs.FNUMBER;
+        private const ImGearCIFFFocalLengthTagIDs FocalLengthValue = ImGearCIFFFocalLengthTagIDs.LENGTH;
         #endregion
 
         public UPB()

@@ -362,7 +362,7 @@ namespace A
             private void WriteJpeg2000Frame()
             {
                 ImageGear.Formats.ImGearSaveOptions saveOptions = new ImageGear.Formats.ImGearSaveOptions();
-                LY filter = (LY)ImageGear.Formats.ImGearFileFormats.Filters.Get((ImageGear.Formats.ImGearFormats)45);
+                LY filter = (LY)ImageGear.Formats.ImGearFileFormats.Filters.Get(ImageGear.Formats.ImGearFormats.JP2);
                 BY codecParameters = DicomCodec.OOB(this.options.ZC);
                 filter.EQ(this.page, this.writer, 0, ImageGear.Formats.ImGearCompressions.JPEG2K, 0, saveOptions, codecParameters);
             }
@@ -392,7 +392,7 @@ namespace A
                 // Each RLE segment holds one byte plane of one channel, so 3 channels at 16 bits
                 // per channel give 3 * 16 / 8 = 6 segments.
                 int segmentCount = this.rowReader.C.Length * this.page.DIB.BitsPerChannel / 8;
-                if (this.rowReader.A.Color == (ImageGear.Core.ImGearColorSpaceIDs)1)
+                if (this.rowReader.A.Color == ImageGear.Core.ImGearColorSpaceIDs.RGB)
                 {
                     // For colour space 1 with 16 bits per channel but 8-bit rows from the reader,
                     // only one segment per channel is written: 6 / (16 / 8) = 3.
@@ -569,7 +569,7 @@ namespace A
 
             private void WriteUnsupported()
             {
-                ImageGear.Core.ImGearException.ThrowError((ImageGear.Core.ImGearErrorCodes)2, QHC.B(244739));
+                ImageGear.Core.ImGearException.ThrowError(ImageGear.Core.ImGearErrorCodes.NOT_IMPLEMENTED_YET, QHC.B(244739));
             }
 
             public void FB(bool AppendingInMultipage)

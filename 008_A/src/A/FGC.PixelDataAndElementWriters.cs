@@ -159,9 +159,9 @@ namespace A
             private void U()
             {
                 ImGearSaveOptions options = new ImGearSaveOptions();
-                LY filter = (LY)ImGearFileFormats.Filters.Get((ImGearFormats)45);
+                LY filter = (LY)ImGearFileFormats.Filters.Get(ImGearFormats.JP2);
                 BY settings = FGC.OOB(F.ZC);
-                filter.EQ(E, A, 0, (ImGearCompressions)11, (ImGearSavingModes)0, options, settings, C);
+                filter.EQ(E, A, 0, ImGearCompressions.JPEG2000, ImGearSavingModes.OVERWRITE, options, settings, C);
             }
 
             private void V()
@@ -191,7 +191,7 @@ namespace A
                 // There is one segment per byte of each channel. Three 16-bit channels give 3*16/8
                 // = 6 segments.
                 int segmentCount = C.C.Length * E.DIB.BitsPerChannel / 8;
-                if (C.A.Color == (ImGearColorSpaceIDs)1)
+                if (C.A.Color == ImGearColorSpaceIDs.RGB)
                 {
                     // For color space 1 with three channels whose first entry is 8, the count is
                     // divided by the bytes per channel, so the 16-bit case above becomes 3
@@ -357,7 +357,7 @@ namespace A
             /// </summary>
             private void EB()
             {
-                ImGearException.ThrowError((ImGearErrorCodes)2, THC.B(244739));
+                ImGearException.ThrowError(ImGearErrorCodes.NOT_IMPLEMENTED_YET, THC.B(244739));
             }
 
             /// <summary>
@@ -386,7 +386,7 @@ namespace A
                     // Uncompressed data is written according to the sample bit depth: 8 bits as
                     // bytes, 9 to 16 bits as shorts, 32 bits as ints, and 24 bits interleaved or
                     // planar depending on F.CD.
-                    case (ImGearCompressions)1:
+                    case ImGearCompressions.NONE:
                         switch (FGC.AW(L.C))
                         {
                             case 8:
@@ -416,13 +416,13 @@ namespace A
                                 }
                                 break;
                             default:
-                                ImGearException.ThrowError((ImGearErrorCodes)9, THC.B(244856));
+                                ImGearException.ThrowError(ImGearErrorCodes.INVALID_BITCOUNT_FOR_FORMAT, THC.B(244856));
                                 break;
                         }
                         break;
-                    case (ImGearCompressions)7:
-                    case (ImGearCompressions)8:
-                    case (ImGearCompressions)11:
+                    case ImGearCompressions.JPEG:
+                    case ImGearCompressions.RLE:
+                    case ImGearCompressions.JPEG2000:
                         // The leading empty item is written only for the first frame. Frames
                         // appended later in a multipage file go straight to their own fragment.
                         if (!appendingInMultipage)
@@ -477,7 +477,7 @@ namespace A
                 // set.
                 if (pixelSource == null)
                 {
-                    ImGearException.ThrowError((ImGearErrorCodes)35, THC.B(245118));
+                    ImGearException.ThrowError(ImGearErrorCodes.INTERNAL_FAILURE, THC.B(245118));
                 }
                 N = pixelSource;
                 UB(writer, leaf.Tag, explicitVr, index);
@@ -876,7 +876,7 @@ namespace A
                     {
                         if (padding == UGC.B)
                         {
-                            ImGearWarning.D((ImGearErrorCodes)3, THC.B(244930) + Convert.ToString(RB) + THC.B(245008));
+                            ImGearWarning.D(ImGearErrorCodes.PARAMETER_HAS_INVALID_VALUE, THC.B(244930) + Convert.ToString(RB) + THC.B(245008));
                         }
                     }
                     else if (RB == 2621448)

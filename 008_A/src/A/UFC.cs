@@ -708,7 +708,7 @@ namespace A
             }
             else
             {
-               ImGearException.ThrowError((ImGearErrorCodes)10, QHC.B(245582));
+               ImGearException.ThrowError(ImGearErrorCodes.INVALID_HEADER_FOR_FORMAT, QHC.B(245582));
             }
             // The bytes 0xFF 0xD8 are the JPEG start-of-image marker.
             return first == 255 && second == 216;
@@ -731,9 +731,9 @@ namespace A
             }
             else
             {
-               ImGearException.ThrowError((ImGearErrorCodes)18);
+               ImGearException.ThrowError(ImGearErrorCodes.CANT_READ_PIXELS);
             }
-            if (page.DIB.ColorSpace.Value == (ImGearColorSpaceIDs)2)
+            if (page.DIB.ColorSpace.Value == ImGearColorSpaceIDs.Gy)
             {
                // For this colour space, a decoded depth greater than the value in AK.F is reduced
                // to it.
@@ -791,7 +791,7 @@ namespace A
             }
             if (DicomCodec.POB(this.EH) != -73728)
             {
-               ImGearException.ThrowError((ImGearErrorCodes)10, QHC.B(245582));
+               ImGearException.ThrowError(ImGearErrorCodes.INVALID_HEADER_FOR_FORMAT, QHC.B(245582));
             }
             // Fragments are collected only for frame 0. Any other frame skips just the 4-byte
             // length and reads from the stream as it stands.
@@ -877,7 +877,7 @@ namespace A
             VDB stream = this.TQ();
             // Decoding is passed to the format filter with id 45. If that filter is missing, or BK
             // is null, an error is thrown.
-            LY filter = (LY)ImGearFileFormats.Filters.Get((ImGearFormats)45);
+            LY filter = (LY)ImGearFileFormats.Filters.Get(ImGearFormats.JP2);
             if (filter != null)
             {
                if (this.BK != null)
@@ -886,14 +886,14 @@ namespace A
                }
                else
                {
-                  ImGearException.ThrowError((ImGearErrorCodes)19, QHC.B(245667));
+                  ImGearException.ThrowError(ImGearErrorCodes.INVALID_IMAGE_DIMENSIONS, QHC.B(245667));
                }
             }
             else
             {
-               ImGearException.ThrowError((ImGearErrorCodes)19, QHC.B(245667));
+               ImGearException.ThrowError(ImGearErrorCodes.INVALID_IMAGE_DIMENSIONS, QHC.B(245667));
             }
-            if (page.DIB.ColorSpace.Value == (ImGearColorSpaceIDs)2)
+            if (page.DIB.ColorSpace.Value == ImGearColorSpaceIDs.Gy)
             {
                if (page.DIB.ChannelDepths[0] > this.AK.F)
                {

@@ -11,7 +11,7 @@ namespace A
         {
             var result = new ImGearResolution(0);
             var resolutionUnit = default(WBC);
-            var imGearMetadataLeaf = JY(tree, (ImGearTIFTagIDs)296);
+            var imGearMetadataLeaf = JY(tree, ImGearTIFTagIDs.RES_UNIT);
             if (imGearMetadataLeaf != null)
             {
                 if (imGearMetadataLeaf.Data is short)
@@ -65,7 +65,7 @@ namespace A
             result.XNumerator = 0;
             result.YDenominator = 1;
             result.XDenominator = 1;
-            ImGearMetadataLeaf imGearMetadataLeaf2 = JY(tree, (ImGearTIFTagIDs)282);
+            ImGearMetadataLeaf imGearMetadataLeaf2 = JY(tree, ImGearTIFTagIDs.X_RES);
             if (imGearMetadataLeaf2 != null)
             {
                 if (imGearMetadataLeaf2.Data is ImGearRationalInt)
@@ -93,7 +93,7 @@ namespace A
                     }
                 }
             }
-            imGearMetadataLeaf2 = JY(tree, (ImGearTIFTagIDs)283);
+            imGearMetadataLeaf2 = JY(tree, ImGearTIFTagIDs.Y_RES);
             if (imGearMetadataLeaf2 != null)
             {
                 if (imGearMetadataLeaf2.Data is ImGearRationalInt)
@@ -314,7 +314,7 @@ namespace A
                 ImGearMetadataTree imGearMetadataTree2 = null;
                 ImGearMetadataTree imGearMetadataTree3 = null;
                 ImGearMetadataTree imGearMetadataTree4 = null;
-                ImGearMetadataTree imGearMetadataTree5 = ExifReaderWriter.CopyTree(imGearMetadataTree, (ImGearMetadataFormats)1100, 20);
+                ImGearMetadataTree imGearMetadataTree5 = ExifReaderWriter.CopyTree(imGearMetadataTree, ImGearMetadataFormats.EXIF, 20);
                 ExifReaderWriter.SplitSubDirectories(imGearMetadataTree5, ref num, ref imGearMetadataTree2, ref imGearMetadataTree3, ref imGearMetadataTree4);
                 bool flag2 = imGearMetadataTree2 != null || imGearMetadataTree4 != null;
                 if (flag2)
@@ -411,17 +411,17 @@ namespace A
             {
                 switch (entry.B.H)
                 {
-                    case (ImGearTIFTagIDs)700:
+                    case ImGearTIFTagIDs.XMP:
                         result = LNB(targetBase, entry.C, target);
                         break;
-                    case (ImGearTIFTagIDs)33723:
+                    case ImGearTIFTagIDs.IPTC_NAA:
                         result = MNB(targetBase, entry.C, target);
                         break;
                     case (ImGearTIFTagIDs)1100:
-                    case (ImGearTIFTagIDs)34665:
+                    case ImGearTIFTagIDs.EXIF_IFDPOINTER:
                         result = NNB(targetBase, entry.C, target);
                         break;
-                    case (ImGearTIFTagIDs)34377:
+                    case ImGearTIFTagIDs.PHOTOSHOP_RESOURCES:
                         result = ONB(targetBase, entry.C, target);
                         break;
                     default:
@@ -471,7 +471,7 @@ namespace A
             bool flag = byteCounts.D != offsets.D;
             if (flag)
             {
-                ImGearException.ThrowError((ImGearErrorCodes)10, "StripOffsets and StripByteCounts.");
+                ImGearException.ThrowError(ImGearErrorCodes.INVALID_HEADER_FOR_FORMAT, "StripOffsets and StripByteCounts.");
             }
             long gb = source.GB;
             for (int i = 0; i < offsets.D; i++)
@@ -494,7 +494,7 @@ namespace A
             source.OB(gb, 0);
             if (position < 0L || count < 0L || count > int.MaxValue || position > length - count)
             {
-                ImGearException.ThrowError((ImGearErrorCodes)10, name);
+                ImGearException.ThrowError(ImGearErrorCodes.INVALID_HEADER_FOR_FORMAT, name);
             }
         }
 
@@ -506,31 +506,31 @@ namespace A
             {
                 switch ((ImGearTIFTagIDs)directory.B[i].B)
                 {
-                    case (ImGearTIFTagIDs)279:
-                    case (ImGearTIFTagIDs)325:
+                    case ImGearTIFTagIDs.STRIP_BYTE_COUNT:
+                    case ImGearTIFTagIDs.TILE_BYTE_COUNT:
                         if (byteCountsIndex < 0)
                         {
                             byteCountsIndex = i;
                         }
                         else
                         {
-                            ImGearWarning.D((ImGearErrorCodes)10, "TileOffsets");
+                            ImGearWarning.D(ImGearErrorCodes.INVALID_HEADER_FOR_FORMAT, "TileOffsets");
                         }
                         entries[i] = JNB(directory.H, targetBase, directory.B[i], source, target);
                         continue;
-                    case (ImGearTIFTagIDs)273:
-                    case (ImGearTIFTagIDs)324:
+                    case ImGearTIFTagIDs.STRIP_OFFSETS:
+                    case ImGearTIFTagIDs.TILE_OFFSETS:
                         if (offsetsIndex < 0)
                         {
                             offsetsIndex = i;
                         }
                         else
                         {
-                            ImGearWarning.D((ImGearErrorCodes)10, "StripByteCounts");
+                            ImGearWarning.D(ImGearErrorCodes.INVALID_HEADER_FOR_FORMAT, "StripByteCounts");
                         }
                         entries[i] = RNB(directory.H, targetBase, directory.B[i], source, target);
                         continue;
-                    case (ImGearTIFTagIDs)34665:
+                    case ImGearTIFTagIDs.EXIF_IFDPOINTER:
                         entries[i] = QNB(directory.H, targetBase, directory.B[i], source, target);
                         continue;
                 }
@@ -643,27 +643,27 @@ namespace A
             {
                 switch (array[j].B.H)
                 {
-                    case (ImGearTIFTagIDs)279:
-                    case (ImGearTIFTagIDs)325:
+                    case ImGearTIFTagIDs.STRIP_BYTE_COUNT:
+                    case ImGearTIFTagIDs.TILE_BYTE_COUNT:
                         if (byteCountsIndex < 0)
                         {
                             byteCountsIndex = j;
                         }
                         else
                         {
-                            ImGearWarning.D((ImGearErrorCodes)10, "TileOffsets");
+                            ImGearWarning.D(ImGearErrorCodes.INVALID_HEADER_FOR_FORMAT, "TileOffsets");
                         }
                         array[j].B = JNB(directory.H, targetBase, array[j].A, source, target);
                         continue;
-                    case (ImGearTIFTagIDs)273:
-                    case (ImGearTIFTagIDs)324:
+                    case ImGearTIFTagIDs.STRIP_OFFSETS:
+                    case ImGearTIFTagIDs.TILE_OFFSETS:
                         if (offsetsIndex < 0)
                         {
                             offsetsIndex = j;
                         }
                         else
                         {
-                            ImGearWarning.D((ImGearErrorCodes)10, "StripByteCounts");
+                            ImGearWarning.D(ImGearErrorCodes.INVALID_HEADER_FOR_FORMAT, "StripByteCounts");
                         }
                         array[j].B = RNB(directory.H, targetBase, array[j].A, source, target);
                         continue;
@@ -696,7 +696,7 @@ namespace A
             bool flag = fcc.T != 42;
             if (flag)
             {
-                ImGearException.ThrowError((ImGearErrorCodes)10, "TIFF file");
+                ImGearException.ThrowError(ImGearErrorCodes.INVALID_HEADER_FOR_FORMAT, "TIFF file");
             }
             var num = (uint)source.FC();
             var list = new List<uint>();
@@ -746,7 +746,7 @@ namespace A
             bool flag5 = j == list2.Count && metadata != null;
             if (flag5)
             {
-                ImGearException.ThrowError((ImGearErrorCodes)16, "HeaderMetadata");
+                ImGearException.ThrowError(ImGearErrorCodes.PAGE_NOT_PRESENT, "HeaderMetadata");
             }
             bool flag7 = metadata == null;
             if (flag7)
@@ -767,10 +767,10 @@ namespace A
 
         public override void IP(VDB source, VDB target, ImGearMetadataHead metadataHead, int imageIndex)
         {
-            bool flag = ((ImGearMetadataNode)metadataHead).Format != (ImGearMetadataFormats)20 || metadataHead.Child == null || !(metadataHead.Child is ImGearMetadataTree);
+            bool flag = ((ImGearMetadataNode)metadataHead).Format != ImGearMetadataFormats.TIF || metadataHead.Child == null || !(metadataHead.Child is ImGearMetadataTree);
             if (flag)
             {
-                ImGearException.ThrowError((ImGearErrorCodes)38, "white_byte");
+                ImGearException.ThrowError(ImGearErrorCodes.WRONG_METADATA_FORMAT, "white_byte");
             }
             this.XNB(source, target, (ImGearMetadataTree)metadataHead.Child, imageIndex);
         }
@@ -786,7 +786,7 @@ namespace A
             bool hasIndexState = false;
             if (compression == 0)
             {
-                compression = (ImGearCompressions)1;
+                compression = ImGearCompressions.NONE;
             }
             var cy = new CY();
             hasIndexState = YNB(stream, out indexValue, out writeMode, out indexCount);
@@ -800,11 +800,11 @@ namespace A
                 var fcc = new FCC(kcc.UB ? (ABB)1 : (ABB)0);
                 fcc.S(stream);
             }
-            if (savingMode == (ImGearSavingModes)1)
+            if (savingMode == ImGearSavingModes.APPEND)
             {
                 pageIndex = pageCount;
             }
-            if (savingMode == (ImGearSavingModes)3)
+            if (savingMode == ImGearSavingModes.REPLACE)
             {
                 newPageCount = pageCount;
             }
@@ -834,8 +834,8 @@ namespace A
                     pageIndex++;
                     pageCount++;
                     newPageCount++;
-                    directoryResult = this.AOB(thumbnailPage, stream, pageIndex, newPageCount, (ImGearCompressions)1, kcc, 0, false, ImGearSaveOptions.H);
-                    this.DOB(stream, pageIndex, pageCount, directoryResult, (ImGearSavingModes)1, -1);
+                    directoryResult = this.AOB(thumbnailPage, stream, pageIndex, newPageCount, ImGearCompressions.NONE, kcc, 0, false, ImGearSaveOptions.H);
+                    this.DOB(stream, pageIndex, pageCount, directoryResult, ImGearSavingModes.APPEND, -1);
                 }
             }
             if (hasIndexState)

@@ -79,8 +79,8 @@ namespace A
 
 			public override ImGearMetadataNode PC()
 			{
-				ImGearMetadataTree segment = new ImGearMetadataTree((ImGearMetadataFormats)46, (int)(ushort)this.A);
-				segment.Children.Add(new ImGearMetadataLeaf((ImGearMetadataFormats)46, 370, C, (ImGearNativeDataTypes)2, false));
+				ImGearMetadataTree segment = new ImGearMetadataTree(ImGearMetadataFormats.JPG, (int)(ushort)this.A);
+				segment.Children.Add(new ImGearMetadataLeaf(ImGearMetadataFormats.JPG, 370, C, ImGearNativeDataTypes.UINT8, false));
 				return segment;
 			}
 
@@ -96,7 +96,7 @@ namespace A
 				ImGearMetadataTree segment = ((ImGearMetadataTree)head.Child).Children.M(65518);
 				if (segment != null)
 				{
-					ImGearMetadataLeaf leaf = segment.Children.L((ImGearJPEGTagIDs)370);
+					ImGearMetadataLeaf leaf = segment.Children.L(ImGearJPEGTagIDs.BINARY_DATA);
 					if (leaf != null && leaf.Data != null)
 					{
 						if (leaf.Data is byte[])

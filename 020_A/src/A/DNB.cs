@@ -10,15 +10,15 @@ namespace A
 
         private const ImGearMetadataFormats MetadataFormatId = (ImGearMetadataFormats)39;
 
-        private const ImGearColorSpaceIDs PageColorSpace = (ImGearColorSpaceIDs)3;
+        private const ImGearColorSpaceIDs PageColorSpace = ImGearColorSpaceIDs.I;
 
-        private const ImGearResolutionUnits ResolutionUnits = (ImGearResolutionUnits)1;
+        private const ImGearResolutionUnits ResolutionUnits = ImGearResolutionUnits.METERS;
 
-        private const ImGearCompressions ImageCompression = (ImGearCompressions)8;
+        private const ImGearCompressions ImageCompression = ImGearCompressions.RLE;
 
-        private const ImGearErrorCodes CompressionError = (ImGearErrorCodes)21;
+        private const ImGearErrorCodes CompressionError = ImGearErrorCodes.CANT_SAVE_FORMAT;
 
-        private const ImGearErrorCodes FormatError = (ImGearErrorCodes)19;
+        private const ImGearErrorCodes FormatError = ImGearErrorCodes.INVALID_IMAGE_DIMENSIONS;
 
         private class WpgHeader : IY
         {

@@ -589,7 +589,7 @@ namespace A
     outpage.CL[c].Green = Palette[index+1];
     outpage.CL[c].Blue  = Palette[index+2];
    }
-   outpage.Data.R  = new ImGearResolution((ImGearResolutionUnits)0);
+   outpage.Data.R  = new ImGearResolution(ImGearResolutionUnits.NO_ABS);
 
    if(loadMetadata)
    {
@@ -597,12 +597,12 @@ namespace A
     outpage.AL.Children.Add(new ImGearMetadataLeaf((ImGearMetadataFormats)8,
                                                     1001,
                                                     outpage.Data.P,
-                                                    (ImGearNativeDataTypes)4,
+                                                    ImGearNativeDataTypes.UINT16,
                                                     false));
     outpage.AL.Children.Add(new ImGearMetadataLeaf((ImGearMetadataFormats)8,
                                                     1002,
                                                     outpage.Data.Q,
-                                                    (ImGearNativeDataTypes)4,
+                                                    ImGearNativeDataTypes.UINT16,
                                                     false));
    }
 
@@ -617,7 +617,7 @@ namespace A
                         bool verify)
   {
    ArrayList formats = new ArrayList();
-   formats.Add(new EZ((ImGearColorSpaceIDs)3, 1, 0, null));
+   formats.Add(new EZ(ImGearColorSpaceIDs.I, 1, 0, null));
    return GZ.U(page, formats, saveOptions, verify);
   }
 
@@ -881,7 +881,7 @@ namespace A
 
    return new ImGearRasterPage((short)(dpiY * labelpage.Data.P / 1440f + 0.5),
                                (short)(dpiX * labelpage.Data.Q / 1440f + 0.5),
-                               new ImGearColorSpace((ImGearColorSpaceIDs)1),
+                               new ImGearColorSpace(ImGearColorSpaceIDs.RGB),
                                depths,
                                false)
    {
@@ -925,7 +925,7 @@ namespace A
    public KLB Data;
    public override ImGearCompressions ZK
    {
-    get { return (ImGearCompressions)1; }
+    get { return ImGearCompressions.NONE; }
    }
    public LabelPage()
    {

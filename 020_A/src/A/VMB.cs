@@ -12,15 +12,15 @@ namespace A
 
         private const ImGearMetadataFormats MetadataFormatId = (ImGearMetadataFormats)40;
 
-        private const ImGearColorSpaceIDs BilevelColorSpace = (ImGearColorSpaceIDs)3;
+        private const ImGearColorSpaceIDs BilevelColorSpace = ImGearColorSpaceIDs.I;
 
-        private const ImGearResolutionUnits ResolutionUnits = (ImGearResolutionUnits)1;
+        private const ImGearResolutionUnits ResolutionUnits = ImGearResolutionUnits.METERS;
 
-        private const ImGearCompressions ImageCompression = (ImGearCompressions)1;
+        private const ImGearCompressions ImageCompression = ImGearCompressions.NONE;
 
-        private const ImGearErrorCodes CompressionError = (ImGearErrorCodes)21;
+        private const ImGearErrorCodes CompressionError = ImGearErrorCodes.CANT_SAVE_FORMAT;
 
-        private const ImGearErrorCodes ReadError = (ImGearErrorCodes)18;
+        private const ImGearErrorCodes ReadError = ImGearErrorCodes.CANT_READ_PIXELS;
 
         private class WbmpHeader : IY
         {

@@ -4,7 +4,7 @@ using ImageGear.Formats.Vector.Internal;
 using System;
 
 namespace A {
-	class ZRD : VRD {
+	class CGMWriter : VRD {
 		internal const string EC = "_CGM_Description";
 		internal const string FC = "_CGM_MFName";
 		internal const string GC = "_CGM_PictureName";
@@ -28,7 +28,7 @@ namespace A {
 
 		private int patternPass;		// 1 while collecting dash patterns, 0 while writing entities
 
-		public ZRD( IntPtr srcImage,int which ) : base(srcImage,which) {
+		public CGMWriter( IntPtr srcImage,int which ) : base(srcImage,which) {
 		}
 
 		public override void IC() {
@@ -2798,7 +2798,7 @@ namespace A {
 			public void Concatenate(IntPtr entity) {
 				float[]			matrix = new float[16];
 				LPD.VE(entity,matrix);
-				WRD.SC(this.Matrix,matrix,this.Matrix);
+				CGMReader.SC(this.Matrix,matrix,this.Matrix);
 			}
 
 			public void CopyTo(ref Transform target) {
@@ -2825,11 +2825,11 @@ namespace A {
 				matrix[1] = rotation[3]; matrix[5] = rotation[4]; matrix[9] = rotation[5];
 				matrix[2] = rotation[6]; matrix[6] = rotation[7]; matrix[10] = rotation[8];
 				matrix[15] = 1;
-				WRD.SC(this.Matrix,matrix,this.Matrix);
+				CGMReader.SC(this.Matrix,matrix,this.Matrix);
 			}
 
 			public void Multiply(float[] matrix) {
-				WRD.SC(this.Matrix,matrix,this.Matrix);
+				CGMReader.SC(this.Matrix,matrix,this.Matrix);
 			}
 
 			public void Scale(float x,float y,float z) {
@@ -2839,7 +2839,7 @@ namespace A {
 				matrix[5] = y;
 				matrix[10] = z;
 				matrix[15] = 1;
-				WRD.SC(this.Matrix,matrix,this.Matrix);
+				CGMReader.SC(this.Matrix,matrix,this.Matrix);
 			}
 
 			public void Translate(float x,float y,float z) {
@@ -2849,7 +2849,7 @@ namespace A {
 				matrix[12] = x;
 				matrix[13] = y;
 				matrix[14] = z;
-				WRD.SC(this.Matrix,matrix,this.Matrix);
+				CGMReader.SC(this.Matrix,matrix,this.Matrix);
 			}
 		}
 
@@ -2889,5 +2889,5 @@ namespace A {
 				return(this.items[index]);
 			}
 		}		// class AttributeStack
-	}		// class ZRD
+	}		// class CGMWriter
 } 		// namespace A

@@ -32,7 +32,7 @@ namespace A {
         /// Copies the current control parameter values into a fresh options object for each load.
         /// </summary>
         public override BY PP() {
-            return new PQD() {
+            return new HPGLFormatParameters() {
                 RC = (int)G.GetByName(KSD.B(32226)).Value,
                 TC = (int)G.GetByName(KSD.B(36792)).Value,
             };
@@ -45,7 +45,7 @@ namespace A {
 
         [PermissionSet(SecurityAction.Assert, Name="FullTrust")]
         public override bool JP(VDB stream) {
-            return UQD.XC(stream);
+            return HPGLReader.XC(stream);
         }
 
         [PermissionSet(SecurityAction.Assert, Name="FullTrust")]
@@ -108,15 +108,15 @@ namespace A {
             ImGearVectPage page;
             IntPtr handle;
             int result;
-            PQD parameters;
-            UQD reader;
+            HPGLFormatParameters parameters;
+            HPGLReader reader;
             int[] bitsPerChannel;
             page = null;
             handle = IntPtr.Zero;
             result = LPD.D(ref handle);
             if (handle != IntPtr.Zero) {
-                parameters = (PQD)options;
-                reader = new UQD(handle, parameters.RC);
+                parameters = (HPGLFormatParameters)options;
+                reader = new HPGLReader(handle, parameters.RC);
                 try {
                     reader.YC(stream, pageIndex, parameters);
                 } catch (Exception exception) {
@@ -150,12 +150,12 @@ namespace A {
         }
 
         private int CountPages(VDB stream, BY options) {
-            PQD parameters;
-            UQD reader;
-            parameters = (PQD)options;
+            HPGLFormatParameters parameters;
+            HPGLReader reader;
+            parameters = (HPGLFormatParameters)options;
             // Counts pages by reading without a handle and asking for index 65535; the reader's
             // last index plus one gives the count.
-            reader = new UQD(IntPtr.Zero, parameters.RC);
+            reader = new HPGLReader(IntPtr.Zero, parameters.RC);
             reader.YC(stream, 65535, parameters);
             return reader.I + 1;
         }

@@ -156,7 +156,7 @@ internal class SQD {
 		this.A = document;
 		E = width;
 		F = width;
-		G = (ImGearColorSpaceIDs)3;
+		G = ImGearColorSpaceIDs.I;
 		B = IntPtr.Zero;
 		C = IntPtr.Zero;
 		pageEmpty = true;
@@ -513,7 +513,7 @@ internal class SQD {
 				throw new System.Exception();
 			}
 		} else if (page != 0xffff) {
-			ImGearException.ThrowError((ImGearErrorCodes)16, "SaveCfgError");
+			ImGearException.ThrowError(ImGearErrorCodes.PAGE_NOT_PRESENT, "SaveCfgError");
 		}
 	}
 

@@ -11,9 +11,9 @@ namespace A
 {
   #region ViewTool
 
-  internal sealed class NJE : KJE
+  internal sealed class NJE : AnnotationTool
   {
-    public NJE(AIE pnl) : base(pnl)
+    public NJE(AnnotationToolManager pnl) : base(pnl)
     {
       // T() is run for its effect; its result is not used.
       bool redraw = T();

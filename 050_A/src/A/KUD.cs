@@ -18,7 +18,7 @@ namespace A {
     /// </summary>
     internal class KUD : ImGearOCR
     {
-        private ZTD engine;
+        private IRecognitionEngine engine;
 
         private ImGearOCRSettings settings;
 
@@ -28,7 +28,7 @@ namespace A {
 
         private readonly Object syncRoot = new Object();
 
-        internal KUD(ZTD engine)
+        internal KUD(IRecognitionEngine engine)
         {
             IsDisposed = false;
             this.engine = engine;
@@ -91,7 +91,7 @@ namespace A {
         private MUD CreatePage(ImGearRasterPage page)
         {
             IImGearResolution resolution = page.DIB.ImageResolution;
-            YTD image = new YTD(page, Preprocessing, this);
+            PreparedOcrImage image = new PreparedOcrImage(page, Preprocessing, this);
             return new MUD(this, image, new ImGearOCRZoneCollection(resolution));
         }
 
@@ -107,7 +107,7 @@ namespace A {
         internal TSD H(ImGearRasterPage page, bool autoOrient)
         {
            ImGearOCRZone zone = new ImGearOCRZone(new ImGearRectangle(page.DIB.Width, page.DIB.Height));
-           DTD options = new DTD();
+           RecognitionOptions options = new RecognitionOptions();
            options.Zone = zone;
            options.AutoOrient = autoOrient;
            L(page, options);
@@ -201,7 +201,7 @@ namespace A {
             return result;
         }
 
-        private byte[] BuildSettingsXml(DTD options)
+        private byte[] BuildSettingsXml(RecognitionOptions options)
         {
             // A malformed zone rectangle is rejected before any settings are read or changed.
             if (!options.Zone.Rect.IsWellFormed())
@@ -334,7 +334,7 @@ namespace A {
         /// images. Anything else is converted in place, so the caller's page is changed: first the
         /// colour space becomes RGB, then the channel depths become 8,8,8, which gives 24 bits.
         /// </summary>
-        internal void L(ImGearRasterPage page, DTD options)
+        internal void L(ImGearRasterPage page, RecognitionOptions options)
         {
             if (page.DIB.BitDepth != 1 && (page.DIB.ColorSpace.Value != ImGearColorSpaceIDs.RGB || page.DIB.BitDepth != 24))
             {
@@ -461,7 +461,7 @@ namespace A {
         private static void WritePageXml(XmlWriter writer, ImGearOCRPage page)
         {
             MUD ocrPage = (MUD)page;
-            YTD image = (YTD)page.Image;
+            PreparedOcrImage image = (PreparedOcrImage)page.Image;
             KUD ocr = (KUD)page.Parent;
             ImGearRasterPage rasterPage = image.ExportTransformedOriginal();
             ImGearResolution resolution = (ImGearResolution)rasterPage.DIB.ImageResolution;

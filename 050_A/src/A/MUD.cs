@@ -17,11 +17,11 @@ namespace A
         internal readonly KUD Engine;
         private readonly ImGearOCRZoneCollection zones;
         private bool disposed;
-        YTD image;
+        PreparedOcrImage image;
         private readonly List<WUD> outputPages = new List<WUD>();
         private string zoneSep = @"\n";
         internal ImGearOCRLanguage[] H=null;
-        internal MUD(KUD engine, YTD image, ImGearOCRZoneCollection zones)
+        internal MUD(KUD engine, PreparedOcrImage image, ImGearOCRZoneCollection zones)
         {
             this.disposed = false;
             if (image == null) throw new ArgumentNullException("image");
@@ -197,10 +197,10 @@ namespace A
 
         protected override void CreatePDFPage(ImGearPDFDocument outputDocument, ImGearPDFPage pdfPage, ImGearOCRPDFOutputOptions options)
         {
-            HTD renderer = new RUD(outputDocument, pdfPage);
+            IOcrPdfPageWriter renderer = new OcrPdfPageWriter(outputDocument, pdfPage);
             this.M(this.outputPages, renderer, options);
         }
-        internal void M(List<WUD> pages, HTD textRenderer, ImGearOCRPDFOutputOptions options)
+        internal void M(List<WUD> pages, IOcrPdfPageWriter textRenderer, ImGearOCRPDFOutputOptions options)
         {
             if (textRenderer==null) throw new ArgumentNullException("textRenderer");
             if (options == null)
@@ -450,7 +450,7 @@ namespace A
             {
                 ImageGear.OCR.ImGearOCRFilter filter = zone.Filter;
                 string filterPlus = zone.FilterPlus;
-                DTD op = new DTD();                
+                RecognitionOptions op = new RecognitionOptions();                
                 op.Zone = zone;
                 op.AutoOrient = Parent.Preprocessing.OrientationMode == ImageGear.OCR.ImGearOCROrientationMode.AUTO;
                 op.UseIcr = Parent.Settings.UseOCRAFont; 
@@ -462,7 +462,7 @@ namespace A
                 // post-filtering replaces the stored page.
                 if (Engine.Settings.PostFilteringEnabled)
                 {
-                    rPage = KTD.Filter(filter, filterPlus, new List<string>(), result);
+                    rPage = RecognizedTokenFilter.Filter(filter, filterPlus, new List<string>(), result);
                 }
                 else
                 {
@@ -475,7 +475,7 @@ namespace A
                 // loop.
                 if (result.T != 0)
                 {
-                    ImageGear.OCR.ImGearOCROrientationMode or_mode = OUD.A(result.T);
+                    ImageGear.OCR.ImGearOCROrientationMode or_mode = OcrOrientationHelper.A(result.T);
                     image.Orient(or_mode);
                 }
 

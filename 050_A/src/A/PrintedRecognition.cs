@@ -5,12 +5,12 @@ using ImageGear.Processing;
 
 namespace A
 {
-    class CTD
+    class PageOrientationDetector
     {
         private readonly KUD engine;
-        private readonly ATD cleanupProcessor;
+        private readonly PageCleanupProcessor cleanupProcessor;
 
-        public CTD(ATD cleanupProcessor, KUD engine)
+        public PageOrientationDetector(PageCleanupProcessor cleanupProcessor, KUD engine)
         {
             this.engine = engine;
             this.cleanupProcessor = cleanupProcessor;
@@ -21,7 +21,7 @@ namespace A
             get { return this.engine; }
         }
 
-        private ATD CleanupProcessor
+        private PageCleanupProcessor CleanupProcessor
         {
             get { return this.cleanupProcessor; }
         }
@@ -72,7 +72,7 @@ namespace A
 
             // A T of 0 leaves the mode at NO.
             if (result.T != 0)
-                orientation = OUD.A(result.T);
+                orientation = OcrOrientationHelper.A(result.T);
 
             return orientation;
         }
@@ -108,7 +108,7 @@ namespace A
         }
     }
 
-    class DTD
+    class RecognitionOptions
     {
         public ImGearOCRZone Zone
         {
@@ -131,7 +131,7 @@ namespace A
         }
         private bool useIcr;
 
-        public DTD()
+        public RecognitionOptions()
         {
         }
     }

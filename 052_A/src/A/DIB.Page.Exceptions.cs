@@ -14,14 +14,14 @@ namespace A
 	/// <summary>
 	/// Excel format handler implementation
 	/// </summary>
-	internal class HNC : HKC
+	internal class HNC : OfficeFormatHandler
 	{
 		#region Constructor
 		/// <summary>
-		/// Each Excel document this handler creates comes from the HKC.GKC factory passed to the
+		/// Each Excel document this handler creates comes from the OfficeFormatHandler.EmptyDocumentFactory factory passed to the
 		/// base.
 		/// </summary>
-		internal HNC() : base( new HKC.GKC() )
+		internal HNC() : base( new OfficeFormatHandler.EmptyDocumentFactory() )
 		{
 		}// ImGearExcelFormatHandler()
 		#endregion Constructor
@@ -47,7 +47,7 @@ namespace A
 		public override bool JP( VDB source )
 		{
 			// A null source is reported as "not Excel" instead of being passed to the detector.
-			return ( source != null ) ? FOC.E( source, FOC.YNC.D ) : false;
+			return ( source != null ) ? OfficeSchemaDetector.E( source, OfficeSchemaDetector.DetectedFormats.D ) : false;
 		} // CanLoadFormat()
 
 

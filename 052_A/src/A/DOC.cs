@@ -1,7 +1,7 @@
 using System;
 using System.IO;
 using System.IO.Packaging;
-using HKC;
+using OfficeFormatHandler;
 using ImageGear.Formats.Office;
 
 namespace A
@@ -89,13 +89,13 @@ namespace A
 					{
 						new DOC.SignatureSearchNode(new DOC.FormatNode[0], DOC.WNC.B | DOC.WNC.E | DOC.WNC.F, JOC.B(10495), System.Text.Encoding.Unicode.GetBytes(JOC.B(10322)), 0)
 					}, DOC.WNC.B | DOC.WNC.E, JOC.B(10542), System.Text.Encoding.Unicode.GetBytes(JOC.B(10567)), 550),
-					new DOC.FormatReaderNode(new DOC.FormatNode[0], DOC.WNC.B | DOC.WNC.C, JOC.B(10606), FKC.A),
-					new DOC.FormatReaderNode(new DOC.FormatNode[0], DOC.WNC.B | DOC.WNC.D, JOC.B(10606), FKC.C),
-					new DOC.FormatReaderNode(new DOC.FormatNode[0], DOC.WNC.B | DOC.WNC.E, JOC.B(10606), FKC.B)
+					new DOC.FormatReaderNode(new DOC.FormatNode[0], DOC.WNC.B | DOC.WNC.C, JOC.B(10606), OfficeDocumentKind.A),
+					new DOC.FormatReaderNode(new DOC.FormatNode[0], DOC.WNC.B | DOC.WNC.D, JOC.B(10606), OfficeDocumentKind.C),
+					new DOC.FormatReaderNode(new DOC.FormatNode[0], DOC.WNC.B | DOC.WNC.E, JOC.B(10606), OfficeDocumentKind.B)
 				}, DOC.WNC.B, JOC.B(10647), System.Text.Encoding.Unicode.GetBytes(JOC.B(10730)), 512),
-				new DOC.FormatReaderNode(new DOC.FormatNode[0], DOC.WNC.B | DOC.WNC.C, JOC.B(10606), FKC.A),
-				new DOC.FormatReaderNode(new DOC.FormatNode[0], DOC.WNC.B | DOC.WNC.D, JOC.B(10606), FKC.C),
-				new DOC.FormatReaderNode(new DOC.FormatNode[0], DOC.WNC.B | DOC.WNC.E, JOC.B(10606), FKC.B)
+				new DOC.FormatReaderNode(new DOC.FormatNode[0], DOC.WNC.B | DOC.WNC.C, JOC.B(10606), OfficeDocumentKind.A),
+				new DOC.FormatReaderNode(new DOC.FormatNode[0], DOC.WNC.B | DOC.WNC.D, JOC.B(10606), OfficeDocumentKind.C),
+				new DOC.FormatReaderNode(new DOC.FormatNode[0], DOC.WNC.B | DOC.WNC.E, JOC.B(10606), OfficeDocumentKind.B)
 			}, DOC.WNC.B, JOC.B(10751), new byte[]
 			{
 				208,
@@ -172,27 +172,27 @@ namespace A
 
 		private class FormatReaderNode : DOC.FormatNode
 		{
-			public FormatReaderNode(DOC.FormatNode[] children, DOC.WNC flags, string name, FKC format) : base(children, flags, name)
+			public FormatReaderNode(DOC.FormatNode[] children, DOC.WNC flags, string name, OfficeDocumentKind format) : base(children, flags, name)
 			{
 				this.Format = format;
 			}
 
 			/// <summary>
-			/// Ignores its children and the buffers; it rewinds the stream because DKC.L is handed
+			/// Ignores its children and the buffers; it rewinds the stream because CompoundFileDetector.L is handed
 			/// the whole stream.
 			/// </summary>
 			public override DOC.WNC Detect(byte[] head, byte[] tail, Stream stream)
 			{
 				DOC.WNC result = DOC.WNC.A;
 				stream.Position = 0L;
-				if (DKC.L(this.Format, stream))
+				if (CompoundFileDetector.L(this.Format, stream))
 				{
 					result = this.Flags;
 				}
 				return result;
 			}
 
-			private readonly FKC Format;
+			private readonly OfficeDocumentKind Format;
 		}
 
 		private class SignatureNode : DOC.FormatNode

@@ -11,7 +11,7 @@ namespace A
   /// <summary>
   /// Recognises Word documents: XML-based ones through AB, and OPC packages through Z.
   /// </summary>
-  internal class FMC : JKC
+  internal class FMC : OfficeStreamDetector
   {
     private const string ProgId = "progid=\"Word.Document\"";
     private const string RootElement = "w:wordDocument";
@@ -25,7 +25,7 @@ namespace A
     private const string MacroTemplateContentType = "application/vnd.ms-word.template.macroEnabledTemplate.main+xml";
 
     public FMC(Stream stream)
-      : base(HKC.FKC.A, stream)
+      : base(OfficeFormatHandler.OfficeDocumentKind.A, stream)
     {
     }
 

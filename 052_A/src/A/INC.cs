@@ -9,7 +9,7 @@ namespace A
 	/// <summary>
 	/// Detects Excel documents in a stream
 	/// </summary>
-	internal class INC : JKC
+	internal class INC : OfficeStreamDetector
 	{
 		/// <summary>
 		/// Relationship type used to find the package's main part; only the first matching
@@ -21,7 +21,7 @@ namespace A
 		private static readonly string s_contentType3 = LOC.B( 9148 );
 		private static readonly string s_contentType4 = LOC.B( 9304 );
 
-		public INC( Stream stream ) : base( HKC.FKC.C, stream )
+		public INC( Stream stream ) : base( OfficeFormatHandler.OfficeDocumentKind.C, stream )
 		{
 		} // Constructor
 

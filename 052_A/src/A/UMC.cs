@@ -8,14 +8,14 @@ namespace A
   /// <summary>
   /// Format handler for Word documents, backed by ImGearWordDocument.
   /// </summary>
-  internal class UMC : HKC
+  internal class UMC : OfficeFormatHandler
   {
     internal UMC()
-      : base((IKC) new ImGearWordDocument())
+      : base((IOfficeDocumentFactory) new ImGearWordDocument())
     {
     }
 
-    internal UMC(IKC handler)
+    internal UMC(IOfficeDocumentFactory handler)
       : base(handler)
     {
     }

@@ -2,14 +2,14 @@ using System;
 using System.IO;
 using System.IO.Packaging;
 using System.Linq;
-using static A.HKC;
+using static A.OfficeFormatHandler;
 using ImageGear.Formats.Office;
 
 namespace A
 {
-	internal class VNC : JKC
+	internal class VNC : OfficeStreamDetector
 	{
-		public VNC(Stream stream) : base(FKC.B, stream)
+		public VNC(Stream stream) : base(OfficeDocumentKind.B, stream)
 		{
 		}
 

@@ -15,9 +15,9 @@ namespace A
 	/// Renders a poly ruler as one canvas holding the measured polyline and two end ticks, plus an
 	/// optional length label.
 	/// </summary>
-	internal class PolyRulerRenderer : QWD<ImGearARTPolyRuler, object>
+	internal class PolyRulerRenderer : MarkShapeRenderer<ImGearARTPolyRuler, object>
 	{
-		public PolyRulerRenderer(ImGearARTPolyRuler mark, OVD host, G converter) : base(mark, host, converter)
+		public PolyRulerRenderer(ImGearARTPolyRuler mark, ReferenceLayerContext host, G converter) : base(mark, host, converter)
 		{
 		}
 
@@ -58,7 +58,7 @@ namespace A
 		{
 			string text = FormatLabel(mark, parameters);
 			ImGearARTText imGearARTText = new ImGearARTText(default(ImGearRectangle), text, mark.Color, ImGearARTTextType.DIRECT_TEXT, mark.Opacity, null, null, false, 0, mark.FontName, mark.FontSize, mark.FontStyleART, null, null);
-			System.Windows.Size size = SWD.TB(imGearARTText, converter);
+			System.Windows.Size size = TextMarkRenderer.TB(imGearARTText, converter);
 			double width = converter.L(size.Width);
 			double height = converter.L(size.Height);
 			IImGearPoint imGearPoint = GetLabelPosition(mark);
@@ -242,7 +242,7 @@ namespace A
 					int strokeWidth = base.Converter.K(base.Mark.Width);
 					polyline.StrokeThickness = (double)strokeWidth;
 					polyline.Stroke = new SolidColorBrush(GeometryHelper.ToColor(255, base.Mark.Color));
-					QWD<ImGearARTPolyRuler, object>.SetDashPattern(polyline.StrokeDashArray, base.Mark.Style);
+					MarkShapeRenderer<ImGearARTPolyRuler, object>.SetDashPattern(polyline.StrokeDashArray, base.Mark.Style);
 					// Cap and join styles not listed keep the WPF defaults.
 					switch (base.Mark.CapStyle)
 					{
@@ -273,7 +273,7 @@ namespace A
 					// Ticks are drawn as straight lines with the same dash, cap and join settings
 					// as the polyline.
 					Line line = XVD.K(array[i][0], array[i][1], lineWidth, 255, base.Mark.Color);
-					QWD<ImGearARTPolyRuler, object>.SetDashPattern(line.StrokeDashArray, base.Mark.Style);
+					MarkShapeRenderer<ImGearARTPolyRuler, object>.SetDashPattern(line.StrokeDashArray, base.Mark.Style);
 					switch (base.Mark.CapStyle)
 					{
 					case ImGearARTCapStyle.Bevel:
@@ -304,7 +304,7 @@ namespace A
 
 		private void DrawLabel(IList<UIElement> A)
 		{
-			new SWD(PolyRulerRenderer.CreateLabel(base.Mark, base.Converter, base.Parameters), base.Parameters, base.Converter).FB(A);
+			new TextMarkRenderer(PolyRulerRenderer.CreateLabel(base.Mark, base.Converter, base.Parameters), base.Parameters, base.Converter).FB(A);
 		}
 	}
 }

@@ -14,9 +14,9 @@ namespace A
 	/// Renders a pop-up note as an embedded page display when one is given, otherwise as an icon,
 	/// and adds the note text while it is open and visible.
 	/// </summary>
-	internal class PopupTextRenderer : QWD<ImGearARTPopupText, object>
+	internal class PopupTextRenderer : MarkShapeRenderer<ImGearARTPopupText, object>
 	{
-		public PopupTextRenderer(ImGearARTPopupText mark, OVD host, G converter, ImGearPresentationPageDisplay pageDisplay) : base(mark, host, converter)
+		public PopupTextRenderer(ImGearARTPopupText mark, ReferenceLayerContext host, G converter, ImGearPresentationPageDisplay pageDisplay) : base(mark, host, converter)
 		{
 			this.pageDisplay = pageDisplay;
 		}
@@ -38,7 +38,7 @@ namespace A
 				ImGearARTText imGearARTText = base.Mark.CreateTextDialog();
 				if (imGearARTText != null)
 				{
-					new SWD(imGearARTText, base.Parameters, base.Converter).FB(A);
+					new TextMarkRenderer(imGearARTText, base.Parameters, base.Converter).FB(A);
 					// Stores the laid-out text box on the mark.
 					base.Mark.SetXYWH(imGearARTText.X, imGearARTText.Y, imGearARTText.Width, imGearARTText.Height);
 				}
@@ -49,7 +49,7 @@ namespace A
 		private void DrawIcon(IList<UIElement> A)
 		{
 			// Without the icon stream nothing is drawn.
-			using (Stream stream = RVD.J(RXD.B(811)))
+			using (Stream stream = WpfMarkRenderer.J(RXD.B(811)))
 			{
 				if (stream != null)
 				{
@@ -118,7 +118,7 @@ namespace A
 				base.Parameters.K.Height = parentCanvas.Height;
 			}
 			this.pageDisplay.DrawToCanvas(base.Parameters.K, imGearRenderSettings);
-			System.Windows.Controls.Canvas displayCanvas = RVD.O(base.Parameters.K, ((ImGearPageDisplay)this.pageDisplay.InternalUseOnly()).Name);
+			System.Windows.Controls.Canvas displayCanvas = WpfMarkRenderer.O(base.Parameters.K, ((ImGearPageDisplay)this.pageDisplay.InternalUseOnly()).Name);
 			if (displayCanvas != null)
 			{
 				ImGearWpfDisplayScaleSettings imGearWpfDisplayScaleSettings = imGearRenderSettings.ImageScaleSettings as ImGearWpfDisplayScaleSettings;

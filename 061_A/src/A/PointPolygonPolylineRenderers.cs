@@ -8,9 +8,9 @@ namespace A
     /// <summary>
     /// Implements drawing of an <see cref="ImGearARTPoint"/> instance.
     /// </summary>
-    internal class ZVD : QWD<ImGearARTPoint, object>
+    internal class PointRenderer : MarkShapeRenderer<ImGearARTPoint, object>
     {
-        public ZVD(ImGearARTPoint mark, OVD owner, G converter) : base(mark, owner, converter)
+        public PointRenderer(ImGearARTPoint mark, ReferenceLayerContext owner, G converter) : base(mark, owner, converter)
         {
         }
 
@@ -76,7 +76,7 @@ namespace A
 
             // Radius for the inscribed circle.
             double pointSizeMinus1 = (2 * pointSize) - 1;
-            // This mirrors the drawing in ZVD: the radius is half of 2*pointSize-1, with a floor
+            // This mirrors the drawing in PointRenderer: the radius is half of 2*pointSize-1, with a floor
             // of 1 that matches the minimum diameter of 2 used there. Example: pointSize 4 gives a
             // diameter of 7 and a radius of 3.5.
             double points1Radius = pointSizeMinus1 <= 1 ? 1 : pointSizeMinus1 / 2;
@@ -107,9 +107,9 @@ namespace A
     /// <summary>
     /// Implements drawing of an <see cref="ImGearARTPolygon"/> instance.
     /// </summary>
-    internal class BWD : QWD<ImGearARTPolygon, object>
+    internal class PolygonRenderer : MarkShapeRenderer<ImGearARTPolygon, object>
     {
-        public BWD(ImGearARTPolygon mark, OVD owner, G converter) : base(mark, owner, converter)
+        public PolygonRenderer(ImGearARTPolygon mark, ReferenceLayerContext owner, G converter) : base(mark, owner, converter)
         {
         }
 
@@ -238,9 +238,9 @@ namespace A
     /// <summary>
     /// Implements drawing of an <see cref="ImGearARTPolyline"/> instance.
     /// </summary>
-    internal class DWD : QWD<ImGearARTPolyline, object>
+    internal class PolylineRenderer : MarkShapeRenderer<ImGearARTPolyline, object>
     {
-        public DWD(ImGearARTPolyline mark, OVD owner, G converter) : base(mark, owner, converter)
+        public PolylineRenderer(ImGearARTPolyline mark, ReferenceLayerContext owner, G converter) : base(mark, owner, converter)
         {
         }
 

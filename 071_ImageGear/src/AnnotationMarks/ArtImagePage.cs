@@ -19,8 +19,8 @@ namespace AnnotationMarks
 {
 	internal class ArtImagePage : Mark
 	{
-		private const ImGearFormats ArtFormat = (ImGearFormats)66;
-		private const ImGearSavingFormats ArtXmlSavingFormat = (ImGearSavingFormats)65602;
+		private const ImGearFormats ArtFormat = ImGearFormats.VECTOR_ANNOTATIONS;
+		private const ImGearSavingFormats ArtXmlSavingFormat = ImGearSavingFormats.VECTOR_ANNOTATIONS;
 
 		private ImageGear.ART.XML.ImGearARTImageXML imageXml = ArtPageConverter.CreateImageXml();
 		private ImGearPage page = null;

@@ -29,43 +29,43 @@ namespace ImageGear.Formats
   // add to the file format filters
   private static void AddToFilters(ImGearFileFilters filters)
   {
-   filters.Add(new A.ZHB());
+   filters.Add(new A.PsdFormat());
    filters.Add(new A.PsbFormat());
-   filters.Add(new A.GLB());
-   filters.Add(new A.FHB());
+   filters.Add(new A.PcxFormat());
+   filters.Add(new A.DcxFormat());
    filters.Add(new A.ALB());
-   filters.Add(new A.OKB());
+   filters.Add(new A.PnmFormat());
    filters.Add(new A.RLB());
-   filters.Add(new A.DKB());
-   filters.Add(new A.BMB());
-   filters.Add(new A.FMB());
+   filters.Add(new A.MspFormat());
+   filters.Add(new A.ScitexCtFormat());
+   filters.Add(new A.SgiFormat());
    filters.Add(new A.IlbmFormat());
    filters.Add(new A.DNB());
-   filters.Add(new A.XGB());
+   filters.Add(new A.CalFormat());
    filters.Add(new A.RGB());
    filters.Add(new A.AJB());
    filters.Add(new A.EJB());
-   filters.Add(new A.VJB());
-   filters.Add(new A.ZJB());
+   filters.Add(new A.SgifFormat());
+   filters.Add(new A.MatFormat());
    filters.Add(new A.IKB());
    filters.Add(new A.GemFormat());
    filters.Add(new A.VMB());
    filters.Add(new A.XwdFormat());
-   filters.Add(new A.WIB());
+   filters.Add(new A.InterpressFormat());
    filters.Add(new A.INB());
-   filters.Add(new A.RNB());
-   filters.Add(new A.LJB());
+   filters.Add(new A.XpmFormat());
+   filters.Add(new A.IocaFormat());
    filters.Add(new A.RJB());
    filters.Add(new A.NLB());
-   filters.Add(new A.RMB());
-   filters.Add(new A.AHB());
+   filters.Add(new A.TgaFormat());
+   filters.Add(new A.CgpFormat());
   }
  }
 }
 namespace A {
 using ImageGear.Core;
 using ImageGear.Formats;
-internal class PsbFormat : ZHB {
+internal class PsbFormat : PsdFormat {
   public PsbFormat() {
   }
   internal override void IQ() {

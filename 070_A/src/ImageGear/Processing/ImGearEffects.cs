@@ -16,9 +16,9 @@ namespace ImageGear.Processing
         /// These are the error codes passed to ImGearException.ThrowError by the checks in this
         /// class.
         /// </summary>
-        private const ImGearErrorCodes ErrorInvalidParameter = (ImGearErrorCodes)3;
-        private const ImGearErrorCodes ErrorCannotApplyEffect = (ImGearErrorCodes)26;
-        private const ImGearErrorCodes ErrorCannotApplyEdgeDetection = (ImGearErrorCodes)40;
+        private const ImGearErrorCodes ErrorInvalidParameter = ImGearErrorCodes.PARAMETER_HAS_INVALID_VALUE;
+        private const ImGearErrorCodes ErrorCannotApplyEffect = ImGearErrorCodes.IP_FUNCTION_NOT_APPLICABLE_TO_DIB;
+        private const ImGearErrorCodes ErrorCannotApplyEdgeDetection = ImGearErrorCodes.REQUIRE_8BIT_GRAYSCALE_1CHANNEL;
 
         private static ImGearEffectsVerifier verifier = new ImGearEffectsVerifier();
 
@@ -96,7 +96,7 @@ namespace ImageGear.Processing
 
             // The channel range is passed as a start and a count, so a range starting at 1 with
             // count 2 touches only channels 1 and 2.
-            srcPage.RunningCommand = SL.E(srcPage.DIB, threshold, channels.Start, channels.Count, rect, true);
+            srcPage.RunningCommand = PixelEffects.E(srcPage.DIB, threshold, channels.Start, channels.Count, rect, true);
 
             // The duplicate exists only for a mask ROI. RestoreROI copies the processed pixels
             // back into the page through that mask.
@@ -327,11 +327,11 @@ namespace ImageGear.Processing
         internal static void ApplyNightVision(ImGearRasterPage page, RegionShading mask, ImGearPixel color1, ImGearPixel color2, double noise, double amount, int type, double strength)
         {
             IYD auxSource = new IYD(page, Res.Effects);
-            YAE mapper = null;
+            RegionProcessing mapper = null;
             ImGearColorSpace colorSpace = page.DIB.ColorSpace;
             if (colorSpace.Value == ImGearColorSpaceIDs.igcsRGB && page.DIB.ChannelDepths[0] == 8)
             {
-                mapper = new FBE(page, mask, color1, color2, noise, amount, type, strength);
+                mapper = new NightVisionRegionProcessing(page, mask, color1, color2, noise, amount, type, strength);
             }
 
             for (int i = 0; i < page.DIB.Height; i++)
@@ -371,7 +371,7 @@ namespace ImageGear.Processing
             }
 
             // The glow receives 1 - darkenBy, so darkenBy 0.3 passes 0.7 and darkenBy 0 passes 1.
-            WYD glow = new WYD(page, lights, 1 - darkenBy);
+            SpotlightLighting glow = new SpotlightLighting(page, lights, 1 - darkenBy);
             glow.D();
 
             for (int i = 0; i < lights.Length; i++)
@@ -407,7 +407,7 @@ namespace ImageGear.Processing
                 lights[i].ClearY();
             }
 
-            WYD glow = new WYD(page, lights, 1 - darkenBy);
+            SpotlightLighting glow = new SpotlightLighting(page, lights, 1 - darkenBy);
             // The glow is computed from the source page but rendered only into previewPage.
             glow.E(previewPage);
 
@@ -449,7 +449,7 @@ namespace ImageGear.Processing
 
             IYD auxSource = new IYD(page, EDE.B(109));
 
-            YAE mapper = null;
+            RegionProcessing mapper = null;
 
             ImGearPixel fill = fillColor.Clone();
             ImGearRasterProcessing.ConvertPixelFormat(fill, col, depths, null, page);
@@ -458,7 +458,7 @@ namespace ImageGear.Processing
             {
                 if (page.DIB.ChannelDepths[0] == 8)
                 {
-                    mapper = new ABE(mask, fill, fillInside);
+                    mapper = new Rgb8RegionFill(mask, fill, fillInside);
                 }
             }
 
@@ -469,7 +469,7 @@ namespace ImageGear.Processing
             {
                 if (page.DIB.ChannelDepths[0] == 16)
                 {
-                    mapper = new BBE(mask, fill, fillInside);
+                    mapper = new Rgb16RegionFill(mask, fill, fillInside);
                 }
             }
 
@@ -478,7 +478,7 @@ namespace ImageGear.Processing
             {
                 if (page.DIB.ChannelDepths[0] == 8)
                 {
-                    mapper = new CBE(mask, fill, fillInside);
+                    mapper = new Alpha8RegionFill(mask, fill, fillInside);
                 }
             }
 
@@ -487,7 +487,7 @@ namespace ImageGear.Processing
             {
                 if (page.DIB.ChannelDepths[0] == 16)
                 {
-                    mapper = new DBE(mask, fill, fillInside);
+                    mapper = new Alpha16RegionFill(mask, fill, fillInside);
                 }
             }
 
@@ -521,7 +521,7 @@ namespace ImageGear.Processing
             }
 
             IYD auxSource = new IYD(page, Res.Effects);
-            YAE mapper = null;
+            RegionProcessing mapper = null;
 
             ImGearEllipse ellipse = new ImGearEllipse();
             int width = page.DIB.Width;
@@ -544,7 +544,7 @@ namespace ImageGear.Processing
             {
                 if (page.DIB.ChannelDepths[0] == 8)
                 {
-                    mapper = new EBE(page, mask, vignetteDarkness, vignetteBlur, noiseAmount, saturationAmount);
+                    mapper = new ToyCameraRegionProcessing(page, mask, vignetteDarkness, vignetteBlur, noiseAmount, saturationAmount);
                 }
             }
 
@@ -784,7 +784,7 @@ namespace ImageGear.Processing
 
             // The processor runs on the duplicate for a mask ROI, otherwise on the page limited to
             // rect.
-            SL.J(srcPage.DIB, processor, rect);
+            PixelEffects.J(srcPage.DIB, processor, rect);
 
             if (srcPage != page)
             {
@@ -1589,32 +1589,32 @@ namespace ImageGear.Processing
                 secondaryBrightness = 0;
             }
  
-            // VYD.BI() is called before any of the setups is read.
-            VYD.BI();
-            UYD setup;            
+            // LensFlareFilter.BI() is called before any of the setups is read.
+            LensFlareFilter.BI();
+            LensFlareSettings setup;            
             // Any flare type other than the three named ones falls back to the fourth setup.
             if (flareType == ImGearLensFlareType.OMagnificentSeven)
             {
-                setup = VYD.RC;
+                setup = LensFlareFilter.RC;
             }
             else if (flareType == ImGearLensFlareType.TwoFiveMMPrime)
             {
-                setup = VYD.SC;
+                setup = LensFlareFilter.SC;
             }
             else if (flareType == ImGearLensFlareType.FiftyThreeMM)
             {
-                setup = VYD.TC;
+                setup = LensFlareFilter.TC;
             }
             else
             {
-                setup = VYD.UC;
+                setup = LensFlareFilter.UC;
             }
 
             // The brightness values are written into the chosen setup object just before it is
             // used.
             setup.A = primaryBrightness;
             setup.B = secondaryBrightness;
-            srcPage.RunningCommand = VYD.WI(srcPage.DIB, flareCenter, setup, rect);
+            srcPage.RunningCommand = LensFlareFilter.WI(srcPage.DIB, flareCenter, setup, rect);
             if (srcPage != page)
             {
                 page.RestoreROI(srcPage);

@@ -20,7 +20,7 @@ namespace ImageGear.Windows.Controls
             m_Annotator = annotator;
         }
 
-        internal BIE Annotator
+        internal AnnotatorView Annotator
         {
             get { return m_Annotator != null ? m_Annotator.ImGearAnnotator : null; }
         }
@@ -103,7 +103,7 @@ namespace ImageGear.Windows.Controls
 
         private bool IsOverCanvas(double x, double y)
         {
-            BIE view = Annotator;
+            AnnotatorView view = Annotator;
             return view != null && x >= 0 && y >= 0 && x < view.ActualWidth && y < view.ActualHeight;
         }
 
@@ -115,7 +115,7 @@ namespace ImageGear.Windows.Controls
             {
                 imagePoints[i] = new ImGearPoint(points[i].X, points[i].Y);
             }
-            BIE view = Annotator;
+            AnnotatorView view = Annotator;
             if (view != null && view.NF != null)
             {
                 view.NF.ConvertCoordinates((IImGearScrollableView)view, ImGearCoordConvModes.DEVICE_TO_IMAGE, imagePoints);
@@ -125,12 +125,12 @@ namespace ImageGear.Windows.Controls
     }
 
     /// <summary>
-    /// A state of the annotator base that hands the mouse to one of the annotator's tools (a KJE state): a press to J,
+    /// A state of the annotator base that hands the mouse to one of the annotator's tools (an AnnotationTool state): a press to J,
     /// a move to L while the left button is held and to I otherwise, a release to K.
     /// </summary>
     internal abstract class AnnotatorToolState : AnnotatorState
     {
-        protected KJE m_Tool;
+        protected AnnotationTool m_Tool;
 
         protected AnnotatorToolState(AnnotatorBase annotator)
             : base(annotator)
@@ -191,13 +191,13 @@ namespace ImageGear.Windows.Controls
         {
             if (Annotator != null)
             {
-                Annotator.DH = (ImGearARTMarkType)0;
+                Annotator.DH = ImGearARTMarkType.SELECT;
                 m_Tool = new MarkEditingTool(Annotator.Manager, false);
             }
         }
     }
 
-    /// <summary>The view state: marks are not edited; a click opens or closes a popup text (MJE).</summary>
+    /// <summary>The view state: marks are not edited; a click opens or closes a popup text (PopupTextTool).</summary>
     internal class AnnotatorScrollSelectState : AnnotatorToolState
     {
         internal AnnotatorScrollSelectState(AnnotatorBase annotator)
@@ -205,7 +205,7 @@ namespace ImageGear.Windows.Controls
         {
             if (Annotator != null)
             {
-                m_Tool = new MJE(Annotator.Manager);
+                m_Tool = new PopupTextTool(Annotator.Manager);
             }
         }
     }

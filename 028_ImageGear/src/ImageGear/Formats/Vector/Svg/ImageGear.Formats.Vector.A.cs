@@ -31,10 +31,10 @@ namespace ImageGear.Formats.Vector.Svg
         ISvgAnimatedString In1 { get; }
         ISvgAnimatedString In2 { get; }
         UZC Operator { get; }
-        YZC K1 { get; }
-        YZC K2 { get; }
-        YZC K3 { get; }
-        YZC K4 { get; }
+        ISvgAnimatedNumber K1 { get; }
+        ISvgAnimatedNumber K2 { get; }
+        ISvgAnimatedNumber K3 { get; }
+        ISvgAnimatedNumber K4 { get; }
     }
     /// <summary>
     /// Only Y is given. The x coordinate stays at the current point's x.
@@ -85,9 +85,9 @@ namespace ImageGear.Formats.Vector.Svg
     internal interface ISvgTransform
     {
         short Type { get; }
-        XBD Matrix { get; }
+        ISvgMatrix Matrix { get; }
         double Angle { get; }
-        void SetMatrix(XBD matrix);
+        void SetMatrix(ISvgMatrix matrix);
         void SetTranslate(double tx, double ty);
         void SetScale(double sx, double sy);
         /// <summary>
@@ -103,13 +103,13 @@ namespace ImageGear.Formats.Vector.Svg
         VZC OrderX { get; }
         VZC OrderY { get; }
         ZZC KernelMatrix { get; }
-        YZC Divisor { get; }
-        YZC Bias { get; }
+        ISvgAnimatedNumber Divisor { get; }
+        ISvgAnimatedNumber Bias { get; }
         VZC TargetX { get; }
         VZC TargetY { get; }
         UZC EdgeMode { get; }
-        YZC KernelUnitLengthX { get; }
-        YZC KernelUnitLengthY { get; }
+        ISvgAnimatedNumber KernelUnitLengthX { get; }
+        ISvgAnimatedNumber KernelUnitLengthY { get; }
         bool PreserveAlpha { get; }
     }
     /// <summary>
@@ -145,15 +145,15 @@ namespace ImageGear.Formats.Vector.Svg
     /// </summary>
     internal interface IEventTarget
     {
-        void AddEventListener(string type, UKD listener, bool useCapture);
-        void RemoveEventListener(string type, UKD listener, bool useCapture);
-        bool DispatchEvent(ZKD evt);
+        void AddEventListener(string type, EventListener listener, bool useCapture);
+        void RemoveEventListener(string type, EventListener listener, bool useCapture);
+        bool DispatchEvent(IEvent evt);
         /// <summary>
         /// The namespaced form also takes an event group, and the namespaced remove does not, so a
         /// group cannot be used to pick which registration to remove.
         /// </summary>
-        void AddEventListenerNs(string namespaceUri, string type, UKD listener, bool useCapture, object eventGroup);
-        void RemoveEventListenerNs(string namespaceUri, string type, UKD listener, bool useCapture);
+        void AddEventListenerNs(string namespaceUri, string type, EventListener listener, bool useCapture, object eventGroup);
+        void RemoveEventListenerNs(string namespaceUri, string type, EventListener listener, bool useCapture);
         bool WillTriggerNs(string namespaceUri, string type);
         bool HasEventListenerNs(string namespaceUri, string type);
     }
@@ -222,19 +222,19 @@ namespace ImageGear.Formats.Vector.Svg
         ISvgTransform RemoveItem(uint index);
         ISvgTransform AppendItem(ISvgTransform newItem);
         /// <summary>
-        /// Takes an XBD matrix and returns an ISvgTransform; whether the result is also added to
+        /// Takes an ISvgMatrix matrix and returns an ISvgTransform; whether the result is also added to
         /// the list is not part of this contract.
         /// </summary>
-        ISvgTransform CreateSvgTransformFromMatrix(XBD matrix);
+        ISvgTransform CreateSvgTransformFromMatrix(ISvgMatrix matrix);
         ISvgTransform Consolidate();
     }
     internal interface ISvgFeDiffuseLightingElement : ISvgElement, OYC, UYC, QYC, VYC, WDD, SAD
     {
         ISvgAnimatedString In1 { get; }
-        YZC SurfaceScale { get; }
-        YZC DiffuseConstant { get; }
-        YZC KernelUnitLengthX { get; }
-        YZC KernelUnitLengthY { get; }
+        ISvgAnimatedNumber SurfaceScale { get; }
+        ISvgAnimatedNumber DiffuseConstant { get; }
+        ISvgAnimatedNumber KernelUnitLengthX { get; }
+        ISvgAnimatedNumber KernelUnitLengthY { get; }
     }
     /// <summary>
     /// Indexes here are int. The transform, length, number and string lists use uint, and ISvgList
@@ -252,7 +252,7 @@ namespace ImageGear.Formats.Vector.Svg
         ISvgPathSeg RemoveItem(int index);
         ISvgPathSeg AppendItem(ISvgPathSeg newItem);
     }
-    internal interface IKeyboardEvent : IUiEvent, ZKD
+    internal interface IKeyboardEvent : IUiEvent, IEvent
     {
         string KeyIdentifier { get; }
         KeyLocation KeyLocation { get; }
@@ -292,7 +292,7 @@ namespace ImageGear.Formats.Vector.Svg
     {
         ISvgAnimatedString In1 { get; }
         ISvgAnimatedString In2 { get; }
-        YZC Scale { get; }
+        ISvgAnimatedNumber Scale { get; }
         UZC XChannelSelector { get; }
         UZC YChannelSelector { get; }
     }
@@ -306,7 +306,7 @@ namespace ImageGear.Formats.Vector.Svg
         UZC OrientType { get; }
         SZC OrientAngle { get; }
         void SetOrientToAuto();
-        void SetOrientToAngle(RZC angle);
+        void SetOrientToAngle(ISvgAngle angle);
     }
     internal interface ISvgPathSegMovetoAbs : ISvgPathSeg
     {
@@ -322,7 +322,7 @@ namespace ImageGear.Formats.Vector.Svg
         UserSpaceOnUse = 1,
         ObjectBoundingBox = 2,
     }
-    internal interface IMouseEvent : IUiEvent, ZKD
+    internal interface IMouseEvent : IUiEvent, IEvent
     {
         long ScreenX { get; }
         long ScreenY { get; }
@@ -402,8 +402,8 @@ namespace ImageGear.Formats.Vector.Svg
     }
     internal interface ISvgFeDistantLightElement : ISvgElement, OYC, UYC, QYC, VYC
     {
-        YZC Azimuth { get; }
-        YZC Elevation { get; }
+        ISvgAnimatedNumber Azimuth { get; }
+        ISvgAnimatedNumber Elevation { get; }
     }
     /// <summary>
     /// A paint is also a colour. ColorType and RgbColor still apply when PaintType names an RGB or
@@ -434,7 +434,7 @@ namespace ImageGear.Formats.Vector.Svg
         UserSpaceOnUse = 1,
         StrokeWidth = 2,
     }
-    internal interface IMutationEvent : ZKD
+    internal interface IMutationEvent : IEvent
     {
         QYC RelatedNode { get; }
         string PrevValue { get; }
@@ -528,7 +528,7 @@ namespace ImageGear.Formats.Vector.Svg
     }
     internal interface ISvgExternalResourcesRequired
     {
-        TZC ExternalResourcesRequired { get; }
+        ISvgAnimatedBoolean ExternalResourcesRequired { get; }
     }
     /// <summary>
     /// Unknown is 0, so an unset value is not Pad.
@@ -553,7 +553,7 @@ namespace ImageGear.Formats.Vector.Svg
     {
         string Type { get; set; }
     }
-    internal interface ITextEvent : IUiEvent, ZKD
+    internal interface ITextEvent : IUiEvent, IEvent
     {
         string Data { get; }
         void InitTextEvent(string typeArg, bool canBubbleArg, bool cancelableArg, IAbstractView viewArg, string dataArg);
@@ -620,7 +620,7 @@ namespace ImageGear.Formats.Vector.Svg
         ZBD Points { get; }
         ZBD AnimatedPoints { get; }
     }
-    internal interface IUiEvent : ZKD
+    internal interface IUiEvent : IEvent
     {
         IAbstractView View { get; }
         long Detail { get; }
@@ -757,9 +757,9 @@ namespace ImageGear.Formats.Vector.Svg
     /// </summary>
     internal interface ISvgPathElement : ISvgElement, OYC, UYC, QYC, VYC, TAD, ISvgLangSpace, ISvgExternalResourcesRequired, SAD, UAD, ISvgLocatable, ISvgAnimatedPathData, IEventTarget
     {
-        YZC PathLength { get; }
+        ISvgAnimatedNumber PathLength { get; }
         double GetTotalLength();
-        YBD GetPointAtLength(double distance);
+        ISvgPoint GetPointAtLength(double distance);
         /// <summary>
         /// The result indexes PathSegList, which also takes int indexes.
         /// </summary>
@@ -856,8 +856,8 @@ namespace ImageGear.Formats.Vector.Svg
     internal interface ISvgFeGaussianBlurElement : ISvgElement, OYC, UYC, QYC, VYC, WDD, SAD
     {
         ISvgAnimatedString In1 { get; }
-        YZC StdDeviationX { get; }
-        YZC StdDeviationY { get; }
+        ISvgAnimatedNumber StdDeviationX { get; }
+        ISvgAnimatedNumber StdDeviationY { get; }
         void SetStdDeviation(float stdDeviationX, float stdDeviationY);
     }
     internal interface ISvgPathSeg
@@ -997,7 +997,7 @@ namespace ImageGear.Formats.Vector.Svg
         bool UseCurrentView { get; set; }
         XAD CurrentView { get; }
         float CurrentScale { get; set; }
-        YBD CurrentTranslate { get; }
+        ISvgPoint CurrentTranslate { get; }
         /// <summary>
         /// Returns a handle id. Pass that id to UnsuspendRedraw, or call UnsuspendRedrawAll to
         /// release every suspension.
@@ -1017,12 +1017,12 @@ namespace ImageGear.Formats.Vector.Svg
         void DeselectAll();
         ISvgNumber CreateSvgNumber();
         ISvgLength CreateSvgLength();
-        RZC CreateSvgAngle();
-        YBD CreateSvgPoint();
-        XBD CreateSvgMatrix();
+        ISvgAngle CreateSvgAngle();
+        ISvgPoint CreateSvgPoint();
+        ISvgMatrix CreateSvgMatrix();
         ISvgRect CreateSvgRect();
         ISvgTransform CreateSvgTransform();
-        ISvgTransform CreateSvgTransformFromMatrix(XBD matrix);
+        ISvgTransform CreateSvgTransformFromMatrix(ISvgMatrix matrix);
         System.Xml.XmlElement GetElementById(string elementId);
     }
     /// <summary>
@@ -1057,9 +1057,9 @@ namespace ImageGear.Formats.Vector.Svg
         ISvgElement NearestViewportElement { get; }
         ISvgElement FarthestViewportElement { get; }
         ISvgRect GetBBox();
-        XBD GetCtm();
-        XBD GetScreenCtm();
-        XBD GetTransformToElement(ISvgElement element);
+        ISvgMatrix GetCtm();
+        ISvgMatrix GetScreenCtm();
+        ISvgMatrix GetTransformToElement(ISvgElement element);
     }
     /// <summary>
     /// None is 0, so a default-initialised hint is None.
@@ -1112,8 +1112,8 @@ namespace ImageGear.Formats.Vector.Svg
     {
         ISvgAnimatedString In1 { get; }
         UZC Operator { get; }
-        YZC RadiusX { get; }
-        YZC RadiusY { get; }
+        ISvgAnimatedNumber RadiusX { get; }
+        ISvgAnimatedNumber RadiusY { get; }
     }
     /// <summary>
     /// X1 and Y1 are the first control point, X2 and Y2 the second, and X and Y the end point.
@@ -1172,8 +1172,8 @@ namespace ImageGear.Formats.Vector.Svg
     internal interface ISvgFeOffsetElement : ISvgElement, OYC, UYC, QYC, VYC, WDD, SAD
     {
         ISvgAnimatedString In1 { get; }
-        YZC Dx { get; }
-        YZC Dy { get; }
+        ISvgAnimatedNumber Dx { get; }
+        ISvgAnimatedNumber Dy { get; }
     }
     /// <summary>
     /// Every coordinate, including the control points, is relative to the current point.
@@ -1203,7 +1203,7 @@ namespace ImageGear.Formats.Vector.Svg
     }
     internal interface IEventTargetSupport : IEventTarget
     {
-        void FireEvent(ZKD evt);
+        void FireEvent(IEvent evt);
     }
     internal interface ICssValueList : ICssValue
     {
@@ -1251,9 +1251,9 @@ namespace ImageGear.Formats.Vector.Svg
     }
     internal interface ISvgFePointLightElement : ISvgElement, OYC, UYC, QYC, VYC
     {
-        YZC X { get; }
-        YZC Y { get; }
-        YZC Z { get; }
+        ISvgAnimatedNumber X { get; }
+        ISvgAnimatedNumber Y { get; }
+        ISvgAnimatedNumber Z { get; }
     }
     /// <summary>
     /// The first control point is not stored, only the second (X2, Y2) and the end point.
@@ -1315,9 +1315,9 @@ namespace ImageGear.Formats.Vector.Svg
     internal interface ISvgFeSpecularLightingElement : ISvgElement, OYC, UYC, QYC, VYC, WDD, SAD
     {
         ISvgAnimatedString In1 { get; }
-        YZC SurfaceScale { get; }
-        YZC SpecularConstant { get; }
-        YZC SpecularExponent { get; }
+        ISvgAnimatedNumber SurfaceScale { get; }
+        ISvgAnimatedNumber SpecularConstant { get; }
+        ISvgAnimatedNumber SpecularExponent { get; }
     }
     /// <summary>
     /// X2 and Y2 are the second control point. The first one is not stored; it follows from the
