@@ -308,7 +308,7 @@ namespace A
 			return data;
 		}
 
-		internal class IiqImageInfo : EPB.ZOB
+		internal class IiqImageInfo : EPB.CameraRawImageInfo
 		{
 			public byte[] RawData;
 			public short SplitValue1;

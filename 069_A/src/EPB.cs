@@ -6,7 +6,7 @@ namespace A
 {
 	/// <summary>
 	/// Base of the camera RAW filters that identify the camera through a table of camera models
-	/// (ATB, IPB, KRB, KTB, RRB, UPB). A filter reads the file's header into a ZOB (sensor size,
+	/// (ATB, IPB, KRB, KTB, RRB, UPB). A filter reads the file's header into a CameraRawImageInfo (sensor size,
 	/// margins, bit depth, data offset, white level, gains), CM completes it from the model's table
 	/// entry (XOB), and the base loads the sensor data as a one-channel colour filter array (CFA)
 	/// page of the visible area. These filters do not save.
@@ -46,7 +46,7 @@ namespace A
 		/// </summary>
 		public override ImGearRasterPage UP(IY info)
 		{
-			EPB.ZOB raw = (EPB.ZOB)info;
+			EPB.CameraRawImageInfo raw = (EPB.CameraRawImageInfo)info;
 			if (raw.EE <= 0 || raw.DE <= 0 || raw.JE <= 0 || raw.JE > 16)
 			{
 				ImGearException.ThrowError(ImGearErrorCodes.INVALID_IFD_ERROR, BUB.B(2317));
@@ -67,7 +67,7 @@ namespace A
 		/// </summary>
 		public override void TP(ImGearRasterPage page, VDB stream, IY info)
 		{
-			EPB.ZOB raw = (EPB.ZOB)info;
+			EPB.CameraRawImageInfo raw = (EPB.CameraRawImageInfo)info;
 			int rawWidth = raw.GE > 0 ? raw.GE : raw.EE;
 			int rawHeight = raw.FE > 0 ? raw.FE : raw.DE;
 			int bits = raw.JE;
@@ -180,7 +180,7 @@ namespace A
 		/// value itself: make (271) and model (272), width (256), height (257), bits per sample
 		/// (258), samples per pixel (277) and the first strip offset (273).
 		/// </summary>
-		internal static void NY(EPB.ZOB info, ImGearMetadataTree metadata)
+		internal static void NY(EPB.CameraRawImageInfo info, ImGearMetadataTree metadata)
 		{
 			ImGearMetadataLeaf leaf = EPB.JY(metadata, 271);
 			if (leaf != null && string.IsNullOrEmpty(info.ME) && leaf.Data is string)
@@ -383,7 +383,7 @@ namespace A
 		/// PE the colour gains; RE the masked (black) area; ME/NE/OE make, model and full name;
 		/// UE/VE/WE raw processing, colour conversion and tone curve; B (IY) the page's metadata.
 		/// </summary>
-		internal abstract class ZOB : IY
+		internal abstract class CameraRawImageInfo : IY
 		{
 			public EPB.XOB TE;
 
@@ -425,7 +425,7 @@ namespace A
 
 			public bool WE;
 
-			protected ZOB()
+			protected CameraRawImageInfo()
 			{
 			}
 
@@ -477,7 +477,7 @@ namespace A
 				}
 				if (this.PE == null)
 				{
-					this.PE = EPB.ZOB.BM(this.TE);
+					this.PE = EPB.CameraRawImageInfo.BM(this.TE);
 				}
 				if (this.DE == 0)
 				{

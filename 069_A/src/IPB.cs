@@ -308,7 +308,7 @@ namespace A
 			}
 		}
 
-		internal class GPB : ZOB
+		internal class GPB : CameraRawImageInfo
 		{
 			public ImGearOrientationModes XE = ImGearOrientationModes.TOP_LEFT;
 
@@ -515,7 +515,7 @@ namespace A
 				ReadMakerNote(tree);
 				if (TE.C == QOB.B || TE.C == QOB.C)
 				{
-					base.PE = ZOB.BM(TE);
+					base.PE = CameraRawImageInfo.BM(TE);
 					base.PE = (double[])(object)RAB.K((Array)base.PE, 3);
 				}
 				else

@@ -240,7 +240,7 @@ namespace A
       KRB.TiffPageInfo info = (KRB.TiffPageInfo) pageInfo;
       info.TiffFilter.TP(page, stream, info.TiffInfo);
     }
-    internal class HasselbladImageInfo : EPB.ZOB
+    internal class HasselbladImageInfo : EPB.CameraRawImageInfo
     {
       /// <summary>
       /// embedded TIFF image data, if any

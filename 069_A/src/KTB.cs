@@ -104,7 +104,7 @@ namespace A
 			}
 		}
 
-		internal class HTB : EPB.ZOB
+		internal class HTB : EPB.CameraRawImageInfo
 		{
 			public KTB.FTB MH;
 

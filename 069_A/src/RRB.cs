@@ -223,7 +223,7 @@ namespace A
         return GainTable.Entries[GainTable.Entries.Length - 1];
       }
     }
-    internal class LeafImageInfo : EPB.ZOB
+    internal class LeafImageInfo : EPB.CameraRawImageInfo
     {
       public LeafImageInfo()
       {

@@ -466,7 +466,7 @@ namespace A
             }
         }
 
-        internal class TCR2HDRImageDecoder : ZOB
+        internal class TCR2HDRImageDecoder : CameraRawImageInfo
         {
             public int decoderTable;
             public ImGearOrientationModes orientationMode = OrientationTopLeft;
@@ -702,12 +702,12 @@ namespace A
 
                 if (TE.C == QOB.Q)
                 {
-                    PE = EPB.ZOB.BM(TE);
+                    PE = EPB.CameraRawImageInfo.BM(TE);
                     PE = (double[])RAB.K(PE, 3);
                 }
                 if (TE.C == QOB.S || TE.C == QOB.V || TE.C == QOB.T || TE.C == QOB.U)
                 {
-                    PE = EPB.ZOB.BM(TE);
+                    PE = EPB.CameraRawImageInfo.BM(TE);
                 }
             }
 
