@@ -208,11 +208,11 @@ namespace A
 
 		private EPB.XOB ReadHeader( VDB stream, out ATB.IiqImageInfo info, Boolean headerOnly )
 		{
-			EPB.YOB modelLookup;
+			EPB.CameraModelTable modelLookup;
 			string modelName;
 			EPB.XOB model;
 
-			modelLookup = new EPB.YOB( cameraModels );
+			modelLookup = new EPB.CameraModelTable( cameraModels );
 
 			info = new ATB.IiqImageInfo();
 
@@ -235,19 +235,19 @@ namespace A
 
 		private EPB.XOB ReadHeader( ImGearMetadataTree metadata, out ATB.IiqImageInfo info, Boolean headerOnly )
 		{
-			EPB.YOB modelLookup;
+			EPB.CameraModelTable modelLookup;
 			byte[] data;
 			string modelName;
 			EPB.XOB model;
 
-			modelLookup = new EPB.YOB( cameraModels );
+			modelLookup = new EPB.CameraModelTable( cameraModels );
 
 			data = GetMakerNoteData( metadata );
 
 			if( data == null )
 			{
 				info = null;
-				return EPB.YOB.B;
+				return EPB.CameraModelTable.B;
 			}
 
 			info = new ATB.IiqImageInfo();

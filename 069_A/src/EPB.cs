@@ -336,13 +336,13 @@ namespace A
 		/// Looks a camera model up in a filter's table, by name (case ignored) or by code; B is the
 		/// entry of an unknown model, returned when nothing matches.
 		/// </summary>
-		internal class YOB
+		internal class CameraModelTable
 		{
 			public static readonly EPB.XOB B = new EPB.XOB(string.Empty, string.Empty, EPB.QOB.A, 0, EPB.POB.A, 0, 0, 0, 0, 0, 0, 0, 0, 0, 0);
 
 			private readonly EPB.XOB[] models;
 
-			public YOB(EPB.XOB[] models)
+			public CameraModelTable(EPB.XOB[] models)
 			{
 				this.models = models;
 			}
@@ -360,7 +360,7 @@ namespace A
 						}
 					}
 				}
-				return EPB.YOB.B;
+				return EPB.CameraModelTable.B;
 			}
 
 			public EPB.XOB C(EPB.QOB code)
@@ -372,7 +372,7 @@ namespace A
 						return model;
 					}
 				}
-				return EPB.YOB.B;
+				return EPB.CameraModelTable.B;
 			}
 		}
 

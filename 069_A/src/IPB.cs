@@ -79,7 +79,7 @@ namespace A
 			int samplesPerPixel = 0;
 			ImGearMetadataTree makerNote = null;
 			int imageOffset = 0;
-			YOB models = new YOB(GetCameraModels());
+			CameraModelTable models = new CameraModelTable(GetCameraModels());
 			leaf = JY(tree, 271);
 			if (leaf != null)
 			{
@@ -113,7 +113,7 @@ namespace A
 			}
 			else if (make.IndexOf(BUB.B(1542)) != 0)
 			{
-				return YOB.B;
+				return CameraModelTable.B;
 			}
 			
 			XOB result = models.C(model);
@@ -154,11 +154,11 @@ namespace A
 							}
 							break;
 					}
-					return YOB.B;
+					return CameraModelTable.B;
 				}
 			}
 
-			return YOB.B;
+			return CameraModelTable.B;
 		}
 
 		internal static void AZ(VDB stream, ref ImGearMetadataTree tree)

@@ -135,7 +135,7 @@ namespace A
       embeddedTiff = null;
       ImageGear.Core.ImGearMetadataLeaf leaf;
       string model = string.Empty;
-      EPB.YOB modelTable = new EPB.YOB(this.models);
+      EPB.CameraModelTable modelTable = new EPB.CameraModelTable(this.models);
       // The embedded TIFF is taken only when the marker tag is present as well; the data tag alone
       // is ignored.
       leaf = EPB.JY(metadata, EmbeddedTiffMarkerTag);
@@ -184,7 +184,7 @@ namespace A
       // Models without the manufacturer prefix are rejected before the table lookup.
       if (!model.StartsWith(BUB.B(2925)))
       {
-        return EPB.YOB. B;
+        return EPB.CameraModelTable. B;
       }
       // remove the manufacturer prefix, if present
       if (model.Length > BUB.B(2925).Length + 1)

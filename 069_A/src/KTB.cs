@@ -386,7 +386,7 @@ namespace A
 
 		private EPB.XOB DetectCameraModel(ImGearMetadataTree tree)
 		{
-			EPB.XOB result = EPB.YOB.B;
+			EPB.XOB result = EPB.CameraModelTable.B;
 			string make = "";
 			string model = "";
 			int height = 0;
@@ -396,7 +396,7 @@ namespace A
 			int[] bitsPerSample = null;
 			int samplesPerPixel = 0;
 			ImGearMetadataTree childTree = null;
-			EPB.YOB models = new EPB.YOB(this.GetCameraModels());
+			EPB.CameraModelTable models = new EPB.CameraModelTable(this.GetCameraModels());
 			ImGearMetadataLeaf leaf = EPB.JY(tree, 257);
 			if (leaf != null)
 			{
@@ -496,7 +496,7 @@ namespace A
 					{
 						return cameraModel;
 					}
-					result = EPB.YOB.B;
+					result = EPB.CameraModelTable.B;
 				}
 			}
 			return result;

@@ -86,7 +86,7 @@ namespace A
     }
     private EPB.XOB IdentifyModel(VDB stream)
     {
-      EPB.YOB modelTable = new EPB.YOB(this.CreateModels());
+      EPB.CameraModelTable modelTable = new EPB.CameraModelTable(this.CreateModels());
       // Byte order is set before any value is read.
       stream. BC = (ABB)0;
       // Seeking to the end makes the stream length available as the lookup key; the stream is sent
@@ -96,7 +96,7 @@ namespace A
       long position = stream.OB(0L, (RDB)0);
       if (entry.Model == EPB.QOB.A)
       {
-        return EPB.YOB. B; // QOB.A is the "unknown" marker code found at the end of the array
+        return EPB.CameraModelTable. B; // QOB.A is the "unknown" marker code found at the end of the array
       }
       // Two models have the same file size, 6573120, so their layouts have to be told apart by the
       // file content.
@@ -109,7 +109,7 @@ namespace A
       {
         return model;
       }
-      return EPB.YOB. B;
+      return EPB.CameraModelTable. B;
     }
     private bool IsLeafFile(VDB stream)
     {

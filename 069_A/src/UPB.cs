@@ -239,11 +239,11 @@ namespace A
         {
             String strObjectmodel = String.Empty;
             String ColorData      = String.Empty;
-            YOB yObj = new YOB(GetCameraTable());
+            CameraModelTable yObj = new CameraModelTable(GetCameraTable());
             strObjectmodel = GetMakeModel(ref Tree);
 
             if (strObjectmodel.IndexOf(BUB.B(1542)) != 0)
-                return YOB.B;
+                return CameraModelTable.B;
 
             ColorData =
                 strObjectmodel.Substring(BUB.B(1542).Length * 2 + 2, strObjectmodel.Length - BUB.B(1542).Length * 2 - 2);
@@ -257,7 +257,7 @@ namespace A
                 return XOB1;
             else
             {
-                return YOB.B;
+                return CameraModelTable.B;
             }
         }
 
