@@ -121,7 +121,7 @@ namespace A
 				}
 			}
 
-			EPB.APB loadParameters = ( EPB.APB ) options;
+			EPB.RawLoadOptions loadParameters = ( EPB.RawLoadOptions ) options;
 
 			info.UE = loadParameters.J;
 			info.VE = loadParameters.K;

@@ -29,7 +29,7 @@ namespace A
 
 		public override BY PP()
 		{
-			EPB.APB options = new EPB.APB();
+			EPB.RawLoadOptions options = new EPB.RawLoadOptions();
 			options.J = (bool)this.G.GetByName(EPB.RawProcessingParameterName).Value;
 			options.K = (bool)this.G.GetByName(EPB.ColorConversionParameterName).Value;
 			options.L = (bool)this.G.GetByName(EPB.ToneCurveParameterName).Value;
@@ -222,7 +222,7 @@ namespace A
 		/// <summary>
 		/// Loading parameters: J raw processing, K colour conversion, L tone curve.
 		/// </summary>
-		internal class APB : BY
+		internal class RawLoadOptions : BY
 		{
 			public bool J;
 
@@ -230,7 +230,7 @@ namespace A
 
 			public bool L;
 
-			public APB()
+			public RawLoadOptions()
 			{
 			}
 		}

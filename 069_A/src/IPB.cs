@@ -220,7 +220,7 @@ namespace A
 			{
 				info.MM((ImGearMetadataTree)(object)((ImGearMetadataNode)metadata).Clone());
 			}
-			APB options = (APB)(object)settings;
+			RawLoadOptions options = (RawLoadOptions)(object)settings;
 			info.UE = options.J;
 			info.VE = options.K;
 			info.WE = options.L;

@@ -75,7 +75,7 @@ namespace A
         // reading.
         info.CreateExportMetadata((ImageGear.Core.ImGearMetadataTree) metadata.Clone());
       }
-      EPB.APB loadParameters = (EPB.APB) options;
+      EPB.RawLoadOptions loadParameters = (EPB.RawLoadOptions) options;
       info. UE = loadParameters. J;
       info. VE = loadParameters. K;
       info. WE = loadParameters. L;

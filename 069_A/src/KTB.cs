@@ -346,7 +346,7 @@ namespace A
 			}
 		}
 
-		private class RawFilterOptions : EPB.APB
+		private class RawFilterOptions : EPB.RawLoadOptions
 		{
 		}
 
@@ -547,7 +547,7 @@ namespace A
 			{
 				info.MM((ImGearMetadataTree)tree.Clone());
 			}
-			EPB.APB filterOptions = (EPB.APB)options;
+			EPB.RawLoadOptions filterOptions = (EPB.RawLoadOptions)options;
 			info.UE = filterOptions.J;
 			info.VE = filterOptions.K;
 			info.WE = filterOptions.L;
@@ -602,7 +602,7 @@ namespace A
 
 		public override BY PP()
 		{
-			return (EPB.APB)base.PP();
+			return (EPB.RawLoadOptions)base.PP();
 		}
 
 		public override int WO(VDB stream, BY options)

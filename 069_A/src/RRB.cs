@@ -57,7 +57,7 @@ namespace A
       {
         info.CreateExportMetadata();
       }
-      EPB.APB loadParameters = (EPB.APB) options;
+      EPB.RawLoadOptions loadParameters = (EPB.RawLoadOptions) options;
       info. UE = loadParameters. J;
       info. VE = loadParameters. K;
       info. WE = loadParameters. L;
@@ -121,7 +121,7 @@ namespace A
     }
     public override BY PP()
     {
-      return (EPB.APB) base.PP();
+      return (EPB.RawLoadOptions) base.PP();
     }
     public override int WO(VDB stream, BY options)
     {
@@ -249,7 +249,7 @@ namespace A
         }
       }
     }
-    private class LeafOptions : EPB.APB
+    private class LeafOptions : EPB.RawLoadOptions
     {
       public LeafOptions()
       {

@@ -297,7 +297,7 @@ namespace A
                 ImageDecoder.InitExifInfo();
             }
 
-            APB cb = (APB)dloptions;
+            RawLoadOptions cb = (RawLoadOptions)dloptions;
             ImageDecoder.UE = cb.J;
             ImageDecoder.VE = cb.K;
             ImageDecoder.WE = cb.L;
