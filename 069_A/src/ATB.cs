@@ -6,23 +6,23 @@ using ImageGear.Formats;
 
 namespace A
 {
-	internal class ATB : EPB
+	internal class ATB : CameraRawFormatBase
 	{
 		private const string ManufacturerName = "Phase One";
 
 
-		EPB.XOB[] cameraModels = new EPB.XOB[]
+		CameraRawFormatBase.XOB[] cameraModels = new CameraRawFormatBase.XOB[]
 		{
-			new EPB.XOB( BUB.B(7055),"", EPB.QOB.IJ, (int)12, EPB.POB.D, (int)0, (int)0, (int)0, (int)0, (int)0, (int)0, (double)0, (double)0, (int)32767, (double)-1 ),
-			new EPB.XOB( BUB.B(7064),"", EPB.QOB.JJ, (int)12, EPB.POB.D, (int)0, (int)0, (int)0, (int)0, (int)0, (int)0, (double)0, (double)0, (int)32767, (double)-1 ),
-			new EPB.XOB( BUB.B(7073),"", EPB.QOB.KJ, (int)12, EPB.POB.D, (int)0, (int)0, (int)0, (int)0, (int)0, (int)0, (double)0, (double)0, (int)32767, (double)-1 ),
-			new EPB.XOB( BUB.B(7082),"", EPB.QOB.LJ, (int)12, EPB.POB.D, (int)0, (int)0, (int)0, (int)0, (int)0, (int)0, (double)0, (double)0, (int)32767, (double)-1 ),
-			new EPB.XOB( BUB.B(7103),"", EPB.QOB.MJ, (int)12, EPB.POB.D, (int)0, (int)0, (int)0, (int)0, (int)0, (int)0, (double)0, (double)0, (int)32767, (double)-1 ),
-			new EPB.XOB( BUB.B(7112),"", EPB.QOB.NJ, (int)12, EPB.POB.D, (int)0, (int)0, (int)0, (int)0, (int)0, (int)0, (double)0, (double)0, (int)32767, (double)-1 ),
-			new EPB.XOB( BUB.B(7121),"", EPB.QOB.OJ, (int)12, EPB.POB.D, (int)0, (int)0, (int)0, (int)0, (int)0, (int)0, (double)0, (double)0, (int)32767, (double)-1 ),
-			new EPB.XOB( BUB.B(7130),"", EPB.QOB.QJ, (int)12, EPB.POB.D, (int)0, (int)0, (int)0, (int)0, (int)0, (int)0, (double)0, (double)0, (int)32767, (double)-1 ),
-			new EPB.XOB( BUB.B(7141),"", EPB.QOB.PJ, (int)12, EPB.POB.D, (int)0, (int)0, (int)0, (int)0, (int)0, (int)0, (double)0, (double)0, (int)32767, (double)1 ),
-			new EPB.XOB( BUB.B(7150),"", EPB.QOB.RJ, (int)12, EPB.POB.D, (int)0, (int)0, (int)0, (int)0, (int)0, (int)0, (double)0, (double)0, (int)32767, (double)0.49 ),
+			new CameraRawFormatBase.XOB( BUB.B(7055),"", CameraRawFormatBase.QOB.IJ, (int)12, CameraRawFormatBase.POB.D, (int)0, (int)0, (int)0, (int)0, (int)0, (int)0, (double)0, (double)0, (int)32767, (double)-1 ),
+			new CameraRawFormatBase.XOB( BUB.B(7064),"", CameraRawFormatBase.QOB.JJ, (int)12, CameraRawFormatBase.POB.D, (int)0, (int)0, (int)0, (int)0, (int)0, (int)0, (double)0, (double)0, (int)32767, (double)-1 ),
+			new CameraRawFormatBase.XOB( BUB.B(7073),"", CameraRawFormatBase.QOB.KJ, (int)12, CameraRawFormatBase.POB.D, (int)0, (int)0, (int)0, (int)0, (int)0, (int)0, (double)0, (double)0, (int)32767, (double)-1 ),
+			new CameraRawFormatBase.XOB( BUB.B(7082),"", CameraRawFormatBase.QOB.LJ, (int)12, CameraRawFormatBase.POB.D, (int)0, (int)0, (int)0, (int)0, (int)0, (int)0, (double)0, (double)0, (int)32767, (double)-1 ),
+			new CameraRawFormatBase.XOB( BUB.B(7103),"", CameraRawFormatBase.QOB.MJ, (int)12, CameraRawFormatBase.POB.D, (int)0, (int)0, (int)0, (int)0, (int)0, (int)0, (double)0, (double)0, (int)32767, (double)-1 ),
+			new CameraRawFormatBase.XOB( BUB.B(7112),"", CameraRawFormatBase.QOB.NJ, (int)12, CameraRawFormatBase.POB.D, (int)0, (int)0, (int)0, (int)0, (int)0, (int)0, (double)0, (double)0, (int)32767, (double)-1 ),
+			new CameraRawFormatBase.XOB( BUB.B(7121),"", CameraRawFormatBase.QOB.OJ, (int)12, CameraRawFormatBase.POB.D, (int)0, (int)0, (int)0, (int)0, (int)0, (int)0, (double)0, (double)0, (int)32767, (double)-1 ),
+			new CameraRawFormatBase.XOB( BUB.B(7130),"", CameraRawFormatBase.QOB.QJ, (int)12, CameraRawFormatBase.POB.D, (int)0, (int)0, (int)0, (int)0, (int)0, (int)0, (double)0, (double)0, (int)32767, (double)-1 ),
+			new CameraRawFormatBase.XOB( BUB.B(7141),"", CameraRawFormatBase.QOB.PJ, (int)12, CameraRawFormatBase.POB.D, (int)0, (int)0, (int)0, (int)0, (int)0, (int)0, (double)0, (double)0, (int)32767, (double)1 ),
+			new CameraRawFormatBase.XOB( BUB.B(7150),"", CameraRawFormatBase.QOB.RJ, (int)12, CameraRawFormatBase.POB.D, (int)0, (int)0, (int)0, (int)0, (int)0, (int)0, (double)0, (double)0, (int)32767, (double)0.49 ),
 		};
 
 
@@ -45,7 +45,7 @@ namespace A
 		{
 			ATB.IiqImageInfo info;
 			ImGearMetadataTree metadata;
-			EPB.XOB model;
+			CameraRawFormatBase.XOB model;
 
 			metadata = null;
 
@@ -121,7 +121,7 @@ namespace A
 				}
 			}
 
-			EPB.RawLoadOptions loadParameters = ( EPB.RawLoadOptions ) options;
+			CameraRawFormatBase.RawLoadOptions loadParameters = ( CameraRawFormatBase.RawLoadOptions ) options;
 
 			info.UE = loadParameters.J;
 			info.VE = loadParameters.K;
@@ -178,7 +178,7 @@ namespace A
 
 						context.A = head;
 
-						EPB.LY( stream, context, (long) 0 );
+						CameraRawFormatBase.LY( stream, context, (long) 0 );
 
 						return IsSupportedModel( tiffInfo.AL );
 					}
@@ -200,19 +200,19 @@ namespace A
 		private Boolean IsSupportedModel( VDB stream )
 		{
 			ATB.IiqImageInfo info;
-			EPB.XOB model = ReadHeader( stream, out info, true );
+			CameraRawFormatBase.XOB model = ReadHeader( stream, out info, true );
 
 			return model.C != 0;
 		}
 
 
-		private EPB.XOB ReadHeader( VDB stream, out ATB.IiqImageInfo info, Boolean headerOnly )
+		private CameraRawFormatBase.XOB ReadHeader( VDB stream, out ATB.IiqImageInfo info, Boolean headerOnly )
 		{
-			EPB.CameraModelTable modelLookup;
+			CameraRawFormatBase.CameraModelTable modelLookup;
 			string modelName;
-			EPB.XOB model;
+			CameraRawFormatBase.XOB model;
 
-			modelLookup = new EPB.CameraModelTable( cameraModels );
+			modelLookup = new CameraRawFormatBase.CameraModelTable( cameraModels );
 
 			info = new ATB.IiqImageInfo();
 
@@ -233,21 +233,21 @@ namespace A
 		}
 
 
-		private EPB.XOB ReadHeader( ImGearMetadataTree metadata, out ATB.IiqImageInfo info, Boolean headerOnly )
+		private CameraRawFormatBase.XOB ReadHeader( ImGearMetadataTree metadata, out ATB.IiqImageInfo info, Boolean headerOnly )
 		{
-			EPB.CameraModelTable modelLookup;
+			CameraRawFormatBase.CameraModelTable modelLookup;
 			byte[] data;
 			string modelName;
-			EPB.XOB model;
+			CameraRawFormatBase.XOB model;
 
-			modelLookup = new EPB.CameraModelTable( cameraModels );
+			modelLookup = new CameraRawFormatBase.CameraModelTable( cameraModels );
 
 			data = GetMakerNoteData( metadata );
 
 			if( data == null )
 			{
 				info = null;
-				return EPB.CameraModelTable.B;
+				return CameraRawFormatBase.CameraModelTable.B;
 			}
 
 			info = new ATB.IiqImageInfo();
@@ -308,7 +308,7 @@ namespace A
 			return data;
 		}
 
-		internal class IiqImageInfo : EPB.CameraRawImageInfo
+		internal class IiqImageInfo : CameraRawFormatBase.CameraRawImageInfo
 		{
 			public byte[] RawData;
 			public short SplitValue1;
@@ -595,7 +595,7 @@ namespace A
 
 			public void ApplyMetadata( ImGearMetadataTree metadata )
 			{
-				EPB.NY( this, metadata );
+				CameraRawFormatBase.NY( this, metadata );
 			}
 
 

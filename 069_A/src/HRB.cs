@@ -136,7 +136,7 @@ namespace A {
                         ImGearMetadataHead head = new ImGearMetadataHead(ImGearMetadataFormats.TIF);
                         head.Child = tree;
                         detection.A = head;
-                        EPB.LY(stream, detection, offset);
+                        CameraRawFormatBase.LY(stream, detection, offset);
                         return tree;
                     }
                 }
@@ -474,7 +474,7 @@ namespace A {
                 }
 #if FILTERS_WITHOUT_CODE
                 // a step between demosaic and crop that the repository has no code for (README)
-                EPB.QY(page);
+                CameraRawFormatBase.QY(page);
 #endif
                 ImGearProcessing.Crop(page, cropRect.Left, cropRect.Top, cropRect.Width, cropRect.Height);
                 if (((raw.GN == false) 

@@ -5,7 +5,7 @@ using ImageGear.Formats;
 
 namespace A
 {
-	internal class IPB : EPB
+	internal class IPB : CameraRawFormatBase
 	{
 		public IPB()
 		{
@@ -262,7 +262,7 @@ namespace A
 						ImGearMetadataHead imGearMetadataHead = new ImGearMetadataHead(ImGearMetadataFormats.TIF);
 						imGearMetadataHead.Child = ((ImGearMetadataNode)tiffInfo.AL).Clone();
 						detection.A = imGearMetadataHead;
-                        EPB.LY(stream, detection, 0L);
+                        CameraRawFormatBase.LY(stream, detection, 0L);
 						return IsSupportedModel(tiffInfo.AL);
 					}
 				}
@@ -616,7 +616,7 @@ namespace A
 				ImGearMetadataNode subIfd = GPB.IM(tree, 20, 0);
 				if (subIfd != null)
 				{
-					ImGearMetadataLeaf leaf = EPB.JY((ImGearMetadataTree)(object)subIfd, 513);
+					ImGearMetadataLeaf leaf = CameraRawFormatBase.JY((ImGearMetadataTree)(object)subIfd, 513);
 					if (leaf != null)
 					{
 						KF = SCC.WEB(leaf.Data);

@@ -3,7 +3,7 @@ using ImageGear.Core;
 using ImageGear.Formats;
 namespace A
 {
-  internal class KRB : EPB
+  internal class KRB : CameraRawFormatBase
   {
     private const int EmbeddedTiffTag = 46275;
     private const int EmbeddedTiffMarkerTag = 46279;
@@ -12,7 +12,7 @@ namespace A
     /// <summary>
     /// table of supported models
     /// </summary>
-    private EPB.XOB[] models = {new EPB.XOB(BUB.B(2946), "", EPB.QOB.FJ, 0, EPB.POB.D, 0, 0, 0, 0, 0, 0, 0, 0, 32767, -0.25), new EPB.XOB(BUB.B(2953), "", EPB.QOB.GJ, 0, EPB.POB.B, 5444, 7248, 0, 0, 4, 7, 0, 0, 32000, -0.25), new EPB.XOB(BUB.B(2960), "", EPB.QOB.HJ, 0, EPB.POB.B, 5502, 7328, 0, 0, 4, 41, 0, 0, 32000, -0.25)};
+    private CameraRawFormatBase.XOB[] models = {new CameraRawFormatBase.XOB(BUB.B(2946), "", CameraRawFormatBase.QOB.FJ, 0, CameraRawFormatBase.POB.D, 0, 0, 0, 0, 0, 0, 0, 0, 32767, -0.25), new CameraRawFormatBase.XOB(BUB.B(2953), "", CameraRawFormatBase.QOB.GJ, 0, CameraRawFormatBase.POB.B, 5444, 7248, 0, 0, 4, 7, 0, 0, 32000, -0.25), new CameraRawFormatBase.XOB(BUB.B(2960), "", CameraRawFormatBase.QOB.HJ, 0, CameraRawFormatBase.POB.B, 5502, 7328, 0, 0, 4, 41, 0, 0, 32000, -0.25)};
     public KRB()
     {
       this.InitializeFormat();
@@ -75,7 +75,7 @@ namespace A
         // reading.
         info.CreateExportMetadata((ImageGear.Core.ImGearMetadataTree) metadata.Clone());
       }
-      EPB.RawLoadOptions loadParameters = (EPB.RawLoadOptions) options;
+      CameraRawFormatBase.RawLoadOptions loadParameters = (CameraRawFormatBase.RawLoadOptions) options;
       info. UE = loadParameters. J;
       info. VE = loadParameters. K;
       info. WE = loadParameters. L;
@@ -111,7 +111,7 @@ namespace A
             context. A = head;
             // The stream is set back to offset 0 so later readers start at the beginning of the
             // file.
-            EPB.LY(stream, context, 0L);
+            CameraRawFormatBase.LY(stream, context, 0L);
             return this.IsHasselblad(tiffInfo. AL);
           }
         }
@@ -125,30 +125,30 @@ namespace A
     {
       byte[] embeddedTiff;
       // QOB.A marks an unrecognised model, so any other code means the file is accepted.
-      return this.IdentifyModel(ref metadata, out embeddedTiff). C != EPB.QOB.A;
+      return this.IdentifyModel(ref metadata, out embeddedTiff). C != CameraRawFormatBase.QOB.A;
     }
     /// <summary>
     /// read required metadata tags, determining which model
     /// </summary>
-    private EPB.XOB IdentifyModel(ref ImageGear.Core.ImGearMetadataTree metadata, out byte[] embeddedTiff)
+    private CameraRawFormatBase.XOB IdentifyModel(ref ImageGear.Core.ImGearMetadataTree metadata, out byte[] embeddedTiff)
     {
       embeddedTiff = null;
       ImageGear.Core.ImGearMetadataLeaf leaf;
       string model = string.Empty;
-      EPB.CameraModelTable modelTable = new EPB.CameraModelTable(this.models);
+      CameraRawFormatBase.CameraModelTable modelTable = new CameraRawFormatBase.CameraModelTable(this.models);
       // The embedded TIFF is taken only when the marker tag is present as well; the data tag alone
       // is ignored.
-      leaf = EPB.JY(metadata, EmbeddedTiffMarkerTag);
+      leaf = CameraRawFormatBase.JY(metadata, EmbeddedTiffMarkerTag);
       if (leaf != null)
       {
         // read the TIFF that this file contains
-        leaf = EPB.JY(metadata, EmbeddedTiffTag);
+        leaf = CameraRawFormatBase.JY(metadata, EmbeddedTiffTag);
         if (leaf != null)
         {
           embeddedTiff = leaf. Data as byte[];
         }
       }
-      leaf = EPB.JY(metadata, PreviewTag);
+      leaf = CameraRawFormatBase.JY(metadata, PreviewTag);
       // find any native preview image and use it to override the main tree
       if (leaf != null && leaf. Data is byte[])
       {
@@ -167,12 +167,12 @@ namespace A
           }
         }
       }
-      ImageGear.Core.ImGearMetadataTree directory = EPB.KY(metadata);
+      ImageGear.Core.ImGearMetadataTree directory = CameraRawFormatBase.KY(metadata);
       if (directory != null)
       {
         // Only a string value is used as the model name; any other type leaves it empty, and the
         // file is then treated as unknown.
-        leaf = EPB.JY(directory, 21);
+        leaf = CameraRawFormatBase.JY(directory, 21);
         if (leaf != null)
         {
           if (leaf. Data is string)
@@ -184,7 +184,7 @@ namespace A
       // Models without the manufacturer prefix are rejected before the table lookup.
       if (!model.StartsWith(BUB.B(2925)))
       {
-        return EPB.CameraModelTable. B;
+        return CameraRawFormatBase.CameraModelTable. B;
       }
       // remove the manufacturer prefix, if present
       if (model.Length > BUB.B(2925).Length + 1)
@@ -240,7 +240,7 @@ namespace A
       KRB.TiffPageInfo info = (KRB.TiffPageInfo) pageInfo;
       info.TiffFilter.TP(page, stream, info.TiffInfo);
     }
-    internal class HasselbladImageInfo : EPB.CameraRawImageInfo
+    internal class HasselbladImageInfo : CameraRawFormatBase.CameraRawImageInfo
     {
       /// <summary>
       /// embedded TIFF image data, if any
@@ -262,31 +262,31 @@ namespace A
       /// </summary>
       public void ReadExifParameters(ImageGear.Core.ImGearMetadataTree metadata)
       {
-        EPB.NY(this, metadata);
+        CameraRawFormatBase.NY(this, metadata);
         // Tag 330 is the TIFF SubIFDs tag; the size, bit depth, samples per pixel and strip offset
         // below come from that sub-directory, while orientation comes from the main directory.
         ImageGear.Core.ImGearMetadataTree subDirectory = metadata. Children.M((System.Enum) ImageGear.Formats.ImGearTIFTagIDs.SUB_IFDS) as ImageGear.Core.ImGearMetadataTree;
-        ImageGear.Core.ImGearMetadataLeaf leaf = EPB.JY(subDirectory, 256);
+        ImageGear.Core.ImGearMetadataLeaf leaf = CameraRawFormatBase.JY(subDirectory, 256);
         if (leaf != null)
         {
           this. GE = SCC. WEB(leaf. Data);
         }
-        leaf = EPB.JY(subDirectory, 257);
+        leaf = CameraRawFormatBase.JY(subDirectory, 257);
         if (leaf != null)
         {
           this. FE = SCC. WEB(leaf. Data);
         }
-        leaf = EPB.JY(subDirectory, 258);
+        leaf = CameraRawFormatBase.JY(subDirectory, 258);
         if (leaf != null)
         {
           this. JE = SCC. WEB(leaf. Data);
         }
-        leaf = EPB.JY(subDirectory, 277);
+        leaf = CameraRawFormatBase.JY(subDirectory, 277);
         if (leaf != null)
         {
           this. KE = SCC. WEB(leaf. Data);
         }
-        leaf = EPB.JY(subDirectory, 273);
+        leaf = CameraRawFormatBase.JY(subDirectory, 273);
         if (leaf != null)
         {
           this. LE = SCC. WEB(leaf. Data);
@@ -296,7 +296,7 @@ namespace A
         {
           this.OrientationMode = ((ImageGear.Core.ImGearOrientationModes) SCC. WEB(leaf. Data));
         }
-        leaf = EPB.JY(metadata, 50728);
+        leaf = CameraRawFormatBase.JY(metadata, 50728);
         if (leaf != null && leaf. Data is ImageGear.Core.ImGearRationalInt[])
         {
           // Gains are the reciprocals of the stored neutral values, e.g. a neutral of 0.5 gives a

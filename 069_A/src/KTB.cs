@@ -5,7 +5,7 @@ using System;
 
 namespace A
 {
-	internal class KTB : EPB
+	internal class KTB : CameraRawFormatBase
 	{
 		private const ImGearFormats RawFormat = (ImGearFormats)58;
 
@@ -104,7 +104,7 @@ namespace A
 			}
 		}
 
-		internal class HTB : EPB.CameraRawImageInfo
+		internal class HTB : CameraRawFormatBase.CameraRawImageInfo
 		{
 			public KTB.FTB MH;
 
@@ -125,19 +125,19 @@ namespace A
 				SCC.JCC reader = new SCC.JCC((int)stream.GB, KTB.TiffMetadataFormat);
 				reader.M(stream);
 				ImGearMetadataTree tree = reader.S(stream);
-				ImGearMetadataLeaf leaf = EPB.JY(tree, 29217);
+				ImGearMetadataLeaf leaf = CameraRawFormatBase.JY(tree, 29217);
 				if (leaf != null)
 				{
 					this.MH = new KTB.FTB(CBB.G((byte[])leaf.Data, 0, (ABB)0));
 				}
 				int offset = 0;
 				int length = 0;
-				leaf = EPB.JY(tree, 29184);
+				leaf = CameraRawFormatBase.JY(tree, 29184);
 				if (leaf != null)
 				{
 					offset = SCC.WEB(leaf.Data);
 				}
-				leaf = EPB.JY(tree, 29185);
+				leaf = CameraRawFormatBase.JY(tree, 29185);
 				if (leaf != null)
 				{
 					length = SCC.WEB(leaf.Data);
@@ -152,7 +152,7 @@ namespace A
 					SCC.JCC privateReader = new SCC.JCC(-offset, KTB.TiffMetadataFormat);
 					privateReader.M(decrypted);
 					ImGearMetadataTree privateTree = privateReader.S(decrypted);
-					leaf = EPB.JY(privateTree, 29443);
+					leaf = CameraRawFormatBase.JY(privateTree, 29443);
 					if (leaf != null)
 					{
 						int[] levels = SCC.FMB(leaf.Data, null);
@@ -177,12 +177,12 @@ namespace A
 
 			private void ReadDngPrivateData(ImGearMetadataTree tree, VDB stream)
 			{
-				ImGearMetadataLeaf leaf = EPB.JY(tree, 50740);
+				ImGearMetadataLeaf leaf = CameraRawFormatBase.JY(tree, 50740);
 				if (leaf != null)
 				{
 					int offset = CBB.G((byte[])leaf.Data, 0, (ABB)0);
 					stream.OB((long)offset, (RDB)0);
-					if (this.TE.C == EPB.QOB.HF)
+					if (this.TE.C == CameraRawFormatBase.QOB.HF)
 					{
 						LSB.ISB parser = new LSB.ISB();
 						parser.RN(stream, stream.GB);
@@ -200,7 +200,7 @@ namespace A
 							privateTree.Tag = 50740;
 							tree.Children.Remove(leaf);
 							tree.Children.Add(privateTree.Clone());
-							leaf = EPB.JY(privateTree, 29264);
+							leaf = CameraRawFormatBase.JY(privateTree, 29264);
 							if (leaf != null && leaf.Data is Array)
 							{
 								Array values = (Array)leaf.Data;
@@ -225,12 +225,12 @@ namespace A
 
 			public void KM()
 			{
-				if (this.TE.C == EPB.QOB.GF)
+				if (this.TE.C == CameraRawFormatBase.QOB.GF)
 				{
 					this.RE = new ImGearRectangle(new ImGearPoint(9, 0), new ImGearPoint(this.IE, this.DE));
 					return;
 				}
-				if (this.TE.C == EPB.QOB.EF)
+				if (this.TE.C == CameraRawFormatBase.QOB.EF)
 				{
 					this.RE = new ImGearRectangle(new ImGearPoint(0, 0), new ImGearPoint(this.IE, this.DE));
 				}
@@ -238,23 +238,23 @@ namespace A
 
 			public void GO(ImGearMetadataTree tree, VDB stream)
 			{
-				EPB.NY(this, tree);
+				CameraRawFormatBase.NY(this, tree);
 				ImGearMetadataLeaf leaf = tree.Children.L(KTB.OrientationTag);
 				if (leaf != null)
 				{
 					this.XE = (ImGearOrientationModes)SCC.WEB(leaf.Data);
 				}
-				leaf = EPB.JY(tree, 256);
+				leaf = CameraRawFormatBase.JY(tree, 256);
 				if (leaf != null)
 				{
 					this.GE = SCC.WEB(leaf.Data);
 				}
-				leaf = EPB.JY(tree, 257);
+				leaf = CameraRawFormatBase.JY(tree, 257);
 				if (leaf != null)
 				{
 					this.FE = SCC.WEB(leaf.Data);
 				}
-				if (this.TE.C != EPB.QOB.EF && this.TE.C != EPB.QOB.GF)
+				if (this.TE.C != CameraRawFormatBase.QOB.EF && this.TE.C != CameraRawFormatBase.QOB.GF)
 				{
 					ImGearMetadataNode node = tree.Children.LookUp(330);
 					if (node != null && node is ImGearMetadataTree)
@@ -273,32 +273,32 @@ namespace A
 
 			private void ReadSubIfd(ImGearMetadataTree tree)
 			{
-				ImGearMetadataLeaf leaf = EPB.JY(tree, 257);
+				ImGearMetadataLeaf leaf = CameraRawFormatBase.JY(tree, 257);
 				if (leaf != null)
 				{
 					this.FE = (this.DE = SCC.WEB(leaf.Data));
 				}
-				leaf = EPB.JY(tree, 256);
+				leaf = CameraRawFormatBase.JY(tree, 256);
 				if (leaf != null)
 				{
 					this.GE = (this.EE = SCC.WEB(leaf.Data));
 				}
-				leaf = EPB.JY(tree, 277);
+				leaf = CameraRawFormatBase.JY(tree, 277);
 				if (leaf != null)
 				{
 					this.KE = SCC.WEB(leaf.Data);
 				}
-				leaf = EPB.JY(tree, 258);
+				leaf = CameraRawFormatBase.JY(tree, 258);
 				if (leaf != null)
 				{
 					this.JE = SCC.WEB(leaf.Data);
 				}
-				leaf = EPB.JY(tree, 273);
+				leaf = CameraRawFormatBase.JY(tree, 273);
 				if (leaf != null)
 				{
 					this.LE = SCC.WEB(leaf.Data);
 				}
-				leaf = EPB.JY(tree, 28688);
+				leaf = CameraRawFormatBase.JY(tree, 28688);
 				if (leaf != null)
 				{
 					int[] values = SCC.FMB(leaf.Data, null);
@@ -346,7 +346,7 @@ namespace A
 			}
 		}
 
-		private class RawFilterOptions : EPB.RawLoadOptions
+		private class RawFilterOptions : CameraRawFormatBase.RawLoadOptions
 		{
 		}
 
@@ -363,30 +363,30 @@ namespace A
 			this.D = BUB.B(7926);
 		}
 
-		private EPB.XOB[] GetCameraModels()
+		private CameraRawFormatBase.XOB[] GetCameraModels()
 		{
-			return new EPB.XOB[]
+			return new CameraRawFormatBase.XOB[]
 			{
-				new EPB.XOB(BUB.B(7961), "", EPB.QOB.HF, 12, EPB.POB.B, 0, 0, 2608, 3881, 0, 0, 0, 0, 0, -0.5),
-				new EPB.XOB(BUB.B(7980), "", EPB.QOB.IF, 12, EPB.POB.B, 0, 0, 2608, 3881, 0, 0, 0, 0, 0, 0.0),
-				new EPB.XOB(BUB.B(7999), "", EPB.QOB.JF, 12, EPB.POB.B, 0, 0, 2608, 3881, 0, 0, 0, 0, 0, 0.0),
-				new EPB.XOB(BUB.B(8018), "", EPB.QOB.KF, 12, EPB.POB.B, 0, 0, 2608, 3881, 0, 0, 0, 0, 0, 0.5),
-				new EPB.XOB(BUB.B(8037), "", EPB.QOB.LF, 12, EPB.POB.B, 0, 0, 2608, 3881, 0, 0, 0, 0, 0, 0.0),
-				new EPB.XOB(BUB.B(8056), "", EPB.QOB.MF, 12, EPB.POB.D, 0, 0, 3072, 4600, 0, 0, 0, 0, 0, 0.0),
-				new EPB.XOB(BUB.B(8075), "", EPB.QOB.NF, 0, EPB.POB.D, 0, 0, 0, 0, 0, 0, 256, 0, 16300, 0.35),
-				new EPB.XOB(BUB.B(8094), "", EPB.QOB.XG, 0, EPB.POB.D, 0, 0, 0, 0, 0, 0, 256, 0, 8192, 0.75),
-				new EPB.XOB(BUB.B(8113), "", EPB.QOB.OF, 0, EPB.POB.D, 0, 0, 0, 0, 0, 0, 256, 0, 8192, -0.35),
-				new EPB.XOB(BUB.B(8132), "", EPB.QOB.PF, 0, EPB.POB.D, 0, 0, 0, 0, 0, 0, 256, 0, 8150, 0.35),
-				new EPB.XOB(BUB.B(8143), "", EPB.QOB.QF, 0, EPB.POB.D, 0, 0, 0, 0, 0, 0, 256, 0, 8150, 0.35),
-				new EPB.XOB(BUB.B(8154), "", EPB.QOB.FF, 16, EPB.POB.B, 0, 3925, 2608, 3984, 0, 0, 512, 0, 16383, 0.0),
-				new EPB.XOB(BUB.B(8167), "", EPB.QOB.EF, 14, EPB.POB.G, 2460, 3288, 2460, 3360, 0, 5, 0, 862144, 0, -0.25),
-				new EPB.XOB(BUB.B(8184), "", EPB.QOB.GF, 14, EPB.POB.D, 0, 3109, 0, 0, 0, 59, 0, 787392, 0, -0.5)
+				new CameraRawFormatBase.XOB(BUB.B(7961), "", CameraRawFormatBase.QOB.HF, 12, CameraRawFormatBase.POB.B, 0, 0, 2608, 3881, 0, 0, 0, 0, 0, -0.5),
+				new CameraRawFormatBase.XOB(BUB.B(7980), "", CameraRawFormatBase.QOB.IF, 12, CameraRawFormatBase.POB.B, 0, 0, 2608, 3881, 0, 0, 0, 0, 0, 0.0),
+				new CameraRawFormatBase.XOB(BUB.B(7999), "", CameraRawFormatBase.QOB.JF, 12, CameraRawFormatBase.POB.B, 0, 0, 2608, 3881, 0, 0, 0, 0, 0, 0.0),
+				new CameraRawFormatBase.XOB(BUB.B(8018), "", CameraRawFormatBase.QOB.KF, 12, CameraRawFormatBase.POB.B, 0, 0, 2608, 3881, 0, 0, 0, 0, 0, 0.5),
+				new CameraRawFormatBase.XOB(BUB.B(8037), "", CameraRawFormatBase.QOB.LF, 12, CameraRawFormatBase.POB.B, 0, 0, 2608, 3881, 0, 0, 0, 0, 0, 0.0),
+				new CameraRawFormatBase.XOB(BUB.B(8056), "", CameraRawFormatBase.QOB.MF, 12, CameraRawFormatBase.POB.D, 0, 0, 3072, 4600, 0, 0, 0, 0, 0, 0.0),
+				new CameraRawFormatBase.XOB(BUB.B(8075), "", CameraRawFormatBase.QOB.NF, 0, CameraRawFormatBase.POB.D, 0, 0, 0, 0, 0, 0, 256, 0, 16300, 0.35),
+				new CameraRawFormatBase.XOB(BUB.B(8094), "", CameraRawFormatBase.QOB.XG, 0, CameraRawFormatBase.POB.D, 0, 0, 0, 0, 0, 0, 256, 0, 8192, 0.75),
+				new CameraRawFormatBase.XOB(BUB.B(8113), "", CameraRawFormatBase.QOB.OF, 0, CameraRawFormatBase.POB.D, 0, 0, 0, 0, 0, 0, 256, 0, 8192, -0.35),
+				new CameraRawFormatBase.XOB(BUB.B(8132), "", CameraRawFormatBase.QOB.PF, 0, CameraRawFormatBase.POB.D, 0, 0, 0, 0, 0, 0, 256, 0, 8150, 0.35),
+				new CameraRawFormatBase.XOB(BUB.B(8143), "", CameraRawFormatBase.QOB.QF, 0, CameraRawFormatBase.POB.D, 0, 0, 0, 0, 0, 0, 256, 0, 8150, 0.35),
+				new CameraRawFormatBase.XOB(BUB.B(8154), "", CameraRawFormatBase.QOB.FF, 16, CameraRawFormatBase.POB.B, 0, 3925, 2608, 3984, 0, 0, 512, 0, 16383, 0.0),
+				new CameraRawFormatBase.XOB(BUB.B(8167), "", CameraRawFormatBase.QOB.EF, 14, CameraRawFormatBase.POB.G, 2460, 3288, 2460, 3360, 0, 5, 0, 862144, 0, -0.25),
+				new CameraRawFormatBase.XOB(BUB.B(8184), "", CameraRawFormatBase.QOB.GF, 14, CameraRawFormatBase.POB.D, 0, 3109, 0, 0, 0, 59, 0, 787392, 0, -0.5)
 			};
 		}
 
-		private EPB.XOB DetectCameraModel(ImGearMetadataTree tree)
+		private CameraRawFormatBase.XOB DetectCameraModel(ImGearMetadataTree tree)
 		{
-			EPB.XOB result = EPB.CameraModelTable.B;
+			CameraRawFormatBase.XOB result = CameraRawFormatBase.CameraModelTable.B;
 			string make = "";
 			string model = "";
 			int height = 0;
@@ -396,23 +396,23 @@ namespace A
 			int[] bitsPerSample = null;
 			int samplesPerPixel = 0;
 			ImGearMetadataTree childTree = null;
-			EPB.CameraModelTable models = new EPB.CameraModelTable(this.GetCameraModels());
-			ImGearMetadataLeaf leaf = EPB.JY(tree, 257);
+			CameraRawFormatBase.CameraModelTable models = new CameraRawFormatBase.CameraModelTable(this.GetCameraModels());
+			ImGearMetadataLeaf leaf = CameraRawFormatBase.JY(tree, 257);
 			if (leaf != null)
 			{
 				height = SCC.WEB(leaf.Data);
 			}
-			leaf = EPB.JY(tree, 256);
+			leaf = CameraRawFormatBase.JY(tree, 256);
 			if (leaf != null)
 			{
 				width = SCC.WEB(leaf.Data);
 			}
-			leaf = EPB.JY(tree, 279);
+			leaf = CameraRawFormatBase.JY(tree, 279);
 			if (leaf != null)
 			{
 				byteCount = SCC.WEB(leaf.Data);
 			}
-			leaf = EPB.JY(tree, 271);
+			leaf = CameraRawFormatBase.JY(tree, 271);
 			if (leaf != null)
 			{
 				if (leaf.Data is string)
@@ -420,59 +420,59 @@ namespace A
 					make = (string)leaf.Data;
 				}
 			}
-			leaf = EPB.JY(tree, 272);
+			leaf = CameraRawFormatBase.JY(tree, 272);
 			if (leaf != null && leaf.Data is string)
 			{
 				model = (string)leaf.Data;
 			}
-			leaf = EPB.JY(tree, 262);
+			leaf = CameraRawFormatBase.JY(tree, 262);
 			if (leaf != null)
 			{
 				photometric = SCC.WEB(leaf.Data);
 			}
-			leaf = EPB.JY(tree, 258);
+			leaf = CameraRawFormatBase.JY(tree, 258);
 			if (leaf != null && leaf.Data is Array)
 			{
 				bitsPerSample = SCC.FMB(leaf.Data, null);
 			}
-			leaf = EPB.JY(tree, 277);
+			leaf = CameraRawFormatBase.JY(tree, 277);
 			if (leaf != null)
 			{
 				samplesPerPixel = SCC.WEB(leaf.Data);
 			}
-			EPB.XOB cameraModel = models.C(model);
-			childTree = EPB.KY(tree);
-			if (cameraModel.C == EPB.QOB.XG || cameraModel.C == EPB.QOB.NF || cameraModel.C == EPB.QOB.OF || cameraModel.C == EPB.QOB.PF || cameraModel.C == EPB.QOB.QF)
+			CameraRawFormatBase.XOB cameraModel = models.C(model);
+			childTree = CameraRawFormatBase.KY(tree);
+			if (cameraModel.C == CameraRawFormatBase.QOB.XG || cameraModel.C == CameraRawFormatBase.QOB.NF || cameraModel.C == CameraRawFormatBase.QOB.OF || cameraModel.C == CameraRawFormatBase.QOB.PF || cameraModel.C == CameraRawFormatBase.QOB.QF)
 			{
 				ImGearMetadataNode node = tree.Children.LookUp(KTB.SubIfdsTag);
 				if (node is ImGearMetadataTree)
 				{
 					ImGearMetadataTree subIfd = node as ImGearMetadataTree;
-					leaf = EPB.JY(subIfd, 257);
+					leaf = CameraRawFormatBase.JY(subIfd, 257);
 					if (leaf != null)
 					{
 						height = SCC.WEB(leaf.Data);
 					}
-					leaf = EPB.JY(subIfd, 256);
+					leaf = CameraRawFormatBase.JY(subIfd, 256);
 					if (leaf != null)
 					{
 						width = SCC.WEB(leaf.Data);
 					}
-					leaf = EPB.JY(subIfd, 262);
+					leaf = CameraRawFormatBase.JY(subIfd, 262);
 					if (leaf != null)
 					{
 						photometric = SCC.WEB(leaf.Data);
 					}
-					leaf = EPB.JY(subIfd, 277);
+					leaf = CameraRawFormatBase.JY(subIfd, 277);
 					if (leaf != null)
 					{
 						samplesPerPixel = SCC.WEB(leaf.Data);
 					}
 				}
 			}
-			if (cameraModel.C != EPB.QOB.CF)
+			if (cameraModel.C != CameraRawFormatBase.QOB.CF)
 			{
-				if (cameraModel.C == EPB.QOB.EF || cameraModel.C == EPB.QOB.GF)
+				if (cameraModel.C == CameraRawFormatBase.QOB.EF || cameraModel.C == CameraRawFormatBase.QOB.GF)
 				{
 					if (make.IndexOf(BUB.B(8197)) == 0 && photometric == 2 && bitsPerSample != null && bitsPerSample.Length == 3 && bitsPerSample[0] == 14 && samplesPerPixel == 3 && childTree != null && byteCount == height * width << 1)
 					{
@@ -481,22 +481,22 @@ namespace A
 				}
 				else
 				{
-					if (cameraModel.C == EPB.QOB.FF && make.IndexOf(BUB.B(8197)) == 0 && photometric == 0 && samplesPerPixel == 0 && childTree != null)
+					if (cameraModel.C == CameraRawFormatBase.QOB.FF && make.IndexOf(BUB.B(8197)) == 0 && photometric == 0 && samplesPerPixel == 0 && childTree != null)
 					{
 						return cameraModel;
 					}
-					if (cameraModel.C == EPB.QOB.HF || cameraModel.C == EPB.QOB.IF || cameraModel.C == EPB.QOB.JF || cameraModel.C == EPB.QOB.KF || cameraModel.C == EPB.QOB.LF || cameraModel.C == EPB.QOB.MF)
+					if (cameraModel.C == CameraRawFormatBase.QOB.HF || cameraModel.C == CameraRawFormatBase.QOB.IF || cameraModel.C == CameraRawFormatBase.QOB.JF || cameraModel.C == CameraRawFormatBase.QOB.KF || cameraModel.C == CameraRawFormatBase.QOB.LF || cameraModel.C == CameraRawFormatBase.QOB.MF)
 					{
 						if (make.IndexOf(BUB.B(8197)) == 0 && photometric == 0 && samplesPerPixel == 0)
 						{
 							return cameraModel;
 						}
 					}
-					else if ((cameraModel.C == EPB.QOB.XG || cameraModel.C == EPB.QOB.NF || cameraModel.C == EPB.QOB.OF || cameraModel.C == EPB.QOB.PF || cameraModel.C == EPB.QOB.QF) && make.IndexOf(BUB.B(8197)) == 0 && photometric == -32733 && samplesPerPixel == 1 && height != 0 && width != 0)
+					else if ((cameraModel.C == CameraRawFormatBase.QOB.XG || cameraModel.C == CameraRawFormatBase.QOB.NF || cameraModel.C == CameraRawFormatBase.QOB.OF || cameraModel.C == CameraRawFormatBase.QOB.PF || cameraModel.C == CameraRawFormatBase.QOB.QF) && make.IndexOf(BUB.B(8197)) == 0 && photometric == -32733 && samplesPerPixel == 1 && height != 0 && width != 0)
 					{
 						return cameraModel;
 					}
-					result = EPB.CameraModelTable.B;
+					result = CameraRawFormatBase.CameraModelTable.B;
 				}
 			}
 			return result;
@@ -520,12 +520,12 @@ namespace A
 			KTB.HTB info = new KTB.HTB();
 			info.TE = this.DetectCameraModel(tree);
 			info.GO(tree, stream);
-			if (info.TE.C == EPB.QOB.HF || info.TE.C == EPB.QOB.IF || info.TE.C == EPB.QOB.JF || info.TE.C == EPB.QOB.KF || info.TE.C == EPB.QOB.LF || info.TE.C == EPB.QOB.MF)
+			if (info.TE.C == CameraRawFormatBase.QOB.HF || info.TE.C == CameraRawFormatBase.QOB.IF || info.TE.C == CameraRawFormatBase.QOB.JF || info.TE.C == CameraRawFormatBase.QOB.KF || info.TE.C == CameraRawFormatBase.QOB.LF || info.TE.C == CameraRawFormatBase.QOB.MF)
 			{
 				info.FE = (info.GE = 0);
 			}
 			info.CM();
-			if (info.TE.C == EPB.QOB.XG || info.TE.C == EPB.QOB.NF || info.TE.C == EPB.QOB.OF || info.TE.C == EPB.QOB.PF || info.TE.C == EPB.QOB.QF)
+			if (info.TE.C == CameraRawFormatBase.QOB.XG || info.TE.C == CameraRawFormatBase.QOB.NF || info.TE.C == CameraRawFormatBase.QOB.OF || info.TE.C == CameraRawFormatBase.QOB.PF || info.TE.C == CameraRawFormatBase.QOB.QF)
 			{
 				info.JE = (int)(stream.JB - info.LE) * 8 / info.GE / info.FE;
 				if (info.JE != 8)
@@ -547,7 +547,7 @@ namespace A
 			{
 				info.MM((ImGearMetadataTree)tree.Clone());
 			}
-			EPB.RawLoadOptions filterOptions = (EPB.RawLoadOptions)options;
+			CameraRawFormatBase.RawLoadOptions filterOptions = (CameraRawFormatBase.RawLoadOptions)options;
 			info.UE = filterOptions.J;
 			info.VE = filterOptions.K;
 			info.WE = filterOptions.L;
@@ -558,7 +558,7 @@ namespace A
 		{
 			KTB.HTB info = (KTB.HTB)pageInfo;
 			int bitDepth = info.JE;
-			if (info.TE.C == EPB.QOB.XG || info.TE.C == EPB.QOB.NF || info.TE.C == EPB.QOB.OF || info.TE.C == EPB.QOB.PF || info.TE.C == EPB.QOB.QF)
+			if (info.TE.C == CameraRawFormatBase.QOB.XG || info.TE.C == CameraRawFormatBase.QOB.NF || info.TE.C == CameraRawFormatBase.QOB.OF || info.TE.C == CameraRawFormatBase.QOB.PF || info.TE.C == CameraRawFormatBase.QOB.QF)
 			{
 				info.JE = 12;
 			}
@@ -570,7 +570,7 @@ namespace A
 
 		private bool IsSupported(ImGearMetadataTree tree)
 		{
-			return this.DetectCameraModel(tree).C != EPB.QOB.CF;
+			return this.DetectCameraModel(tree).C != CameraRawFormatBase.QOB.CF;
 		}
 
 		public override bool JP(VDB stream, ref CY context)
@@ -602,7 +602,7 @@ namespace A
 
 		public override BY PP()
 		{
-			return (EPB.RawLoadOptions)base.PP();
+			return (CameraRawFormatBase.RawLoadOptions)base.PP();
 		}
 
 		public override int WO(VDB stream, BY options)

@@ -2,7 +2,7 @@ using ImageGear.Core;
 using ImageGear.Formats;
 namespace A
 {
-  internal class RRB : EPB
+  internal class RRB : CameraRawFormatBase
   {
     public RRB()
     {
@@ -22,9 +22,9 @@ namespace A
     /// <summary>
     /// table of models
     /// </summary>
-    private EPB.XOB[] CreateModels()
+    private CameraRawFormatBase.XOB[] CreateModels()
     {
-      return new EPB.XOB[]{new EPB.XOB(BUB.B(3054), "", EPB.QOB.HH, 8, EPB.POB.E, 768, 1024, 0, 0, 0, 0, 0, 0, 255, 0.0), new EPB.XOB(BUB.B(3067), "", EPB.QOB.IH, 8, EPB.POB.E, 1040, 1392, 0, 0, 0, 0, 0, 0, 255, 0.0), new EPB.XOB(BUB.B(3080), "", EPB.QOB.KH, 8, EPB.POB.E, 1958, 2588, 0, 0, 0, 0, 0, 0, 255, 0.0), new EPB.XOB(BUB.B(3080), "", EPB.QOB.LH, 16, EPB.POB.E, 1958, 2588, 0, 0, 0, 0, 0, 0, 0, 0.0), new EPB.XOB(BUB.B(3093), "", EPB.QOB.MH, 16, EPB.POB.E, 2469, 3272, 0, 0, 0, 0, 0, 0, 0, 0.0), new EPB.XOB(BUB.B(3106), "", EPB.QOB.NH, 10, EPB.POB.D, 1960, 2616, 1968, 2664, 4, 4, 0, 0, 0, 0.0), new EPB.XOB(BUB.B(3135), "", EPB.QOB.OH, 10, EPB.POB.D, 1960, 2616, 1968, 2672, 8, 12, 0, 0, 0, 0.0), new EPB.XOB(BUB.B(3164), "", EPB.QOB.TH, 10, EPB.POB.D, 1960, 2616, 1968, 2672, 8, 12, 0, 0, 0, 0.0), new EPB.XOB(BUB.B(3195), "", EPB.QOB.PH, 10, EPB.POB.D, 2328, 3112, 2340, 3152, 12, 36, 0, 0, 0, 0.0), new EPB.XOB(BUB.B(3224), "", EPB.QOB.QH, 10, EPB.POB.D, 2472, 3288, 2484, 3344, 6, 12, 0, 0, 0, 0.0), new EPB.XOB(BUB.B(3253), "", EPB.QOB.RH, 10, EPB.POB.D, 2760, 3672, 2772, 3736, 6, 12, 0, 0, 0, 0.0), new EPB.XOB(BUB.B(3282), "", EPB.QOB.SH, 10, EPB.POB.D, 2472, 3298, 2480, 3336, 5, 6, 0, 0, 0, 0.0), new EPB.XOB(BUB.B(3311), "", EPB.QOB.UH, 10, EPB.POB.D, 2128, 2840, 2136, 2888, 8, 44, 0, 0, 0, 0.0), new EPB.XOB(BUB.B(3342), "", EPB.QOB.W, 10, EPB.POB.D, 2330, 3096, 2346, 3152, 6, 12, 31, 0, 1023, -0.5), new EPB.XOB(BUB.B(3371), "", EPB.QOB.X, 10, EPB.POB.D, 1984, 2620, 1992, 2672, 6, 10, 31, 0, 1023, 0.45), new EPB.XOB(BUB.B(3400), "", EPB.QOB.Y, 10, EPB.POB.D, 3016, 4024, 3048, 4104, 14, 52, 31, 0, 1023, -0.5), new EPB.XOB(BUB.B(3429), "", EPB.QOB.MB, 10, EPB.POB.D, 1752, 2344, 1766, 2400, 12, 12, 31, 0, 1023, -0.5), new EPB.XOB(BUB.B(3460), "", EPB.QOB.NB, 12, EPB.POB.D, 2758, 3680, 2772, 3720, 14, 8, 127, 0, 4095, -0.5), new EPB.XOB(BUB.B(3460), "", EPB.QOB.NB, 12, EPB.POB.D, 2758, 3680, 2772, 3720, 14, 8, 127, 0, 4095, -0.5), new EPB.XOB(BUB.B(3495), "", EPB.QOB.VH, 12, EPB.POB.D, 1928, 2568, 1928, 3852, 0, 0, 0, 0, 0, 0.0), new EPB.XOB(BUB.B(3522), "", EPB.QOB.WH, 12, EPB.POB.D, 2142, 2844, 2142, 4288, 0, 0, 0, 0, 3967, 0.0), new EPB.XOB(BUB.B(3549), "", EPB.QOB.XH, 12, EPB.POB.D, 2318, 3082, 2318, 4672, 0, 0, 0, 0, 3967, 0.0), new EPB.XOB(BUB.B(3576), "", EPB.QOB.YH, 12, EPB.POB.D, 1544, 2058, 1544, 3136, 0, 0, 0, 0, 3967, 0.0), new EPB.XOB(BUB.B(3603), "", EPB.QOB.ZH, 12, EPB.POB.D, 1931, 2570, 1931, 3904, 0, 0, 0, 0, 3967, 0.0), new EPB.XOB(BUB.B(3628), "", EPB.QOB.AI, 12, EPB.POB.D, 1960, 2570, 1960, 3904, 0, 0, 0, 0, 3967, 0.0), new EPB.XOB(BUB.B(3653), "", EPB.QOB.GI, 12, EPB.POB.D, 1926, 2580, 1926, 3904, 0, 0, 0, 0, 3967, 0.0), new EPB.XOB(BUB.B(3678), "", EPB.QOB.ME, 12, EPB.POB.C, 1718, 2304, 1718, 2304, 0, 0, 0, 0, 0, 0.45), new EPB.XOB(BUB.B(3705), "", EPB.QOB.LE, 12, EPB.POB.D, 1542, 2064, 1542, 2064, 0, 0, 0, 0, 0, 0.0)};
+      return new CameraRawFormatBase.XOB[]{new CameraRawFormatBase.XOB(BUB.B(3054), "", CameraRawFormatBase.QOB.HH, 8, CameraRawFormatBase.POB.E, 768, 1024, 0, 0, 0, 0, 0, 0, 255, 0.0), new CameraRawFormatBase.XOB(BUB.B(3067), "", CameraRawFormatBase.QOB.IH, 8, CameraRawFormatBase.POB.E, 1040, 1392, 0, 0, 0, 0, 0, 0, 255, 0.0), new CameraRawFormatBase.XOB(BUB.B(3080), "", CameraRawFormatBase.QOB.KH, 8, CameraRawFormatBase.POB.E, 1958, 2588, 0, 0, 0, 0, 0, 0, 255, 0.0), new CameraRawFormatBase.XOB(BUB.B(3080), "", CameraRawFormatBase.QOB.LH, 16, CameraRawFormatBase.POB.E, 1958, 2588, 0, 0, 0, 0, 0, 0, 0, 0.0), new CameraRawFormatBase.XOB(BUB.B(3093), "", CameraRawFormatBase.QOB.MH, 16, CameraRawFormatBase.POB.E, 2469, 3272, 0, 0, 0, 0, 0, 0, 0, 0.0), new CameraRawFormatBase.XOB(BUB.B(3106), "", CameraRawFormatBase.QOB.NH, 10, CameraRawFormatBase.POB.D, 1960, 2616, 1968, 2664, 4, 4, 0, 0, 0, 0.0), new CameraRawFormatBase.XOB(BUB.B(3135), "", CameraRawFormatBase.QOB.OH, 10, CameraRawFormatBase.POB.D, 1960, 2616, 1968, 2672, 8, 12, 0, 0, 0, 0.0), new CameraRawFormatBase.XOB(BUB.B(3164), "", CameraRawFormatBase.QOB.TH, 10, CameraRawFormatBase.POB.D, 1960, 2616, 1968, 2672, 8, 12, 0, 0, 0, 0.0), new CameraRawFormatBase.XOB(BUB.B(3195), "", CameraRawFormatBase.QOB.PH, 10, CameraRawFormatBase.POB.D, 2328, 3112, 2340, 3152, 12, 36, 0, 0, 0, 0.0), new CameraRawFormatBase.XOB(BUB.B(3224), "", CameraRawFormatBase.QOB.QH, 10, CameraRawFormatBase.POB.D, 2472, 3288, 2484, 3344, 6, 12, 0, 0, 0, 0.0), new CameraRawFormatBase.XOB(BUB.B(3253), "", CameraRawFormatBase.QOB.RH, 10, CameraRawFormatBase.POB.D, 2760, 3672, 2772, 3736, 6, 12, 0, 0, 0, 0.0), new CameraRawFormatBase.XOB(BUB.B(3282), "", CameraRawFormatBase.QOB.SH, 10, CameraRawFormatBase.POB.D, 2472, 3298, 2480, 3336, 5, 6, 0, 0, 0, 0.0), new CameraRawFormatBase.XOB(BUB.B(3311), "", CameraRawFormatBase.QOB.UH, 10, CameraRawFormatBase.POB.D, 2128, 2840, 2136, 2888, 8, 44, 0, 0, 0, 0.0), new CameraRawFormatBase.XOB(BUB.B(3342), "", CameraRawFormatBase.QOB.W, 10, CameraRawFormatBase.POB.D, 2330, 3096, 2346, 3152, 6, 12, 31, 0, 1023, -0.5), new CameraRawFormatBase.XOB(BUB.B(3371), "", CameraRawFormatBase.QOB.X, 10, CameraRawFormatBase.POB.D, 1984, 2620, 1992, 2672, 6, 10, 31, 0, 1023, 0.45), new CameraRawFormatBase.XOB(BUB.B(3400), "", CameraRawFormatBase.QOB.Y, 10, CameraRawFormatBase.POB.D, 3016, 4024, 3048, 4104, 14, 52, 31, 0, 1023, -0.5), new CameraRawFormatBase.XOB(BUB.B(3429), "", CameraRawFormatBase.QOB.MB, 10, CameraRawFormatBase.POB.D, 1752, 2344, 1766, 2400, 12, 12, 31, 0, 1023, -0.5), new CameraRawFormatBase.XOB(BUB.B(3460), "", CameraRawFormatBase.QOB.NB, 12, CameraRawFormatBase.POB.D, 2758, 3680, 2772, 3720, 14, 8, 127, 0, 4095, -0.5), new CameraRawFormatBase.XOB(BUB.B(3460), "", CameraRawFormatBase.QOB.NB, 12, CameraRawFormatBase.POB.D, 2758, 3680, 2772, 3720, 14, 8, 127, 0, 4095, -0.5), new CameraRawFormatBase.XOB(BUB.B(3495), "", CameraRawFormatBase.QOB.VH, 12, CameraRawFormatBase.POB.D, 1928, 2568, 1928, 3852, 0, 0, 0, 0, 0, 0.0), new CameraRawFormatBase.XOB(BUB.B(3522), "", CameraRawFormatBase.QOB.WH, 12, CameraRawFormatBase.POB.D, 2142, 2844, 2142, 4288, 0, 0, 0, 0, 3967, 0.0), new CameraRawFormatBase.XOB(BUB.B(3549), "", CameraRawFormatBase.QOB.XH, 12, CameraRawFormatBase.POB.D, 2318, 3082, 2318, 4672, 0, 0, 0, 0, 3967, 0.0), new CameraRawFormatBase.XOB(BUB.B(3576), "", CameraRawFormatBase.QOB.YH, 12, CameraRawFormatBase.POB.D, 1544, 2058, 1544, 3136, 0, 0, 0, 0, 3967, 0.0), new CameraRawFormatBase.XOB(BUB.B(3603), "", CameraRawFormatBase.QOB.ZH, 12, CameraRawFormatBase.POB.D, 1931, 2570, 1931, 3904, 0, 0, 0, 0, 3967, 0.0), new CameraRawFormatBase.XOB(BUB.B(3628), "", CameraRawFormatBase.QOB.AI, 12, CameraRawFormatBase.POB.D, 1960, 2570, 1960, 3904, 0, 0, 0, 0, 3967, 0.0), new CameraRawFormatBase.XOB(BUB.B(3653), "", CameraRawFormatBase.QOB.GI, 12, CameraRawFormatBase.POB.D, 1926, 2580, 1926, 3904, 0, 0, 0, 0, 3967, 0.0), new CameraRawFormatBase.XOB(BUB.B(3678), "", CameraRawFormatBase.QOB.ME, 12, CameraRawFormatBase.POB.C, 1718, 2304, 1718, 2304, 0, 0, 0, 0, 0, 0.45), new CameraRawFormatBase.XOB(BUB.B(3705), "", CameraRawFormatBase.QOB.LE, 12, CameraRawFormatBase.POB.D, 1542, 2064, 1542, 2064, 0, 0, 0, 0, 0, 0.0)};
     }
     public override IY RP(VDB stream, int pageIndex, bool readMetadata, BY options, CY context, ImageGear.Formats.ImGearLoadOptions loadOptions)
     {
@@ -48,7 +48,7 @@ namespace A
       info. KE = 1;
       RRB.GainEntry gains = RRB.GainTable.Find(entry.Model);
       // Models without an entry in the gain table keep the gains set by CM.
-      if (gains.Model != EPB.QOB.A)
+      if (gains.Model != CameraRawFormatBase.QOB.A)
       {
         // The gains are cloned so changes to the image info never alter the shared static table.
         info. PE = (double[])gains.Gains.Clone();
@@ -57,7 +57,7 @@ namespace A
       {
         info.CreateExportMetadata();
       }
-      EPB.RawLoadOptions loadParameters = (EPB.RawLoadOptions) options;
+      CameraRawFormatBase.RawLoadOptions loadParameters = (CameraRawFormatBase.RawLoadOptions) options;
       info. UE = loadParameters. J;
       info. VE = loadParameters. K;
       info. WE = loadParameters. L;
@@ -84,9 +84,9 @@ namespace A
       }
       return false;
     }
-    private EPB.XOB IdentifyModel(VDB stream)
+    private CameraRawFormatBase.XOB IdentifyModel(VDB stream)
     {
-      EPB.CameraModelTable modelTable = new EPB.CameraModelTable(this.CreateModels());
+      CameraRawFormatBase.CameraModelTable modelTable = new CameraRawFormatBase.CameraModelTable(this.CreateModels());
       // Byte order is set before any value is read.
       stream. BC = (ABB)0;
       // Seeking to the end makes the stream length available as the lookup key; the stream is sent
@@ -94,26 +94,26 @@ namespace A
       stream.OB(0L, (RDB)2);
       RRB.FileSizeEntry entry = RRB.FileSizeTable.Find(stream.GB);
       long position = stream.OB(0L, (RDB)0);
-      if (entry.Model == EPB.QOB.A)
+      if (entry.Model == CameraRawFormatBase.QOB.A)
       {
-        return EPB.CameraModelTable. B; // QOB.A is the "unknown" marker code found at the end of the array
+        return CameraRawFormatBase.CameraModelTable. B; // QOB.A is the "unknown" marker code found at the end of the array
       }
       // Two models have the same file size, 6573120, so their layouts have to be told apart by the
       // file content.
-      if (entry.Model == EPB.QOB.OH && this.HasAlternateLayout(stream))
+      if (entry.Model == CameraRawFormatBase.QOB.OH && this.HasAlternateLayout(stream))
       {
-        entry = RRB.FileSizeTable.Find(EPB.QOB.TH);
+        entry = RRB.FileSizeTable.Find(CameraRawFormatBase.QOB.TH);
       }
-      EPB.XOB model = modelTable.C(entry.Model);
-      if (model. C != EPB.QOB.A)
+      CameraRawFormatBase.XOB model = modelTable.C(entry.Model);
+      if (model. C != CameraRawFormatBase.QOB.A)
       {
         return model;
       }
-      return EPB.CameraModelTable. B;
+      return CameraRawFormatBase.CameraModelTable. B;
     }
     private bool IsLeafFile(VDB stream)
     {
-      return this.IdentifyModel(stream). C != EPB.QOB.A;
+      return this.IdentifyModel(stream). C != CameraRawFormatBase.QOB.A;
     }
     public override bool JP(VDB stream, ref CY context)
     {
@@ -121,7 +121,7 @@ namespace A
     }
     public override BY PP()
     {
-      return (EPB.RawLoadOptions) base.PP();
+      return (CameraRawFormatBase.RawLoadOptions) base.PP();
     }
     public override int WO(VDB stream, BY options)
     {
@@ -146,12 +146,12 @@ namespace A
     public struct FileSizeEntry
     {
       public long FileSize;
-      public EPB.QOB Model;
+      public CameraRawFormatBase.QOB Model;
       public string Make;
       public string ModelKey;
       public string ModelName;
       public bool OtherMaker;
-      public FileSizeEntry(long fileSize, EPB.QOB model, string make, string modelKey, string modelName, bool otherMaker)
+      public FileSizeEntry(long fileSize, CameraRawFormatBase.QOB model, string make, string modelKey, string modelName, bool otherMaker)
       {
         this.FileSize = fileSize;
         this.Model = model;
@@ -171,7 +171,7 @@ namespace A
       /// when nothing matches. Entries sharing a size or a model code are resolved in favour of the
       /// first one.
       /// </summary>
-      private static RRB.FileSizeEntry[] Entries = new RRB.FileSizeEntry[]{new RRB.FileSizeEntry(786432L, EPB.QOB.HH, BUB.B(8824), BUB.B(3054), BUB.B(8831), false), new RRB.FileSizeEntry(1447680L, EPB.QOB.IH, BUB.B(8824), BUB.B(3067), BUB.B(8852), false), new RRB.FileSizeEntry(1920000L, EPB.QOB.JH, BUB.B(8824), BUB.B(8873), BUB.B(8886), false), new RRB.FileSizeEntry(5067304L, EPB.QOB.KH, BUB.B(8824), BUB.B(3080), BUB.B(8907), false), new RRB.FileSizeEntry(10134608L, EPB.QOB.LH, BUB.B(8824), BUB.B(3080), BUB.B(8907), false), new RRB.FileSizeEntry(16157136L, EPB.QOB.MH, BUB.B(8824), BUB.B(3093), BUB.B(8928), false), new RRB.FileSizeEntry(6553440L, EPB.QOB.NH, BUB.B(1542), BUB.B(3106), BUB.B(8949), false), new RRB.FileSizeEntry(6573120L, EPB.QOB.OH, BUB.B(1542), BUB.B(3135), BUB.B(8990), false), new RRB.FileSizeEntry(6573120L, EPB.QOB.TH, BUB.B(1542), BUB.B(3164), BUB.B(9031), false), new RRB.FileSizeEntry(9219600L, EPB.QOB.PH, BUB.B(1542), BUB.B(3195), BUB.B(9074), false), new RRB.FileSizeEntry(10341600L, EPB.QOB.SH, BUB.B(1542), BUB.B(3282), BUB.B(9115), false), new RRB.FileSizeEntry(10383120L, EPB.QOB.QH, BUB.B(1542), BUB.B(3224), BUB.B(9156), false), new RRB.FileSizeEntry(12945240L, EPB.QOB.RH, BUB.B(1542), BUB.B(3253), BUB.B(9197), false), new RRB.FileSizeEntry(7710960L, EPB.QOB.UH, BUB.B(1542), BUB.B(3311), BUB.B(9238), false), new RRB.FileSizeEntry(9243240L, EPB.QOB.W, BUB.B(1542), BUB.B(3342), BUB.B(9281), false), new RRB.FileSizeEntry(6653280L, EPB.QOB.X, BUB.B(1542), BUB.B(3371), BUB.B(9322), false), new RRB.FileSizeEntry(15636240L, EPB.QOB.Y, BUB.B(1542), BUB.B(3400), BUB.B(9363), false), new RRB.FileSizeEntry(5298000L, EPB.QOB.MB, BUB.B(1542), BUB.B(3429), BUB.B(9404), false), new RRB.FileSizeEntry(15467760L, EPB.QOB.NB, BUB.B(1542), BUB.B(3460), BUB.B(9447), false), new RRB.FileSizeEntry(1976352L, EPB.QOB.BI, BUB.B(9494), BUB.B(9505), BUB.B(9524), true), new RRB.FileSizeEntry(3217760L, EPB.QOB.CI, BUB.B(9494), BUB.B(9555), BUB.B(9574), true), new RRB.FileSizeEntry(6218368L, EPB.QOB.EI, BUB.B(9494), BUB.B(9605), BUB.B(9620), true), new RRB.FileSizeEntry(6054400L, EPB.QOB.FI, BUB.B(9494), BUB.B(9647), BUB.B(9660), true), new RRB.FileSizeEntry(7530816L, EPB.QOB.GI, BUB.B(9494), BUB.B(9685), BUB.B(9698), true), new RRB.FileSizeEntry(7684000L, EPB.QOB.DI, BUB.B(9494), BUB.B(9723), BUB.B(9738), true), new RRB.FileSizeEntry(4948608L, EPB.QOB.YH, BUB.B(9494), BUB.B(9765), BUB.B(9780), true), new RRB.FileSizeEntry(7542528L, EPB.QOB.ZH, BUB.B(9494), BUB.B(9807), BUB.B(9820), true), new RRB.FileSizeEntry(7753344L, EPB.QOB.AI, BUB.B(9494), BUB.B(9845), BUB.B(9858), true), new RRB.FileSizeEntry(7426656L, EPB.QOB.VH, BUB.B(9494), BUB.B(9883), BUB.B(9898), true), new RRB.FileSizeEntry(9313536L, EPB.QOB.WH, BUB.B(9494), BUB.B(9925), BUB.B(9940), true), new RRB.FileSizeEntry(10979200L, EPB.QOB.XH, BUB.B(9494), BUB.B(9967), BUB.B(9982), true), new RRB.FileSizeEntry(5939200L, EPB.QOB.ME, BUB.B(6671), BUB.B(10009), BUB.B(10020), true), new RRB.FileSizeEntry(4775936L, EPB.QOB.LE, BUB.B(6671), BUB.B(10047), BUB.B(10058), true), new RRB.FileSizeEntry(0L, EPB.QOB.A, "", "", "", false)};
+      private static RRB.FileSizeEntry[] Entries = new RRB.FileSizeEntry[]{new RRB.FileSizeEntry(786432L, CameraRawFormatBase.QOB.HH, BUB.B(8824), BUB.B(3054), BUB.B(8831), false), new RRB.FileSizeEntry(1447680L, CameraRawFormatBase.QOB.IH, BUB.B(8824), BUB.B(3067), BUB.B(8852), false), new RRB.FileSizeEntry(1920000L, CameraRawFormatBase.QOB.JH, BUB.B(8824), BUB.B(8873), BUB.B(8886), false), new RRB.FileSizeEntry(5067304L, CameraRawFormatBase.QOB.KH, BUB.B(8824), BUB.B(3080), BUB.B(8907), false), new RRB.FileSizeEntry(10134608L, CameraRawFormatBase.QOB.LH, BUB.B(8824), BUB.B(3080), BUB.B(8907), false), new RRB.FileSizeEntry(16157136L, CameraRawFormatBase.QOB.MH, BUB.B(8824), BUB.B(3093), BUB.B(8928), false), new RRB.FileSizeEntry(6553440L, CameraRawFormatBase.QOB.NH, BUB.B(1542), BUB.B(3106), BUB.B(8949), false), new RRB.FileSizeEntry(6573120L, CameraRawFormatBase.QOB.OH, BUB.B(1542), BUB.B(3135), BUB.B(8990), false), new RRB.FileSizeEntry(6573120L, CameraRawFormatBase.QOB.TH, BUB.B(1542), BUB.B(3164), BUB.B(9031), false), new RRB.FileSizeEntry(9219600L, CameraRawFormatBase.QOB.PH, BUB.B(1542), BUB.B(3195), BUB.B(9074), false), new RRB.FileSizeEntry(10341600L, CameraRawFormatBase.QOB.SH, BUB.B(1542), BUB.B(3282), BUB.B(9115), false), new RRB.FileSizeEntry(10383120L, CameraRawFormatBase.QOB.QH, BUB.B(1542), BUB.B(3224), BUB.B(9156), false), new RRB.FileSizeEntry(12945240L, CameraRawFormatBase.QOB.RH, BUB.B(1542), BUB.B(3253), BUB.B(9197), false), new RRB.FileSizeEntry(7710960L, CameraRawFormatBase.QOB.UH, BUB.B(1542), BUB.B(3311), BUB.B(9238), false), new RRB.FileSizeEntry(9243240L, CameraRawFormatBase.QOB.W, BUB.B(1542), BUB.B(3342), BUB.B(9281), false), new RRB.FileSizeEntry(6653280L, CameraRawFormatBase.QOB.X, BUB.B(1542), BUB.B(3371), BUB.B(9322), false), new RRB.FileSizeEntry(15636240L, CameraRawFormatBase.QOB.Y, BUB.B(1542), BUB.B(3400), BUB.B(9363), false), new RRB.FileSizeEntry(5298000L, CameraRawFormatBase.QOB.MB, BUB.B(1542), BUB.B(3429), BUB.B(9404), false), new RRB.FileSizeEntry(15467760L, CameraRawFormatBase.QOB.NB, BUB.B(1542), BUB.B(3460), BUB.B(9447), false), new RRB.FileSizeEntry(1976352L, CameraRawFormatBase.QOB.BI, BUB.B(9494), BUB.B(9505), BUB.B(9524), true), new RRB.FileSizeEntry(3217760L, CameraRawFormatBase.QOB.CI, BUB.B(9494), BUB.B(9555), BUB.B(9574), true), new RRB.FileSizeEntry(6218368L, CameraRawFormatBase.QOB.EI, BUB.B(9494), BUB.B(9605), BUB.B(9620), true), new RRB.FileSizeEntry(6054400L, CameraRawFormatBase.QOB.FI, BUB.B(9494), BUB.B(9647), BUB.B(9660), true), new RRB.FileSizeEntry(7530816L, CameraRawFormatBase.QOB.GI, BUB.B(9494), BUB.B(9685), BUB.B(9698), true), new RRB.FileSizeEntry(7684000L, CameraRawFormatBase.QOB.DI, BUB.B(9494), BUB.B(9723), BUB.B(9738), true), new RRB.FileSizeEntry(4948608L, CameraRawFormatBase.QOB.YH, BUB.B(9494), BUB.B(9765), BUB.B(9780), true), new RRB.FileSizeEntry(7542528L, CameraRawFormatBase.QOB.ZH, BUB.B(9494), BUB.B(9807), BUB.B(9820), true), new RRB.FileSizeEntry(7753344L, CameraRawFormatBase.QOB.AI, BUB.B(9494), BUB.B(9845), BUB.B(9858), true), new RRB.FileSizeEntry(7426656L, CameraRawFormatBase.QOB.VH, BUB.B(9494), BUB.B(9883), BUB.B(9898), true), new RRB.FileSizeEntry(9313536L, CameraRawFormatBase.QOB.WH, BUB.B(9494), BUB.B(9925), BUB.B(9940), true), new RRB.FileSizeEntry(10979200L, CameraRawFormatBase.QOB.XH, BUB.B(9494), BUB.B(9967), BUB.B(9982), true), new RRB.FileSizeEntry(5939200L, CameraRawFormatBase.QOB.ME, BUB.B(6671), BUB.B(10009), BUB.B(10020), true), new RRB.FileSizeEntry(4775936L, CameraRawFormatBase.QOB.LE, BUB.B(6671), BUB.B(10047), BUB.B(10058), true), new RRB.FileSizeEntry(0L, CameraRawFormatBase.QOB.A, "", "", "", false)};
       public static RRB.FileSizeEntry Find(long fileSize)
       {
           foreach (var entry in FileSizeTable.Entries) {
@@ -182,7 +182,7 @@ namespace A
           }
         return FileSizeTable.Entries[FileSizeTable.Entries.Length - 1];
       }
-      public static RRB.FileSizeEntry Find(EPB.QOB model)
+      public static RRB.FileSizeEntry Find(CameraRawFormatBase.QOB model)
       {
           foreach (var entry in FileSizeTable.Entries) {
             if (entry.Model == model)
@@ -195,9 +195,9 @@ namespace A
     }
     public struct GainEntry
     {
-      public EPB.QOB Model;
+      public CameraRawFormatBase.QOB Model;
       public double[] Gains;
-      public GainEntry(EPB.QOB model, double[] gains)
+      public GainEntry(CameraRawFormatBase.QOB model, double[] gains)
       {
         this.Model = model;
         this.Gains = gains;
@@ -211,8 +211,8 @@ namespace A
       /// <summary>
       /// list of RGB gains for specific sensors
       /// </summary>
-      private static RRB.GainEntry[] Entries = new RRB.GainEntry[]{new RRB.GainEntry(EPB.QOB.VH, new double[]{2.07, 1.0, 1.88}), new RRB.GainEntry(EPB.QOB.WH, new double[]{1.797, 1.0, 1.219}), new RRB.GainEntry(EPB.QOB.XH, new double[]{1.758, 1.0, 1.504}), new RRB.GainEntry(EPB.QOB.ZH, new double[]{2.529, 1.0, 1.185}), new RRB.GainEntry(EPB.QOB.AI, new double[]{1.52, 1.0, 1.316}), new RRB.GainEntry(EPB.QOB.YH, new double[]{1.631, 1.0, 1.106}), new RRB.GainEntry(EPB.QOB.GI, new double[]{1.34, 1.0, 1.672}), new RRB.GainEntry(EPB.QOB.A, new double[]{1.0, 1.0, 1.0})};
-      public static RRB.GainEntry Find(EPB.QOB model)
+      private static RRB.GainEntry[] Entries = new RRB.GainEntry[]{new RRB.GainEntry(CameraRawFormatBase.QOB.VH, new double[]{2.07, 1.0, 1.88}), new RRB.GainEntry(CameraRawFormatBase.QOB.WH, new double[]{1.797, 1.0, 1.219}), new RRB.GainEntry(CameraRawFormatBase.QOB.XH, new double[]{1.758, 1.0, 1.504}), new RRB.GainEntry(CameraRawFormatBase.QOB.ZH, new double[]{2.529, 1.0, 1.185}), new RRB.GainEntry(CameraRawFormatBase.QOB.AI, new double[]{1.52, 1.0, 1.316}), new RRB.GainEntry(CameraRawFormatBase.QOB.YH, new double[]{1.631, 1.0, 1.106}), new RRB.GainEntry(CameraRawFormatBase.QOB.GI, new double[]{1.34, 1.0, 1.672}), new RRB.GainEntry(CameraRawFormatBase.QOB.A, new double[]{1.0, 1.0, 1.0})};
+      public static RRB.GainEntry Find(CameraRawFormatBase.QOB model)
       {
           foreach (var entry in GainTable.Entries) {
             if (entry.Model == model)
@@ -223,7 +223,7 @@ namespace A
         return GainTable.Entries[GainTable.Entries.Length - 1];
       }
     }
-    internal class LeafImageInfo : EPB.CameraRawImageInfo
+    internal class LeafImageInfo : CameraRawFormatBase.CameraRawImageInfo
     {
       public LeafImageInfo()
       {
@@ -249,7 +249,7 @@ namespace A
         }
       }
     }
-    private class LeafOptions : EPB.RawLoadOptions
+    private class LeafOptions : CameraRawFormatBase.RawLoadOptions
     {
       public LeafOptions()
       {

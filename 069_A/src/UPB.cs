@@ -5,7 +5,7 @@ using ImageGear.Formats;
 
 namespace A
 {
-    internal class UPB : EPB 
+    internal class UPB : CameraRawFormatBase 
     {
         private const int kStorageMask = 0xC000;
         private const int kDataTypeMask = 0x3800;
@@ -224,7 +224,7 @@ namespace A
             if (MKNode == null)
                 return strObjectModel;
 
-            ImGearMetadataLeaf node = EPB.JY((ImGearMetadataTree)MKNode, MakeModelTag);
+            ImGearMetadataLeaf node = CameraRawFormatBase.JY((ImGearMetadataTree)MKNode, MakeModelTag);
             if (node != null)
             {
                 if (node.Data is String)
@@ -481,7 +481,7 @@ namespace A
                 ImGearMetadataNode node = tree.Children.LookUp(ImagePropsTag);
                 if (node != null)
                 {
-                    leaf = EPB.JY((ImGearMetadataTree)node, CapturedTimeTag);
+                    leaf = CameraRawFormatBase.JY((ImGearMetadataTree)node, CapturedTimeTag);
                     if (leaf != null)
                     {
                         int seconds;
@@ -501,7 +501,7 @@ namespace A
             private void ReadColorInfoBalance(ref ImGearMetadataTree tree, short[] wbMask)
             {
                 short red, green1, green2, blue;
-                ImGearMetadataLeaf leaf = EPB.JY(tree, ColorInfoTag);
+                ImGearMetadataLeaf leaf = CameraRawFormatBase.JY(tree, ColorInfoTag);
                 if (leaf != null && leaf.Data is Array)
                 {
                     PE = new double[3];
@@ -541,7 +541,7 @@ namespace A
                 {
                     case QOB.Z:
                     case QOB.FB:
-                        leaf = EPB.JY(tree, ColorInfoTag);
+                        leaf = CameraRawFormatBase.JY(tree, ColorInfoTag);
                         if (leaf != null && leaf.Data is Array)
                         {
                             PE = new double[4];
@@ -556,7 +556,7 @@ namespace A
                     case QOB.E:
                     case QOB.R:
                     case QOB.PB:
-                        leaf = EPB.JY(tree, WhiteBalanceTableTag);
+                        leaf = CameraRawFormatBase.JY(tree, WhiteBalanceTableTag);
                         if (leaf != null && leaf.Data is Array)
                         {
                             int tableStart = 1;
@@ -582,7 +582,7 @@ namespace A
                         if (TE.C == QOB.AB || TE.C == QOB.BB || TE.C == QOB.GB || TE.C == QOB.HB)
                             ReadColorInfoBalance(ref tree, wbMask);
 
-                        leaf = EPB.JY(tree, ColorDataTag);
+                        leaf = CameraRawFormatBase.JY(tree, ColorDataTag);
                         if (leaf != null && PE == null && leaf.Data is Array)
                         {
                             PE = new double[3];
@@ -626,7 +626,7 @@ namespace A
                 ImGearMetadataNode node = tree.Children.LookUp((int)ShotInfoFormat);
                 if (node is ImGearMetadataTree)
                 {
-                    ImGearMetadataLeaf leaf = EPB.JY((ImGearMetadataTree)node, ShotInfoWhiteBalanceIndex);
+                    ImGearMetadataLeaf leaf = CameraRawFormatBase.JY((ImGearMetadataTree)node, ShotInfoWhiteBalanceIndex);
                     if (leaf != null)
                     {
                         if (TE.C == QOB.PB)
@@ -660,7 +660,7 @@ namespace A
                         MK = (ImGearMetadataTree)nodale;
 
                     if (MK != null)
-                        node = EPB.JY(MK, DecoderTableTag);
+                        node = CameraRawFormatBase.JY(MK, DecoderTableTag);
 
                     if (node != null)
                     {
@@ -675,7 +675,7 @@ namespace A
                     }
 
                     if (MK != null)
-                        node = EPB.JY(MK, SensorInfoTag);
+                        node = CameraRawFormatBase.JY(MK, SensorInfoTag);
 
                     if (node != null)
                     {
@@ -702,12 +702,12 @@ namespace A
 
                 if (TE.C == QOB.Q)
                 {
-                    PE = EPB.CameraRawImageInfo.BM(TE);
+                    PE = CameraRawFormatBase.CameraRawImageInfo.BM(TE);
                     PE = (double[])RAB.K(PE, 3);
                 }
                 if (TE.C == QOB.S || TE.C == QOB.V || TE.C == QOB.T || TE.C == QOB.U)
                 {
-                    PE = EPB.CameraRawImageInfo.BM(TE);
+                    PE = CameraRawFormatBase.CameraRawImageInfo.BM(TE);
                 }
             }
 
@@ -778,7 +778,7 @@ namespace A
                 ImGearMetadataLeaf leaf = null;
                 ImGearMetadataTree subTree = FindSubTree(this.B, treeTag);
                 if (subTree != null)
-                    leaf = EPB.JY(subTree, tag);
+                    leaf = CameraRawFormatBase.JY(subTree, tag);
                 return leaf;
             }
 
@@ -991,7 +991,7 @@ namespace A
 
                 if (exifInfo != null)
                 {
-                    ImGearMetadataLeaf leaf = EPB.JY(exifInfo, FocalLengthTag);
+                    ImGearMetadataLeaf leaf = CameraRawFormatBase.JY(exifInfo, FocalLengthTag);
                     if (leaf != null && leaf.Data is Array)
                     {
                         short[] values = SCC.GMB(leaf.Data);

@@ -11,7 +11,7 @@ namespace A
 	/// entry (XOB), and the base loads the sensor data as a one-channel colour filter array (CFA)
 	/// page of the visible area. These filters do not save.
 	/// </summary>
-	internal abstract class EPB : LY
+	internal abstract class CameraRawFormatBase : LY
 	{
 		private static readonly string RawProcessingParameterName = BUB.B(153);
 		private static readonly string ColorConversionParameterName = BUB.B(200);
@@ -20,19 +20,19 @@ namespace A
 		/// <summary>Set by the Leaf filter (RRB) with its format names; nothing here reads it.</summary>
 		protected bool E;
 
-		protected EPB()
+		protected CameraRawFormatBase()
 		{
-			this.G.B(new ImGearControlParameter(EPB.RawProcessingParameterName, true));
-			this.G.B(new ImGearControlParameter(EPB.ColorConversionParameterName, true));
-			this.G.B(new ImGearControlParameter(EPB.ToneCurveParameterName, true));
+			this.G.B(new ImGearControlParameter(CameraRawFormatBase.RawProcessingParameterName, true));
+			this.G.B(new ImGearControlParameter(CameraRawFormatBase.ColorConversionParameterName, true));
+			this.G.B(new ImGearControlParameter(CameraRawFormatBase.ToneCurveParameterName, true));
 		}
 
 		public override BY PP()
 		{
-			EPB.RawLoadOptions options = new EPB.RawLoadOptions();
-			options.J = (bool)this.G.GetByName(EPB.RawProcessingParameterName).Value;
-			options.K = (bool)this.G.GetByName(EPB.ColorConversionParameterName).Value;
-			options.L = (bool)this.G.GetByName(EPB.ToneCurveParameterName).Value;
+			CameraRawFormatBase.RawLoadOptions options = new CameraRawFormatBase.RawLoadOptions();
+			options.J = (bool)this.G.GetByName(CameraRawFormatBase.RawProcessingParameterName).Value;
+			options.K = (bool)this.G.GetByName(CameraRawFormatBase.ColorConversionParameterName).Value;
+			options.L = (bool)this.G.GetByName(CameraRawFormatBase.ToneCurveParameterName).Value;
 			return options;
 		}
 
@@ -46,7 +46,7 @@ namespace A
 		/// </summary>
 		public override ImGearRasterPage UP(IY info)
 		{
-			EPB.CameraRawImageInfo raw = (EPB.CameraRawImageInfo)info;
+			CameraRawFormatBase.CameraRawImageInfo raw = (CameraRawFormatBase.CameraRawImageInfo)info;
 			if (raw.EE <= 0 || raw.DE <= 0 || raw.JE <= 0 || raw.JE > 16)
 			{
 				ImGearException.ThrowError(ImGearErrorCodes.INVALID_IFD_ERROR, BUB.B(2317));
@@ -67,7 +67,7 @@ namespace A
 		/// </summary>
 		public override void TP(ImGearRasterPage page, VDB stream, IY info)
 		{
-			EPB.CameraRawImageInfo raw = (EPB.CameraRawImageInfo)info;
+			CameraRawFormatBase.CameraRawImageInfo raw = (CameraRawFormatBase.CameraRawImageInfo)info;
 			int rawWidth = raw.GE > 0 ? raw.GE : raw.EE;
 			int rawHeight = raw.FE > 0 ? raw.FE : raw.DE;
 			int bits = raw.JE;
@@ -180,39 +180,39 @@ namespace A
 		/// value itself: make (271) and model (272), width (256), height (257), bits per sample
 		/// (258), samples per pixel (277) and the first strip offset (273).
 		/// </summary>
-		internal static void NY(EPB.CameraRawImageInfo info, ImGearMetadataTree metadata)
+		internal static void NY(CameraRawFormatBase.CameraRawImageInfo info, ImGearMetadataTree metadata)
 		{
-			ImGearMetadataLeaf leaf = EPB.JY(metadata, 271);
+			ImGearMetadataLeaf leaf = CameraRawFormatBase.JY(metadata, 271);
 			if (leaf != null && string.IsNullOrEmpty(info.ME) && leaf.Data is string)
 			{
 				info.ME = ((string)leaf.Data).Trim();
 			}
-			leaf = EPB.JY(metadata, 272);
+			leaf = CameraRawFormatBase.JY(metadata, 272);
 			if (leaf != null && string.IsNullOrEmpty(info.NE) && leaf.Data is string)
 			{
 				info.NE = ((string)leaf.Data).Trim();
 			}
-			leaf = EPB.JY(metadata, 256);
+			leaf = CameraRawFormatBase.JY(metadata, 256);
 			if (leaf != null && info.GE == 0)
 			{
 				info.GE = SCC.WEB(leaf.Data);
 			}
-			leaf = EPB.JY(metadata, 257);
+			leaf = CameraRawFormatBase.JY(metadata, 257);
 			if (leaf != null && info.FE == 0)
 			{
 				info.FE = SCC.WEB(leaf.Data);
 			}
-			leaf = EPB.JY(metadata, 258);
+			leaf = CameraRawFormatBase.JY(metadata, 258);
 			if (leaf != null && info.JE == 0)
 			{
 				info.JE = SCC.WEB(leaf.Data);
 			}
-			leaf = EPB.JY(metadata, 277);
+			leaf = CameraRawFormatBase.JY(metadata, 277);
 			if (leaf != null && info.KE == 0)
 			{
 				info.KE = SCC.WEB(leaf.Data);
 			}
-			leaf = EPB.JY(metadata, 273);
+			leaf = CameraRawFormatBase.JY(metadata, 273);
 			if (leaf != null && info.LE == 0)
 			{
 				info.LE = SCC.WEB(leaf.Data);
@@ -286,11 +286,11 @@ namespace A
 
 			public string B;
 
-			public EPB.QOB C;
+			public CameraRawFormatBase.QOB C;
 
 			public int D;
 
-			public EPB.POB E;
+			public CameraRawFormatBase.POB E;
 
 			public int F;
 
@@ -312,7 +312,7 @@ namespace A
 
 			public double O;
 
-			public XOB(string A, string B, EPB.QOB C, int D, EPB.POB E, int F, int G, int H, int I, int J, int K, double L, double M, int N, double O)
+			public XOB(string A, string B, CameraRawFormatBase.QOB C, int D, CameraRawFormatBase.POB E, int F, int G, int H, int I, int J, int K, double L, double M, int N, double O)
 			{
 				this.A = A;
 				this.B = B;
@@ -338,21 +338,21 @@ namespace A
 		/// </summary>
 		internal class CameraModelTable
 		{
-			public static readonly EPB.XOB B = new EPB.XOB(string.Empty, string.Empty, EPB.QOB.A, 0, EPB.POB.A, 0, 0, 0, 0, 0, 0, 0, 0, 0, 0);
+			public static readonly CameraRawFormatBase.XOB B = new CameraRawFormatBase.XOB(string.Empty, string.Empty, CameraRawFormatBase.QOB.A, 0, CameraRawFormatBase.POB.A, 0, 0, 0, 0, 0, 0, 0, 0, 0, 0);
 
-			private readonly EPB.XOB[] models;
+			private readonly CameraRawFormatBase.XOB[] models;
 
-			public CameraModelTable(EPB.XOB[] models)
+			public CameraModelTable(CameraRawFormatBase.XOB[] models)
 			{
 				this.models = models;
 			}
 
-			public EPB.XOB C(string name)
+			public CameraRawFormatBase.XOB C(string name)
 			{
 				if (!string.IsNullOrEmpty(name))
 				{
 					string trimmed = name.Trim();
-					foreach (EPB.XOB model in this.models)
+					foreach (CameraRawFormatBase.XOB model in this.models)
 					{
 						if (string.Equals(model.A, trimmed, StringComparison.OrdinalIgnoreCase))
 						{
@@ -360,19 +360,19 @@ namespace A
 						}
 					}
 				}
-				return EPB.CameraModelTable.B;
+				return CameraRawFormatBase.CameraModelTable.B;
 			}
 
-			public EPB.XOB C(EPB.QOB code)
+			public CameraRawFormatBase.XOB C(CameraRawFormatBase.QOB code)
 			{
-				foreach (EPB.XOB model in this.models)
+				foreach (CameraRawFormatBase.XOB model in this.models)
 				{
 					if (model.C == code)
 					{
 						return model;
 					}
 				}
-				return EPB.CameraModelTable.B;
+				return CameraRawFormatBase.CameraModelTable.B;
 			}
 		}
 
@@ -385,7 +385,7 @@ namespace A
 		/// </summary>
 		internal abstract class CameraRawImageInfo : IY
 		{
-			public EPB.XOB TE;
+			public CameraRawFormatBase.XOB TE;
 
 			public int DE;
 
@@ -477,7 +477,7 @@ namespace A
 				}
 				if (this.PE == null)
 				{
-					this.PE = EPB.CameraRawImageInfo.BM(this.TE);
+					this.PE = CameraRawFormatBase.CameraRawImageInfo.BM(this.TE);
 				}
 				if (this.DE == 0)
 				{
@@ -492,7 +492,7 @@ namespace A
 			/// <summary>
 			/// The default colour gains of a model: one for each of red, green and blue.
 			/// </summary>
-			public static double[] BM(EPB.XOB model)
+			public static double[] BM(CameraRawFormatBase.XOB model)
 			{
 				return new double[] { 1.0, 1.0, 1.0 };
 			}
