@@ -28,7 +28,7 @@ namespace ImageGear.Formats
 		{
 			// FILTERS_WITHOUT_CODE: ten of the registered filters have no code in the repository (LSB stands only as
 			// the holder of ISB) and nothing to write them from: their lines stay, not compiled (README).
-			filters.Add(new UPB());
+			filters.Add(new CanonCrwFormat());
 #if FILTERS_WITHOUT_CODE
 			filters.Add(new TSB());
 #endif

@@ -5,7 +5,7 @@ using ImageGear.Formats;
 
 namespace A
 {
-    internal class UPB : CameraRawFormatBase 
+    internal class CanonCrwFormat : CameraRawFormatBase 
     {
         private const int kStorageMask = 0xC000;
         private const int kDataTypeMask = 0x3800;
@@ -116,7 +116,7 @@ namespace A
         private const ImGearCIFFFocalLengthTagIDs FocalLengthValue = ImGearCIFFFocalLengthTagIDs.LENGTH;
         #endregion
 
-        public UPB()
+        public CanonCrwFormat()
         {
             format2();
         }
@@ -694,7 +694,7 @@ namespace A
             public void AnalyzeCameraMetaData2(ref ImGearMetadataTree tree)
             {
                 ME = BUB.B(1542);
-                string model = UPB.GetMakeModel(ref tree);
+                string model = CanonCrwFormat.GetMakeModel(ref tree);
                 model = model.Substring(ME.Length * 2 + 2, model.Length - ME.Length * 2 - 2);
                 OE = BUB.B(1542) + BUB.B(4156) + TE.A;
                 ReadCapturedTime(ref tree);
@@ -1459,7 +1459,7 @@ namespace A
 
             public ThumbnailReader(VDB stm)
             {
-                Offset = UPB.GetJpegOffset(stm);
+                Offset = CanonCrwFormat.GetJpegOffset(stm);
                 if (Offset != 0)
                 {
                     stm.OB(Offset, SeekBegin);
