@@ -53,7 +53,7 @@ namespace ImageGear.Formats
 			filters.Add(new DSB());
 #endif
 			filters.Add(new ATB());
-			filters.Add(new IPB());
+			filters.Add(new CanonCr2Format());
 			filters.Add(new KRB());
 #if FILTERS_WITHOUT_CODE
 			filters.Add(new VRB());

@@ -5,9 +5,9 @@ using ImageGear.Formats;
 
 namespace A
 {
-	internal class IPB : CameraRawFormatBase
+	internal class CanonCr2Format : CameraRawFormatBase
 	{
-		public IPB()
+		public CanonCr2Format()
 		{
 			InitializeFormatInfo();
 		}
@@ -595,7 +595,7 @@ namespace A
 
 			public HPB(VDB stream)
 			{
-				IPB rawFormat = new IPB();
+				CanonCr2Format rawFormat = new CanonCr2Format();
 				stream.OB(0L, (RDB)0);
 				GPB info = (GPB)(object)((LY)rawFormat).RP(stream, 0, true, rawFormat.PP(), new CY(), new ImGearLoadOptions());
 				HF = info.TE.C;
