@@ -38,7 +38,7 @@ namespace ImageGear.Formats
 #if FILTERS_WITHOUT_CODE
 			filters.Add(new PSB());
 #endif
-			filters.Add(new HRB());
+			filters.Add(new DngFormat());
 #if FILTERS_WITHOUT_CODE
 			filters.Add(new YRB());
 #endif

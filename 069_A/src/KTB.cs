@@ -579,7 +579,7 @@ namespace A
 			{
 				return this.IsSupported((ImGearMetadataTree)context.A.Child);
 			}
-			ImGearMetadataTree tree = HRB.MY(stream, ref context);
+			ImGearMetadataTree tree = DngFormat.MY(stream, ref context);
 			return tree != null && this.IsSupported(tree);
 		}
 

@@ -5,13 +5,13 @@ namespace A {
     using ImageGear.Processing;
     using System;
     
-    internal class HRB: LY {
+    internal class DngFormat: LY {
         private static readonly string RawProcessingParameterName = BUB.B(153);
         private static readonly string ColorConversionParameterName = BUB.B(200);
         private static readonly string ToneCurveParameterName = BUB.B(251);
         private static readonly string AsShotNeutralParameterName = BUB.B(2799);
         
-        public HRB() : base() {
+        public DngFormat() : base() {
             this.SetFormatInfo();
             this.AddControlParameters();
         }
@@ -21,18 +21,18 @@ namespace A {
         }
         
         private void AddControlParameters() {
-            this.G.B(new ImGearControlParameter(HRB.RawProcessingParameterName, true));
-            this.G.B(new ImGearControlParameter(HRB.ColorConversionParameterName, true));
-            this.G.B(new ImGearControlParameter(HRB.ToneCurveParameterName, true));
-            this.G.B(new ImGearControlParameter(HRB.AsShotNeutralParameterName, true));
+            this.G.B(new ImGearControlParameter(DngFormat.RawProcessingParameterName, true));
+            this.G.B(new ImGearControlParameter(DngFormat.ColorConversionParameterName, true));
+            this.G.B(new ImGearControlParameter(DngFormat.ToneCurveParameterName, true));
+            this.G.B(new ImGearControlParameter(DngFormat.AsShotNeutralParameterName, true));
         }
         
         public override BY PP() {
-            HRB.CRB options = new HRB.CRB();
-            options.J = (bool)base.G.GetByName(HRB.RawProcessingParameterName).Value;
-            options.K = (bool)base.G.GetByName(HRB.ColorConversionParameterName).Value;
-            options.L = (bool)base.G.GetByName(HRB.ToneCurveParameterName).Value;
-            options.M = (bool)base.G.GetByName(HRB.AsShotNeutralParameterName).Value;
+            DngFormat.CRB options = new DngFormat.CRB();
+            options.J = (bool)base.G.GetByName(DngFormat.RawProcessingParameterName).Value;
+            options.K = (bool)base.G.GetByName(DngFormat.ColorConversionParameterName).Value;
+            options.L = (bool)base.G.GetByName(DngFormat.ToneCurveParameterName).Value;
+            options.M = (bool)base.G.GetByName(DngFormat.AsShotNeutralParameterName).Value;
             return options;
         }
         
@@ -45,7 +45,7 @@ namespace A {
         
         public override IY RP(VDB stream, int pageIndex, bool loadMetadata, BY options) {
             ImGearException.ThrowError(ImGearErrorCodes.XFOperationCanceled, BUB.B(1));
-            return new HRB.FRB(stream);
+            return new DngFormat.FRB(stream);
         }
         
         public override bool JP(VDB stream) {
@@ -54,7 +54,7 @@ namespace A {
         }
         
         public override IY RP(VDB stream, int pageIndex, bool loadMetadata, BY options, CY detection, ImGearLoadOptions loadOptions) {
-            HRB.FRB raw = new HRB.FRB(stream);
+            DngFormat.FRB raw = new DngFormat.FRB(stream);
             raw.OF = ((SCC)(ImGearFileFormats.Filters.Get(ImGearFormats.TIF)));
             ImGearMetadataTree metadata = ((ImGearMetadataTree)(detection.A.Child));
             if ((metadata == null)) {
@@ -70,8 +70,8 @@ namespace A {
             tiffOptions.QC = true;
             raw.NF = ((SCC.TagWriter)(raw.OF.RP(stream, pageIndex, loadMetadata, tiffOptions, detection, loadOptions)));
             raw.LM(metadata, options);
-            HRB.CRB rawOptions = ((HRB.CRB)(options));
-            raw.PF = new HRB.CRB();
+            DngFormat.CRB rawOptions = ((DngFormat.CRB)(options));
+            raw.PF = new DngFormat.CRB();
             raw.UE = rawOptions.J;
             raw.VE = rawOptions.K;
             raw.WE = rawOptions.L;
@@ -91,7 +91,7 @@ namespace A {
         }
         
         public override ImGearRasterPage UP(IY loadState) {
-            HRB.FRB raw = ((HRB.FRB)(loadState));
+            DngFormat.FRB raw = ((DngFormat.FRB)(loadState));
             ImGearRasterPage page = null;
             if (raw.GN) {
                 if (((raw.AG == 2) 
@@ -113,13 +113,13 @@ namespace A {
         
         private bool IsDngMetadata(ImGearMetadataTree tree) {
             bool result = false;
-            if ((HRB.JY(tree, 50706) != null)) {
-                if ((HRB.JY(tree, 330) != null)) {
-                    if ((HRB.JY(tree, 273) != null)) {
+            if ((DngFormat.JY(tree, 50706) != null)) {
+                if ((DngFormat.JY(tree, 330) != null)) {
+                    if ((DngFormat.JY(tree, 273) != null)) {
                         result = true;
                     }
                     else {
-                        result = (HRB.JY(tree, 324) != null);
+                        result = (DngFormat.JY(tree, 324) != null);
                     }
                 }
             }
@@ -150,7 +150,7 @@ namespace A {
                     return this.IsDngMetadata(((ImGearMetadataTree)(detection.A.Child)));
                 }
             }
-            ImGearMetadataTree tree = HRB.MY(stream, ref detection);
+            ImGearMetadataTree tree = DngFormat.MY(stream, ref detection);
             if ((tree != null)) {
                 return this.IsDngMetadata(tree);
             }
@@ -158,16 +158,16 @@ namespace A {
         }
         
         public override JY ZP(VDB stream, int pageIndex, bool loadMetadata, BY options) {
-            return new HRB.GRB(stream);
+            return new DngFormat.GRB(stream);
         }
         
         public override ImGearRasterPage BQ(JY loadState) {
-            HRB.GRB state = ((HRB.GRB)(loadState));
+            DngFormat.GRB state = ((DngFormat.GRB)(loadState));
             return state.GF.UP(state.FF);
         }
         
         public override void AQ(ImGearRasterPage page, VDB stream, JY loadState) {
-            HRB.GRB state = ((HRB.GRB)(loadState));
+            DngFormat.GRB state = ((DngFormat.GRB)(loadState));
             state.GF.TP(page, stream, state.FF);
         }
         
@@ -179,7 +179,7 @@ namespace A {
             return false;
         }
         
-        private void StoreStaggeredSample(int row, int column, short[] samples, ref int sampleIndex, short[] target, HRB.FRB raw, int stride) {
+        private void StoreStaggeredSample(int row, int column, short[] samples, ref int sampleIndex, short[] target, DngFormat.FRB raw, int stride) {
             int rowOffset = raw.HE;
             int columnOffset = raw.IE;
             row = (row - rowOffset);
@@ -200,7 +200,7 @@ namespace A {
             sampleIndex = (sampleIndex + 2);
         }
         
-        private void ReadStaggeredImage(LBB image, VDB stream, HRB.FRB raw) {
+        private void ReadStaggeredImage(LBB image, VDB stream, DngFormat.FRB raw) {
             if ((raw.NF.JE[0] < 9)) {
                 ImGearException.ThrowError(ImGearErrorCodes.XFUnsupportedBPP, BUB.B(2509));
             }
@@ -228,7 +228,7 @@ namespace A {
             }
         }
         
-        private void ReadFirstChannel(LBB image, VDB stream, HRB.FRB raw) {
+        private void ReadFirstChannel(LBB image, VDB stream, DngFormat.FRB raw) {
             if ((raw.NF.JE[0] < 9)) {
                 ImGearException.ThrowError(ImGearErrorCodes.XFUnsupportedBPP, BUB.B(2509));
             }
@@ -251,7 +251,7 @@ namespace A {
         }
         
         public override void TP(ImGearRasterPage page, VDB stream, IY loadState) {
-            HRB.FRB raw = ((HRB.FRB)(loadState));
+            DngFormat.FRB raw = ((DngFormat.FRB)(loadState));
             ImGearDIB dib = page.DIB;
             ImGearRectangle cropRect;
             ImGearTIFFCompression compression = raw.NF.RG;
@@ -487,7 +487,7 @@ namespace A {
             }
             if (raw.VE) {
                 if ((page.DIB.ChannelCount > 1)) {
-                    HRB.DRB color = raw.KG;
+                    DngFormat.DRB color = raw.KG;
                     if ((color == null)) {
                         return;
                     }
@@ -555,7 +555,7 @@ namespace A {
             }
             if (raw.WE) {
                 if ((page.DIB.ChannelCount > 1)) {
-                    HRB.ERB exposure = raw.LG;
+                    DngFormat.ERB exposure = raw.LG;
                     ImGearLUT tone = ImGearCameraRawProcessing.BuildToneLUT(16, (exposure.B * exposure.C), exposure.A);
                     ImGearLUT sRGB = ImGearCameraRawProcessing.BuildSRGBGammaLUT(16);
                     ImGearLUT combined = tone.Concatenate(sRGB);
@@ -637,7 +637,7 @@ namespace A {
             
             public SCC OF;
             
-            public HRB.CRB PF;
+            public DngFormat.CRB PF;
             
             public string ME;
             
@@ -705,9 +705,9 @@ namespace A {
             
             public int JG;
             
-            public HRB.DRB KG;
+            public DngFormat.DRB KG;
             
-            public HRB.ERB LG;
+            public DngFormat.ERB LG;
             
             public short[] MG;
             
@@ -858,8 +858,8 @@ namespace A {
                 return pattern;
             }
             
-            private HRB.DRB ReadColorCalibration(ImGearMetadataTree tree) {
-                HRB.DRB color = new HRB.DRB();
+            private DngFormat.DRB ReadColorCalibration(ImGearMetadataTree tree) {
+                DngFormat.DRB color = new DngFormat.DRB();
                 ImGearMetadataLeaf leaf;
                 ImGearRationalInt[] values;
                 short illuminant;
@@ -994,15 +994,15 @@ namespace A {
             }
             
             public void LM(ImGearMetadataTree metadata, BY options) {
-                ImGearMetadataTree rawTree = HRB.FindRawImageTree(metadata);
+                ImGearMetadataTree rawTree = DngFormat.FindRawImageTree(metadata);
                 if ((rawTree == null)) {
                     rawTree = metadata;
                     this.KG = null;
-                    this.LG = new HRB.ERB();
+                    this.LG = new DngFormat.ERB();
                 }
                 else {
                     this.KG = this.ReadColorCalibration(metadata);
-                    this.LG = new HRB.ERB(metadata);
+                    this.LG = new DngFormat.ERB(metadata);
                 }
                 if ((rawTree != null)) {
                     this.NF.AL = new ImGearMetadataTree(ImGearMetadataFormats.TIF, 20);
