@@ -42,7 +42,7 @@ namespace ImageGear.Formats
 #if FILTERS_WITHOUT_CODE
 			filters.Add(new YRB());
 #endif
-			filters.Add(new KTB());
+			filters.Add(new SonyRawFormat());
 #if FILTERS_WITHOUT_CODE
 			filters.Add(new ASB());
 #endif

@@ -1,7 +1,7 @@
 namespace A
 {
 	/// <summary>
-	/// Holds ISB, the reader of the Minolta-style raw blocks the Sony filter (KTB) finds in one camera's DNG private
+	/// Holds ISB, the reader of the Minolta-style raw blocks the Sony filter (SonyRawFormat) finds in one camera's DNG private
 	/// data. (ImGearCameraRawFormats also registers LSB itself as a filter; nothing else of that filter is in the
 	/// repository.)
 	/// </summary>

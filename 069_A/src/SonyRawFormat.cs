@@ -5,7 +5,7 @@ using System;
 
 namespace A
 {
-	internal class KTB : CameraRawFormatBase
+	internal class SonyRawFormat : CameraRawFormatBase
 	{
 		private const ImGearFormats RawFormat = (ImGearFormats)58;
 
@@ -57,7 +57,7 @@ namespace A
 
 			public FTB(int seed)
 			{
-				this.state = new uint[KTB.FTB.StateSize];
+				this.state = new uint[SonyRawFormat.FTB.StateSize];
 				this.seed = seed;
 			}
 
@@ -88,7 +88,7 @@ namespace A
 					this.position = 0;
 					while (this.position < 127)
 					{
-						this.state[this.position] = KTB.FTB.SwapBytes(this.state[this.position]);
+						this.state[this.position] = SonyRawFormat.FTB.SwapBytes(this.state[this.position]);
 						this.position++;
 					}
 				}
@@ -106,29 +106,29 @@ namespace A
 
 		internal class HTB : CameraRawFormatBase.CameraRawImageInfo
 		{
-			public KTB.FTB MH;
+			public SonyRawFormat.FTB MH;
 
 			public short[] NH;
 
-			public ImGearOrientationModes XE = KTB.DefaultOrientation;
+			public ImGearOrientationModes XE = SonyRawFormat.DefaultOrientation;
 
 			public override ImGearCompressions ZK
 			{
 				get
 				{
-					return KTB.UncompressedCompression;
+					return SonyRawFormat.UncompressedCompression;
 				}
 			}
 
 			private ImGearMetadataTree ReadPrivateMetadata(VDB stream)
 			{
-				SCC.JCC reader = new SCC.JCC((int)stream.GB, KTB.TiffMetadataFormat);
+				SCC.JCC reader = new SCC.JCC((int)stream.GB, SonyRawFormat.TiffMetadataFormat);
 				reader.M(stream);
 				ImGearMetadataTree tree = reader.S(stream);
 				ImGearMetadataLeaf leaf = CameraRawFormatBase.JY(tree, 29217);
 				if (leaf != null)
 				{
-					this.MH = new KTB.FTB(CBB.G((byte[])leaf.Data, 0, (ABB)0));
+					this.MH = new SonyRawFormat.FTB(CBB.G((byte[])leaf.Data, 0, (ABB)0));
 				}
 				int offset = 0;
 				int length = 0;
@@ -149,7 +149,7 @@ namespace A
 					this.MH.G(ref data, length >> 2, true);
 					VDB decrypted = VDB.YB(data, 0, length, (TDB)1);
 					decrypted.BC = stream.BC;
-					SCC.JCC privateReader = new SCC.JCC(-offset, KTB.TiffMetadataFormat);
+					SCC.JCC privateReader = new SCC.JCC(-offset, SonyRawFormat.TiffMetadataFormat);
 					privateReader.M(decrypted);
 					ImGearMetadataTree privateTree = privateReader.S(decrypted);
 					leaf = CameraRawFormatBase.JY(privateTree, 29443);
@@ -239,7 +239,7 @@ namespace A
 			public void GO(ImGearMetadataTree tree, VDB stream)
 			{
 				CameraRawFormatBase.NY(this, tree);
-				ImGearMetadataLeaf leaf = tree.Children.L(KTB.OrientationTag);
+				ImGearMetadataLeaf leaf = tree.Children.L(SonyRawFormat.OrientationTag);
 				if (leaf != null)
 				{
 					this.XE = (ImGearOrientationModes)SCC.WEB(leaf.Data);
@@ -314,7 +314,7 @@ namespace A
 
 			public void MM(ImGearMetadataTree tree)
 			{
-				this.B = new ImGearMetadataTree(KTB.IfdMetadataFormat, 1300);
+				this.B = new ImGearMetadataTree(SonyRawFormat.IfdMetadataFormat, 1300);
 				this.B.Children.Add(this.FM(false));
 				this.B.Children.Add(tree);
 				ImGearMetadataTree extraTree = this.ZL(ref this.QE);
@@ -341,7 +341,7 @@ namespace A
 
 			public ITB(VDB stream)
 			{
-				this.GF = (SCC)ImGearFileFormats.Filters.Get(KTB.TiffFormat);
+				this.GF = (SCC)ImGearFileFormats.Filters.Get(SonyRawFormat.TiffFormat);
 				this.FF = (SCC.TagWriter)this.GF.RP(stream, 0, false, this.GF.PP(), new CY(), new ImGearLoadOptions());
 			}
 		}
@@ -350,14 +350,14 @@ namespace A
 		{
 		}
 
-		public KTB()
+		public SonyRawFormat()
 		{
 			this.Initialize();
 		}
 
 		private void Initialize()
 		{
-			this.A = KTB.RawFormat;
+			this.A = SonyRawFormat.RawFormat;
 			this.B = BUB.B(7870);
 			this.C = BUB.B(7885);
 			this.D = BUB.B(7926);
@@ -444,7 +444,7 @@ namespace A
 			childTree = CameraRawFormatBase.KY(tree);
 			if (cameraModel.C == CameraRawFormatBase.QOB.XG || cameraModel.C == CameraRawFormatBase.QOB.NF || cameraModel.C == CameraRawFormatBase.QOB.OF || cameraModel.C == CameraRawFormatBase.QOB.PF || cameraModel.C == CameraRawFormatBase.QOB.QF)
 			{
-				ImGearMetadataNode node = tree.Children.LookUp(KTB.SubIfdsTag);
+				ImGearMetadataNode node = tree.Children.LookUp(SonyRawFormat.SubIfdsTag);
 				if (node is ImGearMetadataTree)
 				{
 					ImGearMetadataTree subIfd = node as ImGearMetadataTree;
@@ -511,13 +511,13 @@ namespace A
 			}
 			if (tree == null)
 			{
-				tree = ((SCC)ImGearFileFormats.Filters.Get(KTB.TiffFormat)).KMB(stream, 0L);
+				tree = ((SCC)ImGearFileFormats.Filters.Get(SonyRawFormat.TiffFormat)).KMB(stream, 0L);
 			}
 			if (tree == null)
 			{
-				ImGearException.ThrowError(KTB.InvalidFormatError, BUB.B(2317));
+				ImGearException.ThrowError(SonyRawFormat.InvalidFormatError, BUB.B(2317));
 			}
-			KTB.HTB info = new KTB.HTB();
+			SonyRawFormat.HTB info = new SonyRawFormat.HTB();
 			info.TE = this.DetectCameraModel(tree);
 			info.GO(tree, stream);
 			if (info.TE.C == CameraRawFormatBase.QOB.HF || info.TE.C == CameraRawFormatBase.QOB.IF || info.TE.C == CameraRawFormatBase.QOB.JF || info.TE.C == CameraRawFormatBase.QOB.KF || info.TE.C == CameraRawFormatBase.QOB.LF || info.TE.C == CameraRawFormatBase.QOB.MF)
@@ -556,7 +556,7 @@ namespace A
 
 		public override ImGearRasterPage UP(IY pageInfo)
 		{
-			KTB.HTB info = (KTB.HTB)pageInfo;
+			SonyRawFormat.HTB info = (SonyRawFormat.HTB)pageInfo;
 			int bitDepth = info.JE;
 			if (info.TE.C == CameraRawFormatBase.QOB.XG || info.TE.C == CameraRawFormatBase.QOB.NF || info.TE.C == CameraRawFormatBase.QOB.OF || info.TE.C == CameraRawFormatBase.QOB.PF || info.TE.C == CameraRawFormatBase.QOB.QF)
 			{
@@ -564,7 +564,7 @@ namespace A
 			}
 			ImGearRasterPage page = base.UP(info);
 			info.JE = bitDepth;
-			((ImGearPage)page).Orientation = new ImGearOrientation((pageInfo as KTB.HTB).XE);
+			((ImGearPage)page).Orientation = new ImGearOrientation((pageInfo as SonyRawFormat.HTB).XE);
 			return page;
 		}
 
@@ -575,7 +575,7 @@ namespace A
 
 		public override bool JP(VDB stream, ref CY context)
 		{
-			if (context.A != null && ((ImGearMetadataNode)context.A).Format == KTB.TiffMetadataFormat)
+			if (context.A != null && ((ImGearMetadataNode)context.A).Format == SonyRawFormat.TiffMetadataFormat)
 			{
 				return this.IsSupported((ImGearMetadataTree)context.A.Child);
 			}
@@ -585,18 +585,18 @@ namespace A
 
 		public override JY ZP(VDB stream, int pageIndex, bool loadMetadata, BY options)
 		{
-			return new KTB.ITB(stream);
+			return new SonyRawFormat.ITB(stream);
 		}
 
 		public override ImGearRasterPage BQ(JY pageInfo)
 		{
-			KTB.ITB info = (KTB.ITB)pageInfo;
+			SonyRawFormat.ITB info = (SonyRawFormat.ITB)pageInfo;
 			return info.GF.UP(info.FF);
 		}
 
 		public override void AQ(ImGearRasterPage page, VDB stream, JY pageInfo)
 		{
-			KTB.ITB info = (KTB.ITB)pageInfo;
+			SonyRawFormat.ITB info = (SonyRawFormat.ITB)pageInfo;
 			info.GF.TP(page, stream, info.FF);
 		}
 
