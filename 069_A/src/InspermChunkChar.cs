@@ -52,7 +52,7 @@ namespace ImageGear.Formats
 #if FILTERS_WITHOUT_CODE
 			filters.Add(new DSB());
 #endif
-			filters.Add(new ATB());
+			filters.Add(new PhaseOneIiqFormat());
 			filters.Add(new CanonCr2Format());
 			filters.Add(new KRB());
 #if FILTERS_WITHOUT_CODE

@@ -6,7 +6,7 @@ using ImageGear.Formats;
 
 namespace A
 {
-	internal class ATB : CameraRawFormatBase
+	internal class PhaseOneIiqFormat : CameraRawFormatBase
 	{
 		private const string ManufacturerName = "Phase One";
 
@@ -26,7 +26,7 @@ namespace A
 		};
 
 
-		public ATB()
+		public PhaseOneIiqFormat()
 		{
 			Initialize();
 		}
@@ -43,7 +43,7 @@ namespace A
 
 		public override IY RP( VDB stream, int pageIndex,  Boolean loadMetadata, BY options, CY context, ImGearLoadOptions loadOptions )
 		{
-			ATB.IiqImageInfo info;
+			PhaseOneIiqFormat.IiqImageInfo info;
 			ImGearMetadataTree metadata;
 			CameraRawFormatBase.XOB model;
 
@@ -192,21 +192,21 @@ namespace A
 
 		private Boolean IsSupportedModel( ImGearMetadataTree metadata )
 		{
-			ATB.IiqImageInfo info;
+			PhaseOneIiqFormat.IiqImageInfo info;
 			return ReadHeader( metadata, out info, true ).C != 0;
 		}
 
 
 		private Boolean IsSupportedModel( VDB stream )
 		{
-			ATB.IiqImageInfo info;
+			PhaseOneIiqFormat.IiqImageInfo info;
 			CameraRawFormatBase.XOB model = ReadHeader( stream, out info, true );
 
 			return model.C != 0;
 		}
 
 
-		private CameraRawFormatBase.XOB ReadHeader( VDB stream, out ATB.IiqImageInfo info, Boolean headerOnly )
+		private CameraRawFormatBase.XOB ReadHeader( VDB stream, out PhaseOneIiqFormat.IiqImageInfo info, Boolean headerOnly )
 		{
 			CameraRawFormatBase.CameraModelTable modelLookup;
 			string modelName;
@@ -214,7 +214,7 @@ namespace A
 
 			modelLookup = new CameraRawFormatBase.CameraModelTable( cameraModels );
 
-			info = new ATB.IiqImageInfo();
+			info = new PhaseOneIiqFormat.IiqImageInfo();
 
 			modelName = info.ParseHeader( stream, headerOnly );
 
@@ -233,7 +233,7 @@ namespace A
 		}
 
 
-		private CameraRawFormatBase.XOB ReadHeader( ImGearMetadataTree metadata, out ATB.IiqImageInfo info, Boolean headerOnly )
+		private CameraRawFormatBase.XOB ReadHeader( ImGearMetadataTree metadata, out PhaseOneIiqFormat.IiqImageInfo info, Boolean headerOnly )
 		{
 			CameraRawFormatBase.CameraModelTable modelLookup;
 			byte[] data;
@@ -250,7 +250,7 @@ namespace A
 				return CameraRawFormatBase.CameraModelTable.B;
 			}
 
-			info = new ATB.IiqImageInfo();
+			info = new PhaseOneIiqFormat.IiqImageInfo();
 
 			modelName = info.ParseHeader( data, headerOnly );
 
@@ -652,7 +652,7 @@ namespace A
 
 			page = base.UP( info );
 
-			page.Orientation = new ImGearOrientation( ( info as ATB.IiqImageInfo ).Orientation );
+			page.Orientation = new ImGearOrientation( ( info as PhaseOneIiqFormat.IiqImageInfo ).Orientation );
 
 			return page;
 		}
@@ -660,7 +660,7 @@ namespace A
 
 		public override void TP( ImGearRasterPage page, VDB stream, IY info )
 		{
-			ATB.IiqImageInfo imageInfo = info as ATB.IiqImageInfo;
+			PhaseOneIiqFormat.IiqImageInfo imageInfo = info as PhaseOneIiqFormat.IiqImageInfo;
 
 			if( imageInfo.RawData == null )
 			{
@@ -682,7 +682,7 @@ namespace A
 		{
 			try
 			{
-				JY result = new ATB.EmbeddedTiffInfo( stream );
+				JY result = new PhaseOneIiqFormat.EmbeddedTiffInfo( stream );
 
 				return result;
 			}
@@ -695,14 +695,14 @@ namespace A
 
 		public override ImGearRasterPage BQ( JY info )
 		{
-			ATB.EmbeddedTiffInfo embedded = ( ATB.EmbeddedTiffInfo ) info;
+			PhaseOneIiqFormat.EmbeddedTiffInfo embedded = ( PhaseOneIiqFormat.EmbeddedTiffInfo ) info;
 
 			return embedded.TiffFilter.UP( embedded.PageInfo );
 		}
 
 		public override void AQ( ImGearRasterPage page, VDB stream, JY info )
 		{
-			ATB.EmbeddedTiffInfo embedded = ( ATB.EmbeddedTiffInfo ) info;
+			PhaseOneIiqFormat.EmbeddedTiffInfo embedded = ( PhaseOneIiqFormat.EmbeddedTiffInfo ) info;
 
 			embedded.TiffFilter.TP( page, stream, embedded.PageInfo );
 		}
