@@ -6,7 +6,7 @@ namespace A
 {
 	/// <summary>
 	/// Base of the camera RAW filters that identify the camera through a table of camera models
-	/// (PhaseOneIiqFormat, CanonCr2Format, KRB, SonyRawFormat, RRB, CanonCrwFormat). A filter reads the file's header into a CameraRawImageInfo (sensor size,
+	/// (PhaseOneIiqFormat, CanonCr2Format, HasselbladRawFormat, SonyRawFormat, RRB, CanonCrwFormat). A filter reads the file's header into a CameraRawImageInfo (sensor size,
 	/// margins, bit depth, data offset, white level, gains), CM completes it from the model's table
 	/// entry (XOB), and the base loads the sensor data as a one-channel colour filter array (CFA)
 	/// page of the visible area. These filters do not save.

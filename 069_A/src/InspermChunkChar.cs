@@ -54,7 +54,7 @@ namespace ImageGear.Formats
 #endif
 			filters.Add(new PhaseOneIiqFormat());
 			filters.Add(new CanonCr2Format());
-			filters.Add(new KRB());
+			filters.Add(new HasselbladRawFormat());
 #if FILTERS_WITHOUT_CODE
 			filters.Add(new VRB());
 #endif

@@ -3,7 +3,7 @@ using ImageGear.Core;
 using ImageGear.Formats;
 namespace A
 {
-  internal class KRB : CameraRawFormatBase
+  internal class HasselbladRawFormat : CameraRawFormatBase
   {
     private const int EmbeddedTiffTag = 46275;
     private const int EmbeddedTiffMarkerTag = 46279;
@@ -13,7 +13,7 @@ namespace A
     /// table of supported models
     /// </summary>
     private CameraRawFormatBase.XOB[] models = {new CameraRawFormatBase.XOB(BUB.B(2946), "", CameraRawFormatBase.QOB.FJ, 0, CameraRawFormatBase.POB.D, 0, 0, 0, 0, 0, 0, 0, 0, 32767, -0.25), new CameraRawFormatBase.XOB(BUB.B(2953), "", CameraRawFormatBase.QOB.GJ, 0, CameraRawFormatBase.POB.B, 5444, 7248, 0, 0, 4, 7, 0, 0, 32000, -0.25), new CameraRawFormatBase.XOB(BUB.B(2960), "", CameraRawFormatBase.QOB.HJ, 0, CameraRawFormatBase.POB.B, 5502, 7328, 0, 0, 4, 41, 0, 0, 32000, -0.25)};
-    public KRB()
+    public HasselbladRawFormat()
     {
       this.InitializeFormat();
     }
@@ -47,7 +47,7 @@ namespace A
       }
       // The constructor takes the stream but keeps nothing from it; every field is filled in by
       // the steps that follow.
-      KRB.HasselbladImageInfo info = new KRB.HasselbladImageInfo(stream);
+      HasselbladRawFormat.HasselbladImageInfo info = new HasselbladRawFormat.HasselbladImageInfo(stream);
       // IdentifyModel may replace metadata with the tree of an embedded preview, so
       // ReadExifParameters below reads that tree rather than the one passed in.
       info. TE = this.IdentifyModel(ref metadata, out info.EmbeddedTiff);
@@ -201,7 +201,7 @@ namespace A
       ImageGear.Core.ImGearRasterPage page = base.UP(imageInfo);
       // The cast assumes imageInfo came from RP of this class; any other type would fail with a
       // null reference here.
-      page.Orientation = new ImageGear.Core.ImGearOrientation((imageInfo as KRB.HasselbladImageInfo).OrientationMode);
+      page.Orientation = new ImageGear.Core.ImGearOrientation((imageInfo as HasselbladRawFormat.HasselbladImageInfo).OrientationMode);
       return page;
     }
     /// <summary>
@@ -209,7 +209,7 @@ namespace A
     /// </summary>
     public override void TP(ImageGear.Core.ImGearRasterPage page, VDB stream, IY imageInfo)
     {
-      KRB.HasselbladImageInfo info = imageInfo as KRB.HasselbladImageInfo;
+      HasselbladRawFormat.HasselbladImageInfo info = imageInfo as HasselbladRawFormat.HasselbladImageInfo;
       if (info.EmbeddedTiff != null)
       {
         using (VDB tiffStream = VDB.YB(info.EmbeddedTiff))
@@ -228,16 +228,16 @@ namespace A
     public override JY ZP(VDB stream, int pageIndex, bool readMetadata, BY options)
     {
       // Each page is read as a plain TIFF from the start of the stream.
-      return new KRB.TiffPageInfo(stream);
+      return new HasselbladRawFormat.TiffPageInfo(stream);
     }
     public override ImageGear.Core.ImGearRasterPage BQ(JY pageInfo)
     {
-      KRB.TiffPageInfo info = (KRB.TiffPageInfo) pageInfo;
+      HasselbladRawFormat.TiffPageInfo info = (HasselbladRawFormat.TiffPageInfo) pageInfo;
       return info.TiffFilter.UP(info.TiffInfo);
     }
     public override void AQ(ImageGear.Core.ImGearRasterPage page, VDB stream, JY pageInfo)
     {
-      KRB.TiffPageInfo info = (KRB.TiffPageInfo) pageInfo;
+      HasselbladRawFormat.TiffPageInfo info = (HasselbladRawFormat.TiffPageInfo) pageInfo;
       info.TiffFilter.TP(page, stream, info.TiffInfo);
     }
     internal class HasselbladImageInfo : CameraRawFormatBase.CameraRawImageInfo
