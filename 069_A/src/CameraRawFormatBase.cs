@@ -6,7 +6,7 @@ namespace A
 {
 	/// <summary>
 	/// Base of the camera RAW filters that identify the camera through a table of camera models
-	/// (PhaseOneIiqFormat, CanonCr2Format, HasselbladRawFormat, SonyRawFormat, RRB, CanonCrwFormat). A filter reads the file's header into a CameraRawImageInfo (sensor size,
+	/// (PhaseOneIiqFormat, CanonCr2Format, HasselbladRawFormat, SonyRawFormat, HeaderlessRawFormat, CanonCrwFormat). A filter reads the file's header into a CameraRawImageInfo (sensor size,
 	/// margins, bit depth, data offset, white level, gains), CM completes it from the model's table
 	/// entry (XOB), and the base loads the sensor data as a one-channel colour filter array (CFA)
 	/// page of the visible area. These filters do not save.
@@ -17,7 +17,7 @@ namespace A
 		private static readonly string ColorConversionParameterName = BUB.B(200);
 		private static readonly string ToneCurveParameterName = BUB.B(251);
 
-		/// <summary>Set by the Leaf filter (RRB) with its format names; nothing here reads it.</summary>
+		/// <summary>Set by the Leaf filter (HeaderlessRawFormat) with its format names; nothing here reads it.</summary>
 		protected bool E;
 
 		protected CameraRawFormatBase()

@@ -64,7 +64,7 @@ namespace ImageGear.Formats
 #if FILTERS_WITHOUT_CODE
 			filters.Add(new ETB());
 #endif
-			filters.Add(new RRB());
+			filters.Add(new HeaderlessRawFormat());
 		}
 	}
 }

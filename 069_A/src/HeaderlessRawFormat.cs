@@ -2,9 +2,9 @@ using ImageGear.Core;
 using ImageGear.Formats;
 namespace A
 {
-  internal class RRB : CameraRawFormatBase
+  internal class HeaderlessRawFormat : CameraRawFormatBase
   {
-    public RRB()
+    public HeaderlessRawFormat()
     {
       this.InitializeFormat();
     }
@@ -34,19 +34,19 @@ namespace A
       {
         ImageGear.Core.ImGearException.ThrowError(ImageGear.Core. ImGearErrorCodes.INVALID_HEADER_FOR_FORMAT, BUB.B(2317));
       }
-      RRB.LeafImageInfo info = new RRB.LeafImageInfo();
+      HeaderlessRawFormat.LeafImageInfo info = new HeaderlessRawFormat.LeafImageInfo();
       // The model is identified from the file size alone; these files carry no metadata that is
       // read here.
       info. TE = this.IdentifyModel(stream);
       info.CM();
       // The entry is looked up again by model code. For files whose alternate layout was detected,
       // this yields the alternate entry, which shares its size with the default one.
-      RRB.FileSizeEntry entry = RRB.FileSizeTable.Find(info. TE. C);
+      HeaderlessRawFormat.FileSizeEntry entry = HeaderlessRawFormat.FileSizeTable.Find(info. TE. C);
       info. ME = entry.Make;
       info. OE = entry.ModelName;
       // Every model in this table is read as one sample per pixel.
       info. KE = 1;
-      RRB.GainEntry gains = RRB.GainTable.Find(entry.Model);
+      HeaderlessRawFormat.GainEntry gains = HeaderlessRawFormat.GainTable.Find(entry.Model);
       // Models without an entry in the gain table keep the gains set by CM.
       if (gains.Model != CameraRawFormatBase.QOB.A)
       {
@@ -92,7 +92,7 @@ namespace A
       // Seeking to the end makes the stream length available as the lookup key; the stream is sent
       // back to the start right after.
       stream.OB(0L, (RDB)2);
-      RRB.FileSizeEntry entry = RRB.FileSizeTable.Find(stream.GB);
+      HeaderlessRawFormat.FileSizeEntry entry = HeaderlessRawFormat.FileSizeTable.Find(stream.GB);
       long position = stream.OB(0L, (RDB)0);
       if (entry.Model == CameraRawFormatBase.QOB.A)
       {
@@ -102,7 +102,7 @@ namespace A
       // file content.
       if (entry.Model == CameraRawFormatBase.QOB.OH && this.HasAlternateLayout(stream))
       {
-        entry = RRB.FileSizeTable.Find(CameraRawFormatBase.QOB.TH);
+        entry = HeaderlessRawFormat.FileSizeTable.Find(CameraRawFormatBase.QOB.TH);
       }
       CameraRawFormatBase.XOB model = modelTable.C(entry.Model);
       if (model. C != CameraRawFormatBase.QOB.A)
@@ -130,7 +130,7 @@ namespace A
     public override void TP(ImageGear.Core.ImGearRasterPage page, VDB stream, IY imageInfo)
     {
       // The stream is placed at the strip offset before the base reader starts reading pixels.
-      long position = stream.OB((long) (imageInfo as RRB.LeafImageInfo).LE, (RDB)0);
+      long position = stream.OB((long) (imageInfo as HeaderlessRawFormat.LeafImageInfo).LE, (RDB)0);
       base.TP(page, stream, imageInfo);
     }
     /// <summary>
@@ -171,8 +171,8 @@ namespace A
       /// when nothing matches. Entries sharing a size or a model code are resolved in favour of the
       /// first one.
       /// </summary>
-      private static RRB.FileSizeEntry[] Entries = new RRB.FileSizeEntry[]{new RRB.FileSizeEntry(786432L, CameraRawFormatBase.QOB.HH, BUB.B(8824), BUB.B(3054), BUB.B(8831), false), new RRB.FileSizeEntry(1447680L, CameraRawFormatBase.QOB.IH, BUB.B(8824), BUB.B(3067), BUB.B(8852), false), new RRB.FileSizeEntry(1920000L, CameraRawFormatBase.QOB.JH, BUB.B(8824), BUB.B(8873), BUB.B(8886), false), new RRB.FileSizeEntry(5067304L, CameraRawFormatBase.QOB.KH, BUB.B(8824), BUB.B(3080), BUB.B(8907), false), new RRB.FileSizeEntry(10134608L, CameraRawFormatBase.QOB.LH, BUB.B(8824), BUB.B(3080), BUB.B(8907), false), new RRB.FileSizeEntry(16157136L, CameraRawFormatBase.QOB.MH, BUB.B(8824), BUB.B(3093), BUB.B(8928), false), new RRB.FileSizeEntry(6553440L, CameraRawFormatBase.QOB.NH, BUB.B(1542), BUB.B(3106), BUB.B(8949), false), new RRB.FileSizeEntry(6573120L, CameraRawFormatBase.QOB.OH, BUB.B(1542), BUB.B(3135), BUB.B(8990), false), new RRB.FileSizeEntry(6573120L, CameraRawFormatBase.QOB.TH, BUB.B(1542), BUB.B(3164), BUB.B(9031), false), new RRB.FileSizeEntry(9219600L, CameraRawFormatBase.QOB.PH, BUB.B(1542), BUB.B(3195), BUB.B(9074), false), new RRB.FileSizeEntry(10341600L, CameraRawFormatBase.QOB.SH, BUB.B(1542), BUB.B(3282), BUB.B(9115), false), new RRB.FileSizeEntry(10383120L, CameraRawFormatBase.QOB.QH, BUB.B(1542), BUB.B(3224), BUB.B(9156), false), new RRB.FileSizeEntry(12945240L, CameraRawFormatBase.QOB.RH, BUB.B(1542), BUB.B(3253), BUB.B(9197), false), new RRB.FileSizeEntry(7710960L, CameraRawFormatBase.QOB.UH, BUB.B(1542), BUB.B(3311), BUB.B(9238), false), new RRB.FileSizeEntry(9243240L, CameraRawFormatBase.QOB.W, BUB.B(1542), BUB.B(3342), BUB.B(9281), false), new RRB.FileSizeEntry(6653280L, CameraRawFormatBase.QOB.X, BUB.B(1542), BUB.B(3371), BUB.B(9322), false), new RRB.FileSizeEntry(15636240L, CameraRawFormatBase.QOB.Y, BUB.B(1542), BUB.B(3400), BUB.B(9363), false), new RRB.FileSizeEntry(5298000L, CameraRawFormatBase.QOB.MB, BUB.B(1542), BUB.B(3429), BUB.B(9404), false), new RRB.FileSizeEntry(15467760L, CameraRawFormatBase.QOB.NB, BUB.B(1542), BUB.B(3460), BUB.B(9447), false), new RRB.FileSizeEntry(1976352L, CameraRawFormatBase.QOB.BI, BUB.B(9494), BUB.B(9505), BUB.B(9524), true), new RRB.FileSizeEntry(3217760L, CameraRawFormatBase.QOB.CI, BUB.B(9494), BUB.B(9555), BUB.B(9574), true), new RRB.FileSizeEntry(6218368L, CameraRawFormatBase.QOB.EI, BUB.B(9494), BUB.B(9605), BUB.B(9620), true), new RRB.FileSizeEntry(6054400L, CameraRawFormatBase.QOB.FI, BUB.B(9494), BUB.B(9647), BUB.B(9660), true), new RRB.FileSizeEntry(7530816L, CameraRawFormatBase.QOB.GI, BUB.B(9494), BUB.B(9685), BUB.B(9698), true), new RRB.FileSizeEntry(7684000L, CameraRawFormatBase.QOB.DI, BUB.B(9494), BUB.B(9723), BUB.B(9738), true), new RRB.FileSizeEntry(4948608L, CameraRawFormatBase.QOB.YH, BUB.B(9494), BUB.B(9765), BUB.B(9780), true), new RRB.FileSizeEntry(7542528L, CameraRawFormatBase.QOB.ZH, BUB.B(9494), BUB.B(9807), BUB.B(9820), true), new RRB.FileSizeEntry(7753344L, CameraRawFormatBase.QOB.AI, BUB.B(9494), BUB.B(9845), BUB.B(9858), true), new RRB.FileSizeEntry(7426656L, CameraRawFormatBase.QOB.VH, BUB.B(9494), BUB.B(9883), BUB.B(9898), true), new RRB.FileSizeEntry(9313536L, CameraRawFormatBase.QOB.WH, BUB.B(9494), BUB.B(9925), BUB.B(9940), true), new RRB.FileSizeEntry(10979200L, CameraRawFormatBase.QOB.XH, BUB.B(9494), BUB.B(9967), BUB.B(9982), true), new RRB.FileSizeEntry(5939200L, CameraRawFormatBase.QOB.ME, BUB.B(6671), BUB.B(10009), BUB.B(10020), true), new RRB.FileSizeEntry(4775936L, CameraRawFormatBase.QOB.LE, BUB.B(6671), BUB.B(10047), BUB.B(10058), true), new RRB.FileSizeEntry(0L, CameraRawFormatBase.QOB.A, "", "", "", false)};
-      public static RRB.FileSizeEntry Find(long fileSize)
+      private static HeaderlessRawFormat.FileSizeEntry[] Entries = new HeaderlessRawFormat.FileSizeEntry[]{new HeaderlessRawFormat.FileSizeEntry(786432L, CameraRawFormatBase.QOB.HH, BUB.B(8824), BUB.B(3054), BUB.B(8831), false), new HeaderlessRawFormat.FileSizeEntry(1447680L, CameraRawFormatBase.QOB.IH, BUB.B(8824), BUB.B(3067), BUB.B(8852), false), new HeaderlessRawFormat.FileSizeEntry(1920000L, CameraRawFormatBase.QOB.JH, BUB.B(8824), BUB.B(8873), BUB.B(8886), false), new HeaderlessRawFormat.FileSizeEntry(5067304L, CameraRawFormatBase.QOB.KH, BUB.B(8824), BUB.B(3080), BUB.B(8907), false), new HeaderlessRawFormat.FileSizeEntry(10134608L, CameraRawFormatBase.QOB.LH, BUB.B(8824), BUB.B(3080), BUB.B(8907), false), new HeaderlessRawFormat.FileSizeEntry(16157136L, CameraRawFormatBase.QOB.MH, BUB.B(8824), BUB.B(3093), BUB.B(8928), false), new HeaderlessRawFormat.FileSizeEntry(6553440L, CameraRawFormatBase.QOB.NH, BUB.B(1542), BUB.B(3106), BUB.B(8949), false), new HeaderlessRawFormat.FileSizeEntry(6573120L, CameraRawFormatBase.QOB.OH, BUB.B(1542), BUB.B(3135), BUB.B(8990), false), new HeaderlessRawFormat.FileSizeEntry(6573120L, CameraRawFormatBase.QOB.TH, BUB.B(1542), BUB.B(3164), BUB.B(9031), false), new HeaderlessRawFormat.FileSizeEntry(9219600L, CameraRawFormatBase.QOB.PH, BUB.B(1542), BUB.B(3195), BUB.B(9074), false), new HeaderlessRawFormat.FileSizeEntry(10341600L, CameraRawFormatBase.QOB.SH, BUB.B(1542), BUB.B(3282), BUB.B(9115), false), new HeaderlessRawFormat.FileSizeEntry(10383120L, CameraRawFormatBase.QOB.QH, BUB.B(1542), BUB.B(3224), BUB.B(9156), false), new HeaderlessRawFormat.FileSizeEntry(12945240L, CameraRawFormatBase.QOB.RH, BUB.B(1542), BUB.B(3253), BUB.B(9197), false), new HeaderlessRawFormat.FileSizeEntry(7710960L, CameraRawFormatBase.QOB.UH, BUB.B(1542), BUB.B(3311), BUB.B(9238), false), new HeaderlessRawFormat.FileSizeEntry(9243240L, CameraRawFormatBase.QOB.W, BUB.B(1542), BUB.B(3342), BUB.B(9281), false), new HeaderlessRawFormat.FileSizeEntry(6653280L, CameraRawFormatBase.QOB.X, BUB.B(1542), BUB.B(3371), BUB.B(9322), false), new HeaderlessRawFormat.FileSizeEntry(15636240L, CameraRawFormatBase.QOB.Y, BUB.B(1542), BUB.B(3400), BUB.B(9363), false), new HeaderlessRawFormat.FileSizeEntry(5298000L, CameraRawFormatBase.QOB.MB, BUB.B(1542), BUB.B(3429), BUB.B(9404), false), new HeaderlessRawFormat.FileSizeEntry(15467760L, CameraRawFormatBase.QOB.NB, BUB.B(1542), BUB.B(3460), BUB.B(9447), false), new HeaderlessRawFormat.FileSizeEntry(1976352L, CameraRawFormatBase.QOB.BI, BUB.B(9494), BUB.B(9505), BUB.B(9524), true), new HeaderlessRawFormat.FileSizeEntry(3217760L, CameraRawFormatBase.QOB.CI, BUB.B(9494), BUB.B(9555), BUB.B(9574), true), new HeaderlessRawFormat.FileSizeEntry(6218368L, CameraRawFormatBase.QOB.EI, BUB.B(9494), BUB.B(9605), BUB.B(9620), true), new HeaderlessRawFormat.FileSizeEntry(6054400L, CameraRawFormatBase.QOB.FI, BUB.B(9494), BUB.B(9647), BUB.B(9660), true), new HeaderlessRawFormat.FileSizeEntry(7530816L, CameraRawFormatBase.QOB.GI, BUB.B(9494), BUB.B(9685), BUB.B(9698), true), new HeaderlessRawFormat.FileSizeEntry(7684000L, CameraRawFormatBase.QOB.DI, BUB.B(9494), BUB.B(9723), BUB.B(9738), true), new HeaderlessRawFormat.FileSizeEntry(4948608L, CameraRawFormatBase.QOB.YH, BUB.B(9494), BUB.B(9765), BUB.B(9780), true), new HeaderlessRawFormat.FileSizeEntry(7542528L, CameraRawFormatBase.QOB.ZH, BUB.B(9494), BUB.B(9807), BUB.B(9820), true), new HeaderlessRawFormat.FileSizeEntry(7753344L, CameraRawFormatBase.QOB.AI, BUB.B(9494), BUB.B(9845), BUB.B(9858), true), new HeaderlessRawFormat.FileSizeEntry(7426656L, CameraRawFormatBase.QOB.VH, BUB.B(9494), BUB.B(9883), BUB.B(9898), true), new HeaderlessRawFormat.FileSizeEntry(9313536L, CameraRawFormatBase.QOB.WH, BUB.B(9494), BUB.B(9925), BUB.B(9940), true), new HeaderlessRawFormat.FileSizeEntry(10979200L, CameraRawFormatBase.QOB.XH, BUB.B(9494), BUB.B(9967), BUB.B(9982), true), new HeaderlessRawFormat.FileSizeEntry(5939200L, CameraRawFormatBase.QOB.ME, BUB.B(6671), BUB.B(10009), BUB.B(10020), true), new HeaderlessRawFormat.FileSizeEntry(4775936L, CameraRawFormatBase.QOB.LE, BUB.B(6671), BUB.B(10047), BUB.B(10058), true), new HeaderlessRawFormat.FileSizeEntry(0L, CameraRawFormatBase.QOB.A, "", "", "", false)};
+      public static HeaderlessRawFormat.FileSizeEntry Find(long fileSize)
       {
           foreach (var entry in FileSizeTable.Entries) {
             if (entry.FileSize == fileSize)
@@ -182,7 +182,7 @@ namespace A
           }
         return FileSizeTable.Entries[FileSizeTable.Entries.Length - 1];
       }
-      public static RRB.FileSizeEntry Find(CameraRawFormatBase.QOB model)
+      public static HeaderlessRawFormat.FileSizeEntry Find(CameraRawFormatBase.QOB model)
       {
           foreach (var entry in FileSizeTable.Entries) {
             if (entry.Model == model)
@@ -211,8 +211,8 @@ namespace A
       /// <summary>
       /// list of RGB gains for specific sensors
       /// </summary>
-      private static RRB.GainEntry[] Entries = new RRB.GainEntry[]{new RRB.GainEntry(CameraRawFormatBase.QOB.VH, new double[]{2.07, 1.0, 1.88}), new RRB.GainEntry(CameraRawFormatBase.QOB.WH, new double[]{1.797, 1.0, 1.219}), new RRB.GainEntry(CameraRawFormatBase.QOB.XH, new double[]{1.758, 1.0, 1.504}), new RRB.GainEntry(CameraRawFormatBase.QOB.ZH, new double[]{2.529, 1.0, 1.185}), new RRB.GainEntry(CameraRawFormatBase.QOB.AI, new double[]{1.52, 1.0, 1.316}), new RRB.GainEntry(CameraRawFormatBase.QOB.YH, new double[]{1.631, 1.0, 1.106}), new RRB.GainEntry(CameraRawFormatBase.QOB.GI, new double[]{1.34, 1.0, 1.672}), new RRB.GainEntry(CameraRawFormatBase.QOB.A, new double[]{1.0, 1.0, 1.0})};
-      public static RRB.GainEntry Find(CameraRawFormatBase.QOB model)
+      private static HeaderlessRawFormat.GainEntry[] Entries = new HeaderlessRawFormat.GainEntry[]{new HeaderlessRawFormat.GainEntry(CameraRawFormatBase.QOB.VH, new double[]{2.07, 1.0, 1.88}), new HeaderlessRawFormat.GainEntry(CameraRawFormatBase.QOB.WH, new double[]{1.797, 1.0, 1.219}), new HeaderlessRawFormat.GainEntry(CameraRawFormatBase.QOB.XH, new double[]{1.758, 1.0, 1.504}), new HeaderlessRawFormat.GainEntry(CameraRawFormatBase.QOB.ZH, new double[]{2.529, 1.0, 1.185}), new HeaderlessRawFormat.GainEntry(CameraRawFormatBase.QOB.AI, new double[]{1.52, 1.0, 1.316}), new HeaderlessRawFormat.GainEntry(CameraRawFormatBase.QOB.YH, new double[]{1.631, 1.0, 1.106}), new HeaderlessRawFormat.GainEntry(CameraRawFormatBase.QOB.GI, new double[]{1.34, 1.0, 1.672}), new HeaderlessRawFormat.GainEntry(CameraRawFormatBase.QOB.A, new double[]{1.0, 1.0, 1.0})};
+      public static HeaderlessRawFormat.GainEntry Find(CameraRawFormatBase.QOB model)
       {
           foreach (var entry in GainTable.Entries) {
             if (entry.Model == model)
