@@ -104,7 +104,7 @@ namespace A
 			}
 		}
 
-		internal class HTB : CameraRawFormatBase.CameraRawImageInfo
+		internal class SonyImageInfo : CameraRawFormatBase.CameraRawImageInfo
 		{
 			public SonyRawFormat.FTB MH;
 
@@ -517,7 +517,7 @@ namespace A
 			{
 				ImGearException.ThrowError(SonyRawFormat.InvalidFormatError, BUB.B(2317));
 			}
-			SonyRawFormat.HTB info = new SonyRawFormat.HTB();
+			SonyRawFormat.SonyImageInfo info = new SonyRawFormat.SonyImageInfo();
 			info.TE = this.DetectCameraModel(tree);
 			info.GO(tree, stream);
 			if (info.TE.C == CameraRawFormatBase.QOB.HF || info.TE.C == CameraRawFormatBase.QOB.IF || info.TE.C == CameraRawFormatBase.QOB.JF || info.TE.C == CameraRawFormatBase.QOB.KF || info.TE.C == CameraRawFormatBase.QOB.LF || info.TE.C == CameraRawFormatBase.QOB.MF)
@@ -556,7 +556,7 @@ namespace A
 
 		public override ImGearRasterPage UP(IY pageInfo)
 		{
-			SonyRawFormat.HTB info = (SonyRawFormat.HTB)pageInfo;
+			SonyRawFormat.SonyImageInfo info = (SonyRawFormat.SonyImageInfo)pageInfo;
 			int bitDepth = info.JE;
 			if (info.TE.C == CameraRawFormatBase.QOB.XG || info.TE.C == CameraRawFormatBase.QOB.NF || info.TE.C == CameraRawFormatBase.QOB.OF || info.TE.C == CameraRawFormatBase.QOB.PF || info.TE.C == CameraRawFormatBase.QOB.QF)
 			{
@@ -564,7 +564,7 @@ namespace A
 			}
 			ImGearRasterPage page = base.UP(info);
 			info.JE = bitDepth;
-			((ImGearPage)page).Orientation = new ImGearOrientation((pageInfo as SonyRawFormat.HTB).XE);
+			((ImGearPage)page).Orientation = new ImGearOrientation((pageInfo as SonyRawFormat.SonyImageInfo).XE);
 			return page;
 		}
 
