@@ -33,7 +33,7 @@ namespace A
 			ColorLevels = 29443
 		}
 
-		internal class FTB
+		internal class SonyDecryptor
 		{
 			private const int StateSize = 128;
 
@@ -55,9 +55,9 @@ namespace A
 				}
 			}
 
-			public FTB(int seed)
+			public SonyDecryptor(int seed)
 			{
-				this.state = new uint[SonyRawFormat.FTB.StateSize];
+				this.state = new uint[SonyRawFormat.SonyDecryptor.StateSize];
 				this.seed = seed;
 			}
 
@@ -88,7 +88,7 @@ namespace A
 					this.position = 0;
 					while (this.position < 127)
 					{
-						this.state[this.position] = SonyRawFormat.FTB.SwapBytes(this.state[this.position]);
+						this.state[this.position] = SonyRawFormat.SonyDecryptor.SwapBytes(this.state[this.position]);
 						this.position++;
 					}
 				}
@@ -106,7 +106,7 @@ namespace A
 
 		internal class SonyImageInfo : CameraRawFormatBase.CameraRawImageInfo
 		{
-			public SonyRawFormat.FTB MH;
+			public SonyRawFormat.SonyDecryptor MH;
 
 			public short[] NH;
 
@@ -128,7 +128,7 @@ namespace A
 				ImGearMetadataLeaf leaf = CameraRawFormatBase.JY(tree, 29217);
 				if (leaf != null)
 				{
-					this.MH = new SonyRawFormat.FTB(CBB.G((byte[])leaf.Data, 0, (ABB)0));
+					this.MH = new SonyRawFormat.SonyDecryptor(CBB.G((byte[])leaf.Data, 0, (ABB)0));
 				}
 				int offset = 0;
 				int length = 0;
