@@ -204,7 +204,7 @@ namespace A
 			{
 				ImGearException.ThrowError(ImGearErrorCodes.INVALID_HEADER_FOR_FORMAT, BUB.B(1553));
 			}
-			GPB info = new GPB();
+			Cr2ImageInfo info = new Cr2ImageInfo();
 			info.TE = FindCameraModel(metadata);
 
             if (info.LE == 0)
@@ -231,7 +231,7 @@ namespace A
 		public override ImGearRasterPage UP(IY info)
 		{
 			ImGearRasterPage imGearRasterPage = base.UP(info);
-			((ImGearPage)imGearRasterPage).Orientation = (IImGearOrientation)new ImGearOrientation((info as GPB).XE);
+			((ImGearPage)imGearRasterPage).Orientation = (IImGearOrientation)new ImGearOrientation((info as Cr2ImageInfo).XE);
 			return imGearRasterPage;
 		}
 
@@ -308,7 +308,7 @@ namespace A
 			}
 		}
 
-		internal class GPB : CameraRawImageInfo
+		internal class Cr2ImageInfo : CameraRawImageInfo
 		{
 			public ImGearOrientationModes XE = ImGearOrientationModes.TOP_LEFT;
 
@@ -326,7 +326,7 @@ namespace A
 
 			public short[] EF = null;
 
-			public GPB()
+			public Cr2ImageInfo()
 			{
 			}
 
@@ -597,7 +597,7 @@ namespace A
 			{
 				CanonCr2Format rawFormat = new CanonCr2Format();
 				stream.OB(0L, (RDB)0);
-				GPB info = (GPB)(object)((LY)rawFormat).RP(stream, 0, true, rawFormat.PP(), new CY(), new ImGearLoadOptions());
+				Cr2ImageInfo info = (Cr2ImageInfo)(object)((LY)rawFormat).RP(stream, 0, true, rawFormat.PP(), new CY(), new ImGearLoadOptions());
 				HF = info.TE.C;
 				if (HF == QOB.B || HF == QOB.C || HF == QOB.YI)
 				{
@@ -613,7 +613,7 @@ namespace A
 			{
 				ImGearMetadataTree tree = new ImGearMetadataTree(ImGearMetadataFormats.TIF, 1100);
 				AZ(stream, ref tree);
-				ImGearMetadataNode subIfd = GPB.IM(tree, 20, 0);
+				ImGearMetadataNode subIfd = Cr2ImageInfo.IM(tree, 20, 0);
 				if (subIfd != null)
 				{
 					ImGearMetadataLeaf leaf = CameraRawFormatBase.JY((ImGearMetadataTree)(object)subIfd, 513);
