@@ -45,7 +45,7 @@ namespace A {
         
         public override IY RP(VDB stream, int pageIndex, bool loadMetadata, BY options) {
             ImGearException.ThrowError(ImGearErrorCodes.XFOperationCanceled, BUB.B(1));
-            return new DngFormat.FRB(stream);
+            return new DngFormat.DngImageInfo(stream);
         }
         
         public override bool JP(VDB stream) {
@@ -54,7 +54,7 @@ namespace A {
         }
         
         public override IY RP(VDB stream, int pageIndex, bool loadMetadata, BY options, CY detection, ImGearLoadOptions loadOptions) {
-            DngFormat.FRB raw = new DngFormat.FRB(stream);
+            DngFormat.DngImageInfo raw = new DngFormat.DngImageInfo(stream);
             raw.OF = ((SCC)(ImGearFileFormats.Filters.Get(ImGearFormats.TIF)));
             ImGearMetadataTree metadata = ((ImGearMetadataTree)(detection.A.Child));
             if ((metadata == null)) {
@@ -91,7 +91,7 @@ namespace A {
         }
         
         public override ImGearRasterPage UP(IY loadState) {
-            DngFormat.FRB raw = ((DngFormat.FRB)(loadState));
+            DngFormat.DngImageInfo raw = ((DngFormat.DngImageInfo)(loadState));
             ImGearRasterPage page = null;
             if (raw.GN) {
                 if (((raw.AG == 2) 
@@ -179,7 +179,7 @@ namespace A {
             return false;
         }
         
-        private void StoreStaggeredSample(int row, int column, short[] samples, ref int sampleIndex, short[] target, DngFormat.FRB raw, int stride) {
+        private void StoreStaggeredSample(int row, int column, short[] samples, ref int sampleIndex, short[] target, DngFormat.DngImageInfo raw, int stride) {
             int rowOffset = raw.HE;
             int columnOffset = raw.IE;
             row = (row - rowOffset);
@@ -200,7 +200,7 @@ namespace A {
             sampleIndex = (sampleIndex + 2);
         }
         
-        private void ReadStaggeredImage(LBB image, VDB stream, DngFormat.FRB raw) {
+        private void ReadStaggeredImage(LBB image, VDB stream, DngFormat.DngImageInfo raw) {
             if ((raw.NF.JE[0] < 9)) {
                 ImGearException.ThrowError(ImGearErrorCodes.XFUnsupportedBPP, BUB.B(2509));
             }
@@ -228,7 +228,7 @@ namespace A {
             }
         }
         
-        private void ReadFirstChannel(LBB image, VDB stream, DngFormat.FRB raw) {
+        private void ReadFirstChannel(LBB image, VDB stream, DngFormat.DngImageInfo raw) {
             if ((raw.NF.JE[0] < 9)) {
                 ImGearException.ThrowError(ImGearErrorCodes.XFUnsupportedBPP, BUB.B(2509));
             }
@@ -251,7 +251,7 @@ namespace A {
         }
         
         public override void TP(ImGearRasterPage page, VDB stream, IY loadState) {
-            DngFormat.FRB raw = ((DngFormat.FRB)(loadState));
+            DngFormat.DngImageInfo raw = ((DngFormat.DngImageInfo)(loadState));
             ImGearDIB dib = page.DIB;
             ImGearRectangle cropRect;
             ImGearTIFFCompression compression = raw.NF.RG;
@@ -631,7 +631,7 @@ namespace A {
             }
         }
         
-        internal class FRB: IY {
+        internal class DngImageInfo: IY {
             
             public SCC.TagWriter NF;
             
@@ -713,7 +713,7 @@ namespace A {
             
             private int loadStatus;
             
-            public FRB(VDB stream) : base() {
+            public DngImageInfo(VDB stream) : base() {
                 this.ME = string.Empty;
                 this.NE = string.Empty;
                 this.OE = string.Empty;
