@@ -6,5 +6,5 @@ namespace A;
 /// </summary>
 internal interface TBD : EAD, OYC, UYC, QYC, VYC, TAD, JAD, GAD, SAD, UAD, NAD
 {
-	UZC XH { get; }
+	ISvgAnimatedEnumeration XH { get; }
 }

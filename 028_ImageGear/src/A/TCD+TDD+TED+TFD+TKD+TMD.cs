@@ -6,9 +6,9 @@ namespace A;
 /// </summary>
 internal interface TCD : EAD, OYC, UYC, QYC, VYC, VAD, TAD, JAD, GAD, SAD, HAD
 {
-	UZC HK { get; }
+	ISvgAnimatedEnumeration HK { get; }
 
-	UZC IK { get; }
+	ISvgAnimatedEnumeration IK { get; }
 
 	WBD JK { get; }
 
@@ -49,7 +49,7 @@ internal interface TFD : EAD, OYC, UYC, QYC, VYC, TAD, JAD, GAD, SAD, BLD
 {
 	WZC KO { get; }
 
-	UZC LO { get; }
+	ISvgAnimatedEnumeration LO { get; }
 
 	long MO();
 

@@ -5,9 +5,9 @@ namespace A;
 /// </summary>
 internal interface UBD : EAD, OYC, UYC, QYC, VYC, TAD, JAD, GAD, SAD
 {
-	UZC YH { get; }
+	ISvgAnimatedEnumeration YH { get; }
 
-	UZC ZH { get; }
+	ISvgAnimatedEnumeration ZH { get; }
 
 	WZC OG { get; }
 

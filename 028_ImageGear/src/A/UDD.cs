@@ -13,7 +13,7 @@ internal interface UDD : EAD, OYC, UYC, QYC, VYC, WDD, SAD
 
 	ISvgAnimatedNumber OM { get; }
 
-	UZC PM { get; }
+	ISvgAnimatedEnumeration PM { get; }
 
-	UZC QK { get; }
+	ISvgAnimatedEnumeration QK { get; }
 }

@@ -28,9 +28,9 @@ internal interface VCD : EAD, OYC, UYC, QYC, VYC, SAD
 /// </summary>
 internal interface VDD : EAD, OYC, UYC, QYC, VYC, VAD, JAD, GAD, SAD
 {
-	UZC QM { get; }
+	ISvgAnimatedEnumeration QM { get; }
 
-	UZC RM { get; }
+	ISvgAnimatedEnumeration RM { get; }
 
 	WZC OG { get; }
 
@@ -64,9 +64,9 @@ internal interface VFD : VAD, TFD, EAD, OYC, UYC, QYC, VYC, TAD, JAD, GAD, SAD, 
 {
 	WZC VO { get; }
 
-	UZC WO { get; }
+	ISvgAnimatedEnumeration WO { get; }
 
-	UZC XO { get; }
+	ISvgAnimatedEnumeration XO { get; }
 }
 
 /// <summary>

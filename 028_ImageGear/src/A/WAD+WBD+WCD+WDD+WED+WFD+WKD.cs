@@ -23,7 +23,7 @@ internal interface WBD
 /// </summary>
 internal interface WCD : EAD, OYC, UYC, QYC, VYC
 {
-	UZC QK { get; }
+	ISvgAnimatedEnumeration QK { get; }
 
 	ZZC RK { get; }
 

@@ -6,5 +6,5 @@ internal interface XCD : EAD, OYC, UYC, QYC, VYC, WDD, SAD
 
 	BAD XK { get; }
 
-	UZC YK { get; }
+	ISvgAnimatedEnumeration YK { get; }
 }

@@ -7,7 +7,7 @@ internal interface YCD : EAD, OYC, UYC, QYC, VYC, WDD, SAD
 {
 	BAD WK { get; }
 
-	UZC QK { get; }
+	ISvgAnimatedEnumeration QK { get; }
 
 	ZZC ZK { get; }
 }

@@ -30,7 +30,7 @@ namespace ImageGear.Formats.Vector.Svg
     {
         ISvgAnimatedString In1 { get; }
         ISvgAnimatedString In2 { get; }
-        UZC Operator { get; }
+        ISvgAnimatedEnumeration Operator { get; }
         ISvgAnimatedNumber K1 { get; }
         ISvgAnimatedNumber K2 { get; }
         ISvgAnimatedNumber K3 { get; }
@@ -107,7 +107,7 @@ namespace ImageGear.Formats.Vector.Svg
         ISvgAnimatedNumber Bias { get; }
         VZC TargetX { get; }
         VZC TargetY { get; }
-        UZC EdgeMode { get; }
+        ISvgAnimatedEnumeration EdgeMode { get; }
         ISvgAnimatedNumber KernelUnitLengthX { get; }
         ISvgAnimatedNumber KernelUnitLengthY { get; }
         bool PreserveAlpha { get; }
@@ -293,17 +293,17 @@ namespace ImageGear.Formats.Vector.Svg
         ISvgAnimatedString In1 { get; }
         ISvgAnimatedString In2 { get; }
         ISvgAnimatedNumber Scale { get; }
-        UZC XChannelSelector { get; }
-        UZC YChannelSelector { get; }
+        ISvgAnimatedEnumeration XChannelSelector { get; }
+        ISvgAnimatedEnumeration YChannelSelector { get; }
     }
     internal interface ISvgMarkerElement : ISvgElement, OYC, UYC, QYC, VYC, ISvgLangSpace, ISvgExternalResourcesRequired, SAD, ISvgFitToViewBox
     {
         WZC RefX { get; }
         WZC RefY { get; }
-        UZC MarkerUnits { get; }
+        ISvgAnimatedEnumeration MarkerUnits { get; }
         WZC MarkerWidth { get; }
         WZC MarkerHeight { get; }
-        UZC OrientType { get; }
+        ISvgAnimatedEnumeration OrientType { get; }
         SZC OrientAngle { get; }
         void SetOrientToAuto();
         void SetOrientToAngle(ISvgAngle angle);
@@ -1111,7 +1111,7 @@ namespace ImageGear.Formats.Vector.Svg
     internal interface ISvgFeMorphologyElement : ISvgElement, OYC, UYC, QYC, VYC, WDD, SAD
     {
         ISvgAnimatedString In1 { get; }
-        UZC Operator { get; }
+        ISvgAnimatedEnumeration Operator { get; }
         ISvgAnimatedNumber RadiusX { get; }
         ISvgAnimatedNumber RadiusY { get; }
     }
@@ -1308,9 +1308,9 @@ namespace ImageGear.Formats.Vector.Svg
     }
     internal interface ISvgGradientElement : ISvgElement, OYC, UYC, QYC, VYC, VAD, ISvgExternalResourcesRequired, SAD
     {
-        UZC GradientUnits { get; }
+        ISvgAnimatedEnumeration GradientUnits { get; }
         WBD GradientTransform { get; }
-        UZC SpreadMethod { get; }
+        ISvgAnimatedEnumeration SpreadMethod { get; }
     }
     internal interface ISvgFeSpecularLightingElement : ISvgElement, OYC, UYC, QYC, VYC, WDD, SAD
     {

@@ -3,7 +3,7 @@ namespace A;
 /// <summary>
 /// This is the ushort counterpart of ISvgAnimatedNumber and VZC: C is writable, D is read-only.
 /// </summary>
-internal interface UZC
+internal interface ISvgAnimatedEnumeration
 {
 	ushort C { get; set; }
 
