@@ -1,7 +1,7 @@
 namespace A;
 
 /// <summary>
-/// This is the ushort counterpart of ISvgAnimatedNumber and VZC: C is writable, D is read-only.
+/// This is the ushort counterpart of ISvgAnimatedNumber and ISvgAnimatedInteger: C is writable, D is read-only.
 /// </summary>
 internal interface ISvgAnimatedEnumeration
 {

@@ -9,7 +9,7 @@ internal interface UDD : EAD, OYC, UYC, QYC, VYC, WDD, SAD
 
 	ISvgAnimatedNumber MM { get; }
 
-	VZC NM { get; }
+	ISvgAnimatedInteger NM { get; }
 
 	ISvgAnimatedNumber OM { get; }
 

@@ -40,9 +40,9 @@ internal interface VDD : EAD, OYC, UYC, QYC, VYC, VAD, JAD, GAD, SAD
 
 	WZC BI { get; }
 
-	VZC SM { get; }
+	ISvgAnimatedInteger SM { get; }
 
-	VZC TM { get; }
+	ISvgAnimatedInteger TM { get; }
 
 	/// <summary>
 	/// The two ulong arguments are passed in order, and nothing here limits their range.

@@ -100,13 +100,13 @@ namespace ImageGear.Formats.Vector.Svg
     }
     internal interface ISvgFeConvolveMatrixElement : ISvgElement, OYC, UYC, QYC, VYC, WDD, SAD
     {
-        VZC OrderX { get; }
-        VZC OrderY { get; }
+        ISvgAnimatedInteger OrderX { get; }
+        ISvgAnimatedInteger OrderY { get; }
         ZZC KernelMatrix { get; }
         ISvgAnimatedNumber Divisor { get; }
         ISvgAnimatedNumber Bias { get; }
-        VZC TargetX { get; }
-        VZC TargetY { get; }
+        ISvgAnimatedInteger TargetX { get; }
+        ISvgAnimatedInteger TargetY { get; }
         ISvgAnimatedEnumeration EdgeMode { get; }
         ISvgAnimatedNumber KernelUnitLengthX { get; }
         ISvgAnimatedNumber KernelUnitLengthY { get; }

@@ -3,7 +3,7 @@ namespace A;
 /// <summary>
 /// This is the long counterpart of ISvgAnimatedNumber: A is writable, B is read-only.
 /// </summary>
-internal interface VZC
+internal interface ISvgAnimatedInteger
 {
 	long A { get; set; }
 
