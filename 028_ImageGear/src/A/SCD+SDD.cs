@@ -2,17 +2,17 @@ namespace A;
 
 /// <summary>
 /// This inherits nine interfaces; a class implementing it must satisfy all of them plus the four
-/// WZC getters.
+/// ISvgAnimatedLength getters.
 /// </summary>
 internal interface SCD : RCD, EAD, OYC, UYC, QYC, VYC, VAD, GAD, SAD
 {
-	WZC DK { get; }
+	ISvgAnimatedLength DK { get; }
 
-	WZC EK { get; }
+	ISvgAnimatedLength EK { get; }
 
-	WZC FK { get; }
+	ISvgAnimatedLength FK { get; }
 
-	WZC GK { get; }
+	ISvgAnimatedLength GK { get; }
 }
 
 /// <summary>

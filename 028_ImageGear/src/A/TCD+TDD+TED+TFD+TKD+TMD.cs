@@ -12,13 +12,13 @@ internal interface TCD : EAD, OYC, UYC, QYC, VYC, VAD, TAD, JAD, GAD, SAD, HAD
 
 	WBD JK { get; }
 
-	WZC OG { get; }
+	ISvgAnimatedLength OG { get; }
 
-	WZC PG { get; }
+	ISvgAnimatedLength PG { get; }
 
-	WZC AI { get; }
+	ISvgAnimatedLength AI { get; }
 
-	WZC BI { get; }
+	ISvgAnimatedLength BI { get; }
 }
 
 internal interface TDD : EAD, OYC, UYC, QYC, VYC, WDD, SAD
@@ -47,7 +47,7 @@ internal interface TED : KED
 /// </summary>
 internal interface TFD : EAD, OYC, UYC, QYC, VYC, TAD, JAD, GAD, SAD, BLD
 {
-	WZC KO { get; }
+	ISvgAnimatedLength KO { get; }
 
 	ISvgAnimatedEnumeration LO { get; }
 

@@ -9,11 +9,11 @@ internal interface UBD : EAD, OYC, UYC, QYC, VYC, TAD, JAD, GAD, SAD
 
 	ISvgAnimatedEnumeration ZH { get; }
 
-	WZC OG { get; }
+	ISvgAnimatedLength OG { get; }
 
-	WZC PG { get; }
+	ISvgAnimatedLength PG { get; }
 
-	WZC AI { get; }
+	ISvgAnimatedLength AI { get; }
 
-	WZC BI { get; }
+	ISvgAnimatedLength BI { get; }
 }

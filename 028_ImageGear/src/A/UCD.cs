@@ -1,17 +1,17 @@
 namespace A;
 
 /// <summary>
-/// This has the same bases as SCD but exposes five WZC getters instead of four.
+/// This has the same bases as SCD but exposes five ISvgAnimatedLength getters instead of four.
 /// </summary>
 internal interface UCD : RCD, EAD, OYC, UYC, QYC, VYC, VAD, GAD, SAD
 {
-	WZC KK { get; }
+	ISvgAnimatedLength KK { get; }
 
-	WZC LK { get; }
+	ISvgAnimatedLength LK { get; }
 
-	WZC MK { get; }
+	ISvgAnimatedLength MK { get; }
 
-	WZC NK { get; }
+	ISvgAnimatedLength NK { get; }
 
-	WZC OK { get; }
+	ISvgAnimatedLength OK { get; }
 }

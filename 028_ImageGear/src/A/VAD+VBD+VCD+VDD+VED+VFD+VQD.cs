@@ -32,13 +32,13 @@ internal interface VDD : EAD, OYC, UYC, QYC, VYC, VAD, JAD, GAD, SAD
 
 	ISvgAnimatedEnumeration RM { get; }
 
-	WZC OG { get; }
+	ISvgAnimatedLength OG { get; }
 
-	WZC PG { get; }
+	ISvgAnimatedLength PG { get; }
 
-	WZC AI { get; }
+	ISvgAnimatedLength AI { get; }
 
-	WZC BI { get; }
+	ISvgAnimatedLength BI { get; }
 
 	ISvgAnimatedInteger SM { get; }
 
@@ -62,7 +62,7 @@ internal interface VED : KED
 /// </summary>
 internal interface VFD : VAD, TFD, EAD, OYC, UYC, QYC, VYC, TAD, JAD, GAD, SAD, BLD
 {
-	WZC VO { get; }
+	ISvgAnimatedLength VO { get; }
 
 	ISvgAnimatedEnumeration WO { get; }
 

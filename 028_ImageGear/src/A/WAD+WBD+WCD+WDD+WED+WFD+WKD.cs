@@ -44,15 +44,15 @@ internal interface WCD : EAD, OYC, UYC, QYC, VYC
 /// </summary>
 internal interface WDD : SAD
 {
-	WZC OG { get; }
+	ISvgAnimatedLength OG { get; }
 
-	WZC PG { get; }
+	ISvgAnimatedLength PG { get; }
 
-	WZC AI { get; }
+	ISvgAnimatedLength AI { get; }
 
-	WZC BI { get; }
+	ISvgAnimatedLength BI { get; }
 
-	WZC VM { get; }
+	ISvgAnimatedLength VM { get; }
 }
 
 internal interface WED : KED
@@ -63,7 +63,7 @@ internal interface WED : KED
 }
 
 /// <summary>
-/// OG and PG are XZC here, unlike the WZC of WDD.
+/// OG and PG are XZC here, unlike the ISvgAnimatedLength of WDD.
 /// </summary>
 internal interface WFD : TFD, EAD, OYC, UYC, QYC, VYC, TAD, JAD, GAD, SAD, BLD
 {

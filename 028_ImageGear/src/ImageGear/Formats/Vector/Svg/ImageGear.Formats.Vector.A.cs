@@ -270,8 +270,8 @@ namespace ImageGear.Formats.Vector.Svg
     }
     internal interface ISvgCursorElement : ISvgElement, OYC, UYC, QYC, VYC, VAD, TAD, ISvgExternalResourcesRequired
     {
-        WZC X { get; }
-        WZC Y { get; }
+        ISvgAnimatedLength X { get; }
+        ISvgAnimatedLength Y { get; }
     }
     /// <summary>
     /// Unknown is 0 and the channels run Red = 1 to Alpha = 4.
@@ -298,11 +298,11 @@ namespace ImageGear.Formats.Vector.Svg
     }
     internal interface ISvgMarkerElement : ISvgElement, OYC, UYC, QYC, VYC, ISvgLangSpace, ISvgExternalResourcesRequired, SAD, ISvgFitToViewBox
     {
-        WZC RefX { get; }
-        WZC RefY { get; }
+        ISvgAnimatedLength RefX { get; }
+        ISvgAnimatedLength RefY { get; }
         ISvgAnimatedEnumeration MarkerUnits { get; }
-        WZC MarkerWidth { get; }
-        WZC MarkerHeight { get; }
+        ISvgAnimatedLength MarkerWidth { get; }
+        ISvgAnimatedLength MarkerHeight { get; }
         ISvgAnimatedEnumeration OrientType { get; }
         SZC OrientAngle { get; }
         void SetOrientToAuto();
@@ -676,9 +676,9 @@ namespace ImageGear.Formats.Vector.Svg
     }
     internal interface ISvgCircleElement : ISvgElement, OYC, UYC, QYC, VYC, TAD, ISvgLangSpace, ISvgExternalResourcesRequired, SAD, UAD, ISvgLocatable, IEventTarget
     {
-        WZC Cx { get; }
-        WZC Cy { get; }
-        WZC R { get; }
+        ISvgAnimatedLength Cx { get; }
+        ISvgAnimatedLength Cy { get; }
+        ISvgAnimatedLength R { get; }
     }
     /// <summary>
     /// None is 3 and Unknown is 0, so "no edge mode" and "unset" are different values.
@@ -786,10 +786,10 @@ namespace ImageGear.Formats.Vector.Svg
     }
     internal interface ISvgEllipseElement : ISvgElement, OYC, UYC, QYC, VYC, TAD, ISvgLangSpace, ISvgExternalResourcesRequired, SAD, UAD, ISvgLocatable, IEventTarget
     {
-        WZC Cx { get; }
-        WZC Cy { get; }
-        WZC Rx { get; }
-        WZC Ry { get; }
+        ISvgAnimatedLength Cx { get; }
+        ISvgAnimatedLength Cy { get; }
+        ISvgAnimatedLength Rx { get; }
+        ISvgAnimatedLength Ry { get; }
     }
     internal interface ICssRuleList
     {
@@ -867,10 +867,10 @@ namespace ImageGear.Formats.Vector.Svg
     }
     internal interface ISvgLineElement : ISvgElement, OYC, UYC, QYC, VYC, TAD, ISvgLangSpace, ISvgExternalResourcesRequired, SAD, UAD, ISvgLocatable, IEventTarget
     {
-        WZC X1 { get; }
-        WZC Y1 { get; }
-        WZC X2 { get; }
-        WZC Y2 { get; }
+        ISvgAnimatedLength X1 { get; }
+        ISvgAnimatedLength Y1 { get; }
+        ISvgAnimatedLength X2 { get; }
+        ISvgAnimatedLength Y2 { get; }
     }
     /// <summary>
     /// Indexed by ulong up to Length, giving property names. Values are read separately through
@@ -914,10 +914,10 @@ namespace ImageGear.Formats.Vector.Svg
     }
     internal interface ISvgImageElement : ISvgElement, OYC, UYC, QYC, VYC, TAD, SAD, UAD, ISvgLocatable, ISvgLangSpace, ISvgExternalResourcesRequired
     {
-        WZC X { get; }
-        WZC Y { get; }
-        WZC Width { get; }
-        WZC Height { get; }
+        ISvgAnimatedLength X { get; }
+        ISvgAnimatedLength Y { get; }
+        ISvgAnimatedLength Width { get; }
+        ISvgAnimatedLength Height { get; }
         VBD PreserveAspectRatio { get; }
         ISvgColorProfileElement ColorProfile { get; }
     }
@@ -983,10 +983,10 @@ namespace ImageGear.Formats.Vector.Svg
     }
     internal interface ISvgSvgElement : ISvgElement, OYC, UYC, QYC, VYC, TAD, ISvgLangSpace, ISvgExternalResourcesRequired, SAD, ISvgLocatable, ISvgFitToViewBox, YAD, IEventTarget
     {
-        WZC X { get; }
-        WZC Y { get; }
-        WZC Width { get; }
-        WZC Height { get; }
+        ISvgAnimatedLength X { get; }
+        ISvgAnimatedLength Y { get; }
+        ISvgAnimatedLength Width { get; }
+        ISvgAnimatedLength Height { get; }
         string ContentScriptType { get; set; }
         string ContentStyleType { get; set; }
         ISvgRect Viewport { get; }
@@ -1081,12 +1081,12 @@ namespace ImageGear.Formats.Vector.Svg
     }
     internal interface ISvgRectElement : ISvgElement, OYC, UYC, QYC, VYC, TAD, ISvgLangSpace, ISvgExternalResourcesRequired, SAD, UAD, ISvgLocatable, IEventTarget
     {
-        WZC X { get; }
-        WZC Y { get; }
-        WZC Rx { get; }
-        WZC Ry { get; }
-        WZC Width { get; }
-        WZC Height { get; }
+        ISvgAnimatedLength X { get; }
+        ISvgAnimatedLength Y { get; }
+        ISvgAnimatedLength Rx { get; }
+        ISvgAnimatedLength Ry { get; }
+        ISvgAnimatedLength Width { get; }
+        ISvgAnimatedLength Height { get; }
     }
     internal interface IMediaList
     {
@@ -1242,10 +1242,10 @@ namespace ImageGear.Formats.Vector.Svg
     }
     internal interface ISvgUseElement : ISvgElement, OYC, UYC, QYC, VYC, VAD, TAD, SAD, ISvgLangSpace, ISvgExternalResourcesRequired, UAD, ISvgLocatable, IEventTarget
     {
-        WZC X { get; }
-        WZC Y { get; }
-        WZC Width { get; }
-        WZC Height { get; }
+        ISvgAnimatedLength X { get; }
+        ISvgAnimatedLength Y { get; }
+        ISvgAnimatedLength Width { get; }
+        ISvgAnimatedLength Height { get; }
         ISvgElementInstance InstanceRoot { get; }
         ISvgElementInstance AnimatedInstanceRoot { get; }
     }

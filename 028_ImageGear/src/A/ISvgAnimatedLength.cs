@@ -3,7 +3,7 @@ namespace A;
 /// <summary>
 /// B and C have the same type, and only the name separates them.
 /// </summary>
-internal interface WZC
+internal interface ISvgAnimatedLength
 {
 	KAD B { get; }
 
