@@ -304,7 +304,7 @@ namespace ImageGear.Formats.Vector.Svg
         ISvgAnimatedLength MarkerWidth { get; }
         ISvgAnimatedLength MarkerHeight { get; }
         ISvgAnimatedEnumeration OrientType { get; }
-        SZC OrientAngle { get; }
+        ISvgAnimatedAngle OrientAngle { get; }
         void SetOrientToAuto();
         void SetOrientToAngle(ISvgAngle angle);
     }

@@ -3,7 +3,7 @@ namespace A;
 /// <summary>
 /// Both members are the same ISvgAngle type, so nothing but the name tells C and D apart.
 /// </summary>
-internal interface SZC
+internal interface ISvgAnimatedAngle
 {
 	ISvgAngle C { get; }
 
