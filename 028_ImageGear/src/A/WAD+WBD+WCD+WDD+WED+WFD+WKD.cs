@@ -9,7 +9,7 @@ internal interface WAD : EAD, OYC, UYC, QYC, VYC, GAD, HAD, YAD
 }
 
 /// <summary>
-/// This is one of several pairs of same-typed C and D getters, like VBD, XZC and ZZC.
+/// This is one of several pairs of same-typed C and D getters, like VBD, XZC and ISvgAnimatedNumberList.
 /// </summary>
 internal interface WBD
 {
@@ -25,7 +25,7 @@ internal interface WCD : EAD, OYC, UYC, QYC, VYC
 {
 	ISvgAnimatedEnumeration QK { get; }
 
-	ZZC RK { get; }
+	ISvgAnimatedNumberList RK { get; }
 
 	ISvgAnimatedNumber SK { get; }
 
@@ -75,7 +75,7 @@ internal interface WFD : TFD, EAD, OYC, UYC, QYC, VYC, TAD, JAD, GAD, SAD, BLD
 
 	XZC DM { get; }
 
-	ZZC YO { get; }
+	ISvgAnimatedNumberList YO { get; }
 }
 
 /// <summary>

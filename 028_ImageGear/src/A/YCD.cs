@@ -9,5 +9,5 @@ internal interface YCD : EAD, OYC, UYC, QYC, VYC, WDD, SAD
 
 	ISvgAnimatedEnumeration QK { get; }
 
-	ZZC ZK { get; }
+	ISvgAnimatedNumberList ZK { get; }
 }

@@ -102,7 +102,7 @@ namespace ImageGear.Formats.Vector.Svg
     {
         ISvgAnimatedInteger OrderX { get; }
         ISvgAnimatedInteger OrderY { get; }
-        ZZC KernelMatrix { get; }
+        ISvgAnimatedNumberList KernelMatrix { get; }
         ISvgAnimatedNumber Divisor { get; }
         ISvgAnimatedNumber Bias { get; }
         ISvgAnimatedInteger TargetX { get; }

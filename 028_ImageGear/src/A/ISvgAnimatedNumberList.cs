@@ -1,6 +1,6 @@
 namespace A;
 
-internal interface ZZC
+internal interface ISvgAnimatedNumberList
 {
 	PAD C { get; }
 
