@@ -617,8 +617,8 @@ namespace ImageGear.Formats.Vector.Svg
     }
     internal interface ISvgAnimatedPoints
     {
-        ZBD Points { get; }
-        ZBD AnimatedPoints { get; }
+        ISvgPointList Points { get; }
+        ISvgPointList AnimatedPoints { get; }
     }
     internal interface IUiEvent : IEvent
     {

@@ -3,7 +3,7 @@ namespace A;
 /// <summary>
 /// H is a read-only uint, and K, N, L and M take uint arguments that are never negative.
 /// </summary>
-internal interface ZBD
+internal interface ISvgPointList
 {
 	uint H { get; }
 
