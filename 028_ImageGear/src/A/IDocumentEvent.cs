@@ -3,7 +3,7 @@ namespace A;
 /// <summary>
 /// LG returns an IEvent for a string key, while MG tests a pair of strings.
 /// </summary>
-internal interface YKD
+internal interface IDocumentEvent
 {
 	IEvent LG(string A);
 
