@@ -9,7 +9,7 @@ internal interface WAD : EAD, OYC, UYC, QYC, VYC, GAD, HAD, YAD
 }
 
 /// <summary>
-/// This is one of several pairs of same-typed C and D getters, like VBD, XZC and ISvgAnimatedNumberList.
+/// This is one of several pairs of same-typed C and D getters, like ISvgAnimatedPreserveAspectRatio, XZC and ISvgAnimatedNumberList.
 /// </summary>
 internal interface WBD
 {

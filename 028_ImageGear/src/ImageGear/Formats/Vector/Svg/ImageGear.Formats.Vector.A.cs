@@ -577,7 +577,7 @@ namespace ImageGear.Formats.Vector.Svg
     internal interface ISvgFitToViewBox
     {
         ISvgAnimatedRect ViewBox { get; }
-        VBD PreserveAspectRatio { get; }
+        ISvgAnimatedPreserveAspectRatio PreserveAspectRatio { get; }
     }
     /// <summary>
     /// Unknown is 0, so an unset value is neither Spacing nor SpacingAndGlyphs.
@@ -918,12 +918,12 @@ namespace ImageGear.Formats.Vector.Svg
         ISvgAnimatedLength Y { get; }
         ISvgAnimatedLength Width { get; }
         ISvgAnimatedLength Height { get; }
-        VBD PreserveAspectRatio { get; }
+        ISvgAnimatedPreserveAspectRatio PreserveAspectRatio { get; }
         ISvgColorProfileElement ColorProfile { get; }
     }
     internal interface ISvgFeImageElement : ISvgElement, OYC, UYC, QYC, VYC, VAD, ISvgLangSpace, ISvgExternalResourcesRequired, WDD, SAD
     {
-        VBD PreserveAspectRatio { get; }
+        ISvgAnimatedPreserveAspectRatio PreserveAspectRatio { get; }
     }
     /// <summary>
     /// R1 and R2 are the two radii, and Angle is the x-axis rotation. The two flags select one of

@@ -8,7 +8,7 @@ internal interface VAD
 	BAD NH { get; }
 }
 
-internal interface VBD
+internal interface ISvgAnimatedPreserveAspectRatio
 {
 	ACD C { get; }
 
