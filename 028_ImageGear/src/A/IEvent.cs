@@ -11,7 +11,7 @@ internal interface IEvent
 
 	BLD MB { get; }
 
-	WKD NB { get; }
+	EventPhase NB { get; }
 
 	bool OB { get; }
 

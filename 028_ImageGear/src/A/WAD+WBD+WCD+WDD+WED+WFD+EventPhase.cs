@@ -79,9 +79,9 @@ internal interface WFD : TFD, EAD, OYC, UYC, QYC, VYC, TAD, JAD, GAD, SAD, BLD
 }
 
 /// <summary>
-/// B is implied as 2 and there is no zero member, so default(WKD) has no name.
+/// B is implied as 2 and there is no zero member, so default(EventPhase) has no name.
 /// </summary>
-internal enum WKD
+internal enum EventPhase
 {
 	A = 1,
 	B,
