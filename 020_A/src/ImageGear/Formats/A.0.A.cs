@@ -35,7 +35,7 @@ namespace ImageGear.Formats
    filters.Add(new A.DcxFormat());
    filters.Add(new A.ALB());
    filters.Add(new A.PnmFormat());
-   filters.Add(new A.RLB());
+   filters.Add(new A.RasterLineBitmapFormat());
    filters.Add(new A.MspFormat());
    filters.Add(new A.ScitexCtFormat());
    filters.Add(new A.SgiFormat());

@@ -8,13 +8,13 @@ namespace A
     /// <summary>
     /// Summary description for RasterLineBitmap.
     /// </summary>
-    internal class RLB : LY
+    internal class RasterLineBitmapFormat : LY
     {
         private class RasterLineHeader : IY
         {
             public void Write(ImGearRasterPage oImage, VDB oStream, XY oColorMap, ImGearCompressions eCompression)
             {
-                Magic = (uint)RLB.JE;
+                Magic = (uint)RasterLineBitmapFormat.JE;
                 Width = (uint)oImage.DIB.Width;
                 Height = (uint)oImage.DIB.Height;
 
@@ -78,9 +78,9 @@ namespace A
                 MapType = (uint)stream.FC();
                 MapLength = (uint)stream.FC();
 
-                if (this.RasterType == RLB.OE ||
-                    this.RasterType == RLB.PE ||
-                    this.RasterType == RLB.QE)
+                if (this.RasterType == RasterLineBitmapFormat.OE ||
+                    this.RasterType == RasterLineBitmapFormat.PE ||
+                    this.RasterType == RasterLineBitmapFormat.QE)
                 {
                     ImGearException.ThrowError(ImGearErrorCodes.UNSUPPORTED_BITMAP_COMPRESSION, MOB.B(12853), 38, (int)this.RasterType);
                 }
@@ -102,7 +102,7 @@ namespace A
 
                 switch (MapType)
                 {
-                    case RLB.TE:
+                    case RasterLineBitmapFormat.TE:
                         CL = new ImGearRGBQuad[1 << (int)Depth];
                         if (1 == Depth)
                         {
@@ -119,7 +119,7 @@ namespace A
                         }
                         return;
 
-                    case RLB.SE:
+                    case RasterLineBitmapFormat.SE:
                         int count = (int)MapLength / 3;
 
                         CL = new ImGearRGBQuad[1 << (int)Depth];
@@ -142,7 +142,7 @@ namespace A
 
                         return;
 
-                    case RLB.RE:
+                    case RasterLineBitmapFormat.RE:
                         count = (int)MapLength / 3;
                         CL = new ImGearRGBQuad[1 << (int)Depth];
 
@@ -170,7 +170,7 @@ namespace A
 
             public ImGearResolution Resolution;
 
-            public RLB.LineReader Reader;
+            public RasterLineBitmapFormat.LineReader Reader;
 
             public RasterLineHeader()
             {
@@ -184,7 +184,7 @@ namespace A
             {
                 get
                 {
-                    return (RasterType == RLB.ME) ? ImGearCompressions.RLE : ImGearCompressions.NONE;
+                    return (RasterType == RasterLineBitmapFormat.ME) ? ImGearCompressions.RLE : ImGearCompressions.NONE;
                 }
             }
         }
@@ -197,7 +197,7 @@ namespace A
         }
 
         /// <include file='Advanced.doc.xml' path='F/ImageGearForMicrosoftNET/docs/class[@name="RasterLineBitmap"]/method[@name="Constructor"]/*' />
-        public RLB()
+        public RasterLineBitmapFormat()
         {
             HANDLE_FORMAT_DESCRIPTIONS();
             HANDLE_TABLE_INITS();
@@ -239,15 +239,15 @@ namespace A
                 case 8:
                     if (hdr.Depth == 1)
                     {
-                        hdr.Reader = new RLB.LineReader(ReadMonochrome);
+                        hdr.Reader = new RasterLineBitmapFormat.LineReader(ReadMonochrome);
                     }
                     else if (hdr.Depth == 4)
                     {
-                        hdr.Reader = new RLB.LineReader(Read4Bit);
+                        hdr.Reader = new RasterLineBitmapFormat.LineReader(Read4Bit);
                     }
                     else if (hdr.Depth == 8)
                     {
-                        hdr.Reader = new RLB.LineReader(Read8Bit);
+                        hdr.Reader = new RasterLineBitmapFormat.LineReader(Read8Bit);
                     }
                     bitsPerChannel = new int[1];
                     bitsPerChannel[0] = (int)hdr.Depth;
@@ -258,11 +258,11 @@ namespace A
                 case 32:
                     if (hdr.Depth == 24)
                     {
-                        hdr.Reader = new RLB.LineReader(Read24Bit);
+                        hdr.Reader = new RasterLineBitmapFormat.LineReader(Read24Bit);
                     }
                     else if (hdr.Depth == 32)
                     {
-                        hdr.Reader = new RLB.LineReader(Read32Bit);
+                        hdr.Reader = new RasterLineBitmapFormat.LineReader(Read32Bit);
                     }
                     bitsPerChannel = new int[3];
                     RAB.O(bitsPerChannel, 8);
@@ -437,7 +437,7 @@ namespace A
 
             for (int i = 0; i < dib.Height; i++)
             {
-                if (hdr.RasterType == RLB.ME)
+                if (hdr.RasterType == RasterLineBitmapFormat.ME)
                 {
                     decoder.DB(stream, data, 0, width);
                 }
@@ -460,7 +460,7 @@ namespace A
 
             for (int i = 0; i < dib.Height; i++)
             {
-                if (hdr.RasterType == RLB.ME)
+                if (hdr.RasterType == RasterLineBitmapFormat.ME)
                 {
                     decoder.DB(stream, data, 0, width);
                 }
@@ -483,7 +483,7 @@ namespace A
             {
                 raster = dib.GetRaster(i);
 
-                if (hdr.RasterType == RLB.ME)
+                if (hdr.RasterType == RasterLineBitmapFormat.ME)
                 {
                     decoder.DB(stream, (byte[])raster.Content, raster.Offset, width);
                 }
@@ -504,7 +504,7 @@ namespace A
             for (int i = 0; i < dib.Height; i++)
             {
                 raster = dib.GetRaster(i);
-                if (hdr.RasterType == RLB.ME)
+                if (hdr.RasterType == RasterLineBitmapFormat.ME)
                 {
                     decoder.DB(stream, (byte[])raster.Content, raster.Offset, width);
                 }
@@ -535,7 +535,7 @@ namespace A
             for (int i = 0; i < dib.Height; i++)
             {
                 raster = dib.GetRaster(i);
-                if (hdr.RasterType == RLB.ME)
+                if (hdr.RasterType == RasterLineBitmapFormat.ME)
                 {
                     decoder.DB(stream, buffer, 0, width);
                 }
@@ -580,7 +580,7 @@ namespace A
             }
 
             oStream.BC = ABB.B;
-            if (RLB.JE == oStream.FC())
+            if (RasterLineBitmapFormat.JE == oStream.FC())
             {
                 bRet = true;
             }
