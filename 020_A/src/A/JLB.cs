@@ -1,7 +1,7 @@
 namespace A
 {
     /// <summary>
-    /// One font entry of a label page (NLB): two ids, the font style code and the font size.
+    /// One font entry of a label page (LabelDocumentFormat): two ids, the font style code and the font size.
     /// </summary>
     internal struct JLB
     {

@@ -4,12 +4,12 @@ using ImageGear.Core;
 namespace A
 {
     /// <summary>
-    /// The data of a label page (NLB.LabelPage): page attributes, scale, text position, the
+    /// The data of a label page (LabelDocumentFormat.LabelPage): page attributes, scale, text position, the
     /// current text run, fonts, colour and page size.
     /// </summary>
     internal struct KLB
     {
-        /// <summary>The page attributes read by NLB.LoadPageAttributes.</summary>
+        /// <summary>The page attributes read by LabelDocumentFormat.LoadPageAttributes.</summary>
         public PageAttributes A;
         public double B;
         public uint C;

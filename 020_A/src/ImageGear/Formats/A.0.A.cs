@@ -56,7 +56,7 @@ namespace ImageGear.Formats
    filters.Add(new A.XpmFormat());
    filters.Add(new A.IocaFormat());
    filters.Add(new A.RJB());
-   filters.Add(new A.NLB());
+   filters.Add(new A.LabelDocumentFormat());
    filters.Add(new A.TgaFormat());
    filters.Add(new A.CgpFormat());
   }

@@ -858,7 +858,7 @@ namespace A
 
 
         /// <summary>
-        /// The same field identifiers under the short names the label-document filter NLB uses.
+        /// The same field identifiers under the short names the label-document filter (LabelDocumentFormat) uses.
         /// </summary>
         internal enum MJB : uint
         {

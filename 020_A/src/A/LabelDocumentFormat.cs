@@ -11,9 +11,9 @@ namespace A
  /// <summary>
  /// Plugin class for structured-field label documents.
  /// </summary>
- internal class NLB : LY
+ internal class LabelDocumentFormat : LY
  {
-  public NLB()
+  public LabelDocumentFormat()
   {
    InitFormatInfo();
    InitPA();
