@@ -4,7 +4,7 @@ using ImageGear.Formats;
 
 namespace A
 {
-    class AJB : LY
+    class SunFaxFormat : LY
     {
         public class YIB : IY
         {
@@ -29,7 +29,7 @@ namespace A
             public long G;
         }
 
-        public AJB() { Init(); }
+        public SunFaxFormat() { Init(); }
         private void Init()
         {
             A = ImGearFormats.IG_IMG_SUN;

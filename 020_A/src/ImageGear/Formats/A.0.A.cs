@@ -43,7 +43,7 @@ namespace ImageGear.Formats
    filters.Add(new A.DNB());
    filters.Add(new A.CalFormat());
    filters.Add(new A.RGB());
-   filters.Add(new A.AJB());
+   filters.Add(new A.SunFaxFormat());
    filters.Add(new A.EJB());
    filters.Add(new A.SgifFormat());
    filters.Add(new A.MatFormat());
