@@ -118,7 +118,7 @@ namespace A
         }
     }
 
-    class EJB : LY
+    class Sun3cFaxFormat : LY
     {
         public class CJB : IY
         {
@@ -151,7 +151,7 @@ namespace A
         private const byte NC = 1, OC = 3;
         private const byte PC = 1;
 
-        public EJB() { Init(); }
+        public Sun3cFaxFormat() { Init(); }
         private void Init()
         {
             A = ImGearFormats.IG_IMG_SUN3C;

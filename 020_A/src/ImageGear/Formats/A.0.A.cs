@@ -44,7 +44,7 @@ namespace ImageGear.Formats
    filters.Add(new A.CalFormat());
    filters.Add(new A.RGB());
    filters.Add(new A.SunFaxFormat());
-   filters.Add(new A.EJB());
+   filters.Add(new A.Sun3cFaxFormat());
    filters.Add(new A.SgifFormat());
    filters.Add(new A.MatFormat());
    filters.Add(new A.IKB());
