@@ -3,7 +3,7 @@ namespace A
     /// <summary>
     /// Message holder
     /// </summary>
-    internal class GFE
+    internal class TraceMessage
     {
         //The message
         private string _message;
@@ -17,7 +17,7 @@ namespace A
         /// </summary>
         /// <param name="logId">The numeric Id of this log message</param>
         /// <param name="message">The message</param>
-        internal GFE(int logId, string message)
+        internal TraceMessage(int logId, string message)
         {
             // _logged starts false.
             this._message = message;
@@ -29,7 +29,7 @@ namespace A
         /// </summary>
         /// <param name="header">The header to add before the value</param>
         /// <param name="value">The rest of the message</param>
-        internal GFE(string header, string value)
+        internal TraceMessage(string header, string value)
         {
             // The log ID stays 0. The separator between header and value comes from GHE.
             this._message = header + GHE.B(22001) + value;
