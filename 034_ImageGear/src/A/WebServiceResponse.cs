@@ -12,7 +12,7 @@ namespace A
     /// <summary>
     /// General Implementation
     /// </summary>
-    internal class DFE
+    internal class WebServiceResponse
     {
         /// <summary>
         /// Every L overload writes here. The default constructor supplies an in-memory buffer; the
@@ -22,12 +22,12 @@ namespace A
         /// <summary>
         /// Default constructor
         /// </summary>
-        internal DFE() { this._stream = new MemoryStream(); }
+        internal WebServiceResponse() { this._stream = new MemoryStream(); }
         /// <summary>
         /// The given stream is kept as is and written to directly, so the caller still owns it and
         /// decides when to dispose it.
         /// </summary>
-        internal DFE(Stream read_source) { this._stream = read_source; }
+        internal WebServiceResponse(Stream read_source) { this._stream = read_source; }
         /// <summary>
         /// The app virtual path
         /// </summary>
