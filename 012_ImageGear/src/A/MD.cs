@@ -75,7 +75,7 @@ namespace A
             // Dispatch is on the short type name of the source object: the hash narrows the case
             // and the string comparison confirms it, so a hash collision with another name falls
             // through to the unsupported path below.
-            switch (BE.C(typeName))
+            switch (StringSwitchHash.C(typeName))
             {
                 case 2540267144u:
                     if (typeName == DE.B(5286)) return this.CreateRectangle();

@@ -3,7 +3,7 @@ namespace A
 	/// <summary>
 	/// The 32-bit FNV-1a hash of a string, which switch statements on strings compare first.
 	/// </summary>
-	internal static class BE
+	internal static class StringSwitchHash
 	{
 		internal static uint C(string s)
 		{
