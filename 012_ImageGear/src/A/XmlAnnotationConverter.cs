@@ -142,7 +142,7 @@ namespace A
         /// <param name="_InputResolution"></param>
         internal static void TagDSSizeUnitMode(ImGearARTRuler ImGearRulerAttr, Measurement Measure, bool _rulerBars, bool _isRulerFloat, IImGearResolution _InputResolution)
         {
-            XD UnitDescr1;
+            RulerUnit UnitDescr1;
             // A measurement missing from the table leaves every ruler setting unchanged, including
             // the label.
             if (XmlAnnotationConverter.UnitTable.TryGetValue(Measure, out UnitDescr1))

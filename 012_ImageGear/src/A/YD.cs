@@ -9,14 +9,14 @@ namespace A
 	/// A length unit of the ruler: E/F units per meter (for pixels, units per pixel), and its label in
 	/// the float (G) and integer (H) forms.
 	/// </summary>
-	internal class XD
+	internal class RulerUnit
 	{
 		internal int E;
 		internal int F;
 		internal string G;
 		internal string H;
 
-		internal XD(int numerator, int denominator, string label)
+		internal RulerUnit(int numerator, int denominator, string label)
 		{
 			E = numerator;
 			F = denominator;
@@ -26,24 +26,24 @@ namespace A
 	}
 
 	/// <summary>The ruler's length units; the angle units are not lengths and have no entry.</summary>
-	internal class YD : Dictionary<Measurement, XD>
+	internal class YD : Dictionary<Measurement, RulerUnit>
 	{
 		internal YD()
 		{
-			Add(Measurement.Inches, new XD(10000, 254, Measurement.Inches.ToString()));
-			Add(Measurement.Feet, new XD(10000, 3048, Measurement.Feet.ToString()));
-			Add(Measurement.Yards, new XD(10000, 9144, Measurement.Yards.ToString()));
-			Add(Measurement.Miles, new XD(1000, 1609344, Measurement.Miles.ToString()));
-			Add(Measurement.Micrometers, new XD(1000000, 1, Measurement.Micrometers.ToString()));
-			Add(Measurement.Millimeters, new XD(1000, 1, Measurement.Millimeters.ToString()));
-			Add(Measurement.Centimeters, new XD(100, 1, Measurement.Centimeters.ToString()));
-			Add(Measurement.Decimeters, new XD(10, 1, Measurement.Decimeters.ToString()));
-			Add(Measurement.Meters, new XD(1, 1, Measurement.Meters.ToString()));
-			Add(Measurement.Dekameters, new XD(1, 10, Measurement.Dekameters.ToString()));
-			Add(Measurement.Kilometers, new XD(1, 1000, Measurement.Kilometers.ToString()));
-			Add(Measurement.Points, new XD(720000, 254, Measurement.Points.ToString()));
-			Add(Measurement.Pixels, new XD(1, 1, Measurement.Pixels.ToString()));
-			Add(Measurement.Twips, new XD(14400000, 254, Measurement.Twips.ToString()));
+			Add(Measurement.Inches, new RulerUnit(10000, 254, Measurement.Inches.ToString()));
+			Add(Measurement.Feet, new RulerUnit(10000, 3048, Measurement.Feet.ToString()));
+			Add(Measurement.Yards, new RulerUnit(10000, 9144, Measurement.Yards.ToString()));
+			Add(Measurement.Miles, new RulerUnit(1000, 1609344, Measurement.Miles.ToString()));
+			Add(Measurement.Micrometers, new RulerUnit(1000000, 1, Measurement.Micrometers.ToString()));
+			Add(Measurement.Millimeters, new RulerUnit(1000, 1, Measurement.Millimeters.ToString()));
+			Add(Measurement.Centimeters, new RulerUnit(100, 1, Measurement.Centimeters.ToString()));
+			Add(Measurement.Decimeters, new RulerUnit(10, 1, Measurement.Decimeters.ToString()));
+			Add(Measurement.Meters, new RulerUnit(1, 1, Measurement.Meters.ToString()));
+			Add(Measurement.Dekameters, new RulerUnit(1, 10, Measurement.Dekameters.ToString()));
+			Add(Measurement.Kilometers, new RulerUnit(1, 1000, Measurement.Kilometers.ToString()));
+			Add(Measurement.Points, new RulerUnit(720000, 254, Measurement.Points.ToString()));
+			Add(Measurement.Pixels, new RulerUnit(1, 1, Measurement.Pixels.ToString()));
+			Add(Measurement.Twips, new RulerUnit(14400000, 254, Measurement.Twips.ToString()));
 		}
 	}
 
@@ -53,7 +53,7 @@ namespace A
 	/// </summary>
 	internal class ZD
 	{
-		internal XD K;
+		internal RulerUnit K;
 		internal IImGearResolution L;
 		internal int G;
 		internal int H;
