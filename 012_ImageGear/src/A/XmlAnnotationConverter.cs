@@ -15,7 +15,7 @@ namespace A
     {
         #region bang don vi do
 
-        static YD UnitTable = new YD();
+        static RulerUnitTable UnitTable = new RulerUnitTable();
 
         #endregion
 

@@ -26,9 +26,9 @@ namespace A
 	}
 
 	/// <summary>The ruler's length units; the angle units are not lengths and have no entry.</summary>
-	internal class YD : Dictionary<Measurement, RulerUnit>
+	internal class RulerUnitTable : Dictionary<Measurement, RulerUnit>
 	{
-		internal YD()
+		internal RulerUnitTable()
 		{
 			Add(Measurement.Inches, new RulerUnit(10000, 254, Measurement.Inches.ToString()));
 			Add(Measurement.Feet, new RulerUnit(10000, 3048, Measurement.Feet.ToString()));
