@@ -51,7 +51,7 @@ namespace A
 	/// A unit (K) taken at an image resolution (L): M() gives the ruler ratios, a length in pixels times
 	/// G/I (X) or H/J (Y) being the length in the unit.
 	/// </summary>
-	internal class ZD
+	internal class RulerUnitScale
 	{
 		internal RulerUnit K;
 		internal IImGearResolution L;

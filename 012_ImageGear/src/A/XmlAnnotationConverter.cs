@@ -159,7 +159,7 @@ namespace A
                     // Other units are combined with the image resolution. This gives X and Y their
                     // own ratios, which can differ when the horizontal and vertical resolutions
                     // differ.
-                    ZD UnitDescr2 = new ZD();
+                    RulerUnitScale UnitDescr2 = new RulerUnitScale();
                     UnitDescr2.L = _InputResolution;
                     UnitDescr2.K = UnitDescr1;
                     UnitDescr2.M();
