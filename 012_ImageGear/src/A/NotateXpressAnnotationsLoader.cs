@@ -143,7 +143,7 @@ namespace A
             // A single mapping object is reused for every layer and item. Its ImageDecodePassword
             // is reset per layer before that layer's items are mapped, and MappedMark and
             // IsSelected are read right after each TryMap.
-            MD mappings = new MD();
+            NotateXpressMarkBuilder mappings = new NotateXpressMarkBuilder();
             mappings.ResolutionX = resolutionX;
             mappings.ResolutionY = resolutionY;
 

@@ -4,7 +4,7 @@ namespace A
     /// Builds one drawable mark from one saved annotation record. Password and resolution must be
     /// set before Load for text decryption and ruler scaling to take effect.
     /// </summary>
-    class MD
+    class NotateXpressMarkBuilder
     {
         private object source;
         private bool isSelected;
@@ -13,7 +13,7 @@ namespace A
         private int resolutionX;
         private int resolutionY;
 
-        public MD()
+        public NotateXpressMarkBuilder()
         {
         }
 
