@@ -62,16 +62,16 @@ namespace A
 		{
 			int i = 0;
 			bool bNoExceptions = true;
-			QC stINF0 = null;
+			InfoBlockHeader stINF0 = null;
 
             try
             {
                 // Get the base INFO block from the stream
-                stINF0 = QC.K(Input);
+                stINF0 = InfoBlockHeader.K(Input);
 
                 // Validate that the INF0 block in the source stream is valid.  
                 // If it is not, the empty ART page will be returned with no ART annotations
-                if (QC.L(stINF0) && iBlockIndex > 0)
+                if (InfoBlockHeader.L(stINF0) && iBlockIndex > 0)
                 {
                     // The base block's page count bounds the index. An index at or past that count
                     // clears the success flag, so the page is returned with no marks.
@@ -88,8 +88,8 @@ namespace A
                         // minus that header moves to the next block. For example, a block of
                         // length 500 skips 500 - 132 = 368 bytes.
                         Input.OB(stINF0.G - ANOTATION_INFO_BLOCK_INFO_OFFSET, RDB.Current);
-                        stINF0 = QC.K(Input);
-                        if (!QC.L(stINF0))
+                        stINF0 = InfoBlockHeader.K(Input);
+                        if (!InfoBlockHeader.L(stINF0))
                         {
                             // A block in the chain that fails validation ends the search. The
                             // catch below turns this into an empty page instead of an error.
@@ -114,7 +114,7 @@ namespace A
 		}
 
 		// Reads the info blocks of one page and creates its marks
-		internal void ImportINFOBlock(ImGearARTPage oArtPage, VDB Input, int bufLength, QC stINF0, ImGearRasterPage oRasterPage)
+		internal void ImportINFOBlock(ImGearARTPage oArtPage, VDB Input, int bufLength, InfoBlockHeader stINF0, ImGearRasterPage oRasterPage)
 		{
 			PC stBlock = default(PC);
 			NC stSize;
@@ -410,14 +410,14 @@ namespace A
 			// Move to beginning of INF0 block
 			VDB pfdb = VDB.VB(oStream);
 			
-			QC stINF0 = null;
+			InfoBlockHeader stINF0 = null;
 			try
 			{
 			// Get the base INFO block from the stream
-				stINF0 = QC.K(pfdb);
+				stINF0 = InfoBlockHeader.K(pfdb);
 
 				// Validate that the INF0 block in the source stream is valid.  
-				if (QC.L(stINF0))
+				if (InfoBlockHeader.L(stINF0))
 				{
 					// Set the number of pages
 					stINF0.H = iPages;
@@ -426,7 +426,7 @@ namespace A
 					pfdb.GB = endLoc;
 					// The write starts at the position recorded before the block was read, so the
 					// header is overwritten in place.
-					QC.J(stINF0, pfdb);  
+					InfoBlockHeader.J(stINF0, pfdb);  
 				}
 			}
 			catch (System.Exception)
@@ -450,14 +450,14 @@ namespace A
 			// Move to beginning of INF0 block
 			VDB pfdb = VDB.VB(oStream);
 			
-			QC stINF0 = null;
+			InfoBlockHeader stINF0 = null;
 			try
 			{
 				// Get the base INFO block from the stream
-				stINF0 = QC.K(pfdb);
+				stINF0 = InfoBlockHeader.K(pfdb);
 				
 				// Validate that the INF0 block in the source stream is valid.  
-				if (QC.L(stINF0))
+				if (InfoBlockHeader.L(stINF0))
 				{
 					// Store the number of pages
 					int iLen = stINF0.H;
@@ -479,8 +479,8 @@ namespace A
 					for (int i=1; i<iLen; i++)
 					{
 						pfdb.OB(stINF0.G - ANOTATION_INFO_BLOCK_INFO_OFFSET, RDB.Current);
-						stINF0 = QC.K(pfdb);
-						if (!QC.L(stINF0))
+						stINF0 = InfoBlockHeader.K(pfdb);
+						if (!InfoBlockHeader.L(stINF0))
 						{
 							throw(new Exception());
 						}
@@ -527,9 +527,9 @@ namespace A
 			long lStartLoc = Output.GB;
 			long lEndLoc = lStartLoc;
 			// First write 0 to the block length. It is updated after writing out all objects
-			QC stINF0 = new QC();
+			InfoBlockHeader stINF0 = new InfoBlockHeader();
 			stINF0.G = 0;
-			QC.J(stINF0, Output);
+			InfoBlockHeader.J(stINF0, Output);
 
 			ExportINFOBlockInfo(oArtPage, Output, stINF0, bLegacyCompat);
 
@@ -542,11 +542,11 @@ namespace A
 			long l0 = Output.OB(lStartLoc, RDB.Begin);
 			// The header must be written again at the start, then the position moved back to the
 			// end, so that later writes append after this block.
-			QC.J(stINF0, Output);
+			InfoBlockHeader.J(stINF0, Output);
 			long l1 = Output.OB(lEndLoc, RDB.Begin);
 		}
 
-		internal void ExportINFOBlockInfo(ImGearARTPage oArtPage, VDB pFile, QC stINF0, bool bLegacyCompat)
+		internal void ExportINFOBlockInfo(ImGearARTPage oArtPage, VDB pFile, InfoBlockHeader stINF0, bool bLegacyCompat)
 		{
 			OC stSIC;
 			int             i = 0;
@@ -817,7 +817,7 @@ namespace A
 			try
 			{
 				// Get the base INFO block from the stream and validate it
-				if (QC.L(QC.K(VDB.VB(oStream))))
+				if (InfoBlockHeader.L(InfoBlockHeader.K(VDB.VB(oStream))))
 				{
 					bValid = true;
 				}

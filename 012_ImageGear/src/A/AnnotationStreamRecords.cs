@@ -8,7 +8,7 @@ namespace A
 	/// name, the format version, the block length (header included) and the page count, then reserved
 	/// bytes. K reads one, J writes one, L tells whether one read is valid.
 	/// </summary>
-	internal class QC
+	internal class InfoBlockHeader
 	{
 		internal const int Size = 132;
 		private const string Name = "INF0";
@@ -22,9 +22,9 @@ namespace A
 		// number of pages (blocks) in the chain
 		internal int H;
 
-		internal static QC K(VDB input)
+		internal static InfoBlockHeader K(VDB input)
 		{
-			QC header = new QC();
+			InfoBlockHeader header = new InfoBlockHeader();
 			header.A = IBB.E(input.LC(4));
 			header.F = input.FC();
 			header.G = input.FC();
@@ -33,7 +33,7 @@ namespace A
 			return header;
 		}
 
-		internal static void J(QC header, VDB output)
+		internal static void J(InfoBlockHeader header, VDB output)
 		{
 			byte[] name = new byte[4];
 			Array.Copy(IBB.A(Name), name, 4);
@@ -44,7 +44,7 @@ namespace A
 			output.IB(new byte[Size - 16]);
 		}
 
-		internal static bool L(QC header)
+		internal static bool L(InfoBlockHeader header)
 		{
 			return header != null && header.A == Name && header.G >= Size;
 		}
