@@ -117,7 +117,7 @@ namespace A
 		internal void ImportINFOBlock(ImGearARTPage oArtPage, VDB Input, int bufLength, InfoBlockHeader stINF0, ImGearRasterPage oRasterPage)
 		{
 			PC stBlock = default(PC);
-			NC stSize;
+			DataSizeRecord stSize;
 			OC stTag = new OC();
 			VB oData = null;
 			MC oMark = null;
@@ -144,7 +144,7 @@ namespace A
 			// This flag is read once per page, so changing it while the page is being read has no
 			// effect until the next page.
 			bLegacyMode = ImGearART.IsLegacyAppearanceModeEnabled;
-			stSize = NC.C(Input);
+			stSize = DataSizeRecord.C(Input);
 
 			// The single & evaluates both operands. Parsing stops at the end of the buffer or when
 			// the legacy check below clears the flag.
@@ -554,7 +554,7 @@ namespace A
 			MC              or;
 
 			// Write size data to the file
-			NC stANB = GetDataSize();
+			DataSizeRecord stANB = GetDataSize();
 			pFile.IB(stANB.A);
 			pFile.IB(stANB.B);
 
@@ -628,9 +628,9 @@ namespace A
         {
         }
 
-        private NC GetDataSize()
+        private DataSizeRecord GetDataSize()
         {
-            NC annoDataObjInfoBlock = new NC();
+            DataSizeRecord annoDataObjInfoBlock = new DataSizeRecord();
 
             // The size value of 1 written here selects the newer layout on read, so marks are kept
             // and text is read in the non-ANSI form.

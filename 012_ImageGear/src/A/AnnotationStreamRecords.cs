@@ -51,14 +51,14 @@ namespace A
 	}
 
 	/// <summary>The size record that opens the marks of a block; B == 0 selects the older layout.</summary>
-	internal class NC
+	internal class DataSizeRecord
 	{
 		internal int A;
 		internal int B;
 
-		internal static NC C(VDB input)
+		internal static DataSizeRecord C(VDB input)
 		{
-			NC size = new NC();
+			DataSizeRecord size = new DataSizeRecord();
 			size.A = input.FC();
 			size.B = input.FC();
 			return size;
