@@ -118,7 +118,7 @@ namespace A
 		{
 			PC stBlock = default(PC);
 			DataSizeRecord stSize;
-			OC stTag = new OC();
+			StreamTag stTag = new StreamTag();
 			VB oData = null;
 			MC oMark = null;
 			KC oTextBlock = null;
@@ -548,7 +548,7 @@ namespace A
 
 		internal void ExportINFOBlockInfo(ImGearARTPage oArtPage, VDB pFile, InfoBlockHeader stINF0, bool bLegacyCompat)
 		{
-			OC stSIC;
+			StreamTag stSIC;
 			int             i = 0;
 			int             iIndex = 0;
 			MC              or;
@@ -639,9 +639,9 @@ namespace A
             return annoDataObjInfoBlock;
         }
 
-        private OC GetObjectTag(int iIndex, MC annoDataObjInfoBlock)
+        private StreamTag GetObjectTag(int iIndex, MC annoDataObjInfoBlock)
         {
-            OC stTag = new OC();
+            StreamTag stTag = new StreamTag();
 
             // Every mark is written with the same tag kind and value, whatever index is passed.
             stTag.A = UB.B;

@@ -66,7 +66,7 @@ namespace A
 	}
 
 	/// <summary>A tag: its kind and the size it declares.</summary>
-	internal class OC
+	internal class StreamTag
 	{
 		internal UB A;
 		internal int B;
