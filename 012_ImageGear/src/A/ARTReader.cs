@@ -116,7 +116,7 @@ namespace A
 		// Reads the info blocks of one page and creates its marks
 		internal void ImportINFOBlock(ImGearARTPage oArtPage, VDB Input, int bufLength, InfoBlockHeader stINF0, ImGearRasterPage oRasterPage)
 		{
-			PC stBlock = default(PC);
+			NamedBlockHead stBlock = default(NamedBlockHead);
 			DataSizeRecord stSize;
 			StreamTag stTag = new StreamTag();
 			VB oData = null;

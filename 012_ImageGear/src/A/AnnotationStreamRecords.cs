@@ -73,7 +73,7 @@ namespace A
 	}
 
 	/// <summary>The head of a named block: its name and payload length.</summary>
-	internal struct PC
+	internal struct NamedBlockHead
 	{
 		internal string A;
 		internal uint B;
