@@ -671,7 +671,7 @@ namespace A
 
         public void AddInfoBlocktoArray(string strType, VB pByteArray,uint nLength)
         {
-            WB stInfoBlkType = new WB(strType, pByteArray);
+            NamedBlock stInfoBlkType = new NamedBlock(strType, pByteArray);
 			
             m_oInfoBlocks.B(stInfoBlkType);
         }

@@ -80,12 +80,12 @@ namespace A
 	}
 
 	/// <summary>A named block: its name and its data.</summary>
-	internal class WB
+	internal class NamedBlock
 	{
 		internal string A;
 		internal VB B;
 
-		internal WB(string name, VB block)
+		internal NamedBlock(string name, VB block)
 		{
 			A = name;
 			B = block;
@@ -93,9 +93,9 @@ namespace A
 	}
 
 	/// <summary>A list of named blocks, in stream order.</summary>
-	internal class XB : List<WB>
+	internal class XB : List<NamedBlock>
 	{
-		internal void B(WB block)
+		internal void B(NamedBlock block)
 		{
 			Add(block);
 		}

@@ -189,13 +189,13 @@ namespace A
 		/// <summary>Attaches a named block to the mark.</summary>
 		internal void GB(string name, VB block)
 		{
-			DB.B(new WB(name, block));
+			DB.B(new NamedBlock(name, block));
 		}
 
 		/// <summary>The first attached block of the given name, or null.</summary>
 		internal VB FindBlock(string name)
 		{
-			foreach (WB block in DB)
+			foreach (NamedBlock block in DB)
 			{
 				if (block.A == name)
 				{
@@ -222,7 +222,7 @@ namespace A
 		/// <summary>Writes the attached blocks, each as a named block of the mark.</summary>
 		internal void KB(VDB output)
 		{
-			foreach (WB block in DB)
+			foreach (NamedBlock block in DB)
 			{
 				LB(UB.C, block.A, block.B, output);
 			}

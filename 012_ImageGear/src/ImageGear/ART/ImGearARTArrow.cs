@@ -38,7 +38,7 @@ namespace ImageGear.ART
 			m_oLine.StartHeadType = ImGearARTLineHeadType.POINTER;
 
             bool bTypeSet = false;
-			foreach (A.WB arr in annoObjInfo.DB)
+			foreach (A.NamedBlock arr in annoObjInfo.DB)
 			{
 				A.DC obj = arr.B as A.DC ;
 				if (null != obj )

@@ -474,7 +474,7 @@ namespace ImageGear.ART
 
 			// Tags
 			ImGearRectangle boundsPage = args.Bounds;
-			foreach (A.WB argsC in args.DB)
+			foreach (A.NamedBlock argsC in args.DB)
 			{
 				if (argsC.B is A.CC)
 				{

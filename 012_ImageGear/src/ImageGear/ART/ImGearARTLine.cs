@@ -60,7 +60,7 @@ namespace ImageGear.ART
                 }
             }
             
-            foreach(A.WB property in artMark.DB)
+            foreach(A.NamedBlock property in artMark.DB)
             {
                 if(property.B is A.DC)
                 {

@@ -71,7 +71,7 @@ namespace ImageGear.ART
             }
 
             // Set the points list.
-            foreach (A.WB pathSegment in polygonMarkData.DB)
+            foreach (A.NamedBlock pathSegment in polygonMarkData.DB)
             {
                 if (pathSegment.B is A.CC)
                 {

@@ -184,7 +184,7 @@ namespace ImageGear.ART {
                 this.Opacity = A.MC.FB;
             }
 
-            foreach (A.WB shape in userData.DB) {
+            foreach (A.NamedBlock shape in userData.DB) {
                 if (shape.B is A.CC) {
                     A.CC polyPoints = (A.CC)shape.B;
                     _polyline.Points = new ImGearARTXMLpoint[polyPoints.E];

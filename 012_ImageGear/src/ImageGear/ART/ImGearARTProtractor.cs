@@ -91,7 +91,7 @@ namespace ImageGear.ART
             }
 
             // If more than one protractor block is present, the last one wins.
-            foreach (A.WB vaRecord in arcMark.DB)
+            foreach (A.NamedBlock vaRecord in arcMark.DB)
             {
                 if (vaRecord.B is ProtractorDataBlock || vaRecord.B is A.GC)
                 {

@@ -59,7 +59,7 @@ namespace ImageGear.ART
 		: base(ImGearARTMarkType.RICH_TEXT)
 		{
 			Info().Bounds = A.F.CreateXMLRect((IImGearRectangle)data.Bounds);
-			foreach (A.WB property in data.DB)
+			foreach (A.NamedBlock property in data.DB)
 			{
 				if (property.B is A.KC || property.B is A.IC)
 				{

@@ -36,7 +36,7 @@ namespace ImageGear.ART
 				Opacity = global::A.MC.FB;
 			if (IsLegacyAppearanceModeEnabled)
 				CapStyle = ImGearARTCapStyle.Round;
-			foreach (A.WB item in source.DB)
+			foreach (A.NamedBlock item in source.DB)
 			{
 				if (item.B is A.FC)
 				{

@@ -111,7 +111,7 @@ namespace ImageGear.ART
 			{
 				this.Opacity = A.MC.FB;
 			}
-			foreach (A.WB item in textMark.DB)
+			foreach (A.NamedBlock item in textMark.DB)
 			{
 				if (item.B is A.KC)
 				{
