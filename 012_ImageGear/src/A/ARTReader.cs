@@ -840,7 +840,7 @@ namespace A
 		private System.Collections.ArrayList m_oTextByteList = new System.Collections.ArrayList();
 
 		// Info blocks read from the stream
-		private XB m_oInfoBlocks = new XB();
+		private NamedBlockList m_oInfoBlocks = new NamedBlockList();
 
         #endregion
 

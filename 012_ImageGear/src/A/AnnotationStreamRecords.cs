@@ -93,7 +93,7 @@ namespace A
 	}
 
 	/// <summary>A list of named blocks, in stream order.</summary>
-	internal class XB : List<NamedBlock>
+	internal class NamedBlockList : List<NamedBlock>
 	{
 		internal void B(NamedBlock block)
 		{

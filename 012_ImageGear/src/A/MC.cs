@@ -56,7 +56,7 @@ namespace A
 			new System.Collections.Generic.List<ImageGear.ART.WSXML.ImGearWSXMLdataholder>();
 
 		// named blocks attached to the mark, in stream order
-		internal XB DB = new XB();
+		internal NamedBlockList DB = new NamedBlockList();
 
 		// the names the marks read the fields by
 
