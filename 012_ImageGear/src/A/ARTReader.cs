@@ -157,13 +157,13 @@ namespace A
 					bContinue = false;
 				}
 
-				stTag.A = (UB)Input.FC();
+				stTag.A = (StreamTagKind)Input.FC();
 				stTag.B = Input.FC();
 
 				switch (stTag.A)
 				{
-					case UB.A:
-					case UB.C:
+					case StreamTagKind.A:
+					case StreamTagKind.C:
 						rgbytName = Input.LC(8);
 						stBlock.A = IBB.E(rgbytName);
 						// One block name is treated as an alias and handled exactly like the other
@@ -349,7 +349,7 @@ namespace A
 						// A tag of this kind attaches the block to the last stored mark.
 						// Otherwise, or when no mark is stored yet, the block goes to the
 						// page-level list.
-						if (stTag.A == UB.C && iMarkIndex >= 0)
+						if (stTag.A == StreamTagKind.C && iMarkIndex >= 0)
 						{
 							AddByteInByteArray(iMarkIndex, stBlock.A, oData, stBlock.B);
 						}
@@ -367,7 +367,7 @@ namespace A
 						// next tag is always read at the block boundary.
 						Input.OB(lDataBegin + stBlock.B, RDB.Begin);
 						break;
-					case UB.B:
+					case StreamTagKind.B:
 						oMark = MC.QB(Input);
 						// A mark is kept only when the size value is nonzero. With a value of 0,
 						// marks are read but never rebuilt, and later blocks for them go to the
@@ -644,7 +644,7 @@ namespace A
             StreamTag stTag = new StreamTag();
 
             // Every mark is written with the same tag kind and value, whatever index is passed.
-            stTag.A = UB.B;
+            stTag.A = StreamTagKind.B;
             stTag.B = 164;
             return stTag;
         }

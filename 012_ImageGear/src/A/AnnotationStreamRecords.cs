@@ -68,7 +68,7 @@ namespace A
 	/// <summary>A tag: its kind and the size it declares.</summary>
 	internal class StreamTag
 	{
-		internal UB A;
+		internal StreamTagKind A;
 		internal int B;
 	}
 

@@ -224,18 +224,18 @@ namespace A
 		{
 			foreach (NamedBlock block in DB)
 			{
-				LB(UB.C, block.A, block.B, output);
+				LB(StreamTagKind.C, block.A, block.B, output);
 			}
 		}
 
 		/// <summary>Writes a named block for the whole page.</summary>
 		internal static void JB(string name, VB block, VDB output)
 		{
-			LB(UB.A, name, block, output);
+			LB(StreamTagKind.A, name, block, output);
 		}
 
 		// tag, 8-byte name, payload length, payload
-		private static void LB(UB kind, string name, VB block, VDB output)
+		private static void LB(StreamTagKind kind, string name, VB block, VDB output)
 		{
 			VDB payload = VDB.ZB();
 			block.WriteTo(payload);

@@ -13,7 +13,7 @@ namespace A
 	}
 
 	/// <summary>The tag kinds of the legacy annotation stream.</summary>
-	internal enum UB
+	internal enum StreamTagKind
 	{
 		// a named block for the whole page
 		A = 2,
