@@ -119,7 +119,7 @@ namespace A
 			NamedBlockHead stBlock = default(NamedBlockHead);
 			DataSizeRecord stSize;
 			StreamTag stTag = new StreamTag();
-			VB oData = null;
+			DataBlock oData = null;
 			MC oMark = null;
 			KC oTextBlock = null;
 			IC oAnsiTextBlock = null;
@@ -669,7 +669,7 @@ namespace A
 
         #region Archive File loading selection methods
 
-        public void AddInfoBlocktoArray(string strType, VB pByteArray,uint nLength)
+        public void AddInfoBlocktoArray(string strType, DataBlock pByteArray,uint nLength)
         {
             NamedBlock stInfoBlkType = new NamedBlock(strType, pByteArray);
 			
@@ -677,7 +677,7 @@ namespace A
         }
 
         // Adds an info block to the stored mark
-        public void AddByteInByteArray(int sn, string strType, VB pByteArray, uint nNum)
+        public void AddByteInByteArray(int sn, string strType, DataBlock pByteArray, uint nNum)
         {
 
             ((MC)this.m_oTextByteList[sn]).GB(strType, pByteArray);

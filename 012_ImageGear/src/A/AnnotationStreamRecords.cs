@@ -83,9 +83,9 @@ namespace A
 	internal class NamedBlock
 	{
 		internal string A;
-		internal VB B;
+		internal DataBlock B;
 
-		internal NamedBlock(string name, VB block)
+		internal NamedBlock(string name, DataBlock block)
 		{
 			A = name;
 			B = block;

@@ -7,7 +7,7 @@ using ImageGear.Formats;
 namespace A
 {
 	/// <summary>Text of a mark, Unicode: the creation scaling (IB), the text length in bytes, the text.</summary>
-	internal class KC : VB
+	internal class KC : DataBlock
 	{
 		internal int IB;
 		internal string LB = string.Empty;
@@ -31,7 +31,7 @@ namespace A
 	}
 
 	/// <summary>Text of a mark in the older ANSI layout: the creation scaling (IB), the length, the text.</summary>
-	internal class IC : VB
+	internal class IC : DataBlock
 	{
 		internal int IB;
 		internal string LB = string.Empty;
@@ -56,7 +56,7 @@ namespace A
 	}
 
 	/// <summary>Points of a mark, relative to its bounds: room for E points, E points.</summary>
-	internal class CC : VB
+	internal class CC : DataBlock
 	{
 		internal int E;
 		internal ImGearPoint[] F;
@@ -99,7 +99,7 @@ namespace A
 	/// Ruler data: start and end point (relative to the bounds), aspect numerator/denominator X (T, U) and
 	/// Y (V, W), start and end line length (X, Y), precision (Z).
 	/// </summary>
-	internal class FC : VB
+	internal class FC : DataBlock
 	{
 		internal ImGearPoint[] F = new ImGearPoint[2];
 		internal int T;
@@ -142,7 +142,7 @@ namespace A
 	}
 
 	/// <summary>Arrow data: the head type (J, an ImGearARTLineHeadType value).</summary>
-	internal class DC : VB
+	internal class DC : DataBlock
 	{
 		internal int J;
 
@@ -160,7 +160,7 @@ namespace A
 	}
 
 	/// <summary>A block kept as its bytes (encryption and protractor data, and any block of a name no reader knows).</summary>
-	internal class AC : VB
+	internal class AC : DataBlock
 	{
 		internal byte[] A = new byte[0];
 
@@ -207,7 +207,7 @@ namespace A
 	}
 
 	/// <summary>Image mark data: eight header words (N), then the image bytes.</summary>
-	internal class HC : VB
+	internal class HC : DataBlock
 	{
 		internal int[] N = new int[8];
 		internal byte[] A = new byte[0];
@@ -234,7 +234,7 @@ namespace A
 	}
 
 	/// <summary>The page an embedded image mark carries, stored as a TIFF.</summary>
-	internal class JC : VB
+	internal class JC : DataBlock
 	{
 		internal ImGearPage _page;
 

@@ -187,13 +187,13 @@ namespace A
 		}
 
 		/// <summary>Attaches a named block to the mark.</summary>
-		internal void GB(string name, VB block)
+		internal void GB(string name, DataBlock block)
 		{
 			DB.B(new NamedBlock(name, block));
 		}
 
 		/// <summary>The first attached block of the given name, or null.</summary>
-		internal VB FindBlock(string name)
+		internal DataBlock FindBlock(string name)
 		{
 			foreach (NamedBlock block in DB)
 			{
@@ -229,13 +229,13 @@ namespace A
 		}
 
 		/// <summary>Writes a named block for the whole page.</summary>
-		internal static void JB(string name, VB block, VDB output)
+		internal static void JB(string name, DataBlock block, VDB output)
 		{
 			LB(StreamTagKind.A, name, block, output);
 		}
 
 		// tag, 8-byte name, payload length, payload
-		private static void LB(StreamTagKind kind, string name, VB block, VDB output)
+		private static void LB(StreamTagKind kind, string name, DataBlock block, VDB output)
 		{
 			VDB payload = VDB.ZB();
 			block.WriteTo(payload);

@@ -9,7 +9,7 @@ namespace ImageGear.ART
     /// and the precision, each a 32-bit little-endian integer. The reader keeps the block as its bytes
     /// (A.GC); FromBytes reads those.
     /// </summary>
-    internal class ProtractorDataBlock : A.VB
+    internal class ProtractorDataBlock : A.DataBlock
     {
         internal ImGearPoint[] Point = new ImGearPoint[3];
 

@@ -7,7 +7,7 @@ namespace A
 	/// from a declared length, WriteTo writes it back). Page-level blocks go to the info list, mark-level ones
 	/// to their mark.
 	/// </summary>
-	internal abstract class VB
+	internal abstract class DataBlock
 	{
 		internal abstract void WriteTo(VDB output);
 	}
@@ -24,7 +24,7 @@ namespace A
 	}
 
 	/// <summary>Block holding the group member number of a mark.</summary>
-	internal class ZB : VB
+	internal class ZB : DataBlock
 	{
 		internal int A;
 
@@ -49,7 +49,7 @@ namespace A
 	}
 
 	/// <summary>Block holding the group name of a mark, a zero-terminated string.</summary>
-	internal class BC : VB
+	internal class BC : DataBlock
 	{
 		internal string A;
 
@@ -75,7 +75,7 @@ namespace A
 	}
 
 	/// <summary>Block holding the page rotation in quarter turns.</summary>
-	internal class YB : VB
+	internal class YB : DataBlock
 	{
 		internal int A;
 
