@@ -190,7 +190,7 @@ namespace A {
         /// This page type does not support these in-place changes; each one throws a not-supported
         /// error.
         /// </summary>
-        internal override void BC(AEB value) {
+        internal override void BC(ICropParameters value) {
             ImGearException.ThrowError(ImGearErrorCodes.ImGearError_NotSupported, KSD.B(37085));
         }
 

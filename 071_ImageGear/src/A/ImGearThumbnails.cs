@@ -2,7 +2,7 @@ namespace A
 {
     using ImageGear.Core;
 
-    struct BEB : AEB
+    struct BEB : ICropParameters
     {
         IImGearRectangle rect;
         /// <summary>

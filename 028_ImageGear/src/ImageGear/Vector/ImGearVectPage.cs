@@ -482,7 +482,7 @@ ImGearVectorPage, System.ICloneable {
     /// The native call may adjust ClipRect, and the new DIB takes the adjusted size, not the
     /// requested one.
     /// </summary>
-    void CropCore(AEB Param) {
+    void CropCore(ICropParameters Param) {
         System.Drawing.Rectangle ClipRect = new System.Drawing.Rectangle(
             Param.B.Left,
             Param.B.Top,

@@ -5,7 +5,7 @@ namespace A
 	/// <summary>
 	/// Crop parameters of a page: B is the rectangle kept (BEB holds it).
 	/// </summary>
-	internal interface AEB
+	internal interface ICropParameters
 	{
 		IImGearRectangle B { get; }
 	}
