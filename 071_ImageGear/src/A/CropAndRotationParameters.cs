@@ -3,7 +3,7 @@ namespace A
 	using ImageGear.Core;
 
 	/// <summary>
-	/// Crop parameters of a page: B is the rectangle kept (BEB holds it).
+	/// Crop parameters of a page: B is the rectangle kept (CropParameters holds it).
 	/// </summary>
 	internal interface ICropParameters
 	{

@@ -2,17 +2,17 @@ namespace A
 {
     using ImageGear.Core;
 
-    struct BEB : ICropParameters
+    struct CropParameters : ICropParameters
     {
         IImGearRectangle rect;
         /// <summary>
         /// Clip rectangle for a thumbnail, given as left, top, width and height.
         /// </summary>
-        public BEB(int left, int top, int width, int height) {
+        public CropParameters(int left, int top, int width, int height) {
             this.rect = new ImGearRectangle(left, top, width, height);
         }
 
-        public BEB(ImGearRectangle clientClipRectangle) {
+        public CropParameters(ImGearRectangle clientClipRectangle) {
             rect = new ImGearRectangle((IImGearRectangle)clientClipRectangle);
         }
 

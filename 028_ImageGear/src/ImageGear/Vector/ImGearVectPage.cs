@@ -181,7 +181,7 @@ ImGearVectorPage, System.ICloneable {
 
     [PermissionSet(SecurityAction.Assert, Name = "FullTrust")]
     internal override void SetBounds(Palettes.IRectangleSource Param) {
-        CropCore(new BEB(Param.Bounds().Left, Param.Bounds().Top, Param.Bounds().Width, Param.Bounds().Height)); 
+        CropCore(new CropParameters(Param.Bounds().Left, Param.Bounds().Top, Param.Bounds().Width, Param.Bounds().Height)); 
     }/* BC */
     [PermissionSet(SecurityAction.Assert, Name = "FullTrust")]
     internal override void ApplyOptions(Palettes.IRectangleProperties Param) {
