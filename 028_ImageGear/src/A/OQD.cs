@@ -194,7 +194,7 @@ namespace A {
             ImGearException.ThrowError(ImGearErrorCodes.ImGearError_NotSupported, KSD.B(37085));
         }
 
-        internal override void DC(CEB value) {
+        internal override void DC(IRotationParameters value) {
             ImGearException.ThrowError(ImGearErrorCodes.ImGearError_NotSupported, KSD.B(37192));
         }
 

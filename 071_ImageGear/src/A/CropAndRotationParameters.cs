@@ -14,7 +14,7 @@ namespace A
 	/// Rotation parameters of a page (DEB holds them): C is the angle in degrees, D whether the page is resized to
 	/// hold the rotated content.
 	/// </summary>
-	internal interface CEB
+	internal interface IRotationParameters
 	{
 		double C { get; set; }
 

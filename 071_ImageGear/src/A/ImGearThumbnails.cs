@@ -19,7 +19,7 @@ namespace A
         public IImGearRectangle B { get { return rect; } }
     }
 
-    struct DEB : CEB
+    struct DEB : IRotationParameters
     {
         /// <summary>
         /// Thumbnail scale. Supersampling is off by default.

@@ -453,7 +453,7 @@ ImGearVectorPage, System.ICloneable {
     /// Param.D is set, the DIB is resized by the scale factors it writes back. The 1 defaults leave
     /// the size unchanged when there is no vector data.
     /// </summary>
-    void RotateCore(CEB Param) {
+    void RotateCore(IRotationParameters Param) {
         double cosval = 1;
         double sinval = 1;
         
