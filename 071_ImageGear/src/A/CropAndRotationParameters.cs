@@ -11,7 +11,7 @@ namespace A
 	}
 
 	/// <summary>
-	/// Rotation parameters of a page (DEB holds them): C is the angle in degrees, D whether the page is resized to
+	/// Rotation parameters of a page (RotationParameters holds them): C is the angle in degrees, D whether the page is resized to
 	/// hold the rotated content.
 	/// </summary>
 	internal interface IRotationParameters

@@ -19,12 +19,12 @@ namespace A
         public IImGearRectangle B { get { return rect; } }
     }
 
-    struct DEB : IRotationParameters
+    struct RotationParameters : IRotationParameters
     {
         /// <summary>
         /// Thumbnail scale. Supersampling is off by default.
         /// </summary>
-        public DEB(double percentage) {
+        public RotationParameters(double percentage) {
             this.percentage = percentage;
             supersample = false;
         }

@@ -228,7 +228,7 @@ ImGearVectorPage, System.ICloneable {
 
     [PermissionSet(SecurityAction.Assert, Name = "FullTrust")]
     internal override void SetResolution(Palettes.IFloatProperties Param) {
-        RotateCore(new DEB(Param.Resolution()) { D = Param.HasValue() });
+        RotateCore(new RotationParameters(Param.Resolution()) { D = Param.HasValue() });
     }/* DC */
 
     [PermissionSet(SecurityAction.Assert, Name = "FullTrust")]
