@@ -202,7 +202,7 @@ namespace A {
             ImGearException.ThrowError(ImGearErrorCodes.ImGearError_NotSupported, KSD.B(37303));
         }
 
-        internal override void CC(XDB target) {
+        internal override void CC(IPageDrawParameters target) {
             if (target == null) {
                 return;
             }

@@ -3,7 +3,7 @@ namespace A
     using System;
     using ImageGear.Core;
 
-    class YDB : XDB
+    class YDB : IPageDrawParameters
     {
         /// <summary>
         /// Bitmap descriptor. The new instance starts with interlace on, no DDB pointer and no DIB

@@ -185,7 +185,7 @@ ImGearVectorPage, System.ICloneable {
     }/* BC */
     [PermissionSet(SecurityAction.Assert, Name = "FullTrust")]
     internal override void ApplyOptions(Palettes.IRectangleProperties Param) {
-        LoadSceneCore((XDB)Param);
+        LoadSceneCore((IPageDrawParameters)Param);
     }/* CC */
 
     [PermissionSet(SecurityAction.Assert, Name = "FullTrust")]
@@ -305,7 +305,7 @@ ImGearVectorPage, System.ICloneable {
     /// Loads the scene either from an in-memory source (Param.Z) or from a native file handle got
     /// from Param.P. View 1 is always requested.
     /// </summary>
-    void LoadSceneCore(XDB Param) {
+    void LoadSceneCore(IPageDrawParameters Param) {
         if (m_vectorData != null) {
             System.Drawing.Rectangle srcClip = new System.Drawing.Rectangle(
                 Param.Q.Left, Param.Q.Top,

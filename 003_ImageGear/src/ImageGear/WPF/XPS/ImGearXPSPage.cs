@@ -354,7 +354,7 @@ namespace ImageGear.WPF.XPS
 		// and passes the result to the destination
 		internal override void ApplyOptions(Palettes.IRectangleProperties options)
 		{
-			A.XDB parameters = (A.XDB)options;
+			A.IPageDrawParameters parameters = (A.IPageDrawParameters)options;
 			// When a destination byte buffer is given, rendering goes through the buffer path
 			// instead of the bitmap path below.
 			if (parameters.Z != null)
@@ -525,7 +525,7 @@ namespace ImageGear.WPF.XPS
 		/// This renders the oriented page at 96 dpi and writes the overlap of the two rectangles
 		/// into the caller's byte buffer as 3-byte pixels in bottom-up row order.
 		/// </summary>
-		void DoImGearLeftRightTopBottom(A.XDB parameters)
+		void DoImGearLeftRightTopBottom(A.IPageDrawParameters parameters)
 		{
 			// prepare size 
 			Size visualSize = new Size((double)parameters.Q.Width, (double)parameters.Q.Height);

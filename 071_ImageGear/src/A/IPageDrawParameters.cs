@@ -9,7 +9,7 @@ namespace A
 	/// physical and logical resolution flags, Y interlacing, Z with AB and BB the device-independent bitmap bytes,
 	/// their offset and length.
 	/// </summary>
-	internal interface XDB
+	internal interface IPageDrawParameters
 	{
 		MBB P { get; set; }
 
