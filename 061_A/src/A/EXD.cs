@@ -50,7 +50,7 @@ namespace A
             return dispatcher.Invoke(priority, method);
         }
     }
-    internal class GVD : YDB, Palettes.IRectangleProperties
+    internal class GVD : PageDrawParameters, Palettes.IRectangleProperties
     {
         // the drawing parameters as a vector page takes them (ImGearVectorPage.ApplyOptions), over the bitmap descriptor's own
         private int width;

@@ -4,7 +4,7 @@ namespace A
 	using ImageGear.Core;
 
 	/// <summary>
-	/// Parameters for drawing a page into a bitmap (YDB holds them): P the device, Q the clip, R the clip after
+	/// Parameters for drawing a page into a bitmap (PageDrawParameters holds them): P the device, Q the clip, R the clip after
 	/// rotation, S the source image size, T the orientation, U a device-dependent bitmap, V, W and X the image size,
 	/// physical and logical resolution flags, Y interlacing, Z with AB and BB the device-independent bitmap bytes,
 	/// their offset and length.

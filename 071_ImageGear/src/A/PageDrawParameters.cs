@@ -3,13 +3,13 @@ namespace A
     using System;
     using ImageGear.Core;
 
-    class YDB : IPageDrawParameters
+    class PageDrawParameters : IPageDrawParameters
     {
         /// <summary>
         /// Bitmap descriptor. The new instance starts with interlace on, no DDB pointer and no DIB
         /// bytes.
         /// </summary>
-        public YDB(MBB bitmap, ImGearRectangle clip, ImGearOrientationModes orientation) {
+        public PageDrawParameters(MBB bitmap, ImGearRectangle clip, ImGearOrientationModes orientation) {
             this.bitmap = bitmap;
             this.clip = clip;
             this.orientation = orientation;
