@@ -407,7 +407,7 @@ namespace A {
                         }
                     }
                 }
-                FK blackLevels = raw.GG;
+                CameraRawBlackLevels blackLevels = raw.GG;
                 int[] activeArea = raw.IG;
                 ImGearRectangle area;
                 if (((activeArea != null) 
@@ -697,7 +697,7 @@ namespace A {
             
             public ImGearCFAColor[,] FG;
             
-            public FK GG;
+            public CameraRawBlackLevels GG;
             
             public uint HG;
             
@@ -745,9 +745,9 @@ namespace A {
                 }
             }
             
-            private FK ReadBlackLevels(ImGearMetadataTree tree) {
-                FK levels;
-                levels = default(FK);
+            private CameraRawBlackLevels ReadBlackLevels(ImGearMetadataTree tree) {
+                CameraRawBlackLevels levels;
+                levels = default(CameraRawBlackLevels);
                 ImGearMetadataNode repeatNode = tree.Children.L(ImGearTIFTagIDs.BlackLevelRepeatDim);
                 ImGearMetadataNode levelNode = tree.Children.L(ImGearTIFTagIDs.BlackLevel);
                 if (((repeatNode != null) 

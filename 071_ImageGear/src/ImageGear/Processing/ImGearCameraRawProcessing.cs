@@ -39,7 +39,7 @@ namespace ImageGear.Processing
 		/// Subtracts the black levels from the one-channel sensor data inside area: the repeated pattern (from the
 		/// area's top left corner), the per-column and the per-row deltas; values do not go below 0.
 		/// </summary>
-		internal static void C(ImGearRasterPage page, A.FK blackLevels, ImGearRectangle area)
+		internal static void C(ImGearRasterPage page, A.CameraRawBlackLevels blackLevels, ImGearRectangle area)
 		{
 			if (blackLevels.A == null && blackLevels.B == null && blackLevels.C == null)
 				return;

@@ -4,7 +4,7 @@ namespace A
     /// The black levels of a camera RAW image (the DNG BlackLevel tags): A the repeated pattern (rows, columns),
     /// B the per-column deltas (BlackLevelDeltaH), C the per-row deltas (BlackLevelDeltaV). Any of them may be null.
     /// </summary>
-    internal struct FK
+    internal struct CameraRawBlackLevels
     {
         public int[,] A;
         public int[] B;
