@@ -449,7 +449,7 @@ internal class OUB : LY
 
     private ImGearRGBQuad[] ReadPalette(VDB stream, int bitCount, int colorsUsed, bool hasReserved)
     {
-        int paletteSize = DDB.C(bitCount);
+        int paletteSize = PaletteTools.C(bitCount);
         int missingEntries = 0;
         if (paletteSize == 0)
         {

@@ -657,14 +657,14 @@ namespace A
 				{
 					if (BJ == ImGearPhotoInterpretations.WhiteIsZero || BJ == ImGearPhotoInterpretations.BlackIsZero)
 					{
-						CL = DDB.J(JE[0]);
+						CL = PaletteTools.J(JE[0]);
 					}
 					else
 					{
 						leaf = SO(ImGearTIFTagIDs.COLOR_MAP);
 						if (leaf != null)
 						{
-							int paletteSize = DDB.C(JE[0]);
+							int paletteSize = PaletteTools.C(JE[0]);
 							CL = new ImGearRGBQuad[paletteSize];
 							if (paletteSize > 0 && leaf.Data is short[])
 							{
@@ -731,7 +731,7 @@ namespace A
 						case ImGearTIFFBitonalPaletteMode.FIX:
 							if (CL == null)
 							{
-								CL = DDB.K(JE[0]);
+								CL = PaletteTools.K(JE[0]);
 							}
 							else if (CL[0].Red + CL[0].Green + CL[0].Blue >= CL[1].Red + CL[1].Green + CL[1].Blue)
 							{
@@ -747,13 +747,13 @@ namespace A
 						case ImGearTIFFBitonalPaletteMode.LEGACY:
 							if (CL == null)
 							{
-								CL = DDB.J(JE[0]);
+								CL = PaletteTools.J(JE[0]);
 							}
 							break;
 						case ImGearTIFFBitonalPaletteMode.KEEP_AS_IS:
 							if (CL == null)
 							{
-								CL = DDB.I(JE[0]);
+								CL = PaletteTools.I(JE[0]);
 								for (int entry = 0; entry < CL.Length; entry++)
 								{
 									CL[entry].Red = (CL[entry].Green = (CL[entry].Blue = 0));

@@ -156,9 +156,9 @@ namespace A {
                   r = ImageGear.Formats.TIF.ImGearPhotoInterpretations.BlackIsZero;
                   break;
                case ImageGear.Core.ImGearColorSpaceIDs.Palette:
-                  // A palette that DDB.G or DDB.H recognises is written as grayscale instead of as
+                  // A palette that PaletteTools.G or PaletteTools.H recognises is written as grayscale instead of as
                   // a ColorMap.
-                  if (DDB.G(palette) || DDB.H(palette)) {
+                  if (PaletteTools.G(palette) || PaletteTools.H(palette)) {
                      // One-bit palette pages default to WhiteIsZero unless the options ask for
                      // BlackIsZero.
                      if (A.C[0]==1 && B.WB!=ImageGear.Formats.TIF.ImGearPhotoInterpretations.BlackIsZero) {
@@ -169,8 +169,8 @@ namespace A {
 
                      // D is set when the chosen interpretation is the inverse of the palette's
                      // order, so callers know the pixel values must be inverted when written.
-                     if ((DDB.G(palette) && r==ImageGear.Formats.TIF.ImGearPhotoInterpretations.WhiteIsZero) ||
-                        (DDB.H(palette) && r==ImageGear.Formats.TIF.ImGearPhotoInterpretations.BlackIsZero)) {
+                     if ((PaletteTools.G(palette) && r==ImageGear.Formats.TIF.ImGearPhotoInterpretations.WhiteIsZero) ||
+                        (PaletteTools.H(palette) && r==ImageGear.Formats.TIF.ImGearPhotoInterpretations.BlackIsZero)) {
                         D = true;
                      }
                   } else {
@@ -225,9 +225,9 @@ namespace A {
                case ImageGear.Formats.TIF.ImGearTIFFCompression.LZW:
                   {
                      // The B predictor is used only when the options allow it and the pixel is
-                     // either 8 bits in total with a palette DDB.E accepts, or 16 bits or more in
+                     // either 8 bits in total with a palette PaletteTools.E accepts, or 16 bits or more in
                      // total.
-                     if (C.MC && ((depthSum.A==8 && DDB.E(rgba)) || depthSum.A>=16)) {
+                     if (C.MC && ((depthSum.A==8 && PaletteTools.E(rgba)) || depthSum.A>=16)) {
                         OJ = SCC.BCC.B;
                      } else {
                         OJ = SCC.BCC.A;

@@ -137,7 +137,7 @@ namespace A
                         if (info.Bitmap.J > 0 && info.Bitmap.J <= 256)
                             colors = info.Bitmap.J;
                         else
-                            colors = DDB.C(info.Bitmap.E);
+                            colors = PaletteTools.C(info.Bitmap.E);
 
                         info.CL = new ImGearRGBQuad[colors];
 

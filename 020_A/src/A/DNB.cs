@@ -242,7 +242,7 @@ namespace A
                     case 8:
                         if (hasColormap)
                         {
-                            this.CL = new ImGearRGBQuad[DDB.C((int)this.Depth)];
+                            this.CL = new ImGearRGBQuad[PaletteTools.C((int)this.Depth)];
                             int i = 0;
                             int index = 4;
                             while (i < this.CL.Length && colormap.Length > index + 2)

@@ -224,7 +224,7 @@ namespace A {
 
             // The value computed from the sample depth is kept on the holder for the later
             // page-building and raster steps.
-            holder.CL = DDB.J((int)holder.Header.BitsPerSample);
+            holder.CL = PaletteTools.J((int)holder.Header.BitsPerSample);
 
             // save metadata
             if (loadMetadata) {

@@ -569,9 +569,9 @@ namespace A
         #endregion
     }
 
-    internal sealed class DDB
+    internal sealed class PaletteTools
     {
-        private DDB() { }
+        private PaletteTools() { }
 
         /// <summary>
         /// A palette shorter than two entries never counts as gray, inverse gray or a ramp.
@@ -713,7 +713,7 @@ namespace A
         */
         public static ImGearRGBQuad[] I(Int32 bitDepth)
         {
-            return new ImGearRGBQuad[DDB.C(bitDepth)];
+            return new ImGearRGBQuad[PaletteTools.C(bitDepth)];
         }
         //! Create a new grey-scale non-inverted palette.
         /*!
@@ -831,7 +831,7 @@ namespace A
             {
                 O(ref palette[index], data, offset);
                 index++;
-                offset += DDB.B;
+                offset += PaletteTools.B;
             }
         }
     }

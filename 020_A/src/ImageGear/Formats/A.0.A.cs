@@ -138,7 +138,7 @@ internal class GemFormat : LY {
     header.AL.Children.Add(new ImGearMetadataLeaf(ImGearMetadataFormats.GEM, 4, header.LineWidth, ImGearNativeDataTypes.IMG_INT4, true));
     header.AL.Children.Add(new ImGearMetadataLeaf(ImGearMetadataFormats.GEM, 5, header.LineCount, ImGearNativeDataTypes.IMG_INT4, true));
    }
-   int paletteSize = DDB.C(header.Planes);
+   int paletteSize = PaletteTools.C(header.Planes);
    header.CL = new ImGearRGBQuad[paletteSize];
    short planes = header.Planes;
    switch (planes) {

@@ -1522,9 +1522,9 @@ namespace ImageGear.Processing
             /*3:user can't select smoothness for patette image*/
             if (page.DIB.Palette != null)
             {
-                if (!DDB.E(page.DIB.Palette))
+                if (!PaletteTools.E(page.DIB.Palette))
                 {
-                    if (!DDB.F(page.DIB.Palette))
+                    if (!PaletteTools.F(page.DIB.Palette))
                     {
                         smoothness = 0;
                     }
@@ -1632,9 +1632,9 @@ namespace ImageGear.Processing
             /*3:user can't select interpolation for patette image*/
             if (page.DIB.Palette != null)
             {
-                if (!DDB.E(page.DIB.Palette))
+                if (!PaletteTools.E(page.DIB.Palette))
                 {
-                    if (!DDB.F(page.DIB.Palette))
+                    if (!PaletteTools.F(page.DIB.Palette))
                     {
                         interpolate = false;
                     }

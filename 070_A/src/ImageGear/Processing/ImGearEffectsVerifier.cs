@@ -528,7 +528,7 @@ namespace ImageGear.Processing
 		public bool CanApplySolarize(ImGearRasterPage page)
 		{
 			// This check does not require Annotations.Model.AlignedDib, only a non-Annotations.Model.DibBitmap image. A paletted image passes only
-			// when DDB.E accepts its palette.
+			// when PaletteTools.E accepts its palette.
 			if(!IsPageFull(page))
 				return false;
             if(page.DIB is Annotations.Model.DibBitmap)
@@ -536,7 +536,7 @@ namespace ImageGear.Processing
 
             if(page.DIB.Palette != null)
 			{
-				return DDB.E(page.DIB.Palette);
+				return PaletteTools.E(page.DIB.Palette);
 			}
 			return true;
 		}
@@ -585,8 +585,8 @@ namespace ImageGear.Processing
 
             if(page.DIB.Palette!=null)
 			{
-				// A palette is accepted if either DDB.E or DDB.F approves it.
-				if(!DDB.E(page.DIB.Palette) && !DDB.F(page.DIB.Palette))
+				// A palette is accepted if either PaletteTools.E or PaletteTools.F approves it.
+				if(!PaletteTools.E(page.DIB.Palette) && !PaletteTools.F(page.DIB.Palette))
 					return false;
 			}
 			return true;
@@ -629,7 +629,7 @@ namespace ImageGear.Processing
 			// With interpolation off, any palette passes, because only the Annotations.Model.AlignedDib test applies.
 			if(interpolate)
 				if(pDIB.Palette != null)
-					if(!DDB.E(page.DIB.Palette) && !DDB.F(page.DIB.Palette))
+					if(!PaletteTools.E(page.DIB.Palette) && !PaletteTools.F(page.DIB.Palette))
 						return false;
 			return true;
 		}
@@ -736,7 +736,7 @@ namespace ImageGear.Processing
 
 			if( page.DIB.Palette != null )
 			{
-				if(!DDB.E(page.DIB.Palette) && !DDB.F(page.DIB.Palette))
+				if(!PaletteTools.E(page.DIB.Palette) && !PaletteTools.F(page.DIB.Palette))
 					return false;
 			}
 
@@ -793,7 +793,7 @@ namespace ImageGear.Processing
 				return false;
 			if(page.DIB.Palette != null)
 			{
-				if(!DDB.E(page.DIB.Palette) && !DDB.F(page.DIB.Palette))
+				if(!PaletteTools.E(page.DIB.Palette) && !PaletteTools.F(page.DIB.Palette))
 					return false;
 			}
 			return true;
@@ -833,7 +833,7 @@ namespace ImageGear.Processing
 
 			if(page.DIB.Palette != null)
 			{
-				if(!DDB.E(page.DIB.Palette) && !DDB.F(page.DIB.Palette))
+				if(!PaletteTools.E(page.DIB.Palette) && !PaletteTools.F(page.DIB.Palette))
 					return false;
 			}
 			return true;
@@ -859,7 +859,7 @@ namespace ImageGear.Processing
 			{
 				// A palette fails only when neither check approves it and the depth is above 16
 				// bits per channel, so a palette at 16 bits or less always passes.
-				if(!DDB.E(page.DIB.Palette) && !DDB.F(page.DIB.Palette) && page.DIB.BitsPerChannel > 16)
+				if(!PaletteTools.E(page.DIB.Palette) && !PaletteTools.F(page.DIB.Palette) && page.DIB.BitsPerChannel > 16)
 					return false;
 			}
 
@@ -947,7 +947,7 @@ namespace ImageGear.Processing
                 return false;
             if (page.DIB.Palette != null)
             {
-                if (!DDB.E(page.DIB.Palette) && !DDB.F(page.DIB.Palette))
+                if (!PaletteTools.E(page.DIB.Palette) && !PaletteTools.F(page.DIB.Palette))
                     return false;
             }
 
