@@ -69,25 +69,25 @@ namespace A
 		/// Unlike IsSupported, no mask is applied here, so a value carrying extra flag bits falls
 		/// to the default model A.
 		/// </summary>
-		public static TEB.LEB GetColorModel(ImGearColorSpaceIDs colorSpace)
+		public static ColorModel.LEB GetColorModel(ImGearColorSpaceIDs colorSpace)
 		{
 			switch (colorSpace)
 			{
 			case ImGearColorSpaceIDs.Gy:
-				return TEB.LEB.B;
+				return ColorModel.LEB.B;
 			case ImGearColorSpaceIDs.RGB:
-				return TEB.LEB.C;
+				return ColorModel.LEB.C;
 			case ImGearColorSpaceIDs.LAB:
-				return TEB.LEB.D;
+				return ColorModel.LEB.D;
 			case ImGearColorSpaceIDs.CMYK:
-				return TEB.LEB.F;
+				return ColorModel.LEB.F;
 			case ImGearColorSpaceIDs.HLS:
 			// HLS, CMY and YCbCr all share colour model E.
 			case ImGearColorSpaceIDs.CMY:
 			case ImGearColorSpaceIDs.YCbCr:
-				return TEB.LEB.E;
+				return ColorModel.LEB.E;
 			default:
-				return TEB.LEB.A;
+				return ColorModel.LEB.A;
 			}
 		}
 

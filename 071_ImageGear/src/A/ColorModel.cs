@@ -4,7 +4,7 @@ namespace A
 	/// Colour models a colour space falls into (ColorSpaceSignatures.GetColorModel): A the default,
 	/// B grey, C RGB, D Lab, E the other three-channel spaces, F CMYK.
 	/// </summary>
-	internal static class TEB
+	internal static class ColorModel
 	{
 		internal enum LEB
 		{
