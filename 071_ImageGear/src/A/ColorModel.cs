@@ -6,7 +6,7 @@ namespace A
 	/// </summary>
 	internal static class ColorModel
 	{
-		internal enum LEB
+		internal enum Kind
 		{
 			A,
 			B,

@@ -69,25 +69,25 @@ namespace A
 		/// Unlike IsSupported, no mask is applied here, so a value carrying extra flag bits falls
 		/// to the default model A.
 		/// </summary>
-		public static ColorModel.LEB GetColorModel(ImGearColorSpaceIDs colorSpace)
+		public static ColorModel.Kind GetColorModel(ImGearColorSpaceIDs colorSpace)
 		{
 			switch (colorSpace)
 			{
 			case ImGearColorSpaceIDs.Gy:
-				return ColorModel.LEB.B;
+				return ColorModel.Kind.B;
 			case ImGearColorSpaceIDs.RGB:
-				return ColorModel.LEB.C;
+				return ColorModel.Kind.C;
 			case ImGearColorSpaceIDs.LAB:
-				return ColorModel.LEB.D;
+				return ColorModel.Kind.D;
 			case ImGearColorSpaceIDs.CMYK:
-				return ColorModel.LEB.F;
+				return ColorModel.Kind.F;
 			case ImGearColorSpaceIDs.HLS:
 			// HLS, CMY and YCbCr all share colour model E.
 			case ImGearColorSpaceIDs.CMY:
 			case ImGearColorSpaceIDs.YCbCr:
-				return ColorModel.LEB.E;
+				return ColorModel.Kind.E;
 			default:
-				return ColorModel.LEB.A;
+				return ColorModel.Kind.A;
 			}
 		}
 
