@@ -216,11 +216,11 @@ internal class IGAlignment : IImGearAlignment, IImGearDisplayObject, INotifyProp
 /// </summary>
 internal class IGLayout : IImGearLayout, IImGearDisplayObject, INotifyPropertyChanged
 {
-    private QDB m_imageRect;
+    private ObservableRectangle m_imageRect;
 
-    private QDB m_deviceRect;
+    private ObservableRectangle m_deviceRect;
 
-    private QDB m_clipRect;
+    private ObservableRectangle m_clipRect;
 
     private IImGearAlignment m_alignment;
 
@@ -274,11 +274,11 @@ internal class IGLayout : IImGearLayout, IImGearDisplayObject, INotifyPropertyCh
     /// </summary>
     public void InitToDefault()
     {
-        m_imageRect = new QDB();
+        m_imageRect = new ObservableRectangle();
         m_imageRect.Empty();
-        m_deviceRect = new QDB();
+        m_deviceRect = new ObservableRectangle();
         m_deviceRect.Empty();
-        m_clipRect = new QDB();
+        m_clipRect = new ObservableRectangle();
         m_clipRect.Empty();
         m_aspectRatio = new IGAspectRatio();
         m_aspectRatio.InitToDefault();

@@ -2,13 +2,13 @@ namespace A
 {
     using System;
     using ImageGear.Core;
-    class QDB : IImGearRectangle, IImGearShape, System.ComponentModel.INotifyPropertyChanged
+    class ObservableRectangle : IImGearRectangle, IImGearShape, System.ComponentModel.INotifyPropertyChanged
     {
         /// <summary>
         /// Builds the empty rectangle at the origin: right and bottom of -1 give width and height
         /// 0.
         /// </summary>
-        public QDB()
+        public ObservableRectangle()
         {
             int top = default;
             int left = default;
@@ -17,7 +17,7 @@ namespace A
             bottom = top - 1;
         }
         internal static readonly ImGearRectangle B = new ImGearRectangle(0, 0);
-        public QDB(int width, int height)
+        public ObservableRectangle(int width, int height)
         {
             left = top = 0;
             right = width - 1;
@@ -26,14 +26,14 @@ namespace A
         /// <summary>
         /// Right and bottom are inclusive. For example, left 10 and width 5 give right 14.
         /// </summary>
-        public QDB(int left, int top, int width, int height)
+        public ObservableRectangle(int left, int top, int width, int height)
         {
             this.left = left;
             right = this.left + width - 1;
             this.top = top;
             bottom = this.top + height - 1;
         }
-        public QDB(IImGearRectangle rect)
+        public ObservableRectangle(IImGearRectangle rect)
         {
             left = rect.Left;
             right = left + rect.Width - 1;
@@ -43,7 +43,7 @@ namespace A
         /// <summary>
         /// Covers both points inclusively. For example, X values 3 and 7 give left 3 and width 5.
         /// </summary>
-        public QDB(IImGearPoint p1, IImGearPoint p2)
+        public ObservableRectangle(IImGearPoint p1, IImGearPoint p2)
         {
             int newleft = Math.Min(p1.X, p2.X);
             int newtop = Math.Min(p1.Y, p2.Y);
