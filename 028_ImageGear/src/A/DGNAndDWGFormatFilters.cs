@@ -28,7 +28,7 @@ namespace A
 
         public override bool JP(VDB vdb)
         {
-            if (FAB.B(vdb.FB, KSD.B(35048)))
+            if (OleStorageInspector.B(vdb.FB, KSD.B(35048)))
                 return true;
 
             for (int i = 0; i < Signatures.Length; i++)

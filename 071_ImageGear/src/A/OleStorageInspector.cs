@@ -8,7 +8,7 @@ namespace A
 /// Static helper that inspects an OLE2 structured storage stream without loading it, by following
 /// header, directory and property offsets directly.
 /// </summary>
-internal static class FAB
+internal static class OleStorageInspector
 {
     private static readonly byte[] OleSignature = new byte[] { 208, 207, 17, 224, 161, 177, 26, 225 };
 
