@@ -51,7 +51,7 @@ namespace A
 			{
 				Environment.CurrentDirectory = pDirectory;
 				if(Environment.OSVersion.Version.Major >= 6) // windows overwrites the value on vista. On XP - Do nothing.
-					SBB.SetDllDirectory(pDirectory);
+					Kernel32Imports.SetDllDirectory(pDirectory);
 			}
 			
 			try
@@ -59,9 +59,9 @@ namespace A
 			CheckVersion();
 			// Loading by full path in the (possibly switched) current folder comes first; the
 			// bare-name load falls back to the normal DLL search order.
-			mHandle = SBB.LoadLibrary( Path.Combine( Environment.CurrentDirectory, mLibraryName ) );
+			mHandle = Kernel32Imports.LoadLibrary( Path.Combine( Environment.CurrentDirectory, mLibraryName ) );
 			if (IntPtr.Zero == mHandle)
-				mHandle = SBB.LoadLibrary(mLibraryName);
+				mHandle = Kernel32Imports.LoadLibrary(mLibraryName);
 			}
 			finally
 			{
@@ -71,7 +71,7 @@ namespace A
 			{
 				Environment.CurrentDirectory = wPath;
 				if(Environment.OSVersion.Version.Major >= 6)
-					SBB.SetDllDirectory(null);
+					Kernel32Imports.SetDllDirectory(null);
 			}
 			}
 			
@@ -103,7 +103,7 @@ namespace A
 				return;
 			
 			StringBuilder wPath = new StringBuilder(256);				
-			if (0 == SBB.SearchPath( null, mLibraryName, null, 256, wPath, null ))
+			if (0 == Kernel32Imports.SearchPath( null, mLibraryName, null, 256, wPath, null ))
 				ImGearException.ThrowError( ImGearErrorCodes.CANT_LOAD_LIBRARY, "Can't load " + mLibraryName);				
 
 			FileVersionInfo wFileInfo = FileVersionInfo.GetVersionInfo(wPath.ToString() );
@@ -129,7 +129,7 @@ namespace A
 		~TBB()
 		{
 			if (IntPtr.Zero != mHandle) 
-				SBB.FreeLibrary( mHandle);
+				Kernel32Imports.FreeLibrary( mHandle);
 		}
 
 		private IntPtr mHandle = IntPtr.Zero;

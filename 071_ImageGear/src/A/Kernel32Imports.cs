@@ -5,7 +5,7 @@ using System.Runtime.InteropServices;
 
 namespace A
 {
-	internal class SBB
+	internal class Kernel32Imports
 	{
 		#region Static Import Functions
 		/// <summary>
