@@ -425,7 +425,7 @@ namespace A {
                     foreach (QSD line in paragraph.I)
                     {
                         StringBuilder lineText = new StringBuilder();
-                        foreach (PSD word in line.I)
+                        foreach (CharacterRun word in line.I)
                         {
                             foreach (CharacterBox character in word.Y)
                             {
@@ -527,7 +527,7 @@ namespace A {
                 writer.WriteStartElement("Line");
                 ImGearRectangle lineRect = VUD.G(line);
                 WriteBounds(writer, lineRect.Left, lineRect.Top, lineRect.Right, lineRect.Bottom, resolution);
-                foreach (PSD word in line.I)
+                foreach (CharacterRun word in line.I)
                 {
                     // Words with no characters are skipped, because the word box is taken from its
                     // first and last characters.
@@ -584,7 +584,7 @@ namespace A {
             writer.WriteEndElement();
         }
 
-        private static void WriteFontStyle(XmlWriter writer, PSD word)
+        private static void WriteFontStyle(XmlWriter writer, CharacterRun word)
         {
             ImGearOCRFontFlags flags = VUD.H(word);
             if (flags.HasFlag(ImGearOCRFontFlags.BOLD))

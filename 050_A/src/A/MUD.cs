@@ -91,7 +91,7 @@ namespace A
 		    CharacterBox lastSymbol=null;
                     foreach (QSD wordGroup in VUD.D(page))
                     {
-                        foreach (PSD textLine in wordGroup.I)
+                        foreach (CharacterRun textLine in wordGroup.I)
                         {
                             ImGearOCRFontFlags flags = VUD.H(textLine);
                             lastSymbol = null;
@@ -237,7 +237,7 @@ namespace A
 
         // FontSizes, RenderingModes and FontNames for each zone
         foreach (QSD wordGroup in VUD.E(pages))
-            foreach (PSD textLine in wordGroup.I)
+            foreach (CharacterRun textLine in wordGroup.I)
             {
                 ImGearOCRFontFlags flags1 = VUD.H(textLine);
 
@@ -374,7 +374,7 @@ namespace A
                     foreach (RSD paragraph in block.I)
                     {
                         foreach (QSD wordGroup in paragraph.I)
-                            foreach (PSD textLine in wordGroup.I)
+                            foreach (CharacterRun textLine in wordGroup.I)
                                 foreach (CharacterBox word in textLine.Y)
                                 {
                                     // Only words with a box that has all four of its edges set

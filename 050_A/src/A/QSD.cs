@@ -8,8 +8,8 @@ namespace A {
     /// </summary>
     internal sealed class QSD : Google.Protobuf.IMessage<QSD>, Google.Protobuf.IMessage, System.IEquatable<QSD>, Google.Protobuf.IDeepCloneable<QSD> {
         private Google.Protobuf.UnknownFieldSet _unknownFields;
-        private static readonly Google.Protobuf.FieldCodec<PSD> _repeated_i_codec = Google.Protobuf.FieldCodec.ForMessage(10, A.PSD.W);
-        private readonly Google.Protobuf.Collections.RepeatedField<PSD> i_ = new Google.Protobuf.Collections.RepeatedField<PSD>();
+        private static readonly Google.Protobuf.FieldCodec<CharacterRun> _repeated_i_codec = Google.Protobuf.FieldCodec.ForMessage(10, A.CharacterRun.W);
+        private readonly Google.Protobuf.Collections.RepeatedField<CharacterRun> i_ = new Google.Protobuf.Collections.RepeatedField<CharacterRun>();
 
         [System.Diagnostics.DebuggerNonUserCode]
         public QSD() {
@@ -50,7 +50,7 @@ namespace A {
         }
 
         [System.Diagnostics.DebuggerNonUserCode]
-        public Google.Protobuf.Collections.RepeatedField<PSD> I {
+        public Google.Protobuf.Collections.RepeatedField<CharacterRun> I {
             get {
                 return i_;
             }

@@ -67,9 +67,9 @@ namespace A
                     {
                         QSD aSmall = new QSD();
                         // Next level down. Character.           
-                        foreach (PSD theCharacter in theSmall.I)
+                        foreach (CharacterRun theCharacter in theSmall.I)
                         {
-                            PSD aCharacter = new PSD();
+                            CharacterRun aCharacter = new CharacterRun();
                             // Last level - Character token.
                             foreach (CharacterBox iOCRCharacter in theCharacter.Y)
                             {

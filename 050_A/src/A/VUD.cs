@@ -56,7 +56,7 @@ namespace A
 
         public static IEnumerable<CharacterBox> F(this QSD item)
         {
-            foreach (PSD part in item.I)
+            foreach (CharacterRun part in item.I)
             {
                 foreach (CharacterBox element in part.Y)
                 {
@@ -97,7 +97,7 @@ namespace A
         /// Pitch and serif flags are added from the font type only when the type is not marked as
         /// the opposite kind.
         /// </summary>
-        public static ImageGear.OCR.ImGearOCRFontFlags H(this PSD part)
+        public static ImageGear.OCR.ImGearOCRFontFlags H(this CharacterRun part)
         {
             ImageGear.OCR.ImGearOCRFontFlags flags = OcrFontFlagsExtensions.B(part.Z);
             EngineFontType fontType = (EngineFontType)part.CB;
@@ -108,6 +108,6 @@ namespace A
             return flags;
         }
 
-        public static Int32 I(this PSD part) { return part.LB + part.IB; }
+        public static Int32 I(this CharacterRun part) { return part.LB + part.IB; }
     }
 }

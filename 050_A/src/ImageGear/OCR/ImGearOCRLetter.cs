@@ -25,7 +25,7 @@ namespace ImageGear.OCR
         /// Builds a letter from engine character and font data. The engine rectangle has inclusive
         /// edges, so the width is right - left + 1.
         /// </summary>
-        internal static ImGearOCRLetter J(CharacterBox character, PSD font)
+        internal static ImGearOCRLetter J(CharacterBox character, CharacterRun font)
         {
             ImGearOCRLetter letter = new ImGearOCRLetter();
             letter.Rect = new ImGearRectangle(character.CBBox.Ltx, character.CBBox.Lty, (character.CBBox.Rbx - character.CBBox.Ltx) + 1, (character.CBBox.Rby - character.CBBox.Lty) + 1);

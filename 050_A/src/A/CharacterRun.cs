@@ -9,7 +9,7 @@ namespace A {
     /// font size (4), the capital height (5) and the baseline offset (6). Only the fields the code reads
     /// are written out; any other field read from the engine is kept as an unknown field.
     /// </summary>
-    internal sealed class PSD : Google.Protobuf.IMessage<PSD>, Google.Protobuf.IMessage, System.IEquatable<PSD>, Google.Protobuf.IDeepCloneable<PSD> {
+    internal sealed class CharacterRun : Google.Protobuf.IMessage<CharacterRun>, Google.Protobuf.IMessage, System.IEquatable<CharacterRun>, Google.Protobuf.IDeepCloneable<CharacterRun> {
         private Google.Protobuf.UnknownFieldSet _unknownFields;
         private int _hasBits0;
         private static readonly Google.Protobuf.FieldCodec<CharacterBox> _repeated_y_codec = Google.Protobuf.FieldCodec.ForMessage(10, A.CharacterBox.Parser);
@@ -21,11 +21,11 @@ namespace A {
         private int lb_;
 
         [System.Diagnostics.DebuggerNonUserCode]
-        public PSD() {
+        public CharacterRun() {
         }
 
         [System.Diagnostics.DebuggerNonUserCode]
-        public PSD(PSD other) : this() {
+        public CharacterRun(CharacterRun other) : this() {
             _hasBits0 = other._hasBits0;
             y_ = other.y_.Clone();
             z_ = other.z_;
@@ -36,10 +36,10 @@ namespace A {
             _unknownFields = Google.Protobuf.UnknownFieldSet.Clone(other._unknownFields);
         }
 
-        private static readonly Google.Protobuf.MessageParser<PSD> _parser = new Google.Protobuf.MessageParser<PSD>(() => new PSD());
+        private static readonly Google.Protobuf.MessageParser<CharacterRun> _parser = new Google.Protobuf.MessageParser<CharacterRun>(() => new CharacterRun());
 
         [System.Diagnostics.DebuggerNonUserCode]
-        public static Google.Protobuf.MessageParser<PSD> W {
+        public static Google.Protobuf.MessageParser<CharacterRun> W {
             get {
                 return _parser;
             }
@@ -60,8 +60,8 @@ namespace A {
         }
 
         [System.Diagnostics.DebuggerNonUserCode]
-        public PSD Clone() {
-            return new PSD(this);
+        public CharacterRun Clone() {
+            return new CharacterRun(this);
         }
 
         [System.Diagnostics.DebuggerNonUserCode]
@@ -128,11 +128,11 @@ namespace A {
 
         [System.Diagnostics.DebuggerNonUserCode]
         public override bool Equals(object other) {
-            return Equals(other as PSD);
+            return Equals(other as CharacterRun);
         }
 
         [System.Diagnostics.DebuggerNonUserCode]
-        public bool Equals(PSD other) {
+        public bool Equals(CharacterRun other) {
             if (other == null) {
                 return false;
             }
@@ -244,7 +244,7 @@ namespace A {
         }
 
         [System.Diagnostics.DebuggerNonUserCode]
-        public void MergeFrom(PSD other) {
+        public void MergeFrom(CharacterRun other) {
             if (other == null) {
                 return;
             }
