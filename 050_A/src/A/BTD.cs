@@ -21,7 +21,7 @@ namespace A
         internal static void B(TSD result)
         {
             int position = 0;
-            foreach (QSD column in VUD.D(result))
+            foreach (RecognizedLine column in VUD.D(result))
             {
                 foreach (CharacterBox value in VUD.F(column))
                 {

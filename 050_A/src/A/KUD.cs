@@ -422,7 +422,7 @@ namespace A {
             {
                 foreach (RSD paragraph in region.I)
                 {
-                    foreach (QSD line in paragraph.I)
+                    foreach (RecognizedLine line in paragraph.I)
                     {
                         StringBuilder lineText = new StringBuilder();
                         foreach (CharacterRun word in line.I)
@@ -522,7 +522,7 @@ namespace A {
         {
             writer.WriteStartElement("Block");
             WriteBounds(writer, left, top, right, bottom, resolution);
-            foreach (QSD line in VUD.D(document))
+            foreach (RecognizedLine line in VUD.D(document))
             {
                 writer.WriteStartElement("Line");
                 ImGearRectangle lineRect = VUD.G(line);

@@ -36,9 +36,9 @@ namespace A
         private class LineGroup
         {
             public int Bottom = 0;
-            public List<QSD> Groups = new List<QSD>();
+            public List<RecognizedLine> Groups = new List<RecognizedLine>();
 
-            public LineGroup(QSD wordGroup, int bottom)
+            public LineGroup(RecognizedLine wordGroup, int bottom)
             {
                 Groups.Add(wordGroup);
                 Bottom = bottom;
@@ -48,9 +48,9 @@ namespace A
         {
             
             List<LineGroup> lines = new List<LineGroup>();
-            foreach (QSD wordGroup in VUD.D(page))
+            foreach (RecognizedLine wordGroup in VUD.D(page))
             {
-                QSD wordGroup2 = wordGroup; 
+                RecognizedLine wordGroup2 = wordGroup; 
                 ImGearRectangle rect=VUD.G(wordGroup2);
 
                 // A group whose rectangle has Bottom equal to Int32.MinValue is joined to the
@@ -72,7 +72,7 @@ namespace A
             lines.Sort((LineGroup a, LineGroup b) => { return a.Bottom.CompareTo(b.Bottom); });
             foreach (LineGroup line in lines)
             {
-                foreach (QSD wordGroup in line.Groups)
+                foreach (RecognizedLine wordGroup in line.Groups)
                 {
                     foreach (CharacterBox word in VUD.F(wordGroup))
                     {
@@ -89,7 +89,7 @@ namespace A
         private void AppendPageLetters(List<ImGearOCRLetter> result, TSD page, UInt16 zoneIndex)
         {
 		    CharacterBox lastSymbol=null;
-                    foreach (QSD wordGroup in VUD.D(page))
+                    foreach (RecognizedLine wordGroup in VUD.D(page))
                     {
                         foreach (CharacterRun textLine in wordGroup.I)
                         {
@@ -236,7 +236,7 @@ namespace A
             textRenderer.Z(options.FontCourier);
 
         // FontSizes, RenderingModes and FontNames for each zone
-        foreach (QSD wordGroup in VUD.E(pages))
+        foreach (RecognizedLine wordGroup in VUD.E(pages))
             foreach (CharacterRun textLine in wordGroup.I)
             {
                 ImGearOCRFontFlags flags1 = VUD.H(textLine);
@@ -373,7 +373,7 @@ namespace A
                 foreach (SSD block in pages[i].Doc.P)
                     foreach (RSD paragraph in block.I)
                     {
-                        foreach (QSD wordGroup in paragraph.I)
+                        foreach (RecognizedLine wordGroup in paragraph.I)
                             foreach (CharacterRun textLine in wordGroup.I)
                                 foreach (CharacterBox word in textLine.Y)
                                 {

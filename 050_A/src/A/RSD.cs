@@ -8,8 +8,8 @@ namespace A {
     /// </summary>
     internal sealed class RSD : Google.Protobuf.IMessage<RSD>, Google.Protobuf.IMessage, System.IEquatable<RSD>, Google.Protobuf.IDeepCloneable<RSD> {
         private Google.Protobuf.UnknownFieldSet _unknownFields;
-        private static readonly Google.Protobuf.FieldCodec<QSD> _repeated_i_codec = Google.Protobuf.FieldCodec.ForMessage(10, A.QSD.G);
-        private readonly Google.Protobuf.Collections.RepeatedField<QSD> i_ = new Google.Protobuf.Collections.RepeatedField<QSD>();
+        private static readonly Google.Protobuf.FieldCodec<RecognizedLine> _repeated_i_codec = Google.Protobuf.FieldCodec.ForMessage(10, A.RecognizedLine.G);
+        private readonly Google.Protobuf.Collections.RepeatedField<RecognizedLine> i_ = new Google.Protobuf.Collections.RepeatedField<RecognizedLine>();
 
         [System.Diagnostics.DebuggerNonUserCode]
         public RSD() {
@@ -50,7 +50,7 @@ namespace A {
         }
 
         [System.Diagnostics.DebuggerNonUserCode]
-        public Google.Protobuf.Collections.RepeatedField<QSD> I {
+        public Google.Protobuf.Collections.RepeatedField<RecognizedLine> I {
             get {
                 return i_;
             }

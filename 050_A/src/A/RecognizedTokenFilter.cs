@@ -63,9 +63,9 @@ namespace A
                     // characters drop out.
                     RSD aMinor = new RSD();
                     // Second level down.
-                    foreach (QSD theSmall in theMinor.I)
+                    foreach (RecognizedLine theSmall in theMinor.I)
                     {
-                        QSD aSmall = new QSD();
+                        RecognizedLine aSmall = new RecognizedLine();
                         // Next level down. Character.           
                         foreach (CharacterRun theCharacter in theSmall.I)
                         {

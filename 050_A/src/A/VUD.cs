@@ -20,13 +20,13 @@ namespace A
         public static char B(this ByteString bytes) { return bytes.ToString(VUD.TextEncoding)[0]; }
         public static String C(ByteString bytes) { return bytes.ToString(VUD.TextEncoding); }
 
-        public static IEnumerable<QSD> D(this TSD document)
+        public static IEnumerable<RecognizedLine> D(this TSD document)
         {
             foreach (SSD section in document.P)
             {
                 foreach (RSD group in section.I)
                 {
-                    foreach (QSD item in group.I)
+                    foreach (RecognizedLine item in group.I)
                     {
                         yield return item;
                     }
@@ -37,7 +37,7 @@ namespace A
         /// <summary>
         /// Flattens the items of every zone, in zone order.
         /// </summary>
-        public static IEnumerable<QSD> E(IEnumerable<WUD> zones)
+        public static IEnumerable<RecognizedLine> E(IEnumerable<WUD> zones)
         {
             foreach (WUD zone in zones)
             {
@@ -45,7 +45,7 @@ namespace A
                 {
                     foreach (RSD group in section.I)
                     {
-                        foreach (QSD item in group.I)
+                        foreach (RecognizedLine item in group.I)
                         {
                             yield return item;
                         }
@@ -54,7 +54,7 @@ namespace A
             }
         }
 
-        public static IEnumerable<CharacterBox> F(this QSD item)
+        public static IEnumerable<CharacterBox> F(this RecognizedLine item)
         {
             foreach (CharacterRun part in item.I)
             {
@@ -91,7 +91,7 @@ namespace A
             return new ImGearRectangle(left, top, (right - left) + 1, (bottom - top) + 1);
         }
 
-        public static ImGearRectangle G(this QSD item) { return item.F().G(); }
+        public static ImGearRectangle G(this RecognizedLine item) { return item.F().G(); }
 
         /// <summary>
         /// Pitch and serif flags are added from the font type only when the type is not marked as

@@ -6,25 +6,25 @@ namespace A {
     /// <summary>
     /// A line of the engine's result message (message 4 of CBResultReflection): its runs, field 1.
     /// </summary>
-    internal sealed class QSD : Google.Protobuf.IMessage<QSD>, Google.Protobuf.IMessage, System.IEquatable<QSD>, Google.Protobuf.IDeepCloneable<QSD> {
+    internal sealed class RecognizedLine : Google.Protobuf.IMessage<RecognizedLine>, Google.Protobuf.IMessage, System.IEquatable<RecognizedLine>, Google.Protobuf.IDeepCloneable<RecognizedLine> {
         private Google.Protobuf.UnknownFieldSet _unknownFields;
         private static readonly Google.Protobuf.FieldCodec<CharacterRun> _repeated_i_codec = Google.Protobuf.FieldCodec.ForMessage(10, A.CharacterRun.W);
         private readonly Google.Protobuf.Collections.RepeatedField<CharacterRun> i_ = new Google.Protobuf.Collections.RepeatedField<CharacterRun>();
 
         [System.Diagnostics.DebuggerNonUserCode]
-        public QSD() {
+        public RecognizedLine() {
         }
 
         [System.Diagnostics.DebuggerNonUserCode]
-        public QSD(QSD other) : this() {
+        public RecognizedLine(RecognizedLine other) : this() {
             i_ = other.i_.Clone();
             _unknownFields = Google.Protobuf.UnknownFieldSet.Clone(other._unknownFields);
         }
 
-        private static readonly Google.Protobuf.MessageParser<QSD> _parser = new Google.Protobuf.MessageParser<QSD>(() => new QSD());
+        private static readonly Google.Protobuf.MessageParser<RecognizedLine> _parser = new Google.Protobuf.MessageParser<RecognizedLine>(() => new RecognizedLine());
 
         [System.Diagnostics.DebuggerNonUserCode]
-        public static Google.Protobuf.MessageParser<QSD> G {
+        public static Google.Protobuf.MessageParser<RecognizedLine> G {
             get {
                 return _parser;
             }
@@ -45,8 +45,8 @@ namespace A {
         }
 
         [System.Diagnostics.DebuggerNonUserCode]
-        public QSD Clone() {
-            return new QSD(this);
+        public RecognizedLine Clone() {
+            return new RecognizedLine(this);
         }
 
         [System.Diagnostics.DebuggerNonUserCode]
@@ -58,11 +58,11 @@ namespace A {
 
         [System.Diagnostics.DebuggerNonUserCode]
         public override bool Equals(object other) {
-            return Equals(other as QSD);
+            return Equals(other as RecognizedLine);
         }
 
         [System.Diagnostics.DebuggerNonUserCode]
-        public bool Equals(QSD other) {
+        public bool Equals(RecognizedLine other) {
             if (other == null) {
                 return false;
             }
@@ -109,7 +109,7 @@ namespace A {
         }
 
         [System.Diagnostics.DebuggerNonUserCode]
-        public void MergeFrom(QSD other) {
+        public void MergeFrom(RecognizedLine other) {
             if (other == null) {
                 return;
             }
