@@ -420,7 +420,7 @@ namespace A {
         {
             foreach (SSD region in document.P)
             {
-                foreach (RSD paragraph in region.I)
+                foreach (RecognizedParagraph paragraph in region.I)
                 {
                     foreach (RecognizedLine line in paragraph.I)
                     {

@@ -371,7 +371,7 @@ namespace A
                 for (int i = 0; i < pages.Count; i++) //pages.Count is zones.Count
                 {
                 foreach (SSD block in pages[i].Doc.P)
-                    foreach (RSD paragraph in block.I)
+                    foreach (RecognizedParagraph paragraph in block.I)
                     {
                         foreach (RecognizedLine wordGroup in paragraph.I)
                             foreach (CharacterRun textLine in wordGroup.I)

@@ -56,12 +56,12 @@ namespace A
                 // This Major Group will be filled with filtered Minor Group.
                 SSD aMajor = new SSD();
                 // First level down
-                foreach (RSD theMinor in theMajor.I)
+                foreach (RecognizedParagraph theMinor in theMajor.I)
                 {
                     // Groups are always added even when every character inside them is rejected,
                     // so the nesting and counts of groups stay as in the input and only leaf
                     // characters drop out.
-                    RSD aMinor = new RSD();
+                    RecognizedParagraph aMinor = new RecognizedParagraph();
                     // Second level down.
                     foreach (RecognizedLine theSmall in theMinor.I)
                     {

@@ -8,8 +8,8 @@ namespace A {
     /// </summary>
     internal sealed class SSD : Google.Protobuf.IMessage<SSD>, Google.Protobuf.IMessage, System.IEquatable<SSD>, Google.Protobuf.IDeepCloneable<SSD> {
         private Google.Protobuf.UnknownFieldSet _unknownFields;
-        private static readonly Google.Protobuf.FieldCodec<RSD> _repeated_i_codec = Google.Protobuf.FieldCodec.ForMessage(10, A.RSD.G);
-        private readonly Google.Protobuf.Collections.RepeatedField<RSD> i_ = new Google.Protobuf.Collections.RepeatedField<RSD>();
+        private static readonly Google.Protobuf.FieldCodec<RecognizedParagraph> _repeated_i_codec = Google.Protobuf.FieldCodec.ForMessage(10, A.RecognizedParagraph.G);
+        private readonly Google.Protobuf.Collections.RepeatedField<RecognizedParagraph> i_ = new Google.Protobuf.Collections.RepeatedField<RecognizedParagraph>();
 
         [System.Diagnostics.DebuggerNonUserCode]
         public SSD() {
@@ -50,7 +50,7 @@ namespace A {
         }
 
         [System.Diagnostics.DebuggerNonUserCode]
-        public Google.Protobuf.Collections.RepeatedField<RSD> I {
+        public Google.Protobuf.Collections.RepeatedField<RecognizedParagraph> I {
             get {
                 return i_;
             }

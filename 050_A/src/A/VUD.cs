@@ -24,7 +24,7 @@ namespace A
         {
             foreach (SSD section in document.P)
             {
-                foreach (RSD group in section.I)
+                foreach (RecognizedParagraph group in section.I)
                 {
                     foreach (RecognizedLine item in group.I)
                     {
@@ -43,7 +43,7 @@ namespace A
             {
                 foreach (SSD section in zone.Doc.P)
                 {
-                    foreach (RSD group in section.I)
+                    foreach (RecognizedParagraph group in section.I)
                     {
                         foreach (RecognizedLine item in group.I)
                         {

@@ -6,25 +6,25 @@ namespace A {
     /// <summary>
     /// A paragraph of the engine's result message (message 5 of CBResultReflection): its lines, field 1.
     /// </summary>
-    internal sealed class RSD : Google.Protobuf.IMessage<RSD>, Google.Protobuf.IMessage, System.IEquatable<RSD>, Google.Protobuf.IDeepCloneable<RSD> {
+    internal sealed class RecognizedParagraph : Google.Protobuf.IMessage<RecognizedParagraph>, Google.Protobuf.IMessage, System.IEquatable<RecognizedParagraph>, Google.Protobuf.IDeepCloneable<RecognizedParagraph> {
         private Google.Protobuf.UnknownFieldSet _unknownFields;
         private static readonly Google.Protobuf.FieldCodec<RecognizedLine> _repeated_i_codec = Google.Protobuf.FieldCodec.ForMessage(10, A.RecognizedLine.G);
         private readonly Google.Protobuf.Collections.RepeatedField<RecognizedLine> i_ = new Google.Protobuf.Collections.RepeatedField<RecognizedLine>();
 
         [System.Diagnostics.DebuggerNonUserCode]
-        public RSD() {
+        public RecognizedParagraph() {
         }
 
         [System.Diagnostics.DebuggerNonUserCode]
-        public RSD(RSD other) : this() {
+        public RecognizedParagraph(RecognizedParagraph other) : this() {
             i_ = other.i_.Clone();
             _unknownFields = Google.Protobuf.UnknownFieldSet.Clone(other._unknownFields);
         }
 
-        private static readonly Google.Protobuf.MessageParser<RSD> _parser = new Google.Protobuf.MessageParser<RSD>(() => new RSD());
+        private static readonly Google.Protobuf.MessageParser<RecognizedParagraph> _parser = new Google.Protobuf.MessageParser<RecognizedParagraph>(() => new RecognizedParagraph());
 
         [System.Diagnostics.DebuggerNonUserCode]
-        public static Google.Protobuf.MessageParser<RSD> G {
+        public static Google.Protobuf.MessageParser<RecognizedParagraph> G {
             get {
                 return _parser;
             }
@@ -45,8 +45,8 @@ namespace A {
         }
 
         [System.Diagnostics.DebuggerNonUserCode]
-        public RSD Clone() {
-            return new RSD(this);
+        public RecognizedParagraph Clone() {
+            return new RecognizedParagraph(this);
         }
 
         [System.Diagnostics.DebuggerNonUserCode]
@@ -58,11 +58,11 @@ namespace A {
 
         [System.Diagnostics.DebuggerNonUserCode]
         public override bool Equals(object other) {
-            return Equals(other as RSD);
+            return Equals(other as RecognizedParagraph);
         }
 
         [System.Diagnostics.DebuggerNonUserCode]
-        public bool Equals(RSD other) {
+        public bool Equals(RecognizedParagraph other) {
             if (other == null) {
                 return false;
             }
@@ -109,7 +109,7 @@ namespace A {
         }
 
         [System.Diagnostics.DebuggerNonUserCode]
-        public void MergeFrom(RSD other) {
+        public void MergeFrom(RecognizedParagraph other) {
             if (other == null) {
                 return;
             }
