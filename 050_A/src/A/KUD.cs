@@ -418,7 +418,7 @@ namespace A {
         /// </summary>
         private static void WriteFormattedText(TextWriter writer, TSD document)
         {
-            foreach (SSD region in document.P)
+            foreach (RecognizedRegion region in document.P)
             {
                 foreach (RecognizedParagraph paragraph in region.I)
                 {

@@ -370,7 +370,7 @@ namespace A
                 ImGearRectangle union = new ImGearRectangle();
                 for (int i = 0; i < pages.Count; i++) //pages.Count is zones.Count
                 {
-                foreach (SSD block in pages[i].Doc.P)
+                foreach (RecognizedRegion block in pages[i].Doc.P)
                     foreach (RecognizedParagraph paragraph in block.I)
                     {
                         foreach (RecognizedLine wordGroup in paragraph.I)

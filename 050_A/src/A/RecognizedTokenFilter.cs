@@ -50,11 +50,11 @@ namespace A
             cloneToken.P.Clear();                   // This make the filtered result empty.
 
             // Filter chracter based on theFilter
-            foreach (SSD theMajor in iTokens.P)
+            foreach (RecognizedRegion theMajor in iTokens.P)
             {
                 // Create a new Major Group and add it to theFilteredToken
                 // This Major Group will be filled with filtered Minor Group.
-                SSD aMajor = new SSD();
+                RecognizedRegion aMajor = new RecognizedRegion();
                 // First level down
                 foreach (RecognizedParagraph theMinor in theMajor.I)
                 {

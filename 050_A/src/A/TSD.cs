@@ -11,8 +11,8 @@ namespace A {
     internal sealed class TSD : Google.Protobuf.IMessage<TSD>, Google.Protobuf.IMessage, System.IEquatable<TSD>, Google.Protobuf.IDeepCloneable<TSD> {
         private Google.Protobuf.UnknownFieldSet _unknownFields;
         private int _hasBits0;
-        private static readonly Google.Protobuf.FieldCodec<SSD> _repeated_p_codec = Google.Protobuf.FieldCodec.ForMessage(10, A.SSD.G);
-        private readonly Google.Protobuf.Collections.RepeatedField<SSD> p_ = new Google.Protobuf.Collections.RepeatedField<SSD>();
+        private static readonly Google.Protobuf.FieldCodec<RecognizedRegion> _repeated_p_codec = Google.Protobuf.FieldCodec.ForMessage(10, A.RecognizedRegion.G);
+        private readonly Google.Protobuf.Collections.RepeatedField<RecognizedRegion> p_ = new Google.Protobuf.Collections.RepeatedField<RecognizedRegion>();
         private string q_;
         private int t_;
 
@@ -58,7 +58,7 @@ namespace A {
         }
 
         [System.Diagnostics.DebuggerNonUserCode]
-        public Google.Protobuf.Collections.RepeatedField<SSD> P {
+        public Google.Protobuf.Collections.RepeatedField<RecognizedRegion> P {
             get {
                 return p_;
             }

@@ -22,7 +22,7 @@ namespace A
 
         public static IEnumerable<RecognizedLine> D(this TSD document)
         {
-            foreach (SSD section in document.P)
+            foreach (RecognizedRegion section in document.P)
             {
                 foreach (RecognizedParagraph group in section.I)
                 {
@@ -41,7 +41,7 @@ namespace A
         {
             foreach (WUD zone in zones)
             {
-                foreach (SSD section in zone.Doc.P)
+                foreach (RecognizedRegion section in zone.Doc.P)
                 {
                     foreach (RecognizedParagraph group in section.I)
                     {

@@ -6,25 +6,25 @@ namespace A {
     /// <summary>
     /// A region of the engine's result message (message 6 of CBResultReflection): its paragraphs, field 1.
     /// </summary>
-    internal sealed class SSD : Google.Protobuf.IMessage<SSD>, Google.Protobuf.IMessage, System.IEquatable<SSD>, Google.Protobuf.IDeepCloneable<SSD> {
+    internal sealed class RecognizedRegion : Google.Protobuf.IMessage<RecognizedRegion>, Google.Protobuf.IMessage, System.IEquatable<RecognizedRegion>, Google.Protobuf.IDeepCloneable<RecognizedRegion> {
         private Google.Protobuf.UnknownFieldSet _unknownFields;
         private static readonly Google.Protobuf.FieldCodec<RecognizedParagraph> _repeated_i_codec = Google.Protobuf.FieldCodec.ForMessage(10, A.RecognizedParagraph.G);
         private readonly Google.Protobuf.Collections.RepeatedField<RecognizedParagraph> i_ = new Google.Protobuf.Collections.RepeatedField<RecognizedParagraph>();
 
         [System.Diagnostics.DebuggerNonUserCode]
-        public SSD() {
+        public RecognizedRegion() {
         }
 
         [System.Diagnostics.DebuggerNonUserCode]
-        public SSD(SSD other) : this() {
+        public RecognizedRegion(RecognizedRegion other) : this() {
             i_ = other.i_.Clone();
             _unknownFields = Google.Protobuf.UnknownFieldSet.Clone(other._unknownFields);
         }
 
-        private static readonly Google.Protobuf.MessageParser<SSD> _parser = new Google.Protobuf.MessageParser<SSD>(() => new SSD());
+        private static readonly Google.Protobuf.MessageParser<RecognizedRegion> _parser = new Google.Protobuf.MessageParser<RecognizedRegion>(() => new RecognizedRegion());
 
         [System.Diagnostics.DebuggerNonUserCode]
-        public static Google.Protobuf.MessageParser<SSD> G {
+        public static Google.Protobuf.MessageParser<RecognizedRegion> G {
             get {
                 return _parser;
             }
@@ -45,8 +45,8 @@ namespace A {
         }
 
         [System.Diagnostics.DebuggerNonUserCode]
-        public SSD Clone() {
-            return new SSD(this);
+        public RecognizedRegion Clone() {
+            return new RecognizedRegion(this);
         }
 
         [System.Diagnostics.DebuggerNonUserCode]
@@ -58,11 +58,11 @@ namespace A {
 
         [System.Diagnostics.DebuggerNonUserCode]
         public override bool Equals(object other) {
-            return Equals(other as SSD);
+            return Equals(other as RecognizedRegion);
         }
 
         [System.Diagnostics.DebuggerNonUserCode]
-        public bool Equals(SSD other) {
+        public bool Equals(RecognizedRegion other) {
             if (other == null) {
                 return false;
             }
@@ -109,7 +109,7 @@ namespace A {
         }
 
         [System.Diagnostics.DebuggerNonUserCode]
-        public void MergeFrom(SSD other) {
+        public void MergeFrom(RecognizedRegion other) {
             if (other == null) {
                 return;
             }
