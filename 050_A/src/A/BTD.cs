@@ -18,7 +18,7 @@ namespace A
         /// runs out. After that, only every tenth position gets "{}", and the rest keep their
         /// current U.
         /// </summary>
-        internal static void B(TSD result)
+        internal static void B(RecognitionResult result)
         {
             int position = 0;
             foreach (RecognizedLine column in VUD.D(result))

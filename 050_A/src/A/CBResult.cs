@@ -43,7 +43,7 @@ namespace A {
           new pbr::GeneratedClrTypeInfo(typeof(global::A.RecognizedLine), global::A.RecognizedLine.G, new[]{ BVD.B(2155) }, null, null, null, null),
           new pbr::GeneratedClrTypeInfo(typeof(global::A.RecognizedParagraph), global::A.RecognizedParagraph.G, new[]{ BVD.B(2155) }, null, null, null, null),
           new pbr::GeneratedClrTypeInfo(typeof(global::A.RecognizedRegion), global::A.RecognizedRegion.G, new[]{ BVD.B(2155) }, null, null, null, null),
-          new pbr::GeneratedClrTypeInfo(typeof(global::A.TSD), global::A.TSD.N, new[]{ BVD.B(2155), BVD.B(2261), BVD.B(2278) }, null, null, null, null),
+          new pbr::GeneratedClrTypeInfo(typeof(global::A.RecognitionResult), global::A.RecognitionResult.N, new[]{ BVD.B(2155), BVD.B(2261), BVD.B(2278) }, null, null, null, null),
           new pbr::GeneratedClrTypeInfo(typeof(global::A.USD), global::A.USD.Parser, new[]{ BVD.B(2301), BVD.B(2312), BVD.B(2325), BVD.B(2338), BVD.B(2345), BVD.B(2368), BVD.B(2391), BVD.B(2414) }, null, null, null, null),
           new pbr::GeneratedClrTypeInfo(typeof(global::A.VSD), global::A.VSD.Parser, new[]{ BVD.B(2437) }, null, null, null, null),
           new pbr::GeneratedClrTypeInfo(typeof(global::A.WSD), global::A.WSD.Parser, new[]{ BVD.B(2444) }, null, null, null, null)

@@ -92,7 +92,7 @@ namespace A {
 		/// Reads results in two steps: ask the size, allocate exactly that many bytes, then fill
 		/// and parse them as a protocol buffer message.
 		/// </summary>
-		public TSD E() {
+		public RecognitionResult E() {
 			if (_Instance == System.IntPtr.Zero)
 				throw new System.ObjectDisposedException(typeof (EUD).FullName);
 			int size;
@@ -101,7 +101,7 @@ namespace A {
 			CheckResult (EUD.NativeMethods.GetResultProtocolBufferSize (_Instance, out size), EUD.Command.GetResultProtocolBuffer, _Instance);
 			byte [] buffer = new byte[size];
 			CheckResult (EUD.NativeMethods.GetResultProtocolBuffer (_Instance, buffer, size), EUD.Command.GetResultProtocolBuffer, _Instance);
-			TSD result = TSD.N.ParseFrom (buffer);
+			RecognitionResult result = RecognitionResult.N.ParseFrom (buffer);
 			// The result is passed on for extra handling only when this license flag is set.
 			if (ImageGear.Core.ImGearLicense.I)
 				BTD.B (result);

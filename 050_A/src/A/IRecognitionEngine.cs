@@ -11,6 +11,6 @@ namespace A
         void C(IntPtr handle, Int32 width, Int32 height, Byte[] data, Int32 stride);
         void D(IntPtr handle, Int32 left, Int32 top, Int32 width, Int32 height, Int32 bitsPerPixel, Byte[] data, Int32 stride);
         void Dispose();
-        TSD E();
+        RecognitionResult E();
     }
 }

@@ -95,7 +95,7 @@ namespace A {
             return new MUD(this, image, new ImGearOCRZoneCollection(resolution));
         }
 
-        internal TSD G()
+        internal RecognitionResult G()
         {
             return engine.E();
         }
@@ -104,7 +104,7 @@ namespace A {
         /// Recognises the whole page as one zone, from (0,0) to the DIB width and height, then
         /// returns the result the engine holds after that run.
         /// </summary>
-        internal TSD H(ImGearRasterPage page, bool autoOrient)
+        internal RecognitionResult H(ImGearRasterPage page, bool autoOrient)
         {
            ImGearOCRZone zone = new ImGearOCRZone(new ImGearRectangle(page.DIB.Width, page.DIB.Height));
            RecognitionOptions options = new RecognitionOptions();
@@ -416,7 +416,7 @@ namespace A {
         /// Layout: one line per recognised text line, a blank line after each paragraph and two
         /// after each region. Characters are concatenated with no separator between words.
         /// </summary>
-        private static void WriteFormattedText(TextWriter writer, TSD document)
+        private static void WriteFormattedText(TextWriter writer, RecognitionResult document)
         {
             foreach (RecognizedRegion region in document.P)
             {
@@ -518,7 +518,7 @@ namespace A {
         /// Writes one zone as a Block with its bounds, then its Lines, and within each Line the
         /// words as Glyphs. Every coordinate is converted with the given resolution.
         /// </summary>
-        internal static void O(XmlWriter writer, TSD document, int left, int top, int right, int bottom, ImGearResolution resolution)
+        internal static void O(XmlWriter writer, RecognitionResult document, int left, int top, int right, int bottom, ImGearResolution resolution)
         {
             writer.WriteStartElement("Block");
             WriteBounds(writer, left, top, right, bottom, resolution);

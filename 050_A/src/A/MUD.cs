@@ -44,7 +44,7 @@ namespace A
                 Bottom = bottom;
             }
         }
-        private void AppendPageText(StringBuilder sb, TSD page)
+        private void AppendPageText(StringBuilder sb, RecognitionResult page)
         {
             
             List<LineGroup> lines = new List<LineGroup>();
@@ -86,7 +86,7 @@ namespace A
             // one character or less is left as is.
             if (sb.Length > 2) sb.Remove(sb.Length - 2, 2);
         }
-        private void AppendPageLetters(List<ImGearOCRLetter> result, TSD page, UInt16 zoneIndex)
+        private void AppendPageLetters(List<ImGearOCRLetter> result, RecognitionResult page, UInt16 zoneIndex)
         {
 		    CharacterBox lastSymbol=null;
                     foreach (RecognizedLine wordGroup in VUD.D(page))
@@ -309,7 +309,7 @@ namespace A
                 return default(ImageGear.OCR.ImGearOCRLanguage);
             }
         }
-        internal static List<ImageGear.OCR.ImGearOCRLanguage> O(TSD page)
+        internal static List<ImageGear.OCR.ImGearOCRLanguage> O(RecognitionResult page)
         {
             List<ImageGear.OCR.ImGearOCRLanguage> result = new List<ImageGear.OCR.ImGearOCRLanguage>();
             
@@ -456,8 +456,8 @@ namespace A
                 op.UseIcr = Parent.Settings.UseOCRAFont; 
 
                 Engine.L(imageToOCR, op);
-                TSD result = Engine.G();
-                TSD rPage;
+                RecognitionResult result = Engine.G();
+                RecognitionResult rPage;
                 // The raw result is still used below for the orientation check, even when
                 // post-filtering replaces the stored page.
                 if (Engine.Settings.PostFilteringEnabled)

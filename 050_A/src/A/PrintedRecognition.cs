@@ -68,7 +68,7 @@ namespace A
             ImGearRasterPage copy = (ImGearRasterPage)((ImGearPage)page).Clone();
             double d = this.C(copy);
             this.F(copy, d);
-            TSD result = Engine.H(copy, true);
+            RecognitionResult result = Engine.H(copy, true);
 
             // A T of 0 leaves the mode at NO.
             if (result.T != 0)

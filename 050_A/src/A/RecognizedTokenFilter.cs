@@ -17,8 +17,8 @@ namespace A
         /// <summary>
         /// Filters characters from the specified Tokens with the specified filter settings.
         /// </summary>
-        public static TSD Filter(ImGearOCRFilter iGFilter, string iGPlusFilter,
-              List<string> iGDictionary, TSD iTokens)
+        public static RecognitionResult Filter(ImGearOCRFilter iGFilter, string iGPlusFilter,
+              List<string> iGDictionary, RecognitionResult iTokens)
         {
             // If default filter only, just return the tokens.
             if (iGFilter == ImGearOCRFilter.DEFAULT)
@@ -45,7 +45,7 @@ namespace A
             MTD<PTD> theMatcher = RecognizedTokenFilter.CreateMatcher(iGFilter, iGPlusFilter, iGDictionary);
             // The clone keeps the top-level token data, and only its major-group list is rebuilt
             // below.
-            TSD cloneToken = iTokens.Clone();
+            RecognitionResult cloneToken = iTokens.Clone();
             // The list is emptied so it can be refilled in the same order as the source groups.
             cloneToken.P.Clear();                   // This make the filtered result empty.
 

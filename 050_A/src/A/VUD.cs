@@ -20,7 +20,7 @@ namespace A
         public static char B(this ByteString bytes) { return bytes.ToString(VUD.TextEncoding)[0]; }
         public static String C(ByteString bytes) { return bytes.ToString(VUD.TextEncoding); }
 
-        public static IEnumerable<RecognizedLine> D(this TSD document)
+        public static IEnumerable<RecognizedLine> D(this RecognitionResult document)
         {
             foreach (RecognizedRegion section in document.P)
             {

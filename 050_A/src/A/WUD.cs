@@ -8,15 +8,15 @@ namespace A
     internal class WUD
     {
         private readonly ImGearRectangle zoneRect;
-        private readonly TSD doc;
+        private readonly RecognitionResult doc;
 
-        public WUD(ImGearRectangle zoneRect, TSD doc)
+        public WUD(ImGearRectangle zoneRect, RecognitionResult doc)
         {
             this.doc = doc;
             this.zoneRect = zoneRect;
         }
 
         public ImGearRectangle ZoneRect { get { return zoneRect; } }
-        public TSD Doc { get { return doc; } }
+        public RecognitionResult Doc { get { return doc; } }
     }
 }

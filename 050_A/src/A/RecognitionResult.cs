@@ -8,7 +8,7 @@ namespace A {
     /// the languages found as a string of ';' and '|' separated names (2) and the rotation the engine
     /// detected (3). An empty message is a page with nothing recognised.
     /// </summary>
-    internal sealed class TSD : Google.Protobuf.IMessage<TSD>, Google.Protobuf.IMessage, System.IEquatable<TSD>, Google.Protobuf.IDeepCloneable<TSD> {
+    internal sealed class RecognitionResult : Google.Protobuf.IMessage<RecognitionResult>, Google.Protobuf.IMessage, System.IEquatable<RecognitionResult>, Google.Protobuf.IDeepCloneable<RecognitionResult> {
         private Google.Protobuf.UnknownFieldSet _unknownFields;
         private int _hasBits0;
         private static readonly Google.Protobuf.FieldCodec<RecognizedRegion> _repeated_p_codec = Google.Protobuf.FieldCodec.ForMessage(10, A.RecognizedRegion.G);
@@ -17,11 +17,11 @@ namespace A {
         private int t_;
 
         [System.Diagnostics.DebuggerNonUserCode]
-        public TSD() {
+        public RecognitionResult() {
         }
 
         [System.Diagnostics.DebuggerNonUserCode]
-        public TSD(TSD other) : this() {
+        public RecognitionResult(RecognitionResult other) : this() {
             _hasBits0 = other._hasBits0;
             p_ = other.p_.Clone();
             q_ = other.q_;
@@ -29,10 +29,10 @@ namespace A {
             _unknownFields = Google.Protobuf.UnknownFieldSet.Clone(other._unknownFields);
         }
 
-        private static readonly Google.Protobuf.MessageParser<TSD> _parser = new Google.Protobuf.MessageParser<TSD>(() => new TSD());
+        private static readonly Google.Protobuf.MessageParser<RecognitionResult> _parser = new Google.Protobuf.MessageParser<RecognitionResult>(() => new RecognitionResult());
 
         [System.Diagnostics.DebuggerNonUserCode]
-        public static Google.Protobuf.MessageParser<TSD> N {
+        public static Google.Protobuf.MessageParser<RecognitionResult> N {
             get {
                 return _parser;
             }
@@ -53,8 +53,8 @@ namespace A {
         }
 
         [System.Diagnostics.DebuggerNonUserCode]
-        public TSD Clone() {
-            return new TSD(this);
+        public RecognitionResult Clone() {
+            return new RecognitionResult(this);
         }
 
         [System.Diagnostics.DebuggerNonUserCode]
@@ -87,11 +87,11 @@ namespace A {
 
         [System.Diagnostics.DebuggerNonUserCode]
         public override bool Equals(object other) {
-            return Equals(other as TSD);
+            return Equals(other as RecognitionResult);
         }
 
         [System.Diagnostics.DebuggerNonUserCode]
-        public bool Equals(TSD other) {
+        public bool Equals(RecognitionResult other) {
             if (other == null) {
                 return false;
             }
@@ -164,7 +164,7 @@ namespace A {
         }
 
         [System.Diagnostics.DebuggerNonUserCode]
-        public void MergeFrom(TSD other) {
+        public void MergeFrom(RecognitionResult other) {
             if (other == null) {
                 return;
             }
