@@ -7,7 +7,7 @@ namespace A
     /// <summary>
     /// Matcher for determing it's part of a specified set.
     /// </summary>
-    abstract class NTD<T0> : MTD<T0>
+    abstract class FilterMatcher<T0> : MTD<T0>
     {
         /// <summary>
         /// Records which flag the matcher was built for; matching itself never reads it.
@@ -20,7 +20,7 @@ namespace A
         /// Constructor
         /// </summary>
         /// <param name="iGFilter"></param>
-        internal NTD(ImGearOCRFilter iGFilter)
+        internal FilterMatcher(ImGearOCRFilter iGFilter)
         {
             this.Filter = iGFilter;
         }
@@ -78,7 +78,7 @@ namespace A
     /// <summary>
     /// Digit Filter class.
     /// </summary>
-    class QTD : NTD<PTD>
+    class QTD : FilterMatcher<PTD>
     {
         // Constructor
         public QTD() :
@@ -100,7 +100,7 @@ namespace A
     /// <summary>
     /// UpperCase Filter class.
     /// </summary>
-    class RTD : NTD<PTD>
+    class RTD : FilterMatcher<PTD>
     {
         // Constructor
         public RTD() :
@@ -123,7 +123,7 @@ namespace A
     /// <summary>
     /// LowerCase Filter class.
     /// </summary>
-    class STD : NTD<PTD>
+    class STD : FilterMatcher<PTD>
     {
         // Constructor
         public STD() :
@@ -145,7 +145,7 @@ namespace A
     /// <summary>
     /// Space Filter class.
     /// </summary>
-    class TTD : NTD<PTD>
+    class TTD : FilterMatcher<PTD>
     {
         // Constructor
         public TTD()
@@ -168,7 +168,7 @@ namespace A
     /// <summary>
     /// Punctuation Filter class
     /// </summary>
-    class UTD : NTD<PTD>
+    class UTD : FilterMatcher<PTD>
     {
         // Constructor
         public UTD() :
@@ -191,7 +191,7 @@ namespace A
     /// <summary>
     /// Miscellaneous Filter class
     /// </summary>
-    class VTD : NTD<PTD>
+    class VTD : FilterMatcher<PTD>
     {
         // Constructor
         public VTD()
@@ -214,7 +214,7 @@ namespace A
     /// <summary>
     /// Plus Filter class.
     /// </summary>
-    class WTD : NTD<PTD>
+    class WTD : FilterMatcher<PTD>
     {
         // Constructor
         public WTD(string iGPlusFilter)
@@ -245,7 +245,7 @@ namespace A
     /// <summary>
     /// User Dictionary Filter class.
     /// </summary>
-    class XTD : NTD<PTD>
+    class XTD : FilterMatcher<PTD>
     {
         // Constructor
         public XTD(List<string> iGDictionary) :
