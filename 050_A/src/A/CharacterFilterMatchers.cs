@@ -35,11 +35,11 @@ namespace A
     /// <summary>
     /// Matcher for containing one of the subject matchers.
     /// </summary>
-    class OTD<T> : MTD<T>
+    class AnyOfMatcher<T> : MTD<T>
     {
         List<MTD<T>> mMatchers;
 
-        internal OTD(List<MTD<T>> m)
+        internal AnyOfMatcher(List<MTD<T>> m)
         {
             this.Matchers = m;
         }

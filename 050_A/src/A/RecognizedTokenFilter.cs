@@ -129,7 +129,7 @@ namespace A
             // Analyze the Filter Set and Create a list of individual filters....
             List<MTD<PTD>> theFilters = new List<MTD<PTD>>();
 
-            // Each flag bit adds one matcher. They are joined by OTD with OR, so setting more bits
+            // Each flag bit adds one matcher. They are joined by AnyOfMatcher with OR, so setting more bits
             // keeps more characters, not fewer.
             if ((iGOCRFilter & ImGearOCRFilter.DIGIT) != 0)
             {
@@ -179,7 +179,7 @@ namespace A
             }
 
             // The combined matcher accepts a character if any one of the matchers accepts it.
-            return (new OTD<PTD>(theFilters));
+            return (new AnyOfMatcher<PTD>(theFilters));
         }
     }
 }
