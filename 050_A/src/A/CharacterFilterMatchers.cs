@@ -78,10 +78,10 @@ namespace A
     /// <summary>
     /// Digit Filter class.
     /// </summary>
-    class QTD : FilterMatcher<PTD>
+    class DigitMatcher : FilterMatcher<PTD>
     {
         // Constructor
-        public QTD() :
+        public DigitMatcher() :
             base(ImGearOCRFilter.DIGIT)
         {   
         }

@@ -133,7 +133,7 @@ namespace A
             // keeps more characters, not fewer.
             if ((iGOCRFilter & ImGearOCRFilter.DIGIT) != 0)
             {
-                theFilters.Add(new QTD());
+                theFilters.Add(new DigitMatcher());
             }
 
             if ((iGOCRFilter & ImGearOCRFilter.UPPERCASE) != 0)
