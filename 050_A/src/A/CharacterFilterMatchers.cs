@@ -100,10 +100,10 @@ namespace A
     /// <summary>
     /// UpperCase Filter class.
     /// </summary>
-    class RTD : FilterMatcher<PTD>
+    class UppercaseMatcher : FilterMatcher<PTD>
     {
         // Constructor
-        public RTD() :
+        public UppercaseMatcher() :
             base(ImGearOCRFilter.UPPERCASE)
         {
         }

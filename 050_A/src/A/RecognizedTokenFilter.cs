@@ -138,7 +138,7 @@ namespace A
 
             if ((iGOCRFilter & ImGearOCRFilter.UPPERCASE) != 0)
             {
-                theFilters.Add(new RTD());
+                theFilters.Add(new UppercaseMatcher());
             }
 
             if ((iGOCRFilter & ImGearOCRFilter.LOWERCASE) != 0)
