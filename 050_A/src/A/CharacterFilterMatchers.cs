@@ -123,10 +123,10 @@ namespace A
     /// <summary>
     /// LowerCase Filter class.
     /// </summary>
-    class STD : FilterMatcher<PTD>
+    class LowercaseMatcher : FilterMatcher<PTD>
     {
         // Constructor
-        public STD() :
+        public LowercaseMatcher() :
             base(ImGearOCRFilter.LOWERCASE)
         {
         }

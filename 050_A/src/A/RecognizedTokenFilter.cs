@@ -143,7 +143,7 @@ namespace A
 
             if ((iGOCRFilter & ImGearOCRFilter.LOWERCASE) != 0)
             {
-                theFilters.Add(new STD());
+                theFilters.Add(new LowercaseMatcher());
             }
 
             if ((iGOCRFilter & ImGearOCRFilter.PUNCTUATION) != 0)
