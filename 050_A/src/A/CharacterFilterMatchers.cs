@@ -145,10 +145,10 @@ namespace A
     /// <summary>
     /// Space Filter class.
     /// </summary>
-    class TTD : FilterMatcher<PTD>
+    class WhiteSpaceMatcher : FilterMatcher<PTD>
     {
         // Constructor
-        public TTD()
+        public WhiteSpaceMatcher()
             : base(ImGearOCRFilter.SPACE)
         {
         }

@@ -153,7 +153,7 @@ namespace A
 
             if ((iGOCRFilter & ImGearOCRFilter.SPACE) != 0)
             {
-                theFilters.Add(new TTD());
+                theFilters.Add(new WhiteSpaceMatcher());
             }
 
             if ((iGOCRFilter & ImGearOCRFilter.MISCELLANEOUS) != 0)
