@@ -168,10 +168,10 @@ namespace A
     /// <summary>
     /// Punctuation Filter class
     /// </summary>
-    class UTD : FilterMatcher<PTD>
+    class PunctuationMatcher : FilterMatcher<PTD>
     {
         // Constructor
-        public UTD() :
+        public PunctuationMatcher() :
             base(ImGearOCRFilter.PUNCTUATION)
         {
         }

@@ -148,7 +148,7 @@ namespace A
 
             if ((iGOCRFilter & ImGearOCRFilter.PUNCTUATION) != 0)
             {
-                theFilters.Add(new UTD());
+                theFilters.Add(new PunctuationMatcher());
             }
 
             if ((iGOCRFilter & ImGearOCRFilter.SPACE) != 0)
