@@ -182,7 +182,7 @@ namespace A
         public override bool E(PTD iGCharacter)
         {
             // Char.IsPunctuation does not count symbols such as plus or dollar; those fall under
-            // VTD.
+            // SymbolMatcher.
             bool iMatched = Char.IsPunctuation(iGCharacter.B());
             return (iMatched);
         }
@@ -191,10 +191,10 @@ namespace A
     /// <summary>
     /// Miscellaneous Filter class
     /// </summary>
-    class VTD : FilterMatcher<PTD>
+    class SymbolMatcher : FilterMatcher<PTD>
     {
         // Constructor
-        public VTD()
+        public SymbolMatcher()
             : base(ImGearOCRFilter.MISCELLANEOUS)
         {
         }

@@ -158,7 +158,7 @@ namespace A
 
             if ((iGOCRFilter & ImGearOCRFilter.MISCELLANEOUS) != 0)
             {
-                theFilters.Add(new VTD());
+                theFilters.Add(new SymbolMatcher());
             }
 
             if ((iGOCRFilter & ImGearOCRFilter.PLUS) != 0)
