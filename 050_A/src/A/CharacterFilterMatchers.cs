@@ -214,10 +214,10 @@ namespace A
     /// <summary>
     /// Plus Filter class.
     /// </summary>
-    class WTD : FilterMatcher<PTD>
+    class PlusCharacterMatcher : FilterMatcher<PTD>
     {
         // Constructor
-        public WTD(string iGPlusFilter)
+        public PlusCharacterMatcher(string iGPlusFilter)
             : base(ImGearOCRFilter.USER_DICT)
         {
             this.mPlusFilterCharacters = new System.Collections.Generic.HashSet<char>();

@@ -167,7 +167,7 @@ namespace A
                 // the matcher list is empty and every character passes.
                 if (!String.IsNullOrEmpty(iGPlus))
                 {
-                    theFilters.Add(new WTD(iGPlus));
+                    theFilters.Add(new PlusCharacterMatcher(iGPlus));
                 }
             }
 
