@@ -245,10 +245,10 @@ namespace A
     /// <summary>
     /// User Dictionary Filter class.
     /// </summary>
-    class XTD : FilterMatcher<PTD>
+    class DictionaryCharacterMatcher : FilterMatcher<PTD>
     {
         // Constructor
-        public XTD(List<string> iGDictionary) :
+        public DictionaryCharacterMatcher(List<string> iGDictionary) :
             base(ImGearOCRFilter.USER_DICT)
         {
             mUserDictCharacters = new System.Collections.Generic.HashSet<char>();

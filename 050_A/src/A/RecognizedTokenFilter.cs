@@ -175,7 +175,7 @@ namespace A
             {
                 // USER_DICT is checked here with a flag test, separately from the dictionary count
                 // checked in Filter.
-                theFilters.Add(new XTD(iGDictionary));
+                theFilters.Add(new DictionaryCharacterMatcher(iGDictionary));
             }
 
             // The combined matcher accepts a character if any one of the matchers accepts it.
