@@ -1,5 +1,5 @@
 namespace A {
-	internal static class FUD {
+	internal static class OcrErrorMessages {
 		/// <summary>
 		/// Messages for OCR error codes; only these four codes have their own text.
 		/// </summary>

@@ -16,11 +16,11 @@ namespace ImageGear.OCR {
 		/// The message comes from the error-code table, which falls back to the general OCR message
 		/// for codes it lacks.
 		/// </summary>
-		internal ImGearOCRException(ImageGear.Core.ImGearErrorCodes code) : base(code, global::A.FUD.B (code))
+		internal ImGearOCRException(ImageGear.Core.ImGearErrorCodes code) : base(code, global::A.OcrErrorMessages.B (code))
 
 		 {
 		}
-		internal ImGearOCRException(ImageGear.Core.ImGearErrorCodes code, System.Exception innerException) : base(code, global::A.FUD.B (code), innerException)
+		internal ImGearOCRException(ImageGear.Core.ImGearErrorCodes code, System.Exception innerException) : base(code, global::A.OcrErrorMessages.B (code), innerException)
 
 		 {
 		}
