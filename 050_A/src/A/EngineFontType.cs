@@ -4,7 +4,7 @@ namespace A
 {
     /// <summary>
     /// Values 0 to 4 stand apart from the 101 to 171 range, and 151 is not used. Casting an unknown
-    /// number still yields a value, so checks go through HUD.
+    /// number still yields a value, so checks go through EngineFontTypeExtensions.
     /// </summary>
     internal enum EngineFontType
     {

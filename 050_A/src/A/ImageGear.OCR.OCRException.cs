@@ -18,7 +18,7 @@ namespace A {
 			return _ErrorMessages [code];
 		}
 	}
-	internal static class HUD {
+	internal static class EngineFontTypeExtensions {
 		/// <summary>
 		/// True only for the five listed values; every other value, including ones added later,
 		/// returns false.

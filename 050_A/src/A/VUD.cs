@@ -101,10 +101,10 @@ namespace A
         {
             ImageGear.OCR.ImGearOCRFontFlags flags = OcrFontFlagsExtensions.B(part.Z);
             EngineFontType fontType = (EngineFontType)part.CB;
-            if (HUD.A(fontType)) flags |= ImageGear.OCR.ImGearOCRFontFlags.MONOSPACED;
-            else if (!HUD.B(fontType)) flags |= ImageGear.OCR.ImGearOCRFontFlags.PROPORTIONAL;
-            if (HUD.D(fontType)) flags |= ImageGear.OCR.ImGearOCRFontFlags.SERIF;
-            else if (!HUD.C(fontType)) flags |= ImageGear.OCR.ImGearOCRFontFlags.SANSSERIF;
+            if (EngineFontTypeExtensions.A(fontType)) flags |= ImageGear.OCR.ImGearOCRFontFlags.MONOSPACED;
+            else if (!EngineFontTypeExtensions.B(fontType)) flags |= ImageGear.OCR.ImGearOCRFontFlags.PROPORTIONAL;
+            if (EngineFontTypeExtensions.D(fontType)) flags |= ImageGear.OCR.ImGearOCRFontFlags.SERIF;
+            else if (!EngineFontTypeExtensions.C(fontType)) flags |= ImageGear.OCR.ImGearOCRFontFlags.SANSSERIF;
             return flags;
         }
 
