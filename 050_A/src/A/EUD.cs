@@ -35,7 +35,7 @@ namespace A {
 			return _CommandString [command];
 		}
 		public string G(ImageGear.OCR.ImGearOCRLanguage [] languages) {
-			return JUD.C (languages);
+			return EngineLanguageNames.C (languages);
 		}
 		private static void CheckResult(BUD result, EUD.Command command) {
 			CheckResult (result, command, System.IntPtr.Zero);

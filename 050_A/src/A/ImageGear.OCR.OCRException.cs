@@ -98,7 +98,7 @@ namespace A {
 			return false;
 		}
 	}
-	internal static class JUD {
+	internal static class EngineLanguageNames {
 		/// <summary>
 		/// Engine names for each language. Every language passed in must have an entry, since
 		/// lookups here have no fallback.

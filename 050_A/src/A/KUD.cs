@@ -226,7 +226,7 @@ namespace A {
                 }
             }
 
-            string languageList = JUD.C(languages);
+            string languageList = EngineLanguageNames.C(languages);
             // Flushed before Count is read, so entries still pending are counted and written to
             // the file whose path is sent.
             settings.UserDictionary.Flush();
