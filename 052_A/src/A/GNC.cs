@@ -9,7 +9,7 @@ using System.Linq;
 namespace A
 {
   /// <summary>
-  /// Recognises Excel workbooks; it has the same shape as FMC but with spreadsheet content types.
+  /// Recognises Excel workbooks; it has the same shape as WordDocumentDetector but with spreadsheet content types.
   /// </summary>
   internal class GNC : OfficeStreamDetector
   {

@@ -11,7 +11,7 @@ namespace A
   /// <summary>
   /// Recognises Word documents: XML-based ones through AB, and OPC packages through Z.
   /// </summary>
-  internal class FMC : OfficeStreamDetector
+  internal class WordDocumentDetector : OfficeStreamDetector
   {
     private const string ProgId = "progid=\"Word.Document\"";
     private const string RootElement = "w:wordDocument";
@@ -24,7 +24,7 @@ namespace A
     private const string MacroDocumentContentType = "application/vnd.ms-word.document.macroEnabled.main+xml";
     private const string MacroTemplateContentType = "application/vnd.ms-word.template.macroEnabledTemplate.main+xml";
 
-    public FMC(Stream stream)
+    public WordDocumentDetector(Stream stream)
       : base(OfficeFormatHandler.OfficeDocumentKind.A, stream)
     {
     }
