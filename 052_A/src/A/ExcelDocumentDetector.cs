@@ -11,7 +11,7 @@ namespace A
   /// <summary>
   /// Recognises Excel workbooks; it has the same shape as WordDocumentDetector but with spreadsheet content types.
   /// </summary>
-  internal class GNC : OfficeStreamDetector
+  internal class ExcelDocumentDetector : OfficeStreamDetector
   {
     private const string ProgId = "progid=\"Excel.Sheet\"";
     private const string RootElement = "Workbook";
@@ -24,7 +24,7 @@ namespace A
     private static readonly string MacroWorkbookContentType = JOC.B(9049);
     private static readonly string MacroTemplateContentType = JOC.B(9205);
 
-    public GNC(Stream stream)
+    public ExcelDocumentDetector(Stream stream)
       : base(OfficeFormatHandler.OfficeDocumentKind.C, stream)
     {
     }
@@ -45,7 +45,7 @@ namespace A
       {
         using (Package package = Package.Open(this.Stream))
         {
-          PackageRelationship firstOrDefault = package.GetRelationshipsByType(GNC.OfficeDocumentRelationshipType).FirstOrDefault<PackageRelationship>();
+          PackageRelationship firstOrDefault = package.GetRelationshipsByType(ExcelDocumentDetector.OfficeDocumentRelationshipType).FirstOrDefault<PackageRelationship>();
           if (firstOrDefault != null)
           {
             string originalString = firstOrDefault.TargetUri.OriginalString;
@@ -54,7 +54,7 @@ namespace A
               if (!originalString.StartsWith(JOC.B(775), StringComparison.Ordinal))
                 originalString = JOC.B(775) + originalString;
               PackagePart part = package.GetPart(new Uri(originalString, UriKind.Relative));
-              return string.Compare(part.ContentType, GNC.WorkbookContentType, StringComparison.OrdinalIgnoreCase) == 0 || string.Compare(part.ContentType, GNC.TemplateContentType, StringComparison.OrdinalIgnoreCase) == 0 || string.Compare(part.ContentType, GNC.MacroWorkbookContentType, StringComparison.OrdinalIgnoreCase) == 0 || string.Compare(part.ContentType, GNC.MacroTemplateContentType, StringComparison.OrdinalIgnoreCase) == 0;
+              return string.Compare(part.ContentType, ExcelDocumentDetector.WorkbookContentType, StringComparison.OrdinalIgnoreCase) == 0 || string.Compare(part.ContentType, ExcelDocumentDetector.TemplateContentType, StringComparison.OrdinalIgnoreCase) == 0 || string.Compare(part.ContentType, ExcelDocumentDetector.MacroWorkbookContentType, StringComparison.OrdinalIgnoreCase) == 0 || string.Compare(part.ContentType, ExcelDocumentDetector.MacroTemplateContentType, StringComparison.OrdinalIgnoreCase) == 0;
             }
           }
         }
