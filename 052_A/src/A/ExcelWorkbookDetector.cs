@@ -9,7 +9,7 @@ namespace A
 	/// <summary>
 	/// Detects Excel documents in a stream
 	/// </summary>
-	internal class INC : OfficeStreamDetector
+	internal class ExcelWorkbookDetector : OfficeStreamDetector
 	{
 		/// <summary>
 		/// Relationship type used to find the package's main part; only the first matching
@@ -21,7 +21,7 @@ namespace A
 		private static readonly string s_contentType3 = LOC.B( 9148 );
 		private static readonly string s_contentType4 = LOC.B( 9304 );
 
-		public INC( Stream stream ) : base( OfficeFormatHandler.OfficeDocumentKind.C, stream )
+		public ExcelWorkbookDetector( Stream stream ) : base( OfficeFormatHandler.OfficeDocumentKind.C, stream )
 		{
 		} // Constructor
 
@@ -77,6 +77,6 @@ namespace A
 			}
 			return false;
 		}
-	} // class INC
+	} // class ExcelWorkbookDetector
 
 } // namespace A
