@@ -7,9 +7,9 @@ using ImageGear.Formats.Office;
 
 namespace A
 {
-	internal class VNC : OfficeStreamDetector
+	internal class PowerPointDocumentDetector : OfficeStreamDetector
 	{
-		public VNC(Stream stream) : base(OfficeDocumentKind.B, stream)
+		public PowerPointDocumentDetector(Stream stream) : base(OfficeDocumentKind.B, stream)
 		{
 		}
 
@@ -28,7 +28,7 @@ namespace A
 				// Open the package stored in the passed stream.
 				using (var package = Package.Open(base.Stream))
 				{
-					var relationship = package.GetRelationshipsByType(VNC.MainPartRelationshipType).FirstOrDefault<PackageRelationship>();
+					var relationship = package.GetRelationshipsByType(PowerPointDocumentDetector.MainPartRelationshipType).FirstOrDefault<PackageRelationship>();
 
 					if (relationship == null)
 					{
@@ -56,12 +56,12 @@ namespace A
 
 					// Content types are compared ordinally and case-insensitively; only the first
 					// main relationship is checked.
-					return ((string.Compare(part.ContentType, VNC.ContentType1, StringComparison.OrdinalIgnoreCase) == 0)
-						|| (string.Compare(part.ContentType, VNC.ContentType2, StringComparison.OrdinalIgnoreCase) == 0)
-						|| (string.Compare(part.ContentType, VNC.ContentType3, StringComparison.OrdinalIgnoreCase) == 0)
-						|| (string.Compare(part.ContentType, VNC.ContentType4, StringComparison.OrdinalIgnoreCase) == 0)
-						|| (string.Compare(part.ContentType, VNC.ContentType5, StringComparison.OrdinalIgnoreCase) == 0)
-						|| (string.Compare(part.ContentType, VNC.ContentType6, StringComparison.OrdinalIgnoreCase) == 0));
+					return ((string.Compare(part.ContentType, PowerPointDocumentDetector.ContentType1, StringComparison.OrdinalIgnoreCase) == 0)
+						|| (string.Compare(part.ContentType, PowerPointDocumentDetector.ContentType2, StringComparison.OrdinalIgnoreCase) == 0)
+						|| (string.Compare(part.ContentType, PowerPointDocumentDetector.ContentType3, StringComparison.OrdinalIgnoreCase) == 0)
+						|| (string.Compare(part.ContentType, PowerPointDocumentDetector.ContentType4, StringComparison.OrdinalIgnoreCase) == 0)
+						|| (string.Compare(part.ContentType, PowerPointDocumentDetector.ContentType5, StringComparison.OrdinalIgnoreCase) == 0)
+						|| (string.Compare(part.ContentType, PowerPointDocumentDetector.ContentType6, StringComparison.OrdinalIgnoreCase) == 0));
 				}
 			}
 			catch (IOException)
