@@ -1287,7 +1287,7 @@ namespace A
     /// This class is like a topological mirror class, that can be used to determine if the IGear file is actually OOXML file.
     /// This class is just like intrinsic OOXMLFormatFilterProperties, but we need it here since we don't have access to intrinsic one.
     /// </summary>
-    internal class XNC : OfficeStreamDetector
+    internal class OoxmlPresentationDetector : OfficeStreamDetector
     {
         private static readonly string OfficeDocumentRelationshipType;
         private static readonly string OfficeContentType1;
@@ -1297,7 +1297,7 @@ namespace A
         private static readonly string OfficeContentType5;
         private static readonly string OfficeContentType6;
 
-        static XNC()
+        static OoxmlPresentationDetector()
         {
             OfficeDocumentRelationshipType = LOC.B(5329);
 
@@ -1313,7 +1313,7 @@ namespace A
         /// Initializes the OOXML FileFormatFilterProperties class with the stream to examine.
         /// </summary>
         /// <param name="stream">The source stream containing the file to examine.</param>
-        public XNC(Stream stream) : base(OfficeFormatHandler.OfficeDocumentKind.B, stream)
+        public OoxmlPresentationDetector(Stream stream) : base(OfficeFormatHandler.OfficeDocumentKind.B, stream)
         {
         }
 
