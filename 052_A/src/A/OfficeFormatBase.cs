@@ -35,14 +35,14 @@ namespace A
 
         #endregion
 
-        private readonly LKC _loader;
+        private readonly IOfficeDocumentLoader _loader;
 
-        internal OfficeFormatBase(LKC loader)
+        internal OfficeFormatBase(IOfficeDocumentLoader loader)
         {
             _loader = loader;
         }
 
-        public LKC Loader
+        public IOfficeDocumentLoader Loader
         {
             get
             {
@@ -286,9 +286,9 @@ namespace A
         #region Nested type: EmptyLoader
 
         /// <summary>
-        /// A loader that loads nothing, for formats that need an LKC but have none.
+        /// A loader that loads nothing, for formats that need an IOfficeDocumentLoader but have none.
         /// </summary>
-        internal class EmptyLoader : LKC
+        internal class EmptyLoader : IOfficeDocumentLoader
         {
             public EmptyLoader()
             {

@@ -20,7 +20,7 @@ namespace A
     }
 
     internal XMC(
-      LKC loader)
+      IOfficeDocumentLoader loader)
       : base(loader)
     {
     }
