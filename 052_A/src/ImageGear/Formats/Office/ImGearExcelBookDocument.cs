@@ -36,7 +36,7 @@ namespace ImageGear.Formats.Office
 				return base.Pages;
 			}
 		}
-		internal JLC VB { get { return _lpFile; } }
+		internal WorkbookHandle VB { get { return _lpFile; } }
 		
 		//******************************************************************************************
 		// FUNCTION: ConvertFile
@@ -186,7 +186,7 @@ namespace ImageGear.Formats.Office
 
 							string name = Marshal.PtrToStringUni(hszFileName);
 							doc = new ImGearExcelBookDocument(
-								FILEMGR.G(), new JLC (hDoc , name), startPage, pages, uLoadOptions, 
+								FILEMGR.G(), new WorkbookHandle (hDoc , name), startPage, pages, uLoadOptions, 
 								bExportHidden, bExportEmpty);
 						}
 					}
@@ -273,7 +273,7 @@ namespace ImageGear.Formats.Office
 						{
 							string name = Marshal.PtrToStringUni(hszFileName);
 							doc = new ImGearExcelBookDocument(
-								FILEMGR.G(), new JLC (hDoc , name), startPage, pages, uLoadOptions, 
+								FILEMGR.G(), new WorkbookHandle (hDoc , name), startPage, pages, uLoadOptions, 
 								bExportHidden, bExportEmpty);
 						}
 					}
@@ -541,7 +541,7 @@ namespace ImageGear.Formats.Office
 		/// </summary>
 		internal ImGearExcelBookDocument(
 			FILEMGR fileManagerEngine, 
-			JLC lpFile, 
+			WorkbookHandle lpFile, 
 			int startPage, 
 			int pages, 
 			long uLoadOptions, 
@@ -655,7 +655,7 @@ namespace ImageGear.Formats.Office
 		/// Returns one flag per sheet, true when the sheet should become a page. When hidden sheets
 		/// are exported every entry is true and the engine is not asked.
 		/// </summary>
-		private bool[] GetVisibleSheets (JLC file, int sheets) 
+		private bool[] GetVisibleSheets (WorkbookHandle file, int sheets) 
 		{
 			bool[] hiddenList = new bool[sheets];
 
@@ -700,7 +700,7 @@ namespace ImageGear.Formats.Office
 			return -1;
 		}
 
-		private readonly JLC _lpFile;
+		private readonly WorkbookHandle _lpFile;
 		private readonly int _nPageIndex;
 		private readonly int _nPageCount;
 		private readonly FILEMGR _fileManagerEngine;
@@ -709,10 +709,10 @@ namespace ImageGear.Formats.Office
 		private readonly bool _bExportEmpty;
 		private int _bookCount;
 
-		#region internal class JLC
-		internal class JLC
+		#region internal class WorkbookHandle
+		internal class WorkbookHandle
 		{
-			public JLC (IntPtr handle, string fileName)
+			public WorkbookHandle (IntPtr handle, string fileName)
 			{
 				m_Handle = handle;
 				m_FileName = fileName;
