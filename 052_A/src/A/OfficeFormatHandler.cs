@@ -281,7 +281,7 @@ namespace ImageGear.Formats.Office
     public static IImGearFormat CreateExcelFormat()
     {
       Initialize();
-      global::A.HNC format = new global::A.HNC();
+      global::A.ExcelFormatHandler format = new global::A.ExcelFormatHandler();
       format.IQ(true);
       return format;
     }

@@ -14,14 +14,14 @@ namespace A
 	/// <summary>
 	/// Excel format handler implementation
 	/// </summary>
-	internal class HNC : OfficeFormatHandler
+	internal class ExcelFormatHandler : OfficeFormatHandler
 	{
 		#region Constructor
 		/// <summary>
 		/// Each Excel document this handler creates comes from the OfficeFormatHandler.EmptyDocumentFactory factory passed to the
 		/// base.
 		/// </summary>
-		internal HNC() : base( new OfficeFormatHandler.EmptyDocumentFactory() )
+		internal ExcelFormatHandler() : base( new OfficeFormatHandler.EmptyDocumentFactory() )
 		{
 		}// ImGearExcelFormatHandler()
 		#endregion Constructor
@@ -35,7 +35,7 @@ namespace A
 		public override BY PP()
 		{
 			// Excel has no page-level overrides, so this returns an empty override object.
-			return new HNC.ExcelPageOverrides();
+			return new ExcelFormatHandler.ExcelPageOverrides();
 		}// CreatePageOverrides()
 
 
@@ -157,6 +157,6 @@ namespace A
 			{
 			}
 		} // class ExcelPageOverrides
-	} // class HNC
+	} // class ExcelFormatHandler
 
 } // namespace A
