@@ -31,7 +31,7 @@ namespace A
             // The ellipse is drawn with diameter 2*size-1 but positioned as if it had diameter
             // size, so its center sits at left + size - 0.5 rather than at the mark position.
             // Example: size 4 gives left = cx - 2 and diameter 7, so the drawn center is cx + 1.5.
-            // The hit test in AWD repeats this same offset and must stay in step with it.
+            // The hit test in PointHitTester repeats this same offset and must stay in step with it.
             size = 2 * size - 1;
             // A converted width of 0 or 1 gives a diameter of -1 or 1, so the diameter is raised
             // to 2 to keep a tiny or zero-width point visible.
@@ -53,14 +53,14 @@ namespace A
     /// <summary>
     /// Implements hit test for an <see cref="ImGearARTPoint"/> instance.
     /// </summary>
-    internal class AWD
+    internal class PointHitTester
     {
         private ImGearDoublePoint hitPoint;
         private ImGearARTPoint mark;
         private K context;
         private G converter;
 
-        public AWD(ImGearDoublePoint hitPoint, ImGearARTPoint mark, K context, G converter)
+        public PointHitTester(ImGearDoublePoint hitPoint, ImGearARTPoint mark, K context, G converter)
         {
             this.hitPoint = hitPoint;
             this.mark = mark;

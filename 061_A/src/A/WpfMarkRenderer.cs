@@ -201,7 +201,7 @@ namespace A
 
         public ImGearARTMarkHitTest HitTest(ImGearARTPoint mark, ImGearDoublePoint point, K context, G converter, bool isSelected)
         {
-            return new AWD(point, mark, context, converter).E();
+            return new PointHitTester(point, mark, context, converter).E();
         }
 
         public ImGearARTMarkHitTest HitTest(ImGearARTCurve mark, ImGearDoublePoint point, K context, G converter, bool isSelected)
