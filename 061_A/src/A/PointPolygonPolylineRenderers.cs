@@ -188,14 +188,14 @@ namespace A
     /// <summary>
     /// Implements hit test for an <see cref="ImGearARTPolygon"/> instance.
     /// </summary>
-    internal class CWD
+    internal class PolygonMarkHitTester
     {
         private ImGearDoublePoint hitPoint;
         private ImGearARTPolygon mark;
         private K context;
         private G converter;
 
-        public CWD(ImGearDoublePoint hitPoint, ImGearARTPolygon mark, K context, G converter)
+        public PolygonMarkHitTester(ImGearDoublePoint hitPoint, ImGearARTPolygon mark, K context, G converter)
         {
             this.hitPoint = hitPoint;
             this.mark = mark;

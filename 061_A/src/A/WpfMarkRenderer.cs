@@ -171,7 +171,7 @@ namespace A
 
         public ImGearARTMarkHitTest HitTest(ImGearARTPolygon mark, ImGearDoublePoint point, K context, G converter, bool isSelected)
         {
-            return new CWD(point, mark, context, converter).E();
+            return new PolygonMarkHitTester(point, mark, context, converter).E();
         }
 
         public ImGearARTMarkHitTest HitTest(ImGearARTPolyline mark, ImGearDoublePoint point, K context, G converter, bool isSelected)
