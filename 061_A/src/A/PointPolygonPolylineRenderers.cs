@@ -519,14 +519,14 @@ namespace A
     /// <summary>
     /// Implements hit test for an <see cref="ImGearARTPolyline"/> instance.
     /// </summary>
-    internal class EWD
+    internal class PolylineMarkHitTester
     {
         private ImGearDoublePoint hitPoint;
         private ImGearARTPolyline mark;
         private K context;
         private G converter;
 
-        public EWD(ImGearDoublePoint hitPoint, ImGearARTPolyline mark, K context, G converter)
+        public PolylineMarkHitTester(ImGearDoublePoint hitPoint, ImGearARTPolyline mark, K context, G converter)
         {
             this.hitPoint = hitPoint;
             this.mark = mark;

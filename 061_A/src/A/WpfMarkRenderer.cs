@@ -176,7 +176,7 @@ namespace A
 
         public ImGearARTMarkHitTest HitTest(ImGearARTPolyline mark, ImGearDoublePoint point, K context, G converter, bool isSelected)
         {
-            return new EWD(point, mark, context, converter).E();
+            return new PolylineMarkHitTester(point, mark, context, converter).E();
         }
 
         public ImGearARTMarkHitTest HitTest(ImGearARTRectangle mark, ImGearDoublePoint point, K context, G converter, bool isSelected)
