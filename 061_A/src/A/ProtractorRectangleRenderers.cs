@@ -468,12 +468,12 @@ namespace A {
     // -------------------------------------------------------------------------
     // THE STUFF BELOW ARE HIT TEST METHODS
 
-    internal class LWD {
+    internal class ProtractorHitTester {
         ImGearDoublePoint originalPoint;
         ImGearARTProtractor mark;
         K parameters;
         G converter;
-        public LWD(ImGearDoublePoint point, ImGearARTProtractor mark,
+        public ProtractorHitTester(ImGearDoublePoint point, ImGearARTProtractor mark,
             K parameters, G converter) {
             this.originalPoint = point;
             this.mark = mark;

@@ -196,7 +196,7 @@ namespace A
 
         public ImGearARTMarkHitTest HitTest(ImGearARTProtractor mark, ImGearDoublePoint point, K context, G converter, bool isSelected)
         {
-            return new LWD(point, mark, context, converter).E();
+            return new ProtractorHitTester(point, mark, context, converter).E();
         }
 
         public ImGearARTMarkHitTest HitTest(ImGearARTPoint mark, ImGearDoublePoint point, K context, G converter, bool isSelected)
