@@ -712,7 +712,7 @@ namespace A {
         }
     }
 
-    internal class NWD {
+    internal class RectangleHitTester {
 
         ImGearDoublePoint originalPoint;
 
@@ -721,7 +721,7 @@ namespace A {
         K markParameters;
 
         G converter;
-        public NWD(ImGearDoublePoint point, ImGearARTRectangle mark,
+        public RectangleHitTester(ImGearDoublePoint point, ImGearARTRectangle mark,
             K parameters, G converter) {
             this.originalPoint = point;
             this.mark = mark;

@@ -181,7 +181,7 @@ namespace A
 
         public ImGearARTMarkHitTest HitTest(ImGearARTRectangle mark, ImGearDoublePoint point, K context, G converter, bool isSelected)
         {
-            return new NWD(point, mark, context, converter).E();
+            return new RectangleHitTester(point, mark, context, converter).E();
         }
 
         public ImGearARTMarkHitTest HitTest(ImGearARTRuler mark, ImGearDoublePoint point, K context, G converter, bool isSelected)
