@@ -161,7 +161,7 @@ namespace A
 
         public ImGearARTMarkHitTest HitTest(ImGearARTText mark, ImGearDoublePoint point, K context, G converter, bool isSelected)
         {
-            return new TWD(point, mark, new TextBlock(), context, converter).F();
+            return new TextMarkHitTester(point, mark, new TextBlock(), context, converter).F();
         }
 
         public ImGearARTMarkHitTest HitTest(ImGearARTEllipse mark, ImGearDoublePoint point, K context, G converter, bool isSelected)

@@ -4,7 +4,7 @@ namespace A
     using ImageGear.Core;
     using System.Windows.Controls;
 
-    internal class TWD
+    internal class TextMarkHitTester
     {
         private ImGearDoublePoint point;
         private ImGearARTText textMark;
@@ -12,7 +12,7 @@ namespace A
         private ReferenceLayerContext context;
         private G display;
 
-        public TWD(
+        public TextMarkHitTester(
             ImGearDoublePoint point,
             ImGearARTText textMark,
             TextBlock textBlock,
