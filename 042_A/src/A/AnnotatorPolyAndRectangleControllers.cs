@@ -14,13 +14,13 @@ namespace A {
     /// This is the <see cref="ImGearAnnotatorMarkController"/> class used to create and manage
     /// <see cref="T:ImGearARTPoint">point</see> marks.
     /// </summary>
-    internal class FJE : ImGearAnnotatorPolyController {
+    internal class PointController : ImGearAnnotatorPolyController {
         #region constructors
 
         /// <summary>
         /// Point controller: the mark is a single position that follows the latest mouse point.
         /// </summary>
-        public FJE() { }
+        public PointController() { }
 
         #endregion constructors
 

@@ -49,7 +49,7 @@ namespace A
             ImGearAnnotatorMarkController.RegisterControllerIfMissing(typeof(ImGearARTEllipse).Name, new AnnotatorEllipseMarkController());
             ImGearAnnotatorMarkController.RegisterControllerIfMissing(typeof(ImGearARTImage).Name, new HIE());
             ImGearAnnotatorMarkController.RegisterControllerIfMissing(typeof(ImGearARTText).Name, new TextController());
-            ImGearAnnotatorMarkController.RegisterControllerIfMissing(typeof(ImGearARTPoint).Name, new FJE());
+            ImGearAnnotatorMarkController.RegisterControllerIfMissing(typeof(ImGearARTPoint).Name, new PointController());
             ImGearAnnotatorMarkController.RegisterControllerIfMissing(typeof(ImGearARTLine).Name, new JIE());
             ImGearAnnotatorMarkController.RegisterControllerIfMissing(typeof(ImGearARTPolyline).Name, new HJE());
             ImGearAnnotatorMarkController.RegisterControllerIfMissing(typeof(ImGearARTRuler).Name, new RulerController());

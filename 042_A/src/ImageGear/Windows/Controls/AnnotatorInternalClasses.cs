@@ -877,7 +877,7 @@ namespace ImageGear.Windows.Controls
             ImGearAnnotatorMarkController.RegisterCustomController(ReferenceResource.GetString(143), new TextController());
             ImGearAnnotatorMarkController.RegisterCustomController(typeof(ImGearARTImage).Name, new HIE());
             ImGearAnnotatorMarkController.RegisterCustomController(typeof(ImGearARTText).Name, new TextController());
-            ImGearAnnotatorMarkController.RegisterCustomController(typeof(ImGearARTPoint).Name, new FJE());
+            ImGearAnnotatorMarkController.RegisterCustomController(typeof(ImGearARTPoint).Name, new PointController());
             ImGearAnnotatorMarkController.RegisterCustomController(typeof(ImGearARTLine).Name, new JIE());
             ImGearAnnotatorMarkController.RegisterCustomController(typeof(ImGearARTPolyline).Name, new HJE());
             ImGearAnnotatorMarkController.RegisterCustomController(typeof(ImGearARTRuler).Name, new RulerController());
