@@ -85,11 +85,11 @@ namespace A {
     /// This is the <see cref="ImGearAnnotatorMarkController"/> class used to create and manage
     /// <see cref="T:ImGearARTPolygon">polygon</see> marks.
     /// </summary>
-    internal class GJE : ImGearAnnotatorPolyController
+    internal class PolygonController : ImGearAnnotatorPolyController
     {
         #region constructors
 
-        public GJE() { }
+        public PolygonController() { }
 
         #endregion constructors
 

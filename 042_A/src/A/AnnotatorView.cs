@@ -54,7 +54,7 @@ namespace A
             ImGearAnnotatorMarkController.RegisterControllerIfMissing(typeof(ImGearARTPolyline).Name, new HJE());
             ImGearAnnotatorMarkController.RegisterControllerIfMissing(typeof(ImGearARTRuler).Name, new RulerController());
             ImGearAnnotatorMarkController.RegisterControllerIfMissing(typeof(ImGearARTPolyRuler).Name, new IJE());
-            ImGearAnnotatorMarkController.RegisterControllerIfMissing(typeof(ImGearARTPolygon).Name, new GJE());
+            ImGearAnnotatorMarkController.RegisterControllerIfMissing(typeof(ImGearARTPolygon).Name, new PolygonController());
             ImGearAnnotatorMarkController.RegisterControllerIfMissing(typeof(ImGearARTProtractor).Name, new OJE());
             ImGearAnnotatorMarkController.RegisterControllerIfMissing(typeof(ImGearARTCurve).Name, new AnnotatorCurveMarkController());
             ImGearAnnotatorMarkController.RegisterControllerIfMissing(typeof(ImGearARTPopupText).Name, new JJE());

@@ -882,7 +882,7 @@ namespace ImageGear.Windows.Controls
             ImGearAnnotatorMarkController.RegisterCustomController(typeof(ImGearARTPolyline).Name, new HJE());
             ImGearAnnotatorMarkController.RegisterCustomController(typeof(ImGearARTRuler).Name, new RulerController());
             ImGearAnnotatorMarkController.RegisterCustomController(typeof(ImGearARTPolyRuler).Name, new IJE());
-            ImGearAnnotatorMarkController.RegisterCustomController(typeof(ImGearARTPolygon).Name, new GJE());
+            ImGearAnnotatorMarkController.RegisterCustomController(typeof(ImGearARTPolygon).Name, new PolygonController());
             ImGearAnnotatorMarkController.RegisterCustomController(typeof(ImGearARTProtractor).Name, new OJE());
             ImGearAnnotatorMarkController.RegisterCustomController(typeof(ImGearARTCurve).Name, new AnnotatorCurveMarkController());
             ImGearAnnotatorMarkController.RegisterCustomController(typeof(ImGearARTPopupText).Name, new JJE());
