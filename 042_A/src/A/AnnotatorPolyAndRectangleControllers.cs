@@ -155,11 +155,11 @@ namespace A {
     /// This is the <see cref="ImGearAnnotatorMarkController"/> class used to create and manage
     /// <see cref="T:ImGearARTPolyline">polyline</see> marks.
     /// </summary>
-    internal class HJE : ImGearAnnotatorPolyController
+    internal class PolylineController : ImGearAnnotatorPolyController
     {
         #region constructors
 
-        public HJE() { }
+        public PolylineController() { }
 
         #endregion constructors
 

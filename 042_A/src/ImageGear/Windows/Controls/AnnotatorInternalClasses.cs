@@ -879,7 +879,7 @@ namespace ImageGear.Windows.Controls
             ImGearAnnotatorMarkController.RegisterCustomController(typeof(ImGearARTText).Name, new TextController());
             ImGearAnnotatorMarkController.RegisterCustomController(typeof(ImGearARTPoint).Name, new PointController());
             ImGearAnnotatorMarkController.RegisterCustomController(typeof(ImGearARTLine).Name, new JIE());
-            ImGearAnnotatorMarkController.RegisterCustomController(typeof(ImGearARTPolyline).Name, new HJE());
+            ImGearAnnotatorMarkController.RegisterCustomController(typeof(ImGearARTPolyline).Name, new PolylineController());
             ImGearAnnotatorMarkController.RegisterCustomController(typeof(ImGearARTRuler).Name, new RulerController());
             ImGearAnnotatorMarkController.RegisterCustomController(typeof(ImGearARTPolyRuler).Name, new IJE());
             ImGearAnnotatorMarkController.RegisterCustomController(typeof(ImGearARTPolygon).Name, new PolygonController());
