@@ -239,11 +239,11 @@ namespace A {
     /// This is the <see cref="ImGearAnnotatorMarkController"/> class used to create and manage
     /// <see cref="T:ImGearARTPolyRuler">polyruler</see> marks.
     /// </summary>
-    internal class IJE : ImGearAnnotatorPolyController
+    internal class PolyRulerController : ImGearAnnotatorPolyController
     {
         #region constructors
 
-        public IJE() { }
+        public PolyRulerController() { }
 
         #endregion constructors
 

@@ -53,7 +53,7 @@ namespace A
             ImGearAnnotatorMarkController.RegisterControllerIfMissing(typeof(ImGearARTLine).Name, new JIE());
             ImGearAnnotatorMarkController.RegisterControllerIfMissing(typeof(ImGearARTPolyline).Name, new PolylineController());
             ImGearAnnotatorMarkController.RegisterControllerIfMissing(typeof(ImGearARTRuler).Name, new RulerController());
-            ImGearAnnotatorMarkController.RegisterControllerIfMissing(typeof(ImGearARTPolyRuler).Name, new IJE());
+            ImGearAnnotatorMarkController.RegisterControllerIfMissing(typeof(ImGearARTPolyRuler).Name, new PolyRulerController());
             ImGearAnnotatorMarkController.RegisterControllerIfMissing(typeof(ImGearARTPolygon).Name, new PolygonController());
             ImGearAnnotatorMarkController.RegisterControllerIfMissing(typeof(ImGearARTProtractor).Name, new OJE());
             ImGearAnnotatorMarkController.RegisterControllerIfMissing(typeof(ImGearARTCurve).Name, new AnnotatorCurveMarkController());

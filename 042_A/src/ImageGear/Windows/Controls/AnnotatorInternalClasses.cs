@@ -881,7 +881,7 @@ namespace ImageGear.Windows.Controls
             ImGearAnnotatorMarkController.RegisterCustomController(typeof(ImGearARTLine).Name, new JIE());
             ImGearAnnotatorMarkController.RegisterCustomController(typeof(ImGearARTPolyline).Name, new PolylineController());
             ImGearAnnotatorMarkController.RegisterCustomController(typeof(ImGearARTRuler).Name, new RulerController());
-            ImGearAnnotatorMarkController.RegisterCustomController(typeof(ImGearARTPolyRuler).Name, new IJE());
+            ImGearAnnotatorMarkController.RegisterCustomController(typeof(ImGearARTPolyRuler).Name, new PolyRulerController());
             ImGearAnnotatorMarkController.RegisterCustomController(typeof(ImGearARTPolygon).Name, new PolygonController());
             ImGearAnnotatorMarkController.RegisterCustomController(typeof(ImGearARTProtractor).Name, new OJE());
             ImGearAnnotatorMarkController.RegisterCustomController(typeof(ImGearARTCurve).Name, new AnnotatorCurveMarkController());
