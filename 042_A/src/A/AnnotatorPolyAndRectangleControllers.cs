@@ -401,7 +401,7 @@ namespace A {
     /// This is the <see cref="ImGearAnnotatorMarkController"/> class used to create and manage
     /// <see cref="T:ImGearARTPopupText">popup text</see> marks.
     /// </summary>
-    internal class JJE:ImGearAnnotatorRectangleController {
+    internal class PopupTextController:ImGearAnnotatorRectangleController {
 
         #region overrides
 

@@ -57,7 +57,7 @@ namespace A
             ImGearAnnotatorMarkController.RegisterControllerIfMissing(typeof(ImGearARTPolygon).Name, new PolygonController());
             ImGearAnnotatorMarkController.RegisterControllerIfMissing(typeof(ImGearARTProtractor).Name, new OJE());
             ImGearAnnotatorMarkController.RegisterControllerIfMissing(typeof(ImGearARTCurve).Name, new AnnotatorCurveMarkController());
-            ImGearAnnotatorMarkController.RegisterControllerIfMissing(typeof(ImGearARTPopupText).Name, new JJE());
+            ImGearAnnotatorMarkController.RegisterControllerIfMissing(typeof(ImGearARTPopupText).Name, new PopupTextController());
         }
 
         public AnnotatorView()

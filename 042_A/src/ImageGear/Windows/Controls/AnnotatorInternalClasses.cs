@@ -885,7 +885,7 @@ namespace ImageGear.Windows.Controls
             ImGearAnnotatorMarkController.RegisterCustomController(typeof(ImGearARTPolygon).Name, new PolygonController());
             ImGearAnnotatorMarkController.RegisterCustomController(typeof(ImGearARTProtractor).Name, new OJE());
             ImGearAnnotatorMarkController.RegisterCustomController(typeof(ImGearARTCurve).Name, new AnnotatorCurveMarkController());
-            ImGearAnnotatorMarkController.RegisterCustomController(typeof(ImGearARTPopupText).Name, new JJE());
+            ImGearAnnotatorMarkController.RegisterCustomController(typeof(ImGearARTPopupText).Name, new PopupTextController());
         }      
 
         internal void EndInteractionMode()
