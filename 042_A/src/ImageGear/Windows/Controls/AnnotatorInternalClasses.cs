@@ -883,7 +883,7 @@ namespace ImageGear.Windows.Controls
             ImGearAnnotatorMarkController.RegisterCustomController(typeof(ImGearARTRuler).Name, new RulerController());
             ImGearAnnotatorMarkController.RegisterCustomController(typeof(ImGearARTPolyRuler).Name, new PolyRulerController());
             ImGearAnnotatorMarkController.RegisterCustomController(typeof(ImGearARTPolygon).Name, new PolygonController());
-            ImGearAnnotatorMarkController.RegisterCustomController(typeof(ImGearARTProtractor).Name, new OJE());
+            ImGearAnnotatorMarkController.RegisterCustomController(typeof(ImGearARTProtractor).Name, new ProtractorController());
             ImGearAnnotatorMarkController.RegisterCustomController(typeof(ImGearARTCurve).Name, new AnnotatorCurveMarkController());
             ImGearAnnotatorMarkController.RegisterCustomController(typeof(ImGearARTPopupText).Name, new PopupTextController());
         }      

@@ -9,14 +9,14 @@ using ImageGear.Windows.Controls;
 namespace A
 {
   // Defines the custom annotator controller for the protractor mark type
-  class OJE : ImGearAnnotatorPolyController
+  class ProtractorController : ImGearAnnotatorPolyController
   {
     // Mark types handled by this controller
     private const ImGearARTMarkType LineMarkType = ImGearARTMarkType.LINE;
     private const ImGearARTMarkType ProtractorMarkType = ImGearARTMarkType.PROTRACTOR;
     private const ImGearARTCoordinatesType AddMarkCoordinatesType = ImGearARTCoordinatesType.IMAGE_COORD;
 
-    public OJE()
+    public ProtractorController()
     {
     }
 
