@@ -45,7 +45,7 @@ namespace A
         static AnnotatorView()
         {
             // the built-in controllers, by the short name of their mark class (as the annotator base registers them)
-            ImGearAnnotatorMarkController.RegisterControllerIfMissing(typeof(ImGearARTRectangle).Name, new PJE());
+            ImGearAnnotatorMarkController.RegisterControllerIfMissing(typeof(ImGearARTRectangle).Name, new RectangleController());
             ImGearAnnotatorMarkController.RegisterControllerIfMissing(typeof(ImGearARTEllipse).Name, new AnnotatorEllipseMarkController());
             ImGearAnnotatorMarkController.RegisterControllerIfMissing(typeof(ImGearARTImage).Name, new HIE());
             ImGearAnnotatorMarkController.RegisterControllerIfMissing(typeof(ImGearARTText).Name, new TextController());

@@ -872,7 +872,7 @@ namespace ImageGear.Windows.Controls
 
             // Controllers are registered by the mark type's short name. GetPropertiesWindow looks
             // them up with that same name.
-            ImGearAnnotatorMarkController.RegisterCustomController(typeof(ImGearARTRectangle).Name, new PJE());
+            ImGearAnnotatorMarkController.RegisterCustomController(typeof(ImGearARTRectangle).Name, new RectangleController());
             ImGearAnnotatorMarkController.RegisterCustomController(typeof(ImGearARTEllipse).Name, new AnnotatorEllipseMarkController());
             ImGearAnnotatorMarkController.RegisterCustomController(ReferenceResource.GetString(143), new TextController());
             ImGearAnnotatorMarkController.RegisterCustomController(typeof(ImGearARTImage).Name, new HIE());

@@ -9,9 +9,9 @@ using ImageGear.Windows.Controls;
 namespace A
 {
   // Defines the custom annotator controller for the default rectangle mark type
-  class PJE : ImGearAnnotatorRectangleController
+  class RectangleController : ImGearAnnotatorRectangleController
   {
-    public PJE()
+    public RectangleController()
     {
     }
 
