@@ -47,7 +47,7 @@ namespace A
             // the built-in controllers, by the short name of their mark class (as the annotator base registers them)
             ImGearAnnotatorMarkController.RegisterControllerIfMissing(typeof(ImGearARTRectangle).Name, new RectangleController());
             ImGearAnnotatorMarkController.RegisterControllerIfMissing(typeof(ImGearARTEllipse).Name, new AnnotatorEllipseMarkController());
-            ImGearAnnotatorMarkController.RegisterControllerIfMissing(typeof(ImGearARTImage).Name, new HIE());
+            ImGearAnnotatorMarkController.RegisterControllerIfMissing(typeof(ImGearARTImage).Name, new ImageController());
             ImGearAnnotatorMarkController.RegisterControllerIfMissing(typeof(ImGearARTText).Name, new TextController());
             ImGearAnnotatorMarkController.RegisterControllerIfMissing(typeof(ImGearARTPoint).Name, new PointController());
             ImGearAnnotatorMarkController.RegisterControllerIfMissing(typeof(ImGearARTLine).Name, new JIE());

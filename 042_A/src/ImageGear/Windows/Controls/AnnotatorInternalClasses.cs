@@ -875,7 +875,7 @@ namespace ImageGear.Windows.Controls
             ImGearAnnotatorMarkController.RegisterCustomController(typeof(ImGearARTRectangle).Name, new RectangleController());
             ImGearAnnotatorMarkController.RegisterCustomController(typeof(ImGearARTEllipse).Name, new AnnotatorEllipseMarkController());
             ImGearAnnotatorMarkController.RegisterCustomController(ReferenceResource.GetString(143), new TextController());
-            ImGearAnnotatorMarkController.RegisterCustomController(typeof(ImGearARTImage).Name, new HIE());
+            ImGearAnnotatorMarkController.RegisterCustomController(typeof(ImGearARTImage).Name, new ImageController());
             ImGearAnnotatorMarkController.RegisterCustomController(typeof(ImGearARTText).Name, new TextController());
             ImGearAnnotatorMarkController.RegisterCustomController(typeof(ImGearARTPoint).Name, new PointController());
             ImGearAnnotatorMarkController.RegisterCustomController(typeof(ImGearARTLine).Name, new JIE());

@@ -8,9 +8,9 @@ using ImageGear.Windows.Controls;
 namespace A
 {
     //Class for the Annotator Image.
-    internal class HIE : ImGearAnnotatorRectangleController
+    internal class ImageController : ImGearAnnotatorRectangleController
     {
-        public HIE()
+        public ImageController()
         {
         }
 
