@@ -50,7 +50,7 @@ namespace A
             ImGearAnnotatorMarkController.RegisterControllerIfMissing(typeof(ImGearARTImage).Name, new ImageController());
             ImGearAnnotatorMarkController.RegisterControllerIfMissing(typeof(ImGearARTText).Name, new TextController());
             ImGearAnnotatorMarkController.RegisterControllerIfMissing(typeof(ImGearARTPoint).Name, new PointController());
-            ImGearAnnotatorMarkController.RegisterControllerIfMissing(typeof(ImGearARTLine).Name, new JIE());
+            ImGearAnnotatorMarkController.RegisterControllerIfMissing(typeof(ImGearARTLine).Name, new LineController());
             ImGearAnnotatorMarkController.RegisterControllerIfMissing(typeof(ImGearARTPolyline).Name, new PolylineController());
             ImGearAnnotatorMarkController.RegisterControllerIfMissing(typeof(ImGearARTRuler).Name, new RulerController());
             ImGearAnnotatorMarkController.RegisterControllerIfMissing(typeof(ImGearARTPolyRuler).Name, new PolyRulerController());

@@ -878,7 +878,7 @@ namespace ImageGear.Windows.Controls
             ImGearAnnotatorMarkController.RegisterCustomController(typeof(ImGearARTImage).Name, new ImageController());
             ImGearAnnotatorMarkController.RegisterCustomController(typeof(ImGearARTText).Name, new TextController());
             ImGearAnnotatorMarkController.RegisterCustomController(typeof(ImGearARTPoint).Name, new PointController());
-            ImGearAnnotatorMarkController.RegisterCustomController(typeof(ImGearARTLine).Name, new JIE());
+            ImGearAnnotatorMarkController.RegisterCustomController(typeof(ImGearARTLine).Name, new LineController());
             ImGearAnnotatorMarkController.RegisterCustomController(typeof(ImGearARTPolyline).Name, new PolylineController());
             ImGearAnnotatorMarkController.RegisterCustomController(typeof(ImGearARTRuler).Name, new RulerController());
             ImGearAnnotatorMarkController.RegisterCustomController(typeof(ImGearARTPolyRuler).Name, new PolyRulerController());

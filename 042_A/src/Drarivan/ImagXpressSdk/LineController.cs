@@ -8,9 +8,9 @@ using ImageGear.Windows.Controls;
 namespace A
 {
     //Class for the Annotator Line.
-    internal class JIE : ImGearAnnotatorPolyController
+    internal class LineController : ImGearAnnotatorPolyController
     {
-        public JIE()
+        public LineController()
         {
         }
 
