@@ -6,7 +6,7 @@ namespace A
     {
         public partial class UFC : IY
         {
-            private void ZQ(ImageGear.Core.ImGearRasterPage A, VDB B, KFC.JFC C)
+            private void ZQ(ImageGear.Core.ImGearRasterPage A, VDB B, DicomFormat.JFC C)
             {
                 DGC dDTDecompressorClass = new DGC(C.FD, B, CR.C, CR.Z);
 
@@ -120,7 +120,7 @@ namespace A
                 }
             }
 
-            private void BR(ImageGear.Core.ImGearRasterPage A, KFC.JFC B)
+            private void BR(ImageGear.Core.ImGearRasterPage A, DicomFormat.JFC B)
             {
                 VDB eH = EH;
 
@@ -736,7 +736,7 @@ namespace A
                 }
             }
 
-            public delegate void TFC(ImageGear.Core.ImGearRasterPage page, KFC.JFC opts);
+            public delegate void TFC(ImageGear.Core.ImGearRasterPage page, DicomFormat.JFC opts);
         }
 
         private class VFC : KY
@@ -754,7 +754,7 @@ namespace A
                     ImageGear.Formats.ImGearMetadataFormats.ImGearMetadataDICOM, 48);
             }
 
-            public void X(KFC.JFC A)
+            public void X(DicomFormat.JFC A)
             {
                 int[] array = new int[1];
 

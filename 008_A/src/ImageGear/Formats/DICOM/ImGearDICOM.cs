@@ -13,11 +13,11 @@ namespace ImageGear.Formats.DICOM
         }
 
         /// <summary>
-        /// Returns a new DICOM format (the filter KFC over DicomCodec).
+        /// Returns a new DICOM format (the filter DicomFormat over DicomCodec).
         /// </summary>
         public static IImGearFormat CreateDICOMFormat()
         {
-            return KFC.KOB();
+            return DicomFormat.KOB();
         }
 
         /// <summary>

@@ -6,14 +6,14 @@ using ImageGear.Formats.Common;
 
 namespace A
 {
-    class KFC : HY
+    class DicomFormat : HY
     {
         private HY m_loadingSequence;
         private LY m_directoryDecoder;
         protected const int VN = 128;
         protected const int WN = 4;
 
-        internal KFC()
+        internal DicomFormat()
         {
             InitializeControlParameters();
             InitializeFormatInfo();
@@ -23,7 +23,7 @@ namespace A
 
         internal static ImageGear.Formats.IImGearFormat KOB()
         {
-            return (new KFC());
+            return (new DicomFormat());
         }
 
         private void InitializeControlParameters()
