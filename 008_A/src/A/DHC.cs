@@ -397,7 +397,7 @@ namespace A
             {
                 ABB position = stream.BC;
                 DicomCodec.QFC header = new DicomCodec.QFC();
-                result = DicomCodec.SOB(stream, header, options as DicomFormat.JFC);
+                result = DicomCodec.SOB(stream, header, options as DicomFormat.DicomParameters);
                 stream.BC = position;
             }
             return result;

@@ -441,7 +441,7 @@ namespace A
 				return element.MC;
 			}
 
-			ImGearMetadataTree U( DicomFormat.JFC options )
+			ImGearMetadataTree U( DicomFormat.DicomParameters options )
 			{
 				bool explicitVR = C.J;
 				// Byte order for the dataset comes from the transfer syntax, and it must be set
@@ -486,7 +486,7 @@ namespace A
 				return dataset;
 			}
 
-			public void V( DicomFormat.JFC options )
+			public void V( DicomFormat.DicomParameters options )
 			{
 				ImGearDICOMTransferSyntaxes ts = options.WC;
 				bool createMetaInfo = options.HD;

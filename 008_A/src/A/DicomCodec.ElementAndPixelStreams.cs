@@ -14,7 +14,7 @@ namespace A
 			/// Stream that elements and group lengths are written to.
 			/// </summary>
 			public VDB A = null;
-			public DicomFormat.JFC C = null;
+			public DicomFormat.DicomParameters C = null;
 			ushort currentGroup = 0xFFFF;
 			private QFC dataSet = null;
 			public int E;
@@ -31,7 +31,7 @@ namespace A
 			private AGC pixelReader;
 			private SpecificCharacterSet characterSet = SpecificCharacterSet.Default;
 
-			public BGC(VDB stream, VDB wdbmp, SFC shareddat, DicomFormat.JFC Config)
+			public BGC(VDB stream, VDB wdbmp, SFC shareddat, DicomFormat.DicomParameters Config)
 			{
 				Init(stream, Config);
 				pixelReader = new AGC(wdbmp, (int)shareddat.J, (int)shareddat.K);
@@ -43,11 +43,11 @@ namespace A
 				C = null;
 				dataSet = new QFC();
 			}
-			public BGC(VDB stream, DicomFormat.JFC config)
+			public BGC(VDB stream, DicomFormat.DicomParameters config)
 			{
 				Init(stream, config);
 			}
-			public BGC(VDB stream, DicomFormat.JFC config, ImageGear.Core.ImGearRasterPage page, XY info, SFC shared)
+			public BGC(VDB stream, DicomFormat.DicomParameters config, ImageGear.Core.ImGearRasterPage page, XY info, SFC shared)
 			{
 				this.A = stream;
 				this.C = config;
@@ -58,7 +58,7 @@ namespace A
 				this.rasterPage = page;
 			}
 
-			private void Init(VDB stream, DicomFormat.JFC config)
+			private void Init(VDB stream, DicomFormat.DicomParameters config)
 			{
 				this.currentGroup = 0xFFFF;
 				this.A = stream;

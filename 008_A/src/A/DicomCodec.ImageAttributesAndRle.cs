@@ -6,7 +6,7 @@ namespace A
     {
         public partial class UFC : IY
         {
-            private void ZQ(ImageGear.Core.ImGearRasterPage A, VDB B, DicomFormat.JFC C)
+            private void ZQ(ImageGear.Core.ImGearRasterPage A, VDB B, DicomFormat.DicomParameters C)
             {
                 DGC dDTDecompressorClass = new DGC(C.FD, B, CR.C, CR.Z);
 
@@ -120,7 +120,7 @@ namespace A
                 }
             }
 
-            private void BR(ImageGear.Core.ImGearRasterPage A, DicomFormat.JFC B)
+            private void BR(ImageGear.Core.ImGearRasterPage A, DicomFormat.DicomParameters B)
             {
                 VDB eH = EH;
 
@@ -736,7 +736,7 @@ namespace A
                 }
             }
 
-            public delegate void TFC(ImageGear.Core.ImGearRasterPage page, DicomFormat.JFC opts);
+            public delegate void TFC(ImageGear.Core.ImGearRasterPage page, DicomFormat.DicomParameters opts);
         }
 
         private class VFC : KY
@@ -754,7 +754,7 @@ namespace A
                     ImageGear.Formats.ImGearMetadataFormats.ImGearMetadataDICOM, 48);
             }
 
-            public void X(DicomFormat.JFC A)
+            public void X(DicomFormat.DicomParameters A)
             {
                 int[] array = new int[1];
 

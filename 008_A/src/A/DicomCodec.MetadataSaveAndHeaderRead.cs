@@ -16,7 +16,7 @@ internal partial class DicomCodec : LY {
         {
             ImGearException.ThrowError(ImGearErrorCodes.NOT_IMPLEMENTED, QHC.B(196320));
         }
-        DicomFormat.JFC options = reader.DK;
+        DicomFormat.DicomParameters options = reader.DK;
         // The metadata is copied under a new root so the clone, not the caller's tree, is
         // changed before writing.
         ImGearMetadataTree imGearMetadataTree = new ImGearMetadataTree(ImGearMetadataFormats.DICOM, 48);
@@ -54,7 +54,7 @@ internal partial class DicomCodec : LY {
         DicomCodec.UFC reader = new DicomCodec.UFC(stream, pageIndex);
         // Options must be set on the reader before EL runs; metadata is taken from the parsed
         // header only when asked for.
-        reader.DK = (options as DicomFormat.JFC);
+        reader.DK = (options as DicomFormat.DicomParameters);
         reader.EL();
         if (loadMetadata)
         {

@@ -130,7 +130,7 @@ namespace A
 
             private ImageGear.Core.ImGearRasterPage page;
 
-            private DicomFormat.JFC options;
+            private DicomFormat.DicomParameters options;
 
             private DicomCodec.AGC source;
 
@@ -150,7 +150,7 @@ namespace A
                 this.source = source;
             }
 
-            public OFC(VDB writer, ImageGear.Core.ImGearRasterPage page, XY rowReader, TransferSyntaxEncoding parameters, DicomCodec.SFC imageInfo, DicomFormat.JFC options)
+            public OFC(VDB writer, ImageGear.Core.ImGearRasterPage page, XY rowReader, TransferSyntaxEncoding parameters, DicomCodec.SFC imageInfo, DicomFormat.DicomParameters options)
             {
                 this.writer = writer;
                 this.page = page;
@@ -686,7 +686,7 @@ namespace A
                 this.CB(tag, valueRepresentation, value);
             }
 
-            public PFC(VDB writer, ImageGear.Core.ImGearMetadataLeaf leaf, bool explicitVr, TransferSyntaxEncoding parameters, DicomCodec.AGC source, DicomCodec.SFC imageInfo, DicomFormat.JFC options, int pageIndex, SpecificCharacterSet encoder)
+            public PFC(VDB writer, ImageGear.Core.ImGearMetadataLeaf leaf, bool explicitVr, TransferSyntaxEncoding parameters, DicomCodec.AGC source, DicomCodec.SFC imageInfo, DicomFormat.DicomParameters options, int pageIndex, SpecificCharacterSet encoder)
             {
                 this.B = encoder;
                 // Writing from a raw source requires one; a null source raises an internal error.
@@ -738,7 +738,7 @@ namespace A
                 }
             }
 
-            public PFC(VDB writer, ImageGear.Core.ImGearMetadataLeaf leaf, bool explicitVr, ImageGear.Core.ImGearRasterPage page, XY rowReader, TransferSyntaxEncoding parameters, DicomCodec.SFC imageInfo, DicomFormat.JFC options, int pageIndex, SpecificCharacterSet encoder)
+            public PFC(VDB writer, ImageGear.Core.ImGearMetadataLeaf leaf, bool explicitVr, ImageGear.Core.ImGearRasterPage page, XY rowReader, TransferSyntaxEncoding parameters, DicomCodec.SFC imageInfo, DicomFormat.DicomParameters options, int pageIndex, SpecificCharacterSet encoder)
             {
                 this.B = encoder;
                 this.UB(writer, leaf.Tag, explicitVr, pageIndex);

@@ -595,7 +595,7 @@ internal partial class DicomCodec : LY
             Q = 0;
         }
 
-        public SFC(XY _palette, DicomFormat.JFC _newPalette, ImGearRasterPage _image)
+        public SFC(XY _palette, DicomFormat.DicomParameters _newPalette, ImGearRasterPage _image)
         {
             R = ImGearDICOMPlanarConfigurations.PIXEL_BY_PIXEL;
             C = _image.DIB.Height;
@@ -914,7 +914,7 @@ internal partial class DicomCodec : LY
         public VDB EH;
         public IY BK;
         public PngCodec.JpegFormat.JpegFrameReader CK;
-        public DicomFormat.JFC DK;
+        public DicomFormat.DicomParameters DK;
     }
 }
 

@@ -145,7 +145,7 @@ namespace A
         /// <returns></returns>
         public override XY GQ(ImGearRasterPage Data, BY CompressFilter, ImGearCompressions Compression, ImGearSaveOptions SaveOpts, bool Unique)
         {
-            DicomFormat.JFC dsz = (DicomFormat.JFC)CompressFilter;
+            DicomFormat.DicomParameters dsz = (DicomFormat.DicomParameters)CompressFilter;
             ArrayList rules = new ArrayList();
             XY writer = null;
             bool signFlag = true;
@@ -609,11 +609,11 @@ namespace A
         /// <returns></returns>
         public override KY CQ(VDB stream, bool prepare, BY CompressFilter) {
             // prepare runs the loader's setup step before the compress filter is attached; the
-            // filter is passed as null when it is not a DicomFormat.JFC.
+            // filter is passed as null when it is not a DicomFormat.DicomParameters.
             VFC loader = new VFC(stream);
             if (prepare)
                 loader.Q();
-            loader.X(CompressFilter as DicomFormat.JFC);
+            loader.X(CompressFilter as DicomFormat.DicomParameters);
             return loader;
         }
 
@@ -624,7 +624,7 @@ namespace A
         /// <param name="info"></param>
         /// <param name="options"></param>
         /// <returns></returns>
-        public static bool SOB(VDB stream, QFC info, DicomFormat.JFC options)
+        public static bool SOB(VDB stream, QFC info, DicomFormat.DicomParameters options)
         {
             bool found = false;
             // This value limits which byte-order passes below are tried; options must not be null.
@@ -747,7 +747,7 @@ namespace A
                 ABB byteOrder = stream.BC;
 
                 QFC info = new QFC();
-                found = SOB(stream, info, ppCompressFilter as DicomFormat.JFC);
+                found = SOB(stream, info, ppCompressFilter as DicomFormat.DicomParameters);
 
                 stream.BC = byteOrder;
 

@@ -62,7 +62,7 @@ namespace A
         /// </summary>
         public override BY PP()
         {
-            return (new JFC()
+            return (new DicomParameters()
             {
                 WC = (ImageGear.Formats.DICOM.ImGearDICOMTransferSyntaxes)G.GetByName(QHC.B(195081)).Value,
                 XC = (bool)G.GetByName(QHC.B(195102)).Value,
@@ -193,7 +193,7 @@ namespace A
         {
             bool unsupported = false;
 
-            JFC dicomParameters = parameters as JFC;
+            DicomParameters dicomParameters = parameters as DicomParameters;
             if (dicomParameters != null && dicomParameters.ZC == ImageGear.Formats.DICOM.ImGearDICOMTransferSyntaxes.JPEG_BASELINE_PR_1)
             {
                 if (page.DIB != null)
@@ -282,7 +282,7 @@ namespace A
             if (stream.KB(132L))
             {
                 ABB savedByteOrder = stream.BC;
-                result = DicomCodec.SOB(stream, new DicomCodec.QFC(), parameters as JFC);
+                result = DicomCodec.SOB(stream, new DicomCodec.QFC(), parameters as DicomParameters);
                 stream.BC = savedByteOrder;
             }
 
@@ -296,7 +296,7 @@ namespace A
         public override void EP(VDB source, VDB destination, ImGearMetadataHead metadata)
         {
             source.OB(0, RDB.RDB_BEGIN);
-            JFC parameters = (JFC)PP();
+            DicomParameters parameters = (DicomParameters)PP();
             DicomCodec.UFC info = (DicomCodec.UFC)m_directoryDecoder.RP(source, 0, false, parameters);
 
             {
@@ -325,7 +325,7 @@ namespace A
         public override void IP(VDB source, VDB destination, ImGearMetadataHead metadata, int pageIndex)
         {
             source.OB(0, RDB.RDB_BEGIN);
-            JFC parameters = (JFC)PP();
+            DicomParameters parameters = (DicomParameters)PP();
             DicomCodec.UFC info = (DicomCodec.UFC)m_directoryDecoder.RP(source, 0, false, parameters);
 
             {
@@ -383,7 +383,7 @@ namespace A
             return metadataHead;
         }
 
-        public class JFC : BY
+        public class DicomParameters : BY
         {
             public ImageGear.Formats.DICOM.ImGearDICOMTransferSyntaxes WC;
             public bool XC;
@@ -398,7 +398,7 @@ namespace A
             public bool GD;
             public bool HD;
 
-            public JFC()
+            public DicomParameters()
             {
             }
 

@@ -69,7 +69,7 @@ namespace A
           * @param page Raster containing data.
           * @param syntaxInfo Contains data about encapsulated syntax and transfer syntax.
           */
-         private void CQ(ImGearRasterPage page, DicomFormat.JFC syntaxInfo)
+         private void CQ(ImGearRasterPage page, DicomFormat.DicomParameters syntaxInfo)
          {
             VDB stream = this.EH;
             // Packed rows are rounded up to whole bytes. A width of 10 takes 2 bytes per row.
@@ -117,7 +117,7 @@ namespace A
          * @param page Raster containing data.
          * @param syntaxInfo Contains data about encapsulated syntax and transfer syntax.
          */
-         private void DQ(ImGearRasterPage page, DicomFormat.JFC syntaxInfo)
+         private void DQ(ImGearRasterPage page, DicomFormat.DicomParameters syntaxInfo)
          {
             VDB stream = this.EH;
             // These are one byte per sample, so a frame is height times width bytes.
@@ -331,7 +331,7 @@ namespace A
           * @param page Raster containing data.
           * @param syntaxInfo Contains data about encapsulated syntax and transfer syntax.
           */
-         private void JQ(ImGearRasterPage page, DicomFormat.JFC syntaxInfo)
+         private void JQ(ImGearRasterPage page, DicomFormat.DicomParameters syntaxInfo)
          {
             VDB stream = this.EH;
             // Each sample is two bytes, so the frame offset doubles.
@@ -419,7 +419,7 @@ namespace A
           * @param page Raster containing data.
           * @param syntaxInfo Contains data about encapsulated syntax and transfer syntax.
           */
-         private void KQ(ImGearRasterPage page, DicomFormat.JFC syntaxInfo)
+         private void KQ(ImGearRasterPage page, DicomFormat.DicomParameters syntaxInfo)
          {
             VDB stream = this.EH;
             stream.OB((long)this.CR.J + 4L * this.CR.C * this.CR.D * this.CR.S, RDB.E_IGSEEK_SET);
@@ -483,7 +483,7 @@ namespace A
           * @param page Raster containing data.
           * @param syntaxInfo Contains data about encapsulated syntax and transfer syntax.
           */
-         private void MQ(ImGearRasterPage page, DicomFormat.JFC syntaxInfo)
+         private void MQ(ImGearRasterPage page, DicomFormat.DicomParameters syntaxInfo)
          {
             int valuesCountPerRaster = this.CR.D * 2;
             long count = (long)this.CR.C * valuesCountPerRaster;
@@ -574,7 +574,7 @@ namespace A
           * @param page Raster containing data.
           * @param syntaxInfo Contains data about encapsulated syntax and transfer syntax.
           */
-         private void NQ(ImGearRasterPage page, DicomFormat.JFC syntaxInfo)
+         private void NQ(ImGearRasterPage page, DicomFormat.DicomParameters syntaxInfo)
          {
             int valuesCountPerRaster = this.CR.D * 3;
             long count = (long)this.CR.C * valuesCountPerRaster;
@@ -653,7 +653,7 @@ namespace A
           * @param page Raster containing data.
           * @param syntaxInfo Contains data about encapsulated syntax and transfer syntax.
           */
-         private void PQ(ImGearRasterPage page, DicomFormat.JFC syntaxInfo)
+         private void PQ(ImGearRasterPage page, DicomFormat.DicomParameters syntaxInfo)
          {
             int rowLength = this.CR.D;
             byte[] rowBuffer = new byte[rowLength];
@@ -720,7 +720,7 @@ namespace A
           * @param page Raster containing data.
           * @param syntaxInfo Contains data about encapsulated syntax and transfer syntax.
           */
-         private void RQ(ImGearRasterPage page, DicomFormat.JFC syntaxInfo)
+         private void RQ(ImGearRasterPage page, DicomFormat.DicomParameters syntaxInfo)
          {
             this.EH.OB((long)this.CR.J, RDB.E_IGSEEK_SET);
             VDB stream = this.TQ();
@@ -871,7 +871,7 @@ namespace A
           * @param page Raster containing data.
           * @param syntaxInfo Contains data about encapsulated syntax and transfer syntax.
           */
-         private void UQ(ImGearRasterPage page, DicomFormat.JFC syntaxInfo)
+         private void UQ(ImGearRasterPage page, DicomFormat.DicomParameters syntaxInfo)
          {
             this.EH.OB((long)this.CR.J, RDB.E_IGSEEK_SET);
             VDB stream = this.TQ();
@@ -951,7 +951,7 @@ namespace A
           * @param channel Channel number.
           * @param syntaxInfo Contains data about encapsulated syntax and transfer syntax.
           */
-         private void WQ(ImGearRasterPage page, VDB stream, int channel, DicomFormat.JFC syntaxInfo)
+         private void WQ(ImGearRasterPage page, VDB stream, int channel, DicomFormat.DicomParameters syntaxInfo)
          {
             JZ decoder = new DGC(syntaxInfo.FD, stream, this.CR.C, this.CR.Z);
             try
@@ -989,7 +989,7 @@ namespace A
          * @param channel Channel number.
          * @param syntaxInfo Contains data about encapsulated syntax and transfer syntax.
          */
-         private void XQ(ImGearRasterPage page, VDB stream, int channel, DicomFormat.JFC syntaxInfo)
+         private void XQ(ImGearRasterPage page, VDB stream, int channel, DicomFormat.DicomParameters syntaxInfo)
          {
             JZ decoder = new DGC(syntaxInfo.FD, stream, this.CR.C, this.CR.Z);
             try

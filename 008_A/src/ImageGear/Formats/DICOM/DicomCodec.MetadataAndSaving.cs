@@ -23,7 +23,7 @@ internal partial class DicomCodec: LY {
         int result = 0;
 
         UFC reader = new UFC(file);
-        reader.DK = options as DicomFormat.JFC;
+        reader.DK = options as DicomFormat.DicomParameters;
         reader.EL();
         result = (int)reader.CR.L;
 
@@ -253,7 +253,7 @@ internal partial class DicomCodec: LY {
     /// <param name="file">INPUT : file loader</param>
     /// <param name="pageTree">INPUT : metadata tree of the page</param>
     /// <param name="options">INPUT : saving options</param>
-    private void BPB(VDB file, ImGearMetadataTree pageTree, DicomFormat.JFC options) 
+    private void BPB(VDB file, ImGearMetadataTree pageTree, DicomFormat.DicomParameters options) 
     {
         // Writing the meta header can change the AD flag, so it is saved here and restored once
         // the header is done.
@@ -340,7 +340,7 @@ internal partial class DicomCodec: LY {
     /// <param name="file">INPUT : loader pointer</param>
     /// <param name="tree">INPUT : metadata tree of the page</param>
     /// <param name="options">INPUT : saving options</param>
-    private void DPB(VDB file, ImGearMetadataTree tree, DicomFormat.JFC options) 
+    private void DPB(VDB file, ImGearMetadataTree tree, DicomFormat.DicomParameters options) 
     {
         // The preamble and meta header are always little-endian, whatever transfer syntax the
         // dataset uses.
@@ -540,7 +540,7 @@ internal partial class DicomCodec: LY {
     /// <param name="formatOptions">INPUT : DICOM save format parameters</param>
     public override void EQ(ImGearRasterPage page, VDB file, Int32 pageNumber, ImGearCompressions compression, ImGearSavingModes saveMode, ImGearSaveOptions saveOptions, BY formatOptions) 
     {
-        DicomFormat.JFC options = (DicomFormat.JFC)formatOptions;
+        DicomFormat.DicomParameters options = (DicomFormat.DicomParameters)formatOptions;
 
         #region Compression checking
         using ( XY bitmapInfo = GQ(page, formatOptions, compression, saveOptions))
