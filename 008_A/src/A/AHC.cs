@@ -3,8 +3,8 @@ namespace A
     using ImageGear.Formats;
 
     /// <summary>
-    /// Option bag filled by DHC.PP from the five named control parameters registered in
-    /// DHC.InitializeParameters.
+    /// Option bag filled by DicomWaveformFormat.PP from the five named control parameters registered in
+    /// DicomWaveformFormat.InitializeParameters.
     /// </summary>
     internal class AHC : BY
     {

@@ -17,7 +17,7 @@ namespace A
         {
             InitializeControlParameters();
             InitializeFormatInfo();
-            m_loadingSequence = new DHC();
+            m_loadingSequence = new DicomWaveformFormat();
             m_directoryDecoder = new DicomCodec();
         }
 
@@ -121,7 +121,7 @@ namespace A
                 return page;
             }
             //if we do have waveform data - set appropriate loading sequence
-            (m_loadingSequence as DHC).NPB(page);
+            (m_loadingSequence as DicomWaveformFormat).NPB(page);
             try
             {
                 return m_loadingSequence.LoadPage(new VDBStream(stream), pageIndex, flags, new CY(), null);

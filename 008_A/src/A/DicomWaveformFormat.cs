@@ -11,14 +11,14 @@ namespace A
     /// Draws one waveform item from a source page's metadata as a vector page. NPB must be called
     /// before KP, because rendering reads sourcePage.
     /// </summary>
-    internal class DHC : HY
+    internal class DicomWaveformFormat : HY
     {
         private ImGearPage sourcePage;
         private ImGearPage renderedPage;
         protected const int VN = 0x80;
         protected const int WN = 4;
 
-        internal DHC()
+        internal DicomWaveformFormat()
         {
             this.InitializeParameters();
         }
