@@ -43,7 +43,7 @@ namespace A
         {
             // Each cast must agree with the default's type registered in InitializeParameters:
             // int, bool, string, int, string.
-            return new AHC { 
+            return new DicomWaveformParameters { 
                 RC = (int) this.G.GetByName(QHC.B(236293)).Value, 
                 SC = (bool) this.G.GetByName(QHC.B(236321)).Value, 
                 UC = (string) this.G.GetByName(QHC.B(236304)).Value, 

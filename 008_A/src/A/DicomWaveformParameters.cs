@@ -6,7 +6,7 @@ namespace A
     /// Option bag filled by DicomWaveformFormat.PP from the five named control parameters registered in
     /// DicomWaveformFormat.InitializeParameters.
     /// </summary>
-    internal class AHC : BY
+    internal class DicomWaveformParameters : BY
     {
         public int RC;
         public bool SC;
