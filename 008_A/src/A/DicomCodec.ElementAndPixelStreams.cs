@@ -28,13 +28,13 @@ namespace A
 			private XY pageInfo;
 			private TransferSyntaxEncoding syntaxCodec;
 			private ImageGear.Core.ImGearRasterPage rasterPage;
-			private AGC pixelReader;
+			private PixelDataChunkReader pixelReader;
 			private SpecificCharacterSet characterSet = SpecificCharacterSet.Default;
 
 			public BGC(VDB stream, VDB wdbmp, SFC shareddat, DicomFormat.DicomParameters Config)
 			{
 				Init(stream, Config);
-				pixelReader = new AGC(wdbmp, (int)shareddat.J, (int)shareddat.K);
+				pixelReader = new PixelDataChunkReader(wdbmp, (int)shareddat.J, (int)shareddat.K);
 				sharedData = shareddat;
 			}
 			public BGC(VDB stream)
@@ -556,7 +556,7 @@ namespace A
 		/// Reads pixel data from a stream, starting at a given offset,
 		/// into a fixed-size buffer.
 		/// </summary>
-		internal class AGC
+		internal class PixelDataChunkReader
 		{
 			const int BufferSize = (512 // Number of rows (lines) of samples.
 				*512); // Number of samples per row (line).
@@ -570,12 +570,12 @@ namespace A
 			/// Moves the stream to the start of the pixel data, so the first I() call reads from
 			/// offset.
 			/// </summary>
-			public AGC(VDB stream, int offset, int nrrows)
+			public PixelDataChunkReader(VDB stream, int offset, int nrrows)
 			{
 				this.stream = stream;
 				this.offset = offset;
 				rowCount = nrrows;
-				buffer = new byte[AGC.BufferSize];
+				buffer = new byte[PixelDataChunkReader.BufferSize];
 				this.stream.OB(this.offset, RDB.Begin);
 			}
 
@@ -591,7 +591,7 @@ namespace A
 			{
 				get
 				{
-					return AGC.BufferSize;
+					return PixelDataChunkReader.BufferSize;
 				}
 			}
 			public int H

@@ -132,14 +132,14 @@ namespace A
 
             private DicomFormat.DicomParameters options;
 
-            private DicomCodec.AGC source;
+            private DicomCodec.PixelDataChunkReader source;
 
             /// <summary>
             /// Writes the value of the element.
             /// </summary>
             public DicomCodec.OFC.NFC H;
 
-            public OFC(VDB writer, DicomCodec.AGC source, DicomCodec.SFC imageInfo)
+            public OFC(VDB writer, DicomCodec.PixelDataChunkReader source, DicomCodec.SFC imageInfo)
             {
                 this.writer = writer;
                 this.page = null;
@@ -673,7 +673,7 @@ namespace A
             private bool K;
             private bool L;
             private int M;
-            private DicomCodec.AGC N;
+            private DicomCodec.PixelDataChunkReader N;
             private DicomCodec.OFC O;
             private bool P;
             private readonly SpecificCharacterSet B = SpecificCharacterSet.Default;
@@ -686,7 +686,7 @@ namespace A
                 this.CB(tag, valueRepresentation, value);
             }
 
-            public PFC(VDB writer, ImageGear.Core.ImGearMetadataLeaf leaf, bool explicitVr, TransferSyntaxEncoding parameters, DicomCodec.AGC source, DicomCodec.SFC imageInfo, DicomFormat.DicomParameters options, int pageIndex, SpecificCharacterSet encoder)
+            public PFC(VDB writer, ImageGear.Core.ImGearMetadataLeaf leaf, bool explicitVr, TransferSyntaxEncoding parameters, DicomCodec.PixelDataChunkReader source, DicomCodec.SFC imageInfo, DicomFormat.DicomParameters options, int pageIndex, SpecificCharacterSet encoder)
             {
                 this.B = encoder;
                 // Writing from a raw source requires one; a null source raises an internal error.
