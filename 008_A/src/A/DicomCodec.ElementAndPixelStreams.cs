@@ -615,7 +615,7 @@ namespace A
 	/// <summary>
 	/// Optimized run length decoder
 	/// </summary>
-	internal class DGC : KZ
+	internal class RunLengthDecoder : KZ
 	{
 		bool overrunsRows;
 		int spillCount;
@@ -625,7 +625,7 @@ namespace A
 		/// When check is set, the stream is sampled once here to decide whether runs may cross row
 		/// ends. The stream is put back where it was afterward.
 		/// </summary>
-		public DGC(bool check, VDB stream, int count, int compressedLength)
+		public RunLengthDecoder(bool check, VDB stream, int count, int compressedLength)
 			: base(false)
 		{
 			overrunsRows = false;

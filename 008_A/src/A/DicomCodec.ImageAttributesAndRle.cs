@@ -8,7 +8,7 @@ namespace A
         {
             private void ZQ(ImageGear.Core.ImGearRasterPage A, VDB B, DicomFormat.DicomParameters C)
             {
-                DGC dDTDecompressorClass = new DGC(C.FD, B, CR.C, CR.Z);
+                RunLengthDecoder dDTDecompressorClass = new RunLengthDecoder(C.FD, B, CR.C, CR.Z);
 
                 try
                 {

@@ -953,7 +953,7 @@ namespace A
           */
          private void WQ(ImGearRasterPage page, VDB stream, int channel, DicomFormat.DicomParameters syntaxInfo)
          {
-            JZ decoder = new DGC(syntaxInfo.FD, stream, this.CR.C, this.CR.Z);
+            JZ decoder = new RunLengthDecoder(syntaxInfo.FD, stream, this.CR.C, this.CR.Z);
             try
             {
                // CR.Z appears to cover all three channels, so one channel row is a third of it.
@@ -991,7 +991,7 @@ namespace A
          */
          private void XQ(ImGearRasterPage page, VDB stream, int channel, DicomFormat.DicomParameters syntaxInfo)
          {
-            JZ decoder = new DGC(syntaxInfo.FD, stream, this.CR.C, this.CR.Z);
+            JZ decoder = new RunLengthDecoder(syntaxInfo.FD, stream, this.CR.C, this.CR.Z);
             try
             {
                byte[] rowBuffer = new byte[this.CR.D];
