@@ -872,7 +872,7 @@ namespace A
     /// <summary>
     /// VDB view over a list of (offset, length) segments of another VDB
     /// </summary>
-    internal class EGC : VDB
+    internal class FragmentStream : VDB
     {
 
         readonly VDB source;
@@ -884,7 +884,7 @@ namespace A
         /// The total length is the sum of all segment lengths. Positions on this stream run from 0
         /// to that total across the segments in list order.
         /// </summary>
-        public EGC(IList<KeyValuePair<long, int>> segmentList, VDB stream)
+        public FragmentStream(IList<KeyValuePair<long, int>> segmentList, VDB stream)
             :base(stream.BC)
         {
             this.source = stream;

@@ -855,7 +855,7 @@ namespace A
                // The fragments are only wrapped as one stream when there are at least two of them.
                if (fragments.Count > 1)
                {
-                  return new EGC(fragments, this.EH);
+                  return new FragmentStream(fragments, this.EH);
                }
             }
             else

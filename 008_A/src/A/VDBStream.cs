@@ -3,7 +3,7 @@ namespace A
     /// <summary>
     /// The codec's stream VDB as the core's stream Palettes.BinaryStream (its twin: the same members under
     /// readable names), so the core's JPEG classes read and write the codec's streams, pixel-data fragments
-    /// (EGC) included. Every member forwards to the VDB; the byte order is the BinaryStream's own.
+    /// (FragmentStream) included. Every member forwards to the VDB; the byte order is the BinaryStream's own.
     /// </summary>
     internal sealed class VDBStream : Palettes.BinaryStream
     {
