@@ -112,7 +112,7 @@ namespace A
         /// <summary>
         /// Writes the value of the pixel data element.
         /// </summary>
-        internal class OFC
+        internal class PixelDataWriter
         {
             private delegate void WriteAction();
 
@@ -137,9 +137,9 @@ namespace A
             /// <summary>
             /// Writes the value of the element.
             /// </summary>
-            public DicomCodec.OFC.NFC H;
+            public DicomCodec.PixelDataWriter.NFC H;
 
-            public OFC(VDB writer, DicomCodec.PixelDataChunkReader source, DicomCodec.SFC imageInfo)
+            public PixelDataWriter(VDB writer, DicomCodec.PixelDataChunkReader source, DicomCodec.SFC imageInfo)
             {
                 this.writer = writer;
                 this.page = null;
@@ -150,7 +150,7 @@ namespace A
                 this.source = source;
             }
 
-            public OFC(VDB writer, ImageGear.Core.ImGearRasterPage page, XY rowReader, TransferSyntaxEncoding parameters, DicomCodec.SFC imageInfo, DicomFormat.DicomParameters options)
+            public PixelDataWriter(VDB writer, ImageGear.Core.ImGearRasterPage page, XY rowReader, TransferSyntaxEncoding parameters, DicomCodec.SFC imageInfo, DicomFormat.DicomParameters options)
             {
                 this.writer = writer;
                 this.page = page;
@@ -674,7 +674,7 @@ namespace A
             private bool L;
             private int M;
             private DicomCodec.PixelDataChunkReader N;
-            private DicomCodec.OFC O;
+            private DicomCodec.PixelDataWriter O;
             private bool P;
             private readonly SpecificCharacterSet B = SpecificCharacterSet.Default;
             private ImageGear.Formats.DICOM.ImGearDICOMValueRepresentations F = ImageGear.Formats.DICOM.ImGearDICOMValueRepresentations.None;
@@ -699,7 +699,7 @@ namespace A
                 this.UB(writer, leaf.Tag, explicitVr, pageIndex);
 
                 this.P = options.GD;
-                this.O = new DicomCodec.OFC(this.C, source, imageInfo);
+                this.O = new DicomCodec.PixelDataWriter(this.C, source, imageInfo);
                 if (leaf.Format == ImageGear.Formats.ImGearMetadataFormats.DICOM)
                 {
                     // if value contains Native Type, we should use this type
@@ -753,7 +753,7 @@ namespace A
                     isPixelData = true;
                     if (!this.P)
                     {
-                        this.O = new DicomCodec.OFC(this.C, page, rowReader, parameters, imageInfo, options);
+                        this.O = new DicomCodec.PixelDataWriter(this.C, page, rowReader, parameters, imageInfo, options);
                     }
                 }
 

@@ -634,7 +634,7 @@ internal partial class DicomCodec: LY {
                             if (syntax.Compression == ImGearCompressions.JPEG)
                             {
                                 // Allow full partial rewrite of JPEG.
-                                OFC rewriter = new OFC(file, page, bitmapInfo, syntax, info, options);
+                                PixelDataWriter rewriter = new PixelDataWriter(file, page, bitmapInfo, syntax, info, options);
 
                                 // Write all frames + add immediately after load into file so previous data isn't lost.
                                 file.OB(reader.CR.J, RDB.Begin);
@@ -654,7 +654,7 @@ internal partial class DicomCodec: LY {
                                 KPB(file, reader.CR.J + reader.CR.AB * (frameCount - 1));
 
                                 // Write all processed frames.
-                                new OFC(file, page, bitmapInfo, syntax, info, options).H(false);
+                                new PixelDataWriter(file, page, bitmapInfo, syntax, info, options).H(false);
                             }
                             return;
                         }
@@ -1011,7 +1011,7 @@ internal partial class DicomCodec: LY {
         }
 #endif
     }
-#if FGC_TWINS // twin of OFC, the pixel-data writer in DicomCodec.PixelDataAndElementWriters.cs, which is built
+#if FGC_TWINS // twin of PixelDataWriter in DicomCodec.PixelDataAndElementWriters.cs, which is built
     internal partial class RFC {
         private YDB A;
         private VFC B;
