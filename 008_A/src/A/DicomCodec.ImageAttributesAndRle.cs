@@ -635,15 +635,15 @@ namespace A
                 if (metaTreeNode is ImageGear.Core.ImGearMetadataTree
                     && metaTreeNode.Format == ImageGear.Formats.ImGearMetadataFormats.ImGearMetadataDICOM)
                 {
-                    AK.T = new LFC((ImageGear.Core.ImGearMetadataTree)metaTreeNode,
+                    AK.T = new PaletteLookupTable((ImageGear.Core.ImGearMetadataTree)metaTreeNode,
                         ImageGear.Formats.DICOM.ImGearDICOMTagsIDs.RedPaletteColorLookupTableDescriptor,
                         ImageGear.Formats.DICOM.ImGearDICOMTagsIDs.RedPaletteColorLookupTableData,
                         EH.BC);
-                    AK.U = new LFC((ImageGear.Core.ImGearMetadataTree)metaTreeNode,
+                    AK.U = new PaletteLookupTable((ImageGear.Core.ImGearMetadataTree)metaTreeNode,
                         ImageGear.Formats.DICOM.ImGearDICOMTagsIDs.GreenPaletteColorLookupTableDescriptor,
                         ImageGear.Formats.DICOM.ImGearDICOMTagsIDs.GreenPaletteColorLookupTableData,
                         EH.BC);
-                    AK.V = new LFC((ImageGear.Core.ImGearMetadataTree)metaTreeNode,
+                    AK.V = new PaletteLookupTable((ImageGear.Core.ImGearMetadataTree)metaTreeNode,
                         ImageGear.Formats.DICOM.ImGearDICOMTagsIDs.BluePaletteColorLookupTableDescriptor,
                         ImageGear.Formats.DICOM.ImGearDICOMTagsIDs.BluePaletteColorLookupTableData,
                         EH.BC);

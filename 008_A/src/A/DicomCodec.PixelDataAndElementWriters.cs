@@ -5,9 +5,9 @@ namespace A
         /// <summary>
         /// Lookup table read from its descriptor and data elements.
         /// </summary>
-        internal partial class LFC
+        internal partial class PaletteLookupTable
         {
-            public LFC(ImageGear.Core.ImGearMetadataTree metadata, ImageGear.Formats.DICOM.ImGearDICOMTagsIDs descriptorTag, ImageGear.Formats.DICOM.ImGearDICOMTagsIDs dataTag, ABB byteOrder)
+            public PaletteLookupTable(ImageGear.Core.ImGearMetadataTree metadata, ImageGear.Formats.DICOM.ImGearDICOMTagsIDs descriptorTag, ImageGear.Formats.DICOM.ImGearDICOMTagsIDs dataTag, ABB byteOrder)
             {
                 // descriptor: number of entries, first mapped value, bits per entry
                 ImageGear.Core.ImGearMetadataNode node = metadata.Children.LookUp((int)descriptorTag);

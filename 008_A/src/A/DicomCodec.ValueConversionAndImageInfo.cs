@@ -578,9 +578,9 @@ internal partial class DicomCodec : LY
         public ImGearResolutionUnits Q;
         public ImGearDICOMPlanarConfigurations R;
         public int S;
-        public LFC T;
-        public LFC U;
-        public LFC V;
+        public PaletteLookupTable T;
+        public PaletteLookupTable U;
+        public PaletteLookupTable V;
         public ImGearChannelStatistics W;
         public SFC()
         {
@@ -888,9 +888,9 @@ internal partial class DicomCodec : LY
             {
                 int num = entries.Length;
                 this.B = ImGearDICOMPhotoInterpretations.PALETTE_COLOR;
-                T = new LFC(num);
-                U = new LFC(num);
-                V = new LFC(num);
+                T = new PaletteLookupTable(num);
+                U = new PaletteLookupTable(num);
+                V = new PaletteLookupTable(num);
                 for (int i = 0; i < num; i++)
                 {
                     // Palettes of up to 256 entries are widened from 8 to 16 bits by shifting left

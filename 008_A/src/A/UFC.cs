@@ -1036,9 +1036,9 @@ namespace A
                      ImGearMetadataNode node = YJ.H.Children.LookUp(7);
                      if (node is ImGearMetadataTree)
                      {
-                        this.CR.T = new DicomCodec.LFC((ImGearMetadataTree)node, ImGearDICOMTagsIDs.RedPaletteColorLookupTableDescriptor, ImGearDICOMTagsIDs.RedPaletteColorLookupTableData, this.EH.BC);
-                        this.CR.U = new DicomCodec.LFC((ImGearMetadataTree)node, ImGearDICOMTagsIDs.GreenPaletteColorLookupTableDescriptor, ImGearDICOMTagsIDs.GreenPaletteColorLookupTableData, this.EH.BC);
-                        this.CR.V = new DicomCodec.LFC((ImGearMetadataTree)node, ImGearDICOMTagsIDs.BluePaletteColorLookupTableDescriptor, ImGearDICOMTagsIDs.BluePaletteColorLookupTableData, this.EH.BC);
+                        this.CR.T = new DicomCodec.PaletteLookupTable((ImGearMetadataTree)node, ImGearDICOMTagsIDs.RedPaletteColorLookupTableDescriptor, ImGearDICOMTagsIDs.RedPaletteColorLookupTableData, this.EH.BC);
+                        this.CR.U = new DicomCodec.PaletteLookupTable((ImGearMetadataTree)node, ImGearDICOMTagsIDs.GreenPaletteColorLookupTableDescriptor, ImGearDICOMTagsIDs.GreenPaletteColorLookupTableData, this.EH.BC);
+                        this.CR.V = new DicomCodec.PaletteLookupTable((ImGearMetadataTree)node, ImGearDICOMTagsIDs.BluePaletteColorLookupTableDescriptor, ImGearDICOMTagsIDs.BluePaletteColorLookupTableData, this.EH.BC);
                      }
                      // With no table data, each channel becomes a 65536-entry identity table, so
                      // an index maps to itself and the three channels end up equal.

@@ -872,19 +872,19 @@ internal partial class DicomCodec: LY {
             settings.UpdateDisplaySummaryLUT(page.DIB); // update summary LUT by VOI and Modality transformation
         }
      }
-    internal partial class LFC { // internal class for reading pallete
+    internal partial class PaletteLookupTable { // internal class for reading pallete
         public int A; //clut size
         public int B; // index of the first element
         public int C; // bits per element
         public UInt16[] D = null; // data
-        public LFC( int size )
+        public PaletteLookupTable( int size )
         {
             this.A = size;
             B = 0;
             C = 16;
             D = new UInt16[size];
         }
-        public LFC(ImGearMetadataTree tree, ImGearDICOMTagsIDs descriptorTag, ImGearDICOMTagsIDs dataTag, Boolean flag) {
+        public PaletteLookupTable(ImGearMetadataTree tree, ImGearDICOMTagsIDs descriptorTag, ImGearDICOMTagsIDs dataTag, Boolean flag) {
             ImGearMetadataNode node = tree.Children.LookUp((int)descriptorTag); //pallete descriptor
             ImGearMetadataLeaf leaf;
 
@@ -922,8 +922,8 @@ internal partial class DicomCodec: LY {
                 }
             }
         }
-#if FGC_TWINS // twin of LFC's byte-order constructor in DicomCodec.PixelDataAndElementWriters.cs, which is built
-        public LFC(ImGearMetadataTree tree, ImGearDICOMTagsIDs descriptorTag, ImGearDICOMTagsIDs dataTag, ABB byteOrder) {
+#if FGC_TWINS // twin of PaletteLookupTable's byte-order constructor in DicomCodec.PixelDataAndElementWriters.cs, which is built
+        public PaletteLookupTable(ImGearMetadataTree tree, ImGearDICOMTagsIDs descriptorTag, ImGearDICOMTagsIDs dataTag, ABB byteOrder) {
             ImGearMetadataNode node = tree.Children.LookUp((int)descriptorTag); //pallete descriptor
             ImGearMetadataLeaf leaf;
 
