@@ -28,7 +28,7 @@ namespace ImageGear.Formats
 		{
 			// FILTERS_WITHOUT_CODE: ten of the registered filters have no code in the repository (LSB stands only as
 			// the holder of ISB) and nothing to write them from: their lines stay, not compiled (README).
-			filters.Add(new UPB());
+			filters.Add(new CanonCrwFormat());
 #if FILTERS_WITHOUT_CODE
 			filters.Add(new TSB());
 #endif
@@ -38,11 +38,11 @@ namespace ImageGear.Formats
 #if FILTERS_WITHOUT_CODE
 			filters.Add(new PSB());
 #endif
-			filters.Add(new HRB());
+			filters.Add(new DngFormat());
 #if FILTERS_WITHOUT_CODE
 			filters.Add(new YRB());
 #endif
-			filters.Add(new KTB());
+			filters.Add(new SonyRawFormat());
 #if FILTERS_WITHOUT_CODE
 			filters.Add(new ASB());
 #endif
@@ -52,9 +52,9 @@ namespace ImageGear.Formats
 #if FILTERS_WITHOUT_CODE
 			filters.Add(new DSB());
 #endif
-			filters.Add(new ATB());
-			filters.Add(new IPB());
-			filters.Add(new KRB());
+			filters.Add(new PhaseOneIiqFormat());
+			filters.Add(new CanonCr2Format());
+			filters.Add(new HasselbladRawFormat());
 #if FILTERS_WITHOUT_CODE
 			filters.Add(new VRB());
 #endif
@@ -64,7 +64,7 @@ namespace ImageGear.Formats
 #if FILTERS_WITHOUT_CODE
 			filters.Add(new ETB());
 #endif
-			filters.Add(new RRB());
+			filters.Add(new HeaderlessRawFormat());
 		}
 	}
 }

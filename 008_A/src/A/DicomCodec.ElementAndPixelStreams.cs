@@ -14,7 +14,7 @@ namespace A
 			/// Stream that elements and group lengths are written to.
 			/// </summary>
 			public VDB A = null;
-			public KFC.JFC C = null;
+			public DicomFormat.DicomParameters C = null;
 			ushort currentGroup = 0xFFFF;
 			private QFC dataSet = null;
 			public int E;
@@ -28,13 +28,13 @@ namespace A
 			private XY pageInfo;
 			private TransferSyntaxEncoding syntaxCodec;
 			private ImageGear.Core.ImGearRasterPage rasterPage;
-			private AGC pixelReader;
+			private PixelDataChunkReader pixelReader;
 			private SpecificCharacterSet characterSet = SpecificCharacterSet.Default;
 
-			public BGC(VDB stream, VDB wdbmp, SFC shareddat, KFC.JFC Config)
+			public BGC(VDB stream, VDB wdbmp, SFC shareddat, DicomFormat.DicomParameters Config)
 			{
 				Init(stream, Config);
-				pixelReader = new AGC(wdbmp, (int)shareddat.J, (int)shareddat.K);
+				pixelReader = new PixelDataChunkReader(wdbmp, (int)shareddat.J, (int)shareddat.K);
 				sharedData = shareddat;
 			}
 			public BGC(VDB stream)
@@ -43,11 +43,11 @@ namespace A
 				C = null;
 				dataSet = new QFC();
 			}
-			public BGC(VDB stream, KFC.JFC config)
+			public BGC(VDB stream, DicomFormat.DicomParameters config)
 			{
 				Init(stream, config);
 			}
-			public BGC(VDB stream, KFC.JFC config, ImageGear.Core.ImGearRasterPage page, XY info, SFC shared)
+			public BGC(VDB stream, DicomFormat.DicomParameters config, ImageGear.Core.ImGearRasterPage page, XY info, SFC shared)
 			{
 				this.A = stream;
 				this.C = config;
@@ -58,7 +58,7 @@ namespace A
 				this.rasterPage = page;
 			}
 
-			private void Init(VDB stream, KFC.JFC config)
+			private void Init(VDB stream, DicomFormat.DicomParameters config)
 			{
 				this.currentGroup = 0xFFFF;
 				this.A = stream;
@@ -556,7 +556,7 @@ namespace A
 		/// Reads pixel data from a stream, starting at a given offset,
 		/// into a fixed-size buffer.
 		/// </summary>
-		internal class AGC
+		internal class PixelDataChunkReader
 		{
 			const int BufferSize = (512 // Number of rows (lines) of samples.
 				*512); // Number of samples per row (line).
@@ -570,12 +570,12 @@ namespace A
 			/// Moves the stream to the start of the pixel data, so the first I() call reads from
 			/// offset.
 			/// </summary>
-			public AGC(VDB stream, int offset, int nrrows)
+			public PixelDataChunkReader(VDB stream, int offset, int nrrows)
 			{
 				this.stream = stream;
 				this.offset = offset;
 				rowCount = nrrows;
-				buffer = new byte[AGC.BufferSize];
+				buffer = new byte[PixelDataChunkReader.BufferSize];
 				this.stream.OB(this.offset, RDB.Begin);
 			}
 
@@ -591,7 +591,7 @@ namespace A
 			{
 				get
 				{
-					return AGC.BufferSize;
+					return PixelDataChunkReader.BufferSize;
 				}
 			}
 			public int H
@@ -615,7 +615,7 @@ namespace A
 	/// <summary>
 	/// Optimized run length decoder
 	/// </summary>
-	internal class DGC : KZ
+	internal class RunLengthDecoder : KZ
 	{
 		bool overrunsRows;
 		int spillCount;
@@ -625,7 +625,7 @@ namespace A
 		/// When check is set, the stream is sampled once here to decide whether runs may cross row
 		/// ends. The stream is put back where it was afterward.
 		/// </summary>
-		public DGC(bool check, VDB stream, int count, int compressedLength)
+		public RunLengthDecoder(bool check, VDB stream, int count, int compressedLength)
 			: base(false)
 		{
 			overrunsRows = false;
@@ -872,7 +872,7 @@ namespace A
     /// <summary>
     /// VDB view over a list of (offset, length) segments of another VDB
     /// </summary>
-    internal class EGC : VDB
+    internal class FragmentStream : VDB
     {
 
         readonly VDB source;
@@ -884,7 +884,7 @@ namespace A
         /// The total length is the sum of all segment lengths. Positions on this stream run from 0
         /// to that total across the segments in list order.
         /// </summary>
-        public EGC(IList<KeyValuePair<long, int>> segmentList, VDB stream)
+        public FragmentStream(IList<KeyValuePair<long, int>> segmentList, VDB stream)
             :base(stream.BC)
         {
             this.source = stream;

@@ -6,9 +6,9 @@ namespace A
     {
         public partial class UFC : IY
         {
-            private void ZQ(ImageGear.Core.ImGearRasterPage A, VDB B, KFC.JFC C)
+            private void ZQ(ImageGear.Core.ImGearRasterPage A, VDB B, DicomFormat.DicomParameters C)
             {
-                DGC dDTDecompressorClass = new DGC(C.FD, B, CR.C, CR.Z);
+                RunLengthDecoder dDTDecompressorClass = new RunLengthDecoder(C.FD, B, CR.C, CR.Z);
 
                 try
                 {
@@ -120,7 +120,7 @@ namespace A
                 }
             }
 
-            private void BR(ImageGear.Core.ImGearRasterPage A, KFC.JFC B)
+            private void BR(ImageGear.Core.ImGearRasterPage A, DicomFormat.DicomParameters B)
             {
                 VDB eH = EH;
 
@@ -635,15 +635,15 @@ namespace A
                 if (metaTreeNode is ImageGear.Core.ImGearMetadataTree
                     && metaTreeNode.Format == ImageGear.Formats.ImGearMetadataFormats.ImGearMetadataDICOM)
                 {
-                    AK.T = new LFC((ImageGear.Core.ImGearMetadataTree)metaTreeNode,
+                    AK.T = new PaletteLookupTable((ImageGear.Core.ImGearMetadataTree)metaTreeNode,
                         ImageGear.Formats.DICOM.ImGearDICOMTagsIDs.RedPaletteColorLookupTableDescriptor,
                         ImageGear.Formats.DICOM.ImGearDICOMTagsIDs.RedPaletteColorLookupTableData,
                         EH.BC);
-                    AK.U = new LFC((ImageGear.Core.ImGearMetadataTree)metaTreeNode,
+                    AK.U = new PaletteLookupTable((ImageGear.Core.ImGearMetadataTree)metaTreeNode,
                         ImageGear.Formats.DICOM.ImGearDICOMTagsIDs.GreenPaletteColorLookupTableDescriptor,
                         ImageGear.Formats.DICOM.ImGearDICOMTagsIDs.GreenPaletteColorLookupTableData,
                         EH.BC);
-                    AK.V = new LFC((ImageGear.Core.ImGearMetadataTree)metaTreeNode,
+                    AK.V = new PaletteLookupTable((ImageGear.Core.ImGearMetadataTree)metaTreeNode,
                         ImageGear.Formats.DICOM.ImGearDICOMTagsIDs.BluePaletteColorLookupTableDescriptor,
                         ImageGear.Formats.DICOM.ImGearDICOMTagsIDs.BluePaletteColorLookupTableData,
                         EH.BC);
@@ -736,7 +736,7 @@ namespace A
                 }
             }
 
-            public delegate void TFC(ImageGear.Core.ImGearRasterPage page, KFC.JFC opts);
+            public delegate void TFC(ImageGear.Core.ImGearRasterPage page, DicomFormat.DicomParameters opts);
         }
 
         private class VFC : KY
@@ -754,7 +754,7 @@ namespace A
                     ImageGear.Formats.ImGearMetadataFormats.ImGearMetadataDICOM, 48);
             }
 
-            public void X(KFC.JFC A)
+            public void X(DicomFormat.DicomParameters A)
             {
                 int[] array = new int[1];
 

@@ -5,9 +5,9 @@ namespace A
         /// <summary>
         /// Lookup table read from its descriptor and data elements.
         /// </summary>
-        internal partial class LFC
+        internal partial class PaletteLookupTable
         {
-            public LFC(ImageGear.Core.ImGearMetadataTree metadata, ImageGear.Formats.DICOM.ImGearDICOMTagsIDs descriptorTag, ImageGear.Formats.DICOM.ImGearDICOMTagsIDs dataTag, ABB byteOrder)
+            public PaletteLookupTable(ImageGear.Core.ImGearMetadataTree metadata, ImageGear.Formats.DICOM.ImGearDICOMTagsIDs descriptorTag, ImageGear.Formats.DICOM.ImGearDICOMTagsIDs dataTag, ABB byteOrder)
             {
                 // descriptor: number of entries, first mapped value, bits per entry
                 ImageGear.Core.ImGearMetadataNode node = metadata.Children.LookUp((int)descriptorTag);
@@ -112,7 +112,7 @@ namespace A
         /// <summary>
         /// Writes the value of the pixel data element.
         /// </summary>
-        internal class OFC
+        internal class PixelDataWriter
         {
             private delegate void WriteAction();
 
@@ -130,16 +130,16 @@ namespace A
 
             private ImageGear.Core.ImGearRasterPage page;
 
-            private KFC.JFC options;
+            private DicomFormat.DicomParameters options;
 
-            private DicomCodec.AGC source;
+            private DicomCodec.PixelDataChunkReader source;
 
             /// <summary>
             /// Writes the value of the element.
             /// </summary>
-            public DicomCodec.OFC.NFC H;
+            public DicomCodec.PixelDataWriter.NFC H;
 
-            public OFC(VDB writer, DicomCodec.AGC source, DicomCodec.SFC imageInfo)
+            public PixelDataWriter(VDB writer, DicomCodec.PixelDataChunkReader source, DicomCodec.SFC imageInfo)
             {
                 this.writer = writer;
                 this.page = null;
@@ -150,7 +150,7 @@ namespace A
                 this.source = source;
             }
 
-            public OFC(VDB writer, ImageGear.Core.ImGearRasterPage page, XY rowReader, TransferSyntaxEncoding parameters, DicomCodec.SFC imageInfo, KFC.JFC options)
+            public PixelDataWriter(VDB writer, ImageGear.Core.ImGearRasterPage page, XY rowReader, TransferSyntaxEncoding parameters, DicomCodec.SFC imageInfo, DicomFormat.DicomParameters options)
             {
                 this.writer = writer;
                 this.page = page;
@@ -673,8 +673,8 @@ namespace A
             private bool K;
             private bool L;
             private int M;
-            private DicomCodec.AGC N;
-            private DicomCodec.OFC O;
+            private DicomCodec.PixelDataChunkReader N;
+            private DicomCodec.PixelDataWriter O;
             private bool P;
             private readonly SpecificCharacterSet B = SpecificCharacterSet.Default;
             private ImageGear.Formats.DICOM.ImGearDICOMValueRepresentations F = ImageGear.Formats.DICOM.ImGearDICOMValueRepresentations.None;
@@ -686,7 +686,7 @@ namespace A
                 this.CB(tag, valueRepresentation, value);
             }
 
-            public PFC(VDB writer, ImageGear.Core.ImGearMetadataLeaf leaf, bool explicitVr, TransferSyntaxEncoding parameters, DicomCodec.AGC source, DicomCodec.SFC imageInfo, KFC.JFC options, int pageIndex, SpecificCharacterSet encoder)
+            public PFC(VDB writer, ImageGear.Core.ImGearMetadataLeaf leaf, bool explicitVr, TransferSyntaxEncoding parameters, DicomCodec.PixelDataChunkReader source, DicomCodec.SFC imageInfo, DicomFormat.DicomParameters options, int pageIndex, SpecificCharacterSet encoder)
             {
                 this.B = encoder;
                 // Writing from a raw source requires one; a null source raises an internal error.
@@ -699,7 +699,7 @@ namespace A
                 this.UB(writer, leaf.Tag, explicitVr, pageIndex);
 
                 this.P = options.GD;
-                this.O = new DicomCodec.OFC(this.C, source, imageInfo);
+                this.O = new DicomCodec.PixelDataWriter(this.C, source, imageInfo);
                 if (leaf.Format == ImageGear.Formats.ImGearMetadataFormats.DICOM)
                 {
                     // if value contains Native Type, we should use this type
@@ -738,7 +738,7 @@ namespace A
                 }
             }
 
-            public PFC(VDB writer, ImageGear.Core.ImGearMetadataLeaf leaf, bool explicitVr, ImageGear.Core.ImGearRasterPage page, XY rowReader, TransferSyntaxEncoding parameters, DicomCodec.SFC imageInfo, KFC.JFC options, int pageIndex, SpecificCharacterSet encoder)
+            public PFC(VDB writer, ImageGear.Core.ImGearMetadataLeaf leaf, bool explicitVr, ImageGear.Core.ImGearRasterPage page, XY rowReader, TransferSyntaxEncoding parameters, DicomCodec.SFC imageInfo, DicomFormat.DicomParameters options, int pageIndex, SpecificCharacterSet encoder)
             {
                 this.B = encoder;
                 this.UB(writer, leaf.Tag, explicitVr, pageIndex);
@@ -753,7 +753,7 @@ namespace A
                     isPixelData = true;
                     if (!this.P)
                     {
-                        this.O = new DicomCodec.OFC(this.C, page, rowReader, parameters, imageInfo, options);
+                        this.O = new DicomCodec.PixelDataWriter(this.C, page, rowReader, parameters, imageInfo, options);
                     }
                 }
 

@@ -62,16 +62,16 @@ namespace A
 		{
 			int i = 0;
 			bool bNoExceptions = true;
-			QC stINF0 = null;
+			InfoBlockHeader stINF0 = null;
 
             try
             {
                 // Get the base INFO block from the stream
-                stINF0 = QC.K(Input);
+                stINF0 = InfoBlockHeader.K(Input);
 
                 // Validate that the INF0 block in the source stream is valid.  
                 // If it is not, the empty ART page will be returned with no ART annotations
-                if (QC.L(stINF0) && iBlockIndex > 0)
+                if (InfoBlockHeader.L(stINF0) && iBlockIndex > 0)
                 {
                     // The base block's page count bounds the index. An index at or past that count
                     // clears the success flag, so the page is returned with no marks.
@@ -88,8 +88,8 @@ namespace A
                         // minus that header moves to the next block. For example, a block of
                         // length 500 skips 500 - 132 = 368 bytes.
                         Input.OB(stINF0.G - ANOTATION_INFO_BLOCK_INFO_OFFSET, RDB.Current);
-                        stINF0 = QC.K(Input);
-                        if (!QC.L(stINF0))
+                        stINF0 = InfoBlockHeader.K(Input);
+                        if (!InfoBlockHeader.L(stINF0))
                         {
                             // A block in the chain that fails validation ends the search. The
                             // catch below turns this into an empty page instead of an error.
@@ -114,12 +114,12 @@ namespace A
 		}
 
 		// Reads the info blocks of one page and creates its marks
-		internal void ImportINFOBlock(ImGearARTPage oArtPage, VDB Input, int bufLength, QC stINF0, ImGearRasterPage oRasterPage)
+		internal void ImportINFOBlock(ImGearARTPage oArtPage, VDB Input, int bufLength, InfoBlockHeader stINF0, ImGearRasterPage oRasterPage)
 		{
-			PC stBlock = default(PC);
-			NC stSize;
-			OC stTag = new OC();
-			VB oData = null;
+			NamedBlockHead stBlock = default(NamedBlockHead);
+			DataSizeRecord stSize;
+			StreamTag stTag = new StreamTag();
+			DataBlock oData = null;
 			MC oMark = null;
 			KC oTextBlock = null;
 			IC oAnsiTextBlock = null;
@@ -144,7 +144,7 @@ namespace A
 			// This flag is read once per page, so changing it while the page is being read has no
 			// effect until the next page.
 			bLegacyMode = ImGearART.IsLegacyAppearanceModeEnabled;
-			stSize = NC.C(Input);
+			stSize = DataSizeRecord.C(Input);
 
 			// The single & evaluates both operands. Parsing stops at the end of the buffer or when
 			// the legacy check below clears the flag.
@@ -157,13 +157,13 @@ namespace A
 					bContinue = false;
 				}
 
-				stTag.A = (UB)Input.FC();
+				stTag.A = (StreamTagKind)Input.FC();
 				stTag.B = Input.FC();
 
 				switch (stTag.A)
 				{
-					case UB.A:
-					case UB.C:
+					case StreamTagKind.A:
+					case StreamTagKind.C:
 						rgbytName = Input.LC(8);
 						stBlock.A = IBB.E(rgbytName);
 						// One block name is treated as an alias and handled exactly like the other
@@ -349,7 +349,7 @@ namespace A
 						// A tag of this kind attaches the block to the last stored mark.
 						// Otherwise, or when no mark is stored yet, the block goes to the
 						// page-level list.
-						if (stTag.A == UB.C && iMarkIndex >= 0)
+						if (stTag.A == StreamTagKind.C && iMarkIndex >= 0)
 						{
 							AddByteInByteArray(iMarkIndex, stBlock.A, oData, stBlock.B);
 						}
@@ -367,7 +367,7 @@ namespace A
 						// next tag is always read at the block boundary.
 						Input.OB(lDataBegin + stBlock.B, RDB.Begin);
 						break;
-					case UB.B:
+					case StreamTagKind.B:
 						oMark = MC.QB(Input);
 						// A mark is kept only when the size value is nonzero. With a value of 0,
 						// marks are read but never rebuilt, and later blocks for them go to the
@@ -410,14 +410,14 @@ namespace A
 			// Move to beginning of INF0 block
 			VDB pfdb = VDB.VB(oStream);
 			
-			QC stINF0 = null;
+			InfoBlockHeader stINF0 = null;
 			try
 			{
 			// Get the base INFO block from the stream
-				stINF0 = QC.K(pfdb);
+				stINF0 = InfoBlockHeader.K(pfdb);
 
 				// Validate that the INF0 block in the source stream is valid.  
-				if (QC.L(stINF0))
+				if (InfoBlockHeader.L(stINF0))
 				{
 					// Set the number of pages
 					stINF0.H = iPages;
@@ -426,7 +426,7 @@ namespace A
 					pfdb.GB = endLoc;
 					// The write starts at the position recorded before the block was read, so the
 					// header is overwritten in place.
-					QC.J(stINF0, pfdb);  
+					InfoBlockHeader.J(stINF0, pfdb);  
 				}
 			}
 			catch (System.Exception)
@@ -450,14 +450,14 @@ namespace A
 			// Move to beginning of INF0 block
 			VDB pfdb = VDB.VB(oStream);
 			
-			QC stINF0 = null;
+			InfoBlockHeader stINF0 = null;
 			try
 			{
 				// Get the base INFO block from the stream
-				stINF0 = QC.K(pfdb);
+				stINF0 = InfoBlockHeader.K(pfdb);
 				
 				// Validate that the INF0 block in the source stream is valid.  
-				if (QC.L(stINF0))
+				if (InfoBlockHeader.L(stINF0))
 				{
 					// Store the number of pages
 					int iLen = stINF0.H;
@@ -479,8 +479,8 @@ namespace A
 					for (int i=1; i<iLen; i++)
 					{
 						pfdb.OB(stINF0.G - ANOTATION_INFO_BLOCK_INFO_OFFSET, RDB.Current);
-						stINF0 = QC.K(pfdb);
-						if (!QC.L(stINF0))
+						stINF0 = InfoBlockHeader.K(pfdb);
+						if (!InfoBlockHeader.L(stINF0))
 						{
 							throw(new Exception());
 						}
@@ -527,9 +527,9 @@ namespace A
 			long lStartLoc = Output.GB;
 			long lEndLoc = lStartLoc;
 			// First write 0 to the block length. It is updated after writing out all objects
-			QC stINF0 = new QC();
+			InfoBlockHeader stINF0 = new InfoBlockHeader();
 			stINF0.G = 0;
-			QC.J(stINF0, Output);
+			InfoBlockHeader.J(stINF0, Output);
 
 			ExportINFOBlockInfo(oArtPage, Output, stINF0, bLegacyCompat);
 
@@ -542,19 +542,19 @@ namespace A
 			long l0 = Output.OB(lStartLoc, RDB.Begin);
 			// The header must be written again at the start, then the position moved back to the
 			// end, so that later writes append after this block.
-			QC.J(stINF0, Output);
+			InfoBlockHeader.J(stINF0, Output);
 			long l1 = Output.OB(lEndLoc, RDB.Begin);
 		}
 
-		internal void ExportINFOBlockInfo(ImGearARTPage oArtPage, VDB pFile, QC stINF0, bool bLegacyCompat)
+		internal void ExportINFOBlockInfo(ImGearARTPage oArtPage, VDB pFile, InfoBlockHeader stINF0, bool bLegacyCompat)
 		{
-			OC stSIC;
+			StreamTag stSIC;
 			int             i = 0;
 			int             iIndex = 0;
 			MC              or;
 
 			// Write size data to the file
-			NC stANB = GetDataSize();
+			DataSizeRecord stANB = GetDataSize();
 			pFile.IB(stANB.A);
 			pFile.IB(stANB.B);
 
@@ -628,9 +628,9 @@ namespace A
         {
         }
 
-        private NC GetDataSize()
+        private DataSizeRecord GetDataSize()
         {
-            NC annoDataObjInfoBlock = new NC();
+            DataSizeRecord annoDataObjInfoBlock = new DataSizeRecord();
 
             // The size value of 1 written here selects the newer layout on read, so marks are kept
             // and text is read in the non-ANSI form.
@@ -639,12 +639,12 @@ namespace A
             return annoDataObjInfoBlock;
         }
 
-        private OC GetObjectTag(int iIndex, MC annoDataObjInfoBlock)
+        private StreamTag GetObjectTag(int iIndex, MC annoDataObjInfoBlock)
         {
-            OC stTag = new OC();
+            StreamTag stTag = new StreamTag();
 
             // Every mark is written with the same tag kind and value, whatever index is passed.
-            stTag.A = UB.B;
+            stTag.A = StreamTagKind.B;
             stTag.B = 164;
             return stTag;
         }
@@ -669,15 +669,15 @@ namespace A
 
         #region Archive File loading selection methods
 
-        public void AddInfoBlocktoArray(string strType, VB pByteArray,uint nLength)
+        public void AddInfoBlocktoArray(string strType, DataBlock pByteArray,uint nLength)
         {
-            WB stInfoBlkType = new WB(strType, pByteArray);
+            NamedBlock stInfoBlkType = new NamedBlock(strType, pByteArray);
 			
             m_oInfoBlocks.B(stInfoBlkType);
         }
 
         // Adds an info block to the stored mark
-        public void AddByteInByteArray(int sn, string strType, VB pByteArray, uint nNum)
+        public void AddByteInByteArray(int sn, string strType, DataBlock pByteArray, uint nNum)
         {
 
             ((MC)this.m_oTextByteList[sn]).GB(strType, pByteArray);
@@ -817,7 +817,7 @@ namespace A
 			try
 			{
 				// Get the base INFO block from the stream and validate it
-				if (QC.L(QC.K(VDB.VB(oStream))))
+				if (InfoBlockHeader.L(InfoBlockHeader.K(VDB.VB(oStream))))
 				{
 					bValid = true;
 				}
@@ -840,7 +840,7 @@ namespace A
 		private System.Collections.ArrayList m_oTextByteList = new System.Collections.ArrayList();
 
 		// Info blocks read from the stream
-		private XB m_oInfoBlocks = new XB();
+		private NamedBlockList m_oInfoBlocks = new NamedBlockList();
 
         #endregion
 

@@ -56,7 +56,7 @@ namespace A
 			new System.Collections.Generic.List<ImageGear.ART.WSXML.ImGearWSXMLdataholder>();
 
 		// named blocks attached to the mark, in stream order
-		internal XB DB = new XB();
+		internal NamedBlockList DB = new NamedBlockList();
 
 		// the names the marks read the fields by
 
@@ -187,15 +187,15 @@ namespace A
 		}
 
 		/// <summary>Attaches a named block to the mark.</summary>
-		internal void GB(string name, VB block)
+		internal void GB(string name, DataBlock block)
 		{
-			DB.B(new WB(name, block));
+			DB.B(new NamedBlock(name, block));
 		}
 
 		/// <summary>The first attached block of the given name, or null.</summary>
-		internal VB FindBlock(string name)
+		internal DataBlock FindBlock(string name)
 		{
-			foreach (WB block in DB)
+			foreach (NamedBlock block in DB)
 			{
 				if (block.A == name)
 				{
@@ -222,20 +222,20 @@ namespace A
 		/// <summary>Writes the attached blocks, each as a named block of the mark.</summary>
 		internal void KB(VDB output)
 		{
-			foreach (WB block in DB)
+			foreach (NamedBlock block in DB)
 			{
-				LB(UB.C, block.A, block.B, output);
+				LB(StreamTagKind.C, block.A, block.B, output);
 			}
 		}
 
 		/// <summary>Writes a named block for the whole page.</summary>
-		internal static void JB(string name, VB block, VDB output)
+		internal static void JB(string name, DataBlock block, VDB output)
 		{
-			LB(UB.A, name, block, output);
+			LB(StreamTagKind.A, name, block, output);
 		}
 
 		// tag, 8-byte name, payload length, payload
-		private static void LB(UB kind, string name, VB block, VDB output)
+		private static void LB(StreamTagKind kind, string name, DataBlock block, VDB output)
 		{
 			VDB payload = VDB.ZB();
 			block.WriteTo(payload);

@@ -15,7 +15,7 @@ namespace A
     {
         #region bang don vi do
 
-        static YD UnitTable = new YD();
+        static RulerUnitTable UnitTable = new RulerUnitTable();
 
         #endregion
 
@@ -142,7 +142,7 @@ namespace A
         /// <param name="_InputResolution"></param>
         internal static void TagDSSizeUnitMode(ImGearARTRuler ImGearRulerAttr, Measurement Measure, bool _rulerBars, bool _isRulerFloat, IImGearResolution _InputResolution)
         {
-            XD UnitDescr1;
+            RulerUnit UnitDescr1;
             // A measurement missing from the table leaves every ruler setting unchanged, including
             // the label.
             if (XmlAnnotationConverter.UnitTable.TryGetValue(Measure, out UnitDescr1))
@@ -159,7 +159,7 @@ namespace A
                     // Other units are combined with the image resolution. This gives X and Y their
                     // own ratios, which can differ when the horizontal and vertical resolutions
                     // differ.
-                    ZD UnitDescr2 = new ZD();
+                    RulerUnitScale UnitDescr2 = new RulerUnitScale();
                     UnitDescr2.L = _InputResolution;
                     UnitDescr2.K = UnitDescr1;
                     UnitDescr2.M();

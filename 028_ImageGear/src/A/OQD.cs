@@ -190,11 +190,11 @@ namespace A {
         /// This page type does not support these in-place changes; each one throws a not-supported
         /// error.
         /// </summary>
-        internal override void BC(AEB value) {
+        internal override void BC(ICropParameters value) {
             ImGearException.ThrowError(ImGearErrorCodes.ImGearError_NotSupported, KSD.B(37085));
         }
 
-        internal override void DC(CEB value) {
+        internal override void DC(IRotationParameters value) {
             ImGearException.ThrowError(ImGearErrorCodes.ImGearError_NotSupported, KSD.B(37192));
         }
 
@@ -202,7 +202,7 @@ namespace A {
             ImGearException.ThrowError(ImGearErrorCodes.ImGearError_NotSupported, KSD.B(37303));
         }
 
-        internal override void CC(XDB target) {
+        internal override void CC(IPageDrawParameters target) {
             if (target == null) {
                 return;
             }

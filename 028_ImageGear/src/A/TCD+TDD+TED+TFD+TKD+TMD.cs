@@ -6,19 +6,19 @@ namespace A;
 /// </summary>
 internal interface TCD : EAD, OYC, UYC, QYC, VYC, VAD, TAD, JAD, GAD, SAD, HAD
 {
-	UZC HK { get; }
+	ISvgAnimatedEnumeration HK { get; }
 
-	UZC IK { get; }
+	ISvgAnimatedEnumeration IK { get; }
 
 	WBD JK { get; }
 
-	WZC OG { get; }
+	ISvgAnimatedLength OG { get; }
 
-	WZC PG { get; }
+	ISvgAnimatedLength PG { get; }
 
-	WZC AI { get; }
+	ISvgAnimatedLength AI { get; }
 
-	WZC BI { get; }
+	ISvgAnimatedLength BI { get; }
 }
 
 internal interface TDD : EAD, OYC, UYC, QYC, VYC, WDD, SAD
@@ -47,9 +47,9 @@ internal interface TED : KED
 /// </summary>
 internal interface TFD : EAD, OYC, UYC, QYC, VYC, TAD, JAD, GAD, SAD, BLD
 {
-	WZC KO { get; }
+	ISvgAnimatedLength KO { get; }
 
-	UZC LO { get; }
+	ISvgAnimatedEnumeration LO { get; }
 
 	long MO();
 

@@ -5,15 +5,15 @@ namespace A;
 /// </summary>
 internal interface UBD : EAD, OYC, UYC, QYC, VYC, TAD, JAD, GAD, SAD
 {
-	UZC YH { get; }
+	ISvgAnimatedEnumeration YH { get; }
 
-	UZC ZH { get; }
+	ISvgAnimatedEnumeration ZH { get; }
 
-	WZC OG { get; }
+	ISvgAnimatedLength OG { get; }
 
-	WZC PG { get; }
+	ISvgAnimatedLength PG { get; }
 
-	WZC AI { get; }
+	ISvgAnimatedLength AI { get; }
 
-	WZC BI { get; }
+	ISvgAnimatedLength BI { get; }
 }

@@ -9,11 +9,11 @@ internal interface UDD : EAD, OYC, UYC, QYC, VYC, WDD, SAD
 
 	ISvgAnimatedNumber MM { get; }
 
-	VZC NM { get; }
+	ISvgAnimatedInteger NM { get; }
 
 	ISvgAnimatedNumber OM { get; }
 
-	UZC PM { get; }
+	ISvgAnimatedEnumeration PM { get; }
 
-	UZC QK { get; }
+	ISvgAnimatedEnumeration QK { get; }
 }

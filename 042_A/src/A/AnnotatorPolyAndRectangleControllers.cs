@@ -14,13 +14,13 @@ namespace A {
     /// This is the <see cref="ImGearAnnotatorMarkController"/> class used to create and manage
     /// <see cref="T:ImGearARTPoint">point</see> marks.
     /// </summary>
-    internal class FJE : ImGearAnnotatorPolyController {
+    internal class PointController : ImGearAnnotatorPolyController {
         #region constructors
 
         /// <summary>
         /// Point controller: the mark is a single position that follows the latest mouse point.
         /// </summary>
-        public FJE() { }
+        public PointController() { }
 
         #endregion constructors
 
@@ -85,11 +85,11 @@ namespace A {
     /// This is the <see cref="ImGearAnnotatorMarkController"/> class used to create and manage
     /// <see cref="T:ImGearARTPolygon">polygon</see> marks.
     /// </summary>
-    internal class GJE : ImGearAnnotatorPolyController
+    internal class PolygonController : ImGearAnnotatorPolyController
     {
         #region constructors
 
-        public GJE() { }
+        public PolygonController() { }
 
         #endregion constructors
 
@@ -155,11 +155,11 @@ namespace A {
     /// This is the <see cref="ImGearAnnotatorMarkController"/> class used to create and manage
     /// <see cref="T:ImGearARTPolyline">polyline</see> marks.
     /// </summary>
-    internal class HJE : ImGearAnnotatorPolyController
+    internal class PolylineController : ImGearAnnotatorPolyController
     {
         #region constructors
 
-        public HJE() { }
+        public PolylineController() { }
 
         #endregion constructors
 
@@ -239,11 +239,11 @@ namespace A {
     /// This is the <see cref="ImGearAnnotatorMarkController"/> class used to create and manage
     /// <see cref="T:ImGearARTPolyRuler">polyruler</see> marks.
     /// </summary>
-    internal class IJE : ImGearAnnotatorPolyController
+    internal class PolyRulerController : ImGearAnnotatorPolyController
     {
         #region constructors
 
-        public IJE() { }
+        public PolyRulerController() { }
 
         #endregion constructors
 
@@ -401,7 +401,7 @@ namespace A {
     /// This is the <see cref="ImGearAnnotatorMarkController"/> class used to create and manage
     /// <see cref="T:ImGearARTPopupText">popup text</see> marks.
     /// </summary>
-    internal class JJE:ImGearAnnotatorRectangleController {
+    internal class PopupTextController:ImGearAnnotatorRectangleController {
 
         #region overrides
 

@@ -45,19 +45,19 @@ namespace A
         static AnnotatorView()
         {
             // the built-in controllers, by the short name of their mark class (as the annotator base registers them)
-            ImGearAnnotatorMarkController.RegisterControllerIfMissing(typeof(ImGearARTRectangle).Name, new PJE());
+            ImGearAnnotatorMarkController.RegisterControllerIfMissing(typeof(ImGearARTRectangle).Name, new RectangleController());
             ImGearAnnotatorMarkController.RegisterControllerIfMissing(typeof(ImGearARTEllipse).Name, new AnnotatorEllipseMarkController());
-            ImGearAnnotatorMarkController.RegisterControllerIfMissing(typeof(ImGearARTImage).Name, new HIE());
+            ImGearAnnotatorMarkController.RegisterControllerIfMissing(typeof(ImGearARTImage).Name, new ImageController());
             ImGearAnnotatorMarkController.RegisterControllerIfMissing(typeof(ImGearARTText).Name, new TextController());
-            ImGearAnnotatorMarkController.RegisterControllerIfMissing(typeof(ImGearARTPoint).Name, new FJE());
-            ImGearAnnotatorMarkController.RegisterControllerIfMissing(typeof(ImGearARTLine).Name, new JIE());
-            ImGearAnnotatorMarkController.RegisterControllerIfMissing(typeof(ImGearARTPolyline).Name, new HJE());
+            ImGearAnnotatorMarkController.RegisterControllerIfMissing(typeof(ImGearARTPoint).Name, new PointController());
+            ImGearAnnotatorMarkController.RegisterControllerIfMissing(typeof(ImGearARTLine).Name, new LineController());
+            ImGearAnnotatorMarkController.RegisterControllerIfMissing(typeof(ImGearARTPolyline).Name, new PolylineController());
             ImGearAnnotatorMarkController.RegisterControllerIfMissing(typeof(ImGearARTRuler).Name, new RulerController());
-            ImGearAnnotatorMarkController.RegisterControllerIfMissing(typeof(ImGearARTPolyRuler).Name, new IJE());
-            ImGearAnnotatorMarkController.RegisterControllerIfMissing(typeof(ImGearARTPolygon).Name, new GJE());
-            ImGearAnnotatorMarkController.RegisterControllerIfMissing(typeof(ImGearARTProtractor).Name, new OJE());
+            ImGearAnnotatorMarkController.RegisterControllerIfMissing(typeof(ImGearARTPolyRuler).Name, new PolyRulerController());
+            ImGearAnnotatorMarkController.RegisterControllerIfMissing(typeof(ImGearARTPolygon).Name, new PolygonController());
+            ImGearAnnotatorMarkController.RegisterControllerIfMissing(typeof(ImGearARTProtractor).Name, new ProtractorController());
             ImGearAnnotatorMarkController.RegisterControllerIfMissing(typeof(ImGearARTCurve).Name, new AnnotatorCurveMarkController());
-            ImGearAnnotatorMarkController.RegisterControllerIfMissing(typeof(ImGearARTPopupText).Name, new JJE());
+            ImGearAnnotatorMarkController.RegisterControllerIfMissing(typeof(ImGearARTPopupText).Name, new PopupTextController());
         }
 
         public AnnotatorView()

@@ -7,7 +7,7 @@ namespace A
     /// <summary>
     /// Matcher for determing it's part of a specified set.
     /// </summary>
-    abstract class NTD<T0> : MTD<T0>
+    abstract class FilterMatcher<T0> : MTD<T0>
     {
         /// <summary>
         /// Records which flag the matcher was built for; matching itself never reads it.
@@ -20,7 +20,7 @@ namespace A
         /// Constructor
         /// </summary>
         /// <param name="iGFilter"></param>
-        internal NTD(ImGearOCRFilter iGFilter)
+        internal FilterMatcher(ImGearOCRFilter iGFilter)
         {
             this.Filter = iGFilter;
         }
@@ -35,11 +35,11 @@ namespace A
     /// <summary>
     /// Matcher for containing one of the subject matchers.
     /// </summary>
-    class OTD<T> : MTD<T>
+    class AnyOfMatcher<T> : MTD<T>
     {
         List<MTD<T>> mMatchers;
 
-        internal OTD(List<MTD<T>> m)
+        internal AnyOfMatcher(List<MTD<T>> m)
         {
             this.Matchers = m;
         }
@@ -78,10 +78,10 @@ namespace A
     /// <summary>
     /// Digit Filter class.
     /// </summary>
-    class QTD : NTD<PTD>
+    class DigitMatcher : FilterMatcher<PTD>
     {
         // Constructor
-        public QTD() :
+        public DigitMatcher() :
             base(ImGearOCRFilter.DIGIT)
         {   
         }
@@ -100,10 +100,10 @@ namespace A
     /// <summary>
     /// UpperCase Filter class.
     /// </summary>
-    class RTD : NTD<PTD>
+    class UppercaseMatcher : FilterMatcher<PTD>
     {
         // Constructor
-        public RTD() :
+        public UppercaseMatcher() :
             base(ImGearOCRFilter.UPPERCASE)
         {
         }
@@ -123,10 +123,10 @@ namespace A
     /// <summary>
     /// LowerCase Filter class.
     /// </summary>
-    class STD : NTD<PTD>
+    class LowercaseMatcher : FilterMatcher<PTD>
     {
         // Constructor
-        public STD() :
+        public LowercaseMatcher() :
             base(ImGearOCRFilter.LOWERCASE)
         {
         }
@@ -145,10 +145,10 @@ namespace A
     /// <summary>
     /// Space Filter class.
     /// </summary>
-    class TTD : NTD<PTD>
+    class WhiteSpaceMatcher : FilterMatcher<PTD>
     {
         // Constructor
-        public TTD()
+        public WhiteSpaceMatcher()
             : base(ImGearOCRFilter.SPACE)
         {
         }
@@ -168,10 +168,10 @@ namespace A
     /// <summary>
     /// Punctuation Filter class
     /// </summary>
-    class UTD : NTD<PTD>
+    class PunctuationMatcher : FilterMatcher<PTD>
     {
         // Constructor
-        public UTD() :
+        public PunctuationMatcher() :
             base(ImGearOCRFilter.PUNCTUATION)
         {
         }
@@ -182,7 +182,7 @@ namespace A
         public override bool E(PTD iGCharacter)
         {
             // Char.IsPunctuation does not count symbols such as plus or dollar; those fall under
-            // VTD.
+            // SymbolMatcher.
             bool iMatched = Char.IsPunctuation(iGCharacter.B());
             return (iMatched);
         }
@@ -191,10 +191,10 @@ namespace A
     /// <summary>
     /// Miscellaneous Filter class
     /// </summary>
-    class VTD : NTD<PTD>
+    class SymbolMatcher : FilterMatcher<PTD>
     {
         // Constructor
-        public VTD()
+        public SymbolMatcher()
             : base(ImGearOCRFilter.MISCELLANEOUS)
         {
         }
@@ -214,10 +214,10 @@ namespace A
     /// <summary>
     /// Plus Filter class.
     /// </summary>
-    class WTD : NTD<PTD>
+    class PlusCharacterMatcher : FilterMatcher<PTD>
     {
         // Constructor
-        public WTD(string iGPlusFilter)
+        public PlusCharacterMatcher(string iGPlusFilter)
             : base(ImGearOCRFilter.USER_DICT)
         {
             this.mPlusFilterCharacters = new System.Collections.Generic.HashSet<char>();
@@ -245,10 +245,10 @@ namespace A
     /// <summary>
     /// User Dictionary Filter class.
     /// </summary>
-    class XTD : NTD<PTD>
+    class DictionaryCharacterMatcher : FilterMatcher<PTD>
     {
         // Constructor
-        public XTD(List<string> iGDictionary) :
+        public DictionaryCharacterMatcher(List<string> iGDictionary) :
             base(ImGearOCRFilter.USER_DICT)
         {
             mUserDictCharacters = new System.Collections.Generic.HashSet<char>();

@@ -95,7 +95,7 @@ namespace A {
             return new MUD(this, image, new ImGearOCRZoneCollection(resolution));
         }
 
-        internal TSD G()
+        internal RecognitionResult G()
         {
             return engine.E();
         }
@@ -104,7 +104,7 @@ namespace A {
         /// Recognises the whole page as one zone, from (0,0) to the DIB width and height, then
         /// returns the result the engine holds after that run.
         /// </summary>
-        internal TSD H(ImGearRasterPage page, bool autoOrient)
+        internal RecognitionResult H(ImGearRasterPage page, bool autoOrient)
         {
            ImGearOCRZone zone = new ImGearOCRZone(new ImGearRectangle(page.DIB.Width, page.DIB.Height));
            RecognitionOptions options = new RecognitionOptions();
@@ -226,7 +226,7 @@ namespace A {
                 }
             }
 
-            string languageList = JUD.C(languages);
+            string languageList = EngineLanguageNames.C(languages);
             // Flushed before Count is read, so entries still pending are counted and written to
             // the file whose path is sent.
             settings.UserDictionary.Flush();
@@ -416,16 +416,16 @@ namespace A {
         /// Layout: one line per recognised text line, a blank line after each paragraph and two
         /// after each region. Characters are concatenated with no separator between words.
         /// </summary>
-        private static void WriteFormattedText(TextWriter writer, TSD document)
+        private static void WriteFormattedText(TextWriter writer, RecognitionResult document)
         {
-            foreach (SSD region in document.P)
+            foreach (RecognizedRegion region in document.P)
             {
-                foreach (RSD paragraph in region.I)
+                foreach (RecognizedParagraph paragraph in region.I)
                 {
-                    foreach (QSD line in paragraph.I)
+                    foreach (RecognizedLine line in paragraph.I)
                     {
                         StringBuilder lineText = new StringBuilder();
-                        foreach (PSD word in line.I)
+                        foreach (CharacterRun word in line.I)
                         {
                             foreach (CharacterBox character in word.Y)
                             {
@@ -518,16 +518,16 @@ namespace A {
         /// Writes one zone as a Block with its bounds, then its Lines, and within each Line the
         /// words as Glyphs. Every coordinate is converted with the given resolution.
         /// </summary>
-        internal static void O(XmlWriter writer, TSD document, int left, int top, int right, int bottom, ImGearResolution resolution)
+        internal static void O(XmlWriter writer, RecognitionResult document, int left, int top, int right, int bottom, ImGearResolution resolution)
         {
             writer.WriteStartElement("Block");
             WriteBounds(writer, left, top, right, bottom, resolution);
-            foreach (QSD line in VUD.D(document))
+            foreach (RecognizedLine line in VUD.D(document))
             {
                 writer.WriteStartElement("Line");
                 ImGearRectangle lineRect = VUD.G(line);
                 WriteBounds(writer, lineRect.Left, lineRect.Top, lineRect.Right, lineRect.Bottom, resolution);
-                foreach (PSD word in line.I)
+                foreach (CharacterRun word in line.I)
                 {
                     // Words with no characters are skipped, because the word box is taken from its
                     // first and last characters.
@@ -584,7 +584,7 @@ namespace A {
             writer.WriteEndElement();
         }
 
-        private static void WriteFontStyle(XmlWriter writer, PSD word)
+        private static void WriteFontStyle(XmlWriter writer, CharacterRun word)
         {
             ImGearOCRFontFlags flags = VUD.H(word);
             if (flags.HasFlag(ImGearOCRFontFlags.BOLD))

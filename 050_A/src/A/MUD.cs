@@ -36,21 +36,21 @@ namespace A
         private class LineGroup
         {
             public int Bottom = 0;
-            public List<QSD> Groups = new List<QSD>();
+            public List<RecognizedLine> Groups = new List<RecognizedLine>();
 
-            public LineGroup(QSD wordGroup, int bottom)
+            public LineGroup(RecognizedLine wordGroup, int bottom)
             {
                 Groups.Add(wordGroup);
                 Bottom = bottom;
             }
         }
-        private void AppendPageText(StringBuilder sb, TSD page)
+        private void AppendPageText(StringBuilder sb, RecognitionResult page)
         {
             
             List<LineGroup> lines = new List<LineGroup>();
-            foreach (QSD wordGroup in VUD.D(page))
+            foreach (RecognizedLine wordGroup in VUD.D(page))
             {
-                QSD wordGroup2 = wordGroup; 
+                RecognizedLine wordGroup2 = wordGroup; 
                 ImGearRectangle rect=VUD.G(wordGroup2);
 
                 // A group whose rectangle has Bottom equal to Int32.MinValue is joined to the
@@ -72,7 +72,7 @@ namespace A
             lines.Sort((LineGroup a, LineGroup b) => { return a.Bottom.CompareTo(b.Bottom); });
             foreach (LineGroup line in lines)
             {
-                foreach (QSD wordGroup in line.Groups)
+                foreach (RecognizedLine wordGroup in line.Groups)
                 {
                     foreach (CharacterBox word in VUD.F(wordGroup))
                     {
@@ -86,12 +86,12 @@ namespace A
             // one character or less is left as is.
             if (sb.Length > 2) sb.Remove(sb.Length - 2, 2);
         }
-        private void AppendPageLetters(List<ImGearOCRLetter> result, TSD page, UInt16 zoneIndex)
+        private void AppendPageLetters(List<ImGearOCRLetter> result, RecognitionResult page, UInt16 zoneIndex)
         {
 		    CharacterBox lastSymbol=null;
-                    foreach (QSD wordGroup in VUD.D(page))
+                    foreach (RecognizedLine wordGroup in VUD.D(page))
                     {
-                        foreach (PSD textLine in wordGroup.I)
+                        foreach (CharacterRun textLine in wordGroup.I)
                         {
                             ImGearOCRFontFlags flags = VUD.H(textLine);
                             lastSymbol = null;
@@ -236,8 +236,8 @@ namespace A
             textRenderer.Z(options.FontCourier);
 
         // FontSizes, RenderingModes and FontNames for each zone
-        foreach (QSD wordGroup in VUD.E(pages))
-            foreach (PSD textLine in wordGroup.I)
+        foreach (RecognizedLine wordGroup in VUD.E(pages))
+            foreach (CharacterRun textLine in wordGroup.I)
             {
                 ImGearOCRFontFlags flags1 = VUD.H(textLine);
 
@@ -309,7 +309,7 @@ namespace A
                 return default(ImageGear.OCR.ImGearOCRLanguage);
             }
         }
-        internal static List<ImageGear.OCR.ImGearOCRLanguage> O(TSD page)
+        internal static List<ImageGear.OCR.ImGearOCRLanguage> O(RecognitionResult page)
         {
             List<ImageGear.OCR.ImGearOCRLanguage> result = new List<ImageGear.OCR.ImGearOCRLanguage>();
             
@@ -370,11 +370,11 @@ namespace A
                 ImGearRectangle union = new ImGearRectangle();
                 for (int i = 0; i < pages.Count; i++) //pages.Count is zones.Count
                 {
-                foreach (SSD block in pages[i].Doc.P)
-                    foreach (RSD paragraph in block.I)
+                foreach (RecognizedRegion block in pages[i].Doc.P)
+                    foreach (RecognizedParagraph paragraph in block.I)
                     {
-                        foreach (QSD wordGroup in paragraph.I)
-                            foreach (PSD textLine in wordGroup.I)
+                        foreach (RecognizedLine wordGroup in paragraph.I)
+                            foreach (CharacterRun textLine in wordGroup.I)
                                 foreach (CharacterBox word in textLine.Y)
                                 {
                                     // Only words with a box that has all four of its edges set
@@ -456,8 +456,8 @@ namespace A
                 op.UseIcr = Parent.Settings.UseOCRAFont; 
 
                 Engine.L(imageToOCR, op);
-                TSD result = Engine.G();
-                TSD rPage;
+                RecognitionResult result = Engine.G();
+                RecognitionResult rPage;
                 // The raw result is still used below for the orientation check, even when
                 // post-filtering replaces the stored page.
                 if (Engine.Settings.PostFilteringEnabled)

@@ -17,8 +17,8 @@ namespace A
         /// <summary>
         /// Filters characters from the specified Tokens with the specified filter settings.
         /// </summary>
-        public static TSD Filter(ImGearOCRFilter iGFilter, string iGPlusFilter,
-              List<string> iGDictionary, TSD iTokens)
+        public static RecognitionResult Filter(ImGearOCRFilter iGFilter, string iGPlusFilter,
+              List<string> iGDictionary, RecognitionResult iTokens)
         {
             // If default filter only, just return the tokens.
             if (iGFilter == ImGearOCRFilter.DEFAULT)
@@ -45,31 +45,31 @@ namespace A
             MTD<PTD> theMatcher = RecognizedTokenFilter.CreateMatcher(iGFilter, iGPlusFilter, iGDictionary);
             // The clone keeps the top-level token data, and only its major-group list is rebuilt
             // below.
-            TSD cloneToken = iTokens.Clone();
+            RecognitionResult cloneToken = iTokens.Clone();
             // The list is emptied so it can be refilled in the same order as the source groups.
             cloneToken.P.Clear();                   // This make the filtered result empty.
 
             // Filter chracter based on theFilter
-            foreach (SSD theMajor in iTokens.P)
+            foreach (RecognizedRegion theMajor in iTokens.P)
             {
                 // Create a new Major Group and add it to theFilteredToken
                 // This Major Group will be filled with filtered Minor Group.
-                SSD aMajor = new SSD();
+                RecognizedRegion aMajor = new RecognizedRegion();
                 // First level down
-                foreach (RSD theMinor in theMajor.I)
+                foreach (RecognizedParagraph theMinor in theMajor.I)
                 {
                     // Groups are always added even when every character inside them is rejected,
                     // so the nesting and counts of groups stay as in the input and only leaf
                     // characters drop out.
-                    RSD aMinor = new RSD();
+                    RecognizedParagraph aMinor = new RecognizedParagraph();
                     // Second level down.
-                    foreach (QSD theSmall in theMinor.I)
+                    foreach (RecognizedLine theSmall in theMinor.I)
                     {
-                        QSD aSmall = new QSD();
+                        RecognizedLine aSmall = new RecognizedLine();
                         // Next level down. Character.           
-                        foreach (PSD theCharacter in theSmall.I)
+                        foreach (CharacterRun theCharacter in theSmall.I)
                         {
-                            PSD aCharacter = new PSD();
+                            CharacterRun aCharacter = new CharacterRun();
                             // Last level - Character token.
                             foreach (CharacterBox iOCRCharacter in theCharacter.Y)
                             {
@@ -129,36 +129,36 @@ namespace A
             // Analyze the Filter Set and Create a list of individual filters....
             List<MTD<PTD>> theFilters = new List<MTD<PTD>>();
 
-            // Each flag bit adds one matcher. They are joined by OTD with OR, so setting more bits
+            // Each flag bit adds one matcher. They are joined by AnyOfMatcher with OR, so setting more bits
             // keeps more characters, not fewer.
             if ((iGOCRFilter & ImGearOCRFilter.DIGIT) != 0)
             {
-                theFilters.Add(new QTD());
+                theFilters.Add(new DigitMatcher());
             }
 
             if ((iGOCRFilter & ImGearOCRFilter.UPPERCASE) != 0)
             {
-                theFilters.Add(new RTD());
+                theFilters.Add(new UppercaseMatcher());
             }
 
             if ((iGOCRFilter & ImGearOCRFilter.LOWERCASE) != 0)
             {
-                theFilters.Add(new STD());
+                theFilters.Add(new LowercaseMatcher());
             }
 
             if ((iGOCRFilter & ImGearOCRFilter.PUNCTUATION) != 0)
             {
-                theFilters.Add(new UTD());
+                theFilters.Add(new PunctuationMatcher());
             }
 
             if ((iGOCRFilter & ImGearOCRFilter.SPACE) != 0)
             {
-                theFilters.Add(new TTD());
+                theFilters.Add(new WhiteSpaceMatcher());
             }
 
             if ((iGOCRFilter & ImGearOCRFilter.MISCELLANEOUS) != 0)
             {
-                theFilters.Add(new VTD());
+                theFilters.Add(new SymbolMatcher());
             }
 
             if ((iGOCRFilter & ImGearOCRFilter.PLUS) != 0)
@@ -167,7 +167,7 @@ namespace A
                 // the matcher list is empty and every character passes.
                 if (!String.IsNullOrEmpty(iGPlus))
                 {
-                    theFilters.Add(new WTD(iGPlus));
+                    theFilters.Add(new PlusCharacterMatcher(iGPlus));
                 }
             }
 
@@ -175,11 +175,11 @@ namespace A
             {
                 // USER_DICT is checked here with a flag test, separately from the dictionary count
                 // checked in Filter.
-                theFilters.Add(new XTD(iGDictionary));
+                theFilters.Add(new DictionaryCharacterMatcher(iGDictionary));
             }
 
             // The combined matcher accepts a character if any one of the matchers accepts it.
-            return (new OTD<PTD>(theFilters));
+            return (new AnyOfMatcher<PTD>(theFilters));
         }
     }
 }

@@ -20,13 +20,13 @@ namespace A
         public static char B(this ByteString bytes) { return bytes.ToString(VUD.TextEncoding)[0]; }
         public static String C(ByteString bytes) { return bytes.ToString(VUD.TextEncoding); }
 
-        public static IEnumerable<QSD> D(this TSD document)
+        public static IEnumerable<RecognizedLine> D(this RecognitionResult document)
         {
-            foreach (SSD section in document.P)
+            foreach (RecognizedRegion section in document.P)
             {
-                foreach (RSD group in section.I)
+                foreach (RecognizedParagraph group in section.I)
                 {
-                    foreach (QSD item in group.I)
+                    foreach (RecognizedLine item in group.I)
                     {
                         yield return item;
                     }
@@ -37,15 +37,15 @@ namespace A
         /// <summary>
         /// Flattens the items of every zone, in zone order.
         /// </summary>
-        public static IEnumerable<QSD> E(IEnumerable<WUD> zones)
+        public static IEnumerable<RecognizedLine> E(IEnumerable<WUD> zones)
         {
             foreach (WUD zone in zones)
             {
-                foreach (SSD section in zone.Doc.P)
+                foreach (RecognizedRegion section in zone.Doc.P)
                 {
-                    foreach (RSD group in section.I)
+                    foreach (RecognizedParagraph group in section.I)
                     {
-                        foreach (QSD item in group.I)
+                        foreach (RecognizedLine item in group.I)
                         {
                             yield return item;
                         }
@@ -54,9 +54,9 @@ namespace A
             }
         }
 
-        public static IEnumerable<CharacterBox> F(this QSD item)
+        public static IEnumerable<CharacterBox> F(this RecognizedLine item)
         {
-            foreach (PSD part in item.I)
+            foreach (CharacterRun part in item.I)
             {
                 foreach (CharacterBox element in part.Y)
                 {
@@ -91,23 +91,23 @@ namespace A
             return new ImGearRectangle(left, top, (right - left) + 1, (bottom - top) + 1);
         }
 
-        public static ImGearRectangle G(this QSD item) { return item.F().G(); }
+        public static ImGearRectangle G(this RecognizedLine item) { return item.F().G(); }
 
         /// <summary>
         /// Pitch and serif flags are added from the font type only when the type is not marked as
         /// the opposite kind.
         /// </summary>
-        public static ImageGear.OCR.ImGearOCRFontFlags H(this PSD part)
+        public static ImageGear.OCR.ImGearOCRFontFlags H(this CharacterRun part)
         {
             ImageGear.OCR.ImGearOCRFontFlags flags = OcrFontFlagsExtensions.B(part.Z);
             EngineFontType fontType = (EngineFontType)part.CB;
-            if (HUD.A(fontType)) flags |= ImageGear.OCR.ImGearOCRFontFlags.MONOSPACED;
-            else if (!HUD.B(fontType)) flags |= ImageGear.OCR.ImGearOCRFontFlags.PROPORTIONAL;
-            if (HUD.D(fontType)) flags |= ImageGear.OCR.ImGearOCRFontFlags.SERIF;
-            else if (!HUD.C(fontType)) flags |= ImageGear.OCR.ImGearOCRFontFlags.SANSSERIF;
+            if (EngineFontTypeExtensions.A(fontType)) flags |= ImageGear.OCR.ImGearOCRFontFlags.MONOSPACED;
+            else if (!EngineFontTypeExtensions.B(fontType)) flags |= ImageGear.OCR.ImGearOCRFontFlags.PROPORTIONAL;
+            if (EngineFontTypeExtensions.D(fontType)) flags |= ImageGear.OCR.ImGearOCRFontFlags.SERIF;
+            else if (!EngineFontTypeExtensions.C(fontType)) flags |= ImageGear.OCR.ImGearOCRFontFlags.SANSSERIF;
             return flags;
         }
 
-        public static Int32 I(this PSD part) { return part.LB + part.IB; }
+        public static Int32 I(this CharacterRun part) { return part.LB + part.IB; }
     }
 }

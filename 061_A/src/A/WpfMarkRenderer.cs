@@ -161,7 +161,7 @@ namespace A
 
         public ImGearARTMarkHitTest HitTest(ImGearARTText mark, ImGearDoublePoint point, K context, G converter, bool isSelected)
         {
-            return new TWD(point, mark, new TextBlock(), context, converter).F();
+            return new TextMarkHitTester(point, mark, new TextBlock(), context, converter).F();
         }
 
         public ImGearARTMarkHitTest HitTest(ImGearARTEllipse mark, ImGearDoublePoint point, K context, G converter, bool isSelected)
@@ -171,17 +171,17 @@ namespace A
 
         public ImGearARTMarkHitTest HitTest(ImGearARTPolygon mark, ImGearDoublePoint point, K context, G converter, bool isSelected)
         {
-            return new CWD(point, mark, context, converter).E();
+            return new PolygonMarkHitTester(point, mark, context, converter).E();
         }
 
         public ImGearARTMarkHitTest HitTest(ImGearARTPolyline mark, ImGearDoublePoint point, K context, G converter, bool isSelected)
         {
-            return new EWD(point, mark, context, converter).E();
+            return new PolylineMarkHitTester(point, mark, context, converter).E();
         }
 
         public ImGearARTMarkHitTest HitTest(ImGearARTRectangle mark, ImGearDoublePoint point, K context, G converter, bool isSelected)
         {
-            return new NWD(point, mark, context, converter).E();
+            return new RectangleHitTester(point, mark, context, converter).E();
         }
 
         public ImGearARTMarkHitTest HitTest(ImGearARTRuler mark, ImGearDoublePoint point, K context, G converter, bool isSelected)
@@ -196,12 +196,12 @@ namespace A
 
         public ImGearARTMarkHitTest HitTest(ImGearARTProtractor mark, ImGearDoublePoint point, K context, G converter, bool isSelected)
         {
-            return new LWD(point, mark, context, converter).E();
+            return new ProtractorHitTester(point, mark, context, converter).E();
         }
 
         public ImGearARTMarkHitTest HitTest(ImGearARTPoint mark, ImGearDoublePoint point, K context, G converter, bool isSelected)
         {
-            return new AWD(point, mark, context, converter).E();
+            return new PointHitTester(point, mark, context, converter).E();
         }
 
         public ImGearARTMarkHitTest HitTest(ImGearARTCurve mark, ImGearDoublePoint point, K context, G converter, bool isSelected)

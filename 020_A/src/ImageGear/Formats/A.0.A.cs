@@ -35,7 +35,7 @@ namespace ImageGear.Formats
    filters.Add(new A.DcxFormat());
    filters.Add(new A.ALB());
    filters.Add(new A.PnmFormat());
-   filters.Add(new A.RLB());
+   filters.Add(new A.RasterLineBitmapFormat());
    filters.Add(new A.MspFormat());
    filters.Add(new A.ScitexCtFormat());
    filters.Add(new A.SgiFormat());
@@ -43,8 +43,8 @@ namespace ImageGear.Formats
    filters.Add(new A.DNB());
    filters.Add(new A.CalFormat());
    filters.Add(new A.RGB());
-   filters.Add(new A.AJB());
-   filters.Add(new A.EJB());
+   filters.Add(new A.SunFaxFormat());
+   filters.Add(new A.Sun3cFaxFormat());
    filters.Add(new A.SgifFormat());
    filters.Add(new A.MatFormat());
    filters.Add(new A.IKB());
@@ -56,7 +56,7 @@ namespace ImageGear.Formats
    filters.Add(new A.XpmFormat());
    filters.Add(new A.IocaFormat());
    filters.Add(new A.RJB());
-   filters.Add(new A.NLB());
+   filters.Add(new A.LabelDocumentFormat());
    filters.Add(new A.TgaFormat());
    filters.Add(new A.CgpFormat());
   }
@@ -138,7 +138,7 @@ internal class GemFormat : LY {
     header.AL.Children.Add(new ImGearMetadataLeaf(ImGearMetadataFormats.GEM, 4, header.LineWidth, ImGearNativeDataTypes.IMG_INT4, true));
     header.AL.Children.Add(new ImGearMetadataLeaf(ImGearMetadataFormats.GEM, 5, header.LineCount, ImGearNativeDataTypes.IMG_INT4, true));
    }
-   int paletteSize = DDB.C(header.Planes);
+   int paletteSize = PaletteTools.C(header.Planes);
    header.CL = new ImGearRGBQuad[paletteSize];
    short planes = header.Planes;
    switch (planes) {

@@ -181,11 +181,11 @@ ImGearVectorPage, System.ICloneable {
 
     [PermissionSet(SecurityAction.Assert, Name = "FullTrust")]
     internal override void SetBounds(Palettes.IRectangleSource Param) {
-        CropCore(new BEB(Param.Bounds().Left, Param.Bounds().Top, Param.Bounds().Width, Param.Bounds().Height)); 
+        CropCore(new CropParameters(Param.Bounds().Left, Param.Bounds().Top, Param.Bounds().Width, Param.Bounds().Height)); 
     }/* BC */
     [PermissionSet(SecurityAction.Assert, Name = "FullTrust")]
     internal override void ApplyOptions(Palettes.IRectangleProperties Param) {
-        LoadSceneCore((XDB)Param);
+        LoadSceneCore((IPageDrawParameters)Param);
     }/* CC */
 
     [PermissionSet(SecurityAction.Assert, Name = "FullTrust")]
@@ -228,7 +228,7 @@ ImGearVectorPage, System.ICloneable {
 
     [PermissionSet(SecurityAction.Assert, Name = "FullTrust")]
     internal override void SetResolution(Palettes.IFloatProperties Param) {
-        RotateCore(new DEB(Param.Resolution()) { D = Param.HasValue() });
+        RotateCore(new RotationParameters(Param.Resolution()) { D = Param.HasValue() });
     }/* DC */
 
     [PermissionSet(SecurityAction.Assert, Name = "FullTrust")]
@@ -305,7 +305,7 @@ ImGearVectorPage, System.ICloneable {
     /// Loads the scene either from an in-memory source (Param.Z) or from a native file handle got
     /// from Param.P. View 1 is always requested.
     /// </summary>
-    void LoadSceneCore(XDB Param) {
+    void LoadSceneCore(IPageDrawParameters Param) {
         if (m_vectorData != null) {
             System.Drawing.Rectangle srcClip = new System.Drawing.Rectangle(
                 Param.Q.Left, Param.Q.Top,
@@ -453,7 +453,7 @@ ImGearVectorPage, System.ICloneable {
     /// Param.D is set, the DIB is resized by the scale factors it writes back. The 1 defaults leave
     /// the size unchanged when there is no vector data.
     /// </summary>
-    void RotateCore(CEB Param) {
+    void RotateCore(IRotationParameters Param) {
         double cosval = 1;
         double sinval = 1;
         
@@ -482,7 +482,7 @@ ImGearVectorPage, System.ICloneable {
     /// The native call may adjust ClipRect, and the new DIB takes the adjusted size, not the
     /// requested one.
     /// </summary>
-    void CropCore(AEB Param) {
+    void CropCore(ICropParameters Param) {
         System.Drawing.Rectangle ClipRect = new System.Drawing.Rectangle(
             Param.B.Left,
             Param.B.Top,

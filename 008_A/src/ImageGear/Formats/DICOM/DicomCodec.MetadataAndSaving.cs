@@ -23,7 +23,7 @@ internal partial class DicomCodec: LY {
         int result = 0;
 
         UFC reader = new UFC(file);
-        reader.DK = options as KFC.JFC;
+        reader.DK = options as DicomFormat.DicomParameters;
         reader.EL();
         result = (int)reader.CR.L;
 
@@ -253,7 +253,7 @@ internal partial class DicomCodec: LY {
     /// <param name="file">INPUT : file loader</param>
     /// <param name="pageTree">INPUT : metadata tree of the page</param>
     /// <param name="options">INPUT : saving options</param>
-    private void BPB(VDB file, ImGearMetadataTree pageTree, KFC.JFC options) 
+    private void BPB(VDB file, ImGearMetadataTree pageTree, DicomFormat.DicomParameters options) 
     {
         // Writing the meta header can change the AD flag, so it is saved here and restored once
         // the header is done.
@@ -340,7 +340,7 @@ internal partial class DicomCodec: LY {
     /// <param name="file">INPUT : loader pointer</param>
     /// <param name="tree">INPUT : metadata tree of the page</param>
     /// <param name="options">INPUT : saving options</param>
-    private void DPB(VDB file, ImGearMetadataTree tree, KFC.JFC options) 
+    private void DPB(VDB file, ImGearMetadataTree tree, DicomFormat.DicomParameters options) 
     {
         // The preamble and meta header are always little-endian, whatever transfer syntax the
         // dataset uses.
@@ -540,7 +540,7 @@ internal partial class DicomCodec: LY {
     /// <param name="formatOptions">INPUT : DICOM save format parameters</param>
     public override void EQ(ImGearRasterPage page, VDB file, Int32 pageNumber, ImGearCompressions compression, ImGearSavingModes saveMode, ImGearSaveOptions saveOptions, BY formatOptions) 
     {
-        KFC.JFC options = (KFC.JFC)formatOptions;
+        DicomFormat.DicomParameters options = (DicomFormat.DicomParameters)formatOptions;
 
         #region Compression checking
         using ( XY bitmapInfo = GQ(page, formatOptions, compression, saveOptions))
@@ -634,7 +634,7 @@ internal partial class DicomCodec: LY {
                             if (syntax.Compression == ImGearCompressions.JPEG)
                             {
                                 // Allow full partial rewrite of JPEG.
-                                OFC rewriter = new OFC(file, page, bitmapInfo, syntax, info, options);
+                                PixelDataWriter rewriter = new PixelDataWriter(file, page, bitmapInfo, syntax, info, options);
 
                                 // Write all frames + add immediately after load into file so previous data isn't lost.
                                 file.OB(reader.CR.J, RDB.Begin);
@@ -654,7 +654,7 @@ internal partial class DicomCodec: LY {
                                 KPB(file, reader.CR.J + reader.CR.AB * (frameCount - 1));
 
                                 // Write all processed frames.
-                                new OFC(file, page, bitmapInfo, syntax, info, options).H(false);
+                                new PixelDataWriter(file, page, bitmapInfo, syntax, info, options).H(false);
                             }
                             return;
                         }
@@ -872,19 +872,19 @@ internal partial class DicomCodec: LY {
             settings.UpdateDisplaySummaryLUT(page.DIB); // update summary LUT by VOI and Modality transformation
         }
      }
-    internal partial class LFC { // internal class for reading pallete
+    internal partial class PaletteLookupTable { // internal class for reading pallete
         public int A; //clut size
         public int B; // index of the first element
         public int C; // bits per element
         public UInt16[] D = null; // data
-        public LFC( int size )
+        public PaletteLookupTable( int size )
         {
             this.A = size;
             B = 0;
             C = 16;
             D = new UInt16[size];
         }
-        public LFC(ImGearMetadataTree tree, ImGearDICOMTagsIDs descriptorTag, ImGearDICOMTagsIDs dataTag, Boolean flag) {
+        public PaletteLookupTable(ImGearMetadataTree tree, ImGearDICOMTagsIDs descriptorTag, ImGearDICOMTagsIDs dataTag, Boolean flag) {
             ImGearMetadataNode node = tree.Children.LookUp((int)descriptorTag); //pallete descriptor
             ImGearMetadataLeaf leaf;
 
@@ -922,8 +922,8 @@ internal partial class DicomCodec: LY {
                 }
             }
         }
-#if FGC_TWINS // twin of LFC's byte-order constructor in DicomCodec.PixelDataAndElementWriters.cs, which is built
-        public LFC(ImGearMetadataTree tree, ImGearDICOMTagsIDs descriptorTag, ImGearDICOMTagsIDs dataTag, ABB byteOrder) {
+#if FGC_TWINS // twin of PaletteLookupTable's byte-order constructor in DicomCodec.PixelDataAndElementWriters.cs, which is built
+        public PaletteLookupTable(ImGearMetadataTree tree, ImGearDICOMTagsIDs descriptorTag, ImGearDICOMTagsIDs dataTag, ABB byteOrder) {
             ImGearMetadataNode node = tree.Children.LookUp((int)descriptorTag); //pallete descriptor
             ImGearMetadataLeaf leaf;
 
@@ -1011,7 +1011,7 @@ internal partial class DicomCodec: LY {
         }
 #endif
     }
-#if FGC_TWINS // twin of OFC, the pixel-data writer in DicomCodec.PixelDataAndElementWriters.cs, which is built
+#if FGC_TWINS // twin of PixelDataWriter in DicomCodec.PixelDataAndElementWriters.cs, which is built
     internal partial class RFC {
         private YDB A;
         private VFC B;

@@ -872,20 +872,20 @@ namespace ImageGear.Windows.Controls
 
             // Controllers are registered by the mark type's short name. GetPropertiesWindow looks
             // them up with that same name.
-            ImGearAnnotatorMarkController.RegisterCustomController(typeof(ImGearARTRectangle).Name, new PJE());
+            ImGearAnnotatorMarkController.RegisterCustomController(typeof(ImGearARTRectangle).Name, new RectangleController());
             ImGearAnnotatorMarkController.RegisterCustomController(typeof(ImGearARTEllipse).Name, new AnnotatorEllipseMarkController());
             ImGearAnnotatorMarkController.RegisterCustomController(ReferenceResource.GetString(143), new TextController());
-            ImGearAnnotatorMarkController.RegisterCustomController(typeof(ImGearARTImage).Name, new HIE());
+            ImGearAnnotatorMarkController.RegisterCustomController(typeof(ImGearARTImage).Name, new ImageController());
             ImGearAnnotatorMarkController.RegisterCustomController(typeof(ImGearARTText).Name, new TextController());
-            ImGearAnnotatorMarkController.RegisterCustomController(typeof(ImGearARTPoint).Name, new FJE());
-            ImGearAnnotatorMarkController.RegisterCustomController(typeof(ImGearARTLine).Name, new JIE());
-            ImGearAnnotatorMarkController.RegisterCustomController(typeof(ImGearARTPolyline).Name, new HJE());
+            ImGearAnnotatorMarkController.RegisterCustomController(typeof(ImGearARTPoint).Name, new PointController());
+            ImGearAnnotatorMarkController.RegisterCustomController(typeof(ImGearARTLine).Name, new LineController());
+            ImGearAnnotatorMarkController.RegisterCustomController(typeof(ImGearARTPolyline).Name, new PolylineController());
             ImGearAnnotatorMarkController.RegisterCustomController(typeof(ImGearARTRuler).Name, new RulerController());
-            ImGearAnnotatorMarkController.RegisterCustomController(typeof(ImGearARTPolyRuler).Name, new IJE());
-            ImGearAnnotatorMarkController.RegisterCustomController(typeof(ImGearARTPolygon).Name, new GJE());
-            ImGearAnnotatorMarkController.RegisterCustomController(typeof(ImGearARTProtractor).Name, new OJE());
+            ImGearAnnotatorMarkController.RegisterCustomController(typeof(ImGearARTPolyRuler).Name, new PolyRulerController());
+            ImGearAnnotatorMarkController.RegisterCustomController(typeof(ImGearARTPolygon).Name, new PolygonController());
+            ImGearAnnotatorMarkController.RegisterCustomController(typeof(ImGearARTProtractor).Name, new ProtractorController());
             ImGearAnnotatorMarkController.RegisterCustomController(typeof(ImGearARTCurve).Name, new AnnotatorCurveMarkController());
-            ImGearAnnotatorMarkController.RegisterCustomController(typeof(ImGearARTPopupText).Name, new JJE());
+            ImGearAnnotatorMarkController.RegisterCustomController(typeof(ImGearARTPopupText).Name, new PopupTextController());
         }      
 
         internal void EndInteractionMode()

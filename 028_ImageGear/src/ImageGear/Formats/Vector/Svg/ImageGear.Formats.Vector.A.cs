@@ -30,7 +30,7 @@ namespace ImageGear.Formats.Vector.Svg
     {
         ISvgAnimatedString In1 { get; }
         ISvgAnimatedString In2 { get; }
-        UZC Operator { get; }
+        ISvgAnimatedEnumeration Operator { get; }
         ISvgAnimatedNumber K1 { get; }
         ISvgAnimatedNumber K2 { get; }
         ISvgAnimatedNumber K3 { get; }
@@ -100,14 +100,14 @@ namespace ImageGear.Formats.Vector.Svg
     }
     internal interface ISvgFeConvolveMatrixElement : ISvgElement, OYC, UYC, QYC, VYC, WDD, SAD
     {
-        VZC OrderX { get; }
-        VZC OrderY { get; }
-        ZZC KernelMatrix { get; }
+        ISvgAnimatedInteger OrderX { get; }
+        ISvgAnimatedInteger OrderY { get; }
+        ISvgAnimatedNumberList KernelMatrix { get; }
         ISvgAnimatedNumber Divisor { get; }
         ISvgAnimatedNumber Bias { get; }
-        VZC TargetX { get; }
-        VZC TargetY { get; }
-        UZC EdgeMode { get; }
+        ISvgAnimatedInteger TargetX { get; }
+        ISvgAnimatedInteger TargetY { get; }
+        ISvgAnimatedEnumeration EdgeMode { get; }
         ISvgAnimatedNumber KernelUnitLengthX { get; }
         ISvgAnimatedNumber KernelUnitLengthY { get; }
         bool PreserveAlpha { get; }
@@ -270,8 +270,8 @@ namespace ImageGear.Formats.Vector.Svg
     }
     internal interface ISvgCursorElement : ISvgElement, OYC, UYC, QYC, VYC, VAD, TAD, ISvgExternalResourcesRequired
     {
-        WZC X { get; }
-        WZC Y { get; }
+        ISvgAnimatedLength X { get; }
+        ISvgAnimatedLength Y { get; }
     }
     /// <summary>
     /// Unknown is 0 and the channels run Red = 1 to Alpha = 4.
@@ -293,18 +293,18 @@ namespace ImageGear.Formats.Vector.Svg
         ISvgAnimatedString In1 { get; }
         ISvgAnimatedString In2 { get; }
         ISvgAnimatedNumber Scale { get; }
-        UZC XChannelSelector { get; }
-        UZC YChannelSelector { get; }
+        ISvgAnimatedEnumeration XChannelSelector { get; }
+        ISvgAnimatedEnumeration YChannelSelector { get; }
     }
     internal interface ISvgMarkerElement : ISvgElement, OYC, UYC, QYC, VYC, ISvgLangSpace, ISvgExternalResourcesRequired, SAD, ISvgFitToViewBox
     {
-        WZC RefX { get; }
-        WZC RefY { get; }
-        UZC MarkerUnits { get; }
-        WZC MarkerWidth { get; }
-        WZC MarkerHeight { get; }
-        UZC OrientType { get; }
-        SZC OrientAngle { get; }
+        ISvgAnimatedLength RefX { get; }
+        ISvgAnimatedLength RefY { get; }
+        ISvgAnimatedEnumeration MarkerUnits { get; }
+        ISvgAnimatedLength MarkerWidth { get; }
+        ISvgAnimatedLength MarkerHeight { get; }
+        ISvgAnimatedEnumeration OrientType { get; }
+        ISvgAnimatedAngle OrientAngle { get; }
         void SetOrientToAuto();
         void SetOrientToAngle(ISvgAngle angle);
     }
@@ -577,7 +577,7 @@ namespace ImageGear.Formats.Vector.Svg
     internal interface ISvgFitToViewBox
     {
         ISvgAnimatedRect ViewBox { get; }
-        VBD PreserveAspectRatio { get; }
+        ISvgAnimatedPreserveAspectRatio PreserveAspectRatio { get; }
     }
     /// <summary>
     /// Unknown is 0, so an unset value is neither Spacing nor SpacingAndGlyphs.
@@ -617,8 +617,8 @@ namespace ImageGear.Formats.Vector.Svg
     }
     internal interface ISvgAnimatedPoints
     {
-        ZBD Points { get; }
-        ZBD AnimatedPoints { get; }
+        ISvgPointList Points { get; }
+        ISvgPointList AnimatedPoints { get; }
     }
     internal interface IUiEvent : IEvent
     {
@@ -676,9 +676,9 @@ namespace ImageGear.Formats.Vector.Svg
     }
     internal interface ISvgCircleElement : ISvgElement, OYC, UYC, QYC, VYC, TAD, ISvgLangSpace, ISvgExternalResourcesRequired, SAD, UAD, ISvgLocatable, IEventTarget
     {
-        WZC Cx { get; }
-        WZC Cy { get; }
-        WZC R { get; }
+        ISvgAnimatedLength Cx { get; }
+        ISvgAnimatedLength Cy { get; }
+        ISvgAnimatedLength R { get; }
     }
     /// <summary>
     /// None is 3 and Unknown is 0, so "no edge mode" and "unset" are different values.
@@ -786,10 +786,10 @@ namespace ImageGear.Formats.Vector.Svg
     }
     internal interface ISvgEllipseElement : ISvgElement, OYC, UYC, QYC, VYC, TAD, ISvgLangSpace, ISvgExternalResourcesRequired, SAD, UAD, ISvgLocatable, IEventTarget
     {
-        WZC Cx { get; }
-        WZC Cy { get; }
-        WZC Rx { get; }
-        WZC Ry { get; }
+        ISvgAnimatedLength Cx { get; }
+        ISvgAnimatedLength Cy { get; }
+        ISvgAnimatedLength Rx { get; }
+        ISvgAnimatedLength Ry { get; }
     }
     internal interface ICssRuleList
     {
@@ -867,10 +867,10 @@ namespace ImageGear.Formats.Vector.Svg
     }
     internal interface ISvgLineElement : ISvgElement, OYC, UYC, QYC, VYC, TAD, ISvgLangSpace, ISvgExternalResourcesRequired, SAD, UAD, ISvgLocatable, IEventTarget
     {
-        WZC X1 { get; }
-        WZC Y1 { get; }
-        WZC X2 { get; }
-        WZC Y2 { get; }
+        ISvgAnimatedLength X1 { get; }
+        ISvgAnimatedLength Y1 { get; }
+        ISvgAnimatedLength X2 { get; }
+        ISvgAnimatedLength Y2 { get; }
     }
     /// <summary>
     /// Indexed by ulong up to Length, giving property names. Values are read separately through
@@ -914,16 +914,16 @@ namespace ImageGear.Formats.Vector.Svg
     }
     internal interface ISvgImageElement : ISvgElement, OYC, UYC, QYC, VYC, TAD, SAD, UAD, ISvgLocatable, ISvgLangSpace, ISvgExternalResourcesRequired
     {
-        WZC X { get; }
-        WZC Y { get; }
-        WZC Width { get; }
-        WZC Height { get; }
-        VBD PreserveAspectRatio { get; }
+        ISvgAnimatedLength X { get; }
+        ISvgAnimatedLength Y { get; }
+        ISvgAnimatedLength Width { get; }
+        ISvgAnimatedLength Height { get; }
+        ISvgAnimatedPreserveAspectRatio PreserveAspectRatio { get; }
         ISvgColorProfileElement ColorProfile { get; }
     }
     internal interface ISvgFeImageElement : ISvgElement, OYC, UYC, QYC, VYC, VAD, ISvgLangSpace, ISvgExternalResourcesRequired, WDD, SAD
     {
-        VBD PreserveAspectRatio { get; }
+        ISvgAnimatedPreserveAspectRatio PreserveAspectRatio { get; }
     }
     /// <summary>
     /// R1 and R2 are the two radii, and Angle is the x-axis rotation. The two flags select one of
@@ -983,10 +983,10 @@ namespace ImageGear.Formats.Vector.Svg
     }
     internal interface ISvgSvgElement : ISvgElement, OYC, UYC, QYC, VYC, TAD, ISvgLangSpace, ISvgExternalResourcesRequired, SAD, ISvgLocatable, ISvgFitToViewBox, YAD, IEventTarget
     {
-        WZC X { get; }
-        WZC Y { get; }
-        WZC Width { get; }
-        WZC Height { get; }
+        ISvgAnimatedLength X { get; }
+        ISvgAnimatedLength Y { get; }
+        ISvgAnimatedLength Width { get; }
+        ISvgAnimatedLength Height { get; }
         string ContentScriptType { get; set; }
         string ContentStyleType { get; set; }
         ISvgRect Viewport { get; }
@@ -1081,12 +1081,12 @@ namespace ImageGear.Formats.Vector.Svg
     }
     internal interface ISvgRectElement : ISvgElement, OYC, UYC, QYC, VYC, TAD, ISvgLangSpace, ISvgExternalResourcesRequired, SAD, UAD, ISvgLocatable, IEventTarget
     {
-        WZC X { get; }
-        WZC Y { get; }
-        WZC Rx { get; }
-        WZC Ry { get; }
-        WZC Width { get; }
-        WZC Height { get; }
+        ISvgAnimatedLength X { get; }
+        ISvgAnimatedLength Y { get; }
+        ISvgAnimatedLength Rx { get; }
+        ISvgAnimatedLength Ry { get; }
+        ISvgAnimatedLength Width { get; }
+        ISvgAnimatedLength Height { get; }
     }
     internal interface IMediaList
     {
@@ -1111,7 +1111,7 @@ namespace ImageGear.Formats.Vector.Svg
     internal interface ISvgFeMorphologyElement : ISvgElement, OYC, UYC, QYC, VYC, WDD, SAD
     {
         ISvgAnimatedString In1 { get; }
-        UZC Operator { get; }
+        ISvgAnimatedEnumeration Operator { get; }
         ISvgAnimatedNumber RadiusX { get; }
         ISvgAnimatedNumber RadiusY { get; }
     }
@@ -1242,10 +1242,10 @@ namespace ImageGear.Formats.Vector.Svg
     }
     internal interface ISvgUseElement : ISvgElement, OYC, UYC, QYC, VYC, VAD, TAD, SAD, ISvgLangSpace, ISvgExternalResourcesRequired, UAD, ISvgLocatable, IEventTarget
     {
-        WZC X { get; }
-        WZC Y { get; }
-        WZC Width { get; }
-        WZC Height { get; }
+        ISvgAnimatedLength X { get; }
+        ISvgAnimatedLength Y { get; }
+        ISvgAnimatedLength Width { get; }
+        ISvgAnimatedLength Height { get; }
         ISvgElementInstance InstanceRoot { get; }
         ISvgElementInstance AnimatedInstanceRoot { get; }
     }
@@ -1308,9 +1308,9 @@ namespace ImageGear.Formats.Vector.Svg
     }
     internal interface ISvgGradientElement : ISvgElement, OYC, UYC, QYC, VYC, VAD, ISvgExternalResourcesRequired, SAD
     {
-        UZC GradientUnits { get; }
+        ISvgAnimatedEnumeration GradientUnits { get; }
         WBD GradientTransform { get; }
-        UZC SpreadMethod { get; }
+        ISvgAnimatedEnumeration SpreadMethod { get; }
     }
     internal interface ISvgFeSpecularLightingElement : ISvgElement, OYC, UYC, QYC, VYC, WDD, SAD
     {

@@ -1,0 +1,8 @@
+namespace A;
+
+internal interface ISvgAnimatedNumberList
+{
+	PAD C { get; }
+
+	PAD D { get; }
+}

@@ -1,8 +1,0 @@
-namespace A;
-
-internal interface ZZC
-{
-	PAD C { get; }
-
-	PAD D { get; }
-}
