@@ -238,7 +238,7 @@ namespace A
 		/// <summary>
 		/// Sensor layout of a camera model.
 		/// </summary>
-		internal enum POB
+		internal enum SensorLayout
 		{
 			A,
 			B,
@@ -290,7 +290,7 @@ namespace A
 
 			public int D;
 
-			public CameraRawFormatBase.POB E;
+			public CameraRawFormatBase.SensorLayout E;
 
 			public int F;
 
@@ -312,7 +312,7 @@ namespace A
 
 			public double O;
 
-			public XOB(string A, string B, CameraRawFormatBase.QOB C, int D, CameraRawFormatBase.POB E, int F, int G, int H, int I, int J, int K, double L, double M, int N, double O)
+			public XOB(string A, string B, CameraRawFormatBase.QOB C, int D, CameraRawFormatBase.SensorLayout E, int F, int G, int H, int I, int J, int K, double L, double M, int N, double O)
 			{
 				this.A = A;
 				this.B = B;
@@ -338,7 +338,7 @@ namespace A
 		/// </summary>
 		internal class CameraModelTable
 		{
-			public static readonly CameraRawFormatBase.XOB B = new CameraRawFormatBase.XOB(string.Empty, string.Empty, CameraRawFormatBase.QOB.A, 0, CameraRawFormatBase.POB.A, 0, 0, 0, 0, 0, 0, 0, 0, 0, 0);
+			public static readonly CameraRawFormatBase.XOB B = new CameraRawFormatBase.XOB(string.Empty, string.Empty, CameraRawFormatBase.QOB.A, 0, CameraRawFormatBase.SensorLayout.A, 0, 0, 0, 0, 0, 0, 0, 0, 0, 0);
 
 			private readonly CameraRawFormatBase.XOB[] models;
 

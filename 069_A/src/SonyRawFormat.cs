@@ -367,20 +367,20 @@ namespace A
 		{
 			return new CameraRawFormatBase.XOB[]
 			{
-				new CameraRawFormatBase.XOB(BUB.B(7961), "", CameraRawFormatBase.QOB.HF, 12, CameraRawFormatBase.POB.B, 0, 0, 2608, 3881, 0, 0, 0, 0, 0, -0.5),
-				new CameraRawFormatBase.XOB(BUB.B(7980), "", CameraRawFormatBase.QOB.IF, 12, CameraRawFormatBase.POB.B, 0, 0, 2608, 3881, 0, 0, 0, 0, 0, 0.0),
-				new CameraRawFormatBase.XOB(BUB.B(7999), "", CameraRawFormatBase.QOB.JF, 12, CameraRawFormatBase.POB.B, 0, 0, 2608, 3881, 0, 0, 0, 0, 0, 0.0),
-				new CameraRawFormatBase.XOB(BUB.B(8018), "", CameraRawFormatBase.QOB.KF, 12, CameraRawFormatBase.POB.B, 0, 0, 2608, 3881, 0, 0, 0, 0, 0, 0.5),
-				new CameraRawFormatBase.XOB(BUB.B(8037), "", CameraRawFormatBase.QOB.LF, 12, CameraRawFormatBase.POB.B, 0, 0, 2608, 3881, 0, 0, 0, 0, 0, 0.0),
-				new CameraRawFormatBase.XOB(BUB.B(8056), "", CameraRawFormatBase.QOB.MF, 12, CameraRawFormatBase.POB.D, 0, 0, 3072, 4600, 0, 0, 0, 0, 0, 0.0),
-				new CameraRawFormatBase.XOB(BUB.B(8075), "", CameraRawFormatBase.QOB.NF, 0, CameraRawFormatBase.POB.D, 0, 0, 0, 0, 0, 0, 256, 0, 16300, 0.35),
-				new CameraRawFormatBase.XOB(BUB.B(8094), "", CameraRawFormatBase.QOB.XG, 0, CameraRawFormatBase.POB.D, 0, 0, 0, 0, 0, 0, 256, 0, 8192, 0.75),
-				new CameraRawFormatBase.XOB(BUB.B(8113), "", CameraRawFormatBase.QOB.OF, 0, CameraRawFormatBase.POB.D, 0, 0, 0, 0, 0, 0, 256, 0, 8192, -0.35),
-				new CameraRawFormatBase.XOB(BUB.B(8132), "", CameraRawFormatBase.QOB.PF, 0, CameraRawFormatBase.POB.D, 0, 0, 0, 0, 0, 0, 256, 0, 8150, 0.35),
-				new CameraRawFormatBase.XOB(BUB.B(8143), "", CameraRawFormatBase.QOB.QF, 0, CameraRawFormatBase.POB.D, 0, 0, 0, 0, 0, 0, 256, 0, 8150, 0.35),
-				new CameraRawFormatBase.XOB(BUB.B(8154), "", CameraRawFormatBase.QOB.FF, 16, CameraRawFormatBase.POB.B, 0, 3925, 2608, 3984, 0, 0, 512, 0, 16383, 0.0),
-				new CameraRawFormatBase.XOB(BUB.B(8167), "", CameraRawFormatBase.QOB.EF, 14, CameraRawFormatBase.POB.G, 2460, 3288, 2460, 3360, 0, 5, 0, 862144, 0, -0.25),
-				new CameraRawFormatBase.XOB(BUB.B(8184), "", CameraRawFormatBase.QOB.GF, 14, CameraRawFormatBase.POB.D, 0, 3109, 0, 0, 0, 59, 0, 787392, 0, -0.5)
+				new CameraRawFormatBase.XOB(BUB.B(7961), "", CameraRawFormatBase.QOB.HF, 12, CameraRawFormatBase.SensorLayout.B, 0, 0, 2608, 3881, 0, 0, 0, 0, 0, -0.5),
+				new CameraRawFormatBase.XOB(BUB.B(7980), "", CameraRawFormatBase.QOB.IF, 12, CameraRawFormatBase.SensorLayout.B, 0, 0, 2608, 3881, 0, 0, 0, 0, 0, 0.0),
+				new CameraRawFormatBase.XOB(BUB.B(7999), "", CameraRawFormatBase.QOB.JF, 12, CameraRawFormatBase.SensorLayout.B, 0, 0, 2608, 3881, 0, 0, 0, 0, 0, 0.0),
+				new CameraRawFormatBase.XOB(BUB.B(8018), "", CameraRawFormatBase.QOB.KF, 12, CameraRawFormatBase.SensorLayout.B, 0, 0, 2608, 3881, 0, 0, 0, 0, 0, 0.5),
+				new CameraRawFormatBase.XOB(BUB.B(8037), "", CameraRawFormatBase.QOB.LF, 12, CameraRawFormatBase.SensorLayout.B, 0, 0, 2608, 3881, 0, 0, 0, 0, 0, 0.0),
+				new CameraRawFormatBase.XOB(BUB.B(8056), "", CameraRawFormatBase.QOB.MF, 12, CameraRawFormatBase.SensorLayout.D, 0, 0, 3072, 4600, 0, 0, 0, 0, 0, 0.0),
+				new CameraRawFormatBase.XOB(BUB.B(8075), "", CameraRawFormatBase.QOB.NF, 0, CameraRawFormatBase.SensorLayout.D, 0, 0, 0, 0, 0, 0, 256, 0, 16300, 0.35),
+				new CameraRawFormatBase.XOB(BUB.B(8094), "", CameraRawFormatBase.QOB.XG, 0, CameraRawFormatBase.SensorLayout.D, 0, 0, 0, 0, 0, 0, 256, 0, 8192, 0.75),
+				new CameraRawFormatBase.XOB(BUB.B(8113), "", CameraRawFormatBase.QOB.OF, 0, CameraRawFormatBase.SensorLayout.D, 0, 0, 0, 0, 0, 0, 256, 0, 8192, -0.35),
+				new CameraRawFormatBase.XOB(BUB.B(8132), "", CameraRawFormatBase.QOB.PF, 0, CameraRawFormatBase.SensorLayout.D, 0, 0, 0, 0, 0, 0, 256, 0, 8150, 0.35),
+				new CameraRawFormatBase.XOB(BUB.B(8143), "", CameraRawFormatBase.QOB.QF, 0, CameraRawFormatBase.SensorLayout.D, 0, 0, 0, 0, 0, 0, 256, 0, 8150, 0.35),
+				new CameraRawFormatBase.XOB(BUB.B(8154), "", CameraRawFormatBase.QOB.FF, 16, CameraRawFormatBase.SensorLayout.B, 0, 3925, 2608, 3984, 0, 0, 512, 0, 16383, 0.0),
+				new CameraRawFormatBase.XOB(BUB.B(8167), "", CameraRawFormatBase.QOB.EF, 14, CameraRawFormatBase.SensorLayout.G, 2460, 3288, 2460, 3360, 0, 5, 0, 862144, 0, -0.25),
+				new CameraRawFormatBase.XOB(BUB.B(8184), "", CameraRawFormatBase.QOB.GF, 14, CameraRawFormatBase.SensorLayout.D, 0, 3109, 0, 0, 0, 59, 0, 787392, 0, -0.5)
 			};
 		}
 
