@@ -256,7 +256,7 @@ namespace A
 		/// <summary>
 		/// Camera model codes. A is the code of an unknown model.
 		/// </summary>
-		internal enum QOB
+		internal enum CameraModelCode
 		{
 			A = 0, B = 1, C = 2, D = 3, E = 4, F = 5, G = 6, H = 7, I = 8, J = 9, K = 10, L = 11, M = 12,
 			N = 13, O = 14, P = 15, Q = 16, R = 17, S = 18, T = 19, U = 20, V = 21, W = 22, X = 23, Y = 24, Z = 25,
@@ -286,7 +286,7 @@ namespace A
 
 			public string B;
 
-			public CameraRawFormatBase.QOB C;
+			public CameraRawFormatBase.CameraModelCode C;
 
 			public int D;
 
@@ -312,7 +312,7 @@ namespace A
 
 			public double O;
 
-			public XOB(string A, string B, CameraRawFormatBase.QOB C, int D, CameraRawFormatBase.SensorLayout E, int F, int G, int H, int I, int J, int K, double L, double M, int N, double O)
+			public XOB(string A, string B, CameraRawFormatBase.CameraModelCode C, int D, CameraRawFormatBase.SensorLayout E, int F, int G, int H, int I, int J, int K, double L, double M, int N, double O)
 			{
 				this.A = A;
 				this.B = B;
@@ -338,7 +338,7 @@ namespace A
 		/// </summary>
 		internal class CameraModelTable
 		{
-			public static readonly CameraRawFormatBase.XOB B = new CameraRawFormatBase.XOB(string.Empty, string.Empty, CameraRawFormatBase.QOB.A, 0, CameraRawFormatBase.SensorLayout.A, 0, 0, 0, 0, 0, 0, 0, 0, 0, 0);
+			public static readonly CameraRawFormatBase.XOB B = new CameraRawFormatBase.XOB(string.Empty, string.Empty, CameraRawFormatBase.CameraModelCode.A, 0, CameraRawFormatBase.SensorLayout.A, 0, 0, 0, 0, 0, 0, 0, 0, 0, 0);
 
 			private readonly CameraRawFormatBase.XOB[] models;
 
@@ -363,7 +363,7 @@ namespace A
 				return CameraRawFormatBase.CameraModelTable.B;
 			}
 
-			public CameraRawFormatBase.XOB C(CameraRawFormatBase.QOB code)
+			public CameraRawFormatBase.XOB C(CameraRawFormatBase.CameraModelCode code)
 			{
 				foreach (CameraRawFormatBase.XOB model in this.models)
 				{

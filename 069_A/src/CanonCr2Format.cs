@@ -24,48 +24,48 @@ namespace A
 		{
 			XOB[] result = new XOB[]
 			{
-				new XOB(BUB.B(465), "", QOB.TB, (ushort)12, SensorLayout.D, (ushort)2602, (ushort)3906, (ushort)2622, (ushort)3948, (ushort)18, (ushort)42, 0, 0, 0, 0.25),
-				new XOB(BUB.B(508), "", QOB.TB, (ushort)12, SensorLayout.D, (ushort)2602, (ushort)3906, (ushort)2622, (ushort)3948, (ushort)18, (ushort)42, 0, 0, 0, 0.25),
-				new XOB(BUB.B(541), "", QOB.TB, (ushort)12, SensorLayout.D, (ushort)2602, (ushort)3906, (ushort)2622, (ushort)3948, (ushort)18, (ushort)42, 0, 0, 0, 0.25),
-				new XOB(BUB.B(578), "", QOB.SB, (ushort)12, SensorLayout.D, (ushort)2314, (ushort)3474, (ushort)2328, (ushort)3516, (ushort)14, (ushort)42, 0, 0, 0, 0.25),
-				new XOB(BUB.B(615), "", QOB.SB, (ushort)12, SensorLayout.D, (ushort)2314, (ushort)3474, (ushort)2328, (ushort)3516, (ushort)14, (ushort)42, 0, 0, 0, 0.25),
-				new XOB(BUB.B(656), "", QOB.P, (ushort)12, SensorLayout.D, (ushort)2314, (ushort)3474, (ushort)2328, (ushort)3516, (ushort)14, (ushort)42, 0, 0, 0, 0.25),
-				new XOB(BUB.B(689), "", QOB.L, (ushort)12, SensorLayout.D, (ushort)3753, (ushort)5634, (ushort)3804, (ushort)5792, (ushort)51, (ushort)14, 0, 0, 15600, 0.65),
-				new XOB(BUB.B(718), "", QOB.M, (ushort)14, SensorLayout.D, (ushort)3177, (ushort)4770, (ushort)3228, (ushort)4832, (ushort)51, (ushort)62, 0, 0, 15500, 1.4),
-				new XOB(BUB.B(733), "", QOB.N, (ushort)14, SensorLayout.D, (ushort)3465, (ushort)5202, (ushort)3516, (ushort)5344, (ushort)51, (ushort)142, 0, 0, 15500, 1.4),
-				new XOB(BUB.B(750), "", QOB.J, (ushort)12, SensorLayout.D, (ushort)2920, (ushort)4386, (ushort)2954, (ushort)4476, (ushort)34, (ushort)90, 0, 0, 3700, 0.25),
-				new XOB(BUB.B(763), "", QOB.K, (ushort)14, SensorLayout.D, (ushort)3465, (ushort)5202, (ushort)3516, (ushort)5360, (ushort)51, (ushort)158, 0, 0, 15760, 0.0),
-				new XOB(BUB.B(763), "", QOB.K, (ushort)14, SensorLayout.D, (ushort)3465, (ushort)5202, (ushort)3516, (ushort)5360, (ushort)51, (ushort)158, 0, 0, 15760, 0.0),
-				new XOB(BUB.B(776), "", QOB.SF, (ushort)16, SensorLayout.D, (ushort)2600, (ushort)3908, (ushort)2622, (ushort)3984, (ushort)20, (ushort)76, 0, 0, 15100, 1.35),
-				new XOB(BUB.B(807), "", QOB.G, (ushort)14, SensorLayout.D, (ushort)3273, (ushort)4916, (ushort)3318, (ushort)5120, (ushort)45, (ushort)142, 0, 0, 15100, 0.0),
-				new XOB(BUB.B(836), "", QOB.TF, (ushort)16, SensorLayout.D, (ushort)3752, (ushort)5640, (ushort)3774, (ushort)5712, (ushort)20, (ushort)62, 0, 0, 15100, 0.35),
-				new XOB(BUB.B(869), "", QOB.H, (ushort)12, SensorLayout.D, (ushort)3336, (ushort)5010, (ushort)3349, (ushort)5108, (ushort)13, (ushort)98, 0, 0, 3700, 0.35),
-				new XOB(BUB.B(900), "", QOB.C, (ushort)12, SensorLayout.B, (ushort)2718, (ushort)4082, (ushort)0, (ushort)0, (ushort)0, (ushort)0, 0, 0, 3500, 0.0),
-				new XOB(BUB.B(915), "", QOB.RF, (ushort)12, SensorLayout.D, (ushort)2348, (ushort)3522, (ushort)2360, (ushort)3596, (ushort)12, (ushort)74, 0, 0, 3700, 0.25),
-				new XOB(BUB.B(948), "", QOB.F, (ushort)12, SensorLayout.D, (ushort)2348, (ushort)3522, (ushort)2360, (ushort)3596, (ushort)12, (ushort)74, 0, 0, 3700, 0.35),
-				new XOB(BUB.B(977), "", QOB.UF, (ushort)12, SensorLayout.D, (ushort)2602, (ushort)3908, (ushort)2622, (ushort)3944, (ushort)18, (ushort)30, 0, 0, 13600, 0.0),
-				new XOB(BUB.B(992), "", QOB.O, (ushort)12, SensorLayout.D, (ushort)2348, (ushort)3522, (ushort)2360, (ushort)3596, (ushort)12, (ushort)74, 0, 0, 0, 0.0),
-				new XOB(BUB.B(1007), "", QOB.I, (ushort)12, SensorLayout.D, (ushort)2348, (ushort)3522, (ushort)2360, (ushort)3596, (ushort)12, (ushort)74, 0, 0, 0, 0.25),
-				new XOB(BUB.B(1022), "", QOB.I, (ushort)12, SensorLayout.D, (ushort)2348, (ushort)3522, (ushort)2360, (ushort)3596, (ushort)12, (ushort)74, 0, 0, 0, 0.25),
-				new XOB(BUB.B(1039), "", QOB.VF, (ushort)12, SensorLayout.D, (ushort)3024, (ushort)4032, (ushort)3048, (ushort)4104, (ushort)12, (ushort)48, 0, 0, 0, -0.6),
-				new XOB(BUB.B(1064), "", QOB.D, (ushort)14, SensorLayout.D, (ushort)3482, (ushort)5218, (ushort)3584, (ushort)5344, (ushort)100, (ushort)126, 0, 0, 15438, 0.01),
-				new XOB(BUB.B(1081), "", QOB.B, (ushort)12, SensorLayout.B, (ushort)1662, (ushort)2496, (ushort)0, (ushort)0, (ushort)0, (ushort)0, 0, 0, 3500, 0.25),
-				new XOB(BUB.B(1094), "", QOB.VI, (ushort)14, SensorLayout.D, (ushort)2856, (ushort)4290, (ushort)2876, (ushort)4312, (ushort)18, (ushort)22, 0, 0, 16000, 1.0),
-				new XOB(BUB.B(1111), "", QOB.VI, (ushort)14, SensorLayout.D, (ushort)2856, (ushort)4290, (ushort)2876, (ushort)4312, (ushort)18, (ushort)22, 0, 0, 16000, 0.0),
-				new XOB(BUB.B(1154), "", QOB.VI, (ushort)14, SensorLayout.D, (ushort)2856, (ushort)4290, (ushort)2876, (ushort)4312, (ushort)18, (ushort)22, 0, 0, 16000, 0.0),
-				new XOB(BUB.B(1193), "", QOB.WI, (ushort)14, SensorLayout.D, (ushort)3178, (ushort)4770, (ushort)3204, (ushort)4832, (ushort)26, (ushort)62, 0, 0, 13200, 0.15),
-				new XOB(BUB.B(1210), "", QOB.WI, (ushort)14, SensorLayout.D, (ushort)3178, (ushort)4770, (ushort)3204, (ushort)4832, (ushort)26, (ushort)62, 0, 0, 13200, 0.15),
-				new XOB(BUB.B(1237), "", QOB.WI, (ushort)14, SensorLayout.D, (ushort)3178, (ushort)4770, (ushort)3204, (ushort)4832, (ushort)26, (ushort)62, 0, 0, 13200, 0.15),
-				new XOB(BUB.B(1276), "", QOB.XI, (ushort)12, SensorLayout.D, (ushort)2602, (ushort)3906, (ushort)2622, (ushort)3948, (ushort)18, (ushort)42, 0, 0, 3600, 0.25),
-				new XOB(BUB.B(1295), "", QOB.XI, (ushort)12, SensorLayout.D, (ushort)2602, (ushort)3906, (ushort)2622, (ushort)3948, (ushort)18, (ushort)42, 0, 0, 3600, 0.25),
-				new XOB(BUB.B(1336), "", QOB.XI, (ushort)12, SensorLayout.D, (ushort)2602, (ushort)3906, (ushort)2622, (ushort)3948, (ushort)18, (ushort)42, 0, 0, 3600, 0.25),
-				new XOB(BUB.B(1373), "", QOB.YI, (ushort)12, SensorLayout.B, (ushort)1160, (ushort)1736, (ushort)1160, (ushort)1736, (ushort)0, (ushort)0, 0, 0, 0, 0.5),
-				new XOB(BUB.B(1394), "", QOB.ZI, (ushort)14, SensorLayout.D, (ushort)3752, (ushort)5640, (ushort)3774, (ushort)5712, (ushort)20, (ushort)62, 0, 0, 15100, 0.35),
-				new XOB(BUB.B(1411), "", QOB.AJ, (ushort)12, SensorLayout.D, (ushort)2602, (ushort)3906, (ushort)2622, (ushort)3948, (ushort)18, (ushort)42, 0, 0, 3650, 0.25),
-				new XOB(BUB.B(1428), "", QOB.BJ, (ushort)12, SensorLayout.E, (ushort)3326, (ushort)4432, (ushort)3348, (ushort)4480, (ushort)10, (ushort)12, 0, 0, 0, -0.6),
-				new XOB(BUB.B(1455), "", QOB.CJ, (ushort)12, SensorLayout.D, (ushort)2760, (ushort)3684, (ushort)2784, (ushort)3744, (ushort)16, (ushort)8, 0, 0, 0, 0.0),
-				new XOB(BUB.B(1482), "", QOB.DJ, (ushort)12, SensorLayout.D, (ushort)2760, (ushort)3684, (ushort)2784, (ushort)3744, (ushort)16, (ushort)8, 0, 0, 0, 0.0),
-				new XOB(BUB.B(1509), "", QOB.EJ, (ushort)12, SensorLayout.D, (ushort)2760, (ushort)3960, (ushort)2772, (ushort)4152, (ushort)12, (ushort)192, 0, 0, 0, -0.6)
+				new XOB(BUB.B(465), "", CameraModelCode.TB, (ushort)12, SensorLayout.D, (ushort)2602, (ushort)3906, (ushort)2622, (ushort)3948, (ushort)18, (ushort)42, 0, 0, 0, 0.25),
+				new XOB(BUB.B(508), "", CameraModelCode.TB, (ushort)12, SensorLayout.D, (ushort)2602, (ushort)3906, (ushort)2622, (ushort)3948, (ushort)18, (ushort)42, 0, 0, 0, 0.25),
+				new XOB(BUB.B(541), "", CameraModelCode.TB, (ushort)12, SensorLayout.D, (ushort)2602, (ushort)3906, (ushort)2622, (ushort)3948, (ushort)18, (ushort)42, 0, 0, 0, 0.25),
+				new XOB(BUB.B(578), "", CameraModelCode.SB, (ushort)12, SensorLayout.D, (ushort)2314, (ushort)3474, (ushort)2328, (ushort)3516, (ushort)14, (ushort)42, 0, 0, 0, 0.25),
+				new XOB(BUB.B(615), "", CameraModelCode.SB, (ushort)12, SensorLayout.D, (ushort)2314, (ushort)3474, (ushort)2328, (ushort)3516, (ushort)14, (ushort)42, 0, 0, 0, 0.25),
+				new XOB(BUB.B(656), "", CameraModelCode.P, (ushort)12, SensorLayout.D, (ushort)2314, (ushort)3474, (ushort)2328, (ushort)3516, (ushort)14, (ushort)42, 0, 0, 0, 0.25),
+				new XOB(BUB.B(689), "", CameraModelCode.L, (ushort)12, SensorLayout.D, (ushort)3753, (ushort)5634, (ushort)3804, (ushort)5792, (ushort)51, (ushort)14, 0, 0, 15600, 0.65),
+				new XOB(BUB.B(718), "", CameraModelCode.M, (ushort)14, SensorLayout.D, (ushort)3177, (ushort)4770, (ushort)3228, (ushort)4832, (ushort)51, (ushort)62, 0, 0, 15500, 1.4),
+				new XOB(BUB.B(733), "", CameraModelCode.N, (ushort)14, SensorLayout.D, (ushort)3465, (ushort)5202, (ushort)3516, (ushort)5344, (ushort)51, (ushort)142, 0, 0, 15500, 1.4),
+				new XOB(BUB.B(750), "", CameraModelCode.J, (ushort)12, SensorLayout.D, (ushort)2920, (ushort)4386, (ushort)2954, (ushort)4476, (ushort)34, (ushort)90, 0, 0, 3700, 0.25),
+				new XOB(BUB.B(763), "", CameraModelCode.K, (ushort)14, SensorLayout.D, (ushort)3465, (ushort)5202, (ushort)3516, (ushort)5360, (ushort)51, (ushort)158, 0, 0, 15760, 0.0),
+				new XOB(BUB.B(763), "", CameraModelCode.K, (ushort)14, SensorLayout.D, (ushort)3465, (ushort)5202, (ushort)3516, (ushort)5360, (ushort)51, (ushort)158, 0, 0, 15760, 0.0),
+				new XOB(BUB.B(776), "", CameraModelCode.SF, (ushort)16, SensorLayout.D, (ushort)2600, (ushort)3908, (ushort)2622, (ushort)3984, (ushort)20, (ushort)76, 0, 0, 15100, 1.35),
+				new XOB(BUB.B(807), "", CameraModelCode.G, (ushort)14, SensorLayout.D, (ushort)3273, (ushort)4916, (ushort)3318, (ushort)5120, (ushort)45, (ushort)142, 0, 0, 15100, 0.0),
+				new XOB(BUB.B(836), "", CameraModelCode.TF, (ushort)16, SensorLayout.D, (ushort)3752, (ushort)5640, (ushort)3774, (ushort)5712, (ushort)20, (ushort)62, 0, 0, 15100, 0.35),
+				new XOB(BUB.B(869), "", CameraModelCode.H, (ushort)12, SensorLayout.D, (ushort)3336, (ushort)5010, (ushort)3349, (ushort)5108, (ushort)13, (ushort)98, 0, 0, 3700, 0.35),
+				new XOB(BUB.B(900), "", CameraModelCode.C, (ushort)12, SensorLayout.B, (ushort)2718, (ushort)4082, (ushort)0, (ushort)0, (ushort)0, (ushort)0, 0, 0, 3500, 0.0),
+				new XOB(BUB.B(915), "", CameraModelCode.RF, (ushort)12, SensorLayout.D, (ushort)2348, (ushort)3522, (ushort)2360, (ushort)3596, (ushort)12, (ushort)74, 0, 0, 3700, 0.25),
+				new XOB(BUB.B(948), "", CameraModelCode.F, (ushort)12, SensorLayout.D, (ushort)2348, (ushort)3522, (ushort)2360, (ushort)3596, (ushort)12, (ushort)74, 0, 0, 3700, 0.35),
+				new XOB(BUB.B(977), "", CameraModelCode.UF, (ushort)12, SensorLayout.D, (ushort)2602, (ushort)3908, (ushort)2622, (ushort)3944, (ushort)18, (ushort)30, 0, 0, 13600, 0.0),
+				new XOB(BUB.B(992), "", CameraModelCode.O, (ushort)12, SensorLayout.D, (ushort)2348, (ushort)3522, (ushort)2360, (ushort)3596, (ushort)12, (ushort)74, 0, 0, 0, 0.0),
+				new XOB(BUB.B(1007), "", CameraModelCode.I, (ushort)12, SensorLayout.D, (ushort)2348, (ushort)3522, (ushort)2360, (ushort)3596, (ushort)12, (ushort)74, 0, 0, 0, 0.25),
+				new XOB(BUB.B(1022), "", CameraModelCode.I, (ushort)12, SensorLayout.D, (ushort)2348, (ushort)3522, (ushort)2360, (ushort)3596, (ushort)12, (ushort)74, 0, 0, 0, 0.25),
+				new XOB(BUB.B(1039), "", CameraModelCode.VF, (ushort)12, SensorLayout.D, (ushort)3024, (ushort)4032, (ushort)3048, (ushort)4104, (ushort)12, (ushort)48, 0, 0, 0, -0.6),
+				new XOB(BUB.B(1064), "", CameraModelCode.D, (ushort)14, SensorLayout.D, (ushort)3482, (ushort)5218, (ushort)3584, (ushort)5344, (ushort)100, (ushort)126, 0, 0, 15438, 0.01),
+				new XOB(BUB.B(1081), "", CameraModelCode.B, (ushort)12, SensorLayout.B, (ushort)1662, (ushort)2496, (ushort)0, (ushort)0, (ushort)0, (ushort)0, 0, 0, 3500, 0.25),
+				new XOB(BUB.B(1094), "", CameraModelCode.VI, (ushort)14, SensorLayout.D, (ushort)2856, (ushort)4290, (ushort)2876, (ushort)4312, (ushort)18, (ushort)22, 0, 0, 16000, 1.0),
+				new XOB(BUB.B(1111), "", CameraModelCode.VI, (ushort)14, SensorLayout.D, (ushort)2856, (ushort)4290, (ushort)2876, (ushort)4312, (ushort)18, (ushort)22, 0, 0, 16000, 0.0),
+				new XOB(BUB.B(1154), "", CameraModelCode.VI, (ushort)14, SensorLayout.D, (ushort)2856, (ushort)4290, (ushort)2876, (ushort)4312, (ushort)18, (ushort)22, 0, 0, 16000, 0.0),
+				new XOB(BUB.B(1193), "", CameraModelCode.WI, (ushort)14, SensorLayout.D, (ushort)3178, (ushort)4770, (ushort)3204, (ushort)4832, (ushort)26, (ushort)62, 0, 0, 13200, 0.15),
+				new XOB(BUB.B(1210), "", CameraModelCode.WI, (ushort)14, SensorLayout.D, (ushort)3178, (ushort)4770, (ushort)3204, (ushort)4832, (ushort)26, (ushort)62, 0, 0, 13200, 0.15),
+				new XOB(BUB.B(1237), "", CameraModelCode.WI, (ushort)14, SensorLayout.D, (ushort)3178, (ushort)4770, (ushort)3204, (ushort)4832, (ushort)26, (ushort)62, 0, 0, 13200, 0.15),
+				new XOB(BUB.B(1276), "", CameraModelCode.XI, (ushort)12, SensorLayout.D, (ushort)2602, (ushort)3906, (ushort)2622, (ushort)3948, (ushort)18, (ushort)42, 0, 0, 3600, 0.25),
+				new XOB(BUB.B(1295), "", CameraModelCode.XI, (ushort)12, SensorLayout.D, (ushort)2602, (ushort)3906, (ushort)2622, (ushort)3948, (ushort)18, (ushort)42, 0, 0, 3600, 0.25),
+				new XOB(BUB.B(1336), "", CameraModelCode.XI, (ushort)12, SensorLayout.D, (ushort)2602, (ushort)3906, (ushort)2622, (ushort)3948, (ushort)18, (ushort)42, 0, 0, 3600, 0.25),
+				new XOB(BUB.B(1373), "", CameraModelCode.YI, (ushort)12, SensorLayout.B, (ushort)1160, (ushort)1736, (ushort)1160, (ushort)1736, (ushort)0, (ushort)0, 0, 0, 0, 0.5),
+				new XOB(BUB.B(1394), "", CameraModelCode.ZI, (ushort)14, SensorLayout.D, (ushort)3752, (ushort)5640, (ushort)3774, (ushort)5712, (ushort)20, (ushort)62, 0, 0, 15100, 0.35),
+				new XOB(BUB.B(1411), "", CameraModelCode.AJ, (ushort)12, SensorLayout.D, (ushort)2602, (ushort)3906, (ushort)2622, (ushort)3948, (ushort)18, (ushort)42, 0, 0, 3650, 0.25),
+				new XOB(BUB.B(1428), "", CameraModelCode.BJ, (ushort)12, SensorLayout.E, (ushort)3326, (ushort)4432, (ushort)3348, (ushort)4480, (ushort)10, (ushort)12, 0, 0, 0, -0.6),
+				new XOB(BUB.B(1455), "", CameraModelCode.CJ, (ushort)12, SensorLayout.D, (ushort)2760, (ushort)3684, (ushort)2784, (ushort)3744, (ushort)16, (ushort)8, 0, 0, 0, 0.0),
+				new XOB(BUB.B(1482), "", CameraModelCode.DJ, (ushort)12, SensorLayout.D, (ushort)2760, (ushort)3684, (ushort)2784, (ushort)3744, (ushort)16, (ushort)8, 0, 0, 0, 0.0),
+				new XOB(BUB.B(1509), "", CameraModelCode.EJ, (ushort)12, SensorLayout.D, (ushort)2760, (ushort)3960, (ushort)2772, (ushort)4152, (ushort)12, (ushort)192, 0, 0, 0, -0.6)
 			};
 			return result;
 		}
@@ -131,17 +131,17 @@ namespace A
 			{
 				if (make.IndexOf(BUB.B(1542)) == 0)
 				{
-					QOB cameraType = result.C;
+					CameraModelCode cameraType = result.C;
 					switch (cameraType)
 					{
-						case QOB.B:
-						case QOB.C:
+						case CameraModelCode.B:
+						case CameraModelCode.C:
 							if (photometric == 2 && samplesPerPixel == 3 && imageOffset > 0)
 							{
 							return result;
 							}
 							break;
-						case QOB.YI:
+						case CameraModelCode.YI:
 							if (photometric == 2 && samplesPerPixel == 3 && imageOffset == 0)
 							{
 							return result;
@@ -278,7 +278,7 @@ namespace A
 		public override ImGearRasterPage BQ(JY loadInfo)
 		{
 			HPB hPB = (HPB)loadInfo;
-			if (((hPB.HF == QOB.B) || ((hPB.HF == QOB.C) || (hPB.HF == QOB.YI))))
+			if (((hPB.HF == CameraModelCode.B) || ((hPB.HF == CameraModelCode.C) || (hPB.HF == CameraModelCode.YI))))
 			{
 				return hPB.GF.UP(hPB.FF);
 			}
@@ -288,7 +288,7 @@ namespace A
 		public override void AQ(ImGearRasterPage page, VDB stream, JY loadInfo)
 		{
 			HPB hPB = (HPB)loadInfo;
-			if (((hPB.HF == QOB.B) || ((hPB.HF == QOB.C) || ((hPB.HF == QOB.YI)))))
+			if (((hPB.HF == CameraModelCode.B) || ((hPB.HF == CameraModelCode.C) || ((hPB.HF == CameraModelCode.YI)))))
 			{
 				hPB.GF.TP(page, stream, hPB.FF);
 				return;
@@ -336,7 +336,7 @@ namespace A
 				if (makerNote != null)
 				{
 					ImGearMetadataLeaf leaf = null;
-					if (TE.C == QOB.VF)
+					if (TE.C == CameraModelCode.VF)
 					{
 						int modelIndex = 0;
 						leaf = JY(makerNote, 4);
@@ -414,7 +414,7 @@ namespace A
 							base.PE[k ^ (k >> 1)] = (double)colorData[index++];
 						}
 						base.PE = (double[])(object)RAB.K((Array)base.PE, 3);
-						if (TE.C == QOB.SF && base.PE[2] >= base.PE[1] && base.PE[1] >= base.PE[0])
+						if (TE.C == CameraModelCode.SF && base.PE[2] >= base.PE[1] && base.PE[1] >= base.PE[0])
 						{
 							base.PE = null;
 						}
@@ -503,7 +503,7 @@ namespace A
 
 			public void KM()
 			{
-				if (TE.C != QOB.B && TE.C != QOB.C && TE.C != QOB.YI)
+				if (TE.C != CameraModelCode.B && TE.C != CameraModelCode.C && TE.C != CameraModelCode.YI)
 				{
 					RE = new ImGearRectangle(new ImGearPoint(0, HE), new ImGearPoint(IE, DE));
 				}
@@ -513,7 +513,7 @@ namespace A
 			{
 				ReadCommonInfo(tree);
 				ReadMakerNote(tree);
-				if (TE.C == QOB.B || TE.C == QOB.C)
+				if (TE.C == CameraModelCode.B || TE.C == CameraModelCode.C)
 				{
 					base.PE = CameraRawImageInfo.BM(TE);
 					base.PE = (double[])(object)RAB.K((Array)base.PE, 3);
@@ -585,7 +585,7 @@ namespace A
 
 			public SCC GF;
 
-			public QOB HF;
+			public CameraModelCode HF;
 
 			public WZB IF;
 
@@ -599,7 +599,7 @@ namespace A
 				stream.OB(0L, (RDB)0);
 				Cr2ImageInfo info = (Cr2ImageInfo)(object)((LY)rawFormat).RP(stream, 0, true, rawFormat.PP(), new CY(), new ImGearLoadOptions());
 				HF = info.TE.C;
-				if (HF == QOB.B || HF == QOB.C || HF == QOB.YI)
+				if (HF == CameraModelCode.B || HF == CameraModelCode.C || HF == CameraModelCode.YI)
 				{
 					stream.OB(0L, (RDB)0);
 					GF = (SCC)(object)ImGearFileFormats.Filters.Get(ImGearFormats.TIF);

@@ -160,53 +160,53 @@ namespace A
         private XOB[] GetCameraTable()
         {
             XOB[] Sugcamertable = new XOB[] {
-                    new XOB(BUB.B(1673), "", QOB.Z, 10, SensorLayout.F,
+                    new XOB(BUB.B(1673), "", CameraModelCode.Z, 10, SensorLayout.F,
                        1550, 2088, 0, 0, 8, 4, 0, 0, 0, -0.5 ),
-                    new XOB(BUB.B(1698), "", QOB.AB, 10, SensorLayout.D,
+                    new XOB(BUB.B(1698), "", CameraModelCode.AB, 10, SensorLayout.D,
                        1720, 2312, 0, 0, 6, 12, 0, 0, 0, -0.5 ),
-                    new XOB(BUB.B(1723), "", QOB.BB, 12, SensorLayout.D,
+                    new XOB(BUB.B(1723), "", CameraModelCode.BB, 12, SensorLayout.D,
                        1720, 2312, 0, 0, 6, 12, 0, 0, 0, -0.5 ),
-                    new XOB(BUB.B(1748), "", QOB.GB, 10, SensorLayout.D,
+                    new XOB(BUB.B(1748), "", CameraModelCode.GB, 10, SensorLayout.D,
                        1550, 2088, 0, 0, 8, 4, 0, 0, 0, -0.5 ),
-                    new XOB(BUB.B(1775), "", QOB.HB, 10, SensorLayout.D,
+                    new XOB(BUB.B(1775), "", CameraModelCode.HB, 10, SensorLayout.D,
                        1720, 2312, 0, 0, 6, 12, 0, 0, 0, -0.5 ),
-                    new XOB(BUB.B(1802), "", QOB.IB, 12, SensorLayout.D,
+                    new XOB(BUB.B(1802), "", CameraModelCode.IB, 12, SensorLayout.D,
                        1720, 2312, 0, 0, 6, 12, 0, 0, 0, -0.5 ),
-                    new XOB(BUB.B(1829), "", QOB.DB, 12, SensorLayout.D,
+                    new XOB(BUB.B(1829), "", CameraModelCode.DB, 12, SensorLayout.D,
                        2328, 3112, 0, 0, 12, 44, 0, 0, 0, -0.5 ),
-                    new XOB(BUB.B(1854), "", QOB.LB, 12, SensorLayout.D,
+                    new XOB(BUB.B(1854), "", CameraModelCode.LB, 12, SensorLayout.D,
                        2328, 3112, 0, 0, 12, 44, 0, 0, 0, -0.5 ),
-                    new XOB(BUB.B(1881), "", QOB.JB, 12, SensorLayout.D,
+                    new XOB(BUB.B(1881), "", CameraModelCode.JB, 12, SensorLayout.D,
                        1960, 2616, 0, 0, 6, 12, 0, 0, 0, -0.5 ),
-                    new XOB(BUB.B(1908), "", QOB.KB, 12, SensorLayout.D,
+                    new XOB(BUB.B(1908), "", CameraModelCode.KB, 12, SensorLayout.D,
                        1960, 2616, 0, 0, 6, 12, 0, 0, 0, -0.5 ),
-                    new XOB(BUB.B(1935), "", QOB.CB, 12, SensorLayout.D,
+                    new XOB(BUB.B(1935), "", CameraModelCode.CB, 12, SensorLayout.D,
                        1960, 2616, 0, 0, 6, 12, 0, 0, 0, -0.5 ),
-                    new XOB(BUB.B(1960), "", QOB.V, 10, SensorLayout.I,
+                    new XOB(BUB.B(1960), "", CameraModelCode.V, 10, SensorLayout.I,
                        960, 1290, 960, 1320, 0, 0, 0, 0, 0, -0.5 ),
-                    new XOB(BUB.B(1987), "", QOB.T, 10, SensorLayout.J,
+                    new XOB(BUB.B(1987), "", CameraModelCode.T, 10, SensorLayout.J,
                        773, 960, 776, 992, 0, 0, 0, 0, 0, -0.5 ),
-                    new XOB(BUB.B(2012), "", QOB.WF, 10, SensorLayout.J,
+                    new XOB(BUB.B(2012), "", CameraModelCode.WF, 10, SensorLayout.J,
                        773, 960, 776, 992, 0, 0, 0, 0, 0, -0.5 ),
-                    new XOB(BUB.B(2047), "", QOB.U, 12, SensorLayout.H,
+                    new XOB(BUB.B(2047), "", CameraModelCode.U, 12, SensorLayout.H,
                        1024, 1552, 0, 0, 0, 0, 0, 0, 0, -0.5 ),
-                    new XOB(BUB.B(2078), "", QOB.S, 12, SensorLayout.K,
+                    new XOB(BUB.B(2078), "", CameraModelCode.S, 12, SensorLayout.K,
                        613, 854, 613, 870, 0, 6, 0, 0, 0, -0.5 ),
-                    new XOB(BUB.B(2105), "", QOB.FB, 10, SensorLayout.F,
+                    new XOB(BUB.B(2105), "", CameraModelCode.FB, 10, SensorLayout.F,
                        1416, 1896, 0, 0, 0, 20, 0, 0, 0, -0.5 ),
-                    new XOB(BUB.B(2142), "", QOB.EB, 12, SensorLayout.D,
+                    new XOB(BUB.B(2142), "", CameraModelCode.EB, 12, SensorLayout.D,
                        2472, 3288, 0, 0, 6, 4, 0, 0, 0, -0.5 ),
-                    new XOB(BUB.B(2171), "", QOB.PB, 12, SensorLayout.D,
+                    new XOB(BUB.B(2171), "", CameraModelCode.PB, 12, SensorLayout.D,
                        2056, 3088, 0, 0, 12, 64, 0, 0, 4000, -0.5 ),
-                    new XOB(BUB.B(2204), "", QOB.PB, 12, SensorLayout.D,
+                    new XOB(BUB.B(2204), "", CameraModelCode.PB, 12, SensorLayout.D,
                        2056, 3088, 0, 0, 12, 64, 0, 0, 4000, -0.5 ),
-                    new XOB(BUB.B(2239), "", QOB.PB, 12, SensorLayout.D,
+                    new XOB(BUB.B(2239), "", CameraModelCode.PB, 12, SensorLayout.D,
                        2056, 3088, 0, 0, 12, 64, 0, 0, 4000, -0.5 ),
-                    new XOB(BUB.B(2272), "", QOB.E, 12, SensorLayout.D,
+                    new XOB(BUB.B(2272), "", CameraModelCode.E, 12, SensorLayout.D,
                        2056, 3088, 0, 0, 12, 64, 0, 0, 4000, -0.5 ),
-                    new XOB(BUB.B(2287), "", QOB.R, 12, SensorLayout.D,
+                    new XOB(BUB.B(2287), "", CameraModelCode.R, 12, SensorLayout.D,
                        2056, 3088, 0, 0, 12, 64, 0, 0, 0, -0.25 ),
-                    new XOB(BUB.B(2302), "", QOB.Q, 12, SensorLayout.D,
+                    new XOB(BUB.B(2302), "", CameraModelCode.Q, 12, SensorLayout.D,
                        1448, 2176, 0, 0, 6, 48, 0, 0, 0, -0.5 )
                      };
             return Sugcamertable;
@@ -529,9 +529,9 @@ namespace A
                 ImGearMetadataLeaf leaf = null;
                 int wbIndex = 0;
 
-                if (TE.C != QOB.EB && TE.C != QOB.DB)
+                if (TE.C != CameraModelCode.EB && TE.C != CameraModelCode.DB)
                 {
-                    if (TE.C != QOB.KB && TE.C != QOB.LB)
+                    if (TE.C != CameraModelCode.KB && TE.C != CameraModelCode.LB)
                         RAB.O(wbMask, (short)0);
                 }
 
@@ -539,8 +539,8 @@ namespace A
 
                 switch (TE.C)
                 {
-                    case QOB.Z:
-                    case QOB.FB:
+                    case CameraModelCode.Z:
+                    case CameraModelCode.FB:
                         leaf = CameraRawFormatBase.JY(tree, ColorInfoTag);
                         if (leaf != null && leaf.Data is Array)
                         {
@@ -553,9 +553,9 @@ namespace A
                             return;
                         }
                         break;
-                    case QOB.E:
-                    case QOB.R:
-                    case QOB.PB:
+                    case CameraModelCode.E:
+                    case CameraModelCode.R:
+                    case CameraModelCode.PB:
                         leaf = CameraRawFormatBase.JY(tree, WhiteBalanceTableTag);
                         if (leaf != null && leaf.Data is Array)
                         {
@@ -579,7 +579,7 @@ namespace A
                         }
                         break;
                     default:
-                        if (TE.C == QOB.AB || TE.C == QOB.BB || TE.C == QOB.GB || TE.C == QOB.HB)
+                        if (TE.C == CameraModelCode.AB || TE.C == CameraModelCode.BB || TE.C == CameraModelCode.GB || TE.C == CameraModelCode.HB)
                             ReadColorInfoBalance(ref tree, wbMask);
 
                         leaf = CameraRawFormatBase.JY(tree, ColorDataTag);
@@ -606,9 +606,9 @@ namespace A
             private int GetWhiteBalanceOffset()
             {
                 int offset = 0;
-                if (TE.C == QOB.Q)
+                if (TE.C == CameraModelCode.Q)
                     offset = 72;
-                else if (TE.C == QOB.EB || TE.C == QOB.DB || TE.C == QOB.KB || TE.C == QOB.LB)
+                else if (TE.C == CameraModelCode.EB || TE.C == CameraModelCode.DB || TE.C == CameraModelCode.KB || TE.C == CameraModelCode.LB)
                     offset = 96;
                 else
                     offset = 80;
@@ -629,15 +629,15 @@ namespace A
                     ImGearMetadataLeaf leaf = CameraRawFormatBase.JY((ImGearMetadataTree)node, ShotInfoWhiteBalanceIndex);
                     if (leaf != null)
                     {
-                        if (TE.C == QOB.PB)
+                        if (TE.C == CameraModelCode.PB)
                             index = rebelMap[(short)leaf.Data];
-                        else if (TE.C == QOB.Q)
+                        else if (TE.C == CameraModelCode.Q)
                             index = 0;
-                        else if (TE.C == QOB.E)
+                        else if (TE.C == CameraModelCode.E)
                             index = eMap[(short)leaf.Data];
-                        else if (TE.C == QOB.DB || TE.C == QOB.KB || TE.C == QOB.LB)
+                        else if (TE.C == CameraModelCode.DB || TE.C == CameraModelCode.KB || TE.C == CameraModelCode.LB)
                             index = proMap[(short)leaf.Data];
-                        else if (TE.C == QOB.EB)
+                        else if (TE.C == CameraModelCode.EB)
                             index = (short)leaf.Data;
                         else
                             index = (short)leaf.Data < 6 ? defaultMap[(short)leaf.Data] : 0;
@@ -700,12 +700,12 @@ namespace A
                 ReadCapturedTime(ref tree);
                 ReadSensorInfo(ref tree);
 
-                if (TE.C == QOB.Q)
+                if (TE.C == CameraModelCode.Q)
                 {
                     PE = CameraRawFormatBase.CameraRawImageInfo.BM(TE);
                     PE = (double[])RAB.K(PE, 3);
                 }
-                if (TE.C == QOB.S || TE.C == QOB.V || TE.C == QOB.T || TE.C == QOB.U)
+                if (TE.C == CameraModelCode.S || TE.C == CameraModelCode.V || TE.C == CameraModelCode.T || TE.C == CameraModelCode.U)
                 {
                     PE = CameraRawFormatBase.CameraRawImageInfo.BM(TE);
                 }
@@ -713,12 +713,12 @@ namespace A
 
             public void DefinePageInfo()
             {
-                if (TE.C == QOB.S || TE.C == QOB.T || TE.C == QOB.V)
+                if (TE.C == CameraModelCode.S || TE.C == CameraModelCode.T || TE.C == CameraModelCode.V)
                 {
                     RE = new ImGearRectangle(new ImGearPoint(EE, 0), new ImGearPoint(GE, DE));
                     return;
                 }
-                if (TE.C != QOB.U)
+                if (TE.C != CameraModelCode.U)
                 {
                     RE = new ImGearRectangle(new ImGearPoint(0, 0), new ImGearPoint(IE, DE));
                 }

@@ -12,7 +12,7 @@ namespace A
     /// <summary>
     /// table of supported models
     /// </summary>
-    private CameraRawFormatBase.XOB[] models = {new CameraRawFormatBase.XOB(BUB.B(2946), "", CameraRawFormatBase.QOB.FJ, 0, CameraRawFormatBase.SensorLayout.D, 0, 0, 0, 0, 0, 0, 0, 0, 32767, -0.25), new CameraRawFormatBase.XOB(BUB.B(2953), "", CameraRawFormatBase.QOB.GJ, 0, CameraRawFormatBase.SensorLayout.B, 5444, 7248, 0, 0, 4, 7, 0, 0, 32000, -0.25), new CameraRawFormatBase.XOB(BUB.B(2960), "", CameraRawFormatBase.QOB.HJ, 0, CameraRawFormatBase.SensorLayout.B, 5502, 7328, 0, 0, 4, 41, 0, 0, 32000, -0.25)};
+    private CameraRawFormatBase.XOB[] models = {new CameraRawFormatBase.XOB(BUB.B(2946), "", CameraRawFormatBase.CameraModelCode.FJ, 0, CameraRawFormatBase.SensorLayout.D, 0, 0, 0, 0, 0, 0, 0, 0, 32767, -0.25), new CameraRawFormatBase.XOB(BUB.B(2953), "", CameraRawFormatBase.CameraModelCode.GJ, 0, CameraRawFormatBase.SensorLayout.B, 5444, 7248, 0, 0, 4, 7, 0, 0, 32000, -0.25), new CameraRawFormatBase.XOB(BUB.B(2960), "", CameraRawFormatBase.CameraModelCode.HJ, 0, CameraRawFormatBase.SensorLayout.B, 5502, 7328, 0, 0, 4, 41, 0, 0, 32000, -0.25)};
     public HasselbladRawFormat()
     {
       this.InitializeFormat();
@@ -124,8 +124,8 @@ namespace A
     private bool IsHasselblad(ImageGear.Core.ImGearMetadataTree metadata)
     {
       byte[] embeddedTiff;
-      // QOB.A marks an unrecognised model, so any other code means the file is accepted.
-      return this.IdentifyModel(ref metadata, out embeddedTiff). C != CameraRawFormatBase.QOB.A;
+      // CameraModelCode.A marks an unrecognised model, so any other code means the file is accepted.
+      return this.IdentifyModel(ref metadata, out embeddedTiff). C != CameraRawFormatBase.CameraModelCode.A;
     }
     /// <summary>
     /// read required metadata tags, determining which model

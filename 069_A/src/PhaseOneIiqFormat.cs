@@ -13,16 +13,16 @@ namespace A
 
 		CameraRawFormatBase.XOB[] cameraModels = new CameraRawFormatBase.XOB[]
 		{
-			new CameraRawFormatBase.XOB( BUB.B(7055),"", CameraRawFormatBase.QOB.IJ, (int)12, CameraRawFormatBase.SensorLayout.D, (int)0, (int)0, (int)0, (int)0, (int)0, (int)0, (double)0, (double)0, (int)32767, (double)-1 ),
-			new CameraRawFormatBase.XOB( BUB.B(7064),"", CameraRawFormatBase.QOB.JJ, (int)12, CameraRawFormatBase.SensorLayout.D, (int)0, (int)0, (int)0, (int)0, (int)0, (int)0, (double)0, (double)0, (int)32767, (double)-1 ),
-			new CameraRawFormatBase.XOB( BUB.B(7073),"", CameraRawFormatBase.QOB.KJ, (int)12, CameraRawFormatBase.SensorLayout.D, (int)0, (int)0, (int)0, (int)0, (int)0, (int)0, (double)0, (double)0, (int)32767, (double)-1 ),
-			new CameraRawFormatBase.XOB( BUB.B(7082),"", CameraRawFormatBase.QOB.LJ, (int)12, CameraRawFormatBase.SensorLayout.D, (int)0, (int)0, (int)0, (int)0, (int)0, (int)0, (double)0, (double)0, (int)32767, (double)-1 ),
-			new CameraRawFormatBase.XOB( BUB.B(7103),"", CameraRawFormatBase.QOB.MJ, (int)12, CameraRawFormatBase.SensorLayout.D, (int)0, (int)0, (int)0, (int)0, (int)0, (int)0, (double)0, (double)0, (int)32767, (double)-1 ),
-			new CameraRawFormatBase.XOB( BUB.B(7112),"", CameraRawFormatBase.QOB.NJ, (int)12, CameraRawFormatBase.SensorLayout.D, (int)0, (int)0, (int)0, (int)0, (int)0, (int)0, (double)0, (double)0, (int)32767, (double)-1 ),
-			new CameraRawFormatBase.XOB( BUB.B(7121),"", CameraRawFormatBase.QOB.OJ, (int)12, CameraRawFormatBase.SensorLayout.D, (int)0, (int)0, (int)0, (int)0, (int)0, (int)0, (double)0, (double)0, (int)32767, (double)-1 ),
-			new CameraRawFormatBase.XOB( BUB.B(7130),"", CameraRawFormatBase.QOB.QJ, (int)12, CameraRawFormatBase.SensorLayout.D, (int)0, (int)0, (int)0, (int)0, (int)0, (int)0, (double)0, (double)0, (int)32767, (double)-1 ),
-			new CameraRawFormatBase.XOB( BUB.B(7141),"", CameraRawFormatBase.QOB.PJ, (int)12, CameraRawFormatBase.SensorLayout.D, (int)0, (int)0, (int)0, (int)0, (int)0, (int)0, (double)0, (double)0, (int)32767, (double)1 ),
-			new CameraRawFormatBase.XOB( BUB.B(7150),"", CameraRawFormatBase.QOB.RJ, (int)12, CameraRawFormatBase.SensorLayout.D, (int)0, (int)0, (int)0, (int)0, (int)0, (int)0, (double)0, (double)0, (int)32767, (double)0.49 ),
+			new CameraRawFormatBase.XOB( BUB.B(7055),"", CameraRawFormatBase.CameraModelCode.IJ, (int)12, CameraRawFormatBase.SensorLayout.D, (int)0, (int)0, (int)0, (int)0, (int)0, (int)0, (double)0, (double)0, (int)32767, (double)-1 ),
+			new CameraRawFormatBase.XOB( BUB.B(7064),"", CameraRawFormatBase.CameraModelCode.JJ, (int)12, CameraRawFormatBase.SensorLayout.D, (int)0, (int)0, (int)0, (int)0, (int)0, (int)0, (double)0, (double)0, (int)32767, (double)-1 ),
+			new CameraRawFormatBase.XOB( BUB.B(7073),"", CameraRawFormatBase.CameraModelCode.KJ, (int)12, CameraRawFormatBase.SensorLayout.D, (int)0, (int)0, (int)0, (int)0, (int)0, (int)0, (double)0, (double)0, (int)32767, (double)-1 ),
+			new CameraRawFormatBase.XOB( BUB.B(7082),"", CameraRawFormatBase.CameraModelCode.LJ, (int)12, CameraRawFormatBase.SensorLayout.D, (int)0, (int)0, (int)0, (int)0, (int)0, (int)0, (double)0, (double)0, (int)32767, (double)-1 ),
+			new CameraRawFormatBase.XOB( BUB.B(7103),"", CameraRawFormatBase.CameraModelCode.MJ, (int)12, CameraRawFormatBase.SensorLayout.D, (int)0, (int)0, (int)0, (int)0, (int)0, (int)0, (double)0, (double)0, (int)32767, (double)-1 ),
+			new CameraRawFormatBase.XOB( BUB.B(7112),"", CameraRawFormatBase.CameraModelCode.NJ, (int)12, CameraRawFormatBase.SensorLayout.D, (int)0, (int)0, (int)0, (int)0, (int)0, (int)0, (double)0, (double)0, (int)32767, (double)-1 ),
+			new CameraRawFormatBase.XOB( BUB.B(7121),"", CameraRawFormatBase.CameraModelCode.OJ, (int)12, CameraRawFormatBase.SensorLayout.D, (int)0, (int)0, (int)0, (int)0, (int)0, (int)0, (double)0, (double)0, (int)32767, (double)-1 ),
+			new CameraRawFormatBase.XOB( BUB.B(7130),"", CameraRawFormatBase.CameraModelCode.QJ, (int)12, CameraRawFormatBase.SensorLayout.D, (int)0, (int)0, (int)0, (int)0, (int)0, (int)0, (double)0, (double)0, (int)32767, (double)-1 ),
+			new CameraRawFormatBase.XOB( BUB.B(7141),"", CameraRawFormatBase.CameraModelCode.PJ, (int)12, CameraRawFormatBase.SensorLayout.D, (int)0, (int)0, (int)0, (int)0, (int)0, (int)0, (double)0, (double)0, (int)32767, (double)1 ),
+			new CameraRawFormatBase.XOB( BUB.B(7150),"", CameraRawFormatBase.CameraModelCode.RJ, (int)12, CameraRawFormatBase.SensorLayout.D, (int)0, (int)0, (int)0, (int)0, (int)0, (int)0, (double)0, (double)0, (int)32767, (double)0.49 ),
 		};
 
 

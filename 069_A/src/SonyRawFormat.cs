@@ -182,7 +182,7 @@ namespace A
 				{
 					int offset = CBB.G((byte[])leaf.Data, 0, (ABB)0);
 					stream.OB((long)offset, (RDB)0);
-					if (this.TE.C == CameraRawFormatBase.QOB.HF)
+					if (this.TE.C == CameraRawFormatBase.CameraModelCode.HF)
 					{
 						LSB.ISB parser = new LSB.ISB();
 						parser.RN(stream, stream.GB);
@@ -225,12 +225,12 @@ namespace A
 
 			public void KM()
 			{
-				if (this.TE.C == CameraRawFormatBase.QOB.GF)
+				if (this.TE.C == CameraRawFormatBase.CameraModelCode.GF)
 				{
 					this.RE = new ImGearRectangle(new ImGearPoint(9, 0), new ImGearPoint(this.IE, this.DE));
 					return;
 				}
-				if (this.TE.C == CameraRawFormatBase.QOB.EF)
+				if (this.TE.C == CameraRawFormatBase.CameraModelCode.EF)
 				{
 					this.RE = new ImGearRectangle(new ImGearPoint(0, 0), new ImGearPoint(this.IE, this.DE));
 				}
@@ -254,7 +254,7 @@ namespace A
 				{
 					this.FE = SCC.WEB(leaf.Data);
 				}
-				if (this.TE.C != CameraRawFormatBase.QOB.EF && this.TE.C != CameraRawFormatBase.QOB.GF)
+				if (this.TE.C != CameraRawFormatBase.CameraModelCode.EF && this.TE.C != CameraRawFormatBase.CameraModelCode.GF)
 				{
 					ImGearMetadataNode node = tree.Children.LookUp(330);
 					if (node != null && node is ImGearMetadataTree)
@@ -367,20 +367,20 @@ namespace A
 		{
 			return new CameraRawFormatBase.XOB[]
 			{
-				new CameraRawFormatBase.XOB(BUB.B(7961), "", CameraRawFormatBase.QOB.HF, 12, CameraRawFormatBase.SensorLayout.B, 0, 0, 2608, 3881, 0, 0, 0, 0, 0, -0.5),
-				new CameraRawFormatBase.XOB(BUB.B(7980), "", CameraRawFormatBase.QOB.IF, 12, CameraRawFormatBase.SensorLayout.B, 0, 0, 2608, 3881, 0, 0, 0, 0, 0, 0.0),
-				new CameraRawFormatBase.XOB(BUB.B(7999), "", CameraRawFormatBase.QOB.JF, 12, CameraRawFormatBase.SensorLayout.B, 0, 0, 2608, 3881, 0, 0, 0, 0, 0, 0.0),
-				new CameraRawFormatBase.XOB(BUB.B(8018), "", CameraRawFormatBase.QOB.KF, 12, CameraRawFormatBase.SensorLayout.B, 0, 0, 2608, 3881, 0, 0, 0, 0, 0, 0.5),
-				new CameraRawFormatBase.XOB(BUB.B(8037), "", CameraRawFormatBase.QOB.LF, 12, CameraRawFormatBase.SensorLayout.B, 0, 0, 2608, 3881, 0, 0, 0, 0, 0, 0.0),
-				new CameraRawFormatBase.XOB(BUB.B(8056), "", CameraRawFormatBase.QOB.MF, 12, CameraRawFormatBase.SensorLayout.D, 0, 0, 3072, 4600, 0, 0, 0, 0, 0, 0.0),
-				new CameraRawFormatBase.XOB(BUB.B(8075), "", CameraRawFormatBase.QOB.NF, 0, CameraRawFormatBase.SensorLayout.D, 0, 0, 0, 0, 0, 0, 256, 0, 16300, 0.35),
-				new CameraRawFormatBase.XOB(BUB.B(8094), "", CameraRawFormatBase.QOB.XG, 0, CameraRawFormatBase.SensorLayout.D, 0, 0, 0, 0, 0, 0, 256, 0, 8192, 0.75),
-				new CameraRawFormatBase.XOB(BUB.B(8113), "", CameraRawFormatBase.QOB.OF, 0, CameraRawFormatBase.SensorLayout.D, 0, 0, 0, 0, 0, 0, 256, 0, 8192, -0.35),
-				new CameraRawFormatBase.XOB(BUB.B(8132), "", CameraRawFormatBase.QOB.PF, 0, CameraRawFormatBase.SensorLayout.D, 0, 0, 0, 0, 0, 0, 256, 0, 8150, 0.35),
-				new CameraRawFormatBase.XOB(BUB.B(8143), "", CameraRawFormatBase.QOB.QF, 0, CameraRawFormatBase.SensorLayout.D, 0, 0, 0, 0, 0, 0, 256, 0, 8150, 0.35),
-				new CameraRawFormatBase.XOB(BUB.B(8154), "", CameraRawFormatBase.QOB.FF, 16, CameraRawFormatBase.SensorLayout.B, 0, 3925, 2608, 3984, 0, 0, 512, 0, 16383, 0.0),
-				new CameraRawFormatBase.XOB(BUB.B(8167), "", CameraRawFormatBase.QOB.EF, 14, CameraRawFormatBase.SensorLayout.G, 2460, 3288, 2460, 3360, 0, 5, 0, 862144, 0, -0.25),
-				new CameraRawFormatBase.XOB(BUB.B(8184), "", CameraRawFormatBase.QOB.GF, 14, CameraRawFormatBase.SensorLayout.D, 0, 3109, 0, 0, 0, 59, 0, 787392, 0, -0.5)
+				new CameraRawFormatBase.XOB(BUB.B(7961), "", CameraRawFormatBase.CameraModelCode.HF, 12, CameraRawFormatBase.SensorLayout.B, 0, 0, 2608, 3881, 0, 0, 0, 0, 0, -0.5),
+				new CameraRawFormatBase.XOB(BUB.B(7980), "", CameraRawFormatBase.CameraModelCode.IF, 12, CameraRawFormatBase.SensorLayout.B, 0, 0, 2608, 3881, 0, 0, 0, 0, 0, 0.0),
+				new CameraRawFormatBase.XOB(BUB.B(7999), "", CameraRawFormatBase.CameraModelCode.JF, 12, CameraRawFormatBase.SensorLayout.B, 0, 0, 2608, 3881, 0, 0, 0, 0, 0, 0.0),
+				new CameraRawFormatBase.XOB(BUB.B(8018), "", CameraRawFormatBase.CameraModelCode.KF, 12, CameraRawFormatBase.SensorLayout.B, 0, 0, 2608, 3881, 0, 0, 0, 0, 0, 0.5),
+				new CameraRawFormatBase.XOB(BUB.B(8037), "", CameraRawFormatBase.CameraModelCode.LF, 12, CameraRawFormatBase.SensorLayout.B, 0, 0, 2608, 3881, 0, 0, 0, 0, 0, 0.0),
+				new CameraRawFormatBase.XOB(BUB.B(8056), "", CameraRawFormatBase.CameraModelCode.MF, 12, CameraRawFormatBase.SensorLayout.D, 0, 0, 3072, 4600, 0, 0, 0, 0, 0, 0.0),
+				new CameraRawFormatBase.XOB(BUB.B(8075), "", CameraRawFormatBase.CameraModelCode.NF, 0, CameraRawFormatBase.SensorLayout.D, 0, 0, 0, 0, 0, 0, 256, 0, 16300, 0.35),
+				new CameraRawFormatBase.XOB(BUB.B(8094), "", CameraRawFormatBase.CameraModelCode.XG, 0, CameraRawFormatBase.SensorLayout.D, 0, 0, 0, 0, 0, 0, 256, 0, 8192, 0.75),
+				new CameraRawFormatBase.XOB(BUB.B(8113), "", CameraRawFormatBase.CameraModelCode.OF, 0, CameraRawFormatBase.SensorLayout.D, 0, 0, 0, 0, 0, 0, 256, 0, 8192, -0.35),
+				new CameraRawFormatBase.XOB(BUB.B(8132), "", CameraRawFormatBase.CameraModelCode.PF, 0, CameraRawFormatBase.SensorLayout.D, 0, 0, 0, 0, 0, 0, 256, 0, 8150, 0.35),
+				new CameraRawFormatBase.XOB(BUB.B(8143), "", CameraRawFormatBase.CameraModelCode.QF, 0, CameraRawFormatBase.SensorLayout.D, 0, 0, 0, 0, 0, 0, 256, 0, 8150, 0.35),
+				new CameraRawFormatBase.XOB(BUB.B(8154), "", CameraRawFormatBase.CameraModelCode.FF, 16, CameraRawFormatBase.SensorLayout.B, 0, 3925, 2608, 3984, 0, 0, 512, 0, 16383, 0.0),
+				new CameraRawFormatBase.XOB(BUB.B(8167), "", CameraRawFormatBase.CameraModelCode.EF, 14, CameraRawFormatBase.SensorLayout.G, 2460, 3288, 2460, 3360, 0, 5, 0, 862144, 0, -0.25),
+				new CameraRawFormatBase.XOB(BUB.B(8184), "", CameraRawFormatBase.CameraModelCode.GF, 14, CameraRawFormatBase.SensorLayout.D, 0, 3109, 0, 0, 0, 59, 0, 787392, 0, -0.5)
 			};
 		}
 
@@ -442,7 +442,7 @@ namespace A
 			}
 			CameraRawFormatBase.XOB cameraModel = models.C(model);
 			childTree = CameraRawFormatBase.KY(tree);
-			if (cameraModel.C == CameraRawFormatBase.QOB.XG || cameraModel.C == CameraRawFormatBase.QOB.NF || cameraModel.C == CameraRawFormatBase.QOB.OF || cameraModel.C == CameraRawFormatBase.QOB.PF || cameraModel.C == CameraRawFormatBase.QOB.QF)
+			if (cameraModel.C == CameraRawFormatBase.CameraModelCode.XG || cameraModel.C == CameraRawFormatBase.CameraModelCode.NF || cameraModel.C == CameraRawFormatBase.CameraModelCode.OF || cameraModel.C == CameraRawFormatBase.CameraModelCode.PF || cameraModel.C == CameraRawFormatBase.CameraModelCode.QF)
 			{
 				ImGearMetadataNode node = tree.Children.LookUp(SonyRawFormat.SubIfdsTag);
 				if (node is ImGearMetadataTree)
@@ -470,9 +470,9 @@ namespace A
 					}
 				}
 			}
-			if (cameraModel.C != CameraRawFormatBase.QOB.CF)
+			if (cameraModel.C != CameraRawFormatBase.CameraModelCode.CF)
 			{
-				if (cameraModel.C == CameraRawFormatBase.QOB.EF || cameraModel.C == CameraRawFormatBase.QOB.GF)
+				if (cameraModel.C == CameraRawFormatBase.CameraModelCode.EF || cameraModel.C == CameraRawFormatBase.CameraModelCode.GF)
 				{
 					if (make.IndexOf(BUB.B(8197)) == 0 && photometric == 2 && bitsPerSample != null && bitsPerSample.Length == 3 && bitsPerSample[0] == 14 && samplesPerPixel == 3 && childTree != null && byteCount == height * width << 1)
 					{
@@ -481,18 +481,18 @@ namespace A
 				}
 				else
 				{
-					if (cameraModel.C == CameraRawFormatBase.QOB.FF && make.IndexOf(BUB.B(8197)) == 0 && photometric == 0 && samplesPerPixel == 0 && childTree != null)
+					if (cameraModel.C == CameraRawFormatBase.CameraModelCode.FF && make.IndexOf(BUB.B(8197)) == 0 && photometric == 0 && samplesPerPixel == 0 && childTree != null)
 					{
 						return cameraModel;
 					}
-					if (cameraModel.C == CameraRawFormatBase.QOB.HF || cameraModel.C == CameraRawFormatBase.QOB.IF || cameraModel.C == CameraRawFormatBase.QOB.JF || cameraModel.C == CameraRawFormatBase.QOB.KF || cameraModel.C == CameraRawFormatBase.QOB.LF || cameraModel.C == CameraRawFormatBase.QOB.MF)
+					if (cameraModel.C == CameraRawFormatBase.CameraModelCode.HF || cameraModel.C == CameraRawFormatBase.CameraModelCode.IF || cameraModel.C == CameraRawFormatBase.CameraModelCode.JF || cameraModel.C == CameraRawFormatBase.CameraModelCode.KF || cameraModel.C == CameraRawFormatBase.CameraModelCode.LF || cameraModel.C == CameraRawFormatBase.CameraModelCode.MF)
 					{
 						if (make.IndexOf(BUB.B(8197)) == 0 && photometric == 0 && samplesPerPixel == 0)
 						{
 							return cameraModel;
 						}
 					}
-					else if ((cameraModel.C == CameraRawFormatBase.QOB.XG || cameraModel.C == CameraRawFormatBase.QOB.NF || cameraModel.C == CameraRawFormatBase.QOB.OF || cameraModel.C == CameraRawFormatBase.QOB.PF || cameraModel.C == CameraRawFormatBase.QOB.QF) && make.IndexOf(BUB.B(8197)) == 0 && photometric == -32733 && samplesPerPixel == 1 && height != 0 && width != 0)
+					else if ((cameraModel.C == CameraRawFormatBase.CameraModelCode.XG || cameraModel.C == CameraRawFormatBase.CameraModelCode.NF || cameraModel.C == CameraRawFormatBase.CameraModelCode.OF || cameraModel.C == CameraRawFormatBase.CameraModelCode.PF || cameraModel.C == CameraRawFormatBase.CameraModelCode.QF) && make.IndexOf(BUB.B(8197)) == 0 && photometric == -32733 && samplesPerPixel == 1 && height != 0 && width != 0)
 					{
 						return cameraModel;
 					}
@@ -520,12 +520,12 @@ namespace A
 			SonyRawFormat.SonyImageInfo info = new SonyRawFormat.SonyImageInfo();
 			info.TE = this.DetectCameraModel(tree);
 			info.GO(tree, stream);
-			if (info.TE.C == CameraRawFormatBase.QOB.HF || info.TE.C == CameraRawFormatBase.QOB.IF || info.TE.C == CameraRawFormatBase.QOB.JF || info.TE.C == CameraRawFormatBase.QOB.KF || info.TE.C == CameraRawFormatBase.QOB.LF || info.TE.C == CameraRawFormatBase.QOB.MF)
+			if (info.TE.C == CameraRawFormatBase.CameraModelCode.HF || info.TE.C == CameraRawFormatBase.CameraModelCode.IF || info.TE.C == CameraRawFormatBase.CameraModelCode.JF || info.TE.C == CameraRawFormatBase.CameraModelCode.KF || info.TE.C == CameraRawFormatBase.CameraModelCode.LF || info.TE.C == CameraRawFormatBase.CameraModelCode.MF)
 			{
 				info.FE = (info.GE = 0);
 			}
 			info.CM();
-			if (info.TE.C == CameraRawFormatBase.QOB.XG || info.TE.C == CameraRawFormatBase.QOB.NF || info.TE.C == CameraRawFormatBase.QOB.OF || info.TE.C == CameraRawFormatBase.QOB.PF || info.TE.C == CameraRawFormatBase.QOB.QF)
+			if (info.TE.C == CameraRawFormatBase.CameraModelCode.XG || info.TE.C == CameraRawFormatBase.CameraModelCode.NF || info.TE.C == CameraRawFormatBase.CameraModelCode.OF || info.TE.C == CameraRawFormatBase.CameraModelCode.PF || info.TE.C == CameraRawFormatBase.CameraModelCode.QF)
 			{
 				info.JE = (int)(stream.JB - info.LE) * 8 / info.GE / info.FE;
 				if (info.JE != 8)
@@ -558,7 +558,7 @@ namespace A
 		{
 			SonyRawFormat.SonyImageInfo info = (SonyRawFormat.SonyImageInfo)pageInfo;
 			int bitDepth = info.JE;
-			if (info.TE.C == CameraRawFormatBase.QOB.XG || info.TE.C == CameraRawFormatBase.QOB.NF || info.TE.C == CameraRawFormatBase.QOB.OF || info.TE.C == CameraRawFormatBase.QOB.PF || info.TE.C == CameraRawFormatBase.QOB.QF)
+			if (info.TE.C == CameraRawFormatBase.CameraModelCode.XG || info.TE.C == CameraRawFormatBase.CameraModelCode.NF || info.TE.C == CameraRawFormatBase.CameraModelCode.OF || info.TE.C == CameraRawFormatBase.CameraModelCode.PF || info.TE.C == CameraRawFormatBase.CameraModelCode.QF)
 			{
 				info.JE = 12;
 			}
@@ -570,7 +570,7 @@ namespace A
 
 		private bool IsSupported(ImGearMetadataTree tree)
 		{
-			return this.DetectCameraModel(tree).C != CameraRawFormatBase.QOB.CF;
+			return this.DetectCameraModel(tree).C != CameraRawFormatBase.CameraModelCode.CF;
 		}
 
 		public override bool JP(VDB stream, ref CY context)
