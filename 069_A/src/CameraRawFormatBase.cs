@@ -8,7 +8,7 @@ namespace A
 	/// Base of the camera RAW filters that identify the camera through a table of camera models
 	/// (PhaseOneIiqFormat, CanonCr2Format, HasselbladRawFormat, SonyRawFormat, HeaderlessRawFormat, CanonCrwFormat). A filter reads the file's header into a CameraRawImageInfo (sensor size,
 	/// margins, bit depth, data offset, white level, gains), CM completes it from the model's table
-	/// entry (XOB), and the base loads the sensor data as a one-channel colour filter array (CFA)
+	/// entry (CameraModel), and the base loads the sensor data as a one-channel colour filter array (CFA)
 	/// page of the visible area. These filters do not save.
 	/// </summary>
 	internal abstract class CameraRawFormatBase : LY
@@ -280,7 +280,7 @@ namespace A
 		/// margin, L black level, M second black level, N white level (0: from the file), O
 		/// exposure shift.
 		/// </summary>
-		internal struct XOB
+		internal struct CameraModel
 		{
 			public string A;
 
@@ -312,7 +312,7 @@ namespace A
 
 			public double O;
 
-			public XOB(string A, string B, CameraRawFormatBase.CameraModelCode C, int D, CameraRawFormatBase.SensorLayout E, int F, int G, int H, int I, int J, int K, double L, double M, int N, double O)
+			public CameraModel(string A, string B, CameraRawFormatBase.CameraModelCode C, int D, CameraRawFormatBase.SensorLayout E, int F, int G, int H, int I, int J, int K, double L, double M, int N, double O)
 			{
 				this.A = A;
 				this.B = B;
@@ -338,21 +338,21 @@ namespace A
 		/// </summary>
 		internal class CameraModelTable
 		{
-			public static readonly CameraRawFormatBase.XOB B = new CameraRawFormatBase.XOB(string.Empty, string.Empty, CameraRawFormatBase.CameraModelCode.A, 0, CameraRawFormatBase.SensorLayout.A, 0, 0, 0, 0, 0, 0, 0, 0, 0, 0);
+			public static readonly CameraRawFormatBase.CameraModel B = new CameraRawFormatBase.CameraModel(string.Empty, string.Empty, CameraRawFormatBase.CameraModelCode.A, 0, CameraRawFormatBase.SensorLayout.A, 0, 0, 0, 0, 0, 0, 0, 0, 0, 0);
 
-			private readonly CameraRawFormatBase.XOB[] models;
+			private readonly CameraRawFormatBase.CameraModel[] models;
 
-			public CameraModelTable(CameraRawFormatBase.XOB[] models)
+			public CameraModelTable(CameraRawFormatBase.CameraModel[] models)
 			{
 				this.models = models;
 			}
 
-			public CameraRawFormatBase.XOB C(string name)
+			public CameraRawFormatBase.CameraModel C(string name)
 			{
 				if (!string.IsNullOrEmpty(name))
 				{
 					string trimmed = name.Trim();
-					foreach (CameraRawFormatBase.XOB model in this.models)
+					foreach (CameraRawFormatBase.CameraModel model in this.models)
 					{
 						if (string.Equals(model.A, trimmed, StringComparison.OrdinalIgnoreCase))
 						{
@@ -363,9 +363,9 @@ namespace A
 				return CameraRawFormatBase.CameraModelTable.B;
 			}
 
-			public CameraRawFormatBase.XOB C(CameraRawFormatBase.CameraModelCode code)
+			public CameraRawFormatBase.CameraModel C(CameraRawFormatBase.CameraModelCode code)
 			{
-				foreach (CameraRawFormatBase.XOB model in this.models)
+				foreach (CameraRawFormatBase.CameraModel model in this.models)
 				{
 					if (model.C == code)
 					{
@@ -385,7 +385,7 @@ namespace A
 		/// </summary>
 		internal abstract class CameraRawImageInfo : IY
 		{
-			public CameraRawFormatBase.XOB TE;
+			public CameraRawFormatBase.CameraModel TE;
 
 			public int DE;
 
@@ -492,7 +492,7 @@ namespace A
 			/// <summary>
 			/// The default colour gains of a model: one for each of red, green and blue.
 			/// </summary>
-			public static double[] BM(CameraRawFormatBase.XOB model)
+			public static double[] BM(CameraRawFormatBase.CameraModel model)
 			{
 				return new double[] { 1.0, 1.0, 1.0 };
 			}

@@ -20,57 +20,57 @@ namespace A
 			D = BUB.B(454);
 		}
 
-		private XOB[] GetCameraModels()
+		private CameraModel[] GetCameraModels()
 		{
-			XOB[] result = new XOB[]
+			CameraModel[] result = new CameraModel[]
 			{
-				new XOB(BUB.B(465), "", CameraModelCode.TB, (ushort)12, SensorLayout.D, (ushort)2602, (ushort)3906, (ushort)2622, (ushort)3948, (ushort)18, (ushort)42, 0, 0, 0, 0.25),
-				new XOB(BUB.B(508), "", CameraModelCode.TB, (ushort)12, SensorLayout.D, (ushort)2602, (ushort)3906, (ushort)2622, (ushort)3948, (ushort)18, (ushort)42, 0, 0, 0, 0.25),
-				new XOB(BUB.B(541), "", CameraModelCode.TB, (ushort)12, SensorLayout.D, (ushort)2602, (ushort)3906, (ushort)2622, (ushort)3948, (ushort)18, (ushort)42, 0, 0, 0, 0.25),
-				new XOB(BUB.B(578), "", CameraModelCode.SB, (ushort)12, SensorLayout.D, (ushort)2314, (ushort)3474, (ushort)2328, (ushort)3516, (ushort)14, (ushort)42, 0, 0, 0, 0.25),
-				new XOB(BUB.B(615), "", CameraModelCode.SB, (ushort)12, SensorLayout.D, (ushort)2314, (ushort)3474, (ushort)2328, (ushort)3516, (ushort)14, (ushort)42, 0, 0, 0, 0.25),
-				new XOB(BUB.B(656), "", CameraModelCode.P, (ushort)12, SensorLayout.D, (ushort)2314, (ushort)3474, (ushort)2328, (ushort)3516, (ushort)14, (ushort)42, 0, 0, 0, 0.25),
-				new XOB(BUB.B(689), "", CameraModelCode.L, (ushort)12, SensorLayout.D, (ushort)3753, (ushort)5634, (ushort)3804, (ushort)5792, (ushort)51, (ushort)14, 0, 0, 15600, 0.65),
-				new XOB(BUB.B(718), "", CameraModelCode.M, (ushort)14, SensorLayout.D, (ushort)3177, (ushort)4770, (ushort)3228, (ushort)4832, (ushort)51, (ushort)62, 0, 0, 15500, 1.4),
-				new XOB(BUB.B(733), "", CameraModelCode.N, (ushort)14, SensorLayout.D, (ushort)3465, (ushort)5202, (ushort)3516, (ushort)5344, (ushort)51, (ushort)142, 0, 0, 15500, 1.4),
-				new XOB(BUB.B(750), "", CameraModelCode.J, (ushort)12, SensorLayout.D, (ushort)2920, (ushort)4386, (ushort)2954, (ushort)4476, (ushort)34, (ushort)90, 0, 0, 3700, 0.25),
-				new XOB(BUB.B(763), "", CameraModelCode.K, (ushort)14, SensorLayout.D, (ushort)3465, (ushort)5202, (ushort)3516, (ushort)5360, (ushort)51, (ushort)158, 0, 0, 15760, 0.0),
-				new XOB(BUB.B(763), "", CameraModelCode.K, (ushort)14, SensorLayout.D, (ushort)3465, (ushort)5202, (ushort)3516, (ushort)5360, (ushort)51, (ushort)158, 0, 0, 15760, 0.0),
-				new XOB(BUB.B(776), "", CameraModelCode.SF, (ushort)16, SensorLayout.D, (ushort)2600, (ushort)3908, (ushort)2622, (ushort)3984, (ushort)20, (ushort)76, 0, 0, 15100, 1.35),
-				new XOB(BUB.B(807), "", CameraModelCode.G, (ushort)14, SensorLayout.D, (ushort)3273, (ushort)4916, (ushort)3318, (ushort)5120, (ushort)45, (ushort)142, 0, 0, 15100, 0.0),
-				new XOB(BUB.B(836), "", CameraModelCode.TF, (ushort)16, SensorLayout.D, (ushort)3752, (ushort)5640, (ushort)3774, (ushort)5712, (ushort)20, (ushort)62, 0, 0, 15100, 0.35),
-				new XOB(BUB.B(869), "", CameraModelCode.H, (ushort)12, SensorLayout.D, (ushort)3336, (ushort)5010, (ushort)3349, (ushort)5108, (ushort)13, (ushort)98, 0, 0, 3700, 0.35),
-				new XOB(BUB.B(900), "", CameraModelCode.C, (ushort)12, SensorLayout.B, (ushort)2718, (ushort)4082, (ushort)0, (ushort)0, (ushort)0, (ushort)0, 0, 0, 3500, 0.0),
-				new XOB(BUB.B(915), "", CameraModelCode.RF, (ushort)12, SensorLayout.D, (ushort)2348, (ushort)3522, (ushort)2360, (ushort)3596, (ushort)12, (ushort)74, 0, 0, 3700, 0.25),
-				new XOB(BUB.B(948), "", CameraModelCode.F, (ushort)12, SensorLayout.D, (ushort)2348, (ushort)3522, (ushort)2360, (ushort)3596, (ushort)12, (ushort)74, 0, 0, 3700, 0.35),
-				new XOB(BUB.B(977), "", CameraModelCode.UF, (ushort)12, SensorLayout.D, (ushort)2602, (ushort)3908, (ushort)2622, (ushort)3944, (ushort)18, (ushort)30, 0, 0, 13600, 0.0),
-				new XOB(BUB.B(992), "", CameraModelCode.O, (ushort)12, SensorLayout.D, (ushort)2348, (ushort)3522, (ushort)2360, (ushort)3596, (ushort)12, (ushort)74, 0, 0, 0, 0.0),
-				new XOB(BUB.B(1007), "", CameraModelCode.I, (ushort)12, SensorLayout.D, (ushort)2348, (ushort)3522, (ushort)2360, (ushort)3596, (ushort)12, (ushort)74, 0, 0, 0, 0.25),
-				new XOB(BUB.B(1022), "", CameraModelCode.I, (ushort)12, SensorLayout.D, (ushort)2348, (ushort)3522, (ushort)2360, (ushort)3596, (ushort)12, (ushort)74, 0, 0, 0, 0.25),
-				new XOB(BUB.B(1039), "", CameraModelCode.VF, (ushort)12, SensorLayout.D, (ushort)3024, (ushort)4032, (ushort)3048, (ushort)4104, (ushort)12, (ushort)48, 0, 0, 0, -0.6),
-				new XOB(BUB.B(1064), "", CameraModelCode.D, (ushort)14, SensorLayout.D, (ushort)3482, (ushort)5218, (ushort)3584, (ushort)5344, (ushort)100, (ushort)126, 0, 0, 15438, 0.01),
-				new XOB(BUB.B(1081), "", CameraModelCode.B, (ushort)12, SensorLayout.B, (ushort)1662, (ushort)2496, (ushort)0, (ushort)0, (ushort)0, (ushort)0, 0, 0, 3500, 0.25),
-				new XOB(BUB.B(1094), "", CameraModelCode.VI, (ushort)14, SensorLayout.D, (ushort)2856, (ushort)4290, (ushort)2876, (ushort)4312, (ushort)18, (ushort)22, 0, 0, 16000, 1.0),
-				new XOB(BUB.B(1111), "", CameraModelCode.VI, (ushort)14, SensorLayout.D, (ushort)2856, (ushort)4290, (ushort)2876, (ushort)4312, (ushort)18, (ushort)22, 0, 0, 16000, 0.0),
-				new XOB(BUB.B(1154), "", CameraModelCode.VI, (ushort)14, SensorLayout.D, (ushort)2856, (ushort)4290, (ushort)2876, (ushort)4312, (ushort)18, (ushort)22, 0, 0, 16000, 0.0),
-				new XOB(BUB.B(1193), "", CameraModelCode.WI, (ushort)14, SensorLayout.D, (ushort)3178, (ushort)4770, (ushort)3204, (ushort)4832, (ushort)26, (ushort)62, 0, 0, 13200, 0.15),
-				new XOB(BUB.B(1210), "", CameraModelCode.WI, (ushort)14, SensorLayout.D, (ushort)3178, (ushort)4770, (ushort)3204, (ushort)4832, (ushort)26, (ushort)62, 0, 0, 13200, 0.15),
-				new XOB(BUB.B(1237), "", CameraModelCode.WI, (ushort)14, SensorLayout.D, (ushort)3178, (ushort)4770, (ushort)3204, (ushort)4832, (ushort)26, (ushort)62, 0, 0, 13200, 0.15),
-				new XOB(BUB.B(1276), "", CameraModelCode.XI, (ushort)12, SensorLayout.D, (ushort)2602, (ushort)3906, (ushort)2622, (ushort)3948, (ushort)18, (ushort)42, 0, 0, 3600, 0.25),
-				new XOB(BUB.B(1295), "", CameraModelCode.XI, (ushort)12, SensorLayout.D, (ushort)2602, (ushort)3906, (ushort)2622, (ushort)3948, (ushort)18, (ushort)42, 0, 0, 3600, 0.25),
-				new XOB(BUB.B(1336), "", CameraModelCode.XI, (ushort)12, SensorLayout.D, (ushort)2602, (ushort)3906, (ushort)2622, (ushort)3948, (ushort)18, (ushort)42, 0, 0, 3600, 0.25),
-				new XOB(BUB.B(1373), "", CameraModelCode.YI, (ushort)12, SensorLayout.B, (ushort)1160, (ushort)1736, (ushort)1160, (ushort)1736, (ushort)0, (ushort)0, 0, 0, 0, 0.5),
-				new XOB(BUB.B(1394), "", CameraModelCode.ZI, (ushort)14, SensorLayout.D, (ushort)3752, (ushort)5640, (ushort)3774, (ushort)5712, (ushort)20, (ushort)62, 0, 0, 15100, 0.35),
-				new XOB(BUB.B(1411), "", CameraModelCode.AJ, (ushort)12, SensorLayout.D, (ushort)2602, (ushort)3906, (ushort)2622, (ushort)3948, (ushort)18, (ushort)42, 0, 0, 3650, 0.25),
-				new XOB(BUB.B(1428), "", CameraModelCode.BJ, (ushort)12, SensorLayout.E, (ushort)3326, (ushort)4432, (ushort)3348, (ushort)4480, (ushort)10, (ushort)12, 0, 0, 0, -0.6),
-				new XOB(BUB.B(1455), "", CameraModelCode.CJ, (ushort)12, SensorLayout.D, (ushort)2760, (ushort)3684, (ushort)2784, (ushort)3744, (ushort)16, (ushort)8, 0, 0, 0, 0.0),
-				new XOB(BUB.B(1482), "", CameraModelCode.DJ, (ushort)12, SensorLayout.D, (ushort)2760, (ushort)3684, (ushort)2784, (ushort)3744, (ushort)16, (ushort)8, 0, 0, 0, 0.0),
-				new XOB(BUB.B(1509), "", CameraModelCode.EJ, (ushort)12, SensorLayout.D, (ushort)2760, (ushort)3960, (ushort)2772, (ushort)4152, (ushort)12, (ushort)192, 0, 0, 0, -0.6)
+				new CameraModel(BUB.B(465), "", CameraModelCode.TB, (ushort)12, SensorLayout.D, (ushort)2602, (ushort)3906, (ushort)2622, (ushort)3948, (ushort)18, (ushort)42, 0, 0, 0, 0.25),
+				new CameraModel(BUB.B(508), "", CameraModelCode.TB, (ushort)12, SensorLayout.D, (ushort)2602, (ushort)3906, (ushort)2622, (ushort)3948, (ushort)18, (ushort)42, 0, 0, 0, 0.25),
+				new CameraModel(BUB.B(541), "", CameraModelCode.TB, (ushort)12, SensorLayout.D, (ushort)2602, (ushort)3906, (ushort)2622, (ushort)3948, (ushort)18, (ushort)42, 0, 0, 0, 0.25),
+				new CameraModel(BUB.B(578), "", CameraModelCode.SB, (ushort)12, SensorLayout.D, (ushort)2314, (ushort)3474, (ushort)2328, (ushort)3516, (ushort)14, (ushort)42, 0, 0, 0, 0.25),
+				new CameraModel(BUB.B(615), "", CameraModelCode.SB, (ushort)12, SensorLayout.D, (ushort)2314, (ushort)3474, (ushort)2328, (ushort)3516, (ushort)14, (ushort)42, 0, 0, 0, 0.25),
+				new CameraModel(BUB.B(656), "", CameraModelCode.P, (ushort)12, SensorLayout.D, (ushort)2314, (ushort)3474, (ushort)2328, (ushort)3516, (ushort)14, (ushort)42, 0, 0, 0, 0.25),
+				new CameraModel(BUB.B(689), "", CameraModelCode.L, (ushort)12, SensorLayout.D, (ushort)3753, (ushort)5634, (ushort)3804, (ushort)5792, (ushort)51, (ushort)14, 0, 0, 15600, 0.65),
+				new CameraModel(BUB.B(718), "", CameraModelCode.M, (ushort)14, SensorLayout.D, (ushort)3177, (ushort)4770, (ushort)3228, (ushort)4832, (ushort)51, (ushort)62, 0, 0, 15500, 1.4),
+				new CameraModel(BUB.B(733), "", CameraModelCode.N, (ushort)14, SensorLayout.D, (ushort)3465, (ushort)5202, (ushort)3516, (ushort)5344, (ushort)51, (ushort)142, 0, 0, 15500, 1.4),
+				new CameraModel(BUB.B(750), "", CameraModelCode.J, (ushort)12, SensorLayout.D, (ushort)2920, (ushort)4386, (ushort)2954, (ushort)4476, (ushort)34, (ushort)90, 0, 0, 3700, 0.25),
+				new CameraModel(BUB.B(763), "", CameraModelCode.K, (ushort)14, SensorLayout.D, (ushort)3465, (ushort)5202, (ushort)3516, (ushort)5360, (ushort)51, (ushort)158, 0, 0, 15760, 0.0),
+				new CameraModel(BUB.B(763), "", CameraModelCode.K, (ushort)14, SensorLayout.D, (ushort)3465, (ushort)5202, (ushort)3516, (ushort)5360, (ushort)51, (ushort)158, 0, 0, 15760, 0.0),
+				new CameraModel(BUB.B(776), "", CameraModelCode.SF, (ushort)16, SensorLayout.D, (ushort)2600, (ushort)3908, (ushort)2622, (ushort)3984, (ushort)20, (ushort)76, 0, 0, 15100, 1.35),
+				new CameraModel(BUB.B(807), "", CameraModelCode.G, (ushort)14, SensorLayout.D, (ushort)3273, (ushort)4916, (ushort)3318, (ushort)5120, (ushort)45, (ushort)142, 0, 0, 15100, 0.0),
+				new CameraModel(BUB.B(836), "", CameraModelCode.TF, (ushort)16, SensorLayout.D, (ushort)3752, (ushort)5640, (ushort)3774, (ushort)5712, (ushort)20, (ushort)62, 0, 0, 15100, 0.35),
+				new CameraModel(BUB.B(869), "", CameraModelCode.H, (ushort)12, SensorLayout.D, (ushort)3336, (ushort)5010, (ushort)3349, (ushort)5108, (ushort)13, (ushort)98, 0, 0, 3700, 0.35),
+				new CameraModel(BUB.B(900), "", CameraModelCode.C, (ushort)12, SensorLayout.B, (ushort)2718, (ushort)4082, (ushort)0, (ushort)0, (ushort)0, (ushort)0, 0, 0, 3500, 0.0),
+				new CameraModel(BUB.B(915), "", CameraModelCode.RF, (ushort)12, SensorLayout.D, (ushort)2348, (ushort)3522, (ushort)2360, (ushort)3596, (ushort)12, (ushort)74, 0, 0, 3700, 0.25),
+				new CameraModel(BUB.B(948), "", CameraModelCode.F, (ushort)12, SensorLayout.D, (ushort)2348, (ushort)3522, (ushort)2360, (ushort)3596, (ushort)12, (ushort)74, 0, 0, 3700, 0.35),
+				new CameraModel(BUB.B(977), "", CameraModelCode.UF, (ushort)12, SensorLayout.D, (ushort)2602, (ushort)3908, (ushort)2622, (ushort)3944, (ushort)18, (ushort)30, 0, 0, 13600, 0.0),
+				new CameraModel(BUB.B(992), "", CameraModelCode.O, (ushort)12, SensorLayout.D, (ushort)2348, (ushort)3522, (ushort)2360, (ushort)3596, (ushort)12, (ushort)74, 0, 0, 0, 0.0),
+				new CameraModel(BUB.B(1007), "", CameraModelCode.I, (ushort)12, SensorLayout.D, (ushort)2348, (ushort)3522, (ushort)2360, (ushort)3596, (ushort)12, (ushort)74, 0, 0, 0, 0.25),
+				new CameraModel(BUB.B(1022), "", CameraModelCode.I, (ushort)12, SensorLayout.D, (ushort)2348, (ushort)3522, (ushort)2360, (ushort)3596, (ushort)12, (ushort)74, 0, 0, 0, 0.25),
+				new CameraModel(BUB.B(1039), "", CameraModelCode.VF, (ushort)12, SensorLayout.D, (ushort)3024, (ushort)4032, (ushort)3048, (ushort)4104, (ushort)12, (ushort)48, 0, 0, 0, -0.6),
+				new CameraModel(BUB.B(1064), "", CameraModelCode.D, (ushort)14, SensorLayout.D, (ushort)3482, (ushort)5218, (ushort)3584, (ushort)5344, (ushort)100, (ushort)126, 0, 0, 15438, 0.01),
+				new CameraModel(BUB.B(1081), "", CameraModelCode.B, (ushort)12, SensorLayout.B, (ushort)1662, (ushort)2496, (ushort)0, (ushort)0, (ushort)0, (ushort)0, 0, 0, 3500, 0.25),
+				new CameraModel(BUB.B(1094), "", CameraModelCode.VI, (ushort)14, SensorLayout.D, (ushort)2856, (ushort)4290, (ushort)2876, (ushort)4312, (ushort)18, (ushort)22, 0, 0, 16000, 1.0),
+				new CameraModel(BUB.B(1111), "", CameraModelCode.VI, (ushort)14, SensorLayout.D, (ushort)2856, (ushort)4290, (ushort)2876, (ushort)4312, (ushort)18, (ushort)22, 0, 0, 16000, 0.0),
+				new CameraModel(BUB.B(1154), "", CameraModelCode.VI, (ushort)14, SensorLayout.D, (ushort)2856, (ushort)4290, (ushort)2876, (ushort)4312, (ushort)18, (ushort)22, 0, 0, 16000, 0.0),
+				new CameraModel(BUB.B(1193), "", CameraModelCode.WI, (ushort)14, SensorLayout.D, (ushort)3178, (ushort)4770, (ushort)3204, (ushort)4832, (ushort)26, (ushort)62, 0, 0, 13200, 0.15),
+				new CameraModel(BUB.B(1210), "", CameraModelCode.WI, (ushort)14, SensorLayout.D, (ushort)3178, (ushort)4770, (ushort)3204, (ushort)4832, (ushort)26, (ushort)62, 0, 0, 13200, 0.15),
+				new CameraModel(BUB.B(1237), "", CameraModelCode.WI, (ushort)14, SensorLayout.D, (ushort)3178, (ushort)4770, (ushort)3204, (ushort)4832, (ushort)26, (ushort)62, 0, 0, 13200, 0.15),
+				new CameraModel(BUB.B(1276), "", CameraModelCode.XI, (ushort)12, SensorLayout.D, (ushort)2602, (ushort)3906, (ushort)2622, (ushort)3948, (ushort)18, (ushort)42, 0, 0, 3600, 0.25),
+				new CameraModel(BUB.B(1295), "", CameraModelCode.XI, (ushort)12, SensorLayout.D, (ushort)2602, (ushort)3906, (ushort)2622, (ushort)3948, (ushort)18, (ushort)42, 0, 0, 3600, 0.25),
+				new CameraModel(BUB.B(1336), "", CameraModelCode.XI, (ushort)12, SensorLayout.D, (ushort)2602, (ushort)3906, (ushort)2622, (ushort)3948, (ushort)18, (ushort)42, 0, 0, 3600, 0.25),
+				new CameraModel(BUB.B(1373), "", CameraModelCode.YI, (ushort)12, SensorLayout.B, (ushort)1160, (ushort)1736, (ushort)1160, (ushort)1736, (ushort)0, (ushort)0, 0, 0, 0, 0.5),
+				new CameraModel(BUB.B(1394), "", CameraModelCode.ZI, (ushort)14, SensorLayout.D, (ushort)3752, (ushort)5640, (ushort)3774, (ushort)5712, (ushort)20, (ushort)62, 0, 0, 15100, 0.35),
+				new CameraModel(BUB.B(1411), "", CameraModelCode.AJ, (ushort)12, SensorLayout.D, (ushort)2602, (ushort)3906, (ushort)2622, (ushort)3948, (ushort)18, (ushort)42, 0, 0, 3650, 0.25),
+				new CameraModel(BUB.B(1428), "", CameraModelCode.BJ, (ushort)12, SensorLayout.E, (ushort)3326, (ushort)4432, (ushort)3348, (ushort)4480, (ushort)10, (ushort)12, 0, 0, 0, -0.6),
+				new CameraModel(BUB.B(1455), "", CameraModelCode.CJ, (ushort)12, SensorLayout.D, (ushort)2760, (ushort)3684, (ushort)2784, (ushort)3744, (ushort)16, (ushort)8, 0, 0, 0, 0.0),
+				new CameraModel(BUB.B(1482), "", CameraModelCode.DJ, (ushort)12, SensorLayout.D, (ushort)2760, (ushort)3684, (ushort)2784, (ushort)3744, (ushort)16, (ushort)8, 0, 0, 0, 0.0),
+				new CameraModel(BUB.B(1509), "", CameraModelCode.EJ, (ushort)12, SensorLayout.D, (ushort)2760, (ushort)3960, (ushort)2772, (ushort)4152, (ushort)12, (ushort)192, 0, 0, 0, -0.6)
 			};
 			return result;
 		}
 
-		private XOB FindCameraModel(ImGearMetadataTree tree)
+		private CameraModel FindCameraModel(ImGearMetadataTree tree)
 		{
 			ImGearMetadataLeaf leaf = null;
 			string make = "";
@@ -116,7 +116,7 @@ namespace A
 				return CameraModelTable.B;
 			}
 			
-			XOB result = models.C(model);
+			CameraModel result = models.C(model);
 			makerNote = KY(tree);
 
 			if (makerNote != null)

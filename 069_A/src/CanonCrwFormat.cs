@@ -157,56 +157,56 @@ namespace A
             this.D = BUB.B(1662);
         }
 
-        private XOB[] GetCameraTable()
+        private CameraModel[] GetCameraTable()
         {
-            XOB[] Sugcamertable = new XOB[] {
-                    new XOB(BUB.B(1673), "", CameraModelCode.Z, 10, SensorLayout.F,
+            CameraModel[] Sugcamertable = new CameraModel[] {
+                    new CameraModel(BUB.B(1673), "", CameraModelCode.Z, 10, SensorLayout.F,
                        1550, 2088, 0, 0, 8, 4, 0, 0, 0, -0.5 ),
-                    new XOB(BUB.B(1698), "", CameraModelCode.AB, 10, SensorLayout.D,
+                    new CameraModel(BUB.B(1698), "", CameraModelCode.AB, 10, SensorLayout.D,
                        1720, 2312, 0, 0, 6, 12, 0, 0, 0, -0.5 ),
-                    new XOB(BUB.B(1723), "", CameraModelCode.BB, 12, SensorLayout.D,
+                    new CameraModel(BUB.B(1723), "", CameraModelCode.BB, 12, SensorLayout.D,
                        1720, 2312, 0, 0, 6, 12, 0, 0, 0, -0.5 ),
-                    new XOB(BUB.B(1748), "", CameraModelCode.GB, 10, SensorLayout.D,
+                    new CameraModel(BUB.B(1748), "", CameraModelCode.GB, 10, SensorLayout.D,
                        1550, 2088, 0, 0, 8, 4, 0, 0, 0, -0.5 ),
-                    new XOB(BUB.B(1775), "", CameraModelCode.HB, 10, SensorLayout.D,
+                    new CameraModel(BUB.B(1775), "", CameraModelCode.HB, 10, SensorLayout.D,
                        1720, 2312, 0, 0, 6, 12, 0, 0, 0, -0.5 ),
-                    new XOB(BUB.B(1802), "", CameraModelCode.IB, 12, SensorLayout.D,
+                    new CameraModel(BUB.B(1802), "", CameraModelCode.IB, 12, SensorLayout.D,
                        1720, 2312, 0, 0, 6, 12, 0, 0, 0, -0.5 ),
-                    new XOB(BUB.B(1829), "", CameraModelCode.DB, 12, SensorLayout.D,
+                    new CameraModel(BUB.B(1829), "", CameraModelCode.DB, 12, SensorLayout.D,
                        2328, 3112, 0, 0, 12, 44, 0, 0, 0, -0.5 ),
-                    new XOB(BUB.B(1854), "", CameraModelCode.LB, 12, SensorLayout.D,
+                    new CameraModel(BUB.B(1854), "", CameraModelCode.LB, 12, SensorLayout.D,
                        2328, 3112, 0, 0, 12, 44, 0, 0, 0, -0.5 ),
-                    new XOB(BUB.B(1881), "", CameraModelCode.JB, 12, SensorLayout.D,
+                    new CameraModel(BUB.B(1881), "", CameraModelCode.JB, 12, SensorLayout.D,
                        1960, 2616, 0, 0, 6, 12, 0, 0, 0, -0.5 ),
-                    new XOB(BUB.B(1908), "", CameraModelCode.KB, 12, SensorLayout.D,
+                    new CameraModel(BUB.B(1908), "", CameraModelCode.KB, 12, SensorLayout.D,
                        1960, 2616, 0, 0, 6, 12, 0, 0, 0, -0.5 ),
-                    new XOB(BUB.B(1935), "", CameraModelCode.CB, 12, SensorLayout.D,
+                    new CameraModel(BUB.B(1935), "", CameraModelCode.CB, 12, SensorLayout.D,
                        1960, 2616, 0, 0, 6, 12, 0, 0, 0, -0.5 ),
-                    new XOB(BUB.B(1960), "", CameraModelCode.V, 10, SensorLayout.I,
+                    new CameraModel(BUB.B(1960), "", CameraModelCode.V, 10, SensorLayout.I,
                        960, 1290, 960, 1320, 0, 0, 0, 0, 0, -0.5 ),
-                    new XOB(BUB.B(1987), "", CameraModelCode.T, 10, SensorLayout.J,
+                    new CameraModel(BUB.B(1987), "", CameraModelCode.T, 10, SensorLayout.J,
                        773, 960, 776, 992, 0, 0, 0, 0, 0, -0.5 ),
-                    new XOB(BUB.B(2012), "", CameraModelCode.WF, 10, SensorLayout.J,
+                    new CameraModel(BUB.B(2012), "", CameraModelCode.WF, 10, SensorLayout.J,
                        773, 960, 776, 992, 0, 0, 0, 0, 0, -0.5 ),
-                    new XOB(BUB.B(2047), "", CameraModelCode.U, 12, SensorLayout.H,
+                    new CameraModel(BUB.B(2047), "", CameraModelCode.U, 12, SensorLayout.H,
                        1024, 1552, 0, 0, 0, 0, 0, 0, 0, -0.5 ),
-                    new XOB(BUB.B(2078), "", CameraModelCode.S, 12, SensorLayout.K,
+                    new CameraModel(BUB.B(2078), "", CameraModelCode.S, 12, SensorLayout.K,
                        613, 854, 613, 870, 0, 6, 0, 0, 0, -0.5 ),
-                    new XOB(BUB.B(2105), "", CameraModelCode.FB, 10, SensorLayout.F,
+                    new CameraModel(BUB.B(2105), "", CameraModelCode.FB, 10, SensorLayout.F,
                        1416, 1896, 0, 0, 0, 20, 0, 0, 0, -0.5 ),
-                    new XOB(BUB.B(2142), "", CameraModelCode.EB, 12, SensorLayout.D,
+                    new CameraModel(BUB.B(2142), "", CameraModelCode.EB, 12, SensorLayout.D,
                        2472, 3288, 0, 0, 6, 4, 0, 0, 0, -0.5 ),
-                    new XOB(BUB.B(2171), "", CameraModelCode.PB, 12, SensorLayout.D,
+                    new CameraModel(BUB.B(2171), "", CameraModelCode.PB, 12, SensorLayout.D,
                        2056, 3088, 0, 0, 12, 64, 0, 0, 4000, -0.5 ),
-                    new XOB(BUB.B(2204), "", CameraModelCode.PB, 12, SensorLayout.D,
+                    new CameraModel(BUB.B(2204), "", CameraModelCode.PB, 12, SensorLayout.D,
                        2056, 3088, 0, 0, 12, 64, 0, 0, 4000, -0.5 ),
-                    new XOB(BUB.B(2239), "", CameraModelCode.PB, 12, SensorLayout.D,
+                    new CameraModel(BUB.B(2239), "", CameraModelCode.PB, 12, SensorLayout.D,
                        2056, 3088, 0, 0, 12, 64, 0, 0, 4000, -0.5 ),
-                    new XOB(BUB.B(2272), "", CameraModelCode.E, 12, SensorLayout.D,
+                    new CameraModel(BUB.B(2272), "", CameraModelCode.E, 12, SensorLayout.D,
                        2056, 3088, 0, 0, 12, 64, 0, 0, 4000, -0.5 ),
-                    new XOB(BUB.B(2287), "", CameraModelCode.R, 12, SensorLayout.D,
+                    new CameraModel(BUB.B(2287), "", CameraModelCode.R, 12, SensorLayout.D,
                        2056, 3088, 0, 0, 12, 64, 0, 0, 0, -0.25 ),
-                    new XOB(BUB.B(2302), "", CameraModelCode.Q, 12, SensorLayout.D,
+                    new CameraModel(BUB.B(2302), "", CameraModelCode.Q, 12, SensorLayout.D,
                        1448, 2176, 0, 0, 6, 48, 0, 0, 0, -0.5 )
                      };
             return Sugcamertable;
@@ -235,7 +235,7 @@ namespace A
             return strObjectModel;
         }
 
-        private XOB GetCameraSetup(ImGearMetadataTree Tree)
+        private CameraModel GetCameraSetup(ImGearMetadataTree Tree)
         {
             String strObjectmodel = String.Empty;
             String ColorData      = String.Empty;
@@ -252,7 +252,7 @@ namespace A
             {
                 ColorData = BUB.B(2078);
             }
-            XOB XOB1 = yObj.C(ColorData);
+            CameraModel XOB1 = yObj.C(ColorData);
             if (XOB1.C != 0)
                 return XOB1;
             else
@@ -319,7 +319,7 @@ namespace A
 
         private bool AnalyzeCFCR2Header(ImGearMetadataTree tree)
         {
-            XOB Model = GetCameraSetup(tree);
+            CameraModel Model = GetCameraSetup(tree);
 
             return (Model.C != 0);
         }

@@ -12,7 +12,7 @@ namespace A
     /// <summary>
     /// table of supported models
     /// </summary>
-    private CameraRawFormatBase.XOB[] models = {new CameraRawFormatBase.XOB(BUB.B(2946), "", CameraRawFormatBase.CameraModelCode.FJ, 0, CameraRawFormatBase.SensorLayout.D, 0, 0, 0, 0, 0, 0, 0, 0, 32767, -0.25), new CameraRawFormatBase.XOB(BUB.B(2953), "", CameraRawFormatBase.CameraModelCode.GJ, 0, CameraRawFormatBase.SensorLayout.B, 5444, 7248, 0, 0, 4, 7, 0, 0, 32000, -0.25), new CameraRawFormatBase.XOB(BUB.B(2960), "", CameraRawFormatBase.CameraModelCode.HJ, 0, CameraRawFormatBase.SensorLayout.B, 5502, 7328, 0, 0, 4, 41, 0, 0, 32000, -0.25)};
+    private CameraRawFormatBase.CameraModel[] models = {new CameraRawFormatBase.CameraModel(BUB.B(2946), "", CameraRawFormatBase.CameraModelCode.FJ, 0, CameraRawFormatBase.SensorLayout.D, 0, 0, 0, 0, 0, 0, 0, 0, 32767, -0.25), new CameraRawFormatBase.CameraModel(BUB.B(2953), "", CameraRawFormatBase.CameraModelCode.GJ, 0, CameraRawFormatBase.SensorLayout.B, 5444, 7248, 0, 0, 4, 7, 0, 0, 32000, -0.25), new CameraRawFormatBase.CameraModel(BUB.B(2960), "", CameraRawFormatBase.CameraModelCode.HJ, 0, CameraRawFormatBase.SensorLayout.B, 5502, 7328, 0, 0, 4, 41, 0, 0, 32000, -0.25)};
     public HasselbladRawFormat()
     {
       this.InitializeFormat();
@@ -130,7 +130,7 @@ namespace A
     /// <summary>
     /// read required metadata tags, determining which model
     /// </summary>
-    private CameraRawFormatBase.XOB IdentifyModel(ref ImageGear.Core.ImGearMetadataTree metadata, out byte[] embeddedTiff)
+    private CameraRawFormatBase.CameraModel IdentifyModel(ref ImageGear.Core.ImGearMetadataTree metadata, out byte[] embeddedTiff)
     {
       embeddedTiff = null;
       ImageGear.Core.ImGearMetadataLeaf leaf;

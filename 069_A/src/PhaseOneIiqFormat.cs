@@ -11,18 +11,18 @@ namespace A
 		private const string ManufacturerName = "Phase One";
 
 
-		CameraRawFormatBase.XOB[] cameraModels = new CameraRawFormatBase.XOB[]
+		CameraRawFormatBase.CameraModel[] cameraModels = new CameraRawFormatBase.CameraModel[]
 		{
-			new CameraRawFormatBase.XOB( BUB.B(7055),"", CameraRawFormatBase.CameraModelCode.IJ, (int)12, CameraRawFormatBase.SensorLayout.D, (int)0, (int)0, (int)0, (int)0, (int)0, (int)0, (double)0, (double)0, (int)32767, (double)-1 ),
-			new CameraRawFormatBase.XOB( BUB.B(7064),"", CameraRawFormatBase.CameraModelCode.JJ, (int)12, CameraRawFormatBase.SensorLayout.D, (int)0, (int)0, (int)0, (int)0, (int)0, (int)0, (double)0, (double)0, (int)32767, (double)-1 ),
-			new CameraRawFormatBase.XOB( BUB.B(7073),"", CameraRawFormatBase.CameraModelCode.KJ, (int)12, CameraRawFormatBase.SensorLayout.D, (int)0, (int)0, (int)0, (int)0, (int)0, (int)0, (double)0, (double)0, (int)32767, (double)-1 ),
-			new CameraRawFormatBase.XOB( BUB.B(7082),"", CameraRawFormatBase.CameraModelCode.LJ, (int)12, CameraRawFormatBase.SensorLayout.D, (int)0, (int)0, (int)0, (int)0, (int)0, (int)0, (double)0, (double)0, (int)32767, (double)-1 ),
-			new CameraRawFormatBase.XOB( BUB.B(7103),"", CameraRawFormatBase.CameraModelCode.MJ, (int)12, CameraRawFormatBase.SensorLayout.D, (int)0, (int)0, (int)0, (int)0, (int)0, (int)0, (double)0, (double)0, (int)32767, (double)-1 ),
-			new CameraRawFormatBase.XOB( BUB.B(7112),"", CameraRawFormatBase.CameraModelCode.NJ, (int)12, CameraRawFormatBase.SensorLayout.D, (int)0, (int)0, (int)0, (int)0, (int)0, (int)0, (double)0, (double)0, (int)32767, (double)-1 ),
-			new CameraRawFormatBase.XOB( BUB.B(7121),"", CameraRawFormatBase.CameraModelCode.OJ, (int)12, CameraRawFormatBase.SensorLayout.D, (int)0, (int)0, (int)0, (int)0, (int)0, (int)0, (double)0, (double)0, (int)32767, (double)-1 ),
-			new CameraRawFormatBase.XOB( BUB.B(7130),"", CameraRawFormatBase.CameraModelCode.QJ, (int)12, CameraRawFormatBase.SensorLayout.D, (int)0, (int)0, (int)0, (int)0, (int)0, (int)0, (double)0, (double)0, (int)32767, (double)-1 ),
-			new CameraRawFormatBase.XOB( BUB.B(7141),"", CameraRawFormatBase.CameraModelCode.PJ, (int)12, CameraRawFormatBase.SensorLayout.D, (int)0, (int)0, (int)0, (int)0, (int)0, (int)0, (double)0, (double)0, (int)32767, (double)1 ),
-			new CameraRawFormatBase.XOB( BUB.B(7150),"", CameraRawFormatBase.CameraModelCode.RJ, (int)12, CameraRawFormatBase.SensorLayout.D, (int)0, (int)0, (int)0, (int)0, (int)0, (int)0, (double)0, (double)0, (int)32767, (double)0.49 ),
+			new CameraRawFormatBase.CameraModel( BUB.B(7055),"", CameraRawFormatBase.CameraModelCode.IJ, (int)12, CameraRawFormatBase.SensorLayout.D, (int)0, (int)0, (int)0, (int)0, (int)0, (int)0, (double)0, (double)0, (int)32767, (double)-1 ),
+			new CameraRawFormatBase.CameraModel( BUB.B(7064),"", CameraRawFormatBase.CameraModelCode.JJ, (int)12, CameraRawFormatBase.SensorLayout.D, (int)0, (int)0, (int)0, (int)0, (int)0, (int)0, (double)0, (double)0, (int)32767, (double)-1 ),
+			new CameraRawFormatBase.CameraModel( BUB.B(7073),"", CameraRawFormatBase.CameraModelCode.KJ, (int)12, CameraRawFormatBase.SensorLayout.D, (int)0, (int)0, (int)0, (int)0, (int)0, (int)0, (double)0, (double)0, (int)32767, (double)-1 ),
+			new CameraRawFormatBase.CameraModel( BUB.B(7082),"", CameraRawFormatBase.CameraModelCode.LJ, (int)12, CameraRawFormatBase.SensorLayout.D, (int)0, (int)0, (int)0, (int)0, (int)0, (int)0, (double)0, (double)0, (int)32767, (double)-1 ),
+			new CameraRawFormatBase.CameraModel( BUB.B(7103),"", CameraRawFormatBase.CameraModelCode.MJ, (int)12, CameraRawFormatBase.SensorLayout.D, (int)0, (int)0, (int)0, (int)0, (int)0, (int)0, (double)0, (double)0, (int)32767, (double)-1 ),
+			new CameraRawFormatBase.CameraModel( BUB.B(7112),"", CameraRawFormatBase.CameraModelCode.NJ, (int)12, CameraRawFormatBase.SensorLayout.D, (int)0, (int)0, (int)0, (int)0, (int)0, (int)0, (double)0, (double)0, (int)32767, (double)-1 ),
+			new CameraRawFormatBase.CameraModel( BUB.B(7121),"", CameraRawFormatBase.CameraModelCode.OJ, (int)12, CameraRawFormatBase.SensorLayout.D, (int)0, (int)0, (int)0, (int)0, (int)0, (int)0, (double)0, (double)0, (int)32767, (double)-1 ),
+			new CameraRawFormatBase.CameraModel( BUB.B(7130),"", CameraRawFormatBase.CameraModelCode.QJ, (int)12, CameraRawFormatBase.SensorLayout.D, (int)0, (int)0, (int)0, (int)0, (int)0, (int)0, (double)0, (double)0, (int)32767, (double)-1 ),
+			new CameraRawFormatBase.CameraModel( BUB.B(7141),"", CameraRawFormatBase.CameraModelCode.PJ, (int)12, CameraRawFormatBase.SensorLayout.D, (int)0, (int)0, (int)0, (int)0, (int)0, (int)0, (double)0, (double)0, (int)32767, (double)1 ),
+			new CameraRawFormatBase.CameraModel( BUB.B(7150),"", CameraRawFormatBase.CameraModelCode.RJ, (int)12, CameraRawFormatBase.SensorLayout.D, (int)0, (int)0, (int)0, (int)0, (int)0, (int)0, (double)0, (double)0, (int)32767, (double)0.49 ),
 		};
 
 
@@ -45,7 +45,7 @@ namespace A
 		{
 			PhaseOneIiqFormat.IiqImageInfo info;
 			ImGearMetadataTree metadata;
-			CameraRawFormatBase.XOB model;
+			CameraRawFormatBase.CameraModel model;
 
 			metadata = null;
 
@@ -200,17 +200,17 @@ namespace A
 		private Boolean IsSupportedModel( VDB stream )
 		{
 			PhaseOneIiqFormat.IiqImageInfo info;
-			CameraRawFormatBase.XOB model = ReadHeader( stream, out info, true );
+			CameraRawFormatBase.CameraModel model = ReadHeader( stream, out info, true );
 
 			return model.C != 0;
 		}
 
 
-		private CameraRawFormatBase.XOB ReadHeader( VDB stream, out PhaseOneIiqFormat.IiqImageInfo info, Boolean headerOnly )
+		private CameraRawFormatBase.CameraModel ReadHeader( VDB stream, out PhaseOneIiqFormat.IiqImageInfo info, Boolean headerOnly )
 		{
 			CameraRawFormatBase.CameraModelTable modelLookup;
 			string modelName;
-			CameraRawFormatBase.XOB model;
+			CameraRawFormatBase.CameraModel model;
 
 			modelLookup = new CameraRawFormatBase.CameraModelTable( cameraModels );
 
@@ -233,12 +233,12 @@ namespace A
 		}
 
 
-		private CameraRawFormatBase.XOB ReadHeader( ImGearMetadataTree metadata, out PhaseOneIiqFormat.IiqImageInfo info, Boolean headerOnly )
+		private CameraRawFormatBase.CameraModel ReadHeader( ImGearMetadataTree metadata, out PhaseOneIiqFormat.IiqImageInfo info, Boolean headerOnly )
 		{
 			CameraRawFormatBase.CameraModelTable modelLookup;
 			byte[] data;
 			string modelName;
-			CameraRawFormatBase.XOB model;
+			CameraRawFormatBase.CameraModel model;
 
 			modelLookup = new CameraRawFormatBase.CameraModelTable( cameraModels );
 

@@ -363,30 +363,30 @@ namespace A
 			this.D = BUB.B(7926);
 		}
 
-		private CameraRawFormatBase.XOB[] GetCameraModels()
+		private CameraRawFormatBase.CameraModel[] GetCameraModels()
 		{
-			return new CameraRawFormatBase.XOB[]
+			return new CameraRawFormatBase.CameraModel[]
 			{
-				new CameraRawFormatBase.XOB(BUB.B(7961), "", CameraRawFormatBase.CameraModelCode.HF, 12, CameraRawFormatBase.SensorLayout.B, 0, 0, 2608, 3881, 0, 0, 0, 0, 0, -0.5),
-				new CameraRawFormatBase.XOB(BUB.B(7980), "", CameraRawFormatBase.CameraModelCode.IF, 12, CameraRawFormatBase.SensorLayout.B, 0, 0, 2608, 3881, 0, 0, 0, 0, 0, 0.0),
-				new CameraRawFormatBase.XOB(BUB.B(7999), "", CameraRawFormatBase.CameraModelCode.JF, 12, CameraRawFormatBase.SensorLayout.B, 0, 0, 2608, 3881, 0, 0, 0, 0, 0, 0.0),
-				new CameraRawFormatBase.XOB(BUB.B(8018), "", CameraRawFormatBase.CameraModelCode.KF, 12, CameraRawFormatBase.SensorLayout.B, 0, 0, 2608, 3881, 0, 0, 0, 0, 0, 0.5),
-				new CameraRawFormatBase.XOB(BUB.B(8037), "", CameraRawFormatBase.CameraModelCode.LF, 12, CameraRawFormatBase.SensorLayout.B, 0, 0, 2608, 3881, 0, 0, 0, 0, 0, 0.0),
-				new CameraRawFormatBase.XOB(BUB.B(8056), "", CameraRawFormatBase.CameraModelCode.MF, 12, CameraRawFormatBase.SensorLayout.D, 0, 0, 3072, 4600, 0, 0, 0, 0, 0, 0.0),
-				new CameraRawFormatBase.XOB(BUB.B(8075), "", CameraRawFormatBase.CameraModelCode.NF, 0, CameraRawFormatBase.SensorLayout.D, 0, 0, 0, 0, 0, 0, 256, 0, 16300, 0.35),
-				new CameraRawFormatBase.XOB(BUB.B(8094), "", CameraRawFormatBase.CameraModelCode.XG, 0, CameraRawFormatBase.SensorLayout.D, 0, 0, 0, 0, 0, 0, 256, 0, 8192, 0.75),
-				new CameraRawFormatBase.XOB(BUB.B(8113), "", CameraRawFormatBase.CameraModelCode.OF, 0, CameraRawFormatBase.SensorLayout.D, 0, 0, 0, 0, 0, 0, 256, 0, 8192, -0.35),
-				new CameraRawFormatBase.XOB(BUB.B(8132), "", CameraRawFormatBase.CameraModelCode.PF, 0, CameraRawFormatBase.SensorLayout.D, 0, 0, 0, 0, 0, 0, 256, 0, 8150, 0.35),
-				new CameraRawFormatBase.XOB(BUB.B(8143), "", CameraRawFormatBase.CameraModelCode.QF, 0, CameraRawFormatBase.SensorLayout.D, 0, 0, 0, 0, 0, 0, 256, 0, 8150, 0.35),
-				new CameraRawFormatBase.XOB(BUB.B(8154), "", CameraRawFormatBase.CameraModelCode.FF, 16, CameraRawFormatBase.SensorLayout.B, 0, 3925, 2608, 3984, 0, 0, 512, 0, 16383, 0.0),
-				new CameraRawFormatBase.XOB(BUB.B(8167), "", CameraRawFormatBase.CameraModelCode.EF, 14, CameraRawFormatBase.SensorLayout.G, 2460, 3288, 2460, 3360, 0, 5, 0, 862144, 0, -0.25),
-				new CameraRawFormatBase.XOB(BUB.B(8184), "", CameraRawFormatBase.CameraModelCode.GF, 14, CameraRawFormatBase.SensorLayout.D, 0, 3109, 0, 0, 0, 59, 0, 787392, 0, -0.5)
+				new CameraRawFormatBase.CameraModel(BUB.B(7961), "", CameraRawFormatBase.CameraModelCode.HF, 12, CameraRawFormatBase.SensorLayout.B, 0, 0, 2608, 3881, 0, 0, 0, 0, 0, -0.5),
+				new CameraRawFormatBase.CameraModel(BUB.B(7980), "", CameraRawFormatBase.CameraModelCode.IF, 12, CameraRawFormatBase.SensorLayout.B, 0, 0, 2608, 3881, 0, 0, 0, 0, 0, 0.0),
+				new CameraRawFormatBase.CameraModel(BUB.B(7999), "", CameraRawFormatBase.CameraModelCode.JF, 12, CameraRawFormatBase.SensorLayout.B, 0, 0, 2608, 3881, 0, 0, 0, 0, 0, 0.0),
+				new CameraRawFormatBase.CameraModel(BUB.B(8018), "", CameraRawFormatBase.CameraModelCode.KF, 12, CameraRawFormatBase.SensorLayout.B, 0, 0, 2608, 3881, 0, 0, 0, 0, 0, 0.5),
+				new CameraRawFormatBase.CameraModel(BUB.B(8037), "", CameraRawFormatBase.CameraModelCode.LF, 12, CameraRawFormatBase.SensorLayout.B, 0, 0, 2608, 3881, 0, 0, 0, 0, 0, 0.0),
+				new CameraRawFormatBase.CameraModel(BUB.B(8056), "", CameraRawFormatBase.CameraModelCode.MF, 12, CameraRawFormatBase.SensorLayout.D, 0, 0, 3072, 4600, 0, 0, 0, 0, 0, 0.0),
+				new CameraRawFormatBase.CameraModel(BUB.B(8075), "", CameraRawFormatBase.CameraModelCode.NF, 0, CameraRawFormatBase.SensorLayout.D, 0, 0, 0, 0, 0, 0, 256, 0, 16300, 0.35),
+				new CameraRawFormatBase.CameraModel(BUB.B(8094), "", CameraRawFormatBase.CameraModelCode.XG, 0, CameraRawFormatBase.SensorLayout.D, 0, 0, 0, 0, 0, 0, 256, 0, 8192, 0.75),
+				new CameraRawFormatBase.CameraModel(BUB.B(8113), "", CameraRawFormatBase.CameraModelCode.OF, 0, CameraRawFormatBase.SensorLayout.D, 0, 0, 0, 0, 0, 0, 256, 0, 8192, -0.35),
+				new CameraRawFormatBase.CameraModel(BUB.B(8132), "", CameraRawFormatBase.CameraModelCode.PF, 0, CameraRawFormatBase.SensorLayout.D, 0, 0, 0, 0, 0, 0, 256, 0, 8150, 0.35),
+				new CameraRawFormatBase.CameraModel(BUB.B(8143), "", CameraRawFormatBase.CameraModelCode.QF, 0, CameraRawFormatBase.SensorLayout.D, 0, 0, 0, 0, 0, 0, 256, 0, 8150, 0.35),
+				new CameraRawFormatBase.CameraModel(BUB.B(8154), "", CameraRawFormatBase.CameraModelCode.FF, 16, CameraRawFormatBase.SensorLayout.B, 0, 3925, 2608, 3984, 0, 0, 512, 0, 16383, 0.0),
+				new CameraRawFormatBase.CameraModel(BUB.B(8167), "", CameraRawFormatBase.CameraModelCode.EF, 14, CameraRawFormatBase.SensorLayout.G, 2460, 3288, 2460, 3360, 0, 5, 0, 862144, 0, -0.25),
+				new CameraRawFormatBase.CameraModel(BUB.B(8184), "", CameraRawFormatBase.CameraModelCode.GF, 14, CameraRawFormatBase.SensorLayout.D, 0, 3109, 0, 0, 0, 59, 0, 787392, 0, -0.5)
 			};
 		}
 
-		private CameraRawFormatBase.XOB DetectCameraModel(ImGearMetadataTree tree)
+		private CameraRawFormatBase.CameraModel DetectCameraModel(ImGearMetadataTree tree)
 		{
-			CameraRawFormatBase.XOB result = CameraRawFormatBase.CameraModelTable.B;
+			CameraRawFormatBase.CameraModel result = CameraRawFormatBase.CameraModelTable.B;
 			string make = "";
 			string model = "";
 			int height = 0;
@@ -440,7 +440,7 @@ namespace A
 			{
 				samplesPerPixel = SCC.WEB(leaf.Data);
 			}
-			CameraRawFormatBase.XOB cameraModel = models.C(model);
+			CameraRawFormatBase.CameraModel cameraModel = models.C(model);
 			childTree = CameraRawFormatBase.KY(tree);
 			if (cameraModel.C == CameraRawFormatBase.CameraModelCode.XG || cameraModel.C == CameraRawFormatBase.CameraModelCode.NF || cameraModel.C == CameraRawFormatBase.CameraModelCode.OF || cameraModel.C == CameraRawFormatBase.CameraModelCode.PF || cameraModel.C == CameraRawFormatBase.CameraModelCode.QF)
 			{
