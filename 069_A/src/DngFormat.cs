@@ -28,7 +28,7 @@ namespace A {
         }
         
         public override BY PP() {
-            DngFormat.CRB options = new DngFormat.CRB();
+            DngFormat.DngLoadOptions options = new DngFormat.DngLoadOptions();
             options.J = (bool)base.G.GetByName(DngFormat.RawProcessingParameterName).Value;
             options.K = (bool)base.G.GetByName(DngFormat.ColorConversionParameterName).Value;
             options.L = (bool)base.G.GetByName(DngFormat.ToneCurveParameterName).Value;
@@ -70,8 +70,8 @@ namespace A {
             tiffOptions.QC = true;
             raw.NF = ((SCC.TagWriter)(raw.OF.RP(stream, pageIndex, loadMetadata, tiffOptions, detection, loadOptions)));
             raw.LM(metadata, options);
-            DngFormat.CRB rawOptions = ((DngFormat.CRB)(options));
-            raw.PF = new DngFormat.CRB();
+            DngFormat.DngLoadOptions rawOptions = ((DngFormat.DngLoadOptions)(options));
+            raw.PF = new DngFormat.DngLoadOptions();
             raw.UE = rawOptions.J;
             raw.VE = rawOptions.K;
             raw.WE = rawOptions.L;
@@ -576,7 +576,7 @@ namespace A {
         public override void EQ(ImGearRasterPage page, VDB stream, int pageIndex, ImGearCompressions compression, ImGearSavingModes savingMode, ImGearSaveOptions saveOptions, BY options) {
         }
         
-        public class CRB: BY {
+        public class DngLoadOptions: BY {
             
             public bool J;
             
@@ -586,7 +586,7 @@ namespace A {
             
             public bool M;
             
-            public CRB() : base() {
+            public DngLoadOptions() : base() {
             }
         }
         
@@ -637,7 +637,7 @@ namespace A {
             
             public SCC OF;
             
-            public DngFormat.CRB PF;
+            public DngFormat.DngLoadOptions PF;
             
             public string ME;
             
