@@ -487,7 +487,7 @@ namespace A {
             }
             if (raw.VE) {
                 if ((page.DIB.ChannelCount > 1)) {
-                    DngFormat.DRB color = raw.KG;
+                    DngFormat.DngColorCalibration color = raw.KG;
                     if ((color == null)) {
                         return;
                     }
@@ -590,7 +590,7 @@ namespace A {
             }
         }
         
-        internal class DRB {
+        internal class DngColorCalibration {
             public double[] A;
             public double[,] B;
             public double[,] C;
@@ -601,7 +601,7 @@ namespace A {
             public double[] H;
             public ImGearDoublePoint I;
             public bool J;
-            public DRB() {
+            public DngColorCalibration() {
             }
         }
         internal class ERB {
@@ -705,7 +705,7 @@ namespace A {
             
             public int JG;
             
-            public DngFormat.DRB KG;
+            public DngFormat.DngColorCalibration KG;
             
             public DngFormat.ERB LG;
             
@@ -858,8 +858,8 @@ namespace A {
                 return pattern;
             }
             
-            private DngFormat.DRB ReadColorCalibration(ImGearMetadataTree tree) {
-                DngFormat.DRB color = new DngFormat.DRB();
+            private DngFormat.DngColorCalibration ReadColorCalibration(ImGearMetadataTree tree) {
+                DngFormat.DngColorCalibration color = new DngFormat.DngColorCalibration();
                 ImGearMetadataLeaf leaf;
                 ImGearRationalInt[] values;
                 short illuminant;
