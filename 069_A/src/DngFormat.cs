@@ -555,7 +555,7 @@ namespace A {
             }
             if (raw.WE) {
                 if ((page.DIB.ChannelCount > 1)) {
-                    DngFormat.ERB exposure = raw.LG;
+                    DngFormat.DngExposure exposure = raw.LG;
                     ImGearLUT tone = ImGearCameraRawProcessing.BuildToneLUT(16, (exposure.B * exposure.C), exposure.A);
                     ImGearLUT sRGB = ImGearCameraRawProcessing.BuildSRGBGammaLUT(16);
                     ImGearLUT combined = tone.Concatenate(sRGB);
@@ -604,14 +604,14 @@ namespace A {
             public DngColorCalibration() {
             }
         }
-        internal class ERB {
+        internal class DngExposure {
             public double A;
             public double B;
             public double C;
-            public ERB() {
+            public DngExposure() {
                 this.SetDefaults();
             }
-            public ERB(ImGearMetadataTree tree) {
+            public DngExposure(ImGearMetadataTree tree) {
                 this.SetDefaults();
                 ImGearMetadataNode node = tree.Children.L(ImGearTIFTagIDs.BaselineExposure);
                 if ((node != null)) {
@@ -707,7 +707,7 @@ namespace A {
             
             public DngFormat.DngColorCalibration KG;
             
-            public DngFormat.ERB LG;
+            public DngFormat.DngExposure LG;
             
             public short[] MG;
             
@@ -998,11 +998,11 @@ namespace A {
                 if ((rawTree == null)) {
                     rawTree = metadata;
                     this.KG = null;
-                    this.LG = new DngFormat.ERB();
+                    this.LG = new DngFormat.DngExposure();
                 }
                 else {
                     this.KG = this.ReadColorCalibration(metadata);
-                    this.LG = new DngFormat.ERB(metadata);
+                    this.LG = new DngFormat.DngExposure(metadata);
                 }
                 if ((rawTree != null)) {
                     this.NF.AL = new ImGearMetadataTree(ImGearMetadataFormats.TIF, 20);
