@@ -158,16 +158,16 @@ namespace A {
         }
         
         public override JY ZP(VDB stream, int pageIndex, bool loadMetadata, BY options) {
-            return new DngFormat.GRB(stream);
+            return new DngFormat.DngThumbnailInfo(stream);
         }
         
         public override ImGearRasterPage BQ(JY loadState) {
-            DngFormat.GRB state = ((DngFormat.GRB)(loadState));
+            DngFormat.DngThumbnailInfo state = ((DngFormat.DngThumbnailInfo)(loadState));
             return state.GF.UP(state.FF);
         }
         
         public override void AQ(ImGearRasterPage page, VDB stream, JY loadState) {
-            DngFormat.GRB state = ((DngFormat.GRB)(loadState));
+            DngFormat.DngThumbnailInfo state = ((DngFormat.DngThumbnailInfo)(loadState));
             state.GF.TP(page, stream, state.FF);
         }
         
@@ -1087,13 +1087,13 @@ namespace A {
             }
         }
         
-        internal class GRB: JY {
+        internal class DngThumbnailInfo: JY {
             
             public SCC.TagWriter FF;
             
             public SCC GF;
             
-            public GRB(VDB stream) : base() {
+            public DngThumbnailInfo(VDB stream) : base() {
                 stream.OB(0, default(RDB));
                 this.GF = ((SCC)(ImGearFileFormats.Filters.Get(ImGearFormats.TIF)));
                 this.FF = (SCC.TagWriter)this.GF.RP(stream, 0, true, this.GF.PP(), new CY(), new ImGearLoadOptions());
