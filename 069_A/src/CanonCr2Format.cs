@@ -297,10 +297,10 @@ namespace A
 			MBC.AB((LBB)(object)((ImGearPage)page).DIB, stream, ((WZB.JpegFrameReader)(object)hPB.JF).Header);
 		}
 
-		internal class FPB
+		internal class Cr2SliceLayout
 		{
 			public int A, B, C;
-			public FPB(int A, int B, int C)
+			public Cr2SliceLayout(int A, int B, int C)
 			{
 				this.A = A;
 				this.B = B;
@@ -312,7 +312,7 @@ namespace A
 		{
 			public ImGearOrientationModes XE = ImGearOrientationModes.TOP_LEFT;
 
-			public FPB YE = null;
+			public Cr2SliceLayout YE = null;
 
 			public int[] ZE = null;
 
@@ -485,7 +485,7 @@ namespace A
 							int[] values = SCC.FMB(leaf.Data, null);
 							if (values != null && values.Length == 3)
 							{
-								YE = new FPB(values[0], values[1], values[2]);
+								YE = new Cr2SliceLayout(values[0], values[1], values[2]);
 							}
 						}
 						leaf = JY(subIfdTree, 291);
