@@ -272,12 +272,12 @@ namespace A
 
 		public override JY ZP(VDB stream, int pageIndex, bool readMetadata, BY settings)
 		{
-			return (JY)new HPB(stream);
+			return (JY)new Cr2ThumbnailInfo(stream);
 		}
 
 		public override ImGearRasterPage BQ(JY loadInfo)
 		{
-			HPB hPB = (HPB)loadInfo;
+			Cr2ThumbnailInfo hPB = (Cr2ThumbnailInfo)loadInfo;
 			if (((hPB.HF == CameraModelCode.B) || ((hPB.HF == CameraModelCode.C) || (hPB.HF == CameraModelCode.YI))))
 			{
 				return hPB.GF.UP(hPB.FF);
@@ -287,7 +287,7 @@ namespace A
 
 		public override void AQ(ImGearRasterPage page, VDB stream, JY loadInfo)
 		{
-			HPB hPB = (HPB)loadInfo;
+			Cr2ThumbnailInfo hPB = (Cr2ThumbnailInfo)loadInfo;
 			if (((hPB.HF == CameraModelCode.B) || ((hPB.HF == CameraModelCode.C) || ((hPB.HF == CameraModelCode.YI)))))
 			{
 				hPB.GF.TP(page, stream, hPB.FF);
@@ -579,7 +579,7 @@ namespace A
 			}
 		}
 
-		internal class HPB : JY
+		internal class Cr2ThumbnailInfo : JY
 		{
 			public SCC.TagWriter FF;
 
@@ -593,7 +593,7 @@ namespace A
 
 			public long KF;
 
-			public HPB(VDB stream)
+			public Cr2ThumbnailInfo(VDB stream)
 			{
 				CanonCr2Format rawFormat = new CanonCr2Format();
 				stream.OB(0L, (RDB)0);
