@@ -325,7 +325,7 @@ namespace A
 			}
 		}
 
-		internal class ITB : JY
+		internal class SonyThumbnailInfo : JY
 		{
 			public SCC.TagWriter FF;
 
@@ -339,7 +339,7 @@ namespace A
 				}
 			}
 
-			public ITB(VDB stream)
+			public SonyThumbnailInfo(VDB stream)
 			{
 				this.GF = (SCC)ImGearFileFormats.Filters.Get(SonyRawFormat.TiffFormat);
 				this.FF = (SCC.TagWriter)this.GF.RP(stream, 0, false, this.GF.PP(), new CY(), new ImGearLoadOptions());
@@ -585,18 +585,18 @@ namespace A
 
 		public override JY ZP(VDB stream, int pageIndex, bool loadMetadata, BY options)
 		{
-			return new SonyRawFormat.ITB(stream);
+			return new SonyRawFormat.SonyThumbnailInfo(stream);
 		}
 
 		public override ImGearRasterPage BQ(JY pageInfo)
 		{
-			SonyRawFormat.ITB info = (SonyRawFormat.ITB)pageInfo;
+			SonyRawFormat.SonyThumbnailInfo info = (SonyRawFormat.SonyThumbnailInfo)pageInfo;
 			return info.GF.UP(info.FF);
 		}
 
 		public override void AQ(ImGearRasterPage page, VDB stream, JY pageInfo)
 		{
-			SonyRawFormat.ITB info = (SonyRawFormat.ITB)pageInfo;
+			SonyRawFormat.SonyThumbnailInfo info = (SonyRawFormat.SonyThumbnailInfo)pageInfo;
 			info.GF.TP(page, stream, info.FF);
 		}
 
