@@ -25,7 +25,7 @@ namespace A
 
 		private const ImGearTIFTagIDs SubIfdsTag = ImGearTIFTagIDs.SUB_IFDS;
 
-		internal enum GTB
+		internal enum SonyPrivateTag
 		{
 			PrivateIfdOffset = 29184,
 			PrivateIfdLength,
