@@ -25,7 +25,7 @@ namespace A
         /// <summary>
         /// Limiter of annotation in range of the image.
         /// </summary>
-        private IIE interactionLimiter;
+        private ImageAreaLimiter interactionLimiter;
 
         #region Abstract methods
 
@@ -58,7 +58,7 @@ namespace A
             this.viewer = viewer;
             this.page = page;
 
-            InteractionLimiter = new IIE(this.viewer, this.page);
+            InteractionLimiter = new ImageAreaLimiter(this.viewer, this.page);
         }
 
         /// <summary>
@@ -88,7 +88,7 @@ namespace A
         /// <summary>
         /// Limiter of annotation in range of the image.
         /// </summary>
-        protected IIE InteractionLimiter
+        protected ImageAreaLimiter InteractionLimiter
         {
             get
             {

@@ -64,11 +64,11 @@ namespace ImageGear.Windows.Controls
             m_Page = page;
             if (Annotator != null)
             {
-                InteractionLimiter = new IIE(Annotator.Manager, page);
+                InteractionLimiter = new ImageAreaLimiter(Annotator.Manager, page);
             }
         }
 
-        protected IIE InteractionLimiter { get; private set; }
+        protected ImageAreaLimiter InteractionLimiter { get; private set; }
 
         public virtual void OnMove(ImGearPoint[] points, bool pIsCursorOverCanvas)
         {

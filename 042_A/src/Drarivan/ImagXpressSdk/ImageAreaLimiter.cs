@@ -9,12 +9,12 @@ using System.Windows;
 namespace A
 {
     //Class used once a mouse click happens on the image.
-    internal class IIE
+    internal class ImageAreaLimiter
     {
         AnnotationToolManager annotator;
         ImGearARTPage oPage;
 
-        public IIE(AnnotationToolManager oAnnotator, ImGearARTPage oPage)
+        public ImageAreaLimiter(AnnotationToolManager oAnnotator, ImGearARTPage oPage)
         {
             // We need the annotator and the current page number to get to the correct mark.
             this.annotator = oAnnotator;
