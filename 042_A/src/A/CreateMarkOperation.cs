@@ -58,7 +58,7 @@ namespace A
         /// <summary>
         /// Created in the constructor and not read in the shown code.
         /// </summary>
-        private CJE creationHelper;
+        private MarkCreationHelper creationHelper;
 
         /// <summary>
         /// Annotation mark to create.
@@ -105,7 +105,7 @@ namespace A
                 this.mark = this.viewer.J.FH().MarkGet(markIndex);
             }
 
-            this.creationHelper = new CJE();
+            this.creationHelper = new MarkCreationHelper();
         }
 
         /// <summary>

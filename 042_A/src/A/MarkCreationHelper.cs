@@ -3,7 +3,7 @@ namespace A
     /// <summary>
     /// The creation helper a mark creation (CreateMarkOperation) holds; the operation calls nothing on it.
     /// </summary>
-    internal class CJE
+    internal class MarkCreationHelper
     {
     }
 }
