@@ -83,7 +83,7 @@ namespace A
         data.ResizeType = resizeType;
         data.PointId = pointId;
 
-        this.markEditor = new XHE(O, page, mark, controller, data);
+        this.markEditor = new ResizeMarkOperation(O, page, mark, controller, data);
       }
       return true;
     }
@@ -514,9 +514,9 @@ namespace A
 
       if (markEditor != null)
       {
-        if (markEditor is XHE)
+        if (markEditor is ResizeMarkOperation)
         {
-          XHE xhe = markEditor as XHE;
+          ResizeMarkOperation xhe = markEditor as ResizeMarkOperation;
           // A custom editor gets O.M and O.L before each update.
           xhe.HB(O.M, O.L);
         }

@@ -8,13 +8,13 @@ namespace A
     /// Resizes a mark through its controller: each tracked point (the last one of the drag) goes to the controller's
     /// Resize in image coordinates, with the handle the drag started on and the modifier keys held (HB).
     /// </summary>
-    internal class XHE : AnnotationOperation
+    internal class ResizeMarkOperation : AnnotationOperation
     {
         private readonly ImGearARTMark mark;
         private readonly ImGearAnnotatorMarkController controller;
         private readonly ImGearAnnotatorMarkControllerData data;
 
-        public XHE(AnnotationToolManager viewer, ImGearARTPage page, ImGearARTMark mark, ImGearAnnotatorMarkController controller, ImGearAnnotatorMarkControllerData data)
+        public ResizeMarkOperation(AnnotationToolManager viewer, ImGearARTPage page, ImGearARTMark mark, ImGearAnnotatorMarkController controller, ImGearAnnotatorMarkControllerData data)
             : base(viewer, page)
         {
             this.mark = mark;
