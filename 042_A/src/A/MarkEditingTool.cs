@@ -56,7 +56,7 @@ namespace A
     private void CreatePageEditor(ImGearARTPage artPage)
     {
       // The page editor works on the whole page rather than on one mark.
-      markEditor = new ZHE(O, artPage);
+      markEditor = new SelectMarksOperation(O, artPage);
     }
 
     // Create New Editor

@@ -6,12 +6,12 @@ namespace A
     /// <summary>
     /// Works on the whole page: a drag over the page selects the marks that lie inside the dragged rectangle.
     /// </summary>
-    internal class ZHE : AnnotationOperation
+    internal class SelectMarksOperation : AnnotationOperation
     {
         private ImGearPoint start;
         private bool started;
 
-        public ZHE(AnnotationToolManager viewer, ImGearARTPage page)
+        public SelectMarksOperation(AnnotationToolManager viewer, ImGearARTPage page)
             : base(viewer, page)
         {
         }
