@@ -13,7 +13,7 @@ namespace A
 		/// Editor window for one mark; Mark and PageResolution pass straight through to the
 		/// property grid.
 		/// </summary>
-		private BJE propertyGrid;
+		private MarkPropertyGridControl propertyGrid;
 
 		public ImGearARTMark Mark
 		{
@@ -42,13 +42,13 @@ namespace A
 		public YIE()
 		{
 			InitializeComponent();
-			propertyGrid = new BJE(null);
+			propertyGrid = new MarkPropertyGridControl(null);
 		}
 
 		public YIE(AnnotatorView owner)
 		{
 			InitializeComponent();
-			propertyGrid = new BJE(owner);
+			propertyGrid = new MarkPropertyGridControl(owner);
 		}
 
 		public void Show(ImGearARTMark mark, Point position)

@@ -15,14 +15,14 @@ namespace A
     /// grouped by category, each with its name and a value editor (EditorService), and a Close button that asks the
     /// window to close (RequestClose). A changed value redraws the annotator, when there is one.
     /// </summary>
-    internal class BJE : UserControl
+    internal class MarkPropertyGridControl : UserControl
     {
         private readonly AnnotatorView owner;
         private readonly Grid rows = new Grid();
         private ImGearARTMark mark;
         private IImGearResolution pageResolution;
 
-        public BJE(AnnotatorView owner)
+        public MarkPropertyGridControl(AnnotatorView owner)
         {
             this.owner = owner;
             rows.ColumnDefinitions.Add(new ColumnDefinition { Width = GridLength.Auto });
