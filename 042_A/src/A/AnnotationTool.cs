@@ -193,6 +193,6 @@ namespace A
         /// <summary>
         /// Keeps the points of the mark being drawn.
         /// </summary>
-        protected EJE B = new EJE();
+        protected MarkPointCollector B = new MarkPointCollector();
     }
 }

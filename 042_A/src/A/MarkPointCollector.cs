@@ -12,7 +12,7 @@ namespace A {
     /// <remarks> 
     /// It can remove small loops from the point list, using the area and perimeter of the loop.
     /// </remarks>
-    internal class EJE {
+    internal class MarkPointCollector {
         // Contains marker points.
         ImGearPoint[] m_aPoints;
 
@@ -29,7 +29,7 @@ namespace A {
         /// The array always holds at least one point. Reset leaves a single default point at index
         /// 0.
         /// </summary>
-        public EJE() {
+        public MarkPointCollector() {
             I();
         }
 
