@@ -113,7 +113,7 @@ namespace ImageGear.Windows.Controls
             corners[3].X = handlePoint[0].X + markControllerData.ClickPrecision;
             corners[3].Y = handlePoint[0].Y + markControllerData.ClickPrecision;
 
-            IComparer comparer = new KIE();
+            IComparer comparer = new PointComparer();
             // After sorting by X then Y, corner 0 holds the minimum and corner 3 the maximum,
             // which bound the hit square.
             Array.Sort(corners, comparer);

@@ -10,9 +10,9 @@ using ImageGear.Display;
 namespace A
 {
     // Used to sort clicking points for the cursors.
-    internal class KIE : IComparer
+    internal class PointComparer : IComparer
     {
-        public KIE()
+        public PointComparer()
         {
         }
 
