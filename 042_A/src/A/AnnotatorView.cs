@@ -20,7 +20,7 @@ namespace A
     /// </summary>
     internal class AnnotatorView : Grid, IImGearScrollableView
     {
-        // the menu commands of the mark context menus, in the order of the menus' handlers (LIE.L .. LIE.W)
+        // the menu commands of the mark context menus, in the order of the menus' handlers (AnnotatorContextMenu.L .. AnnotatorContextMenu.W)
         private static readonly RoutedUICommand widthCommand = new RoutedUICommand("Width", "Width", typeof(AnnotatorView));
         private static readonly RoutedUICommand startHeadCommand = new RoutedUICommand("StartHead", "StartHead", typeof(AnnotatorView));
         private static readonly RoutedUICommand endHeadCommand = new RoutedUICommand("EndHead", "EndHead", typeof(AnnotatorView));

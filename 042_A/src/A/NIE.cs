@@ -9,7 +9,7 @@ namespace A
 	/// Menu state and property edits for an ellipse mark; outline width and pen style live on its
 	/// Border, which may be null.
 	/// </summary>
-	internal class NIE : LIE
+	internal class NIE : AnnotatorContextMenu
 	{
 		private ImGearARTEllipse ellipse;
 

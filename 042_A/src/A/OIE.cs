@@ -8,7 +8,7 @@ namespace A
 	/// <summary>
 	/// Menu state and property edits for an image mark: orientation and fit mode.
 	/// </summary>
-	internal class OIE : LIE
+	internal class OIE : AnnotatorContextMenu
 	{
 		private ImGearARTImage image;
 

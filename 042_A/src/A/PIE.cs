@@ -7,7 +7,7 @@ namespace A
 	/// Menu state and property edits for a line mark; width and style are on the line itself, so no
 	/// null border case exists here.
 	/// </summary>
-	internal class PIE : LIE
+	internal class PIE : AnnotatorContextMenu
 	{
 		private ImGearARTLine line;
 

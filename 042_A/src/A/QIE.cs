@@ -7,7 +7,7 @@ namespace A
 	/// <summary>
 	/// Menu state and property edits for a polygon mark; the outline is an optional Border.
 	/// </summary>
-	internal class QIE : LIE
+	internal class QIE : AnnotatorContextMenu
 	{
 		private ImGearARTPolygon polygon;
 

@@ -7,7 +7,7 @@ namespace A
 	/// Menu state and property edits for a polyline, including arrow heads and whether the shape is
 	/// closed.
 	/// </summary>
-	internal class RIE : LIE
+	internal class RIE : AnnotatorContextMenu
 	{
 		private ImGearARTPolyline polyline;
 

@@ -7,7 +7,7 @@ namespace A
 	/// Menu state and property edits for a poly-ruler: width, style, precision and start/end tick
 	/// lengths.
 	/// </summary>
-	internal class SIE : LIE
+	internal class SIE : AnnotatorContextMenu
 	{
 		private ImGearARTPolyRuler polyRuler;
 

@@ -6,7 +6,7 @@ namespace A
 	/// <summary>
 	/// Menu state and property edits for a protractor: width, pen style and precision.
 	/// </summary>
-	internal class TIE : LIE
+	internal class TIE : AnnotatorContextMenu
 	{
 		private ImGearARTProtractor protractor;
 

@@ -7,7 +7,7 @@ namespace A
 	/// <summary>
 	/// Menu state and property edits for a rectangle; its outline is an optional Border.
 	/// </summary>
-	internal class UIE : LIE
+	internal class UIE : AnnotatorContextMenu
 	{
 		private ImGearARTRectangle rectangle;
 

@@ -7,7 +7,7 @@ namespace A
 	/// Menu state and property edits for a ruler: width, style, precision and start/end tick
 	/// lengths.
 	/// </summary>
-	internal class VIE : LIE
+	internal class VIE : AnnotatorContextMenu
 	{
 		private ImGearARTRuler ruler;
 

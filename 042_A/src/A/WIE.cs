@@ -8,7 +8,7 @@ namespace A
 	/// Menu state and property edits for a text mark: optional border, orientation, border shading
 	/// and an optional pin.
 	/// </summary>
-	internal class WIE : LIE
+	internal class WIE : AnnotatorContextMenu
 	{
 		private ImGearARTText text;
 

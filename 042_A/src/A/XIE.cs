@@ -7,7 +7,7 @@ namespace A
 	/// <summary>
 	/// Menu state and property edits for popup text: optional border and orientation.
 	/// </summary>
-	internal class XIE : LIE
+	internal class XIE : AnnotatorContextMenu
 	{
 		private ImGearARTPopupText popupText;
 

@@ -12,7 +12,7 @@ namespace A
     /// This class handles the context menu for the shape classes, namely
     /// Line, Polygon, Curve, Rectangle, Ellipse, FreeForm, and Protractor. 
     /// </summary>
-    internal class MIE: LIE
+    internal class MIE: AnnotatorContextMenu
     {
         /// <summary>
         /// The shape commands below read and change this curve instead of a mark held by the base

@@ -10,7 +10,7 @@ using System.Windows.Media;
 namespace A
 {
     //This class manages the context menus.
-    internal class LIE
+    internal class AnnotatorContextMenu
     {
         #region Constructor / Destructor
 
@@ -18,7 +18,7 @@ namespace A
         /// Constructor for the context menu specific to the annotator.
         /// </summary>
         /// <param name="oAnnotator">A reference to the Annotator using this context menu.</param>
-        public LIE(AnnotatorView oAnnotator)
+        public AnnotatorContextMenu(AnnotatorView oAnnotator)
         {
             //Assign the Annotator object so other methods can get access to it.
             annotator = oAnnotator;
@@ -32,7 +32,7 @@ namespace A
         /// Used when the menu acts on one given mark rather than one supplied by an override of
         /// GetSelectedMark.
         /// </summary>
-        public LIE(AnnotatorView annotator, ImGearARTMark selectedMark)
+        public AnnotatorContextMenu(AnnotatorView annotator, ImGearARTMark selectedMark)
         {
             this.annotator = annotator;
             this.selectedMark = selectedMark;
