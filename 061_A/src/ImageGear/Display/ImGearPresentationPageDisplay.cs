@@ -34,7 +34,7 @@ namespace ImageGear.Display
         /// Static, so one annotation controller is shared by every instance. Replacing it through
         /// AnnotationController affects all displays.
         /// </summary>
-        private static IAB m_AnnotationController;
+        private static IAnnotationController m_AnnotationController;
         /// <summary>
         /// Memory budget, in bytes, that GetStripHeight divides by the line size and strip width to
         /// choose how many rows to render per strip.
@@ -282,7 +282,7 @@ namespace ImageGear.Display
         /// <summary>
         /// Setting this replaces the controller for all instances, not just this one.
         /// </summary>
-        internal static IAB AnnotationController
+        internal static IAnnotationController AnnotationController
         {
             get { return m_AnnotationController; }
             set { m_AnnotationController = value; }

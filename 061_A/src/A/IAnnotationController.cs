@@ -8,7 +8,7 @@ namespace A
     /// annotation page onto a canvas device, B draws their selection (the second pass), C and D
     /// return the ID of the mark at a device point, or -1.
     /// </summary>
-    internal interface IAB
+    internal interface IAnnotationController
     {
         void A(IImGearScrollableView pageView, ImGearPageDisplay display, MBB device, int offsetX, int offsetY, bool flag,
             ImGearDisplayScaleSettings scaleSettings, double scale, bool transparencyColorSet, double resizeFactor);
