@@ -123,7 +123,7 @@ namespace ImageGear.Display
         static ImGearPresentationPageDisplay()
         {
             ImageGear.ART.ImGearARTPage.MarkRenderer = new WpfMarkRenderer();
-            m_AnnotationController = new SVD();
+            m_AnnotationController = new WpfAnnotationController();
             ImGearPresentation.Initialize();
         }
 

@@ -11,7 +11,7 @@ namespace A
     /// renderer installed in ImGearARTPage.MarkRenderer. Marks in image coordinates convert
     /// through the view and display, all others are drawn in device coordinates.
     /// </summary>
-    internal class SVD : IAnnotationController
+    internal class WpfAnnotationController : IAnnotationController
     {
         public void A(IImGearScrollableView pageView, ImGearPageDisplay display, MBB device, int offsetX, int offsetY, bool flag,
             ImGearDisplayScaleSettings scaleSettings, double scale, bool transparencyColorSet, double resizeFactor)
