@@ -272,7 +272,7 @@ namespace A
 				{
 					// Ticks are drawn as straight lines with the same dash, cap and join settings
 					// as the polyline.
-					Line line = XVD.K(array[i][0], array[i][1], lineWidth, 255, base.Mark.Color);
+					Line line = LineShapeHelper.K(array[i][0], array[i][1], lineWidth, 255, base.Mark.Color);
 					MarkShapeRenderer<ImGearARTPolyRuler, object>.SetDashPattern(line.StrokeDashArray, base.Mark.Style);
 					switch (base.Mark.CapStyle)
 					{

@@ -169,7 +169,7 @@ namespace A
         // Points are converted in place before the line is built from them, so this call has to
         // come first.
         Converter.K(points[linecounter]);
-        System.Windows.Shapes.Line line = XVD.K(points[linecounter][0], points[linecounter][1], penWidth, 255, Mark.Color);
+        System.Windows.Shapes.Line line = LineShapeHelper.K(points[linecounter][0], points[linecounter][1], penWidth, 255, Mark.Color);
 
         switch (Mark.CapStyle)
         {

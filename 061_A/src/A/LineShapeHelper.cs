@@ -7,7 +7,7 @@ namespace A
     /// <summary>
     /// Line helper of the renderers (the ruler's and poly-ruler's dash segments).
     /// </summary>
-    internal static class XVD
+    internal static class LineShapeHelper
     {
         /// <summary>
         /// Creates a WPF line between device points. A width of 1 becomes 0.5, and a null colour
