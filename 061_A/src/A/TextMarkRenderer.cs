@@ -480,7 +480,7 @@ namespace A
         // Calculate start point for the text.
         private static ImGearPoint GetTextOffset(ImGearARTText mark, TextBlock textBlock, IImGearRectangle rc)
         {
-            var delta = new CVD<int, int>(0, 0);
+            var delta = new XYPair<int, int>(0, 0);
 
             var ft = new FormattedText(textBlock.Text, System.Globalization.CultureInfo.CurrentUICulture,
                 FlowDirection.LeftToRight, new Typeface(textBlock.FontFamily, textBlock.FontStyle,
@@ -508,12 +508,12 @@ namespace A
                     textBlock.TextAlignment = TextAlignment.Center;
                     // For example, box width 100 and text width 41 give a 29-unit offset; the
                     // integer division rounds down.
-                    delta = new CVD<int, int>((rc.Width - width) / 2, delta.Y);
+                    delta = new XYPair<int, int>((rc.Width - width) / 2, delta.Y);
                     break;
 
                 case ImGearAlignmentHModes.RIGHT:
                     textBlock.TextAlignment = TextAlignment.Right;
-                    delta = new CVD<int, int>(rc.Width - width, delta.Y);
+                    delta = new XYPair<int, int>(rc.Width - width, delta.Y);
                     break;
             }
 
@@ -521,11 +521,11 @@ namespace A
             switch (mark.AlignmentV)
             {
                 case ImGearAlignmentVModes.CENTER:
-                    delta = new CVD<int, int>(delta.X, (rc.Height - height) / 2);
+                    delta = new XYPair<int, int>(delta.X, (rc.Height - height) / 2);
                     break;
 
                 case ImGearAlignmentVModes.BOTTOM:
-                    delta = new CVD<int, int>(delta.X, rc.Height - height);
+                    delta = new XYPair<int, int>(delta.X, rc.Height - height);
                     break;
             }
 
@@ -534,28 +534,28 @@ namespace A
             switch (mark.Orientation)
             {
                 case ImGearOrientationModes.LeftBottom:
-                    delta = new CVD<int, int>(-rc.Width + delta.X, delta.Y);
+                    delta = new XYPair<int, int>(-rc.Width + delta.X, delta.Y);
                     break;
 
                 case ImGearOrientationModes.BottomLeft:
-                    delta = new CVD<int, int>(delta.X, -rc.Height + delta.Y);
+                    delta = new XYPair<int, int>(delta.X, -rc.Height + delta.Y);
                     break;
 
                 case ImGearOrientationModes.BottomRight:
-                    delta = new CVD<int, int>(-rc.Width + delta.X, -rc.Height + delta.Y);
+                    delta = new XYPair<int, int>(-rc.Width + delta.X, -rc.Height + delta.Y);
                     break;
 
                 case ImGearOrientationModes.RightTop:
-                    delta = new CVD<int, int>(delta.X, -rc.Height + delta.Y);
+                    delta = new XYPair<int, int>(delta.X, -rc.Height + delta.Y);
                     break;
 
                 case ImGearOrientationModes.RightBottom:
-                    delta = new CVD<int, int>(-(rc.Width - delta.X), delta.Y);
-                    delta = new CVD<int, int>(delta.X, delta.Y - rc.Height);
+                    delta = new XYPair<int, int>(-(rc.Width - delta.X), delta.Y);
+                    delta = new XYPair<int, int>(delta.X, delta.Y - rc.Height);
                     break;
 
                 case ImGearOrientationModes.TopRight:
-                    delta = new CVD<int, int>(-rc.Width + delta.X, delta.Y);
+                    delta = new XYPair<int, int>(-rc.Width + delta.X, delta.Y);
                     break;
             }
 

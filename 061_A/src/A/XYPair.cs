@@ -3,12 +3,12 @@ namespace A
     /// <summary>
     /// An X, Y pair of values (the text offset in TextMarkRenderer).
     /// </summary>
-    internal class CVD<TX, TY>
+    internal class XYPair<TX, TY>
     {
         private readonly TX x;
         private readonly TY y;
 
-        public CVD(TX x, TY y)
+        public XYPair(TX x, TY y)
         {
             this.x = x;
             this.y = y;
