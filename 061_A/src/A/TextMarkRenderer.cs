@@ -106,7 +106,7 @@ namespace A
 
             // The reported bounds are read from the TextBlock's canvas position after SB has
             // placed it.
-            return new RWD(text, Converter, ((ImGearARTMark)Mark).Bounds);
+            return new TextBlockBounds(text, Converter, ((ImGearARTMark)Mark).Bounds);
         }
 
         #region Private members {CA7F01FA-310B-4f7a-9F7E-B6C6E59CE847}
@@ -623,9 +623,9 @@ namespace A
         #endregion Private members {CA7F01FA-310B-4f7a-9F7E-B6C6E59CE847}
 
         #region Internal members {F2281066-3959-41b6-88BD-87634B1C836C}
-        public class RWD
+        public class TextBlockBounds
         {
-            public RWD(TextBlock textBlock, G cv, ImGearRectangle rcHitArea)
+            public TextBlockBounds(TextBlock textBlock, G cv, ImGearRectangle rcHitArea)
             {
                 IImGearPoint point = new ImGearPoint((int)Canvas.GetLeft(textBlock),
                                                           (int)Canvas.GetTop(textBlock));
