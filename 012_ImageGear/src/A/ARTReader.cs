@@ -121,7 +121,7 @@ namespace A
 			StreamTag stTag = new StreamTag();
 			DataBlock oData = null;
 			MC oMark = null;
-			KC oTextBlock = null;
+			UnicodeTextBlock oTextBlock = null;
 			IC oAnsiTextBlock = null;
 			CC oPointsBlock = null;
 			ImGearPoint[] rgPoints = null;
@@ -297,7 +297,7 @@ namespace A
 							}
 							else
 							{
-								oTextBlock = KC.PB(Input, stBlock.B);
+								oTextBlock = UnicodeTextBlock.PB(Input, stBlock.B);
 								oData = oTextBlock;
 								if (stINF0 == null || (stINF0.F >> 16 & 255) < 2 || (stINF0.F >> 8 & 255) < 1 || (stINF0.F & 255) < 12)
 								{

@@ -633,7 +633,7 @@ namespace ImageGear.ART
 				context.Opacity = 1;
 			A.F.ConvertXMLFontToExFontLOGFONT(m_xmlObject.Font, context);
 
-			A.KC pageProps = new A.KC();
+			A.UnicodeTextBlock pageProps = new A.UnicodeTextBlock();
 			pageProps.LB = this.Text;
 			context.GB(A.DE.B(2378), pageProps);
 		}

@@ -61,9 +61,9 @@ namespace ImageGear.ART
 			Info().Bounds = A.F.CreateXMLRect((IImGearRectangle)data.Bounds);
 			foreach (A.NamedBlock property in data.DB)
 			{
-				if (property.B is A.KC || property.B is A.IC)
+				if (property.B is A.UnicodeTextBlock || property.B is A.IC)
 				{
-					string richTextData = property.B is A.KC ? ((A.KC)property.B).LB : ((A.IC)property.B).LB;
+					string richTextData = property.B is A.UnicodeTextBlock ? ((A.UnicodeTextBlock)property.B).LB : ((A.IC)property.B).LB;
 					try
 					{
 						m_richTextBox.Rtf = richTextData;
@@ -538,7 +538,7 @@ namespace ImageGear.ART
         {
 			internalData.Bounds = A.F.CreateRect(Info().Bounds);
 
-			A.KC data = new A.KC();
+			A.UnicodeTextBlock data = new A.UnicodeTextBlock();
 			data.LB = m_richTextBox.Rtf;
 			internalData.GB(A.DE.B(2378), data);
         }

@@ -60,9 +60,9 @@ namespace ImageGear.ART
 					EndLineLength = rulerData.Y;
 					Precision = rulerData.Z;
 				}
-				else if (item.B is A.KC)
+				else if (item.B is A.UnicodeTextBlock)
 				{
-					A.KC labelData = (A.KC)item.B;
+					A.UnicodeTextBlock labelData = (A.UnicodeTextBlock)item.B;
 					Label = labelData.LB;
 				}
 			}
@@ -639,7 +639,7 @@ namespace ImageGear.ART
 			rulerData.Z = Precision;
 			target.GB(global::A.DE.B(4031), rulerData);
 			global::A.F.ConvertXMLFontToExFontLOGFONT(rulerXml.Font, target);
-			A.KC labelData = new A.KC();
+			A.UnicodeTextBlock labelData = new A.UnicodeTextBlock();
 			labelData.LB = Label;
 			target.GB(global::A.DE.B(2378), labelData);
 		}

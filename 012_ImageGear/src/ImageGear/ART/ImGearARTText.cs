@@ -113,9 +113,9 @@ namespace ImageGear.ART
 			}
 			foreach (A.NamedBlock item in textMark.DB)
 			{
-				if (item.B is A.KC)
+				if (item.B is A.UnicodeTextBlock)
 				{
-					A.KC text = (A.KC)item.B;
+					A.UnicodeTextBlock text = (A.UnicodeTextBlock)item.B;
 					this.Text = text.LB;
 				}
 				if (item.B is A.CC)
@@ -967,7 +967,7 @@ namespace ImageGear.ART
 				textMark.O = 1;
 			}
 			A.F.ConvertXMLFontToExFontLOGFONT(this.markXml.Font, textMark);
-			A.KC text = new A.KC();
+			A.UnicodeTextBlock text = new A.UnicodeTextBlock();
 			text.LB = this.Text;
 			textMark.GB(A.DE.B(2378), text);
 			if (this.markXml.Callout != null)

@@ -7,14 +7,14 @@ using ImageGear.Formats;
 namespace A
 {
 	/// <summary>Text of a mark, Unicode: the creation scaling (IB), the text length in bytes, the text.</summary>
-	internal class KC : DataBlock
+	internal class UnicodeTextBlock : DataBlock
 	{
 		internal int IB;
 		internal string LB = string.Empty;
 
-		internal static KC PB(VDB input, uint length)
+		internal static UnicodeTextBlock PB(VDB input, uint length)
 		{
-			KC block = new KC();
+			UnicodeTextBlock block = new UnicodeTextBlock();
 			block.IB = input.FC();
 			int count = input.FC();
 			block.LB = Encoding.Unicode.GetString(input.LC(count)).TrimEnd('\0');
