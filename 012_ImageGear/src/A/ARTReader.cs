@@ -122,7 +122,7 @@ namespace A
 			DataBlock oData = null;
 			MC oMark = null;
 			UnicodeTextBlock oTextBlock = null;
-			IC oAnsiTextBlock = null;
+			AnsiTextBlock oAnsiTextBlock = null;
 			CC oPointsBlock = null;
 			ImGearPoint[] rgPoints = null;
 			HC oImageBlock = null;
@@ -285,7 +285,7 @@ namespace A
 						{
 							if (stSize.B == 0)
 							{
-								oAnsiTextBlock = IC.PB(Input, stBlock.B);
+								oAnsiTextBlock = AnsiTextBlock.PB(Input, stBlock.B);
 								oData = oAnsiTextBlock;
 								// A version field is split into bytes, and the field is reset when
 								// any byte is below its minimum. For example, a version of

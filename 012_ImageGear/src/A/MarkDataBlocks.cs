@@ -31,14 +31,14 @@ namespace A
 	}
 
 	/// <summary>Text of a mark in the older ANSI layout: the creation scaling (IB), the length, the text.</summary>
-	internal class IC : DataBlock
+	internal class AnsiTextBlock : DataBlock
 	{
 		internal int IB;
 		internal string LB = string.Empty;
 
-		internal static IC PB(VDB input, uint length)
+		internal static AnsiTextBlock PB(VDB input, uint length)
 		{
-			IC block = new IC();
+			AnsiTextBlock block = new AnsiTextBlock();
 			block.IB = input.FC();
 			int count = input.FC();
 			block.LB = IBB.E(input.LC(count));

@@ -61,9 +61,9 @@ namespace ImageGear.ART
 			Info().Bounds = A.F.CreateXMLRect((IImGearRectangle)data.Bounds);
 			foreach (A.NamedBlock property in data.DB)
 			{
-				if (property.B is A.UnicodeTextBlock || property.B is A.IC)
+				if (property.B is A.UnicodeTextBlock || property.B is A.AnsiTextBlock)
 				{
-					string richTextData = property.B is A.UnicodeTextBlock ? ((A.UnicodeTextBlock)property.B).LB : ((A.IC)property.B).LB;
+					string richTextData = property.B is A.UnicodeTextBlock ? ((A.UnicodeTextBlock)property.B).LB : ((A.AnsiTextBlock)property.B).LB;
 					try
 					{
 						m_richTextBox.Rtf = richTextData;
