@@ -123,7 +123,7 @@ namespace A
 			MC oMark = null;
 			UnicodeTextBlock oTextBlock = null;
 			AnsiTextBlock oAnsiTextBlock = null;
-			CC oPointsBlock = null;
+			PointsBlock oPointsBlock = null;
 			ImGearPoint[] rgPoints = null;
 			HC oImageBlock = null;
 			bool bContinue = true;
@@ -210,7 +210,7 @@ namespace A
 								case ImGearARTMarkType.HOLLOW_POLYGON:
 								case ImGearARTMarkType.POLYLINE:
 								case ImGearARTMarkType.CURVE:
-									oPointsBlock = CC.PB(Input, stBlock.B);
+									oPointsBlock = PointsBlock.PB(Input, stBlock.B);
 									oData = oPointsBlock;
 									iMaxY = 0;
 									iMaxX = 0;
@@ -276,7 +276,7 @@ namespace A
 									oData = GC.PB(Input, stBlock.B);
 									break;
 								case ImGearARTMarkType.CALLOUT:
-									oPointsBlock = CC.PB(Input, stBlock.B);
+									oPointsBlock = PointsBlock.PB(Input, stBlock.B);
 									oData = oPointsBlock;
 									break;
 							}

@@ -56,26 +56,26 @@ namespace A
 	}
 
 	/// <summary>Points of a mark, relative to its bounds: room for E points, E points.</summary>
-	internal class CC : DataBlock
+	internal class PointsBlock : DataBlock
 	{
 		internal int E;
 		internal ImGearPoint[] F;
 
-		internal CC()
+		internal PointsBlock()
 			: this(0)
 		{
 		}
 
-		internal CC(int count)
+		internal PointsBlock(int count)
 		{
 			E = count;
 			F = new ImGearPoint[count];
 		}
 
-		internal static CC PB(VDB input, uint length)
+		internal static PointsBlock PB(VDB input, uint length)
 		{
 			int room = input.FC();
-			CC block = new CC(input.FC());
+			PointsBlock block = new PointsBlock(input.FC());
 			for (int i = 0; i < block.E; i++)
 			{
 				block.F[i] = new ImGearPoint(input.FC(), input.FC());

@@ -476,9 +476,9 @@ namespace ImageGear.ART
 			ImGearRectangle boundsPage = args.Bounds;
 			foreach (A.NamedBlock argsC in args.DB)
 			{
-				if (argsC.B is A.CC)
+				if (argsC.B is A.PointsBlock)
 				{
-					A.CC argsData = (A.CC)argsC.B;
+					A.PointsBlock argsData = (A.PointsBlock)argsC.B;
 					_artCurveXML.Points = new ImGearARTXMLpoint[argsData.E];
 
 					for (int i = 0; i < argsData.E; i++)
@@ -574,7 +574,7 @@ namespace ImageGear.ART
 				args.Opacity = 1;
 			}
 
-			A.CC pointsData = new A.CC(_artCurveXML.Points.Length);
+			A.PointsBlock pointsData = new A.PointsBlock(_artCurveXML.Points.Length);
 			// Bounds is computed from the points, so the offsets match the origin the args
 			// constructor adds back.
 			ImGearRectangle boundsPage = Bounds;

@@ -68,12 +68,12 @@ namespace ImageGear.ART
                     // head keeps its defaults.
                     StartHeadType = (ImGearARTLineHeadType)((A.DC)property.B).J;
                 }
-                else if(property.B is A.CC)
+                else if(property.B is A.PointsBlock)
                 {
                     // Legacy points are stored relative to the bounds corner, so they are shifted
                     // back to page coordinates. Bounds here already reflects the points assigned
                     // so far.
-                    A.CC artPoly = (A.CC)property.B;
+                    A.PointsBlock artPoly = (A.PointsBlock)property.B;
                     ImGearPoint tempPoint = artPoly.F[0];
                     tempPoint.Offset(Bounds.Left,Bounds.Top);
                     StartPoint = tempPoint;
@@ -605,7 +605,7 @@ namespace ImageGear.ART
             {
                 case ImGearARTMarkType.LINE:
                     {
-                        A.CC artPoly = new A.CC(2);
+                        A.PointsBlock artPoly = new A.PointsBlock(2);
                         artPoly.F[0] = StartPoint;
                         artPoly.F[1] = EndPoint;
 

@@ -73,9 +73,9 @@ namespace ImageGear.ART
             // Set the points list.
             foreach (A.NamedBlock pathSegment in polygonMarkData.DB)
             {
-                if (pathSegment.B is A.CC)
+                if (pathSegment.B is A.PointsBlock)
                 {
-                    A.CC t = (A.CC)pathSegment.B;
+                    A.PointsBlock t = (A.PointsBlock)pathSegment.B;
                     // Each points block replaces the array, so the last points block is the one
                     // that wins.
                     m_polygon.Points = new XML.ImGearARTXMLpoint[t.E];
@@ -587,7 +587,7 @@ namespace ImageGear.ART
 
             // Points are written relative to the top-left of the live bounds, so the legacy
             // constructor can offset them back.
-            A.CC polygon = new A.CC(m_polygon.Points.Length);
+            A.PointsBlock polygon = new A.PointsBlock(m_polygon.Points.Length);
             ImGearRectangle imgRect = this.Bounds;
             for (int pointIndex = 0; pointIndex < this.NumberOfPoints; ++pointIndex)
             {

@@ -185,8 +185,8 @@ namespace ImageGear.ART {
             }
 
             foreach (A.NamedBlock shape in userData.DB) {
-                if (shape.B is A.CC) {
-                    A.CC polyPoints = (A.CC)shape.B;
+                if (shape.B is A.PointsBlock) {
+                    A.PointsBlock polyPoints = (A.PointsBlock)shape.B;
                     _polyline.Points = new ImGearARTXMLpoint[polyPoints.E];
                     for (int i = 0; i < polyPoints.E; i++) {
                         ImGearPoint pt = polyPoints.F[i];
@@ -941,7 +941,7 @@ namespace ImageGear.ART {
                 widget.IsHighlighter = this.IsHighlighter ? 1 : 0;
             }
 
-            A.CC polypoints = new A.CC((int)_polyline.Points.Length);
+            A.PointsBlock polypoints = new A.PointsBlock((int)_polyline.Points.Length);
             ImGearRectangle rect = this.Bounds;
             for (int i = 0; i < this.NumberOfPoints; i++) {
                 polypoints.F[i] = this.GetPoint(i);

@@ -118,9 +118,9 @@ namespace ImageGear.ART
 					A.UnicodeTextBlock text = (A.UnicodeTextBlock)item.B;
 					this.Text = text.LB;
 				}
-				if (item.B is A.CC)
+				if (item.B is A.PointsBlock)
 				{
-					A.CC callouts = (A.CC)item.B;
+					A.PointsBlock callouts = (A.PointsBlock)item.B;
 					if (callouts != null)
 					{
 						this.markXml.Callout = A.F.CreateXMLcallout(0, callouts.F[0].X, callouts.F[0].Y, new ImGearARTBorder(textMark.MB, textMark.Q, (ImGearARTPenStyle)textMark.R));
@@ -976,7 +976,7 @@ namespace ImageGear.ART
 				{
 					textMark.Q = this.Callout.Line.Width;
 				}
-				A.CC callouts = new A.CC(1);
+				A.PointsBlock callouts = new A.PointsBlock(1);
 				callouts.F[0].X = this.markXml.Callout.X;
 				callouts.F[0].Y = this.markXml.Callout.Y;
 				textMark.GB(A.DE.B(4031), callouts);
