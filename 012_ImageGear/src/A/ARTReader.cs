@@ -270,7 +270,7 @@ namespace A
 									oMark.EB = oRasterPage;
 									break;
 								case ImGearARTMarkType.RULER:
-									oData = FC.PB(Input, stBlock.B);
+									oData = RulerBlock.PB(Input, stBlock.B);
 									break;
 								case ImGearARTMarkType.PROTRACTOR:
 									oData = GC.PB(Input, stBlock.B);

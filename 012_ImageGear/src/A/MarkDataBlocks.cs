@@ -99,7 +99,7 @@ namespace A
 	/// Ruler data: start and end point (relative to the bounds), aspect numerator/denominator X (T, U) and
 	/// Y (V, W), start and end line length (X, Y), precision (Z).
 	/// </summary>
-	internal class FC : DataBlock
+	internal class RulerBlock : DataBlock
 	{
 		internal ImGearPoint[] F = new ImGearPoint[2];
 		internal int T;
@@ -110,9 +110,9 @@ namespace A
 		internal int Y;
 		internal int Z;
 
-		internal static FC PB(VDB input, uint length)
+		internal static RulerBlock PB(VDB input, uint length)
 		{
-			FC block = new FC();
+			RulerBlock block = new RulerBlock();
 			block.F[0] = new ImGearPoint(input.FC(), input.FC());
 			block.F[1] = new ImGearPoint(input.FC(), input.FC());
 			block.T = input.FC();

@@ -38,9 +38,9 @@ namespace ImageGear.ART
 				CapStyle = ImGearARTCapStyle.Round;
 			foreach (A.NamedBlock item in source.DB)
 			{
-				if (item.B is A.FC)
+				if (item.B is A.RulerBlock)
 				{
-					A.FC rulerData = (A.FC)item.B;
+					A.RulerBlock rulerData = (A.RulerBlock)item.B;
 					ImGearPoint pt1 = rulerData.F[0];
 					// Offsets use Bounds, which is derived from the current start and end points
 					// rather than from the record bounds. At this point both points equal the
@@ -623,7 +623,7 @@ namespace ImageGear.ART
 			// flag.
 			if (Opacity < 255)
 				target.O = 1;
-			A.FC rulerData = new A.FC();
+			A.RulerBlock rulerData = new A.RulerBlock();
 			rulerData.F[0] = StartPoint;
 			rulerData.F[1] = EndPoint;
 			// The points are stored relative to the top-left corner of the rectangle spanned by
