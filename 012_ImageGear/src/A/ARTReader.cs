@@ -260,7 +260,7 @@ namespace A
 									}
 									break;
 								case ImGearARTMarkType.ARROW:
-									oData = DC.PB(Input, stBlock.B);
+									oData = ArrowBlock.PB(Input, stBlock.B);
 									break;
 								case ImGearARTMarkType.ENCRYPTION:
 									oData = EC.PB(Input, stBlock.B);

@@ -142,13 +142,13 @@ namespace A
 	}
 
 	/// <summary>Arrow data: the head type (J, an ImGearARTLineHeadType value).</summary>
-	internal class DC : DataBlock
+	internal class ArrowBlock : DataBlock
 	{
 		internal int J;
 
-		internal static DC PB(VDB input, uint length)
+		internal static ArrowBlock PB(VDB input, uint length)
 		{
-			DC block = new DC();
+			ArrowBlock block = new ArrowBlock();
 			block.J = input.FC();
 			return block;
 		}

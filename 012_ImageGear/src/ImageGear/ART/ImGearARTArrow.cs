@@ -40,7 +40,7 @@ namespace ImageGear.ART
             bool bTypeSet = false;
 			foreach (A.NamedBlock arr in annoObjInfo.DB)
 			{
-				A.DC obj = arr.B as A.DC ;
+				A.ArrowBlock obj = arr.B as A.ArrowBlock ;
 				if (null != obj )
 				{
 					if (System.Enum.IsDefined(typeof(ImGearARTLineHeadType), obj.J))

@@ -62,11 +62,11 @@ namespace ImageGear.ART
             
             foreach(A.NamedBlock property in artMark.DB)
             {
-                if(property.B is A.DC)
+                if(property.B is A.ArrowBlock)
                 {
                     // The legacy arrow block holds only the head type of the first head; the end
                     // head keeps its defaults.
-                    StartHeadType = (ImGearARTLineHeadType)((A.DC)property.B).J;
+                    StartHeadType = (ImGearARTLineHeadType)((A.ArrowBlock)property.B).J;
                 }
                 else if(property.B is A.PointsBlock)
                 {
@@ -620,7 +620,7 @@ namespace ImageGear.ART
                     {
                         // The legacy arrow holds only one head type, so the end head's settings
                         // are not written.
-                        A.DC artArrow = new A.DC();
+                        A.ArrowBlock artArrow = new A.ArrowBlock();
                         artArrow.J = (int)StartHeadType;
 
                         artMark.GB(A.DE.B(4031), artArrow);
