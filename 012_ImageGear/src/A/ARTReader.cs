@@ -343,7 +343,7 @@ namespace A
 						}
 						else
 						{
-							oData = AC.PB(Input, stBlock.B);
+							oData = RawBytesBlock.PB(Input, stBlock.B);
 						}
 
 						// A tag of this kind attaches the block to the last stored mark.

@@ -160,7 +160,7 @@ namespace A
 	}
 
 	/// <summary>A block kept as its bytes (encryption and protractor data, and any block of a name no reader knows).</summary>
-	internal class AC : DataBlock
+	internal class RawBytesBlock : DataBlock
 	{
 		internal byte[] A = new byte[0];
 
@@ -171,9 +171,9 @@ namespace A
 			set { A = IBB.A((value ?? string.Empty) + "\0"); }
 		}
 
-		internal static AC PB(VDB input, uint length)
+		internal static RawBytesBlock PB(VDB input, uint length)
 		{
-			AC block = new AC();
+			RawBytesBlock block = new RawBytesBlock();
 			block.A = input.LC((int)length);
 			return block;
 		}
@@ -185,7 +185,7 @@ namespace A
 	}
 
 	/// <summary>Encryption mark data, kept as its bytes.</summary>
-	internal class EC : AC
+	internal class EC : RawBytesBlock
 	{
 		internal static new EC PB(VDB input, uint length)
 		{
@@ -196,7 +196,7 @@ namespace A
 	}
 
 	/// <summary>Protractor data, kept as its bytes.</summary>
-	internal class GC : AC
+	internal class GC : RawBytesBlock
 	{
 		internal static new GC PB(VDB input, uint length)
 		{

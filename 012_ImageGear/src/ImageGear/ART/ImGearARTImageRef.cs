@@ -415,7 +415,7 @@ namespace ImageGear.ART
             // A null or empty file name writes no file-name event.
             if (FileName != null && FileName.Length > 0)
             {
-                AC fi = new AC();
+                RawBytesBlock fi = new RawBytesBlock();
                 fi._fileName = FileName;
                 info.GB(DE.B(4173), fi);
             }
