@@ -263,7 +263,7 @@ namespace A
 									oData = ArrowBlock.PB(Input, stBlock.B);
 									break;
 								case ImGearARTMarkType.ENCRYPTION:
-									oData = EC.PB(Input, stBlock.B);
+									oData = EncryptionBlock.PB(Input, stBlock.B);
 									// An encryption mark keeps the raster page it was read with.
 									// This is null when the page was reached through the
 									// index-based overload.

@@ -185,11 +185,11 @@ namespace A
 	}
 
 	/// <summary>Encryption mark data, kept as its bytes.</summary>
-	internal class EC : RawBytesBlock
+	internal class EncryptionBlock : RawBytesBlock
 	{
-		internal static new EC PB(VDB input, uint length)
+		internal static new EncryptionBlock PB(VDB input, uint length)
 		{
-			EC block = new EC();
+			EncryptionBlock block = new EncryptionBlock();
 			block.A = input.LC((int)length);
 			return block;
 		}
