@@ -273,7 +273,7 @@ namespace A
 									oData = RulerBlock.PB(Input, stBlock.B);
 									break;
 								case ImGearARTMarkType.PROTRACTOR:
-									oData = GC.PB(Input, stBlock.B);
+									oData = ProtractorBytesBlock.PB(Input, stBlock.B);
 									break;
 								case ImGearARTMarkType.CALLOUT:
 									oPointsBlock = PointsBlock.PB(Input, stBlock.B);

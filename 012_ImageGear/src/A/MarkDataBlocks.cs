@@ -196,11 +196,11 @@ namespace A
 	}
 
 	/// <summary>Protractor data, kept as its bytes.</summary>
-	internal class GC : RawBytesBlock
+	internal class ProtractorBytesBlock : RawBytesBlock
 	{
-		internal static new GC PB(VDB input, uint length)
+		internal static new ProtractorBytesBlock PB(VDB input, uint length)
 		{
-			GC block = new GC();
+			ProtractorBytesBlock block = new ProtractorBytesBlock();
 			block.A = input.LC((int)length);
 			return block;
 		}

@@ -93,10 +93,10 @@ namespace ImageGear.ART
             // If more than one protractor block is present, the last one wins.
             foreach (A.NamedBlock vaRecord in arcMark.DB)
             {
-                if (vaRecord.B is ProtractorDataBlock || vaRecord.B is A.GC)
+                if (vaRecord.B is ProtractorDataBlock || vaRecord.B is A.ProtractorBytesBlock)
                 {
-                    // A record read from a stream holds the block as its bytes (A.GC).
-                    ProtractorDataBlock protractorDataBlock = vaRecord.B as ProtractorDataBlock ?? ProtractorDataBlock.FromBytes(((A.GC)vaRecord.B).A);
+                    // A record read from a stream holds the block as its bytes (A.ProtractorBytesBlock).
+                    ProtractorDataBlock protractorDataBlock = vaRecord.B as ProtractorDataBlock ?? ProtractorDataBlock.FromBytes(((A.ProtractorBytesBlock)vaRecord.B).A);
 
                     ImGearPoint point = protractorDataBlock.Point[0];
                     point.Offset(m_xmlProtractor.Bounds.X, m_xmlProtractor.Bounds.Y);

@@ -7,7 +7,7 @@ namespace ImageGear.ART
     /// The protractor's data block of the legacy annotation stream, as fields: the start, head and end
     /// point (relative to the mark's bounds), the aspect numerator/denominator X and Y, the arc radius
     /// and the precision, each a 32-bit little-endian integer. The reader keeps the block as its bytes
-    /// (A.GC); FromBytes reads those.
+    /// (A.ProtractorBytesBlock); FromBytes reads those.
     /// </summary>
     internal class ProtractorDataBlock : A.DataBlock
     {
