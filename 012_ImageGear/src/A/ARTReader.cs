@@ -125,7 +125,7 @@ namespace A
 			AnsiTextBlock oAnsiTextBlock = null;
 			PointsBlock oPointsBlock = null;
 			ImGearPoint[] rgPoints = null;
-			HC oImageBlock = null;
+			ImageDataBlock oImageBlock = null;
 			bool bContinue = true;
 			bool bLegacyMode = false;
 			bool bMarksFound = false;
@@ -192,7 +192,7 @@ namespace A
 							{
 								case ImGearARTMarkType.IMAGE_EMBEDDED:
 								case ImGearARTMarkType.IMAGE_REFERENCE:
-									oImageBlock = HC.PB(Input, stBlock.B);
+									oImageBlock = ImageDataBlock.PB(Input, stBlock.B);
 									oData = oImageBlock;
 									// In legacy mode the first eight entries of the image data are
 									// zeroed after reading.

@@ -207,14 +207,14 @@ namespace A
 	}
 
 	/// <summary>Image mark data: eight header words (N), then the image bytes.</summary>
-	internal class HC : DataBlock
+	internal class ImageDataBlock : DataBlock
 	{
 		internal int[] N = new int[8];
 		internal byte[] A = new byte[0];
 
-		internal static HC PB(VDB input, uint length)
+		internal static ImageDataBlock PB(VDB input, uint length)
 		{
-			HC block = new HC();
+			ImageDataBlock block = new ImageDataBlock();
 			for (int i = 0; i < 8; i++)
 			{
 				block.N[i] = input.FC();
