@@ -307,7 +307,7 @@ namespace A
 						}
 						else if (stBlock.A == DE.B(4014))
 						{
-							oData = JC.PB(Input, stBlock.B);
+							oData = ImagePageBlock.PB(Input, stBlock.B);
 						}
 						else if (stBlock.A == DE.B(4048))
 						{

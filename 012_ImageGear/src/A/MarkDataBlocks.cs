@@ -234,13 +234,13 @@ namespace A
 	}
 
 	/// <summary>The page an embedded image mark carries, stored as a TIFF.</summary>
-	internal class JC : DataBlock
+	internal class ImagePageBlock : DataBlock
 	{
 		internal ImGearPage _page;
 
-		internal static JC PB(VDB input, uint length)
+		internal static ImagePageBlock PB(VDB input, uint length)
 		{
-			JC block = new JC();
+			ImagePageBlock block = new ImagePageBlock();
 			byte[] data = input.LC((int)length);
 			if (data.Length > 0)
 			{

@@ -418,7 +418,7 @@ namespace ImageGear.ART
         {
             baseImage.WriteToXml(info);
 
-            JC il = new JC();
+            ImagePageBlock il = new ImagePageBlock();
             il._page = Page;
 
             info.GB(DE.B(4014), il);
