@@ -335,7 +335,7 @@ namespace A
 						}
 						else if (stBlock.A == DE.B(3980))
 						{
-							oData = ZB.PB(Input, stBlock.B);
+							oData = GroupMemberNumberBlock.PB(Input, stBlock.B);
 						}
 						else if (stBlock.A == DE.B(3963))
 						{
@@ -609,7 +609,7 @@ namespace A
                                 // on the mark.
                                 MC.PB(pFile, or);
 
-                                ZB oZ = new ZB(arto.ID);
+                                GroupMemberNumberBlock oZ = new GroupMemberNumberBlock(arto.ID);
                                 or.GB(DE.B(3980), oZ);
                                 BC oP = new BC(group.Name);
                                 or.GB(DE.B(3963), oP);

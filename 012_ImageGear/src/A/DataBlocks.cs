@@ -24,22 +24,22 @@ namespace A
 	}
 
 	/// <summary>Block holding the group member number of a mark.</summary>
-	internal class ZB : DataBlock
+	internal class GroupMemberNumberBlock : DataBlock
 	{
 		internal int A;
 
-		internal ZB()
+		internal GroupMemberNumberBlock()
 		{
 		}
 
-		internal ZB(int id)
+		internal GroupMemberNumberBlock(int id)
 		{
 			A = id;
 		}
 
-		internal static ZB PB(VDB input, uint length)
+		internal static GroupMemberNumberBlock PB(VDB input, uint length)
 		{
-			return new ZB(input.FC());
+			return new GroupMemberNumberBlock(input.FC());
 		}
 
 		internal override void WriteTo(VDB output)

@@ -208,7 +208,7 @@ namespace A
 		/// <summary>The group member number the mark was written with, 0 when it has none.</summary>
 		internal int IB()
 		{
-			ZB block = FindBlock(DE.B(3980)) as ZB;
+			GroupMemberNumberBlock block = FindBlock(DE.B(3980)) as GroupMemberNumberBlock;
 			return block == null ? 0 : block.A;
 		}
 
