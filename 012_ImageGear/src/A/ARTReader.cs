@@ -339,7 +339,7 @@ namespace A
 						}
 						else if (stBlock.A == DE.B(3963))
 						{
-							oData = BC.PB(Input, stBlock.B);
+							oData = GroupNameBlock.PB(Input, stBlock.B);
 						}
 						else
 						{
@@ -611,7 +611,7 @@ namespace A
 
                                 GroupMemberNumberBlock oZ = new GroupMemberNumberBlock(arto.ID);
                                 or.GB(DE.B(3980), oZ);
-                                BC oP = new BC(group.Name);
+                                GroupNameBlock oP = new GroupNameBlock(group.Name);
                                 or.GB(DE.B(3963), oP);
                                 or.KB(pFile);
                             }

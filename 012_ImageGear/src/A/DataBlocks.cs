@@ -49,22 +49,22 @@ namespace A
 	}
 
 	/// <summary>Block holding the group name of a mark, a zero-terminated string.</summary>
-	internal class BC : DataBlock
+	internal class GroupNameBlock : DataBlock
 	{
 		internal string A;
 
-		internal BC()
+		internal GroupNameBlock()
 		{
 		}
 
-		internal BC(string name)
+		internal GroupNameBlock(string name)
 		{
 			A = name;
 		}
 
-		internal static BC PB(VDB input, uint length)
+		internal static GroupNameBlock PB(VDB input, uint length)
 		{
-			return new BC(IBB.E(input.LC((int)length)));
+			return new GroupNameBlock(IBB.E(input.LC((int)length)));
 		}
 
 		internal override void WriteTo(VDB output)

@@ -215,7 +215,7 @@ namespace A
 		/// <summary>The group name the mark was written with, or null.</summary>
 		internal string HB()
 		{
-			BC block = FindBlock(DE.B(3963)) as BC;
+			GroupNameBlock block = FindBlock(DE.B(3963)) as GroupNameBlock;
 			return block == null ? null : block.A;
 		}
 
