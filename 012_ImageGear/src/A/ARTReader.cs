@@ -312,7 +312,7 @@ namespace A
 						else if (stBlock.A == DE.B(4048))
 						{
 							// Orientation block: rotate the page orientation accordingly
-							int iRotation = YB.PB(Input, stBlock.B).A;
+							int iRotation = PageRotationBlock.PB(Input, stBlock.B).A;
 							ImGearOrientation oOrientation = new ImGearOrientation(ImGearOrientationModes.TOP_LEFT);
 							// Values outside 0 to 3 leave the orientation at TOP_LEFT. Each step
 							// rotates it by 90 degrees.
@@ -564,7 +564,7 @@ namespace A
 			// reads back as TOP_LEFT.
 			if (0 != iRotation)
 			{
-				YB stOT = new YB(iRotation);
+				PageRotationBlock stOT = new PageRotationBlock(iRotation);
 				MC.JB(DE.B(4048), stOT, pFile);
 			}
 

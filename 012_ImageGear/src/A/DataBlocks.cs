@@ -75,22 +75,22 @@ namespace A
 	}
 
 	/// <summary>Block holding the page rotation in quarter turns.</summary>
-	internal class YB : DataBlock
+	internal class PageRotationBlock : DataBlock
 	{
 		internal int A;
 
-		internal YB()
+		internal PageRotationBlock()
 		{
 		}
 
-		internal YB(int rotation)
+		internal PageRotationBlock(int rotation)
 		{
 			A = rotation;
 		}
 
-		internal static YB PB(VDB input, uint length)
+		internal static PageRotationBlock PB(VDB input, uint length)
 		{
-			return new YB(input.FC());
+			return new PageRotationBlock(input.FC());
 		}
 
 		internal override void WriteTo(VDB output)
