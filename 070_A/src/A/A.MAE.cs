@@ -276,7 +276,7 @@ namespace A
 			imGearMosaicBorderParams.Opacity=1f;
 			// A mosaic of diamond cells with full-white irregular borders is drawn and then passed
 			// to EX.H, giving a textured ridge map.
-			GZD.B(map,null,imGearMosaicCellParams,imGearMosaicBorderParams,null,5.0,0,1,null);
+			PixelateAndMosaic.B(map,null,imGearMosaicCellParams,imGearMosaicBorderParams,null,5.0,0,1,null);
 			EX.H(map,3,0,1,null);
 			return map;
 		}

@@ -3,7 +3,7 @@ namespace A {
   using ImageGear.Processing;
 
   /// <summary>
-  /// The pixelate processors GZD.A picks by channel depth (YYD 8, ZYD 16, AZD 32 bits). The pixelate
+  /// The pixelate processors PixelateAndMosaic.A picks by channel depth (YYD 8, ZYD 16, AZD 32 bits). The pixelate
   /// parameter types carry no members the code reads, so the cells can't be made: RH is not written
   /// and Pixelate fails here.
   /// </summary>

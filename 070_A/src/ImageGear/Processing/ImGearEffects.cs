@@ -818,7 +818,7 @@ namespace ImageGear.Processing
                 }
             }
 
-            srcPage.RunningCommand = GZD.A(srcPage.DIB, fillParameters, cellParameters, borderParameters, 0, -1, rect);
+            srcPage.RunningCommand = PixelateAndMosaic.A(srcPage.DIB, fillParameters, cellParameters, borderParameters, 0, -1, rect);
 
             if (srcPage != page)
             {
@@ -883,7 +883,7 @@ namespace ImageGear.Processing
                 }
             }
 
-            srcPage.RunningCommand = GZD.B(srcPage.DIB, fillParameters, cellParams, borderParameters, shadowParameters, 5, 0, -1, rect);
+            srcPage.RunningCommand = PixelateAndMosaic.B(srcPage.DIB, fillParameters, cellParams, borderParameters, shadowParameters, 5, 0, -1, rect);
 
             if (srcPage != page)
             {

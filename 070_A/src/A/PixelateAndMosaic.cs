@@ -5,9 +5,9 @@ using ImageGear.Processing;
 
 namespace A
 {
-    internal class GZD
+    internal class PixelateAndMosaic
     {
-        public GZD()
+        public PixelateAndMosaic()
         {
         }
 
