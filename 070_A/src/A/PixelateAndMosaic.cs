@@ -80,7 +80,7 @@ public static ImGearDIB B (ImGearDIB image, ImGearMosaicFillParams fillParams, I
 /// Builds a boolean mask of cell borders, blends border or fill colour into every pixel by that
 /// mask, then optionally casts a shadow from the already blended pixels.
 /// </summary>
-internal class MosaicProcessor: BZD
+internal class MosaicProcessor: MosaicProcessorBase
 {
     // Smart masking mask array
     protected bool[] smartMask = null;

@@ -9,7 +9,7 @@ namespace A
     /// of the irregular borders (PD). Parameters not given take their defaults: no fill, 10 by 10
     /// cells, black one-pixel borders, no shadow; a colour not given is black.
     /// </summary>
-    internal class BZD : ChannelRangeFilterBase
+    internal class MosaicProcessorBase : ChannelRangeFilterBase
     {
         protected Annotations.Model.AlignedDib FB;
         protected ImGearMosaicFillParams MD;
@@ -18,7 +18,7 @@ namespace A
         protected ImGearMosaicShadowParams YD;
         protected System.Random PD;
 
-        public BZD(Annotations.Model.AlignedDib dib, ImGearMosaicFillParams fillParams, ImGearMosaicCellParams cellParams,
+        public MosaicProcessorBase(Annotations.Model.AlignedDib dib, ImGearMosaicFillParams fillParams, ImGearMosaicCellParams cellParams,
             ImGearMosaicBorderParams borderParams, ImGearMosaicShadowParams shadowParams, int firstChannel, int lastChannel, IImGearRectangle rect)
             : base(dib, firstChannel, lastChannel, rect)
         {
