@@ -1803,7 +1803,7 @@ namespace ImageGear.Processing
 
             // The glowing-edges pass runs inside the IYD wrapper, like the other whole-page
             // effects.
-            new BYD(page, intensity, sharpness, saturation);
+            new GlowingEdgesEffect(page, intensity, sharpness, saturation);
 
             auxSource.End();
         }

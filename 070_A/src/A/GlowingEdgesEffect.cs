@@ -4,9 +4,9 @@ using ImageGear.Processing;
 
 namespace A
 {
-    class BYD
+    class GlowingEdgesEffect
     {
-        public BYD(ImGearRasterPage ipg, int depth, int difference, double alpha)
+        public GlowingEdgesEffect(ImGearRasterPage ipg, int depth, int difference, double alpha)
         {
             ImGearColorSpace sourceSpace = ipg.DIB.ColorSpace;
             int[] bitDepths = ipg.DIB.ChannelDepths;
