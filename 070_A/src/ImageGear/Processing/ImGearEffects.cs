@@ -1843,7 +1843,7 @@ namespace ImageGear.Processing
 
             IYD auxSource = new IYD(page, Res.Effects);
 
-            new CYD(page, auxPage);
+            new SketchEffect(page, auxPage);
 
             auxSource.End();
         }

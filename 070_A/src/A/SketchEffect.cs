@@ -3,9 +3,9 @@ using ImageGear.Processing;
 
 namespace A
 {
-    class CYD
+    class SketchEffect
     {
-        public CYD(ImGearRasterPage pg, ImGearRasterPage pgTexture)
+        public SketchEffect(ImGearRasterPage pg, ImGearRasterPage pgTexture)
         {
             ImGearArrayRef tRasterRef = pgTexture.DIB.GetRaster(1);
             int tWidthBytes = tRasterRef.Offset;
