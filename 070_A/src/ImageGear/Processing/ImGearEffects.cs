@@ -624,7 +624,7 @@ namespace ImageGear.Processing
 
             IYD auxSource = new IYD(page, Res.Effects);
 
-            new DYD(page, sourceWhiteXY, destinationWhiteXY);
+            new WhiteBalanceAdjustment(page, sourceWhiteXY, destinationWhiteXY);
 
             auxSource.End();
         }
@@ -646,7 +646,7 @@ namespace ImageGear.Processing
 
             // The source white point comes first and the destination second, the same order as the
             // coordinate overload.
-            new DYD(page, sourceWB.GetWhiteXY(), destinationWB.GetWhiteXY());
+            new WhiteBalanceAdjustment(page, sourceWB.GetWhiteXY(), destinationWB.GetWhiteXY());
 
             auxSource.End();
         }

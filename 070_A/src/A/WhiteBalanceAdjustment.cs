@@ -4,9 +4,9 @@ using ImageGear.Processing;
 
 namespace A
 {
-    class DYD
+    class WhiteBalanceAdjustment
     {
-        public DYD(ImGearRasterPage pg, ImGearDoublePoint cl, ImGearDoublePoint nw)
+        public WhiteBalanceAdjustment(ImGearRasterPage pg, ImGearDoublePoint cl, ImGearDoublePoint nw)
         {
             TemperatureTint(pg, cl, nw);
         }
