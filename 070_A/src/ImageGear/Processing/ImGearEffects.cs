@@ -1860,7 +1860,7 @@ namespace ImageGear.Processing
 
             // All nine range and radius values are passed straight through. They are neither
             // clamped nor reordered here.
-            new EYD(page, shadowStart, shadowEnd, shadowThreshold, highlightStart, highlightEnd, highlightThreshold, midtoneStart, midtoneEnd, radius);
+            new HighDensityRangeFilter(page, shadowStart, shadowEnd, shadowThreshold, highlightStart, highlightEnd, highlightThreshold, midtoneStart, midtoneEnd, radius);
 
             auxSource.End();
         }

@@ -3,9 +3,9 @@ using ImageGear.Processing;
 
 namespace A
 {
-    class EYD
+    class HighDensityRangeFilter
     {
-        public EYD(ImGearRasterPage pg,
+        public HighDensityRangeFilter(ImGearRasterPage pg,
             double topLow, double topHigh, double topRange,
             double bottomLow, double bottomHigh, double bottomRange,
             double baseLow, double baseHigh, double blurRadius)
