@@ -608,7 +608,7 @@ namespace ImageGear.Processing
                 channelScales[i] /= min;
             }
 
-            new FYD(page, channelScales, centerPoint);
+            new ChromaticAberrationRemoval(page, channelScales, centerPoint);
 
             auxSource.End();
 

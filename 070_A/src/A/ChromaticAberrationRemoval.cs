@@ -3,9 +3,9 @@ using ImageGear.Processing;
 
 namespace A
 {
-    class FYD
+    class ChromaticAberrationRemoval
     {
-        public FYD(ImGearRasterPage pg, double[] beadSize, ImGearPoint borderSize)
+        public ChromaticAberrationRemoval(ImGearRasterPage pg, double[] beadSize, ImGearPoint borderSize)
         {
             //init
             int considerBorderSize = 0;
