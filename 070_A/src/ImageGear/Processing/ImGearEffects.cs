@@ -692,7 +692,7 @@ namespace ImageGear.Processing
             ImGearRasterProcessing.ConvertPixelFormat(c1, col, depths, null, page);
             ImGearRasterProcessing.ConvertPixelFormat(c2, col, depths, null, page);
 
-            HBE.A(page, c1, c2);
+            DuotoneFilter.A(page, c1, c2);
 
             auxSource.End();
         }
