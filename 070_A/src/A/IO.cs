@@ -1,7 +1,7 @@
 namespace A {
     /// <summary>
     /// A colour of three components A, B and C (R, G, B or L, a, b) that the RGB and Lab conversions
-    /// of IBE rescale in place.
+    /// of SepiaFilter rescale in place.
     /// </summary>
     internal class IO {
         public double A;

@@ -714,7 +714,7 @@ namespace ImageGear.Processing
             ImGearPixel sepia = sepiaColor.Clone();
             ImGearRasterProcessing.ConvertPixelFormat(sepia, col, depths, null, page);
 
-            new IBE(page, sepia);
+            new SepiaFilter(page, sepia);
 
             auxSource.End();
         }
