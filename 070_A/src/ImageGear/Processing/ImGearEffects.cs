@@ -1496,7 +1496,7 @@ namespace ImageGear.Processing
                     rect = page.ROI.BoundRectangle;
                 }
             }
-            srcPage.RunningCommand = NZD.GJ(srcPage.DIB, brushSize, rect);
+            srcPage.RunningCommand = ModeFilter.GJ(srcPage.DIB, brushSize, rect);
             if (srcPage != page)
             {
                 page.RestoreROI(srcPage);

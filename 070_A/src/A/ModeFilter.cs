@@ -8,14 +8,14 @@ namespace A
     /// Mode filter: each output sample is the most frequent value in a radius-by-radius window of
     /// the same channel.
     /// </summary>
-    internal class NZD:RectangleFilterBase
+    internal class ModeFilter:RectangleFilterBase
     {
         private Annotations.Model.AlignedDib dib;
         private FrequencyList histogram;
 
         private int radius; // must be at least 2
 
-        public NZD ( ImGearDIB image, int radius, IImGearRectangle rect ): base(image, rect)
+        public ModeFilter ( ImGearDIB image, int radius, IImGearRectangle rect ): base(image, rect)
         {
             dib = (Annotations.Model.AlignedDib) image;
 
@@ -131,7 +131,7 @@ namespace A
         public static ImGearDIB GJ ( ImGearDIB image, int radius, IImGearRectangle rect )
         {
             // создаем инстанс класса обработки
-            NZD processor = new NZD ( image, radius, rect );
+            ModeFilter processor = new ModeFilter ( image, radius, rect );
             // запускаем обработку
             processor.Process ();
             // возвращаем обработанное изображение
