@@ -6,7 +6,7 @@ namespace A {
     /// Circular wave centred on a point, where the table index is the Euclidean distance from the
     /// centre.
     /// </summary>
-    internal class LYD : KYD {
+    internal class LYD : LightWaveFilterBase {
         // private data
         private int centerX;
         private int centerY;

@@ -6,7 +6,7 @@ namespace A {
     /// Straight wave at a given angle, where the table index is the pixel's projection onto the
     /// wave direction.
     /// </summary>
-    internal class MYD : KYD {
+    internal class MYD : LightWaveFilterBase {
         // private data
         private float angle;
         private float negSinAngle;

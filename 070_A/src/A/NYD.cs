@@ -6,7 +6,7 @@ namespace A {
     /// Base class for custom wave shapes. The constructor resamples waveShape into one period of
     /// length pixels.
     /// </summary>
-    internal class NYD : KYD {
+    internal class NYD : LightWaveFilterBase {
         // private data
         protected float[] waveform;
 

@@ -7,7 +7,7 @@ namespace A {
     /// each pixel to a table position in UG. RH then scales every pixel by 1 + wave *
     /// channelFactor.
     /// </summary>
-    internal class KYD : RectangleFilterBase {
+    internal class LightWaveFilterBase : RectangleFilterBase {
         // private data	
         protected Annotations.Model.AlignedDib image;
         protected float[] table;
@@ -17,7 +17,7 @@ namespace A {
         protected float damping;
 
         // internal constructor
-        public KYD(Annotations.Model.AlignedDib image, float[] channelFactors, float frequency, float phase, float damping, IImGearRectangle rectangle)
+        public LightWaveFilterBase(Annotations.Model.AlignedDib image, float[] channelFactors, float frequency, float phase, float damping, IImGearRectangle rectangle)
             : base(image, rectangle) {
             this.image = image;
             this.channelFactors = channelFactors;
