@@ -9,7 +9,7 @@ namespace A {
         // Public class methods
         public static ImGearDIB A(ImGearDIB image, ImGearPoint center, float[] channelFactors, float frequency, float phase, float damping, IImGearRectangle rectangle) {
             // create new class and process
-            LYD filter = new LYD((Annotations.Model.AlignedDib)image, center, channelFactors, frequency, phase, damping, rectangle);
+            RadialLightFilter filter = new RadialLightFilter((Annotations.Model.AlignedDib)image, center, channelFactors, frequency, phase, damping, rectangle);
             filter.RH();
 
             // done

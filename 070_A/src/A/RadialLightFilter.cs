@@ -6,13 +6,13 @@ namespace A {
     /// Circular wave centred on a point, where the table index is the Euclidean distance from the
     /// centre.
     /// </summary>
-    internal class LYD : LightWaveFilterBase {
+    internal class RadialLightFilter : LightWaveFilterBase {
         // private data
         private int centerX;
         private int centerY;
 
         // constructor
-        public LYD(Annotations.Model.AlignedDib image, ImGearPoint center, float[] channelFactors, float frequency, float phase, float damping, IImGearRectangle rectangle)
+        public RadialLightFilter(Annotations.Model.AlignedDib image, ImGearPoint center, float[] channelFactors, float frequency, float phase, float damping, IImGearRectangle rectangle)
             : base(image, channelFactors, frequency, phase, damping, rectangle) {
             this.centerX = center.X;
             this.centerY = center.Y;
