@@ -18,7 +18,7 @@ namespace A {
 
         public static ImGearDIB B(ImGearDIB image, float angle, float[] channelFactors, float frequency, float phase, float damping, IImGearRectangle rectangle) {
             // create new class and process
-            MYD filter = new MYD((Annotations.Model.AlignedDib)image, angle, channelFactors, frequency, phase, damping, rectangle);
+            DirectionalLightFilter filter = new DirectionalLightFilter((Annotations.Model.AlignedDib)image, angle, channelFactors, frequency, phase, damping, rectangle);
             filter.RH();
 
             // done

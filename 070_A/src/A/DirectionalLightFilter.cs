@@ -6,7 +6,7 @@ namespace A {
     /// Straight wave at a given angle, where the table index is the pixel's projection onto the
     /// wave direction.
     /// </summary>
-    internal class MYD : LightWaveFilterBase {
+    internal class DirectionalLightFilter : LightWaveFilterBase {
         // private data
         private float angle;
         private float negSinAngle;
@@ -14,7 +14,7 @@ namespace A {
         private float diagonal;
 
         // constructor
-        public MYD(Annotations.Model.AlignedDib image, float angle, float[] channelFactors, float frequency, float phase, float damping, IImGearRectangle rectangle)
+        public DirectionalLightFilter(Annotations.Model.AlignedDib image, float angle, float[] channelFactors, float frequency, float phase, float damping, IImGearRectangle rectangle)
             : base(image, channelFactors, frequency, phase, damping, rectangle) {
             // Converts degrees to radians and rotates by -90°, so an angle of 0 gives waves moving
             // along the y axis.
