@@ -23,7 +23,7 @@ namespace A {
             this.channelFactors = channelFactors;
 
             // Converts cycles per pixel into radians per pixel. A floor of 1e-6 keeps this value
-            // positive, since NYD divides by it.
+            // positive, since FreeLightFilterBase divides by it.
             this.angularFrequency = (float)(frequency * 2f * Math.PI);
             if (this.angularFrequency < 1e-6)
                 this.angularFrequency = 1e-6f;

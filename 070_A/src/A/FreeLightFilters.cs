@@ -6,12 +6,12 @@ namespace A {
     /// Base class for custom wave shapes. The constructor resamples waveShape into one period of
     /// length pixels.
     /// </summary>
-    internal class NYD : LightWaveFilterBase {
+    internal class FreeLightFilterBase : LightWaveFilterBase {
         // private data
         protected float[] waveform;
 
         // constructor
-        public NYD(Annotations.Model.AlignedDib image, float[] waveShape, float[] channelFactors, float frequency, float phase, float damping, IImGearRectangle rectangle)
+        public FreeLightFilterBase(Annotations.Model.AlignedDib image, float[] waveShape, float[] channelFactors, float frequency, float phase, float damping, IImGearRectangle rectangle)
             : base(image, channelFactors, frequency, phase, damping, rectangle) {
             // One period in pixels. For example, a frequency of 0.05 gives 20 samples.
             int length = (int)(2.0 * Math.PI / angularFrequency + 0.5);
@@ -57,7 +57,7 @@ namespace A {
         }
     }
 
-    internal class OYD : NYD {
+    internal class OYD : FreeLightFilterBase {
         // private data
         private int centerX;
         private int centerY;
@@ -104,7 +104,7 @@ namespace A {
         }
     }
 
-    internal class PYD : NYD {
+    internal class PYD : FreeLightFilterBase {
         // private data
         private float angle;
         private float negSinAngle;
