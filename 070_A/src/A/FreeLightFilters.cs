@@ -57,13 +57,13 @@ namespace A {
         }
     }
 
-    internal class OYD : FreeLightFilterBase {
+    internal class FreeRadialLightFilter : FreeLightFilterBase {
         // private data
         private int centerX;
         private int centerY;
 
         // constructor
-        public OYD(Annotations.Model.AlignedDib image, ImGearPoint center, float[] waveShape, float[] channelFactors, float frequency, float phase, float damping, IImGearRectangle rectangle)
+        public FreeRadialLightFilter(Annotations.Model.AlignedDib image, ImGearPoint center, float[] waveShape, float[] channelFactors, float frequency, float phase, float damping, IImGearRectangle rectangle)
             : base(image, waveShape, channelFactors, frequency, phase, damping, rectangle) {
             this.centerX = center.X;
             this.centerY = center.Y;

@@ -27,7 +27,7 @@ namespace A {
 
         public static ImGearDIB C(ImGearDIB image, ImGearPoint center, float[] waveShape, float[] channelFactors, float frequency, float phase, float damping, IImGearRectangle rectangle) {
             // create new class and process
-            OYD filter = new OYD((Annotations.Model.AlignedDib)image, center, waveShape, channelFactors, frequency, phase, damping, rectangle);
+            FreeRadialLightFilter filter = new FreeRadialLightFilter((Annotations.Model.AlignedDib)image, center, waveShape, channelFactors, frequency, phase, damping, rectangle);
             filter.RH();
 
             // done
