@@ -104,7 +104,7 @@ namespace A {
         }
     }
 
-    internal class PYD : FreeLightFilterBase {
+    internal class FreeDirectionalLightFilter : FreeLightFilterBase {
         // private data
         private float angle;
         private float negSinAngle;
@@ -112,7 +112,7 @@ namespace A {
         private float diagonal;
 
         // constructor
-        public PYD(Annotations.Model.AlignedDib image, float angle, float[] waveShape, float[] channelFactors, float frequency, float phase, float damping, IImGearRectangle rectangle)
+        public FreeDirectionalLightFilter(Annotations.Model.AlignedDib image, float angle, float[] waveShape, float[] channelFactors, float frequency, float phase, float damping, IImGearRectangle rectangle)
             : base(image, waveShape, channelFactors, frequency, phase, damping, rectangle) {
             this.angle = (float)(angle * Math.PI / 180 - Math.PI / 2);
         }

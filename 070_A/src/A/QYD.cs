@@ -36,7 +36,7 @@ namespace A {
 
         public static ImGearDIB D(ImGearDIB image, float angle, float[] waveShape, float[] channelFactors, float frequency, float phase, float damping, IImGearRectangle rectangle) {
             // create new class and process
-            PYD filter = new PYD((Annotations.Model.AlignedDib)image, angle, waveShape, channelFactors, frequency, phase, damping, rectangle);
+            FreeDirectionalLightFilter filter = new FreeDirectionalLightFilter((Annotations.Model.AlignedDib)image, angle, waveShape, channelFactors, frequency, phase, damping, rectangle);
             filter.RH();
 
             // done
