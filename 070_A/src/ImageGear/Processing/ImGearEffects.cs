@@ -1276,7 +1276,7 @@ namespace ImageGear.Processing
             }
 
             // The light is computed on the source page's DIB and limited to rect.
-            srcPage.RunningCommand = QYD.A(srcPage.DIB, center, amplitude, frequency, phase, attenuation, rect);
+            srcPage.RunningCommand = LightEffects.A(srcPage.DIB, center, amplitude, frequency, phase, attenuation, rect);
 
             if (srcPage != page)
             {
@@ -1310,7 +1310,7 @@ namespace ImageGear.Processing
                 }
             }
 
-            srcPage.RunningCommand = QYD.B(srcPage.DIB, direction, amplitude, frequency, phase, attenuation, rect);
+            srcPage.RunningCommand = LightEffects.B(srcPage.DIB, direction, amplitude, frequency, phase, attenuation, rect);
 
             if (srcPage != page)
             {
@@ -1344,7 +1344,7 @@ namespace ImageGear.Processing
                 }
             }
 
-            srcPage.RunningCommand = QYD.C(srcPage.DIB, center, points, amplitude, frequency, phase, attenuation, rect);
+            srcPage.RunningCommand = LightEffects.C(srcPage.DIB, center, points, amplitude, frequency, phase, attenuation, rect);
 
             if (srcPage != page)
             {
@@ -1378,7 +1378,7 @@ namespace ImageGear.Processing
                 }
             }
 
-            srcPage.RunningCommand = QYD.D(srcPage.DIB, direction, points, amplitude, frequency, phase, attenuation, rect);
+            srcPage.RunningCommand = LightEffects.D(srcPage.DIB, direction, points, amplitude, frequency, phase, attenuation, rect);
 
             if (srcPage != page)
             {

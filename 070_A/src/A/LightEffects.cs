@@ -5,7 +5,7 @@ namespace A {
     /// Entry points for the four wave variants. Each one modifies the image in place and returns
     /// the same instance.
     /// </summary>
-    internal class QYD {
+    internal class LightEffects {
         // Public class methods
         public static ImGearDIB A(ImGearDIB image, ImGearPoint center, float[] channelFactors, float frequency, float phase, float damping, IImGearRectangle rectangle) {
             // create new class and process
