@@ -9,7 +9,7 @@ internal interface WAD : EAD, OYC, UYC, QYC, VYC, GAD, HAD, YAD
 }
 
 /// <summary>
-/// This is one of several pairs of same-typed C and D getters, like ISvgAnimatedPreserveAspectRatio, XZC and ISvgAnimatedNumberList.
+/// This is one of several pairs of same-typed C and D getters, like ISvgAnimatedPreserveAspectRatio, ISvgAnimatedLengthList and ISvgAnimatedNumberList.
 /// </summary>
 internal interface WBD
 {
@@ -63,17 +63,17 @@ internal interface WED : KED
 }
 
 /// <summary>
-/// OG and PG are XZC here, unlike the ISvgAnimatedLength of WDD.
+/// OG and PG are ISvgAnimatedLengthList here, unlike the ISvgAnimatedLength of WDD.
 /// </summary>
 internal interface WFD : TFD, EAD, OYC, UYC, QYC, VYC, TAD, JAD, GAD, SAD, BLD
 {
-	XZC OG { get; }
+	ISvgAnimatedLengthList OG { get; }
 
-	XZC PG { get; }
+	ISvgAnimatedLengthList PG { get; }
 
-	XZC CM { get; }
+	ISvgAnimatedLengthList CM { get; }
 
-	XZC DM { get; }
+	ISvgAnimatedLengthList DM { get; }
 
 	ISvgAnimatedNumberList YO { get; }
 }

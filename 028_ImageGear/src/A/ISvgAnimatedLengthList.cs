@@ -1,6 +1,6 @@
 namespace A;
 
-internal interface XZC
+internal interface ISvgAnimatedLengthList
 {
 	LAD C { get; }
 
