@@ -58,9 +58,9 @@ internal interface VED : KED
 }
 
 /// <summary>
-/// TFD already brings in most of these bases; repeating them adds only VAD.
+/// ISvgTextContentElement already brings in most of these bases; repeating them adds only VAD.
 /// </summary>
-internal interface VFD : VAD, TFD, EAD, OYC, UYC, QYC, VYC, TAD, JAD, GAD, SAD, BLD
+internal interface VFD : VAD, ISvgTextContentElement, EAD, OYC, UYC, QYC, VYC, TAD, JAD, GAD, SAD, BLD
 {
 	ISvgAnimatedLength VO { get; }
 

@@ -45,7 +45,7 @@ internal interface TED : KED
 /// Counts and positions are long here, while OO, NO and SO return float, so large values lose
 /// precision.
 /// </summary>
-internal interface TFD : EAD, OYC, UYC, QYC, VYC, TAD, JAD, GAD, SAD, BLD
+internal interface ISvgTextContentElement : EAD, OYC, UYC, QYC, VYC, TAD, JAD, GAD, SAD, BLD
 {
 	ISvgAnimatedLength KO { get; }
 
