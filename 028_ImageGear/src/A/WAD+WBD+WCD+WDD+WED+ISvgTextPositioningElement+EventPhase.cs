@@ -65,7 +65,7 @@ internal interface WED : KED
 /// <summary>
 /// OG and PG are ISvgAnimatedLengthList here, unlike the ISvgAnimatedLength of WDD.
 /// </summary>
-internal interface WFD : ISvgTextContentElement, EAD, OYC, UYC, QYC, VYC, TAD, JAD, GAD, SAD, BLD
+internal interface ISvgTextPositioningElement : ISvgTextContentElement, EAD, OYC, UYC, QYC, VYC, TAD, JAD, GAD, SAD, BLD
 {
 	ISvgAnimatedLengthList OG { get; }
 
