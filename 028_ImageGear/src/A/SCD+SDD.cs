@@ -4,7 +4,7 @@ namespace A;
 /// This inherits nine interfaces; a class implementing it must satisfy all of them plus the four
 /// ISvgAnimatedLength getters.
 /// </summary>
-internal interface SCD : RCD, EAD, OYC, UYC, QYC, VYC, VAD, GAD, SAD
+internal interface SCD : RCD, EAD, OYC, UYC, QYC, VYC, VAD, GAD, ISvgStylable
 {
 	ISvgAnimatedLength DK { get; }
 

@@ -4,7 +4,7 @@ namespace A;
 /// OG, PG, AI and BI match the names in WDD, so a type implementing both exposes one set of these
 /// getters.
 /// </summary>
-internal interface TCD : EAD, OYC, UYC, QYC, VYC, VAD, TAD, JAD, GAD, SAD, HAD
+internal interface TCD : EAD, OYC, UYC, QYC, VYC, VAD, TAD, JAD, GAD, ISvgStylable, HAD
 {
 	ISvgAnimatedEnumeration HK { get; }
 
@@ -21,7 +21,7 @@ internal interface TCD : EAD, OYC, UYC, QYC, VYC, VAD, TAD, JAD, GAD, SAD, HAD
 	ISvgAnimatedLength BI { get; }
 }
 
-internal interface TDD : EAD, OYC, UYC, QYC, VYC, WDD, SAD
+internal interface TDD : EAD, OYC, UYC, QYC, VYC, WDD, ISvgStylable
 {
 	BAD WK { get; }
 }
@@ -45,7 +45,7 @@ internal interface TED : KED
 /// Counts and positions are long here, while OO, NO and SO return float, so large values lose
 /// precision.
 /// </summary>
-internal interface ISvgTextContentElement : EAD, OYC, UYC, QYC, VYC, TAD, JAD, GAD, SAD, BLD
+internal interface ISvgTextContentElement : EAD, OYC, UYC, QYC, VYC, TAD, JAD, GAD, ISvgStylable, BLD
 {
 	ISvgAnimatedLength KO { get; }
 
@@ -86,7 +86,7 @@ internal enum TKD : ushort
 }
 
 /// <summary>
-/// GH has the same name and type as in SAD, so one property can implement both.
+/// GH has the same name and type as in ISvgStylable, so one property can implement both.
 /// </summary>
 internal interface TMD
 {

@@ -3,7 +3,7 @@ namespace A;
 /// <summary>
 /// QK also appears in WCD and YCD with the same type.
 /// </summary>
-internal interface UDD : EAD, OYC, UYC, QYC, VYC, WDD, SAD
+internal interface UDD : EAD, OYC, UYC, QYC, VYC, WDD, ISvgStylable
 {
 	ISvgAnimatedNumber LM { get; }
 

@@ -18,7 +18,7 @@ internal interface ISvgAnimatedPreserveAspectRatio
 /// <summary>
 /// PK has the same name and type as in WCD.
 /// </summary>
-internal interface VCD : EAD, OYC, UYC, QYC, VYC, SAD
+internal interface VCD : EAD, OYC, UYC, QYC, VYC, ISvgStylable
 {
 	ISvgAnimatedNumber PK { get; }
 }
@@ -26,7 +26,7 @@ internal interface VCD : EAD, OYC, UYC, QYC, VYC, SAD
 /// <summary>
 /// This declares OG, PG, AI and BI itself instead of inheriting them from WDD.
 /// </summary>
-internal interface VDD : EAD, OYC, UYC, QYC, VYC, VAD, JAD, GAD, SAD
+internal interface VDD : EAD, OYC, UYC, QYC, VYC, VAD, JAD, GAD, ISvgStylable
 {
 	ISvgAnimatedEnumeration QM { get; }
 
@@ -60,7 +60,7 @@ internal interface VED : KED
 /// <summary>
 /// ISvgTextContentElement already brings in most of these bases; repeating them adds only VAD.
 /// </summary>
-internal interface VFD : VAD, ISvgTextContentElement, EAD, OYC, UYC, QYC, VYC, TAD, JAD, GAD, SAD, BLD
+internal interface VFD : VAD, ISvgTextContentElement, EAD, OYC, UYC, QYC, VYC, TAD, JAD, GAD, ISvgStylable, BLD
 {
 	ISvgAnimatedLength VO { get; }
 

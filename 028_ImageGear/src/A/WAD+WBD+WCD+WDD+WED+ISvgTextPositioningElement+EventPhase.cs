@@ -19,7 +19,7 @@ internal interface WBD
 }
 
 /// <summary>
-/// This does not derive from WDD or SAD, unlike the neighbouring interfaces.
+/// This does not derive from WDD or ISvgStylable, unlike the neighbouring interfaces.
 /// </summary>
 internal interface WCD : EAD, OYC, UYC, QYC, VYC
 {
@@ -39,10 +39,10 @@ internal interface WCD : EAD, OYC, UYC, QYC, VYC
 }
 
 /// <summary>
-/// Every interface deriving from this one gets the OG, PG, AI, BI and VM getters and the SAD
+/// Every interface deriving from this one gets the OG, PG, AI, BI and VM getters and the ISvgStylable
 /// members.
 /// </summary>
-internal interface WDD : SAD
+internal interface WDD : ISvgStylable
 {
 	ISvgAnimatedLength OG { get; }
 
@@ -65,7 +65,7 @@ internal interface WED : KED
 /// <summary>
 /// OG and PG are ISvgAnimatedLengthList here, unlike the ISvgAnimatedLength of WDD.
 /// </summary>
-internal interface ISvgTextPositioningElement : ISvgTextContentElement, EAD, OYC, UYC, QYC, VYC, TAD, JAD, GAD, SAD, BLD
+internal interface ISvgTextPositioningElement : ISvgTextContentElement, EAD, OYC, UYC, QYC, VYC, TAD, JAD, GAD, ISvgStylable, BLD
 {
 	ISvgAnimatedLengthList OG { get; }
 

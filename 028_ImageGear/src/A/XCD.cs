@@ -1,6 +1,6 @@
 namespace A;
 
-internal interface XCD : EAD, OYC, UYC, QYC, VYC, WDD, SAD
+internal interface XCD : EAD, OYC, UYC, QYC, VYC, WDD, ISvgStylable
 {
 	BAD WK { get; }
 

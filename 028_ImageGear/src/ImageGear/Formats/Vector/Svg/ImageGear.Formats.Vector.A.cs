@@ -26,7 +26,7 @@ namespace ImageGear.Formats.Vector.Svg
         SvgPreserveAspectRatioType Align { get; set; }
         SvgMeetOrSlice MeetOrSlice { get; set; }
     }
-    internal interface ISvgFeCompositeElement : ISvgElement, OYC, UYC, QYC, VYC, WDD, SAD
+    internal interface ISvgFeCompositeElement : ISvgElement, OYC, UYC, QYC, VYC, WDD, ISvgStylable
     {
         ISvgAnimatedString In1 { get; }
         ISvgAnimatedString In2 { get; }
@@ -98,7 +98,7 @@ namespace ImageGear.Formats.Vector.Svg
         void SetSkewX(double angle);
         void SetSkewY(double angle);
     }
-    internal interface ISvgFeConvolveMatrixElement : ISvgElement, OYC, UYC, QYC, VYC, WDD, SAD
+    internal interface ISvgFeConvolveMatrixElement : ISvgElement, OYC, UYC, QYC, VYC, WDD, ISvgStylable
     {
         ISvgAnimatedInteger OrderX { get; }
         ISvgAnimatedInteger OrderY { get; }
@@ -228,7 +228,7 @@ namespace ImageGear.Formats.Vector.Svg
         ISvgTransform CreateSvgTransformFromMatrix(ISvgMatrix matrix);
         ISvgTransform Consolidate();
     }
-    internal interface ISvgFeDiffuseLightingElement : ISvgElement, OYC, UYC, QYC, VYC, WDD, SAD
+    internal interface ISvgFeDiffuseLightingElement : ISvgElement, OYC, UYC, QYC, VYC, WDD, ISvgStylable
     {
         ISvgAnimatedString In1 { get; }
         ISvgAnimatedNumber SurfaceScale { get; }
@@ -288,7 +288,7 @@ namespace ImageGear.Formats.Vector.Svg
     {
         string Name { get; }
     }
-    internal interface ISvgFeDisplacementMapElement : ISvgElement, OYC, UYC, QYC, VYC, WDD, SAD
+    internal interface ISvgFeDisplacementMapElement : ISvgElement, OYC, UYC, QYC, VYC, WDD, ISvgStylable
     {
         ISvgAnimatedString In1 { get; }
         ISvgAnimatedString In2 { get; }
@@ -296,7 +296,7 @@ namespace ImageGear.Formats.Vector.Svg
         ISvgAnimatedEnumeration XChannelSelector { get; }
         ISvgAnimatedEnumeration YChannelSelector { get; }
     }
-    internal interface ISvgMarkerElement : ISvgElement, OYC, UYC, QYC, VYC, ISvgLangSpace, ISvgExternalResourcesRequired, SAD, ISvgFitToViewBox
+    internal interface ISvgMarkerElement : ISvgElement, OYC, UYC, QYC, VYC, ISvgLangSpace, ISvgExternalResourcesRequired, ISvgStylable, ISvgFitToViewBox
     {
         ISvgAnimatedLength RefX { get; }
         ISvgAnimatedLength RefY { get; }
@@ -464,7 +464,7 @@ namespace ImageGear.Formats.Vector.Svg
         SkewX = 5,
         SkewY = 6,
     }
-    internal interface ISvgFeTileElement : ISvgElement, OYC, UYC, QYC, VYC, WDD, SAD
+    internal interface ISvgFeTileElement : ISvgElement, OYC, UYC, QYC, VYC, WDD, ISvgStylable
     {
         ISvgAnimatedString In1 { get; }
     }
@@ -674,7 +674,7 @@ namespace ImageGear.Formats.Vector.Svg
         ISvgPathSegList AnimatedPathSegList { get; }
         ISvgPathSegList AnimatedNormalizedPathSegList { get; }
     }
-    internal interface ISvgCircleElement : ISvgElement, OYC, UYC, QYC, VYC, TAD, ISvgLangSpace, ISvgExternalResourcesRequired, SAD, UAD, ISvgLocatable, IEventTarget
+    internal interface ISvgCircleElement : ISvgElement, OYC, UYC, QYC, VYC, TAD, ISvgLangSpace, ISvgExternalResourcesRequired, ISvgStylable, UAD, ISvgLocatable, IEventTarget
     {
         ISvgAnimatedLength Cx { get; }
         ISvgAnimatedLength Cy { get; }
@@ -755,7 +755,7 @@ namespace ImageGear.Formats.Vector.Svg
     /// GetTotalLength and PathLength may differ: PathLength is the author-declared value.
     /// GetPathSegAtLength returns an int index into PathSegList.
     /// </summary>
-    internal interface ISvgPathElement : ISvgElement, OYC, UYC, QYC, VYC, TAD, ISvgLangSpace, ISvgExternalResourcesRequired, SAD, UAD, ISvgLocatable, ISvgAnimatedPathData, IEventTarget
+    internal interface ISvgPathElement : ISvgElement, OYC, UYC, QYC, VYC, TAD, ISvgLangSpace, ISvgExternalResourcesRequired, ISvgStylable, UAD, ISvgLocatable, ISvgAnimatedPathData, IEventTarget
     {
         ISvgAnimatedNumber PathLength { get; }
         double GetTotalLength();
@@ -784,7 +784,7 @@ namespace ImageGear.Formats.Vector.Svg
         UED CreateSvgPathSegCurvetoQuadraticSmoothAbs(double x, double y);
         VED CreateSvgPathSegCurvetoQuadraticSmoothRel(double x, double y);
     }
-    internal interface ISvgEllipseElement : ISvgElement, OYC, UYC, QYC, VYC, TAD, ISvgLangSpace, ISvgExternalResourcesRequired, SAD, UAD, ISvgLocatable, IEventTarget
+    internal interface ISvgEllipseElement : ISvgElement, OYC, UYC, QYC, VYC, TAD, ISvgLangSpace, ISvgExternalResourcesRequired, ISvgStylable, UAD, ISvgLocatable, IEventTarget
     {
         ISvgAnimatedLength Cx { get; }
         ISvgAnimatedLength Cy { get; }
@@ -853,7 +853,7 @@ namespace ImageGear.Formats.Vector.Svg
         Meet = 1,
         Slice = 2,
     }
-    internal interface ISvgFeGaussianBlurElement : ISvgElement, OYC, UYC, QYC, VYC, WDD, SAD
+    internal interface ISvgFeGaussianBlurElement : ISvgElement, OYC, UYC, QYC, VYC, WDD, ISvgStylable
     {
         ISvgAnimatedString In1 { get; }
         ISvgAnimatedNumber StdDeviationX { get; }
@@ -865,7 +865,7 @@ namespace ImageGear.Formats.Vector.Svg
         SvgPathSegType PathSegType { get; }
         string PathSegTypeAsLetter { get; }
     }
-    internal interface ISvgLineElement : ISvgElement, OYC, UYC, QYC, VYC, TAD, ISvgLangSpace, ISvgExternalResourcesRequired, SAD, UAD, ISvgLocatable, IEventTarget
+    internal interface ISvgLineElement : ISvgElement, OYC, UYC, QYC, VYC, TAD, ISvgLangSpace, ISvgExternalResourcesRequired, ISvgStylable, UAD, ISvgLocatable, IEventTarget
     {
         ISvgAnimatedLength X1 { get; }
         ISvgAnimatedLength Y1 { get; }
@@ -912,7 +912,7 @@ namespace ImageGear.Formats.Vector.Svg
         Auto = 1,
         Exact = 2,
     }
-    internal interface ISvgImageElement : ISvgElement, OYC, UYC, QYC, VYC, TAD, SAD, UAD, ISvgLocatable, ISvgLangSpace, ISvgExternalResourcesRequired
+    internal interface ISvgImageElement : ISvgElement, OYC, UYC, QYC, VYC, TAD, ISvgStylable, UAD, ISvgLocatable, ISvgLangSpace, ISvgExternalResourcesRequired
     {
         ISvgAnimatedLength X { get; }
         ISvgAnimatedLength Y { get; }
@@ -921,7 +921,7 @@ namespace ImageGear.Formats.Vector.Svg
         ISvgAnimatedPreserveAspectRatio PreserveAspectRatio { get; }
         ISvgColorProfileElement ColorProfile { get; }
     }
-    internal interface ISvgFeImageElement : ISvgElement, OYC, UYC, QYC, VYC, VAD, ISvgLangSpace, ISvgExternalResourcesRequired, WDD, SAD
+    internal interface ISvgFeImageElement : ISvgElement, OYC, UYC, QYC, VYC, VAD, ISvgLangSpace, ISvgExternalResourcesRequired, WDD, ISvgStylable
     {
         ISvgAnimatedPreserveAspectRatio PreserveAspectRatio { get; }
     }
@@ -981,7 +981,7 @@ namespace ImageGear.Formats.Vector.Svg
         XMidYMax = 9,
         XMaxYMax = 10,
     }
-    internal interface ISvgSvgElement : ISvgElement, OYC, UYC, QYC, VYC, TAD, ISvgLangSpace, ISvgExternalResourcesRequired, SAD, ISvgLocatable, ISvgFitToViewBox, YAD, IEventTarget
+    internal interface ISvgSvgElement : ISvgElement, OYC, UYC, QYC, VYC, TAD, ISvgLangSpace, ISvgExternalResourcesRequired, ISvgStylable, ISvgLocatable, ISvgFitToViewBox, YAD, IEventTarget
     {
         ISvgAnimatedLength X { get; }
         ISvgAnimatedLength Y { get; }
@@ -1079,7 +1079,7 @@ namespace ImageGear.Formats.Vector.Svg
     {
         ISvgAnimatedString In1 { get; }
     }
-    internal interface ISvgRectElement : ISvgElement, OYC, UYC, QYC, VYC, TAD, ISvgLangSpace, ISvgExternalResourcesRequired, SAD, UAD, ISvgLocatable, IEventTarget
+    internal interface ISvgRectElement : ISvgElement, OYC, UYC, QYC, VYC, TAD, ISvgLangSpace, ISvgExternalResourcesRequired, ISvgStylable, UAD, ISvgLocatable, IEventTarget
     {
         ISvgAnimatedLength X { get; }
         ISvgAnimatedLength Y { get; }
@@ -1108,7 +1108,7 @@ namespace ImageGear.Formats.Vector.Svg
         Ltr = 0,
         Rtl = 1,
     }
-    internal interface ISvgFeMorphologyElement : ISvgElement, OYC, UYC, QYC, VYC, WDD, SAD
+    internal interface ISvgFeMorphologyElement : ISvgElement, OYC, UYC, QYC, VYC, WDD, ISvgStylable
     {
         ISvgAnimatedString In1 { get; }
         ISvgAnimatedEnumeration Operator { get; }
@@ -1169,7 +1169,7 @@ namespace ImageGear.Formats.Vector.Svg
         Visible = 0,
         Hidden = 1,
     }
-    internal interface ISvgFeOffsetElement : ISvgElement, OYC, UYC, QYC, VYC, WDD, SAD
+    internal interface ISvgFeOffsetElement : ISvgElement, OYC, UYC, QYC, VYC, WDD, ISvgStylable
     {
         ISvgAnimatedString In1 { get; }
         ISvgAnimatedNumber Dx { get; }
@@ -1240,7 +1240,7 @@ namespace ImageGear.Formats.Vector.Svg
         OptimizeSpeed = 1,
         OptimizeQuality = 2,
     }
-    internal interface ISvgUseElement : ISvgElement, OYC, UYC, QYC, VYC, VAD, TAD, SAD, ISvgLangSpace, ISvgExternalResourcesRequired, UAD, ISvgLocatable, IEventTarget
+    internal interface ISvgUseElement : ISvgElement, OYC, UYC, QYC, VYC, VAD, TAD, ISvgStylable, ISvgLangSpace, ISvgExternalResourcesRequired, UAD, ISvgLocatable, IEventTarget
     {
         ISvgAnimatedLength X { get; }
         ISvgAnimatedLength Y { get; }
@@ -1278,7 +1278,7 @@ namespace ImageGear.Formats.Vector.Svg
     {
         ICssStyleDeclaration GetComputedStyle(System.Xml.XmlElement element, string pseudoElement);
     }
-    internal interface ISvgAElement : ISvgElement, OYC, UYC, QYC, VYC, VAD, TAD, ISvgLangSpace, ISvgExternalResourcesRequired, SAD, UAD, ISvgLocatable, IEventTarget
+    internal interface ISvgAElement : ISvgElement, OYC, UYC, QYC, VYC, VAD, TAD, ISvgLangSpace, ISvgExternalResourcesRequired, ISvgStylable, UAD, ISvgLocatable, IEventTarget
     {
         ISvgAnimatedString Target { get; }
     }
@@ -1306,13 +1306,13 @@ namespace ImageGear.Formats.Vector.Svg
         Middle = 1,
         End = 2,
     }
-    internal interface ISvgGradientElement : ISvgElement, OYC, UYC, QYC, VYC, VAD, ISvgExternalResourcesRequired, SAD
+    internal interface ISvgGradientElement : ISvgElement, OYC, UYC, QYC, VYC, VAD, ISvgExternalResourcesRequired, ISvgStylable
     {
         ISvgAnimatedEnumeration GradientUnits { get; }
         WBD GradientTransform { get; }
         ISvgAnimatedEnumeration SpreadMethod { get; }
     }
-    internal interface ISvgFeSpecularLightingElement : ISvgElement, OYC, UYC, QYC, VYC, WDD, SAD
+    internal interface ISvgFeSpecularLightingElement : ISvgElement, OYC, UYC, QYC, VYC, WDD, ISvgStylable
     {
         ISvgAnimatedString In1 { get; }
         ISvgAnimatedNumber SurfaceScale { get; }

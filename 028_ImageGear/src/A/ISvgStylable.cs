@@ -4,7 +4,7 @@ namespace A;
 /// Read-only accessors plus a lookup by string; HH makes no promise about what an unknown key
 /// returns.
 /// </summary>
-internal interface SAD
+internal interface ISvgStylable
 {
 	BAD FH { get; }
 
