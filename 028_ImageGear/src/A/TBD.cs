@@ -4,7 +4,7 @@ namespace A;
 /// Listing NAD as a base is redundant because UAD already derives from NAD, but C# accepts the
 /// repetition.
 /// </summary>
-internal interface TBD : EAD, OYC, UYC, QYC, VYC, TAD, JAD, GAD, ISvgStylable, UAD, NAD
+internal interface TBD : EAD, OYC, UYC, QYC, VYC, ISvgTests, JAD, GAD, ISvgStylable, UAD, NAD
 {
 	ISvgAnimatedEnumeration XH { get; }
 }

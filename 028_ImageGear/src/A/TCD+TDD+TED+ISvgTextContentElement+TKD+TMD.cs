@@ -4,7 +4,7 @@ namespace A;
 /// OG, PG, AI and BI match the names in WDD, so a type implementing both exposes one set of these
 /// getters.
 /// </summary>
-internal interface TCD : EAD, OYC, UYC, QYC, VYC, VAD, TAD, JAD, GAD, ISvgStylable, HAD
+internal interface TCD : EAD, OYC, UYC, QYC, VYC, VAD, ISvgTests, JAD, GAD, ISvgStylable, HAD
 {
 	ISvgAnimatedEnumeration HK { get; }
 
@@ -45,7 +45,7 @@ internal interface TED : KED
 /// Counts and positions are long here, while OO, NO and SO return float, so large values lose
 /// precision.
 /// </summary>
-internal interface ISvgTextContentElement : EAD, OYC, UYC, QYC, VYC, TAD, JAD, GAD, ISvgStylable, BLD
+internal interface ISvgTextContentElement : EAD, OYC, UYC, QYC, VYC, ISvgTests, JAD, GAD, ISvgStylable, BLD
 {
 	ISvgAnimatedLength KO { get; }
 

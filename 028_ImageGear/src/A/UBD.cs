@@ -3,7 +3,7 @@ namespace A;
 /// <summary>
 /// This has the same base list as TBD minus UAD and NAD.
 /// </summary>
-internal interface UBD : EAD, OYC, UYC, QYC, VYC, TAD, JAD, GAD, ISvgStylable
+internal interface UBD : EAD, OYC, UYC, QYC, VYC, ISvgTests, JAD, GAD, ISvgStylable
 {
 	ISvgAnimatedEnumeration YH { get; }
 

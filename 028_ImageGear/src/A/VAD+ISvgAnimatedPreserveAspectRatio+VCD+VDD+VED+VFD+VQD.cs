@@ -60,7 +60,7 @@ internal interface VED : KED
 /// <summary>
 /// ISvgTextContentElement already brings in most of these bases; repeating them adds only VAD.
 /// </summary>
-internal interface VFD : VAD, ISvgTextContentElement, EAD, OYC, UYC, QYC, VYC, TAD, JAD, GAD, ISvgStylable, BLD
+internal interface VFD : VAD, ISvgTextContentElement, EAD, OYC, UYC, QYC, VYC, ISvgTests, JAD, GAD, ISvgStylable, BLD
 {
 	ISvgAnimatedLength VO { get; }
 

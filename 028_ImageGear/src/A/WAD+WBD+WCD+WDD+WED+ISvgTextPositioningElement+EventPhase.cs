@@ -65,7 +65,7 @@ internal interface WED : KED
 /// <summary>
 /// OG and PG are ISvgAnimatedLengthList here, unlike the ISvgAnimatedLength of WDD.
 /// </summary>
-internal interface ISvgTextPositioningElement : ISvgTextContentElement, EAD, OYC, UYC, QYC, VYC, TAD, JAD, GAD, ISvgStylable, BLD
+internal interface ISvgTextPositioningElement : ISvgTextContentElement, EAD, OYC, UYC, QYC, VYC, ISvgTests, JAD, GAD, ISvgStylable, BLD
 {
 	ISvgAnimatedLengthList OG { get; }
 

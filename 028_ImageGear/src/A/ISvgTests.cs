@@ -1,6 +1,6 @@
 namespace A;
 
-internal interface TAD
+internal interface ISvgTests
 {
 	RAD IH { get; }
 
