@@ -4,7 +4,7 @@ namespace A;
 /// This inherits nine interfaces; a class implementing it must satisfy all of them plus the four
 /// ISvgAnimatedLength getters.
 /// </summary>
-internal interface SCD : RCD, EAD, OYC, UYC, QYC, VYC, VAD, GAD, ISvgStylable
+internal interface SCD : RCD, EAD, OYC, UYC, QYC, VYC, ISvgUriReference, GAD, ISvgStylable
 {
 	ISvgAnimatedLength DK { get; }
 

@@ -1,6 +1,6 @@
 namespace A
 {
-	// Bases and member types of the SVG object-model interfaces under short names (ISvgStylable, TCD, VAD, ...) that stand
+	// Bases and member types of the SVG object-model interfaces (ISvgStylable, TCD, ISvgUriReference, ...), under short names that stand
 	// nowhere in the code base. Nothing calls a member of them, so they are written empty.
 	internal interface ACD
 	{

@@ -4,7 +4,7 @@ namespace A;
 /// OG, PG, AI and BI match the names in WDD, so a type implementing both exposes one set of these
 /// getters.
 /// </summary>
-internal interface TCD : EAD, OYC, UYC, QYC, VYC, VAD, ISvgTests, JAD, GAD, ISvgStylable, HAD
+internal interface TCD : EAD, OYC, UYC, QYC, VYC, ISvgUriReference, ISvgTests, JAD, GAD, ISvgStylable, HAD
 {
 	ISvgAnimatedEnumeration HK { get; }
 

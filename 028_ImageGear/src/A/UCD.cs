@@ -3,7 +3,7 @@ namespace A;
 /// <summary>
 /// This has the same bases as SCD but exposes five ISvgAnimatedLength getters instead of four.
 /// </summary>
-internal interface UCD : RCD, EAD, OYC, UYC, QYC, VYC, VAD, GAD, ISvgStylable
+internal interface UCD : RCD, EAD, OYC, UYC, QYC, VYC, ISvgUriReference, GAD, ISvgStylable
 {
 	ISvgAnimatedLength KK { get; }
 

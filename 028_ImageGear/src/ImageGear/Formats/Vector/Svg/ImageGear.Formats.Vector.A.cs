@@ -268,7 +268,7 @@ namespace ImageGear.Formats.Vector.Svg
     {
         ICssStyleDeclaration Style { get; }
     }
-    internal interface ISvgCursorElement : ISvgElement, OYC, UYC, QYC, VYC, VAD, ISvgTests, ISvgExternalResourcesRequired
+    internal interface ISvgCursorElement : ISvgElement, OYC, UYC, QYC, VYC, ISvgUriReference, ISvgTests, ISvgExternalResourcesRequired
     {
         ISvgAnimatedLength X { get; }
         ISvgAnimatedLength Y { get; }
@@ -284,7 +284,7 @@ namespace ImageGear.Formats.Vector.Svg
         Blue = 3,
         Alpha = 4,
     }
-    internal interface ISvgColorProfileElement : ISvgElement, OYC, UYC, QYC, VYC, VAD
+    internal interface ISvgColorProfileElement : ISvgElement, OYC, UYC, QYC, VYC, ISvgUriReference
     {
         string Name { get; }
     }
@@ -549,7 +549,7 @@ namespace ImageGear.Formats.Vector.Svg
         Disable = 1,
         Magnify = 2,
     }
-    internal interface ISvgScriptElement : ISvgElement, OYC, UYC, QYC, VYC, VAD, ISvgExternalResourcesRequired
+    internal interface ISvgScriptElement : ISvgElement, OYC, UYC, QYC, VYC, ISvgUriReference, ISvgExternalResourcesRequired
     {
         string Type { get; set; }
     }
@@ -921,7 +921,7 @@ namespace ImageGear.Formats.Vector.Svg
         ISvgAnimatedPreserveAspectRatio PreserveAspectRatio { get; }
         ISvgColorProfileElement ColorProfile { get; }
     }
-    internal interface ISvgFeImageElement : ISvgElement, OYC, UYC, QYC, VYC, VAD, ISvgLangSpace, ISvgExternalResourcesRequired, WDD, ISvgStylable
+    internal interface ISvgFeImageElement : ISvgElement, OYC, UYC, QYC, VYC, ISvgUriReference, ISvgLangSpace, ISvgExternalResourcesRequired, WDD, ISvgStylable
     {
         ISvgAnimatedPreserveAspectRatio PreserveAspectRatio { get; }
     }
@@ -1240,7 +1240,7 @@ namespace ImageGear.Formats.Vector.Svg
         OptimizeSpeed = 1,
         OptimizeQuality = 2,
     }
-    internal interface ISvgUseElement : ISvgElement, OYC, UYC, QYC, VYC, VAD, ISvgTests, ISvgStylable, ISvgLangSpace, ISvgExternalResourcesRequired, UAD, ISvgLocatable, IEventTarget
+    internal interface ISvgUseElement : ISvgElement, OYC, UYC, QYC, VYC, ISvgUriReference, ISvgTests, ISvgStylable, ISvgLangSpace, ISvgExternalResourcesRequired, UAD, ISvgLocatable, IEventTarget
     {
         ISvgAnimatedLength X { get; }
         ISvgAnimatedLength Y { get; }
@@ -1278,7 +1278,7 @@ namespace ImageGear.Formats.Vector.Svg
     {
         ICssStyleDeclaration GetComputedStyle(System.Xml.XmlElement element, string pseudoElement);
     }
-    internal interface ISvgAElement : ISvgElement, OYC, UYC, QYC, VYC, VAD, ISvgTests, ISvgLangSpace, ISvgExternalResourcesRequired, ISvgStylable, UAD, ISvgLocatable, IEventTarget
+    internal interface ISvgAElement : ISvgElement, OYC, UYC, QYC, VYC, ISvgUriReference, ISvgTests, ISvgLangSpace, ISvgExternalResourcesRequired, ISvgStylable, UAD, ISvgLocatable, IEventTarget
     {
         ISvgAnimatedString Target { get; }
     }
@@ -1306,7 +1306,7 @@ namespace ImageGear.Formats.Vector.Svg
         Middle = 1,
         End = 2,
     }
-    internal interface ISvgGradientElement : ISvgElement, OYC, UYC, QYC, VYC, VAD, ISvgExternalResourcesRequired, ISvgStylable
+    internal interface ISvgGradientElement : ISvgElement, OYC, UYC, QYC, VYC, ISvgUriReference, ISvgExternalResourcesRequired, ISvgStylable
     {
         ISvgAnimatedEnumeration GradientUnits { get; }
         WBD GradientTransform { get; }

@@ -1,9 +1,9 @@
 namespace A;
 
 /// <summary>
-/// NH is also reachable through every interface that lists VAD as a base.
+/// NH is also reachable through every interface that lists ISvgUriReference as a base.
 /// </summary>
-internal interface VAD
+internal interface ISvgUriReference
 {
 	BAD NH { get; }
 }
@@ -26,7 +26,7 @@ internal interface VCD : EAD, OYC, UYC, QYC, VYC, ISvgStylable
 /// <summary>
 /// This declares OG, PG, AI and BI itself instead of inheriting them from WDD.
 /// </summary>
-internal interface VDD : EAD, OYC, UYC, QYC, VYC, VAD, JAD, GAD, ISvgStylable
+internal interface VDD : EAD, OYC, UYC, QYC, VYC, ISvgUriReference, JAD, GAD, ISvgStylable
 {
 	ISvgAnimatedEnumeration QM { get; }
 
@@ -58,9 +58,9 @@ internal interface VED : KED
 }
 
 /// <summary>
-/// ISvgTextContentElement already brings in most of these bases; repeating them adds only VAD.
+/// ISvgTextContentElement already brings in most of these bases; repeating them adds only ISvgUriReference.
 /// </summary>
-internal interface VFD : VAD, ISvgTextContentElement, EAD, OYC, UYC, QYC, VYC, ISvgTests, JAD, GAD, ISvgStylable, BLD
+internal interface VFD : ISvgUriReference, ISvgTextContentElement, EAD, OYC, UYC, QYC, VYC, ISvgTests, JAD, GAD, ISvgStylable, BLD
 {
 	ISvgAnimatedLength VO { get; }
 
