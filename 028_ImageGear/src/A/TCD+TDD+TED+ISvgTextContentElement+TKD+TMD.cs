@@ -10,7 +10,7 @@ internal interface TCD : EAD, OYC, UYC, QYC, VYC, ISvgUriReference, ISvgTests, J
 
 	ISvgAnimatedEnumeration IK { get; }
 
-	WBD JK { get; }
+	ISvgAnimatedTransformList JK { get; }
 
 	ISvgAnimatedLength OG { get; }
 

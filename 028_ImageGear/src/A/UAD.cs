@@ -1,9 +1,9 @@
 namespace A;
 
 /// <summary>
-/// This adds a single WBD getter to NAD.
+/// This adds a single ISvgAnimatedTransformList getter to NAD.
 /// </summary>
 internal interface UAD : NAD
 {
-	WBD MH { get; }
+	ISvgAnimatedTransformList MH { get; }
 }

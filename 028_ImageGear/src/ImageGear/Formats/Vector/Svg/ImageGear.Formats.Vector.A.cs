@@ -1309,7 +1309,7 @@ namespace ImageGear.Formats.Vector.Svg
     internal interface ISvgGradientElement : ISvgElement, OYC, UYC, QYC, VYC, ISvgUriReference, ISvgExternalResourcesRequired, ISvgStylable
     {
         ISvgAnimatedEnumeration GradientUnits { get; }
-        WBD GradientTransform { get; }
+        ISvgAnimatedTransformList GradientTransform { get; }
         ISvgAnimatedEnumeration SpreadMethod { get; }
     }
     internal interface ISvgFeSpecularLightingElement : ISvgElement, OYC, UYC, QYC, VYC, WDD, ISvgStylable

@@ -11,7 +11,7 @@ internal interface WAD : EAD, OYC, UYC, QYC, VYC, GAD, HAD, YAD
 /// <summary>
 /// This is one of several pairs of same-typed C and D getters, like ISvgAnimatedPreserveAspectRatio, ISvgAnimatedLengthList and ISvgAnimatedNumberList.
 /// </summary>
-internal interface WBD
+internal interface ISvgAnimatedTransformList
 {
 	CCD C { get; }
 
