@@ -1,7 +1,7 @@
 namespace A;
 
 /// <summary>
-/// This has the same base list as TBD minus UAD and NAD.
+/// This has the same base list as TBD minus ISvgTransformable and NAD.
 /// </summary>
 internal interface UBD : EAD, OYC, UYC, QYC, VYC, ISvgTests, JAD, GAD, ISvgStylable
 {

@@ -674,7 +674,7 @@ namespace ImageGear.Formats.Vector.Svg
         ISvgPathSegList AnimatedPathSegList { get; }
         ISvgPathSegList AnimatedNormalizedPathSegList { get; }
     }
-    internal interface ISvgCircleElement : ISvgElement, OYC, UYC, QYC, VYC, ISvgTests, ISvgLangSpace, ISvgExternalResourcesRequired, ISvgStylable, UAD, ISvgLocatable, IEventTarget
+    internal interface ISvgCircleElement : ISvgElement, OYC, UYC, QYC, VYC, ISvgTests, ISvgLangSpace, ISvgExternalResourcesRequired, ISvgStylable, ISvgTransformable, ISvgLocatable, IEventTarget
     {
         ISvgAnimatedLength Cx { get; }
         ISvgAnimatedLength Cy { get; }
@@ -755,7 +755,7 @@ namespace ImageGear.Formats.Vector.Svg
     /// GetTotalLength and PathLength may differ: PathLength is the author-declared value.
     /// GetPathSegAtLength returns an int index into PathSegList.
     /// </summary>
-    internal interface ISvgPathElement : ISvgElement, OYC, UYC, QYC, VYC, ISvgTests, ISvgLangSpace, ISvgExternalResourcesRequired, ISvgStylable, UAD, ISvgLocatable, ISvgAnimatedPathData, IEventTarget
+    internal interface ISvgPathElement : ISvgElement, OYC, UYC, QYC, VYC, ISvgTests, ISvgLangSpace, ISvgExternalResourcesRequired, ISvgStylable, ISvgTransformable, ISvgLocatable, ISvgAnimatedPathData, IEventTarget
     {
         ISvgAnimatedNumber PathLength { get; }
         double GetTotalLength();
@@ -784,7 +784,7 @@ namespace ImageGear.Formats.Vector.Svg
         UED CreateSvgPathSegCurvetoQuadraticSmoothAbs(double x, double y);
         VED CreateSvgPathSegCurvetoQuadraticSmoothRel(double x, double y);
     }
-    internal interface ISvgEllipseElement : ISvgElement, OYC, UYC, QYC, VYC, ISvgTests, ISvgLangSpace, ISvgExternalResourcesRequired, ISvgStylable, UAD, ISvgLocatable, IEventTarget
+    internal interface ISvgEllipseElement : ISvgElement, OYC, UYC, QYC, VYC, ISvgTests, ISvgLangSpace, ISvgExternalResourcesRequired, ISvgStylable, ISvgTransformable, ISvgLocatable, IEventTarget
     {
         ISvgAnimatedLength Cx { get; }
         ISvgAnimatedLength Cy { get; }
@@ -865,7 +865,7 @@ namespace ImageGear.Formats.Vector.Svg
         SvgPathSegType PathSegType { get; }
         string PathSegTypeAsLetter { get; }
     }
-    internal interface ISvgLineElement : ISvgElement, OYC, UYC, QYC, VYC, ISvgTests, ISvgLangSpace, ISvgExternalResourcesRequired, ISvgStylable, UAD, ISvgLocatable, IEventTarget
+    internal interface ISvgLineElement : ISvgElement, OYC, UYC, QYC, VYC, ISvgTests, ISvgLangSpace, ISvgExternalResourcesRequired, ISvgStylable, ISvgTransformable, ISvgLocatable, IEventTarget
     {
         ISvgAnimatedLength X1 { get; }
         ISvgAnimatedLength Y1 { get; }
@@ -912,7 +912,7 @@ namespace ImageGear.Formats.Vector.Svg
         Auto = 1,
         Exact = 2,
     }
-    internal interface ISvgImageElement : ISvgElement, OYC, UYC, QYC, VYC, ISvgTests, ISvgStylable, UAD, ISvgLocatable, ISvgLangSpace, ISvgExternalResourcesRequired
+    internal interface ISvgImageElement : ISvgElement, OYC, UYC, QYC, VYC, ISvgTests, ISvgStylable, ISvgTransformable, ISvgLocatable, ISvgLangSpace, ISvgExternalResourcesRequired
     {
         ISvgAnimatedLength X { get; }
         ISvgAnimatedLength Y { get; }
@@ -1079,7 +1079,7 @@ namespace ImageGear.Formats.Vector.Svg
     {
         ISvgAnimatedString In1 { get; }
     }
-    internal interface ISvgRectElement : ISvgElement, OYC, UYC, QYC, VYC, ISvgTests, ISvgLangSpace, ISvgExternalResourcesRequired, ISvgStylable, UAD, ISvgLocatable, IEventTarget
+    internal interface ISvgRectElement : ISvgElement, OYC, UYC, QYC, VYC, ISvgTests, ISvgLangSpace, ISvgExternalResourcesRequired, ISvgStylable, ISvgTransformable, ISvgLocatable, IEventTarget
     {
         ISvgAnimatedLength X { get; }
         ISvgAnimatedLength Y { get; }
@@ -1240,7 +1240,7 @@ namespace ImageGear.Formats.Vector.Svg
         OptimizeSpeed = 1,
         OptimizeQuality = 2,
     }
-    internal interface ISvgUseElement : ISvgElement, OYC, UYC, QYC, VYC, ISvgUriReference, ISvgTests, ISvgStylable, ISvgLangSpace, ISvgExternalResourcesRequired, UAD, ISvgLocatable, IEventTarget
+    internal interface ISvgUseElement : ISvgElement, OYC, UYC, QYC, VYC, ISvgUriReference, ISvgTests, ISvgStylable, ISvgLangSpace, ISvgExternalResourcesRequired, ISvgTransformable, ISvgLocatable, IEventTarget
     {
         ISvgAnimatedLength X { get; }
         ISvgAnimatedLength Y { get; }
@@ -1278,7 +1278,7 @@ namespace ImageGear.Formats.Vector.Svg
     {
         ICssStyleDeclaration GetComputedStyle(System.Xml.XmlElement element, string pseudoElement);
     }
-    internal interface ISvgAElement : ISvgElement, OYC, UYC, QYC, VYC, ISvgUriReference, ISvgTests, ISvgLangSpace, ISvgExternalResourcesRequired, ISvgStylable, UAD, ISvgLocatable, IEventTarget
+    internal interface ISvgAElement : ISvgElement, OYC, UYC, QYC, VYC, ISvgUriReference, ISvgTests, ISvgLangSpace, ISvgExternalResourcesRequired, ISvgStylable, ISvgTransformable, ISvgLocatable, IEventTarget
     {
         ISvgAnimatedString Target { get; }
     }

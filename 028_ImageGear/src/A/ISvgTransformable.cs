@@ -3,7 +3,7 @@ namespace A;
 /// <summary>
 /// This adds a single ISvgAnimatedTransformList getter to NAD.
 /// </summary>
-internal interface UAD : NAD
+internal interface ISvgTransformable : NAD
 {
 	ISvgAnimatedTransformList MH { get; }
 }
