@@ -24,7 +24,7 @@ internal interface VCD : EAD, OYC, UYC, QYC, VYC, ISvgStylable
 }
 
 /// <summary>
-/// This declares OG, PG, AI and BI itself instead of inheriting them from WDD.
+/// This declares OG, PG, AI and BI itself instead of inheriting them from ISvgFilterPrimitiveStandardAttributes.
 /// </summary>
 internal interface VDD : EAD, OYC, UYC, QYC, VYC, ISvgUriReference, JAD, GAD, ISvgStylable
 {

@@ -1,7 +1,7 @@
 namespace A;
 
 /// <summary>
-/// OG, PG, AI and BI match the names in WDD, so a type implementing both exposes one set of these
+/// OG, PG, AI and BI match the names in ISvgFilterPrimitiveStandardAttributes, so a type implementing both exposes one set of these
 /// getters.
 /// </summary>
 internal interface TCD : EAD, OYC, UYC, QYC, VYC, ISvgUriReference, ISvgTests, JAD, GAD, ISvgStylable, HAD
@@ -21,7 +21,7 @@ internal interface TCD : EAD, OYC, UYC, QYC, VYC, ISvgUriReference, ISvgTests, J
 	ISvgAnimatedLength BI { get; }
 }
 
-internal interface TDD : EAD, OYC, UYC, QYC, VYC, WDD, ISvgStylable
+internal interface TDD : EAD, OYC, UYC, QYC, VYC, ISvgFilterPrimitiveStandardAttributes, ISvgStylable
 {
 	BAD WK { get; }
 }

@@ -3,7 +3,7 @@ namespace A;
 /// <summary>
 /// QK also appears in WCD and YCD with the same type.
 /// </summary>
-internal interface UDD : EAD, OYC, UYC, QYC, VYC, WDD, ISvgStylable
+internal interface UDD : EAD, OYC, UYC, QYC, VYC, ISvgFilterPrimitiveStandardAttributes, ISvgStylable
 {
 	ISvgAnimatedNumber LM { get; }
 

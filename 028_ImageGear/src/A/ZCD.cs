@@ -1,6 +1,6 @@
 namespace A;
 
-internal interface ZCD : EAD, OYC, UYC, QYC, VYC, WDD, ISvgStylable
+internal interface ZCD : EAD, OYC, UYC, QYC, VYC, ISvgFilterPrimitiveStandardAttributes, ISvgStylable
 {
 	BAD WK { get; }
 }

@@ -26,7 +26,7 @@ namespace ImageGear.Formats.Vector.Svg
         SvgPreserveAspectRatioType Align { get; set; }
         SvgMeetOrSlice MeetOrSlice { get; set; }
     }
-    internal interface ISvgFeCompositeElement : ISvgElement, OYC, UYC, QYC, VYC, WDD, ISvgStylable
+    internal interface ISvgFeCompositeElement : ISvgElement, OYC, UYC, QYC, VYC, ISvgFilterPrimitiveStandardAttributes, ISvgStylable
     {
         ISvgAnimatedString In1 { get; }
         ISvgAnimatedString In2 { get; }
@@ -98,7 +98,7 @@ namespace ImageGear.Formats.Vector.Svg
         void SetSkewX(double angle);
         void SetSkewY(double angle);
     }
-    internal interface ISvgFeConvolveMatrixElement : ISvgElement, OYC, UYC, QYC, VYC, WDD, ISvgStylable
+    internal interface ISvgFeConvolveMatrixElement : ISvgElement, OYC, UYC, QYC, VYC, ISvgFilterPrimitiveStandardAttributes, ISvgStylable
     {
         ISvgAnimatedInteger OrderX { get; }
         ISvgAnimatedInteger OrderY { get; }
@@ -228,7 +228,7 @@ namespace ImageGear.Formats.Vector.Svg
         ISvgTransform CreateSvgTransformFromMatrix(ISvgMatrix matrix);
         ISvgTransform Consolidate();
     }
-    internal interface ISvgFeDiffuseLightingElement : ISvgElement, OYC, UYC, QYC, VYC, WDD, ISvgStylable
+    internal interface ISvgFeDiffuseLightingElement : ISvgElement, OYC, UYC, QYC, VYC, ISvgFilterPrimitiveStandardAttributes, ISvgStylable
     {
         ISvgAnimatedString In1 { get; }
         ISvgAnimatedNumber SurfaceScale { get; }
@@ -288,7 +288,7 @@ namespace ImageGear.Formats.Vector.Svg
     {
         string Name { get; }
     }
-    internal interface ISvgFeDisplacementMapElement : ISvgElement, OYC, UYC, QYC, VYC, WDD, ISvgStylable
+    internal interface ISvgFeDisplacementMapElement : ISvgElement, OYC, UYC, QYC, VYC, ISvgFilterPrimitiveStandardAttributes, ISvgStylable
     {
         ISvgAnimatedString In1 { get; }
         ISvgAnimatedString In2 { get; }
@@ -464,7 +464,7 @@ namespace ImageGear.Formats.Vector.Svg
         SkewX = 5,
         SkewY = 6,
     }
-    internal interface ISvgFeTileElement : ISvgElement, OYC, UYC, QYC, VYC, WDD, ISvgStylable
+    internal interface ISvgFeTileElement : ISvgElement, OYC, UYC, QYC, VYC, ISvgFilterPrimitiveStandardAttributes, ISvgStylable
     {
         ISvgAnimatedString In1 { get; }
     }
@@ -853,7 +853,7 @@ namespace ImageGear.Formats.Vector.Svg
         Meet = 1,
         Slice = 2,
     }
-    internal interface ISvgFeGaussianBlurElement : ISvgElement, OYC, UYC, QYC, VYC, WDD, ISvgStylable
+    internal interface ISvgFeGaussianBlurElement : ISvgElement, OYC, UYC, QYC, VYC, ISvgFilterPrimitiveStandardAttributes, ISvgStylable
     {
         ISvgAnimatedString In1 { get; }
         ISvgAnimatedNumber StdDeviationX { get; }
@@ -921,7 +921,7 @@ namespace ImageGear.Formats.Vector.Svg
         ISvgAnimatedPreserveAspectRatio PreserveAspectRatio { get; }
         ISvgColorProfileElement ColorProfile { get; }
     }
-    internal interface ISvgFeImageElement : ISvgElement, OYC, UYC, QYC, VYC, ISvgUriReference, ISvgLangSpace, ISvgExternalResourcesRequired, WDD, ISvgStylable
+    internal interface ISvgFeImageElement : ISvgElement, OYC, UYC, QYC, VYC, ISvgUriReference, ISvgLangSpace, ISvgExternalResourcesRequired, ISvgFilterPrimitiveStandardAttributes, ISvgStylable
     {
         ISvgAnimatedPreserveAspectRatio PreserveAspectRatio { get; }
     }
@@ -1108,7 +1108,7 @@ namespace ImageGear.Formats.Vector.Svg
         Ltr = 0,
         Rtl = 1,
     }
-    internal interface ISvgFeMorphologyElement : ISvgElement, OYC, UYC, QYC, VYC, WDD, ISvgStylable
+    internal interface ISvgFeMorphologyElement : ISvgElement, OYC, UYC, QYC, VYC, ISvgFilterPrimitiveStandardAttributes, ISvgStylable
     {
         ISvgAnimatedString In1 { get; }
         ISvgAnimatedEnumeration Operator { get; }
@@ -1169,7 +1169,7 @@ namespace ImageGear.Formats.Vector.Svg
         Visible = 0,
         Hidden = 1,
     }
-    internal interface ISvgFeOffsetElement : ISvgElement, OYC, UYC, QYC, VYC, WDD, ISvgStylable
+    internal interface ISvgFeOffsetElement : ISvgElement, OYC, UYC, QYC, VYC, ISvgFilterPrimitiveStandardAttributes, ISvgStylable
     {
         ISvgAnimatedString In1 { get; }
         ISvgAnimatedNumber Dx { get; }
@@ -1312,7 +1312,7 @@ namespace ImageGear.Formats.Vector.Svg
         ISvgAnimatedTransformList GradientTransform { get; }
         ISvgAnimatedEnumeration SpreadMethod { get; }
     }
-    internal interface ISvgFeSpecularLightingElement : ISvgElement, OYC, UYC, QYC, VYC, WDD, ISvgStylable
+    internal interface ISvgFeSpecularLightingElement : ISvgElement, OYC, UYC, QYC, VYC, ISvgFilterPrimitiveStandardAttributes, ISvgStylable
     {
         ISvgAnimatedString In1 { get; }
         ISvgAnimatedNumber SurfaceScale { get; }

@@ -19,7 +19,7 @@ internal interface ISvgAnimatedTransformList
 }
 
 /// <summary>
-/// This does not derive from WDD or ISvgStylable, unlike the neighbouring interfaces.
+/// This does not derive from ISvgFilterPrimitiveStandardAttributes or ISvgStylable, unlike the neighbouring interfaces.
 /// </summary>
 internal interface WCD : EAD, OYC, UYC, QYC, VYC
 {
@@ -42,7 +42,7 @@ internal interface WCD : EAD, OYC, UYC, QYC, VYC
 /// Every interface deriving from this one gets the OG, PG, AI, BI and VM getters and the ISvgStylable
 /// members.
 /// </summary>
-internal interface WDD : ISvgStylable
+internal interface ISvgFilterPrimitiveStandardAttributes : ISvgStylable
 {
 	ISvgAnimatedLength OG { get; }
 
@@ -63,7 +63,7 @@ internal interface WED : KED
 }
 
 /// <summary>
-/// OG and PG are ISvgAnimatedLengthList here, unlike the ISvgAnimatedLength of WDD.
+/// OG and PG are ISvgAnimatedLengthList here, unlike the ISvgAnimatedLength of ISvgFilterPrimitiveStandardAttributes.
 /// </summary>
 internal interface ISvgTextPositioningElement : ISvgTextContentElement, EAD, OYC, UYC, QYC, VYC, ISvgTests, JAD, GAD, ISvgStylable, BLD
 {
