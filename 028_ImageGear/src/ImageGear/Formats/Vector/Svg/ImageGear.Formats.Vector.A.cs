@@ -995,7 +995,7 @@ namespace ImageGear.Formats.Vector.Svg
         float ScreenPixelToMillimeterX { get; }
         float ScreenPixelToMillimeterY { get; }
         bool UseCurrentView { get; set; }
-        XAD CurrentView { get; }
+        ISvgViewSpec CurrentView { get; }
         float CurrentScale { get; set; }
         ISvgPoint CurrentTranslate { get; }
         /// <summary>

@@ -4,7 +4,7 @@ namespace A;
 /// OH here is EAD, while WAD's OH is RAD, so one type cannot implement both without explicit
 /// implementation.
 /// </summary>
-internal interface XAD : YAD, HAD
+internal interface ISvgViewSpec : YAD, HAD
 {
 	CCD MH { get; }
 
