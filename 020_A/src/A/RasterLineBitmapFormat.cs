@@ -433,7 +433,7 @@ namespace A
             int width = (int)((hdr.Width + 7) / 8 + (hdr.Width + 7) / 8 % 2);
             int[] pixels = GDB.O(dib.Width);
             byte[] data = new byte[width];
-            TLB decoder = new TLB();
+            RasterLineRleDecoder decoder = new RasterLineRleDecoder();
 
             for (int i = 0; i < dib.Height; i++)
             {
@@ -456,7 +456,7 @@ namespace A
             int width = (int)((hdr.Width + 1) / 2 + (hdr.Width + 1) / 2 % 2);
             ImGearArrayRef raster;
             byte[] data = new byte[width];
-            TLB decoder = new TLB();
+            RasterLineRleDecoder decoder = new RasterLineRleDecoder();
 
             for (int i = 0; i < dib.Height; i++)
             {
@@ -478,7 +478,7 @@ namespace A
             LBB dib = (LBB)image.DIB;
             int width = (int)(hdr.Width + hdr.Width % 2);
             ImGearArrayRef raster;
-            TLB decoder = new TLB();
+            RasterLineRleDecoder decoder = new RasterLineRleDecoder();
             for (int i = 0; i < dib.Height; i++)
             {
                 raster = dib.GetRaster(i);
@@ -499,7 +499,7 @@ namespace A
             LBB dib = (LBB)image.DIB;
             int width = (int)hdr.Width * 3 + (int)((hdr.Width * 3) % 2);
             ImGearArrayRef raster;
-            TLB decoder = new TLB();
+            RasterLineRleDecoder decoder = new RasterLineRleDecoder();
             byte swap;
             for (int i = 0; i < dib.Height; i++)
             {
@@ -528,7 +528,7 @@ namespace A
             LBB dib = (LBB)image.DIB;
             int width = (int)hdr.Width * 4;
             ImGearArrayRef raster;
-            TLB decoder = new TLB();
+            RasterLineRleDecoder decoder = new RasterLineRleDecoder();
             byte[] buffer = new byte[width];
             byte[] data = new byte[width];
 

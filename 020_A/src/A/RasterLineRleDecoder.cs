@@ -8,7 +8,7 @@ namespace A
     /// <summary>
     /// Run-length decoder for raster line data.
     /// </summary>
-    internal class TLB : TZ
+    internal class RasterLineRleDecoder : TZ
     {
         /// <include file='Advanced.doc.xml' path='F/ImageGearForMicrosoftNET/docs/class[@name="PackBitsCompressionCodec"]/method[@name="Decode(ImGearFileStream,byte[],int,int)"]/*' />
         public override void DB(VDB oStream/*in*/, byte[] vDest/*out*/, int iDestOffset, int iDestCount)
@@ -19,7 +19,7 @@ namespace A
             byte bStop, bCount, bData;
             int iCount;
 
-            if (this.pending.Active == TLB.Escape)
+            if (this.pending.Active == RasterLineRleDecoder.Escape)
             {
                 // something in buffer
                 if (this.pending.Count > iDestCount)
@@ -42,7 +42,7 @@ namespace A
             while ((iDestSize > 0) && (oStream.GB < oStream.JB))
             {
                 bStop = oStream.LB();
-                if (bStop == TLB.Escape)
+                if (bStop == RasterLineRleDecoder.Escape)
                 {
                     if (oStream.GB >= oStream.JB)        {
                         break;
@@ -60,7 +60,7 @@ namespace A
                         if(iDestSize < iCount)
                         {
                             // save decoded data sequence in buffer
-                            this.pending.Active = TLB.Escape;
+                            this.pending.Active = RasterLineRleDecoder.Escape;
                             // count remaining stuff
                             this.pending.Count = iCount-iDestSize;
                             this.pending.Value = bData;
@@ -80,7 +80,7 @@ namespace A
                     {
                         // decode escaped literal code byte
                         iDestSize--;
-                        bytArDest[iDestPos++] = TLB.Escape;
+                        bytArDest[iDestPos++] = RasterLineRleDecoder.Escape;
                     }
                 }
                 else
@@ -103,9 +103,9 @@ namespace A
 
         private const byte Escape = 0x80;
 
-        private TLB.PendingRun pending;
+        private RasterLineRleDecoder.PendingRun pending;
 
-        public TLB()
+        public RasterLineRleDecoder()
         {
         }
     }
