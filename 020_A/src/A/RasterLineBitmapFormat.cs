@@ -363,7 +363,7 @@ namespace A
             int width = (oImage.DIB.Width + 7) / 8 + (oImage.DIB.Width + 7) / 8 % 2;
             int rowSize = GetRowSize(oImage.DIB.Width, 1);
             byte[] data = new byte[rowSize];
-            VLB encoder = new VLB();
+            RasterLineRleEncoder encoder = new RasterLineRleEncoder();
 
             for (int i = 0; i < oImage.DIB.Height; i++)
             {
@@ -383,7 +383,7 @@ namespace A
         private void Write8Bit(ImGearRasterPage oImage, VDB oStream, XY oColorMap, ImGearCompressions eCompression)
         {
             int width = oImage.DIB.Width + oImage.DIB.Width % 2;
-            VLB encoder = new VLB();
+            RasterLineRleEncoder encoder = new RasterLineRleEncoder();
 
             for (int i = 0; i < oImage.DIB.Height; i++)
             {
@@ -403,7 +403,7 @@ namespace A
         {
             int width = oImage.DIB.Width * 3 + oImage.DIB.Width * 3 % 2;
             byte[] buffer = new byte[width];
-            VLB encoder = new VLB();
+            RasterLineRleEncoder encoder = new RasterLineRleEncoder();
             byte[] data;
 
             for (int i = 0; i < oImage.DIB.Height; i++)

@@ -6,7 +6,7 @@ using ImageGear.Formats;
 namespace A
 {
     /// <include file='Advanced.doc.xml' path='F/ImageGearForMicrosoftNET/docs/class[@name="PackBitsCompressionCodec"]/class[@name="Encoder"]/*' />
-    internal class VLB : WZ
+    internal class RasterLineRleEncoder : WZ
     {
         struct PendingRun
         {
@@ -15,7 +15,7 @@ namespace A
             public byte Value;
         }
 
-        private VLB.PendingRun pending;
+        private RasterLineRleEncoder.PendingRun pending;
         private const byte Escape = 0x80; /* run-length escape code */
 
         /// <include file='Advanced.doc.xml' path='F/ImageGearForMicrosoftNET/docs/class[@name="PackBitsCompressionCodec"]/class[@name="Encoder"]/method[@name="Encode"]/*' />
@@ -27,22 +27,22 @@ namespace A
             int iSrcCnt   = count;
             runCount      = 0;
 
-            if (pending.Active == VLB.Escape)
+            if (pending.Active == RasterLineRleEncoder.Escape)
             {
                 if ((iSrcCnt > 0) && (pending.Value == awData[iSrcParam]) && (pending.Count < 255))
                     runCount = pending.Count;
                 else
                     if (pending.Count > 1)
                     {
-                        stream.IB(VLB.Escape);
+                        stream.IB(RasterLineRleEncoder.Escape);
                         stream.IB((byte)(pending.Count-1));
                         stream.IB(pending.Value);
                     }
                     else
                     {
-                        if (pending.Value == VLB.Escape)
+                        if (pending.Value == RasterLineRleEncoder.Escape)
                         {
-                            stream.IB(VLB.Escape);
+                            stream.IB(RasterLineRleEncoder.Escape);
                             stream.IB((byte)0);
                         }
                         else
@@ -62,7 +62,7 @@ namespace A
 
                 if ((k == iSrcCnt) && (k + runCount < 256))
                 {
-                    pending.Active = VLB.Escape;
+                    pending.Active = RasterLineRleEncoder.Escape;
                     pending.Count = k + runCount;
                     pending.Value = awData[iSrcParam];
                     iSrcCnt = 0;
@@ -72,7 +72,7 @@ namespace A
                     /* Copy data with repeating code, if required */
                     if (k + runCount > 2)
                     {
-                        stream.IB((byte)(VLB.Escape));
+                        stream.IB((byte)(RasterLineRleEncoder.Escape));
                         stream.IB((byte)(k + runCount - 1));
                         stream.IB(awData[iSrcParam]);
                         iSrcCnt -= k;
@@ -82,9 +82,9 @@ namespace A
                     {
                         if (k + runCount == 2)
                         {
-                            if (awData[iSrcParam] == VLB.Escape)
+                            if (awData[iSrcParam] == RasterLineRleEncoder.Escape)
                             {
-                                stream.IB(VLB.Escape);
+                                stream.IB(RasterLineRleEncoder.Escape);
                                 stream.IB((byte)1);
                                 stream.IB(awData[iSrcParam]);
                             }
@@ -96,9 +96,9 @@ namespace A
                         }
                         else
                         {
-                            if (awData[iSrcParam] == VLB.Escape)
+                            if (awData[iSrcParam] == RasterLineRleEncoder.Escape)
                             {
-                                stream.IB(VLB.Escape);
+                                stream.IB(RasterLineRleEncoder.Escape);
                                 stream.IB((byte)0);
                             }
                             else
@@ -114,7 +114,7 @@ namespace A
             }
         }
 
-        public VLB()
+        public RasterLineRleEncoder()
         {
             pending.Active = 0;
         }
