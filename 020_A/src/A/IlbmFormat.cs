@@ -700,7 +700,7 @@ namespace A
 			KBB dib = (KBB)((ImGearPage)page).DIB;
 			int planeRowBytes = header.Bmhd.Width + 15 >> 4 << 1;
 			byte[] row = new byte[RowBytes(dib.Width, 1)];
-			SIB decoder = new SIB();
+			IlbmRleDecoder decoder = new IlbmRleDecoder();
 			int[] bits = GDB.O(dib.Width);
 			for (int y = 0; y < dib.Height; y++)
 			{
@@ -727,7 +727,7 @@ namespace A
 			byte[] planeBytes = new byte[planes];
 			byte[] planeData = new byte[planes * planeRowBytes];
 			byte[] packed = new byte[rowBytes];
-			SIB decoder = new SIB();
+			IlbmRleDecoder decoder = new IlbmRleDecoder();
 			for (int y = 0; y < dib.Height; y++)
 			{
 				if (header.Bmhd.Compression == 1)
@@ -785,7 +785,7 @@ namespace A
 			int planes = header.Bmhd.Planes;
 			int planeDataSize = planeRowBytes * planes;
 			byte[] planeData = new byte[planeDataSize];
-			SIB decoder = new SIB();
+			IlbmRleDecoder decoder = new IlbmRleDecoder();
 			for (int y = 0; y < dib.Height; y++)
 			{
 				if (header.Bmhd.Compression == 1)
@@ -838,7 +838,7 @@ namespace A
 			int rowBytes = RowBytes(width, dib.BitDepth);
 			byte[] planeBytes = new byte[planes];
 			byte[] planeData = new byte[planeDataSize];
-			SIB decoder = new SIB();
+			IlbmRleDecoder decoder = new IlbmRleDecoder();
 			for (int y = 0; y < dib.Height; y++)
 			{
 				if (header.Bmhd.Compression == 1)
@@ -946,7 +946,7 @@ namespace A
 			byte[] planeBytes = new byte[24];
 			byte[] planeData = new byte[planeDataSize];
 			byte[] pixels = new byte[bufferSize];
-			SIB decoder = new SIB();
+			IlbmRleDecoder decoder = new IlbmRleDecoder();
 			for (int y = 0; y < dib.Height; y++)
 			{
 				if (header.Bmhd.Compression == 1)

@@ -2,11 +2,11 @@ using System;
 
 namespace A
 {
-    class SIB : TZ
+    class IlbmRleDecoder : TZ
     {
         private RunState state;
 
-        public SIB() { state.Remaining = 0; state.Offset = 0; }
+        public IlbmRleDecoder() { state.Remaining = 0; state.Offset = 0; }
 
         public override void DB(VDB A, byte[] B, int C, int D)
         {
