@@ -1221,7 +1221,7 @@ namespace A
 		{
 			if (compression == ImGearCompressions.RLE)
 			{
-				TIB encoder = new TIB();
+				IlbmRleEncoder encoder = new IlbmRleEncoder();
 				for (int i = 0; i < rows; i++)
 				{
 					encoder.P(stream, data, i * rowLength, rowLength);

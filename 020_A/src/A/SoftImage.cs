@@ -78,9 +78,9 @@ namespace A
             public bool Repeat; public int Remaining; public byte Value; public byte[] Literal; public int Offset;
         }
     }
-    class TIB : WZ
+    class IlbmRleEncoder : WZ
     {
-        public TIB() {}
+        public IlbmRleEncoder() {}
 
         public override void P(VDB A, byte[] B, int C, int D)
         {
