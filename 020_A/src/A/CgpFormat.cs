@@ -169,8 +169,8 @@ namespace A
 			{
 				temp = A.DIB.GetRaster(i);
 				byte[] oldRow = (byte[]) temp.Content;
-				((TZ)new BHB((ushort)B.DC())).DB(B, oldRow, temp.Offset, A.DIB.Width);
-				if (BHB.I == false) 
+				((TZ)new CgpRleDecoder((ushort)B.DC())).DB(B, oldRow, temp.Offset, A.DIB.Width);
+				if (CgpRleDecoder.I == false) 
 				{
 					byte endbyte = B.LB();
 				}

@@ -3,7 +3,7 @@ using ImageGear.Formats;
 
 namespace A 
 {
-	internal class BHB : JZ 
+	internal class CgpRleDecoder : JZ 
 	{
 		public static int H;
 
@@ -11,18 +11,18 @@ namespace A
 
 		public const byte J = 0;
 
-		static BHB() 
+		static CgpRleDecoder() 
 		{
 		}
 
-		public BHB(int A) 
+		public CgpRleDecoder(int A) 
 		{
 			H = A;
 		}
 
 		public override bool FB(sbyte A, long B) 
 		{
-			if (B < BHB.H) 
+			if (B < CgpRleDecoder.H) 
 			{
 				if (A != 0) 
 				{
@@ -40,7 +40,7 @@ namespace A
 
 		public override void EB() 
 		{
-			BHB.I = false;
+			CgpRleDecoder.I = false;
 		}
 
 		public override int GB(sbyte A) 
