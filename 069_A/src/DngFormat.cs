@@ -28,7 +28,7 @@ namespace A {
         }
         
         public override BY PP() {
-            DngFormat.CRB options = new DngFormat.CRB();
+            DngFormat.DngLoadOptions options = new DngFormat.DngLoadOptions();
             options.J = (bool)base.G.GetByName(DngFormat.RawProcessingParameterName).Value;
             options.K = (bool)base.G.GetByName(DngFormat.ColorConversionParameterName).Value;
             options.L = (bool)base.G.GetByName(DngFormat.ToneCurveParameterName).Value;
@@ -70,8 +70,8 @@ namespace A {
             tiffOptions.QC = true;
             raw.NF = ((SCC.TagWriter)(raw.OF.RP(stream, pageIndex, loadMetadata, tiffOptions, detection, loadOptions)));
             raw.LM(metadata, options);
-            DngFormat.CRB rawOptions = ((DngFormat.CRB)(options));
-            raw.PF = new DngFormat.CRB();
+            DngFormat.DngLoadOptions rawOptions = ((DngFormat.DngLoadOptions)(options));
+            raw.PF = new DngFormat.DngLoadOptions();
             raw.UE = rawOptions.J;
             raw.VE = rawOptions.K;
             raw.WE = rawOptions.L;
@@ -158,16 +158,16 @@ namespace A {
         }
         
         public override JY ZP(VDB stream, int pageIndex, bool loadMetadata, BY options) {
-            return new DngFormat.GRB(stream);
+            return new DngFormat.DngThumbnailInfo(stream);
         }
         
         public override ImGearRasterPage BQ(JY loadState) {
-            DngFormat.GRB state = ((DngFormat.GRB)(loadState));
+            DngFormat.DngThumbnailInfo state = ((DngFormat.DngThumbnailInfo)(loadState));
             return state.GF.UP(state.FF);
         }
         
         public override void AQ(ImGearRasterPage page, VDB stream, JY loadState) {
-            DngFormat.GRB state = ((DngFormat.GRB)(loadState));
+            DngFormat.DngThumbnailInfo state = ((DngFormat.DngThumbnailInfo)(loadState));
             state.GF.TP(page, stream, state.FF);
         }
         
@@ -487,7 +487,7 @@ namespace A {
             }
             if (raw.VE) {
                 if ((page.DIB.ChannelCount > 1)) {
-                    DngFormat.DRB color = raw.KG;
+                    DngFormat.DngColorCalibration color = raw.KG;
                     if ((color == null)) {
                         return;
                     }
@@ -555,7 +555,7 @@ namespace A {
             }
             if (raw.WE) {
                 if ((page.DIB.ChannelCount > 1)) {
-                    DngFormat.ERB exposure = raw.LG;
+                    DngFormat.DngExposure exposure = raw.LG;
                     ImGearLUT tone = ImGearCameraRawProcessing.BuildToneLUT(16, (exposure.B * exposure.C), exposure.A);
                     ImGearLUT sRGB = ImGearCameraRawProcessing.BuildSRGBGammaLUT(16);
                     ImGearLUT combined = tone.Concatenate(sRGB);
@@ -576,7 +576,7 @@ namespace A {
         public override void EQ(ImGearRasterPage page, VDB stream, int pageIndex, ImGearCompressions compression, ImGearSavingModes savingMode, ImGearSaveOptions saveOptions, BY options) {
         }
         
-        public class CRB: BY {
+        public class DngLoadOptions: BY {
             
             public bool J;
             
@@ -586,11 +586,11 @@ namespace A {
             
             public bool M;
             
-            public CRB() : base() {
+            public DngLoadOptions() : base() {
             }
         }
         
-        internal class DRB {
+        internal class DngColorCalibration {
             public double[] A;
             public double[,] B;
             public double[,] C;
@@ -601,17 +601,17 @@ namespace A {
             public double[] H;
             public ImGearDoublePoint I;
             public bool J;
-            public DRB() {
+            public DngColorCalibration() {
             }
         }
-        internal class ERB {
+        internal class DngExposure {
             public double A;
             public double B;
             public double C;
-            public ERB() {
+            public DngExposure() {
                 this.SetDefaults();
             }
-            public ERB(ImGearMetadataTree tree) {
+            public DngExposure(ImGearMetadataTree tree) {
                 this.SetDefaults();
                 ImGearMetadataNode node = tree.Children.L(ImGearTIFTagIDs.BaselineExposure);
                 if ((node != null)) {
@@ -637,7 +637,7 @@ namespace A {
             
             public SCC OF;
             
-            public DngFormat.CRB PF;
+            public DngFormat.DngLoadOptions PF;
             
             public string ME;
             
@@ -705,9 +705,9 @@ namespace A {
             
             public int JG;
             
-            public DngFormat.DRB KG;
+            public DngFormat.DngColorCalibration KG;
             
-            public DngFormat.ERB LG;
+            public DngFormat.DngExposure LG;
             
             public short[] MG;
             
@@ -858,8 +858,8 @@ namespace A {
                 return pattern;
             }
             
-            private DngFormat.DRB ReadColorCalibration(ImGearMetadataTree tree) {
-                DngFormat.DRB color = new DngFormat.DRB();
+            private DngFormat.DngColorCalibration ReadColorCalibration(ImGearMetadataTree tree) {
+                DngFormat.DngColorCalibration color = new DngFormat.DngColorCalibration();
                 ImGearMetadataLeaf leaf;
                 ImGearRationalInt[] values;
                 short illuminant;
@@ -998,11 +998,11 @@ namespace A {
                 if ((rawTree == null)) {
                     rawTree = metadata;
                     this.KG = null;
-                    this.LG = new DngFormat.ERB();
+                    this.LG = new DngFormat.DngExposure();
                 }
                 else {
                     this.KG = this.ReadColorCalibration(metadata);
-                    this.LG = new DngFormat.ERB(metadata);
+                    this.LG = new DngFormat.DngExposure(metadata);
                 }
                 if ((rawTree != null)) {
                     this.NF.AL = new ImGearMetadataTree(ImGearMetadataFormats.TIF, 20);
@@ -1087,13 +1087,13 @@ namespace A {
             }
         }
         
-        internal class GRB: JY {
+        internal class DngThumbnailInfo: JY {
             
             public SCC.TagWriter FF;
             
             public SCC GF;
             
-            public GRB(VDB stream) : base() {
+            public DngThumbnailInfo(VDB stream) : base() {
                 stream.OB(0, default(RDB));
                 this.GF = ((SCC)(ImGearFileFormats.Filters.Get(ImGearFormats.TIF)));
                 this.FF = (SCC.TagWriter)this.GF.RP(stream, 0, true, this.GF.PP(), new CY(), new ImGearLoadOptions());

@@ -121,11 +121,11 @@ namespace A
 			StreamTag stTag = new StreamTag();
 			DataBlock oData = null;
 			MC oMark = null;
-			KC oTextBlock = null;
-			IC oAnsiTextBlock = null;
-			CC oPointsBlock = null;
+			UnicodeTextBlock oTextBlock = null;
+			AnsiTextBlock oAnsiTextBlock = null;
+			PointsBlock oPointsBlock = null;
 			ImGearPoint[] rgPoints = null;
-			HC oImageBlock = null;
+			ImageDataBlock oImageBlock = null;
 			bool bContinue = true;
 			bool bLegacyMode = false;
 			bool bMarksFound = false;
@@ -192,7 +192,7 @@ namespace A
 							{
 								case ImGearARTMarkType.IMAGE_EMBEDDED:
 								case ImGearARTMarkType.IMAGE_REFERENCE:
-									oImageBlock = HC.PB(Input, stBlock.B);
+									oImageBlock = ImageDataBlock.PB(Input, stBlock.B);
 									oData = oImageBlock;
 									// In legacy mode the first eight entries of the image data are
 									// zeroed after reading.
@@ -210,7 +210,7 @@ namespace A
 								case ImGearARTMarkType.HOLLOW_POLYGON:
 								case ImGearARTMarkType.POLYLINE:
 								case ImGearARTMarkType.CURVE:
-									oPointsBlock = CC.PB(Input, stBlock.B);
+									oPointsBlock = PointsBlock.PB(Input, stBlock.B);
 									oData = oPointsBlock;
 									iMaxY = 0;
 									iMaxX = 0;
@@ -260,23 +260,23 @@ namespace A
 									}
 									break;
 								case ImGearARTMarkType.ARROW:
-									oData = DC.PB(Input, stBlock.B);
+									oData = ArrowBlock.PB(Input, stBlock.B);
 									break;
 								case ImGearARTMarkType.ENCRYPTION:
-									oData = EC.PB(Input, stBlock.B);
+									oData = EncryptionBlock.PB(Input, stBlock.B);
 									// An encryption mark keeps the raster page it was read with.
 									// This is null when the page was reached through the
 									// index-based overload.
 									oMark.EB = oRasterPage;
 									break;
 								case ImGearARTMarkType.RULER:
-									oData = FC.PB(Input, stBlock.B);
+									oData = RulerBlock.PB(Input, stBlock.B);
 									break;
 								case ImGearARTMarkType.PROTRACTOR:
-									oData = GC.PB(Input, stBlock.B);
+									oData = ProtractorBytesBlock.PB(Input, stBlock.B);
 									break;
 								case ImGearARTMarkType.CALLOUT:
-									oPointsBlock = CC.PB(Input, stBlock.B);
+									oPointsBlock = PointsBlock.PB(Input, stBlock.B);
 									oData = oPointsBlock;
 									break;
 							}
@@ -285,7 +285,7 @@ namespace A
 						{
 							if (stSize.B == 0)
 							{
-								oAnsiTextBlock = IC.PB(Input, stBlock.B);
+								oAnsiTextBlock = AnsiTextBlock.PB(Input, stBlock.B);
 								oData = oAnsiTextBlock;
 								// A version field is split into bytes, and the field is reset when
 								// any byte is below its minimum. For example, a version of
@@ -297,7 +297,7 @@ namespace A
 							}
 							else
 							{
-								oTextBlock = KC.PB(Input, stBlock.B);
+								oTextBlock = UnicodeTextBlock.PB(Input, stBlock.B);
 								oData = oTextBlock;
 								if (stINF0 == null || (stINF0.F >> 16 & 255) < 2 || (stINF0.F >> 8 & 255) < 1 || (stINF0.F & 255) < 12)
 								{
@@ -307,12 +307,12 @@ namespace A
 						}
 						else if (stBlock.A == DE.B(4014))
 						{
-							oData = JC.PB(Input, stBlock.B);
+							oData = ImagePageBlock.PB(Input, stBlock.B);
 						}
 						else if (stBlock.A == DE.B(4048))
 						{
 							// Orientation block: rotate the page orientation accordingly
-							int iRotation = YB.PB(Input, stBlock.B).A;
+							int iRotation = PageRotationBlock.PB(Input, stBlock.B).A;
 							ImGearOrientation oOrientation = new ImGearOrientation(ImGearOrientationModes.TOP_LEFT);
 							// Values outside 0 to 3 leave the orientation at TOP_LEFT. Each step
 							// rotates it by 90 degrees.
@@ -335,15 +335,15 @@ namespace A
 						}
 						else if (stBlock.A == DE.B(3980))
 						{
-							oData = ZB.PB(Input, stBlock.B);
+							oData = GroupMemberNumberBlock.PB(Input, stBlock.B);
 						}
 						else if (stBlock.A == DE.B(3963))
 						{
-							oData = BC.PB(Input, stBlock.B);
+							oData = GroupNameBlock.PB(Input, stBlock.B);
 						}
 						else
 						{
-							oData = AC.PB(Input, stBlock.B);
+							oData = RawBytesBlock.PB(Input, stBlock.B);
 						}
 
 						// A tag of this kind attaches the block to the last stored mark.
@@ -564,7 +564,7 @@ namespace A
 			// reads back as TOP_LEFT.
 			if (0 != iRotation)
 			{
-				YB stOT = new YB(iRotation);
+				PageRotationBlock stOT = new PageRotationBlock(iRotation);
 				MC.JB(DE.B(4048), stOT, pFile);
 			}
 
@@ -609,9 +609,9 @@ namespace A
                                 // on the mark.
                                 MC.PB(pFile, or);
 
-                                ZB oZ = new ZB(arto.ID);
+                                GroupMemberNumberBlock oZ = new GroupMemberNumberBlock(arto.ID);
                                 or.GB(DE.B(3980), oZ);
-                                BC oP = new BC(group.Name);
+                                GroupNameBlock oP = new GroupNameBlock(group.Name);
                                 or.GB(DE.B(3963), oP);
                                 or.KB(pFile);
                             }

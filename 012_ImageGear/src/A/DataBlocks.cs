@@ -24,22 +24,22 @@ namespace A
 	}
 
 	/// <summary>Block holding the group member number of a mark.</summary>
-	internal class ZB : DataBlock
+	internal class GroupMemberNumberBlock : DataBlock
 	{
 		internal int A;
 
-		internal ZB()
+		internal GroupMemberNumberBlock()
 		{
 		}
 
-		internal ZB(int id)
+		internal GroupMemberNumberBlock(int id)
 		{
 			A = id;
 		}
 
-		internal static ZB PB(VDB input, uint length)
+		internal static GroupMemberNumberBlock PB(VDB input, uint length)
 		{
-			return new ZB(input.FC());
+			return new GroupMemberNumberBlock(input.FC());
 		}
 
 		internal override void WriteTo(VDB output)
@@ -49,22 +49,22 @@ namespace A
 	}
 
 	/// <summary>Block holding the group name of a mark, a zero-terminated string.</summary>
-	internal class BC : DataBlock
+	internal class GroupNameBlock : DataBlock
 	{
 		internal string A;
 
-		internal BC()
+		internal GroupNameBlock()
 		{
 		}
 
-		internal BC(string name)
+		internal GroupNameBlock(string name)
 		{
 			A = name;
 		}
 
-		internal static BC PB(VDB input, uint length)
+		internal static GroupNameBlock PB(VDB input, uint length)
 		{
-			return new BC(IBB.E(input.LC((int)length)));
+			return new GroupNameBlock(IBB.E(input.LC((int)length)));
 		}
 
 		internal override void WriteTo(VDB output)
@@ -75,22 +75,22 @@ namespace A
 	}
 
 	/// <summary>Block holding the page rotation in quarter turns.</summary>
-	internal class YB : DataBlock
+	internal class PageRotationBlock : DataBlock
 	{
 		internal int A;
 
-		internal YB()
+		internal PageRotationBlock()
 		{
 		}
 
-		internal YB(int rotation)
+		internal PageRotationBlock(int rotation)
 		{
 			A = rotation;
 		}
 
-		internal static YB PB(VDB input, uint length)
+		internal static PageRotationBlock PB(VDB input, uint length)
 		{
-			return new YB(input.FC());
+			return new PageRotationBlock(input.FC());
 		}
 
 		internal override void WriteTo(VDB output)

@@ -208,14 +208,14 @@ namespace A
 		/// <summary>The group member number the mark was written with, 0 when it has none.</summary>
 		internal int IB()
 		{
-			ZB block = FindBlock(DE.B(3980)) as ZB;
+			GroupMemberNumberBlock block = FindBlock(DE.B(3980)) as GroupMemberNumberBlock;
 			return block == null ? 0 : block.A;
 		}
 
 		/// <summary>The group name the mark was written with, or null.</summary>
 		internal string HB()
 		{
-			BC block = FindBlock(DE.B(3963)) as BC;
+			GroupNameBlock block = FindBlock(DE.B(3963)) as GroupNameBlock;
 			return block == null ? null : block.A;
 		}
 

@@ -1,9 +1,9 @@
 namespace A;
 
 /// <summary>
-/// This has the same base list as TBD minus UAD and NAD.
+/// This has the same base list as TBD minus ISvgTransformable and NAD.
 /// </summary>
-internal interface UBD : EAD, OYC, UYC, QYC, VYC, TAD, JAD, GAD, SAD
+internal interface UBD : EAD, OYC, UYC, QYC, VYC, ISvgTests, JAD, GAD, ISvgStylable
 {
 	ISvgAnimatedEnumeration YH { get; }
 

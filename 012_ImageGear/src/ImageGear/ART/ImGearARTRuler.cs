@@ -38,9 +38,9 @@ namespace ImageGear.ART
 				CapStyle = ImGearARTCapStyle.Round;
 			foreach (A.NamedBlock item in source.DB)
 			{
-				if (item.B is A.FC)
+				if (item.B is A.RulerBlock)
 				{
-					A.FC rulerData = (A.FC)item.B;
+					A.RulerBlock rulerData = (A.RulerBlock)item.B;
 					ImGearPoint pt1 = rulerData.F[0];
 					// Offsets use Bounds, which is derived from the current start and end points
 					// rather than from the record bounds. At this point both points equal the
@@ -60,9 +60,9 @@ namespace ImageGear.ART
 					EndLineLength = rulerData.Y;
 					Precision = rulerData.Z;
 				}
-				else if (item.B is A.KC)
+				else if (item.B is A.UnicodeTextBlock)
 				{
-					A.KC labelData = (A.KC)item.B;
+					A.UnicodeTextBlock labelData = (A.UnicodeTextBlock)item.B;
 					Label = labelData.LB;
 				}
 			}
@@ -623,7 +623,7 @@ namespace ImageGear.ART
 			// flag.
 			if (Opacity < 255)
 				target.O = 1;
-			A.FC rulerData = new A.FC();
+			A.RulerBlock rulerData = new A.RulerBlock();
 			rulerData.F[0] = StartPoint;
 			rulerData.F[1] = EndPoint;
 			// The points are stored relative to the top-left corner of the rectangle spanned by
@@ -639,7 +639,7 @@ namespace ImageGear.ART
 			rulerData.Z = Precision;
 			target.GB(global::A.DE.B(4031), rulerData);
 			global::A.F.ConvertXMLFontToExFontLOGFONT(rulerXml.Font, target);
-			A.KC labelData = new A.KC();
+			A.UnicodeTextBlock labelData = new A.UnicodeTextBlock();
 			labelData.LB = Label;
 			target.GB(global::A.DE.B(2378), labelData);
 		}

@@ -113,14 +113,14 @@ namespace ImageGear.ART
 			}
 			foreach (A.NamedBlock item in textMark.DB)
 			{
-				if (item.B is A.KC)
+				if (item.B is A.UnicodeTextBlock)
 				{
-					A.KC text = (A.KC)item.B;
+					A.UnicodeTextBlock text = (A.UnicodeTextBlock)item.B;
 					this.Text = text.LB;
 				}
-				if (item.B is A.CC)
+				if (item.B is A.PointsBlock)
 				{
-					A.CC callouts = (A.CC)item.B;
+					A.PointsBlock callouts = (A.PointsBlock)item.B;
 					if (callouts != null)
 					{
 						this.markXml.Callout = A.F.CreateXMLcallout(0, callouts.F[0].X, callouts.F[0].Y, new ImGearARTBorder(textMark.MB, textMark.Q, (ImGearARTPenStyle)textMark.R));
@@ -967,7 +967,7 @@ namespace ImageGear.ART
 				textMark.O = 1;
 			}
 			A.F.ConvertXMLFontToExFontLOGFONT(this.markXml.Font, textMark);
-			A.KC text = new A.KC();
+			A.UnicodeTextBlock text = new A.UnicodeTextBlock();
 			text.LB = this.Text;
 			textMark.GB(A.DE.B(2378), text);
 			if (this.markXml.Callout != null)
@@ -976,7 +976,7 @@ namespace ImageGear.ART
 				{
 					textMark.Q = this.Callout.Line.Width;
 				}
-				A.CC callouts = new A.CC(1);
+				A.PointsBlock callouts = new A.PointsBlock(1);
 				callouts.F[0].X = this.markXml.Callout.X;
 				callouts.F[0].Y = this.markXml.Callout.Y;
 				textMark.GB(A.DE.B(4031), callouts);

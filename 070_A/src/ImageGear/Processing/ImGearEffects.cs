@@ -608,7 +608,7 @@ namespace ImageGear.Processing
                 channelScales[i] /= min;
             }
 
-            new FYD(page, channelScales, centerPoint);
+            new ChromaticAberrationRemoval(page, channelScales, centerPoint);
 
             auxSource.End();
 
@@ -624,7 +624,7 @@ namespace ImageGear.Processing
 
             IYD auxSource = new IYD(page, Res.Effects);
 
-            new DYD(page, sourceWhiteXY, destinationWhiteXY);
+            new WhiteBalanceAdjustment(page, sourceWhiteXY, destinationWhiteXY);
 
             auxSource.End();
         }
@@ -646,7 +646,7 @@ namespace ImageGear.Processing
 
             // The source white point comes first and the destination second, the same order as the
             // coordinate overload.
-            new DYD(page, sourceWB.GetWhiteXY(), destinationWB.GetWhiteXY());
+            new WhiteBalanceAdjustment(page, sourceWB.GetWhiteXY(), destinationWB.GetWhiteXY());
 
             auxSource.End();
         }
@@ -692,7 +692,7 @@ namespace ImageGear.Processing
             ImGearRasterProcessing.ConvertPixelFormat(c1, col, depths, null, page);
             ImGearRasterProcessing.ConvertPixelFormat(c2, col, depths, null, page);
 
-            HBE.A(page, c1, c2);
+            DuotoneFilter.A(page, c1, c2);
 
             auxSource.End();
         }
@@ -714,7 +714,7 @@ namespace ImageGear.Processing
             ImGearPixel sepia = sepiaColor.Clone();
             ImGearRasterProcessing.ConvertPixelFormat(sepia, col, depths, null, page);
 
-            new IBE(page, sepia);
+            new SepiaFilter(page, sepia);
 
             auxSource.End();
         }
@@ -818,7 +818,7 @@ namespace ImageGear.Processing
                 }
             }
 
-            srcPage.RunningCommand = GZD.A(srcPage.DIB, fillParameters, cellParameters, borderParameters, 0, -1, rect);
+            srcPage.RunningCommand = PixelateAndMosaic.A(srcPage.DIB, fillParameters, cellParameters, borderParameters, 0, -1, rect);
 
             if (srcPage != page)
             {
@@ -883,7 +883,7 @@ namespace ImageGear.Processing
                 }
             }
 
-            srcPage.RunningCommand = GZD.B(srcPage.DIB, fillParameters, cellParams, borderParameters, shadowParameters, 5, 0, -1, rect);
+            srcPage.RunningCommand = PixelateAndMosaic.B(srcPage.DIB, fillParameters, cellParams, borderParameters, shadowParameters, 5, 0, -1, rect);
 
             if (srcPage != page)
             {
@@ -1276,7 +1276,7 @@ namespace ImageGear.Processing
             }
 
             // The light is computed on the source page's DIB and limited to rect.
-            srcPage.RunningCommand = QYD.A(srcPage.DIB, center, amplitude, frequency, phase, attenuation, rect);
+            srcPage.RunningCommand = LightEffects.A(srcPage.DIB, center, amplitude, frequency, phase, attenuation, rect);
 
             if (srcPage != page)
             {
@@ -1310,7 +1310,7 @@ namespace ImageGear.Processing
                 }
             }
 
-            srcPage.RunningCommand = QYD.B(srcPage.DIB, direction, amplitude, frequency, phase, attenuation, rect);
+            srcPage.RunningCommand = LightEffects.B(srcPage.DIB, direction, amplitude, frequency, phase, attenuation, rect);
 
             if (srcPage != page)
             {
@@ -1344,7 +1344,7 @@ namespace ImageGear.Processing
                 }
             }
 
-            srcPage.RunningCommand = QYD.C(srcPage.DIB, center, points, amplitude, frequency, phase, attenuation, rect);
+            srcPage.RunningCommand = LightEffects.C(srcPage.DIB, center, points, amplitude, frequency, phase, attenuation, rect);
 
             if (srcPage != page)
             {
@@ -1378,7 +1378,7 @@ namespace ImageGear.Processing
                 }
             }
 
-            srcPage.RunningCommand = QYD.D(srcPage.DIB, direction, points, amplitude, frequency, phase, attenuation, rect);
+            srcPage.RunningCommand = LightEffects.D(srcPage.DIB, direction, points, amplitude, frequency, phase, attenuation, rect);
 
             if (srcPage != page)
             {
@@ -1496,7 +1496,7 @@ namespace ImageGear.Processing
                     rect = page.ROI.BoundRectangle;
                 }
             }
-            srcPage.RunningCommand = NZD.GJ(srcPage.DIB, brushSize, rect);
+            srcPage.RunningCommand = ModeFilter.GJ(srcPage.DIB, brushSize, rect);
             if (srcPage != page)
             {
                 page.RestoreROI(srcPage);
@@ -1803,7 +1803,7 @@ namespace ImageGear.Processing
 
             // The glowing-edges pass runs inside the IYD wrapper, like the other whole-page
             // effects.
-            new BYD(page, intensity, sharpness, saturation);
+            new GlowingEdgesEffect(page, intensity, sharpness, saturation);
 
             auxSource.End();
         }
@@ -1843,7 +1843,7 @@ namespace ImageGear.Processing
 
             IYD auxSource = new IYD(page, Res.Effects);
 
-            new CYD(page, auxPage);
+            new SketchEffect(page, auxPage);
 
             auxSource.End();
         }
@@ -1860,7 +1860,7 @@ namespace ImageGear.Processing
 
             // All nine range and radius values are passed straight through. They are neither
             // clamped nor reordered here.
-            new EYD(page, shadowStart, shadowEnd, shadowThreshold, highlightStart, highlightEnd, highlightThreshold, midtoneStart, midtoneEnd, radius);
+            new HighDensityRangeFilter(page, shadowStart, shadowEnd, shadowThreshold, highlightStart, highlightEnd, highlightThreshold, midtoneStart, midtoneEnd, radius);
 
             auxSource.End();
         }

@@ -1,0 +1,8 @@
+namespace A;
+
+internal interface ISvgAnimatedLengthList
+{
+	LAD C { get; }
+
+	LAD D { get; }
+}

@@ -1,8 +1,0 @@
-namespace A;
-
-internal interface XZC
-{
-	LAD C { get; }
-
-	LAD D { get; }
-}

@@ -1,9 +1,0 @@
-namespace A
-{
-    /// <summary>
-    /// The creation helper a mark creation (CreateMarkOperation) holds; the operation calls nothing on it.
-    /// </summary>
-    internal class CJE
-    {
-    }
-}
