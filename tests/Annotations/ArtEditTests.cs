@@ -2,6 +2,7 @@ using System.IO;
 using System.Text;
 using ImageGear.ART;
 using ImageGear.Core;
+using ImageGear.Display;
 using Xunit;
 
 namespace Tests.Annotations;
@@ -167,5 +168,24 @@ public class ArtEditTests
 
         ImGearPixel restored = image.DIB.GetPixelCopy(30, 30);
         Assert.Equal(new[] { 255, 255, 255 }, new[] { restored[0], restored[1], restored[2] });
+    }
+
+    [Fact]
+    public void PagePointsRoundTripThroughTheDisplayOnQuarterTurnOrientations()
+    {
+        ImGearPageDisplay display = new ImGearPageDisplay(WhitePage());
+        Tests.WinForms.PageViewTests.PlainView view = new Tests.WinForms.PageViewTests.PlainView(100, 80);
+        display.UpdateZoomFrom(new ImGearZoomInfo(1, 1, true, true));
+        foreach (ImGearOrientationModes mode in new[] { ImGearOrientationModes.LEFT_TOP, ImGearOrientationModes.RIGHT_BOTTOM })
+        {
+            ImGearARTPage page = new ImGearARTPage();
+            page.Orientation = new ImGearOrientation(mode);
+            ImGearPoint[] p = { new ImGearPoint(10, 20) };
+
+            page.ConvertCoordinates(view, display, null, ImGearCoordConvModes.IMAGE_TO_DEVICE, p);
+            page.ConvertCoordinates(view, display, null, ImGearCoordConvModes.DEVICE_TO_IMAGE, p);
+
+            Assert.Equal(new[] { 10, 20 }, new[] { p[0].X, p[0].Y });
+        }
     }
 }

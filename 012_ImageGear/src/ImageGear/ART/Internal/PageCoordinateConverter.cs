@@ -609,9 +609,9 @@ namespace ImageGear.ART.Internal
 					yCoordLocal = pageHeight - yCoordLocal;
 					break;
 				// These rotated cases pair pageHeight with x and pageWidth with y, which is the
-				// reverse of FlipAndNegatePoint. For example, in LeftTop on a page with width 100
+				// reverse of FlipAndNegatePoint. For example, in RightBottom on a page with width 100
 				// and height 200, the point (10, 20) maps to (180, 90).
-				case ImGearOrientationModes.LEFT_TOP:
+				case ImGearOrientationModes.RIGHT_BOTTOM:
 					temp = xCoordLocal;
 					xCoordLocal = pageHeight - yCoordLocal;  
 					yCoordLocal = pageWidth - temp;
@@ -621,7 +621,7 @@ namespace ImageGear.ART.Internal
 					xCoordLocal = yCoordLocal;  
 					yCoordLocal = -temp + pageWidth;
 					break;
-				case ImGearOrientationModes.RIGHT_BOTTOM:
+				case ImGearOrientationModes.LEFT_TOP:
 					temp = xCoordLocal;
 					xCoordLocal = yCoordLocal;
 					yCoordLocal = temp;
