@@ -188,4 +188,26 @@ public class ArtEditTests
             Assert.Equal(new[] { 10, 20 }, new[] { p[0].X, p[0].Y });
         }
     }
+
+    [Fact]
+    public void MarkEditingPointsRoundTripOnQuarterTurnOrientations()
+    {
+        ImGearPageDisplay display = new ImGearPageDisplay(WhitePage());
+        Tests.WinForms.PageViewTests.PlainView view = new Tests.WinForms.PageViewTests.PlainView(100, 80);
+        display.UpdateZoomFrom(new ImGearZoomInfo(1, 1, true, true));
+        foreach (ImGearOrientationModes mode in new[] { ImGearOrientationModes.LEFT_TOP, ImGearOrientationModes.RIGHT_BOTTOM })
+        {
+            ImGearARTPage page = new ImGearARTPage();
+            page.Orientation = new ImGearOrientation(mode);
+            A.I converter = new A.I(view, display, page, new A.HAB(null, view), 0, 0, 1.0);
+            ImGearPoint[] p = { new ImGearPoint(10, 20) };
+            ImGearDoublePoint[] d = { new ImGearDoublePoint(10, 20) };
+
+            converter.K(p); converter.L(p);
+            converter.K(d); converter.L(d);
+
+            Assert.Equal(new[] { 10, 20 }, new[] { p[0].X, p[0].Y });
+            Assert.Equal(new[] { 10.0, 20.0 }, new[] { d[0].X, d[0].Y });
+        }
+    }
 }

@@ -544,7 +544,7 @@ namespace A
 					case ImGearOrientationModes.BOTTOM_LEFT:
 						y = height - y;
 						break;
-					case ImGearOrientationModes.LEFT_TOP:
+					case ImGearOrientationModes.RIGHT_BOTTOM:
 					{
 						int tempx = height - y;
 						int tempy = -x + width;
@@ -560,7 +560,7 @@ namespace A
 						y = tempy;
 						break;
 					}
-					case ImGearOrientationModes.RIGHT_BOTTOM:
+					case ImGearOrientationModes.LEFT_TOP:
 					{
 						int tempx = y;
 						int tempy = x;
@@ -611,7 +611,7 @@ namespace A
 					case ImGearOrientationModes.BOTTOM_LEFT:
 						y = height - y;
 						break;
-					case ImGearOrientationModes.LEFT_TOP:
+					case ImGearOrientationModes.RIGHT_BOTTOM:
 					{
 						double part1 = height - y;
 						double part2 = -x + width;
@@ -627,7 +627,7 @@ namespace A
 						y = part2;
 						break;
 					}
-					case ImGearOrientationModes.RIGHT_BOTTOM:
+					case ImGearOrientationModes.LEFT_TOP:
 					{
 						double part1 = y;
 						double part2 = x;
