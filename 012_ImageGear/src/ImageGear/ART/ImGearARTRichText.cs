@@ -672,7 +672,7 @@ namespace ImageGear.ART
 				}
 			}
 
-			gr.DrawImage(bitmap, rect, 0, 0, ll_V_dstRect.Width, ll_V_dstRect.Height, GraphicsUnit.Pixel, imageAtt);
+			gr.DrawImage(bitmap, rect, 0, 0, bitmap.Width, bitmap.Height, GraphicsUnit.Pixel, imageAtt);
 
 			if (!IsLegacyAppearanceModeEnabled)
 			{
