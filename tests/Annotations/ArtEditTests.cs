@@ -1,8 +1,12 @@
+using System.Drawing;
 using System.IO;
 using System.Text;
+using System.Windows.Forms;
 using ImageGear.ART;
+using ImageGear.ART.Forms;
 using ImageGear.Core;
 using ImageGear.Display;
+using ImageGear.Windows.Forms;
 using Xunit;
 
 namespace Tests.Annotations;
@@ -209,5 +213,26 @@ public class ArtEditTests
             Assert.Equal(new[] { 10, 20 }, new[] { p[0].X, p[0].Y });
             Assert.Equal(new[] { 10.0, 20.0 }, new[] { d[0].X, d[0].Y });
         }
+    }
+
+    [Fact]
+    public void RichTextToolBarFollowsTheSelectionWithoutChangingItsFont()
+    {
+        ImGearARTRichText mark = new ImGearARTRichText(new ImGearRectangle(0, 0, 200, 100), @"{\rtf1\ansi ABCDEF}");
+        ImGearARTRichTextControl text = mark.Control;
+        _ = text.Handle; // Mono's rich text box reads the selection's formatting once its window exists
+        text.SelectAll();
+        text.SelectionFont = new Font(FontFamily.GenericSerif, 20);
+        ImGearPageView view = new ImGearPageView();
+        new Form().Controls.Add(view);
+        ImGearARTRTFToolBar toolBar = new ImGearARTRTFToolBar(view, mark);
+
+        // The toolbar shows serif 20; the text then takes sans 10 and is selected anew.
+        text.SelectionFont = new Font(FontFamily.GenericSansSerif, 10);
+        text.Select(0, 0);
+        text.SelectAll();
+
+        Assert.Equal(FontFamily.GenericSansSerif.Name, text.SelectionFont.Name);
+        Assert.Equal(10, text.SelectionFont.Size);
     }
 }

@@ -70,6 +70,7 @@ namespace ImageGear.ART.Forms
 		private System.Windows.Forms.Button toolBarButton1;
 		private System.Windows.Forms.Button toolBarButton2;
 		private const int SUBSUPERSCRIPT = -6;
+		private bool m_settingFormatting;
 
 		public ImGearARTRTFToolBar( ImGearPageView pageView, ImGearARTRichText richText )
 		{
@@ -825,6 +826,9 @@ namespace ImageGear.ART.Forms
             // size and style indicators keep their previous state.
             if (m_imageGearRichTextControl.SelectionFont != null)
             {
+                // The combo boxes only show the selection's font here; the flag keeps their change
+                // handlers from applying it back to the selection.
+                m_settingFormatting = true;
                 // A font name not among the installed families gives index -1, which leaves the
                 // combo box with no selection.
                 fontComboBox.SelectedIndex = fontComboBox.Items.IndexOf(m_imageGearRichTextControl.SelectionFont.Name);
@@ -832,6 +836,7 @@ namespace ImageGear.ART.Forms
                 // whole point before lookup. Example: 11.5 becomes 12. A size not in the list,
                 // such as 8 pt from a superscript, gives index -1 and clears the selection.
                 sizeComboBox.SelectedIndex = sizeComboBox.Items.IndexOf((int)(m_imageGearRichTextControl.SelectionFont.Size + .5));
+                m_settingFormatting = false;
                 if (m_imageGearRichTextControl.SelectionFont.Bold)
                 {
                     boldButton.FlatStyle = FlatStyle.Flat;
@@ -948,6 +953,8 @@ namespace ImageGear.ART.Forms
 
 		private void OnFontChanging(object sender, EventArgs e)
 		{
+			if (m_settingFormatting)
+				return;
             // A mixed selection has no single font, so 10 pt Regular is used as the fallback. An
             // empty size combo box keeps the current size instead of parsing.
             float size = (m_imageGearRichTextControl.SelectionFont == null) ? 10 : m_imageGearRichTextControl.SelectionFont.Size;
@@ -971,6 +978,8 @@ namespace ImageGear.ART.Forms
 
 		private void OnFontSizeChanging(object sender, EventArgs e)
 		{
+			if (m_settingFormatting)
+				return;
             float size = (m_imageGearRichTextControl.SelectionFont == null) ? 10 : m_imageGearRichTextControl.SelectionFont.Size;
             FontStyle style = (m_imageGearRichTextControl.SelectionFont == null) ? FontStyle.Regular : m_imageGearRichTextControl.SelectionFont.Style;
 			m_imageGearRichTextControl.SelectionFont = new Font(fontComboBox.Text, sizeComboBox.Text=="" ? size: int.Parse(sizeComboBox.Text), style);
