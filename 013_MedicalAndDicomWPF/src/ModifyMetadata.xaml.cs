@@ -271,7 +271,7 @@ namespace MedicalAndDicom_WPF
                     case ImGearNativeDataTypes.Double:
                         return Convert.ToDouble(text);
                     case ImGearNativeDataTypes.SByte:
-                        return Convert.ToByte(text);
+                        return Convert.ToSByte(text);
                     case ImGearNativeDataTypes.INT64:
                         return Convert.ToInt64(text);
                     case ImGearNativeDataTypes.UINT64:
