@@ -419,6 +419,7 @@ namespace ImageGear.ART {
                     try
                     {
                         SoapFormatter x = new SoapFormatter();
+                        x.Binder = new UserDataBinder();
                         newData = x.Deserialize(pInpStream);
                     }
                     catch (SerializationException)
@@ -438,6 +439,31 @@ namespace ImageGear.ART {
             }
 
             return newData;
+        }
+
+        /// <summary>
+        /// Limits the types read from user data to the application's own types (those outside
+        /// mscorlib and the global assembly cache) and, of the framework's, to value types, strings
+        /// and the non-generic collections, and arrays of these.
+        /// </summary>
+        private sealed class UserDataBinder : SerializationBinder
+        {
+            public override System.Type BindToType(string assemblyName, string typeName)
+            {
+                System.Type type = System.Type.GetType(typeName + ", " + assemblyName, false);
+                if (type == null || !IsAllowed(type))
+                    throw new SerializationException("Unexpected type in user data: " + typeName);
+                return type;
+            }
+
+            private static bool IsAllowed(System.Type type)
+            {
+                while (type.IsArray)
+                    type = type.GetElementType();
+                if (type.Assembly != typeof(object).Assembly && !type.Assembly.GlobalAssemblyCache)
+                    return true;
+                return type.IsValueType || type == typeof(string) || type.Namespace == "System.Collections";
+            }
         }
 
         internal void SetUserDataAttributes(ImGearARTMarkXML p_xml)
