@@ -235,4 +235,15 @@ public class ArtEditTests
         Assert.Equal(FontFamily.GenericSansSerif.Name, text.SelectionFont.Name);
         Assert.Equal(10, text.SelectionFont.Size);
     }
+
+    [Fact]
+    public void PasswordsDifferingOutsideAsciiEncryptDifferently()
+    {
+        ImGearRasterPage first = WhitePage(), second = WhitePage();
+        new ImGearARTEncryption(new ImGearRectangle(20, 20, 30, 20), "\u00e9t\u00e9").Encrypt(first);
+        new ImGearARTEncryption(new ImGearRectangle(20, 20, 30, 20), "\u00fct\u00fc").Encrypt(second);
+
+        ImGearPixel a = first.DIB.GetPixelCopy(30, 30), b = second.DIB.GetPixelCopy(30, 30);
+        Assert.NotEqual(new[] { a[0], a[1], a[2] }, new[] { b[0], b[1], b[2] });
+    }
 }

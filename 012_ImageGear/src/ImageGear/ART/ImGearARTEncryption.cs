@@ -259,12 +259,12 @@ namespace ImageGear.ART
             get
             {
                 EntryPoint(ImGearARTAccessRights.View);
-                // The stored bytes are decoded as ASCII and trailing or leading NUL padding is
+                // The stored bytes are decoded as UTF-8 and trailing or leading NUL padding is
                 // trimmed. Missing data gives an empty string.
                 string password = "";
                 if (m_encryptionXML.Data.Password != null)
                 {
-                    password = System.Text.Encoding.ASCII.GetString(m_encryptionXML.Data.Password);
+                    password = System.Text.Encoding.UTF8.GetString(m_encryptionXML.Data.Password);
                     password = password.Trim("\0".ToCharArray());
                 }
                 return password;
@@ -278,9 +278,8 @@ namespace ImageGear.ART
                 {
                     ImGearException.ThrowError(ImGearErrorCodes.ERR_INVALIDPARAM, "Password may not be null");
                 }
-                // Non-ASCII characters become '?' in ASCII encoding, so different passwords can
-                // map to the same bytes.
-                byte[] valueBytes = System.Text.Encoding.ASCII.GetBytes(value);
+                // UTF-8 keeps every character distinct; ASCII passwords keep one byte per character.
+                byte[] valueBytes = System.Text.Encoding.UTF8.GetBytes(value);
                 // The comparison is by array reference and is always true for a new array, so
                 // every set counts as a change.
                 if (m_encryptionXML.Data.Password != valueBytes)
