@@ -246,4 +246,16 @@ public class ArtEditTests
         ImGearPixel a = first.DIB.GetPixelCopy(30, 30), b = second.DIB.GetPixelCopy(30, 30);
         Assert.NotEqual(new[] { a[0], a[1], a[2] }, new[] { b[0], b[1], b[2] });
     }
+
+    [Fact]
+    public void StatisticsReportAPointChangeOnce()
+    {
+        ImGearARTPolygon polygon = new ImGearARTPolygon(new[] { new ImGearPoint(0, 0), new ImGearPoint(40, 0), new ImGearPoint(0, 30) }, new ImGearRGBQuad(255, 0, 0));
+        int areaChanges = 0;
+        polygon.Statistics.PropertyChanged += (sender, e) => { if (e.PropertyName == "Area") areaChanges++; };
+
+        polygon.SetPoint(1, new ImGearPoint(60, 0));
+
+        Assert.Equal(1, areaChanges);
+    }
 }

@@ -38,10 +38,9 @@ namespace ImageGear.ART
         /// <param name="mark">The mark.</param>
         public ImGearARTMarkStatistics(ImGearARTMark mark)
         {
-            // Setting Mark runs Init once, and the explicit Init call below runs it again, so
-            // handlers on the mark are attached twice and each mark change raises the statistics
-            // notifications twice.
-            this.Mark = mark;
+            // The field is set directly: the Mark setter would run Init as well, and the Init call
+            // below, after the unit is set, would then attach every handler a second time.
+            _mark = mark;
             // Pixel makes every aspect ratio 1/1, so measurements start in raw image pixels and
             // never depend on _resolution here.
             this.Unit = ImGearARTMeasurementUnit.Pixel;
