@@ -258,4 +258,27 @@ public class ArtEditTests
 
         Assert.Equal(1, areaChanges);
     }
+
+    private sealed class HideMarkController : ImGearARTAccessController
+    {
+        public ImGearARTMark Hidden;
+        public override ImGearARTAccessToken AccessToken { get; set; }
+        protected override bool OnIsAccessAllowed(ImGearARTAccessRights accessRights) => true;
+        protected override bool OnIsAccessAllowed(ImGearARTAccessRights accessRights, ImGearARTGroup group) => true;
+        protected override bool OnIsAccessAllowed(ImGearARTAccessRights accessRights, ImGearARTMark mark)
+            => !(mark == Hidden && accessRights == ImGearARTAccessRights.View);
+    }
+
+    [Fact]
+    public void MarkHiddenFromViewDoesNotStopAddingAnother()
+    {
+        ImGearARTPage page = new ImGearARTPage();
+        ImGearARTRectangle hidden = new ImGearARTRectangle(new ImGearRectangle(10, 10, 20, 20), new ImGearRGBQuad(255, 0, 0));
+        page.AddMark(hidden, ImGearARTCoordinatesType.IMAGE_COORD);
+        page.AccessController = new HideMarkController { Hidden = hidden };
+
+        int id = page.AddMark(new ImGearARTRectangle(new ImGearRectangle(40, 10, 20, 20), new ImGearRGBQuad(0, 0, 255)), ImGearARTCoordinatesType.IMAGE_COORD);
+
+        Assert.True(page.MarkIsValid(id));
+    }
 }

@@ -48,15 +48,17 @@ namespace ImageGear.ART
         /// <returns>Mark with ID.</returns>
         internal ImGearARTGroupMember GetMarkById(int id)
         {
-            // View access is checked on every mark visited, not only on the match. A denied mark
-            // that comes earlier in the groups throws even when a different ID is being looked up.
+            // View access is checked only on the matching mark, so denied marks that are passed
+            // over never throw.
             foreach (ImGearARTGroup group in groups.list)
             {
                 foreach (ImGearARTGroupMember markEnvelop in group.list)
                 {
-                    CheckAccess(ImGearARTAccessRights.View, markEnvelop.Mark);
                     if (markEnvelop.ID == id)
+                    {
+                        CheckAccess(ImGearARTAccessRights.View, markEnvelop.Mark);
                         return markEnvelop;
+                    }
                 }
             }
             // Null means no mark on the page has this ID.
@@ -68,8 +70,7 @@ namespace ImageGear.ART
         /// </summary>
         internal ImGearARTGroupMember FindMark(int id, ref string groupName)
         {
-            // Unlike GetMarkById, access is checked only on the matching mark, so denied marks
-            // that are merely passed over never throw.
+            // As in GetMarkById, access is checked only on the matching mark.
             foreach (ImGearARTGroup group in groups.list)
             {
                 foreach (ImGearARTGroupMember markEnvelop in group.list)
@@ -110,15 +111,16 @@ namespace ImageGear.ART
         /// </summary>
         internal ImGearARTGroupMember GetMarkEnvelopByMark(ImGearARTMark mark)
         {
-            // As in GetMarkById, every visited mark must pass the View check, even the ones that
-            // do not match.
+            // As in GetMarkById, only the matching mark must pass the View check.
             foreach (ImGearARTGroup group in groups.list)
             {
                 foreach (ImGearARTGroupMember markEnvelop in group.list)
                 {
-                    CheckAccess(ImGearARTAccessRights.View, markEnvelop.Mark);
                     if (markEnvelop.Mark == mark)
+                    {
+                        CheckAccess(ImGearARTAccessRights.View, markEnvelop.Mark);
                         return markEnvelop;
+                    }
                 }
             }
             return null;
