@@ -231,7 +231,7 @@ namespace ImageGear.ART
 			}
 			set
 			{
-				this.HD(ImGearARTAccessRights.Move);
+				this.HD(ImGearARTAccessRights.Resize);
 				if (!this.markXml.AutoSize && this.markXml.Bounds.Height != value)
 				{
 					int height = this.Height;
