@@ -44,8 +44,8 @@ namespace A
                                 data.AddRange(KKB(parameters));
                             }
                         }
-                        // The chunk type is taken from the same lookup as the scale chunk's type.
-                        chunkType = LBB.A(JFC.B(6855));
+                        // The chunk type is the one the reader takes for the calibration chunk.
+                        chunkType = LBB.A(JFC.B(6846));
                         int written = REB(writer, chunkType, data.ToArray(), data.Count);
                     }
                 }
