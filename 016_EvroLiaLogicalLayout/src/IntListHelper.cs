@@ -4,7 +4,7 @@ namespace EvroLia.LogicalLayout
 {
     /// <summary>
     /// Compares int lists element by element, like version numbers. The ordering comparisons pad
-    /// the shorter list with zeros in place, so the callers' lists are changed.
+    /// copies of the lists with zeros, so the callers' lists stay as they are.
     /// </summary>
     public static class IntListHelper
     {
@@ -42,12 +42,12 @@ namespace EvroLia.LogicalLayout
         public static bool GreaterThan(List<int> list1, List<int> list2)
         {
             bool returnValue = false;
-            // These are the same references, not copies. maxListCount is taken before padding, but
-            // after padding both lists reach that length anyway.
-            List<int> copyList1 = list1;//read even if copy becomes longer after equalizelistlengths
-            List<int> copyList2 = list2;
+            // maxListCount is taken before padding, but after padding both copies reach that length
+            // anyway.
+            List<int> copyList1 = new List<int>(list1);//read even if copy becomes longer after equalizelistlengths
+            List<int> copyList2 = new List<int>(list2);
             int maxListCount = (copyList1.Count > copyList2.Count) ? copyList1.Count : copyList2.Count;
-            // Example: [1,2] against [1,2,3] pads the first list to [1,2,0], which compares as
+            // Example: [1,2] against [1,2,3] pads the first copy to [1,2,0], which compares as
             // smaller.
             EqualizeListLengths(copyList1, copyList2);
             for (int i = 0; i < maxListCount; i++)
@@ -82,8 +82,8 @@ namespace EvroLia.LogicalLayout
         public static bool LessThan(List<int> list1, List<int> list2)
         {
             bool returnValue = false;
-            List<int> copyList1 = list1;//read even if copy becomes longer after equalizelistlengths
-            List<int> copyList2 = list2;
+            List<int> copyList1 = new List<int>(list1);//read even if copy becomes longer after equalizelistlengths
+            List<int> copyList2 = new List<int>(list2);
             int maxListCount = (copyList1.Count > copyList2.Count) ? copyList1.Count : copyList2.Count;
             EqualizeListLengths(copyList1, copyList2);
             for (int i = 0; i < maxListCount; i++)

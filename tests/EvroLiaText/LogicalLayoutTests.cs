@@ -128,6 +128,20 @@ public class LogicalLayoutTests
         Assert.Equal(FontFamily.TimesNewRoman, words[2].FontProperties[0].FontFamily);
     }
 
+    // Ordering lists of different length leaves them as they were: [1] stays [1], and unequal to [1, 0].
+    [Fact]
+    public void OrderingListsOfDifferentLengthLeavesThemAsTheyWere()
+    {
+        var shorter = new List<int> { 1 };
+        var longer = new List<int> { 1, 0 };
+
+        Assert.False(IntListHelper.GreaterThan(shorter, longer));
+        Assert.False(IntListHelper.LessThan(longer, shorter));
+
+        Assert.Equal(new[] { 1 }, shorter);
+        Assert.False(IntListHelper.Equals(shorter, longer));
+    }
+
     [Fact]
     public void IndexedPdfFontsResolveToTheFirstTableFamilyHoldingTheirCharacters()
     {
