@@ -672,9 +672,10 @@ namespace A
 					int start = (int)stream.GB;
 					for (channel = 0; channel < header.Channels; channel++)
 					{
-						rows[channel] = stream.LC(width);
 						stream.OB(start + (channel * width * header.Rows), RDB.Begin);
+						rows[channel] = stream.LC(width);
 					}
+					stream.OB(start + width, RDB.Begin);
 				}
 				/// get raster
 				ImGearArrayRef raster = page.DIB.GetRaster(height - y - 1);
@@ -769,7 +770,7 @@ namespace A
 			switch (header.ColorMap)
 			{
 				case ColorMapNormal:
-					if ((page.DIB.ColorSpace.Value & ImGearColorSpaceIDs.UserIDMask) == ImGearColorSpaceIDs.Intensity)
+					if ((page.DIB.ColorSpace.Value & ImGearColorSpaceIDs.UserIDMask) == ImGearColorSpaceIDs.Palette)
 					{
 						/// create a gray palette
 						palette = new ImGearRGBQuad[PaletteSize];
@@ -812,7 +813,7 @@ namespace A
 				}
 			}
 			long dataPosition = stream.GB;
-			if ((page.DIB.ColorSpace.Value & ImGearColorSpaceIDs.UserIDMask) == ImGearColorSpaceIDs.Intensity)
+			if ((page.DIB.ColorSpace.Value & ImGearColorSpaceIDs.UserIDMask) == ImGearColorSpaceIDs.Palette)
 				ReadPlanarRows(page, stream, pageInfo);
 			else
 				ReadInterleavedRows(page, stream, pageInfo);
