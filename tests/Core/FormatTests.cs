@@ -304,6 +304,49 @@ public class FormatTests
         }
     }
 
+    // An uncompressed 2x1 RGB TIFF of 32 bits a sample, stored as separate planes (one strip each), loads each
+    // plane's samples into its channel. The sub-IFD parameter is set empty, as above.
+    [Fact]
+    public void Uncompressed32BitPlanarTiffLoadsEachPlaneIntoItsChannel()
+    {
+        MemoryStream s = new MemoryStream();
+        BinaryWriter w = new BinaryWriter(s);
+        w.Write(new byte[] { (byte)'I', (byte)'I', 42, 0 });
+        w.Write(8);
+        int[][] entries = { new[] { 256, 3, 1, 2 }, new[] { 257, 3, 1, 1 }, new[] { 258, 3, 3, 134 }, new[] { 259, 3, 1, 1 },
+            new[] { 262, 3, 1, 2 }, new[] { 273, 4, 3, 140 }, new[] { 277, 3, 1, 3 }, new[] { 278, 3, 1, 1 },
+            new[] { 279, 4, 3, 152 }, new[] { 284, 3, 1, 2 } };                   // directory at 8, its values at 134
+        w.Write((short)entries.Length);
+        foreach (int[] e in entries)
+        {
+            w.Write((short)e[0]); w.Write((short)e[1]); w.Write(e[2]); w.Write(e[3]);
+        }
+        w.Write(0);
+        w.Write((short)32); w.Write((short)32); w.Write((short)32);
+        w.Write(164); w.Write(172); w.Write(180);                                 // the planes' strips
+        w.Write(8); w.Write(8); w.Write(8);
+        foreach (int sample in new[] { 10, 11, 20, 21, 30, 31 })
+            w.Write(sample);
+        ImGearControlParameter subIfd = null;
+        foreach (ImGearControlParameter parameter in ImGearFileFormats.Filters.Get(ImGearFormats.TIF).Parameters)
+            if (parameter.Value is string)
+                subIfd = parameter;
+        object value = subIfd.Value;
+        subIfd.Value = string.Empty;
+        try
+        {
+            s.Position = 0;
+            ImGearArrayRef raster = ((ImGearRasterPage)ImGearFileFormats.LoadPage(s, 0)).DIB.GetRaster(0);
+            int[] pixels = new int[6];
+            System.Array.Copy(raster.Content, raster.Offset, pixels, 0, 6);
+            Assert.Equal(new[] { 10, 20, 30, 11, 21, 31 }, pixels);
+        }
+        finally
+        {
+            subIfd.Value = value;
+        }
+    }
+
     // A PNG page's calibration (pCAL) is written as its unit, a zero byte, then the parameter's text with a
     // dot, whatever the culture: a reader parses "m", 0, "1.5", not "m1,5".
     [Fact]

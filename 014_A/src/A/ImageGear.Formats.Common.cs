@@ -232,7 +232,16 @@ namespace A
             while (count < rowsPerStrip && current < image.Height)
             {
                 decompressor.DB(stream, buffer, 0, length);
-                if (!isPlanar)
+                if (isPlanar)
+                {
+                    // One plane's row: its samples go to that channel of each pixel.
+                    ImGearArrayRef raster = image.GetRaster(current);
+                    for (int x = 0; x < length && x < image.Width; x++)
+                    {
+                        ((int[])raster.Content)[raster.Offset + x * header.AJ + mode] = buffer[x];
+                    }
+                }
+                else
                 {
                     SCC.TMB(header, image, buffer, 0, length, current, stream.BC);
                 }

@@ -35,7 +35,16 @@ namespace JpegEncoding
             for (int line = 0; line < rowsPerStrip && current < dib.Height; line++, current++)
             {
                 decoder.DecodeInts(stream, rowBuffer, 0, length);
-                if (!planarLayout)
+                if (planarLayout)
+                {
+                    // One plane's row: its samples go to that channel of each pixel.
+                    ImGearArrayRef raster = dib.GetRaster(current);
+                    for (int x = 0; x < length && x < dib.Width; x++)
+                    {
+                        ((int[])raster.Content)[raster.Offset + x * tags.SamplesPerPixel + plane] = rowBuffer[x];
+                    }
+                }
+                else
                 {
                     TiffFormat.UnpredictInts(tags, dib, rowBuffer, 0, length, current, stream.ByteOrder());
                 }
