@@ -40,8 +40,8 @@ namespace ImageGear.Formats.CAD
             : base(lockObject)
         {
             palette = new uint[256];
-            OdDgColorTable.currentPalette(_pDatabase).CopyTo(palette, 0);
             _pDatabase = CreateDatabase(source.FB, lockObject.R);
+            OdDgColorTable.currentPalette(_pDatabase).CopyTo(palette, 0);
             SetDefaultModelView(false);
             SetRenderer(renderer);
             Camera.ZoomExtents(true);
