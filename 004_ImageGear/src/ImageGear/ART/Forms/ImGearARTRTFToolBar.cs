@@ -1009,9 +1009,9 @@ namespace ImageGear.ART.Forms
 		{
             float size = (m_imageGearRichTextControl.SelectionFont == null) ? 10 : m_imageGearRichTextControl.SelectionFont.Size;
             FontStyle style = (m_imageGearRichTextControl.SelectionFont == null) ? FontStyle.Regular : m_imageGearRichTextControl.SelectionFont.Style;
-            // The size and style fallbacks above are for a null font, yet this line dereferences
-            // SelectionFont directly, so a mixed selection still reaches it.
-            if (m_imageGearRichTextControl.SelectionFont.Italic)
+            // The size and style fallbacks above are for a null font, so a mixed selection takes
+            // the fallback style here too.
+            if ((style & FontStyle.Italic) == FontStyle.Italic)
 			{
 				style -=(int)FontStyle.Italic;
 			}
