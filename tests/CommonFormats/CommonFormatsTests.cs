@@ -236,23 +236,26 @@ public class CommonFormatsTests
         }
     }
 
-    // An uncompressed 2x2 one-channel SGI image (rows bottom up) loads each row from its own place, as an
+    // An uncompressed 2x2 one-channel SGI image, 2-D or 3-D (rows bottom up), loads each row from its own place, as an
     // indexed page over a gray palette. The filter is made without its constructor, which takes its names from
     // the advanced formats' missing resource (see the README).
     [Fact]
     public void UncompressedOneChannelSgiLoadsEachRowOverAGrayPalette()
     {
-        MemoryStream s = new MemoryStream();
-        s.Write(new byte[] { 1, 218, 0, 1, 0, 2, 0, 2, 0, 2, 0, 1 }, 0, 12);   // magic, raw, 1 byte, 2-D, 2x2x1
-        s.SetLength(512);
-        s.Position = 512;
-        s.Write(new byte[] { 10, 11, 20, 21 }, 0, 4);
-        A.SgiFormat sgi = (A.SgiFormat)System.Runtime.Serialization.FormatterServices.GetUninitializedObject(typeof(A.SgiFormat));
-        ImGearRasterPage page = (ImGearRasterPage)sgi.LoadPage(Palettes.BinaryStream.FromBytes(s.ToArray()), 0, (App.Core.PageMode)3, sgi.PP());
-        int[] pixels = new int[4];
-        for (int i = 0; i < 4; i++)
-            pixels[i] = page.DIB.GetPixelCopy(i % 2, 1 - i / 2)[0];
-        Assert.Equal(new[] { 10, 11, 20, 21 }, pixels);
-        Assert.Equal(20, page.DIB.Palette[20].Green);
+        foreach (byte dimension in new byte[] { 2, 3 })
+        {
+            MemoryStream s = new MemoryStream();
+            s.Write(new byte[] { 1, 218, 0, 1, 0, dimension, 0, 2, 0, 2, 0, 1 }, 0, 12);   // magic, raw, 1 byte, 2-D or 3-D, 2x2x1
+            s.SetLength(512);
+            s.Position = 512;
+            s.Write(new byte[] { 10, 11, 20, 21 }, 0, 4);
+            A.SgiFormat sgi = (A.SgiFormat)System.Runtime.Serialization.FormatterServices.GetUninitializedObject(typeof(A.SgiFormat));
+            ImGearRasterPage page = (ImGearRasterPage)sgi.LoadPage(Palettes.BinaryStream.FromBytes(s.ToArray()), 0, (App.Core.PageMode)3, sgi.PP());
+            int[] pixels = new int[4];
+            for (int i = 0; i < 4; i++)
+                pixels[i] = page.DIB.GetPixelCopy(i % 2, 1 - i / 2)[0];
+            Assert.Equal(new[] { 10, 11, 20, 21 }, pixels);
+            Assert.Equal(20, page.DIB.Palette[20].Green);
+        }
     }
 }

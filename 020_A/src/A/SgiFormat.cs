@@ -189,7 +189,7 @@ namespace A
 							else
 							{
 								header.ExtraChannels = 0;
-								colorSpace = new ImGearColorSpace(ImGearColorSpaceIDs.RGB);
+								colorSpace = new ImGearColorSpace(ImGearColorSpaceIDs.Palette);
 							}
 							break;
 					}
