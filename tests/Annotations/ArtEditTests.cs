@@ -1,7 +1,12 @@
+using System.Drawing;
 using System.IO;
 using System.Text;
+using System.Windows.Forms;
 using ImageGear.ART;
+using ImageGear.ART.Forms;
 using ImageGear.Core;
+using ImageGear.Display;
+using ImageGear.Windows.Forms;
 using Xunit;
 
 namespace Tests.Annotations;
@@ -167,5 +172,113 @@ public class ArtEditTests
 
         ImGearPixel restored = image.DIB.GetPixelCopy(30, 30);
         Assert.Equal(new[] { 255, 255, 255 }, new[] { restored[0], restored[1], restored[2] });
+    }
+
+    [Fact]
+    public void PagePointsRoundTripThroughTheDisplayOnQuarterTurnOrientations()
+    {
+        ImGearPageDisplay display = new ImGearPageDisplay(WhitePage());
+        Tests.WinForms.PageViewTests.PlainView view = new Tests.WinForms.PageViewTests.PlainView(100, 80);
+        display.UpdateZoomFrom(new ImGearZoomInfo(1, 1, true, true));
+        foreach (ImGearOrientationModes mode in new[] { ImGearOrientationModes.LEFT_TOP, ImGearOrientationModes.RIGHT_BOTTOM })
+        {
+            ImGearARTPage page = new ImGearARTPage();
+            page.Orientation = new ImGearOrientation(mode);
+            ImGearPoint[] p = { new ImGearPoint(10, 20) };
+
+            page.ConvertCoordinates(view, display, null, ImGearCoordConvModes.IMAGE_TO_DEVICE, p);
+            page.ConvertCoordinates(view, display, null, ImGearCoordConvModes.DEVICE_TO_IMAGE, p);
+
+            Assert.Equal(new[] { 10, 20 }, new[] { p[0].X, p[0].Y });
+        }
+    }
+
+    [Fact]
+    public void MarkEditingPointsRoundTripOnQuarterTurnOrientations()
+    {
+        ImGearPageDisplay display = new ImGearPageDisplay(WhitePage());
+        Tests.WinForms.PageViewTests.PlainView view = new Tests.WinForms.PageViewTests.PlainView(100, 80);
+        display.UpdateZoomFrom(new ImGearZoomInfo(1, 1, true, true));
+        foreach (ImGearOrientationModes mode in new[] { ImGearOrientationModes.LEFT_TOP, ImGearOrientationModes.RIGHT_BOTTOM })
+        {
+            ImGearARTPage page = new ImGearARTPage();
+            page.Orientation = new ImGearOrientation(mode);
+            A.I converter = new A.I(view, display, page, new A.HAB(null, view), 0, 0, 1.0);
+            ImGearPoint[] p = { new ImGearPoint(10, 20) };
+            ImGearDoublePoint[] d = { new ImGearDoublePoint(10, 20) };
+
+            converter.K(p); converter.L(p);
+            converter.K(d); converter.L(d);
+
+            Assert.Equal(new[] { 10, 20 }, new[] { p[0].X, p[0].Y });
+            Assert.Equal(new[] { 10.0, 20.0 }, new[] { d[0].X, d[0].Y });
+        }
+    }
+
+    [Fact]
+    public void RichTextToolBarFollowsTheSelectionWithoutChangingItsFont()
+    {
+        ImGearARTRichText mark = new ImGearARTRichText(new ImGearRectangle(0, 0, 200, 100), @"{\rtf1\ansi ABCDEF}");
+        ImGearARTRichTextControl text = mark.Control;
+        _ = text.Handle; // Mono's rich text box reads the selection's formatting once its window exists
+        text.SelectAll();
+        text.SelectionFont = new Font(FontFamily.GenericSerif, 20);
+        ImGearPageView view = new ImGearPageView();
+        new Form().Controls.Add(view);
+        ImGearARTRTFToolBar toolBar = new ImGearARTRTFToolBar(view, mark);
+
+        // The toolbar shows serif 20; the text then takes sans 10 and is selected anew.
+        text.SelectionFont = new Font(FontFamily.GenericSansSerif, 10);
+        text.Select(0, 0);
+        text.SelectAll();
+
+        Assert.Equal(FontFamily.GenericSansSerif.Name, text.SelectionFont.Name);
+        Assert.Equal(10, text.SelectionFont.Size);
+    }
+
+    [Fact]
+    public void PasswordsDifferingOutsideAsciiEncryptDifferently()
+    {
+        ImGearRasterPage first = WhitePage(), second = WhitePage();
+        new ImGearARTEncryption(new ImGearRectangle(20, 20, 30, 20), "\u00e9t\u00e9").Encrypt(first);
+        new ImGearARTEncryption(new ImGearRectangle(20, 20, 30, 20), "\u00fct\u00fc").Encrypt(second);
+
+        ImGearPixel a = first.DIB.GetPixelCopy(30, 30), b = second.DIB.GetPixelCopy(30, 30);
+        Assert.NotEqual(new[] { a[0], a[1], a[2] }, new[] { b[0], b[1], b[2] });
+    }
+
+    [Fact]
+    public void StatisticsReportAPointChangeOnce()
+    {
+        ImGearARTPolygon polygon = new ImGearARTPolygon(new[] { new ImGearPoint(0, 0), new ImGearPoint(40, 0), new ImGearPoint(0, 30) }, new ImGearRGBQuad(255, 0, 0));
+        int areaChanges = 0;
+        polygon.Statistics.PropertyChanged += (sender, e) => { if (e.PropertyName == "Area") areaChanges++; };
+
+        polygon.SetPoint(1, new ImGearPoint(60, 0));
+
+        Assert.Equal(1, areaChanges);
+    }
+
+    private sealed class HideMarkController : ImGearARTAccessController
+    {
+        public ImGearARTMark Hidden;
+        public override ImGearARTAccessToken AccessToken { get; set; }
+        protected override bool OnIsAccessAllowed(ImGearARTAccessRights accessRights) => true;
+        protected override bool OnIsAccessAllowed(ImGearARTAccessRights accessRights, ImGearARTGroup group) => true;
+        protected override bool OnIsAccessAllowed(ImGearARTAccessRights accessRights, ImGearARTMark mark)
+            => !(mark == Hidden && accessRights == ImGearARTAccessRights.View);
+    }
+
+    [Fact]
+    public void MarkHiddenFromViewDoesNotStopAddingAnother()
+    {
+        ImGearARTPage page = new ImGearARTPage();
+        ImGearARTRectangle hidden = new ImGearARTRectangle(new ImGearRectangle(10, 10, 20, 20), new ImGearRGBQuad(255, 0, 0));
+        page.AddMark(hidden, ImGearARTCoordinatesType.IMAGE_COORD);
+        page.AccessController = new HideMarkController { Hidden = hidden };
+
+        int id = page.AddMark(new ImGearARTRectangle(new ImGearRectangle(40, 10, 20, 20), new ImGearRGBQuad(0, 0, 255)), ImGearARTCoordinatesType.IMAGE_COORD);
+
+        Assert.True(page.MarkIsValid(id));
     }
 }
