@@ -185,6 +185,16 @@ public class FormatTests
     }
 
     // The values of one tag of the first directory of a little-endian TIFF (SHORT or LONG).
+    // The TIFF reader's one text parameter: the sub-IFD to read.
+    private static ImGearControlParameter TiffSubIfdParameter()
+    {
+        ImGearControlParameter subIfd = null;
+        foreach (ImGearControlParameter parameter in ImGearFileFormats.Filters.Get(ImGearFormats.TIF).Parameters)
+            if (parameter.Value is string)
+                subIfd = parameter;
+        return subIfd;
+    }
+
     private static int[] TiffTag(byte[] tiff, int tag)
     {
         int ifd = System.BitConverter.ToInt32(tiff, 4);
@@ -272,10 +282,7 @@ public class FormatTests
             for (int x = 0; x < width; x++)
                 ((byte[])raster.Content)[raster.Offset + x] = (byte)((x + y * 7) % 250 + 1);
         }
-        ImGearControlParameter subIfd = null;
-        foreach (ImGearControlParameter parameter in ImGearFileFormats.Filters.Get(ImGearFormats.TIF).Parameters)
-            if (parameter.Value is string)
-                subIfd = parameter;
+        ImGearControlParameter subIfd = TiffSubIfdParameter();
         object value = subIfd.Value;
         subIfd.Value = string.Empty;
         try
@@ -327,10 +334,7 @@ public class FormatTests
         w.Write(8); w.Write(8); w.Write(8);
         foreach (int sample in new[] { 10, 11, 20, 21, 30, 31 })
             w.Write(sample);
-        ImGearControlParameter subIfd = null;
-        foreach (ImGearControlParameter parameter in ImGearFileFormats.Filters.Get(ImGearFormats.TIF).Parameters)
-            if (parameter.Value is string)
-                subIfd = parameter;
+        ImGearControlParameter subIfd = TiffSubIfdParameter();
         object value = subIfd.Value;
         subIfd.Value = string.Empty;
         try
