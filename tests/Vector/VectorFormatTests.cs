@@ -77,5 +77,15 @@ public class VectorFormatTests
         ImGearRasterPage raster = page.Rasterize();
         Assert.Equal(16, raster.DIB.Width);
         Assert.Equal(8, raster.DIB.Height);
+        Assert.Equal(8, raster.DIB.BitDepth);
+    }
+
+    // The drawer writes 24-bit RGB for every page that is not indexed; the raster page takes that layout, so
+    // the buffer sized from it holds what the drawer writes.
+    [Fact]
+    public void GrayVectorPageRasterizesInTheDrawersTwentyFourBitLayout()
+    {
+        var page = new ImageGear.Vector.ImGearVectPage(16, 8, new ImGearColorSpace(ImGearColorSpaceIDs.Gy), new int[] { 8 });
+        Assert.Equal(24, page.Rasterize().DIB.BitDepth);
     }
 }

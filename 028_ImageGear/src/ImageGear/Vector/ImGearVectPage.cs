@@ -350,13 +350,17 @@ ImGearVectorPage, System.ICloneable {
     }/* LoadSceneCore */
 
     /// <summary>
-    /// Draws the vector data into a new raster page of the given size in the DIB's color space.
+    /// Draws the vector data into a new raster page of the given size in the layout the drawer
+    /// writes: 8-bit in the DIB's color space when that is indexed, 24-bit RGB otherwise.
     /// With no vector data, the blank page is returned as it is.
     /// </summary>
     ImGearRasterPage RasterizeCore(int Width, int Height) {
+        bool indexedL = (DIB.ColorSpace.Value & ImGearColorSpaceIDs.ICGEAR_COLOR_SPACE_BASE_MASK)
+            == ImGearColorSpaceIDs.ICGEAR_COLOR_SPACE_INDEXED;
         ImGearRasterPage resultPage = new ImGearRasterPage(
             Width, Height,
-            DIB.ColorSpace, DIB.ChannelDepths, true);
+            indexedL ? DIB.ColorSpace : new ImGearColorSpace(ImGearColorSpaceIDs.RGB),
+            indexedL ? new int[] { 8 } : new int[] { 8, 8, 8 }, true);
 
         if (m_vectorData != null) {
             int i = 0;
