@@ -94,4 +94,14 @@ public class PageViewTests : IClassFixture<PageViewSite>
         Assert.Contains("documents : setDocuments([{documentIdentifier: 'blue.bmp'", page);
         Assert.Contains(", pageNumber: 0 ", page);
     }
+
+    // the client's view rectangle in whole numbers, which the JSON reader gives as ints, and in decimals
+    [Fact]
+    public void PostedViewRectangleIsTakenInWholeAndDecimalNumbers()
+    {
+        var view = new PageView();
+        typeof(PageView).GetMethod("LoadClientViewerState", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic)
+            .Invoke(view, new object[] { "{\"viewRectangle\":{\"x\":0,\"y\":10,\"width\":120.5,\"height\":80}}" });
+        Assert.Equal(new RectangleF(0, 10, 120.5f, 80), view.ViewRectangle);
+    }
 }

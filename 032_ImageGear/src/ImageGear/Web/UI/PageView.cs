@@ -1179,10 +1179,10 @@ namespace ImageGear.Web.UI
             {
                 Dictionary<string, object> viewRect = ClientViewerState["viewRectangle"] as Dictionary<string, object>;
 
-                float x = (float)(decimal)viewRect["x"];
-                float y = (float)(decimal)viewRect["y"];
-                float width = (float)(decimal)viewRect["width"];
-                float height = (float)(decimal)viewRect["height"];
+                float x = Convert.ToSingle(viewRect["x"], CultureInfo.InvariantCulture);
+                float y = Convert.ToSingle(viewRect["y"], CultureInfo.InvariantCulture);
+                float width = Convert.ToSingle(viewRect["width"], CultureInfo.InvariantCulture);
+                float height = Convert.ToSingle(viewRect["height"], CultureInfo.InvariantCulture);
                 this.ViewRectangle = new RectangleF(x, y, width, height);
             }
         }
