@@ -276,6 +276,15 @@ public class ImageServiceHelperTests
         Assert.NotNull(document.ARTPage[1]);
     }
 
+    // A polyline written to the XML model reads back as a polyline, with its points.
+    [Fact]
+    public void APolylineWrittenToXmlReadsBackAsAPolyline()
+    {
+        var mark = new ImageGear.Web.PolyLineMark { Points = new[] { new PointF(1, 2), new PointF(30, 40) }, Lc = "#FF0000" };
+        var read = Assert.IsType<ImageGear.Web.PolyLineMark>(ImageGear.Web.AnnotationMark.SB(mark.MB()));
+        Assert.Equal(mark.Points, read.Points);
+    }
+
     // A SQL text rule whose replacement holds its term is applied once and ends.
     [Fact]
     public void ALiteralRuleWhoseReplacementHoldsItsTermEnds()

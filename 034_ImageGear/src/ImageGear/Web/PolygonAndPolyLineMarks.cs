@@ -836,9 +836,9 @@ namespace ImageGear.Web
         internal override ImGearARTMarkObjectXML MB()
         {
             ImGearARTMarkObjectXML xmlMark = base.MB();
-            // The polyline is stored under the Line element choice rather than a dedicated
-            // polyline choice.
-            xmlMark.ItemElementName = ItemChoiceType.LINE;
+            // The polyline is stored under the Polyline element choice, so it reads back as a
+            // polyline.
+            xmlMark.ItemElementName = ItemChoiceType.POLYLINE;
             ImGearARTPolylineXML polylineXML = new ImGearARTPolylineXML();
             // The head fill colour follows the same rule as the polygon fill: it is left out when
             // hidden, and on reading back it becomes black with the flag set to false.
