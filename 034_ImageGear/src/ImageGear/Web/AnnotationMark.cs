@@ -373,8 +373,8 @@ namespace ImageGear.Web
 		}
 
 		/// <summary>
-		/// Counts only line, polyline, text, ellipse and polygon marks. Rectangles are not counted
-		/// here, although QB returns them, so the two can disagree for the same stream.
+		/// Counts the line, polyline, text, rectangle, ellipse and polygon marks, the kinds QB
+		/// returns for the same stream.
 		/// </summary>
 		internal static int RB(Stream stream, int pageIndex, string documentId)
 		{
@@ -404,6 +404,9 @@ namespace ImageGear.Web
 											num++;
 											break;
 										case ImGearARTMarkType.TEXT:
+											num++;
+											break;
+										case ImGearARTMarkType.RECTANGLE:
 											num++;
 											break;
 										case ImGearARTMarkType.ELLIPSE:
