@@ -1412,7 +1412,7 @@ namespace ImageGear.Web {
                                 {
                                     using (MemoryStream compressedStream = new MemoryStream())
                                     {
-                                        using (GZipStream gzip = new GZipStream(compressedStream, CompressionMode.Compress))
+                                        using (GZipStream gzip = new GZipStream(compressedStream, CompressionMode.Compress, true))
                                         {
                                             // Move to the end of the uncompresssed data stream and push two trailing spaces
                                             // they are  harmless in the context of vpe data.
@@ -1422,6 +1422,9 @@ namespace ImageGear.Web {
                                             // Rewind to the begining and copy data stream to the gzip
                                             imageStream.Position = 0;
                                             imageStream.CopyTo(gzip);
+                                            // Close the gzip to write its last block and trailer; the
+                                            // compressed stream stays open.
+                                            gzip.Close();
                                             // Copy bac the compress stream that just created to the
                                             // output stream.
                                             compressedStream.Position = 0;
