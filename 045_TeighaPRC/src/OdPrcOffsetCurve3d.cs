@@ -185,14 +185,14 @@ public class OdPrcOffsetCurve3d : OdPrcCurve3d {
     return ret;
   }
 
-  public virtual OdResult getOdGeCurve(OdGeCurve2d pGeCurve, OdGeTol tol) {
-    OdResult ret = (OdResult)PRC_GlobalsPINVOKE.OdPrcOffsetCurve3d_getOdGeCurve__SWIG_0(swigCPtr, OdGeCurve2d.getCPtr(pGeCurve), OdGeTol.getCPtr(tol));
+  public virtual OdResult getOdGeCurve(OdGeCurve3d pGeCurve, OdGeTol tol) {
+    OdResult ret = (OdResult)PRC_GlobalsPINVOKE.OdPrcOffsetCurve3d_getOdGeCurve__SWIG_0(swigCPtr, OdGeCurve3d.getCPtr(pGeCurve), OdGeTol.getCPtr(tol));
     if (PRC_GlobalsPINVOKE.SWIGPendingException.Pending) throw PRC_GlobalsPINVOKE.SWIGPendingException.Retrieve();
     return ret;
   }
 
-  public virtual OdResult getOdGeCurve(OdGeCurve2d pGeCurve) {
-    OdResult ret = (OdResult)PRC_GlobalsPINVOKE.OdPrcOffsetCurve3d_getOdGeCurve__SWIG_1(swigCPtr, OdGeCurve2d.getCPtr(pGeCurve));
+  public virtual OdResult getOdGeCurve(OdGeCurve3d pGeCurve) {
+    OdResult ret = (OdResult)PRC_GlobalsPINVOKE.OdPrcOffsetCurve3d_getOdGeCurve__SWIG_1(swigCPtr, OdGeCurve3d.getCPtr(pGeCurve));
     if (PRC_GlobalsPINVOKE.SWIGPendingException.Pending) throw PRC_GlobalsPINVOKE.SWIGPendingException.Retrieve();
     return ret;
   }
