@@ -381,14 +381,14 @@ namespace Teigha.PRC {
     /// The overload without tol calls a separate native entry point. Outcomes are reported through
     /// the OdResult.
     /// </summary>
-    public virtual OdResult getOdGeCurve(OdGeCurve2d pGeCurve, OdGeTol tol) {
-      OdResult ret = (OdResult)PRC_GlobalsPINVOKE.OdPrcNurbsCurve3d_getOdGeCurve__SWIG_0(swigCPtr, OdGeCurve2d.getCPtr(pGeCurve), OdGeTol.getCPtr(tol));
+    public virtual OdResult getOdGeCurve(OdGeCurve3d pGeCurve, OdGeTol tol) {
+      OdResult ret = (OdResult)PRC_GlobalsPINVOKE.OdPrcNurbsCurve3d_getOdGeCurve__SWIG_0(swigCPtr, OdGeCurve3d.getCPtr(pGeCurve), OdGeTol.getCPtr(tol));
       if (PRC_GlobalsPINVOKE.SWIGPendingException.Pending) throw PRC_GlobalsPINVOKE.SWIGPendingException.Retrieve();
       return ret;
     }
 
-    public virtual OdResult getOdGeCurve(OdGeCurve2d pGeCurve) {
-      OdResult ret = (OdResult)PRC_GlobalsPINVOKE.OdPrcNurbsCurve3d_getOdGeCurve__SWIG_1(swigCPtr, OdGeCurve2d.getCPtr(pGeCurve));
+    public virtual OdResult getOdGeCurve(OdGeCurve3d pGeCurve) {
+      OdResult ret = (OdResult)PRC_GlobalsPINVOKE.OdPrcNurbsCurve3d_getOdGeCurve__SWIG_1(swigCPtr, OdGeCurve3d.getCPtr(pGeCurve));
       if (PRC_GlobalsPINVOKE.SWIGPendingException.Pending) throw PRC_GlobalsPINVOKE.SWIGPendingException.Retrieve();
       return ret;
     }
