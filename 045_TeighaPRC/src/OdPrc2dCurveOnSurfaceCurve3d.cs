@@ -194,15 +194,15 @@ public class OdPrc2dCurveOnSurfaceCurve3d : OdPrcCurve3d {
     /// Conversion failure comes back as a status, so callers must check the result before using
     /// pGeCurve.
     /// </summary>
-    public virtual Teigha.Core.OdResult getOdGeCurve(Teigha.Core.OdGeCurve2d pGeCurve, Teigha.Core.OdGeTol tol) {
-        Teigha.Core.OdResult ret = (Teigha.Core.OdResult)PRC_GlobalsPINVOKE.OdPrc2dCurveOnSurfaceCurve3d_getOdGeCurve__SWIG_0(swigCPtr, Teigha.Core.OdGeCurve2d.getCPtr(pGeCurve), Teigha.Core.OdGeTol.getCPtr(tol));
+    public virtual Teigha.Core.OdResult getOdGeCurve(Teigha.Core.OdGeCurve3d pGeCurve, Teigha.Core.OdGeTol tol) {
+        Teigha.Core.OdResult ret = (Teigha.Core.OdResult)PRC_GlobalsPINVOKE.OdPrc2dCurveOnSurfaceCurve3d_getOdGeCurve__SWIG_0(swigCPtr, Teigha.Core.OdGeCurve3d.getCPtr(pGeCurve), Teigha.Core.OdGeTol.getCPtr(tol));
         if (PRC_GlobalsPINVOKE.SWIGPendingException.Pending) throw PRC_GlobalsPINVOKE.SWIGPendingException.Retrieve();
         return ret;
     }
 
-    public virtual Teigha.Core.OdResult getOdGeCurve(Teigha.Core.OdGeCurve2d pGeCurve) {
+    public virtual Teigha.Core.OdResult getOdGeCurve(Teigha.Core.OdGeCurve3d pGeCurve) {
         // Passes no tolerance at all, leaving the choice to the native overload.
-        Teigha.Core.OdResult ret = (Teigha.Core.OdResult)PRC_GlobalsPINVOKE.OdPrc2dCurveOnSurfaceCurve3d_getOdGeCurve__SWIG_1(swigCPtr, Teigha.Core.OdGeCurve2d.getCPtr(pGeCurve));
+        Teigha.Core.OdResult ret = (Teigha.Core.OdResult)PRC_GlobalsPINVOKE.OdPrc2dCurveOnSurfaceCurve3d_getOdGeCurve__SWIG_1(swigCPtr, Teigha.Core.OdGeCurve3d.getCPtr(pGeCurve));
         if (PRC_GlobalsPINVOKE.SWIGPendingException.Pending) throw PRC_GlobalsPINVOKE.SWIGPendingException.Retrieve();
         return ret;
     }

@@ -266,8 +266,8 @@ namespace Teigha.PRC {
     return ret;
   }
 
-  public virtual Teigha.Core.OdResult getOdGeCurve(Teigha.Core.OdGeCurve2d pGeCurve, Teigha.Core.OdGeTol tol) {
-    Teigha.Core.OdResult ret = (Teigha.Core.OdResult)PRC_GlobalsPINVOKE.OdPrcHelixType1Curve_getOdGeCurve__SWIG_0(swigCPtr, Teigha.Core.OdGeCurve2d.getCPtr(pGeCurve), Teigha.Core.OdGeTol.getCPtr(tol));
+  public virtual Teigha.Core.OdResult getOdGeCurve(Teigha.Core.OdGeCurve3d pGeCurve, Teigha.Core.OdGeTol tol) {
+    Teigha.Core.OdResult ret = (Teigha.Core.OdResult)PRC_GlobalsPINVOKE.OdPrcHelixType1Curve_getOdGeCurve__SWIG_0(swigCPtr, Teigha.Core.OdGeCurve3d.getCPtr(pGeCurve), Teigha.Core.OdGeTol.getCPtr(tol));
     if (PRC_GlobalsPINVOKE.SWIGPendingException.Pending) throw PRC_GlobalsPINVOKE.SWIGPendingException.Retrieve();
     return ret;
   }
@@ -275,8 +275,8 @@ namespace Teigha.PRC {
   /// <summary>
   /// Without a tolerance argument, the choice of tolerance is left to the native overload.
   /// </summary>
-  public virtual Teigha.Core.OdResult getOdGeCurve(Teigha.Core.OdGeCurve2d pGeCurve) {
-    Teigha.Core.OdResult ret = (Teigha.Core.OdResult)PRC_GlobalsPINVOKE.OdPrcHelixType1Curve_getOdGeCurve__SWIG_1(swigCPtr, Teigha.Core.OdGeCurve2d.getCPtr(pGeCurve));
+  public virtual Teigha.Core.OdResult getOdGeCurve(Teigha.Core.OdGeCurve3d pGeCurve) {
+    Teigha.Core.OdResult ret = (Teigha.Core.OdResult)PRC_GlobalsPINVOKE.OdPrcHelixType1Curve_getOdGeCurve__SWIG_1(swigCPtr, Teigha.Core.OdGeCurve3d.getCPtr(pGeCurve));
     if (PRC_GlobalsPINVOKE.SWIGPendingException.Pending) throw PRC_GlobalsPINVOKE.SWIGPendingException.Retrieve();
     return ret;
   }
