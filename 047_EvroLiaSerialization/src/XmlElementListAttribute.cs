@@ -48,8 +48,9 @@ namespace EvroLia.Serialization {
 			reader.Reader.Read();
 
             // Create a new list if it doesn't exist yet
-            // otherwise clear the already existing list
-			object list = GetOrCreateList(instance);
+            // otherwise clear the already existing list;
+            // array items are gathered first, as the array's length is fixed
+			object list = m_IsArray ? new ArrayList() : GetOrCreateList(instance);
 
 			// Read all child elements
 			while(reader.Reader.NodeType != XmlNodeType.EndElement) {
@@ -57,8 +58,17 @@ namespace EvroLia.Serialization {
 				// an error.
 				reader.ExpectNodeType(XmlNodeType.Element, this);
 				object itemInstance = XmlStore.GetXmlSerializer(reader.Name).ReadFrom(reader, null);
-                m_InvokeParameter[0] = itemInstance;
-                m_AddMethod.Invoke(list, m_InvokeParameter);
+				if(m_IsArray) {
+					((ArrayList)list).Add(itemInstance);
+				}
+				else {
+					m_InvokeParameter[0] = itemInstance;
+					m_AddMethod.Invoke(list, m_InvokeParameter);
+				}
+			}
+			if(m_IsArray) {
+				ArrayList items = (ArrayList)list;
+				items.CopyTo(GetOrCreateArray(instance, items.Count));
 			}
 
 			// Skip the "end of list element" tag

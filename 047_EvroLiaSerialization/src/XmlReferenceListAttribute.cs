@@ -62,7 +62,8 @@ namespace EvroLia.Serialization {
 
 		public override void Assign(XmlReader reader, object instance, string xmlString)
 		{
-			object list = GetOrCreateList(instance);
+			// Array items are gathered first, as the array's length is fixed
+			object list = m_IsArray ? new ArrayList() : GetOrCreateList(instance);
 
 			ListReader listReader = new ListReader(this, reader);
 			listReader.Open(xmlString);
@@ -70,9 +71,18 @@ namespace EvroLia.Serialization {
 			// Whitespace is skipped after each item so trailing spaces or line breaks end the loop
 			// cleanly.
 			while(listReader.HasUnreadText) {
-                m_InvokeParameter[0] = listReader.ReadItem();
-                m_AddMethod.Invoke(list, m_InvokeParameter);
+				if(m_IsArray) {
+					((ArrayList)list).Add(listReader.ReadItem());
+				}
+				else {
+					m_InvokeParameter[0] = listReader.ReadItem();
+					m_AddMethod.Invoke(list, m_InvokeParameter);
+				}
 				listReader.SkipWhiteSpace();
+			}
+			if(m_IsArray) {
+				ArrayList items = (ArrayList)list;
+				items.CopyTo(GetOrCreateArray(instance, items.Count));
 			}
 		}
 	}

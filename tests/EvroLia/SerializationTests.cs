@@ -30,6 +30,13 @@ public class TestLibrary
     [XmlReferenceList] public List<TestShelf> Picks;
 }
 
+[XmlSerializable("TestRack")]
+public class TestRack
+{
+    [XmlElementList] public TestShelf[] Slots;
+    [XmlReferenceList] public TestShelf[] Picks;
+}
+
 public class SerializationTests
 {
     [Fact]
@@ -91,6 +98,19 @@ public class SerializationTests
         Assert.Null(Assert.Single(read.Shelves).Label);
         Assert.Null(read.Picks[0]);
         Assert.Same(read.Shelves[0], read.Picks[1]);
+    }
+
+    [Fact]
+    public void ArrayListMembersAreReadBack()
+    {
+        var s0 = new TestShelf { Label = "left", Mark = 'x' };
+        var s1 = new TestShelf { Label = "right", Mark = 'y' };
+        var rack = new TestRack { Slots = new[] { s0, s1 }, Picks = new[] { s1 } };
+
+        var read = (TestRack)XmlStore.FromString(XmlStore.ToString(rack), typeof(TestRack));
+
+        Assert.Equal(new[] { "left", "right" }, Array.ConvertAll(read.Slots, s => s.Label));
+        Assert.Same(read.Slots[1], Assert.Single(read.Picks));
     }
 
     [Fact]
