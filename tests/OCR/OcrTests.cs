@@ -1,6 +1,8 @@
 using System;
 using System.IO;
 using ImageGear.Core;
+using ImageGear.Formats;
+using ImageGear.Formats.PDF;
 using ImageGear.OCR;
 using Xunit;
 
@@ -138,6 +140,28 @@ public class OcrTests
             StringWriter writer = new StringWriter();
             write.Invoke(null, new object[] { writer, pair[0] });
             Assert.Equal(pair[1], writer.ToString());
+        }
+    }
+
+    // a 24-bit page embedded under JPEG gets the filter parameters the engine reads: columns, rows, components
+    [Fact]
+    public void Jpeg_filter_parameters_give_the_page_width_height_and_components()
+    {
+        ImGearCommonFormats.Initialize();
+        ImGearPDF.Initialize();
+        try
+        {
+            using (ImGearPDFDocument document = new ImGearPDFDocument())
+            {
+                ImGearPDFBasDict parameters = null;
+                A.OcrPdfHelper.InitEncodeParams(document, ref parameters, 100, 50, 24, ImGearCompressions.JPEG);
+                int Get(string key) => ((ImGearPDFBasInt)parameters.Get(new ImGearPDFAtom(key))).Value;
+                Assert.Equal(new[] { 100, 50, 3 }, new[] { Get("Columns"), Get("Rows"), Get("Colors") });
+            }
+        }
+        finally
+        {
+            ImGearPDF.Terminate();
         }
     }
 }

@@ -1063,11 +1063,11 @@ namespace A
 				case (ImGearCompressions.JPEG):
 					filterSpec.Name = new ImGearPDFAtom(ImGearCommonPDFDecodeFilters.DCTDecode);
 					encodeParams  = new ImGearPDFBasDict(doc, false, 3);
-					atom.String   = "Colors";
+					atom.String   = "Columns";
 					encodeParams.PutInt(atom, false, encodeWidth);
-					atom.String = "Width";
+					atom.String = "Rows";
 					encodeParams.PutInt(atom, false, encodeHeight);
-					atom.String = "Height";
+					atom.String = "Colors";
 					encodeParams.PutInt(atom, false, (encodeBits > 8)?encodeBits / 8:1);
 					encodeParams.PutFixed(new ImGearPDFAtom("Quality"), false, ImGearPDF.DoubleToFixed(GetJpegQuality()));
 					// The first call, with null arrays, only obtains the array sizes. The second
