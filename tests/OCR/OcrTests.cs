@@ -143,9 +143,10 @@ public class OcrTests
         }
     }
 
-    // a 24-bit page embedded under JPEG gets the filter parameters the engine reads: columns, rows, components
+    // a 24-bit page embedded under JPEG gets the filter parameters the engine reads: columns, rows, components;
+    // a 1-bit page under fax compression gets its columns too
     [Fact]
-    public void Jpeg_filter_parameters_give_the_page_width_height_and_components()
+    public void Jpeg_and_fax_filter_parameters_give_the_page_width_height_and_components()
     {
         ImGearCommonFormats.Initialize();
         ImGearPDF.Initialize();
@@ -157,6 +158,8 @@ public class OcrTests
                 A.OcrPdfHelper.InitEncodeParams(document, ref parameters, 100, 50, 24, ImGearCompressions.JPEG);
                 int Get(string key) => ((ImGearPDFBasInt)parameters.Get(new ImGearPDFAtom(key))).Value;
                 Assert.Equal(new[] { 100, 50, 3 }, new[] { Get("Columns"), Get("Rows"), Get("Colors") });
+                A.OcrPdfHelper.InitEncodeParams(document, ref parameters, 100, 50, 1, ImGearCompressions.CCITT_G4);
+                Assert.Equal(100, Get("Columns"));
             }
         }
         finally

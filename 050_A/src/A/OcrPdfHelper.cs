@@ -1055,7 +1055,7 @@ namespace A
 							encodeParams.PutInt(atom, false, 0); // 0 for CCITT_G3
 							break;
 					}
-					atom.String = "Colors";
+					atom.String = "Columns";
 					encodeParams.PutInt(atom, false, encodeWidth);
 					filterSpec.DecodeParams = encodeParams;
 					filterSpec.EncodeParams = encodeParams;
