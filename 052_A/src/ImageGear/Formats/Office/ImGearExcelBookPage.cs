@@ -365,7 +365,7 @@ namespace ImageGear.Formats.Office
                             doc.DestinationRectangle.Bottom = (int)(Math.Round(wrk.Bottom));
                             if (sheetPage != null)
                             {
-                                if (doc.DestinationRectangle.Bottom > 0)
+                                if (!paginate || doc.DestinationRectangle.Bottom > 0)
                                 {
                                     // The first page keeps its leading edge; only its trailing
                                     // seam is trimmed, and a single page is saved uncropped.
