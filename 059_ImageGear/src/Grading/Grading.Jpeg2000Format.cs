@@ -173,10 +173,10 @@ namespace Grading
 			System.Collections.Generic.Dictionary<VDB, long> dictionary = StreamPositions;
 			lock( dictionary )
 			{
-				// Remembers where this stream stood when loading began, so a later SaveRasterPage
-				// on the same stream can seek back to it. Add throws if the same stream is already
-				// registered, so a stream must not be loaded twice before its entry is cleared.
-				StreamPositions.Add( stream, stream.GB );
+				// Remembers where this stream stood when loading began, so ApplyHeader, reading the
+				// pixels from the same stream, can seek back to it. A later load from the same
+				// stream records its own start in place of the earlier one.
+				StreamPositions[ stream ] = stream.GB;
 			}
 
 			ImGearJPEG2K.Jpeg2KOptions options = ( ImGearJPEG2K.Jpeg2KOptions ) parameters;
