@@ -2469,12 +2469,13 @@ namespace A
 			{
 				rgb = new int[3];
 				value = value.Substring("rgb(".Length);
-				string[] components = value.Split(new char[4]
+				string[] components = value.Split(new char[5]
 				{
 					' ',
 					',',
 					';',
-					'\0'
+					'\0',
+					')'
 				}, StringSplitOptions.RemoveEmptyEntries);
 				// If the component count is not three, the colour stays black.
 				if (components.Length == 3)
