@@ -105,7 +105,7 @@ namespace A
 
                     // CCITTFaxDecode/DCTDecode can/can't have Indexed Color Space according to PDF spec - error text will be returned in this case
                     // Workaround IdentityDecode
-                    if (image.GetColorSpace().Name.String == "Device.Indexed" || isExternal) {
+                    if ((!isMask && image.GetColorSpace().Name.String == "Device.Indexed") || isExternal) {
                         ImGearRGBQuad color = new ImGearRGBQuad();
 
                         if (isMask)

@@ -173,9 +173,9 @@ namespace App.Pdf
 					ImGearPDEColorSpace colorSpace = image.GetColorSpace();
 					bool flag2 = false;
 					// The non-short-circuit | evaluates the colour-space name even when num2 is
-					// already set. The matte is white for image masks and zeroed for everything
-					// else.
-					if (colorSpace.Name.String == ResourceStrings.BJ() | (num2 != 0))
+					// already set; an image mask has no colour space, so its name is not read.
+					// The matte is white for image masks and zeroed for everything else.
+					if ((num == 0 && colorSpace.Name.String == ResourceStrings.BJ()) | (num2 != 0))
 					{
 						ImGearRGBQuad color2;
 						if (num == 0)
