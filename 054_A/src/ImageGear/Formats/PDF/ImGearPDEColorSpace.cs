@@ -54,13 +54,6 @@ namespace ImageGear.Formats.PDF
                 {
                     hiVal = CPDEColorSpace_GetHiVal(NativeHandle);
                     CheckNativeError(false);
-                    // The raw native value is widened to one less than the next power of two above
-                    // it. For example, 200 becomes 255 (val grows to 256), 255 becomes 255, and 0
-                    // or a negative value becomes 0. GetCTable sizes its buffer from this widened
-                    // value.
-                    int val = 1;
-                    while (val <= hiVal) val <<= 1;
-                    hiVal = val - 1;
                 }
                 catch (Exception e) { ThrowNativeError(e); }
                 return hiVal;
