@@ -591,15 +591,15 @@ namespace ImageGear.Formats.PDF
     /// <summary>Enumerates all the objects that belong to this clip.</summary>
     /// <param name="clipEnumerationCallback">A method that will be called for each element within the clipping path.</param>
     /// <param name="userData">User data to be passed intact back to the caller. Indicates whether to continue looking for elements.</param>
-    public static void Enumerate(ImGearPDEClipEnumerate clipEnumerationCallback, Object userData)
+    public void Enumerate(ImGearPDEClipEnumerate clipEnumerationCallback, Object userData)
     {
       try
       {
         m_ifPDEEnumerationCallback = clipEnumerationCallback;
         m_ObjectForCallback = userData;
-        // Native code is given a zero clip handle and zero user data; userData travels through the
+        // Native code is given this clip's handle and zero user data; userData travels through the
         // static field instead of through native code.
-        CPDEClip_FlattenedEnumElems(IntPtr.Zero, m_otherCallback, IntPtr.Zero);
+        CPDEClip_FlattenedEnumElems(NativeHandle, m_otherCallback, IntPtr.Zero);
         // These resets are skipped if the call throws, and the exception is swallowed, so a stale
         // callback can remain set.
         m_ifPDEEnumerationCallback = null;
