@@ -126,8 +126,8 @@ namespace ImageGear.Windows.Controls
         protected void OnScrollChanged(ImageGear.Display.ImGearScrollChangedEventArgs e)
         {
             // On the UI thread, subscribers run first and the scroll bars are adjusted afterwards.
-            // A marshalled call only invokes the subscribers, so the bar handling below never runs
-            // for it.
+            // Off the UI thread, this whole method is queued on the Dispatcher, so the bar
+            // handling below runs there too.
             if (this.CheckAccess())
             {
                 if (m_ScrollChanged != null)
@@ -240,7 +240,7 @@ namespace ImageGear.Windows.Controls
             }
             else
             {
-                this.Dispatcher.BeginInvoke(DispatcherPriority.Normal, m_ScrollChanged, this, e);
+                this.Dispatcher.BeginInvoke(DispatcherPriority.Normal, new System.Action<ImageGear.Display.ImGearScrollChangedEventArgs>(OnScrollChanged), e);
             }
         }
 
