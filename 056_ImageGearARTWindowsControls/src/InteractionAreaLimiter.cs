@@ -63,10 +63,10 @@ namespace ImageGear.ART.Windows.Controls
     }
 
     /// <summary>
-    /// Takes rect as already moved by dx, dy. It moves rect back by -dx, -dy and then reduces dx
-    /// and dy to the shift that stays inside the image. For example, Right 90, width 100 and dx 20:
-    /// rect goes back to Right 70, the clamped Right is 90, so dx becomes 20. The rect is left at
-    /// its pre-move position.
+    /// Takes rect before it is moved by dx, dy. It moves rect by dx, dy and then reduces dx and dy
+    /// to the shift that stays inside the image. For example, Right 70, width 100 and dx 40: rect
+    /// moves to Right 110, the clamped Right is 100, so dx becomes 30. The rect is left at its
+    /// moved position.
     /// </summary>
     public void Evaluate(IImGearRectangle rect, ref int dx, ref int dy)
     {
@@ -79,7 +79,7 @@ namespace ImageGear.ART.Windows.Controls
         int r = rect.Right;
         int b = rect.Bottom;
         // This call changes the caller's rectangle.
-        rect.Offset(-dx, -dy);
+        rect.Offset(dx, dy);
         IImGearRectangle retRect = this.Evaluate(rect);
         // The sign of the delta chooses the leading edge to clamp against. A delta of zero uses
         // the left or top edge.
