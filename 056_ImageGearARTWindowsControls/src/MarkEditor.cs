@@ -356,17 +356,17 @@ namespace ImageGear.ART.Windows.Controls
         // Wrapper class for mark prior to display in grid
         private void UpdateMarkWrapper()
         {
+            // detach the event handler
+            if (this.markWrapper != null)
+            {
+                // Unhooks the old wrapper before it is replaced, or when PageView is cleared, so
+                // its later changes no longer redraw the page.
+                this.markWrapper.PropertyChanged -= this.MarkWrapper_PropertyChanged;
+            }
             // Without a PageView no wrapper can be built, since the factory needs PageView.Page;
             // Mark changes are then ignored until PageView is set.
             if (this.PageView != null)
             {
-                // detach the event handler
-                if (this.markWrapper != null)
-                {
-                    // Unhooks the old wrapper before it is replaced so its later changes no longer
-                    // redraw the page.
-                    this.markWrapper.PropertyChanged -= this.MarkWrapper_PropertyChanged;
-                }
                 if (this.Mark != null)
                 {
                     ArtMarkPropertyWrapper wrapper =
