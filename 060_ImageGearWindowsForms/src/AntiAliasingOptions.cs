@@ -259,6 +259,10 @@ namespace ImageGear.Windows.Forms
 		/// </summary>
 		private void SetupControls()
 		{
+			// Setup up threshold slider first: selecting the method below raises UpdateAttributes,
+			// which writes the slider's value to the view.
+			threshold.Value = imGearPageView.Display.AntiAliasing.Threshold;
+
 			// Setup up method combo box
 			foreach (ImGearAliasModes imAlias in Enum.GetValues(typeof(ImGearAliasModes)))
 			{
@@ -267,9 +271,6 @@ namespace ImageGear.Windows.Forms
 			// IndexOf gives -1 if the view's current mode is not in the list, and the combo then
 			// shows no selection.
 			method.SelectedIndex = method.Items.IndexOf(imGearPageView.Display.AntiAliasing.Method);
-
-			// Setup up threshold slider
-			threshold.Value = imGearPageView.Display.AntiAliasing.Threshold;
 
             // Each list holds every value of its enum in declaration order, so item positions
             // follow the enum.

@@ -93,6 +93,18 @@ public class DialogTests
         }
     }
 
+    [DisplayFact]
+    public void AntiAliasingDialogKeepsTheViewsThreshold()
+    {
+        using (ImGearPageView view = new ImGearPageView())
+        {
+            view.Page = WinFormsSamples.RgbPage(40, 20, 255, 0, 0);
+            view.Display.AntiAliasing.Threshold = 25;
+            using (new AntiAliasingOptions(view))
+                Assert.Equal(25, view.Display.AntiAliasing.Threshold);
+        }
+    }
+
     /// <summary>
     /// Built in an application domain of its own, as in a program's process: the box reads the Location of every
     /// loaded assembly, which a dynamic one (as other tests in this process make) refuses.
