@@ -412,24 +412,29 @@ namespace ImageGear.Windows.Forms
 			{
 				ImGearMetadataLeaf		leaf
 										= (ImGearMetadataLeaf)metadataTree.SelectedNode.Tag;
-				string type				= valueNativeTypes.SelectedItem.ToString();
-				int index               = type.IndexOf('.');
-				string typeName         = type.Substring(0, index);
-				string typeValue        = type.Substring(index + 1);
-				
-				string nameSpace		= typeof(ImGearNativeDataTypes).Namespace.ToString();
-				string assembly			= typeof(ImGearNativeDataTypes).Assembly.ToString();
-				// Both enums are looked up in the namespace and assembly of ImGearNativeDataTypes;
-				// a name not found there gives null and falls back to VARIABLE_UINT.
-				Type enumType           = Type.GetType(nameSpace + "." + typeName + "," + assembly);
-				if(enumType != null)
+				// With no type selected (the leaf's type is not in the list), the leaf keeps its
+				// native type.
+				if(valueNativeTypes.SelectedItem != null)
 				{
-                    object val = TypeDescriptor.GetConverter(enumType).ConvertFrom(typeValue);
-					leaf.NativeType     = val;
-				}
-				else
-				{
-					leaf.NativeType		= ImGearNativeDataTypes.VARIABLE_UINT;
+					string type				= valueNativeTypes.SelectedItem.ToString();
+					int index               = type.IndexOf('.');
+					string typeName         = type.Substring(0, index);
+					string typeValue        = type.Substring(index + 1);
+					
+					string nameSpace		= typeof(ImGearNativeDataTypes).Namespace.ToString();
+					string assembly			= typeof(ImGearNativeDataTypes).Assembly.ToString();
+					// Both enums are looked up in the namespace and assembly of ImGearNativeDataTypes;
+					// a name not found there gives null and falls back to VARIABLE_UINT.
+					Type enumType           = Type.GetType(nameSpace + "." + typeName + "," + assembly);
+					if(enumType != null)
+					{
+						object val = TypeDescriptor.GetConverter(enumType).ConvertFrom(typeValue);
+						leaf.NativeType     = val;
+					}
+					else
+					{
+						leaf.NativeType		= ImGearNativeDataTypes.VARIABLE_UINT;
+					}
 				}
 				try
 				{

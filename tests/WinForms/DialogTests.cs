@@ -105,6 +105,22 @@ public class DialogTests
         }
     }
 
+    [DisplayFact]
+    public void MetadataBoxUpdatesALeafWhoseTypeIsNotListed()
+    {
+        // the native type 5 is no list entry, so no type is selected
+        ImGearMetadataLeaf leaf = new ImGearMetadataLeaf(ImGearMetadataFormats.Image, 1, "old", 5, false, "Note");
+        ImGearMetadataHead head = new ImGearMetadataHead();
+        head.Child = leaf;
+        using (IGMetadataBox dialog = new IGMetadataBox(head))
+        {
+            Find<TextBox>(dialog, "valueData").Text = "new";
+            typeof(Button).GetMethod("OnClick", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(Find<Button>(dialog, "update"), new object[] { System.EventArgs.Empty });
+            Assert.Equal("new", leaf.Data);
+            Assert.Equal(5, leaf.NativeType);
+        }
+    }
+
     /// <summary>
     /// Built in an application domain of its own, as in a program's process: the box reads the Location of every
     /// loaded assembly, which a dynamic one (as other tests in this process make) refuses.
