@@ -691,7 +691,7 @@ namespace AnnotationMarks
 						Math.Max( AspectDenominatorX, AspectDenominatorY));
 
 				int aspectDenominator = AspectDenominatorX;
-				if( GetContext().Owner.ImageType == SortOrder.AscendingAlt)
+				if( GetContext().Owner.ImageType != SortOrder.AscendingAlt)
 				{
 					IImGearResolution resolution = GetContext().Owner.Resolution();
 					if(resolution==null)
