@@ -220,4 +220,23 @@ public class DicomFileTests
         Assert.Equal(16, back.DIB.Width);
         Assert.Equal(12, back.DIB.Height);
     }
+
+    // The DICOM writer puts the grey photometric flag on its grey rules (DicomCodec.GQ). A one-bit grey page has no
+    // one-bit rule, so it is converted to 8 bits, and the writer's conversion still carries the flag, which the
+    // default window of a converted grey page reads to keep the page's inverted grey scale.
+    [Fact]
+    public void ConvertedGreyPageKeepsThePhotometricFlag()
+    {
+        ImGearRasterPage page = new ImGearRasterPage(16, 12, new ImGearColorSpace(ImGearColorSpaceIDs.Gy), new[] { 1 }, true);
+        App.Core.ConversionFlag flag = new App.Core.ConversionFlag();
+        flag.Enabled = true;
+        System.Collections.ArrayList rules = new System.Collections.ArrayList();
+        rules.Add(new App.Core.ChannelSpec(ImGearColorSpaceIDs.Gy, 8, 0, null, flag));
+
+        using (App.Core.ConversionContext writer = App.Core.ConversionMatcher.PrepareSave(page, rules, new ImGearSaveOptions(), true))
+        {
+            Assert.False(writer.IsDisposed);   // converted, not passed through
+            Assert.True(writer.Transparency.Enabled);
+        }
+    }
 }

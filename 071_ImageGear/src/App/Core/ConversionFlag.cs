@@ -40,8 +40,7 @@ namespace App.Core
         }
 
         /// <summary>
-        /// Any two ConversionFlag values compare equal regardless of Enabled, so == is always true
-        /// and != is always false.
+        /// Two ConversionFlag values compare equal when their Enabled values are the same.
         /// </summary>
         public override bool Equals(object obj)
         {
@@ -49,7 +48,7 @@ namespace App.Core
             {
                 return false;
             }
-            return true;
+            return Enabled == ((ConversionFlag)obj).Enabled;
         }
 
         public override int GetHashCode()
