@@ -116,4 +116,17 @@ public class EffectsTests
                     Assert.Equal(0, Diff(page, before, x, y));
         Assert.True(Changed(page, before) > 0);
     }
+
+    [Fact]
+    public void RoiMaskIntersectedWithAnEqualMaskKeepsItsSelection()
+    {
+        ImGearROIMask mask = new ImGearROIMask(0, 0, new ImGearEllipse(new ImGearPoint(0, 0), new ImGearPoint(19, 19)));
+        ImGearROIMask other = new ImGearROIMask(0, 0, new ImGearEllipse(new ImGearPoint(0, 0), new ImGearPoint(19, 19)));
+        Assert.True(mask.PointInRegion(10, 10));
+        object overlaps = typeof(ImGearROIMask).GetMethod("IntersectWith", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).Invoke(mask, new object[] { other });
+        Assert.True((bool)overlaps);
+        // selected in both: still selected; selected in neither (the corner): still not
+        Assert.True(mask.PointInRegion(10, 10));
+        Assert.False(mask.PointInRegion(0, 0));
+    }
 }

@@ -672,9 +672,9 @@ namespace ImageGear.Core
 				ImGearPixelArray roiPixels = roiDib.GetRowCopy(rect.Left - roiRect.Left, i + rect.Top - roiRect.Top, rect.Width);
 				for (int j = 0; j < rect.Width; j++)
 				{
-					// Each pixel is ANDed with the bitwise complement of roi's pixel, so pixels
-					// selected in roi become unselected here.
-					byte roiPixel = (byte)~((byte)roiPixels[j, 0]);
+					// Each pixel is ANDed with roi's pixel, so only pixels selected in both stay
+					// selected.
+					byte roiPixel = (byte)roiPixels[j, 0];
 					maskPixels[j, 0] = ((byte)maskPixels[j, 0]) & roiPixel;
 				}
 				maskDib.UpdateRowFrom(rect.Left - maskRect.Left, i + rect.Top - maskRect.Top, maskPixels);
