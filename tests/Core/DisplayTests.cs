@@ -32,4 +32,25 @@ public class DisplayTests
             Assert.Equal(Color.FromArgb(0, 0, 0).ToArgb(), target.GetPixel(20, 20).ToArgb());
         }
     }
+
+    [Fact]
+    public void DirectRgbaRowsPassTheColourButNotTheAlphaThroughTheLookupTable()
+    {
+        ImGearDIB dib = ImGearDIB.Create(1, 1, new ImGearColorSpace(ImGearColorSpaceIDs.RGBA), new[] { 8, 8, 8, 8 }, true);
+        ImGearPixel pixel = new ImGearPixel(4, 8);
+        pixel[0] = 100;
+        pixel[1] = 150;
+        pixel[2] = 200;
+        pixel[3] = 255;
+        dib.UpdatePixelFrom(0, 0, pixel);
+        // a contrast table halving each value, over the image's 32 bits a pixel as the converter takes it
+        ImGearLinearLUT lut = new ImGearLinearLUT(32, false, 8, false);
+        lut.Slope = 0.5;
+        System.Type type = typeof(ImGearDIB).Assembly.GetType("Imaging.PixelRowConverter", true);
+        object converter = System.Activator.CreateInstance(type, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Public, null, new object[] { dib, lut, null, null, null }, null);
+        byte[] bgra = new byte[4];
+        type.GetMethod("ConvertPixels").Invoke(converter, new object[] { bgra, 0, 0, 0 });
+        // blue, green, red halved; the opaque pixel stays opaque
+        Assert.Equal(new byte[] { 100, 75, 50, 255 }, bgra);
+    }
 }

@@ -5,7 +5,7 @@ namespace Imaging
 {
     /// <summary>
     /// Converts one alpha-bearing RGB pixel at a time into a 4-byte BGRA slot, optionally passing
-    /// the result through a single-channel table and then a per-channel RGB table.
+    /// the colour through a single-channel table and then a per-channel RGB table.
     /// </summary>
     class PixelRowConverter
     {
@@ -92,13 +92,12 @@ namespace Imaging
                     return;
             }
 
-            // This table also runs over the alpha byte, unlike the RGB table below.
+            // Like the RGB table below, this table runs over the colour bytes only; alpha is kept.
             if (lut != null)
             {
                 destination[offset] = (byte)(lut[destination[offset]]);
                 destination[offset + 1] = (byte)(lut[destination[offset + 1]]);
                 destination[offset + 2] = (byte)(lut[destination[offset + 2]]);
-                destination[offset + 3] = (byte)(lut[destination[offset + 3]]);
             }
 
             if (rgbLut != null)
