@@ -19,7 +19,7 @@ namespace ImageGear.Formats.XMP.DynamicMedia
         {
             get
             {
-                return ImGearDynamicMediaXMPMetadata.m_NamespaceURI;
+                return ImGearDynamicMediaXMPMetadata.m_PrefixUsedDefault;
             }
         }
 
@@ -27,7 +27,7 @@ namespace ImageGear.Formats.XMP.DynamicMedia
         {
             get
             {
-                return ImGearDynamicMediaXMPMetadata.m_PrefixUsedDefault;
+                return ImGearDynamicMediaXMPMetadata.m_NamespaceURI;
             }
         }
 

@@ -22,12 +22,12 @@ namespace ImageGear.Formats.XMP.EXIF
 
         internal override string NamespacePrefix
         {
-            get { return ImGearEXIFXMPMetadata.m_strName; }
+            get { return ImGearEXIFXMPMetadata.m_strPrefix; }
         }
 
         internal override string NamespaceUri
         {
-            get { return ImGearEXIFXMPMetadata.m_strPrefix; }
+            get { return ImGearEXIFXMPMetadata.m_strName; }
         }
 
         /// <summary>

@@ -15,12 +15,12 @@ namespace ImageGear.Formats.XMP.EXIFAux
 
         internal override string NamespacePrefix
         {
-            get { return ImGearEXIFAuxXMPMetadata.m_strName; }
+            get { return ImGearEXIFAuxXMPMetadata.m_strPrefix; }
         }
 
         internal override string NamespaceUri
         {
-            get { return ImGearEXIFAuxXMPMetadata.m_strPrefix; }
+            get { return ImGearEXIFAuxXMPMetadata.m_strName; }
         }
 
         internal ImGearEXIFAuxXMPMetadata( ImGearMetadataTree metadataTree )

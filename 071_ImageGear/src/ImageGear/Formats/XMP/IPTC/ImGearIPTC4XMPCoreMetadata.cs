@@ -20,14 +20,14 @@ namespace ImageGear.Formats.XMP.IPTC
 
 		internal override string NamespacePrefix()
 		{
-			return _iptc4XMPCoreName;
+			return _iptc4XMPCoreMetadataNamespace;
 		}
 
 
 
 		internal override string NamespaceUri()
 		{
-			return _iptc4XMPCoreMetadataNamespace;
+			return _iptc4XMPCoreName;
 		}
 
 

@@ -18,14 +18,14 @@ namespace ImageGear.Formats.XMP.MediaManagement
 		/// </summary>
 		internal override string NamespacePrefix()
 		{
-			return Resources.ResourceStrings.MediaManagementName();
+			return Resources.ResourceStrings.MediaManagementNamespacePrefix();
 		}
 
 
 
 		internal override string NamespaceUri()
 		{
-			return Resources.ResourceStrings.MediaManagementNamespacePrefix();
+			return Resources.ResourceStrings.MediaManagementName();
 		}
 
 
