@@ -636,9 +636,9 @@ namespace Palettes
 
             foreach (SelectionItem objMarkupInfo in page.itemSet)
             {
-                // Indices are concatenated with no separator, for example 1, 2 and 13 give "1213".
+                // Each index is followed by ';', for example 1, 2 and 13 give "1;2;13;".
                 // This string is what LoadTags reads on import.
-                pageXML.ZOrder = string.Format("{0}{1}", pageXML.ZOrder, objMarkupInfo.index);
+                pageXML.ZOrder = string.Format("{0}{1};", pageXML.ZOrder, objMarkupInfo.index);
             }
 
             pageXML.ARTGroup = new ImGearARTGroupXML[page.groups.Count];
