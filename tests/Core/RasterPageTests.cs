@@ -82,4 +82,15 @@ public class RasterPageTests
         ImGearRasterPage copy = (ImGearRasterPage)page.Clone();
         Assert.Equal(ImGearCompressions.LZW, copy.Metadata.Common.Compression);
     }
+
+    // A resolution of no absolute unit with a 2:1 aspect is read as 144 by 72 per inch: in centimetres that is
+    // 56.69 by 28.35.
+    [Fact]
+    public void ResolutionWithoutAbsoluteUnitConvertsToCentimetres()
+    {
+        ImGearResolution resolution = new ImGearResolution(2, 1, 1, 1, ImGearResolutionUnits.NO_ABS);
+        resolution.ConvertUnits(ImGearResolutionUnits.CENTIMETERS);
+        Assert.Equal(144 / 2.54, resolution.XNumerator / (double)resolution.XDenominator, 2);
+        Assert.Equal(72 / 2.54, resolution.YNumerator / (double)resolution.YDenominator, 2);
+    }
 }
