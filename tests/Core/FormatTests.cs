@@ -436,4 +436,22 @@ public class FormatTests
             decoder.Decode(input, output, 0, output.Length);
         Assert.Equal(new byte[] { 100, 100, 100, 100, 10, 11 }, output);
     }
+
+    // A TIFF directory of two entries, tags 256 and 257: removing entry 0 leaves the one of tag 257.
+    [Fact]
+    public void TiffDirectoryRemovesItsFirstEntry()
+    {
+        MemoryStream s = new MemoryStream();
+        BinaryWriter w = new BinaryWriter(s);
+        w.Write((short)2);
+        w.Write((short)256); w.Write((short)4); w.Write(1); w.Write(16);
+        w.Write((short)257); w.Write((short)4); w.Write(1); w.Write(8);
+        w.Write(0);
+        PngCodec.TiffFormat.Ifd ifd = new PngCodec.TiffFormat.Ifd();
+        using (Palettes.BinaryStream input = Palettes.BinaryStream.FromBytes(s.ToArray()))
+            ifd.Read(input);
+        ifd.RemoveEntry(0);
+        Assert.Equal(1, ifd.EntryCount);
+        Assert.Equal(257, ifd.Entries[0].Tag2);
+    }
 }

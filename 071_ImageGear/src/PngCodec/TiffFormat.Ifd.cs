@@ -765,9 +765,8 @@ namespace PngCodec
 			/// <param name="index">The order.</param>
 			public void RemoveEntry( Int32 index )
 			{
-				// Index 0 is never removed, because the check requires index > 0. An out-of-range
-				// index leaves the entries unchanged.
-				if ( index > 0 && index < entryCount )
+				// An out-of-range index leaves the entries unchanged.
+				if ( index >= 0 && index < entryCount )
 				{
 					IfdEntry[] sTemp = new IfdEntry[entryCount - 1];
 					Int32 pos = 0;
