@@ -246,12 +246,13 @@ namespace ImageGear.ART.Forms
 
 			// The probes are shifted in device units and then turned into image units in place, so
 			// the tolerance stays constant on screen at any zoom.
-			markControllerData.Annotator.Page.ConvertCoordinates(
-				markControllerData.Annotator.PageView,
-				markControllerData.Annotator.PageView.Display,
-				markControllerData.Annotator.PageView.CreateGraphics(),
-				ImGearCoordConvModes.DEVICE_TO_IMAGE,
-				points);
+			using (Graphics graphics = markControllerData.Annotator.PageView.CreateGraphics())
+				markControllerData.Annotator.Page.ConvertCoordinates(
+					markControllerData.Annotator.PageView,
+					markControllerData.Annotator.PageView.Display,
+					graphics,
+					ImGearCoordConvModes.DEVICE_TO_IMAGE,
+					points);
 
 			// After conversion a rotated or flipped page can put the points in a different order;
 			// sorting restores a fixed order so the index tests below mean the same thing for

@@ -182,9 +182,9 @@ namespace ImageGear.ART.Forms
                 new ImGearPoint(point.X + markControllerData.ClickPrecision, point.Y + markControllerData.ClickPrecision)
             };
 
-            Graphics graphics = markControllerData.Annotator.PageView.CreateGraphics();
-            markControllerData.Annotator.Page.ConvertCoordinates((IImGearScrollableView)markControllerData.Annotator.PageView,
-                markControllerData.Annotator.PageView.Display, graphics, ImGearCoordConvModes.IMAGE_TO_DEVICE, points);
+            using (Graphics graphics = markControllerData.Annotator.PageView.CreateGraphics())
+                markControllerData.Annotator.Page.ConvertCoordinates((IImGearScrollableView)markControllerData.Annotator.PageView,
+                    markControllerData.Annotator.PageView.Display, graphics, ImGearCoordConvModes.IMAGE_TO_DEVICE, points);
             IComparer comparer = new NameComparer();
             Array.Sort(points, comparer);
 
