@@ -16,7 +16,7 @@ namespace A
 
 		/// <summary>
 		/// Reports a hit on any ruler segment or tick within the mark width, or inside the label
-		/// rectangle.
+		/// rectangle when the label is visible.
 		/// </summary>
 		public ImGearARTMarkHitTest HitTest()
 		{
@@ -41,7 +41,7 @@ namespace A
 					}
 				}
 			}
-			// The label is tested even when it is hidden.
+			// The label is tested only when it is drawn.
 			ImGearARTText label = PolyRulerRenderer.CreateLabel(this.mark, this.converter, this.parameters);
 			System.Windows.Point[] array3 = new System.Windows.Point[]
 			{
@@ -50,7 +50,7 @@ namespace A
 				new System.Windows.Point((double)(label.X + label.Width), (double)(label.Y + label.Height)),
 				new System.Windows.Point(label.X, (double)(label.Y + label.Height))
 			};
-			if (new GeometryHelper.PolygonHitTester(P, array3).Contains())
+			if (this.mark.IsLabelVisible && new GeometryHelper.PolygonHitTester(P, array3).Contains())
 			{
 				return ImGearARTMarkHitTest.Full;
 			}

@@ -518,7 +518,7 @@ namespace A {
             }
 
             // The label box is rebuilt the same way it was for drawing, so the clickable area
-            // matches what was drawn, even when the label itself is hidden.
+            // matches what was drawn; a hidden label is not hit.
             ImGearARTText uiText =
                     ProtractorRenderer.ProtractorArtText(mark, converter);
 
@@ -531,7 +531,7 @@ namespace A {
                                               uiText.Y + uiText.Height),
                             new System.Windows.Point(uiText.X, uiText.Y + uiText.Height)
                     });
-            if (t.Contains()) {
+            if (mark.IsLabelVisible && t.Contains()) {
                 return ImGearARTMarkHitTest.HitTestInside;
             }
 

@@ -56,7 +56,7 @@ namespace A
           return ImGearARTMarkHitTest.Mark;
       }
 
-      // Hit test text mark
+      // Hit test text mark, when it is drawn
       ImGearARTText mark = RulerRenderer.N(m_mark, m_pc, m_parameters);
       // The four corners are listed in order around the rectangle, starting top-left.
       GeometryHelper.PolygonHitTester argstext = new GeometryHelper.PolygonHitTester(hitPoint, new Point[] {
@@ -65,7 +65,7 @@ namespace A
         new Point(mark.X + mark.Width, mark.Y + mark.Height),
         new Point(mark.X,mark.Y + mark.Height) });
 
-      if (argstext.Contains())
+      if (m_mark.IsLabelVisible && argstext.Contains())
         return ImGearARTMarkHitTest.Mark;
 
       return ImGearARTMarkHitTest.OUTSIDE;
