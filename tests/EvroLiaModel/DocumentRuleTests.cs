@@ -70,6 +70,22 @@ public class DocumentRuleTests
     }
 
     [Fact]
+    public void CombinedMetaMergeLeavesTheOtherCharactersReadingsAsTheyWere()
+    {
+        // Two equal readings in the other character: the second one adds its source to the
+        // merged entry taken from the first, which stays the other character's own reading.
+        var other = WithProposals(('a', Source.PDF), ('a', Source.Dictionary));
+        CharacterProposal first = other.Proposals[0];
+        var combined = WithProposals(('o', Source.Dictionary));
+
+        combined.Merge(other, MergeStrategy.ADD_WITH_COMBINED_META);
+
+        Assert.Equal(Source.Dictionary | Source.PDF, combined.Proposals.Single(p => p.Code == 'a').CodeSource);
+        Assert.Equal(Source.PDF, first.CodeSource);
+        Assert.Same(first, other.Proposals[0]);
+    }
+
+    [Fact]
     public void ParentLinksFollowChildLists()
     {
         var segment = new TextLineSegment();

@@ -56,8 +56,9 @@ namespace EvroLia.DocumentObjects.Generic
                 {
                     if (mergedList[i].HasEqualDataAs(otherObject))
                     {
-                        // AddSource changes an object that this list also holds, because
-                        // mergedList shares the instances.
+                        // mergedList shares the instances of this list and other, so the entry
+                        // is cloned before AddSource changes it.
+                        mergedList[i] = (T)mergedList[i].CloneData();
                         mergedList[i].AddSource(otherObject.CodeSource);
                         nonEqualDataWithOtherObjectFound = true;
                         break;
