@@ -131,9 +131,9 @@ namespace EvroLia.DocumentObjects
                 }
                 else
                 {
-                    foreach (Word w in Words)
+                    foreach (Character c in Characters)
                     {
-                        children.Add(w);
+                        children.Add(c);
                     }
                 }
                 return children;

@@ -59,4 +59,15 @@ public class DocumentTests
         Assert.True(doc.HasDescendant(block));
         Assert.False(new Document(DocumentType.Unknown).HasDescendant(block));
     }
+
+    [Fact]
+    public void SegmentWithoutWordsHasItsCharactersAsFontChildren()
+    {
+        var segment = new TextLineSegment();
+        var h = new Character(new IntParallelogram(0, 0, 18, 0, 0, 20), segment);
+        var i = new Character(new IntParallelogram(20, 0, 30, 0, 20, 20), segment);
+
+        Assert.Empty(segment.Words);
+        Assert.Equal(new IDocumentObjectWithFont[] { h, i }, segment.FontChildren);
+    }
 }
