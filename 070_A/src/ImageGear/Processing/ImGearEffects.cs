@@ -49,7 +49,7 @@ namespace ImageGear.Processing
         public static void Solarize(ImGearRasterPage page, int threshold, ImGearContrastModes mode, ImGearChannelRange channels)
         {
             VerifyRasterPage(page);
-            Solarize(page, threshold, ImGearContrastModes.lessEqual, channels, new ImGearContrastOptions());
+            Solarize(page, threshold, mode, channels, new ImGearContrastOptions());
         }
 
         /// <include file="advdoc.xml" path='ImageGear/Effects/ExtSolarize2/*' />
