@@ -279,12 +279,13 @@ namespace A
             int PageCount = 0;
 
             // Every mode except OVERWRITE first copies all existing frames into the encoder,
-            // because the encoder writes the whole file from its frame list.
+            // because the encoder writes the whole file from its frame list. They are decoded
+            // in full at load, since the encoder overwrites the same stream from its start.
             if (mode != ImageGear.Formats.ImGearSavingModes.OVERWRITE)
             {
                 try
                 {
-                    WmpBitmapDecoder OldImage = new WmpBitmapDecoder(file.FB, BitmapCreateOptions.PreservePixelFormat, BitmapCacheOption.Default);
+                    WmpBitmapDecoder OldImage = new WmpBitmapDecoder(file.FB, BitmapCreateOptions.PreservePixelFormat, BitmapCacheOption.OnLoad);
                     PageCount = OldImage.Frames.Count;
 
                     for (int i = 0; i < PageCount; i++)
