@@ -391,6 +391,11 @@ namespace A
                 true,
                 ImageGear.Formats.ImGearCompressions.NONE),
             new TransferSyntaxEncoding(
+                ImageGear.Formats.DICOM.ImGearDICOMTransferSyntaxes.DEFLATED_EXPLICIT_VR_LE,
+                ByteOrder.LITTLE_ENDIAN,
+                true,
+                ImageGear.Formats.ImGearCompressions.NONE),
+            new TransferSyntaxEncoding(
                 ImageGear.Formats.DICOM.ImGearDICOMTransferSyntaxes.EXPLICIT_VR_BE,
                 ByteOrder.BIG_ENDIAN,
                 true,
