@@ -148,6 +148,42 @@ public class DicomFileTests
         Assert.Equal<object>(0.1, ((ImGearMetadataLeaf)tags.LookUp(new Enum[] { ImGearDICOMTagsIDs.DataSet, ImGearDICOMTagsIDs.ExposureTimeinms })).Data);
     }
 
+    // An OF value (Point Coordinates Data) holds 4-byte floats: two of them read as those two floats, and the page saved
+    // writes them as 4-byte floats again (bare data set, as in SavedPageLoadsBackWithItsTags), so they load back.
+    [Fact]
+    public void OtherFloatValuesReadAndSaveAsFourByteFloats()
+    {
+        byte[] image = DataSet(16, 12, Ramp(16, 12), false);
+        int pixelData = image.Length - 8 - 16 * 12;
+        MemoryStream data = new MemoryStream();
+        data.Write(image, 0, pixelData);
+        BinaryWriter w = new BinaryWriter(data);
+        w.Write((ushort)0x0066);
+        w.Write((ushort)0x0016);
+        w.Write(8);
+        w.Write(1.5f);
+        w.Write(2.5f);
+        data.Write(image, pixelData, image.Length - pixelData);
+        Enum[] path = { ImGearDICOMTagsIDs.DataSet, ImGearDICOMTagsIDs.PointCoordinatesData };
+
+        ImGearRasterPage page = (ImGearRasterPage)ImGearFileFormats.LoadPage(new MemoryStream(data.ToArray()), 0);
+        Assert.Equal<object>(new[] { 1.5f, 2.5f }, ((ImGearMetadataLeaf)((ImGearMetadataTree)page.Metadata.Child).Children.LookUp(path)).Data);
+        MemoryStream saved = new MemoryStream();
+        Dicom.Parameters[5].Value = false;
+        try
+        {
+            ImGearFileFormats.SavePage(page, saved, 0, ImGearSavingModes.OVERWRITE, (ImGearSavingFormats)ImGearFormats.DICOM);
+        }
+        finally
+        {
+            Dicom.Parameters[5].Value = true;
+        }
+
+        saved.Position = 0;
+        ImGearRasterPage back = (ImGearRasterPage)ImGearFileFormats.LoadPage(saved, 0);
+        Assert.Equal<object>(new[] { 1.5f, 2.5f }, ((ImGearMetadataLeaf)((ImGearMetadataTree)back.Metadata.Child).Children.LookUp(path)).Data);
+    }
+
     // A page saved as DICOM reads back with the image tags the writer puts in and its pixels, but for the
     // evaluation cross (run unlicensed, a saved page is the evaluation copy: crossed corner to corner in black).
     // Saved as a bare data set: the Part 10 file the default parameters write starts with the signature, a hidden

@@ -961,7 +961,7 @@ namespace A
 				{
 					if( RC != CO )
 					{
-						TB();
+						SB();
 					}
 					I = 1;
 				}

@@ -254,31 +254,31 @@ internal partial class DicomCodec : LY
             if (value is Array)
             {
                 Array array = (Array)value;
-                double[] FloatValues = null;
-                if (array is double[])
+                float[] FloatValues = null;
+                if (array is float[])
                 {
-                    FloatValues = array.Clone() as double[];
+                    FloatValues = array.Clone() as float[];
                 }
                 else
                 {
                     System.Collections.ArrayList List = new System.Collections.ArrayList();
                     foreach (object element in array)
                     {
-                        // Floats are widened to double, so the result is always a double array at
-                        // 8 bytes per value.
+                        // Doubles are narrowed to float, so the result is always a float array at
+                        // 4 bytes per value.
                         if (element is float || element is double)
-                            List.Add(Convert.ToDouble(element));
+                            List.Add(Convert.ToSingle(element));
                     }
-                    FloatValues = new double[List.Count];
+                    FloatValues = new float[List.Count];
                     List.CopyTo(FloatValues);
                 }
-                size = FloatValues != null ? FloatValues.Length * 8 : 0;   // 64-bit floating point is 8 bytes
+                size = FloatValues != null ? FloatValues.Length * 4 : 0;   // 32-bit floating point is 4 bytes
                 result = FloatValues;
             }
             else if (value is float || value is double)
             {
-                result = new double[1] { Convert.ToDouble(value) };
-                size = 8;  // 64-bit floating point is 8 bytes
+                result = new float[1] { Convert.ToSingle(value) };
+                size = 4;  // 32-bit floating point is 4 bytes
             }
             return result;
         }

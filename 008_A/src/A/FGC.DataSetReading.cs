@@ -793,7 +793,7 @@ namespace A
                 {
                     if (RC != CO)
                     {
-                        TB();
+                        SB();
                     }
                     I = 1;
                 }

@@ -146,10 +146,10 @@ namespace A
 				if (value is Array)
 				{
 					Array array = (Array)value;
-					double[] numbers;
-					if (array is double[])
+					float[] numbers;
+					if (array is float[])
 					{
-						numbers = (double[])array.Clone();
+						numbers = (float[])array.Clone();
 					}
 					else
 					{
@@ -158,24 +158,24 @@ namespace A
 						{
 							if (item is float || item is double)
 							{
-								// float items are widened to double, so OF values are always
-								// stored as 8-byte doubles here.
-								list.Add(Convert.ToDouble(item));
+								// double items are narrowed to float, so OF values are always
+								// stored as 4-byte floats here.
+								list.Add(Convert.ToSingle(item));
 							}
 						}
-						numbers = new double[list.Count];
+						numbers = new float[list.Count];
 						list.CopyTo(numbers);
 					}
-					length = ((numbers == null) ? 0 : (numbers.Length * 8));
+					length = ((numbers == null) ? 0 : (numbers.Length * 4));
 					result = numbers;
 				}
 				else if (value is float || value is double)
 				{
-					result = new double[]
+					result = new float[]
 					{
-						Convert.ToDouble(value)
+						Convert.ToSingle(value)
 					};
-					length = 8;
+					length = 4;
 				}
 				return result;
 			}
