@@ -79,6 +79,25 @@ public class DicomFileTests
         return pixels;
     }
 
+    // Saves the page as a bare DICOM data set (the codec's sixth parameter, write the meta information header, off) and
+    // loads it back.
+    private static ImGearRasterPage SaveAndLoadDataSet(ImGearRasterPage page)
+    {
+        MemoryStream saved = new MemoryStream();
+        Dicom.Parameters[5].Value = false;
+        try
+        {
+            ImGearFileFormats.SavePage(page, saved, 0, ImGearSavingModes.OVERWRITE, (ImGearSavingFormats)ImGearFormats.DICOM);
+        }
+        finally
+        {
+            Dicom.Parameters[5].Value = true;
+        }
+
+        saved.Position = 0;
+        return (ImGearRasterPage)ImGearFileFormats.LoadPage(saved, 0);
+    }
+
     private static void AssertPixels(ImGearRasterPage page, int columns, int rows, byte[] pixels)
     {
         Assert.Equal(columns, page.DIB.Width);
@@ -168,19 +187,7 @@ public class DicomFileTests
 
         ImGearRasterPage page = (ImGearRasterPage)ImGearFileFormats.LoadPage(new MemoryStream(data.ToArray()), 0);
         Assert.Equal<object>(new[] { 1.5f, 2.5f }, ((ImGearMetadataLeaf)((ImGearMetadataTree)page.Metadata.Child).Children.LookUp(path)).Data);
-        MemoryStream saved = new MemoryStream();
-        Dicom.Parameters[5].Value = false;
-        try
-        {
-            ImGearFileFormats.SavePage(page, saved, 0, ImGearSavingModes.OVERWRITE, (ImGearSavingFormats)ImGearFormats.DICOM);
-        }
-        finally
-        {
-            Dicom.Parameters[5].Value = true;
-        }
-
-        saved.Position = 0;
-        ImGearRasterPage back = (ImGearRasterPage)ImGearFileFormats.LoadPage(saved, 0);
+        ImGearRasterPage back = SaveAndLoadDataSet(page);
         Assert.Equal<object>(new[] { 1.5f, 2.5f }, ((ImGearMetadataLeaf)((ImGearMetadataTree)back.Metadata.Child).Children.LookUp(path)).Data);
     }
 
@@ -194,19 +201,7 @@ public class DicomFileTests
     {
         byte[] pixels = Ramp(16, 12);
         ImGearRasterPage page = (ImGearRasterPage)ImGearFileFormats.LoadPage(new MemoryStream(DataSet(16, 12, pixels, false)), 0);
-        MemoryStream saved = new MemoryStream();
-        Dicom.Parameters[5].Value = false;
-        try
-        {
-            ImGearFileFormats.SavePage(page, saved, 0, ImGearSavingModes.OVERWRITE, (ImGearSavingFormats)ImGearFormats.DICOM);
-        }
-        finally
-        {
-            Dicom.Parameters[5].Value = true;
-        }
-
-        saved.Position = 0;
-        ImGearRasterPage back = (ImGearRasterPage)ImGearFileFormats.LoadPage(saved, 0);
+        ImGearRasterPage back = SaveAndLoadDataSet(page);
 
         Assert.Equal(16, back.DIB.Width);
         Assert.Equal(12, back.DIB.Height);
