@@ -79,6 +79,25 @@ public class DicomFileTests
         return pixels;
     }
 
+    // Saves the page as a bare DICOM data set (the codec's sixth parameter, write the meta information header, off) and
+    // loads it back.
+    private static ImGearRasterPage SaveAndLoadDataSet(ImGearRasterPage page)
+    {
+        MemoryStream saved = new MemoryStream();
+        Dicom.Parameters[5].Value = false;
+        try
+        {
+            ImGearFileFormats.SavePage(page, saved, 0, ImGearSavingModes.OVERWRITE, (ImGearSavingFormats)ImGearFormats.DICOM);
+        }
+        finally
+        {
+            Dicom.Parameters[5].Value = true;
+        }
+
+        saved.Position = 0;
+        return (ImGearRasterPage)ImGearFileFormats.LoadPage(saved, 0);
+    }
+
     private static void AssertPixels(ImGearRasterPage page, int columns, int rows, byte[] pixels)
     {
         Assert.Equal(columns, page.DIB.Width);
@@ -148,6 +167,30 @@ public class DicomFileTests
         Assert.Equal<object>(0.1, ((ImGearMetadataLeaf)tags.LookUp(new Enum[] { ImGearDICOMTagsIDs.DataSet, ImGearDICOMTagsIDs.ExposureTimeinms })).Data);
     }
 
+    // An OF value (Point Coordinates Data) holds 4-byte floats: two of them read as those two floats, and the page saved
+    // writes them as 4-byte floats again (bare data set, as in SavedPageLoadsBackWithItsTags), so they load back.
+    [Fact]
+    public void OtherFloatValuesReadAndSaveAsFourByteFloats()
+    {
+        byte[] image = DataSet(16, 12, Ramp(16, 12), false);
+        int pixelData = image.Length - 8 - 16 * 12;
+        MemoryStream data = new MemoryStream();
+        data.Write(image, 0, pixelData);
+        BinaryWriter w = new BinaryWriter(data);
+        w.Write((ushort)0x0066);
+        w.Write((ushort)0x0016);
+        w.Write(8);
+        w.Write(1.5f);
+        w.Write(2.5f);
+        data.Write(image, pixelData, image.Length - pixelData);
+        Enum[] path = { ImGearDICOMTagsIDs.DataSet, ImGearDICOMTagsIDs.PointCoordinatesData };
+
+        ImGearRasterPage page = (ImGearRasterPage)ImGearFileFormats.LoadPage(new MemoryStream(data.ToArray()), 0);
+        Assert.Equal<object>(new[] { 1.5f, 2.5f }, ((ImGearMetadataLeaf)((ImGearMetadataTree)page.Metadata.Child).Children.LookUp(path)).Data);
+        ImGearRasterPage back = SaveAndLoadDataSet(page);
+        Assert.Equal<object>(new[] { 1.5f, 2.5f }, ((ImGearMetadataLeaf)((ImGearMetadataTree)back.Metadata.Child).Children.LookUp(path)).Data);
+    }
+
     // A page saved as DICOM reads back with the image tags the writer puts in and its pixels, but for the
     // evaluation cross (run unlicensed, a saved page is the evaluation copy: crossed corner to corner in black).
     // Saved as a bare data set: the Part 10 file the default parameters write starts with the signature, a hidden
@@ -158,19 +201,7 @@ public class DicomFileTests
     {
         byte[] pixels = Ramp(16, 12);
         ImGearRasterPage page = (ImGearRasterPage)ImGearFileFormats.LoadPage(new MemoryStream(DataSet(16, 12, pixels, false)), 0);
-        MemoryStream saved = new MemoryStream();
-        Dicom.Parameters[5].Value = false;
-        try
-        {
-            ImGearFileFormats.SavePage(page, saved, 0, ImGearSavingModes.OVERWRITE, (ImGearSavingFormats)ImGearFormats.DICOM);
-        }
-        finally
-        {
-            Dicom.Parameters[5].Value = true;
-        }
-
-        saved.Position = 0;
-        ImGearRasterPage back = (ImGearRasterPage)ImGearFileFormats.LoadPage(saved, 0);
+        ImGearRasterPage back = SaveAndLoadDataSet(page);
 
         Assert.Equal(16, back.DIB.Width);
         Assert.Equal(12, back.DIB.Height);
@@ -219,5 +250,24 @@ public class DicomFileTests
         ImGearRasterPage back = (ImGearRasterPage)ImGearFileFormats.LoadPage(new MemoryStream(data), 0);
         Assert.Equal(16, back.DIB.Width);
         Assert.Equal(12, back.DIB.Height);
+    }
+
+    // The DICOM writer puts the grey photometric flag on its grey rules (DicomCodec.GQ). A one-bit grey page has no
+    // one-bit rule, so it is converted to 8 bits, and the writer's conversion still carries the flag, which the
+    // default window of a converted grey page reads to keep the page's inverted grey scale.
+    [Fact]
+    public void ConvertedGreyPageKeepsThePhotometricFlag()
+    {
+        ImGearRasterPage page = new ImGearRasterPage(16, 12, new ImGearColorSpace(ImGearColorSpaceIDs.Gy), new[] { 1 }, true);
+        App.Core.ConversionFlag flag = new App.Core.ConversionFlag();
+        flag.Enabled = true;
+        System.Collections.ArrayList rules = new System.Collections.ArrayList();
+        rules.Add(new App.Core.ChannelSpec(ImGearColorSpaceIDs.Gy, 8, 0, null, flag));
+
+        using (App.Core.ConversionContext writer = App.Core.ConversionMatcher.PrepareSave(page, rules, new ImGearSaveOptions(), true))
+        {
+            Assert.False(writer.IsDisposed);   // converted, not passed through
+            Assert.True(writer.Transparency.Enabled);
+        }
     }
 }
