@@ -484,8 +484,9 @@ namespace A
             }
 
             string baseName = space.BaseName.String;
-            // Conversion dispatches on the base space name. Pattern has no case here and falls to
-            // "[UNKNOWN]".
+            // Conversion dispatches on the base space name. Bases other than the device spaces are
+            // given the base space itself, whose components, parameters or tint transform they
+            // read. Pattern has no case here and falls to "[UNKNOWN]".
             switch ( baseName )
             {
             case "DeviceGray":
@@ -498,22 +499,28 @@ namespace A
                 result = CmykToString( baseValues, space );
                 break;
             case "CalGray":
-                result = CalGrayToString( baseValues, space );
+                using ( ImGearPDEColorSpace baseSpace = space.BO() )
+                    result = CalGrayToString( baseValues, baseSpace );
                 break;
             case "CalRGB":
-                result = CalRgbToString( baseValues, space );
+                using ( ImGearPDEColorSpace baseSpace = space.BO() )
+                    result = CalRgbToString( baseValues, baseSpace );
                 break;
             case "Lab":
-                result = LabToString( baseValues, space );
+                using ( ImGearPDEColorSpace baseSpace = space.BO() )
+                    result = LabToString( baseValues, baseSpace );
                 break;
             case "ICCBased":
-                result = IccBasedToString( baseValues, space );
+                using ( ImGearPDEColorSpace baseSpace = space.BO() )
+                    result = IccBasedToString( baseValues, baseSpace );
                 break;
             case "Separation":
-                result = SeparationToString( baseValues, space );
+                using ( ImGearPDEColorSpace baseSpace = space.BO() )
+                    result = SeparationToString( baseValues, baseSpace );
                 break;
             case "DeviceN":
-                result = DeviceNToString( baseValues, space );
+                using ( ImGearPDEColorSpace baseSpace = space.BO() )
+                    result = DeviceNToString( baseValues, baseSpace );
                 break;
             default:
                 result = "[UNKNOWN]";

@@ -465,6 +465,8 @@ namespace App.Pdf {
 				int entry = Math.Min(Math.Max(s[0], 0), entryCount - 1);
 				vals[i] = ImGearPDF.DoubleToFixed(colorTable[t.BaseColorComponents * entry + i] / 255.0);
 			}
+			// Bases other than the device spaces are given the base space itself, whose components,
+			// parameters or tint transform they read.
 			string baseColorSpace = t.BaseName.String;
 			if (baseColorSpace == hb.ResourceStrings.Bo()) {
 				span = this.ConvertGray(vals, t);
@@ -473,17 +475,23 @@ namespace App.Pdf {
 			} else if (baseColorSpace == hb.ResourceStrings.BJ()) {
 				span = this.ConvertCmyk(vals, t);
 			} else if (baseColorSpace == hb.ResourceStrings.eE()) {
-				span = this.ConvertCalGray(vals, t);
+				using (ImGearPDEColorSpace baseCS = t.GetAlternateSpace())
+					span = this.ConvertCalGray(vals, baseCS);
 			} else if (baseColorSpace == hb.ResourceStrings.eF()) {
-				span = this.ConvertCalRgb(vals, t);
+				using (ImGearPDEColorSpace baseCS = t.GetAlternateSpace())
+					span = this.ConvertCalRgb(vals, baseCS);
 			} else if (baseColorSpace == hb.ResourceStrings.ef()) {
-				span = this.ConvertLab(vals, t);
+				using (ImGearPDEColorSpace baseCS = t.GetAlternateSpace())
+					span = this.ConvertLab(vals, baseCS);
 			} else if (baseColorSpace == hb.ResourceStrings.eB()) {
-				span = this.ConvertIccBased(vals, t);
+				using (ImGearPDEColorSpace baseCS = t.GetAlternateSpace())
+					span = this.ConvertIccBased(vals, baseCS);
 			} else if (baseColorSpace == hb.ResourceStrings.ed()) {
-				span = this.ConvertSeparation(vals, t);
+				using (ImGearPDEColorSpace baseCS = t.GetAlternateSpace())
+					span = this.ConvertSeparation(vals, baseCS);
 			} else if (baseColorSpace == hb.ResourceStrings.eD()) {
-				span = this.ConvertDeviceN(vals, t);
+				using (ImGearPDEColorSpace baseCS = t.GetAlternateSpace())
+					span = this.ConvertDeviceN(vals, baseCS);
 			} else {
 				span = hb.ResourceStrings.eI();
 			}
