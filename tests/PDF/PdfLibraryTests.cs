@@ -240,6 +240,29 @@ public class PdfLibraryTests
         Assert.Equal(new byte[] { 0xA1, 0xF0 }, global::App.Pdf.HexDecoder.Decode("A1F>"));
         Assert.Empty(global::App.Pdf.HexDecoder.Decode(""));
     }
+
+    [Fact]
+    public void Inserting_all_pages_from_a_start_page_adds_only_the_pages_from_there_on()
+    {
+        ImGearPDF.Initialize();
+        try
+        {
+            using (ImGearPDFDocument target = new ImGearPDFDocument())
+            using (ImGearPDFDocument source = new ImGearPDFDocument())
+            {
+                target.CreateNewPage(-1, Rect(0, 792, 612, 792));
+                for (int i = 0; i < 3; i++)
+                    source.CreateNewPage(-1, Rect(0, 792, 612, 792));
+                target.InsertPages(-2, source, 1, -3, 0);
+                Assert.Equal(3, target.Pages.Count);
+            }
+        }
+        finally
+        {
+            ImGearPDF.Terminate();
+        }
+    }
+
 }
 
 internal static class PdfText

@@ -482,9 +482,10 @@ namespace ImageGear.Formats.PDF
             GetNativeDocument().InsertPages(precedingIndex, document.GetNativeDocument(), startPage, pageCount, (ushort)options);
 
             ImGearPDFDocumentPageArray thisPageArray = (ImGearPDFDocumentPageArray)Pages;
-            // -3 means every page of the source; e.g. a 5-page source with pageCount -3 adds 5
-            // slots. Any other negative value makes the loop run zero times.
-            int numPages = pageCount == -3 ? document.Pages.Count : pageCount;
+            // -3 means every page of the source from startPage on; e.g. a 5-page source with
+            // startPage 1 and pageCount -3 adds 4 slots. Any other negative value makes the loop run
+            // zero times.
+            int numPages = pageCount == -3 ? document.Pages.Count - startPage : pageCount;
             // -2 appends after the last page; otherwise slots go right after precedingIndex, e.g.
             // precedingIndex 2 inserts at array index 3.
             int index = precedingIndex == -2 ? thisPageArray.Count : precedingIndex + 1;
