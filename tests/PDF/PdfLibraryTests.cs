@@ -263,6 +263,28 @@ public class PdfLibraryTests
         }
     }
 
+    // a page turned half way round shows its right edge on the left: cutting 10 there lowers the crop box's right
+    [Fact]
+    public void Cropping_a_rotated_page_cuts_the_edge_shown_on_that_side()
+    {
+        ImGearPDF.Initialize();
+        try
+        {
+            using (ImGearPDFDocument document = new ImGearPDFDocument())
+            {
+                document.CreateNewPage(-1, Rect(0, 792, 612, 792));
+                ImGearPDFPage page = (ImGearPDFPage)document.Pages[0];
+                ImageGear.Processing.ImGearProcessing.Rotate(page, ImGearRotationValues.VALUE_180);
+                ImageGear.Processing.ImGearProcessing.Crop(page, 10, 0, page.DIB.Width - 10, page.DIB.Height);
+                ImGearRectangle crop = page.CropRectangle;
+                Assert.Equal((0, 0, 602, 792), (crop.Left, crop.Bottom, crop.Right, crop.Top));
+            }
+        }
+        finally
+        {
+            ImGearPDF.Terminate();
+        }
+    }
 }
 
 internal static class PdfText

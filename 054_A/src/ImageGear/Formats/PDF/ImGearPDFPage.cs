@@ -362,8 +362,9 @@ namespace ImageGear.Formats.PDF
             //----------------
         }
         /// <summary>
-        /// rect is cast to the concrete rectangle, so Box refers to that same object and its fields
-        /// are written in place. The +1 terms treat the edges as inclusive pixel positions.
+        /// The rectangle is a structure, so Box is a copy of rect: rect's fields still read their old
+        /// values while Box's are written, and callers take the mapped rectangle from the result.
+        /// The +1 terms treat the edges as inclusive pixel positions.
         /// </summary>
         private ImageGear.Core.ImGearRectangle RotateRect(ImageGear.Core.IImGearRectangle rect, _A.Rotation For, int wid, int hei)
         {
@@ -410,7 +411,7 @@ namespace ImageGear.Formats.PDF
                     break;
                 case _A.Rotation.Deg90:
                     //Page is rotated Clockwise
-                    this.RotateRect(area, _A.Rotation.Deg270, base.DIB.Width, base.DIB.Height);
+                    area = this.RotateRect(area, _A.Rotation.Deg270, base.DIB.Width, base.DIB.Height);
                     rect.Left += area.Left;
                     rect.Right -= base.DIB.Height - area.Right - 1;
                     rect.Top -= area.Top - 2;
@@ -418,15 +419,15 @@ namespace ImageGear.Formats.PDF
                     break;
                 case _A.Rotation.Deg180:
                     //Page was rotated on 180 degree
-                    this.RotateRect(area, _A.Rotation.Deg180, base.DIB.Width, base.DIB.Height);
-                    rect.Left += area.Left;
+                    area = this.RotateRect(area, _A.Rotation.Deg180, base.DIB.Width, base.DIB.Height);
+                    rect.Left += area.Left - 2;
                     rect.Right -= base.DIB.Width - area.Right + 1;
-                    rect.Top -= area.Top;
+                    rect.Top -= area.Top - 2;
                     rect.Bottom += base.DIB.Height - area.Bottom + 1;
                     break;
                 case _A.Rotation.Deg270:
                     //Page was rotated Counter Clockwise
-                    this.RotateRect(area, _A.Rotation.Deg90, base.DIB.Width, base.DIB.Height);
+                    area = this.RotateRect(area, _A.Rotation.Deg90, base.DIB.Width, base.DIB.Height);
                     //------
                     rect.Left += area.Left - 2;
                     rect.Right -= base.DIB.Height - area.Right + 1;
