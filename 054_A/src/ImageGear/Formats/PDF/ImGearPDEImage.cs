@@ -567,9 +567,8 @@ namespace ImageGear.Formats.PDF
 		{
 			try
 			{
-				// Unlike SetMatteArray and SetColorMask, the length passed here is in bytes, not
-				// elements: a 4-element array is sent as 16.
-				CPDEImage_SetDecodeArray( NativeHandle , decodeArray , decodeArray.Length * Marshal.SizeOf( typeof( int ) ) );
+				// As for SetMatteArray and SetColorMask, the length passed is the element count.
+				CPDEImage_SetDecodeArray( NativeHandle , decodeArray , decodeArray.Length );
 				CheckNativeError( false );
 			}
 			catch ( Exception exp )
