@@ -813,14 +813,14 @@ namespace ImageGear.Windows.Forms
 				numberOfPage = int.Parse(pageNumber.Text);
 			savingMode = (ImGearSavingModes)savingModesBox.SelectedItem;
 			saveOptions.Thumbnail.Enabled = thmEnableBox.Checked;
-			// Size, compression and conversion mode are copied only when the thumbnail is enabled.
-			// Otherwise saveOptions keeps its earlier values.
+			saveOptions.ConversionMode = (ImageGear.Formats.ImGearRasterConversionModes)rasterConversionModeBox.SelectedItem;
+			// Size and compression are copied only when the thumbnail is enabled. Otherwise the
+			// thumbnail keeps its earlier values.
 			if (saveOptions.Thumbnail.Enabled)
 			{
 				saveOptions.Thumbnail.Width = (int)thmWidthBox.Value;
 				saveOptions.Thumbnail.Height = (int)thmHeightBox.Value;
 				saveOptions.Thumbnail.Compressed = thmCompressedBox.Checked;
-				saveOptions.ConversionMode = (ImageGear.Formats.ImGearRasterConversionModes)rasterConversionModeBox.SelectedItem;
 			}
 		}
 
