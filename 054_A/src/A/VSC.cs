@@ -2236,7 +2236,7 @@ namespace A
 				ProcessPath(element, clip);
 				break;
 			case "rect":
-				ProcessEllipse(element, clip);
+				ProcessRectangle(element, clip);
 				break;
 			}
 		}
