@@ -248,6 +248,14 @@ public class ImageServiceTests : IClassFixture<ImageServiceHost>
         Ok(host.Get(path, out byte[] list), list);
         Assert.Contains(id, Text(list));
     }
+
+    // the document in the route, with no leading slash: its first character is kept
+    [Fact]
+    public void MarkupLayersOfADocumentInTheRouteAreListed()
+    {
+        Ok(host.Get("/Document/MarkupFileProvider!blue.bmp/MarkupLayers", out byte[] list), list);
+        Assert.StartsWith("[", Text(list));
+    }
 }
 
 // The service's annotation and SQL text helpers, called as its providers call them.

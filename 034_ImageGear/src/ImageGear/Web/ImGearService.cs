@@ -201,7 +201,7 @@ namespace ImageGear.Web {
                 if (docId.StartsWith("/"))
                     docId = UriCoder.UnEncode(docId.Substring(1));
                 else
-                    docId = docId.Substring(1);
+                    docId = UriCoder.UnEncode(docId);
 
                 string parseToken = ImageDataProviderManager.ParseToken;
 
