@@ -104,4 +104,14 @@ public class PageViewTests : IClassFixture<PageViewSite>
             .Invoke(view, new object[] { "{\"viewRectangle\":{\"x\":0,\"y\":10,\"width\":120.5,\"height\":80}}" });
         Assert.Equal(new RectangleF(0, 10, 120.5f, 80), view.ViewRectangle);
     }
+
+    // the marks cannot be read (no data provider set up here): the state stays one object, the reason one JS string
+    [Fact]
+    public void ClientStateStaysOneObjectWhenTheMarksCannotBeRead()
+    {
+        var view = new PageView { DocumentIdentifier = "blue.bmp", ArtEnableMode = ArtEnableOption.ReadOnly };
+        string state = (string)typeof(PageView).GetMethod("CreateClientStateMarkup", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic)
+            .Invoke(view, null);
+        Assert.Matches(@"artContents: \(""([^""\\\r\n]|\\.)*"", ''\)}$", state);
+    }
 }

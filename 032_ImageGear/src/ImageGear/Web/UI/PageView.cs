@@ -1419,10 +1419,10 @@ namespace ImageGear.Web.UI
                 }
                 catch (Exception ex)
                 {
-                    state.Append(", artContents: ''");
-                    state.Append(Environment.NewLine);
-                    state.Append(ex.Message);
-                    state.Append(Environment.NewLine);
+                    // The marks stay empty; the reason goes along as an encoded JS string that the comma drops.
+                    state.Append(", artContents: (");
+                    state.Append(HttpUtility.JavaScriptStringEncode(ex.Message, true));
+                    state.Append(", '')");
                     A.TraceLogger.Instance.Error(-4, "Cannot read JSON after saving it on HDD. The exception: " + ex.Message);
 
                 }
