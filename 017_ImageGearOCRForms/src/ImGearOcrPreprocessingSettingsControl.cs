@@ -168,9 +168,9 @@ namespace ImageGear.OCR.Forms
                     if (ocrPage != null)
                     {
                         // Raised while the page's values are copied into the controls, so the
-                        // orientation handlers skip writing those same values back to the page. It
-                        // must be cleared at the end of this block, or every later user choice of
-                        // orientation would be ignored.
+                        // binarization, inversion, despeckle and orientation handlers skip writing
+                        // those same values back to the page. It must be cleared at the end of this
+                        // block, or every later user choice of them would be ignored.
                         IsUpdatingNow = true;
 
                         //Enable controls.
@@ -215,9 +215,6 @@ namespace ImageGear.OCR.Forms
                             case ImGearOCRInvertMode.AUTO: radioButtonInversionAuto.Checked = true; break;
                         }
 
-                        // Despeckle and inversion are only shown here. The check box and the
-                        // inversion buttons have no handlers, so user changes to them are never
-                        // written to the page.
                         checkBoxDespeckle.Checked = ocrPage.Parent.Preprocessing.DespeckleMode;
                         switch (ocrPage.Parent.Preprocessing.OrientationMode)
                         {
@@ -416,6 +413,63 @@ namespace ImageGear.OCR.Forms
 
 
         /// <summary>
+        /// Handles the RadioButton.CheckedChanged event of the binarization mode radio buttons.
+        /// </summary>
+        /// <param name="sender">The control which raised the event.</param>
+        /// <param name="e">event-specific info passed as an argument to the event.</param>
+        private void radioButtonBinarizationMode_CheckedChanged(object sender, EventArgs e)
+        {
+            // Skipped while the page's values are loaded. Writes only when the sender becomes
+            // checked, so each user choice sets ReductionMode once.
+            if (!IsUpdatingNow && ((RadioButton)sender).Checked)
+            {
+                if (radioButtonBinarizationNo.Checked)
+                    ocrPage.Parent.Preprocessing.ReductionMode = ImGearOCRReductionMode.NO;
+                else if (radioButtonBinarizationAuto.Checked)
+                    ocrPage.Parent.Preprocessing.ReductionMode = ImGearOCRReductionMode.AUTO;
+                else if (radioButtonBinarizationSet.Checked)
+                    ocrPage.Parent.Preprocessing.ReductionMode = ImGearOCRReductionMode.SET;
+                else
+                    ocrPage.Parent.Preprocessing.ReductionMode = ImGearOCRReductionMode.GLOBAL;
+            }
+        }
+
+
+        /// <summary>
+        /// Handles the RadioButton.CheckedChanged event of the inversion mode radio buttons.
+        /// </summary>
+        /// <param name="sender">The control which raised the event.</param>
+        /// <param name="e">event-specific info passed as an argument to the event.</param>
+        private void radioButtonInversion_CheckedChanged(object sender, EventArgs e)
+        {
+            // Skipped while the page's values are loaded. Writes only when the sender becomes
+            // checked.
+            if (!IsUpdatingNow && ((RadioButton)sender).Checked)
+            {
+                if (radioButtonInversionNo.Checked)
+                    ocrPage.Parent.Preprocessing.InversionMode = ImGearOCRInvertMode.NO;
+                else if (radioButtonInversionYes.Checked)
+                    ocrPage.Parent.Preprocessing.InversionMode = ImGearOCRInvertMode.YES;
+                else
+                    ocrPage.Parent.Preprocessing.InversionMode = ImGearOCRInvertMode.AUTO;
+            }
+        }
+
+
+        /// <summary>
+        /// Handles the CheckBox.CheckedChanged event of the checkBoxDespeckle control.
+        /// </summary>
+        /// <param name="sender">The control which raised the event.</param>
+        /// <param name="e">event-specific info passed as an argument to the event.</param>
+        private void checkBoxDespeckle_CheckedChanged(object sender, EventArgs e)
+        {
+            // Skipped while the page's values are loaded.
+            if (!IsUpdatingNow)
+                ocrPage.Parent.Preprocessing.DespeckleMode = checkBoxDespeckle.Checked;
+        }
+
+
+        /// <summary>
         /// Handles the HScrollBar.ValueChanged event of the hScrollBarBrightness control.
         /// </summary>
         /// <param name="sender">The control which raised the event.</param>
@@ -577,6 +631,7 @@ namespace ImageGear.OCR.Forms
             this.radioButtonBinarizationGlobal.TabStop = true;
             this.radioButtonBinarizationGlobal.Text = "Global";
             this.radioButtonBinarizationGlobal.UseVisualStyleBackColor = true;
+            this.radioButtonBinarizationGlobal.CheckedChanged += new System.EventHandler(this.radioButtonBinarizationMode_CheckedChanged);
             // 
             // radioButtonBinarizationSet
             // 
@@ -589,6 +644,7 @@ namespace ImageGear.OCR.Forms
             this.radioButtonBinarizationSet.TabStop = true;
             this.radioButtonBinarizationSet.Text = "Manual";
             this.radioButtonBinarizationSet.UseVisualStyleBackColor = true;
+            this.radioButtonBinarizationSet.CheckedChanged += new System.EventHandler(this.radioButtonBinarizationMode_CheckedChanged);
             this.radioButtonBinarizationSet.CheckedChanged += new System.EventHandler(this.radioButtonBinarizationSet_CheckedChanged);
             // 
             // radioButtonBinarizationAuto
@@ -602,6 +658,7 @@ namespace ImageGear.OCR.Forms
             this.radioButtonBinarizationAuto.TabStop = true;
             this.radioButtonBinarizationAuto.Text = "Automatic";
             this.radioButtonBinarizationAuto.UseVisualStyleBackColor = true;
+            this.radioButtonBinarizationAuto.CheckedChanged += new System.EventHandler(this.radioButtonBinarizationMode_CheckedChanged);
             // 
             // radioButtonBinarizationNo
             // 
@@ -614,6 +671,7 @@ namespace ImageGear.OCR.Forms
             this.radioButtonBinarizationNo.TabStop = true;
             this.radioButtonBinarizationNo.Text = "Do not perform";
             this.radioButtonBinarizationNo.UseVisualStyleBackColor = true;
+            this.radioButtonBinarizationNo.CheckedChanged += new System.EventHandler(this.radioButtonBinarizationMode_CheckedChanged);
             // 
             // groupBoxInversion
             // 
@@ -640,6 +698,7 @@ namespace ImageGear.OCR.Forms
             this.radioButtonInversionAuto.TabStop = true;
             this.radioButtonInversionAuto.Text = "Automatic";
             this.radioButtonInversionAuto.UseVisualStyleBackColor = true;
+            this.radioButtonInversionAuto.CheckedChanged += new System.EventHandler(this.radioButtonInversion_CheckedChanged);
             // 
             // radioButtonInversionYes
             // 
@@ -652,6 +711,7 @@ namespace ImageGear.OCR.Forms
             this.radioButtonInversionYes.TabStop = true;
             this.radioButtonInversionYes.Text = "Perform always";
             this.radioButtonInversionYes.UseVisualStyleBackColor = true;
+            this.radioButtonInversionYes.CheckedChanged += new System.EventHandler(this.radioButtonInversion_CheckedChanged);
             // 
             // radioButtonInversionNo
             // 
@@ -664,6 +724,7 @@ namespace ImageGear.OCR.Forms
             this.radioButtonInversionNo.TabStop = true;
             this.radioButtonInversionNo.Text = "Do not perform";
             this.radioButtonInversionNo.UseVisualStyleBackColor = true;
+            this.radioButtonInversionNo.CheckedChanged += new System.EventHandler(this.radioButtonInversion_CheckedChanged);
             // 
             // checkBoxDespeckle
             // 
@@ -675,6 +736,7 @@ namespace ImageGear.OCR.Forms
             this.checkBoxDespeckle.TabIndex = 2;
             this.checkBoxDespeckle.Text = "Perform despeckle";
             this.checkBoxDespeckle.UseVisualStyleBackColor = true;
+            this.checkBoxDespeckle.CheckedChanged += new System.EventHandler(this.checkBoxDespeckle_CheckedChanged);
             // 
             // groupBoxOrientation
             // 

@@ -79,4 +79,26 @@ public class ZoneControllerTests
             Assert.Equal(0, ocrPage.Zones.Count);
         }
     }
+
+    // 017's preprocessing settings control: the user's inversion, despeckle and binarization choices reach the engine
+    [DisplayFact]
+    public void The_inversion_despeckle_and_binarization_chosen_in_the_preprocessing_control_are_written_to_the_engine()
+    {
+        string resources = Path.Combine(Path.GetTempPath(), "ocr-preprocessing-" + System.Guid.NewGuid().ToString("N"));
+        Directory.CreateDirectory(resources);
+        using (ImGearOcrPreprocessingSettingsControl settings = new ImGearOcrPreprocessingSettingsControl())
+        using (ImGearOCR engine = ImGearOCR.Create(resources))
+        using (ImGearOCRPage ocrPage = engine.ImportPage(WinFormsSamples.RgbPage(120, 80, 255, 255, 255)))
+        {
+            settings.OcrPage = ocrPage;
+            object Field(string name) => typeof(ImGearOcrPreprocessingSettingsControl).GetField(name, BindingFlags.Instance | BindingFlags.NonPublic).GetValue(settings);
+            ((RadioButton)Field("radioButtonInversionYes")).Checked = true;
+            ((CheckBox)Field("checkBoxDespeckle")).Checked = true;
+            ((RadioButton)Field("radioButtonBinarizationGlobal")).Checked = true;
+
+            Assert.Equal(ImGearOCRInvertMode.YES, engine.Preprocessing.InversionMode);
+            Assert.True(engine.Preprocessing.DespeckleMode);
+            Assert.Equal(ImGearOCRReductionMode.GLOBAL, engine.Preprocessing.ReductionMode);
+        }
+    }
 }
