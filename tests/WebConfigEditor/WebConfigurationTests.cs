@@ -238,6 +238,21 @@ public class WebConfigurationTests : IDisposable
         Assert.NotNull(configuration.Services);
     }
 
+    [Fact]
+    public void MaxUploadByteSizeSetsTheBufferedBindingAndTheRequestLimitsOfATypicalConfiguration()
+    {
+        const string binding = "<system.serviceModel><bindings><webHttpBinding><binding name=\"Buffered\" maxReceivedMessageSize=\"4194304\" maxBufferSize=\"4194304\">"
+            + "<readerQuotas maxArrayLength=\"4194304\" maxStringContentLength=\"4194304\" /></binding></webHttpBinding></bindings></system.serviceModel>";
+        WebConfiguration configuration = FromText(Config(FileProvider, binding));
+
+        configuration.Services.MaxUploadByteSize = 1048576;
+
+        var document = new XmlDocumentOf(configuration);
+        Assert.Equal(1048576, configuration.Services.MaxUploadByteSize);
+        Assert.Equal("1048576", document.Select("configuration/system.serviceModel/bindings/webHttpBinding/binding/readerQuotas/@maxArrayLength").Value);
+        Assert.Equal("1048576", document.Select("configuration/system.webServer/security/requestFiltering/requestLimits/@maxAllowedContentLength").Value);
+    }
+
     sealed class XmlDocumentOf
     {
         readonly XmlDocument _document = new XmlDocument();

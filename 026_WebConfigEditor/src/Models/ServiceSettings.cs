@@ -188,41 +188,37 @@ namespace WebConfigEditor.Models
 
 
         /// <summary>
-        /// Reads only maxAllowedContentLength from the Buffered binding. A missing binding
+        /// Reads only maxReceivedMessageSize from the Buffered binding. A missing binding
         /// therefore reads as 0.
         /// </summary>
         public int MaxUploadByteSize
         {
             get
             {
-                string attributeValue = GetAttributeValue(httpRuntime, "maxAllowedContentLength");
+                string attributeValue = GetAttributeValue(httpRuntime, "maxReceivedMessageSize");
                 if (string.IsNullOrEmpty(attributeValue))
                 {
                     attributeValue = "0";
                 }
                 return int.Parse(attributeValue, CultureInfo.CurrentCulture);
             }
-            // One number is written to seven limits across the binding, its readerQuotas and the
-            // request filtering limits. For example, 1048576 sets maxUrl and maxQueryString to
-            // 1048576 as well. A limit whose node or attribute is missing is silently skipped.
+            // One number is written to five limits across the binding, its readerQuotas and the
+            // request filtering limits. A limit whose node or attribute is missing is silently
+            // skipped.
             set
             {
                 string attributeValue = value.ToString(CultureInfo.InvariantCulture);
-                SetAttributeValue(httpRuntime, "maxAllowedContentLength",
+                SetAttributeValue(httpRuntime, "maxReceivedMessageSize",
                     attributeValue);
-                SetAttributeValue(httpRuntime, "maxQueryString",
-                    attributeValue);
-                SetAttributeValue(httpRuntime, "maxUrl",
+                SetAttributeValue(httpRuntime, "maxBufferSize",
                     attributeValue);
 
-                SetAttributeValue(httpRuntimeHandler, "maxAllowedContentLength",
+                SetAttributeValue(httpRuntimeHandler, "maxArrayLength",
                     attributeValue);
-                SetAttributeValue(httpRuntimeHandler, "maxQueryString",
-                    attributeValue);
-                SetAttributeValue(httpRuntimeHandler, "maxUrl",
+                SetAttributeValue(httpRuntimeHandler, "maxStringContentLength",
                     attributeValue);
 
-                SetAttributeValue(httpRuntimeRequestLimit, "maxRequestLength",
+                SetAttributeValue(httpRuntimeRequestLimit, "maxAllowedContentLength",
                     attributeValue);
             }
         }
