@@ -155,19 +155,20 @@ public class CommonFormatsTests
         }
     }
 
-    // A 2x2 24-bit icon whose AND mask marks the left column transparent (mask bit 1) and the right opaque.
-    private static byte[] MakeMaskedIcon()
+    // A 2x2 icon of the given bit count, both colour rows the given row, whose AND mask marks the left column
+    // transparent (mask bit 1) and the right opaque.
+    private static byte[] MakeMaskedIcon(short bits, byte[] colourRow)
     {
         MemoryStream s = new MemoryStream();
         BinaryWriter w = new BinaryWriter(s);
         w.Write((short)0); w.Write((short)1); w.Write((short)1);            // directory: icon, one image
         w.Write((byte)2); w.Write((byte)2); w.Write((byte)0); w.Write((byte)0);
-        w.Write((short)1); w.Write((short)24);
-        w.Write(40 + 16 + 8); w.Write(6 + 16);                                // bytes in resource, offset
-        w.Write(40); w.Write(2); w.Write(4); w.Write((short)1); w.Write((short)24);
+        w.Write((short)1); w.Write(bits);
+        w.Write(40 + 2 * colourRow.Length + 8); w.Write(6 + 16);              // bytes in resource, offset
+        w.Write(40); w.Write(2); w.Write(4); w.Write((short)1); w.Write(bits);
         w.Write(0); w.Write(0); w.Write(0); w.Write(0); w.Write(0); w.Write(0);
-        for (int row = 0; row < 2; row++)                                     // colour rows, 8 bytes each
-            w.Write(new byte[] { 10, 20, 30, 40, 50, 60, 0, 0 });
+        for (int row = 0; row < 2; row++)                                     // colour rows
+            w.Write(colourRow);
         for (int row = 0; row < 2; row++)                                     // mask rows: left pixel set
             w.Write(new byte[] { 0x80, 0, 0, 0 });
         return s.ToArray();
@@ -176,11 +177,23 @@ public class CommonFormatsTests
     [Fact]
     public void IcoMaskedPixelsLoadTransparent()
     {
-        using (MemoryStream stream = new MemoryStream(MakeMaskedIcon()))
+        using (MemoryStream stream = new MemoryStream(MakeMaskedIcon(24, new byte[] { 10, 20, 30, 40, 50, 60, 0, 0 })))
         {
             ImGearRasterPage page = (ImGearRasterPage)ImGearFileFormats.LoadPage(stream, 0);
             Assert.Equal(new[] { 0, 1 }, new[] { page.DIB.GetPixelCopy(0, 0)[3], page.DIB.GetPixelCopy(1, 0)[3] });
             Assert.Equal(new[] { 30, 20, 10 }, new[] { page.DIB.GetPixelCopy(0, 1)[0], page.DIB.GetPixelCopy(0, 1)[1], page.DIB.GetPixelCopy(0, 1)[2] });
+        }
+    }
+
+    // 16-bit icon pixels are 5-5-5 words: 0x7C00 is full red, 0x001F full blue; the mask gives alpha 0 or 255.
+    [Fact]
+    public void Ico16BitPixelsLoadAsFiveBitColours()
+    {
+        using (MemoryStream stream = new MemoryStream(MakeMaskedIcon(16, new byte[] { 0x00, 0x7C, 0x1F, 0x00 })))
+        {
+            ImGearRasterPage page = (ImGearRasterPage)ImGearFileFormats.LoadPage(stream, 0);
+            ImGearPixel left = page.DIB.GetPixelCopy(0, 1), right = page.DIB.GetPixelCopy(1, 1);
+            Assert.Equal(new[] { 255, 0, 0, 0, 0, 0, 255, 255 }, new[] { left[0], left[1], left[2], left[3], right[0], right[1], right[2], right[3] });
         }
     }
 

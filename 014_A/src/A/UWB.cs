@@ -1142,6 +1142,11 @@ namespace A
             int image_offset = (int)file.GB;
             int mask_offset = image_offset + sourceBytesInLine * height;
 
+            // 16-bit pixels are split by the bit-field masks, or by 5 bits a colour when the file gives none
+            UInt32 redMask = (info.RedMask != 0) ? info.RedMask : 0x7C00,
+                   greenMask = (info.GreenMask != 0) ? info.GreenMask : 0x03E0,
+                   blueMask = (info.BlueMask != 0) ? info.BlueMask : 0x001F;
+
             for( i = height - 1; i >= 0; i-- )
             {
                 int pixelShiftP = 7;
@@ -1181,6 +1186,14 @@ namespace A
                                 destination[inputRaster.Offset + j * samples + 1] = source[j * sourceSkip + 1];
                                 destination[inputRaster.Offset + j * samples + 2] = source[j * sourceSkip + 0];
                                 destination[inputRaster.Offset + j * samples + 3] = (byte) (1 - ((transparency[j_color] & pixelMaskP) >> pixelShiftP));    //alpha - transparency
+                            }
+                            else if (info.Bitmap.E == 16)    // RGB in 16-bit words
+                            {
+                                UInt32 word = (UInt32)(source[j * 2] | (source[j * 2 + 1] << 8));
+                                destination[inputRaster.Offset + j * samples + 0] = (byte)((word & redMask) * 255 / redMask);
+                                destination[inputRaster.Offset + j * samples + 1] = (byte)((word & greenMask) * 255 / greenMask);
+                                destination[inputRaster.Offset + j * samples + 2] = (byte)((word & blueMask) * 255 / blueMask);
+                                destination[inputRaster.Offset + j * samples + 3] = (byte)(255 - (((transparency[j_color] & pixelMaskP) >> pixelShiftP)*255));    //alpha - transparency
                             }
                             else
                             {

@@ -582,6 +582,11 @@ namespace A
 			int dataPosition       = (int)B.GB;
 			int maskPosition        = dataPosition + dataRowBytes * height;
 
+			// 16-bit pixels are split by the bit-field masks, or by 5 bits a colour when the file gives none
+			uint redMask = (header.RedMask != 0) ? header.RedMask : 0x7C00,
+			greenMask = (header.GreenMask != 0) ? header.GreenMask : 0x03E0,
+			blueMask = (header.BlueMask != 0) ? header.BlueMask : 0x001F;
+
 			for (y=height - 1; y>=0; y--)
 			{
 				int maskShift   = 7;
@@ -619,6 +624,14 @@ namespace A
 								Dest[ArrayRef.Offset + x * channelCount + 1] = DataBuffer[x * sourceChannels + 1];
 								Dest[ArrayRef.Offset + x * channelCount + 2] = DataBuffer[x * sourceChannels + 0];
 								Dest[ArrayRef.Offset + x * channelCount + 3] = (byte)(1 - ((MaskBuffer[maskIndex] & maskBit) >> maskShift));
+							}
+							else if (header.BitmapInfo.E == 16)
+							{
+								uint word = (uint)(DataBuffer[x * 2] | (DataBuffer[x * 2 + 1] << 8));
+								Dest[ArrayRef.Offset + x * channelCount + 0] = (byte)((word & redMask) * 255 / redMask);
+								Dest[ArrayRef.Offset + x * channelCount + 1] = (byte)((word & greenMask) * 255 / greenMask);
+								Dest[ArrayRef.Offset + x * channelCount + 2] = (byte)((word & blueMask) * 255 / blueMask);
+								Dest[ArrayRef.Offset + x * channelCount + 3] = (byte)(255 - ((MaskBuffer[maskIndex] & maskBit) >> maskShift) * 255);
 							}
 							else
 							{

@@ -564,6 +564,8 @@ namespace PngCodec
             byte[] ac = new byte[w];
             int ad = (int)l.Position();
             int ae = ad + w * p;
+            // 16-bit pixels are split by the bit-field masks, or by 5 bits a colour when the file gives none
+            uint redMask = n.RedMask != 0U ? n.RedMask : 0x7C00U, greenMask = n.GreenMask != 0U ? n.GreenMask : 0x03E0U, blueMask = n.BlueMask != 0U ? n.BlueMask : 0x001FU;
             for (r = p - 1; r >= 0; r--)
             {
                 int af = 7;
@@ -599,6 +601,14 @@ namespace PngCodec
                                 aa[z.Offset + s * t + 1] = ac[s * x + 1];
                                 aa[z.Offset + s * t + 2] = ac[s * x];
                                 aa[z.Offset + s * t + 3] = (byte)(1 - ((ab[ah] & ag) >> af));
+                            }
+                            else if (n.BitmapInfo.BitCount == 16)
+                            {
+                                uint word = (uint)(ac[s * 2] | (ac[s * 2 + 1] << 8));
+                                aa[z.Offset + s * t] = (byte)((word & redMask) * 255U / redMask);
+                                aa[z.Offset + s * t + 1] = (byte)((word & greenMask) * 255U / greenMask);
+                                aa[z.Offset + s * t + 2] = (byte)((word & blueMask) * 255U / blueMask);
+                                aa[z.Offset + s * t + 3] = (byte)(255 - (((ab[ah] & ag) >> af) * 255));
                             }
                             else
                             {
