@@ -455,9 +455,9 @@ namespace ImageGear.Vector
             int ret = ImVct.IMGEAR_VCT_SetViewPort(m_ptr, index, viewMode, width, height, 0, 0, 1);
         }
 
-        internal void FromDocumentPoint(double docX, bool useCurrentView, ref double tranX, ref double tranY)
+        internal void FromDocumentPoint(double docX, double docY, bool useCurrentView, ref double tranX, ref double tranY)
         {
-            int ret = ImVct.IMGEAR_VCT_FromDocumentPoint(m_ptr, docX, useCurrentView ? -1 : 0, ref tranX, ref tranY);
+            int ret = ImVct.IMGEAR_VCT_FromDocumentPoint(m_ptr, docX, docY, useCurrentView ? -1 : 0, ref tranX, ref tranY);
         }
 
         internal IntPtr GetNative()

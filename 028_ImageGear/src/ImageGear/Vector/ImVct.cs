@@ -65,7 +65,7 @@ namespace ImageGear.Vector
 		[DllImport(VectorLibrary)]
 		internal static extern int IMGEAR_VCT_FindLayer(IntPtr a, string b, ref IntPtr c);
 		[DllImport(VectorLibrary)]
-		internal static extern int IMGEAR_VCT_FromDocumentPoint(IntPtr a, double b, int c, ref double d, ref double e);
+		internal static extern int IMGEAR_VCT_FromDocumentPoint(IntPtr a, double b, double c, int d, ref double e, ref double f);
 		[DllImport(VectorLibrary)]
 		internal static extern int IMGEAR_VCT_GetActiveView(IntPtr a, ref int b);
 		[DllImport(VectorLibrary)]
