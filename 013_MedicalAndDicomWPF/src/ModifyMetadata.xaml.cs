@@ -243,7 +243,8 @@ namespace MedicalAndDicom_WPF
                 // Convert uses the current culture and throws FormatException or
                 // OverflowException, which OK_Executed shows in a message. For example, Byte "300"
                 // overflows, Char needs exactly one character, and Double "1,5" or "1.5" depends
-                // on culture. RationalInt has no case here and keeps the text.
+                // on culture. Both rational types read "numerator/denominator" into an ImGearRationalInt,
+                // the form the metadata keeps unsigned rationals in as well.
                 switch ((ImGearNativeDataTypes)dataType)
                 {
                     case ImGearNativeDataTypes.UNKNOWN:
@@ -264,6 +265,7 @@ namespace MedicalAndDicom_WPF
                         return Convert.ToBoolean(text);
                     case ImGearNativeDataTypes.RAW_DATA:
                         return text;
+                    case ImGearNativeDataTypes.RATIONAL_INT32:
                     case ImGearNativeDataTypes.RATIONAL_UINT32:
                         return ImGearRationalInt.FromString(text);
                     case ImGearNativeDataTypes.Float:

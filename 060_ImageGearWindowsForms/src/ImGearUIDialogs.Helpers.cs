@@ -284,6 +284,7 @@ namespace ImageGear.Windows.Forms
         case ImGearNativeDataTypes.RAW_DATA:
           return text;
         case ImGearNativeDataTypes.RATIONAL_INT32:
+        case ImGearNativeDataTypes.RATIONAL_UINT32:
           return ImGearRationalInt.FromString(text);
         case ImGearNativeDataTypes.FLOAT:
           return Convert.ToSingle(text);

@@ -121,6 +121,14 @@ public class DialogTests
         }
     }
 
+    // the metadata box's text for an unsigned rational leaf (e.g. a TIFF resolution) reads back as the rational it shows
+    [Fact]
+    public void MetadataTextOfAnUnsignedRationalBecomesARational()
+    {
+        object data = IGConverter.TextToData("72/1", ImGearNativeDataTypes.RATIONAL_UINT32);
+        Assert.Equal("72/1", Assert.IsType<ImGearRationalInt>(data).ToString());
+    }
+
     /// <summary>
     /// Built in an application domain of its own, as in a program's process: the box reads the Location of every
     /// loaded assembly, which a dynamic one (as other tests in this process make) refuses.
