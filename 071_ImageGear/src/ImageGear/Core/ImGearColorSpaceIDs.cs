@@ -102,7 +102,7 @@ public enum ImGearColorSpaceIDs
     CS_MONO = Gy,
     ImGearCSMonochrome = Gy,
     CSID_BILEVEL = Gy,
-    COLOR_ONE_BIT = Gy,
+    COLOR_ONE_BIT = I,
     BW = Gy,
     Binary = Gy,
     Bilevel = I,
