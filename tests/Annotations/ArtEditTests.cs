@@ -281,4 +281,22 @@ public class ArtEditTests
 
         Assert.True(page.MarkIsValid(id));
     }
+
+    [Fact]
+    public void ButtonTextBurnsAtTheButtonsOpacity()
+    {
+        ImGearPage[] burned = new ImGearPage[2];
+        for (int i = 0; i < 2; i++)
+        {
+            ImGearARTPage page = new ImGearARTPage();
+            page.AddMark(new ImGearARTButton(new ImGearRectangle(0, 0, 100, 80), i == 0 ? "" : "H", new ImGearRGBQuad(0, 0, 0), new ImGearRGBQuad(255, 255, 255), 128, "Arial", 20, ImGearARTFontStyles.Bold), ImGearARTCoordinatesType.IMAGE_COORD);
+            burned[i] = ImGearART.BurnIn(WhitePage(), page, ImGearARTBurnInOptions.ALL, null);
+        }
+
+        int darkening = 0;
+        for (int y = 0; y < 80; y++)
+            for (int x = 0; x < 100; x++)
+                darkening = System.Math.Max(darkening, burned[0].DIB.GetPixelCopy(x, y)[0] - burned[1].DIB.GetPixelCopy(x, y)[0]);
+        Assert.InRange(darkening, 120, 135); // black text at 128 of 255 takes about half the white
+    }
 }

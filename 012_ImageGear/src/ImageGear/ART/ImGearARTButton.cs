@@ -573,7 +573,7 @@ namespace ImageGear.ART
 				int TextR = (int)this.TextColor.Red;
 				int TextG = (int)this.TextColor.Green;
 				int TextB = (int)this.TextColor.Blue;
-				args.CreateColor(TextR,TextG,TextB);		   						   		
+				sb.Color = args.CreateColor(TextR,TextG,TextB);		   						   		
 				// The text is drawn to a separate bitmap so it can be rotated or flipped with the
 				// page before being placed; a zero-sized button would give a zero-sized bitmap
 				// here.
@@ -596,7 +596,7 @@ namespace ImageGear.ART
 				ColorMatrix clrMatrix = new ColorMatrix();
 				clrMatrix.Matrix00 = clrMatrix.Matrix11 = clrMatrix.Matrix22 = 1.0f;                    
 				// Scales only the alpha channel, so an opacity of 128 draws the text at about 50
-				// percent (128 / 255). This comes on top of the alpha already in the text brush.
+				// percent (128 / 255). The text brush is made opaque above, so the opacity applies once.
 				clrMatrix.Matrix33 = this.Opacity/255.0f;                    
 				clrMatrix.Matrix44 = 1.0f;				                    
 				imageAttributes.SetColorMatrix(clrMatrix,
