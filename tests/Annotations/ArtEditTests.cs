@@ -299,4 +299,18 @@ public class ArtEditTests
                 darkening = System.Math.Max(darkening, burned[0].DIB.GetPixelCopy(x, y)[0] - burned[1].DIB.GetPixelCopy(x, y)[0]);
         Assert.InRange(darkening, 120, 135); // black text at 128 of 255 takes about half the white
     }
+
+    [Fact]
+    public void MilesScaleAt600DpiIsNotWrapped()
+    {
+        var translator = new ImageGear.ART.NotateXpress.Internal.MeasurementTranslator();
+        translator.MeasurementSize = new ImageGear.ART.NotateXpress.Internal.MeasurementSizes()[ImageGear.ART.NotateXpress.Xml.Measurement.Miles];
+        translator.Resolution = new ImGearResolution(600, 1, 600, 1, ImGearResolutionUnits.INCHES);
+
+        translator.Calculate();
+        Assert.Equal(100000L * 23622, translator.XPixelScale); // 600 dpi is 23622 per meter
+        var scale = new ImageGear.ART.Forms.MeasurementScale { MeasurementUnit = ImGearARTMeasurementUnit.Mile, Resolution = new ImGearResolution(600, 1, 600, 1, ImGearResolutionUnits.INCHES) };
+        scale.Calculate();
+        Assert.Equal(100000L * 23622, scale.HorizontalDenominator);
+    }
 }

@@ -14,8 +14,8 @@ namespace ImageGear.ART.Forms
         private ImGearResolution resolution;
         private int horizontalNumerator;
         private int verticalNumerator;
-        private int horizontalDenominator;
-        private int verticalDenominator;
+        private long horizontalDenominator;
+        private long verticalDenominator;
 
         public MeasurementScale()
         {
@@ -23,8 +23,8 @@ namespace ImageGear.ART.Forms
         }
         public int HorizontalNumerator { get { return this.horizontalNumerator; } }
         public int VerticalNumerator { get { return this.verticalNumerator; } }
-        public int HorizontalDenominator { get { return this.horizontalDenominator; } }
-        public int VerticalDenominator { get { return this.verticalDenominator; } }
+        public long HorizontalDenominator { get { return this.horizontalDenominator; } }
+        public long VerticalDenominator { get { return this.verticalDenominator; } }
 
         public ImGearARTMeasurementUnit MeasurementUnit { set { this.measurementUnit = value; } }
         public IImGearResolution Resolution
@@ -77,9 +77,10 @@ namespace ImageGear.ART.Forms
         {
             this.horizontalNumerator = this.verticalNumerator = this.measurementUnit.AspectNumerator;
             // Rounding to whole dots per meter loses the fractional part, which is under one part
-            // in ten thousand at 300 dpi.
-            this.horizontalDenominator = this.measurementUnit.AspectDenominator * (int)System.Math.Round((double)this.resolution.XNumerator / (double)this.resolution.XDenominator);
-            this.verticalDenominator = this.measurementUnit.AspectDenominator * (int)System.Math.Round((double)this.resolution.YNumerator / (double)this.resolution.YDenominator);
+            // in ten thousand at 300 dpi. The denominators are longs: a mile's 100000 times the
+            // 23622 dots per meter of 600 dpi is past the int range.
+            this.horizontalDenominator = this.measurementUnit.AspectDenominator * (long)System.Math.Round((double)this.resolution.XNumerator / (double)this.resolution.XDenominator);
+            this.verticalDenominator = this.measurementUnit.AspectDenominator * (long)System.Math.Round((double)this.resolution.YNumerator / (double)this.resolution.YDenominator);
         }
     }
 }

@@ -95,8 +95,8 @@ namespace ImageGear.ART.NotateXpress.Internal
         private ImGearResolution resolution;    ///< Defines resolution for metric and pixel conversion.
         private int xUnitLength;      ///< Measurement unit length used along the x-axis.
         private int yUnitLength;      ///< Measurement unit length used along the y-axis.
-        private int xPixelScale;      ///< Horizontal resolution multiplied by the measurement unit resolution adjustment.
-        private int yPixelScale;      ///< Vertical resolution multiplied by the measurement unit resolution adjustment.
+        private long xPixelScale;      ///< Horizontal resolution multiplied by the measurement unit resolution adjustment.
+        private long yPixelScale;      ///< Vertical resolution multiplied by the measurement unit resolution adjustment.
         /// <summary> \~English
         /// \brief Returns measurement unit length used along the x-axis.
         /// </summary>
@@ -108,11 +108,11 @@ namespace ImageGear.ART.NotateXpress.Internal
         /// <summary> \~English
         /// \brief Returns horizontal resolution multiplied by the measurement unit resolution adjustment.
         /// </summary>
-        public int XPixelScale { get { return xPixelScale; } }
+        public long XPixelScale { get { return xPixelScale; } }
         /// <summary> \~English
         /// \brief Returns vertical resolution multiplied by the measurement unit resolution adjustment.
         /// </summary>
-        public int YPixelScale { get { return yPixelScale; } }
+        public long YPixelScale { get { return yPixelScale; } }
 
         /// <summary> \~English
         /// \brief Initializes members.
@@ -183,9 +183,10 @@ namespace ImageGear.ART.NotateXpress.Internal
                 xUnitLength = yUnitLength = measurementSize.UnitLength;
                 // The per-meter resolution is rounded to a whole number before it is scaled. For
                 // example, 300 dpi is about 11811.02 per meter, which rounds to 11811, and times
-                // 2000 gives 23622000 for inches.
-                xPixelScale = measurementSize.ResolutionScale * (int)System.Math.Round(resolution.XNumerator / (double)resolution.XDenominator);
-                yPixelScale = measurementSize.ResolutionScale * (int)System.Math.Round(resolution.YNumerator / (double)resolution.YDenominator);
+                // 2000 gives 23622000 for inches. The product is a long: miles scale by 100000, which
+                // at 600 dpi (23622 per meter) is past the int range.
+                xPixelScale = measurementSize.ResolutionScale * (long)System.Math.Round(resolution.XNumerator / (double)resolution.XDenominator);
+                yPixelScale = measurementSize.ResolutionScale * (long)System.Math.Round(resolution.YNumerator / (double)resolution.YDenominator);
             }
         }
     };
