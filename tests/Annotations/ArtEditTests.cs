@@ -281,4 +281,36 @@ public class ArtEditTests
 
         Assert.True(page.MarkIsValid(id));
     }
+
+    [Fact]
+    public void ButtonTextBurnsAtTheButtonsOpacity()
+    {
+        ImGearPage[] burned = new ImGearPage[2];
+        for (int i = 0; i < 2; i++)
+        {
+            ImGearARTPage page = new ImGearARTPage();
+            page.AddMark(new ImGearARTButton(new ImGearRectangle(0, 0, 100, 80), i == 0 ? "" : "H", new ImGearRGBQuad(0, 0, 0), new ImGearRGBQuad(255, 255, 255), 128, "Arial", 20, ImGearARTFontStyles.Bold), ImGearARTCoordinatesType.IMAGE_COORD);
+            burned[i] = ImGearART.BurnIn(WhitePage(), page, ImGearARTBurnInOptions.ALL, null);
+        }
+
+        int darkening = 0;
+        for (int y = 0; y < 80; y++)
+            for (int x = 0; x < 100; x++)
+                darkening = System.Math.Max(darkening, burned[0].DIB.GetPixelCopy(x, y)[0] - burned[1].DIB.GetPixelCopy(x, y)[0]);
+        Assert.InRange(darkening, 120, 135); // black text at 128 of 255 takes about half the white
+    }
+
+    [Fact]
+    public void MilesScaleAt600DpiIsNotWrapped()
+    {
+        var translator = new ImageGear.ART.NotateXpress.Internal.MeasurementTranslator();
+        translator.MeasurementSize = new ImageGear.ART.NotateXpress.Internal.MeasurementSizes()[ImageGear.ART.NotateXpress.Xml.Measurement.Miles];
+        translator.Resolution = new ImGearResolution(600, 1, 600, 1, ImGearResolutionUnits.INCHES);
+
+        translator.Calculate();
+        Assert.Equal(100000L * 23622, translator.XPixelScale); // 600 dpi is 23622 per meter
+        var scale = new ImageGear.ART.Forms.MeasurementScale { MeasurementUnit = ImGearARTMeasurementUnit.Mile, Resolution = new ImGearResolution(600, 1, 600, 1, ImGearResolutionUnits.INCHES) };
+        scale.Calculate();
+        Assert.Equal(100000L * 23622, scale.HorizontalDenominator);
+    }
 }

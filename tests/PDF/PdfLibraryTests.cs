@@ -240,6 +240,51 @@ public class PdfLibraryTests
         Assert.Equal(new byte[] { 0xA1, 0xF0 }, global::App.Pdf.HexDecoder.Decode("A1F>"));
         Assert.Empty(global::App.Pdf.HexDecoder.Decode(""));
     }
+
+    [Fact]
+    public void Inserting_all_pages_from_a_start_page_adds_only_the_pages_from_there_on()
+    {
+        ImGearPDF.Initialize();
+        try
+        {
+            using (ImGearPDFDocument target = new ImGearPDFDocument())
+            using (ImGearPDFDocument source = new ImGearPDFDocument())
+            {
+                target.CreateNewPage(-1, Rect(0, 792, 612, 792));
+                for (int i = 0; i < 3; i++)
+                    source.CreateNewPage(-1, Rect(0, 792, 612, 792));
+                target.InsertPages(-2, source, 1, -3, 0);
+                Assert.Equal(3, target.Pages.Count);
+            }
+        }
+        finally
+        {
+            ImGearPDF.Terminate();
+        }
+    }
+
+    // a page turned half way round shows its right edge on the left: cutting 10 there lowers the crop box's right
+    [Fact]
+    public void Cropping_a_rotated_page_cuts_the_edge_shown_on_that_side()
+    {
+        ImGearPDF.Initialize();
+        try
+        {
+            using (ImGearPDFDocument document = new ImGearPDFDocument())
+            {
+                document.CreateNewPage(-1, Rect(0, 792, 612, 792));
+                ImGearPDFPage page = (ImGearPDFPage)document.Pages[0];
+                ImageGear.Processing.ImGearProcessing.Rotate(page, ImGearRotationValues.VALUE_180);
+                ImageGear.Processing.ImGearProcessing.Crop(page, 10, 0, page.DIB.Width - 10, page.DIB.Height);
+                ImGearRectangle crop = page.CropRectangle;
+                Assert.Equal((0, 0, 602, 792), (crop.Left, crop.Bottom, crop.Right, crop.Top));
+            }
+        }
+        finally
+        {
+            ImGearPDF.Terminate();
+        }
+    }
 }
 
 internal static class PdfText
